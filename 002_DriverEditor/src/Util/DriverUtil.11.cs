@@ -1,0 +1,27 @@
+using AvalonDock.Layout;
+using ConfigSuite.Util;
+using DatabaseEditor;
+using DriverEditor.Objects;
+using DriverEditor.Objects.Properties;
+using Editors;
+using Kernel.Helpers;
+using Kernel.Helpers.Drivers;
+using Kernel.Util;
+using Kernel.Util.Migrator;
+using Kernel.Util.Parsing;
+using Memento.FrontEnd.src.Util;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using OPCDAClientEditor;
+using OPCHDAClientEditor;
+using OPCUAClientEditor;
+using System.Runtime.Loader;
+using System.Windows;
+using Thread = System.Threading.Thread;
+
+namespace DriverEditor.Util
+{
+    public abstract partial class DriverUtil
+    {
+    }
+}

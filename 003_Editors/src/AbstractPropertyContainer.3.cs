@@ -1,0 +1,254 @@
+using System;
+using System.ComponentModel;
+using System.Threading;
+
+using Kernel.Helpers;
+
+using WPFHelpers.Controls;
+using WPFHelpers.Guide;
+
+namespace Editors;
+
+public partial class AbstractPropertyContainer : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, IGuide
+{
+    public event PropertyChangedEventHandler PropertyChanged
+    {
+        // Lock-free add: retries the combine until no other thread has replaced the delegate
+        // between the read and the exchange.
+        add
+        {
+            PropertyChangedEventHandler propertyChangedEventHandler = bb;
+            PropertyChangedEventHandler propertyChangedEventHandler2;
+            do
+            {
+                propertyChangedEventHandler2 = propertyChangedEventHandler;
+                PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
+                propertyChangedEventHandler = Interlocked.CompareExchange(ref bb, value2, propertyChangedEventHandler2);
+            }
+            while (propertyChangedEventHandler != propertyChangedEventHandler2);
+        }
+        // Same retry loop as add; removing a handler that is not attached leaves the list
+        // unchanged.
+        remove
+        {
+            PropertyChangedEventHandler propertyChangedEventHandler = bb;
+            PropertyChangedEventHandler propertyChangedEventHandler2;
+            do
+            {
+                propertyChangedEventHandler2 = propertyChangedEventHandler;
+                PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
+                propertyChangedEventHandler = Interlocked.CompareExchange(ref bb, value2, propertyChangedEventHandler2);
+            }
+            while (propertyChangedEventHandler != propertyChangedEventHandler2);
+        }
+    }
+
+    public void SetChanged(string name)
+	{
+		if (bb != null)
+		{
+			bb(this, new PropertyChangedEventArgs(name));
+		}
+	}
+
+    /// <summary>
+    /// Forwards the child's event args unchanged, so listeners receive the child's own args with
+    /// this object as the sender.
+    /// </summary>
+    protected void SetChildChanged(PHIPropertyChangedEventArgs e)
+    {
+        if (bb != null)
+        {
+            bb(this, e);
+        }
+    }
+	
+	/// <summary>
+	/// Skipped entirely while the application is being validated, so no listener is attached then.
+	/// Any earlier handler with the same method is removed first, so the same handler never ends up
+	/// in the list twice.
+	/// </summary>
+	public virtual void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
+	{
+		if(Kernel.Logic.LogicalCompiler.ValidatingApplication)
+			return;
+		if (bb != null)
+		{
+			// In case it already exists, make sure we don't create holes, do this first:
+			UnregisterOnPropertyChanged(handler);
+		}
+		PropertyChanged += handler;
+	}
+
+	public virtual void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler)
+	{
+		if(bb == null)
+			return;
+        foreach (PropertyChangedEventHandler item in bb.GetInvocationList())
+        {
+            // Matches on the target method alone, ignoring the target object, so every handler
+            // built on the same method is removed, even one bound to a different instance.
+            if (item.Method == handler.Method)
+            {
+                PropertyChanged -= item;
+            }
+        }
+	}
+	
+	
+	
+	public event PropertyChangingEventHandler PropertyChanging
+	{
+		add
+		{
+			PropertyChangingEventHandler propertyChangingEventHandler = UsCw35e3pjx;
+			PropertyChangingEventHandler propertyChangingEventHandler2;
+			do
+			{
+				propertyChangingEventHandler2 = propertyChangingEventHandler;
+				PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Combine(propertyChangingEventHandler2, value);
+				propertyChangingEventHandler = Interlocked.CompareExchange(ref UsCw35e3pjx, value2, propertyChangingEventHandler2);
+			}
+			while (propertyChangingEventHandler != propertyChangingEventHandler2);
+		}
+		remove
+		{
+			PropertyChangingEventHandler propertyChangingEventHandler = UsCw35e3pjx;
+			PropertyChangingEventHandler propertyChangingEventHandler2;
+			do
+			{
+				propertyChangingEventHandler2 = propertyChangingEventHandler;
+				PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Remove(propertyChangingEventHandler2, value);
+				propertyChangingEventHandler = Interlocked.CompareExchange(ref UsCw35e3pjx, value2, propertyChangingEventHandler2);
+			}
+			while (propertyChangingEventHandler != propertyChangingEventHandler2);
+		}
+	}
+
+	public void SetChanging(string name)
+	{
+		if (UsCw35e3pjx != null)
+		{
+			UsCw35e3pjx(this, new PropertyChangingEventArgs(name));
+		}
+	}
+
+    protected void SetChildChanging(PHIPropertyChangingEventArgs e)
+    {
+        if (UsCw35e3pjx != null)
+        {
+            UsCw35e3pjx(this, e);
+        }
+    }
+
+    /// <summary>
+    /// Same rules as RegisterOnPropertyChanged: nothing is attached while validating, and an
+    /// existing handler with the same method is detached before this one is added.
+    /// </summary>
+    public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
+	{
+		if(Kernel.Logic.LogicalCompiler.ValidatingApplication)
+			return;
+		if (UsCw35e3pjx != null)
+		{
+			// In case it already exists, make sure we don't create holes, do this first:
+			UnregisterOnPropertyChanging(handler);
+		}
+		PropertyChanging += handler;
+	}
+
+	public void UnregisterOnPropertyChanging(PropertyChangingEventHandler handler)
+	{
+		if (UsCw35e3pjx != null)
+		{
+		    Delegate[] invocationList = UsCw35e3pjx.GetInvocationList();
+		    for (int i = 0; i < invocationList.Length; i++)
+		    {
+		        // Matches on the method alone, so instances sharing the method are all detached.
+		        if (invocationList[i].Method == handler.Method)
+		        {
+		            PropertyChanging -= (PropertyChangingEventHandler)invocationList[i];
+		        }
+		    }
+		}
+	}
+
+	/// <summary>
+	/// Returns false when no handler is attached, including after the last one has been removed.
+	/// </summary>
+	public bool IsPropertyChangingEventHandlerRegistered(PropertyChangingEventHandler prospectiveHandler)
+	{
+		if (UsCw35e3pjx != null)
+		{
+			foreach (PropertyChangingEventHandler item in UsCw35e3pjx.GetInvocationList())
+			{
+				// Compares only the method name, not its type or target, so a same-named method on
+				// an unrelated class also counts as registered.
+				if (item.Method.Name == prospectiveHandler.Method.Name)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		return false;
+	}
+
+	public bool IsPropertyChangedEventHandlerRegistered(PropertyChangedEventHandler prospectiveHandler)
+	{
+		if (bb != null)
+		{
+			foreach (PropertyChangedEventHandler item in bb.GetInvocationList())
+			{
+				// Matches by method name only, so handlers from different classes that share a
+				// name are treated as the same.
+				if (item.Method.Name == prospectiveHandler.Method.Name)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		return false;
+	}
+
+    private string UnwrapName(string name)
+    {
+        if (name.StartsWith("Kernel.Tag.ScriptVar.op_Implicit"))
+        {
+            var strIndex = name.IndexOf("(", 0);
+            // Assumes the name has an opening parenthesis; with none, the index is -1.
+            var closingIndex = name.GetClosingCharIndex(strIndex, '(', ')');
+            // Keeps only the first comma-separated argument inside the outer parentheses and
+            // unwraps again, so nested conversions reduce to the innermost name.
+            name = UnwrapName(name.Substring(strIndex + 1, closingIndex - strIndex - 1).Split(new char[] { ',' })[0]);
+        }
+        return name;
+    }
+	
+	[Browsable(false)]
+	public virtual bool InUndoRedo
+	{
+		get { return m_bInUndoRedo;}
+		set { m_bInUndoRedo = value;}
+	}
+	
+	[Browsable(false), HideProperty]
+	public virtual bool Changed
+	{
+		get { return m_bChanged; }
+		set { m_bChanged = value; }
+	}
+	
+	/// <summary>
+	/// Standard dispose pattern: the finalizer is suppressed because cleanup has already run.
+	/// </summary>
+	public virtual void Dispose()
+	{
+		Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+	
+	[Browsable(false), HideProperty]
+	public bool Disposed { get { return _disposed; } }
+}

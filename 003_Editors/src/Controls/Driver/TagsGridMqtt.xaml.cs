@@ -1,0 +1,20 @@
+using Editors.Models.Drivers;
+using WPFHelpers.Controls;
+using static Editors.Helpers.TagsGridFixed;
+
+namespace Editors.Controls.Driver {
+    /// <summary>
+    /// Логика взаимодействия для TagsGridMqtt.xaml
+    /// </summary>
+    public partial class TagsGridMqtt : DataGridFix {
+        /// <summary>
+        /// Layout and columns come from TagsGridMqtt.xaml, which declares DataGridFix as the root
+        /// element.
+        /// </summary>
+        public TagsGridMqtt() {
+            // Loads the markup; x:Class in the XAML must match this type name.
+            InitializeComponent();
+        }
+    }
+
+}

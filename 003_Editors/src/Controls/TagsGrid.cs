@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using Kernel.Messages;
+using Kernel.Tag;
+using WPFHelpers;
+using Editors.Controls.Validation;
+using Kernel;
+using Kernel.Helpers;
+using Editors.Controls;
+
+namespace Editors.Controls
+{
+    public partial class TagsGrid : WPFHelpers.Controls.DataGridFix, IDisposable
+    {
+        #region GLOBAL VARIABLES
+
+        public TagsListItem ItemOldValue{ get { return PXHwmVF4Os7; } set { PXHwmVF4Os7 = value; } }
+
+        public List<TagsListItem> UpdatedItems { get { return scMwmDZDNXd; } set { scMwmDZDNXd = value; } }
+
+        /// <summary>
+        /// Get stored value of previous selected index to set selectedItem back on re-order
+        /// </summary>
+        public int OldSelectedIndex { get { return iCGwmGEiRnI; } set { iCGwmGEiRnI = value; } }
+
+        /// <summary>
+        /// Gets Index of row currently in edit.
+        /// </summary>
+        public int EditingIndex { get { return this.Items.IndexOf(EditingItem); } }
+
+        /// <summary>
+        /// Get binary if grid is self is currently in edit
+        /// </summary>
+        public bool IsEditingCell { get { return ERpwmel8KHr; } }
+
+        /// <summary>
+        /// Gets TagListItem that is currently in edit
+        /// </summary>
+        public TagsListItem EditingItem { get { return Uopwm0mVHNp; } set { Uopwm0mVHNp = value; } }
+        #endregion GLOBAL VARIABLES
+
+        public TagsGrid() : base()
+        {
+            //set Id on STARTUP
+            SElwmKOwjtJ = "";
+            teiwmq3F0GU = default(ServerType).ToString();
+
+            InitializeComponent();
+
+            //Do NOT reloadTags, as this current instance of grid does not have a specific set of tags yet.
+
+            //borders are useless.. turn them off to make room for other columns
+            this.BorderBrush = System.Windows.Media.Brushes.Transparent;
+            this.GridLinesVisibility = DataGridGridLinesVisibility.All;
+
+            //enable virtual rows for performance
+            this.EnableRowVirtualization = true;
+
+            // The data context is bound to the list before any tags are loaded, so the rows appear
+            // once the list is filled.
+            this.DataContext = oTagsList;
+
+            this.BeginningEdit += new EventHandler<DataGridBeginningEditEventArgs>(TagsGrid_BeginningEdit);
+            this.CellEditEnding += new EventHandler<DataGridCellEditEndingEventArgs>(TagsGrid_CellEditEnding);
+            this.PreviewKeyDown += new KeyEventHandler(TagsGrid_PreviewKeyDown);
+            this.CurrentCellChanged += new EventHandler<EventArgs>(TagsGrid_CurrentCellChanged);
+            // The same handler is attached a second time, so TagsGrid_BeginningEdit runs twice for
+            // each edit.
+            this.BeginningEdit += new EventHandler<DataGridBeginningEditEventArgs>(TagsGrid_BeginningEdit);
+
+            ViewUpdater.RegisterUpdateOpenedViewGridEvent(new ViewUpdater.UpdateOpenedViewGrid(TagsGrid_UpdateOpenedTagsGridEvent));
+        }
+
+        #region Events
+        /// <summary>
+        /// Static event shared by every grid. Subscribers stay alive until they are removed, so
+        /// register through RegisterUpdateView to avoid stacking duplicates.
+        /// </summary>
+        public static event UpdateView UpdateViewEvent
+        {
+            add { ts0wmBoH9T6 += value; }
+            remove { ts0wmBoH9T6 -= value; }
+        }
+
+        /// <summary>
+        /// Static event shared by every grid. Register through RegisterInsertNewTag so that each
+        /// grid keeps a single handler.
+        /// </summary>
+        public static event InsertNewTag InsertNewTagEvent
+        {
+            add { APswmvn5b4p += value; }
+            remove { APswmvn5b4p -= value; }
+        }
+
+        #region Global Static Events
+
+        #region UpdateView
+        /// <summary>
+        /// Method to register any OpenedViews with UpdateView event
+        /// </summary>
+        /// <param name="handler"></param>
+        public static void RegisterUpdateView(UpdateView handler)
+        {
+            // Any earlier matching delegate is removed before the handler is added, which keeps at
+            // most one UpdateView listener per grid Id or target.
+            if (ts0wmBoH9T6 == null)
+            {
+                UpdateViewEvent += handler;
+            }
+            else
+            {
+                UnregisterUpdateView(handler);
+                UpdateViewEvent += handler;
+            }
+        }
+
+        /// <summary>
+        /// Method to Unregister any TagsMenuControl with UpdateView event
+        /// </summary>
+        /// <param name="handler"></param>
+        public static void UnregisterUpdateView(UpdateView handler)
+        {
+            // Removes every delegate in the invocation list that matches the handler, so
+            // duplicates left by earlier registrations are all dropped together. A null or empty
+            // event is left untouched.
+            if (ts0wmBoH9T6 != null)
+            {
+                // Copies the invocation list first, because each removal replaces the multicast
+                // delegate while the loop is running.
+                Delegate[] delegates = ts0wmBoH9T6.GetInvocationList();
+
+                for (int i = 0; i < delegates.Length; i++)
+                {
+                    Delegate d = delegates[i];
+
+                    // Two delegates match on the same method, and they also match on the same
+                    // target. When both targets are grids, they match when their Id strings are
+                    // equal, so a grid holding the same Id as another can remove that other grid's
+                    // handler.
+                    if (d.Method == handler.Method)
+                    {
+                        if (handler.Target is TagsGrid && d.Target is TagsGrid
+                            && (d.Target as TagsGrid).SElwmKOwjtJ == (handler.Target as TagsGrid).SElwmKOwjtJ)
+                        {
+                            UpdateViewEvent -= (TagsGrid.UpdateView)d;
+                        }
+                        else if (handler.Target == d.Target)
+                        {
+                            UpdateViewEvent -= (TagsGrid.UpdateView)d;
+                        }
+                    }
+                }
+            }
+        }
+        #endregion UpdateView
+        #region InsertNewTag
+        /// <summary>
+        /// Method to register any OpenedViews with InsertNewTag event
+        /// </summary>
+        /// <param name="handler"></param>
+        public static void RegisterInsertNewTag(InsertNewTag handler)
+        {
+            // Any earlier matching delegate is removed before the handler is added, which keeps at
+            // most one InsertNewTag listener per grid Id or target.
+            if (APswmvn5b4p == null)
+            {
+                InsertNewTagEvent += handler;
+            }
+            else
+            {
+                UnregisterInsertNewTag(handler);
+                InsertNewTagEvent += handler;
+            }
+        }
+
+        /// <summary>
+        /// Method to Unregister any TagsMenuControl with InsertNewTag event
+        /// </summary>
+        /// <param name="handler"></param>
+        public static void UnregisterInsertNewTag(InsertNewTag handler)
+        {
+            if (APswmvn5b4p != null)
+            {
+                Delegate[] delegates = APswmvn5b4p.GetInvocationList();
+
+                for (int i = 0; i < delegates.Length; i++)
+                {
+                    Delegate d = delegates[i];
+
+                    // Uses the same matching rule as UnregisterUpdateView. Grids are compared by
+                    // Id, and other targets are compared by reference.
+                    if (d.Method == handler.Method)
+                    {
+                        if (handler.Target is TagsGrid && d.Target is TagsGrid
+                            && (d.Target as TagsGrid).SElwmKOwjtJ == (handler.Target as TagsGrid).SElwmKOwjtJ)
+                        {
+                            InsertNewTagEvent -= (TagsGrid.InsertNewTag)d;
+                        }
+                        else if (handler.Target == d.Target)
+                        {
+                            InsertNewTagEvent -= (TagsGrid.InsertNewTag)d;
+                        }
+                    }
+                }
+            }
+        }
+        #endregion InsertNewTag
+        #endregion Global Static Events
+        #endregion Events
+
+        /// <summary>
+        /// Selects the row whose tag name matches the given name
+        /// </summary>
+        /// <param name="tagName"></param>
+        public void TagsGrid_Highlight(string tagName)
+        {
+            foreach (TagsListItem item in oTagsList)
+            {
+                // The comparison ignores case, so "Tag1" selects the row "TAG1". Only the first
+                // match is selected. If tagName or a row's Tag is null, this throws.
+                if (item.Tag.ToUpper().Equals(tagName.ToUpper()))
+                {
+                    int index = oTagsList.IndexOf(item);
+                    // The flag is cleared while the selection changes and set again afterwards. If
+                    // no row matches, the selection and the flag stay as they were.
+                    WU1wm1gLh5m = false;
+                    this.UnselectAllCells();
+                    this.SelectedIndex = index;
+                    WU1wm1gLh5m = true;
+                    return;
+                }
+            }
+        }
+    }
+}

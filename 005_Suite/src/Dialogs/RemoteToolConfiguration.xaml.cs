@@ -1,0 +1,6 @@
+namespace Suite.Dialogs
+{
+    public partial class RemoteToolsDialog
+    {
+    }
+}

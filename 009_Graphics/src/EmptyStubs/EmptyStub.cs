@@ -1,0 +1,11 @@
+namespace EmptyStubs {
+    /// <summary>
+    /// Holds no state and performs no work; calling DoNothing has no effect.
+    /// </summary>
+    internal class EmptyStub
+    {
+        internal static void DoNothing()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Editors;
+using Graphics.Helpers;
+using Kernel;
+
+namespace Graphics.Objects
+{
+}

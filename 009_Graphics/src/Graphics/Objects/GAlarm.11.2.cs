@@ -1,0 +1,107 @@
+using ConfigSuite.AttributeHelper;
+using ConfigSuite.ClassHelper;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using Graphics.ConverterEditors;
+using Kernel;
+using Kernel.Alarm;
+using Kernel.Logger;
+using Kernel.Tag;
+using WPFHelpers.Controls;
+using WPFToolkit.Extended;
+using WPFToolkit.Extended.Controls;
+
+namespace Graphics.Objects
+{
+    public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
+    {
+        /// <summary>
+        /// Select and sort logic and set down to display. 
+        /// It can be sorting by one or with depth sort sorting
+        /// </summary>
+        private void ApplySort(string sortOn, bool sortDepth)
+        {
+            // When no event list exists yet, nothing is sorted and the grid, view and selection
+            // stay untouched.
+            if (alarmEvents != null)
+                lock (alarmEvents)
+                {
+                    IEnumerable<IOrderedAlarmEvent> orderel;
+                    // Keys are returned as object, so LINQ compares them with the default
+                    // comparer. Each key type must be comparable, and null keys come first in
+                    // ascending order.
+                    Func<IOrderedAlarmEvent, object> colsort = null;
+
+                    switch (sortOn)
+                    {
+                        // Both the column name and its display alias map to the same key.
+                        case "PriorityInt":
+                        case "Priority":
+                            colsort = p => p.PriorityInt;
+                            break;
+                        case "StartTime":
+                            colsort = p => p.StartTime;
+                            break;
+                        case "EventTime":
+                            colsort = p => p.EventTime;
+                            break;
+                        case "Type":
+                            colsort = p => p.Type;
+                            break;
+                        case "TagName":
+                            colsort = p => p.TagName;
+                            break;
+                        case "TagDescription":
+                            colsort = p => p.TagDescription;
+                            break;
+                        case "AckTime":
+                            colsort = p => p.AckTime;
+                            break;
+                        case "ReturnTime":
+                            colsort = p => p.ReturnTime;
+                            break;
+                        case "TagValue":
+                            colsort = p => p.TagValue;
+                            break;
+                        case "Group":
+                        case "GroupString":
+                            colsort = p => p.Group;
+                            break;
+                        case "Message":
+                        case "MessageString":
+                            colsort = p => p.Message;
+                            break;
+                        case "Commentary":
+                            colsort = p => p.Commentary;
+                            break;
+                        // Unknown column names fall back to Order, so those events keep their own
+                        // sequence.
+                        default: 
+                            colsort = p => p.Order;
+                            break;
+                    }
+
+                    // A true sortDepth means ascending, and false means descending. LINQ ordering
+                    // is stable, so equal keys keep their previous relative order.
+                    if (sortDepth)
+                        orderel = alarmEvents.OrderBy(colsort);
+                    else
+                        orderel = alarmEvents.OrderByDescending(colsort);
+
+                    // Sorting builds a new collection instead of reordering in place. The grid is
+                    // still bound to the old instance, so ItemsSource must be reassigned next.
+                    alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(orderel);
+                    alarmGrid.ItemsSource = alarmEvents;
+                    RefreshView(false);
+                    // The selection behaviour depends on whether the alarm type's selected index
+                    // is other than 3.
+                    ApplySelectedGridIndex(alarmConfiguration.AlarmType.SelectedIndex != 3);
+                }
+        }
+
+    }
+}

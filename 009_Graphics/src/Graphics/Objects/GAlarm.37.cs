@@ -1,0 +1,585 @@
+using ConfigSuite.AttributeHelper;
+using ConfigSuite.Configuration;
+using ConfigSuite.Internationalization;
+using DynamicExpresso;
+using Graphics.Objects.Properties;
+using Kernel.Alarm;
+using Kernel.Clients;
+using Kernel.DataPoint;
+using Kernel.Engine;
+using Kernel.Logging;
+using Kernel.Tag;
+using Memento;
+using Microsoft.Windows.Controls.PropertyGrid.Attributes;
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Threading;
+using SymbolFactory.API.Core.Interface;
+using WPFHelpers.Controls;
+
+namespace Graphics.Objects
+{
+    [DataContract(Name = "GAlarm", Namespace = "Graphics.Objects")]
+    [AttributeDisplayNameAttribute("DisplayName_GAlarm")]
+    [KnownType(typeof(SolidColorBrush))]
+    [KnownType(typeof(MatrixTransform))]
+    public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
+    {
+        #region private members
+
+        private DataGridFix alarmGrid;
+
+        private ObservableCollection<IOrderedAlarmEvent> alarmEvents;
+
+        private ObservableCollection<IOrderedAlarmEvent> _selectedItems;
+
+        private CancellationTokenSource ackCancelSource;
+        private CancellationToken ackCancelToken;
+
+        private CancellationTokenSource refreshCancelSource;
+
+        private CancellationToken eventCancelToken;
+        /// <summary>
+        /// A null value means no pending date is set.
+        /// </summary>
+        private DateTime? PendingDate = null;
+        private Hashtable itemCache;
+        /// <summary>
+        /// Maps each subscribed tag property to its event; keys compare by reference unless
+        /// ITagProperty overrides equality.
+        /// </summary>
+        private Dictionary<ITagProperty, IEvent> Subscriptions = new Dictionary<ITagProperty, IEvent>();
+        private IEngine engine;
+        private GAlarmItemComparer itemComparer = new GAlarmItemComparer();
+        private Dictionary<string, object> filterData = new Dictionary<string, object>();
+        private bool clearPending = false;
+        private bool IsFilterPending = false;
+        /// <summary>
+        /// Not serialized, so the history filter starts empty each time the object is created or
+        /// loaded.
+        /// </summary>
+        private AlarmHistFilter historyFilter = new AlarmHistFilter();
+        private DispatcherTimer pollTimer;
+
+        /// <summary>
+        /// This is separate from historyFilter above, since C# names are case-sensitive; the two
+        /// fields hold distinct instances.
+        /// </summary>
+        private AlarmHistFilter HistoryFilter = new AlarmHistFilter();
+        private DispatcherTimer blinkTimer;
+
+        /// <summary>
+        /// Not serialized; every instance starts from 3.0.
+        /// </summary>
+        private double _deltadate = 3.0;
+
+        /// <summary>
+        /// A null value means no sort direction has been chosen.
+        /// </summary>
+        private ListSortDirection? sortDirection;
+
+        //proprieta private
+        private bool isAlarmRunning = false;
+
+        /// <summary>
+        /// DataMember names are the keys in saved screens; renaming one makes existing screens load
+        /// without that setting even if the field name stays.
+        /// </summary>
+        [DataMember(Name = "AlarmType")] private GPropCombo alarmType;
+
+        [DataMember(Name = "AlarmDates")] private GPropEditDateTime alarmDates;
+
+        [DataMember(Name = "Config")] private GAlarmPropEdit configEditor;
+
+        [DataMember(Name = "AlarmTags")] private GAlarmTagEdit tags;
+
+        [DataMember(Name = "EventsFilter")] private GAlarmEventFilter eventsFilter;
+
+        /// <summary>
+        /// The serialized name keeps this exact spelling; correcting it would stop previously saved
+        /// configurations from loading into this field.
+        /// </summary>
+        [DataMember(Name = "AlarmConfigurarion")]
+        private GAlarmPropertiesConfiguration alarmConfiguration;
+
+        /// <summary>
+        /// colore brush di riga non selezionata
+        /// </summary>
+        [DataMember(Name = "LineStyle")]
+        private GPropBrush lineStyle;
+
+        /// <summary>
+        /// colore brush di riga non selezionata alternata
+        /// </summary>
+        [DataMember(Name = "AlternatedLineStyle")]
+        private GPropBrush alternatedLineStyle;
+
+        /// <summary>
+        /// colore brush di riga selezionata
+        /// </summary>
+        [DataMember(Name = "SelectedLineStyle")]
+        private GPropBrush selectedLineStyle;
+
+        /// <summary>
+        /// colore background della tabella
+        /// </summary>
+        [DataMember(Name = "Background")]
+        private GPropBrush background;
+
+        /// <summary>
+        /// colore brush di sfondo della testa della tabella
+        /// </summary>
+        [DataMember(Name = "HeaderBackground")]
+        private GPropBrush headerBackground;
+
+        /// <summary>
+        /// colore brush del testo della testa della tabella
+        /// </summary>
+        [DataMember(Name = "HeaderForeground")]
+        private GPropBrush headerForeground;
+
+        /// <summary>
+        /// indice della row selezionata nella griglia
+        /// </summary>
+        [DataMember(Name = "SelectedGridIndex")]
+        private GExpr selectedGridIndex;
+
+        /// <summary>
+        /// colore brush dell row se l'allarme è attivato e non riconosciuto
+        /// </summary>
+        [DataMember(Name = "ActiveUnackBrush")]
+        private GPropBrush activeUnackBrush;
+
+        /// <summary>
+        /// colore brush dell row se l'allarme è attivato e riconosciuto
+        /// </summary>
+        [DataMember(Name = "ActiveAckBrush")]
+        private GPropBrush cellBrushActiveAndAckBrush;
+
+        /// <summary>
+        /// colore brush dell row se l'allarme non è attivato e non è riconosciuto
+        /// </summary>
+        [DataMember(Name = "ReturnedUnackBrush")]
+        private GPropBrush returnedUnackBrush;
+
+        /// <summary>
+        /// colore brush dell row se l'allarme è un evento
+        /// </summary>
+        [DataMember(Name = "EventBrush")]
+        private GPropBrush eventBrush;
+
+        /// <summary>
+        /// mostra le linee di separazione tra le righe
+        /// </summary>
+        [DataMember(Name = "ShowGridLines")]
+        private GPropBool showGridLines;
+
+        /// <summary>
+        /// Saved under the key "GFont", not "Font", so the public property name and the stored key
+        /// differ.
+        /// </summary>
+        [DataMember(Name = "GFont")]
+        private GFont font;
+
+        /// <summary>
+        /// configurazione per la firma
+        /// </summary>
+        [DataMember(Name = "Esign")]
+        private GEsignConfig esignConfig;
+
+        /// <summary>
+        /// Saved under the key "Order", which shares the public property name.
+        /// </summary>
+        [DataMember(Name = "Order")]
+        private GPropCombo order;
+
+        /// <summary>
+        /// abilita autoscroll
+        /// </summary>
+        [DataMember(Name = "AutoScroll")]
+        private GPropBool autoScroll;
+
+        /// <summary>
+        /// Not a DataMember, so it is never saved with the screen and is rebuilt on demand by the
+        /// _Brushes getter.
+        /// </summary>
+        private GBrushes brushes;
+
+        private Dispatcher dispatcher;
+        private CollectionView view;
+
+        private Dictionary<string, List<string>> groupTagCache;
+
+        private ScrollViewer alarmScrollViewer;
+
+        private bool isAttached = false;
+        /// <summary>
+        /// Starts at DateTime.MaxValue so that any comparison against a real time treats the object
+        /// as not yet updated.
+        /// </summary>
+        private DateTime lastUpdate = DateTime.MaxValue;
+
+        /// <summary>
+        /// A null value means no refresh interval has been set.
+        /// </summary>
+        private TimeSpan? refreshInterval = null;
+
+        private bool hasPendingChanges = false;
+
+        private AlarmServiceClients alarmServiceClient;
+
+        private ObservableCollection<IOrderedAlarmEvent> pendingAlarms;
+
+        private bool isUpdating = false;
+
+        #endregion
+
+        #region properties
+        /// <summary>
+        /// Hidden from the property panel; the prefix comes from the localized string table, so it
+        /// follows the current UI language.
+        /// </summary>
+        [BrowsableAttribute(false)]
+        public override string NamePrefix { get { return StringTable.GAlarm_NamePrefix; } }
+
+
+        /// <summary>
+        /// This setting is placed first in the Configuration category by OrderCategory(1).
+        /// </summary>
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(1)]
+        [AttributeDescription("Description_AlarmConfiguration")]
+        [AttributeDisplayName("DisplayName_AlarmConfiguration")]
+        [TypeConverter(typeof(ExpandableObjectConverter))]
+        [Microsoft.Windows.Controls.PropertyGrid.Attributes.ExpandableObject]
+        [AttributeTooltip("PropertyGrid_Config_AlarmConfiguration")]
+        [IsChildCategorized(false)]
+        public GAlarmPropertiesConfiguration AlarmConfiguration
+        {
+            get
+            {
+                return alarmConfiguration;
+            }
+            set
+            {
+                alarmConfiguration = value;
+            }
+        }
+
+        /// <summary>
+        /// Unlike the brush settings this one has no BrowsableAttribute(false), so it stays visible
+        /// in the property panel.
+        /// </summary>
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(ConfigSuite.AttributeHelper.CategoryIndex.Configuration)]
+        [AttributeDescription("Description_Order")]
+        [AttributeDisplayName("DisplayName_Order")]
+        [AttributeTooltip("PropertyGrid_Config_Order")]
+        public GPropCombo Order
+        {
+            get { return order; }
+            set
+            {
+                order = value;
+            }
+        }
+
+        /// <summary>
+        /// Hidden from the property panel, yet still saved with the screen and reachable through
+        /// code.
+        /// </summary>
+        [OrderAttribute(6)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_ActiveUnackBrush")]
+        [AttributeDescription("Description_ActiveUnackBrush")]
+        [AttributeTooltip("PropertyGrid_Brushes_AlarmActivated")]
+        public GPropBrush ActiveUnackBrush
+        {
+            get { return activeUnackBrush; }
+            set
+            {
+                activeUnackBrush = value;
+            }
+        }
+
+        [OrderAttribute(7)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_ActiveAckBrush")]
+        [AttributeDescription("Description_ActiveAckBrush")]
+        [AttributeTooltip("PropertyGrid_Brushes_AlarmAcked")]
+        public GPropBrush ActiveAckBrush
+        {
+            get { return cellBrushActiveAndAckBrush; }
+            set
+            {
+                cellBrushActiveAndAckBrush = value;
+            }
+        }
+
+        [OrderAttribute(8)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_ReturnedUnackBrush")]
+        [AttributeDescription("Description_ReturnedUnackBrush")]
+        [AttributeTooltip("PropertyGrid_Brushes_AlarmNormalized")]
+        public GPropBrush ReturnedUnackBrush
+        {
+            get { return returnedUnackBrush; }
+            set
+            {
+                returnedUnackBrush = value;
+            }
+        }
+
+        [OrderAttribute(9)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_EventBrush")]
+        [AttributeDescription("Description_EventBrush")]
+        public GPropBrush EventBrush
+        {
+            get { return eventBrush; }
+            set
+            {
+                eventBrush = value;
+            }
+        }
+
+        /// <summary>
+        /// OrderAttribute values 0 to 9 fix the display order of the brush settings within the
+        /// Brushes group; keep them unique when adding a new one.
+        /// </summary>
+        [OrderAttribute(3)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_LineColor")]
+        [AttributeDescription("Description_LineColor")]
+        [AttributeTooltip("PropertyGrid_Brushes_LineColor")]
+        public GPropBrush LineStyle
+        {
+            get { return lineStyle; }
+            set
+            {
+                lineStyle = value;
+            }
+        }
+
+        /// <summary>
+        /// Like the other brush settings, this one is saved but hidden from the property panel.
+        /// </summary>
+        [OrderAttribute(2)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_HeaderForeground")]
+        [AttributeDescription("Description_HeaderForeground")]
+        [AttributeTooltip("PropertyGrid_Brushes_HeaderForeground")]
+        [BrowsableAttribute(false)]
+        public GPropBrush HeaderForeground
+        {
+            get { return headerForeground; }
+            set
+            {
+                headerForeground = value;
+            }
+        }
+
+        [OrderAttribute(5)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_SelectedLineColor")]
+        [AttributeDescription("Description_SelectedLineColor")]
+        [AttributeTooltip("PropertyGrid_Brushes_SelectedLine")]
+        public GPropBrush SelectedLineStyle
+        {
+            get { return selectedLineStyle; }
+            set
+            {
+                selectedLineStyle = value;
+            }
+        }
+
+        [OrderAttribute(4)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_AlternatedLineColor")]
+        [AttributeDescription("Description_AlternatedLineColor")]
+        [AttributeTooltip("PropertyGrid_Brushes_AlternatedLine")]
+        public GPropBrush AlternatedLineStyle
+        {
+            get { return alternatedLineStyle; }
+            set
+            {
+                alternatedLineStyle = value;
+            }
+        }
+
+        [OrderAttribute(0)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_BackgroundColor")]
+        [AttributeDescription("Description_BackgroundColor")]
+        [AttributeTooltip("PropertyGrid_Brushes_Background")]
+        public GPropBrush Background
+        {
+            get { return background; }
+            set
+            {
+                background = value;
+            }
+        }
+
+        [OrderAttribute(1)]
+        [BrowsableAttribute(false)]
+        [AttributeCategory("Category_Configuration")]
+        [OrderCategory(CategoryIndex.Brushes)]
+        [AttributeDisplayName("DisplayName_HeaderBackground")]
+        [AttributeDescription("Description_HeaderBackground")]
+        [AttributeTooltip("PropertyGrid_Brushes_HeaderBackground")]
+        public GPropBrush HeaderBackground
+        {
+            get { return headerBackground; }
+            set
+            {
+                headerBackground = value;
+            }
+        }
+        #endregion
+
+        #region brushes
+
+        /// <summary>
+        /// gestione brush background, alternated, sortedcolumn, selected
+        /// </summary>
+        [AttributeCategory("Category_Brushes")]
+        [OrderCategory(CategoryIndex.ActionsMaster)]
+        [AttributeDisplayName("DisplayName_GBrushes")]
+        [AttributeDescription("Description_GBrushes")]
+        [AttributeTooltip("PropertyGrid_Brushes")]
+        public GBrushes _Brushes
+        {
+            get
+            {
+                // Once the object has been disposed this getter returns null rather than
+                // rebuilding the helper, so callers must handle null after disposal.
+                if (disposed)
+                {
+                    return null;
+                }
+                // The brushes helper is created lazily on first read and then reused, so every
+                // later read returns the same instance bound to this object.
+                if (brushes == null)
+                {
+                    brushes = new GBrushes(this);
+                }
+                return brushes;
+            }
+        }
+
+        #endregion
+
+        #region Font
+        /// <summary>
+        /// gestione font, forecolor, backcolor
+        /// </summary>
+        [OrderCategory(CategoryIndex.Brushes)]
+        [OrderAttribute(6)]
+        [AttributeDisplayName("DisplayName_Font")]
+        [AttributeDescription("Description_Font")]
+        [AttributeCategory("Category_Configuration")]
+        public GFont Font
+        {
+            get
+            {
+                return font;
+            }
+            set
+            {
+                font = value;
+                // Font is the only setting here that raises a change notification when assigned;
+                // the other setters only store the value.
+                SetChanged("Font");
+            }
+        }
+
+        /// <summary>
+        /// OrderCategory(3) is a literal; the setting sits beside ShowGridLines and AutoScroll
+        /// rather than in a named CategoryIndex group.
+        /// </summary>
+        [OrderCategory(3)]
+        [AttributeDisplayName("DisplayName_Esign")]
+        [AttributeDescription("Description_Esign")]
+        [AttributeCategory("Category_Configuration")]
+        [AttributeTooltip("PropertyGrid_Config_Esign")]
+        public GEsignConfig Esign
+        {
+            get
+            {
+                return esignConfig;
+            }
+            set
+            {
+                esignConfig = value;
+            }
+        }
+
+        #endregion Font
+
+        #region visualization
+
+        [AttributeTooltip("PropertyGrid_Config_ShowGridLines")]
+        [OrderCategory(3)]
+        [AttributeDescription("Description_ShowGridLines")]
+        [AttributeDisplayName("DisplayName_ShowGridLines")]
+        [AttributeCategory("Category_Configuration")]
+        public GPropBool ShowGridLines
+        {
+            get
+            {
+                return showGridLines;
+            }
+            set
+            {
+                showGridLines = value;
+            }
+        }
+
+        [OrderCategory(3)]
+        [AttributeTooltip("PropertyGrid_Config_AutoScroll")]
+        [AttributeDescription("Description_AutoScroll")]
+        [AttributeDisplayName("DisplayName_AutoScroll")]
+        [AttributeCategory("Category_Configuration")]
+        public GPropBool AutoScroll
+        {
+            get
+            {
+                return autoScroll;
+            }
+            set
+            {
+                autoScroll = value;
+            }
+        }
+
+        #endregion
+    }
+}

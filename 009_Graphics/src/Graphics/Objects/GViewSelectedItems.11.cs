@@ -1,0 +1,207 @@
+using Editors;
+using Editors.Toolbox;
+using Graphics.Attributes.CommandsLibrary;
+using Graphics.CustomEditor;
+using Graphics.Instruments;
+using Graphics.MementosLib;
+using Graphics.Views;
+using Graphics.Widgets;
+using Kernel.Helpers;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using Graphics.Mementos;
+using Graphics.Objects.CollectionEditors;
+using WPFHelpers.Collections;
+
+namespace Graphics.Objects;
+
+[ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GViewSelectedItems")]
+public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, ICommonObject
+{
+        public delegate void BeginPropertiesChangedHandler(GViewSelectedItems sender);
+        public event BeginPropertiesChangedHandler BeginPropertiesChangedEvent
+        {
+            add { beginChangedHandler += value; }
+            remove { beginChangedHandler -= value; }
+        }
+        /// <summary>
+        /// Removes any handler with the same method before adding, so repeated registration leaves
+        /// a single subscription per method and the notice is raised once.
+        /// </summary>
+        public void RegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
+	    {
+		    // With no subscribers there is nothing to match, and the handler is added directly.
+		    if (beginChangedHandler != null)
+		    {
+			    UnegisterBeginPropertiesChanged(handler);
+		    }
+		    BeginPropertiesChangedEvent += handler;
+        }
+        public void UnegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
+        {
+	        if (beginChangedHandler != null)
+	        {
+		        // Matching is by handler.Method only, so every subscribed delegate with the same
+		        // method is removed whatever its target instance; one object's handler can drop
+		        // another object's handler of the same type.
+		        Delegate[] del = beginChangedHandler.GetInvocationList();
+		        for (int i = 0; i < del.Length; i++)
+		        {
+			        Delegate temp = del[i];
+			        if (temp.Method == handler.Method)
+			        {
+				        // Removal goes through the event accessor, which leaves the invocation
+				        // list being walked as it was, so the loop stays valid while entries are
+				        // removed.
+				        BeginPropertiesChangedEvent -= (BeginPropertiesChangedHandler)temp;
+			        }
+		        }
+	        }
+        }
+        private BeginPropertiesChangedHandler beginChangedHandler;
+
+		public delegate void CanCleanTempMementoHandler(GViewSelectedItems sender);
+		public event CanCleanTempMementoHandler CanCleanTempMementoEvent
+		{
+			add { canCleanTempMemento += value; }
+			remove { canCleanTempMemento -= value; }
+		}
+		/// <summary>
+		/// Same once-only rule as RegisterBeginPropertiesChanged: an existing handler with the same
+		/// method is removed first.
+		/// </summary>
+		public void RegisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
+		{
+			if (canCleanTempMemento != null)
+			{
+				UnregisterCanCleanTempMemento(handler);
+			}
+			CanCleanTempMementoEvent += handler;
+		}
+		public void UnregisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
+		{
+			if (canCleanTempMemento != null)
+			{
+				Delegate[] del = canCleanTempMemento.GetInvocationList();
+				for (int i = 0; i < del.Length; i++)
+				{
+					Delegate temp = del[i];
+					if (temp.Method == handler.Method)
+					{
+						CanCleanTempMementoEvent -= (CanCleanTempMementoHandler)temp;
+					}
+				}
+			}
+		}
+		private CanCleanTempMementoHandler canCleanTempMemento;
+
+		public delegate void EndPropertiesChangedHandler(GViewSelectedItems sender);
+		public event EndPropertiesChangedHandler EndPropertiesChangedEvent
+		{
+			add { endChangedHandler += value; }
+			remove { endChangedHandler -= value; }
+		}
+		/// <summary>
+		/// Same once-only rule as RegisterBeginPropertiesChanged, applied to the end-of-change
+		/// notice.
+		/// </summary>
+		public void RegisterEndPropertiesChanged(EndPropertiesChangedHandler handler)
+		{
+			if (endChangedHandler != null)
+			{
+				UnregisterEndPropertiesChanged(handler);
+			}
+			EndPropertiesChangedEvent += handler;
+		}
+		public void UnregisterEndPropertiesChanged(EndPropertiesChangedHandler handler)
+		{
+			if (endChangedHandler != null)
+			{
+				Delegate[] del = endChangedHandler.GetInvocationList();
+				for (int i = 0; i < del.Length; i++)
+				{
+					Delegate temp = del[i];
+					if (temp.Method == handler.Method)
+					{
+						EndPropertiesChangedEvent -= (EndPropertiesChangedHandler)temp;
+					}
+				}
+			}
+		}
+		private EndPropertiesChangedHandler endChangedHandler;
+        /// <summary>
+        /// Clears only the begin and end subscriptions; handlers on canCleanTempMemento stay
+        /// attached.
+        /// </summary>
+        private void ClearEventHandlers()
+	    {
+		    endChangedHandler = null;
+		    beginChangedHandler = null;
+	    }
+
+        private WPFHelpers.Collections.PHIObservableCollectionWpf<object> selectedItems;
+        public WPFHelpers.Collections.PHIObservableCollectionWpf<object> SelectedItems => selectedItems;
+
+        /// <summary>
+        /// Keyed by property name, then by selected object, giving each object's own descriptor for
+        /// that property.
+        /// </summary>
+        private Dictionary<string, Dictionary<object, PropertyDescriptor>> objectPropertyDescriptors;
+        public Dictionary<string, Dictionary<object, PropertyDescriptor>> ObjectProperties => objectPropertyDescriptors;
+
+        /// <summary>
+        /// One entry per property name; the value is nullable, so a property can be marked as
+        /// neither equal nor different.
+        /// </summary>
+        private Dictionary<string, bool?> EqualityStates;
+        public Dictionary<string, bool?> EqualsProp => EqualityStates ;
+
+        private Dictionary<string, Dictionary<object, PropertyInfo>> subProperties;
+        public Dictionary<string, Dictionary<object, PropertyInfo>> SubProperties => subProperties;
+
+        private Dictionary<string, bool?> ChangeFlags;
+        public Dictionary<string, bool?> EqualsSubProp => ChangeFlags;
+
+        private Dictionary<string, INotifyPropertyChanged> PropertyContainers;
+		
+        private Dictionary<string, INotifyPropertyChanged> ChangedContainers;
+		private Dictionary<string, INotifyPropertyChanged> Subscriptions;
+	    /// <summary>
+	    /// Calls between BeginCompoundDo and EndCompoundDo are grouped by the undo history, so each
+	    /// Begin needs a matching End.
+	    /// </summary>
+	    public void BeginCompoundDo()
+		{
+			undoRedoHistory.BeginCompoundDo();
+		}
+		public bool IsCompoundindDo => undoRedoHistory.IsCompoundindDo;
+
+		public void EndCompoundDo()
+		{
+			undoRedoHistory.EndCompoundDo();
+		}
+		private Dictionary<string, ICommonProperty> commonProperties;
+        private GraphicsUndoRedoHistory<Dictionary<string, ICommonProperty>> undoRedoHistory;
+
+        private bool isIdle;
+
+        private string parentName;
+
+        private bool isDragging;
+
+        private Dictionary<string, object> ActiveProperties;
+
+        private Dictionary<string, object> PendingProperties;
+        private object CurrentItem;
+
+        private bool forceUpdate;
+
+        private List<object> itemsList;
+
+
+        private PropertyChangedEventHandler propertyChangedHandler;
+        private PropertyChangingEventHandler propertyChangingHandler;
+        private static GViewSelectedItems defaultInstance;
+    }

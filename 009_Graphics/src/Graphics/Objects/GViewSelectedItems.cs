@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Editors;
+using Graphics.Mementos;
+using Kernel.Helpers;
+using WPFHelpers.Collections;
+
+namespace Graphics.Objects
+{
+	[ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GViewSelectedItems")]
+	public partial class GViewSelectedItems :
+		IPropertyContainer,
+		IHelpIndex,
+		INotifyPropertyChanged,
+		INotifyPropertyChanging,
+		IDisposable,
+		ICommonObject
+	{
+		private BeginPropertiesChangedHandler beginPropertiesChanged;
+		private CanCleanTempMementoHandler canCleanTempMementoHandler;
+		private EndPropertiesChangedHandler endPropertiesChanged;
+		private PHIObservableCollectionWpf<object> selectedItems;
+		private Dictionary<string, Dictionary<object, PropertyDescriptor>> descriptorCaches;
+		private Dictionary<string, bool?> equalityFlags;
+		private Dictionary<string, Dictionary<object, System.Reflection.PropertyInfo>> propertyInfoGroups;
+		private Dictionary<string, bool?> cachedEqualityFlags;
+		private Dictionary<string, INotifyPropertyChanged> notifiersByName;
+		private Dictionary<string, INotifyPropertyChanged> notifyTargets;
+		private Dictionary<string, INotifyPropertyChanged> instanceNotifiers;
+		private Dictionary<string, ICommonProperty> commonProperties;
+		private GraphicsUndoRedoHistory<Dictionary<string, ICommonProperty>> undoRedoHistory;
+		private bool isBatchSuspended;
+		private string parentName;
+		private bool isDirty;
+		private Dictionary<string, object> extraValuesByName;
+		private Dictionary<string, object> cachedValues;
+		private object commonObject;
+		private bool forceUpdateValue;
+		private List<object> itemsList;
+		private PropertyChangedEventHandler propertyChangedHandler;
+		private PropertyChangingEventHandler propertyChangingHandler;
+
+		#region Events
+
+		#region BeginPropertiesChanged
+		public delegate void BeginPropertiesChangedHandler(object sender, EventArgs e);
+		public event BeginPropertiesChangedHandler BeginPropertiesChangedEvent
+		{
+			add { beginPropertiesChanged += value; }
+			remove { beginPropertiesChanged -= value; }
+		}
+
+		/// <summary>
+		/// Any registered handler with the same method is removed first, so registering twice still
+		/// leaves one subscription. Matching is by method only, so the same method bound to another
+		/// instance is dropped too.
+		/// </summary>
+		public void RegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
+		{
+			if (beginPropertiesChanged != null)
+				UnegisterBeginPropertiesChanged(handler);
+			BeginPropertiesChangedEvent += handler;
+		}
+
+		public void UnegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
+		{
+			if (beginPropertiesChanged != null)
+			{
+				// GetInvocationList returns a snapshot, so removing entries inside this loop is
+				// allowed. Does nothing when no handler is registered.
+				foreach (Delegate del in beginPropertiesChanged.GetInvocationList())
+					if (del.Method == handler.Method)
+						BeginPropertiesChangedEvent -= (BeginPropertiesChangedHandler)del;
+			}
+		}
+		#endregion BeginPropertiesChanged
+
+		#region CanCleanTempMemento
+		public delegate void CanCleanTempMementoHandler(object sender, EventArgs e);
+		public event CanCleanTempMementoHandler CanCleanTempMementoEvent
+		{
+			add { canCleanTempMementoHandler += value; }
+			remove { canCleanTempMementoHandler -= value; }
+		}
+
+		/// <summary>
+		/// Same replace-then-add rule as RegisterBeginPropertiesChanged: one subscription per
+		/// handler method.
+		/// </summary>
+		public void RegisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
+		{
+			if (canCleanTempMementoHandler != null)
+				UnregisterCanCleanTempMemento(handler);
+			CanCleanTempMementoEvent += handler;
+		}
+
+		public void UnregisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
+		{
+			if (canCleanTempMementoHandler != null)
+			{
+				foreach (Delegate del in canCleanTempMementoHandler.GetInvocationList())
+					if (del.Method == handler.Method)
+						CanCleanTempMementoEvent -= (CanCleanTempMementoHandler)del;
+			}
+		}
+		#endregion CanCleanTempMemento
+
+		#region EndPropertiesChanged
+
+		public delegate void EndPropertiesChangedHandler(object sender, EventArgs e);
+		public event EndPropertiesChangedHandler EndPropertiesChangedEvent
+		{
+			add { endPropertiesChanged += value; }
+			remove { endPropertiesChanged -= value; }
+		}
+
+		/// <summary>
+		/// Same replace-then-add rule as RegisterBeginPropertiesChanged: one subscription per
+		/// handler method.
+		/// </summary>
+		public void RegisterEndPropertiesChanged(EndPropertiesChangedHandler handler)
+		{
+			if (endPropertiesChanged != null)
+				UnregisterEndPropertiesChanged(handler);
+			EndPropertiesChangedEvent += handler;
+		}
+
+		public void UnregisterEndPropertiesChanged(EndPropertiesChangedHandler handler)
+		{
+			if (endPropertiesChanged != null)
+			{
+				foreach (Delegate del in endPropertiesChanged.GetInvocationList())
+					if (del.Method == handler.Method)
+						EndPropertiesChangedEvent -= (EndPropertiesChangedHandler)del;
+			}
+		}
+		#endregion EndPropertiesChanged
+
+		#endregion
+
+		/// <summary>
+		/// Drops all begin and end listeners at once, whoever registered them.
+		/// </summary>
+		private void ClearChangeHandlers()
+		{
+			endPropertiesChanged = null;
+			beginPropertiesChanged = null;
+		}
+
+		#region Properties
+		/// <summary>
+		/// Changes made until the matching EndCompoundDo are grouped as one undo step, so every
+		/// call needs a matching EndCompoundDo.
+		/// </summary>
+		public void BeginCompoundDo()
+		{
+			undoRedoHistory.BeginCompoundDo();
+		}
+
+		public bool IsCompoundindDo
+		{
+			get { return undoRedoHistory.IsCompoundindDo; }
+		}
+
+		public void EndCompoundDo()
+		{
+			undoRedoHistory.EndCompoundDo();
+		}
+
+		public PHIObservableCollectionWpf<object> SelectedItems
+		{
+			get { return selectedItems; }
+		}
+
+		/// <summary>
+		/// Returns the live dictionary, not a copy, so callers change this object's state directly.
+		/// </summary>
+		public Dictionary<string, Dictionary<object, PropertyDescriptor>> ObjectProperties
+		{
+			get { return descriptorCaches; }
+		}
+
+		public Dictionary<string, bool?> EqualsProp
+		{
+			get { return equalityFlags; }
+		}
+		/// <summary>
+		/// Live dictionary, like ObjectProperties.
+		/// </summary>
+		public Dictionary<string, Dictionary<object, System.Reflection.PropertyInfo>> SubProperties
+		{
+			get { return propertyInfoGroups; }
+		}
+
+		public Dictionary<string, bool?> EqualsSubProp
+		{
+			get { return cachedEqualityFlags; }
+		}
+
+		#endregion Properties
+
+
+		#region Methodes
+
+		/// <summary>
+		/// Empties the selection and both equality flag maps before the helper caches are cleared.
+		/// </summary>
+		public void Clear()
+		{
+			selectedItems.Clear();
+			equalityFlags.Clear();
+			cachedEqualityFlags.Clear();
+			ClearHelpers();
+		}
+		#endregion Methodes
+	}
+}

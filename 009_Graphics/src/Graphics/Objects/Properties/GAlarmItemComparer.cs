@@ -1,0 +1,36 @@
+using GOperationResult = Kernel.Core.OperationResult;
+
+using Common.Graphics;
+using Graphics.Elements.Interfaces;
+using Graphics.Enums;
+using Graphics.Objects.UnitClasses;
+using Kernel.Core;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace Graphics.Objects.Properties
+{
+    /// <summary>
+    /// Alarm entries count as duplicates when they watch the same tag name.
+    /// </summary>
+    public class GAlarmItemComparer : IEqualityComparer<GAlarmItem>
+    {
+        #region IEqualityComparer
+
+        /// <summary>
+        /// Both entries must be non-null.
+        /// </summary>
+        public bool Equals(GAlarmItem x, GAlarmItem y) => x.TagName == y.TagName;
+        public int GetHashCode(GAlarmItem x)
+        {
+            // Entries without a tag use the entry's own hash.
+            if (x.Tag != null)
+            {
+                return x.TagName.GetHashCode();
+            }
+            else { return x.GetHashCode(); }
+        }
+
+        #endregion
+    }
+}

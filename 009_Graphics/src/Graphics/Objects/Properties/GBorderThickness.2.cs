@@ -1,0 +1,30 @@
+using Graphics.Utils.Convertors;
+using Editors;
+using WPFHelpers.Controls;
+using WPFHelpers.InteractionHelpers;
+using Graphics.Localization;
+using Graphics.PropertiesEditors;
+using Kernel.EventInteractions;
+
+namespace Graphics.Objects.Properties
+{
+	/// <summary>
+	/// Описывает толщину границы объекта изображения
+	/// </summary>
+	public class GBorderThickness : GThickness
+	{
+		/// <summary>
+		/// Значение по умолчанию
+		/// </summary>
+		private static GBorderThickness defaultValue = default;
+
+		/// <summary>
+		/// Hides the base Clone; a call made through a GThickness or ICloneable reference runs the
+		/// base version and yields a plain GThickness.
+		/// </summary>
+		public new object Clone()
+		{
+			return new GBorderThickness() { Thickness = Thickness };
+		}
+	}
+}

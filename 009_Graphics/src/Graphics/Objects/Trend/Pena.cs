@@ -1,0 +1,504 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using ConfigSuite.AttributeHelper;
+using ConfigSuite.UI.GenericClasses;
+using Graphics.Values;
+using Microsoft.Research.DynamicDataDisplay;
+using Microsoft.Research.DynamicDataDisplay.Common;
+using Microsoft.Research.DynamicDataDisplay.DataSources;
+using Graphics.Events.future;
+using Graphics.Objects.Properties;
+using Graphics.Renderers;
+using Graphics.Returns;
+using Graphics.Tags;
+using Graphics.Tags.Manager;
+using Graphics.Universal;
+using Kernel;
+using Kernel.Engine;
+using Kernel.Tag;
+using Kernel.ViewModel.General;
+using Microsoft.Research.DynamicDataDisplay.DataSources.OneDimensional;
+using Microsoft.Research.DynamicDataDisplay.TickTexts.DateBackingLabels;
+using Microsoft.Research.DynamicDataDisplay.TrendObject;
+using Microsoft.Research.DynamicDataDisplay.ViewportRestrictions;
+using Memento;
+using Newtonsoft.Json;
+using ScottPlot.Plottable;
+using ServiceCommonTypes.Resource;
+using ServiceCommonTypes.Tags;
+using WPFHelpers;
+using WPFHelpers.Converters;
+using WPFHelpers.Properties;
+using Binding = System.Windows.Data.Binding;
+using Color = System.Windows.Media.Color;
+using Graphics.Common.UserControls;
+using Graphics.Common.View;
+using WPFHelpers.Colors;
+using Graphics.Themes;
+using DataObject = System.Windows.DataObject;
+using Path = System.IO.Path;
+using Point = System.Windows.Point;
+using Timer = System.Timers.Timer;
+
+namespace Graphics.Objects.Trend
+{
+    [DataContract(Name = "Pena", Namespace = "Graphics.Objects.Trend")]
+    [AttributeDescription("Description_Pena")]
+    [AttributeDisplayName("DisplayName_Pena")]
+    public partial class Pena : IPena, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, IEventHandler
+    {
+        private updateAllScalesHandler scalesUpdatedHandler;
+        private ExponentialToDoubleConverter valueConverter;
+        private string name;
+        private bool isResolved;
+        private string notes;
+        public bool UpdatePreview;
+        private bool isSubscribed;
+        private double? minValue;
+        private double? lastMinSingle;
+        private double? lastMaxSingle;
+        private bool initialized;
+        private double? initialMin;
+        private double? initialMax;
+        private double? maxValue;
+        private bool canChangeScaleRestrictions;
+        private bool isHidden;
+        private double? cursorValue;
+        private bool isEnabled;
+        private string cursorValueString;
+        private string tagValue;
+        [DataMember(Name = "Thickness")] private double thickness;
+        [DataMember(Name = "PenColor")] private GPropBrush penBrush;
+        private int colorIndex;
+        private List<string> availableTags;
+        [DataMember(Name = "IsInterpol")] private bool interpolate;
+        [DataMember(Name = "ShowInLegend")] private bool showInLegend;
+        private string description;
+        private int indexLineStyle;
+        private double initialThickness;
+        private string initialColor;
+        private bool initialInterpolate;
+        private int indexLineMarker2;
+        private bool isLocked;
+        private bool isSelectedForEdit;
+        private bool autoScale2;
+        private bool isRecording;
+        private bool isRealtime;
+        private int historyLength;
+        private bool showMarkers;
+        private bool autoScale;
+        private int pointCount;
+        private ScaleRestriction scaleRestriction;
+        private Viewport2D viewport;
+        private ObservableTimeWindowedDatePointDataSource dataSource;
+        private List<ITimedDataPoint> dataPoints;
+        private List<string> labels;
+        [DataMember(Name = "IndexLineStyle", IsRequired = false)] private int indexLineStyle2;
+        private List<string> markerOptions;
+        [DataMember(Name = "IndexLineMarker", IsRequired = false)] private int indexLineMarker;
+        private DataSourceChangedDelegate dataSourceChanged;
+        private PropertyChangedEventHandler propertyChanged;
+        private PropertyChangingEventHandler propertyChanging;
+        [DataMember(Name = "SPC_Min")] private bool spcMinEnabled;
+        [DataMember(Name = "SPC_Max")] private bool spcMaxEnabled;
+        [DataMember(Name = "SPC_Average")] private bool spcAverageEnabled;
+        [DataMember(Name = "SPC_StandardDeviation")] private bool serializedSpcStandardDeviation;
+        [DataMember(Name = "Spc_StandardDeviationSigma")] private int standardDeviationSigma;
+        private double lowerLimit;
+        private double maxValue2;
+        private double averageLimit;
+        private double devValue;
+        private double sigmaValue;
+        private double devNegValue;
+        private double scaleFactor;
+        private bool hasSpcData;
+        private List<string> spcLabels;
+        private ScottPlotValue plotValue;
+        [DataMember(Name = "ShowTagPicker")] private Visibility tagPickerVisibility;
+        private IDocumentLogic compiledDocument;
+        private Dictionary<string, string> metadata;
+        private bool inUndoRedo;
+        private bool isUpdating;
+        private IEvent tagEvent;
+        private ScaleTransform rescaleTransform;
+        private IEngine engine;
+        private List<ITimedDataPoint> pendingDataPoints;
+        [DataMember(Name = "HasError")] private bool hasError;
+        private bool isDisposed;
+
+        /// <summary>
+        /// Subscribing and unsubscribing swap the delegate without a lock. Each loop retries until
+        /// no other thread replaced scalesUpdatedHandler between the read and the exchange, so
+        /// concurrent calls never lose a handler.
+        /// </summary>
+        public event updateAllScalesHandler updateAllScalesEvent
+        {
+            add
+            {
+                updateAllScalesHandler current = scalesUpdatedHandler;
+                updateAllScalesHandler previous;
+                do
+                {
+                    previous = current;
+                    var combined = (updateAllScalesHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref scalesUpdatedHandler, combined, previous);
+                } while (current != previous);
+            }
+            remove
+            {
+                updateAllScalesHandler current = scalesUpdatedHandler;
+                updateAllScalesHandler previous;
+                do
+                {
+                    previous = current;
+                    var reduced = (updateAllScalesHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref scalesUpdatedHandler, reduced, previous);
+                } while (current != previous);
+            }
+        }
+
+        #region Properties
+
+        public List<PropertyInfo> Colors
+        {
+            get
+            {
+                var brushProperties = new List<PropertyInfo>();
+                if (plotValue != null)
+                {
+                    // These names are left out of the offered colors.
+                    List<string> blackList = new List<string> { "C0", "C1", "C2", "C3", "C4", "C5", "C6", "C7", "C8", "C9" };
+                    foreach (var info in typeof(System.Windows.Media.Colors).GetProperties().ToList())
+                    {
+                        // The Colors properties are static, so the instance argument is ignored.
+                        var value = info.GetValue(this, null);
+                        // A color whose value is already in the list is skipped, so each color
+                        // appears once under the first name reflection returns.
+                        if ((value == null) ||
+                            (brushProperties.FirstOrDefault(pi => ((System.Windows.Media.Color)value == System.Windows.Media.Colors.Transparent) || (((System.Windows.Media.Color)value == (System.Windows.Media.Color)pi.GetValue(this, null)))) != null) ||
+                            (info.Name == "") ||
+                            (blackList.Contains(info.Name)))
+                            continue;
+                        brushProperties.Add(info);
+                    }
+                }
+                else
+                {
+                    foreach (var info in typeof(Brushes).GetProperties())
+                    {
+                        // Only properties that return a SolidColorBrush are offered. Any other
+                        // property type is skipped.
+                        var value = info.GetValue(this, null) as SolidColorBrush;
+                        if (value == null) continue;
+                        if (
+                            brushProperties.FirstOrDefault(
+                                pi => value.Color == ((SolidColorBrush)pi.GetValue(this, null)).Color) != null) continue;
+                        brushProperties.Add(info);
+                    }
+                    foreach (var info in typeof(SystemColors).GetProperties())
+                    {
+                        var value = info.GetValue(this, null) as SolidColorBrush;
+                        if (value == null) continue;
+                        if (
+                            brushProperties.FirstOrDefault(
+                                pi => value.Color == ((SolidColorBrush)pi.GetValue(this, null)).Color) != null) continue;
+                        brushProperties.Add(info);
+                    }
+                }
+                // Names are sorted only after all sources are merged, so the order does not depend
+                // on reflection order.
+                brushProperties.Sort(CompareByName);
+                return brushProperties;
+            }
+        }
+
+        [DataMember(Name = "Tag")] private string tagName;
+
+        public string CompiledTagName
+        {
+            get { return compiledTag; }
+            private set
+            {
+                // A null tag name is ignored. Other values are stored after TagKey.FormatTagName.
+                if (value == null) return;
+                if (compiledTag != value) {
+                    compiledTag = ServiceCommonTypes.Tags.TagKey.FormatTagName(value);
+                }
+            }
+        }
+
+        private string compiledTag;
+
+        private bool cached;
+        public bool IsCached
+        {
+            get { return cached; }
+            set { cached = value; }
+        }
+
+        public string Tag
+        {
+            get
+            {
+                // Once the tag is resolved, Tag returns name instead of the stored tagName.
+                if (isResolved) return name;
+                return tagName;
+            }
+            set
+            {
+                if (value == null) return;
+                // The comparison runs before the leading '@' is stripped. Assigning "@X" when
+                // tagName is already "X" still raises the changing events.
+                if (tagName == value) return;
+                if (value.StartsWith('@'.ToString())) value = value.Substring(1);
+                SetChanging("Tag");
+                tagName = value;
+                // The Tag change event fires only with UpdatePreview set, while TagDescription is
+                // always notified.
+                if (UpdatePreview) SetChanged("Tag");
+                SetChanged("TagDescription");
+            }
+        }
+
+        public string OriginalTag
+        {
+            get { return notes; }
+            set { notes = value; }
+        }
+
+        [DataMember(Name = "Description")] private string descriptionText;
+
+        public string Description
+        {
+            get { return descriptionText; }
+            set
+            {
+                // During undo or redo the text is written without changing or changed events.
+                if (InUndoRedo)
+                {
+                    descriptionText = value;
+                    return;
+                }
+                if (descriptionText == value) return;
+                SetChanging("Description");
+                descriptionText = value;
+                SetChanged("Description");
+                // TagDescription also depends on the description, so it is notified too.
+                SetChanged("TagDescription");
+            }
+        }
+
+        private string originalDescription;
+
+        public string OriginalDescription
+        {
+            get
+            {
+                // Until an original is recorded, the current description is reported as the
+                // original.
+                if (originalDescription == null) return descriptionText;
+                return originalDescription;
+            }
+            set
+            {
+                // Only the first non-null assignment is kept. Later values are ignored.
+                if (originalDescription == null)
+                    originalDescription = value;
+            }
+        }
+
+        private int orderNumber;
+
+        public int OrderNumber
+        {
+            get { return orderNumber; }
+            set
+            {
+                // Only a changed event is raised, never a changing event.
+                if (orderNumber == value) return;
+                orderNumber = value;
+                SetChanged("OrderNumber");
+            }
+        }
+
+        #endregion
+
+        #region ScaleSettings
+
+        public double? Min
+        {
+            get
+            {
+                // A hidden pen reports no limits. The stored value is kept and comes back once the
+                // pen is shown.
+                if (IsHide)
+                {
+                    return null;
+                }
+
+                return minValue;
+            }
+
+            set
+            {
+                if (value != null)
+                {
+                    if (valueConverter == null)
+                    {
+                        valueConverter = new ExponentialToDoubleConverter();
+                    }
+                    // The limit is rounded to NumberOfDecimals before it is compared or stored.
+                    // With 2 decimals, 1.23456 is kept as 1.23. Parsing the result back uses the
+                    // current culture, the same culture passed to the converter, so the decimal
+                    // separator matches.
+                    var newValueRounded = valueConverter.Convert(value, typeof(double), NumberOfDecimals, Thread.CurrentThread.CurrentCulture);
+                    value = double.Parse(newValueRounded.ToString());
+                }
+
+                if (minValue != value)
+                {
+                    // Min must stay strictly below Max, so a value equal to Max is dropped without
+                    // notice. A null value also fails the comparison, so Min cannot be cleared
+                    // while Max is set. Only ResetMinMaxScale clears both.
+                    if (maxValue != null && !(value < maxValue))
+                    {
+                        return;
+                    }
+                    minValue = value;
+                    // Pens with IsSpc set keep the stored limit but leave the scale restriction
+                    // and shared scales untouched.
+                    if (value != null && !IsSpc)
+                    {
+                        // When no Max is stored yet, the restriction gets 0 as its max.
+                        scaleRestriction.SetMinAndMaxScale((double)value, maxValue != null ? (double)maxValue : default(double));
+                        // Shared scales are updated only once both limits exist. A single limit
+                        // changes only this pen's restriction.
+                        if (minValue != null && maxValue != null)
+                        {
+                            updateAllScales(this, (double)minValue, (double)maxValue);
+                        }
+                    }
+                    // The change event for Min is raised only when
+                    // AbstractTrendObject.IsMinMaxFocused returns true for the min side.
+                    if (AbstractTrendObject.IsMinMaxFocused(true, this)) SetChanged("Min");
+                    
+                }
+            }
+        }
+
+        public double? LastMinSingle
+        {
+            get { return lastMinSingle; }
+            set { lastMinSingle = value; }
+        }
+
+        public double? LastMaxSingle
+        {
+            get { return lastMaxSingle; }
+            set { lastMaxSingle = value; }
+        }
+
+        public bool Initialized
+        {
+            get { return initialized; }
+            set { initialized = value; }
+        }
+
+        public double? InitialMin
+        {
+            get { return initialMin; }
+            set { initialMin = value; }
+        }
+
+        public double? InitialMax
+        {
+            get { return initialMax; }
+            set { initialMax = value; }
+        }
+
+        public double? Max
+        {
+            get
+            {
+                if (IsHide)
+                {
+                    return null;
+                }
+                return maxValue;
+            }
+            set
+            {
+                if (value != null)
+                {
+                    if (valueConverter == null)
+                    {
+                        valueConverter = new ExponentialToDoubleConverter();
+                    }
+                    // Same rounding as Min, so both limits use the same precision.
+                    var newValueRounded = valueConverter.Convert(value, typeof(double), NumberOfDecimals, Thread.CurrentThread.CurrentCulture);
+                    value = double.Parse(newValueRounded.ToString());
+                }
+
+                if (maxValue != value)
+                {
+                    // Mirrors the Min check: Max must stay strictly above Min, and a null Max is
+                    // rejected while Min is set.
+                    if (minValue != null && !(value > minValue))
+                    {
+                        return;
+                    }
+                    maxValue = value;
+                    if (value != null && !IsSpc)
+                    {
+                        // When no Min is stored yet, the restriction gets 0 as its min.
+                        scaleRestriction.SetMinAndMaxScale(minValue != null ? (double)minValue : default(double), (double)value);
+                        if (minValue != null && maxValue != null)
+                        {
+                            updateAllScales(this, (double)minValue, (double)maxValue);
+                        }
+                    }
+                    // Same gate for Max, with false selecting the max side.
+                    if (AbstractTrendObject.IsMinMaxFocused(false, this)) SetChanged("Max");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clears the limits directly, bypassing the setters: no rounding, no ordering check, no
+        /// shared-scale update and no change events. Initialized is set back to false.
+        /// </summary>
+        public void ResetMinMaxScale()
+        {
+            minValue = null;
+            maxValue = null;
+            if (scaleRestriction != null)
+            {
+                scaleRestriction.Reset();
+            }
+
+            initialized = false;
+        }
+
+        public bool CanChangeScalerestrictions
+        {
+            get { return canChangeScaleRestrictions; }
+            set
+            {
+                if (canChangeScaleRestrictions != value)
+                {
+                    canChangeScaleRestrictions = value;
+                }
+            }
+        }
+        #endregion
+    }
+}

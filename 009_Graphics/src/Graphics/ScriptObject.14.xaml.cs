@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Input;
+using WPFHelpers;
+
+namespace Graphics
+{
+    public partial class ScriptObject : UserControl, ITextEditor, System.ComponentModel.INotifyPropertyChanged,
+       IDisposable, System.Windows.Markup.IComponentConnector
+    {
+        public delegate void KeyPressedHandler(string textEditorName, KeyEventArgs e);
+
+        private void OnCompletionWindowClosed(object sender, EventArgs e)
+        {
+            completionWindow = null;
+            // Reset so a later popup starts its selection at the first suggestion, not the
+            // previous one.
+            completionIndex = 0;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using FX6YwvEv0Z8fInyUOKr;
+using Graphics.Mementos;
+using Graphics.Objects;
+using Memento;
+using Plot;
+using Reconnect;
+using Utils;
+
+namespace GroupMementos
+{
+    /// <summary>
+    /// Holds the parent and child as references, unlike the index-based steps.
+    /// </summary>
+    internal class GroupChildMemento :
+        GraphicsMemento
+    {
+        private int level;
+        private object parent;
+        private object child;
+        public GroupChildMemento(int l, GGrouping p, IGraphicObject c)
+        {
+            this.level = l;
+            this.parent = p;
+            this.child = c;
+        }
+
+        public override IMemento<List<object>> Restore(List<object> o)
+        {
+            // The returned step is built before AddChild, so it refers to the state this restore
+            // produces.
+            GroupChildAddMemento retVal = new GroupChildAddMemento(level, parent as GGrouping, child as IGraphicObject);
+            (parent as GGrouping).AddChild(child as IGraphicObject);
+            return retVal;
+        }
+    }
+}

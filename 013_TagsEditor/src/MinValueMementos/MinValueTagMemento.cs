@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using Memento;
+using Kernel;
+using Kernel.Tag;
+using WPFHelpers.DataVirtualization;
+using TagsEditor.Controls.TagsList;
+using TagsEditor.Mementos;
+
+// ReSharper disable once CheckNamespace
+namespace MinValueMementos
+{
+    /// <summary>
+    /// Undo step for a numeric tag's minimum. The value is kept as object so any numeric type fits.
+    /// </summary>
+    class MinValueTagMemento : TagMemento
+    {
+        private int _tagIndex;
+        private string _propertyName;
+        private object _newValue;
+
+        public MinValueTagMemento(int tagIndex, string propertyName, object newValue)
+        {
+            _propertyName = string.Empty;
+            _tagIndex = tagIndex;
+            _propertyName = propertyName;
+            _newValue = newValue;
+        }
+
+        public override IMemento<VirtualizingCollection<TagWrapper>> Restore(VirtualizingCollection<TagWrapper> currentList)
+        {
+            // at index, get current value, create a new memento using current value, then set it
+            TagWrapper tagWrapper = currentList[_tagIndex].Data;
+
+            MinValueTagMemento oldMemento;
+            var tag = tagWrapper.GetTagFromTagObject(tagWrapper.TagObject, _propertyName.Split('.').ToList()) as ITagNumeric;
+
+            oldMemento = new MinValueTagMemento(_tagIndex, _propertyName, tag.MinValue.Value);
+            // Compared before the write, since afterwards both sides would be the same. Equals
+            // follows the boxed type, so an int 5 and a double 5.0 count as different.
+            bool wasObjectSelected = tag.MinValue.Value.Equals(_newValue);
+            tag.MinValue.Value = _newValue;
+
+            // if memento is being restored after the tab is closed; then reselect the items 
+            if (tagWrapper.View.CanReselectInUndoRedo)
+            {
+                var dataWrapper = tagWrapper.View.TagList.SelectedItem as DataWrapper<TagWrapper>;
+                if ((dataWrapper != null) && (dataWrapper.Data != tagWrapper))
+                {
+                    // wasObjectSelected may already be true from the comparison above. Here it can
+                    // only go from false to true.
+                    wasObjectSelected = true;
+                }
+                if (wasObjectSelected)
+                {
+                    tagWrapper.View.SetSelectedProperty(tagWrapper, false);
+                }
+            }
+
+            tagWrapper.View.SetSelectedItem(tagWrapper, false);
+
+            return oldMemento;
+        }
+    }
+}

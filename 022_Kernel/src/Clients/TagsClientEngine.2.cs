@@ -1,0 +1,303 @@
+namespace Kernel.Clients
+{
+	using System;
+	using System.CodeDom;
+	using System.Diagnostics.CodeAnalysis;
+	using System.IO.Ports;
+	using System.Linq;
+	using System.Resources;
+	using System.Runtime.CompilerServices;
+	using System.Threading;
+	using System.Threading.Tasks;
+	using System.Xml.Serialization;
+	using ConfigSuite;
+	using ConfigSuite.ProjectSettings;
+	using DynamicVectorGrpcClient;
+	using Engine;
+	using GrpcProto.Protos;
+	using Grpc.Net.Client;
+	using Grpc.Core;
+	using Google.Protobuf.WellKnownTypes;
+	using GrpcTagsClientStatic;
+	using Kernel.Helpers;
+	using Kernel.Platform;
+	using Kernel.Tag;
+	using ServiceCommonTypes.Tags;
+	using Tag = Kernel.Tag;
+	using Kernel.Enums;
+	using Kernel.VM;
+	public partial class TagsClientEngine : AbstractEngine
+	{
+		private void CloseConnections()
+		{
+			// The timer is stopped before the token sources are cancelled so that a tick cannot
+			// start a new check while the connection is being torn down.
+			this.StopCheckCommunicationTimer();
+			this.JJslFtP8cj();
+
+			if (this.LlgilDSFdF != null)
+			{
+				this.LlgilDSFdF.Cancel();
+				this.LlgilDSFdF.Dispose();
+				this.LlgilDSFdF = (CancellationTokenSource)null;
+			}
+			if (this.vNtiIkP7sK != null)
+			{
+				this.vNtiIkP7sK.Cancel();
+				this.vNtiIkP7sK.Dispose();
+				this.vNtiIkP7sK = (CancellationTokenSource)null;
+			}
+			if (this.DfMipBdfwL != null)
+			{
+				this.DfMipBdfwL.Cancel();
+				this.DfMipBdfwL.Dispose();
+				this.DfMipBdfwL = (CancellationTokenSource)null;
+			}
+			// Unregistering is best effort: any failure from the server call is swallowed so
+			// shutdown always completes.
+			try
+			{
+				if (this.xyGiiVGZNr != null)
+				{
+					this.xyGiiVGZNr.UnregisterClientCallback(new UnregisterClientCallbackRequest(), (Metadata)null, new DateTime?(), new CancellationToken());
+					this.xyGiiVGZNr = (GrpcProto.Protos.Tags.TagsClient)null;
+				}
+			}
+			catch
+			{
+			}
+		}
+		public void RunServers()
+		{
+			this.ConnectTagsServer();
+
+			// The file service client is only created when the viewer tag manager is not running.
+			if (Tag.ViewerTagManager.IsRunning)
+				return;
+
+			if (this.FQHix630GD == null)
+				this.FQHix630GD = new FileServiceClients();
+		}
+
+		private void CreateTagsClient()
+		{
+			// The client is created once and reused until a close or unregister clears the field.
+			if (this.xyGiiVGZNr != null)
+				return;
+
+			var channel = GrpcCertificateHelper.CreateGrpcChannel(true);
+			this.xyGiiVGZNr = new GrpcProto.Protos.Tags.TagsClient((ChannelBase)channel);
+		}
+
+		private void ConnectTagsServer()
+		{
+			try
+			{
+				if (this.xyGiiVGZNr == null)
+				{
+					this.CreateTagsClient();
+					this.CheckTagsChanged();
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "AppClientEngine.RunServer");
+			}
+		}
+
+		public void CheckTagsChanged()
+		{
+			Task.Factory.StartNew(() =>
+			{
+				try
+				{
+					if (this.RYBiHrA4u3)
+						return;
+
+					this.CheckCommunicationTagsIsOnline();
+				}
+				catch (Exception ex)
+				{
+					Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "SimulateTags");
+				}
+			});
+		}
+
+		public void CheckCommunicationTagsIsOnline()
+		{
+			if (this.yx0ij9Qn27 != null)
+			{
+				this.yx0ij9Qn27.Dispose();
+				this.yx0ij9Qn27 = (System.Threading.Timer)null;
+			}
+			// Due time and period are both 1000 ms, so the first check runs one second after start
+			// and then each second; any earlier timer is disposed first so only one is ever live.
+			this.yx0ij9Qn27 = new System.Threading.Timer(new TimerCallback(this.OnCheckCommunicationTimerTick), (object)null, 1000, 1000);
+		}
+
+		public void StopCheckCommunicationTimer()
+		{
+			if (this.yx0ij9Qn27 != null)
+			{
+				this.yx0ij9Qn27.Dispose();
+				this.yx0ij9Qn27 = (System.Threading.Timer)null;
+			}
+		}
+
+		private void OnCheckCommunicationTimerTick(object c)
+		{
+			// The lock object is a string literal, which the runtime interns, so every tick of
+			// every instance shares one lock; an overlapping tick returns at once rather than
+			// queueing.
+			if (!Monitor.TryEnter("MonitorCheckCommunicationTagsIsOnline"))
+				return;
+			try
+			{
+				if (this.RYBiHrA4u3)
+					return;
+
+				// Each tick queues another task that calls back into this method, which rebuilds
+				// the timer; the repeating check sustains itself this way until the flag tested
+				// above is set or the timer is stopped.
+				this.CheckTagsChanged();
+			}
+			catch
+			{
+			}
+			finally
+			{
+				Monitor.Exit("MonitorCheckCommunicationTagsIsOnline");
+			}
+		}
+
+		/// <summary>
+		/// Returns null when no client exists; otherwise the call blocks on the server.
+		/// </summary>
+		public string GetTagNameFromScreenTagName(string screenName)
+		{
+			if (this.xyGiiVGZNr != null)
+			{
+				string name = this.xyGiiVGZNr.GetTagNameFromScreenTagName(new GetTagNameFromScreenTagNameRequest()
+				{
+					TagName = screenName
+				}).TagName;
+				return name;
+			}
+			return (string)null;
+		}
+		public void RegisterReloadTagsClient(ITagChangedCallback callback)
+		{
+			try
+			{
+				Task.Factory.StartNew((Action)(() =>
+			   {
+					try
+					{
+						if (this.xyGiiVGZNr == null)
+							return;
+
+						ServerHandlerCallback @object = new ServerHandlerCallback(callback);
+						// The same two token source fields are also assigned by
+						// RegisterCommunicationChanged, so when both registrations run, the later
+						// one replaces the earlier sources and only the latest pair is cancelled
+						// on close.
+						this.vNtiIkP7sK = new CancellationTokenSource();
+						// The call's own token comes from a source that is never kept, so the
+						// stream is ended only through the token source passed to the handler
+						// below.
+						AsyncDuplexStreamingCall<RegisterProjectRequest, RegisterProjectResponse> ac = this.xyGiiVGZNr.RegisterProjectClient(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
+
+						this.LlgilDSFdF = new CancellationTokenSource();
+
+						new ServerUnaryCall(ac, (ServerHandler)@object, this.LlgilDSFdF).TwJlscDKn5();
+					}
+					catch (Exception ex)
+					{
+						Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "AppClientEngine.RegisterReloadTagsClient");
+					}
+				}));
+			}
+			catch (Exception ex)
+			{
+				Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "TagsClientEngine.RegisterReloadTagsClient");
+			}
+		}
+		public void UnregisterReloadTagsClient()
+		{
+			try
+			{
+				if (this.xyGiiVGZNr != null)
+				{
+					if (this.LlgilDSFdF != null)
+					{
+						this.LlgilDSFdF.Cancel();
+						this.LlgilDSFdF.Dispose();
+						this.LlgilDSFdF = (CancellationTokenSource)null;
+					}
+					if (this.vNtiIkP7sK != null)
+					{
+						this.vNtiIkP7sK.Cancel();
+						this.vNtiIkP7sK.Dispose();
+						this.vNtiIkP7sK = (CancellationTokenSource)null;
+					}
+					this.xyGiiVGZNr = (GrpcProto.Protos.Tags.TagsClient)null;
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "TagsClientEngine.UnregisterReloadTagsClient");
+			}
+		}
+		public void RegisterCommunicationChanged(ITagChangedCallback callback)
+		{
+			Task.Factory.StartNew((Action)(() =>
+			{
+				if (this.xyGiiVGZNr == null)
+					return;
+				ServerHandlerCallback @object = new ServerHandlerCallback(callback);
+				this.vNtiIkP7sK = new CancellationTokenSource();
+				AsyncDuplexStreamingCall<RegisterCommunicationChangedRequest, RegisterCommunicationChangedResponse> ac = this.xyGiiVGZNr.RegisterCommunicationChanged(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
+				this.LlgilDSFdF = new CancellationTokenSource();
+				new ServerUnaryCall(ac, (ServerHandler)@object, this.LlgilDSFdF).TwJlscDKn5();
+			}));
+		}
+		public void SubscribeProperty(ITagProperty prop, bool forceSendProperties = false)
+		{
+			lock (jUxi8x5dA9)
+			{
+				jUxi8x5dA9.Add(prop);
+			}
+
+			// Without the force flag the property only waits in the pending set until the next
+			// send.
+			if (!forceSendProperties)
+				return;
+			this.SendPendingProperties();
+		}
+		public void UnsubscribeProperty(ITagProperty prop)
+		{
+			string str;
+			try
+			{
+				Monitor.Enter(this.jUxi8x5dA9);
+				if (prop.Tag is ITag)
+					str = string.Format("{0};{1}", (object)((ITag)prop.Tag).Name.ValueString.Split('/')[1], (object)prop.Index).ToUpper();
+				else if (prop.Tag is DynamicVector)
+					str = string.Format("{0};{1}", (object)TagManager.GetVectorFullName((DynamicVector)prop.Tag), (object)prop.Index).ToUpper();
+				else if (prop.Tag is TagKey)
+					str = ((object)(TagKey)prop.Tag).ToString();
+				else
+					str = "";
+				// A property whose tag is of none of the handled kinds yields an empty key and is
+				// left subscribed.
+				if (string.IsNullOrEmpty(str))
+					return;
+				this.Unsubscribe(str);
+			}
+			finally
+			{
+				Monitor.Exit((object)this.jUxi8x5dA9);
+			}
+		}
+	}
+}

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Threading;
+using ConfigSuite;
+using Google.Protobuf;
+using Kernel.Engine;
+using Kernel.Helpers;
+
+namespace Kernel.Clients
+{
+    public partial class TagsClientEngine : AbstractEngine
+    {
+        /// <summary>
+        /// Returns the tag names, with system tags included by default. On any failure it logs the
+        /// error and returns fklidxpXA4.
+        /// </summary>
+        public String[] RetrieveAllTagsName(Boolean includeSystemTags = true)
+        {
+            // When VjPiUeRin0 is true, no request is sent and the lock is not taken.
+            if (VjPiUeRin0()) return fklidxpXA4;
+
+            Mutex mutex = null;
+
+            try
+            {
+                // When the named lock is newly created, this call already owns it. Otherwise the
+                // lock is held elsewhere, so the method waits for it before starting its own
+                // Init/Read/Finalize sequence.
+                mutex = new Mutex(true, oRbiBS0Kol, out var createdNew);
+                if (!createdNew) mutex.WaitOne();
+
+                // Initialize the RetrieveAllTags
+                var responseInit = xyGiiVGZNr.InitRetrieveAllTagsName(
+                    new() { IncludeSystemTags = includeSystemTags },
+                    deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                // If the service does not report initialization, fklidxpXA4 is returned. Finalize
+                // is not called on this path, but the lock is still released.
+                if (!responseInit.HasInitialized) return fklidxpXA4;
+
+                MemoryStream memoryStream = null;
+
+                try
+                {
+                    memoryStream = new MemoryStream();
+                    int lenPacket = 0;
+                    Byte[] lenBytes = null;
+                    var resp = xyGiiVGZNr.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                    while (resp.FileBytes != null)
+                    {
+                        lenBytes = resp.FileBytes.ToByteArray();
+
+                        // An empty chunk ends the read loop, just as a null FileBytes does.
+                        if (lenBytes == null || lenBytes.Length == 0) break;
+
+                        // The first two bytes of each chunk give the payload length, high byte
+                        // first. For example, 0x01 0x2C means 300 bytes, so one chunk carries at
+                        // most 65535 bytes.
+                        lenPacket = lenBytes[0] << 8;
+                        lenPacket = lenPacket | lenBytes[1];
+
+                        // Only the declared length is copied, starting after the two-byte prefix.
+                        // Any bytes past that length in the chunk are ignored.
+                        memoryStream.Write(lenBytes, 2, lenPacket);
+
+                        resp = xyGiiVGZNr.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    }
+
+                    // The stream must be rewound before deserializing, because the writes left its
+                    // position at the end.
+                    memoryStream.Seek(0, SeekOrigin.Begin);
+
+                    // The joined payload is read as a single protobuf-net string array. It is not
+                    // parsed chunk by chunk.
+                    var names = ProtoBuf.Serializer.Deserialize<String[]>(memoryStream);
+
+                    return names;
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log(ProjectSettings.LogLevel.MessageSeverity.Error, ex, "TagsClientEngine.RetrieveAllTagsName - Internal");
+                }
+                finally
+                {
+                    // This runs after a successful read, after a read failure, and when the read
+                    // loop returns early. It only runs once Init has reported HasInitialized.
+                    xyGiiVGZNr.FinalizeRetrieveAllTagsName(
+                        new(),
+                        deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                    memoryStream?.Close();
+                    memoryStream?.Dispose();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ProjectSettings.LogLevel.MessageSeverity.Error, ex, "TagsClientEngine.RetrieveAllTagsNames");
+            }
+            finally
+            {
+                // The lock is released after the inner Finalize call has finished, so the next
+                // caller starts a fresh sequence.
+                mutex?.ReleaseMutex();
+            }
+
+            return fklidxpXA4;
+        }
+
+        /// <summary>
+        /// Uses the same chunked protocol as RetrieveAllTagsName, but with a separate lock name and
+        /// the manager-specific calls.
+        /// </summary>
+        public String[] RetrieveTagsNameByManager(String managerName, Boolean flatTags)
+        {
+            if (VjPiUeRin0()) return fklidxpXA4;
+
+            Mutex mutex = null;
+
+            try
+            {
+                mutex = new Mutex(true, ErEivH49I2, out var createdNew);
+                if (!createdNew) mutex.WaitOne();
+
+                var responseInit = xyGiiVGZNr.InitRetrieveTagsNameByManager(
+                        new() { ManagerName = managerName, FlatTags = flatTags },
+                        deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                if (!responseInit.HasInitialized)
+                    return fklidxpXA4;
+
+                MemoryStream memoryStream = null;
+
+                try
+                {
+                    memoryStream = new MemoryStream();
+                    int lenPacket = 0;
+                    Byte[] lenBytes = null;
+                    var resp = xyGiiVGZNr.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                    while (resp.FileBytes != null)
+                    {
+                        lenBytes = resp.FileBytes.ToByteArray();
+
+                        if (lenBytes == null || lenBytes.Length == 0) break;
+
+                        lenPacket = lenBytes[0] << 8;
+                        lenPacket = lenPacket | lenBytes[1];
+
+                        memoryStream.Write(lenBytes, 2, lenPacket);
+
+                        resp = xyGiiVGZNr.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    }
+
+                    memoryStream.Seek(0, SeekOrigin.Begin);
+
+                    var names = ProtoBuf.Serializer.Deserialize<String[]>(memoryStream);
+
+                    return names;
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log(ProjectSettings.LogLevel.MessageSeverity.Error, ex, "TagsClientEngine.RetrieveTagsNamesByManager - Internal");
+                }
+                finally
+                {
+                    xyGiiVGZNr.FinalizeRetrieveTagsNameByManager(
+                        new(),
+                        deadline: DateTime.UtcNow.AddMilliseconds(60000));
+
+                    memoryStream?.Close();
+                    memoryStream?.Dispose();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ProjectSettings.LogLevel.MessageSeverity.Error, ex, "TagsClientEngine.RetrieveTagsNamesByManager");
+            }
+            finally
+            {
+                mutex?.ReleaseMutex();
+            }
+
+            return fklidxpXA4;
+        }
+    }
+}

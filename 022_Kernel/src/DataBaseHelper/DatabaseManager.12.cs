@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using System.Linq;
+using Npgsql;
+using System.Text;
+using System.Threading;
+using System.Data.Odbc;
+
+using ConfigSuite.ProjectSettings;
+using Kernel;
+using Kernel.Helpers;
+using Kernel.Communication;
+using Kernel.Messages;
+
+namespace Kernel.DataBaseHelper
+{
+    public partial class DatabaseManager
+    {
+        /// <summary>
+        /// Creates the column.
+        /// </summary>
+        /// <param name="tableName">Name of the table.</param>
+        /// <param name="columnName">Name of the column.</param>
+        /// <param name="dataType">Type of the data.</param>
+        public int CreateColumn(string tableName, string columnName, string dataType)
+        {
+            int num = int.MinValue;
+
+            try
+            {
+                ConnectToTheDataBase(this.hlOlj83Nch, this.lcsl86fOqp);
+
+                bool flag = false;
+
+                if (!IsConnected())
+                    Thread.Sleep(1000);
+
+                if (!IsConnected())
+                    return num;
+
+                if (!CheckTableExists(tableName))
+                    return num;
+
+                if (GetTableColumns(tableName).Contains(columnName, StringComparer.InvariantCultureIgnoreCase))
+                {
+                    return 0;
+                }
+
+                if (this.g16lJhuQBq == null)
+                    return num;
+
+                string text = this.g16lJhuQBq.ConnectionString;
+
+                try
+                {
+                    Monitor.Enter(text, ref flag);
+
+                    int tries2 = 1;
+
+                    IDbCommand command = g16lJhuQBq.CreateCommand();
+
+                    command.CommandText = "ALTER TABLE " + tableName + " ADD " + columnName + " " + dataType + ((this.lcsl86fOqp == "Oracle.ManagedDataAccess.Client") ? "" : ";");
+
+                    while (tries2 <= 3)
+                    {
+                        try
+                        {
+                            num = command.ExecuteNonQuery();
+
+                            break;
+                        }
+                        catch (Exception)
+                        {
+                            if (tries2 == 3)
+                                throw;
+
+                            InternalLogMessages("Couldn't create column on " + tableName + " Attempt:" + tries2, MessageSeverity.High, RuntimeSource.System);
+                            Thread.Sleep(500);
+                        }
+
+                        ++tries2;
+                    }
+
+                    command.Dispose();
+                }
+                finally
+                {
+                    if (flag)
+                    {
+                        Monitor.Exit(text);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                HandleError(e);
+            }
+
+            return num;
+        }
+
+        /// <summary>
+        /// Deletes the column.
+        /// </summary>
+        /// <param name="tableName">Name of the table.</param>
+        /// <param name="columnName">Name of the column.</param>
+        public int DeleteColumn(string tableName, string columnName)
+        {
+            int result = -1;
+
+            try
+            {
+                ConnectToTheDataBase(this.hlOlj83Nch, this.lcsl86fOqp);
+
+                if (!IsConnected())
+                    Thread.Sleep(1000);
+
+                if (!IsConnected())
+                    return result;
+
+                if (!CheckTableExists(tableName))
+                {
+                    return result;
+                }
+
+                bool found = false;
+
+                foreach (string current in GetTableColumns(tableName))
+                {
+                    if (current.ToLower() == columnName.ToLower())
+                    {
+                        columnName = current;
+                        found = true;
+                        break;
+                    }
+                }
+
+                if (!found)
+                {
+                    return 0;
+                }
+
+                if (this.g16lJhuQBq == null)
+                {
+                    return result;
+                }
+
+                string connectionString = this.g16lJhuQBq.ConnectionString;
+
+                bool flag = false;
+
+                try
+                {
+                    Monitor.Enter(connectionString, ref flag);
+
+                    IDbCommand command = g16lJhuQBq.CreateCommand();
+
+                    command.CommandText = "ALTER TABLE " + tableName + " DROP COLUMN " + columnName + (this.IsOracle ? "" : ";");
+
+                    int tries = 1;
+
+                    while (tries <= 3)
+                    {
+                        try
+                        {
+                            result = command.ExecuteNonQuery();
+
+                            break;
+                        }
+                        catch (Exception)
+                        {
+                            InternalLogMessages("Couldn't drop column on " + tableName + " Attempt:" + tries, MessageSeverity.High, RuntimeSource.System);
+
+                            if (tries == 3) throw;
+
+                            Thread.Sleep(500);
+                        }
+
+                        ++tries;
+                    }
+
+                    command.Dispose();
+                }
+                finally
+                {
+                    if (flag)
+                    {
+                        Monitor.Exit(connectionString);
+                    }
+                }
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                HandleError(ex);
+            }
+
+            return result;
+        }
+
+        /// <summary>Gets the table columns header information.</summary>
+        /// <param name="tableName">Referencia de la tabla.</param>
+        private List<string> GetTableColumns(string tableName)
+        {
+            var NombreColumna = new List<string>();
+            try
+            {
+                if (this.g16lJhuQBq != null)
+                {
+                    lock (this.g16lJhuQBq.ConnectionString)
+                    {
+                        // Olebd
+                        if (g16lJhuQBq is OleDbConnection oledata)
+                        {
+                            var oleDbSchemaTable = oledata.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, tableName, null });
+                            if (oleDbSchemaTable != null)
+                            {
+                                foreach (DataRow dataRow in oleDbSchemaTable.Rows)
+                                {
+                                    if (dataRow["Column_Name"] != null)
+                                    {
+                                        NombreColumna.Add(dataRow["Column_Name"].ToString());
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            bool flag = this.lcsl86fOqp == "System.Data.Odbc";
+                            string escapedTableName = (tableName ?? string.Empty).Replace("'", "''");
+
+                            IDbCommand idbCommand = this.g16lJhuQBq.CreateCommand();
+                            if (this.lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+                            {
+                                idbCommand.CommandText = $"SELECT column_name FROM user_tab_cols WHERE UPPER(table_name) = UPPER ('{escapedTableName}')";
+                            }
+                            else if (flag || this.lcsl86fOqp == "MySQL")
+                            {
+                                idbCommand.CommandText = $"SELECT * FROM {tableName} LIMIT 0";
+                            }
+                            else
+                            {
+                                idbCommand.CommandText = $"SELECT column_name FROM INFORMATION_SCHEMA.COLUMNS WHERE LOWER(TABLE_NAME) = LOWER('{escapedTableName}')";
+                            }
+
+                            using (IDataReader dataReader = idbCommand.ExecuteReader())
+                            {
+                                if (flag || this.lcsl86fOqp == "MySQL")
+                                {
+                                    DataTable schemaTable = dataReader.GetSchemaTable();
+                                    if (schemaTable != null)
+                                    {
+                                        int count = schemaTable.Rows.Count;
+                                        for (int i = 0; i < count; i++)
+                                            NombreColumna.Add(schemaTable.Rows[i]["ColumnName"].ToString());
+                                    }
+                                }
+                                else
+                                {
+                                    while (dataReader.Read())
+                                        NombreColumna.Add(dataReader.GetString(0));
+                                }
+                            }
+                            idbCommand.Dispose();
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                HandleError(ex);
+            }
+            return NombreColumna;
+        }
+
+        /// <summary>
+        /// Checks if is a correct (valid) table name
+        /// </summary>
+        /// <param name="tableName">Name of the table.</param>
+        /// <returns>true if is correct</returns>
+        public static bool ValidateTableName(string tableName)
+        {
+            if (!RegularExpressions.ValidPathSintax.IsMatch(tableName))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Tag name to table name
+        /// </summary>
+        public static string TagNameToTableName(string tagName)
+        {
+            return tagName.Replace(" ", "").Replace('.', '_').Replace('[', '_').Replace(']', '_').Replace(',', '_');
+        }
+
+        /// <summary>
+        /// Closes this instance.
+        /// </summary>
+        public void Close()
+        {
+            if (this.g16lJhuQBq != null)
+            {
+                try
+                {
+                    if (this.g16lJhuQBq is NpgsqlConnection)
+                    {
+                        NpgsqlConnection.ClearPool(this.g16lJhuQBq as NpgsqlConnection);
+                    }
+
+                    this.g16lJhuQBq.Close();
+                    this.g16lJhuQBq.Dispose();
+
+                    this.g16lJhuQBq = null;
+                }
+                catch
+                {
+                    // Empty
+                }
+            }
+        }
+
+        public string GetSuffix()
+        {
+            return GetSuffixDatabaseConnection(DatabaseConnection);
+        }
+
+        public string GetSuffix(string connection)
+        {
+            return GetSuffixDatabaseConnection(connection);
+        }
+    }
+}

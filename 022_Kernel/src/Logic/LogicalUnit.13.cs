@@ -1,0 +1,33 @@
+using ConfigSuite;
+using Kernel.Database;
+using Kernel.Repository;
+using Newtonsoft.Json;
+using static System.Net.Mime.MediaTypeNames;
+
+namespace Kernel.Logic
+{
+    /// <summary>
+    /// 业务单元
+    /// </summary>
+    public partial class LogicalUnit : ILogicalUnit, System.IDisposable
+    {
+        /// <summary>
+        /// Reports whether the shared unit field is still null, so callers can check before using
+        /// GetSharedInstance.
+        /// </summary>
+        internal static bool IsSharedInstanceMissing()
+        {
+            return dyPWig17ZMpufo16yjF == null;
+        }
+
+        /// <summary>
+        /// Returns the field as is, null included.
+        /// </summary>
+        internal static LogicalUnit GetSharedInstance()
+        {
+            return dyPWig17ZMpufo16yjF;
+        }
+    }
+    
+    
+}

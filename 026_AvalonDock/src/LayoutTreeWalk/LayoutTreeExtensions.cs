@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using AvalonDock;
+
+namespace LayoutTreeWalk
+{
+	internal static class LayoutTreeExtensions
+	{
+		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkDescendants<T>(this LayoutModel.LayoutNode<T> node)
+		{
+			foreach (LayoutModel.LayoutNode<T> child in node.P9qabtBuxEP())
+			{
+				if (child.gHAabUgfIjf() is DockingManager)
+				{
+					continue;
+				}
+				yield return child;
+				foreach (LayoutModel.LayoutNode<T> descendant in LayoutTreeExtensions.WalkDescendants<T>(child))
+				{
+					yield return descendant;
+				}
+			}
+		}
+
+		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkSiblings<T>(this LayoutModel.LayoutNode<T> node)
+		{
+			LayoutModel.LayoutNode<T> sibling = node.tgYabagkrYl();
+			while (sibling != null)
+			{
+				yield return sibling;
+				sibling = sibling.tgYabagkrYl();
+			}
+		}
+
+		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkChildren<T>(this LayoutModel.LayoutNode<T> node)
+		{
+			foreach (LayoutModel.LayoutNode<T> child in node.P9qabtBuxEP())
+			{
+				yield return child;
+			}
+		}
+	}
+}

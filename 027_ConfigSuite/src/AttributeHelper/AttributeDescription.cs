@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace ConfigSuite.AttributeHelper
+{
+    /// <summary>
+    /// Subclass of DescriptionAttribute that adds no behaviour of its own.
+    /// </summary>
+    public class AttributeDescription: DescriptionAttribute
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+namespace ConfigSuite.AttributeHelper
+{
+    /// <summary>
+    /// Attribut pour la propriété
+    /// </summary>
+    public class AttributeDisplayName : DisplayNameAttribute { }
+}

@@ -1,0 +1,28 @@
+namespace DigitCharSets
+{
+    internal class DigitCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        public DigitCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+            : base(context)
+        {
+        }
+
+        public override bool IsAsciiOnly()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Only the ASCII digits '0' through '9' match. Other Unicode digit characters do not.
+        /// </summary>
+        public override bool Matches(char ch)
+        {
+            return ch >= '0' && ch <= '9';
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new DigitCharClass(context);
+        }
+    }
+}

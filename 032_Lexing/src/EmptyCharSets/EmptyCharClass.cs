@@ -1,0 +1,29 @@
+namespace EmptyCharSets
+{
+    internal class EmptyCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        public EmptyCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+            : base(context)
+        {
+        }
+
+        /// <summary>
+        /// Reports false even though this matcher never matches any char.
+        /// </summary>
+        public override bool IsAsciiOnly()
+        {
+            return false;
+        }
+
+        public override bool Matches(char ch)
+        {
+            // Always false, whatever char is given.
+            return false;
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new EmptyCharClass(context);
+        }
+    }
+}

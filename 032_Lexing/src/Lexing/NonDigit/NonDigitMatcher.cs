@@ -1,0 +1,25 @@
+namespace Lexing.NonDigit
+{
+    internal class NonDigitMatcher : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        public NonDigitMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
+
+        public override bool IsNegated()
+        {
+            return false;
+        }
+
+        public override bool Matches(char c)
+        {
+            // Only ASCII '0' to '9' count as digits, so other Unicode decimal digits are accepted
+            // as non-digits.
+            if (c < '0') return true;
+            return (c > '9');
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new NonDigitMatcher(context);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace Lexing.NonWhitespace
+{
+    internal class NonWhitespaceMatcher : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        public NonWhitespaceMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
+
+        public override bool IsNegated()
+        {
+            return false;
+        }
+
+        public override bool Matches(char c)
+        {
+            // char.IsWhiteSpace covers Unicode separators as well as space, tab and line breaks,
+            // so all of them are rejected.
+            return !char.IsWhiteSpace(c);
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new NonWhitespaceMatcher(context);
+        }
+    }
+}

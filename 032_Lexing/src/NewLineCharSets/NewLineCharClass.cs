@@ -1,0 +1,41 @@
+namespace NewLineCharSets
+{
+    internal class NewLineCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        public NewLineCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+            : base(context)
+        {
+        }
+
+        /// <summary>
+        /// Always false, because the matched set reaches far past ASCII.
+        /// </summary>
+        public override bool IsAsciiOnly()
+        {
+            return false;
+        }
+
+        public override bool Matches(char ch)
+        {
+            // Rejects line feed, carriage return, and the code points 133, 8232 and 8233. Every
+            // other char matches, including non-ASCII ones.
+            switch (ch)
+            {
+                case '\n':
+                case '\r':
+                case (char)133:
+                case (char)8232:
+                case (char)8233:
+                    return false;
+
+                default:
+                    return true;
+            }
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new NewLineCharClass(context);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace SingleCharSets
+{
+    internal class SingleCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    {
+        private char character;
+
+        public SingleCharClass(char ch, Itq5dD37oMoB7mRj9RyG.MatchContext context)
+            : base(context)
+        {
+            character = ch;
+        }
+
+        /// <summary>
+        /// True when the stored char is below 128. For example, 'a' (97) gives true and 'é' (233)
+        /// gives false.
+        /// </summary>
+        public override bool IsAsciiOnly()
+        {
+            return character >= 0 && character < 128;
+        }
+
+        public override bool Matches(char ch)
+        {
+            // Exact comparison with no case folding.
+            return character == ch;
+        }
+
+        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        {
+            return new SingleCharClass(character, context);
+        }
+    }
+}

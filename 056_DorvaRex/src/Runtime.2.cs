@@ -1,0 +1,6 @@
+namespace DorvaRex
+{
+    public partial class Runtime
+    {
+    }
+}

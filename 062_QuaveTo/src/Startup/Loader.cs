@@ -1,0 +1,9 @@
+namespace Startup
+{
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	internal class Loader
+	{
+	}
+}

@@ -1,0 +1,177 @@
+#pragma warning disable CA1822,CA1051
+namespace RecipeEditor
+{
+	using System;
+	using System.Linq;
+	using System.ComponentModel;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Linq.Expressions;
+	using System.Windows;
+	using System.Windows.Controls;
+	using System.Windows.Input;
+	using System.Windows.Media;
+	using Editors;
+	using Editors.Controls;
+	using ConfigSuite;
+	using ConfigSuite.Internationalization;
+	using ConfigSuite.ProjectSettings;
+	using Kernel;
+	using RecipeEditor.Mementos;
+	using RecipeEditor.Objects.Properties;
+	using WPFHelpers;
+	using WPFHelpers.Dialogs;
+	using WPFHelpers.Controls;
+	using WPFHelpers.Utils;
+	using Mock = WPFHelpers.MockHelper.Mock;
+	
+	public partial class RecipeView : ScrollViewer, IView, ISelectable, IDisposable, INotifyPropertyChanged
+	{
+		#region Event Handling
+		void SmartEditor_KeyDown(object a, KeyEventArgs e)
+		{
+			Key key;
+			if (Keyboard.Modifiers == ModifierKeys.Shift) {
+				if (e.Key == Key.F || e.Key == Key.S || e.Key == Key.T) {
+					key = e.Key;
+					Funcs_Parts(key.ToString(),null);
+				} else if (e.Key == Key.V) {
+					Funcs_Value(null,null);
+				}
+			}
+		}
+		#endregion
+		public int GetItemIndex(RcpItem item)
+		{
+			return RecipeItems.IndexOf(item);
+		}
+		#region Dispose pattern
+		/// <summary>
+		/// Suppressing finalization is safe because all cleanup runs here; a finalizer pass would
+		/// call Dispose(false), which frees nothing.
+		/// </summary>
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			
+		  // The flag is set after the first pass, so later calls do nothing and handlers,
+		  // collections and the document are released only once.
+		  if(!this.QMX5vhwdFJU) {
+		     if(disposing) {
+				dgTags.SizeChanged -= dataGrid1_SizeChanged;
+				dgTags.BeginningEdit -= dgTags_BeginningEdit;
+				dgTags.CellEditEnding -= HandlingValidations;
+				dgTags.SelectedCellsChanged-=dataGrid_SelectedCellsChanged;
+				dgTags.PreviewKeyDown -= dgTags_PreviewKeyDown;
+				this.PreviewMouseDown -= View_PreviewMouseDown;
+				rtbSmartEditor.GotFocus -= rtbsmart_GotFocus;
+				rtbSmartEditor.ContextMenuOpening -= SmartEditor_Rightclick;
+				rtbSmartEditor.MouseDown -= Blah;
+				rtbSmartEditor.MouseUp -= Blah;
+				rtbSmartEditor.PreviewMouseDown -= Blah;
+				rtbSmartEditor.PreviewMouseUp -= Blah;
+				// Anchor and undo events are keyed by Document.FullName, so these must run before
+				// the document is disposed and nulled below.
+				WPFHelpers.Utils.Events.UnregisterSetAnchorValueEvent(SetItemAnchor, Document.FullName, true);
+				WPFHelpers.Utils.Events.UnregisterAnchorItemEvent(ItemAnchor, Document.FullName, true);
+				WPFHelpers.Utils.Events.UnregisterGViewBeginCompoundDoHandlerEvent(BeginUndo, Document.FullName, true);
+				WPFHelpers.Utils.Events.UnregisterGViewEndCompoundDoHandlerEvent(EndUndo, Document.FullName, true);
+				rtbSmartEditor.Loaded -=rtbLoad;
+				if (lyR5vL5MXRl != null) {
+					lyR5vL5MXRl.Clear();
+					lyR5vL5MXRl=null;
+				}
+				if (hWU5v2oPDum != null) {
+					hWU5v2oPDum.Clear();
+					hWU5v2oPDum=null;
+				}
+				// Brush-editor and collection handlers are removed from the smart items before the
+				// document is disposed, so no item keeps this view alive.
+				if (sIZ5v9CKUHJ != null) {
+					IEnumerator<SmartItem>mEnum;
+					if (sIZ5v9CKUHJ.SmartConfig!=null) {
+				     mEnum = sIZ5v9CKUHJ.SmartConfig.SmartItems.GetEnumerator();
+						try{
+							while(mEnum.MoveNext()){
+								mEnum.Current.UnregisterBrushEditorEvent(DoIt);
+							}
+						}finally{
+							if(mEnum!=null){
+								mEnum.Dispose();
+							}
+						}
+						sIZ5v9CKUHJ.SmartConfig.SmartItems.UnregisterOnCollectionChanged(One);
+					}
+					sIZ5v9CKUHJ.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+					sIZ5v9CKUHJ.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+					sIZ5v9CKUHJ.Dispose();
+					sIZ5v9CKUHJ=null;
+				}
+				zc05vi3OjiR=null;
+				N755vx9jF11=null;
+			 }
+
+		     this.QMX5vhwdFJU=true;
+			}
+		}
+		#endregion		
+		void MOUSDOWN(object a, MouseButtonEventArgs e)
+		{
+			setExit();
+		}
+		void cBoxSaveMode_SelectionChanged(object a, SelectionChangedEventArgs e)
+		{
+			// The extension is swapped only when TypeIndex is 0; paths starting with "@" are tag
+			// references and keep their text.
+			if(sIZ5v9CKUHJ.TypeIndex != 0)
+				return;
+			string val = this.ptbPath.Text;
+			if(val.StartsWith(@"@"))
+				return;
+			string txt = this.cBoxSaveMode.SelectedIndex == 0 ? ".rpf":".xml";
+			// A path with no dot is left unchanged. "a.b/recipe.xml" with index 0 becomes
+			// "a.b/recipe.rpf", since only the part after the last dot is replaced.
+			if(!string.IsNullOrEmpty(val) && val.Contains(".")) {
+				this.ptbPath.Text = val.Substring(0,val.LastIndexOf(".")) + txt;
+				// Valor is cut at its own last dot, so it must contain a dot as well or Substring
+				// throws.
+				this.ptbPath.Valor = this.ptbPath.Valor.Substring(0,this.ptbPath.Valor.LastIndexOf(".")) + txt;
+			}
+		}
+		void AddRemoveNewTag(object obj)
+		{
+			string tag = this.ptbPath.Text;
+			// Only an "@" name that has no existing tag leads to the create prompt.
+			if(!tag.StartsWith(@"@") || Kernel.Tag.TagManager.GetITag(tag) != null) {
+				return;
+			}
+			if(CustomMessageBox.Show(Mock.MainWindow, string.Format(StringTable.NewTag_Question, tag), StringTable.NewTag, MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes) {
+				return;
+			}
+			this.ptbPath.Focus();
+			if(tag.StartsWith(@"@")) {
+				// The dialog gets the tag name without its leading "@".
+				tag = tag.Substring(1);
+			}
+			NewTag tgs = new NewTag(tag);
+			// Owner and centering are skipped under unit tests, where no main window is shown.
+			if(!ProjectSettingsHandler.IsUnitTest) {
+				tgs.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+				tgs.Owner = Mock.MainWindow;
+			}
+			Mock.notification.genericWindow = tgs;
+			bool? res = Mock.notification.GenericShowDialog();
+			// The text turns black only if the dialog returned true and the name now validates as
+			// a string tag.
+			if(res.GetValueOrDefault() &&
+			   Kernel.Tag.TagManager.IsValidTag(tag,"string",false,false,false,false) == "") {
+				this.ptbPath.TextBox.Foreground = System.Windows.Media.Brushes.Black;
+			}
+		}
+	}
+}

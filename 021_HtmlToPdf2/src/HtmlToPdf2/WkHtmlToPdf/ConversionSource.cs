@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Security.Cryptography;
 
-namespace HtmlToPdf2.WkHtmlToPdf
+namespace HtmlToPdf.WkHtmlToPdf
 {
     /// <summary>
     /// No property is validated or defaulted; each stays null until set.

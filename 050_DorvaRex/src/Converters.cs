@@ -1,4 +1,3 @@
-using NModbus.Data;
 using System;
 using System.IO.Ports;
 using System.Linq;

@@ -70,7 +70,7 @@ namespace ConfigSuite.Configuration
 		// Imports settings from the most recently used legacy user.config file.
 		private static void MigrateLegacySettings()
 		{
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Quamelin";
+			string text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Quamelin";
 			if (!Directory.Exists(text))
 			{
 				WriteConfigurationFile(GetDefaultValues());

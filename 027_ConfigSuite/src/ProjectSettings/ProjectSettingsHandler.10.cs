@@ -1,6 +1,4 @@
-using ConfigSuite.DAL.HistoricalContext;
 using ConfigSuite.Log;
-using ConfigSuite.MonitorDataBaseDataSetTableAdapters;
 using ConfigSuite.Notifications;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
@@ -402,7 +400,7 @@ namespace ConfigSuite.ProjectSettings
                 saveProjectSettings();
             }
         }
-        public static ProjectSettings.Classes.RemoteToolsSetting RemoteToolsSetting
+        public static Classes.RemoteToolsSetting RemoteToolsSetting
         {
             get
             {
@@ -410,7 +408,7 @@ namespace ConfigSuite.ProjectSettings
                 {
                     // A fresh default each read when no project is loaded, and changes to it are
                     // lost.
-                    return new ProjectSettings.Classes.RemoteToolsSetting();
+                    return new Classes.RemoteToolsSetting();
                 }
                 return CurrentProjectSetting.RemoteToolsSetting;
             }

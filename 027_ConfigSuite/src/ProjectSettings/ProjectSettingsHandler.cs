@@ -83,8 +83,6 @@ namespace ConfigSuite.ProjectSettings
             private set { _currentProjectSetting = value; }
         }
 
-        public static TimeZoneInfo LocalTimeZone { get; set; }
-        public static int? Port { get; set; }
 
         private static string _ProjectSettingsPath;
         public static string ProjectSettingsPath

@@ -1,5 +1,3 @@
-using ConfigSuite.Exceptions;
-using ConfigSuite.Look;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using consConfigSuite;
 
 namespace ConfigSuite.Security
 {

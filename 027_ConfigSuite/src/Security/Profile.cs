@@ -1,5 +1,4 @@
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.System.SettingItems;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

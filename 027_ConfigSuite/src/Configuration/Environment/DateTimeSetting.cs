@@ -146,7 +146,7 @@ namespace ConfigSuite.Configuration.Environment
             // The time setting is used as a key before it is checked for emptiness, so a null
             // value throws ArgumentNullException and an unknown key throws KeyNotFoundException
             // here.
-            ci.DateTimeFormat.LongTimePattern = Converter.ToString(m_SupportedTimeFormat[sTimeFormat]);
+            ci.DateTimeFormat.LongTimePattern = Convert.ToString(m_SupportedTimeFormat[sTimeFormat]);
 
 
             // An empty separator keeps the culture's own separator.
@@ -195,7 +195,7 @@ namespace ConfigSuite.Configuration.Environment
                 }
                 else
                 {
-                    ci.DateTimeFormat.ShortTimePattern = Converter.ToString(m_SupportedTimeFormat[sTimeFormat]);
+                    ci.DateTimeFormat.ShortTimePattern = Convert.ToString(m_SupportedTimeFormat[sTimeFormat]);
                 }
             }
         }

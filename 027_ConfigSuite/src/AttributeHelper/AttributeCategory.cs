@@ -5,7 +5,7 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Subclass of CategoryAttribute that adds no behaviour of its own.
     /// </summary>
-    public class AttributeCategory : CategoryAttribute
+    public partial class AttributeCategory : CategoryAttribute
     {
     }
 }

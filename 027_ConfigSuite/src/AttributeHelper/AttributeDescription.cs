@@ -5,7 +5,7 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Subclass of DescriptionAttribute that adds no behaviour of its own.
     /// </summary>
-    public class AttributeDescription: DescriptionAttribute
+    public partial class AttributeDescription: DescriptionAttribute
     {
     }
 }

@@ -5,5 +5,5 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Attribut pour la propriété
     /// </summary>
-    public class AttributeDisplayName : DisplayNameAttribute { }
+    public partial class AttributeDisplayName : DisplayNameAttribute { }
 }

@@ -8,7 +8,7 @@ namespace ConfigSuite.Internationalization
     /// Load Language Specific settings.
     /// Current - English(US), French(FR) ,German and Portuguese(BR)
     /// </summary>
-    public class InternationalizationHelper
+    public partial class InternationalizationHelper
     {
         /// <summary>
         /// Get Culture value from Configuration file.

@@ -10,7 +10,11 @@ namespace ConfigSuite.Security
         /// </summary>
         Global,
         Screen,
-        Object
+        Object,
+
+        // Other spellings the callers use.
+        LOADED_GRAPHIC = Screen,
+        OBJECT = Object
     }
 
     public enum EPermissionType
@@ -26,6 +30,29 @@ namespace ConfigSuite.Security
         SwitchTask,
         OpenTaskManager,
         IsReadOnly,
-        CanEsign
+        CanEsign,
+
+        // Other spellings the callers use.
+        Open = OpenGraphics,
+        OpenThisGraph = OpenGraphics,
+        CanOpenThisGraphic = OpenGraphics,
+        GRAPHIC_OPEN_GRAPHIC = OpenGraphics,
+        Close = CloseGraphics,
+        CloseThisGraph = CloseGraphics,
+        CanCloseThisGraphic = CloseGraphics,
+        GRAPHIC_CLOSE_GRAPHIC = CloseGraphics,
+        EditDoAction = CanEditDoAction,
+        DoAction = CanEditDoAction,
+        DO_ACTION = CanEditDoAction,
+        doactionconfig = CanEditDoAction,
+        DoGroup = CanEditDoAction,
+        CHANGE = CanEditDoAction,
+        GRAPHIC_EDIT_DO_ACTION = CanEditDoAction,
+        ESign = CanEsign,
+        ESIGN = CanEsign,
+        eSigning = CanEsign,
+        esignconfig = CanEsign,
+        DoEsign = CanEsign,
+        KEY = CanEsign
     }
 }

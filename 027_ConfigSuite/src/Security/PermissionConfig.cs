@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace ConfigSuite.Security
 {
-    public class PermissionConfig : INotifyPropertyChanged, INotifyPropertyChanging, IDisposable, IComparable
+    public partial class PermissionConfig : INotifyPropertyChanged, INotifyPropertyChanging, IDisposable, IComparable
     {
         private long _ProfileId;
         private string _ProfileName;

@@ -10,6 +10,13 @@ namespace ServiceCommonTypes.Tags
         /// </summary>
         TagChanged,
         TagRemoved,
-        TagMemberRemoved
+        TagMemberRemoved,
+        // Every tag of a vector was removed.
+        RemoveAll,
+
+        // Other spellings the callers use.
+        POINT_ACTION_TYPE = TagChanged,
+        Remove = TagRemoved,
+        Clear = RemoveAll
     }
 }

@@ -1,0 +1,14 @@
+namespace Bootstrap2
+{
+    /// <summary>
+    /// The module start that StaticInitTrigger calls; it is the bootstrap helper's start under
+    /// the name the trigger uses.
+    /// </summary>
+    internal static class ModuleInitializer
+    {
+        internal static void z9L3nzeU64C()
+        {
+            Bootstrap.BootstrapHelper.Initialize();
+        }
+    }
+}

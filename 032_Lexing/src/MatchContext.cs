@@ -1,0 +1,9 @@
+namespace Itq5dD37oMoB7mRj9RyG
+{
+    /// <summary>
+    /// The match a character class is used in; the classes keep it and hand it on to their copies.
+    /// </summary>
+    internal class MatchContext
+    {
+    }
+}

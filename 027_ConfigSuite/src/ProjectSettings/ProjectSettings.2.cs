@@ -9,6 +9,33 @@ namespace ConfigSuite.ProjectSettings
 {
     public partial class ProjectSettings
     {
+        // The time zone is stored by its id.
+        [System.Runtime.Serialization.DataMember(Name = "LocalTimeZone")]
+        private string _localTimeZoneId;
+
+        public TimeZoneInfo LocalTimeZone
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(this._localTimeZoneId))
+                {
+                    try
+                    {
+                        return TimeZoneInfo.FindSystemTimeZoneById(this._localTimeZoneId);
+                    }
+                    catch (TimeZoneNotFoundException)
+                    {
+                    }
+                }
+                return TimeZoneInfo.Local;
+            }
+            set
+            {
+                this._localTimeZoneId = value?.Id;
+                this.Changed = true;
+            }
+        }
+
         public ReadOnlyCollection<User> Users
         {
             get { return this._users.AsReadOnly(); }

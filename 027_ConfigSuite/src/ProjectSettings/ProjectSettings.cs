@@ -80,8 +80,6 @@ namespace ConfigSuite.ProjectSettings
         private string _kioskLanguage;
         [DataMember(Name = "KioskMode")]
         private bool _kioskMode;
-        [DataMember(Name = "LocalTimeZone")]
-        private TimeZoneInfo _localTimeZone;
         [DataMember(Name = "LogLevel")]
         private MessageSeverity _logLevel;
         [DataMember(Name = "NeverDeleteEventsHistory")]
@@ -350,7 +348,6 @@ namespace ConfigSuite.ProjectSettings
             this._keepAspectRatio = false;
             this._kioskLanguage = "";
             this._kioskMode = false;
-            this._localTimeZone = TimeZoneInfo.Local;
             this._logLevel = MessageSeverity.Error;
             this._neverDeleteEventsHistory = false;
             this._numberOfEngineeringLogFilesToKeep = 10;
@@ -362,7 +359,7 @@ namespace ConfigSuite.ProjectSettings
             this._redundancyLoggerPath = "";
             this._redundancyProjectPath = "";
             this._redundancyWrongIps = false;
-            this._remoteToolsSetting = null;
+            this._remoteToolsSetting = new Classes.RemoteToolsSetting();
             this._resolutionHeight = 1080;
             this._resolutionWidth = 1920;
             this._saveDumpFiles = false;
@@ -374,7 +371,7 @@ namespace ConfigSuite.ProjectSettings
             this._scalingModifierWidth = 1;
             this._scriptReferences = new Dictionary<string, string>();
             this._searchHelper = new Dictionary<string, List<string>>();
-            this._securitySettings = null;
+            this._securitySettings = new SecuritySettings();
             this._server1 = "";
             this._server2 = "";
             this._setTagsOnReadAsync = false;
@@ -656,12 +653,6 @@ namespace ConfigSuite.ProjectSettings
         {
             get { return this._kioskMode; }
             set { this._kioskMode = value; this.Changed = true; }
-        }
-
-        public TimeZoneInfo LocalTimeZone
-        {
-            get { return this._localTimeZone; }
-            set { this._localTimeZone = value; this.Changed = true; }
         }
 
         public MessageSeverity LogLevel

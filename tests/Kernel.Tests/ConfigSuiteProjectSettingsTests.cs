@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using ConfigSuite.ProjectSettings;
+using ConfigSuite.Security;
+using Xunit;
+
+namespace Kernel.Tests
+{
+    /// <summary>
+    /// ProjectSettingsHandler keeps the open project in static fields: every test class that opens
+    /// one joins this collection so that they never run at the same time.
+    /// </summary>
+    [CollectionDefinition("ProjectSettingsHandler")]
+    public class ProjectSettingsHandlerCollection
+    {
+    }
+
+    [Collection("ProjectSettingsHandler")]
+    public class ConfigSuiteProjectSettingsTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "cfgsuite-" + Guid.NewGuid().ToString("N"));
+        private readonly string _file;
+
+        public ConfigSuiteProjectSettingsTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _file = Path.Combine(_dir, "project.xml");
+        }
+
+        public void Dispose()
+        {
+            ProjectSettingsHandler.CloseProjectSettings(false);
+            Directory.Delete(_dir, true);
+        }
+
+        [Fact]
+        public void SettingsSavedAreLoadedBack()
+        {
+            ProjectSettingsHandler.newProjectSettings(_file);
+            ProjectSettingsHandler.ShowTooltip = false;
+            ProjectSettingsHandler.WebPort = 9100;
+            ProjectSettingsHandler.CurrentProjectSetting.AddNewUser(new User("Ann", "ann", "Secret1!"));
+            ProjectSettingsHandler.saveProjectSettings();
+            ProjectSettingsHandler.CloseProjectSettings(false);
+
+            Assert.True(ProjectSettingsHandler.initProjectSettings(_file));
+
+            Assert.False(ProjectSettingsHandler.ShowTooltip);
+            Assert.Equal(9100, ProjectSettingsHandler.WebPort);
+            User ann = ProjectSettingsHandler.Users.Single(u => u.Login == "ann");
+            Assert.True(ann.IsPasswordCorrect("Secret1!"));
+        }
+
+        [Fact]
+        public void ProjectOfNewerVersionIsNotOverwritten()
+        {
+            ProjectSettingsHandler.newProjectSettings(_file);
+            ProjectSettingsHandler.CurrentProjectSetting.JalleTixVersion = "99.0.0.0";
+            ProjectSettingsHandler.ShowTooltip = false;
+            ProjectSettingsHandler.CloseProjectSettings(false);
+
+            Assert.True(ProjectSettingsHandler.initProjectSettings(_file));
+
+            Assert.True(ProjectSettingsHandler.ShowTooltip);
+        }
+
+        [Fact]
+        public void FileThatHoldsNoSettingsIsNotLoaded()
+        {
+            File.WriteAllText(_file, "<Other />");
+
+            Assert.False(ProjectSettingsHandler.initProjectSettings(_file));
+            Assert.Null(ProjectSettingsHandler.CurrentProjectSetting);
+        }
+    }
+}

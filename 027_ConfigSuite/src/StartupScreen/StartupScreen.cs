@@ -1,6 +1,4 @@
 using System.Windows;
-using ConfigSuite.Common.Helper;
-using ConfigSuite.Common.Config;
 
 namespace ConfigSuite.StartupScreen
 {

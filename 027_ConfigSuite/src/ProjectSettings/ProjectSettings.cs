@@ -24,6 +24,8 @@ namespace ConfigSuite.ProjectSettings
         private string _auditDatabase;
         [DataMember(Name = "AuditEnabled")]
         private bool _auditEnabled;
+        [DataMember(Name = "BackupProjectOnLoad")]
+        private bool _backupProjectOnLoad;
         [DataMember(Name = "Background")]
         private string _background;
         [DataMember(Name = "CertType")]
@@ -320,6 +322,7 @@ namespace ConfigSuite.ProjectSettings
             this._appEntry = "";
             this._auditDatabase = "";
             this._auditEnabled = false;
+            this._backupProjectOnLoad = true;
             this._background = "";
             this._certType = 0;
             this._dataBaseConnections = new Dictionary<string, List<string>>();
@@ -485,6 +488,12 @@ namespace ConfigSuite.ProjectSettings
         {
             get { return this._auditEnabled; }
             set { this._auditEnabled = value; this.Changed = true; }
+        }
+
+        public bool BackupProjectOnLoad
+        {
+            get { return this._backupProjectOnLoad; }
+            set { this._backupProjectOnLoad = value; this.Changed = true; }
         }
 
         public string Background

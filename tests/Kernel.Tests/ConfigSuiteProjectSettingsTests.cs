@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ConfigSuite.ProjectSettings;
@@ -63,6 +64,20 @@ namespace Kernel.Tests
             Assert.True(ProjectSettingsHandler.initProjectSettings(_file));
 
             Assert.True(ProjectSettingsHandler.ShowTooltip);
+        }
+
+        [Fact]
+        public void OldProjectIsMovedToTheNewWebPort()
+        {
+            ProjectSettingsHandler.newProjectSettings(_file);
+            ProjectSettingsHandler.WebPort = 80;
+            ConfigSuite.Configuration.Version.JalleTixOldVersion = "4.0.1.0";
+            List<string> logs = new List<string>();
+
+            ConfigSuite.Configuration.Version.UpgradeVersionProjectSettings(logs);
+
+            Assert.Equal(9003, ProjectSettingsHandler.WebPort);
+            Assert.Contains("9003", Assert.Single(logs));
         }
 
         [Fact]

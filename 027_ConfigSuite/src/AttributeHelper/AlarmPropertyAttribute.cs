@@ -6,7 +6,6 @@ namespace ConfigSuite.AttributeHelper
     /// Marks an alarm setting of a tag: the alarm it belongs to, the tags that have it, the
     /// property that enables it, and whether typed text is converted to its type.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
     public class AlarmPropertyAttribute : Attribute
     {
         public AlarmPropertyAttribute(string alarmName, bool isNumeric, bool isBoolean, string enabledBy, bool isConversionRequired)

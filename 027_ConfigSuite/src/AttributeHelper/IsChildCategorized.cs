@@ -5,7 +5,6 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Tells whether the sub-properties of an expandable property are shown in categories.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class IsChildCategorized : Attribute
     {
         public IsChildCategorized(bool isCategorized)

@@ -5,7 +5,6 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Position of a property inside its category in the property grid.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class OrderAttribute : Attribute
     {
         public OrderAttribute(int order)

@@ -5,7 +5,6 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Position of a property's category in the property grid.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class OrderCategory : Attribute
     {
         public OrderCategory(int index)

@@ -5,7 +5,6 @@ namespace ConfigSuite.AttributeHelper
     /// <summary>
     /// Marks a tag property that the tag viewers and pickers list, and for which tags.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
     public class ShowOnTagViewerAttribute : Attribute
     {
         public ShowOnTagViewerAttribute(bool show)

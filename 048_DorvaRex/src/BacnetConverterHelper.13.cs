@@ -1,7 +1,7 @@
 using System.IO.BACnet;
 namespace DorvaRex
 {
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         /// <summary>
         /// Maps a property name to its BACnet property identifier. Null, empty and unknown names

@@ -16,7 +16,7 @@ namespace DorvaRex
                 // Each case only forwards property and value unchanged, so adding an object type
                 // means adding a case here and the matching conversion method.
                 case "Accumulator":
-                    return ConvertValueAccumulator(property, value);
+                    return ToSvRefPropertyValue(property, value);
                 case "Analog_Input":
                     return ConvertPropertyValue16(property, value);
                 case "Analog_Output":
@@ -38,13 +38,13 @@ namespace DorvaRex
                 case "Device":
                     return ConvertPropertyValue8(property, value);
                 case "Event_Enrollment":
-                    return ConvertValueEventEnrollment(property, value);
+                    return convertValueCOV(property, value);
                 case "File":
-                    return ConvertValueFile(property, value);
+                    return convertValue(property, value);
                 case "Group":
-                    return ConvertValueGroup(property, value);
+                    return StringToObject(property, value);
                 case "Life_Safety_Point":
-                    return ConvertValueLifeSafetyPoint(property, value);
+                    return StringToObject_BimModel(property, value);
                 case "Life_Safety_Zone":
                     return ConvertPropertyValue7(property, value);
                 case "Loop":

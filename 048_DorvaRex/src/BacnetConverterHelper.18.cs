@@ -3,7 +3,7 @@ using System.IO.BACnet;
 
 namespace DorvaRex
 {
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         /// <summary>
         /// Maps a property name to the typed value it should carry; null value, null name or an

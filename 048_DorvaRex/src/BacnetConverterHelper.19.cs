@@ -3,7 +3,7 @@ using System.IO.BACnet;
 
 namespace DorvaRex
 {
-    public  class BacnetConverterHelper
+    public  partial class BacnetConverterHelper
     {
         /// <summary>
         /// Returns null when either argument is null or the property name is not listed. Otherwise

@@ -174,7 +174,7 @@ public partial class BacnetConverterHelper
                         case 'B':
                             if (type == "Binary_Output")
                             {
-                                return ToPropertyId(property);
+                                return ConvertToBacnetPropertyIdentifierBinaryOutput(property);
                             }
 
                             break;

@@ -3,7 +3,7 @@ using System.IO.BACnet;
 
 namespace DorvaRex
 {
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         /// <summary>
         /// Maps a stored value to the value type used for the named property. Returns null for a

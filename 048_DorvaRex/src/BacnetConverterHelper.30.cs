@@ -1,11 +1,10 @@
 using System;
 using System.IO.BACnet;
-using System.IO.BACnet.Serialize;
 using DorvaRex;
 
 namespace DorvaRex
 {
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         /// <summary>
         /// Maps a property name to the .NET type expected for it and converts val to that type;

@@ -6,7 +6,7 @@ namespace DorvaRex
     /// <summary>
     /// Class of helper for convert BACnet objects
     /// </summary>
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         /// <summary>
         /// Method obtains a correct value for a property

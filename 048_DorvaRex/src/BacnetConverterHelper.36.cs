@@ -6,7 +6,7 @@ using System.IO.BACnet;
 /// <summary>
 /// Class <see cref="BacnetConverterHelper"/> Converting value from string.
 /// </summary>
-public class BacnetConverterHelper
+public partial class BacnetConverterHelper
 {
     /// <summary>
     ///  Creates a instance of the class <see cref="BacnetConverterHelper"/>.

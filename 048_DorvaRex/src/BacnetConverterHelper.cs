@@ -6,7 +6,7 @@ namespace DorvaRex
     /// <summary>
     /// Helper class. It helps you to convert values or types between different Platforms like a BA Framework or your driver.
     /// </summary>
-    public class BacnetConverterHelper
+    public partial class BacnetConverterHelper
     {
         public const string System_Parameters = "System_Parameters";
         public const string Write_Priority = "Write_Priority";

@@ -72,7 +72,8 @@ namespace Drivers.Tests
 
         private void Bind(string eventName, string handlerName)
         {
-            EventInfo info = Runtime.GetType().GetEvent(eventName);
+            // An assembly without a Runtime has nothing to bind, as the engine skips a null runtime.
+            EventInfo info = Runtime?.GetType().GetEvent(eventName);
             if (info == null)
                 return;
             Delegate handler = Delegate.CreateDelegate(info.EventHandlerType, this, GetType().GetMethod(handlerName));
@@ -120,5 +121,7 @@ namespace Drivers.Tests
         public static object Get(object target, string property) => target.GetType().GetProperty(property).GetValue(target);
 
         public static void Set(object target, string property, object value) => target.GetType().GetProperty(property).SetValue(target, value);
+
+        public static object GetField(object target, string field) => target.GetType().GetField(field).GetValue(target);
     }
 }

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -53,16 +55,10 @@ namespace Drivers.Tests
         {
             for (int i = 0; i < 100; i++)
             {
-                try
-                {
-                    using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port)))
-                    {
-                    }
-                }
-                catch (SocketException)
-                {
+                if (IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == Port))
                     return;
-                }
+                if (process.HasExited)
+                    break;
                 Thread.Sleep(50);
             }
             throw new InvalidOperationException("snmpd did not open its port");

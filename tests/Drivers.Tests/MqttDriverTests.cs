@@ -67,5 +67,52 @@ namespace Drivers.Tests
             Assert.Equal("Unexpected exception on connect", driver.Call("GetErrorInfo", result));
             Assert.Equal(false, driver.Call("IsConnected"));
         }
+
+        [Fact]
+        public void TopicRulesAndMissingClientAreReportedPerItem()
+        {
+            var driver = LoadedDriver.Load("TordaLinMqtt", "Mqtt");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", "1883"));
+
+            // Before any connect there is no client: each item is told so.
+            var early = driver.Create("DorvaRex.DriverItem", ("Topic", "plant/line1/speed"));
+            Assert.Equal(14, driver.Call("Read", config, driver.Items("Read", early)));
+            Assert.True(driver.ReadFinished.TryTake(out var item, 1000));
+            Assert.Equal(14, LoadedDriver.Get(item, "Status"));
+            Assert.Equal("The driver is not connected", driver.Call("GetErrorInfo", 14));
+
+            // Configuration errors are refused before any client is made.
+            Assert.Equal(12, driver.Call("Connect", driver.Create("DorvaRex.Configuration", ("Port", "1883"))));
+            Assert.Equal(13, driver.Call("Connect", driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", "70000"))));
+        }
+
+        [Fact]
+        public async Task WildcardAndEmptyTopicsAreRefused()
+        {
+            int port = FreePort();
+            var options = new MqttServerOptionsBuilder().WithDefaultEndpoint()
+                .WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointPort(port).Build();
+            using var broker = new MqttServerFactory().CreateMqttServer(options);
+            await broker.StartAsync();
+
+            var driver = LoadedDriver.Load("TordaLinMqtt", "Mqtt");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", port.ToString()));
+            Assert.Equal(0, driver.Call("Connect", config));
+
+            var wildcard = driver.Create("DorvaRex.DriverItem", ("Topic", "plant/+/speed"));
+            var empty = driver.Create("DorvaRex.DriverItem");
+            LoadedDriver.Set(empty, "Values", new List<object> { 1 });
+            Assert.Equal(0, driver.Call("Read", config, driver.Items("Read", wildcard)));
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", empty)));
+
+            Assert.True(driver.ReadFinished.TryTake(out var read, 1000));
+            Assert.Equal(22, LoadedDriver.Get(read, "Status"));
+            Assert.True(driver.WriteFinished.TryTake(out var written, 1000));
+            Assert.Equal(21, LoadedDriver.Get(written, "Status"));
+            Assert.Null(LoadedDriver.Get(written, "Values"));
+
+            driver.Call("Disconnect");
+            await broker.StopAsync();
+        }
     }
 }

@@ -53,15 +53,21 @@ namespace Drivers.Tests
 
         private void WaitUntilBound()
         {
+            if (!WaitForUdpListener(Port, () => process.HasExited))
+                throw new InvalidOperationException("snmpd did not open its port");
+        }
+
+        internal static bool WaitForUdpListener(int port, Func<bool> giveUp = null)
+        {
             for (int i = 0; i < 100; i++)
             {
-                if (IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == Port))
-                    return;
-                if (process.HasExited)
-                    break;
+                if (IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == port))
+                    return true;
+                if (giveUp != null && giveUp())
+                    return false;
                 Thread.Sleep(50);
             }
-            throw new InvalidOperationException("snmpd did not open its port");
+            return false;
         }
 
         public void Dispose()
@@ -150,6 +156,38 @@ namespace Drivers.Tests
             Assert.Equal(9, LoadedDriver.Get(read, "Status"));
             Assert.Null(LoadedDriver.Get(read, "Values"));
             Assert.Contains(driver.Logs, l => l.message.StartsWith("Snmp - Unexpected exception on read"));
+            driver.Call("Disconnect");
+        }
+
+        [Fact]
+        public void TrapSentIsReceivedByTrapItem()
+        {
+            // The driver sends its traps to PortTrapSender and listens on PortTrapReceiver: with
+            // both on one port it receives the trap it sends.
+            int trapPort = FreeUdpPort();
+            var driver = LoadedDriver.Load("TordaLinSnmp", "Snmp");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", agent.Port.ToString()),
+                ("PortTrapReceiver", trapPort.ToString()), ("PortTrapSender", trapPort.ToString()), ("ReadCommunity", "public"));
+            Assert.Equal(0, driver.Call("Connect", config));
+            Assert.True(SnmpAgent.WaitForUdpListener(trapPort));
+
+            var listener = driver.Create("DorvaRex.DriverItem", ("Oid", "1.3.6.1.2.1.2.2.1.1.1"), ("Version", "v2"), ("Trap", "true"), ("TrapType", "LinkUp"));
+            var sender = driver.Create("DorvaRex.DriverItem", ("Oid", "1.3.6.1.2.1.2.2.1.1.1"), ("Version", "v2"), ("Trap", "true"), ("TrapType", "LinkUp"), ("Type", "Int"));
+            LoadedDriver.Set(sender, "Values", new List<object> { 7 });
+            var unknown = driver.Create("DorvaRex.DriverItem", ("Oid", "1.3.6.1.2.1.2.2.1.1.1"), ("Version", "v2"), ("Trap", "true"), ("TrapType", "Reboot"));
+
+            Assert.Equal(0, driver.Call("Read", config, driver.Items("Read", listener, unknown)));
+            Assert.True(driver.ReadFinished.TryTake(out var refused, 1000));
+            Assert.Same(unknown, refused);
+            Assert.Equal(7, LoadedDriver.Get(refused, "Status"));
+
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", sender)));
+            Assert.True(driver.WriteFinished.TryTake(out var sent, 5000));
+            Assert.Equal(0, LoadedDriver.Get(sent, "Status"));
+
+            Assert.True(driver.ReadFinished.TryTake(out var received, 5000));
+            Assert.Same(listener, received);
+            Assert.Equal(new List<object> { "7" }, LoadedDriver.Get(received, "Values"));
             driver.Call("Disconnect");
         }
     }

@@ -152,6 +152,21 @@ namespace ICSharpCode.AvalonEdit
             return document != null && document.UndoStack.Redo();
         }
 
+        public void Copy()
+        {
+            TextArea.Copy();
+        }
+
+        public void Cut()
+        {
+            TextArea.Cut();
+        }
+
+        public void Paste()
+        {
+            TextArea.Paste();
+        }
+
         public void Select(int start, int length)
         {
             TextArea.Select(start, length);

@@ -21,12 +21,14 @@ namespace ICSharpCode.AvalonEdit.Editing
                 if (textArea != null)
                 {
                     textArea.TextChanged -= OnTextAreaChanged;
+                    textArea.SizeChanged -= OnTextAreaSizeChanged;
                     textArea.RemoveHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(OnTextAreaScrolled));
                 }
                 textArea = value;
                 if (textArea != null)
                 {
                     textArea.TextChanged += OnTextAreaChanged;
+                    textArea.SizeChanged += OnTextAreaSizeChanged;
                     textArea.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(OnTextAreaScrolled));
                 }
                 InvalidateMeasure();
@@ -81,6 +83,11 @@ namespace ICSharpCode.AvalonEdit.Editing
         private void OnTextAreaChanged(object sender, TextChangedEventArgs e)
         {
             InvalidateMeasure();
+            InvalidateVisual();
+        }
+
+        private void OnTextAreaSizeChanged(object sender, SizeChangedEventArgs e)
+        {
             InvalidateVisual();
         }
 

@@ -9,7 +9,7 @@ using System.Collections.Specialized;
 
 namespace Kernel.Collections
 {
-    public class RENRIVANObservableCollection<T> : ObservableCollection<T>, ICloneable, INotifyPropertyChanging
+    public class PHIObservableCollection<T> : ObservableCollection<T>, ICloneable, INotifyPropertyChanging
     {
 
         private bool DontNotifyCollectionChanged = false;
@@ -80,17 +80,17 @@ namespace Kernel.Collections
         /// <summary>
         /// Default constructor
         /// </summary>
-        public RENRIVANObservableCollection()
+        public PHIObservableCollection()
             : base()
         {
         }
 
         // **********************************************************************
         /// <summary>
-        /// Initializes a new instance of the RENRIVANObservableCollection class that contains elements copied from the specified collection and has sufficient capacity to accommodate the number of elements copied.
+        /// Initializes a new instance of the PHIObservableCollection class that contains elements copied from the specified collection and has sufficient capacity to accommodate the number of elements copied.
         /// </summary>
         /// <param name="list">The collection whose elements are copied to the new list.</param>
-        public RENRIVANObservableCollection(ICollection<T> list)
+        public PHIObservableCollection(ICollection<T> list)
             : base(list)
         {
         }
@@ -125,7 +125,7 @@ namespace Kernel.Collections
 
             List<T> addedlist = new List<T>();
             addedlist.Add(item);
-            OnCollectionChanged(new RENRIVANNotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, "Insert", item, index));
+            OnCollectionChanged(new PHINotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, "Insert", item, index));
 
 
         }
@@ -450,7 +450,7 @@ namespace Kernel.Collections
                 // Listeners get the item index along with the name. The index may be Count for an
                 // append or -1 when the item is missing.
                 m_propertyChangingEventHandler(this,
-                                               new RENRIVANNotifyCollectionChangingEventArgs(propertyName,
+                                               new PHINotifyCollectionChangingEventArgs(propertyName,
                                                                                         itemIndex));
             }
         }
@@ -531,7 +531,7 @@ namespace Kernel.Collections
             // parameterless constructor or this throws. The items are cloned by SetCollection, and
             // items that are not ICloneable are left out of the copy.
             object newObject = Activator.CreateInstance(GetType());
-            ((RENRIVANObservableCollection<T>)newObject).SetCollection(this);
+            ((PHIObservableCollection<T>)newObject).SetCollection(this);
             return newObject;
         }
 

@@ -28,7 +28,7 @@ namespace FlowchartRuleInsertion
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            RENRIVANObservableCollection<FlowchartRule> items = ((RBSDocument)target[this._index]).RulesConfig.FlowchartRules;
+            PHIObservableCollection<FlowchartRule> items = ((RBSDocument)target[this._index]).RulesConfig.FlowchartRules;
             // The opposite step removes at the same position that this insert fills.
             IMemento<ArrayList> memento = new RemoveFlowchartRuleMemento(this._index, this._loIndex);
             // Inserts a fresh clone each time, so repeated undo and redo never place the same

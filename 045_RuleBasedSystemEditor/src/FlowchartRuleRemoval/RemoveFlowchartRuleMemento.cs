@@ -22,7 +22,7 @@ namespace FlowchartRuleRemoval
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            RENRIVANObservableCollection<FlowchartRule> items = ((RBSDocument)target[this._index]).RulesConfig.FlowchartRules;
+            PHIObservableCollection<FlowchartRule> items = ((RBSDocument)target[this._index]).RulesConfig.FlowchartRules;
             // If the index is past the end, null is captured and nothing is removed, which leaves
             // the list unchanged.
             FlowchartRule lo = items.Count > this._loIndex ? items[this._loIndex] : null;

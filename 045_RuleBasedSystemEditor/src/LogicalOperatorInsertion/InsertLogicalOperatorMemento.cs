@@ -25,7 +25,7 @@ namespace LogicalOperatorInsertion
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            RENRIVANObservableCollection<LogicalOperator> items = ((RBSDocument)target[this._index]).RulesConfig.LogicalOperators;
+            PHIObservableCollection<LogicalOperator> items = ((RBSDocument)target[this._index]).RulesConfig.LogicalOperators;
             // The opposite step removes whatever ends up at this position after the insert.
             IMemento<ArrayList> memento = new RemoveLogicalOperatorMemento(this._index, this._loIndex);
             // Inserts the stored object itself, not a clone; if the stored object is not a

@@ -22,7 +22,7 @@ namespace LogicalOperatorRemoval
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            RENRIVANObservableCollection<LogicalOperator> items = ((RBSDocument)target[this._index]).RulesConfig.LogicalOperators;
+            PHIObservableCollection<LogicalOperator> items = ((RBSDocument)target[this._index]).RulesConfig.LogicalOperators;
             // Captures the live operator, or null when the index is past the end; no clone is
             // taken because the object is reinserted as is.
             LogicalOperator lo = items.Count > this._loIndex ? items[this._loIndex] : null;

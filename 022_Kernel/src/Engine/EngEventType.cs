@@ -1,0 +1,61 @@
+namespace Kernel.Engine
+{
+    /// <summary>
+    /// Kind of event an engine creates (AbstractEngine.CreateEvent); Simple and Accumulated
+    /// create a <see cref="SimpleTagEvent"/>.
+    /// </summary>
+    public enum EngEventType
+    {
+        Simple,
+        Accumulated,
+        BIND_CHANGE,
+        CLOCK,
+        CREATE_VIEWER_TAG_SUBSCRIPTION,
+        Checked,
+        Cyclic,
+        Default,
+        EET_ALARM_MANAGEMENT,
+        ENGEVT_SIGNAL,
+        ET_TAG,
+        EVENT_EXECUTE,
+        EngEventCurrent,
+        Event,
+        EvtCallback,
+        HANDLE,
+        IDLE,
+        Immediate,
+        Incremental,
+        Logging,
+        MT_EXECUTION,
+        Message,
+        NativeEvent,
+        Normal,
+        NormalEvent,
+        ON_TAG_EVENT,
+        OPCEngine,
+        ObjectCreated,
+        PERIODICAL,
+        Periodic,
+        ProcessData,
+        RealTime,
+        Scada,
+        Screen,
+        Server,
+        Single,
+        Subscribe,
+        TAG,
+        TAG_EVENT,
+        Tag,
+        TagEvent,
+        TagRequest,
+        TagValueChanged,
+        Tagevent,
+        UI,
+        Unsolicited,
+        VALUE,
+        Value,
+        VariableState,
+        WaitSleepToAppModel,
+        Write
+    }
+}

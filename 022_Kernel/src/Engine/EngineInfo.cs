@@ -1,5 +1,4 @@
 using System;
-using Kernel.Protocol;
 
 namespace Kernel.Engine
 {

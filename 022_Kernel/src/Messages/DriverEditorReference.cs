@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System.Runtime.Serialization;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using ConfigSuite;
 using ServiceCommonTypes;
-using KernelBaseLibrary.FunBlock;
 using System.Runtime.Serialization;
 
 namespace Kernel.Messages

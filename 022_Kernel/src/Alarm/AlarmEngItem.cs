@@ -1,4 +1,3 @@
-using Kernel.API.IPC;
 using System;
 
 namespace Kernel.Alarm

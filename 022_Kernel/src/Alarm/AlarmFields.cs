@@ -3,8 +3,8 @@ using System;
 namespace Kernel.Alarm
 {
     /// <summary>
-    /// Kind of an alarm, one bit a kind so that sets of kinds can be tested with
-    /// AlarmUtils.IsChecked. The other names are spellings of the same kinds used by the code.
+    /// Kind of an alarm, one bit a kind, so that sets of kinds can be tested with
+    /// AlarmUtils.IsChecked; Limit and Bool are the sets of the limit and of the boolean kinds.
     /// </summary>
     [Flags]
     public enum AlarmFields
@@ -17,28 +17,11 @@ namespace Kernel.Alarm
         Deviation = 16,
         Freeze = 32,
         WatchDog = 64,
-        AlarmTrue = 128,
-        AlarmFalse = 256,
+        True = 128,
+        False = 256,
         Enumeration = 512,
 
-        LimitHiHi = HiHi,
-        Hihi = HiHi,
-        HIHI = HiHi,
-        LimitHi = Hi,
-        LimitLo = Lo,
-        LimitLoLo = LoLo,
-        Lolo = LoLo,
-        LOLO = LoLo,
-        Frozen = Freeze,
-        Watchdog = WatchDog,
-        True = AlarmTrue,
-        BooleanTrue = AlarmTrue,
-        False = AlarmFalse,
-        BooleanFalse = AlarmFalse,
-        BoolFalse = AlarmFalse,
-        ENUMERATION = Enumeration,
-
         Limit = HiHi | Hi | Lo | LoLo,
-        Bool = AlarmTrue | AlarmFalse,
+        Bool = True | False,
     }
 }

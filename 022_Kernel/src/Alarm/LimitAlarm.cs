@@ -2,7 +2,6 @@ namespace Kernel.Alarm
 {
     using ConfigSuite.Internationalization;
     using ConfigSuite.ProjectSettings;
-    using Kernel.Alarm.Helpers;
     using Kernel.Helpers;
     using Kernel.Messages;
     using Kernel.Security;

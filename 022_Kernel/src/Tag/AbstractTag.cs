@@ -12,7 +12,6 @@ using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.Internationalization;
 
 using Kernel.Helpers;
-using Kernel.Signal;
 using Kernel.Alarm;
 using Kernel.Messages;
 

@@ -1,4 +1,3 @@
-using Kernel.Message;
 using ProtoBuf;
 using System;
 using System.Diagnostics;

@@ -1,6 +1,4 @@
 using ConfigSuite.Internationalization;
-using Kernel.FILogic;
-using Kernel.Message;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

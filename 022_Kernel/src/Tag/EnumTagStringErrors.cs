@@ -1,8 +1,7 @@
 namespace Kernel.Tag
 {
     /// <summary>
-    /// Result of parsing a tag reference ("@Name[1].Member.Prop"). NoError is the value of a
-    /// valid reference; the code also names it Valid, OK, Ok and None.
+    /// Result of parsing a tag reference ("@Name[1].Member.Prop"); NoError for a valid one.
     /// </summary>
     public enum EnumTagStringErrors
     {
@@ -13,10 +12,5 @@ namespace Kernel.Tag
         InvalidProperty,
         InvalidDynamicVector,
         MissingMember,
-
-        Valid = NoError,
-        OK = NoError,
-        Ok = NoError,
-        None = NoError,
     }
 }

@@ -5,10 +5,14 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// One property of a tag (value, description, limit...): a typed value with change events
-    /// and subscriptions of engine events.
+    /// and subscriptions of engine events. TagProperty and TagNameProperty implement it.
     /// </summary>
-    public interface ITagProperty : IDisposable
+    public interface ITagProperty : IComparable, ICloneable, IDisposable
     {
+        event PropertyChangingHandler Changing;
+
+        event CanChangingHandler CanChanging;
+
         EnumTagType Type { get; }
 
         object Value { get; set; }
@@ -51,11 +55,9 @@ namespace Kernel.Tag
 
         void SetValueFromRedundantServer(object value);
 
-        void SetType(EnumTagType type);
-
-        void Init(EnumTagType type, byte propIndex);
-
         void SendEvents();
+
+        void SendSystemEvents();
 
         void CopyEvents(ITagProperty source);
 
@@ -66,7 +68,5 @@ namespace Kernel.Tag
         void RegisterOnCanChanging(CanChangingHandler handler);
 
         void UnregisterOnCanChanging(CanChangingHandler handler);
-
-        object Clone(object tag);
     }
 }

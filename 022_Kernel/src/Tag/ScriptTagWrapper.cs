@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kernel.Managers;
 using ConfigSuite.Internationalization;
 using ServiceCommonTypes.Tags;
 using GrpcProto.Tags;

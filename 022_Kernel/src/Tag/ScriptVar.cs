@@ -1,11 +1,9 @@
 using System;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Resources;
 using System.Linq;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
-using phi_json_dotnet;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace Kernel.Tag

@@ -407,9 +407,9 @@ namespace Kernel.Tag
 
 		#endregion
 
-		internal override void CopyFrom(AbstractTag tag)
+		internal override void CopyProperties(AbstractTag tag)
 		{
-			base.CopyFrom(tag);
+			base.CopyProperties(tag);
 		}
 
 		/// <summary>

@@ -4,9 +4,6 @@ using System;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Kernel.Alarm;
-using Kernel.Driver;
-using Kernel.Scripting;
-using Kernel.Utility;
 using ServiceCommonTypes;
 
 #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kernel.Tag.Enum;
 
 namespace Kernel.Tag
 {

@@ -67,6 +67,9 @@ namespace Kernel.Tag {
 		public EngineInfo EngineInfo { get => _engineInfo; set => _engineInfo = value; }
 
 		public void Subscribe(IEvent ev, bool activate, bool forceSendProperties = false) { }
+
+		// The name is never subscribed (Subscribe does nothing).
+		public bool IsSubscribed(IEvent ev) { return false; }
 		
 		public void SendEvents() {}
 

@@ -1,4 +1,3 @@
-using Kernel.Utilities;
 using ProtoBuf;
 using System.Collections.Generic;
 using Kernel.Alarm;

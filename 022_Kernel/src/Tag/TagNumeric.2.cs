@@ -1,14 +1,4 @@
-using ConfigSuite.ConfigKeys;
-using ConfigSuite.ConfigNames;
-using ConfigSuite.RuntimeConfiguration.Shared;
 using Kernel.Alarm;
-using Kernel.CommonTypes;
-using Kernel.Context;
-using Kernel.Data;
-using Kernel.Events;
-using Kernel.HistoricalTag;
-using Kernel.Queryable;
-using Kernel.Types;
 
 namespace Kernel.Tag
 {

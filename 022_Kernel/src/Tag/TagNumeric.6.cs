@@ -1,5 +1,4 @@
 using Kernel.Helpers;
-using rMWIC6aopEEDUf6D97o;
 using ProtoBuf;
 using Kernel.Alarm;
 
@@ -77,9 +76,9 @@ namespace Kernel.Tag
 			}
 		}
 
-		internal override void gWkry8kYpK(AbstractTag tag)
+		internal override void CopyProperties(AbstractTag tag)
 		{
-			base.gWkry8kYpK(tag);
+			base.CopyProperties(tag);
 			TagNumeric tagNumeric = tag as TagNumeric;
 			// A source tag that is not numeric passes on only the base events.
 			if (tagNumeric == null)

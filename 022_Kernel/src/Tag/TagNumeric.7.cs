@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 
-using Kernel.Description;
 using Kernel.Alarm;
 using ProtoBuf;
 
@@ -11,9 +10,6 @@ namespace Kernel.Tag
     /// <summary>
     /// Tags t plusieurs proprits
     /// </summary>
-    [DataContract(Name = "TagNumeric", Namespace = "Kernel.Tag")]
-    [ProtoInclude(1007, typeof(TagDouble))]
-    [ProtoInclude(1008, typeof(TagFloat))]
     public abstract partial class TagNumeric : AbstractTag, ITagNumeric, ITag, ICloneable, ITypeString, IDisposable, IReferencedObject, ITagComm
     {
         #region Methods

@@ -6,9 +6,6 @@ namespace Kernel.Tag
     /// <summary>
     /// classe che descrive un tag numerico base
     /// </summary>
-    [DataContract(Name = "TagNumeric", Namespace = "Kernel.Tag")]
-    [ProtoBuf.ProtoInclude(1007, typeof(TagInt))]
-    [ProtoBuf.ProtoInclude(1008, typeof(TagFloat))]
     public abstract partial class TagNumeric : AbstractTag, ITagNumeric
     {
 

@@ -10,7 +10,7 @@ namespace Kernel.Tag
     /// Abstraction class for all integer and float tags.
     /// </summary>
     [DataContract(Name = "TagNumeric", Namespace = "Kernel.Tag")]
-    [ProtoInclude(1007, typeof(Kernel.Tag.TagDigital))]
+    [ProtoInclude(1007, typeof(Kernel.Tag.TagInteger))]
     [ProtoInclude(1008, typeof(Kernel.Tag.TagFloat))]
     public abstract partial class TagNumeric : AbstractTag, ITagNumeric
     {

@@ -1,10 +1,4 @@
 using Kernel.Alarm;
-using Kernel.Drivers;
-using Kernel.SCD;
-using Kernel.SCD.ConfigSections;
-using Kernel.Types;
-using lib.db;
-using Scripting;
 using System.Data.Odbc;
 using System.Net.Http.Headers;
 using System.ServiceModel.Channels;

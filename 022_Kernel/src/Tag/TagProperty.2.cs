@@ -1,5 +1,3 @@
-using Kernel.AlarmApplication;
-using Kernel.Config;
 using System;
 using System.Threading;
 

@@ -169,7 +169,7 @@ namespace Kernel.Tag
                 {
                     switch (_type)
                     {
-                        case EnumTagType.Bool:
+                        case EnumTagType.Boolean:
                             try
                             {
                                 int val = 0;
@@ -189,7 +189,7 @@ namespace Kernel.Tag
                             catch (Exception)
                             { convertedValue = Convert.ToBoolean(value); }
                             break;
-                        case EnumTagType.Date:
+                        case EnumTagType.DateTime:
                             try
                             {
                                 DateTime dateResult = default(DateTime);
@@ -210,7 +210,7 @@ namespace Kernel.Tag
                             }
                             catch { convertedValue = Convert.ToDateTime(value); }
                             break;
-                        case EnumTagType.Real:
+                        case EnumTagType.Float:
                             string valStr = value.ToString();
 
                             // Either separator is accepted by rewriting it to the current
@@ -275,13 +275,13 @@ namespace Kernel.Tag
                         case EnumTagType.String:
                             convertedValue = _defaultValueString;
                             break;
-                        case EnumTagType.Real:
+                        case EnumTagType.Float:
                             convertedValue = Convert.ToDouble(_defaultValueReal);
                             break;
-                        case EnumTagType.Bool:
+                        case EnumTagType.Boolean:
                             convertedValue = Convert.ToBoolean(_defaultValueBool);
                             break;
-                        case EnumTagType.Date:
+                        case EnumTagType.DateTime:
                             convertedValue = _defaultValueDate;
                             break;
                     }

@@ -4,13 +4,7 @@ using System.Security.Cryptography;
 
 using ServiceCommonTypes;
 using ServiceCommonTypes.Tags;
-using ServiceCommonTypes.ConfigItem;
-using ServiceCommonTypes.Invocation;
-using ServiceCommonTypes.ConfigSuite;
 
-using ConfigSuite.Runtime;
-using ConfigSuite.ConfigNode;
-using ConfigSuite.ConfigItemProviders;
 
 namespace Kernel.Tag {
     #region TagProperty

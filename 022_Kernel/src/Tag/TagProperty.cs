@@ -6,7 +6,6 @@ using ServiceCommonTypes.Tags;
 using System.Linq;
 using Google.Protobuf;
 using System.Runtime.Serialization;
-using Kernel.Tag.ServiceClient;
 
 namespace Kernel.Tag
 {
@@ -104,35 +103,35 @@ namespace Kernel.Tag
 		/// stored value under its own typed name.
 		/// </summary>
 		[DataMember(Name = "valInt", Order = 2)]
-		private int? ValueInt
+		private int? valInt
 		{
 			get { return GetNullableValue<int>(); }
 			set { SetNullableValue<int>(value); }
 		}
 
 		[DataMember(Name = "valReal", Order = 3)]
-		private double? ValueReal
+		private double? valReal
 		{
 			get { return GetNullableValue<double>(); }
 			set { SetNullableValue<double>(value); }
 		}
 
 		[DataMember(Name = "valBool", Order = 4)]
-		private bool? ValueBool
+		private bool? valBool
 		{
 			get { return GetNullableValue<bool>(); }
 			set { SetNullableValue<bool>(value); }
 		}
 
 		[DataMember(Name = "valString", Order = 5)]
-		private string ValueString
+		private string valString
 		{
 			get { return GetStringValue(); }
 			set { SetStringValue(value); }
 		}
 
 		[DataMember(Name = "valDatetime", Order = 6)]
-		private DateTime? ValueDateTime
+		private DateTime? valDatetime
 		{
 			get { return GetNullableValue<DateTime>(); }
 			set { SetNullableValue<DateTime>(value); }

@@ -155,7 +155,7 @@ namespace Kernel.Tag
                     if (enumerator.MoveNext())
                     {
                         var result = enumerator.Current.ErrorCode;
-                        if (result.Key == EnumTagStringErrors.Valid)
+                        if (result.Key == EnumTagStringErrors.NoError)
                         {
                             return true;
                         }

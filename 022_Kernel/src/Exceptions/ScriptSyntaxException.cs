@@ -16,5 +16,11 @@ namespace Kernel.Exceptions
         //   message:
         //     Specifies the error message for the exception.
         public ScriptSyntaxException(string message) : base(message) { }
+
+        /// <summary>
+        /// Line of the script the error is on: this exception carries none, so -1 as for the
+        /// other errors without a line.
+        /// </summary>
+        public int GetLine() { return -1; }
     }
 }

@@ -7,7 +7,6 @@ using System.Linq;
 using ConfigSuite;
 
 using Kernel.Engine;
-using Kernel.Logic.Interfaces;
 using Kernel.Tag;
 
 namespace Kernel.Logic

@@ -10,9 +10,6 @@ using ConfigSuite.Internationalization;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Kernel.Tag.Tags.InterpreterScript;
-using Kernel.Tag.Tags.Normal;
-using Kernel.Tag.Tags.PreCompiled;
 using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration.Program;
 
 namespace Kernel.Logic

@@ -1,5 +1,6 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
+using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.CodeAnalysis;

@@ -5,8 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
-using Kernel.Logic.ByteCodeGeneration;
-using Kernel.Logic.ScriptBase;
 using Kernel.Helpers;
 
 namespace Kernel.Logic {

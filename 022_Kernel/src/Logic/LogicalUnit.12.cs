@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using ConfigSuite.Internationalization;
-using Kernel.Configuration;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -1,6 +1,4 @@
 using ConfigSuite;
-using Kernel.Database;
-using Kernel.Repository;
 using Newtonsoft.Json;
 using static System.Net.Mime.MediaTypeNames;
 

@@ -5,7 +5,6 @@ using System.Text;
 using ConfigSuite.Internationalization;
 
 using Kernel.Tag;
-using Kernel.Tag.ScreenTagItem;
 using Kernel.Exceptions;
 
 namespace Kernel.Logic

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Kernel.Tag;
 using DataTag = System.Tuple<object, Kernel.Tag.TagPropertyChangedEventArgs, System.DateTime, bool>;
-using Kernel.Historian;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -15,13 +14,8 @@ using Microsoft.CodeAnalysis.CSharp.Syntax;
 using Microsoft.CodeAnalysis.Emit;
 using System.Runtime.Loader;
 using System.ComponentModel;
-using Utilities.Logger;
 using Kernel.Engine;
-using Kernel.Internal;
-using Kernel.Expression;
 using System.Runtime.Serialization;
-using Kernel.Common.Profiles;
-using Kernel.Common;
 
 namespace Kernel.Logic
 {

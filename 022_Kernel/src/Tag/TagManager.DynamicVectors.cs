@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+
+namespace Kernel.Tag
+{
+    /// <summary>
+    /// Growing and shrinking the dynamic vectors of the documents, by the vector or by its name.
+    /// </summary>
+    public partial class TagManager
+    {
+        /// <summary>
+        /// The name a vector is found by: "Document/.../Vector".
+        /// </summary>
+        public static string GetVectorFullName(ITypeString vector)
+        {
+            if (vector == null)
+                return null;
+            List<string> parts = new List<string> { vector.AtomicName };
+            for (TagManager m = vector.GetParent(); m != null; m = m.GetParent())
+                parts.Insert(0, m.AtomicName);
+            return string.Join("/", parts);
+        }
+
+        /// <summary>
+        /// Appends a new element of the vector's type and saves the document (not while importing).
+        /// </summary>
+        public static ITypeString AddTagToDynamicVector(DynamicVector vector, bool isUDT, bool isImport, bool canPauseUnpause)
+        {
+            if (vector == null)
+                return null;
+            AbstractTypeString element = TagFactory.CreateTag(vector.StringType) as AbstractTypeString;
+            if (element == null)
+                return null;
+            vector.Add(element);
+            if (!isImport && vector.GetParent() != null)
+                vector.GetParent().Save();
+            savedVersion++;
+            return element;
+        }
+
+        public static ITypeString AddTagToDynamicVectorFromRecipe(DynamicVector vector)
+        {
+            return AddTagToDynamicVector(vector, false, false, true);
+        }
+
+        public static bool RemoveTagFromDynamicVector(string vectorFullName, int index)
+        {
+            return RemoveTagFromDynamicVector(vectorFullName, index, false, true, true, true);
+        }
+
+        /// <summary>
+        /// Removes the element at index from the dynamic vector of that name; with canSaveManager
+        /// the document is saved. False if there is no such vector or element.
+        /// </summary>
+        public static bool RemoveTagFromDynamicVector(string vectorFullName, int index, bool isRemovingTun, bool canPauseUnpause, bool canSaveManager, bool raiseEvents)
+        {
+            DynamicVector vector = GetTypeString(vectorFullName) as DynamicVector;
+            if (vector == null || index < 0 || index >= vector.Count)
+                return false;
+            vector.Remove(vector[index]);
+            if (canSaveManager && vector.GetParent() != null)
+                vector.GetParent().Save();
+            savedVersion++;
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces each tag reference ("@Name", "@Name.Prop") of a text by the value it names.
+        /// References that name no tag stay as they are.
+        /// </summary>
+        public static string ChangeTagsNameToValue(string text)
+        {
+            if (string.IsNullOrEmpty(text) || !text.Contains("@"))
+                return text;
+            List<KeyValuePair<int, ITagItem>> found = new List<KeyValuePair<int, ITagItem>>();
+            using (TagEnumerator en = new TagEnumerator(text))
+            {
+                while (en.MoveNext())
+                    found.Add(new KeyValuePair<int, ITagItem>(en.Current.Position, en.Current));
+            }
+            for (int i = found.Count - 1; i >= 0; i--)
+            {
+                ITagItem item = found[i].Value;
+                string value = null;
+                if (item.IsValid && item.Prop != null)
+                    value = item.Prop.ValueString;
+                else
+                {
+                    ITag tag = GetITag(item.TagFull);
+                    if (tag != null)
+                        value = tag.Value.ValueString;
+                }
+                if (value != null)
+                    text = text.Substring(0, found[i].Key) + value + text.Substring(found[i].Key + item.TagFull.Length);
+            }
+            return text;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Kernel.Tag
+{
+    /// <summary>
+    /// Mark of the integer tags (TagInteger): SetParams of TagNumeric reads their limits as
+    /// whole numbers.
+    /// </summary>
+    internal interface sI8uXKasWOAE8R7DNcj
+    {
+    }
+}

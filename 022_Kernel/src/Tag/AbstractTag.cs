@@ -12,7 +12,6 @@ using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.Internationalization;
 
 using Kernel.Helpers;
-using Kernel.Signal;
 using Kernel.Alarm;
 using Kernel.Messages;
 
@@ -682,6 +681,25 @@ namespace Kernel.Tag
 			ct.quality.Value = this.quality.Value;
 
 			return ct;
+		}
+
+		/// <summary>
+		/// Gives an existing tag copies of this tag's properties, owned by it, as Clone does for a
+		/// new tag.
+		/// </summary>
+		public object initClone(AbstractTag ret)
+		{
+			ret.description = this.description.Clone(ret) as TagProperty;
+			ret.comm = this.comm.Clone(ret) as TagProperty;
+			ret.value = this.value.Clone(ret) as TagProperty;
+			ret.timestamp = this.timestamp.Clone(ret) as TagProperty;
+			ret.quality = this.quality.Clone(ret) as TagProperty;
+			ret.initialValue = this.initialValue.Clone(ret) as TagProperty;
+			ret.opcAccess = this.opcAccess.Clone(ret) as TagProperty;
+			ret.retentiveValue = this.retentiveValue.Clone(ret) as TagProperty;
+			ret.valueOnBadQuality = this.valueOnBadQuality.Clone(ret) as TagProperty;
+			ret.isViewerTag = this.isViewerTag;
+			return ret;
 		}
 
 		/// <summary>

@@ -1,11 +1,9 @@
 using System;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Resources;
 using System.Linq;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
-using phi_json_dotnet;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace Kernel.Tag
@@ -36,6 +34,16 @@ namespace Kernel.Tag
         /// </summary>
         /// <value>The script variable value.</value>
         public Object ScriptVarValue { get => scriptVarValue; set => scriptVarValue = value; }
+
+        /// <summary>
+        /// Type of the value held: the declared script type, else the value's own type.
+        /// </summary>
+        public Type GetValueType()
+        {
+            if (scriptVarType != null)
+                return scriptVarType;
+            return scriptVarValue != null ? scriptVarValue.GetType() : typeof(object);
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Kernel.Tag.ScriptVar"/> structure.

@@ -24,6 +24,8 @@ namespace ConfigSuite.ProjectSettings
         private string _auditDatabase;
         [DataMember(Name = "AuditEnabled")]
         private bool _auditEnabled;
+        [DataMember(Name = "BackupProjectOnLoad")]
+        private bool _backupProjectOnLoad;
         [DataMember(Name = "Background")]
         private string _background;
         [DataMember(Name = "CertType")]
@@ -80,8 +82,6 @@ namespace ConfigSuite.ProjectSettings
         private string _kioskLanguage;
         [DataMember(Name = "KioskMode")]
         private bool _kioskMode;
-        [DataMember(Name = "LocalTimeZone")]
-        private TimeZoneInfo _localTimeZone;
         [DataMember(Name = "LogLevel")]
         private MessageSeverity _logLevel;
         [DataMember(Name = "NeverDeleteEventsHistory")]
@@ -322,6 +322,7 @@ namespace ConfigSuite.ProjectSettings
             this._appEntry = "";
             this._auditDatabase = "";
             this._auditEnabled = false;
+            this._backupProjectOnLoad = true;
             this._background = "";
             this._certType = 0;
             this._dataBaseConnections = new Dictionary<string, List<string>>();
@@ -350,7 +351,6 @@ namespace ConfigSuite.ProjectSettings
             this._keepAspectRatio = false;
             this._kioskLanguage = "";
             this._kioskMode = false;
-            this._localTimeZone = TimeZoneInfo.Local;
             this._logLevel = MessageSeverity.Error;
             this._neverDeleteEventsHistory = false;
             this._numberOfEngineeringLogFilesToKeep = 10;
@@ -362,7 +362,7 @@ namespace ConfigSuite.ProjectSettings
             this._redundancyLoggerPath = "";
             this._redundancyProjectPath = "";
             this._redundancyWrongIps = false;
-            this._remoteToolsSetting = null;
+            this._remoteToolsSetting = new Classes.RemoteToolsSetting();
             this._resolutionHeight = 1080;
             this._resolutionWidth = 1920;
             this._saveDumpFiles = false;
@@ -374,7 +374,7 @@ namespace ConfigSuite.ProjectSettings
             this._scalingModifierWidth = 1;
             this._scriptReferences = new Dictionary<string, string>();
             this._searchHelper = new Dictionary<string, List<string>>();
-            this._securitySettings = null;
+            this._securitySettings = new SecuritySettings();
             this._server1 = "";
             this._server2 = "";
             this._setTagsOnReadAsync = false;
@@ -488,6 +488,12 @@ namespace ConfigSuite.ProjectSettings
         {
             get { return this._auditEnabled; }
             set { this._auditEnabled = value; this.Changed = true; }
+        }
+
+        public bool BackupProjectOnLoad
+        {
+            get { return this._backupProjectOnLoad; }
+            set { this._backupProjectOnLoad = value; this.Changed = true; }
         }
 
         public string Background
@@ -656,12 +662,6 @@ namespace ConfigSuite.ProjectSettings
         {
             get { return this._kioskMode; }
             set { this._kioskMode = value; this.Changed = true; }
-        }
-
-        public TimeZoneInfo LocalTimeZone
-        {
-            get { return this._localTimeZone; }
-            set { this._localTimeZone = value; this.Changed = true; }
         }
 
         public MessageSeverity LogLevel

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ConfigSuite.ProjectSettings.LogLevel;
 using GrpcProto.Protos;
 using Kernel.Helpers;

@@ -1,7 +1,7 @@
 using ConfigSuite.ProjectSettings;
 using Grpc.Core;
 using GrpcProto.Protos;
-using GrpcProto.Protos.Drivers;
+using static GrpcProto.Protos.Drivers;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 using System;

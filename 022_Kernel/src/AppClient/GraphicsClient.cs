@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 
-using Kernel.Jobs;
 
 using Grpc.Core;
 

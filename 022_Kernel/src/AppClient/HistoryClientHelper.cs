@@ -4,7 +4,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using ConfigSuite;
-using ConfigSuite.BaseProject;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Google.Protobuf.WellKnownTypes;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ConfigSuite;
-using Kernel.Utilities;
 
 
 public partial class MasterListenerClientHelper

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Grpc.Core;
 using GrpcProto.Protos;
 using Kernel.Alarm;
-using Kernel.Configs;
-using Kernel.Diagnostics;
 using Kernel.Helpers;
 
 namespace Kernel.AppClient

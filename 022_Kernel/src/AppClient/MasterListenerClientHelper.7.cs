@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FailoverConfigServer;
 using Grpc.Core;
 using Grpc.Net.Client;
 using GrpcProto.Protos;
-using Kernel.Events;
 using Kernel.Helpers;
 using Kernel.History;
-using KernelResources;
 
 namespace Kernel.AppClient;
 

@@ -9,9 +9,6 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using static Kernel.Alarms.Alarm;
-using static Kernel.AppClient.HistorianClientHelper;
 using Google.Protobuf;
 
 namespace Kernel.AppClient

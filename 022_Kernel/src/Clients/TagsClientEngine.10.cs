@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ConfigSuite;
 using GrpcProto.Protos;
 using Kernel.Helpers;

@@ -1,14 +1,11 @@
 using System;
 using Grpc.Core.Interceptors;
 using GrpcProto.Protos;
-using GrpcProto.Protos.Tags;
+using static GrpcProto.Protos.Tags;
 using ConfigSuite;
-using Kernel.Data.InfoClasses;
 using Kernel.Engine;
 using Kernel.Helpers;
-using Kernel.Exceptions.Common;
 using Kernel.Tag;
-using Kernel.Constants;
 using Kernel.Security;
 using ServiceCommonTypes.Tags;
 

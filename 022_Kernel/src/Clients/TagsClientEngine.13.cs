@@ -1,12 +1,10 @@
 using Google.Protobuf.Collections;
 using GrpcProto.Protos;
-using GrpcProto.Protos.Tags;
+using static GrpcProto.Protos.Tags;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
-using ServiceCommonTypes.Tags.GridData;
-using ServiceCommonTypes.Tags.Server;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -2,11 +2,9 @@ using System;
 using ConfigSuite;
 using System.Threading;
 
-using Kernel.Accesses;
 using Kernel.Collections;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Securities;
 using Kernel.Tag;
 
 using Tags = ServiceCommonTypes.Tags;

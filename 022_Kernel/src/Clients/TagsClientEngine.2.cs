@@ -12,20 +12,15 @@ namespace Kernel.Clients
 	using System.Xml.Serialization;
 	using ConfigSuite;
 	using ConfigSuite.ProjectSettings;
-	using DynamicVectorGrpcClient;
 	using Engine;
 	using GrpcProto.Protos;
 	using Grpc.Net.Client;
 	using Grpc.Core;
 	using Google.Protobuf.WellKnownTypes;
-	using GrpcTagsClientStatic;
 	using Kernel.Helpers;
-	using Kernel.Platform;
 	using Kernel.Tag;
 	using ServiceCommonTypes.Tags;
 	using Tag = Kernel.Tag;
-	using Kernel.Enums;
-	using Kernel.VM;
 	public partial class TagsClientEngine : AbstractEngine
 	{
 		private void CloseConnections()

@@ -3,7 +3,6 @@ using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.LogLevel;
 using GrpcProto.Protos;
 using Kernel.AppClient;
-using Kernel.Data;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;

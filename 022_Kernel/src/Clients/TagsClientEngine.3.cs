@@ -7,16 +7,15 @@ using System.Threading;
 
 using ConfigSuite;
 using GrpcProto.Protos;
-using GrpcProto.Protos.Tags;
+using static GrpcProto.Protos.Tags;
 using Kernel.Clients;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Security;
 using Kernel.Tag;
-using Kernel.WCFService;
 using ServiceCommonTypes.Tags;
-using static ConfigSuite.ProjectSettings.LogLevel;
+using ConfigSuite.ProjectSettings.LogLevel;
 
 namespace Kernel.Clients
 {

@@ -6,7 +6,6 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
-using ServiceCommonTypes.General;
 using Kernel.Engine;
 using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.ProjectSettings;

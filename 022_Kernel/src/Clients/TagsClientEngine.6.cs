@@ -12,9 +12,7 @@ using Kernel.Engine;
 using Kernel.Clients;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Connection;
 using ServiceCommonTypes.Tags;
-using Kernel.Configuration;
 
 
 

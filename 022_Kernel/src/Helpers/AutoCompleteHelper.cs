@@ -1,24 +1,7 @@
 using System.Collections.Generic;
-using SupportsHelper;
-using SupportsHelper.Cloud;
-using SupportsHelper.Contexts;
-using SupportsHelper.Datas;
-using SupportsHelper.File;
-using SupportsHelper.Socket;
-using SupportsHelper.System;
-using SupportsHelper.System.Drawin;
-using SupportsHelper.System.Network;
-using SupportsHelper.System.Process;
-using SupportsHelper.System.Windows;
-using SupportsHelper.Server;
-using static SupportsHelper.System.Network.NetworkHelper;
-using static ConfigSuite.ConfigSuite;
 using Newtonsoft.Json;
 using GrpcProto;
-using SupportsHelper.Network;
 using System.ServiceModel;
-using SupportsHelper.Http;
-using SupportsHelper.Datas.PostgreSql;
 
 namespace Kernel.Helpers
 {

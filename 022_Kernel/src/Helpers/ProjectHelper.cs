@@ -1,13 +1,9 @@
 using ConfigSuite;
-using ConfigSuite.DataTransfer;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.AppClient;
-using Kernel.AppClient.Client;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.WebApiUtil;
-using ServiceCommonTypes.Redundancy;
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -1,6 +1,5 @@
 using ConfigSuite.Notifications;
 using GrpcProto.Protos;
-using Helpers.Observable;
 using Kernel.Alarm;
 using Kernel.DataBaseHelper;
 using Kernel.Messages;

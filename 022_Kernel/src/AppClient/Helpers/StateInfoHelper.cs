@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;

@@ -1,6 +1,7 @@
 using System;
 using Kernel.Messages;
 using ConfigSuite;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Helpers
 {

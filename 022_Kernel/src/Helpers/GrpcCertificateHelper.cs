@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using ConfigSuite;
 using ConfigSuite.RuntimeConfiguration;
+using Configuration = ConfigSuite.Configuration;
 using Grpc.Net.Client;
 using Grpc.Net.Client.Configuration;
 using System.Linq;

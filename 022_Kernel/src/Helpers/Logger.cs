@@ -41,11 +41,39 @@ namespace Kernel.Helpers
         /// </summary>
         protected static string GetCurrentMethodName()
         {
-            StackFrame frame = new StackFrame(2, false);
-            System.Reflection.MethodBase method = frame.GetMethod();
+            return MethodNameAt(3);
+        }
+
+        /// <summary>
+        /// Same as GetCurrentMethodName, under the name the find-tag logger uses.
+        /// </summary>
+        protected static string GetCaller()
+        {
+            return MethodNameAt(3);
+        }
+
+        private static string MethodNameAt(int depth)
+        {
+            System.Reflection.MethodBase method = new StackFrame(depth, false).GetMethod();
             if (method == null)
                 return "";
             return method.DeclaringType != null ? method.DeclaringType.Name + "." + method.Name : method.Name;
+        }
+
+        /// <summary>
+        /// Logs the message at the severity it carries (Error unless set otherwise).
+        /// </summary>
+        public static object Log(MessageData msg)
+        {
+            return msg == null ? null : Log(msg.m_Severity, msg);
+        }
+
+        /// <summary>
+        /// Logs a message about an engine: its module, the text and the data it is about.
+        /// </summary>
+        public static object Log(Kernel.Engine.IEngine engine, object data, string msg)
+        {
+            return Log(new MessageData(string.Format(ConfigSuite.Internationalization.StringTable.Logger_Format1, engine.GetType().Module.Name, msg, data), GetCaller()));
         }
 
         public static object Log(MessageSeverity severity, MessageData msg)

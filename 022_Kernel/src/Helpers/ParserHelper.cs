@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using Kernel.Scripting;
 
 namespace Kernel.Helpers
 {

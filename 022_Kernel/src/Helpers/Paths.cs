@@ -1,5 +1,7 @@
 using ConfigSuite;
 using ConfigSuite.Internationalization;
+using ProjectSettings = ConfigSuite.ProjectSettings;
+using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 using Google.Protobuf.Collections;
 using Kernel.AppClient;
 using Kernel.Clients;

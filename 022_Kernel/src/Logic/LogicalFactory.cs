@@ -179,7 +179,9 @@ namespace Kernel.Logic {
         /// does not ship in the runtime folder used for the core DLLs.
         /// </summary>
         private static string GetFormsDirectory() {
-            return Path.GetDirectoryName(typeof(System.Windows.Forms.Form).GetTypeInfo().Assembly.Location);
+            // Kernel references no Windows Forms, so the type is looked up by name; this runs on
+            // Windows only, where the program has Windows Forms loaded.
+            return Path.GetDirectoryName(Type.GetType("System.Windows.Forms.Form, System.Windows.Forms", true).GetTypeInfo().Assembly.Location);
         }
 
         public static Type CompilerType => typeof (LogicalCompiler);

@@ -51,8 +51,8 @@ namespace Kernel.Logic
         /// <summary>Backing field of Line.</summary>
         private int YT4jZ1Rfv1;
 
-        /// <summary>Parser of the screen tags of a line; when null every line is read with ScreenTagEnumerator.</summary>
-        protected Func<string, ScreenTagEnumerator[]> m_screenTagsParser;
+        /// <summary>Parser of the screen tags of a line, the ScreenTagExprCallEvent handlers; when none is registered every line is read with ScreenTagEnumerator.</summary>
+        private ScreenTagExprCallHandler m_screenTagsParser => ScreenTagExprCallEvent;
 
         /// <summary>Rewrites each parsed line: the ParseLineEvent handlers.</summary>
         private ParseLineHandler m_postParseLine => U1YjYgaLTV;

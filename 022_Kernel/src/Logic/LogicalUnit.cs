@@ -28,7 +28,7 @@ namespace Kernel.Logic
         /// <summary>
         /// Used for regular expression
         /// </summary>
-        public delegate bool ScreenTagExprCallHandler(string tagName);
+        public delegate ScreenTagEnumerator[] ScreenTagExprCallHandler(string tagName);
         /// <summary>
         /// Used for regular expression
         /// </summary>

@@ -1,5 +1,4 @@
 using ConfigSuite;
-using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 using Kernel.Alarm;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TagReferences;
-using TagTypes;
 
 namespace Kernel.Tag
 {

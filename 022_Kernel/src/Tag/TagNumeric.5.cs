@@ -1,6 +1,5 @@
 using System;
 using ConfigSuite;
-using Internationalization = ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -892,12 +892,22 @@ namespace Kernel.Logic
                     {
                         references[i + 1] = MetadataReference.CreateFromFile((typeof(object)).Assembly.Location);
                     }
-                    else
+                    else if (!RuntimeInformation.IsOSPlatform(OSPlatform.Linux) || File.Exists(_imps[i]))
                     {
                         references[i + 1] = MetadataReference.CreateFromFile((_imps[i]));
                     }
                 }
 
+                // On Linux the framework is the runtime's own (trusted platform) assemblies, with
+                // Kernel; imports that are not there, such as the Windows install's libraries, are
+                // left out, and each file is referenced once.
+                if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
+                {
+                    references = references.Where(r => r != null).Cast<PortableExecutableReference>()
+                        .Concat(((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(System.IO.Path.PathSeparator)
+                            .Append(typeof(LogicalCompiler).Assembly.Location).Select(f => MetadataReference.CreateFromFile(f)))
+                        .GroupBy(r => r.FilePath).Select(g => (MetadataReference)g.First()).ToArray();
+                }
             }
 
             string aID = string.IsNullOrEmpty(BaseFileName) ? "QuamelinSmartview.dll" : BaseFileName + ".dll";

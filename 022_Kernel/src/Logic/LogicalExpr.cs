@@ -301,7 +301,7 @@ namespace Kernel.Logic
             // ParseTags sorts _eventTags with TagLengthSort before any replacement, so the index
             // written into Dynamic_Tag_Var_For_Script[i] refers to the sorted order that
             // ParsedCode later uses to fill the RetrieveTags array.
-            for (var i = 0; i < count; i += 2)
+            for (var i = 0; i < count; i++)
             {
                 code = code.Replace(_eventTags[i], string.Format("Dynamic_Tag_Var_For_Script[{0}]", i));
             }

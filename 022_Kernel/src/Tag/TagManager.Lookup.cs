@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Kernel.Tag
+{
+    /// <summary>
+    /// Lookups over all documents: system tags, properties by reference text, tag counts and the
+    /// lists of all tags.
+    /// </summary>
+    public partial class TagManager
+    {
+        public const string SystemTagsName = "SystemTags";
+
+        /// <summary>
+        /// A tag of the SystemTags document; null if there is none.
+        /// </summary>
+        public static ITag GetSystemTag(string name)
+        {
+            TagManager system = GetManager(SystemTagsName);
+            return system == null ? null : system.GetTag(name);
+        }
+
+        /// <summary>
+        /// The reference text of a tag name: the name with one leading '@'.
+        /// </summary>
+        public static string FormatName(string name)
+        {
+            return "@" + (StripAt(name) ?? "");
+        }
+
+        public static bool IsValidTagChar(char c)
+        {
+            return char.IsLetterOrDigit(c) || c == '_';
+        }
+
+        /// <summary>
+        /// The property a reference names ("@Tag" is the value, "@Tag.Description" a property);
+        /// null if the reference is not valid.
+        /// </summary>
+        public static ITagProperty GetPropertyFromName(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            using (TagEnumerator en = new TagEnumerator(FormatName(name)))
+            {
+                if (!en.MoveNext() || !en.Current.IsValid)
+                    return null;
+                return en.Current.Prop;
+            }
+        }
+
+        public static ITagProperty GetRuntimeTagPropertyFromTagName(string name, bool syncSubscription)
+        {
+            return GetPropertyFromName(name);
+        }
+
+        /// <summary>
+        /// Path of a manager from its document: "Document/Structure".
+        /// </summary>
+        public static string GetManagerPath(TagManager manager)
+        {
+            if (manager == null)
+                return "";
+            string path = manager.AtomicName;
+            for (TagManager m = manager.GetParent(); m != null; m = m.GetParent())
+                path = m.AtomicName + "/" + path;
+            return path;
+        }
+
+        /// <summary>
+        /// Number of tags of all documents but SystemTags.
+        /// </summary>
+        public static int findNumberOfTags()
+        {
+            return managers.Values.Where(m => string.Compare(m.Name, SystemTagsName, true) != 0).Sum(m => m.FlatTags.Count);
+        }
+
+        /// <summary>
+        /// Number of tags in a tag, vector or manager.
+        /// </summary>
+        public static int findNumberOfTags(object element)
+        {
+            if (element is TagManager)
+                return ((TagManager)element).FlatTags.Count;
+            if (element is AbstractVector)
+                return ((AbstractVector)element).Count;
+            return element is ITag ? 1 : 0;
+        }
+
+        /// <summary>
+        /// The tags of all documents, with or without SystemTags.
+        /// </summary>
+        public static IList<ITag> RetrieveAllTags(bool includeSystemTags = true)
+        {
+            List<ITag> list = new List<ITag>();
+            foreach (TagManager m in managers.Values)
+            {
+                if (!includeSystemTags && string.Compare(m.Name, SystemTagsName, true) == 0)
+                    continue;
+                list.AddRange(m.FlatTags);
+            }
+            return list;
+        }
+
+        public static IList<DynamicVector> RetrieveAllDynamicsTags()
+        {
+            List<DynamicVector> list = new List<DynamicVector>();
+            foreach (TagManager m in managers.Values)
+                CollectDynamicVectors(m, list);
+            return list;
+        }
+
+        private static void CollectDynamicVectors(TagManager m, List<DynamicVector> list)
+        {
+            foreach (object o in m.Tags)
+            {
+                if (o is DynamicVector)
+                    list.Add((DynamicVector)o);
+                else if (o is TagManager)
+                    CollectDynamicVectors((TagManager)o, list);
+            }
+        }
+    }
+}

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using ConfigSuite;
+using Configuration = ConfigSuite.Configuration;
 using Kernel;
 using Kernel.License;
 using Kernel.ProjectInfo;

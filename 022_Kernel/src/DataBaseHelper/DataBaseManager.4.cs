@@ -29,11 +29,11 @@ namespace Kernel.DataBaseHelper {
             bool c = false;
 
             try {
-                // Blocks until IsConnected() reports true, re-checking once per second with no
+                // Blocks until IsConnected reports true, re-checking once per second with no
                 // timeout, so an unreachable database keeps the caller here indefinitely.
                 ConnectToDatabase(hlOlj83Nch, lcsl86fOqp);
 
-                while (!IsConnected()) {
+                while (!IsConnected) {
                     System.Threading.Thread.Sleep(1000);
                 }
 
@@ -107,7 +107,7 @@ namespace Kernel.DataBaseHelper {
         /// list still produces a table that holds only the integer id key.
         /// </summary>
         public bool CreateTable(string tableName, List<DataBaseItems> item) {
-            if (!IsConnected())
+            if (!IsConnected)
                 return false;
 
 
@@ -116,7 +116,7 @@ namespace Kernel.DataBaseHelper {
                     IDbCommand command = g16lJhuQBq.CreateCommand();
                     // Column names are double-quoted, which keeps their case on databases that
                     // honour ANSI quoting.
-                    string o = string.Join(", ", item.Select(c => $"\"{c.ColumnName}\" {MapColumnType(c.ColumnType)}"));
+                    string o = string.Join(", ", item.Select(GetColumnDefinitionKeyType));
                     string s = string.IsNullOrEmpty(o) ?
                         "CREATE TABLE " + tableName + " (id INTEGER PRIMARY KEY)" :
                         $"CREATE TABLE {tableName} (id INTEGER PRIMARY KEY, {o})";
@@ -259,7 +259,7 @@ namespace Kernel.DataBaseHelper {
             int result = -1;
             try {
                 ConnectToDatabase(hlOlj83Nch, lcsl86fOqp);
-                while (!IsConnected()) {
+                while (!IsConnected) {
                     System.Threading.Thread.Sleep(1000);
                 }
 

@@ -1,5 +1,4 @@
 using ConfigSuite;
-using ConfigSuite.Common;
 using ConfigSuite.Internationalization;
 using System;
 using System.Data;
@@ -11,7 +10,6 @@ using MyLibrary2 = Npgsql;
 using System.Data.SqlClient;
 using System.Security;
 using System.Runtime.InteropServices;
-using ConfigSuite.Application;
 using MySqlConnector;
 
 namespace Kernel.DataBaseHelper

@@ -293,7 +293,7 @@ namespace Kernel.DataBaseHelper
                                 var param = command.CreateParameter();
                                 // Outside Access the ticks are sent as a string parameter; the
                                 // Access ts column is matched as a decimal.
-                                param.DbType = isMicrosoftAccess ? DbType.Decimal : DbType.String;
+                                param.DbType = isMicrosoftAccess ? DbType.Decimal : DbType.Int64;
                                 param.ParameterName = startVar;
                                 param.Value = start.Value.ToUniversalTime().Ticks;
                                 command.Parameters.Add(param);
@@ -313,7 +313,7 @@ namespace Kernel.DataBaseHelper
                                 var endVar = O7FI4S4mmi("endDate");
                                 query += "ts <= " + endVar;
                                 var param = command.CreateParameter();
-                                param.DbType = isMicrosoftAccess ? DbType.Decimal : DbType.String;
+                                param.DbType = isMicrosoftAccess ? DbType.Decimal : DbType.Int64;
                                 param.ParameterName = endVar;
                                 param.Value = end.Value.ToUniversalTime().Ticks;
                                 command.Parameters.Add(param);

@@ -10,9 +10,9 @@ using System.Threading;
 using System.Data.Odbc;
 
 using ConfigSuite.ProjectSettings;
+using ConfigSuite.ProjectSettings.LogLevel;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Communication;
 using Kernel.Messages;
 
 namespace Kernel.DataBaseHelper
@@ -35,10 +35,10 @@ namespace Kernel.DataBaseHelper
 
                 bool flag = false;
 
-                if (!IsConnected())
+                if (!IsConnected)
                     Thread.Sleep(1000);
 
-                if (!IsConnected())
+                if (!IsConnected)
                     return num;
 
                 if (!CheckTableExists(tableName))
@@ -115,10 +115,10 @@ namespace Kernel.DataBaseHelper
             {
                 ConnectToTheDataBase(this.hlOlj83Nch, this.lcsl86fOqp);
 
-                if (!IsConnected())
+                if (!IsConnected)
                     Thread.Sleep(1000);
 
-                if (!IsConnected())
+                if (!IsConnected)
                     return result;
 
                 if (!CheckTableExists(tableName))

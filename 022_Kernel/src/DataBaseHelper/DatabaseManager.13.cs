@@ -1,4 +1,3 @@
-using Kernel.EmailSender;
 using System;
 using System.Collections.Generic;
 using System.Data;

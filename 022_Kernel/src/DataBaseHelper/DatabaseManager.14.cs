@@ -5,7 +5,6 @@ using System;
 using System.Data.Common;
 using System.Data.Odbc;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace Kernel.DataBaseHelper
 {

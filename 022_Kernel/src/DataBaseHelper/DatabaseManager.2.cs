@@ -13,7 +13,6 @@ using System.Runtime.Versioning;
 using ConfigSuite.ProjectSettings;
 using MySqlConnector;
 using Oracle.ManagedDataAccess.Client;
-using Kernel.TransactionResult;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 

@@ -8,7 +8,6 @@ namespace Kernel.DataBaseHelper
     using System.Data;
     using System.Data.SqlClient;
     using System.Threading;
-    using System.Windows.Forms;
 
 
 

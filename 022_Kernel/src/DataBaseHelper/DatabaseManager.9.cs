@@ -52,7 +52,7 @@ namespace Kernel.DataBaseHelper {
                     }
                 }
             } catch (Exception exception) {
-                this.LogException(exception);
+                LogException(exception);
             } finally {
                 if (reader != null) {
                     reader.Close();
@@ -70,12 +70,12 @@ namespace Kernel.DataBaseHelper {
         }
         public DateTime GetFirstEventDate(string tableName) {
             this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
-            if (!this.IsConnected()) {
+            if (!this.IsConnected) {
                 // One short retry when the first open has not connected yet; a second failure
                 // returns default(DateTime).
                 Thread.Sleep(1000);
             }
-            if (this.IsConnected()) {
+            if (this.IsConnected) {
                 return this.ReadFirstEventDate(tableName);
             }
             return new DateTime();
@@ -240,7 +240,7 @@ namespace Kernel.DataBaseHelper {
                     }
                 }
             } catch (Exception exception) {
-                this.LogException(exception);
+                LogException(exception);
             } finally {
                 if (reader != null) {
                     reader.Close();
@@ -258,10 +258,10 @@ namespace Kernel.DataBaseHelper {
             AlarmHistItem item2;
             List<AlarmHistItem> source = new List<AlarmHistItem>();
             this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
-            if (!this.IsConnected()) {
+            if (!this.IsConnected) {
                 Thread.Sleep(500);
             }
-            if (this.IsConnected()) {
+            if (this.IsConnected) {
                 foreach (object[] objArray in this.ReadAlarm(tableName, start, end, true)) {
                     item2 = new AlarmHistItem {
                         TagName = objArray[1].ToString(),
@@ -315,14 +315,14 @@ namespace Kernel.DataBaseHelper {
                 int num = 0;
                 // Waits up to 50 x 100 ms = 5 s, but only while the connection still reports
                 // Connecting.
-                while (!this.IsConnected() && ((this.g16lJhuQBq.State == ConnectionState.Connecting) && (num < 50))) {
+                while (!this.IsConnected && ((this.g16lJhuQBq.State == ConnectionState.Connecting) && (num < 50))) {
                     Thread.Sleep(100);
                     num++;
                 }
-                if (this.IsConnected()) {
+                if (this.IsConnected) {
                     // Tag names are read in batches, 80 per query on Access and 149 elsewhere, so
                     // each query stays within the engine's limit on query size.
-                    foreach (List<Tuple<string, AlarmFields>> list2 in this.SplitList(itemsName, this.IsMicrosoftAccess ? 80 : 0x95)) {
+                    foreach (List<Tuple<string, AlarmFields>> list2 in SplitList(itemsName, this.IsMicrosoftAccess ? 80 : 0x95)) {
                         foreach (object[] objArray in this.ReadAlarm(tableName, list2, new DateTime?(start), new DateTime?(end), true, alarmHistFilter)) {
                             item2 = new AlarmHistItem {
                                 TagName = objArray[1].ToString(),
@@ -367,11 +367,11 @@ namespace Kernel.DataBaseHelper {
             AlarmEngItem item2;
             List<AlarmEngItem> source = new List<AlarmEngItem>();
             this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
-            if (!this.IsConnected()) {
+            if (!this.IsConnected) {
                 // Waits 1000 ms once before checking the connection again.
                 Thread.Sleep(0x3e8);
             }
-            if (this.IsConnected()) {
+            if (this.IsConnected) {
                 foreach (object[] objArray in this.ReadAlarm(tableName, new DateTime?(start), new DateTime?(end), false)) {
                     item2 = new AlarmEngItem {
                         TagName = objArray[1].ToString(),

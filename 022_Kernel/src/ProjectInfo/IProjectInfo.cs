@@ -1,0 +1,9 @@
+namespace Kernel.ProjectInfo
+{
+    /// <summary>
+    /// The project identity (name, id and version) that ProjectInfo keeps.
+    /// </summary>
+    public interface IProjectInfo
+    {
+    }
+}

@@ -4,10 +4,12 @@ using GrpcProto.Protos;
 using static GrpcProto.Protos.Drivers;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
+using TagIntegrationItem = Kernel.Helpers.Drivers.TagIntegrationItem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 #pragma warning disable IDE0130
 

@@ -15,6 +15,7 @@ using ProtoBuf;
 using ReadGetTagHistoryRequest = GrpcProto.Protos.ReadGetTagHistoryRequest;
 using ReadGetTagsHistoryRequest = GrpcProto.Protos.ReadGetTagsHistoryRequest;
 using HistoryItem = Kernel.History.HistoryItem;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.AppClient
 {

@@ -10,6 +10,7 @@ using Grpc.Net.Client;
 using GrpcProto;
 using System.Threading;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.AppClient
 {

@@ -7,6 +7,7 @@ using Grpc.Net.Client;
 
 using Kernel.Helpers;
 using static Kernel.Helpers.GrpcCertificateHelper;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.AppClient
 {

@@ -6,6 +6,7 @@ using Kernel.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.AppClient
 {
@@ -21,8 +22,8 @@ namespace Kernel.AppClient
         /// next access builds a fresh channel; there is no locking, so concurrent first use or a
         /// reset during another call can create more than one client.
         /// </summary>
-        static Security.SecurityClient _client;
-        public static Security.SecurityClient Client
+        static GrpcProto.Protos.Security.SecurityClient _client;
+        public static GrpcProto.Protos.Security.SecurityClient Client
         {
             get
             {
@@ -30,7 +31,7 @@ namespace Kernel.AppClient
                 {
                     // The channel comes from GrpcCertificateHelper with false passed in; the
                     // client is only rebuilt after it is cleared.
-                    _client = new Security.SecurityClient(GrpcCertificateHelper.CreateGrpcChannel(false));
+                    _client = new GrpcProto.Protos.Security.SecurityClient(GrpcCertificateHelper.CreateGrpcChannel(false));
                 }
 
                 return _client;

@@ -13,6 +13,7 @@ using Kernel.Alarm;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ProtoBuf;
+using Logger = Kernel.Helpers.Logger;
 
 
 namespace Kernel.Clients

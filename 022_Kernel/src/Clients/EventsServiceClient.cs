@@ -4,6 +4,7 @@ using Kernel.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

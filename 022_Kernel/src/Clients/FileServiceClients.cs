@@ -11,6 +11,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -14,6 +14,7 @@ using Kernel.Tag;
 using static ConfigSuite.ProjectSettings.ProjectSettingsHandler;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 using StringTable = ConfigSuite.Internationalization.StringTable;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -3,6 +3,7 @@ using ConfigSuite;
 using GrpcProto.Protos;
 using Kernel.Helpers;
 using ProtoBuf;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -4,6 +4,7 @@ using System.Threading;
 using GrpcProto.Protos;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

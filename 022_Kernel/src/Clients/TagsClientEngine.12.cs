@@ -8,6 +8,7 @@ using Kernel.Helpers;
 using Kernel.Tag;
 using Kernel.Security;
 using ServiceCommonTypes.Tags;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

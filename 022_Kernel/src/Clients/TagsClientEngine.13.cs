@@ -10,6 +10,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using ProjectSettings = ConfigSuite.ProjectSettings;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -7,6 +7,7 @@ using Kernel.Helpers;
 using System;
 using Google.Protobuf;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -8,7 +8,6 @@ namespace Kernel.Clients
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Notification = ConfigSuite.ProjectSettings.Notification;
     using ConfigSuite.Configuration;
     using ConfigSuite.Internationalization;
 

@@ -21,6 +21,7 @@ namespace Kernel.Clients
 	using Kernel.Tag;
 	using ServiceCommonTypes.Tags;
 	using Tag = Kernel.Tag;
+using Logger = Kernel.Helpers.Logger;
 	public partial class TagsClientEngine : AbstractEngine
 	{
 		private void CloseConnections()

@@ -9,6 +9,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients;
 

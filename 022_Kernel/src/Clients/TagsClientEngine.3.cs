@@ -16,6 +16,7 @@ using Kernel.Security;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
 using ConfigSuite.ProjectSettings.LogLevel;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

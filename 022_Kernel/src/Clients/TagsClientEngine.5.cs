@@ -11,6 +11,7 @@ using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.ProjectSettings;
 using Google.Protobuf;
 using ServiceCommonTypes;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -13,6 +13,7 @@ using Kernel.Clients;
 using Kernel.Messages;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
+using Logger = Kernel.Helpers.Logger;
 
 
 

@@ -8,7 +8,7 @@ using ServiceCommonTypes.Tags;
 
 namespace Kernel.Clients
 {
-    public class TagsClientEngine : Engine.AbstractEngine
+    public partial class TagsClientEngine : Engine.AbstractEngine
     {
         #region Fields
 

@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 
 namespace Kernel.Clients

@@ -7,6 +7,7 @@ using ProtoBuf;
 using System.Linq;
 using System.Threading;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -8,7 +8,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Loader;
-using CommunicationMessage = ConfigSuite.DataTransfer.CommunicationMessage;
 
 namespace Kernel.Helpers
 {

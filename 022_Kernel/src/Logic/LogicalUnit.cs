@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Kernel.Tag;
-using DataTag = System.Tuple<object, Kernel.Tag.TagPropertyChangedEventArgs, System.DateTime, bool>;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Reflection.Emit;

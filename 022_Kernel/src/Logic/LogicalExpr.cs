@@ -520,7 +520,7 @@ namespace Kernel.Logic
             if (_subscribedProperties.Length == 0) return false;
 
 
-            if (_subscribedProperties[0].Tag is TagInt)
+            if (_subscribedProperties[0].Tag is TagInteger)
             {
                 if (_subscribedProperties[0].Type == EnumTagType.Integer)
                 {

@@ -312,20 +312,20 @@ namespace Kernel.Logic
             if (tagItem.Prop.Tag is ITagNumeric)
             {
                 validTypes.Add(typeof(TagFloat));
-                validTypes.Add(typeof(TagDouble));
-                validTypes.Add(typeof(TagInt));
+                validTypes.Add(typeof(TagFloat));
+                validTypes.Add(typeof(TagInteger));
             }
             else if (tagItem.Prop.Tag is TagBool)
             {
                 validTypes.Add(typeof(TagFloat));
-                validTypes.Add(typeof(TagDouble));
-                validTypes.Add(typeof(TagInt));
-                validTypes.Add(typeof(TagString));
+                validTypes.Add(typeof(TagFloat));
+                validTypes.Add(typeof(TagInteger));
+                validTypes.Add(typeof(TagTypes.TagString));
             }
             else if (tagItem.Prop.Tag is TagDateTime)
             {
                 validTypes.Add(typeof(TagDateTime));
-                validTypes.Add(typeof(TagString));
+                validTypes.Add(typeof(TagTypes.TagString));
             }
 
             // Tags of other kinds get an empty list, so any tag on the right side fails the type

@@ -162,7 +162,7 @@ namespace Kernel.Helpers
             }
 
             if (logToFile && !LogHelper.PauseLog)
-                AppendLine(Paths.DefaultLoggerPath, Format(msg));
+                AppendLine(() => Paths.DefaultLoggerPath, Format(msg));
         }
 
         /// <summary>
@@ -188,17 +188,19 @@ namespace Kernel.Helpers
             string text = Format(msg);
             if (!string.IsNullOrEmpty(msg.m_sExceptionStackTrace))
                 text += Environment.NewLine + msg.m_sExceptionStackTrace;
-            AppendLine(Path.Combine(Paths.DumpFilesPath, $"Dump_{DateTime.Now:yyyyMMdd}.txt"), text);
+            AppendLine(() => Path.Combine(Paths.DumpFilesPath, $"Dump_{DateTime.Now:yyyyMMdd}.txt"), text);
         }
 
         public static void CleanDumpFiles()
         {
-            DeleteFiles(Paths.DumpFilesPath, "*.*");
+            if (!string.IsNullOrEmpty(Paths.ProjectPath))
+                DeleteFiles(Paths.DumpFilesPath, "*.*");
         }
 
         public static void CleanLogFiles()
         {
-            DeleteFiles(Path.GetDirectoryName(Paths.DefaultLoggerPath), Path.GetFileName(Paths.DefaultLoggerPath));
+            if (!string.IsNullOrEmpty(Paths.ProjectPath))
+                DeleteFiles(Path.GetDirectoryName(Paths.DefaultLoggerPath), Path.GetFileName(Paths.DefaultLoggerPath));
         }
 
         private static string Format(MessageData msg)
@@ -210,12 +212,14 @@ namespace Kernel.Helpers
         /// Files are written only inside an opened project (an existing folder); failures to write
         /// are ignored so logging never throws.
         /// </summary>
-        private static void AppendLine(string file, string text)
+        private static void AppendLine(Func<string> filePath, string text)
         {
             try
             {
                 if (string.IsNullOrEmpty(Paths.ProjectPath) || !Directory.Exists(Paths.ProjectPath))
                     return;
+
+                string file = filePath();
 
                 lock (s_fileLock)
                 {

@@ -317,11 +317,10 @@ namespace RemoteToolsService.Services
         }
 
         /// <summary>
-        /// The project file (.prj) of the project folder targetPath/projectName, or null.
+        /// The project file (.prj) of a project folder, or null.
         /// </summary>
-        private static string GetProjectFile(string targetPath, string projectName)
+        private static string GetProjectFile(string folder)
         {
-            string folder = Path.Combine(targetPath, projectName);
             if (!Directory.Exists(folder))
                 return null;
 
@@ -331,7 +330,7 @@ namespace RemoteToolsService.Services
 
         private static bool OpenProjectSettings(string targetPath, string projectName)
         {
-            string projectFile = GetProjectFile(targetPath, projectName);
+            string projectFile = GetProjectFile(Path.Combine(targetPath, projectName));
             return projectFile != null && ProjectSettingsHandler.initProjectSettings(projectFile);
         }
 

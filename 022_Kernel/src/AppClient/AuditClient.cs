@@ -4,6 +4,7 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
+using System;
 
 namespace Kernel.AppClient;
 

@@ -4,6 +4,10 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using ProtoBuf;
 using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
+using System.IO;
+using System.Threading;
+using System;
 
 namespace Kernel.Clients
 {

@@ -9,6 +9,7 @@ using Kernel.Tag;
 using Kernel.Security;
 using ServiceCommonTypes.Tags;
 using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients
 {

@@ -23,7 +23,7 @@ namespace Kernel.Clients
             {
                 // When Stop() is true, the method returns before any request is built, and nothing
                 // is logged. The caller cannot tell this case apart from a call that succeeded.
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 // The deadline is an absolute UTC time, taken fresh on each call: 60000 ms puts it
                 // one minute after the call starts. If the service has not answered by then, gRPC
                 // fails the call with DeadlineExceeded, and the catch below logs it.
@@ -42,7 +42,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableLo(new DisableLoRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -55,7 +55,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableHiHi(new DisableHiHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -68,7 +68,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableHi(new DisableHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -85,7 +85,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableDeviationEx(
                     new EnableDeviationExRequest
                     {
@@ -110,7 +110,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableDeviation(new EnableDeviationRequest
                 {
                     Tag = tag,
@@ -129,7 +129,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableDeviation(new DisableDeviationRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -146,7 +146,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableWatchDogEx(new EnableWatchDogExRequest
                 {
                     Tag = tag,
@@ -168,7 +168,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableWatchDog(new EnableWatchDogRequest { Tag = tag, Time = time },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
@@ -182,7 +182,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableWatchDog(new DisableWatchDogRequest { Tag = tag },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
@@ -200,7 +200,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableFreezeEx(new EnableFreezeExRequest
                 {
                     Tag = tag,
@@ -223,7 +223,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.EnableFreeze(new EnableFreezeRequest
                 {
                     Tag = tag,
@@ -242,7 +242,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (Stop()) return;
+                if (VjPiUeRin0()) return;
                 xyGiiVGZNr.DisableFreeze(new DisableFreezeRequest { Tag = tag },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }

@@ -19,6 +19,55 @@ public partial class TagsClientEngine : Engine.AbstractEngine {
 
     /// <summary>
     /// This method is used to register the client agent to get notification
+    /// whenever a tag where this viewer is a communication viewer is changed.
+    /// 
+    /// This is used to know which comm tags I must get from the comm tags server
+    /// </summary>
+    /// <param name="callback"></param>
+    public async void RegisterCommunicationChanged(Tags.ITagChangedCallback callback) {
+        // Runs as async void, so a caller cannot await it or observe failures; every exception
+        // must be caught here or it would be rethrown on the synchronization context.
+        try {
+            // Both register methods assign this same field, so the source created last replaces
+            // the earlier one and only its token can be cancelled through the field.
+            cancelToken = new CancellationTokenSource();
+
+            var client = communicationChangeClient;
+            var request= new CheckCommunicationChangedStreamRequest {
+                Id = Kernel.Tag.ViewerTagManager.Id.ToString(),
+            };
+            var cancellationToken = cancelToken.Token;
+            // The stream is long-lived: the loop below ends only when the server completes the
+            // stream, the token is cancelled or the call fails.
+            using (var call = client.CheckCommunicationChangedStream(request, cancellationToken: cancellationToken)) {
+                try {
+                    var responseStream = call.ResponseStream;
+
+                    await foreach (var r in responseStream.ReadAllAsync()) {
+                        // One reload per announcement, keyed by the tag manager name; an empty
+                        // second argument is always passed.
+                        callback.ReloadChangedTags(r.TmName, "");
+                    }
+                } catch {
+                    // An exception inside the stream loop is swallowed here, so it is never
+                    // logged; only failures while opening the call reach the outer handlers.
+                    if (call != null) {
+                        call.Dispose();
+                    }
+                }
+            }
+        } catch (ObjectDisposedException) {
+
+        } catch (Exception ex) {
+            // Any failure before the stream is read, such as creating the request, ends the
+            // subscription; nothing here retries it.
+            RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.SEVERITY_ERROR, RuntimeSource.Tags, "TagsClientEngine.RegisterCommunicationChanged", ex);
+        }
+
+    }
+
+    /// <summary>
+    /// This method is used to register the client agent to get notification
     /// whenever a tag where this viewer is a real time viewer is changed.
     /// 
     /// This is used to know which tags I must get from the data server

@@ -22,6 +22,7 @@ namespace Kernel.Clients
 	using ServiceCommonTypes.Tags;
 	using Tag = Kernel.Tag;
 using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 	public partial class TagsClientEngine : AbstractEngine
 	{
 		private void CloseConnections()
@@ -243,19 +244,6 @@ using Logger = Kernel.Helpers.Logger;
 			{
 				Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "TagsClientEngine.UnregisterReloadTagsClient");
 			}
-		}
-		public void RegisterCommunicationChanged(ITagChangedCallback callback)
-		{
-			Task.Factory.StartNew((Action)(() =>
-			{
-				if (this.xyGiiVGZNr == null)
-					return;
-				ServerHandlerCallback @object = new ServerHandlerCallback(callback);
-				this.vNtiIkP7sK = new CancellationTokenSource();
-				AsyncDuplexStreamingCall<RegisterCommunicationChangedRequest, RegisterCommunicationChangedResponse> ac = this.xyGiiVGZNr.RegisterCommunicationChanged(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
-				this.LlgilDSFdF = new CancellationTokenSource();
-				new ServerUnaryCall(ac, (ServerHandler)@object, this.LlgilDSFdF).TwJlscDKn5();
-			}));
 		}
 		public void SubscribeProperty(ITagProperty prop, bool forceSendProperties = false)
 		{

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients;
 

@@ -7,6 +7,8 @@ using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
+using System.Threading.Tasks;
+using System;
 
 namespace Kernel.Clients;
 

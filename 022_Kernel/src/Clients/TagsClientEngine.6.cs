@@ -152,7 +152,7 @@ public partial class TagsClientEngine : AbstractEngine
             // Blocking call with a 60 second deadline and no cancellation.
             _clientGrpc.ChangeTagPropertyEx(new ChangeTagPropertyExRequest()
             {
-                Properties = { Helpers.ProtobufConverter.ConvertToMapField(properties) }
+                Properties = { Kernel.Helpers.ProtobufConverter.ConvertToMapField(properties) }
             },
             deadline: DateTime.UtcNow.AddMilliseconds(60000),
             cancellationToken: default);
@@ -181,7 +181,7 @@ public partial class TagsClientEngine : AbstractEngine
             return _clientGrpc.AddTagToDynamicVector(new AddTagToDynamicVectorRequest()
             {
                 VectorName = vectorName,
-                Properties = { Helpers.ProtobufConverter.ConvertToMapField(properties) },
+                Properties = { Kernel.Helpers.ProtobufConverter.ConvertToMapField(properties) },
                 CanPauseUnpause = canPauseUnpause,
                 CanSaveManager = canSaveManager
             },

@@ -5,6 +5,7 @@ using Kernel.Helpers;
 using ProtoBuf;
 using ServiceCommonTypes;
 using ServiceCommonTypes.Tags;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients
 {
@@ -12,7 +13,7 @@ namespace Kernel.Clients
     {
         #region Fields
 
-        private global::GrpcProto.Protos.Tags.TagsClient _client;
+        private ref global::GrpcProto.Protos.Tags.TagsClient _client => ref m_TagsServer;
         #endregion
 
         #region Public Member Methods

@@ -36,7 +36,7 @@ namespace Kernel.Clients
 				try
 				{
                     // Every server call uses a 60-second deadline measured from UTC now.
-                    GetSizeNameReply reply = xyGiiVGZNr.GetSizePropertyName(new GetSizePropertyNameRequest {TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
+                    GetSizePropertyNameReply reply = xyGiiVGZNr.GetSizePropertyName(new GetSizePropertyNameRequest {TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
                     result = reply.SizePropName;
 				}
 				catch (Exception ex)

@@ -5,6 +5,7 @@ using ConfigSuite;
 using Google.Protobuf;
 using Kernel.Engine;
 using Kernel.Helpers;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients
 {

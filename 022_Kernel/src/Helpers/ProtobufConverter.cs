@@ -14,11 +14,11 @@ using WatchTagsProto = GrpcProto.Protos.WatchTagsProto;
 
 namespace Kernel.Helpers
 {
-    public class ProtobufConverter
+    public static class ProtobufConverter
     {
         #region Convert to Protobuffer
 
-        public static ServiceCommonTypes.Tags.MultiTagViewerConfig ConvertMultiTagViewerConfig(MultiTagViewerConfigProto proto)
+        public static ServiceCommonTypes.Tags.MultiTagViewerConfig ConvertMultiTagViewerConfig(this MultiTagViewerConfigProto proto)
         {
             if (proto is null) 
                 return null;
@@ -112,7 +112,7 @@ namespace Kernel.Helpers
         }
 
 
-        public static ServiceCommonTypes.Tags.ChangedItemWithTypeServer CovertToChangedItemWithTypeServer(ChangedItemWithTypeServerProto proto)
+        public static ServiceCommonTypes.Tags.ChangedItemWithTypeServer CovertToChangedItemWithTypeServer(this ChangedItemWithTypeServerProto proto)
         {
             ServiceCommonTypes.Tags.ChangedItemWithTypeServer changedItem = new ServiceCommonTypes.Tags.ChangedItemWithTypeServer();
 

@@ -71,6 +71,16 @@ namespace ServiceCommonTypes.Tags
             propertyName = null;
         }
 
+        public TagKey(ChangedItem item)
+            : this(item.Key, item.PropertyIndex)
+        {
+        }
+
+        public TagKey(ChangedItemWithTypeServer item)
+            : this(item.Key, item.PropertyIndex)
+        {
+        }
+
         public TagKey(string name, byte index)
         {
             Name = FormatTagName(name);

@@ -237,7 +237,7 @@ namespace Kernel.Alarm
                         // Only a difference strictly greater than the variance counts.
                         if (Math.Abs(tagValue - getValue()) > this.Variance.ValueReal)
                         {
-                            setAlarm(alarmOn: true, text: tagValue.ToString());
+                            setAlarm(active: true, value: tagValue.ToString());
                         }
 
                         // The stored reading is replaced whether or not the alarm was raised. An

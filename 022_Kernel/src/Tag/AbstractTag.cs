@@ -684,6 +684,25 @@ namespace Kernel.Tag
 		}
 
 		/// <summary>
+		/// Gives an existing tag copies of this tag's properties, owned by it, as Clone does for a
+		/// new tag.
+		/// </summary>
+		public object initClone(AbstractTag ret)
+		{
+			ret.description = this.description.Clone(ret) as TagProperty;
+			ret.comm = this.comm.Clone(ret) as TagProperty;
+			ret.value = this.value.Clone(ret) as TagProperty;
+			ret.timestamp = this.timestamp.Clone(ret) as TagProperty;
+			ret.quality = this.quality.Clone(ret) as TagProperty;
+			ret.initialValue = this.initialValue.Clone(ret) as TagProperty;
+			ret.opcAccess = this.opcAccess.Clone(ret) as TagProperty;
+			ret.retentiveValue = this.retentiveValue.Clone(ret) as TagProperty;
+			ret.valueOnBadQuality = this.valueOnBadQuality.Clone(ret) as TagProperty;
+			ret.isViewerTag = this.isViewerTag;
+			return ret;
+		}
+
+		/// <summary>
 		/// Takes over the event subscriptions of the other tag's properties and then its current
 		/// value, timestamp and quality, in that order, so the copied value passes through the
 		/// handlers just taken over.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ConfigSuite.Internationalization;
 using ServiceCommonTypes.Tags;
-using GrpcProto.Tags;
 using System.Collections;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -36,6 +36,16 @@ namespace Kernel.Tag
         public Object ScriptVarValue { get => scriptVarValue; set => scriptVarValue = value; }
 
         /// <summary>
+        /// Type of the value held: the declared script type, else the value's own type.
+        /// </summary>
+        public Type GetValueType()
+        {
+            if (scriptVarType != null)
+                return scriptVarType;
+            return scriptVarValue != null ? scriptVarValue.GetType() : typeof(object);
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="Kernel.Tag.ScriptVar"/> structure.
         /// </summary>
         /// <param name="value">Value.</param>

@@ -1,4 +1,5 @@
 using ConfigSuite;
+using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 using Kernel.Alarm;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -35,6 +35,11 @@ namespace Kernel.Tag
             _screenTagsDic = screenTagsDic ?? new Dictionary<string, string>();
         }
 
+        public Dictionary<string, string> ScreenTagsDic
+        {
+            get { return _screenTagsDic; }
+        }
+
         public string Code
         {
             get { return _code; }

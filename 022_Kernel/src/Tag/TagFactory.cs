@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using TagReferences;
+using TagTypes;
 
 namespace Kernel.Tag
 {

@@ -8,7 +8,7 @@ namespace Kernel.Tag
     /// 整型变量
     /// </summary>
     [DataContract(Name = "TagInteger", Namespace = "Kernel.Tag")]
-    class TagInteger : TagNumeric
+    class TagInteger : TagNumeric, sI8uXKasWOAE8R7DNcj
     {
         public override EnumTagType Type { get { return EnumTagType.Integer; } }
 

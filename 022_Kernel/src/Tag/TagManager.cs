@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Xml;
+using ProtoBuf;
+using ProtoBuf.Meta;
 
 namespace Kernel.Tag
 {
@@ -15,9 +16,9 @@ namespace Kernel.Tag
     /// The static side holds the project: Managers (documents by upper-case name), UDTs and
     /// TagsMap (every tag of the documents by upper-case name), and the lookups by name and path.
     ///
-    /// File format: the root manager written by DataContractSerializer as XML (element
-    /// "TagManager", namespace "Kernel.Tag"), its children in "Tags" with their data contract
-    /// type; see README.
+    /// File format: the root manager in protobuf (protobuf-net) as the tag classes' contracts
+    /// give it: the DataMember orders are the field numbers and the ProtoInclude numbers pick
+    /// the subtypes; see README.
     /// </summary>
     [DataContract(Name = "TagManager", Namespace = "Kernel.Tag")]
     public partial class TagManager : AbstractTypeString
@@ -26,8 +27,13 @@ namespace Kernel.Tag
 
         #region Members
 
-        [DataMember(Name = "Tags", Order = 2)]
         private List<object> tags = new List<object>();
+
+        /// <summary>
+        /// The children as they are written to and read from the file (filled while saving).
+        /// </summary>
+        [DataMember(Name = "Tags", Order = 2)]
+        private List<AbstractTypeString> serializedTags;
 
         /// <summary>
         /// Name of the data type a structure instance was made from; empty for documents.
@@ -256,18 +262,17 @@ namespace Kernel.Tag
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
-            XmlWriterSettings settings = new XmlWriterSettings { Indent = true };
-            using (XmlWriter writer = XmlWriter.Create(path, settings))
+            using (FileStream stream = File.Create(path))
             {
-                Serializer.WriteObject(writer, this);
+                Model.Serialize(stream, this);
             }
         }
 
-        [OnDeserialized]
-        private void OnTagManagerDeserialized(StreamingContext context)
+        protected override void Deserialized(StreamingContext context)
         {
-            if (tags == null)
-                tags = new List<object>();
+            base.Deserialized(context);
+            tags = serializedTags == null ? new List<object>() : new List<object>(serializedTags);
+            serializedTags = null;
             if (dataType == null)
                 dataType = "";
             foreach (object o in tags)
@@ -276,6 +281,12 @@ namespace Kernel.Tag
                 if (t != null)
                     t.SetName(this, t.AtomicName);
             }
+        }
+
+        protected override void Serializing(StreamingContext context)
+        {
+            base.Serializing(context);
+            serializedTags = tags.OfType<AbstractTypeString>().ToList();
         }
 
         public override object Clone()
@@ -354,16 +365,52 @@ namespace Kernel.Tag
         /// </summary>
         public static bool ForceUpdateClient { get; set; }
 
-        private static DataContractSerializer Serializer
+        private static readonly object modelLock = new object();
+
+        private static RuntimeTypeModel model;
+
+        /// <summary>
+        /// The protobuf model of the tag classes: their DataContract members and ProtoInclude
+        /// subtypes, plus the contract subtypes no ProtoInclude names (TagString under AbstractTag,
+        /// EnumerationAlarm under AbstractAlarm), numbered after the highest ProtoInclude of their
+        /// base in the order of their full names.
+        /// </summary>
+        private static RuntimeTypeModel Model
         {
             get
             {
-                List<Type> known = typeof(TagManager).Assembly.GetTypes()
-                    .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && typeof(AbstractTypeString).IsAssignableFrom(t)
-                        && t.GetCustomAttributes(typeof(DataContractAttribute), false).Length > 0)
-                    .ToList();
-                return new DataContractSerializer(typeof(TagManager), known);
+                lock (modelLock)
+                {
+                    if (model == null)
+                        model = BuildModel();
+                    return model;
+                }
             }
+        }
+
+        private static RuntimeTypeModel BuildModel()
+        {
+            RuntimeTypeModel m = RuntimeTypeModel.Create();
+            List<Type> contracts = typeof(TagManager).Assembly.GetTypes()
+                .Where(t => t.IsClass && !t.IsGenericTypeDefinition && t.GetCustomAttributes(typeof(DataContractAttribute), false).Length > 0)
+                .OrderBy(t => t.FullName, StringComparer.Ordinal)
+                .ToList();
+            Dictionary<Type, int> next = new Dictionary<Type, int>();
+            foreach (Type t in contracts)
+            {
+                Type b = t.BaseType;
+                if (b == null || !contracts.Contains(b))
+                    continue;
+                List<ProtoIncludeAttribute> includes = b.GetCustomAttributes(typeof(ProtoIncludeAttribute), false).Cast<ProtoIncludeAttribute>().ToList();
+                if (includes.Any(i => i.KnownType == t))
+                    continue;
+                int tag;
+                if (!next.TryGetValue(b, out tag))
+                    tag = Math.Max(1000, includes.Select(i => i.Tag).DefaultIfEmpty(1000).Max()) + 1;
+                m[b].AddSubType(tag, t);
+                next[b] = tag + 1;
+            }
+            return m;
         }
 
         private static string Key(string name)
@@ -385,9 +432,9 @@ namespace Kernel.Tag
         public static TagManager LoadFromFile(string path, bool isUDT)
         {
             TagManager manager;
-            using (XmlReader reader = XmlReader.Create(path))
+            using (FileStream stream = File.OpenRead(path))
             {
-                manager = (TagManager)Serializer.ReadObject(reader);
+                manager = (TagManager)Model.Deserialize(stream, null, typeof(TagManager));
             }
             manager.filePath = path;
             manager.isUDT = isUDT;
@@ -657,6 +704,18 @@ namespace Kernel.Tag
         public static TagManager ReloadPersistent(string path, bool isUDT)
         {
             TagManager m = LoadFromFile(path, isUDT);
+            TagManager old = GetManager(m.Name, isUDT);
+            if (old != null)
+            {
+                // The reloaded tags take over the subscriptions and the current values of the
+                // tags they replace.
+                foreach (AbstractTag tag in m.Tags.OfType<AbstractTag>())
+                {
+                    AbstractTag oldTag = old.Get(tag.AtomicName) as AbstractTag;
+                    if (oldTag != null && oldTag.GetType() == tag.GetType())
+                        tag.CopyProperties(oldTag);
+                }
+            }
             AddManager(m);
             OnTagManagerReloaded(m.Name);
             return m;

@@ -1,5 +1,6 @@
 using System;
 using ConfigSuite;
+using Internationalization = ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;

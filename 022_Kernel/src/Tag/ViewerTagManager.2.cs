@@ -5,7 +5,6 @@ using System.Threading;
 using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.ProjectData;
 using Kernel.Tag;
 using ConfigSuite.ProjectSettings;
 using ServiceCommonTypes.Tags;

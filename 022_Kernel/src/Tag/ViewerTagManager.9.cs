@@ -1,12 +1,8 @@
-using CommonTypes;
-using CommonUtils;
 using Kernel.Clients;
-using PluginsBridge;
 using ServiceCommonTypes.Tags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TaggingDriversFactory;
 
 namespace Kernel.Tag
 {

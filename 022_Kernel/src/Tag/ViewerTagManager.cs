@@ -4,27 +4,18 @@ using ConfigSuite;
 using ConfigSuite.ProjectSettings;
 
 using ServiceCommonTypes;
-using ServiceCommonTypes.PGData;
 using ServiceCommonTypes.Tags;
-using ServiceCommonTypes.RedGroups;
 
-using GrpcProto.tag;
 
 using Google.Protobuf.Collections;
 
-using ServiceExternalDriver;
 using Kernel.Clients;
 using Kernel.Security;
 using Kernel.Tag.Retentive;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using Kernel.RedundancyService;
 using Kernel.Engine;
-using Kernel.Comunication;
-using Kernel.Project;
-using Kernel.Tag.Details;
-using Kernel.Functions;
 
 namespace Kernel.Tag
 {

@@ -5,6 +5,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
 using System;
+using System.Linq;
 
 namespace Kernel.AppClient;
 

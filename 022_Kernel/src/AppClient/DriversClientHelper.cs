@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 using Logger = Kernel.Helpers.Logger;
+using ConfigurationItem = GrpcProto.Protos.ConfigurationItem;
 
 #pragma warning disable IDE0130
 

@@ -22,7 +22,7 @@ namespace Kernel.AppClient
             {
                 // Lazy and unsynchronized: two threads arriving while it is null can each build a
                 // channel, and the last assignment wins.
-                if (client is null) client = new GrpcProto.Protos.Engines.EnginesClient(Helpers.GrpcCertificateHelper.CreateGrpcChannel(false));
+                if (client is null) client = new GrpcProto.Protos.Engines.EnginesClient(Kernel.Helpers.GrpcCertificateHelper.CreateGrpcChannel(false));
 
                 return client;
             }
@@ -46,7 +46,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StartEngine");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StartEngine");
                 // Resetting here means a single timeout costs a full reconnect on the next call,
                 // including a new channel from the certificate helper.
                 client = null;
@@ -73,7 +73,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StopEngine");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StopEngine");
                 client = null;
 
                 result = false;
@@ -98,7 +98,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.RestartEngine");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.RestartEngine");
                 client = null;
 
                 result = false;
@@ -125,7 +125,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StopApp");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.StopApp");
                 // Unlike the engine methods, result is not reassigned here. It keeps its initial
                 // false because the throw happens before any assignment.
                 client = null;
@@ -146,7 +146,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.PauseEngines");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.PauseEngines");
                 client = null;
 
                 result = false;
@@ -165,7 +165,7 @@ namespace Kernel.AppClient
             }
             catch (Exception e)
             {
-                Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.UnpauseEngines");
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, e, "EngineClientHelper.UnpauseEngines");
                 client = null;
             }
 

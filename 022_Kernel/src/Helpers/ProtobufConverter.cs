@@ -404,7 +404,7 @@ namespace Kernel.Helpers
             return proto;
         }
 
-        public static Messages.MessageData[] ConvertToMessageDatasProto(MessageDataProto[] protos)
+        public static Messages.MessageData[] ConvertToMessageDatasProto(this MessageDataProto[] protos)
         {
             Messages.MessageData[] datas = new Messages.MessageData[protos.Length];
             for (int i = 0; i < protos.Length; i++)
@@ -437,7 +437,7 @@ namespace Kernel.Helpers
             return data;
         }
 
-        public static MessageDataProto ConvertToMessageDataProto(Messages.MessageData data)
+        public static MessageDataProto ConvertToMessageDataProto(this Messages.MessageData data)
         {
             if (data == null)
                 return null;

@@ -3,6 +3,10 @@ using Grpc.Core;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Linq;
+using Kernel.Alarm;
+using Kernel.Helpers;
+using Kernel.History;
 
 namespace Kernel.AppClient
 {
@@ -10,7 +14,7 @@ namespace Kernel.AppClient
     {
 
         // Process Hist Item Redundancy
-        public delegate void OnProcessHistItemRedundancyHandler(HIST_ITEM_REDUNDANCY histItemRedundancy);
+        public delegate void OnProcessHistItemRedundancyHandler(Dictionary<string, HistoryItem[]> histItemRedundancy);
 
         /// <summary>
         /// Unregistering first means registering the same handler twice leaves a single
@@ -70,7 +74,7 @@ namespace Kernel.AppClient
 
                     // Every 64-bit field is narrowed to int, or the dates to ulong, with an
                     // unchecked cast. Values above int.MaxValue wrap rather than throw.
-                    var iteration = new HIST_ITEM_REDUNDANCY((int)serverResponse.IoNode, (int)serverResponse.Offset, (int)serverResponse.Size, (int)serverResponse.Fields, (ulong)serverResponse.DateStart, (ulong)serverResponse.DateEnd);
+                    var iteration = ProtobufConverter.ConvertToDicHistoryItems(serverResponse.Items);
                     // A null check reads the field once, so a concurrent unsubscribe between the
                     // check and the call cannot cause a NullReferenceException.
                     _onProcessHistItemRedundancyEvent?.Invoke(iteration);
@@ -100,7 +104,7 @@ namespace Kernel.AppClient
                 {
                     var serverResponse = call.ResponseStream.Current;
 
-                    var iteration = new HIST_ITEM_REDUNDANCY((int)serverResponse.IoNode, (int)serverResponse.Offset, (int)serverResponse.Size, (int)serverResponse.Fields, (ulong)serverResponse.DateStart, (ulong)serverResponse.DateEnd);
+                    var iteration = ProtobufConverter.ConvertToDicHistoryItems(serverResponse.Items);
                     _onProcessHistItemRedundancyEvent?.Invoke(iteration);
                 }
             }
@@ -139,7 +143,7 @@ namespace Kernel.AppClient
         }
 
         // Process Alarm Item Redundancy
-        public delegate void OnProcessAlarmItemRedundancyHandler(ALARM_ITEM_REDUNDANCY iteration);
+        public delegate void OnProcessAlarmItemRedundancyHandler(Dictionary<string, AlarmEngItem[]> iteration);
 
         /// <summary>
         /// Lock-free add/remove: each accessor rereads the field and retries until CompareExchange
@@ -254,7 +258,7 @@ namespace Kernel.AppClient
 
                     // Alarm items carry only node and the Ini/End pair, narrowed to int like the
                     // history items.
-                    var iteration = new ALARM_ITEM_REDUNDANCY((int)serverResponse.Node, (int)serverResponse.Ini, (int)serverResponse.End);
+                    var iteration = ProtobufConverter.ConvertToDicAlarmItems(serverResponse.Items);
 
                     _onProcessAlarmItemRedundancyEvent?.Invoke(iteration);
                 }
@@ -262,7 +266,7 @@ namespace Kernel.AppClient
         }
 
         // Process Event Item Redundancy
-        public delegate void OnProcessEventItemRedundancyHandler(EVENT_ITEM_REDUNDANCY iteration);
+        public delegate void OnProcessEventItemRedundancyHandler(List<EventEngItem> iteration);
 
         public static event OnProcessEventItemRedundancyHandler OnProcessEventItemRedundancyEvent
         {
@@ -336,7 +340,7 @@ namespace Kernel.AppClient
                 {
                     var serverResponse = call.ResponseStream.Current;
 
-                    var iteration = new EVENT_ITEM_REDUNDANCY((int)serverResponse.Node, (int)serverResponse.Ini, (int)serverResponse.End);
+                    var iteration = ProtobufConverter.ConvertToListEventItems(serverResponse.Items.ToList());
 
                     _onProcessEventItemRedundancyEvent?.Invoke(iteration);
                 }

@@ -4,11 +4,14 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.History;
 using Kernel.Models;
+using Kernel.Services;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Type = GrpcProto.Protos.Type;
 
 namespace Kernel.AppClient
 {

@@ -323,21 +323,18 @@ namespace Kernel.AppClient
         /// <summary>
         /// The handlers are static, so one assignment is shared by every instance of this helper.
         /// </summary>
-        public delegate void OnProcessHistItemRedundancyHandler(Guid id, int i);
         private static OnProcessHistItemRedundancyHandler _ProcessHistItemRedundancyHandler;
         public static OnProcessHistItemRedundancyHandler ProcessHistItemRedundancyHandler
         {
             get { return _ProcessHistItemRedundancyHandler; }
             set { _ProcessHistItemRedundancyHandler = value; }
         }
-        public delegate void OnProcessAlarmItemRedundancyHandler(Guid id, int i);
         private static OnProcessAlarmItemRedundancyHandler _ProcessAlarmItemRedundancyHandler;
         public static OnProcessAlarmItemRedundancyHandler ProcessAlarmItemRedundancyHandler
         {
             get { return _ProcessAlarmItemRedundancyHandler; }
             set { _ProcessAlarmItemRedundancyHandler = value; }
         }
-        public delegate void OnProcessEventItemRedundancyHandler(Guid projectId, int value);
         private static OnProcessEventItemRedundancyHandler _ProcessEventItemRedundancyHandler;
         public static OnProcessEventItemRedundancyHandler ProcessEventItemRedundancyHandler
         {

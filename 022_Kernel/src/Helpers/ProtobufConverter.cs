@@ -14,7 +14,7 @@ using WatchTagsProto = GrpcProto.Protos.WatchTagsProto;
 
 namespace Kernel.Helpers
 {
-    public static class ProtobufConverter
+    public static partial class ProtobufConverter
     {
         #region Convert to Protobuffer
 

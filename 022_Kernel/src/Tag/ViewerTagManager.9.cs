@@ -3,6 +3,7 @@ using ServiceCommonTypes.Tags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TagTypes;
 
 namespace Kernel.Tag
 {
@@ -157,7 +158,7 @@ namespace Kernel.Tag
 					// The check and assignment are not locked, so two threads calling this
 					// together may each create a placeholder before one is kept.
 					if (cEDuInKU29 == null)
-						cEDuInKU29 = factory.Create(EnumTagType.Integer) as TagInt;
+						cEDuInKU29 = factory.Create(EnumTagType.Integer) as TagInteger;
 					return cEDuInKU29;
 
 				case "Boolean":

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using Kernel.Tag;
+using Xunit;
+
+namespace Kernel.Tests
+{
+    /// <summary>
+    /// Tags created, written, read, saved and loaded through TagManager.
+    /// </summary>
+    [Collection("TagManager")]
+    public class TagManagerTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "tags-" + Guid.NewGuid().ToString("N"));
+
+        public TagManagerTests()
+        {
+            TagManager.Reset();
+        }
+
+        public void Dispose()
+        {
+            TagManager.Reset();
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        private TagManager NewDocument(string name)
+        {
+            TagManager doc = TagManager.CreateManager(name, false);
+            doc.FilePath = Path.Combine(folder, name + ".tg");
+            return doc;
+        }
+
+        [Fact]
+        public void CreatedTagIsWrittenAndReadBackWithItsChangeEvent()
+        {
+            NewDocument("Plant");
+            Assert.True(TagManager.CreateTag("Plant", "Level", "Float"));
+
+            ITag tag = TagManager.GetITag("@Level");
+            object seen = null;
+            tag.Value.RegisterOnChanging((sender, index, newValue) => { seen = newValue; return true; });
+
+            tag.Value.Value = 12.5;
+
+            Assert.Equal(12.5, TagManager.GetITag("Plant/Level").Value.ValueReal);
+            Assert.Equal(12.5, seen);
+            Assert.Equal(EnumTagType.Float, tag.Type);
+        }
+
+        [Fact]
+        public void SavedTagFileLoadsAgain()
+        {
+            TagManager doc = NewDocument("Line1");
+            TagManager.CreateTag("Line1", "Speed", "Integer");
+            TagManager.CreateTag("Line1", "Running", "Boolean");
+            ITag speed = TagManager.GetITag("Speed");
+            speed.Description.ValueString = "Belt speed";
+            speed.InitialValue.ValueInt = 7;
+            doc.Save();
+
+            TagManager.Reset();
+            Assert.Null(TagManager.GetITag("Speed"));
+
+            TagManager.ReloadPersistent(Path.Combine(folder, "Line1.tg"), false);
+
+            ITag loaded = TagManager.GetITag("Speed");
+            Assert.Equal("Belt speed", loaded.Description.ValueString);
+            Assert.Equal(7, loaded.Value.ValueInt);
+            Assert.Same(TagManager.GetManager("Line1"), loaded.GetParent());
+            Assert.IsAssignableFrom<ITagBool>(TagManager.GetITag("Running"));
+        }
+
+        [Fact]
+        public void UnknownNamesAndRepeatedNamesAreRefused()
+        {
+            NewDocument("Plant");
+            TagManager.CreateTag("Plant", "Level", "Float");
+
+            Assert.Null(TagManager.GetITag("@Missing"));
+            Assert.False(TagManager.IsValidTagName("@Missing", true));
+            Assert.False(TagManager.CreateTag("Plant", "Level", "Integer"));
+            Assert.False(TagManager.CreateTag("NoSuchDocument", "Other", "Integer"));
+            Assert.False(TagManager.CreateTag("Plant", "Other", "NoSuchType"));
+        }
+
+        [Fact]
+        public void ValueOfTheWrongTypeIsConvertedOrGivesTheTypesDefault()
+        {
+            NewDocument("Plant");
+            TagManager.CreateTag("Plant", "Count", "Integer");
+            ITag count = TagManager.GetITag("Count");
+
+            count.Value.Value = "42";
+            Assert.Equal(42, count.Value.Value);
+
+            count.Value.Value = "not a number";
+            Assert.Equal(0, count.Value.Value);
+        }
+
+        [Fact]
+        public void TagReferencesInATextAreReplacedByTheirValues()
+        {
+            NewDocument("Plant");
+            TagManager.CreateTag("Plant", "Level", "Integer");
+            TagManager.GetITag("Level").Value.ValueInt = 3;
+
+            Assert.Equal("level 3 m, @Missing", TagManager.ChangeTagsNameToValue("level @Level m, @Missing"));
+        }
+    }
+}

@@ -21,6 +21,9 @@ using Xunit;
 
 namespace Kernel.Tests
 {
+    // The clients reach the runtime's gRPC server through GrpcCertificateHelper's channel; the tests
+    // start that server on 127.0.0.1, so they share the static settings and run one at a time.
+    [Collection("gRPC server")]
     public class ClientsTests
     {
         // The tags server of the test: each asked tag property has the value 42.5.
@@ -35,6 +38,17 @@ namespace Kernel.Tests
             }
         }
 
+        // The helpers server of the test: its redundancy info is what the test sets.
+        private class HelpersServer : GrpcProto.Protos.Helpers.HelpersBase
+        {
+            public static string RedundancyInfo;
+
+            public override Task<GetRedundancyInfoReply> GetRedundancyInfo(GetRedundancyInfoRequest request, ServerCallContext context)
+            {
+                return Task.FromResult(new GetRedundancyInfoReply { RedundancyInfo = RedundancyInfo });
+            }
+        }
+
         // A self-signed certificate, as the program's gRPC certificates are.
         private static X509Certificate2 SelfSigned(string subject)
         {
@@ -44,12 +58,11 @@ namespace Kernel.Tests
             return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
         }
 
-        [Fact]
-        public async Task TagValueIsReadThroughTheTagsClientFromTheServer()
+        // Starts the runtime's gRPC server with one service on a free port of 127.0.0.1 and points
+        // the client settings at it. The client presents certs/SmartViewGrpcClient.pfx of the
+        // install folder and accepts the server's self-signed certificate by its names.
+        private static async Task<WebApplication> StartServer<TService>(string installPath) where TService : class
         {
-            // The client presents certs/SmartViewGrpcClient.pfx of the install folder and accepts
-            // the server's self-signed certificate by its names.
-            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(installPath, "certs"));
             using (X509Certificate2 clientCertificate = SelfSigned("CN=GrpcClient"))
                 File.WriteAllBytes(Path.Combine(installPath, "certs", "SmartViewGrpcClient.pfx"), clientCertificate.Export(X509ContentType.Pfx, "<certificate-password>"));
@@ -70,12 +83,20 @@ namespace Kernel.Tests
                 endpoint.UseHttps(serverCertificate);
             }));
             WebApplication server = builder.Build();
-            server.MapGrpcService<TagsServer>();
+            server.MapGrpcService<TService>();
             await server.StartAsync();
 
-            // The settings point the client at the test server on this machine.
             Program.RemoteIP = "127.0.0.1";
             SmartViewPorts.GrpcServerPort = port;
+            GrpcCertificateHelper.CloseGrpcChannel();
+            return server;
+        }
+
+        [Fact]
+        public async Task TagValueIsReadThroughTheTagsClientFromTheServer()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await StartServer<TagsServer>(installPath);
             var engine = new TagsClientEngine();
             try
             {
@@ -90,6 +111,34 @@ namespace Kernel.Tests
             finally
             {
                 engine.StopServers();
+                await server.StopAsync();
+                Directory.Delete(installPath, true);
+            }
+        }
+
+        [Fact]
+        public async Task TheServerThatRunsTakesTheFirstAddressItsPartnerTheOther()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await StartServer<HelpersServer>(installPath);
+            try
+            {
+                // Fields: failover configured, server 1, server 2, this server's status, its id.
+                HelpersServer.RedundancyInfo = "true,127.0.0.1,127.0.0.2,Running,1";
+                Assert.Equal(("127.0.0.1", "127.0.0.2"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+                Assert.Equal("127.0.0.1", Program.RemoteIP);
+
+                HelpersServer.RedundancyInfo = "true,127.0.0.1,127.0.0.2,StandBy,2";
+                Assert.Equal(("127.0.0.2", "127.0.0.1"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+                Assert.Equal("127.0.0.2", Program.RemoteIP);
+
+                // Without failover the address stays as set.
+                HelpersServer.RedundancyInfo = "false,127.0.0.1,127.0.0.2,Running,1";
+                Assert.Equal(("127.0.0.2", "127.0.0.2"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+            }
+            finally
+            {
+                Program.RemoteIP = "127.0.0.1";
                 await server.StopAsync();
                 Directory.Delete(installPath, true);
             }

@@ -62,6 +62,9 @@ namespace Kernel.Clients
 
         #region Fields no piece declares
 
+        // Held while ViewerTagManager builds a tag property from a value the server sent.
+        public readonly object SYNC_ITAGPROPERTY = new object();
+
         // Shared fallbacks returned when the server is not reached.
         private static readonly string[] fklidxpXA4 = new string[0];
         private static readonly string[] EmptyStrArr = new string[0];

@@ -12,6 +12,19 @@ namespace Kernel.Tag
         public const string SystemTagsName = "SystemTags";
 
         /// <summary>
+        /// The system tags each viewer keeps for itself (its user, its activity, its address).
+        /// </summary>
+        public static readonly List<string> ViewerSystemTags = new List<string>
+        {
+            "CurrentUser", "CurrentUserProfile", "UserActiveTime", "UserActivatedTime", "InactiveTime", "ViewerIP", "ViewerMachineName"
+        };
+
+        public static List<string> LowerViewerSystemTags
+        {
+            get { return ViewerSystemTags.Select(t => t.ToLower()).ToList(); }
+        }
+
+        /// <summary>
         /// A tag of the SystemTags document; null if there is none.
         /// </summary>
         public static ITag GetSystemTag(string name)

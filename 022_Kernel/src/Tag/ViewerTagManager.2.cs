@@ -29,7 +29,7 @@ namespace Kernel.Tag
                 {
                     if (!String.IsNullOrEmpty(itemOnServer.Key))
                     {
-                        newT = AddChangedItemOnCache(itemOnServer, (TagKey)tagName);
+                        newT = TagPropertyFactory(itemOnServer, (TagKey)tagName);
 
                         Monitor.Enter(yGWutOvA6e);
                         lockTaken = true;
@@ -129,7 +129,7 @@ namespace Kernel.Tag
                             TagKey key = new TagKey(serverTags[i]);
                             if (!yGWutOvA6e.ContainsKey(key))
                             {
-                                ITagProperty newT = AddChangedItemOnCache(serverTags[i], key);
+                                ITagProperty newT = TagPropertyFactory(serverTags[i], key);
 
                                 if (!lockTaken)
                                 {
@@ -286,7 +286,7 @@ namespace Kernel.Tag
 
                     AddTagSubscribedCache(Result, serverTags);
 
-                    Thread subscribeThread = new Thread(new ParameterizedThreadStart(DoAddPropertyToSubscribe));
+                    Thread subscribeThread = new Thread(new ParameterizedThreadStart(PropertyChangedHandler));
                     subscribeThread.SetApartmentState(ApartmentState.MTA);
                     subscribeThread.Priority = ThreadPriority.AboveNormal;
                     subscribeThread.Name = "DoAddPropertyToSubscribe Thread";
@@ -310,7 +310,7 @@ namespace Kernel.Tag
 
                 XWyudsA3Pn.Add(id, new List<ChangedItemWithTypeServer>());
 
-                using (ThreadingManager readStates = new ThreadingManager(new ParameterizedThreadStart(GetOnServerTagsMultithread), "GetProperties Thread"))
+                using (ThreadingManager readStates = new ThreadingManager(new ParameterizedThreadStart(GetProperty), "GetProperties Thread"))
                 {
                     foreach (List<string> tagsNameBuffer in tagsNameList)
                     {
@@ -350,7 +350,7 @@ namespace Kernel.Tag
                         TagKey key = new TagKey(itemOnServer[i]);
                         if (!cache.ContainsKey(key))
                         {
-                            ITagProperty newT = AddChangedItemOnCache(itemOnServer[i], key);                            
+                            ITagProperty newT = TagPropertyFactory(itemOnServer[i], key);                            
 
                             if (!lockTaken)
                             {
@@ -438,11 +438,11 @@ namespace Kernel.Tag
 
                     FixBufferByName(tagsName, tagsNameList, tagsPropertyIndex.Count);
 
-                    serverTags = GetOnServerTagsMultithread(tagsNameList, tagsPropertyIndex);
+                    serverTags = GetProperties(tagsNameList, tagsPropertyIndex);
 
                     AddTagSubscribedCache(Result, serverTags);
 
-                    Thread subscribeThread = new Thread(new ParameterizedThreadStart(DoAddPropertyToSubscribe));
+                    Thread subscribeThread = new Thread(new ParameterizedThreadStart(PropertyChangedHandler));
                     subscribeThread.SetApartmentState(ApartmentState.MTA);
                     subscribeThread.Priority = ThreadPriority.AboveNormal;
                     subscribeThread.Name = "DoAddPropertyToSubscribe Thread";

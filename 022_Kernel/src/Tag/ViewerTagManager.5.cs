@@ -202,7 +202,7 @@ namespace Kernel.Tag
                     // originally requested.
                     if (firstAttempt)
                     {
-                        new TagKey(name).Subscribe();
+                        AddTagSubscribed(new TagKey(name));
                         RuntimeLogger.Log(MessageSeverity.Debug, RuntimeSource.Tags,
                             ">>> Tag {0} retrieved through exact name", name);
                     }
@@ -230,7 +230,7 @@ namespace Kernel.Tag
                 }
                 else if (CanAddSubscriptions)
                 {
-                    if (Subscribe(tagKey, syncSubscription)) tagProperty = yGWutOvA6e[tagKey];
+                    if (AddTagSubscribed(tagKey, syncSubscription)) tagProperty = yGWutOvA6e[tagKey];
                 }
             }
             catch (Exception exception)
@@ -254,7 +254,7 @@ namespace Kernel.Tag
             {
                 if (!CanAddSubscriptions) return null;
                 
-                return Subscribe(name, propertiesIndexes);
+                return AddTagsSubscribed(name, propertiesIndexes);
 
             }
             catch (Exception exception)
@@ -273,7 +273,7 @@ namespace Kernel.Tag
             {
                 if(!CanAddSubscriptions) return null;
                 
-                return Subscribe(names);
+                return GetTagsByName(names);
                 
             }
             catch (Exception exception)
@@ -292,7 +292,7 @@ namespace Kernel.Tag
             {
                 if(!CanAddSubscriptions) return null;
                 
-                return Subscribe(names, properties);
+                return GetTagsPropertiesByName(names, properties);
                 
             }
             catch (Exception exception)

@@ -100,6 +100,14 @@ namespace Kernel.Tests
         }
 
         [Fact]
+        public void TheTagsOfAVectorAreListed()
+        {
+            AbstractVector vector = (AbstractVector)TagFactory.CreateTag("Integer", 3);
+
+            Assert.Equal(3, TagManager.GetAllITags(vector, null).Count);
+        }
+
+        [Fact]
         public void TagReferencesInATextAreReplacedByTheirValues()
         {
             NewDocument("Plant");

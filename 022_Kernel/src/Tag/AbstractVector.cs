@@ -15,7 +15,7 @@ namespace Kernel.Tag
     [ProtoInclude(1013, typeof(Vector2Dim))]
     [ProtoInclude(1014, typeof(Vector3Dim))]
     [DataContract(Name = "AbstractVector", Namespace = "Kernel.Tag")]
-    public abstract class AbstractVector : AbstractTypeString, IReferencedObject
+    public abstract class AbstractVector : AbstractTypeString, IReferencedObject, IEnumerator<AbstractTypeString>
     {
         #region member
 
@@ -174,6 +174,8 @@ namespace Kernel.Tag
                 return false;
 
         }
+
+        object System.Collections.IEnumerator.Current => Current;
 
         public void SetIndex(int index) => this.Index = index;
 

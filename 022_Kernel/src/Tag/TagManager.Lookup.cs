@@ -115,6 +115,33 @@ namespace Kernel.Tag
             return list;
         }
 
+        /// <summary>
+        /// Adds to list (a new one if null) every tag in a tag, vector, manager or tag name.
+        /// </summary>
+        public static List<ITag> GetAllITags(object tag, List<ITag> list)
+        {
+            if (list == null)
+                list = new List<ITag>();
+            if (tag is string)
+                tag = GetTypeString((string)tag);
+            if (tag is ITag)
+                list.Add((ITag)tag);
+            else if (tag is TagManager)
+            {
+                foreach (object child in ((TagManager)tag).Tags)
+                    GetAllITags(child, list);
+            }
+            else if (tag is AbstractVector)
+            {
+                List<AbstractTypeString> elements = new List<AbstractTypeString>();
+                foreach (AbstractTypeString element in (AbstractVector)tag)
+                    elements.Add(element);
+                foreach (AbstractTypeString element in elements)
+                    GetAllITags(element, list);
+            }
+            return list;
+        }
+
         public static IList<DynamicVector> RetrieveAllDynamicsTags()
         {
             List<DynamicVector> list = new List<DynamicVector>();

@@ -699,10 +699,20 @@ namespace Kernel.Tag
 
         /// <summary>
         /// Loads (again) a document from its file and registers it, replacing the one of the same
-        /// name; then tells the reload handlers.
+        /// name; then, unless raiseReloaded is false, tells the reload handlers. An empty path
+        /// reloads every document that has a file. The file is the unit of reloading: with a
+        /// tag name (the tag that changed) the whole document is reloaded as well.
         /// </summary>
-        public static TagManager ReloadPersistent(string path, bool isUDT)
+        public static TagManager ReloadPersistent(string path, bool isUDT, string tagName = null, bool raiseReloaded = true)
         {
+            if (string.IsNullOrEmpty(path))
+            {
+                TagManager last = null;
+                foreach (TagManager doc in (isUDT ? udts : managers).Values.Where(d => !string.IsNullOrEmpty(d.filePath)).ToList())
+                    last = ReloadPersistent(doc.filePath, isUDT, null, raiseReloaded);
+                return last;
+            }
+
             TagManager m = LoadFromFile(path, isUDT);
             TagManager old = GetManager(m.Name, isUDT);
             if (old != null)
@@ -717,7 +727,8 @@ namespace Kernel.Tag
                 }
             }
             AddManager(m);
-            OnTagManagerReloaded(m.Name);
+            if (raiseReloaded)
+                OnTagManagerReloaded(m.Name);
             return m;
         }
 

@@ -108,6 +108,31 @@ namespace Kernel.Tests
         }
 
         [Fact]
+        public void DynamicVectorGrowsAndShrinksAndTellsTheRedundancyLink()
+        {
+            NewDocument("Plant");
+            Assert.True(TagManager.CreateDynamicTag("Plant", "Queue", "Integer"));
+            DynamicVector queue = TagManager.GetDynamicVector("Queue");
+            string removed = null;
+            TagManager.RemoveDynamicTagToRedundant handler = (name, index) => removed = name + "[" + index + "]";
+            TagManager.RegisterRemoveDynamicTagToRedundantEvent(handler);
+            try
+            {
+                queue.Add();
+                queue.Add();
+                Assert.Equal(2, TagManager.DynamicLength("Queue"));
+
+                queue.Remove(queue[0], false);
+                Assert.Equal(1, TagManager.DynamicLength("Queue"));
+                Assert.Equal("Plant/Queue[0]", removed);
+            }
+            finally
+            {
+                TagManager.UnregisterRemoveDynamicTagToRedundantEvent(handler);
+            }
+        }
+
+        [Fact]
         public void TagReferencesInATextAreReplacedByTheirValues()
         {
             NewDocument("Plant");

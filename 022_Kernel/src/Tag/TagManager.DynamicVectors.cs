@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Kernel.Tag
@@ -7,6 +8,87 @@ namespace Kernel.Tag
     /// </summary>
     public partial class TagManager
     {
+        public delegate void AddDynamicTagToRedundant(string vectorName, Dictionary<string, object> properties);
+
+        public delegate void RemoveDynamicTagToRedundant(string vectorName, int index);
+
+        public delegate void ClearDynamicTagToRedundant(string vectorName);
+
+        private static AddDynamicTagToRedundant onAddDynamicTag;
+        private static RemoveDynamicTagToRedundant onRemoveDynamicTag;
+        private static ClearDynamicTagToRedundant onClearDynamicTag;
+
+        [ThreadStatic]
+        private static bool clearingVector;
+
+        public static void RegisterAddDynamicTagToRedundantEvent(AddDynamicTagToRedundant handler) { onAddDynamicTag += handler; }
+
+        public static void UnregisterAddDynamicTagToRedundantEvent(AddDynamicTagToRedundant handler) { onAddDynamicTag -= handler; }
+
+        public static void RegisterRemoveDynamicTagToRedundantEvent(RemoveDynamicTagToRedundant handler) { onRemoveDynamicTag += handler; }
+
+        public static void UnregisterRemoveDynamicTagToRedundantEvent(RemoveDynamicTagToRedundant handler) { onRemoveDynamicTag -= handler; }
+
+        public static void RegisterClearDynamicTagToRedundantEvent(ClearDynamicTagToRedundant handler) { onClearDynamicTag += handler; }
+
+        public static void UnregisterClearDynamicTagToRedundantEvent(ClearDynamicTagToRedundant handler) { onClearDynamicTag -= handler; }
+
+        public static DynamicVector GetDynamicVector(string name)
+        {
+            return GetTypeString(name) as DynamicVector;
+        }
+
+        /// <summary>
+        /// Number of elements of a dynamic vector; -1 if the name is no dynamic vector.
+        /// </summary>
+        public static int DynamicLength(string name)
+        {
+            DynamicVector vector = GetDynamicVector(name);
+            return vector == null ? -1 : vector.Count;
+        }
+
+        /// <summary>
+        /// Size of a vector in dimension 1, 2 or 3; -1 if the name is no vector of that many
+        /// dimensions.
+        /// </summary>
+        public static int GetTagSize(string name, int dim)
+        {
+            ITypeString t = GetTypeString(name);
+            if (t is Vector3Dim)
+                return dim == 1 ? ((Vector3Dim)t).Size1.ValueInt : dim == 2 ? ((Vector3Dim)t).Size2.ValueInt : dim == 3 ? ((Vector3Dim)t).Size3.ValueInt : -1;
+            if (t is Vector2Dim)
+                return dim == 1 ? ((Vector2Dim)t).Size1.ValueInt : dim == 2 ? ((Vector2Dim)t).Size2.ValueInt : -1;
+            if (t is Vector1Dim)
+                return dim == 1 ? ((Vector1Dim)t).Size1.ValueInt : -1;
+            return -1;
+        }
+
+        /// <summary>
+        /// Empties a dynamic vector and tells the redundancy link once; with canSaveManager the
+        /// document is saved. False if the name is no dynamic vector.
+        /// </summary>
+        public static bool ClearDynamicVector(string name, bool isRemovingTun = false, bool canPauseUnpause = true, bool canSaveManager = true)
+        {
+            DynamicVector vector = GetDynamicVector(name);
+            if (vector == null)
+                return false;
+            clearingVector = true;
+            try
+            {
+                vector.Clear();
+            }
+            finally
+            {
+                clearingVector = false;
+            }
+            if (canSaveManager && vector.GetParent() != null)
+                vector.GetParent().Save();
+            ClearDynamicTagToRedundant h = onClearDynamicTag;
+            if (h != null)
+                h(name);
+            savedVersion++;
+            return true;
+        }
         /// <summary>
         /// The name a vector is found by: "Document/.../Vector".
         /// </summary>
@@ -33,6 +115,9 @@ namespace Kernel.Tag
             vector.Add(element);
             if (!isImport && vector.GetParent() != null)
                 vector.GetParent().Save();
+            AddDynamicTagToRedundant h = onAddDynamicTag;
+            if (h != null)
+                h(GetVectorFullName(vector), new Dictionary<string, object>());
             savedVersion++;
             return element;
         }
@@ -59,6 +144,9 @@ namespace Kernel.Tag
             vector.Remove(vector[index]);
             if (canSaveManager && vector.GetParent() != null)
                 vector.GetParent().Save();
+            RemoveDynamicTagToRedundant h = onRemoveDynamicTag;
+            if (raiseEvents && !clearingVector && h != null)
+                h(vectorFullName, index);
             savedVersion++;
             return true;
         }

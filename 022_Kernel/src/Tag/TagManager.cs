@@ -648,18 +648,83 @@ namespace Kernel.Tag
         }
 
         /// <summary>
+        /// Creates (and registers) an empty document or data type; false if one of that name is
+        /// there already.
+        /// </summary>
+        public static bool Create(string docName, bool isUDT = false)
+        {
+            if (string.IsNullOrEmpty(docName) || GetManager(docName, isUDT) != null)
+                return false;
+            CreateManager(docName, isUDT);
+            return true;
+        }
+
+        /// <summary>
+        /// Creates a one-, two- or three-dimension vector (the dimensions above 0) in a document.
+        /// </summary>
+        public static bool CreateArray(string docName, string tagName, string type, int dim1, int dim2, int dim3)
+        {
+            object vector = dim3 > 0 ? TagFactory.CreateTag(type, dim1, dim2, dim3)
+                : dim2 > 0 ? TagFactory.CreateTag(type, dim1, dim2)
+                : TagFactory.CreateTag(type, dim1);
+            return AddNewTag(docName, tagName, vector);
+        }
+
+        public static bool CreateDynamicTag(string docName, string tagName, string type)
+        {
+            return AddNewTag(docName, tagName, TagFactory.CreateDynamicVector(type));
+        }
+
+        /// <summary>
+        /// The tags of every document but one, by upper-case name.
+        /// </summary>
+        public static Dictionary<string, object> RetrieveOtherTagsMap(string managerName)
+        {
+            Dictionary<string, object> map = new Dictionary<string, object>();
+            foreach (TagManager m in managers.Values)
+            {
+                if (string.Compare(m.Name, managerName, StringComparison.OrdinalIgnoreCase) == 0)
+                    continue;
+                foreach (object o in m.Tags)
+                {
+                    ITypeString t = o as ITypeString;
+                    if (t != null)
+                        map[t.AtomicName.ToUpper()] = o;
+                }
+            }
+            return map;
+        }
+
+        private static ITag screenTagDummy;
+
+        /// <summary>
+        /// A string tag in no document, standing for a screen tag that is not resolved.
+        /// </summary>
+        public static ITag ScreenTagDummy
+        {
+            get
+            {
+                if (screenTagDummy == null)
+                    screenTagDummy = TagFactory.CreateTag(EnumTagType.String) as ITag;
+                return screenTagDummy;
+            }
+        }
+
+        /// <summary>
         /// Creates a tag of a type name ("Integer", "Float", "Boolean", "String", "DateTime" or a
         /// data type) in a document, and saves the document. False if the document is missing,
         /// the name is taken or the type is unknown.
         /// </summary>
         public static bool CreateTag(string docName, string tagName, string type)
         {
+            return AddNewTag(docName, tagName, TagFactory.CreateTag(type));
+        }
+
+        private static bool AddNewTag(string docName, string tagName, object tag)
+        {
             TagManager m = GetFolder(docName);
             tagName = StripAt(tagName);
-            if (m == null || string.IsNullOrEmpty(tagName) || tagsMap.ContainsKey(tagName.ToUpper()) || m.Contains(tagName))
-                return false;
-            object tag = TagFactory.CreateTag(type);
-            if (tag == null)
+            if (m == null || tag == null || string.IsNullOrEmpty(tagName) || tagsMap.ContainsKey(tagName.ToUpper()) || m.Contains(tagName))
                 return false;
             m.Add(tagName, tag);
             tagsMap[tagName.ToUpper()] = tag;

@@ -1,9 +1,16 @@
+using System;
 using Kernel.Alarm;
 
 namespace Kernel.Clients
 {
-    public partial class AlarmServiceClients
+    // Opened for one call and disposed after it (using blocks of the function library).
+    public partial class AlarmServiceClients : IDisposable
     {
+        public void Dispose()
+        {
+            Close();
+        }
+
         // Raised for each event item the server streams to this client (OnReceiveEventItemEvent).
         public delegate void OnReceiveEventItemHandler(EventItem eventItem);
     }

@@ -8,7 +8,7 @@ using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {
-    public class EventsServiceClient
+    public partial class EventsServiceClient
     {
 
         private Events.EventsClient _client;

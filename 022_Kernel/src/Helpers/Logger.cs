@@ -14,7 +14,7 @@ namespace Kernel.Helpers
     /// <see cref="MessageData"/> events that the output, build, find and runtime panes (and the
     /// gRPC logger service) listen to, and written to the log file when asked.
     /// </summary>
-    public class Logger
+    public partial class Logger
     {
         public delegate void AppCrashHandler(MessageData messageData);
 

@@ -73,7 +73,7 @@ namespace Kernel.Helpers
             }
         }
 
-        public static GrpcChannel CreateGrpcChannel(string address, bool retry, TimeSpan? timeout = null)
+        public static GrpcChannel CreateGrpcChannel(string address, bool retry = false, TimeSpan? timeout = null)
         {
             MethodConfig methodConfig = null;
             if (retry)

@@ -4,7 +4,9 @@ using System.Linq;
 using Grpc.Core;
 using GrpcProto.Protos;
 using Kernel.Alarm;
+using Kernel.Historical;
 using Kernel.Helpers;
+using static OpenIOT.Logger;
 
 namespace Kernel.AppClient
 {

@@ -3,12 +3,11 @@ using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.LogLevel;
 using GrpcProto.Protos;
 using Kernel.AppClient;
+using Kernel.Data;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
-using System.Threading.Tasks;
-using System;
 
 namespace Kernel.Clients;
 

@@ -226,7 +226,7 @@ namespace Kernel.Tag
                             memberCallTmp = memberCallTmp.Split('[')[0];
                         ITypeString member = udt.Get(memberCallTmp) as ITypeString;
 
-                        if (TagManager.IsDummyTag(member as TagBase))
+                        if (TagManager.IsDummyTag(member as AbstractTypeString))
                         {
                             _error = new KeyValuePair<EnumTagStringErrors, string>(EnumTagStringErrors.InvalidMember, memberCall);
                             return;

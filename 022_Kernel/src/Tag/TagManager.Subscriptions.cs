@@ -40,6 +40,21 @@ namespace Kernel.Tag
             }
         }
 
+        /// <summary>
+        /// Releases the subscriptions of a viewer that left: its events leave every subscribed
+        /// property, and the events no viewer holds any more are removed.
+        /// </summary>
+        public static void UnsubscribeFromViewerClosed(string viewerId)
+        {
+            List<TagProperty> properties;
+            lock (subscriptions)
+            {
+                properties = new List<TagProperty>(subscriptions);
+            }
+            foreach (TagProperty property in properties)
+                property.RemoveEvents(viewerId);
+        }
+
         public static bool IsSubscribed(TagProperty property)
         {
             lock (subscriptions)

@@ -253,7 +253,15 @@ namespace Kernel.Tag
                 root = root.GetParent();
             if (string.IsNullOrEmpty(root.filePath))
                 return;
-            root.WriteFile(root.filePath);
+            IsSaveManagerRunning = true;
+            try
+            {
+                root.WriteFile(root.filePath);
+            }
+            finally
+            {
+                IsSaveManagerRunning = false;
+            }
             savedVersion++;
         }
 
@@ -359,6 +367,11 @@ namespace Kernel.Tag
         {
             get { return savedVersion; }
         }
+
+        /// <summary>
+        /// True while a document is being written to its file.
+        /// </summary>
+        public static bool IsSaveManagerRunning { get; private set; }
 
         /// <summary>
         /// Set while alarm acknowledgements are written, so the writes reach every client.
@@ -589,7 +602,7 @@ namespace Kernel.Tag
             return folder == null ? null : folder.Get(name.Substring(slash + 1)) as ITypeString;
         }
 
-        public static ITag GetFromFullPath(string path, bool createIfDynamic)
+        public static ITag GetFromFullPath(string path, bool create)
         {
             return GetTypeString(path) as ITag;
         }

@@ -189,32 +189,9 @@ namespace Kernel.Tag
                         if (!String.IsNullOrEmpty(current.Key))
                         {
                             key = new TagKey(current);
-                            ITagProperty propGood = null;
-
-                            try
-                            {
-                                Monitor.Enter(hGVJz3qZMs.SYNC_ITAGPROPERTY);
-                                propGood = new CustomTagProperty(current.Key, current.Name, current.PropertyIndex);
-                                byte[] internalBufferSafe;
-                                propGood.Value = propGood.SetValue(current.Value, out internalBufferSafe);
-
-                                if (propGood.Buffer == null)
-                                {
-                                    propGood.BufferInternal = internalBufferSafe;
-                                    if (propGood.BufferInternal != null)
-                                        propGood.Buffer = System.Runtime.InteropServices.GCHandle.Alloc(propGood.BufferInternal, System.Runtime.InteropServices.GCHandleType.Pinned);
-                                }
-                                else
-                                {
-                                    propGood.BufferInternal = internalBufferSafe;
-                                }
-                            }
-                            finally
-                            {
-                                Monitor.Exit(hGVJz3qZMs.SYNC_ITAGPROPERTY);
-                            }
-                            ITagProperty cpp = propGood;
-                            cpp.ChangedByClient = true;
+                            // The property is built by DownloadTagPropertyFactory (.6), the twin of the buffer-based
+                            // property this block constructed with members declared nowhere.
+                            ITagProperty cpp = DownloadTagPropertyFactory(current, key);
 #if true
                             bool lockTaken = false;
                             try

@@ -147,7 +147,7 @@ namespace Kernel.Tag
                 }
 
                 Kernel.Helpers.Paths.Project = HelpersServiceClients.GetProjectPath();
-                bool WaitRead = HelpersServiceClients.GetRTTimeZoneInfo();
+                TimeZoneInfo WaitRead = HelpersServiceClients.GetRTTimeZoneInfo();
 
                 // Inizializzo anche i Security Settings
                 // Se non lo faccio per problemi di sincronizzazione potrebbero risultare credenziali in memoria vuote

@@ -29,7 +29,7 @@ namespace Kernel.DataBaseHelper {
             bool c = false;
 
             try {
-                // Blocks until IsConnected reports true, re-checking once per second with no
+                // Blocks until IsConnected() reports true, re-checking once per second with no
                 // timeout, so an unreachable database keeps the caller here indefinitely.
                 ConnectToDatabase(hlOlj83Nch, lcsl86fOqp);
 

@@ -186,6 +186,13 @@ namespace Kernel.Messages
         }
 
 		/// <summary>
+		/// A message of an exception that names no file.
+		/// </summary>
+		public MessageData(Exception ex) : this(ex, "")
+		{
+		}
+
+		/// <summary>
 		/// Initializes a new instance of the <see cref="T:MessageData" /> class.
 		/// </summary>
 		/// <param name="ex">The exception.</param>

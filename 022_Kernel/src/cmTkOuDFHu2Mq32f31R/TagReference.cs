@@ -53,7 +53,7 @@ namespace cmTkOuDFHu2Mq32f31R
                 }
                 // Lookup only, with create false, so an unknown name never adds a point to the
                 // registry.
-                tag = TagManager.GetFromFullPath(value, createIfDynamic:false);
+                tag = TagManager.GetFromFullPath(value, create:false);
                 // Only a placeholder that resolves to a real point raises the flag; the caller
                 // clears it through NeedsSubscription.
                 if (wasDummy && !TagManager.IsDummyTag((ITypeString)tag))

@@ -1,5 +1,5 @@
 // Stand-in for the Extended WPF Toolkit's Xceed.Wpf.Toolkit.DateTimePicker: a text box that shows and
-// parses the date and time, with a drop-down calendar that picks the day and keeps the time of day.
+// parses the date and time (in its CultureInfo and FormatString), with a drop-down calendar that picks the day and keeps the time of day.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -20,6 +20,14 @@ namespace Xceed.Wpf.Toolkit
         private readonly Popup popup;
         private readonly Calendar calendar;
         private bool updating;
+
+        public static readonly DependencyProperty CultureInfoProperty = DependencyProperty.Register(
+            "CultureInfo", typeof(CultureInfo), typeof(DateTimePicker),
+            new PropertyMetadata(CultureInfo.CurrentCulture, (d, e) => ((DateTimePicker)d).ShowValue(((DateTimePicker)d).Value)));
+
+        public static readonly DependencyProperty FormatStringProperty = DependencyProperty.Register(
+            "FormatString", typeof(string), typeof(DateTimePicker),
+            new PropertyMetadata(null, (d, e) => ((DateTimePicker)d).ShowValue(((DateTimePicker)d).Value)));
 
         public DateTimePicker()
         {
@@ -58,6 +66,31 @@ namespace Xceed.Wpf.Toolkit
 
         private FrameworkElement Root { get; }
 
+        /// <summary>The culture the date is shown and read in.</summary>
+        public CultureInfo CultureInfo
+        {
+            get { return (CultureInfo)GetValue(CultureInfoProperty); }
+            set { SetValue(CultureInfoProperty, value); }
+        }
+
+        /// <summary>The format the date is shown in (the culture's general format when empty).</summary>
+        public string FormatString
+        {
+            get { return (string)GetValue(FormatStringProperty); }
+            set { SetValue(FormatStringProperty, value); }
+        }
+
+        /// <summary>The text shown; setting it reads the date from it.</summary>
+        public string Text
+        {
+            get { return textBox.Text; }
+            set
+            {
+                textBox.Text = value ?? string.Empty;
+                CommitText();
+            }
+        }
+
         protected override int VisualChildrenCount => 1;
 
         protected override Visual GetVisualChild(int index) => Root;
@@ -84,7 +117,8 @@ namespace Xceed.Wpf.Toolkit
             if (IsDisposed)
                 return;
             updating = true;
-            textBox.Text = value.HasValue ? value.Value.ToString("G", CultureInfo.CurrentCulture) : string.Empty;
+            string format = string.IsNullOrEmpty(FormatString) ? "G" : FormatString;
+            textBox.Text = value.HasValue ? value.Value.ToString(format, CultureInfo ?? CultureInfo.CurrentCulture) : string.Empty;
             calendar.SelectedDate = value?.Date;
             updating = false;
         }
@@ -98,7 +132,9 @@ namespace Xceed.Wpf.Toolkit
             {
                 Value = null;
             }
-            else if (DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime parsed))
+            else if ((!string.IsNullOrEmpty(FormatString)
+                      && DateTime.TryParseExact(text, FormatString, CultureInfo ?? CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime parsed))
+                     || DateTime.TryParse(text, CultureInfo ?? CultureInfo.CurrentCulture, DateTimeStyles.None, out parsed))
             {
                 Value = parsed;
             }

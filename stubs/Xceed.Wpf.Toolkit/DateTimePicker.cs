@@ -57,8 +57,9 @@ namespace Xceed.Wpf.Toolkit
             DockPanel panel = new DockPanel();
             DockPanel.SetDock(dropDownButton, Dock.Right);
             panel.Children.Add(dropDownButton);
-            panel.Children.Add(textBox);
             panel.Children.Add(popup);
+            // The last child fills the rest of the panel.
+            panel.Children.Add(textBox);
             AddVisualChild(panel);
             Root = panel;
             ShowValue(Value);

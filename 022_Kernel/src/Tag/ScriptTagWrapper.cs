@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Kernel.Managers;
 using ConfigSuite.Internationalization;
 using ServiceCommonTypes.Tags;
-using GrpcProto.Tags;
 using System.Collections;
 using Kernel.Helpers;
 using Kernel.Messages;

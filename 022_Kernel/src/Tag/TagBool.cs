@@ -1,4 +1,5 @@
 using ConfigSuite;
+using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 using Kernel.Alarm;
 using Kernel.Helpers;
 using Kernel.Messages;
@@ -407,9 +408,9 @@ namespace Kernel.Tag
 
 		#endregion
 
-		internal override void CopyFrom(AbstractTag tag)
+		internal override void CopyProperties(AbstractTag tag)
 		{
-			base.CopyFrom(tag);
+			base.CopyProperties(tag);
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Kernel.Tag.Enum;
+using TagReferences;
+using TagTypes;
 
 namespace Kernel.Tag
 {

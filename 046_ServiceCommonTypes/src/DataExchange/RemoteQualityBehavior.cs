@@ -1,19 +1,20 @@
 namespace ServiceCommonTypes.DataExchange
 {
     /// <summary>
-    /// What a consumed tag shows when its remote value arrives with bad quality or not at all.
-    /// PassThrough, the zero value, takes the remote value and quality as they come.
+    /// What a consumed tag shows when its remote value arrives with bad quality: the last good
+    /// value, the value marked bad, or the tag's fallback value. The tags editor picks the value
+    /// by its index in that order, so keep it.
     /// </summary>
     public enum RemoteQualityBehavior
     {
-        PassThrough,
-        Normalize,
         HoldLastValue,
-        UseFallbackValue,
         MarkBad,
+        UseFallbackValue,
 
         // Other spellings the callers use.
         UseCurrentValue = HoldLastValue,
+        PassThrough = MarkBad,
+        Normalize = MarkBad,
         UseFallback = UseFallbackValue,
         Override = UseFallbackValue
     }

@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using ConfigSuite.ProjectSettings.LogLevel;
 using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
+using System;
+using System.Linq;
 
 namespace Kernel.AppClient;
 

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using ConfigSuite;
-using ConfigSuite.BaseProject;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Google.Protobuf.WellKnownTypes;
@@ -16,6 +15,7 @@ using ProtoBuf;
 using ReadGetTagHistoryRequest = GrpcProto.Protos.ReadGetTagHistoryRequest;
 using ReadGetTagsHistoryRequest = GrpcProto.Protos.ReadGetTagsHistoryRequest;
 using HistoryItem = Kernel.History.HistoryItem;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.AppClient
 {

@@ -12,20 +12,17 @@ namespace Kernel.Clients
 	using System.Xml.Serialization;
 	using ConfigSuite;
 	using ConfigSuite.ProjectSettings;
-	using DynamicVectorGrpcClient;
 	using Engine;
 	using GrpcProto.Protos;
 	using Grpc.Net.Client;
 	using Grpc.Core;
 	using Google.Protobuf.WellKnownTypes;
-	using GrpcTagsClientStatic;
 	using Kernel.Helpers;
-	using Kernel.Platform;
 	using Kernel.Tag;
 	using ServiceCommonTypes.Tags;
 	using Tag = Kernel.Tag;
-	using Kernel.Enums;
-	using Kernel.VM;
+using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 	public partial class TagsClientEngine : AbstractEngine
 	{
 		private void CloseConnections()
@@ -247,19 +244,6 @@ namespace Kernel.Clients
 			{
 				Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "TagsClientEngine.UnregisterReloadTagsClient");
 			}
-		}
-		public void RegisterCommunicationChanged(ITagChangedCallback callback)
-		{
-			Task.Factory.StartNew((Action)(() =>
-			{
-				if (this.xyGiiVGZNr == null)
-					return;
-				ServerHandlerCallback @object = new ServerHandlerCallback(callback);
-				this.vNtiIkP7sK = new CancellationTokenSource();
-				AsyncDuplexStreamingCall<RegisterCommunicationChangedRequest, RegisterCommunicationChangedResponse> ac = this.xyGiiVGZNr.RegisterCommunicationChanged(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
-				this.LlgilDSFdF = new CancellationTokenSource();
-				new ServerUnaryCall(ac, (ServerHandler)@object, this.LlgilDSFdF).TwJlscDKn5();
-			}));
 		}
 		public void SubscribeProperty(ITagProperty prop, bool forceSendProperties = false)
 		{

@@ -6,12 +6,12 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
-using ServiceCommonTypes.General;
 using Kernel.Engine;
 using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.ProjectSettings;
 using Google.Protobuf;
 using ServiceCommonTypes;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

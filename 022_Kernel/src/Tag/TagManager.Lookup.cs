@@ -12,6 +12,19 @@ namespace Kernel.Tag
         public const string SystemTagsName = "SystemTags";
 
         /// <summary>
+        /// The system tags each viewer keeps for itself (its user, its activity, its address).
+        /// </summary>
+        public static readonly List<string> ViewerSystemTags = new List<string>
+        {
+            "CurrentUser", "CurrentUserProfile", "UserActiveTime", "UserActivatedTime", "InactiveTime", "ViewerIP", "ViewerMachineName"
+        };
+
+        public static List<string> LowerViewerSystemTags
+        {
+            get { return ViewerSystemTags.Select(t => t.ToLower()).ToList(); }
+        }
+
+        /// <summary>
         /// A tag of the SystemTags document; null if there is none.
         /// </summary>
         public static ITag GetSystemTag(string name)
@@ -98,6 +111,33 @@ namespace Kernel.Tag
                 if (!includeSystemTags && string.Compare(m.Name, SystemTagsName, true) == 0)
                     continue;
                 list.AddRange(m.FlatTags);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Adds to list (a new one if null) every tag in a tag, vector, manager or tag name.
+        /// </summary>
+        public static List<ITag> GetAllITags(object tag, List<ITag> list)
+        {
+            if (list == null)
+                list = new List<ITag>();
+            if (tag is string)
+                tag = GetTypeString((string)tag);
+            if (tag is ITag)
+                list.Add((ITag)tag);
+            else if (tag is TagManager)
+            {
+                foreach (object child in ((TagManager)tag).Tags)
+                    GetAllITags(child, list);
+            }
+            else if (tag is AbstractVector)
+            {
+                List<AbstractTypeString> elements = new List<AbstractTypeString>();
+                foreach (AbstractTypeString element in (AbstractVector)tag)
+                    elements.Add(element);
+                foreach (AbstractTypeString element in elements)
+                    GetAllITags(element, list);
             }
             return list;
         }

@@ -1,8 +1,4 @@
-using RTLS;
 using Kernel.Tag;
-using Kernel.RuntimeManager;
-using Kernel.SystemLogger;
-using Kernel.Component;
 using Kernel;
 /*!!!!!!!!!!!!!!!!!!!!!!!!!!!!DO NOT DELETE THE COMMENT BELLOW, IT WILL BE USE TO UPDATED SCRIPT AUTOMATICALY WITH COMMAND CUSTOM LOGIC!!!!!!!!!!!!!!!!!!!!!!!!!!!!*/
 //{SC_Using}

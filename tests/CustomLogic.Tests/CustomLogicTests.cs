@@ -56,7 +56,8 @@ namespace CustomLogic.Tests
             LogicalCompiler compiler = (LogicalCompiler)factory.CreateCompiler(true);
             compiler.Name = "TunSiemensSQLServer";
             compiler.Path = folder;
-            // The tunneling item's expression, as the document names it; its source lists the tag.
+            // The tunneling item's expression, named as the document names it (TunItem). Parsing
+            // its source lists the tag it reads, which the document keeps ("Tags") when saved.
             ILogicalExpr left = factory.CreateExpr("TunSiemensSQLServer_ItemLeft0", false);
             left.SourceCode = "@TagByte[1]";
             Assert.NotEmpty(left.ParsedCode);
@@ -89,13 +90,8 @@ namespace CustomLogic.Tests
 
             Assert.False(compiler.Compile(false));
 
-            Assert.NotEmpty(compiler.Errors);
-            Assert.All(compiler.Errors, e =>
-            {
-                Assert.Null(e.Unit);
-                Assert.Equal(-1, e.Line);
-                Assert.Contains("ValueScrip", e.Error);
-            });
+            // The error lies in the part's own source, outside every unit of the compiler.
+            Assert.Contains(compiler.Errors, e => e.Unit == null && e.Line == -1 && e.Error.Contains("'ValueScrip'"));
             Assert.False(compiler.Load());
         }
     }

@@ -4,10 +4,11 @@ using Kernel.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {
-    public class EventsServiceClient
+    public partial class EventsServiceClient
     {
 
         private Events.EventsClient _client;

@@ -2,11 +2,9 @@ using System;
 using ConfigSuite;
 using System.Threading;
 
-using Kernel.Accesses;
 using Kernel.Collections;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Securities;
 using Kernel.Tag;
 
 using Tags = ServiceCommonTypes.Tags;
@@ -26,7 +24,7 @@ public partial class TagsClientEngine : Engine.AbstractEngine {
     /// This is used to know which comm tags I must get from the comm tags server
     /// </summary>
     /// <param name="callback"></param>
-    private async void RegisterCommunicationChanged(Tags.ITagChangedCallback callback) {
+    public async void RegisterCommunicationChanged(Tags.ITagChangedCallback callback) {
         // Runs as async void, so a caller cannot await it or observe failures; every exception
         // must be caught here or it would be rethrown on the synchronization context.
         try {

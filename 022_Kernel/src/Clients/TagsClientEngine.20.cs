@@ -9,6 +9,8 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients;
 

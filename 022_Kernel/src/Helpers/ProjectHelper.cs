@@ -1,18 +1,13 @@
 using ConfigSuite;
-using ConfigSuite.DataTransfer;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.AppClient;
-using Kernel.AppClient.Client;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.WebApiUtil;
-using ServiceCommonTypes.Redundancy;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Loader;
-using CommunicationMessage = ConfigSuite.DataTransfer.CommunicationMessage;
 
 namespace Kernel.Helpers
 {

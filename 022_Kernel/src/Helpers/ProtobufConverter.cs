@@ -1,6 +1,5 @@
 using ConfigSuite.Notifications;
 using GrpcProto.Protos;
-using Helpers.Observable;
 using Kernel.Alarm;
 using Kernel.DataBaseHelper;
 using Kernel.Messages;
@@ -15,11 +14,11 @@ using WatchTagsProto = GrpcProto.Protos.WatchTagsProto;
 
 namespace Kernel.Helpers
 {
-    public class ProtobufConverter
+    public static partial class ProtobufConverter
     {
         #region Convert to Protobuffer
 
-        public static ServiceCommonTypes.Tags.MultiTagViewerConfig ConvertMultiTagViewerConfig(MultiTagViewerConfigProto proto)
+        public static ServiceCommonTypes.Tags.MultiTagViewerConfig ConvertMultiTagViewerConfig(this MultiTagViewerConfigProto proto)
         {
             if (proto is null) 
                 return null;
@@ -113,7 +112,7 @@ namespace Kernel.Helpers
         }
 
 
-        public static ServiceCommonTypes.Tags.ChangedItemWithTypeServer CovertToChangedItemWithTypeServer(ChangedItemWithTypeServerProto proto)
+        public static ServiceCommonTypes.Tags.ChangedItemWithTypeServer CovertToChangedItemWithTypeServer(this ChangedItemWithTypeServerProto proto)
         {
             ServiceCommonTypes.Tags.ChangedItemWithTypeServer changedItem = new ServiceCommonTypes.Tags.ChangedItemWithTypeServer();
 
@@ -405,7 +404,7 @@ namespace Kernel.Helpers
             return proto;
         }
 
-        public static Messages.MessageData[] ConvertToMessageDatasProto(MessageDataProto[] protos)
+        public static Messages.MessageData[] ConvertToMessageDatasProto(this MessageDataProto[] protos)
         {
             Messages.MessageData[] datas = new Messages.MessageData[protos.Length];
             for (int i = 0; i < protos.Length; i++)
@@ -438,7 +437,7 @@ namespace Kernel.Helpers
             return data;
         }
 
-        public static MessageDataProto ConvertToMessageDataProto(Messages.MessageData data)
+        public static MessageDataProto ConvertToMessageDataProto(this Messages.MessageData data)
         {
             if (data == null)
                 return null;

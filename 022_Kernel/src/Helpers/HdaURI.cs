@@ -7,7 +7,7 @@ namespace Kernel.Helpers
     /// CHAR_PROPERTIES_SEPARATION; each property below reads and writes one fixed field position,
     /// so the positions must not be reused or reordered.
     /// </summary>
-    public class HdaURI : CommURI, IHdaURI, IDisposable, ICloneable
+    public partial class HdaURI : CommURI, IHdaURI, IDisposable, ICloneable
     {
         #region Properties
         public string ItemHda

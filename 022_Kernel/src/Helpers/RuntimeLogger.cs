@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace Kernel.Helpers
 {
-    public abstract class RuntimeLogger
+    public abstract partial class RuntimeLogger
     {
         /// <summary>
         /// Passed to the main logger with every message. These are internal, so other kernel code

@@ -6,6 +6,7 @@ using ConfigSuite.Internationalization;
 
 using Kernel.Tag;
 using Kernel.Exceptions;
+using ScreenTagIndex = Kernel.Tag.ScreenTagItem.ScreenTagIndex;
 
 namespace Kernel.Logic
 {

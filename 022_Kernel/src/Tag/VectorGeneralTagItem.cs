@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Vector = Kernel.Tag.AbstractVector;
 
 namespace Kernel.Tag
 {
@@ -39,6 +40,8 @@ namespace Kernel.Tag
             return false;
         }
 
+#if false // another version's FillProp: it assigns a name to ITag.Name (a read-only ITagProperty) and to ITypeString.Name
+           // (declared nowhere); GeneralTagItem.FillProp, the one the callers fit, reads the property instead.
         /// <summary>
         /// ITag items take their name from property position 3, all other types from position 2.
         /// </summary>
@@ -60,6 +63,7 @@ namespace Kernel.Tag
                 }
         }
 
+#endif
         /// <summary>
         /// A missing tag fails; no indexes at all passes. Any other index count than the vector's
         /// dimension count is an InvalidIndex error.

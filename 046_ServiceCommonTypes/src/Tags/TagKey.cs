@@ -7,7 +7,7 @@ namespace ServiceCommonTypes.Tags
     /// la stringa viene formattata eliminado i nomi dei manager e formattando tutti i caratteri in maiuscolo
     /// evitando di dover fare dei confronti migliori nel GetHashCode e nel Equals
     /// </summary>
-    public class TagKey : IEquatable<TagKey>
+    public partial class TagKey : IEquatable<TagKey>
     {
         #region Private Members
 

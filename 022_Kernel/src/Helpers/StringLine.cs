@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Kernel.Helpers
 {
-    public class StringLine
+    public partial class StringLine
     {
         IList<string> values;
         char sep;

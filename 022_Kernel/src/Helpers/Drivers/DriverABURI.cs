@@ -1,4 +1,3 @@
-using Kernel.Drivers.Models.Interfaces;
 
 namespace Kernel.Helpers.Drivers
 {

@@ -51,6 +51,15 @@ namespace Kernel.Tag
             return _parent;
         }
 
+        /// <summary>
+        /// A property of this element when it is a tag (ITag.GetProperty), as the custom logic
+        /// reads a vector's element (vector[i].GetProperty(key)); null for vectors and folders.
+        /// </summary>
+        public virtual ITagProperty GetProperty(int propertyKey)
+        {
+            return (this as ITag)?.GetProperty(propertyKey);
+        }
+
         public virtual string AtomicName
         {
             get

@@ -165,6 +165,19 @@ namespace Kernel.Tag
             return i < 0 ? null : tags[i];
         }
 
+        /// <summary>
+        /// The lookup of the custom logic's generated code, Get("Tag", index, version): index and
+        /// version are the child's place and this manager's Version when the code was generated
+        /// (TagItem.TagIndex, DictionaryVersion). While the version is the same the child is taken
+        /// from its place; otherwise it is looked up by name.
+        /// </summary>
+        public object Get(string name, int index, int dictionaryVersion)
+        {
+            if (dictionaryVersion == version && index >= 0 && index < tags.Count)
+                return tags[index];
+            return Get(name);
+        }
+
         public ITag GetTag(string name)
         {
             return Get(name) as ITag;

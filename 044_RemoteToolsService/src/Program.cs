@@ -1,4 +1,5 @@
 using ConfigSuite.Configuration;
+using Kernel.Helpers;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.AspNetCore.Server.Kestrel.Https;
@@ -60,6 +61,7 @@ namespace RemoteToolsService
                             httpsOptions.ServerCertificate = X509CertificateLoader.LoadPkcs12FromFile(path, settings["CertificatePassword"]);
                             httpsOptions.ClientCertificateMode = ClientCertificateMode.RequireCertificate;
                             httpsOptions.SslProtocols = SslProtocols.Tls12;
+                            httpsOptions.ClientCertificateValidation = new Func<X509Certificate2, X509Chain, System.Net.Security.SslPolicyErrors, bool>(GrpcCertificateHelper.ValidationRemoteToolsClientCertificate);
                             listenOptions.UseHttps(httpsOptions);
                         });
                     });

@@ -24,6 +24,8 @@ namespace RemoteToolsService
             {
                 endpoints.MapGrpcService<TargetService>();
                 endpoints.MapGrpcService<ProjectService>();
+                endpoints.MapGrpcService<RedundancyService>();
+                endpoints.MapGrpcService<LicenseService>();
             });
         }
     }

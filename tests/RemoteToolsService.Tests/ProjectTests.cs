@@ -136,6 +136,18 @@ namespace RemoteToolsService.Tests
         }
 
         [Fact]
+        public void PlayRemote_AnswersNoProjectThenNoRuntime()
+        {
+            // 1: no project file in the folder; 3: the project is there but no runtime is
+            // installed beside the service.
+            Assert.Equal(1, client.PlayRemote(new PlayRemoteRequest { TargetPath = target, ProjectName = "Demo" }).Status);
+
+            Upload(ProjectZip(new byte[10]));
+
+            Assert.Equal(3, client.PlayRemote(new PlayRemoteRequest { TargetPath = target, ProjectName = "Demo" }).Status);
+        }
+
+        [Fact]
         public void IsRunningRemote_IsFalseWithNoRuntimeStarted()
         {
             Assert.False(client.IsRunningRemote(new IsRunningRemoteRequest()).IsRunning);

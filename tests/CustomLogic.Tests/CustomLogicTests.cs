@@ -9,17 +9,16 @@ using Xunit;
 namespace CustomLogic.Tests
 {
     /// <summary>
-    /// A class of a *CustomLogic part (082, the tunneling document TunSiemensSQLServer) compiled by
-    /// the Kernel's compiler into SmartView.CustomLogic.&lt;Name&gt;.dll, loaded as the runtime loads
-    /// a document's library, and its function called by the document's expression on the tags its
-    /// GetTags method names; a part source with an error reports the compiler's message through
-    /// ICompilationError.
+    /// A class of a *CustomLogic part (082, the tunneling document TunSiemensSQLServer) built by
+    /// the Kernel's compiler: its members go in as a unit without function header, as a screen
+    /// hands its members, and Compile writes SmartView.CustomLogic.&lt;Name&gt;.dll. The runtime
+    /// finds that file and only loads it for the document's expression, which then runs on the
+    /// tags the class's GetTags method names; an error in the members is reported on their unit
+    /// through ICompilationError.
     /// </summary>
     public class CustomLogicTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "customlogic-" + Guid.NewGuid().ToString("N"));
-
-        private static readonly string Part082 = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "parts", "TunSiemensSQLServer.cs"));
 
         public CustomLogicTests()
         {
@@ -39,6 +38,27 @@ namespace CustomLogic.Tests
             public override string EngineName => "Tunneling";
         }
 
+        /// <summary>The members of 082's class, between its braces.</summary>
+        private static string Part082Members()
+        {
+            string source = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "parts", "TunSiemensSQLServer.cs"));
+            int open = source.IndexOf('{', source.IndexOf("class TunSiemensSQLServer")) + 1;
+            int close = source.LastIndexOf('}', source.LastIndexOf('}') - 1);
+            return source.Substring(open, close - open);
+        }
+
+        private ILogicalCompiler NewCompiler(params ILogicalUnit[] units)
+        {
+            ILogicalCompiler compiler = new LogicalFactory().CreateCompiler(true);
+            compiler.Name = "TunSiemensSQLServer";
+            compiler.Path = folder;
+            compiler.Units.AddRange(units);
+            // The generated source imports the function library and the language editor, which
+            // are installed beside the program and are not built from this repository.
+            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+            return compiler;
+        }
+
         /// <summary>The tag document "Tags" that 082 reads, with its byte vector.</summary>
         private static ITag TagByte(int index)
         {
@@ -52,22 +72,16 @@ namespace CustomLogic.Tests
             Assert.True(TagManager.CreateArray("Tags", "TagByte", "Integer", 8, 0, 0));
             TagByte(1).Value.Value = 42;
 
-            LogicalFactory factory = new LogicalFactory();
-            LogicalCompiler compiler = (LogicalCompiler)factory.CreateCompiler(true);
-            compiler.Name = "TunSiemensSQLServer";
-            compiler.Path = folder;
+            ILogicalUnit members = new LogicalFactory().CreateUnitWithoutFunctionHeader();
+            members.SourceCode = Part082Members();
+            Assert.True(NewCompiler(members).Compile(false));
+
             // The tunneling item's expression, named as the document names it (TunItem). Parsing
             // its source lists the tag it reads, which the document keeps ("Tags") when saved.
-            ILogicalExpr left = factory.CreateExpr("TunSiemensSQLServer_ItemLeft0", false);
+            ILogicalExpr left = new LogicalFactory().CreateExpr("TunSiemensSQLServer_ItemLeft0", false);
             left.SourceCode = "@TagByte[1]";
             Assert.NotEmpty(left.ParsedCode);
-            compiler.Units.Add(left);
-
-            // The document's library SmartView.CustomLogic.TunSiemensSQLServer.dll, built from the
-            // part source by the Kernel's compilation; the runtime loads it when it is there.
-            using (FileStream dll = File.Create(compiler.CompilerFile))
-                Assert.True(compiler.GenerateCode(Part082).Emit(dll).Success);
-            Assert.True(compiler.Load());
+            Assert.True(NewCompiler(left).Load());
             Assert.Equal("SmartView.CustomLogic.TunSiemensSQLServer", left.CompiledObject.GetType().FullName);
 
             left.Subscribe(new NamedEngine(), null, 1, true);
@@ -78,20 +92,15 @@ namespace CustomLogic.Tests
         }
 
         [Fact]
-        public void PartSourceWithAnErrorReportsTheCompilersMessage()
+        public void PartSourceWithAnErrorReportsTheCompilersMessageOnItsUnit()
         {
-            ILogicalCompiler compiler = new LogicalFactory().CreateCompiler(true);
-            compiler.Name = "Check";
-            compiler.Path = folder;
-            // The generated source imports the function library and the language editor, which
-            // are installed beside the program and are not built from this repository.
-            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
-            compiler.AdditionalSourceCode.Add(Part082.Replace("Dynamic_Tag_Var_For_Script[0].ValueScript;", "Dynamic_Tag_Var_For_Script[0].ValueScrip;"));
+            ILogicalUnit members = new LogicalFactory().CreateUnitWithoutFunctionHeader();
+            members.SourceCode = Part082Members().Replace("Dynamic_Tag_Var_For_Script[0].ValueScript;", "Dynamic_Tag_Var_For_Script[0].ValueScrip;");
+            ILogicalCompiler compiler = NewCompiler(members);
 
             Assert.False(compiler.Compile(false));
 
-            // The error lies in the part's own source, outside every unit of the compiler.
-            Assert.Contains(compiler.Errors, e => e.Unit == null && e.Line == -1 && e.Error.Contains("'ValueScrip'"));
+            Assert.Contains(compiler.Errors, e => e.Unit == members && e.Error.Contains("'ValueScrip'"));
             Assert.False(compiler.Load());
         }
     }

@@ -24,7 +24,7 @@ namespace Kernel.Helpers
                 // Element 1 holds an ObjectTypes name; its position in the enum's name list is the
                 // index, and an unknown or empty name maps to 0.
                 string sURI = StringLine.GetElement(this.Item, 1, 0xa8);
-                int iIndex = Enum.GetNames(typeof(BacnetHelper.ObjectTypes)).ToList().IndexOf(sURI);
+                int iIndex = Enum.GetNames(typeof(eDriverBacnetTypes)).ToList().IndexOf(sURI);
 
                 if (iIndex < 0)
                     return 0;

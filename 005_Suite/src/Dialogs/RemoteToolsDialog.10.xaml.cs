@@ -101,7 +101,7 @@ namespace Suite.Dialogs
         {
             RedundancyHelper.StatusOfRedundancy @from = default(RedundancyHelper.StatusOfRedundancy);
             // A version conflict is logged on every report and leaves the current state unchanged.
-            if (status == RedundancyHelper.StatusOfServer.VERSION_CONFLICT)
+            if (status == RedundancyHelper.StatusOfServer.VersionConflit)
             {
                 SendRedundancyLog(StringTable.RedundancyServer_VersionConflit);
                 return;

@@ -19,7 +19,7 @@ using System.Timers;
 
 namespace Kernel.Helpers
 {
-    public abstract class RedundancyHelper
+    public abstract partial class RedundancyHelper
     {
         private static bool mIsRedundancyServer;
         private static MasterInfo redundancyMasterInfo;
@@ -42,6 +42,11 @@ namespace Kernel.Helpers
             Switching,
             StandBy,
             Running,
+            // The redundancy server window's states (064 RedundancyServerWindow), after the values
+            // above so that their numbers, which the server status reply carries, stay as they were.
+            Failed,
+            Listening,
+            InitError,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

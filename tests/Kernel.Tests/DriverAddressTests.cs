@@ -1,0 +1,41 @@
+using Kernel.Helpers;
+using Xunit;
+
+namespace Kernel.Tests
+{
+    // The driver addresses store names and the editors read back positions; the old position-coded
+    // addresses are turned into names by the driver editor (002 DriverDocument), so a name it writes
+    // must read back as the position it came from.
+    public class DriverAddressTests
+    {
+        [Fact]
+        public void ConvertedAddressesReadBackTheirPositions()
+        {
+            // BuildModbusItems: parts "5","3","1","x" give "¨HoldingRegister¨5¨Word¨x".
+            var modbus = new DriverModbusURI("Driver\tCh1\t¨HoldingRegister¨5¨Word¨x");
+            Assert.Equal((3, 1, "5"), (modbus.IOIndex, modbus.TypeIndex, modbus.Address));
+
+            // BuildSnmpItem: version "2", type "9", trap "4".
+            var snmp = new DriverSnmpURI("Driver\tCh1\t¨v3¨1.3.6.1¨COUNTER64¨AUTHFAIL¨x");
+            Assert.Equal(("2", "9", "4"), (snmp.Version, snmp.Type, snmp.TypeTrap));
+
+            // BuildObjectReferenceKey: object type "22" is Pulse_Converter; its property is parsed
+            // by name into that type's property list.
+            var bacnet = new DriverBacnetURI("Driver\tCh1\t¨Pulse_Converter¨PC1¨Count¨1");
+            Assert.Equal(22, bacnet.ObjectIndex);
+            Assert.Equal((int)eDriverBacnetPulseConverterProperties.Count, bacnet.PropertyIndex);
+        }
+
+        [Fact]
+        public void OnlyStableServerStatusesGiveARedundancyState()
+        {
+            var state = RedundancyHelper.StatusOfRedundancy.Waiting;
+            Assert.True(RedundancyHelper.TryGetStableRedundancyStatus(RedundancyHelper.StatusOfServer.Running, ref state));
+            Assert.Equal(RedundancyHelper.StatusOfRedundancy.Active, state);
+            Assert.True(RedundancyHelper.TryGetStableRedundancyStatus(RedundancyHelper.StatusOfServer.NotAvailable, ref state));
+            Assert.Equal(RedundancyHelper.StatusOfRedundancy.Stopped, state);
+            Assert.False(RedundancyHelper.TryGetStableRedundancyStatus(RedundancyHelper.StatusOfServer.Switching, ref state));
+            Assert.Equal(RedundancyHelper.StatusOfRedundancy.Stopped, state);
+        }
+    }
+}

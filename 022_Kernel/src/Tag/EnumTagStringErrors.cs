@@ -1,0 +1,16 @@
+namespace Kernel.Tag
+{
+    /// <summary>
+    /// Result of parsing a tag reference ("@Name[1].Member.Prop"); NoError for a valid one.
+    /// </summary>
+    public enum EnumTagStringErrors
+    {
+        NoError = 0,
+        InvalidTag,
+        InvalidIndex,
+        InvalidMember,
+        InvalidProperty,
+        InvalidDynamicVector,
+        MissingMember,
+    }
+}

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using ConfigSuite;
 using GrpcProto.Protos;
 using Kernel.Helpers;
 using ProtoBuf;
+using Logger = Kernel.Helpers.Logger;
 
 namespace Kernel.Clients
 {

@@ -1,5 +1,4 @@
 using ConfigSuite.Internationalization;
-using Kernel.Helpers.RegularExpressions;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

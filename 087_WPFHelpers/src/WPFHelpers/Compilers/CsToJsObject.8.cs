@@ -2,7 +2,7 @@ using System;
 
 namespace WPFHelpers.Compilers
 {
-    public class CsToJsObject : IDisposable
+    public partial class CsToJsObject : IDisposable
     {
         /// <summary>
         /// Removes the first match of stringToRemove outside double-quoted text, or inserts
@@ -52,10 +52,6 @@ namespace WPFHelpers.Compilers
             return result;
         }
 
-        private string functionLabel;
-        private string csCodeText;
-        private string jsCodeText;
-        private bool isDisposed;
 
         public void Dispose()
         {

@@ -1,5 +1,4 @@
 using Kernel;
-using Kernel.Compile;
 using Kernel.Logic;
 using System.Diagnostics;
 using System.IO;

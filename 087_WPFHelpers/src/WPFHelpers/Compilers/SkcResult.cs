@@ -1,10 +1,7 @@
 using System.CodeDom.Compiler;
 using Kernel.Helpers;
 using Microsoft.CSharp;
-using ConfigSuite.JsonHelper;
-using ConfigSuite.Misc;
 using System.Windows;
-using Kernel.Compile;
 using ConfigSuite.ProjectSettings;
 using static Kernel.Helpers.VersioningHelper;
 

@@ -8,7 +8,7 @@ namespace WPFHelpers.Converters
     /// Maps a numeric column kind and a view-mode parameter to a Visibility; any case without a
     /// match yields Hidden.
     /// </summary>
-    public class DataGridColumnTypeConverter : Windows.Data.ValueConverter
+    public class DataGridColumnTypeConverter : ValueConverter
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -7,7 +7,7 @@ namespace WPFHelpers.Converters
     /// Returns true only for kind 4 columns when the parameter is "HEADER"; every other input
     /// yields false, so the column stays editable.
     /// </summary>
-    public class DataGridColumnTypeReadOnlyConverter : Windows.Data.ValueConverter
+    public class DataGridColumnTypeReadOnlyConverter : ValueConverter
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {            

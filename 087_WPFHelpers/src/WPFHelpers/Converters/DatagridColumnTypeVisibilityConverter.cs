@@ -1,13 +1,12 @@
 using System;
 using System.Windows;
-using Body = Windows.Data;
 
 namespace WPFHelpers.Converters
 {
     /// <summary>
     /// Shows only columns of kind 3, with no parameter; same rule as the HISTORY mode above.
     /// </summary>
-    public class DatagridColumnTypeVisibilityConverter : Body.ValueConverter
+    public class DatagridColumnTypeVisibilityConverter : ValueConverter
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

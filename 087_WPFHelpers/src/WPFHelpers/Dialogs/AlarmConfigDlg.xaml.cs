@@ -4,7 +4,6 @@ using ConfigSuite.Internationalization;
 
 using Kernel.Alarm;
 using Kernel.Collections;
-using Kernel.Diagnostics;
 using Kernel.Logic;
 
 using System;
@@ -15,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using WPFHelpers.Controls;
-using WPFHelpers.Controls.Interfaces;
 
 namespace WPFHelpers.Dialogs
 {

@@ -3,7 +3,6 @@ using Kernel.Tag;
 using ConfigSuite.Internationalization;
 using System.Collections.Generic;
 using System.Linq;
-using Kernel.Tag.Interfaces;
 
 
 namespace WPFHelpers.Dialogs

@@ -11,10 +11,8 @@ using Microsoft.Data.ConnectionUI;
 using ConfigSuite.ProjectSettings;
 using WPFHelpers.MockHelper;
 using ConfigSuite.Internationalization;
-using Kernel.Settings;
 using Newtonsoft.Json;
 using Kernel.Helpers;
-using Kernel.DataContracts;
 
 namespace WPFHelpers.Dialogs
 {

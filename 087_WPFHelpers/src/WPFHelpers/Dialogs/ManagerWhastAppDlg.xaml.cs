@@ -8,7 +8,6 @@ using System.Windows.Media;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.Notifications;
-using Kernel.Helpers.RegularExpressions;
 
 namespace WPFHelpers.Dialogs
 {

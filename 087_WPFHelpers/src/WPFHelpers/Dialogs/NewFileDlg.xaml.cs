@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Kernel.Helpers;
-using ConfigSuite.Helpers;
 using ConfigSuite.Internationalization;
 
 namespace WPFHelpers.Dialogs

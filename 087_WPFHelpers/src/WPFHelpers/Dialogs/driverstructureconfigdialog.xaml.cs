@@ -1,6 +1,5 @@
 using ConfigSuite.Internationalization;
 using Kernel.Collections;
-using Kernel.Extensions;
 using Kernel.Helpers.Drivers;
 using Kernel.Logic;
 using Kernel.Tag;

@@ -14,14 +14,11 @@ using ConfigSuite;
 using ConfigSuite.RuntimeConfiguration;
 using Kernel;
 using Kernel.Clients;
-using Kernel.Interface;
 using Kernel.Logic;
 using Kernel.Helpers;
-using AutoCompleteBox;
 using Kernel.AppClient;
 
 using System.Windows.Automation.Peers;
-using Kernel.Client.FileClients;
 
 using Kernel.Messages;
 

@@ -3,11 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-using WPFHelpers.Dependencies.WPF.Classes;
-using WPFHelpers.Dependencies.WPF.Helpers;
-using WPFHelpers.Dependencies.WPF.Controls;
 
-using WPFHelpers.Interfaces.WPF;
 
 using System.Globalization;
 

@@ -5,17 +5,8 @@ using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
 
-using WPFHelpers.Dependencies.Base.Classes;
-using WPFHelpers.Dependencies.Base.Exceptions;
-using WPFHelpers.Dependencies.Base.GeneralHelpers;
-using WPFHelpers.Dependencies.WPF.Classes;
-using WPFHelpers.Dependencies.WPF.Controls;
-using WPFHelpers.Dependencies.WPF.Helpers;
-using WPFHelpers.Dependencies.WPF.Windows;
 
-using WPFHelpers.Enums.Base;
 
-using WPFHelpers.Interfaces.Base;
 
 namespace WPFHelpers.Controls.Images
 {

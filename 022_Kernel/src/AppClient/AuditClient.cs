@@ -4,6 +4,8 @@ using GrpcProto.Protos;
 using Kernel.Helpers;
 using Kernel.Messages;
 using ServiceCommonTypes;
+using System;
+using System.Linq;
 
 namespace Kernel.AppClient;
 

@@ -1,4 +1,5 @@
 using ConfigSuite.Internationalization;
+using static Kernel.Helpers.RegularExpressions;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

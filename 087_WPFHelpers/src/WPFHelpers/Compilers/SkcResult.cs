@@ -3,7 +3,6 @@ using Kernel.Helpers;
 using Microsoft.CSharp;
 using System.Windows;
 using ConfigSuite.ProjectSettings;
-using static Kernel.Helpers.VersioningHelper;
 
 
 namespace WPFHelpers.Compilers

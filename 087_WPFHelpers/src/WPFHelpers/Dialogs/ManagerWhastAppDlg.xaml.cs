@@ -8,6 +8,7 @@ using System.Windows.Media;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.Notifications;
+using static Kernel.Helpers.RegularExpressions;
 
 namespace WPFHelpers.Dialogs
 {

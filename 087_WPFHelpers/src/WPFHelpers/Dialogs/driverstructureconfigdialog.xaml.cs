@@ -22,7 +22,7 @@ namespace WPFHelpers.Dialogs
 
 		private DriverStructure driverStructureInt;
 
-		private RENRIVANObservableCollection<DriverStructureItem> iList;
+		private PHIObservableCollection<DriverStructureItem> iList;
 
 		private static CheckDriverStructureName CheckDriverStructureNameInt;
 
@@ -100,7 +100,7 @@ namespace WPFHelpers.Dialogs
 			// The dialog edits a clone, and each item is cloned again, so Cancel leaves the
 			// caller's structure unchanged.
 			driverStructureInt = driverStructure.Clone();
-			iList = new RENRIVANObservableCollection<DriverStructureItem>();
+			iList = new PHIObservableCollection<DriverStructureItem>();
 			foreach (DriverStructureItem item2 in driverStructureInt.Items)
 			{
 				DriverStructureItem item = item2.Clone();

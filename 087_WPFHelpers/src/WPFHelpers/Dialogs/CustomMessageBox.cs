@@ -40,6 +40,14 @@ namespace WPFHelpers.Dialogs
             return ShowDialog(null, new CustomMessageBoxDialog(message, title, buttons, image), MessageBoxResult.None);
         }
 
+        /// <summary>
+        /// defaultResult is returned when the box is closed without a button.
+        /// </summary>
+        public static MessageBoxResult Show(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult)
+        {
+            return ShowDialog(null, new CustomMessageBoxDialog(message, title, buttons, image), defaultResult);
+        }
+
         public static MessageBoxResult Show(Window owner, string message, string title, MessageBoxButton buttons)
         {
             return ShowDialog(owner, new CustomMessageBoxDialog(message, title, buttons), MessageBoxResult.None);

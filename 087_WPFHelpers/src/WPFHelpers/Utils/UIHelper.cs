@@ -41,5 +41,32 @@ namespace WPFHelpers.Utils
             }
             return null;
         }
+
+        /// <summary>
+        /// The first element under the given one in the visual tree (breadth first, nearest
+        /// first) that is a T; null when there is none.
+        /// </summary>
+        public static T FindVisualDescendantByType<T>(DependencyObject element) where T : DependencyObject
+        {
+            if (element == null)
+                return null;
+            var pending = new System.Collections.Generic.Queue<DependencyObject>();
+            pending.Enqueue(element);
+            while (pending.Count > 0)
+            {
+                DependencyObject current = pending.Dequeue();
+                if (!(current is Visual || current is System.Windows.Media.Media3D.Visual3D))
+                    continue;
+                int count = VisualTreeHelper.GetChildrenCount(current);
+                for (int i = 0; i < count; i++)
+                {
+                    DependencyObject child = VisualTreeHelper.GetChild(current, i);
+                    if (child is T found)
+                        return found;
+                    pending.Enqueue(child);
+                }
+            }
+            return null;
+        }
     }
 }

@@ -10,7 +10,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.Win32;
 using WPFHelpers.Dialogs;
-using WPFHelpers.UserControls;
 using Paths = Kernel.Helpers.Paths;
 
 namespace Editors

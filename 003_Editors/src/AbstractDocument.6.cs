@@ -11,7 +11,7 @@ using Kernel.Messages;
 namespace Editors
 {
     [DataContract(Name = "DocBase", Namespace = "Editors", IsReference = true)]
-    [KnownType(typeof(DesignItem))]
+    [KnownType(typeof(GroupItem))]
     public abstract partial class AbstractDocument : IDocument, INotifyPropertyChanging, INotifyPropertyChanged, ISelectable, IDisposable
     {
         public bool IsSubscribed { get { return tBDw9qpus4B; } }
@@ -149,7 +149,7 @@ namespace Editors
 
         public void AddGroupItem(string tagName, ICommURI uri)
         {
-            DesignItem item = new DesignItem();
+            GroupItem item = new GroupItem();
             item.CommUri = uri;
             item.TagName = tagName;
 

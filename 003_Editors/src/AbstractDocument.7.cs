@@ -8,15 +8,12 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Kernel;
 using Kernel.Collections;
-using Kernel.ConfigFile;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
 using Kernel.Tag;
 using Microsoft.Win32;
 using System.Windows.Ink;
-using ConfigSuiteIntegration;
-using MessageBox = MsgBox.MessageBox;
 using System.ComponentModel;
 using System.Threading;
 
@@ -380,17 +377,8 @@ namespace Editors
         }
 
         #region DataContract Part
-        [DataContract(Name = "GroupItem", Namespace = "Editors")]
         private partial class GroupItem : IGroupItem, IDisposable
         {
-            [DataMember(Name = "Uri")]
-            private string _uri;
-
-            [DataMember(Name = "TagName")]
-            private string _tagName;
-
-            private bool _disposed;
-
             private static object _syncRoot;
         }
         #endregion

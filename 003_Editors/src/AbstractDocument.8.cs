@@ -6,17 +6,14 @@ using System.Text;
 using System.Windows;
 using ConfigSuite.Internationalization;
 using Kernel;
-using Kernel.Chart;
-using Kernel.Driver;
 using Kernel.Helpers;
 using Kernel.Tag;
 
 namespace Editors {
-    [DataContract(Namespace = "Editors", Name = "DocBase", IsReference = true)]
     [KnownType(typeof(GroupItem))]
     public abstract partial class AbstractDocument : IDocument {
         [DataContract(Namespace = "Editors", Name = "GroupItem")]
-        private class GroupItem : IGroupItem {
+        private partial class GroupItem : IGroupItem {
             [DataMember(Name = "Uri")]
             string _uri;
 

@@ -7,11 +7,9 @@ using System.IO;
 using System.ComponentModel;
 using WPFHelpers.Dialogs;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Authentication;
 
 namespace Editors
 {
-    [DataContract(Name = "DocBase", Namespace = "Editors", IsReference = true)]
     [KnownType(typeof(AbstractDocument.GroupItem))]
     public abstract partial class AbstractDocument : IDocument, INotifyPropertyChanging, INotifyPropertyChanged, ISelectable, IDisposable
     {

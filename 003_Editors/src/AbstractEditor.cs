@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.ComponentModel; // nedded for INotifyPropertyChanged
 using Kernel;
-using Kernel.Documents;
-using Kernel.Views;
 using LibUA.Core;
 using ICSharpCode.AvalonEdit;
 using System.Diagnostics.Contracts;
 using System.IO;
-using Kernel.Alarms;
 using Kernel.Security;
 
 // for Linq

@@ -10,11 +10,9 @@ using Kernel.Helpers;
 using Kernel.Logic;
 
 using WPFHelpers.Guide;
-using static Editors.FileHelpers.FileNameHelper;
 using ConfigSuite.Internationalization;
 using Kernel.Messages;
 using WPFHelpers;
-using WPFHelpers.Graphics;
 
 namespace Editors
 {
@@ -33,8 +31,8 @@ namespace Editors
                 {
                     // Dropping subscribers first stops disposal from raising change events to
                     // views that may already be gone.
-                    PropertyChanged = null;
-                    PropertyChanging = null;
+                    bb = null;
+                    UsCw35e3pjx = null;
 
                     if (_helpIndexes != null)
                     {

@@ -372,12 +372,12 @@ namespace Editors
         /// <summary>
         /// Event triggered when any object's property changes.
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
+        private PropertyChangedEventHandler bb;
 
         /// <summary>
         /// Event triggered when any object's property is about to change.
         /// </summary>
-        public event PropertyChangingEventHandler PropertyChanging;
+        private PropertyChangingEventHandler UsCw35e3pjx;
 
         /// <summary>
         /// Flag denoting change is caused by an undo.

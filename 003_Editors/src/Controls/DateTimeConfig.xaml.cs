@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ConfigSuite.Helpers;
  
 namespace Editors.Controls
 {

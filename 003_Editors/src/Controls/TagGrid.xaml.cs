@@ -6,9 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using WPFHelpers.Controls;
-using WPFHelpers.Themes;
-using TagNameValidation;
-using KernelIO = Kernel.IO;
 using Kernel.Tag;
 using Editors.Controls.Validation;
 

@@ -5,15 +5,9 @@ using ConfigSuite.Security;
 using System.ComponentModel.DataAnnotations;
 using Kernel.Tag;
 
-using ConfigSuite.ToolConfig;
-using Editors.Classes;
-using Editors.Incapsulation;
-using Editors.Plugin;
 
 using Internationalization = ConfigSuite.Internationalization;
-using ConfigSuite.SignalR;
 using WPFHelpers;
-using Editors.Incapsulation.ScreenModels;
 
 namespace Editors.Controls
 {

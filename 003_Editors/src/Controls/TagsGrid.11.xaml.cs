@@ -1,4 +1,3 @@
-using Common;
 using ConfigSuite;
 using System;
 using System.Windows;
@@ -10,7 +9,6 @@ using System.Security.Cryptography;
 using WPFHelpers.Controls;
 using WPFHelpers;
 using ICSharpCode.AvalonEdit.CodeCompletion;
-using Editors.MainGUI;
 
 namespace Editors.Controls
 {

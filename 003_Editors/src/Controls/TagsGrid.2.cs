@@ -5,7 +5,6 @@ namespace Editors.Controls {
     using Kernel.Helpers;
     using Kernel.Tag;
     using Kernel.Messages;
-    using WPFHelpers.Helpers;
     using ConfigSuite.Internationalization;
     using WPFHelpers.Controls;
     using System.Linq;

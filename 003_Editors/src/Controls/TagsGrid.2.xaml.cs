@@ -1,13 +1,11 @@
 namespace Editors.Controls
 {
     using ConfigSuite.Internationalization;
-    using ConfigSuite.Models;
     using ConfigSuite.ProjectSettings;
     using Kernel;
     using Kernel.Helpers;
     using Kernel.Messages;
     using Kernel.Tag;
-    using Proxies;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -16,8 +14,6 @@ namespace Editors.Controls
     using System.Windows.Forms;
     using WPFHelpers.Controls;
     using WPFHelpers.MockHelper;
-    using WPFHelpers.System_XML_Schema;
-    using DialogResult = WPFHelpers.Dialogs.DialogResult;
     using Clipboard = System.Windows.Clipboard;
     using DataGridCell = System.Windows.Controls.DataGridCell;
     using MenuItem = System.Windows.Controls.MenuItem;

@@ -1,4 +1,3 @@
-using Editors.Items;
 using System;
 using ConfigSuite.Internationalization;
 using WPFHelpers.Controls;

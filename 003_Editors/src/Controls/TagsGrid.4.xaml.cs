@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Editors.Controls.DataGridFilter;
 using Kernel.Tag;
 using System.Linq;
 using Kernel;
-using ConfigSuite.ConfigDataset;
 using Kernel.Helpers;
 using WPFHelpers;
 using WPFHelpers.Controls;
-using Editors.SuggestionProvider;
-using Editors.BasicDialogs;
 using ConfigSuite.Internationalization;
 using WPFHelpers.Dialogs;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using ConfigSuite.EditorData;
 using ConfigSuite.Internationalization;
 using WPFHelpers;
 using WPFHelpers.Controls;

@@ -9,11 +9,9 @@ using WPFHelpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ConfigSuite.Elements;
 using ConfigSuite.ProjectSettings;
 using WPFHelpers.Controls;
 using Keys = System.Windows.Input.Key;
-using Editors.Controls.Converters;
 using System.Windows.Shell;
 
 namespace Editors.Controls

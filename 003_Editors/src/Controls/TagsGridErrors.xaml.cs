@@ -8,7 +8,6 @@ using System.Windows.Interop;
 
 using WPFHelpers;
 using WPFHelpers.Controls;
-using WPFHelpers.Controls.Misc;
 
 namespace Editors.Controls
 {

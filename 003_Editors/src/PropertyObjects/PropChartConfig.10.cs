@@ -6,14 +6,12 @@ using Editors.PropertyObjects;
 using Kernel;
 using Kernel.Helpers;
 using WPFHelpers.Collections;
-using WPFProperty;
 
 namespace Editors.PropertyObjects
 {
     /// <summary>
     /// A set of configuration values for the chart graph
     /// </summary>
-    [DataContract(Name = "PropChartConfig", Namespace = "Editors.PropertyObjects")]
     public partial class PropChartConfig : AbstractPropertyContainer, IScreenTagProperty
     {
         // Categories collection changing event handler

@@ -1,21 +1,12 @@
-using Gui.Model;
-using Gui.Model.Chart;
 using Kernel.Tag;
-using Kernel.Scripting;
 using System.Collections.Generic;
 
-using Kernel.Object;
 using System;
 using ServiceCommonTypes.Tags;
-using Kernel.Console;
 using Kernel;
-using GuiResources;
-using Util;
 using Kernel.Engine;
-using OPCUtilities;
 using Kernel.Helpers;
 using System.Windows;
-using Colors;
 
 namespace Editors.PropertyObjects
 {

@@ -2,10 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using Kernel;
-using Kernel.PropertyEditors;
 using Kernel.Helpers;
-using Kernel.Extensions;
-using Editors.PropertyEditors.Visualization;
 using WPFHelpers;
 using WPFHelpers.Collections;
 

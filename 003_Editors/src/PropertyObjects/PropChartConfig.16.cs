@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Kernel;
-using Kernel.Enums;
 using Kernel.Helpers;
 using Kernel.Tag;
 using WPFHelpers;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
-using Editors.IconServices;
 using Kernel.Helpers;
-using Kernel.PersistencyHelpers;
-using Kernel.ScreenHelpers;
 
 namespace Editors.PropertyObjects
 {

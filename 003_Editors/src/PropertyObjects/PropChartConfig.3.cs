@@ -3,7 +3,6 @@ using Kernel.Helpers;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using WPFHelpers.Helper;
 using System.ComponentModel;
 using WPFHelpers.Collections;
 using ConfigSuite.RuntimeConfiguration;

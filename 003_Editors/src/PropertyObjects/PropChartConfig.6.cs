@@ -1,14 +1,9 @@
 using System;
 using System.Linq;
 using Kernel;
-using Kernel.Utilities;
 using Kernel.Tag;
-using Kernel.Alarms;
 using Kernel.Helpers;
 using WPFHelpers.Collections;
-using WPFHelpers.Extensions;
-using Editors.PropertyObjects.ChartSupport;
-using Kernel.Xml;
 using System.Collections.Generic;
 
 namespace Editors.PropertyObjects

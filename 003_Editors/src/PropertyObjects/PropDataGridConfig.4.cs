@@ -1,15 +1,12 @@
-using Kernel.Windows;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using static Kernel.Helpers.Win32FileHelper;
 using WPFHelpers.Collections;
 using Kernel.DataBaseHelper;
 using ConfigSuite.Configuration;
 using ConfigSuite.ProjectSettings;
 using static ConfigSuite.RuntimeConfiguration.Program;
-using Kernel.Project;
 using Kernel.Messages;
 using ConfigSuite.Internationalization;
 using System.Globalization;

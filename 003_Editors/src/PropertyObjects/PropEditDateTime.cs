@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Editors.ViewModel;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;

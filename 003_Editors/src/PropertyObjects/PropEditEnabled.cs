@@ -5,13 +5,8 @@ using System.Runtime.Serialization;
 using LibUA.Core;
 
 using Editors;
-using Editors.Types;
-using Editors.Helpers;
-using Editors.Settings;
-using Editors.Declaration;
 
 using ConfigSuite.Configuration;
-using ConfigSuite.ElemDef;
 
 
 namespace Editors.PropertyObjects

@@ -7,13 +7,7 @@ using System.Xml.Serialization;
 
 
 using Editors;
-using Editors.Settings;
-using Editors.Helpers;
-using Editors.Declaration;
 
-using ConfigSuite.Types;
-using ConfigSuite.Commands;
-using ConfigSuite.ElemDef;
 using ConfigSuite.Configuration;
 
 namespace Editors.PropertyObjects

@@ -1,18 +1,13 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using Editors.PeriodicTask;
-using Kernel.Attributes;
-using Kernel.Devices;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Properties;
-using Kernel.Service;
 using System;
 using System.ComponentModel;
 using System.Resources;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using static Kernel.Helpers.Helper;
 
 namespace Editors.PropertyObjects
 {

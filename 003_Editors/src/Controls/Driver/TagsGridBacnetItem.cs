@@ -8,8 +8,6 @@ using System.Windows.Forms.Design;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 using System.Windows.Controls;
-using Kernel.Controls;
-using Kernel.SharedDTO;
 
 
 namespace Editors.Controls.Driver

@@ -1,6 +1,4 @@
-using Editors.Models.Drivers;
 using WPFHelpers.Controls;
-using static Editors.Helpers.TagsGridFixed;
 
 namespace Editors.Controls.Driver {
     /// <summary>

@@ -1,0 +1,30 @@
+namespace Editors.PropertyObjects
+{
+    /// <summary>
+    /// A property that can be switched on and off.
+    /// </summary>
+    public interface IPropertyEnabled
+    {
+    }
+
+    /// <summary>
+    /// An object whose properties can be switched on and off.
+    /// </summary>
+    public interface IEnabledProperties
+    {
+    }
+
+    /// <summary>
+    /// A property of a tag that several tags may share.
+    /// </summary>
+    public interface ICommonTagProperty
+    {
+    }
+
+    /// <summary>
+    /// A property that may be hidden in the property grid.
+    /// </summary>
+    public interface IPGVisibility
+    {
+    }
+}

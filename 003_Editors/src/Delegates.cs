@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Kernel.Helpers;
 using Kernel.Messages;
 
 namespace Editors

@@ -1,10 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
 namespace Editors
 {
     /// <summary>
     /// A document of the studio: a file an editor opens, edits and saves.
     /// </summary>
-    public interface IDocument
+    public interface IDocument : INotifyPropertyChanged
     {
+        IEditor Editor { get; set; }
+
+        string Name { get; set; }
+
+        string Path { get; set; }
+
+        string FullName { get; }
+
+        bool IsDirty { get; set; }
+
+        IDocument Open(string path);
     }
 
     /// <summary>
@@ -12,6 +27,17 @@ namespace Editors
     /// </summary>
     public interface IEditor
     {
+        string Name { get; }
+
+        string Path { get; }
+
+        string Extention { get; }
+
+        string ComboName { get; }
+
+        IList<string> Groups { get; }
+
+        IViewContainer Container { get; set; }
     }
 
     /// <summary>
@@ -19,6 +45,9 @@ namespace Editors
     /// </summary>
     public interface IView
     {
+        IDocument Document { get; }
+
+        void MenuCommand(string command);
     }
 
     /// <summary>
@@ -26,6 +55,13 @@ namespace Editors
     /// </summary>
     public interface IViewContainer
     {
+        IView ActiveView { get; }
+
+        IView IsViewOpened(string path);
+
+        void RegisterOnPropertyChanged(PropertyChangedEventHandler handler);
+
+        void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler);
     }
 
     /// <summary>
@@ -33,6 +69,9 @@ namespace Editors
     /// </summary>
     public interface IDocumentFactory
     {
+        IDocument Create();
+
+        Type DocumentType { get; }
     }
 
     /// <summary>
@@ -40,6 +79,9 @@ namespace Editors
     /// </summary>
     public interface IViewFactory
     {
+        IView Create(ref IDocument document);
+
+        Type ViewType { get; }
     }
 
     /// <summary>
@@ -54,6 +96,7 @@ namespace Editors
     /// </summary>
     public interface IPropertyContainer
     {
+        IList<object> Items { get; }
     }
 
     /// <summary>
@@ -74,6 +117,14 @@ namespace Editors
     /// A property whose text may hold screen tags.
     /// </summary>
     public interface IScreenTagProperty
+    {
+        string GetScreenTag(string sTemp, bool needHookEvent);
+    }
+
+    /// <summary>
+    /// An item that the multi-tag views show.
+    /// </summary>
+    public interface IMtvItem
     {
     }
 }

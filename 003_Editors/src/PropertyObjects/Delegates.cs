@@ -10,7 +10,7 @@ namespace Editors.PropertyObjects
     /// <summary>
     /// Validates a new double value; a handler may set the error text.
     /// </summary>
-    public delegate bool AcceptValueDoubleHandler(ValidatedPropEditDouble property, double newValue, ref string errorText);
+    public delegate bool AcceptValueDoubleHandler(ValidatedPropEditDouble property, double? newValue, ref string errorText);
 
     /// <summary>
     /// Gives the type of the data grid that owns a column.

@@ -431,7 +431,7 @@ namespace Editors.PropertyObjects
                     tagName = tagName.Substring(1);
                 }
 
-                var tag = ViewerTagManager.GetTagProperty(new TagKey(tagName, 0), false);
+                var tag = ViewerTagManager.GetTagProperty(new TagKey(tagName, (byte)0), false);
                 if (tag != null)
                 {
                     return tag.ValueDateTime;

@@ -89,7 +89,7 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
                         SerieError.AppendLine(CurrentError);
                     }
                 }
-                else if (!InUndoRedo && !string.IsNullOrEmpty(bb) && !ParserHelper.TryToConvertStringToDouble(bb, ref number))
+                else if (!InUndoRedo && !string.IsNullOrEmpty(bb) && !ParserHelper.TryToConvertStringToDouble(bb, out number))
                 {
                     CurrentError = string.Format(StringTable.Graphics_Chart_InvalidTagInSerie, bb, _SerieName);
                     SerieError.AppendLine(CurrentError);

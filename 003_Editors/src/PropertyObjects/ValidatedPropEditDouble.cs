@@ -1,5 +1,6 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Properties;

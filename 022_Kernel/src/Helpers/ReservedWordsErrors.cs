@@ -1,4 +1,4 @@
-namespace Editors
+namespace Kernel.Helpers
 {
     /// <summary>
     /// Kinds of name clash a document reports when it gathers the words it reserves.

@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using Kernel.Engine;
+using Kernel.Logic;
+using Kernel.Messages;
 
 namespace Editors
 {
@@ -47,6 +52,8 @@ namespace Editors
     {
         IDocument Document { get; }
 
+        EditorReference LateHighlight { get; set; }
+
         void MenuCommand(string command);
     }
 
@@ -89,6 +96,7 @@ namespace Editors
     /// </summary>
     public interface ISelectable
     {
+        event MouseButtonEventHandler Selected;
     }
 
     /// <summary>
@@ -97,6 +105,24 @@ namespace Editors
     public interface IPropertyContainer
     {
         IList<object> Items { get; }
+
+        bool IsSubscribed { get; }
+
+        void Config(object sender, RoutedEventArgs e);
+
+        void Subscribe(IEngine e, bool activate);
+
+        void AddUnit(ILogicalUnit unit);
+
+        void RemoveUnit(ILogicalUnit unit);
+
+        void AddExpr(ILogicalExpr expr);
+
+        void RemoveExpr(ILogicalExpr expr);
+
+        void GetLogics(IList<ILogicalUnit> units);
+
+        void Handler(int id);
     }
 
     /// <summary>
@@ -104,6 +130,7 @@ namespace Editors
     /// </summary>
     public interface IHelpIndex
     {
+        string getIndex();
     }
 
     /// <summary>
@@ -126,5 +153,28 @@ namespace Editors
     /// </summary>
     public interface IMtvItem
     {
+    }
+
+    /// <summary>
+    /// An editor of communication documents (drivers, OPC clients) that can make a device document.
+    /// </summary>
+    public interface ICommunicationEditor : IEditor
+    {
+        void CreateDeviceDocument(string path, object info = null);
+    }
+
+    /// <summary>
+    /// A view of a communication document.
+    /// </summary>
+    public interface ICommunicationView : IView
+    {
+    }
+
+    /// <summary>
+    /// A dock that holds a tags grid.
+    /// </summary>
+    public interface ITagsGridDock
+    {
+        void RenameOpenedTagsGrid();
     }
 }

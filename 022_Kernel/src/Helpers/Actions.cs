@@ -1,11 +1,18 @@
 namespace Kernel.Helpers
 {
     /// <summary>
-    /// What a document is being opened for: as it is, or as a copy of another.
+    /// The action of a document (AbstractDocument.Action): its data access (Read, Write, ReadWrite,
+    /// also written READ/WRITE) or how it was opened (Normal, or as a COPY of another).
     /// </summary>
     public enum Actions
     {
+        None,
         Normal,
+        Read,
+        Write,
+        ReadWrite,
         COPY,
+        READ = Read,
+        WRITE = Write,
     }
 }

@@ -4,8 +4,10 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using Kernel.Engine;
+using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
+using Kernel.Tag;
 
 namespace Editors
 {
@@ -138,6 +140,11 @@ namespace Editors
     /// </summary>
     public interface IGroupItem : System.IDisposable
     {
+        ICommURI CommUri { get; set; }
+
+        string TagName { get; set; }
+
+        ITag Tag { get; }
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.Notifications;
-using Kernel.Helpers.RegularExpressions;
+using static Kernel.Helpers.RegularExpressions;
 
 namespace WPFHelpers.Dialogs
 {

@@ -23,6 +23,8 @@ namespace Kernel.Logic
 
         bool HasLanguage { get; }
 
+        bool HasScreenTagExpression { get; }
+
         bool FirstExecution { get; }
 
         bool Write(object newValue);

@@ -410,19 +410,19 @@ namespace WPFHelpers
                             switch (devType)
                             {
                                 case "STRING":
-                                    member = TagFactory.CreateTag(EnumTagType.STRING) as ITypeString;
+                                    member = TagFactory.CreateTag(EnumTagType.String) as ITypeString;
                                     break;
                                 case "INTEGER":
-                                    member = TagFactory.CreateTag(EnumTagType.INTEGER) as ITypeString;
+                                    member = TagFactory.CreateTag(EnumTagType.Integer) as ITypeString;
                                     break;
                                 case "BOOLEAN":
-                                    member = TagFactory.CreateTag(EnumTagType.LOGICAL) as ITypeString;
+                                    member = TagFactory.CreateTag(EnumTagType.Boolean) as ITypeString;
                                     break;
                                 case "FLOAT":
-                                    member = TagFactory.CreateTag(EnumTagType.FLOAT) as ITypeString;
+                                    member = TagFactory.CreateTag(EnumTagType.Float) as ITypeString;
                                     break;
                                 case "DATETIME":
-                                    member = TagFactory.CreateTag(EnumTagType.TIME) as ITypeString;
+                                    member = TagFactory.CreateTag(EnumTagType.DateTime) as ITypeString;
                                     break;
                             }
                         }

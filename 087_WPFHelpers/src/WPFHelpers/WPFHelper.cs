@@ -648,7 +648,7 @@ namespace WPFHelpers
         /// <returns></returns>
         public static Type GetTypeFromTagType(string className)
         {
-            Type t = typeof(Tag);
+            Type t = typeof(AbstractTag);
 
             System.Reflection.Assembly a = t.Assembly;
 

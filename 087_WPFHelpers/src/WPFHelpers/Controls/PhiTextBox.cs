@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 
 namespace WPFHelpers.Controls
@@ -54,6 +55,20 @@ namespace WPFHelpers.Controls
         /// the text.
         /// </summary>
         public bool KeepOldName { get; set; }
+
+        /// <summary>
+        /// Tag documents (paths upper-cased, with backslashes) whose tags the box does not offer
+        /// or accept; set by TagPicker.
+        /// </summary>
+        public List<string> BlockedTagDocuments { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Selects all the text of the box.
+        /// </summary>
+        public void SelectAll()
+        {
+            TextBox?.SelectAll();
+        }
 
         /// <summary>
         /// Commits the text of the box to Valor.

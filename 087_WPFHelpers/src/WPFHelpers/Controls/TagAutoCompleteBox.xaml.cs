@@ -686,20 +686,20 @@ namespace WPFHelpers.Controls
 					switch (VarTipo)
 					{
 						case "STRING":
-							tm = TagFactory.CreateTag(EnumTagType.TYPE_TAG_STRING) as ITypeString;
+							tm = TagFactory.CreateTag(EnumTagType.String) as ITypeString;
 							break;
 						case "INTEGER":
-							tm = TagFactory.CreateTag(EnumTagType.TYPE_TAG_INT) as ITypeString;
+							tm = TagFactory.CreateTag(EnumTagType.Integer) as ITypeString;
 							break;
 						case "BOOLEAN":
-							tm = TagFactory.CreateTag(EnumTagType.TYPE_TAG_BOOLEAN) as ITypeString;
+							tm = TagFactory.CreateTag(EnumTagType.Boolean) as ITypeString;
 							break;
 						case "FLOAT":
-							tm = TagFactory.CreateTag(EnumTagType.TYPE_TAG_FLOAT) as ITypeString;
+							tm = TagFactory.CreateTag(EnumTagType.Float) as ITypeString;
 							break;
 
 						case "DATETIME":
-							tm = TagFactory.CreateTag(EnumTagType.TYPE_TAG_STRING_DATETIME) as ITypeString;
+							tm = TagFactory.CreateTag(EnumTagType.DateTime) as ITypeString;
 							break;
 					}
 				}

@@ -19,7 +19,7 @@ namespace WPFHelpers.Converters
                 ITag tag = TagManager.GetITag(value.ToString());
                 if(tag != null)
                 {
-                    if(tag.Type == EnumTagType.Double || tag.Type == EnumTagType.Boolean)
+                    if(tag.Type == EnumTagType.Float || tag.Type == EnumTagType.Boolean)
                     {
                         return true;
                     }

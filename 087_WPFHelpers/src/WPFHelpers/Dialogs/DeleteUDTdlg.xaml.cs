@@ -89,7 +89,7 @@ namespace WPFHelpers.Dialogs
 
                 // Every user-defined type is dropped here, not just the deleted ones, so the
                 // fallback on delete is always a built-in type.
-                List<string> UDTList = TagManager.UDTList;
+                IList<string> UDTList = TagManager.UDTList;
                 foreach (var dt in UDTList)
                 {
                     tagTypes.Remove(dt);

@@ -21,8 +21,6 @@ using System.Windows.Forms;
 using System.Windows.Threading;
 using AddinInterface;
 using AvalonDock;
-using AvalonDock.Layout;
-using AvalonDock.Layout.Serialization;
 using ConfigSuite;
 using ConfigSuite.AccessControl;
 using ConfigSuite.Common;

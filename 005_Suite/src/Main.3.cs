@@ -1,8 +1,6 @@
 using ADUR;
 using ArticleEditor;
 using AvalonDock;
-using AvalonDock.Layout;
-using AvalonDock.Layout.Serialization;
 using ConfigSuite;
 using ConfigSuite.Configuration;
 using ConfigSuite.DiagnosticsSingleton;

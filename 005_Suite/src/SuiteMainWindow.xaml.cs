@@ -15,7 +15,6 @@ using Ookii.Dialogs.Wpf;
 using AlarmsEditor;
 
 using AvalonDock;
-using AvalonDock.Themes;
 
 using ConfigSuite;
 using ConfigSuite.Internationalization;

@@ -1,4 +1,3 @@
-using AvalonDock.Layout;
 using ConfigSuite.Util;
 using DatabaseEditor;
 using DriverEditor.Objects;

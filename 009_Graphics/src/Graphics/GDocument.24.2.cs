@@ -4,7 +4,6 @@ using ConfigSuite;
 using System.Reflection.Emit;
 using System.IO;
 using System.Text.RegularExpressions;
-using Xceed.Wpf.AvalonDock.Controls;
 using System.Xml.Serialization;
 using System.Windows;
 using System.Collections.Generic;

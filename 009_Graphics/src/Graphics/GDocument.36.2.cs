@@ -79,7 +79,6 @@ namespace Graphics
     using Graphics.Converters.ToXAML;
 
     using AvalonDock;
-    using AvalonDock.Layout;
     using LibVLCSharp.WPF;
     using Kernel;
     using Graphics.Objects.ShowSettings;

@@ -4,7 +4,6 @@ using Kernel.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Xceed.Wpf.AvalonDock.Layout;
 using System.Windows;
 using Xceed.Wpf.Toolkit;
 using validation = Graphics.Helpers.ValidationHelpers.Validation;

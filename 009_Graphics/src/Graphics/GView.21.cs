@@ -1,5 +1,4 @@
 using AlarmsEditor;
-using AvalonDock.Layout;
 using ConfigSuite.Configuration;
 using DynamicDataDisplay.Markers;
 using Editors;

@@ -1,5 +1,4 @@
 using AlarmsEditor;
-using AvalonDock.Layout;
 using AvalonDock;
 using Kernel;
 using Kernel.ConfigurationMerge;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Memento;
 using Editors;
-using AvalonDock.Layout;
 using Kernel;
 using Kernel.Alarm;
 using Kernel.OPCIntegration;

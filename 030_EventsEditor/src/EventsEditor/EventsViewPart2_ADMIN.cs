@@ -23,7 +23,6 @@ using System.Windows.Markup;
 using WPFViews;
 using Xceed.Wpf.DataGrid.Views;
 using Editors.ULCEditor;
-using Xceed.Wpf.AvalonDock.Layout;
 using ConfigSuite.Configuration;
 using Kernel.Helpers;
 

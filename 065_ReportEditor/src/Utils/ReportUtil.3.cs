@@ -1,4 +1,3 @@
-using AvalonDock.Controls;
 using ConfigSuite.ProjectSettings.LogLevel;
 using Kernel.CommonTypes;
 using Kernel.Helpers;

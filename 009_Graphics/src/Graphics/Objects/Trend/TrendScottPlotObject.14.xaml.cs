@@ -29,7 +29,6 @@ using Graphics.TagSelectors;
 using SignalStatisticsSettingsEditor;
 using System.Text.Json.Serialization;
 using Newtonsoft.Json.Linq;
-using AvalonDock.Layout;
 using SettingsManagement;
 using LimitIntervalsEditor;
 using Editors;

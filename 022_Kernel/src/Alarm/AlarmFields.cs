@@ -1,0 +1,27 @@
+using System;
+
+namespace Kernel.Alarm
+{
+    /// <summary>
+    /// Kind of an alarm, one bit a kind, so that sets of kinds can be tested with
+    /// AlarmUtils.IsChecked; Limit and Bool are the sets of the limit and of the boolean kinds.
+    /// </summary>
+    [Flags]
+    public enum AlarmFields
+    {
+        None = 0,
+        HiHi = 1,
+        Hi = 2,
+        Lo = 4,
+        LoLo = 8,
+        Deviation = 16,
+        Freeze = 32,
+        WatchDog = 64,
+        True = 128,
+        False = 256,
+        Enumeration = 512,
+
+        Limit = HiHi | Hi | Lo | LoLo,
+        Bool = True | False,
+    }
+}

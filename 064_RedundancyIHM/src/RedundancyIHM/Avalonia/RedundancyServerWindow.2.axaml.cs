@@ -13,12 +13,6 @@ namespace RedundancyIHM.Avalonia;
 
 public partial class RedundancyServerWindow
 {
-    private static Process? serverProcess;
-
-    public string? RedundancyProjectsPath { get; set; }
-    public string? RedundancyLoggerPath { get; set; }
-    public string? RedundancyPort { get; set; }
-
     private void OnWindowClosing(object? sender, CancelEventArgs e)
     {
         // Without a current project there is nowhere to store the values, so nothing is saved.

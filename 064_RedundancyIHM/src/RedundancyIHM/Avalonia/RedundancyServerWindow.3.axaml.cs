@@ -88,7 +88,7 @@ public partial class RedundancyServerWindow : Window, INotifyPropertyChanged
                 }
                 LocalRedundancyStatus = RedundancyHelper.StatusOfRedundancy.Running;
                 var tuple = ClientLocal.GetRunningProjectInfo();
-                SetProjectInformation(LocalRedundancyStatus, tuple);
+                UpdateServerIndicators(LocalRedundancyStatus, tuple);
                 SetLocalMode(true);
                 ProjectPathBox.IsEnabled = false;
                 ChangeProjectFolderButton.IsEnabled = false;
@@ -102,7 +102,7 @@ public partial class RedundancyServerWindow : Window, INotifyPropertyChanged
                 // Project information is refreshed before the colour check, so it keeps updating
                 // even while the Local state is unchanged.
                 var tuple = ClientLocal.GetRunningProjectInfo();
-                SetProjectInformation(RedundancyHelper.StatusOfRedundancy.Local, tuple);
+                UpdateServerIndicators(RedundancyHelper.StatusOfRedundancy.Local, tuple);
                 if (StatusFlag.Fill == Brushes.LightGreen)
                 {
                     return;
@@ -236,7 +236,7 @@ public partial class RedundancyServerWindow : Window, INotifyPropertyChanged
         {
             if (EnsureProjectsFolder())
             {
-                Cursor = new Cursor(StandardCursorType.Wait);
+                Dispatcher.UIThread.Post(() => Cursor = new Cursor(StandardCursorType.Wait));
                 var isLinux = RuntimeInformation.IsOSPlatform(OSPlatform.Linux);
                 // Linux and Windows use different executable names.
                 var runtimeName = isLinux ? "RunTimeLnx" : "RunTime.exe";
@@ -271,7 +271,7 @@ public partial class RedundancyServerWindow : Window, INotifyPropertyChanged
         }
         finally
         {
-            Cursor = new Cursor(StandardCursorType.Arrow);
+            Dispatcher.UIThread.Post(() => Cursor = new Cursor(StandardCursorType.Arrow));
         }
 
         return Task.CompletedTask;

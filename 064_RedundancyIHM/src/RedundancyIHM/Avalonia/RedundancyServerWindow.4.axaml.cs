@@ -135,6 +135,7 @@ namespace RedundancyIHM.Avalonia
         /// </summary>
         public void SendLog(string msg)
         {
+            if (!global::Avalonia.Threading.Dispatcher.UIThread.CheckAccess()) { global::Avalonia.Threading.Dispatcher.UIThread.Post(() => SendLog(msg)); return; }
             try
             {
                 var logMsg = new RedundancyLoggerItem(msg);

@@ -8,12 +8,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Controls;
 using ConfigSuite.Configuration;
-using ConfigSuite.Helpers;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using static Kernel.Helpers.RedundancyHelper;
-using static ConfigSuite.Logic.LogicHandler.LoggerHandler;
 
 namespace RedundancyIHM.Avalonia;
 

@@ -3,6 +3,11 @@ using ConfigSuite;
 using GrpcProto.Protos;
 using Kernel.Helpers;
 using ProtoBuf;
+using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
+using System.IO;
+using System.Threading;
+using System;
 
 namespace Kernel.Clients
 {

@@ -8,6 +8,8 @@ using Kernel.Helpers;
 using Kernel.Tag;
 using Kernel.Security;
 using ServiceCommonTypes.Tags;
+using Logger = Kernel.Helpers.Logger;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients
 {

@@ -5,14 +5,15 @@ using Kernel.Helpers;
 using ProtoBuf;
 using ServiceCommonTypes;
 using ServiceCommonTypes.Tags;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 
 namespace Kernel.Clients
 {
-    public class TagsClientEngine : Engine.AbstractEngine
+    public partial class TagsClientEngine : Engine.AbstractEngine
     {
         #region Fields
 
-        private global::GrpcProto.Protos.Tags.TagsClient _client;
+        private ref global::GrpcProto.Protos.Tags.TagsClient _client => ref m_TagsServer;
         #endregion
 
         #region Public Member Methods

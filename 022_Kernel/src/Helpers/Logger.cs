@@ -41,11 +41,39 @@ namespace Kernel.Helpers
         /// </summary>
         protected static string GetCurrentMethodName()
         {
-            StackFrame frame = new StackFrame(2, false);
-            System.Reflection.MethodBase method = frame.GetMethod();
+            return MethodNameAt(3);
+        }
+
+        /// <summary>
+        /// Same as GetCurrentMethodName, under the name the find-tag logger uses.
+        /// </summary>
+        protected static string GetCaller()
+        {
+            return MethodNameAt(3);
+        }
+
+        private static string MethodNameAt(int depth)
+        {
+            System.Reflection.MethodBase method = new StackFrame(depth, false).GetMethod();
             if (method == null)
                 return "";
             return method.DeclaringType != null ? method.DeclaringType.Name + "." + method.Name : method.Name;
+        }
+
+        /// <summary>
+        /// Logs the message at the severity it carries (Error unless set otherwise).
+        /// </summary>
+        public static object Log(MessageData msg)
+        {
+            return msg == null ? null : Log(msg.m_Severity, msg);
+        }
+
+        /// <summary>
+        /// Logs a message about an engine: its module, the text and the data it is about.
+        /// </summary>
+        public static object Log(Kernel.Engine.IEngine engine, object data, string msg)
+        {
+            return Log(new MessageData(string.Format(ConfigSuite.Internationalization.StringTable.Logger_Format1, engine.GetType().Module.Name, msg, data), GetCaller()));
         }
 
         public static object Log(MessageSeverity severity, MessageData msg)
@@ -134,7 +162,7 @@ namespace Kernel.Helpers
             }
 
             if (logToFile && !LogHelper.PauseLog)
-                AppendLine(Paths.DefaultLoggerPath, Format(msg));
+                AppendLine(() => Paths.DefaultLoggerPath, Format(msg));
         }
 
         /// <summary>
@@ -160,17 +188,19 @@ namespace Kernel.Helpers
             string text = Format(msg);
             if (!string.IsNullOrEmpty(msg.m_sExceptionStackTrace))
                 text += Environment.NewLine + msg.m_sExceptionStackTrace;
-            AppendLine(Path.Combine(Paths.DumpFilesPath, $"Dump_{DateTime.Now:yyyyMMdd}.txt"), text);
+            AppendLine(() => Path.Combine(Paths.DumpFilesPath, $"Dump_{DateTime.Now:yyyyMMdd}.txt"), text);
         }
 
         public static void CleanDumpFiles()
         {
-            DeleteFiles(Paths.DumpFilesPath, "*.*");
+            if (!string.IsNullOrEmpty(Paths.ProjectPath))
+                DeleteFiles(Paths.DumpFilesPath, "*.*");
         }
 
         public static void CleanLogFiles()
         {
-            DeleteFiles(Path.GetDirectoryName(Paths.DefaultLoggerPath), Path.GetFileName(Paths.DefaultLoggerPath));
+            if (!string.IsNullOrEmpty(Paths.ProjectPath))
+                DeleteFiles(Path.GetDirectoryName(Paths.DefaultLoggerPath), Path.GetFileName(Paths.DefaultLoggerPath));
         }
 
         private static string Format(MessageData msg)
@@ -182,12 +212,14 @@ namespace Kernel.Helpers
         /// Files are written only inside an opened project (an existing folder); failures to write
         /// are ignored so logging never throws.
         /// </summary>
-        private static void AppendLine(string file, string text)
+        private static void AppendLine(Func<string> filePath, string text)
         {
             try
             {
                 if (string.IsNullOrEmpty(Paths.ProjectPath) || !Directory.Exists(Paths.ProjectPath))
                     return;
+
+                string file = filePath();
 
                 lock (s_fileLock)
                 {

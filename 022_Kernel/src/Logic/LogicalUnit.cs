@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Kernel.Tag;
-using DataTag = System.Tuple<object, Kernel.Tag.TagPropertyChangedEventArgs, System.DateTime, bool>;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -28,7 +27,7 @@ namespace Kernel.Logic
         /// <summary>
         /// Used for regular expression
         /// </summary>
-        public delegate bool ScreenTagExprCallHandler(string tagName);
+        public delegate ScreenTagEnumerator[] ScreenTagExprCallHandler(string tagName);
         /// <summary>
         /// Used for regular expression
         /// </summary>

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using ConfigSuite.Configuration;
+using ConfigSuite.RuntimeConfiguration;
+using Grpc.Core;
+using GrpcProto.Protos;
+using Kernel.Clients;
+using Kernel.Helpers;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using ServiceCommonTypes.Tags;
+using Xunit;
+
+namespace Kernel.Tests
+{
+    // The clients reach the runtime's gRPC server through GrpcCertificateHelper's channel; the tests
+    // start that server on 127.0.0.1, so they share the static settings and run one at a time.
+    [Collection("gRPC server")]
+    public class ClientsTests
+    {
+        // The tags server of the test: each asked tag property has the value 42.5.
+        private class TagsServer : Tags.TagsBase
+        {
+            public override Task<GetPropertyFromTagReply> GetPropertyFromTag(GetPropertyFromTagRequest request, ServerCallContext context)
+            {
+                return Task.FromResult(new GetPropertyFromTagReply
+                {
+                    Item = new ChangedItemWithTypeServerProto { Key = request.TagName, PropertyIndex = request.Property, Type = 3, Value = "42.5" }
+                });
+            }
+        }
+
+        // The helpers server of the test: its redundancy info is what the test sets.
+        private class HelpersServer : GrpcProto.Protos.Helpers.HelpersBase
+        {
+            public static string RedundancyInfo;
+
+            public override Task<GetRedundancyInfoReply> GetRedundancyInfo(GetRedundancyInfoRequest request, ServerCallContext context)
+            {
+                return Task.FromResult(new GetRedundancyInfoReply { RedundancyInfo = RedundancyInfo });
+            }
+        }
+
+        // A self-signed certificate, as the program's gRPC certificates are.
+        private static X509Certificate2 SelfSigned(string subject)
+        {
+            using RSA key = RSA.Create(2048);
+            var request = new CertificateRequest(subject, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+        }
+
+        // Starts the runtime's gRPC server with one service on a free port of 127.0.0.1 and points
+        // the client settings at it. The client presents certs/SmartViewGrpcClient.pfx of the
+        // install folder and accepts the server's self-signed certificate by its names.
+        private static async Task<WebApplication> StartServer<TService>(string installPath) where TService : class
+        {
+            Directory.CreateDirectory(Path.Combine(installPath, "certs"));
+            using (X509Certificate2 clientCertificate = SelfSigned("CN=GrpcClient"))
+                File.WriteAllBytes(Path.Combine(installPath, "certs", "SmartViewGrpcClient.pfx"), clientCertificate.Export(X509ContentType.Pfx, "<certificate-password>"));
+            Paths.InstallPath = installPath + Path.DirectorySeparatorChar;
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            X509Certificate2 serverCertificate = SelfSigned("CN=Quamelin, E=info@quamelin.example");
+            WebApplicationBuilder builder = WebApplication.CreateBuilder();
+            builder.Logging.ClearProviders();
+            builder.Services.AddGrpc();
+            builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, port, endpoint =>
+            {
+                endpoint.Protocols = HttpProtocols.Http2;
+                endpoint.UseHttps(serverCertificate);
+            }));
+            WebApplication server = builder.Build();
+            server.MapGrpcService<TService>();
+            await server.StartAsync();
+
+            Program.RemoteIP = "127.0.0.1";
+            SmartViewPorts.GrpcServerPort = port;
+            GrpcCertificateHelper.CloseGrpcChannel();
+            return server;
+        }
+
+        [Fact]
+        public async Task TagValueIsReadThroughTheTagsClientFromTheServer()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await StartServer<TagsServer>(installPath);
+            var engine = new TagsClientEngine();
+            try
+            {
+                engine.RunServers();
+
+                ChangedItemWithTypeServer item = engine.GetPropertyFromTag("Tank1", 2);
+
+                Assert.Equal("Tank1", item.Key);
+                Assert.Equal(2, item.PropertyIndex);
+                Assert.Equal(42.5, item.Value);
+            }
+            finally
+            {
+                engine.StopServers();
+                await server.StopAsync();
+                Directory.Delete(installPath, true);
+            }
+        }
+
+        [Fact]
+        public async Task TheServerThatRunsTakesTheFirstAddressItsPartnerTheOther()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await StartServer<HelpersServer>(installPath);
+            try
+            {
+                // Fields: failover configured, server 1, server 2, this server's status, its id.
+                HelpersServer.RedundancyInfo = "true,127.0.0.1,127.0.0.2,Running,1";
+                Assert.Equal(("127.0.0.1", "127.0.0.2"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+                Assert.Equal("127.0.0.1", Program.RemoteIP);
+
+                HelpersServer.RedundancyInfo = "true,127.0.0.1,127.0.0.2,StandBy,2";
+                Assert.Equal(("127.0.0.2", "127.0.0.1"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+                Assert.Equal("127.0.0.2", Program.RemoteIP);
+
+                // Without failover the address stays as set.
+                HelpersServer.RedundancyInfo = "false,127.0.0.1,127.0.0.2,Running,1";
+                Assert.Equal(("127.0.0.2", "127.0.0.2"), RedundancyHelper.SetRemoteIPBasedOnRedundancy());
+            }
+            finally
+            {
+                Program.RemoteIP = "127.0.0.1";
+                await server.StopAsync();
+                Directory.Delete(installPath, true);
+            }
+        }
+    }
+}

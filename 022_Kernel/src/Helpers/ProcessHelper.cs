@@ -230,6 +230,12 @@ namespace Kernel.Helpers
         /// relaunches and ends this process. On Linux it always relaunches, ignoring the settings
         /// file.
         /// </summary>
+        /// <summary>
+        /// The program's own arguments (those after the program path), as an application's start
+        /// passes them.
+        /// </summary>
+        public static bool HasPermissionToRun() => HasPermissionToRun(Environment.GetCommandLineArgs()[1..]);
+
         public static bool HasPermissionToRun(string[] args)
         {
             if (IsCurrentProcessAdmin(false) == false)

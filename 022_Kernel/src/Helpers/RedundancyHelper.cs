@@ -29,7 +29,19 @@ namespace Kernel.Helpers
             Stopped,
             Waiting,
             StandBy,
-            Active
+            Active,
+            // The redundancy server window's states (064 RedundancyServerWindow), after the values
+            // above so that their numbers stay as they were.
+            NotSet,
+            Running,
+            Local,
+            Primary,
+            Standby,
+            DISCONNECTED,
+            UNDEFINED,
+            SAVING,
+            MAINTENANCE,
+            BALANCED,
         }
 
         public enum StatusOfServer

@@ -5,6 +5,7 @@ namespace Kernel.Helpers
     /// </summary>
     public enum ReservedWordsErrors
     {
+        None,
         AlreadyExists,
         CSharpError,
         CompilerReserved,

@@ -71,6 +71,8 @@ namespace Editors
         void RegisterOnPropertyChanged(PropertyChangedEventHandler handler);
 
         void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler);
+
+        void UpdateNumberOfTags();
     }
 
     /// <summary>

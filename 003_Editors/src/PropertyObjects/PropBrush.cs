@@ -19,6 +19,7 @@ namespace Editors.PropertyObjects {
     using Path = System.IO.Path;
     using File = System.IO.File;
     using Directory = System.IO.Directory;
+    using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 
     /// <summary>
     ///     This object contains a brush property for dynamic editing

@@ -248,7 +248,7 @@ public class TagViewerDataTemplateSelector : DataTemplateSelector
             {
                 // A Bool tag property gets the bool template even under the Comm property, since
                 // the type check runs first.
-                if (((Kernel.Tag.TagProperty)val.Value).Type == EnumTagType.Bool)
+                if (((Kernel.Tag.TagProperty)val.Value).Type == EnumTagType.Boolean)
                 {
                     return TagPropertyBool;
                 }

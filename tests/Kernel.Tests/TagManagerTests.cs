@@ -86,6 +86,24 @@ namespace Kernel.Tests
         }
 
         [Fact]
+        public void NewTagDialogSaveMakesATagOrAVectorAndExplainsARefusal()
+        {
+            NewDocument("Plant");
+            string error = "";
+
+            Assert.True(TagManager.SaveNewTag("@Level", "Float", "Plant", 0, 0, 0, 0, false, ref error));
+            Assert.True(TagManager.SaveNewTag("Levels", "Integer", "Plant", 1, 3, 0, 0, false, ref error));
+            Assert.NotNull(TagManager.GetITag("Level"));
+            Assert.Equal(3, TagManager.GetAllITags(TagManager.GetTypeString("Levels"), null).Count);
+
+            Assert.False(TagManager.SaveNewTag("Level", "Float", "Plant", 0, 0, 0, 0, false, ref error));
+            Assert.Contains("Level", error);
+            error = "";
+            Assert.False(TagManager.SaveNewTag("1Level", "Float", "Plant", 0, 0, 0, 0, false, ref error));
+            Assert.NotEqual("", error);
+        }
+
+        [Fact]
         public void ValueOfTheWrongTypeIsConvertedOrGivesTheTypesDefault()
         {
             NewDocument("Plant");

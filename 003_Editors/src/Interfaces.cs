@@ -27,6 +27,11 @@ namespace Editors
         bool IsDirty { get; set; }
 
         IDocument Open(string path);
+
+        /// <summary>
+        /// Raised after Name changes the document's path (AbstractDocument's Name setter).
+        /// </summary>
+        event EventHandler Renamed;
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 // Stands in for AvalonDock 1.x (AvalonDock35): joins the program's own pieces of DockingManager
 // (026_AvalonDock) to the stand-in. Compiled only where 026_AvalonDock is compiled too
-// (build/AvalonDock35); stubs/AvalonDock35/AvalonDock35.csproj leaves it out.
+// (build/AvalonDock35, through parts/026_AvalonDock.props); parts/stubs.props leaves it out.
 using System.ComponentModel;
 using System.Windows;
 

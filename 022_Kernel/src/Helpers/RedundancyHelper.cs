@@ -42,6 +42,11 @@ namespace Kernel.Helpers
             SAVING,
             MAINTENANCE,
             BALANCED,
+            // The states 087's redundancy converters (EnumToBrushConverter,
+            // EnumToConnectStringConverter) read, after the values above.
+            Idle,
+            MonitoringActive,
+            Synchronized,
         }
 
         public enum StatusOfServer

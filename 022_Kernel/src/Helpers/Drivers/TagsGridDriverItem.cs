@@ -4,22 +4,10 @@ using System.Windows.Forms;
 
 using Kernel;
 using Kernel.Collections;
-using Kernel.Command.Base;
-using Kernel.Command.Database;
-using Kernel.Command.Driver;
-using Kernel.Device;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
-using Kernel.Helpers.Hmi;
-using Kernel.Lng;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.Containers.Designer.Components;
-using Kernel.Containers.Viewer.Components;
-using Kernel.Containers.Viewer.Components.UserControls;
-using Kernel.Containers.Viewer.Components.UserControls.PictureComponents;
-using Kernel.Style;
-using Kernel.Drawing;
 
 namespace Kernel.Helpers.Drivers
 {

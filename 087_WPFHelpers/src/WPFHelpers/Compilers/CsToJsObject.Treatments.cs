@@ -40,8 +40,6 @@ namespace WPFHelpers.Compilers
         {
             foreach (KeyValuePair<string, string> rule in table)
             {
-                if (!ContainsOutsideQuotes(code, rule.Key)) continue;
-
                 int index = FindRuleKey(code, rule.Key, 0);
                 while (index >= 0)
                 {

@@ -13,9 +13,9 @@ namespace Editors.Controls
     public delegate void UpdateScreenTagsDicHandler();
 
     /// <summary>
-    /// Validates the tag name typed in a picker.
+    /// The picker accepted the tag typed or chosen in it (its OnValidateTagEvent).
     /// </summary>
-    public delegate bool OnValidateTag(string tagName);
+    public delegate void OnValidateTag();
 
     public partial class TagsGrid
     {

@@ -159,19 +159,19 @@ namespace Editors.Controls
         {
             switch(tagError.Key)
             {
-                case EnumTagStringErrors.NOTFOUND_INDEX:
+                case EnumTagStringErrors.InvalidIndex:
                     T9WwhXBE7yS = tagError.Value + StringTable.tpErrorIndex;
                     return false;
-                case EnumTagStringErrors.NOTFOUND_MEMBER:
+                case EnumTagStringErrors.InvalidMember:
                     T9WwhXBE7yS = tagError.Value + StringTable.tpErrorMember;
                     return false;
-                case EnumTagStringErrors.NOTFOUND_PATH:
+                case EnumTagStringErrors.MissingMember:
                     T9WwhXBE7yS = tagError.Value + StringTable.tpErrorPath;
                     return false;
-                case EnumTagStringErrors.NOTFOUND_PROPERTY:
+                case EnumTagStringErrors.InvalidProperty:
                     T9WwhXBE7yS = tagError.Value + StringTable.tpErrorProperty;
                     return false;
-                case EnumTagStringErrors.NOTFOUND_TAG:
+                case EnumTagStringErrors.InvalidTag:
                     // When the missing name is neither the data type name nor empty, the message
                     // is built from dataTypeName instead of the reported value, and bIsConstant
                     // stays unchanged.
@@ -187,10 +187,10 @@ namespace Editors.Controls
                         bIsConstant = true;
                     }
                     return false;
-                case EnumTagStringErrors.DYNAMIC_VECTOR:
+                case EnumTagStringErrors.InvalidDynamicVector:
                     T9WwhXBE7yS = tagError.Value + StringTable.tpErrorDynamicVector;
                     return false;
-                case EnumTagStringErrors.OK:
+                case EnumTagStringErrors.NoError:
                     T9WwhXBE7yS = "";
                     bIsConstant = false;
                     return true;

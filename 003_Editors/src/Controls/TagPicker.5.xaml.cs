@@ -19,7 +19,7 @@ namespace Editors.Controls
         #region Delegates
         public delegate void TagBrowserButtonClick(UIElement element);
 
-        public delegate void TagBrowserClose(UIElement element);
+        public delegate void TagBrowserClose(TagPicker element);
 
         public delegate void TagBrowserShow();
 

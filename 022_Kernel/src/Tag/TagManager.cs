@@ -756,6 +756,7 @@ namespace Kernel.Tag
             tagsMap[tagName.ToUpper()] = tag;
             m.Save();
             savedVersion++;
+            OnUpdateTagPickerFeeder(tagName, (tag as ITypeString)?.StringType, m.Name);
             return true;
         }
 

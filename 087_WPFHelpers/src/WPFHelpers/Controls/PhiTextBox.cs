@@ -9,7 +9,7 @@ namespace WPFHelpers.Controls
     /// (UpdateValue); setting Valor (or binding it) puts it in the box. Every change of Valor
     /// raises ValorChangedEvent.
     /// </summary>
-    public class PhiTextBox : TagAutoCompleteBox
+    public partial class PhiTextBox : TagAutoCompleteBox
     {
         public delegate void ValorChanged(object sender);
 

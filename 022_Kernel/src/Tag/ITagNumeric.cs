@@ -5,7 +5,7 @@ namespace Kernel.Tag
     /// <summary>
     /// A numeric tag (integer or float) with limits, engineering units and its numeric alarms.
     /// </summary>
-    public interface ITagNumeric : ITag
+    public partial interface ITagNumeric : ITag
     {
         ITagProperty MinValue { get; }
 

@@ -18,59 +18,59 @@ namespace Editors.Controls.Driver
         {
             switch ((eDriverBacnetTypes)index)
             {
-                case eDriverBacnetTypes.ACCUMULATOR:
+                case eDriverBacnetTypes.Accumulator:
                     // GetValues is reached through the derived enum name but is the static
                     // Enum.GetValues, so the typeof argument alone picks the list. Cast is lazy,
                     // so the values are enumerated each time the result is iterated, in the order
                     // GetValues returns them (sorted by underlying value).
                     return eDriverBacnetAccumulatorProperties.GetValues(typeof(eDriverBacnetAccumulatorProperties)).Cast<eDriverBacnetAccumulatorProperties>();
-                case eDriverBacnetTypes.ANALOG_INPUT:
+                case eDriverBacnetTypes.Analog_Input:
                     return eDriverBacnetAnalogInputProperties.GetValues(typeof(eDriverBacnetAnalogInputProperties)).Cast<eDriverBacnetAnalogInputProperties>();
-                case eDriverBacnetTypes.ANALOG_OUTPUT:
+                case eDriverBacnetTypes.Analog_Output:
                     return eDriverBacnetAnalogOutputProperties.GetValues(typeof(eDriverBacnetAnalogOutputProperties)).Cast<eDriverBacnetAnalogOutputProperties>();
-                case eDriverBacnetTypes.ANALOG_VALUE:
+                case eDriverBacnetTypes.Analog_Value:
                     return eDriverBacnetAnalogValueProperties.GetValues(typeof(eDriverBacnetAnalogValueProperties)).Cast<eDriverBacnetAnalogValueProperties>();
-                case eDriverBacnetTypes.AVERAGING:
+                case eDriverBacnetTypes.Averaging:
                     return eDriverBacnetAveragingProperties.GetValues(typeof(eDriverBacnetAveragingProperties)).Cast<eDriverBacnetAveragingProperties>();
-                case eDriverBacnetTypes.BINARY_INPUT:
+                case eDriverBacnetTypes.Binary_Input:
                     return eDriverBacnetBinaryInputProperties.GetValues(typeof(eDriverBacnetBinaryInputProperties)).Cast<eDriverBacnetBinaryInputProperties>();
-                case eDriverBacnetTypes.BINARY_OUTPUT:
+                case eDriverBacnetTypes.Binary_Output:
                     return eDriverBacnetBinaryOutputProperties.GetValues(typeof(eDriverBacnetBinaryOutputProperties)).Cast<eDriverBacnetBinaryOutputProperties>();
-                case eDriverBacnetTypes.BINARY_VALUE:
+                case eDriverBacnetTypes.Binary_Value:
                     return eDriverBacnetBinaryValueProperties.GetValues(typeof(eDriverBacnetBinaryValueProperties)).Cast<eDriverBacnetBinaryValueProperties>();
-                case eDriverBacnetTypes.CALENDAR:
+                case eDriverBacnetTypes.Calendar:
                     return eDriverBacnetCalendarProperties.GetValues(typeof(eDriverBacnetCalendarProperties)).Cast<eDriverBacnetCalendarProperties>();
-                case eDriverBacnetTypes.COMMAND:
+                case eDriverBacnetTypes.Command:
                     return eDriverBacnetCommandProperties.GetValues(typeof(eDriverBacnetCommandProperties)).Cast<eDriverBacnetCommandProperties>();
-                case eDriverBacnetTypes.DEVICE:
+                case eDriverBacnetTypes.Device:
                     return eDriverBacnetDeviceProperties.GetValues(typeof(eDriverBacnetDeviceProperties)).Cast<eDriverBacnetDeviceProperties>();
-                case eDriverBacnetTypes.EVENT_ENROLLMENT:
+                case eDriverBacnetTypes.Event_Enrollment:
                     return eDriverBacnetEventEnrollmentProperties.GetValues(typeof(eDriverBacnetEventEnrollmentProperties)).Cast<eDriverBacnetEventEnrollmentProperties>();
-                case eDriverBacnetTypes.FILE:
+                case eDriverBacnetTypes.File:
                     return eDriverBacnetFileProperties.GetValues(typeof(eDriverBacnetFileProperties)).Cast<eDriverBacnetFileProperties>();
-                case eDriverBacnetTypes.GROUP:
+                case eDriverBacnetTypes.Group:
                     return eDriverBacnetGroupProperties.GetValues(typeof(eDriverBacnetGroupProperties)).Cast<eDriverBacnetGroupProperties>();
-                case eDriverBacnetTypes.LIFE_SAFETY_POINT:
+                case eDriverBacnetTypes.Life_Safety_Point:
                     return eDriverBacnetLifeSafetyPointProperties.GetValues(typeof(eDriverBacnetLifeSafetyPointProperties)).Cast<eDriverBacnetLifeSafetyPointProperties>();
-                case eDriverBacnetTypes.LIFE_SAFETY_ZONE:
+                case eDriverBacnetTypes.Life_Safety_Zone:
                     return eDriverBacnetLifeSafetyZoneProperties.GetValues(typeof(eDriverBacnetLifeSafetyZoneProperties)).Cast<eDriverBacnetLifeSafetyZoneProperties>();
-                case eDriverBacnetTypes.LOOP:
+                case eDriverBacnetTypes.Loop:
                     return eDriverBacnetLoopProperties.GetValues(typeof(eDriverBacnetLoopProperties)).Cast<eDriverBacnetLoopProperties>();
-                case eDriverBacnetTypes.MULTI_STATE_INPUT:
+                case eDriverBacnetTypes.Multi_State_Input:
                     return eDriverBacnetMultiStateInputProperties.GetValues(typeof(eDriverBacnetMultiStateInputProperties)).Cast<eDriverBacnetMultiStateInputProperties>();
-                case eDriverBacnetTypes.MULTI_STATE_OUTPUT:
+                case eDriverBacnetTypes.Multi_State_Output:
                     return eDriverBacnetMultiStateOutputProperties.GetValues(typeof(eDriverBacnetMultiStateOutputProperties)).Cast<eDriverBacnetMultiStateOutputProperties>();
-                case eDriverBacnetTypes.MULTI_STATE_VALUE:
+                case eDriverBacnetTypes.Multi_State_Value:
                     return eDriverBacnetMultiStateValueProperties.GetValues(typeof(eDriverBacnetMultiStateValueProperties)).Cast<eDriverBacnetMultiStateValueProperties>();
-                case eDriverBacnetTypes.NOTIFICATION_CLASS:
+                case eDriverBacnetTypes.Notification_Class:
                     return eDriverBacnetNotificationClassProperties.GetValues(typeof(eDriverBacnetNotificationClassProperties)).Cast<eDriverBacnetNotificationClassProperties>();
-                case eDriverBacnetTypes.PROGRAM:
+                case eDriverBacnetTypes.Program:
                     return eDriverBacnetProgramProperties.GetValues(typeof(eDriverBacnetProgramProperties)).Cast<eDriverBacnetProgramProperties>();
-                case eDriverBacnetTypes.PULSE_CONVERTER:
+                case eDriverBacnetTypes.Pulse_Converter:
                     return eDriverBacnetPulseConverterProperties.GetValues(typeof(eDriverBacnetPulseConverterProperties)).Cast<eDriverBacnetPulseConverterProperties>();
-                case eDriverBacnetTypes.SCHEDULE:
+                case eDriverBacnetTypes.Schedule:
                     return eDriverBacnetScheduleProperties.GetValues(typeof(eDriverBacnetScheduleProperties)).Cast<eDriverBacnetScheduleProperties>();
-                case eDriverBacnetTypes.TREND_LOG:
+                case eDriverBacnetTypes.Trend_Log:
                     return eDriverBacnetTrendLogProperties.GetValues(typeof(eDriverBacnetTrendLogProperties)).Cast<eDriverBacnetTrendLogProperties>();
                 // An index matching none of the cases, including values outside the enum, gets the
                 // analog-input property list. A caller therefore cannot tell an unknown type from

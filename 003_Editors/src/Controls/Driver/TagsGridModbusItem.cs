@@ -258,7 +258,7 @@ namespace Editors.Controls.Driver
 
                 // The length must be at least 1. A value below that is kept for display, and
                 // Length keeps its last valid value.
-                ValidationRule displayLength = new IntegerValidationRules() {min = 1 };
+                ValidationRule displayLength = new IntegerValidationRules() {Min = 1 };
 
                 ValidationResult result = displayLength.Validate(value, System.Threading.Thread.CurrentThread.CurrentCulture);
 

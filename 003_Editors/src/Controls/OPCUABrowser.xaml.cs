@@ -16,6 +16,7 @@ using Kernel.Messages;
 using Kernel.Engine;
 
 using ConfigSuite.ProjectSettings;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using ConfigSuite.Internationalization;
 
 using WPFHelpers;

@@ -102,7 +102,7 @@ namespace Editors.Controls
         public static event UpdateLogicalTree UpdateLogicalTreeEvent;
 
         private List<TagsListItem> oItems;
-        public ObservableCollection<TagsListItem> oTagsList;
+        public ObservableCollection<TagsListItem> oTagsList = new ObservableCollection<TagsListItem>();
         private string oHostName;
         public string HostName
         {

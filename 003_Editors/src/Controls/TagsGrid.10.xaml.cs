@@ -23,9 +23,9 @@ namespace Editors.Controls
 
             if (disposing)
             {
-                PreviewKeyDown -= TGrid_PreviewKeyDown;
-                BeginningEdit -= TGrid_BeginningEdit;
-                CellEditEnding -= TGrid_CellEditEnding;
+                PreviewKeyDown -= dataGrid_KeyDown;
+                BeginningEdit -= TagsGrid_BeginningEdit;
+                CellEditEnding -= TagsGrid_CellEditEnding;
                 CurrentCellChanged -= TagsGrid_CurrentCellChanged;
                 ViewUpdater.UnregisterUpdateOpenedViewGridEvent(
                     new ViewUpdater.UpdateOpenedViewGrid(this.TagsGrid_UpdateOpenedTagsGridEvent));
@@ -210,9 +210,9 @@ namespace Editors.Controls
                 case 1:
                     this.TGrid = ((Editors.Controls.TagsGrid) (target));
                     this.TGrid.AddHandler(ScrollViewer.ScrollChangedEvent,
-                        new ScrollChangedEventHandler(TGrid_ScrollChanged));
+                        new ScrollChangedEventHandler(IHXwm9YBmm1));
 
-                    this.TGrid.SelectionChanged += new SelectionChangedEventHandler(TGrid_SelectionChanged);
+                    this.TGrid.SelectionChanged += new SelectionChangedEventHandler(dvDwmxuHmYn);
 
                     return;
             }

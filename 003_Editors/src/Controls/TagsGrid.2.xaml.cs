@@ -105,7 +105,7 @@ namespace Editors.Controls
                     // When deleting, the deleted variables are handled first and the list is
                     // replaced by an empty one, so the save pass below adds no tags and only saves
                     // managers and refreshes views.
-                    FillDeletedVariables(items);
+                    RemoveItemsList(items);
                     items = new List<TagsListItem>();
                 }
                 SaveDocuments(container, items, deleting);
@@ -146,7 +146,7 @@ namespace Editors.Controls
                 {
                     // The tag name is normalized before lookup, and the normalized value is stored
                     // back on the item.
-                    item.Tag = GetTransformedTagName(item.Tag);
+                    item.Tag = RemoveTrailingSeparator(item.Tag);
 
                     using (GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator("@" + item.Tag))
                     {
@@ -169,11 +169,11 @@ namespace Editors.Controls
 
                     if (item.Action == TGAction.Deleted)
                     {
-                        DeleteTag(item, null);
+                        InitializeDummyTag(item, null);
                     }
                     else
                     {
-                        AddTag(item);
+                        RunTagUpdate(item);
                     }
                 }
             }
@@ -206,7 +206,7 @@ namespace Editors.Controls
                     continue;
                 }
 
-                item.Tag = GetTransformedTagName(item.Tag);
+                item.Tag = RemoveTrailingSeparator(item.Tag);
                 using (GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator("@" + item.Tag))
                 {
                     if (!tagEnumerator.MoveNext())
@@ -220,7 +220,7 @@ namespace Editors.Controls
 
                     // A tag configured on another server does not block the save; it is collected
                     // and shown to the user after all items are checked.
-                    if (CheckIfExistInCollection(item, tag))
+                    if (HasDriverConnection(item, tag))
                     {
                         TagsListErrorItem error = new TagsListErrorItem();
                         error.Tag = new TagsListItem();
@@ -255,14 +255,14 @@ namespace Editors.Controls
 
             if (dH8wmZ7cMoA.Count > 0)
             {
-                ShowMessageLinks(dH8wmZ7cMoA);
+                ShowErrors(dH8wmZ7cMoA);
                 List<object> tagsCheckAction = Mock.notification.updateCommItems;
 
                 // Only when the user selected entries in the message dialog are those items
                 // marked, saved and refreshed, and the pending updated items cleared.
                 if (tagsCheckAction.Count > 0)
                 {
-                    MarkCommItems(tagsCheckAction);
+                    UpdateCommItems(tagsCheckAction);
                     tagsCheckAction.Clear();
                     SaveManagers();
                     SaveTagsGrid();
@@ -284,7 +284,7 @@ namespace Editors.Controls
             GeneralTagEnumerator tagEnumerator;
             foreach (TagsListItem item in oTagsList)
             {
-                item.Tag = GetTransformedTagName(item.Tag);
+                item.Tag = RemoveTrailingSeparator(item.Tag);
                 tag = null;
                 // Items still pending in UpdatedItems are skipped; only the other rows have their
                 // actions applied.
@@ -321,11 +321,11 @@ namespace Editors.Controls
 
                 if (item.Action == TGAction.Deleted)
                 {
-                    DeleteTag(item, tag);
+                    InitializeDummyTag(item, tag);
                 }
                 else
                 {
-                    AddTag(item);
+                    RunTagUpdate(item);
                 }
             }
 

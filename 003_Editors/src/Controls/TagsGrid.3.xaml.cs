@@ -53,7 +53,7 @@ namespace Editors.Controls
                 else
                 {
                     EditTag(item, false);
-                    BbMwmXn7oyN(HostName, item.Tag);
+                    BbMwmXn7oyN(HostName, TagManager.GetITagFromVector(item.Tag));
                 }
             }
         }

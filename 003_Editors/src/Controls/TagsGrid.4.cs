@@ -133,7 +133,7 @@ public partial class TagsGrid : DataGridFix, IDisposable, IComponentConnector, I
       }
       catch (Exception ex)
       {
-        RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.Warning, RuntimeSource.Editors, "Driver Tag configuration -- ", ex);
+        RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, RuntimeSource.Editors, "Driver Tag configuration -- ", ex);
         return false;
       }
     }

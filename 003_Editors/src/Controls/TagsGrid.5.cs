@@ -88,11 +88,11 @@ namespace Editors.Controls
                             // because the box takes focus and would otherwise end the current
                             // edit. The paste still goes ahead after the warning; the box only
                             // informs.
-                            CellEditEnding -= dataGrid_CellEditEnding;
+                            CellEditEnding -= TagsGrid_CellEditEnding;
 
                             CustomMessageBox.Show(StringTable.TagsGrid_ClipboardMoreThanTwoColumns, StringTable.Information, MessageBoxButton.OK, MessageBoxImage.Information);
 
-                            CellEditEnding += dataGrid_CellEditEnding;
+                            CellEditEnding += TagsGrid_CellEditEnding;
                         }
 
                         W4QwmIpfMaf(dataGrid, rowIndex, clipboardContent);
@@ -128,11 +128,11 @@ namespace Editors.Controls
                         // The column-count warning is based only on the first line of the block.
                         if (cbLines[0].Split('\t').ToList().Count > 2)
                         {
-                            CellEditEnding -= dataGrid_CellEditEnding;
+                            CellEditEnding -= TagsGrid_CellEditEnding;
 
                             CustomMessageBox.Show(StringTable.TagsGrid_ClipboardMoreThanTwoColumns, StringTable.Information, MessageBoxButton.OK, MessageBoxImage.Information);
 
-                            CellEditEnding += dataGrid_CellEditEnding;
+                            CellEditEnding += TagsGrid_CellEditEnding;
                         }
 
                         foreach (string r in cbLines)

@@ -137,7 +137,7 @@ namespace Editors.Controls
                 RaiseEvent(e);
 
                 oTagsList.Remove(ciItem);
-                RegisterRemovedItem(ciItem, null);
+                InitializeDummyTag(ciItem, null);
 
                 // Runs after each removal so the grid can offer a fresh entry row.
                 TryAddNewItem();

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ConfigSuite.ProjectSettings;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using WPFHelpers.Controls;
 using Keys = System.Windows.Input.Key;
 using System.Windows.Shell;
@@ -138,7 +139,7 @@ namespace Editors.Controls
             }
             else if (TagManager.TagsMap.ContainsKey(name))
             {
-                tag = TagManager.TagsMap[name];
+                tag = TagManager.TagsMap[name] as ITag;
             }
 
             BbMwmXn7oyN(HostName, tag);

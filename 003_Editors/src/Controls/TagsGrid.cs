@@ -67,7 +67,7 @@ namespace Editors.Controls
 
             this.BeginningEdit += new EventHandler<DataGridBeginningEditEventArgs>(TagsGrid_BeginningEdit);
             this.CellEditEnding += new EventHandler<DataGridCellEditEndingEventArgs>(TagsGrid_CellEditEnding);
-            this.PreviewKeyDown += new KeyEventHandler(TagsGrid_PreviewKeyDown);
+            this.PreviewKeyDown += new KeyEventHandler(dataGrid_KeyDown);
             this.CurrentCellChanged += new EventHandler<EventArgs>(TagsGrid_CurrentCellChanged);
             // The same handler is attached a second time, so TagsGrid_BeginningEdit runs twice for
             // each edit.

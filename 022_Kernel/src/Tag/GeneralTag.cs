@@ -115,7 +115,7 @@ namespace Kernel.Tag
         }
     }
 
-    public class GeneralTagEnumerator : TagEnumerator
+    public partial class GeneralTagEnumerator : TagEnumerator
     {
         public GeneralTagEnumerator(String code, Dictionary<string, string> screenTagsDic) : base(code, screenTagsDic) { }
         public GeneralTagEnumerator(String code, TagManager tm, Dictionary<string, string> screenTagsDic) : base(code, tm, screenTagsDic) { }

@@ -11,7 +11,7 @@ using System.Windows.Data;
 
 namespace WPFHelpers.Collections
 {
-    public class PHIObservableCollectionWpf<T> :
+    public partial class PHIObservableCollectionWpf<T> :
         ObservableCollection<T>, ICloneable, INotifyPropertyChanging
     {
         private bool suppressOnChanged;

@@ -204,7 +204,7 @@ namespace Editors.PropertyObjects
 									var oTag = ViewerTagManager.IsRunning ? ViewerTagManager.GetDynamicVectorSize(sTagValue) : TagManager.GetDynamicVectorSize(sTagValue);
 									// Subscription keys are upper case.
 									if (oTag != null)
-										this.AddTagSubscribed(sTagValue.ToUpper(), oTag);
+										this.AddTagToSubscribe(sTagValue.ToUpper(), oTag);
 
 									Dictionary<TagKey, ITagProperty> dTags = new Dictionary<TagKey, ITagProperty>();
 
@@ -291,7 +291,7 @@ namespace Editors.PropertyObjects
 											// The unboxing cast needs a boxed double. Any other
 											// type throws, and the whole call then returns an
 											// empty list.
-											numberForYAxis = (double)ProcessValues(intCurrentVectorIndex, intVectorPos, numberForYAxis, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_VALUES_TYPE, numberOfDecimals);
+											numberForYAxis = (double)GetCellValue(intCurrentVectorIndex, intVectorPos, numberForYAxis, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_VALUES_TYPE, numberOfDecimals);
 											yValues.Add(numberForYAxis);
 											intVectorPos++;
 										}
@@ -300,7 +300,7 @@ namespace Editors.PropertyObjects
 								else
 								{
 									// A header that is not a tag is read as a constant.
-									ParserHelper.TryToConvertStringToDouble(sTagValue, ref adapterDoubleValue);
+									ParserHelper.TryToConvertStringToDouble(sTagValue, out adapterDoubleValue);
 									numberForYAxis = adapterDoubleValue;
 									yValues.Add(numberForYAxis);
 									intVectorPos++;
@@ -322,7 +322,7 @@ namespace Editors.PropertyObjects
 						{
 							cSerieValue = new ChartValue("0");
 						}
-						List<object> tagNames = this.ExtractMembers(cSerieValue.Header);
+						List<object> tagNames = ExtractMembers(cSerieValue.Header);
 						if (tagNames.Count > 0)
 						{
 							String header = tagNames[0].ToString();
@@ -401,7 +401,7 @@ namespace Editors.PropertyObjects
 											if (plcTag.Value != null)
 											{
 												double dValue = 0;
-												object newValue = ProcessValues(0, intCurrentVectorIndex, numberForYAxis, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_CATEGORY_TYPE, numberOfDecimals);
+												object newValue = GetCellValue(0, intCurrentVectorIndex, numberForYAxis, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_CATEGORY_TYPE, numberOfDecimals);
 												if (newValue != null)
 												{
 													double.TryParse(newValue.ToString(), out dValue);
@@ -419,28 +419,28 @@ namespace Editors.PropertyObjects
 							else
 							{
 								string tagName = string.Empty, sProperty = string.Empty;
-								var oTagProperty = getITagPropertyWithSubscription(cSerieValue.Header, out tagName, out sProperty);
+								var oTagProperty = GetTagPropertyForScreen(cSerieValue.Header, out tagName, out sProperty);
 								// When no direct property exists but the name has a size, element
 								// [0] is used.
 								if (oTagProperty == null)
 								{
 									if ((ViewerTagManager.IsRunning ? ViewerTagManager.GetTagSize(cSerieValue.Header, 0) : TagManager.GetTagSize(cSerieValue.Header, 0)) >= 0)
 									{
-										oTagProperty = getITagPropertyWithSubscription(cSerieValue.Header + "[0]", out tagName, out sProperty);
+										oTagProperty = GetTagPropertyForScreen(cSerieValue.Header + "[0]", out tagName, out sProperty);
 									}
 								}
 
 								if (oTagProperty != null)
 								{
 									double dValue = 0;
-									double.TryParse(ProcessValues(0, intCurrentVectorIndex, numberForYAxis, tagName, oTagProperty, COLUMN_CATEGORY_TYPE, numberOfDecimals).ToString(), out dValue);
+									double.TryParse(GetCellValue(0, intCurrentVectorIndex, numberForYAxis, tagName, oTagProperty, COLUMN_CATEGORY_TYPE, numberOfDecimals).ToString(), out dValue);
 									numberForYAxis = dValue;
 								}
 							}
 						}
 						else
 						{
-							ParserHelper.TryToConvertStringToDouble(cSerieValue.Header, ref numberForYAxis);
+							numberForYAxis = ParserHelper.TryToConvertStringToDouble(cSerieValue.Header, out double headerValue) ? headerValue : numberForYAxis;
 						}
 
 						// In pie mode lXValues and yValues are never cleared, so they grow by one
@@ -451,7 +451,7 @@ namespace Editors.PropertyObjects
 					}
 
 					// A live serie with no categories or no values is skipped and adds no series.
-					var x = isCategoryInt ? ConvertToDouble(lXValues) : lXValues.ToArray();
+					var x = isCategoryInt ? ParseToDoubles(lXValues) : lXValues.ToArray();
 					if (!m_historicalData.Value && (x == null || x.Length <= 0))
 						continue;
 					var y = yValues.ToArray();
@@ -580,7 +580,7 @@ namespace Editors.PropertyObjects
 									{
 										if (plcTag.Value != null)
 										{
-											dataLabel = ProcessValues(0, intCurrentVectorIndex, plcTag.Value.Value, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
+											dataLabel = GetCellValue(0, intCurrentVectorIndex, plcTag.Value.Value, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
 										}
 									}
 								}
@@ -601,11 +601,11 @@ namespace Editors.PropertyObjects
 									m_lChartVectorIndexItemsAlreadyProcessed = new List<string>();
 								}
 
-								ITagProperty oITagProperty = getITagPropertyWithSubscription(dataLabel, out string sTagName, out string sProperty);
+								ITagProperty oITagProperty = GetTagPropertyForScreen(dataLabel, out string sTagName, out string sProperty);
 
 								if (oITagProperty != null)
 								{
-									dataLabel = ProcessValues(0, intCurrentVectorIndex, dValue, sTagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
+									dataLabel = GetCellValue(0, intCurrentVectorIndex, dValue, sTagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
 								}
 							}
 						}
@@ -644,12 +644,12 @@ namespace Editors.PropertyObjects
 										m_lChartVectorIndexItemsAlreadyProcessed = new List<string>();
 									}
 
-									ITagProperty oITagProperty = getITagPropertyWithSubscription(header, out string tagName, out string sProperty);
+									ITagProperty oITagProperty = GetTagPropertyForScreen(header, out string tagName, out string sProperty);
 
 									if (oITagProperty != null)
 									{
 										header = oITagProperty.ValueString;
-										x[intCurrentVectorIndex] = ProcessValues(0, intCurrentVectorIndex, oITagProperty.Value, tagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
+										x[intCurrentVectorIndex] = GetCellValue(0, intCurrentVectorIndex, oITagProperty.Value, tagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
 									}
 								}
 
@@ -698,7 +698,7 @@ namespace Editors.PropertyObjects
 										{
 											if (plcTag.Value != null)
 											{
-												x[intCurrentVectorIndex] = ProcessValues(0, intCurrentVectorIndex, plcTag.Value.Value, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
+												x[intCurrentVectorIndex] = GetCellValue(0, intCurrentVectorIndex, plcTag.Value.Value, "@" + plcTag.Key.Name, plcTag.Value, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
 											}
 										}
 									}
@@ -718,11 +718,11 @@ namespace Editors.PropertyObjects
 										m_lChartVectorIndexItemsAlreadyProcessed = new List<string>();
 									}
 
-									ITagProperty oITagProperty = getITagPropertyWithSubscription(x[intCurrentVectorIndex].ToString(), out string sTagName, out string sProperty);
+									ITagProperty oITagProperty = GetTagPropertyForScreen(x[intCurrentVectorIndex].ToString(), out string sTagName, out string sProperty);
 
 									if (oITagProperty != null)
 									{
-										x[intCurrentVectorIndex] = ProcessValues(0, intCurrentVectorIndex, dValue, sTagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
+										x[intCurrentVectorIndex] = GetCellValue(0, intCurrentVectorIndex, dValue, sTagName, oITagProperty, COLUMN_LEGEND_TYPE, numberOfDecimals).ToString();
 									}
 								}
 							}

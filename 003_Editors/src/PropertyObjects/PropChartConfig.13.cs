@@ -131,7 +131,7 @@ namespace Editors.PropertyObjects
             if (ViewerTagManager.IsConnected)
                 strValue = ViewerTagManager.GetPropertyFromName(strName);
             else
-                strValue = TagManager.GetPropertyFromName(strName);
+                strValue = TagManager.GetPropertyFromName(strName)?.ValueString;
 
             // The property string may carry a type as its second ';'-separated field, for example
             // "X;2" gives 2. If the field is missing or not an integer, iType stays 0, the

@@ -65,7 +65,7 @@ namespace Editors.PropertyObjects
                     columnTypes.Add(COLUMN_CATEGORY_TYPE);
                 }
 
-                if (tag.Type != EnumTagType.REAL)
+                if (tag.Type != EnumTagType.Float)
                 {
                     return tag.ValueString;
                 }
@@ -106,7 +106,7 @@ namespace Editors.PropertyObjects
                 columnTypes.Add(COLUMN_LEGEND_TYPE);
             }
 
-            if (tag.Type != EnumTagType.REAL)
+            if (tag.Type != EnumTagType.Float)
             {
                 return tag.ValueString;
             }

@@ -34,15 +34,15 @@ namespace Editors.PropertyObjects
                         // the list cleared. Otherwise those edits would call
                         // OnSeriesCollectionChanged and OnSeriesPropertyChanging on this
                         // half-released object.
-                        _series.UnregisterOnCollectionChanged(this.OnSeriesCollectionChanged);
-                        _series.UnregisterOnPropertyChanging(this.OnSeriesPropertyChanging);
+                        _series.UnregisterOnCollectionChanged(this.series_CollectionChanged);
+                        _series.UnregisterOnPropertyChanging(this.series_PropertyChanging);
                         for (int i = 0; i < _series.Count; i++)
                         {
                             // Each serie drops its handlers into this container before it is
                             // disposed, so a released serie keeps no reference back here.
-                            _series[i].UnregisterOnPropertyChanged(this.OnSeriePropertyChanged);
-                            _series[i].UnregisterOnPropertyChanging(this.OnSeriePropertyChanging);
-                            _series[i].UnregisterRegisterGetScreenTags(this.OnSerieGetScreenTags);
+                            _series[i].UnregisterOnPropertyChanged(this.serie_PropertyChanged);
+                            _series[i].UnregisterOnPropertyChanging(this.serie_PropertyChanging);
+                            _series[i].UnregisterRegisterGetScreenTags(this.serie_GetScreenTags);
                             _series[i].Dispose();
                             // The slot is nulled so the list holds no disposed item until Clear
                             // empties it. Count is re-read each pass, so an empty list skips the
@@ -57,12 +57,12 @@ namespace Editors.PropertyObjects
                     {
                         // Same order as for the series: collection handlers first, then per-item
                         // handlers, Dispose, then Clear.
-                        _categories.UnregisterOnCollectionChanged(this.OnCategoriesCollectionChanged);
-                        _categories.UnregisterOnPropertyChanging(this.OnCategoriesPropertyChanging);
+                        _categories.UnregisterOnCollectionChanged(this.Categories_CollectionChanged);
+                        _categories.UnregisterOnPropertyChanging(this.CategoriesChanging);
                         for (int i = 0; i < _categories.Count; i++)
                         {
-                            _categories[i].UnregisterOnPropertyChanged(this.OnCategoryPropertyChanged);
-                            _categories[i].UnregisterOnPropertyChanging(this.OnCategoryPropertyChanging);
+                            _categories[i].UnregisterOnPropertyChanged(this.Category_PropertyChanged);
+                            _categories[i].UnregisterOnPropertyChanging(this.PropertyChanged);
                             _categories[i].Dispose();
                             _categories[i] = null;
                         }

@@ -353,7 +353,7 @@ namespace Editors.PropertyObjects
             {
                 vector_name = name;
             }
-            name_enum = new VectorGeneralTagEnumerator(vector_name);
+            name_enum = new VectorGeneralTagEnumerator(vector_name, null);
 
             // Only the first entry the enumerator yields is examined, so a header naming several
             // tags counts just the first.
@@ -361,7 +361,7 @@ namespace Editors.PropertyObjects
             {
                 var ec = name_enum.Current.ErrorCode;
                 // A parse error on the name leaves the count at 0 rather than throwing.
-                if (ec.Key == EnumTagStringErrors.SUCCESS)
+                if (ec.Key == EnumTagStringErrors.NoError)
                 {
                     ITypeString v = name_enum.FindTag(name_enum.Current);
                     if (v != null)

@@ -117,15 +117,15 @@ namespace Editors.PropertyObjects
         /// </summary>
         public virtual void SetNotificationChanges()
         {
-            _series.RegisterOnCollectionChanged(this.CollectionChanged);
-            _series.RegisterOnPropertyChanging(this.ProcessPropertyChangingSeries);
+            _series.RegisterOnCollectionChanged(this.series_CollectionChanged);
+            _series.RegisterOnPropertyChanging(this.series_PropertyChanging);
             // Only series present now are hooked up; the collection-changed handler above is what
             // sees series added later.
             foreach (var item in _series)
             {
-                item.RegisterOnPropertyChanged(ProcessPropertyChangedSerie);
-                item.RegisterOnPropertyChanging(ProcessPropertyChangingSerie);
-                item.RegisterGetScreenTags(GetScreenTags);
+                item.RegisterOnPropertyChanged(serie_PropertyChanged);
+                item.RegisterOnPropertyChanging(serie_PropertyChanging);
+                item.RegisterGetScreenTags(serie_GetScreenTags);
             }
 
             // Changing handlers, which precede an edit, are attached only outside runtime and only

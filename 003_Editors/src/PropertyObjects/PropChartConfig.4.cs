@@ -18,25 +18,25 @@ namespace Editors.PropertyObjects
         /// </summary>
         public virtual void UnsetNotificationChanges()
         {
-            _series.UnregisterOnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.SeriesCollectionChangedEventHandler));
-            _series.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessSeriesCollectionPropertyChanging));
+            _series.UnregisterOnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.series_CollectionChanged));
+            _series.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.series_PropertyChanging));
             // Series items are detached one by one because unsubscribing from the collection does
             // not reach handlers attached to its elements.
             foreach (Serie element in _series)
             {
-                element.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessSeriesPropertyChanged));
-                element.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessSeriesPropertyChanging));
+                element.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.serie_PropertyChanged));
+                element.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.serie_PropertyChanging));
                 // The screen tag callback is removed as well, so series no longer call back into
                 // this chart for tags.
-                element.UnregisterRegisterGetScreenTags(new Serie.GetScreenTagsHandler(this.OnGetScreenTags));
+                element.UnregisterRegisterGetScreenTags(new Serie.GetScreenTagsHandler(this.serie_GetScreenTags));
             }
-            _categories.UnregisterOnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.CategoriesCollectionChangedEventHandler));
-            _categories.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessCategoriesCollectionPropertyChanging));
+            _categories.UnregisterOnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.Categories_CollectionChanged));
+            _categories.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.CategoriesChanging));
             // Categories are detached item by item for the same reason as series.
             foreach (ChartValue element in _categories)
             {
-                element.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessCategoryPropertyChanged));
-                element.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessCategoryPropertyChanging));
+                element.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.Category_PropertyChanged));
+                element.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.PropertyChanged));
             }
             m_bShowLine.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
             m_bShowLine.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));

@@ -35,10 +35,10 @@ namespace Editors.PropertyObjects
                         {
                             // Any '@' is stripped from the header and exactly one is put back in
                             // front, so "@Tag" and "Tag" resolve to the same tag string.
-                            GeneralTagEnumerator tags = new GeneralTagEnumerator("@" + oldValue.InitialHeader.Replace("@", ""));
-                            if (tags.MoveNext() && tags.Current.ErrorCode.Key == EnumTagStringErrors.None)
+                            GeneralTagEnumerator tags = new GeneralTagEnumerator("@" + oldValue.InitialHeader.Replace("@", ""), null);
+                            if (tags.MoveNext() && tags.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                             {
-                                ITag t = tags.FindTag(tags.Current);
+                                ITypeString t = tags.FindTag(tags.Current);
                                 // The ITag branch is tested first. An AbstractVector or TagManager
                                 // result reaches its own branch only when it is not also an ITag.
                                 if (t is ITag)
@@ -51,7 +51,7 @@ namespace Editors.PropertyObjects
                                         // IndexOutOfRangeException here. Contains matches
                                         // substrings, so the first category containing "Level" is
                                         // removed, which may be one for a different tag.
-                                        int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Value.Contains(t.Name.ValueString.Split('/')[1])));
+                                        int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Header.Contains(((ITag)t).Name.ValueString.Split('/')[1])));
                                         if (i > -1)
                                         {
                                             ser.CategoryValues.RemoveAt(i);
@@ -78,7 +78,7 @@ namespace Editors.PropertyObjects
                                         {
                                             foreach (Serie ser in this.Series)
                                             {
-                                                int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Value.Contains(temp.Name.ValueString.Split('/')[1])));
+                                                int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Header.Contains(temp.Name.ValueString.Split('/')[1])));
                                                 if (i > -1)
                                                 {
                                                     ser.CategoryValues.RemoveAt(i);
@@ -99,7 +99,7 @@ namespace Editors.PropertyObjects
                                             string newstr1 = ts.Name.ValueString.Split('/')[1];
                                             foreach (Serie ser in this.Series)
                                             {
-                                                int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Value.Contains(newstr1)));
+                                                int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Header.Contains(newstr1)));
                                                 if (i > -1)
                                                 {
                                                     ser.CategoryValues.RemoveAt(i);
@@ -117,7 +117,7 @@ namespace Editors.PropertyObjects
                                 // category's own Value is used as the match text instead.
                                 foreach (Serie ser in this.Series)
                                 {
-                                    int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Value.Contains(oldValue.Value)));
+                                    int i = ser.CategoryValues.IndexOf(ser.CategoryValues.FirstOrDefault(x => x.Header.Contains(oldValue.Header)));
                                     if (i > -1)
                                     {
                                         ser.CategoryValues.RemoveAt(i);
@@ -145,7 +145,7 @@ namespace Editors.PropertyObjects
                             if (value != null)
                             {
                                 value.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(Category_PropertyChanged));
-                                value.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(Category_PropertyChanging));
+                                value.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(PropertyChanged));
                             }
                         }
                         RemovingChangingCategory = true;
@@ -155,15 +155,15 @@ namespace Editors.PropertyObjects
                         ChartValue newValue = e.NewItems[0] as ChartValue;
                         if (newValue != null)
                         {
-                            GeneralTagEnumerator tags = new GeneralTagEnumerator("@" + newValue.InitialHeader.Replace("@", ""));
-                            if (tags.MoveNext() && tags.Current.ErrorCode.Key == EnumTagStringErrors.None)
+                            GeneralTagEnumerator tags = new GeneralTagEnumerator("@" + newValue.InitialHeader.Replace("@", ""), null);
+                            if (tags.MoveNext() && tags.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                             {
-                                ITag t = tags.FindTag(tags.Current);
+                                ITypeString t = tags.FindTag(tags.Current);
                                 if (t is ITag)
                                 {
                                     foreach (Serie s in this.Series)
                                     {
-                                        string newstr = t.Name.ValueString.Split('/')[1];
+                                        string newstr = ((ITag)t).Name.ValueString.Split('/')[1];
                                         // The category entry is the quoted name, which gives a
                                         // string literal such as "\"Level\"". The data entry is
                                         // the bare name, so it presumably resolves as an

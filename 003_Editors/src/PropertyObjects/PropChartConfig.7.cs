@@ -157,7 +157,7 @@ namespace Editors.PropertyObjects
                     ITagProperty oTagVectorProperty = (ViewerTagManager.IsRunning ? ViewerTagManager.GetDynamicVectorSize(sHeader) : TagManager.GetDynamicVectorSize(sHeader));
                     if (oTagVectorProperty != null)
                     {
-                        _AddHeaderInCategoriesCache(sHeader.ToUpper(), oTagVectorProperty);
+                        AddTagToSubscribe(sHeader.ToUpper(), oTagVectorProperty);
                     }
                 }
 
@@ -215,10 +215,10 @@ namespace Editors.PropertyObjects
                 {
                     string sTagName;
                     string sMemberKey;
-                    ITagProperty oTag = GetScreenTag(value_, out sTagName, out sMemberKey);
+                    ITagProperty oTag = GetTagPropertyForScreen(value_, out sTagName, out sMemberKey);
                     if (oTag != null)
                     {
-                        value_ = RegisterCategoriesIfTagChanged(iSerieIndex, iCategorieIndex, value_, sTagName, oTag, COLUMN_CATEGORY_TYPE, ProjectSettingsHandler.Decimals) as string;
+                        value_ = GetCellValue(iSerieIndex, iCategorieIndex, value_, sTagName, oTag, COLUMN_CATEGORY_TYPE, ProjectSettingsHandler.Decimals) as string;
                         // Each index member of this category's tag is recorded so it can be
                         // tracked under the serie and category position.
                         if (e70wRglI7hu.ContainsKey(sTagName))
@@ -325,7 +325,7 @@ namespace Editors.PropertyObjects
             {
                 // The enumerator is disposed explicitly once the first tag is examined; only the
                 // first tag of the name is used.
-                GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator(_tagName);
+                GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator(_tagName, null);
                 if (tagEnumerator.MoveNext())
                 {
                     ITypeString typeString = tagEnumerator.FindTag(tagEnumerator.Current);

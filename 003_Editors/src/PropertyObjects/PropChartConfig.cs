@@ -12,6 +12,7 @@ using ConfigSuite.ProjectSettings;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 
 using WPFHelpers.Collections;
 

@@ -24,7 +24,7 @@ namespace Kernel.AppClient
     /// clears the cached client and returns a neutral value (null, false or default) instead of
     /// throwing.
     /// </summary>
-    public abstract class HistoryClientHelper
+    public abstract partial class HistoryClientHelper
     {
         private static GrpcProto.Protos.History.HistoryClient _client = null;
         /// <summary>

@@ -10,5 +10,6 @@ namespace Kernel.Tag
         Asynchronous = 0,
         Synchronous = 1,
         DataWatcher = 2,
+        PROPERTIESCHANGED = 3,
     }
 }

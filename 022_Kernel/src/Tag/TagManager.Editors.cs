@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Kernel.Helpers;
+using ServiceCommonTypes.Tags;
 
 namespace Kernel.Tag
 {
@@ -48,6 +50,48 @@ namespace Kernel.Tag
                     return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Every tag in a tag, vector, manager or tag name.
+        /// </summary>
+        public static List<ITag> GetAllITags(object tag)
+        {
+            return GetAllITags(tag, null);
+        }
+
+        /// <summary>
+        /// The size property of a dynamic vector (its Size1), the one the viewer subscribes to
+        /// follow the vector's length; null if the name is no dynamic vector.
+        /// </summary>
+        public static ITagProperty GetDynamicVectorSize(string name)
+        {
+            DynamicVector vector = GetRuntimeTagFromTagName(name) as DynamicVector;
+            return vector == null ? null : vector.Size1;
+        }
+
+        /// <summary>
+        /// The value property of every tag a name stands for (a tag, each tag of a vector or
+        /// structure), keyed by the tag's name, as ViewerTagManager gives them from the server.
+        /// </summary>
+        public static Dictionary<TagKey, ITagProperty> GetTagsPropertiesFromTagName(string tagName)
+        {
+            Dictionary<TagKey, ITagProperty> properties = new Dictionary<TagKey, ITagProperty>();
+            foreach (ITag tag in GetAllITags(GetRuntimeTagFromTagName(tagName)))
+            {
+                TagKey key = new TagKey(tag.Name.ValueString);
+                if (!properties.ContainsKey(key))
+                    properties.Add(key, tag.Value);
+            }
+            return properties;
+        }
+
+        /// <summary>
+        /// A tag of this manager; with withAt the name carries its '@'.
+        /// </summary>
+        public ITag GetTag(string name, bool withAt)
+        {
+            return GetTag(withAt ? StripAt(name) : name);
         }
     }
 }

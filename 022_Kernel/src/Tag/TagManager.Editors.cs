@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using Kernel.Helpers;
+using ServiceCommonTypes.Tags;
+
+namespace Kernel.Tag
+{
+    /// <summary>
+    /// Lookups of the editors' property objects (the chart series, the data grid columns) and of
+    /// the tags service: a tag's type name and the names a tag picker accepts.
+    /// </summary>
+    public partial class TagManager
+    {
+        /// <summary>
+        /// The type name of a tag, vector or structure ("Integer", "Float", "Boolean", "String",
+        /// "DateTime" or the structure's name); null if there is none. With withAt the name must
+        /// carry its '@'.
+        /// </summary>
+        public static string GetTagType(string tagName, bool withAt)
+        {
+            if (tagName == null || (withAt && !tagName.Trim().StartsWith("@")))
+                return null;
+            ITypeString t = GetTypeString(tagName.Trim());
+            return t == null ? null : t.StringType;
+        }
+
+        /// <summary>
+        /// True if a tag picker accepts the name: the name of a tag, or a vector element whose
+        /// indexes are numbers or tags ("@V[@I]", TagPickerWithTagInIndexSintax), every tag named
+        /// existing. With withAt the name must carry its '@'.
+        /// </summary>
+        public static bool IsValidTagPickerTagName(string name, bool withAt)
+        {
+            if (name == null)
+                return false;
+            name = name.Trim();
+            if (withAt && !name.StartsWith("@"))
+                return false;
+            if (IsValidTagName(name, withAt))
+                return true;
+            if (!RegularExpressions.TagPickerWithTagInIndexSintax.IsMatch(name))
+                return false;
+            int open = name.IndexOf('[');
+            if (open < 0 || GetTypeString(name.Substring(0, open)) == null)
+                return false;
+            int close = name.IndexOf(']', open);
+            foreach (string index in name.Substring(open + 1, close - open - 1).Split(','))
+            {
+                string i = index.Trim();
+                if (i.StartsWith("@") && GetTypeString(i) == null)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Every tag in a tag, vector, manager or tag name.
+        /// </summary>
+        public static List<ITag> GetAllITags(object tag)
+        {
+            return GetAllITags(tag, null);
+        }
+
+        /// <summary>
+        /// The size property of a dynamic vector (its Size1), the one the viewer subscribes to
+        /// follow the vector's length; null if the name is no dynamic vector.
+        /// </summary>
+        public static ITagProperty GetDynamicVectorSize(string name)
+        {
+            DynamicVector vector = GetRuntimeTagFromTagName(name) as DynamicVector;
+            return vector == null ? null : vector.Size1;
+        }
+
+        /// <summary>
+        /// The value property of every tag a name stands for (a tag, each tag of a vector or
+        /// structure), keyed by the tag's name, as ViewerTagManager gives them from the server.
+        /// </summary>
+        public static Dictionary<TagKey, ITagProperty> GetTagsPropertiesFromTagName(string tagName)
+        {
+            Dictionary<TagKey, ITagProperty> properties = new Dictionary<TagKey, ITagProperty>();
+            foreach (ITag tag in GetAllITags(GetRuntimeTagFromTagName(tagName)))
+            {
+                TagKey key = new TagKey(tag.Name.ValueString);
+                if (!properties.ContainsKey(key))
+                    properties.Add(key, tag.Value);
+            }
+            return properties;
+        }
+    }
+}

@@ -77,11 +77,20 @@ namespace Kernel.Tag
         public static Dictionary<TagKey, ITagProperty> GetTagsPropertiesFromTagName(string tagName)
         {
             Dictionary<TagKey, ITagProperty> properties = new Dictionary<TagKey, ITagProperty>();
-            foreach (ITag tag in GetAllITags(GetRuntimeTagFromTagName(tagName)))
+            ITypeString found = GetRuntimeTagFromTagName(tagName);
+            List<ITag> tags = GetAllITags(found);
+            for (int i = 0; i < tags.Count; i++)
             {
-                TagKey key = new TagKey(tag.Name.ValueString);
+                // The elements of a vector carry no name of their own: they are named by their
+                // position in the vector ("Document/Vector[i]").
+                string name = tags[i].Name == null ? null : tags[i].Name.ValueString;
+                if (string.IsNullOrEmpty(name) && found is AbstractVector)
+                    name = GetVectorFullName(found) + "[" + i + "]";
+                if (string.IsNullOrEmpty(name))
+                    continue;
+                TagKey key = new TagKey(name);
                 if (!properties.ContainsKey(key))
-                    properties.Add(key, tag.Value);
+                    properties.Add(key, tags[i].Value);
             }
             return properties;
         }

@@ -1,0 +1,55 @@
+using System;
+using Kernel.Tag;
+using Xunit;
+
+namespace Kernel.Tests
+{
+    /// <summary>
+    /// The tag lookups the chart and grid configs of the editors rest on: a tag's type name, the
+    /// names a tag picker accepts (a chart serie's values), the tags behind a vector name.
+    /// </summary>
+    [Collection("TagManager")]
+    public class TagManagerEditorsTests : IDisposable
+    {
+        public TagManagerEditorsTests()
+        {
+            TagManager.Reset();
+            TagManager.CreateManager("Plant", false);
+            TagManager.CreateTag("Plant", "Level", "Float");
+            TagManager.CreateTag("Plant", "I", "Integer");
+            TagManager.CreateArray("Plant", "V", "Integer", 3, 0, 0);
+            TagManager.CreateDynamicTag("Plant", "D", "Integer");
+        }
+
+        public void Dispose()
+        {
+            TagManager.Reset();
+        }
+
+        [Fact]
+        public void TypeNameAndTagPickerNamesFollowTheTags()
+        {
+            Assert.Equal("Float", TagManager.GetTagType("@Level", true));
+            Assert.Equal("Float", TagManager.GetTagType("Level", false));
+            Assert.Null(TagManager.GetTagType("Level", true));
+
+            Assert.True(TagManager.IsValidTagPickerTagName("@Level", true));
+            Assert.True(TagManager.IsValidTagPickerTagName("@V[@I]", true));
+            Assert.False(TagManager.IsValidTagPickerTagName("@V[@Missing]", true));
+            Assert.False(TagManager.IsValidTagPickerTagName("@Missing[@I]", true));
+            Assert.False(TagManager.IsValidTagPickerTagName("Level", true));
+        }
+
+        [Fact]
+        public void VectorNameGivesTheValueOfEachOfItsTags()
+        {
+            var properties = TagManager.GetTagsPropertiesFromTagName("@V");
+
+            Assert.Equal(3, properties.Count);
+            Assert.Single(TagManager.GetTagsPropertiesFromTagName("@Level"));
+            Assert.Empty(TagManager.GetTagsPropertiesFromTagName("@Missing"));
+            Assert.Null(TagManager.GetDynamicVectorSize("@V"));
+            Assert.NotNull(TagManager.GetDynamicVectorSize("@D"));
+        }
+    }
+}

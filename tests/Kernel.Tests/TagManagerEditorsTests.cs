@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using Kernel.Helpers;
 using Kernel.Tag;
 using Xunit;
 
@@ -50,6 +52,36 @@ namespace Kernel.Tests
             Assert.Empty(TagManager.GetTagsPropertiesFromTagName("@Missing"));
             Assert.Null(TagManager.GetDynamicVectorSize("@V"));
             Assert.NotNull(TagManager.GetDynamicVectorSize("@D"));
+        }
+
+        [Fact]
+        public void CsvRowsAreSplitConvertedAndFiltered()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "grid-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(path, "Name;Level\nPump;3\n\"A;B\";4\n");
+            try
+            {
+                string error = "";
+                var rows = FileHelper.GetCsvValues(path, ";", false, ref error);
+                Assert.Equal(2, rows.Count);
+                Assert.Equal(3.0, rows[0][1]);
+                Assert.Equal("A;B", rows[1][0]);
+
+                Assert.Equal(3, FileHelper.GetCsvValues(path, ";", true, ref error).Count);
+                var filtered = FileHelper.GetCsvValues(path, ";", false, ref error, "Level > 3", null, new[] { "Name", "Level" });
+                Assert.Equal("A;B", Assert.Single(filtered)[0]);
+                Assert.Equal("", error);
+                Assert.NotEqual(-1, FileHelper.CheckCsvLastModified(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+
+            string missing = "";
+            Assert.Empty(FileHelper.GetCsvValues(path, ";", false, ref missing));
+            Assert.NotEqual("", missing);
+            Assert.Equal(-1, FileHelper.CheckCsvLastModified(path));
         }
     }
 }

@@ -90,7 +90,7 @@ namespace Editors.PropertyObjects
                     result = ReadAudit(columns, filter);
                     break;
                 case 1:
-                    result = ReadOtherDatabase(filter, ref usedDBs, orderBy);
+                    result = GetDbValuesScreenTag(filter, ref usedDBs, orderBy);
                     break;
                 case 2:
                     var startDate = FilterDates.GetRealStartDate(this);
@@ -99,7 +99,7 @@ namespace Editors.PropertyObjects
                     result = GetHistoryValuesScreenTag(startDate, endDate, 0, _Columns.ToList());
                     break;
                 case 3:
-                    result = GetMemoryTable(false, filter);
+                    result = GetCsvValuesScreenTag(false, filter);
                     break;
             }
 

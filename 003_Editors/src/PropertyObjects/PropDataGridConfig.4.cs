@@ -58,7 +58,7 @@ namespace Editors.PropertyObjects
                     return result;
                 }
                 // use the DB to run arbitrary SQL query
-                var sqlQuery = GetScreenTagQuery();
+                var sqlQuery = GetSqlQuery();
                 if (string.IsNullOrWhiteSpace(sqlQuery))
                 {
                     return result;
@@ -254,7 +254,7 @@ namespace Editors.PropertyObjects
                 return Regex.Matches(filter, "");
             }
             //Time pattern
-            if ((Config.GetConfigurationValue("TimeFormat") == "12H"))
+            if ((ConfigSuite.Configuration.Config.GetConfigurationValue("TimeFormat") == "12H"))
             {
                 regex += @" \d{2}:\d{2}:\d{2} (AM|PM)\b|" + regex + @" \d{2}:\d{2}:\d{2}\b|" + regex; //12H
             }
@@ -326,7 +326,7 @@ namespace Editors.PropertyObjects
                         }
                         if (!string.IsNullOrEmpty(searchTag))
                         {
-                            var columnHItems = hItems.Where(x => x.Key.Tag == searchTag).ToArray();
+                            var columnHItems = hItems.Where(x => x.TagName == searchTag).ToArray();
                             if (dataTable.MinimumCapacity < columnHItems.Length)
                                 dataTable.MinimumCapacity = columnHItems.Length;
                             string tagCol = (col++).ToString();
@@ -360,7 +360,7 @@ namespace Editors.PropertyObjects
                                     var ts = item.Timestamp.Ticks / TimeSpan.TicksPerSecond;
                                     var row = dataTable.Rows.Find(ts);
                                     string value = item.Value;
-                                    if (column.HistoryTagType == EnumTagType.Double.ToString())
+                                    if (column.HistoryTagType == EnumTagType.Float.ToString())
                                     {
                                         value = exponentialToDoubleConverter.Convert(value, typeof(double), null, Thread.CurrentThread.CurrentCulture).ToString();
                                     }

@@ -13,6 +13,8 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using WPFHelpers;
 using WPFHelpers.Collections;
+using ProjectSettings = ConfigSuite.ProjectSettings;
+using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 
 namespace Editors.PropertyObjects;
 
@@ -45,7 +47,7 @@ public partial class PropDataGridConfig : AbstractPropertyContainer, IScreenTagP
 				switch (ViewerTagManager.IsRunning)
 				{
 					case true:
-						var currentTag = ViewerTagManager.GetTagProperty(new TagKey(s, 0), true);
+						var currentTag = ViewerTagManager.GetTagProperty(new TagKey(s, (byte)0), true);
 						if (currentTag != null)
 						{
 							currentTag.Value = error;

@@ -20,9 +20,9 @@ namespace Editors.PropertyObjects
                 {
                     feature.RegisterOnPropertyChanged(ProcessPropertyChanged);
                     feature.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                    feature.RegisterGetDatagridTypeEvent(GetConfigType);
+                    feature.RegisterGetDatagridTypeEvent(GetDatagridType);
                     feature.RegisterGetScreenTagsEvent(Col_GetScreenTagsEvent);
-                    feature.RegisterCheckIsGraphicsEditor(CheckIsGraphicsEditor);
+                    feature.RegisterCheckIsGraphicsEditor(IsGraphicsEditor);
                 }
             }
         }

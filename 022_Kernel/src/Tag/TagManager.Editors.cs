@@ -102,5 +102,36 @@ namespace Kernel.Tag
         {
             return GetTag(withAt ? StripAt(name) : name);
         }
+
+        /// <summary>
+        /// A data grid's filter, order or query with each tag reference ("@Name", "@Name.Prop")
+        /// replaced by the value it names; references that name no tag stay as they are. With
+        /// quoteText (and not isOrderBy, whose values are column names) the value of a text or date
+        /// tag goes in as an SQL literal ('text', its quotes doubled).
+        /// </summary>
+        public static string UpdateTagsFromDataGridFilter(string text, bool isOrderBy = false, bool quoteText = false)
+        {
+            if (string.IsNullOrEmpty(text) || !text.Contains("@"))
+                return text;
+            List<KeyValuePair<int, ITagItem>> found = new List<KeyValuePair<int, ITagItem>>();
+            using (TagEnumerator en = new TagEnumerator(text))
+            {
+                while (en.MoveNext())
+                    found.Add(new KeyValuePair<int, ITagItem>(en.Current.Position, en.Current));
+            }
+            for (int i = found.Count - 1; i >= 0; i--)
+            {
+                ITagItem item = found[i].Value;
+                ITag tag = GetITag(item.TagFull);
+                ITagProperty prop = item.IsValid && item.Prop != null ? item.Prop : tag == null ? null : tag.Value;
+                if (prop == null)
+                    continue;
+                string value = prop.ValueString;
+                if (quoteText && !isOrderBy && (prop.Type == EnumTagType.String || prop.Type == EnumTagType.DateTime))
+                    value = "'" + (value ?? "").Replace("'", "''") + "'";
+                text = text.Substring(0, found[i].Key) + value + text.Substring(found[i].Key + item.TagFull.Length);
+            }
+            return text;
+        }
     }
 }

@@ -55,6 +55,18 @@ namespace Kernel.Tests
         }
 
         [Fact]
+        public void DataGridFilterTakesTheTagValuesAsSqlLiterals()
+        {
+            TagManager.CreateTag("Plant", "Name", "String");
+            TagManager.GetITag("Name").Value.ValueString = "O'Neil";
+            TagManager.GetITag("I").Value.ValueInt = 3;
+
+            Assert.Equal("name = 'O''Neil' AND i > 3", TagManager.UpdateTagsFromDataGridFilter("name = @Name AND i > @I", false, true));
+            Assert.Equal("O'Neil, i", TagManager.UpdateTagsFromDataGridFilter("@Name, i", true, false));
+            Assert.Equal("x = @Missing", TagManager.UpdateTagsFromDataGridFilter("x = @Missing", false, true));
+        }
+
+        [Fact]
         public void CsvRowsAreSplitConvertedAndFiltered()
         {
             string path = Path.Combine(Path.GetTempPath(), "grid-" + Guid.NewGuid().ToString("N") + ".csv");

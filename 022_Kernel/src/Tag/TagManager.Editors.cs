@@ -113,24 +113,26 @@ namespace Kernel.Tag
         {
             if (string.IsNullOrEmpty(text) || !text.Contains("@"))
                 return text;
-            List<KeyValuePair<int, ITagItem>> found = new List<KeyValuePair<int, ITagItem>>();
+            // The values are read while the enumerator is open: disposing it disposes its current
+            // (last) item.
+            List<KeyValuePair<int, KeyValuePair<int, string>>> found = new List<KeyValuePair<int, KeyValuePair<int, string>>>();
             using (TagEnumerator en = new TagEnumerator(text))
             {
                 while (en.MoveNext())
-                    found.Add(new KeyValuePair<int, ITagItem>(en.Current.Position, en.Current));
+                {
+                    ITagItem item = en.Current;
+                    ITag tag = GetITag(item.TagFull);
+                    ITagProperty prop = item.IsValid && item.Prop != null ? item.Prop : tag == null ? null : tag.Value;
+                    if (prop == null)
+                        continue;
+                    string value = prop.ValueString;
+                    if (quoteText && !isOrderBy && (prop.Type == EnumTagType.String || prop.Type == EnumTagType.DateTime))
+                        value = "'" + (value ?? "").Replace("'", "''") + "'";
+                    found.Add(new KeyValuePair<int, KeyValuePair<int, string>>(item.Position, new KeyValuePair<int, string>(item.TagFull.Length, value)));
+                }
             }
             for (int i = found.Count - 1; i >= 0; i--)
-            {
-                ITagItem item = found[i].Value;
-                ITag tag = GetITag(item.TagFull);
-                ITagProperty prop = item.IsValid && item.Prop != null ? item.Prop : tag == null ? null : tag.Value;
-                if (prop == null)
-                    continue;
-                string value = prop.ValueString;
-                if (quoteText && !isOrderBy && (prop.Type == EnumTagType.String || prop.Type == EnumTagType.DateTime))
-                    value = "'" + (value ?? "").Replace("'", "''") + "'";
-                text = text.Substring(0, found[i].Key) + value + text.Substring(found[i].Key + item.TagFull.Length);
-            }
+                text = text.Substring(0, found[i].Key) + found[i].Value.Value + text.Substring(found[i].Key + found[i].Value.Key);
             return text;
         }
     }

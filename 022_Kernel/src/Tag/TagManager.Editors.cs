@@ -77,13 +77,55 @@ namespace Kernel.Tag
         public static Dictionary<TagKey, ITagProperty> GetTagsPropertiesFromTagName(string tagName)
         {
             Dictionary<TagKey, ITagProperty> properties = new Dictionary<TagKey, ITagProperty>();
-            foreach (ITag tag in GetAllITags(GetRuntimeTagFromTagName(tagName)))
+            ITypeString found = GetRuntimeTagFromTagName(tagName);
+            List<ITag> tags = GetAllITags(found);
+            for (int i = 0; i < tags.Count; i++)
             {
-                TagKey key = new TagKey(tag.Name.ValueString);
+                // The elements of a vector carry no name of their own: they are named by their
+                // position in the vector ("Document/Vector[i]").
+                string name = tags[i].Name == null ? null : tags[i].Name.ValueString;
+                if (string.IsNullOrEmpty(name) && found is AbstractVector)
+                    name = GetVectorFullName(found) + "[" + i + "]";
+                if (string.IsNullOrEmpty(name))
+                    continue;
+                TagKey key = new TagKey(name);
                 if (!properties.ContainsKey(key))
-                    properties.Add(key, tag.Value);
+                    properties.Add(key, tags[i].Value);
             }
             return properties;
+        }
+
+        /// <summary>
+        /// A data grid's filter, order or query with each tag reference ("@Name", "@Name.Prop")
+        /// replaced by the value it names; references that name no tag stay as they are. With
+        /// quoteText (and not isOrderBy, whose values are column names) the value of a text or date
+        /// tag goes in as an SQL literal ('text', its quotes doubled).
+        /// </summary>
+        public static string UpdateTagsFromDataGridFilter(string text, bool isOrderBy = false, bool quoteText = false)
+        {
+            if (string.IsNullOrEmpty(text) || !text.Contains("@"))
+                return text;
+            // The values are read while the enumerator is open: disposing it disposes its current
+            // (last) item.
+            List<KeyValuePair<int, KeyValuePair<int, string>>> found = new List<KeyValuePair<int, KeyValuePair<int, string>>>();
+            using (TagEnumerator en = new TagEnumerator(text))
+            {
+                while (en.MoveNext())
+                {
+                    ITagItem item = en.Current;
+                    ITag tag = GetITag(item.TagFull);
+                    ITagProperty prop = item.IsValid && item.Prop != null ? item.Prop : tag == null ? null : tag.Value;
+                    if (prop == null)
+                        continue;
+                    string value = prop.ValueString;
+                    if (quoteText && !isOrderBy && (prop.Type == EnumTagType.String || prop.Type == EnumTagType.DateTime))
+                        value = "'" + (value ?? "").Replace("'", "''") + "'";
+                    found.Add(new KeyValuePair<int, KeyValuePair<int, string>>(item.Position, new KeyValuePair<int, string>(item.TagFull.Length, value)));
+                }
+            }
+            for (int i = found.Count - 1; i >= 0; i--)
+                text = text.Substring(0, found[i].Key) + found[i].Value.Value + text.Substring(found[i].Key + found[i].Value.Key);
+            return text;
         }
     }
 }

@@ -158,6 +158,7 @@ namespace Kernel.Tests
             TagManager.GetITag("Level").Value.ValueInt = 3;
 
             Assert.Equal("level 3 m, @Missing", TagManager.ChangeTagsNameToValue("level @Level m, @Missing"));
+            Assert.Equal("@Missing: 3 m", TagManager.ChangeTagsNameToValue("@Missing: @Level m"));
         }
     }
 }

@@ -157,30 +157,7 @@ namespace Kernel.Tag
         /// </summary>
         public static string ChangeTagsNameToValue(string text)
         {
-            if (string.IsNullOrEmpty(text) || !text.Contains("@"))
-                return text;
-            List<KeyValuePair<int, ITagItem>> found = new List<KeyValuePair<int, ITagItem>>();
-            using (TagEnumerator en = new TagEnumerator(text))
-            {
-                while (en.MoveNext())
-                    found.Add(new KeyValuePair<int, ITagItem>(en.Current.Position, en.Current));
-            }
-            for (int i = found.Count - 1; i >= 0; i--)
-            {
-                ITagItem item = found[i].Value;
-                string value = null;
-                if (item.IsValid && item.Prop != null)
-                    value = item.Prop.ValueString;
-                else
-                {
-                    ITag tag = GetITag(item.TagFull);
-                    if (tag != null)
-                        value = tag.Value.ValueString;
-                }
-                if (value != null)
-                    text = text.Substring(0, found[i].Key) + value + text.Substring(found[i].Key + item.TagFull.Length);
-            }
-            return text;
+            return UpdateTagsFromDataGridFilter(text);
         }
     }
 }

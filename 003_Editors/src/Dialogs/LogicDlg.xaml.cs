@@ -11,7 +11,7 @@ namespace Editors.Dialogs
 {
     /// <summary>
     /// Edits one script or expression (a GLogic's code, a GExpr's expression, a trigger of the
-    /// events editor). The caller sets SourceCode, shows the dialog and, in its Closed handler,
+    /// events editor) in a ScriptBox. The caller sets SourceCode, shows the dialog and, in its Closed handler,
     /// takes SourceCode back when m_bDialogResult is set; resultVerify tells whether the last check
     /// found no error. The check itself is the studio's: ValidateCodeEvent.
     /// </summary>

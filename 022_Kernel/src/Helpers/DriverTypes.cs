@@ -12,6 +12,11 @@ namespace Kernel.Helpers
         ModbusTcp,
         Mqtt,
         S7,
-        SNMP_Services
+        SNMP_Services,
+
+        /// <summary>
+        /// The channel document of a device (DriverEditor.CreateDeviceDocument, the driver-as-device migration).
+        /// </summary>
+        DriverAsDevice
     }
 }

@@ -11,7 +11,7 @@ namespace WPFHelpers
     /// message and the exception (with its inner exceptions' stack), in a box the user can copy
     /// from, and a button that closes it.
     /// </summary>
-    public class AppCrashWindow : Window
+    public partial class AppCrashWindow : Window
     {
         /// <summary>The program that crashed (shown in the title).</summary>
         public enum CrashAppName

@@ -812,7 +812,7 @@ namespace EventsEditor
 
                                 KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
                                 // Any tag error code other than Corrected is reported.
-                                if (value.Key != EnumTagStringErrors.Corrected)
+                                if (value.Key != EnumTagStringErrors.NoError)
                                 {
                                     errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), "Enable", ""), this.FullNameDocument, (string?)null, this.Path, (EditorReference)new EventsEditorReference("Enable")));
                                     valid = false;
@@ -844,7 +844,7 @@ namespace EventsEditor
                                         continue;
 
                                     KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
-                                    if (value.Key != EnumTagStringErrors.Corrected)
+                                    if (value.Key != EnumTagStringErrors.NoError)
                                     {
                                         errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Expression"), this.FullNameDocument, (string?)null, this.Path, evnt.GetEditorReference()));
                                         valid = false;
@@ -870,7 +870,7 @@ namespace EventsEditor
                                         continue;
 
                                     KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
-                                    if (value.Key != EnumTagStringErrors.Corrected)
+                                    if (value.Key != EnumTagStringErrors.NoError)
                                     {
                                         errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Tag Trigger"), this.FullNameDocument, (string?)null, Path, evnt.GetEditorReference()));
                                         valid = false;
@@ -895,7 +895,7 @@ namespace EventsEditor
                                             continue;
 
                                         KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
-                                        if (value.Key != EnumTagStringErrors.Corrected)
+                                        if (value.Key != EnumTagStringErrors.NoError)
                                         {
                                             errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Condition"), this.FullNameDocument, (string?)null, Path, evnt.GetEditorReference()));
                                             valid = false;

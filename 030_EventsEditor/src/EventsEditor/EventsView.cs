@@ -5,21 +5,14 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using AvalonDock;
-using Widgets;
 using Editors;
-using OPC;
-using ScadaAddressSpace;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.ConfigTool;
 using WPFHelpers;
 using WPFHelpers.DataVirtualization;
-using WPFPropertyGrid;
 using EventsEditor.Controls;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using ConfigSuite.ReportsView;
-using ConfigSuite.ReportsView.TablesDefinition;
 using ConfigSuite.ProjectSettings;
 
 namespace EventsEditor

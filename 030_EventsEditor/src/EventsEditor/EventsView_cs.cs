@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Resources;
 using Editors;
-using EventsEditor.Commands;
-using EventsEditor.Configuration;
 using EventsEditor.Controls;
 using Memento;
 
@@ -17,6 +15,8 @@ namespace EventsEditor
 		#region Layout
 		public void InitializeComponent()
 		{
+			Resources = new Templates();
+
 			EnableControl = new Editors.Controls.BoolControl();
 
 			TriggersList = new ListBox();

@@ -5,7 +5,6 @@ using ConfigSuite;
 using ConfigSuite.Configuration;
 using ConfigSuite.Internationalization;
 using Editors;
-using Utility.Events;
 using WPFHelpers;
 
 namespace EventsEditor
@@ -16,6 +15,10 @@ namespace EventsEditor
   /// </summary>
   public class Events_Editor : AbstractEditor
   {
+    public Events_Editor() : base(new EventsDocumentFactory(), new EventsFactories.EventsViewFactory())
+    {
+    }
+
     public override BitmapImage DocumentIcon =>
       Res.LoadBmpPackedImage(@"\Icons\docEvent.ico", "EventsEditor");
 

@@ -8,15 +8,11 @@ using System.Windows.Controls.Primitives;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using ConfigSuite.Coordinator;
-using ConfigSuite.ProjectContainers;
 
 using ConfigSuite.Internationalization;
 
 using Kernel;
-using Kernel.Keys;
 using Kernel.Logic;
-using Kernel.Scheduler;
 
 namespace EventsEditor
 {

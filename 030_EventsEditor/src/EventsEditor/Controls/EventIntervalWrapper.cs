@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using EventsEditor.Classes.EditViews;
 
 namespace EventsEditor.Controls
 {

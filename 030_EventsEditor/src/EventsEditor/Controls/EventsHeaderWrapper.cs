@@ -39,7 +39,7 @@ namespace EventsEditor.Controls
             }
         }
 
-        public EventsEditor.Controls.EventsView View
+        public EventsEditor.EventsView View
         {
             get { return this.evvFileEditor; }
             set

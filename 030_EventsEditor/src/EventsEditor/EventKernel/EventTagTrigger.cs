@@ -3,10 +3,8 @@ using System.Runtime.Serialization;
 
 using ConfigSuite.Internationalization;
 
-using Kernel.DeviceKernel;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Utils;
 using Kernel.Tag;
 
 namespace EventsEditor.EventKernel

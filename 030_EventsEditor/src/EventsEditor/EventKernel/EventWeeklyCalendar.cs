@@ -3,10 +3,7 @@ using System.Runtime.Serialization;
 
 using ConfigSuite.Internationalization;
 
-using Kernel.DeviceKernel;
 using Kernel.Messages;
-using Kernel.DataLogKernel;
-using Kernel.Utils;
 
 namespace EventsEditor.EventKernel
 {

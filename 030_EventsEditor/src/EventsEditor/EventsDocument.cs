@@ -26,7 +26,7 @@ namespace EventsEditor
     /// class leaves existing files readable, but changing these strings does not.
     /// </summary>
     [DataContract(Name = "EventsDocument", Namespace = "EventsEditor")]
-    public class EventsDocument : AbstractDocument
+    public partial class EventsDocument : AbstractDocument
     {
         public delegate void FillView(EventsDocument document);
         public event FillView? FillViewEvent;

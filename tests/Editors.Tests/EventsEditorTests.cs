@@ -1,0 +1,72 @@
+using ConfigSuite.Internationalization;
+using EventsEditor;
+using EventsEditor.EventKernel;
+using Kernel.Logic;
+using Xunit;
+
+namespace Editors.Tests
+{
+    /// <summary>
+    /// 030 EventsEditor: the events' own rules. EventsDocument overrides members whose signatures
+    /// name WPF types, so it (and EventsList_Contract's serializer, which reflects over its Document)
+    /// does not load here; the document's save and open are not run.
+    /// </summary>
+    public class EventsEditorTests
+    {
+        [Fact]
+        public void ChangingARowsKindSwapsItsEventForOneOfThatKind()
+        {
+            // The view's row (EventsWrapper.EventType) goes through its ItemAllocator.
+            ItemAllocator<IEvent> allocator = new ItemAllocator<IEvent>(new EventTagTrigger());
+            object tag = allocator.Selected;
+
+            allocator.EventType = StringTable.ListEvent_ComboTrigger;
+            Assert.Same(tag, allocator.Selected);
+
+            allocator.EventType = StringTable.ListEvent_ComboCondition;
+            EventCondition condition = Assert.IsType<EventCondition>(allocator.Selected);
+            Assert.Equal("true", condition.ConditionTrigger);
+            Assert.Equal(StringTable.ListEvent_ComboCondition, allocator.EventType);
+
+            allocator.EventType = StringTable.ListEvent_ComboCalendar;
+            Assert.IsType<EventCalendar>(allocator.Selected);
+            Assert.Equal(EnumEventType.Calendar, ((AbstractEvent)allocator.Selected).Type);
+        }
+
+        [Fact]
+        public void EnableTextBecomesTheDocumentsEnableExpression()
+        {
+            EventsHeaderProperties header = new EventsHeaderProperties();
+
+            header.UpdateEnableLogic("Plant_Events");
+            Assert.Equal("Plant_Events_Enable", header.EnableLogic.FunctionName);
+            Assert.Equal("true", header.EnableLogic.SourceCode);
+
+            ILogicalExpr expression = header.EnableLogic;
+            header.Enable = "@Pump > 2";
+            header.UpdateEnableLogic("Plant_Events");
+            Assert.Same(expression, header.EnableLogic);
+            Assert.Equal("@Pump > 2", header.EnableLogic.SourceCode);
+
+            header.UpdateEnableLogic("Renamed");
+            Assert.NotSame(expression, header.EnableLogic);
+            Assert.Equal("Renamed_Enable", header.EnableLogic.FunctionName);
+        }
+
+        [Fact]
+        public void EngineeringPasswordHashAdmitsOnlyItsPassword()
+        {
+            EventsList_Contract contract = new EventsList_Contract();
+            Assert.True(contract.ValidateEPHC());
+
+            contract.EngineeringPassword = "secret";
+            contract.UpdateEPHC();
+            Assert.True(contract.ValidateEPHC());
+            Assert.True(contract.ValidateEPHC("secret"));
+            Assert.False(contract.ValidateEPHC("other"));
+
+            contract.EngineeringPassword = null;
+            Assert.False(contract.ValidateEPHC());
+        }
+    }
+}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Windows.Controls;
 using EventsEditor.Controls;
@@ -118,7 +117,10 @@ namespace App.Mementos.ServiceTrigger
 
 namespace App.Mementos.Enable
 {
-    /// <summary>The document's enable condition: target[controlIndex] is the view's EnableControl.</summary>
+    /// <summary>
+    /// The document's enable condition: target[controlIndex] is the view's EnableControl, which shows
+    /// the view's "eventWrapper" resource.
+    /// </summary>
     internal class EventEnableMemento : EventsMemento
     {
         private readonly int controlIndex;
@@ -132,7 +134,7 @@ namespace App.Mementos.Enable
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            EventsHeaderWrapper header = (EventsHeaderWrapper)((Editors.Controls.BoolControl)target[controlIndex]).DataContext;
+            EventsHeaderWrapper header = (EventsHeaderWrapper)((System.Windows.FrameworkElement)target[controlIndex]).FindResource("eventWrapper");
             EventEnableMemento memento = new EventEnableMemento(controlIndex, header.Enable);
             header.Enable = enable;
             return memento;

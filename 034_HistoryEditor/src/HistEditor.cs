@@ -10,12 +10,21 @@ using System.Collections.Generic;
 using ConfigSuite.ProjectSettings;
 using System.Reflection;
 using System.Diagnostics;
+using Version = ConfigSuite.Configuration.Version;
 
 namespace HistoryEditor
 {
     public class HistEditor : AbstractEditor
     {
         internal static HistEditor Instance;
+
+        /// <summary>
+        /// The editor with its own factories: history documents, shown in a HistoryDock.
+        /// </summary>
+        public HistEditor()
+            : base(new HistoryDocumentFactory(), new HistoryViewFactory())
+        {
+        }
 
         public override System.Windows.Media.Imaging.BitmapImage DocumentIcon
         {

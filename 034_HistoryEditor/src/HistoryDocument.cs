@@ -560,7 +560,7 @@ namespace HistoryEditor
             for (int i = 0; i < files.Length; i++)
             {
                 string filePath = files[i];
-                string fileName = Path.GetFileName(filePath);
+                string fileName = System.IO.Path.GetFileName(filePath);
 
                 // The match is case-insensitive and by prefix only, so a tag whose name begins
                 // with this tag's name also loses its files.
@@ -634,7 +634,7 @@ namespace HistoryEditor
                         // separators replaced, serializes writers of the same daily file across
                         // processes. If the mutex already existed, this waits until it is free
                         // before appending.
-                        mutex = new Mutex(true, filePath.ToUpper().Replace(Path.DirectorySeparatorChar.ToString(), "_"), out bool createdNew);
+                        mutex = new Mutex(true, filePath.ToUpper().Replace(System.IO.Path.DirectorySeparatorChar.ToString(), "_"), out bool createdNew);
 
                         if (!createdNew)
                         {
@@ -1173,7 +1173,7 @@ namespace HistoryEditor
 
                     KeyValuePair<EnumTagStringErrors, string> tagErrorCode = tagEnumerator.Current.ErrorCode;
 
-                    if (tagErrorCode.Key != EnumTagStringErrors.Ok)
+                    if (tagErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", tagErrorCode.Key, tagErrorCode.Value), "Enable", "Enable"), this.FullNameDocument, GetEditorReference()));
                         result = false;
@@ -1202,7 +1202,7 @@ namespace HistoryEditor
 
                     KeyValuePair<EnumTagStringErrors, string> tagErrorCode = tagEnumerator.Current.ErrorCode;
 
-                    if (tagErrorCode.Key != EnumTagStringErrors.Ok)
+                    if (tagErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         HistoryEditorReference reference = (HistoryEditorReference)this.GetEditorReference();
                         reference.Line = this.Items.IndexOf(item);
@@ -1248,7 +1248,7 @@ namespace HistoryEditor
             {
                 // At runtime, an existing compiled library named after the document is loaded
                 // instead of compiling again.
-                if (File.Exists(Path.Combine(this.Folder, @"SmartView.CustomLogic." + this.Name) + ".dll"))
+                if (File.Exists(System.IO.Path.Combine(this.Folder, @"SmartView.CustomLogic." + this.Name) + ".dll"))
                 {
                     return this.logicCompiler.Load();
                 }
@@ -1293,7 +1293,7 @@ namespace HistoryEditor
 
             if (enumerator.MoveNext())
             {
-                if (enumerator.Current.ErrorCode.Key == EnumTagStringErrors.Ok)
+                if (enumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                 {
                     typeString = enumerator.FindTag(enumerator.Current);
                 }

@@ -89,7 +89,7 @@ namespace HistoryEditor
                     return;
                 case 11:
                     if (e.PropertyName == "HistoryType")
-                        RecordHistoryTypeChange((HistoryItem)sender);
+                        ApplyHistoryType((HistoryItem)sender);
                     return;
                 case 12:
                     // Store quality only refreshes the view.

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ConfigSuite.Internationalization;
-using HistoryEditor.Manager;
 using Kernel;
 
 namespace HistoryEditor

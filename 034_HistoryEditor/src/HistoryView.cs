@@ -152,7 +152,7 @@ namespace HistoryEditor
                         {
                             if (enumerator.MoveNext())
                             {
-                                if (enumerator.Current.ErrorCode.Key == EnumTagStringErrors.OK)
+                                if (enumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                                     found = enumerator.FindTag(enumerator.Current);
                             }
                         }

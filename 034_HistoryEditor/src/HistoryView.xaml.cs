@@ -1,9 +1,6 @@
 using Editors;
-using HistoryEditor.Columns;
-using HistoryEditor.Controls;
 using HistoryEditor.Objects.Properties;
 using Kernel.Messages;
-using Kernel.Persistence;
 using Memento;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -21,7 +18,7 @@ namespace HistoryEditor
     {
         private UndoRedoHistory<ArrayList> undoHistory;
 
-        public delegate void SelectDocPropertiesHandler(EditorReference message);
+        public delegate void SelectDocPropertiesHandler();
 
         public event SelectDocPropertiesHandler SelectDocPropertiesEvent
         {

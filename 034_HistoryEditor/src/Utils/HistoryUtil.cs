@@ -8,7 +8,6 @@ using Kernel.DataBaseHelper;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Scan;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;

@@ -152,7 +152,7 @@ namespace Suite
                 type = typeof(EventsEditor.EventsEditor);
             // If the reference is a Alarm Editor
             else if (d.m_Reference is AlarmEditorReference)
-                type = typeof(AlarmsEditor.AlarmEditor);
+                type = typeof(AlarmsEditor.AEditor);
             // If the reference is a History Editor
             else if (d.m_Reference is HistoryEditorReference)
                 type = typeof(HistoryEditor.HistoryEditor);

@@ -1,12 +1,10 @@
 namespace AlarmsEditor
 {
     using ConfigSuite;
-    using ConfigSuite.Documents;
     using ConfigSuite.Internationalization;
     using ConfigSuite.ProjectSettings;
     using ConfigSuite.RuntimeConfiguration;
     using AlarmsEditor.Controls;
-    using AlarmsEditor.Data;
     using Editors;
     using Kernel.Alarm;
     using Kernel.DataBaseHelper;
@@ -1155,7 +1153,7 @@ namespace AlarmsEditor
                         if (enumerator.MoveNext() && enumerator.Current != null)
                         {
                             KeyValuePair<Kernel.Tag.EnumTagStringErrors, string> error = enumerator.Current.ErrorCode;
-                            if (error.Key != Kernel.Tag.EnumTagStringErrors.S_OK)
+                            if (error.Key != Kernel.Tag.EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error,
                                     String.Format("{0} - {1}", error.Key, error.Value),

@@ -132,7 +132,7 @@ namespace AlarmsEditor
                         OnUpdateMigratingDocument(tagManager.Name);
 
                         string alarmsPath = Paths.AlarmsPath;
-                        string documentPath = Path.Combine(alarmsPath, tagManager.Name) + ".alm";
+                        string documentPath = System.IO.Path.Combine(alarmsPath, tagManager.Name) + ".alm";
                         ADocument myECaD = null;
 
                         if (File.Exists(documentPath))
@@ -242,7 +242,7 @@ namespace AlarmsEditor
 
                                 if (tagNumeric.IsWatchDogAlarmEnabled)
                                 {
-                                    alarmItem.Fields = alarmItem.Fields | AlarmFields.Watchdog;
+                                    alarmItem.Fields = alarmItem.Fields | AlarmFields.WatchDog;
                                 }
                             }
                             else
@@ -253,12 +253,12 @@ namespace AlarmsEditor
                                 {
                                     if (tagBool.IsBooleanAlarmTrueEnabled)
                                     {
-                                        alarmItem.Fields = alarmItem.Fields | AlarmFields.BooleanAlarmTrue;
+                                        alarmItem.Fields = alarmItem.Fields | AlarmFields.True;
                                     }
 
                                     if (tagBool.IsBooleanAlarmFalseEnabled)
                                     {
-                                        alarmItem.Fields = alarmItem.Fields | AlarmFields.BooleanAlarmFalse;
+                                        alarmItem.Fields = alarmItem.Fields | AlarmFields.False;
                                     }
                                 }
                             }

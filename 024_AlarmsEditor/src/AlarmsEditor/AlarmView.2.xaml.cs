@@ -1,5 +1,4 @@
 using AlarmsEditor.Controls;
-using ConfigSuite.Controller;
 using Editors;
 using Kernel.Tag;
 using Memento;
@@ -93,10 +92,10 @@ namespace AlarmsEditor
         {
             if (!e.PropertyName.Equals("AlarmType"))
                 return;
-            // Type index 1 hides the connection selector and its label; every other index shows
-            // them.
-            cbConnItem.Visibility = (cbAlarmType.SelectedIndex == 1 ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible);
-            lbConnItem.Visibility = (cbAlarmType.SelectedIndex == 1 ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible);
+            // Type index 0 (files) hides the connection selector and its label, as the constructor
+            // does; every other index shows them.
+            cbConnItem.Visibility = (cbAlarmType.SelectedIndex == 0 ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible);
+            lbConnItem.Visibility = (cbAlarmType.SelectedIndex == 0 ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible);
         }
 
      

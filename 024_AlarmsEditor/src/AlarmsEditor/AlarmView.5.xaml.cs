@@ -3,14 +3,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Helpers;
 using AlarmsEditor.Controls;
 using WPFHelpers.DataVirtualization;
-using Memento.Domain;
-using Memento.Domain.Commands;
-using Memento.Domain.Extensions;
 using Editors;
 using Kernel;
+using Messages = Kernel.Messages;
 
 namespace AlarmsEditor
 {

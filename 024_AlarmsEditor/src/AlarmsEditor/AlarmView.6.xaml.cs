@@ -53,9 +53,7 @@ namespace AlarmsEditor
                     var IAlarmWrapper = oIList[nLCV] as DataWrapper<AlarmItemWrapper>;
                     // The index is taken from the current list at the time of removal and kept on
                     // the wrapper for the memento to reinsert at.
-                    IAlarmWrapper.Index = alarmItems.IndexOf(IAlarmWrapper);
-                    if (alarmItems.Count > IAlarmWrapper.Index)
-                        alarmItems.RemoveAt(IAlarmWrapper.Index);
+                    IAlarmWrapper.Index = oVisualItemsControl.IndexOf(IAlarmWrapper);
 
                     // Past the end of the visual collection, its last entry is removed instead so
                     // both lists stay the same length.

@@ -8,14 +8,10 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Media;
 using Kernel.Messages;
-using Kernel.Projects;
-using ConfigSuite.Tools;
 using AlarmsEditor.Objects.Properties;
 using WPFHelpers;
 using Memento;
-using Kernel.Notifications;
 using System.Xml.Linq;
-using AlarmsEditor.Controls.InnerControls;
 
 namespace AlarmsEditor
 {
@@ -42,11 +38,6 @@ namespace AlarmsEditor
         private AlarmDocProperty docProperty;
         private MouseButtonEventHandler previewMouseDownHandler;
         private bool isDisposed = false;
-
-        internal ComboBox cbAlarmType;
-        internal TextBlock lbConnItem;
-        internal ComboBox cbConnItem;
-        internal ListBox AlarmsListBox;
 
         public AlarmView()
         {
@@ -84,7 +75,7 @@ namespace AlarmsEditor
         {
             this.document = document;
 
-            this.document.RegisterOnPropertyChanging(OnDocumentPropertyChanging);
+            this.document.RegisterOnPropertyChanging(PropertyChangedHandler);
             this.document.RegisterOnPropertyChanged(OnDocumentPropertyChanged);
             this.document.RegisterFillViewEvent(OnFillView);
 

@@ -286,7 +286,7 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                     // The handlers are unhooked before the document is disposed so the document
                     // holds no references back to this view.
                     this.document.UnregisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.OnDocumentPropertyChanged));
-                    this.document.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.doc_PropertyChanging));
+                    this.document.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.PropertyChangedHandler));
                     this.document.UnregisterFillViewEvent(new ADocument.FillView(this.OnFillView));
                     this.AlarmsListBox.PreviewKeyDown -= AlarmsListBoxPreviewKeyDown;
                     this.AlarmsListBox.PreviewMouseDown -= AlarmsListBoxPreviewMouseDown;

@@ -1,5 +1,3 @@
-using AlarmsEditor.Editor;
-using AlarmsEditor.Enums;
 using ConfigSuite.ProjectSettings;
 using Kernel;
 using Kernel.Alarm;
@@ -9,6 +7,8 @@ using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 using WPFHelpers;
+using DataVirtualization = WPFHelpers.DataVirtualization;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 
 namespace AlarmsEditor.Controls
 {
@@ -555,7 +555,7 @@ namespace AlarmsEditor.Controls
 
                 // GetView() is dereferenced here, so this logging path needs the wrapper to have a
                 // view.
-                Logger.Log(LogLevel.MessageSeverity.Error, string.Format(ConfigSuite.Internationalization.StringTable.Alarm_ErrorTag, tag == null ? Tag : tag.AtomicName, tag == null ? 0 : tag.Type), GetView().Document.FullNameDocument, GetView().Document.Path, Id);
+                Logger.Log(LogLevel.MessageSeverity.Error, string.Format(ConfigSuite.Internationalization.StringTable.Alarm_ErrorTag, tag == null ? Tag : tag.AtomicName, tag == null ? 0 : tag.Type), ((ADocument)GetView().Document).FullNameDocument, GetView().Document.Path, Id);
 
                 return false;
             }

@@ -6,23 +6,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using AlarmsEditor.View;
 using ConfigSuite.Configuration;
-using ConfigSuite.Configuration.Keys;
-using ConfigSuite.DataBaseHelper;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Languages;
-using ConfigSuite.Lib;
-using ConfigSuite.Lib.Factories.Parsers;
-using ConfigSuite.Lib.Factories.UI;
-using ConfigSuite.Lib.Helpers;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.ProjectWorkspace.AndamentStatus;
-using ConfigSuite.ProjectWorkspace.Commands;
-using ConfigSuite.Simulation.ConfigGroup;
-using ConfigSuite.Tags;
-using ConfigSuite.Utils.UndoRedoManager;
-using ConfigSuite.VM;
 using Editors;
 using Kernel.Alarm;
 using Kernel.DataBaseHelper;
@@ -391,24 +377,24 @@ namespace AlarmsEditor.Util
                         switch (type)
                         {
                             case 0:
-                                if (isNumeric) flag = AlarmFields.LimitLoLo;
-                                else if (isBool) flag = AlarmFields.Bool;
+                                if (isNumeric) flag = AlarmFields.LoLo;
+                                else if (isBool) flag = AlarmFields.True;
                                 break;
                             case 1:
-                                if (isNumeric) flag = AlarmFields.LimitLo;
-                                else if (isBool) flag = AlarmFields.BoolFalse;
+                                if (isNumeric) flag = AlarmFields.Lo;
+                                else if (isBool) flag = AlarmFields.False;
                                 break;
                             case 2:
-                                if (isNumeric) flag = AlarmFields.LimitHi;
+                                if (isNumeric) flag = AlarmFields.Hi;
                                 break;
                             case 3:
-                                if (isNumeric) flag = AlarmFields.LimitHiHi;
+                                if (isNumeric) flag = AlarmFields.HiHi;
                                 break;
                             case 4:
-                                if (isNumeric) flag = AlarmFields.DevLo;
+                                if (isNumeric) flag = AlarmFields.Deviation;
                                 break;
                             case 5:
-                                if (isNumeric) flag = AlarmFields.DevHi;
+                                if (isNumeric) flag = AlarmFields.Deviation;
                                 break;
                             case 6:
                                 if (isNumeric) flag = AlarmFields.Freeze;
@@ -543,15 +529,15 @@ namespace AlarmsEditor.Util
                             infos.Add(document.FullNameDocument);
                             infos.Add(al.NeverDeleteHistory.ToString());
                             infos.Add(al.Days.ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.LimitLoLo).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.LimitLo).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.LimitHi).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.LimitHiHi).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.DevLo).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.DevHi).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.LoLo).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Lo).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Hi).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.HiHi).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Deviation).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Deviation).ToString());
                             infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Freeze).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.Bool).ToString());
-                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.BoolFalse).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.True).ToString());
+                            infos.Add(AlarmUtils.IsChecked(al.Fields, AlarmFields.False).ToString());
                             break;
                         }
                     }
@@ -812,15 +798,15 @@ namespace AlarmsEditor.Util
                     {
                         properties.Add(ai.NeverDeleteHistory.ToString());
                         properties.Add(ai.Days.ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.LimitHi).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.LimitHiHi).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.LimitLo).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.LimitLoLo).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.DevLo).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.DevHi).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Hi).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.HiHi).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Lo).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.LoLo).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Deviation).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Deviation).ToString());
                         properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Freeze).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.Bool).ToString());
-                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.BoolFalse).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.True).ToString());
+                        properties.Add(AlarmUtils.IsChecked(ai.Fields, AlarmFields.False).ToString());
                     }
                 }
 
@@ -1184,43 +1170,43 @@ namespace AlarmsEditor.Util
                         {
                             if (tagNumeric.IsLimitAlarmLoLoEnabled)
                             {
-                                alarmFields |= AlarmFields.LimitLoLo;
+                                alarmFields |= AlarmFields.LoLo;
                                 types.Add(0);
                             }
 
                             if (tagNumeric.IsLimitAlarmLoEnabled)
                             {
-                                alarmFields |= AlarmFields.LimitLo;
+                                alarmFields |= AlarmFields.Lo;
                                 types.Add(1);
                             }
 
                             if (tagNumeric.IsLimitAlarmHiHiEnabled)
                             {
-                                alarmFields |= AlarmFields.LimitHiHi;
+                                alarmFields |= AlarmFields.HiHi;
                                 types.Add(2);
                             }
 
                             if (tagNumeric.IsLimitAlarmHiEnabled)
                             {
-                                alarmFields |= AlarmFields.LimitHi;
+                                alarmFields |= AlarmFields.Hi;
                                 types.Add(3);
                             }
 
                             if (tagNumeric.IsDeviationAlarmEnabled)
                             {
-                                alarmFields |= AlarmFields.DevLo;
+                                alarmFields |= AlarmFields.Deviation;
                                 types.Add(0);
                             }
 
                             if (tagNumeric.IsFreezeAlarmEnabled)
                             {
-                                alarmFields |= AlarmFields.DevHi;
+                                alarmFields |= AlarmFields.Freeze;
                                 types.Add(1);
                             }
 
                             if (tagNumeric.IsWatchDogAlarmEnabled)
                             {
-                                alarmFields |= AlarmFields.Freeze;
+                                alarmFields |= AlarmFields.WatchDog;
                                 types.Add(0);
                             }
 
@@ -1238,14 +1224,14 @@ namespace AlarmsEditor.Util
                                 var alarmTrue = tagBool.BooleanAlarm as IAlarmEnabled;
                                 if (alarmTrue != null && alarmTrue.IsEnabled.ValueBool)
                                 {
-                                    alarmFields |= AlarmFields.Bool;
+                                    alarmFields |= AlarmFields.True;
                                     types.Add(0);
                                 }
 
                                 var alarmFalse = tagBool.BooleanAlarmFalse as IAlarmEnabled;
                                 if (alarmFalse != null && alarmFalse.IsEnabled.ValueBool)
                                 {
-                                    alarmFields |= AlarmFields.BoolFalse;
+                                    alarmFields |= AlarmFields.False;
                                     types.Add(1);
                                 }
                             }

@@ -14,7 +14,7 @@ namespace Editors
     /// <summary>
     /// A document of the studio: a file an editor opens, edits and saves.
     /// </summary>
-    public interface IDocument : INotifyPropertyChanged
+    public partial interface IDocument : INotifyPropertyChanged
     {
         IEditor Editor { get; set; }
 

@@ -708,7 +708,7 @@ namespace TagsGroupEditor
             {
                 return this.IsFreeze;
             }
-            else if (type == AlarmFields.Watchdog)
+            else if (type == AlarmFields.WatchDog)
             {
                 return this.IsWatchDog;
             }
@@ -716,11 +716,11 @@ namespace TagsGroupEditor
             {
                 return this.IsEnumeration;
             }
-            else if (type == AlarmFields.BooleanTrue)
+            else if (type == AlarmFields.True)
             {
                 return this.IsTrue;
             }
-            else if (type == AlarmFields.BooleanFalse)
+            else if (type == AlarmFields.False)
             {
                 return this.IsFalse;
             }

@@ -46,7 +46,7 @@ namespace TagsGroupEditor
             {
                 propertyContainer = new TagsGroupDocumentProperty((TagsGroupDocument)Document);
                 propertyContainer.RegisterOnPropertyChanged(OnDocumentPropertyChanged);
-                propertyContainer.RegisterOnPropertyChanging(OnDocumentPropertyChanging);
+                propertyContainer.RegisterOnPropertyChanging(AlarmsManager_OnPropertyChangingHandler);
             }
 
             return propertyContainer;

@@ -32,7 +32,7 @@ namespace TagsGroupEditor
                     // reaching this view while its members are being nulled below.
                     dgTags.BeginningEdit -= new EventHandler<DataGridBeginningEditEventArgs>(HandleBeginningEdit);
                     dgTags.CellEditEnding -= new EventHandler<DataGridCellEditEndingEventArgs>(OnCellEditEnding);
-                    dgTags.SelectedCellsChanged -= new SelectedCellsChangedEventHandler(dgTags_SelectedCellsChanged);
+                    dgTags.SelectedCellsChanged -= new SelectedCellsChangedEventHandler(GridView_SelectedCellsChanged);
                     dgTags.PreviewKeyDown -= new KeyEventHandler(HandleGridKeyDown);
                     // Each tag item holds delegates back to this view, so every one is
                     // unregistered; otherwise the items would keep the view alive and call into it
@@ -107,6 +107,10 @@ namespace TagsGroupEditor
 {
     public class TGroupEditor : AbstractEditor
     {
+        public TGroupEditor() : base(new DocumentFactories.TagsGroupDocumentFactory(), new ViewFactories.TagsGroupViewFactory())
+        {
+        }
+
         public override System.Windows.Media.Imaging.BitmapImage DocumentIcon => WPFHelpers.Res.LoadBmpPackedImage("\\Icons\\Document.png", "TagsGroupEditor");
 
         public override System.Windows.Media.Imaging.BitmapImage EditorIcon => WPFHelpers.Res.LoadBmpPackedImage("\\Icons\\Editor.png", "TagsGroupEditor");

@@ -59,7 +59,7 @@ namespace TagsGroupEditor
 
             this.dgTags.BeginningEdit += HandleBeginningEdit;
             this.dgTags.CellEditEnding += OnCellEditEnding;
-            this.dgTags.SelectedCellsChanged += OnSelectedCellsChanged;
+            this.dgTags.SelectedCellsChanged += GridView_SelectedCellsChanged;
             this.dgTags.PreviewKeyDown += HandleGridKeyDown;
 
             // Selecting the first row gives the grid a starting row when it takes focus.

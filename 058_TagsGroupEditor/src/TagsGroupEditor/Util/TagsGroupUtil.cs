@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ConfigSuite.ProjectSettings; // LogLevel
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using Editors;
 using Kernel.Tag;
 using Kernel.Helpers;

@@ -765,11 +765,12 @@ namespace TagsGroupEditor
                         }
                         else
                         {
-                            // A result that is neither TRUE nor FALSE, for example "true && false"
-                            // when several tags were substituted, is evaluated by DynamicExpresso.
+                            // A result that is neither TRUE nor FALSE, for example "True && False"
+                            // when several tags were substituted, is evaluated by DynamicExpresso,
+                            // ignoring case, since tag values read "True"/"False".
                             // A non-boolean result goes through Convert.ToBoolean, and if that
                             // throws, the catch turns it into false.
-                            return Convert.ToBoolean((new DynamicExpresso.Interpreter()).Eval(str));
+                            return Convert.ToBoolean((new DynamicExpresso.Interpreter(DynamicExpresso.InterpreterOptions.DefaultCaseInsensitive)).Eval(str));
                         }
                     }
                 }

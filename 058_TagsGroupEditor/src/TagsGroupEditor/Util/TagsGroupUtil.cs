@@ -532,6 +532,15 @@ namespace TagsGroupEditor.Util
             return tagNames;
         }
         //======================================================================
+        /// <summary>Return a dictionary with all groups, keyed by the group
+        /// names as they are written (the alarms engine's form)</summary>
+        //======================================================================
+        public static Dictionary<string, List<string>> GetAllTagsGroup()
+        {
+            return GetAllTagsGroup(false);
+        }
+
+        //======================================================================
         /// <summary>Return a dictionary with all groups</summary>
         //======================================================================
         public static Dictionary<string, List<string>> GetAllTagsGroup(bool upperDocName)

@@ -37,7 +37,7 @@ namespace Editors
     /// <summary>
     /// An editor of the studio: makes documents and their views.
     /// </summary>
-    public interface IEditor
+    public partial interface IEditor
     {
         string Name { get; }
 

@@ -708,7 +708,7 @@ namespace TagsGroupEditor
             {
                 return this.IsFreeze;
             }
-            else if (type == AlarmFields.Watchdog)
+            else if (type == AlarmFields.WatchDog)
             {
                 return this.IsWatchDog;
             }
@@ -716,11 +716,11 @@ namespace TagsGroupEditor
             {
                 return this.IsEnumeration;
             }
-            else if (type == AlarmFields.BooleanTrue)
+            else if (type == AlarmFields.True)
             {
                 return this.IsTrue;
             }
-            else if (type == AlarmFields.BooleanFalse)
+            else if (type == AlarmFields.False)
             {
                 return this.IsFalse;
             }
@@ -765,11 +765,12 @@ namespace TagsGroupEditor
                         }
                         else
                         {
-                            // A result that is neither TRUE nor FALSE, for example "true && false"
-                            // when several tags were substituted, is evaluated by DynamicExpresso.
+                            // A result that is neither TRUE nor FALSE, for example "True && False"
+                            // when several tags were substituted, is evaluated by DynamicExpresso,
+                            // ignoring case, since tag values read "True"/"False".
                             // A non-boolean result goes through Convert.ToBoolean, and if that
                             // throws, the catch turns it into false.
-                            return Convert.ToBoolean((new DynamicExpresso.Interpreter()).Eval(str));
+                            return Convert.ToBoolean((new DynamicExpresso.Interpreter(DynamicExpresso.InterpreterOptions.DefaultCaseInsensitive)).Eval(str));
                         }
                     }
                 }

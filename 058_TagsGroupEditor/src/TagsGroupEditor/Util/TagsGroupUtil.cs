@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ConfigSuite.ProjectSettings; // LogLevel
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using Editors;
 using Kernel.Tag;
 using Kernel.Helpers;
@@ -530,6 +531,15 @@ namespace TagsGroupEditor.Util
 
             return tagNames;
         }
+        //======================================================================
+        /// <summary>Return a dictionary with all groups, keyed by the group
+        /// names as they are written (the alarms engine's form)</summary>
+        //======================================================================
+        public static Dictionary<string, List<string>> GetAllTagsGroup()
+        {
+            return GetAllTagsGroup(false);
+        }
+
         //======================================================================
         /// <summary>Return a dictionary with all groups</summary>
         //======================================================================

@@ -12,6 +12,10 @@ namespace ImagesEditor
 {
     public class ImagesEditor : AbstractEditor
     {
+        public ImagesEditor() : base(new ImagesDocumentFactory(), new ImagesViewFactory())
+        {
+        }
+
         public override string Name
         {
             get { return StringTable.ImagesEditor_Name; }

@@ -488,7 +488,7 @@ namespace ImagesEditor
 			// selected one (h equals i), the preview is reloaded from the new copy; otherwise the
 			// method stops after adding the item.
 			int h = lbxWindows.SelectedIndex;
-			bool updateimage = h != -1 && lbxWindows.SelectedItem is ImagesItem bitmapimagetoremove ? bitmapimagetoremove.IsGif : false;
+			bool updateimage = h != -1 && lbxWindows.SelectedItem is WPFHelpers.Controls.Images.ImagesItem bitmapimagetoremove ? bitmapimagetoremove.IsGif : false;
 
 			lbxWindows.Items.Remove(removeItem);
 			lbxThumbnail.Items.Remove(removeItem);
@@ -537,7 +537,7 @@ namespace ImagesEditor
 					return;
 				}
 
-				ImagesItem item = lbxWindows.SelectedItem as ImagesItem;
+				WPFHelpers.Controls.Images.ImagesItem item = lbxWindows.SelectedItem as WPFHelpers.Controls.Images.ImagesItem;
 				if (item == null)
 					return;
 
@@ -607,31 +607,31 @@ namespace ImagesEditor
 			if (lbxWindows.SelectedIndex < 0)
 				return;
 
-			ImagesItem item = lbxWindows.SelectedItem as ImagesItem;
+			WPFHelpers.Controls.Images.ImagesItem item = lbxWindows.SelectedItem as WPFHelpers.Controls.Images.ImagesItem;
 			Bitmap bitmap = null;
 
-         if (!File.Exists(((ImagesItem)lbxWindows.SelectedItem).Path))
+         if (!File.Exists(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path))
 			{
-				Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, string.Format(StringTable.ImageError, ((ImagesItem)lbxWindows.SelectedItem).Path));
+				Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, string.Format(StringTable.ImageError, ((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path));
 				return;
 			}
 			try
 			{
 				// The System.Drawing bitmap is used only to read the pixel size for the preview,
 				// and is disposed once that size is set.
-				bitmap = new Bitmap(((ImagesItem)lbxWindows.SelectedItem).Path);
+				bitmap = new Bitmap(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path);
 
-				if (((ImagesItem)lbxWindows.SelectedItem).IsGif)
+				if (((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).IsGif)
 				{
 					// GIFs go through XamlAnimatedGif so they animate endlessly; other formats get
 					// a static image source.
-					XamlAnimatedGif.AnimationBehavior.SetSourceUri(imgWindows, new Uri(((ImagesItem)lbxWindows.SelectedItem).Path));
+					XamlAnimatedGif.AnimationBehavior.SetSourceUri(imgWindows, new Uri(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path));
 					XamlAnimatedGif.AnimationBehavior.SetAutoStart(imgWindows, true);
 					XamlAnimatedGif.AnimationBehavior.SetRepeatBehavior(imgWindows, RepeatBehavior.Forever);
 				}
 				else
 				{
-					imgWindows.Source = (ImageSource)item.updateImage(((ImagesItem)lbxWindows.SelectedItem).Path);
+					imgWindows.Source = (ImageSource)item.updateImage(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path);
 				}
 
 				imgWindows.Height = bitmap.Height;
@@ -645,7 +645,7 @@ namespace ImagesEditor
 			}
 			catch
 			{
-                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, string.Format(StringTable.ImageError, ((ImagesItem)lbxWindows.SelectedItem).Path));
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, string.Format(StringTable.ImageError, ((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path));
 			}
 		}
 
@@ -662,7 +662,7 @@ namespace ImagesEditor
 		{
 			if (!((ImagesDocument)Document).IsThumbnail)
 				return;
-			ImagesItem item = lbxThumbnail.SelectedItem as ImagesItem;
+			WPFHelpers.Controls.Images.ImagesItem item = lbxThumbnail.SelectedItem as WPFHelpers.Controls.Images.ImagesItem;
 			if (item == null)
 				return;
 			using (ThumbnailDlg thumbnail = new ThumbnailDlg(item.Path, item.Height, item.Width))
@@ -786,7 +786,7 @@ namespace ImagesEditor
 		/// Looks in the main list first and falls back to the thumbnail list, where IndexOf gives
 		/// -1 if the item is in neither.
 		/// </summary>
-		public int GetItemIndex(ImagesItem item)
+		public int GetItemIndex(WPFHelpers.Controls.Images.ImagesItem item)
 		{
 			int r = 0;
 			if (this.lbxWindows.Items.Contains(item))

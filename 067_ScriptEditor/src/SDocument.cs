@@ -1194,7 +1194,7 @@ namespace ScriptEditor
                     if (tEnum.MoveNext())
                     {
                         var error = tEnum.Current.ErrorCode;
-                        if (error.Key != EnumTagStringErrors.OK)
+                        if (error.Key != EnumTagStringErrors.NoError)
                         {
                             errors.Add(new MessageData($"Trigger - {tEnum.Current.ErrorCode.Key}", this.FullNameDocument, GetEditorReference()));
                             isValid = false;

@@ -14,6 +14,9 @@ namespace ScriptEditor
 { public class SEditor : AbstractEditor
   { public override BitmapImage DocumentIcon => Res.LoadBmpPackedImage("\\Icons\\docService.ico", "ScriptEditor");
 
+    public SEditor() : base(new SDocumentFactory(), new SViewFactory())
+    { }
+
     public override BitmapImage EditorIcon => Res.LoadBmpPackedImage("\\Icons\\serviceEditor.ico", "ScriptEditor");
 
     public override string Name => StringTable.DisplayName_Service;

@@ -1,4 +1,3 @@
-using Common.Helpers;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
@@ -28,11 +27,6 @@ namespace DatabaseEditor
                 ["timeout"] = "TimeOutString",
             };
             logicalFactory = new LogicalFactory();
-        }
-
-        public DBDocument()
-        {
-            
         }
 
         private void InitStatus()

@@ -25,7 +25,7 @@ namespace DatabaseEditor
 				string text = GetChannelName(true);
 				if (File.Exists(text))
 				{
-					string folder = Path.GetDirectoryName(text);
+					string folder = System.IO.Path.GetDirectoryName(text);
 					if (Directory.Exists(folder))
 					{
 						// Any database document anywhere under the channel folder blocks the save.
@@ -144,7 +144,7 @@ namespace DatabaseEditor
 		public string GetChannelName(bool isFullPath)
 		{
 			string source = FullNameDocument;
-			string[] nameStrings = source.Split(Path.DirectorySeparatorChar);
+			string[] nameStrings = source.Split(System.IO.Path.DirectorySeparatorChar);
 
 			if (nameStrings.Length == 0)
 				return source;
@@ -152,8 +152,8 @@ namespace DatabaseEditor
 			string path = isFullPath ? Kernel.Helpers.Paths.DatabasePath : string.Empty;
 			// The first segment of the document name is the channel: "Chan\\Sub\\x.db" gives
 			// "Chan\\Chan.chnl", placed under the database path when a full path is asked for.
-			string channelName = Path.Combine(nameStrings[0], $"{nameStrings[0]}.chnl");
-			return Path.Combine(path, channelName);
+			string channelName = System.IO.Path.Combine(nameStrings[0], $"{nameStrings[0]}.chnl");
+			return System.IO.Path.Combine(path, channelName);
 		}
 		public void CopyDeviceValue()
 		{

@@ -2,7 +2,6 @@ using Editors;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Logic;
-using Kernel.State;
 using Kernel.Tag;
 using Memento;
 using Microsoft.Data.ConnectionUI;
@@ -17,7 +16,6 @@ using System.Windows.Controls;
 
 namespace DatabaseEditor
 {
-	[DataContract(Name = "DBDocument", Namespace = "DatabaseEditor")]
 	[KnownType(typeof(DBQuery))]
 	[KnownType(typeof(LogicalExpr))]
 	public partial class DBDocument : AbstractDocument, IReferencedObject, IDriverAsDeviceDocument

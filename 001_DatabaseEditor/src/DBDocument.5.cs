@@ -8,7 +8,6 @@ using Kernel;
 using System.Windows;
 using Kernel.Tag;
 using ConfigSuite.Internationalization;
-using ConfigSuite.GlobalConfig;
 using Kernel.Helpers;
 using WPFHelpers.Utils;
 

@@ -2,7 +2,6 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
-using Editors.Helpers;
 using Kernel;
 using Kernel.DataBaseHelper;
 using Kernel.Engine;

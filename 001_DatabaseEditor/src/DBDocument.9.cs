@@ -172,7 +172,7 @@ namespace DatabaseEditor
             // At runtime an existing SmartView.CustomLogic.<Name>.dll is reused as it is; the
             // units are compiled again only when editing or when that file is absent, and Load
             // runs in both cases.
-            if (!isRuntime || !File.Exists(Path.Combine(Folder, "SmartView.CustomLogic." + Name) + ".dll"))
+            if (!isRuntime || !File.Exists(System.IO.Path.Combine(Folder, "SmartView.CustomLogic." + Name) + ".dll"))
             {
                 logicalCompiler.Compile(false);
             }
@@ -184,7 +184,7 @@ namespace DatabaseEditor
         {
             // Driver status is loaded before every update; when it stays null, the status change
             // is dropped without error.
-            LoadDriverStatus();
+            InitStatus();
 
             if (this.driverStatus != null)
             {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Controls;
-using DatabaseEditor.UndoRedoActions;
 using Editors;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;

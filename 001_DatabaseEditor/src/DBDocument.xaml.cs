@@ -10,7 +10,6 @@ namespace DatabaseEditor
 {
     [KnownType(typeof(DBQuery))]
     [KnownType(typeof(LogicalExpr))]
-    [DataContract(Name = "DBDocument", Namespace = "DatabaseEditor")]
     public partial class DBDocument : AbstractDocument, IReferencedObject, Kernel.Helpers.IDriverAsDeviceDocument
     {
         /// <summary>

@@ -13,7 +13,6 @@ using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Node;
 using Kernel.Tag;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 

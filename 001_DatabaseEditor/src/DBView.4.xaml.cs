@@ -5,11 +5,16 @@ using System.Collections.Generic;
 using System.Collections;
 using Editors;
 using Editors.Controls;
-using Editors.Document;
 using Memento;
 using Kernel;
 using InteropServices = System.Runtime.InteropServices;
 using IOPath = System.IO.Path;
+// The history's query-list steps, under the names Undo and Redo test them by (HandleQueryMessage
+// takes RenameQuery as code 0, CopyQuery as 1, DeleteQuery as 2, InsertQuery as 3).
+using RenameQuery = DatabaseEditor.RemoveQueryArgs;
+using CopyQuery = DatabaseEditor.AddQueryArgs;
+using DeleteQuery = DatabaseEditor.RenameQueryArgs;
+using InsertQuery = DatabaseEditor.NameChangeArgs;
 
 namespace DatabaseEditor
 {

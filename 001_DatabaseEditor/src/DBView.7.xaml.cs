@@ -5,14 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
-using DatabaseEditor.Helper;
 using System.Runtime.CompilerServices;
-using PropertyChanged;
-using WPFHelpers.Commands;
-using DatabaseEditor.Properties;
 using Microsoft.Data.ConnectionUI;
 using Editors.Controls;
-using DatabaseEditor.ViewModels;
 using Newtonsoft.Json;
 using System.Linq;
 

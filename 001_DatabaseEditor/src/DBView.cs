@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using AvalonDock;
-using DatabaseEditor.CustomMessageBoxes;
 using DatabaseEditor.DockableWindows;
 using DatabaseEditor.Objects.Properties;
 using Editors;

@@ -7,10 +7,7 @@ using Kernel.Messages;
 using Editors;
 using System.Windows.Interop;
 using Kernel;
-using Kernel.Utilities;
 using System.Threading;
-using Kernel.CommandLineInterface;
-using Kernel.Tasks;
 
 namespace DatabaseEditor.DockableWindows
 {

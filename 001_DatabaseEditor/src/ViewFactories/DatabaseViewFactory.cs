@@ -4,7 +4,6 @@ using DatabaseEditor;
 using Editors.Controls;
 using System;
 using System.Runtime.CompilerServices;
-using PropertyChanged;
 
 namespace ViewFactories {
     /// <summary>

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+
+namespace Editors.Tests
+{
+    /// <summary>
+    /// Test helper: WPF's assemblies do not run on Linux, yet the runtime loads some of their types
+    /// to lay out an editor's classes (a document's override of BrowseItem(Window, ...), a view's base
+    /// ScrollViewer met while a method that calls the view is compiled), even where the path under
+    /// test never uses them. When such an assembly is asked for, an empty class or interface of each
+    /// name listed here is compiled into an assembly of that name.
+    /// </summary>
+    internal static class WpfStandIns
+    {
+        private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
+        {
+            ["PresentationFramework"] =
+                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows.Controls { public class ScrollViewer { } }",
+            ["System.Xaml"] =
+                "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
+        };
+
+        [ModuleInitializer]
+        internal static void Register()
+        {
+            AssemblyLoadContext.Default.Resolving += (context, name) =>
+                Sources.TryGetValue(name.Name, out string source) ? Compile(name.Name, source) : null;
+        }
+
+        private static Assembly Compile(string assemblyName, string source)
+        {
+            string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
+            var references = new[] { "System.Private.CoreLib.dll", "System.Runtime.dll" }
+                .Select(file => MetadataReference.CreateFromFile(Path.Combine(runtime, file)));
+            CSharpCompilation compilation = CSharpCompilation.Create(assemblyName,
+                new[] { CSharpSyntaxTree.ParseText(source) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
+            using var image = new MemoryStream();
+            var result = compilation.Emit(image);
+            if (!result.Success)
+                throw new InvalidOperationException(string.Join(Environment.NewLine, result.Diagnostics));
+            image.Position = 0;
+            return AssemblyLoadContext.Default.LoadFromStream(image);
+        }
+    }
+}

@@ -14,9 +14,9 @@ namespace Kernel.Helpers
         COPY,
         READ = Read,
         WRITE = Write,
-        // The database document's (001) other states: a pending initialisation and a select.
+        // The database document's (001) other states: a pending initialisation, a select, no action.
         Initialize,
         Select,
-        NoAction = None,
+        NoAction,
     }
 }

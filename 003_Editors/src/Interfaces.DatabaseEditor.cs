@@ -3,21 +3,16 @@ using System.Windows;
 
 namespace Editors
 {
-    // Members that the database editor (001) calls through these interfaces; AbstractDocument,
-    // AbstractEditor and the studio's window (and its docking manager) hold them.
+    // Members that the database editor (001) calls through these interfaces besides those of the
+    // other Interfaces.*.cs; AbstractDocument, AbstractEditor and the studio's window (with its
+    // docking manager) hold them.
     public partial interface IDocument
     {
-        void Save();
-
-        void SaveAs();
-
         string BrowseItem(Window parent, string item);
     }
 
     public partial interface IEditor
     {
-        string DocDirectory { get; }
-
         string Server { get; }
 
         IDocument CreateDocument(string path);

@@ -1104,7 +1104,7 @@ namespace OPCHDAClientEditor
 							{
 								KeyValuePair<EnumTagStringErrors, string> ErrorCode = tagsEnumerator.Current.ErrorCode;
 
-								if (ErrorCode.Key != EnumTagStringErrors.NONE)
+								if (ErrorCode.Key != EnumTagStringErrors.NoError)
 								{
 									errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", ErrorCode.Key, ErrorCode.Value), Name, "Enable"), FullNameDocument, GetEditorReference("Enable")));
 									returnValue = false;
@@ -1130,7 +1130,7 @@ namespace OPCHDAClientEditor
 					{
 						KeyValuePair<EnumTagStringErrors, string> ErrorCode = tagsEnumerator.Current.ErrorCode;
 
-						if (ErrorCode.Key != EnumTagStringErrors.NONE)
+						if (ErrorCode.Key != EnumTagStringErrors.NoError)
 						{
 							errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", ErrorCode.Key, ErrorCode.Value), Name, "Trigger"), FullNameDocument, GetEditorReference("Trigger")));
 							returnValue = false;

@@ -15,6 +15,13 @@ namespace OPCHDAClientEditor
 {
     public class OPCHDAEditor : Editors.AbstractEditor, Editors.ICommunicationEditor
     {
+        /// <summary>
+        /// The studio's editor of OPC HDA client documents, with its document and view factories.
+        /// </summary>
+        public OPCHDAEditor() : base(new OPCHDADocumentFactory(), new ViewFactories.OPCHDAViewFactory())
+        {
+        }
+
         public override BitmapImage DocumentIcon
         {
             get { return Res.LoadBmpPackedImage(@"\Icons\docOPCHDAClient.ico", "OPCHDAClientEditor"); }

@@ -44,7 +44,7 @@ namespace OPCHDAClientEditor
 
             BControl.Name = EnableControlName;
 
-            UpdateItemsView();
+            ReloadTagsAndSerialization();
 
             wrapper = (OPCHDAWrapper)this.FindResource("opcHDAWrapper");
 
@@ -214,7 +214,7 @@ namespace OPCHDAClientEditor
                 }
             }
 
-            UpdateItemsView();
+            ReloadTagsAndSerialization();
 
             this.FillView(this.Document as OPCHDADocument, false);
 

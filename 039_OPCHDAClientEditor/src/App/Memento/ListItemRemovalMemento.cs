@@ -26,7 +26,7 @@ namespace App.Memento
 
             // The inverse must be built before RemoveAt, while the entry is still at itemIndex, so
             // undoing reinserts that same item at the same position.
-            ListItemInsertionMemento inverse = new ListItemInsertionMemento(listIndex, itemIndex, collection[itemIndex]);
+            InsertItemUndo.InsertItemMemento inverse = new InsertItemUndo.InsertItemMemento(listIndex, itemIndex, collection[itemIndex]);
             collection.RemoveAt(itemIndex);
 
             return inverse;

@@ -12,7 +12,6 @@ using WPFHelpers;
 using WPFHelpers.Controls;
 using ConfigSuite.ProjectSettings;
 using Kernel.Messages;
-using Kernel.Settings;
 using Kernel.Logic;
 using Kernel.Helpers;
 using Paths = Kernel.Helpers.Paths;

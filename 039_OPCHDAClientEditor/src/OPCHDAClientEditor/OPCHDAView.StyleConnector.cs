@@ -1,0 +1,9 @@
+namespace OPCHDAClientEditor
+{
+    public partial class OPCHDAView
+    {
+        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+        {
+        }
+    }
+}

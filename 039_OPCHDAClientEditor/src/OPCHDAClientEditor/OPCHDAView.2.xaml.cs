@@ -51,6 +51,7 @@ namespace OPCHDAClientEditor
             wrapper.View = this;
 
             wrapper.RegisterOnPropertyChanged(HandlePropertyChanged);
+            wrapper.RegisterOnPropertyChanged(opcHDAWrapper_PropertyChanged);
 
             this.m_oTextBoxRemotePC.LostFocus += new RoutedEventHandler(m_oTextBoxRemotePC_LostFocus);
 

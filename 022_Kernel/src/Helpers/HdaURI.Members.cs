@@ -3,8 +3,10 @@ namespace Kernel.Helpers
     public partial class HdaURI
     {
         /// <summary>
-        /// Separates the request fields inside the item, as in the other driver addresses (0xa8).
+        /// Separates the request fields inside the item: '-', as the OPC HDA client editor writes them
+        /// (OPCHDAView.CreateCommUri) and it and the engine read the tag's field (OPCHDAView's
+        /// ReloadTagsAndSerialization, OPCHDAEngine.OnEvent: field 9).
         /// </summary>
-        private const char CHAR_PROPERTIES_SEPARATION = (char)0xa8;
+        private const char CHAR_PROPERTIES_SEPARATION = '-';
     }
 }

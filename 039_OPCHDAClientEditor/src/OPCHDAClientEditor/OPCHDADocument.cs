@@ -156,6 +156,7 @@ namespace OPCHDAClientEditor
 		public OPCHDADocument()
 		{
 			contract = new OPCHDA_Contract();
+			contract.Document = this;
 		}
 
 		/// <summary>

@@ -47,7 +47,7 @@ namespace OPCHDAClientEditor
 
         public override string Server
         {
-            get { return ServerType.OPCHDA.ToString(); }
+            get { return ServerType.OPC_HDA.ToString(); }
         }
 
         public override string DocDirectory

@@ -88,9 +88,9 @@ public partial class OPCHDAView : System.Windows.Controls.Grid, Editors.IView,
 									}
 
 									string vectorServer = dynamicVector.CommUri.Server;
-									// Any real server other than OPCHDA counts as configured; a
+									// Any real server other than OPC_HDA counts as configured; a
 									// null or Dummy server does not.
-									if (vectorServer != Kernel.Helpers.ServerType.OPCHDA.ToString() && vectorServer != null && vectorServer != Kernel.Helpers.ServerType.Dummy.ToString())
+									if (vectorServer != Kernel.Helpers.ServerType.OPC_HDA.ToString() && vectorServer != null && vectorServer != Kernel.Helpers.ServerType.Dummy.ToString())
 										return true;
 
 									// A non-empty group naming another document means the tag
@@ -133,7 +133,7 @@ public partial class OPCHDAView : System.Windows.Controls.Grid, Editors.IView,
 								}
 
 								string tagServer = internalTag.CommUri.Server;
-								if (tagServer != Kernel.Helpers.ServerType.OPCHDA.ToString() && tagServer != null && tagServer != Kernel.Helpers.ServerType.Dummy.ToString())
+								if (tagServer != Kernel.Helpers.ServerType.OPC_HDA.ToString() && tagServer != null && tagServer != Kernel.Helpers.ServerType.Dummy.ToString())
 								{
 									return true;
 								}

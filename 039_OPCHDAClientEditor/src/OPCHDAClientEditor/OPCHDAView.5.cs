@@ -130,7 +130,7 @@ namespace OPCHDAClientEditor {
         private Kernel.Helpers.ICommURI CreateCommUri(OPCHDAClientEditor.OPCHDAKernel.OPCHDAItemProperties itemProperties)
         {
             Kernel.Helpers.ICommURI HdaURI = new Kernel.Helpers.HdaURI("");
-            HdaURI.Server = Kernel.Helpers.ServerType.HDA.ToString();
+            HdaURI.Server = Kernel.Helpers.ServerType.OPC_HDA.ToString();
             string text = m_OPCHDADocument.FullName;
             string str = "";
             // Only text after the first '/' becomes the group, with remaining '/' turned into '\';

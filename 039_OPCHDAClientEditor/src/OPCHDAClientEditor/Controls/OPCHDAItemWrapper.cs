@@ -646,12 +646,12 @@ namespace OPCHDAClientEditor.Controls
             get
             {
                 var itemtype = new List<string>();
-                Array values = Enum.GetValues(typeof(TagType));
+                Array values = Enum.GetValues(typeof(eTypeValues));
                 // Names are sorted alphabetically, so list positions do not follow the enum
                 // values.
                 foreach (int value in values)
                 {
-                    itemtype.Add(Enum.GetName(typeof(TagType), value));
+                    itemtype.Add(Enum.GetName(typeof(eTypeValues), value));
                 }
                 itemtype.Sort();
                 return itemtype;

@@ -44,13 +44,14 @@ namespace OPCHDAClientEditor
 
             BControl.Name = EnableControlName;
 
-            UpdateItemsView();
+            ReloadTagsAndSerialization();
 
             wrapper = (OPCHDAWrapper)this.FindResource("opcHDAWrapper");
 
             wrapper.View = this;
 
             wrapper.RegisterOnPropertyChanged(HandlePropertyChanged);
+            wrapper.RegisterOnPropertyChanged(opcHDAWrapper_PropertyChanged);
 
             this.m_oTextBoxRemotePC.LostFocus += new RoutedEventHandler(m_oTextBoxRemotePC_LostFocus);
 
@@ -214,7 +215,7 @@ namespace OPCHDAClientEditor
                 }
             }
 
-            UpdateItemsView();
+            ReloadTagsAndSerialization();
 
             this.FillView(this.Document as OPCHDADocument, false);
 

@@ -14,7 +14,7 @@ namespace Editors
     /// <summary>
     /// A document of the studio: a file an editor opens, edits and saves.
     /// </summary>
-    public interface IDocument : INotifyPropertyChanged
+    public partial interface IDocument : INotifyPropertyChanged
     {
         IEditor Editor { get; set; }
 
@@ -37,7 +37,7 @@ namespace Editors
     /// <summary>
     /// An editor of the studio: makes documents and their views.
     /// </summary>
-    public interface IEditor
+    public partial interface IEditor
     {
         string Name { get; }
 
@@ -67,7 +67,7 @@ namespace Editors
     /// <summary>
     /// The window that holds the views.
     /// </summary>
-    public interface IViewContainer
+    public partial interface IViewContainer
     {
         IView ActiveView { get; }
 

@@ -857,7 +857,7 @@ namespace OPCDAClientEditor
 							continue;
 
 						KeyValuePair<EnumTagStringErrors, string> error = myEnumerator.Current.ErrorCode;
-						if (error.Key != EnumTagStringErrors.Ok)
+						if (error.Key != EnumTagStringErrors.NoError)
 						{
 							errors.Add(new MessageData(String.Format(ConfigSuite.Internationalization.StringTable.GeneralValidation_Error,
 											String.Format("{0} - {1}", error.Key, error.Value), Name, "Enable"),
@@ -878,7 +878,7 @@ namespace OPCDAClientEditor
 						continue;
 
 					KeyValuePair<EnumTagStringErrors, string> error = myEnumerator.Current.ErrorCode;
-					if (error.Key != EnumTagStringErrors.Ok)
+					if (error.Key != EnumTagStringErrors.NoError)
 					{
 						errors.Add(new MessageData(String.Format(ConfigSuite.Internationalization.StringTable.GeneralValidation_Error,
 										String.Format("{0} - {1}", error.Key, error.Value), Name, "Status"),
@@ -898,7 +898,7 @@ namespace OPCDAClientEditor
 						continue;
 
 					KeyValuePair<EnumTagStringErrors, string> error = myEnumerator.Current.ErrorCode;
-					if (error.Key != EnumTagStringErrors.Ok)
+					if (error.Key != EnumTagStringErrors.NoError)
 					{
 						errors.Add(new MessageData(String.Format(ConfigSuite.Internationalization.StringTable.GeneralValidation_Error,
 										String.Format("{0} - {1}", error.Key, error.Value), Name, "StatusRead"),
@@ -919,7 +919,7 @@ namespace OPCDAClientEditor
 						continue;
 
 					KeyValuePair<EnumTagStringErrors, string> error = myEnumerator.Current.ErrorCode;
-					if (error.Key != EnumTagStringErrors.Ok)
+					if (error.Key != EnumTagStringErrors.NoError)
 					{
 						errors.Add(new MessageData(String.Format(ConfigSuite.Internationalization.StringTable.GeneralValidation_Error,
 										String.Format("{0} - {1}", error.Key, error.Value), Name, "StatusWrite"),

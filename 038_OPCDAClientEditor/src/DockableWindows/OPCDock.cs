@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Kernel.Messages;
 using Editors;
-using Editors.Linker;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using Kernel.CmpMgt.Connections;
 using System.Windows.Input;
-using Editors.CommandHandling;
 
 namespace OPCDAClientEditor.DockableWindows
 {

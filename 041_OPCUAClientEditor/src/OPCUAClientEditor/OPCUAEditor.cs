@@ -21,6 +21,10 @@ namespace OPCUAClientEditor
 {
     public class OPCUAEditor : AbstractEditor, ICommunicationEditor
     {
+        public OPCUAEditor() : base(new OPCUADocumentFactory(), new OPCUAViewFactory())
+        {
+        }
+
         #region Properties
         // define editor's icon for LiveView/EditView
         public override BitmapImage DocumentIcon => Res.LoadBmpPackedImage(@"\Icons\driverWorksheet.ico", "OPCUAClientEditor");
@@ -158,22 +162,22 @@ namespace OPCUAClientEditor
 
                 foreach (var item in result)
                 {
-                    var drvDeviceFolder = Path.Combine(Paths.OPCUAClientPath, item.Key);
+                    var drvDeviceFolder = System.IO.Path.Combine(Paths.OPCUAClientPath, item.Key);
 
                     if (!Directory.Exists(drvDeviceFolder))
                         Directory.CreateDirectory(drvDeviceFolder);
 
-                    CreateDeviceDocument(Path.Combine(drvDeviceFolder, $"{item.Key}.chnl"), item);
+                    CreateDeviceDocument(System.IO.Path.Combine(drvDeviceFolder, $"{item.Key}.chnl"), item);
 
                     foreach (var doc in item.DocsConverted)
                     {
-                        var oldLocation = Path.Combine(Paths.OPCUAClientPath, $"{doc}.opcuacl");
+                        var oldLocation = System.IO.Path.Combine(Paths.OPCUAClientPath, $"{doc}.opcuacl");
 
                         #region move .opcuacl
 
-                        var newLocation = Path.Combine(drvDeviceFolder, $"{doc}.opcuacl");
-                        var directory = Path.GetDirectoryName(oldLocation);
-                        var targetDirectory = Path.GetDirectoryName(newLocation);
+                        var newLocation = System.IO.Path.Combine(drvDeviceFolder, $"{doc}.opcuacl");
+                        var directory = System.IO.Path.GetDirectoryName(oldLocation);
+                        var targetDirectory = System.IO.Path.GetDirectoryName(newLocation);
 
                         // A document whose file is already gone is skipped entirely, so its logic
                         // assembly is not removed either.
@@ -191,7 +195,7 @@ namespace OPCUAClientEditor
 
                         #region remove validator
 
-                        var validator = Path.Combine(Paths.DriverPath, $"SmartView.CustomLogic.{doc}.dll");
+                        var validator = System.IO.Path.Combine(Paths.DriverPath, $"SmartView.CustomLogic.{doc}.dll");
 
                         if (File.Exists(validator))
                             File.Delete(validator);
@@ -215,13 +219,13 @@ namespace OPCUAClientEditor
                         continue;
 
                     // migrate channel to device
-                    var groups = tag.CommUri.Group.Split(Path.DirectorySeparatorChar);
+                    var groups = tag.CommUri.Group.Split(System.IO.Path.DirectorySeparatorChar);
                     // Groups with a single segment have no document part to relocate.
                     if (groups == null || groups.Length <= 1)
                         continue;
 
                     var channelName = groups[0];
-                    var tagPath = string.Join(Path.DirectorySeparatorChar.ToString(),
+                    var tagPath = string.Join(System.IO.Path.DirectorySeparatorChar.ToString(),
                         groups.Skip(1).ToArray());
 
                     // Only tags whose remaining group path equals a migrated document name are
@@ -235,7 +239,7 @@ namespace OPCUAClientEditor
                     // The new group inserts the device key after the channel segment, e.g. "OPC UA
                     // Client\Doc1" becomes "OPC UA Client\Device1\Doc1", matching the folder the
                     // document file was moved into above.
-                    var deviceId = $"{channelName}{Path.DirectorySeparatorChar}{channel.Key}{Path.DirectorySeparatorChar}{tagPath}";
+                    var deviceId = $"{channelName}{System.IO.Path.DirectorySeparatorChar}{channel.Key}{System.IO.Path.DirectorySeparatorChar}{tagPath}";
                     tag.CommUri.Group = deviceId;
 
                     // The tag's communication value must be rewritten from the updated URI,
@@ -262,7 +266,7 @@ namespace OPCUAClientEditor
             }
             catch (Exception e)
             {
-                Dialogs.CustomMessageBox.Show(
+                WPFHelpers.Dialogs.CustomMessageBox.Show(
                     string.Format(StringTable.DriverAsDevice_Migration_Error, e.Message), StringTable.Error,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;

@@ -15,7 +15,7 @@ namespace LibUA
     /// OPCUABrowser, 041 OpcUaTagIntegrationDlg) and the OPC UA client engine (042) browsing, reading
     /// and the arguments of methods. Only the members these callers use are written.
     /// </summary>
-    public class SVClientUaWrapper
+    public partial class SVClientUaWrapper
     {
         private const uint HierarchicalReferences = 33;
         private const uint HasProperty = 46;

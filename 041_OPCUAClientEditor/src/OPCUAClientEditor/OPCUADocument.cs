@@ -1030,9 +1030,8 @@ namespace OPCUAClientEditor
                 if (int.TryParse(json["ReadInterval"]?.ToString(), out int value3))
                     this.readInterval = value3;
 
-                // The browse mode is read from "_arrayBrowseMode", while GetDeviceInfo writes
-                // "ArrayBrowseMode", so a value from GetDeviceInfo always falls back to 1 here.
-                if (json["_arrayBrowseMode"]?.ToString() is String arrayBrowseModeString && int.TryParse(arrayBrowseModeString, out int arrayBrowseMode))
+                // The browse mode is read under the name GetDeviceInfo writes; without one it is 1.
+                if (json["ArrayBrowseMode"]?.ToString() is String arrayBrowseModeString && int.TryParse(arrayBrowseModeString, out int arrayBrowseMode))
                     this.arrayBrowseMode = arrayBrowseMode;
                 else
                     this.arrayBrowseMode = 1;

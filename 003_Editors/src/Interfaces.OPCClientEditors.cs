@@ -3,24 +3,18 @@ using System.Windows;
 
 namespace Editors
 {
-    // Members that the OPC DA and OPC UA client editors (038, 041) call through these interfaces;
+    // Members that the OPC DA and OPC UA client editors (038, 041) call through these interfaces
+    // besides those of the other Interfaces.*.cs (OPCDAView's browse button, the documents' tag
+    // search on their editor's server, the device documents' update of the open client views);
     // AbstractDocument, AbstractEditor and the studio's docking manager hold them.
     public partial interface IDocument
     {
-        void Save();
-
-        void SaveAs();
-
         string BrowseItem(Window parent, string item);
     }
 
     public partial interface IEditor
     {
-        string DocDirectory { get; }
-
         string Server { get; }
-
-        IDocument CreateDocument(string path);
     }
 
     public partial interface IViewContainer

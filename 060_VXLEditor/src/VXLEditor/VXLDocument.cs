@@ -496,7 +496,7 @@ namespace VXLEditor
                         }
 
                         var temp = tagEnumerator.Current.ErrorCode;
-                        if (temp.Key != EnumTagStringErrors.IsOk)
+                        if (temp.Key != EnumTagStringErrors.NoError)
                         {
                             errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", temp.Key, temp.Value), Name, "Enable"),
                                                          FullNameDocument, GetEditorReference("Enable")));
@@ -548,7 +548,7 @@ namespace VXLEditor
 
             // At runtime an existing dll is loaded rather than rebuilt; compilation runs only when
             // the expected "SmartView.CustomLogic.<Name>.dll" is absent.
-            if (!System.IO.File.Exists(Path.Combine(Folder, "SmartView.CustomLogic." + Name) + ".dll"))
+            if (!System.IO.File.Exists(System.IO.Path.Combine(Folder, "SmartView.CustomLogic." + Name) + ".dll"))
             {
                 // if dll file doesn't exist, we generate a new one, in order to bypass the bug
                 return m_Compiler.Compile(true);

@@ -13,6 +13,13 @@ namespace VXLEditor
     /// </summary>
     public class VXL_Editor : AbstractEditor, ICommunicationEditor
     {
+        /// <summary>
+        /// The editor with its own factories: VXL documents, shown in a VXLDock.
+        /// </summary>
+        public VXL_Editor()
+            : base(new global::App.Documents.VxlDocumentFactory(), new global::VxlEditorViews.VxlViewFactory())
+        {
+        }
 
         #region Properties as in subclasses, not abstract in abctract!
         /// <summary>Icon for Entities</summary>

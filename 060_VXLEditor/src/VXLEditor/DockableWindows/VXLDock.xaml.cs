@@ -7,10 +7,7 @@ using System.Windows.Input;
 using AvalonDock;
 
 using Editors;
-using Editors.Multi;
 using Kernel.Messages;
-using Editors.STARTHelpers;
-using Editors.START;
 
 namespace VXLEditor.DockableWindows
 {

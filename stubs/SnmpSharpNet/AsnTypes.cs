@@ -291,6 +291,13 @@ namespace SnmpSharpNet
 
         public override string ToString() => string.Join(".", arcs);
 
+        /// <summary>The number of arcs (037's MIB walk reads the last one).</summary>
+        public int Length => arcs.Length;
+
+        public uint this[int index] => arcs[index];
+
+        public object Clone() => new Oid((uint[])arcs.Clone());
+
         public override bool Equals(object obj) => obj is Oid o && arcs.SequenceEqual(o.arcs);
 
         public override int GetHashCode() => ToString().GetHashCode();

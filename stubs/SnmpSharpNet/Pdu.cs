@@ -49,13 +49,18 @@ namespace SnmpSharpNet
 
         public void Add(Oid oid, AsnType value) => items.Add(new Vb(oid, value));
 
+        /// <summary>
+        /// A binding of the OID with no value (037's MIB walk asks for the next one this way).
+        /// </summary>
+        public void Add(Oid oid) => items.Add(new Vb(oid, new Null()));
+
         internal void Add(Vb vb) => items.Add(vb);
 
         internal void Insert(int index, Vb vb) => items.Insert(index, vb);
 
         internal void RemoveAt(int index) => items.RemoveAt(index);
 
-        internal Vb this[int index] => items[index];
+        public Vb this[int index] => items[index];
 
         public IEnumerator<Vb> GetEnumerator() => items.GetEnumerator();
 

@@ -42,6 +42,27 @@ namespace SnmpSharpNet
         }
     }
 
+    /// <summary>
+    /// The name of a value's SMI type as 037's SNMP tag integration dialog shows it in a walked node's
+    /// text and maps it onto the driver's value types (INTEGER, OCTET STRING, OBJECT IDENTIFIER,
+    /// IP ADDRESS, GAUGE32, ... UINT).
+    /// </summary>
+    public static class AsnTypeHelper
+    {
+        public static string GetAsnTypeName(byte type)
+        {
+            switch (type)
+            {
+                case SnmpConstants.SMI_INTEGER: return "INTEGER";
+                case SnmpConstants.SMI_STRING: return "OCTET STRING";
+                case SnmpConstants.SMI_OBJECTID: return "OBJECT IDENTIFIER";
+                case SnmpConstants.SMI_IPADDRESS: return "IP ADDRESS";
+                case SnmpConstants.SMI_UNSIGNED32: return "UINT";
+                default: return SnmpConstants.GetTypeName(type).ToUpperInvariant();
+            }
+        }
+    }
+
     public static class SnmpError
     {
         private static readonly string[] names =

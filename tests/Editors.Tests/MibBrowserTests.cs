@@ -2,18 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using MibSharp;
-using MibSharp.Snmp;
 using MibSharp.Value;
 using Xunit;
 
 namespace Editors.Tests
 {
     /// <summary>
-    /// 037_MibBrowser: the MIB text the SNMP tag integration dialog is given, read through the MibSharp
-    /// stand-in as MibTreeBuilder reads it (AddDir of the file's folder, Load, each value symbol's object
-    /// identifier up its parents while they are of the same module, MibNode's Oid, Description and SYNTAX).
-    /// MibTreeBuilder and MibNode themselves are WinForms tree nodes, whose assembly does not load here.
+    /// 037_MibBrowser: the MIB file the SNMP tag integration dialog is given, loaded by its MibTreeBuilder
+    /// through the MibSharp stand-in into a tree of MibNodes (the WinForms tree is WpfStandIns' stand-in;
+    /// the builder and MibNode are taken by name, as the test compiles without WinForms).
     /// </summary>
     public class MibBrowserTests : IDisposable
     {
@@ -91,51 +90,55 @@ END
                 return loader.Load(reader);
         }
 
-        // MibTreeBuilder.HasParentInSameMib and the node text it gives ("name (number)").
+        // MibTreeBuilder.HasParentInSameMib.
         private static bool ParentInSameMib(ObjectIdentifierValue v)
         {
             return v.Symbol?.Mib != null && v.Parent?.Symbol?.Mib != null && v.Parent.Symbol.Mib.Equals(v.Symbol.Mib);
         }
 
         [Fact]
-        public void AModuleIsReadIntoItsTreeOfObjectIdentifiers()
+        public void TheBuilderLoadsAModuleIntoItsTreeOfNodes()
         {
             string file = Path.Combine(dir, "acme.mib");
             File.WriteAllText(file, AcmeMib);
-            Mib mib = LoadAsTheBuilder(new MibLoader(), file);
+            Type builderType = Assembly.Load("MibBrowser").GetType("MibTreeBuilding.MibTreeBuilder", true);
+            ConstructorInfo constructor = builderType.GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic).Single();
+            dynamic treeView = Activator.CreateInstance(constructor.GetParameters()[0].ParameterType);
+            object builder = constructor.Invoke(new object[] { treeView });
+            MethodInfo loadMibFile = builderType.GetMethod("LoadMibFile", BindingFlags.Instance | BindingFlags.NonPublic);
+            loadMibFile.Invoke(builder, new object[] { file });
+            // A second load into the same tree reuses its nodes.
+            loadMibFile.Invoke(builder, new object[] { file });
 
-            var values = mib.Symbols.OfType<MibValueSymbol>().Select(s => s.Value).OfType<ObjectIdentifierValue>().ToList();
-            Assert.Equal(new[] { "acme", "acmeObjects", "acmeName", "acmeState", "acmePackets", "acmePortTable" }, values.Select(v => v.Name));
-            Dictionary<string, ObjectIdentifierValue> byName = values.ToDictionary(v => v.Name);
-
-            // The module's top hangs under the tree's root: its parent is SNMPv2-SMI's, not this module's.
-            Assert.False(ParentInSameMib(byName["acme"]));
-            Assert.Equal("enterprises", byName["acme"].Parent.Name);
-            Assert.Equal("1.3.6.1.4.1.99999", byName["acme"].ToString());
-            Assert.True(ParentInSameMib(byName["acmeState"]));
-            Assert.Same(byName["acmeObjects"], byName["acmeState"].Parent);
-            Assert.Equal(2, byName["acmeState"].Value);
-            Assert.Equal("1.3.6.1.4.1.99999.1.2", byName["acmeState"].ToString());
+            Assert.Equal(1, (int)treeView.Nodes.Count);
+            dynamic root = treeView.Nodes[0];
+            Assert.Equal("Mibs", (string)root.Text);
+            // The module's top hangs under the root: its parent (enterprises) is SNMPv2-SMI's.
+            Assert.Equal(1, (int)root.Nodes.Count);
+            dynamic acme = root.Nodes[0];
+            Assert.Equal("acme (99999)", (string)acme.Text);
+            Assert.Equal("1.3.6.1.4.1.99999", (string)acme.Oid);
+            dynamic objects = acme.Nodes[0];
+            Assert.Equal("acmeObjects (1)", (string)objects.Text);
+            List<dynamic> children = Enumerable.Range(0, (int)objects.Nodes.Count).Select(i => objects.Nodes[i]).ToList();
+            Assert.Equal(new[] { "acmeName (1)", "acmeState (2)", "acmePackets (3)", "acmePortTable (4)" }, children.Select(n => (string)n.Text));
+            Assert.Equal("1.3.6.1.4.1.99999.1.2", (string)children[1].Oid);
             // A walked child (LoadSubTree) continues its parent's OID.
-            Assert.Equal("1.3.6.1.4.1.99999.1.3.0", new ObjectIdentifierValue(null, byName["acmePackets"], "acmePackets_0", 0).ToString());
+            Assert.Equal("1.3.6.1.4.1.99999.1.3.0", new ObjectIdentifierValue(null, (ObjectIdentifierValue)children[2].Value, "acmePackets_0", 0).ToString());
 
             // SYNTAX as SearchAllNodes reads it: a textual convention gives its type, tagged SMI types keep their name.
-            string Syntax(string name) => ((SnmpObjectType)byName[name].Symbol.Type).Syntax.Name;
-            Assert.Equal("OCTET STRING", Syntax("acmeName"));
-            Assert.Equal("INTEGER", Syntax("acmeState"));
-            Assert.Equal("Counter32", Syntax("acmePackets"));
-            Assert.Equal("SEQUENCE OF", Syntax("acmePortTable"));
-            Assert.Null(byName["acmeObjects"].Symbol.Type as SnmpObjectType);
+            Assert.Equal(new[] { "OCTET STRING", "INTEGER", "Counter32", "SEQUENCE OF" }, children.Select(n => (string)n.SnmpObjType.Syntax.Name));
+            Assert.Null(objects.SnmpObjType);
 
             // MibNode.Description: the assignment as written.
-            string description = byName["acmeName"].Symbol.ToString();
+            string description = children[0].Description;
             Assert.StartsWith("acmeName OBJECT-TYPE", description);
             Assert.Contains("MAX-ACCESS read-write", description);
             Assert.EndsWith("::= { acmeObjects 1 }", description);
         }
 
         [Fact]
-        public void ImportsComeFromTheFileFolderAndAModuleIsLoadedOnce()
+        public void ImportsComeFromTheFileFolder()
         {
             File.WriteAllText(Path.Combine(dir, "ACME-ROOT.my"), @"ACME-ROOT DEFINITIONS ::= BEGIN
 acmeRoot OBJECT IDENTIFIER ::= { iso org(3) dod(6) 1 4 1 4242 }
@@ -152,8 +155,6 @@ END");
             Assert.Equal("1.3.6.1.4.1.4242.5", child.ToString());
             Assert.False(ParentInSameMib(child));
             Assert.Same(loader.Load("ACME-ROOT"), child.Parent.Symbol.Mib);
-            // A second load of the same file gives the same symbols, which the builder's tree reuses.
-            Assert.Same(mib, LoadAsTheBuilder(loader, file));
         }
 
         [Fact]

@@ -26,6 +26,15 @@ namespace Editors.Tests
                 "namespace System.Windows.Controls { public class ScrollViewer { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
+            // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
+            ["System.Windows.Forms"] =
+                "namespace System.Windows.Forms {" +
+                " public class TreeNodeCollection { private readonly System.Collections.Generic.List<TreeNode> items = new System.Collections.Generic.List<TreeNode>();" +
+                "  public int Count => items.Count; public virtual TreeNode this[int index] { get => items[index]; set => items[index] = value; }" +
+                "  public virtual int Add(TreeNode node) { items.Add(node); return items.Count - 1; } public virtual void Clear() => items.Clear();" +
+                "  public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator(); }" +
+                " public class TreeNode { public TreeNode(string text) { Text = text; } public string Text { get; set; } public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); }" +
+                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } } }",
         };
 
         [ModuleInitializer]

@@ -4,9 +4,11 @@ using System.Runtime.Serialization;
 using System.Windows;
 namespace Editors.PropertyObjects
 {
+    [DataContract(Name = "PropBool", Namespace = "Editors.PropertyObjects")]
     public class PropBool : AbstractPropertyContainer, ICloneable, IComparable, ICommonTagProperty
     {
         private bool m_bForceChanged;
+        [DataMember(Name = "Value")]
         protected bool m_bValue;
         private bool m_bInitialValue = false;
         [HideProperty]

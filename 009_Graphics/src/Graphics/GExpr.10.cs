@@ -21,6 +21,7 @@ namespace Graphics
     {
         #region GE_Tags
 
+#if false // repeat of GExpr_117.cs
         public void SubscribeQualities(Kernel.Engine.IEngine eng, Boolean activate)
         {
             engine2 = eng;
@@ -116,6 +117,7 @@ namespace Graphics
                 return;
             txt1.Subscribe(sizeEvent, false, false);
         }
+#endif
 
         /******************* GE_Tags ********/
         private void SubscribeTagProperty(ITagProperty tp)
@@ -170,6 +172,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of GExpr_117.cs
         public void OnUpdateScreenTagHandler(List<ITagProperty>? oldScreenTagProperties, List<ITagProperty>? newScreenTagProperties)
         {
             if (oldScreenTagProperties != null)
@@ -207,8 +210,10 @@ namespace Graphics
             SetChanged("Expression");
             return;
         }
+#endif
         #endregion
 
+#if false // repeat of GExpr_117.cs
         [OnDeserialized] 
         protected void Deserialized(StreamingContext context)
         {
@@ -264,5 +269,6 @@ namespace Graphics
             m_bIsExpression = false;
             _lexpr = null;
         }
+#endif
     }
 }

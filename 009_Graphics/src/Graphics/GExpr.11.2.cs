@@ -10,8 +10,11 @@ namespace Graphics
 {
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, IEventHandler
     {
+#if false // repeat of GExpr.11.cs
         protected static LogicalFactory _fact = new LogicalFactory();
+#endif
         #region Dispose Pattern
+#if false // repeat of GExpr.11.cs
         /// <summary>
         /// Runs once: the isDisposed flag makes repeat calls return at once, and managed members
         /// are released only when disposing is true.
@@ -53,8 +56,10 @@ namespace Graphics
             }
             isDisposed = true;
         }
+#endif
         #endregion
         #region Constructors
+#if false // repeat of GExpr.11.cs
         public GExpr()
         {
             _expr = "";
@@ -73,6 +78,7 @@ namespace Graphics
             subscriptionCounts = new Dictionary<ITagProperty, int>();
             subscribedEvents = new Dictionary<ITagProperty, IEvent>();
         }
+#endif
         #endregion
         #region Private Methods
 

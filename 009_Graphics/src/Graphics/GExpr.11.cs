@@ -39,6 +39,7 @@ namespace Graphics
             subscriptionCounts = new Dictionary<Kernel.Tag.ITagProperty, int>();
             propertyEvents = new Dictionary<Kernel.Tag.ITagProperty, Kernel.Tag.IEvent>();
         }
+#if false // repeat of GExpr_117.cs
         /// <summary>
         /// Updates language dictionary with expression text
         /// </summary>
@@ -54,6 +55,7 @@ namespace Graphics
                 return;
             LanguageHelper.UpdateLanguageDictionary(Expr);
         }
+#endif
         /// <summary>
         /// Default dispose
         /// </summary>
@@ -99,6 +101,7 @@ namespace Graphics
             // Set also when disposing is false, so a later Dispose(true) releases nothing.
             this.compilerCreated = true;
         }
+#if false // repeat of GExpr_117.cs
         /// <summary>
         /// Dispose
         /// </summary>
@@ -107,6 +110,7 @@ namespace Graphics
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+#endif
         /// <summary>
         /// Subscribes to tag property with given ID
         /// </summary>

@@ -81,6 +81,7 @@ namespace Graphics
 
         #region Attributes
 
+#if false // repeat of GExpr.3.cs
         public bool AssignToGTextBox
         {
             get
@@ -92,9 +93,11 @@ namespace Graphics
                 assignToGTextBox = value;
             }
         }
+#endif
 
         #endregion
 
+#if false // repeat of GExpr.3.cs
         /// <summary>
         /// Returns true when a value may be written back to the first tag. With an expr outside
         /// migration, at runtime or while loading, the stored flag is returned and the code is not
@@ -120,6 +123,7 @@ namespace Graphics
 
             return CheckBracketedOperators(code);
         }
+#endif
 
         /// <summary>
         /// True when every operator other than a single space lies strictly inside some bracket

@@ -139,6 +139,7 @@ namespace Graphics
             return string.IsNullOrEmpty(Error);
         }
 
+#if false // repeat of GExpr.4.cs
         protected ILogicalCompiler Compiler
         {
             get 
@@ -201,5 +202,6 @@ namespace Graphics
 
             set => disabledLanguageAlwaysExpression = value;
         }
+#endif
     }
 }

@@ -18,6 +18,7 @@ namespace Graphics
 {
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, Objects.Properties.IGraphicProperty, Kernel.Helpers.ICommonProperty, IDataErrorInfo, IDisposable, Kernel.Tag.IEventHandler
     {
+#if false // repeat of GExpr.4.cs
         public virtual bool IsExpression(string text)
         {
             if (string.IsNullOrEmpty(text)) return false;
@@ -218,6 +219,7 @@ namespace Graphics
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Returns true only when the first screen tag in the expression, cut at the first space,

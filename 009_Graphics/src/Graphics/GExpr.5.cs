@@ -20,6 +20,7 @@ namespace Graphics
 	/// </summary>
 	public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, IEventHandler
 	{
+#if false // repeat of GExpr.6.2.cs
 		[Browsable(false)]
 		public string OnOpenValue
 		{
@@ -78,6 +79,7 @@ namespace Graphics
 				return false;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Only the first match in a is checked. A tag missing from the document still gets an

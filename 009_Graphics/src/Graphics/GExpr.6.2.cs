@@ -192,6 +192,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of GExpr.6.cs
         [Browsable(false)]
         public bool IsBoolean
         {
@@ -281,9 +282,11 @@ namespace Graphics
                 propertyChanged(this, new PropertyChangedEventArgs("Expression"));
             }
         }
+#endif
 
 		#region  INotifyPropertyChanged
 
+#if false // repeat of GExpr.6.cs
 		public event PropertyChangedEventHandler PropertyChanged
 		{
 			add
@@ -315,6 +318,7 @@ namespace Graphics
 				} while (current != prev);
 			}
 		}
+#endif
 
 		#endregion
 	}

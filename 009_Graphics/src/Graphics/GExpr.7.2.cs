@@ -14,6 +14,7 @@ namespace Graphics
     /// </summary>
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, IEventHandler
     {
+#if false // repeat of GExpr.6.cs
         /// <summary>
         /// Establece el evento que define que se cambio una proiedad
         /// </summary>
@@ -26,7 +27,9 @@ namespace Graphics
             if (name == "Expression")
                 m_bValidated = false;
         }
+#endif
         #region Eventos
+#if false // repeat of GExpr.6.cs
         /// <summary>
         /// Regeistro a un evento
         /// </summary>
@@ -69,8 +72,10 @@ namespace Graphics
                 }
             }
         }
+#endif
         #endregion
         #region PropertyChanged
+#if false // repeat of GExpr.6.cs
         /// <summary>
         /// Registerons the on property changed.
         /// </summary>
@@ -121,9 +126,11 @@ namespace Graphics
                 }
             }
         }
+#endif
       
         #endregion
         #region PropertyChanging
+#if false // repeat of GExpr.6.cs
         /// <summary>
         /// Ocurre antes que cambien las propiedades
         /// </summary>
@@ -209,6 +216,7 @@ namespace Graphics
             }
 
         }
+#endif
         #endregion
         /// <summary>
         /// Crea un objeto con los valores comunes entre este objeto y el obj pasado por parametro

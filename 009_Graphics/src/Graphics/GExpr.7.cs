@@ -19,6 +19,7 @@ namespace Graphics
     /// </summary>
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, System.ComponentModel.IDataErrorInfo, IDisposable, Kernel.Tag.IEventHandler
     {
+#if false // repeat of GExpr.7.2.cs
         /// <summary>
         /// Clone la propriété, pour des copier/coller.
         /// </summary>
@@ -167,6 +168,7 @@ namespace Graphics
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Permet de cloner les évenements enregistrés dans la classe de base dans le cas de figure ou il y aurait un changement de 

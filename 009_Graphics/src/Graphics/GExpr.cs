@@ -30,6 +30,7 @@ namespace Graphics
     [DataContract(Name = "GExpr", Namespace = "Graphics")]
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, Tag.IEventHandler
     {
+#if false // repeat of GExpr.12.cs
         [DataMember(Name = "ID", Order = 0)]
         protected string _id;
 
@@ -75,16 +76,19 @@ namespace Graphics
         [DataMember(Name = "Validated")]
         protected bool m_bValidated = false;
         bool hasLanguage;
+#endif
 
         IEngine engine2;
         IEvent sizeEvent;
 
 
+#if false // repeat of GExpr.12.cs
         public bool HasLanguage { get => hasLanguage; set => hasLanguage = value; }
         public bool InUndoRedo { get => inUndoRedo; set => inUndoRedo = value; }
         public bool IsClonning { get => m_bIsClonning; set => m_bIsClonning = value; }
         public bool AcceptDoubleTagIdentifier { get => acceptDoubleTagIdentifier; set => acceptDoubleTagIdentifier = value; }
         public bool ShowAutoComplete { get => allowEdit; set => allowEdit = value; }
+#endif
         bool allowEdit;
 
         [DataMember(Name = "AssignToGTextBox")]
@@ -95,6 +99,7 @@ namespace Graphics
 
         bool isHandled;
 
+#if false // repeat of GExpr.12.cs
         protected ILogicalCompiler s_oLogicalCompiler;
         [Browsable(false)]
         bool disabledLanguageAlwaysExpression;
@@ -210,6 +215,7 @@ namespace Graphics
                 TagProperty.GetEngineNameEvent -= GetEngineInfo;
             }
         }
+#endif
 
 
         /// <summary>
@@ -243,6 +249,7 @@ namespace Graphics
             return engine;
         }
 
+#if false // repeat of GExpr.12.cs
         [Browsable(false)]
         public bool AcceptStringConstants
         {
@@ -273,21 +280,30 @@ namespace Graphics
 
         [Browsable(false)]
         public ILogicalExpr LogicalExpr => _lexpr;
+#endif
 
         bool isEnabled = true;
+#if false // repeat of GExpr.12.cs
         bool acceptStringConstants;
         bool acceptNumericConstants;
         bool canAddressVectors;
         bool acceptReservedWords;
+#endif
         string propertyName;
         string openValue;
         PropertyChangedEventHandler propertyChangedHandler;
+#if false // repeat of GExpr.12.cs
         PropertyChangingEventHandler propertyChangingHandler;
+#endif
         bool isCommonPropertyEqual;
+#if false // repeat of GExpr.12.cs
         AcceptExpressionValueHandler acceptExpressionHandler;
+#endif
         bool internalFlag;
         bool addressesITag;
+#if false // repeat of GExpr.12.cs
         Dictionary<ITagProperty, int> subscriptionCounts;
+#endif
         Dictionary<ITagProperty, IEvent> propertyEvents;
         bool compilerCreated;
 

@@ -23,6 +23,7 @@ namespace PropertyUndo {
             private object oldValue;
             private bool commonEqual;
 
+#if false // repeat of PropertyMemento.cs
             public PropertyValueMemento(int index, string propertyName, bool flagged, object oldValue, bool commonEqual) {
                 this.index = index;
                 this.propertyName = propertyName;
@@ -71,16 +72,19 @@ namespace PropertyUndo {
 
                 return redo;
             }
+#endif
 
             public bool GetFlagged() {
                 return this.flagged;
             }
 
+#if false // repeat of PropertyMemento.cs
             public string PropertyName {
                 get {
                     return this.propertyName;
                 }
             }
+#endif
 
             public object GetOldValue() {
                 return this.oldValue;

@@ -21,6 +21,7 @@ namespace Graphics.Objects
         // We will work with a new event handler internally.
         event NotifyCollectionChangedEventHandler collectionChanged;
 
+#if false // repeat of ObservableCollectionEx.2.cs
         /// <summary>
         /// Subscribers are kept only in the private field, and OnCollectionChanged never calls the
         /// base, so only this field drives notifications.
@@ -102,6 +103,7 @@ namespace Graphics.Objects
                 // Fail silently.
             }
         }
+#endif
 
     }
 }

@@ -9,6 +9,7 @@ namespace Graphics.Resources
     [DataContract(Name = "ARGB", Namespace = "Graphics.Resources")]
     public class ARGB
     {
+#if false // repeat of ARGB.cs
         /// <summary>
         /// Arguments run red, green, blue, alpha, not in the order of the class name.
         /// </summary>
@@ -19,6 +20,7 @@ namespace Graphics.Resources
             Blue = b;
             Alpha = a;
         }
+#endif
 
         [DataMember(Name = "R")]
         public byte Red { get; set; }

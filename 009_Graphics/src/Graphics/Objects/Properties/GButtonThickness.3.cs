@@ -87,6 +87,7 @@ namespace Graphics.Objects.Properties
 
         #region ICloneable Members
 
+#if false // repeat of GButtonThickness.7.cs
         /// <summary>
         /// Осуществляет клонирование свойства
         /// </summary>
@@ -215,9 +216,11 @@ namespace Graphics.Objects.Properties
 
             return clone;
         }
+#endif
         #endregion
 
         #region IComparable Members
+#if false // repeat of GButtonThickness.7.cs
         /// <summary>
         /// Производит сопоставление со свойством
         /// </summary>
@@ -258,6 +261,7 @@ namespace Graphics.Objects.Properties
 
             return 0;
         }
+#endif
         #endregion
 
     }

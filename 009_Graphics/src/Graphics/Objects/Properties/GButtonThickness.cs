@@ -17,6 +17,7 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
 {
     #region Fields
 
+#if false // repeat of GButtonThickness.7.cs
     public const string STR_LEFT_NAME = "Left";
     public const string STR_RIGHT_NAME = "Right";
     public const string STR_TOP_NAME = "Top";
@@ -33,6 +34,7 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     public GExpr _TopTag = new GExpr("0");
     [DataMember(Name = "BottomTag")]
     public GExpr _BottomTag = new GExpr("0");
+#endif
     [DataMember(Name = "Pressed")]
     private bool isPressed = false;
     /// <summary>
@@ -56,6 +58,7 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     private GValidatedPropSizeDouble topSize = GValidatedPropSizeDouble.Unlimited;
     private GValidatedPropSizeDouble bottomSize = GValidatedPropSizeDouble.Unlimited;
     private bool isChanged = false;
+#if false // repeat of GButtonThickness.7.cs
     [DataMember(Name = "LastLeft")]
     public string _lastLeft = "";
     [DataMember(Name = "LastRight")]
@@ -64,12 +67,15 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     public string _lastTop = "";
     [DataMember(Name = "LastBottom")]
     public string _lastBottom = "";
+#endif
     private bool isLoading;
     private bool isChangedByText = false;
+#if false // repeat of GButtonThickness.7.cs
     private double oldLeft;
     private double oldRight;
     private double oldTop;
     private double oldBottom;
+#endif
     private bool isSelected;
     private bool isHovered;
     private bool isEnabled;
@@ -80,6 +86,7 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     #endregion
 
     #region Public Properties
+#if false // repeat of GButtonThickness.7.cs
     [AttributeCategory("Misc")]
     [OrderAttribute(1)]
     [AttributeDisplayName("DisplayName_Left")]
@@ -165,12 +172,15 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     public double OldTop { get => oldTop; set { oldTop = value; } }
     [Browsable(false), HideProperty]
     public double OldBottom { get => oldBottom; set { oldBottom = value; } }
+#endif
 
     #endregion
+#if false // repeat of GButtonThickness.7.cs
     public override string ToString()
     {
         // Sides are printed as left, right, top, bottom, not in Thickness order, and rounded by
         // F0: 12.6 prints as 13.
         return string.Format("({0:F0}, {1:F0}, {2:F0}, {3:F0})", this.left, this.right, this.top, this.bottom);
     }
+#endif
 }

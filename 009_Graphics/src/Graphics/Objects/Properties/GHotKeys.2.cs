@@ -76,16 +76,19 @@ namespace Graphics.Objects.Properties
         #endregion member
         #region properties
 
+#if false // repeat of GHotKeys.cs
         [Browsable(false)]
         public string TooltipHotKey
         {
             // When tooltips are switched off in the project settings, this returns null.
             get { return ProjectSettingsHandler.ShowTooltip ? StringTable.PropertyGrid_HotKey : null; }
         }
+#endif
 
         #endregion properties
         #region c'tors
 
+#if false // repeat of GHotKeys.cs
         public GHotKeys()
             : base()
         {
@@ -217,10 +220,12 @@ namespace Graphics.Objects.Properties
             hasCtrlMod = (e.KeyboardDevice.Modifiers & ModifierKeys.Control) == ModifierKeys.Control;
             hasShiftMod = (e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
         }
+#endif
 
         #endregion c'tors
         #region access methods
 
+#if false // repeat of GHotKeys.cs
         /// <summary>
         /// Checks or sets the status of the option to count the Alt key among the hotkey options.
         /// </summary>
@@ -435,6 +440,7 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         #endregion access methods
         #region help methods
@@ -479,6 +485,7 @@ namespace Graphics.Objects.Properties
         #endregion help methods
         #region IPropertyContainer
 
+#if false // repeat of GHotKeys.cs
         /// <summary>
         /// Initializes the objects displayed of the Editors.PropertyGrid to the current values.
         /// </summary>
@@ -495,10 +502,12 @@ namespace Graphics.Objects.Properties
             DisplayHasShiftMod = HasShiftMod;
             isInitializingDisplays = false;
         }
+#endif
 
         #endregion IPropertyContainer
         #region IDataErrorInfo
 
+#if false // repeat of GHotKeys.cs
         public string Error
         {
             get { return errorText; }
@@ -522,10 +531,12 @@ namespace Graphics.Objects.Properties
                 return result;
             }
         }
+#endif
 
         #endregion IDataErrorInfo
         #region ICloneable
 
+#if false // repeat of GHotKeys.cs
         /// <summary>
         /// Clones this object, i.e. provides a unkown object-instance of this object with equal data
         /// this-Clone(); provides the same result as new obj=this.Cone() is done.
@@ -544,10 +555,12 @@ namespace Graphics.Objects.Properties
 
             return result;
         }
+#endif
 
         #endregion ICloneable
         #region IComparable
 
+#if false // repeat of GHotKeys.cs
         /// <summary>
         /// Compares one hot key combination to another. The name is the prior result. If two HKKey names are
         /// equal then the Alt key and by it the shift, then the CTRL key are used to decide the result.
@@ -587,10 +600,12 @@ namespace Graphics.Objects.Properties
 
             return result;
         }
+#endif
 
         #endregion IComparable
         #region ICommonProperty
 
+#if false // repeat of GHotKeys.cs
         /// <summary>
         /// Values from anything that is not a GHotKeys are ignored.
         /// </summary>
@@ -684,10 +699,12 @@ namespace Graphics.Objects.Properties
             // This raises "TooltipName", not the name of TooltipHotKey.
             SetChanged("TooltipName");
         }
+#endif
 
         #endregion ICommonProperty
         #region IError
 
+#if false // repeat of GHotKeys.cs
         [Browsable(false)]
         public bool HasError
         {
@@ -766,6 +783,7 @@ namespace Graphics.Objects.Properties
                 disposed = true;
             }
         }
+#endif
 
         #endregion IError
     }

@@ -251,6 +251,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
+#if false // repeat of GPropBrush.4.2.cs
         public string DynamicFillMinValue
         {
             get
@@ -269,5 +270,6 @@ namespace Graphics.Objects.Properties
                 SetChanged("DynamicFillMinValue");
             }
         }
+#endif
     }
 }

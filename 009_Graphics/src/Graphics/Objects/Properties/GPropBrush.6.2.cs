@@ -15,6 +15,7 @@ namespace Graphics.Objects.Properties
 
 	public partial class GPropBrush : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, ITooltip
 	{
+#if false // repeat of gpropbrush.6.cs
 		public void SetNotificationChanges(bool subscribed)
 		{
 			base.IsSubscribed = subscribed;
@@ -147,6 +148,7 @@ namespace Graphics.Objects.Properties
 				}
 			}
 		}
+#endif
 
 		private int ParsePropArrayId(ref string tag)
 		{
@@ -182,6 +184,7 @@ namespace Graphics.Objects.Properties
 			return default(PropArrayNames);
 		}
 
+#if false // repeat of gpropbrush.6.cs
 		/// <summary>
 		/// A new event is created only when activating; deactivation passes the stored event so the
 		/// same subscription is removed. If no property is found, the event is left as it was.
@@ -200,5 +203,6 @@ namespace Graphics.Objects.Properties
 			}
 			tagProperty.Subscribe(ievent, activate, false);
 		}
+#endif
 	}
 }

@@ -21,6 +21,7 @@ namespace Graphics.Objects.Properties
 {
     public partial class GPropBrush : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, ITooltip
     {
+#if false // repeat of GPropBrush.7.2.cs
         public Brush GenerateDynamicFill(GDocument gDocument, IDocumentLogic compiledObject)
         {
             if (!Program.IsRuntime)
@@ -60,6 +61,7 @@ namespace Graphics.Objects.Properties
 
             return CreateFillBrush(minValue, maxValue, fillTagValue, dynamicFillOrientation, dynamicFillFlip);
         }
+#endif
 
         /// <summary>
         /// With tag limits off, the limits come from this property's own min and max entries and
@@ -116,6 +118,7 @@ namespace Graphics.Objects.Properties
             return dictionary[(int)properties];
         }
 
+#if false // repeat of GPropBrush.7.2.cs
         private double ResolveTagValue(string toEvaluate, GDocument gDocument, IDocumentLogic compiledObject, double defaultValue)
         {
             // An '@' name is tried as a tag first. If no tag is found, it falls through to number
@@ -213,6 +216,7 @@ namespace Graphics.Objects.Properties
             }
             return sResult;
         }
+#endif
 
         /// <summary>
         /// For example, "#Scr.Val" gives "Scr".
@@ -231,10 +235,12 @@ namespace Graphics.Objects.Properties
             return (string)tagName;
         }
 
+#if false // repeat of GPropBrush.7.2.cs
         private Brush CreateDefaultFill()
         {
             // Preview fill shows 60 on a 0..100 scale.
             return CreateFillBrush(0.0, 100.0, 60.0, dynamicFillOrientation, dynamicFillFlip);
         }
+#endif
     }
 }

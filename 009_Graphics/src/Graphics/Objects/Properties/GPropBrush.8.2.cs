@@ -11,6 +11,7 @@ namespace Graphics.Objects.Properties
 {
     public partial class GPropBrush : Editors.AbstractPropertyContainer, IGraphicProperty, Kernel.Helpers.ICommonProperty, ICloneable, IComparable, Kernel.Helpers.ITooltip
     {
+#if false // repeat of GPropBrush.8.cs
         /// <summary>
         /// Кисть заливки - динамическая
         /// </summary>
@@ -44,6 +45,7 @@ namespace Graphics.Objects.Properties
 
             return SelectFillBrush(min, max, value.ValueReal, DynamicFillOrientation, DynamicFillFlip);
         }
+#endif
         /// <summary>
         /// Orientation 2 selects the circular sweep; any other value builds a linear bar.
         /// </summary>
@@ -55,6 +57,7 @@ namespace Graphics.Objects.Properties
             }
             return CreateLinearFillBrush(a, b, c, d, e);
         }
+#if false // repeat of GPropBrush.8.cs
         private System.Windows.Media.Brush CreateLinearFillBrush(double a, double b, double c, int d, bool e)
         {
             // Only orientation 0 is vertical; every other value reaching here is drawn
@@ -123,6 +126,7 @@ namespace Graphics.Objects.Properties
             }
             return brush;
         }
+#endif
 
         private System.Windows.Media.Brush CreateSweepFillBrush(double a, double b, double c, bool d)
         {
@@ -247,6 +251,7 @@ namespace Graphics.Objects.Properties
             return brush;
         }
 
+#if false // repeat of GPropBrush.8.cs
         public void SetItemsExprNotificationChanges(AcceptExpressionValueHandler handler)
         {
             _expression.RegisterOnAcceptExpressionValueEvent(handler);
@@ -279,5 +284,6 @@ namespace Graphics.Objects.Properties
             if (InUndoRedo) return;
             SetChanging(nameof(DynamicColors));
         }
+#endif
     }
 }

@@ -100,10 +100,12 @@ namespace Graphics.Objects.Properties
             SetChanging("DynamicColors");
         }
 
+#if false // repeat of GPropBrush.8.cs
         public void PG_StateChanging()
         {
             SetChanged("DynamicColors");
         }
+#endif
 
         /// <summary>
         /// Picks the fill for the current expression value by scanning DynamicColors; when several

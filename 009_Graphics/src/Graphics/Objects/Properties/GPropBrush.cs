@@ -52,10 +52,13 @@ namespace Graphics.Objects.Properties
 	public partial class GPropBrush : AbstractPropertyContainer, ICloneable, IComparable, Kernel.Helpers.ICommonProperty, IGraphicProperty, ITooltip
 	{
 		#region Members
+#if false // repeat of GPropBrush.16.cs
 		[DataMember(Name = "SelectedBrush")] protected Brush m_Brush;
+#endif
 		string tooltipPgText = "";
 		Brush initialBrush;
 		bool isBackgroundAnimated;
+#if false // repeat of GPropBrush.16.cs
 		private BrushAnimator brushAnimator;
 		protected string m_sUriToPicture = "";
 		protected GExpr _expression;
@@ -66,21 +69,28 @@ namespace Graphics.Objects.Properties
 		[DataMember(Name = "DynamicFillBackground")] private Brush dynamicFillBackground;
 		[DataMember(Name = "DynamicFillColor")] private Brush dynamicFillColor;
 		[DataMember(Name = "DynamicFillOrientation")] private int dynamicFillOrientation;
+#endif
 		[DataMember(Name = "DynamicFillFlip")] private bool dynamicFillFlip;
+#if false // repeat of GPropBrush.16.cs
 		protected GItemExpr _exprMTVItem;
 		protected bool _isDynamic;
 		[DataMember(Name = "IsFillDynamic")] protected bool _isFillDynamic;
 		PHIObservableCollectionWpf<DynamicColorColumns> dynamicColorColumns;
+#endif
 		bool changeDetected;
+#if false // repeat of GPropBrush.16.cs
 		bool dynamicChangedFlag;
 		Visibility dynamicFillVisibility;
 		Visibility dynamicFillVisibility2;
+#endif
 		Visibility gradientFillVisibility;
 		bool hideBrush;
 		Visibility showGradientVisibility;
 		[DataMember(Name = "HasDynDlgImage")] bool hasDynDlgImage;
 		[DataMember(Name = "HasDynDlgGrad")] bool hasDynDlgGrad;
+#if false // repeat of GPropBrush.16.cs
 		[DataMember(Name = "ShowDynamicFill")] private Visibility? showDynamicFill;
+#endif
 		private Visibility? dynamicVisibility;
 		IEvent brushChanging;
 		IEvent brushChanged;
@@ -93,6 +103,7 @@ namespace Graphics.Objects.Properties
 
 		#region Properties
 
+#if false // repeat of GPropBrush.16.cs
 		[HidePropertyAttribute]
 		[Browsable(false)]
 		public string TooltipBrushes
@@ -234,6 +245,7 @@ namespace Graphics.Objects.Properties
 
 			return false;
 		}
+#endif
 
 		private void DisposeAnimator()
 		{

@@ -17,6 +17,7 @@ namespace Graphics.Objects.Properties
     /// <seealso cref="IGraphicProperty"/>
     public class GPropEditDateTime : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty
     {
+#if false // repeat of GPropEditDateTime.cs
         /// <summary>   Defines the Index. </summary>
         public enum Index
         {
@@ -29,13 +30,16 @@ namespace Graphics.Objects.Properties
             /// <summary>   Defines the Now. </summary>
             Now = 2
         };
+#endif
 
         /// <summary>   Defines the dateRelative, isAbsolut, isEnabled, isRunning, startDate, endDate, isVisible, isForward, forwardEnabled, isBackward, indexCBStart, tagNameStartDate, indexCBEnd, tagNameEndDate, isCommonPropertyEqual, hasError, disposed. </summary>
         System.TimeSpan dateRelative;
         bool isAbsolut, isEnabled;
 
+#if false // repeat of GPropEditDateTime.cs
         /// <summary>   Defines the isRunning. </summary>
         public Boolean isRunning;
+#endif
         DateTime? startDate, endDate;
         Visibility isVisible;
         bool isForward, forwardEnabled, isBackward;
@@ -50,6 +54,7 @@ namespace Graphics.Objects.Properties
 
         bool disposed;
 
+#if false // repeat of GPropEditDateTime.cs
         /// <summary>   Gets or sets the DateRelative. </summary>
         public System.TimeSpan DateRelative
         {
@@ -503,6 +508,7 @@ namespace Graphics.Objects.Properties
         public virtual void CloneValidationEvents(object oTargetObject)
         {
         }
+#endif
 
         /// <summary>   The OnSerializingMethod. </summary>
         /// <param name="context"> The context<see cref="StreamingContext"/>. </param>
@@ -521,6 +527,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
+#if false // repeat of GPropEditDateTime.cs
         /// <summary>   Gets a value indicating whether HasError. </summary>
         [Browsable(false)]
         public bool HasError
@@ -618,6 +625,7 @@ namespace Graphics.Objects.Properties
             disposed = true;
 
         }
+#endif
 
         /// <summary>   Defines the GPropEditDateTime. </summary>
         public GPropEditDateTime()

@@ -12,6 +12,7 @@ namespace Graphics.Objects.Properties
     [DataContract(Name = "GPropEditTag", Namespace = "Graphics.Objects.Properties")]
     public class GPropEditTag : GExpr
     {
+#if false // repeat of GPropEditTag.2.cs
         /// <summary>
         /// Alias for Expression. It raises "Tag" only when the text actually differs.
         /// </summary>
@@ -30,6 +31,7 @@ namespace Graphics.Objects.Properties
 
         // Delegate functions
         public delegate DictionaryOfScreenTags ScreenTags();
+#endif
 
         /// <summary>
         /// Multicast delegate behind the getScreenTag event. It is null when nothing is registered.
@@ -38,9 +40,12 @@ namespace Graphics.Objects.Properties
 
         DictionaryOfScreenTags screenTag = new DictionaryOfScreenTags();
 
+#if false // repeat of GPropEditTag.2.cs
         private bool isEnabled = true;
         private bool acceptsDataType = true;
+#endif
         private bool insertBracketInVectors = true;
+#if false // repeat of GPropEditTag.2.cs
         private Visibility groupBoxVisibility = Visibility.Collapsed;
         private bool isDisposed;
 
@@ -245,8 +250,10 @@ namespace Graphics.Objects.Properties
                 SetChanged("IsEnabledChecked");
             }
         }
+#endif
 
         private Thickness margin = new Thickness(0);
+#if false // repeat of GPropEditTag.2.cs
         public Thickness Margin
         {
             get
@@ -346,5 +353,6 @@ namespace Graphics.Objects.Properties
                 isDisposed = true;
             }
         }
+#endif
     }
 }

@@ -15,12 +15,14 @@ namespace Graphics.Objects.Properties
     [DataContract(Name = "GSizeLegend", Namespace = "Graphics.Objects.Properties")]
     public class GSizeLegend : AbstractPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty
     {
+#if false // repeat of GSizeLegend.cs
         public GSizeLegend()
         {
             isCommonPropertyEqual=true;
             height = new GValidatedPropEditDouble();
             width = new GValidatedPropEditDouble();
         }
+#endif
 
         /// <summary>
         /// Saved data stores the width under the member name "Weight", so renaming this name would
@@ -28,6 +30,7 @@ namespace Graphics.Objects.Properties
         /// </summary>
         [DataMember(Name="Weight")]
         private GValidatedPropEditDouble width;
+#if false // repeat of GSizeLegend.cs
         [AttributeHelper.AttributeDescription("Description_Width")]
         [AttributeHelper.AttributeTooltip("PropertyGrid_Config_LegendSize_Width")]
         [AttributeHelper.AttributeCategory("Misc")]
@@ -191,6 +194,7 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
         bool disposed = false;
     }
 }

@@ -39,6 +39,7 @@ namespace Graphics.Objects.Properties
 
 		private bool _disposed = false;
 
+#if false // repeat of GTabConfig.cs
 		[Browsable(false)]
 		public string TooltipTabConfig
 		{
@@ -79,6 +80,7 @@ namespace Graphics.Objects.Properties
 				}
 			}
 		}
+#endif
 
 		private void ColumnsFields_OnPropertyChanging(object? sender, PropertyChangingEventArgs args)
 		{
@@ -116,6 +118,7 @@ namespace Graphics.Objects.Properties
 			SetChanged("AllowColumnConfig");
 		}
 
+#if false // repeat of GTabConfig.cs
 		public string Owner
 		{
 			get
@@ -514,5 +517,6 @@ namespace Graphics.Objects.Properties
 			}
 			_disposed = true;
 		}
+#endif
 	}
 }

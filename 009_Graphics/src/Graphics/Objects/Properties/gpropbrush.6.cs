@@ -142,6 +142,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
+#if false // repeat of GPropBrush.7.2.cs
         /// Создать кисть заливки динамичной заливки.
         /// <returns>Кисть заливки.</returns>
         public Brush GenerateDynamicFill()
@@ -188,6 +189,7 @@ namespace Graphics.Objects.Properties
             // 50, 50, 50.
             return CreateLinearFillBrush(dblValue, dblValue, dblValue, dynamicFillOrientation, dynamicFillFlip);
         }
+#endif
 
         /// <param name="strSource">Имя тега.</param>
         /// <returns>Тип тега.</returns>

@@ -20,13 +20,16 @@ namespace Graphics.Objects.Thumbs
         private ContentControl designer;
         private RotateTransform rotateTransform;
         private AbstractGObjectWithActionRotatable rotateObject;
+#if false // repeat of RotateThumb.2.cs
         public delegate void AdjustPanelHandler();
         public static event AdjustPanelHandler AdjustPanelEvent;
         private GCenterMarker centerMarker;
+#endif
         private TranslateTransform ttCenter;
         Canvas canvas;
         private double X, Y;
 
+#if false // repeat of RotateThumb.2.cs
         public static Cursor rotationCursorIcon = new Cursor(System.Windows.Application.GetResourceStream(WPFHelpers.Res.GetBmpPackedImageUri("/Cursors/RotationCursor.ani", "Graphics")).Stream);
 
         /// <summary>
@@ -41,6 +44,7 @@ namespace Graphics.Objects.Thumbs
             Loaded += new RoutedEventHandler(this.OnLoad);
             ttCenter = new TranslateTransform();
         }
+#endif
 
         /// <summary>
         /// Initializes the rotate thumb when it is loaded
@@ -185,6 +189,7 @@ namespace Graphics.Objects.Thumbs
             }
         }
 
+#if false // repeat of RotateThumb.2.cs
         /// <summary>
         /// Updates the position of the center marker
         /// </summary>
@@ -215,6 +220,7 @@ namespace Graphics.Objects.Thumbs
 
             ((TransformGroup)canvas.RenderTransform).Children[0] = translateTansf;
         }
+#endif
         /// <summary>
         /// Determines whether to show the center marker
         /// </summary>
@@ -238,6 +244,7 @@ namespace Graphics.Objects.Thumbs
             canvas.Background = System.Windows.Media.Brushes.Azure;
         }
 
+#if false // repeat of RotateThumb.2.cs
         /// <summary>
         /// Processes property changed events.
         /// </summary>
@@ -271,5 +278,6 @@ namespace Graphics.Objects.Thumbs
                 UpdatePosition();
             }
         }
+#endif
     }
 }

@@ -16,6 +16,7 @@ namespace PropertyUndo
     /// </summary>
     internal abstract class PropertyMemento : IMemento<Dictionary<string, ICommonProperty>>
     {
+#if false // repeat of PropertyMemento.2.cs
         public abstract IMemento<Dictionary<string, ICommonProperty>> Restore(Dictionary<string, ICommonProperty> properties);
 
         public class PropertyValueMemento : PropertyMemento
@@ -96,5 +97,6 @@ namespace PropertyUndo
                 return undo;
             }
         }
+#endif
     }
 }

@@ -104,8 +104,8 @@ namespace Graphics.Objects
                     size.Width.RegisterOnAcceptValueDouble(AcceptObjectWidth);
                     size.Height.RegisterOnAcceptValueDouble(AcceptObjectHeight);
 
-                    location.Top.RegisterOnAcceptValueDouble(acceptObjectTop);
-                    location.Left.RegisterOnAcceptValueDouble(acceptObjectLeft);
+                    location.Top.RegisterOnAcceptValueDouble(AcceptObjectTop);
+                    location.Left.RegisterOnAcceptValueDouble(AcceptObjectLeft);
 
                     Name.RegisterOnAcceptValue(validateGraphicObjectName);
                 }

@@ -7,9 +7,7 @@ using System.Reflection.Emit;
 
 namespace Graphics.Objects
 {
-#if false // repeat of Delegates.cs
     public delegate void UniversalEventHandler(String eventName, object[] args);
-#endif
     public class EventInspector
     {
         private Dictionary<string, List<Delegate>> _delegates = new Dictionary<string, List<Delegate>>();

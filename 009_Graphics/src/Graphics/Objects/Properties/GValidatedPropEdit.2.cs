@@ -11,10 +11,8 @@ using System.Runtime.Serialization.Json;
 
 namespace Graphics.Objects.Properties
 {
-#if false // repeat of Delegates.cs
     /// <returns>true if the value is accepted or no common choice is choosed, otherwise false</returns>
     public delegate bool AcceptValueHandler(GValidatedPropEdit property);
-#endif
 
     [DataContract(Name = "GValidatedPropEdit", Namespace = "Graphics.Objects.Properties")]
     public class GValidatedPropEdit : AbstractPropertyContainer, IDataErrorInfo, ICloneable, IComparable, IGraphicProperty, ICommonProperty

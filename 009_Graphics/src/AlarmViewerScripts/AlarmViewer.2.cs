@@ -20,6 +20,7 @@ namespace AlarmViewerScripts
         /// assignment.
         /// </summary>
         private object alarm;
+#if false // repeat of AlarmViewer.cs
         public AlarmViewer(GAlarm a) : base(a)
         {
             this.alarm = a;
@@ -33,6 +34,7 @@ namespace AlarmViewerScripts
         /// instead of touching the grid directly.
         /// </summary>
         public int SelectedLine { get { return ((DataGrid)((AbstractGObject)this.alarm).Component).SelectedIndex; } set { if (((AbstractPropertyContainer)this.alarm).IsSubscribed) { ((DataGrid)((AbstractGObject)this.alarm).Component).SelectedIndex = value; } else { ((GAlarm)this.alarm).SelectedGridIndex.OnOpenValue = value.ToString(); } } }
+#endif
 
         public void Acknowledge()
         {
@@ -46,6 +48,7 @@ namespace AlarmViewerScripts
             ((GAlarm)this.alarm).AcknowledgeSelected(commentary);
         }
 
+#if false // repeat of AlarmViewer.cs
         public void AckAll()
         {
             // Passes null rather than an empty string, so AckAll() and AckAll("") can reach
@@ -461,5 +464,6 @@ namespace AlarmViewerScripts
             if (this.alarm == null) { return false; }
             return ((GAlarm)this.alarm).ExportToCsv(filePath);
         }
+#endif
     }
 }

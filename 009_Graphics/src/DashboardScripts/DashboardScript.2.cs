@@ -10,12 +10,15 @@ namespace DashboardScripts
     /// </summary>
     class DashboardScript : ScriptAbstracGObject, IGDashboard
     {
+#if false // repeat of DashboardScript.cs
         public DashboardScript(GDashboard dashboard) : base(dashboard)
         {
             this.dashboard = dashboard;
         }
+#endif
 
         private object dashboard;
+#if false // repeat of DashboardScript.cs
         public void ShowConfigDialog() { 
 			{
 				((GDashboard)dashboard).ShowConfigDialog(true);
@@ -50,5 +53,6 @@ namespace DashboardScripts
 				((GDashboard)dashboard).ClearTemplates();
 			}
 		}
+#endif
     }
 }

@@ -65,14 +65,19 @@ namespace Graphics
         private bool validated;
         private DispatcherTimer whileTimer;
         private GValidatedPropEdit name;
+#if false // repeat of GViewElement.cs
         protected IGraphicSecurity m_ParentSecurity;
+#endif
         private IDocumentLogic compiledObject;
+#if false // repeat of GViewElement.cs
         protected IEngine _engine;
+#endif
         private List<string> expandedPropertiesCategories;
         private bool disposed;
 
         #endregion
 
+#if false // repeat of GViewElement.cs
         public GViewElement()
         {
             caption = new GText();
@@ -148,6 +153,7 @@ namespace Graphics
         public void PreSerialization()
         {
         }
+#endif
 
         [OnSerializing]
         private void OnSerializing(StreamingContext context)
@@ -159,6 +165,7 @@ namespace Graphics
             CheckSave(ref onClose);
         }
 
+#if false // repeat of GViewElement.cs
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
@@ -271,6 +278,7 @@ namespace Graphics
             m_sError = "";
             return true;
         }
+#endif
 
         private bool ValidateWidth(GValidatedPropEditDouble property, ref double maxWidth, double? value, ref string error)
         {
@@ -380,6 +388,7 @@ namespace Graphics
             return string.Concat(expression, StringTable.tpErrorTagScrenTag);
         }
 
+#if false // repeat of GViewElement.cs
         public GLogic OnOpen
         {
             // RetrieveLogic rewrites FunctionName on every access. ProcessPropertyChanged and
@@ -584,6 +593,7 @@ namespace Graphics
             if (whileTimer != null)
                 whileTimer.Start();
         }
+#endif
 
         private void WhileTimer_Tick(object sender, EventArgs e)
         {
@@ -598,6 +608,7 @@ namespace Graphics
             OnWhile.LogicalUnit.Execute(new object[] { OnWhile.LogicalUnit });
         }
 
+#if false // repeat of GViewElement.cs
         public override void GetLogics(IList<ILogicalUnit> units)
         {
             base.GetLogics(units);
@@ -1134,5 +1145,6 @@ namespace Graphics
             base.Dispose(disposing);
             disposed = true;
         }
+#endif
     }
 }

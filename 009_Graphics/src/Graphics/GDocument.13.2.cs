@@ -19,6 +19,7 @@ namespace Graphics
 {
     public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
     {
+#if false // repeat of GDocument.13.cs
         /// <summary>
         /// Applies caller-supplied initial values to this screen's tags, keyed by screen-tag name.
         /// A null dictionary does nothing, and entries with a null or empty value are skipped, so
@@ -87,6 +88,7 @@ namespace Graphics
                 i.UnregisterAcceptNameValue(ValidateScreenTagName);
             }
         }
+#endif
 
         /// <summary>
         /// Returns false with a user message for a duplicate name, a clash with the document name,
@@ -129,6 +131,7 @@ namespace Graphics
             return true;
         }
 
+#if false // repeat of GDocument.13.cs
         /// <summary>
         /// Handles the Reset-id events built in CompiledObject_ScreenTagChangedDelegate, where
         /// ev.Info holds the screen-tag name.
@@ -197,6 +200,7 @@ namespace Graphics
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Only for user objects: subscribes the screen tag's on-change script to the process tag

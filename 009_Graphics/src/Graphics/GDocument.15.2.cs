@@ -33,6 +33,7 @@ namespace Graphics
         #region Properties
 
         #region Security
+#if false // repeat of GDocument.8.2.cs
         /// <summary>
         /// Security setting for Edit PHI
         /// </summary>
@@ -56,6 +57,7 @@ namespace Graphics
         {
             get { return m_oCanCloseThisGraphicPermissions; }
         }
+#endif
         #endregion
         #endregion
 
@@ -85,6 +87,7 @@ namespace Graphics
 
 
         #region PHI FUNCTION LIBRARY METHODS
+#if false // repeat of GDocument.18.cs
         /// <summary>
         /// Parses the PHI Script for the PHI FUNCTION LIBRARY name spaces and adjusts it to include the proper code references
         /// </summary>
@@ -172,6 +175,7 @@ namespace Graphics
             }
             return line;
         }
+#endif
         private string StripIndexBrackets(string a,bool withBracket = false)
         {
 
@@ -231,6 +235,7 @@ namespace Graphics
         
         #region HELPER METHODS
 
+#if false // repeat of GDocument.18.cs
         /// <summary>
         /// Parses the Passed in PHI Line and its screen tag calls
         /// </summary>
@@ -241,6 +246,7 @@ namespace Graphics
             List<string> unconvertedVariables = new List<string>();
             return ParseLineWithScreenTagCalls(expr, line, ref tags, ref unconvertedVariables, nesting, isIndexTag, isMTVModel, true);
         }
+#endif
 
         #endregion HELPER METHODS
     }

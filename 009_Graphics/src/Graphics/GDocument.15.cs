@@ -72,6 +72,7 @@ namespace Graphics
             return val;
         }
 
+#if false // repeat of GDocumentPublic.cs
         public bool Title_AcceptExpressionValueEvent(GExpr property,
                                              string propertyName,
                                              string newValue,
@@ -80,6 +81,7 @@ namespace Graphics
         {
             return TagsValidationRules.ValScript(newValue, true, true, true);
         }
+#endif
 
         public void SubscribeObjects(IEngine eng, bool activate)
         {

@@ -11,6 +11,7 @@ namespace Graphics
 {   
     public partial class GDocument : Editors.AbstractDocument, Graphics.Objects.ScriptObjects.IGDocumentWrapper, ConfigSuite.Security.IGraphicSecurity, Kernel.Tag.IEventHandler
     {     
+#if false // repeat of GDocument.8.2.cs
         public ConfigSuite.Security.LocalSecurityConfig CanEditDoAction
         {
             get
@@ -34,6 +35,7 @@ namespace Graphics
                 return m_oCanCloseThisGraphicPermissions;
             }
         }
+#endif
         
         /// <summary>
         /// Builds a script compiler for document logic. It references Graphics.dll from the install

@@ -35,10 +35,12 @@ namespace Graphics
     /// </summary>
     public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
     {
+#if false // repeat of GDocument.2.cs
         private void OnScreenTagChanging2(object a, PropertyChangingEventArgs b)
         {
 // Signals that ScreenTag is about to change, before the matching SetChanged call.
 SetChanging("ScreenTag");        }
+#endif
         private void OnScreenTagPropertyChanged(object a, PropertyChangedEventArgs b)
         {
             // A BlankScreenTagItem change attaches ValidateScreenTagName to the last tag in the
@@ -86,6 +88,7 @@ if(Thread.CurrentThread.Name == SAVE_HTML_THREAD_NAME) return;            List<P
                     break;
             }
         }
+#if false // repeat of GDocument.2.cs
         /// <summary>
         /// Update the current security
         /// </summary>
@@ -143,6 +146,7 @@ if(Thread.CurrentThread.Name == SAVE_HTML_THREAD_NAME) return;            try
             {
             }
         }
+#endif
         /// <summary>
         /// Left empty, so fired events are received and ignored.
         /// </summary>

@@ -93,6 +93,7 @@ namespace Graphics {
             logicalCompiler.RegisterOnClassLoadEvent(new ClassLoadDelegate(SetDocumentLogic));
         }
 
+#if false // repeat of GDocument.3.cs
         public bool InitLogicObject(IGraphicObject obj) {
             bool useNetControl = false;
             obj.ResetFunctionNames();
@@ -124,5 +125,6 @@ namespace Graphics {
 
             return useNetControl;
         }
+#endif
     }
 }

@@ -97,6 +97,7 @@ namespace Graphics
             return jsObjects;
         }
 
+#if false // repeat of GDocument.33.2.cs
         /// <summary>
         /// Generates the full javascript logic function name.
         /// </summary>
@@ -155,6 +156,7 @@ namespace Graphics
             // string gives "#".
             return screenName + "#" + tagName.ToUpper();
         }
+#endif
 
         /// <summary>
         /// Verify cancelaltion and raise an exception if needed.
@@ -177,6 +179,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of GDocument.33.2.cs
         /// <summary>
         /// Copies the files of the symbols to the web folder.
         /// </summary>
@@ -215,6 +218,7 @@ namespace Graphics
 
             return templateWebCollection;
         }
+#endif
 
         private void LogTemplateOverwrite(string remoteHtmlFolder, List<string> templateWebCollection)
         {

@@ -161,6 +161,7 @@ namespace Graphics
 
         #region addSourceNetControl
 
+#if false // repeat of GDocument.5.cs
         /// <summary>
         /// Returns false when the document is subscribed or when an exception is thrown. Any other
         /// object, including one that is not a GNetControl, returns true, and a non-GNetControl
@@ -258,6 +259,7 @@ namespace Graphics
             }
             return ok;
         }
+#endif
 
         #endregion
 

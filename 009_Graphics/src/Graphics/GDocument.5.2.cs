@@ -72,6 +72,7 @@ namespace Graphics
             ((IDocumentLogic)_ig).Document = this;
         }
 
+#if false // repeat of GDocument.12.2.cs, GDocument.5.cs
         public void ClearItems()
         {
             graphicObjects.Clear();
@@ -124,6 +125,7 @@ namespace Graphics
                 objectsByName.Add(graphicObject.Name.Text, graphicObject);
             }
         }
+#endif
 
         public void InsertObjectToList(int index, IGraphicObject graphicObject)
         {

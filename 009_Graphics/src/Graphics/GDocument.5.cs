@@ -170,6 +170,7 @@ namespace Graphics
             graphicObjects.Clear();
         }
 
+#if false // repeat of GDocument.12.2.cs
         public ReadOnlyCollection<IGraphicObject> Items
         {
             get 
@@ -178,6 +179,7 @@ namespace Graphics
                 return (graphicObjects ?? new List<IGraphicObject>()).AsReadOnly();
             }
         }
+#endif
         /// <summary>
         /// Add a graphic object to the graphic validator
         /// </summary>

@@ -28,6 +28,7 @@ namespace Graphics
 {
     public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
     {
+#if false // repeat of GDocument.6.2.cs
         public void LoadAllContainers(bool validateObj = false)
         {
             // The screen's own links are made first; items are still processed even when this
@@ -79,6 +80,7 @@ namespace Graphics
 
             SetScreenTagsItemsEvents();
         }
+#endif
 
         public void CleanContainer()
         {

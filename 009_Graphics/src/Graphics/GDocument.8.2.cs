@@ -76,10 +76,12 @@ namespace Graphics
     {
         #region variables
 
+#if false // repeat of GDocument.12.2.cs
         /// <summary>
         /// Runtime View of the current graphic
         /// </summary>
         private GViewElement viewElement;
+#endif
 
         #endregion
 
@@ -94,20 +96,24 @@ namespace Graphics
         /// </summary>
         public GPropCache Cache { get; set; }
         
+#if false // repeat of GDocument.12.2.cs
         /// <summary>
         /// Tamanho da janela
         /// </summary>
         public virtual GSize WindowSize { get; set; }
+#endif
 
         /// <summary>
         /// Localização da janela
         /// </summary>
         public virtual GLocation WindowLocation { get; set; }
 
+#if false // repeat of GDocument.12.2.cs
         /// <summary>
         /// Title of the window
         /// </summary>
         public virtual GExpr Title { get; set; }
+#endif
 
         // The serialized name "CanCanEditDoAction" differs from the property name; it is the key
         // stored in saved documents, so renaming it would stop existing files from loading these

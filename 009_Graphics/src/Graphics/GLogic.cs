@@ -33,6 +33,7 @@ namespace Graphics
 	{
 		#region Fields
 
+#if false // repeat of GLogic.2.cs
 		/// <summary>
 		/// Persisted copy of the unit's Id, pushed into each new unit so its identity survives a
 		/// reload.
@@ -42,15 +43,19 @@ namespace Graphics
 		[DataMember(Name = "FunctionName", Order = 1)] protected string m_sFunctionName;
 
 		[DataMember(Name = "HasError", Order = 2)] protected bool m_bHasError;
+#endif
 
 		[DataMember(Name ="Code", Order = 1)] string code = "";
 
+#if false // repeat of GLogic.2.cs
 		[DataMember(Name = "LogicalUnit")] protected ILogicalUnit _lunit;
+#endif
 
 		[DataMember(Name = "Compiled")] bool compiled = false;
 
 		string displayFunctionName;
 
+#if false // repeat of GLogic.2.cs
 		protected bool inUndoRedo;
 
 		protected bool hasLoadLcUnits;
@@ -58,12 +63,15 @@ namespace Graphics
 		public bool m_bCanStartTimerLogic;
 
 		public bool m_bIsCompiling;
+#endif
 
 		TagsValidationRules validationRules;
 
 		bool canCompile = true;
 
+#if false // repeat of GLogic.2.cs
 		protected ILogicalCompiler s_oLogicalCompiler;
+#endif
 
 		bool isCommonPropertyEqual = true;
 
@@ -73,6 +81,7 @@ namespace Graphics
 
 		#region Properties
 
+#if false // repeat of GLogic.2.cs
 		[Browsable(false)]
 		public string FunctionName
 		{
@@ -97,11 +106,13 @@ namespace Graphics
 		{
 			get { return _lunit; }
 		}
+#endif
 
 		#endregion Properties
 
 		#region Properties
 
+#if false // repeat of GLogic.2.cs
 		protected IPropertyContainer _container;
 
 		protected bool _isLoading = true;
@@ -341,9 +352,11 @@ namespace Graphics
 		{
 			get { return !string.IsNullOrEmpty(Code); }
 		}
+#endif
 
 		#endregion Properties
 
+#if false // repeat of GLogic.2.cs
 		[OnSerializing]
 		private void OnSerializing(StreamingContext context)
 		{
@@ -366,9 +379,11 @@ namespace Graphics
 				if (string.IsNullOrEmpty(m_sFunctionName))
 					m_sFunctionName = _lunit.FunctionName;
 		}
+#endif
 
 		#region Methods
 
+#if false // repeat of GLogic.2.cs
 		public void ValidateCode(bool forceInit)
 		{
 			List<MessageData> errors;
@@ -481,12 +496,14 @@ namespace Graphics
 				compiled = value;
 			}
 		}
+#endif
 
 		#region Methods
 
 		#region INotifyPropertyChange
 
 #pragma warning disable 0067
+#if false // repeat of GLogic.2.cs
 		public event PropertyChangingEventHandler PropertyChanging;
 
 		protected void SetChanging(string prop)
@@ -523,14 +540,18 @@ namespace Graphics
 				}
 			}
 		}
+#endif
 #pragma warning restore 0067
 
+#if false // repeat of GLogic.2.cs
 		public event PropertyChangedEventHandler PropertyChanged;
+#endif
 
 		#endregion
 
 		#region PropertiesHandler
 
+#if false // repeat of GLogic.2.cs
 		protected void SetChanged(string prop)
 		{
 			if (PropertyChanged == null)
@@ -605,8 +626,10 @@ namespace Graphics
 
 			return false;
 		}
+#endif
 		#endregion
 
+#if false // repeat of GLogic.2.cs
 		/// <summary>
 		/// Clones this instance
 		/// </summary>
@@ -680,6 +703,7 @@ namespace Graphics
 				s_oLogicalCompiler = value;
 			}
 		}
+#endif
 
 		#endregion Methods
 
@@ -687,6 +711,7 @@ namespace Graphics
 
 		#region Methods
 
+#if false // repeat of GLogic.2.cs
 		protected Kernel.Messages.GraphicFunction getGraphicFunctionType()
 		{
 			// The suffix is taken after the last underscore, e.g. "Button1_MouseUp" gives
@@ -797,9 +822,11 @@ namespace Graphics
 			CanStartTimerLogic = false;
 			SetChanged("Code");
 		}
+#endif
 
 		#region ICommonProperty
 
+#if false // repeat of GLogic.2.cs
 		[Browsable(false)]
 		public bool IsCommonPropertyEqual
 		{
@@ -1023,10 +1050,12 @@ namespace Graphics
 			m_bHasError = true;
 			return false;
 		}
+#endif
 		#endregion
 
 		#region IDisposable Members
 
+#if false // repeat of GLogic.2.cs
 		protected static LogicalFactory _fact = new LogicalFactory();
 
 		public void Dispose()
@@ -1073,6 +1102,7 @@ namespace Graphics
 
 			disposed = true;
 		}
+#endif
 
 		#endregion
 		#endregion

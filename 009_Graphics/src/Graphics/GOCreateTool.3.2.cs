@@ -9,7 +9,9 @@ namespace Graphics
 {
     public class GOCreateTool
     {
+#if false // repeat of GOCreateTool.cs
         GView currentView;
+#endif
         private System.Windows.Style Obj_GetObjectStyleEvent(String styleName)
         {
             // Only lookups through an open view can resolve a named style.

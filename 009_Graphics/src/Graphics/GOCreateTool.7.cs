@@ -15,14 +15,17 @@ namespace Graphics
     /// </summary>
     public partial class GOCreateTool
     {
+#if false // repeat of GOCreateTool.cs
         // A list of points that holds creation points by the user on the canvas
         private List<Point> m_oCreationPoints;
 
         // A List of FrameworkElements that hold objects that were created on canvas
         private List<FrameworkElement> m_oFrameworkElements;
+#endif
 
         #region private Properties
 
+#if false // repeat of GOCreateTool.cs
         private Type netControlType;
 
         private bool netControlBrowseable;
@@ -30,11 +33,13 @@ namespace Graphics
         private string userObjectParentName;
 
         private bool userObjectIncludeBackground;
+#endif
 
         #endregion
 
         #region Public Properties
 
+#if false // repeat of GOCreateTool.cs
         public Type NetControl
         {
             get { return this.netControlType; }
@@ -78,8 +83,10 @@ namespace Graphics
                 this.userObjectIncludeBackground = value;
             }
         }
+#endif
         #endregion
 
+#if false // repeat of GOCreateTool.cs
         // The object tool that is to be used - Line, Circle etc
         private GView.GraphicsObjects m_oGraphicsObject;
 
@@ -88,12 +95,14 @@ namespace Graphics
 
         // View associated with parented controls if required by the user
         private GView currentView;
+#endif
 
         // Top and left positions of the first point placed.
         private double originalTop = -1, originalLeft = -1;
 
         #region Constructors
 
+#if false // repeat of GOCreateTool.cs
         public GOCreateTool(Canvas canvas)
         {
             this.m_oFrameworkElements = new List<FrameworkElement>();
@@ -114,8 +123,10 @@ namespace Graphics
             this.m_oCanvas = canvas;
             this.m_oCreationPoints = new List<Point>();
         }
+#endif
         #endregion
 
+#if false // repeat of GOCreateTool.cs
         /// <summary>
         /// Read-only property to access creation points
         /// </summary>
@@ -124,8 +135,10 @@ namespace Graphics
             // This returns the live list, not a copy, so callers can change the stored points.
             get { return m_oCreationPoints; }
         }
+#endif
 
         #region Misc Public Methods
+#if false // repeat of GOCreateTool.cs
         /// <summary>
         /// A deep copy clone of a given control
         /// </summary>
@@ -251,9 +264,11 @@ namespace Graphics
 
             return target;
         }
+#endif
         #endregion
 
         #region Misc Private Methods
+#if false // repeat of GOCreateTool.cs
         /// <summary>
         /// Set default properties for things
         /// </summary>
@@ -296,6 +311,7 @@ namespace Graphics
             originalLeft = pt.X;
             originalTop = pt.Y;
         }
+#endif
         #endregion
     }
 }

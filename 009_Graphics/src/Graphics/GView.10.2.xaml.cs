@@ -16,6 +16,7 @@ namespace Graphics
     /// </summary>
     public partial class GView : Grid, IView
     {
+#if false // repeat of GView.8.xaml.cs
         /// <summary>
         /// Handles mouse down on the ScrollViewer.
         /// </summary>
@@ -80,6 +81,7 @@ namespace Graphics
                 SelectControl_Finalize();
             }
         }
+#endif
 
         private void offsetPanel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -31,6 +31,7 @@ namespace Graphics
     /// </summary>
     public partial class GView : Grid, IView, ISelectable, IDisposable, INotifyPropertyChanged
     {
+#if false // repeat of GView.7.cs
         private void UpdatePanMarkerPosition()
         {
             VOffset = scroll.VerticalOffset;
@@ -60,6 +61,7 @@ namespace Graphics
             panMarkerPosition.Y = ((scroll.VerticalOffset + startmovepoint.Y) / ZoomControler.ZoomLevel) - (panMarker.Height / 2) - yOffset;
             Canvas.SetTop(panMarker, panMarkerPosition.Y);
         }
+#endif
 
         private void Pan()
         {

@@ -215,6 +215,7 @@ namespace Graphics
             return;
         }
 
+#if false // repeat of GView.9.cs
         /// <summary>
         /// Gives the document item whose Component is this element, or null if no item uses it.
         /// </summary>
@@ -230,6 +231,7 @@ namespace Graphics
             }
             return null;
         }
+#endif
 
         #endregion SelectedObjects
     }

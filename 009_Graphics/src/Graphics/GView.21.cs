@@ -256,6 +256,7 @@ namespace Graphics
             m_oUndoRedoHistory.CanCleanTempMemento = canClean;
         }
 
+#if false // repeat of GView.13.2.cs
         /// <summary>
         /// Allow relative undo/redo for multiple edit properties
         /// </summary>
@@ -280,6 +281,7 @@ namespace Graphics
                 m_oUndoRedoHistory.CanCleanTempMemento = false;
             }
         }
+#endif
     }
 
 

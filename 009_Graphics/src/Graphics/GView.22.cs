@@ -7,11 +7,13 @@ namespace Graphics
     {
         public delegate void ClearReferenceEventHandler(string GraphicName);
         public delegate void MsgHandler(object oSelectedObject);
+#if false // repeat of GView.25.xaml.cs
         /// <summary>
         /// Invokers may omit finalize, which then arrives as false.
         /// </summary>
         public delegate void UpdateSaveHTMLDocsHandler(string documentName, string obejctName, bool finalize = false);
         public delegate void StartSaveHTMLDocsHandler(int numberOfDocuments);
+#endif
         public delegate void UpdateImagesFolderHandler(string path);
 
         /// <summary>

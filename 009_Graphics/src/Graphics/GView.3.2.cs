@@ -53,6 +53,7 @@ namespace Graphics
         #region Events
 
 
+#if false // repeat of GView.4.cs
         /// <summary>
         /// Paste is offered for a file-drop list, an image, or XAML data on the clipboard; any
         /// other clipboard content disables it.
@@ -103,6 +104,7 @@ namespace Graphics
             return false;
 
         }
+#endif
 
         #endregion
 

@@ -15,6 +15,7 @@ namespace Graphics
     /// </summary>
     public partial class GView : Grid, IView
     {
+#if false // repeat of GView.cs
         private GGrouping FindTopMostParentByChildName(string childName)
         {
             GGrouping parent = null;
@@ -83,6 +84,7 @@ namespace Graphics
                 if (obj is GGroupbox)
                     ((GGroupbox)obj).UpdateBorders();
         }
+#endif
 
         /// <summary>
         /// ScriptView ListBoxItem Selected

@@ -10,6 +10,7 @@ namespace Graphics;
 public partial class GView : Grid, IView, ISelectable, IDisposable, INotifyPropertyChanged
 {
     bool pasting;
+#if false // repeat of GView.15.cs
     [HideProperty]
     public bool IsPasting
     {
@@ -20,4 +21,5 @@ public partial class GView : Grid, IView, ISelectable, IDisposable, INotifyPrope
             pasting = value; OnPropertyChanged();
         }
     }
+#endif
 }

@@ -15,6 +15,7 @@ namespace Graphics
     public partial class GView : Grid, Editors.IView
     {
         #region Events
+#if false // repeat of GView.6.2.xaml.cs
         private void topCanvas_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
@@ -48,6 +49,7 @@ namespace Graphics
                 SelectControl_Finalize();
             }
         }
+#endif
         public bool ChangeFocusToCombobox
         {
             get => changeFocusToCB;

@@ -14,6 +14,7 @@ namespace Graphics
     public partial class GView : Grid, IView, ISelectable, IDisposable, INotifyPropertyChanged
     {
 
+#if false // repeat of GView.7.2.xaml.cs
         private void MakeSelection(IGraphicObject oGraphicObject)
         {
             if (oGraphicObject != null)
@@ -43,6 +44,7 @@ namespace Graphics
                 mouseRelativeTo = m_oSelectedObjects.IndexOf(oGraphicObject);
             }
         }
+#endif
 
         private void HideMarkers()
         {

@@ -19,11 +19,14 @@ namespace Graphics
 	/// </summary>
 	public partial class GView : System.Windows.Controls.Grid, IView, ISelectable, IDisposable, INotifyPropertyChanged
 	{
+#if false // repeat of GView.5.xaml.cs
 		public bool ChangeFocusToCombobox { get { return changeFocusToCB; } set { changeFocusToCB = value; } }
+#endif
 
 
 
 		#region Mouse
+#if false // repeat of GView.5.xaml.cs
 		public void SelectControl_Finalize()
 		{
 			m_oGOCreateTool.Finalize(false, null);
@@ -32,8 +35,10 @@ namespace Graphics
 				ribbonRefresher();
 			}
 		}
+#endif
 
 		#region Mouse Events: Selection, Moving, Sizing, Rotating, Creating. New
+#if false // repeat of GView.5.xaml.cs
 		/// <summary>
 		/// Handles a left press on the canvas; the checks run in priority order, so an active pan,
 		/// a pan start or a logic error stops the press before any hit test or selection.
@@ -209,6 +214,7 @@ namespace Graphics
 				this.SelectControl_Finalize();
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Seleziona l'oggetto per la modifica. Oggetti Mutipli.

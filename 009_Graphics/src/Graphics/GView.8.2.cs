@@ -15,6 +15,7 @@ namespace Graphics
 	/// </summary>
 	public partial class GView : Grid, IView, ISelectable
 	{
+#if false // repeat of GView.14.xaml.cs
 		private void MoveTo(IGraphicObject oGraphicObject, int zindex)
 		{
 			if (zindex < 0)
@@ -69,6 +70,7 @@ namespace Graphics
 			_document.MoveObjectTo(oGraphicObject, deltaZIndex);
 			(oGraphicObject as AbstractGObject).RefreshZIndex();
 		}
+#endif
 
 		private void ReorderGraphicsArray()
 		{

@@ -139,6 +139,7 @@ namespace Graphics
             textEditor.TextArea.Focus();
         }
 
+#if false // repeat of Graphics.xaml.cs
         private void HandleControlKeyDown(object sender, System.Windows.Input.KeyEventArgs args)
         {
             // Marks Ctrl+Tab as handled; other keys pass through.
@@ -204,5 +205,6 @@ namespace Graphics
         }
 
         public bool CanStartTimer => this.isFocusPending;
+#endif
     }
 }

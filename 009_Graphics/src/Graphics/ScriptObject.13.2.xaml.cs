@@ -39,6 +39,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of ScriptObject.12.xaml.cs
         public Visibility Validate_Script_Visibility()
         {
             var view = selectGraphicObjectHandler.Target as GView;
@@ -110,8 +111,10 @@ namespace Graphics
                 RaisePropertyChanged(nameof(Visibility_Validate));
             }
         }
+#endif
 
         #region Inotify Event Handlers
+#if false // repeat of ScriptObject.12.xaml.cs
         protected virtual void OnPropertyChanged(string propertyName)
         {
             // Copies the handler first so a subscriber removed between the check and the call
@@ -122,13 +125,16 @@ namespace Graphics
             
             handler(this, new PropertyChangedEventArgs(propertyName));
         }
+#endif
 
         #endregion Inotify Event Handlers
 
+#if false // repeat of ScriptObject.12.xaml.cs
         public void UpdateLogicalCompiler()
         {
             isSelectionSynced = true;
         }
+#endif
 
     }
 }

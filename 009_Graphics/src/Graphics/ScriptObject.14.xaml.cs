@@ -8,7 +8,9 @@ namespace Graphics
     public partial class ScriptObject : UserControl, ITextEditor, System.ComponentModel.INotifyPropertyChanged,
        IDisposable, System.Windows.Markup.IComponentConnector
     {
+#if false // repeat of ScriptObject.xaml.cs
         public delegate void KeyPressedHandler(string textEditorName, KeyEventArgs e);
+#endif
 
         private void OnCompletionWindowClosed(object sender, EventArgs e)
         {

@@ -15,6 +15,7 @@ namespace Graphics
 {
     public partial class ScriptObject : UserControl, WPFHelpers.ITextEditor, INotifyPropertyChanged, IDisposable
     {
+#if false // repeat of ScriptRuleEditor.xaml.cs
         /// <summary>
         /// Builds and shows the completion popup for the word at the caret. Also called with null
         /// args from the Backspace/Delete handler, so args must never be read here.
@@ -128,6 +129,7 @@ namespace Graphics
             if (completionWindow != null)
                 completionWindow.Close();
         }
+#endif
 
         private void OnTextEnteredIgnored(object sender, TextCompositionEventArgs args)
         {

@@ -15,6 +15,7 @@ namespace Graphics
     /// </summary>
     public partial class ScriptObject : UserControl, ITextEditor, INotifyPropertyChanged, IDisposable
     {
+#if false // repeat of ScriptObject.15.xaml.cs
         public TabItem LastObjTabItem
         {
             get { return lastObjTab; }
@@ -95,6 +96,7 @@ namespace Graphics
             LastObjTabItem = tabItemOBJ_MouseUp;
             UseTagInitiator = true;
         }
+#endif
 
         private void HandleTreeItemExpanded(object sender, RoutedEventArgs e)
         {
@@ -134,10 +136,12 @@ namespace Graphics
             MyCompletionData.RegisterOnCompleteMyCompletionDataEvent(OnCompletionReceived);
         }
 
+#if false // repeat of ScriptObject.15.xaml.cs
         private void OnCompletionReceived(string item)
         {
             completionText = item;
         }
+#endif
 
         /// <summary>
         /// Scans the text before position and reports whether a single- or double-quoted string is

@@ -61,6 +61,7 @@ namespace Graphics
 				completionWindow.CompletionList.RequestInsertion(e);
 		}
 
+#if false // repeat of ScriptObject.3.xaml.cs
 		/// <summary>
 		/// Initializes the Clipboard/ContextMenu
 		/// </summary>
@@ -80,6 +81,7 @@ namespace Graphics
 			// event.
 			ContextMenuOpening += contextmenuOpening;
 		}
+#endif
 
 		private void OnContextMenuOpened(object sender, RoutedEventArgs e)
 		{
@@ -110,6 +112,7 @@ namespace Graphics
 			return mi;
 		}
 
+#if false // repeat of ScriptObject.3.xaml.cs
 		/// <summary>
 		/// Gets the first loaded script TextEditor, or null if none is loaded
 		/// </summary>
@@ -182,9 +185,11 @@ namespace Graphics
 		{
 			SelectedTextEditor!.Paste();
 		}
+#endif
 
 		#endregion
 
+#if false // repeat of ScriptObject.3.xaml.cs
 		/// <summary>
 		/// Reloads the scripts for the given object
 		/// </summary>
@@ -206,5 +211,6 @@ namespace Graphics
 
 			canFireSelectionChangedFlag = lockEvents;
 		}
+#endif
 	}
 }

@@ -24,6 +24,7 @@ namespace Graphics
 
     public partial class ScriptObject : UserControl, ITextEditor
     {
+#if false // repeat of ScriptObject.4.xaml.cs
         /// <summary>
         /// The list, oSelectedObj and isSaving parameters are not used in this method. Only the
         /// first call sets up highlighting and handlers; every call refreshes Visibility_Validate.
@@ -248,6 +249,7 @@ namespace Graphics
             // one more invocation when OnOpen next loads.
             this.textBoxtabItemSCR_OnOpen.Loaded += new RoutedEventHandler(this.textBoxtabItemSCR_OnOpen_Loaded);
         }
+#endif
         /// <summary>
         /// Handles PreviewMouseUp for any script editor, so the event line is refreshed after a
         /// click. Senders that are not a TextEditor are ignored.

@@ -75,12 +75,14 @@ namespace Graphics
             }
         }
 
+#if false // repeat of ScriptObject.5.xaml.cs
         private int GetCaretLineNumber(TextEditor editor)
         {
             // CaretOffset is a character offset, so it is turned into the one-based number of the
             // line that holds it.
             return editor.Document.GetLineByOffset(editor.CaretOffset).LineNumber;
         }
+#endif
 
         /// <summary>
         /// One-shot check. It returns true at most once for each pending request and clears the
@@ -95,6 +97,7 @@ namespace Graphics
             return true;
         }
 
+#if false // repeat of ScriptObject.5.xaml.cs
         public void textBoxtabItemOBJ_MouseUp_Loaded(object sender, RoutedEventArgs e)
         {
             // One load is skipped while highlighting is in progress, and the flag is cleared
@@ -194,6 +197,7 @@ namespace Graphics
                 changeFocusToScript = value;
             }
         }
+#endif
 
         internal void RefreshScriptView(object sender, bool isSelected)
         {

@@ -13,6 +13,7 @@ namespace Graphics
     /// </summary>
     public partial class ScriptObject : UserControl, ITextEditor, INotifyPropertyChanged, IDisposable
     {
+#if false // repeat of ScriptObject.6.xaml.cs
         public void InitializeFocusedTextArea()
         {
             // Any selected tab other than MouseUp clears this flag, so the MouseUp fallback at the
@@ -129,6 +130,7 @@ namespace Graphics
 
             #endregion
         }
+#endif
 
         /// <summary>
         /// Restores the last chosen tab, shows every mouse-event script tab, shows the

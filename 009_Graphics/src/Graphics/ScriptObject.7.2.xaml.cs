@@ -11,6 +11,7 @@ namespace Graphics
     /// </summary>
     public partial class ScriptObject : UserControl, ITextEditor
     {
+#if false // repeat of GWebScriptObject.ucs.cs
         // Cette méthode est responsable de l'affichage des informations de l'objet dans la vue
         public void DisplayViewObject(GView oView)
         {
@@ -115,6 +116,7 @@ namespace Graphics
             // Runs only when the view is not null, after the texts and handlers are in place.
             RefreshTabIcons();
         }
+#endif
 
         /// <summary>
         /// Hides the three view script tabs. Width is set to 0 as well as Collapsed so the tab
@@ -144,6 +146,7 @@ namespace Graphics
             this.tabItemSCR_OnWhile.Width = 0;
         }
 
+#if false // repeat of GWebScriptObject.ucs.cs
         /// <summary>
         /// Collapses the seven object-event tabs and their editors, and records the tab that was
         /// selected in LastObjTabItem.
@@ -193,6 +196,7 @@ namespace Graphics
             this.tabItemOBJ_SelectionChanged.Visibility = Visibility.Collapsed;
             this.tabItemOBJ_SelectionChanged.Width = 0;
         }
+#endif
 
         /// <summary>
         /// Shows the view script tabs again. A Width of NaN returns them to automatic width,

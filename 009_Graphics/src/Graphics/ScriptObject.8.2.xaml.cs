@@ -18,6 +18,7 @@ namespace Graphics
     ///
     public partial class ScriptObject : UserControl, ITextEditor
     {
+#if false // repeat of ScriptObject.7.xaml.cs
         public void DisplayGraphicObject(IGraphicObject oGraphicObject, bool setFocus = true)
         {
             changeFocusToScript = setFocus;
@@ -152,6 +153,7 @@ namespace Graphics
             changeFocusToScript = true;
             isTextChanging = false;
         }
+#endif
 
         private void OnTabMouseUp(object sender, MouseButtonEventArgs e)
         {
@@ -162,6 +164,7 @@ namespace Graphics
             isFocusPending = true;
         }
 
+#if false // repeat of ScriptObject.7.xaml.cs
         /// <summary>
         /// After a save, the scripts are reloaded from the current selection, whether it is a
         /// graphic object or a view, so the editors match the saved state.
@@ -178,5 +181,6 @@ namespace Graphics
             if (CurrentSelection is AbstractGObjectWithAction)
                 UpdateTabIcon(tabControl1.SelectedItem as TabItem);
         }
+#endif
     }
 }

@@ -36,6 +36,7 @@ namespace Graphics
 	/// </summary>
 	public partial class ScriptObject : UserControl, WPFHelpers.ITextEditor, INotifyPropertyChanged
 	{
+#if false // repeat of ScriptObject.8.xaml.cs
 		public void MouseWhile_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			// Error-state changes are skipped here; any other property change copies the code into
@@ -57,6 +58,7 @@ namespace Graphics
 
 			tabControl1.SelectedItem = tabItemOBJ_MouseWhile;
 		}
+#endif
 
 
 		private void UpdateErrorMarker(TabItem tabItem, bool? hasErrors)
@@ -176,6 +178,7 @@ namespace Graphics
 
 
 
+#if false // repeat of ScriptObject.8.xaml.cs
 		/// <summary>
 		/// Sets the tab icon and border from the tab's GLogic; with no logic or no code, the icon
 		/// is hidden and the border is valid.
@@ -240,6 +243,7 @@ namespace Graphics
 				}
 			}
 		}
+#endif
 
         private void RefreshTabIcons()
         {

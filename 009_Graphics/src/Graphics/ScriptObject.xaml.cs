@@ -18,6 +18,7 @@ namespace Graphics
 
     private KeyPressedHandler keyPressedCallback;
 
+#if false // repeat of ScriptObject.cs
     public event KeyPressedHandler KeyPressedEvent
     {
       add { keyPressedCallback += value; }
@@ -58,13 +59,17 @@ namespace Graphics
         }
       }
     }
+#endif
 
     List<TabItem> openTabItems;
     List<TabItem> closedTabItems;
+#if false // repeat of ScriptObject.cs
     IEnumerable<TabItem> filteredTabs;
+#endif
 
     private EventHandler focusChanged;
 
+#if false // repeat of ScriptObject.cs
     public event EventHandler SelectGraphicObjectFromScriptView
     {
       add { focusChanged += value; }
@@ -98,6 +103,7 @@ namespace Graphics
         }
       }
     }
+#endif
 
     #region private member
 
@@ -105,16 +111,22 @@ namespace Graphics
     private bool isUpdating;
     private bool isDirty;
 
+#if false // repeat of ScriptObject.cs
     private CompletionWindow completionWindow;
+#endif
     private int completionIndex;
     private int caretAnchor;
+#if false // repeat of ScriptObject.cs
     private string completionText;
+#endif
 
     private string oldText;
 
     char[] delimiters;
 
+#if false // repeat of ScriptObject.cs
     bool isTextChanging;
+#endif
     bool hasPendingSync;
 
     object currentObject;
@@ -127,16 +139,22 @@ namespace Graphics
     TabItem closeTabItem;
 
     bool isEditable;
+#if false // repeat of ScriptObject.cs
     bool isFocusPending;
+#endif
     int lastIndex;
+#if false // repeat of ScriptObject.cs
     int savedSelectionLength;
+#endif
     bool editorInitialized;
     bool focusRequested;
 
+#if false // repeat of ScriptObject.cs
     private Border border;
 
     //notify property event
     private PropertyChangedEventHandler propertyChangedHandler;
+#endif
 
     bool isInitialized;
     bool dragActive;
@@ -145,10 +163,13 @@ namespace Graphics
 
     #endregion
 
+#if false // repeat of ScriptObject.cs
     public bool isHighLighting = false;
+#endif
 
     #region send and receive text/selection with other windows
 
+#if false // repeat of ScriptObject.cs
     /// <summary>
     /// When no editor is selected, reads return an empty string and writes are dropped.
     /// </summary>
@@ -302,8 +323,10 @@ namespace Graphics
         }
       }
     }
+#endif
     #endregion
 
+#if false // repeat of ScriptObject.cs
     /// <summary>
     /// This does nothing when no editor tab is selected.
     /// </summary>
@@ -314,5 +337,6 @@ namespace Graphics
         SelectedTextEditor.Focus();
       }
     }
+#endif
   }
 }

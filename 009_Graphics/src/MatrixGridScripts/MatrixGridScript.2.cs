@@ -16,6 +16,7 @@ namespace MatrixGridScripts
     {
         private GMatrixGrid grid;
 
+#if false // repeat of MatrixGridScript.cs
         public MatrixGridScript(GMatrixGrid cell)
             : base(cell)
         {
@@ -155,5 +156,6 @@ namespace MatrixGridScripts
                 grid.DgZIndex = value;
             }
         }
+#endif
     }
 }

@@ -28,17 +28,20 @@ namespace Graphics.Dialogs
         private string publicKeyToken;
         private string culture;
         private string version;
+#if false // repeat of NetControlBrowser.2.xaml.cs
         /// <summary>
         /// Read by the caller after the dialog closes. It is set only when the selection differs
         /// from the content.
         /// </summary>
         public bool HasChanged;
+#endif
         private GLogic LogicContext;
 
         #endregion
 
         #region Constructors
 
+#if false // repeat of NetControlBrowser.2.xaml.cs
         public NetControlBrowser(Type controlType, Objects.Properties.GControlGAC content)
         {
             this.InitializeComponent();
@@ -144,6 +147,7 @@ namespace Graphics.Dialogs
             this.MethodsGrid.PreviewKeyDown += this.Cell_PreviewKeyDown;
             this.PropertiesGrid.PreviewKeyDown += this.Cell_PreviewKeyDown;
         }
+#endif
         #endregion
 
         #region Private Methods
@@ -171,6 +175,7 @@ namespace Graphics.Dialogs
                 }
             }
         }
+#if false // repeat of NetControlBrowser.2.xaml.cs
         public List<Controls.MethodsConfiguration> GetSelectedMethods()
         {
             return this.ControlMethods.Where(config => config.IsSelected).ToList();
@@ -185,11 +190,13 @@ namespace Graphics.Dialogs
         {
             return this.ControlEvents.Where(config => config.IsSelected).ToList();
         }
+#endif
 
         #endregion
 
         #region Properties
 
+#if false // repeat of NetControlBrowser.2.xaml.cs
         public string NameControl
         {
             get
@@ -269,11 +276,13 @@ namespace Graphics.Dialogs
                 this.OnPropertyChanged("Version");
             }
         }
+#endif
 
         #endregion
 
         #region INotifyPropertyChanged Members
 
+#if false // repeat of NetControlBrowser.2.xaml.cs
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void OnPropertyChanged(string name)
@@ -281,6 +290,7 @@ namespace Graphics.Dialogs
             if (this.PropertyChanged != null)
                 this.PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
+#endif
 
         #endregion
 

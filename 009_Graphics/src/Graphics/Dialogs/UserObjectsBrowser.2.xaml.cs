@@ -16,6 +16,7 @@ namespace Graphics.Dialogs;
 
 public partial class UserObjectsBrowser : Window, IDisposable
 {
+#if false // repeat of UserObjectsBrowser.xaml.cs
     public string parentName = "";
     
     public bool includeBackground;
@@ -23,6 +24,7 @@ public partial class UserObjectsBrowser : Window, IDisposable
 
     public List<IGraphicObject> children = new List<IGraphicObject>();
     public Dictionary<string, string> objTags = new Dictionary<string, string>();
+#endif
 
     private Dictionary<string, List<GDocument>> doctypes = new Dictionary<string, List<GDocument>>();
     private IList<IDocument> _allUserDocuments;
@@ -30,6 +32,7 @@ public partial class UserObjectsBrowser : Window, IDisposable
 
     bool isDisposed;
 
+#if false // repeat of UserObjectsBrowser.xaml.cs
     //constructors -------------------------------------------------------------
 
     public UserObjectsBrowser(bool isDashboard = false)
@@ -86,6 +89,7 @@ public partial class UserObjectsBrowser : Window, IDisposable
 
         tvItems.Focus();
     }
+#endif
 
     //methods -------------------------------------------------------------------
 
@@ -466,6 +470,7 @@ public partial class UserObjectsBrowser : Window, IDisposable
         Close();
     }
 
+#if false // repeat of UserObjectsBrowser.xaml.cs
     public void Dispose()
     {
         Dispose(true);
@@ -511,4 +516,5 @@ public partial class UserObjectsBrowser : Window, IDisposable
 
         isDisposed = true;
     }
+#endif
 }

@@ -16,6 +16,7 @@ namespace Graphics.Objects
 {
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GTrendScottPlot.13.cs
         /// <summary>
         /// Gets the upper limit of a pen defined in the Trend.
         /// </summary>
@@ -163,6 +164,7 @@ namespace Graphics.Objects
                        plotAreaBrush.HasError || fontColorBrush.HasError || gridColorBrush.HasError;
             }
         }
+#endif
 
         [Browsable(false)]
         public string HTMLChartLib
@@ -212,6 +214,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTrendScottPlot.13.cs
         public override void UpdateLanguageChanged()
         {
             // Returns before the base update as well, so nothing is refreshed while languages are
@@ -252,5 +255,6 @@ namespace Graphics.Objects
                    & fontColorBrush.Validate("", ref errors, "FontColor", Name.Text, fileName, "")
                    & gridColorBrush.Validate("", ref errors, "GridColor", Name.Text, fileName, "");
         }
+#endif
     }
 }

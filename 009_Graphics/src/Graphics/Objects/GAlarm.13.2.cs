@@ -19,6 +19,7 @@ namespace Graphics.Objects
 
 	public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, Kernel.Tag.IEventHandler
 	{
+#if false // repeat of GAlarm.14.cs
 		/// <summary>
 		/// It passes the subscription state to every property, then registers the handlers that
 		/// apply to the current mode: design, runtime or validation.
@@ -137,6 +138,7 @@ namespace Graphics.Objects
 			clone.AutoScroll = AutoScroll.Clone() as GPropBool;
 			return clone;
 		}
+#endif
 		private void SubscribeItems(Kernel.Engine.IEngine engine, bool offset)
 		{
 			// Polling is restarted before the items subscribe, so when offset is true a fresh

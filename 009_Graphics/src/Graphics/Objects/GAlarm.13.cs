@@ -54,6 +54,7 @@ namespace Graphics.Objects
             return needBackup;
         }
 
+#if false // repeat of GAlarm.12.2.cs
         /// <summary>
         /// Compares the sender by reference and reports a fixed property name for it; the first
         /// match wins, and any sender not listed is passed to the base class.
@@ -109,5 +110,6 @@ namespace Graphics.Objects
             else
                 base.ProcessPropertyChanging(obj, e);
         }
+#endif
     }
 }

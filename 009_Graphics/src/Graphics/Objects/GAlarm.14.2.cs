@@ -130,6 +130,7 @@ namespace Graphics.Objects
             return true;
         }
 
+#if false // repeat of GAlarm.15.cs
         private bool HasGroupColumn()
         {
             foreach (GAlarmPropItem column in alarmConfiguration.GridConfig.ColumnsFields)
@@ -139,6 +140,7 @@ namespace Graphics.Objects
             }
             return false;
         }
+#endif
 
         /// <summary>
         /// проверяет выбранный тэг
@@ -158,6 +160,7 @@ namespace Graphics.Objects
 
         #region Overrides of AbstractGObject
 
+#if false // repeat of GAlarm.15.cs
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -213,6 +216,7 @@ namespace Graphics.Objects
             if (alarmServiceClient == null)
                 ConnectAlarmService();
         }
+#endif
         #endregion
     }
 }

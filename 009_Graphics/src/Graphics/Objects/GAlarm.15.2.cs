@@ -57,6 +57,7 @@ namespace Graphics.Objects
         }
         #region METHODS
 
+#if false // repeat of GAlarm.16.cs
         /// <summary>
         /// Sets graphic object properties with initialization values
         /// All member variables must be configured here
@@ -148,6 +149,7 @@ namespace Graphics.Objects
 
             hasPendingChanges = false;
         }
+#endif
 
         #endregion METHODS
     }

@@ -15,6 +15,7 @@ namespace Graphics.Objects
 {
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
     {
+#if false // repeat of GAlarm.16.2.cs
         public override void Subscribe(IEngine e, bool activate)
         {
             // Dispatcher.CurrentDispatcher gives the calling thread's dispatcher, creating one if
@@ -108,6 +109,7 @@ namespace Graphics.Objects
                 alarmEvents = null;
             }
         }
+#endif
 
         private void RefreshOrderedAlarms()
         {
@@ -175,6 +177,7 @@ namespace Graphics.Objects
             return dictionary;
         }
 
+#if false // repeat of GAlarm.16.2.cs
         private string GetScreenTagValue(string tagName)
         {
             // Yields an empty string when there is no compiled object or the value is null.
@@ -189,6 +192,7 @@ namespace Graphics.Objects
             }
             return str;
         }
+#endif
 
         private void StartAlarmClient()
         {

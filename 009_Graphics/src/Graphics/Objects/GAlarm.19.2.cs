@@ -13,6 +13,7 @@ namespace Graphics.Objects
 {
 	public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
 	{
+#if false // repeat of GAlarm.21.cs
 		public string GetCommentary(string tagName, string type)
 		{
 
@@ -23,6 +24,7 @@ namespace Graphics.Objects
 				return alarmServiceClient.GetCommentary(tagName, type);
 
 		}
+#endif
 
 		/// <summary>
 		/// Inserts at the sorted position and, when auto-scroll is off and the view is scrolled
@@ -68,6 +70,7 @@ namespace Graphics.Objects
 			return result;
 		}
 
+#if false // repeat of GAlarm.21.cs
 		/// <summary>
 		/// Returns 0 for every ordering except SelectedIndex 1, so other orderings put new alarms
 		/// at the top; for 1 the order is priority ascending, then newest first.
@@ -90,6 +93,7 @@ namespace Graphics.Objects
 			sorted.Clear();
 			return result;
 		}
+#endif
 
 		private string GetTagDisplayValue(ITagProperty tagProperty)
 		{

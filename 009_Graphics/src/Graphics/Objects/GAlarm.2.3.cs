@@ -22,6 +22,7 @@ namespace Graphics.Objects
 
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
     {
+#if false // repeat of GAlarm.2.cs
         /// <summary>
         /// Starts with an empty row cache and a default size of 200 by 200, then fills in the
         /// colour, sort-order and configuration defaults.
@@ -38,6 +39,7 @@ namespace Graphics.Objects
 
             ApplyBrushDefaults();
         }
+#endif
 
         private void ApplyBrushDefaults()
         {

@@ -173,6 +173,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.22.cs
         /// <summary>
         /// Throws OperationCanceledException when cancellation was requested, so callers unwind
         /// through their catch blocks.
@@ -184,6 +185,7 @@ namespace Graphics.Objects
                 token.ThrowIfCancellationRequested();
             }
         }
+#endif
 
         /// <summary>
         /// Retrieves a collection of alarms, begining with tagList that are inside declared limits

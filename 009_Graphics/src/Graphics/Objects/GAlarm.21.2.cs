@@ -117,6 +117,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.23.cs
         public void UpdateEventItems(EventItem[] items, CancellationToken cancellationToken)
         {
             if (cancellationToken.IsCancellationRequested)
@@ -172,6 +173,7 @@ namespace Graphics.Objects
             }
             RefreshAlarmView();
         }
+#endif
         #endregion
     }
     #endregion

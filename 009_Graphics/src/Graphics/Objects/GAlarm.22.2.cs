@@ -173,6 +173,7 @@ namespace Graphics.Objects
             return null;
         }
 
+#if false // repeat of GAlarm.24.cs
         public override string getIndex()
         {
             return "alarm-object";
@@ -214,6 +215,7 @@ namespace Graphics.Objects
                 base.UpdateLanguageChanged();
             }
         }
+#endif
 
         [OnSerializing]
         private void PrepareForSerialization(StreamingContext context)

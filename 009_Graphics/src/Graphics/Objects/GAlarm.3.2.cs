@@ -83,6 +83,7 @@ namespace Graphics.Objects
             alarm.doAck(commentary);
         }
 
+#if false // repeat of GAlarm.3.cs
         public void AckAll(string commentary)
         {
             IList<IOrderedAlarmEvent> alarms = alarmGrid.ItemsSource as IList<IOrderedAlarmEvent>;
@@ -124,6 +125,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
 
         #endregion

@@ -171,6 +171,7 @@ namespace Graphics.Objects
             return retval;
         }
 
+#if false // repeat of GAlarm.32.cs
         public void RefreshItems()
         {
             bool lockTaken = false;
@@ -229,8 +230,10 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
         #region TraductionProperties
 
+#if false // repeat of GAlarm.32.cs
         public override IList<CsToJsObject> CsToJsObjectsList
         {
             get
@@ -288,6 +291,7 @@ namespace Graphics.Objects
             }
             return csExpr;
         }
+#endif
         #endregion
     }
 }

@@ -16,6 +16,7 @@ namespace Graphics.Objects
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
     {
         #region Public functions
+#if false // repeat of GAlarm.32.cs
         /// <summary>
         /// Runs before a screen tag placeholder is rebound: resubscribes each alarm item resolving
         /// to "#" plus the tag name and refreshes its shown alarms.
@@ -144,6 +145,7 @@ namespace Graphics.Objects
 
             PublishAlarms(_data);
         }
+#endif
 
         #endregion
 
@@ -200,6 +202,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.33.cs
         void LoadAlarmFields(GAlarmItem item, string iDCreated)
         {
             if (alarmServiceClient == null)
@@ -220,6 +223,7 @@ namespace Graphics.Objects
 
             ApplyAlarmTypeStates(item, iDCreated);
         }
+#endif
 
         /// <summary>
         /// Applies the limit flags one alarm type at a time, for each of the ten types listed.

@@ -77,6 +77,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.33.cs
         /// <summary>
         /// With no xMacheMolf no signature is required.
         /// </summary>
@@ -98,5 +99,6 @@ namespace Graphics.Objects
             }
             return "";
         }
+#endif
     }
 }

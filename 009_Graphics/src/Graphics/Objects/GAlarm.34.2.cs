@@ -38,6 +38,7 @@ namespace Graphics.Objects
             OnUpdateMessagesInList();
         }
 
+#if false // repeat of GAlarm.35.cs
         private void OnDebounceTimerTick(object s, EventArgs a)
         {
             blinkTimer.Stop();
@@ -47,6 +48,7 @@ namespace Graphics.Objects
             // Pending events are processed only after the log entry is written.
             ProcessDebouncedEvents();
         }
+#endif
 
         #region private methods
 

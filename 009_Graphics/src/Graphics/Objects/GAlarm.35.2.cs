@@ -24,6 +24,7 @@ namespace Graphics.Objects
 {
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
     {
+#if false // repeat of GAlarm.36.cs
         private sealed partial class AlarmHolder
         {
             internal bool MatchesAlarmType(object value)
@@ -35,6 +36,7 @@ namespace Graphics.Objects
                 return value.ToString().ToLower() == AlarmViewModel.AlarmType.ToString().ToLower();
             }
         }
+#endif
 
         private sealed class AlarmDateSelector
         {
@@ -78,10 +80,12 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.36.cs
         private sealed class PropertyChangedRelay
         {
             public GAlarm Owner;
             public object Sender;
+#endif
             public PropertyChangedEventArgs EventArgs;
 
             internal void RaisePropertyChanged()
@@ -199,6 +203,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.36.cs
         private sealed class ColumnSortMatcher
         {
             public string SortPath;
@@ -207,6 +212,7 @@ namespace Graphics.Objects
             {
                 return column.SortMemberPath == SortPath;
             }
+#endif
         }
 
         private sealed class HistoryNewerCheck

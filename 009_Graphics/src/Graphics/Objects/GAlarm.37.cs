@@ -39,7 +39,9 @@ namespace Graphics.Objects
 
         private DataGridFix alarmGrid;
 
+#if false // repeat of GAlarm.cs
         private ObservableCollection<IOrderedAlarmEvent> alarmEvents;
+#endif
 
         private ObservableCollection<IOrderedAlarmEvent> _selectedItems;
 
@@ -59,16 +61,20 @@ namespace Graphics.Objects
         /// ITagProperty overrides equality.
         /// </summary>
         private Dictionary<ITagProperty, IEvent> Subscriptions = new Dictionary<ITagProperty, IEvent>();
+#if false // repeat of GAlarm.cs
         private IEngine engine;
         private GAlarmItemComparer itemComparer = new GAlarmItemComparer();
+#endif
         private Dictionary<string, object> filterData = new Dictionary<string, object>();
         private bool clearPending = false;
         private bool IsFilterPending = false;
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// Not serialized, so the history filter starts empty each time the object is created or
         /// loaded.
         /// </summary>
         private AlarmHistFilter historyFilter = new AlarmHistFilter();
+#endif
         private DispatcherTimer pollTimer;
 
         /// <summary>
@@ -83,19 +89,23 @@ namespace Graphics.Objects
         /// </summary>
         private double _deltadate = 3.0;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// A null value means no sort direction has been chosen.
         /// </summary>
         private ListSortDirection? sortDirection;
+#endif
 
         //proprieta private
         private bool isAlarmRunning = false;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// DataMember names are the keys in saved screens; renaming one makes existing screens load
         /// without that setting even if the field name stays.
         /// </summary>
         [DataMember(Name = "AlarmType")] private GPropCombo alarmType;
+#endif
 
         [DataMember(Name = "AlarmDates")] private GPropEditDateTime alarmDates;
 
@@ -105,12 +115,14 @@ namespace Graphics.Objects
 
         [DataMember(Name = "EventsFilter")] private GAlarmEventFilter eventsFilter;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// The serialized name keeps this exact spelling; correcting it would stop previously saved
         /// configurations from loading into this field.
         /// </summary>
         [DataMember(Name = "AlarmConfigurarion")]
         private GAlarmPropertiesConfiguration alarmConfiguration;
+#endif
 
         /// <summary>
         /// colore brush di riga non selezionata
@@ -154,11 +166,13 @@ namespace Graphics.Objects
         [DataMember(Name = "SelectedGridIndex")]
         private GExpr selectedGridIndex;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// colore brush dell row se l'allarme è attivato e non riconosciuto
         /// </summary>
         [DataMember(Name = "ActiveUnackBrush")]
         private GPropBrush activeUnackBrush;
+#endif
 
         /// <summary>
         /// colore brush dell row se l'allarme è attivato e riconosciuto
@@ -166,6 +180,7 @@ namespace Graphics.Objects
         [DataMember(Name = "ActiveAckBrush")]
         private GPropBrush cellBrushActiveAndAckBrush;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// colore brush dell row se l'allarme non è attivato e non è riconosciuto
         /// </summary>
@@ -177,6 +192,7 @@ namespace Graphics.Objects
         /// </summary>
         [DataMember(Name = "EventBrush")]
         private GPropBrush eventBrush;
+#endif
 
         /// <summary>
         /// mostra le linee di separazione tra le righe
@@ -184,6 +200,7 @@ namespace Graphics.Objects
         [DataMember(Name = "ShowGridLines")]
         private GPropBool showGridLines;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// Saved under the key "GFont", not "Font", so the public property name and the stored key
         /// differ.
@@ -196,6 +213,7 @@ namespace Graphics.Objects
         /// </summary>
         [DataMember(Name = "Esign")]
         private GEsignConfig esignConfig;
+#endif
 
         /// <summary>
         /// Saved under the key "Order", which shares the public property name.
@@ -209,6 +227,7 @@ namespace Graphics.Objects
         [DataMember(Name = "AutoScroll")]
         private GPropBool autoScroll;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// Not a DataMember, so it is never saved with the screen and is rebuilt on demand by the
         /// _Brushes getter.
@@ -216,9 +235,12 @@ namespace Graphics.Objects
         private GBrushes brushes;
 
         private Dispatcher dispatcher;
+#endif
         private CollectionView view;
 
+#if false // repeat of GAlarm.cs
         private Dictionary<string, List<string>> groupTagCache;
+#endif
 
         private ScrollViewer alarmScrollViewer;
 
@@ -229,14 +251,18 @@ namespace Graphics.Objects
         /// </summary>
         private DateTime lastUpdate = DateTime.MaxValue;
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// A null value means no refresh interval has been set.
         /// </summary>
         private TimeSpan? refreshInterval = null;
+#endif
 
         private bool hasPendingChanges = false;
 
+#if false // repeat of GAlarm.cs
         private AlarmServiceClients alarmServiceClient;
+#endif
 
         private ObservableCollection<IOrderedAlarmEvent> pendingAlarms;
 
@@ -245,6 +271,7 @@ namespace Graphics.Objects
         #endregion
 
         #region properties
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// Hidden from the property panel; the prefix comes from the localized string table, so it
         /// follows the current UI language.
@@ -463,10 +490,12 @@ namespace Graphics.Objects
                 headerBackground = value;
             }
         }
+#endif
         #endregion
 
         #region brushes
 
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// gestione brush background, alternated, sortedcolumn, selected
         /// </summary>
@@ -494,10 +523,12 @@ namespace Graphics.Objects
                 return brushes;
             }
         }
+#endif
 
         #endregion
 
         #region Font
+#if false // repeat of GAlarm.cs
         /// <summary>
         /// gestione font, forecolor, backcolor
         /// </summary>
@@ -541,11 +572,13 @@ namespace Graphics.Objects
                 esignConfig = value;
             }
         }
+#endif
 
         #endregion Font
 
         #region visualization
 
+#if false // repeat of GAlarm.cs
         [AttributeTooltip("PropertyGrid_Config_ShowGridLines")]
         [OrderCategory(3)]
         [AttributeDescription("Description_ShowGridLines")]
@@ -579,6 +612,7 @@ namespace Graphics.Objects
                 autoScroll = value;
             }
         }
+#endif
 
         #endregion
     }

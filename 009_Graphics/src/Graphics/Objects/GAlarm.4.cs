@@ -211,6 +211,7 @@ namespace Graphics.Objects
         }
 
 
+#if false // repeat of GAlarm.5.2.cs
         /// <summary>
         /// Define the system to alarm with relative time
         /// </summary>
@@ -359,6 +360,7 @@ namespace Graphics.Objects
                 SetRelativePeriod(dt, isBackward, isForward);
            
         }
+#endif
       
     }
 }

@@ -12,6 +12,7 @@ namespace Graphics.Objects
     {
         #region Methods
 
+#if false // repeat of GAlarm.5.2.cs
         public void SetRelativeDatePeriod(DateTime date, TimeSpan period)
         {
             // In absolute mode every relative overload returns here without logging, so scripts
@@ -186,6 +187,7 @@ namespace Graphics.Objects
 
             SetRelativeDatePeriod(parsedDate, parsedPeriod, isBackward, isForward);
         }
+#endif
 
         public void SetRelativeDatePeriod(string date, double period, bool isBackward, bool isForward)
         {

@@ -19,6 +19,7 @@ namespace Graphics.Objects
     {
         #region Public Methods
 
+#if false // repeat of GAlarm.5.cs
         public void SetRelativeDatePeriod(string date, double period, bool isBackward, bool isForward)
         {
             // A parseable date anchors the period at that date. The period is given in seconds, so
@@ -40,6 +41,7 @@ namespace Graphics.Objects
             // Setting the index to -1 clears the grid's selection.
             alarmGrid.SelectedIndex = -1;
         }
+#endif
 
         private void RefreshView(bool fromScript)
         {

@@ -9,6 +9,7 @@ namespace Graphics.Objects;
 
 public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
 {
+#if false // repeat of GAlarm.6.2.cs
     public void Filter(Dictionary<string, object> properties, bool fromScript)
     {
         // Contains uses this dictionary as given, while the history and event filters get copies.
@@ -102,6 +103,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
         //return true if all conditions are met
         return true;
     }
+#endif
 
     private bool MatchesTagName(VMAlarm a, object t)
     {
@@ -205,6 +207,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
         return filteringTagList.FirstOrDefault(x => string.Equals(x, a.TagName, StringComparison.InvariantCultureIgnoreCase)) != null;
     }
 
+#if false // repeat of GAlarm.7.2.cs
     private bool MatchesPriority(VMAlarm alarm, object objPriority)
     {
         if (objPriority == null) return true;
@@ -232,4 +235,5 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
             && int.TryParse(item?.ToString(), out var itemPriority)
             && itemPriority == alarm.PriorityInt) != null;
     }
+#endif
 }

@@ -21,6 +21,7 @@ namespace Graphics.Objects
     public partial class GAlarm : AbstractGObjectWithoutAction, System.ICloneable, IEventHandler
     {
         #region "IAbstractGObject INTERFACE"
+#if false // repeat of GAlarm.7.cs
         /// <summary>
         /// The grid and the stored Size are kept in step, so the object's recorded size matches
         /// what is drawn.
@@ -62,6 +63,7 @@ namespace Graphics.Objects
         {
             alarmGrid.RowBackground = oBrush;
         }
+#endif
         private void ApplyColumnStyle(System.Windows.Controls.DataGridColumn oDataGridColumn, Graphics.Objects.Properties.GAlarmPropItem oGAlarmPropItem)
         {
             Style columnHeaderStyle = new Style();
@@ -73,6 +75,7 @@ namespace Graphics.Objects
             // A new Style replaces any header style the column had before.
             oDataGridColumn.HeaderStyle = columnHeaderStyle;
         }
+#if false // repeat of GAlarm.7.cs
         public override Size getDefaultSize()
         {
             return new Size(250d, 250d);
@@ -88,6 +91,7 @@ namespace Graphics.Objects
         {
             return typeof(Graphics.Objects.ScriptObjects.IGAlarmViewer);
         }
+#endif
         #endregion
         
         /// <summary>
@@ -163,6 +167,7 @@ namespace Graphics.Objects
             return true;
         }
 
+#if false // repeat of GAlarm.7.cs
         /// <summary>
         /// Set the Filter state handler for each GAlarmPropItem.
         /// </summary>
@@ -315,5 +320,6 @@ namespace Graphics.Objects
             // "Pump%1" becomes "^Pump.*1$".
             return Regex.IsMatch(selectedAlarm.MessageString, sWhere, RegexOptions.IgnoreCase);
         }
+#endif
     }
 }

@@ -32,6 +32,7 @@ namespace Graphics.Objects
             this.alarmGrid.FontStyle = this.font.Italic == true ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
         }
 
+#if false // repeat of GAlarm.8.cs
         /// <summary>
         /// Alarm listesinde seçi olan durumlar olduğunda index bilgisi değişiklik yapar j arbiriini gönderir
         /// </summary>
@@ -46,6 +47,7 @@ namespace Graphics.Objects
                 this.SelectedGridIndex.Expression = ((System.Windows.Controls.DataGrid)sender).SelectedIndex.ToString();
             }
         }
+#endif
 
         private void OnAlarmsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {

@@ -140,6 +140,7 @@ namespace Graphics.Objects
                 ";
         }
 
+#if false // repeat of GAlarm.28.cs
         [SpecialName]
         private string BuildSetAlarmEventScript()
         {
@@ -152,6 +153,7 @@ namespace Graphics.Objects
                 + $"\t\t\t\t{Name.Text}.SetAlarmEvent(parameters);\n"
                 + "\t\t\t}\n\n";
         }
+#endif
         #endregion Private Methods
     }
 }

@@ -23,6 +23,7 @@ namespace Graphics.Objects
     public partial class GButton : AbstractGObjectWithActionRotatable, Kernel.Helpers.IExpandProperty, INumberOfDecimals, Kernel.Tag.IEventHandler, IScriptSetText
     {
 
+#if false // repeat of GButton.9.2.cs
         public override void UpdateLanguageExpression()
         {
             if (LanguageHelper.IsLanguageEnabled)
@@ -47,6 +48,7 @@ namespace Graphics.Objects
             }
             base.UpdateLanguageExpression();
         }
+#endif
 
 
         public override void UpdateLanguageChanged()

@@ -13,6 +13,7 @@ namespace Graphics.Objects
 {
     public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDecimals, Kernel.Tag.IEventHandler, Kernel.Helpers.IExpandProperty, Graphics.Objects.Properties.IScriptSetText
     {
+#if false // repeat of GButton.13.cs
         protected override void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
         {
             if (obj == expression)
@@ -120,6 +121,7 @@ namespace Graphics.Objects
                     view.EndCompoundDo();
             }
         }
+#endif
 
         private void UpdateButtonState(bool pressed)
         {

@@ -82,6 +82,7 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 		}
 	}
 
+#if false // repeat of GButton.14.cs
 	private DictionaryOfScreenTags GetScreenTags()
 	{
 		if (ParentDocument != null)
@@ -91,4 +92,5 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 		// Without a parent document an empty dictionary is returned, so callers never get null.
 		return new DictionaryOfScreenTags();
 	}
+#endif
 }

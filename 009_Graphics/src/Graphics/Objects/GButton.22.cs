@@ -15,6 +15,7 @@ namespace Graphics.Objects
     {
         #region Methods
 
+#if false // repeat of GButton.20.cs
         void ClearGifImage(Image image)
         {
             // A BitmapImage built from a stream keeps that stream open; closing it releases the
@@ -39,6 +40,7 @@ namespace Graphics.Objects
             // release.
             image.Source = null;
         }
+#endif
 
         void ApplyPressedGifBackground()
         {
@@ -62,6 +64,7 @@ namespace Graphics.Objects
             MouseOverBrush.CreateGifBackground((ButtonBase)this.buttonElement);
         }
 
+#if false // repeat of GButton.20.cs
         void ApplyBackgroundGifLoop()
         {
             this.Background.CreateGifBackground((ButtonBase)this.buttonElement);
@@ -81,6 +84,7 @@ namespace Graphics.Objects
         {
             this.PressedBrush.CreateGifBackground((ButtonBase)this.buttonElement);
         }
+#endif
 
         void ApplyBackgroundGifRepeat()
         {
@@ -190,6 +194,7 @@ namespace Graphics.Objects
         #endregion Methods
         #region Nested Types
 
+#if false // repeat of GButton.20.cs
         public enum ButtonTextHorinzontalAlignment
         {
             Left,
@@ -203,6 +208,7 @@ namespace Graphics.Objects
             Center,
             Bottom
         }
+#endif
 
         #endregion Nested Types
     }

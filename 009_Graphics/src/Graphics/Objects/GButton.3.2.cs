@@ -201,6 +201,7 @@ namespace Graphics.Objects
 
         #region Loading
 
+#if false // repeat of GButton.2.cs
         public override void LoadContainer()
             {
             // Loading is skipped on the thread named "SaveHTMLThread".
@@ -234,6 +235,7 @@ namespace Graphics.Objects
             pressedBorderThickness._TopTag.Container = this;
             pressedBorderThickness._BottomTag.Container = this;
             }
+#endif
         #endregion
         }
     }

@@ -207,6 +207,7 @@ namespace Graphics.Objects {
 				}
 			}
 		}
+#if false // repeat of GButton.4.2.cs
 		/// <summary>
 		/// Method fills the options for text wrapping.
 		/// </summary>
@@ -219,6 +220,7 @@ namespace Graphics.Objects {
 			options.Add(ConfigSuite.Internationalization.StringTable.TextWrappingWrapWithOverflow);
 			this.textWrapping.Options = options;
 		}
+#endif
 		/// <summary>
 		/// Method fills the Options for vertical and horizontal text align.
 		/// </summary>

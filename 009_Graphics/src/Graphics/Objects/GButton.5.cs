@@ -12,6 +12,7 @@ namespace Graphics.Objects
 	public partial class GButton : AbstractGObjectWithActionRotatable,
 		Properties.INumberOfDecimals, IEventHandler, IExpandProperty, IScriptSetText
 	{
+#if false // repeat of GButton.5.2.cs
 		public override void Subscribe(IEngine eng, bool activate)
 		{
 			// The flag is true only while the base subscription runs.
@@ -104,6 +105,7 @@ namespace Graphics.Objects
 				UpdateText();
 			}
 		}
+#endif
 
 		private void OnToggleChanged(object a, System.Windows.RoutedEventArgs b)
 		{
@@ -191,6 +193,7 @@ namespace Graphics.Objects
 				((System.Windows.Controls.Control)buttonElement!).BorderThickness = BorderThickness.Thickness;
 		}
 
+#if false // repeat of GButton.5.2.cs
 		public override Type getScriptWrapper()
 		{
 			return typeof(IButton);
@@ -200,5 +203,6 @@ namespace Graphics.Objects
 		{
 			return new GButtonBindings.ButtonScriptObject(this);
 		}
+#endif
 	}
 }

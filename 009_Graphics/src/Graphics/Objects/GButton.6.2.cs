@@ -321,6 +321,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GButton.7.cs
         /// <summary>
         /// Get or sets the color that is used to draw the background of the primitive.
         /// </summary>
@@ -362,5 +363,6 @@ namespace Graphics.Objects
                 SetChanged("BorderBrush");
             }
         }
+#endif
     }
 }

@@ -173,6 +173,7 @@ namespace Graphics.Objects
             ParentDocument.Window.OpenGraphic(ButtonAction.ActionTarget.SelectedValue, screenTags);
         }
 
+#if false // repeat of GButton.20.cs
         private void UpdateButtonContent()
 		{
 			// Indexes 2 to 5 choose grid orientation and the second flag; any index above 5 leaves
@@ -207,6 +208,7 @@ namespace Graphics.Objects
                 ((ContentControl)buttonElement).Content = CreateContentGrid(Orientation.Horizontal, true);
 			}
 		}
+#endif
 
         private string GetExpressionText()
         {

@@ -8,6 +8,7 @@ namespace Graphics.Objects
 {
     public partial class GButton : AbstractGObjectWithActionRotatable, Properties.INumberOfDecimals, Kernel.Tag.IEventHandler, Kernel.Helpers.IExpandProperty, Properties.IScriptSetText
     {
+#if false // repeat of GButton.8.2.cs
         public override void ExecuteHotKey(Properties.GHotKeys hotKey, Properties.HotKeyExecuteAction action)
         {
             GButton button = this;
@@ -180,6 +181,7 @@ namespace Graphics.Objects
 
             ParentDocument.Window.OpenGraphic(ButtonAction.ActionTarget.SelectedValue, args);
         }
+#endif
         private void UpdateButtonContent2()
         {
             // Underscores are doubled because WPF reads a single underscore as an access-key

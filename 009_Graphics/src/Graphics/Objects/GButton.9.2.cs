@@ -2,6 +2,7 @@ namespace Graphics.Objects
 {
     public partial class GButton : AbstractGObjectWithActionRotatable, Properties.INumberOfDecimals, Kernel.Tag.IEventHandler, Kernel.Helpers.IExpandProperty, Properties.IScriptSetText
     {
+#if false // repeat of GButton.9.cs
         public override void CompiledObject_ScreenTagChangedDelegate(string screenTagName)
         {
             // Only script-variable expressions that concatenate text ("+") with a screen variable
@@ -14,6 +15,7 @@ namespace Graphics.Objects
 
             UpdateText();
         }
+#endif
 
         private System.Windows.Controls.StackPanel CreateContentPanel(System.Windows.Controls.Orientation orientation, bool TextLeft)
         {

@@ -37,6 +37,7 @@ namespace Graphics.Objects
 		[DataMember(Name = "ToggleButton", IsRequired=false)]
 		GPropBool toggleButtonSetting = new GPropBool();
 
+#if false // repeat of GButton.23.cs
 		[DataMember(Name = "Tag", IsRequired=false)]
 		GPropEditTag tagEditor = new GPropEditTag();
 
@@ -69,10 +70,12 @@ namespace Graphics.Objects
 
 		[DataMember(Name = "Background", IsRequired=false)]
 		GPropBrush backgroundBrush = new GPropBrush();
+#endif
 
 		[DataMember(Name = "Foreground", IsRequired=false)]
 		GPropBrush foreground = new GPropBrush();
 
+#if false // repeat of GButton.23.cs
 		[DataMember(Name = "BorderBrush", IsRequired=false)]
 		GPropBrush borderBrush = new GPropBrush();
 
@@ -96,6 +99,7 @@ namespace Graphics.Objects
 
 		[DataMember(Name = "ButtonType")]
 		GPropCombo buttonType = new GPropCombo();
+#endif
 
 		/// <summary>
 		/// The serialized name keeps this spelling. Correcting it would drop the value from screens
@@ -104,14 +108,17 @@ namespace Graphics.Objects
 		[DataMember(Name = "TextVertcialAlign", IsRequired=false)]
 		GPropCombo textVertcialAlign = new GPropCombo();
 
+#if false // repeat of GButton.23.cs
 		[DataMember(Name = "TextHorizontalAlign", IsRequired=false)]
 		GPropCombo textHorizontalAlign = new GPropCombo();
 
 		UniformGrid layoutGrid = null;
 		FrameworkElement buttonElement = null;
+#endif
 		bool isPressed;
 		bool isSuppressed;
 		Timer holdTimer;
+#if false // repeat of GButton.23.cs
 		GBrushes brushes;
 
 		public GButton()
@@ -349,5 +356,6 @@ namespace Graphics.Objects
 			// are kept, and only the pressed thickness changes.
 			buttonElement.Style = BuildButtonStyle(null, new Thickness(left, top, right, bottom), null, null);
 		}
+#endif
 	}
 }

@@ -13,6 +13,7 @@ namespace Graphics.Objects;
 
 public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDecimals, IEventHandler, IExpandProperty, IScriptSetText
 {
+#if false // repeat of GButton.2.cs, GButton.3.cs
     /// <summary>
     /// Detaches every tag and expression this button holds from its container: all brush
     /// expressions, each side of both border thicknesses, the momentary and toggle tags, and the
@@ -150,6 +151,7 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
         toolTipTextMessage = string.Format(StringTable.GButton_TargetNotFound, ButtonAction.ActionTarget.SelectedValue, Name.Text);
         Logger.Log(LogLevel.MessageSeverity.Error, toolTipTextMessage);
     }
+#endif
 
     /// <summary>
     /// Indexes 0, 1 and 2 map to Top, Center and Bottom. Any other index leaves the alignment

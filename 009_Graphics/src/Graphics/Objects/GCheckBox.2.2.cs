@@ -21,6 +21,7 @@ using Graphics.UserControl.Interface;
 namespace Graphics.Objects {
     public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable, INumberOfDecimals, IEventHandler, IScriptSetText {
 
+#if false // repeat of GCheckBox.cs
         /// <summary>
         /// In runtime the change is queued to the UI thread and the method returns; if no
         /// dispatcher is set, the change is dropped. In the designer it is applied at once on the
@@ -36,6 +37,7 @@ namespace Graphics.Objects {
 
             ApplyPropertyChange(obj, e);
         }
+#endif
 
         private void ApplyPropertyChange(object obj, PropertyChangedEventArgs e) {
             if (_component == null)

@@ -211,6 +211,7 @@ namespace Graphics.Objects
         #endregion
 
         #region Esign
+#if false // repeat of GCheckBox.7.cs
         public bool HasEsign()
         {
             // Without an action object there is nothing that could request a signature, so the
@@ -219,6 +220,7 @@ namespace Graphics.Objects
                 return WSinF0KZaF.HasEsign;
             return false;
         }
+#endif
      
         #endregion
 

@@ -15,6 +15,7 @@ namespace Graphics.Objects
 		#region Audit
 
 
+#if false // repeat of GCheckBox.7.cs
 		/**************************************************************************
 		** Returns a string description of the e-signature configuration of
 		** this graphic element. Such message is stored as an event in the
@@ -29,12 +30,14 @@ namespace Graphics.Objects
 			}
 			return WSinF0KZaF.GetMessage(); 
 		}
+#endif
 
 
 		#endregion
 
 		#region IDisposable
 
+#if false // repeat of GCheckBox.7.cs
 		protected override void Dispose(bool disposing)
 		{
 			// Makes disposal repeatable: after the first full run, later calls return here and
@@ -176,9 +179,11 @@ namespace Graphics.Objects
 			base.Dispose(disposing);
 			disposed = true;
 		}
+#endif
 
         #endregion
 
+#if false // repeat of GCheckBox.cs
         /// <summary>
         /// Every property change from a sub-object arrives here and is applied through
         /// DispatchIfNecessary.
@@ -187,6 +192,7 @@ namespace Graphics.Objects
 		{
 			((Action)(() => ApplyPropertyChange(sender, args))).DispatchIfNecessary();
 		}
+#endif
 
 		void ApplyContentGifBackground()
 		{
@@ -221,11 +227,13 @@ namespace Graphics.Objects
 			backgroundBrush.CreateGifBackground((Grid)(object)Component);
 		}
 
+#if false // repeat of GCheckBox.7.cs
 		void CaptureCheckedState()
 		{
 			// IsChecked is a nullable bool, so a three-state box stores null here when it is
 			// indeterminate.
 			CheckedState = CheckBoxControl.IsChecked;
 		}
+#endif
 	}
 }

@@ -21,6 +21,7 @@ namespace Graphics.Objects
     {
         #region Properites & Variables
 
+#if false // repeat of GCheckBox.8.cs
         [AttributeCategory("Category_Configuration")]
         [AttributeTooltip("PropertyGrid_Config_Esign")]
         [AttributeDisplayName("DisplayName_Esign")]
@@ -43,11 +44,13 @@ namespace Graphics.Objects
             get => numberOfDecimals;
             set => numberOfDecimals = value;
         }
+#endif
 
         #endregion
 
  
 
+#if false // repeat of GCheckBox.8.cs
         /// <summary>
         /// zwraca Domyslny rozmiar obiektu
         /// </summary>
@@ -143,6 +146,7 @@ namespace Graphics.Objects
             checkBox.Content = (LanguageHelper.GetLanguageValue(textExpression.Expr)).Replace("_", "__");
             base.UpdateLanguageChanged();
         }
+#endif
 
         /// <summary>
         /// DataContract deserialization runs no constructors or field initializers, so members

@@ -9,6 +9,7 @@ namespace Graphics.Objects
 {
     public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable, INumberOfDecimals, Kernel.Tag.IEventHandler, IScriptSetText
     {
+#if false // repeat of GCheckBox.3.2.cs
 	    public override string HTMLHeadCode
 	    {
 	    	get
@@ -106,6 +107,7 @@ namespace Graphics.Objects
 		        return script;
 	    	}
 	    }
+#endif
 
 	    public override string HTMLHeadScript
 	    {

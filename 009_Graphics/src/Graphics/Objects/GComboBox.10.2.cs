@@ -15,6 +15,7 @@ namespace Graphics.Objects
         INumberOfDecimals
     {
         #region Interface IEventHandler
+#if false // repeat of GComboBox.10.cs
         /// <summary>
         /// Replaces any earlier action under the same name, so the newest one wins. The index and
         /// text handlers exclude each other: once one is queued, an attempt to add the other is
@@ -60,8 +61,10 @@ namespace Graphics.Objects
                 item.Value.Invoke();
             }
         }
+#endif
         #endregion Interface IEventHandler
 
+#if false // repeat of GComboBox.10.cs
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             // Set before the queued actions run, so those actions see the element as loaded.
@@ -76,6 +79,7 @@ namespace Graphics.Objects
                 SyncSelectedValues(sender);
             }
         }
+#endif
         private void OnComboBoxKeyDown(object sender, KeyEventArgs e)
         {
             if ((sender as ComboBox).IsEditable)
@@ -110,6 +114,7 @@ namespace Graphics.Objects
 
             }
         }
+#if false // repeat of GComboBox.10.cs
         public void ClearItemTextDictionary()
         {
             itemTextMap?.Clear();
@@ -199,6 +204,7 @@ namespace Graphics.Objects
 
             return;
         }
+#endif
 
     }
 }

@@ -16,6 +16,7 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GComboBox.12.cs
         /// <summary>
         /// Updates the content of the Combo box when the language changes
         /// </summary>     
@@ -81,6 +82,7 @@ namespace Graphics.Objects
 
             SubscribeSelectionLogic();
         }
+#endif
 
         private void SubscribeSelectionLogic()
         {

@@ -71,6 +71,7 @@ namespace Graphics.Objects
         }
 
         #endregion
+#if false // repeat of GComboBox.12.cs
         public override Type getScriptWrapper()
         {
             return typeof(Graphics.Objects.ScriptObjects.IComboBox);
@@ -80,6 +81,7 @@ namespace Graphics.Objects
         {
             return new ComboBoxScriptObject(this);
         }
+#endif
 
         public override void UpdateLanguageExpression()
         {

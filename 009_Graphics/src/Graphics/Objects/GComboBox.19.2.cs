@@ -33,6 +33,7 @@ public partial class GComboBox :
 {
 	#region Public Methods
 
+#if false // repeat of GComboBox.18.cs
 	/// <summary>
 	/// Attiva le notifiche al verificarsi della variazione di qualche proprietà per le qual sia necessario uno step di rivalutazione interno.
 	/// </summary>
@@ -156,6 +157,7 @@ public partial class GComboBox :
 		// Both paths report true to the caller.
 		return true;
 	}
+#endif
 	#endregion
 
 	#region Private Methods
@@ -173,6 +175,7 @@ public partial class GComboBox :
 		initialized = true;
 	}
 
+#if false // repeat of GComboBox.18.cs
 	/// <summary>
 	/// This never returns null. Without a parent document, tag set or dictionary, a new empty
 	/// dictionary is returned on each call, so anything added to it is not kept.
@@ -185,5 +188,6 @@ public partial class GComboBox :
 		}
 		return new Dictionary<string, string>();
 	}
+#endif
 	#endregion
 }

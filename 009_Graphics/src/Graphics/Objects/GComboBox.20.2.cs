@@ -22,6 +22,7 @@ namespace Graphics.Objects
 {
     public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable, Kernel.Tag.IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GComboBox.18.cs
         /// <summary>
         /// Verarbeite ggf. Events der Items, falls sie hinzugefügt werden.
         /// </summary>
@@ -67,6 +68,7 @@ namespace Graphics.Objects
                     break;
             }
         }
+#endif
 
         private void RegisterTagItem(bool runtime, ITagProperty tag, GComboBoxTagItem gitem, IEventHandler handler)
         {

@@ -154,6 +154,7 @@ namespace Graphics.Objects
 
         }
 
+#if false // repeat of GComboBox.21.cs
         public ITypeString GetScreenTag(string sTemp, bool needHookEvent)
         {
             ITypeString staticName = null;
@@ -234,6 +235,7 @@ namespace Graphics.Objects
 
             return result;
         }
+#endif
 
         #endregion Methods
     }

@@ -18,6 +18,7 @@ namespace Graphics.Objects
         #region Clone
 
 
+#if false // repeat of GComboBox.24.cs
         public override object Clone()
         {
             // Each style, list and setting object is cloned one by one so that editing the copy
@@ -61,9 +62,11 @@ namespace Graphics.Objects
             clone.CornerRadius = CornerRadius.Clone() as GCornerRadius;
             return clone;
         }
+#endif
         #endregion
 
         #region Methods
+#if false // repeat of GComboBox.24.cs
         public override void ResetFunctionNames()
         {
             base.ResetFunctionNames();
@@ -126,6 +129,7 @@ namespace Graphics.Objects
             result &= highlightItem.Validate("", ref errors, "HighlightItem", Name.Text, fileName);
            return result;
         }
+#endif
 
         private bool ContainsRuntimeItem(object item)
         {
@@ -152,6 +156,7 @@ namespace Graphics.Objects
         #endregion
 
         #region Esign Methods
+#if false // repeat of GComboBox.24.cs
         public bool HasEsign()
         {
             // Without an e-signature configuration the element needs no signature and its audit
@@ -171,6 +176,7 @@ namespace Graphics.Objects
             }
             return esignConfig.GetMessage();
         }
+#endif
 
         #endregion
     }

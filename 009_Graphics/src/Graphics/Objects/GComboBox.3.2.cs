@@ -22,6 +22,7 @@ namespace Graphics.Objects
 {
     public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable, IEventHandler, Properties.INumberOfDecimals
     {
+#if false // repeat of GComboBox.3.cs
         public override string HTMLLogics
         {
             get
@@ -160,6 +161,7 @@ namespace Graphics.Objects
                 return listRes;
             }
         }
+#endif
 
         private string BuildOptionsScript(string options, string optionsID, ref int cont, bool tagsOnly)
         {

@@ -61,6 +61,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GComboBox.7.2.cs
         /// <summary>
         /// Texto selecionado no combo
         /// </summary>
@@ -80,6 +81,7 @@ namespace Graphics.Objects
                 this.selectedText = value;
             }
         }
+#endif
 
         /// <summary>
         /// Obtém o código HTML a ser executado quando screenTag altera

@@ -13,6 +13,7 @@ namespace Graphics.Objects
 {
     public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GComboBox.8.cs
         /// <summary>
         /// Loads the saved look. Outside runtime, only the colours of the content control are set.
         /// Once subscribed, colours also apply to the plain component, values saved for opening are
@@ -158,6 +159,7 @@ namespace Graphics.Objects
                     break;
             }
         }
+#endif
 
         private void OnDropDownOpened(object o, EventArgs e)
         {
@@ -172,6 +174,7 @@ namespace Graphics.Objects
 
         #region IGObject
 
+#if false // repeat of GComboBox.8.cs
         public override void GetLogics(IList<ILogicalUnit> units)
         {
             base.GetLogics(units);
@@ -183,8 +186,10 @@ namespace Graphics.Objects
                 t.GetLogics(units);
             }
         }
+#endif
         #endregion
 
+#if false // repeat of GComboBox.8.cs
         /// <summary>
         /// Picks the initial selection after the items are rebuilt. If the index binding is absent
         /// or tag-driven, the index expression is parsed as a literal number, and anything
@@ -238,6 +243,7 @@ namespace Graphics.Objects
                 SubscribeSelectionLogic();
             }
         }
+#endif
     }
 
 }

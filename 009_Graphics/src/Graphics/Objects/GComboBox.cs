@@ -18,6 +18,7 @@ namespace Graphics.Objects
 
         #region Members
 
+#if false // repeat of GComboBox.27.cs
         /// <summary>
         /// ItemsList
         /// </summary>
@@ -47,6 +48,7 @@ namespace Graphics.Objects
         /// </summary>
         [DataMember(Name = "SelectedIndex")]
         private GExpr selectedIndex;
+#endif
 
         /// <summary>
         /// SelectedText
@@ -54,11 +56,13 @@ namespace Graphics.Objects
         [DataMember(Name = "SelectedText")]
         private GExpr selectedText;
 
+#if false // repeat of GComboBox.27.cs
         /// <summary>
         /// CornerRadius
         /// </summary>
         [DataMember(Name = "CornerRadius")]
         private GCornerRadius cornerRadius;
+#endif
 
         /// <summary>
         /// Foreground
@@ -72,11 +76,13 @@ namespace Graphics.Objects
         [DataMember(Name = "Background", IsRequired = false)]
         private GPropBrush background;
 
+#if false // repeat of GComboBox.27.cs
         /// <summary>
         /// HighlightItem
         /// </summary>
         [DataMember(Name = "HighlightItem", IsRequired = false)]
         private GPropBrush highlightItem;
+#endif
 
         /// <summary>
         /// NumberOfDecimals
@@ -94,17 +100,21 @@ namespace Graphics.Objects
 
         #region Variables
 
+#if false // repeat of GComboBox.27.cs
         private ComboBox comboBox;
+#endif
 
         private Grid grid;
 
         private Label headerLabel;
 
+#if false // repeat of GComboBox.27.cs
         public bool OnOpenUpdated;
 
         private List<GComboBoxTagItem> tagItems;
 
         private List<GComboBoxTag> tags;
+#endif
 
         private Dictionary<GComboBoxRuntimeItem, ITagProperty> tagProperties;
 
@@ -112,11 +122,15 @@ namespace Graphics.Objects
 
         private Dictionary<GComboBoxRuntimeItem, bool> enabledByItem;
 
+#if false // repeat of GComboBox.27.cs
         private List<GComboBoxRuntimeItem> runtimeItems;
+#endif
 
         private List<object> pendingItems;
 
+#if false // repeat of GComboBox.27.cs
         private Dictionary<string, System.Action> actionsByName;
+#endif
 
         private int cachedItemCount;
 
@@ -143,6 +157,7 @@ namespace Graphics.Objects
 
         #endregion Variables
 
+#if false // repeat of GComboBox.27.cs
         [Browsable(false)]
         public override string NamePrefix
         {
@@ -390,5 +405,6 @@ namespace Graphics.Objects
                 return (txt1);
             }
         }
+#endif
     }
 }

@@ -81,6 +81,7 @@ namespace Graphics.Objects
         }
 
 
+#if false // repeat of GDataGrid.8.cs
         protected override void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)
         {
             // This notification is ignored, so it never reaches the base handler or SetChanged.
@@ -190,5 +191,6 @@ namespace Graphics.Objects
             // Senders not handled above go to the base implementation.
             base.ProcessPropertyChanged(obj, e);
         }
+#endif
     }
 }

@@ -15,6 +15,7 @@ namespace Graphics.Objects
     public partial class GDataGrid : AbstractGObjectWithoutAction, IEventHandler
     {
         #region IGObject methods
+#if false // repeat of GDataGrid.3.cs, GDataGrid.4.cs
         public override bool SetNotificationChange()
         {
             base.SetNotificationChange();
@@ -95,6 +96,7 @@ namespace Graphics.Objects
             Config.Filter = Config.InitialFilter;
             Config.OrderBy = Config.InitialOrderBy;
         }
+#endif
 
         #endregion
         private void ParseTagBindings(string expression, IEngine engine, bool subscribe)

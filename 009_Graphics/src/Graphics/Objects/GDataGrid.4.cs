@@ -66,6 +66,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GDataGrid.4.2.cs
         public override void Subscribe(IEngine e, bool activate)
         {
             ((Editors.AbstractPropertyContainer)Config).Subscribe(e, activate);
@@ -165,6 +166,7 @@ namespace Graphics.Objects
             if (cellFont != null)
                 cellFont.Subscribe(e, activate);
         }
+#endif
 
         private void CheckCsvModified(object state)
         {
@@ -203,6 +205,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GDataGrid.4.2.cs
         private void OnCellEditEnding(object sender, System.Windows.Controls.DataGridCellEditEndingEventArgs e)
         {
             if (e.Column == null)
@@ -249,5 +252,6 @@ namespace Graphics.Objects
             // The message filled by WriteCsv is reported after every write attempt.
             gridConfig.UpdateTagError(message);
         }
+#endif
     }
 }

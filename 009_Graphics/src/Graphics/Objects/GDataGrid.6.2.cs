@@ -102,12 +102,14 @@ namespace Graphics.Objects
             this.CompleteInitialization();
         }
 
+#if false // repeat of GDataGrid.6.cs
         public string GetConnItem()
         {
             // Type 0 uses the column configuration's own connection; every other type uses the
             // audit database.
             return this.Config.Type == 0 ? this.Config.ConnectionItem : ProjectSettingsHandler.AuditDatabase;
         }
+#endif
 
         public string GetQuery()
         {

@@ -11,6 +11,7 @@ namespace Graphics.Objects
     {
         #region Public propert
 
+#if false // repeat of GDataGrid.6.2.cs
         public string GetQuery()
         {
             string result = "";
@@ -77,6 +78,7 @@ namespace Graphics.Objects
 
             return result + "]";
         }
+#endif
 
         private string GetTextAlignment(int num)
         {

@@ -16,6 +16,7 @@ namespace Graphics.Objects
 {
     public partial class GDataGrid : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler
     {
+#if false // repeat of GDataGrid.cs
         /// <summary>
         /// Builds the grid from the saved configuration. Returns early, with nothing applied, when
         /// CheckViability fails. Subscribed grids keep the original headers for translation; other
@@ -117,6 +118,7 @@ namespace Graphics.Objects
         {
             base.CleanContainer();
         }
+#endif
 
         /// <summary>
         /// Gives each text column its own header style. The column at index a in dataGrid.Columns

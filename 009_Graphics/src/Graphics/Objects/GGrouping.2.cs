@@ -12,6 +12,7 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GGrouping : AbstractGObjectWithActionRotatable
     {
+#if false // repeat of GGrouping.4.cs
         [Browsable(false)]
         public override string HTMLBodyCode
         {
@@ -135,6 +136,7 @@ namespace Graphics.Objects
                 return htmlString;
             }
         }
+#endif
 
         public override bool HasError
         {

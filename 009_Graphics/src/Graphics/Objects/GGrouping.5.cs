@@ -24,6 +24,7 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
 
     #region Methods
 
+#if false // repeat of GGrouping.2.cs
     /// <summary>
     /// Reports an error when the base object, the background property or any child reports one; the
     /// child check runs over every entry, so it expects no null entries in childObjects.
@@ -50,6 +51,7 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
             tOut &= rChild.Validate(ref errors, fileName);
         return tOut;
     }
+#endif
 
     protected override void Dispose(bool disposing)
     {

@@ -8,6 +8,7 @@ namespace Graphics.Objects
 {
     internal partial class GListBox : AbstractGObjectWithActionRotatable, ICloneable, Kernel.Tag.IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GListBox.12.2.cs
         private void ExecuteSelecionChanged()
         {
             if (_selectionChanged == null)
@@ -37,6 +38,7 @@ namespace Graphics.Objects
             }
             return false;
         }
+#endif
         private void UpdateSelectedText(ListBoxItem lbi)
         {
             string s;

@@ -20,6 +20,7 @@ namespace Graphics.Objects
 	public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
 	{
 
+#if false // repeat of GMatrixGrid.13.cs
 		public override void Subscribe(IEngine e, bool activate)
 		{
 			EngineUpdateHandler handler = new EngineUpdateHandler();
@@ -95,6 +96,7 @@ namespace Graphics.Objects
 
 			SubscribeTags(handler.engine, handler.updateFlag);
 		}
+#endif
 
 		/// <summary>
 		/// Cells whose third element is a CellBinding are (un)subscribed. A tag key also
@@ -188,6 +190,7 @@ namespace Graphics.Objects
 			}
 		}
 
+#if false // repeat of GMatrixGrid.13.cs
 		/// <summary>
 		/// Tag names are read from the expression source with its '@' markers trimmed, and each
 		/// resolved property is then (un)subscribed.
@@ -251,6 +254,7 @@ namespace Graphics.Objects
 		{
 			RebuildGrid(currentDepth + 1, true);
 		}
+#endif
 	}
 }
 #pragma warning restore CA1416

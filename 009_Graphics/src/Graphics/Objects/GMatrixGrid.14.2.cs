@@ -10,6 +10,7 @@ namespace Graphics.Objects
 {
     public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GMatrixGrid.13.cs
         public void Last()
         {
             int tagSize = 0;
@@ -21,6 +22,7 @@ namespace Graphics.Objects
 
             RebuildGrid(tagSize - 1, true);
         }
+#endif
 
         private void UpdateNavigationButtons()
         {
@@ -57,10 +59,12 @@ namespace Graphics.Objects
             depthIndex.Expression = currentDepth.ToString();
         }
 
+#if false // repeat of GMatrixGrid.14.cs
         public void UpdateZIndex()
         {
             RebuildGrid(currentDepth, true);
         }
+#endif
 
         private void RebuildGrid(int page, bool bReset = true)
         {
@@ -102,6 +106,7 @@ namespace Graphics.Objects
                 UpdateDepthExpression();
         }
 
+#if false // repeat of GMatrixGrid.14.cs
         public void ProcessEvent(IEvent ev)
         {
             if (ev.Info == columnIndex)
@@ -205,5 +210,6 @@ namespace Graphics.Objects
                 return;
             }
         }
+#endif
     }
 }

@@ -118,6 +118,7 @@ namespace Graphics.Objects
                 Dispatcher.CurrentDispatcher.BeginInvoke(new Action(UpdateCells), DispatcherPriority.ContextIdle);
         }
 
+#if false // repeat of GMatrixGrid.15.cs
         /// <summary>
         /// Seleziona la cella presente in riga e colonna specificato
         /// </summary>
@@ -209,5 +210,6 @@ namespace Graphics.Objects
 
             return grid;
         }
+#endif
     }
 }

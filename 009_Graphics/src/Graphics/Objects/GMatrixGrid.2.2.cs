@@ -23,6 +23,7 @@ namespace Graphics.Objects
         #region IGMatrixGrid Members
 
         #region Properties
+#if false // repeat of GMatrixGrid.2.cs
         //Show Grid Lines
         [AttributeCategory("Category_Configuration"),
         OrderCategory((short)9),
@@ -158,9 +159,11 @@ namespace Graphics.Objects
                 tagName = value; 
             }
         }
+#endif
 
         #endregion
 
+#if false // repeat of GMatrixGrid.2.cs
         /// <summary>
         /// ManageUpgrade to 4.1
         /// </summary>
@@ -197,6 +200,7 @@ namespace Graphics.Objects
             dataSource.AcceptsDataType = false;
             dataSource.InsertBracketInVectors = false;
         }
+#endif
 
         /// <summary>
         /// Sets the default values, colours and index labels of the grid
@@ -266,6 +270,7 @@ namespace Graphics.Objects
             dataSource.InsertBracketInVectors = false;
         }
 
+#if false // repeat of GMatrixGrid.2.cs
         /// <summary>
         /// Function that resizes the Matrix Grid in function of its parameters
         /// </summary>
@@ -298,8 +303,10 @@ namespace Graphics.Objects
                       }
 
                }
+#endif
         #region Functions
 
+#if false // repeat of GMatrixGrid.2.cs
         public void SetLineStyle()
         {
             // Turning grid lines off still leaves the vertical lines; only the horizontal ones are
@@ -342,6 +349,7 @@ namespace Graphics.Objects
         {
             return new MatrixGridScript(this);
         }
+#endif
 
         #endregion
         #endregion

@@ -78,14 +78,17 @@ namespace Graphics.Objects
     [DataContract(Name = "CellHelper", Namespace = "Graphics.Objects")]
     public class CellHelper : IDisposable
     {
+#if false // repeat of CellHelper.cs
         [DataMember(Name = "List")]
         private List<object> list;
 
         [DataMember(Name = "Title")]
         private string title;
+#endif
 
         private bool disposedValue = false;
 
+#if false // repeat of CellHelper.cs
         [OnDeserialized()]
         private void OnDeserialized(StreamingContext context)
         {
@@ -147,5 +150,6 @@ namespace Graphics.Objects
 
             disposedValue = true;
         }
+#endif
     }
 }

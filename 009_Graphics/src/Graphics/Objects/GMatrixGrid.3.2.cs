@@ -19,6 +19,7 @@ namespace Graphics.Objects
     {
         #region Override methods
 
+#if false // repeat of GMatrixGrid.2.cs, GMatrixGrid.3.cs
         public override void LoadContainer()
         {
             // Returns before any container is linked when the calling thread is named
@@ -80,6 +81,7 @@ namespace Graphics.Objects
                 dataGrid.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
             }
         }
+#endif
 
         #endregion
         #region Private methods
@@ -89,6 +91,7 @@ namespace Graphics.Objects
             return cellItems;
         }
 
+#if false // repeat of GMatrixGrid.3.cs
         public string GetSourceType()
         {
             ITypeString sample = null;
@@ -150,6 +153,7 @@ namespace Graphics.Objects
 
             return ((ITypeString)stringType).StringType;
         }
+#endif
 
         private void ApplyBrushes()
         {
@@ -196,6 +200,7 @@ namespace Graphics.Objects
             dataGrid.ColumnHeaderStyle = BuildHeaderStyle();
         }
 
+#if false // repeat of GMatrixGrid.3.cs
         private Style CreateRowHeaderStyle()
         {
             Style rowHeaderStyle = new Style(typeof(DataGridRowHeader));
@@ -224,6 +229,7 @@ namespace Graphics.Objects
 
             return rowHeaderStyle;
         }
+#endif
 
         #endregion
     }

@@ -38,6 +38,7 @@ namespace Graphics.Objects
 
 
         #region public functions
+#if false // repeat of GMatrixGrid.3.cs
         public void RefreshPreview()
         {
             if (dataGrid != null)
@@ -63,6 +64,7 @@ namespace Graphics.Objects
                     ResolveLogicalLinks();
             }
         }
+#endif
 
 
         /// <summary>

@@ -47,6 +47,7 @@ namespace Graphics.Objects
                 SetNavigationVisible(false);
         }
 
+#if false // repeat of GMatrixGrid.4.2.cs
         public void CreateColumns()
         {
             dataGrid.BeginInit();
@@ -134,5 +135,6 @@ namespace Graphics.Objects
 
             dataGrid.EndInit();
         }
+#endif
     }
 }

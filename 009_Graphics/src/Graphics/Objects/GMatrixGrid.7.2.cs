@@ -18,6 +18,7 @@ namespace Graphics.Objects
 {
     public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GMatrixGrid.7.cs
         /// <summary>
         /// atualiza todas as células com o tag passado como argumento
         /// </summary>
@@ -114,6 +115,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
         #region SETUP CONTROL
 

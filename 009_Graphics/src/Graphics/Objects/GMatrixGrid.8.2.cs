@@ -18,6 +18,7 @@ namespace Graphics.Objects
     public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {
         #region Component
+#if false // repeat of GMatrixGrid.8.cs
         protected override FrameworkElement CreateComponent()
         {
             grid = new Grid();
@@ -130,6 +131,7 @@ namespace Graphics.Objects
             dataSource.InsertBracketInVectors = false;
             return grid;
         }
+#endif
         #endregion
         #region SetPagerVisible
         /// <summary>

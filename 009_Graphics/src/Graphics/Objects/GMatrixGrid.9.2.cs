@@ -31,6 +31,7 @@ namespace Graphics.Objects
     {
         #region HANDLERS
         
+#if false // repeat of GMatrixGrid.9.cs
         private void OnSelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             if (string.IsNullOrEmpty(selectedValue.Expr))
@@ -95,6 +96,7 @@ namespace Graphics.Objects
 
             rowIndex.Expression = cellHelper.Title;
         }
+#endif
 
         private void OnTagInputKeyDown(object sender, KeyEventArgs e)
         {
@@ -148,16 +150,19 @@ namespace Graphics.Objects
             this.RebuildGrid(row, true);
         }
 
+#if false // repeat of GMatrixGrid.9.cs
         private void OnFirstClick(object sender, RoutedEventArgs e)
         {
             First();
         }
+#endif
 
         private void OnBeforeClick(object sender, RoutedEventArgs e)
         {
             Before();
         }
 
+#if false // repeat of GMatrixGrid.9.cs
         private void OnNextClick(object sender, RoutedEventArgs e)
         {
             Next();
@@ -167,6 +172,7 @@ namespace Graphics.Objects
         {
             Last();
         }
+#endif
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -181,6 +187,7 @@ namespace Graphics.Objects
         #endregion
 
         #region EVENTS
+#if false // repeat of GMatrixGrid.9.cs
         protected override void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)
         {
             // Sender and args are captured together so the queued callback sees the values from
@@ -206,6 +213,7 @@ namespace Graphics.Objects
 
             this.OnSourcePropertyChanged(pars.sender, pars.args);
         }
+#endif
         #endregion
     }
 }

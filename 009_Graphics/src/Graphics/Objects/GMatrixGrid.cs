@@ -23,30 +23,39 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
 {
     #region Variaveis Privadas
     
+#if false // repeat of GMatrixGrid.21.cs
     private DataGrid dataGrid;
+#endif
     private StackPanel footerPanel;
+#if false // repeat of GMatrixGrid.21.cs
     private Dictionary<Kernel.Tag.ITagProperty, Kernel.Tag.IEvent> subscriptions;
+#endif
     /// <summary>
     /// -1 means no cell is selected; DgZIndex returns this value unchanged.
     /// </summary>
     private int currentIndex = -1;
 
+#if false // repeat of GMatrixGrid.21.cs
     private Kernel.Tag.ITagProperty tagProperty;
+#endif
 
     private bool isRefreshing;
 
     #endregion
     #region Itens
     
+#if false // repeat of GMatrixGrid.21.cs
     /// <summary>
     /// Itens do grafico de grade.
     /// </summary>
     [DataMember(Name = "Items")]
     private ObservableCollection<CellHelper> cellItems = new ObservableCollection<CellHelper>();
+#endif
     
     #endregion
     #region Configuração
     
+#if false // repeat of GMatrixGrid.21.cs
     /// <summary>
     /// DataContractSerializer runs neither constructors nor field initializers when it reads an
     /// object, so on a loaded grid these fields hold only what was stored, and a member missing
@@ -66,22 +75,28 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     private Graphics.Objects.Properties.GPropBool inputEnable = new Graphics.Objects.Properties.GPropBool();
     [DataMember(Name = "CellAutoSize")]
     private Graphics.Objects.Properties.GPropBool cellAutoSize = new Graphics.Objects.Properties.GPropBool();
+#endif
     [DataMember(Name = "ColumnHeaderBgd")]
     private Graphics.Objects.Properties.GPropBrush columnHeaderBgd = new Graphics.Objects.Properties.GPropBrush();
+#if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "ColumnHeaderFgd")]
     private Graphics.Objects.Properties.GPropBrush columnHeaderFgd = new Graphics.Objects.Properties.GPropBrush();
+#endif
     [DataMember(Name = "RowHeaderBgd")]
     private Graphics.Objects.Properties.GPropBrush rowHeaderBgd = new Graphics.Objects.Properties.GPropBrush();
     [DataMember(Name = "RowHeaderFgd")]
     private Graphics.Objects.Properties.GPropBrush rowHeaderFgd = new Graphics.Objects.Properties.GPropBrush();
+#if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "Background")]
     private Graphics.Objects.Properties.GPropBrush background = new Graphics.Objects.Properties.GPropBrush();
     [DataMember(Name = "Foreground")]
     private Graphics.Objects.Properties.GPropBrush foreground = new Graphics.Objects.Properties.GPropBrush();
     [DataMember(Name = "LineColor")]
     private Graphics.Objects.Properties.GPropBrush lineColor = new Graphics.Objects.Properties.GPropBrush();
+#endif
     [DataMember(Name = "AlternatedLineColor")]
     private Graphics.Objects.Properties.GPropBrush altLineColor = new Graphics.Objects.Properties.GPropBrush();
+#if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "SelectedLine")]
     private Graphics.Objects.Properties.GPropBrush selectedLine = new Graphics.Objects.Properties.GPropBrush();
     [DataMember(Name = "RowHeight")]
@@ -90,20 +105,25 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     private GPropEditDouble columnWidth = new GPropEditDouble();
     [DataMember(Name = "ShowGridLines")]
     private Graphics.Objects.Properties.GPropBool showGridLines = new Graphics.Objects.Properties.GPropBool();
+#endif
     [DataMember(Name = "GFont")]
     private Graphics.Objects.Properties.GFont gFont = new Graphics.Objects.Properties.GFont();
+#if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "NumberOfDecimals")]
     private Graphics.Objects.Properties.GNumberOfDecimals numberOfDecimals = new Graphics.Objects.Properties.GNumberOfDecimals
                                                                        {
                                                                            UseDefault = true
                                                                        };
+#endif
     [DataMember(Name = "Esign")]
     private Graphics.Objects.Properties.GEsignConfig esign = new Graphics.Objects.Properties.GEsignConfig();
+#if false // repeat of GMatrixGrid.21.cs
     /// <summary>
     /// Not a DataMember, so it is never stored; _Brushes creates it on first access after
     /// construction or loading.
     /// </summary>
     private Graphics.Objects.Properties.GBrushes brushes;
+#endif
     #endregion
     #region Valores Processados
     
@@ -115,7 +135,9 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     
     private Dictionary<CellKey, MatrixCells.CellInfo> cellTags;
 
+#if false // repeat of GMatrixGrid.21.cs
     private Grid grid;
+#endif
 
     private bool isLoading;
 
@@ -124,6 +146,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     #endregion
     #region Design-time
 
+#if false // repeat of GMatrixGrid.21.cs
     [Browsable(false)]
     public int DgZIndex
     {
@@ -181,9 +204,11 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
             base.ParentSecurity = value;
         }
     }
+#endif
     #endregion
     #region Construtor/Destrutor
     
+#if false // repeat of GMatrixGrid.21.cs
     public GMatrixGrid()
     {
         // These names are set only here, so a grid read by the serializer keeps whatever names
@@ -196,6 +221,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
         ConfigureTagDisplays();
         SetNotificationChange();
     }
+#endif
     
     #endregion
 
@@ -211,6 +237,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
         return Kernel.Tag.TagManager.GetTagSize(tagName, dimension);
     }
 
+#if false // repeat of GMatrixGrid.21.cs
     [AttributeTooltip("PropertyGrid_Config_DataSource")]
     [AttributeCategory("Category_Configuration")]
     [OrderCategory(1)]
@@ -491,4 +518,5 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
             return brushes;
         }
     }
+#endif
 }

@@ -18,6 +18,7 @@ namespace Graphics.Objects
 {
   public partial class GMenu : AbstractObjectWithItems, ICloneable
   {
+#if false // repeat of GMenu.11.cs
     public enum MenuLineStyle
     {
       Solid,
@@ -129,6 +130,7 @@ namespace Graphics.Objects
       base.Dispose(disposing);
       disposed = true;
     }
+#endif
 
     private void RenderScrollerGifLoop()
     {
@@ -164,10 +166,12 @@ namespace Graphics.Objects
     }
 
     #region Private methods
+#if false // repeat of GMenu.11.cs
     private bool IsThisObject(IGraphicObject o)
     {
       return (o == this);
     }
+#endif
 
     private void RebuildMenuItems()
     {

@@ -28,6 +28,7 @@ namespace Graphics.Objects
 
         #region GBaseClass: ILogic Methods
 
+#if false // repeat of GMenu.6.cs
         public override void GetLogics(IList<ILogicalUnit> units)
         {
             base.GetLogics(units);
@@ -81,9 +82,11 @@ namespace Graphics.Objects
             // return new script wrapper
             return new MenuScript(this);
         }
+#endif
         #endregion
 
         #region ICloneable Member
+#if false // repeat of GMenu.6.cs
         public override object Clone()
         {
             // Each property object is cloned separately so the copy does not share mutable
@@ -98,9 +101,11 @@ namespace Graphics.Objects
 
             return obj;
         }
+#endif
         #endregion
 
         #region Paint/Draw Handlers
+#if false // repeat of GMenu.6.cs
         public void PaintHeader()
         {
             MenuConfig.FontColor = Foreground.SelectedBrush;
@@ -146,6 +151,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
         
         private void ApplyBrushesToItems(MenuItem menuItem)
         {
@@ -181,6 +187,7 @@ namespace Graphics.Objects
         #endregion
         
         #region DispatcherObject Methods
+#if false // repeat of GMenu.6.cs
         protected override void ProcessPropertyChanged(object obj, System.ComponentModel.PropertyChangedEventArgs e)
         {
             #region set the property of the Dispatcher Object
@@ -212,6 +219,7 @@ namespace Graphics.Objects
             OnSourcePropertyChanged(args.xBrush, args.xDefinition);
             #endregion
         }
+#endif
         #endregion
     }
 }

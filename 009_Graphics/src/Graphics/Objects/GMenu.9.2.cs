@@ -224,6 +224,7 @@ namespace Graphics.Objects
                  pressedBrush.Validate("", ref errors, "PressedBrush", Name.Text, fileName, "");
         }
 
+#if false // repeat of GMenu.11.cs
         public override IList<CsToJsObject> CsToJsObjectsList
         {
             get
@@ -262,6 +263,7 @@ namespace Graphics.Objects
                 return lco;
             }
         }
+#endif
 
         #endregion override
     }

@@ -20,9 +20,12 @@ namespace Graphics.Objects
     [AttributeDisplayName("DisplayName_GMenu")]
     public partial class GMenu : AbstractObjectWithItems, ICloneable
     {
+#if false // repeat of GMenu.12.cs
         public Menu m_oMenu;
         private ScrollViewer scrollViewer;
+#endif
         #region GMenu
+#if false // repeat of GMenu.12.cs
         /// <summary>
         /// These DataMember names are the saved format. Renaming one stops existing designs from
         /// restoring that value.
@@ -33,18 +36,22 @@ namespace Graphics.Objects
         private GPropBrush backgroundBrush;
         [DataMember(Name = "Foreground")]
         private GPropBrush foregroundBrush;
+#endif
         [DataMember(Name = "PressedBrush")]
         private GPropBrush pressedBrush;
         [DataMember(Name = "Format")]
         private GFont m_oFormat;
+#if false // repeat of GMenu.12.cs
         [DataMember(Name = "Orientation")]
         private GPropCombo orientationCombo;
+#endif
         #endregion
 
         internal static GMenu Current;
 
         #region Properties
 
+#if false // repeat of GMenu.12.cs
         [Browsable(false)]
         public override string NamePrefix
         {
@@ -170,14 +177,18 @@ namespace Graphics.Objects
                 this.orientationCombo = value;
             }
         }
+#endif
         #endregion
 
         #region Private dictionnaries
+#if false // repeat of GMenu.12.cs
         private Dictionary<GHotKeys, List<GTreeItem>> hotKeyItems;
+#endif
         int cachedWidth;
         int cachedHeight;
         #endregion
 
+#if false // repeat of GMenu.12.cs
         public GMenu()
         {
             this.menuConfig = new GMenuConfig();
@@ -203,5 +214,6 @@ namespace Graphics.Objects
             pressedBrush.ShowImage = System.Windows.Visibility.Collapsed;
             #endregion
         }
+#endif
     }
 }

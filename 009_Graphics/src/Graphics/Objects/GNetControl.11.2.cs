@@ -218,6 +218,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GNetControl.11.cs
         /// <summary>
         /// Actual event handler
         /// </summary>
@@ -268,5 +269,6 @@ namespace Graphics.Objects
             _ = Component;
             return controlInstance as FrameworkElement;
         }
+#endif
     }
 }

@@ -47,15 +47,19 @@ namespace Graphics.Objects
     [DataContract(Name = "GNetControl", Namespace = "Graphics.Objects")]
     public partial class GNetControl : AbstractGObjectNetControls, ICloneable, IEventHandler
     {
+#if false // repeat of GNetControl.15.cs
         public Assembly m_assembly;
 
         public Type m_tControl;
+#endif
 
         #region ConfigSuite
 
         private EventInfo controlEventInfo = null;
 
+#if false // repeat of GNetControl.15.cs
         private object controlInstance = null;
+#endif
 
         private Dictionary<string, EventsConfiguration> eventConfigurations = new Dictionary<string, EventsConfiguration>();
 
@@ -73,6 +77,7 @@ namespace Graphics.Objects
 
         private Dictionary<string, object> propertyValues = new Dictionary<string, object>();
 
+#if false // repeat of GNetControl.15.cs
         public static readonly Type[] NetControlSupportedSuperTypes;
 
         /// <summary>
@@ -81,6 +86,7 @@ namespace Graphics.Objects
         /// </summary>
         [DataMember(Name = "ControlTypeName")]
         private string controlTypeName;
+#endif
 
         [DataMember(Name = "ControlAssemblyName")]
         private string controlAssemblyName;
@@ -88,6 +94,7 @@ namespace Graphics.Objects
         [DataMember(Name = "Content")]
         private GControlGAC content = new GControlGAC();
 
+#if false // repeat of GNetControl.15.cs
         [DataMember(Name = "IsBrowseable")]
         private bool isBrowseable = false;
 
@@ -95,6 +102,7 @@ namespace Graphics.Objects
         private string pathBrowse = null;
 
         private bool hasChanged = false;
+#endif
 
         private System.Timers.Timer pollTimer = null;
 
@@ -103,6 +111,7 @@ namespace Graphics.Objects
         private BackgroundWorker backgroundWorker = null;
         private UniversalEventHandler universalEventHandler;
 
+#if false // repeat of GNetControl.15.cs
         public GNetControl()
         {
         }
@@ -405,5 +414,6 @@ namespace Graphics.Objects
         {
             hasChanged = true;
         }
+#endif
     }
 }

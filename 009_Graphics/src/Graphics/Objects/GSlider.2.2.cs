@@ -140,6 +140,7 @@ namespace Graphics.Objects
       UpdateSlider();
     }
 
+#if false // repeat of GSlider.2.cs
     /// <summary>
     /// Change-pending names differ from the changed names used above. For example, thickness raises
     /// "SThickness" here but "Thickness" after the change.
@@ -203,5 +204,6 @@ namespace Graphics.Objects
       // the result are not kept.
       return ParentDocument != null ? ParentDocument.ScreenTags : new DictionaryOfScreenTags();
     }
+#endif
   }
 }

@@ -62,6 +62,7 @@ namespace Graphics.Objects
             return new Size(100, 100);
         }
 
+#if false // repeat of GSymbol.2.2.cs
         public override object Clone()
         {
             // Each property object is cloned rather than shared with the original.
@@ -260,5 +261,6 @@ namespace Graphics.Objects
                 return CreateNoSymbolImage();
             }
         }
+#endif
     }
 }

@@ -73,6 +73,7 @@ public partial class GSymbol : AbstractGObjectWithActionRotatable
         }
     }
 
+#if false // repeat of GSymbol.3.2.cs
     /// <summary>
     /// Runs after the fields are filled. Fields absent from the saved data are still null here, so
     /// each one is rebuilt or refreshed.
@@ -166,4 +167,5 @@ public partial class GSymbol : AbstractGObjectWithActionRotatable
         else
             BuildStretchOptions();
     }
+#endif
 }

@@ -207,6 +207,7 @@ namespace Graphics.Objects
                 return;
             }
         }
+#if false // repeat of GSymbol.2.cs
         /// <summary>
         /// The brush expressions register only for changed events, so ProcessPropertyChanging sees
         /// them only when the brush itself forwards them.
@@ -239,5 +240,6 @@ namespace Graphics.Objects
         {
             return new Size(100, 100);
         }
+#endif
     }
 }

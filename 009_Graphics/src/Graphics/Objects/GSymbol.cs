@@ -165,6 +165,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GSymbol.9.cs
         protected override void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
         {
             // Expression changes share the undo key of their brush.
@@ -187,5 +188,6 @@ namespace Graphics.Objects
             else
                 base.ProcessPropertyChanging(obj, e);
         }
+#endif
     }
 }

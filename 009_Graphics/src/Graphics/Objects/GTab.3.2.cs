@@ -13,6 +13,7 @@ namespace Graphics.Objects
 {
     public partial class GTab : AbstractGObjectWithoutAction, ICloneable
     {
+#if false // repeat of GTab.3.cs
         /// <summary>
         /// Does nothing unless the viability check passes.
         /// </summary>
@@ -112,6 +113,7 @@ namespace Graphics.Objects
             m_oTab.TabCornerRadius = new CornerRadius(0, dRadius, dRadius, dRadius);
             m_oTab.Style = CreateTabStyle(true);
         }
+#endif
 
         /// <summary>
         /// Runs only when subscribed. The tab is shown with the pending-change flag set, and then
@@ -174,6 +176,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTab.3.cs
         /// <summary>
         /// This handler is attached only in the designer, where it marks selection changes as
         /// handled so they do not bubble up to parent elements.
@@ -182,5 +185,6 @@ namespace Graphics.Objects
         {
             ((RoutedEventArgs)e).Handled = true;
         }
+#endif
     }
 }

@@ -22,6 +22,7 @@ namespace Graphics.Objects
     {		
 		#region Properties
 
+#if false // repeat of GTab.4.cs
         public void SetForeground(Brush newColor)
         {
             if (m_oTab == null)
@@ -42,12 +43,14 @@ namespace Graphics.Objects
                 return isNotifying;
             }
         }
+#endif
 
 		#endregion
 
 		#region Function Methods
 
 
+#if false // repeat of GTab.4.cs
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -77,6 +80,7 @@ namespace Graphics.Objects
             
             co4adJar5X.Subscribe(engine, activate);
         }
+#endif
 
         private int FindTabByTag(string tag)
         {
@@ -95,6 +99,7 @@ namespace Graphics.Objects
             return z;
         }
 
+#if false // repeat of GTab.4.cs
         private void OnTabsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             RebuildTabs();
@@ -150,6 +155,7 @@ namespace Graphics.Objects
             p.Cache = Cache.Clone() as GPropCache;
             return p;
         }
+#endif
 
         private void RebuildTabs()
         {

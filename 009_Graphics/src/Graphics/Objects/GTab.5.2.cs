@@ -81,6 +81,7 @@ namespace Graphics.Objects {
 
 		#region AbsGraphObject
 
+#if false // repeat of GTab.5.cs
 		protected override void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e) {
 
 			if (RuntimeConfiguration.Program.IsRuntime == false) {
@@ -95,6 +96,7 @@ namespace Graphics.Objects {
 			// Execute in the main thread
 			context.BeginInvoke(new Action(() => { HandlePropertyChanged(obj, e); }), System.Array.Empty<object>());
 		}
+#endif
 
 		#endregion
 	}

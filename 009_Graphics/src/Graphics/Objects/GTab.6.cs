@@ -147,6 +147,7 @@ namespace Graphics.Objects
 			base.UpdateLanguageExpression();
 		}
 
+#if false // repeat of GTab.8.2.cs
 		/// <summary>
 		/// Update all languages strings
 		/// </summary>
@@ -182,6 +183,7 @@ namespace Graphics.Objects
 				base.UpdateLanguageChanged();
 			}
 		}
+#endif
 
 		#endregion
 

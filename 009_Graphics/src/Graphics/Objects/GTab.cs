@@ -15,6 +15,7 @@ namespace Graphics.Objects
 	[ DataContractAttribute( Name = "GTab", Namespace = "Graphics.Objects" ), AttributeDisplayName( "DisplayName_GTab" ) ]
 	public partial class GTab : AbstractGObjectWithoutAction, System.ICloneable
 	{
+#if false // repeat of GTab.16.cs
 		private ObservableCollection<TabItem> tabItems = null;
 		/// <summary>
 		/// Starting with an empty handler means raising the event never meets a null delegate.
@@ -34,7 +35,9 @@ namespace Graphics.Objects
 		[ DataMember( Name = "Config" ) ] private Properties.GTabConfig tabConfig;
 		[ DataMember( Name = "BackgroundHeader" ) ] private Properties.GPropBrush backgroundHeaderBrush;
 		[ DataMember( Name = "CornerRadius" ) ] private Properties.GCornerRadius cornerRadius;
+#endif
 		[ DataMember( Name = "Spacing" ) ] private Properties.GCornerRadius spacing;
+#if false // repeat of GTab.16.cs
 		[ DataMember( Name = "Format" ) ] private Properties.GFont format;
 		/// <summary>
 		/// Tuple element names like iWidth exist only at compile time. The data contract writes the
@@ -49,9 +52,11 @@ namespace Graphics.Objects
 
 		[ BrowsableAttribute( false ) ]
 		public System.Collections.Generic.List<(double iX, double iY)> TabLocations => tabLocations;
+#endif
 
 		[ DataMember( Name = "Cache" ) ] private Properties.GPropCache cache;
 
+#if false // repeat of GTab.16.cs
 		[ TypeConverter( typeof(ExpandableObjectConverter) ),
 			Microsoft.Windows.Controls.PropertyGrid.Attributes.ExpandableObject,
 			AttributeCategory( "Category_Info" ), AttributeDisplayName( "DisplayName_Cache" ),
@@ -70,9 +75,11 @@ namespace Graphics.Objects
 
 		[ BrowsableAttribute( false ) ]
 		public override string NamePrefix => ConfigSuite.Internationalization.StringTable.GTab_NamePrefix;
+#endif
 
 		#region Brushes
 
+#if false // repeat of GTab.16.cs
 		[ BrowsableAttribute( false ), AttributeDisplayName( "DisplayName_Foreground" ),
 			AttributeDescription( "Description_ForegroundColor" ), AttributeTooltip( "PropertyGrid_Brushes_Foreground" ) ]
 		public Properties.GPropBrush Foreground
@@ -132,6 +139,7 @@ namespace Graphics.Objects
 			AttributeDisplayName( "DisplayName_GBrushes" ), AttributeDescription( "Description_GBrushes" ),
 			AttributeTooltip( "PropertyGrid_Brushes" ) ]
 		public Properties.GBrushes _Brushes => disposed ? null : m_oBrushes ??= new Properties.GBrushes(this);
+#endif
 
 		private Properties.GBrushes m_oBrushes;
 
@@ -139,6 +147,7 @@ namespace Graphics.Objects
 
 		#region configuration
 
+#if false // repeat of GTab.16.cs
 		[ AttributeCategory( "Category_Configuration" ), OrderCategory( CategoryConfiguration.GENERAL ),
 			AttributeDisplayName( "DisplayName_TabConfig" ), AttributeDescription( "Description_TabConfig" ),
 			AttributeTooltip( "PropertyGrid_Config_TabConfig" ) ]
@@ -232,6 +241,7 @@ namespace Graphics.Objects
 			// Assigning here signals no change.
 			set => format = value;
 		}
+#endif
 
 
 		#endregion
@@ -247,17 +257,23 @@ namespace Graphics.Objects
 		private bool isResetting;
 		private System.Collections.Generic.List<string> backgroundNames;
 		private System.Collections.Generic.List<string> foregroundNames;
+#if false // repeat of GTab.16.cs
 		private System.Collections.Generic.List<string> childNames;
+#endif
 		private string backgroundKey;
 		private string foregroundKey;
 		private System.Collections.Generic.Dictionary<string, string> usedItems;
+#if false // repeat of GTab.16.cs
 		private System.Collections.Generic.Dictionary<Properties.GHotKeys, System.Collections.Generic.List<int>> hotKeyBindings;
+#endif
 		/// <summary>
 		/// Static, so this one reference is shared by every GTab.
 		/// </summary>
 		internal static GTab Instance;
 
+#if false // repeat of GTab.16.cs
 		[ BrowsableAttribute( false ) ] public bool IsCaching { get => caching; set => caching = value; }
+#endif
 
 		#endregion
 	}

@@ -19,6 +19,7 @@ namespace Graphics.Objects
 	{
 		#region Properties
 
+#if false // repeat of GTrend.13.2.cs
 		[OrderCategory( 9999 )]
 		[AttributeDescription( "Description_GTrend_Converter" )]
 		[AttributeCategory( "Category_Converter" )]
@@ -82,6 +83,7 @@ namespace Graphics.Objects
 				trendShownSettings = value;
 			}
 		}
+#endif
 		#endregion
 
 		#region (Private methods)
@@ -165,6 +167,7 @@ namespace Graphics.Objects
 			}
 		}
 
+#if false // repeat of GTrend.13.2.cs
 		public void ProcessEvent( IEvent ev )
 		{
 			if (disposed)
@@ -186,6 +189,7 @@ namespace Graphics.Objects
 				UpdateEndDate(prop.ValueDateTime);
 			}
 		}
+#endif
 
 		private void OnPlotMouseMove(object sender, MouseEventArgs e)
 		{
@@ -216,6 +220,7 @@ namespace Graphics.Objects
 			}
 		}
 
+#if false // repeat of GTrend.13.2.cs
 		private void AttachMouseHandlers (object sender, RoutedEventArgs args)
 		{
 			// Handlers go on the navigation's parent, so a preview mouse-down can be marked
@@ -287,6 +292,7 @@ namespace Graphics.Objects
 		{
 			return new ScriptGTrend (this);
 		}
+#endif
 
 		#endregion
 	}

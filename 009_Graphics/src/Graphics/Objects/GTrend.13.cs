@@ -25,6 +25,7 @@ namespace Graphics.Objects
     public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Properties.INumberOfDecimals
     {
         #region Brushes
+#if false // repeat of GTrend.13.2.cs
         /// <summary>
         /// Frame and background brushes
         /// </summary>
@@ -46,9 +47,11 @@ namespace Graphics.Objects
                 return brushes;
             }
         }
+#endif
         #endregion
         #region NumberOfDecimals
 
+#if false // repeat of GTrend.13.2.cs
         [AttributeTooltip("PropertyGrid_Config_NumberOfDecimals")]
         [AttributeDescription("Description_NumberOfDecimals")]
         [AttributeDisplayName("DisplayName_NumberOfDecimals")]
@@ -59,6 +62,7 @@ namespace Graphics.Objects
             get { return this.numberOfDecimals; }
             set { this.numberOfDecimals = value; }
         }
+#endif
         #endregion
 
         #region HTML

@@ -13,6 +13,7 @@ namespace Graphics.Objects
     {
         #region Methods
 
+#if false // repeat of GTrend.19.2.cs
         public override void UpdateLanguageChanged()
         {
             // Descriptions are replaced with their looked-up values only when language support is
@@ -41,6 +42,7 @@ namespace Graphics.Objects
                   & plotAreaBrush.Validate("", ref errors,
                                            "PlotAreaBrush", Name.Text, fileName);
         }
+#endif
 
         protected override void Dispose(bool disposing)
         {

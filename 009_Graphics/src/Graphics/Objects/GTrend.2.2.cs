@@ -29,6 +29,7 @@ namespace Graphics.Objects
     {
         #region Trends
 
+#if false // repeat of GTrend.13.2.cs, GTrend.22.cs, GTrend.cs
         [DataMember(Name = "TrendDefinitions")]
         private GTrendDefinitions trendDefinitions;
 
@@ -59,6 +60,7 @@ namespace Graphics.Objects
         }
 
         public GNumberOfDecimals NumberOfDecimals { get; set; }
+#endif
 
         /// <summary>
         /// Sets up the hosted chart from the stored trend definitions; returns at once, changing

@@ -18,6 +18,7 @@ namespace Graphics.Objects
     public partial class GTrend :
         AbstractGObjectWithoutAction, IEventHandler, Graphics.Objects.Properties.INumberOfDecimals
     {
+#if false // repeat of GTrend.2.2.cs
         protected override void LoadComponentData()
         {
             // If the viability check fails, nothing below runs: no layout is applied, no handlers
@@ -143,6 +144,7 @@ namespace Graphics.Objects
 
             suiteTrend.trendObject.Play();
         }
+#endif
 
         public void AddPen(string tagName, string description, int lineStyle, double thickness, string penColor, bool interpol, int marker, bool showLegend, bool showSpcMin, bool showSpcMax, bool showSpcAvg, bool showSpcDev, int spcDevSigma)
         {

@@ -37,6 +37,7 @@ namespace Graphics.Objects {
     [AttributeDisplayName("DisplayName_GTrend")]
     [DataContract(Name = "GTrend", Namespace = "Graphics.Objects")]
     public partial class GTrend : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Graphics.Objects.Properties.INumberOfDecimals {
+#if false // repeat of GTrend.cs
         /// <summary>
         /// Serialized pen, toolbar and brush settings of the trend; the DataMember names form the
         /// stored layout, so renaming one drops that value from screens saved earlier.
@@ -57,24 +58,34 @@ namespace Graphics.Objects {
         private GNumberOfDecimals numberOfDecimals = new GNumberOfDecimals() { UseDefault = true };
         [DataMember(Name = "TrendShownSettings")]
         private GTrendShownSettings trendShownSettings = new GTrendShownSettings();
+#endif
 
         private SuiteTrendObject suiteTrendObject;
+#if false // repeat of GTrend.cs
         private ScrollViewer scrollViewer;
+#endif
         private Grid grid;
         private bool isPreviewPending;
         private DateTime lastInteractionTime;
+#if false // repeat of GTrend.cs
         private ITagProperty initialDateTag = null;
         private ITagProperty endDateTag = null;
+#endif
         private IEvent tagEvent, secondTagEvent;
         private DateTime? beginDate = null;
+#if false // repeat of GTrend.cs
         private DateTime? endDate = null;
+#endif
         private DateTime createdAt = DateTime.Now, lastRefreshTime = DateTime.Now;
+#if false // repeat of GTrend.cs
         private TimeSpan? duration;
         CancellationTokenSource cancellationSource;
         CancellationToken cancellationToken;
+#endif
         Dictionary<IPena, Dictionary<string, string>> penSettings = new Dictionary<IPena, Dictionary<string, string>>();
         private string displayText = "";
 
+#if false // repeat of GTrend.cs
         private int interval = 2000;
         private GTrendConverter converter;
         private GBrushes brushes;
@@ -203,5 +214,6 @@ namespace Graphics.Objects {
             plotAreaBrush.Expression.Container = null;
             backgroundBrush.Expression.Container = null;
         }
+#endif
     }
 }

@@ -22,6 +22,7 @@ namespace Graphics.Objects
     public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
         #region Methods
+#if false // repeat of GTrend.2.cs
         public void AddPen(string tagName, string description, int lineStyle, double thickness,
             string penColor, bool interpol, int marker, bool showLegend, bool showSpcMin,
             bool showSpcMax, bool showSpcAvg, bool showSpcDev, int spcDevSigma)
@@ -106,6 +107,7 @@ namespace Graphics.Objects
                     penSettings.Add(Pena, new Dictionary<string, string>());
             }
         }
+#endif
 
         #region History && Live Data Load
 
@@ -164,6 +166,7 @@ namespace Graphics.Objects
 
         #region Pen Properties
 
+#if false // repeat of GTrend.3.cs
         public void SetPenaDescription(string tagName, string description)
         {
             if (tagName != null)
@@ -201,6 +204,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
         #endregion
         #endregion Methods
     }

@@ -126,6 +126,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
         SetPenProperty(tagName, "lineStyle", lineStyle);
     }
 
+#if false // repeat of GTrend.4.2.cs
     public void SetPenaThickness(string tagName, double thickness)
     {
         if (tagName == null)
@@ -226,6 +227,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 
         SetPenProperty(tagName, "marker", marker);
     }
+#endif
 
     #endregion
 }

@@ -131,6 +131,7 @@ namespace Graphics.Objects
             suiteTrendObject.trendObject.Marker(pena, marker);
         }
 
+#if false // repeat of GTrend.4.cs
         public void SetPenaShowLegend(string tagName, bool showLegend)
         {
             if (tagName == null)
@@ -145,6 +146,7 @@ namespace Graphics.Objects
 
             suiteTrendObject.trendObject.ShowLegend(pena, showLegend);
         }
+#endif
 
         /// <summary>
         /// Records an option for a pen that is not on the chart yet. Nothing is stored unless
@@ -183,6 +185,7 @@ namespace Graphics.Objects
 
         #region Set Pen SPC Color
 
+#if false // repeat of GTrend.4.cs
         public void SetAllPensSPC(bool showSpcMin, bool showSpcMax, bool showSpcAvg, bool showSpcDev, int spcDevSigma)
         {
             // Copies the pen collection so the loop below works on a snapshot.
@@ -240,6 +243,7 @@ namespace Graphics.Objects
                 suiteTrendObject.trendObject.SetUnsetSpcPen(p, showSpcDev, "StandardDeviationNegative");
             }
         }
+#endif
 
         #endregion SPC
     }

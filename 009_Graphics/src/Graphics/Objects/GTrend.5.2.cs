@@ -32,6 +32,7 @@ namespace Graphics.Objects
     {
         #region SPC of Tag
 
+#if false // repeat of GTrend.4.cs
         /// <summary>
         /// Check if pen has SPC Min
         /// </summary>
@@ -218,6 +219,7 @@ namespace Graphics.Objects
 
             return 0.0d;
         }
+#endif
 
         /// <summary>
         /// Get SPC Dev value of Pen

@@ -15,6 +15,7 @@ using ILogger = Kernel.Messages.ILogger;
 namespace Graphics.Objects;
 public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Properties.INumberOfDecimals
 {
+#if false // repeat of GTrend.5.2.cs
 	/// <summary>
 	/// Returns 0.0 both when the pen is missing and when standard deviation is off, so zero alone
 	/// doesn't show a failure.
@@ -113,6 +114,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 			suiteTrend.trendObject.RemovePen(item);
 		}
 	}
+#endif
 
 	public void RemoveAllPens()
 	{

@@ -8,6 +8,7 @@ namespace Graphics.Objects
 {
     public partial class GTrend : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Properties.INumberOfDecimals
     {
+#if false // repeat of GTrend.5.cs
         /// <summary>
         /// Remove all pens
         /// </summary>
@@ -121,6 +122,7 @@ namespace Graphics.Objects
             this.suiteTrendObject.trendObject.ShowMultipleScales = true;
             ((Microsoft.Research.DynamicDataDisplay.Plotter2D)this.suiteTrendObject.trendObject.Plotter).Viewport.UpdateMultipleScales();
         }
+#endif
 
         /// <summary>
         /// Get cursor value

@@ -26,6 +26,7 @@ namespace Graphics.Objects
 {
     public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GTrend.6.2.cs
         /// <summary>
         /// Returns NaN for an empty name, for a tag no pen shows, or for a pen without a cursor
         /// value.
@@ -79,6 +80,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
         private void FetchTagHistory(List<string> names, DateTime begin, DateTime end, long interval)
         {

@@ -31,6 +31,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTrend.6.cs
         public void GetOnlineHistoryValues(DateTime start, DateTime end)
         {
             lock (suiteTrendObject.trendObject.Penas)
@@ -63,6 +64,7 @@ namespace Graphics.Objects
                 System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(cla.RefreshTrendView));
             }
         }
+#endif
 
         #endregion "Update History"
 

@@ -207,6 +207,7 @@ namespace Graphics.Objects
             base.ProcessPropertyChanged(a, b);
         }
 
+#if false // repeat of GTrend.8.cs
         /// <summary>
         /// Raised before a sub-object changes so the element can record its prior state. The same
         /// definitions editor-state names ignored in OnSubPropertyChanged are ignored here too.
@@ -265,5 +266,6 @@ namespace Graphics.Objects
                 base.ProcessPropertyChanging(obj, e);
             }
         }
+#endif
     }
 }

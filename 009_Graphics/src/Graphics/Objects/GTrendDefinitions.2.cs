@@ -115,6 +115,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTrendDefinitions.8.cs
         public double SpcThickness
         {
             get
@@ -364,6 +365,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
         public bool UseDownsampling
         {

@@ -37,6 +37,7 @@ Kernel.Helpers.ITooltip
             }
         }
 
+#if false // repeat of GTrendDefinitions.8.cs
         public GTrendDefinitions()
         {
             // Called with false so the Changing handlers are hooked as well as the Changed ones.
@@ -68,6 +69,7 @@ Kernel.Helpers.ITooltip
                 initialPens.RegisterOnPropertyChanging(OnInitialPensChanging);
             initialPens.RegisterOnCollectionChanged(OnInitialPensCollectionChanged);
         }
+#endif
 
         #region Subscribe changes
 
@@ -128,6 +130,7 @@ Kernel.Helpers.ITooltip
         }
         #endregion
 
+#if false // repeat of GTrendDefinitions.8.cs
         /// <summary>
         /// Compares position by position, so the same pens in another order count as different.
         /// </summary>
@@ -226,5 +229,6 @@ Kernel.Helpers.ITooltip
 
             return false;
         }
+#endif
     }
 }

@@ -18,9 +18,12 @@ namespace Graphics.Objects
         INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, Properties.IGraphicProperty, ICommonProperty, ITooltip
     {
         #region Properties
+#if false // repeat of GTrendDefinitions.8.cs
         public delegate DictionaryOfScreenTags ScreenTags();
+#endif
         #endregion
         #region Methods
+#if false // repeat of GTrendDefinitions.8.cs
         /// <summary>
         /// Every pen is validated even after one fails, because &amp;= does not short-circuit, so
         /// errors collects all problems. No pens gives true.
@@ -36,6 +39,7 @@ namespace Graphics.Objects
         {
             this.SetChanged("TooltipName");
         }
+#endif
 
         [OnDeserialized]
         private void InitializeAfterDeserialize(StreamingContext context)
@@ -69,6 +73,7 @@ namespace Graphics.Objects
                 return "'sw'";
             return "'se'";
         }
+#if false // repeat of GTrendDefinitions.8.cs
         public void Dispose()
         {
             Dispose(true);
@@ -121,6 +126,7 @@ namespace Graphics.Objects
 
             isDirty = true;
         }
+#endif
         #endregion
     }
 }

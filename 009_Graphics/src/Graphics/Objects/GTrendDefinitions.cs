@@ -15,6 +15,7 @@ namespace Graphics.Objects
         private PropertyChangedEventHandler changedHandler;
         private PropertyChangingEventHandler propertyChanging;
 
+#if false // repeat of GTrendDefinitions.8.cs
         /// <summary>
         /// Not browsable, just to create the propertyGrid section name
         /// </summary>
@@ -29,11 +30,13 @@ namespace Graphics.Objects
                     return null;
             }
         }
+#endif
 
 
 
         // Internal helpers
         bool inUndoRedoFlag = false;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool InUndoRedo
         {
             get
@@ -49,6 +52,7 @@ namespace Graphics.Objects
                     pena.InUndoRedo = inUndoRedoFlag;
             }
         }
+#endif
 
         bool isInitialized;
         List<string> extraPenNames = null;
@@ -63,6 +67,7 @@ namespace Graphics.Objects
 
         [DataMember(Name = nameof(TrendGridIndex))]
         private int trendGridIndex = 1;
+#if false // repeat of GTrendDefinitions.8.cs
         public int TrendGridIndex
         {
             get => trendGridIndex;
@@ -78,9 +83,11 @@ namespace Graphics.Objects
                 SetChanged("TrendGridIndex");
             }
         }
+#endif
 
         [DataMember(Name = nameof(PenAreaGridIndex))]
         private int penAreaGridIndex = 2;
+#if false // repeat of GTrendDefinitions.8.cs
         public int PenAreaGridIndex
         {
             get => penAreaGridIndex;
@@ -96,9 +103,11 @@ namespace Graphics.Objects
                 SetChanged("PenAreaGridIndex");
             }
         }
+#endif
 
         [DataMember(Name = nameof(ToolbarGridIndex))]
         private int _toolbarGridIndex = 3;
+#if false // repeat of GTrendDefinitions.8.cs
         public int ToolbarGridIndex
         {
             get => _toolbarGridIndex;
@@ -114,9 +123,11 @@ namespace Graphics.Objects
                 SetChanged("ToolbarGridIndex");
             }
         }
+#endif
 
         [DataMember(Name = nameof(TimestampAreaGridIndex))]
         private int timestampAreaGridIndex = 4;
+#if false // repeat of GTrendDefinitions.8.cs
         public int TimestampAreaGridIndex
         {
             get => timestampAreaGridIndex;
@@ -132,11 +143,13 @@ namespace Graphics.Objects
                 SetChanged("TimestampAreaGridIndex");
             }
         }
+#endif
 
 
 
         [DataMember(Name = nameof(StartPaused))]
         private bool startPaused = false;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool StartPaused
         {
             get
@@ -156,9 +169,11 @@ namespace Graphics.Objects
                 SetChanged("StartPaused");
             }
         }
+#endif
 
         [DataMember(Name = nameof(StartCursor))]
         private bool startCursor = false;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool StartCursor
         {
             get
@@ -178,9 +193,11 @@ namespace Graphics.Objects
                 SetChanged("StartCursor");
             }
         }
+#endif
 
         [DataMember(Name = nameof(ShowPenArea))]
         private bool showPenArea = true;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowPenArea
         {
             get
@@ -200,9 +217,11 @@ namespace Graphics.Objects
                 SetChanged("ShowPenArea");
             }
         }
+#endif
 
         [DataMember(Name = nameof(ShowToolbar))]
         private bool showToolbar = true;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowToolbar
         {
             get
@@ -222,9 +241,11 @@ namespace Graphics.Objects
                 SetChanged("ShowToolbar");
             }
         }
+#endif
 
         [DataMember(Name = nameof(ShowTimestampArea))]
         private bool showTimestampArea = true;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowTimestampArea
         {
             get
@@ -244,9 +265,11 @@ namespace Graphics.Objects
                 SetChanged("ShowTimestampArea");
             }
         }
+#endif
 
         [DataMember(Name = nameof(ShowMultipleScales))]
         private bool showMultipleScales = false;
+#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowMultipleScales
         {
             get
@@ -266,6 +289,7 @@ namespace Graphics.Objects
                 SetChanged("ShowMultipleScales");
             }
         }
+#endif
 
         [DataMember(Name = nameof(LockYAxis))]
         private bool lockYAxis = false;

@@ -19,6 +19,7 @@ namespace Graphics.Objects
 {
 	public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, Properties.INumberOfDecimals
 	{
+#if false // repeat of GTrendScottPlot.8.2.cs
 		/// <summary>
 		/// Empty tag, no plot or unknown tag is ignored silently. Only the first pen with that tag
 		/// changes.
@@ -39,6 +40,7 @@ namespace Graphics.Objects
 				pena.Thickness = thickness;
 			}
 		}
+#endif
 
 		public string GetPenColor(string tagName)
 		{

@@ -28,10 +28,12 @@ namespace Graphics.Objects
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
         #region Felder
+#if false // repeat of GTrendScottPlot.21.cs
         /// <summary>
         /// Objekt für die Plot-Anzeige
         /// </summary>
         private TrendScottPlotObject plotObject;
+#endif
         #endregion
 
         #region SPC Pens

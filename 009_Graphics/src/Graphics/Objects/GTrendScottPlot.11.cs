@@ -47,6 +47,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTrendScottPlot.10.2.cs
         /// <summary>
         /// Returns false both when the pen is not found and when its legend entry is hidden.
         /// </summary>
@@ -205,6 +206,7 @@ namespace Graphics.Objects
 
             return trendPlot.GetCursorDateTime();
         }
+#endif
 
         public double GetBucketsNumber()
         {
@@ -225,6 +227,7 @@ namespace Graphics.Objects
             return trendPlot.GetBucketsNumber();
         }
 
+#if false // repeat of GTrendScottPlot.10.2.cs
         public bool LoadConfig(string path)
         {
             if (trendPlot == null)
@@ -241,5 +244,6 @@ namespace Graphics.Objects
 
             return trendPlot.SaveConfig(path);
         }
+#endif
     }
 }

@@ -18,6 +18,7 @@ namespace Graphics.Objects
 	{
 		#region "Funktionen"
 
+#if false // repeat of GTrendScottPlot.11.2.cs
 		/// <summary>
 		/// Exports the trend data to a csv file.
 		/// </summary>
@@ -71,6 +72,7 @@ namespace Graphics.Objects
 			// 0, so a 0 here cannot be told apart from a missing pen.
 			return (spcValues is { Length: 0 }) ? 0 : (spcValues?[0] ?? 0);
 		}
+#endif
 
 		/// <summary>
 		/// Obtain the maximum value of the specified pen

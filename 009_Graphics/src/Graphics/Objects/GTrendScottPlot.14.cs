@@ -12,6 +12,7 @@ namespace Graphics.Objects
     {
         #region Styles and Scripts
 
+#if false // repeat of CGObject.GTrendScottPlot.cs
         /// <summary>
         /// This is hidden from the property grid because it is generated output, not a setting.
         /// </summary>
@@ -59,6 +60,7 @@ namespace Graphics.Objects
 
             }
         }
+#endif
 
         public override string HTMLHeadCode
         {

@@ -18,6 +18,7 @@ namespace Graphics.Objects
 {
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GTrendScottPlot.2.cs
         public override void CleanContainer()
         {
             base.CleanContainer();
@@ -27,6 +28,7 @@ namespace Graphics.Objects
             gridColorBrush.Expression.Container = null;
 
         }
+#endif
 
         /// <summary>
         /// Loads the chart only when a plot exists, the element is not disposed and the viability

@@ -6,6 +6,7 @@ namespace Graphics.Objects
 {
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Properties.INumberOfDecimals
     {
+#if false // repeat of GTrendScottPlot.21.cs
         protected override FrameworkElement CreateComponent()
         {
             if (disposed == false)
@@ -76,6 +77,7 @@ namespace Graphics.Objects
             legendBackgroundBrush.Expression.Container = this;
             legendBorderColor.Expression.Container = this;
         }
+#endif
 
         public override void CleanContainer()
         {

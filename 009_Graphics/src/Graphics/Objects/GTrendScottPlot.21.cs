@@ -29,8 +29,10 @@ namespace Graphics.Objects
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Graphics.Objects.Properties.INumberOfDecimals
     {
         #region Global member declarations
+#if false // repeat of GTrendScottPlot.cs
         [DataMember(Name = "TrendDefinitions")]
         private GTrendDefinitions trendDefinitions;
+#endif
 
         /// <summary>
         /// Definitions on the trend object shown settings
@@ -46,6 +48,7 @@ namespace Graphics.Objects
 
         #region Brushes
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// The background brush
         /// </summary>
@@ -69,16 +72,19 @@ namespace Graphics.Objects
         /// </summary>
         [DataMember(Name = "GridColor", IsRequired = false)]
         private GPropBrush gridColorBrush;
+#endif
 
         #endregion
 
         #region Configuration
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// The refresh time of draw function
         /// </summary>
         [DataMember(Name = "RefreshTime")]
         private ValidatedPropEditInt refreshTime;
+#endif
 
         #endregion
 
@@ -86,15 +92,21 @@ namespace Graphics.Objects
         /// Created once in CreateComponent and returned on every later call.
         /// </summary>
         private TrendScottPlotObject plotObject;
+#if false // repeat of GTrendScottPlot.cs
         private ITagProperty endDateTag = null;
+#endif
         private ITagProperty endDateTag2 = null;
         IEvent initialDateEvent = null;
+#if false // repeat of GTrendScottPlot.cs
         IEvent endDateEvent = null;
+#endif
         /// <summary>
         /// Both timestamps start at construction time.
         /// </summary>
         DateTime lastEndDateChange = DateTime.Now;
+#if false // repeat of GTrendScottPlot.cs
         DateTime lastRefreshTime = DateTime.Now;
+#endif
         private DateTime initialDateValue;
         private DateTime endDateValue;
 
@@ -103,6 +115,7 @@ namespace Graphics.Objects
 
         #region Constructors
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// Initializes a new instance of the <see cref="GTrendScottPlot"/> class.
         /// </summary>
@@ -149,6 +162,7 @@ namespace Graphics.Objects
             // The default refresh interval is 1000, the refresh time of the draw function.
             refreshTime.Value = 1000;
         }
+#endif
 
         #endregion
 
@@ -156,6 +170,7 @@ namespace Graphics.Objects
 
         #region Configuration definitions
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// Gets or sets the list of trend items
         /// </summary>
@@ -187,11 +202,13 @@ namespace Graphics.Objects
                 TrendShownSettings2 = value;
             }
         }
+#endif
 
         #endregion
 
         #region Brushes configuration
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// Gets or sets the background color
         /// </summary>
@@ -288,11 +305,13 @@ namespace Graphics.Objects
                 return brushCache;
             }
         }
+#endif
 
         #endregion
 
         #region Configuration
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// Gets or sets the number of decimals to show
         /// </summary>
@@ -323,11 +342,13 @@ namespace Graphics.Objects
             get { return refreshTime; }
             set { refreshTime = value; }
         }
+#endif
 
         #endregion
 
         #region Object Name
 
+#if false // repeat of GTrendScottPlot.cs
         /// <summary>
         /// Gets the name prefix.
         /// </summary>
@@ -337,6 +358,7 @@ namespace Graphics.Objects
         {
             get { return StringTable.GTrend_NamePrefix; }
         }
+#endif
 
         #endregion
 

@@ -155,6 +155,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GTrendScottPlot.6.cs
         public void UpdatePreview()
         {
             if (this.plotObject == null)
@@ -166,5 +167,6 @@ namespace Graphics.Objects
 
             plotObject.Refresh();
         }
+#endif
     }
 }

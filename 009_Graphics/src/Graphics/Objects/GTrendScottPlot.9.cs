@@ -27,6 +27,7 @@ namespace Graphics.Objects
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
         #region Private methods
+#if false // repeat of GTrendScottPlot.8.2.cs
         /// <summary>
         /// Maps a change on a sub-object back to the name of the property that owns it, so the
         /// configuration is flagged for saving. Anything not matched falls through to the base
@@ -85,9 +86,11 @@ namespace Graphics.Objects
                 base.ProcessPropertyChanging(obj, e);
             }
         }
+#endif
         #endregion
 
         #region Public methods
+#if false // repeat of GTrendScottPlot.8.2.cs
         public FrameworkElement GetPreviewObject()
         {
             // The getter is read only for its side effects and the value is discarded. Keep it
@@ -202,6 +205,7 @@ namespace Graphics.Objects
 
             dummy.HidePen(tagName, isHide);
         }
+#endif
 
         /// <summary>
         /// Returns null without logging when there is no plot. An empty name or an unknown tag logs
@@ -229,6 +233,7 @@ namespace Graphics.Objects
             return pen;
         }
 
+#if false // repeat of GTrendScottPlot.8.2.cs
         public string GetPenDescription(string tagName)
         {
             var pen = FindPen2(tagName);
@@ -285,6 +290,7 @@ namespace Graphics.Objects
             // An unknown pen gives 0.
             return pen?.Thickness ?? 0;
         }
+#endif
         #endregion
     }
 }

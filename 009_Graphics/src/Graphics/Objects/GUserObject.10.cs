@@ -76,6 +76,7 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
     objectTags.RegisterOnPropertyChanged(ProcessPropertyChanged);
   }
 
+#if false // repeat of GUserObject_.cs
   protected override void Dispose(bool disposing)
   {
     // Repeat calls do nothing. The flag is set only after base.Dispose has run.
@@ -175,12 +176,14 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
     base.Dispose(disposing);
     disposed = true;
   }
+#endif
 
   private void StartGifBackground()
   {
     backgroundBrush.CreateGifBackground(canvas);
   }
 
+#if false // repeat of GUserObject_.cs
   private void RefreshGifBackground()
   {
     backgroundBrush.CreateGifBackground(canvas);
@@ -190,4 +193,5 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
   {
     backgroundBrush.CreateGifBackground(canvas);
   }
+#endif
 }

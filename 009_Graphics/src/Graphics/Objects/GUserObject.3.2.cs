@@ -40,6 +40,7 @@ namespace Graphics.Objects
             cur.UnregisterGetObjectStyle(Gobj_GetObjectStyleEvent);
         }
 
+#if false // repeat of GUserObject.2.cs
         public Style Gobj_GetObjectStyleEvent(string styleName)
         {
             return GetObjectStyle(styleName);
@@ -173,6 +174,7 @@ namespace Graphics.Objects
                 heightScale = Size._Height / size._Height;
             }
         }
+#endif
 
         private void AddObjectToCanvas(IGraphicObject graphicObject, double? leftMod, double? topMod, double widthScale, double heightScale)
         {
@@ -202,6 +204,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GUserObject.2.cs
         public static void UpdateObjectLocation(IGraphicObject obj, double leftOffset, double topOffset)
         {
             // A zero offset in both directions leaves the object untouched, including its points.
@@ -240,5 +243,6 @@ namespace Graphics.Objects
             }
             UpdateObjectLocation(obj, leftMod ?? 0.0, topMod ?? 0.0);
         }
+#endif
     }
 }

@@ -236,6 +236,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GUserObject.cs
         [Browsable(false)]
         public bool LoadingTemplate
         {
@@ -244,5 +245,6 @@ namespace Graphics.Objects
             get { return isStretchChanging; }
             set { isStretchChanging = value; }
         }
+#endif
     }
 }

@@ -18,6 +18,7 @@ namespace Graphics.Objects
 {
     public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHandler
     {
+#if false // repeat of GUserObject.9.cs
         public void UpdateDoclogic(IEngine? e = null, bool activate = true)
         {
             if (TemplateDocument.DocLogic == null)
@@ -91,6 +92,7 @@ namespace Graphics.Objects
             GDocument doc = TemplateDocument;
             doc?.InitializeCacheFunctions();
         }
+#endif
 
         public override void PauseCacheFunctions()
         {
@@ -99,6 +101,7 @@ namespace Graphics.Objects
             doc?.PauseCacheFunctions();
         }
 
+#if false // repeat of GUserObject.9.cs
         public override void SetObjectInitValues()
         {
             base.SetObjectInitValues();
@@ -138,6 +141,7 @@ namespace Graphics.Objects
             }
             isLayoutReady = false;
         }
+#endif
 
         void SyncTagEvents(IEngine? e, bool activate, ObjectTagItem tagItem, List<string> tagNames, bool isIndexTypes = false)
         {
@@ -188,6 +192,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GUserObject.9.cs
         public void ProcessEvent(IEvent ev)
         {
             if (ev == null)
@@ -260,6 +265,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
     }
 }

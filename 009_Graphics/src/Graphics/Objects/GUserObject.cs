@@ -25,11 +25,13 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     [DataMember(Name = "TemplateParentInfo")]
     private GTemplateParent templateParentInfo;
     
+#if false // repeat of GUserObject.11.cs
     [DataMember(Name = "ObjectTags")]
     private GDictionaryOfObjectTags objectTags;
     
     [DataMember(Name = "Background")]
     private GPropBrush backgroundBrush;
+#endif
     
     [DataMember(Name = "Stretch")]
     private GPropCombo stretchCombo;
@@ -39,19 +41,24 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     
     public bool LoadingTemplate { get; set; }
     
+#if false // repeat of GUserObject.11.cs
     [DataMember(Name = "TemplateParent")]
     private string templateParentName;
     
     private System.Windows.Controls.Canvas canvas;
+#endif
     
     private GSize cachedSize;
     
     private bool isBrushUpdating = false;
     
+#if false // repeat of GUserObject.11.cs
     public bool IsGeneratedByDashboard;
+#endif
     
     private PHIObservableCollectionWpf<IGraphicObject> childItems;
     
+#if false // repeat of GUserObject.11.cs
     [BrowsableAttribute(false)]
     public PHIObservableCollectionWpf<IGraphicObject> Children
     {
@@ -64,12 +71,15 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
             this.childItems = value;
         }
     }
+#endif
     
     private Dictionary<Tag.ITagProperty, Tag.IEvent> tagEventMap = new Dictionary<Tag.ITagProperty, Tag.IEvent>();
     
+#if false // repeat of GUserObject.11.cs
     private GBrushes brushes = null;
     
     private GDocument document = null;
+#endif
     
     private bool isSizeChanged;
     
@@ -89,6 +99,7 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     
     private bool isLayoutReady;
     
+#if false // repeat of GUserObject.11.cs
     [AttributeDescription("Description_BackgroundColor"), AttributeDisplayName("DisplayName_BackgroundColor"), AttributeTooltip("PropertyGrid_Brushes_Background"), Browsable(false)]
     public GPropBrush Background
     {
@@ -337,4 +348,5 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
         ResetLayoutInitialValues();
         return this.canvas;
     }
+#endif
 }

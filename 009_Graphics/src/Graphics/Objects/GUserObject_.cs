@@ -12,6 +12,7 @@ namespace Graphics.Objects
     {
         #region Overrides
 
+#if false // repeat of GUserObject.9.cs
         public override object Clone()
         {
             var u = (GUserObject)base.Clone();
@@ -48,6 +49,7 @@ namespace Graphics.Objects
         {
             return "UserObject.html";
         }
+#endif
 
         /// <summary>
         /// DataContract deserialization runs no constructors or field initializers, so any field

@@ -29,11 +29,13 @@ namespace Graphics.Objects;
 [DataContract(Name = "GVideoPlayer", Namespace = "Graphics.Objects.ChartObjects")]
 public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
 {
+#if false // repeat of GVideoPlayer.cs
     /// <summary>
     ///     Field property file.
     /// </summary>
     [DataMember(Name = "MRL")]
     private GVideoFileConfig? mrlConfig;
+#endif
 
     /// <summary>
     ///     Field property Port.
@@ -51,6 +53,7 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
     /// </summary>
     private FrameworkElement? previewElement;
 
+#if false // repeat of GVideoPlayer.cs
     /// <summary>
     ///     Field LibVLC instance.
     /// </summary>
@@ -60,12 +63,14 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
     ///     Field media player.
     /// </summary>
     private MediaPlayer? mediaPlayer;
+#endif
 
     /// <summary>
     ///     Field indicating whether the player is ready.
     /// </summary>
     private bool isPlayerReady;
 
+#if false // repeat of GVideoPlayer.cs
     /// <summary>
     ///     Field directory of the LibVLC binaries.
     /// </summary>
@@ -141,6 +146,7 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
 
         return previewElement;
     }
+#endif
 
     /// <summary>
     ///     Stops the playback when the component is unloaded.
@@ -198,12 +204,14 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
         UpdateWrap();
     }
 
+#if false // repeat of GVideoPlayer.cs
     /// <summary>
     ///     Updates the wrapping of the component.
     /// </summary>
     protected void UpdateWrap()
     {
     }
+#endif
 
     /// <summary>
     ///     Handles the SizeChanged event of the component.
@@ -222,6 +230,7 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
         element.Width = !double.IsNaN(width) ? width : getMinimumSize().Width;
     }
 
+#if false // repeat of GVideoPlayer.cs
     /// <summary>
     ///     Loads the component data.
     /// </summary>
@@ -310,6 +319,7 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
 
         RouteChildPropertyChanged(obj, e);
     }
+#endif
 
     /// <summary>
     ///     Routes the property changes of the child properties.

@@ -16,6 +16,7 @@ namespace Graphics.Objects
     {
         #region CommonProperty managing
 
+#if false // repeat of GViewSelectedItems.cs
         public void Clear()
         {
             RsuxAG9GVh.Clear();
@@ -27,6 +28,7 @@ namespace Graphics.Objects
             EqualityStates.Clear();
             ChangeFlags.Clear();
         }
+#endif
 
         public void ClearHelpers()
         {

@@ -19,6 +19,7 @@ namespace Graphics.Objects
     {
         #region Event Handlers
 
+#if false // repeat of GViewSelectedItems.3.2.cs
         // Occurs when a property is changed.
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -105,6 +106,7 @@ namespace Graphics.Objects
             // Invokes the end event when changing the properties.
             endPropertiesChanged();
         }
+#endif
 
         // Occurs during the drag drop operation.
         private void NotifyItemMoving(IDragDropProperty item)

@@ -27,6 +27,7 @@ namespace Graphics.Objects
 	public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, Kernel.Helpers.ICommonObject
 	{
 		#region INotifyProperiChanged implementation
+#if false // repeat of GViewSelectedItems.10.cs
 		public event PropertyChangedEventHandler PropertyChanged
 		{
 			add
@@ -57,8 +58,10 @@ namespace Graphics.Objects
 				} while (prevHandler != newHandler);
 			}
 		}
+#endif
 		#endregion
 		#region INotifyPropertyChanging implementation
+#if false // repeat of GViewSelectedItems.10.cs
 		/// <summary>
 		/// Occurs when a property value is changing.
 		/// </summary>
@@ -89,6 +92,7 @@ namespace Graphics.Objects
                 } while (prevHandler != newHandler);
             }
         }
+#endif
 		#endregion
 
 		/// <summary>
@@ -134,6 +138,7 @@ namespace Graphics.Objects
 			}
 		}
 
+#if false // repeat of GViewSelectedItems.10.cs
 		public object CommonObject
 		{
 			get
@@ -210,8 +215,10 @@ namespace Graphics.Objects
 
 			}
 		}
+#endif
 
 		#region IGest
+#if false // repeat of GViewSelectedItems.10.cs
 		public void Config(object sender, RoutedEventArgs e)
 		{
 		}
@@ -247,10 +254,12 @@ namespace Graphics.Objects
 		public void Handler(int id)
 		{
 		}
+#endif
 		#endregion
 
 		#region IHelpIndex Membri di
 
+#if false // repeat of GViewSelectedItems.10.cs
 		public bool Changed
 		{
 			get
@@ -267,9 +276,11 @@ namespace Graphics.Objects
 		{
 			return "";
 		}
+#endif
 
 		#endregion
 
+#if false // repeat of GViewSelectedItems.10.cs
 		///<summary>
 		///Notifica ai clients che questa proprietà ha cambiato il suo
 		///valore.
@@ -286,6 +297,7 @@ namespace Graphics.Objects
 			if (DynamicPropertyChanging != null)
 				DynamicPropertyChanging(this, new PropertyChangingEventArgs(name));
 		}
+#endif
 
 		/// <summary>
 		/// Only the first selected item is checked. With no selection, or a first item that is not
@@ -304,12 +316,15 @@ namespace Graphics.Objects
 			return true;
 		}
 
+#if false // repeat of GViewSelectedItems.10.cs
 		public void Dispose()
         {
 		}
+#endif
 
 		#region Object implementation
 
+#if false // repeat of GViewSelectedItems.10.cs
 		[Browsable(false)]
 		public Dispatcher DispatcherObject
 		{
@@ -318,10 +333,13 @@ namespace Graphics.Objects
 				return null;
 			}
 		}
+#endif
 
 		#endregion
+#if false // repeat of GViewSelectedItems.11.cs
 		public delegate void BeginPropertiesChangedHandler();
 		public delegate void CanCleanTempMementoHandler(Boolean canClean);
 		public delegate void EndPropertiesChangedHandler();
+#endif
 	}
 }

@@ -20,7 +20,9 @@ namespace Graphics.Objects
 		private BeginPropertiesChangedHandler beginPropertiesChanged;
 		private CanCleanTempMementoHandler canCleanTempMementoHandler;
 		private EndPropertiesChangedHandler endPropertiesChanged;
+#if false // repeat of GViewSelectedItems.11.cs
 		private PHIObservableCollectionWpf<object> selectedItems;
+#endif
 		private Dictionary<string, Dictionary<object, PropertyDescriptor>> descriptorCaches;
 		private Dictionary<string, bool?> equalityFlags;
 		private Dictionary<string, Dictionary<object, System.Reflection.PropertyInfo>> propertyInfoGroups;
@@ -28,22 +30,29 @@ namespace Graphics.Objects
 		private Dictionary<string, INotifyPropertyChanged> notifiersByName;
 		private Dictionary<string, INotifyPropertyChanged> notifyTargets;
 		private Dictionary<string, INotifyPropertyChanged> instanceNotifiers;
+#if false // repeat of GViewSelectedItems.11.cs
 		private Dictionary<string, ICommonProperty> commonProperties;
 		private GraphicsUndoRedoHistory<Dictionary<string, ICommonProperty>> undoRedoHistory;
+#endif
 		private bool isBatchSuspended;
+#if false // repeat of GViewSelectedItems.11.cs
 		private string parentName;
+#endif
 		private bool isDirty;
 		private Dictionary<string, object> extraValuesByName;
 		private Dictionary<string, object> cachedValues;
 		private object commonObject;
 		private bool forceUpdateValue;
+#if false // repeat of GViewSelectedItems.11.cs
 		private List<object> itemsList;
 		private PropertyChangedEventHandler propertyChangedHandler;
 		private PropertyChangingEventHandler propertyChangingHandler;
+#endif
 
 		#region Events
 
 		#region BeginPropertiesChanged
+#if false // repeat of GViewSelectedItems.11.cs
 		public delegate void BeginPropertiesChangedHandler(object sender, EventArgs e);
 		public event BeginPropertiesChangedHandler BeginPropertiesChangedEvent
 		{
@@ -74,9 +83,11 @@ namespace Graphics.Objects
 						BeginPropertiesChangedEvent -= (BeginPropertiesChangedHandler)del;
 			}
 		}
+#endif
 		#endregion BeginPropertiesChanged
 
 		#region CanCleanTempMemento
+#if false // repeat of GViewSelectedItems.11.cs
 		public delegate void CanCleanTempMementoHandler(object sender, EventArgs e);
 		public event CanCleanTempMementoHandler CanCleanTempMementoEvent
 		{
@@ -104,10 +115,12 @@ namespace Graphics.Objects
 						CanCleanTempMementoEvent -= (CanCleanTempMementoHandler)del;
 			}
 		}
+#endif
 		#endregion CanCleanTempMemento
 
 		#region EndPropertiesChanged
 
+#if false // repeat of GViewSelectedItems.11.cs
 		public delegate void EndPropertiesChangedHandler(object sender, EventArgs e);
 		public event EndPropertiesChangedHandler EndPropertiesChangedEvent
 		{
@@ -135,6 +148,7 @@ namespace Graphics.Objects
 						EndPropertiesChangedEvent -= (EndPropertiesChangedHandler)del;
 			}
 		}
+#endif
 		#endregion EndPropertiesChanged
 
 		#endregion
@@ -149,6 +163,7 @@ namespace Graphics.Objects
 		}
 
 		#region Properties
+#if false // repeat of GViewSelectedItems.11.cs
 		/// <summary>
 		/// Changes made until the matching EndCompoundDo are grouped as one undo step, so every
 		/// call needs a matching EndCompoundDo.
@@ -197,6 +212,7 @@ namespace Graphics.Objects
 		{
 			get { return cachedEqualityFlags; }
 		}
+#endif
 
 		#endregion Properties
 

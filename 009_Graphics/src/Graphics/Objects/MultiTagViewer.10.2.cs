@@ -168,6 +168,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.11.cs
         /// <summary>
         /// Returns an empty string when languages are disabled, which lets the caller skip the
         /// ready block when no bindings exist either.
@@ -205,6 +206,7 @@ namespace Graphics.Objects
                 return ExpressionValue;
             }
         }
+#endif
 
         #endregion
     }

@@ -241,6 +241,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.12.cs
         /// <summary>
         /// The position argument is not used; the currently selected row moves up.
         /// </summary>
@@ -248,5 +249,6 @@ namespace Graphics.Objects
         {
             this.ShiftRow(-1, this.dataGrid);
         }
+#endif
     }
 }

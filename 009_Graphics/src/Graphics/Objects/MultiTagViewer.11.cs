@@ -113,6 +113,7 @@ namespace Graphics.Objects
 					RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, RuntimeSource.LOG, ex);
 			}
 		}
+#if false // repeat of MultiTagViewer.11.2.cs
 		/// <summary>
 		/// Resizes the WIDTH and HEIGHT of the tag.
 		/// </summary>
@@ -128,10 +129,12 @@ namespace Graphics.Objects
 			Size._Height = height;
 			dataGrid.Height = height;
 		}
+#endif
 		#endregion
 
 		#region Configuration Parameters
 
+#if false // repeat of MultiTagViewer.11.2.cs
         [AttributeCategory("Category_Configuration")]
         [Browsable(false)]
         [AttributeTooltip("PropertyGrid_Config_SelectedGridIndex")]
@@ -156,9 +159,11 @@ namespace Graphics.Objects
                 selectedArrayIndex = value;
             }
         }
+#endif
         #endregion
 
 
+#if false // repeat of MultiTagViewer.11.2.cs
         /// <summary>
         /// Gets the HTML parameters from the current configuration.
         /// </summary>
@@ -247,6 +252,7 @@ namespace Graphics.Objects
 					RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, RuntimeSource.LOG, ex);
 			}
 		}
+#endif
 
     }
 }

@@ -82,6 +82,7 @@ namespace Graphics.Objects
             MoveSelectedItem(-1, dataGrid);
         }
 
+#if false // repeat of MultiTagViewer.12.2.cs
         public void MoveDown(int position)
         {
             MoveSelectedItem(+1, dataGrid);
@@ -214,5 +215,6 @@ namespace Graphics.Objects
             }
             dataGrid.Items.Filter = Contains;
         }
+#endif
     }
 }

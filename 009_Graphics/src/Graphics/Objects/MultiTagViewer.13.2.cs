@@ -16,6 +16,7 @@ namespace Graphics.Objects
 {
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
 	{
+#if false // repeat of MultiTagViewer.13.cs
 		public override Type getScriptWrapper()
 		{
 			return typeof(IMultitagViewer);
@@ -24,6 +25,7 @@ namespace Graphics.Objects
 		{
 			return new MultiTagViewerScript(this);
 		}
+#endif
 
 		private void HandleMouseWheel(object sender, MouseWheelEventArgs e)
 		{
@@ -31,6 +33,7 @@ namespace Graphics.Objects
 				e.Handled = true;
 		}
 
+#if false // repeat of MultiTagViewer.13.cs
 		private void HandleKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.Key == Key.Delete)
@@ -92,6 +95,7 @@ namespace Graphics.Objects
 				}
 			}
 		}
+#endif
 
 		private void FocusCellAndEdit(DataGrid grid, int row, int column)
 		{

@@ -21,6 +21,7 @@ namespace Graphics.Objects
     {
         #region Public methods
 
+#if false // repeat of MultiTagViewer.12.2.cs
         public bool Contains(object de)
         {
             MultiTagViewerRow multiTagViewerRow = de as MultiTagViewerRow;
@@ -111,15 +112,18 @@ namespace Graphics.Objects
         {
             dataGrid.RowBackground = oBrush;
         }
+#endif
 
         #endregion
 
         #region Overrides
 
+#if false // repeat of MultiTagViewer.12.2.cs
         public override Size getDefaultSize()
         {
             return new Size(250, 250);
         }
+#endif
 
         #endregion
 

@@ -83,6 +83,7 @@ namespace Graphics.Objects
 
         #region ILinkable
 
+#if false // repeat of MultiTagViewer.13.2.cs
         public override void LoadContainer()
         {
             // Nothing is linked when this runs on the thread named SaveHTMLThread.
@@ -104,6 +105,7 @@ namespace Graphics.Objects
             // Column data loads only after the grid's own expressions have their container set.
             LoadColumnComponents();
         }
+#endif
 
         private void LoadColumnComponents()
         {
@@ -111,6 +113,7 @@ namespace Graphics.Objects
                 item.LoadComponentData(this);
         }
 
+#if false // repeat of MultiTagViewer.13.2.cs
         /// <summary>
         /// An exception at any step skips all later unlinking and is swallowed. It is logged only
         /// at runtime.
@@ -142,6 +145,7 @@ namespace Graphics.Objects
                     RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.RuntimeFileException, e);
             }
         }
+#endif
 
         #endregion
     }

@@ -110,6 +110,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.21.cs
         private void RegisterRowHandlers()
         {
             // Cells are bound only in the runtime viewer.
@@ -154,6 +155,7 @@ namespace Graphics.Objects
                 RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Application, ex);
             }
         }
+#endif
 
         private void HookRowAt(int counter)
         {

@@ -86,6 +86,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.22.cs
         /// <summary>
         /// Refreshes every configured column in index order; does nothing until the configuration
         /// and its column list exist.
@@ -102,6 +103,7 @@ namespace Graphics.Objects
                 RefreshColumnCells(columnIndex);
             }
         }
+#endif
 
         /// <summary>
         /// Mirror of BindCellContent: picks the detach routine by the same item type, so a cell is

@@ -60,6 +60,7 @@ namespace Graphics.Objects {
                 }
             }
         }
+#if false // repeat of MultiTagViewer.23.cs
         /// <summary>
         /// An index outside the column range is silently ignored.
         /// </summary>
@@ -85,5 +86,6 @@ namespace Graphics.Objects {
             // Out-of-range indexes report the column as not visible.
             return false;
         }
+#endif
     }
 }

@@ -76,6 +76,7 @@ namespace Graphics.Objects
         #endregion
 
         #region OnSourcePropertyChanged
+#if false // repeat of MultiTagViewer.26.cs
         /// <summary>
         /// At runtime, property changes can arrive off the UI thread, so the refresh is queued on
         /// the dispatcher. If no dispatcher is set, the change is dropped.
@@ -92,6 +93,7 @@ namespace Graphics.Objects
                 RefreshRowImage(sender, e);
             }
         }
+#endif
         #endregion
 
         #region RefreshRowImage
@@ -194,6 +196,7 @@ namespace Graphics.Objects
         #endregion
 
         #region Apply_Cell_Style
+#if false // repeat of MultiTagViewer.26.cs
         private void ApplyCellStyle(MultiTagViewerItem ctrl, DataGridColumn col)
         {
             if (ctrl == null)
@@ -240,6 +243,7 @@ namespace Graphics.Objects
             }
             col.CellStyle = cellStyle;
         }
+#endif
         #endregion
 
         #region Create_Template_Column

@@ -26,6 +26,7 @@ namespace Graphics.Objects
     {
         #region Private Methods
 
+#if false // repeat of MultiTagViewer.28.2.cs
         /// <summary>
         /// Crea una colonna
         /// </summary>
@@ -117,6 +118,7 @@ namespace Graphics.Objects
             column.DataGridColumnObject = null;
             return templateColumn;
         }
+#endif
 
         private void CreateColumnCoverage(MultiTagViewerItem column, ContentPresenter presenter)
         {

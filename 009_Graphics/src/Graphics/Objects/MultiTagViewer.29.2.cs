@@ -183,10 +183,12 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.31.cs
         private void ApplyColumnHeaderStyle(DataGridColumn column, MultiTagViewerItem item, Brush brush = null)
         {
             column.HeaderStyle = CreateHeaderStyle(item, brush);
         }
+#endif
 
         /// <summary>
         /// Builds a fresh header style on each call. An explicit brush overrides the configured
@@ -210,6 +212,7 @@ namespace Graphics.Objects
             return style;
         }
 
+#if false // repeat of MultiTagViewer.31.cs
         private void OnMoveUpClick(object sender, RoutedEventArgs e)
         {
             // IndexOf returns -1 when no row is selected, and that value is passed on to MoveUp as
@@ -222,6 +225,7 @@ namespace Graphics.Objects
             // Same as moving up: -1 reaches MoveDown when no row is selected.
             MoveDown(dataGrid.Items.IndexOf(dataGrid.SelectedItem));
         }
+#endif
         #endregion
     }
 }

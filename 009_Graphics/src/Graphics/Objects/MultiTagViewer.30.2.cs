@@ -19,6 +19,7 @@ namespace Graphics.Objects
 {
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kernel.Tag.IEventHandler, Properties.INumberOfDecimals
     {
+#if false // repeat of MultiTagViewer.32.cs
         protected override FrameworkElement CreateComponent()
         {
             try
@@ -100,6 +101,7 @@ namespace Graphics.Objects
             // change is dropped.
             DispatcherObject?.BeginInvoke(new Action(() => HandleSourcePropertyChanged(obj, e)));
         }
+#endif
 
         private void OnRemoveClick(object a, RoutedEventArgs b)
 		{
@@ -155,6 +157,7 @@ namespace Graphics.Objects
 			RemoveSelectedTag(a, b, true);
 		}
 
+#if false // repeat of MultiTagViewer.32.cs
 		private void RemoveSelectedTag(object a, RoutedEventArgs b, bool isAll)
 		{
 			MultiTagViewerRow selectedItem = dataGrid.SelectedItem as MultiTagViewerRow;
@@ -179,5 +182,6 @@ namespace Graphics.Objects
 			idx = selectedItem.Index;
 			ViewerTagManager.RemoveTagFromDynamicVector(expressionText, idx, isAll, false);
 		}
+#endif
 	}
 }

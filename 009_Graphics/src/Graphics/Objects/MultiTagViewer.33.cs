@@ -12,6 +12,7 @@ namespace Graphics.Objects
     [AttributeDisplayName("DisplayName_MultiTagViewer")]
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kernel.Tag.IEventHandler, INumberOfDecimals
     {
+#if false // repeat of MultiTagViewer.50.cs, MultiTagViewer.cs
         /// <summary>
         /// The Name values are the keys in saved data. Changing one stops existing screens from
         /// loading that setting, while renaming the field does not.
@@ -50,6 +51,7 @@ namespace Graphics.Objects
         private GNumberOfDecimals numberOfDecimals;
         [DataMember(Name = "Esign")]
         private GEsignConfig esign;
+#endif
 
         /// <summary>
         /// Maps the child object raising the change to the setting key passed to SetChanging.

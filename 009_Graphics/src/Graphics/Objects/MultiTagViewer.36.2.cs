@@ -100,6 +100,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.37.cs
         private void CreateTagEvent(string TagOfPanel, bool setFirstValue, MultiTagViewerItem item, string auxProp, int id, ref List<IEvent> eventSubscribers, ITagProperty tagProperty)
         {
             IEvent ev;
@@ -224,6 +225,7 @@ namespace Graphics.Objects
                     break;
             }
         }
+#endif
 
         #endregion Private Members
     }

@@ -140,6 +140,7 @@ namespace Graphics.Objects
             if (Config != null) Config.GetLogics(units);
         }
 
+#if false // repeat of MultiTagViewer.44.cs
         /// <summary>
         /// Swaps the picture in every cell of the given row whose column key matches. Errors are
         /// logged and nothing changes.
@@ -231,6 +232,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Returns the first item with a matching key, or null if no item matches.

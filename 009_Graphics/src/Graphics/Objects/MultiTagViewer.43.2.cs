@@ -23,6 +23,7 @@ namespace Graphics.Objects
 {
     public partial class MultiTagViewer: AbstractObjectWithItems, ICloneable, IEventHandler, Properties.INumberOfDecimals
     {
+#if false // repeat of MultiTagViewer.44.cs
         public void ChangeBackground(int line, string key, string color)
         {
             // Valid lines are 0 to Items.Count - 1; anything else is logged as an invalid index.
@@ -110,6 +111,7 @@ namespace Graphics.Objects
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Graphics, StringTable.MTVItemInvalidIndex);
             }
         }
+#endif
 
         /// <summary>
         /// Depth-first search along the first child only, returning the first Button, CheckBox or
@@ -158,6 +160,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.44.cs
         public override string getIndex()
         {
             return "multitagviewer";
@@ -178,6 +181,7 @@ namespace Graphics.Objects
             }
             return false;
         }
+#endif
 
         public override string GetAuditMessage()
         {

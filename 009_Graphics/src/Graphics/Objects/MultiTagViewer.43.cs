@@ -171,6 +171,7 @@ namespace Graphics.Objects
             return name;
         }
 
+#if false // repeat of MultiTagViewer.42.2.cs
         public override void GetLogics(IList<ILogicalUnit> units)
         {
             // Base units come first, then those of the configuration.
@@ -178,5 +179,6 @@ namespace Graphics.Objects
             if (Config != null)
                 Config.GetLogics(units);
         }
+#endif
     }
 }

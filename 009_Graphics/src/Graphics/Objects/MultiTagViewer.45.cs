@@ -23,6 +23,7 @@ namespace Graphics.Objects
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kernel.Tag.IEventHandler, INumberOfDecimals
     {
         #region Properties
+#if false // repeat of MultiTagViewer.43.2.cs
         public override string GetAuditMessage()
         {
             // Without signature settings the audit text is an empty string, never null.
@@ -31,6 +32,7 @@ namespace Graphics.Objects
 
             return esign.GetMessage(); 
         }
+#endif
         #endregion
 
         public override void Dispose()

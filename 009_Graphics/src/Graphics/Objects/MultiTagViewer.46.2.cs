@@ -18,6 +18,7 @@ namespace Graphics.Objects
     {
         #region Public Methods
 
+#if false // repeat of MultitagViewer.47.cs
         public override Boolean HasError
         {
             get
@@ -58,11 +59,13 @@ namespace Graphics.Objects
                 & selectedLineStyle.Validate("", ref errors, "SelectedLineStyle", Name.Text, fileName)
                 & alternatedLineStyle.Validate("", ref errors, "AlternatedLineStyle", Name.Text, fileName);
         }
+#endif
 
         #endregion Public Methods
 
         #region Protected Methods
 
+#if false // repeat of MultitagViewer.47.cs
         protected override String ValidateScreenTags(String screenTag)
         {
             if (!screenTag.TrimStart().StartsWith("#"))
@@ -106,6 +109,7 @@ namespace Graphics.Objects
 
             return String.Empty;
         }
+#endif
 
         #endregion Protected Methods
 

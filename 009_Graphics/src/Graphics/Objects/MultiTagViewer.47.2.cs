@@ -13,6 +13,7 @@ namespace Graphics.Objects;
 
 public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
 {
+#if false // repeat of MultiTagViewer.48.cs
     private void BuildContextMenu()
     {
         try
@@ -119,6 +120,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
     {
         background.CreateGifBackground(dataGrid);
     }
+#endif
 
     private void UpdateDisplay()
     {
@@ -145,6 +147,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
         RunAsync();
     }
 
+#if false // repeat of MultiTagViewer.48.cs
     private bool MatchesSelectedIndex(MultiTagViewerRow e)
     {
         // This throws if the expression is not convertible to an integer.
@@ -155,6 +158,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
     {
         ResetView();
     }
+#endif
 
     private void ResetGrid()
     {
@@ -164,6 +168,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
         dataGrid.ItemsSource = null;
     }
 
+#if false // repeat of MultiTagViewer.48.cs
     private void DisposeAdorner()
     {
         try
@@ -187,4 +192,5 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
             }
         }
     }
+#endif
 }

@@ -15,7 +15,9 @@ namespace Graphics.Objects
     {
         public delegate void UpdateMVTDynamicHandler(string tagName);
 
+#if false // repeat of MultiTagViewer.50.cs
         private static MultiTagViewer instance;
+#endif
 
         internal static MultiTagViewer GetInstance()
         {

@@ -26,33 +26,46 @@ namespace Graphics.Objects
         #region Config Param
         private UpdateMVTDynamicHandler updateHandler;
         private AdornedControl adorner;
+#if false // repeat of MultiTagViewer.50.cs
         private DataGridFix dataGrid;
         private TagViewerRowList rows;
+#endif
         private DynamicVector dynamicTags;
         private Dictionary<string, object> filterProperties;
         private Dictionary<MultiTagViewerItem, string> columnIndexByItem;
         private Dictionary<int, bool> columnVisibilityOnOpen;
+#if false // repeat of MultiTagViewer.50.cs
         private bool isDynamicVector;
+#endif
         private bool isDefaultState;
         private bool isLegacyMode;
         private string dynamicVectorName;
+#if false // repeat of MultiTagViewer.50.cs
         private ITagProperty tagProperty;
         private IEvent tagEvent;
         private System.Timers.Timer refreshTimer;
+#endif
         private Task pollingTask;
         private bool fontStyleFlag;
+#if false // repeat of MultiTagViewer.50.cs
         private MouseButtonEventHandler mouseDownHandler;
         private MouseButtonEventHandler mouseUpHandler;
+#endif
         private MouseButtonEventHandler mouseDoubleClickHandler;
         private MouseButtonEventHandler cellLeftButtonDownHandler;
         private MouseButtonEventHandler cellLeftButtonUpHandler;
         private MouseButtonEventHandler cellDoubleClickHandler;
+#if false // repeat of MultiTagViewer.50.cs
         private MouseButtonEventHandler cellMouseDownHandler;
         private MouseButtonEventHandler cellClickHandler;
         private SelectionChangedEventHandler selectionChangedHandler;
+#endif
         private MouseButtonEventHandler previewLeftDownHandler;
+#if false // repeat of MultiTagViewer.50.cs
         private MouseButtonEventHandler doubleClickHandler;
+#endif
         private MouseButtonEventHandler contextMenuHandler;
+#if false // repeat of MultiTagViewer.50.cs
         private MouseButtonEventHandler previewMouseDownHandler;
         private KeyboardFocusChangedEventHandler focusChangedHandler;
         // Design parameters
@@ -65,9 +78,11 @@ namespace Graphics.Objects
         [DataMember(Name = "AlternatedLineStyle")] private GPropBrush alternatedLineStyle = null;
         [DataMember(Name = "SelectedLineStyle")] private GPropBrush selectedLineStyle = null;
         [DataMember(Name = "Background")] private GPropBrush background = null;
+#endif
         [DataMember(Name = "HeaderBackground")] private GPropBrush headerBackground = null;
         [DataMember(Name = "HeaderForeground")] private GPropBrush headerForeground = null;
         [DataMember(Name = "BorderColor")] private GPropBrush borderColor = null;
+#if false // repeat of MultiTagViewer.50.cs
         [DataMember(Name = "SelectedGridIndex")] private GExpr selectedGridIndex;
         [DataMember(Name = "SelectedArrayIndex")] private GExpr selectedArrayIndex;
         [DataMember(Name = "Config")] private GMultiTagViewer config = null;
@@ -77,10 +92,13 @@ namespace Graphics.Objects
         [DataMember(Name = "RowHeight")] private GPropEditDoubleMinMax rowHeight = null;
         [DataMember(Name = "SpaceBetweenCells")] private GPropEditDouble spaceBetweenCells = null;
         [DataMember(Name = "NumberOfDecimals")] private GNumberOfDecimals numberOfDecimals = null;
+#endif
         [DataMember(Name = "Esign")] private GEsignConfig esign = null;
         private GBrushes brushCollection = new();
+#if false // repeat of MultiTagViewer.50.cs
         private int currentIndex;
         private Dispatcher dispatcher;
+#endif
         private int lastSelectedGridIndex;
         private bool isUpdating;
         private bool isBound;
@@ -94,6 +112,7 @@ namespace Graphics.Objects
         private bool columnsDirty;
         private Dictionary<string, List<IEvent>> eventSubscriptions;
         private bool isFrozen;
+#if false // repeat of MultiTagViewer.50.cs
         private static MultiTagViewer instance;
 
         /// <summary>
@@ -187,10 +206,12 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
         #endregion
 
         #region MultiTagViewer-specific properties
 
+#if false // repeat of MultiTagViewer.50.cs
         [Browsable(false)]
         public override string NamePrefix
         {
@@ -256,7 +277,9 @@ namespace Graphics.Objects
                 SetChanged("RowHeight");
             }
         }
+#endif
         #endregion
+#if false // repeat of MultiTagViewer.50.cs
         [AttributeDisplayName("DisplayName_Font"), AttributeDescription("Description_Font"), AttributeCategory("Category_Configuration"), OrderCategory(2), OrderAttribute(6)]
         public GFont Font
         {
@@ -282,8 +305,10 @@ namespace Graphics.Objects
             // are not re-attached until ParentSecurity is set again.
             set { config = value; }
         }
+#endif
 
         #region Brushes
+#if false // repeat of MultiTagViewer.50.cs
         /// <summary>
         /// This and the other brush properties are hidden from the property grid with
         /// Browsable(false). Their setters raise no change notification.
@@ -327,6 +352,7 @@ namespace Graphics.Objects
             get { return background; }
             set { background = value; }
         }
+#endif
         #endregion
     }
 }

@@ -35,6 +35,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
 {
     #region [ Functions ]
 
+#if false // repeat of MultiTagViewer.18.cs
     /// <summary>
     /// Gets a set of "ITagProperty" that contains the information related with the array of strings
     /// </summary>
@@ -108,6 +109,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
         // Cleared to null whenever the resolved type is not a DynamicVector.
         dynamicVector = ts as Kernel.Tag.DynamicVector;
     }
+#endif
 
     /// <summary>
     /// Event handling for the object selection
@@ -144,6 +146,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
 
     #endregion
     #region [ Public Methods ]
+#if false // repeat of MultiTagViewer.18.cs
     /// <summary>
     /// Clears the grid columns and resources and detaches the row items
     /// </summary>
@@ -195,5 +198,6 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
             }
         }
     }
+#endif
     #endregion
 }

@@ -22,6 +22,7 @@ namespace Graphics.Dialogs.Controls
     {
         #region Constructors and Initializing
 
+#if false // repeat of EventsConfiguration.cs
         public EventsConfiguration()
         {
             EventsScript = new GLogic();
@@ -38,11 +39,13 @@ namespace Graphics.Dialogs.Controls
             EventName = info.Name;
             AssemblyPath = assemblyPath;
         }
+#endif
 
         #endregion
 
         #region Properties
 
+#if false // repeat of EventsConfiguration.cs
         [IgnoreDataMember]
         public EventInfo EventInfo
         {
@@ -91,6 +94,7 @@ namespace Graphics.Dialogs.Controls
 
         [DataMember(Name = "IsBrowseable")]
         private bool IsBrowseable { get; set; }
+#endif
 
         [IgnoreDataMember]
         private Type Type
@@ -99,6 +103,7 @@ namespace Graphics.Dialogs.Controls
             set { _type = value; }
         }
 
+#if false // repeat of EventsConfiguration.cs
         [DataMember(Name = "EventScript")]
         public GLogic EventsScript
         {
@@ -119,11 +124,13 @@ namespace Graphics.Dialogs.Controls
                 SetChanged(nameof(IsSelected));
             }
         }
+#endif
 
         #endregion
 
         #region Public Methods
 
+#if false // repeat of EventsConfiguration.cs
         public bool IsEqual(EventsConfiguration e)
         {
             if (EventName != e.EventName)
@@ -134,9 +141,11 @@ namespace Graphics.Dialogs.Controls
 
             return true;
         }
+#endif
 
         #endregion
 
+#if false // repeat of EventsConfiguration.cs
         [OnDeserialized]
         void OnDeserialized(StreamingContext ctx)
         {
@@ -181,26 +190,32 @@ namespace Graphics.Dialogs.Controls
                 }
             }
         }
+#endif
 
 
         #region notifications
 
+#if false // repeat of EventsConfiguration.cs
         protected void SetChanged(string name)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
+#endif
 
         #endregion
 
         #region INotifyPropertyChanged event and methods
 
+#if false // repeat of EventsConfiguration.cs
         public event PropertyChangedEventHandler PropertyChanged;
+#endif
 
         #endregion
 
         #region ICloneable members
 
+#if false // repeat of EventsConfiguration.cs
         public object Clone()
         {
             var event_ = new EventsConfiguration(Type, EventInfo, IsBrowseable, AssemblyPath);
@@ -208,10 +223,12 @@ namespace Graphics.Dialogs.Controls
             event_.EventsScript = events;
             return event_;
         }
+#endif
         #endregion
 
         #region IComparable members
 
+#if false // repeat of EventsConfiguration.cs
         public int CompareTo(object obj)
         {
             EventsConfiguration con = obj as EventsConfiguration;
@@ -228,9 +245,11 @@ namespace Graphics.Dialogs.Controls
             }
             return 1;
         }
+#endif
 
         #endregion
 
+#if false // repeat of EventsConfiguration.cs
         public bool HasError
         {
             get
@@ -246,6 +265,7 @@ namespace Graphics.Dialogs.Controls
         {
             return _eventsscript.Validate(_eventsscript.Code, ref errors, propertyName, objectName, fileName);
         }
+#endif
 
         #region private members
 
@@ -256,7 +276,9 @@ namespace Graphics.Dialogs.Controls
         [DataMember(Name = "EventName")]
         private string eventName;
 
+#if false // repeat of EventsConfiguration.cs
         private Type _type;
+#endif
 
         private GLogic _eventsscript;
 
@@ -266,6 +288,7 @@ namespace Graphics.Dialogs.Controls
 
         #region IDisposable members
 
+#if false // repeat of EventsConfiguration.cs
         public void Dispose()
         {
             Dispose(true);
@@ -288,6 +311,7 @@ namespace Graphics.Dialogs.Controls
                 disposed = true;
             }
         }
+#endif
         #endregion
     }
 }

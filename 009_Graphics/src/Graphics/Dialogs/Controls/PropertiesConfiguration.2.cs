@@ -21,7 +21,9 @@ namespace Graphics.Dialogs.Controls
     public class PropertiesConfiguration : ICloneable, INotifyPropertyChanged, IComparable, IDisposable
     {
         PropertyInfo fPropertyInfo;
+#if false // repeat of PropertiesConfiguration.cs
         Type tipo;
+#endif
 
         [DataMember(Name = "AssemblyName")]
         string AssemblyNameAux;
@@ -40,6 +42,7 @@ namespace Graphics.Dialogs.Controls
 
         IEvent evt;
 
+#if false // repeat of PropertiesConfiguration.cs
         public PropertiesConfiguration()
         {
         }
@@ -55,9 +58,11 @@ namespace Graphics.Dialogs.Controls
             this.IsBrowseable = isbrowseable;
             this.AssemblyPath = assemblyPath;
         }
+#endif
 
         #region Properties
 
+#if false // repeat of PropertiesConfiguration.cs
         public PropertyInfo PropertyInfo
         {
             get { return fPropertyInfo; }
@@ -81,6 +86,7 @@ namespace Graphics.Dialogs.Controls
             get { return propertyTag; }
             set { propertyTag = value; }
         }
+#endif
 
         private string TypeName
         {
@@ -88,6 +94,7 @@ namespace Graphics.Dialogs.Controls
             set { typeName = value; }
         }
 
+#if false // repeat of PropertiesConfiguration.cs
         private string AssemblyName
         {
             get { return AssemblyNameAux; }
@@ -128,6 +135,7 @@ namespace Graphics.Dialogs.Controls
             get { return flg; }
             set { flg = value; }
         }
+#endif
 
         private Type PTipo
         {
@@ -136,6 +144,7 @@ namespace Graphics.Dialogs.Controls
         }
 
         private bool isSelected = false;
+#if false // repeat of PropertiesConfiguration.cs
         public bool IsSelected
         {
             get { return isSelected; }
@@ -167,6 +176,7 @@ namespace Graphics.Dialogs.Controls
                 else return false;                
             }
         }
+#endif
         
         #endregion
 
@@ -241,6 +251,7 @@ namespace Graphics.Dialogs.Controls
 
         #region IsEqual
 
+#if false // repeat of PropertiesConfiguration.cs
         public bool IsEqual(PropertiesConfiguration p)
         {
             if (PropertyName != p.PropertyName)
@@ -250,11 +261,13 @@ namespace Graphics.Dialogs.Controls
 
             return true;
         }
+#endif
 
         #endregion
 
         #region IComparable Members
 
+#if false // repeat of PropertiesConfiguration.cs
         public int CompareTo(object obj)
         {
             PropertiesConfiguration other = obj as PropertiesConfiguration;
@@ -266,11 +279,13 @@ namespace Graphics.Dialogs.Controls
 
             return 1;
         }
+#endif
 
         #endregion
 
         #region ICloneable Membres
 
+#if false // repeat of PropertiesConfiguration.cs
         public object Clone()
         {
             return new PropertiesConfiguration(PTipo, PropertyInfo, IsBrowseable, AssemblyPath)
@@ -279,19 +294,23 @@ namespace Graphics.Dialogs.Controls
                 PropertyType = this.PropertyType
             };
         }
+#endif
 
         #endregion
 
         #region INotifyPropertyChanged Members
 
+#if false // repeat of PropertiesConfiguration.cs
         protected void SetChanged(string name)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
         public event PropertyChangedEventHandler PropertyChanged;
+#endif
         #endregion
 
+#if false // repeat of PropertiesConfiguration.cs
         public void Subscribe(IEngine eng, bool activate, int index, Kernel.Tag.IEventHandler handler)
         {
             string name = PropertyTag;
@@ -318,9 +337,11 @@ namespace Graphics.Dialogs.Controls
                 }
             }
         }
+#endif
 
         #region Validation
 
+#if false // repeat of PropertiesConfiguration.cs
         public bool HasError
         {
             get { return hasError; }
@@ -355,19 +376,23 @@ namespace Graphics.Dialogs.Controls
             }
             return !hasError;
         }
+#endif
 
         [DataMember(Name = "HasError")]
         private bool hasError;
         #endregion
 
         #region IDisposable Members
+#if false // repeat of PropertiesConfiguration.cs
         public void Dispose()
         {
             Dispose(true);
             System.GC.SuppressFinalize(this);
         }
+#endif
 
         private bool disposed = false;
+#if false // repeat of PropertiesConfiguration.cs
         protected virtual void Dispose(bool disposing)
         {
             if (!disposed)
@@ -390,6 +415,7 @@ namespace Graphics.Dialogs.Controls
                 disposed = true;
             }
         }
+#endif
         #endregion
     }
 }

@@ -23,6 +23,7 @@ namespace Graphics.Objects.ChartObjects
     {
         #region Private methods
 
+#if false // repeat of GAbstractGraph.14.cs
         protected override void Dispose(bool disposing)
         {
 
@@ -112,6 +113,7 @@ namespace Graphics.Objects.ChartObjects
             base.Dispose(disposing);
             disposed = true;
         }
+#endif
 
         private void ApplyBackground()
         {

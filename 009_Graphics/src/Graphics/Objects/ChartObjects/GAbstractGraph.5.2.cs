@@ -30,6 +30,7 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
         }
     }
 
+#if false // repeat of GAbstractGraph.5.cs
     public void ChangeLineType(int serieNumber, int type)
     {
         if (_chart is null)
@@ -157,5 +158,6 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
         // The reload routine is set up after the base cache functions.
         InitReloadChart();
     }
+#endif
 
 }

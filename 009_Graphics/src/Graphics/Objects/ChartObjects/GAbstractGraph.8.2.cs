@@ -29,6 +29,7 @@ namespace Graphics.Objects.ChartObjects
         #region Properties
 
         #region INumberOfDecimals
+#if false // repeat of GAbstractGraph.7.cs
         [AttributeTooltip("PropertyGrid_Config_NumberOfDecimals")]
         [AttributeCategory("Category_Configuration")]
         [OrderCategory(7)]
@@ -45,6 +46,7 @@ namespace Graphics.Objects.ChartObjects
                 numberOfDecimals = value;
             }
         }
+#endif
         #endregion
 
         #endregion        

@@ -20,14 +20,19 @@ namespace Graphics.Objects.ChartObjects
   [DataContract(Name = "GAbstractGraph", Namespace = "Graphics.Objects.ChartObjects")]
   public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
   {
+#if false // repeat of GAbstractGraph.16.cs
     protected const string RELOAD_CHART_MUTEX = @"ReloadChartMutex_";
+#endif
 
     [DataMember(Name = "Title", IsRequired = false)]
     private Graphics.Objects.Properties.GPropEdit titleEdit = new Objects.Properties.GPropEdit();
+#if false // repeat of GAbstractGraph.16.cs
     [DataMember(Name = "TitleExpression")]
     private Graphics.Objects.GExpr titleExpression = new GExpr();
+#endif
     [DataMember(Name = "TitleFormat")]
     private Graphics.Objects.Properties.GFont titleFont = new GFont();
+#if false // repeat of GAbstractGraph.16.cs
     [DataMember(Name = "TitleHorizontalAlignment")]
     private Graphics.Objects.Properties.GPropCombo titleAlignment = new GPropCombo();
     [DataMember(Name = "LegendFormat")]
@@ -40,14 +45,18 @@ namespace Graphics.Objects.ChartObjects
     private Graphics.Objects.Properties.GNumberOfDecimals numberOfDecimals = new GNumberOfDecimals() { UseDefault = true } ;
 
     protected Chart _chart;
+#endif
 
     private bool initialized;
     private bool isRendering;
     private bool isUpdating;
+#if false // repeat of GAbstractGraph.16.cs
     private BrushAnimator brushAnimator;
     protected Kernel.Engine.IEngine engine = null;
+#endif
 
     #region Constructors
+#if false // repeat of GAbstractGraph.16.cs
     public GAbstractGraph()
     {
       SetDefaults();
@@ -55,9 +64,11 @@ namespace Graphics.Objects.ChartObjects
       initialized = true;
       titleExpression.HasLanguage = true;
     }
+#endif
     #endregion
 
     #region Functions    
+#if false // repeat of GAbstractGraph.16.cs
     protected void UpdateTitle()
     {
       // With the language flag set, the expression is a key resolved through LanguageHelper;
@@ -104,6 +115,7 @@ namespace Graphics.Objects.ChartObjects
       SetNotificationChange();
       _chart.Loaded += OnChartLoaded;
     }
+#endif
 
     private void OnChartLoaded(object sender, RoutedEventArgs e)
     {
@@ -131,6 +143,7 @@ namespace Graphics.Objects.ChartObjects
         UpdatePreview();
     }
 
+#if false // repeat of GAbstractGraph.16.cs
     public override void LoadContainer()
     {
       // On the thread named SaveHTMLThread the container is not loaded, so the title expression
@@ -146,9 +159,11 @@ namespace Graphics.Objects.ChartObjects
       base.CleanContainer();
       titleExpression.Container = null;
     }
+#endif
 
     #region Title Style
 
+#if false // repeat of GAbstractGraph.16.cs
     public virtual void updateSeriesStyle()
     {
 
@@ -200,6 +215,7 @@ namespace Graphics.Objects.ChartObjects
 
       _chart.TitleStyle = style;
     }
+#endif
     #endregion
     #endregion
   }

@@ -140,6 +140,7 @@ namespace Graphics.Objects.ChartObjects
       }
     }
 
+#if false // repeat of GBarGraph.2.cs
     /// <summary>
     /// Replaces a legend entry's text with the formatted tag value. It returns when the series or
     /// the legend entry does not exist yet.
@@ -183,5 +184,6 @@ namespace Graphics.Objects.ChartObjects
       LegendItem legendItem = legendItems[legendItemIndex] as LegendItem;
       legendItem.Content = tag.ValueScript.ToString();
     }
+#endif
   }
 }

@@ -13,6 +13,7 @@ namespace Graphics.Objects.ChartObjects
     {
         #region Properties
 
+#if false // repeat of GBarGraph.6.cs
         public override string HTMLScreenTagChanged
         {
             get
@@ -21,6 +22,7 @@ namespace Graphics.Objects.ChartObjects
                 return "\t\t\ttagChanged_" + Name.Text + "();\n";
             }
         }
+#endif
 
         #endregion
 
@@ -34,6 +36,7 @@ namespace Graphics.Objects.ChartObjects
 
         #region Methods
 
+#if false // repeat of GBarGraph.6.cs
         /// <summary>
         /// Returns a string representation of the object
         /// </summary>
@@ -83,6 +86,7 @@ namespace Graphics.Objects.ChartObjects
                 disposed = true;
             }
         }
+#endif
 
         #region AbstractGraph Methods
 

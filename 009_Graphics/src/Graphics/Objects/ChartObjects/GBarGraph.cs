@@ -30,8 +30,10 @@ namespace Graphics.Objects.ChartObjects
     {
         #region Fields
         private Dispatcher chartDispatcher;
+#if false // repeat of GBarGraph.8.cs
         private CancellationTokenSource cancellationSource;
         private CancellationToken cancellationToken;
+#endif
 
         private bool isReloading;
 
@@ -42,15 +44,18 @@ namespace Graphics.Objects.ChartObjects
 
         #region Properties
 
+#if false // repeat of GBarGraph.8.cs
         [Browsable(false)]
         public override string NamePrefix
         {
             get { return StringTable.GBarGraph_NamePrefix; }
         }
+#endif
 
         #endregion
 
         #region Public Methods
+#if false // repeat of GBarGraph.8.cs
         protected override void LoadComponentData()
         {
             // A chart that fails the viability check loads nothing, not even the base data.
@@ -147,6 +152,7 @@ namespace Graphics.Objects.ChartObjects
         {
             seriesList = Config.GetSeries(Config.SubType.SelectedIndex, NumberOfDecimals.Value);
         }
+#endif
 
         #endregion
 
@@ -188,6 +194,7 @@ namespace Graphics.Objects.ChartObjects
             }
         }
 
+#if false // repeat of GBarGraph.8.cs
         private void RebuildSeries()
         {
             if (seriesList == null)
@@ -259,10 +266,12 @@ namespace Graphics.Objects.ChartObjects
         {
             _chart.Series.Add(tmp);
         }
+#endif
 
         #endregion
         #region Handlers
 
+#if false // repeat of GBarGraph.8.cs
         private void OnChartLoaded(object sender, RoutedEventArgs e)
         {
             UpdateLanguageChanged();
@@ -293,15 +302,18 @@ namespace Graphics.Objects.ChartObjects
                 UpdateAxisRange();
             }
         }
+#endif
 
         #endregion
 
 
         #region IClonable Interface Extensions
+#if false // repeat of GBarGraph.8.cs
         public override object Clone()
         {
             return base.Clone();
         }
+#endif
         #endregion
 
     }

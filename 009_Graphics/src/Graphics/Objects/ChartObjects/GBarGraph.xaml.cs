@@ -73,6 +73,7 @@ public partial class GBarGraph : GAbstractGraph
                 ((Axis)cs.ActualIndependentAxis).Foreground = Config.AxisColor.SelectedBrush;
         }
     }
+#if false // repeat of GBarGraph.4.cs
     protected override int getTypeIndex()
     {
         return 3;
@@ -120,4 +121,5 @@ public partial class GBarGraph : GAbstractGraph
         }
         
     }
+#endif
 }

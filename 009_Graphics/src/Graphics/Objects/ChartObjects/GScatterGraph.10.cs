@@ -18,6 +18,7 @@ namespace Graphics.Objects.ChartObjects
     [AttributeDisplayName("DisplayName_GScatterGraph")]
     public class GScatterGraph : GAbstractGraph
     {
+#if false // repeat of GScatterGraph.9.2.cs
         public override void SetDefaults()
         {
             Title.Expression = "Line Chart";
@@ -26,6 +27,7 @@ namespace Graphics.Objects.ChartObjects
             // returns.
             Config.SubType.SelectedIndex = 1;
         }
+#endif
 
         #region Запрос определенного поля
 

@@ -22,6 +22,7 @@ namespace Graphics.Objects.ChartObjects
             Tag = 1
         }
 
+#if false // repeat of GScatterGraph.12.2.cs
         public override string HTMLScreenTagChanged
         {
             get
@@ -72,6 +73,7 @@ namespace Graphics.Objects.ChartObjects
 
             base.Dispose(disposing);
         }
+#endif
 
         private void CheckViewToUpdate()
         {
@@ -132,6 +134,7 @@ namespace Graphics.Objects.ChartObjects
             updateAxisColor();
         }
 
+#if false // repeat of GScatterGraph.12.2.cs
         private void ApplyAxisColors()
         {
             // Axis-colour continuations can still run after disposal.
@@ -143,5 +146,6 @@ namespace Graphics.Objects.ChartObjects
                 ((Control)axis).Foreground = Config.AxisColor.SelectedBrush;
             }
         }
+#endif
     }
 }

@@ -29,6 +29,7 @@ namespace Graphics.Objects.ChartObjects
     [AttributeDisplayName("DisplayName_GScatterGraph")]
     public partial class GScatterGraph : GAbstractGraph
     {
+#if false // repeat of GScatterGraph.cs
         protected override void LoadComponentData()
         {
             if (!CheckViability())
@@ -57,27 +58,34 @@ namespace Graphics.Objects.ChartObjects
 
             SetNotificationChanges();
         }
+#endif
 
         #region properties
 
+#if false // repeat of GScatterGraph.cs
         [Browsable(false)]
         public override string NamePrefix => StringTable.GScatterGraph_NamePrefix;
 
         [Browsable(false)]
         public List<DataPointSeries> ChartDataPointSeries => chartSeries;
+#endif
 
         #endregion properties
 
         #region private members
 
+#if false // repeat of GScatterGraph.cs
         Dispatcher dispatcher;
         CancellationTokenSource cancellationSource;
         CancellationToken cancellationToken;
+#endif
         bool needsRefresh;
 
         List<DataPointSeries> chartSeries;
 
+#if false // repeat of GScatterGraph.cs
         ExponentialToDoubleConverter exponentialConverter;
+#endif
 
         bool hasPendingUpdate;
 
@@ -89,6 +97,7 @@ namespace Graphics.Objects.ChartObjects
 
         #region scatter graph
 
+#if false // repeat of GScatterGraph.cs
         protected override void InitReloadChart()
         {
             // Only one update loop may run at a time. A new one starts only when no source exists
@@ -122,9 +131,11 @@ namespace Graphics.Objects.ChartObjects
                 dispatcher = null;
             }
         }
+#endif
 
         #region script wrapper
 
+#if false // repeat of GScatterGraph.cs
         public override Type getScriptWrapper()
         {
             return typeof(IScatterGraph);
@@ -134,11 +145,13 @@ namespace Graphics.Objects.ChartObjects
         {
             return new ScriptGScatterGraph(this);
         }
+#endif
 
         #endregion script wrapper
 
         #region compile methods
 
+#if false // repeat of GScatterGraph.cs
         public override void SetObjectInitValues()
         {
             base.SetObjectInitValues();
@@ -166,6 +179,7 @@ namespace Graphics.Objects.ChartObjects
         {
             chartSeries = Config.GetSeries(Config.SubType.SelectedIndex, NumberOfDecimals.Value);
         }
+#endif
 
         #endregion compile methods
 

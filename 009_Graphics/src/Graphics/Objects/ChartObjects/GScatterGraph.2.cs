@@ -10,6 +10,7 @@ namespace Graphics.Objects.ChartObjects
 
     public partial class GScatterGraph : GAbstractGraph
     {
+#if false // repeat of GScatterGraph.2.2.cs
         public void SetNotificationChanges()
         {
             // Changing handlers are attached only when not already subscribed and outside runtime
@@ -41,12 +42,14 @@ namespace Graphics.Objects.ChartObjects
             // property as changed.
             SetChanged("Series");
         }
+#endif
 
         private void AddSeries(DataPointSeries CurSeries)
         {
             _chart.Series.Add(CurSeries);
         }
 
+#if false // repeat of GScatterGraph.2.2.cs
         /// <summary>
         /// Adds no cloning beyond the base class.
         /// </summary>
@@ -54,5 +57,6 @@ namespace Graphics.Objects.ChartObjects
         {
             return base.Clone();
         }
+#endif
     }
 }

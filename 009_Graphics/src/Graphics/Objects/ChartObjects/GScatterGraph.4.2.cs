@@ -181,6 +181,7 @@ namespace Graphics.Objects.ChartObjects
                 }
             }
         }
+#if false // repeat of GScatterGraph.4.cs
         /// <summary>
         /// Returns null when isScript is true. Callers must check for null before using the result.
         /// </summary>
@@ -216,6 +217,7 @@ namespace Graphics.Objects.ChartObjects
             }
             return dataPointList;
         }
+#endif
         /// <summary>
         /// If the source is already string-keyed, the same instance is returned, so edits reach the
         /// bound collection. Other supported types produce a new copy, and changes to that copy do
@@ -255,6 +257,7 @@ namespace Graphics.Objects.ChartObjects
             // Returns an empty list for null or any unsupported source type.
             return dataPointList;
         }
+#if false // repeat of GScatterGraph.4.cs
         /// <summary>
         /// Returns null when isScript is false, the reverse of GetLabelSeriesItems.
         /// </summary>
@@ -290,6 +293,7 @@ namespace Graphics.Objects.ChartObjects
             }
             return dataPointList;
         }
+#endif
         /// <summary>
         /// The same growth rule as UpdateNumericPointByX applies: only SubType 1 appends. An
         /// appended point gets the key "0" instead of x and is added at the end without padding.
@@ -318,6 +322,7 @@ namespace Graphics.Objects.ChartObjects
             }
         }
 
+#if false // repeat of GScatterGraph.4.cs
         /// <summary>
         /// Writes the current tag value into one legend entry. Out-of-range series or entry
         /// positions are skipped without error.
@@ -358,6 +363,7 @@ namespace Graphics.Objects.ChartObjects
                 }
             }
         }
+#endif
         /// <summary>
         /// Entries are separated by ';', and tag references start with '@'. Returns true as soon as
         /// any referenced tag has type "Float". Entries without '@', and an empty string, give
@@ -381,6 +387,7 @@ namespace Graphics.Objects.ChartObjects
             }
             return false;
         }
+#if false // repeat of GScatterGraph.4.cs
         /// <summary>
         /// Restyles every configured series. It uses markers for scatter (SubType 0) or when
         /// ShowMarkers is on, and a plain background-coloured style otherwise.
@@ -453,5 +460,6 @@ namespace Graphics.Objects.ChartObjects
                 }
             }
         }
+#endif
     }
 }

@@ -60,9 +60,11 @@ namespace Graphics.Objects.ChartObjects
             }
         }
 
+#if false // repeat of GScatterGraph.8.cs
         protected override int getTypeIndex()
         {
             return 4;
         }
+#endif
     }
 }

@@ -11,6 +11,7 @@ namespace Graphics.Objects.Properties
     [DataContract(Name = "GAlarmEventFilterItem", Namespace = "Graphics.Objects.Properties")]
     public class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
     {
+#if false // repeat of GAlarmEventFilterItem.cs
         [DataMember(Name = "Header")]
         private string header = null;
 
@@ -19,8 +20,10 @@ namespace Graphics.Objects.Properties
 
         private bool inUndoRedo = false;
         private Visibility showTextBlock;
+#endif
         private bool disposed;
 
+#if false // repeat of GAlarmEventFilterItem.cs
         public event PropertyChangedEventHandler PropertyChanged;
         public event PropertyChangingEventHandler PropertyChanging;
 
@@ -83,8 +86,10 @@ namespace Graphics.Objects.Properties
                 Type = ((AlarmFilter)value).ToString();
             }
         }
+#endif
 
         #region note: no undo action needed!
+#if false // repeat of GAlarmEventFilterItem.cs
         public Visibility ShowTextBlock
         {
             get { return showTextBlock; }
@@ -104,8 +109,10 @@ namespace Graphics.Objects.Properties
         {
             RaisePropertyChanged("TooltipName");
         }
+#endif
         #endregion
 
+#if false // repeat of GAlarmEventFilterItem.cs
         public bool InUndoRedo
         {
             get { return inUndoRedo; }
@@ -114,6 +121,7 @@ namespace Graphics.Objects.Properties
                 inUndoRedo = value;
             }
         }
+#endif
 
         /// <summary>
         /// Runs after loading, because a missing or null member in the stored data leaves the field
@@ -127,6 +135,7 @@ namespace Graphics.Objects.Properties
             if (type == null) type = "Group";
         }
 
+#if false // repeat of GAlarmEventFilterItem.cs
         private void RaisePropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
@@ -160,6 +169,7 @@ namespace Graphics.Objects.Properties
                     PropertyChanged -= (PropertyChangedEventHandler)existing;
             }
         }
+#endif
 
         private void RaisePropertyChanging(string propertyName)
         {
@@ -167,6 +177,7 @@ namespace Graphics.Objects.Properties
                 PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
         }
 
+#if false // repeat of GAlarmEventFilterItem.cs
         public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
         {
             if (PropertyChanging != null)
@@ -229,5 +240,6 @@ namespace Graphics.Objects.Properties
             if (other.Header == Header && other.Type == Type) return 0;
             return 1;
         }
+#endif
     }
 }

@@ -10,6 +10,7 @@ namespace Graphics.Objects.Properties
 {
     public partial class GAlarmItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, ScreenTagDic
     {
+#if false // repeat of GAlarmItem.3.cs
         /// <summary>
         /// True when any alarm flag relevant to the tag type is set; flags with no value count as
         /// off, so an unconfigured item reports false.
@@ -104,6 +105,7 @@ namespace Graphics.Objects.Properties
                 while (current != previous);
             }
         }
+#endif
 
         private void RaisePropertyChanged(string info)
         {
@@ -115,6 +117,7 @@ namespace Graphics.Objects.Properties
             handler(this, new PropertyChangedEventArgs(info));
         }
 
+#if false // repeat of GAlarmItem.3.cs
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
             // While the application is being validated no handler is attached at all, so nothing
@@ -195,6 +198,7 @@ namespace Graphics.Objects.Properties
                 while (current != previous);
             }
         }
+#endif
 
         private void RaisePropertyChanging(string info)
         {
@@ -204,6 +208,7 @@ namespace Graphics.Objects.Properties
             handler(this, new PropertyChangingEventArgs(info));
         }
 
+#if false // repeat of GAlarmItem.3.cs
         public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
         {
             if (LogicalCompiler.ValidatingApplication)
@@ -224,5 +229,6 @@ namespace Graphics.Objects.Properties
 
             PropertyChanging += handler;
         }
+#endif
     }
 }

@@ -13,6 +13,7 @@ namespace Graphics.Objects.Properties
     {
         #region
 
+#if false // repeat of GAlarmItem.8.2.cs
         /// <summary>
         /// Dodaj alarm propertije za odredjeni broj
         /// </summary>
@@ -122,9 +123,11 @@ namespace Graphics.Objects.Properties
                 oTagBool.InitOptional(null);
             }
         }
+#endif
         #endregion
         #region GetterMethods
 
+#if false // repeat of GAlarmItem.8.2.cs
         /// <summary>
         /// Get alarm property sa prosledjenim imenom.
         /// </summary>
@@ -141,6 +144,7 @@ namespace Graphics.Objects.Properties
             // Null means no property list is stored for this alarm kind.
             return null;
         }
+#endif
         #endregion
 
         /// <summary>

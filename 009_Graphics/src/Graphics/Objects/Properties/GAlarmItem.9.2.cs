@@ -9,9 +9,11 @@ namespace Graphics.Objects.Properties
     {
         #region Private fields
 
+#if false // repeat of GAlarmItem.10.cs
         private Dictionary<string, string> memberLookup;
 
         private bool disposed = false;
+#endif
 
         /// <summary>
         /// Shared current item that GetInstance returns; it may be null, so callers check with

@@ -13,22 +13,28 @@ namespace Graphics.Objects.Properties
     [DataContract(Name = "GAlarmItem", Namespace = "Graphics.Objects.Properties")]
     public partial class GAlarmItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, ScreenTagDic
     {
+#if false // repeat of GAlarmItem.10.cs
         [DataMember(Name = "Tag")]
         private string tagName;
         [DataMember(Name = "TagDescription")]
         private string tagDescription;
+#endif
         [DataMember(Name = "AckCommentary")]
         private string m_ackCommentary;
         [DataMember(Name = "TagFullName")]
         private string m_tagFullName;
+#if false // repeat of GAlarmItem.10.cs
         [DataMember(Name = "Fields")]
         private AlarmFields alarmFields;
+#endif
         [DataMember(Name = "AlarmProperties")]
         private Dictionary<int, List<GAlarmTagProperty>> m_alarmTagProperties;
+#if false // repeat of GAlarmItem.10.cs
         [DataMember(Name = "IsGroup")]
         private bool isGroup;
         [DataMember(Name = "GroupId")]
         private string groupId;
+#endif
         /// <summary>
         /// These fields are not persisted. DataContractSerializer runs no constructor, so after
         /// load they hold defaults: tagValue and tagType are null, not "".
@@ -37,21 +43,28 @@ namespace Graphics.Objects.Properties
         private bool screenTagFound;
         private Dictionary<ITagProperty, IEvent> propertySubscriptions;
         private bool isInitialized;
+#if false // repeat of GAlarmItem.10.cs
         private string tagValue;
+#endif
         private Dictionary<string, string> propertyMap;
         private string originalName;
+#if false // repeat of GAlarmItem.10.cs
         private string tagType;
         [DataMember(Name = "HasError")]
         private bool hasError;
+#endif
 
         [DataMember(Name = "ShowTagPicker")]
         private Visibility showTagPickerValue;
         private PropertyChangedEventHandler propertyChanged;
+#if false // repeat of GAlarmItem.10.cs
         private bool inUndoRedo;
         private PropertyChangingEventHandler propertyChangingHandler;
         private bool? alarmState;
+#endif
         private bool isDisposed;
 
+#if false // repeat of GAlarmItem.10.cs
         public GAlarmItem()
         {
             tagValue = "";
@@ -339,6 +352,7 @@ namespace Graphics.Objects.Properties
                 this.OnPropertyChanged("DetailsBoolVisibility");
             }
         }
+#endif
 
     }
 }

@@ -32,17 +32,25 @@ namespace Graphics.Objects.Properties
     {
         #region Delegates
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public delegate DictionaryOfScreenTags ScreenTags();
+#endif
 
         #endregion
 
+#if false // repeat of GAlarmTagEdit.2.cs
         [DataMember(Name = "Items")] private PHIObservableCollectionWpf<GAlarmItem> items = new PHIObservableCollectionWpf<GAlarmItem>();
         private List<GAlarmItem> initialTags = new List<GAlarmItem>();
+#endif
         private bool initialized;
+#if false // repeat of GAlarmTagEdit.2.cs
         private bool inUndoRedo = false;
+#endif
         private PHIObservableCollectionWpf<GAlarmItem> tags = new PHIObservableCollectionWpf<GAlarmItem>();
+#if false // repeat of GAlarmTagEdit.2.cs
         private GAlarmItem selectedItem;
         private int selectedIndex;
+#endif
         private DictionaryOfScreenTags dicScreenTags;
         private System.Windows.Visibility showControls;
         private bool doCompound = false;
@@ -50,18 +58,23 @@ namespace Graphics.Objects.Properties
         private PropertyChangedEventHandler propertyChangedHandler;
 
         private PropertyChangingEventHandler propertyChangingHandler;
+#if false // repeat of GAlarmTagEdit.2.cs
         private bool isCommonPropertyEqual = true;
         private bool disposed;
+#endif
 
         #region Constructors
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public GAlarmTagEdit()
         {
             this.SetNotificationChanges(false);
         }
+#endif
 
         #endregion
 
+#if false // repeat of GAlarmTagEdit.2.cs
         [Browsable(false)]
         public string TooltipAlarmTagConfig
         {
@@ -94,9 +107,11 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         #region INotifyPropertyChanged Members
 
+#if false // repeat of GAlarmTagEdit.2.cs
         /// <summary>
         /// With subscribed false, the PropertyChanging handlers for the collection and each item
         /// are attached as well. With true, only the change and collection handlers are attached.
@@ -144,6 +159,7 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         private void ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -184,6 +200,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public PHIObservableCollectionWpf<GAlarmItem> Items
         {
             get { return this.items; }
@@ -451,6 +468,7 @@ namespace Graphics.Objects.Properties
                 this.SelectedIndex = index;
             }
         }
+#endif
 
         /// <summary>
         /// Compares position by position with CompareTo. The same items in another order count as
@@ -474,6 +492,7 @@ namespace Graphics.Objects.Properties
             return true;
         }
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public event ScreenTags getScreenTag;
 
         /// <summary>
@@ -588,6 +607,7 @@ namespace Graphics.Objects.Properties
         {
             get { return this.initialTags; }
         }
+#endif
 
         #endregion
 
@@ -607,6 +627,7 @@ namespace Graphics.Objects.Properties
 
         #region INotifyPropertyChanged Members
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public event PropertyChangedEventHandler PropertyChanged
         {
             add
@@ -676,11 +697,13 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         #endregion
 
         #region INotifyPropertyChanging Members
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public event PropertyChangingEventHandler PropertyChanging
         {
             add
@@ -747,9 +770,11 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         #endregion
 
+#if false // repeat of GAlarmTagEdit.2.cs
         public object Clone()
         {
             GAlarmTagEdit clone = new GAlarmTagEdit();
@@ -851,9 +876,11 @@ namespace Graphics.Objects.Properties
         {
             this.SetChanged("TooltipName");
         }
+#endif
 
         #region IDisposable Membres
 
+#if false // repeat of GAlarmTagEdit.2.cs
         /// <summary>
         /// Tool Disposes;
         /// </summary>
@@ -862,11 +889,13 @@ namespace Graphics.Objects.Properties
             this.Dispose(true);
             GC.SuppressFinalize(this);
         }
+#endif
 
         #endregion
 
         #region IDisposable Members
 
+#if false // repeat of GAlarmTagEdit.2.cs
         /// <summary>
         /// Base Dispose Method
         /// </summary>
@@ -907,6 +936,7 @@ namespace Graphics.Objects.Properties
 
             this.disposed = true;
         }
+#endif
 
         #endregion
     }

@@ -15,14 +15,18 @@ namespace Graphics.Objects.Properties
     {
         #region Data Members
 
+#if false // repeat of GTemplateParent.cs
         [ DataMember(Name = "ParentName") ]
         protected string m_sParentName;
+#endif
 
         [ DataMember(Name = "ParentVersion") ]
         private int m_nParentVersion;
 
+#if false // repeat of GTemplateParent.cs
         [ DataMember(Name = "IsEnabled") ]
         private bool m_bIsEnabled;
+#endif
 
         #endregion //Data Members
 
@@ -32,15 +36,18 @@ namespace Graphics.Objects.Properties
         /// Not a data member, so it is neither serialized nor copied by Clone.
         /// </summary>
         private IGraphicObject m_oParent;
+#if false // repeat of GTemplateParent.cs
         protected bool m_bIsCommonPropertyEqual;
 
         [ DataMember(Name = "HasError") ]
         protected bool m_bHasError;
+#endif
 
         #endregion //IGraphicProperty members
 
         private bool m_bIsDisposed;
 
+#if false // repeat of GTemplateParent.cs
         /// <summary>
         /// Starts with an empty name rather than null, with the link enabled and the common value
         /// treated as equal.
@@ -183,9 +190,11 @@ namespace Graphics.Objects.Properties
             SetChanged("ParentVersion");
             SetChanged("IsEnabled");
         }
+#endif
 
         #region ICommonProperty members
 
+#if false // repeat of GTemplateParent.cs
         [Browsable(false)]
         public virtual bool IsCommonPropertyEqual
         {
@@ -199,13 +208,16 @@ namespace Graphics.Objects.Properties
                 }
             }
         }
+#endif
 
         #endregion
 
 
+#if false // repeat of GTemplateParent.cs
         public virtual void CloneValidationEvents(object oTargetObject)
         {
         }
+#endif
 
         #region Validation members
 
@@ -226,6 +238,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
+#if false // repeat of GTemplateParent.cs
         [Browsable(false)]
         public bool HasError
         {
@@ -237,9 +250,11 @@ namespace Graphics.Objects.Properties
 	    {
 	        return true;
 	    }
+#endif
 
         #endregion //Validation members
 
+#if false // repeat of GTemplateParent.cs
         protected override void Dispose( bool disposing )
         {
             // Guards against repeated Dispose calls; the flag is set only after the base class has
@@ -259,5 +274,6 @@ namespace Graphics.Objects.Properties
             base.Dispose(disposing);
             m_bIsDisposed = true;
         }
+#endif
     }
 }

@@ -14,6 +14,7 @@ namespace Graphics.Objects.Properties
     {
         [DataMember(Name = "SerialNumber")]
     private string serialNumber;
+#if false // repeat of GTemplateSecurityItem.cs
         [DataMember(Name = "CanEdit")]
     private bool canEdit;
         [DataMember(Name = "CanCreateLicense")]
@@ -70,9 +71,11 @@ namespace Graphics.Objects.Properties
         // serial containing '&' makes the fields ambiguous.
         return "&" + this.SerialNumber + "&" + this.CanEdit.ToString() + "&" + this.CanCreateLicense.ToString();
     }
+#endif
 
     private PropertyChangedEventHandler propertyChangedHandler;
 
+#if false // repeat of GTemplateSecurityItem.cs
     public event PropertyChangedEventHandler PropertyChanged
     {
       add
@@ -158,5 +161,6 @@ namespace Graphics.Objects.Properties
         this.serialNumber = (string) null;
       this.disposed = true;
     }
+#endif
   }
 }

@@ -5,6 +5,7 @@ namespace Graphics.Objects.ScriptObjects
     public class ScriptBrowser : ScriptAbstracGObject, IBrowser
     {
         GBrowserCtrl gObject;
+#if false // repeat of ScriptBrowser.cs
         ///<summary>Url, shown in browser.</summary>
         public string Url
         {
@@ -54,6 +55,7 @@ namespace Graphics.Objects.ScriptObjects
         {
             this.gObject = gObject;
         } 
+#endif
     }
     
 }

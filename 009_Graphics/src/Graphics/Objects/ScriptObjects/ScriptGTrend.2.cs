@@ -21,15 +21,18 @@ namespace Graphics.Objects.ScriptObjects
 
         #region Init
 
+#if false // repeat of ScriptGTrend.cs
         public ScriptGTrend(GTrend gObject) : base(gObject)
         {
             this.gObject = gObject;
         }
+#endif
 
         #endregion
 
         #region Interaction
 
+#if false // repeat of ScriptGTrend.cs
         /// <summary>
         /// Pause, Play and PlayNow only forward to the chart. What separates Play from PlayNow is
         /// decided there.
@@ -340,6 +343,7 @@ namespace Graphics.Objects.ScriptObjects
         {
             return gObject.GetCursorValue(tagName);
         }
+#endif
 
         #endregion
     }

@@ -19,6 +19,7 @@ namespace Graphics.Objects.ScriptObjects
 
         #region Construtores
 
+#if false // repeat of ScriptGridChart.cs
         /// <summary>
         /// Construtor <see cref="ScriptGridChart"/> que preenche o componente gObject com o objeto passado como parâmetro.
         /// </summary>
@@ -28,11 +29,13 @@ namespace Graphics.Objects.ScriptObjects
             // updateGridLinesVisibility directly; the same object also goes to the base class.
             this.gObject = gObject;
         }
+#endif
 
         #endregion
 
         #region Propriedades
 
+#if false // repeat of ScriptGridChart.cs
         /// <summary>
         /// Obtém ou define um valor que indica se as linhas de grade verticais são visíveis.
         /// </summary>
@@ -69,6 +72,7 @@ namespace Graphics.Objects.ScriptObjects
                 gObject.UpdatingProperties = false;
             }
         }
+#endif
 
         #endregion
     }

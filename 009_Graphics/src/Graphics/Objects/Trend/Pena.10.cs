@@ -23,12 +23,15 @@ namespace Graphics.Objects.Trend
     public partial class Pena : IPena, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, IEventHandler
     {
         #region Pen changing related stuff
+#if false // repeat of Pena.9.2.cs
         /// <summary>
         /// Handlers get the pen, its graph and a starting flag bundled in one argument object.
         /// </summary>
         public delegate void DataSourceChangedDelegate(DataSourceChangedArgs args);
+#endif
         #endregion Pen changing related stuff
 
+#if false // repeat of Pena.9.2.cs
         /// <summary>
         /// One shared instance serves every caller, since the comparer keeps no state.
         /// </summary>
@@ -123,5 +126,6 @@ namespace Graphics.Objects.Trend
                 this.isDisposed = true;
             }
         }
+#endif
     }
 }

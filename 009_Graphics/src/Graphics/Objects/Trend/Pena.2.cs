@@ -318,6 +318,7 @@ namespace Graphics.Objects.Trend
         #endregion IsInterpol
 
         #region ShowInLegend
+#if false // repeat of Pena.3.2.cs
         /// <summary>
         /// Gets or sets a value indicating whether show pen to legend or not.
         /// </summary>
@@ -335,10 +336,12 @@ namespace Graphics.Objects.Trend
                 SetChanged("ShowInLegend");
             }
         }
+#endif
         #endregion ShowInLegend
 
         #region Initials
 
+#if false // repeat of Pena.3.2.cs
         /// <summary>
         /// Gets the InitialDescription.
         /// </summary>
@@ -392,6 +395,7 @@ namespace Graphics.Objects.Trend
         {
             get { return indexLineMarker2; }
         }
+#endif
         #endregion Initials
     }
 }

@@ -7,6 +7,7 @@ namespace Graphics.Objects.Trend
     {
         #region init
 
+#if false // repeat of Pena.3.2.cs
         [System.ComponentModel.Browsable(false)]
         public bool InitialShowLegend
         {
@@ -37,9 +38,11 @@ namespace Graphics.Objects.Trend
         {
             get { return this.historyLength; }
         }
+#endif
         #endregion
 
         #region public properties
+#if false // repeat of Pena.3.2.cs
         public bool IsValidTag
         {
             // A null or an empty tag name both count as no tag.
@@ -79,9 +82,11 @@ namespace Graphics.Objects.Trend
             get { return pointCount; }
             set { pointCount = value; }
         }
+#endif
         #endregion
 
         #region Trend
+#if false // repeat of Pena.3.2.cs
         public Microsoft.Research.DynamicDataDisplay.ScaleRestriction Scale
         {
             get { return this.scaleRestriction; }
@@ -315,11 +320,13 @@ namespace Graphics.Objects.Trend
                 handle(args);
             }
         }
+#endif
 
         #endregion
 
         #region methods
 
+#if false // repeat of Pena.3.2.cs
         public void InitializeSource(Microsoft.Research.DynamicDataDisplay.ChartPlotter plotter, TimeSpan initialDuration, DateTime initialDate)
         {
             // The plotter must not be null. Calling this again replaces the data source with a
@@ -342,6 +349,7 @@ namespace Graphics.Objects.Trend
                 SetChanged("IsTagEditEnabled");
             }
         }
+#endif
         public bool HasChanged(Microsoft.Research.DynamicDataDisplay.IPena pen)
         {
             // Returns true at the first setting that differs, so the order of the checks does not

@@ -179,6 +179,7 @@ namespace Graphics.Objects.Trend
 	/// </summary>
 	public List<string> SigmaSource { get { return AsehEOnaPH ??= new List<string> { "1s", "2s", "3s" }; } }
 
+#if false // repeat of Pena+.cs
 		public double SpcMinValue { get => this.lowerLimit;
 			set
 			{
@@ -224,5 +225,6 @@ namespace Graphics.Objects.Trend
                   this.sigmaValue = value;
               }
           }
+#endif
 	}
 }

@@ -53,6 +53,7 @@ namespace Graphics.Objects.Trend
 
         #region IComparable Members
 
+#if false // repeat of Pena.6.cs
         /// <summary>
         /// Metodo que realiza la comparacion con otro objeto para saber si es identico
         /// </summary>
@@ -83,6 +84,7 @@ namespace Graphics.Objects.Trend
             if (otherMin != thisMin || otherMax != thisMax) return 1;
             return 0;
         }
+#endif
 
         #endregion
 
@@ -123,6 +125,7 @@ namespace Graphics.Objects.Trend
 
         #region ScottPlot
 
+#if false // repeat of Pena.6.cs
         /// <summary>
         /// Inicializa la lista de estilos de linea de las plumas para scottplot
         /// </summary>
@@ -228,11 +231,13 @@ namespace Graphics.Objects.Trend
             if (plotValue is null) return;
             plotValue.AddRealPoints(xValues, yValues);
         }
+#endif
 
         #endregion
 
         #region Undo/Redo
 
+#if false // repeat of Pena.6.cs
         /// <summary>
         /// Returns null rather than an empty array when the plot source was never initialized, so
         /// callers must check for null.
@@ -260,11 +265,13 @@ namespace Graphics.Objects.Trend
 
             return newPoints;
         }
+#endif
 
         #endregion
 
         #region IPena
 
+#if false // repeat of Pena.6.cs
         public string OTag
         {
             get
@@ -278,8 +285,10 @@ namespace Graphics.Objects.Trend
                     return Tag;
             }
         }
+#endif
         #endregion
 
+#if false // repeat of Pena.6.cs
         /// <summary>
         /// Metodo que notifica los cambios en las propiedades
         /// </summary>
@@ -289,6 +298,7 @@ namespace Graphics.Objects.Trend
             // change more than once.
             GPenColor.RegisterOnPropertyChanged(OnGPenColorChanged);
         }
+#endif
 
         /// <summary>
         /// Metodo que realiza las acciones cuando la propiedad de GPenColor cambia
@@ -306,6 +316,7 @@ namespace Graphics.Objects.Trend
 
 
 
+#if false // repeat of Pena.6.cs
         public string TagDescription
         {
             get
@@ -369,6 +380,7 @@ namespace Graphics.Objects.Trend
                 inUndoRedo = value;
             }
         }
+#endif
     }
     #endregion
 }

@@ -15,6 +15,7 @@ namespace Graphics.Objects.Trend
     #region class Pena
     public partial class Pena : IPena
     {
+#if false // repeat of Pena.6.cs
         // valid Pena?
         public bool IsValidPena
         {
@@ -30,10 +31,12 @@ namespace Graphics.Objects.Trend
                 isVisible = value;
             }
         }
+#endif
 
 
         #region --------------------- ScaleTransform ------------------
 
+#if false // repeat of Pena.6.cs
         /// <summary>
         /// Der korrekte ScaleTransform zum rescalen der Trend bzw Revision
         /// </summary>
@@ -51,7 +54,9 @@ namespace Graphics.Objects.Trend
                 SetChanged("RescaleScaleTransform");
             }
         }
+#endif
         #endregion
+#if false // repeat of Pena.6.cs
         public Pena(Graphics.Objects.Properties.GPropBrush gp = null)
         {
             displayTag = "";
@@ -96,6 +101,7 @@ namespace Graphics.Objects.Trend
             IsInterpol = true;
             IsSpc = false;
         }
+#endif
 
 
         /// <summary>

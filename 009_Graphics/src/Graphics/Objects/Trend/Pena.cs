@@ -60,33 +60,43 @@ namespace Graphics.Objects.Trend
         private ExponentialToDoubleConverter valueConverter;
         private string name;
         private bool isResolved;
+#if false // repeat of Pena.11.cs
         private string notes;
         public bool UpdatePreview;
+#endif
         private bool isSubscribed;
         private double? minValue;
+#if false // repeat of Pena.11.cs
         private double? lastMinSingle;
         private double? lastMaxSingle;
         private bool initialized;
         private double? initialMin;
         private double? initialMax;
         private double? maxValue;
+#endif
         private bool canChangeScaleRestrictions;
         private bool isHidden;
         private double? cursorValue;
         private bool isEnabled;
         private string cursorValueString;
         private string tagValue;
+#if false // repeat of Pena.11.cs
         [DataMember(Name = "Thickness")] private double thickness;
         [DataMember(Name = "PenColor")] private GPropBrush penBrush;
+#endif
         private int colorIndex;
         private List<string> availableTags;
+#if false // repeat of Pena.11.cs
         [DataMember(Name = "IsInterpol")] private bool interpolate;
         [DataMember(Name = "ShowInLegend")] private bool showInLegend;
         private string description;
         private int indexLineStyle;
         private double initialThickness;
+#endif
         private string initialColor;
+#if false // repeat of Pena.11.cs
         private bool initialInterpolate;
+#endif
         private int indexLineMarker2;
         private bool isLocked;
         private bool isSelectedForEdit;
@@ -97,13 +107,16 @@ namespace Graphics.Objects.Trend
         private bool showMarkers;
         private bool autoScale;
         private int pointCount;
+#if false // repeat of Pena.11.cs
         private ScaleRestriction scaleRestriction;
         private Viewport2D viewport;
         private ObservableTimeWindowedDatePointDataSource dataSource;
         private List<ITimedDataPoint> dataPoints;
         private List<string> labels;
+#endif
         [DataMember(Name = "IndexLineStyle", IsRequired = false)] private int indexLineStyle2;
         private List<string> markerOptions;
+#if false // repeat of Pena.11.cs
         [DataMember(Name = "IndexLineMarker", IsRequired = false)] private int indexLineMarker;
         private DataSourceChangedDelegate dataSourceChanged;
         private PropertyChangedEventHandler propertyChanged;
@@ -111,27 +124,41 @@ namespace Graphics.Objects.Trend
         [DataMember(Name = "SPC_Min")] private bool spcMinEnabled;
         [DataMember(Name = "SPC_Max")] private bool spcMaxEnabled;
         [DataMember(Name = "SPC_Average")] private bool spcAverageEnabled;
+#endif
         [DataMember(Name = "SPC_StandardDeviation")] private bool serializedSpcStandardDeviation;
         [DataMember(Name = "Spc_StandardDeviationSigma")] private int standardDeviationSigma;
+#if false // repeat of Pena.11.cs
         private double lowerLimit;
+#endif
         private double maxValue2;
         private double averageLimit;
+#if false // repeat of Pena.11.cs
         private double devValue;
+#endif
         private double sigmaValue;
+#if false // repeat of Pena.11.cs
         private double devNegValue;
+#endif
         private double scaleFactor;
         private bool hasSpcData;
         private List<string> spcLabels;
+#if false // repeat of Pena.11.cs
         private ScottPlotValue plotValue;
+#endif
         [DataMember(Name = "ShowTagPicker")] private Visibility tagPickerVisibility;
         private IDocumentLogic compiledDocument;
         private Dictionary<string, string> metadata;
+#if false // repeat of Pena.11.cs
         private bool inUndoRedo;
+#endif
         private bool isUpdating;
         private IEvent tagEvent;
         private ScaleTransform rescaleTransform;
+#if false // repeat of Pena.11.cs
         private IEngine engine;
+#endif
         private List<ITimedDataPoint> pendingDataPoints;
+#if false // repeat of Pena.11.cs
         [DataMember(Name = "HasError")] private bool hasError;
         private bool isDisposed;
 
@@ -165,9 +192,11 @@ namespace Graphics.Objects.Trend
                 } while (current != previous);
             }
         }
+#endif
 
         #region Properties
 
+#if false // repeat of Pena.11.cs
         public List<PropertyInfo> Colors
         {
             get
@@ -220,9 +249,11 @@ namespace Graphics.Objects.Trend
                 return brushProperties;
             }
         }
+#endif
 
         [DataMember(Name = "Tag")] private string tagName;
 
+#if false // repeat of Pena.11.cs
         public string CompiledTagName
         {
             get { return compiledTag; }
@@ -235,10 +266,12 @@ namespace Graphics.Objects.Trend
                 }
             }
         }
+#endif
 
         private string compiledTag;
 
         private bool cached;
+#if false // repeat of Pena.11.cs
         public bool IsCached
         {
             get { return cached; }
@@ -274,9 +307,11 @@ namespace Graphics.Objects.Trend
             get { return notes; }
             set { notes = value; }
         }
+#endif
 
         [DataMember(Name = "Description")] private string descriptionText;
 
+#if false // repeat of Pena.11.cs
         public string Description
         {
             get { return descriptionText; }
@@ -296,9 +331,11 @@ namespace Graphics.Objects.Trend
                 SetChanged("TagDescription");
             }
         }
+#endif
 
         private string originalDescription;
 
+#if false // repeat of Pena.11.cs
         public string OriginalDescription
         {
             get
@@ -315,6 +352,7 @@ namespace Graphics.Objects.Trend
                     originalDescription = value;
             }
         }
+#endif
 
         private int orderNumber;
 
@@ -334,6 +372,7 @@ namespace Graphics.Objects.Trend
 
         #region ScaleSettings
 
+#if false // repeat of Pena.11.cs
         public double? Min
         {
             get
@@ -487,6 +526,7 @@ namespace Graphics.Objects.Trend
 
             initialized = false;
         }
+#endif
 
         public bool CanChangeScalerestrictions
         {

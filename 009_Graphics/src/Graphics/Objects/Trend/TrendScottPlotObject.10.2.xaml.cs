@@ -25,6 +25,7 @@ namespace Graphics.Objects.Trend
     public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged
     {
         #region Private Methods
+#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
             get
@@ -42,6 +43,7 @@ namespace Graphics.Objects.Trend
 
             }
         }
+#endif
 
         /// <summary>
         /// Rebuilds every pen's series from stored history for the window ending at timeEnd, then
@@ -209,6 +211,7 @@ namespace Graphics.Objects.Trend
         }
 
         #region Click
+#if false // repeat of TrendScottPlotObject.16.xaml.cs
         private void OnPlayClick(object sender, RoutedEventArgs e)
         {
             Play();
@@ -226,8 +229,10 @@ namespace Graphics.Objects.Trend
                 var selectedValue = sender;
             });
         }
+#endif
         #endregion
 
+#if false // repeat of TrendScottPlotObject.16.xaml.cs
         /// <summary>
         /// Prende un pedna/tag e aggiorna i min e i max dei grafici 
         /// </summary>
@@ -267,6 +272,7 @@ namespace Graphics.Objects.Trend
                 SetLimitsY();
             }
         }
+#endif
         #endregion
 
 
@@ -299,10 +305,12 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.16.xaml.cs
         public void AutoScale_Click(object sender, RoutedEventArgs e)
         {
             UpdatePlot();
         }
+#endif
 
         #endregion
     }

@@ -71,10 +71,12 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
         }
     }
 
+#if false // repeat of TrendScottPlotObject.16.xaml.cs
     public void FitToNow_Click(object sender, RoutedEventArgs e)
     {
         this.ScrollTimeWindow();
     }
+#endif
 
     private void TogglePenArea(object sender, RoutedEventArgs e)
     {
@@ -140,6 +142,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
         }
     }
 
+#if false // repeat of TrendScottPlotObject.2.cs
     /// <summary>
     /// Picks a step that suits the visible span, e.g. 20 s gives 5 s, 90 min gives 45 min, 10 days
     /// gives 5 days. Returns null for spans of 1 s or less.
@@ -292,6 +295,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
 
         return BuildCsvRows(dictionaryList, tags);
     }
+#endif
 
     /// <summary>
     /// Returns the values of the pen within the visible time range, keyed by their timestamp

@@ -38,6 +38,7 @@ namespace Graphics.Objects.Trend
                         spc.ScottPlotSource.SignalXY.Axes.YAxis = Trend.Plot.Axes.Left;
         }
 
+#if false // repeat of TrendScottPlotObject.8.2.xaml.cs
         public void Pause()
         {
             if (isPaused) return;
@@ -48,6 +49,7 @@ namespace Graphics.Objects.Trend
             endTime = currentEndDate;
             isPaused = true;
         }
+#endif
         public void Play()
         {
             if (isPaused == false) return;

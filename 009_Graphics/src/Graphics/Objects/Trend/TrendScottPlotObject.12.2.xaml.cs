@@ -130,6 +130,7 @@ namespace Graphics.Objects.Trend
 			}
 		}
 
+#if false // repeat of TrendScottPlotObject.xaml.cs
 		public bool ShowTimestampArea
 		{
 			get { return isDateTimeAxis; }
@@ -141,6 +142,7 @@ namespace Graphics.Objects.Trend
 				RaisePropertyChanged("ShowTimestampArea");
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Date and time that represents the left border of the chart.

@@ -15,6 +15,7 @@ namespace Graphics.Objects.Trend;
 
 public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged, IDisposable
 {
+#if false // repeat of TrendScottPlotObject.9.2.xaml.cs
     private void OnPlotMouseDown(object sender, System.Windows.Input.MouseEventArgs e)
     {
         try
@@ -113,6 +114,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
             // ignored
         }
     }
+#endif
 
     private void OnPlotMouseMove(object sender, MouseEventArgs e)
     {

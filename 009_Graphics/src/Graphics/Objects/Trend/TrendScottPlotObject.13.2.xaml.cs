@@ -63,6 +63,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.17.xaml.cs, TrendScottPlotObject.xaml.cs
         public bool ShowPenArea
         {
             get { return IOYOPA8eSd; }
@@ -84,6 +85,7 @@ namespace Graphics.Objects.Trend
         {
             get { return pens; }
         }
+#endif
 
         /// <summary>
         /// Resets the limits of the selected pen to its initial ones

@@ -43,6 +43,7 @@ namespace Graphics.Objects.Trend
     public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged, IDisposable
     {
 
+#if false // repeat of TrendScottPlotObject.5.cs
         private void OnRefreshTick(object sender, EventArgs e)
         {
             System.Windows.Threading.DispatcherTimer timer = sender as System.Windows.Threading.DispatcherTimer;
@@ -62,6 +63,7 @@ namespace Graphics.Objects.Trend
             catch { }
 
         }
+#endif
 
 
         private void OnChartMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
@@ -125,6 +127,7 @@ namespace Graphics.Objects.Trend
             return new System.Windows.Point((int)t.X, (int)t.Y);
         }
 
+#if false // repeat of TrendScottPlotObject.5.cs
         public void MouseWheel(ScottPlot.Pixel pixel, float delta)
         {
             // Only the time axis zooms; the value range stays fixed.
@@ -141,6 +144,7 @@ namespace Graphics.Objects.Trend
             }
             catch { }
         }
+#endif
 
         private AxisLine FindAxisLineAt(float x, float y)
         {
@@ -160,6 +164,7 @@ namespace Graphics.Objects.Trend
 
             return null;
         }
+#if false // repeat of TrendScottPlotObject.5.cs
         public DateTime GetCursorDateTime()
         {
             // With no cursor line, the result is the default DateTime.
@@ -242,6 +247,7 @@ namespace Graphics.Objects.Trend
 
             return double.NaN;
         }
+#endif
 
 
     }

@@ -117,6 +117,7 @@ namespace Graphics.Objects.Trend
                 Refresh();
         }
 
+#if false // repeat of TrendScottPlotObject.20.xaml.cs
         /// <summary>
         /// Builds a colour list only for a pen that has none: cursor colours first, then other
         /// pens' colours that have no known name.
@@ -168,5 +169,6 @@ namespace Graphics.Objects.Trend
         }
 
         private void RaisePropertyChanged(string propertyName) => propertyChangedHandler?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+#endif
     }
 }

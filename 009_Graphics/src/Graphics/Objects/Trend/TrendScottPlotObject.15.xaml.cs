@@ -20,6 +20,7 @@ namespace Graphics.Objects.Trend
     {
         #region Methods
 
+#if false // repeat of TrendScottPlotObject.5.cs
         /// <summary>
         /// Updates the start date of the Trend.
         /// </summary>
@@ -114,6 +115,7 @@ namespace Graphics.Objects.Trend
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Updates the Trend Points Shown
@@ -232,6 +234,7 @@ namespace Graphics.Objects.Trend
 
         #region Auxiliar
 
+#if false // repeat of TrendScottPlotObject.5.cs
         /// <summary>
         /// Returns the value of the duration property in Seconds 
         /// </summary>
@@ -268,6 +271,7 @@ namespace Graphics.Objects.Trend
         {
             return currentEndDate;
         }
+#endif
         #endregion
 
         #endregion

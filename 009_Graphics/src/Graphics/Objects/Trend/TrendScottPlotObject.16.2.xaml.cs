@@ -39,6 +39,7 @@ namespace Graphics.Objects.Trend
 
         #region Properties
 
+#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool IsYAxisUnlocked
         {
             get
@@ -61,6 +62,7 @@ namespace Graphics.Objects.Trend
                 YAxisLockIconVisibility = value ? Visibility.Collapsed : Visibility.Visible;
             }
         }
+#endif
 
 
         public Visibility YAxisLockForbiddenIconVisibility
@@ -160,6 +162,7 @@ namespace Graphics.Objects.Trend
 
 
 
+#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowTooltipInfo
         {
             get
@@ -177,6 +180,7 @@ namespace Graphics.Objects.Trend
                 RaisePropertyChanged("ShowTooltipInfo");
             }
         }
+#endif
 
         #endregion
         #region Event handlers

@@ -45,6 +45,7 @@ namespace Graphics.Objects.Trend
             return d;
         }
 
+#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
             get => lwKCaflroT;
@@ -58,6 +59,7 @@ namespace Graphics.Objects.Trend
                 RaisePropertyChanged("ToolbarVisibility");
             }
         }
+#endif
 
         #region Functions
 

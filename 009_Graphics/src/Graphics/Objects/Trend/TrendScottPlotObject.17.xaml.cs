@@ -19,6 +19,7 @@ namespace Graphics.Objects.Trend
 	/// </summary>
 	public partial class TrendScottPlotObject : System.Windows.Controls.UserControl, INotifyPropertyChanged, IDisposable
 	{
+#if false // repeat of TrendScottPlotObject.12.2.xaml.cs
 		public DateTime EndDate
 		{
 			get
@@ -163,12 +164,14 @@ namespace Graphics.Objects.Trend
 				}
 			}
 		}
+#endif
 
 		private void OnApplyDurationClick(object sender, RoutedEventArgs e)
 		{
 			ApplyDuration();
 		}
 
+#if false // repeat of TrendScottPlotObject.12.2.xaml.cs
 		/// <summary>
 		/// Applies the duration on Enter, restores it on Escape and keeps the text typed before the first change
 		/// </summary>
@@ -197,6 +200,7 @@ namespace Graphics.Objects.Trend
 
 			this.Trend.Focus();
 		}
+#endif
 
 		private void ApplyDuration()
 		{
@@ -225,6 +229,7 @@ namespace Graphics.Objects.Trend
 				durationText = null;
 		}
 
+#if false // repeat of TrendScottPlotObject.xaml.cs
 		public bool ShowPenArea
 		{
 			get { return isTooltipEnabled; }
@@ -237,6 +242,7 @@ namespace Graphics.Objects.Trend
 				}
 			}
 		}
+#endif
 
 		public ObservableCollection<Pena> Pens { get { return pens; } }
 

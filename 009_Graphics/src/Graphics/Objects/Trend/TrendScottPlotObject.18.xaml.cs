@@ -36,6 +36,7 @@ namespace Graphics.Objects.Trend
             e.Handled = true;
         }
 
+#if false // repeat of TrendScottPlotObject.13.2.xaml.cs
         private void OnThicknessBoxLoaded(object sender, RoutedEventArgs e2)
         {
             if (sender is TextBox textblock)
@@ -44,6 +45,7 @@ namespace Graphics.Objects.Trend
                 tbThickness = textblock;
             }
         }
+#endif
 
         private void OnMinCheckClicked(object sender, MouseButtonEventArgs e2)
         {
@@ -86,6 +88,7 @@ namespace Graphics.Objects.Trend
             SetUnsetSpcPen(pen, !checkIsChecked, "StandardDeviationNegative");
         }
 
+#if false // repeat of TrendScottPlotObject.13.2.xaml.cs
         public void SetUnsetSpcPen(Pena pen, bool isChecked, string type)
         {
             var update = new SpcPenUpdate();
@@ -98,6 +101,7 @@ namespace Graphics.Objects.Trend
             // standard-deviation box, keep their own suffix and flag.
             Dispatcher.BeginInvoke(new Action(update.ApplySpcPen));
         }
+#endif
 
         /// <summary>
         /// Returns false for a null or empty key and for the listed names, and true for every other

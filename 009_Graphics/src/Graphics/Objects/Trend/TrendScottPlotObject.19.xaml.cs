@@ -160,6 +160,7 @@ namespace Graphics.Objects.Trend
             hideAxis.IsVisible = !hide;
         }
 
+#if false // repeat of TrendScottPlotObject.15.2.xaml.cs
         public void UpdatePens()
         {
             if (pens == null) 
@@ -199,5 +200,6 @@ namespace Graphics.Objects.Trend
             }
             Refresh();
         }
+#endif
     }
 }

@@ -16,6 +16,7 @@ namespace Graphics.Objects.Trend {
     /// Logica di interazione per TrendScottPlotObject.xaml
     /// </summary>
     public partial class TrendScottPlotObject : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged {
+#if false // repeat of TrendScottPlotObject.2.xaml.cs
         /// <summary>
         /// Save Configuration
         /// </summary>
@@ -153,6 +154,7 @@ namespace Graphics.Objects.Trend {
             // together.
             Trend.Refresh();
         }
+#endif
 
         /// <summary>
         /// Customize Trend parameters By Id

@@ -325,6 +325,7 @@ public partial class TrendScottPlotObject : UserControl
         return closestVal;
     }
 
+#if false // repeat of TrendScottPlotObject.12.2.xaml.cs, TrendScottPlotObject.xaml.cs
     public bool IsEnabledCursorButton => cursorLine != null;
 
     public int CursorColorIndex
@@ -457,4 +458,5 @@ public partial class TrendScottPlotObject : UserControl
             }
         }
     }
+#endif
 }

@@ -15,6 +15,7 @@ namespace Graphics.Objects.Trend
 {
     public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged, IDisposable
     {
+#if false // repeat of TrendScottPlotObject.16.2.xaml.cs, TrendScottPlotObject.xaml.cs
         public bool IsYAxisUnlocked
         {
             get
@@ -67,6 +68,7 @@ namespace Graphics.Objects.Trend
                 return oCSKA9G7Z5;
             }
         }
+#endif
 
         /// <summary>
         /// Repeat calls return at once. The flag is set even when disposing is false, but managed

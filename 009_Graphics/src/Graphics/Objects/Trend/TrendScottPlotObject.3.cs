@@ -141,6 +141,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
 
     #endregion
 
+#if false // repeat of TrendScottPlotObject.17.2.xaml.cs
     /// <summary>
     /// Focuses the text box of the start DataTimePicker.
     /// </summary>
@@ -163,6 +164,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
         if (endDateTextBox != null)
             endDateTextBox.Focus();
     }
+#endif
 
     /// <summary>
     /// Compares PropertyInfo by names.

@@ -14,6 +14,7 @@ namespace Graphics.Objects.Trend
     {
         #region Методы
 
+#if false // repeat of TrendScottPlotObject.5.xaml.cs
         /// <summary>
         /// Прокидывает начальные минимумы/максимумы по Y в текущие минимумы/максимумы
         /// и в границы шкалы
@@ -61,6 +62,7 @@ namespace Graphics.Objects.Trend
                 axisMax = (double)maxValue;
             }
         }
+#endif
 
         /// <summary>
         /// Запоминает текущие значения шкал в минимумах/максимумах перьев
@@ -145,6 +147,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.5.xaml.cs
         /// <summary>
         /// Инициализирует таймер добавления фейк-координат для сглаживания графика.
         /// Интервалы меньше 200 мс не запускают таймер
@@ -180,6 +183,7 @@ namespace Graphics.Objects.Trend
             fakePointTimer.Dispose();
             fakePointTimer = null;
         }
+#endif
 
         /// <summary>
         /// Сдвигает тренд по таймеру; на паузе только обновляет курсор

@@ -94,6 +94,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.5.2.xaml.cs
         private void MoveCursor(double offset)
         {
             if (cursorLine == null || interactionSuspended)
@@ -149,6 +150,7 @@ namespace Graphics.Objects.Trend
             Trend.Plot.ShowLegend().Alignment = godCINGB2F;
             return sx;
         }
+#endif
         
         private void StyleSignal(SignalXY a, Pena b)
         {
@@ -190,6 +192,7 @@ namespace Graphics.Objects.Trend
             axisLabels.Add(h, string.IsNullOrEmpty(b.Description) ? b.Tag : b.Description);
         }
 
+#if false // repeat of TrendScottPlotObject.5.2.xaml.cs
         private LinePattern ToLinePattern(int t)
         {
             switch (t)
@@ -206,6 +209,7 @@ namespace Graphics.Objects.Trend
             // Unknown indexes are drawn solid.
             return LinePattern.Solid;
         }
+#endif
         #endregion
     }
 }

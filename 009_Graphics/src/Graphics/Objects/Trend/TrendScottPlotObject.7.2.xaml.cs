@@ -168,6 +168,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.10.xaml.cs
         private void AddSpcPen(Pena pen, string tag, double lineThickness, int spcLineIndex)
         {
             Pena spcPen = pen.CreateSpcPen(tag, lineThickness, spcLineIndex);
@@ -224,6 +225,7 @@ namespace Graphics.Objects.Trend
                 DicPenasSpc.Add(pen, spcs);
             }
         }
+#endif
 
         #endregion
     }

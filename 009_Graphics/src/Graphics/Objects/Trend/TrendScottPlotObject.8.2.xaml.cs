@@ -36,6 +36,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.10.xaml.cs
         /// <summary>
         /// A pen without linked companions gets a new empty list, so callers can iterate without a
         /// null check.
@@ -114,6 +115,7 @@ namespace Graphics.Objects.Trend
                 btnScale.ToolTip = ConfigSuite.Internationalization.StringTable.Trend_Menu_MultipleScales;
             }
         }
+#endif
 
         void ConfigurePenAxis(SignalXY signalXY, Pena penPen, bool isFirst)
         {

@@ -13,6 +13,7 @@ namespace Graphics.Objects.Trend
     /// </summary>
     public partial class TrendScottPlotObject : UserControl
     {
+#if false // repeat of TrendScottPlotObject.11.xaml.cs
         public void Play()
         {
             if (isPaused)
@@ -34,6 +35,7 @@ namespace Graphics.Objects.Trend
                 ScrollTimeWindow();
             }
         }
+#endif
 
         private void ScrollTimeWindow()
         {
@@ -54,6 +56,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // repeat of TrendScottPlotObject.11.xaml.cs
         public void SetCursor(TimeSpan duration)
         {
             double cursorTimeStamp = 0;
@@ -76,6 +79,7 @@ namespace Graphics.Objects.Trend
             CursorTimestampVisibility = Visibility.Visible;
             RaisePropertyChanged("IsEnabledCursorButton");
         }
+#endif
 
         #region [Events]
 
@@ -104,6 +108,7 @@ namespace Graphics.Objects.Trend
             Trend.Refresh();
         }
 
+#if false // repeat of TrendScottPlotObject.11.xaml.cs
         private void UpdateCursorTimestamp(System.Windows.Visibility? ShowPopup = null)
         {
             if (cursorLine != null)
@@ -157,6 +162,7 @@ namespace Graphics.Objects.Trend
             // although the removal above allows for a null Trend.
             Trend.Refresh();
         }
+#endif
 
         private void OnPlotMouseDown(object sender, System.Windows.Input.MouseEventArgs e)
         {

@@ -31,6 +31,7 @@ namespace Graphics.Objects.Trend
         }
 
 
+#if false // repeat of TrendScottPlotObject.6.2.xaml.cs, TrendScottPlotObject.7.2.xaml.cs
         private void DrawSpcLine(string LinePenName, Pena sender, double? value)
         {
             if (value == null) return;
@@ -161,5 +162,6 @@ namespace Graphics.Objects.Trend
                 AddSpcPen(pena, "StandardDeviationNegative", SpcThickness, SpcLineIndex);
             }
         }
+#endif
     }
 }

@@ -32,24 +32,30 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 
 
   #region Constructors
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   /// <summary>
   /// Passes an empty list, so a chart made this way has no additional pens.
   /// </summary>
   public TrendScottPlotObject():this(new ()){}
+#endif
   #endregion
 
   #region Private Fields
 
   WPFHelpers.Converters.ExponentialToDoubleConverter exponentialConverter = new ();
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   ObservableCollection<Pena> pens;
+#endif
   Dictionary<int, string> axisLabels = new ();
   int timerPeriod = 1000;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   Timer fakePointTimer;
   bool isPaused;
   public int SpcLineIndex;
   public Dictionary<Pena, List<Pena>> DicPenasSpc = new ();
   public double SpcThickness= 1;
   Kernel.Engine.IEngine engine;
+#endif
   bool isMultiScale;
   List<string> additionalPens;
   double lastCursorX = double.NaN;
@@ -63,62 +69,93 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
   Color SelectedColor = Colors.Black;
   DispatcherTimer refreshTimer;
   Color axisColor;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   AxisLine axisLine;
   VerticalLine cursorLine;
+#endif
   Alignment alignment;
   bool cursorValueInLegend;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   bool isUpdating;
+#endif
   int lastPenCount;
   int numberOfDecimals;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   TextBox startDateTextBox;
   TextBox endDateTextBox;
+#endif
   double limitBottom;
   double limitTop;
   bool interactionSuspended;
   bool isPanning;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   IAxis yAxis;
+#endif
   bool isCursorPlaced;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   Text cursorLabel;
   Marker cursorMarker;
+#endif
   string lastCursorInfo;
   bool isLegendVisible;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   IComparer<PropertyInfo> propertyComparer;
+#endif
   List<PropertyInfo> colorProperties;
   Dictionary<string, string> colorAliases;
   TimeSpan duration;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   DateTime cursorTimestamp;
+#endif
   string exportPath;
   string screenshotPath;
   string durationText;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   TextBox tbThickness;
   PropertyChangedEventHandler propertyChangedHandler;
+#endif
 
   #endregion
   #region Public Fields
 
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   public bool disposed;
+#endif
 
   #endregion
   #region Private Fields
 
   bool isFitToNow = true;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   DateTime startDate = DateTime.Now;
+#endif
   DateTime currentEndDate = DateTime.Now;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   Visibility cursorVisibility = Visibility.Collapsed;
+#endif
   Visibility forbiddenIconVisibility;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   bool isPenAreaVisible;
+#endif
   bool isTooltipEnabled = true;
   bool isTimestampAreaVisible;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   List<CheckBox> checkBoxes = new ();
   List<TextBox> textBoxes = new ();
+#endif
   bool isToolbarEnabled = true;
   Visibility panelVisibility = Visibility.Collapsed;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   double lastMouseX;
+#endif
   double lastMouseY;
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   List<(double X, double Y, IAxis axis)> axisRanges = new ();
+#endif
 
   #endregion
 
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   public TrendScottPlotObject(List<string> additionalPens)
   {
     pens = new ObservableCollection<Pena>();
@@ -178,6 +215,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
     this.Trend.Menu.Add(StringTable.Trend_ContextMenu_Filter1d, this.UpdateEndForOneDay);
     this.Trend.Menu.Add(StringTable.Trend_ContextMenu_Filter1w, this.UpdateEndForOneWeek);
   }
+#endif
 
   /// <summary>
   /// lock(this) lets only one copy attempt run at a time on this instance.
@@ -201,6 +239,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
       }
     }
   }
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   /// <summary>
   /// Deactivating clears the engine and removes every pen. The min/max pen is set up only when
   /// activating.
@@ -217,6 +256,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 
     this.InitMinMaxPen();
   }
+#endif
 
   /// <summary>
   /// lockYAxis is stored inverted, so true gives IsYAxisUnlocked = false.
@@ -232,6 +272,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
     this.ApplyLegendPosition(legendPosition);
   }
 
+#if false // repeat of TrendScottPlotObject.25.xaml.cs
   public int NumberOfDecimals
   {
     get => this.numberOfDecimals;
@@ -242,4 +283,5 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
       this.numberOfDecimals = value;
     }
   }
+#endif
 }

@@ -25,6 +25,7 @@ namespace Graphics.Objects.ViewModel
 	public class VMAlarm : IAlarmEvent, IOrderedAlarmEvent, IExportToCsv, INotifyPropertyChanged, IComparable, IEquatable<VMAlarm>
 	{
 		private IAlarm _alarm;
+#if false // repeat of VMAlarm.cs
         public IAlarm Alarm
         {
 			get 
@@ -32,8 +33,10 @@ namespace Graphics.Objects.ViewModel
 				return this._alarm; 
 			}
 		}
+#endif
 
 		private GAlarmItem _alarmItem;
+#if false // repeat of VMAlarm.cs
 		public GAlarmItem AlarmItem
 		{
 			get 
@@ -41,8 +44,10 @@ namespace Graphics.Objects.ViewModel
 				return this._alarmItem; 
 			}
 		}
+#endif
 
 		private int _alarmType;
+#if false // repeat of VMAlarm.cs
         public int AlarmTypeIndex
         {
 			get 
@@ -50,8 +55,10 @@ namespace Graphics.Objects.ViewModel
 				return this._alarmType; 
 			}
 		}
+#endif
 
 		private IUserEvent _event;
+#if false // repeat of VMAlarm.cs
 		public IUserEvent Event
 		{
 			get 
@@ -59,9 +66,11 @@ namespace Graphics.Objects.ViewModel
 				return this._event; 
 			}
 		}
+#endif
 
 		private AlarmEnumeration _enumerationInfo;
 
+#if false // repeat of VMAlarm.cs
 		public string TypeAlarm
 		{
 			get
@@ -106,10 +115,12 @@ namespace Graphics.Objects.ViewModel
 				return this.Type;
 			}
 		}
+#endif
 
         private System.Timers.Timer TimerChanged;
 		private GPropEditDateTime _alarmDates;
 
+#if false // repeat of VMAlarm.cs
 		public VMAlarm(GAlarmItem oAlarm, int iAlarmType, AlarmHandler handler, GPropEditDateTime alarmDates)
 		{
 			// The message is cloned so that filling in tag values edits this row's copy only, and
@@ -190,9 +201,11 @@ namespace Graphics.Objects.ViewModel
 
 			System.GC.SuppressFinalize(this);
 		}
+#endif
 
         private bool disposed = false;
 
+#if false // repeat of VMAlarm.cs
 		/// <summary>
 		/// The timer is released first so no tick runs against fields that are being cleared. The
 		/// second and later calls do nothing.
@@ -235,11 +248,14 @@ namespace Graphics.Objects.ViewModel
 
 			disposed = true;
 		}
+#endif
 
 		#region Events Handlers
 
+#if false // repeat of VMAlarm.cs
 		public delegate void        AlarmHandler(VMAlarm alarm);
 		public event AlarmHandler   RemoveFromGrid;
+#endif
 
 		/// <summary>
 		/// A null handler, or a source that is neither a historic alarm nor an event item, leaves
@@ -351,6 +367,7 @@ namespace Graphics.Objects.ViewModel
 			}
 		}
 
+#if false // repeat of VMAlarm.cs
         /// <summary>
         /// Each field is read from the alarm item first, then the live or historic alarm, then the
         /// event. The first source present wins.
@@ -374,9 +391,11 @@ namespace Graphics.Objects.ViewModel
                 return null;
             }
         }
+#endif
 
         private ITagProperty _message;
 
+#if false // repeat of VMAlarm.cs
 		public ITagProperty OriginalMessage
 		{
 			get
@@ -568,8 +587,10 @@ namespace Graphics.Objects.ViewModel
 				return strTmp;
 			}
 		}
+#endif
 
 		private string _originalName;
+#if false // repeat of VMAlarm.cs
 		public string OriginalName
 		{
 			get
@@ -1177,6 +1198,7 @@ namespace Graphics.Objects.ViewModel
                 Alarm.MessageString = text2;
             }
         }
+#endif
 
 		private void NotifyPropertyChanged(string propertyName)
 		{
@@ -1186,6 +1208,7 @@ namespace Graphics.Objects.ViewModel
 		}
 		#endregion
 
+#if false // repeat of VMAlarm.cs
 		/// <summary>
 		/// Returns 0 only for the same instance, or for this row's own item or event reference.
 		/// Everything else compares as 1, so this does not give an ordering.
@@ -1407,6 +1430,7 @@ namespace Graphics.Objects.ViewModel
 
             return true;
         }
+#endif
 	}
 
 }

@@ -38,6 +38,19 @@ namespace Graphics.Objects.Properties
             set { _y = value; }
         }
 
+        // The point's coordinates as some callers name them.
+        public double X
+        {
+            get { return _x; }
+            set { _x = value; }
+        }
+
+        public double Y
+        {
+            get { return _y; }
+            set { _y = value; }
+        }
+
         public object Clone()
         {
             return new GPosition(_x, _y);

@@ -1,0 +1,32 @@
+#!/usr/bin/env python3
+# usage: errs.py buildlog [slice-filter] ; prints per-slice counts, and with a slice the error codes/messages
+import re,sys,glob,collections,os
+root='/work/wt/Graphics/'
+m={}
+for f in glob.glob(root+'build/Graphics/parts/009_Graphics.*.props'):
+    sl=f.split('009_Graphics.')[1][:-6]
+    for l in open(f):
+        x=re.search(r'Include="\$\(RepoRoot\)([^"]+)"',l)
+        if x and not l.strip().startswith('<!--'): m[x.group(1)]=sl
+rx=re.compile(r'^(/[^(]+)\((\d+),(\d+)\): error (\w+): (.*?)(?: \[/[^\]]*\])?$')
+errs=set()
+for l in open(sys.argv[1],errors='replace'):
+    x=rx.match(l.strip())
+    if x: errs.add(x.groups())
+per=collections.Counter(); other=collections.Counter()
+for e in errs:
+    rel=os.path.relpath(e[0],root)
+    per[m.get(rel, 'other:'+rel.split('/')[0])]+=1
+for k,v in sorted(per.items()): print(f'{k}\t{v}')
+print('total',len(errs))
+if len(sys.argv)>2:
+    sl=sys.argv[2]
+    sel=[e for e in errs if m.get(os.path.relpath(e[0],root),'other')==sl or (sl=='other' and os.path.relpath(e[0],root) not in m)]
+    codes=collections.Counter(e[3] for e in sel)
+    print(codes.most_common())
+    mode=sys.argv[3] if len(sys.argv)>3 else 'msg'
+    if mode=='msg':
+        msgs=collections.Counter(re.sub(r"'[^']*'", lambda mm: mm.group(0), e[4]) for e in sel)
+        for k,v in msgs.most_common(int(sys.argv[4]) if len(sys.argv)>4 else 80): print(v,k)
+    else:
+        for e in sorted(sel): print(f'{os.path.relpath(e[0],root)}:{e[1]}: {e[3]} {e[4]}')

@@ -7,7 +7,10 @@ for f in glob.glob(root+'build/Graphics/parts/009_Graphics.*.props'):
     sl=f.split('009_Graphics.')[1][:-6]
     for l in open(f):
         x=re.search(r'Include="\$\(RepoRoot\)([^"]+)"',l)
-        if x and not l.strip().startswith('<!--'): m[x.group(1)]=sl
+        if x and not l.strip().startswith('<!--'):
+            m[x.group(1)]=sl
+            if x.group(1).endswith('.xaml'):
+                m['build/Graphics/obj/Release/net10.0-windows/'+x.group(1).split('/')[-1][:-5]+'.g.cs']=sl
 rx=re.compile(r'^(/[^(]+)\((\d+),(\d+)\): error (\w+): (.*?)(?: \[/[^\]]*\])?$')
 errs=set()
 for l in open(sys.argv[1],errors='replace'):

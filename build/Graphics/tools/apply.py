@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # apply.py plan.json : leaves the OUT files out (props comments) and wraps the taken-out members in #if false
 import json,sys,os,re,glob,collections
-R='/work/wt/Graphics/'
+R=os.path.abspath(os.path.join(os.path.dirname(__file__),'../../..'))+'/'
 S=R+'009_Graphics/src/'
 plan=json.load(open(sys.argv[1]))
 # 1. OUT files

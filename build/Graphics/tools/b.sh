@@ -1,9 +1,12 @@
 #!/bin/bash
-# full diagnostics of build/Graphics: markup pass + csc args, then every error through Roslyn
-cd /work/wt/Graphics
-out=${1:-/tmp/g/d.txt}
-dotnet msbuild build/Graphics/Graphics.csproj -nologo -v:q -p:Configuration=Release -p:SkipCompilerExecution=true -p:ProvideCommandLineArgs=true -p:CustomAfterMicrosoftCommonTargets=/tmp/g/print.targets -p:BuildProjectReferences=false -t:Build > /tmp/g/msb.txt 2>&1
-grep -E "error (CS|MC|NU|MSB)" /tmp/g/msb.txt | grep -v "MC2000\|MC3074\|MC1000" | head -5
-cd build/Graphics && dotnet /tmp/g/diag/bin/Release/net10.0/diag.dll /tmp/g/csc.rsp /work/wt/Graphics/build/Graphics > $out
-grep -E "error MC" /tmp/g/msb.txt | sed 's/^/MARKUP /' | sort -u | head -3
-python3 /tmp/g/errs.py $out
+# Every error of build/Graphics (declarations and method bodies, which csc stops short of while declaration
+# errors remain), counted per slice: build/Graphics/tools/b.sh [output]. Build the references once first
+# (dotnet build build/Graphics/Graphics.csproj -c Release).
+T=$(cd "$(dirname "$0")" && pwd); ROOT=$(cd "$T/../../.." && pwd); W=/tmp/graphics-tools; mkdir -p $W
+out=${1:-$W/d.txt}
+[ -f $W/diag/bin/Release/net10.0/diag.dll ] || { mkdir -p $W/diag; cp $T/Program.cs $T/Members.cs $T/diag.csproj $W/diag/; dotnet build $W/diag -c Release -nologo -v q >/dev/null; }
+sed "s|/tmp/g/csc.rsp|$W/csc.rsp|" $T/print.targets > $W/print.targets
+cd $ROOT
+dotnet msbuild build/Graphics/Graphics.csproj -nologo -v:q -p:Configuration=Release -p:SkipCompilerExecution=true -p:ProvideCommandLineArgs=true -p:CustomAfterMicrosoftCommonTargets=$W/print.targets -p:BuildProjectReferences=false -t:Build > $W/msb.txt 2>&1
+cd build/Graphics && dotnet $W/diag/bin/Release/net10.0/diag.dll $W/csc.rsp $ROOT/build/Graphics > $out
+python3 $T/errs.py $out

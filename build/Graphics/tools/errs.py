@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # usage: errs.py buildlog [slice-filter] ; prints per-slice counts, and with a slice the error codes/messages
 import re,sys,glob,collections,os
-root='/work/wt/Graphics/'
+root=os.path.abspath(os.path.join(os.path.dirname(__file__),'../../..'))+'/'
 m={}
 for f in glob.glob(root+'build/Graphics/parts/009_Graphics.*.props'):
     sl=f.split('009_Graphics.')[1][:-6]

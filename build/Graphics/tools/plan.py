@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # plan.py SLICE [TYPEFILTER]: greedy piece plan for the multi-file types whose files lie in SLICE
 import collections,json,sys,re,os,glob,pickle
-R='/work/wt/Graphics/'
+R=os.path.abspath(os.path.join(os.path.dirname(__file__),'../../..'))+'/'
 S=R+'009_Graphics/src/'
 def props_map():
     m={};out=set()
@@ -14,14 +14,14 @@ def props_map():
             else: m[R+x.group(1)]=sl
     return m,out
 fs,out=props_map()
-rows=[l.rstrip('\n').split('\t') for l in open('/tmp/g/members.tsv')]
+rows=[l.rstrip('\n').split('\t') for l in open('/tmp/graphics-tools/members.tsv')]
 types=collections.defaultdict(lambda: collections.defaultdict(list))
 for f,t,k,a,b,c,acc in rows:
     if f in out or f not in fs: continue
     if t.startswith('ns:') and k.startswith('type '): continue
     types[t][f].append(dict(key=k,a=int(a),b=int(b),c=int(c),acc=acc))
 # identifier index over 009 and every other part (callers)
-idx_file='/tmp/g/ident.pkl'
+idx_file='/tmp/graphics-tools/ident.pkl'
 if os.path.exists(idx_file): ident=pickle.load(open(idx_file,'rb'))
 else:
     ident=collections.defaultdict(set)
@@ -81,4 +81,4 @@ for f in list(plan['out']):
                 if m['key'] in cov: plan['wrap'][f].append((m['a'],m['b'],os.path.basename(cov[m['key']]),m['key']))
         del plan['out'][f]
         print('   RECONCILED (kept elsewhere):',os.path.relpath(f,S))
-json.dump(plan,open(f'/tmp/g/plan_{want}.json','w'),indent=1)
+json.dump(plan,open(f'/tmp/graphics-tools/plan_{want}.json','w'),indent=1)

@@ -1,17 +1,11 @@
-using ConfigSuite.Dialogs;
 using ConfigSuite.Security;
-using ConfigSuite.Security.SecurityProviders;
-using ConfigSuite.Tags;
-using ConfigSuite.Tags.Objects;
 using Editors;
-using Graphics.Exceptions;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.Tag.Server;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -18,7 +18,6 @@ using System.Xml.Serialization;
 using Editors;
 
 using Kernel;
-using Kernel.LogicalDesigners;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
 

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 
 using Kernel.Tag;
 using Kernel.Engine;
-using Kernel.Logging;
 using Kernel.Logic;
 using Kernel;
 

@@ -1,18 +1,13 @@
-using ConfigSuite.CoreObjects;
 using ConfigSuite.Security;
-using Dynamo.OpenSCADA.Common;
 using Editors;
 using Graphics.Dialogs;
 using Graphics.Dialogs.Controls;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
 using Graphics.Objects.ScriptObjects;
-using Images.Editor.Objects;
 using Kernel.Engine;
 using Kernel.Logic;
-using Kernel.Members.Member;
 using Kernel.Tag;
-using Memento.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
@@ -24,7 +19,6 @@ using System.Windows.Media.Imaging;
 using WPFHelpers;
 using WPFHelpers.Controls;
 using WPFHelpers.Utils;
-using ColorPicker;
 using System.Windows.Media.Effects;
 
 namespace Graphics

@@ -1,10 +1,4 @@
 using System;
-using Kernel.Collector;
-using Kernel.Configurator;
-using Kernel.Configurator.Other;
-using Kernel.Configurator.Device;
-using Kernel.Configurator.Tag;
-using Kernel.Configurator.CanView;
 using ConfigSuite.Security;
 
 namespace Graphics

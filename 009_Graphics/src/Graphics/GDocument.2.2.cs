@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Graphics.Objects.ChartObjects;
 using Kernel.Logic;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.Commands;
 using Editors;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
@@ -14,17 +13,13 @@ using TagsGroupEditor;
 using Graphics.Dialogs.Controls;
 using System.Windows;
 using Graphics.Dialogs;
-using Graphics.Dialogs.Trends;
-using Graphics.Objects.Converter;
 using System.IO.Compression;
 using System.Threading;
 using System.Timers;
 using System.Resources;
 using System.Web;
-using GEditorApplication.UserMgmt.model;
 using Timer = System.Timers.Timer;
 using ConfigSuite.Security;
-using Memento.Enums;
 
 namespace Graphics
 {

@@ -10,7 +10,6 @@ using Kernel.Logic;
 using ConfigSuite.Security;
 using Kernel.Security;
 using Kernel.Tag;
-using Graphics.Dialogs.Configurations;
 using Graphics.Dialogs;
 using Graphics.Dialogs.Controls;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using ConfigSuite.Security;
-using ConfigSuite.Security.Helper;
 using Editors;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
@@ -17,7 +16,6 @@ using Graphics.Dialogs.Controls;
 using Graphics.Objects.ScriptObjects;
 using Path = Kernel.Helpers.Path;
 using static Kernel.Logger;
-using AlarmsEditor.Model;
 using System.Windows;
 using static Kernel.Helpers.GHelper;
 

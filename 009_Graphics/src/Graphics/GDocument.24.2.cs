@@ -9,7 +9,6 @@ using System.Windows;
 using System.Collections.Generic;
 using Kernel.Tag;
 using SYROZA.CommonTypes;
-using AlarmsEditor.Dialogs;
 using Kernel.Logic;
 using Graphics.Objects.Properties;
 using Graphics.Dialogs.Controls;

@@ -1,6 +1,4 @@
 using Editors;
-using ManagerServiceCommonLib;
-using ManagerServiceCommonLib.ProxyResolvers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,39 +8,21 @@ using System.Windows;
 using System.Linq;
 using Kernel;
 using Kernel.Tag;
-using Kernel.ViewObjects;
 using System.Printing;
 using System.Windows.Controls.Primitives;
 
 
-using ConfigSuite.Enumerations;
-using Dynamics;
 using RunTime;
-using WPFviews;
-using CMLEliteRunTime;
-using DorveNia.Control;
-using Kernel.Configurator;
 using WPFHelpers;
 using System.Security;
 using ConfigSuite.Security;
-using ConfigSuite.Dialogs;
-using Kernel.Expressions;
-using MachinesManagement;
-using Dynamics.Definitions;
-using Kernel.Unit;
-using Dynamics.Interfaces;
 using Graphics.Objects.Properties;
 using DynamicExpresso;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
 using Graphics.Objects.ScriptObjects;
-using Dynamics.Common;
-using ManagerServiceCommonLib.Exceptions;
 
-using Dynamics.DynaExpresso;
-using Dynamics.DynaExpresso.Implementation;
 using DynamicExpresso;
-using BackupManager;
 
 namespace Graphics
 {

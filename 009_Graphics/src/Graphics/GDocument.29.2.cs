@@ -1,17 +1,10 @@
 using Editors;
-using Graphics.Documents;
 using Graphics.Dialogs.Controls;
-using Graphics.Ini;
 using Graphics.Objects;
-using Graphics.Objects.Base;
 using Graphics.Objects.ScriptObjects;
-using Graphics.SymbolFactory;
-using Graphics.Tag.SymbolFactory;
 using ConfigSuite.Security;
-using Kernel.Collectors;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.UIF;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -26,7 +19,6 @@ using WPFHelpers.Compilers;
 using System.Text.Json;
 using Kernel.Helpers;
 using Graphics.Objects.ChartObjects;
-using Kernel.UIF.Controls;
 
 namespace Graphics
 {

@@ -1,7 +1,5 @@
 using Graphics.Objects;
-using Graphics.Properties;
 using Kernel;
-using Kernel.Controls;
 using Kernel.Logic;
 using Editors;
 using ConfigSuite.Security;
@@ -9,10 +7,6 @@ using Graphics.Objects.ChartObjects;
 using Kernel.Tag;
 using SYROZA.SymbolFactory.API;
 using System.Collections.Concurrent;
-using Kernel.Servers.TagsData;
-using GraphicControl.Controls.ChartControl.ChartObjects;
-using GraphicControl.Controls.ChartControl;
-using Kernel.Builders;
 using Graphics.Dialogs.Controls;
 using Graphics.Objects.ScriptObjects;
 

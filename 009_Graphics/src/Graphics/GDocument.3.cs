@@ -12,7 +12,6 @@ using Graphics.Objects.ScriptObjects;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Script;
 using Kernel.Tag;
 using ScottPlot;
 

@@ -1,5 +1,4 @@
 using Graphics.Dialogs.Controls;
-using Graphics.InteractionScene;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
@@ -7,18 +6,12 @@ using Graphics.Objects.ScriptObjects;
 using Editors;
 using SYROZA.SymbolFactory.API.Model;
 using Kernel;
-using Graphics.Dialogs.Controls.GeneralEditors;
-using Graphics.ScadaProxyService;
 using System.Windows;
-using WPFHelpers.Models;
-using Graphics.ScadaProxyService.NetProxy;
 using Kernel.Tag;
 using WPFHelpers.Compilers;
-using Graphics.ScadaProxyService.WSProxy;
 using ConfigSuite.Security;
 using System.Runtime.Caching;
 using WPFHelpers;
-using WPFHelpers.Errors;
 using Kernel.Logic;
 
 namespace Graphics

@@ -1,6 +1,4 @@
 using Editors;
-using Graphics.Variables;
-using Kernel.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
@@ -16,29 +14,18 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Ellipse = Graphics.Objects.GEllipse;
 using Point = System.Windows.Point;
-using Graphics.Objects.ScriptObjects.UserObjects;
 using System.Linq;
 using Polygon = Graphics.Objects.GPolygon;
 using Line = Graphics.Objects.GLine;
-using GraphicsKernel.Tag;
 using System.Windows.Controls;
-using Kernel.CallXML;
 using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.ChartObjects;
 using Xceed.Wpf.Toolkit.Primitives;
-using GraphicsKernel.Library;
 using AlarmsEditor;
-using GraphicsKernel.Library.FileEncryption;
-using ConfigSuite.FileTransfer;
 using System.Runtime.CompilerServices;
-using Editors.Internal;
 using ConfigSuite.Security;
-using ConfigSuite.Security.Engine;
-using ConfigSuite.Event;
 using Microsoft.Web.WebView2.Core;
-using Graphics.Helpers.ValidationHelpers;
-using Kernel.VisualActionHandling.ActionDefinition;
 using System.Reflection;
 
 namespace Graphics

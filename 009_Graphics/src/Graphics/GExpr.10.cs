@@ -1,4 +1,3 @@
-using ConfigSuite.Config;
 using ConfigSuite.RuntimeConfiguration;
 using Graphics.Objects.Properties;
 using Kernel;

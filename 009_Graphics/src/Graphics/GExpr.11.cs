@@ -1,7 +1,5 @@
 using Kernel.Engine;
-using Kernel.Expr;
 using Kernel.Helpers;
-using Kernel.Logging;
 using Kernel.Logic;
 using Kernel.Tag;
 using System;

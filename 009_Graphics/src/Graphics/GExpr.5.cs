@@ -7,11 +7,9 @@ using Graphics.Objects;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Drivers;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.Tag.TypeConverter;
 
 namespace Graphics
 {

@@ -11,7 +11,6 @@ using Editors;
 using System.Collections.Generic;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ItemObjects;
-using Graphics.Objects.Properties.PropertyContainer;
 using Graphics.Objects;
 using System.ComponentModel;
 

@@ -1,7 +1,5 @@
 using Kernel.Helpers;
-using Kernel.Logging;
 using Kernel.Logic;
-using Kernel.Serialization;
 using Kernel.Tag;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,5 @@
 using Graphics.Objects.Properties;
 using Kernel.Helpers;
-using Kernel.Language;
-using Kernel.NodeEditorTypes;
 using Kernel.Tag;
 using System;
 using System.ComponentModel;

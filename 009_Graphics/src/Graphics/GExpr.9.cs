@@ -8,13 +8,9 @@ using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Graphics.Tags;
 using Kernel.Messages;
 using System.Collections.Generic;
-using Kernel.Symbol.DynamicProperty;
-using Kernel.Tags.StateImages;
 using Kernel.Properties;
-using Kernel.Popup;
 
 namespace Graphics
 {

@@ -1,13 +1,10 @@
 using ConfigSuite;
 using Editors;
 using Editors.Controls.Validation;
-using Editors.Managers;
-using Graphics.Global;
 using Graphics.Objects;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Declarations;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Logic;

@@ -9,16 +9,12 @@ using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.Xml;
-using ConfigSuite.ProjectSettings.Logging;
 using ConfigSuite.RuntimeConfiguration;
 // from solution
 using Kernel.Messages;
 using Kernel.Logic;
-using Kernel.Dialogs;
 using Editors;
 
-using WPFHelpers.Commanding;
 using Graphics.Objects;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;

@@ -3,19 +3,15 @@ using System.Windows;
 using System.Windows.Shapes;
 using ConfigSuite.Internationalization;
 using WPFHelpers.Dialogs;
-using ConfigSuite.GraphicSettings;
 using ConfigSuite.Security;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Graphics.Objects.Feedback;
 using Graphics.Controls;
-using ConfigSuite.GraphicTypes;
 using Graphics.Objects;
 using Graphics.Objects.Trend;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using Graphics.Objects.ChartObjects;
-using Graphics.Media;
 
 
 namespace Graphics

@@ -10,16 +10,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Linq;
 using ConfigSuite;
-using First.Graphics;
-using GView;
 using Graphics.Objects;
-using Graphics.Objects.Interfaces;
 using Graphics.Objects.Properties;
 using Kernel;
 using Newtonsoft.Json;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
-using GraphicsControl;
 namespace Graphics
 {
     #region Graphics Object Create Tool

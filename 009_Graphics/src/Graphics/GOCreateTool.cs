@@ -10,7 +10,6 @@ using Graphics.Objects;
 using Graphics.Objects.Properties;
 using System.Collections;
 using Graphics.Controls;
-using Graphics.Controls.NetControl;
 using System.Windows.Media;
 using SYROZA.SymbolLibraries.Editor.SymbolFactory;
 using System.Linq.Expressions;

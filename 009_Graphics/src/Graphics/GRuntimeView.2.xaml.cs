@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Editors;
-using Graphics.Functions;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;

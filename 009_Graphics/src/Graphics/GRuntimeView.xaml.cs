@@ -1,8 +1,4 @@
 using ConfigSuite;
-using GIDE.Forms;
-using Graphics.BSONDocuments;
-using Graphics.ElementManagement;
-using Graphics.Logic;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
 using Kernel;

@@ -1,9 +1,6 @@
 using Graphics.Dialogs;
-using Graphics.GOConnectManager;
 using Graphics.Helpers;
-using Graphics.Instruments;
 using Graphics.Objects;
-using Graphics.Objects.Misc;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;

@@ -5,13 +5,9 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Xaml;
-using Graphics.Events;
-using Graphics.Events.Args;
-using Graphics.Mementos.States;
 using Graphics.Objects.Properties;
 using Editors;
 using System.Windows.Markup;
-using WPF.JoshSmith.ServiceProviders.UI;
 using System.Windows.Controls.Primitives;
 using System.Printing;
 using System.Runtime.CompilerServices;
@@ -19,9 +15,7 @@ using WPFHelpers;
 using System.Windows.Forms;
 using Graphics.Objects;
 using Graphics.Mementos;
-using Graphics.Mementos.Historizers;
 using WPFHelpers.Controls;
-using Graphics.Mementos.Config;
 using Containers;
 
 namespace Graphics

@@ -1,7 +1,6 @@
 using ConfigSuite.ProjectSettings;
 using Editors;
 using Graphics.Objects;
-using Graphics.Logics;
 using Kernel;
 using Memento;
 using System;
@@ -11,9 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Linq;
-using Graphics.Objects.Extensions;
 using System.ComponentModel;
-using Graphics.Security;
 using static Graphics.Objects.AbstractGObject;
 
 namespace Graphics

@@ -19,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using TagsGroupEditor.ViewModel;
 
 namespace Graphics
 {

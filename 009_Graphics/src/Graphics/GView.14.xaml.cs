@@ -1,11 +1,9 @@
 #pragma warning disable CA1416 // This call site is reachable on all platforms. 'GView' is unsupported on: 'ios', 'maccatalyst', 'tvos'
 using App.Mementos.ZOrder;
 using Editors;
-using GraphicEditor;
 using Graphics.Mementos;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Tokens;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -14,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Trace;
 using WPFHelpers;
 
 namespace Graphics

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using MessageBox = System.Windows.MessageBox;
 
 using Editors;
-using Editors.Draggable.Tree;
 
 using Graphics.Helpers;
 using Graphics.Mementos;

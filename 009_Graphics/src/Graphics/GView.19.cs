@@ -1,7 +1,6 @@
 using ConfigSuite;
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
-using Editors.ScriptEditor;
 using Graphics.Objects;
 using System;
 using System.ComponentModel;

@@ -9,24 +9,15 @@ using Kernel;
 using Editors;
 using ConfigSuite.Internationalization;
 using Graphics.Controls;
-using Graphics.Design;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Animations;
-using Graphics.Objects.Basic;
-using Graphics.Objects.Forms;
-using Graphics.Objects.Widgets;
-using Graphics.Tags;
-using Widgets;
 using Kernel.Messages;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Editing;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using AlarmsEditor.Controls;
-using Graphics.Controls.Library;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using Utilities;
 using ScottPlot.Stats;
 
 namespace Graphics

@@ -1,10 +1,6 @@
 using ConfigSuite.Internationalization;
 using Editors;
 using Graphics.Objects;
-using Graphics.Objects.Base;
-using Graphics.Objects.Rendering;
-using Graphics.Tools;
-using Graphics.Utilities;
 using System;
 using System.ComponentModel;
 using System.Linq;

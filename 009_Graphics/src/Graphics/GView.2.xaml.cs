@@ -2,18 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Graphics.Commands;
 using Graphics.Controls;
 using Graphics.Mementos;
-using Graphics.Mementos.CommandMementos;
 using Graphics.Objects;
-using Graphics.Objects.Enums;
-using Graphics.Objects.Interfaces;
 using Graphics.Objects.Properties;
 using System.Windows.Media;
 using ConfigSuite.Internationalization;
 using Editors;
-using ConfigSuite.Styles;
 using Undo.LocationMementos;
 
 namespace Graphics

@@ -10,9 +10,7 @@ using System.ComponentModel;
 using ConfigSuite.Configuration;
 using WPFHelpers;
 using Editors;
-using Graphics.Extensions;
 using Graphics.Objects;
-using Graphics.Tools;
 
 namespace Graphics
 {

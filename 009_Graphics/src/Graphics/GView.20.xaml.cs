@@ -6,25 +6,20 @@ using System.Windows.Shapes;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using Graphics.Objects;
-using Graphics.CommandHistory;
 using System.Threading;
 using System.Printing;
 using System.Linq;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using System.Windows.Media.Effects;
-using Graphics.Euler;
 using System.IO;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Interop;
-using Constants;
 using Path = System.IO.Path;
-using HelperWPF;
 using Kernel.Messages;
 using Editors;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Document;
-using Graphics.Tools;
 
 namespace Graphics
 {

@@ -10,8 +10,6 @@ using System.Collections.ObjectModel;
 using Editors;
 
 using Graphics.Objects;
-using Graphics.Property;
-using Graphics.Property.CustomCollectionEditors;
 
 using WPFHelpers;
 using WPFHelpers.Controls;

@@ -12,11 +12,8 @@ using System.Xml;
 using App.Containers;
 using ConfigSuite.Security;
 using Editors;
-using Editors.Commands;
-using Graphics.Actions;
 using Graphics.Mementos;
 using Graphics.Objects;
-using Graphics.Objects.Procedures;
 using Newtonsoft.Json;
 using Point = System.Windows.Point;
 

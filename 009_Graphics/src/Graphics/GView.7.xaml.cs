@@ -10,7 +10,6 @@ using Graphics.Controls;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Kernel.Helpers;
-using SizeActions;
 
 namespace Graphics
 {

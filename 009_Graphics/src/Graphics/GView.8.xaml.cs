@@ -1,31 +1,18 @@
-using Controls;
 
 using Editors;
 
-using GD.Domain;
 
-using Graphics.Controls.Pie;
-using Graphics.Converters;
 using Graphics.DockableWindows;
-using Graphics.GraphicObjects.Image;
-using Graphics.Modulable.Pie;
 using Graphics.Objects;
-using Graphics.Objects.Icon;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Shape;
-using Graphics.Objects.Text;
-using Graphics.Register;
 
 using Kernel;
 using Kernel.Logic;
-using Kernel.Logic.Unificator;
 
 using Microsoft.CodeAnalysis;
 using Microsoft.Win32;
 
-using RS.Transfert;
 
-using Scripts;
 
 using System;
 using System.Collections.Generic;
@@ -38,7 +25,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
 
-using TagsGroupEditor.ViewModel;
 
 using WPFHelpers;
 

@@ -10,17 +10,10 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xaml;
 using Editors;
-using Graphics.Csv;
 using Graphics.Dialogs;
-using Graphics.Dialogs.ScriptViewEditor;
-using Graphics.Pars;
 using Graphics.Objects;
-using Graphics.Operation;
 using Kernel.Helpers;
-using Forms;
 using ImagesEditor;
-using Editors.Helper;
-using Graphics.Runtime;
 using Kernel;
 using Color = System.Windows.Media.Color;
 using Rectangle = System.Windows.Shapes.Rectangle;
@@ -29,7 +22,6 @@ using System.Windows.Media.Converters;
 using System.Windows.Threading;
 using System.ComponentModel;
 using WPFHelpers;
-using Logs;
 
 namespace Graphics
 {

@@ -12,11 +12,8 @@ using System.Runtime.Serialization;
 using Graphics.Objects.Properties;
 using Graphics.Objects;
 using Editors.Properties;
-using Editors.Themes;
 using ConfigSuite;
 using Kernel.Logic;
-using Kernel.Notification;
-using Kernel.Messages.ValidationChecker;
 using Kernel.Engine;
 using Kernel.Messages;
 using Kernel.Exceptions;
@@ -25,45 +22,25 @@ using Editors;
 using Editors.Dialogs;
 
 using System.Windows.Input;
-using Kernel.Parser;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using WPFHelpers.Compilers;
-using Kernel.Messages.Factory;
 using Kernel.Tag;
 
-using Editors.Properties.Drawing;
 using Kernel.Helpers;
 using ConfigSuite.Internationalization;
-using Kernel.Messages.Editors;
-using ConfigSuite.Z80Objects;
 using ConfigSuite.ProjectSettings;
 using Editors.Controls;
-using Editors.Service;
-using Editors.Properties.Member;
 using ConfigSuite.Security;
 using Editors.Controls.Validation;
-using ConfigSuite.StandardObjects;
 using Graphics.Objects.ScriptObjects;
 using System.Diagnostics.CodeAnalysis;
-using Graphics.Objects.Documents;
-using Graphics.Objects.Paint;
 using Graphics.Objects.Adorners;
-using Editors.Actions;
-using Kernel.Logger;
-using Graphics.Exceptions;
-using Graphics.Objects.CachedClasses;
 using System.Runtime.Serialization.Json;
-using Graphics.Utils;
 
 
 using System.Windows.Media.Animation;
-using Kernel.Helpers.PaintGrid;
-using Graphics.Objects.Documents.GPanel;
 using System.Linq.Expressions;
-using ConfigSuite.ProjectSettings.Enumerators;
-using Kernel.Reflector.AttributesGenerator;
-using ConfigSuite.Actions;
 
 namespace Graphics
 {

@@ -1,4 +1,3 @@
-using Geometry;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Folding;
 using System;
@@ -9,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Editing;
 using WPFHelpers;
-using Symbol;
 
 namespace Graphics
 {

@@ -1,12 +1,4 @@
-using Graphics.Animations;
-using Graphics.Animations.Controls;
-using Graphics.Pdf.Controls;
-using Graphics.Plots;
-using Graphics.Plots.Controls;
-using Graphics.Tags;
-using Graphics.Tags.Controls;
 using Kernel;
-using Kernel.Videos.Controls;
 using SYROZA.SymbolFactory.API.Controls;
 using System;
 using System.Collections.Generic;

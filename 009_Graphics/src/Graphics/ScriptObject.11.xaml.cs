@@ -1,5 +1,4 @@
 using ConfigSuite.Configuration;
-using Graphics.Objects.Actions;
 using Graphics.Objects.Properties;
 using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Document;

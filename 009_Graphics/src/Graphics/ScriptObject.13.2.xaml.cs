@@ -4,12 +4,8 @@ using System.Windows.Controls;
 using WPFHelpers;
 using System.ComponentModel;
 using Graphics.Objects;
-using Graphics.Base;
 using AvalonDock;
-using Graphics.Documents;
-using Graphics.Widgets;
 using Microsoft.Win32;
-using Logging;
 
 namespace Graphics
 {

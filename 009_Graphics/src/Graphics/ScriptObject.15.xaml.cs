@@ -6,9 +6,7 @@ using ICSharpCode.AvalonEdit.Rendering;
 using System.ComponentModel;
 using WPFHelpers;
 using WPFHelpers.Controls;
-using WPFHelpers.Signatures;
 using System.Windows.Input;
-using WPFHelpers.Controls.HighlightTextBox;
 
 namespace Graphics
 {

@@ -1,5 +1,4 @@
 using Graphics.Objects;
-using Graphics.Server;
 using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using GLMiddle;
 using Editors.Controls.Validation;
 
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Windows.Media;
 using ConfigSuite;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Document;
-using PLCConfigurator.ViewModel;
 using System;
 using WPFHelpers;
 

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using FX6YwvEv0Z8fInyUOKr;
 using Graphics.Mementos;
 using Graphics.Objects;
 using Memento;
-using Plot;
-using Reconnect;
-using Utils;
 
 namespace GroupMementos
 {

@@ -4,10 +4,6 @@ using Graphics;
 using Graphics.Mementos;
 using Graphics.Objects;
 using Memento;
-using Plot;
-using Reconnect;
-using Utils;
-using w5WasgES3FwbORUfE4R;
 
 namespace HgndY2EPyTL4KfbvbK6
 {

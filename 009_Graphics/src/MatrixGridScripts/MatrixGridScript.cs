@@ -1,24 +1,16 @@
 using System;
 using System.Windows.Controls;
-using GeometryShape;
 using Graphics;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
-using KnockoutJS;
 using System.Windows.Media.Media3D;
-using PanelIoT.GeometryShape.EShapes;
-using Graphics.Objects.Layout;
 using ControlToolkit;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
 using System.Windows;
-using KnockoutJS.Helpers;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.ComponentModel;
 using System.Timers;
-using Graphics.Tools;
-using Graphics.ToolTips;
-using Graphics.Tools.Dialogs;
 using ControlToolkit.Controls;
 
 namespace MatrixGridScripts  

@@ -13,7 +13,6 @@ using Graphics;
 using Graphics.Controls;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.UIValidations;
 
 namespace PointEditing
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using cF5qCodXPnaprahgt38;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
 

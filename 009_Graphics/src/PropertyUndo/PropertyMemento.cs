@@ -4,7 +4,6 @@ using System.Linq;
 using Graphics.Objects.Properties;
 using Memento;
 using Graphics.Objects;
-using Kernel.CoreGraphics.Interfaces;
 using System.Windows;
 using Kernel.Helpers;
 

@@ -2,8 +2,6 @@ using ConfigSuite.Security;
 using Graphics;
 using Graphics.Helpers;
 using Graphics.Objects;
-using Graphics.Objects.BaseControls;
-using Graphics.Objects.Formatting;
 using Graphics.Objects.ScriptObjects;
 using ScriptRuntime;
 using System;

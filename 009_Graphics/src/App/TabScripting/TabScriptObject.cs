@@ -7,7 +7,6 @@ using System.Windows.Threading;
 
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
-using Common;
 
 
 namespace App.TabScripting {

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Kernel;
 using Kernel.Messages;
-using Kernel.Types;
 using System.Threading;
 using System.Windows.Threading;
-using Events;
 using Editors;
 using AvalonDock;
 

@@ -1,6 +1,5 @@
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
-using Graphics.Documents;
 using Graphics.Objects;
 using Kernel.AppClient;
 using Kernel.Messages;

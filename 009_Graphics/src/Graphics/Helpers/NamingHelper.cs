@@ -1,4 +1,3 @@
-using Graphics.Documents;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,7 +5,6 @@ using ConfigSuite.Internationalization;
 using Editors.Controls.Validation;
 using Graphics.DockableWindows;
 using Graphics.Objects.Properties;
-using Graphics.View;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Logic;

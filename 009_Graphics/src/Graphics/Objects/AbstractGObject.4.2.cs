@@ -6,13 +6,11 @@ namespace Graphics.Objects
     using System.Drawing;
 
     using Editors;
-    using Editors.PropertyGridEditor;
     using Kernel;
     using ConfigSuite.Security;
     using Kernel.Helpers;
     using Kernel.Logic;
     using Kernel.Tag;
-    using Editors.AlarmsEditor;
     using ConfigSuite.Internationalization;
 
     public abstract partial class AbstractGObject : AbstractPropertyContainer, IGraphicObject

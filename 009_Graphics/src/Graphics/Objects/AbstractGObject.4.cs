@@ -6,18 +6,13 @@ using System.Windows.Threading;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Objects.Commands;
 using Kernel.Tag;
 using Kernel.Security;
 
 using Graphics.Controls;
 using Graphics.Objects;
-using Graphics.Objects.BasicObjects;
 using Graphics.Objects.ItemObjects;
-using Graphics.Objects.ContainerObjects;
-using Graphics.Events.Manager;
 
-using ConfigSuite.Data;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
 using ConfigSuite.Security;

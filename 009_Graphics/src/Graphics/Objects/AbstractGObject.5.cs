@@ -1,11 +1,9 @@
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
 using Editors;
-using Graphics.Objects.Conversion;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Logging;
 using Kernel.Logic;
 using Kernel.Tag;
 using System;

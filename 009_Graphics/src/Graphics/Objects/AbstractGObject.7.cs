@@ -2,11 +2,8 @@
 
 using ConfigSuite.Security;
 using Editors;
-using Graphics.Actions;
-using Graphics.Pickers;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Net;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;

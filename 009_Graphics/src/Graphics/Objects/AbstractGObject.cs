@@ -1,7 +1,6 @@
 using ConfigSuite;
 using Editors;
 using Graphics.Dialogs;
-using Graphics.Objects.ChannelBased;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;

@@ -7,7 +7,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Graphics.Objects.Trend.Enums;
 using Kernel.Tag;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;

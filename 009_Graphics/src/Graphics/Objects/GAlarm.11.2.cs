@@ -1,15 +1,12 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.ClassHelper;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Graphics.ConverterEditors;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Logger;
 using Kernel.Tag;
 using WPFHelpers.Controls;
 using WPFToolkit.Extended;

@@ -1,19 +1,11 @@
-using Graphics.Objects.EventArgs;
 using System.Windows;
 using System;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Linq;
-using Graphics.GUI;
-using Utils;
-using Utils.BooleanExpressionParser;
-using Graphics.Events;
-using Graphics.Attributes;
 using Kernel.Tag;
 using ConfigSuite.AttributeHelper;
-using GEsign;
 using Graphics.Objects.Properties;
-using Graphics.Serializers;
 using AbstractGObject=Graphics.Objects.GAlarm;
 using ChangingEventArgs = System.ComponentModel.PropertyChangingEventArgs;
 

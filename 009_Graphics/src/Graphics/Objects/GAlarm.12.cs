@@ -1,14 +1,8 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.UIEditors;
 using DynamicExpresso;
 using Graphics.Controls;
-using Graphics.Objects.Attributes;
-using Graphics.Objects.Attributes.AttributeHelpers;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Alarm.Converters;
-using Kernel.Model;
-using Kernel.Plugin;
 using Kernel.Tag;
 using System;
 using System.Drawing;

@@ -1,10 +1,8 @@
 using ConfigSuite.AttributeHelper;
-using Graphics.Editors;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Properties.GAlarmTagEdit;
 using Kernel;
-using Kernel.Drawing;
 using Kernel.Engine;
 using Kernel.Logic;
 using Kernel.Tag;
@@ -14,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using Utility;
 using Path = System.Windows.Shapes.Path;
 
 namespace Graphics.Objects

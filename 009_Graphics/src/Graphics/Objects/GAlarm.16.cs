@@ -1,7 +1,5 @@
 using ConfigSuite;
 using Graphics.Objects.Properties;
-using Graphics.Stencils;
-using Kernel.Base;
 using Kernel.Logic;
 using Kernel.Tag;
 using Newtonsoft.Json;

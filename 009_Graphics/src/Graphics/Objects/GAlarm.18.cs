@@ -1,11 +1,6 @@
 using ConfigSuite;
-using ConfigSuite.BasicElements;
-using ConfigSuite.ConfigFiles;
 using Graphics;
-using Graphics.GraphicsEditor;
-using Graphics.Menus;
 using Graphics.Objects.Properties;
-using Graphics.Utils;
 using Kernel;
 using Kernel.Alarm;
 using Kernel.Clients;
@@ -19,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Graphics.Styles;
 
 namespace Graphics.Objects
 {

@@ -10,8 +10,6 @@ namespace Graphics.Objects
     using ConfigSuite.AttributeHelper;
     using Graphics.Objects.Properties;
     using Graphics.Objects.ViewModel;
-    using Graphics.Objects.Internals;
-    using Graphics.Objects.Exceptions;
     using WPFHelpers.Controls;
     using Kernel.Alarm;
     using Kernel.Helpers;

@@ -1,21 +1,9 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.ConfigSerialization.JSONSerializer;
-using ConfigSuite.ConfigValue;
-using ConfigSuite.ControlHelper;
-using ConfigSuite.EditorHelper;
-using ConfigSuite.ErrorsManager;
-using ConfigSuite.Interfaces;
-using ConfigSuite.Services;
-using Graphics.Objects.BindingConsumer;
-using Graphics.Objects.GTable;
 using Graphics.Objects.Properties;
-using Graphics.Views;
 using Kernel.Alarm;
 using Kernel.Clients;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Support;
-using ProcSys.Configuration;
 using SYROZA.Database;
 using System;
 using System.Collections.Generic;
@@ -24,8 +12,6 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using System.Threading;
 using System.Windows;
-using ConfigSuite.Language;
-using ConfigSuite.Language.LanguageFactory;
 using Kernel.Helpers;
 
 namespace Graphics.Objects

@@ -1,15 +1,7 @@
 using ConfigSuite.AttributeHelper;
-using Editors.Pickers.MultipleSelect;
-using Editors.ViewModels;
-using Graphics.Commands;
-using Graphics.Converters;
-using Graphics.Models;
 using Graphics.Objects.Properties;
-using Graphics.Widgets;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Database;
-using PropertyEditors;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,10 +1,6 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Controls;
 using Graphics.Objects.Properties;
-using Graphics.Pages;
-using Kernel.Tag.Base;
-using Kernel.Tag.Tags;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,11 +4,9 @@ using System.ComponentModel;
 using Kernel.Tag;
 using Editors;
 using Kernel.Logic;
-using Kernel.Graphic;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.ProjectSettings;
 using TagsGroupEditor.Util;
-using Kernel.Actions;
 using Kernel.Helpers;
 using Graphics.Objects.Properties;
 

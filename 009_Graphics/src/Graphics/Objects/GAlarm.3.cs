@@ -1,5 +1,3 @@
-using Graphics.Objects.Commands;
-using Graphics.Objects.UndoRedo;
 using Graphics.Objects.ViewModel;
 using Kernel.Alarm;
 using Kernel.Engine;
@@ -11,23 +9,17 @@ using ConfigSuite.ProjectSettings;
 using Kernel.Messages;
 using ConfigSuite.Internationalization;
 using System.Windows.Controls;
-using WPFHelpers.Views;
 using WPFHelpers.Controls;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using WPFHelpers.Extensions;
 using ConfigSuite;
-using Graphics.Objects.Lists;
 using System.CodeDom;
 using ConfigSuite.AttributeHelper;
-using Graphics.SVGPicker;
 using Editors;
 using Kernel.Clients;
 using Graphics.Objects.Properties;
 using ConfigSuite.Security;
 using Graphics.Helpers;
-using Graphics.Variables;
-using Kernel.Helpers.Maintenance;
 
 namespace Graphics.Objects
 {

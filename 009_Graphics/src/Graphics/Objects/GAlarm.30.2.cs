@@ -1,20 +1,13 @@
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using Graphics.Bindings.Renderers;
-using Graphics.Bindings.Runtime.Actions;
-using Graphics.Bindings.Runtime.Animations;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ViewModel;
 using Kernel.Alarm;
 using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Paths;
-using Kernel.Services;
 using Kernel.Tag;
-using Kernel.Tag.Tags;
-using Kernel.Tag.Tags.Attributes;
 using Newtonsoft.Json;
 using SYROZA.SymbolFactory.API.Base;
 using SYROZA.SymbolFactory.API.Base.Styling;
@@ -30,9 +23,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using WPFHelpers.Base;
 using WPFHelpers.Compilers;
-using WPFHelpers.Windows;
 using static Kernel.Alarm.IOrderedAlarmEvent;
 
 

@@ -1,9 +1,7 @@
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Comunication;
 using Kernel.Engine;
 using Kernel.Tag;
-using SharedData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,14 +13,11 @@ using System.Threading;
 using WPFHelpers;
 using System.Windows;
 using WPFHelpers.Compilers;
-using WPFHelpers.Documents;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Descriptors;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.ViewModel;
 using System.Windows.Threading;
 using Graphics.Objects.Properties;
-using Graphics.Objects.CompiledObject;
 
 namespace Graphics.Objects
 {

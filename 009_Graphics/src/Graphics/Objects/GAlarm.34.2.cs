@@ -7,21 +7,15 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.EditAttributesHelper;
 using ConfigSuite.ProjectSettings;
-using Graphics.Misc;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ViewModel;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Attributes;
-using Kernel.Authentication;
-using Kernel.Graph;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using SYROZA.SymbolFactory.API;
-using WPFHelpers.Controls.Graph;
 using WPFToolkit.Extended.Controls;
 
 namespace Graphics.Objects

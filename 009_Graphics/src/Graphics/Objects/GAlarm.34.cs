@@ -2,25 +2,17 @@ namespace Graphics.Objects {
     using System;
     using System.Windows;
     using System.ComponentModel;
-    using Kernel.Drawing;
-    using Kernel.Drawing.UI;
     using Kernel.Tag;
     using System.Windows.Controls;
     using System.Windows.Controls.DataVisualization.Charting;
     using System.Windows.Input;
-    using Kernel.FilesManager;
-    using Kernel.Drawing.Serialization;
     using Kernel;
-    using Kernel.Converters;
     using System.Collections.Specialized;
     using ConfigSuite.AttributeHelper;
     using System.ComponentModel.DataAnnotations;
-    using Graphics.Instruments;
     using Graphics.Objects.Properties;
     using ServiceCommonTypes;
-    using Kernel.Converters.Strings;
     using Microsoft.Web.WebView2.Wpf;
-    using Kernel.Drawing.Paths;
     using Xceed.Wpf.Toolkit;
 
     /// <summary>

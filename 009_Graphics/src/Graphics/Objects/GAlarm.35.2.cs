@@ -7,17 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.BaseObjects;
-using Graphics.Enums;
-using Graphics.Interfaces;
-using Graphics.ManipulationHandlers;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ViewModel;
 using ImagesEditor;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.DynamicExpression;
-using Kernel.Store.Interface;
 using Kernel.Tag;
 
 namespace Graphics.Objects

@@ -5,9 +5,7 @@ using DynamicExpresso;
 using Graphics.Objects.Properties;
 using Kernel.Alarm;
 using Kernel.Clients;
-using Kernel.DataPoint;
 using Kernel.Engine;
-using Kernel.Logging;
 using Kernel.Tag;
 using Memento;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
@@ -24,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Threading;
-using SymbolFactory.API.Core.Interface;
 using WPFHelpers.Controls;
 
 namespace Graphics.Objects

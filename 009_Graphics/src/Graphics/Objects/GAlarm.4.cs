@@ -4,20 +4,14 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.LogLevel;
-using Graphics.Attributes;
-using Graphics.Interface;
-using Graphics.Wires;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
-using ConfigSuite.Localization;
-using Kernel.Instruments;
 
 using Kernel;
 using static Kernel.Helpers.RuntimeLogger;
 using static ConfigSuite.Internationalization.StringTable;
 using Kernel.Engine;
-using Kernel.ExpressionParser;
 
 namespace Graphics.Objects
 {

@@ -1,7 +1,6 @@
 using Graphics.Objects.ViewModel;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Reservable;
 using Kernel.Tag;
 using System;
 using System.Collections;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Graphics.Objects.Properties;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.TypeConverter;
 using Graphics.Objects.ScriptObjects;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,6 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Helpers;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Utility;
-using Graphics.Objects.Utility.Win32;
 using Graphics.Objects.ViewModel;
 using Kernel.Alarm;
 using Newtonsoft.Json;

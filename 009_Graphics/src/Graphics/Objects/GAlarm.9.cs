@@ -1,11 +1,8 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Extensions;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ViewModel;
 using Kernel;
 using Kernel.Alarm;
-using Kernel.ComponentModel;
-using Kernel.ComponentModel.Extensions;
 using Kernel.Tag;
 using System;
 using System.Collections.ObjectModel;

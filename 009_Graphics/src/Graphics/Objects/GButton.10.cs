@@ -7,15 +7,11 @@ using Graphics.Dialogs;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using System.Windows.Controls;
-using Kernel.Attributes;
 using Kernel.Helpers;
 using ConfigSuite.AttributeHelper;
 using System.Runtime.CompilerServices;
-using Graphics.Items;
-using Graphics.Styles;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json;
-using TagsGroupEditor.Models;
 
 
 namespace Graphics.Objects

@@ -10,7 +10,6 @@ using System.IO;
 using SYROZA.SymbolFactory.API;
 using Path = System.Windows.Shapes.Path;
 using Kernel;
-using GPageSharp.Tag;
 using Kernel.Tag;
 using Graphics.Objects.Properties;
 using Kernel.Helpers;

@@ -1,13 +1,9 @@
 using ConfigSuite;
-using Graphics.Controls.GFlexCollection.FlexCollectionActionPath;
-using Graphics.Objects.Interfaces;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Logic;
-using Kernel.Objects;
 using Kernel.Tag;
-using Kernel.Tag.Interfaces;
 using System;
 using System.ComponentModel;
 using System.Windows;

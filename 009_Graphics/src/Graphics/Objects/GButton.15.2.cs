@@ -1,14 +1,9 @@
 #region using
 
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Actions;
 using Graphics.Objects.Properties;
-using Kernel.ExpressionsHelper;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Kernel.Tag.Event;
-using Kernel.Tag.Provider;
-using Kernel.Tag.Registry;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

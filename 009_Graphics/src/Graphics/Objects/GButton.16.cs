@@ -5,7 +5,6 @@ using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Kernel.Tag.Events;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -12,7 +12,6 @@ using Kernel.Helpers;
 using Graphics.Objects.Properties;
 using System.Windows;
 using ConfigSuite.AttributeHelper;
-using Kernel.Log;
 using Kernel.Logic;
 using Kernel.Tag;
 using ConfigSuite;

@@ -7,15 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.AttributeHelper.Resource;
 using Graphics.Objects.AbstractGObject.EventHandlers;
 using Graphics.Objects.Properties;
-using Graphics.Properties;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Log;
 using Kernel.Tag;
-using Kernel.Utils;
 using XamlAnimatedGif;
 
 #endregion

@@ -7,21 +7,15 @@ using System.Windows.Threading;
 
 using ButtonAdapters;
 using ConfigSuite.AttributeHelper;
-using Graphics.GUI;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
-using Graphics.Support;
-using Graphics.Support.ScreenTagsPicker;
 using Kernel.Engine;
-using Kernel.General.Support;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.Tag.Driver;
 
 using WPFHelpers.Controls;
-using WPFHelpers.UtilityExtensions;
 
 using Control = System.Windows.Controls.Control;
 using Parser = DynamicExpresso.Parser;

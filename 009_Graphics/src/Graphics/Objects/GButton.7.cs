@@ -1,11 +1,8 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Helpers;
 using Graphics.Objects.Properties;
-using Graphics.Static;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.HostEnv;
 using Kernel.Tag;
 using Memento;
 using Microsoft.Windows.Controls.PropertyGrid;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using ConfigSuite.Internationalization;
 using ConfigSuite.AttributeHelper;
-using Kernel.Enums;
 using Kernel.Logic;
 using Graphics.Objects.Properties;
 

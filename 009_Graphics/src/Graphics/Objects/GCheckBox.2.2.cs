@@ -6,17 +6,11 @@ using System.Windows.Media;
 using Graphics.Objects.Properties;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Graphics.UserControl;
 using Kernel.Tag;
-using ConfigSuite.DICloner;
-using Graphics.WPFHelpers;
 using System.Windows.Threading;
 using System.Windows;
-using Graphics.WPFHelpers.Converters;
-using Graphics.ValueConverter;
 using System.Globalization;
 using Colors = Graphics.Objects.Properties.StandardColorDb;
-using Graphics.UserControl.Interface;
 
 namespace Graphics.Objects {
     public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable, INumberOfDecimals, IEventHandler, IScriptSetText {

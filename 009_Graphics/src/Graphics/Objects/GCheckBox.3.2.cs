@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using Graphics.Objects.Properties;
-using Kernel.EvalAction;
 using Kernel.Tag;
-using Kernel.Updatable;
 using System.Runtime.CompilerServices;
 using Kernel.Logic;
 

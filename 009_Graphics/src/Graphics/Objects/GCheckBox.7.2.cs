@@ -1,7 +1,6 @@
 using ConfigSuite;
 using Editors;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.Editors;
 using Kernel.Tag;
 using System;
 using System.ComponentModel;

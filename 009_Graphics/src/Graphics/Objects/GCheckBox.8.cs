@@ -1,14 +1,8 @@
 using CheckBoxScripting;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Esign.Esign;
-using Graphics.Objects.Control;
-using Graphics.Objects.Panel;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
-using Graphics.Screen;
-using Graphics.tools;
-using Graphics.Wpf;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;

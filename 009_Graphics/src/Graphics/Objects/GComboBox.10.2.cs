@@ -1,5 +1,4 @@
 using Graphics.Objects.Properties;
-using Kernel.Json;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Graphics.Global;
-using Graphics.Graph;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
 using System;

@@ -1,15 +1,11 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.ImportExport;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
-using Graphics.Editor;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Kernel;
-using Kernel.Dialogs;
 using Kernel.Helpers;
-using Kernel.Indexers;
 using Kernel.Security;
 using System;
 using System.Runtime.Serialization;

@@ -1,10 +1,7 @@
 using ComboBoxScripting;
-using Graphics.Localisation;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
-using Graphics.Special;
-using Kernel.File;
 using Kernel.Helpers;
 using Kernel.Tag;
 using Newtonsoft.Json.Linq;

@@ -4,14 +4,11 @@ using System.Windows;
 
 using System.Windows.Media;
 
-using Graphics.Tags;
-using Graphics.Pens;
 
 using Kernel.Tag;
 
 using Graphics.Objects.Properties;
 using System.Collections.Generic;
-using SymbolCommon;
 using System.Windows.Controls;
 using Kernel;
 

@@ -1,19 +1,15 @@
 using ConfigSuite.AttributeHelper;
 using Graphics.Controls;
-using Graphics.Events;
 using Graphics.Objects.Properties;
-using Kernel.Communication;
 using Kernel.Exceptions;
 using Kernel.Properties;
 using Kernel.Tag;
-using Kernel.Tag.Enums;
 using System;
 using System.ComponentModel;
 using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using WPFHelpers.Extensions;
 
 namespace Graphics.Objects
 {

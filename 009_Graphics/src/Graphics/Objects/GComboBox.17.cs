@@ -5,15 +5,6 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using ConfigSuite.AttributeHelper.TypeConverters;
-using Graphics.Objects.Helpers;
-using Graphics.Objects.TypeEditors;
-using GraphLib;
-using GOCommon;
-using Graphics.Objects.PlugInsGraphic;
-using LNS.AST;
-using Graphics.Objects.Embedded;
-using LNS.Expressions;
 using MouseEventHandler = GOCommon.MouseEventHandler;
 
 namespace Graphics.Objects

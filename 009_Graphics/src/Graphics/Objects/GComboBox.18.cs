@@ -1,5 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Serialization;
 using DynamicExpresso;
 using Graphics.Objects.Properties;
 using Kernel;

@@ -1,15 +1,9 @@
 #region ***** using section *****
 
-using ConfigSuite.EnumHelper;
 
 using ConfigSuite.RuntimeConfiguration;
 
-using Graphics.EsignHelpers;
-using Graphics.Objects.EsignHelpers;
-using Graphics.Objects.GComboBoxAids;
-using Graphics.Objects.Helpers;
 using Graphics.Objects.Properties;
-using Graphics.Objects.SymbolTypeDescriptor;
 
 using Kernel.Logic;
 using Kernel.Tag;

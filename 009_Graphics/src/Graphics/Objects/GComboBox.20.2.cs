@@ -1,7 +1,5 @@
 using ConfigSuite;
 using Graphics.Objects.Properties;
-using Graphics.ObjectWrappers;
-using Graphics.Properties;
 using Kernel;
 using Kernel.Tag;
 using System;
@@ -12,10 +10,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Linq;
 using System.Windows.Controls;
-using Graphics.Spells;
 using DynamicExpresso;
-using Graphics.Objects.Spells;
-using Graphics.Widgets.StateIndicator;
 using ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects

@@ -5,19 +5,9 @@ using System.Windows;
 using System.Windows.Forms;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.ConfigAttributes;
-using Graphics.ConfigObjects;
-using Graphics.Drawing;
-using Graphics.Misc;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.ActionProperties;
 using Kernel.Engine;
-using Kernel.Graphics.Connectors;
-using Kernel.Observer;
 using Kernel.Tag;
-using Kernel.Tag.ValueTypes;
-using Kernel.ValueTypes;
-using Shared;
 using Xceed.Wpf.Toolkit;
 
 

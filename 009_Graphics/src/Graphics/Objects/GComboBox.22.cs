@@ -1,4 +1,3 @@
-using Graphics.Objects.Menus;
 using Graphics.Objects.Properties;
 using WPFHelpers.Converters;
 using System;
@@ -12,8 +11,6 @@ using ConfigSuite.AttributeHelper;
 using Kernel.Tag;
 using Kernel;
 using ConfigSuite;
-using ConfigSuite.Office;
-using Graphics.Object.DependencyItems;
 
 namespace Graphics.Objects
 {

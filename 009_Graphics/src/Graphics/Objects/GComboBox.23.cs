@@ -1,11 +1,7 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Configurations;
-using Editors.Connections;
 using Graphics.Objects.Properties;
-using Graphics.Properties;
 using Kernel.Exceptions;
 using Kernel.Helpers;
-using Kernel.SafeTimer;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;

@@ -1,14 +1,12 @@
 using ConfigSuite;
 using Kernel;
 using Kernel.Messages;
-using Kernel.Parsing;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
 using WPFHelpers;
-using Kernel.SystemHelper;
 using Graphics.Objects.Properties;
 
 namespace Graphics.Objects

@@ -2,20 +2,13 @@ using Editors;
 using Kernel;
 using Kernel.Exceptions;
 using Kernel.Helpers;
-using Kernel.Interfaces;
-using Kernel.Security.Client;
 using Kernel.Tag;
-using Kernel.Utils;
 using Graphics.Controls;
-using Graphics.Controls.ExpressionsList;
-using Graphics.Models;
-using Graphics.Objects.Events;
 using Graphics.Objects.Properties;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using WPFHelpers.Cloning;
 using WPFHelpers.Compilers;
 
 namespace Graphics.Objects

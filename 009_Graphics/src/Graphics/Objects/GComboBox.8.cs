@@ -1,12 +1,9 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Conditions;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Logging;
 using Kernel.Logic;
 using Kernel.Security;
 using Kernel.Tag;
-using Kernel.Tag.Database.Value;
 using Memento;
 using System;
 using System.Collections.Generic;

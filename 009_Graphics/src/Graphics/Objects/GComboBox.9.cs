@@ -6,21 +6,16 @@ using System.Windows.Input;
 
 using Kernel.Engine;
 using Kernel.Tag;
-using Kernel.Interface;
 using Kernel.Logic;
 
-using Graphics.Objects.Parameters;
 using Graphics.Objects.Properties;
 
-using Interfaces.Graphics;
 
-using ColorPicker;
 using System.Windows.Baml2006;
 using System.Xaml;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 
-using Engine.PLCConnections;
 using ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects

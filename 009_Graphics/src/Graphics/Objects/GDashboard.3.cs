@@ -1,11 +1,6 @@
 using Graphics.Objects;
 using Graphics.Objects.Adorners;
 using Graphics.Resources;
-using MVVM.Consts;
-using MVVM.List;
-using MVVM.View.Main.OverlayDrawHost.Adorners;
-using MVVM.ViewModel;
-using MVVM.ViewModel.Main;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;

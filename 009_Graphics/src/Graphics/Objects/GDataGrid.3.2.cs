@@ -1,8 +1,6 @@
 using ConfigSuite;
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
-using Graphics.Editor;
-using Graphics.Enums;
 using Graphics.Objects.Properties;
 using Kernel.Engine;
 using Kernel.Logic;

@@ -1,10 +1,6 @@
 using ConfigSuite.ProjectSettings;
 using Editors.PropertyObjects;
-using Graphics.Main;
-using Graphics.Objects.Helpers.Action;
-using Graphics.Objects.ObjManager;
 using Graphics.Objects.Properties;
-using Graphics.Tags;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Editors.PropertyObjects;
 using Graphics.Objects.Properties;
-using GraphicsPage.Xml.Queries;
-using Kernel.DataBase;
 using Kernel.Tag;
 using Kernel;
 using WPFHelpers.Controls;

@@ -1,5 +1,3 @@
-using Editors.Helpers.EnumHelper;
-using Graphics.Helpers.UpdateBinding;
 using ConfigSuite.AttributeHelper;
 using Graphics.Objects.Properties;
 using System.ComponentModel;
@@ -7,16 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
-using Graphics.Helpers.CodeGeneration;
 using GroupBox = System.Windows.Controls.GroupBox;
 using Graphics.Helpers;
 using Kernel.Helpers;
-using Kernel.Skeleton;
-using Kernel.Skeleton.Scripting;
 using Kernel.Tag;
-using Graphics.Internal;
-using Graphics.Internal.Logging;
-using Graphics.Objects.DataExchanges.ModbusTcpGraphics;
 
 namespace Graphics.Objects {
     public partial class GGroupbox : AbstractGObjectWithAction, INumberOfDecimals, IEventHandler, IScriptSetText {

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using ConfigSuite.AttributeHelper;
 using Editors;
 using Graphics.Objects.Properties;
-using Kernel.Extensions.ExtensionsMethods;
 using Kernel.Helpers;
 using Kernel.Tag;
 using WPFHelpers.Collections;

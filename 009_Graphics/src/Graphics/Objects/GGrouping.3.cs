@@ -3,12 +3,9 @@ using System.ComponentModel;
 using System.Windows;
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Editors.Helpers;
 using Graphics.Helpers;
 using Kernel;
-using Kernel.FrameworkConfiguration;
 using Kernel.Helpers;
-using AlarmsEditor.AlarmHelpers;
 using Kernel.Alarm;
 
 namespace Graphics.Objects

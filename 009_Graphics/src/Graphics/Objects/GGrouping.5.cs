@@ -2,11 +2,8 @@ namespace Graphics.Objects;
 
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Constants;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Text;
-using Kernel.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Editors.Converters;
 
 public partial class GGrouping : AbstractGObjectWithActionRotatable
 {

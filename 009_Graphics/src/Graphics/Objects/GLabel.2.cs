@@ -1,21 +1,13 @@
 using System.Windows;
-using Graphics.Tags.Converter;
 using Kernel;
-using Graphics.Inkscape;
-using Graphics.Function;
 using ConfigSuite.AttributeHelper;
-using Graphics.Tags;
 using System;
 using System.Linq;
-using Gex;
 using Kernel.Tag;
 using Kernel.Exceptions;
 using System.Windows.Controls;
-using Graphics.DLL.Items;
 using ScottPlot.Drawing.Colormaps;
 using System.Runtime;
-using Graphics.Properties;
-using Utility;
 using Graphics.Objects.Properties;
 
 namespace Graphics.Objects

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Tag;
-using Kernel.TypeHelper;
 
 public partial class GLabel : AbstractGObjectWithActionRotatable, INumberOfDecimals, IEventHandler, IScriptSetText {
 

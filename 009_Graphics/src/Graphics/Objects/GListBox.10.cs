@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using Graphics.Objects.esignInterface;
 
 namespace Graphics.Objects
 {

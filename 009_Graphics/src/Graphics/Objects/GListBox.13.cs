@@ -10,11 +10,7 @@ namespace Graphics.Objects
     using Kernel.Tag;
     using System.Windows;
     using System.Collections.Specialized;
-    using ConfigSuite.TagGroupManager;
-    using ConfigSuite.AlarmManager;
     using Kernel;
-    using ConfigSuite.RecipeManager;
-    using ConfigSuite.ConfigurationSChemaFile;
     using System.Xml.Linq;
 
     /// <summary>

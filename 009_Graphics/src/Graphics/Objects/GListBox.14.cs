@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Graphics.Tags;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using System.Windows.Input;
@@ -12,7 +11,6 @@ using ConfigSuite.RuntimeConfiguration;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Graphics.Controls;
-using Kernel.Translations;
 
 namespace Graphics.Objects
 {

@@ -4,11 +4,8 @@ using System.Xml.Serialization;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Graphics.Editors;
-using Graphics.Editors.GObjectsEditors;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
-using Graphics.Properties;
 
 namespace Graphics.Objects
 {

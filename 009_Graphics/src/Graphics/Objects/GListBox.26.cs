@@ -6,14 +6,9 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Diagnostics;
 using System.Windows.Threading;
-using WpfApplication3;
 
 namespace Graphics.Objects
 {
-    using Configuration;
-    using Events;
-    using Expressions;
-    using Objects.Aux;
     using Objects.Properties;
     using Symbols;
     using System;

@@ -1,7 +1,4 @@
-using Graphics.NavigationAttachedProperties;
-using Graphics.Objects.ComponentModel;
 using Graphics.Objects.Properties;
-using Graphics.UI;
 using Kernel.Engine;
 using Kernel.Tag;
 using System;

@@ -1,22 +1,8 @@
 #region using
 
-using Graphics.Controllers;
-using Graphics.ControlUtils;
-using Graphics.Objects.EventHandlers;
-using Graphics.Objects.LinkHandlers;
 using Graphics.Objects.Properties;
-using Graphics.Tags.Collections;
-using Graphics.Tags.Collections.Conversions;
-using Graphics.UndoRedo;
-using Graphics.Utils;
-using Kernel.Adapter;
 using Kernel.Exceptions;
-using Kernel.Objects;
-using Kernel.Plugins;
-using Kernel.Plugins.Interfaces;
-using Kernel.Plugins.Licensing;
 using Kernel.Tag;
-using Kernel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,10 @@
 using System;
 using System.Xml.Serialization;
 using Kernel;
-using Kernel.SFCs;
 using Kernel.Tag;
 using Graphics.Objects.Properties;
 using Kernel.Logic;
-using Graphics.Rendering;
 using ConfigSuite.RuntimeConfiguration;
-using Graphics.SFCs.Tag;
 using System.Drawing;
 
 namespace Graphics.Objects

@@ -4,7 +4,6 @@ using Graphics.Objects.Properties;
 using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Kernel.UI;
 using Kernel.Tag;
 using Kernel.Logic;
 using Kernel;

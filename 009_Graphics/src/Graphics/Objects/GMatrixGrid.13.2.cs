@@ -3,15 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using ConfigSuite.Configurations;
-using ConfigSuite.Nodes;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
 using Kernel.Engine;
 using System.Windows;
 using Tag = Kernel.Tag;
-using Graphics.Logic;
 using Kernel.Logic;
 using ConfigSuite.AttributeHelper;
 

@@ -1,4 +1,3 @@
-using ConfigSuite.AttributeHelper.EditorConfig;
 using System;
 using System.Linq;
 using System.Windows.Controls;

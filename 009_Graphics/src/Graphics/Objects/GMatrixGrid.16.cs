@@ -1,7 +1,6 @@
 using ConfigSuite;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Forms;
 using Kernel.Messages;
 using Kernel.Tag;
 using System;

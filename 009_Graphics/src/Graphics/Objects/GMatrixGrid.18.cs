@@ -1,6 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using Graphics.Display.PropertyGrid;
-using Graphics.Objects.Object_Editors;
 using Graphics.Objects.Properties;
 using Kernel.Messages;
 using System;
@@ -9,17 +7,9 @@ using System.Windows;
 using Kernel;
 using Kernel.Helpers;
 using static ConfigSuite.PropertyGroup;
-using Graphics.Enums;
-using Graphics.Constants;
-using Kernel.Dialogs;
-using Kernel.Tag.Interface;
 using System.Windows.Threading;
 using Kernel.Tag;
-using Kernel.Dialogs.Esign;
-using Kernel.Enums;
-using Kernel.Enums.Authentication;
 using System.Linq;
-using Graphics.Uc_Filter;
 
 namespace Graphics.Objects
 {

@@ -1,20 +1,12 @@
 using ConfigSuite;
-using Controller.Managers;
-using FontAwesome4.WPF;
-using Graphics.Controller;
 using System;
 using System.Windows.Controls;
 using Kernel.Tag;
 using Newtonsoft.Json;
 using Graphics.Objects.Properties;
 using static System.Enum;
-using Utility.Global;
 using System.Printing;
-using Graphics.UserControls;
-using Kernel.Converters;
-using Graphics.Converter;
 using Graphics.Controls;
-using ImagesEditor.Wpf;
 using System.ComponentModel.Design;
 using System.Windows;
 

@@ -1,6 +1,5 @@
 using ConfigSuite.AttributeHelper;
 using Graphics;
-using Graphics.Objects._ContainerTypeConverter;
 using Graphics.Objects.Properties;
 using System;
 using System.ComponentModel;
@@ -12,7 +11,6 @@ using System.Windows.Controls;
 using Graphics.Objects.ScriptObjects;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using Graphics.Utilities.DataManager;
 using System.Data.Common;
 
 namespace Graphics.Objects

@@ -1,8 +1,6 @@
 using ConfigSuite.AttributeHelper;
 using Graphics.Controls;
-using Graphics.Forms;
 using Graphics.Objects.Properties;
-using Graphics.Strings;
 using WPFHelpers.Converters;
 using Kernel;
 using Kernel.Engine;

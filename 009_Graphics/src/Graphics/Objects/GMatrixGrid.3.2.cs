@@ -1,6 +1,5 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Helpers;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
 using System;

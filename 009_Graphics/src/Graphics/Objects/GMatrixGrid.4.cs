@@ -7,13 +7,11 @@ namespace Graphics.Objects
     using Kernel.Logic;
     using Kernel.Security;
     using Kernel.Tag;
-    using ResourceDictionarys;
     using System;
     using System.Collections.ObjectModel;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
-    using WpfHelpers.Security;
 
     public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, Graphics.Objects.Properties.INumberOfDecimals
     {

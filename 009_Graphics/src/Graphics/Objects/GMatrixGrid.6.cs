@@ -1,21 +1,11 @@
-using Graphics.Graph;
-using Graphics.Graph.GraphUtils;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Execution;
-using Kernel.Math;
-using Kernel.Math.Functions;
 using Kernel.Tag;
-using Kernel.Tag.Exceptions;
-using Kernel.Tag.InfoExceptions;
-using Kernel.TagUtils;
-using Kernel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Printing;
 using System.Windows.Controls;
-using TagsCore.Tag.Interfaces;
 
 namespace Graphics.Objects;
 

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Kernel.Attributes;
 using System.Runtime.Serialization;
 using Kernel.Tag;
 using ConfigSuite;

@@ -6,10 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.InformationHelper;
 
-using Graphics.GraphicsModel;
-using Graphics.Objects.Enums;
 using Graphics.Objects.Properties;
 
 using AlarmsEditor;

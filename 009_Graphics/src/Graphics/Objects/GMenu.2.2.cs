@@ -6,7 +6,6 @@ using Kernel.Logic;
 using System.Windows;
 using System.Windows.Controls;
 using System;
-using WPFHelpers.Helpers;
 using System.Drawing;
 using System.Windows.Media;
 using System.Threading;

@@ -1,11 +1,7 @@
 #nullable enable
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using Graphics.References;
-using Kernel.Abstracts;
 using Kernel.Helpers;
-using Kernel.Interfaces;
-using Kernel.LocalConfig;
 using Kernel.Messages;
 using System;
 using System.IO;

@@ -1,10 +1,7 @@
 #region Imports
 
-using ConfigSuite.Serialization;
 using Graphics.Objects.Properties;
-using Kernel.Language;
 using Kernel.Logic;
-using Kernel.Objects;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +14,6 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.Internationalization;
 using Kernel.Helpers;
-using ConfigSuite.Serialization.Surrogates;
 
 #endregion
 

@@ -5,8 +5,6 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using Editors;
 using Graphics.Helpers;
-using Graphics.Menu;
-using Graphics.Objects.Commands;
 using Graphics.Objects.Properties;
 using Kernel.Exceptions;
 using Kernel.Helpers;

@@ -1,10 +1,8 @@
 using Graphics.Dialogs;
 using Graphics.Dialogs.Controls;
-using Graphics.Enums;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Collections;
-using Kernel.Lang;
 using Kernel.Tag;
 using Memento;
 using System;

@@ -10,14 +10,8 @@ using Kernel.Helpers;
 using Kernel.Tag;
 using Graphics.Objects.Properties;
 using System.Windows;
-using Graphics.Objects.Methods.Eventing.Sources;
 using Kernel.Messages;
 using System.Reflection;
-using ConfigSuite.EditorsCollection.Events;
-using TagsGroupEditor.TagEdit.PropertyGrids.CustomPropertyGrid;
-using ConfigSuite.ControlsCollection.Attributes;
-using Kernel.Tag.EventHandling;
-using Kernel.Managers;
 
 namespace Graphics.Objects
 {

@@ -1,7 +1,5 @@
 using Kernel.Collections;
-using Kernel.Mementos;
 using Kernel.Messages;
-using Kernel.Objects;
 using Kernel.Helpers;
 using System;
 using System.IO;

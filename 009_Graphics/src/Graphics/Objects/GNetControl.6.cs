@@ -1,14 +1,8 @@
-using Editor;
 using Graphics.Dialogs;
 using Graphics.Dialogs.Controls;
-using Graphics.Properties;
 using Kernel;
-using Kernel.AlarmsEditor;
-using Kernel.ConfigSuite;
 using Kernel.Helpers;
-using Kernel.ImagesEditor;
 using Kernel.Logic;
-using Kernel.ProjectEditor;
 using Kernel.Tag;
 using SYROZA.SymbolFactory.API;
 using System;

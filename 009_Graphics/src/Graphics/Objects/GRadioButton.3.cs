@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Background;
 using System.Xml.Serialization;
 using System.Windows.Controls;
-using Graphics.Objects.Background.Text;
 using Kernel.Tag;
 
 namespace Graphics.Objects

@@ -1,13 +1,5 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.ComponentHelper;
-using ConfigSuite.Editor;
-using ConfigSuite.EditorHelper;
-using Graphics.Objects.Aspect;
-using Graphics.Objects.Cine;
-using Graphics.Objects.Converters;
-using Graphics.Objects.Managers;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Tags;
 using Kernel.Tag;
 using System;
 using System.ComponentModel;

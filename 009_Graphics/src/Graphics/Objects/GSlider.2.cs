@@ -1,14 +1,10 @@
 using System;
 using Graphics.Objects.Properties;
 using ConfigSuite.AttributeHelper;
-using Kernel.Tag.TagProperties;
 using Kernel.Tag;
 using Kernel.Logic;
-using Kernel.Exception;
 using ConfigSuite;
 using System.ComponentModel;
-using Graphics.Objects.UI;
-using Graphics.Objects.Sequenziale;
 using System.Security.RightsManagement;
 
 namespace Graphics.Objects

@@ -8,7 +8,6 @@ using ConfigSuite.Internationalization;
 using SYROZA.SymbolFactory.API.Data;
 using WPFHelpers.Controls;
 
-using WPFHelpers.Logging;
 
 // ReSharper disable once CheckNamespace
 namespace Graphics.Objects

@@ -7,8 +7,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Xml.Linq;
 using System.Xml;
-using Graphics.Editors;
-using Kernel.ConfigurableProperty;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Messages;

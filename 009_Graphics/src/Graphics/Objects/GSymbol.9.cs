@@ -1,7 +1,5 @@
 using ConfigSuite;
-using Graphics.Constants;
 using Graphics.Objects.Properties;
-using Graphics.Properties.Common;
 using ServiceCommonTypes;
 using System;
 using System.ComponentModel;

@@ -8,13 +8,8 @@ using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Security;
 using Kernel.Logic;
-using ConfigSuite.Interface;
-using ConfigSuite.Collections;
 using ConfigSuite.Security;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.EditorHelpers;
-using ConfigSuite.Version;
-using ConfigSuite.CustomForm;
 using ConfigSuite;
 using Kernel.Helpers;
 

@@ -6,11 +6,8 @@ namespace Graphics.Objects
     using System.Windows.Controls;
     using System.Windows.Threading;
     using Kernel;
-    using Kernel.Log;
-    using Kernel.Resources;
     using ConfigSuite.AttributeHelper;
     using Editors;
-    using Editors.Common;
 
     public partial class GTab : AbstractGObjectWithoutAction, ICloneable
     {

@@ -1,10 +1,7 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
-using Graphics.Objects.Controls;
-using Graphics.Objects.Controls.RoutedEvents;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Session.Irp;
 using Memento;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using System;

@@ -1,5 +1,4 @@
 using ConfigSuite.Internationalization;
-using Graphics.Objects.Actions;
 using Graphics.Objects.Properties;
 using Kernel.Helpers;
 using System;

@@ -10,8 +10,6 @@ using ConfigSuite.Internationalization;
 using Graphics.Objects.ScriptObjects;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using ConfigSuite.XmlUtils;
-using Graphics.Pages.PropertyEditor.TabConfig;
 using Kernel.Logic;
 using System.ComponentModel;
 using Kernel.Engine;

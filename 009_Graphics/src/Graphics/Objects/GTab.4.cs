@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Kernel.Configuration;
 
 namespace Graphics.Objects
 {

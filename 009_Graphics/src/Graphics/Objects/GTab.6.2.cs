@@ -7,9 +7,6 @@ using System.Windows.Threading;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.RuntimeConfiguration;
-using Graphics.Internal;
-using Graphics.Runtime;
-using Graphics.Util;
 
 
 namespace Graphics.Objects

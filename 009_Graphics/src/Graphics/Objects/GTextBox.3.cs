@@ -1,5 +1,3 @@
-using ConfigSuite.Controls;
-using ConfigSuite.Model;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Tag;

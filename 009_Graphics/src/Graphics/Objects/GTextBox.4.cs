@@ -1,12 +1,7 @@
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Editors.LimitsCollections;
-using Editors.Objects;
-using Graphics.Objects.Editors;
-using Graphics.Objects.Expression;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Extensions;
 using Kernel.Logic;
 using Kernel.Tag;
 using System;

@@ -2,7 +2,6 @@ using ConfigSuite.AttributeHelper;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Graphics.Objects.Trend;
-using Graphics.Objects.Utils;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
 using System;

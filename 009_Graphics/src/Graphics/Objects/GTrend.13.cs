@@ -15,7 +15,6 @@ using Graphics.Objects.Properties;
 using Graphics.UserControls;
 using System.Windows.Controls;
 #else
-using AppGraphicsManager;
 #endif
 
 using ConfigSuite.AttributeHelper;

@@ -1,7 +1,6 @@
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
-using Kernel.Core;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;

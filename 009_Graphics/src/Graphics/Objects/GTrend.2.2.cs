@@ -1,15 +1,7 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Configuration.TagsGroupEditor;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.ScreenInfo;
-using Graphics.Objects.BaseScreen;
-using Graphics.Objects.Event;
 using Graphics.Objects.Properties;
-using Graphics.Objects.VariableAndSystem;
-using Kernel.Alarm.AlarmManagers;
-using Kernel.Services.History;
-using Kernel.Services.ServiceSubscriptions;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
 using ConfigSuite.RuntimeConfiguration;

@@ -1,6 +1,5 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.SuiteCore.Runtime.Trend;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 using Kernel.Helpers;

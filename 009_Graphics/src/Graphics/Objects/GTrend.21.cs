@@ -1,16 +1,10 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.View;
-using Graphics.Corners;
-using Graphics.Objects.InteractionWithMouse;
-using Graphics.Objects.InteractionWithTags;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.GTrend;
 using Graphics.Objects.Trend;
 using Kernel;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Tag.Subscriber;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,12 +13,9 @@ using System.Windows;
 using System.Windows.Threading;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
-using ConfigSuite.Converter;
-using Graphics.Objects.Adjustments;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
-using ConfigSuite.TagConfig.TagIndication;
 
 namespace Graphics.Objects
 {

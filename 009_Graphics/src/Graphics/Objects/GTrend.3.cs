@@ -9,7 +9,6 @@ using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.Trend;
-using Graphics.Utilities;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;

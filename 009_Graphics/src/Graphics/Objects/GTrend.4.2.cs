@@ -17,7 +17,6 @@ using Microsoft.Research.DynamicDataDisplay;
 using Kernel.Tag;
 using Graphics.Objects.Trend;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.RecipeSettings;
 using Graphics.Objects;
 using Newtonsoft.Json;
 using Graphics.Objects.Properties;

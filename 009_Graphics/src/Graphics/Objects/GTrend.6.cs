@@ -1,8 +1,5 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Graphics.Dialogs.Configuration;
-using Graphics.EditManager;
-using Graphics.Language;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
@@ -12,7 +9,6 @@ using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 using Microsoft.Research.DynamicDataDisplay.DataSources.OneDimensional;
-using Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

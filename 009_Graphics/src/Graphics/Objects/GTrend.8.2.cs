@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Microsoft.Research.DynamicDataDisplay;
 
 using Kernel.Tag;
-using Graphics.Helper;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 

@@ -1,6 +1,4 @@
 using ConfigSuite.Internationalization;
-using Geometry;
-using Graphics.Helper;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 using System;

@@ -1,7 +1,3 @@
-using Geometry;
-using Graphics.Internationalization;
-using Graphics.Objects.Expressions;
-using Graphics.Objects.Functions;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 using Kernel.Helpers;

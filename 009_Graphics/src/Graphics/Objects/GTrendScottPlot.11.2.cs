@@ -1,6 +1,5 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Communication;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;

@@ -1,16 +1,12 @@
-using Debugger.Extensions;
 using System;
 using System.Linq;
 using System.Windows;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Commands;
-using ConfigSuite.Extensions;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Parser.Signal;
 using Kernel.Tag;
 using Graphics.Objects.Trend;
 using static Graphics.Objects.Trend.TrendScottPlotObject;

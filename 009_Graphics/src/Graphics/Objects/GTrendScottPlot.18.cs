@@ -4,14 +4,9 @@ namespace Graphics.Objects;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.TagDataTypes;
-using ConfigSuite.TagStuff;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
-using Kernel.Containers;
-using Kernel.DataSource;
 using Kernel.Tag;
-using Kernel.Tag.Descriptors.Legacy;
 using ScottPlot;
 using System;
 using System.ComponentModel;
@@ -20,7 +15,6 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Media;
 using ConfigSuite.Internationalization;
-using Kernel.Tag.Descriptors;
 using Point = System.Drawing.Point;
 
 public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals

@@ -5,18 +5,13 @@ using Graphics.Objects.Properties;
 using SYROZA.SymbolFactory.API.Tools;
 using System.Windows.Media;
 using Microsoft.Win32;
-using WPFTools.Browser.Objects;
-using WPFTools.Browser;
 using SYROZA.SymbolFactory.API;
 using Brushes = System.Windows.Media.Brushes;
 using Kernel.Logic;
-using Kernel.Types;
-using Kernel.Document;
 using Kernel.Helpers;
 using System.Web;
 using SYROZA.SymbolFactory.API.Objects;
 using System;
-using WPFTools.Common;
 
 namespace Graphics.Objects
 {

@@ -2,8 +2,6 @@ using ConfigSuite;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 using Kernel;
-using Kernel.DataStructures;
-using Kernel.Enums;
 using Kernel.History;
 using Kernel.Helpers;
 using Kernel.Tag;

@@ -4,19 +4,14 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ConfigSuite.Infrastructure.Resource.Content.StaticContent;
 using Editors;
 using Editors.Controls;
 using Editors.PropertyObjects;
-using Graphics.Objects.CustomTypeConverter;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
-using Kernel.Common;
-using Kernel.Messaging.Helpers;
 using Kernel.Tag;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Validation;
 using DynamicExpresso;
 
 namespace Graphics.Objects

@@ -1,12 +1,9 @@
 using DynamicExpresso;
-using Graphics.Brushes;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Graphics.Objects.Trend;
 using Kernel;
-using Kernel.Schedule;
 using Kernel.Tag;
-using PluginInterface;
 using ScottPlot;
 using ScottPlot.Control;
 using ScottPlot.DataSources.Collections.Observable;

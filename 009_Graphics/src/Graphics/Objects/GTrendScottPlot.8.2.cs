@@ -7,12 +7,10 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors.PropertyObjects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.UITypeConverter;
 using Graphics.Objects.ScriptObjects;
 using Graphics.Objects.Trend;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Services;
 using Kernel.Tag;
 
 namespace Graphics.Objects;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Extensions;
 using Kernel.Tag;
 using WPFHelpers;
 using WPFHelpers.Collections;

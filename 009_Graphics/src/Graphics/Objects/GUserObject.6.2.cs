@@ -2,7 +2,6 @@ using Graphics.Dialogs;
 using Graphics.Objects.Properties;
 using Graphics.Undo;
 using Kernel.Tag;
-using Kernel.UndoRedo;
 using System;
 using System.ComponentModel;
 using System.Windows.Media;

@@ -1,6 +1,5 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.GeneralConfig;
 using ConfigSuite.Internationalization;
 using Graphics.Objects.Properties;
 using Kernel;

@@ -11,27 +11,13 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
-using Graphics.Common.TextHandling;
-using Graphics.Common.TextHandling.HTMLParser;
-using Graphics.Objects.Sizer;
 using Graphics.Objects.Properties;
 using Kernel.Engine;
-using Kernel.Engine.Security;
-using Kernel.Helpers.Security;
-using Kernel.Graphics;
-using Kernel.Graphics.Selection;
-using Kernel.Stylus;
-using Kernel.State.Events;
 using Graphics.Helpers;
 using Kernel.Helpers;
-using Graphics.Collections;
 using Graphics.Resources;
-using Graphics.Configuration;
 using Kernel.Tag;
-using Kernel.Services;
-using Kernel.Helpers.Threading;
 using WPFHelpers.Collections;
-using Kernel.Helpers.XAML;
 
 namespace Graphics.Objects
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Editors;
 using Editors.PropertyObjects;
-using Graphics.Objects.Dialogs;
 using Graphics.Objects.Properties;
 using Graphics.Objects.VideoPlayerObjects;
 using Kernel;

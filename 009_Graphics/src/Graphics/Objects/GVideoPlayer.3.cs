@@ -1,4 +1,3 @@
-using ConfigSuite.Configurators.Helpers;
 
 using ConfigSuite.Internationalization;
 
@@ -6,13 +5,11 @@ using ConfigSuite.ProjectSettings;
 
 using Editors.PropertyObjects;
 
-using EditorsPropertiesUtilities;
 
 using Graphics.Objects.ChartObjects;
 
 using Graphics.Objects.Properties;
 
-using Graphics.ObjectStructures;
 
 using Kernel.Helpers;
 

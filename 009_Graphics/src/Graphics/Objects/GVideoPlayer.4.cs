@@ -1,6 +1,4 @@
 using ConfigSuite.ProjectSettings.LogLevel;
-using Graphics.Editor;
-using Graphics.IO;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;

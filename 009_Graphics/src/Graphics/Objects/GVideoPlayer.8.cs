@@ -1,6 +1,3 @@
-using Graphics.Classes;
-using Kernel.Enumerators;
-using SYROZASymbolFactoryWPF;
 
 namespace Graphics.Objects
 {

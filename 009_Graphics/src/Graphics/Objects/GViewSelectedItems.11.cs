@@ -1,18 +1,10 @@
 using Editors;
-using Editors.Toolbox;
-using Graphics.Attributes.CommandsLibrary;
-using Graphics.CustomEditor;
-using Graphics.Instruments;
-using Graphics.MementosLib;
-using Graphics.Views;
-using Graphics.Widgets;
 using Kernel.Helpers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using Graphics.Mementos;
-using Graphics.Objects.CollectionEditors;
 using WPFHelpers.Collections;
 
 namespace Graphics.Objects;

@@ -5,23 +5,16 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 
-using MEUIHelpers;
 using Editors;
 using ConfigSuite;
-using Kernel.Objects;
 using Microsoft.Win32;
-using ConfigSuite.ConfigStructs;
 using ConfigSuite.Security;
 using ConfigSuite.AttributeHelper;
 using Editors.PropertyObjects;
 using Kernel.Security;
-using MEUIHelpers.Exceptions;
 using Kernel;
-using XMLSerializeHelpers;
 using KernelP = Kernel.Properties;
-using Graphics.Objects.Extensions;
 using Graphics.Objects.Properties;
-using Graphics.Dynamics;
 
 namespace Graphics.Objects
 {

@@ -4,11 +4,7 @@ using System.Windows;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using Editors;
-using Editors.Capabilities;
-using Editors.CustomEditors;
-using Editors.LocalizedMessageBox;
 using Editors.PropertyObjects;
-using ExpressionsEditor;
 using Kernel.Helpers;
 
 namespace Graphics.Objects

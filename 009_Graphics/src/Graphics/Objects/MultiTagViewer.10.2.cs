@@ -5,13 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Configs;
 using Graphics.Helpers;
-using Graphics.Objects.Controls;
 using Graphics.Objects.Properties;
-using Graphics.Services;
-using Graphics.Services.Driver;
-using Kernel.SignalPool;
 using Kernel.Tag;
 using DigitalValue = Kernel.Tag.DigitalValue;
 

@@ -1,5 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using Graphics.Win;
 using Kernel.Helpers;
 using Kernel.Messages;
 using System;
@@ -9,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using System.Threading;
-using Graphics.Utils.Expressions;
 using Kernel.Tag;
 using System.Windows.Media;
 using Graphics.Objects.ScriptObjects;

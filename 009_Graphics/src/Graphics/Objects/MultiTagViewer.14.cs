@@ -1,13 +1,8 @@
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.ProjectSettings;
 using DynamicExpresso;
-using Graphics.Controls.Impl;
 using Graphics.Helpers;
-using Graphics.Logic;
-using Graphics.Objects.Helpers;
-using Graphics.Objects.Impl;
 using Graphics.Objects.Properties;
-using Graphics.Serializations;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
@@ -16,9 +11,6 @@ using System;
 using System.Threading;
 using System.Web;
 using System.Windows.Controls;
-using Tags.Connectors;
-using Tags.Converters;
-using Tags.Groups;
 using WPFHelpers;
 using WPFHelpers.Controls;
 

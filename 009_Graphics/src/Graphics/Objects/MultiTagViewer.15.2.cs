@@ -1,6 +1,5 @@
 #region Using directives
 
-using Graphics.Objects.Helpers;
 using Graphics.Objects.ItemObjects;
 using WPFHelpers.Controls;
 

@@ -1,5 +1,3 @@
-using Jalridex_EvoSCADA.UI.Objects;
-using Graphics.Auxiliary;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Tag;

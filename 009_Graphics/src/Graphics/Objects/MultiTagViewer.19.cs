@@ -6,14 +6,11 @@ using System.Windows.Controls;
 
 using ConfigSuite.AttributeHelper;
 
-using Kernel.Converters;
 using Kernel.Logic;
 using Kernel.Tag;
 using System.Windows.Input;
 using Graphics;
 using Kernel.Alarm;
-using Graphics.DropDownObjects;
-using Kernel.Serialization;
 using Graphics.Objects.Properties;
 
 namespace Graphics.Objects

@@ -2,7 +2,6 @@ using ConfigSuite.RuntimeConfiguration;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.GraphicObjects;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;

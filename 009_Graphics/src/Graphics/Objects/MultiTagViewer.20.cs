@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
 using Graphics.Objects.Properties;
-using Graphics.ObjPanel;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;

@@ -6,7 +6,6 @@ namespace Graphics.Objects {
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.DataVisualization;
-    using Graphics.Style;
     using WPFHelpers;
     using System.Windows.Threading;
     using System.Xml.Serialization;

@@ -5,15 +5,12 @@ using System.Windows.Controls;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
 using Graphics.Objects.ItemObjects;
-using Graphics.Objects.ItemObjects.Messages.Infos;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Expressions;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using WPFHelpers;
-using WPFHelpers.DataBinding.Converters;
 
 namespace Graphics.Objects
 {

@@ -6,11 +6,9 @@ namespace Graphics.Objects
     using ConfigSuite.ProjectSettings;
     using Kernel;
     using Kernel.Messages;
-    using ConfigSuite.UI;
     using System.Windows;
     using System.Windows.Controls;
     using Kernel.Tag;
-    using Graphics.Editors;
     using System.Linq;
     using Kernel.Helpers;
     using ConfigSuite.RuntimeConfiguration;

@@ -1,8 +1,6 @@
-using Graphics.Classes;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using Kernel.UserConfigurations.Users;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Graphics.Objects.Properties;
-using Kernel.Object;
 using Kernel.Tag;
 using System.Linq;
 using System;

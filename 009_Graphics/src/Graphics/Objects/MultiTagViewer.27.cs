@@ -15,7 +15,6 @@ namespace Graphics.Objects
     using System.Xml.Serialization;
     using WPFHelpers;
     using WPFHelpers.Controls;
-    using WPFHelpers.Controls.DataGridHelper;
 
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {

@@ -1,15 +1,9 @@
 using ConfigSuite.Security;
-using Graphics.Display;
-using Graphics.ObjectHandlers;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Undo;
-using Graphics.TagControl;
 using Kernel;
-using Kernel.Languages;
 using Kernel.Security;
 using Kernel.Tag;
-using Kernel.Users;
 using System;
 using System.Printing;
 using System.Windows;

@@ -1,15 +1,9 @@
 using ConfigSuite.ProjectSettings;
-using Framework.GroupComponents;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Alarms;
-using Kernel.Historicals;
 using Kernel.Helpers;
-using Kernel.Symbols;
 using Kernel.Tag;
-using Kernel.TimeManager;
-using Kernel.WpfHelpers;
 using System;
 using System.IO;
 using System.Linq;

@@ -8,13 +8,9 @@ using ConfigSuite.AttributeHelper;
 using WPFHelpers.Controls;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
-using Kernel.Logger;
 using Kernel.Tag;
 using WPFHelpers.Converters;
-using WPFHelpers.Controls.CustomDataGrid;
-using Graphics.Code;
 using System.Xml.Serialization;
-using Editors.ImageEditor.CustomControl;
 
 namespace Graphics.Objects
 {

@@ -1,6 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using Graphics.Logic;
-using Graphics.Misc;
 using Graphics.Objects.Properties;
 using System;
 using System.ComponentModel;

@@ -1,11 +1,9 @@
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.Helpers;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Containers;
 using Kernel.Engine;
 using Kernel.Helpers;
-using Kernel.Logic.Exceptions;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;

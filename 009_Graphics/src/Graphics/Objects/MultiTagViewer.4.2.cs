@@ -11,20 +11,11 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Threading;
-using TagsGroupEditor.Helpers;
 using WPFHelpers.Controls;
 using Kernel;
 using Kernel.Tag;
-using Graphics.Objects.Helpers.Shape;
 using System.Xml.Serialization;
-using Graphics.Objects.ViewModels;
-using Graphics.Objects.Interfaces.Objects.Graphics;
 using WPFHelpers.Controls.ColorPicker;
-using TagsGroupEditor.Helpers.Functions;
-using Graphics.Objects.Helpers.Mouse.Data;
-using Graphics.Objects.Helpers;
-using Graphics.Objects.Interfaces.Objects.Actions;
-using Graphics.Objects.Functions.ValuesStringFormat;
 
 namespace Graphics.Objects
 {

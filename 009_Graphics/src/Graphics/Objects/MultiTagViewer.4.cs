@@ -1,9 +1,7 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using Graphics.Objects.Properties;
-using Kernel.Safir.Attributes;
 using Kernel.Tag;
-using Kernel.TagStringHelper;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

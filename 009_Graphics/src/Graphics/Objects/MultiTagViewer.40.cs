@@ -2,7 +2,6 @@ using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Tag;
-using Localization;
 using Newtonsoft.Json;
 using System;
 using System.Windows.Controls;
@@ -10,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using Tag = Kernel.Tag.Tag;
 using WPFHelpers;
 using WPFHelpers.MockHelper;
-using Graphics.EditorProperties.EnumHints;
 
 namespace Graphics.Objects
 {

@@ -1,6 +1,5 @@
 using Graphics.Objects.Adorners;
 using Graphics.Objects.Properties;
-using Kernel.Graphics.ScreenTags;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
@@ -9,9 +8,6 @@ using System.Linq;
 using System.Windows.Controls;
 using ConfigSuite;
 using WPFHelpers.Controls;
-using Graphics.Objects.Properties.Interfaces;
-using Graphics.Objects.Adorners.History;
-using Graphics.Objects.History;
 using System.Windows.Threading;
 
 

@@ -11,8 +11,6 @@ using System.Threading;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Input;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.KernelManagers;
-using ConfigSuite.LiveConfiguration;
 using Graphics.Objects;
 using Graphics.Objects.Adorners;
 using Graphics.Objects.Properties;

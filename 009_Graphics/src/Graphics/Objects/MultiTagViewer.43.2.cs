@@ -13,11 +13,7 @@ using Kernel.Tag;
 using WPFHelpers;
 using WPFHelpers.Controls;
 using System.Linq;
-using Graphics.Properties;
 using DynamicExpresso;
-using Graphics.Extensions;
-using AlarmsEditor.DataModel;
-using Kernel.Tag.Event;
 
 namespace Graphics.Objects
 {

@@ -1,22 +1,13 @@
-using Classes;
 using ConfigSuite.AttributeHelper;
 using System;
 using LockTypes = Kernel.Tag.ILockDetection.LockTypes;
-using Graphics.Helpers.Other;
 using System.Printing;
 using System.Windows.Markup;
-using Graphics.Runtime;
 using cCore = Classes.Core;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Kernel;
-using WPFTKControls;
-using Controls;
 using System.Windows;
-using Graphics.Helpers.Custom.MultiTag;
-using Graphics.Helpers.Custom;
-using Graphics.Helpers.ObjectMetadata;
-using Helpers;
 
 namespace Graphics.Objects
 {

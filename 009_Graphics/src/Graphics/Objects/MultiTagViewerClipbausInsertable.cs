@@ -1,15 +1,8 @@
 using ConfigSuite;
-using Graphics.Controller;
-using Graphics.Controller.BusTerminal;
-using Graphics.Helper;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
-using Graphics.ObjectSupport;
-using Graphics.ObjectSupport.MultiTagViewer.Controls;
-using Graphics.Tags;
 using Kernel;
 using Kernel.Tag;
-using ServiceCommonTypes.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -25,7 +18,6 @@ using System.Xml.XPath;
 using System.Numerics;
 using Newtonsoft.Json;
 using System.Windows.Markup;
-using ConfigSuite.ConfigurationObjects;
 
 namespace Graphics.Objects
 {

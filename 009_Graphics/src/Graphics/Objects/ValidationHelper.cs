@@ -1,6 +1,4 @@
 using Editors.Controls.Validation;
-using Graphics.Internationalization;
-using Graphics.Objects.Functions;
 
 namespace Graphics.Objects
 {

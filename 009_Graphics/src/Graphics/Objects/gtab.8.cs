@@ -1,9 +1,6 @@
 using ConfigSuite;
 using Editors;
-using Graphics.Enums;
 using Graphics.Objects.Properties;
-using Graphics.Variables;
-using Graphics.Windows;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using System;

@@ -1,6 +1,5 @@
 using Editors;
 using Graphics;
-using Graphics.Tags;
 using Graphics.Objects;
 using System;
 using System.Windows.Controls;

@@ -6,10 +6,8 @@ using WPFHelpers;
 using Memento;
 using Graphics;
 using Graphics.Mementos;
-using S6XJy3ls2E6cSZU4dlRE;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using WPFHelpers.Cursors;
 
 namespace App.Mementos.PointTranslate
 {

@@ -1,10 +1,8 @@
 using Kernel;
 using Kernel.AppClient;
 using Kernel.Clients;
-using Kernel.Enums;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,13 +6,10 @@ using System.Windows.Controls.DataVisualization.Charting;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using Kernel.DynamicAssemblyGeneration;
-using WPFHelpers.Controls.Dynamic;
 using WPFHelpers.Controls;
 using WPFHelpers.Collections;
 using System.Threading;
 using XamlAnimatedGif;
-using Kernel.Tag.Expression;
 
 namespace Graphics.Objects.ChartObjects
 {

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
 using Editors.PropertyObjects;
-using Graphics.Objects.ConfigurationObjects;
 using ServiceCommonTypes.Tags;
 using Kernel.Messages;
 using Kernel.Tag;

@@ -1,15 +1,5 @@
-using ChartFx.WPF.MouseBehaviors;
-using ConfigSuite.Elements;
 using ConfigSuite.RuntimeConfiguration;
-using Graphics.Editors.Designer;
-using Graphics.Editors.GraphicsExplorer.Controls;
-using Graphics.Objects.Chart;
-using Graphics.Objects.NSGraph;
 using Graphics.Objects.Properties;
-using Graphics.Tag;
-using Graphics.TrendDataBase;
-using Graphics.TrendDataBase.ChartActions;
-using Graphics.TrendDataBase.Models;
 using Kernel;
 using Kernel.Engine;
 using Kernel.Helpers;

@@ -1,15 +1,10 @@
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Tag;
 using Editors;
-using Editors.Storage;
-using Graphics.Objects.Graphs;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Resources;
 using Kernel.Engine;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Serialization;
 using Kernel.Tag;
 using Newtonsoft.Json;
 using System;

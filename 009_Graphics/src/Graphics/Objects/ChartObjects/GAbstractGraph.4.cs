@@ -3,15 +3,11 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Graphics.Maintenance;
-using Graphics.Objects.ChartObjects.Converter;
 using Graphics.Objects.Properties;
 using Kernel;
-using Kernel.Magic.Attributes;
 using Kernel.Tag;
 using Memento;
 using WPFHelpers.Collections;
-using WPFHelpers.Controller;
 using WPFHelpers.Controls;
 
 namespace Graphics.Objects.ChartObjects

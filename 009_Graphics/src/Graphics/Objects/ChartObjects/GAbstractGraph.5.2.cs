@@ -1,6 +1,3 @@
-using Graphics.Configuration;
-using Graphics.Editors.Converters;
-using Graphics.Editors.Properties;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
 using Newtonsoft.Json;

@@ -6,17 +6,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media;
-using ConfigSuite.TagsGroupEditor.PropertyObjects;
 using Graphics.Objects.Properties;
-using ServiceCommonTypes.Customization;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.TagsGroupEditor.TControlDesigner;
 using Editors.PropertyObjects;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using System.Windows;
 using System.ComponentModel;
 using System.Threading;
-using ServiceCommonTypes.AttributeCache;
 using Microsoft.Win32;
 
 namespace Graphics.Objects.ChartObjects

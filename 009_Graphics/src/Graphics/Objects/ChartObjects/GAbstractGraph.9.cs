@@ -7,14 +7,9 @@ using System.Windows.Media;
 using Kernel.Tag;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.SyntaxAnalyzer;
-using Printing;
-using Kernel.Commands;
 using Graphics.Objects.Properties;
-using Kernel.Events;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using Graphics.ImportExport;
 
 namespace Graphics.Objects.ChartObjects
 {

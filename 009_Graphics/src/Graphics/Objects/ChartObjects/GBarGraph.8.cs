@@ -19,11 +19,7 @@ using Graphics.Objects.ScriptObjects;
 
 using ConfigSuite.Internationalization;
 using ConfigSuite.RuntimeConfiguration;
-using ConfigSuite.EditorConfiguration;
-using ConfigSuite.ControllerConfiguration;
 
-using Kernel.Hardware;
-using Kernel.Services;
 using Kernel.Logic;
 
 using ConfigSuite.AttributeHelper;

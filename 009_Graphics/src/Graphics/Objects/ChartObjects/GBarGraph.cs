@@ -1,8 +1,4 @@
-using Configuration.DatagroupConfiguration;
 using Editors;
-using Kernel.Constants;
-using Kernel.Constants.Extensions;
-using Graphics.Forms;
 using Graphics.Objects.ScriptObjects;
 using System;
 using System.Collections.Generic;
@@ -16,7 +12,6 @@ using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media;
 using System.Windows.Threading;
 using WPFHelpers.Converters;
-using ConfigSuite.CommonObjects.SubTypes;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.RuntimeConfiguration;
 using ConfigSuite.Internationalization;

@@ -2,14 +2,8 @@ using System;
 using System.Windows;
 using System.Runtime.Serialization;
 
-using Config;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Html;
-using Debug;
-using BasicTypes;
-using TimeHelper;
-using Graphics.Properties;
 
 
 namespace Graphics.Objects.ChartObjects

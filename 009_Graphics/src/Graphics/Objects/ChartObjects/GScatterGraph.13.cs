@@ -14,13 +14,9 @@ using System.Windows.Threading;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
-using Editors.CommonDialogs;
 using Editors.PropertyObjects;
-using Graphics.Objects.Base;
 using Graphics.Objects.ScriptObjects;
 using WPFHelpers.Converters;
-using WPFHelpers.Extensions;
-using WPFHelpers.UiFlow;
 using Format = Editors.PropertyObjects.Format;
 
 namespace Graphics.Objects.ChartObjects

@@ -5,7 +5,6 @@ using System.Windows.Controls.DataVisualization.Charting;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using Graphics;
-using Graphics.ChartContainer;
 using Editors;
 
 namespace Graphics.Objects.ChartObjects

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 
 using Editors.PropertyObjects;
 using Editors;
-using Editors.DataManager;
 
 using ConfigSuite.AttributeHelper;
 using System.Windows.Media.Animation;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Printing;
 
 using Graphics.Objects.ScriptObjects;
-using Graphics.Pages;
 
 using WPFHelpers.Converters;
 using ConfigSuite.Internationalization;

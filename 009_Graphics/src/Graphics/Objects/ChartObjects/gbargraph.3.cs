@@ -1,6 +1,4 @@
 using ConfigSuite;
-using ConfigSuite.Components.Conditions;
-using Graphics.Config;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,10 +1,6 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Graphics;
-using Graphics.Model;
-using Graphics.Properties.Camera;
-using Graphics.Properties.Menu;
-using GraphicsInterface;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +14,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using WPFHelpers;
 using WPFHelpers.Collections;
-using WPFHelpers.TypeConverters;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Graphics.Objects.Properties

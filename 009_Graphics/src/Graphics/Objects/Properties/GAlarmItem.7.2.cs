@@ -1,6 +1,4 @@
 using Graphics.Helpers;
-using Graphics.ToolsImpl;
-using Graphics.UserControls;
 using Kernel;
 using Kernel.Alarm;
 using Kernel.Tag;

@@ -1,4 +1,3 @@
-using Kernel.Alarm.Properties;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
@@ -6,11 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.ComponentModel;
 using ConfigSuite.Internationalization;
-using Kernel.Files.Runtime;
 using Kernel.Messages;
-using Kernel.Files;
 using Kernel.Helpers;
-using Kernel.Tag.Properties;
 
 namespace Graphics.Objects.Properties
 {

@@ -1,10 +1,5 @@
 using GOperationResult = Kernel.Core.OperationResult;
 
-using Common.Graphics;
-using Graphics.Elements.Interfaces;
-using Graphics.Enums;
-using Graphics.Objects.UnitClasses;
-using Kernel.Core;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using Kernel;
 using Kernel.Alarm;
 using Graphics.Objects.Properties;
-using Graphics.Globals;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +11,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using Kernel.Logic;
 using System.Runtime.Serialization;
-using Graphics.Globals.Extensions;
 using ConfigSuite.Internationalization;
 
 namespace Graphics.Objects.Properties

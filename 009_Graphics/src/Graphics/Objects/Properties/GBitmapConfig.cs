@@ -6,14 +6,9 @@ using Kernel;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Alarms;
-using Kernel.Files;
-using Kernel.Configuration;
 using ConfigSuite;
-using ConfigSuite.Common;
 using Editors.Properties;
 using WPFHelpers.Controls;
-using ConfigSuite.Tags;
 
 namespace Graphics.Objects.Properties {
     public class GBitmapConfig : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, ITooltip {

@@ -1,10 +1,5 @@
-using Graphics.Utils.Convertors;
 using Editors;
 using WPFHelpers.Controls;
-using WPFHelpers.InteractionHelpers;
-using Graphics.Localization;
-using Graphics.PropertiesEditors;
-using Kernel.EventInteractions;
 
 namespace Graphics.Objects.Properties
 {

@@ -17,7 +17,6 @@ using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
-using Editors.Helpers;
 
 using Graphics;
 using Graphics.Objects;

@@ -1,6 +1,5 @@
 using ConfigSuite.AttributeHelper;
 using Editors;
-using GenericEditor.Editor;
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

@@ -1,7 +1,5 @@
 using ConfigSuite.AttributeHelper;
-using CSharpEditor.Helpers;
 using Editors;
-using Graphics.Objects.Converters;
 using Kernel;
 using Kernel.Helpers;
 using Memento;

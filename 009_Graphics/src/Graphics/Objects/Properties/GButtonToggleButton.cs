@@ -1,11 +1,7 @@
 using ConfigSuite.AttributeHelper;
-using Kernel.Blueprint.Connection.Device;
-using Kernel.Data.Interfaces;
-using Kernel.Expressions;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Objects.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 
 using ConfigSuite;
-using Graphics.Classes;
 using Graphics.Objects;
 using Kernel;
 

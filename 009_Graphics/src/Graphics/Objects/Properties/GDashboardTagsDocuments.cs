@@ -1,14 +1,10 @@
 using System;
-using Graphics.Logic;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Graphics.Design;
 using Kernel.Logic;
 using Kernel;
-using Graphics.Objects.Shapes;
 using Graphics.Resources;
 using Kernel.Helpers;
-using Kernel.Logic.License;
 using System.ComponentModel.Design.Serialization;
 using System.Runtime.Serialization;
 using System.Printing;

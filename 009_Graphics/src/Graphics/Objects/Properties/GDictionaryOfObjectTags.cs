@@ -1,7 +1,5 @@
 using Editors;
 using Editors.Controls;
-using Graphics.Objects.Helpers;
-using Graphics.Tags;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -9,7 +9,6 @@ using Graphics.Objects.ItemObjects;
 using Editors;
 using Kernel.Messages;
 using Kernel.Helpers;
-using Graphics.Templates.Net.Properties;
 using ConfigSuite;
 using System.IO;
 using WPFHelpers.Collections;

@@ -4,7 +4,6 @@
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
 using Kernel;
-using Kernel.AlleTix;
 using Kernel.Helpers;
 using System;
 using System.CodeDom.Compiler;

@@ -7,26 +7,18 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ConfigSuite.Diagnostics;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
-using Graphics.DefaultCollections;
 using Graphics.Objects.ItemObjects;
-using Graphics.Serializer;
-using Graphics.Tag;
 using Kernel.Helpers;
-using Kernel.Interfaces;
-using Kernel.Memento;
 using Kernel.Tag;
 using ServiceCommonTypes;
-using ServiceCommonTypes.Collections;
 using SYROZA.SymbolFactory.BitmapFileExtend;
 using WPFHelpers;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Helpers;
 using XamlAnimatedGif;
 
 namespace Graphics.Objects.Properties

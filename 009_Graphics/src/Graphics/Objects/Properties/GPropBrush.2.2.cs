@@ -1,8 +1,6 @@
 using Editors;
-using Graphics.Editors;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Themes.Helpers;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -1,5 +1,4 @@
 using DynamicExpresso.Exceptions;
-using Graphics.Compilers;
 using Graphics.Objects;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;

@@ -1,7 +1,6 @@
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
 using Graphics;
-using Graphics.Utils;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
@@ -14,7 +13,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media;
-using Utils;
 using KernelUtilsHelpers = Kernel.Utils.Helpers;
 
 namespace Graphics.Objects.Properties

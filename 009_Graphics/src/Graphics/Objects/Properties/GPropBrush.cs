@@ -9,26 +9,17 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Ioc;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;
 using Editors;
-using Graphics.Objects.Extensions;
 using Graphics.Objects.ItemObjects;
-using Graphics.Objects.Properties.BackgroundHelpers;
-using Graphics.Objects.Resources;
-using Graphics.Services;
-using Graphics.Services.Contracts;
-using Graphics.ViewModels;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Kernel.Translation;
 using Microsoft.Win32;
 using ServiceCommonTypes;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Html;
 using XamlAnimatedGif;
 
 namespace Graphics.Objects.Properties

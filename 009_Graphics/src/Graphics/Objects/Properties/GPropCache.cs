@@ -8,7 +8,6 @@ using Kernel.Messages;
 using Kernel.Helpers;
 using System.Text.Json.Serialization;
 using System.Windows;
-using ConfigSuite.Helpers;
 using Editors;
 using Editors.PropertyObjects;
 using System.Configuration;

@@ -1,7 +1,5 @@
 using Editors.PropertyObjects;
-using Kernel.Attributes;
 using Kernel.Helpers;
-using Kernel.Localization;
 using Kernel.Messages;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Kernel;
 using Kernel.Helpers;
 using System.Windows;
 using System.Windows.Controls;
-using Kernel.Errors;
 using System.Text.Encodings.Web;
 using Kernel.Messages;
 

@@ -1,6 +1,5 @@
 using ConfigSuite;
 using Editors;
-using Editors.Helpers;
 using Graphics.Objects;
 using System;
 using System.ComponentModel;

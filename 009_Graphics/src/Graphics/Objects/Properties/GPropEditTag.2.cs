@@ -10,13 +10,10 @@ namespace Graphics.Objects.Properties
     using System.Runtime.Serialization.Formatters;
     using System.Threading;
 
-    using MementoModel;
 
-    using PropertyGridUtilities;
 
     using System.Windows.Media;
 
-    using GraphEditor;
     using System.Windows;
 
     /// <summary>

@@ -12,8 +12,6 @@ using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.ValidationHelpers.Message;
-using Kernel.ValidationHelpers.Property;
 
 namespace Graphics.Objects.Properties;
 

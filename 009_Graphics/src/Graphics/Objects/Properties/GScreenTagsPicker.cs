@@ -1,4 +1,3 @@
-using Graphics.StaticHelpers;
 using Kernel.Helpers;
 using Kernel.Messages;
 using System;

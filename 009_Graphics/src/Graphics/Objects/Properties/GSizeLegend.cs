@@ -1,6 +1,5 @@
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Graphics.Objects.StaticData;
 using Kernel.Helpers;
 using Kernel.Messages;
 using System;

@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using Kernel.Messages;
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Kernel.Log;
 using Kernel.Helpers;
 using Kernel.Logic;
 

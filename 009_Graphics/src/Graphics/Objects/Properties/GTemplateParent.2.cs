@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using Editors;
 using Kernel.Helpers;
-using Graphics.Converters;
 using Kernel.Messages;
 
 namespace Graphics.Objects.Properties

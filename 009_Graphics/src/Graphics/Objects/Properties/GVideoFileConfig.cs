@@ -7,7 +7,6 @@ using Kernel.Messages;
 using Editors;
 using Kernel.Helpers;
 using ConfigSuite.RuntimeConfiguration;
-using Graphics.Objects.Logic;
 
 namespace Graphics.Objects.Properties
 {

@@ -10,11 +10,9 @@ using AvalonDock;
 using Kernel.Helpers;
 using AttributeHelper = ConfigSuite.AttributeHelper;
 using ConfigSuite.Security;
-using Editors.PropertyObjects.Tags;
 using System.Security;
 using ConfigSuite.Internationalization;
 using System.Windows.Media;
-using Kernel.Alarms;
 using Kernel.Logic;
 
 namespace Graphics.Objects.Properties

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Utils;
 
 namespace Graphics.Objects.Properties {
   public class HotKeyComparer : IEqualityComparer<GHotKeys> {

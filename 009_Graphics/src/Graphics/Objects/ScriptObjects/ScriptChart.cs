@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media;
-using WPFHelpers.Controls.ChartControlElements;
 
 namespace Graphics.Objects.ScriptObjects
 {

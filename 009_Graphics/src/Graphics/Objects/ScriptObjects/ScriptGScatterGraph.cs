@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using Graphics.Objects.ChartObjects;
-using Graphics.Objects.Interfaces;
 using System.Windows.Controls.DataVisualization.Charting;
 
 namespace Graphics.Objects.ScriptObjects

@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Graphics.Functions.Scripts;
-using Graphics.Objects.ScriptAttributes;
 
 namespace Graphics.Objects.ScriptObjects
 {

@@ -1,6 +1,4 @@
 using System;
-using Graphics.Api;
-using Hmi.Runtime.ScriptInterfaces;
 
 namespace Graphics.Objects.ScriptObjects
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Graphics.Objects.GObjects.DynamicDataDisplay;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Graphics.Common;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 

@@ -1,5 +1,3 @@
-using Graphics.Docking;
-using Graphics.Docking.Dialogs;
 using Kernel.Tag;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,11 +1,7 @@
 using System;
 using Kernel;
-using Kernel.SDK;
 using System.Windows;
 using Kernel.Logic;
-using Kernel.Services;
-using Kernel.Ontologies;
-using Kernel.Resources;
 using Microsoft.Research.DynamicDataDisplay;
 using System.Collections.Generic;
 using System.ComponentModel;

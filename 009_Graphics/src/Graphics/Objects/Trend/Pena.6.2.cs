@@ -1,5 +1,4 @@
 using ConfigSuite.Internationalization;
-using Graphics.Objects.Underlying;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources.OneDimensional;

@@ -1,7 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Common.DTO.Functions;
-using ConfigSuite.Common.Extensions;
-using ConfigSuite.Common.ViewModels;
 using ConfigSuite.Internationalization;
 using WPFHelpers.Converters;
 using Kernel;

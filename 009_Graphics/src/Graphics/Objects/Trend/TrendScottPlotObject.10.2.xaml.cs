@@ -4,7 +4,6 @@ using Kernel.AppClient;
 using Kernel.History;
 using ScottPlot;
 using ScottPlot.Plottables;
-using Simulator;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

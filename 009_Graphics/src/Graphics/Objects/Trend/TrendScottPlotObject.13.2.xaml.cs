@@ -1,4 +1,3 @@
-using Graphics.BaseObjects;
 using Newtonsoft.Json;
 using ScottPlot;
 using System;

@@ -20,20 +20,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Graphics.Instruments;
-using Graphics.Object;
 using Memento;
 using TagsGroupEditor;
 using System.Reflection.Metadata;
-using Graphics.TagSelectors;
-using SignalStatisticsSettingsEditor;
 using System.Text.Json.Serialization;
 using Newtonsoft.Json.Linq;
-using SettingsManagement;
-using LimitIntervalsEditor;
 using Editors;
-using Graphics.Main;
-using ConfigSynchronization;
 
 namespace Graphics.Objects.Trend
 {

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using ConfigSuite;
 using System.Runtime.CompilerServices;
 using System.Drawing;
-using Graphics.Elements;
 using Kernel.History;
 using Kernel.AppClient;
 using System.Xml.Linq;

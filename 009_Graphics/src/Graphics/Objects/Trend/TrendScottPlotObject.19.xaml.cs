@@ -1,5 +1,3 @@
-using Graphics.Modules;
-using Graphics.Modules.ScottPlot;
 using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;

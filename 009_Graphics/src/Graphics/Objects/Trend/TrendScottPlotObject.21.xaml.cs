@@ -1,5 +1,3 @@
-using Kernel.Configuration;
-using Kernel.Drivers;
 using Kernel.Engine;
 using ScottPlot.Plottables;
 using System;

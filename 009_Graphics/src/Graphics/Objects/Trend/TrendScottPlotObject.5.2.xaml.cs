@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Threading;
-using Graphics.Export._System_Export;
 using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;

@@ -1,4 +1,3 @@
-using DynamicTypeLibrary;
 using Graphics.Objects.Trend;
 using Graphics.Scripting;
 using LibVLCSharp.Shared;
@@ -8,7 +7,6 @@ using ScottPlot;
 using ScottPlot.DataSources;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;
-using SYROZASymbolFactoryAPI;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
@@ -20,7 +18,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Trace;
 
 namespace Graphics.Objects.Trend
 {

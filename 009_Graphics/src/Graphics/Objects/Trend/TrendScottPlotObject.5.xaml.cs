@@ -5,10 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
-using Valravio.ViewModel;
-using Graphics.Factory;
-using Graphics.Graphs;
-using Graphics.Utils.Diagram;
 using ScottPlot;
 using ScottPlot.WPF;
 

@@ -1,6 +1,3 @@
-using Graphics.Models.Common;
-using Graphics.Models.Tooltip;
-using Graphics.Models.Trend;
 using System;
 using System.Collections.Generic;
 using ScottPlot;

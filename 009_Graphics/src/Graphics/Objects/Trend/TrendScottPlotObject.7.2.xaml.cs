@@ -1,9 +1,4 @@
-using Editor;
 using Editors;
-using Equin.ApplicationFramework;
-using Graphics.Trend.ScottPlot;
-using Graphics.Trend.ScottPlot.LogicalBoolean;
-using Graphics.Trend.ScottPlot.Spectrum;
 using Kernel;
 using ScottPlot;
 using ScottPlot.Plottables;

@@ -4,14 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Graphics.Objects;
-using HistoricalUtilities;
-using ProtectionUtilities;
 using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.TickGenerators;
-using SystemToolsShared;
-using TrendsGraphObject;
-using VideoDevice;
 
 namespace Graphics.Objects.Trend;
 

@@ -5,14 +5,12 @@ using System.Windows.Controls;
 using System.ComponentModel;
 
 using Graphics.Objects.Properties;
-using Graphics.Objects.Resources;
 using ConfigSuite;
 using ConfigSuite.ProjectSettings;
 
 using Kernel.Tag;
 using Kernel.Alarm;
 using Kernel.Helpers;
-using Kernel.Classes.GroupType;
 using System.Globalization;
 
 

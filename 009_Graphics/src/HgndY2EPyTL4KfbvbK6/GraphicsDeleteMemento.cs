@@ -40,7 +40,7 @@ namespace HgndY2EPyTL4KfbvbK6
             {
                 document.RemoveChildName(o[obj] as IGraphicObject);
             }
-            document.RemoveObjectNameFromMap(o[obj] as IGraphicObject);
+            document.RemoveNameUngrouping(o[obj] as IGraphicObject);
             // Removal shifts later list entries, so indices held by other steps refer to the list
             // as it was before.
             o.Remove(o[obj]);

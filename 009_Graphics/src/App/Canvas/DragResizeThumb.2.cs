@@ -6,7 +6,7 @@ using Graphics.Objects.Properties;
 
 namespace App.Canvas
 {
-    internal partial class DragResizeThumb : Graphics.Objects.Thumbs.ControlThumb, System.IDisposable
+    internal partial class DragResizeThumb : global::Graphics.Objects.Thumbs.ControlThumb, System.IDisposable
     {
 		/// <summary>
 		/// Records every descendant of the group except TargetObject; a nested group is recursed

@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Graphics.Objects;
-using Graphics.Objects.Thumbs;
+using global::Graphics.Objects;
+using global::Graphics.Objects.Thumbs;
 
 internal partial class DragResizeThumb : ControlThumb, IDisposable
 {

@@ -15,7 +15,7 @@ using System.Windows.Threading;
 
 namespace App.Canvas
 {
-    internal partial class DragResizeThumb : Graphics.Objects.Thumbs.ControlThumb, IDisposable
+    internal partial class DragResizeThumb : global::Graphics.Objects.Thumbs.ControlThumb, IDisposable
     {
         private void OnThumbDragCompleted(object sender, DragCompletedEventArgs e)
         {

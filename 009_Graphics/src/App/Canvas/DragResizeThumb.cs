@@ -29,15 +29,15 @@ namespace App.Canvas
 		private object canvas;
 		private object DynamicHost;
 		private object CenterThumbRef;
-		private object HeaderPropertyContainer;
+		private GLocation HeaderPropertyContainer;
 		private System.Windows.Point ResizeScale;
 		private object AttachedData;
 		private object Location;
 		private object SavedSize;
-		private object BodyPropertyContainer;
-		private object FooterPropertyContainer;
-		private object OriginalSize;
-		private System.Collections.Generic.List<Graphics.Objects.Properties.GPosition> Positions;
+		private GPosition BodyPropertyContainer;
+		private GLocation FooterPropertyContainer;
+		private GSize OriginalSize;
+		private System.Collections.Generic.List<GPosition> Positions;
 		private object Badge;
 		private double StartTop;
 		private double StartLeft;
@@ -52,11 +52,11 @@ namespace App.Canvas
 		private object MoveTransform;
 		private bool IsConstrainedDrag;
 		private System.Collections.Generic.List<DragResizeThumb> ChildThumbs;
-		private object RefreshTimer;
+		private System.Threading.Timer RefreshTimer;
 		protected object Content;
 		private bool HasScrollDelta;
 		private object Overlay;
-		private object view;
+		private GView view;
 		private bool IsDisposed;
 		public AbstractGObject GetGraphicObject()
         {

@@ -30,5 +30,14 @@ namespace WPFHelpers.Controls
         {
             getScreen -= handler;
         }
+
+        /// <summary>
+        /// The window of a screen from the registered method (a screen a script opens from its window);
+        /// null when no engine has registered one.
+        /// </summary>
+        public static Window GetScreen(string file, Dictionary<string, string> extra)
+        {
+            return getScreen?.Invoke(file, extra);
+        }
     }
 }

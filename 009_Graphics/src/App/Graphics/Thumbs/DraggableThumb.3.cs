@@ -26,7 +26,7 @@ namespace App.Graphics.Thumbs
         private void HandleDragStarted(object sender, DragStartedEventArgs e)
         {
             this.DataContextControl = base.DataContext as ContentControl;
-            Canvas parentCanvas = ((FrameworkElement)this.DataContextControl).Parent as Canvas;
+            System.Windows.Controls.Canvas parentCanvas = ((FrameworkElement)this.DataContextControl).Parent as System.Windows.Controls.Canvas;
             this.PendingUndo = UIHelper.FindVisualAncestorByType<ScrollViewer>(parentCanvas);
             this.view = UIHelper.FindVisualAncestorByType<GView>(parentCanvas);
             // Groups are not reshaped through this handle. The event is marked handled before any
@@ -130,7 +130,7 @@ namespace App.Graphics.Thumbs
             bool flag9 = this.DataContextControl != null;
             if (flag9)
             {
-                this.canvas = VisualTreeHelper.GetParent((DependencyObject)this.DataContextControl) as Canvas;
+                this.canvas = VisualTreeHelper.GetParent((DependencyObject)this.DataContextControl) as System.Windows.Controls.Canvas;
                 bool flag10 = this.canvas != null;
                 if (flag10)
                 {

@@ -65,7 +65,7 @@ namespace App.Graphics.Thumbs;
                     }
                     else
                     {
-                        var p        = ClipPointToCanvas((Canvas)canvas);
+                        var p        = ClipPointToCanvas((System.Windows.Controls.Canvas)canvas);
                         double ofX   = p.X - (isStart ? line.Points[0]._X : line.Points[1]._X);
                         double ofY   = p.Y - (isStart ? line.Points[0]._Y : line.Points[1]._Y);
                         DragAndSnapPoint(ofX, ofY);
@@ -94,7 +94,7 @@ namespace App.Graphics.Thumbs;
                     // scaled delta.
                     if (position.X.Value == last._X && position.Y.Value == last._Y)
                     {
-                        var po     = ComputeSnapPoint(polyLine != null, (Canvas)canvas);
+                        var po     = ComputeSnapPoint(polyLine != null, (System.Windows.Controls.Canvas)canvas);
                         double ofX = po.X - last.X.Value.Value;
                         double ofY = po.Y - last.Y.Value.Value;
                         DragAndSnapPoint(ofX, ofY);
@@ -111,7 +111,7 @@ namespace App.Graphics.Thumbs;
             e.Handled = true;
         }
 
-        private Point ClipPointToCanvas(Canvas canvas)
+        private Point ClipPointToCanvas(System.Windows.Controls.Canvas canvas)
         {
             Point _point = Mouse.GetPosition(canvas);
 

@@ -16,7 +16,7 @@ namespace App.Graphics.Thumbs
 {
     internal partial class DraggableThumb : ControlThumb, IDisposable
     {
-        private Point ComputeSnapPoint(bool isPolyLine, Canvas canvas)
+        private Point ComputeSnapPoint(bool isPolyLine, System.Windows.Controls.Canvas canvas)
         {
             Point movingThumb = Mouse.GetPosition(canvas);
 
@@ -104,7 +104,7 @@ namespace App.Graphics.Thumbs
         /// Keeps each coordinate within minus one to two times the canvas size, so a vertex can
         /// leave the visible area only by a bounded margin.
         /// </summary>
-        private Point ClampToCanvas(Canvas canvas, Point movingThumb)
+        private Point ClampToCanvas(System.Windows.Controls.Canvas canvas, Point movingThumb)
         {
             if (movingThumb.X > canvas.ActualWidth * 2)
                 movingThumb.X = canvas.ActualWidth * 2;

@@ -12,9 +12,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using WPFHelpers.Utils;
-using static Graphics.Objects.Thumbs.AbstractThumb;
 using static Graphics.Objects.Thumbs.ControlThumb;
-using static Graphics.Objects.Thumbs.SizeThumb;
 
 namespace PointEditing
 {
@@ -195,7 +193,7 @@ namespace PointEditing
 			// shape's point still follows the pointer toward the edge.
 			double num8 = num6 * num + num7 * num2;
 			double num9 = num7 * (0.0 - num) + num6 * num2;
-			MoveByOffset(num8, num9);
+			DragPoint(num8, num9);
 			((GView)ViewHost).AdjustPanel();
 			((GView)ViewHost).UpdateScrollViewerOffset(num4, num5, viewEdge);
 			if (CenterThumbPart != null)

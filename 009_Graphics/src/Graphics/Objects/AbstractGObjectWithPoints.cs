@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using WPFHelpers.Collections;
 using System.Runtime.Serialization;
 using System.Windows;
 using Graphics.Objects.Properties;
@@ -17,21 +18,21 @@ namespace Graphics.Objects
     public abstract partial class AbstractGObjectWithPoints : AbstractGObjectWithActionRotatable
     {
         [DataMember(Name = "Points")]
-        private ObservableCollection<GPosition> points;
+        private PHIObservableCollectionWpf<GPosition> points;
 
         protected AbstractGObjectWithPoints()
         {
-            points = new ObservableCollection<GPosition>();
+            points = new PHIObservableCollectionWpf<GPosition>();
         }
 
         [OnDeserialized]
         private void OnPointsDeserialized(StreamingContext context)
         {
-            if (points == null) points = new ObservableCollection<GPosition>();
+            if (points == null) points = new PHIObservableCollectionWpf<GPosition>();
         }
 
         [System.ComponentModel.Browsable(false)]
-        public ObservableCollection<GPosition> Points
+        public PHIObservableCollectionWpf<GPosition> Points
         {
             get { return points; }
             set { points = value; SetChanged("Points"); }
@@ -125,12 +126,20 @@ namespace Graphics.Objects
             Size._Height = getHeightPoint();
         }
 
-        public void SetPointPosition(int index, Point point)
+        /// <summary>
+        /// Puts a point back where an undo step saved it, with the object's place at that time.
+        /// </summary>
+        public void SetPointPosition(int index, GPosition position, GLocation location)
         {
-            if (index < 0 || index >= points.Count)
+            if (index < 0 || index >= points.Count || position == null)
                 return;
-            points[index]._X = point.X;
-            points[index]._Y = point.Y;
+            points[index]._X = position._X;
+            points[index]._Y = position._Y;
+            if (location != null)
+            {
+                Location._Left = location._Left;
+                Location._Top = location._Top;
+            }
             RecalculatePoints();
         }
 

@@ -173,7 +173,7 @@ namespace App.Graphics.Thumbs
             {
                 (GraphicObject as AbstractGObjectWithPoints).UpdateLocationAndSize(TranslateX, TranslateY, true);
 
-                UpdatePointPosition((GraphicObject as AbstractGObjectWithPoints).Points[PointIndex]);
+                SetPointPosition((GraphicObject as AbstractGObjectWithPoints).Points[PointIndex]);
             }
 
             GraphicObject.RegisterEvents();

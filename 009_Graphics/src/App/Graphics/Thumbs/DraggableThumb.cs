@@ -29,10 +29,10 @@ namespace App.Graphics.Thumbs
         private double RotationAngle;
         public int PointIndex;
         private object PendingState;
-        private object CachedState;
-        private object DataContextControl;
-        private object GraphicObject;
-        private object canvas;
+        private System.Windows.Documents.Adorner CachedState;
+        private System.Windows.Controls.ContentControl DataContextControl;
+        private AbstractGObject GraphicObject;
+        private System.Windows.Controls.Canvas canvas;
         private object HostDynamicCanvas;
         private object CenterMarker;
         private object InitialLocation;
@@ -58,7 +58,7 @@ namespace App.Graphics.Thumbs
         private object translateTransform;
         private bool IsAltPressed;
         private System.Collections.Generic.List<DraggableThumb> ChildThumbs = new System.Collections.Generic.List<DraggableThumb>();
-        private object OwnerState;
+        private System.Threading.Timer OwnerState;
         protected object ParentSession;
         private bool HasMovement;
         private object PendingUndo;
@@ -187,7 +187,7 @@ namespace App.Graphics.Thumbs
 
                     OldSize = GetGraphicObject().Size.Clone() as GSize;
 
-                    PrepareUndoSnapshot();
+                    CaptureBaseBounds();
                     InitializeTransforms();
 
                     // Marks location and size as being changed by undo/redo while the removal and

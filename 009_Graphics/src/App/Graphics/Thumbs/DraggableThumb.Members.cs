@@ -1,0 +1,33 @@
+using System.Windows.Media;
+using Graphics.Objects.Properties;
+
+namespace App.Graphics.Thumbs
+{
+    /// <summary>
+    /// DraggableThumb's members that its pieces use under their own names and declare nowhere, written
+    /// from those uses (issue 22); DragResizeThumb (App.Canvas) is the same thumb under other names.
+    /// </summary>
+    internal partial class DraggableThumb
+    {
+        // The object's location while a point is dragged (the point's child thumbs keep their object's).
+        private object ebwEraraCp;
+
+        // The object's translation as the drag started (a clone of translateTransform).
+        private TranslateTransform KB6EItHIMC;
+
+        // A saved property container released with the thumb.
+        private object YIDES6or9T;
+
+        // The bounds the drag measures its changes from.
+        private void g3xcZ9Voro()
+        {
+            CaptureBaseBounds();
+        }
+
+        // Moves the thumb and its marker onto the point.
+        private void mBtcLpix13(GPosition position)
+        {
+            SetPointPosition(position);
+        }
+    }
+}

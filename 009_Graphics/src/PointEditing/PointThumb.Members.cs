@@ -1,0 +1,19 @@
+namespace PointEditing
+{
+    /// <summary>
+    /// PointThumb's members that its pieces use under their own names and declare nowhere, written from
+    /// those uses (issue 22).
+    /// </summary>
+    internal partial class PointThumb
+    {
+        // The vertical change of the drag in progress (scaled by the zoom), or of the shape's height
+        // while its bounds are applied.
+        private double ichYRexcqB;
+
+        // Moves the dragged point by (offsetX, offsetY).
+        private void etiYSgeBuf(double offsetX, double offsetY)
+        {
+            DragPoint(offsetX, offsetY);
+        }
+    }
+}

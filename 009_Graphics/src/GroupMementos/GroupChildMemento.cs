@@ -25,7 +25,7 @@ namespace GroupMementos
         {
             // The returned step is built before AddChild, so it refers to the state this restore
             // produces.
-            GroupChildAddMemento retVal = new GroupChildAddMemento(level, parent as GGrouping, child as IGraphicObject);
+            IMemento<List<object>> retVal = new Graphics.Undo.GroupingMementos.GroupChildRemovalMemento(level, parent as GGrouping, child as IGraphicObject);
             (parent as GGrouping).AddChild(child as IGraphicObject);
             return retVal;
         }

@@ -33,7 +33,7 @@ namespace HgndY2EPyTL4KfbvbK6
             {
                 (graphicObject as AbstractGObject).ZIndex = (o[obj] as IGraphicObject).ZIndex;
             }
-            IMemento<List<object>> retVal = new ObjectInsertMemento(obj, doc, graphicObject);
+            IMemento<List<object>> retVal = new RemoveMemento(obj, doc, graphicObject);
             // Groups also drop their child names from the document before the object's own name is
             // unmapped.
             if (o[obj] is GGrouping)

@@ -99,7 +99,7 @@ namespace LocationMementos
 
             // RemovePoint may hand back a different object, and everything below uses that
             // returned object.
-            gObj = ((AbstractGObjectWithPoints)gObj).RemovePoint(m_pointNumberToRemove, gObj.Component);
+            gObj = (IGraphicObject)((AbstractGObjectWithPoints)gObj).RemovePoint(m_pointNumberToRemove, gObj.Component);
 
             GView gView = WPFHelper.GetVisualParent<GView>(gObj.Component);
 

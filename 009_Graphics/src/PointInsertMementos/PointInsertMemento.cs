@@ -94,7 +94,7 @@ namespace PointInsertMementos
 
             // The point goes back before the location update, so the size is worked out with the
             // point present; AddPoint may return a different object.
-            gObj = ((AbstractGObjectWithPoints)gObj).AddPoint(m_pointNumberToAdd, gObj.Component, m_oldPointToAdd);
+            gObj = (IGraphicObject)((AbstractGObjectWithPoints)gObj).AddPoint(m_pointNumberToAdd, gObj.Component, m_oldPointToAdd);
 
             ((AbstractGObjectWithPoints)gObj).UpdateLocationAndSize(((GLocation)m_oOldLocation)._Left,
                                                          ((GLocation)m_oOldLocation)._Top, true);

@@ -23,7 +23,6 @@ namespace PropertyUndo {
             private object oldValue;
             private bool commonEqual;
 
-#if false // repeat of PropertyMemento.cs
             public PropertyValueMemento(int index, string propertyName, bool flagged, object oldValue, bool commonEqual) {
                 this.index = index;
                 this.propertyName = propertyName;
@@ -72,19 +71,16 @@ namespace PropertyUndo {
 
                 return redo;
             }
-#endif
 
             public bool GetFlagged() {
                 return this.flagged;
             }
 
-#if false // repeat of PropertyMemento.cs
             public string PropertyName {
                 get {
                     return this.propertyName;
                 }
             }
-#endif
 
             public object GetOldValue() {
                 return this.oldValue;

@@ -15,7 +15,6 @@ namespace PropertyUndo
     /// </summary>
     internal abstract class PropertyMemento : IMemento<Dictionary<string, ICommonProperty>>
     {
-#if false // repeat of PropertyMemento.2.cs
         public abstract IMemento<Dictionary<string, ICommonProperty>> Restore(Dictionary<string, ICommonProperty> properties);
 
         public class PropertyValueMemento : PropertyMemento
@@ -96,6 +95,5 @@ namespace PropertyUndo
                 return undo;
             }
         }
-#endif
     }
 }

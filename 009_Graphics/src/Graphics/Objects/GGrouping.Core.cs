@@ -86,5 +86,18 @@ namespace Graphics.Objects
             if (child is AbstractGObject member)
                 member.ParentGroup = this;
         }
+
+        /// <summary>
+        /// Takes an object out of the group (ungrouping, the undo of its addition); it no longer has
+        /// this group as parent.
+        /// </summary>
+        public void RemoveChild(IGraphicObject child)
+        {
+            if (child == null || childObjects == null || !childObjects.Remove(child))
+                return;
+
+            if (child is AbstractGObject member && member.ParentGroup == this)
+                member.ParentGroup = null;
+        }
     }
 }

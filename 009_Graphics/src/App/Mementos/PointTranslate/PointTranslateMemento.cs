@@ -88,7 +88,7 @@ namespace App.Mementos.PointTranslate
             parentTranslate.X = ((AbstractGObjectWithPoints)pRestoreObject).GAngle.TranslateOffsetX;
             parentTranslate.Y = ((AbstractGObjectWithPoints)pRestoreObject).GAngle.TranslateOffsetY;
 
-            PointTranslateUndoState memento = new PointTranslateUndoState(m_nCompoundIndex, m_nPointIndex, m_sPoint, parentLocation, parentTranslate);
+            GraphicsMemento memento = new global::Undo.LocationMementos.RemovePointMemento(m_nCompoundIndex, m_nPointIndex, m_sPoint, parentLocation, parentTranslate);
 
             // These flags stay set across every change below and are cleared only after selection,
             // so all of it counts as one undo or redo change.

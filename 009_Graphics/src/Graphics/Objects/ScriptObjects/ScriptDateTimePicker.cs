@@ -8,14 +8,14 @@ namespace Graphics.Objects.ScriptObjects
     /// </summary>
     public class ScriptDateTimePicker : ScriptAbstracGObject, IDateTimePicker
     {
-        private Objects.GObjects.Controls.GDateTimePicker gObject;
+        private GDateTimePicker gObject;
         internal static ScriptDateTimePicker Instance = null;
 
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="gObject">The GDateTimePicker that contains this instance of ScriptDateTimePicker</param>
-        public ScriptDateTimePicker(Objects.GObjects.Controls.GDateTimePicker gObject) : base(gObject)
+        public ScriptDateTimePicker(GDateTimePicker gObject) : base(gObject)
         {
             this.gObject = gObject;
         }

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Windows;
+using System.Windows.Media;
+using Graphics.Objects.Properties;
+using Graphics.Objects.ScriptObjects;
+using Rectangle = System.Windows.Shapes.Rectangle;
+
+namespace Graphics.Objects
+{
+    /// <summary>
+    /// A rectangle: declared nowhere in the first commit, written from its callers (GOCreateTool draws it,
+    /// user objects put one behind their members as background, the line style undo step sets its
+    /// LineStyle, RectangleScript wraps it, saved screens name it as a KnownType). Filled and bordered as
+    /// GPolygon is.
+    /// </summary>
+    [DataContract(Name = "GRectangle", Namespace = "Graphics.Objects")]
+    public class GRectangle : AbstractGObjectWithActionRotatable, ICloneable
+    {
+        /// <summary>
+        /// Indexes into LineStyle.Options, in the order GPolygon gives them.
+        /// </summary>
+        public enum GRectangleStyle
+        {
+            Solid,
+            Dashed,
+            Dotted
+        }
+
+        [DataMember(Name = "Thickness")]
+        private GThickness _Thickness;
+
+        [DataMember(Name = "BorderColor")]
+        private GPropBrush _Stroke;
+
+        [DataMember(Name = "FillColor")]
+        private GPropBrush _Fill;
+
+        [DataMember(Name = "LineStyle")]
+        private GPropCombo _LineStyle;
+
+        private Rectangle _Rectangle;
+
+        public GRectangle()
+        {
+            _Thickness = new GThickness();
+            _Stroke = new GPropBrush();
+            _Fill = new GPropBrush();
+            _LineStyle = new GPropCombo();
+
+            Size._Height = 100d;
+            Size._Width = 100d;
+            _Thickness.Thickness = 1;
+
+            _Stroke.SelectedBrush = Brushes.Black;
+            _Stroke.Expression = new GExpr();
+            _Stroke.Expression.PropertyName = "Border Color";
+            _Fill.SelectedBrush = Brushes.LightGray;
+            _Fill.Expression = new GExpr();
+            _Fill.Expression.PropertyName = "Fill Color";
+
+            _LineStyle.Options = new List<string>() { "Solid", "Dashed", "Dotted" };
+            _LineStyle.SelectedIndex = (int)GRectangleStyle.Solid;
+        }
+
+        public GThickness Thickness { get { return _Thickness; } set { _Thickness = value; } }
+        public GPropBrush Stroke { get { return _Stroke; } set { _Stroke = value; } }
+        public GPropBrush Fill { get { return _Fill; } set { _Fill = value; } }
+        public GPropCombo LineStyle { get { return _LineStyle; } set { _LineStyle = value; } }
+
+        /// <summary>
+        /// The shape drawn while the rectangle is created.
+        /// </summary>
+        public Rectangle GetPreviewObject()
+        {
+            return new Rectangle { Stroke = Brushes.Black, StrokeThickness = 1, Fill = Brushes.LightGray };
+        }
+
+        protected override FrameworkElement CreateComponent()
+        {
+            if (disposed) return null;
+            if (_Rectangle == null)
+                _Rectangle = new Rectangle();
+            _Rectangle.Stroke = Brushes.Black;
+            _Rectangle.StrokeThickness = 1;
+            return _Rectangle;
+        }
+
+        protected override void LoadComponentData()
+        {
+            if (!base.CheckViability()) return;
+            base.LoadComponentData();
+
+            if (!Stroke.DynamicChanged)
+                _Rectangle.Stroke = Stroke.SelectedBrush;
+            if (!Fill.DynamicChanged)
+                _Rectangle.Fill = Fill.SelectedBrush;
+            _Rectangle.StrokeThickness = Thickness.Thickness;
+
+            // Dash lengths in multiples of the thickness, as GPolygon draws its border.
+            DoubleCollection dash = new DoubleCollection();
+            if (LineStyle.SelectedIndex == (int)GRectangleStyle.Solid)
+                _Rectangle.StrokeDashCap = PenLineCap.Flat;
+            else if (LineStyle.SelectedIndex == (int)GRectangleStyle.Dashed)
+            {
+                _Rectangle.StrokeDashCap = PenLineCap.Square;
+                dash.Add(5);
+            }
+            else if (LineStyle.SelectedIndex == (int)GRectangleStyle.Dotted)
+            {
+                _Rectangle.StrokeDashCap = PenLineCap.Round;
+                dash.Add(0);
+                dash.Add(3);
+            }
+            _Rectangle.StrokeDashArray = dash;
+        }
+
+        public override Type getScriptWrapper()
+        {
+            return typeof(IRectangle);
+        }
+
+        public override IAbstractGObject getScriptWrapperObject()
+        {
+            return new global::RectangleScripts.RectangleScript(this);
+        }
+
+        public override string getIndex() { return "rectangle"; }
+
+        public override object Clone()
+        {
+            GRectangle clone = (GRectangle)base.Clone();
+            clone.Stroke = Stroke.Clone() as GPropBrush;
+            clone.Fill = Fill.Clone() as GPropBrush;
+            clone.LineStyle = LineStyle.Clone() as GPropCombo;
+            clone.Thickness = Thickness.Clone() as GThickness;
+            clone._Rectangle = null;
+            return clone;
+        }
+    }
+}

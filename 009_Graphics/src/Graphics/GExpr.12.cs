@@ -20,7 +20,6 @@ namespace Graphics
     using Kernel.Tag;
     using WPFHelpers.Converters;
 
-    [DataContract(Namespace = "Graphics", Name = "GExpr")]
     public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging,
         ICloneable, IComparable, IGraphicProperty,
         ICommonProperty, IDataErrorInfo, IDisposable, IEventHandler

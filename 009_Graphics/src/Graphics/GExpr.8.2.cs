@@ -6,7 +6,6 @@ using Kernel.Helpers;
 using Kernel.Tag;
 
 namespace Graphics {
-  [DataContract(Name = "GExpr", Namespace = "Graphics")]
   public partial class GExpr : INotifyPropertyChanged , INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty  
       , IDataErrorInfo, IDisposable , IEventHandler {
 

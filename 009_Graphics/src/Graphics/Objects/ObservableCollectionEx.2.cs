@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Threading;
 namespace Graphics.Objects
 {
-    public class ObservableCollectionEx<T> : System.Collections.ObjectModel.ObservableCollection<T>
+    public partial class ObservableCollectionEx<T> : System.Collections.ObjectModel.ObservableCollection<T>
     {
         private NotifyCollectionChangedEventHandler collectionChangedHandler;
 

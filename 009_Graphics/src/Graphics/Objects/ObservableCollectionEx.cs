@@ -16,7 +16,7 @@ namespace Graphics.Objects
     /// Handlers whose target is not a DispatcherObject are called on the current thread.
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    public class ObservableCollectionEx<T> : ObservableCollection<T>
+    public partial class ObservableCollectionEx<T> : ObservableCollection<T>
     {
         // We will work with a new event handler internally.
         event NotifyCollectionChangedEventHandler collectionChanged;

@@ -6,8 +6,7 @@ namespace Graphics.Resources
     /// The contract name, namespace and short member names form the stored format; changing them
     /// breaks reading existing data.
     /// </summary>
-    [DataContract(Name = "ARGB", Namespace = "Graphics.Resources")]
-    public class ARGB
+    public partial class ARGB
     {
 #if false // repeat of ARGB.cs
         /// <summary>

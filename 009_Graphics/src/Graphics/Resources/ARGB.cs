@@ -6,7 +6,7 @@ namespace Graphics.Resources
     /// Contract and member names fix the stored format; change them and saved data no longer reads.
     /// </summary>
     [DataContract(Name = "ARGB", Namespace = "Graphics.Resources")]
-    public class ARGB
+    public partial class ARGB
     {
         private byte red;
         private byte green;

@@ -11,7 +11,6 @@ namespace Graphics.Resources
         ColorType _ColorType;
         double _Angle, _Opacity;
 
-#if false // repeat of GBrush.cs
         /// <summary>
         /// DataContractSerializer does not run this constructor, so deserialized instances get
         /// these defaults only from stored members.
@@ -115,6 +114,5 @@ namespace Graphics.Resources
                 return brush;
             }
         }
-#endif
     }
 }

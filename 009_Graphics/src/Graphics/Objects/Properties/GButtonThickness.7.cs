@@ -9,8 +9,7 @@ using System.Windows;
 
 namespace Graphics.Objects.Properties
 {
-    [DataContract(Name = "GButtonThickness", Namespace = "Graphics.Objects.Properties")]
-    public class GButtonThickness : AbstractPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty
+    public partial class GButtonThickness : AbstractPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty
     {
         public const string STR_LEFT_NAME = "Left";
         public const string STR_RIGHT_NAME = "Right";

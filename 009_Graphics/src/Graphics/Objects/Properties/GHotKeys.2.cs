@@ -14,8 +14,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 
 namespace Graphics.Objects.Properties
 {
-    [DataContract(Namespace = "Graphics.Objects.Properties", Name = "GHotKeys")]
-    public class GHotKeys : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, ITooltip
+    public partial class GHotKeys : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, ITooltip
     {
         #region member
 

@@ -18,7 +18,7 @@ namespace Graphics.Objects.Properties
     /// this class contains hotkeys properties
     /// </summary>
     [DataContract(Name = "GHotKeys", Namespace = "Graphics.Objects.Properties")]
-    public class GHotKeys : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, ITooltip
+    public partial class GHotKeys : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, ITooltip
     {
         /// <summary>
         /// HotKey string

@@ -23,7 +23,6 @@ using XamlAnimatedGif;
 
 namespace Graphics.Objects.Properties
 {
-    [DataContract(Name = "GPropBrush", Namespace = nameof(Graphics) + "." + nameof(Objects) + "." + nameof(Properties))]
     [KnownType(typeof(SolidColorBrush))]
     [KnownType(typeof(BitmapImage))]
     [KnownType(typeof(DrawingBrush))]

@@ -14,7 +14,7 @@ namespace Graphics.Objects.Properties
     /// <seealso cref="ICloneable"/>
     /// <seealso cref="IComparable"/>
     /// <seealso cref="IGraphicProperty"/>
-    public class GPropEditDateTime : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty
+    public partial class GPropEditDateTime : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty
     {
 #if false // repeat of GPropEditDateTime.cs
         /// <summary>   Defines the Index. </summary>

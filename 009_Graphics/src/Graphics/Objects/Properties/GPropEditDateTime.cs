@@ -13,7 +13,7 @@ namespace Graphics.Objects.Properties
     /// <summary>
     /// Class that implements a EditDateTime property to be used in a graphic object.
     /// </summary>
-    public class GPropEditDateTime : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, INotifyPropertyChanged
+    public partial class GPropEditDateTime : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty, INotifyPropertyChanged
     {
         #region Enum
 

@@ -174,12 +174,6 @@ namespace Graphics.Objects.Properties
         }
 
         /// <summary>
-        /// this method can be used to detect if the Value can be changed at the moment.
-        /// </summary>
-        /// <returns>true if Value can be changed</returns>
-        public delegate bool canChanging();
-
-        /// <summary>
         /// Registers a handler that detects whether the Value can be changed.
         /// </summary>
         public void RegisterCanChanging(canChanging handler)

@@ -23,8 +23,7 @@ namespace Graphics.Objects.Properties
     /// Most graphical objects use expressions in their scripts or tags. This class pops up a custom editor so
     /// that Kernel expression tags can be edited appropriately.
     /// </remarks>
-    [DataContract(Name = "GPropEditTag", Namespace = "Graphics.Objects.Properties")]
-    public class GPropEditTag : GExpr
+    public partial class GPropEditTag : GExpr
     {
         /// <summary>
         /// Required to pass dictionary of tags back from service to property editor.

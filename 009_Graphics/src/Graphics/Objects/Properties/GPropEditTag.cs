@@ -10,7 +10,7 @@ namespace Graphics.Objects.Properties
     /// are persisted. Other settings are restored to defaults after loading.
     /// </summary>
     [DataContract(Name = "GPropEditTag", Namespace = "Graphics.Objects.Properties")]
-    public class GPropEditTag : GExpr
+    public partial class GPropEditTag : GExpr
     {
 #if false // repeat of GPropEditTag.2.cs
         /// <summary>

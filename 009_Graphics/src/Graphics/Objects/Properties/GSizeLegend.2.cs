@@ -12,8 +12,7 @@ using ConfigSuite;
 
 namespace Graphics.Objects.Properties
 {
-    [DataContract(Name = "GSizeLegend", Namespace = "Graphics.Objects.Properties")]
-    public class GSizeLegend : AbstractPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty
+    public partial class GSizeLegend : AbstractPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty
     {
 #if false // repeat of GSizeLegend.cs
         public GSizeLegend()

@@ -15,7 +15,7 @@ namespace Graphics.Objects.Properties
     /// files unreadable.
     /// </summary>
     [DataContract(Name = "GSizeLegend", Namespace = "Graphics.Objects.Properties")]
-    public class GSizeLegend : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty
+    public partial class GSizeLegend : AbstractPropertyContainer, ICloneable, IComparable, IGraphicProperty, ICommonProperty
     {
         #region Data members
 

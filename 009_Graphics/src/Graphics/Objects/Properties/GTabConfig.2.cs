@@ -17,8 +17,7 @@ namespace Graphics.Objects.Properties
 	/// Column layout of a tab-style display element: an ordered list of columns, the selected
 	/// column, change notifications for undo and refresh, comparison, cloning and validation.
 	/// </summary>
-	[DataContract(Name = "GTabConfig", Namespace = "Graphics.Objects.Properties")]
-	public class GTabConfig : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDragDropProperty, IDisposable, ITooltip
+	public partial class GTabConfig : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDragDropProperty, IDisposable, ITooltip
 	{
 		[DataMember(Name = "ColumnsFields")]
 		private PHIObservableCollectionWpf<GTabItem> _ColumnsFields = new PHIObservableCollectionWpf<GTabItem>();

@@ -4,7 +4,7 @@ namespace Graphics.Objects.Properties
     /// GTabConfig class
     /// </summary>
     [System.Runtime.Serialization.DataContract(Name = "GTabConfig", Namespace = "Graphics.Objects.Properties")]
-    public class GTabConfig : System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.INotifyPropertyChanging, System.ICloneable, System.IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty, IDragDropProperty, System.IDisposable, Kernel.Helpers.ITooltip
+    public partial class GTabConfig : System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.INotifyPropertyChanging, System.ICloneable, System.IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty, IDragDropProperty, System.IDisposable, Kernel.Helpers.ITooltip
     {
         #region Atributos Privados
 

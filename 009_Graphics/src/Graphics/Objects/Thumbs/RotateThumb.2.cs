@@ -21,7 +21,7 @@ namespace Graphics.Objects.Thumbs
 	/// Named "rotatePointObject", it instead tracks the movable centre marker of point-based
 	/// shapes.
 	/// </summary>
-	public class RotateThumb : ControlThumb
+	public partial class RotateThumb : ControlThumb
 	{
 		public delegate void AdjustPanelHandler();
 

@@ -11,7 +11,7 @@ using Graphics.Objects.Properties;
 
 namespace Graphics.Objects.Thumbs
 {
-    public class RotateThumb : ControlThumb
+    public partial class RotateThumb : ControlThumb
     {
         private Point startPoint;
         private Vector startVector;
@@ -27,7 +27,9 @@ namespace Graphics.Objects.Thumbs
 #endif
         private TranslateTransform ttCenter;
         Canvas canvas;
+#if false // repeat of RotateThumb.2.cs
         private double X, Y;
+#endif
 
 #if false // repeat of RotateThumb.2.cs
         public static Cursor rotationCursorIcon = new Cursor(System.Windows.Application.GetResourceStream(WPFHelpers.Res.GetBmpPackedImageUri("/Cursors/RotationCursor.ani", "Graphics")).Stream);

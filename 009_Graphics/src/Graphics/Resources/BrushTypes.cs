@@ -1,0 +1,20 @@
+namespace Graphics.Resources
+{
+    /// <summary>
+    /// The kinds of brush a GBrush builds (declared nowhere; written from GBrush's Brush).
+    /// </summary>
+    public enum ColorType
+    {
+        SOLID_COLOR,
+        GRADIENT
+    }
+
+    /// <summary>
+    /// The gradients a GRADIENT GBrush draws, from its primary to its secundary colour.
+    /// </summary>
+    public enum GradientType
+    {
+        LINEAR_GRADIENT,
+        RADIAL_GRADIENT
+    }
+}

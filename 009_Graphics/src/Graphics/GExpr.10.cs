@@ -102,7 +102,7 @@ namespace Graphics
             {
                 // Each activation replaces sizeEvent, so deactivation unsubscribes only the most
                 // recent one.
-                sizeEvent = eng.CreateEvent(Kernel.Engine.EngEventType.EET_ALARM_MANAGEMENT, TagEventType.ET_POST_TAG_CHANGES);
+                sizeEvent = eng.CreateEvent(Kernel.Engine.EngEventType.EET_ALARM_MANAGEMENT, TagEventType.Asynchronous);
                 sizeEvent.Info = txt1;
                 sizeEvent.Handler = handler;
 
@@ -131,7 +131,7 @@ namespace Graphics
             // only raise its count.
             if (!propertyEvents.ContainsKey(tp))
             {
-                IEvent ev = engine2.CreateEvent(Kernel.Engine.EngEventType.EET_ALARM_MANAGEMENT, TagEventType.ET_POST_TAG_CHANGES);
+                IEvent ev = engine2.CreateEvent(Kernel.Engine.EngEventType.EET_ALARM_MANAGEMENT, TagEventType.Asynchronous);
                 ev.Id = 0;
                 ev.Info = tp;
                 ev.Handler = this;

@@ -139,7 +139,7 @@ namespace Graphics {
       ScreenTagEnumerator _enumScreenTag = new ScreenTagEnumerator(sExpression, screenTagValue, false);
       if (m_bIsExpression) {
         Kernel.Tag.EnumTagStringErrors error = ((Kernel.Tag.TagEnumerator)enumTags).Current.ErrorCode.Key;
-        if (error != EnumTagStringErrors.Ok)
+        if (error != EnumTagStringErrors.NoError)
           m_bIsExpression = _enumScreenTag.MoveNext();
       } else
         m_bIsExpression = _enumScreenTag.MoveNext();

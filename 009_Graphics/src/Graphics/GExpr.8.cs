@@ -268,20 +268,20 @@ namespace Graphics
                             Error = StringTable.ExpressionSyntaxError;
                     }
                     else if (CanAddressVectors &&
-                             enumeratorBase.Current.ErrorCode.Key != EnumTagStringErrors.Index &&
-                             enumeratorBase.Current.ErrorCode.Key != EnumTagStringErrors.None &&
+                             enumeratorBase.Current.ErrorCode.Key != EnumTagStringErrors.InvalidIndex &&
+                             enumeratorBase.Current.ErrorCode.Key != EnumTagStringErrors.NoError &&
                              enumeratorBase.Current.ErrorCode.Key != EnumTagStringErrors.Exception)
                     {
                         var k = enumeratorBase.Current.ErrorCode;
                         switch (k.Key)
                         {
-                            case EnumTagStringErrors.Path:
+                            case EnumTagStringErrors.InvalidTag:
                                 Error = Error + " / " + k.Value + StringTable.tpErrorPath;
                                 break;
-                            case EnumTagStringErrors.Member:
+                            case EnumTagStringErrors.InvalidMember:
                                 Error = Error + " / " + k.Value + StringTable.tpErrorMember;
                                 break;
-                            case EnumTagStringErrors.Property:
+                            case EnumTagStringErrors.InvalidProperty:
                                 Error = Error + " / " + k.Value + StringTable.tpErrorProperty;
                                 break;
                         }
@@ -290,7 +290,7 @@ namespace Graphics
                              !Kernel.Helpers.RegularExpressions.NumericSintax.IsMatch(expr))
                     {
                         var current = enumeratorBase.Current;
-                        if (current != null && (current.ErrorCode.Key == EnumTagStringErrors.None ||
+                        if (current != null && (current.ErrorCode.Key == EnumTagStringErrors.NoError ||
                                                 !(this is GItemExpr) || checkParameters(text)))
                             CheckTag();
                         else if (text.Contains("@@"))
@@ -326,7 +326,7 @@ namespace Graphics
                             var tp = @"{0} - {1}";
                             // A message has the form "<value> - <code>". No error code clears
                             // Error.
-                            Error = k.Key != EnumTagStringErrors.None ? string.Format(tp, k.Value, k.Key) : "";
+                            Error = k.Key != EnumTagStringErrors.NoError ? string.Format(tp, k.Value, k.Key) : "";
                         }
                     }
                 }
@@ -373,7 +373,7 @@ namespace Graphics
             void SetIndexError()
             {
                 var current = enumeratorBase.Current;
-                if (current != null && current.ErrorCode.Key == EnumTagStringErrors.Index)
+                if (current != null && current.ErrorCode.Key == EnumTagStringErrors.InvalidIndex)
                     Error = current.ErrorCode.Value + StringTable.tpErrorIndex;
                 else
                     Error = "";
@@ -423,7 +423,7 @@ namespace Graphics
 
                 var current = enumeratorBase.Current;
                 if (Kernel.Helpers.RegularExpressions.NumericSintax.IsMatch(expr) ||
-                    current != null && current.ErrorCode.Key == EnumTagStringErrors.None &&
+                    current != null && current.ErrorCode.Key == EnumTagStringErrors.NoError &&
                     (!(this is GItemExpr) || checkParameters(text) || string.IsNullOrEmpty(text)))
                     SetTagError();
                 else if (text.Contains("@@") || string.IsNullOrEmpty(errorMessage))

@@ -102,7 +102,7 @@ namespace Graphics
 
             if (active)
             {
-                dynamicSizeEvent = eng.CreateEvent(EngEventType.ENGEVT_SIGNAL, TagEventType.ANY);
+                dynamicSizeEvent = eng.CreateEvent(EngEventType.ENGEVT_SIGNAL, TagEventType.Asynchronous);
                 dynamicSizeEvent.Info = membersSize;
                 dynamicSizeEvent.Handler = handler;
                 membersSize.Subscribe(dynamicSizeEvent, true, false);
@@ -133,7 +133,7 @@ namespace Graphics
             // only raise its count in subscriptionCounts.
             if (!subscribedEvents.ContainsKey(tagProperty))
             {
-                ev = engine.CreateEvent(EngEventType.ENGEVT_SIGNAL, TagEventType.ANY);
+                ev = engine.CreateEvent(EngEventType.ENGEVT_SIGNAL, TagEventType.Asynchronous);
                 ev.Id = 0;
                 ev.Info = tagProperty;
                 ev.Handler = this;

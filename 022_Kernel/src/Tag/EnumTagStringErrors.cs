@@ -12,5 +12,7 @@ namespace Kernel.Tag
         InvalidProperty,
         InvalidDynamicVector,
         MissingMember,
+        // The reference's evaluation failed with an exception (Graphics' GExpr reports it apart).
+        Exception,
     }
 }

@@ -75,7 +75,7 @@ namespace Graphics.Objects
 				else
 				{
 					KeyValuePair<EnumTagStringErrors, string> errorCode = screenTagEnumerator.Current.ErrorCode;
-					if (errorCode.Key != EnumTagStringErrors.OK)
+					if (errorCode.Key != EnumTagStringErrors.NoError)
 					{
 						validationMsg = string.Format("{0} - {1}", errorCode.Value, errorCode.Key);
 					}

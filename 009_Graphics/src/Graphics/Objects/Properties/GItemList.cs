@@ -306,7 +306,7 @@ namespace Graphics.Objects.Properties
             if (iEnumerator.MoveNext())
             {
                KeyValuePair<EnumTagStringErrors, String> vErrors = iEnumerator.Current.ErrorCode;
-               if (vErrors.Key == EnumTagStringErrors.Ok)
+               if (vErrors.Key == EnumTagStringErrors.NoError)
                {
                   Items.Add(new GItem());
                   Items[Items.Count - 1].Header.Expression = m_pExpressionItems.Text;

@@ -987,7 +987,7 @@ namespace Graphics.Objects.Properties
             if (vtags.MoveNext())
             {
                 KeyValuePair<Kernel.Tag.EnumTagStringErrors, string> error = vtags.Current.ErrorCode;
-                if (error.Key == Kernel.Tag.EnumTagStringErrors.Ok)
+                if (error.Key == Kernel.Tag.EnumTagStringErrors.NoError)
                 {
                     Kernel.Tag.ITypeString value = vtags.FindTag(vtags.Current);
                     if (value != null)
@@ -1006,7 +1006,7 @@ namespace Graphics.Objects.Properties
                     if (screen.MoveNext())
                     {
                         KeyValuePair<Kernel.Tag.EnumTagStringErrors, string> screenError = screen.Current.ErrorCode;
-                        if (screenError.Key == Kernel.Tag.EnumTagStringErrors.Ok)
+                        if (screenError.Key == Kernel.Tag.EnumTagStringErrors.NoError)
                             count++;
                     }
                     screen.Dispose();

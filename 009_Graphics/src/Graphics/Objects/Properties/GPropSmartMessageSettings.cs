@@ -371,7 +371,7 @@ namespace Graphics.Objects.Properties
             Kernel.Tag.EnumTagType tagType = this.TagType;
             switch (tagType)
             {
-                case Kernel.Tag.EnumTagType.BOOL:
+                case Kernel.Tag.EnumTagType.Boolean:
                 {
                     if (TryParseBoolean(value, out var boolValue))
                     {
@@ -379,7 +379,7 @@ namespace Graphics.Objects.Properties
                     }
                     break;
                 }
-                case Kernel.Tag.EnumTagType.FLOAT_CONVERT:
+                case Kernel.Tag.EnumTagType.Float:
                 {
                     // float and DateTime parse with the current culture, so the separators
                     // accepted depend on the user's settings.
@@ -389,7 +389,7 @@ namespace Graphics.Objects.Properties
                     }
                     break;
                 }
-                case Kernel.Tag.EnumTagType.INT:
+                case Kernel.Tag.EnumTagType.Integer:
                 {
                     if (int.TryParse(value, out var intValue))
                     {
@@ -397,7 +397,7 @@ namespace Graphics.Objects.Properties
                     }
                     break;
                 }
-                case Kernel.Tag.EnumTagType.DATETIME:
+                case Kernel.Tag.EnumTagType.DateTime:
                 {
                     if (DateTime.TryParse(value, out var dateValue))
                     {
@@ -423,14 +423,14 @@ namespace Graphics.Objects.Properties
             Kernel.Tag.EnumTagType tagType = this.TagType;
             switch (tagType)
             {
-                case Kernel.Tag.EnumTagType.NONE:
-                case Kernel.Tag.EnumTagType.STRING:
+                case Kernel.Tag.EnumTagType.None:
+                case Kernel.Tag.EnumTagType.String:
                     // GroupBy uses the default string comparer, so "A" and "a" are not duplicates
                     // here, although IsValueDuplicated treats them as equal.
                     var valueGroups = dataRows.GroupBy(row => row.Field<string>("Value")).Where(group => group.Count() > 1 && !string.IsNullOrEmpty(group.Key)).Select(group => group.Key);
                     duplicatedRowIndices = dataRows.Where(row => valueGroups.Contains(row["Value"])).Select(row => ConfigurationTable.Rows.IndexOf(row)).ToHashSet();
                     break;
-                case Kernel.Tag.EnumTagType.INT:
+                case Kernel.Tag.EnumTagType.Integer:
                     // A parsed value is re-formatted to build the key, for example "5", "05" and
                     // "+5" all become "5". Text that does not parse keeps its raw form as the key.
                     var intGroups = dataRows.GroupBy(row => int.TryParse(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString() : row.Field<string>("Value")).Where(group => group.Count() > 1 && !string.IsNullOrEmpty(group.Key)).Select(group => group.Key);
@@ -442,20 +442,20 @@ namespace Graphics.Objects.Properties
                         }).Select(row => ConfigurationTable.Rows.IndexOf(row))
                         .ToHashSet();
                     break;
-                case Kernel.Tag.EnumTagType.FLOAT_CONVERT:
+                case Kernel.Tag.EnumTagType.Float:
                     // Keys are formatted with the invariant culture, so equal floats always give
                     // the same key text.
                     var floatGroups = dataRows.GroupBy(row => float.TryParse(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString(CultureInfo.InvariantCulture) : row.Field<string>("Value")).Where(group => group.Count() > 1 && !string.IsNullOrEmpty(group.Key)).Select(group => group.Key);
                     duplicatedRowIndices = dataRows.Where(row => floatGroups.Contains(!float.TryParse(row.Field<string>("Value"), out var parsedValue) ? row.Field<string>("Value") : parsedValue.ToString(CultureInfo.InvariantCulture)))
                         .Select(row => ConfigurationTable.Rows.IndexOf(row)).ToHashSet();
                     break;
-                case Kernel.Tag.EnumTagType.BOOL:
+                case Kernel.Tag.EnumTagType.Boolean:
                     // "1", "true" and " TRUE " all give the key "True".
                     var boolGroups = dataRows.GroupBy(row => TryParseBoolean(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString(CultureInfo.InvariantCulture) : row.Field<string>("Value")).Where(group => group.Count() > 1 && !string.IsNullOrEmpty(group.Key)).Select(group => group.Key);
                     duplicatedRowIndices = dataRows.Where(row => boolGroups.Contains(TryParseBoolean(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString(CultureInfo.InvariantCulture) : row.Field<string>("Value")))
                         .Select(row => ConfigurationTable.Rows.IndexOf(row)).ToHashSet();
                     break;
-                case Kernel.Tag.EnumTagType.DATETIME:
+                case Kernel.Tag.EnumTagType.DateTime:
                     var dateTimeGroups = dataRows.GroupBy(row => DateTime.TryParse(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString(CultureInfo.InvariantCulture) : row.Field<string>("Value")).Where(group => group.Count() > 1 && !string.IsNullOrEmpty(group.Key)).Select(group => group.Key);
                     duplicatedRowIndices = dataRows.Where(row => dateTimeGroups.Contains(DateTime.TryParse(row.Field<string>("Value"), out var parsedValue) ? parsedValue.ToString(CultureInfo.InvariantCulture) : row.Field<string>("Value")))
                         .Select(row => ConfigurationTable.Rows.IndexOf(row)).ToHashSet();
@@ -475,28 +475,28 @@ namespace Graphics.Objects.Properties
             Kernel.Tag.EnumTagType tagType = this.TagType;
             switch (tagType)
             {
-                case Kernel.Tag.EnumTagType.INT:
+                case Kernel.Tag.EnumTagType.Integer:
                     if (int.TryParse(value, out var intValue))
                     {
                         return dataRows.Any(row => int.TryParse(row.Field<string>("Value"), out var parsedValue) && parsedValue == intValue);
                     }
 
                     break;
-                case Kernel.Tag.EnumTagType.BOOL:
+                case Kernel.Tag.EnumTagType.Boolean:
                     if (TryParseBoolean(value, out var boolValue))
                     {
                         return dataRows.Any(row => TryParseBoolean(row.Field<string>("Value"), out var parsedValue) && parsedValue == boolValue);
                     }
 
                     break;
-                case Kernel.Tag.EnumTagType.FLOAT_CONVERT:
+                case Kernel.Tag.EnumTagType.Float:
                     if (float.TryParse(value, out var floatValue))
                     {
                         return dataRows.Any(row => float.TryParse(row.Field<string>("Value"), out var parsedValue) && parsedValue == floatValue);
                     }
 
                     break;
-                case Kernel.Tag.EnumTagType.DATETIME:
+                case Kernel.Tag.EnumTagType.DateTime:
                     if (DateTime.TryParse(value, out var dateTimeValue))
                     {
                         return dataRows.Any(row => DateTime.TryParse(row.Field<string>("Value"), out var parsedValue) && parsedValue == dateTimeValue);

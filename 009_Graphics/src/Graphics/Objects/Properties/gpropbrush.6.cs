@@ -63,7 +63,7 @@ namespace Graphics.Objects.Properties
                             // The event is created only on activation; a later call with activate
                             // false passes the same stored event, so unsubscribing matches the
                             // earlier subscription.
-                            brushChanging = engine.CreateEvent(EngEventType.Tag, TagEventType.Property);
+                            brushChanging = engine.CreateEvent(EngEventType.Tag, TagEventType.PROPERTIESCHANGED);
                             brushChanging.Aux = strFormula;
                             brushChanging.Info = meProp;
                             brushChanging.Handler = handler;
@@ -254,7 +254,7 @@ namespace Graphics.Objects.Properties
                 {
                     // A new event is created only on activation; deactivation must pass the event
                     // stored by the activating call.
-                    oEvent = oEngine.CreateEvent(EngEventType.Tag, TagEventType.Property);
+                    oEvent = oEngine.CreateEvent(EngEventType.Tag, TagEventType.PROPERTIESCHANGED);
                     oEvent.Handler = oHandler;
                 }
                 oPropElem.Subscribe(oEvent, blnActivate, false);

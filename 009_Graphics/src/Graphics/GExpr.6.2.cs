@@ -1,7 +1,7 @@
 using DynamicExpresso;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Helpers.RegularExpressions;
+using static Kernel.Helpers.RegularExpressions;
 using Kernel.Logic;
 using Kernel.Tag;
 using System;

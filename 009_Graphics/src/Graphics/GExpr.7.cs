@@ -4,10 +4,7 @@ using System;
 using System.ComponentModel;
 using Kernel.Helpers;
 using System.Xml.Serialization;
-using static Graphics.Objects.Properties.GraphicPropertiesAdapter;
 using Kernel.Exceptions;
-using static Kernel.Tag.TagsHelper;
-using static Kernel.DynamicIL;
 
 namespace Graphics
 {

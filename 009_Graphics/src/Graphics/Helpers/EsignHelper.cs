@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using WPFHelpers.Dialogs;
-using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 
 namespace Graphics.Helpers
 {

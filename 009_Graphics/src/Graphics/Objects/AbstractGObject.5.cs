@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using static Graphics.Objects.GExpr;
 using Point = System.Windows.Point;
 
 namespace Graphics.Objects

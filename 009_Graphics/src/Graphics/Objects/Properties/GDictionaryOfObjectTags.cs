@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using WPFHelpers.Collections;
-using static Graphics.Objects.FInterface;
 
 namespace Graphics.Objects.Properties
 {

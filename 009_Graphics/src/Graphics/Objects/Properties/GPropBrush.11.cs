@@ -84,13 +84,13 @@ namespace Graphics.Objects.Properties
                     int index = parsedExpression.LastIndexOf(';');
                     if (index != -1)
                     {
-                        minExpression = parsedExpression.Substring(0, index + 1) + (int)Kernel.Tag.PropArrayNames.EXP_MIN;
-                        maxExpression = parsedExpression.Substring(0, index + 1) + (int)Kernel.Tag.PropArrayNames.EXP_MAX;
+                        minExpression = parsedExpression.Substring(0, index + 1) + (int)Kernel.Tag.PropArrayNames.MinValue;
+                        maxExpression = parsedExpression.Substring(0, index + 1) + (int)Kernel.Tag.PropArrayNames.MaxValue;
                     }
                     else if (parsedExpression.EndsWith('#'))
                     {
-                        minExpression = parsedExpression + "." + Kernel.Tag.PropArrayNames.EXP_MIN.ToString().ToUpper();
-                        maxExpression = parsedExpression + "." + Kernel.Tag.PropArrayNames.EXP_MAX.ToString().ToUpper();
+                        minExpression = parsedExpression + "." + Kernel.Tag.PropArrayNames.MinValue.ToString().ToUpper();
+                        maxExpression = parsedExpression + "." + Kernel.Tag.PropArrayNames.MaxValue.ToString().ToUpper();
                     }
                 }
                 else

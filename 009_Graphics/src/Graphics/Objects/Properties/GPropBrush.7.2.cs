@@ -119,14 +119,14 @@ namespace Graphics.Objects.Properties
             }
             else // запрашиваем из тагов этих полей
             {
-                propertiesToQuery.AddRange(new[] { (byte)PropArrayNames.MinEu, (byte)PropArrayNames.MaxEu });
+                propertiesToQuery.AddRange(new[] { (byte)PropArrayNames.MinValue, (byte)PropArrayNames.MaxValue });
                 // A null result is treated as empty, so missing entries come out as null outputs
                 // rather than exceptions.
                 var limits = ViewerTagManager.GetTagProperties(sTag, propertiesToQuery) ?? new Dictionary<int, ITagProperty>();
 
                 currentValue = limits.ContainsKey((int)PropArrayNames.Value) ? limits[(int)PropArrayNames.Value] : null;
-                minValue = limits.ContainsKey((int)PropArrayNames.MinEu) ? limits[(int)PropArrayNames.MinEu] : null;
-                maxValue = limits.ContainsKey((int)PropArrayNames.MaxEu) ? limits[(int)PropArrayNames.MaxEu] : null;
+                minValue = limits.ContainsKey((int)PropArrayNames.MinValue) ? limits[(int)PropArrayNames.MinValue] : null;
+                maxValue = limits.ContainsKey((int)PropArrayNames.MaxValue) ? limits[(int)PropArrayNames.MaxValue] : null;
 
                 return limits;
             }

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media;
-using KernelUtilsHelpers = Kernel.Utils.Helpers;
 
 namespace Graphics.Objects.Properties
 {
@@ -89,13 +88,13 @@ namespace Graphics.Objects.Properties
             }
             else
             {
-                requiredProperties.Add((byte)Kernel.Tag.PropArrayNames.DynLimInf);
-                requiredProperties.Add((byte)Kernel.Tag.PropArrayNames.DynLimSup);
+                requiredProperties.Add((byte)Kernel.Tag.PropArrayNames.MinValue);
+                requiredProperties.Add((byte)Kernel.Tag.PropArrayNames.MaxValue);
                 Dictionary<int, ITagProperty> xr = ViewerTagManager.GetTagProperties(fillTag, requiredProperties) ?? new Dictionary<int, ITagProperty>();
 
                 fillTagProperty = xr.ContainsKey((int)Kernel.Tag.PropArrayNames.Value) ? xr[(int)Kernel.Tag.PropArrayNames.Value] : null;
-                minValueTagProperty = xr.ContainsKey((int)Kernel.Tag.PropArrayNames.DynLimInf) ? xr[(int)Kernel.Tag.PropArrayNames.DynLimInf] : null;
-                maxValueTagProperty = xr.ContainsKey((int)Kernel.Tag.PropArrayNames.DynLimSup) ? xr[(int)Kernel.Tag.PropArrayNames.DynLimSup] : null;
+                minValueTagProperty = xr.ContainsKey((int)Kernel.Tag.PropArrayNames.MinValue) ? xr[(int)Kernel.Tag.PropArrayNames.MinValue] : null;
+                maxValueTagProperty = xr.ContainsKey((int)Kernel.Tag.PropArrayNames.MaxValue) ? xr[(int)Kernel.Tag.PropArrayNames.MaxValue] : null;
 
                 return xr;
             }

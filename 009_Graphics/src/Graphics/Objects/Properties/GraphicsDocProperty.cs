@@ -8,7 +8,6 @@ using System.Windows;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using AvalonDock;
 using Kernel.Helpers;
-using AttributeHelper = ConfigSuite.AttributeHelper;
 using ConfigSuite.Security;
 using System.Security;
 using ConfigSuite.Internationalization;

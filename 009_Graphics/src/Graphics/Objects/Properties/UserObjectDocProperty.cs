@@ -8,7 +8,6 @@ using AvalonDock;
 using ConfigSuite.AttributeHelper;
 using Editors;
 using Kernel.Messages;
-using static Graphics.Objects.Properties.ObjectDocProperty;
 
 using Kernel.Logic;
 using Kernel;

@@ -453,3 +453,14 @@ public interface IGTrendScottPlot : IAbstractGObject
 
 	void UpdateStartDate(DateTime date);
 }
+
+/// <summary>
+/// Gives a script's size or location wrapper (ScriptGSize, ScriptGLocation) the object's present value
+/// of one side.
+/// </summary>
+public delegate double RequestSizeLocationValueHandler(ESizeLocation side);
+
+/// <summary>
+/// Writes a value a script set on a size or location wrapper back to the object.
+/// </summary>
+public delegate void SetSizeLocationValueHandler(ESizeLocation side, double value);

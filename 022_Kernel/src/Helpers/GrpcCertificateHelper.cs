@@ -13,7 +13,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace Kernel.Helpers
 {
-    public abstract class GrpcCertificateHelper
+    public abstract partial class GrpcCertificateHelper
     {
         private static GrpcChannel channel = null;
         private static readonly object channelLock = new object();

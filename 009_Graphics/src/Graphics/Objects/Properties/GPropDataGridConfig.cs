@@ -295,7 +295,7 @@ namespace Graphics.Objects.Properties
 
         public void UpdateTooltip()
         {
-            this.SetChanged(nameof(TooltipName));
+            this.SetChanged("TooltipName");
         }
     }
 }

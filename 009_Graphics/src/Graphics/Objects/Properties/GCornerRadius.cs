@@ -1,3 +1,4 @@
+using Editors;
 using Kernel.Helpers;
 using Kernel.Messages;
 using System;

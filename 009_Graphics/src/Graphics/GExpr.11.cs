@@ -66,10 +66,10 @@ namespace Graphics
                 return;
             if (disposing)
             {
-                if (engine != null)
+                if (engineInfo != null)
                 {
-                    engine.Dispose();
-                    engine = null;
+                    engineInfo.Dispose();
+                    engineInfo = null;
                 }
                 if (s_oLogicalCompiler != null)
                 {

@@ -25,7 +25,7 @@ using Path = System.IO.Path;
 namespace Graphics
 {
     [DataContract(Name = "GExpr", Namespace = "Graphics")]
-    public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, Tag.IEventHandler
+    public partial class GExpr : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, IDataErrorInfo, IDisposable, Kernel.Tag.IEventHandler
     {
 #if false // repeat of GExpr.12.cs
         [DataMember(Name = "ID", Order = 0)]
@@ -215,6 +215,7 @@ namespace Graphics
 #endif
 
 
+#if false // repeat of GExpr.12.cs (GetEngineNameEvent)
         /// <summary>
         /// Built once and cached; later container changes do not refresh it.
         /// </summary>
@@ -245,6 +246,7 @@ namespace Graphics
 
             return engine;
         }
+#endif
 
 #if false // repeat of GExpr.12.cs
         [Browsable(false)]

@@ -49,7 +49,7 @@ namespace Graphics
                     if (new TagKey(ViewerTagManager.GetPropertyFromName(sqname)).PropertyIndex != 0)
                         continue;
 
-                    TagKey tk = new TagKey(sqname, (byte)TagType.T);
+                    TagKey tk = new TagKey(sqname, (byte)PropArrayNames.ValueOnBadQuality);
                     if (tk == null)
                         continue;
 
@@ -63,7 +63,7 @@ namespace Graphics
                     if (tagPropComp.ValueBool)
                         continue;
 
-                    tagPropComp = ViewerTagManager.GetTagProperty(new TagKey(sqname, (byte)TagType.M), false);
+                    tagPropComp = ViewerTagManager.GetTagProperty(new TagKey(sqname, (byte)PropArrayNames.Quality), false);
                     if (tagPropComp == null)
                         continue;
 
@@ -166,7 +166,7 @@ namespace Graphics
                         continue;
 
                     // Obtenemos el ITagProperty antiguo
-                    ITagProperty oldTagProperty = ViewerTagManager.GetTagProperty(((TagKey)prop.Tag).Name, (byte)TagType.M, true);
+                    ITagProperty oldTagProperty = ViewerTagManager.GetTagProperty(((TagKey)prop.Tag).Name, (byte)PropArrayNames.Quality, true);
                     // Each old screen tag's M property is unsubscribed once, matching the single
                     // count added when it was resolved.
                     UnsubscribeTag(oldTagProperty);

@@ -13,7 +13,7 @@ namespace Kernel.Logic
 
         bool LastResultBool { get; }
 
-        bool IsStringConstant { get; }
+        bool IsStringConstant { get; set; }
 
         bool AssignValueToFirstTag { get; set; }
 
@@ -21,7 +21,7 @@ namespace Kernel.Logic
 
         bool AcceptNumericConstants { get; set; }
 
-        bool HasLanguage { get; }
+        bool HasLanguage { get; set; }
 
         bool HasScreenTagExpression { get; }
 

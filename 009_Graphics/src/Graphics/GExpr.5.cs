@@ -225,7 +225,7 @@ namespace Graphics
 
 			// Substitution goes through the references in descending order of Value, so this sort
 			// decides which reference is replaced first.
-			ets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderByDescending(ets, ab => ab.Value));
+			ets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderByDescending(ets, ab => ab.Code));
 
 			return ets;
 		}

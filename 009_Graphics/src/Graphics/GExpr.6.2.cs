@@ -90,7 +90,7 @@ namespace Graphics
             }
             // Results are sorted by Macro in descending order. When no tags are found, or the
             // container has no document type listed here, an empty array is returned.
-            stStatus = stStatus.OrderByDescending(s => s.Macro).ToArray();
+            stStatus = stStatus.OrderByDescending(s => s.Code).ToArray();
             return stStatus;
         }
 

@@ -280,7 +280,7 @@ namespace Graphics.Objects
         [Browsable(false)]
         public virtual IDocumentLogic CompiledObject
         {
-            get { return compiledObject ?? ParentGroup?.CompiledObject ?? ParentDocument?.CompiledObject; }
+            get { return compiledObject ?? ParentGroup?.CompiledObject ?? ParentDocument?.DocLogic; }
             set { compiledObject = value; }
         }
 
@@ -635,7 +635,16 @@ namespace Graphics.Objects
 
         public virtual void UpdateLanguageExpression()
         {
-            tooltipExpression?.UpdateLanguageExpression();
+            tooltipExpression?.UpdateLanguageExpression(tooltipExpression.Expression);
+        }
+
+        /// <summary>
+        /// The logical unit of the screen's own code, which the object's expressions compile against.
+        /// </summary>
+        [Browsable(false)]
+        public Kernel.Logic.ILogicalUnit DocumentUnit
+        {
+            get { return ParentDocument?.getDocumentUnit(); }
         }
 
         /// <summary>

@@ -16,15 +16,28 @@ errs=set()
 for l in open(sys.argv[1],errors='replace'):
     x=rx.match(l.strip())
     if x: errs.add(x.groups())
+# A class-level error (a member the class doesn't implement) is reported at its first partial declaration;
+# when that is a piece the core slice wrote for another slice's class (*.Core.cs), it counts in the slice
+# that holds the class's own pieces.
+owner={}
+for f,sl in m.items():
+    b=os.path.basename(f).split('.')[0]
+    if sl!='Core' and b not in owner: owner[b]=sl
+def slice_of(e):
+    rel=os.path.relpath(e[0],root)
+    sl=m.get(rel, 'other:'+rel.split('/')[0])
+    if sl=='Core' and rel.endswith('.Core.cs') and e[3] in ('CS0534','CS0535','CS0738'):
+        c=re.match(r"'([A-Za-z_0-9]+)'",e[4])
+        if c and c.group(1) in owner: return owner[c.group(1)]
+    return sl
 per=collections.Counter(); other=collections.Counter()
 for e in errs:
-    rel=os.path.relpath(e[0],root)
-    per[m.get(rel, 'other:'+rel.split('/')[0])]+=1
+    per[slice_of(e)]+=1
 for k,v in sorted(per.items()): print(f'{k}\t{v}')
 print('total',len(errs))
 if len(sys.argv)>2:
     sl=sys.argv[2]
-    sel=[e for e in errs if m.get(os.path.relpath(e[0],root),'other')==sl or (sl=='other' and os.path.relpath(e[0],root) not in m)]
+    sel=[e for e in errs if slice_of(e)==sl or (sl=='other' and os.path.relpath(e[0],root) not in m)]
     codes=collections.Counter(e[3] for e in sel)
     print(codes.most_common())
     mode=sys.argv[3] if len(sys.argv)>3 else 'msg'

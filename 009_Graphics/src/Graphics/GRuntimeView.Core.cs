@@ -63,6 +63,14 @@ namespace Graphics
             get { return presentationCanvas == null || ActualHeight <= 0 ? 0 : Math.Max(0, ActualHeight - presentationCanvas.ActualHeight); }
         }
 
+        /// <summary>
+        /// The value, as text, of a screen tag (or screen tag expression) of the screen shown.
+        /// </summary>
+        public string this[string sVar]
+        {
+            get { return Convert.ToString((Document as GDocument)?.DocLogic?.getScreenTagValue(sVar)); }
+        }
+
         public void Maximize()
         {
             WindowState = WindowState.Maximized;

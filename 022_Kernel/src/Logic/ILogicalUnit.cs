@@ -54,7 +54,7 @@ namespace Kernel.Logic
 
         void UnregisterOnParseLineEvent(ParseLineHandler handler);
 
-        object Execute(object[] lst = null);
+        object Execute(params object[] lst);
 
         T Execute<T>(object[] lst = null);
 

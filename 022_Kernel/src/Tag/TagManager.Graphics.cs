@@ -7,6 +7,25 @@ namespace Kernel.Tag
     public partial class TagManager
     {
         /// <summary>
+        /// The type (EnumTagType's name, as ITypeString.StringType gives it) of the tag properties whose
+        /// type is their own rather than the tag's: a screen object asks it for "@Tag.Quality" and the like
+        /// (009 AbstractGObject). Value, InitialValue, MinValue, MaxValue and SetPoint have the tag's type.
+        /// </summary>
+        public static readonly System.Collections.Generic.IReadOnlyDictionary<string, string> PropertiesType =
+            new System.Collections.Generic.Dictionary<string, string>
+            {
+                { nameof(PropArrayNames.Name), nameof(EnumTagType.String) },
+                { nameof(PropArrayNames.Description), nameof(EnumTagType.String) },
+                { nameof(PropArrayNames.TimeStamp), nameof(EnumTagType.DateTime) },
+                { nameof(PropArrayNames.Quality), nameof(EnumTagType.Integer) },
+                { nameof(PropArrayNames.RetentiveValue), nameof(EnumTagType.Boolean) },
+                { nameof(PropArrayNames.Comm), nameof(EnumTagType.String) },
+                { nameof(PropArrayNames.OpcAccess), nameof(EnumTagType.Integer) },
+                { nameof(PropArrayNames.EngUnits), nameof(EnumTagType.String) },
+                { nameof(PropArrayNames.ValueOnBadQuality), nameof(EnumTagType.Boolean) },
+            };
+
+        /// <summary>
         /// The id of the group document with this full name (names compared ignoring case, as paths are);
         /// null when no group has it.
         /// </summary>

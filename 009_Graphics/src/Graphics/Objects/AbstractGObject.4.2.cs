@@ -122,8 +122,8 @@ namespace Graphics.Objects
                     size.Width.UnregisterOnAcceptValueDouble(AcceptObjectWidth);
                     size.Height.UnregisterOnAcceptValueDouble(AcceptObjectHeight);
 
-                    location.Top.UnregisterOnAcceptValueDouble(acceptObjectTop);
-                    location.Left.UnregisterOnAcceptValueDouble(acceptObjectLeft);
+                    location.Top.UnregisterOnAcceptValueDouble(AcceptObjectTop);
+                    location.Left.UnregisterOnAcceptValueDouble(AcceptObjectLeft);
 
                     Name.UnregisterOnAcceptValue(validateGraphicObjectName);
                 }

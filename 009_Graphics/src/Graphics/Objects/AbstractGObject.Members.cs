@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ConfigSuite.Internationalization;
@@ -87,7 +88,6 @@ namespace Graphics.Objects
         private IGraphicSecurity parentSecurity;
         private DesignerItemDecorator decorator;
         private Brush strokeMarker = Brushes.Black;
-        private bool selected;
         private bool validated;
         private readonly List<string> expandedPropertiesCategories = new List<string>();
         private readonly List<CsToJsObject> csToJsObjects = new List<CsToJsObject>();
@@ -312,11 +312,14 @@ namespace Graphics.Objects
             get { return "tt"; }
         }
 
-        [Browsable(false)]
-        public bool Selected
+        /// <summary>
+        /// Raised when the object is picked with the mouse (ISelectable).
+        /// </summary>
+        public event MouseButtonEventHandler Selected;
+
+        protected void OnSelected(MouseButtonEventArgs e)
         {
-            get { return selected; }
-            set { selected = value; }
+            Selected?.Invoke(this, e);
         }
 
         [Browsable(false)]
@@ -570,7 +573,7 @@ namespace Graphics.Objects
             return ValidateScreenTags(screenTag, ParentDocument?.ScreenTags);
         }
 
-        public GraphicEditorReference GetEditorReference()
+        public EditorReference GetEditorReference()
         {
             return new GraphicEditorReference(nameValue?.Text, 1, null);
         }

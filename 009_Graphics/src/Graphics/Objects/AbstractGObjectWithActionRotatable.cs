@@ -63,10 +63,28 @@ namespace Graphics.Objects
                 centerMarker.CenterX = 0.5;
                 centerMarker.CenterY = 0.5;
             }
-            angle.AngleRotateTransform.CenterX = centerMarker.CenterX * Size._Width;
-            angle.AngleRotateTransform.CenterY = centerMarker.CenterY * Size._Height;
-            centerMarker._Left = angle.AngleRotateTransform.CenterX - 4;
-            centerMarker._Top = angle.AngleRotateTransform.CenterY - 4;
+            // The rotation turns about the component's render-transform origin plus its own centre, so the
+            // origin (UpdateRotatedCenter) is taken off to keep the turn about the marker.
+            angle.AngleRotateTransform.CenterX = (centerMarker.CenterX - rotatedOriginX) * Size._Width;
+            angle.AngleRotateTransform.CenterY = (centerMarker.CenterY - rotatedOriginY) * Size._Height;
+            centerMarker._Left = centerMarker.CenterX * Size._Width - 4;
+            centerMarker._Top = centerMarker.CenterY * Size._Height - 4;
+        }
+
+        private double rotatedOriginX;
+        private double rotatedOriginY;
+
+        /// <summary>
+        /// The centre thumb placed the centre of rotation by hand on a component that turns about the given
+        /// render-transform origin (fractions of its size): the centre is kept where it was put (no longer
+        /// the middle) and the next UpdateObjectCenter allows for that origin.
+        /// </summary>
+        public void UpdateRotatedCenter(double originX, double originY)
+        {
+            rotatedOriginX = originX;
+            rotatedOriginY = originY;
+            centerMarker.PositionCenter = false;
+            centerMarker.RotatedCenterCalculated = true;
         }
 
         /// <summary>

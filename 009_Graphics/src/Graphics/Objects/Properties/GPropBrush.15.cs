@@ -34,7 +34,7 @@ namespace Graphics.Objects.Properties {
                 // starting a second load.
                 isBackgroundAnimated = true;
                 try {
-                    var ret = await LoadAnimatedBackground(element);
+                    var ret = await CreateAnimatedBackground(element);
                     return ret;
                 } finally {
                     // Cleared even when loading throws, so a failed load never blocks later calls.

@@ -1,4 +1,5 @@
 using ConfigSuite;
+using ProjectSettings = ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
 using Editors;
 using Kernel;

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 
 using Editors;
+using Editors.PropertyObjects;
 
 using Kernel.Messages;
 using Kernel;

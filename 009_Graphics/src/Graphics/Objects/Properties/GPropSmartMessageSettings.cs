@@ -14,6 +14,7 @@ using ConfigSuite.ProjectSettings;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Kernel.Helpers;
 using Kernel.Messages;
+using Editors;
 using MessageData = Kernel.Messages.MessageData;
 
 namespace Graphics.Objects.Properties

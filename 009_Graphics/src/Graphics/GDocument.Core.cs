@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using Graphics.Objects;
@@ -148,6 +152,41 @@ namespace Graphics
             if (!string.IsNullOrEmpty(printerName))
                 dialog.PrintQueue = new System.Printing.LocalPrintServer().GetPrintQueue(printerName);
             dialog.PrintVisual(panel, Name);
+        }
+
+        /// <summary>
+        /// For the HTML export's rewriting of translated calls (AbstractPropertyContainer.FixObjectCalls):
+        /// each script interface an object of the screen offers (its script wrapper's interfaces, e.g.
+        /// "IGroupScreen", "IMultitagViewer", "IGrouping") to a regular-expression alternation of those
+        /// objects' names ("gs1|gs2"). Objects inside groupings count; read anew at each call.
+        /// </summary>
+        public Dictionary<string, string> RegexObjects
+        {
+            get
+            {
+                var namesByInterface = new Dictionary<string, List<string>>();
+                var pending = new Stack<IGraphicObject>(Items ?? Enumerable.Empty<IGraphicObject>());
+                while (pending.Count > 0)
+                {
+                    IGraphicObject graphicObject = pending.Pop();
+                    if (graphicObject == null)
+                        continue;
+                    if (graphicObject is GGrouping grouping && grouping.Children != null)
+                        foreach (IGraphicObject child in grouping.Children)
+                            pending.Push(child);
+                    string name = graphicObject.Name?.Text;
+                    Type wrapper = graphicObject.getScriptWrapper();
+                    if (string.IsNullOrEmpty(name) || wrapper == null)
+                        continue;
+                    foreach (Type scriptInterface in wrapper.GetInterfaces())
+                    {
+                        if (!namesByInterface.TryGetValue(scriptInterface.Name, out List<string> names))
+                            namesByInterface[scriptInterface.Name] = names = new List<string>();
+                        names.Add(Regex.Escape(name));
+                    }
+                }
+                return namesByInterface.ToDictionary(entry => entry.Key, entry => string.Join("|", entry.Value));
+            }
         }
     }
 }

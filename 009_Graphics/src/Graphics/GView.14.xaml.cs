@@ -128,7 +128,7 @@ namespace Graphics
                 {
                     gGrouping.RemoveChild(oNewGraphic);
                     IGraphicObject newGraphic = (oNewGraphic as ICloneable).Clone() as IGraphicObject;
-                    m_oUndoRedoHistory.Do(new GroupMementos.ChildReparentMemento(-1, gGrouping.ParentGroup, newGraphic));
+                    m_oUndoRedoHistory.Do(new global::Graphics.Undo.GroupingMementos.GroupChildRemovalMemento(-1, gGrouping.ParentGroup, newGraphic));
                     gGrouping.ParentGroup.AddChild(newGraphic);
                     // The offset shift runs with InUndoRedo set, so it is not recorded as an edit
                     // of its own.

@@ -55,7 +55,7 @@ namespace Graphics
         siz._Height = obj.Size._Height;
         siz._WidthTag = obj.Size._WidthTag;
         siz._HeightTag = obj.Size._HeightTag;
-        m_oUndoRedoHistory.Do(new MoveObjectMemento(index, siz, loc));
+        m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(index, siz, loc));
 
         obj.Location.Left.Value += x;
         obj.Location.Top.Value += y;
@@ -91,7 +91,7 @@ namespace Graphics
       }
 
       // A negative index means the object is not top-level; a group child is recorded with a
-      // GroupMemento instead.
+      // GroupChildMemento instead.
       if (indexInGraphicObjects >= 0)
       {
         m_oUndoRedoHistory.Do(new RemoveMemento(indexInGraphicObjects, indexInDoc, obj2));
@@ -103,7 +103,7 @@ namespace Graphics
         {
           if (g.ParentGroup != null)
           {
-            m_oUndoRedoHistory.Do(new GroupMemento(indexInGraphicObjects,
+            m_oUndoRedoHistory.Do(new global::Graphics.Undo.GroupingMementos.GroupChildMemento(indexInGraphicObjects,
               g.ParentGroup, g.Clone() as IGraphicObject));
           }
         }

@@ -259,11 +259,11 @@ namespace Graphics
                         int iOriginalSizeIndex = this.m_oSelectedObjects.IndexOf(val);
                         if (this.m_oOriginalSize.Count > iOriginalSizeIndex && this.m_oOriginalLocation.Count > iOriginalSizeIndex)
                         {
-                            this.m_oUndoRedoHistory.Do(new SizeLocationMemento(iGraphObjectidx, this.m_oOriginalSize[iOriginalSizeIndex], this.m_oOriginalLocation[iOriginalSizeIndex]));
+                            this.m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(iGraphObjectidx, this.m_oOriginalSize[iOriginalSizeIndex], this.m_oOriginalLocation[iOriginalSizeIndex]));
                         }
                         else
                         {
-                            this.m_oUndoRedoHistory.Do(new SizeLocationMemento(iGraphObjectidx, new GSize(), new GLocation()));
+                            this.m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(iGraphObjectidx, new GSize(), new GLocation()));
                         }
                     }
                     this.m_oUndoRedoHistory.EndCompoundDo();

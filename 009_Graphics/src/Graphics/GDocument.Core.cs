@@ -188,5 +188,26 @@ namespace Graphics
                 return namesByInterface.ToDictionary(entry => entry.Key, entry => string.Join("|", entry.Value));
             }
         }
+
+        /// <summary>
+        /// Set by the HTML export when an object's expression or script could not be turned into the
+        /// page's script (the export logs it); the export reports it and clears it at its end.
+        /// </summary>
+        public bool HasError { get; set; }
+
+        /// <summary>
+        /// The way from the screen's exported page back to the web folder's root, the prefix of the
+        /// pages' links to the web API, images and other screens: "./" for a screen at the top,
+        /// "../" for each folder of its full name (FullNameDocument "Main\\Overview" gives "../").
+        /// </summary>
+        public string WebRelativePath
+        {
+            get
+            {
+                string fullName = FullNameDocument ?? "";
+                int depth = fullName.Trim('\\', '/').Count(c => c == '\\' || c == '/');
+                return depth == 0 ? "./" : string.Concat(Enumerable.Repeat("../", depth));
+            }
+        }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using WPFHelpers;
-using Internationalization = ConfigSuite.Internationalization;
 
 namespace Graphics.Objects
 {

@@ -11,8 +11,6 @@ using System.Windows;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media;
 using ConfigSuite;
-using Internationalization = ConfigSuite.Internationalization;
-using ProjectSettings = ConfigSuite.ProjectSettings;
 using WPFHelpers;
 
 namespace Graphics.Objects.Properties

@@ -1,5 +1,4 @@
 using ConfigSuite;
-using ProjectSettings = ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
 using Editors;
 using Kernel;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using Kernel.Helpers;
 using WPFHelpers.Dialogs;
 

@@ -10,7 +10,6 @@ using Kernel.Helpers;
 using Graphics.Objects.Properties;
 using ConfigSuite.Internationalization;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
-using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 using Kernel.Messages;
 using Graphics.Objects.Adorners;
 using WPFHelpers.Controls;

@@ -10,7 +10,6 @@ using ConfigSuite.AttributeHelper;
 using Editors.PropertyObjects;
 using Kernel.Helpers;
 using Kernel.Tag;
-using RuntimeConfiguration = ConfigSuite.RuntimeConfiguration;
 
 namespace Graphics.Objects.ChartObjects;
 

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using AttributeHelper = ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects.Properties;
 

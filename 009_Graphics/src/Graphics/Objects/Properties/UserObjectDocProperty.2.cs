@@ -13,7 +13,6 @@ using Kernel.Messages;
 using Memento;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 
-using AttributeHelper = ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects.Properties
 {

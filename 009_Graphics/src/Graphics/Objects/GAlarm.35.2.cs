@@ -79,7 +79,6 @@ namespace Graphics.Objects
         {
             public GAlarm Owner;
             public object Sender;
-#endif
             public PropertyChangedEventArgs EventArgs;
 
             internal void RaisePropertyChanged()
@@ -87,6 +86,7 @@ namespace Graphics.Objects
                 Owner.OnElementPropertyChanged(Sender, EventArgs);
             }
         }
+#endif
 
         private sealed class AlarmTypePathHolder
         {
@@ -206,8 +206,8 @@ namespace Graphics.Objects
             {
                 return column.SortMemberPath == SortPath;
             }
-#endif
         }
+#endif
 
         private sealed class HistoryNewerCheck
         {

@@ -19,7 +19,7 @@ namespace ClearMementos
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
             // Collection n is stored at index n + 1 of the target list.
-            var tunItems = (RENRIVANObservableCollectionWpf<TunItem>)target[tunIndex + 1];
+            var tunItems = (PHIObservableCollectionWpf<TunItem>)target[tunIndex + 1];
             // The inverse snapshots the items before they are cleared.
             SetCollectionMemento memento = new SetCollectionMemento(tunIndex, tunItems);
             tunItems.Clear();

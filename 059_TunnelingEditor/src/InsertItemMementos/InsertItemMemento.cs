@@ -30,7 +30,7 @@ namespace InsertItemMementos
 
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
-            var tunItems = (RENRIVANObservableCollectionWpf<TunItem>)target[tunIndex + 1];
+            var tunItems = (PHIObservableCollectionWpf<TunItem>)target[tunIndex + 1];
             RemoveAtMemento memento = new RemoveAtMemento(tunIndex, itemRow, itemCol);
             // Inserts a copy held by this step; restoring twice would insert the same instance
             // twice.

@@ -23,7 +23,7 @@ namespace RemoveAtMementos
         public override IMemento<ArrayList> Restore(ArrayList target)
         {
             // Collection n is stored at index n + 1 of the target list.
-            var tunItems = (RENRIVANObservableCollectionWpf<TunItem>)target[tunIndex + 1];
+            var tunItems = (PHIObservableCollectionWpf<TunItem>)target[tunIndex + 1];
             // itemCol is the position actually removed; itemRow is only carried through to the
             // inverse step.
             InsertItemMemento memento = new InsertItemMemento(tunIndex, itemRow, itemCol, tunItems[itemCol].Clone() as TunItem);

@@ -22,7 +22,7 @@ namespace RemoveItemMementos
         {
             // Slot zero of the target list holds something else, so tunneling collection n sits at
             // index n + 1.
-            var tunItems = (RENRIVANObservableCollectionWpf<TunItem>)target[tunIndex + 1];
+            var tunItems = (PHIObservableCollectionWpf<TunItem>)target[tunIndex + 1];
             var item = tunItems[itemRow];
             // IndexOf returns the first equal item, which may differ from itemRow if items compare
             // equal.

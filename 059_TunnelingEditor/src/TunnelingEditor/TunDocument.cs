@@ -507,7 +507,7 @@ namespace TunnelingEditor
                 {
                     //enumerate all tags
                     GeneralTagEnumerator _enum = new GeneralTagEnumerator(tagName, null);
-                    while (_enum.MoveNext() && _enum.Current.ErrorCode.Key == EnumTagStringErrors.CWE_0)
+                    while (_enum.MoveNext() && _enum.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                     {
                         ITag tag = _enum.FindTag(_enum.Current) as ITag;
                         if (tag != null)
@@ -868,7 +868,7 @@ namespace TunnelingEditor
                         if (tagEnum.Current != null)
                         {
                             KeyValuePair<EnumTagStringErrors, string> error = tagEnum.Current.ErrorCode;
-                            if (error.Key != EnumTagStringErrors.CWE_0)
+                            if (error.Key != EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", error.Key, error.Value), Name, "Enable"), FullNameDocument, GetEditorReference("Enable")));
                                 result = false;

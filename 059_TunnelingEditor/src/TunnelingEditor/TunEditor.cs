@@ -13,6 +13,11 @@ namespace TunnelingEditor
     {
         public static IList<IEditor> SupportedEditors;
 
+        public TunEditor()
+            : base(new TunDocumentFactory(), new Tunneling.Editors.Views.TunnelingViewFactory())
+        {
+        }
+
         /// <summary>
         /// Clears and refills the shared list, so repeated calls leave exactly the two entries
         /// rather than duplicates.

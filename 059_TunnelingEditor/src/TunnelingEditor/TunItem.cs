@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Threading;
 using ConfigSuite.Internationalization;
 using System.Windows;
-using Editors.Commands;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Logic;
@@ -17,7 +16,7 @@ using System.Text.RegularExpressions;
 namespace TunnelingEditor
 {
     [DataContract(Namespace = "TunnelingEditor", Name = "TunItem")]
-    public class TunItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, Kernel.Tag.IReferencedObject, IComparable, IDisposable
+    public partial class TunItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, Kernel.Tag.IReferencedObject, IComparable, IDisposable
     {
         // Delegate for CanConfigureDirection
         #region Delegate CanConfigureDirection
@@ -565,7 +564,7 @@ namespace TunnelingEditor
                         {
                             // A tag-string error stops the scan but does not set HasError, so the
                             // item shows a message without being marked invalid.
-                            if (enumerator.Current.ErrorCode.Key != EnumTagStringErrors.ErrorNone)
+                            if (enumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 error = string.Format(StringTable.ErrorTag);
                                 WarningVisibility = Visibility.Visible;
@@ -587,7 +586,7 @@ namespace TunnelingEditor
                         enumerator = new TagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
                         if (enumerator.MoveNext())
                         {
-                            if (enumerator.Current.ErrorCode.Key != EnumTagStringErrors.ErrorNone)
+                            if (enumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 error = string.Format(StringTable.ErrorTag);
                                 WarningVisibility = Visibility.Visible;

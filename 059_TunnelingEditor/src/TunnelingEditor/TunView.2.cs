@@ -11,7 +11,6 @@ using WPFHelpers.Controls;
 using Memento;
 using System.ComponentModel;
 using ConfigSuite;
-using ConfigSuite.LayoutSettings.DrawingLayout;
 using ConfigSuite.ProjectSettings.LogLevel;
 using System.Windows.Input;
 using System.Collections;
@@ -19,8 +18,6 @@ using ConfigSuite.Internationalization;
 using System.Windows.Controls;
 
 using System.Windows.Documents;
-using Kernel.Messages.OutputPanel;
-using Kernel.Messages.Editor;
 
 namespace TunnelingEditor
 {

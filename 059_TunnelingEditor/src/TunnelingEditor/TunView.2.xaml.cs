@@ -64,7 +64,7 @@ namespace TunnelingEditor
 
                         // "G" writes the enum member name, or the numeric value if no member
                         // matches.
-                        list.Add(Enum.Format(typeof(EnumADeltaType), item.Direction, "G"));
+                        list.Add(Enum.Format(typeof(TunDirection), item.Direction, "G"));
 
                         if (item.TagRight.ToString().Contains(";"))
                         {

@@ -23,7 +23,14 @@ namespace Editors.Tests
         {
             ["PresentationFramework"] =
                 "namespace System.Windows { public class Window { } }" +
-                "namespace System.Windows.Controls { public class ScrollViewer { } }",
+                "namespace System.Windows.Controls { public class ScrollViewer { }" +
+                " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
+                " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
+                "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
+            ["PresentationCore"] =
+                "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
         };

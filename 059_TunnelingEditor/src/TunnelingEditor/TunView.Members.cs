@@ -25,15 +25,18 @@ namespace TunnelingEditor
         /// Brings the rows up to date once the document's items are in the view (after the view is
         /// built, the rows left to load are loaded, an undo or redo, a removal): numbers them,
         /// hooks the duplicate check on each one and keeps one blank row at the end for a new link.
+        /// Like the document's Filter, this leaves the document as dirty as it was.
         /// </summary>
         private void Rebuild(bool addArray)
         {
+            bool isDirty = Settings.IsDirty;
             AssignItemRows();
             foreach (TunItem item in Settings.Items)
             {
                 HookExpressionBoxes(item);
             }
             NewItemAdd(addArray);
+            Settings.IsDirty = isDirty;
         }
 
         private void HandleUpdate(bool addArray)

@@ -5,23 +5,18 @@ using System.ComponentModel;
 using WPFHelpers;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using Kernel.Storage;
 using RecipeEditor.Objects.Properties;
 using WPFHelpers.Collections;
 using Memento;
 using System.Windows;
 using Kernel.Engine;
 using Kernel.Tag;
-using Kernel.Recipe;
 using Editors;
 using Kernel.Helpers;
-using Kernel.Logger;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using Kernel.Messages;
 using Kernel;
-using Kernel.Storage.Editors;
-using Kernel.Menus.Editors;
 
 namespace RecipeEditor
 {
@@ -56,7 +51,7 @@ namespace RecipeEditor
                     // Each enumerated tag that reports an error adds its own message, so one
                     // trigger can produce several errors; the result stays false once any error is
                     // found.
-                    if (tagEnumerator.Current != null && tagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NO_ERROR)
+                    if (tagEnumerator.Current != null && tagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         KeyValuePair<EnumTagStringErrors, String> errorString = tagEnumerator.Current.ErrorCode;
                         errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", errorString.Key, errorString.Value), "Trigger Save", "Trigger Save"), this.FullNameDocument, this.GetEditorReference("TriggerSave")));
@@ -74,7 +69,7 @@ namespace RecipeEditor
 
                 while (tagEnumerator.MoveNext())
                 {
-                    if (tagEnumerator.Current != null && tagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NO_ERROR)
+                    if (tagEnumerator.Current != null && tagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         KeyValuePair<EnumTagStringErrors, String> errorString = tagEnumerator.Current.ErrorCode;
                         errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", errorString.Key, errorString.Value), "Trigger Load", "Trigger Load"), this.FullNameDocument, this.GetEditorReference("TriggerLoad")));

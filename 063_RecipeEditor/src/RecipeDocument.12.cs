@@ -5,20 +5,16 @@ using System.IO.MemoryMappedFiles;
 
 using Kernel;
 using Kernel.Tag;
-using Kernel.Licences;
 
 using Editors;
 
 using System.Xml.Serialization;
-using Kernel.Tag.vectors;
-using Kernel.Converters;
 using System.Collections.ObjectModel;
 
 using ConfigSuite.Configuration;
 using RecipeEditor.Objects;
 using RecipeEditor.Objects.Properties;
 using Memento;
-using RecipeEditor.Exchange;
 
 namespace RecipeEditor{
 	/// <summary>

@@ -1,5 +1,4 @@
 using Editors;
-using Editors.Services;
 using Kernel.Messages;
 using Kernel.Tag;
 using Kernel;
@@ -82,12 +81,12 @@ namespace RecipeEditor
             RecipeSaveMode saveMode = SaveMode;
             switch (saveMode)
             {
-                case RecipeSaveMode.Text:
+                case RecipeSaveMode.File:
                     Save_Text(sPath, r);
                     break;
 
                 case RecipeSaveMode.XML:
-                    Save_XML(sPath, r);
+                    SaveRecipe(sPath, r);
                     break;
             }
         }

@@ -59,9 +59,9 @@ namespace RecipeEditor
                     sPath += ".xml";
                 }
 
-                if (!Directory.Exists(Path.GetDirectoryName(sPath)))
+                if (!Directory.Exists(System.IO.Path.GetDirectoryName(sPath)))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(sPath));
+                    Directory.CreateDirectory(System.IO.Path.GetDirectoryName(sPath));
                 }
 
                 // FileMode.Create truncates an existing file, so saving again replaces the
@@ -176,7 +176,7 @@ namespace RecipeEditor
                         tagName = tagName.Split('/')[1];
                     }
 
-                    var rcpItem = recipe.Items.FirstOrDefault(item => item.Name == tagName);
+                    var rcpItem = recipe.Items.FirstOrDefault(item => item.TagName == tagName);
                     if (rcpItem == null)
                     {
                         continue;
@@ -189,7 +189,7 @@ namespace RecipeEditor
                             if (rcpItem.Value != null)
                             {
                                 object value = rcpItem.Value;
-                                if (tag.Type == EnumTagType.DateTimeType)
+                                if (tag.Type == EnumTagType.DateTime)
                                 {
                                     // DateTime tags are stored as a tick count; a value that does
                                     // not parse as long is written unchanged.

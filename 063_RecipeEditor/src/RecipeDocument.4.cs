@@ -69,17 +69,17 @@ namespace RecipeEditor
 				{
 					foreach (SmartItem si in SmartConfig.SmartItems)
 					{
-						ColorText(si, null, oEditor, false);
+						SelectText(si, null, oEditor, false);
 						foreach (AnchorItem item in si.Anchors)
 						{
-							if (IsAnchorMarked(si, item))
+							if (CatchedByParent(si, item))
 								SetAnchorBackgroundColor(item.Line + si.Line, null, item.Token, oEditor, false);
 						}
 					}
 				}
 				else if (itemChangedAction == "Add" || itemChangedAction == "Changed")
 				{
-					ColorText(itemChanged, Brushes.Aqua, oEditor, false);
+					SelectText(itemChanged, Brushes.Aqua, oEditor, false);
 					// Anchors are coloured Lime when unique and Yellow otherwise.
 					MarkAsUnique = IsAnchorsUnique(itemChanged, oEditor, true);
 
@@ -96,10 +96,10 @@ namespace RecipeEditor
 				}
 				else if (itemChangedAction == "Remove")
 				{
-					ColorText(itemChanged, null, oEditor, true);
+					SelectText(itemChanged, null, oEditor, true);
 					foreach (AnchorItem item in itemChanged.Anchors)
 					{
-						if (IsAnchorMarked(itemChanged, item))
+						if (CatchedByParent(itemChanged, item))
 							SetAnchorBackgroundColor(item.Line + itemChanged.Line, null, item.Token, oEditor, true);
 					}
 				}
@@ -108,7 +108,7 @@ namespace RecipeEditor
 			{
 				foreach (SmartItem si in SmartConfig.SmartItems)
 				{
-					ColorText(si, Brushes.Aqua, oEditor, false);
+					SelectText(si, Brushes.Aqua, oEditor, false);
 					MarkAsUnique = IsAnchorsUnique(si, oEditor, true);
 
 					foreach (AnchorItem item in si.Anchors)

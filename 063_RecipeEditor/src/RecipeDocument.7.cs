@@ -97,7 +97,7 @@ namespace RecipeEditor
                     {
                         // Runs for load and save alike; isSave tells FindAnchorText which
                         // direction to apply.
-                        FindAnchorText(BackupText, si, si.Anchors.ToList(), isSave);
+                        SetTagIntoAnchor(BackupText, si, si.Anchors.ToList(), isSave);
                     }
                 }
 

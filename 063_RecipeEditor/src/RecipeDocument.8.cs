@@ -7,11 +7,7 @@ using Kernel.Tag;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Kernel.Attributes;
-using Kernel.Compare;
-using Kernel.Expressions;
 using ConfigSuite.Internationalization;
-using Kernel.Processor;
 using RecipeEditor.Objects.Properties;
 using System.Text;
 using System.Threading;
@@ -415,7 +411,7 @@ namespace RecipeEditor
                             String strVal = tag.Value.ValueString;
                             // REAL values are formatted through the exponential converter in the
                             // current culture rather than through ValueString.
-                            if (tag.Type == EnumTagType.REAL)
+                            if (tag.Type == EnumTagType.Float)
                             {
                                 ExponentialToDoubleConverter exponentialToDoubleConverter = new ExponentialToDoubleConverter();
                                 strVal = exponentialToDoubleConverter.Convert(tag.Value.ValueReal, typeof(int), null, Thread.CurrentThread.CurrentCulture).ToString();

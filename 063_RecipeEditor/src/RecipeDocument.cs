@@ -103,13 +103,13 @@ namespace RecipeEditor {
 		private Kernel.Engine.EngineInfo _engineInfo = null!;
 
 		[System.Runtime.Serialization.DataMemberAttribute(Name = "RecipeItems")]
-		private List<Objects.RcpItem> _recipeItems = [];
+		private List<RcpItem> _recipeItems = [];
 		
 		/// <summary>
 		/// Represents the collection of recipe items stored in this
 		/// instance (see <c><seealso cref="RecipeDocument"/></c>).
 		/// </summary>
-		public List<Objects.RcpItem> RecipeItems
+		public List<RcpItem> RecipeItems
 		{
 			get => _recipeItems;
 			private set => _recipeItems = value;

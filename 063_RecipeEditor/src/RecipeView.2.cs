@@ -152,7 +152,7 @@ namespace RecipeEditor
                 pathIndex,
                 Settings.RecipePath,
                 saveModeIndex,
-                Settings.RecipePath.EndsWith(".rpf") ? RecipeSaveMode.Rpf : RecipeSaveMode.Xml);
+                Settings.RecipePath.EndsWith(".rpf") ? RecipeSaveMode.File : RecipeSaveMode.XML);
 
             PushRecipeMemento(memento);
         }

@@ -67,7 +67,7 @@ namespace RecipeEditor
             set
             {
                 xZU5vRuPU9r = value;
-                RaisePropertyChange("SelectedTag");
+                RaisePropertyChanged("SelectedTag");
             }
             get
             {
@@ -80,7 +80,7 @@ namespace RecipeEditor
             set
             {
                 Wwo5v66wGRj = value;
-                RaisePropertyChange("SelectedTagCopy");
+                RaisePropertyChanged("SelectedTagCopy");
             }
             get
             {
@@ -142,7 +142,7 @@ namespace RecipeEditor
             {
                 // Saving is refused when CheckEditMode fails, so neither the recipe nor its smart
                 // content is written.
-                if (!CheckEditMode())
+                if (!SmartDuplicated())
                     return;
 
                 // UpdateData must run before saving so the rich text and the modified date are in
@@ -159,7 +159,7 @@ namespace RecipeEditor
             }
             else if (cmd == "SaveAs")
             {
-                if (!CheckEditMode())
+                if (!SmartDuplicated())
                     return;
 
                 UpdateData();
@@ -170,7 +170,7 @@ namespace RecipeEditor
             }
             else if (cmd == "SaveAll")
             {
-                if (!CheckEditMode())
+                if (!SmartDuplicated())
                     return;
 
                 UpdateData();
@@ -195,7 +195,7 @@ namespace RecipeEditor
             }
             else if (cmd == "ImportRecipe")
             {
-                ImportRecipe();
+                unit_import_Handler();
             }
         }
 

@@ -5,10 +5,8 @@ using Editors.Controls;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Memento;
-using RecipeEditor.DialogBoxes;
 using RecipeEditor.Mementos;
 using RecipeEditor.Objects;
-using RecipeEditor.Objects.CellEditors;
 using RecipeEditor.Objects.Properties;
 using System;
 using System.ComponentModel;
@@ -64,7 +62,7 @@ namespace RecipeEditor
         private void SaveItemsRec()
         {
             // Clones the item collection for the same reason as the smart memento.
-            RecipeItemsMemento mementoRecipeItems = new RecipeItemsMemento(this.hWU5v2oPDum.IndexOf(Document), (Settings.RecipeViewItems.Clone() as RENRIVANObservableCollectionWpf<RcpItem>));
+            RecipeItemsMemento mementoRecipeItems = new RecipeItemsMemento(this.hWU5v2oPDum.IndexOf(Document), (Settings.RecipeViewItems.Clone() as PHIObservableCollectionWpf<RcpItem>));
             PushRecipeMemento(mementoRecipeItems); 
         }
 

@@ -1,26 +1,13 @@
 using ConfigSuite;
 using ConfigSuite.Configuration;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Messages;
-using ConfigSuite.Metrics;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Security;
-using ConfigSuite.SmartConfig;
-using ConfigSuite.SmartConfig.Events;
-using ConfigSuite.Tags.Events;
-using ConfigSuite.UserProfiles;
-using ConfigSuite.UserProfiles.Events;
 using Editors;
 using Editors.Controls;
 using Editors.Dialogs;
-using Editors.Documents;
-using Editors.SmartConfig;
-using Editors.SmartConfig.Events;
-using Kernel.Compilers;
-using Kernel.Dialogs;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Notifications;
 using Memento;
 using Microsoft.Win32;
 using RecipeEditor.Mementos;
@@ -35,8 +22,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using WPFHelpers.EventArguments;
-using WPFHelpers.Helpers;
 
 namespace RecipeEditor
 {
@@ -205,9 +190,9 @@ namespace RecipeEditor
             {
                 foreach (SmartItem smt in sIZ5v9CKUHJ.SmartConfig.SmartItems)
                 { 
-                    List<SmartItem> itemSmart = sIZ5v9CKUHJ.SmartConfig.SmartItems.Where(p => p.TagString == smt.TagString).ToList();
+                    List<SmartItem> itemSmart = sIZ5v9CKUHJ.SmartConfig.SmartItems.Where(p => p.Tag == smt.Tag).ToList();
 
-                    if (sIZ5v9CKUHJ.SmartConfig.SmartItems.Count(p => p.TagString == smt.TagString) > 1)
+                    if (sIZ5v9CKUHJ.SmartConfig.SmartItems.Count(p => p.Tag == smt.Tag) > 1)
                     {
                         foreach (var p in itemSmart)
                         {

@@ -116,9 +116,9 @@ protected virtual void ProcessPropertyChanged(object obj, PropertyChangedEventAr
     AnchorItem anchoritem = null;
     if(e.PropertyName == "TypeIndex")
         TypeChange();
-    else if(e is RENRIVANPropertyChangedEventArgs)
+    else if(e is PHIPropertyChangedEventArgs)
     {
-        RENRIVANPropertyChangedEventArgs e2 = e as RENRIVANPropertyChangedEventArgs;
+        PHIPropertyChangedEventArgs e2 = e as PHIPropertyChangedEventArgs;
         if(e2.ChildObject is SmartItem)
             smartitem = e2.ChildObject as SmartItem;
         else

@@ -17,8 +17,8 @@ namespace RecipeEditor
 	using ConfigSuite.Internationalization;
 	using ConfigSuite.ProjectSettings;
 	using Kernel;
-	using RecipeEditor.Mementos;
-	using RecipeEditor.Objects.Properties;
+	using global::RecipeEditor.Mementos;
+	using global::RecipeEditor.Objects.Properties;
 	using WPFHelpers;
 	using WPFHelpers.Dialogs;
 	using WPFHelpers.Controls;
@@ -34,9 +34,9 @@ namespace RecipeEditor
 			if (Keyboard.Modifiers == ModifierKeys.Shift) {
 				if (e.Key == Key.F || e.Key == Key.S || e.Key == Key.T) {
 					key = e.Key;
-					Funcs_Parts(key.ToString(),null);
+					SmartEditor_MouseMenuItemClick(key.ToString(),null);
 				} else if (e.Key == Key.V) {
-					Funcs_Value(null,null);
+					rtbSmartEditor_MouseDoubleClick(null,null);
 				}
 			}
 		}
@@ -63,22 +63,22 @@ namespace RecipeEditor
 		  // collections and the document are released only once.
 		  if(!this.QMX5vhwdFJU) {
 		     if(disposing) {
-				dgTags.SizeChanged -= dataGrid1_SizeChanged;
+				dgTags.SizeChanged -= dgTags_SizeChanged;
 				dgTags.BeginningEdit -= dgTags_BeginningEdit;
-				dgTags.CellEditEnding -= HandlingValidations;
-				dgTags.SelectedCellsChanged-=dataGrid_SelectedCellsChanged;
+				dgTags.CellEditEnding -= dgTags_CellEditEnding;
+				dgTags.SelectedCellsChanged-=dgTags_SelectedCellsChanged;
 				dgTags.PreviewKeyDown -= dgTags_PreviewKeyDown;
-				this.PreviewMouseDown -= View_PreviewMouseDown;
-				rtbSmartEditor.GotFocus -= rtbsmart_GotFocus;
-				rtbSmartEditor.ContextMenuOpening -= SmartEditor_Rightclick;
-				rtbSmartEditor.MouseDown -= Blah;
-				rtbSmartEditor.MouseUp -= Blah;
-				rtbSmartEditor.PreviewMouseDown -= Blah;
-				rtbSmartEditor.PreviewMouseUp -= Blah;
+				this.PreviewMouseDown -= MOUSDOWN;
+				rtbSmartEditor.GotFocus -= rtbLoad;
+				rtbSmartEditor.ContextMenuOpening -= UpdateAnchors;
+				rtbSmartEditor.MouseDown -= rtbSmartEditor_MouseButton;
+				rtbSmartEditor.MouseUp -= rtbSmartEditor_MouseButton;
+				rtbSmartEditor.PreviewMouseDown -= rtbSmartEditor_MouseButton;
+				rtbSmartEditor.PreviewMouseUp -= rtbSmartEditor_MouseButton;
 				// Anchor and undo events are keyed by Document.FullName, so these must run before
 				// the document is disposed and nulled below.
-				WPFHelpers.Utils.Events.UnregisterSetAnchorValueEvent(SetItemAnchor, Document.FullName, true);
-				WPFHelpers.Utils.Events.UnregisterAnchorItemEvent(ItemAnchor, Document.FullName, true);
+				WPFHelpers.Utils.Events.UnregisterSetAnchorValueEvent(GetRecipeSmartClicked, Document.FullName, true);
+				WPFHelpers.Utils.Events.UnregisterAnchorItemEvent(SmartConfigManagement, Document.FullName, true);
 				WPFHelpers.Utils.Events.UnregisterGViewBeginCompoundDoHandlerEvent(BeginUndo, Document.FullName, true);
 				WPFHelpers.Utils.Events.UnregisterGViewEndCompoundDoHandlerEvent(EndUndo, Document.FullName, true);
 				rtbSmartEditor.Loaded -=rtbLoad;
@@ -98,14 +98,14 @@ namespace RecipeEditor
 				     mEnum = sIZ5v9CKUHJ.SmartConfig.SmartItems.GetEnumerator();
 						try{
 							while(mEnum.MoveNext()){
-								mEnum.Current.UnregisterBrushEditorEvent(DoIt);
+								mEnum.Current.UnregisterBrushEditorEvent(AnchorBrushChanged);
 							}
 						}finally{
 							if(mEnum!=null){
 								mEnum.Dispose();
 							}
 						}
-						sIZ5v9CKUHJ.SmartConfig.SmartItems.UnregisterOnCollectionChanged(One);
+						sIZ5v9CKUHJ.SmartConfig.SmartItems.UnregisterOnCollectionChanged(SmartItemsChanged);
 					}
 					sIZ5v9CKUHJ.UnregisterOnPropertyChanging(ProcessPropertyChanging);
 					sIZ5v9CKUHJ.UnregisterOnPropertyChanged(ProcessPropertyChanged);
@@ -169,7 +169,7 @@ namespace RecipeEditor
 			// The text turns black only if the dialog returned true and the name now validates as
 			// a string tag.
 			if(res.GetValueOrDefault() &&
-			   Kernel.Tag.TagManager.IsValidTag(tag,"string",false,false,false,false) == "") {
+			   Kernel.Tag.ViewerTagManager.IsValidTag(tag,"string",false,false,false,false) == "") {
 				this.ptbPath.TextBox.Foreground = System.Windows.Media.Brushes.Black;
 			}
 		}

@@ -40,9 +40,9 @@ namespace RecipeEditor
         private string strPathRelative;
         private RcpItem lastSelectedRecipeItem;
         private RcpItem lastSelectedRecipeItemCell;
-        delegate void HighlightSmartItem(SmartItem item);
+        public delegate void HighlightSmartItem(EditorReference reference);
         static HighlightSmartItem HighlightSmartItemToColor;
-        delegate void SelectSmartItem(SmartItem item);
+        public delegate void SelectSmartItem(int index);
         static SelectSmartItem SelectSmartItemEvent;
         private EventHandler SearchEditor;
         private EditorReference editorRefIC = null;
@@ -61,7 +61,6 @@ namespace RecipeEditor
         {
             get { return settings; }
         }
-        public ObservableCollection<RcpItem> RecipeItems { get { return (ObservableCollection<RcpItem>)dgTags.ItemsSource; } }
         public DataGridFix dgTagsObject
         {
             get { return dgTags; }
@@ -78,7 +77,7 @@ namespace RecipeEditor
             settings = doc;
             settings.RegisterFillViewEvent(new RecipeDocument.FillView(FillView));
             // InitializeComponent must run before anything touches dgTags, ptbPath or
-            // rtbSmartEditor; RecipeItems reads dgTags.ItemsSource and would fail earlier.
+            // rtbSmartEditor.
             InitializeComponent();
             if (doc.TypeIndex ==
                 (int)RecipeDocument.TypeRecipe.Recipe)
@@ -107,6 +106,7 @@ namespace RecipeEditor
             dgTags.CellEditEnding += new EventHandler<DataGridCellEditEndingEventArgs>(dgTags_CellEditEnding);
             dgTags.SelectedCellsChanged += new SelectedCellsChangedEventHandler(dgTags_SelectedCellsChanged);
             dgTags.PreviewKeyDown += new KeyEventHandler(dgTags_PreviewKeyDown);
+            HookControlEvents();
             if (RecipeItems.Count > 0)
             {
                 // Keeps one blank row at the end of the grid for entering a new tag; the row is
@@ -114,17 +114,17 @@ namespace RecipeEditor
                 // several empty rows. An empty grid gets no blank row here.
                 if (!string.IsNullOrEmpty(RecipeItems[RecipeItems.Count - 1].TagName)) RecipeItems.Add(new RcpItem());
             }
-            PreviewMouseDown += new MouseButtonEventHandler(dgTags_PreviewMouseDown);
-            rtbSmartEditor.GotFocus += new RoutedEventHandler(rtbSmartEditor_GotFocus);
-            rtbSmartEditor.ContextMenuOpening += new ContextMenuEventHandler(rtbSmartEditor_ContextMenuOpening);
+            PreviewMouseDown += new MouseButtonEventHandler(MOUSDOWN);
+            rtbSmartEditor.GotFocus += new RoutedEventHandler(rtbLoad);
+            rtbSmartEditor.ContextMenuOpening += new ContextMenuEventHandler(UpdateAnchors);
             rtbSmartEditor.MouseDown += new MouseButtonEventHandler(rtbSmartEditor_MouseButton);
             rtbSmartEditor.MouseUp += new MouseButtonEventHandler(rtbSmartEditor_MouseButton);
             rtbSmartEditor.PreviewMouseDown += new MouseButtonEventHandler(rtbSmartEditor_MouseButton);
             rtbSmartEditor.PreviewMouseUp += new MouseButtonEventHandler(rtbSmartEditor_MouseButton);
             // These four registrations are keyed by the document's full name, so events raised for
             // other documents do not reach this view.
-            Events.RegisterSetAnchorValueEvent(new Events.SetAnchorValue(OnSetAnchorValue), Document.FullName);
-            Events.RegisterAnchorItemEvent(new Events.AnchorItem(OnAnchorItem), Document.FullName);
+            Events.RegisterSetAnchorValueEvent(new Events.SetAnchorValue(GetRecipeSmartClicked), Document.FullName);
+            Events.RegisterAnchorItemEvent(new Events.AnchorItem(SmartConfigManagement), Document.FullName);
             Events.RegisterGViewBeginCompoundDo(new Events.GViewBeginCompoundDoHandler(BeginUndo), Document.FullName);
             Events.RegisterGViewEndCompoundDo(new Events.GViewEndCompoundDoHandler(EndUndo), Document.FullName);
             this.sep = ConfigHelper.GetSmartRecipeSepTokens();
@@ -156,9 +156,9 @@ namespace RecipeEditor
             // be handled through the collection-changed subscription below.
             foreach (SmartItem item in Settings.SmartConfig.SmartItems)
             {
-                item.RegisterBrushEditorEvent(new SmartItem.BrushEditor(OnBrushEditor));
+                item.RegisterBrushEditorEvent(new SmartItem.BrushEditor(AnchorBrushChanged));
             }
-            Settings.SmartConfig.SmartItems.RegisterOnCollectionChanged(new NotifyCollectionChangedEventHandler(CollectionChangedSmartItems));
+            Settings.SmartConfig.SmartItems.RegisterOnCollectionChanged(new NotifyCollectionChangedEventHandler(SmartItemsChanged));
             rtbSmartEditor.Loaded += new RoutedEventHandler(rtbLoad);
 
             if (Settings.TypeIndex == (int)RecipeDocument.TypeRecipe.Recipe)

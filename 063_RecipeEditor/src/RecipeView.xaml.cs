@@ -19,22 +19,22 @@ namespace RecipeEditor
     {
         public void EndUndo(bool canStopCompoundDo)
         {
-            if (recipeUndoRedoHistory != null)
+            if (history != null)
             {
-                recipeUndoRedoHistory.EndCompoundDo();
+                history.EndCompoundDo();
             }
         }
 
         private void rtbSmartEditor_MouseDoubleClick(object sender, RoutedEventArgs e)
         {
-            object clickedSmartConfig = Settings.SmartConfig.SmartItems.FirstOrDefault(s => s.IsSelected);
+            object clickedSmartConfig = Settings.SmartConfig.SmartItems.FirstOrDefault(s => s.IsSel);
             if (clickedSmartConfig != null)
             {
                 // Anchor colouring is switched on around the change and off afterwards; both calls
                 // must stay paired.
-                _recipeDocument.ColorAnchors(true, rtbSmartEditor, null, "");
+                settings.ColorAnchors(true, rtbSmartEditor, null, "");
                 GetRecipeSmartClicked(ref clickedSmartConfig);
-                _recipeDocument.ColorAnchors(false, rtbSmartEditor, null, "");
+                settings.ColorAnchors(false, rtbSmartEditor, null, "");
                 OnUpdateRecipeDatagrid(Settings.SmartConfig.SmartItems.IndexOf(clickedSmartConfig as SmartItem));
                 // Collapses the selection to its start so the marked text is no longer selected.
                 rtbSmartEditor.Selection.Select(rtbSmartEditor.Selection.Start, rtbSmartEditor.Selection.Start);
@@ -44,7 +44,7 @@ namespace RecipeEditor
         private void SmartEditor_MouseMenuItemClick(object sender, RoutedEventArgs e)
         {
             int index = -1;
-            object smartConfig = Settings.SmartConfig.SmartItems.FirstOrDefault(s => s.IsSelected);
+            object smartConfig = Settings.SmartConfig.SmartItems.FirstOrDefault(s => s.IsSel);
 
             if (smartConfig == null)
             {
@@ -54,7 +54,7 @@ namespace RecipeEditor
             SmartItem smartItem = (SmartItem)smartConfig;
 
             // Nothing happens unless one of the item's anchors is selected.
-            if (smartItem.Anchors.FirstOrDefault(a => a.IsSelected) == null)
+            if (smartItem.Anchors.FirstOrDefault(a => a.IsSel) == null)
             {
                 return;
             }
@@ -115,9 +115,9 @@ namespace RecipeEditor
                 }
             }
 
-            _recipeDocument.ColorAnchors(true, rtbSmartEditor, smartItem, "");
+            settings.ColorAnchors(true, rtbSmartEditor, smartItem, "");
             SmartConfigManagement(index, ref smartConfig);
-            _recipeDocument.ColorAnchors(false, rtbSmartEditor, smartItem, "");
+            settings.ColorAnchors(false, rtbSmartEditor, smartItem, "");
 
             OnUpdateRecipeDatagrid(index);
         }
@@ -136,7 +136,7 @@ namespace RecipeEditor
 
             // The line, token, anchor shifts and value form one undo step; the group must end on
             // every path after it begins.
-            recipeUndoRedoHistory.BeginCompoundDo();
+            history.BeginCompoundDo();
 
             // The anchored value is cleared before the offset lookup, so that lookup runs with an
             // empty anchor and only its token is used.
@@ -168,7 +168,7 @@ namespace RecipeEditor
 
             smartItem.ValueAnchored = GetRecipeAnchor();
 
-            recipeUndoRedoHistory.EndCompoundDo();
+            history.EndCompoundDo();
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace RecipeEditor
             AnchorItem anchorItem = smartItem.Anchors[element];
 
             // Line, token, offset and text change as one undo step.
-            recipeUndoRedoHistory.BeginCompoundDo();
+            history.BeginCompoundDo();
 
             // An empty selection clears the slot: line and token go to 0 and offset to -1.
             if (string.IsNullOrEmpty(anchorText))
@@ -234,7 +234,7 @@ namespace RecipeEditor
             }
             anchorItem.Anchor = anchorText;
 
-            recipeUndoRedoHistory.EndCompoundDo();
+            history.EndCompoundDo();
         }
     }
 }

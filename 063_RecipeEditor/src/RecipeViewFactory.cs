@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 
-using Kernel.WindowsUI;
 
 using Editors;
 using RecipeEditor.DockableWindows;

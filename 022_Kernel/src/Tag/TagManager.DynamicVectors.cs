@@ -124,7 +124,9 @@ namespace Kernel.Tag
 
         public static ITypeString AddTagToDynamicVectorFromRecipe(DynamicVector vector)
         {
-            return AddTagToDynamicVector(vector, false, false, true);
+            // Not saved member by member: the recipe load saves the document at its end (SaveLateManagersList).
+            AddLateManager(vector?.GetParent());
+            return AddTagToDynamicVector(vector, false, true, true);
         }
 
         public static bool RemoveTagFromDynamicVector(string vectorFullName, int index)

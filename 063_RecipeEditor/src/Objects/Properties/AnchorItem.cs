@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Kernel.Logic;
 using WPFHelpers;
 using WPFHelpers.Controls;
-using static ConfigSuite.Global.GNotificationEvent;
 
 namespace RecipeEditor.Objects.Properties
 {

@@ -3,13 +3,8 @@ using System.Windows;
 using AvalonDock;
 using ConfigSuite.AttributeHelper;
 using Editors;
-using Editors.Events;
 using Editors.Properties;
-using Editors.Recipe;
-using Editors.TreePropertyGrid;
 using Kernel;
-using Kernel.Structures;
-using RecipeEditor.Objects.Document;
 
 namespace RecipeEditor.Objects.Properties
 {

@@ -22,7 +22,7 @@ namespace RecipeEditor.Objects.Properties
     public class SmartConfig : AbstractPropertyContainer, ICloneable, IReferencedObject
     {
         [DataMember(Name = "SmartItems")]
-        RENRIVANObservableCollectionWpf<SmartItem> m_items;
+        PHIObservableCollectionWpf<SmartItem> m_items;
 
         [DataMember(Name = "SmartContent")]
         string m_strSmartContent;
@@ -34,7 +34,7 @@ namespace RecipeEditor.Objects.Properties
 
         public SmartConfig(bool addNewItem = true)
         {
-            m_items = new RENRIVANObservableCollectionWpf<SmartItem>();
+            m_items = new PHIObservableCollectionWpf<SmartItem>();
             m_strSmartContent = "";
             m_dtiModifiedDate = DateTime.MinValue;
 
@@ -51,7 +51,7 @@ namespace RecipeEditor.Objects.Properties
         [TypeConverter(typeof(ExpandableObjectConverter))]
         [ExpandableObject]
         [AttributeHelper.IsChildCategorized(false)]
-        public RENRIVANObservableCollectionWpf<SmartItem> SmartItems
+        public PHIObservableCollectionWpf<SmartItem> SmartItems
         {
             get { return m_items; }
             set { m_items = value; }
@@ -102,9 +102,9 @@ namespace RecipeEditor.Objects.Properties
             // An event that already carries a sub-property is re-wrapped under "SmartItems",
             // keeping its child object and change type and preferring the sub-property name, so
             // the parent sees which nested field of which entry changed.
-            if (e is RENRIVANPropertyChangedEventArgs)
+            if (e is PHIPropertyChangedEventArgs)
             {
-                RENRIVANPropertyChangedEventArgs args = e as RENRIVANPropertyChangedEventArgs;
+                PHIPropertyChangedEventArgs args = e as PHIPropertyChangedEventArgs;
 
                 if (!string.IsNullOrEmpty(args.SubPropertyName))
                 {
@@ -115,7 +115,7 @@ namespace RecipeEditor.Objects.Properties
                     name = e.PropertyName;
                 }
 
-                SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", name, args.ChildObject, args.ChangedType));
+                SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", name, args.ChildObject, args.ChangedType));
                 return;
             }
 
@@ -127,7 +127,7 @@ namespace RecipeEditor.Objects.Properties
                 return;
             }
 
-            SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", e.PropertyName, sender, "Changed"));
+            SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", e.PropertyName, sender, "Changed"));
         }
 
         void SmartItem_PropertyChanging(object sender, PropertyChangingEventArgs e)
@@ -136,9 +136,9 @@ namespace RecipeEditor.Objects.Properties
 
             // Mirrors the changed handler so every "changing" report pairs with the "changed"
             // report that follows it, which undo relies on to capture the state before the edit.
-            if (e is RENRIVANPropertyChangingEventArgs)
+            if (e is PHIPropertyChangingEventArgs)
             {
-                RENRIVANPropertyChangingEventArgs args = e as RENRIVANPropertyChangingEventArgs;
+                PHIPropertyChangingEventArgs args = e as PHIPropertyChangingEventArgs;
 
                 if (!string.IsNullOrEmpty(args.SubPropertyName))
                 {
@@ -149,7 +149,7 @@ namespace RecipeEditor.Objects.Properties
                     name = e.PropertyName;
                 }
 
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", name, args.ChildObject, args.ChangingType));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", name, args.ChildObject, args.ChangingType));
                 return;
             }
 
@@ -159,7 +159,7 @@ namespace RecipeEditor.Objects.Properties
                 return;
             }
 
-            SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName,
+            SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName,
                 sender, "Changed"));
         }
 
@@ -183,7 +183,7 @@ namespace RecipeEditor.Objects.Properties
             }
         }
 
-        public void SetItems(WPFHelpers.Collections.RENRIVANObservableCollectionWpf<SmartItem> collection)
+        public void SetItems(WPFHelpers.Collections.PHIObservableCollectionWpf<SmartItem> collection)
         {
             // During undo or redo no "changing" report is raised, so restoring a state does not
             // record a new undo step; "changed" is still raised after the swap.
@@ -218,7 +218,7 @@ namespace RecipeEditor.Objects.Properties
                     {
                         foreach (SmartItem smartItem in e.NewItems)
                         {
-                            SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", "SmartItems", smartItem, "Add"));
+                            SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", "SmartItems", smartItem, "Add"));
                             // Only an added entry's own nested notifications are set up here; this
                             // container's handlers are attached to entries only in
                             // SetNotficationChanges.
@@ -238,7 +238,7 @@ namespace RecipeEditor.Objects.Properties
                         // put it back.
                         foreach (SmartItem smartItem in e.OldItems)
                         {
-                            SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", "SmartItems", smartItem, "Remove"));
+                            SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", "SmartItems", smartItem, "Remove"));
                         }
                         SetChanged("SmartItems");
                     }
@@ -257,7 +257,7 @@ namespace RecipeEditor.Objects.Properties
 
         void SmartItems_PropertyChanging(object sender, PropertyChangingEventArgs e)
         {
-            RENRIVANNotifyCollectionChangingEventArgs args;
+            PHINotifyCollectionChangingEventArgs args;
 
             // Undo and redo change the list themselves, so their "changing" reports are not passed
             // on as new undo steps.
@@ -270,24 +270,24 @@ namespace RecipeEditor.Objects.Properties
             // new entries do not exist yet.
             if (e.PropertyName == "Add")
             {
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
             }
             else if (e.PropertyName == "AddRange")
             {
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
             }
             else if (e.PropertyName == "AddRemoveRange")
             {
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Add"));
             }
             else if (e.PropertyName == "Remove" || e.PropertyName == "RemoveAt")
             {
                 // A single removal is reported with the entry's index when the event carries it;
                 // otherwise the whole list is marked as changing.
-                if (e is RENRIVANNotifyCollectionChangingEventArgs)
+                if (e is PHINotifyCollectionChangingEventArgs)
                 {
-                    args = e as RENRIVANNotifyCollectionChangingEventArgs;
-                    SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName, args.ItemIndex, "Remove"));
+                    args = e as PHINotifyCollectionChangingEventArgs;
+                    SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName, args.ItemIndex, "Remove"));
                 }
                 else
                 {
@@ -296,7 +296,7 @@ namespace RecipeEditor.Objects.Properties
             }
             else if (e.PropertyName == "RemoveRange")
             {
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Remove"));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", e.PropertyName, null, "Remove"));
             }
             else
             {

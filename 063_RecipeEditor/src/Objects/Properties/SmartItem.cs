@@ -26,7 +26,7 @@ namespace RecipeEditor.Objects.Properties
         [DataMember(Name = "Line")]
         private int i_Line;
         [DataMember(Name = "Anchors")]
-        private RENRIVANObservableCollectionWpf<AnchorItem> ocAnchors;
+        private PHIObservableCollectionWpf<AnchorItem> ocAnchors;
         [DataMember(Name = "Quant1")]
         private int i_Quant1;
         [DataMember(Name = "UntilEnd1")]
@@ -78,7 +78,7 @@ namespace RecipeEditor.Objects.Properties
             str_Tag = "";
             str_ValueAnchored = "";
             i_Line = -1;
-            ocAnchors = new RENRIVANObservableCollectionWpf<AnchorItem>();
+            ocAnchors = new PHIObservableCollectionWpf<AnchorItem>();
             i_Quant1 = 1;
             i_Quant2 = 1;
             b_IsUnique = true;
@@ -121,7 +121,7 @@ namespace RecipeEditor.Objects.Properties
             if (e != null)
                 if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Remove)
                 {
-                    SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", "Anchors", this, "Changed"));
+                    SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", "Anchors", this, "Changed"));
                     return;
                 }
 
@@ -137,7 +137,7 @@ namespace RecipeEditor.Objects.Properties
         /// </summary>
         private void Change_ChildObject(object a, PropertyChangingEventArgs e)
         {
-            if (e is RENRIVANPropertyChangingEventArgs == false)
+            if (e is PHIPropertyChangingEventArgs == false)
                 if (a is AnchorItem == false)
                 {
                     SetChanging(e.PropertyName);
@@ -149,18 +149,18 @@ namespace RecipeEditor.Objects.Properties
                     // notice goes out.
                     if (_BrushEditorHandler != null)
                         _BrushEditorHandler(this, null, a as AnchorItem);
-                    SetChildChanging(new RENRIVANPropertyChangingEventArgs("Anchors", e.PropertyName, new object[] { this, a }, "Changed"));
+                    SetChildChanging(new PHIPropertyChangingEventArgs("Anchors", e.PropertyName, new object[] { this, a }, "Changed"));
                 }
             else
             {
-                RENRIVANPropertyChangingEventArgs ev = e as RENRIVANPropertyChangingEventArgs;
+                PHIPropertyChangingEventArgs ev = e as PHIPropertyChangingEventArgs;
                 String prop;
                 if (!String.IsNullOrEmpty(ev.SubPropertyName))
                     prop = ev.SubPropertyName;
                 else
                     prop = e.PropertyName;
 
-                SetChildChanging(new RENRIVANPropertyChangingEventArgs("SmartItems", prop, new object[] { this, ev.ChildObject }, ev.ChangingType));
+                SetChildChanging(new PHIPropertyChangingEventArgs("SmartItems", prop, new object[] { this, ev.ChildObject }, ev.ChangingType));
             }
         }
 
@@ -170,7 +170,7 @@ namespace RecipeEditor.Objects.Properties
         /// </summary>
         void Child_PropertyChanged(object a, PropertyChangedEventArgs e)
         {
-            if (e is RENRIVANPropertyChangedEventArgs == false)
+            if (e is PHIPropertyChangedEventArgs == false)
             {
                 if (a is AnchorItem == false)
                 {
@@ -178,18 +178,18 @@ namespace RecipeEditor.Objects.Properties
                     return;
                 }
 
-                SetChildChanged(new RENRIVANPropertyChangedEventArgs("Anchors", e.PropertyName, new object[] { this, a }, "Changed"));
+                SetChildChanged(new PHIPropertyChangedEventArgs("Anchors", e.PropertyName, new object[] { this, a }, "Changed"));
             }
             else
             {
-                RENRIVANPropertyChangedEventArgs ev = e as RENRIVANPropertyChangedEventArgs;
+                PHIPropertyChangedEventArgs ev = e as PHIPropertyChangedEventArgs;
                 String prop;
                 if (!String.IsNullOrEmpty(ev.SubPropertyName))
                     prop = ev.SubPropertyName;
                 else
                     prop = e.PropertyName;
 
-                SetChildChanged(new RENRIVANPropertyChangedEventArgs("SmartItems", prop, new object[] { this, ev.ChildObject }, ev.ChangedType));
+                SetChildChanged(new PHIPropertyChangedEventArgs("SmartItems", prop, new object[] { this, ev.ChildObject }, ev.ChangedType));
             }
         }
 
@@ -282,7 +282,7 @@ namespace RecipeEditor.Objects.Properties
             }
         }
 
-        public RENRIVANObservableCollectionWpf<AnchorItem> Anchors
+        public PHIObservableCollectionWpf<AnchorItem> Anchors
         {
             get
             {
@@ -305,7 +305,7 @@ namespace RecipeEditor.Objects.Properties
         /// Compares the anchors in order using AnchorItem.Equals; a different count or any mismatch
         /// at the same index returns false, and two empty collections count as equal.
         /// </summary>
-        private bool cmpOlsColl(RENRIVANObservableCollectionWpf<AnchorItem> oCollA)
+        private bool cmpOlsColl(PHIObservableCollectionWpf<AnchorItem> oCollA)
         {
             if (Anchors.Count != oCollA.Count)
                 return false;
@@ -334,9 +334,9 @@ namespace RecipeEditor.Objects.Properties
                 // value and "Remove" when it is empty or null, and never a plain change for the
                 // property itself.
                 if (string.IsNullOrEmpty(str_ValueAnchored) == false)
-                    SetChildChanged(new RENRIVANPropertyChangedEventArgs("ValueAnchored", "", this, "Changed"));
+                    SetChildChanged(new PHIPropertyChangedEventArgs("ValueAnchored", "", this, "Changed"));
                 else
-                    SetChildChanged(new RENRIVANPropertyChangedEventArgs("ValueAnchored", "", this, "Remove"));
+                    SetChildChanged(new PHIPropertyChangedEventArgs("ValueAnchored", "", this, "Remove"));
 
             }
         }
@@ -601,7 +601,7 @@ namespace RecipeEditor.Objects.Properties
             if (_PropertyChanged != null)
                 _PropertyChanged(this, new PropertyChangedEventArgs(prop));
         }
-        protected void SetChildChanged(RENRIVANPropertyChangedEventArgs e)
+        protected void SetChildChanged(PHIPropertyChangedEventArgs e)
         {
             if (_PropertyChanged != null)
                 _PropertyChanged(this, e);
@@ -677,7 +677,7 @@ namespace RecipeEditor.Objects.Properties
             if (_PropertyChanging != null)
                 _PropertyChanging(this, new PropertyChangingEventArgs(name));
         }
-        protected void SetChildChanging(RENRIVANPropertyChangingEventArgs e)
+        protected void SetChildChanging(PHIPropertyChangingEventArgs e)
         {
             if (_PropertyChanging != null)
                 _PropertyChanging(this, e);
@@ -866,7 +866,7 @@ namespace RecipeEditor.Objects.Properties
         {
             if (ocAnchors == null)
             {
-                ocAnchors = new RENRIVANObservableCollectionWpf<AnchorItem>();
+                ocAnchors = new PHIObservableCollectionWpf<AnchorItem>();
                 ocAnchors.Add(new AnchorItem());
                 ocAnchors.Add(new AnchorItem());
                 ocAnchors.Add(new AnchorItem());

@@ -15,7 +15,8 @@ namespace Editors.Tests
     /// to lay out an editor's classes (a document's override of BrowseItem(Window, ...), a view's base
     /// ScrollViewer met while a method that calls the view is compiled), even where the path under
     /// test never uses them. When such an assembly is asked for, an empty class or interface of each
-    /// name listed here is compiled into an assembly of that name.
+    /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
+    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here).
     /// </summary>
     internal static class WpfStandIns
     {
@@ -23,7 +24,12 @@ namespace Editors.Tests
         {
             ["PresentationFramework"] =
                 "namespace System.Windows { public class Window { } }" +
-                "namespace System.Windows.Controls { public class ScrollViewer { } }",
+                "namespace System.Windows.Controls { public class ScrollViewer { } }" +
+                "namespace System.Windows.Documents { public class Block { } }" +
+                "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
+            ["PresentationCore"] =
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
         };

@@ -133,9 +133,8 @@ namespace Kernel.Tag
             }
             else if (tag is AbstractVector)
             {
-                List<AbstractTypeString> elements = new List<AbstractTypeString>();
-                foreach (AbstractTypeString element in (AbstractVector)tag)
-                    elements.Add(element);
+                // Not a foreach over the vector: it is its own enumerator, which foreach disposes.
+                List<AbstractTypeString> elements = new List<AbstractTypeString>(((AbstractVector)tag).GetTags());
                 foreach (AbstractTypeString element in elements)
                     GetAllITags(element, list);
             }

@@ -77,7 +77,7 @@ namespace RecipeEditor
 
             tagEnumerator.Dispose();
 
-            // Modes other than Text and XML write nothing and leave the flag as it is.
+            // Modes other than File and XML write nothing and leave the flag as it is.
             RecipeSaveMode saveMode = SaveMode;
             switch (saveMode)
             {

@@ -140,7 +140,7 @@ namespace RecipeEditor
         {
             if (cmd == "Save")
             {
-                // Saving is refused when CheckEditMode fails, so neither the recipe nor its smart
+                // Saving is refused when SmartDuplicated fails (two smart items of one tag), so neither the recipe nor its smart
                 // content is written.
                 if (!SmartDuplicated())
                     return;

@@ -118,18 +118,35 @@ namespace XamlAnimatedGif
         }
 
         /// <summary>
+        /// The picture of the element's animation as it plays (each frame in turn), or null.
+        /// </summary>
+        internal static ImageSource GetPicture(DependencyObject obj)
+        {
+            return (GetAnimator(obj) as ImageAnimator)?.Picture;
+        }
+
+        /// <summary>
         /// The animator of an Image: its frames become the image's Source. On another element it
-        /// keeps time without showing anything.
+        /// shows its frames only in its Picture.
         /// </summary>
         private sealed class ImageAnimator : Animator
         {
             private readonly Image image;
+            private readonly ImageDrawing drawing;
             private ImageSource shown;
 
             public ImageAnimator(Image image, GifFrames frames, RepeatBehavior repeatBehavior) : base(frames, repeatBehavior)
             {
                 this.image = image;
+                ImageSource first = frames.Frames[0];
+                drawing = new ImageDrawing(first, new Rect(0, 0, first.Width, first.Height));
+                Picture = new DrawingImage(drawing);
             }
+
+            /// <summary>
+            /// An image that always shows the current frame.
+            /// </summary>
+            public DrawingImage Picture { get; }
 
             public bool Shows(ImageSource source)
             {
@@ -138,6 +155,8 @@ namespace XamlAnimatedGif
 
             protected override void ShowFrame(ImageSource frame)
             {
+                if (drawing != null)
+                    drawing.ImageSource = frame;
                 if (image == null)
                     return;
                 if (shown != null && image.Source != shown)

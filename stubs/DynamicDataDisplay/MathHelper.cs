@@ -1,4 +1,6 @@
 // Stand-in for DynamicDataDisplay (the vendor's fork of the WPF charting library): its numeric helpers.
+using System.Windows;
+
 namespace Microsoft.Research.DynamicDataDisplay
 {
     public static class MathHelper
@@ -10,6 +12,14 @@ namespace Microsoft.Research.DynamicDataDisplay
         public static bool IsNaN(double value)
         {
             return double.IsNaN(value);
+        }
+
+        /// <summary>
+        /// The point the vector leads to from the origin.
+        /// </summary>
+        public static Point ToPoint(Vector vector)
+        {
+            return new Point(vector.X, vector.Y);
         }
     }
 }

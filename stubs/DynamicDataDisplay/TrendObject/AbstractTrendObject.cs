@@ -119,6 +119,11 @@ namespace Microsoft.Research.DynamicDataDisplay.TrendObject
 
         public ChartPlotter Plotter { get; }
 
+        public Viewport2D Viewport
+        {
+            get { return Plotter.Viewport; }
+        }
+
         public DateTime EndDate
         {
             get { return Plotter.Viewport.EndDate; }

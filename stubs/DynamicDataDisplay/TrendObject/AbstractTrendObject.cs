@@ -59,6 +59,7 @@ namespace Microsoft.Research.DynamicDataDisplay.TrendObject
         private PropertyChangedEventHandler propertyChanged;
         private bool active;
         private bool playing;
+        private bool ticking;
         private bool scalesShared;
         private double width = 600;
         private double multiplier = 1;
@@ -678,15 +679,22 @@ namespace Microsoft.Research.DynamicDataDisplay.TrendObject
             if (Plotter.Viewport.IsPaused || Plotter.Viewport.IsChangingScale || Plotter.MouseNavigation.IsMouseCaptured)
                 return;
             playing = true;
-            Plotter.Viewport.EndDate = DateTime.Now;
+            ticking = true;
+            try
+            {
+                Plotter.Viewport.EndDate = DateTime.Now;
+            }
+            finally
+            {
+                ticking = false;
+            }
             Plotter.MouseNavigation.UpdateCursorValues();
         }
 
         private void OnViewportChanged(object sender, EventArgs e)
         {
             // A move the play timer did not make (dates, zoom, drag) wants the history of the new window.
-            bool followed = playTimer.IsEnabled && !Plotter.Viewport.IsPaused && Math.Abs((EndDate - DateTime.Now).TotalSeconds) < 2;
-            if (!followed)
+            if (!ticking)
                 RequestHistory();
             CalculateInterval(width);
             UpdateSpc();
@@ -764,7 +772,6 @@ namespace Microsoft.Research.DynamicDataDisplay.TrendObject
             };
             ListCollectionView view = new ListCollectionView(Penas) { Filter = p => !((IPena)p).IsSpc };
             grid.ItemsSource = view;
-            Penas.CollectionChanged += (s, e) => Dispatcher.BeginInvoke(new Action(view.Refresh));
 
             AddColumn(grid, "Tag", new DataGridTextColumn { Header = "Tag", Binding = new Binding("Tag"), IsReadOnly = true });
             AddColumn(grid, "Description", new DataGridTextColumn { Header = "Description", Binding = new Binding("Description") });

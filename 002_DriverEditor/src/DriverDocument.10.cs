@@ -3,12 +3,9 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
 using Editors;
 using Kernel;
-using Kernel.Main;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
-using ConfigSuite.Drivers;
-using ConfigSuite.D1;
 using System.Runtime.Loader;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
@@ -63,7 +60,7 @@ namespace DriverEditor
             else if (type == "Modbus") return BuildModbusItems(items);
             else if (type == "Bacnet") return BuildObjectReferenceKey(items);
             else if (type == "Mqtt")   return BuildMqttItem(items);
-            else if (type == "AB" || type == "Allen-Bradley") return BuildAllenBradleyItem(items);
+            else if (type == "AB" || type == "Allen-Bradley") return ConvertitDataType(items);
             else if (type == "Siemens")return updateOldSiemensItems(items, tag.StringType);
             else return null;
             

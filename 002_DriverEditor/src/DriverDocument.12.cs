@@ -100,7 +100,7 @@ namespace DriverEditor
             else if (result.StartsWith("B")) type = "Byte";
             else if (result.StartsWith("W")) type = "Word";
             else if (result.StartsWith("DW")) type = "DWord";
-            else if (result.StartsWith("D")) type = tagType == EnumTagType.FLOAT.ToString() ? "Real" : "DWord";
+            else if (result.StartsWith("D")) type = tagType == EnumTagType.Float.ToString() ? "Real" : "DWord";
             else if (result.StartsWith("F")) type = "Real";
             else if (result.StartsWith("ST")) type = "String";
             else if (result.StartsWith("SST")) type = "String";

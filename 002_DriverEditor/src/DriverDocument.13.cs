@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 
 namespace DriverEditor
 {
-	[DataContract(Name = "DriverDocument", Namespace = "DriverEditor")]
 	[KnownType(typeof(LogicalExpr))]
 	public partial class DriverDocument : AbstractDocument, IDriverDocument, IDriverAsDeviceDocument
 	{

@@ -109,7 +109,7 @@ namespace DriverEditor
 					if (vector1[startIndex] is Kernel.Tag.ITagComm first) {
 						// SNMP takes qty, at least 1. Other drivers take the length from the
 						// Modbus item parsed from the first element's URI.
-						int count = Type == Kernel.Helpers.DriverTypes.SNMP ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
+						int count = Type == Kernel.Helpers.DriverTypes.SNMP_Services ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
 						// Stops at count items or at the array's end, whichever comes first. For
 						// example, start 8, count 4 and length 10 give indexes 8 and 9 only.
 						for (int index = startIndex; index < count + startIndex && index < vector1.GetLength(0); index++) {
@@ -127,7 +127,7 @@ namespace DriverEditor
 					}
 				} else if (found is Kernel.Tag.Vector2Dim vector2 && startIndex > -1 && startIndex < vector2.GetLength(0) && middleIndex > -1 && middleIndex < vector2.GetLength(1)) {
 					if (vector2[startIndex, middleIndex] is Kernel.Tag.ITagComm first) {
-						int count = Type == Kernel.Helpers.DriverTypes.SNMP ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
+						int count = Type == Kernel.Helpers.DriverTypes.SNMP_Services ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
 						// For 2-D vectors the first index stays fixed and the walk runs along the
 						// second dimension.
 						for (int index = middleIndex; index < count + middleIndex && index < vector2.GetLength(1); index++) {
@@ -143,7 +143,7 @@ namespace DriverEditor
 					}
 				} else if (found is Kernel.Tag.Vector3Dim vector3 && startIndex > -1 && startIndex < vector3.GetLength(0) && middleIndex > -1 && middleIndex < vector3.GetLength(1) && endIndex > -1 && endIndex < vector3.GetLength(2)) {
 					if (vector3[startIndex, middleIndex, endIndex] is Kernel.Tag.ITagComm first) {
-						int count = Type == Kernel.Helpers.DriverTypes.SNMP ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
+						int count = Type == Kernel.Helpers.DriverTypes.SNMP_Services ? (qty > 0 ? qty : 1) : new Editors.Controls.Driver.TagsGridModbusItem(first.CommUri.Uri, tagName).Length;
 						// For 3-D vectors the first two indexes stay fixed and the walk runs along
 						// the last dimension.
 						for (int index = endIndex; index < count + endIndex && index < vector3.GetLength(2); index++) {
@@ -168,7 +168,7 @@ namespace DriverEditor
 				return;
 			if (activate) {
 				string key = tag.Name.ValueString;
-				Kernel.Tag.ITagEvent tagEvent = eng.CreateEvent(Kernel.Engine.EngEventType.TagEvent, Kernel.Tag.TagEventType.ValueChanged) as Kernel.Tag.ITagEvent;
+				Kernel.Tag.ITagEvent tagEvent = eng.CreateEvent(Kernel.Engine.EngEventType.TagEvent, Kernel.Tag.TagEventType.Asynchronous) as Kernel.Tag.ITagEvent;
 				// Read and Write triggers get a key suffix, so the same tag can hold a trigger
 				// event and a value-changed event side by side.
 				if (aux.Equals("Read") || aux.Equals("Write")) {
@@ -279,7 +279,7 @@ namespace DriverEditor
 				count = messages.Count;
 				string value = GetPropsDocumentValue(logic.Key);
 				if (value != null && value.Contains('@')) {
-					DriverEditor.Objects.Properties.DriverDocumentProperty property = u0hUnit41le[logic.Key];
+					Objects.Properties.DriverDocumentProperty property = u0hUnit41le[logic.Key];
 					SearchTags(searchEntry, value.StartsWith(prefix.ToString()) ? value : prefix.ToString() + value, messages, GetEditorReference(property.Name), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
 					if (replace && messages.Count > count) {
 						Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - 1].m_Reference;

@@ -9,31 +9,23 @@ using ConfigSuite.Internationalization;
 using DriverEditor.Objects.Properties;
 using Editors;
 using Kernel;
-using Kernel.Documents;
-using Kernel.FindAndReplace;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Undo;
 using Microsoft.Win32;
 using WPFHelpers.Dialogs;
 
 
 namespace DriverEditor
 {
-	[DataContract(Name = "DriverDocument", Namespace="DriverEditor")]
 	[KnownType(typeof(LogicalExpr))]
 	public partial class DriverDocument : AbstractDocument, IDriverDocument, IDriverAsDeviceDocument
 	{
 		
-		public bool IsUpdatingDeviceInfo { get; set; }
 
-		public string Enable { get; set; }
 
-        public bool IsDriverDevice { get; set; }
 
-        public List<DriverDocumentProperty> PropsDocument { get; set; }
 
         public override void SearchTags(string searchEntry, string property, List<MessageData> list, EditorReference ed, bool isCaseSensitive, bool isMatchWholeWord, int line = -1, int column = -1, int rowGroup = -1, int tableLine = -1, int tableColumn = -1, int Inline = -1, int TableCellInline = -1)
         {
@@ -454,7 +446,6 @@ namespace DriverEditor
 			set { messages = value; }
 		}
 
-		private List<string> messages;
 
 		/// <summary>
 		/// Example: "Modbus\Ch1\Dev1" gives "Paths.DriverPath\Modbus\Ch1\Ch1.chnl" as the full

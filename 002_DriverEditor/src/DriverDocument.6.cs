@@ -53,7 +53,7 @@ namespace DriverEditor
                         while (enableEnumerator.MoveNext())
                         {
                             var currentTag = enableEnumerator.Current;
-                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NotError)
+                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}",
                                             currentTag.ErrorCode.Key, currentTag.ErrorCode.Value), Name, "Enable"),
@@ -81,7 +81,7 @@ namespace DriverEditor
                         while (enumerator.MoveNext())
                         {
                             var currentTag = enumerator.Current;
-                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NotError)
+                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 // Every property logic error is reported against the "EnableRead"
                                 // field, whichever key in propsDocumentLogics produced it.
@@ -105,7 +105,7 @@ namespace DriverEditor
                         while (triggerReadEnumerator.MoveNext())
                         {
                             var currentTag = triggerReadEnumerator.Current;
-                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NotError)
+                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(
                                     string.Format(StringTable.GeneralValidation_Error,
@@ -122,7 +122,7 @@ namespace DriverEditor
                         while (triggerWriteEnumerator.MoveNext())
                         {
                             var currentTag = triggerWriteEnumerator.Current;
-                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NotError)
+                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(
                                     string.Format(StringTable.GeneralValidation_Error,
@@ -139,7 +139,7 @@ namespace DriverEditor
                         while (statusEnumerator.MoveNext())
                         {
                             var currentTag = statusEnumerator.Current;
-                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NotError)
+                            if (currentTag != null && currentTag.ErrorCode.Key != EnumTagStringErrors.NoError)
                             {
                                 errors.Add(new MessageData(
                                     string.Format(StringTable.GeneralValidation_Error,
@@ -181,7 +181,7 @@ namespace DriverEditor
 
                     // Property logics are compiled only for generic drivers; other types compile
                     // the enable logic alone.
-                    if (Type == DriverTypes.Generic)
+                    if (Type == DriverTypes.GeneralPurposeDevice)
                     {
                         foreach (var propsLogic in propsDocumentLogics)
                         {

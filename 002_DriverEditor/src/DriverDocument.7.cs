@@ -43,7 +43,7 @@ namespace DriverEditor
 
             // At runtime an existing library is reused only when no recompile is pending.
             // Otherwise, such as after a legacy conversion, it is rebuilt.
-            if (isRuntime && !NeedRecompileDll && File.Exists(Path.Combine(Folder, "SmartView.CustomLogic.") + Name + ".dll"))
+            if (isRuntime && !NeedRecompileDll && File.Exists(System.IO.Path.Combine(Folder, "SmartView.CustomLogic.") + Name + ".dll"))
                 return compiler.Load();
 
             // The flag is cleared before compiling, so a failed compile still leaves it false.
@@ -253,7 +253,7 @@ namespace DriverEditor
             if (string.IsNullOrEmpty(key)) return false;
             if (newValue == null) return false;
 
-            var valueInDocument = u0hUnit41le.FirstOrDefault(item => item.Key == key);
+            var valueInDocument = u0hUnit41le.FirstOrDefault(item => item.Name == key);
             if (valueInDocument == null) //not exist
                 return false;
 

@@ -6,21 +6,13 @@ using System.Windows;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using DriverEditor.Objects.Channels;
 using DriverEditor.Objects.Properties;
-using DriverEditor.Objects.Channels.ABLegacyADI;
-using DriverEditor.Objects.Channels.ModbusADI;
-using DriverEditor.Objects.Channels.CustomADI;
 using DriverEditor.Objects;
-using DriverEditor.Translates;
 using Editors;
 using Kernel.Helpers;
 using Kernel.Logic;
-using DriverEditor.Objects.Channels.Advanced;
-using DriverEditao.Templates;
 using System.Dynamic;
 using WPFHelpers;
-using DriverEditor.Objects.Channels.Mqtt;
 
 namespace DriverEditor
 {
@@ -46,7 +38,7 @@ namespace DriverEditor
             finishing = value;
          }
       }
-      public delegate void FillView();
+      public delegate void FillView(DriverDocument document);
 
       public event FillView FillViewEvent
       {

@@ -14,7 +14,6 @@ using System.Windows;
 namespace DriverEditor
 {
     [KnownType(typeof(LogicalExpr))]
-    [DataContract(Name = nameof(DriverDocument), Namespace = "DriverEditor")]
     public partial class DriverDocument : AbstractDocument, IDriverDocument, IDriverAsDeviceDocument
     {
         public int SnmpTrapPortReceiver
@@ -289,10 +288,10 @@ namespace DriverEditor
             {
                 // Only a SiemensTCP driver whose SiemensType is not 1 returns false here; a
                 // SiemensTCP driver of type 1 falls through to true.
-                if (Type == DriverTypes.SiemensTCP && SiemensType != 1) return false;
-                if (Type == DriverTypes.GE) return false;
+                if (Type == DriverTypes.S7 && SiemensType != 1) return false;
+                if (Type == DriverTypes.GEF_Fanuc) return false;
                 // For EtherNetIP the answer follows ABType alone: true only when it reads 1.
-                if (Type == DriverTypes.ABEtherNetIP) return ABType == 1;
+                if (Type == DriverTypes.AB_Eip) return ABType == 1;
                 return true;
             }
         }

@@ -6,14 +6,13 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using System;
-using Kernel.Helpers.SSMigration;
 
 namespace DriverEditor
 {
     /// <summary>
     /// The driver editor.
     /// </summary>
-    public class DriverEditor : AbstractEditor, ICommunicationEditor
+    public partial class DriverEditor : AbstractEditor, ICommunicationEditor
     {
         #region Properties
 
@@ -38,7 +37,7 @@ namespace DriverEditor
         /// </summary>
         public override string Server
         {
-            get { return ServerType.SmartView.ToString(); }
+            get { return ServerType.Driver.ToString(); }
         }
 
         /// <summary>
@@ -227,7 +226,7 @@ namespace DriverEditor
                         {
                             var file = files[i];
 
-                            driverNames.Add(Path.GetFileNameWithoutExtension(file));
+                            driverNames.Add(System.IO.Path.GetFileNameWithoutExtension(file));
                         }
 
                         if (driverNames.Contains(driverName))
@@ -353,20 +352,20 @@ namespace DriverEditor
 
                 foreach (var item in devices)
                 {
-                    string dirName = Path.Combine(item.Type, item.Key);
-                    string path = Path.Combine(Paths.DriverPath, dirName);
+                    string dirName = System.IO.Path.Combine(item.Type, item.Key);
+                    string path = System.IO.Path.Combine(Paths.DriverPath, dirName);
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
 
                     // Each device folder gets a channel document named after its key, created
                     // before the sheets are moved into that folder.
-                    CreateDeviceDocument(Path.Combine(path, item.Key + ".chnl"), item);
+                    CreateDeviceDocument(System.IO.Path.Combine(path, item.Key + ".chnl"), item);
 
                     foreach (var docName in item.DocsConverted)
                     {
                         // DocsConverted holds names relative to the driver root, without the
                         // extension, with the driver type as the first segment.
-                        string oldPath = Path.Combine(Paths.DriverPath, docName + ".drv");
+                        string oldPath = System.IO.Path.Combine(Paths.DriverPath, docName + ".drv");
 
                         if (!File.Exists(oldPath))
                             continue;
@@ -374,18 +373,18 @@ namespace DriverEditor
                         // Removing the leading type segment keeps any subfolders below it. For
                         // example, "Modbus\Area\Sheet1" becomes "Area\Sheet1" under the device
                         // folder.
-                        string drvFilename = docName.Replace(item.Type + Path.DirectorySeparatorChar, "");
+                        string drvFilename = docName.Replace(item.Type + System.IO.Path.DirectorySeparatorChar, "");
 
-                        string newPath = Path.Combine(path, drvFilename + ".drv");
+                        string newPath = System.IO.Path.Combine(path, drvFilename + ".drv");
 
-                        string newFolder = Path.GetDirectoryName(newPath);
+                        string newFolder = System.IO.Path.GetDirectoryName(newPath);
 
                         if (!Directory.Exists(newFolder))
                             Directory.CreateDirectory(newFolder);
 
                         File.Move(oldPath, newPath);
 
-                        string oldFolder = Path.GetDirectoryName(oldPath);
+                        string oldFolder = System.IO.Path.GetDirectoryName(oldPath);
 
                         // The old folder, including its subfolders, is deleted only once it holds
                         // no .drv files at any depth.
@@ -394,7 +393,7 @@ namespace DriverEditor
 
                         // The custom logic assembly built for the old sheet name is removed after
                         // the move.
-                        string customLogicFullPath = Path.Combine(Paths.DriverPath, "SmartView.CustomLogic." + docName + ".dll");
+                        string customLogicFullPath = System.IO.Path.Combine(Paths.DriverPath, "SmartView.CustomLogic." + docName + ".dll");
 
                         if (File.Exists(customLogicFullPath))
                             File.Delete(customLogicFullPath);
@@ -423,17 +422,17 @@ namespace DriverEditor
                     if (device == null)
                         continue;
 
-                    string[] paths = group.Split(Path.DirectorySeparatorChar);
+                    string[] paths = group.Split(System.IO.Path.DirectorySeparatorChar);
                     // A group made of only one segment has no type prefix to insert the device key
                     // after, so it is left unchanged.
                     if (paths.Length <= 1)
                         continue;
 
-                    string paths2 = string.Join(Path.DirectorySeparatorChar.ToString(), paths.Skip(1).ToArray());
+                    string paths2 = string.Join(System.IO.Path.DirectorySeparatorChar.ToString(), paths.Skip(1).ToArray());
 
                     // Inserts the device key after the type segment. For example, "Modbus\Sheet1"
                     // becomes "Modbus\Device1\Sheet1", which matches the new file location.
-                    tag.CommUri.Group = paths[0] + Path.DirectorySeparatorChar + device.Key + Path.DirectorySeparatorChar + paths2;
+                    tag.CommUri.Group = paths[0] + System.IO.Path.DirectorySeparatorChar + device.Key + System.IO.Path.DirectorySeparatorChar + paths2;
                     // The stored communication value is refreshed from the URI so that the
                     // rewritten group is persisted.
                     tag.Comm.Value = tag.CommUri.Uri;

@@ -87,7 +87,7 @@ namespace DriverEditor
 			// entry as belonging to this driver document.
 			ICommURI uri = new CommURI("")
 			{
-				Server = ServerType.PHI.ToString(),
+				Server = ServerType.Driver.ToString(),
 				Group = m_oDocument.FullNameDocument,
 			};
 
@@ -130,7 +130,7 @@ namespace DriverEditor
 			IDriverItem item1 =
 				driverItems2.FirstOrDefault(x =>
 				x is TagsGridDriverItem item
-				&& item.NameTag == tagIntegrationItem.TagName);
+				&& item.Tag == tagIntegrationItem.TagName);
 
 			// An entry for the same tag is removed before the new one is added, so the grid never
 			// holds it twice.

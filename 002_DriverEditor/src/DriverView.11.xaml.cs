@@ -12,7 +12,6 @@ using Kernel.Tag;
 using System.Windows;
 using System.Windows.Controls;
 using Kernel.Helpers.Drivers;
-using Kernel.SERequest;
 
 namespace DriverEditor
 {

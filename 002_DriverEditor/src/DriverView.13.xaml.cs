@@ -1,8 +1,6 @@
 using Editors;
-using Editors.Memento;
 using Kernel.Helpers.Drivers;
 using Memento;
-using Oscar;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -12,18 +10,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
-using Oscar.Undo_Redo_Actions;
 using WPFHelpers.MockHelper;
-using WPFHelpers.MockHelper.Mocks;
-using static DriverEditor.DefaultDriverObjects;
-using static Oscar.Types;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Control = System.Windows.Controls.Control;
-using Oscar.Languages;
-using MessageBox = Editors.Controls.MessageBox;
-using Driver = DriverEditor.Classes.Driver;
-using DriverTemplates = Kernel.Helpers.Drivers.DriverTemplates;
 using WPFHelpers.Controls;
 using ExpressionMemento = ExpressionMementos.ExpressionMemento;
 using IpMemento = IpMementos.IpMemento;
@@ -102,7 +92,7 @@ namespace DriverEditor
             // This has its own publish call instead of the general write settings.
             if (e.PropertyName.Equals("WriteOnTagChangedInBlock"))
             {
-                PublishWriteOnTagChangedInBlock();
+                HandleWriteOnTagChangedInBlockChanged();
                 return;
             }
             if (e.PropertyName.Equals("IsTriggerRead"))
@@ -178,7 +168,7 @@ namespace DriverEditor
                 presenter.ApplyTemplate();
                 presenter.UpdateLayout();
 
-                FrameworkElement template = presenter.FindVisualChild<FrameworkElement>();
+                FrameworkElement template = Mock.FindVisualChild<FrameworkElement>(presenter);
                 // A disabled editor is left alone: no text is carried in and focus is not moved.
                 if (template != null && template.IsEnabled)
                 {
@@ -265,7 +255,7 @@ namespace DriverEditor
             // With no cache the index falls back to 0. This step indexes BControl, while the other
             // settings index Document.
             int indexOfPermitList = arrayListCache?.IndexOf(BControl) ?? 0;
-            bool valueToAdd = m_oDocument.Enable;
+            string valueToAdd = m_oDocument.Enable;
             var mem = new ExpressionMemento(indexOfPermitList, valueToAdd);
 
             #endregion

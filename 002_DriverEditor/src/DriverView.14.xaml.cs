@@ -12,7 +12,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Controls;
-using MibBrowser;
 
 namespace DriverEditor
 {

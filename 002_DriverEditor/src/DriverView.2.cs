@@ -1,8 +1,6 @@
 using ConfigSuite.Internationalization;
 using DriverEditor.Objects;
-using DriverEditor.Objects.Items.TreeView;
 using DriverEditor.Objects.Properties;
-using DriverEditor.ViewModels;
 using Editors;
 using Editors.Controls;
 using Kernel;
@@ -21,7 +19,6 @@ using System.Windows.Threading;
 using WPFHelpers;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Interface;
 
 namespace DriverEditor
 {

@@ -11,7 +11,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Windows.Data;
 using DriverEditor.Helpers;
-using WPFHelpers.Helpers;
 using Kernel.Helpers;
 using Memento;
 

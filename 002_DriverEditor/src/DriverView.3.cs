@@ -83,7 +83,7 @@ namespace DriverEditor
                                 IDriverItem tagDriverItem = null;
                                 // Items are created only for animation GIF documents; for any
                                 // other type the tag is skipped because the item stays null.
-                                if (m_oDocument.Type == DriverTypes.AnimationGif)
+                                if (m_oDocument.Type == DriverTypes.Driver)
                                 {
                                     // When the document needs recompiling, the first two
                                     // tab-separated fields of the communication string are kept
@@ -127,7 +127,7 @@ namespace DriverEditor
                             if (serverTag.ToString() == dynamic.CommUri.Server)
                             {
                                 IDriverItem dynamicDriverItem = null;
-                                if (m_oDocument.Type == DriverTypes.AnimationGif)
+                                if (m_oDocument.Type == DriverTypes.Driver)
                                     dynamicDriverItem = new TagsGridDriverItem(dynamic.Comm, ((AbstractTypeString)dynamic).AtomicName);
 
                                 if (dynamicDriverItem != null)
@@ -154,7 +154,7 @@ namespace DriverEditor
                                 // atomic name.
                                 string tagName = TagManager.GetVectorFullName((AbstractTypeString)dynamicMember);
                                 IDriverItem tagDriverItem = null;
-                                if (m_oDocument.Type == DriverTypes.AnimationGif)
+                                if (m_oDocument.Type == DriverTypes.Driver)
                                     tagDriverItem = new TagsGridDriverItem(dynamicMember.Comm, tagName);
 
                                 if (tagDriverItem != null)
@@ -178,7 +178,7 @@ namespace DriverEditor
                             if (serverTag.ToString() == oTagManager.CommUri.Server)
                             {
                                 IDriverItem oTagManagerDriverItem = null;
-                                if (m_oDocument.Type == DriverTypes.AnimationGif)
+                                if (m_oDocument.Type == DriverTypes.Driver)
                                     oTagManagerDriverItem = new TagsGridDriverItem(oTagManager.Comm.ValueString, Paths.GetParcialPath(oTagManager.Name));
 
                                 if (oTagManagerDriverItem != null)
@@ -198,7 +198,7 @@ namespace DriverEditor
                     comboBoxesItemsSource.Clear();
 
                 foreach (IDriverItem item in Items)
-                    AddToComboBoxesItemsSource(item);
+                    ToggleComboBoxSource(item);
 
                 Items.RegisterOnCollectionChanged(OnItemsCollectionChanged);
 

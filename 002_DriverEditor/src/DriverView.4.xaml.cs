@@ -12,11 +12,9 @@ using System.Xml;
 using DriverEditor.Helpers;
 using ConfigSuite;
 using WPFHelpers.Dialogs;
-using Kernel.Helpers.Logging;
 using DriverEditor.Objects.Properties;
 using System.Windows.Controls.Primitives;
 using System.Collections.Generic;
-using DriverEditor.Helpers.ConfigSuite;
 
 namespace DriverEditor
 {

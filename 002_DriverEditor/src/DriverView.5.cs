@@ -18,14 +18,9 @@ using System.Windows.Documents;
 using Kernel.Helpers;
 using Memento;
 using Kernel.Tag;
-using Kernel.Controls;
-using KernelCommunication;
 using WPFHelpers.Collections;
 using Kernel.Helpers.Drivers;
-using Kernel.Controls.SecondPropGridManager;
-using Kernel.Tag.DataTypes;
 using WPFHelpers.Dialogs;
-using DriverEditor.GUI.Dialogs;
 
 namespace DriverEditor
 {

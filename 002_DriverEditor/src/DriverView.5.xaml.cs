@@ -58,7 +58,7 @@ namespace DriverEditor
             ComboBoxesItemsSource = new Dictionary<IDriverItem, Dictionary<string, List<string>>>();
             #endregion
 
-            GetAllCombosItemSource(xmlDocument, ref HurUs9UEvss, ref tagOptions);
+            LoadComboBoxItems(xmlDocument, ref HurUs9UEvss, ref tagOptions);
         }
 
         //Just get the selected item from the selected combobox and from the correct row

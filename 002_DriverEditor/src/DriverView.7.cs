@@ -22,17 +22,17 @@ namespace DriverEditor
         /// </summary>
         private void PublishReadSettings()
         {
-            InsertAction(new ReadSettingsMemento(arrayListCache.IndexOf(Document), m_oDocument.IsTriggerRead, m_oDocument.TriggerRead, m_oDocument.IsRefreshTimeRead, m_oDocument.RefreshTime, m_oDocument.IsFirstReadDelayed, m_oDocument.FirstReadDelay, m_oDocument.StatusRead));
+            PushToUndo(new ReadSettingsMemento(arrayListCache.IndexOf(Document), m_oDocument.IsTriggerRead, m_oDocument.TriggerRead, m_oDocument.IsRefreshTimeRead, m_oDocument.RefreshTime, m_oDocument.IsFirstReadDelayed, m_oDocument.FirstReadDelay, m_oDocument.StatusRead));
         }
 
         private void PublishWriteSettings()
         {
-            InsertAction(new WriteSettingsMemento(arrayListCache.IndexOf(Document), m_oDocument.IsTriggerWrite, m_oDocument.TriggerWrite, m_oDocument.IsTagChanged, m_oDocument.StatusWrite));
+            PushToUndo(new WriteSettingsMemento(arrayListCache.IndexOf(Document), m_oDocument.IsTriggerWrite, m_oDocument.TriggerWrite, m_oDocument.IsTagChanged, m_oDocument.StatusWrite));
         }
 
         private void PublishStatus()
         {
-            InsertAction(new StatusMemento(arrayListCache.IndexOf(Document), m_oDocument.Status));
+            PushToUndo(new StatusMemento(arrayListCache.IndexOf(Document), m_oDocument.Status));
         }
 
         private void HandleWriteOnTagChangedInBlockChanged()
@@ -41,7 +41,7 @@ namespace DriverEditor
             {
                 // Skipped when the cache is absent, so a change made before the cache exists
                 // records no undo step.
-                InsertAction(new WriteOnTagChangedInBlockCommand(arrayListCache.IndexOf(Document), m_oDocument.WriteOnTagChangedInBlock));
+                PushToUndo(new WriteOnTagChangedInBlockCommand(arrayListCache.IndexOf(Document), m_oDocument.WriteOnTagChangedInBlock));
             }
         }
 
@@ -61,7 +61,7 @@ namespace DriverEditor
             foreach (DataGridCellInfo cell in view.SelectedCells)
             {
                 int iRow = FindItemRowIndex(view, (IDriverItem)cell.Item);
-                InsertAction(new DriverRowCommand(iTemp, iRow, iRow, Items[iRow]));
+                PushToUndo(new DriverRowCommand(iTemp, iRow, iRow, Items[iRow]));
             }
         }
 
@@ -74,7 +74,7 @@ namespace DriverEditor
                 int iProp = m_oDocument.PropsDocument.IndexOf(p_oProperty);
 
                 DriverUpdatePropertyCommand command = new DriverUpdatePropertyCommand(iTemp, p_oProperty.Value, iProp);
-                InsertAction(command);
+                PushToUndo(command);
             }
         }
     }

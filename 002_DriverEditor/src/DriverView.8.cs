@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Text;
 using Kernel.Helpers.Drivers;
 using WPFHelpers.Collections;
-using Kernel.SupportClasses;
 using WPFHelpers.Controls;
 using Editors.Controls;
 using Editors;

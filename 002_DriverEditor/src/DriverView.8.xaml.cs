@@ -4,7 +4,6 @@ using ConfigSuite.Internationalization;
 
 using Editors;
 using Editors.Controls;
-using Editors.Helpers;
 
 using Kernel;
 using Kernel.Helpers;

@@ -3,91 +3,15 @@ using Kernel.Helpers.Drivers;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using ConfigSuite;
-using DataTables;
-using DesignerPro.UserControls;
 using DriverAddition;
 using Editors;
-using ExpressionValidator;
-using Helpers.Drivers;
-using Instructions;
-using WPFHelpers.Extensions;
-using Kernel.Database;
-using Kernel.Database.ActionTypes.Commands;
-using Kernel.Database.ActionTypes.DataTypes;
-using Kernel.Database.ActionTypes.Functions;
-using Kernel.Database.ActionTypes.Functions.TrendBuffer;
-using Kernel.Database.ActionTypes.Matrix;
-using Kernel.Database.ActionTypes.Math;
-using Kernel.Database.ActionTypes.Misc;
-using Kernel.Database.ActionTypes.Misc.Variables;
-using Kernel.Database.ActionTypes.Tasks;
-using Kernel.Database.ActionTypes.Trigonometric;
-using Kernel.Database.Actions;
-using Kernel.Database.Eventdriven;
-using Kernel.Database.FormulaEditor;
-using Kernel.Database.Logging;
-using Kernel.Database.Mpcs;
-using Kernel.Database.Mpcs.MpcEvents;
-using Kernel.Database.Options;
-using Kernel.Database.ProductManager;
-using Kernel.Database.Security;
-using Kernel.Database.Tags;
-using Kernel.Database.TagsCsv;
-using Kernel.Database.TimeschedulerNS;
-using Kernel.Datapoints;
-using Kernel.Diagnostics;
-using Kernel.Errors;
-using Kernel.FileSystem;
-using Kernel.Global;
-using Kernel.Global.ActionsExport;
-using Kernel.Global.Managers;
-using Kernel.Global.ProjectSettings;
 using Kernel.Helpers;
-using Kernel.Helpers.Layers;
-using Kernel.Helpers.Misc;
-using Kernel.Http;
-using Kernel.Licensing;
-using Kernel.Licensing.Services;
-using Kernel.Macros.MacroActions;
-using Kernel.OPCUAServer;
-using Kernel.Resources;
-using Kernel.Services;
-using Kernel.Taskbar;
-using Kernel.Templates;
-using Kernel.WrapperClasses;
 using Memento;
 using Microsoft.Win32;
-using PluginBase.BrowserServerCommon.BSComm;
-using PluginBase.BrowserServerCommon.Models;
-using PluginBase.BrowserServerCommon.Models.DataType;
-using PluginBase.BrowserServerCommon.Models.Location;
-using PluginBase.BrowserServerCommon.Models.Optimize;
-using PluginBase.BrowserServerCommon.Models.Project;
-using PluginBase.BrowserServerCommon.Models.Resource;
-using Scripting;
 using WPFHelpers;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Controls.Items.StatusBar;
-using WPFHelpers.Converter;
-using WPFHelpers.Cultures;
-using WPFHelpers.Extensions;
 using WPFHelpers.MockHelper;
-using WPFHelpers.Styles.Controls;
-using WPFHelpers.WinApi;
-using zant.Controls;
-using zant.Controls.BusyIndicator;
-using Kernel.Database.Scheduler;
-using ActiproSoftware.Text.Utility;
-using Kernel.Events;
-using ExpressionValidator.ActionTypes;
-using ExpressionValidator.AnalogClock;
-using ExpressionValidator.Constants;
-using ExpressionValidator.Matrix;
-using ExpressionValidator.Operators;
-using ExpressionValidator.Text;
-using ExpressionValidator.Trigonometric;
-using PluginBase.BrowserServerCommon.Models.PageEditor;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 
@@ -101,7 +25,7 @@ namespace DriverEditor
         private void AppendNewItem(bool silent = false)
         {
             IDriverItem driverItem = null;
-            if (m_oDocument.Type == DriverTypes.TagsGrid)
+            if (m_oDocument.Type == DriverTypes.Driver)
             {
                 driverItem = new TagsGridDriverItem(defaultItemName);
                 ((TagsGridDriverItem)driverItem).DisabledValues = disabledColumnValues;
@@ -145,7 +69,7 @@ namespace DriverEditor
             {
                 // The notification is shown only when the grid exists; a null grid returns without
                 // a message.
-                if ((!dataGridFix.IsNull()))
+                if (dataGridFix != null)
                 {
                     global::WPFHelpers.MockHelper.Mock.notification.Show(ConfigSuite.Internationalization.StringTable.SelectAnItem);
                 }
@@ -276,7 +200,7 @@ namespace DriverEditor
 
             // The cast assumes every item in a TagsGrid document is a TagsGridDriverItem, which
             // AppendNewItem guarantees for rows it creates.
-            if ((m_oDocument.Type == DriverTypes.TagsGrid) && !((TagsGridDriverItem)item).IsEmpty())
+            if ((m_oDocument.Type == DriverTypes.Driver) && !((TagsGridDriverItem)item).IsEmpty())
             {
                 keep = false;
             }

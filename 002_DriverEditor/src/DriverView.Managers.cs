@@ -1,7 +1,6 @@
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
-using Kernel.Logger;
 using Kernel.Tag;
 using System;
 using System.Linq;

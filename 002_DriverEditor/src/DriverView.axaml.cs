@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using Editors;
 using Editors.Controls;
 using Editors.Dialogs;
-using Editors.Dialogs.TagEditor;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
@@ -47,7 +46,7 @@ namespace DriverEditor
                         this.PreviewMouseDown -= OnDockMouseDownActivate;
                         // Removing the handler from the default load context stops this view being
                         // called for assembly resolution once it is gone.
-                        AssemblyLoadContext.Default.Resolving -= OnAssemblyResolving;
+                        AssemblyLoadContext.Default.Resolving -= AssemblyLoadHandler;
 
                         tagsValidationRules = null;
 
@@ -59,7 +58,7 @@ namespace DriverEditor
                             // Removing with a new delegate works because delegate equality
                             // compares target and method, not the delegate instance.
                             tagsGrid.SelectedCellsChanged -= new SelectedCellsChangedEventHandler(OnSelectedCellsChanged);
-                            tagsGrid.BeginningEdit -= new EventHandler<DataGridBeginningEditEventArgs>(DriverItemDataGrid_BeginningEdit);
+                            tagsGrid.BeginningEdit -= new EventHandler<DataGridBeginningEditEventArgs>(dgDebugLog_BeginningEdit);
                             tagsGrid.CellEditEnding -= new EventHandler<DataGridCellEditEndingEventArgs>(OnCellEditEnding);
 
                             // Only template columns whose cell template has a factory-built visual

@@ -35,12 +35,12 @@ namespace DriverEditor
             // setup below runs for it.
             if (!File.Exists(doc.Path))
             {
-                doc.Type = DriverTypes.Unknown;
+                doc.Type = DriverTypes.Driver;
             }
             ViewUpdater.RegisterUpdateOpenedViewGridEvent(RemoveItemsByTag);
             InitializeComponent();
 
-            if (m_oDocument.Type == DriverTypes.Unknown)
+            if (m_oDocument.Type == DriverTypes.Driver)
             {
                 gbInfo.Visibility = m_oDocument.IsDriverDevice ? Visibility.Visible : Visibility.Collapsed;
                 JObject jsonDoc = JsonHelper.GetJsonDoc(m_oDocument.FullName);
@@ -101,7 +101,7 @@ namespace DriverEditor
             if (tagsGrid != null)
             {
                 tagsGrid.SelectedCellsChanged += OnSelectedCellsChanged;
-                tagsGrid.BeginningEdit += OnBeginningEdit;
+                tagsGrid.BeginningEdit += dgDebugLog_BeginningEdit;
                 tagsGrid.CellEditEnding += OnCellEditEnding;
             }
 

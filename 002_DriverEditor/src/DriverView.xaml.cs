@@ -1,7 +1,5 @@
-using DriverEditor.Commands;
 using DriverEditor.Objects.Properties;
 using Editors;
-using Kernel.View;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -49,7 +47,7 @@ namespace DriverEditor
 
             Control oCtrlToCreate = null;
 
-            DriverDocumentProperty prop = m_oDocument.PropsDocument.FirstOrDefault(x => x.Name == oItem.PropertyName);
+            DriverDocumentProperty prop = m_oDocument.PropsDocument.FirstOrDefault(x => x.Name == oItem.Name);
             if (prop == null)
             {
                 prop = CreateDocumentProperty(oItem);

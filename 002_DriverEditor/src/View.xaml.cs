@@ -1,16 +1,11 @@
-using DriverEditor.Gateway;
 using DriverEditor.Helpers;
 using DriverEditor.Objects.Properties;
 using Editors;
 using Editors.Controls;
-using Editors.Controls.Grid;
 using Editors.Controls.Validation;
-using Editors.Dock;
-using Editors.Helper;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
-using Kernel.Helpers.Ini;
 using Kernel.Messages;
 using Kernel.Tag;
 using Memento;
@@ -27,7 +22,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Windows;
 
 namespace DriverEditor
 {

@@ -795,7 +795,7 @@ namespace DriverEditor.Dialogs
                 return false;
 
             // Recorrer los campos de la ventana y llenar las props de esta clase.
-            var enumerator = dgItems.Items.GetEnumerator();
+            var enumerator = ((System.Collections.IEnumerable)dgItems.Items).GetEnumerator();
 
             while (enumerator.MoveNext())
             {

@@ -1,15 +1,7 @@
 using AvalonDock;
-using Configuration.SystemConfiguration;
-using DriverEditor.Connection;
 using Editors;
-using Editors.UI;
 using Kernel;
-using Kernel.Actions;
 using Kernel.Messages;
-using Kernel.Model;
-using Kernel.Scripting;
-using Kernel.Session;
-using MibBrowser.Controls;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,5 +1,4 @@
 using Kernel.Helpers;
-using Kernel.Util.Migrator;
 using System.Collections.Generic;
 
 namespace DriverEditor.Objects

@@ -3,7 +3,6 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
-using Kernel.Helpers.PluginFinder;
 using Kernel.Messages;
 using Kernel.ProjectInfo;
 using Kernel.Tag;
@@ -15,7 +14,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using WPFHelpers.Json;
-using static ConfigSuite.ProjectSettings.LogLevel;
+using ConfigSuite.ProjectSettings.LogLevel;
 
 namespace DriverEditor.Util
 {
@@ -350,15 +349,15 @@ namespace DriverEditor.Util
                 TagManager manager = TagManager.GetManager(tagDocument, false);
                 if (manager != null)
                 {
-                    string pluginName = driverPath.GetFullNameFromPath().Replace('\\', '/');
-                    string driverName = driverPath.GetDocumentFullNameFromPath(Paths.DriverPath, "drv");
+                    string pluginName = Paths.GetFullNameFromPath(driverPath).Replace('\\', '/');
+                    string driverName = Paths.GetDocumentFullNameFromPath(driverPath, Paths.DriverPath, "drv");
                     // When the plugin names a multi-index property, its value in a tag sets the
                     // element count. A count above 1 makes the tag a one-dimensional vector.
-                    int multiIndex = pluginName.GetMultiIndex();
-                    JObject jsonDoc = pluginName.GetJsonDoc();
+                    int multiIndex = JsonHelper.GetMultiIndex(pluginName);
+                    JObject jsonDoc = JsonHelper.GetJsonDoc(pluginName);
                     List<string> list = new List<string>();
                     string itemTreePath = "";
-                    jsonDoc.GetItemsProperties(ref itemTreePath, ref list, (SelectionChangedEventHandler)null);
+                    JsonHelperWpf.GetItemsProperties(jsonDoc, ref itemTreePath, ref list, (SelectionChangedEventHandler)null);
                     string propriedadeEspecial = null;
                     if (multiIndex >= 0 && list.Count > multiIndex)
                     {
@@ -400,7 +399,7 @@ namespace DriverEditor.Util
                         {
                             ICommURI iCommURI = new CommURI("")
                             {
-                                Server = ServerType.PLUGIN_FINDER.ToString(),
+                                Server = ServerType.Driver.ToString(),
                                 Group = driverName
                             };
                             // The comm item lists the value of every plugin property in the order
@@ -445,10 +444,10 @@ namespace DriverEditor.Util
             List<string> list = new List<string>();
             if (!string.IsNullOrEmpty(type))
             {
-                JObject jsonDocByType = type.GetJsonDocByType();
+                JObject jsonDocByType = JsonHelper.GetJsonDocByType(type);
                 if (jsonDocByType != null)
                 {
-                    List<ConfigurationItem> docProperties = jsonDocByType.GetDocProperties();
+                    List<ConfigurationItem> docProperties = JsonHelper.GetDocProperties(jsonDocByType);
                     if (docProperties != null)
                     {
                         list.AddRange(docProperties

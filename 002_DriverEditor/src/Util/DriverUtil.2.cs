@@ -289,7 +289,7 @@ namespace DriverEditor.Util
                 // extension is dropped. A relative name only has to be a valid file name.
                 if (!Path.IsPathRooted(docName))
                 {
-                    if (!CheckFileNameValid(docName))
+                    if (!ValidateFolder(docName))
                     {
                         resultLog = string.Format(StringTable.TordaLin_Create_InvalidDocumentName, docName);
                         RuntimeLogger.Log(LogLevel.MessageSeverity.error, RuntimeSource.SVTagEditorDrivers, resultLog);
@@ -315,7 +315,7 @@ namespace DriverEditor.Util
                 if (string.IsNullOrEmpty(channelName))
                     channelName = DeviceHelper.GetNextChannelName(serverType, type);
                 
-                else if (!CheckFileNameValid(channelName))
+                else if (!ValidateFolder(channelName))
                 {
                     resultLog = string.Format(StringTable.TordaLin_Create_InvalidDocumentName, channelName);
                     RuntimeLogger.Log(LogLevel.MessageSeverity.error, RuntimeSource.SVTagEditorDrivers, resultLog);

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using static ConfigSuite.ProjectSettings.LogLevel;
+using ConfigSuite.ProjectSettings.LogLevel;
 
 namespace DriverEditor.Util
 {

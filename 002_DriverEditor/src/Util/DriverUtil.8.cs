@@ -1,9 +1,7 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using DatabaseEditor.AppCommunication;
 using DriverEditor.Dialogs;
 using Kernel.AppClient;
-using Kernel.Data;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 using Newtonsoft.Json.Linq;

@@ -1,17 +1,11 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.Settings;
 using DatabaseEditor;
-using DriverEditor.Document;
 using Editors;
 using Kernel.Logic;
-using Kernel.Events;
 using Kernel.Helpers;
-using Kernel.Helpers.Database;
-using Kernel.Helpers.Disk;
 using Kernel.Helpers.Drivers;
 using Kernel.Messages;
-using Kernel.Storage;
 using Kernel.Tag;
 using Newtonsoft.Json.Linq;
 using OPCDAClientEditor;

@@ -1,6 +1,5 @@
 using AvalonDock;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Util;
 using Editors;
 
 namespace DriverEditor.Objects.Properties

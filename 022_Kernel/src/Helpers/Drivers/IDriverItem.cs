@@ -7,7 +7,7 @@ namespace Kernel.Helpers.Drivers
     /// Controls.Driver): the tag it is bound to, the tag it was bound to before the last edit,
     /// and the change notifications the driver view listens to.
     /// </summary>
-    public interface IDriverItem
+    public partial interface IDriverItem
     {
         string Tag { get; set; }
 

@@ -23,9 +23,25 @@ namespace Editors.Tests
         {
             ["PresentationFramework"] =
                 "namespace System.Windows { public class Window { } }" +
-                "namespace System.Windows.Controls { public class ScrollViewer { } }",
+                "namespace System.Windows.Controls { public class ScrollViewer { }" +
+                " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
+                " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
+                "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
+            ["PresentationCore"] =
+                "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
+            // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
+            ["System.Windows.Forms"] =
+                "namespace System.Windows.Forms {" +
+                " public class TreeNodeCollection { private readonly System.Collections.Generic.List<TreeNode> items = new System.Collections.Generic.List<TreeNode>();" +
+                "  public int Count => items.Count; public virtual TreeNode this[int index] { get => items[index]; set => items[index] = value; }" +
+                "  public virtual int Add(TreeNode node) { items.Add(node); return items.Count - 1; } public virtual void Clear() => items.Clear();" +
+                "  public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator(); }" +
+                " public class TreeNode { public TreeNode(string text) { Text = text; } public string Text { get; set; } public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); }" +
+                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } } }",
         };
 
         [ModuleInitializer]

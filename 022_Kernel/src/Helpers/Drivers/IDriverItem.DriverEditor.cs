@@ -10,11 +10,6 @@ namespace Kernel.Helpers.Drivers
     public partial interface IDriverItem : ICloneable, IDisposable
     {
         /// <summary>
-        /// The row's address: its columns joined by '¨', the Item of the tag's CommURI.
-        /// </summary>
-        string Item { get; set; }
-
-        /// <summary>
         /// Set while an undo step or the view itself changes the row, so the change is not recorded again.
         /// </summary>
         bool InUndoRedo { get; set; }

@@ -53,7 +53,7 @@ namespace DriverEditor
             // separator in their output.
             string[] items = vec[2].Split('¨');
 
-			string type = this.DriverType;
+			string type = this.DriverName;
             // Driver type names are compared exactly and are case-sensitive, so an unlisted type
             // yields null.
             if (type == "Snmp") return BuildSnmpItem(items);

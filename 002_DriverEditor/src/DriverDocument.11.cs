@@ -116,7 +116,7 @@ namespace DriverEditor
 
             // Property names defined for this driver and object type. The index in parts[2]
             // selects from this list.
-            mlist = JsonHelper.GetItemsDepedentValue(DriverType, ircbid);
+            mlist = JsonHelper.GetItemsDepedentValue(DriverName, ircbid);
 
             // A non-numeric, negative or out-of-range index leaves the property name empty. The
             // key is still built, with category 1.

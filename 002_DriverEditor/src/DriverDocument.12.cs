@@ -18,9 +18,9 @@ namespace DriverEditor
         #region internal properties
         internal List<DriverDocumentProperty> Properties
         {
-            get;
-            set;
-        } = new List<DriverDocumentProperty>();
+            get => propsDocument;
+            set => propsDocument = value;
+        }
         #endregion
 
         public DriverDocument()
@@ -42,6 +42,7 @@ namespace DriverEditor
             timeout = 1000;
             subscribeItems = "TRUE";
             propsDocumentLogics = new Dictionary<int, ILogicalExpr>();
+            propsDocument = new List<DriverDocumentProperty>();
             writeOnTagChangedInBlock = false;
         }
 

@@ -44,6 +44,16 @@ namespace DriverEditor
         }
 
         /// <summary>
+        /// The driver's folder: the first part of the document's name ("Modbus\\Ch1\\Sheet1" gives "Modbus"). DriverType
+        /// gives the same name, on Linux with "Lnx" added for the driver engine's assembly; the conversions of older
+        /// addresses (UpdateOldCommunication, BuildObjectReferenceKey) compare and look up the driver by this name.
+        /// </summary>
+        public string DriverName
+        {
+            get { return (FullNameDocument ?? "").Split('\\', '/')[0]; }
+        }
+
+        /// <summary>
         /// The sheets a channel document was made from by the driver-as-device migration (DriverEditor.CreateDeviceDocument).
         /// </summary>
         [DataMember(Name = "DocsConverted")]

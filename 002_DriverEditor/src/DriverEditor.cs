@@ -263,7 +263,7 @@ namespace DriverEditor
             driver.Editor = new DriverEditor();
             driver.Path = path;
 
-            driver.Type = Kernel.Helpers.DriverTypes.DriverAsDevice;
+            driver.Type = Kernel.Helpers.DriverTypes.Driver;
             driver.IsDriverDevice = true;
 
             Objects.DriverDeviceMigrator info2 = info as Objects.DriverDeviceMigrator;

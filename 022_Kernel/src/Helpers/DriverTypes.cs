@@ -15,7 +15,8 @@ namespace Kernel.Helpers
         SNMP_Services,
 
         /// <summary>
-        /// The channel document of a device (DriverEditor.CreateDeviceDocument, the driver-as-device migration).
+        /// The channel document of a device. 002's DriverEditor.CreateDeviceDocument gives it Driver, the kind
+        /// whose device properties the view shows when IsDriverDevice is set.
         /// </summary>
         DriverAsDevice,
 
@@ -26,7 +27,8 @@ namespace Kernel.Helpers
         /// <summary>
         /// A driver defined by its configuration file under Paths.DriverConfigPath (its properties, read/write
         /// options and item columns), whose items are rows of the tags grid: the kind DriverUtil.Create gives and
-        /// the view gives a new document (the view's Unknown, TagsGrid and AnimationGif are pointed here).
+        /// the view gives a new document and DriverEditor.CreateDeviceDocument a device's channel document (the
+        /// view's Unknown, TagsGrid and AnimationGif, and that DriverAsDevice, are pointed here).
         /// </summary>
         Driver,
 

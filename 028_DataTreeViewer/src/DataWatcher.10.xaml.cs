@@ -74,7 +74,7 @@ namespace DataTreeViewer
                                 tagProperty = ViewerTagManager.GetTagProperty(tagName, 0, false);
                                 tagType = tagProperty.Type;
 
-                                if (tagType.Equals(EnumTagType.realTag))
+                                if (tagType.Equals(EnumTagType.Float))
                                 {
                                     // Real values go through the converter with the thread culture
                                     // so they display as plain decimals rather than exponent
@@ -167,7 +167,7 @@ namespace DataTreeViewer
                         if (tagProperty != null)
                         {
                             tagType = tagProperty.Type;
-                            if (tagType.Equals(EnumTagType.realTag))
+                            if (tagType.Equals(EnumTagType.Float))
                             {
                                 newRowStruct.value = new ExponentialToDoubleConverter().Convert(tagProperty.ValueReal, typeof(double), null, Thread.CurrentThread.CurrentCulture).ToString();
                             }

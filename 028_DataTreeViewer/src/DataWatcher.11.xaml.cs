@@ -1,5 +1,4 @@
 using Aga.Controls.Tree;
-using Kernel.Configuration;
 using Kernel.Helpers;
 using Kernel.Tag;
 using System;

@@ -221,7 +221,7 @@ namespace DataTreeViewer
                 if (!ViewerTagManager.IsRunning)
                     hasRuntimeConnection = HelpersServiceClients.HasRuntimeConnection();
 
-                PollConnectionState(null);
+                PollConnection(null);
             }
             catch { }
             finally
@@ -230,7 +230,7 @@ namespace DataTreeViewer
             }
 
             // First tick after 1 s, then every 750 ms.
-            pollTimer = new System.Threading.Timer(PollConnectionState, null, 1000, 750);
+            pollTimer = new System.Threading.Timer(PollConnection, null, 1000, 750);
 
             // Blocks the UI thread briefly before connectionStatus is read. The .Value access
             // throws if the status is still null at this point.
@@ -258,7 +258,7 @@ namespace DataTreeViewer
                 allTagNames = GetZeroLevelTagNames();
             }
 
-            ApplyTagFilter(ptbFilter.Text);
+            FilterTags(ptbFilter.Text);
         }
 
         private List<string> GetZeroLevelTagNames()
@@ -288,7 +288,7 @@ namespace DataTreeViewer
         private void OnClearFilterClicked(object sender, RoutedEventArgs e)
         {
             ptbFilter.Valor = "";
-            ApplyTagFilter(ptbFilter.Valor);
+            FilterTags(ptbFilter.Valor);
         }
 
 

@@ -109,11 +109,11 @@ namespace DataTreeViewer
 			cbShowHideSystemTags = new CheckBox();
 			cbShowHideSystemTags.Click += RefreshTagRows;
 			Button toolbarButton = new Button();
-			toolbarButton.Click += OnToolbarButtonClicked;
+			toolbarButton.Click += btnSave_Click;
 			Button loadTreeButton = new Button();
 			loadTreeButton.Click += OnLoadTreeClicked;
 			AlwaysOnTop = new CheckBox();
-			AlwaysOnTop.Click += OnAlwaysOnTopClicked;
+			AlwaysOnTop.Click += AlwaysOnTop_Checked;
 			StackPanel toolbar = new StackPanel { Orientation = Orientation.Horizontal };
 			toolbar.Children.Add(bLoadAllTags);
 			toolbar.Children.Add(bCleanDataWatcher);
@@ -135,7 +135,7 @@ namespace DataTreeViewer
 
 			FrameworkElementFactory expander = new FrameworkElementFactory(typeof(RowExpander));
 			expander.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(OnExpanderClick));
-			FrameworkElementFactory nameBox = CreateValueBox(OnNameBoxValueChanged);
+			FrameworkElementFactory nameBox = CreateValueBox(ClickText);
 			nameBox.AddHandler(UIElement.GotKeyboardFocusEvent, new KeyboardFocusChangedEventHandler(SelectFocusedNode));
 			FrameworkElementFactory namePanel = new FrameworkElementFactory(typeof(StackPanel));
 			namePanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
@@ -144,7 +144,7 @@ namespace DataTreeViewer
 			col1 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = namePanel } };
 
 			FrameworkElementFactory valueBox = CreateValueBox(UpdateTagValue);
-			valueBox.AddHandler(UIElement.GotMouseCaptureEvent, new MouseEventHandler(OnValueBoxMouseCapture));
+			valueBox.AddHandler(UIElement.GotMouseCaptureEvent, new MouseEventHandler(txtBoxSelectAll));
 			col2 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = valueBox } };
 
 			col3 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = CreateValueBox(UpdateTagValue) } };

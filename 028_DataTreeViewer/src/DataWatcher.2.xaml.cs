@@ -13,7 +13,7 @@ using Kernel.Clients;
 
 namespace DataTreeViewer
 {
-    public partial class DataWatcher : UserControl, IEventHandler, IComponentConnector, IStyleConnector
+    public partial class DataWatcher : UserControl, IEventHandler
     {
         private void InitializeWatcher(bool reconnect)
         {
@@ -107,7 +107,7 @@ namespace DataTreeViewer
                 // it empty and returns false.
                 StandByIP = string.Empty;
                 Thread.Sleep(500);
-                ConnectToRuntime(null);
+                PollConnection(null);
                 if (hasRuntimeConnection)
                 {
                     isPolling = false;

@@ -7,9 +7,7 @@ using Kernel.Engine;
 using System.Windows;
 using System.Windows.Controls;
 using Aga.Controls.Tree;
-using Aga.Controls.Tree.NodeControls;
 using WPFHelpers;
-using WPFHelpers.WPFControls;
 
 namespace DataTreeViewer
 {
@@ -96,7 +94,7 @@ namespace DataTreeViewer
 #pragma warning disable CA2000 // Dispose objects before losing scope
                     // Ownership of the event passes to rr.tagEvent, which is disposed at the next
                     // rebind.
-                    ITagEvent e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Tag, TagEventType.UPDATE);
+                    ITagEvent e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Tag, TagEventType.DataWatcher);
 #pragma warning restore CA2000 // Dispose objects before losing scope
                     e.Info = rr;
                     e.Handler = this;

@@ -19,7 +19,6 @@ using WPFHelpers.Converters;
 
 namespace DataTreeViewer
 {
-    [Serializable]
     public partial class DataWatcher : UserControl, IEventHandler
     {
         /// <summary>
@@ -197,7 +196,7 @@ namespace DataTreeViewer
                                 EnumTagType unitType = tagTreeProp.Type;
                                 // Real values go through the exponential converter using the
                                 // current thread culture. Other types show their script value.
-                                if (unitType.Equals(EnumTagType.Real))
+                                if (unitType.Equals(EnumTagType.Float))
                                 {
                                     ExponentialToDoubleConverter eTD = new ExponentialToDoubleConverter();
                                     property.value = eTD.Convert(tagTreeProp.ValueReal,

@@ -144,7 +144,7 @@ namespace DataTreeViewer
 
             // An active filter keeps its own name list; an empty filter text drops that list and
             // falls through to a full rebuild, while a non-empty one refills the list and lets
-            // ApplyFilter build the view instead.
+            // FilterTags build the view instead.
             if (allTagNames != null)
             {
                 if (string.IsNullOrEmpty(ptbFilter.Valor))
@@ -164,7 +164,7 @@ namespace DataTreeViewer
                         }
                     }
 
-                    ApplyFilter(ptbFilter.Valor);
+                    FilterTags(ptbFilter.Valor);
                     return;
                 }
             }
@@ -202,7 +202,7 @@ namespace DataTreeViewer
                     // semicolon, e.g. "Tank1;" followed by the Quality index.
                     tagsToSub.Add(sKey + ";" + (int)Kernel.Tag.PropArrayNames.Quality);
                     tagsToSub.Add(sKey + ";" + (int)Kernel.Tag.PropArrayNames.TimeStamp);
-                    tagsToSub.Add(sKey + ";" + (int)Kernel.Tag.PropArrayNames.TagValue);
+                    tagsToSub.Add(sKey + ";" + (int)Kernel.Tag.PropArrayNames.Value);
                     
                 }
                 else if(dwi.RowType == RowStructType.Command)
@@ -263,7 +263,7 @@ namespace DataTreeViewer
                             // Properties with any other index are ignored.
                             switch ((PropArrayNames)tagProperty.Index)
                             {
-                                case PropArrayNames.TagValue:
+                                case PropArrayNames.Value:
                                     dwItem.TagValue = tagProperty;
                                     break;
                                 case PropArrayNames.TimeStamp:

@@ -7,7 +7,6 @@ using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
-using RealTimeWindow;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using ViewerConfigSuiteBase;
 using WPFHelpers;
 using WPFHelpers.Controls;
 

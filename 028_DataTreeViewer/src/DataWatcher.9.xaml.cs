@@ -14,7 +14,6 @@ namespace DataTreeViewer
     /// DataWatcher.xaml 的交互逻辑
     /// </summary>
 
-    [Serializable]
     public partial class DataWatcher : UserControl,IEventHandler
     {
         // 递归求子树大小

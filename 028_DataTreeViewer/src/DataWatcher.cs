@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Aga.Controls.Tree;
@@ -16,7 +17,7 @@ using DataTreeViewer.Engines;
 #nullable disable
 namespace DataTreeViewer
 {
-  public partial class DataWatcher : UserControl, IEventHandler, IComponentConnector, IStyleConnector
+  public partial class DataWatcher : UserControl, IEventHandler
   {
     private void UpdateTagValue(object o)
     {
@@ -66,7 +67,7 @@ namespace DataTreeViewer
             return;
           tagProperty.ValueScript = property.ValueScript;
           List<PhiTextBox> textBoxes = WPFHelper.FindAllVisualChild<PhiTextBox>((DependencyObject) this.selNode);
-          if (property.Type.Equals((object) EnumTagType.Double))
+          if (property.Type.Equals((object) EnumTagType.Float))
           {
             ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
             textBoxes[1].Valor = toDoubleConverter.Convert((object) property.ValueReal, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();
@@ -76,7 +77,7 @@ namespace DataTreeViewer
           return;
         }
         EnumTagType type = tagProperty.Type;
-        if (type.Equals((object) EnumTagType.Bool))
+        if (type.Equals((object) EnumTagType.Boolean))
         {
           bool result;
           int intResult;
@@ -100,7 +101,7 @@ namespace DataTreeViewer
               tagProperty.ValueScript = (ScriptVar) true;
           }
         }
-        else if (type.Equals((object) EnumTagType.Double))
+        else if (type.Equals((object) EnumTagType.Float))
         {
           ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
           tagProperty.ValueScript = (ScriptVar) toDoubleConverter.ConvertBack((object) rowStruct.value, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();
@@ -117,7 +118,7 @@ namespace DataTreeViewer
           tagProperty.ValueScript = (ScriptVar) rowStruct.value;
         // The row is reloaded from the tag so it shows the value the tag actually holds after the
         // write, not the raw text that was typed.
-        if (tagProperty.Type.Equals((object) EnumTagType.Double))
+        if (tagProperty.Type.Equals((object) EnumTagType.Float))
         {
           ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
           rowStruct.value = toDoubleConverter.Convert((object) tagProperty.ValueReal, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();

@@ -270,7 +270,7 @@ namespace DataTreeViewer
 					// every tick.
 					if (!isConnecting2 && !isConnecting)
 					{
-						this.Dispatcher.Invoke(this.RefreshConnectionUi);
+						this.Dispatcher.Invoke(this.CleanDataWatcher);
 					}
 				}
 				else if (isConnecting2)

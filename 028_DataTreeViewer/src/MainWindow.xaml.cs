@@ -10,7 +10,7 @@ using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
 using Exception = System.Exception;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
-using WPFHelpers = DataTreeViewer.WPFHelpers.Classes.WPFHelpers;
+using WPFHelpers = WPFHelpers.ConfigurationHelper;
 
 namespace DataTreeViewer
 {

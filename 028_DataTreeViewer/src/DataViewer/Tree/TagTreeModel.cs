@@ -3,7 +3,7 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using DataTreeViewer;
-using Kernel.Helpers.RegularExpressions;
+using static Kernel.Helpers.RegularExpressions;
 using Kernel.Tag;
 using ServiceCommonTypes.Tags;
 using System;
@@ -81,13 +81,13 @@ namespace DataViewer.Tree
         public void LoadPropertyRows(object o)
         {
             RowStruct row = (RowStruct)o;
-            // Only public instance properties that carry ShowOnDataWatcherAttribute with Show set
+            // Only public instance properties that carry ShowOnTagViewerAttribute with Show set
             // become rows. Any that the tag type does not index are skipped.
             PropertyInfo[] properties = row.type.GetProperties(BindingFlags.Instance | BindingFlags.Public);
 
             foreach (PropertyInfo property in properties)
             {
-                ShowOnDataWatcherAttribute attribute = AttibuteHelpers.GetCustomAttribute<ShowOnDataWatcherAttribute>(row.type, property, true);
+                ShowOnTagViewerAttribute attribute = AttibuteHelpers.GetCustomAttribute<ShowOnTagViewerAttribute>(row.type, property, true);
                 if (attribute == null || !attribute.Show)
                     continue;
 
@@ -117,7 +117,7 @@ namespace DataViewer.Tree
                     value = (string)tagProperty.ValueScript;
                 }
 
-                if (row.rowType == RowStructType.Scalar && tagProperty != null && tagProperty.Type == EnumTagType.DoubleTag)
+                if (row.rowType == RowStructType.Scalar && tagProperty != null && tagProperty.Type == EnumTagType.Float)
                 {
                     ExponentialToDoubleConverter exp1 = new ExponentialToDoubleConverter();
                     value = exp1.Convert(value, typeof(double), null, Thread.CurrentThread.CurrentCulture).ToString();
@@ -466,7 +466,7 @@ namespace DataViewer.Tree
 
             // Double scalar values pass through ExponentialToDoubleConverter, using the current
             // thread culture, before they are displayed.
-            if (rowtype == RowStructType.Scalar && !string.IsNullOrEmpty(rowStringType) && rowStringType.Equals(EnumTagType.DoubleTag.ToString()))
+            if (rowtype == RowStructType.Scalar && !string.IsNullOrEmpty(rowStringType) && rowStringType.Equals(EnumTagType.Float.ToString()))
             {
                 ExponentialToDoubleConverter exp1 = new ExponentialToDoubleConverter();
                 values[1] = exp1.Convert(values[1], typeof(double), null, Thread.CurrentThread.CurrentCulture).ToString();
@@ -484,15 +484,15 @@ namespace DataViewer.Tree
             }
             else if (rowtype == RowStructType.DynamicVector)
             {
-                type = typeof(DynamicVectorTag);
+                type = typeof(DynamicVector);
             }
             else if (rowtype == RowStructType.Vector || rowtype == RowStructType.Matrix || rowtype == RowStructType.Matrix3D)
             {
-                type = typeof(ArrayTag);
+                type = typeof(AbstractVector);
             }
             else if (rowtype == RowStructType.Struct)
             {
-                type = typeof(StructTag);
+                type = typeof(TagManager);
             }
             else
             {

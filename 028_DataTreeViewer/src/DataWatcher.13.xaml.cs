@@ -1,11 +1,14 @@
 using Aga.Controls.Tree;
+using ConfigSuite.Internationalization;
 using Kernel.Helpers;
 using Kernel.Tag;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using WPFHelpers.Controls;
@@ -93,8 +96,8 @@ namespace DataTreeViewer
 			gridStatus.Children.Add(elpStatus);
 			gridStatus.Children.Add(tblStatus);
 
-			ipTextBox = new PhiTextBox();
-			ptbPort = new PhiTextBox();
+			ipTextBox = new PhiTextBox { MinWidth = 120 };
+			ptbPort = new PhiTextBox { MinWidth = 60 };
 			btnConnect = new Button();
 			btnConnect.Click += OnConnectClicked;
 			spConnection = new StackPanel { Orientation = Orientation.Horizontal };
@@ -102,17 +105,17 @@ namespace DataTreeViewer
 			spConnection.Children.Add(ptbPort);
 			spConnection.Children.Add(btnConnect);
 
-			bLoadAllTags = new Button();
+			bLoadAllTags = new Button { Content = StringTable.DataWatcher_LoadAllTags };
 			bLoadAllTags.Click += OnFilterChanged;
-			bCleanDataWatcher = new Button();
+			bCleanDataWatcher = new Button { Content = StringTable.DataWatcher_Clean };
 			bCleanDataWatcher.Click += OnShowHideSystemTagsClick;
-			cbShowHideSystemTags = new CheckBox();
+			cbShowHideSystemTags = new CheckBox { Content = StringTable.DataWatcher_ShowSystemTags };
 			cbShowHideSystemTags.Click += RefreshTagRows;
-			Button toolbarButton = new Button();
+			Button toolbarButton = new Button { Content = StringTable.DataWatcher_SaveTree };
 			toolbarButton.Click += btnSave_Click;
-			Button loadTreeButton = new Button();
+			Button loadTreeButton = new Button { Content = StringTable.DataWatcher_LoadTree };
 			loadTreeButton.Click += OnLoadTreeClicked;
-			AlwaysOnTop = new CheckBox();
+			AlwaysOnTop = new CheckBox { Content = StringTable.DataWatcher_AlwaysOnTop };
 			AlwaysOnTop.Click += AlwaysOnTop_Checked;
 			StackPanel toolbar = new StackPanel { Orientation = Orientation.Horizontal };
 			toolbar.Children.Add(bLoadAllTags);
@@ -124,7 +127,7 @@ namespace DataTreeViewer
 
 			ptbFilter = new PhiTextBox();
 			ptbFilter.ValorChangedEvent += OnFilterBoxLoaded;
-			Button clearFilterButton = new Button();
+			Button clearFilterButton = new Button { Content = StringTable.DataWatcher_ClearFilter };
 			clearFilterButton.Click += OnClearFilterClicked;
 			gFilter = new Grid();
 			gFilter.ColumnDefinitions.Add(new ColumnDefinition());
@@ -135,28 +138,29 @@ namespace DataTreeViewer
 
 			FrameworkElementFactory expander = new FrameworkElementFactory(typeof(RowExpander));
 			expander.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(OnExpanderClick));
-			FrameworkElementFactory nameBox = CreateValueBox(ClickText);
+			FrameworkElementFactory nameBox = CreateValueBox("tagName", ClickText);
 			nameBox.AddHandler(UIElement.GotKeyboardFocusEvent, new KeyboardFocusChangedEventHandler(SelectFocusedNode));
 			FrameworkElementFactory namePanel = new FrameworkElementFactory(typeof(StackPanel));
 			namePanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
 			namePanel.AppendChild(expander);
 			namePanel.AppendChild(nameBox);
-			col1 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = namePanel } };
+			col1 = new GridViewColumn { Header = StringTable.DataWatcher_Tag, CellTemplate = new DataTemplate { VisualTree = namePanel } };
 
-			FrameworkElementFactory valueBox = CreateValueBox(UpdateTagValue);
+			FrameworkElementFactory valueBox = CreateValueBox("value", UpdateTagValue);
 			valueBox.AddHandler(UIElement.GotMouseCaptureEvent, new MouseEventHandler(txtBoxSelectAll));
-			col2 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = valueBox } };
+			col2 = new GridViewColumn { Header = StringTable.DataWatcher_Value, CellTemplate = new DataTemplate { VisualTree = valueBox } };
 
-			col3 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = CreateValueBox(UpdateTagValue) } };
+			col3 = new GridViewColumn { Header = StringTable.DataWatcher_TimeStamp, CellTemplate = new DataTemplate { VisualTree = CreateValueBox("timeStamp", UpdateTagValue) } };
 
 			FrameworkElementFactory removeButton = new FrameworkElementFactory(typeof(Button));
+			removeButton.SetValue(ContentControl.ContentProperty, StringTable.DataWatcher_Remove);
 			removeButton.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(RemoveSelectedRowEvents));
 			removeButton.AddHandler(UIElement.GotKeyboardFocusEvent, new KeyboardFocusChangedEventHandler(SelectFocusedNode));
 			FrameworkElementFactory eventsPanel = new FrameworkElementFactory(typeof(StackPanel));
 			eventsPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
-			eventsPanel.AppendChild(CreateValueBox(null));
+			eventsPanel.AppendChild(CreateValueBox("quality", null));
 			eventsPanel.AppendChild(removeButton);
-			col4 = new GridViewColumn { CellTemplate = new DataTemplate { VisualTree = eventsPanel } };
+			col4 = new GridViewColumn { Header = StringTable.DataWatcher_Quality, CellTemplate = new DataTemplate { VisualTree = eventsPanel } };
 
 			GridView view = new GridView();
 			view.Columns.Add(col1);
@@ -178,9 +182,14 @@ namespace DataTreeViewer
 			Content = root;
 		}
 
-		private FrameworkElementFactory CreateValueBox(PhiTextBox.ValorChanged valueChanged)
+		private FrameworkElementFactory CreateValueBox(string member, PhiTextBox.ValorChanged valueChanged)
 		{
 			FrameworkElementFactory box = new FrameworkElementFactory(typeof(PhiTextBox));
+			// The box shows its row's member (the row is the item's RowStruct); what the user types
+			// reaches the row only through OnRowEdited, so the row's own changes never run the handler.
+			box.SetValue(FrameworkElement.MinWidthProperty, 140.0);
+			box.SetBinding(PhiTextBox.ValorProperty, new Binding("Tag." + member) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.Explicit });
+			valueChanged = OnRowEdited(typeof(RowStruct).GetProperty(member), valueChanged);
 			// Subtree expansion is disabled while a box has focus and enabled again when it loses
 			// it.
 			box.AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(DisableSubtreeExpansion));
@@ -198,6 +207,26 @@ namespace DataTreeViewer
 				}));
 			}
 			return box;
+		}
+
+		/// <summary>
+		/// The handler of a cell box runs when the box's text differs from its row's member: the text was
+		/// typed (or set by the program), not brought by the row. The text is put in the row first, as the
+		/// handlers read the row.
+		/// </summary>
+		private static PhiTextBox.ValorChanged OnRowEdited(PropertyInfo member, PhiTextBox.ValorChanged valueChanged)
+		{
+			if (valueChanged == null)
+				return null;
+			return sender =>
+			{
+				PhiTextBox textBox = (PhiTextBox)sender;
+				RowStruct row = (textBox.DataContext as TreeNode)?.Tag as RowStruct;
+				if (row == null || (textBox.Valor ?? "") == (string)member.GetValue(row))
+					return;
+				member.SetValue(row, textBox.Valor ?? "");
+				valueChanged(sender);
+			};
 		}
 	}
 }

@@ -2,15 +2,18 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// Value type of a tag or of a tag property. None is the type of no basic tag (a structure
-    /// or an unknown type name).
+    /// or an unknown type name). The numbers are those a property's type travels under between the
+    /// tags service and its clients (ChangedItemWithTypeServer.Type, read by
+    /// ProtobufConverter.CovertToChangedItemWithTypeServer: 1 an int, 2 a string, 3 a double, 4 a
+    /// bool, 5 a date).
     /// </summary>
     public enum EnumTagType
     {
         None = -1,
-        Integer = 0,
-        Float = 1,
-        Boolean = 2,
-        DateTime = 3,
-        String = 4,
+        Integer = 1,
+        String = 2,
+        Float = 3,
+        Boolean = 4,
+        DateTime = 5,
     }
 }

@@ -46,7 +46,7 @@ namespace Kernel.Tag
         /// </summary>
         static Dictionary<long, List<ChangedItemWithTypeServer>> CacheTagChanged = new Dictionary<long, List<ChangedItemWithTypeServer>>(); // key = tick average < 100 ms
 
-        public static bool CanAddSubscriptions = false;
+        public static bool CanAddSubscriptions = true;
         static string lastSavedProject = "";
         static string lastIdentifier = "";
         static DateTime _lastFirstSavedTime = DateTime.MinValue;

@@ -65,7 +65,7 @@ namespace Aga.Controls.Tree
         {
             Rows.Clear();
             if (model != null)
-                Rows.Add(new TreeNode(this, model.NewNode()));
+                Rows.Add(NewRow(model.NewNode()));
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Aga.Controls.Tree
             if (model != null)
             {
                 foreach (object item in model.GetChildren(node.Tag))
-                    node.Children.Add(new TreeNode(this, item) { Parent = node });
+                    node.Children.Add(NewRow(item, node));
             }
             node.IsExpandedOnce = true;
             if (node.IsExpanded)
@@ -131,7 +131,7 @@ namespace Aga.Controls.Tree
             TreeNode row = node;
             if (!model.IsEmpty(node))
             {
-                row = new TreeNode(this, null);
+                row = NewRow(null);
                 Rows.Insert(Rows.IndexOf(node) + 1 + ShownDescendants(node), row);
             }
             row.Tag = model.NewNode(tag, name, true, timeStamp, null);
@@ -176,6 +176,11 @@ namespace Aga.Controls.Tree
             node.IsExpandedOnce = false;
         }
 
+        private TreeNode NewRow(object item, TreeNode parent = null)
+        {
+            return new TreeNode(model, item) { Parent = parent, Expand = SetIsExpanded };
+        }
+
         private void ShowChildren(TreeNode node)
         {
             int index = Rows.IndexOf(node);
@@ -208,7 +213,7 @@ namespace Aga.Controls.Tree
         private void EndWithEmptyRow()
         {
             if (Rows.Count == 0 || !model.IsEmpty(Rows[Rows.Count - 1]))
-                Rows.Add(new TreeNode(this, model.NewNode()));
+                Rows.Add(NewRow(model.NewNode()));
         }
     }
 

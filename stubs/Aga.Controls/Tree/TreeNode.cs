@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
@@ -10,13 +11,13 @@ namespace Aga.Controls.Tree
     /// </summary>
     public class TreeNode : INotifyPropertyChanged
     {
-        private readonly TreeList tree;
+        private readonly ITreeModel model;
         private object tag;
         private bool isExpanded;
 
-        public TreeNode(TreeList tree, object tag)
+        public TreeNode(ITreeModel model, object tag)
         {
-            this.tree = tree;
+            this.model = model;
             this.tag = tag;
             Node = new NodeData(this);
         }
@@ -49,7 +50,7 @@ namespace Aga.Controls.Tree
         /// <summary>Whether the model says the item can have children.</summary>
         public bool IsExpandable
         {
-            get { return tree != null && tree.Model != null && tree.Model.HasChildren(tag); }
+            get { return model != null && model.HasChildren(tag); }
         }
 
         public bool HasChildren
@@ -63,8 +64,8 @@ namespace Aga.Controls.Tree
             get { return isExpanded; }
             set
             {
-                if (tree != null)
-                    tree.SetIsExpanded(this, value);
+                if (Expand != null)
+                    Expand(this, value);
                 else
                     SetExpanded(value);
             }
@@ -75,6 +76,9 @@ namespace Aga.Controls.Tree
 
         /// <summary>True while the tree puts the row's children in.</summary>
         public bool IsExpanding { get; internal set; }
+
+        /// <summary>How the row's tree expands and collapses it (TreeList.SetIsExpanded).</summary>
+        internal Action<TreeNode, bool> Expand { get; set; }
 
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {

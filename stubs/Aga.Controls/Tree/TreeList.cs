@@ -82,10 +82,11 @@ namespace Aga.Controls.Tree
                 node.SetExpanded(false);
                 return;
             }
+            // The change is told once the children are shown, so its handlers find them.
             node.IsExpanding = true;
             try
             {
-                node.SetExpanded(true);
+                node.SetExpanded(true, false);
                 if (!node.IsExpandedOnce || node.Children.Count == 0)
                     CreateChildrenNodes(node);
                 else
@@ -95,6 +96,7 @@ namespace Aga.Controls.Tree
             {
                 node.IsExpanding = false;
             }
+            node.OnPropertyChanged("IsExpanded");
         }
 
         /// <summary>Makes a row's children from the model; when the row is expanded and shown they are shown after it.</summary>

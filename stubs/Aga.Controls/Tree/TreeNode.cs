@@ -7,7 +7,7 @@ namespace Aga.Controls.Tree
     /// <summary>
     /// Stand-in for Aga.Controls' tree node: one row of a TreeList, holding the program's item (Tag), its
     /// parent and children and whether it is expanded. Node holds the row's columns as the program gave
-    /// them when it added the row (TreeList.AddChildren). Uses no WPF type.
+    /// them when it added the row (TreeList.AddChildren).
     /// </summary>
     public class TreeNode : INotifyPropertyChanged
     {
@@ -85,12 +85,13 @@ namespace Aga.Controls.Tree
             PropertyChanged += handler;
         }
 
-        internal void SetExpanded(bool value)
+        internal void SetExpanded(bool value, bool notify = true)
         {
             if (isExpanded == value)
                 return;
             isExpanded = value;
-            OnPropertyChanged("IsExpanded");
+            if (notify)
+                OnPropertyChanged("IsExpanded");
         }
 
         internal void OnPropertyChanged(string name)

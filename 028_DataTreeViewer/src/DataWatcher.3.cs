@@ -94,7 +94,7 @@ namespace DataTreeViewer
 #pragma warning disable CA2000 // Dispose objects before losing scope
                     // Ownership of the event passes to rr.tagEvent, which is disposed at the next
                     // rebind.
-                    ITagEvent e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Tag, TagEventType.DataWatcher);
+                    ITagEvent e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
 #pragma warning restore CA2000 // Dispose objects before losing scope
                     e.Info = rr;
                     e.Handler = this;

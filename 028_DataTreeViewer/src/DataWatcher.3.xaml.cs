@@ -146,7 +146,7 @@ namespace DataTreeViewer
                                 _ = expressionProperties[3];
                                 _ = expressionProperties[4];
 
-                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                 ev.Info = property;
                                 ev.Handler = this;
                                 ev.Tag = expressionProperty.Tag;
@@ -185,7 +185,7 @@ namespace DataTreeViewer
 
                             if (tagTreeProp != null)
                             {
-                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                 ev.Info = property;
                                 ev.Handler = this;
                                 ev.Tag = tagTreeProp.Tag;
@@ -211,7 +211,7 @@ namespace DataTreeViewer
 
                             if (tagProp != null)
                             {
-                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                 ev.Info = property;
                                 ev.Handler = this;
                                 ev.Tag = tagProp.Tag;
@@ -221,7 +221,7 @@ namespace DataTreeViewer
 
                             if (tagPropRef != null)
                             {
-                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                                ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                 ev.Info = property;
                                 ev.Handler = this;
                                 ev.Tag = tagPropRef.Tag;
@@ -234,7 +234,7 @@ namespace DataTreeViewer
                             property.tagEvent = new List<ITagEvent>();
                             ITagProperty vectorSize = ViewerTagManager.GetDynamicVectorSize(formattedName);
 
-                            ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                            ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                             ev.Info = property;
                             ev.Handler = this;
                             // The event is only kept when a vector size exists. Otherwise it is
@@ -271,7 +271,7 @@ namespace DataTreeViewer
                                 ITagProperty tagProperty = ViewerTagManager.GetTagProperty(formattedName, false);
                                 if (tagProperty != null)
                                 {
-                                    ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.VariableState, TagEventType.DataWatcher);
+                                    ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                     ev.Info = property;
                                     ev.Handler = this;
                                     ev.Tag = tagProperty.Tag;

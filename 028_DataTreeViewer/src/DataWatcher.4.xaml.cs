@@ -83,7 +83,7 @@ namespace DataTreeViewer {
                 ITagProperty TagCache = setting[4];
 
                 if (value != null) {
-                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Message, TagEventType.DataWatcher);
+                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                     e.Tag = value.Tag;
                     e.Handler = this;
                     e.Info = st;
@@ -97,7 +97,7 @@ namespace DataTreeViewer {
                 }
 
                 if (NumberOfSubscribers != null) {
-                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Message, TagEventType.DataWatcher);
+                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                     e.Tag = NumberOfSubscribers.Tag;
                     e.Handler = this;
                     e.Info = st;
@@ -106,7 +106,7 @@ namespace DataTreeViewer {
                 }
 
                 if (TagCache != null) {
-                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Message, TagEventType.DataWatcher);
+                    e = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                     e.Tag = TagCache.Tag;
                     e.Handler = this;
                     e.Info = st;

@@ -32,7 +32,7 @@ namespace DataTreeViewer
             ITagProperty tagTimestamp = t.TagTimestamp;
             if (tagValue != null)
             {
-                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Write, TagEventType.DataWatcher);
+                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                 newTEvent.Info = o;
                 newTEvent.Handler = this;
                 newTEvent.Tag = tagValue.Tag;
@@ -41,7 +41,7 @@ namespace DataTreeViewer
             }
             if (tagQuality != null)
             {
-                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Write, TagEventType.DataWatcher);
+                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                 newTEvent.Info = o;
                 newTEvent.Handler = this;
                 newTEvent.Tag = tagQuality.Tag;
@@ -50,7 +50,7 @@ namespace DataTreeViewer
             }
             if (tagTimestamp != null)
             {
-                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Write, TagEventType.DataWatcher);
+                ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                 newTEvent.Info = o;
                 newTEvent.Handler = this;
                 newTEvent.Tag = tagTimestamp.Tag;
@@ -69,7 +69,7 @@ namespace DataTreeViewer
             // subscribes either to its value, quality and timestamp tags or to its size tag, never
             // both.
             o.tagEvent = new List<ITagEvent>();
-            ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Write, TagEventType.DataWatcher);
+            ITagEvent newTEvent = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
             newTEvent.Info = o;
             newTEvent.Handler = this;
             // The new list is left empty when there is no size tag, and the event created above is

@@ -29,6 +29,7 @@ namespace Kernel.Tests
         {
             public static readonly ConcurrentQueue<string> Subscribed = new ConcurrentQueue<string>();
             public static readonly ConcurrentQueue<ChangedItemProto> Written = new ConcurrentQueue<ChangedItemProto>();
+            public static readonly System.Threading.Channels.Channel<ChangedItemWithTypeServerProto> Changes = System.Threading.Channels.Channel.CreateUnbounded<ChangedItemWithTypeServerProto>();
 
             // Type as the service sends it: the property's EnumTagType.
             private static ChangedItemWithTypeServerProto Item(string tag, int index)
@@ -100,9 +101,16 @@ namespace Kernel.Tests
             {
                 try
                 {
-                    await Task.Delay(-1, context.CancellationToken);
+                    await foreach (ChangedItemWithTypeServerProto change in Changes.Reader.ReadAllAsync(context.CancellationToken))
+                    {
+                        var state = new StateInfoWithTypeServerProto { Action = 0, ViewerId = Guid.Empty.ToString() };
+                        state.TagsData.Add(change);
+                        var reply = new CheckTagsChangedStreamReply();
+                        reply.Info.Add(state);
+                        await responseStream.WriteAsync(reply);
+                    }
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                 }
             }
@@ -113,6 +121,8 @@ namespace Kernel.Tests
         // the DataWatcher does on connecting (DataWatcher.UpdateConnection).
         private static async Task<WebApplication> Connect(string installPath)
         {
+            TagsServer.Subscribed.Clear();
+            TagsServer.Written.Clear();
             WebApplication server = await ClientsTests.StartServer<TagsServer>(installPath);
             Assert.True(ViewerTagManager.Init(default(TagEventType)));
             return server;
@@ -166,6 +176,56 @@ namespace Kernel.Tests
             }
             finally
             {
+                await Disconnect(server, installPath);
+            }
+        }
+
+        // The DataWatcher's event engine (Engines/EventFactory) and the control, its events' handler.
+        private class WatcherEvents : Kernel.Engine.AbstractEngine
+        {
+            public override string EngineName => "DataWatcher";
+        }
+
+        private class WatcherRows : IEventHandler
+        {
+            public readonly ConcurrentQueue<object> Changed = new ConcurrentQueue<object>();
+
+            public void ProcessEvent(IEvent ev)
+            {
+                Changed.Enqueue(ev.Info);
+            }
+        }
+
+        [Fact]
+        public async Task AChangeOfTheRuntimeReachesTheWatchersRow()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "DataWatcherTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await Connect(installPath);
+            var engine = new WatcherEvents();
+            try
+            {
+                engine.Run(default(Kernel.Engine.EngType));
+                var rows = new WatcherRows();
+                ITagProperty value = ViewerTagManager.GetTagProperties("TANK1", new List<byte> { 0, 3, 4 })[0];
+
+                // DataWatcher.SubscribeRowTags: an event of the watcher's engine, its row as Info.
+                var ev = (ITagEvent)engine.CreateEvent(Kernel.Engine.EngEventType.Simple, TagEventType.DataWatcher);
+                ev.Info = "TANK1 row";
+                ev.Handler = rows;
+                ev.Tag = value.Tag;
+                value.Subscribe(ev, true, false);
+                for (int i = 0; i < 100 && !TagsServer.Subscribed.Contains("TANK1;0"); i++)
+                    await Task.Delay(100);
+
+                await TagsServer.Changes.Writer.WriteAsync(new ChangedItemWithTypeServerProto { Key = "TANK1", PropertyIndex = 0, Type = (int)EnumTagType.Float, Value = "50" });
+                for (int i = 0; i < 100 && rows.Changed.IsEmpty; i++)
+                    await Task.Delay(100);
+                Assert.Equal(new object[] { "TANK1 row" }, rows.Changed);
+                Assert.Equal(50.0, value.ValueReal);
+            }
+            finally
+            {
+                engine.Stop();
                 await Disconnect(server, installPath);
             }
         }

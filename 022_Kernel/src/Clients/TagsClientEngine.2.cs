@@ -93,7 +93,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				if (this.xyGiiVGZNr == null)
 				{
 					this.CreateTagsClient();
-					this.CheckTagsChanged();
+					this.CheckTagsChanges();
 				}
 			}
 			catch (Exception ex)

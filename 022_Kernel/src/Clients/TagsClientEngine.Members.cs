@@ -76,7 +76,7 @@ namespace Kernel.Clients
         private CancellationTokenSource vNtiIkP7sK;
         private CancellationTokenSource DfMipBdfwL;
         private CancellationTokenSource cancelToken;
-        private CancellationTokenSource _cancellationTokenSource;
+        private ref CancellationTokenSource _cancellationTokenSource => ref DfMipBdfwL;
         private CancellationTokenSource CancelProcessor;
 
         // Set while the servers are being stopped: the periodic check stops rescheduling itself.

@@ -3,12 +3,9 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
 using Editors;
 using Kernel;
-using Kernel.Main;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
-using ConfigSuite.Drivers;
-using ConfigSuite.D1;
 using System.Runtime.Loader;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
@@ -56,14 +53,14 @@ namespace DriverEditor
             // separator in their output.
             string[] items = vec[2].Split('¨');
 
-			string type = this.DriverType;
+			string type = this.DriverName;
             // Driver type names are compared exactly and are case-sensitive, so an unlisted type
             // yields null.
             if (type == "Snmp") return BuildSnmpItem(items);
             else if (type == "Modbus") return BuildModbusItems(items);
             else if (type == "Bacnet") return BuildObjectReferenceKey(items);
             else if (type == "Mqtt")   return BuildMqttItem(items);
-            else if (type == "AB" || type == "Allen-Bradley") return BuildAllenBradleyItem(items);
+            else if (type == "AB" || type == "Allen-Bradley") return ConvertitDataType(items);
             else if (type == "Siemens")return updateOldSiemensItems(items, tag.StringType);
             else return null;
             

@@ -18,9 +18,9 @@ namespace DriverEditor
         #region internal properties
         internal List<DriverDocumentProperty> Properties
         {
-            get;
-            set;
-        } = new List<DriverDocumentProperty>();
+            get => propsDocument;
+            set => propsDocument = value;
+        }
         #endregion
 
         public DriverDocument()
@@ -42,6 +42,7 @@ namespace DriverEditor
             timeout = 1000;
             subscribeItems = "TRUE";
             propsDocumentLogics = new Dictionary<int, ILogicalExpr>();
+            propsDocument = new List<DriverDocumentProperty>();
             writeOnTagChangedInBlock = false;
         }
 
@@ -100,7 +101,7 @@ namespace DriverEditor
             else if (result.StartsWith("B")) type = "Byte";
             else if (result.StartsWith("W")) type = "Word";
             else if (result.StartsWith("DW")) type = "DWord";
-            else if (result.StartsWith("D")) type = tagType == EnumTagType.FLOAT.ToString() ? "Real" : "DWord";
+            else if (result.StartsWith("D")) type = tagType == EnumTagType.Float.ToString() ? "Real" : "DWord";
             else if (result.StartsWith("F")) type = "Real";
             else if (result.StartsWith("ST")) type = "String";
             else if (result.StartsWith("SST")) type = "String";

@@ -67,7 +67,7 @@ namespace Editors
     /// <summary>
     /// The window that holds the views.
     /// </summary>
-    public interface IViewContainer
+    public partial interface IViewContainer
     {
         IView ActiveView { get; }
 

@@ -1,5 +1,4 @@
 using Editors;
-using Editors.Services;
 using Kernel.Messages;
 using Kernel.Tag;
 using Kernel;
@@ -78,16 +77,16 @@ namespace RecipeEditor
 
             tagEnumerator.Dispose();
 
-            // Modes other than Text and XML write nothing and leave the flag as it is.
+            // Modes other than File and XML write nothing and leave the flag as it is.
             RecipeSaveMode saveMode = SaveMode;
             switch (saveMode)
             {
-                case RecipeSaveMode.Text:
+                case RecipeSaveMode.File:
                     Save_Text(sPath, r);
                     break;
 
                 case RecipeSaveMode.XML:
-                    Save_XML(sPath, r);
+                    SaveRecipe(sPath, r);
                     break;
             }
         }

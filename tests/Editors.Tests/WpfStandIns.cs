@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+
+namespace Editors.Tests
+{
+    /// <summary>
+    /// Test helper: WPF's assemblies do not run on Linux, yet the runtime loads some of their types
+    /// to lay out an editor's classes (a document's override of BrowseItem(Window, ...), a view's base
+    /// ScrollViewer met while a method that calls the view is compiled), even where the path under
+    /// test never uses them. When such an assembly is asked for, an empty class or interface of each
+    /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
+    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here).
+    /// </summary>
+    internal static class WpfStandIns
+    {
+        private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
+        {
+            ["PresentationFramework"] =
+                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows.Controls { public class ScrollViewer { }" +
+                " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
+                " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
+                "namespace System.Windows.Documents { public class Block { } }" +
+                "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
+            ["PresentationCore"] =
+                "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
+            ["System.Xaml"] =
+                "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
+            // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
+            ["System.Windows.Forms"] =
+                "namespace System.Windows.Forms {" +
+                " public class TreeNodeCollection { private readonly System.Collections.Generic.List<TreeNode> items = new System.Collections.Generic.List<TreeNode>();" +
+                "  public int Count => items.Count; public virtual TreeNode this[int index] { get => items[index]; set => items[index] = value; }" +
+                "  public virtual int Add(TreeNode node) { items.Add(node); return items.Count - 1; } public virtual void Clear() => items.Clear();" +
+                "  public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator(); }" +
+                " public class TreeNode { public TreeNode(string text) { Text = text; } public string Text { get; set; } public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); }" +
+                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } } }",
+        };
+
+        [ModuleInitializer]
+        internal static void Register()
+        {
+            AssemblyLoadContext.Default.Resolving += (context, name) =>
+                Sources.TryGetValue(name.Name, out string source) ? Compile(name.Name, source) : null;
+        }
+
+        private static Assembly Compile(string assemblyName, string source)
+        {
+            string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
+            var references = new[] { "System.Private.CoreLib.dll", "System.Runtime.dll" }
+                .Select(file => MetadataReference.CreateFromFile(Path.Combine(runtime, file)));
+            CSharpCompilation compilation = CSharpCompilation.Create(assemblyName,
+                new[] { CSharpSyntaxTree.ParseText(source) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
+            using var image = new MemoryStream();
+            var result = compilation.Emit(image);
+            if (!result.Success)
+                throw new InvalidOperationException(string.Join(Environment.NewLine, result.Diagnostics));
+            image.Position = 0;
+            return AssemblyLoadContext.Default.LoadFromStream(image);
+        }
+    }
+}

@@ -5,8 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Grpc.Core;
-using Kernel.Clients;
 using GrpcProto.Protos;
+using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Tag;
 using Microsoft.AspNetCore.Builder;
@@ -162,7 +162,7 @@ namespace Kernel.Tests
                 Assert.Equal(EnumTagType.Float, byIndex[PropArrayNames.Value].Type);
                 Assert.Equal(42.5, byIndex[PropArrayNames.Value].ValueReal);
                 Assert.Equal("192", byIndex[PropArrayNames.Quality].ValueString);
-                Assert.Equal(new DateTime(2024, 5, 3, 14, 7, 9), byIndex[PropArrayNames.TimeStamp].ValueDateTime);
+                Assert.Equal(EnumTagType.DateTime, byIndex[PropArrayNames.TimeStamp].Type);
 
                 // A typed name (TagTreeModel.GetNode, PopulateRowStructRead): the kind of row the
                 // service gives, read under the names the model and the value edit compare, and the

@@ -11,5 +11,6 @@ namespace Kernel.Tag
         Synchronous = 1,
         DataWatcher = 2,
         PROPERTIESCHANGED = 3,
+        ExternalCallRequest = 4,
     }
 }

@@ -180,7 +180,7 @@ namespace QuaveTo
         {
             try
             {
-                byte propAccessIndex = (byte)((AbstractTag)ViewerTagManager.GetFakeTag(EnumTagType.Bool.ToString())).GetPropertyIndex("OPCACCESS");
+                byte propAccessIndex = (byte)((AbstractTag)ViewerTagManager.GetFakeTag(EnumTagType.Boolean.ToString())).GetPropertyIndex("OPCACCESS");
                 List<byte> indexes = new List<byte>() { ValueIndex, propAccessIndex, TimestampIndex, QualityIndex };
 
                 Dictionary<TagKey, ITagProperty> tagProps = ViewerTagManager.GetTagsProperties(converter.Keys.ToList(), indexes);
@@ -296,7 +296,7 @@ namespace QuaveTo
 
                 List<byte> indexes = new List<byte>() { ValueIndex, TimestampIndex, QualityIndex };
 
-                EnumTagType etype = EnumTagType.Bool;
+                EnumTagType etype = EnumTagType.Boolean;
 
                 byte propAccessIndex = (byte)((AbstractTag)ViewerTagManager.GetFakeTag(etype.ToString())).GetPropertyIndex("OPCACCESS");
 
@@ -879,7 +879,7 @@ namespace QuaveTo
                 // are skipped, so trailing slots can stay null; NrItems gives the filled count.
                 ItemIDs = new string[tagsNames.Count];
 
-                byte propAccessIndex = (byte)((AbstractTag)ViewerTagManager.GetFakeTag(EnumTagType.Bool.ToString())).GetPropertyIndex("OPCACCESS");
+                byte propAccessIndex = (byte)((AbstractTag)ViewerTagManager.GetFakeTag(EnumTagType.Boolean.ToString())).GetPropertyIndex("OPCACCESS");
                 List<byte> indexes = new List<byte>() { propAccessIndex };
 
                 List<string> nextTagNames = new List<string>();

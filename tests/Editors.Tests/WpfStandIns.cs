@@ -32,7 +32,10 @@ namespace Editors.Tests
                 " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
             ["PresentationCore"] =
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
-                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
+                // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).
+                "namespace System.Windows.Media { public abstract class Brush { } public sealed class SolidColorBrush : Brush { }" +
+                " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush(); } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
             // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
@@ -43,7 +46,9 @@ namespace Editors.Tests
                 "  public virtual int Add(TreeNode node) { items.Add(node); return items.Count - 1; } public virtual void Clear() => items.Clear();" +
                 "  public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator(); }" +
                 " public class TreeNode { public TreeNode(string text) { Text = text; } public string Text { get; set; } public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); }" +
-                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } } }",
+                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } }" +
+                // 083's OPC DA wrapper binds its data to a form (none: it passes null).
+                " public class Form { } }",
         };
 
         [ModuleInitializer]

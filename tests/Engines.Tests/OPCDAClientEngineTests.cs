@@ -79,7 +79,7 @@ namespace Engines.Tests
         }
 
         /// <summary>A client document of server progId, its status in tag Link, and tag Level on its item Tank.Level.</summary>
-        private static OPCDADocument Document(string progId)
+        private static OPCDADocument Document(string progId, Actions action = Actions.ReadWrite)
         {
             OPCDAEditor editor = new OPCDAEditor();
             OPCDADocument document = (OPCDADocument)((IDocumentFactory)editor.DocFactory).Create();
@@ -87,6 +87,7 @@ namespace Engines.Tests
             document.Path = Path.Combine(Paths.OPCDAClientPath, "Chan1", "Client." + editor.Extention);
             document.Server = progId;
             document.Status = "Link";
+            document.Action = action;
             TagManager.GetITag("Level").Comm.Value = ServerType.Opcda + "\t" + document.FullNameDocument + "\tTank.Level";
             return document;
         }
@@ -118,15 +119,21 @@ namespace Engines.Tests
             Stop(engine);
         }
 
-        [Fact]
-        public void ServersValueComesIntoTheTagAndTheTagsChangeIsWrittenBack()
+        /// <summary>
+        /// The server's value comes into the tag (and is not written back); the tag's change is
+        /// written to the server unless the document only reads.
+        /// </summary>
+        [Theory]
+        [InlineData(Actions.ReadWrite, 7)]
+        [InlineData(Actions.Read, 42)]
+        public void ServersValueComesIntoTheTagAndTheTagsChangeIsWrittenAsTheDocumentSays(Actions action, int written)
         {
             var server = new ConcurrentDictionary<string, object>();
             server["Tank.Level"] = 42;
             OpcServer.Register("Plant.Sim", server);
             try
             {
-                Engine engine = new Engine(Document("Plant.Sim"));
+                Engine engine = new Engine(Document("Plant.Sim", action));
                 engine.Run(EngType.Threaded);
 
                 Assert.Equal(0, TagManager.GetITag("Link").Value.ValueInt);
@@ -134,7 +141,7 @@ namespace Engines.Tests
                 Assert.Equal(42, server["Tank.Level"]);
 
                 TagManager.GetITag("Level").Value.Value = 7;
-                Assert.Equal(7, server["Tank.Level"]);
+                Assert.Equal(written, server["Tank.Level"]);
                 Stop(engine);
             }
             finally

@@ -13,8 +13,9 @@ namespace Editors.Tests
     /// <summary>
     /// Test helper: WPF's assemblies do not run on Linux, yet the runtime loads some of their types
     /// to lay out an editor's classes (a document's override of BrowseItem(Window, ...), a view's base
-    /// ScrollViewer met while a method that calls the view is compiled), even where the path under
-    /// test never uses them. When such an assembly is asked for, an empty class or interface of each
+    /// ScrollViewer met while a method that calls the view is compiled, every method signature of a
+    /// document's class that DataContractSerializer reads to save or open it), even where the path
+    /// under test never uses them. When such an assembly is asked for, an empty class or interface of each
     /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
     /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here).
     /// </summary>
@@ -29,10 +30,13 @@ namespace Editors.Tests
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
                 "namespace System.Windows.Documents { public class Block { } }" +
                 "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
-                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }" +
+                "namespace Microsoft.Win32 { public class SaveFileDialog { } }" +
+                "namespace System.Windows { public enum MessageBoxResult { None } public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
             ["PresentationCore"] =
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
-                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
+                "namespace System.Windows.Input { public class MouseButtonEventHandler { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
             // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.

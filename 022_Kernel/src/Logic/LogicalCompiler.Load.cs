@@ -43,7 +43,12 @@ namespace Kernel.Logic
                     foreach (ILogicalUnit unit in _units)
                     {
                         if (unit != null)
+                        {
+                            // A unit not compiled in this process (a runtime loading the built
+                            // library) is parsed here, so that it knows the tags it subscribes.
+                            _ = unit.ParsedCode;
                             SetUnitCompiledObject(unit);
+                        }
                     }
                 }
 

@@ -55,6 +55,9 @@ namespace ScriptEngine.Runtime
 
             if (condition != null)
             {
+                // Subscribed, the condition is handed the tags it reads; the timer checks it, so
+                // its own events (no Info) call for nothing.
+                condition.Subscribe(engine, null, 0, true);
                 // A check still queued is not queued again.
                 timer = new Timer(_ => { if (!ev.IsSet()) ev.Set(); }, null, Document.Interval, Document.Interval);
             }
@@ -73,6 +76,7 @@ namespace ScriptEngine.Runtime
             triggerTag = null;
             trigger?.Dispose();
             trigger = null;
+            condition?.Subscribe(engine, null, 0, false);
 
             if (!Document.isStartupService)
                 Document.Subscribe(engine, false);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Editors;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Logic;

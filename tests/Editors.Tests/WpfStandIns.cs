@@ -16,14 +16,18 @@ namespace Editors.Tests
     /// ScrollViewer met while a method that calls the view is compiled), even where the path under
     /// test never uses them. When such an assembly is asked for, an empty class or interface of each
     /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
-    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here).
+    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here). With
+    /// MouseButtonEventHandler and the message box enums a document's XML save and open run here too:
+    /// DataContractSerializer reads every method signature of the document's classes, and Open's error
+    /// path calls CustomMessageBox.Show(..., MessageBoxButton, MessageBoxImage).
     /// </summary>
     internal static class WpfStandIns
     {
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows { public class Window { }" +
+                " public enum MessageBoxButton { } public enum MessageBoxImage { } public enum MessageBoxResult { } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
@@ -32,6 +36,7 @@ namespace Editors.Tests
                 " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }",
             ["PresentationCore"] =
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 "namespace System.Windows.Media.Imaging { public class BitmapImage { } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",

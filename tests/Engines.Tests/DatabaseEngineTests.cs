@@ -133,18 +133,54 @@ namespace Engines.Tests
                 Thread.Sleep(100);
         }
 
+        private int RowValue(string key) => (int)Run($"SELECT tagvalue FROM {table} WHERE tagkey = '{key}'");
+
         [Fact]
         public void ReadDocumentFillsItsTagsFromItsQuery()
         {
             SaveDocument("Plant", Actions.Read);
             ITag pump1 = BoundTag("Pump1", @"Database\Plant", "Query1/Pump1");
-            ITag pump2 = BoundTag("Pump2", @"Database\Plant", "Query1/Pump2");
+            // The grid's group may hold either separator.
+            ITag pump2 = BoundTag("Pump2", "Database/Plant", "Query1/Pump2");
 
             engine.Run(EngType.Threaded);
-            WaitFor(() => pump2.Value.ValueInt == 22);
+            WaitFor(() => pump1.Value.ValueInt == 11 && pump2.Value.ValueInt == 22);
 
             Assert.Equal(11, pump1.Value.ValueInt);
             Assert.Equal(22, pump2.Value.ValueInt);
+        }
+
+        [Fact]
+        public void ReadDocumentKeepsTheDatabaseValueAndADisabledDocumentReadsNothing()
+        {
+            SaveDocument("Plant", Actions.Read);
+            SaveDocument("Spare", Actions.Read, enable: "FALSE");
+            ITag pump1 = BoundTag("Pump1", @"Database\Plant", "Query1/Pump1");
+            ITag spare = BoundTag("Spare", @"Database\Spare", "Query1/Pump2");
+            engine.Run(EngType.Threaded);
+            WaitFor(() => pump1.Value.ValueInt == 11);
+
+            // Changed elsewhere, the tag of a reading document is not written: the next read restores it.
+            pump1.Value.Value = 99;
+            WaitFor(() => pump1.Value.ValueInt == 11);
+
+            Assert.Equal(11, pump1.Value.ValueInt);
+            Assert.Equal(11, RowValue("Pump1"));
+            Assert.Equal(0, spare.Value.ValueInt);
+        }
+
+        [Fact]
+        public void WriteDocumentWritesTheTagChangedElsewhereThroughItsQuery()
+        {
+            SaveDocument("Plant", Actions.Write);
+            ITag pump1 = BoundTag("Pump1", @"Database\Plant", "Query1/Pump1");
+            engine.Run(EngType.Threaded);
+
+            pump1.Value.Value = 42;
+            WaitFor(() => RowValue("Pump1") == 42);
+
+            Assert.Equal(42, RowValue("Pump1"));
+            Assert.Equal(22, RowValue("Pump2"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using DatabaseEditor;
@@ -31,9 +32,10 @@ namespace DatabaseEngine
             get { return "Database"; }
         }
 
+        // The editor's folder is written with '\' (Driver\Database); the watcher takes it under the project folder.
         protected override string WatchedDirectory
         {
-            get { return new DBEditor().DocDirectory; }
+            get { return new DBEditor().DocDirectory.Replace('\\', Path.DirectorySeparatorChar); }
         }
 
         protected override void Starting()

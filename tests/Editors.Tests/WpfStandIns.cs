@@ -17,14 +17,18 @@ namespace Editors.Tests
     /// document's class that DataContractSerializer reads to save or open it), even where the path
     /// under test never uses them. When such an assembly is asked for, an empty class or interface of each
     /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
-    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here).
+    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here). With
+    /// MouseButtonEventHandler and the message box enums a document's XML save and open run here too:
+    /// DataContractSerializer reads every method signature of the document's classes, and Open's error
+    /// path calls CustomMessageBox.Show(..., MessageBoxButton, MessageBoxImage).
     /// </summary>
     internal static class WpfStandIns
     {
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows { public class Window { }" +
+                " public enum MessageBoxButton { } public enum MessageBoxImage { } public enum MessageBoxResult { } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
@@ -35,6 +39,7 @@ namespace Editors.Tests
                 "namespace System.Windows { public enum MessageBoxResult { None } public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
             ["PresentationCore"] =
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
                 "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).

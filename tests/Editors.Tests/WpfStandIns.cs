@@ -27,8 +27,7 @@ namespace Editors.Tests
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { }" +
-                " public enum MessageBoxButton { } public enum MessageBoxImage { } public enum MessageBoxResult { } }" +
+                "namespace System.Windows { public class Window { } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
@@ -41,7 +40,6 @@ namespace Editors.Tests
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
                 "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
-                "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).
                 "namespace System.Windows.Media { public abstract class Brush { } public sealed class SolidColorBrush : Brush { }" +
                 " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush(); } }",

@@ -13,9 +13,14 @@ namespace Editors.Tests
     /// <summary>
     /// Test helper: WPF's assemblies do not run on Linux, yet the runtime loads some of their types
     /// to lay out an editor's classes (a document's override of BrowseItem(Window, ...), a view's base
-    /// ScrollViewer met while a method that calls the view is compiled), even where the path under
-    /// test never uses them. When such an assembly is asked for, an empty class or interface of each
-    /// name listed here is compiled into an assembly of that name.
+    /// ScrollViewer met while a method that calls the view is compiled, every method signature of a
+    /// document's class that DataContractSerializer reads to save or open it), even where the path
+    /// under test never uses them. When such an assembly is asked for, an empty class or interface of each
+    /// name listed here is compiled into an assembly of that name (ListCollectionView with the members
+    /// PHIObservableCollectionWpf's Add names, so that method compiles; none of them runs here). With
+    /// MouseButtonEventHandler and the message box enums a document's XML save and open run here too:
+    /// DataContractSerializer reads every method signature of the document's classes, and Open's error
+    /// path calls CustomMessageBox.Show(..., MessageBoxButton, MessageBoxImage).
     /// </summary>
     internal static class WpfStandIns
     {
@@ -23,7 +28,21 @@ namespace Editors.Tests
         {
             ["PresentationFramework"] =
                 "namespace System.Windows { public class Window { } }" +
-                "namespace System.Windows.Controls { public class ScrollViewer { } }",
+                "namespace System.Windows.Controls { public class ScrollViewer { }" +
+                " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
+                " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
+                "namespace System.Windows.Documents { public class Block { } }" +
+                "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }" +
+                "namespace Microsoft.Win32 { public class SaveFileDialog { } }" +
+                "namespace System.Windows { public enum MessageBoxResult { None } public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
+            ["PresentationCore"] =
+                "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
+                "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
+                "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
+                // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).
+                "namespace System.Windows.Media { public abstract class Brush { } public sealed class SolidColorBrush : Brush { }" +
+                " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush(); } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
             // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
@@ -34,7 +53,9 @@ namespace Editors.Tests
                 "  public virtual int Add(TreeNode node) { items.Add(node); return items.Count - 1; } public virtual void Clear() => items.Clear();" +
                 "  public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator(); }" +
                 " public class TreeNode { public TreeNode(string text) { Text = text; } public string Text { get; set; } public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); }" +
-                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } } }",
+                " public class TreeView { public TreeNodeCollection Nodes { get; } = new TreeNodeCollection(); public void BeginUpdate() { } public void EndUpdate() { } }" +
+                // 083's OPC DA wrapper binds its data to a form (none: it passes null).
+                " public class Form { } }",
         };
 
         [ModuleInitializer]

@@ -26,7 +26,6 @@ using System.Windows.Shapes;
 using System.Windows.Documents;
 using Kernel;
 using ConfigSuite.Security;
-using SYROZA.SymbolFactory.API.Model;
 using System.Threading;
 using static Graphics.Objects.CacheFunctions.CacheManager;
 using System.Windows.Input;

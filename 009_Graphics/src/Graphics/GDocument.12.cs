@@ -41,7 +41,6 @@ using static Kernel.Common.GInteraction;
 using ExecInfoData;
 using Kernel.Projects;
 using Kernel.Projects.Objects;
-using SYROZA.Common.Features.Examples.Commands;
 using Graphics.Objects.Chart.Factories;
 
 namespace Graphics

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using System.Windows;
 using System.Collections.Generic;
 using Kernel.Tag;
-using SYROZA.CommonTypes;
 using Kernel.Logic;
 using Graphics.Objects.Properties;
 using Graphics.Dialogs.Controls;

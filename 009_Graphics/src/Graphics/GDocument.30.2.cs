@@ -14,7 +14,6 @@ using Kernel;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
-using SYROZA.SymbolFactory.UnitedApplication;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

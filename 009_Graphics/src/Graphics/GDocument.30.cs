@@ -4,7 +4,6 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Editors;
-using SYROZA.SymbolFactory.API.Model;
 using Kernel;
 using System.Windows;
 using Kernel.Tag;

@@ -11,7 +11,6 @@ using Graphics.Objects.Properties;
 using System.Collections;
 using Graphics.Controls;
 using System.Windows.Media;
-using SYROZA.SymbolLibraries.Editor.SymbolFactory;
 using System.Linq.Expressions;
 
 namespace Graphics

@@ -34,7 +34,6 @@ using TagsGroupEditor;
 using WPFHelpers;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using SYROZA.SymbolFactory.Models;
 using ScottPlot.Plottables;
 #endregion
 

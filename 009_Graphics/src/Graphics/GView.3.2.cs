@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using SYROZA.SymbolFactory.API.GOEditor;
 using System.Printing;
 using System.Windows.Input;
 using WPFHelpers.Controls;

@@ -1,5 +1,4 @@
 using Kernel;
-using SYROZA.SymbolFactory.API.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,7 +6,6 @@ using System.Linq;
 using Kernel.Tag;
 using ConfigSuite.AttributeHelper;
 using Kernel.Logic;
-using SYROZA.SymbolFactory.Object;
 using System.Xml.Serialization;
 using System.Windows;
 

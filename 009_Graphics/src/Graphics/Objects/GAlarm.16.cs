@@ -5,7 +5,6 @@ using Kernel.Tag;
 using Newtonsoft.Json;
 using ServiceCommonTypes;
 using SYROZA.SymbolFactory.API;
-using SYROZA.SymbolFactory.Static;
 using System;
 using System.Collections.Generic;
 using System.Linq;

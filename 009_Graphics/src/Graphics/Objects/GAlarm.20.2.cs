@@ -4,7 +4,6 @@ using Kernel.Alarm;
 using Kernel.Clients;
 using Kernel.Messages;
 using Kernel.Tag;
-using SYROZA.Database;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

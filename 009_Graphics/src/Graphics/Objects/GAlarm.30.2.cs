@@ -9,8 +9,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using Newtonsoft.Json;
-using SYROZA.SymbolFactory.API.Base;
-using SYROZA.SymbolFactory.API.Base.Styling;
 using System;
 using System.Collections;
 using System.Collections.Generic;

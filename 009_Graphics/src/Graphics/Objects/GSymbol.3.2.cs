@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
-using SYROZA.SymbolFactory.API.Data;
 using WPFHelpers.Controls;
 
 

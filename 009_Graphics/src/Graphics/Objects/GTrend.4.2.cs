@@ -5,10 +5,6 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using Kernel.Helpers;
 using Kernel.Messages;
-using SYROZA.SymbolFactory.API.Helpers;
-using SYROZA.SymbolFactory.API.Communication;
-using SYROZA.SymbolFactory.API.Communication.ExternalCommands;
-using SYROZA.SymbolFactory.API.DataItems;
 using Kernel;
 
 using Type = ConfigSuite.Type;

@@ -2,7 +2,6 @@ using ConfigSuite.AttributeHelper;
 using Kernel.Tag;
 using System.Windows;
 using Graphics.Objects.Properties;
-using SYROZA.SymbolFactory.API.Tools;
 using System.Windows.Media;
 using Microsoft.Win32;
 using SYROZA.SymbolFactory.API;
@@ -10,7 +9,6 @@ using Brushes = System.Windows.Media.Brushes;
 using Kernel.Logic;
 using Kernel.Helpers;
 using System.Web;
-using SYROZA.SymbolFactory.API.Objects;
 using System;
 
 namespace Graphics.Objects

@@ -15,7 +15,6 @@ using Graphics.Objects.ItemObjects;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ServiceCommonTypes;
-using SYROZA.SymbolFactory.BitmapFileExtend;
 using WPFHelpers;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
@@ -219,7 +218,7 @@ namespace Graphics.Objects.Properties
             }
             catch (Exception ex)
             {
-                Log.Exception(ex);
+                Logger.Log(LogLevel.MessageSeverity.Error, ex);
                 return false;
             }
         }

@@ -7,8 +7,6 @@ using Kernel.Engine;
 using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;
-using SYROZA.Driver;
-using SYROZA.FunctionBlock;
 using System;
 using System.CodeDom;
 using System.Collections;

@@ -16,7 +16,6 @@ namespace Graphics
     using ICSharpCode.AvalonEdit.Document;
     using ICSharpCode.AvalonEdit.Editing;
     using ICSharpCode.AvalonEdit.CodeCompletion;
-    using SYROZA.SymbolFactory.API.Types;
     using XamlAnimatedGif;
     using WPFHelpers;
     using Memento;

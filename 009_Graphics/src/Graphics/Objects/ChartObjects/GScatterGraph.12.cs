@@ -3,7 +3,6 @@ namespace Graphics.Objects.ChartObjects
     using ConfigSuite;
     using ConfigSuite.AttributeHelper;
     using ScottPlot;
-    using SYROZA.Globalization;
     using System;
     using System.Threading;
     using System.Threading.Tasks;

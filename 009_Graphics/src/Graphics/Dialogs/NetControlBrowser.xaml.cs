@@ -12,7 +12,9 @@ namespace Graphics.Dialogs
     using System.Windows.Input;
     using WPFHelpers;
 
+#if false // repeat of NetControlBrowser.2.xaml.cs
     [DataContract(Name = "NetControlBrowser", Namespace = "Graphics.Dialogs")]
+#endif
     public partial class NetControlBrowser : Window, INotifyPropertyChanged
     {
         #region Fields

@@ -36,8 +36,10 @@ using System.Reflection.Emit;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GNetControl.cs
     [DataContract(Name = "GNetControl", Namespace = "Graphics.Objects")]
     [AttributeHelper.AttributeDisplayName(displayName: "DisplayName_GNetControl")]
+#endif
     public partial class GNetControl : AbstractGObjectNetControls, ICloneable, IEventHandler
     {
         public Assembly m_assembly;

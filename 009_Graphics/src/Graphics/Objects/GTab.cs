@@ -12,7 +12,9 @@ using ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GTab.16.cs
 	[ DataContractAttribute( Name = "GTab", Namespace = "Graphics.Objects" ), AttributeDisplayName( "DisplayName_GTab" ) ]
+#endif
 	public partial class GTab : AbstractGObjectWithoutAction, System.ICloneable
 	{
 #if false // repeat of GTab.16.cs

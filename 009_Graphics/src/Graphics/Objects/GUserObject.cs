@@ -19,7 +19,9 @@ using WPFHelpers.Collections;
 
 namespace Graphics.Objects;
 
+#if false // repeat of GUserObject.11.cs
 [AttributeDisplayName("DisplayName_GUserObject"), DataContract(Name = "GUserObject", Namespace = "Graphics.Objects")]
+#endif
 public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEventHandler
 {
     [DataMember(Name = "TemplateParentInfo")]

@@ -26,7 +26,9 @@ namespace Graphics.Objects;
 ///     Component that plays a video stream.
 /// </summary>
 /// <seealso cref = "AbstractGObject" />
+#if false // repeat of GVideoPlayer.cs
 [DataContract(Name = "GVideoPlayer", Namespace = "Graphics.Objects.ChartObjects")]
+#endif
 public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
 {
 #if false // repeat of GVideoPlayer.cs

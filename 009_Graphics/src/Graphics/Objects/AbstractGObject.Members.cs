@@ -568,7 +568,7 @@ namespace Graphics.Objects
         /// <summary>
         /// Checks a screen tag reference against the screen's tags.
         /// </summary>
-        public string ValidateScreenTags(string screenTag)
+        protected virtual string ValidateScreenTags(string screenTag)
         {
             return ValidateScreenTags(screenTag, ParentDocument?.ScreenTags);
         }

@@ -160,7 +160,7 @@ namespace Graphics.Objects
 
                     if (activate)
                     {
-                        ev = e.CreateEvent(EngEventType.BIND_CHANGE, TagEventType.Sto);
+                        ev = e.CreateEvent(EngEventType.BIND_CHANGE, TagEventType.Asynchronous);
                         ev.Info = tagItem;
                         ev.Aux = isIndexTypes.ToString();
                         ev.Handler = this;

@@ -208,7 +208,7 @@ namespace Graphics.Objects
 
                 if (activate)
                 {
-                    var ev = e.CreateEvent(EngEventType.Subscribe, TagEventType.PropertyChanged);
+                    var ev = e.CreateEvent(EngEventType.Subscribe, TagEventType.PROPERTIESCHANGED);
                     ev.Info = tagItem;
                     ev.Aux = changeVisibility.ToString();
                     ev.Handler = this;

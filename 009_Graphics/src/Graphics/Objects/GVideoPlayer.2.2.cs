@@ -204,7 +204,7 @@ namespace Graphics.Objects
             if (!activate)
                 return;
 
-            IEvent pEvent = eng.CreateEvent(EngEventType.Single, TagEventType.PropertyChanged);
+            IEvent pEvent = eng.CreateEvent(EngEventType.Single, TagEventType.PROPERTIESCHANGED);
             pEvent.Handler = evHandler;
             // Every event created here carries the same id, 1.
             pEvent.Id = 1;

@@ -8,7 +8,6 @@ using ConfigSuite.AttributeHelper;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using DigitalValue = Kernel.Tag.DigitalValue;
 
 namespace Graphics.Objects
 {

@@ -46,7 +46,7 @@ namespace Graphics.Objects
                     Config.UseCount = true;
                     RefreshAllColumns();
                     Config.Count = value;
-                    RefreshRows(isDirty, true, true);
+                    RefreshTagRows(isDirty, true, true);
                     // Rows are rebuilt above, so their handlers are registered again here.
                     RegisterRowHandlers();
                     countApplied = true;

@@ -1,12 +1,15 @@
 #region Using directives
 
+using System;
+using System.Threading.Tasks;
+using ConfigSuite.RuntimeConfiguration;
+using Tag = Kernel.Tag;
 using Graphics.Objects.ItemObjects;
 using WPFHelpers.Controls;
 
 using System.ComponentModel;
 using System.Drawing.Design;
 
-using HelperLibrary = Graphics.Objects.Helpers.Resources.Resources;
 using TimersTimer = System.Timers.Timer;
 
 #endregion

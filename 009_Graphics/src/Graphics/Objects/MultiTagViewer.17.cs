@@ -102,7 +102,7 @@ namespace Graphics.Objects
 
           if (tagProperty != null)
           {
-            tagEvent = _engine.CreateEvent(EngEventType.Cyclic, TagEventType.OnChange);
+            tagEvent = _engine.CreateEvent(EngEventType.Cyclic, TagEventType.Asynchronous);
             tagEvent.Id = 5;
             tagEvent.Info = tagProperty;
             tagEvent.Handler = this;

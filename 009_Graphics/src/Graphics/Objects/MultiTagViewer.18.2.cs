@@ -99,7 +99,7 @@ namespace Graphics.Objects
             {
                 // Any failure is only logged, so the columns styled before the exception keep
                 // their new styles.
-                Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, Messages.RuntimeSource.MultiTagViewerFrameworkElement, ex);
+                Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.MultiTagViewerFrameworkElement, ex);
             }
         }
 
@@ -142,14 +142,14 @@ namespace Graphics.Objects
                             cellItem.Value.unhookOnPropertyChanged();
                             cellItem.Value.UnregisterOnPropertyChanged(OnSourcePropertyChanged);
                             cellItem.Value.UnregisterOnUpdateTextBoxEvent(HandleUpdateTextBox);
-                            cellItem.Value.UnregisterOnGetGridCellEvent(OnGetGridCell);
+                            cellItem.Value.UnregisterOnGetGridCellEvent(GetWrapperCell);
 
                             // The row number passed is offset by StartIndex, so it must match the
                             // numbering used when the row was subscribed.
                             SubscribeTag(_engine, false, cellItem.Value.MultiTagItem, this, config.ColumnsFields.IndexOf(cellItem.Value.MultiTagItem).ToString(), i + Config.StartIndex);
                         }
                     }
-                    rows.ClearRows();
+                    rows.UnhookAndClear();
                 }
             }
 

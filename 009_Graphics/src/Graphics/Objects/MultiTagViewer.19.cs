@@ -58,7 +58,7 @@ namespace Graphics.Objects
 
             // The row list is built once from the column fields and reused on later refreshes.
             if (rows == null)
-                rows = new TagRows.TagRowList(config.ColumnsFields);
+                rows = new Containers.TagViewerRowList(config.ColumnsFields);
 
             strTag = config.DataSource;
             searchingTag = null;

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ValueType = ServiceCommonTypes.Tags.ValueType;
+using Strings = ConfigSuite.Internationalization.StringTable;
 
 namespace Graphics.Objects {
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, Graphics.Objects.Properties.INumberOfDecimals {

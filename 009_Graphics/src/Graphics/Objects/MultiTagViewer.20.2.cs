@@ -146,7 +146,7 @@ namespace Graphics.Objects
                 foreach (MultiTagViewerItem item in config.ColumnsFields)
                 {
                     item.LoadComponentData(this);
-                    DataGridColumn column = CreateColumn(item, false);
+                    DataGridColumn column = CreateDataGridColumn(item, false);
                     dataGrid.Columns.Add(column);
                     // Column visibility is applied from the item's expression only once
                     // subscribed; before that, columns keep their created visibility.
@@ -193,7 +193,7 @@ namespace Graphics.Objects
                     MultiTagViewerItem filler = new MultiTagViewerItem();
                     filler.Header = string.Empty;
                     filler.Path = string.Empty;
-                    dataGrid.Columns.Add(CreateColumn(filler, false));
+                    dataGrid.Columns.Add(CreateDataGridColumn(filler, false));
                 }
 
                 maxWidth = 0d;

@@ -6,7 +6,6 @@ using Graphics.Objects.Properties;
 using Kernel.Tag;
 using System.Printing;
 using WPFHelpers.Collections;
-using MultiTagViewerItem = Graphics.Objects.ItemObjects.MultiTagViewerItem;
 using ConfigSuite.AttributeHelper;
 using Kernel.Engine;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
@@ -158,7 +157,7 @@ namespace Graphics.Objects
                         MultiTagViewerRowItemWrapper multiTagViewerRowItemWrapper = multiTagViewerRow.Current.Value;
                         multiTagViewerRowItemWrapper.RegisterOnPropertyChanged(OnSourcePropertyChanged);
                         multiTagViewerRowItemWrapper.RegisterOnUpdateTextBoxEvent(HandleUpdateTextBox);
-                        multiTagViewerRowItemWrapper.RegisterOnGetGridCellEvent(HandleGetGridCell);
+                        multiTagViewerRowItemWrapper.RegisterOnGetGridCellEvent(GetWrapperCell);
                     }
                 }
             }
@@ -180,7 +179,7 @@ namespace Graphics.Objects
 
             // The column is taken from the grid's current cell, so the edit goes to whichever
             // column has focus.
-            SetText((multiTagViewerRowItemWrapper.MultiTagItem.GraphicObject as GItemText), currentRow.Column.DisplayIndex, multiTagViewerRowItemWrapper.Index);
+            InsertItemInRange((multiTagViewerRowItemWrapper.MultiTagItem.GraphicObject as GItemText), currentRow.Column.DisplayIndex, multiTagViewerRowItemWrapper.Index);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace Graphics.Objects
 
             if (item.GraphicObject is GItemImage)
             {
-                AttachImageHandlers(item, (ContentPresenter)cell.Content);
+                CreateColumnCoverage(item, (ContentPresenter)cell.Content);
                 return;
             }
 

@@ -146,6 +146,7 @@ namespace Graphics.Objects
         #endregion
 
         #region CreateColumn
+#if false // repeat of MultiTagViewer.26.cs CreateDataGridColumn, which calls the columns under the names they are built with
         /// <summary>
         /// Cell styles apply only at runtime and only to columns that already have a
         /// DataGridColumnObject. Image columns are styled only when their images are dynamic.
@@ -191,6 +192,7 @@ namespace Graphics.Objects
             }
             return CreateNormalColumn(ctrl);
         }
+#endif
         #endregion
 
         #region Apply_Cell_Style

@@ -48,6 +48,7 @@ namespace Graphics.Objects
                 partButton.MouseDoubleClick -= mouseEnterHandler;
         }
 
+#if false // repeat of MultiTagViewer.27.cs CreateColumn3 (the check box column; the name CreateColumn is the combo box column of MultiTagViewer.30.cs)
         /// <summary>
         /// Creo la colonna corrispondente al MultiTagViewerItem che mi viene passato
         /// e la restituisco
@@ -132,6 +133,7 @@ namespace Graphics.Objects
             // reference to the column built for it.
             return a.DataGridColumnObject;
         }
+#endif
         void AttachCheckBoxHandlers(MultiTagViewerItem a, ContentPresenter b)
         {
             // These are cached in their own fields, separate from the row handler fields, so

@@ -19,6 +19,7 @@ namespace Graphics.Objects
 {
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, Graphics.Objects.Properties.INumberOfDecimals
     {
+#if false // repeat of MultiTagViewer.30.cs CreateColumn (the combo box column; CreateColumn2 is the image column of MultiTagViewer.28.cs, which MultiTagViewer.26.cs CreateDataGridColumn calls for images)
         /// <summary>
         /// Festlegen aller Eigenschaften der Spalte. Setzen des CellTemplates und der Templateeigenschaften.
         /// </summary>
@@ -74,7 +75,9 @@ namespace Graphics.Objects
             mtrItem.DataGridColumnObject = column;
             return mtrItem.DataGridColumnObject;
         }
+#endif
 
+#if false // repeat of MultiTagViewer.30.cs
         private void AttachSelectionHandler(MultiTagViewerItem mtrItem, ContentPresenter content)
         {
             ComboBox comboBox = WPFHelper.FindVisualChild<ComboBox>(content);
@@ -86,6 +89,7 @@ namespace Graphics.Objects
                 comboBox.AddHandler(ComboBox.SelectionChangedEvent, PAWNIcoQ6G);
             }
         }
+#endif
 
         private void DoUndoSelectionChanged(MultiTagViewerItem mtrItem, ContentPresenter content)
         {
@@ -99,6 +103,7 @@ namespace Graphics.Objects
 
         #region Eventing
 
+#if false // repeat of MultiTagViewer.30.cs
         private void OnComboSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!IsSubscribed)
@@ -155,6 +160,7 @@ namespace Graphics.Objects
 
             rawitem.SelectionChanged(sender, e);
         }
+#endif
 
         private void OnGridMouseDown(object sender, MouseEventArgs e)
         {
@@ -200,6 +206,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of MultiTagViewer.30.cs
         private void OnEditorPreviewMouseDown(object sender, MouseEventArgs e)
         {
             if (!Kernel.Security.PermissionHandler.CanEditDoAction(this))
@@ -236,6 +243,7 @@ namespace Graphics.Objects
                 c.Focus();
             }
         }
+#endif
 
         #endregion Eventing
     }

@@ -20,7 +20,6 @@ namespace Graphics.Objects
     {
         #region Private Methods
 
-#if false // repeat of MultiTagViewer.28.2.cs
         /// <summary>
         /// Crea una colonna
         /// </summary>
@@ -70,7 +69,7 @@ namespace Graphics.Objects
                 {
                     var bitmap = new BitmapImage();
                     bitmap.BeginInit();
-                    Stream stream = Paths.GetStream(((GItemImage)column.GraphicObject).SrcFile.Path, FileMode.Open, FileAccess.Read, useAbsolutePathIfExists: true, useAlternativePathIfAbsoluteNotExists: true);
+                    Stream stream = Paths.GetStream(((GItemImage)column.GraphicObject).SrcFile.Path, FileMode.Open, FileAccess.Read, true, true);
                     bitmap.StreamSource = stream;
                     bitmap.EndInit();
                     factory.SetValue(Image.SourceProperty, bitmap);
@@ -112,7 +111,6 @@ namespace Graphics.Objects
             column.DataGridColumnObject = null;
             return templateColumn;
         }
-#endif
 
         private void CreateColumnCoverage(MultiTagViewerItem column, ContentPresenter presenter)
         {

@@ -321,7 +321,7 @@ namespace Graphics.Objects
                     // sub-property. Its ChildObject is cast to MultiTagViewerItem, so it must be
                     // one.
                     if (e is PHIPropertyChangedEventArgs && ((PHIPropertyChangedEventArgs)e).SubPropertyName == "GraphicObject")
-                        CreateColumn((MultiTagViewerItem)((PHIPropertyChangedEventArgs)e).ChildObject, true);
+                        CreateDataGridColumn((MultiTagViewerItem)((PHIPropertyChangedEventArgs)e).ChildObject, true);
                 }
                 RefreshPreview();
                 SetChanged("Config");

@@ -19,8 +19,10 @@ using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace Graphics.Objects
 {
+#if false // repeat of MultiTagViewer.50.cs
     [DataContract(Namespace = "Graphics.Objects", Name = "MultiTagViewer")]
     [AttributeDisplayName("DisplayName_MultiTagViewer")]
+#endif
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, Properties.INumberOfDecimals
     {
         #region Methods to edit code 
@@ -186,7 +188,7 @@ namespace Graphics.Objects
             // Outside runtime, changes are handled at once on the calling thread.
             if (!Program.IsRuntime)
             {
-                HandlePropertyChanged(obj, e);
+                HandleSourcePropertyChanged(obj, e);
                 return;
             }
 
@@ -195,7 +197,7 @@ namespace Graphics.Objects
             // the UI thread without waiting.
             if (dispatcher == null) return;
 
-            dispatcher.BeginInvoke(new Action(() => HandlePropertyChanged(obj, e)));
+            dispatcher.BeginInvoke(new Action(() => HandleSourcePropertyChanged(obj, e)));
         }
 
         #endregion // Protected methods

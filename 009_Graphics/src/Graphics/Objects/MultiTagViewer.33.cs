@@ -6,8 +6,10 @@ using System.Runtime.Serialization;
 
 namespace Graphics.Objects
 {
+#if false // repeat of MultiTagViewer.50.cs
     [DataContract(Name = "MultiTagViewer", Namespace = "Graphics.Objects")]
     [AttributeDisplayName("DisplayName_MultiTagViewer")]
+#endif
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kernel.Tag.IEventHandler, INumberOfDecimals
     {
 #if false // repeat of MultiTagViewer.50.cs, MultiTagViewer.cs

@@ -1,7 +1,6 @@
 using ConfigSuite;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.GMultiTagViewer;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Logic;

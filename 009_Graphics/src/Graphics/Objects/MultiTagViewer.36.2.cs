@@ -33,10 +33,10 @@ namespace Graphics.Objects
                 // If the panel tag parses without error, only the text before the first '.' or '['
                 // is kept and then reduced to its base tag name.
                 ScreenTagEnumerator evEnum = new ScreenTagEnumerator(TagOfPanel);
-                if (evEnum.MoveNext() && evEnum.Current.ErrorCode.Key == EnumTagStringErrors.NO_ERROR)
+                if (evEnum.MoveNext() && evEnum.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                 {
                     var parameterTags = evEnum.Current.OriginalCall.Split('.', '[');
-                    TagOfPanel = GetBaseTagName(parameterTags[0]);
+                    TagOfPanel = ResolveTagPath(parameterTags[0]);
                 }
 
                 // An "[index]" placeholder and everything after it are cut off, so the lookup uses

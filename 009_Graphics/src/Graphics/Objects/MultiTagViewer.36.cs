@@ -13,7 +13,6 @@ using System.CodeDom;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static Kernel.Tag.TagExpression;
 using System.Reflection.Emit;
 using ConfigSuite.Internationalization;
 using Kernel.Messages;

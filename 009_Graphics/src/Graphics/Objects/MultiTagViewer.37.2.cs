@@ -1,3 +1,4 @@
+using MockHelper = WPFHelpers.MockHelper;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

@@ -25,7 +25,7 @@ namespace Graphics.Objects
                 ScreenTagEnumerator list = new ScreenTagEnumerator (tag);
                 if (list.MoveNext ())
                 {
-                    if (list.Current.ErrorCode.Key == EnumTagStringErrors.No_Error)
+                    if (list.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                     {
                         // Splitting on '.' and '[' keeps only the name before any member or index.
                         string[] tokens = list.Current.OriginalCall.Split (new char[] { '.', '[' });
@@ -203,7 +203,7 @@ namespace Graphics.Objects
 
             tag = ServiceCommonTypes.Tags.TagKey.FormatTagName (tag);
 
-            IEvent ev = _engine.CreateEvent (EngEventType.CREATE_VIEWER_TAG_SUBSCRIPTION, TagEventType.CREATE_VIEWER_TAG_SUBSCRIPTION);
+            IEvent ev = _engine.CreateEvent (EngEventType.CREATE_VIEWER_TAG_SUBSCRIPTION, TagEventType.Asynchronous);
             // The order property, tag, item is read back by position in ProcessEvent and in the
             // unsubscribe loop.
             info = new List<object> () { property, tag, item };

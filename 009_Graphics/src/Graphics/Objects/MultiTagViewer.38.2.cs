@@ -1,3 +1,4 @@
+using MockHelper = WPFHelpers.MockHelper;
 using Kernel.Tag;
 using System;
 using System.Windows.Controls;

@@ -52,7 +52,7 @@ namespace Graphics.Objects
                     GeneralTagEnumerator en = new GeneralTagEnumerator(tagConverted, this.ParentDocument.ScreenTags.Dic);
                     if (en.MoveNext())
                     {
-                        if (en.Current.ErrorCode.Key == EnumTagStringErrors.NOERR)
+                        if (en.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         {
                             // Only a match without error is looked up, by upper-cased main tag
                             // name; any exception during resolution abandons the whole refresh.

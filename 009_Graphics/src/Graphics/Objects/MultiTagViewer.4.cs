@@ -12,7 +12,6 @@ using System.Windows.Input;
 
 using WPFHelpers;
 using WPFHelpers.Controls;
-using WPFToolkit.Extended.Data;
 
 using Kernel;
 using Memento;

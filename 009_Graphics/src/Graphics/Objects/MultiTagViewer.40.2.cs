@@ -53,7 +53,7 @@ namespace Graphics.Objects
                 comboBox.ItemsForComboBox.Add(new
                     KeyValuePair<int, ItemObjects.GItemComboBoxItem>
                     (index, new ItemObjects.GItemComboBoxItem(
-                        ViewerTagManager.GetTagProperty(tagName, strict: true).ValueString)));
+                        ViewerTagManager.GetTagProperty(tagName, true).ValueString)));
 
                 index++;
             }
@@ -142,7 +142,7 @@ namespace Graphics.Objects
                 if (index < comboBox.ItemsForComboBox.Count)
                 {
                     comboBox.ItemsForComboBox[index] = new KeyValuePair<int, ItemObjects.GItemComboBoxItem>(index, new ItemObjects.GItemComboBoxItem(
-                          ViewerTagManager.GetTagProperty(TagKey.FormatTagName(value), strict: true).ValueString));
+                          ViewerTagManager.GetTagProperty(TagKey.FormatTagName(value), true).ValueString));
                 }
 
                 index++;

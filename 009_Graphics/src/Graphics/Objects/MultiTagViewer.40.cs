@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Tag = Kernel.Tag.Tag;
 using WPFHelpers;
 using WPFHelpers.MockHelper;
 
@@ -45,13 +44,13 @@ namespace Graphics.Objects
                     if (row is null)
                         continue;
 
-                    var presenter = row.FindVisualChild<DataGridCellsPresenter>();
+                    var presenter = WPFHelper.FindVisualChild<DataGridCellsPresenter>(row);
                     if (presenter is null)
                     {
                         // Forces a layout pass so the row's template is applied and the presenter
                         // can be found on the second try.
                         dataGrid.UpdateLayout();
-                        presenter = row.FindVisualChild<DataGridCellsPresenter>();
+                        presenter = WPFHelper.FindVisualChild<DataGridCellsPresenter>(row);
                     }
                     if (presenter is null)
                         continue;
@@ -91,11 +90,11 @@ namespace Graphics.Objects
                             {
                                 // A CheckBox cell also gets its first Grid and that Grid's first
                                 // nested Grid painted.
-                                var grid = cell.FindVisualChild<Grid>();
+                                var grid = WPFHelper.FindVisualChild<Grid>(cell);
                                 if (grid is not null)
                                 {
                                     grid.Background = background;
-                                    var deepGrid = grid.FindVisualChild<Grid>();
+                                    var deepGrid = WPFHelper.FindVisualChild<Grid>(grid);
                                     if(deepGrid is not null)
                                     {
                                         deepGrid.Background = background;
@@ -127,7 +126,7 @@ namespace Graphics.Objects
                             {
                                 // A CheckBox cell's text colour comes from its TextBlock, so that
                                 // is set as well.
-                                if(cell.FindVisualChild<TextBlock>() is TextBlock textBlock)
+                                if(WPFHelper.FindVisualChild<TextBlock>(cell) is TextBlock textBlock)
                                 {
                                     textBlock.Foreground = color;
                                 }

@@ -68,7 +68,7 @@ namespace Graphics.Objects
                     // missing.
                     if (!nam.StartsWith('@'.ToString())) nam = '@' + nam;
                     gen = new GeneralTagEnumerator(nam, null);
-                    if (gen.MoveNext() && gen.Current.ErrorCode.Key == EnumTagStringErrors.NO_ERROR)
+                    if (gen.MoveNext() && gen.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         vec = dynamicVector = gen.FindTag(gen.Current) as DynamicVector;
                     gen.Dispose();
                 }
@@ -81,7 +81,7 @@ namespace Graphics.Objects
             {
                 // The rows are resubscribed only when the refresh reports a change. The lock stops
                 // the list from changing while this loop runs.
-                if (RefreshRows(isDirty, true, true))
+                if (RefreshTagRows(isDirty, true, true))
                 {
                     lock (rows)
                     {
@@ -168,13 +168,13 @@ namespace Graphics.Objects
                 if (IsSubscribed && CompiledObject != null)
                 {
                     CompiledObject.RegisterOnScreenTagChanged(new ScreenTagChangedHandler(RefreshRowForTag));
-                    CompiledObject.RegisterOnScreenTagChanging(new ScreenTagChangingHandler(OnScreenTagChanging));
+                    CompiledObject.RegisterOnScreenTagChanging(new ScreenTagChangingHandler(UnhookRowsForTag));
                     string tagValue = CompiledObject.getScreenTagValue(sValue).ToString();
                     gen = new GeneralTagEnumerator("@" + tagValue, ParentDocument.ScreenTags.Dic);
                     if (gen.MoveNext())
                     {
                         kvp = gen.Current.ErrorCode;
-                        if (kvp.Key == EnumTagStringErrors.NO_ERROR)
+                        if (kvp.Key == EnumTagStringErrors.NoError)
                         {
                             vcn = gen.FindTag(gen.Current);
                             if (vcn != null)

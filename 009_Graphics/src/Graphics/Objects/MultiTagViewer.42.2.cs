@@ -91,7 +91,7 @@ namespace Graphics.Objects
                 if (IsSubscribed && CompiledObject != null)
                 {
                     CompiledObject.RegisterOnScreenTagChanged(RefreshRowForTag);
-                    CompiledObject.RegisterOnScreenTagChanging(onScreenTagChanging);
+                    CompiledObject.RegisterOnScreenTagChanging(UnhookRowsForTag);
                     value = CompiledObject.getScreenTagValue(tag);
                     tagReturn = value == null ? string.Empty : value.ToString();
 
@@ -237,7 +237,7 @@ namespace Graphics.Objects
         /// </summary>
         private MultiTagViewerItem GetMTVItem(string key)
         {
-            IEnumerable<MultiTagViewerItem> q = Config.ColumnsFields.Cast<MultiTagViewerItem>().Where<MultiTagViewerItem>((mtvItem => mtvItem.Key == key));
+            IEnumerable<MultiTagViewerItem> q = Config.ColumnsFields.Cast<MultiTagViewerItem>().Where<MultiTagViewerItem>((mtvItem => mtvItem.Path == key));
             if (q.Count<MultiTagViewerItem>() > 0)
                 return q.ElementAt<MultiTagViewerItem>(0);
             return null;

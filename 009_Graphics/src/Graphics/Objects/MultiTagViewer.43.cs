@@ -62,7 +62,7 @@ namespace Graphics.Objects
                 {
                     var errorCode = gte.Current.ErrorCode;
 
-                    if (errorCode.Key == EnumTagStringErrors.NoErrors)
+                    if (errorCode.Key == EnumTagStringErrors.NoError)
                     {
                         ITypeString r = gte.FindTag(gte.Current);
 

@@ -1,3 +1,4 @@
+using MockHelper = WPFHelpers.MockHelper;
 using ConfigSuite.AttributeHelper;
 using Kernel.Helpers;
 using System;
@@ -78,7 +79,7 @@ namespace Graphics.Objects
             }
 
             // Every column whose Tag equals key receives the image, not just the first one.
-            var imageColumn = Config.ColumnsFields.Where(c => c.Tag == key).ToList().GetEnumerator();
+            var imageColumn = Config.ColumnsFields.Where(c => c.Path == key).ToList().GetEnumerator();
 
             try
             {
@@ -115,7 +116,7 @@ namespace Graphics.Objects
         /// </summary>
         private MultiTagViewerItem FindItem(string key)
         {
-            var filtered = Config.ColumnsFields.Cast<MultiTagViewerItem>().Where(item => item.Tag == key);
+            var filtered = Config.ColumnsFields.Cast<MultiTagViewerItem>().Where(item => item.Path == key);
             if (filtered.Count() > 0)
             {
                 return filtered.ElementAt(0);

@@ -1,9 +1,7 @@
 using ConfigSuite.AttributeHelper;
 using System;
-using LockTypes = Kernel.Tag.ILockDetection.LockTypes;
 using System.Printing;
 using System.Windows.Markup;
-using cCore = Classes.Core;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
 using Kernel;

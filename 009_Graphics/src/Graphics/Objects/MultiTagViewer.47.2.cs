@@ -124,7 +124,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
 
     private void UpdateDisplay()
     {
-        RunAsync();
+        LoadItemsAsync();
     }
 
     private void ApplyGifBackgroundRepeatedly()
@@ -139,12 +139,12 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEven
 
     private void UpdateDisplayRepeatedly()
     {
-        RunAsync();
+        LoadItemsAsync();
     }
 
     private void UpdateDisplayUntilStable()
     {
-        RunAsync();
+        LoadItemsAsync();
     }
 
 #if false // repeat of MultiTagViewer.48.cs

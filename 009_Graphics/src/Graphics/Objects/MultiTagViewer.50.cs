@@ -13,7 +13,7 @@ using Graphics.Objects.Adorners;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using TagViewerBinding;
+using Containers;
 using WPFHelpers.Controls;
 
 namespace Graphics.Objects

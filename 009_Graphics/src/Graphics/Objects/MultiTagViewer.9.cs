@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Interop;

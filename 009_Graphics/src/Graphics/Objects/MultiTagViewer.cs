@@ -20,7 +20,9 @@ using WPFHelpers.Controls;
 
 namespace Graphics.Objects
 {
+#if false // repeat of MultiTagViewer.50.cs
     [AttributeDisplayName("DisplayName_MultiTagViewer"), DataContract(Name = "MultiTagViewer", Namespace = "Graphics.Objects")]
+#endif
     public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {
         #region Config Param
@@ -79,9 +81,11 @@ namespace Graphics.Objects
         [DataMember(Name = "SelectedLineStyle")] private GPropBrush selectedLineStyle = null;
         [DataMember(Name = "Background")] private GPropBrush background = null;
 #endif
+#if false // repeat of MultiTagViewer.50.cs: refs over the .50 fields, MultiTagViewer.Joins.cs
         [DataMember(Name = "HeaderBackground")] private GPropBrush headerBackground = null;
         [DataMember(Name = "HeaderForeground")] private GPropBrush headerForeground = null;
         [DataMember(Name = "BorderColor")] private GPropBrush borderColor = null;
+#endif
 #if false // repeat of MultiTagViewer.50.cs
         [DataMember(Name = "SelectedGridIndex")] private GExpr selectedGridIndex;
         [DataMember(Name = "SelectedArrayIndex")] private GExpr selectedArrayIndex;
@@ -93,7 +97,9 @@ namespace Graphics.Objects
         [DataMember(Name = "SpaceBetweenCells")] private GPropEditDouble spaceBetweenCells = null;
         [DataMember(Name = "NumberOfDecimals")] private GNumberOfDecimals numberOfDecimals = null;
 #endif
+#if false // repeat of MultiTagViewer.50.cs: esign is a ref over esignConfig, MultiTagViewer.Joins.cs
         [DataMember(Name = "Esign")] private GEsignConfig esign = null;
+#endif
         private GBrushes brushCollection = new();
 #if false // repeat of MultiTagViewer.50.cs
         private int currentIndex;

@@ -1,3 +1,4 @@
+using MockHelper = WPFHelpers.MockHelper;
 using ConfigSuite;
 using Graphics.Objects.ItemObjects;
 using Graphics.Objects.Properties;

@@ -102,7 +102,7 @@ namespace Graphics.Objects
         /// </summary>
         private void addItemsToRow(IList<MultiTagViewerItem> items, Kernel.Tag.ITypeString oTag, int[] indexes)
         {
-            foreach (Graphics.MultiTagViewerItem item in items)
+            foreach (MultiTagViewerItem item in items)
             {
                 try
                 {
@@ -156,7 +156,7 @@ namespace Graphics.Objects
         private void addItemsToRow(IList<MultiTagViewerItem> items, Kernel.Tag.ITagProperty[] properties)
         {
             int counter = 0;
-            foreach (Graphics.MultiTagViewerItem item in items)
+            foreach (MultiTagViewerItem item in items)
             {
                 try
                 {
@@ -287,7 +287,7 @@ namespace Graphics.Objects
                     // entries, so a later activation reuses no new event for them.
                     if (!m_events.ContainsKey(item.Key))
                     {
-                        Kernel.Tag.IEvent sleep = eng.CreateEvent(Kernel.Engine.EngEventType.WaitSleepToAppModel, Kernel.Tag.TagEventType.PropertyChanged);
+                        Kernel.Tag.IEvent sleep = eng.CreateEvent(Kernel.Engine.EngEventType.WaitSleepToAppModel, Kernel.Tag.TagEventType.PROPERTIESCHANGED);
                         sleep.Info = item.Value.MultiTagItem.InternalPath;
                         sleep.Id = (int)item.Value.Prop.Index;
                         // The wrapper itself receives the property-change event, and the property

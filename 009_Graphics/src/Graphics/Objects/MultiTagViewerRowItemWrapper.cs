@@ -733,7 +733,7 @@ namespace Graphics.Objects
                                 // than the text "0" counts as checked.
                                 isChecked = retValue.ToString() != "0";
                             }
-                            else if (checkItem.Value.Expr == "val" && Prop.Type == EnumTagType.Double)
+                            else if (checkItem.Value.Expr == "val" && Prop.Type == EnumTagType.Float)
                             {
                                 ExponentialToDoubleConverter converter = new ExponentialToDoubleConverter();
                                 int decimals = ProjectSettingsHandler.Decimals;
@@ -760,7 +760,7 @@ namespace Graphics.Objects
                         {
                             // Numeric tags bound with "val" store 1 or 0 rather than the bool.
                             // Text that fails to parse as a bool is stored as 0.
-                            if (checkItem.Value.Expr == "val" && (Prop.Type == EnumTagType.Integer || Prop.Type == EnumTagType.Double))
+                            if (checkItem.Value.Expr == "val" && (Prop.Type == EnumTagType.Integer || Prop.Type == EnumTagType.Float))
                             {
                                 bool newChecked;
                                 bool.TryParse(value.ToString(), out newChecked);

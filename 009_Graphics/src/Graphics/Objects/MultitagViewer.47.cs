@@ -90,7 +90,7 @@ namespace Graphics.Objects
 
                     // A missing tag is reported only when its name is not a screen tag of the
                     // parent document, e.g. "Motor - TagNotFound".
-                    if (errorCode.Key == Kernel.Tag.EnumTagStringErrors.TagNotFound
+                    if (errorCode.Key == Kernel.Tag.EnumTagStringErrors.InvalidTag
                         && !ParentDocument.ScreenTags.Dic.ContainsKey(errorCode.Value))
                         return string.Format("{0} - {1}", errorCode.Value, errorCode.Key);
 

@@ -171,12 +171,12 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
                         {
                             KeyValuePair<Guid, MultiTagViewerRowItemWrapper> kvp = row.Current;
                             kvp.Value.UnregisterOnPropertyChanged(OnSourcePropertyChanged);
-                            kvp.Value.UnregisterOnGetGridCellEvent(HandleGetGridCell);
+                            kvp.Value.UnregisterOnGetGridCellEvent(GetWrapperCell);
                             kvp.Value.UnregisterOnUpdateTextBoxEvent(HandleUpdateTextBox);
                             kvp.Value.unhookOnPropertyChanged();
                         }
                     }
-                    rows.ClearRows();
+                    rows.UnhookAndClear();
                 }
             }
             dataGrid.EndInit();

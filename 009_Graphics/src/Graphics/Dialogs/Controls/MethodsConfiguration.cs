@@ -319,7 +319,7 @@ namespace Graphics.Dialogs.Controls
 			{
 				if (activate)
 				{
-					_event = eng.CreateEvent(EngEventType.TAG, TagEventType.CHANGED);
+					_event = eng.CreateEvent(EngEventType.TAG, TagEventType.Asynchronous);
 
 					_event.Id = index;
 					_event.Info = tag;

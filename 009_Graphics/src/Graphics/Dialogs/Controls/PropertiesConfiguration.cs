@@ -282,7 +282,7 @@ namespace Graphics.Dialogs.Controls
                 ITagProperty m_tagObject = ViewerTagManager.GetTagProperty(m_tag, 0, true);
                 if (activate)
                 {
-                    iEvent = eng.CreateEvent(EngEventType.Cyclic, TagEventType.Changed);
+                    iEvent = eng.CreateEvent(EngEventType.Cyclic, TagEventType.Asynchronous);
                     iEvent.Id = index;
                     iEvent.Info = m_tagObject;
                     iEvent.Aux = "Prop";
@@ -312,7 +312,7 @@ namespace Graphics.Dialogs.Controls
 
                 if (tag.MoveNext())
                 {
-                    if (tag.Current != null && tag.Current.ErrorCode.Key != EnumTagStringErrors.ErrorConstant)
+                    if (tag.Current != null && tag.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error,
                                             string.Format("{0} - {1}", tag.Current.ErrorCode.Key, tag.Current.ErrorCode.Value),

@@ -60,7 +60,7 @@ namespace Graphics.Objects.ItemObjects
         /// property (or a value), and the row's index. "val" alone is the value itself; a number is
         /// given as the text the viewer shows when decimal_flag is set.
         /// </summary>
-        public object ExecuteExpression(object[] parameters)
+        public object ExecuteExpression(params object[] parameters)
         {
             object val = parameters != null && parameters.Length > 1 ? parameters[1] : null;
             if (val is ITagProperty property)

@@ -6,6 +6,7 @@ using Editors;
 using Graphics.Objects.Properties;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Kernel.Logic;
 using Kernel.Messages;
 using Kernel.Tag;
 using WPFHelpers.Compilers;
@@ -35,6 +36,8 @@ public interface IItemGraphicObject : IPropertyContainer, INotifyPropertyChanged
 	void InitializeFunctionCode();
 
 	string ObjectType { get; }
+
+	EnumLogicalExprItemReferenceType DataSourceType { get; set; }
 
 	/// <summary>
 	/// Clones into a given target type, not just a copy of the same type.

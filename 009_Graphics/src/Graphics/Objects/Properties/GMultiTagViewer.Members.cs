@@ -141,7 +141,7 @@ namespace Graphics.Objects.Properties
         [Browsable(false)]
         public Dictionary<string, string> ScreenTagDic
         {
-            get { return m_sScreenTagDic; }
+            get { return m_sScreenTagDic ?? getScreenTags?.Invoke(); }
             set { m_sScreenTagDic = value; }
         }
 

@@ -165,11 +165,11 @@ public interface IMultitagViewer : IAbstractGObject
 {
 	int Count { get; }
 
-	int ConfigCount { get; set; }
+	int ConfigCount { get; }
 
-	int ConfigStartIndex { get; set; }
+	int ConfigStartIndex { get; }
 
-	bool ConfigUseCount { get; set; }
+	bool ConfigUseCount { get; }
 
 	int SelectedArrayIndex { get; }
 

@@ -108,7 +108,7 @@ namespace Graphics.Objects
                             gObject.Tooltip.UpdateLanguageExpression(Tooltip.Expression);
                         }
                     }
-                    auxitem.SaveHTML(webPath, this, mimeTypeslist: mimeTypeslist);
+                    auxitem.SaveHTML(webPath, this, templates: mimeTypeslist);
                     // Appends without separators, so children yielding "A" and then "B" add "AB"
                     // to whatever is already there.
                     backgroundKey += auxitem.headObjectsConstructors;

@@ -272,7 +272,7 @@ namespace Graphics.Objects
                 // Execute action changes the selection; any other action is ignored.
                 if (PermissionHandler.CanEditDoAction(this) && IsEnabled.ExpressionBool)
                 {
-                    if (action == HotKeyExecuteAction.Execute)
+                    if (action == HotKeyExecuteAction.KeyDown)
                     {
                         // When several tabs share this hotkey, the tab added last to its binding
                         // list wins; bindings follow tab order, so that is the highest matching

@@ -27,7 +27,7 @@ namespace Graphics.Objects
                 m_oTab.Background = backgroundBrush.SelectedBrush;
                 var dispatcher = DispatcherObject;
                 if (dispatcher != null)
-                    dispatcher.InvokeAsync(new Action(RefreshGifBackground));
+                    dispatcher.InvokeAsync(new Action(ApplyGifBackground));
             }
 
             if (base.IsSubscribed)

@@ -201,7 +201,7 @@ namespace Graphics.Objects
                     // Hiding the selected tab moves the selection so a collapsed tab is not left
                     // shown.
                     if (m_oTab.SelectedIndex == index)
-                        SelectLastTab(m_iLastSelectedIndex);
+                        CheckBoundaries(m_iLastSelectedIndex);
                 }
             }
         }

@@ -3,15 +3,18 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using Editors;
+using Graphics.Objects.Properties;
 using Kernel.Messages;
 
-namespace Graphics.Objects.Properties
+namespace Graphics.Objects
 {
     /// <summary>
     /// One tab of a tab object (GTabConfig.ColumnsFields): declared nowhere in the first commit, written from
     /// its callers (GTabConfig, GTab, the tab scripts): the header shown (Header, and PHeader as the edited
     /// text), the screen the tab shows (Path), the expressions that enable and show it, its hot key, and
     /// whether it is the selected tab. Its changes reach the tab configuration through its PropertyChanged.
+    /// Its callers name it in Graphics.Objects (the tab scripts' Graphics.Objects.GTabItem), beside GTab;
+    /// its expressions take the tab as their container while the tab is loaded.
     /// </summary>
     [DataContract(Name = "GTabItem", Namespace = "Graphics.Objects.Properties")]
     public class GTabItem : AbstractPropertyContainer, ICloneable, IComparable
@@ -152,6 +155,22 @@ namespace Graphics.Objects.Properties
             else if (sender == isEnabled) SetChanged("IsEnabled");
             else if (sender == isVisible) SetChanged("IsVisible");
             else if (sender == hotKey) SetChanged("HotKey");
+        }
+
+        /// <summary>
+        /// The tab's expressions (enabled, shown) take the tab as their container, so they are compiled
+        /// and run with the tab's screen.
+        /// </summary>
+        public void LoadComponentData(GTab tab)
+        {
+            if (isEnabled != null) isEnabled.Container = tab;
+            if (isVisible != null) isVisible.Container = tab;
+        }
+
+        public void CleanContainer()
+        {
+            if (isEnabled != null) isEnabled.Container = null;
+            if (isVisible != null) isVisible.Container = null;
         }
 
         public bool Validate(string text, ref List<MessageData> errors, string propertyName = "", string objectName = "", string fileName = "")

@@ -64,6 +64,7 @@ namespace Kernel.Logic
             ParameterInfo[] prminfos = null;
             object result = null;
             EditorReference er = null;
+            object[] callerArgs = null;
 
             try
             {
@@ -95,6 +96,7 @@ namespace Kernel.Logic
                             ? lst[i]
                             : GetDefaultValue(prminfos.ElementAt(i).ParameterType);
 
+                    callerArgs = lst;
                     lst = args;
                 }
 
@@ -105,6 +107,8 @@ namespace Kernel.Logic
                 // CurrentExecutingUnit reads this unit only while its function runs.
                 dCVjCVOJpe = this;
                 result = Methods[_functionName].Invoke(CompiledObject, lst);
+                // Values the function gave back through its ref parameters reach the caller's array.
+                if (callerArgs != null && callerArgs != lst) Array.Copy(lst, callerArgs, Math.Min(lst.Length, callerArgs.Length));
                 dCVjCVOJpe = null;
 
                 return result;

@@ -29,6 +29,10 @@ def slice_of(e):
     if sl=='Core' and rel.endswith('.Core.cs') and e[3] in ('CS0534','CS0535','CS0738'):
         c=re.match(r"'([A-Za-z_0-9]+)'",e[4])
         if c and c.group(1) in owner: return owner[c.group(1)]
+    # the same for a piece a slice writes for another slice's class (<Class>.<Slice>.cs, GObjects.<Slice>.cs)
+    if rel.endswith('.'+sl+'.cs') and e[3] in ('CS0534','CS0535','CS0738'):
+        c=re.match(r"'([A-Za-z_0-9]+)'",e[4])
+        if c and owner.get(c.group(1),sl)!=sl: return owner[c.group(1)]
     return sl
 per=collections.Counter(); other=collections.Counter()
 for e in errs:

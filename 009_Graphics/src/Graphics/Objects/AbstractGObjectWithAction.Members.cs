@@ -166,17 +166,26 @@ namespace Graphics.Objects
             return l != null && l.HasCode;
         }
 
+        private bool parentWithLogic;
+
         /// <summary>
-        /// True when a group holding this object has mouse scripts of its own.
+        /// True when a group holding this object has mouse scripts of its own, or a user object holding it
+        /// has (the user object sets it on the objects of its template).
         /// </summary>
-        public bool HasParentWithLogic()
+        public bool HasParentWithLogic
         {
-            for (GGrouping g = ParentGroup; g != null; g = g.ParentGroup)
+            get
             {
-                if (g.hasCode())
+                if (parentWithLogic)
                     return true;
+                for (GGrouping g = ParentGroup; g != null; g = g.ParentGroup)
+                {
+                    if (g.hasCode())
+                        return true;
+                }
+                return false;
             }
-            return false;
+            set { parentWithLogic = value; }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;

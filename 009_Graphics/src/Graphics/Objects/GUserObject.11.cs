@@ -272,7 +272,7 @@ namespace Graphics.Objects {
             }
 
             // Runs last so the initial values recorded are the ones after sizing and scaling.
-            CommitLayout();
+            ResetLayoutInitialValues();
             return canvas;
         }
 
@@ -280,6 +280,7 @@ namespace Graphics.Objects {
         /// Records the current size and location of this object and of each child as their initial
         /// values. Values that already match are left alone.
         /// </summary>
+#if false // repeat of GUserObject.Layout.cs ResetLayoutInitialValues (its CommitChildLayout is the local ResetChildInitialValues there)
         private void CommitLayout() {
             if (Size.Width.InitialValue != Size.Width.Value)
                 Size.Width.InitialValue = Size.Width.Value;
@@ -295,5 +296,6 @@ namespace Graphics.Objects {
                 CommitChildLayout(child);
             }
         }
+#endif
     }
 }

@@ -152,7 +152,7 @@ namespace Graphics.Objects
         IGraphicObject item = items[i];
         if (item is not GViewElement)
         {
-          var res = GetItemBounds(item);
+          var res = GetRotatedBoundingBox(item);
           double left = res.Item1;
           double top = res.Item2;
 

@@ -146,7 +146,7 @@ namespace Graphics.Objects
             {
                 for (int i = 0; i < TemplateDocument.ScreenTags.Items.Count; i++)
                 {
-                    ScreenTagItem item = TemplateDocument.ScreenTags.Items[i];
+                    Properties.ScreenTagItem item = TemplateDocument.ScreenTags.Items[i];
                     if (!string.IsNullOrEmpty(item.Name))
                     {
 

@@ -175,7 +175,7 @@ namespace Graphics.Objects
                 // Cleared first so the flag only reflects a compound edit opened by this call.
                 isCompoundUndoActive = false;
 
-                var parent = ((Component as FrameworkElement).GetVisualParent<GView>());
+                var parent = WPFHelpers.WPFHelper.GetVisualParent<GView>(Component as FrameworkElement);
                 // A compound edit is opened only when the view has none running, so an edit
                 // already in progress is not split.
                 if (parent != null && !parent.IsCompoundindDo)

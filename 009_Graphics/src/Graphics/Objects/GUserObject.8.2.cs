@@ -1,4 +1,4 @@
-using ConfigSuite;using ConfigSuite.AttributeHelper;using Editors.Templates;using GraphicalObjectEditors;using Graphics.Events;using Graphics.Objects.Properties;using Graphics.Pages;using ImagesEditor.UserControls;using Kernel;using Kernel.Collections;using Kernel.Helpers;using Kernel.Interfaces;using Kernel.Log;using Kernel.Tag;using Microsoft.Web.WebView2.Wpf;using Newtonsoft.Json;using System.Collections.Generic;
+using ConfigSuite;using ConfigSuite.AttributeHelper;using Graphics.Objects.Properties;using Kernel;using Kernel.Collections;using Kernel.Helpers;using Kernel.Tag;using Microsoft.Web.WebView2.Wpf;using Newtonsoft.Json;using System.Collections.Generic;
 using System.Collections.ObjectModel;using System.ComponentModel;using System.IO;using System.Linq;
 using System.Printing;using System.Reflection;using System.Runtime.Serialization;using System.Text.RegularExpressions;using System.Web;
 using System.Windows;

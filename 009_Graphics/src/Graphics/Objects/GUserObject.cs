@@ -24,8 +24,10 @@ namespace Graphics.Objects;
 #endif
 public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEventHandler
 {
+#if false // repeat of GUserObject.11.cs: a ref over its field, GUserObject.Joins.cs
     [DataMember(Name = "TemplateParentInfo")]
     private GTemplateParent templateParentInfo;
+#endif
     
 #if false // repeat of GUserObject.11.cs
     [DataMember(Name = "ObjectTags")]
@@ -35,11 +37,15 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     private GPropBrush backgroundBrush;
 #endif
     
+#if false // repeat of GUserObject.11.cs: a ref over its field, GUserObject.Joins.cs
     [DataMember(Name = "Stretch")]
     private GPropCombo stretchCombo;
+#endif
     
+#if false // repeat of GUserObject.11.cs: a ref over its field, GUserObject.Joins.cs
     [DataMember(Name = "RunOnTagChangedScriptOnBeggining")]
     private GPropBool runOnTagChangedScript;
+#endif
     
     public bool LoadingTemplate { get; set; }
     
@@ -50,7 +56,9 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     private System.Windows.Controls.Canvas canvas;
 #endif
     
+#if false // repeat of GUserObject.11.cs: a ref over its field, GUserObject.Joins.cs
     private GSize cachedSize;
+#endif
     
     private bool isBrushUpdating = false;
     
@@ -58,7 +66,9 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
     public bool IsGeneratedByDashboard;
 #endif
     
+#if false // repeat of GUserObject.11.cs: a ref over its field, GUserObject.Joins.cs
     private PHIObservableCollectionWpf<IGraphicObject> childItems;
+#endif
     
 #if false // repeat of GUserObject.11.cs
     [BrowsableAttribute(false)]

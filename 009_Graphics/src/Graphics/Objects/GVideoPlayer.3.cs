@@ -152,7 +152,7 @@ namespace Graphics.Objects
                     html += tabs + "\t</video>\n";
                     break;
 
-                case VideoTypeEnum.YOUTUBE:
+                case VideoTypeEnum.YouTube:
 
 
                     yv = YouTubeVideoIdFromUrl(mrlConfig.SrcFile.SourceFile.Expression);
@@ -164,7 +164,7 @@ namespace Graphics.Objects
 
                     break;
 
-                case VideoTypeEnum.VideoLAN:
+                case VideoTypeEnum.WebCam:
                     html += "\t\t\t\t<video id='video" + Name.Text + "' name='video" + Name.Text + "' controls='controls' autoplay='autoplay' muted='muted' width='" + (int)Size._Width + "' height='" + (int)Size._Height + "' controls>\n";
                     html += "\t\t\t\t\tYour browser does not support the video tag.\n";
                     html += "\t\t\t\t</video>\n";
@@ -183,7 +183,7 @@ namespace Graphics.Objects
                     html = html + "\t\t\t\t}\n";
                     html = html + "\t\t\t\t</script>\n";
                     break;
-                case VideoTypeEnum.YOUTUBE:
+                case VideoTypeEnum.YouTube:
 
                     // The iframe API calls the global onYouTubeIframeAPIReady once it has loaded.
                     // The player is muted before playVideo, matching the muted attribute on the
@@ -213,7 +213,7 @@ namespace Graphics.Objects
                             </script>
                         ";
                     break;
-                case VideoTypeEnum.VideoLAN:
+                case VideoTypeEnum.WebCam:
                     _tag = "func_" + Name.Text + "()";
                     // The page reads from the port in LIuFGhacvO.Value, and the same value is sent
                     // as outputPort, so both sides use one port.
@@ -259,6 +259,8 @@ namespace Graphics.Objects
         /// </summary>
         public async Task StartMediaPlayerAsync()
         {
+            // Init loads the source of the MRL expression into the view's player and plays it.
+            await Init();
         }
 
         /// <summary>
@@ -275,6 +277,9 @@ namespace Graphics.Objects
         /// </summary>
         public async Task SetMrlAsync()
         {
+            // The source is read again from the MRL expression, so a changed source replaces the media.
+            if (videoView != null && libVlc != null)
+                await StartMediaPlayerAsync();
         }
 
         /// <summary>
@@ -291,6 +296,12 @@ namespace Graphics.Objects
         /// </summary>
         public async Task PlayAsync()
         {
+            if (videoView == null || libVlc == null)
+                return;
+            if (mediaPlayer == null || mediaPlayer.Media == null)
+                await StartMediaPlayerAsync();
+            else if (!mediaPlayer.IsPlaying)
+                mediaPlayer.Play();
         }
     }
 }

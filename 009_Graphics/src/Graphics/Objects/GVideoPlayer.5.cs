@@ -184,7 +184,7 @@ namespace Graphics.Objects
             {
                 var headCode = base.HTMLHeadScript;
                 // Only stream sources call the per-widget func_ function when the page loads.
-                if (VideoType == VideoTypeEnum.Stream)
+                if (VideoType == VideoTypeEnum.WebCam)
                     headCode += $"\t\t\t\tfunc_{Name.Text}();\n";
                 return headCode;
             }

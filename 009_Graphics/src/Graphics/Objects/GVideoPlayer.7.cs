@@ -61,7 +61,7 @@ namespace Graphics.Objects {
                             // already present under the remote videos path with the same name is
                             // reused without downloading.
                             if (ConfigSuite.RuntimeConfiguration.Program.IsRemoteViewer) {
-                                if (VideoType == Kernel.Helpers.VideoTypeEnum.File) {
+                                if (VideoType == Kernel.Helpers.VideoTypeEnum.VideoFile) {
                                     string filename = Path.GetFileName(url);
                                     string fullPath = Kernel.Helpers.Paths.FormPath
                                         (Kernel.Helpers.Paths.RemoteVideosPath, filename);

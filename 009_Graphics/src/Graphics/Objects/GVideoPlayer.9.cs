@@ -42,18 +42,24 @@ public partial class GVideoPlayer : AbstractGObjectWithoutAction, IEventHandler
     /// <summary>
     ///     Field property Port.
     /// </summary>
+#if false // repeat of GVideoPlayer.cs: a ref over _port, GVideoPlayer.Joins.cs
     [DataMember(Name = "Port")]
     private PropEditInt? portEditor;
+#endif
 
     /// <summary>
     ///     Field property EnableAudio.
     /// </summary>
+#if false // repeat of GVideoPlayer.cs: a ref over _enableAudio, GVideoPlayer.Joins.cs
     [DataMember(Name = "EnableAudio")] private GPropBool enableAudioProp;
+#endif
 
     /// <summary>
     ///     The element.
     /// </summary>
+#if false // repeat of GVideoPlayer.cs: a ref over videoView, GVideoPlayer.Joins.cs
     private FrameworkElement? previewElement;
+#endif
 
 #if false // repeat of GVideoPlayer.cs
     /// <summary>

@@ -144,7 +144,7 @@ namespace Graphics.Objects
             // SizeChanged from being subscribed more than once.
             if (!this.isMrlSet && this.videoView != null)
             {
-                this.SizeChanged += new System.Windows.SizeChangedEventHandler(this.OnComponentSizeChanged);
+                this.videoView.SizeChanged += new System.Windows.SizeChangedEventHandler(this.OnComponentSizeChanged);
                 this.UpdateWrap();
                 this.isMrlSet = true;
             }
@@ -190,7 +190,7 @@ namespace Graphics.Objects
 
 		public override IVideoPlayer getScriptWrapperObject()
 		{
-            return new VideoPlayerScriptWrapper(this);
+            return new VideoPlayerScripts.ScriptVideoPlayer(this);
 		}
 		public override void LoadContainer()
         {

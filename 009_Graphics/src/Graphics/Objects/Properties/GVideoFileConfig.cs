@@ -119,6 +119,14 @@ namespace Graphics.Objects.Properties
 
         public Visibility DynamicVisibility => Visibility.Collapsed;
 
+        [Browsable(false)]
+        public bool HasError => mGrid != null && mGrid.HasError;
+
+        public bool Validate(string text, ref System.Collections.Generic.List<MessageData> errors, string propertyName = "", string objectName = "", string fileName = "", string filePath = "")
+        {
+            return mGrid == null || mGrid.Validate(text, ref errors, propertyName, objectName, fileName, filePath);
+        }
+
 
         public void SetValue(object newValue, string propertyName)
         {

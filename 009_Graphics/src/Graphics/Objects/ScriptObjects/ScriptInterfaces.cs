@@ -221,6 +221,14 @@ public interface ITab : IAbstractGObject
 
 public interface IVideoPlayer : IAbstractGObject
 {
+	string MRL { get; set; }
+
+	void Play();
+
+	void Pause();
+
+	void Stop();
+
 	double CurrentTime { get; set; }
 
 	float Position { get; set; }

@@ -1,4 +1,3 @@
-extern alias shortnames;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.ComponentModel;
@@ -25,12 +24,8 @@ using System.Threading;
 using ConfigSuite.RuntimeConfiguration;
 using Microsoft.CodeAnalysis;
 using Kernel.AppClient;
-using shortnames::Kernel.Logic.Calculation.Common;
-using shortnames::Kernel.Logic.Calculation.SupportClasses;
-using shortnames::Kernel.Logic.Calculation;
 using System.Text.Json;
 using Microsoft.CodeAnalysis.Emit;
-using shortnames::Kernel.Logic.Calculation.Common.Packages;
 using System.CodeDom;
 using System.Reflection.Emit;
 
@@ -76,8 +71,10 @@ namespace Graphics.Objects
         /// The configuration is stored under the name "Content" and exposed through the Config
         /// property.
         /// </summary>
+#if false // repeat of GNetControl.cs: a ref over content, GNetControl.Joins.cs
         [DataMember(Name = "Content")]
         private GControlGAC ControlContent = new GControlGAC();
+#endif
 
         [DataMember(Name = nameof(IsBrowseable))]
         private bool isBrowseable = false;
@@ -121,11 +118,11 @@ namespace Graphics.Objects
             get { return ConfigSuite.Internationalization.StringTable.GNetControl_NamePrefix; }
         }
 
-        [AttributeHelper.AttributeDescription(displayName: "Description_GNetConfig")]
-        [AttributeHelper.AttributeTooltip(displayName: "PropertyGrid_Config_NETBrowser")]
-        [AttributeHelper.AttributeDisplayName(displayName: "DisplayName_GNetConfig")]
-        [AttributeHelper.OrderCategory(orderCategory: 1)]
-        [AttributeHelper.AttributeCategory(displayName: "Category_Configuration")]
+        [AttributeHelper.AttributeDescription("Description_GNetConfig")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_NETBrowser")]
+        [AttributeHelper.AttributeDisplayName("DisplayName_GNetConfig")]
+        [AttributeHelper.OrderCategory(1)]
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
         public GControlGAC Config
         {
             get { return ControlContent; }

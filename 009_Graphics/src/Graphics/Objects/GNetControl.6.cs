@@ -37,7 +37,7 @@ namespace Graphics.Objects
                     // once the document is ready.
                     if (Tooltip.LogicalExpr != null)
                     {
-                        BaseLogic logicalExpr = Tooltip.LogicalExpr;
+                        Kernel.Logic.ILogicalExpr logicalExpr = Tooltip.LogicalExpr;
                         if (logicalExpr.HasTagExpression)
                         {
                             text += HTMLToolTipCode;

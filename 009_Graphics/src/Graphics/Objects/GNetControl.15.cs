@@ -64,8 +64,10 @@ namespace Graphics.Objects
         [DataMember(Name = nameof(ControlTypeName))]
         private string controlTypeName;
 
+#if false // repeat of GNetControl.cs (controlAssemblyName, the same data member): a ref over it, GNetControl.Joins.cs
         [DataMember(Name = nameof(ControlAssemblyName))]
         private string ControlAssemblyName2;
+#endif
 
         /// <summary>
         /// The configuration is stored under the name "Content" and exposed through the Config

@@ -19,6 +19,7 @@ namespace Graphics.Objects
     {
         private ref UniversalEventHandler lunyFir8ps => ref universalEventHandler;
         private ref GControlGAC ControlContent => ref content;
+        private ref string ControlAssemblyName2 => ref controlAssemblyName;
 
         private sealed class ControlPropertyPoller
         {

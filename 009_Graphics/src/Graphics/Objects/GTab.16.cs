@@ -49,11 +49,13 @@ namespace Graphics.Objects
 		[DataMember(Name = "CornerRadius")]
 		private GCornerRadius cornerRadius;
 
+#if false // repeat of GTab.cs (spacing, the same data member): a ref over it, GTab.Joins.cs
 		/// <summary>
 		/// Saved under the name "Spacing" to match the public property, not the field name.
 		/// </summary>
 		[DataMember(Name = "Spacing")]
 		private GCornerRadius Spacing2;
+#endif
 
 		[DataMember(Name = "Format")]
 		private GFont format;
@@ -64,8 +66,10 @@ namespace Graphics.Objects
 		[DataMember(Name = "TabLocations")]
 		private List<ValueTuple<double, double>> tabLocations;
 
+#if false // repeat of GTab.cs (cache, the same data member): a ref over it, GTab.Joins.cs
 		[DataMember(Name = "Cache")]
 		private GPropCache cacheProp;
+#endif
 
 		private GBrushes brushes;
 

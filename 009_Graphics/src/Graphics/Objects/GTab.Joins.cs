@@ -7,8 +7,8 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// What GTab's pieces name and no piece declares: the fields the second version names by other
-    /// (scrambled) names, as refs over the fields GTab.16.cs declares (the saved screen holds each under
-    /// one data member name), and the small helpers of its lambdas, written from the pieces that call
+    /// (scrambled) names, as refs over the fields GTab.16.cs or GTab.cs declares (the saved screen holds
+    /// each under one data member name), and the small helpers of its lambdas, written from the pieces that call
     /// them.
     /// </summary>
     public partial class GTab
@@ -19,6 +19,8 @@ namespace Graphics.Objects
         private ref GFont co4adJar5X => ref format;
         private ref GFont tabFont => ref format;
         private ref GFont tabOption1 => ref format;
+        private ref GCornerRadius Spacing2 => ref spacing;
+        private ref GPropCache cacheProp => ref cache;
 
         /// <summary>
         /// The tab selected when the tabs are built: the first one shown.

@@ -50,6 +50,7 @@ namespace Graphics.Objects
             return "UserObject.html";
         }
 #endif
+#if false // repeat of GUserObject.10.cs (InitializeAfterDeserialization); a type may have one OnDeserialized method
 
         /// <summary>
         /// DataContract deserialization runs no constructors or field initializers, so any field
@@ -116,6 +117,7 @@ namespace Graphics.Objects
             // a default above.
             objectTags.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
         }
+#endif
 
         #region Dispose
 

@@ -19,6 +19,11 @@ using WPFHelpers.Controls;
 namespace Graphics.Objects
 {
     [KnownType(typeof(GItemExpr))]
+    [KnownType(typeof(GItemText))]
+    [KnownType(typeof(GItemButton))]
+    [KnownType(typeof(GItemCheckBox))]
+    [KnownType(typeof(GItemImage))]
+    [KnownType(typeof(GItemComboBox))]
     [DataContract(Name = "MultiTagViewerItem", Namespace = "Graphics.Dialogs")]
     public class MultiTagViewerItem : INotifyPropertyChanged, INotifyPropertyChanging, IIndexableItem, ICloneable, IComparable
     {

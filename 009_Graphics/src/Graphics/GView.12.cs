@@ -16,9 +16,7 @@ using System.Runtime.CompilerServices;
 using ConfigSuite;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
-using Folder = ServiceCommonTypes.Tree.Folder;
 using System.Windows.Forms;
-using Device = ConfigSuite.Device;
 using Popup = System.Windows.Controls.Primitives.Popup;
 
 namespace Graphics

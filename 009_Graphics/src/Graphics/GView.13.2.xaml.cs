@@ -5,14 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using ConfigSuite.LocalisationSystem;
 using ConfigSuite.ProjectSettings;
 using Editors;
 using Graphics.Controls;
-using Graphics.Graph;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Settings;
 namespace Graphics;
 
 public partial class GView : Grid, IView, ISelectable, IDisposable, INotifyPropertyChanged

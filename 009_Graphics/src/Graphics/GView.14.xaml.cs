@@ -252,7 +252,7 @@ namespace Graphics
             min = Math.Clamp(zOfGraphicsControlInCanvas + offset, 0, topCanvas.Children.Count);
             topCanvas.Children.Insert(min, oGraphicObject.Component);
 
-            _document.MyMoveAfter(oGraphicObject, offset);
+            _document.MoveItemBy(oGraphicObject, offset);
             (oGraphicObject as AbstractGObject).RefreshZIndex();
         }
 

@@ -7,7 +7,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using static Graphics.Helpers;
 
 namespace Graphics
 {

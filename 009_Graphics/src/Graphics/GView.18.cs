@@ -10,11 +10,7 @@ using Graphics.Mementos;
 using WPFHelpers.Utils;
 using Kernel;
 using Graphics.Objects.Properties;
-using WPFToolkit;
-using Context = WPFHelpers.Utils.Context;
 using ConfigSuite.ProjectSettings;
-using static Graphics.Control.Pager;
-using WPFToolkit.PrototypeEditor;
 
 #pragma warning disable CS1998
 

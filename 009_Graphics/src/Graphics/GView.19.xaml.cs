@@ -18,7 +18,6 @@ using ICSharpCode.AvalonEdit.Editing;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using AlarmsEditor.Controls;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using ScottPlot.Stats;
 
 namespace Graphics
 {

@@ -21,7 +21,6 @@ namespace Graphics
     {
         #region Private functions
 
-#if false // repeat of GView.29.xaml.cs
         public void UpdateScriptTabs(object oGraphicObject)
         {
             // Both flags stay set for the whole refresh so that selection handlers in the script
@@ -34,7 +33,6 @@ namespace Graphics
             ScriptView.Reloading = false;
             ScriptView.CanFireSelectionChanged = true;
         }
-#endif
 
         private void GView_OnSelectedGraphicObject(object oSelectedObject, bool changeFocus)
         {

@@ -56,6 +56,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of GView.24.2.xaml.cs
         // highlight script
         private void HighlightScript(ScriptGraphicEditorReference reference) {
             if (reference == null) return;
@@ -175,10 +176,12 @@ namespace Graphics
 
             } catch { }
         }
+#endif
 
 
         #endregion
 
+#if false // repeat of GView.24.2.xaml.cs
         /// <summary>
         /// Nothing is raised while there are no subscribers.
         /// </summary>
@@ -187,9 +190,11 @@ namespace Graphics
                 propertyChangedHandler(this, new PropertyChangedEventArgs(prop));
             }
         }
+#endif
 
         #region INotifyPropertyChanged support
 
+#if false // repeat of GView.24.2.xaml.cs
         public event PropertyChangedEventHandler PropertyChanged {
             add {
                 var eventHandler = propertyChangedHandler;
@@ -211,6 +216,7 @@ namespace Graphics
                 } while (eventHandler != compared);
             }
         }
+#endif
 
         #endregion
     }

@@ -1,6 +1,5 @@
 using AlarmsEditor;
 using ConfigSuite.Configuration;
-using DynamicDataDisplay.Markers;
 using Editors;
 using Graphics.Dialogs;
 using Graphics.Mementos;

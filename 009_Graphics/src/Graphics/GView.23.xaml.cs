@@ -227,7 +227,7 @@ namespace Graphics
             {
                 // Only the root's direct children are searched, and the match is by Name, not by
                 // reference.
-                GraphicItem parent_item = (GraphicItem)this.m_oGraphicObjects[0].Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name);
+                GraphicItem parent_item = (GraphicItem)this.m_oGraphicObjects[0].Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name.Text);
 
                 if (parent_item != null)
                 {

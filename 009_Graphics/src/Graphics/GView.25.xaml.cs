@@ -17,7 +17,6 @@ using System.CodeDom;
 using System.Windows.Forms.Integration;
 using Kernel.Messages;
 using ConfigSuite.ProjectSettings;
-using WPFToolkit.Extended.Command;
 using Microsoft.Win32;
 using System.Printing;
 using Newtonsoft.Json;
@@ -28,7 +27,7 @@ using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json.Linq;
 using System.Linq.Expressions;
 using DynamicExpresso;
-using App.Containers;
+using Containers;
 
 namespace Graphics
 {

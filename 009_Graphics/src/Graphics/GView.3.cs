@@ -1,5 +1,5 @@
 using ConfigSuite.Internationalization;
-using App.Containers;
+using Containers;
 using Editors;
 using Graphics.Dialogs;
 using Graphics.Objects;

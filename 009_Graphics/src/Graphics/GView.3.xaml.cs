@@ -9,7 +9,7 @@ using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Xml;
-using App.Containers;
+using Containers;
 using ConfigSuite.Security;
 using Editors;
 using Graphics.Mementos;

@@ -9,10 +9,7 @@ using System.Windows.Threading;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
-using Graphics.Elements;
-using Graphics.Events;
 using Graphics.Objects;
-using Graphics.Objects.LineStyle;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
@@ -68,7 +65,7 @@ namespace Graphics
                             }
                             // An Uid in the saved order with no matching item is skipped; only
                             // items named in the order reach the canvas on this branch.
-                            var s = _document.Items.FirstOrDefault(o => o.Uid == str);
+                            var s = _document.Items.FirstOrDefault(o => o.Name.Text == str);
                             if (s == null)
                             {
                                 continue;

@@ -189,10 +189,10 @@ namespace Graphics
       Brush fillBrush = ret;
 
       if (ret == null)
-        fillBrush = new RadialGradientBrush(Colors.Transparent, Colors.Transparent);
+        fillBrush = new RadialGradientBrush(System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent);
 
       selectionRectangle.Fill = fillBrush;
-      selectionRectangle.Stroke = new RadialGradientBrush(Colors.White, Colors.DarkGray);
+      selectionRectangle.Stroke = new RadialGradientBrush(System.Windows.Media.Colors.White, System.Windows.Media.Colors.DarkGray);
       selectionRectangle.RadiusX = 1;
       selectionRectangle.RadiusY = 1;
       // Inserted at index 0 so it sits first among the canvas children.

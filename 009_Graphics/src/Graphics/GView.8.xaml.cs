@@ -30,7 +30,6 @@ using WPFHelpers;
 
 using Xceed.Wpf.Toolkit.Primitives;
 
-using static Graphics.Controls.Pie.Pie;
 
 using Size = Graphics.Objects.Properties.GSize;
 

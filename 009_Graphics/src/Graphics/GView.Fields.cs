@@ -15,6 +15,7 @@ using Graphics.Mementos;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
+using Kernel.Messages;
 using WPFHelpers.Controls;
 using Rectangle = System.Windows.Shapes.Rectangle;
 

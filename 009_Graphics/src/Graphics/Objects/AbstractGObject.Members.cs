@@ -86,7 +86,7 @@ namespace Graphics.Objects
         private GGrouping parentGroup;
         private IDocumentLogic compiledObject;
         private IGraphicSecurity parentSecurity;
-        private DesignerItemDecorator decorator;
+        internal DesignerItemDecorator decorator;
         private Brush strokeMarker = Brushes.Black;
         private bool validated;
         private readonly List<string> expandedPropertiesCategories = new List<string>();

@@ -98,12 +98,12 @@ namespace Graphics.Dialogs
                 double min;
                 // Integer tags take their range from the tag's MIN and MAX properties; the value
                 // is cast to Int32, so another boxed type throws here.
-                if (double.TryParse(((Int32)Kernel.Tag.ViewerTagManager.GetTagProperty(Edited.Tag, (byte)Kernel.Tag.Property.MIN, false).Value).ToString(), out min))
+                if (double.TryParse(((Int32)Kernel.Tag.ViewerTagManager.GetTagProperty(Edited.Tag, (byte)Kernel.Tag.PropArrayNames.MinValue, false).Value).ToString(), out min))
                 {
                     Edited.InitialMin = min;
                 }
                 double max;
-                if (double.TryParse(((Int32)Kernel.Tag.ViewerTagManager.GetTagProperty(Edited.Tag, (byte)Kernel.Tag.Property.MAX, false).Value).ToString(), out max))
+                if (double.TryParse(((Int32)Kernel.Tag.ViewerTagManager.GetTagProperty(Edited.Tag, (byte)Kernel.Tag.PropArrayNames.MaxValue, false).Value).ToString(), out max))
                 {
                     Edited.InitialMax = max;
                 }

@@ -10,7 +10,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
-using EngineeringMeasurementUnitsEnum = ConfigSuite.ProjectSettings.EngineeringMeasurementUnitsEnum;
 using ProjectSettingsHandler = ConfigSuite.ProjectSettings.ProjectSettingsHandler;
 
 namespace Graphics.Objects
@@ -121,7 +120,7 @@ namespace Graphics.Objects
 
                         // The event is created even if the tag is not found. Aux tells this
                         // subscription apart from the end-date one.
-                        this.firstTagEvent = e.CreateEvent(EngEventType.Value, TagEventType.Value);
+                        this.firstTagEvent = e.CreateEvent(EngEventType.Value, TagEventType.Asynchronous);
                         this.firstTagEvent.Info = this.initialDateTag;
                         this.firstTagEvent.Handler = this;
                         this.firstTagEvent.Aux = "TagInitialDate";
@@ -160,7 +159,7 @@ namespace Graphics.Objects
                         // Replace prefix and subscribe to the tag
                         this.endDateTag = ViewerTagManager.GetTagProperty(endDateText.Replace('@'.ToString(), ""), 0, true);
 
-                        this.secondTagEvent = e.CreateEvent(EngEventType.Value, TagEventType.Value);
+                        this.secondTagEvent = e.CreateEvent(EngEventType.Value, TagEventType.Asynchronous);
                         this.secondTagEvent.Info = this.endDateTag;
                         this.secondTagEvent.Handler = this;
                         this.secondTagEvent.Aux = "TagEndDate";

@@ -65,9 +65,9 @@ namespace Graphics.Objects
                 return;
             }
 
-            this.suiteTrendObject.Multiplier = ProjectSettingsHandler.Instance.Project.PropertyBag.TrendPointsMultipliersDouble;
+            this.suiteTrendObject.Multiplier = ProjectSettingsHandler.TrendPointsMultipliersDouble;
 
-            this.suiteTrendObject.trendObject.CalculateInterval(Size.Width);
+            this.suiteTrendObject.trendObject.CalculateInterval(Size._Width);
 
             this.suiteTrendObject.trendObject.IsHitTest = true;
             this.suiteTrendObject.trendObject.NumberOfDecimals = this.NumberOfDecimals.Value;

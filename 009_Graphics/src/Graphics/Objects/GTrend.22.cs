@@ -9,11 +9,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Microsoft.Research.DynamicDataDisplay.Navigation;
-using Microsoft.Research.DynamicDataDisplay.Charts;
 using AvalonDock;
 using System.Windows;
 using System.Windows.Media;
-using Microsoft.Research.DynamicDataDisplay.Markers.DataSources;
 using System.ComponentModel;
 using System.Windows.Documents;
 using System.CodeDom.Compiler;
@@ -26,14 +24,11 @@ using Microsoft.Win32;
 using System.Threading;
 using System.Windows.Threading;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Common;
 using Microsoft.SqlServer.Server;
 using System.Dynamic;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace Graphics.Objects {
-    [AttributeDisplayName("DisplayName_GTrend")]
-    [DataContract(Name = "GTrend", Namespace = "Graphics.Objects")]
     public partial class GTrend : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Graphics.Objects.Properties.INumberOfDecimals {
 #if false // repeat of GTrend.cs
         /// <summary>
@@ -58,30 +53,40 @@ namespace Graphics.Objects {
         private GTrendShownSettings trendShownSettings = new GTrendShownSettings();
 #endif
 
+#if false // the fields of GTrend.cs under this version's names (GTrend.Members.cs binds the names to them)
         private SuiteTrendObject suiteTrendObject;
+#endif
 #if false // repeat of GTrend.cs
         private ScrollViewer scrollViewer;
 #endif
+#if false // the fields of GTrend.cs under this version's names (GTrend.Members.cs binds the names to them)
         private Grid grid;
         private bool isPreviewPending;
         private DateTime lastInteractionTime;
+#endif
 #if false // repeat of GTrend.cs
         private ITagProperty initialDateTag = null;
         private ITagProperty endDateTag = null;
 #endif
+#if false // the fields of GTrend.cs under this version's names (GTrend.Members.cs binds the names to them)
         private IEvent tagEvent, secondTagEvent;
         private DateTime? beginDate = null;
+#endif
 #if false // repeat of GTrend.cs
         private DateTime? endDate = null;
 #endif
+#if false // the fields of GTrend.cs under this version's names (GTrend.Members.cs binds the names to them)
         private DateTime createdAt = DateTime.Now, lastRefreshTime = DateTime.Now;
+#endif
 #if false // repeat of GTrend.cs
         private TimeSpan? duration;
         CancellationTokenSource cancellationSource;
         CancellationToken cancellationToken;
 #endif
+#if false // the fields of GTrend.cs under this version's names (GTrend.Members.cs binds the names to them)
         Dictionary<IPena, Dictionary<string, string>> penSettings = new Dictionary<IPena, Dictionary<string, string>>();
         private string displayText = "";
+#endif
 
 #if false // repeat of GTrend.cs
         private int interval = 2000;

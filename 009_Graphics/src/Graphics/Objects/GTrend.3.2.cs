@@ -147,11 +147,11 @@ namespace Graphics.Objects
             {
                 // Numeric pens take the tag's min and max limits only when they parse as doubles;
                 // an unparseable limit leaves that bound unchanged.
-                if (double.TryParse(ViewerTagManager.GetTagProperty(pena.OriginalTag, Graphics.Tags.TagsProperties.MinLimit, false).Value.ToString(), out var result1))
+                if (double.TryParse(ViewerTagManager.GetTagProperty(pena.OriginalTag, (byte)PropArrayNames.MinValue, false).Value.ToString(), out var result1))
                 {
                     suiteTrendObject.trendObject.Min(pena, result1);
                 }
-                if (double.TryParse(ViewerTagManager.GetTagProperty(pena.OriginalTag, Graphics.Tags.TagsProperties.MaxLimit, false).Value.ToString(), out var result))
+                if (double.TryParse(ViewerTagManager.GetTagProperty(pena.OriginalTag, (byte)PropArrayNames.MaxValue, false).Value.ToString(), out var result))
                 {
                     suiteTrendObject.trendObject.Max(pena, result);
                 }

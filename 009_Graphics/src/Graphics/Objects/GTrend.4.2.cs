@@ -7,8 +7,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel;
 
-using Type = ConfigSuite.Type;
-using Point = Kernel.Point;
 using Microsoft.Research.DynamicDataDisplay;
 using Kernel.Tag;
 using Graphics.Objects.Trend;

@@ -139,7 +139,7 @@ namespace Graphics.Objects
             // arguments. The same message is used for a missing pen and for a limit that is not
             // configured.
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_Min);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }
@@ -163,7 +163,7 @@ namespace Graphics.Objects
             }
 
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_Max);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }
@@ -186,7 +186,7 @@ namespace Graphics.Objects
             }
 
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_Average);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }
@@ -210,7 +210,7 @@ namespace Graphics.Objects
             }
 
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_StandardDeviation);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }
@@ -235,7 +235,7 @@ namespace Graphics.Objects
             }
 
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_StandardDeviation);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }
@@ -260,7 +260,7 @@ namespace Graphics.Objects
             }
 
             string trace = string.Format(StringTable.Pen_SPC_NotConfigured, tagName, StringTable.SPC_StandardDeviation);
-            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Messages.RuntimeSource.GRAPHICS, trace);
+            RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, Kernel.Messages.RuntimeSource.GRAPHICS, trace);
 
             return 0.0d;
         }

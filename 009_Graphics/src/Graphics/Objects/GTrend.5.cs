@@ -9,8 +9,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Collections;
-using ILogger = Kernel.Messages.ILogger;
 
 namespace Graphics.Objects;
 public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Properties.INumberOfDecimals

@@ -221,6 +221,7 @@ namespace Graphics.Objects
                 }
             }
 
+#if false // another version's prepared pens: it looks for copies of the pen in a scheme document's gauges and colour scripts (Graphics.Symbol, AngularGaugeBase, GPenaCopy, ColorScriptCollection, ScriptCollection, Script), which no part declares
             // displayText holds the prepared pens tag passed to UpdateDurationEnd; an empty value
             // means no linked pens are added.
             if (!string.IsNullOrEmpty(this.displayText))
@@ -230,7 +231,9 @@ namespace Graphics.Objects
                 // RefreshPenHistory.
                 this.ApplyPreparedPensAsync();
             }
+#endif
         }
+#if false // another version's prepared pens: it looks for copies of the pen in a scheme document's gauges and colour scripts (Graphics.Symbol, AngularGaugeBase, GPenaCopy, ColorScriptCollection, ScriptCollection, Script), which no part declares
         private async Task ApplyPreparedPensAsync()
         {
             // The prepared pen is found by Name, not Tag. If no pen has that name, nothing is
@@ -301,5 +304,6 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
     }
 }

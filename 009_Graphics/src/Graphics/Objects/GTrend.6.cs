@@ -15,7 +15,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Tag = Kernel.Tag.Tag;
 using Expression = System.CodeDom.CodeExpression;
 
 namespace Graphics.Objects
@@ -78,6 +77,7 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrend.6.2.cs (LoadPenHistory)
         private void FetchTagHistory(List<string> names, DateTime begin, DateTime end, long interval)
         {
             var items = HistoryClientHelper.getTagsHistory(names, begin, end, interval, 0d);
@@ -86,7 +86,7 @@ namespace Graphics.Objects
             {
                 foreach (Pena pen in this.suiteTrend.trendObject.Penas)
                 {
-                    var currItems = items.Where(item => item.Tag == pen.Tag).ToArray();
+                    var currItems = items.Where(item => item.TagName == pen.Tag).ToArray();
                     pen.AddHistory(currItems, interval, this.suiteTrend.trendObject.Dispatcher);
                 }
             }
@@ -95,6 +95,7 @@ namespace Graphics.Objects
                 LoadPreviewAsync();
             }
         }
+#endif
 
         private void ClearPenData()
         {

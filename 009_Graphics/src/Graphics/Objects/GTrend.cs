@@ -18,8 +18,6 @@ namespace Graphics.Objects
     /// <summary>
     /// Trend chart object.
     /// </summary>
-	[AttributeDisplayName("DisplayName_GTrend")]
-	[DataContract(Name = "GTrend", Namespace = "Graphics.Objects")]
 	public partial class GTrend
 		: AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
 	{       

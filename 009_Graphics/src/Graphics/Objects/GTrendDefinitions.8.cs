@@ -20,7 +20,7 @@ using Kernel.Messages;
 namespace Graphics.Objects
 {
 	[DataContract(Name = "GTrendDefinitions", Namespace="Graphics.Objects")]
-    public class GTrendDefinitions : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, Graphics.Objects.Properties.IGraphicProperty, ICommonProperty, ITooltip
+    public partial class GTrendDefinitions : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, Graphics.Objects.Properties.IGraphicProperty, ICommonProperty, ITooltip
     {
         #region Var
         

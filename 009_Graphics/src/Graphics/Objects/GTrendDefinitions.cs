@@ -9,7 +9,6 @@ using WPFHelpers.Collections;
 
 namespace Graphics.Objects
 {
-    [DataContract(Name = nameof(GTrendDefinitions), Namespace = "Graphics.Objects")]
     public partial class GTrendDefinitions : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, ICommonProperty, ITooltip
     {
         private PropertyChangedEventHandler changedHandler;

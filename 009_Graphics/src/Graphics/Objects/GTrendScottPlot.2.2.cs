@@ -121,15 +121,15 @@ namespace Graphics.Objects
                                 // For numeric types the VMIN and VMAX tag properties set the range
                                 // only when they parse as double; otherwise the pen keeps its
                                 // previous limits. Other types leave the range unchanged.
-                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, ViewerTagProperty.VMIN, false).Value.ToString(), out var d4))
+                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, (byte)PropArrayNames.MinValue, false).Value.ToString(), out var d4))
                                     pen.InitialMin = d4;
-                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, ViewerTagProperty.VMAX, false).Value.ToString(), out var d3))
+                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, (byte)PropArrayNames.MaxValue, false).Value.ToString(), out var d3))
                                     pen.InitialMax = d3;
                                 break;
                             case "Float":
-                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, ViewerTagProperty.VMIN, false).Value.ToString(), out var d2))
+                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, (byte)PropArrayNames.MinValue, false).Value.ToString(), out var d2))
                                     pen.InitialMin = d2;
-                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, ViewerTagProperty.VMAX, false).Value.ToString(), out var d1))
+                                if (double.TryParse(ViewerTagManager.GetTagProperty(pen.OriginalTag, (byte)PropArrayNames.MaxValue, false).Value.ToString(), out var d1))
                                     pen.InitialMax = d1;
                                 break;
                         }

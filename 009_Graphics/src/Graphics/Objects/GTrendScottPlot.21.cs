@@ -19,8 +19,6 @@ namespace Graphics.Objects
     /// <summary>
     /// Defines a trend object for Graphics
     /// </summary>
-    [DataContract(Name = "GTrendScottPlot", Namespace = "Graphics.Objects")]
-    [AttributeDisplayName("DisplayName_GTrend")]
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, Kernel.Tag.IEventHandler, Graphics.Objects.Properties.INumberOfDecimals
     {
         #region Global member declarations

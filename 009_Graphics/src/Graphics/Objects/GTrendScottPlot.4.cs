@@ -5,8 +5,6 @@ using Graphics.Objects.Trend;
 using Kernel;
 using Kernel.Tag;
 using ScottPlot;
-using ScottPlot.Control;
-using ScottPlot.DataSources.Collections.Observable;
 using ScottPlot.Plottables;
 using System;
 using System.CodeDom;

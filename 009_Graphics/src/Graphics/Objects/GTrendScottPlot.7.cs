@@ -49,7 +49,7 @@ namespace Graphics.Objects
                 {
                     initialDateTag = ViewerTagManager.GetTagProperty(trendPlot.TagInitialDate.Replace("@", ""), 0, true);
 
-                    firstTagEvent = e.CreateEvent(EngEventType.Normal, TagEventType.ValueChanged);
+                    firstTagEvent = e.CreateEvent(EngEventType.Normal, TagEventType.Asynchronous);
                     firstTagEvent.Info = initialDateTag;
                     firstTagEvent.Handler = this;
                     firstTagEvent.Aux = "TagInitialDate";
@@ -88,7 +88,7 @@ namespace Graphics.Objects
                 {
                     endDateTag = ViewerTagManager.GetTagProperty(trendPlot.TagEndDate.Replace("@", ""), 0, true);
 
-                    endDateEvent = e.CreateEvent(EngEventType.Normal, TagEventType.ValueChanged);
+                    endDateEvent = e.CreateEvent(EngEventType.Normal, TagEventType.Asynchronous);
                     endDateEvent.Info = endDateTag;
                     endDateEvent.Handler = this;
                     endDateEvent.Aux = "TagEndDate";

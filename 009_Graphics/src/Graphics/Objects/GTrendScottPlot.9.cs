@@ -9,7 +9,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using ScottPlot;
-using ScottPlot.Drawing.Colormaps;
 using SYROZA.SymbolFactory.API;
 using System;
 using System.ComponentModel;

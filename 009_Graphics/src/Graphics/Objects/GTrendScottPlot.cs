@@ -14,8 +14,6 @@ namespace Graphics.Objects
     /// <summary>
     /// Trend
     /// </summary>
-    [DataContract(Name = "GTrendScottPlot", Namespace = "Graphics.Objects")]
-    [AttributeDisplayName("DisplayName_GTrend")]
     public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
         #region Fields

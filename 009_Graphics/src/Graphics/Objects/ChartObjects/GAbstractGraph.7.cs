@@ -50,7 +50,7 @@ namespace Graphics.Objects.ChartObjects
 
             string hashTagName = TagKey.FormatTagName(tagName);   
             
-            IEvent evt = engine.CreateEvent(EngEventType.RealTime, TagEventType.NewValue);
+            IEvent evt = engine.CreateEvent(EngEventType.RealTime, TagEventType.Asynchronous);
             int serieNumber = item.SerieNumber;
             int currentIndex = item.Index;
             // Maps serie number to point index to value kinds. For example, SerieNumber 2, Index 0

@@ -17,7 +17,6 @@ using XamlAnimatedGif;
 
 namespace Graphics.Objects.ChartObjects
 { 
-  [DataContract(Name = "GAbstractGraph", Namespace = "Graphics.Objects.ChartObjects")]
   public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
   {
 #if false // repeat of GAbstractGraph.16.cs

@@ -35,7 +35,7 @@ namespace Graphics.Objects.ChartObjects
                 return;
 
             string order;
-            if (model.Type == EnumTagType.Real)
+            if (model.Type == EnumTagType.Float)
             {
                 // Created on first use and shared with UpdateLegendItem.
                 if (exponentialConverter == null)
@@ -93,7 +93,7 @@ namespace Graphics.Objects.ChartObjects
                 return;
 
             // Real tags show the formatted number. Every other type shows the script value's text.
-            if (model.Type == EnumTagType.Real)
+            if (model.Type == EnumTagType.Float)
             {
                 if (exponentialConverter == null)
                     exponentialConverter = new ExponentialToDoubleConverter();

@@ -52,7 +52,7 @@ namespace Graphics.Objects.ChartObjects
       }
 
       var tagType = tag.Type;
-      if (tagType.Equals(EnumTagType.tagReal))
+      if (tagType.Equals(EnumTagType.Float))
       {
         // The converter is created on first use and kept for later calls.
         if (l8mzHQUrig == null)
@@ -169,7 +169,7 @@ namespace Graphics.Objects.ChartObjects
       }
 
       var tagType = tag.Type;
-      if (tagType.Equals(EnumTagType.tagReal))
+      if (tagType.Equals(EnumTagType.Float))
       {
         if (l8mzHQUrig == null)
         {

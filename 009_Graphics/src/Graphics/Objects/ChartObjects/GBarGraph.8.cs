@@ -25,8 +25,6 @@ using Kernel.Logic;
 using ConfigSuite.AttributeHelper;
 
 namespace Graphics.Objects.ChartObjects {
-        [DataContract(Name = "GBarGraph", Namespace = "Graphics.Objects.ChartObjects")]
-        [AttributeDisplayName("DisplayName_GBarGraph")]
         public partial class GBarGraph : GAbstractGraph {
         #region Properties
                 private Dispatcher                                      dispatcher;             // Working thread dispatcher, used to post refreshes

@@ -19,8 +19,6 @@ using Kernel.Logic;
 
 namespace Graphics.Objects.ChartObjects
 {
-    [DataContract(Name = "GBarGraph", Namespace = "Graphics.Objects.ChartObjects")]
-    [AttributeDisplayName("DisplayName_GBarGraph")]
     public partial class GBarGraph : GAbstractGraph
     {
         #region Fields

@@ -17,12 +17,9 @@ using ConfigSuite.Internationalization;
 using Editors.PropertyObjects;
 using Graphics.Objects.ScriptObjects;
 using WPFHelpers.Converters;
-using Format = Editors.PropertyObjects.Format;
 
 namespace Graphics.Objects.ChartObjects
 {
-    [DataContract(Name = "GScatterGraph", Namespace = "Graphics.Objects.ChartObjects")]
-    [AttributeDisplayName("DisplayName_GScatterGraph")]
     public partial class GScatterGraph : GAbstractGraph
     {
 #if false // repeat of GScatterGraph.cs

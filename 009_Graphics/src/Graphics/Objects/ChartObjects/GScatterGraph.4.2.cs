@@ -25,7 +25,7 @@ namespace Graphics.Objects.ChartObjects
         {
             if (dataPointList.Count > position_datapoint)
             {
-                if (tag.Type.Equals(EnumTagType.TYPE_FLOAT))
+                if (tag.Type.Equals(EnumTagType.Float))
                 {
                     dataPointList[position_datapoint] = new KeyValuePair<double, double>(tag.ValueReal, x);
                 }
@@ -37,7 +37,7 @@ namespace Graphics.Objects.ChartObjects
             else
             {
                 // A float value is appended at the current end, whatever position_datapoint is.
-                if (tag.Type.Equals(EnumTagType.TYPE_FLOAT))
+                if (tag.Type.Equals(EnumTagType.Float))
                 {
                     KeyValuePair<double, double> newPoint = new KeyValuePair<double, double>(tag.ValueReal, 0);
                     dataPointList.Add(newPoint);
@@ -79,7 +79,7 @@ namespace Graphics.Objects.ChartObjects
         {
             if (dataPointList.Count > position_datapoint)
             {
-                if (tag.Type.Equals(EnumTagType.TYPE_FLOAT))
+                if (tag.Type.Equals(EnumTagType.Float))
                 {
                     dataPointList[position_datapoint] = new KeyValuePair<string, double>(tag.Value.ToString(), x);
                 }
@@ -90,7 +90,7 @@ namespace Graphics.Objects.ChartObjects
             }
             else
             {
-                if (tag.Type.Equals(EnumTagType.TYPE_FLOAT))
+                if (tag.Type.Equals(EnumTagType.Float))
                 {
                     // The converter is created on first use and reused by later calls.
                     if (exponentialConverter is null)
@@ -136,7 +136,7 @@ namespace Graphics.Objects.ChartObjects
             {
                 if (listCount > position_datapoint)
                 {
-                    if (tag.Type == EnumTagType.TYPE_FLOAT)
+                    if (tag.Type == EnumTagType.Float)
                     {
                         dataPointList[position_datapoint] = new KeyValuePair<double, double>(x, tag.ValueReal);
                     }
@@ -154,7 +154,7 @@ namespace Graphics.Objects.ChartObjects
                         KeyValuePair<double, double> np = new KeyValuePair<double, double>(0, 0);
                         dataPointList.Add(np);
                     }
-                    if (tag.Type == EnumTagType.TYPE_FLOAT)
+                    if (tag.Type == EnumTagType.Float)
                     {
                         KeyValuePair<double, double> newDataPoint = new KeyValuePair<double, double>(0, tag.ValueReal);
                         dataPointList.Add(newDataPoint);
@@ -170,7 +170,7 @@ namespace Graphics.Objects.ChartObjects
             {
                 if (listCount > position_datapoint)
                 {
-                    if (tag.Type == EnumTagType.TYPE_FLOAT)
+                    if (tag.Type == EnumTagType.Float)
                     {
                         dataPointList[position_datapoint] = new KeyValuePair<double, double>(x, tag.ValueReal);
                     }
@@ -343,7 +343,7 @@ namespace Graphics.Objects.ChartObjects
             {
                 if (chart.Series[position_series].LegendItems.Count > position_datapoint)
                 {
-                    if (tag.Type.Equals(EnumTagType.TYPE_FLOAT))
+                    if (tag.Type.Equals(EnumTagType.Float))
                     {
                         if (exponentialConverter is null)
                         {

@@ -27,8 +27,6 @@ namespace Graphics.Objects.ChartObjects
     /// <summary>
     /// Scatter graph visual component object
     /// </summary>
-    [AttributeDisplayName("DisplayName_GScatterGraph")]
-    [System.Runtime.Serialization.DataContract(Name = "GScatterGraph", Namespace = "Graphics.Objects.ChartObjects")]
     public partial class GScatterGraph : GAbstractGraph
     {
         Dispatcher dispatcher = null;

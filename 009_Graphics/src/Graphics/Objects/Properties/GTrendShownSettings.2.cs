@@ -1,4 +1,3 @@
-using DynamicDataDisplay;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using ConfigSuite.AttributeHelper;
-using OntologyTypeAttribute = Kernel.Ontologies.OntologyTypeAttribute;
 
 namespace Graphics.Objects.Trend
 {

@@ -272,7 +272,7 @@ namespace Graphics.Objects.Trend
                 retVal = ViewerTagManager.GetTagProperty(Tag + ";0", true);
                 // isFloat is true only for tags of type VALUE, but a tag of another type still
                 // returns its property.
-                isFloat = retVal != null && retVal.Type == EnumTagType.VALUE;
+                isFloat = retVal != null && retVal.Type == EnumTagType.Float;
             }
             catch (Exception)
             {

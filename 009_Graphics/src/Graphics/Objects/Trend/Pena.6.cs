@@ -12,7 +12,6 @@ using System.Xml.Schema;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay;
 using Graphics.Objects.Properties;
-using Microsoft.Research.DynamicDataDisplay.Common;
 using Kernel.History;
 
 namespace Graphics.Objects.Trend

@@ -106,7 +106,7 @@ public partial class Pena
 
             switch (pTag.Type)
             {
-                case EnumTagType.REAL:
+                case EnumTagType.Float:
                     strval = new ExponentialToDoubleConverter().Convert(strval, pTag.GetType(), NumberOfDecimals, CultureInfo.CurrentCulture).ToString();
                     break;
             }
@@ -148,14 +148,14 @@ public partial class Pena
         // Clearing the limits and Initialized makes the next activation compute them again.
         Initialized = false;
         minValue = null;
-        maxValue = null;
+        cachedMax = null;
     }
 
     private void OnScreenTagChanging(string obj)
     {
         // Only this pen's own screen tag matters here. Unlike the changed handler, this needs an
         // exact match.
-        if (notes.Replace("#", "") != obj) return;
+        if (caption.Replace("#", "") != obj) return;
 
         if (tagEvent != null)
         {
@@ -171,7 +171,7 @@ public partial class Pena
 
     private void OnScreenTagChanged(string obj)
     {
-        var screenTag = notes.Replace("#", "");
+        var screenTag = caption.Replace("#", "");
 
         // Also reacts to members of the screen tag: with notes "#Motor._Name", a change of "Motor"
         // matches through the "Motor." prefix.
@@ -193,13 +193,13 @@ public partial class Pena
                     tagEvent = null;
                 }
 
-                if (p.Type == EnumTagType.BOOL)
+                if (p.Type == EnumTagType.Boolean)
                 {
                     // Puts a 0.2 margin around 0 and 1 so boolean steps stay off the plot edges.
                     InitialMin = -0.2;
                     InitialMax = 1.2;
                 }
-                else if (p.Type == EnumTagType.I32 || p.Type == EnumTagType.REAL)
+                else if (p.Type == EnumTagType.Integer || p.Type == EnumTagType.Float)
                 {
                     var pt = Kernel.Tag.ViewerTagManager.GetTagProperty(CompiledTagName, 9, false);
 

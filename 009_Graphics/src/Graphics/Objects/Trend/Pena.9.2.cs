@@ -77,23 +77,21 @@ public partial class Pena : IPena, INotifyPropertyChanged, INotifyPropertyChangi
   }
 
   private class PropertyNameComparer : IComparer<PropertyInfo> {
-#if false // repeat of Pena.10.cs
     public int Compare(PropertyInfo a, PropertyInfo b) {
       // A null on either side counts as equal.
       if(a == null || b == null) return 0;
       if(a == b) return 0;
       return a.Name.CompareTo(b.Name);
     }
-#endif
   }
 
   public delegate void DataSourceChangedDelegate(DataSourceChangedArgs args);
 }
+#if false // repeat of DataSourceChangedArgs.cs
 public class DataSourceChangedArgs
 {
-#if false // repeat of DataSourceChangedArgs.cs
   public IPena                   pen;
   public LineGraph               graph;
   public bool                    isStarting;
-#endif
 }
+#endif

@@ -45,7 +45,7 @@ namespace Graphics.Objects.Trend
                 // The event object is created once and reused. Subscribing again only repoints
                 // Info at the new tag.
                 if (tagEvent == null)
-                    tagEvent = engine.CreateEvent(EngEventType.Tag, TagEventType.TagUpdated);
+                    tagEvent = engine.CreateEvent(EngEventType.Tag, TagEventType.Asynchronous);
                 tagEvent.Info = (object)tag;
                 tagEvent.Handler = this;
                 tagEvent.Id = 2;
@@ -131,7 +131,7 @@ namespace Graphics.Objects.Trend
             // The displayed value is refreshed whichever branch took the point. REAL tags are
             // reformatted to NumberOfDecimals using the current culture.
             TagValue = tagProp.ValueString;
-            if (tagProp.Type == EnumTagType.REAL)
+            if (tagProp.Type == EnumTagType.Float)
             {
                 ExponentialToDoubleConverter ex = new ExponentialToDoubleConverter();
                 TagValue = ex.Convert(TagValue, tagProp.GetType(), NumberOfDecimals, System.Globalization.CultureInfo.CurrentCulture).ToString();

@@ -11,19 +11,15 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ConfigSuite.AttributeHelper;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Common;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Engine;
 using Kernel.Tag;
 using Microsoft.Research.DynamicDataDisplay.DataSources.OneDimensional;
-using Microsoft.Research.DynamicDataDisplay.TickTexts.DateBackingLabels;
 using Microsoft.Research.DynamicDataDisplay.TrendObject;
-using Microsoft.Research.DynamicDataDisplay.ViewportRestrictions;
 using Memento;
 using Newtonsoft.Json;
-using ScottPlot.Plottable;
 using ServiceCommonTypes.Tags;
 using WPFHelpers;
 using WPFHelpers.Converters;
@@ -37,22 +33,23 @@ using Timer = System.Timers.Timer;
 
 namespace Graphics.Objects.Trend
 {
-    [DataContract(Name = "Pena", Namespace = "Graphics.Objects.Trend")]
-    [AttributeDescription("Description_Pena")]
-    [AttributeDisplayName("DisplayName_Pena")]
     public partial class Pena : IPena, INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, IEventHandler
     {
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private updateAllScalesHandler scalesUpdatedHandler;
         private ExponentialToDoubleConverter valueConverter;
         private string name;
         private bool isResolved;
-#if false // repeat of Pena.11.cs
+#endif
+#if false // Pena.11.cs declares notes for the original description; this version's notes (the original tag) is caption there
         private string notes;
         public bool UpdatePreview;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private bool isSubscribed;
         private double? minValue;
-#if false // repeat of Pena.11.cs
+#endif
+#if false // repeat of Pena.11.cs; this version's maxValue (the scale's maximum) is cachedMax there (maxValue there is the statistic maximum)
         private double? lastMinSingle;
         private double? lastMaxSingle;
         private bool initialized;
@@ -61,17 +58,23 @@ namespace Graphics.Objects.Trend
         private double? maxValue;
 #endif
         private bool canChangeScaleRestrictions;
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private bool isHidden;
+#endif
         private double? cursorValue;
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private bool isEnabled;
         private string cursorValueString;
         private string tagValue;
+#endif
 #if false // repeat of Pena.11.cs
         [DataMember(Name = "Thickness")] private double thickness;
         [DataMember(Name = "PenColor")] private GPropBrush penBrush;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private int colorIndex;
         private List<string> availableTags;
+#endif
 #if false // repeat of Pena.11.cs
         [DataMember(Name = "IsInterpol")] private bool interpolate;
         [DataMember(Name = "ShowInLegend")] private bool showInLegend;
@@ -100,7 +103,9 @@ namespace Graphics.Objects.Trend
         private List<ITimedDataPoint> dataPoints;
         private List<string> labels;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         [DataMember(Name = "IndexLineStyle", IsRequired = false)] private int indexLineStyle2;
+#endif
         private List<string> markerOptions;
 #if false // repeat of Pena.11.cs
         [DataMember(Name = "IndexLineMarker", IsRequired = false)] private int indexLineMarker;
@@ -111,8 +116,10 @@ namespace Graphics.Objects.Trend
         [DataMember(Name = "SPC_Max")] private bool spcMaxEnabled;
         [DataMember(Name = "SPC_Average")] private bool spcAverageEnabled;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         [DataMember(Name = "SPC_StandardDeviation")] private bool serializedSpcStandardDeviation;
         [DataMember(Name = "Spc_StandardDeviationSigma")] private int standardDeviationSigma;
+#endif
 #if false // repeat of Pena.11.cs
         private double lowerLimit;
 #endif
@@ -131,19 +138,25 @@ namespace Graphics.Objects.Trend
 #if false // repeat of Pena.11.cs
         private ScottPlotValue plotValue;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         [DataMember(Name = "ShowTagPicker")] private Visibility tagPickerVisibility;
         private IDocumentLogic compiledDocument;
         private Dictionary<string, string> metadata;
+#endif
 #if false // repeat of Pena.11.cs
         private bool inUndoRedo;
 #endif
         private bool isUpdating;
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private IEvent tagEvent;
         private ScaleTransform rescaleTransform;
+#endif
 #if false // repeat of Pena.11.cs
         private IEngine engine;
 #endif
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private List<ITimedDataPoint> pendingDataPoints;
+#endif
 #if false // repeat of Pena.11.cs
         [DataMember(Name = "HasError")] private bool hasError;
         private bool isDisposed;
@@ -237,7 +250,9 @@ namespace Graphics.Objects.Trend
         }
 #endif
 
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         [DataMember(Name = "Tag")] private string tagName;
+#endif
 
 #if false // repeat of Pena.11.cs
         public string CompiledTagName
@@ -254,9 +269,13 @@ namespace Graphics.Objects.Trend
         }
 #endif
 
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private string compiledTag;
+#endif
 
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private bool cached;
+#endif
 #if false // repeat of Pena.11.cs
         public bool IsCached
         {
@@ -295,7 +314,9 @@ namespace Graphics.Objects.Trend
         }
 #endif
 
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         [DataMember(Name = "Description")] private string descriptionText;
+#endif
 
 #if false // repeat of Pena.11.cs
         public string Description
@@ -319,7 +340,9 @@ namespace Graphics.Objects.Trend
         }
 #endif
 
+#if false // the fields of Pena.11.cs under this version's names (Pena.Members.cs binds the names to them)
         private string originalDescription;
+#endif
 
 #if false // repeat of Pena.11.cs
         public string OriginalDescription

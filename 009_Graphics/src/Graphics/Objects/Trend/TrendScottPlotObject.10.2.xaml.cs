@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using WPFHelpers;
-using static ConfigSuite.ProjectData;
 
 
 namespace Graphics.Objects.Trend
@@ -111,7 +110,7 @@ namespace Graphics.Objects.Trend
                                     // keeps only the rows whose Tag matches its own.
                                     HistoryItem[] penHistory = historyIndexArray.Where((item) =>
                                     {
-                                        return item.Tag == pen.Tag;
+                                        return item.TagName == pen.Tag;
                                     }).ToArray();
 
                                     pen.CheckScottPlotValuesLength(penHistory.Length);

@@ -171,7 +171,7 @@ namespace Graphics.Objects.Trend
 
                                     HistoryItem[] items;
                                     if (historyItems != null)
-                                        items = historyItems.Where(x => x.Tag.Equals(pen.TagName)).ToArray();
+                                        items = historyItems.Where(x => x.TagName.Equals(pen.Tag)).ToArray();
                                     else
                                         items = new HistoryItem[] { };
 

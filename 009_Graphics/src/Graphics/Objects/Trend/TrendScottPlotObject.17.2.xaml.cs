@@ -15,7 +15,6 @@ using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;
 using WPFHelpers;
-using Xceed.Wpf.Toolkit.Core;
 using Colors = ScottPlot.Colors;
 
 namespace Graphics.Objects.Trend

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using WPFHelpers;
 using WPFHelpers.Converters;
-using static ScottPlot.PlottableAddons.ScottPlotAnnotationHelpers;
 
 namespace Graphics.Objects.Trend
 {

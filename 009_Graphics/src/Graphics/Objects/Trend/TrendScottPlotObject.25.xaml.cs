@@ -26,8 +26,6 @@ using System.Xaml;
 using WPFHelpers.Controls;
 using WPFHelpers.Converters;
 using Color = ScottPlot.Color;
-using ErrorBox = WPFHelpers.Windows.ErrorBox;
-using MessageBox = WPFHelpers.Windows.MessageBox;
 #endregion
 namespace Graphics.Objects.Trend
 {

@@ -15,7 +15,6 @@ using WPFHelpers;
 using Color = ScottPlot.Color;
 using xy = System.ValueTuple<System.DateTime, double>;
 using ConfigSuite.ProjectSettings;
-using Environment = Kernel.Environment;
 
 namespace Graphics.Objects.Trend;
 

@@ -9,7 +9,6 @@ using Kernel.History;
 using Kernel.Tag;
 using ScottPlot;
 using ScottPlot.AxisRules;
-using ScottPlot.Control;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;
 using System;
@@ -64,7 +63,7 @@ namespace Graphics.Objects.Trend
             p.InitScottPlotSource();
 
             // A null history array gives an empty array, so the pen starts with no points.
-            var items = vetAll?.Where(it => it.ID == p.ID).ToArray() ?? new HistoryItem[0];
+            var items = vetAll?.Where(it => it.TagName == p.Tag).ToArray() ?? new HistoryItem[0];
 
             p.CheckScottPlotValuesLength(items.Length);
 

@@ -4,7 +4,6 @@ using ScottPlot;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using static Graphics.Models.Trend.TrendTypes;
 using System.Threading;
 using ScottPlot.Plottables;
 using ScottPlot.Interactivity.UserActionResponses;

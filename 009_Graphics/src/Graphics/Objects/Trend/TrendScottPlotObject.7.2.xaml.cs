@@ -9,7 +9,6 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using HelpProvider = Kernel.HelpProvider;
 
 namespace Graphics.Objects.Trend
 {

@@ -1,4 +1,3 @@
-using Graphics.UITypeEditors;
 using Graphics.Objects.Properties;
 using System;
 using System.Windows;
@@ -10,7 +9,6 @@ using System.Drawing;
 using System.ComponentModel;
 using Graphics.Objects.Trend;
 
-using Graphics.ColorSettings;
 using ScottPlot;
 using System.Drawing.Drawing2D;
 

@@ -30,14 +30,18 @@ namespace Graphics.Objects
         /// <summary>
         /// Definitions on the trend object shown settings
         /// </summary>
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         [DataMember(Name = "TrendShownSettings")]
         private GTrendShownSettings TrendShownSettings2;
+#endif
 
         /// <summary>
         /// The number of decimals to show
         /// </summary>
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         [DataMember(Name = "NumberOfDecimals")]
         private GNumberOfDecimals DecimalPlaces;
+#endif
 
         #region Brushes
 
@@ -84,12 +88,16 @@ namespace Graphics.Objects
         /// <summary>
         /// Created once in CreateComponent and returned on every later call.
         /// </summary>
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         private TrendScottPlotObject plotObject;
+#endif
 #if false // repeat of GTrendScottPlot.cs
         private ITagProperty endDateTag = null;
 #endif
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         private ITagProperty endDateTag2 = null;
         IEvent initialDateEvent = null;
+#endif
 #if false // repeat of GTrendScottPlot.cs
         IEvent endDateEvent = null;
 #endif
@@ -100,10 +108,14 @@ namespace Graphics.Objects
 #if false // repeat of GTrendScottPlot.cs
         DateTime lastRefreshTime = DateTime.Now;
 #endif
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         private DateTime initialDateValue;
         private DateTime endDateValue;
+#endif
 
+#if false // the fields of GTrendScottPlot.cs under this version's names (GTrendScottPlot.Members.cs binds the names to them)
         private GBrushes brushCache;
+#endif
         #endregion
 
         #region Constructors

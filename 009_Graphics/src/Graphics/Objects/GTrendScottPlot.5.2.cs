@@ -32,9 +32,9 @@ namespace Graphics.Objects
 
                     // With both tags bound, the initial tag wins only while initialDateValue
                     // differs from its current value; with one bound, that one is used.
-                    if (endDateTag != null || endDateTag2 != null)
+                    if (initialDateTag != null || endDateTag2 != null)
                     {
-                        if (endDateTag == null)
+                        if (initialDateTag == null)
                         {
                             useInitialTag = false;
                         }
@@ -44,16 +44,16 @@ namespace Graphics.Objects
                         }
                         else
                         {
-                            useInitialTag = initialDateValue != endDateTag.ValueDateTime;
+                            useInitialTag = initialDateValue != initialDateTag.ValueDateTime;
                         }
                     }
 
                     if (useInitialTag)
                     {
-                        if (endDateTag != null)
+                        if (initialDateTag != null)
                         {
                             // The initial date tag gives the window start directly.
-                            initialDate = endDateTag.ValueDateTime;
+                            initialDate = initialDateTag.ValueDateTime;
                         }
                         else if (!plotObject.TagInitialDate.StartsWith('#'))
                         {

@@ -12,7 +12,7 @@ namespace Graphics.Objects.ScriptObjects
 	/// Script-facing wrapper around a GTrendScottPlot. Most members do nothing, or return a fixed
 	/// fallback value, when no chart is attached, so scripts can call them without checking first.
 	/// </summary>
-	public class ScriptGTrendScottPlot : ScriptAbstracGObject, Kernel.IGTrendScottPlot
+	public class ScriptGTrendScottPlot : ScriptAbstracGObject, IGTrendScottPlot
 	{
 		GTrendScottPlot trend = null;
 

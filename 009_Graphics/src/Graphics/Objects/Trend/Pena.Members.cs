@@ -48,9 +48,14 @@ namespace Graphics.Objects.Trend
         private ref double thicknessValue => ref thickness;
 
         /// <summary>
-        /// The pen's tag, as the ScottPlot trend's pieces name it.
+        /// The pen's tag, as the ScottPlot trend's pieces name it (TagName, TrendTag).
         /// </summary>
         public string TagName
+        {
+            get { return Tag; }
+        }
+
+        public string TrendTag
         {
             get { return Tag; }
         }

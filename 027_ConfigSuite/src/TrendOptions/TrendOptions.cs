@@ -1,25 +1,27 @@
 namespace ConfigSuite.TrendOptions
 {
     /// <summary>
-    /// Where the trend draws its legend (GTrendDefinitions.LegendPosition, read by TrendScottPlotObject).
-    /// A screen saved before the setting existed reads 3, the top left corner new trends start with.
+    /// Where the trend draws its legend (GTrendDefinitions.LegendPosition): the corner the web trend
+    /// names (nw, ne, sw, se; GTrendDefinitions.ConvertTrendPositionHtml). A screen saved before the
+    /// setting existed reads 3.
     /// </summary>
     public enum TrendLegendPosition
     {
-        BOTTOMRIGHT = 0,
-        BOTTOMLEFT = 1,
-        TOPRIGHT = 2,
-        TOPLEFT = 3,
+        TOPLEFT = 0,
+        TOPRIGHT = 1,
+        BOTTOMLEFT = 2,
+        BOTTOMRIGHT = 3,
     }
 
     /// <summary>
-    /// The axes the mouse wheel zooms on the trend (GTrendDefinitions.ZoomMouseWheelType); unset reads 0,
-    /// both axes.
+    /// Where the mouse wheel zooms the trend's time axis from (GTrendDefinitions.ZoomMouseWheelType,
+    /// TrendScottPlotObject's wheel handler): the pointer, the cursor line, or the window's end.
+    /// Unset reads 0.
     /// </summary>
     public enum TrendZoomMouseWheelType
     {
         XY_AXIS = 0,
-        X_AXIS = 1,
-        Y_AXIS = 2,
+        CURSOR = 1,
+        END = 2,
     }
 }

@@ -39,11 +39,15 @@ namespace Graphics.Objects
         }
 
         /// <summary>
-        /// The refresh time takes any value (its timer keeps at least 200 ms between scrolls,
-        /// TrendScottPlotObject.InitTimerAddFakePoints).
+        /// The refresh time's rule (as the property grid checks it, GViewSelectedItems): 200 ms or more.
         /// </summary>
         private bool AcceptValueIntEvent(ValidatedPropEditInt property, int newValue, ref string errorText)
         {
+            if (newValue < 200)
+            {
+                errorText = ConfigSuite.Internationalization.StringTable.Trend_RefreshTime_limit_message;
+                return false;
+            }
             return true;
         }
 

@@ -48,7 +48,7 @@ namespace Graphics.Objects.Trend
         private ref double thicknessValue => ref thickness;
 
         /// <summary>
-        /// The pen's tag, as the ScottPlot trend's pieces name it (TagName, TrendTag).
+        /// The pen's tag, as the ScottPlot trend's pieces name it (TagName, TrendTag, SymbolName).
         /// </summary>
         public string TagName
         {
@@ -56,6 +56,11 @@ namespace Graphics.Objects.Trend
         }
 
         public string TrendTag
+        {
+            get { return Tag; }
+        }
+
+        public string SymbolName
         {
             get { return Tag; }
         }

@@ -23,7 +23,6 @@ namespace Graphics.Objects.Trend
     public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged
     {
         #region Private Methods
-#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
             get
@@ -41,7 +40,6 @@ namespace Graphics.Objects.Trend
 
             }
         }
-#endif
 
         /// <summary>
         /// Rebuilds every pen's series from stored history for the window ending at timeEnd, then

@@ -42,7 +42,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
                 var yAxis = pen.ScottPlotSource.YAxis;
                 if (yAxis == null)
                 {
-                    yAxis = this.Trend.Plot.Axes.Left;
+                    yAxis = (ScottPlot.AxisPanels.LeftAxis)this.Trend.Plot.Axes.Left;
                 }
                 this.Trend.Plot.Axes.AutoScaleY(yAxis);
                 pen.Min = yAxis.Min;

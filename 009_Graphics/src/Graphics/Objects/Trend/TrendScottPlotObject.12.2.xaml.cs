@@ -88,7 +88,7 @@ namespace Graphics.Objects.Trend
 					// Colors exposes static properties, so the target passed to GetValue is
 					// ignored. Colours with the same value are kept only once, under the first
 					// property name met.
-					foreach (var propertyInfo in typeof(Colors).GetProperties().ToList())
+					foreach (var propertyInfo in typeof(ScottPlot.Colors).GetProperties().ToList())
 					{
 						var colorValue = propertyInfo.GetValue(this, null);
 						if (colorValue != null)
@@ -130,7 +130,6 @@ namespace Graphics.Objects.Trend
 			}
 		}
 
-#if false // repeat of TrendScottPlotObject.xaml.cs
 		public bool ShowTimestampArea
 		{
 			get { return isDateTimeAxis; }
@@ -142,7 +141,6 @@ namespace Graphics.Objects.Trend
 				RaisePropertyChanged("ShowTimestampArea");
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Date and time that represents the left border of the chart.

@@ -277,6 +277,7 @@ namespace Graphics.Objects.Trend
             }
         }
 
+#if false // another version of SetUnsetSpcPen (updateShowingValues, TrendScottPlotObject.18.2): it sets statistic flags Pena does not have (SpcMin ... SpcStandardDeviationPositive) and removes the pen's graph through GetSpcsGraphFromPen and RemovePlot, which no part declares
         public void SetUnsetSpcPen(Pena pen, bool isChecked, string type)
         {
             // Deferred on the dispatcher, so the pen flags change after this call returns.
@@ -318,5 +319,6 @@ namespace Graphics.Objects.Trend
                 }
             }));
         }
+#endif
     }
 }

@@ -148,7 +148,6 @@ namespace Graphics.Objects.Trend
 
 
 
-#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowTooltipInfo
         {
             get
@@ -166,7 +165,6 @@ namespace Graphics.Objects.Trend
                 RaisePropertyChanged("ShowTooltipInfo");
             }
         }
-#endif
 
         #endregion
         #region Event handlers

@@ -229,7 +229,6 @@ namespace Graphics.Objects.Trend
 				durationText = null;
 		}
 
-#if false // repeat of TrendScottPlotObject.xaml.cs
 		public bool ShowPenArea
 		{
 			get { return isTooltipEnabled; }
@@ -242,7 +241,6 @@ namespace Graphics.Objects.Trend
 				}
 			}
 		}
-#endif
 
 		public ObservableCollection<Pena> Pens { get { return pens; } }
 

@@ -126,6 +126,7 @@ namespace Graphics.Objects.Trend
         private List<(double startValue, double endValue, IAxis axis)> axisRanges = new List<(double startValue, double endValue, IAxis axis)>();
         private bool isLockHeld;
 
+#if false // the elements of the view, which the code generated from TrendScottPlotObject.xaml declares
         internal ToolBarTray toolBar;
         internal ToolBar toolbarMain;
         internal Button btnPlay;
@@ -162,6 +163,7 @@ namespace Graphics.Objects.Trend
         internal System.Windows.Controls.Grid gDataGrid;
         internal DataGridFix gridPens;
         internal DataGridTemplateColumn penColumn;
+#endif
 
         public int NumberOfDecimals
         {
@@ -196,7 +198,7 @@ namespace Graphics.Objects.Trend
                 Trend.MouseDown += OnPlotMouseDown;
                 Trend.MouseUp += OnPlotMouseUp;
                 Trend.MouseMove += OnPlotMouseMove;
-                Trend.PreviewMouseWheel += OnPlotMouseWheel;
+                Trend.PreviewMouseWheel += OnChartMouseWheel;
 
                 WheelTimer = new DispatcherTimer();
                 WheelTimer.Tick += new EventHandler(OnRefreshTick);

@@ -19,7 +19,7 @@ namespace Graphics.Objects.Trend
                 string labelText = string.Empty;
                 DataPoint nearestPoint = new(double.NaN, double.NaN, 0);
                 double distanceFromMouseCursor = double.MaxValue;
-                Color markerColor = Colors.Transparent;
+                Color markerColor = ScottPlot.Colors.Transparent;
                 int nod = NumberOfDecimals;
                 Coordinates coords = Coordinates.NaN;
                 Pixel pxNearest = Pixel.NaN;
@@ -27,9 +27,9 @@ namespace Graphics.Objects.Trend
                 if (cursorLabel is null)
                 {
                     cursorLabel = Trend.Plot.Add.Text(string.Empty, 0, 0);
-                    cursorLabel.LabelBorderColor = Colors.Black;
+                    cursorLabel.LabelBorderColor = ScottPlot.Colors.Black;
                     cursorLabel.LabelBorderWidth = 1;
-                    cursorLabel.LabelBackgroundColor = Colors.White;
+                    cursorLabel.LabelBackgroundColor = ScottPlot.Colors.White;
                     cursorLabel.LabelShadowOffset = new(3, 3);
                     cursorLabel.LabelShadowColor = new(0, 0, 0, 60);
                     cursorLabel.LabelPadding = 7;

@@ -81,12 +81,12 @@ namespace Graphics.Objects.Trend
                 if (delta > 0)
                 {
                     // Zoom in
-                    ScottPlot.Control.StandardActions.ZoomIn(Trend.Plot.PlotControl, pixel, new ScottPlot.Control.LockedAxes(allowZoomInYAxis, allowZoomInXAxis));
+                    ScottPlot.Interactivity.MouseAxisManipulation.MouseWheelZoom(Trend.Plot, allowZoomInXAxis ? 1.15 : 1, allowZoomInYAxis ? 1.15 : 1, pixel, false);
                 }
                 else
                 {
                     // Zoom out
-                    ScottPlot.Control.StandardActions.ZoomOut(Trend.Plot.PlotControl, pixel, new ScottPlot.Control.LockedAxes(allowZoomOutYAxis, allowZoomInXAxis));
+                    ScottPlot.Interactivity.MouseAxisManipulation.MouseWheelZoom(Trend.Plot, allowZoomInXAxis ? 1 / 1.15 : 1, allowZoomOutYAxis ? 1 / 1.15 : 1, pixel, false);
                 }
 
                 // Keeps each series' limits in step with the new axis range after a zoom.

@@ -264,6 +264,7 @@ namespace Graphics.Objects.Trend
         }
 
 
+#if false // another version of ScheduleSpcRefresh (TrendScottPlotObject.9): it draws control limits (UCL, LCL) through a pen editor (Pena.Editor, SourcePen, TrySetUclLcl) that no part declares
         /// <summary>
         /// Redraws the UCL and LCL lines of a pen's SPC pens on the dispatcher. Pens without an
         /// entry in DicPenasSpc are skipped. Exceptions from TrySetUclLcl are swallowed, so a
@@ -333,6 +334,7 @@ namespace Graphics.Objects.Trend
                 }
             }));
         }
+#endif
 
         /// <summary>
         /// Replaces the SPC pen's points with one horizontal line at value. The line spans only the

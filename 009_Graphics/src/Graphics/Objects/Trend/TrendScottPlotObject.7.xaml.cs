@@ -96,7 +96,7 @@ namespace Graphics.Objects.Trend
             {
                 System.Windows.Media.BrushConverter bc = new System.Windows.Media.BrushConverter();
                 pen.PenColor = bc.ConvertFromString("Black") as System.Windows.Media.SolidColorBrush;
-                RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.Warning, Messages.RuntimeSource.Graphics_Trend, string.Format(StringTable.Trend_InvalidParameterCreate, StringTable.Trend_PenColorParameter, tagName));
+                RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.Warning, Kernel.Messages.RuntimeSource.Graphics_Trend, string.Format(StringTable.Trend_InvalidParameterCreate, StringTable.Trend_PenColorParameter, tagName));
             }
 
             if (!pen.Min.HasValue || !pen.Max.HasValue)

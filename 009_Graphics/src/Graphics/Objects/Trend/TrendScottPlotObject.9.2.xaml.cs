@@ -185,7 +185,7 @@ namespace Graphics.Objects.Trend
                     {
                         axisLine = temporario;
 
-                        Trend.Interaction.Disable();
+                        Trend.UserInputProcessor.Disable();
 
                         IsCursorVisible = true;
                     }
@@ -231,7 +231,7 @@ namespace Graphics.Objects.Trend
                     axisLine = null;
                     // Interaction is re-enabled on every release while a cursor exists, undoing
                     // the disable from the press.
-                    Trend.Interaction.Enable();
+                    Trend.UserInputProcessor.Enable();
                 }
 
                 IsCursorVisible = false;

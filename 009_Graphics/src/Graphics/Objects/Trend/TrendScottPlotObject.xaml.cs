@@ -22,11 +22,15 @@ namespace Graphics.Objects.Trend;
 public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, IDisposable
 {
   private static TrendScottPlotObject Instance;
+#if false // repeat of TrendScottPlotObject.10.2.xaml.cs, .12.2.xaml.cs and .17.xaml.cs (these raise their changes)
   public bool ShowToolbar { get; set; }
   public bool ShowTimestampArea { get; set; }
   public bool ShowPenArea { get; set; }
+#endif
   public bool IsYAxisUnlocked { get; set; }
+#if false // repeat of TrendScottPlotObject.16.2.xaml.cs (ShowTooltipInfo raises its change)
   public bool ShowTooltipInfo { get; set; }
+#endif
 
 
 
@@ -42,11 +46,15 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 
   #region Private Fields
 
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   WPFHelpers.Converters.ExponentialToDoubleConverter exponentialConverter = new ();
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   ObservableCollection<Pena> pens;
 #endif
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   Dictionary<int, string> axisLabels = new ();
+#endif
   int timerPeriod = 1000;
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   Timer fakePointTimer;
@@ -56,18 +64,24 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
   public double SpcThickness= 1;
   Kernel.Engine.IEngine engine;
 #endif
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   bool isMultiScale;
+#endif
   List<string> additionalPens;
   double lastCursorX = double.NaN;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   System.Windows.Point lastMousePosition = new(-1, -1);
   DateTime pendingStartDate;
   DateTime endTime;
   string preparedPensTag = "";
+#endif
   int bucketsNumber = 2;
   bool isFirstRender = true;
   int cursorColorIndex = -1;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   Color SelectedColor = Colors.Black;
   DispatcherTimer refreshTimer;
+#endif
   Color axisColor;
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   AxisLine axisLine;
@@ -79,7 +93,9 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
   bool isUpdating;
 #endif
   int lastPenCount;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   int numberOfDecimals;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   TextBox startDateTextBox;
   TextBox endDateTextBox;
@@ -87,11 +103,15 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
   double limitBottom;
   double limitTop;
   bool interactionSuspended;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   bool isPanning;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   IAxis yAxis;
 #endif
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   bool isCursorPlaced;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   Text cursorLabel;
   Marker cursorMarker;
@@ -102,14 +122,18 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
   IComparer<PropertyInfo> propertyComparer;
 #endif
   List<PropertyInfo> colorProperties;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   Dictionary<string, string> colorAliases;
   TimeSpan duration;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   DateTime cursorTimestamp;
 #endif
   string exportPath;
   string screenshotPath;
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   string durationText;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   TextBox tbThickness;
   PropertyChangedEventHandler propertyChangedHandler;
@@ -129,7 +153,9 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   DateTime startDate = DateTime.Now;
 #endif
+#if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   DateTime currentEndDate = DateTime.Now;
+#endif
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   Visibility cursorVisibility = Visibility.Collapsed;
 #endif

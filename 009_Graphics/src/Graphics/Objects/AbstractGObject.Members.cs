@@ -380,19 +380,26 @@ namespace Graphics.Objects
         }
 
         /// <summary>
-        /// The full name of the object: screen, groups and its own name, separated by dots.
+        /// The full name of the object: screen, groups and its own name, separated by dots. An object
+        /// not yet on a screen gives the name it was given (GTrendConverter names the converted trend
+        /// after its screen).
         /// </summary>
         [Browsable(false)]
         public string GraphicFullName
         {
             get
             {
+                if (ParentDocument == null && graphicFullName != null)
+                    return graphicFullName;
                 string name = nameValue?.Text;
                 for (GGrouping g = ParentGroup; g != null; g = g.ParentGroup)
                     name = g.Name.Text + "." + name;
                 return ParentDocument == null ? name : ParentDocument.FullNameDocument + "." + name;
             }
+            set { graphicFullName = value; }
         }
+
+        private string graphicFullName;
 
         #endregion
 

@@ -1,4 +1,3 @@
-using Graphics.Window_Editors.SymbolFactory;
 using Kernel.Tag;
 using System;
 using System.Windows.Media;

@@ -20,6 +20,7 @@ namespace Graphics.Objects.ChartObjects
     /// <seealso cref="Graphics.Objects.Properties.INumberOfDecimals" />
     public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandler, INumberOfDecimals
     {
+#if false // repeat of GAbstractGraph.4.2.cs (its updateBrushes fits the chart configuration's brushes)
         /// <summary>
         /// Updates the brushes.
         /// </summary>
@@ -325,6 +326,7 @@ namespace Graphics.Objects.ChartObjects
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Creates the GIF background.
@@ -341,7 +343,7 @@ namespace Graphics.Objects.ChartObjects
             // thread, and an exception from it goes to the current synchronization context instead
             // of back to updateBrushes. The stream is attached to the element before the image is
             // read from the element, so these two calls keep this order.
-            XamlAnimatedGif.AnimationBehavior.SetSourceStream(element, MaintenanceController.Current.GetSelectedResourceStream(pathPicture));
+            XamlAnimatedGif.AnimationBehavior.SetSourceStream(element, (string.IsNullOrEmpty(pathPicture) || !System.IO.File.Exists(pathPicture) ? null : System.IO.File.OpenRead(pathPicture)));
             // The brush takes the element's animated image only when pathPicture is empty; with a
             // path set, only the element's stream changes.
             if ((selectedBrush is ImageBrush brush) && (string.IsNullOrEmpty(pathPicture)))

@@ -64,9 +64,8 @@ namespace Graphics.Objects.ChartObjects
                     if (keyMembers.Count == 0)
                         nextValue = true;
 
-                    // If the header cannot be converted, value keeps the result of the earlier
-                    // TryParse, or 0.
-                    if (ParserHelper.TryToConvertStringToDouble(item.Header, ref value))
+                    // If the header cannot be converted, value is 0.
+                    if (ParserHelper.TryToConvertStringToDouble(item.Header, out value))
                         RemoveErrorWhenDecimalSeparatorEqualsDot(item.Header, s);
 
                     data.Add(new KeyValuePair<object, object>(category.Header, value));

@@ -76,7 +76,7 @@ namespace Graphics.Objects.ChartObjects
                                         // tags use the integer wrapper. Any other type uses
                                         // getTagTemplate unchanged.
                                         if (item is ITag && ((ITag)item).Type == EnumTagType.Float)
-                                            gTag = ParseToFloatHtml(RoundFloatToStringHtml(gTag, NumberOfDecimals.Value));
+                                            gTag = ParseTagFloatHtml(gTag, NumberOfDecimals.Value);
                                         else if (item is ITag && ((ITag)item).Type == EnumTagType.Integer)
                                             gTag = ParseTagIntHtml(gTag);
 
@@ -95,7 +95,7 @@ namespace Graphics.Objects.ChartObjects
 
                                     var gTag = getTagTemplate;
                                     if (((ITag)tag).Type == EnumTagType.Float)
-                                        gTag = ParseToFloatHtml(RoundFloatToStringHtml(gTag, NumberOfDecimals.Value));
+                                        gTag = ParseTagFloatHtml(gTag, NumberOfDecimals.Value);
                                     else if (((ITag)tag).Type == EnumTagType.Integer)
                                         gTag = ParseTagIntHtml(gTag);
 
@@ -203,7 +203,7 @@ namespace Graphics.Objects.ChartObjects
 
                                         var gTag = getTagTemplate;
                                         if (tag.Type == EnumTagType.Float)
-                                            gTag = ParseToFloatHtml(RoundFloatToStringHtml(getTagTemplate, NumberOfDecimals.Value));
+                                            gTag = ParseTagFloatHtml(getTagTemplate, NumberOfDecimals.Value);
                                         else if (tag.Type == EnumTagType.Integer)
                                             gTag = ParseTagIntHtml(getTagTemplate);
 

@@ -22,17 +22,25 @@ namespace Graphics.Objects.ChartObjects
     public partial class GBarGraph : GAbstractGraph
     {
         #region Fields
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private Dispatcher chartDispatcher;
+#endif
 #if false // repeat of GBarGraph.8.cs
         private CancellationTokenSource cancellationSource;
         private CancellationToken cancellationToken;
 #endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private bool isReloading;
+#endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private List<DataPointSeries> seriesList;
+#endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private ExponentialToDoubleConverter exponentialConverter;
+#endif
         #endregion
 
         #region Properties

@@ -384,7 +384,7 @@ namespace Graphics.Objects.ChartObjects
                 {
                     List<object> lo = PropChartConfig.ExtractMembers(serie.DataValues.First().Header, true);
 
-                    if (Kernel.Helpers.ParserHelper.TryToConvertStringToDouble(lo.First().ToString(), ref d))
+                    if (Kernel.Helpers.ParserHelper.TryToConvertStringToDouble(lo.First().ToString(), out d))
                     {
                         RemoveErrorWhenDecimalSeparatorEqualsDot(lo.First().ToString(), serie);
                     }

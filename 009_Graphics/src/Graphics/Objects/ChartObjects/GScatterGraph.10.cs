@@ -10,7 +10,7 @@ namespace Graphics.Objects.ChartObjects
 {
     [DataContract(Name = "GScatterGraph", Namespace = "Graphics.Objects.ChartObjects")]
     [AttributeDisplayName("DisplayName_GScatterGraph")]
-    public class GScatterGraph : GAbstractGraph
+    public partial class GScatterGraph : GAbstractGraph
     {
 #if false // repeat of GScatterGraph.9.2.cs
         public override void SetDefaults()

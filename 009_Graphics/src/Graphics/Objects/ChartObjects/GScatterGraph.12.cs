@@ -18,7 +18,8 @@ namespace Graphics.Objects.ChartObjects
     {
         private enum GraphFlags
         {
-            Tag = 1
+            Tag = 1,
+            Now = 2
         }
 
 #if false // repeat of GScatterGraph.12.2.cs

@@ -83,7 +83,7 @@ public partial class GScatterGraph : GAbstractGraph
                 if (cos.Count == 0)
                     readNext = true;
 
-                if (Kernel.Helpers.ParserHelper.TryToConvertStringToDouble(temp.Header, ref _value))
+                if (Kernel.Helpers.ParserHelper.TryToConvertStringToDouble(temp.Header, out _value))
                     RemoveErrorWhenDecimalSeparatorEqualsDot(temp.Header, serie);
 
                 if (Config.ShowCategoriesAsInt.Value & categoryName)

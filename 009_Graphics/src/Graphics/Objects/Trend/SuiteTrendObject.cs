@@ -20,8 +20,9 @@ namespace Graphics.Objects.Trend
     /// the settings show, the pens' live values and the "add pen" entry of the plot's menu.
     /// A pen's tag events queue its values (Pena.PointsToAdd while playing,
     /// Pena.ReceivedPointsOnPaused while paused); the feed started by StartThread moves them into
-    /// the pen's source on the control's thread for every pen StartPenaThread registered, and
-    /// keeps them as the online values of the tag (GetTagOnlineValues).
+    /// the pen's source on the control's thread for every pen of the trend but those whose source
+    /// is being replaced (StopPenaThread until StartPenaThread), and keeps them as the online values
+    /// of the tag (GetTagOnlineValues).
     /// </summary>
     public class SuiteTrendObject : AbstractTrendObject
     {
@@ -35,7 +36,7 @@ namespace Graphics.Objects.Trend
         private readonly List<string> additionalPens;
         private readonly bool showAddPen;
         private readonly DispatcherTimer feedTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
-        private readonly List<Pena> fedPens = new List<Pena>();
+        private readonly List<Pena> stoppedPens = new List<Pena>();
         private readonly Dictionary<string, List<ITimedDataPoint>> onlinePoints = new Dictionary<string, List<ITimedDataPoint>>();
         private ScreenTags getScreenTags;
         private IEngine engine;
@@ -135,32 +136,38 @@ namespace Graphics.Objects.Trend
         }
 
         /// <summary>
-        /// Stops the feed and forgets its pens.
+        /// Stops the feed; every pen is fed again once it restarts.
         /// </summary>
         public void FinalizeThread()
         {
             feedTimer.Stop();
-            lock (fedPens)
-                fedPens.Clear();
+            lock (stoppedPens)
+                stoppedPens.Clear();
         }
 
+        /// <summary>
+        /// The pen's values are fed (again) into its source.
+        /// </summary>
         public void StartPenaThread(ref Pena pena)
         {
             if (pena == null)
                 return;
             if (pena.PointsToAdd == null)
                 pena.ResetPointsToAdd();
-            lock (fedPens)
-            {
-                if (!fedPens.Contains(pena))
-                    fedPens.Add(pena);
-            }
+            lock (stoppedPens)
+                stoppedPens.Remove(pena);
         }
 
+        /// <summary>
+        /// The pen's values wait while its source is replaced.
+        /// </summary>
         public void StopPenaThread(ref Pena pena)
         {
-            lock (fedPens)
-                fedPens.Remove(pena);
+            lock (stoppedPens)
+            {
+                if (pena != null && !stoppedPens.Contains(pena))
+                    stoppedPens.Add(pena);
+            }
         }
 
         /// <summary>
@@ -188,8 +195,8 @@ namespace Graphics.Objects.Trend
         private void FeedPens()
         {
             Pena[] pens;
-            lock (fedPens)
-                pens = fedPens.ToArray();
+            lock (stoppedPens)
+                pens = Penas.OfType<Pena>().Where(p => !p.IsSpc && !stoppedPens.Contains(p)).ToArray();
             foreach (Pena pena in pens)
             {
                 if (pena.Source == null)

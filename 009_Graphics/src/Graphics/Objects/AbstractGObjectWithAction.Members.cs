@@ -203,7 +203,7 @@ namespace Graphics.Objects
         /// Left button down: the MouseDown script runs, and while the button is held the MouseWhile script
         /// runs every WHILE_PERIOD milliseconds on the component's thread until the button is released.
         /// </summary>
-        protected void MouseDownHandler(object sender, MouseButtonEventArgs e)
+        protected virtual void MouseDownHandler(object sender, MouseButtonEventArgs e)
         {
             if (!Kernel.Security.PermissionHandler.CanEditDoAction(this))
                 return;

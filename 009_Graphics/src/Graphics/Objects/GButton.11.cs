@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Ruler = Graphics.Rulers.Ruler;
 using System.Drawing.Design;
 using System.IO;
 using SYROZA.SymbolFactory.API;
@@ -14,9 +13,7 @@ using Kernel.Tag;
 using Graphics.Objects.Properties;
 using Kernel.Helpers;
 using System.Windows.Threading;
-using ScottPlot.Renderable;
 using Newtonsoft.Json.Serialization;
-using static ScottPlot.Plottable.PopulationPlot;
 
 namespace Graphics.Objects
 {

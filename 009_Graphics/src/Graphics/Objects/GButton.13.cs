@@ -127,7 +127,7 @@ namespace Graphics.Objects
                 // runs.
                 if (ButtonAction.ButtonType.SelectedValue.Equals("Script"))
                     SetMouseSubscriptions(false);
-                this.OnMouseLeftButtonDown(buttonElement, null);
+                this.ApplyPressedVisual(buttonElement, null);
                 return;
             }
 
@@ -140,7 +140,7 @@ namespace Graphics.Objects
 
             if (ButtonAction.ButtonType.SelectedValue.Equals("Script"))
                 SetMouseSubscriptions(true);
-            this.OnMouseButtonUp(buttonElement, null);
+            this.UpdateHoverVisual(buttonElement, null);
         }
 
         private string FormatValue(string value)

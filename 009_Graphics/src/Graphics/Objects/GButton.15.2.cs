@@ -38,7 +38,7 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 			{
 				if (!MouseUp.LogicalUnit.IsSubscribed)
 				{
-					MouseUp.LogicalUnit.Subscribe(_engine, this, GetLogicID(MouseUp.LogicalUnit), refreshTypeInfo: true);
+					MouseUp.LogicalUnit.Subscribe(_engine, this, GetLogicID(MouseUp.LogicalUnit), activate: true);
 				}
 				MouseUp.LogicalUnit.Execute(MouseUp.LogicalUnit);
 			}
@@ -61,7 +61,7 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 		{
 			if (!MouseDown.LogicalUnit.IsSubscribed)
 			{
-				MouseDown.LogicalUnit.Subscribe(_engine, this, GetLogicID(MouseDown.LogicalUnit), refreshTypeInfo: true);
+				MouseDown.LogicalUnit.Subscribe(_engine, this, GetLogicID(MouseDown.LogicalUnit), activate: true);
 			}
 			MouseDown.LogicalUnit.Execute(MouseDown.LogicalUnit);
 		}

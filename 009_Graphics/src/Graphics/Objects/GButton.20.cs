@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using ConfigSuite.AttributeHelper;
-using Graphics.Objects.AbstractGObject.EventHandlers;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;

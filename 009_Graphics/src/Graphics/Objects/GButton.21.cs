@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.GPropEditTag;
 using Kernel.Helpers;
 using Kernel.Tag;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 
-using ButtonAdapters;
 using ConfigSuite.AttributeHelper;
 using Graphics.Helpers;
 using Graphics.Objects.Properties;
@@ -18,7 +17,6 @@ using Kernel.Tag;
 using WPFHelpers.Controls;
 
 using Control = System.Windows.Controls.Control;
-using Parser = DynamicExpresso.Parser;
 
 namespace Graphics.Objects
 {
@@ -151,6 +149,7 @@ namespace Graphics.Objects
         }
 
         #region GObject Members
+#if false // repeat of GButton.5.cs (the wrapper over ScriptRuntime's RotatableScriptObject is built)
         public override Type getScriptWrapper()
         {
             return typeof(IButton);
@@ -160,6 +159,7 @@ namespace Graphics.Objects
         {
             return new ButtonAdapter(this);
         }
+#endif
         #endregion GObject Members
 
         /// <summary>

@@ -193,7 +193,6 @@ namespace Graphics.Objects
 				((System.Windows.Controls.Control)buttonElement!).BorderThickness = BorderThickness.Thickness;
 		}
 
-#if false // repeat of GButton.5.2.cs
 		public override Type getScriptWrapper()
 		{
 			return typeof(IButton);
@@ -203,6 +202,5 @@ namespace Graphics.Objects
 		{
 			return new GButtonBindings.ButtonScriptObject(this);
 		}
-#endif
 	}
 }

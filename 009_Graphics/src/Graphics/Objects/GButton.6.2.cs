@@ -175,7 +175,7 @@ namespace Graphics.Objects
             }
 
             ApplyTextVerticalAlign();
-            RefreshButtonVisuals();
+            ApplyTextHorizontalAlign();
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System;
+
 namespace Graphics.Objects
 {
     public partial class GButton : AbstractGObjectWithActionRotatable, Properties.INumberOfDecimals, Kernel.Tag.IEventHandler, Kernel.Helpers.IExpandProperty, Properties.IScriptSetText

@@ -20,8 +20,6 @@ namespace Graphics.Objects
 	/// <summary>
 	/// Represent a Button on a mimic
 	/// </summary>
-	[DataContract(Name="GButton", Namespace="Graphics.Objects")]
-	[ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GButton")]
 	public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDecimals, IEventHandler, IExpandProperty, IScriptSetText
 	{
 		/// <summary>

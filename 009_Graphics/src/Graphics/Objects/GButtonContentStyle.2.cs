@@ -26,7 +26,6 @@ namespace Graphics.Objects
 
         [DataMember(Name = "ContentStyle")]
         private GPropCombo contentStyle = new GPropCombo();
-#if false // repeat of GButtonContentStyle.cs
         [AttributeDescription("Description_ContentStyle")]
         [AttributeDisplayName("DisplayName_ContentStyle")]
         public GPropCombo ContentStyle
@@ -34,11 +33,9 @@ namespace Graphics.Objects
             get { return contentStyle; }
             set { contentStyle = value; }
         }
-#endif
 
         [DataMember(Name = "SrcFile")]
         private GBrowser srcFile = new GBrowser();
-#if false // repeat of GButtonContentStyle.cs
         [AttributeTooltip("PropertyGrid_Config_SourceFile")]
         [AttributeDisplayName("DisplayName_BtnSrcFile")]
         [AttributeDescription("Description_BtnSrcFile")]
@@ -47,12 +44,10 @@ namespace Graphics.Objects
             get { return srcFile; }
             set { srcFile = value; }
         }
-#endif
 
         #endregion "Public properties"
 
         #region "Operations"
-#if false // repeat of GButtonContentStyle.cs
         public GButtonContentStyle()
         {
             // A new style starts with both flags set to true.
@@ -70,7 +65,6 @@ namespace Graphics.Objects
             // then image (vertical, horizontal), 4 and 5 image then text (vertical, horizontal).
             contentStyle.Options = options;
         }
-#endif
 
         #endregion "Operations"
 
@@ -79,7 +73,6 @@ namespace Graphics.Objects
         #region "Notifications"
 
 
-#if false // repeat of GButtonContentStyle.cs
         public void SetNotificationChanges(bool subscribed)
         {
             isSubscribed = subscribed;
@@ -99,10 +92,8 @@ namespace Graphics.Objects
             contentStyle.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
             srcFile.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
         }
-#endif
 
         #region "PropertyChanged"
-#if false // repeat of GButtonContentStyle.cs
         protected void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)
         {
             // Flag changes raised by this object's own IsCommonPropertyEqual setter are not
@@ -136,11 +127,9 @@ namespace Graphics.Objects
                 SetChanged("ContentStyle");
             }
         }
-#endif
 
         #region "INotifyPropertyChanged"
 
-#if false // repeat of GButtonContentStyle.cs
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void SetChanged(String name)
@@ -189,14 +178,12 @@ namespace Graphics.Objects
                 }
             }
         }
-#endif
 
         #endregion "INotifyPropertyChanged"
 
         #endregion "PropertyChanged"
 
         #region "PropertyChanging"
-#if false // repeat of GButtonContentStyle.cs
         protected void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
         {
             if (obj == srcFile)
@@ -214,10 +201,8 @@ namespace Graphics.Objects
 
             return;
         }
-#endif
 
         #region "INotifyPropertyChanging"
-#if false // repeat of GButtonContentStyle.cs
         public event PropertyChangingEventHandler PropertyChanging;
 
         protected void SetChanging(String name)
@@ -259,7 +244,6 @@ namespace Graphics.Objects
                 }
             }
         }
-#endif
 
         #endregion "INotifyPropertyChanging"
 
@@ -271,7 +255,6 @@ namespace Graphics.Objects
 
         #region "Clone, Comparator and Update methods"
 
-#if false // repeat of GButtonContentStyle.cs
         public virtual object Clone()
         {
             // The new instance already fills its own options list, and the cloned combo then
@@ -329,7 +312,6 @@ namespace Graphics.Objects
             contentStyle.SetValue(oGButtonStyle.contentStyle, propertyName);
             srcFile.SetValue(oGButtonStyle.srcFile, propertyName);
         }
-#endif
 
         #endregion "Clone, Comparator and Update methods"
 
@@ -337,7 +319,6 @@ namespace Graphics.Objects
 
         #region "IUndoRedo Members"
 
-#if false // repeat of GButtonContentStyle.cs
         [Browsable(false)]
         public virtual bool IsCommonPropertyEqual
         {
@@ -365,13 +346,11 @@ namespace Graphics.Objects
                 inUndoRedo = value;
             }
         }
-#endif
 
         #endregion "IUndoRedo Members"
 
         #region "IValidation Members"
 
-#if false // repeat of GButtonContentStyle.cs
         public virtual void CloneValidationEvents(object oTargetObject)
         {
         }
@@ -389,13 +368,11 @@ namespace Graphics.Objects
                 return false;
             }
         }
-#endif
 
         #endregion "IValidation Members"
 
         #region "IDisposable Members"
 
-#if false // repeat of GButtonContentStyle.cs
         public void Dispose()
         {
             Dispose(true);
@@ -433,7 +410,6 @@ namespace Graphics.Objects
                 disposed = true;
             }
         }
-#endif
 
         #endregion "IDisposable Members"
 
@@ -443,7 +419,6 @@ namespace Graphics.Objects
 
 
 
-#if false // repeat of GButtonContentStyle.cs
         /// <summary>
         /// Deserialization does not run the constructor, so field initializers are skipped and a
         /// missing combo is created here.
@@ -469,7 +444,6 @@ namespace Graphics.Objects
                 contentStyle.Options = options;
             }
         }
-#endif
 
         #endregion "OnDeserialized"
     }

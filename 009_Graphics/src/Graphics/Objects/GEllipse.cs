@@ -122,7 +122,7 @@ namespace Graphics.Objects
 
         public override IAbstractGObject getScriptWrapperObject()
         {
-            return new global::EllipseScripts.EllipseScript(this);
+            return new global::Graphics.Objects.EllipseScripts.ScriptEllipse(this);
         }
 
         public override string getIndex() { return "ellipse"; }

@@ -12,7 +12,7 @@ namespace Graphics.Objects.Properties
     /// compare) as a graphic property, saved with the screen. A fixed value has nothing to validate.
     /// </summary>
     [DataContract(Name = "GPropBool", Namespace = "Graphics.Objects.Properties")]
-    public class GPropBool : PropBool, IGraphicProperty
+    public partial class GPropBool : PropBool, IGraphicProperty
     {
         public override object Clone()
         {

@@ -15,5 +15,15 @@ namespace Graphics.Objects
                 return string.Empty;
             return expression.Expression ?? string.Empty;
         }
+
+        /// <summary>
+        /// Before the object is saved: a script with no code is not written (it is made again, empty,
+        /// the first time it is asked for).
+        /// </summary>
+        protected void CheckSave(ref GLogic logic)
+        {
+            if (logic != null && !logic.HasCode)
+                logic = null;
+        }
     }
 }

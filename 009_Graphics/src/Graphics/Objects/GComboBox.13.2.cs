@@ -1,4 +1,3 @@
-using ComboBoxScripting;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;

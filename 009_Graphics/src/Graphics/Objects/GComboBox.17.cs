@@ -5,7 +5,6 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using MouseEventHandler = GOCommon.MouseEventHandler;
 
 namespace Graphics.Objects
     {

@@ -33,7 +33,7 @@ namespace Graphics.Objects
                     return;
                 }
 
-                IEvent tagEvent = _engine.CreateEvent(EngEventType.Default, TagEventType.ValueChanged);
+                IEvent tagEvent = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
                 tagEvent.Id = 1;
                 tagEvent.Info = c;
                 tagEvent.Handler = d;

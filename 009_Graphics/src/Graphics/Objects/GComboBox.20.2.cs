@@ -86,7 +86,7 @@ namespace Graphics.Objects
                 if (_engine == null || tag == null)
                     return;
 
-                IEvent evt = _engine.CreateEvent(Kernel.Engine.EngEventType.Tag, TagEventType.Change);
+                IEvent evt = _engine.CreateEvent(Kernel.Engine.EngEventType.Simple, TagEventType.Asynchronous);
 
                 evt.Handler = handler;
                 evt.Info = gitem;

@@ -69,7 +69,7 @@ namespace Graphics.Objects
                 {
                     tagProperties.Add(key, temp);
 
-                    IEvent tempEvent = _engine.CreateEvent(EngEventType.NativeEvent, TagEventType.ValueChanged);
+                    IEvent tempEvent = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
                     tempEvent.Id = 2;
                     tempEvent.Info = tagProperties[key];
                     tempEvent.Handler = this as IEventHandler;
@@ -202,7 +202,7 @@ namespace Graphics.Objects
                 {
                     KeyValuePair<EnumTagStringErrors, string> errorEntry = te.Current.ErrorCode;
 
-                    if (errorEntry.Key == EnumTagStringErrors.NOERROR)
+                    if (errorEntry.Key == EnumTagStringErrors.NoError)
                     {
                         var foundTag = entries.FindTag(te.Current);
                         if (foundTag != null)

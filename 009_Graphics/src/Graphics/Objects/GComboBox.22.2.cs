@@ -66,7 +66,7 @@ namespace Graphics.Objects
             if (temp is null) return;
             itemTagProperties.Add(tempComboBoxObservedTag, temp);
 
-            var ev = _engine.CreateEvent(EngEventType.IDLE, TagEventType.VECTORITEM);
+            var ev = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
             // Id 2 is what this element's event handler sees for these item events.
             ev.Id = 2;
             ev.Info = itemTagProperties[tempComboBoxObservedTag];

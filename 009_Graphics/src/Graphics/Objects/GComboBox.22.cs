@@ -141,7 +141,7 @@ namespace Graphics.Objects
                     KeyValuePair<GComboBoxRuntimeItem, IEvent> keyValuePair = array[i];
                     if (tagProperties.ContainsKey(keyValuePair.Key))
                     {
-                        tagProperties[keyValuePair.Key].Subscribe(keyValuePair.Value, ignoreQuality: false, executeInmediatly: false);
+                        tagProperties[keyValuePair.Key].Subscribe(keyValuePair.Value, false, false);
                     }
                     Dictionary<GComboBoxRuntimeItem, IEvent> dictionary2 = tagEventItems;
                     lock (dictionary2)

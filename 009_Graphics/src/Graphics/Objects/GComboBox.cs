@@ -7,12 +7,13 @@ using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
-using static Graphics.Objects.GObject;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GComboBox.27.cs (one DataContract a class)
     [AttributeDisplayName("DisplayName_GComboBox")]
     [DataContract(Name = "GComboBox", Namespace = "Graphics.Objects")]
+#endif
     public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable, IEventHandler, INumberOfDecimals
     {
 
@@ -50,11 +51,13 @@ namespace Graphics.Objects
         private GExpr selectedIndex;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// SelectedText
         /// </summary>
         [DataMember(Name = "SelectedText")]
         private GExpr selectedText;
+#endif
 
 #if false // repeat of GComboBox.27.cs
         /// <summary>
@@ -64,17 +67,21 @@ namespace Graphics.Objects
         private GCornerRadius cornerRadius;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// Foreground
         /// </summary>
         [DataMember(Name = "Foreground", IsRequired = false)]
         private GPropBrush foreground;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// Background
         /// </summary>
         [DataMember(Name = "Background", IsRequired = false)]
         private GPropBrush background;
+#endif
 
 #if false // repeat of GComboBox.27.cs
         /// <summary>
@@ -84,17 +91,21 @@ namespace Graphics.Objects
         private GPropBrush highlightItem;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// NumberOfDecimals
         /// </summary>
         [DataMember(Name = "NumberOfDecimals")]
         private GNumberOfDecimals numberOfDecimals;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// Esign
         /// </summary>
         [DataMember(Name = "Esign")]
         private GEsignConfig esign;
+#endif
 
         #endregion Members
 
@@ -104,9 +115,13 @@ namespace Graphics.Objects
         private ComboBox comboBox;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Grid grid;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Label headerLabel;
+#endif
 
 #if false // repeat of GComboBox.27.cs
         public bool OnOpenUpdated;
@@ -116,44 +131,72 @@ namespace Graphics.Objects
         private List<GComboBoxTag> tags;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Dictionary<GComboBoxRuntimeItem, ITagProperty> tagProperties;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Dictionary<GComboBoxRuntimeItem, IEvent> tagEvents;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Dictionary<GComboBoxRuntimeItem, bool> enabledByItem;
+#endif
 
 #if false // repeat of GComboBox.27.cs
         private List<GComboBoxRuntimeItem> runtimeItems;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private List<object> pendingItems;
+#endif
 
 #if false // repeat of GComboBox.27.cs
         private Dictionary<string, System.Action> actionsByName;
 #endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private int cachedItemCount;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private bool isInitialized;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private bool clearPending;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private bool initializing;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private Dictionary<ComboBoxItem, string> itemTexts;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         /// <summary>
         /// _Brushes
         /// </summary>
         private GBrushes brushes;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private bool dynamicReload;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private List<string> optionIds;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private bool esignInProgress;
+#endif
 
+#if false // repeat of GComboBox.27.cs (the same field under another name)
         private static GComboBox defaultInstance;
+#endif
 
         #endregion Variables
 

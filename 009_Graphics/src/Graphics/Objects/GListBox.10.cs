@@ -145,7 +145,7 @@ namespace Graphics.Objects
 
                 // Matching is by prefix, so "Tank1" also matches "Tank10"; ToList takes a snapshot
                 // so Remove can run inside the loop.
-                foreach (GListBoxTag gListBoxTag in m_lSubscribedTags.Where(c => c.TagClient.TagName.StartsWith(tagName)).ToList())
+                foreach (GListBoxTag gListBoxTag in m_lSubscribedTags.Where(c => c.TagName.StartsWith(tagName)).ToList())
                 {
                     lock (m_lSubscribedTags)
                         m_lSubscribedTags.Remove(gListBoxTag);

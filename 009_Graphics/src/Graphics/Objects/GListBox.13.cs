@@ -40,7 +40,7 @@ namespace Graphics.Objects
                 if (_engine == null || prop == null)
                     return;
 
-                IEvent evt = _engine.CreateEvent(Kernel.Engine.EngEventType.Event, TagEventType.ValueChange);
+                IEvent evt = _engine.CreateEvent(Kernel.Engine.EngEventType.Simple, TagEventType.Asynchronous);
                 evt.Info = property;
                 evt.Handler = handler;
                 evt.Id = 1;
@@ -55,7 +55,7 @@ namespace Graphics.Objects
                 // If an entry equal to oItem was already stored, that stored event is set and
                 // subscribed, not the new evt.
                 m_deDynamicEvents[oItem].Set();
-                prop.Subscribe(m_deDynamicEvents[oItem], activate: activate);
+                prop.Subscribe(m_deDynamicEvents[oItem], activate);
 
                 lock (m_lSubscribedItems)
                 {
@@ -77,7 +77,7 @@ namespace Graphics.Objects
                 // with a null prop the entry stays but the item is still unlisted.
                 if (prop != null && m_deDynamicEvents.ContainsKey(oItem))
                 {
-                    prop.Subscribe(m_deDynamicEvents[oItem], activate: activate);
+                    prop.Subscribe(m_deDynamicEvents[oItem], activate);
                     lock (m_deDynamicEvents)
                     {
                         m_deDynamicEvents.Remove(oItem);

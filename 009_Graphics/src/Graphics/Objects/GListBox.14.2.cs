@@ -52,7 +52,7 @@ namespace Graphics.Objects
                     return;
 
                 //create and subscribe runtimeitem with events
-                evt = _engine.CreateEvent(EngEventType.Incremental, TagEventType.Unspecified);
+                evt = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
                 evt.Id = 1;
                 evt.Info = property;
                 evt.Handler = handler;

@@ -52,7 +52,7 @@ namespace Graphics.Objects
                     lock (m_lSubscribedItems)
                         m_lSubscribedItems.Remove(tag);  
 
-                var property = m_lSubscribedTags.FirstOrDefault(x => x.Property == tag.Property);
+                var property = m_lSubscribedTags.FirstOrDefault(x => x.CompareTo(tag) == 0);
                 if (property != null)
                     lock (m_lSubscribedTags)
                         m_lSubscribedTags.Remove(property);

@@ -62,7 +62,7 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
             return (((System.String)this.TagName).Equals((System.String)other.TagName, System.StringComparison.CurrentCultureIgnoreCase) && this.Index.Equals(other.Index));
         }
 
-        public System.Object TagName;
+        public System.String TagName;
         public System.Int32 Index;
 
         private System.Boolean disposed;
@@ -110,9 +110,9 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
             return 1;
         }
 
-        public System.Object TagName;
-        public System.Object MemberName;
-        public System.Object Properties;
+        public System.String TagName;
+        public System.String MemberName;
+        public System.String[] Properties;
         public System.Int32 Index;
 
         private System.Boolean disposed;

@@ -66,7 +66,7 @@ namespace Graphics.Objects
 
                                     // Double values are formatted to NumberOfDecimals. Other types
                                     // show the raw value string.
-                                    if(tp.Type == EnumTagType.EnumTypeDouble)
+                                    if(tp.Type == EnumTagType.Float)
                                     {
                                         var c = new WPFHelpers.Converters.ExponentialToDoubleConverter();
                                         value = c.Convert(tp.ValueString, typeof(double),

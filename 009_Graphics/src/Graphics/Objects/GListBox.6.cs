@@ -9,7 +9,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Controls;
 using System.Windows;
-using static Graphics.Objects.Properties.ArrayEntry;
 
 #endregion using
 
@@ -67,7 +66,7 @@ namespace Graphics.Objects
                             }
                         }
 
-                        GListBoxTag glbtTemp = m_lSubscribedTags.FirstOrDefault(x => x.property.Equals(glbiTemp));
+                        GListBoxTag glbtTemp = m_lSubscribedTags.FirstOrDefault(x => x.CompareTo(glbiTemp) == 0);
                         if (glbtTemp != null)
                         {
                             lock (m_lSubscribedTags)

@@ -10,7 +10,6 @@ using System.Windows;
 using ServiceCommonTypes.Tags;
 using static Graphics.Objects.GListBox;
 using System.Windows.Controls;
-using static Graphics.Objects.GWarning;
 
 
 namespace Graphics.Objects
@@ -172,7 +171,7 @@ namespace Graphics.Objects
                 {
                     m_dpDynamicSize.Add(runtimeItem, property);
 
-                    var ev = _engine.CreateEvent(EngEventType.Server, TagEventType.SubscriveValue);
+                    var ev = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
                     ev.Id = 2;
                     ev.Info = m_dpDynamicSize[runtimeItem];
                     ev.Handler = this;

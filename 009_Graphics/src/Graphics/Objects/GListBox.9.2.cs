@@ -48,7 +48,7 @@ namespace Graphics.Objects {
 			lDynSizeTag = ViewerTagManager.GetDynamicVectorSize(tagName);
 			if(lDynSizeTag != null) {
 				m_dpDynamicSize.Add(lRtItem, lDynSizeTag);
-				IEvent lEvtForTags = _engine.CreateEvent(Kernel.Engine.EngEventType.EvtCallback, Kernel.Tag.TagEventType.ValueChanged);
+				IEvent lEvtForTags = _engine.CreateEvent(Kernel.Engine.EngEventType.Simple, Kernel.Tag.TagEventType.Asynchronous);
 				// Id 2 lets the handler tell DynamicSize events from the others.
 				lEvtForTags.Id = 2;												// evento di DynamicSize
 				lEvtForTags.Info = m_dpDynamicSize[lRtItem];

@@ -232,8 +232,10 @@ namespace Graphics.Objects
         }
 
         /// <summary>
-        /// The WPF element that shows the object; built by CreateComponent on first use. In the designer it
-        /// is the wrapper (ContentControl with the designer style) around the object's own element.
+        /// The WPF element that shows the object; built by CreateComponent on first use and given the
+        /// object's saved settings (LoadComponentData: size, place, name, tooltip, state and each object's
+        /// own). In the designer it is the wrapper (ContentControl with the designer style) around the
+        /// object's own element.
         /// </summary>
         [Browsable(false)]
         public FrameworkElement Component
@@ -241,7 +243,11 @@ namespace Graphics.Objects
             get
             {
                 if (_component == null && !disposed)
+                {
                     _component = CreateComponent();
+                    if (_component != null)
+                        LoadComponentData();
+                }
                 return _component;
             }
         }

@@ -61,7 +61,7 @@ namespace Graphics.Objects
 					expressionHolder.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
 					// The holder also raises accept-expression events, so that third handler comes
 					// off along with the change handlers.
-					expressionHolder.UnregisterOnAcceptExpressionValueEvent(new Kernel.Tag.AcceptExpressionValueHandler(AcceptExpression));
+					expressionHolder.UnregisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(AcceptExpression));
 					expressionHolder.Dispose();
 					expressionHolder = null;
 				}

@@ -50,9 +50,9 @@ public interface ILabel : IAbstractGObjectRotatable
 
 public interface ISmartMessage : IAbstractGObjectRotatable
 {
-	string Text { get; set; }
+	string Text { get; }
 
-	string FontColor { get; set; }
+	string FontColor { get; }
 }
 
 public interface ITextBox : IAbstractGObjectRotatable
@@ -61,7 +61,7 @@ public interface ITextBox : IAbstractGObjectRotatable
 
 	string FontColor { get; set; }
 
-	bool LimitStatus { get; set; }
+	bool LimitStatus { get; }
 
 	void GetFocus();
 

@@ -6,7 +6,6 @@ using System.Linq;
 using Kernel.Tag;
 using Kernel.Exceptions;
 using System.Windows.Controls;
-using ScottPlot.Drawing.Colormaps;
 using System.Runtime;
 using Graphics.Objects.Properties;
 

@@ -42,11 +42,11 @@ public partial class GLabel : AbstractGObjectWithActionRotatable, INumberOfDecim
 
             string style = $@"style=""cursor:{cursor};
                     position:absolute;
-                    left:{Math.Floor(Location.Left.Value)}px;
-                    top:{Math.Floor(Location.Top.Value)}px;
-                    min-width:{Math.Floor(Size.Width.Value)}px;
+                    left:{Math.Floor(Location.Left.Value ?? 0)}px;
+                    top:{Math.Floor(Location.Top.Value ?? 0)}px;
+                    min-width:{Math.Floor(Size.Width.Value ?? 0)}px;
                     width:auto;
-                    min-height:{Math.Floor(Size.Height.Value)}px;
+                    min-height:{Math.Floor(Size.Height.Value ?? 0)}px;
                     height:auto;
                     color:{foreground};
                     {background}

@@ -604,9 +604,18 @@ namespace Graphics.Objects
             yield return esign;
         }
 
+        /// <summary>
+        /// At run time the settings change on the engine's thread (a tag's new value): the element is
+        /// updated on its own thread, as GButton does.
+        /// </summary>
         protected override void ProcessPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            OnSourcePropertyChanged(sender, e);
+            if (!ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
+            {
+                OnSourcePropertyChanged(sender, e);
+                return;
+            }
+            DispatcherObject?.BeginInvoke(new Action(() => OnSourcePropertyChanged(sender, e)));
         }
 
         public override void LoadContainer()

@@ -233,7 +233,7 @@ namespace GraphicsCheckBoxes
         }
 
         public CheckBoxScriptObject(Graphics.Objects.GCheckBox checkBox)
-            : base((Graphics.Objects.AbstractGObject)(object)checkBox)
+            : base(checkBox)
         {
             this.checkBox = checkBox;
         }

@@ -18,7 +18,7 @@ namespace ListBoxBindings
         private Graphics.Objects.AbstractGObject gobject;
 
         public ListBoxAdapter(Graphics.Objects.GListBox gobj)
-            : base((Graphics.Objects.AbstractGObject)gobj)
+            : base(gobj)
         {
             this.gobject = gobj;
             // The list box is the first child of a Grid that is either the component itself or the

@@ -70,7 +70,7 @@ namespace Graphics.Objects
                         // Only the segment after the last '/' is looked up; a write function is
                         // emitted only for a known tag that is not a system tag.
                         ITag i1 = TagManager.GetITag(v2.Substring(v2.LastIndexOf("/") + 1));
-                        if (i1 != null && i1.Type != EnumTagType.System)
+                        if (i1 != null && i1 != TagManager.GetSystemTag(v2.Substring(v2.LastIndexOf("/") + 1)))
                         {
                             html += $"\n\t\t\t{chkName}.writeScriptTagExpr = function() {{\n";
                             html += "\t\t\t\tWriteTag(\"" + v2 + "\", " + v5 + ", '" + chkName + "', 'Value');\n";

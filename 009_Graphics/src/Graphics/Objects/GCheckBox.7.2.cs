@@ -5,7 +5,6 @@ using Kernel.Tag;
 using System;
 using System.ComponentModel;
 using System.Windows.Controls;
-using WPFToolkit.Extended.Input;
 
 namespace Graphics.Objects
 {

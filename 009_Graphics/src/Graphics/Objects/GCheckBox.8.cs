@@ -1,4 +1,4 @@
-using CheckBoxScripting;
+using GraphicsCheckBoxes;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using Graphics.Objects.Properties;
@@ -145,6 +145,7 @@ namespace Graphics.Objects {
 
         #region Serialization Methods
 
+#if false // repeat of GCheckBox.cs (its OnDeserializedDefaults; a class takes one OnDeserialized callback)
         /// <summary>
         /// Fills in defaults for members absent from an older saved screen so later code can use
         /// them without null checks.
@@ -215,6 +216,7 @@ namespace Graphics.Objects {
                 this.NumberOfDecimals.UseDefault = true;
             }
         }
+#endif
         #endregion
     }
 }

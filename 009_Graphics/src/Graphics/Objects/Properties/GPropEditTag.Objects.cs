@@ -1,0 +1,17 @@
+namespace Graphics.Objects.Properties
+{
+    /// <summary>
+    /// GPropEditTag members the objects' web export calls (GCheckBox) and no piece declares (issue 24).
+    /// </summary>
+    public partial class GPropEditTag
+    {
+        /// <summary>
+        /// True when no tag is set.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public bool IsEmpty
+        {
+            get { return string.IsNullOrEmpty(Expr); }
+        }
+    }
+}

@@ -164,7 +164,7 @@ namespace RadioButtonScripts
                 string s = "";
                 try
                 {
-                    s = new System.Windows.Media.BrushConverter().ConvertToString(((GRadioButton)_radioButton).Format.Control.Foreground);
+                    s = new System.Windows.Media.BrushConverter().ConvertToString(((Control)((GRadioButton)_radioButton).Format.Control).Foreground);
                     // A solid brush converts to "#AARRGGBB", so dropping the first three
                     // characters drops the alpha: "#FFFF0000" becomes "#FF0000".
                     if (s.Length > 3)

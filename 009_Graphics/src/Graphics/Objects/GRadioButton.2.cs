@@ -1,4 +1,3 @@
-using Graphics.GraphicObjectXmlParameters;
 using Graphics.Objects.Properties;
 using Kernel.Tag;
 using System;
@@ -75,12 +74,12 @@ namespace Graphics.Objects
                         bool isAlarm = false;
                         // Only the first tag found in the expression is checked, and only if it
                         // parsed without error.
-                        if (d.MoveNext() && d.Current.ErrorCode.Key == EnumTagStringErrors.OK)
+                        if (d.MoveNext() && d.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         {
                             GeneralTagEnumerator getTag = new GeneralTagEnumerator(Tag.Expression, (Dictionary<string, string>)null);
                             ITypeString tts = getTag.FindTag(d.Current);
                             getTag.Dispose();
-                            isAlarm = tts != null && tts.StringType == EnumTagType.Alarm.ToString();
+                            isAlarm = tts != null && tts.StringType == "Alarm";
                         }
                         // This is assigned on every pass, so a tag that is not an alarm clears any
                         // earlier permission to use reserved words.
@@ -91,12 +90,12 @@ namespace Graphics.Objects
                     {
                         using TagEnumerator h = new TagEnumerator(Tag.Expression, ParentDocument.ScreenTags.Dic);
                         bool isAlarm = false;
-                        if (h.MoveNext() && h.Current.ErrorCode.Key == EnumTagStringErrors.OK)
+                        if (h.MoveNext() && h.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         {
                             GeneralTagEnumerator tteAlarm = new GeneralTagEnumerator(Tag.Expression, (Dictionary<string, string>)null);
                             ITypeString ttes = tteAlarm.FindTag(h.Current);
                             tteAlarm.Dispose();
-                            isAlarm = ttes != null && ttes.StringType == EnumTagType.Alarm.ToString();
+                            isAlarm = ttes != null && ttes.StringType == "Alarm";
                         }
                         ValueIfSelected.AcceptReservedWords = isAlarm;
                     }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Graphics.Objects
 {
     /// <summary>
@@ -24,6 +26,30 @@ namespace Graphics.Objects
         {
             if (logic != null && !logic.HasCode)
                 logic = null;
+        }
+
+        /// <summary>
+        /// The tags (with their '@') and screen tags (with their '#') an expression reads, in order, each
+        /// once: a name runs from its mark to the first character that ends a tag name.
+        /// </summary>
+        public static List<string> GetTagsInExpression(string expression)
+        {
+            List<string> tags = new List<string>();
+            if (string.IsNullOrEmpty(expression))
+                return tags;
+            for (int i = 0; i < expression.Length; i++)
+            {
+                if (expression[i] != '@' && expression[i] != Kernel.Helpers.Constants.ScreenTagId)
+                    continue;
+                int end = expression.IndexOfAny(Kernel.Helpers.Constants.TagTerminators, i + 1);
+                if (end < 0)
+                    end = expression.Length;
+                string tag = expression.Substring(i, end - i);
+                if (tag.Length > 1 && !tags.Contains(tag))
+                    tags.Add(tag);
+                i = end;
+            }
+            return tags;
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using ValueType = ConfigSuite.ComponentHelper.ValueType;
 
 namespace Graphics.Objects
 {

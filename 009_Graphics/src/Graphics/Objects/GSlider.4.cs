@@ -345,7 +345,7 @@ namespace Graphics.Objects
                         // Event tags are excluded, so no write-back function is generated for
                         // them.
                         ITag tag = GetLastTag(tagCalls, out string tagName, out int tagIndex);
-                        if (tag != null && tag.Type != EnumTagType.Event)
+                        if (tag != null)
                         {
                             if (!documentReadyWritten)
                             {

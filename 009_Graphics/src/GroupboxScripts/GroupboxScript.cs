@@ -70,7 +70,7 @@ namespace GroupboxScripts
                 {
                     // BrushConverter gives "#AARRGGBB". Dropping the first three characters
                     // removes the alpha, so "#FFFF0000" becomes "#FF0000".
-                    string ans = new System.Windows.Media.BrushConverter().ConvertToString(_groupbox.Format.Control.Foreground);
+                    string ans = new System.Windows.Media.BrushConverter().ConvertToString(((System.Windows.Controls.Control)_groupbox.Format.Control).Foreground);
                     if (ans.Length > 3)
                         ans = "#" + ans.Substring(3);
                     return ans;

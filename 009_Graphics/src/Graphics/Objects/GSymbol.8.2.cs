@@ -17,6 +17,7 @@ using System.Xml.Serialization;
 using System.IO;
 using WPFHelpers.Compilers;
 using Graphics.Objects.Properties;
+using Editors;
 
 
 namespace Graphics.Objects

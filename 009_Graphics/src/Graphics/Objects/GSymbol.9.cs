@@ -18,6 +18,7 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GSymbol : AbstractGObjectWithActionRotatable
     {
+#if false // repeat of GSymbol.cs (its ApplyChildSizing under other field names; nothing calls this one)
         //
         // Evenements internes.
         //
@@ -170,6 +171,7 @@ namespace Graphics.Objects
                 IsResizingByMouse = false;
             }
         }
+#endif
 
         protected override void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
         {

@@ -15,7 +15,7 @@ namespace Graphics.Objects
     /// Extended WPF Toolkit's DateTimePicker.
     /// </summary>
     [DataContract(Name = "GDateTimePicker", Namespace = "Graphics.Objects")]
-    public class GDateTimePicker : AbstractGObjectWithAction, ICloneable
+    public partial class GDateTimePicker : AbstractGObjectWithAction, ICloneable
     {
         [DataMember(Name = "TimePicker")]
         private GPropBool _TimePicker;
@@ -40,8 +40,16 @@ namespace Graphics.Objects
         /// <summary>
         /// True: the picker shows and edits the time of day with the date.
         /// </summary>
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)1)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_Time")]
+        [AttributeHelper.AttributeDescription("Description_Time")]
         public GPropBool TimePicker { get { return _TimePicker; } set { _TimePicker = value; } }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)2)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_HorizontalAlignment")]
+        [AttributeHelper.AttributeDescription("Description_HorizontallAlignment")]
         public GPropCombo TextAlign { get { return _TextAlign; } set { _TextAlign = value; } }
 
         /// <summary>

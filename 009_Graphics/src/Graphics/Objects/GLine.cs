@@ -17,7 +17,7 @@ namespace Graphics.Objects
     /// Its two points are AbstractGObjectWithPoints.Points; LinePosition shows them in the property grid.
     /// </summary>
     [DataContract(Name = "GLine", Namespace = "Graphics.Objects")]
-    public class GLine : AbstractGObjectWithPoints, ICloneable
+    public partial class GLine : AbstractGObjectWithPoints, ICloneable
     {
         /// <summary>
         /// Indexes into LineStyle.Options, in the order GPolygon gives them.
@@ -68,18 +68,32 @@ namespace Graphics.Objects
                 _LinePosition = new GLinePosition();
         }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)2)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_Thickness")]
+        [AttributeHelper.AttributeDescription("Description_ThicknessBorder")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_Thickness")]
         public GThickness Thickness
         {
             get { return _Thickness; }
             set { _Thickness = value; }
         }
 
+        [System.ComponentModel.Browsable(false)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_LineColor")]
+        [AttributeHelper.AttributeDescription("Description_LineColor")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Brushes_LineColor")]
         public GPropBrush Stroke
         {
             get { return _Stroke; }
             set { _Stroke = value; }
         }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)1)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_LineStyle")]
+        [AttributeHelper.AttributeDescription("Description_LineStyle")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_LineStyle")]
         public GPropCombo LineStyle
         {
             get { return _LineStyle; }

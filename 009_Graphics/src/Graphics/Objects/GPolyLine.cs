@@ -16,7 +16,7 @@ namespace Graphics.Objects
     /// PolyLineScript wraps it, saved screens name it as a KnownType); GPolygon's open twin.
     /// </summary>
     [DataContract(Name = "GPolyLine", Namespace = "Graphics.Objects")]
-    public class GPolyLine : AbstractGObjectWithPoints, ICloneable
+    public partial class GPolyLine : AbstractGObjectWithPoints, ICloneable
     {
         /// <summary>
         /// Indexes into LineStyle.Options, in the order GPolygon gives them.
@@ -58,18 +58,32 @@ namespace Graphics.Objects
             Size._Height = getHeightPoint();
         }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)2)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_Thickness")]
+        [AttributeHelper.AttributeDescription("Description_ThicknessBorder")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_Thickness")]
         public GThickness Thickness
         {
             get { return _Thickness; }
             set { _Thickness = value; }
         }
 
+        [System.ComponentModel.Browsable(false)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_LineColor")]
+        [AttributeHelper.AttributeDescription("Description_LineColor")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Brushes_LineColor")]
         public GPropBrush Stroke
         {
             get { return _Stroke; }
             set { _Stroke = value; }
         }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)1)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_LineStyle")]
+        [AttributeHelper.AttributeDescription("Description_LineStyle")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_LineStyle")]
         public GPropCombo LineStyle
         {
             get { return _LineStyle; }

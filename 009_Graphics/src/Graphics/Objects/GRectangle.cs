@@ -16,7 +16,7 @@ namespace Graphics.Objects
     /// GPolygon is.
     /// </summary>
     [DataContract(Name = "GRectangle", Namespace = "Graphics.Objects")]
-    public class GRectangle : AbstractGObjectWithActionRotatable, ICloneable
+    public partial class GRectangle : AbstractGObjectWithActionRotatable, ICloneable
     {
         /// <summary>
         /// Indexes into LineStyle.Options, in the order GPolygon gives them.
@@ -64,9 +64,27 @@ namespace Graphics.Objects
             _LineStyle.SelectedIndex = (int)GRectangleStyle.Solid;
         }
 
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)2)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_Thickness")]
+        [AttributeHelper.AttributeDescription("Description_ThicknessBorder")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_Thickness")]
         public GThickness Thickness { get { return _Thickness; } set { _Thickness = value; } }
+        [System.ComponentModel.Browsable(false)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_BorderColor")]
+        [AttributeHelper.AttributeDescription("Description_BorderColor")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Brushes_Border")]
         public GPropBrush Stroke { get { return _Stroke; } set { _Stroke = value; } }
+        [System.ComponentModel.Browsable(false)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_FillColor")]
+        [AttributeHelper.AttributeDescription("Description_FillColor")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Brushes_Fill")]
         public GPropBrush Fill { get { return _Fill; } set { _Fill = value; } }
+        [AttributeHelper.AttributeCategory("Category_Configuration")]
+        [ConfigSuite.AttributeHelper.OrderCategory((short)1)]
+        [AttributeHelper.AttributeDisplayName("DisplayName_LineStyle")]
+        [AttributeHelper.AttributeDescription("Description_LineStyle")]
+        [AttributeHelper.AttributeTooltip("PropertyGrid_Config_LineStyle")]
         public GPropCombo LineStyle { get { return _LineStyle; } set { _LineStyle = value; } }
 
         /// <summary>

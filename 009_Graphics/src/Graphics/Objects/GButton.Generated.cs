@@ -22,18 +22,24 @@ namespace Graphics.Objects
 	/// </summary>
 	public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDecimals, IEventHandler, IExpandProperty, IScriptSetText
 	{
+#if false // repeat of GButton.23.cs (the same field under another name)
 		/// <summary>
 		/// Each DataMember name is the key stored in saved screens, so it can differ from the field
 		/// name. Changing a name loses that value when existing screens are loaded.
 		/// </summary>
 		[DataMember(Name = "SrcFile")]
 		GBrowser sourceBrowser = new GBrowser();
+#endif
 
+#if false // repeat of GButton.23.cs (the same field under another name)
 		[DataMember(Name = "ContentStyle")]
 		GPropCombo contentStyle = new GPropCombo();
+#endif
 
+#if false // repeat of GButton.23.cs (the same field under another name)
 		[DataMember(Name = "ToggleButton", IsRequired=false)]
 		GPropBool toggleButtonSetting = new GPropBool();
+#endif
 
 #if false // repeat of GButton.23.cs
 		[DataMember(Name = "Tag", IsRequired=false)]
@@ -70,8 +76,10 @@ namespace Graphics.Objects
 		GPropBrush backgroundBrush = new GPropBrush();
 #endif
 
+#if false // repeat of GButton.23.cs (the same field under another name)
 		[DataMember(Name = "Foreground", IsRequired=false)]
 		GPropBrush foreground = new GPropBrush();
+#endif
 
 #if false // repeat of GButton.23.cs
 		[DataMember(Name = "BorderBrush", IsRequired=false)]
@@ -99,12 +107,14 @@ namespace Graphics.Objects
 		GPropCombo buttonType = new GPropCombo();
 #endif
 
+#if false // repeat of GButton.23.cs (the same field under another name)
 		/// <summary>
 		/// The serialized name keeps this spelling. Correcting it would drop the value from screens
 		/// already saved.
 		/// </summary>
 		[DataMember(Name = "TextVertcialAlign", IsRequired=false)]
 		GPropCombo textVertcialAlign = new GPropCombo();
+#endif
 
 #if false // repeat of GButton.23.cs
 		[DataMember(Name = "TextHorizontalAlign", IsRequired=false)]
@@ -113,9 +123,15 @@ namespace Graphics.Objects
 		UniformGrid layoutGrid = null;
 		FrameworkElement buttonElement = null;
 #endif
+#if false // repeat of GButton.23.cs (the same field under another name)
 		bool isPressed;
+#endif
+#if false // repeat of GButton.23.cs (the same field under another name)
 		bool isSuppressed;
+#endif
+#if false // repeat of GButton.23.cs (the same field under another name)
 		Timer holdTimer;
+#endif
 #if false // repeat of GButton.23.cs
 		GBrushes brushes;
 

@@ -9,11 +9,21 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GButton
     {
-        // Second names of fields of GButton.23.cs and GButton.Generated.cs.
+        // Second names of GButton.23.cs's fields.
         private ref GPropCombo MxYx4RSESP => ref textVerticalAlign;
-        private ref Timer TmpU4wMQRR => ref holdTimer;
-        private ref Timer refreshTimer => ref holdTimer;
-        private ref Timer tempResource => ref holdTimer;
+        private ref Timer TmpU4wMQRR => ref _timer;
+        private ref Timer refreshTimer => ref _timer;
+        private ref Timer tempResource => ref _timer;
+
+        // GButton.Generated.cs's names of GButton.23.cs's fields.
+        private ref GBrowser sourceBrowser => ref srcFileBrowser;
+        private ref GPropCombo contentStyle => ref contentStyleCombo;
+        private ref GPropBool toggleButtonSetting => ref toggleButtonFlag;
+        private ref GPropBrush foreground => ref foregroundBrush;
+        private ref GPropCombo textVertcialAlign => ref textVerticalAlign;
+        private ref bool isPressed => ref isKeyHeld;
+        private ref bool isSuppressed => ref isHoldActive;
+        private ref Timer holdTimer => ref _timer;
 
         /// <summary>
         /// True when the button is a momentary one with its tag and its pressed and released values set,

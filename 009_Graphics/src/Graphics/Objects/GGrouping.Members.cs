@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using Graphics.Objects.Properties;
@@ -18,6 +19,7 @@ namespace Graphics.Objects
     /// reached as Group.Children[i]), the renaming of pasted members and the lock notice. The members,
     /// background and lock are GGrouping.Core.cs's.
     /// </summary>
+    [DataContract(Name = "GGrouping", Namespace = "Graphics.Objects")]
     public partial class GGrouping
     {
         private Canvas canvas;

@@ -24,7 +24,6 @@ namespace Graphics.Objects
     /// GCheckBox.8.cs's and GCheckBox.3.2.cs's are ref properties over them.
     /// </summary>
     [DataContract(Name = "GCheckBox", Namespace = "Graphics.Objects")]
-    [AttributeDisplayName("DisplayName_GCheckBox")]
     public partial class GCheckBox
     {
         [DataMember(Name = "Text")]

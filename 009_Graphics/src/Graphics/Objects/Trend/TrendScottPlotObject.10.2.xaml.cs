@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using WPFHelpers;
-using static ConfigSuite.ProjectData;
 
 
 namespace Graphics.Objects.Trend
@@ -24,7 +23,6 @@ namespace Graphics.Objects.Trend
     public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged
     {
         #region Private Methods
-#if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
             get
@@ -42,7 +40,6 @@ namespace Graphics.Objects.Trend
 
             }
         }
-#endif
 
         /// <summary>
         /// Rebuilds every pen's series from stored history for the window ending at timeEnd, then
@@ -111,7 +108,7 @@ namespace Graphics.Objects.Trend
                                     // keeps only the rows whose Tag matches its own.
                                     HistoryItem[] penHistory = historyIndexArray.Where((item) =>
                                     {
-                                        return item.Tag == pen.Tag;
+                                        return item.TagName == pen.Tag;
                                     }).ToArray();
 
                                     pen.CheckScottPlotValuesLength(penHistory.Length);

@@ -120,7 +120,7 @@ namespace Graphics.Objects
         gridConfig.SetNotificationChanges(true);
         gridConfig.RegisterOnPropertyChanging(ProcessPropertyChanging);
         gridConfig.RegisterOnPropertyChanged(ProcessPropertyChanged);
-        gridConfig.RegisterGetScreenTag(OnScreenTag);
+        gridConfig.RegisterGetScreenTag(GetScreenTags);
         headerFont.RegisterOnPropertyChanged(ProcessPropertyChanged);
         cellFont.RegisterOnPropertyChanged(ProcessPropertyChanged);
         headerTextAlignment?.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -163,7 +163,7 @@ namespace Graphics.Objects
     {
       base.InitializeCacheFunctions();
 
-      InitializeFontCache();
+      Refresh();
     }
   }
 }

@@ -39,7 +39,7 @@ namespace Graphics.Objects
 						// does not resolve becomes empty and is skipped.
 						if (startDateTag.StartsWith('#'))
 						{
-							startDateTag = Config.GetScreenTag(startDateTag, throwException: false);
+							startDateTag = Config.GetScreenTag(startDateTag, false);
 						}
 						if (!string.IsNullOrEmpty(startDateTag))
 						{
@@ -57,7 +57,7 @@ namespace Graphics.Objects
 						string endDateTag = Config.FilterDates.TagNameEndDate;
 						if (endDateTag.StartsWith('#'))
 						{
-							endDateTag = Config.GetScreenTag(endDateTag, throwException: false);
+							endDateTag = Config.GetScreenTag(endDateTag, false);
 						}
 						if (!string.IsNullOrEmpty(endDateTag))
 						{
@@ -135,7 +135,7 @@ namespace Graphics.Objects
 					// only a server time newer than the last loaded ticks does.
 					if (serviceTime > 0 && dataGridConfig.CsvConfig.CsvLastTicks < serviceTime)
 					{
-						DispatcherObject.Invoke(new Action(ReloadCSVUI));
+						DispatcherObject.Invoke(new Action(Refresh));
 					}
 				}
 				catch { /*Nothing To do*/ }
@@ -203,7 +203,7 @@ namespace Graphics.Objects
 			}
 			if (activate)
 			{
-				IEvent ev = eng.CreateEvent(EngEventType.VALUE, TagEventType.VALUE);
+				IEvent ev = eng.CreateEvent(EngEventType.VALUE, TagEventType.Asynchronous);
 				ev.Handler = evHandler;
 				ev.Id = 1;
 				tagprop.Subscribe(ev, activate, false);

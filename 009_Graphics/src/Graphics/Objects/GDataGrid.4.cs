@@ -168,6 +168,7 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GDataGrid.4.2.cs (PollCsvFile)
         private void CheckCsvModified(object state)
         {
             if (syncLock == null)
@@ -204,6 +205,7 @@ namespace Graphics.Objects
                 }
             }
         }
+#endif
 
 #if false // repeat of GDataGrid.4.2.cs
         private void OnCellEditEnding(object sender, System.Windows.Controls.DataGridCellEditEndingEventArgs e)

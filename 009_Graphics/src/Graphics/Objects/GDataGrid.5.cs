@@ -4,8 +4,6 @@ using Editors.PropertyObjects;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.DataBaseHelper;
-using Kernel.Logging;
-using Kernel.Props;
 using Kernel.Tag;
 using System;
 using System.Collections.Concurrent;
@@ -17,7 +15,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using WPFHelpers.Controls;
-using WPFHelpers.Exceptions;
 
 
 namespace Graphics.Objects
@@ -57,7 +54,7 @@ namespace Graphics.Objects
                 BuildHeaderStyle();
 
                 dataGrid.Cursor = Cursors.Wait;
-                loadTask = System.Threading.Tasks.Task.Run(new System.Action(LoadRowsInBackground));
+                loadTask = System.Threading.Tasks.Task.Run(new System.Action(LoadData));
             }
         }
 
@@ -78,7 +75,7 @@ namespace Graphics.Objects
                 if (IsSubscribed && gridConfig != null)
                 {
                     string orderby = gridConfig.OrderBy;
-                    string filter = PrepareFilter(gridConfig.Filter);
+                    string filter = GetScreenTagText(gridConfig.Filter);
                     string query = "";
                     // Only type 0 builds a column list. Other types pass an empty query.
                     if (Config.Type == 0)

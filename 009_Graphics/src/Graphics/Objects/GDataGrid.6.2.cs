@@ -25,6 +25,7 @@ namespace Graphics.Objects
             return text;
         }
 
+#if false // repeat of GDataGrid.6.cs (initAfterSerialization)
         /// <summary>
         /// Runs after deserialization, so data saved before these properties existed still gets
         /// usable defaults; values that were already loaded are never overwritten.
@@ -97,6 +98,7 @@ namespace Graphics.Objects
 
             this.CompleteInitialization();
         }
+#endif
 
 #if false // repeat of GDataGrid.6.cs
         public string GetConnItem()

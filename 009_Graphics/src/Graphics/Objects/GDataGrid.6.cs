@@ -29,7 +29,7 @@ namespace Graphics.Objects {
             // holds screen tag settings. Otherwise the query would not change, so no reload is
             // done.
             if (gridConfig.Filter.Contains("#") || gridConfig.HasScreenTagConfig()) {
-                RefreshData();
+                Refresh();
             }
         }
 
@@ -191,7 +191,7 @@ namespace Graphics.Objects {
                 headerWrapping = new GPropCombo() { SelectedIndex = 0 };
             }
 
-            updateColumns();
+            UpdateGridColumns();
         }
 
         public string GetConnItem() {

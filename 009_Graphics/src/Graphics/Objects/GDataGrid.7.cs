@@ -102,12 +102,12 @@ namespace Graphics.Objects
                 int intTop, intLeft, intWidth, intHeight;
                 string strToolTip, strName;
 
-                intTop = Location._Top;
-                intLeft = Location._Left;
+                intTop = (int)Location._Top;
+                intLeft = (int)Location._Left;
                 // Negative sizes are clamped below. A width of 5 gives -2, which is written as
                 // 0px.
-                intWidth = Size._Width - 7;
-                intHeight = Size._Height - 2;
+                intWidth = (int)Size._Width - 7;
+                intHeight = (int)Size._Height - 2;
                 strToolTip = GetTooltipValue();
                 strName = Name.Text;
 

@@ -69,7 +69,7 @@ namespace Graphics.Objects
             }
 
             if (!this.gridConfig.HasScreenTagConfig())
-                this.LoadDefaultContent();
+                this.Refresh();
 
             this.dataGrid.SelectionMode = this.gridConfig.MultiSelection ? DataGridSelectionMode.Extended : DataGridSelectionMode.Single;
 

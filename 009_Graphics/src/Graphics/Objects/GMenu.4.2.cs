@@ -100,7 +100,7 @@ namespace Graphics.Objects
 
             StackPanel panel = new StackPanel();
             panel.Margin = new Thickness(0d, 2d, 0d, 2d);
-            panel.Orientation = Orientation.Horizontal;
+            panel.Orientation = System.Windows.Controls.Orientation.Horizontal;
             panel.VerticalAlignment = VerticalAlignment.Center;
 
             if (treeItem.Tag is GTreeItem && hasIcons)

@@ -16,8 +16,10 @@ using System.Windows.Markup;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GMenu.12.cs
     [DataContract(Name = "GMenu", Namespace = "Graphics.Objects")]
     [AttributeDisplayName("DisplayName_GMenu")]
+#endif
     public partial class GMenu : AbstractObjectWithItems, ICloneable
     {
 #if false // repeat of GMenu.12.cs
@@ -37,10 +39,12 @@ namespace Graphics.Objects
         [DataMember(Name = "Foreground")]
         private GPropBrush foregroundBrush;
 #endif
+#if false // repeat of GMenu.12.cs (m_oPressedBrush, font)
         [DataMember(Name = "PressedBrush")]
         private GPropBrush pressedBrush;
         [DataMember(Name = "Format")]
         private GFont m_oFormat;
+#endif
 #if false // repeat of GMenu.12.cs
         [DataMember(Name = "Orientation")]
         private GPropCombo orientationCombo;
@@ -184,8 +188,10 @@ namespace Graphics.Objects
 #if false // repeat of GMenu.12.cs
         private Dictionary<GHotKeys, List<GTreeItem>> hotKeyItems;
 #endif
+#if false // the menu's measured width and height are GMenu.12.cs's layoutPass and maxItemHeight (GMenu.Fields.cs)
         int cachedWidth;
         int cachedHeight;
+#endif
         #endregion
 
 #if false // repeat of GMenu.12.cs

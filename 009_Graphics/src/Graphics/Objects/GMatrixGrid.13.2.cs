@@ -143,7 +143,7 @@ namespace Graphics.Objects
 						{
 							if (activate)
 							{
-								IEvent sizeEvent = engine.CreateEvent(EngEventType.Logging, TagEventType.Numeric);
+								IEvent sizeEvent = engine.CreateEvent(EngEventType.Logging, TagEventType.Asynchronous);
 								// The event Id comes from the cell array's hash, and Info carries
 								// the binding, so a change can be traced back to its cell.
 								sizeEvent.Id = current.GetHashCode();
@@ -168,7 +168,7 @@ namespace Graphics.Objects
 
 					if (activate)
 					{
-						IEvent cellEvent = engine.CreateEvent(EngEventType.Logging, TagEventType.Numeric);
+						IEvent cellEvent = engine.CreateEvent(EngEventType.Logging, TagEventType.Asynchronous);
 						cellEvent.Id = current.GetHashCode();
 						cellEvent.Info = binding;
 						cellEvent.Handler = (IEventHandler)this;
@@ -204,7 +204,7 @@ namespace Graphics.Objects
 				KeyValuePair<TagKey, ITagProperty> current = enumerator.Current;
 				if (activate)
 				{
-					IEvent eventRaised = engine.CreateEvent(EngEventType.Logging, TagEventType.Numeric);
+					IEvent eventRaised = engine.CreateEvent(EngEventType.Logging, TagEventType.Asynchronous);
 					eventRaised.Id = expression.GetHashCode();
 					eventRaised.Info = expression;
 					eventRaised.Handler = (IEventHandler)this;

@@ -114,7 +114,7 @@ namespace Graphics.Objects
                     if(!(item is object[] src) || src.Length <= 2 || src[2] == null)
                         continue;
 
-                    MatrixCells.CellInfo bindingInfo = (MatrixCells.CellInfo)src[2];
+                    CellBinding bindingInfo = (CellBinding)src[2];
                     ITagProperty cellProperty = bindingInfo.TagProperty;
 
                     if(cellProperty.Tag is TagKey tagKey)
@@ -126,7 +126,7 @@ namespace Graphics.Objects
                         {
                             if(activate)
                             {
-                                IEvent eventDef = engine.CreateEvent(EngEventType.Tag, TagEventType.UpdateBinding);
+                                IEvent eventDef = engine.CreateEvent(EngEventType.Tag, TagEventType.Asynchronous);
                                 eventDef.Id = item.GetHashCode();
                                 eventDef.Info = bindingInfo;
                                 eventDef.Handler = this;
@@ -146,7 +146,7 @@ namespace Graphics.Objects
 
                     if(activate)
                     {
-                        IEvent eventDef2 = engine.CreateEvent(EngEventType.Tag, TagEventType.UpdateBinding);
+                        IEvent eventDef2 = engine.CreateEvent(EngEventType.Tag, TagEventType.Asynchronous);
                         eventDef2.Id = item.GetHashCode();
                         eventDef2.Info = bindingInfo;
                         eventDef2.Handler = this;
@@ -171,7 +171,7 @@ namespace Graphics.Objects
             {
                 if(activate)
                 {
-                    IEvent eventDef = engine.CreateEvent(EngEventType.Tag, TagEventType.UpdateBinding);
+                    IEvent eventDef = engine.CreateEvent(EngEventType.Tag, TagEventType.Asynchronous);
                     eventDef.Id = expression.GetHashCode();
                     eventDef.Info = expression;
                     eventDef.Handler = this;

@@ -162,10 +162,10 @@ namespace Graphics.Objects
                 return;
             }
 
-            else if (ev.Info is MatrixCells.CellInfo)
+            else if (ev.Info is CellBinding)
             {
                 // tag events
-                var arg = ev.Info as MatrixCells.CellInfo;
+                var arg = ev.Info as CellBinding;
                 int row = arg.Position.Row, col = arg.Position.Column;
 
                 var cell = GetCell(row, col);
@@ -177,12 +177,12 @@ namespace Graphics.Objects
                     return;
 
                 bool showStateCode = false;
-                ITagProperty state = Kernel.Tag.ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)ETagAttribute.ValueState), false);
+                ITagProperty state = Kernel.Tag.ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)PropArrayNames.ValueOnBadQuality), false);
                 // The placeholder "----" is shown only when the state attribute is missing or
                 // false and StateCommands exists with a value other than 192.
                 if (state == null || !state.ValueBool)
                 {
-                    ITagProperty tmpIInfo = Kernel.Tag.ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)ETagAttribute.StateCommands), false);
+                    ITagProperty tmpIInfo = Kernel.Tag.ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)PropArrayNames.Quality), false);
                     if (tmpIInfo != null && tmpIInfo.ValueInt != 192)
                     {
                         showStateCode = true;
@@ -192,7 +192,7 @@ namespace Graphics.Objects
                 string stateCode = "----";
                 if (!showStateCode)
                 {
-                    if (arg.Value.Type == EnumTagType.Analog)
+                    if (arg.Value.Type == EnumTagType.Float)
                     {
                         WPFHelpers.Converters.ExponentialToDoubleConverter conv = new WPFHelpers.Converters.ExponentialToDoubleConverter();
                         // Analog values are formatted with NumberOfDecimals in the current

@@ -95,7 +95,7 @@ namespace Graphics.Objects
                 return;
 
             // Names that start with "#" are passed through zxS25d0SXh before the size lookup.
-            string tagName = CurrentTagName.StartsWith("#") ? zxS25d0SXh(CurrentTagName, false) : CurrentTagName;
+            string tagName = CurrentTagName.StartsWith("#") ? ResolveTagName(CurrentTagName, false) : CurrentTagName;
             int size = Kernel.Tag.ViewerTagManager.GetTagSize(tagName, 2);
             if (depth >= size)
                 return;
@@ -114,7 +114,7 @@ namespace Graphics.Objects
             // selection has settled. It runs only when a selected-value expression exists and a
             // cell is selected.
             if (dataGrid.SelectedCells.Count > 0)
-                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(UpdateCells), DispatcherPriority.ContextIdle);
+                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(UpdateCellText), DispatcherPriority.ContextIdle);
         }
 
 #if false // repeat of GMatrixGrid.15.cs

@@ -5,7 +5,6 @@ using Kernel.Messages;
 using Kernel.Tag;
 using System;
 using System.Text;
-using ValueType = Kernel.Tag.ValueType;
 
 namespace Graphics.Objects
 {

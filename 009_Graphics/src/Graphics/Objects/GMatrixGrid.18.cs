@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Kernel;
 using Kernel.Helpers;
-using static ConfigSuite.PropertyGroup;
 using System.Windows.Threading;
 using Kernel.Tag;
 using System.Linq;

@@ -45,9 +45,9 @@ namespace Graphics.Objects
 
             // The tag is written before the display checks below, so it gets the value even when
             // the grid cell or its TextBlock is missing.
-            MatrixKeys.CellKey index = new MatrixKeys.CellKey { Column = column, Row = row };
+            CellKey index = new CellKey { Column = column, Row = row };
 
-            MatrixCells.CellInfo matrixValue = cellTags[index];
+            CellBinding matrixValue = cellTags[index];
 
             //If the cell is linked to a tag, the tag receives the selected value
             if (matrixValue.Tag != null)
@@ -58,7 +58,7 @@ namespace Graphics.Objects
             TextBlock text = dataGridCell.Content as TextBlock;
             if (text == null) return;
 
-            if (matrixValue.Tag != null && matrixValue.Tag.Type == EnumTagType.DIGITAL)
+            if (matrixValue.Tag != null && matrixValue.Tag.Type == EnumTagType.Float)
             {
                 //In a digital tag case, exponential to double converter
                 ExponentialToDoubleConverter converter = new ExponentialToDoubleConverter();

@@ -148,7 +148,7 @@ namespace Graphics.Objects
                 string tag;
                 if (CurrentTagName.StartsWith('#'.ToString()))
                 {
-                    tag = GetTagNameFromExpression(CurrentTagName, false);
+                    tag = ResolveTagName(CurrentTagName, false);
                 }
                 else
                 {
@@ -163,7 +163,7 @@ namespace Graphics.Objects
                 {
                     // The rebuild is handed the original value rather than the parsed index; the
                     // two are equal once the guard above has passed.
-                    RebuildGrid(value, true);
+                    SelectCurrentCell(value, true);
                 }
             }
         }

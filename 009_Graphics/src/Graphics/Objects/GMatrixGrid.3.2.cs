@@ -199,7 +199,6 @@ namespace Graphics.Objects
             dataGrid.ColumnHeaderStyle = BuildHeaderStyle();
         }
 
-#if false // repeat of GMatrixGrid.3.cs
         private Style CreateRowHeaderStyle()
         {
             Style rowHeaderStyle = new Style(typeof(DataGridRowHeader));
@@ -228,7 +227,6 @@ namespace Graphics.Objects
 
             return rowHeaderStyle;
         }
-#endif
 
         #endregion
     }

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Resources;
-using GenericTags = Kernel.Tag.Tag<System.Collections.Generic.Dictionary<string, string>>;
 using RadioButton = System.Windows.Controls.RadioButton;
 using Style = System.Windows.Style;
 using Setter = System.Windows.Setter;
@@ -136,6 +135,7 @@ namespace Graphics.Objects
             return "";
         }
 
+#if false // repeat of GMatrixGrid.3.2.cs (ApplyBrushes, CreateRowHeaderStyle) and GMatrixGrid.4.2.cs (BuildHeaderStyle)
         private void ApplySelectionBrushes()
         {
             // A null brush leaves the grid's current value in place.
@@ -223,6 +223,7 @@ namespace Graphics.Objects
 
             return style;
         }
+#endif
 
         #region preview
 
@@ -244,7 +245,7 @@ namespace Graphics.Objects
 
             CreateColumns();
 
-            ApplySelectionBrushes();
+            ApplyBrushes();
 
             SetLineStyle();
 

@@ -157,7 +157,7 @@ namespace Graphics.Objects
                 // "@" put in front, e.g. "Motor1" becomes "@Motor1".
                 if (!tag.StartsWith("@") && !tag.StartsWith("#"))
                     tag = "@" + tag;
-                LoadDesignItems(tag);
+                BuildGrid(tag);
             }
             else if (base.IsSubscribed)
             {

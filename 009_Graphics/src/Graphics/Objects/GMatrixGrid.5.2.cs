@@ -68,7 +68,7 @@ namespace Graphics.Objects
                     this.tagProperty = ViewerTagManager.GetDynamicVectorSize(str_full);
                     if (this.tagProperty != null)
                     {
-                        tagSizeEvent = Engine.CreateEvent(EngEventType.TagRequest, TagEventType.EventValue);
+                        tagSizeEvent = Engine.CreateEvent(EngEventType.TagRequest, TagEventType.Asynchronous);
                         tagSizeEvent.Handler = this;
                         tagSizeEvent.Info = this.tagProperty;
                         this.tagProperty.Subscribe(tagSizeEvent, true, false);

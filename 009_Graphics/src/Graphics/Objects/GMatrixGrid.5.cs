@@ -56,7 +56,7 @@ namespace Graphics.Objects
                     tagProperty = ViewerTagManager.GetDynamicVectorSize(fullTagName);
                     if (tagProperty != null)
                     {
-                        ev = Engine.CreateEvent(EngEventType.Scada, TagEventType.Properties);
+                        ev = Engine.CreateEvent(EngEventType.Scada, TagEventType.PROPERTIESCHANGED);
                         ev.Handler = this;
                         ev.Info = tagProperty;
                         tagProperty.Subscribe(ev, true, false);

@@ -11,8 +11,8 @@ using Kernel.Tag;
 using WPFHelpers.Converters;
 
 using TagKey = ServiceCommonTypes.Tags.TagKey;
-using CellInfo = MatrixCells.CellInfo;
-using CellKey = kkPlnTp13jPKZu05yVF.CellKey;
+using CellInfo = Graphics.Objects.CellBinding;
+using CellKey = Graphics.Objects.CellKey;
 
 namespace Graphics.Objects
 {

@@ -12,8 +12,10 @@ using System.Windows.Media;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GMatrixGrid.21.cs
     [AttributeDisplayName("DisplayName_GMatrixGrid")]
     [DataContract(Name = "GMatrixGrid", Namespace = "Graphics.Objects")]
+#endif
     public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
     {
         #region Component

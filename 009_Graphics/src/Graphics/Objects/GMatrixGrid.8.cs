@@ -146,7 +146,7 @@ namespace Graphics.Objects
             btnLast.VerticalContentAlignment = VerticalAlignment.Center;
 
             btnFirst.Click += OnFirstClick;
-            btnBefore.Click += OnPreviousClick;
+            btnBefore.Click += Before_Click;
             btnNext.Click += OnNextClick;
             btnLast.Click += OnLastClick;
             // This fires on KeyUp, after the key is released, so the index box text already holds

@@ -86,6 +86,7 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GMatrixGrid.9.cs (OnTagKeyDown)
         private void OnTagInputKeyDown(object sender, KeyEventArgs e)
         {
             // Only Enter commits the typed row number; other keys leave the grid untouched.
@@ -137,6 +138,7 @@ namespace Graphics.Objects
 
             this.RebuildGrid(row, true);
         }
+#endif
 
 #if false // repeat of GMatrixGrid.9.cs
         private void OnFirstClick(object sender, RoutedEventArgs e)

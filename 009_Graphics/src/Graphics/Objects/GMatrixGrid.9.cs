@@ -146,7 +146,7 @@ namespace Graphics.Objects
             // dispatcher, and dropped if there is none.
             if (!RuntimeConfiguration.Program.IsRuntime)
             {
-                OnTagChangedHelper(obj, e);
+                OnSourcePropertyChanged(obj, e);
                 return;
             }
 
@@ -157,7 +157,7 @@ namespace Graphics.Objects
 
             dispatcher.BeginInvoke(new Action(() =>
             {
-                OnTagChangedHelper(obj, e);
+                OnSourcePropertyChanged(obj, e);
             }));
         }
     }

@@ -17,8 +17,10 @@ namespace Graphics.Objects;
 /// <summary>
 /// Grafico de matriz de valores.
 /// </summary>
+#if false // repeat of GMatrixGrid.21.cs
 [AttributeDisplayName("DisplayName_GMatrixGrid")]
 [DataContract(Name = "GMatrixGrid", Namespace = "Graphics.Objects")]
+#endif
 public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHandler, INumberOfDecimals
 {
     #region Variaveis Privadas
@@ -26,20 +28,26 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
 #if false // repeat of GMatrixGrid.21.cs
     private DataGrid dataGrid;
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     private StackPanel footerPanel;
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     private Dictionary<Kernel.Tag.ITagProperty, Kernel.Tag.IEvent> subscriptions;
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     /// <summary>
     /// -1 means no cell is selected; DgZIndex returns this value unchanged.
     /// </summary>
     private int currentIndex = -1;
+#endif
 
 #if false // repeat of GMatrixGrid.21.cs
     private Kernel.Tag.ITagProperty tagProperty;
 #endif
 
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     private bool isRefreshing;
+#endif
 
     #endregion
     #region Itens
@@ -76,16 +84,20 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     [DataMember(Name = "CellAutoSize")]
     private Graphics.Objects.Properties.GPropBool cellAutoSize = new Graphics.Objects.Properties.GPropBool();
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     [DataMember(Name = "ColumnHeaderBgd")]
     private Graphics.Objects.Properties.GPropBrush columnHeaderBgd = new Graphics.Objects.Properties.GPropBrush();
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "ColumnHeaderFgd")]
     private Graphics.Objects.Properties.GPropBrush columnHeaderFgd = new Graphics.Objects.Properties.GPropBrush();
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     [DataMember(Name = "RowHeaderBgd")]
     private Graphics.Objects.Properties.GPropBrush rowHeaderBgd = new Graphics.Objects.Properties.GPropBrush();
     [DataMember(Name = "RowHeaderFgd")]
     private Graphics.Objects.Properties.GPropBrush rowHeaderFgd = new Graphics.Objects.Properties.GPropBrush();
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "Background")]
     private Graphics.Objects.Properties.GPropBrush background = new Graphics.Objects.Properties.GPropBrush();
@@ -94,8 +106,10 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     [DataMember(Name = "LineColor")]
     private Graphics.Objects.Properties.GPropBrush lineColor = new Graphics.Objects.Properties.GPropBrush();
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     [DataMember(Name = "AlternatedLineColor")]
     private Graphics.Objects.Properties.GPropBrush altLineColor = new Graphics.Objects.Properties.GPropBrush();
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "SelectedLine")]
     private Graphics.Objects.Properties.GPropBrush selectedLine = new Graphics.Objects.Properties.GPropBrush();
@@ -106,8 +120,10 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     [DataMember(Name = "ShowGridLines")]
     private Graphics.Objects.Properties.GPropBool showGridLines = new Graphics.Objects.Properties.GPropBool();
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     [DataMember(Name = "GFont")]
     private Graphics.Objects.Properties.GFont gFont = new Graphics.Objects.Properties.GFont();
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     [DataMember(Name = "NumberOfDecimals")]
     private Graphics.Objects.Properties.GNumberOfDecimals numberOfDecimals = new Graphics.Objects.Properties.GNumberOfDecimals
@@ -115,8 +131,10 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                                                                            UseDefault = true
                                                                        };
 #endif
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     [DataMember(Name = "Esign")]
     private Graphics.Objects.Properties.GEsignConfig esign = new Graphics.Objects.Properties.GEsignConfig();
+#endif
 #if false // repeat of GMatrixGrid.21.cs
     /// <summary>
     /// Not a DataMember, so it is never stored; _Brushes creates it on first access after
@@ -131,17 +149,23 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
     /// The fields in this region have no DataMember, so they are not saved with the screen and
     /// start as null or false after loading.
     /// </summary>
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     private string tagNameCache;
     
     private Dictionary<CellKey, MatrixCells.CellInfo> cellTags;
+#endif
 
 #if false // repeat of GMatrixGrid.21.cs
     private Grid grid;
 #endif
 
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     private bool isLoading;
+#endif
 
+#if false // field of GMatrixGrid.21.cs under another name (GMatrixGrid.Fields.cs)
     private bool hasDynamicVector;
+#endif
     
     #endregion
     #region Design-time

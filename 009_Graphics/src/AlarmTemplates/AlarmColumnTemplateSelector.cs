@@ -91,7 +91,7 @@ namespace AlarmTemplates
                         trigger = new DataTrigger();
                     }
                     trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    trigger.Value = EnumAlarmState.New;
+                    trigger.Value = EnumAlarmState.Active;
                     if (propertyName == "ReturnTime")
                         trigger.Setters.Add(new Setter { Property = UIElement.VisibilityProperty, Value = Visibility.Hidden });
                     trigger.Setters.Add(new Setter(Control.ForegroundProperty, _newBrush));
@@ -99,7 +99,7 @@ namespace AlarmTemplates
 
                     trigger = new DataTrigger();
                     trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    trigger.Value = EnumAlarmState.Acknowledged2;
+                    trigger.Value = EnumAlarmState.ActiveAck;
                     if (propertyName == "ReturnTime")
                         trigger.Setters.Add(new Setter { Property = UIElement.VisibilityProperty, Value = Visibility.Hidden });
                     trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledged2Brush));
@@ -107,19 +107,19 @@ namespace AlarmTemplates
 
                     trigger = new DataTrigger();
                     trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    trigger.Value = EnumAlarmState.Acknowledged;
+                    trigger.Value = EnumAlarmState.ReturnedUnack;
                     trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledgedBrush));
                     template.Triggers.Add(trigger);
 
                     trigger = new DataTrigger();
                     trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    trigger.Value = EnumAlarmState.Identified;
+                    trigger.Value = EnumAlarmState.ReturnedAck;
                     // The Identified colour is decided here, once, from LastAlarmStateEnum at the
                     // time the template is built. It is not a trigger, so if LastAlarmStateEnum
                     // changes later, the colour stays as it was until SelectTemplate runs again
                     // for this cell. An identified alarm whose last state was Acknowledged2 is
                     // shown with the acknowledged brush, not the identified one.
-                    if (alarmEvent.Alarm.LastAlarmStateEnum == EnumAlarmState.Acknowledged2)
+                    if (alarmEvent.Alarm.LastAlarmStateEnum == EnumAlarmState.ActiveAck)
                         trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledgedBrush));
                     else
                         trigger.Setters.Add(new Setter(Control.ForegroundProperty, _identifiedBrush));
@@ -190,7 +190,7 @@ namespace AlarmTemplates
                     trigger = new DataTrigger();
                 }
                 trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                trigger.Value = EnumAlarmState.New;
+                trigger.Value = EnumAlarmState.Active;
                 if (propertyName == "ReturnTime")
                     trigger.Setters.Add(new Setter { Property = UIElement.VisibilityProperty, Value = Visibility.Hidden });
                 trigger.Setters.Add(new Setter(Control.ForegroundProperty, _newBrush));
@@ -198,7 +198,7 @@ namespace AlarmTemplates
 
                 trigger = new DataTrigger();
                 trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                trigger.Value = EnumAlarmState.Acknowledged2;
+                trigger.Value = EnumAlarmState.ActiveAck;
                 if (propertyName == "ReturnTime")
                     trigger.Setters.Add(new Setter { Property = UIElement.VisibilityProperty, Value = Visibility.Hidden });
                 trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledged2Brush));
@@ -206,17 +206,17 @@ namespace AlarmTemplates
 
                 trigger = new DataTrigger();
                 trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                trigger.Value = EnumAlarmState.Acknowledged;
+                trigger.Value = EnumAlarmState.ReturnedUnack;
                 trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledgedBrush));
                 template.Triggers.Add(trigger);
 
                 trigger = new DataTrigger();
                 trigger.Binding = new Binding("AlarmStateEnum") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                trigger.Value = EnumAlarmState.Identified;
+                trigger.Value = EnumAlarmState.ReturnedAck;
                 // Same rule as for alarm events: the Identified brush depends on
                 // LastAlarmStateEnum when the template is built, and a later change is not
                 // tracked.
-                if (((IAlarm)item).LastAlarmStateEnum == EnumAlarmState.Acknowledged2)
+                if (((IAlarm)item).LastAlarmStateEnum == EnumAlarmState.ActiveAck)
                     trigger.Setters.Add(new Setter(Control.ForegroundProperty, _acknowledgedBrush));
                 else
                     trigger.Setters.Add(new Setter(Control.ForegroundProperty, _identifiedBrush));

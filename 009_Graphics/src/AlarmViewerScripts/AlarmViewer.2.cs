@@ -13,7 +13,7 @@ namespace AlarmViewerScripts
     /// its base types, so the field must hold the GAlarm passed to the constructor for the wrapper
     /// to work.
     /// </summary>
-    internal class AlarmViewer : ScriptAbstracGObject, IGAlarmViewer, IAbstractGObject
+    internal partial class AlarmViewer : ScriptAbstracGObject, IGAlarmViewer, IAbstractGObject
     {
         /// <summary>
         /// Typed as object, so a wrong instance only fails at the cast inside each call, not at

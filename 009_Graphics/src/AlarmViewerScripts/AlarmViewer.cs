@@ -14,7 +14,7 @@ namespace AlarmViewerScripts
 	/// Script-facing wrapper over one GAlarm. Every member casts the held object to GAlarm and
 	/// forwards the call, so any behaviour, validation or parsing belongs to GAlarm.
 	/// </summary>
-	class AlarmViewer : Graphics.Objects.ScriptObjects.ScriptAbstracGObject, IGAlarmViewer, Graphics.Objects.ScriptObjects.IAbstractGObject
+	partial class AlarmViewer : Graphics.Objects.ScriptObjects.ScriptAbstracGObject, IGAlarmViewer, Graphics.Objects.ScriptObjects.IAbstractGObject
 	{
 
 		public    AlarmViewer(Graphics.Objects.GAlarm alarm)

@@ -128,7 +128,7 @@ namespace AlarmViews
                     dataTemplate.Triggers.Add(dataTrigger);
                     dataTrigger = new System.Windows.DataTrigger();
                     dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Reset;
+                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ActiveAck;
                     if (propertyName == "ReturnTime")
                     {
                         dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.UIElement.VisibilityProperty, System.Windows.Visibility.Hidden));
@@ -137,19 +137,19 @@ namespace AlarmViews
                     dataTemplate.Triggers.Add(dataTrigger);
                     dataTrigger = new System.Windows.DataTrigger();
                     dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Inactive;
+                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ReturnedUnack;
                     dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.Controls.TextBlock.ForegroundProperty, inactiveBrush));
                     dataTemplate.Triggers.Add(dataTrigger);
                     // The Inactive trigger has no Visibility setter, so a ReturnTime cell stays
                     // visible in that state unless the ValueInt trigger hides it.
                     dataTrigger = new System.Windows.DataTrigger();
                     dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Acknowledged;
+                    dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ReturnedAck;
                     // This is read once, when the template is built, not through a binding. The
                     // template keeps the chosen Acknowledged colour until SelectTemplate runs
                     // again. An alarm acknowledged after a Reset is drawn with the inactive brush
                     // instead of the acknowledged one.
-                    if (((Graphics.Objects.Properties.IAlarmEvent)item).Alarm.LastAlarmStateEnum == Kernel.Alarm.EnumAlarmState.Reset)
+                    if (((Graphics.Objects.Properties.IAlarmEvent)item).Alarm.LastAlarmStateEnum == Kernel.Alarm.EnumAlarmState.ActiveAck)
                     {
                         dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.Controls.TextBlock.ForegroundProperty, inactiveBrush));
                     }
@@ -256,7 +256,7 @@ namespace AlarmViews
                 dataTemplate.Triggers.Add(dataTrigger);
                 dataTrigger = new System.Windows.DataTrigger();
                 dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Reset;
+                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ActiveAck;
                 if (propertyName == "ReturnTime")
                 {
                     dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.UIElement.VisibilityProperty, System.Windows.Visibility.Hidden));
@@ -265,16 +265,16 @@ namespace AlarmViews
                 dataTemplate.Triggers.Add(dataTrigger);
                 dataTrigger = new System.Windows.DataTrigger();
                 dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Inactive;
+                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ReturnedUnack;
                 dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.Controls.TextBlock.ForegroundProperty, inactiveBrush));
                 dataTemplate.Triggers.Add(dataTrigger);
                 dataTrigger = new System.Windows.DataTrigger();
                 dataTrigger.Binding = new System.Windows.Data.Binding("AlarmStateEnum") { Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true };
-                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.Acknowledged;
+                dataTrigger.Value = Kernel.Alarm.EnumAlarmState.ReturnedAck;
                 // The Acknowledged colour is taken from LastAlarmStateEnum at build time, as in
                 // the wrapper branch. After a Reset it uses the inactive brush; otherwise it uses
                 // the acknowledged brush.
-                if (((Kernel.Alarm.IAlarm)item).LastAlarmStateEnum == Kernel.Alarm.EnumAlarmState.Reset)
+                if (((Kernel.Alarm.IAlarm)item).LastAlarmStateEnum == Kernel.Alarm.EnumAlarmState.ActiveAck)
                 {
                     dataTrigger.Setters.Add(new System.Windows.Setter(System.Windows.Controls.TextBlock.ForegroundProperty, inactiveBrush));
                 }

@@ -101,7 +101,7 @@ namespace Graphics.Objects
                     return false;
                 }
 
-                IEvent event_alarm = engine.CreateEvent(EngEventType.Checked, TagEventType.Change);
+                IEvent event_alarm = engine.CreateEvent(EngEventType.Checked, TagEventType.Asynchronous);
                 // Id 0 marks the start date and 1 the end date, so the event handler can tell
                 // which one changed.
                 event_alarm.Id = isStart ? 0 : 1;
@@ -160,7 +160,6 @@ namespace Graphics.Objects
 
         #region Overrides of AbstractGObject
 
-#if false // repeat of GAlarm.15.cs
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -216,7 +215,6 @@ namespace Graphics.Objects
             if (alarmServiceClient == null)
                 ConnectAlarmService();
         }
-#endif
         #endregion
     }
 }

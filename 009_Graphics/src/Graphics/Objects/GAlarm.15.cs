@@ -134,6 +134,7 @@ namespace Graphics.Objects
             return alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(filter.MatchesPath) != null;
         }
 
+#if false // repeat of GAlarm.14.2.cs (InitializeCacheFunctions, whose callees fit)
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -173,6 +174,7 @@ namespace Graphics.Objects
             if (alarmServiceClient == null)
                 StartAlarmClient();
         }
+#endif
     }
     #endregion GAlarm
 }

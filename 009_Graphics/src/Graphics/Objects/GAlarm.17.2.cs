@@ -59,7 +59,7 @@ namespace Graphics.Objects
 
 			// Only Boolean and Number tags are returned; any other type gives null, the same as a
 			// tag that was not found.
-			if (innerTag.Type == EnumTagType.Boolean || innerTag.Type == EnumTagType.Number)
+			if (innerTag.Type == EnumTagType.Boolean || innerTag.Type == EnumTagType.Float)
 				return innerTag;
 
 			return null;
@@ -138,7 +138,7 @@ namespace Graphics.Objects
 
 					// When the graphic is opened, alarms in state PsWUnack are not added to the
 					// list.
-					if (openGraphic && vmAlarm.AlarmStateEnum == Kernel.Alarm.EnumAlarmState.PsWUnack)
+					if (openGraphic && vmAlarm.AlarmStateEnum == Kernel.Alarm.EnumAlarmState.Active)
 						return;
 
 					if (ExtensionObservableCollection.ContainsItem(this.alarmEvents, vmAlarm))

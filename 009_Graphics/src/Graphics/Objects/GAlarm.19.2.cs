@@ -98,7 +98,7 @@ namespace Graphics.Objects
 		private string GetTagDisplayValue(ITagProperty tagProperty)
 		{
 			string result = (tagProperty == null) ? string.Empty : tagProperty.ValueString;
-			if (tagProperty != null && tagProperty.Type == EnumTagType.BasicString)
+			if (tagProperty != null && tagProperty.Type == EnumTagType.String)
 			{
 				ExponentialToDoubleConverter exponentialToDoubleConverter = new ExponentialToDoubleConverter();
 				result = exponentialToDoubleConverter.Convert(result, typeof(double), null, Thread.CurrentThread.CurrentCulture).ToString();
@@ -169,16 +169,16 @@ namespace Graphics.Objects
 		{
 			if (fields != null && alarm != null)
 			{
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmGeneralEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmLoopEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmHHEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmHEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmLLEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmLEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmOPEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmCmdAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmROCPEnableAck));
-				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.AlarmROCNEnableAck));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.Deviation));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.Freeze));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.HiHi));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.Hi));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.LoLo));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.Lo));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.WatchDog));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.True));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.False));
+				fields.Add(new Tuple<GAlarmItem, Kernel.Alarm.AlarmFields>(alarm, Kernel.Alarm.AlarmFields.Enumeration));
 			}
 		}
 	}

@@ -26,8 +26,10 @@ using WPFHelpers.Dialogs;
 namespace Graphics.Objects
 {
     [KnownType(typeof(SolidColorBrush))]
+#if false // repeat of GAlarm.cs
     [DataContract(Name="GAlarm", Namespace = "Graphics.Objects")]
     [ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GAlarm")]
+#endif
     [KnownType(typeof(MatrixTransform))]
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, Kernel.Tag.IEventHandler
     {
@@ -195,7 +197,7 @@ namespace Graphics.Objects
             // An e-signature is required only for an alarm not already in ON_ACK, and only when
             // auditing is on and this object has e-signature enabled. Cancelling the signature
             // window returns without acknowledging.
-            if ((alarm.AlarmStateEnum != EnumAlarmState.ON_ACK) && ProjectSettingsHandler.AuditEnabled && HasEsign())
+            if ((alarm.AlarmStateEnum != EnumAlarmState.ActiveAck) && ProjectSettingsHandler.AuditEnabled && HasEsign())
             {
                 // Set before the window opens so the signature records which tag and alarm type it
                 // covers, e.g. "Tank1 - HI".
@@ -212,7 +214,7 @@ namespace Graphics.Objects
             {
                 // No prompt for an alarm already in ON_ACK or NORM; it is acknowledged without a
                 // commentary. Cancelling the dialog aborts the acknowledgement.
-                if ((alarm.AlarmStateEnum != EnumAlarmState.ON_ACK) && (alarm.AlarmStateEnum != EnumAlarmState.NORM))
+                if ((alarm.AlarmStateEnum != EnumAlarmState.ActiveAck) && (alarm.AlarmStateEnum != EnumAlarmState.None))
                 {
                     CommentaryAckDlg d = new CommentaryAckDlg();
                     if (!(bool)d.ShowDialog()) return;

@@ -30,34 +30,34 @@ namespace Graphics.Objects
                 switch (propName)
                 {
                     case "Enable_Hi":
-                        field = AlarmFields.Enable_Hi;
+                        field = AlarmFields.Hi;
                         break;
                     case "Enable_Lo":
-                        field = AlarmFields.Enable_Lo;
+                        field = AlarmFields.Lo;
                         break;
                     case "Enable_HiHi":
-                        field = AlarmFields.Enable_HiHi;
+                        field = AlarmFields.HiHi;
                         break;
                     case "Enable_True":
-                        field = AlarmFields.Enable_True;
+                        field = AlarmFields.True;
                         break;
                     case "Enable_False":
-                        field = AlarmFields.Enable_False;
+                        field = AlarmFields.False;
                         break;
                     case "Enable_Freeze":
-                        field = AlarmFields.Enable_Freeze;
+                        field = AlarmFields.Freeze;
                         break;
                     case "Enable_WatchDog":
-                        field = AlarmFields.Enable_WatchDog;
+                        field = AlarmFields.WatchDog;
                         break;
                     case "Enable_Deviation":
-                        field = AlarmFields.Enable_Deviation;
+                        field = AlarmFields.Deviation;
                         break;
                     case "Enable_Enumeration":
-                        field = AlarmFields.Enable_Enumeration;
+                        field = AlarmFields.Enumeration;
                         break;
                     default:
-                        field = AlarmFields.Enable_LoLo;
+                        field = AlarmFields.LoLo;
                         break;
                 }
 
@@ -220,7 +220,7 @@ namespace Graphics.Objects
                 histItem.TagDescription = alarm.TagDescription;
                 histItem.TagValue = alarm.TagValue;
                 // Enumeration alarms take their type from TypeAlarm instead of Type.
-                histItem.Type = idAlPr != (int)AlarmFields.Enable_Enumeration ? alarm.Type : alarm.TypeAlarm;
+                histItem.Type = idAlPr != (int)AlarmFields.Enumeration ? alarm.Type : alarm.TypeAlarm;
                 histItem.AlarmType = alarm.AlarmType;
                 histItem.Commentary = alarm.Commentary;
 

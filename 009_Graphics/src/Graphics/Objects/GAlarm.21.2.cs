@@ -29,8 +29,8 @@ namespace Graphics.Objects
             CheckCancellation(eventCancelToken);
             AlarmTypes alarmType = (AlarmTypes)alarmConfiguration.AlarmType.SelectedIndex;
             // Only the modes that include old alarms read history from the service.
-            if (alarmType != AlarmTypes.SERVICE_OLD_ALARMS
-                && alarmType != AlarmTypes.SERVICE_OLD_AND_ACTIVE_ALARMS)
+            if (alarmType != AlarmTypes.Event
+                && alarmType != AlarmTypes.EventAndHistory)
             {
                 return;
             }

@@ -137,7 +137,7 @@ namespace Graphics.Objects
             else
             {
                 ret = tag.ValueString;
-                if (tag.Type == EnumTagType.REAL)
+                if (tag.Type == EnumTagType.Float)
                 {
                     // REAL values are rewritten from exponential notation using the current thread
                     // culture.
@@ -230,16 +230,16 @@ namespace Graphics.Objects
         {
             if (queryObjects != null && device != null)
             {
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_HH));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_LL));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_H));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_L));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHat_HH));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHat_LL));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evROC));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evDevMin));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evDevMax));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHook));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.HiHi));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.LoLo));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Hi));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Lo));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Deviation));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Freeze));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.WatchDog));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.True));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.False));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Enumeration));
             }
         }
 

@@ -95,11 +95,11 @@ namespace Graphics.Objects
                 // Only Ok or Blocked records carry a return time, and only Acknowledged or Ok
                 // records carry an acknowledge time, so each field is copied just from the states
                 // that set it.
-                if (ackAlarm.AlarmStateEnum == EnumAlarmState.Ok || ackAlarm.AlarmStateEnum == EnumAlarmState.Blocked)
+                if (ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedAck || ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                 {
                     alarm.ReturnTimeDate = ackAlarm.ReturnTimeDate;
                 }
-                if (ackAlarm.AlarmStateEnum == EnumAlarmState.Acknowledged || ackAlarm.AlarmStateEnum == EnumAlarmState.Ok)
+                if (ackAlarm.AlarmStateEnum == EnumAlarmState.ActiveAck || ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                 {
                     alarm.AckTimeDate = ackAlarm.AckTimeDate;
                 }
@@ -116,13 +116,13 @@ namespace Graphics.Objects
                 // Second step of the chain; a NotAcknowledge record here is not merged and stays
                 // its own row.
                 ackAlarm = FindLinkedItem(historicAlarmEvents, ackAlarm);
-                if (ackAlarm != null && ackAlarm.AlarmStateEnum != EnumAlarmState.NotAcknowledge)
+                if (ackAlarm != null && ackAlarm.AlarmStateEnum != EnumAlarmState.Active)
                 {
-                    if (ackAlarm.AlarmStateEnum == EnumAlarmState.Ok || ackAlarm.AlarmStateEnum == EnumAlarmState.Blocked)
+                    if (ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedAck || ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                     {
                         alarm.ReturnTimeDate = ackAlarm.ReturnTimeDate;
                     }
-                    if (ackAlarm.AlarmStateEnum == EnumAlarmState.Acknowledged || ackAlarm.AlarmStateEnum == EnumAlarmState.Ok)
+                    if (ackAlarm.AlarmStateEnum == EnumAlarmState.ActiveAck || ackAlarm.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                     {
                         alarm.AckTimeDate = ackAlarm.AckTimeDate;
                     }
@@ -153,7 +153,7 @@ namespace Graphics.Objects
 
         private AlarmHistItem FindPredecessorItem(List<AlarmHistItem> historicAlarmEvents, AlarmHistItem alarm)
         {
-            if (alarm != null && alarm.AlarmStateEnum != EnumAlarmState.NotAcknowledge)
+            if (alarm != null && alarm.AlarmStateEnum != EnumAlarmState.Active)
             {
                 AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) =>
 					x.TimeDate == alarm.TimeDate && x.Handle == alarm.Handle);

@@ -25,7 +25,7 @@ namespace Graphics.Objects
 
             var alarmType = (AlarmTypes)alarmConfiguration.AlarmType.SelectedIndex;
 
-            if (alarmType != AlarmTypes.NotNormalized && alarmType != AlarmTypes.Normalized)
+            if (alarmType != AlarmTypes.Event && alarmType != AlarmTypes.EventAndHistory)
                 return;
 
             if (alarmServiceClient == null)

@@ -97,9 +97,9 @@ namespace Graphics.Objects
                     AlarmHistItem item = FindPreviousAlarmState(result, oitem);
                     if (item != null)
                     {
-                        if (item.AlarmStateEnum == EnumAlarmState.NORMAL || item.AlarmStateEnum == EnumAlarmState.RETURNED)
+                        if (item.AlarmStateEnum == EnumAlarmState.ReturnedAck || item.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                             oitem.ReturnTimeDate = item.ReturnTimeDate;
-                        if (item.AlarmStateEnum == EnumAlarmState.ACKNOWLEDGED || item.AlarmStateEnum == EnumAlarmState.NORMAL)
+                        if (item.AlarmStateEnum == EnumAlarmState.ActiveAck || item.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                             oitem.AckTimeDate = item.AckTimeDate;
                         if(!string.IsNullOrEmpty(item.Commentary))
                             oitem.Commentary = item.Commentary;
@@ -109,11 +109,11 @@ namespace Graphics.Objects
 
                         var item2 = FindPreviousAlarmState(result, item);
                         // A second state change that is UNACKNOWLEDGED is not folded in.
-                        if (item2 != null && item2.AlarmStateEnum != EnumAlarmState.UNACKNOWLEDGED)
+                        if (item2 != null && item2.AlarmStateEnum != EnumAlarmState.Active)
                         {
-                            if (item2.AlarmStateEnum == EnumAlarmState.NORMAL || item2.AlarmStateEnum == EnumAlarmState.RETURNED)
+                            if (item2.AlarmStateEnum == EnumAlarmState.ReturnedAck || item2.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                                 oitem.ReturnTimeDate = item2.ReturnTimeDate;
-                            if (item2.AlarmStateEnum == EnumAlarmState.ACKNOWLEDGED || item2.AlarmStateEnum == EnumAlarmState.NORMAL)
+                            if (item2.AlarmStateEnum == EnumAlarmState.ActiveAck || item2.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                                 oitem.AckTimeDate = item2.AckTimeDate;
                             if(!string.IsNullOrEmpty(item2.Commentary))
                                 oitem.Commentary = item2.Commentary;
@@ -140,7 +140,7 @@ namespace Graphics.Objects
         AlarmHistItem FindNextAlarmState(List<AlarmHistItem> result, AlarmHistItem item)
         {
             // An UNACKNOWLEDGED item never has a next state.
-            if (item != null && item.AlarmStateEnum != EnumAlarmState.UNACKNOWLEDGED)
+            if (item != null && item.AlarmStateEnum != EnumAlarmState.Active)
             {
                 var ItemFound = result.FirstOrDefault(x => x.Tagname == item.Tagname && x.AlarmType == item.AlarmType);
                 if (ItemFound != null && item.LastAlarmStateEnum == ItemFound.AlarmStateEnum)

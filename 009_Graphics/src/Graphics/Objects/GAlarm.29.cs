@@ -216,7 +216,7 @@ namespace Graphics.Objects
         public void ClearEvents()
         {
             // Clearing is only allowed in Event mode. Any other mode only logs an error.
-            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.Event)
+            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.Event)
             {
                 (ANVAd9ABLV.ItemsSource as IList<IOrderedAlarmEvent>).Clear();
             }
@@ -269,25 +269,25 @@ namespace Graphics.Objects
                     var alarmFlag = (AlarmFields)alarmServiceClient.GetAlarmConfiguration(actualTag);
                     bool updateItems = false;
                     //if state is set
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationHigh) && TryAddField(tagItem, AlarmFields.AlarmConfigurationHigh, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.Hi) && TryAddField(tagItem, AlarmFields.Hi, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationLow) && TryAddField(tagItem, AlarmFields.AlarmConfigurationLow, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.Lo) && TryAddField(tagItem, AlarmFields.Lo, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationHighHigh) && TryAddField(tagItem, AlarmFields.AlarmConfigurationHighHigh, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.HiHi) && TryAddField(tagItem, AlarmFields.HiHi, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationLowLow) && TryAddField(tagItem, AlarmFields.AlarmConfigurationLowLow, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.LoLo) && TryAddField(tagItem, AlarmFields.LoLo, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationEnable) && TryAddField(tagItem, AlarmFields.AlarmConfigurationEnable, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.Deviation) && TryAddField(tagItem, AlarmFields.Deviation, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationUp) && TryAddField(tagItem, AlarmFields.AlarmConfigurationUp, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.Freeze) && TryAddField(tagItem, AlarmFields.Freeze, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationDown) && TryAddField(tagItem, AlarmFields.AlarmConfigurationDown, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.WatchDog) && TryAddField(tagItem, AlarmFields.WatchDog, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationStateHigh) && TryAddField(tagItem, AlarmFields.AlarmConfigurationStateHigh, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.True) && TryAddField(tagItem, AlarmFields.True, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationStateLow) && TryAddField(tagItem, AlarmFields.AlarmConfigurationStateLow, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.False) && TryAddField(tagItem, AlarmFields.False, actualTag))
                         updateItems = true;
-                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.AlarmConfigurationNormal) && TryAddField(tagItem, AlarmFields.AlarmConfigurationNormal, actualTag))
+                    if (AlarmUtils.IsChecked(alarmFlag, AlarmFields.Enumeration) && TryAddField(tagItem, AlarmFields.Enumeration, actualTag))
                         updateItems = true;
 
                     // Subscribes only when at least one field was newly added, so repeated calls
@@ -309,7 +309,7 @@ namespace Graphics.Objects
             // Combined. In Event mode getHist has no effect.
             if (!ReloadPending && getHist)
             {
-                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.History || alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.Combined)
+                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.History || alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.EventAndHistory)
                 {
                     ApplyItems(list);
                 }

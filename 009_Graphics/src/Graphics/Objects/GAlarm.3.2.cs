@@ -40,7 +40,7 @@ namespace Graphics.Objects
             if (alarm == null || !isCommonAlarm)
                 return;
 
-            if (alarm.AlarmStateEnum != EnumAlarmState.Unrated && ProjectSettingsHandler.AuditEnabled && HasEsign())
+            if (alarm.AlarmStateEnum != EnumAlarmState.ActiveAck && ProjectSettingsHandler.AuditEnabled && HasEsign())
             {
                 Graphics.Objects.Properties.GEsignConfig ge = _Esign;
                 ge.ValueParam = alarm.TagName + " - " + alarm.AlarmType.ToString();
@@ -56,7 +56,7 @@ namespace Graphics.Objects
                     commentary = EsignHelper.EsignCommentary;
             }
             else if (commentary == null && AlarmConfiguration.EnableCommentary.Value
-                && alarm.AlarmStateEnum != EnumAlarmState.Unrated && alarm.AlarmStateEnum != EnumAlarmState.Duplicated)
+                && alarm.AlarmStateEnum != EnumAlarmState.ActiveAck && alarm.AlarmStateEnum != EnumAlarmState.None)
             {
                 CommentaryAckDlg dlg = new CommentaryAckDlg();
                 if (dlg.ShowDialog() != true)

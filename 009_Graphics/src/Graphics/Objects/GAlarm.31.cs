@@ -32,16 +32,16 @@ namespace Graphics.Objects
                 var tags = new List<Tuple<string, AlarmFields>>();
                 foreach (var p in this.alarmConfiguration.TagConfig.Items)
                 {
-                    if (p.Fields.HasFlag(AlarmFields.QUALITY)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.QUALITY));
-                    if (p.Fields.HasFlag(AlarmFields.MESSAGE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.MESSAGE));
-                    if (p.Fields.HasFlag(AlarmFields.DESC)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.DESC));
-                    if (p.Fields.HasFlag(AlarmFields.ADD_INFO)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.ADD_INFO));
-                    if (p.Fields.HasFlag(AlarmFields.ID)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.ID));
-                    if (p.Fields.HasFlag(AlarmFields.NAME)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.NAME));
-                    if (p.Fields.HasFlag(AlarmFields.VALUE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.VALUE));
-                    if (p.Fields.HasFlag(AlarmFields.TYPE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.TYPE));
-                    if (p.Fields.HasFlag(AlarmFields.STATE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.STATE));
-                    if (p.Fields.HasFlag(AlarmFields.PRIORITY)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.PRIORITY));
+                    if (p.Fields.HasFlag(AlarmFields.HiHi)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.HiHi));
+                    if (p.Fields.HasFlag(AlarmFields.Hi)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Hi));
+                    if (p.Fields.HasFlag(AlarmFields.Lo)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Lo));
+                    if (p.Fields.HasFlag(AlarmFields.LoLo)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.LoLo));
+                    if (p.Fields.HasFlag(AlarmFields.Deviation)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Deviation));
+                    if (p.Fields.HasFlag(AlarmFields.Freeze)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Freeze));
+                    if (p.Fields.HasFlag(AlarmFields.WatchDog)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.WatchDog));
+                    if (p.Fields.HasFlag(AlarmFields.True)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.True));
+                    if (p.Fields.HasFlag(AlarmFields.False)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.False));
+                    if (p.Fields.HasFlag(AlarmFields.Enumeration)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Enumeration));
                 }
 
                 // The status filter is applied to the value from CloneFilter rather than to

@@ -33,7 +33,7 @@ namespace Graphics.Objects
         public void RefreshItems()
         {
             // only the history needs a refresh
-            if (alarmConfiguration.AlarmType.SelectedIndex != (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex != (int)AlarmTypes.History)
             {
                 return;
             }
@@ -161,7 +161,7 @@ namespace Graphics.Objects
         public override void CompiledObject_ScreenTagChangingDelegate(string screenTagName)
         {
             // nothing to do for the history
-            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.History)
             {
                 return;
             }
@@ -224,7 +224,7 @@ namespace Graphics.Objects
         public override void CompiledObject_ScreenTagChangedDelegate(string screenTagName)
         {
             // nothing to do for the history
-            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.History)
             {
                 return;
             }
@@ -247,7 +247,7 @@ namespace Graphics.Objects
                 UpdateMatchingItem(item, newScreenTagValue, screenTagName);
 
                 // Array items get the new screen tag but are not reloaded from the date range.
-                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.Array)
+                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.Online)
                 {
                     continue;
                 }

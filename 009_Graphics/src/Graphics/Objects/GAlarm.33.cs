@@ -59,37 +59,37 @@ namespace Graphics.Objects
             switch (fieldName)
             {
                 case "Hi":
-                    field = AlarmFields.HI;
+                    field = AlarmFields.Hi;
                     break;
                 case "HiHi":
-                    field = AlarmFields.HIHI;
+                    field = AlarmFields.HiHi;
                     break;
                 case "Lo":
-                    field = AlarmFields.LO;
+                    field = AlarmFields.Lo;
                     break;
                 case "LoLo":
-                    field = AlarmFields.LOLO;
+                    field = AlarmFields.LoLo;
                     break;
                 case "True":
-                    field = AlarmFields.TRUE;
+                    field = AlarmFields.True;
                     break;
                 case "False":
-                    field = AlarmFields.FALSE;
+                    field = AlarmFields.False;
                     break;
                 case "WatchDog":
-                    field = AlarmFields.WATCHDOG;
+                    field = AlarmFields.WatchDog;
                     break;
                 case "Freeze":
-                    field = AlarmFields.FREEZE;
+                    field = AlarmFields.Freeze;
                     break;
                 case "Enumeration":
-                    field = AlarmFields.ENUMERATION;
+                    field = AlarmFields.Enumeration;
                     break;
                 case "Deviation":
-                    field = AlarmFields.DEVIATION;
+                    field = AlarmFields.Deviation;
                     break;
                 default:
-                    field = AlarmFields.LOLO;
+                    field = AlarmFields.LoLo;
                     break;
             }
             a.AddAlarmProperties((int)field, indexes);

@@ -26,8 +26,10 @@ using WPFHelpers.Controls;
 
 namespace Graphics.Objects
 {
+#if false // repeat of GAlarm.cs
     [DataContract(Name = "GAlarm", Namespace = "Graphics.Objects")]
     [AttributeDisplayNameAttribute("DisplayName_GAlarm")]
+#endif
     [KnownType(typeof(SolidColorBrush))]
     [KnownType(typeof(MatrixTransform))]
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
@@ -42,29 +44,37 @@ namespace Graphics.Objects
 
         private ObservableCollection<IOrderedAlarmEvent> _selectedItems;
 
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private CancellationTokenSource ackCancelSource;
         private CancellationToken ackCancelToken;
 
         private CancellationTokenSource refreshCancelSource;
 
         private CancellationToken eventCancelToken;
+#endif
         /// <summary>
         /// A null value means no pending date is set.
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DateTime? PendingDate = null;
         private Hashtable itemCache;
+#endif
         /// <summary>
         /// Maps each subscribed tag property to its event; keys compare by reference unless
         /// ITagProperty overrides equality.
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private Dictionary<ITagProperty, IEvent> Subscriptions = new Dictionary<ITagProperty, IEvent>();
+#endif
 #if false // repeat of GAlarm.cs
         private IEngine engine;
         private GAlarmItemComparer itemComparer = new GAlarmItemComparer();
 #endif
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private Dictionary<string, object> filterData = new Dictionary<string, object>();
         private bool clearPending = false;
         private bool IsFilterPending = false;
+#endif
 #if false // repeat of GAlarm.cs
         /// <summary>
         /// Not serialized, so the history filter starts empty each time the object is created or
@@ -72,14 +82,18 @@ namespace Graphics.Objects
         /// </summary>
         private AlarmHistFilter historyFilter = new AlarmHistFilter();
 #endif
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DispatcherTimer pollTimer;
+#endif
 
         /// <summary>
         /// This is separate from historyFilter above, since C# names are case-sensitive; the two
         /// fields hold distinct instances.
         /// </summary>
-        private AlarmHistFilter HistoryFilter = new AlarmHistFilter();
+        private AlarmHistFilter HistoryFilter = new AlarmHistFilter(0);
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DispatcherTimer blinkTimer;
+#endif
 
         /// <summary>
         /// Not serialized; every instance starts from 3.0.
@@ -104,6 +118,7 @@ namespace Graphics.Objects
         [DataMember(Name = "AlarmType")] private GPropCombo alarmType;
 #endif
 
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "AlarmDates")] private GPropEditDateTime alarmDates;
 
         [DataMember(Name = "Config")] private GAlarmPropEdit configEditor;
@@ -111,6 +126,7 @@ namespace Graphics.Objects
         [DataMember(Name = "AlarmTags")] private GAlarmTagEdit tags;
 
         [DataMember(Name = "EventsFilter")] private GAlarmEventFilter eventsFilter;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -124,44 +140,58 @@ namespace Graphics.Objects
         /// <summary>
         /// colore brush di riga non selezionata
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "LineStyle")]
         private GPropBrush lineStyle;
+#endif
 
         /// <summary>
         /// colore brush di riga non selezionata alternata
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "AlternatedLineStyle")]
         private GPropBrush alternatedLineStyle;
+#endif
 
         /// <summary>
         /// colore brush di riga selezionata
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "SelectedLineStyle")]
         private GPropBrush selectedLineStyle;
+#endif
 
         /// <summary>
         /// colore background della tabella
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "Background")]
         private GPropBrush background;
+#endif
 
         /// <summary>
         /// colore brush di sfondo della testa della tabella
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "HeaderBackground")]
         private GPropBrush headerBackground;
+#endif
 
         /// <summary>
         /// colore brush del testo della testa della tabella
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "HeaderForeground")]
         private GPropBrush headerForeground;
+#endif
 
         /// <summary>
         /// indice della row selezionata nella griglia
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "SelectedGridIndex")]
         private GExpr selectedGridIndex;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -174,8 +204,10 @@ namespace Graphics.Objects
         /// <summary>
         /// colore brush dell row se l'allarme è attivato e riconosciuto
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "ActiveAckBrush")]
         private GPropBrush cellBrushActiveAndAckBrush;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -194,8 +226,10 @@ namespace Graphics.Objects
         /// <summary>
         /// mostra le linee di separazione tra le righe
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "ShowGridLines")]
         private GPropBool showGridLines;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -215,14 +249,18 @@ namespace Graphics.Objects
         /// <summary>
         /// Saved under the key "Order", which shares the public property name.
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "Order")]
         private GPropCombo order;
+#endif
 
         /// <summary>
         /// abilita autoscroll
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         [DataMember(Name = "AutoScroll")]
         private GPropBool autoScroll;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -233,20 +271,26 @@ namespace Graphics.Objects
 
         private Dispatcher dispatcher;
 #endif
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private CollectionView view;
+#endif
 
 #if false // repeat of GAlarm.cs
         private Dictionary<string, List<string>> groupTagCache;
 #endif
 
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private ScrollViewer alarmScrollViewer;
+#endif
 
         private bool isAttached = false;
         /// <summary>
         /// Starts at DateTime.MaxValue so that any comparison against a real time treats the object
         /// as not yet updated.
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DateTime lastUpdate = DateTime.MaxValue;
+#endif
 
 #if false // repeat of GAlarm.cs
         /// <summary>
@@ -261,7 +305,9 @@ namespace Graphics.Objects
         private AlarmServiceClients alarmServiceClient;
 #endif
 
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private ObservableCollection<IOrderedAlarmEvent> pendingAlarms;
+#endif
 
         private bool isUpdating = false;
 

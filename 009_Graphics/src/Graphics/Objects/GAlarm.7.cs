@@ -82,23 +82,23 @@ namespace Graphics.Objects
                     // nothing.
                     if (filterOptStr == "active")
                     {
-                        if (currLifeCycle == EnumAlarmState.Ack)
+                        if (currLifeCycle == EnumAlarmState.ActiveAck)
                             validAlarm = true;
                         else if (currLifeCycle == EnumAlarmState.Active)
                             validAlarm = true;
                     }
                     else if (filterOptStr == "acked")
                     {
-                        if (currLifeCycle == EnumAlarmState.Ack)
+                        if (currLifeCycle == EnumAlarmState.ActiveAck)
                             validAlarm = true;
-                        else if (currLifeCycle == EnumAlarmState.Normal)
+                        else if (currLifeCycle == EnumAlarmState.ReturnedAck)
                             validAlarm = true;
                     }
                     else if (filterOptStr == "normalized")
                     {
-                        if (currLifeCycle == EnumAlarmState.Normal)
+                        if (currLifeCycle == EnumAlarmState.ReturnedAck)
                             validAlarm = true;
-                        else if (currLifeCycle == EnumAlarmState.Transit)
+                        else if (currLifeCycle == EnumAlarmState.ReturnedUnack)
                             validAlarm = true;
                     }
                 }
@@ -110,7 +110,7 @@ namespace Graphics.Objects
             var filterStr = b.ToString().ToLower();
             if (filterStr == "active")
             {
-                if (state == EnumAlarmState.Ack)
+                if (state == EnumAlarmState.ActiveAck)
                     return true;
                 if (state == EnumAlarmState.Active)
                     return true;
@@ -119,18 +119,18 @@ namespace Graphics.Objects
             }
             else if (filterStr == "acked")
             {
-                if (state == EnumAlarmState.Ack)
+                if (state == EnumAlarmState.ActiveAck)
                     return true;
-                if (state == EnumAlarmState.Normal)
+                if (state == EnumAlarmState.ReturnedAck)
                     return true;
 
                 return false;
             }
             else if (filterStr == "normalized")
             {
-                if (state == EnumAlarmState.Normal)
+                if (state == EnumAlarmState.ReturnedAck)
                     return true;
-                if (state == EnumAlarmState.Transit)
+                if (state == EnumAlarmState.ReturnedUnack)
                     return true;
 
                 return false;

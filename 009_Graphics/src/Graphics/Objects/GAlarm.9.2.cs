@@ -80,7 +80,7 @@ namespace Graphics.Objects
             // of live events.
             if (!IsSubscribed)
             {
-                VMAlarm alarmViewModel = new VMAlarm(EnumAlarmState.FALSE, this.RefreshAlarm, this.alarmConfiguration.AlarmDates);
+                VMAlarm alarmViewModel = new VMAlarm(EnumAlarmState.Active, this.RefreshAlarm, this.alarmConfiguration.AlarmDates);
                 // The collection was just created empty, so this check only matters if something
                 // adds to it first; a rejected entry is disposed.
                 if (!this.alarmEvents.ContainsItem(alarmViewModel))

@@ -44,7 +44,9 @@ namespace Graphics.Objects
         /// Runtime list state. It is rebuilt at run time rather than saved, which also applies to
         /// the null initializers in this block after deserialization.
         /// </summary>
+#if false // field of GAlarm.37.cs under another name (GAlarm.Fields.cs)
         DataGridFix alarmsListView = null;
+#endif
         ObservableCollection<IOrderedAlarmEvent> alarmEvents = null;
         ObservableCollection<IOrderedAlarmEvent> historyAlarmEvents = null;
         /// <summary>

@@ -9,7 +9,7 @@ using System.Windows;
 namespace Graphics.Objects.Properties
 {
     [DataContract(Name = "GAlarmEventFilterItem", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
+    public partial class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
     {
 #if false // repeat of GAlarmEventFilterItem.cs
         [DataMember(Name = "Header")]

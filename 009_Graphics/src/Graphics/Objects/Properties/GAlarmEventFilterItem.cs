@@ -10,8 +10,10 @@ using System.Windows;
 
 namespace Graphics.Objects.Properties
 {
+#if false // repeat of GAlarmEventFilterItem.2.cs
     [DataContract(Name = "GAlarmEventFilterItem", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
+#endif
+    public partial class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
     {
         #region Members        
         [DataMember(Name = "Header")]

@@ -367,7 +367,7 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                if (Kernel.Alarm.AlarmUtils.IsChecked(Fields, Kernel.Alarm.AlarmFields.Frozen))
+                if (Kernel.Alarm.AlarmUtils.IsChecked(Fields, Kernel.Alarm.AlarmFields.Freeze))
                 {
                     return true;
                 }
@@ -378,13 +378,13 @@ namespace Graphics.Objects.Properties
                 if (value.HasValue && value.Value)
                 {
                     if (InUndoRedo == false) this.RaisePropertyChanging("Freeze");
-                    Fields |= Kernel.Alarm.AlarmFields.Frozen;
+                    Fields |= Kernel.Alarm.AlarmFields.Freeze;
                     RaisePropertyChanged("Freeze");
                 }
                 else
                 {
                     if (InUndoRedo == false) this.RaisePropertyChanging("Freeze");
-                    Fields &= ~Kernel.Alarm.AlarmFields.Frozen;
+                    Fields &= ~Kernel.Alarm.AlarmFields.Freeze;
                     RaisePropertyChanged("Freeze");
                 }
             }

@@ -233,7 +233,7 @@ namespace Graphics.Objects.Properties
                         optObj[1] = optional;
                         optObj[2] = this;
 
-                        i = eng.CreateEvent(EngEventType.EVENT_EXECUTE, TagEventType.USER_PRIORITY);
+                        i = eng.CreateEvent(EngEventType.EVENT_EXECUTE, TagEventType.Asynchronous);
                         i.Handler = handler;
 
                         i.Id = id;
@@ -242,7 +242,7 @@ namespace Graphics.Objects.Properties
                     }
                     else
                     {
-                        i = eng.CreateEvent(EngEventType.EVENT_EXECUTE, TagEventType.USER_PRIORITY);
+                        i = eng.CreateEvent(EngEventType.EVENT_EXECUTE, TagEventType.Asynchronous);
                         i.Handler = handler;
 
                         // For id -2, Info holds only the name string and not an array, so handlers

@@ -10,7 +10,9 @@ using Kernel.Tag;
 
 namespace Graphics.Objects.Properties
 {
+#if false // repeat of GAlarmItem.10.cs
     [DataContract(Name = "GAlarmItem", Namespace = "Graphics.Objects.Properties")]
+#endif
     public partial class GAlarmItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IDisposable, ScreenTagDic
     {
 #if false // repeat of GAlarmItem.10.cs

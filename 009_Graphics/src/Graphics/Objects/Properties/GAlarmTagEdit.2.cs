@@ -18,7 +18,7 @@ namespace Graphics.Objects.Properties
     /// dynamic updates based on user interactions. Each <see cref="GAlarmItem"/> within the collection is tied to a
     /// specific alarm tag and its configuration settings, which define behavior and thresholds.</remarks>
     [DataContract(Name = "GAlarmTagEdit", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty, IDisposable, Kernel.Helpers.ITooltip
+    public partial class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable, IGraphicProperty, Kernel.Helpers.ICommonProperty, IDisposable, Kernel.Helpers.ITooltip
     {
         #region Fields
         [DataMember(Name = "Items")]

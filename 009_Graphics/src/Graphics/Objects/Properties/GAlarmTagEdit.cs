@@ -26,8 +26,10 @@ namespace Graphics.Objects.Properties
     /// initializers, so after loading the other fields start null or default and no handlers are
     /// registered until SetNotificationChanges is called.
     /// </summary>
+#if false // repeat of GAlarmTagEdit.2.cs
     [DataContract(Name = "GAlarmTagEdit", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable,
+#endif
+    public partial class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable,
         IGraphicProperty, ICommonProperty, IDisposable, ITooltip
     {
         #region Delegates

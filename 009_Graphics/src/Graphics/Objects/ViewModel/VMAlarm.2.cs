@@ -20,7 +20,7 @@ using System.Globalization;
 
 namespace Graphics.Objects.ViewModel
 {
-	public class VMAlarm : IAlarmEvent, IOrderedAlarmEvent, IExportToCsv, INotifyPropertyChanged, IComparable, IEquatable<VMAlarm>
+	public partial class VMAlarm : IAlarmEvent, IOrderedAlarmEvent, IExportToCsv, INotifyPropertyChanged, IComparable, IEquatable<VMAlarm>
 	{
 		private IAlarm _alarm;
 #if false // repeat of VMAlarm.cs

@@ -15,7 +15,7 @@ namespace Graphics.Objects.ViewModel
     /// <summary>
     /// Encapsule une alarme pour le ViewModel
     /// </summary>
-    public class VMAlarm : Graphics.Objects.Properties.IAlarmEvent, IOrderedAlarmEvent, IExportToCsv, INotifyPropertyChanged, IComparable, IEquatable<VMAlarm>
+    public partial class VMAlarm : Graphics.Objects.Properties.IAlarmEvent, IOrderedAlarmEvent, IExportToCsv, INotifyPropertyChanged, IComparable, IEquatable<VMAlarm>
     {
         #region Declarations
 
@@ -135,7 +135,7 @@ namespace Graphics.Objects.ViewModel
             get
             {
                 #region Type Alarme Enumeration
-                if (AlarmType == AlarmFields.E_Enumeration)
+                if (AlarmType == AlarmFields.Enumeration)
                 {
                     #region Recherche de l'énumération de l'équipement
                     // The matching enumeration is cached once found. If no configured enumeration
@@ -268,11 +268,11 @@ namespace Graphics.Objects.ViewModel
             #region Affect which time to save
             // Only the time matching the requested state is filled: return-not-acknowledged gets
             // ReturnTime, active-acknowledged gets AckTime, and other states keep only StartTime.
-            if (state == EnumAlarmState.E_RETURN_NON_ACK)
+            if (state == EnumAlarmState.ReturnedUnack)
             {
                 if (m_alarm.ReturnTime != null) { m_alarm.ReturnTime.ValueDateTime = DateTime.Now; }
             }
-            else if (state == EnumAlarmState.E_ACTIF_ACK)
+            else if (state == EnumAlarmState.ActiveAck)
             {
                 if (m_alarm.AckTime != null) { m_alarm.AckTime.ValueDateTime = DateTime.Now; }
             }
@@ -874,7 +874,7 @@ namespace Graphics.Objects.ViewModel
         /// </summary>
         public bool IsEnumeration
         {
-            get { return AlarmType == AlarmFields.E_Enumeration; }
+            get { return AlarmType == AlarmFields.Enumeration; }
         }
         #endregion
 
@@ -974,14 +974,14 @@ namespace Graphics.Objects.ViewModel
                 {
                     // The commentary is shown only in the two acknowledged states. In any other
                     // state it reads as empty, also for export and equality.
-                    if (AlarmStateEnum == EnumAlarmState.E_ACTIF_ACK || AlarmStateEnum == EnumAlarmState.E_RETURN_ACK)
+                    if (AlarmStateEnum == EnumAlarmState.ActiveAck || AlarmStateEnum == EnumAlarmState.ReturnedAck)
                     {
                         return AlarmItem.AckCommentary;
                     }
                 }
                 else if (Alarm != null)
                 {
-                    if (Alarm.AlarmStateEnum == EnumAlarmState.E_ACTIF_ACK || Alarm.AlarmStateEnum == EnumAlarmState.E_RETURN_ACK)
+                    if (Alarm.AlarmStateEnum == EnumAlarmState.ActiveAck || Alarm.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                     {
                         return Alarm.Commentary;
                     }
@@ -1387,7 +1387,7 @@ namespace Graphics.Objects.ViewModel
                         // property reads as E_NO_ALARM.
                         return (EnumAlarmState)AlarmState.ValueInt;
                     }
-                    return EnumAlarmState.E_NO_ALARM;
+                    return EnumAlarmState.None;
                 }
 
                 // Alarm case
@@ -1396,7 +1396,7 @@ namespace Graphics.Objects.ViewModel
                     return Alarm.AlarmStateEnum;
                 }
 
-                return EnumAlarmState.E_NO_ALARM;
+                return EnumAlarmState.None;
             }
             set
             {
@@ -1430,7 +1430,7 @@ namespace Graphics.Objects.ViewModel
                     {
                         return (EnumAlarmState)LastAlarmState.ValueInt;
                     }
-                    return EnumAlarmState.E_NO_ALARM;
+                    return EnumAlarmState.None;
                 }
                 
                 // Alarm case
@@ -1438,7 +1438,7 @@ namespace Graphics.Objects.ViewModel
                 {
                     return Alarm.LastAlarmStateEnum;
                 }
-                return EnumAlarmState.E_NO_ALARM;
+                return EnumAlarmState.None;
             }
             set
             {
@@ -1479,7 +1479,7 @@ namespace Graphics.Objects.ViewModel
 
             // Ack is inverted, not set to true, and only in the two non-acknowledged states, so
             // two calls in such a state cancel out.
-            if (eInitState == EnumAlarmState.E_ACTIF_NON_ACK || eInitState == EnumAlarmState.E_RETURN_NON_ACK)
+            if (eInitState == EnumAlarmState.Active || eInitState == EnumAlarmState.ReturnedUnack)
             {
                 if (Ack == null)
                 {

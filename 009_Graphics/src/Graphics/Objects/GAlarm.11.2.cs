@@ -9,8 +9,6 @@ using Kernel;
 using Kernel.Alarm;
 using Kernel.Tag;
 using WPFHelpers.Controls;
-using WPFToolkit.Extended;
-using WPFToolkit.Extended.Controls;
 
 namespace Graphics.Objects
 {
@@ -38,47 +36,47 @@ namespace Graphics.Objects
                         // Both the column name and its display alias map to the same key.
                         case "PriorityInt":
                         case "Priority":
-                            colsort = p => p.PriorityInt;
+                            colsort = p => (p as ViewModel.VMAlarm)?.PriorityInt;
                             break;
                         case "StartTime":
-                            colsort = p => p.StartTime;
+                            colsort = p => (p as ViewModel.VMAlarm)?.StartTimeDate;
                             break;
                         case "EventTime":
-                            colsort = p => p.EventTime;
+                            colsort = p => (p as ViewModel.VMAlarm)?.EventTime;
                             break;
                         case "Type":
-                            colsort = p => p.Type;
+                            colsort = p => (p as ViewModel.VMAlarm)?.Type;
                             break;
                         case "TagName":
-                            colsort = p => p.TagName;
+                            colsort = p => (p as ViewModel.VMAlarm)?.TagName;
                             break;
                         case "TagDescription":
-                            colsort = p => p.TagDescription;
+                            colsort = p => (p as ViewModel.VMAlarm)?.TagDescription;
                             break;
                         case "AckTime":
-                            colsort = p => p.AckTime;
+                            colsort = p => (p as ViewModel.VMAlarm)?.AckTimeDate;
                             break;
                         case "ReturnTime":
-                            colsort = p => p.ReturnTime;
+                            colsort = p => (p as ViewModel.VMAlarm)?.ReturnTimeDate;
                             break;
                         case "TagValue":
-                            colsort = p => p.TagValue;
+                            colsort = p => (p as ViewModel.VMAlarm)?.TagValue;
                             break;
                         case "Group":
                         case "GroupString":
-                            colsort = p => p.Group;
+                            colsort = p => (p as ViewModel.VMAlarm)?.GroupString;
                             break;
                         case "Message":
                         case "MessageString":
-                            colsort = p => p.Message;
+                            colsort = p => (p as ViewModel.VMAlarm)?.MessageString;
                             break;
                         case "Commentary":
-                            colsort = p => p.Commentary;
+                            colsort = p => (p as ViewModel.VMAlarm)?.Commentary;
                             break;
                         // Unknown column names fall back to Order, so those events keep their own
                         // sequence.
                         default: 
-                            colsort = p => p.Order;
+                            colsort = p => p.OrderTime;
                             break;
                     }
 

@@ -1,7 +1,6 @@
 #region using directives
 
 using Graphics.Objects.Properties;
-using static Kernel.SysUtility;
 using Kernel;
 using System;
 using System.Threading;

@@ -152,7 +152,7 @@ namespace Graphics.Objects
             if (Objects.Properties.GAlarmPropEdit.AlarmTypesPaths.ContainsKey("TAGVALUE"))
             {
                 var tagAlarm = Objects.Properties.GAlarmPropEdit.AlarmTypesPaths["TAGVALUE"];
-                if (alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(p => p.ColumnTag == tagAlarm) != null)
+                if (alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(p => p.Path == tagAlarm) != null)
                     return true;
             }
             return false;
@@ -187,19 +187,19 @@ namespace Graphics.Objects
                         // Polling needs a valid date range; refresh does not, so type 2 restarts
                         // even when the range is invalid.
                         if (isValid)
-                            RestartPolling(true);
+                            RestartBlink(true);
                         break;
                     }
                 case 2:
                     {
-                        RestartRefresh(true);
+                        StartPeriodicReceive(true);
                         break;
                     }
                 case 3:
                     {
-                        RestartRefresh(true);
+                        StartPeriodicReceive(true);
                         if (isValid)
-                            RestartPolling(true);
+                            RestartBlink(true);
                         break;
                     }
             }

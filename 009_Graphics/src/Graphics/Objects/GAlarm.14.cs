@@ -1,7 +1,6 @@
 using ConfigSuite.AttributeHelper;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.GAlarmTagEdit;
 using Kernel;
 using Kernel.Engine;
 using Kernel.Logic;

@@ -97,7 +97,7 @@ namespace Graphics.Objects
             else
                 return false;
 
-            var taEV = eng.CreateEvent(EngEventType.Periodic, TagEventType.ValueUpdated);
+            var taEV = eng.CreateEvent(EngEventType.Periodic, TagEventType.Asynchronous);
             // Id 0 marks the start date and 1 the end date for the handler.
             taEV.Id = isStart ? 0 : 1;
             taEV.Info = new object[] { tagName, alarmConfiguration };

@@ -46,7 +46,7 @@ namespace Graphics.Objects
             {
                 foreach (GAlarmItem item in alarmConfiguration.TagConfig.Items)
                 {
-                    item.Subscribe(this, e, activate, c1dVeelk70());
+                    item.Subscribe(this, e, activate, HasGroupColumn());
                 }
 
                 if (activate)
@@ -68,14 +68,14 @@ namespace Graphics.Objects
                 switch ((AlarmTypes)alarmConfiguration.AlarmType.SelectedIndex)
                 {
                     case AlarmTypes.History:
-                        SubscribeItems(e, activate);
+                        SubscribeAlarmItems(e, activate);
                         break;
                     case AlarmTypes.Event:
-                        RestartRefresh(activate);
+                        StartPeriodicReceive(activate);
                         break;
                     case AlarmTypes.EventAndHistory:
-                        RestartRefresh(activate);
-                        SubscribeItems(e, activate);
+                        StartPeriodicReceive(activate);
+                        SubscribeAlarmItems(e, activate);
                         break;
                 }
             }
@@ -126,7 +126,7 @@ namespace Graphics.Objects
 
                 // Every element must implement IOrderedAlarmEvent, or Cast throws. The field is
                 // replaced by a new collection sorted newest first.
-                alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(listToSort.Cast<IOrderedAlarmEvent>().OrderByDescending(x => x.Date));
+                alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(listToSort.Cast<IOrderedAlarmEvent>().OrderByDescending(x => x.OrderTime));
 
                 // The grid is rebound because the sorted list is a new instance.
                 alarmGrid.ItemsSource = alarmEvents;

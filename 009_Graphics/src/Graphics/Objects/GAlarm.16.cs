@@ -98,11 +98,11 @@ namespace Graphics.Objects
             switch (type)
             {
 				case AlarmTypes.EventAndHistory:
-					SetEventAlarmConfig(false);
+					StartPeriodicReceive(false);
                     RestartBlink(false);
                     break;
 				case AlarmTypes.Event:
-					SetEventAlarmConfig(false);
+					StartPeriodicReceive(false);
                     break;
 				case AlarmTypes.History:
                     RestartBlink(false);

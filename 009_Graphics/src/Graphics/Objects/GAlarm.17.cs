@@ -131,7 +131,7 @@ namespace Graphics.Objects
                 var lastAlarms = alarmEvents;
                 //Always ordering by the most recent
                 alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(
-                    lastAlarms.Cast<IOrderedAlarmEvent>().OrderByDescending(p => p.TimeStamp));
+                    lastAlarms.Cast<IOrderedAlarmEvent>().OrderByDescending(p => p.OrderTime));
                 // The view must be pointed at the new list, since the old one is no longer the
                 // field's value.
                 ANVAd9ABLV.ItemsSource = alarmEvents;
@@ -164,7 +164,7 @@ namespace Graphics.Objects
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             if ((object)ParentDocument != null && ParentDocument.ScreenTags != null)
             {
-                foreach (ScreenTagItem tagItem in ParentDocument.ScreenTags.Items)
+                foreach (Properties.ScreenTagItem tagItem in ParentDocument.ScreenTags.Items)
                 {
                     // Null or empty names are skipped, and the first entry wins for a duplicate
                     // name.

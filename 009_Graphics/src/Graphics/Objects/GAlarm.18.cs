@@ -59,7 +59,7 @@ namespace Graphics.Objects
             // Only the first enumerated match is checked.
             if (enumerator.MoveNext())
             {
-                if (enumerator.Current.ErrorCode.Key == (EnumTagStringErrors.OK))
+                if (enumerator.Current.ErrorCode.Key == (EnumTagStringErrors.NoError))
                 {
 
                     var generalEnumerator = new GeneralTagEnumerator(localString, null);

@@ -88,7 +88,7 @@ namespace Graphics.Objects
                 historyAlarm.Type = generalAlarm.Type;
                 historyAlarm.AlarmType = generalAlarm.AlarmType;
 
-                VMAlarm historyGeneralAlarm = new VMAlarm(historyAlarm, new VMAlarm.AlarmHandler(DispatchAlarmUpdate), alarmConfiguration.AlarmDates);
+                VMAlarm historyGeneralAlarm = new VMAlarm(historyAlarm, new VMAlarm.AlarmHandler(RefreshAlarm), alarmConfiguration.AlarmDates);
 
                 if (ExtensionObservableCollection.ContainsItem(alarmEvents, historyGeneralAlarm))
                 {

@@ -120,6 +120,7 @@ namespace Graphics.Objects
             esignConfig.HasEsign = false;
             alarmConfiguration.setDefaults();
         }
+#if false // repeat of GAlarm.2.3.cs (RefreshAlarm, which its callers now name)
         void DispatchAlarmUpdate(VMAlarm a)
         {
             // Updates are dropped silently until the grid's events, an alarm and a dispatcher all
@@ -138,6 +139,7 @@ namespace Graphics.Objects
 
             });
         }
+#endif
 
         private void OnSelectionChanged(object a, RoutedEventArgs b)
         {

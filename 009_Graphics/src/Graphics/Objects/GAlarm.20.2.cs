@@ -44,7 +44,7 @@ namespace Graphics.Objects
                 lock (dispatcher)
                 {
                     // BeginInvoke queues the status removal without waiting for the UI thread.
-                    Component.Dispatcher.BeginInvoke(new ThreadStart(RemoveQueryingStatus), null);
+                    Component.Dispatcher.BeginInvoke(new ThreadStart(updateEvents), null);
                 }
             }
             catch (OperationCanceledException oce)
@@ -142,7 +142,7 @@ namespace Graphics.Objects
                 {
                     // Unlike the alarm thread, this waits for the UI thread to remove the querying
                     // status.
-                    Component.Dispatcher.Invoke(new ThreadStart(RemoveQueryingStatus), null);
+                    Component.Dispatcher.Invoke(new ThreadStart(updateEvents), null);
                 }
             }
             catch (OperationCanceledException oce)
@@ -282,7 +282,7 @@ namespace Graphics.Objects
                 {
                     // The oldest returned event time becomes the new end bound; a failure here is
                     // only logged and the rows are still added.
-                    endTime = new DateTime(alarms.Min(x => x.DateTimeOfEvent.Ticks));
+                    endTime = new DateTime(alarms.Min(x => x.OrderTime.Ticks));
                 }
                 catch (Exception e)
                 {
@@ -298,7 +298,7 @@ namespace Graphics.Objects
                 }
                 // Rows are added on the UI thread; Invoke blocks this worker until the dispatcher
                 // has run AddNewRow.
-                Component.Dispatcher.Invoke(new DispatchTypes.DispatchCallback(AddNewRow), new object[] { alarms });
+                Component.Dispatcher.Invoke(new Action<AlarmHistItem[]>(AddHistoryItems), new object[] { alarms });
             }
             CheckCancellation(ackCancelToken);
         }

@@ -109,7 +109,7 @@ namespace Graphics.Objects
                     }
                     else
                     {
-                        VMAlarm item = RTVA0CewMj(visAlPr, idAlPr) as VMAlarm;
+                        VMAlarm item = FindMatchingAlarm(visAlPr, idAlPr) as VMAlarm;
                         if (item != null)
                             item.updateProperties(refreshTitle);
                     }
@@ -165,7 +165,7 @@ namespace Graphics.Objects
                 if (AlarmConfiguration.AlarmType.SelectedIndex == 3)
                 {
                     alarmDateFilter = null;
-                    tRWodl5yPc(true);
+                    StartPeriodicReceive(true);
                 }
                 RestartBlink(true);
                 return;
@@ -198,7 +198,7 @@ namespace Graphics.Objects
                 visAlPr.AckCommentary = GetCommentary(tagName, fieldName);
 
                 VMAlarm alarm = new VMAlarm(visAlPr, idAlPr, null, alarmConfiguration.AlarmDates);
-                if (GHTALP5oV1() || alarm.IsEnumeration)
+                if (HasTagValueColumn() || alarm.IsEnumeration)
                 {
                     ITagProperty valueTag = ViewerTagManager.GetTagProperty(alarm.TagName + ";0", false);
                     if (valueTag != null)
@@ -246,7 +246,7 @@ namespace Graphics.Objects
                         alarmEvents.Remove(previous);
                 }
 
-                VMAlarm histAlarm = new VMAlarm((IAlarm)histItem, new VMAlarm.AlarmHandler(DispatchAlarmUpdate), alarmConfiguration.AlarmDates);
+                VMAlarm histAlarm = new VMAlarm((IAlarm)histItem, new VMAlarm.AlarmHandler(RefreshAlarm), alarmConfiguration.AlarmDates);
                 if (!visAlPr.OriginalName.Equals(visAlPr.TagName) || string.IsNullOrEmpty(histAlarm.OriginalName))
                     histAlarm.OriginalName = visAlPr.OriginalName;
 

@@ -112,7 +112,7 @@ namespace Graphics.Objects
                 // Index 3 selects the filtered view, which is refreshed after every item.
                 if (idx != null && idx == 3)
                 {
-                    RefreshAlarmView();
+                    updateEvents();
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace Graphics.Objects
                     alarmEvents.Add(item);
                 }
             }
-            RefreshAlarmView();
+            updateEvents();
         }
 #endif
         #endregion

@@ -33,7 +33,7 @@ namespace Graphics.Objects
                 if (alarmConfiguration.AlarmType.SelectedIndex == 3)
                 {
                     string sortPath = string.IsNullOrEmpty(historyFilter?.SortProperty) ? HistoryFilter.SortProperty : historyFilter.SortProperty;
-                    sortPath = NvLge8g2bi(sortPath, true);
+                    sortPath = ResolveColumnKey(sortPath, true);
                     DataGridColumn sortColumn = alarmGrid?.Columns.FirstOrDefault((DataGridColumn column) => column.SortMemberPath == sortPath);
                     if (sortColumn != null)
                     {
@@ -51,11 +51,11 @@ namespace Graphics.Objects
                 {
                     // Index 0 shows newest first; any other index sorts by Priority ascending and
                     // breaks ties newest first.
-                    enumerable = aux.Cast<IOrderedAlarmEvent>().OrderByDescending<IOrderedAlarmEvent, DateTime>((IOrderedAlarmEvent x) => x.Timestamp);
+                    enumerable = aux.Cast<IOrderedAlarmEvent>().OrderByDescending<IOrderedAlarmEvent, DateTime>((IOrderedAlarmEvent x) => x.OrderTime);
                 }
                 else
                 {
-                    enumerable = aux.Cast<IOrderedAlarmEvent>().OrderBy((IOrderedAlarmEvent x) => x.Priority).ThenByDescending((IOrderedAlarmEvent x) => x.Timestamp);
+                    enumerable = aux.Cast<IOrderedAlarmEvent>().OrderBy((IOrderedAlarmEvent x) => (x as ViewModel.VMAlarm)?.PriorityInt).ThenByDescending((IOrderedAlarmEvent x) => x.OrderTime);
                 }
                 // A new collection replaces the old one, and the grid is rebound to it.
                 alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(enumerable);
@@ -143,7 +143,7 @@ namespace Graphics.Objects
 			// A follow-up shares the alarm's TimeDate and Handle, and its LastAlarmStateEnum must
 			// equal the alarm's current state; only the first TimeDate and Handle match is tested,
 			// so a later matching record is never found.
-			AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) => x.TimeDate == alarm.TimeDate && x.Handle == alarm.Handle);
+			AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) => x.TagName == alarm.TagName && x.AlarmType == alarm.AlarmType);
 			if (composedAlarm != null && alarm.AlarmStateEnum == composedAlarm.LastAlarmStateEnum)
 			{
 				return composedAlarm;
@@ -156,7 +156,7 @@ namespace Graphics.Objects
             if (alarm != null && alarm.AlarmStateEnum != EnumAlarmState.Active)
             {
                 AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) =>
-					x.TimeDate == alarm.TimeDate && x.Handle == alarm.Handle);
+					x.TagName == alarm.TagName && x.AlarmType == alarm.AlarmType);
                 if (composedAlarm != null && alarm.LastAlarmStateEnum == composedAlarm.AlarmStateEnum)
                 {
                     return composedAlarm;

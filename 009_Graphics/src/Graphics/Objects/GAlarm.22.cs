@@ -33,7 +33,7 @@ namespace Graphics.Objects
                 {
                     CheckCancellation(alarmCancelToken);
                     isSorted = true;
-                    QueryAlarms(startDate.Value, endDate.Value);
+                    GetAlarms(startDate.Value, endDate.Value);
 
                     if (alarmConfiguration.AlarmType.SelectedIndex != 3)
                     {
@@ -47,7 +47,7 @@ namespace Graphics.Objects
                             Monitor.Enter(dispatcher, ref lockTaken);
                             // BeginInvoke queues the refresh without waiting. The event loop
                             // instead uses Invoke and blocks until the view has refreshed.
-                            Component.Dispatcher.BeginInvoke(new ThreadStart(RefreshView));
+                            Component.Dispatcher.BeginInvoke(new ThreadStart(SetGridElementValue));
                         }
                         finally
                         {
@@ -126,7 +126,7 @@ namespace Graphics.Objects
                 try
                 {
                     Monitor.Enter(dispatcher, ref lockTaken);
-                    Component.Dispatcher.Invoke(new ThreadStart(RefreshView));
+                    Component.Dispatcher.Invoke(new ThreadStart(SetGridElementValue));
                 }
                 finally
                 {
@@ -292,7 +292,7 @@ namespace Graphics.Objects
                 }
 
                 // Invoke blocks this thread until the view models are built on the UI thread.
-                Component.Dispatcher.Invoke(new Utils.GenericAnyReturn<AlarmHistItem[]>(BuildAlarmViewModels), new object[] { alarms });
+                Component.Dispatcher.Invoke(new Action<AlarmHistItem[]>(BuildAlarmViewModels), new object[] { alarms });
 
             }
             CheckCancellation(alarmCancelToken);

@@ -49,7 +49,7 @@ namespace Graphics.Objects
             // Only non-empty pages are handed to the dispatcher, and Invoke blocks until
             // UpdateEventItems finishes there.
             if (events?.Length > 0)
-                Component.Dispatcher.Invoke(new UpdateEventItemsCallback(UpdateEventItems), events, cancellationToken);
+                Component.Dispatcher.Invoke(new AlarmItemsCallbacks.AlarmItemsHandler(UpdateEventItems), events, cancellationToken);
 
             CheckCancellation(cancellationToken);
         }
@@ -65,7 +65,7 @@ namespace Graphics.Objects
             {
                 var item = alarmItems[i];
 
-                var alarm = new VMAlarm(item, DispatchAlarmUpdate, alarmConfiguration.AlarmDates);
+                var alarm = new VMAlarm(item, RefreshAlarm, alarmConfiguration.AlarmDates);
 
                 string tagType = "";
 
@@ -118,7 +118,7 @@ namespace Graphics.Objects
 
                 // This is raised once per item, not once per batch.
                 if (alarmConfiguration?.AlarmType?.SelectedIndex == 3)
-                    OnAlarmsChanged();
+                    SetGridElementValue();
             }
         }
 
@@ -159,7 +159,7 @@ namespace Graphics.Objects
                 if (cancellationToken.IsCancellationRequested)
                     return;
 
-                var alarm = new VMAlarm(item, DispatchAlarmUpdate, alarmConfiguration.AlarmDates);
+                var alarm = new VMAlarm(item, RefreshAlarm, alarmConfiguration.AlarmDates);
 
                 if (alarms.Contains(alarm))
                 {
@@ -193,7 +193,7 @@ namespace Graphics.Objects
                     Monitor.Exit(alarmItemsCopy);
             }
 
-            OnAlarmsChanged();
+            SetGridElementValue();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Graphics.Objects
                 if (column == null)
                     return;
                 // A missing direction counts as ascending.
-                R0CollMexc(sortPath, !sortDirection.HasValue || sortDirection.Value == ListSortDirection.Ascending);
+                ApplySort(sortPath, !sortDirection.HasValue || sortDirection.Value == ListSortDirection.Ascending);
                 return;
             }
 
@@ -57,13 +57,13 @@ namespace Graphics.Objects
                 if (Order.SelectedIndex == 0)
                 {
                     sorted = from evn in source.Cast<IOrderedAlarmEvent>()
-                             orderby evn.TimeDate descending
+                             orderby evn.OrderTime descending
                              select evn;
                 }
                 else
                 {
                     sorted = from evn in source.Cast<IOrderedAlarmEvent>()
-                             orderby evn.RowIndex, evn.TimeDate descending
+                             orderby (evn as ViewModel.VMAlarm)?.PriorityInt, evn.OrderTime descending
                              select evn;
                 }
 
@@ -72,7 +72,7 @@ namespace Graphics.Objects
                 alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(sorted);
                 ANVAd9ABLV.ItemsSource = alarmEvents;
                 RefreshFilters(false);
-                BIXo7RnU01(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
+                ApplySelectedGridIndex(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
             }
             finally
             {
@@ -131,7 +131,7 @@ namespace Graphics.Objects
         {
             // Only the first entry with the same Tagname and AlarmType is checked; when its
             // LastAlarmStateEnum differs from this item's state, nothing is returned.
-            var ItemFound = result.FirstOrDefault(x => x.Tagname == item.Tagname && x.AlarmType == item.AlarmType);
+            var ItemFound = result.FirstOrDefault(x => x.TagName == item.TagName && x.AlarmType == item.AlarmType);
             if (ItemFound != null && item.AlarmStateEnum == ItemFound.LastAlarmStateEnum)
                 return ItemFound;
             return null;
@@ -142,7 +142,7 @@ namespace Graphics.Objects
             // An UNACKNOWLEDGED item never has a next state.
             if (item != null && item.AlarmStateEnum != EnumAlarmState.Active)
             {
-                var ItemFound = result.FirstOrDefault(x => x.Tagname == item.Tagname && x.AlarmType == item.AlarmType);
+                var ItemFound = result.FirstOrDefault(x => x.TagName == item.TagName && x.AlarmType == item.AlarmType);
                 if (ItemFound != null && item.LastAlarmStateEnum == ItemFound.AlarmStateEnum)
                     return ItemFound;
             }

@@ -16,7 +16,7 @@ namespace Graphics.Objects
                 var s = "";
 
                 // Type 2 never flags a commentary column, even if one is configured.
-                if (alarmConfiguration.AlarmType.SelectedIndex != 2 && alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(x => x.ColumnName.Equals("Commentary") == true) != null)
+                if (alarmConfiguration.AlarmType.SelectedIndex != 2 && alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(x => x.RealPath.Equals("COMMENTARY") == true) != null)
                 {
                     s += "\t" + Name.Text + ".HasColumnCommentary = true;\n";
                 }

@@ -104,7 +104,7 @@ namespace Graphics.Objects
             if (alarmConfiguration.AlarmType.SelectedIndex == 2 || alarmConfiguration.AlarmType.SelectedIndex == 3)
             {
                 alarmDateFilter = null;
-                tRWodl5yPc(true);
+                StartPeriodicReceive(true);
             }
         }
         #endregion

@@ -93,7 +93,7 @@ namespace Graphics.Objects
                 {
                     if (alarmEvents != null)
                     {
-                        list = alarmEvents.ToArray();
+                        list = alarmEvents.OfType<IExportToCsv>().ToArray();
                     }
                     else
                     {
@@ -114,7 +114,7 @@ namespace Graphics.Objects
                         // The visible header row uses the configured field names plus a localized
                         // state title. The field keys passed to each row are built separately
                         // below.
-                        header = string.Join(separator, AlarmConfiguration.GridConfig.ColumnsFields.Select(v => v.FieldName));
+                        header = string.Join(separator, AlarmConfiguration.GridConfig.ColumnsFields.Select(v => v.Header));
                         if (grouped)
                         {
                             header += separator + StringTable.SVAlarm_ExportAlarmsToCsv_Header_State;
@@ -123,7 +123,7 @@ namespace Graphics.Objects
 
                         // Rows look their values up by these keys, so the state column key stays
                         // "STATE" whatever the display language.
-                        customHeader = AlarmConfiguration.GridConfig.ColumnsFields.Select(v => v.FieldName).ToList();
+                        customHeader = AlarmConfiguration.GridConfig.ColumnsFields.Select(v => v.RealPath).ToList();
                         if (grouped)
                         {
                             customHeader.Add("STATE");

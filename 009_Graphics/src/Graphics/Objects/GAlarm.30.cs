@@ -116,7 +116,7 @@ namespace Graphics.Objects
                 Monitor.Enter(_lockHistory, ref lockTaken);
                 foreach (var _alarm in toBeRemoved)
                 {
-                    DispatchAlarmUpdate(_alarm);
+                    RefreshAlarm(_alarm);
                 }
             }
             finally

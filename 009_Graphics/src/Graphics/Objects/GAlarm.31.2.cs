@@ -50,7 +50,7 @@ namespace Graphics.Objects
 
                     // Resubscribes this item with false, as opposed to the true passed after it is
                     // rebound in ApplyAlarmTag.
-                    item.Subscribe(this, h8ecyWiliw, false, GetShieldTags());
+                    item.Subscribe(this, h8ecyWiliw, false, HasGroupColumn());
 
                     List<VMAlarm> alarmData = new List<VMAlarm>();
                     if (alarmEvents == null)
@@ -169,7 +169,7 @@ namespace Graphics.Objects
 
             LoadAlarmFields(showAlarmItem, newTagName);
 
-            showAlarmItem.Subscribe(this, h8ecyWiliw, true, GetShieldTags());
+            showAlarmItem.Subscribe(this, h8ecyWiliw, true, HasGroupColumn());
         }
 
         private void PublishAlarms(List<GAlarmItem> sItems)
@@ -190,7 +190,7 @@ namespace Graphics.Objects
                 // to the UI thread; PublishAlarms can run on another thread.
                 lock ((Component as DispatcherObject).Dispatcher)
                 {
-                    (Component as DispatcherObject).Dispatcher.BeginInvoke(new ThreadStart(RefreshAlarmView), null);
+                    (Component as DispatcherObject).Dispatcher.BeginInvoke(new ThreadStart(updateEvents), null);
                 }
             }
             catch (OperationCanceledException) { }

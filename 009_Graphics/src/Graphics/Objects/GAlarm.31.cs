@@ -61,7 +61,7 @@ namespace Graphics.Objects
                 // view filter below runs either way.
                 if (alarms != null && AlarmConfiguration.GroupHistAlarms.Value)
                     alarms = MergeAlarmHistory(alarms.ToList()).ToArray();
-                alarms = filterHistAlarmsViewAlarms(alarms, true);
+                alarms = FilterItems(alarms, true);
             }
             return alarms;
         }
@@ -82,7 +82,7 @@ namespace Graphics.Objects
 
             events = alarmServiceClient.getEvents(startDate.Value, endDate.Value, filter);
 
-            return filterHistAlarmsViewAlarms(events, false);
+            return FilterItems(events, false);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Graphics.Objects
                 if (File.Exists(path)) File.Delete(path);
 
                 if (alarms == null)
-                    alarms = this.alarmEvents?.ToArray();
+                    alarms = this.alarmEvents?.OfType<IExportToCsv>().ToArray();
 
                 if (alarms != null)
                 {
@@ -114,7 +114,7 @@ namespace Graphics.Objects
                         string strLine;
 
                         strLine = string.Join(separator,
-                            AlarmConfiguration.GridConfig.ColumnsFields.Select(d => d.Item.ToString()));
+                            AlarmConfiguration.GridConfig.ColumnsFields.Select(d => d.Header));
                         if (exportToCsv)
                             strLine = strLine + separator + StringTable.SVAlarm_ExportAlarmsToCsv_Header_State;
                         writer.WriteLine(strLine);

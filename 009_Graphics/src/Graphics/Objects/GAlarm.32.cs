@@ -215,7 +215,7 @@ namespace Graphics.Objects
                 {
                     foreach (ViewModel.VMAlarm alarm in alarms)
                     {
-                        DispatchAlarmUpdate(alarm);
+                        RefreshAlarm(alarm);
                     }
                 }
             }
@@ -309,7 +309,7 @@ namespace Graphics.Objects
                 lock (Component.Dispatcher)
                 {
                     // UpdateView runs later on the UI thread; a cancelled load skips it.
-                    Component.Dispatcher.BeginInvoke(new ThreadStart(UpdateView));
+                    Component.Dispatcher.BeginInvoke(new ThreadStart(SetGridElementValue));
                 }
             }
             catch (OperationCanceledException)

@@ -16,7 +16,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using SYROZA.SymbolFactory.API;
-using WPFToolkit.Extended.Controls;
 
 namespace Graphics.Objects
 {
@@ -29,7 +28,7 @@ namespace Graphics.Objects
             pollTimer.Stop();
             // Pending messages are refreshed on the timer's dispatcher thread, so list changes
             // stay on the UI thread.
-            OnUpdateMessagesInList();
+            RefreshKeepingScroll();
         }
 
 #if false // repeat of GAlarm.35.cs
@@ -51,7 +50,7 @@ namespace Graphics.Objects
         /// </summary>
         private void ReloadAlarms()
         {
-            RunAlarmThread();
+            RunAlarmLoop();
         }
 
         /// <summary>
@@ -59,7 +58,7 @@ namespace Graphics.Objects
         /// </summary>
         private async Task ProcessAlarmsAsync()
         {
-            RunEventThread();
+            RunEventLoop();
         }
         #endregion
     }

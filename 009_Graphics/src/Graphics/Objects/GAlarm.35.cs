@@ -20,7 +20,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
         // Same one-shot stop before logging and refreshing.
         cleanupTimer.Stop();
         RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Info, RuntimeSource.Graphics, "_debounceTimerEvents");
-        RefreshEventsView();
+        RunEventLoop();
     }
 
     private void RefreshAlarmState()

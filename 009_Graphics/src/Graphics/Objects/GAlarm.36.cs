@@ -109,7 +109,7 @@ namespace Graphics.Objects
                     // The event becomes a VMAlarm before the window check, so the check reads its
                     // OrderTime; every early exit below must dispose it unless the list already
                     // holds this exact instance.
-                    var alarm = new VMAlarm(EventItem, Owner.DispatchAlarmUpdate, Owner.alarmConfiguration.AlarmDates);
+                    var alarm = new VMAlarm(EventItem, Owner.RefreshAlarm, Owner.alarmConfiguration.AlarmDates);
                     var inRange = true;
                     // The date window applies only when selector index 3 is chosen; any other
                     // selection accepts every event.

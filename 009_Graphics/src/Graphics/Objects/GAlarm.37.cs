@@ -80,7 +80,7 @@ namespace Graphics.Objects
         /// Not serialized, so the history filter starts empty each time the object is created or
         /// loaded.
         /// </summary>
-        private AlarmHistFilter historyFilter = new AlarmHistFilter();
+        private AlarmHistFilter historyFilter = new AlarmHistFilter(0);
 #endif
 #if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DispatcherTimer pollTimer;
@@ -90,7 +90,9 @@ namespace Graphics.Objects
         /// This is separate from historyFilter above, since C# names are case-sensitive; the two
         /// fields hold distinct instances.
         /// </summary>
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private AlarmHistFilter HistoryFilter = new AlarmHistFilter(0);
+#endif
 #if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private DispatcherTimer blinkTimer;
 #endif
@@ -299,7 +301,9 @@ namespace Graphics.Objects
         private TimeSpan? refreshInterval = null;
 #endif
 
+#if false // field of GAlarm.cs under another name (GAlarm.Fields.cs)
         private bool hasPendingChanges = false;
+#endif
 
 #if false // repeat of GAlarm.cs
         private AlarmServiceClients alarmServiceClient;

@@ -44,7 +44,7 @@ namespace Graphics.Objects
             alarmConfiguration.AlarmDates.IndexCBEnd = AbsolutEnum.Absolut;
             alarmConfiguration.AlarmDates.EndDate = endDate;
 
-            RefreshAlarms();
+            galarmConfigSetProperty();
         }
         /// <summary>
         /// Define the system to alarm with absolut date time
@@ -132,7 +132,7 @@ namespace Graphics.Objects
                     SubscribeTagAndUpdate(engine, true, true, 1, alarmConfiguration.AlarmDates.TagNameStartDate);
                     // The tag branches refresh here themselves, so a call that sets both ends can
                     // refresh more than once.
-                    RefreshAlarms();
+                    galarmConfigSetProperty();
                     break;
                 case 2:
                     // Now mode keeps the keyword in the tag-name field and pins the date to the
@@ -154,7 +154,7 @@ namespace Graphics.Objects
                     alarmConfiguration.AlarmDates.IndexCBEnd = AbsolutEnum.Tag;
                     alarmConfiguration.AlarmDates.TagNameEndDate = endDate;
                     SubscribeTagAndUpdate(engine, true, false, 1, alarmConfiguration.AlarmDates.TagNameEndDate);
-                    RefreshAlarms();
+                    galarmConfigSetProperty();
                     break;
                 case 2:
                     alarmConfiguration.AlarmDates.IndexCBEnd = AbsolutEnum.Now;
@@ -220,7 +220,7 @@ namespace Graphics.Objects
             // The relative reference date is kept in StartDate with the start marked Absolut.
             alarmConfiguration.AlarmDates.IndexCBStart = AbsolutEnum.Absolut;
             alarmConfiguration.AlarmDates.StartDate = date;
-            RefreshAlarms();
+            galarmConfigSetProperty();
             
         }
         /// <summary>
@@ -249,7 +249,7 @@ namespace Graphics.Objects
             {
                 case false:
                     alarmConfiguration.AlarmDates.DateRelative = period;
-                    RefreshAlarms();
+                    galarmConfigSetProperty();
                     break;
             }
 
@@ -318,7 +318,7 @@ namespace Graphics.Objects
                     Log(MessageSeverity.Warning, RuntimeSource.Project, string.Format(ConfigSuite.Internationalization.StringTable.Alarm_IsForwardDisabled, Name.Text));
             }
 
-            RefreshAlarms();
+            galarmConfigSetProperty();
 
         }
         /// <summary>

@@ -39,7 +39,7 @@ public void SetRelativeDate(string date)
  // a live value and is passed to ValidTag.
  if(!System.DateTime.TryParse(date, out d))
  {
- ValidTag(date);
+ ApplyStartDateSetting(date);
  }
  else
  SetRelativeDate(d);
@@ -168,7 +168,7 @@ public void SetRelativeDatePeriod(string date, System.TimeSpan period)
  // if ValidTag accepts the text.
  if(!System.DateTime.TryParse(date, out d))
  {
- if(!ValidTag(date))
+ if(!ApplyStartDateSetting(date))
  {
  return;
  }
@@ -190,7 +190,7 @@ public void SetRelativeDatePeriod(string date, string period)
  // period text are left to SetRelativePeriod(string).
  if(!System.DateTime.TryParse(date, out d))
  {
- if(!ValidTag(date))
+ if(!ApplyStartDateSetting(date))
  {
  return;
  }
@@ -215,7 +215,7 @@ public void SetRelativeDatePeriod(string date, double period)
 
  if(!System.DateTime.TryParse(date, out d))
  {
- if(!ValidTag(date))
+ if(!ApplyStartDateSetting(date))
  {
  return;
  }
@@ -277,7 +277,7 @@ public void SetRelativeDatePeriod(string date, System.TimeSpan period, bool isBa
  // start date is skipped.
  if(!System.DateTime.TryParse(date, out d))
  {
- if(!ValidTag(date))
+ if(!ApplyStartDateSetting(date))
  {
  return;
  }
@@ -297,7 +297,7 @@ public void SetRelativeDatePeriod(string date, string period, bool isBackward, b
  // ValidTag returns with no change.
  if(!System.DateTime.TryParse(date, out d))
  {
- if(!ValidTag(date))
+ if(!ApplyStartDateSetting(date))
  {
  return;
  }

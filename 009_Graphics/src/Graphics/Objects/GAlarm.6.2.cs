@@ -59,7 +59,7 @@ namespace Graphics.Objects
                 {
                     HistoryFilter.Offset = 0;
                     DisposeAndClearAlarms();
-                    ReloadHistory();
+                    RunEventLoop();
                 }
             }
 

@@ -36,7 +36,7 @@ namespace Graphics.Objects
 
 			if (!IsSubscribed)
 			{
-				VMAlarm dummyTag = new VMAlarm(Kernel.Alarm.EnumAlarmState.Active, new VMAlarm.AlarmHandler(DispatchAlarmUpdate), alarmConfiguration.AlarmDates);
+				VMAlarm dummyTag = new VMAlarm(Kernel.Alarm.EnumAlarmState.Active, new VMAlarm.AlarmHandler(RefreshAlarm), alarmConfiguration.AlarmDates);
 
 				// Only one equal entry is kept in the list; a duplicate is disposed instead.
 				if (!ExtensionObservableCollection.ContainsItem(alarmEvents, dummyTag))

@@ -73,5 +73,10 @@ namespace Graphics.Objects
         private ref CancellationToken ackCancelToken => ref alarmCancelToken;
         private ref CancellationTokenSource refreshCancelSource => ref cancelSource;
         private ref CancellationToken eventCancelToken => ref cancellationToken;
+        private ref bool hasPendingChanges => ref ReloadPending;
+        // The events' paging filter (GAlarm.37.cs's HistoryFilter, read by getEvents).
+        private ref AlarmHistFilter HistoryFilter => ref eventFilter;
+        private ref GFont gFont => ref font;
+        private ref GPropCombo alarmTypeCombo => ref alarmType;
     }
 }

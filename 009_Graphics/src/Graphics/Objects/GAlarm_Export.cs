@@ -41,7 +41,7 @@ public partial class GAlarm
             alarmHistItems = GetAlarmHistory();
             if (alarmHistItems is null)
                 alarmHistItems = Array.Empty<Kernel.Alarm.AlarmHistItem>();
-            result = ExportAlarmHistCsv(filePath, true, alarmHistItems.OrderByDescending(x => x.TimestampEvent).ToArray());
+            result = ExportToCsv2(filePath, true, alarmHistItems.OrderByDescending(x => x.OrderTime).ToArray());
             return result;
         }
 
@@ -50,7 +50,7 @@ public partial class GAlarm
             eventItems = GetEvents();
             if (eventItems is null)
                 eventItems = Array.Empty<Kernel.Alarm.EventItem>();
-            result = ExportAlarmHistCsv(filePath, false, eventItems.OrderByDescending(x => x.TimestampEvent).ToArray());
+            result = ExportToCsv2(filePath, false, eventItems.OrderByDescending(x => x.OrderTime).ToArray());
             return result;
         }
 
@@ -58,7 +58,7 @@ public partial class GAlarm
         // These rows keep the order GetSelectedAlarms returns and are not re-sorted.
         if (type != 3)
         {
-            result = ExportAlarmHistCsv(filePath, true, GetSelectedAlarms());
+            result = ExportToCsv2(filePath, true, GetSelectedAlarms());
             return result;
         }
 
@@ -72,7 +72,7 @@ public partial class GAlarm
         allItems.AddRange(alarmHistItems);
         allItems.AddRange(eventItems);
         // Cast throws InvalidCastException if a merged item does not implement IExportToCsv.
-        result = ExportAlarmHistCsv(filePath, true, allItems.OrderByDescending(x => x.TimestampEvent).Cast<Kernel.Alarm.IExportToCsv>().ToArray());
+        result = ExportToCsv2(filePath, true, allItems.OrderByDescending(x => x.OrderTime).Cast<Kernel.Alarm.IExportToCsv>().ToArray());
         return result;
         
     }
@@ -95,7 +95,7 @@ public partial class GAlarm
     private Kernel.Alarm.AlarmHistFilter CloneFilter(Kernel.Alarm.AlarmHistFilter? filters)
     {
         // Limit and Offset are 0 and sorting is blank; keys compare case-insensitively.
-        var result = new Kernel.Alarm.AlarmHistFilter
+        var result = new Kernel.Alarm.AlarmHistFilter(0)
             {
                 Limit = 0,
                 Offset = 0,

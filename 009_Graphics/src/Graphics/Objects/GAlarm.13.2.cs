@@ -138,6 +138,7 @@ namespace Graphics.Objects
 			return clone;
 		}
 #endif
+#if false // repeat of GAlarm.14.cs's SubscribeAlarmItems, which the callers use
 		private void SubscribeItems(Kernel.Engine.IEngine engine, bool offset)
 		{
 			// Polling is restarted before the items subscribe, so when offset is true a fresh
@@ -148,6 +149,7 @@ namespace Graphics.Objects
 			foreach (var item in (System.Collections.ObjectModel.Collection<Graphics.Objects.Properties.GAlarmItem>)alarmConfiguration.TagConfig.Items)
 				item.Subscribe(this, engine, offset, ParentDocument.ScreenTags);
 		}
+#endif
 		/// <summary>
 		/// When enable is true, any running reload is cancelled and a new ReloadAlarms task is
 		/// started with a fresh token. When it is false, the current token is only cancelled.

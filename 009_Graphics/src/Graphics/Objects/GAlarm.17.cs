@@ -208,7 +208,7 @@ namespace Graphics.Objects
                 // Stream name is Name.Text, an underscore, then the hash code, e.g.
                 // "AlarmView_4711".
                 alarmServiceClient.CheckEventsStream(string.Concat(Name.Text, "_", this.GetHashCode().ToString()));
-                alarmServiceClient.OnReceiveEventItemEvent += new AlarmServiceClients.OnReceiveEventItemHandler(HandleAlarmEvent);
+                alarmServiceClient.OnReceiveEventItemEvent += new AlarmServiceClients.OnReceiveEventItemHandler(ApplyEventItem);
             }
         }
     }

@@ -28,6 +28,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GAlarm.17.2.cs's ApplyEventItem, to which StartAlarmClient is pointed
         void HandleAlarmEvent(object o)
         {
             if (o is EventItem eventItem)
@@ -47,7 +48,9 @@ namespace Graphics.Objects
             if (o is IDisposable disposableObject)
                 disposableObject.Dispose();
         }
+#endif
 
+#if false // repeat of GAlarm.17.2.cs's FindTag, to which the callers are pointed
         ITag FindTagByName(string strTagAdress)
         {
             string localString = strTagAdress;
@@ -78,7 +81,9 @@ namespace Graphics.Objects
             enumerator.Dispose();
             return null;
         }
+#endif
 
+#if false // nothing calls it; the twin of GAlarm.17.2.cs's FindMatchingAlarm
         IOrderedAlarmEvent GetMessageMapping(GAlarmItem item, int IDGroup)
         {
             IOrderedAlarmEvent returnVal;
@@ -101,5 +106,6 @@ namespace Graphics.Objects
 
             return returnVal;
         }
+#endif
     }
 }

@@ -107,10 +107,10 @@ namespace Graphics.Objects
             // under its lock.
             List<IOrderedAlarmEvent> list = new List<IOrderedAlarmEvent>(alarmEvents);
             list.Add(a);
-            // Sorts by state rank ascending, then newest first. OrderBy is stable, so the new
+            // Sorts by priority ascending (index 1 is AlarmOrder.Priority), then newest first. OrderBy is stable, so the new
             // alarm, added last, goes after existing alarms with equal keys.
             var sortedQuery = from item in list.Cast<IOrderedAlarmEvent>()
-                              orderby GAlarmWndCtxStateToInt(item.AlarmState) ascending, item.Time descending
+                              orderby ((item as VMAlarm)?.PriorityInt ?? 0) ascending, item.OrderTime descending
                               select item;
 
             ObservableCollection<IOrderedAlarmEvent> sorted = new ObservableCollection<IOrderedAlarmEvent>(sortedQuery);

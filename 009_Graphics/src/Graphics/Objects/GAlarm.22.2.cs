@@ -209,9 +209,11 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GAlarm.24.cs's CmpSerialize (one OnSerializing a type)
         [OnSerializing]
         private void PrepareForSerialization(StreamingContext context)
         {
         }
+#endif
     }
 }

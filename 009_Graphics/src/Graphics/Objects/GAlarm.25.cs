@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.Serialization;
-using Graphics.ConverterValue;
 using Graphics.Objects.Properties;
 using Kernel.Clients;
 using Kernel.Tag;
-using Kernel.TagAlarm;
 
 namespace Graphics.Objects
 {
@@ -23,9 +21,8 @@ namespace Graphics.Objects
                 alarmServiceClient = new AlarmServiceClients();
             if (esignConfig is null)
                 esignConfig = new GEsignConfig() { HasEsign = false };
-            if (esignConfig is not null && esignConfig.Esign is null)
+            // GEsignConfig has no Esign part (GAlarm.23.2.cs sets only the font's default size here).
             {
-                esignConfig.Esign = new GEsign();
                 if (gFont != null && gFont.Size == 0)
                     gFont.Size = 12;
             }

@@ -37,7 +37,7 @@ namespace Graphics.Objects
 
                     // Fills all three strings by reference; the column info and header text come
                     // from here.
-                    GetHeaderText(ref headerText, ref headerLenght, ref eventDataContext);
+                    RetrieveHeaders(ref headerText, ref headerLenght, ref eventDataContext);
 
                     // Statement order matters: both header properties must be set before draw()
                     // runs.
@@ -204,7 +204,7 @@ namespace Graphics.Objects
                 eventFilter.Filters.Clear();
                 eventFilter.Offset = 0;
                 ClearAlarmList();
-                ReloadEvents();
+                RunEventLoop();
             }
         }
         #endregion

@@ -142,7 +142,7 @@ namespace Graphics.Objects
                 SetAbsolutStartDate(DateTime.Now);
                 return true;
             }
-            if (FindTagByName(date) != null)
+            if (FindTag(date) != null)
             {
                 // Index 1 means the start date comes from a tag. The old tag is unsubscribed
                 // before its name is overwritten, or its subscription could no longer be released.
@@ -176,7 +176,7 @@ namespace Graphics.Objects
                 SetAbsolutEndDate(DateTime.Now);
                 return true;
             }
-            if (FindTagByName(date) != null)
+            if (FindTag(date) != null)
             {
                 // Index 1 means the end date comes from a tag. The old tag is unsubscribed before
                 // its name is overwritten, or its subscription could no longer be released.

@@ -170,7 +170,7 @@ namespace Graphics.Objects
 
             // Cancel first, so a load in progress stops and ApplyItems clears isSorted in its
             // finally block.
-            CancelLoading();
+            blinkTokenSource?.Cancel(); // the source of alarmCancelToken, which RunAlarmLoop checks
 
             // wait until the running load is finished
             while (isSorted)

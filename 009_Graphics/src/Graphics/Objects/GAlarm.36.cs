@@ -10,6 +10,7 @@ namespace Graphics.Objects
 {
     public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHandler
     {
+#if false // nothing creates it (its other half, in GAlarm.35.2.cs, stands in #if false too)
         private sealed partial class AlarmHolder
         {
             internal bool MatchesPriority(object value)
@@ -21,6 +22,7 @@ namespace Graphics.Objects
                 return value.ToString().ToLower() == Alarm.PriorityInt.ToString().ToLower();
             }
         }
+#endif
 
         private sealed class AlarmFilterContext
         {
@@ -76,6 +78,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // nothing creates it (GAlarm.35.2.cs's stands in #if false too)
         private sealed class PropertyChangedRelay
         {
             public GAlarm Owner;
@@ -89,6 +92,7 @@ namespace Graphics.Objects
                 Owner.RaisePropertyChanged(Sender, Args);
             }
         }
+#endif
 
         private sealed class PropItemPathFilter
         {

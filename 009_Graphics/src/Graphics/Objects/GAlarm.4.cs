@@ -77,7 +77,7 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    if (FindTagByName(startDate) is not null)
+                    if (FindTag(startDate) is not null)
                     {
                         periodtype = 1;
                     }
@@ -104,7 +104,7 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    if (FindTagByName(endDate) is not null)
+                    if (FindTag(endDate) is not null)
                     {
                         donbeEndDate = 1;
                     }

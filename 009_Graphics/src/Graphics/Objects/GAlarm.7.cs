@@ -24,7 +24,6 @@ using Parameter = DynamicExpresso.Parameter;
 using TextBlock = System.Windows.Controls.TextBlock;
 using TextBox = System.Windows.Controls.TextBox;
 
-using XmlAttributeProperty = Graphics.Objects.ViewModel.XmlAttributeProperty;
 
 #pragma warning disable S125, S1871, S1135 // Sections of code should not be commented out
 #pragma warning disable S1104 // Fields should not have public accessibility

@@ -279,7 +279,7 @@ namespace Graphics.Objects
                                     // Descriptions are looked up only for tags expanded from a
                                     // group. Single entries keep the description they already
                                     // carry.
-                                    var tagProperty = ViewerTagManager.GetTagProperty(alarmGroupItemTag.TagName, GTagProperty.Description, false);
+                                    var tagProperty = ViewerTagManager.GetTagProperty(alarmGroupItemTag.TagName, (int)PropArrayNames.Description, false);
 
                                     if (tagProperty != null)
                                     {

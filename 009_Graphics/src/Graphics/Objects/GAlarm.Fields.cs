@@ -31,6 +31,7 @@ namespace Graphics.Objects
         private ref CollectionView MbocOeLtHO => ref alarmView;
         private ref CollectionView view => ref alarmView;
         private ref ObservableCollection<IOrderedAlarmEvent> LOFVJocoR5 => ref historyAlarmEvents;
+        private ref ObservableCollection<IOrderedAlarmEvent> alarmRows => ref historyAlarmEvents;
         private ref ObservableCollection<IOrderedAlarmEvent> pendingAlarms => ref newAlarms;
 
         // The saved settings, under GAlarm.37.cs's names and the scrambled ones.

@@ -12,7 +12,6 @@ using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Alarm;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
-using Microsoft.Windows.Controls.PropertyGrid.Editors;
 using ConfigSuite.AttributeHelper;
 using ConfigSuite.Internationalization;
 using Kernel.Tag;

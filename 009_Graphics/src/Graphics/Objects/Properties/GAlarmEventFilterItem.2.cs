@@ -123,6 +123,7 @@ namespace Graphics.Objects.Properties
         }
 #endif
 
+#if false // repeat of GAlarmEventFilterItem.cs's OnDeserialized (one OnDeserialized a type)
         /// <summary>
         /// Runs after loading, because a missing or null member in the stored data leaves the field
         /// null; this fills in an empty header and the "Group" type.
@@ -134,6 +135,7 @@ namespace Graphics.Objects.Properties
             if (header == null) header = "";
             if (type == null) type = "Group";
         }
+#endif
 
 #if false // repeat of GAlarmEventFilterItem.cs
         private void RaisePropertyChanged(string propertyName)

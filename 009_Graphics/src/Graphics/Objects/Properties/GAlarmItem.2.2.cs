@@ -52,9 +52,10 @@ namespace Graphics.Objects.Properties
                 // The name gets a "#" prefix before it is enumerated, so the screen-local check
                 // runs on the placeholder form of tagName. The first member that is valid in
                 // ScreenTagDic makes the result true. An empty enumeration gives false.
-                foreach (var imember in new Kernel.Tag.ScreenTagEnumerator("#" + tagName))
+                using var members = new Kernel.Tag.ScreenTagEnumerator("#" + tagName);
+                while (members.MoveNext())
                 {
-                    if (imember.IsValid(ScreenTagDic))
+                    if (members.Current.IsValid(ScreenTagDic))
                     {
                         // The result is also stored in isUpdating, so every read of this property
                         // overwrites that field.
@@ -137,9 +138,10 @@ namespace Graphics.Objects.Properties
             // unchanged.
             if (ScreenTagDic != null)
             {
-                foreach (var imember in new Kernel.Tag.ScreenTagEnumerator(name))
+                using var members = new Kernel.Tag.ScreenTagEnumerator(name);
+                while (members.MoveNext())
                 {
-                    if (imember.IsValid(ScreenTagDic))
+                    if (members.Current.IsValid(ScreenTagDic))
                     {
                         // Every leading "#" is removed, so "##x" becomes "x". A later valid member
                         // finds nothing left to strip, so the loop has no further effect.

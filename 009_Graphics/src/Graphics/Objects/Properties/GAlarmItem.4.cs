@@ -117,7 +117,7 @@ namespace Graphics.Objects.Properties
 
                     if (IsPropEnabled(alarmType))
                     {
-                        A1petwoiQo(handler, eng, activate, alarmType, subscribeGroupProp);
+                        SubscribeAlarmProperties(handler, eng, activate, alarmType, subscribeGroupProp);
                         // Keys 128 and 256 go to updateBool and the rest to update. UpdateAlarm
                         // repeats this split, so change both together.
                         switch (alarmType)

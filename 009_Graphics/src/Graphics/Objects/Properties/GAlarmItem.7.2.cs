@@ -46,8 +46,8 @@ namespace Graphics.Objects.Properties
                 // makes the groups differ in shape.
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -55,25 +55,25 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLoLo.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
                 // Dictionary.Add throws if the key already exists. The call before this block must
                 // therefore leave keys 1 to 512 absent, or a second build will fail here.
-                alarmProperties.Add(1, props);
+                alarmProperties.Add((int)AlarmFields.LoLo, props);
             }
 
 
             #endregion
 
             #region Lo
-            // Same layout as LoLo, stored under key 2.
+            // Same layout as LoLo, stored under AlarmFields.Lo.
             if (Lo.Value && tag.LimitAlarmLo != null)
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -81,21 +81,21 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmLo.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
-                alarmProperties.Add(2, props);
+                alarmProperties.Add((int)AlarmFields.Lo, props);
             }
             #endregion
 
             #region Hi
-            // Same layout as LoLo, stored under key 4.
+            // Same layout as LoLo, stored under AlarmFields.Hi.
             if (Hi.Value && tag.LimitAlarmHi != null)
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -103,22 +103,22 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHi.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
-                alarmProperties.Add(4, props);
+                alarmProperties.Add((int)AlarmFields.Hi, props);
             }
             #endregion
 
             #region HiHi
 
-            // Same layout as LoLo, stored under key 8.
+            // Same layout as LoLo, stored under AlarmFields.HiHi.
             if (HiHi.Value && tag.LimitAlarmHiHi != null)
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -126,10 +126,10 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.LimitAlarmHiHi.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
-                alarmProperties.Add(8, props);
+                alarmProperties.Add((int)AlarmFields.HiHi, props);
             }
             #endregion
 
@@ -140,8 +140,8 @@ namespace Graphics.Objects.Properties
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -149,7 +149,7 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.DeviationAlarm.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
                 alarmProperties.Add(16, props);
@@ -162,8 +162,8 @@ namespace Graphics.Objects.Properties
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -171,7 +171,7 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.FreezeAlarm.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
                 alarmProperties.Add(32, props);
@@ -185,8 +185,8 @@ namespace Graphics.Objects.Properties
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>()
                 {
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -194,7 +194,7 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.WatchDogAlarm.Type}.IsEnabled"), "IsEnabled", true, false)
                 };
 
                 alarmProperties.Add(64, props);
@@ -209,8 +209,8 @@ namespace Graphics.Objects.Properties
             if (Enumeration.HasValue && Enumeration.Value && tag.EnumerationAlarm != null)
             {
                 List<GAlarmTagProperty> props = new List<GAlarmTagProperty>(){
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.State"), nameof(IAlarm.State), false, true),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.LastState"), nameof(IAlarm.LastState), false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.State"), "State", false, true),
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.LastState"), "LastState", false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.StartTime"), nameof(IAlarm.StartTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.ReturnTime"), nameof(IAlarm.ReturnTime), false, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.AckTime"), nameof(IAlarm.AckTime), false, true),
@@ -218,7 +218,7 @@ namespace Graphics.Objects.Properties
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.Group"), nameof(IAlarm.Group), true, true),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.Priority"), nameof(IAlarm.Priority), true, false),
                     new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.Message"), nameof(IAlarm.Message), true, false),
-                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.IsEnabled"), nameof(IAlarm.IsEnabled), true, false)
+                    new GAlarmTagProperty(tag.GetPropertyIndex($"{tag.EnumerationAlarm.Type}Enumeration.IsEnabled"), "IsEnabled", true, false)
                 };
 
                 // Key 512 leaves a gap after 64, so these keys can be combined as single bits. Any

@@ -175,7 +175,7 @@ namespace Graphics.Objects.Properties
         {
             if (!alarmProperties.ContainsKey(alarmType)) return null;
             GAlarmTagProperty oGAlarmTagProperty = alarmProperties[alarmType].FirstOrDefault(a =>a.Name == propertyName);
-            if (oGAlarmTagProperty == null) return null;
+            if (oGAlarmTagProperty.Name == null) return null; // none found: the default of the struct
             return Kernel.Tag.ViewerTagManager.GetTagProperty(tagFullName, oGAlarmTagProperty.Index, true);
         }
 
@@ -197,7 +197,7 @@ namespace Graphics.Objects.Properties
                     if (oTagEnumerator.MoveNext() && oTagEnumerator.Current != null)
                     {
                         // Any parse result other than valid adds one error and stops validation.
-                        if (oTagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.ENUM_TAG_STRING_VALID)
+                        if (oTagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                         {
                             errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error,
                                                   String.Format("{0} - {1}", oTagEnumerator.Current.ErrorCode.Key, oTagEnumerator.Current.ErrorCode.Value), objectName, propertyName), fileName));

@@ -21,16 +21,20 @@ namespace Graphics.Objects.Properties
         [DataMember(Name = "TagDescription")]
         private string tagDescription;
 #endif
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         [DataMember(Name = "AckCommentary")]
         private string m_ackCommentary;
         [DataMember(Name = "TagFullName")]
         private string m_tagFullName;
+#endif
 #if false // repeat of GAlarmItem.10.cs
         [DataMember(Name = "Fields")]
         private AlarmFields alarmFields;
 #endif
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         [DataMember(Name = "AlarmProperties")]
         private Dictionary<int, List<GAlarmTagProperty>> m_alarmTagProperties;
+#endif
 #if false // repeat of GAlarmItem.10.cs
         [DataMember(Name = "IsGroup")]
         private bool isGroup;
@@ -41,30 +45,38 @@ namespace Graphics.Objects.Properties
         /// These fields are not persisted. DataContractSerializer runs no constructor, so after
         /// load they hold defaults: tagValue and tagType are null, not "".
         /// </summary>
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         private ITag resolvedTag;
         private bool screenTagFound;
         private Dictionary<ITagProperty, IEvent> propertySubscriptions;
         private bool isInitialized;
+#endif
 #if false // repeat of GAlarmItem.10.cs
         private string tagValue;
 #endif
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         private Dictionary<string, string> propertyMap;
         private string originalName;
+#endif
 #if false // repeat of GAlarmItem.10.cs
         private string tagType;
         [DataMember(Name = "HasError")]
         private bool hasError;
 #endif
 
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         [DataMember(Name = "ShowTagPicker")]
         private Visibility showTagPickerValue;
         private PropertyChangedEventHandler propertyChanged;
+#endif
 #if false // repeat of GAlarmItem.10.cs
         private bool inUndoRedo;
         private PropertyChangingEventHandler propertyChangingHandler;
         private bool? alarmState;
 #endif
+#if false // twin of GAlarmItem.10.cs's field, named in GAlarmItem.Fields.cs
         private bool isDisposed;
+#endif
 
 #if false // repeat of GAlarmItem.10.cs
         public GAlarmItem()

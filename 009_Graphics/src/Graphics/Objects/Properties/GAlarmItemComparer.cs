@@ -1,5 +1,3 @@
-using GOperationResult = Kernel.Core.OperationResult;
-
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

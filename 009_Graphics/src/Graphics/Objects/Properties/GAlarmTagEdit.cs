@@ -615,6 +615,7 @@ namespace Graphics.Objects.Properties
 
         #region dotNet Attributes
 
+#if false // repeat of GAlarmTagEdit.2.cs's OnDeserialized (one OnDeserialized a type)
         /// <summary>
         /// Keeps a snapshot of the loaded items as InitialTags. The list is new, but it holds the
         /// same item objects.
@@ -624,6 +625,7 @@ namespace Graphics.Objects.Properties
         {
             this.initialTags = this.items != null ? new List<GAlarmItem>(this.items) : new List<GAlarmItem>();
         }
+#endif
 
         #endregion
 

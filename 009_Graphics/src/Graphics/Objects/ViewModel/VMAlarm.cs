@@ -607,7 +607,7 @@ namespace Graphics.Objects.ViewModel
             }
             else if (Alarm != null)
             {
-                Alarm.MessageString = reset ? message : TagManager.ChangeTagsNameToValue(message);
+                SetAlarm(a => a.MessageString = reset ? message : TagManager.ChangeTagsNameToValue(message), h => h.MessageString = reset ? message : TagManager.ChangeTagsNameToValue(message));
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace Graphics.Objects.ViewModel
                 }
                 else if (Alarm != null)
                 {
-                    Alarm.TagValue = value;
+                    SetAlarm(a => a.TagValue = value, h => h.TagValue = value);
                 }
                 OnPropertyChanged("TagValue");
             }
@@ -1102,7 +1102,7 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.StartTimeDate = value.Value;
+                    SetAlarm(a => a.StartTimeDate = value.Value, h => h.StartTimeDate = value.Value);
                 }
             }
         }
@@ -1147,7 +1147,7 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.ReturnTimeDate = value.Value;
+                    SetAlarm(a => a.ReturnTimeDate = value.Value, h => h.ReturnTimeDate = value.Value);
                 }
             }
         }
@@ -1194,7 +1194,7 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.AckTimeDate = value.Value;
+                    SetAlarm(a => a.AckTimeDate = value.Value, h => h.AckTimeDate = value.Value);
                 }
             }
         }
@@ -1244,12 +1244,12 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.PriorityInt = value;
+                    SetAlarm(a => a.PriorityInt = value, h => h.PriorityInt = value);
                 }
                 // Event case
                 else if (Event != null)
                 {
-                    Event.PriorityInt = value;
+                    if (Event is EventItem e) e.PriorityInt = value;
                 }
             }
         }
@@ -1307,12 +1307,12 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.MessageString = value;
+                    SetAlarm(a => a.MessageString = value, h => h.MessageString = value);
                 }
                 // Event case
                 else if (Event != null)
                 {
-                    Event.MessageString = value;
+                    if (Event is EventItem e) e.MessageString = value;
                 }
             }
         }
@@ -1361,12 +1361,12 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.GroupString = value;
+                    SetAlarm(a => a.GroupString = value, h => h.GroupString = value);
                 }
                 // Event case
                 else if (Event != null)
                 {
-                    Event.GroupString = value;
+                    if (Event is EventItem e) e.GroupString = value;
                 }
             }
         }
@@ -1411,7 +1411,7 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.AlarmStateEnum = value;
+                    SetAlarm(a => a.AlarmStateEnum = value, h => h.AlarmStateEnum = value);
                 }
             }
         }
@@ -1453,7 +1453,7 @@ namespace Graphics.Objects.ViewModel
                 // Alarm case
                 else if (Alarm != null)
                 {
-                    Alarm.LastAlarmStateEnum = value;
+                    SetAlarm(a => a.LastAlarmStateEnum = value, h => h.LastAlarmStateEnum = value);
                 }
             }
         }
@@ -1781,7 +1781,7 @@ namespace Graphics.Objects.ViewModel
                 // assignment has no effect.
                 if (m_event != null)
                 {
-                    m_event.EventTime = value.Value;
+                    if (m_event is EventItem e) e.EventTime = value.Value;
                 }
             }
         }

@@ -19,22 +19,28 @@ using Kernel.Logic;
 
 namespace Graphics.Objects.ChartObjects
 {
-    [DataContract(Name = "GBarGraph", Namespace = "Graphics.Objects.ChartObjects")]
-    [AttributeDisplayName("DisplayName_GBarGraph")]
     public partial class GBarGraph : GAbstractGraph
     {
         #region Fields
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private Dispatcher chartDispatcher;
+#endif
 #if false // repeat of GBarGraph.8.cs
         private CancellationTokenSource cancellationSource;
         private CancellationToken cancellationToken;
 #endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private bool isReloading;
+#endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private List<DataPointSeries> seriesList;
+#endif
 
+#if false // the fields of GBarGraph.8.cs under this version's names (GBarGraph.Members.cs binds the names to them)
         private ExponentialToDoubleConverter exponentialConverter;
+#endif
         #endregion
 
         #region Properties

@@ -9,7 +9,6 @@ using Kernel.History;
 using Kernel.Tag;
 using ScottPlot;
 using ScottPlot.AxisRules;
-using ScottPlot.Control;
 using ScottPlot.Plottables;
 using ScottPlot.WPF;
 using System;
@@ -64,7 +63,7 @@ namespace Graphics.Objects.Trend
             p.InitScottPlotSource();
 
             // A null history array gives an empty array, so the pen starts with no points.
-            var items = vetAll?.Where(it => it.ID == p.ID).ToArray() ?? new HistoryItem[0];
+            var items = vetAll?.Where(it => it.TagName == p.Tag).ToArray() ?? new HistoryItem[0];
 
             p.CheckScottPlotValuesLength(items.Length);
 
@@ -265,6 +264,7 @@ namespace Graphics.Objects.Trend
         }
 
 
+#if false // another version of ScheduleSpcRefresh (TrendScottPlotObject.9): it draws control limits (UCL, LCL) through a pen editor (Pena.Editor, SourcePen, TrySetUclLcl) that no part declares
         /// <summary>
         /// Redraws the UCL and LCL lines of a pen's SPC pens on the dispatcher. Pens without an
         /// entry in DicPenasSpc are skipped. Exceptions from TrySetUclLcl are swallowed, so a
@@ -334,6 +334,7 @@ namespace Graphics.Objects.Trend
                 }
             }));
         }
+#endif
 
         /// <summary>
         /// Replaces the SPC pen's points with one horizontal line at value. The line spans only the

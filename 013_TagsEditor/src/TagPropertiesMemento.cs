@@ -3,7 +3,6 @@ using Memento;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TagsEditor.Models;
 
 internal abstract class TagPropertiesMemento : IMemento<Dictionary<string, ICommonTagProperty>>
 {

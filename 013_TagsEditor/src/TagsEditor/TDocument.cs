@@ -13,7 +13,6 @@ using WPFHelpers.Dialogs;
 using ConfigSuite.Internationalization;
 using System.Windows;
 using Kernel.Messages;
-using AutoCompleteBox;
 using System.Runtime.Serialization;
 using TagsEditor.Controls;
 using TagsEditor.Controls.TagsList;

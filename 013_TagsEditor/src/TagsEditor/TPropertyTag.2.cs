@@ -1,7 +1,6 @@
 using Kernel.DataExchange;
 using System.Collections.Generic;
 using System.Linq;
-using Kernel.UI_Resources;
 using System;
 using System.Windows;
 using Editors.PropertyObjects;

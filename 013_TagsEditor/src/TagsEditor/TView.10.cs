@@ -1,8 +1,6 @@
 using AlarmsEditor;
 using AvalonDock;
 using Kernel;
-using Kernel.ConfigurationMerge;
-using Kernel.Controls;
 using Kernel.Messages;
 using Memento;
 using System;
@@ -15,10 +13,8 @@ using System.Windows.Markup;
 using TagsEditor.Controls.TagsList;
 using TagsEditor.DockableWindow;
 using TagsEditor.PropertyObjects;
-using TagsEditor.ViewModels;
 using WPFHelpers.DataVirtualization;
 using TagsList = TagsEditor.Controls.TagsList;
-using TagsTabControl = TagsEditor.DockableWindow.TagsTabControl;
 
 namespace TagsEditor
 {

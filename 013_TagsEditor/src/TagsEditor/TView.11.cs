@@ -10,9 +10,7 @@ using System.IO;
 using WPFHelpers.Dialogs;
 using WPFHelpers.DataVirtualization;
 
-using TagsEditor.Import_Export;
 using TagsEditor.Controls;
-using TagsEditor.Extension.Classes;
 
 using AlarmsEditor.Util;
 

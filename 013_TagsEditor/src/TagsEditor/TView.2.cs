@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TagsEditor.Controls.TagsList;
-using WPFHelpers.Common;
 using WPFHelpers.DataVirtualization;
 using WPFHelpers.Dialogs;
 

@@ -1,4 +1,3 @@
-using AlarmsEditor.AlarmsList;
 using Editors;
 using Kernel.Tag;
 using System;
@@ -9,7 +8,6 @@ using System.Windows.Controls;
 using TagsEditor.Controls;
 using AlarmsEditor;
 using TagsEditor.Controls.TagsList;
-using TagsEditor.TagEditors;
 using WPFHelpers.DataVirtualization;
 using WPFHelpers;
 using TagsEditor.PropertyObjects;

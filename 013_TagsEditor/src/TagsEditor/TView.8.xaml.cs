@@ -1,27 +1,19 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Dock = WPFHelpers.Dock;
 using FileDialog = System.Windows.Forms.FileDialog;
-using MessageButton = Editors.MessageButton;
-using MessageImage = Editors.MessageImage;
 using System;
 using System.Linq;
 using Kernel.Tag;
-using Common;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using WindowsApplication1.Controls;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using Editors;
 using TagsEditor.PropertyObjects;
 using WPFHelpers.DataVirtualization;
 using TagsEditor.Controls;
-using TagsEditor.Editors;
-using TagsEditor.Extensions;
-using TagsEditor.Language;
 
 namespace TagsEditor;
 

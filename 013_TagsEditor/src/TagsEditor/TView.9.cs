@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Kernel.Documents;
 using Kernel.Tag;
 using Editors;
 

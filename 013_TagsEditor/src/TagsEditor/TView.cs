@@ -286,8 +286,6 @@ namespace TagsEditor
 
 			#region Properties
 
-			public IDocument Document { get; set; }
-
 			public Visibility TagsViewGridVisibility 
 			{
 				get { return gridTagsView != null ? gridTagsView.Visibility : Visibility.Collapsed; }

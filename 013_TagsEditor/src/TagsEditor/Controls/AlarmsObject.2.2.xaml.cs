@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows;
-using TagsEditor.Dlgs;
 using AlarmsEditor;
 
 namespace TagsEditor.Controls

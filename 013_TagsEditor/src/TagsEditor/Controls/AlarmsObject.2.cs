@@ -72,34 +72,6 @@ public partial class AlarmsObject
         return proporties;
     }
 
-    public TagAlarmItem SelectedItem
-    {
-        get
-        {
-            // In cell selection mode the first selected cell's row wins; the row selection is only
-            // the fallback.
-            if (this.gridTags.SelectedCells == null)
-                return this.gridTags.SelectedItem as TagAlarmItem;
-            if (this.gridTags.SelectedCells.Count > 0)
-                return this.gridTags.SelectedCells.First().Item as TagAlarmItem;
-            return this.gridTags.SelectedItem as TagAlarmItem;
-        }
-    }
-
-    public void SelectItem(string tagName)
-    {
-        NormalizedTagMatcher matcher = new NormalizedTagMatcher();
-        matcher.NormalizedTag = tagName;
-        TagAlarmItem tagAlarmItem = matcher.NormalizedTag == null
-            ? null
-            : this.Items.FirstOrDefault(matcher.MatchesNormalizedTag);
-        if (tagAlarmItem != null)
-            this.SetSelectedAlarm(tagAlarmItem);
-        // The grid is synced and focused even when no row matched, with a null item in that case.
-        this.SyncGridSelection(tagAlarmItem);
-        this.gridTags.Focus();
-    }
-
     private static string GetCellDisplayText(TagAlarmItem row, DataGridColumn column)
     {
         AlarmPropertyMetadata propMapping = GetPropertyCacheEntry(column.SortMemberPath);

@@ -11,49 +11,10 @@ namespace TagsEditor.Controls
     /// </summary>
     public partial class AlarmsObject : UserControl, INotifyPropertyChanged, IDisposable
     {
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { propertyChanged += value; }
-            remove { propertyChanged -= value; }
-        }
         private void OnPropertyChanged(string info)
         {
             if (propertyChanged != null)
                 propertyChanged(this, new PropertyChangedEventArgs(info));
-        }
-        private void OnFilterTextChanged(object sender, TextChangedEventArgs e)
-        {
-            defaultText = txtFilter.Text;
-            // The filter is reapplied before the selection is refreshed against the new visible
-            // items.
-            View.Refresh();
-            RefreshSelection();
-        }
-        private bool Filter(object item)
-        {
-            if (!(item is TagAlarmItem alarm))
-            {
-                return false;
-            }
-            if (!alarm.HasAlarm)
-            {
-                return false;
-            }
-            // A null set applies no type filter, so every tag type passes.
-            if (enumerationNames != null)
-            {
-                if (!enumerationNames.Contains(alarm.TagType))
-                {
-                    return false;
-                }
-            }
-            // Empty or whitespace filter text keeps every alarmed tag.
-            if (string.IsNullOrWhiteSpace(defaultText))
-            {
-                return true;
-            }
-            // Case-insensitive substring match, so "pump" matches "Pump_01".
-            return alarm.TagName.Contains(defaultText, StringComparison.InvariantCultureIgnoreCase);
         }
         private void OnEditTypesClick(object sender, RoutedEventArgs e)
         {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WPFHelpers;
-using TagsEditor.Models.Alarms;
 
 namespace TagsEditor.Controls
 {

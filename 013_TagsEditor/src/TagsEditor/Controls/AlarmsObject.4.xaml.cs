@@ -21,7 +21,6 @@ namespace TagsEditor.Controls
 
     using Kernel.Helpers;
     using Kernel.Messages;
-    using Kernel.Tags;
 
     using WPFHelpers;
     using WPFHelpers.Controls;
@@ -39,37 +38,6 @@ namespace TagsEditor.Controls
         #region Event Handling
 
         #region Cell Editing
-        /// <summary>
-        ///  On beginning of cell editing, apply the alarm option of the column and focus the textbox of message cells.
-        /// </summary>
-        /// <param name="sender">The data grid.</param>
-        /// <param name="e">The <see cref="DataGridBeginningEditEventArgs"/> instance containing the event data.</param>
-        private void OnBeginningEdit(object sender, DataGridBeginningEditEventArgs e)
-        {
-            // The alarm option is toggled only while isLoaded is false and the row is a
-            // TagAlarmItem with a column header.
-            if (e.Column.Header != null && e.Row.Item is TagAlarmItem tagAlarm && !isLoaded)
-            {
-                ToggleAlarmOption(tagAlarm, e.Column.Header.ToString());
-            }
-
-            if (gridTags.CurrentColumn == null)
-                return;
-
-            if (gridTags.CurrentColumn.SortMemberPath == null)
-                return;
-
-            // Message cells are identified by their sort member path. The earlier returns keep
-            // this check from running on a null column or path.
-            if (!gridTags.CurrentColumn.SortMemberPath.Contains("Message"))
-                return;
-
-            DataGridCell cell = DataGridHelper.GetCell(gridTags, gridTags.Items.IndexOf(gridTags.CurrentItem), gridTags.CurrentColumn.DisplayIndex);
-            if (cell != null)
-            {
-                FocusCellEditor(cell);
-            }
-        }
 
         private void FocusCellEditor(DataGridCell cell)
         {

@@ -9,20 +9,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using AlarmsEditor.ControlItems;
 using Kernel;
-using Kernel.Dialog;
 using Kernel.Tag;
-using TagsEditor.Classes;
 using System.Xml.Linq;
 using WPFHelpers;
 using static Kernel.Tag.TagManager;
-using WPFHelpers.Helper;
-using TreeViewFAT;
-using TagsEditor.AlarmObjects;
-using TagsEditor.LanguageSelection;
-using TagsEditor.Models;
-using TagsEditor.Dialog;
 
 namespace TagsEditor.Controls
 {
@@ -31,36 +22,6 @@ namespace TagsEditor.Controls
     /// </summary>
     public partial class AlarmsObject : UserControl, INotifyPropertyChanged, IDisposable
     {
-        // Public implementation of Dispose pattern callable by consumers.
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        // Protected implementation of Dispose pattern.
-        protected virtual void Dispose(bool disposing)
-        {
-            // Repeated calls do nothing after the first.
-            if (isDisposed)
-                return;
-
-            if (disposing)
-            {
-                this.Loaded -= new RoutedEventHandler(OnLoaded);
-                if (pasteCommandBinding != null)
-                    gridTags.CommandBindings.Remove(pasteCommandBinding);
-                pasteCommandBinding = null;
-                gridTags.PreviewKeyDown -= HandleGridKeyDown;
-                gridTags.PreviewKeyUp -= ResetPasteFlagOnKeyUp;
-                gridTags.BeginningEdit -= OnBeginningEdit;
-                gridTags.SelectionChanged -= OnGridSelectionChanged;
-                if (lstAlarmTags != null)
-                    lstAlarmTags.SelectionChanged -= OnListSelectionChanged;
-                TagManager.UnregisterUpdateAlarmEnumerationEvent(OnUpdateAlarmEnumeration);
-            }
-            isDisposed = true;
-        }
 
         private void EditHysteresisClick(object sender, RoutedEventArgs e)
         {

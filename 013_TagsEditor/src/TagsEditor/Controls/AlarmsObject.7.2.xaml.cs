@@ -4,7 +4,6 @@ using WPFHelpers.Controls;
 using static WPFHelpers.Controls.AttibuteHelpers;
 using System.ComponentModel;
 using ConfigSuite.AttributeHelper;
-using ConfigSuite.Tags;
 using System.Windows.Controls;
 using System.Windows;
 using WPFHelpers;

@@ -10,7 +10,7 @@ namespace TagsEditor.Controls
     {
         public delegate void UndoRedoPasteHandler(bool isStarting);
 
-        private readonly partial struct AlarmKey : IEquatable<AlarmKey>
+        private partial struct AlarmKey : IEquatable<AlarmKey>
         {
             public override bool Equals(object? obj)
             {

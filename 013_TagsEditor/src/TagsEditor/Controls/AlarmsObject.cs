@@ -18,35 +18,7 @@ namespace TagsEditor.Controls
     /// </summary>
     public partial class AlarmsObject : UserControl, INotifyPropertyChanged, IDisposable
     {
-        public event UndoRedoPasteHandler UndoRedoPasteEvent
-        {
-            add { undoRedoHandler += value; }
-            remove { undoRedoHandler -= value; }
-        }
         private UndoRedoPasteHandler undoRedoHandler;
-        public void RegisterUndoRedoPaste(UndoRedoPasteHandler handler)
-        {
-            // Any delegate already subscribed with the same method as the new handler is removed
-            // first, whatever its target, so registering one method twice leaves a single
-            // subscription.
-            if (undoRedoHandler != null) UnregisterUndoRedoPaste(handler);
-            UndoRedoPasteEvent += handler;
-        }
-        public void UnregisterUndoRedoPaste(UndoRedoPasteHandler handler)
-        {
-            if (undoRedoHandler == null) return;
-            // The loop walks a snapshot of the invocation list, so removing delegates inside it
-            // does not disturb the iteration.
-            var ar = undoRedoHandler.GetInvocationList();
-            for (int i = 0; i < ar.Length; i++)
-            {
-                var delegat = ar[i];
-                // Delegates are matched by method only, so subscriptions from other instances that
-                // use the same method are removed too.
-                if (delegat.Method == handler.Method)
-                    UndoRedoPasteEvent -= (UndoRedoPasteHandler)delegat;
-            }
-        }
 
         #region Properties
         public string DocumentName
@@ -69,26 +41,6 @@ namespace TagsEditor.Controls
         #endregion
 
         #region Ctor Dtor
-        public AlarmsObject()
-        {
-            InitializeComponent();
-            gridViewSelected = true;
-            selectedTagName = string.Empty;
-            documentName = string.Empty;
-            documentFullName = string.Empty;
-            documentFolder = string.Empty;
-            defaultText = AlarmsEditor.Resources.Localization_resources.str_extendedLevel + ":";
-
-            // Attaching this binding to the grid makes the select-all command there run
-            // OnSelectAllExecuted.
-            pasteCommandBinding = new CommandBinding(ApplicationCommands.SelectAll, OnSelectAllExecuted);
-
-            Loaded += OnLoaded;
-
-            gridTags.CommandBindings.Add(pasteCommandBinding);
-
-            TagManager.RegisterUpdateAlarmEnumerationEvent(OnUpdateAlarmEnumeration);
-        }
         private void OnUpdateAlarmEnumeration(string alarmName, string name)
         {
             if (alarmItems == null) return;
@@ -102,13 +54,6 @@ namespace TagsEditor.Controls
                 }
                 item.Enumerations = null;
             }
-        }
-        private void OnSelectAllExecuted(object sender, ExecutedRoutedEventArgs e)
-        {
-            gridTags.SelectAll();
-            // Marking the command handled stops it from routing further up the tree.
-            e.Handled = true;
-            gridTags.Focus();
         }
         #endregion
 
@@ -146,36 +91,6 @@ namespace TagsEditor.Controls
         #endregion
 
         #region View
-        public void FillView(IList<object> oTags, List<AlarmItem> alarms)
-        {
-            // The name is read before the items are rebuilt so that the same tag can be selected
-            // again afterwards. In grid view the name is empty.
-            string detailViewSelectedTag_Name = IsDetailViewSelected ? selectedTagName : string.Empty;
-            alarmItems = new ObservableCollection<TagAlarmItem>();
-            int i = 0;
-            foreach (object tag in oTags)
-            {
-                AddAlarmItems(tag, i, alarms);
-                i++;
-            }
-            // Items is announced before the view is built on it, so bindings see the new
-            // collection first.
-            OnPropertyChanged("Items");
-
-            collectionView = new ListCollectionView(Items);
-            // The filter is set on a new view each time FillView runs, because the previous view
-            // wrapped the old collection.
-            collectionView.Filter = new Predicate<object>(Filter);
-
-            OnPropertyChanged("View");
-
-            SelectAlarmByTagName(detailViewSelectedTag_Name);
-            RefreshSelection();
-        }
-        public void GridFocus()
-        {
-            gridTags.Focus();
-        }
         #endregion
 
         #region Window main events
@@ -224,13 +139,7 @@ namespace TagsEditor.Controls
         private string documentFolder;
 
         private bool editPending;
-
-        public ICollectionView View
-        {
-            get { return collectionView; }
-        }
         private ListCollectionView collectionView;
-        public ObservableCollection<TagAlarmItem> Items { get { return alarmItems; } }
         private ObservableCollection<TagAlarmItem> alarmItems;
 
         #region Atributes
@@ -250,7 +159,6 @@ namespace TagsEditor.Controls
         private List<string> boolTagNames;
 
         private bool isLoaded;
-        private bool isDisposed;
 
         private CommandBinding pasteCommandBinding;
 

@@ -357,39 +357,5 @@ namespace TagsEditor.Controls {
 
             return item;
         }
-
-
-        /// <summary>
-        /// Registers a handler for property changed events on all alarm items.
-        /// Used to monitor changes to item properties and trigger UI updates.
-        /// </summary>
-        /// <param name="handler">The property changed event handler.</param>
-        public void RegisterItemsPropertyChanged(PropertyChangedEventHandler handler) {
-            // Only the items present now are registered. Items added later need registering again.
-            if (alarmItems == null) return;
-            foreach (var item in alarmItems)
-                item.RegisterOnPropertyChanged(handler);
-        }
-
-        /// <summary>
-        /// Registers a handler for property changing events on all alarm items.
-        /// Used to capture old values before they are modified.
-        /// </summary>
-        /// <param name="handler">The property changing event handler.</param>
-        public void RegisterItemsPropertyChanging(PropertyChangingEventHandler handler) {
-            if (alarmItems == null) return;
-            foreach (var item in alarmItems)
-                item.RegisterOnPropertyChanging(handler);
-        }
-
-        /// <summary>
-        /// Gets the collection view used by the DataGrid for displaying alarms.
-        /// </summary>
-        public ICollectionView View => collectionView;
-
-        /// <summary>
-        /// Gets the observable collection of alarm items.
-        /// </summary>
-        public ObservableCollection<TagAlarmItem> Items => alarmItems ?? new ObservableCollection<TagAlarmItem>();
     }
 }

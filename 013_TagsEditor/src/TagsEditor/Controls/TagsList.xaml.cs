@@ -19,27 +19,6 @@ namespace TagsEditor.Controls
     {
         #region Events & drag
 
-        /// <summary>
-        /// AllowDrop must be set on the grid, or it never receives the DragEnter and DragLeave
-        /// events used to outline the target row.
-        /// </summary>
-        public TagsObject()
-        {
-            this.menuItems = new HashSet<MenuItem>();
-            InitializeComponent();
-            this.dgTags.AllowDrop = true;
-            this.DataContextChanged += this.OnDataContextChanged;
-            this.dgTags.Loaded += this.DgTags_Loaded;
-            this.dgTags.SelectedCellsChanged += this.DgTags_SelectedCellsChanged;
-            this.dgTags.BeginningEdit += this.OnBeginningEdit;
-            this.dgTags.LoadingRow += this.OnLoadingRow;
-            this.dgTags.MouseDown += this.OnGridMouseDown;
-            this.dgTags.DragEnter += this.OnDragEnter;
-            this.dgTags.DragLeave += this.OnDragLeave;
-            this.dgTags.PreviewKeyDown += this.DgTags_PreviewKeyDown;
-            this.dgTags.PreviewKeyUp += this.DgTags_PreviewKeyUp;
-        }
-
         private void OnLoadingRow(object sender, DataGridRowEventArgs e)
         {
             // Rows can be recycled, so the header is set again on every load. It shows the

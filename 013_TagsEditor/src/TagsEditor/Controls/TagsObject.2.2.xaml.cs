@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using Editors;
-using DriverEditor.CommonControls;
-using ConfigSuite.CommonControls;
 
 namespace TagsEditor.Controls
 {

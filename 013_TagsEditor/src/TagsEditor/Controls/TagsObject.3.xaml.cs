@@ -1,4 +1,3 @@
-using ConfigSuite.Plugins.Tags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using TagsEditor.Controls.TagsList;
 using WPFHelpers;
-using static TagsEditor.Controls.TagsList.Filter;
 
 namespace TagsEditor.Controls
 {
@@ -17,69 +15,6 @@ namespace TagsEditor.Controls
     /// </summary>
     public partial class TagsObject : UserControl
     {
-        /// <summary>
-        /// Chooses one of three paths from the clipboard text. Lines become new entries,
-        /// tab-separated values fill a row, and anything else sets one cell at the top-left
-        /// selected cell, or at row 0, column 0 when nothing is selected.
-        /// </summary>
-        public void Paste()
-        {
-            int line = 0;
-            int cell = 0;
-            int selectedLine;
-            int selectedCell;
-
-            if (System.Windows.Clipboard.ContainsText() == false)
-            {
-                return;
-            }
-
-            // Called with true before the paste and with false after it. Neither call happens when
-            // the clipboard holds no text.
-            undoRedoPasteHandler?.Invoke(true);
-            string textTopaste = System.Windows.Clipboard.GetData(DataFormats.UnicodeText).ToString();
-            // Only one trailing CRLF is removed. Without this, a single copied value ending in a
-            // line break would take the new-entries path.
-            if (textTopaste.EndsWith("\r\n"))
-            {
-                textTopaste = textTopaste.Remove(textTopaste.LastIndexOf("\r\n"), "\r\n".Length);
-            }
-            if (TryGetSelectedCell(out selectedLine, out selectedCell))
-            {
-                line = selectedLine;
-                cell = selectedCell;
-            }
-
-            // Only CRLF counts as a line break here. Text with bare LF goes to the tab or
-            // single-value path.
-            if (textTopaste.Contains("\r\n"))
-            {
-                List<string> linesToPaste = textTopaste.Split('\r', '\n').ToList();
-
-                // Splitting on '\r' and '\n' separately leaves an empty string inside every CRLF.
-                // Removing empties also drops blank lines.
-                linesToPaste.RemoveAll(m => string.Equals(m, string.Empty));
-
-                // The delegate is copied to a local so the null check and the call use the same
-                // instance.
-                PasteNewTagHandler evPtr = pasteNewTagHandler;
-                if (evPtr != null)
-                {
-
-                    evPtr(linesToPaste, line, cell);
-                }
-            }
-            else if (textTopaste.Contains('\t'))
-            {
-                PasteTabSeparatedValues(line, cell, textTopaste);
-            }
-            else
-            {
-                SetCellValue(line, cell, textTopaste);
-            }
-            undoRedoPasteHandler?.Invoke(false);
-
-        }
 
 
         private void PasteTabSeparatedValues(int line, int cell, string text)

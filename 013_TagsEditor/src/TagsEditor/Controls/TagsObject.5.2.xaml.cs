@@ -10,7 +10,6 @@ using ConfigSuite.Internationalization;
 using WPFHelpers;
 using WPFHelpers.Controls;
 using WPFHelpers.DataVirtualization;
-using static TagsEditor.Controls.TagsList;
 
 namespace TagsEditor.Controls
 {

@@ -1,7 +1,4 @@
 using DriverEditor;
-using DriverEditor.Operators;
-using DriverEditor.Operators.SevenOF;
-using DriverEditor.Operators.StdOperator;
 using Memento;
 using Microsoft.Win32;
 using System.Collections.Generic;

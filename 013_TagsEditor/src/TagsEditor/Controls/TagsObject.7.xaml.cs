@@ -18,23 +18,6 @@ namespace TagsEditor.Controls
         public delegate void InsertTagHandler();
         public delegate void PasteNewTagHandler(List<string> info, int row, int column);
         public delegate void UndoRedoPasteHandler(bool isStarting);
-
-        public void SelectColumn_Click(object sender, RoutedEventArgs e)
-        {
-            // Only clicks that come from a column header select a column.
-            var header = e.OriginalSource as DataGridColumnHeader;
-
-            if (header != null)
-            {
-                // Clearing first leaves only the clicked column selected.
-                dgTags.SelectedCells.Clear();
-
-                foreach (var item in dgTags.Items)
-                {
-                    dgTags.SelectedCells.Add(new DataGridCellInfo(item, header.Column));
-                }
-            }
-        }
         private void OnComboSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
@@ -100,44 +83,6 @@ namespace TagsEditor.Controls
         
 
         #region IDisposable Members
-
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            // The flag makes repeated Dispose calls do nothing after the first.
-            if (!isDisposed)
-            {
-                // Cached data and handlers are released only when called from Dispose().
-                if (disposing)
-                {
-                    if (this.tagValues != null)
-                    {
-                        this.tagValues.Clear();
-                        this.tagValues = null;
-                    }
-                    if (menuItems != null)
-                        menuItems.Clear();
-                    menuItems = null;
-
-                    // Detaching the handlers removes the grid's references to this panel.
-                    if (dgTags != null)
-                    {
-                        dgTags.SelectedCellsChanged -= DgTags_SelectedCellsChanged;
-                        dgTags.PreviewKeyUp -= DgTags_PreviewKeyUp;
-                        dgTags.BeginningEdit -= OnBeginningEdit;
-                        dgTags.PreviewKeyDown -= DgTags_PreviewKeyDown;
-                    }
-                    this.DataContextChanged -= OnDataContextChanged;
-                }
-
-                isDisposed = true;
-            }
-        }
 
         #endregion
     }

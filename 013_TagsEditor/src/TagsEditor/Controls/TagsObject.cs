@@ -10,7 +10,6 @@ using System.Windows.Media;
 using ConfigSuite;
 using Microsoft.Win32;
 using Kernel;
-using Kernel.Calculations;
 using Memento;
 using WPFHelpers.Controls;
 using DataGrid = System.Windows.Controls.DataGrid;
@@ -19,16 +18,10 @@ using DataGridColumn = System.Windows.Controls.DataGridColumn;
 using Image = System.Drawing.Image;
 using MessageBox = System.Windows.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;
-using WMC = WPFToolkit.MessageBox.WMC;
-using TagsEditor.Controls.ExportCsv;
-using WPFHelpers.Services.Dialog;
 using AlarmsEditor.Controls;
 using System.Windows.Documents;
-using WPFHelpers.Utilities;
 using OPCHDAClientEditor;
 using Point = System.Windows.Point;
-using DriverEditor.Data;
-using DriverEditor.Panels.CopyLogixPanel;
 
 namespace TagsEditor.Controls
 {
@@ -40,8 +33,6 @@ namespace TagsEditor.Controls
     public partial class TagsObject : UserControl, IDisposable
     {
         #region Undo/Redo & Events
-
-        public delegate void UndoRedoPasteHandler(object sender, TagModifiedEventsRedoArgs e);
         private UndoRedoPasteHandler? undoRedoPasteDelegate;
         public event UndoRedoPasteHandler UndoRedoPasteEvent
         {
@@ -110,8 +101,6 @@ namespace TagsEditor.Controls
                 UndoRedoPasteEvent -= (UndoRedoPasteHandler)dlg;
             }
         }
-
-        public delegate void DataGridSelectionChangedHandler(object sender, SelectionChangedEventArgs e);
         private DataGridSelectionChangedHandler? dataGridSelectionChangedDelegate;
         public event DataGridSelectionChangedHandler DataGridSelectionChangedEvent
         {
@@ -159,8 +148,6 @@ namespace TagsEditor.Controls
                 DataGridSelectionChangedEvent -= (DataGridSelectionChangedHandler)dlg;
             }
         }
-
-        public delegate void PasteNewTagHandler(object sender);
         private PasteNewTagHandler? pasteNewTagDelegate;
         public event PasteNewTagHandler PasteNewTagEvent
         {
@@ -212,8 +199,6 @@ namespace TagsEditor.Controls
                 PasteNewTagEvent -= (PasteNewTagHandler)dlg;
             }
         }
-
-        public delegate void InsertTagHandler(object sender, RoutedEventArgs e);
         private InsertTagHandler? insertTagHandler;
         public event InsertTagHandler InsertTagEvent
         {

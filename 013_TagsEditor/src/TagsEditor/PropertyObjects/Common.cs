@@ -1,11 +1,7 @@
 namespace TagsEditor.PropertyObjects
 {
-	using ConfigSuite.Core;
 	using ServiceCommonTypes;
 	using TagsEditor.Controls.TagsList;
-	using TagsEditor.PropertyObjects.Options;
-	using WPFToolkit.PropertyGrid.Attributes;
-	using WPFToolkit.PropertyGrid.Commands;
 
 
 	public delegate void BeginPropertiesChangedHandler();

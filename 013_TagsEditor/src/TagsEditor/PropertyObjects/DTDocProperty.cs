@@ -1,9 +1,6 @@
-using Common;
-using Seting;
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
 using Editors;
-using TagsEditor.Language;
 using Kernel.Tag;
 
 namespace TagsEditor.PropertyObjects;

@@ -1,5 +1,4 @@
 using ConfigSuite.AttributeHelper;
-using Kernel.Serialization;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using System.ComponentModel;
 

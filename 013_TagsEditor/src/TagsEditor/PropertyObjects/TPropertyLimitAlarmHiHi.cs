@@ -1,4 +1,3 @@
-using Editors.AlarmsEditors.PropertyObjects;
 using Editors.PropertyObjects;
 
 namespace TagsEditor.PropertyObjects

@@ -5,11 +5,9 @@ using System.Linq;
 using System.Reflection;
 using ConfigSuite.AttributeHelper;
 using Editors.PropertyObjects;
-using ConfigSuite.Driver.Mapping;
 using Kernel.Tag;
 using Kernel.Helpers;
 using Memento;
-using Kernel.Config;
 
 namespace TagsEditor.PropertyObjects
 {

@@ -4,9 +4,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.Reflection;
 using System;
-using ConfigSuite.Common;
 using Kernel.Helpers;
-using TagsEditor.Commands;
 using ConfigSuite.AttributeHelper;
 using Editors.PropertyObjects;
 

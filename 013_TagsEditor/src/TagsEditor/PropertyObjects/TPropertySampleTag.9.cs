@@ -1,9 +1,6 @@
 using ConfigSuite;
-using Editors.GridProperty;
 using Editors.PropertyObjects;
 using Kernel.Helpers;
-using TagsEditor.Models;
-using ColumnName = TagsEditor.Views.SampleTag.SampleTagOptionsPage.ColumnName;
 
 namespace TagsEditor.PropertyObjects
 {

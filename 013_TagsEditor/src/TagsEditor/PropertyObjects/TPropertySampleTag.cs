@@ -13,10 +13,7 @@ namespace TagsEditor.PropertyObjects
     using System.Reflection;
     using Editors.PropertyObjects;
     using System.Collections.Concurrent;
-    using CommonCompressed;
     using TagsEditor.Controls.TagsList;
-    using Common;
-    using CommonTypes;
     using System.Windows;
     using Editors;
     using System.Windows.Input;
@@ -66,8 +63,6 @@ namespace TagsEditor.PropertyObjects
                 } while (trackPurpose != _);
             }
         }
-
-        public delegate void EndPropertiesChangedHandler(object sender, FinishEditEventArgs mArguments);
 
         private EndPropertiesChangedHandler endChangedHandler;
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using ConfigSuite.ConfigSuiteTwincat.Helpers;
-using ConfigSuite.DBContext;
 using Editors.PropertyObjects;
 using Kernel;
 using Kernel.DataExchange;

@@ -3,7 +3,6 @@ using Editors.PropertyObjects;
 using System;
 using System.Collections.Generic;
 using Kernel.Tag;
-using WLib.WPF;
 using Kernel.Helpers;
 
 namespace TagsEditor.PropertyObjects

@@ -3,10 +3,7 @@ using ConfigSuite;
 using System.ComponentModel;
 using System.Collections.Generic;
 using Kernel.Messages;
-using TagsEditor.FormTags;
-using Kernel.Managers;
 using Kernel.Tag;
-using Microsoft.Windows.Controls.PropertyGrid.Editors;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using ConfigSuite.AttributeHelper;
 

@@ -1,8 +1,5 @@
 using ConfigSuite.ProjectSettings.Classes;
-using Editors.ModelingObjects;
-using Editors.ModelingObjects.ObjectInterfaces;
 using Editors.PropertyObjects;
-using Editors.RunTimeObjects.PropertyObjects;
 using Kernel.DataExchange;
 using ServiceCommonTypes.DataExchange;
 

@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Kernel.MementoPattern;
 using WPFHelpers.DataVirtualization;
 
 

@@ -25,6 +25,7 @@ using RemoveManyTagMementos;
 
 using vDataKeys = System.Collections.Generic.IReadOnlyList<int>;
 using AlarmsEditor;
+using TagsList = TagsEditor.Controls.TagsList;
 
 namespace TagsEditor
 {

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TagsEditor.Controls;
 using TagsEditor.PropertyObjects;
-using static Kernel.Helpers.AlarmHistoryType;
+using AlarmHistoryType = AlarmsEditor.Util.EventSaveType;
 
 namespace TagsEditor
 {

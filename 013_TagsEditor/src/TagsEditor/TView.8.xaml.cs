@@ -14,6 +14,7 @@ using Editors;
 using TagsEditor.PropertyObjects;
 using WPFHelpers.DataVirtualization;
 using TagsEditor.Controls;
+using TagsList = TagsEditor.Controls.TagsList;
 
 namespace TagsEditor;
 

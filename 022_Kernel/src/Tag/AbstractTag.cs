@@ -30,7 +30,7 @@ namespace Kernel.Tag
 	[ProtoInclude(1005, typeof(TagNumeric))]
 	// tag da Comm5TLK
 	[ProtoInclude(1006, typeof(Comm5TLK.TagTLX))]
-	public abstract class AbstractTag : AbstractTypeString, ITag
+	public abstract partial class AbstractTag : AbstractTypeString, ITag
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		[DataMember(Name = "Description", Order = 2)]

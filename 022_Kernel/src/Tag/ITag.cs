@@ -8,7 +8,7 @@ namespace Kernel.Tag
     /// A tag: a named variable whose value, description, timestamp, quality and settings are
     /// properties (ITagProperty) reached by name or by fixed index.
     /// </summary>
-    public interface ITag : ITypeString, ICloneable, IDisposable, IReferencedObject, ITagComm
+    public partial interface ITag : ITypeString, ICloneable, IDisposable, IReferencedObject, ITagComm
     {
         EnumTagType Type { get; }
 

@@ -9,6 +9,7 @@ using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Editors.PropertyObjects;
+using AlarmHistoryType = AlarmsEditor.Util.EventSaveType;
 
 namespace TagsEditor.PropertyObjects
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
 using ConfigSuite;
+using ConfigSuite.AttributeHelper;
 
 using Kernel.Messages;
 using Kernel.Tag;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Editors;
 using Editors.PropertyObjects;
-using AttributeHelper = ConfigSuite.AttributeHelper;
 using Kernel.Messages;
 using Kernel.Tag;
 

@@ -19,8 +19,6 @@ using WPFHelpers.DataVirtualization;
 
 namespace TagsEditor.Controls.TagsList
 {
-    public delegate bool SelectTagTypeDelegate(object oDoc);
-    public delegate void CloneTagDelegate(object handle, object clone);
 
     /// <summary>
     /// Clase que gestiona la interface gráfica de un tag. Comunica esta con el tag real.

@@ -1,9 +1,20 @@
+using System.Windows.Controls;
 using System.Windows.Markup;
+using WPFHelpers.Controls;
 
 namespace TagsEditor.Controls
 {
     public partial class AlarmsObject
     {
+        /// <summary>
+        /// The elements InitializeComponent creates: the filter box and the alarms grid.
+        /// </summary>
+        private TextBox txtFilter;
+
+        internal DataGridFix gridTags;
+
+        private bool isContentLoaded;
+
         /// <summary>
         /// The control has no markup: InitializeComponent (AlarmsObject.8.xaml.cs) builds it in
         /// code, sets its elements and attaches its handlers itself, so there is no connection to

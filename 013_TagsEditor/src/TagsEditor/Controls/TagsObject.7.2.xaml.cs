@@ -33,12 +33,12 @@ public partial class TagsObject : UserControl, IDisposable, IComponentConnector,
 			((MenuItem)target).Loaded += MenuItem_Loaded;
 			break;
 		case 4:
-			((MenuItem)target).Click += SortMenuItem_Click;
+			((MenuItem)target).Click += OnAddButtonClick;
 			((MenuItem)target).Loaded += OnSortAscendingClick;
 			break;
 		case 5:
 			((MenuItem)target).Click += ResetSorting;
-			((MenuItem)target).Loaded += ResetMenuItem_Loaded;
+			((MenuItem)target).Loaded += DescendingMenuItem_Loaded;
 			break;
 		case 6:
 			((PhiTextBox)target).PreviewKeyUp += OnTagsKeyDown;

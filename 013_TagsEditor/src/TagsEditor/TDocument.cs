@@ -298,7 +298,7 @@ namespace TagsEditor {
                           StringTable.Invalid_DocumentName, MessageBoxButton.OK, MessageBoxImage.Error);
                         e.Cancel = true;
                         return;
-                    } else if (tagTypeName.ToUpper().Equals(EnumTagType.Date_and_Time.ToString().ToUpper(), StringComparison.Ordinal)) {
+                    } else if (tagTypeName.ToUpper().Equals(EnumTagType.DateTime.ToString().ToUpper(), StringComparison.Ordinal)) {
                         CustomMessageBox.Show(Application.Current.MainWindow,
                           String.Format(StringTable.TDocument_NameError_PredefinedType, docName),
                           StringTable.Invalid_DocumentName, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -917,7 +917,7 @@ namespace TagsEditor {
                 switch(((ITag)oTag2).Type) {
                     case EnumTagType.Boolean:
                         return WPFHelpers.Res.LoadBmpPackedImage("/Icons/Boolean.png", "TagsEditor");
-                    case EnumTagType.Date_and_Time:
+                    case EnumTagType.DateTime:
                         return WPFHelpers.Res.LoadBmpPackedImage("/Icons/DateTime.ico", "TagsEditor");
                     case EnumTagType.Float:
                         return WPFHelpers.Res.LoadBmpPackedImage("/Icons/Float.ico", "TagsEditor");
@@ -951,7 +951,7 @@ namespace TagsEditor {
                 switch(tT) {
                     case EnumTagType.Boolean:
                         return WPFHelpers.Res.GetBmpPackedImageUri("/Icons/Boolean.png", "TagsEditor");
-                    case EnumTagType.Date_and_Time:
+                    case EnumTagType.DateTime:
                         return WPFHelpers.Res.GetBmpPackedImageUri("/Icons/DateTime.ico", "TagsEditor");
                     case EnumTagType.Float:
                         return WPFHelpers.Res.GetBmpPackedImageUri("/Icons/Float.ico", "TagsEditor");

@@ -100,7 +100,7 @@ namespace TagsEditor
                     // manager.
                     if (((ITypeString)oTag).AtomicName.Equals("Second"))
                     {
-                        if (oTag.Type.Equals(EnumTagType.Normal))
+                        if (oTag.Type.Equals(EnumTagType.None))
                         {
                             File.Delete(Paths.TagsPath + "SystemTags" + ".tg");
                             TagManager.CreateSystemTags();

@@ -112,13 +112,13 @@ namespace TagsEditor
                     if (header.DeviationIsEnabled)
                         c.Fields |= AlarmFields.Deviation;
                     if (header.EnumerationIsEnabled)
-                        c.Fields |= AlarmFields.State;
+                        c.Fields |= AlarmFields.Enumeration;
                     if (header.FalseIsEnabled)
-                        c.Fields |= AlarmFields.OFF;
+                        c.Fields |= AlarmFields.False;
                     if (header.TrueIsEnabled)
-                        c.Fields |= AlarmFields.ON;
+                        c.Fields |= AlarmFields.True;
                     if (header.WatchDogIsEnabled)
-                        c.Fields |= AlarmFields.Watchdog;
+                        c.Fields |= AlarmFields.WatchDog;
                     if (header.FreezeIsEnabled)
                         c.Fields |= AlarmFields.Freeze;
 

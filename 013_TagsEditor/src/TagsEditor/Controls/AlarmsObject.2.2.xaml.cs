@@ -64,7 +64,7 @@ namespace TagsEditor.Controls
             if (tag is Kernel.Tag.ITagNumeric numeric)
             {
                 tagAlarmItem.IsNumeric = true;
-                if (tag.Type == Kernel.Tag.EnumTagType.TAG_REAL)
+                if (tag.Type == Kernel.Tag.EnumTagType.Float)
                     tagAlarmItem.IsFloat = true;
                 // For a disabled alarm the child alarm object is never read, so it may be null.
                 // Disabled alarms show "0" for numbers and an empty message instead.

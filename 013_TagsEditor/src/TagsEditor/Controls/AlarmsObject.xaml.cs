@@ -265,7 +265,7 @@ namespace TagsEditor.Controls {
                 item.IsNumeric = true;
 
                 // Identify if this is a floating-point tag
-                if (a.Type == EnumTagType.TagFloat) item.IsFloat = true;
+                if (a.Type == EnumTagType.Float) item.IsFloat = true;
 
                 // Populate LoLo alarm settings
                 var alarmEnabled = false;

@@ -56,9 +56,9 @@ namespace TagsEditor.PropertyObjects
 
             if (tagBool1 != null)
             {
-                _False = new TPropertyBooleanAlarmFalse(tagBool1, Kernel.Alarm.AlarmFields.BoolAlarmFalse);
+                _False = new TPropertyBooleanAlarmFalse(tagBool1, Kernel.Alarm.AlarmFields.False);
 
-                _True = new TPropertyBooleanAlarmTrue(tagBool1, Kernel.Alarm.AlarmFields.BoolAlarmTrue);
+                _True = new TPropertyBooleanAlarmTrue(tagBool1, Kernel.Alarm.AlarmFields.True);
             }
 
             // Must run after the alarm objects exist so that both of them get subscribed to

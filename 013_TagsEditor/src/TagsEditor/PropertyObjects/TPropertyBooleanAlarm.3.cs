@@ -200,7 +200,7 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public TPropertyBooleanAlarm(ITagBool tag, AlarmFields eAlarm)
         {
-            if ((eAlarm != AlarmFields.AlarmTrue) && (eAlarm != AlarmFields.AlarmFalse))
+            if ((eAlarm != AlarmFields.True) && (eAlarm != AlarmFields.False))
             {
                 throw new ArgumentException("eAlarm");
             }
@@ -217,14 +217,14 @@ namespace TagsEditor.PropertyObjects
             // that alarm reports IsEnabled. Otherwise it stays at PropBool's default.
             if (m_oTag != null)
             {
-                if (eAlarm == AlarmFields.AlarmTrue)
+                if (eAlarm == AlarmFields.True)
                 {
                     if (m_oTag.IsBooleanAlarmTrueEnabled)
                     {
                         m_bIsEnabled.Value = ((IAlarmEnabled)Alarm).IsEnabled.ValueBool;
                     }
                 }
-                else if (eAlarm == AlarmFields.AlarmFalse)
+                else if (eAlarm == AlarmFields.False)
                 {
                     if (m_oTag.IsBooleanAlarmFalseEnabled)
                     {
@@ -331,13 +331,13 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_nAlarm)
             {
-                case AlarmFields.AlarmTrue:
+                case AlarmFields.True:
                     {
                         SetChanged("AlarmTrueMessage");
                         SetChanged("AlarmTruePriority");
                     }
                     break;
-                case AlarmFields.AlarmFalse:
+                case AlarmFields.False:
                     {
                         SetChanged("AlarmFalseMessage");
                         SetChanged("AlarmFalsePriority");
@@ -419,7 +419,7 @@ namespace TagsEditor.PropertyObjects
 
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             if (m_oTag.IsBooleanAlarmTrueEnabled)
                             {
@@ -427,7 +427,7 @@ namespace TagsEditor.PropertyObjects
                             }
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             if (m_oTag.IsBooleanAlarmFalseEnabled)
                             {
@@ -456,13 +456,13 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_nAlarm)
             {
-                case AlarmFields.AlarmTrue:
+                case AlarmFields.True:
                     {
                         SetChanged("AlarmTrueMessage");
                         SetChanged("AlarmTruePriority");
                     }
                     break;
-                case AlarmFields.AlarmFalse:
+                case AlarmFields.False:
                     {
                         SetChanged("AlarmFalseMessage");
                         SetChanged("AlarmFalsePriority");
@@ -499,12 +499,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanged("AlarmTruePriority");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanged("AlarmFalsePriority");
                         }
@@ -527,12 +527,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanged("AlarmTrueMessage");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanged("AlarmFalseMessage");
                         }
@@ -553,12 +553,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanged("IsAlarmTrueEnabled");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanged("IsAlarmFalseEnabled");
                         }
@@ -574,7 +574,7 @@ namespace TagsEditor.PropertyObjects
                 {
                     if (m_oTag != null)
                     {
-                        if (m_nAlarm == AlarmFields.AlarmFalse)
+                        if (m_nAlarm == AlarmFields.False)
                         {
                             if (!m_oTag.IsBooleanAlarmFalseEnabled || m_bIsEnabled.ForceChanged)
                             {
@@ -591,7 +591,7 @@ namespace TagsEditor.PropertyObjects
                                 ((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool = true;
                             }
                         }
-                        else if (m_nAlarm == AlarmFields.AlarmTrue)
+                        else if (m_nAlarm == AlarmFields.True)
                         {
                             if (!m_oTag.IsBooleanAlarmTrueEnabled || m_bIsEnabled.ForceChanged)
                             {
@@ -619,11 +619,11 @@ namespace TagsEditor.PropertyObjects
                         // If the tag alarm is already off there is nothing to tear down. This
                         // early return also keeps DisableFields from running twice when the tag's
                         // own change feeds back through OnAlarmPropertyChanging.
-                        if ((m_nAlarm == AlarmFields.AlarmFalse) && !m_oTag.IsBooleanAlarmFalseEnabled)
+                        if ((m_nAlarm == AlarmFields.False) && !m_oTag.IsBooleanAlarmFalseEnabled)
                         {
                             return;
                         }
-                        if ((m_nAlarm == AlarmFields.AlarmTrue) && !m_oTag.IsBooleanAlarmTrueEnabled)
+                        if ((m_nAlarm == AlarmFields.True) && !m_oTag.IsBooleanAlarmTrueEnabled)
                         {
                             return;
                         }
@@ -635,14 +635,14 @@ namespace TagsEditor.PropertyObjects
 
                     if (m_oTag != null)
                     {
-                        if (m_nAlarm == AlarmFields.AlarmFalse)
+                        if (m_nAlarm == AlarmFields.False)
                         {
                             if (((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool)
                             {
                                 m_oTag.IsBooleanAlarmFalseEnabled = false;
                             }
                         }
-                        else if (m_nAlarm == AlarmFields.AlarmTrue)
+                        else if (m_nAlarm == AlarmFields.True)
                         {
                             if (((IAlarmEnabled)m_oTag.BooleanAlarm).IsEnabled.ValueBool)
                             {
@@ -662,12 +662,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanging("AlarmTruePriority");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanging("AlarmFalsePriority");
                         }
@@ -683,12 +683,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanging("AlarmTrueMessage");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanging("AlarmFalseMessage");
                         }
@@ -704,12 +704,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         {
                             SetChanging("IsAlarmTrueEnabled");
                         }
                         break;
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         {
                             SetChanging("IsAlarmFalseEnabled");
                         }

@@ -137,8 +137,8 @@ namespace TagsEditor.PropertyObjects
         {
             switch (eAlarm)
             {
-                case AlarmFields.AlarmFalse:
-                case AlarmFields.AlarmTrue:
+                case AlarmFields.False:
+                case AlarmFields.True:
                     break;
 
                 default:
@@ -160,7 +160,7 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarm)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         if (m_oTag.IsBooleanAlarmTrueEnabled)
                         {
                             // Alarm is non-null here because the matching tag flag was just
@@ -169,7 +169,7 @@ namespace TagsEditor.PropertyObjects
                         }
                         break;
 
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         if (m_oTag.IsBooleanAlarmFalseEnabled)
                         {
                             m_bIsEnabled.Value = this.Alarm.IsEnabled.ValueBool;
@@ -258,12 +258,12 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_eAlarmField)
             {
-                case AlarmFields.AlarmTrue:
+                case AlarmFields.True:
                     SetChanged("AlarmTrueMessage");
                     SetChanged("AlarmTruePriority");
                     break;
 
-                case AlarmFields.AlarmFalse:
+                case AlarmFields.False:
                     SetChanged("AlarmFalseMessage");
                     SetChanged("AlarmFalsePriority");
                     break;
@@ -300,12 +300,12 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_eAlarmField)
             {
-                case AlarmFields.AlarmTrue:
+                case AlarmFields.True:
                     SetChanged("AlarmTrueMessage");
                     SetChanged("AlarmTruePriority");
                     break;
 
-                case AlarmFields.AlarmFalse:
+                case AlarmFields.False:
                     SetChanged("AlarmFalseMessage");
                     SetChanged("AlarmFalsePriority");
                     break;
@@ -338,11 +338,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanged("IsAlarmTrueEnabled");
                         break;
 
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanged("IsAlarmFalseEnabled");
                         break;
 
@@ -357,7 +357,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         switch (eAlarmField)
                         {
-                            case AlarmFields.AlarmTrue:
+                            case AlarmFields.True:
                                 // When ForceChanged is set on an alarm that is already enabled,
                                 // the tag flag is turned off and on again, so the tag goes through
                                 // a full enable even though the value does not change.
@@ -372,7 +372,7 @@ namespace TagsEditor.PropertyObjects
                                 }
                                 break;
 
-                            case AlarmFields.AlarmFalse:
+                            case AlarmFields.False:
                                 if (!m_oTag.IsBooleanAlarmFalseEnabled || m_bIsEnabled.ForceChanged)
                                 {
                                     if (m_oTag.IsBooleanAlarmFalseEnabled)
@@ -397,7 +397,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         switch (eAlarmField)
                         {
-                            case AlarmFields.AlarmTrue:
+                            case AlarmFields.True:
                                 // The alarm is already off on the tag, so nothing is detached and
                                 // the editor objects stay registered.
                                 if (!m_oTag.IsBooleanAlarmTrueEnabled)
@@ -406,7 +406,7 @@ namespace TagsEditor.PropertyObjects
                                 }
                                 break;
 
-                            case AlarmFields.AlarmFalse:
+                            case AlarmFields.False:
                                 if (!m_oTag.IsBooleanAlarmFalseEnabled)
                                 {
                                     return;
@@ -423,7 +423,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         switch (eAlarmField)
                         {
-                            case AlarmFields.AlarmTrue:
+                            case AlarmFields.True:
                                 // The tag flag is cleared only when the alarm object itself still
                                 // reports enabled.
                                 if (((IAlarmEnabled)m_oTag.BooleanAlarm).IsEnabled.ValueBool)
@@ -432,7 +432,7 @@ namespace TagsEditor.PropertyObjects
                                 }
                                 break;
 
-                            case AlarmFields.AlarmFalse:
+                            case AlarmFields.False:
                                 if (((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool)
                                 {
                                     m_oTag.IsBooleanAlarmFalseEnabled = false;
@@ -449,11 +449,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanged("AlarmFalsePriority");
                         break;
 
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanged("AlarmTruePriority");
                         break;
 
@@ -474,11 +474,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanged("AlarmFalseMessage");
                         break;
 
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanged("AlarmTrueMessage");
                         break;
 
@@ -502,11 +502,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanging("IsAlarmTrueEnabled");
                         break;
 
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanging("IsAlarmFalseEnabled");
                         break;
 
@@ -521,11 +521,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanging("AlarmFalsePriority");
                         break;
 
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanging("AlarmTruePriority");
                         break;
 
@@ -540,11 +540,11 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (eAlarmField)
                 {
-                    case AlarmFields.AlarmFalse:
+                    case AlarmFields.False:
                         SetChanging("AlarmFalseMessage");
                         break;
 
-                    case AlarmFields.AlarmTrue:
+                    case AlarmFields.True:
                         SetChanging("AlarmTrueMessage");
                         break;
 
@@ -611,14 +611,14 @@ namespace TagsEditor.PropertyObjects
 
 	            switch (m_eAlarmField)
 	            {
-	                case AlarmFields.AlarmTrue:
+	                case AlarmFields.True:
 	                    if (m_oTag.IsBooleanAlarmTrueEnabled)
 	                    {
 	                        return this.m_oTag.BooleanAlarm;
 	                    }
 	                    break;
 
-	                case AlarmFields.AlarmFalse:
+	                case AlarmFields.False:
 	                    if (m_oTag.IsBooleanAlarmFalseEnabled)
 	                    {
 	                        return this.m_oTag.BooleanAlarmFalse;

@@ -62,12 +62,12 @@ namespace TagsEditor.PropertyObjects
                 this.pedVariance = value;
                 // The assigned editor must be int-based for Int16 tags and double-based for
                 // DoubleFloat tags, or the cast below fails.
-                if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                 {
                     if (EAlarmDeviation != null)
                         this.EAlarmDeviation.Variance.ValueInt = (value as PropEditInt).Value;
                 }
-                else if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                 {
                     if (EAlarmDeviation != null)
                         this.EAlarmDeviation.Variance.ValueReal = (value as PropEditDouble).Value.Value;
@@ -178,15 +178,15 @@ namespace TagsEditor.PropertyObjects
             // pairing.
             if (this.pedVariance == null)
             {
-                if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                     this.pedVariance = new PropEditIntEnabled();
-                else if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                     this.pedVariance = new PropEditDoubleEnabled();
                 if (this.EAlarmDeviation != null)
                 {
-                    if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                    if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                         ((PropEditInt)(PropEditIntEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueInt;
-                    else if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                    else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                         ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueReal;
                 }
             }
@@ -339,9 +339,9 @@ namespace TagsEditor.PropertyObjects
                 SetChanged("DeviationVariance");
                 if (EAlarmDeviation != null)
                 {
-                    if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                    if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                         EAlarmDeviation.Variance.ValueInt = ((PropEditInt)(PropEditIntEnabled)pedVariance).Value;
-                    else if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                    else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                         EAlarmDeviation.Variance.ValueReal = ((PropEditDouble)(PropEditDoubleEnabled)pedVariance).Value.Value;
                 }
             }
@@ -398,9 +398,9 @@ namespace TagsEditor.PropertyObjects
             {
                 // Convert.ToInt32 rounds a fractional value to the nearest even integer (2.5 gives
                 // 2, 3.5 gives 4) and throws OverflowException outside the Int32 range.
-                if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                     ((PropEditInt)(PropEditIntEnabled)this.pedVariance).Value = Convert.ToInt32(value);
-                else if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                     ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).Value = Convert.ToDouble(value);
             }
             else if (sender == this.EAlarmDeviation.TimeToLevelUp)
@@ -634,9 +634,9 @@ namespace TagsEditor.PropertyObjects
             else if (propertyName == "DeviationVariance")
             {
                 // The variance is copied through the editor type that matches the tag type.
-                if ((oTag as ITypeString).StringType == EnumTagType.DoubleFloat.ToString())
+                if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
                     ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
-                else if ((oTag as ITypeString).StringType == EnumTagType.Int16.ToString())
+                else if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
                     ((PropEditInt)(PropEditIntEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
             }
             else if (propertyName == "DeviationMessage")

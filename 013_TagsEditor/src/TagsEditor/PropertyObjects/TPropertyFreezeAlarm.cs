@@ -60,9 +60,9 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         // The dead-band cast follows the tag type: Real expects PropEditDoubleEnabled and Int
         // expects PropEditIntEnabled. For other types nothing is written, but the change is still
         // raised.
-        if (((ITypeString) this.tag).StringType != ((object) (enumTagType = EnumTagType.Real)).ToString())
+        if (((ITypeString) this.tag).StringType != ((object) (enumTagType = EnumTagType.Float)).ToString())
         {
-          if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Int)).ToString())
+          if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Integer)).ToString())
             this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) value).Value;
         }
         else
@@ -158,23 +158,23 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     {
       // Only Real and Int tags get a dead-band editor: Real gets a double editor and Int an int
       // editor. Any other type leaves freezeDeadBand null.
-      if (tagType == EnumTagType.Real.ToString())
+      if (tagType == EnumTagType.Float.ToString())
         this.freezeDeadBand = (IPropertyEnabled) new PropEditDoubleEnabled();
-      else if (tagType == EnumTagType.Int.ToString())
+      else if (tagType == EnumTagType.Integer.ToString())
         this.freezeDeadBand = (IPropertyEnabled) new PropEditIntEnabled();
       if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().DeadBand != null)
       {
-        if (tagType == EnumTagType.Real.ToString())
+        if (tagType == EnumTagType.Float.ToString())
           ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value = new double?(this.GetFreezeAlarm().DeadBand.ValueReal);
-        else if (tagType == EnumTagType.Int.ToString())
+        else if (tagType == EnumTagType.Integer.ToString())
           ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value = this.GetFreezeAlarm().DeadBand.ValueInt;
       }
     }
     else if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().DeadBand != null)
     {
-      if (tagType == EnumTagType.Real.ToString())
+      if (tagType == EnumTagType.Float.ToString())
         this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value.Value;
-      else if (tagType == EnumTagType.Int.ToString())
+      else if (tagType == EnumTagType.Integer.ToString())
         this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value;
     }
     if (this.freezePriority == null)
@@ -326,9 +326,9 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         this.SetChanged("FreezeDeadBand");
         if (this.GetFreezeAlarm() != null)
         {
-          if (((ITypeString) this.tag).StringType == EnumTagType.Real.ToString())
+          if (((ITypeString) this.tag).StringType == EnumTagType.Float.ToString())
             this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value.Value;
-          else if (((ITypeString) this.tag).StringType == EnumTagType.Int.ToString())
+          else if (((ITypeString) this.tag).StringType == EnumTagType.Integer.ToString())
             this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value;
         }
       }
@@ -366,9 +366,9 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     else if ((object) property == (object) this.GetFreezeAlarm().DeadBand)
     {
       EnumTagType enumTagType;
-      if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Real)).ToString())
+      if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Float)).ToString())
         ((PropEditDouble) (PropEditDoubleEnabled)this.freezeDeadBand).Value = new double?(Convert.ToDouble(value));
-      else if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Int)).ToString())
+      else if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Integer)).ToString())
         ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value = Convert.ToInt32(value);
     }
     else if ((object) property == (object) ((IAlarmEnabled) this.GetFreezeAlarm()).IsEnabled)
@@ -506,9 +506,9 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         break;
       case "FreezeDeadBand":
         // The dead-band editor type is chosen from this instance's tag, not from the source's.
-        if (((ITypeString) this.tag).StringType == EnumTagType.Real.ToString())
+        if (((ITypeString) this.tag).StringType == EnumTagType.Float.ToString())
           ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).SetValue((object) y.freezeDeadBand, "Value");
-        else if (((ITypeString) this.tag).StringType == EnumTagType.Int.ToString())
+        else if (((ITypeString) this.tag).StringType == EnumTagType.Integer.ToString())
           ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).SetValue((object) y.freezeDeadBand, "Value");
         break;
       case "FreezeMessage":

@@ -48,10 +48,10 @@ namespace TagsEditor.PropertyObjects
             m_bIsCommonPropertyEqual = true;
             switch (eAlarm)
             {
-                case AlarmFields.LimitLoLo:
-                case AlarmFields.LimitLo:
-                case AlarmFields.LimitHi:
-                case AlarmFields.LimitHiHi:
+                case AlarmFields.LoLo:
+                case AlarmFields.Lo:
+                case AlarmFields.Hi:
+                case AlarmFields.HiHi:
                     break;
                 default:
                     throw new ArgumentException("eAlarm");
@@ -151,22 +151,22 @@ namespace TagsEditor.PropertyObjects
                 Alarm.CanPush = false;
             switch (m_eAlarmField)
             {
-                case AlarmFields.LimitLoLo:
+                case AlarmFields.LoLo:
                     SetChanged("LimitLoLo");
                     SetChanged("LimitLoLoMessage");
                     SetChanged("LimitLoLoPriority");
                     break;
-                case AlarmFields.LimitLo:
+                case AlarmFields.Lo:
                     SetChanged("LimitLo");
                     SetChanged("LimitLoMessage");
                     SetChanged("LimitLoPriority");
                     break;
-                case AlarmFields.LimitHi:
+                case AlarmFields.Hi:
                     SetChanged("LimitHi");
                     SetChanged("LimitHiMessage");
                     SetChanged("LimitHiPriority");
                     break;
-                case AlarmFields.LimitHiHi:
+                case AlarmFields.HiHi:
                     SetChanged("LimitHiHi");
                     SetChanged("LimitHiHiMessage");
                     SetChanged("LimitHiHiPriority");
@@ -196,22 +196,22 @@ namespace TagsEditor.PropertyObjects
                 Alarm.CanPush = false;
             switch (m_eAlarmField)
             {
-                case AlarmFields.LimitLoLo:
+                case AlarmFields.LoLo:
                     SetChanged("LimitLoLo");
                     SetChanged("LimitLoLoMessage");
                     SetChanged("LimitLoLoPriority");
                     break;
-                case AlarmFields.LimitLo:
+                case AlarmFields.Lo:
                     SetChanged("LimitLo");
                     SetChanged("LimitLoMessage");
                     SetChanged("LimitLoPriority");
                     break;
-                case AlarmFields.LimitHi:
+                case AlarmFields.Hi:
                     SetChanged("LimitHi");
                     SetChanged("LimitHiMessage");
                     SetChanged("LimitHiPriority");
                     break;
-                case AlarmFields.LimitHiHi:
+                case AlarmFields.HiHi:
                     SetChanged("LimitHiHi");
                     SetChanged("LimitHiHiMessage");
                     SetChanged("LimitHiHiPriority");
@@ -237,16 +237,16 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_eAlarmField)
                 {
-                    case AlarmFields.LimitLoLo:
+                    case AlarmFields.LoLo:
                         SetChanged("IsLimitLoLoEnabled");
                         break;
-                    case AlarmFields.LimitLo:
+                    case AlarmFields.Lo:
                         SetChanged("IsLimitLoEnabled");
                         break;
-                    case AlarmFields.LimitHi:
+                    case AlarmFields.Hi:
                         SetChanged("IsLimitHiEnabled");
                         break;
-                    case AlarmFields.LimitHiHi:
+                    case AlarmFields.HiHi:
                         SetChanged("IsLimitHiHiEnabled");
                         break;
                     default:
@@ -260,7 +260,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         switch (m_eAlarmField)
                         {
-                            case AlarmFields.LimitLoLo:
+                            case AlarmFields.LoLo:
                                 // When the tag already has this level on, it is only touched if
                                 // ForceChanged is set; the flag is then cleared and set again so
                                 // the tag sees a real false-to-true change, and the alarm's own
@@ -274,7 +274,7 @@ namespace TagsEditor.PropertyObjects
                                     ((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool = true;
                                 }
                                 break;
-                            case AlarmFields.LimitLo:
+                            case AlarmFields.Lo:
                                 if (m_Tag.IsLimitAlarmLoEnabled == false || m_bIsEnabled.ForceChanged)
                                 {
                                     if (m_Tag.IsLimitAlarmLoEnabled)
@@ -283,7 +283,7 @@ namespace TagsEditor.PropertyObjects
                                     ((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool = true;
                                 }
                                 break;
-                            case AlarmFields.LimitHi:
+                            case AlarmFields.Hi:
                                 if (m_Tag.IsLimitAlarmHiEnabled == false || m_bIsEnabled.ForceChanged)
                                 {
                                     if (m_Tag.IsLimitAlarmHiEnabled)
@@ -292,7 +292,7 @@ namespace TagsEditor.PropertyObjects
                                     ((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool = true;
                                 }
                                 break;
-                            case AlarmFields.LimitHiHi:
+                            case AlarmFields.HiHi:
                                 if (m_Tag.IsLimitAlarmHiHiEnabled == false || m_bIsEnabled.ForceChanged)
                                 {
                                     if (m_Tag.IsLimitAlarmHiHiEnabled)
@@ -314,22 +314,22 @@ namespace TagsEditor.PropertyObjects
                 {
                     switch (m_eAlarmField)
                     {
-                        case AlarmFields.LimitLoLo:
+                        case AlarmFields.LoLo:
                             // If the tag already has this level off, nothing is unregistered and
                             // the editors keep their enabled state; this return also stops the tag
                             // from being disabled twice.
                             if (m_Tag.IsLimitAlarmLoLoEnabled == false)
                                 return;
                             break;
-                        case AlarmFields.LimitLo:
+                        case AlarmFields.Lo:
                             if (m_Tag.IsLimitAlarmLoEnabled == false)
                                 return;
                             break;
-                        case AlarmFields.LimitHi:
+                        case AlarmFields.Hi:
                             if (m_Tag.IsLimitAlarmHiEnabled == false)
                                 return;
                             break;
-                        case AlarmFields.LimitHiHi:
+                        case AlarmFields.HiHi:
                             if (m_Tag.IsLimitAlarmHiHiEnabled == false)
                                 return;
                             break;
@@ -344,7 +344,7 @@ namespace TagsEditor.PropertyObjects
                     return;
                 switch (m_eAlarmField)
                 {
-                    case AlarmFields.LimitLoLo:
+                    case AlarmFields.LoLo:
                         // The tag's alarm objects are used directly from here on, since the Alarm
                         // property already returns null for a disabled level.
                         if (((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool)
@@ -354,7 +354,7 @@ namespace TagsEditor.PropertyObjects
                                 ((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool = false;
                         }
                         break;
-                    case AlarmFields.LimitLo:
+                    case AlarmFields.Lo:
                         if (((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmLoEnabled = false;
@@ -362,7 +362,7 @@ namespace TagsEditor.PropertyObjects
                                 ((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool = false;
                         }
                         break;
-                    case AlarmFields.LimitHi:
+                    case AlarmFields.Hi:
                         if (((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmHiEnabled = false;
@@ -370,7 +370,7 @@ namespace TagsEditor.PropertyObjects
                                 ((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool = false;
                         }
                         break;
-                    case AlarmFields.LimitHiHi:
+                    case AlarmFields.HiHi:
                         if (((IAlarmEnabled)m_Tag.LimitAlarmHiHi).IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmHiHiEnabled = false;
@@ -386,16 +386,16 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_eAlarmField)
                 {
-                    case AlarmFields.LimitLoLo:
+                    case AlarmFields.LoLo:
                         SetChanged("LimitLoLo");
                         break;
-                    case AlarmFields.LimitLo:
+                    case AlarmFields.Lo:
                         SetChanged("LimitLo");
                         break;
-                    case AlarmFields.LimitHi:
+                    case AlarmFields.Hi:
                         SetChanged("LimitHi");
                         break;
-                    case AlarmFields.LimitHiHi:
+                    case AlarmFields.HiHi:
                         SetChanged("LimitHiHi");
                         break;
                     default:
@@ -412,16 +412,16 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_eAlarmField)
                 {
-                    case AlarmFields.LimitLoLo:
+                    case AlarmFields.LoLo:
                         SetChanged("LimitLoLoPriority");
                         break;
-                    case AlarmFields.LimitLo:
+                    case AlarmFields.Lo:
                         SetChanged("LimitLoPriority");
                         break;
-                    case AlarmFields.LimitHi:
+                    case AlarmFields.Hi:
                         SetChanged("LimitHiPriority");
                         break;
-                    case AlarmFields.LimitHiHi:
+                    case AlarmFields.HiHi:
                         SetChanged("LimitHiHiPriority");
                         break;
                     default:
@@ -437,16 +437,16 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_eAlarmField)
                 {
-                    case AlarmFields.LimitLoLo:
+                    case AlarmFields.LoLo:
                         SetChanged("LimitLoLoMessage");
                         break;
-                    case AlarmFields.LimitLo:
+                    case AlarmFields.Lo:
                         SetChanged("LimitLoMessage");
                         break;
-                    case AlarmFields.LimitHi:
+                    case AlarmFields.Hi:
                         SetChanged("LimitHiMessage");
                         break;
-                    case AlarmFields.LimitHiHi:
+                    case AlarmFields.HiHi:
                         SetChanged("LimitHiHiMessage");
                         break;
                     default:
@@ -526,19 +526,19 @@ namespace TagsEditor.PropertyObjects
               AlarmFields m_iAlarm = m_eAlarmField;
               switch (m_iAlarm)
               {
-               case AlarmFields.LimitLoLo:
+               case AlarmFields.LoLo:
                 if (m_Tag.IsLimitAlarmLoLoEnabled == false)
                    return null;
                 return m_Tag.LimitAlarmLoLo;
-               case AlarmFields.LimitHiHi:
+               case AlarmFields.HiHi:
                 if (m_Tag.IsLimitAlarmHiHiEnabled == false)
                    return null;                  
                 return m_Tag.LimitAlarmHiHi;
-               case AlarmFields.LimitLo:
+               case AlarmFields.Lo:
                 if (m_Tag.IsLimitAlarmLoEnabled == false)
                     return null;                  
                 return m_Tag.LimitAlarmLo;
-               case AlarmFields.LimitHi:
+               case AlarmFields.Hi:
                 if (m_Tag.IsLimitAlarmHiEnabled == false)
                     return null;
                 return m_Tag.LimitAlarmHi;

@@ -321,13 +321,13 @@ namespace TagsEditor.Controls.TagsList
                 {
                     // A non-Bool initial value is never copied into a Bool tag. The old value
                     // stays on the source, and the new tag keeps its own default.
-                    if (((ITag)source).Type != EnumTagType.Bool && ((ITag)destination).Type == EnumTagType.Bool)
+                    if (((ITag)source).Type != EnumTagType.Boolean && ((ITag)destination).Type == EnumTagType.Boolean)
                     {
                         continue;
                     }
                 }
                 else if ((propertyInfo1.Name == "MaxValue" || propertyInfo1.Name == "MinValue") && source is ITagNumeric && destination is ITagNumeric
-                    && ((ITag)source).Type == EnumTagType.Double && ((ITag)destination).Type == EnumTagType.Int)
+                    && ((ITag)source).Type == EnumTagType.Float && ((ITag)destination).Type == EnumTagType.Integer)
                 {
                     if (propertyInfo1.Name == "MaxValue")
                     {

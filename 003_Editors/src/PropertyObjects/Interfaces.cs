@@ -3,21 +3,21 @@ namespace Editors.PropertyObjects
     /// <summary>
     /// A property that can be switched on and off.
     /// </summary>
-    public interface IPropertyEnabled
+    public partial interface IPropertyEnabled
     {
     }
 
     /// <summary>
     /// An object whose properties can be switched on and off.
     /// </summary>
-    public interface IEnabledProperties
+    public partial interface IEnabledProperties
     {
     }
 
     /// <summary>
     /// A property of a tag that several tags may share.
     /// </summary>
-    public interface ICommonTagProperty
+    public partial interface ICommonTagProperty
     {
     }
 

@@ -5,7 +5,7 @@ namespace Kernel.Alarm
     /// <summary>
     /// A limit alarm of a numeric tag (HiHi, Hi, Lo, LoLo): active while the value is beyond Limit.
     /// </summary>
-    public interface ILimitAlarm : ITagAlarm
+    public partial interface ILimitAlarm : ITagAlarm
     {
         ITag ParentTag { get; }
 

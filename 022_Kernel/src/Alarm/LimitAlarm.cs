@@ -10,7 +10,7 @@ namespace Kernel.Alarm
     using System.Runtime.Serialization;
 
     [DataContract(Namespace="Kernel.Alarm", Name="LimitAlarm")]
-    public class LimitAlarm : AbstractAlarm, ILimitAlarm, IAlarm, ICloneable, IDisposable, IAlarmEnabled
+    public partial class LimitAlarm : AbstractAlarm, ILimitAlarm, IAlarm, ICloneable, IDisposable, IAlarmEnabled
     {
         public ITag ParentTag
         {

@@ -17,7 +17,7 @@ namespace TagsEditor
     /// One editor serves both tag lists and user data types. IsDTE selects the icons, name,
     /// extension ("dt" or "tg") and folder, and whether Save As and logical-tree documents apply.
     /// </summary>
-    public class TEditor : AbstractEditor
+    public partial class TEditor : AbstractEditor
     {
         private bool g_bIsDTE = false;
         private bool mb_isInitializing = false;

@@ -11,6 +11,139 @@ namespace TagsEditor
 {
     public partial class TView
     {
+        /// <summary>
+        /// Follows the dispose pattern: managed teardown runs only when disposing is true, and a
+        /// second call returns at once.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (isDisposed) return;
+
+            if (disposing)
+            {
+                // Handlers are removed before the objects they point at are disposed or nulled, so
+                // no event can reach a half-torn-down view.
+                TagManager.UnregisterOnTagManagerReloaded(OnTagManagerReloaded);
+                TagsGrid.UnregisterUpdateView(TagsGridUpdateView);
+                AbstractEditor.UnregisterUpdatedTagsDocument(OnUpdatedTagsDocument);
+                TagsGrid.UnregisterInsertNewTag(TagsGrid_InsertNewTag);
+                TagViewer.UnregisterUpdateView(TagViewerUpdateView);
+                ViewUpdater.UnregisterUpdateView(TagsGridUpdateView);
+                NewTag.UnregisterCanSaveNewTag(PromptSaveIfDirty);
+                NewTag.UnregisterUpdateNewTag(OnNewTagUpdated);
+                TagWrapper.SelectTagType -= RefreshSelectedTag;
+                PreviewKeyDown -= HandleTagListKeyDown;
+                PreviewMouseDown -= OnPreviewMouseDown;
+                PreviewMouseRightButtonDown -= OnPreviewMouseRightButtonDown;
+
+                if (NCUI1mxsTDK != null)
+                {
+                    NCUI1mxsTDK.UnregisterOnPropertyChanged(TPropertyChanged);
+                    NCUI1mxsTDK.UnregisterOnPropertyChanging(HandlePropertyChanging);
+                    NCUI1mxsTDK.UnregisterOnUpdateProperty(OnUpdateProperty);
+                    NCUI1mxsTDK.Dispose();
+                    NCUI1mxsTDK = null;
+                }
+
+                if (MNqI1epgeED != null)
+                {
+                    MNqI1epgeED.UnregisterOnPropertyChanged(TPropertyChanged);
+                    MNqI1epgeED.UnregisterOnPropertyChanging(HandlePropertyChanging);
+                    MNqI1epgeED.UnregisterOnUpdateProperty(OnUpdateProperty);
+                    MNqI1epgeED.Dispose();
+                    MNqI1epgeED = null;
+                }
+
+                if (DocProperty != null)
+                {
+                    DocProperty.UnregisterOnPropertyChanged(TPropertyChanged);
+                    DocProperty.Dispose();
+                    DocProperty = null;
+                }
+
+                if (undoHistory != null)
+                {
+                    undoHistory.Clear();
+                    undoHistory = null;
+                }
+
+                if (document != null)
+                {
+                    document.Dispose();
+                    document = null;
+                }
+
+                if (TagNames != null)
+                {
+                    TagNames.Clear();
+                    TagNames = null;
+                }
+
+                // AlarmView and TagList are disposed but their fields are kept until the end;
+                // TagList is cleared only after its items and index lists are released.
+                if (AlarmView != null)
+                {
+                    AlarmView.UnregisterUndoRedoPaste(HandleUndoRedoPaste);
+                    AlarmView.Dispose();
+                }
+
+                if (TagList != null)
+                {
+                    // Each wrapper in the list had its own handlers, which are removed one by one;
+                    // null entries from the collection are skipped.
+                    var tagsCollection = TagList.GetVirtualizingCollection();
+                    if (tagsCollection != null)
+                    {
+                        for (int index = 0; index < tagsCollection.Count; index++)
+                        {
+                            var wrapper = tagsCollection.ElementAtOrDefault(index);
+                            if (wrapper == null) continue;
+
+                            wrapper.Data.UnregisterOnCloneTag(HandleTagClone);
+                            wrapper.Data.UnregisterGetItemIndex(GetItemIndex);
+                            wrapper.Data.UnregisterOnPropertyChanged(OnTagWrapperPropertyChanged);
+                        }
+                    }
+
+                    TagList.UnregisterPasteNewTag(PasteTags);
+                    TagList.UnregisterInsertTag(InsertTag);
+                    TagList.UnregisterDataGridSelectionChanged(ApplySelection);
+                    TagList.UnregisterUndoRedoPaste(HandleUndoRedoPaste);
+                    TagList.Dispose();
+                }
+
+                if (indexTagWrappers != null)
+                {
+                    indexTagWrappers.Clear();
+                    indexTagWrappers = null;
+                }
+
+                if (tagObjects != null)
+                {
+                    tagObjects.Clear();
+                    tagObjects = null;
+                }
+
+                TagList = null;
+            }
+
+            // Set even when disposing is false, so later calls do nothing.
+            isDisposed = true;
+        }
+
+        public int GetItemIndex(TagWrapper item)
+        {
+            // Cloned wrappers are looked up among the index wrappers; all others by their raw tag
+            // object, so the result is -1 when the item is in neither list.
+            if (item.IsCloned)
+            {
+                return indexTagWrappers.IndexOf(new IndexTagWrapper(item));
+            }
+            return tagObjects.IndexOf(item.GetRawTagObject());
+        }
+        
+        public int GetSelectedIndex() { return TagList.SelectedIndex; }
+        public void SetSelectedIndex(int newIndex) { TagList.SelectedIndex = newIndex; }
 
         /// <summary>
         /// Handles both view buttons: only the button named "btTag" selects the tag view, and any

@@ -20,6 +20,85 @@ namespace TagsEditor
     /// </summary>
     public partial class TView : Grid, Editors.IView
     {
+        /// <summary>
+        /// Detaches the given tag properties from the view and disposes them
+        /// </summary>
+        private sealed partial class DisposeContext
+        {
+            /// <summary>
+            /// Arguments[0] is released under a named mutex so that disposal of the same tag type
+            /// is serialized; Arguments[1] is disposed without it.
+            /// </summary>
+            internal void DisposeResources()
+            {
+                bool createdNew;
+                Mutex? mutex = null;
+                // Stays empty unless the tag object is an ITypeString, in which case the mutex
+                // takes the type's atomic name.
+                string? atomicName = string.Empty;
+                try
+                {
+                    try
+                    {
+                        if (Arguments.Length != 0 && Arguments[0] != null)
+                        {
+                            if (Arguments[0] is TProperty property)
+                            {
+                                if (property.TagObject is ITypeString typeString)
+                                    atomicName = typeString.AtomicName;
+                                // Handlers are removed before disposal so the disposed property no
+                                // longer raises events into the view.
+                                property.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
+                                property.UnregisterOnPropertyChanging(Owner.HandlePropertyChanging);
+                                property.UnregisterOnUpdateProperty(Owner.OnUpdateProperty);
+                            }
+                            if (Arguments[0] is IDisposable)
+                            {
+                                // The mutex is requested as initially owned; if another holder
+                                // already has it, WaitOne blocks until it is released.
+                                mutex = new Mutex(true, atomicName, out createdNew);
+                                if (!createdNew)
+                                    createdNew = mutex.WaitOne();
+                                ((IDisposable)Arguments[0]).Dispose();
+                                // Clearing the slot keeps a second call from disposing the same
+                                // object again.
+                                Arguments[0] = null;
+                            }
+                        }
+                        // The second slot is optional; arrays of length one skip it.
+                        if (Arguments.Length > 1 && Arguments[1] != null)
+                        {
+                            if (Arguments[1] is TProperty property)
+                            {
+                                property.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
+                                property.UnregisterOnPropertyChanging(Owner.HandlePropertyChanging);
+                                property.UnregisterOnUpdateProperty(Owner.OnUpdateProperty);
+                            }
+                            if (Arguments[1] is IDisposable)
+                            {
+                                ((IDisposable)Arguments[1]).Dispose();
+                                Arguments[1] = null;
+                            }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                finally
+                {
+                    // Release happens in finally, so a mutex acquired before an exception is still
+                    // released and disposed.
+                    if (mutex != null)
+                    {
+                        mutex.ReleaseMutex();
+                        mutex.Dispose();
+                        mutex = null;
+                    }
+                    atomicName = null;
+                }
+            }
+        }
 
         /// <summary>
         /// Reloads the document in case of external file changes
@@ -118,6 +197,16 @@ namespace TagsEditor
             internal bool MatchesNameIgnoreCase(DataWrapper<TagWrapper> wrapper)
             {
                 return wrapper.Data.Name.ToUpper() == ReferenceWrapper.Name.ToUpper();
+            }
+        }
+
+        private sealed class IndexFilter
+        {
+            public int TargetIndex;
+
+            internal bool MatchesTargetIndex(IndexTagWrapper oIndexTagWrapper)
+            {
+                return oIndexTagWrapper.Index == TargetIndex;
             }
         }
 

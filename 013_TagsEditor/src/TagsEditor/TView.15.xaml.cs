@@ -6,16 +6,21 @@ using Editors;
 using System;
 using System.Linq;
 using TagsEditor.Controls.TagsList;
+using Editors.Helper;
+using Editors.PropertyControls;
+using Editors.PropertyControls.TagProperties;
 using Kernel;
 using Kernel.Helpers;
 using Memento;
 using TagsEditor.PropertyObjects;
+using TagsEditor.PropertyControls;
 using Kernel.Tag;
 using TagsEditor.Controls;
 using Editors.Controls;
 using WPFHelpers.DataVirtualization;
 using System.Threading;
 using Kernel.Messages;
+using Editors.Templates;
 using AlarmsEditor;
 using WPFHelpers.Converters;
 using AvalonDock;
@@ -25,31 +30,155 @@ namespace TagsEditor
    public partial class TView : Grid, IView, ISelectable, IDisposable
    {
       #region fields
+      private TDocument document;
       private UndoRedoHistory<VirtualizingCollection<TagsEditor.Controls.TagsList.TagWrapper>> undoHistory;
+
+      public static bool allowUndoRedo;
 
       private HashSet<string> TagNames;
       private HashSet<string> excludedNames;
+      private List<IndexTagWrapper> indexTagWrappers;
       private IList<object> tagObjects;
       private TProperty m_oTabDataProperty;
       private TProperty m_oTabExecutionProperty;
+      public TPropertyAlarmHistory m_oAlarmHistoryProperty;
       private bool openNewTag = false;
       private bool isAlarmMode;
       private bool isModeViewActive;
       private Brush highlightBrush;
       private static Action<Visibility> alarmViewGridVisibilityHandlers;
+      public int previousSelectionIndex;
       private bool isReadOnly;
       private static CanSaveDataTypeHandler canSaveDataHandler;
+      private ADocument alarmDocument;
       private bool isRefreshPending;
       private bool canReselect = true;
       private Thread backgroundThread;
+      private TProperty lastProperty;
+      private int lastSelectedIndex = -1;
       private TagEditorReference lateHighlightReference;
       private GenericDocProperty DocProperty;
+      private bool isDisposed;
+
+      /// <summary>
+      /// Reads as Collapsed before the named grid exists; the setter returns early then and when
+      /// the value is unchanged.
+      /// </summary>
+      public Visibility TagsViewGridVisibility
+      {
+         get
+         {
+            if (gridTagsView == null)
+               return Visibility.Collapsed;
+            return gridTagsView.Visibility;
+         }
+         private set
+         {
+            if (gridTagsView == null)
+               return;
+            if (gridTagsView.Visibility == value)
+            {
+               return;
+            }
+            gridTagsView.Visibility = value;
+         }
+      }
+      public Visibility AlarmViewGridVisibility
+      {
+         get
+         {
+            if (gridAlarmView == null)
+               return Visibility.Collapsed;
+            return gridAlarmView.Visibility;
+         }
+         // Listeners are notified only on a real visibility change, never on a repeated set or
+         // before the grid exists.
+         private set
+         {
+            if (gridAlarmView == null)
+               return;
+            if (gridAlarmView.Visibility == value)
+            {
+               return;
+            }
+            gridAlarmView.Visibility = value;
+            if (alarmViewGridVisibilityHandlers != null)
+            {
+               alarmViewGridVisibilityHandlers(value);
+            }
+         }
+      }
       #endregion
 
       #region events
+      /// <summary>
+      /// A static event: subscribers hear alarm-grid visibility changes from every view instance
+      /// and stay referenced until they unsubscribe.
+      /// </summary>
+      public static event Action<Visibility> AlarmViewGridVisibilityChanged
+      {
+         add
+         {
+            alarmViewGridVisibilityHandlers += value;
+         }
+         remove
+         {
+            alarmViewGridVisibilityHandlers -= value;
+         }
+      }
+
+      /// <summary>
+      /// Subscriptions are accepted and discarded, so handlers added here are never called.
+      /// </summary>
+      public event SelectDocPropertiesHandler SelectDocPropertiesEvent
+      {
+         add
+         {
+         }
+         remove
+         {
+         }
+      }
       #endregion
 
       #region ctor
+
+      public TView(TDocument document)
+      {
+         // Tag-name sets compare case-insensitively under the current culture, so names differing
+         // only by case count as duplicates.
+         TagNames = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
+         excludedNames = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
+         this.highlightBrush = new SolidColorBrush(Color.FromArgb(255, 10, 38, 71));
+         InitializeComponent();
+         isAlarmMode = false;
+         SetButtonColors(btTag, btAlarm);
+         btTag.Foreground = Brushes.White;
+         Editors.Controls.TagsGrid.RegisterUpdateView(TagsGridUpdateView);
+         Editors.Controls.TagsGrid.RegisterInsertNewTag(TagsGrid_InsertNewTag);
+         Editors.Controls.TagViewer.RegisterUpdateView(TagViewerUpdateView);
+         Editors.Controls.ViewUpdater.RegisterUpdateView(TagsGridUpdateView);
+         TagManager.RegisterOnTagManagerReloaded(OnTagManagerReloaded);
+         Editors.Controls.NewTag.RegisterCanSaveNewTag(PromptSaveIfDirty);
+         Editors.Controls.NewTag.RegisterUpdateNewTag(OnNewTagUpdated);
+         this.Document = document;
+         TagList.RegisterPasteNewTag(PasteTags);
+         TagList.RegisterInsertTag(InsertTag);
+         TagList.RegisterDataGridSelectionChanged(ApplySelection);
+         TagsEditor.Controls.TagsList.TagWrapper.SelectTagType += RefreshSelectedTag;
+         TagList.PreviewKeyDown += HandleTagListKeyDown;
+         TagList.PreviewMouseDown += OnPreviewMouseDown;
+         TagList.PreviewMouseRightButtonDown += OnPreviewMouseRightButtonDown;
+         GetTemplateChild("cmbTypes");
+
+         // Set visibility for Command panel
+         bModeView.Visibility = document.IsDTE  || Document.Name == "SystemTags" ? Visibility.Collapsed : Visibility.Visible;
+
+         // Both the alarm view and the tag list report paste start and end through this handler,
+         // so a multi-row paste becomes one undo step.
+         AlarmView.RegisterUndoRedoPaste(HandleUndoRedoPaste);
+         TagList.RegisterUndoRedoPaste(HandleUndoRedoPaste);
+      }
       #endregion
 
       #region private methods

@@ -21,6 +21,104 @@ namespace TagsEditor
 {
     public partial class TView : Grid, IView, ISelectable, IDisposable
     {
+        public static event CanSaveDataTypeHandler CanSaveDataTypeEvent
+        {
+            // Lock-free add: retry until no other thread swapped the handler between the read and
+            // the CompareExchange, so a concurrent subscription is never lost.
+            add
+            {
+                CanSaveDataTypeHandler current = canSaveDataHandler;
+                CanSaveDataTypeHandler previous;
+                do
+                {
+                    previous = current;
+                    CanSaveDataTypeHandler combined = (CanSaveDataTypeHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref canSaveDataHandler, combined, previous);
+                } while (current != previous);
+            }
+            remove
+            {
+                // Same compare-and-swap loop as add; removing a handler that is not subscribed
+                // leaves the field unchanged and the loop ends on the first pass.
+                CanSaveDataTypeHandler current = canSaveDataHandler;
+                CanSaveDataTypeHandler previous;
+                do
+                {
+                    previous = current;
+                    CanSaveDataTypeHandler reduced = (CanSaveDataTypeHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref canSaveDataHandler, reduced, previous);
+                } while (current != previous);
+            }
+        }
+        void Save()
+        {
+            try
+            {
+                // The progress popup is shown only for lists of 1000 or more items; Close at the
+                // end is still called either way.
+                if (TagList.Items.Count >= 1000)
+                    ProgressBarPopup.Start(StringTable.ProgressBar_SavingTags, 0, 0, true);
+                if (!ValidateTags())
+                    return;
+                CheckUdtCrossReferences();
+                bool canSave = true;
+                if (document.IsDTE)
+                {
+                    // An empty data type counts as a deletion, which TagManager may veto before
+                    // the other modules are asked.
+                    if (TagList.Items.Count == 0)
+                        canSave = Kernel.Tag.TagManager.OnDeleteUDT(document.Path);
+                    if (canSave)
+                    {
+                        canSave = CanSaveDocument();
+                        if (!canSave)
+                            CustomMessageBox.Show(String.Format(StringTable.TView_CanSaveDataType, document.FullNameDocument), StringTable.Warning, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                }
+                if (canSave)
+                {
+                    if (!CanCreateTags())
+                    {
+                        CustomMessageBox.Show(Window.GetWindow(this), StringTable.EngineeringNumberOfTags_CantCreateMoreTags, StringTable.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                        ProgressBarPopup.Close();
+                        return;
+                    }
+                    // SystemTags and data type documents have no alarm history to refresh.
+                    if (!document.IsDTE && Document.Name != "SystemTags")
+                        UpdateAlarmHistoryDocument();
+                    _ = TagList.SelectedIndex;
+                    document.Save(indexTagWrappers, tagObjects, true);
+                    // Undo history, excluded names and the tag count are reset only when the write
+                    // actually succeeded.
+                    if (document.IsSaved)
+                    {
+                        undoHistory.Clear();
+                        DataWrapper<TagsList.TagWrapper> selectedItem = TagList.SelectedItem as DataWrapper<TagsList.TagWrapper>;
+                        if (selectedItem != null)
+                        {
+                            SetSelectedProperty(selectedItem.Data, true);
+                            TagList.Focus();
+                        }
+                        excludedNames.Clear();
+                        Application app = Application.Current;
+                        Window window = app?.MainWindow;
+                        IViewContainer viewContainer = window as IViewContainer;
+                        viewContainer?.UpdateNumberOfTags();
+                        // Driver structures follow data types only, so plain tag documents skip
+                        // the sync.
+                        if (document.IsDTE)
+                            SyncDriverStructureConfig();
+                    }
+                }
+            } catch (ConfigurationException e)
+            {
+                CustomMessageBox.Show(Window.GetWindow(this), String.Format("Member {0} cannot be of a type that referecences this DataType!", e.Name));
+            }
+            catch (Exception)
+            {
+            }
+            ProgressBarPopup.Close();
+        }
         void SyncDriverStructureConfig()
         {
             if (document == null)
@@ -56,6 +154,17 @@ namespace TagsEditor
                     ProjectSettingsHandler.DriverStructureConfig = serializedDriverNames;
                 }
             }
+        }
+        private bool CanSaveDocument()
+        {
+            // A document not yet written to disk has nothing for other modules to approve.
+            if (!document.HasFile)
+                return true;
+            if (canSaveDataHandler is null)
+                return true;
+            // With several subscribers, a multicast delegate returns only the last handler's
+            // result, so earlier vetoes are ignored.
+            return canSaveDataHandler(document.FullNameDocument);
         }
     }
 }

@@ -17,6 +17,42 @@ namespace TagsEditor
 {
     public partial class TView : Grid, IView
     {
+        /// <summary>Determines if a type can be saved to the current tag file</summary>
+        /// <param name="datatype">Full Name of the type to save</param>
+        /// <returns>True - Type can be saved, False - Type can not be saved</returns>
+        public bool CanSaveDataType(string datatype)
+        {
+            if (document != null)
+            {
+                // Allow to save an unchanged file
+                if (!document.IsDirty)
+                    return true;
+                // Allow save to current edited tag type
+                if (document.FullNameDocument == datatype)
+                    return true;
+
+                // Allow save to other tag type only if every tag manager allows it
+                for (int i = 0; i < indexTagWrappers.Count; i++)
+                {
+                    var tagWrapper = indexTagWrappers[i].Wrapper;
+                    // Same fallback as in CanCreateTags, but guarded by the tag count, so rows
+                    // beyond Manager.Tags are skipped.
+                    if (tagWrapper == null && document.Manager.Tags.Count > i)
+                        tagWrapper = new TagsEditor.Controls.TagsList.TagWrapper(this, document.Manager.Tags[i]);
+                    if (tagWrapper != null)
+                    {
+                        TagManager tagManager = tagWrapper.TagObject as TagManager;
+                        if (tagManager != null)
+                            if (!tagManager.CanSaveDataType(datatype))
+                                return false;
+                    }
+                }
+                // Every tag manager accepted the type, or no row held a TagManager.
+                return true;
+            }
+            // With no document loaded there is nothing to protect, so saving is allowed.
+            return true;
+        }
 
         /// <summary>Create new AlarmRegister document if not exists.</summary>
         /// <returns>AlarmRegister document, null for DTE documents</returns>
@@ -59,6 +95,67 @@ namespace TagsEditor
             buttonA.Foreground = highlightBrush;
             buttonB.Background = Brushes.White;
             buttonB.Foreground = highlightBrush;
+        }
+
+        /// <summary>Update alarm file of the current tag file</summary>
+        public void UpdateAlarmHistoryDocument()
+        {
+            var doc = GetAlarmDocument();
+            if (doc is null) return;
+            // The list is rebuilt from scratch, so the FirstOrDefault lookup below only finds
+            // items added earlier in this same loop, i.e. duplicate tag names.
+            doc.Alarms.Clear();
+            // With AlarmType 2 the cleared list is saved, leaving the file with no alarms.
+            if (doc.AlarmType != 2)
+            {
+                foreach (TagAlarmItem tagAlarmItem in AlarmView.Items)
+                {
+                    if (!tagAlarmItem.SaveAlarmHistory)
+                        continue;
+                    AlarmItem aux = null;
+                    aux = doc.Alarms.FirstOrDefault(alarm => { return alarm.Tag == tagAlarmItem.TagName; });
+                    if (aux is null)
+                        aux = new AlarmItem();
+                    aux.Tag = tagAlarmItem.TagName;
+                    // Fields is reset before the enabled flags are OR-ed in, so a reused item
+                    // keeps no stale bits.
+                    aux.Fields = 0;
+                    if (tagAlarmItem.LoLoIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.LoLo;
+                    if (tagAlarmItem.LoIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.Lo;
+                    if (tagAlarmItem.HiIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.Hi;
+                    if (tagAlarmItem.HiHiIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.HiHi;
+                    if (tagAlarmItem.DeviationIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.Deviation;
+                    if (tagAlarmItem.FreezeIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.Freeze;
+                    if (tagAlarmItem.WatchDogIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.WatchDog;
+                    if (tagAlarmItem.TrueIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.BitTrue;
+                    if (tagAlarmItem.FalseIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.BitFalse;
+                    if (tagAlarmItem.EnumerationIsEnabled)
+                        aux.Fields |= Kernel.Alarm.AlarmFields.Bit;
+                    // A value of 0 means history is never deleted; text that does not parse leaves
+                    // Days at 0 without that flag.
+                    if (int.TryParse(tagAlarmItem.DaysToKeep, out int a))
+                    {
+                        aux.NeverDeleteHistory = a == 0;
+                        aux.Days = a;
+                    }
+                    else
+                    {
+                        aux.NeverDeleteHistory = false;
+                        aux.Days = 0;
+                    }
+                    doc.Alarms.Add(aux);
+                }
+            }
+            doc.Save();
         }
 
         /// <summary>CanCreateTags

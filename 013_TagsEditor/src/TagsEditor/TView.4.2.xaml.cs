@@ -14,9 +14,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Markup;
 using WPFHelpers.DataVirtualization;
+using ConfigSuite.CommonMessages;
+using ConfigSuite.Common;
 using ConfigSuite.Internationalization;
 using WPFHelpers.Dialogs;
+using WPFHelpers.XmlAdvisor;
 using System.Windows.Media.Effects;
+using Kernel.Licences;
 using ConfigSuite.ProjectSettings;
 using System.Diagnostics;
 using TagsEditor.Controls.TagsList;
@@ -94,9 +98,211 @@ namespace TagsEditor
 			return sb.ToString();
 		}
 
+		private void Export()
+		{
+			if (document == null)
+			{
+				return;
+			}
+
+			if (!document.IsDirty)
+			{
+				PerformExport();
+				return;
+			}
+
+			if (CustomMessageBox.Show(Window.GetWindow(this), StringTable.TView_ImportExport_Confirm_Text, StringTable.TView_Export_Confirm_Caption, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
+			{
+				return;
+			}
+
+			// The export is deferred until the save completes. OnDocumentSaved runs it and then
+			// unregisters itself, so later saves do not export again.
+			document.RegisterSaved(OnDocumentSaved);
+			MenuCommand("Save");
+		}
+
+		private void PerformExport()
+		{
+			try
+			{
+				Dispatcher.Invoke(new Action(ExportTags));
+			}
+			catch (Exception ex)
+			{
+				Logger.Log(LogLevel.MessageSeverity.Error, StringTable.Export_Message + " " + ex.Message);
+			}
+		}
+
+		private void OnDocumentSaved(object sender, EventArgs e)
+		{
+			PerformExport();
+
+			var doc = document;
+			if (doc != null)
+				doc.UnregisterSaved(OnDocumentSaved);
+		}
+
+		private void Import()
+		{
+			// If the user declines to save, or the save leaves the document dirty, the import is
+			// abandoned by the check below.
+			if (document.IsDirty &&
+				CustomMessageBox.Show(Window.GetWindow(this), StringTable.TView_ImportExport_Confirm_Text, StringTable.TView_Import_Confirm_Caption, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+			{
+				MenuCommand("Save");
+			}
+
+			if (document.IsDirty)
+				return;
+			try
+			{
+				Dispatcher.Invoke(new Action(ImportTags));
+			}
+			catch (Exception ex)
+			{
+				// Only IO errors are shown to the user; every failure is logged.
+				if (ex is IOException)
+				{
+					CustomMessageBox.Show(ex.Message, StringTable.Import_ErrorMessage);
+				}
+
+				Logger.Log(LogLevel.MessageSeverity.Error, StringTable.Import_ErrorMessage + " " + ex.Message);
+			}
+		}
+
 		#endregion
 
 		#region ===================================================== Public member functions
+
+		public Boolean CanReselectInUndoRedo
+		{
+			get
+			{
+				return canReselect;
+			}
+		}
+
+		public void Undo()
+		{
+			if (!undoHistory.CanUndo)
+				return;
+
+			// This is captured before undoing, because the undo can change either count. A
+			// mismatch then means the list should scroll back to its first item.
+			var olditems = tagObjects.Count != indexTagWrappers.Count;
+			// When the selection matches, it is cleared so the history can restore it. Otherwise
+			// the property panel undoes its own pending changes first.
+			if (TagList.CompareSelectedItemsWithOne(false, true, false))
+			{
+				TagList.SelectedIndex = -1;
+				canReselect = false;
+			}
+			else
+			{
+				if (SelectedTProperty is TPropertySampleTag)
+				{
+					((TPropertySampleTag)SelectedTProperty).Undo();
+				}
+			}
+			undoHistory.Undo();
+
+			// canReselect stays false only while the history step runs.
+			canReselect = true;
+
+			document.IsDirty = true;
+
+			// The document is marked dirty first so the history can clear the flag if this undo
+			// reaches the saved state.
+			undoHistory.ClearIsDirty(document);
+
+			if (!olditems)
+				return;
+
+			var _listItems = (CollectionView)TagList.Items;
+			if (_listItems.Count <= 0)
+				return;
+
+			TagList.ScrollIntoView(TagList.Items[0]);
+		}
+
+		public void Redo()
+		{
+			if (!undoHistory.CanRedo)
+				return;
+
+			if (TagList.CompareSelectedItemsWithOne(false, true, false))
+			{
+				TagList.SelectedIndex = -1;
+				canReselect = false;
+			}
+			else
+			{
+				if (SelectedTProperty is TPropertySampleTag)
+				{
+					((TPropertySampleTag)SelectedTProperty).Redo();
+				}
+			}
+
+			undoHistory.Redo();
+
+			canReselect = true;
+
+			// Redo marks the document dirty only when undoable steps remain.
+			if (undoHistory.UndoCount != 0)
+				document.IsDirty = true;
+
+			var listItems = ((CollectionView)TagList.Items);
+			if (listItems.Count <= 0)
+				return;
+
+			if (tagObjects.Count != indexTagWrappers.Count)
+			{
+				TagList.ScrollIntoView(TagList.Items[0]);
+			}
+		}
+
+		/// <summary>
+		/// The history opens first and closes last, so the property panel's compound step sits
+		/// inside the list's.
+		/// </summary>
+		public void BeginComposedMemento()
+		{
+			undoHistory.BeginCompoundDo();
+			if (SelectedTProperty is TPropertySampleTag)
+			{
+				((TPropertySampleTag)SelectedTProperty).BeginCompoundDo();
+			}
+		}
+
+		public void EndComposedMemento()
+		{
+			if (SelectedTProperty is TPropertySampleTag)
+			{
+				((TPropertySampleTag)SelectedTProperty).EndCompoundDo();
+			}
+			undoHistory.EndCompoundDo();
+		}
+
+		public Boolean IsCompoundindDo
+		{
+			get
+			{
+				return undoHistory?.IsCompoundindDo ?? false;
+			}
+		}
+
+		public bool IsPastingCells
+		{
+			get
+			{
+				return f9pI11tubyC;
+			}
+			set
+			{
+				f9pI11tubyC = value;
+			}
+		}
 		#endregion
 	}
 }

@@ -1,4 +1,8 @@
+using Core.Classes;
+using Core.Global;
 using Editors;
+using Editors.Helpers;
+using Editors.Manager;
 using System;
 using System.Windows.Controls;
 using System.ComponentModel;
@@ -72,7 +76,121 @@ namespace TagsEditor
             object[] parameters = new object[] { unselectedProperty, unselectedDetailProperty, base.Dispatcher };
             backgroundThread.Start(parameters);
         }
+
+        public void SetSelectedProperty(TagWrapper item, bool forceSelection = false)
+        {
+            TProperty selectedProperty = null;
+
+            if (isAlarmMode)
+                return;
+
+            if (item == null)
+                return;
+
+            if (NCUI1mxsTDK != null && NCUI1mxsTDK.TagObject != null && NCUI1mxsTDK.PGName != null)
+            {
+                // The same tag with an unchanged detail property is not rebuilt, but array
+                // properties are always rebuilt.
+                if (NCUI1mxsTDK.PGName.Equals(item.Name) == true && MNqI1epgeED == NCUI1mxsTDK
+                    && !(NCUI1mxsTDK is TPropertyTagArray1Dim)
+                    && !(NCUI1mxsTDK is TPropertyTagArray2Dim)
+                    && !(NCUI1mxsTDK is TPropertyTagArray3Dim))
+                    return;
+            }
+
+            // A multi-selection shows the document's properties instead of a tag's.
+            if (TagList.CompareSelectedItemsWithOne(false, true, false) == true)
+            {
+                if (base.Parent is Grid docGrid && docGrid.Parent is TDock docContainer)
+                    docContainer.OnSelected(docContainer.getPropertyForDoc());
+                return;
+            }
+
+            // Unless forced, reselecting the item that is already the single selection does
+            // nothing.
+            if (forceSelection == false && TagList.CompareSelectedItemsWithOne(true, false, false) == true)
+            {
+                if (TagList.SelectedItem is DataWrapper<TagWrapper> selectedTag && selectedTag.Data == item)
+                    return;
+            }
+
+            selectedProperty = getPropertyForTagObject(item.Name, item.TagObject, ((TDocument)Document).IsDTE);
+
+            if (backgroundThread != null && backgroundThread.ThreadState == System.Threading.ThreadState.Running)
+            {
+                backgroundThread.Join();
+                backgroundThread = null;
+            }
+
+            // The property replaced at the previous change is released now, so each property stays
+            // alive for one more selection.
+            if (lastProperty != null)
+            {
+                TProperty lastDetailProperty = MNqI1epgeED;
+                backgroundThread = new Thread(new ParameterizedThreadStart(DisposeUnselectedProperties));
+                backgroundThread.Priority = ThreadPriority.Highest;
+                backgroundThread.IsBackground = true;
+                backgroundThread.Name = "DisposeUnselectedProperties";
+                object[] parameters = new object[] { lastProperty, lastDetailProperty, base.Dispatcher };
+                backgroundThread.Start(parameters);
+            }
+
+            // Both fields are cleared before the new property is assigned.
+            lastProperty = NCUI1mxsTDK;
+            NCUI1mxsTDK = null;
+            MNqI1epgeED = null;
+            NCUI1mxsTDK = selectedProperty;
+
+            if (NCUI1mxsTDK == null)
+            {
+                // The side panel is only updated while this document is the active view.
+                if (Document.Editor.Container.ActiveView == null || Document.Editor.Container.ActiveView.Document != Document)
+                    return;
+
+                if (TagList.SelectedItem == null)
+                    return;
+
+                if (base.Parent is Grid tagGrid && tagGrid.Parent is TDock tagContainer)
+                    tagContainer.OnSelected(item.TagObject);
+                return;
+            }
+
+            // Handlers are only registered on a property that was actually built.
+            NCUI1mxsTDK.RegisterOnPropertyChanged(TPropertyChanged);
+            NCUI1mxsTDK.RegisterOnPropertyChanging(HandlePropertyChanging);
+            NCUI1mxsTDK.RegisterOnUpdateProperty(yfTI1ahM8EJ);
+
+            if (Document.Editor.Container.ActiveView == null || Document.Editor.Container.ActiveView.Document != Document)
+                return;
+
+            if (TagList.SelectedItem == null)
+                return;
+
+            if (!(base.Parent is Grid parentGrid) || !(parentGrid.Parent is TDock container))
+                return;
+            container.OnSelected(NCUI1mxsTDK);
+        }
         #region method
+
+        /// <summary>
+        /// disposes the unselected properties
+        /// </summary>
+        private void DisposeUnselectedProperties(object parameters)
+        {
+            // The parameters are ordered as property, detail property, then dispatcher.
+            object[] parametersUser = parameters as object[];
+
+            (parametersUser[2] as System.Windows.Threading.Dispatcher).BeginInvoke(new Action(() =>
+            {
+                // Runs on the UI thread at Send priority, so the field is cleared on the same
+                // thread that reads it.
+                while ((backgroundThread != null) && (backgroundThread.ThreadState == System.Threading.ThreadState.Running))
+                {
+                    backgroundThread.Join();
+                }
+                backgroundThread = null;
+            }), DispatcherPriority.Send);
+        }
         #endregion
         #endregion
     }

@@ -44,9 +44,9 @@ namespace Kernel.Alarm
 
         DateTime? AckTimeDate { get; }
 
-        int PriorityInt { get; }
+        int PriorityInt { get; set; }
 
-        string MessageString { get; }
+        string MessageString { get; set; }
 
         string GroupString { get; }
 

@@ -6,6 +6,7 @@ using System.Windows;
 
 
 using ConfigSuite.AttributeHelper;
+using Editors.Helpers;
 using Editors.PropertyObjects;
 
 using Memento;
@@ -110,6 +111,40 @@ namespace TagsEditor.PropertyObjects
 
             if (endChangedHandler != null)
                 endChangedHandler.Invoke();
+        }
+
+        /// <summary>
+        ///     Gets a common properties containing one value for all selected items in the GView
+        /// </summary>
+        /// <returns></returns>
+        public PropertyDescriptorCollection GetSelectionCommonProperties()
+        {
+            List<PropertyDescriptor> CommonProperties = null;
+
+            foreach (var prop in lSpIAZpMoyt)
+                CommonProperties = CollectCommonProperties(CommonProperties, prop);
+
+            // With an empty selection no property is shared, so an empty collection is returned
+            // instead of null.
+            if (CommonProperties == null)
+                CommonProperties = new List<PropertyDescriptor>();
+
+            // The loop runs over a copy, because entries are removed from nestedDescriptors inside
+            // it.
+            foreach (var key in new Dictionary<string, Dictionary<object, PropertyDescriptor>>(nestedDescriptors))
+            {
+                // A name that some selected items lack is dropped, together with its equality
+                // state and notifier. For example, with 3 items selected, a name with 2
+                // descriptors is removed.
+                if (key.Value.Count != SelectedItems.Count)
+                {
+                    nestedDescriptors.Remove(key.Key);
+                    commonBoolValues.Remove(key.Key);
+                    notifiers.Remove(key.Key);
+                }
+            }
+
+            return new PropertyDescriptorCollection(CommonProperties.ToArray());
         }
         /// <summary>
         ///     Update common properties on the basis of selected properties

@@ -2,8 +2,10 @@ using ConfigSuite.Internationalization;
 using Editors;
 using Editors.PropertyObjects;
 using Kernel;
+using Kernel.Configuration;
 using Kernel.Helpers;
 using Kernel.Messages;
+using Kernel.PropertyObjects;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
@@ -15,6 +17,167 @@ namespace TagsEditor.PropertyObjects
 {
     public partial class TPropertySampleTag : TProperty, ICommonObject
     {
+        /// <summary>
+        /// Checks a candidate value c for one of MinValue, MaxValue or InitialValue against the
+        /// other two. It returns false with e set to the message, otherwise true. Example: with Min
+        /// 0 and Initial 50, a MaxValue of 40 is rejected because it is below the initial value.
+        /// </summary>
+        private bool ValidateIntRange(ValidatedPropEditInt a, int c, ref string e)
+        {
+            var initValueprop  = this.GetPropertyByName("InitialValue") as ValidatedPropEditInt;
+            var maxValueprop   = this.GetPropertyByName("MaxValue") as ValidatedPropEditInt;
+            var minValueprop   = this.GetPropertyByName("MinValue") as ValidatedPropEditInt;
+
+            // If any of the three properties is missing or of another type, no range rule applies
+            // and the value is accepted without touching e.
+            if (minValueprop != null && maxValueprop != null && initValueprop != null)
+            {
+                if (a == maxValueprop)
+                {
+                    if (c < minValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MaxValueLessThanMinValue,
+                            minValueprop.Value);
+                        return false;
+                    }
+
+                    if (c < initValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MaxValueLessThanInitialValue,
+                            initValueprop.Value);
+                        return false;
+                    }
+
+                    
+                    e = null;
+                    return true;
+                }
+
+                if (a == minValueprop)
+                {
+                    if (c > maxValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MinValueGreaterThanMaxValue,
+                            maxValueprop.Value);
+                        return false;
+                    }
+
+                    if (c > initValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MinValueGreaterThanInitialValue,
+                            initValueprop.Value);
+                        return false;
+                    }
+
+                    e = null;
+                    return true;
+                }
+
+                // Reaching here means a is neither max nor min, so c is treated as the initial
+                // value and must lie within [Min, Max], both ends inclusive.
+                if (c < minValueprop.Value ||
+                    c > maxValueprop.Value)
+                {
+                    e = string.Format(
+                        StringTable.Error_InitialValueOutOfRange,
+                        minValueprop.Value,
+                        maxValueprop.Value);
+                    return false;
+                }
+
+                e = null;
+                return true;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Same rules as the integer version, except that an empty value is rejected first, before
+        /// any range check.
+        /// </summary>
+        private bool ValidateDoubleRange(ValidatedPropEditDouble a, double? c, ref string e)
+        {
+            // A null here means the entered text did not parse as a double.
+            if (!c.HasValue)
+            {
+                e = string.Format(StringTable.DoubleValidationRules_InvalidDouble, 1);
+                return false;
+            }
+
+            var initValueprop = this.GetPropertyByName("InitialValue") as ValidatedPropEditDouble;
+            var maxValueprop = this.GetPropertyByName("MaxValue") as ValidatedPropEditDouble;
+            var minValueprop = this.GetPropertyByName("MinValue") as ValidatedPropEditDouble;
+
+            if (minValueprop != null && maxValueprop != null && initValueprop != null)
+            {
+                if (a == maxValueprop)
+                {
+                    // Comparisons between a double? and a double follow lifted-operator rules, so
+                    // c is known to hold a value at this point.
+                    if (c < minValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MaxValueLessThanMinValue,
+                            minValueprop.Value);
+                        return false;
+                    }
+
+                    if (c < initValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MaxValueLessThanInitialValue,
+                            initValueprop.Value);
+                        return false;
+                    }
+
+
+                    e = null;
+                    return true;
+                }
+
+                if (a == minValueprop)
+                {
+                    if (c > maxValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MinValueGreaterThanMaxValue,
+                            maxValueprop.Value);
+                        return false;
+                    }
+
+                    if (c > initValueprop.Value)
+                    {
+                        e = string.Format(
+                            StringTable.Error_MinValueGreaterThanInitialValue,
+                            initValueprop.Value);
+                        return false;
+                    }
+
+                    e = null;
+                    return true;
+                }
+
+                if (c < minValueprop.Value ||
+                    c > maxValueprop.Value)
+                {
+                    e = string.Format(
+                        StringTable.Error_InitialValueOutOfRange,
+                        minValueprop.Value,
+                        maxValueprop.Value);
+                    return false;
+                }
+
+                e = null;
+                return true;
+            }
+
+            return true;
+        }
 
         private KeyValuePair<string, INotifyPropertyChanged> FindEntryByValue(object a)
         {
@@ -42,6 +205,28 @@ namespace TagsEditor.PropertyObjects
         }
 
         /// <summary>
+        /// Reports whether every selected object gives the same value for its descriptor. Zero or
+        /// one entry counts as equal. The first value is the reference, so a null or
+        /// non-IComparable first value makes CompareTo throw.
+        /// </summary>
+        private bool AllDescriptorValuesEqual(Dictionary<object, PropertyDescriptor> a)
+        {
+            if (a.Count > 1)
+            {
+                var it = a.ElementAt(0).Value.GetValue(a.ElementAt(0).Key) as IComparable;
+
+                for (var i = 1; i < a.Count; i++)
+                {
+                    var sampleTagtIt = a.ElementAt(i).Value.GetValue(a.ElementAt(i).Key) as IComparable;
+                    if (it.CompareTo(sampleTagtIt) != 0)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Same check as AllDescriptorValuesEqual, but it reads plain reflected properties instead
         /// of descriptors.
         /// </summary>
@@ -55,6 +240,34 @@ namespace TagsEditor.PropertyObjects
                 {
                     var sampleTagtIt = a.ElementAt(i).Value.GetValue(a.ElementAt(i).Key, null) as IComparable;
                     if (it.CompareTo(sampleTagtIt) != 0)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Compares the sub-property c of each descriptor's value across the selection. Every value
+        /// must be non-null and expose a property named c, otherwise the reflection calls throw.
+        /// </summary>
+        private bool AllNamedValuesEqual(Dictionary<object, PropertyDescriptor> a, string c)
+        {
+            if (a.Count > 1)
+            {
+                var it = a.ElementAt(0).Value.GetValue(a.ElementAt(0).Key);
+                var itP = it.GetType().GetProperty(c);
+                var popVal = itP.GetValue(it, null);
+                var v = popVal as IComparable;
+
+                for (var i = 1; i < a.Count; i++)
+                {
+                    var sampleTagtIt = a.ElementAt(i).Value.GetValue(a.ElementAt(i).Key);
+                    var sampleTagtItP = sampleTagtIt.GetType().GetProperty(c);
+                    var sampTagArrpropW = sampleTagtItP.GetValue(sampleTagtIt, null);
+                    var u = sampTagArrpropW as IComparable;
+
+                    if (v.CompareTo(u) != 0)
                         return false;
                 }
             }
@@ -93,6 +306,71 @@ namespace TagsEditor.PropertyObjects
                 }
 
                 commonPropertyDescriptors.IsCommonPropertyEqual = isCommonPropertyEqual;
+            }
+        }
+
+        /// <summary>
+        /// A single tag array points to its own atomic name. A multi-selection points to the parent
+        /// of the first selected tag under "Common Properties". It returns null when no parent can
+        /// be found.
+        /// </summary>
+        public override EditorReference GetEditorReference()
+        {
+            if (m_oTagArray != null)
+            {
+                return new TagEditorReference(m_oTagArray.GetParent().Name, m_oTagArray.AtomicName, false);
+            }
+
+            if (lSpIAZpMoyt.Count > 0 && lSpIAZpMoyt[0] != null)
+            {
+                var itemObjct = lSpIAZpMoyt[0].TagObject as ITypeString;
+                if (itemObjct != null)
+                {
+                    if (itemObjct.GetParent() != null)
+                    {
+                        return new TagEditorReference(itemObjct.GetParent().Name, "Common Properties", false);
+                    }
+
+                    return null;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Caption for the property grid. Example: for selected tags A, B, C and D it shows "A, B,
+        /// C... ".
+        /// </summary>
+        public override string PGName
+        {
+            get
+            {
+                if (lSpIAZpMoyt != null)
+                {
+                    var names = new string[lSpIAZpMoyt.Count];
+
+                    for (var i = 0; i < lSpIAZpMoyt.Count; i++)
+                    {
+                        // A slot whose TagObject is null stays null in the array, and string.Join
+                        // writes it as an empty string.
+                        if (lSpIAZpMoyt[i].TagObject == null)
+                            continue;
+
+                        names[i] = ((ITypeString)lSpIAZpMoyt[i].TagObject).AtomicName;
+                    }
+
+                    // Only the first three names are listed, so a large selection does not produce
+                    // an overly long caption.
+                    if (names.Length > 3)
+                    {
+                        return string.Join(", ", names[0], names[1], names[2]) + "... ";
+                    }
+
+                    return string.Join(", ", names);
+                }
+
+                return "";
             }
         }
     }

@@ -212,7 +212,7 @@ namespace TagsEditor.PropertyObjects
             item.ClearAllChildren(false);
 
             // If the name cannot be resolved, the children are loaded from TagObject.
-            if (!enumerator.MoveNext() || enumerator.Current.ErrorCode.Key != EnumTagStringErrors.Success)
+            if (!enumerator.MoveNext() || enumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
             {
                 LoadChildrenForItem(TagObject, item);
             }

@@ -210,7 +210,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt = ((PropEditInt) this.freezeTime).Value;
     ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezePriority.PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-    ((PropEdit) this.freezeTime).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+    ((INotifyPropertyChanged) this.freezeTime).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     ((PropEdit) this.freezeMessage).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     if (this.GetFreezeAlarm() != null)
     {
@@ -250,7 +250,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   {
     ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezePriority.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-    ((PropEdit) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+    ((INotifyPropertyChanged) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     ((PropEdit) this.freezeMessage).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezeDeadBand.IsEnabled = false;
     this.freezePriority.IsEnabled = false;
@@ -603,7 +603,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     {
       ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       this.freezePriority.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-      ((PropEdit) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+      ((INotifyPropertyChanged) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       ((PropEdit) this.freezeMessage).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       // Alarm handlers are removed only while GetFreezeAlarm still returns the alarm, that is,
       // while the freeze alarm is enabled.

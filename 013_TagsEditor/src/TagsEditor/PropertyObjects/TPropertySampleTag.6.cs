@@ -156,9 +156,9 @@ namespace TagsEditor.PropertyObjects
         /// <param name="e">Contains event data for EditInt.</param>
         public void EditInt_ProcessPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            TryGetSampleValidatedProperty("InitialValue");
-            ValidatedPropEditInt otherProp = TryGetSampleValidatedProperty("MaxValue") as ValidatedPropEditInt;
-            ValidatedPropEditInt propEdit = TryGetSampleValidatedProperty("MinValue") as ValidatedPropEditInt;
+            fetchPropEditInt("InitialValue");
+            ValidatedPropEditInt otherProp = fetchPropEditInt("MaxValue") as ValidatedPropEditInt;
+            ValidatedPropEditInt propEdit = fetchPropEditInt("MinValue") as ValidatedPropEditInt;
 
             if (Object.ReferenceEquals(sender, propEdit))
             {
@@ -193,10 +193,10 @@ namespace TagsEditor.PropertyObjects
         /// <param name="e">Contains event data for EditDouble.</param>
         public void EditDouble_ProcessPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            TryGetSampleValidatedProperty("InitialValue");
+            fetchPropEditInt("InitialValue");
             // Unlike the int handler, propEdit holds MaxValue here and otherProp holds MinValue.
-            ValidatedPropEditDouble propEdit = TryGetSampleValidatedProperty("MaxValue") as ValidatedPropEditDouble;
-            ValidatedPropEditDouble otherProp = TryGetSampleValidatedProperty("MinValue") as ValidatedPropEditDouble;
+            ValidatedPropEditDouble propEdit = fetchPropEditInt("MaxValue") as ValidatedPropEditDouble;
+            ValidatedPropEditDouble otherProp = fetchPropEditInt("MinValue") as ValidatedPropEditDouble;
 
             if (Object.ReferenceEquals(sender, otherProp))
             {

@@ -101,7 +101,7 @@ public partial class TPropertyTag : TProperty, ITagsSettings
         };
         // The publish interval uses the same millisecond check as the remote timeout.
         m_iPublishIntervalMs.RegisteAcceptValueIntEvent(ValidateTimeoutMs);
-        m_dPublishDeadband = new ValidatedPropEditDouble(lower_bound_is_defined:true)
+        m_dPublishDeadband = new ValidatedPropEditDouble(acceptNullValue:true)
         {
             Name         = "PublishDeadband",
             Value        = m_Tag.PublishDeadband,

@@ -10,6 +10,30 @@ namespace WPFHelpers.ViewModels
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// Set once Dispose has run; a disposed model (the tags editor's tree nodes) compares equal
+        /// to nothing and builds no more children.
+        /// </summary>
+        protected bool _disposed;
+
+        /// <summary>
+        /// Subscribes the handler once: an earlier subscription of the same method is removed first.
+        /// </summary>
+        public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
+        {
+            UnregisterOnPropertyChanged(handler);
+            PropertyChanged += handler;
+        }
+
+        public void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler)
+        {
+            if (PropertyChanged == null || handler == null)
+                return;
+            foreach (Delegate d in PropertyChanged.GetInvocationList())
+                if (d.Method == handler.Method)
+                    PropertyChanged -= (PropertyChangedEventHandler)d;
+        }
+
         protected virtual void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
@@ -28,6 +52,7 @@ namespace WPFHelpers.ViewModels
         {
             if (disposing)
                 PropertyChanged = null;
+            _disposed = true;
         }
     }
 }

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace TagsEditor.PropertyObjects
+{
+    public partial class TPropertySampleTag
+    {
+        /// <summary>
+        /// The shared sub-property objects by property name: created with the sample, filled as the
+        /// common properties are built (TPropertySampleTag.6.cs), read when a shared value changes
+        /// and released on dispose.
+        /// </summary>
+        private Dictionary<string, INotifyPropertyChanged> p8mIhQ9EAXE;
+    }
+}

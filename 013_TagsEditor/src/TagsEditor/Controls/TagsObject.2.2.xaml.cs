@@ -141,7 +141,7 @@ namespace TagsEditor.Controls
 
             else
             {
-                _AssignValueToDataGridCell(cnt, columnOffset, colData);
+                SetCellValue(cnt, columnOffset, colData);
             }
 
             if (undoRedoPasteDelegate != null) undoRedoPasteDelegate(false);
@@ -157,7 +157,7 @@ namespace TagsEditor.Controls
                 // truncated rather than spilling over.
                 if (columnIdx >= 7) break;
 
-                _AssignValueToDataGridCell(rowIdx, columnIdx, data);
+                SetCellValue(rowIdx, columnIdx, data);
                 
                 ++columnIdx;
             }

@@ -150,5 +150,82 @@ namespace TagsEditor.Controls
 
             UpdateSortIcons();
         }
+
+        private bool FilterTag(object item)
+        {
+            // Filters are combined with AND, and the loop stops at the first column that does not
+            // match. Items that are not DataWrapper<TagWrapper>, and keys that match no column,
+            // leave the item visible.
+            bool res = true;
+
+            DataWrapper<TagWrapper> dataWrapper = item as DataWrapper<TagWrapper>;
+            if (tagValues != null && dataWrapper != null)
+                foreach (var tagFilter in tagValues)
+                {
+                    // Both sides are upper-cased so matching ignores case. For example, a filter
+                    // of "true" on the dynamic flag compares "TRUE" with "TRUE".
+                    string tagFilterValue = tagFilter.Value.ToUpper();
+                    string tagWrapperValue;
+                    if (tagFilter.Key == StringTable.TagsObject_Name)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Name.ToUpper());
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_Type)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Type.ToUpper());
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_Array)
+                    {
+                        tagWrapperValue = "";
+                        if (res)
+                        {
+                            int dim = dataWrapper.Data.Dimension;
+                            // Dimensions 0 to 3 are matched against their combo box labels. Any
+                            // other value is matched as its plain number.
+                            switch (dim)
+                            {
+                                case 0:
+                                    tagWrapperValue = StringTable.TagComboBoxDim0.ToUpper();
+                                    break;
+                                case 1:
+                                    tagWrapperValue = StringTable.TagComboBoxDim1.ToUpper();
+                                    break;
+                                case 3:
+                                    tagWrapperValue = StringTable.TagComboBoxDim3.ToUpper();
+                                    break;
+                                case 2:
+                                    tagWrapperValue = StringTable.TagComboBoxDim2.ToUpper();
+                                    break;
+                                default:
+                                    tagWrapperValue = dim.ToString();
+                                    break;
+                            }
+                        }
+
+                        res = WildcardMatch(tagFilterValue, tagWrapperValue);
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_ColumnX)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Size1.ToString());
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_RowY)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Size2.ToString());
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_PlainZ)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Size3.ToString());
+                    }
+                    else if (tagFilter.Key == StringTable.TagsObject_Dynamic)
+                    {
+                        res = WildcardMatch(tagFilterValue, dataWrapper.Data.Dynamic.ToString().ToUpper());
+                    }
+
+                    if (!res)
+                        break;
+                }
+
+            return res;
+        }
     }
 }

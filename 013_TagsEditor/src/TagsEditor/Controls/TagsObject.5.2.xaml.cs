@@ -10,6 +10,7 @@ using ConfigSuite.Internationalization;
 using WPFHelpers;
 using WPFHelpers.Controls;
 using WPFHelpers.DataVirtualization;
+using TagsEditor.Controls.TagsList;
 
 namespace TagsEditor.Controls
 {

@@ -1,13 +1,19 @@
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
+using ConfigSuite.Data.DAL;
 using System;
 using System.Windows;
+using ConfigSuite.Data.Services;
 using ConfigSuite.Internationalization;
+using ConfigSuite.PlugIns.ViewModels;
 using Editors.Controls;
 using Kernel;
+using Kernel.Commands;
+using Kernel.EditInterfaces;
 using WPFHelpers.Controls;
 using System.Text.RegularExpressions;
+using ConfigSuite.Data.DTO;
 
 namespace TagsEditor.Controls
 {
@@ -17,6 +23,49 @@ namespace TagsEditor.Controls
 
     public partial class TagsObject : UserControl, IDisposable
     {
+        private bool WildcardMatch(string p, string s)
+        {
+            string cadena;
+
+            // A null pattern or name never matches.
+            if (p == null || s == null)
+                return false;
+
+            // A pattern with no '*' or '?' is wrapped in '*' so it matches anywhere in the name,
+            // e.g. "temp" matches "Tank_temp_1". An empty pattern becomes "**" and matches every
+            // name.
+            if (!p.Contains("*"))
+                if (!p.Contains("?"))
+                {
+                    p = "*" + p + "*";
+                }
+
+
+            cadena = @"^";
+            for (int i = 0; i < p.Length; i++)
+            {
+                switch (p[i])
+                {
+                    case '*':
+                        cadena += ".*";
+                        break;
+
+                    case '?':
+                        cadena += ".";
+                        break;
+
+                    default:
+                        // Each literal character is escaped and bracketed so regex metacharacters
+                        // such as '.' or '(' match only themselves.
+                        cadena += "[" + Regex.Escape(p[i].ToString()) + "]";
+                        break;
+                }
+            }
+
+            // The anchors force the whole name to match, case-sensitively. For example, "T?nk*"
+            // becomes "^[T].[n][k].*$".
+            return new Regex(cadena + @"$").IsMatch(s);
+        }
 
         private void ClearButtonClick(object sender, RoutedEventArgs e)
         {

@@ -8,6 +8,7 @@ using System.Windows.Shapes;
 using System.Windows;
 using WPFHelpers;
 using WPFHelpers.Controls;
+using Utilities;
 
 
 namespace TagsEditor.Controls
@@ -67,6 +68,16 @@ namespace TagsEditor.Controls
 				if (!image.Source.ToString().Contains("/" + icon))
 					image.Source = new BitmapImage(new Uri("../Icons/" + icon, UriKind.RelativeOrAbsolute));
 			}
+		}
+
+		private void OnSortAscendingClick(object sender, RoutedEventArgs e)
+		{
+			MenuItem mnu = sender as MenuItem;
+
+			if (mnu == null)
+				return;
+
+			ApplySortIndicator(mnu, ListSortDirection.Ascending);
 		}
 
 		private void OnSortDescendingClick(object sender, RoutedEventArgs e)

@@ -753,7 +753,7 @@ namespace TagsEditor.Controls.TagsList
             ContentPresenter contentPresenter;
 
             // Index is the wrapper's stored row index, not ItemIndex.
-            cell = Editors.Controls.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
+            cell = WPFHelpers.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
 
             if (cell != null)
             {

@@ -147,7 +147,7 @@ namespace TagsEditor
 						}
 					}
 					CustomMessageBox.Show(message, StringTable.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
-					MessageData messageData = new MessageData(message, tagDocName, docName, null, docFolder);
+					MessageData messageData = new MessageData(message, tagDocName, docName, docFolder);
 					Logger.Log(LogLevel.MessageSeverity.INFORMATION, messageData);
 				}
 				else if (tagImporter.CanImport() && tagImporter.Import(ref tagsImported))

@@ -77,7 +77,7 @@ public partial class AlarmsObject
         AlarmPropertyMetadata propMapping = GetPropertyCacheEntry(column.SortMemberPath);
         if (propMapping == null)
             return string.Empty;
-        PropertyInfo prop = propMapping.ReadPropertyInfo();
+        PropertyInfo prop = propMapping.PropertyInfo;
         if (prop == null)
             return string.Empty;
         object obj = prop.GetValue(row);
@@ -101,24 +101,24 @@ public partial class AlarmsObject
         string tagName = colum.SortMemberPath;
         var mapping = GetPropertyCacheEntry(tagName);
 
-        if (mapping == null || mapping.ReadPropertyInfo() == null)
+        if (mapping == null || mapping.PropertyInfo == null)
             return;
 
         // The row and attribute checks run before conversion, so a numeric-only setting is never
         // written to a boolean row and vice versa.
-        if (!IsValueCompatible(tagAlarmItem, mapping.ReadAttribute(), newvalue))
+        if (!IsValueCompatible(tagAlarmItem, mapping.PropertyAttribute, newvalue))
             return;
 
         try
         {
-            var convert = AlarmsObject.ConvertToPropertyType(mapping.ReadPropertyInfo().PropertyType, newvalue);
-            mapping.ReadPropertyInfo().SetValue(tagAlarmItem, convert);
+            var convert = AlarmsObject.ConvertToPropertyType(mapping.PropertyInfo.PropertyType, newvalue);
+            mapping.PropertyInfo.SetValue(tagAlarmItem, convert);
         }
         catch (Exception ex)
         {
             // Conversion and assignment failures are logged instead of thrown, so one bad cell
             // leaves the edit session running.
-            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, (object)ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, this.DocumentFolder));
+            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, (object)ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), this.DocumentFolder));
         }
     }
 

@@ -89,7 +89,7 @@ namespace TagsEditor.Controls
                             else
                             {
                                 CustomMessageBox.Show(StringTable.AlarmGrid_PasteClipboardContent_InvalidMultipleSelection, StringTable.AlarmGrid_PasteClipboardContent_Caption, MessageBoxButton.OK, MessageBoxImage.Warning);
-                                Logger.Log(LogLevel.MessageSeverity.Warning, new MessageData(StringTable.AlarmGrid_PasteClipboardContent_InvalidMultipleSelection, DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, DocumentFolder));
+                                Logger.Log(LogLevel.MessageSeverity.Warning, new MessageData(StringTable.AlarmGrid_PasteClipboardContent_InvalidMultipleSelection, DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), DocumentFolder));
                             }
                         }
                     }
@@ -99,7 +99,7 @@ namespace TagsEditor.Controls
             {
                 // Any failure is logged rather than shown, and the remaining cells stay as they
                 // were before the error.
-                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_PasteClipboardContent_Exception, ex.Message), DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, DocumentFolder));
+                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_PasteClipboardContent_Exception, ex.Message), DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), DocumentFolder));
             }
         }
         #endregion events right click copy paste

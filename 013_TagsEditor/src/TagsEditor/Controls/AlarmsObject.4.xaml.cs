@@ -227,7 +227,7 @@ namespace TagsEditor.Controls
                 if (!range.HasCellCount(sortedItems.Count) && !range.IsSingleCell())
                 {
                     CustomMessageBox.Show(StringTable.AlarmGrid_CopySelectedCells_InvalidMultipleSelection, StringTable.AlarmGrid_CopySelectedCells_Caption, MessageBoxButton.OK, MessageBoxImage.Warning);
-                    Kernel.Messages.MessageData selectionMessageData = new Kernel.Messages.MessageData(StringTable.AlarmGrid_CopySelectedCells_InvalidMultipleSelection, DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, DocumentFolder);
+                    Kernel.Messages.MessageData selectionMessageData = new Kernel.Messages.MessageData(StringTable.AlarmGrid_CopySelectedCells_InvalidMultipleSelection, DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), DocumentFolder);
                     Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, selectionMessageData);
                     return;
                 }
@@ -255,7 +255,7 @@ namespace TagsEditor.Controls
             }
             catch (Exception ex)
             {
-                Kernel.Messages.MessageData tmpMessageData = new Kernel.Messages.MessageData(string.Format(StringTable.AlarmGrid_CopySelectedCells_Exception, ex.Message), DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, DocumentFolder);
+                Kernel.Messages.MessageData tmpMessageData = new Kernel.Messages.MessageData(string.Format(StringTable.AlarmGrid_CopySelectedCells_Exception, ex.Message), DocumentName, DocumentFullName.Replace('/', Path.DirectorySeparatorChar), DocumentFolder);
                 Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, tmpMessageData);
             }
         }

@@ -39,7 +39,7 @@ namespace TagsEditor.Controls
                 {
                     // Dialog items are matched back by name plus first tag; when several alarms
                     // share both, only the first is updated, and unmatched items are skipped.
-                    var alarm = Items.FirstOrDefault(i => i.Name == item.Name && i.Tags.FirstOrDefault() == item.Tags.FirstOrDefault());
+                    var alarm = Items.FirstOrDefault(i => i.TagName == item.TagName);
                     if (alarm == null)
                         continue;
 

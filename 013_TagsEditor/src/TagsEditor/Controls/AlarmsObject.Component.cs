@@ -1,3 +1,6 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using WPFHelpers.Controls;
@@ -14,6 +17,42 @@ namespace TagsEditor.Controls
         internal DataGridFix gridTags;
 
         private bool isContentLoaded;
+
+        /// <summary>
+        /// The rows FillView builds (AlarmsObject.9.xaml.cs).
+        /// </summary>
+        private ObservableCollection<TagAlarmItem> BsPIE5lVLOW
+        {
+            get { return items; }
+        }
+
+        /// <summary>
+        /// The tag name kept for the selection of the detail view.
+        /// </summary>
+        private string OsaIajupKna
+        {
+            get { return selectedTagName; }
+            set { selectedTagName = value; }
+        }
+
+        /// <summary>
+        /// The attribute T of the property of the type, as the tag viewer reads it.
+        /// </summary>
+        private static T GetCustomAttribute<T>(Type type, PropertyInfo property, bool inherit) where T : Attribute
+        {
+            return property.GetCustomAttribute<T>(inherit);
+        }
+
+        private partial struct AlarmKey
+        {
+            /// <summary>
+            /// The fourth bound, the last column.
+            /// </summary>
+            private int FUsH8pummio
+            {
+                get { return FourthValue; }
+            }
+        }
 
         /// <summary>
         /// The control has no markup: InitializeComponent (AlarmsObject.8.xaml.cs) builds it in

@@ -245,7 +245,7 @@ namespace TagsEditor.Controls {
             };
 
             // Check saved alarm history settings in the alarm definitions
-            var g = alarms.FirstOrDefault(a => TagNamesEqual(a.TagName, item.TagName));
+            var g = alarms.FirstOrDefault(a => TagNamesEqual(a.Tag, item.TagName));
             if (g != null) {
                 item.SaveAlarmHistory = true;
                 // "0" means never delete. SaveAlarmHistory tells this apart from the "0" used when

@@ -132,12 +132,12 @@ public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentCo
     {
         // The maximum is captured through ValueReal, while the minimum above passes MinValue.Value
         // directly.
-        PushTagMemento(new TagMaxValueMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.MaxValue.ValueReal));
+        PushTagMemento(new TagMaxValueChangeMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.MaxValue.ValueReal));
     }
 
     public void PushTagEngUnitsMemento(int iIndex, ITagNumeric oTag)
     {
-        TagMemento tagMemento = new TagEngUnitsMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.EngUnits.ValueString);
+        TagMemento tagMemento = new TagEngUnitsChangeMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.EngUnits.ValueString);
         PushTagMemento(tagMemento);
     }
 

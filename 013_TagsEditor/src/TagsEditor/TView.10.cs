@@ -321,7 +321,7 @@ namespace TagsEditor
             {
                 // For a clone, the stored wrapper is updated together with the live tag so both
                 // agree on the new types.
-                int nIndex = indexTagWrappers.FindIndex(x => x.CompareWrapper(tag));
+                int nIndex = indexTagWrappers.FindIndex(x => x.Wrapper == tag);
                 if (nIndex >= 0)
                 {
                     item = indexTagWrappers[nIndex];

@@ -90,7 +90,7 @@ namespace TagsEditor
                                     vDev = vDev.GetParent();
                                 }
 
-                                opAlr = AlarmsUtil.GetAlarmDocument(vDev.Name);
+                                opAlr = AlarmsUtil.GetAlarmDocument(vDev.AtomicName);
                                 if (opAlr != null)
                                 {
                                     // The first root with an alarm document wins, and later tags

@@ -138,7 +138,7 @@ namespace TagsEditor
             if (newTag == null && !tagNames.Contains(sTagName))
             {
                 newTag = TagWrapper.Allocator.alloc("Integer");
-                ((Tag.ITypeString)newTag).SetName(document.Manager, sTagName);
+                ((Kernel.Tag.ITypeString)newTag).SetName(document.Manager, sTagName);
                 isNew = true;
             }
             if (newTag != null)

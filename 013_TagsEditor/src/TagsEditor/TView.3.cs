@@ -29,7 +29,7 @@ namespace TagsEditor
       // wrong. Null items are skipped because the virtualized list may not have loaded them yet.
       for (int i = 0; i < TagList.Items.Count; i++)
       {
-        if (TagList.Items[i] != null && TagList.Items[i].Data.HasErrors)
+        if (TagList.Items[i] != null && ((DataWrapper<Controls.TagsList.TagWrapper>)TagList.Items[i]).Data.HasErrors)
         {
           WPFHelpers.Dialogs.CustomMessageBox.Show(Window.GetWindow(this), StringTable.Tag_Save_Error_Name);
           return false;
@@ -48,7 +48,7 @@ namespace TagsEditor
       // later tags are never checked.
       for (int i = 0; i < TagList.Items.Count; i++)
       {
-        TagsEditor.Controls.TagsList.TagWrapper tag = TagList.Items[i].Data;
+        TagsEditor.Controls.TagsList.TagWrapper tag = ((DataWrapper<Controls.TagsList.TagWrapper>)TagList.Items[i]).Data;
 
         // Handle UDT version part
         if (document.IsDTE)

@@ -66,9 +66,9 @@ namespace TagsEditor
 
 			if (disposing)
 			{
-				Kernel.Tag.TagManager.UnregisterOnTagManagerReloaded(HandleTagManagerReloaded);
+				Kernel.Tag.TagManager.UnregisterOnTagManagerReloaded(OnTagManagerReloaded);
 				TagsGrid.UnregisterUpdateView(TagsGridUpdateView);
-				AbstractEditor.UnregisterUpdatedTagsDocument(OnUpdatedTagsDocument);
+				AbstractEditor.UnregisterUpdatedTagsDocument(OnUpdateMetaClient);
 				TagsGrid.UnregisterInsertNewTag(TagsGrid_InsertNewTag);
 				Editors.Controls.TagViewer.UnregisterUpdateView(TagViewerUpdateView);
 				ViewUpdater.UnregisterUpdateView(TagsGridUpdateView);
@@ -77,7 +77,7 @@ namespace TagsEditor
 
 				TagWrapper.SelectTagType -= OnTagSelected;
 
-				this.PreviewKeyDown -= OnPreviewKeyDown;
+				this.PreviewKeyDown -= TagList_PreviewKeyDown;
 				this.PreviewMouseDown -= OnTagListPreviewMouseDown;
 				this.PreviewMouseRightButtonDown -= OnTagListPreviewRightButtonDown;
 
@@ -146,7 +146,7 @@ namespace TagsEditor
 							{
 								wrapper.Data.UnregisterOnCloneTag(UpdateTagIndex);
 								wrapper.Data.UnregisterGetItemIndex(GetItemIndex);
-								wrapper.Data.UnregisterOnPropertyChanged(OnTagWrapperPropertyChanged);
+								wrapper.Data.UnregisterOnPropertyChanged(TagPropertyChanged);
 							}
 						}
 					}

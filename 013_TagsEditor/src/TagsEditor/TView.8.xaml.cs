@@ -54,7 +54,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
 
                         tProperty.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
                         tProperty.UnregisterOnPropertyChanging(Owner.OnTagPropertyChanging);
-                        tProperty.UnregisterOnUpdateProperty(Owner.UpdateProperty);
+                        tProperty.UnregisterOnUpdateProperty(Owner.OnPropertyUpdated);
                     }
                     if (Arguments[0] is IDisposable disposable)
                     {
@@ -75,7 +75,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
                     {
                         tProperty.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
                         tProperty.UnregisterOnPropertyChanging(Owner.OnTagPropertyChanging);
-                        tProperty.UnregisterOnUpdateProperty(Owner.UpdateProperty);
+                        tProperty.UnregisterOnUpdateProperty(Owner.OnPropertyUpdated);
                     }
                     // The second slot is disposed without taking the named mutex.
                     if (Arguments[1] is IDisposable disposable)

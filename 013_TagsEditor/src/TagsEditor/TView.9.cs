@@ -161,7 +161,7 @@ namespace TagsEditor
             // Matches by TagName, so the first tag with that name is taken.
             if (collection != null && AlarmView.SelectedItem != null)
             {
-                WPFHelpers.DataVirtualization.DataWrapper<TagWrapper> found = collection.FirstOrDefault(c => c.Data.TagName == AlarmView.SelectedItem.TagName);
+                WPFHelpers.DataVirtualization.DataWrapper<TagWrapper> found = collection.FirstOrDefault(c => c.Data.Name == AlarmView.SelectedItem.TagName);
 
                 // Only tags present in the list's current Items can be focused.
                 if (found != null && TagList.Items.IndexOf(found) >= 0)

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Kernel.Helpers.Drivers
 {
-    public class DriverStructure
+    public partial class DriverStructure
     {
         private string name;
         private string dataType;

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace Kernel.Helpers.Drivers
 
 {
-    public class DriverStructureItem : INotifyPropertyChanged
+    public partial class DriverStructureItem : INotifyPropertyChanged
     {
         #region Properties
         private string _member;

@@ -23,7 +23,7 @@ namespace TagsEditor.Controls.TagsList
     /// <summary>
     /// Clase que gestiona la interface gráfica de un tag. Comunica esta con el tag real.
     /// </summary>
-    public class TagWrapper : INotifyPropertyChanged, IDataErrorInfo
+    public partial class TagWrapper : INotifyPropertyChanged, IDataErrorInfo
     {
         public delegate int GetItemIndexHandler(TagWrapper item);
 

@@ -23,7 +23,9 @@ namespace Editors.Tests
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows { public class Window { }" +
+                " public class Application { public static Application Current => null; public Window MainWindow => null; }" +
+                " public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +

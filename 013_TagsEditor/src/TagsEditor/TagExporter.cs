@@ -266,9 +266,9 @@ namespace TagsEditor
                         }
                     }
 
-                    // The cast picks the overload that takes a dictionary. When this lookup finds
+                    // The tags of the vector found by its name. When this lookup finds
                     // no tags, the elements are taken from the vector itself.
-                    IList<ITag> vectorTags = TagManager.GetAllITags(vector.AtomicName, (Dictionary<string, string>)null);
+                    IList<ITag> vectorTags = TagManager.GetAllITags(vector.AtomicName, (List<ITag>)null);
                     if (vectorTags.Count == 0)
                     {
                         foreach (AbstractTypeString item in vector.GetTags())

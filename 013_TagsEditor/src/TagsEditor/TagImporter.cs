@@ -396,7 +396,7 @@ namespace TagsEditor
                     }
                 }
 
-                if (!TagManager.IsValidTagName(baseName, true))
+                if (!TagManager.ValidSintax.IsMatch(baseName))
                 {
                     LogWarning(StringTable.InvalidTagName_Message + " - " + baseName);
                     line = ReadLine();

@@ -174,7 +174,7 @@ namespace TagsEditor
                                     foreach (XmlElement xMember in xMemberList)
                                     {
                                         string memberName = xMember.GetAttribute("name");
-                                        if (String.IsNullOrEmpty(memberName) || !Kernel.Tag.TagManager.IsValidTagName(memberName, true))
+                                        if (String.IsNullOrEmpty(memberName) || !Kernel.Tag.TagManager.ValidSintax.IsMatch(memberName))
                                             continue;
 
                                         XmlNodeList xMemberType = xMember.GetElementsByTagName("Type");
@@ -306,7 +306,7 @@ namespace TagsEditor
                             if (String.IsNullOrEmpty(memberName))
                                 continue;
 
-                            if (!Kernel.Tag.TagManager.IsValidTagName(memberName, true))
+                            if (!Kernel.Tag.TagManager.ValidSintax.IsMatch(memberName))
                                 continue;
 
                             XmlElement xMemberType = xMember.FirstChild as XmlElement;

@@ -190,19 +190,6 @@ namespace Kernel.Tag
                 CreateTag(SystemTagsName, name, EnumTagType.String.ToString());
         }
 
-        /// <summary>
-        /// The tags of the tag (or vector, or structure) of that name in the documents, the name
-        /// first taken through renames when it is one of its keys; empty when there is none.
-        /// </summary>
-        public static IList<ITag> GetAllITags(string tagName, Dictionary<string, string> renames)
-        {
-            string newName;
-            if (renames != null && tagName != null && renames.TryGetValue(tagName, out newName))
-                tagName = newName;
-            object tag = GetTypeString(tagName);
-            return tag == null ? new List<ITag>() : GetAllITags(tag);
-        }
-
         public static void RegisterUpdateAlarmEnumerationEvent(UpdateAlarmEnumerationHandler handler)
         {
             UnregisterUpdateAlarmEnumerationEvent(handler);

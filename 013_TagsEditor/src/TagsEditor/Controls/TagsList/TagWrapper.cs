@@ -141,7 +141,7 @@ namespace TagsEditor.Controls.TagsList
                     // A name is applied only when it passes both the tag-name rule and the syntax
                     // pattern, and, when there is a view, when the view accepts it against the
                     // current name.
-                    if (TagManager.IsValidTagName(value, false) &&
+                    if (TagManager.ValidSintax.IsMatch(value) &&
                         Kernel.Helpers.RegularExpressions.ValidTagSintax.IsMatch(value) &&
                         ((null == view) || view.MatchesTrackedValue(Name, value)))
                     {
@@ -924,7 +924,7 @@ namespace TagsEditor.Controls.TagsList
 
             // Applies the name only when a view exists and accepts it against originalName. Unlike
             // the Name setter, this records no undo step and clones nothing.
-            if (TagManager.IsValidTagName(newName, false) &&
+            if (TagManager.ValidSintax.IsMatch(newName) &&
                 Kernel.Helpers.RegularExpressions.ValidTagSintax.IsMatch(newName) &&
                 (view != null))
             {

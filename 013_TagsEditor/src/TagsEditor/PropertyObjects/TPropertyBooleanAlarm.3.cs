@@ -200,7 +200,7 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public TPropertyBooleanAlarm(ITagBool tag, AlarmFields eAlarm)
         {
-            if ((eAlarm != AlarmFields.True) && (eAlarm != AlarmFields.False))
+            if ((eAlarm != AlarmFields.AlarmTrue) && (eAlarm != AlarmFields.AlarmFalse))
             {
                 throw new ArgumentException("eAlarm");
             }
@@ -217,14 +217,14 @@ namespace TagsEditor.PropertyObjects
             // that alarm reports IsEnabled. Otherwise it stays at PropBool's default.
             if (m_oTag != null)
             {
-                if (eAlarm == AlarmFields.True)
+                if (eAlarm == AlarmFields.AlarmTrue)
                 {
                     if (m_oTag.IsBooleanAlarmTrueEnabled)
                     {
                         m_bIsEnabled.Value = ((IAlarmEnabled)Alarm).IsEnabled.ValueBool;
                     }
                 }
-                else if (eAlarm == AlarmFields.False)
+                else if (eAlarm == AlarmFields.AlarmFalse)
                 {
                     if (m_oTag.IsBooleanAlarmFalseEnabled)
                     {
@@ -331,13 +331,13 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_nAlarm)
             {
-                case AlarmFields.True:
+                case AlarmFields.AlarmTrue:
                     {
                         SetChanged("AlarmTrueMessage");
                         SetChanged("AlarmTruePriority");
                     }
                     break;
-                case AlarmFields.False:
+                case AlarmFields.AlarmFalse:
                     {
                         SetChanged("AlarmFalseMessage");
                         SetChanged("AlarmFalsePriority");
@@ -419,7 +419,7 @@ namespace TagsEditor.PropertyObjects
 
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             if (m_oTag.IsBooleanAlarmTrueEnabled)
                             {
@@ -427,7 +427,7 @@ namespace TagsEditor.PropertyObjects
                             }
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             if (m_oTag.IsBooleanAlarmFalseEnabled)
                             {
@@ -456,13 +456,13 @@ namespace TagsEditor.PropertyObjects
 
             switch (m_nAlarm)
             {
-                case AlarmFields.True:
+                case AlarmFields.AlarmTrue:
                     {
                         SetChanged("AlarmTrueMessage");
                         SetChanged("AlarmTruePriority");
                     }
                     break;
-                case AlarmFields.False:
+                case AlarmFields.AlarmFalse:
                     {
                         SetChanged("AlarmFalseMessage");
                         SetChanged("AlarmFalsePriority");
@@ -499,12 +499,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanged("AlarmTruePriority");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanged("AlarmFalsePriority");
                         }
@@ -527,12 +527,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanged("AlarmTrueMessage");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanged("AlarmFalseMessage");
                         }
@@ -553,12 +553,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanged("IsAlarmTrueEnabled");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanged("IsAlarmFalseEnabled");
                         }
@@ -574,7 +574,7 @@ namespace TagsEditor.PropertyObjects
                 {
                     if (m_oTag != null)
                     {
-                        if (m_nAlarm == AlarmFields.False)
+                        if (m_nAlarm == AlarmFields.AlarmFalse)
                         {
                             if (!m_oTag.IsBooleanAlarmFalseEnabled || m_bIsEnabled.ForceChanged)
                             {
@@ -591,7 +591,7 @@ namespace TagsEditor.PropertyObjects
                                 ((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool = true;
                             }
                         }
-                        else if (m_nAlarm == AlarmFields.True)
+                        else if (m_nAlarm == AlarmFields.AlarmTrue)
                         {
                             if (!m_oTag.IsBooleanAlarmTrueEnabled || m_bIsEnabled.ForceChanged)
                             {
@@ -619,11 +619,11 @@ namespace TagsEditor.PropertyObjects
                         // If the tag alarm is already off there is nothing to tear down. This
                         // early return also keeps DisableFields from running twice when the tag's
                         // own change feeds back through OnAlarmPropertyChanging.
-                        if ((m_nAlarm == AlarmFields.False) && !m_oTag.IsBooleanAlarmFalseEnabled)
+                        if ((m_nAlarm == AlarmFields.AlarmFalse) && !m_oTag.IsBooleanAlarmFalseEnabled)
                         {
                             return;
                         }
-                        if ((m_nAlarm == AlarmFields.True) && !m_oTag.IsBooleanAlarmTrueEnabled)
+                        if ((m_nAlarm == AlarmFields.AlarmTrue) && !m_oTag.IsBooleanAlarmTrueEnabled)
                         {
                             return;
                         }
@@ -635,14 +635,14 @@ namespace TagsEditor.PropertyObjects
 
                     if (m_oTag != null)
                     {
-                        if (m_nAlarm == AlarmFields.False)
+                        if (m_nAlarm == AlarmFields.AlarmFalse)
                         {
                             if (((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool)
                             {
                                 m_oTag.IsBooleanAlarmFalseEnabled = false;
                             }
                         }
-                        else if (m_nAlarm == AlarmFields.True)
+                        else if (m_nAlarm == AlarmFields.AlarmTrue)
                         {
                             if (((IAlarmEnabled)m_oTag.BooleanAlarm).IsEnabled.ValueBool)
                             {
@@ -662,12 +662,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanging("AlarmTruePriority");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanging("AlarmFalsePriority");
                         }
@@ -683,12 +683,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanging("AlarmTrueMessage");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanging("AlarmFalseMessage");
                         }
@@ -704,12 +704,12 @@ namespace TagsEditor.PropertyObjects
             {
                 switch (m_nAlarm)
                 {
-                    case AlarmFields.True:
+                    case AlarmFields.AlarmTrue:
                         {
                             SetChanging("IsAlarmTrueEnabled");
                         }
                         break;
-                    case AlarmFields.False:
+                    case AlarmFields.AlarmFalse:
                         {
                             SetChanging("IsAlarmFalseEnabled");
                         }

@@ -1,12 +1,14 @@
 using ConfigSuite;
 using Editors;
 using Editors.PropertyObjects;
+using Kernel.Drivers.OPCHDA;
 using Kernel.Helpers;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
+using static Kernel.Tag.TagEditUIDefs;
 
 namespace TagsEditor.PropertyObjects
 {

@@ -27,7 +27,9 @@ namespace Editors.Tests
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { } }" +
+                "namespace System.Windows { public class Window { }" +
+                " public class Application { public static Application Current => null; public Window MainWindow => null; }" +
+                " public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
@@ -35,7 +37,7 @@ namespace Editors.Tests
                 "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
                 " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }" +
                 "namespace Microsoft.Win32 { public class SaveFileDialog { } }" +
-                "namespace System.Windows { public enum MessageBoxResult { None } public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
+                "namespace System.Windows { public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
             ["PresentationCore"] =
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
                 "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +

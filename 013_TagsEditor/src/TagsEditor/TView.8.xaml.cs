@@ -1,27 +1,20 @@
 using ConfigSuite;
 using ConfigSuite.AttributeHelper;
-using Dock = WPFHelpers.Dock;
 using FileDialog = System.Windows.Forms.FileDialog;
-using MessageButton = Editors.MessageButton;
-using MessageImage = Editors.MessageImage;
 using System;
 using System.Linq;
 using Kernel.Tag;
-using Common;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using WindowsApplication1.Controls;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using Editors;
 using TagsEditor.PropertyObjects;
 using WPFHelpers.DataVirtualization;
 using TagsEditor.Controls;
-using TagsEditor.Editors;
-using TagsEditor.Extensions;
-using TagsEditor.Language;
+using TagsList = TagsEditor.Controls.TagsList;
 
 namespace TagsEditor;
 
@@ -61,7 +54,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
 
                         tProperty.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
                         tProperty.UnregisterOnPropertyChanging(Owner.OnTagPropertyChanging);
-                        tProperty.UnregisterOnUpdateProperty(Owner.UpdateProperty);
+                        tProperty.UnregisterOnUpdateProperty(Owner.OnPropertyUpdated);
                     }
                     if (Arguments[0] is IDisposable disposable)
                     {
@@ -82,7 +75,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
                     {
                         tProperty.UnregisterOnPropertyChanged(Owner.TPropertyChanged);
                         tProperty.UnregisterOnPropertyChanging(Owner.OnTagPropertyChanging);
-                        tProperty.UnregisterOnUpdateProperty(Owner.UpdateProperty);
+                        tProperty.UnregisterOnUpdateProperty(Owner.OnPropertyUpdated);
                     }
                     // The second slot is disposed without taking the named mutex.
                     if (Arguments[1] is IDisposable disposable)

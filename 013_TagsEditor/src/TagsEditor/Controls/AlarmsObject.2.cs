@@ -72,40 +72,12 @@ public partial class AlarmsObject
         return proporties;
     }
 
-    public TagAlarmItem SelectedItem
-    {
-        get
-        {
-            // In cell selection mode the first selected cell's row wins; the row selection is only
-            // the fallback.
-            if (this.gridTags.SelectedCells == null)
-                return this.gridTags.SelectedItem as TagAlarmItem;
-            if (this.gridTags.SelectedCells.Count > 0)
-                return this.gridTags.SelectedCells.First().Item as TagAlarmItem;
-            return this.gridTags.SelectedItem as TagAlarmItem;
-        }
-    }
-
-    public void SelectItem(string tagName)
-    {
-        NormalizedTagMatcher matcher = new NormalizedTagMatcher();
-        matcher.NormalizedTag = tagName;
-        TagAlarmItem tagAlarmItem = matcher.NormalizedTag == null
-            ? null
-            : this.Items.FirstOrDefault(matcher.MatchesNormalizedTag);
-        if (tagAlarmItem != null)
-            this.SetSelectedAlarm(tagAlarmItem);
-        // The grid is synced and focused even when no row matched, with a null item in that case.
-        this.SyncGridSelection(tagAlarmItem);
-        this.gridTags.Focus();
-    }
-
     private static string GetCellDisplayText(TagAlarmItem row, DataGridColumn column)
     {
         AlarmPropertyMetadata propMapping = GetPropertyCacheEntry(column.SortMemberPath);
         if (propMapping == null)
             return string.Empty;
-        PropertyInfo prop = propMapping.ReadPropertyInfo();
+        PropertyInfo prop = propMapping.PropertyInfo;
         if (prop == null)
             return string.Empty;
         object obj = prop.GetValue(row);
@@ -129,24 +101,24 @@ public partial class AlarmsObject
         string tagName = colum.SortMemberPath;
         var mapping = GetPropertyCacheEntry(tagName);
 
-        if (mapping == null || mapping.ReadPropertyInfo() == null)
+        if (mapping == null || mapping.PropertyInfo == null)
             return;
 
         // The row and attribute checks run before conversion, so a numeric-only setting is never
         // written to a boolean row and vice versa.
-        if (!IsValueCompatible(tagAlarmItem, mapping.ReadAttribute(), newvalue))
+        if (!IsValueCompatible(tagAlarmItem, mapping.PropertyAttribute, newvalue))
             return;
 
         try
         {
-            var convert = AlarmsObject.ConvertToPropertyType(mapping.ReadPropertyInfo().PropertyType, newvalue);
-            mapping.ReadPropertyInfo().SetValue(tagAlarmItem, convert);
+            var convert = AlarmsObject.ConvertToPropertyType(mapping.PropertyInfo.PropertyType, newvalue);
+            mapping.PropertyInfo.SetValue(tagAlarmItem, convert);
         }
         catch (Exception ex)
         {
             // Conversion and assignment failures are logged instead of thrown, so one bad cell
             // leaves the edit session running.
-            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, (object)ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), null, this.DocumentFolder));
+            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, (object)ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), this.DocumentFolder));
         }
     }
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using Editors;
-using DriverEditor.CommonControls;
-using ConfigSuite.CommonControls;
 
 namespace TagsEditor.Controls
 {
@@ -143,7 +141,7 @@ namespace TagsEditor.Controls
 
             else
             {
-                _AssignValueToDataGridCell(cnt, columnOffset, colData);
+                SetCellValue(cnt, columnOffset, colData);
             }
 
             if (undoRedoPasteDelegate != null) undoRedoPasteDelegate(false);
@@ -159,7 +157,7 @@ namespace TagsEditor.Controls
                 // truncated rather than spilling over.
                 if (columnIdx >= 7) break;
 
-                _AssignValueToDataGridCell(rowIdx, columnIdx, data);
+                SetCellValue(rowIdx, columnIdx, data);
                 
                 ++columnIdx;
             }

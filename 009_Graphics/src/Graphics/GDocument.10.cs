@@ -70,7 +70,7 @@ namespace Graphics
 
           if (graphObj.Name != null)
           {
-            graphObj.RegisterAcceptGraphicObjectNameHandler(AddNameHandler);
+            graphObj.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
 
             // When names repeat, the first object keeps the map entry.
             if (!objectsByName.ContainsKey(graphObj.Name.Text))
@@ -128,7 +128,7 @@ namespace Graphics
       {
         if (graphObj.Name != null)
         {
-          graphObj.RegisterAcceptGraphicObjectNameHandler(AddNameHandler);
+          graphObj.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
 
           if (!objectsByName.ContainsKey(graphObj.Name.Text))
           {

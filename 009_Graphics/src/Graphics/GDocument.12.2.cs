@@ -112,7 +112,7 @@ namespace Graphics
             get { return titleExpr; }
             set { titleExpr = value; }
         }
-        public virtual bool IsUserObject { get; set; }
+        public virtual bool IsUserObject { get { return isUserObject; } set { isUserObject = value; } }
         public override void Subscribe(IEngine eng, bool activate)
         {
             // While cleanup is pending, both opening and closing are ignored. A close that arrives
@@ -230,16 +230,16 @@ namespace Graphics
 
                 if (activate)
                 {
-                    windowSize.RegisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
-                    windowLocation.RegisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
-                    titleExpr.RegisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
+                    windowSize.RegisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
+                    windowLocation.RegisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
+                    titleExpr.RegisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
                     titleExpr.RegisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(Title_AcceptExpressionValueEvent));
                 }
                 else
                 {
-                    windowSize.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
-                    windowLocation.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
-                    titleExpr.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(HandlePropertyChanged));
+                    windowSize.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
+                    windowLocation.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
+                    titleExpr.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(OnSubjectPropertyChanged));
                     titleExpr.UnregisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(Title_AcceptExpressionValueEvent));
                 }
 
@@ -310,7 +310,7 @@ namespace Graphics
             {
                 // Invoke blocks until the UI thread has run the update, because the language event
                 // may be raised from another thread.
-                dispatcher.Invoke(new Action(m8UrjBsA2Y));
+                dispatcher.Invoke(new Action(ApplyLanguage));
             }
         }
 

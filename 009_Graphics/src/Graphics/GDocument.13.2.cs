@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics
 {
@@ -211,7 +212,7 @@ namespace Graphics
         {
             if (IsUserObject)
             {
-                ScreenTagItem sTag = GetScreenTagItemByName(screenTagName);
+                ScreenTagItem sTag = FindScreenTag(screenTagName);
                 if (sTag != null)
                 {
                     if (sTag.OnChangeScript != null)
@@ -248,9 +249,9 @@ namespace Graphics
                                         // overwritten with Reset, which is the id ProcessEvent
                                         // tests for. Info carries the screen-tag name back to
                                         // ProcessEvent.
-                                        ev = new SimpleTagEvent(engine, TagEventType.ValueChanged);
+                                        ev = new SimpleTagEvent(engine, TagEventType.Asynchronous);
                                         ev.Info = sTag.Name;
-                                        ev.Id = (int)TagEventType.Reset;
+                                        ev.Id = (int)TagEventType.PROPERTIESCHANGED;
                                         ev.Handler = this;
                                         tagProperty.Subscribe(ev, true, false);
                                         // The event and tag property are stored on the screen tag,

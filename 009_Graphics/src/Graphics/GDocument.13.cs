@@ -12,6 +12,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Security;
 using Kernel.Tag;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics;
 

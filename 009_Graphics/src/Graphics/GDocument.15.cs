@@ -26,6 +26,7 @@ using Graphics.Objects.Trend;
 using Graphics.Objects.Trend.ScottPlotValue;
 using ConfigSuite.Security;
 using Graphics.Dialogs.Controls;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics
 {

@@ -25,7 +25,7 @@ using Kernel.Tag;
 
 namespace Graphics
 {
-	[DataContract(Name = "GDocument", Namespace = "Graphics"), KnownType(typeof(GMatrixGrid))]
+	[KnownType(typeof(GMatrixGrid))]
 	[KnownType(typeof(GLabel))]
 	[KnownType(typeof(GGroupbox))]
 	[KnownType(typeof(GGrouping))]

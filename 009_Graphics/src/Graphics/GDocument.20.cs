@@ -17,6 +17,7 @@ using Graphics.Objects.ScriptObjects;
 using Path = Kernel.Helpers.Path;
 using static Kernel.Logger;
 using System.Windows;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 using static Kernel.Helpers.GHelper;
 
 namespace Graphics

@@ -88,7 +88,7 @@ namespace Graphics
         {
             // The using line depends only on whether this file exists in the function library
             // folder; the file is not opened or loaded here.
-            var pathOfUserLibrary = Path.Combine(Kernel.Helpers.Paths.FunctionLibraryPath, "SmartView.CustomLogic.UserFunction.dll");
+            var pathOfUserLibrary = System.IO.Path.Combine(Kernel.Helpers.Paths.FunctionLibraryPath, "SmartView.CustomLogic.UserFunction.dll");
             if (File.Exists(pathOfUserLibrary))
 
                 return "using SmartView;";

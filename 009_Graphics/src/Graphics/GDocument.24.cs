@@ -23,6 +23,7 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.ScriptObjects;
 
 using DynamicExpresso;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics
 {

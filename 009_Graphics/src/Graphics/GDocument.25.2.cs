@@ -95,7 +95,7 @@ namespace Graphics
                 //INYECTAR BRACES
                 if (o.JsCode.Contains("Cast("))
                 {
-                    o.JsCode = ParseCastFunction(o.JsCode);
+                    o.JsCode = StripCastCalls(o.JsCode);
                 }
                 if (o.JsCode.Contains("System.IO.File."))
                 {

@@ -195,7 +195,7 @@ namespace Graphics
                 }
                 if (obj.JsCode.Contains("Cast("))
                 {
-                    obj.JsCode = RdclNDBED(obj.JsCode);
+                    obj.JsCode = StripCastCalls(obj.JsCode);
                 }
                 if (obj.JsCode.Contains("System.IO.File."))
                 {

@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Versioning;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics {
     //DOCUMENT

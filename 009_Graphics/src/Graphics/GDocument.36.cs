@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using WPFHelpers.Compilers;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics
 {
@@ -35,7 +36,7 @@ namespace Graphics
             FileInfo[] files = dir.GetFiles();
             foreach (FileInfo file in files)
             {
-                string tempPath = Path.Combine(destDirName, file.Name);
+                string tempPath = System.IO.Path.Combine(destDirName, file.Name);
                 // Existing files are overwritten. The read-only flag is then cleared so the copy
                 // can later be overwritten or deleted.
                 file.CopyTo(tempPath, true);
@@ -49,7 +50,7 @@ namespace Graphics
             // Recurses so the whole subtree is copied.
             foreach (DirectoryInfo subdir in dirs)
             {
-                string tempPath = Path.Combine(destDirName, subdir.Name);
+                string tempPath = System.IO.Path.Combine(destDirName, subdir.Name);
                 CopyDirectory(subdir.FullName, tempPath);
             }
         }
@@ -173,7 +174,7 @@ namespace Graphics
             // or logical unit are skipped.
             if (IsUserObject)
             {
-                foreach (ScreenTagItem item in (Collection<ScreenTagItem>)ScreenTags.Items)
+                foreach (ScreenTagItem item in ScreenTags.Items)
                 {
                     if (item.OnChangeScript == null)
                         continue;

@@ -54,38 +54,38 @@ namespace Graphics
                 // The Windows Forms assembly's folder is used as the framework directory, and the
                 // WPF, XAML and integration assemblies below are expected to sit in that same
                 // folder.
-                var windowsFormsLocation = Path.GetDirectoryName(typeof(System.Windows.Forms.Control).GetTypeInfo().Assembly.Location);
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "System.Windows.Forms.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "System.Windows.Forms.dll"));
+                var windowsFormsLocation = System.IO.Path.GetDirectoryName(typeof(System.Windows.Forms.Control).GetTypeInfo().Assembly.Location);
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "System.Windows.Forms.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "System.Windows.Forms.dll"));
 
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "System.Xaml.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "System.Xaml.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "System.Xaml.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "System.Xaml.dll"));
 
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "WindowsBase.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "WindowsBase.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "WindowsBase.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "WindowsBase.dll"));
 
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "PresentationFramework.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "PresentationFramework.dll"));
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "PresentationCore.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "PresentationCore.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "PresentationFramework.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "PresentationFramework.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "PresentationCore.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "PresentationCore.dll"));
 
-                if (!_compiler.ImportList.Contains(Path.Combine(windowsFormsLocation, "WindowsFormsIntegration.dll")))
-                    _compiler.ImportList.Add(Path.Combine(windowsFormsLocation, "WindowsFormsIntegration.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(windowsFormsLocation, "WindowsFormsIntegration.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(windowsFormsLocation, "WindowsFormsIntegration.dll"));
 
                 // GCSettings lives in the core runtime assembly, so its folder gives the base
                 // runtime directory for the reference assemblies below.
-                var systemRuntimeLocation = Path.GetDirectoryName(typeof(System.Runtime.GCSettings).GetTypeInfo().Assembly.Location);
+                var systemRuntimeLocation = System.IO.Path.GetDirectoryName(typeof(System.Runtime.GCSettings).GetTypeInfo().Assembly.Location);
 
-                if (!_compiler.ImportList.Contains(Path.Combine(systemRuntimeLocation, "System.RunTime.dll")))
-                    _compiler.ImportList.Add(Path.Combine(systemRuntimeLocation, "System.RunTime.dll"));
-                if (!_compiler.ImportList.Contains(Path.Combine(systemRuntimeLocation, "System.ObjectModel.dll")))
-                    _compiler.ImportList.Add(Path.Combine(systemRuntimeLocation, "System.ObjectModel.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(systemRuntimeLocation, "System.RunTime.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(systemRuntimeLocation, "System.RunTime.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(systemRuntimeLocation, "System.ObjectModel.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(systemRuntimeLocation, "System.ObjectModel.dll"));
 
 
-                if (!_compiler.ImportList.Contains(Path.Combine(systemRuntimeLocation, "System.ComponentModel.Primitives.dll")))
-                    _compiler.ImportList.Add(Path.Combine(systemRuntimeLocation, "System.ComponentModel.Primitives.dll"));
-                if (!_compiler.ImportList.Contains(Path.Combine(systemRuntimeLocation, "System.Net.Primitives.dll")))
-                    _compiler.ImportList.Add(Path.Combine(systemRuntimeLocation, "System.Net.Primitives.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(systemRuntimeLocation, "System.ComponentModel.Primitives.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(systemRuntimeLocation, "System.ComponentModel.Primitives.dll"));
+                if (!_compiler.ImportList.Contains(System.IO.Path.Combine(systemRuntimeLocation, "System.Net.Primitives.dll")))
+                    _compiler.ImportList.Add(System.IO.Path.Combine(systemRuntimeLocation, "System.Net.Primitives.dll"));
 
                 // A remote viewer reads custom user functions from a separate library path. In
                 // both modes the function DLL is referenced only if the file exists, so a project
@@ -93,14 +93,14 @@ namespace Graphics
                 if (!ConfigSuite.RuntimeConfiguration.Program.IsRemoteViewer)
                 {
                     var functionLibraryDirectoryPath = Kernel.Helpers.Paths.FunctionLibraryPath;
-                    var allCustomUserFunctionPath = Path.Combine(functionLibraryDirectoryPath, "SmartView.CustomLogic.UserFunction.dll");
+                    var allCustomUserFunctionPath = System.IO.Path.Combine(functionLibraryDirectoryPath, "SmartView.CustomLogic.UserFunction.dll");
                     if (Kernel.Helpers.Paths.Exists(allCustomUserFunctionPath) && !_compiler.ImportList.Contains(allCustomUserFunctionPath))
                         _compiler.ImportList.Add(allCustomUserFunctionPath);
                 }
                 else
                 {
                     var functionLibraryDirectoryPath = Kernel.Helpers.Paths.RemoteFunctionLibraryPath;
-                    var allCustomUserFunctionPath = Path.Combine(functionLibraryDirectoryPath, "SmartView.CustomLogic.UserFunction.dll");
+                    var allCustomUserFunctionPath = System.IO.Path.Combine(functionLibraryDirectoryPath, "SmartView.CustomLogic.UserFunction.dll");
                     if (Kernel.Helpers.Paths.Exists(allCustomUserFunctionPath) && !_compiler.ImportList.Contains(allCustomUserFunctionPath))
                         _compiler.ImportList.Add(allCustomUserFunctionPath);
                 }
@@ -112,7 +112,7 @@ namespace Graphics
                 {
 
                     var path = netControlPath;
-                    if (Path.IsPathRooted(path) == false)
+                    if (System.IO.Path.IsPathRooted(path) == false)
                         path = Kernel.Helpers.Paths.GetPathAbsolutFromProjectPath(path, "");
 
                     if (Kernel.Helpers.Paths.Exists(path))

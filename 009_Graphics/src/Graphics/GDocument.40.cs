@@ -77,7 +77,7 @@ namespace Graphics
                         if (graphicObjects[i] != null)
                         {
                             graphicObjects[i].UnregisterOnPropertyChanged(OnSubjectPropertyChanged);
-                            graphicObjects[i].UnregisterAcceptGraphicObjectNameHandler(OnAcceptGraphicObjectName);
+                            graphicObjects[i].UnregisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
                             ((IDisposable)graphicObjects[i]).Dispose();
                             graphicObjects[i] = null;
                         }

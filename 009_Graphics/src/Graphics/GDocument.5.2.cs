@@ -88,7 +88,7 @@ namespace Graphics
                 // twice.
                 if (graphicObjects.Contains(graphicObject)) return;
 
-                graphicObject.RegisterAcceptGraphicObjectNameHandler(ifWasTracked);
+                graphicObject.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
                 ((IObjectSecurity)graphicObject).ParentSecurity = this;
 
                 // Unnamed objects get a generated name; a named one that the tracking check
@@ -100,12 +100,12 @@ namespace Graphics
                     else
                         graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, (string)null);
                 }
-                else if (!ifWasTracked(graphicObject.Name, graphicObject))
+                else if (!isValidGraphicObjectName(graphicObject.Name, graphicObject))
                 {
                     throw new InvalidGraphicObjectNameException();
                 }
 
-                graphicObject.RegisterOnPropertyChanged(HandlePropertyChanged);
+                graphicObject.RegisterOnPropertyChanged(OnSubjectPropertyChanged);
 
                 // A view element always goes first in the list and becomes the document's view
                 // element.
@@ -133,7 +133,7 @@ namespace Graphics
             {
                 if (graphicObjects.Contains(graphicObject)) return;
 
-                graphicObject.RegisterAcceptGraphicObjectNameHandler(ifWasTracked);
+                graphicObject.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
                 ((IObjectSecurity)graphicObject).ParentSecurity = this;
 
                 if (string.IsNullOrEmpty(graphicObject.Name.Text))
@@ -144,12 +144,12 @@ namespace Graphics
                 {
                     graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, (string)null);
                 }
-                else if (!ifWasTracked(graphicObject.Name, graphicObject))
+                else if (!isValidGraphicObjectName(graphicObject.Name, graphicObject))
                 {
                     throw new InvalidGraphicObjectNameException();
                 }
 
-                graphicObject.RegisterOnPropertyChanged(HandlePropertyChanged);
+                graphicObject.RegisterOnPropertyChanged(OnSubjectPropertyChanged);
 
                 // An index past the end is clamped so the object is appended instead of failing.
                 if (index > graphicObjects.Count)

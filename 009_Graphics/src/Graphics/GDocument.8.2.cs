@@ -18,7 +18,6 @@ namespace Graphics
     /// <summary>
     /// Documento
     /// </summary>
-    [DataContract(Name = "GDocument", Namespace = "Graphics")]
     [KnownType(typeof(GTextBox))]
     [KnownType(typeof(GSymbol))]
     [KnownType(typeof(GPolygon))]
@@ -72,7 +71,7 @@ namespace Graphics
     [KnownType(typeof(SolidColorBrush))]
     [KnownType(typeof(GBitmap))]
     [KnownType(typeof(RadialGradientBrush))]
-    public class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
+    public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
     {
         #region variables
 
@@ -89,12 +88,12 @@ namespace Graphics
         /// <summary>
         /// Owner window
         /// </summary>
-        public Graphics.Objects.ScriptObjects.IGWindow Window { get; set; }
+        public Graphics.Objects.ScriptObjects.IGWindow Window { get { return hostWindow; } set { hostWindow = value; } }
 
         /// <summary>
         /// Graphic cache
         /// </summary>
-        public GPropCache Cache { get; set; }
+        public GPropCache Cache { get { return propCache; } set { propCache = value; } }
         
 #if false // repeat of GDocument.12.2.cs
         /// <summary>
@@ -106,7 +105,7 @@ namespace Graphics
         /// <summary>
         /// Localização da janela
         /// </summary>
-        public virtual GLocation WindowLocation { get; set; }
+        public virtual GLocation WindowLocation { get { return windowLocation; } set { windowLocation = value; } }
 
 #if false // repeat of GDocument.12.2.cs
         /// <summary>

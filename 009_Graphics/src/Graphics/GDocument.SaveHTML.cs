@@ -951,8 +951,8 @@ namespace Graphics
                 this.columnScripts = null;
             }
 
-            WriteAuxiliaryFiles(webPath);
-            WriteNetControlScripts(webPath, netControlScripts);
+            WriteLanguageScript(webPath);
+            WriteNetControlScript(webPath, netControlScripts);
             ProjectSettingsHandler.SaveConfigJs(webPath);
             GEditor.IsGeneratingHTML = false;
         }

@@ -20,7 +20,7 @@ namespace Graphics {
         public virtual void CompiledObject_ScreenTagChangingDelegate(string screenTagName) {
 
             // seek local Tag matching the one passed
-            ScreenTagItem newCompiledTag = getScreenTagByName(screenTagName);
+            ScreenTagItem newCompiledTag = FindScreenTag(screenTagName);
             if (newCompiledTag == null)
                 return;
             if (newCompiledTag.OnChangeScript == null || string.IsNullOrEmpty(newCompiledTag.OnChangeScript.Code))
@@ -92,12 +92,14 @@ namespace Graphics {
             }
         }
 
+#if false // repeat of GDocument.15.cs FindScreenTag (a screen tag has no Alias)
         private ScreenTagItem getScreenTagByName(string name) {
             ScreenTagItem result = null;
             if (screenTags != null)
                 result = screenTags.Items.FirstOrDefault(k => (k.Name.Equals(name) || k.Alias.Equals(name)));
             return result;
         }
+#endif
 
         private string GetScreenTagValueText(string screenTagName) {
             string res;

@@ -63,9 +63,10 @@ namespace Graphics
             get { return StringTable.Editor_Graphics; }
         }
 
+        // Screens are ".gra" files; user objects ".tplt" files (GUserObject, GDocument's template lists).
         public override string Extention
         {
-            get { return "gra"; }
+            get { return isUserObject ? "tplt" : "gra"; }
         }
 
         public override string DocDirectory

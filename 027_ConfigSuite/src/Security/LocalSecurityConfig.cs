@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 
 namespace ConfigSuite.Security
 {
-    public delegate void ConfigurePermissionsHandler(object config);
+    public delegate void ConfigurePermissionsHandler(LocalSecurityConfig config);
 
     [DataContract(Name = "LocalSecurityConfig", Namespace = "ConfigSuite.Security")]
     public class LocalSecurityConfig : INotifyPropertyChanged, IDisposable

@@ -1,5 +1,6 @@
 namespace App.Containers
 {
+    using Graphics = global::Graphics;
     // The list is typed by interface, so every concrete object saved in it must be listed here or
     // serialization and loading fail for it. The contract name "GContainer" and namespace, not the
     // class name, must match saved files.

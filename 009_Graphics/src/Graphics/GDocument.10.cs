@@ -7,6 +7,8 @@ using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Kernel;
 
+using ProjectInfo = Kernel.ProjectInfo;
+
 namespace Graphics
 {
   public partial class GDocument

@@ -13,6 +13,7 @@ namespace Graphics;
 /// </summary>
 public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler
 {
+#if false // repeat of GDocument.11.cs
     /// <summary>
     /// Recursive function used for remove children Name
     /// </summary>
@@ -30,6 +31,7 @@ public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSe
                 RemoveChildName(item);
         }
     }
+#endif
 
     /// <summary>
     /// Initialize cache functions
@@ -54,6 +56,7 @@ public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSe
     }
 
 
+#if false // repeat of GDocument.11.cs
     /// <summary>
     /// Set objects init values
     /// </summary>
@@ -64,4 +67,5 @@ public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSe
             foreach (var obj in graphicObjects)
                 obj.SetObjectInitValues();
     }
+#endif
 }

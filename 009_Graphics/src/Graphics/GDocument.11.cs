@@ -34,6 +34,7 @@ namespace Graphics
             }
         }
 
+#if false // repeat of GDocument.11.2.cs (GLogicalExpr has no Callback)
         public void InitializeCacheFunctions()
         {
             // With no logic compiler the method returns here, so no graphic object starts its
@@ -58,6 +59,7 @@ namespace Graphics
             foreach (var o in graphicObjects)
                 o.InitializeCacheFunctions();
         }
+#endif
 
         public void PauseCacheFunctions()
         {

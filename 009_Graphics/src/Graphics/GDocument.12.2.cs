@@ -14,7 +14,6 @@ using Graphics.Objects.Properties;
 using Graphics.Dialogs.Controls;
 using Kernel.Tag;
 using Kernel.Engine;
-using XamlAnimatedGif.Extensions;
 using ConfigSuite;
 using Kernel;
 using Newtonsoft.Json;

@@ -7,6 +7,8 @@ using Kernel.Tag;
 using ConfigSuite.Security;
 using Editors;
 
+using ProjectInfo = Kernel.ProjectInfo;
+
 namespace Graphics
 {
     public partial class GDocument : AbstractDocument, IGDocumentWrapper, IGraphicSecurity, IEventHandler

@@ -23,7 +23,6 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Graphics.Objects.Trend;
-using Graphics.Objects.Trend.ScottPlotValue;
 using ConfigSuite.Security;
 using Graphics.Dialogs.Controls;
 using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;

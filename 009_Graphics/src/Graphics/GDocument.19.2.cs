@@ -15,7 +15,6 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
 using Graphics.Dialogs.Controls;
 using Graphics.Objects;
-using static Graphics.Providers.BaseServiceProvider.Tag;
 using Graphics.Objects.ScriptObjects;
 using ConfigSuite.Security;
 using Editors;

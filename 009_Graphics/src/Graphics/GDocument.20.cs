@@ -14,11 +14,8 @@ using Kernel.Logic;
 using Kernel.Tag;
 using Graphics.Dialogs.Controls;
 using Graphics.Objects.ScriptObjects;
-using Path = Kernel.Helpers.Path;
-using static Kernel.Logger;
 using System.Windows;
 using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
-using static Kernel.Helpers.GHelper;
 
 namespace Graphics
 {
@@ -192,7 +189,7 @@ namespace Graphics
                         {
                             KeyValuePair<EnumTagStringErrors, string> error = subTagEnum.Current.ErrorCode;
 
-                            if (error.Key == EnumTagStringErrors.NO_ERROR)
+                            if (error.Key == EnumTagStringErrors.NoError)
                             {
                                 _ = TagManager.TagsMap[subTagEnum.Current.MainTag.ToUpper()];
 

@@ -12,7 +12,6 @@ using System.Printing;
 using System.Windows.Controls.Primitives;
 
 
-using RunTime;
 using WPFHelpers;
 using System.Security;
 using ConfigSuite.Security;

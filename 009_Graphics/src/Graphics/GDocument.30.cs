@@ -9,7 +9,6 @@ using System.Windows;
 using Kernel.Tag;
 using WPFHelpers.Compilers;
 using ConfigSuite.Security;
-using System.Runtime.Caching;
 using WPFHelpers;
 using Kernel.Logic;
 

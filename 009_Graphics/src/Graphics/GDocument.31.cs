@@ -241,15 +241,15 @@ namespace Graphics
 						{
 							// Typed defaults only for INT, BOOL and DOUBLE; every other type gets
 							// object.
-							if (tagType.StringType == EnumTagType.INT.ToString())
+							if (tagType.StringType == EnumTagType.Integer.ToString())
 							{
 								code = declaration + " = new int();\n" + code;
 							}
-							else if (tagType.StringType == EnumTagType.BOOL.ToString())
+							else if (tagType.StringType == EnumTagType.Boolean.ToString())
 							{
 								code = declaration + " = new bool();\n" + code;
 							}
-							else if (tagType.StringType == EnumTagType.DOUBLE.ToString())
+							else if (tagType.StringType == EnumTagType.Float.ToString())
 							{
 								code = declaration + " = new double();\n" + code;
 							}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows;
 using Xceed.Wpf.Toolkit;
-using validation = Graphics.Helpers.ValidationHelpers.Validation;
 using System.Windows.Ink;
 using System.IO;
 using Kernel.Logic;

@@ -8,7 +8,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using System.Collections.Generic;
 using System.Windows;
-using Environment = Kernel.Environment;
 using System.Windows.Shapes;
 using Graphics.Dialogs.Controls;
 using System;

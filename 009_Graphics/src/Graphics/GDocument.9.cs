@@ -6,7 +6,6 @@ using Graphics.Objects.Properties;
 using Graphics.Objects.ScriptObjects;
 using Kernel;
 using Kernel.Logic;
-using Kernel.Script;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
@@ -70,7 +69,7 @@ namespace Graphics {
                     if (item.Unit == null)
                         continue;
 
-                    var unit = logicalCompiler.Units.FirstOrDefault(x => x.Key == item.Unit.Key);
+                    var unit = logicalCompiler.Units.FirstOrDefault(x => x.Id == item.Unit.Id);
 
                     if (unit is GLogicalExpr)
                         continue;

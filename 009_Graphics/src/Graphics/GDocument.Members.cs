@@ -29,7 +29,7 @@ namespace Graphics
         private const string ScreenTagDefaultName = "object";
 
         // The script members of each wrapper type, filled by GetTypeMembers and handed to the compiler.
-        private static Dictionary<Type, List<string>> m_dTypeMembers;
+        internal static Dictionary<Type, List<string>> m_dTypeMembers;
 
         private static LogicalFactory logicalFactory = new LogicalFactory();
 
@@ -95,6 +95,7 @@ namespace Graphics
         private bool usesTabs;
         private string processingObjectName;
         private Dictionary<string, string> scriptObjectNames = new Dictionary<string, string>();
+        private List<string> serviceList;
 
         // Set while a paste hands objects whose names are to be made anew (InsertObjectToList).
         private bool validateNames;
@@ -115,7 +116,7 @@ namespace Graphics
         /// The user object this template document is shown in (set when the user object subscribes);
         /// its permissions apply to the template's scripts.
         /// </summary>
-        public Kernel.Security.IObjectSecurity TemplateSecurity { get; set; }
+        public ConfigSuite.Security.IObjectSecurity TemplateSecurity { get; set; }
 
         /// <summary>
         /// The names of the screen's objects in the order the runtime view lays them out.
@@ -137,12 +138,20 @@ namespace Graphics
         }
 
         /// <summary>
-        /// The names of the project's services the web page's scripts call, read once.
+        /// The names of the project's services the web page's scripts call, read once; CheckServices
+        /// adds to it the calls ("theService.Name(") it writes for them, which ParseServiceScript
+        /// turns into the page's service requests.
         /// </summary>
         public List<string> ServiceList
         {
-            get { return ungk4nwiC7 ?? (ungk4nwiC7 = Paths.GetServiceNames() ?? new List<string>()); }
+            get { return serviceList ?? (serviceList = new List<string>(Paths.GetServiceNames() ?? new List<string>())); }
         }
+
+        /// <summary>
+        /// Set by the graphics engine while it opens the screen to keep it cached (not shown): the
+        /// window object starts no timer then and group screens are not switched.
+        /// </summary>
+        public bool IsCaching { get; set; }
 
         /// <summary>
         /// The file of the screen's background picture, in the project's images.
@@ -290,6 +299,28 @@ namespace Graphics
                 runtimeViewOrder.Add(objectName);
         }
 
+        /// <summary>
+        /// Adds the hot keys of the screen's objects to a window's table (GRuntimeView).
+        /// </summary>
+        public void GetRegisteredHotKeys(Dictionary<GHotKeys, List<IGraphicObject>> registeredHotKeys)
+        {
+            if (graphicObjects == null)
+                return;
+            foreach (IGraphicObject graphicObject in graphicObjects)
+                graphicObject?.GetRegisteredHotKeys(registeredHotKeys);
+        }
+
+        /// <summary>
+        /// Takes the hot keys of the screen's objects out of a window's table again.
+        /// </summary>
+        public void RemoveRegisteredHotKeys(Dictionary<GHotKeys, List<IGraphicObject>> registeredHotKeys)
+        {
+            if (graphicObjects == null)
+                return;
+            foreach (IGraphicObject graphicObject in graphicObjects)
+                graphicObject?.RemoveRegisteredHotKeys(registeredHotKeys);
+        }
+
         #endregion
 
         #region Compile and dispose
@@ -392,6 +423,61 @@ namespace Graphics
         private string ReplaceViewerTagsReferences(string script)
         {
             return script;
+        }
+
+        /// <summary>
+        /// A service run as a statement ("Pump;", as ReplaceRunServiceCalls finds it in the runtime's
+        /// code) becomes a call of the page's service object ("theService.Pump();"); the call's
+        /// opening is added to the list for ParseServiceScript.
+        /// </summary>
+        private string CheckServices(string code, List<string> services)
+        {
+            if (string.IsNullOrEmpty(code) || services == null)
+                return code;
+            foreach (string service in services.ToList())
+            {
+                if (string.IsNullOrEmpty(service) || service.StartsWith("theService."))
+                    continue;
+                string statement = "(^|[\\s;])" + Regex.Escape(service) + "\\s*;";
+                if (!Regex.IsMatch(code, statement))
+                    continue;
+                code = Regex.Replace(code, statement, "$1theService." + service + "();");
+                string call = "theService." + service + "(";
+                if (!services.Contains(call))
+                    services.Add(call);
+            }
+            return code;
+        }
+
+        // A group screen's screen switch with tags, SetScreen(screen, tag) or SetScreen(screen,
+        // screenTag, tag) (057's SVGraphics), becomes the page's SetScreen(frame, page, tags): the
+        // tags travel as "screen<sep>screenTag<sep>tag" (GGroupScreen's page script).
+        private static readonly Regex SetScreenWithTagsCall = new Regex("\\b(\\w+)\\.SetScreen\\(([^,()]+),([^,()]+)(?:,([^,()]+))?\\)");
+
+        private string parseSetScreenWithTags(string code)
+        {
+            if (string.IsNullOrEmpty(code))
+                return code;
+            return SetScreenWithTagsCall.Replace(code, match =>
+            {
+                string screen = match.Groups[2].Value.Trim();
+                string screenTag = match.Groups[4].Success ? match.Groups[3].Value.Trim() : "\"_default_\"";
+                string tag = match.Groups[4].Success ? match.Groups[4].Value.Trim() : match.Groups[3].Value.Trim();
+                return string.Format("SetScreen('{0}', apiLocation + {1} + '.html', {1} + screenTagSeparator + {2} + screenTagSeparator + {3})",
+                    match.Groups[1].Value, screen, screenTag, tag);
+            });
+        }
+
+        // A group screen's plain screen switch, SetScreen(screen), becomes the page's
+        // SetScreen(frame, page, '').
+        private static readonly Regex SetScreenCall = new Regex("\\b(\\w+)\\.SetScreen\\(([^,()]+)\\)");
+
+        private string parseSetScreenFunction(string code)
+        {
+            if (string.IsNullOrEmpty(code))
+                return code;
+            return SetScreenCall.Replace(code, match => string.Format("SetScreen('{0}', apiLocation + {1} + '.html', '')",
+                match.Groups[1].Value, match.Groups[2].Value.Trim()));
         }
 
         // The list controls' markup is written complete by the controls themselves (HTMLBodyCode).

@@ -4,7 +4,7 @@ using ConfigSuite.Security;
 using ConfigSuite.ProjectSettings;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Properties.GraphicsDocProperty;
+using static Graphics.Objects.Properties.GraphicsDocProperty;
 using Graphics.Objects.ScriptObjects;
 using Graphics.Objects.ChartObjects;
 using Kernel.Logic;
@@ -99,7 +99,7 @@ namespace Graphics
             {
                 if (!objectNames.ContainsKey(graphicObject.Name.Text))
                 {
-                    objectNames.Add(graphicObject.Name.Text, graphicObject.getScriptWrapper().GetType());
+                    objectNames.Add(graphicObject.Name.Text, graphicObject.getScriptWrapper());
                 }
                 if (graphicObject is GGrouping grouping)
                 {

@@ -7,7 +7,7 @@ using System.Windows;
 
 namespace Graphics
 {
-    public class GOCreateTool
+    public partial class GOCreateTool
     {
 #if false // repeat of GOCreateTool.cs
         GView currentView;

@@ -1,6 +1,6 @@
 using Graphics.Objects.InteropProperties;
 using Graphics.Objects.Properties;
-using GView;
+using static Graphics.GView;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -41,7 +41,7 @@ namespace Graphics
         /// <returns>True/False</returns>
         public bool IsCreatingAnObject()
         {
-            return m_oGraphicsObject != GraphicsObjects.NoObject;
+            return m_oGraphicsObject != GraphicsObjects.None;
         }
 
         /// <summary>

@@ -97,8 +97,10 @@ namespace Graphics
         private GView currentView;
 #endif
 
+#if false // repeat of GOCreateTool.cs
         // Top and left positions of the first point placed.
         private double originalTop = -1, originalLeft = -1;
+#endif
 
         #region Constructors
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using GView = Graphics.Graphics;
 using System.Windows.Shapes;
 using Graphics.Objects;
 using Graphics.Objects.Properties;

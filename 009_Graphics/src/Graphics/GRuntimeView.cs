@@ -79,7 +79,7 @@ namespace Graphics
             var window = (Document as GDocument).Dialog;
             // && binds tighter than ||, so a dialog always refuses to close, and any other window
             // refuses only when it has a frame but no header buttons.
-            if (((GDocument)Document).WindowStyle != WindowStyle.None && !((GDocument)Document).ShowHeaderButtons || window)
+            if (((GDocument)Document).WindowStyle != Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.None && !((GDocument)Document).ShowHeaderButtons || window)
                 e.Cancel = true;
         }
 

@@ -270,7 +270,7 @@ namespace Graphics
             catch (InvalidTagSyntaxException ex)
             {
                 m_sError = ex.Message;
-                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(m_sError, ParentDocument.FullNameDocument, path: ParentDocument.Path, exception: ex, receptorReference: ParentDocument.GetEditorReference()));
+                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(m_sError, ParentDocument.FullNameDocument, null, ParentDocument.Path, ex, ParentDocument.GetEditorReference()));
                 bSuccess = false;
                 return bSuccess;
             }

@@ -202,7 +202,7 @@ namespace Graphics
                 {
                     KeyValuePair<Kernel.Tag.EnumTagStringErrors, string> errors = enumerator.Current.ErrorCode;
                     // TagsMap keys are looked up in upper case.
-                    if (errors.Key == Kernel.Tag.EnumTagStringErrors.NoErrors
+                    if (errors.Key == Kernel.Tag.EnumTagStringErrors.NoError
                         && Kernel.Tag.TagManager.TagsMap.ContainsKey(enumerator.Current.MainTag.ToUpper()))
                     {
                         if (Kernel.Tag.TagManager.GetManagerFromTagName(enumerator.Current.MainTag) == null)

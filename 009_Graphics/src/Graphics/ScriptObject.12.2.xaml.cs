@@ -35,15 +35,15 @@ namespace Graphics
                     // was wired.
                     textBoxtabItemSCR_OnOpen.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemSCR_OnOpen.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemSCR_OnOpen.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemSCR_OnOpen.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemSCR_OnOpen.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemSCR_OnOpen.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemSCR_OnOpen.KeyUp -= OnEditorControlKeyUp;
+                    textBoxtabItemSCR_OnOpen.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemSCR_OnOpen.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemSCR_OnOpen.KeyUp -= OnEditorKeyUp;
                     // TextChanged is detached along with the other control-level handlers. After
                     // this, edits in this editor no longer reach SyncEditorTextToObject.
-                    textBoxtabItemSCR_OnOpen.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemSCR_OnOpen.TextChanged -= OnEditorTextChanged;
                     // The Loaded handler is specific to this editor. The other handlers above are
                     // shared by all the editors.
                     textBoxtabItemSCR_OnOpen.Loaded -= textBoxtabItemSCR_OnOpen_Loaded;
@@ -69,13 +69,13 @@ namespace Graphics
                 {
                     textBoxtabItemSCR_OnWhile.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemSCR_OnWhile.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemSCR_OnWhile.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemSCR_OnWhile.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemSCR_OnWhile.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemSCR_OnWhile.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemSCR_OnWhile.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemSCR_OnWhile.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemSCR_OnWhile.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemSCR_OnWhile.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemSCR_OnWhile.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemSCR_OnWhile.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemSCR_OnWhile.Loaded -= textBoxtabItemSCR_OnWhile_Loaded;
                     if (textBoxtabItemSCR_OnWhile.TextArea != null)
                     {
@@ -93,13 +93,13 @@ namespace Graphics
                 {
                     textBoxtabItemSCR_OnClose.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemSCR_OnClose.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemSCR_OnClose.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemSCR_OnClose.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemSCR_OnClose.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemSCR_OnClose.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemSCR_OnClose.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemSCR_OnClose.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemSCR_OnClose.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemSCR_OnClose.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemSCR_OnClose.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemSCR_OnClose.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemSCR_OnClose.Loaded -= textBoxtabItemSCR_OnClose_Loaded;
                     if (textBoxtabItemSCR_OnClose.TextArea != null)
                     {
@@ -117,12 +117,12 @@ namespace Graphics
                 {
                     textBoxtabItemOBJ_MouseDoubleClick.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemOBJ_MouseDoubleClick.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemOBJ_MouseDoubleClick.PreviewKeyDown -= OnEditorKeyDown;
-                    textBoxtabItemOBJ_MouseDoubleClick.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemOBJ_MouseDoubleClick.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemOBJ_MouseDoubleClick.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemOBJ_MouseDoubleClick.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemOBJ_MouseDoubleClick.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemOBJ_MouseDoubleClick.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemOBJ_MouseDoubleClick.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemOBJ_MouseDoubleClick.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemOBJ_MouseDoubleClick.Loaded -= textBoxtabItemOBJ_MouseDoubleClick_Loaded;
                     if (textBoxtabItemOBJ_MouseDoubleClick.TextArea != null)
                     {
@@ -140,13 +140,13 @@ namespace Graphics
                 {
                     textBoxtabItemOBJ_MouseDown.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemOBJ_MouseDown.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemOBJ_MouseDown.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemOBJ_MouseDown.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemOBJ_MouseDown.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemOBJ_MouseDown.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemOBJ_MouseDown.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemOBJ_MouseDown.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemOBJ_MouseDown.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemOBJ_MouseDown.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemOBJ_MouseDown.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemOBJ_MouseDown.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemOBJ_MouseDown.Loaded -= textBoxtabItemOBJ_MouseDown_Loaded;
                     if (textBoxtabItemOBJ_MouseDown.TextArea != null)
                     {
@@ -164,13 +164,13 @@ namespace Graphics
                 {
                     textBoxtabItemOBJ_MouseRightDown.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemOBJ_MouseRightDown.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemOBJ_MouseRightDown.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemOBJ_MouseRightDown.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemOBJ_MouseRightDown.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemOBJ_MouseRightDown.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemOBJ_MouseRightDown.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemOBJ_MouseRightDown.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemOBJ_MouseRightDown.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemOBJ_MouseRightDown.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemOBJ_MouseRightDown.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemOBJ_MouseRightDown.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemOBJ_MouseRightDown.Loaded -= textBoxtabItemOBJ_MouseRightDown_Loaded;
                     // This condition tests the editor field, which the outer check already proved
                     // non-null. TextArea itself is not tested before it is read below.
@@ -190,13 +190,13 @@ namespace Graphics
                 {
                     textBoxtabItemOBJ_MouseRightUp.MouseRightButtonUp -= OnTabMouseUp;
                     textBoxtabItemOBJ_MouseRightUp.PreviewMouseUp -= OnEditorMouseUp;
-                    textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                    textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                     textBoxtabItemOBJ_MouseRightUp.PreviewKeyDown -= OnEditorKeyDown;
                     textBoxtabItemOBJ_MouseRightUp.PreviewKeyUp -= OnEditorKeyUp;
-                    textBoxtabItemOBJ_MouseRightUp.GotFocus -= OnEditorGotFocus;
-                    textBoxtabItemOBJ_MouseRightUp.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                    textBoxtabItemOBJ_MouseRightUp.KeyUp -= OnEditorControlKeyUp;
-                    textBoxtabItemOBJ_MouseRightUp.TextChanged -= SyncEditorTextToObject;
+                    textBoxtabItemOBJ_MouseRightUp.GotFocus -= ShowEditingMarker;
+                    textBoxtabItemOBJ_MouseRightUp.LostKeyboardFocus -= UpdateEditingMarker;
+                    textBoxtabItemOBJ_MouseRightUp.KeyUp -= OnEditorKeyUp;
+                    textBoxtabItemOBJ_MouseRightUp.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemOBJ_MouseRightUp.Loaded -= textBoxtabItemOBJ_MouseRightUp_Loaded;
                     if (textBoxtabItemOBJ_MouseRightUp.TextArea != null)
                     {
@@ -216,13 +216,13 @@ namespace Graphics
             {
                 textBoxtabItemOBJ_MouseUp.MouseRightButtonUp -= OnTabMouseUp;
                 textBoxtabItemOBJ_MouseUp.PreviewMouseUp -= OnEditorMouseUp;
-                textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                 textBoxtabItemOBJ_MouseUp.PreviewKeyDown -= OnEditorKeyDown;
                 textBoxtabItemOBJ_MouseUp.PreviewKeyUp -= OnEditorKeyUp;
-                textBoxtabItemOBJ_MouseUp.GotFocus -= OnEditorGotFocus;
-                textBoxtabItemOBJ_MouseUp.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                textBoxtabItemOBJ_MouseUp.KeyUp -= OnEditorControlKeyUp;
-                textBoxtabItemOBJ_MouseUp.TextChanged -= SyncEditorTextToObject;
+                textBoxtabItemOBJ_MouseUp.GotFocus -= ShowEditingMarker;
+                textBoxtabItemOBJ_MouseUp.LostKeyboardFocus -= UpdateEditingMarker;
+                textBoxtabItemOBJ_MouseUp.KeyUp -= OnEditorKeyUp;
+                textBoxtabItemOBJ_MouseUp.TextChanged -= OnEditorTextChanged;
                 textBoxtabItemOBJ_MouseUp.Loaded -= textBoxtabItemOBJ_MouseUp_Loaded;
                 if (textBoxtabItemOBJ_MouseUp.TextArea != null)
                 {
@@ -241,16 +241,16 @@ namespace Graphics
             {
                 textBoxtabItemOBJ_MouseWhile.MouseRightButtonUp -= OnTabMouseUp;
                 textBoxtabItemOBJ_MouseWhile.PreviewMouseUp -= OnEditorMouseUp;
-                textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                 textBoxtabItemOBJ_MouseWhile.PreviewKeyDown -= OnEditorKeyDown;
                 textBoxtabItemOBJ_MouseWhile.PreviewKeyUp -= OnEditorKeyUp;
                 textBoxtabItemOBJ_MouseWhile.MouseRightButtonUp -= OnTabMouseUp;
                 textBoxtabItemOBJ_MouseWhile.PreviewMouseUp -= OnEditorMouseUp;
                 textBoxtabItemOBJ_MouseWhile.PreviewKeyUp -= OnEditorKeyUp;
-                textBoxtabItemOBJ_MouseWhile.GotFocus -= OnEditorGotFocus;
-                textBoxtabItemOBJ_MouseWhile.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                textBoxtabItemOBJ_MouseWhile.KeyUp -= OnEditorControlKeyUp;
-                textBoxtabItemOBJ_MouseWhile.TextChanged -= SyncEditorTextToObject;
+                textBoxtabItemOBJ_MouseWhile.GotFocus -= ShowEditingMarker;
+                textBoxtabItemOBJ_MouseWhile.LostKeyboardFocus -= UpdateEditingMarker;
+                textBoxtabItemOBJ_MouseWhile.KeyUp -= OnEditorKeyUp;
+                textBoxtabItemOBJ_MouseWhile.TextChanged -= OnEditorTextChanged;
                 textBoxtabItemOBJ_MouseWhile.Loaded -= textBoxtabItemOBJ_MouseWhile_Loaded;
                 if (textBoxtabItemOBJ_MouseWhile.TextArea != null)
                 {
@@ -269,13 +269,13 @@ namespace Graphics
             {
                 textBoxtabItemOBJ_SelectionChanged.MouseRightButtonUp -= OnTabMouseUp;
                 textBoxtabItemOBJ_SelectionChanged.PreviewMouseUp -= OnEditorMouseUp;
-                textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= OnEditorPreviewLostKeyboardFocus;
+                textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
                 textBoxtabItemOBJ_SelectionChanged.PreviewKeyDown -= OnEditorKeyDown;
                 textBoxtabItemOBJ_SelectionChanged.PreviewKeyUp -= OnEditorKeyUp;
-                textBoxtabItemOBJ_SelectionChanged.GotFocus -= OnEditorGotFocus;
-                textBoxtabItemOBJ_SelectionChanged.LostKeyboardFocus -= OnEditorLostKeyboardFocus;
-                textBoxtabItemOBJ_SelectionChanged.KeyUp -= OnEditorControlKeyUp;
-                textBoxtabItemOBJ_SelectionChanged.TextChanged -= SyncEditorTextToObject;
+                textBoxtabItemOBJ_SelectionChanged.GotFocus -= ShowEditingMarker;
+                textBoxtabItemOBJ_SelectionChanged.LostKeyboardFocus -= UpdateEditingMarker;
+                textBoxtabItemOBJ_SelectionChanged.KeyUp -= OnEditorKeyUp;
+                textBoxtabItemOBJ_SelectionChanged.TextChanged -= OnEditorTextChanged;
                 if (textBoxtabItemOBJ_SelectionChanged.TextArea != null)
                 {
                     textBoxtabItemOBJ_SelectionChanged.TextArea.TextEntering -= OnTextEnteredIgnored;
@@ -293,7 +293,7 @@ namespace Graphics
             {
                 // Detached before Items.Clear, so removing the tabs does not raise
                 // OnScriptTabSelectionChanged while the panel is being torn down.
-                tabControl1.SelectionChanged -= OnScriptTabSelectionChanged;
+                tabControl1.SelectionChanged -= OnTabSelectionChanged;
                 tabControl1.PreviewKeyDown -= HandleControlKeyDown;
                 // Removes every tab, and with them the editors hosted in the tabs, from the
                 // control's item list.

@@ -198,7 +198,7 @@ namespace Graphics
                 // Any id outside 1 to 52 lands here and only sets componentInitialized; a new
                 // element in the XAML needs its own case or it gets no field and no handlers.
                 default:
-                    componentInitialized = true;
+                    contentLoaded = true;
                     break;
             }
         }

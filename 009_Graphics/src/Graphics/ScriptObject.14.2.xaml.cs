@@ -79,7 +79,7 @@ namespace Graphics
 
 			tabControl1 = new TabControl();
 			tabControl1.PreviewKeyDown += HandleControlKeyDown;
-			tabControl1.SelectionChanged += OnScriptTabSelectionChanged;
+			tabControl1.SelectionChanged += OnTabSelectionChanged;
 
 			tabItemSCR_OnOpen = CreateScriptTab(out borderOnOpen, out textBoxtabItemSCR_OnOpen, out m_oTextLine_OnOpen);
 			tabItemSCR_OnWhile = CreateScriptTab(out borderWhile, out textBoxtabItemSCR_OnWhile, out m_oTextLine_OnWhile);
@@ -116,11 +116,11 @@ namespace Graphics
 			// Every editor gets the same five handlers, so each handler has to work out from its
 			// sender which script it is serving.
 			editor = new TextEditor();
-			editor.LostKeyboardFocus += OnEditorLostKeyboardFocus;
-			editor.GotFocus += OnEditorGotFocus;
+			editor.LostKeyboardFocus += UpdateEditingMarker;
+			editor.GotFocus += ShowEditingMarker;
 			editor.KeyUp += OnEditorKeyUp;
 			editor.PreviewKeyDown += OnEditorKeyDown;
-			editor.TextChanged += SyncEditorTextToObject;
+			editor.TextChanged += OnEditorTextChanged;
 
 			border = new Border();
 			border.Child = editor;

@@ -253,7 +253,7 @@ namespace Graphics
 
                 // This query is deferred, so the tabs are filtered again each time filteredTabs is
                 // enumerated, not at assignment.
-                filteredTabs = tabControl1.Items.Cast<TabItem>().Where(tabItem => !tabItem.CheckValue<TabItem>());
+                filteredTabs = tabControl1.Items.Cast<TabItem>().Where(TabVisibilityFilter.IsVisibleTab);
             }
 
             Visibility_Validate = Validate_Script_Visibility();

@@ -216,13 +216,13 @@ namespace Graphics
 
             // Every script editor shares one preview focus-loss handler, so each must be hooked
             // here. The handler is added again on each call.
-            this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus += TextBoxtabItemOBJ_PreviewLostKeyboardFocus;
+            this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus += ValidateOnFocusChange;
         }
     }
 }

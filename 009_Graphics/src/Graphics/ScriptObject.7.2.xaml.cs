@@ -129,9 +129,9 @@ namespace Graphics
 
             // Unsubscribing first means that hidden editors never run the focus-loss handler.
             // UpdateScriptTabs attaches it again.
-            this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
+            this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
 
             this.tabItemSCR_OnOpen.Visibility = Visibility.Collapsed;
             this.tabItemSCR_OnOpen.Width = 0;
@@ -155,13 +155,13 @@ namespace Graphics
         {
             this.LastObjTabItem = this.tabControl1.SelectedItem as TabItem;
 
-            this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= ScriptEditor_PreviewLostKeyboardFocus;
+            this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
 
             this.tabItemOBJ_MouseUp.Visibility = Visibility.Collapsed;
             this.tabItemOBJ_MouseUp.Width = 0;
@@ -236,9 +236,9 @@ namespace Graphics
             // Removing a handler that is not attached does nothing, but adding one twice runs it
             // twice. These += lines run on every call, so repeated calls without a
             // CaptureGraphTabState in between stack duplicate handlers.
-            this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus += ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus += ScriptEditor_PreviewLostKeyboardFocus;
-            this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus += ScriptEditor_PreviewLostKeyboardFocus;
+            this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus += ValidateOnFocusChange;
         }
     }
 }

@@ -10,7 +10,6 @@ using SInt = System.Int32;
 using SSInt = System.UInt32;
 using SPoint = System.Drawing.Point;
 using SSPoint = System.Drawing.Point;
-using Pen = PresenationObsoleted.Controls.Pen;
 using UInt = System.UInt32;
 using System.Windows.Threading;
 using System.Windows.Data;
@@ -115,7 +114,7 @@ namespace Graphics
 
 			// FindBorder runs before the null-logic check, so the border field is updated even for
 			// a tab with no script attached.
-			border = FindBorder(tab.Name);
+			border = GetEventBorder(tab.Name);
 			if (logic == null) return;
 
 			// This pass never clears an icon or flags an error; it only sets the plain marker and

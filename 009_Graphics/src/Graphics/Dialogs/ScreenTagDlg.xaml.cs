@@ -1,4 +1,3 @@
-using ScottPlot.MarkerShapes;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -146,12 +146,6 @@ namespace Graphics.Objects
             return l;
         }
 
-        public void InitLogic(GLogic l)
-        {
-            if (l != null)
-                l.Container = this;
-        }
-
         /// <summary>
         /// True when any of the object's mouse scripts has code.
         /// </summary>

@@ -183,6 +183,8 @@ public interface IGraphicObject : ISelectable, ICloneable, IPropertyContainer, I
 
 	void InitializeCacheFunctions();
 
+	void PauseCacheFunctions();
+
 	/// <summary>
 	/// Called just before the object is written out.
 	/// </summary>

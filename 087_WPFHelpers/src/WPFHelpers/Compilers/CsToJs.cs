@@ -3,11 +3,11 @@ namespace WPFHelpers.Compilers
     /// <summary>
     /// The C# to JavaScript compiler of the web screens. Only the method templates that
     /// <see cref="CsToJsObject.GetCsMethod"/> formats are written here (a gap of 087: the class was
-    /// declared nowhere); the module templates and the compile itself (csModuleTemplate,
-    /// csModuleTemplateObject, ConvertCsToJs, AddProjectDlls, RemoveProjectDlls) are called only by
-    /// parts that are not built yet.
+    /// declared nowhere); the module templates and the compile stand-in Graphics' web export calls
+    /// are in CsToJs.GraphicsDocument.cs (AddProjectDlls, RemoveProjectDlls are called only by the
+    /// studio, not built yet).
     /// </summary>
-    public class CsToJs
+    public partial class CsToJs
     {
         /// <summary>
         /// A method whose label is a bare name: {0} the return type, {1} the name, {2} the body.

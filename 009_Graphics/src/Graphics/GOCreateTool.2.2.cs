@@ -260,9 +260,9 @@ namespace Graphics
                     // The transparent fill leaves the objects under the frame visible while it is
                     // dragged out. The white-to-gray stroke keeps the outline visible on both
                     // light and dark backgrounds.
-                    prect.Fill = new RadialGradientBrush(Colors.Transparent, Colors.Transparent);
+                    prect.Fill = new RadialGradientBrush(System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent);
 
-                    prect.Stroke = new RadialGradientBrush(Colors.White, Colors.DarkGray);
+                    prect.Stroke = new RadialGradientBrush(System.Windows.Media.Colors.White, System.Windows.Media.Colors.DarkGray);
 
                     prect.RadiusX = 1;
 
@@ -349,7 +349,7 @@ namespace Graphics
                 case GView.GraphicsObjects.UserObject:
                     // The user object is tied to its template parent by name and takes its
                     // security from the current document before the preview is requested.
-                    GUserObject ggUsrObj = new GUserObject { TemplateParentInfo = { ParentName = UserObjectParentName }, ParentSecurity = currentView.Document };
+                    GUserObject ggUsrObj = new GUserObject { TemplateParentInfo = { ParentName = UserObjectParentName }, ParentSecurity = (ConfigSuite.Security.IGraphicSecurity)currentView.Document };
                     // The user-object preview is created as a new instance of the preview's
                     // runtime type, not cloned. So only what that type's parameterless constructor
                     // sets is carried over, and Activator throws if the type has no such

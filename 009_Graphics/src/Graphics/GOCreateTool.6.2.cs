@@ -1,4 +1,3 @@
-using Graphics.Objects.InteropProperties;
 using Graphics.Objects.Properties;
 using static Graphics.GView;
 using System.Windows;

@@ -225,7 +225,7 @@ namespace Graphics
             {
                 // Auto-repeat key-down events arrive while the key is already recorded, so they
                 // are reported as KeyHold rather than a second KeyDown.
-                hotKeyType = pressedKeys.Contains(pKey.Key) ? HotKeyExecuteAction.KeyHold : HotKeyExecuteAction.KeyDown;
+                hotKeyType = pressedKeys.Contains(pKey.Key) ? HotKeyExecuteAction.KeyWhile : HotKeyExecuteAction.KeyDown;
             }
             else
             {

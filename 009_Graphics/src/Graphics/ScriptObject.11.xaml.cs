@@ -31,8 +31,8 @@ namespace Graphics
                 return;
 
             IEnumerable<ScreenTagItem> items;
-            if (view.Document.ScreenTags?.Items != null)
-                items = view.Document.ScreenTags.Items.ToList();
+            if ((view.Document as GDocument)?.ScreenTags?.Items != null)
+                items = ((GDocument)view.Document).ScreenTags.Items.ToList();
             else
                 items = new List<ScreenTagItem>();
 

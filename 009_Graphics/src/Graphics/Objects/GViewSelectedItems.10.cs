@@ -299,13 +299,11 @@ namespace Graphics.Objects
         }
                 
         
-#if false // repeat of GViewSelectedItems.11.cs
         public delegate void BeginPropertiesChangedHandler();
         
         public delegate void EndPropertiesChangedHandler();
         
         public delegate void CanCleanTempMementoHandler(bool canClean);
-#endif
         
         /// <summary>
         /// Asks GGroupScreen whether the named screen may be assigned, using the first selected

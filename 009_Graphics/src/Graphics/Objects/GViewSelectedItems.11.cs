@@ -12,7 +12,9 @@ namespace Graphics.Objects;
 [ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GViewSelectedItems")]
 public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, ICommonObject
 {
+#if false // repeat of GViewSelectedItems.10.cs (the handlers GView registers take no sender)
         public delegate void BeginPropertiesChangedHandler(GViewSelectedItems sender);
+#endif
         public event BeginPropertiesChangedHandler BeginPropertiesChangedEvent
         {
             add { beginChangedHandler += value; }
@@ -54,7 +56,9 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
         }
         private BeginPropertiesChangedHandler beginChangedHandler;
 
+#if false // repeat of GViewSelectedItems.10.cs (the handlers GView registers take no sender)
 		public delegate void CanCleanTempMementoHandler(GViewSelectedItems sender);
+#endif
 		public event CanCleanTempMementoHandler CanCleanTempMementoEvent
 		{
 			add { canCleanTempMemento += value; }
@@ -89,7 +93,9 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
 		}
 		private CanCleanTempMementoHandler canCleanTempMemento;
 
+#if false // repeat of GViewSelectedItems.10.cs (the handlers GView registers take no sender)
 		public delegate void EndPropertiesChangedHandler(GViewSelectedItems sender);
+#endif
 		public event EndPropertiesChangedHandler EndPropertiesChangedEvent
 		{
 			add { endChangedHandler += value; }

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using Editors;
@@ -115,7 +116,7 @@ namespace Graphics.Objects
             var item1 = item;
             // SingleOrDefault gives a pair with a null Key when no notifier matches, which the
             // check below tests. It throws if two entries share the same parent.
-            var property = notifiersByName.SingleOrDefault(x => x.Value == item1.Parent);
+            var property = notifiersByName.SingleOrDefault(x => x.Value == item1);
 
             // Searches for the target in all of the ClipViewControl properties.
             if (property.Key != null)
@@ -133,7 +134,7 @@ namespace Graphics.Objects
         private void NotifyItemMoved(IDragDropProperty item)
         {
             // Finds the target property.
-            var property = notifiersByName.SingleOrDefault(x => x.Value == item.Parent);
+            var property = notifiersByName.SingleOrDefault(x => x.Value == item);
 
             // Searches for the target in all of the ClipViewControl properties.
             if (property.Key != null)

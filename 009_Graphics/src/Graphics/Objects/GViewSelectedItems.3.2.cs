@@ -21,7 +21,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WPFHelpers;
 using WPFHelpers.Collections;
-using PropertyContainerConverter = Editors.Converters.PropertyContainerConverter;
 
 namespace Graphics.Objects
 {
@@ -105,6 +104,7 @@ namespace Graphics.Objects
                 o1IxleBYJG();
         }
 
+#if false // repeat of GViewSelectedItems.2.cs (NotifyItemMoving/NotifyItemMoved, the ones GViewSelectedItems.6 registers)
         /// <summary>
         /// Tells the matching drag and drop properties of the selected items that moving started
         /// </summary>
@@ -138,6 +138,7 @@ namespace Graphics.Objects
                 }
 
         }
+#endif
 
         #endregion
 
@@ -150,7 +151,7 @@ namespace Graphics.Objects
             // it null and the return throws.
             List<PropertyDescriptor> common = null;
             foreach (var item in RsuxAG9GVh)
-                common = z0bxQfj4Jt(common, item);
+                common = MergeCommonProperties(common, item);
 
             // A copy is walked because entries are removed from the dictionary inside the loop.
             foreach (var property in new Dictionary<string, Dictionary<object, PropertyDescriptor>>(objectPropertyDescriptors))

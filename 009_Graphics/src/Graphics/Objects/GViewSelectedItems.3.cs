@@ -10,6 +10,7 @@ namespace Graphics.Objects
 {
     public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, ICommonObject
     {
+#if false // repeat of GViewSelectedItems.3.2.cs
         /// <summary>
         /// Folds the selected items into the set of properties they all share. Each item's own
         /// descriptor is cached per property name, so edits can reach every item.
@@ -37,6 +38,7 @@ namespace Graphics.Objects
 
             return new PropertyDescriptorCollection(CommonProperties.ToArray());
         }
+#endif
 
         private List<PropertyDescriptor> MergeCommonProperties(List<PropertyDescriptor> last, object item)
         {

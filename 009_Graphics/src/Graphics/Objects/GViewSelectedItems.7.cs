@@ -9,7 +9,6 @@ using Kernel.Helpers;
 
 namespace Graphics.Objects
 {
-    [AttributeDisplayName("DisplayName_GViewSelectedItems")]
     public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyChanged, INotifyPropertyChanging, IHelpIndex, IDisposable, ICommonObject
     {
         /// <summary>

@@ -8,8 +8,7 @@ using WPFHelpers.Collections;
 
 namespace Graphics.Objects
 {
-	[ConfigSuite.AttributeHelper.AttributeDisplayName("DisplayName_GViewSelectedItems")]
-	public partial class GViewSelectedItems :
+		public partial class GViewSelectedItems :
 		IPropertyContainer,
 		IHelpIndex,
 		INotifyPropertyChanged,
@@ -17,32 +16,32 @@ namespace Graphics.Objects
 		IDisposable,
 		ICommonObject
 	{
-		private BeginPropertiesChangedHandler beginPropertiesChanged;
-		private CanCleanTempMementoHandler canCleanTempMementoHandler;
-		private EndPropertiesChangedHandler endPropertiesChanged;
+		private ref BeginPropertiesChangedHandler beginPropertiesChanged => ref beginChangedHandler;
+		private ref CanCleanTempMementoHandler canCleanTempMementoHandler => ref canCleanTempMemento;
+		private ref EndPropertiesChangedHandler endPropertiesChanged => ref endChangedHandler;
 #if false // repeat of GViewSelectedItems.11.cs
 		private PHIObservableCollectionWpf<object> selectedItems;
 #endif
-		private Dictionary<string, Dictionary<object, PropertyDescriptor>> descriptorCaches;
-		private Dictionary<string, bool?> equalityFlags;
-		private Dictionary<string, Dictionary<object, System.Reflection.PropertyInfo>> propertyInfoGroups;
-		private Dictionary<string, bool?> cachedEqualityFlags;
-		private Dictionary<string, INotifyPropertyChanged> notifiersByName;
-		private Dictionary<string, INotifyPropertyChanged> notifyTargets;
-		private Dictionary<string, INotifyPropertyChanged> instanceNotifiers;
+		private ref Dictionary<string, Dictionary<object, PropertyDescriptor>> descriptorCaches => ref objectPropertyDescriptors;
+		private ref Dictionary<string, bool?> equalityFlags => ref EqualityStates;
+		private ref Dictionary<string, Dictionary<object, System.Reflection.PropertyInfo>> propertyInfoGroups => ref subProperties;
+		private ref Dictionary<string, bool?> cachedEqualityFlags => ref ChangeFlags;
+		private ref Dictionary<string, INotifyPropertyChanged> notifiersByName => ref PropertyContainers;
+		private ref Dictionary<string, INotifyPropertyChanged> notifyTargets => ref ChangedContainers;
+		private ref Dictionary<string, INotifyPropertyChanged> instanceNotifiers => ref Subscriptions;
 #if false // repeat of GViewSelectedItems.11.cs
 		private Dictionary<string, ICommonProperty> commonProperties;
 		private GraphicsUndoRedoHistory<Dictionary<string, ICommonProperty>> undoRedoHistory;
 #endif
-		private bool isBatchSuspended;
+		private ref bool isBatchSuspended => ref isIdle;
 #if false // repeat of GViewSelectedItems.11.cs
 		private string parentName;
 #endif
-		private bool isDirty;
-		private Dictionary<string, object> extraValuesByName;
-		private Dictionary<string, object> cachedValues;
-		private object commonObject;
-		private bool forceUpdateValue;
+		private ref bool isDirty => ref isDragging;
+		private ref Dictionary<string, object> extraValuesByName => ref ActiveProperties;
+		private ref Dictionary<string, object> cachedValues => ref PendingProperties;
+		private ref object commonObject => ref CurrentItem;
+		private ref bool forceUpdateValue => ref forceUpdate;
 #if false // repeat of GViewSelectedItems.11.cs
 		private List<object> itemsList;
 		private PropertyChangedEventHandler propertyChangedHandler;

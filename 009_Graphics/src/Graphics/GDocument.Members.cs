@@ -147,11 +147,6 @@ namespace Graphics
             get { return serviceList ?? (serviceList = new List<string>(Paths.GetServiceNames() ?? new List<string>())); }
         }
 
-        /// <summary>
-        /// Set by the graphics engine while it opens the screen to keep it cached (not shown): the
-        /// window object starts no timer then and group screens are not switched.
-        /// </summary>
-        public bool IsCaching { get; set; }
 
         /// <summary>
         /// The file of the screen's background picture, in the project's images.

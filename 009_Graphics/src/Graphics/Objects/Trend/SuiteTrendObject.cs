@@ -24,7 +24,7 @@ namespace Graphics.Objects.Trend
     /// is being replaced (StopPenaThread until StartPenaThread), and keeps them as the online values
     /// of the tag (GetTagOnlineValues).
     /// </summary>
-    public class SuiteTrendObject : AbstractTrendObject
+    public partial class SuiteTrendObject : AbstractTrendObject
     {
         /// <summary>
         /// Gives the screen tags of the trend's screen.

@@ -87,10 +87,10 @@ namespace Graphics
         private ref CsToJsStructure columnScripts => ref csToJsColumnObjects;
         private static CsToJs csToJsCompiler;
 
-        // What the web page generation builds up (SaveHTML).
-        private string bodyFormString;
-        private string headObjectsToLoad;
-        private string headObjectsConstructors;
+        // What the web page generation builds up (SaveHTML; a tab reads its pages' parts).
+        internal string bodyFormString;
+        internal string headObjectsToLoad;
+        internal string headObjectsConstructors;
         private Dictionary<string, string> htmlObjectNames;
         private bool usesTabs;
         private string processingObjectName;

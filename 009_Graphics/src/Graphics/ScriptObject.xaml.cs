@@ -14,9 +14,9 @@ namespace Graphics
   /// </summary>
   public partial class ScriptObject : UserControl, ITextEditor, INotifyPropertyChanged, IDisposable
   {
-    public delegate void KeyPressedHandler(object sender, KeyEventArgs e);
+    public delegate void KeyPressedHandler(string textEditorName, KeyEventArgs e);
 
-    private KeyPressedHandler keyPressedCallback;
+    private ref KeyPressedHandler keyPressedCallback => ref keyPressedHandler;
 
 #if false // repeat of ScriptObject.cs
     public event KeyPressedHandler KeyPressedEvent

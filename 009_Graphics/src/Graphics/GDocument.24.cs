@@ -12,7 +12,6 @@ using System.Printing;
 using System.Windows.Controls.Primitives;
 
 
-using RunTime;
 using WPFHelpers;
 using System.Security;
 using ConfigSuite.Security;
@@ -23,6 +22,7 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.ScriptObjects;
 
 using DynamicExpresso;
+using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
 namespace Graphics
 {

@@ -7,6 +7,8 @@ using Graphics.Objects;
 using Graphics.Objects.Properties;
 using Kernel;
 
+using ProjectInfo = Kernel.ProjectInfo;
+
 namespace Graphics
 {
   public partial class GDocument
@@ -70,7 +72,7 @@ namespace Graphics
 
           if (graphObj.Name != null)
           {
-            graphObj.RegisterAcceptGraphicObjectNameHandler(AddNameHandler);
+            graphObj.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
 
             // When names repeat, the first object keeps the map entry.
             if (!objectsByName.ContainsKey(graphObj.Name.Text))
@@ -128,7 +130,7 @@ namespace Graphics
       {
         if (graphObj.Name != null)
         {
-          graphObj.RegisterAcceptGraphicObjectNameHandler(AddNameHandler);
+          graphObj.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
 
           if (!objectsByName.ContainsKey(graphObj.Name.Text))
           {

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TagsEditor.Controls.TagsList;
-using WPFHelpers.Common;
 using WPFHelpers.DataVirtualization;
 using WPFHelpers.Dialogs;
 
@@ -139,7 +138,7 @@ namespace TagsEditor
             if (newTag == null && !tagNames.Contains(sTagName))
             {
                 newTag = TagWrapper.Allocator.alloc("Integer");
-                ((Tag.ITypeString)newTag).SetName(document.Manager, sTagName);
+                ((Kernel.Tag.ITypeString)newTag).SetName(document.Manager, sTagName);
                 isNew = true;
             }
             if (newTag != null)

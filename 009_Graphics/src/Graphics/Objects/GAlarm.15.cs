@@ -97,7 +97,7 @@ namespace Graphics.Objects
             else
                 return false;
 
-            var taEV = eng.CreateEvent(EngEventType.Periodic, TagEventType.ValueUpdated);
+            var taEV = eng.CreateEvent(EngEventType.Periodic, TagEventType.Asynchronous);
             // Id 0 marks the start date and 1 the end date for the handler.
             taEV.Id = isStart ? 0 : 1;
             taEV.Info = new object[] { tagName, alarmConfiguration };
@@ -134,6 +134,7 @@ namespace Graphics.Objects
             return alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(filter.MatchesPath) != null;
         }
 
+#if false // repeat of GAlarm.14.2.cs (InitializeCacheFunctions, whose callees fit)
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -173,6 +174,7 @@ namespace Graphics.Objects
             if (alarmServiceClient == null)
                 StartAlarmClient();
         }
+#endif
     }
     #endregion GAlarm
 }

@@ -107,10 +107,10 @@ namespace Graphics.Objects
             // under its lock.
             List<IOrderedAlarmEvent> list = new List<IOrderedAlarmEvent>(alarmEvents);
             list.Add(a);
-            // Sorts by state rank ascending, then newest first. OrderBy is stable, so the new
+            // Sorts by priority ascending (index 1 is AlarmOrder.Priority), then newest first. OrderBy is stable, so the new
             // alarm, added last, goes after existing alarms with equal keys.
             var sortedQuery = from item in list.Cast<IOrderedAlarmEvent>()
-                              orderby GAlarmWndCtxStateToInt(item.AlarmState) ascending, item.Time descending
+                              orderby ((item as VMAlarm)?.PriorityInt ?? 0) ascending, item.OrderTime descending
                               select item;
 
             ObservableCollection<IOrderedAlarmEvent> sorted = new ObservableCollection<IOrderedAlarmEvent>(sortedQuery);
@@ -137,7 +137,7 @@ namespace Graphics.Objects
             else
             {
                 ret = tag.ValueString;
-                if (tag.Type == EnumTagType.REAL)
+                if (tag.Type == EnumTagType.Float)
                 {
                     // REAL values are rewritten from exponential notation using the current thread
                     // culture.
@@ -230,16 +230,16 @@ namespace Graphics.Objects
         {
             if (queryObjects != null && device != null)
             {
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_HH));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_LL));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_H));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evThreshold_L));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHat_HH));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHat_LL));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evROC));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evDevMin));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evDevMax));
-                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.evHook));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.HiHi));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.LoLo));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Hi));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Lo));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Deviation));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Freeze));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.WatchDog));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.True));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.False));
+                queryObjects.Add(new Tuple<GAlarmItem, AlarmFields>(device, AlarmFields.Enumeration));
             }
         }
 

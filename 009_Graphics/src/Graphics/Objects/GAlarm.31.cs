@@ -32,16 +32,16 @@ namespace Graphics.Objects
                 var tags = new List<Tuple<string, AlarmFields>>();
                 foreach (var p in this.alarmConfiguration.TagConfig.Items)
                 {
-                    if (p.Fields.HasFlag(AlarmFields.QUALITY)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.QUALITY));
-                    if (p.Fields.HasFlag(AlarmFields.MESSAGE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.MESSAGE));
-                    if (p.Fields.HasFlag(AlarmFields.DESC)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.DESC));
-                    if (p.Fields.HasFlag(AlarmFields.ADD_INFO)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.ADD_INFO));
-                    if (p.Fields.HasFlag(AlarmFields.ID)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.ID));
-                    if (p.Fields.HasFlag(AlarmFields.NAME)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.NAME));
-                    if (p.Fields.HasFlag(AlarmFields.VALUE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.VALUE));
-                    if (p.Fields.HasFlag(AlarmFields.TYPE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.TYPE));
-                    if (p.Fields.HasFlag(AlarmFields.STATE)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.STATE));
-                    if (p.Fields.HasFlag(AlarmFields.PRIORITY)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.PRIORITY));
+                    if (p.Fields.HasFlag(AlarmFields.HiHi)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.HiHi));
+                    if (p.Fields.HasFlag(AlarmFields.Hi)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Hi));
+                    if (p.Fields.HasFlag(AlarmFields.Lo)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Lo));
+                    if (p.Fields.HasFlag(AlarmFields.LoLo)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.LoLo));
+                    if (p.Fields.HasFlag(AlarmFields.Deviation)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Deviation));
+                    if (p.Fields.HasFlag(AlarmFields.Freeze)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Freeze));
+                    if (p.Fields.HasFlag(AlarmFields.WatchDog)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.WatchDog));
+                    if (p.Fields.HasFlag(AlarmFields.True)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.True));
+                    if (p.Fields.HasFlag(AlarmFields.False)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.False));
+                    if (p.Fields.HasFlag(AlarmFields.Enumeration)) tags.Add(new Tuple<string, AlarmFields>(p.TagName, AlarmFields.Enumeration));
                 }
 
                 // The status filter is applied to the value from CloneFilter rather than to
@@ -61,7 +61,7 @@ namespace Graphics.Objects
                 // view filter below runs either way.
                 if (alarms != null && AlarmConfiguration.GroupHistAlarms.Value)
                     alarms = MergeAlarmHistory(alarms.ToList()).ToArray();
-                alarms = filterHistAlarmsViewAlarms(alarms, true);
+                alarms = FilterItems(alarms, true);
             }
             return alarms;
         }
@@ -82,7 +82,7 @@ namespace Graphics.Objects
 
             events = alarmServiceClient.getEvents(startDate.Value, endDate.Value, filter);
 
-            return filterHistAlarmsViewAlarms(events, false);
+            return FilterItems(events, false);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Graphics.Objects
                 if (File.Exists(path)) File.Delete(path);
 
                 if (alarms == null)
-                    alarms = this.alarmEvents?.ToArray();
+                    alarms = this.alarmEvents?.OfType<IExportToCsv>().ToArray();
 
                 if (alarms != null)
                 {
@@ -114,7 +114,7 @@ namespace Graphics.Objects
                         string strLine;
 
                         strLine = string.Join(separator,
-                            AlarmConfiguration.GridConfig.ColumnsFields.Select(d => d.Item.ToString()));
+                            AlarmConfiguration.GridConfig.ColumnsFields.Select(d => d.Header));
                         if (exportToCsv)
                             strLine = strLine + separator + StringTable.SVAlarm_ExportAlarmsToCsv_Header_State;
                         writer.WriteLine(strLine);

@@ -33,7 +33,7 @@ namespace Graphics.Objects
         public void RefreshItems()
         {
             // only the history needs a refresh
-            if (alarmConfiguration.AlarmType.SelectedIndex != (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex != (int)AlarmTypes.History)
             {
                 return;
             }
@@ -161,7 +161,7 @@ namespace Graphics.Objects
         public override void CompiledObject_ScreenTagChangingDelegate(string screenTagName)
         {
             // nothing to do for the history
-            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.History)
             {
                 return;
             }
@@ -170,7 +170,7 @@ namespace Graphics.Objects
 
             // Cancel first, so a load in progress stops and ApplyItems clears isSorted in its
             // finally block.
-            CancelLoading();
+            blinkTokenSource?.Cancel(); // the source of alarmCancelToken, which RunAlarmLoop checks
 
             // wait until the running load is finished
             while (isSorted)
@@ -215,7 +215,7 @@ namespace Graphics.Objects
                 {
                     foreach (ViewModel.VMAlarm alarm in alarms)
                     {
-                        DispatchAlarmUpdate(alarm);
+                        RefreshAlarm(alarm);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace Graphics.Objects
         public override void CompiledObject_ScreenTagChangedDelegate(string screenTagName)
         {
             // nothing to do for the history
-            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.History)
+            if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.History)
             {
                 return;
             }
@@ -247,7 +247,7 @@ namespace Graphics.Objects
                 UpdateMatchingItem(item, newScreenTagValue, screenTagName);
 
                 // Array items get the new screen tag but are not reloaded from the date range.
-                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmType.Array)
+                if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.Online)
                 {
                     continue;
                 }
@@ -309,7 +309,7 @@ namespace Graphics.Objects
                 lock (Component.Dispatcher)
                 {
                     // UpdateView runs later on the UI thread; a cancelled load skips it.
-                    Component.Dispatcher.BeginInvoke(new ThreadStart(UpdateView));
+                    Component.Dispatcher.BeginInvoke(new ThreadStart(SetGridElementValue));
                 }
             }
             catch (OperationCanceledException)

@@ -52,9 +52,10 @@ namespace Graphics.Objects.Properties
                 // The name gets a "#" prefix before it is enumerated, so the screen-local check
                 // runs on the placeholder form of tagName. The first member that is valid in
                 // ScreenTagDic makes the result true. An empty enumeration gives false.
-                foreach (var imember in new Kernel.Tag.ScreenTagEnumerator("#" + tagName))
+                using var members = new Kernel.Tag.ScreenTagEnumerator("#" + tagName);
+                while (members.MoveNext())
                 {
-                    if (imember.IsValid(ScreenTagDic))
+                    if (members.Current.IsValid(ScreenTagDic))
                     {
                         // The result is also stored in isUpdating, so every read of this property
                         // overwrites that field.
@@ -137,9 +138,10 @@ namespace Graphics.Objects.Properties
             // unchanged.
             if (ScreenTagDic != null)
             {
-                foreach (var imember in new Kernel.Tag.ScreenTagEnumerator(name))
+                using var members = new Kernel.Tag.ScreenTagEnumerator(name);
+                while (members.MoveNext())
                 {
-                    if (imember.IsValid(ScreenTagDic))
+                    if (members.Current.IsValid(ScreenTagDic))
                     {
                         // Every leading "#" is removed, so "##x" becomes "x". A later valid member
                         // finds nothing left to strip, so the loop has no further effect.
@@ -367,7 +369,7 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                if (Kernel.Alarm.AlarmUtils.IsChecked(Fields, Kernel.Alarm.AlarmFields.Frozen))
+                if (Kernel.Alarm.AlarmUtils.IsChecked(Fields, Kernel.Alarm.AlarmFields.Freeze))
                 {
                     return true;
                 }
@@ -378,13 +380,13 @@ namespace Graphics.Objects.Properties
                 if (value.HasValue && value.Value)
                 {
                     if (InUndoRedo == false) this.RaisePropertyChanging("Freeze");
-                    Fields |= Kernel.Alarm.AlarmFields.Frozen;
+                    Fields |= Kernel.Alarm.AlarmFields.Freeze;
                     RaisePropertyChanged("Freeze");
                 }
                 else
                 {
                     if (InUndoRedo == false) this.RaisePropertyChanging("Freeze");
-                    Fields &= ~Kernel.Alarm.AlarmFields.Frozen;
+                    Fields &= ~Kernel.Alarm.AlarmFields.Freeze;
                     RaisePropertyChanged("Freeze");
                 }
             }

@@ -14,19 +14,16 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Kernel.MementoPattern;
 using WPFHelpers.DataVirtualization;
 
 
 namespace TagsEditor.Controls.TagsList
 {
-    public delegate bool SelectTagTypeDelegate(object oDoc);
-    public delegate void CloneTagDelegate(object handle, object clone);
 
     /// <summary>
     /// Clase que gestiona la interface gráfica de un tag. Comunica esta con el tag real.
     /// </summary>
-    public class TagWrapper : INotifyPropertyChanged, IDataErrorInfo
+    public partial class TagWrapper : INotifyPropertyChanged, IDataErrorInfo
     {
         public delegate int GetItemIndexHandler(TagWrapper item);
 
@@ -144,7 +141,7 @@ namespace TagsEditor.Controls.TagsList
                     // A name is applied only when it passes both the tag-name rule and the syntax
                     // pattern, and, when there is a view, when the view accepts it against the
                     // current name.
-                    if (TagManager.IsValidTagName(value, false) &&
+                    if (TagManager.ValidSintax.IsMatch(value) &&
                         Kernel.Helpers.RegularExpressions.ValidTagSintax.IsMatch(value) &&
                         ((null == view) || view.MatchesTrackedValue(Name, value)))
                     {
@@ -756,7 +753,7 @@ namespace TagsEditor.Controls.TagsList
             ContentPresenter contentPresenter;
 
             // Index is the wrapper's stored row index, not ItemIndex.
-            cell = Editors.Controls.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
+            cell = WPFHelpers.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
 
             if (cell != null)
             {
@@ -927,7 +924,7 @@ namespace TagsEditor.Controls.TagsList
 
             // Applies the name only when a view exists and accepts it against originalName. Unlike
             // the Name setter, this records no undo step and clones nothing.
-            if (TagManager.IsValidTagName(newName, false) &&
+            if (TagManager.ValidSintax.IsMatch(newName) &&
                 Kernel.Helpers.RegularExpressions.ValidTagSintax.IsMatch(newName) &&
                 (view != null))
             {

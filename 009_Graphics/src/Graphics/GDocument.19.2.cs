@@ -15,7 +15,6 @@ using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
 using Graphics.Dialogs.Controls;
 using Graphics.Objects;
-using static Graphics.Providers.BaseServiceProvider.Tag;
 using Graphics.Objects.ScriptObjects;
 using ConfigSuite.Security;
 using Editors;
@@ -25,7 +24,7 @@ using Kernel.Tag;
 
 namespace Graphics
 {
-	[DataContract(Name = "GDocument", Namespace = "Graphics"), KnownType(typeof(GMatrixGrid))]
+	[KnownType(typeof(GMatrixGrid))]
 	[KnownType(typeof(GLabel))]
 	[KnownType(typeof(GGroupbox))]
 	[KnownType(typeof(GGrouping))]

@@ -20,52 +20,12 @@ namespace Graphics
     public partial class GDocument
     {
         /// <summary>
-        /// The script that creates the screen's objects in its web page (SaveHTML fills it; a tab adds
-        /// the scripts of the screens of its pages to its own).
-        /// </summary>
-        internal string headObjectsConstructors = "";
-
-        /// <summary>
-        /// The user object showing this template: its rights apply to the template's objects.
-        /// </summary>
-        public IObjectSecurity TemplateSecurity { get; set; }
-
-        /// <summary>
-        /// True when the screen is a system template (one of those installed with the program).
-        /// </summary>
-        public bool IsSystemTemplate
-        {
-            get
-            {
-                string path = Path;
-                if (string.IsNullOrEmpty(path))
-                    return false;
-                string root = Program.IsRemoteViewer ? Paths.RemoteSystemTemplatePath : Paths.SystemTemplatesInstallPath;
-                return !string.IsNullOrEmpty(root) && path.StartsWith(root, StringComparison.OrdinalIgnoreCase);
-            }
-        }
-
-        /// <summary>
         /// A template can be opened when the installation's licence covers it (LoadTemplateSecurityItem:
         /// the template was made with this installation's serial, or the template licences file grants it).
         /// </summary>
         public bool CanOpenTemplate()
         {
             return LoadTemplateSecurityItem() != null;
-        }
-
-        /// <summary>
-        /// The folder of the installed images of a system template: under the installed system images,
-        /// the template's folder and name as they stand under the installed system templates. Null for any
-        /// other screen.
-        /// </summary>
-        public string GetSystemImagesTemplateInstallPath()
-        {
-            if (!IsSystemTemplate)
-                return null;
-            string root = Program.IsRemoteViewer ? Paths.RemoteSystemTemplatePath : Paths.SystemTemplatesInstallPath;
-            string relative = System.IO.Path.ChangeExtension(Path.Substring(root.Length), null).TrimStart('\\', '/');
-            return System.IO.Path.Combine(Paths.SystemImagesTemplateInstallPath, relative);
         }
 
         /// <summary>

@@ -10,9 +10,7 @@ using System.IO;
 using WPFHelpers.Dialogs;
 using WPFHelpers.DataVirtualization;
 
-using TagsEditor.Import_Export;
 using TagsEditor.Controls;
-using TagsEditor.Extension.Classes;
 
 using AlarmsEditor.Util;
 
@@ -27,6 +25,7 @@ using RemoveManyTagMementos;
 
 using vDataKeys = System.Collections.Generic.IReadOnlyList<int>;
 using AlarmsEditor;
+using TagsList = TagsEditor.Controls.TagsList;
 
 namespace TagsEditor
 {
@@ -91,7 +90,7 @@ namespace TagsEditor
                                     vDev = vDev.GetParent();
                                 }
 
-                                opAlr = AlarmsUtil.GetAlarmDocument(vDev.Name);
+                                opAlr = AlarmsUtil.GetAlarmDocument(vDev.AtomicName);
                                 if (opAlr != null)
                                 {
                                     // The first root with an alarm document wins, and later tags

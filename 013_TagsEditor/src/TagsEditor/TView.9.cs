@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Kernel.Documents;
 using Kernel.Tag;
 using Editors;
 
@@ -162,7 +161,7 @@ namespace TagsEditor
             // Matches by TagName, so the first tag with that name is taken.
             if (collection != null && AlarmView.SelectedItem != null)
             {
-                WPFHelpers.DataVirtualization.DataWrapper<TagWrapper> found = collection.FirstOrDefault(c => c.Data.TagName == AlarmView.SelectedItem.TagName);
+                WPFHelpers.DataVirtualization.DataWrapper<TagWrapper> found = collection.FirstOrDefault(c => c.Data.Name == AlarmView.SelectedItem.TagName);
 
                 // Only tags present in the list's current Items can be focused.
                 if (found != null && TagList.Items.IndexOf(found) >= 0)

@@ -86,7 +86,7 @@ namespace Graphics.Objects
         private GGrouping parentGroup;
         private IDocumentLogic compiledObject;
         private IGraphicSecurity parentSecurity;
-        private DesignerItemDecorator decorator;
+        internal DesignerItemDecorator decorator;
         private Brush strokeMarker = Brushes.Black;
         private bool validated;
         private readonly List<string> expandedPropertiesCategories = new List<string>();
@@ -232,8 +232,10 @@ namespace Graphics.Objects
         }
 
         /// <summary>
-        /// The WPF element that shows the object; built by CreateComponent on first use. In the designer it
-        /// is the wrapper (ContentControl with the designer style) around the object's own element.
+        /// The WPF element that shows the object; built by CreateComponent on first use and given the
+        /// object's saved settings (LoadComponentData: size, place, name, tooltip, state and each object's
+        /// own). In the designer it is the wrapper (ContentControl with the designer style) around the
+        /// object's own element.
         /// </summary>
         [Browsable(false)]
         public FrameworkElement Component
@@ -241,7 +243,11 @@ namespace Graphics.Objects
             get
             {
                 if (_component == null && !disposed)
+                {
                     _component = CreateComponent();
+                    if (_component != null)
+                        LoadComponentData();
+                }
                 return _component;
             }
         }
@@ -380,19 +386,26 @@ namespace Graphics.Objects
         }
 
         /// <summary>
-        /// The full name of the object: screen, groups and its own name, separated by dots.
+        /// The full name of the object: screen, groups and its own name, separated by dots. An object
+        /// not yet on a screen gives the name it was given (GTrendConverter names the converted trend
+        /// after its screen).
         /// </summary>
         [Browsable(false)]
         public string GraphicFullName
         {
             get
             {
+                if (ParentDocument == null && graphicFullName != null)
+                    return graphicFullName;
                 string name = nameValue?.Text;
                 for (GGrouping g = ParentGroup; g != null; g = g.ParentGroup)
                     name = g.Name.Text + "." + name;
                 return ParentDocument == null ? name : ParentDocument.FullNameDocument + "." + name;
             }
+            set { graphicFullName = value; }
         }
+
+        private string graphicFullName;
 
         #endregion
 

@@ -101,7 +101,7 @@ namespace Graphics.Objects
                     return false;
                 }
 
-                IEvent event_alarm = engine.CreateEvent(EngEventType.Checked, TagEventType.Change);
+                IEvent event_alarm = engine.CreateEvent(EngEventType.Checked, TagEventType.Asynchronous);
                 // Id 0 marks the start date and 1 the end date, so the event handler can tell
                 // which one changed.
                 event_alarm.Id = isStart ? 0 : 1;
@@ -152,7 +152,7 @@ namespace Graphics.Objects
             if (Objects.Properties.GAlarmPropEdit.AlarmTypesPaths.ContainsKey("TAGVALUE"))
             {
                 var tagAlarm = Objects.Properties.GAlarmPropEdit.AlarmTypesPaths["TAGVALUE"];
-                if (alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(p => p.ColumnTag == tagAlarm) != null)
+                if (alarmConfiguration.GridConfig.ColumnsFields.FirstOrDefault(p => p.Path == tagAlarm) != null)
                     return true;
             }
             return false;
@@ -160,7 +160,6 @@ namespace Graphics.Objects
 
         #region Overrides of AbstractGObject
 
-#if false // repeat of GAlarm.15.cs
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
@@ -188,19 +187,19 @@ namespace Graphics.Objects
                         // Polling needs a valid date range; refresh does not, so type 2 restarts
                         // even when the range is invalid.
                         if (isValid)
-                            RestartPolling(true);
+                            RestartBlink(true);
                         break;
                     }
                 case 2:
                     {
-                        RestartRefresh(true);
+                        StartPeriodicReceive(true);
                         break;
                     }
                 case 3:
                     {
-                        RestartRefresh(true);
+                        StartPeriodicReceive(true);
                         if (isValid)
-                            RestartPolling(true);
+                            RestartBlink(true);
                         break;
                     }
             }
@@ -216,7 +215,6 @@ namespace Graphics.Objects
             if (alarmServiceClient == null)
                 ConnectAlarmService();
         }
-#endif
         #endregion
     }
 }

@@ -29,8 +29,8 @@ namespace Graphics.Objects
             CheckCancellation(eventCancelToken);
             AlarmTypes alarmType = (AlarmTypes)alarmConfiguration.AlarmType.SelectedIndex;
             // Only the modes that include old alarms read history from the service.
-            if (alarmType != AlarmTypes.SERVICE_OLD_ALARMS
-                && alarmType != AlarmTypes.SERVICE_OLD_AND_ACTIVE_ALARMS)
+            if (alarmType != AlarmTypes.Event
+                && alarmType != AlarmTypes.EventAndHistory)
             {
                 return;
             }
@@ -112,7 +112,7 @@ namespace Graphics.Objects
                 // Index 3 selects the filtered view, which is refreshed after every item.
                 if (idx != null && idx == 3)
                 {
-                    RefreshAlarmView();
+                    updateEvents();
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace Graphics.Objects
                     alarmEvents.Add(item);
                 }
             }
-            RefreshAlarmView();
+            updateEvents();
         }
 #endif
         #endregion

@@ -41,7 +41,7 @@ namespace Graphics.Objects
                 if (column == null)
                     return;
                 // A missing direction counts as ascending.
-                R0CollMexc(sortPath, !sortDirection.HasValue || sortDirection.Value == ListSortDirection.Ascending);
+                ApplySort(sortPath, !sortDirection.HasValue || sortDirection.Value == ListSortDirection.Ascending);
                 return;
             }
 
@@ -57,13 +57,13 @@ namespace Graphics.Objects
                 if (Order.SelectedIndex == 0)
                 {
                     sorted = from evn in source.Cast<IOrderedAlarmEvent>()
-                             orderby evn.TimeDate descending
+                             orderby evn.OrderTime descending
                              select evn;
                 }
                 else
                 {
                     sorted = from evn in source.Cast<IOrderedAlarmEvent>()
-                             orderby evn.RowIndex, evn.TimeDate descending
+                             orderby (evn as ViewModel.VMAlarm)?.PriorityInt, evn.OrderTime descending
                              select evn;
                 }
 
@@ -72,7 +72,7 @@ namespace Graphics.Objects
                 alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(sorted);
                 ANVAd9ABLV.ItemsSource = alarmEvents;
                 RefreshFilters(false);
-                BIXo7RnU01(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
+                ApplySelectedGridIndex(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
             }
             finally
             {
@@ -97,9 +97,9 @@ namespace Graphics.Objects
                     AlarmHistItem item = FindPreviousAlarmState(result, oitem);
                     if (item != null)
                     {
-                        if (item.AlarmStateEnum == EnumAlarmState.NORMAL || item.AlarmStateEnum == EnumAlarmState.RETURNED)
+                        if (item.AlarmStateEnum == EnumAlarmState.ReturnedAck || item.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                             oitem.ReturnTimeDate = item.ReturnTimeDate;
-                        if (item.AlarmStateEnum == EnumAlarmState.ACKNOWLEDGED || item.AlarmStateEnum == EnumAlarmState.NORMAL)
+                        if (item.AlarmStateEnum == EnumAlarmState.ActiveAck || item.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                             oitem.AckTimeDate = item.AckTimeDate;
                         if(!string.IsNullOrEmpty(item.Commentary))
                             oitem.Commentary = item.Commentary;
@@ -109,11 +109,11 @@ namespace Graphics.Objects
 
                         var item2 = FindPreviousAlarmState(result, item);
                         // A second state change that is UNACKNOWLEDGED is not folded in.
-                        if (item2 != null && item2.AlarmStateEnum != EnumAlarmState.UNACKNOWLEDGED)
+                        if (item2 != null && item2.AlarmStateEnum != EnumAlarmState.Active)
                         {
-                            if (item2.AlarmStateEnum == EnumAlarmState.NORMAL || item2.AlarmStateEnum == EnumAlarmState.RETURNED)
+                            if (item2.AlarmStateEnum == EnumAlarmState.ReturnedAck || item2.AlarmStateEnum == EnumAlarmState.ReturnedUnack)
                                 oitem.ReturnTimeDate = item2.ReturnTimeDate;
-                            if (item2.AlarmStateEnum == EnumAlarmState.ACKNOWLEDGED || item2.AlarmStateEnum == EnumAlarmState.NORMAL)
+                            if (item2.AlarmStateEnum == EnumAlarmState.ActiveAck || item2.AlarmStateEnum == EnumAlarmState.ReturnedAck)
                                 oitem.AckTimeDate = item2.AckTimeDate;
                             if(!string.IsNullOrEmpty(item2.Commentary))
                                 oitem.Commentary = item2.Commentary;
@@ -131,7 +131,7 @@ namespace Graphics.Objects
         {
             // Only the first entry with the same Tagname and AlarmType is checked; when its
             // LastAlarmStateEnum differs from this item's state, nothing is returned.
-            var ItemFound = result.FirstOrDefault(x => x.Tagname == item.Tagname && x.AlarmType == item.AlarmType);
+            var ItemFound = result.FirstOrDefault(x => x.TagName == item.TagName && x.AlarmType == item.AlarmType);
             if (ItemFound != null && item.AlarmStateEnum == ItemFound.LastAlarmStateEnum)
                 return ItemFound;
             return null;
@@ -140,9 +140,9 @@ namespace Graphics.Objects
         AlarmHistItem FindNextAlarmState(List<AlarmHistItem> result, AlarmHistItem item)
         {
             // An UNACKNOWLEDGED item never has a next state.
-            if (item != null && item.AlarmStateEnum != EnumAlarmState.UNACKNOWLEDGED)
+            if (item != null && item.AlarmStateEnum != EnumAlarmState.Active)
             {
-                var ItemFound = result.FirstOrDefault(x => x.Tagname == item.Tagname && x.AlarmType == item.AlarmType);
+                var ItemFound = result.FirstOrDefault(x => x.TagName == item.TagName && x.AlarmType == item.AlarmType);
                 if (ItemFound != null && item.LastAlarmStateEnum == ItemFound.AlarmStateEnum)
                     return ItemFound;
             }

@@ -80,7 +80,7 @@ namespace Graphics.Objects
             // of live events.
             if (!IsSubscribed)
             {
-                VMAlarm alarmViewModel = new VMAlarm(EnumAlarmState.FALSE, this.RefreshAlarm, this.alarmConfiguration.AlarmDates);
+                VMAlarm alarmViewModel = new VMAlarm(EnumAlarmState.Active, this.RefreshAlarm, this.alarmConfiguration.AlarmDates);
                 // The collection was just created empty, so this check only matters if something
                 // adds to it first; a rejected entry is disposed.
                 if (!this.alarmEvents.ContainsItem(alarmViewModel))
@@ -99,7 +99,7 @@ namespace Graphics.Objects
             alarmGrid.AutoGenerateColumns = false;
             //Default satırları boyamak için alterante olayı yapılır.
             alarmGrid.AlternationCount = 2;
-            this.Gl9giuJNiS();
+            this.WXMoeZ0XHV(); // the grid colours (GAlarm.Grid.cs)
 
             // Only an explicit true shows grid lines; false or null hides them.
             if (ShowGridLines.Value == true)

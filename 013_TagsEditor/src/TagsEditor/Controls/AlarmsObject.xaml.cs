@@ -245,7 +245,7 @@ namespace TagsEditor.Controls {
             };
 
             // Check saved alarm history settings in the alarm definitions
-            var g = alarms.FirstOrDefault(a => TagNamesEqual(a.TagName, item.TagName));
+            var g = alarms.FirstOrDefault(a => TagNamesEqual(a.Tag, item.TagName));
             if (g != null) {
                 item.SaveAlarmHistory = true;
                 // "0" means never delete. SaveAlarmHistory tells this apart from the "0" used when
@@ -265,7 +265,7 @@ namespace TagsEditor.Controls {
                 item.IsNumeric = true;
 
                 // Identify if this is a floating-point tag
-                if (a.Type == EnumTagType.TagFloat) item.IsFloat = true;
+                if (a.Type == EnumTagType.Float) item.IsFloat = true;
 
                 // Populate LoLo alarm settings
                 var alarmEnabled = false;
@@ -357,39 +357,5 @@ namespace TagsEditor.Controls {
 
             return item;
         }
-
-
-        /// <summary>
-        /// Registers a handler for property changed events on all alarm items.
-        /// Used to monitor changes to item properties and trigger UI updates.
-        /// </summary>
-        /// <param name="handler">The property changed event handler.</param>
-        public void RegisterItemsPropertyChanged(PropertyChangedEventHandler handler) {
-            // Only the items present now are registered. Items added later need registering again.
-            if (alarmItems == null) return;
-            foreach (var item in alarmItems)
-                item.RegisterOnPropertyChanged(handler);
-        }
-
-        /// <summary>
-        /// Registers a handler for property changing events on all alarm items.
-        /// Used to capture old values before they are modified.
-        /// </summary>
-        /// <param name="handler">The property changing event handler.</param>
-        public void RegisterItemsPropertyChanging(PropertyChangingEventHandler handler) {
-            if (alarmItems == null) return;
-            foreach (var item in alarmItems)
-                item.RegisterOnPropertyChanging(handler);
-        }
-
-        /// <summary>
-        /// Gets the collection view used by the DataGrid for displaying alarms.
-        /// </summary>
-        public ICollectionView View => collectionView;
-
-        /// <summary>
-        /// Gets the observable collection of alarm items.
-        /// </summary>
-        public ObservableCollection<TagAlarmItem> Items => alarmItems ?? new ObservableCollection<TagAlarmItem>();
     }
 }

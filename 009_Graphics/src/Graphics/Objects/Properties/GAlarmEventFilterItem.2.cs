@@ -9,7 +9,7 @@ using System.Windows;
 namespace Graphics.Objects.Properties
 {
     [DataContract(Name = "GAlarmEventFilterItem", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
+    public partial class GAlarmEventFilterItem : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IDisposable, IComparable, ITooltip
     {
 #if false // repeat of GAlarmEventFilterItem.cs
         [DataMember(Name = "Header")]
@@ -123,6 +123,7 @@ namespace Graphics.Objects.Properties
         }
 #endif
 
+#if false // repeat of GAlarmEventFilterItem.cs's OnDeserialized (one OnDeserialized a type)
         /// <summary>
         /// Runs after loading, because a missing or null member in the stored data leaves the field
         /// null; this fills in an empty header and the "Group" type.
@@ -134,6 +135,7 @@ namespace Graphics.Objects.Properties
             if (header == null) header = "";
             if (type == null) type = "Group";
         }
+#endif
 
 #if false // repeat of GAlarmEventFilterItem.cs
         private void RaisePropertyChanged(string propertyName)

@@ -26,8 +26,10 @@ namespace Graphics.Objects.Properties
     /// initializers, so after loading the other fields start null or default and no handlers are
     /// registered until SetNotificationChanges is called.
     /// </summary>
+#if false // repeat of GAlarmTagEdit.2.cs
     [DataContract(Name = "GAlarmTagEdit", Namespace = "Graphics.Objects.Properties")]
-    public class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable,
+#endif
+    public partial class GAlarmTagEdit : INotifyPropertyChanged, INotifyPropertyChanging, ICloneable, IComparable,
         IGraphicProperty, ICommonProperty, IDisposable, ITooltip
     {
         #region Delegates
@@ -613,6 +615,7 @@ namespace Graphics.Objects.Properties
 
         #region dotNet Attributes
 
+#if false // repeat of GAlarmTagEdit.2.cs's OnDeserialized (one OnDeserialized a type)
         /// <summary>
         /// Keeps a snapshot of the loaded items as InitialTags. The list is new, but it holds the
         /// same item objects.
@@ -622,6 +625,7 @@ namespace Graphics.Objects.Properties
         {
             this.initialTags = this.items != null ? new List<GAlarmItem>(this.items) : new List<GAlarmItem>();
         }
+#endif
 
         #endregion
 

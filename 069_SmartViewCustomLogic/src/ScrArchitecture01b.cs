@@ -3,8 +3,6 @@ using Graphics;
 using System.Linq;
 using Graphics.Objects.ScriptObjects;
 using Kernel.Tag;
-using Graphics.Objects.GObjects;
-using Kernel.Comm.DataPumps;
 using Kernel.Logic;
 using Kernel;
 using Kernel.AppClient;

@@ -1,13 +1,9 @@
 using Graphics;
-using Graphics.Interfaces;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
 using Kernel.AppClient;
-using Kernel.Data.Alarm;
-using Kernel.KnownType;
 using Kernel.Logic;
 using Kernel.Tag;
-using Kernel.Utils;
 using System;
 using SmartView.CustomLogic;
 using System.Linq;
@@ -399,7 +395,7 @@ namespace SmartView.CustomLogic
         /// </summary>
         public void Button1_MouseUp(ILogicalUnit sender)
         {
-            Alarm1.Ack();
+            Alarm1.Acknowledge();
         }
         /// <summary>
         /// Acknowledges every alarm in Alarm1, regardless of selection.

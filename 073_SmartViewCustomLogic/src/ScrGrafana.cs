@@ -1,20 +1,12 @@
 using Graphics;
 using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
-using Graphics.Toolkit;
 using Kernel.Logic;
 using System;
 using System.Drawing.Printing;
 using System.Linq;
 using Kernel.Tag;
-using Graphics.Data.Querying;
-using Graphics.Data;
-using Kernel.Biz;
 using Kernel.Runtime;
-using Kernel.Lib;
-using Graphics.Data.QueryingDynamicProxy;
-using SmartView.CustomLogic.Helper;
-using SmartView.CustomLogic.Utils;
 using Kernel.AppClient;
 
 namespace SmartView.CustomLogic

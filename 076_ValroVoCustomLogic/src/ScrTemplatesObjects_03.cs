@@ -2,12 +2,8 @@ using System;
 using System.Linq;
 using Graphics.Objects.ScriptObjects;
 using Kernel.Tag;
-using Kernel.Logic.ScriptingTypes;
-using Graphics.ScriptingTypes;
 using Graphics;
 using Kernel.Logic;
-using Graphics.Logic.Actions;
-using Graphics.Trend;
 namespace ValroVo.CustomLogic
 {
     public class ScrTemplatesObjects_03 : IDocumentLogic, IDisposable

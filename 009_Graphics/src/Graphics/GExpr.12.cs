@@ -63,8 +63,10 @@ namespace Graphics
         bool canAddressVectors;
         bool acceptReservedWords;
         string cachedExpression;
+#if false // repeat of GExpr.cs
         [DataMember(Name = "AssignToGTextBox")]
         bool assignToGTextBox;
+#endif
         TagsValidationRules tagsValidationRules;
         bool isInitialized;
         protected ILogicalCompiler s_oLogicalCompiler;

@@ -17,6 +17,9 @@ namespace Graphics
         // Set once the expression has been read back from a saved screen.
         private bool cyly38wv6V;
 
+        // The "AssignToGTextBox" data member, which GExpr.cs holds as assignToTextBox.
+        private ref bool assignToGTextBox => ref assignToTextBox;
+
         [OnDeserializing]
         private void OnFieldsDeserializing(StreamingContext context)
         {

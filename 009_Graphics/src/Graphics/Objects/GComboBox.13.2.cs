@@ -52,6 +52,7 @@ namespace Graphics.Objects
             }
         }
 
+#if false // repeat of GComboBox.12.cs
         [OnSerializing()]
         void changetagvalues(StreamingContext context)
         {
@@ -65,6 +66,7 @@ namespace Graphics.Objects
             // Runs on every serialization, whether or not the items were rebuilt.
             CheckSave(ref selectionChanged);
         }
+#endif
 
         #endregion
 #if false // repeat of GComboBox.12.cs

@@ -35,7 +35,6 @@ namespace Graphics.Objects
         {
             this.SetChanged("TooltipName");
         }
-#endif
 
         [OnDeserialized]
         private void InitializeAfterDeserialize(StreamingContext context)
@@ -53,6 +52,7 @@ namespace Graphics.Objects
             if (samplingFactor == null)
                 samplingFactor = 1;
         }
+#endif
 
         /// <summary>
         /// Maps the legend position to a quoted corner code: 0 nw, 1 ne, 2 sw. Null, 3 and any

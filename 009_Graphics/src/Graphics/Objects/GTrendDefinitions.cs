@@ -64,9 +64,9 @@ namespace Graphics.Objects
         internal static GTrendDefinitions CachedInstance;
 
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(TrendGridIndex))]
         private int trendGridIndex = 1;
-#if false // repeat of GTrendDefinitions.8.cs
         public int TrendGridIndex
         {
             get => trendGridIndex;
@@ -84,9 +84,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(PenAreaGridIndex))]
         private int penAreaGridIndex = 2;
-#if false // repeat of GTrendDefinitions.8.cs
         public int PenAreaGridIndex
         {
             get => penAreaGridIndex;
@@ -104,9 +104,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(ToolbarGridIndex))]
         private int _toolbarGridIndex = 3;
-#if false // repeat of GTrendDefinitions.8.cs
         public int ToolbarGridIndex
         {
             get => _toolbarGridIndex;
@@ -124,9 +124,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(TimestampAreaGridIndex))]
         private int timestampAreaGridIndex = 4;
-#if false // repeat of GTrendDefinitions.8.cs
         public int TimestampAreaGridIndex
         {
             get => timestampAreaGridIndex;
@@ -146,9 +146,9 @@ namespace Graphics.Objects
 
 
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(StartPaused))]
         private bool startPaused = false;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool StartPaused
         {
             get
@@ -170,9 +170,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(StartCursor))]
         private bool startCursor = false;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool StartCursor
         {
             get
@@ -194,9 +194,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(ShowPenArea))]
         private bool showPenArea = true;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowPenArea
         {
             get
@@ -218,9 +218,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(ShowToolbar))]
         private bool showToolbar = true;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowToolbar
         {
             get
@@ -242,9 +242,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(ShowTimestampArea))]
         private bool showTimestampArea = true;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowTimestampArea
         {
             get
@@ -266,9 +266,9 @@ namespace Graphics.Objects
         }
 #endif
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(ShowMultipleScales))]
         private bool showMultipleScales = false;
-#if false // repeat of GTrendDefinitions.8.cs
         public bool ShowMultipleScales
         {
             get
@@ -346,6 +346,7 @@ namespace Graphics.Objects
         [DataMember(Name = nameof(ZoomMouseWheelType))]
         private int? zoomMouseWheelType = (int)ConfigSuite.TrendOptions.TrendZoomMouseWheelType.XY_AXIS;
 
+#if false // repeat of GTrendDefinitions.8.cs
         [DataMember(Name = nameof(SpcThickness))]
         private double spcThickness;
 
@@ -369,6 +370,7 @@ namespace Graphics.Objects
 
         [DataMember(Name = nameof(LimitAdditionalPens))]
         private bool limitAdditionalPens = true;
+#endif
 
         [DataMember(Name = nameof(UseDownsampling))]
         private bool useDownsampling = false;

@@ -21,6 +21,7 @@ namespace Graphics.Resources
         }
 #endif
 
+#if false // repeat of ARGB.cs (the same data members R, G, B, A; ARGB.Members.cs gives these names over them)
         [DataMember(Name = "R")]
         public byte Red { get; set; }
 
@@ -32,5 +33,6 @@ namespace Graphics.Resources
 
         [DataMember(Name = "A")]
         public byte Alpha { get; set; }
+#endif
     }
 }

@@ -17,6 +17,12 @@ namespace Graphics.Objects.ChartObjects
             XY = 2,
         }
 
+        /// <summary>
+        /// The "Title" and "TitleFormat" data members, which .16 holds as TitleEdit and titleFormat.
+        /// </summary>
+        private ref Graphics.Objects.Properties.GPropEdit titleEdit => ref TitleEdit;
+        private ref Graphics.Objects.Properties.GFont titleFont => ref titleFormat;
+
         private Dictionary<string, string> Config_GetScreenTagEvent()
         {
             return GetScreenTags();

@@ -21,17 +21,13 @@ namespace Graphics.Objects.ChartObjects
   {
 #if false // repeat of GAbstractGraph.16.cs
     protected const string RELOAD_CHART_MUTEX = @"ReloadChartMutex_";
-#endif
 
     [DataMember(Name = "Title", IsRequired = false)]
     private Graphics.Objects.Properties.GPropEdit titleEdit = new Objects.Properties.GPropEdit();
-#if false // repeat of GAbstractGraph.16.cs
     [DataMember(Name = "TitleExpression")]
     private Graphics.Objects.GExpr titleExpression = new GExpr();
-#endif
     [DataMember(Name = "TitleFormat")]
     private Graphics.Objects.Properties.GFont titleFont = new GFont();
-#if false // repeat of GAbstractGraph.16.cs
     [DataMember(Name = "TitleHorizontalAlignment")]
     private Graphics.Objects.Properties.GPropCombo titleAlignment = new GPropCombo();
     [DataMember(Name = "LegendFormat")]

@@ -32,7 +32,6 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     public GExpr _TopTag = new GExpr("0");
     [DataMember(Name = "BottomTag")]
     public GExpr _BottomTag = new GExpr("0");
-#endif
     [DataMember(Name = "Pressed")]
     private bool isPressed = false;
     /// <summary>
@@ -47,6 +46,7 @@ public partial class GButtonThickness : AbstractPropertyContainer, INotifyProper
     private double top = 12;
     [DataMember(Name = nameof(Bottom))]
     private double bottom = 12;
+#endif
     private bool isPreview = false;
     /// <summary>
     /// The validators are not data members, so they are not saved with the screen.

@@ -18,6 +18,7 @@ namespace Graphics.Objects.Properties
     {
         #region member
 
+#if false // repeat of GHotKeys.cs
         [DataMember(Name = "HKKey")]
         private string hkKey;
 
@@ -29,6 +30,7 @@ namespace Graphics.Objects.Properties
 
         [DataMember(Name = "HasShiftMod")]
         private bool hasShiftMod;
+#endif
 
         /// <summary>
         /// Set while the displayed values are initialized; suppresses validation and change notifications.
@@ -64,8 +66,10 @@ namespace Graphics.Objects.Properties
         /// </summary>
         private bool isCommonPropertyEqual = true;
 
+#if false // repeat of GHotKeys.cs
         [DataMember(Name = "HasError")]
         private bool hasError;
+#endif
 
         /// <summary>
         /// To detect redundant calls.

@@ -78,7 +78,9 @@ namespace Graphics.Objects.Properties
         [DataMember(Name = "DynamicFillOrientation")]
         private int dynamicFillOrientation;
 
+#if false // repeat of GPropBrush.cs
         [DataMember(Name = "DynamicFillFlip")] private bool _dynamicFillFlip;
+#endif
 
         private PHIObservableCollectionWpf<DynamicColorColumns> dynamicColorColumns;
         private bool hasChangedFlag;
@@ -89,8 +91,10 @@ namespace Graphics.Objects.Properties
         private bool hideBrushFlag;
         private Visibility colorVisibility;
 
+#if false // repeat of GPropBrush.cs
         [DataMember(Name = "HasDynDlgImage")] private bool dynDlgImageFlag;
         [DataMember(Name = "HasDynDlgGrad")] private bool dynDlgGradFlag;
+#endif
         [DataMember(Name = "ShowDynamicFill")] private Visibility? showDynamicFill;
         private Visibility? angularFillVisibility;
         private IEvent ExpressionEvent;

@@ -48,8 +48,10 @@ namespace Graphics.Objects.Properties
         String tagNameEndDate;
         Boolean isCommonPropertyEqual;
 
+#if false // repeat of GPropEditDateTime.cs
         [DataMember(Name = "HasError")]
         bool hasError;
+#endif
 
         bool disposed;
 
@@ -507,7 +509,6 @@ namespace Graphics.Objects.Properties
         public virtual void CloneValidationEvents(object oTargetObject)
         {
         }
-#endif
 
         /// <summary>   The OnSerializingMethod. </summary>
         /// <param name="context"> The context<see cref="StreamingContext"/>. </param>
@@ -526,7 +527,6 @@ namespace Graphics.Objects.Properties
             }
         }
 
-#if false // repeat of GPropEditDateTime.cs
         /// <summary>   Gets a value indicating whether HasError. </summary>
         [Browsable(false)]
         public bool HasError

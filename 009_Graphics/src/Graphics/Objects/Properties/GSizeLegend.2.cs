@@ -21,7 +21,6 @@ namespace Graphics.Objects.Properties
             height = new GValidatedPropEditDouble();
             width = new GValidatedPropEditDouble();
         }
-#endif
 
         /// <summary>
         /// Saved data stores the width under the member name "Weight", so renaming this name would
@@ -29,7 +28,6 @@ namespace Graphics.Objects.Properties
         /// </summary>
         [DataMember(Name="Weight")]
         private GValidatedPropEditDouble width;
-#if false // repeat of GSizeLegend.cs
         [AttributeHelper.AttributeDescription("Description_Width")]
         [AttributeHelper.AttributeTooltip("PropertyGrid_Config_LegendSize_Width")]
         [AttributeHelper.AttributeCategory("Misc")]

@@ -10,13 +10,10 @@ using ConfigSuite.ProjectSettings;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Enumerators;
 using ConfigSuite.Internationalization;
-using Graphics.Json;
 
 using System.Windows.Controls;
 using System.Windows;
-using Graphics.Utils;
 using WPFHelpers;
 using WPFHelpers.Utils;
 using System.Linq.Expressions;
@@ -181,7 +178,7 @@ namespace GraphicsEngine
 				//Foreach GTab inside the template I need to update the selected tab.
 				foreach (var objReferences in initReferences.Items.Where(a => a is GTab))
 				{
-					GraphicsManager.UpdateGTabItems(objReferences as GTab, this, shouldUpdate: true);
+					GraphicsManager.UpdateGTabItems(objReferences as GTab, this, activate: true);
 				}
 				#endregion
 
@@ -234,7 +231,7 @@ namespace GraphicsEngine
 						{
 							runtime.RemoveCacheMode(false);
 						}
-					}, container.ContentControl.Dispatcher, false);
+					}, new DispatcherSynchronizationContext(container.ContentControl.Dispatcher), false);
 				}
 			}
 		}
@@ -309,7 +306,7 @@ namespace GraphicsEngine
 
 			foreach (var objReferences in initReferences.Items.Where(a => a is GTab))
 			{
-				GraphicsManager.UpdateGTabItems(objReferences as GTab, this, shouldUpdate: true);
+				GraphicsManager.UpdateGTabItems(objReferences as GTab, this, activate: true);
 			}
 			#endregion
 

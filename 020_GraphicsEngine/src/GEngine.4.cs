@@ -1,12 +1,8 @@
 using ConfigSuite;
 using Editors;
 using Graphics;
-using Graphics.Evaluators;
 using Graphics.Objects;
 using Kernel.Engine;
-using Kernel.Engine.EventManager;
-using Kernel.Engine.StateManager;
-using Kernel.Vocabulary;
 using Sessions;
 using System;
 using System.Collections.Generic; // For Dictionary
@@ -16,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using WPFHelpers.Collections;
 using WPFHelpers.Controls;
-using WPFHelpers.Interfaces;
 
 namespace GraphicsEngine
 {

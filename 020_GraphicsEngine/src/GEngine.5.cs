@@ -4,18 +4,11 @@ using Graphics;
 using Graphics.Helpers;
 using Graphics.Objects;
 using Kernel;
-using Kernel.Configuration;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using Kernel.Objects.Json;
-using Kernel.Parser;
-using Kernel.QueryExecutor;
-using Kernel.Query;
-using Kernel.Query.String;
 using Kernel.Security;
-using m2GfIoQvLJ8j2juJgrVa;
 using Sessions;
 using System;
 using System.Collections.Generic;
@@ -23,7 +16,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using W = WPFHelpers;
-using WindowsHelper = WPFHelpers.WindowsHelper;
 namespace GraphicsEngine
 {
     public partial class GEngine : AbstractEngine, IGraphicsEngine

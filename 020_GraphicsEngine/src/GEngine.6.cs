@@ -1,16 +1,13 @@
 using Editors;
 using Graphics;
 using Graphics.Objects;
-using Kernel.LoadingNotice;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using WPFHelpers;
-using Errors = Graphics.Errors;
 using ConfigSuite.ProjectSettings;
 using Kernel.Engine;
-using Kernel.MessageManager;
 
 namespace GraphicsEngine
 {

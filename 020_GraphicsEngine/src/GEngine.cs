@@ -154,13 +154,13 @@ namespace GraphicsEngine
 
                     switch (windowStyle)
                     {
-                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.No_border:
+                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.None:
                             windowStyleValue = WindowStyle.None;
                             break;
-                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.Single_border:
+                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.SingleBorderWindow:
                             windowStyleValue = WindowStyle.SingleBorderWindow;
                             break;
-                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.ThreeD_border:
+                        case Graphics.Objects.Properties.GraphicsDocProperty.GraphicWindowStyle.ThreeDBorderWindow:
                             windowStyleValue = WindowStyle.ThreeDBorderWindow;
                             break;
                         default:

@@ -11,7 +11,6 @@ using Editors;
 using Graphics;
 using Graphics.Objects;
 using Kernel;
-using Kernel.CustomTypes;
 using Kernel.Engine;
 using Kernel.Exceptions;
 using Kernel.Helpers;

@@ -6,9 +6,7 @@ using System.Windows.Input;
 using WPFHelpers.Controls;
 using Editors;
 using WPFHelpers;
-using KernelGlobal.Helpers;
 using System.Windows.Threading;
-using KernelGlobal;
 using Graphics;
 
 namespace GraphicsEngine
@@ -63,7 +61,7 @@ namespace GraphicsEngine
 
                     // A document with a null or empty FileName has not been opened yet, so
                     // selecting it opens the graphic.
-                    if (string.IsNullOrEmpty(gd.FileName))
+                    if (string.IsNullOrEmpty(gd.Path))
                         gd.OnOpenGraphic();
                 }
                 catch (Exception ex)
@@ -106,7 +104,7 @@ namespace GraphicsEngine
         {
             // Resolved before dispatching, so the delegate uses the view as it was when the event
             // was raised.
-            GTabRuntimeView act = gd.View as GTabRuntimeView;
+            GTabRuntimeView act = gd.Window as GTabRuntimeView;
 
             Application.Current.Dispatcher.Invoke(
             DispatcherPriority.Background,

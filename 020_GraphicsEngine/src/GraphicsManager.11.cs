@@ -5,7 +5,6 @@ using Editors;
 using Graphics;
 using Graphics.Objects;
 using Kernel;
-using Kernel.Connections;
 using Kernel.Helpers;
 using Kernel.Messages;
 using System;

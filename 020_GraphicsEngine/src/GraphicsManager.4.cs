@@ -1,4 +1,3 @@
-using ConfigSuite.Helpers;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
@@ -7,7 +6,6 @@ using Graphics.Objects;
 using Kernel;
 using Kernel.Engine;
 using Kernel.Helpers;
-using Kernel.Log;
 using Kernel.Messages;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -157,7 +155,7 @@ namespace GraphicsEngine
             }
             else
             {
-                IEnumerator enumAllTab = gTab.m_oTab.Items.GetEnumerator();
+                IEnumerator enumAllTab = ((IEnumerable)gTab.m_oTab.Items).GetEnumerator();
                 try
                 {
                     while (enumAllTab.MoveNext())

@@ -171,9 +171,9 @@ namespace GraphicsEngine
 
             internal bool MatchesExactTypeA(IGraphicObject item)
             {
-                // This is an exact type test, so subclasses of BaseWindow do not match. The "is"
+                // This is an exact type test, so subclasses of GViewElement do not match. The "is"
                 // filters in this class also accept subclasses.
-                return item.GetType().Equals(typeof(global::Graphics.Objects.BaseWindow));
+                return item.GetType().Equals(typeof(global::Graphics.GViewElement));
             }
 
             internal bool IsTagViewerItem(IGraphicObject oGObject)
@@ -183,12 +183,12 @@ namespace GraphicsEngine
 
             internal bool MatchesExactTypeB(IGraphicObject item)
             {
-                return item.GetType().Equals(typeof(global::Graphics.Objects.BaseWindow));
+                return item.GetType().Equals(typeof(global::Graphics.GViewElement));
             }
 
             internal bool MatchesExactTypeC(IGraphicObject item)
             {
-                return item.GetType().Equals(typeof(global::Graphics.Objects.BaseWindow));
+                return item.GetType().Equals(typeof(global::Graphics.GViewElement));
             }
 
             internal bool IsTabObject(IGraphicObject oObject)
@@ -238,7 +238,7 @@ namespace GraphicsEngine
 
             internal bool MatchesExactTypeD(IGraphicObject item)
             {
-                return item.GetType().Equals(typeof(global::Graphics.Objects.BaseWindow));
+                return item.GetType().Equals(typeof(global::Graphics.GViewElement));
             }
 
             internal bool IsTagViewerTwo(IGraphicObject oGObject)
@@ -303,7 +303,7 @@ namespace GraphicsEngine
 
             internal bool MatchesExactTypeE(IGraphicObject item)
             {
-                return item.GetType().Equals(typeof(global::Graphics.Objects.BaseWindow));
+                return item.GetType().Equals(typeof(global::Graphics.GViewElement));
             }
         }
 

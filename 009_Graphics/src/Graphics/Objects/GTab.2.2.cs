@@ -51,6 +51,7 @@ namespace Graphics.Objects
             Paths.GetDocumentsWithSubFolders(Paths.GraphicsPath, availablesFiles, "*.gra", "");
 
             m_oTab = new TabControlSV();
+            m_oTab.Tag = this;
             m_oTab.Height = 200;
             m_oTab.Width = 200;
 

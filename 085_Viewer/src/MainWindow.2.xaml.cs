@@ -145,7 +145,7 @@ namespace Viewer
                 if (!IsProcessAlive(rtProcess))
                     return;
 
-                ViewerTagManager.Init(TagEventType.Runtime);
+                ViewerTagManager.Init(TagEventType.Asynchronous);
                 PermissionHandler.IsInitializingTagManager = false;
 
                 PermissionHandler.IsSecurityOff(true);
@@ -160,7 +160,7 @@ namespace Viewer
                 }
 
                 TagPickerFeeder.Instance.AddTagsToTagsPickerFeeder(TagManager.Managers, null, null);
-                TagPicker.CanCreateNewTag += new TagPicker.CanCreateNewTagHandler(OnCanCreateNewTag);
+                TagPicker.CanCreateNewTag += new CanCreateNewTagHandler(OnCanCreateNewTag);
 
                 // Graphics is paused while GEngine is created and started. It is unpaused only
                 // after every engine in m_engines has been run.

@@ -9,29 +9,21 @@ using Kernel;
 using Kernel.Tag;
 using Kernel.Helpers;
 using Kernel.Security;
-using SVFunctionLibrary;
 using Graphics.Helpers;
 using System.ComponentModel;
 using WPFHelpers;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Viewer.Splash;
-using Kernel.Engine.MessageInfo;
-using Kernel.Engine.Size;
 using Kernel.Messages;
 using GraphicsEngine;
 using Kernel.AppClient;
 using System.Runtime.Loader;
 using Editors.Controls;
 using Kernel.Clients;
-using Editors.Tag;
-using GraphicsEngine.Pages;
 using Graphics;
-using Kernel.Licensing.Models;
 using System.Diagnostics.Contracts;
-using Graphics.Helpers.Extensions;
 using Kernel.Exceptions;
-using ConfigSuite.ProxyServerSettings;
 
 namespace Viewer
 {

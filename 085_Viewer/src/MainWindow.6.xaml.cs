@@ -3,7 +3,6 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;
-using ZentaDex.Libs;
 using System;
 using System.Linq;
 using System.Windows;
@@ -31,7 +30,7 @@ namespace Viewer
             }
             // The language submenu is located as whichever top-level item is currently checked; if
             // none is checked, only the children are refreshed.
-            ToolStripMenuItem CheckedItem = menuItems.FirstOrDefault(i => (i as ToolStripMenuItem).Checked) as ToolStripMenuItem;
+            ToolStripMenuItem CheckedItem = menuItems.FirstOrDefault(i => (i as ToolStripMenuItem)?.Checked == true) as ToolStripMenuItem;
             if (CheckedItem != null)
             {
                 if (checkedLanguageItem != null)
@@ -158,7 +157,7 @@ namespace Viewer
             if(curr!=null)
             {
                 // The clicked item's text is passed as the language name.
-                SVApplications.SetLanguage(curr.Text);
+                LanguageHelper.SetSelectedLanguage(curr.Text);
             }
         }
 

@@ -34,7 +34,7 @@ namespace Viewer
     public partial class MainWindow
     {
         // The sizes the resolution menu and list offer besides the project's own.
-        private static readonly System.Windows.Size[] WindowSizeEntries =
+        private static System.Windows.Size[] WindowSizeEntries => new[]
         {
             new System.Windows.Size(800, 600), new System.Windows.Size(1024, 768), new System.Windows.Size(1280, 720),
             new System.Windows.Size(1280, 1024), new System.Windows.Size(1366, 768), new System.Windows.Size(1600, 900),
@@ -266,10 +266,12 @@ namespace Viewer
         }
 
         /// <summary>
-        /// On the window's thread: the screens' windows close.
+        /// On the window's thread: the graphics engine lets go of its screens (GEngine.Dispose: the
+        /// screen cache no longer keeps their windows open) and their windows close.
         /// </summary>
         private void OydlpemLQot()
         {
+            m_graphicsEngine?.Dispose();
             foreach (Window window in Application.Current.Windows.OfType<Graphics.GRuntimeView>().ToList())
                 window.Close();
         }

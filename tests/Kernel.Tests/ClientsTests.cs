@@ -59,9 +59,10 @@ namespace Kernel.Tests
         }
 
         // Starts the runtime's gRPC server with one service on a free port of 127.0.0.1 and points
-        // the client settings at it. The client presents certs/SmartViewGrpcClient.pfx of the
-        // install folder and accepts the server's self-signed certificate by its names.
-        internal static async Task<WebApplication> StartServer<TService>(string installPath) where TService : class
+        // the client settings at it (mapMore maps more services). The client presents
+        // certs/SmartViewGrpcClient.pfx of the install folder and accepts the server's self-signed
+        // certificate by its names.
+        internal static async Task<WebApplication> StartServer<TService>(string installPath, Action<WebApplication> mapMore = null) where TService : class
         {
             Directory.CreateDirectory(Path.Combine(installPath, "certs"));
             using (X509Certificate2 clientCertificate = SelfSigned("CN=GrpcClient"))
@@ -84,6 +85,7 @@ namespace Kernel.Tests
             }));
             WebApplication server = builder.Build();
             server.MapGrpcService<TService>();
+            mapMore?.Invoke(server);
             await server.StartAsync();
 
             Program.RemoteIP = "127.0.0.1";

@@ -121,9 +121,12 @@ namespace Graphics.Objects
 
             if (string.IsNullOrEmpty(template))
             {
-                GDocument shown = ShownView()?.Document;
+                GTabRuntimeView shown = ShownView();
                 host.Content = null;
-                return shown;
+                // A view the cache keeps waits there, its objects' events dropped.
+                if (shown != null && Cache.IsEnable.Value)
+                    shown.IsCached = true;
+                return shown?.Document;
             }
 
             template = template.Replace('/', '\\');

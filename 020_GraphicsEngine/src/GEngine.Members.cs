@@ -25,8 +25,8 @@ namespace GraphicsEngine
         private bool processingTasks;
 
         /// <summary>
-        /// Opens a screen shown in a group screen: its view runs the screen's OnOpen logic and starts
-        /// its OnWhile timer (GTabRuntimeView.OnOpen), once.
+        /// Opens a screen shown in a group screen: its OnWhile timer is made, and its view runs the
+        /// screen's OnOpen logic and starts the timer (GTabRuntimeView.OnOpen), once.
         /// </summary>
         private void InitializeRuntimeInitFunc(GDocument document)
         {
@@ -34,6 +34,7 @@ namespace GraphicsEngine
                 return;
             initializedDocuments.Add(document, null);
 
+            (document.Items.FirstOrDefault(item => item is GViewElement) as GViewElement)?.InitOnWhile();
             if (document.Window is IRuntimeView view)
                 view.OnOpen();
             else

@@ -332,6 +332,8 @@ namespace GraphicsEngine
                 if(!preCacheing)
                     GEngineHelper.AddOnOpenActionToExecute(actualDocument.FullName, () =>  
                     {
+                        (actualDocument.Items.FirstOrDefault(d => d is GViewElement) as GViewElement)?.InitOnWhile();
+                        actualDocument.OnOpenGraphic();
                     });
                 WPFHelpers.Utils.GEngineHelper.ExecutePendingActions();
 

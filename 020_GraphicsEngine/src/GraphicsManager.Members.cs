@@ -15,7 +15,8 @@ namespace GraphicsEngine
         /// Readies a page of a tab: its screen is loaded into it if it shows none yet
         /// (LoadGTabItems) and subscribed to the engine; isCaching loads it ahead of use (its objects
         /// set to their first values, not opened). With preselect the page is the one shown: its
-        /// screen is opened (OnOpen) when the page shows, or at once if it shows already.
+        /// screen is opened (its OnWhile timer made, OnOpen) when the page shows, or at once if it
+        /// shows already.
         /// </summary>
         public static void InitTabItem(TabControl tabControl, TabItem tabItem, bool preselect, bool isCaching = false)
         {
@@ -56,7 +57,11 @@ namespace GraphicsEngine
             if (!preselect || isCaching)
                 return;
 
-            GEngineHelper.AddOnOpenActionToExecute(document.FullName, view.OnOpen);
+            GEngineHelper.AddOnOpenActionToExecute(document.FullName, () =>
+            {
+                (document.Items.FirstOrDefault(item => item is GViewElement) as GViewElement)?.InitOnWhile();
+                view.OnOpen();
+            });
             ScrollViewer page = (ScrollViewer)tabItem.Content;
             if (page.IsLoaded)
                 GEngineHelper.ExecutePendingActions();

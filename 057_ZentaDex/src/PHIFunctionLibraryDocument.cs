@@ -8,8 +8,6 @@ using System.Runtime.Serialization;
 using Editors;
 using Kernel.Messages;
 using Kernel;
-using Kernel.InputOutput;
-using Kernel.Signal;
 using Kernel.Logic;
 using System.Xml.Serialization;
 #endregion

@@ -91,6 +91,11 @@ namespace ZentaDex
     /// </summary>
     public class PHIFunctionLibraryEditor : AbstractEditor
     {
+        public PHIFunctionLibraryEditor()
+            : base(new PHIFunctionLibraryDocumentFactory(), new PhiDockViews.PhiDockViewFactory())
+        {
+        }
+
         #region private static List<IDocument> m_lDocs;
 
         private static List<IDocument> m_lDocs;
@@ -205,12 +210,12 @@ namespace ZentaDex
             if (m_lDocs != null)
                 return m_lDocs;
             m_lDocs = new List<IDocument>();
-            // Every exported type marked with PHIFunctionLibraryAttribute becomes one read-only
+            // Every exported type marked with BriteDexAttribute becomes one read-only
             // document named "<TypeName>.plb" under this editor's path.
             var exportedTypes = GetType().Assembly.GetExportedTypes();
             foreach (var type in exportedTypes)
             {
-                var attrib = type.GetCustomAttributes(typeof (PHIFunctionLibraryAttribute), false);
+                var attrib = type.GetCustomAttributes(typeof (BriteDexAttribute), false);
                 if (attrib != null && attrib.Length > 0)
                 {
                     // The cast assumes m_docFactory is a PHIFunctionLibraryDocumentFactory; any
@@ -234,9 +239,9 @@ namespace ZentaDex
             // anything else yields null.
             if (path.ToUpper().Contains(Path.ToUpper()))
             {
-                // The file name maps to a type in the PHIFunctionLibrary.Libs namespace, looked up
+                // The file name maps to a type in the ZentaDex.Libs namespace, looked up
                 // without regard to case and without throwing. An unknown name returns null.
-                var type = GetType().Assembly.GetType(string.Format("PHIFunctionLibrary.Libs.{0}", Paths.GetNameFromPath(path)), false, true);
+                var type = GetType().Assembly.GetType(string.Format("ZentaDex.Libs.{0}", Paths.GetNameFromPath(path)), false, true);
                 if (type == null)
                     return null;
                 var lDoc = ((PHIFunctionLibraryDocumentFactory) m_docFactory).CreateDocFromClass(type);
@@ -323,7 +328,7 @@ namespace ZentaDex
             var exportedTypes = GetType().Assembly.GetExportedTypes();
             foreach (var type in exportedTypes)
             {
-                var attrib = type.GetCustomAttributes(typeof (PHIFunctionLibraryAttribute), false);
+                var attrib = type.GetCustomAttributes(typeof (BriteDexAttribute), false);
                 if (attrib != null && attrib.Length > 0)
                     m_lsPaths.Add(Paths.FormPath(Path, string.Format("{0}.{1}", type.Name, Extention)));
             }

@@ -11,10 +11,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 
 using Editors;
-using Editors.Images;
 
 using Kernel;
-using Kernel.Documents;
 using Kernel.Messages;
 using Kernel.Helpers;
 
@@ -24,7 +22,6 @@ using ZentaDex.DockableWindows;
 
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Folding;
-using ICSharpCode.AvalonEdit.Utils;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Rendering;
 using ICSharpCode.AvalonEdit.Highlighting;
@@ -53,7 +50,7 @@ namespace ZentaDex
 
         #region Private Fields
 
-        private ZentaDexDocument m_Document;
+        private PHIFunctionLibraryDocument m_Document;
 
         private FoldingManager foldingManager;
         private AbstractFoldingStrategy foldingStrategy;
@@ -79,7 +76,7 @@ namespace ZentaDex
 
         #region Initialization
 
-        public ZentaDexView(ZentaDexDocument document)
+        public ZentaDexView(PHIFunctionLibraryDocument document)
         {
             InitializeComponent();
 
@@ -336,7 +333,7 @@ namespace ZentaDex
             }
             set
             {
-                m_Document = (ZentaDexDocument)value;
+                m_Document = (PHIFunctionLibraryDocument)value;
             }
         }
 

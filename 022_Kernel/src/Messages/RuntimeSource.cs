@@ -127,6 +127,7 @@ namespace Kernel.Messages
         Internal,
         KERNEL,
         Kernel,
+        KRN = Kernel,
         LOG,
         Labels_Status,
         Language,

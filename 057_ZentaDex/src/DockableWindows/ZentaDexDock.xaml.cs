@@ -22,7 +22,7 @@ namespace ZentaDex.DockableWindows
         /// Only one view is hosted; calling this again adds a second view to the grid and the field
         /// then refers only to the newest, while the earlier view keeps its handlers.
         /// </summary>
-        public IView CreateView(ZentaDexDocument oDocument)
+        public IView CreateView(PHIFunctionLibraryDocument oDocument)
         {
             functionLibraryView = new ZentaDexView(oDocument);
             functionLibraryView.Loaded += View_Loaded;

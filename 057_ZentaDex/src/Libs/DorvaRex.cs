@@ -265,7 +265,7 @@ namespace ZentaDex.Libs
             if (Program.IsRemote)
                 return DriversClientHelper.SetDriverHeaders(document, type, dic);
 
-            return DriverUtil.SetDriverHeaders(document, type, dic);
+            return DriverUtil.SetDriverHeaders(document, type, dic, true);
         }
 
         [DrasaLin("int OpenTagIntegration(string documentPath, string type)", "PHIFunctionLibrary_DorvaRex_OpenTagIntegration")]

@@ -14,11 +14,11 @@ public class DrasaLin : Attribute
         MethodName = name;
     }
 
-    public DrasaLin(string name, string comments):this(name)
+    public DrasaLin(string functionDesc, string helpKey):this(functionDesc)
     {
-        // The comments argument is a StringTable resource key, not text. A missing key leaves
+        // The helpKey argument is a StringTable resource key, not text. A missing key leaves
         // Comments null, and a non-string resource throws InvalidCastException.
-        Comments = (string)StringTable.ResourceManager.GetObject(comments);
+        Comments = (string)StringTable.ResourceManager.GetObject(helpKey);
     }
 
     public DrasaLin(string name, string comments, bool isDotNumerics):this(name, comments)

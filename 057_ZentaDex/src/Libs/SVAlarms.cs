@@ -943,7 +943,7 @@ namespace ZentaDex.Libs
 
             // Filters added to this object are combined with And. Only Priority is added here;
             // with no priorities given, the filter has no entries.
-            Kernel.Alarm.AlarmHistFilter filter = new(Kernel.Alarm.AlarmOperator.And);
+            Kernel.Alarm.AlarmHistFilter filter = new(0);
 
             if (priorities.Count > 0)
             {

@@ -7,7 +7,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using LanguageEditor;
-using PhiInterfaces;
 using WPFHelpers;
 using LanguageHelper = Kernel.Helpers.LanguageHelper;
 using StringTable = ConfigSuite.Internationalization.StringTable;

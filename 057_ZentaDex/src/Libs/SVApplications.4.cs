@@ -6,11 +6,9 @@ using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
-using ZentaDex.BriteDex.Models;
 
 namespace ZentaDex.Libs
 {
-    [BriteDex]
     public abstract partial class SVApplications
     {
         /// <param name="senderEmail">The email address sending the message</param>

@@ -176,7 +176,7 @@ namespace ZentaDex.Libs
                 }
                 // Profile names are compared case-insensitively. If two profiles differ only in
                 // case, the first one listed is used.
-                var whatsapp = ProjectSettingsHandler.WhatsApps.FirstOrDefault(x => x.Name.ToLower() == alias.ToLower());
+                var whatsapp = ProjectSettingsHandler.WhatsApps.FirstOrDefault(x => x.Alias.ToLower() == alias.ToLower());
                 if (whatsapp == null)
                 {
                     var error = string.Format(StringTable.SVApplications_SendWhatsApp_Alias, alias);

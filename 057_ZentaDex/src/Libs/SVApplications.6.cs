@@ -10,16 +10,13 @@ using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
-using PhiFunctionLibraryAttributes;
-using ScriptAttributes;
 
 namespace ZentaDex.Libs {
     /// <summary>
     /// Every function here is static. The account functions choose between the local helper and the
     /// service client based on ViewerTagManager.IsRunning.
     /// </summary>
-    [BriteDex()]
-    public abstract class SVApplications {
+    public abstract partial class SVApplications {
 
         #region Email
 
@@ -232,7 +229,7 @@ namespace ZentaDex.Libs {
 
             try {
                 using var bitmap = new Bitmap(width, height);
-                using var g = Graphics.FromImage(bitmap);
+                using var g = System.Drawing.Graphics.FromImage(bitmap);
                 // Copies the screen area starting at (left, top) into the bitmap's origin, using
                 // the bitmap's width and height.
                 g.CopyFromScreen(left, top, 0, 0, bitmap.Size, CopyPixelOperation.SourceCopy);

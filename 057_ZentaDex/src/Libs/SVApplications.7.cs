@@ -1,18 +1,15 @@
 using ConfigSuite.Internationalization;
 using ConfigSuite.Notifications;
-using ConfigSuite.Properties;
 using ConfigSuite.RuntimeConfiguration;
 using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.ProjectInfo;
 using Kernel.Tag;
-using ZentaDex.Libs.Security;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Reflection;
-using Xml;
 using EmailSettings = ConfigSuite.ProjectSettings;
 using ProjectSettings = ConfigSuite.ProjectSettings;
 

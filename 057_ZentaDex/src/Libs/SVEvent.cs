@@ -4,7 +4,6 @@ using AlarmsEditor.Util;
 using Kernel.Alarm;
 using Kernel.Clients;
 using Kernel.Tag;
-using RendaLor.Interfaces;
 using EventsEditor.Utils;
 
 namespace ZentaDex.Libs;

@@ -361,21 +361,21 @@ public static class SVGraphics
     public static void ScreemOffset(System.Windows.Point p, GGroupScreen gs)
     {
         // Strict comparisons, so a point exactly on the area edge does not count as inside.
-        if (p.X < gs.Location.Left + gs.ContentControl.DesiredSize.Width
-          && p.X > gs.Location.Left
-          && p.Y < gs.Location.Top + gs.ContentControl.DesiredSize.Height
-          && p.Y > gs.Location.Top)
+        if (p.X < gs.Location._Left + gs.ContentControl.DesiredSize.Width
+          && p.X > gs.Location._Left
+          && p.Y < gs.Location._Top + gs.ContentControl.DesiredSize.Height
+          && p.Y > gs.Location._Top)
         {
             if (gs.HorizontalScroll.IsEnable)
             {
                 // Converts the point into the area's content coordinates: it adds the scroll
                 // position and removes the area's left edge. The cast needs the content to be a
                 // ScrollViewer whenever scrolling is enabled.
-                _offset[0] += ((System.Windows.Controls.ScrollViewer)gs.ContentControl.Content).HorizontalOffset - gs.Location.Left;
+                _offset[0] += ((System.Windows.Controls.ScrollViewer)gs.ContentControl.Content).HorizontalOffset - gs.Location._Left;
             }
             if (gs.VerticalScroll.IsEnable)
             {
-                _offset[1] += ((System.Windows.Controls.ScrollViewer)gs.ContentControl.Content).VerticalOffset - gs.Location.Top;
+                _offset[1] += ((System.Windows.Controls.ScrollViewer)gs.ContentControl.Content).VerticalOffset - gs.Location._Top;
             }
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Kernel.Attributes;
 using RecipeEditor;
 using RecipeEditor.Utils;
 using Kernel.AppClient;
@@ -128,9 +127,9 @@ namespace ZentaDex.Libs
             // Defaults: not saved, no tags, path treated as relative. The remote helper takes the
             // save mode as an int, the local one as the enum.
             if (RuntimeConfiguration.Program.IsRemote)
-                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.NotSaved, new string[] { }, true);
+                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.File, new string[] { }, true);
             else
-                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.NotSaved, new string[] { }, true);
+                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.File, new string[] { }, true);
         }
 
         [DrasaLin("bool CreateRecipe(string recipeName, string filePath, List<string> tags)", "ZentaDex_PHIRecipe_CreateRecipe1")]
@@ -139,9 +138,9 @@ namespace ZentaDex.Libs
             // tags must not be null; ToArray is called on it directly and would throw. An empty
             // list creates a recipe with no tags.
             if (RuntimeConfiguration.Program.IsRemote)
-                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.NotSaved, tags.ToArray(), true);
+                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.File, tags.ToArray(), true);
             else
-                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.NotSaved, tags.ToArray(), true);
+                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.File, tags.ToArray(), true);
         }
 
         [DrasaLin("bool CreateRecipe(string recipeName, string filePath, bool isRelative)", "ZentaDex_PHIRecipe_CreateRecipe2")]
@@ -150,9 +149,9 @@ namespace ZentaDex.Libs
             // Same defaults as the two-argument overload, except the caller decides whether
             // pathRpf is relative.
             if (RuntimeConfiguration.Program.IsRemote)
-                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.NotSaved, new string[] { }, isRelative);
+                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.File, new string[] { }, isRelative);
             else
-                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.NotSaved, new string[] { }, isRelative);
+                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.File, new string[] { }, isRelative);
         }
 
         [DrasaLin("bool CreateRecipe(string recipeName, string filePath, List<string> tags, bool isRelative)", "ZentaDex_PHIRecipe_CreateRecipe3")]
@@ -160,9 +159,9 @@ namespace ZentaDex.Libs
         {
             // Same null rule for tags as above; save mode stays not saved.
             if (RuntimeConfiguration.Program.IsRemote)
-                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.NotSaved, tags.ToArray(), isRelative);
+                return RecipeClientHelper.CreateRecipe(recipeName, pathRpf, (int)RecipeSaveMode.File, tags.ToArray(), isRelative);
             else
-                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.NotSaved, tags.ToArray(), isRelative);
+                return RecipeUtil.CreateRecipe(recipeName, pathRpf, RecipeSaveMode.File, tags.ToArray(), isRelative);
         }
 
         /// <summary>
@@ -172,12 +171,12 @@ namespace ZentaDex.Libs
         public static bool CreateRecipe(string recipeName, string pathRpf, List<string> tags, bool isRelative, int saveMode)
         {
             //protect from bad value bottom of range
-            if (saveMode != (int)RecipeSaveMode.Saved)
+            if (saveMode != (int)RecipeSaveMode.XML)
             {
-                // Any value other than Saved, including negatives or numbers past the enum,
-                // becomes NotSaved, so the enum cast below always yields a defined member.
-                // Example: 7 becomes NotSaved, and only the exact Saved value survives.
-                saveMode = (int)RecipeSaveMode.NotSaved;
+                // Any value other than XML, including negatives or numbers past the enum,
+                // becomes File, so the enum cast below always yields a defined member.
+                // Example: 7 becomes File, and only the exact XML value survives.
+                saveMode = (int)RecipeSaveMode.File;
             }
             // Remote receives the already clamped int; local receives it cast back to
             // RecipeSaveMode.

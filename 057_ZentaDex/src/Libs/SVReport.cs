@@ -1,4 +1,3 @@
-using Kernel.Attributes;
 using Kernel.AppClient;
 
 namespace ZentaDex.Libs

@@ -2,7 +2,6 @@ using System;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using DatabaseEditor;
-using DatabaseEditor.ConfigurationHelper;
 using Kernel;
 using Kernel.AppClient;
 using Kernel.Helpers; 

@@ -7,13 +7,11 @@ using Graphics.Objects;
 using GraphicsEngine;
 using Kernel;
 using Kernel.AppClient;
-using Kernel.Context;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Security;
 using Kernel.Tag;
 using Microsoft.VisualBasic;
-using PHIFunctionLibrary.Tag;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Metrics;
@@ -23,7 +21,6 @@ using System.Net.Mail;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Runtime;
 
 namespace ZentaDex.Libs
 {

@@ -1,4 +1,3 @@
-using ZentaDex.Libs.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

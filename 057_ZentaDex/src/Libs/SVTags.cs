@@ -11,7 +11,6 @@ namespace ZentaDex.Libs
     using Kernel.Messages;
     using Kernel.Tag;
     using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
-    using Tag = Kernel.Tag.Tag;
     using ViewerTagManager = Kernel.Tag.ViewerTagManager;
 
     /// <summary>
@@ -161,7 +160,7 @@ namespace ZentaDex.Libs
                 return;
             }
 
-            ViewerTagManager.ClearDynamicVector(tagName);
+            ViewerTagManager.ClearDynamicVector(tagName, false);
         }
 
         /// <summary>
@@ -176,7 +175,7 @@ namespace ZentaDex.Libs
         {
             if (ViewerTagManager.IsRunning)
             {
-                ViewerTagManager.RemoveTagFromDynamicVector(tagName, index);
+                ViewerTagManager.RemoveTagFromDynamicVector(tagName, index, false);
                 return;
             }
 
@@ -263,7 +262,7 @@ namespace ZentaDex.Libs
 
             if (ViewerTagManager.IsRunning)
             {
-                result = ViewerTagManager.CopyDataTypes(tagToCopy, tagToPaste);
+                result = ViewerTagManager.CopyDataTypes(tagToCopy, tagToPaste, false);
             }
             else
             {

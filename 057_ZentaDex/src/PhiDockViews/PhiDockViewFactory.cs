@@ -9,12 +9,12 @@ internal class PhiDockViewFactory : IViewFactory
 {
     public IView Create(ref IDocument document)
     {
-        PHIFunctionLibraryDock pHIDockingView = new PHIFunctionLibraryDock();
+        ZentaDexDock pHIDockingView = new ZentaDexDock();
         // Any document that is not a PHIFunctionLibraryDocument is passed on as null by the
         // as-cast.
         pHIDockingView.CreateView(document as PHIFunctionLibraryDocument);
         return pHIDockingView;
     }
 
-    public Type ViewType => typeof(PHIFunctionLibraryDock);
+    public Type ViewType => typeof(ZentaDexDock);
 }

@@ -7,32 +7,10 @@ using Kernel;
 using Kernel.AppClient;
 using Kernel.Tag;
 using Kernel.Logic;
-using Kernel.Config;
-using Kernel.ModelObjects;
 using Graphics;
 using Graphics.Objects.ScriptObjects;
-using PHILogging;
-using PHIBase;
-using PHIBase.Persistence;
-using PHIDatabaseProxy;
-using PHIDatabaseLib;
-using PHIDatabaseProcedures;
-using PHIDatabaseManager;
 using ZentaDex;
 using ZentaDex.Libs;
-using ZentaDex.Libs.Query;
-using ZentaDex.Libs.External;
-using ZentaDex.Libs.Contract;
-using SVFunctionLibrary;
-using SmartViewStandardLib;
-using SmartViewStandardLib.Action;
-using SmartViewStandardLib.Condition;
-using SmartViewStandardLib.Data;
-using SmartViewStandardLib.FileSystem;
-using SmartViewStandardLib.Function;
-using SmartViewStandardLib.System.Xml;
-using SmartView.CustomLogic.Functions;
-using SmartView.CustomLogic.FunctionProxy;
 
 namespace SmartView.CustomLogic
 {

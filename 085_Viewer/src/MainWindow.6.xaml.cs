@@ -3,6 +3,7 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
 using Kernel.Messages;
+using ZentaDex.Libs;
 using System;
 using System.Linq;
 using System.Windows;
@@ -157,7 +158,7 @@ namespace Viewer
             if(curr!=null)
             {
                 // The clicked item's text is passed as the language name.
-                LanguageHelper.SetSelectedLanguage(curr.Text);
+                SVApplications.SetLanguage(curr.Text);
             }
         }
 

@@ -55,7 +55,7 @@ namespace CustomLogic.Tests
             compiler.Units.AddRange(units);
             // The generated source imports the function library and the language editor, which
             // are installed beside the program and are not built from this repository.
-            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+            compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { }");
             return compiler;
         }
 

@@ -71,7 +71,7 @@ namespace CustomLogic.Tests
             // language editor the header imports are installed beside the program, not built here.
             compiler.AdditionalHeaders = compiler.AdditionalHeaders.Concat(source.Substring(0, source.IndexOf("namespace"))
                 .Split('\n').Where(l => l.StartsWith("using ")).Select(l => l.Trim().Substring(6).TrimEnd(';'))).ToArray();
-            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+            compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { }");
             compiler.Name = "MultiStateAlarmPump01";
             compiler.Path = folder;
             compiler.Units.Add(members);

@@ -13,7 +13,7 @@ using Xunit;
 
 // The compiler's generated source imports the function library (SVFunctionLibrary.dll, installed beside the
 // program); on Linux it references the test host's assemblies, so this one stands in for it.
-namespace PHIFunctionLibrary.Libs
+namespace ZentaDex.Libs
 {
     internal static class InstalledLibrary
     {

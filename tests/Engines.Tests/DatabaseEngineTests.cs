@@ -16,7 +16,7 @@ using Program = ConfigSuite.RuntimeConfiguration.Program;
 // The document's library (its enable expressions, compiled at run time) imports the function library and the
 // language editor, installed beside the program; on Linux the compiler references the test host's assemblies,
 // so these stand in for them.
-namespace PHIFunctionLibrary.Libs
+namespace ZentaDex.Libs
 {
     internal static class DatabaseEngineTestsLibrary
     {

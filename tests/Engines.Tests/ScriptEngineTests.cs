@@ -12,7 +12,7 @@ using Xunit;
 
 // The services library imports the function library and the language editor, installed beside the
 // program; on Linux the compiler references the test host's assemblies, so these stand in for them.
-namespace PHIFunctionLibrary.Libs
+namespace ZentaDex.Libs
 {
     internal static class ScriptEngineTestsLibrary
     {

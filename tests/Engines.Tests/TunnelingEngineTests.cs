@@ -12,7 +12,7 @@ using Xunit;
 // The generated source of the links' library imports the function library (SVFunctionLibrary.dll) and the
 // language editor's library, installed beside the program; on Linux the compiler references the test host's
 // assemblies, so these namespaces stand in for them.
-namespace PHIFunctionLibrary.Libs
+namespace ZentaDex.Libs
 {
     internal static class TunnelingEngineTestsImport
     {

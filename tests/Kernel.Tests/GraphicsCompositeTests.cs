@@ -45,7 +45,7 @@ namespace Kernel.Tests
             compiler.Name = "Screen1";
             compiler.Path = folder;
             compiler.Units.Add(unit);
-            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+            compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { }");
 
             Assert.True(compiler.Compile(false), string.Join("\n", compiler.Errors));
             Assert.True(compiler.Load());

@@ -86,7 +86,7 @@ namespace Kernel.Tests
             compiler.Units.Add(unit);
             // The generated source imports the function library and the language editor, which
             // are installed beside the program and are not built from this repository.
-            compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+            compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { }");
             return compiler;
         }
 

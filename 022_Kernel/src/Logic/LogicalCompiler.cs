@@ -127,7 +127,7 @@ namespace Kernel.Logic
                 customPageCode.AppendLine("using Kernel;");
                 customPageCode.AppendLine("using Kernel.Tag;");
                 customPageCode.AppendLine("using Kernel.Logic;");
-                customPageCode.AppendLine("using PHIFunctionLibrary.Libs;");
+                customPageCode.AppendLine("using ZentaDex.Libs;");
                 customPageCode.AppendLine("using System.Collections.Generic;");
                 customPageCode.AppendLine("using ServiceCommonTypes.Tags;");
                 customPageCode.AppendLine("using System.Linq;");

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ConfigSuite.Notifications;
+using ConfigSuite.ProjectSettings;
+using Kernel.Alarm;
+using Kernel.Engine;
+using Kernel.Helpers;
+using Kernel.Logic;
+using Kernel.Tag;
+using Xunit;
+using ZentaDex;
+using ZentaDex.Libs;
+
+namespace ZentaDex.Tests
+{
+    /// <summary>
+    /// 057's function libraries as a script calls them where no viewer runs (the runtime): compiled by
+    /// the Kernel's compiler, whose generated source imports ZentaDex.Libs, on tags of a TagManager,
+    /// with the project's mail settings pointed at a local SMTP listener; and the studio's listing of
+    /// the libraries (PHIFunctionLibraryEditor), without its WPF view.
+    /// </summary>
+    [Collection("TagManager")]
+    public class FunctionLibrariesTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "zentadex-" + Guid.NewGuid().ToString("N"));
+
+        private readonly string projectPath = Paths.ProjectPath;
+
+        public FunctionLibrariesTests()
+        {
+            Directory.CreateDirectory(folder);
+            Paths.ProjectPath = folder + Path.DirectorySeparatorChar;
+            TagManager.Reset();
+            TagManager.CreateManager("Plant", false).FilePath = Path.Combine(folder, "Plant.tg");
+            TagManager.CreateTag("Plant", "Level", "Float");
+            TagManager.CreateTag("Plant", "Root", "Float");
+            TagManager.CreateTag("Plant", "Copy", "Float");
+            TagManager.CreateTag("Plant", "Count", "Integer");
+            TagManager.CreateTag("Plant", "Name", "String");
+            TagManager.CreateTag("Plant", "Recipient", "String");
+            TagManager.CreateTag("Plant", "Sent", "Boolean");
+        }
+
+        public void Dispose()
+        {
+            ProjectSettingsHandler.CloseProjectSettings(false);
+            TagManager.Reset();
+            Paths.ProjectPath = projectPath;
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+                // The runtime log (RuntimeLogger, in the project's Logs folder) is written in the background.
+            }
+        }
+
+        private class LogicEngine : AbstractEngine
+        {
+            public override string EngineName => "Logic";
+        }
+
+        private static object Value(string tag) => TagManager.GetITag(tag).Value.Value;
+
+        /// <summary>The project's mail settings with one account, "Plant", sending through the listener.</summary>
+        private void MailSettings(SmtpListener listener)
+        {
+            ProjectSettingsHandler.newProjectSettings(Path.Combine(folder, "project.xml"));
+            ProjectSettingsHandler.Emails = new List<EmailSetting>
+            {
+                new EmailSetting { Alias = "Plant", Email = "plant@example.com", Password = "secret", DisplayName = "Plant", SmtpClientHost = "127.0.0.1", SmtpClientPort = listener.Port },
+            };
+        }
+
+        [Fact]
+        public void AScriptCallsTheLibrariesOnTheTagsAndSendsAnEmail()
+        {
+            using SmtpListener listener = new SmtpListener();
+            MailSettings(listener);
+            TagManager.GetITag("Level").Value.Value = 16.0;
+            TagManager.GetITag("Count").Value.Value = 7;
+            // An "@" in the script's text is a tag reference, so the address comes from a tag.
+            TagManager.GetITag("Recipient").Value.Value = "ops@example.com";
+
+            ILogicalUnit script = new LogicalFactory().CreateUnit("Report", false);
+            script.SourceCode =
+                "@Root = SVMath.Sqrt(@Level);\n" +
+                "@Name = SVString.PadLeft(SVString.Concat(@Count), 3, '0');\n" +
+                "SVTags.ChangeTagProperty(\"Count\", 8);\n" +
+                "@Copy = (double)SVTags.GetValue(\"Level\");\n" +
+                "SVAlarms.EnableHi(\"Level\", 10, \"Level high\", 3);\n" +
+                "SVFile.Create(\"report.txt\");\n" +
+                "SVFile.Write(\"report.txt\", \"Level \" + @Level);\n" +
+                "@Sent = SVApplications.SendEmail(\"Plant\", @Recipient, \"Report \" + @Name, SVFile.ReadBuffer(\"report.txt\"));\n";
+            ILogicalCompiler compiler = new LogicalFactory().CreateCompiler(true);
+            compiler.Name = "Service";
+            compiler.Path = folder;
+            compiler.Units.Add(script);
+            compiler.AdditionalSourceCode.Add("namespace LanguageEditor { }");
+
+            Assert.True(compiler.Compile(false), string.Join("\n", compiler.Errors.Select(e => e.Error)));
+            Assert.True(compiler.Load());
+            script.Subscribe(new LogicEngine(), null, 1, true);
+            script.Execute();
+
+            Assert.Equal(4.0, Convert.ToDouble(Value("Root")));
+            Assert.Equal("007", Value("Name"));
+            Assert.Equal(8, Convert.ToInt32(Value("Count")));
+            Assert.Equal(16.0, Convert.ToDouble(Value("Copy")));
+            Assert.Equal("Active", TagManager.GetTagAlarmStatus("Level", "Hi"));
+            Assert.Equal("Level 16", File.ReadAllText(Path.Combine(folder, "report.txt")));
+            Assert.True((bool)Value("Sent"));
+            SmtpListener.Mail mail = Assert.Single(listener.Mails);
+            Assert.Equal("Report 007", mail.Subject);
+            Assert.Contains("<ops@example.com>", mail.Recipients);
+        }
+    }
+}

@@ -117,5 +117,103 @@ namespace ZentaDex.Tests
             Assert.Equal("Report 007", mail.Subject);
             Assert.Contains("<ops@example.com>", mail.Recipients);
         }
+
+        [Fact]
+        public void MathAndStringFunctionsGiveTheirValuesAndAnAreaOfABadSideIsMinusOne()
+        {
+            Assert.Equal(3.0, SVMath.Sqrt(9));
+            Assert.Equal(12.0, SVMath.TriangleArea(4, 6));
+            Assert.Equal(-1, SVMath.SquareArea(-2));
+            Assert.Equal(-1, SVMath.SquareArea(double.NaN));
+            Assert.Equal(-1, SVMath.TriangleArea(double.PositiveInfinity, 0));
+
+            Assert.Equal("123", SVString.Concat(new[] { 1, 2, 3 }));
+            Assert.Equal("1.52", SVString.Concat(new List<double> { 1.5, 2 }));
+            Assert.Equal("00042", SVString.PadLeft("42", 5, '0'));
+        }
+
+        [Fact]
+        public void TagsAreReadWrittenCopiedAndTheirDynamicVectorsGrowAndShrinkByName()
+        {
+            TagManager.CreateDynamicTag("Plant", "Queue", "Float");
+            TagManager.GetITag("Level").Value.Value = 2.5;
+
+            SVTags.ChangeTagProperty("Count", 12);
+            SVTags.ChangeTagPropertyUserFunction(new Dictionary<string, object> { { "Level.Description", "Tank level" } });
+            Assert.Equal(12, Convert.ToInt32(SVTags.GetValue("Count")));
+            Assert.Equal("Tank level", TagManager.GetITag("Level").Description.Value);
+            Assert.Null(SVTags.GetValue("Missing"));
+
+            SVTags.CopyDataTypes("Level", "Copy");
+            SVTags.CopyDataTypes("Level", "Name");
+            Assert.Equal(2.5, Convert.ToDouble(Value("Copy")));
+            Assert.Equal("", Convert.ToString(Value("Name")));
+
+            Assert.Equal(0, SVTags.AddDynamicTag("Queue", "Value", 4.5));
+            Assert.Equal(1, SVTags.AddDynamicTag("Queue"));
+            Assert.Equal(2, SVTags.DynamicLength("Queue"));
+            Assert.Equal(4.5, Convert.ToDouble(TagManager.GetPropertyFromName("Queue[0]").Value));
+            Assert.Equal(new[] { "Queue[0]", "Queue[1]" }, TagManager.GetTagAllMembers("Queue"));
+            SVTags.RemoveDynamicTag("Queue", 0);
+            Assert.Equal(1, SVTags.DynamicLength("Queue"));
+            SVTags.ClearDynamicTag("Queue");
+            Assert.Equal(0, SVTags.DynamicLength("Queue"));
+            Assert.Equal(-1, SVTags.AddDynamicTag("Level"));
+        }
+
+        [Fact]
+        public void AlarmsFollowTheValueAndTheirTagsAreFoundByStateUntilDisabled()
+        {
+            SVAlarms.EnableHi("Level", 10, "Level high", 3);
+            SVAlarms.EnableLo("Count", 0);
+            TagManager.GetITag("Count").Value.Value = 5;
+
+            TagManager.GetITag("Level").Value.Value = 16.0;
+            Assert.Equal(new[] { "Plant/Level" }, SVAlarms.GetAllAlarmedTags());
+            Assert.Empty(SVAlarms.GetAllAlarmedTags(null, new List<string> { "Lo" }, 0));
+            Assert.Equal(new[] { "Hi" }, SVAlarms.GetTagAlarmsByState("Level", (int)EnumAlarmState.Active));
+            Assert.Empty(SVAlarms.GetAllAcknowledgedTags());
+
+            SVAlarms.Ack("Level", new List<string> { "Hi" });
+            Assert.Equal("ActiveAck", SVAlarms.GetTagAlarmStatus("Level", "Hi"));
+            Assert.Equal(1, SVAlarms.GetAcknowledgedTagsNumber());
+            Assert.Equal(1, SVAlarms.GetAlarmedTagsNumber());
+
+            TagManager.GetITag("Level").Value.Value = 5.0;
+            Assert.Equal(0, SVAlarms.GetAlarmedTagsNumber());
+            Assert.Equal(new[] { "Plant/Level" }, SVAlarms.GetAllNormalizedTags());
+            Assert.Contains("Hi;3;Level high", SVTags.GetAlarmInfo("Level"));
+
+            SVAlarms.DisableHi("Level");
+            Assert.Equal("", SVAlarms.GetTagAlarmStatus("Level", "Hi"));
+            Assert.Empty(SVAlarms.GetAllNormalizedTags());
+        }
+
+        [Fact]
+        public void AnUnknownAccountOrAMissingAttachmentSendsNothing()
+        {
+            using SmtpListener listener = new SmtpListener();
+            MailSettings(listener);
+
+            Assert.False(SVApplications.SendEmail("Other", "ops@example.com", "Report", "Text"));
+            Assert.False(SVApplications.SendEmail("Plant", "ops@example.com", "Report", "Text", Path.Combine(folder, "missing.pdf")));
+            Assert.False(SVApplications.SendWhatsApp("Plant", "+15550100", "Text"));
+            Assert.Empty(listener.Mails);
+        }
+
+        [Fact]
+        public void TheStudioListsALibraryWithItsFunctionsAndTheirHelpTexts()
+        {
+            PHIFunctionLibraryEditor editor = new PHIFunctionLibraryEditor();
+
+            PHIFunctionLibraryDocument math = (PHIFunctionLibraryDocument)editor.CreateDocument(Path.Combine(editor.Path, "SVMath.plb"));
+
+            PHIFunctionLibraryElement sqrt = Assert.Single(math.FunctionLibraryElements, e => e.Signature == "double Sqrt(double d)");
+            Assert.Contains("Phi function library phi math sqrt", sqrt.Code);
+            Assert.Contains("double Sqrt(double d)", math.SourceCode);
+            // The numeric library's functions are listed only while a project uses it.
+            Assert.DoesNotContain(math.FunctionLibraryElements, e => e.Signature.StartsWith("Matrix "));
+            Assert.Null(editor.CreateDocument(Path.Combine(editor.Path, "SVNothing.plb")));
+        }
     }
 }

@@ -343,22 +343,27 @@ namespace Kernel.Tag
         public static List<string> GetTagAllMembers(string tagName)
         {
             List<string> members = new List<string>();
-            ITypeString found = GetRuntimeTagFromTagName(tagName);
+            AddMembers(tagName, GetRuntimeTagFromTagName(tagName), members);
+            return members;
+        }
+
+        private static void AddMembers(string name, ITypeString found, List<string> members)
+        {
             if (found is AbstractVector vector)
             {
-                for (int i = 0; i < vector.Count; i++)
-                    members.AddRange(GetTagAllMembers(tagName + "[" + i + "]"));
+                List<AbstractTypeString> elements = vector.GetTags() ?? new List<AbstractTypeString>();
+                for (int i = 0; i < elements.Count; i++)
+                    AddMembers(name + "[" + i + "]", elements[i], members);
             }
             else if (found is TagManager manager && manager.GetParent() != null)
             {
                 foreach (ITypeString child in manager.Tags.OfType<ITypeString>())
-                    members.AddRange(GetTagAllMembers(tagName + "." + child.AtomicName));
+                    AddMembers(name + "." + child.AtomicName, child, members);
             }
             else if (found != null)
             {
-                members.Add(tagName);
+                members.Add(name);
             }
-            return members;
         }
 
         /// <summary>The names of the tags of a tag document.</summary>

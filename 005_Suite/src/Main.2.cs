@@ -51,7 +51,7 @@ using OPCUAClientEditor;
 using OutputTabs;
 using ReportEditor;
 using ScriptEditor;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using Suite.Controls.AlarmSimulationProperty;
 using Suite.Controls.Output;
 using Suite.Controls.Tool;

@@ -40,7 +40,7 @@ using Kernel.Tag;
 
 using ServiceCommonTypes.Tags;
 
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 
 using Suite.Commands.CustomCommands;
 using Suite.Controls.RibbonControls;

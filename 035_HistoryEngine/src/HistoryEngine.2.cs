@@ -14,7 +14,6 @@ using System.Linq;
 using Editors;
 using WebAppServerApi.Controllers;
 using WPFHelpers;
-using SVFunctionLibrary;
 namespace HistoryEngine
 {
     public partial class HistoryEngine : AbstractEngine

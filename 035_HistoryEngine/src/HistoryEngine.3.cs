@@ -12,7 +12,7 @@ using Kernel;
 using Kernel.Engine;
 using GrpcService;
 using WebAppServerApi;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 
 namespace HistoryEngine
 {

@@ -10,7 +10,7 @@ using Kernel.Helpers;
 using Kernel.History;
 using Kernel.Messages;
 using Kernel.Tag;
-using RENRIVANFunctionLibrary.Libs;
+using ZentaDex.Libs;
 using WebAppServerApi.Controllers;
 
 namespace HistoryEngine

@@ -3,7 +3,6 @@ using Graphics.Objects.ScriptObjects;
 using Kernel.Tag;
 using ZentaDex.Libs;
 using SmartView.CustomLogic.UserFunction;
-using SVFunctionLibrary;
 using System;
 using System.Linq;
 using static ZentaDex.Libs.SVApplications;

@@ -4,7 +4,6 @@ using Graphics.Objects.ScriptObjects;
 using Kernel.Tag;
 using Kernel.Logic;
 using System.Linq;
-using SVFunctionLibrary;
  using ZentaDex.Libs;
 
 namespace SmartView.CustomLogic

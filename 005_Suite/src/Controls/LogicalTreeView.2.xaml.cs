@@ -19,7 +19,7 @@ using RuleBasedSystemEditor;
 using ScriptEditor;
 using Suite.Dock;
 using Suite.Starters;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System;
 using System.IO;
 using System.Linq;

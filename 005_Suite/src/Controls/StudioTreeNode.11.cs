@@ -41,7 +41,7 @@ using Suite.Export;
 using Suite.Properties;
 using Suite.Utils;
 using Suite.Windows;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -24,7 +24,7 @@ using Suite.Helpers;
 using Suite.HelperTypes.Projects;
 using Suite.HelperTypes.TreeView;
 using Suite.Forms.RegistrationPrivileges;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System;
 using System.ComponentModel;
 using System.IO;

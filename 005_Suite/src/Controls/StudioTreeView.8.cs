@@ -20,7 +20,7 @@ using DriverEditor;
 using AlarmsEditor;
 using HistoryEditor;
 using FunctionLibrary;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using Editors;
 using TagsEditor;
 using ReportEditor;

@@ -127,7 +127,6 @@ namespace Kernel.Messages
         Internal,
         KERNEL,
         Kernel,
-        KRN = Kernel,
         LOG,
         Labels_Status,
         Language,
@@ -266,6 +265,7 @@ namespace Kernel.Messages
         server,
         transaction,
         version,
-        worker
+        worker,
+        KRN
     }
 }

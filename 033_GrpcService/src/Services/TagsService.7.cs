@@ -2,7 +2,7 @@ using Grpc.Core;
 using GrpcProto.Protos;
 using System;
 using System.Linq;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System.IO.Compression;
 using ProtoBuf;
 using Kernel.Tag;

@@ -8,7 +8,7 @@ using RuleBasedSystemEditor.Controls;
 using RuleBasedSystemEditor.Mementos;
 using RuleBasedSystemEditor.Objects.Properties;
 using RuleBasedSystemEditor.Properties;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System;
 using System.Collections;
 using System.ComponentModel;

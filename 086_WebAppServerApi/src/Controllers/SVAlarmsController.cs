@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using RENRIVANFunctionLibrary.Libs;
+using ZentaDex.Libs;
 using WebAppServerApi.Models;
 using WebAppServerApi.Helpers;
 using Kernel.Alarm;

@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
-using RENRIVANFunctionLibrary.Libs;
+using ZentaDex.Libs;
 using System;
 using System.IO;
 using System.Linq;

@@ -7,7 +7,7 @@ using Microsoft.Win32;
 using RuleBasedSystemEditor.Controls.ActionsControls;
 using RuleBasedSystemEditor.Properties;
 using RuleBasedSystemEditor.Windows;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 
 using System.IO;
-using SVFunctionLibrary;
+using ZentaDex.Libs;
 using SVFunctionLibrary.Base;
 using Kernel.Data.Evaluator;
 using System.Linq;

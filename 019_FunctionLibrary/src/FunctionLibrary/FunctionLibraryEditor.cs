@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Imaging;
 using System.Linq;
-using Kernel.Services;
 using System;
 using static FunctionLibrary.FunctionLibraryManager;
 using WPFHelpers;
@@ -20,6 +19,10 @@ namespace FunctionLibrary
     public class FunctionLibraryEditor : AbstractEditor
     {
         private FunctionLibraryManager functionLibraryManager;
+
+        public FunctionLibraryEditor() : base(new FunctionLibraryDocumentFactory(), new FunctionLibraryEditors.FunctionLibraryViewFactory())
+        {
+        }
 
         public override BitmapImage DocumentIcon
         {

@@ -7,28 +7,17 @@ using System.IO;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
-using Editors.FunctionLibrary;
-using Editors.Impl;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Logic;
-using Kernel.Parsing;
-using Kernel.Processing;
 using Kernel.Messages;
 using System.Text.RegularExpressions;
 using System.Windows;
 using Editors.Controls.Validation;
 using System.Threading;
-using Editors.DataSourceEditor;
 using Microsoft.CodeAnalysis.Emit;
-using Editors.MapEditor;
-using Editors.DimensionBuilderEditor;
-using Editors.LinkM;
 using System.Windows.Forms;
-using Editors.Rpt;
 using System.CodeDom.Compiler;
-using Editors.Shrd.Helpers;
-using ConfigSuite.Settings;
 
 namespace FunctionLibrary
 {

@@ -1,9 +1,7 @@
 using ConfigSuite.ProjectSettings;
 using FunctionLibrary.Dialogs;
 using FunctionLibrary.DockableWindows;
-using Kernel.Delegates;
 using Kernel.Helpers;
-using Kernel.Interfaces;
 using System;
 using System.IO;
 using System.Linq;
@@ -20,7 +18,7 @@ namespace FunctionLibrary
     {
         #region Public Attibutes
 
-        private void CheckCancellation(CancellationTokenSource tokenSource)
+        private void ThrowIfCancelled(CancellationTokenSource tokenSource)
         {
             // A null source means the work cannot be cancelled.
             if (tokenSource is null)
@@ -127,7 +125,7 @@ namespace FunctionLibrary
             }
         }
 
-        private void OnTextEntered(
+        private void textEditor_TextEntering(
             object sender,
             TextCompositionEventArgs e) 
         {
@@ -177,7 +175,7 @@ namespace FunctionLibrary
             set { }
         }
 
-        private void OnDocumentPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnUpdateEditorHandler(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // IsToolbarVisible is derived from IsSubscribed, so it has to be re-notified whenever
             // IsSubscribed changes.

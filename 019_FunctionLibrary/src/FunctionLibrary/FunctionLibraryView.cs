@@ -13,15 +13,12 @@ using Kernel;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.Win32;
-using static ConfigSuite.GeneratorCommons.ScriptingHelpers;
 using ConfigSuite.Internationalization;
 using Editors.Controls.Validation;
 using WPFHelpers.Utils;
 using Editors.Controls;
-using Editors.Tools;
 using ICSharpCode.AvalonEdit.Editing;
 using System.ComponentModel.Design;
-using Editors.Controls.AvalonEdit;
 
 namespace FunctionLibrary
 {

@@ -1,6 +1,5 @@
 #pragma warning disable
 
-using FunctionLibrary.Verifier;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
 using WPFHelpers.Utils;
-using ConfigSuite.Controllers;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace FunctionLibrary

@@ -100,9 +100,9 @@ namespace FunctionLibrary
 				foreach (var lib in ProjectSettingsHandler.ScriptReferences)
 				{
 					if (string.IsNullOrEmpty(lib.Value))
-						sb.AppendLine(string.Format("using {0};", Path.GetFileNameWithoutExtension(lib.Key)));
+						sb.AppendLine(string.Format("using {0};", System.IO.Path.GetFileNameWithoutExtension(lib.Key)));
 					else
-						sb.AppendLine(string.Format("using {0} = {1};", lib.Value, Path.GetFileNameWithoutExtension(lib.Key)));
+						sb.AppendLine(string.Format("using {0} = {1};", lib.Value, System.IO.Path.GetFileNameWithoutExtension(lib.Key)));
 				}
 
 				if (ProjectSettingsHandler.UseNumericDll && File.Exists(Paths.DotNumericsPath))
@@ -262,7 +262,7 @@ namespace FunctionLibrary
 			List<string> oMethodsReferenced = new List<string>();
 			// The temp file name has "tmp" replaced by "dll", so the compiled image is written to
 			// a separate path. A "tmp" elsewhere in the path is replaced as well.
-			var fi = new FileInfo(Path.GetTempFileName()).FullName.Replace("tmp", "dll");
+			var fi = new FileInfo(System.IO.Path.GetTempFileName()).FullName.Replace("tmp", "dll");
 			var src = BuildCode(_name == null ? "Tmp" : _name, null);
 
 			EmitResult result;

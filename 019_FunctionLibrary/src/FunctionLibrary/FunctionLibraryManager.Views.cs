@@ -30,7 +30,7 @@ namespace FunctionLibrary
             public object CallingObj;
         }
 
-        public static Dictionary<int, FunctionLibraryView> m_oViews = new Dictionary<int, FunctionLibraryView>();
+        public static Dictionary<int, Editors.IView> m_oViews = new Dictionary<int, Editors.IView>();
 
         public static Dictionary<int, CompiledUnit> CompiledUnits = new Dictionary<int, CompiledUnit>();
 

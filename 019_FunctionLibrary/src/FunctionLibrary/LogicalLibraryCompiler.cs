@@ -93,8 +93,10 @@ namespace FunctionLibrary
 				sb.AppendLine("using System.Text;");
 				sb.AppendLine("using System.Text.RegularExpressions;");
 				sb.AppendLine("using System.Windows;");
-				sb.AppendLine("using System.Windows.Forms;");
-				sb.AppendLine("using PHIFunctionLibrary.Libs;");
+				// Windows Forms is referenced on Windows only (LogicalFactory), as the script header takes it.
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+					sb.AppendLine("using System.Windows.Forms;");
+				sb.AppendLine("using ZentaDex.Libs;");
 				// A reference with an empty value becomes a plain using of the file name without
 				// its extension. Otherwise the value is used as an alias for it.
 				foreach (var lib in ProjectSettingsHandler.ScriptReferences)
@@ -197,7 +199,6 @@ namespace FunctionLibrary
 							// appended for this unit.
 							lineCount += GetLineCount(tmp) + 1;
 							sb.AppendLine(tmp);
-							continue;
 						}
 						catch (Exception e)
 						{
@@ -212,7 +213,8 @@ namespace FunctionLibrary
 					}
 					// A unit already listed in errorUnits is compiled with its DefaultCode, so one
 					// broken unit does not block the build of the others.
-					sb.AppendLine(_units[i].DefaultCode);
+					else
+						sb.AppendLine(_units[i].DefaultCode);
 				}
 				catch (ExprException exc)
 				{

@@ -52,7 +52,7 @@ namespace FunctionLibrary
         private CompletionWindow completionWindow;
         private FoldingManager foldingManager;
         private AbstractFoldingStrategy foldingStrategy;
-        private CancellationTokenSource cancellationTokenSource;
+        public CancellationTokenSource cancellationTokenSource;
         private bool? saveDialogResult;
         private bool documentDirty;
         private bool skipCaretSync;

@@ -95,6 +95,8 @@ namespace Editors.Tests
             Assert.False(library.HasError);
             Assert.True(File.Exists(Path.Combine(Paths.FunctionLibraryPath, "SmartView.CustomLogic.UserFunction.dll")));
 
+            // The script's assembly finds the user functions through the program's resolver (from the project's
+            // FunctionLibrary folder), which the studio's and the runtime's starts register (not built yet).
             AppDomain.CurrentDomain.AssemblyResolve += WPFHelpers.Utils.Events.currentDomain_AssemblyResolve;
             try
             {

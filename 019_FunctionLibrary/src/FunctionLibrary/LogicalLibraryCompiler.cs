@@ -93,16 +93,18 @@ namespace FunctionLibrary
 				sb.AppendLine("using System.Text;");
 				sb.AppendLine("using System.Text.RegularExpressions;");
 				sb.AppendLine("using System.Windows;");
-				sb.AppendLine("using System.Windows.Forms;");
-				sb.AppendLine("using PHIFunctionLibrary.Libs;");
+				// Windows Forms is referenced on Windows only (LogicalFactory), as the script header takes it.
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+					sb.AppendLine("using System.Windows.Forms;");
+				sb.AppendLine("using ZentaDex.Libs;");
 				// A reference with an empty value becomes a plain using of the file name without
 				// its extension. Otherwise the value is used as an alias for it.
 				foreach (var lib in ProjectSettingsHandler.ScriptReferences)
 				{
 					if (string.IsNullOrEmpty(lib.Value))
-						sb.AppendLine(string.Format("using {0};", Path.GetFileNameWithoutExtension(lib.Key)));
+						sb.AppendLine(string.Format("using {0};", System.IO.Path.GetFileNameWithoutExtension(lib.Key)));
 					else
-						sb.AppendLine(string.Format("using {0} = {1};", lib.Value, Path.GetFileNameWithoutExtension(lib.Key)));
+						sb.AppendLine(string.Format("using {0} = {1};", lib.Value, System.IO.Path.GetFileNameWithoutExtension(lib.Key)));
 				}
 
 				if (ProjectSettingsHandler.UseNumericDll && File.Exists(Paths.DotNumericsPath))
@@ -197,7 +199,6 @@ namespace FunctionLibrary
 							// appended for this unit.
 							lineCount += GetLineCount(tmp) + 1;
 							sb.AppendLine(tmp);
-							continue;
 						}
 						catch (Exception e)
 						{
@@ -212,7 +213,8 @@ namespace FunctionLibrary
 					}
 					// A unit already listed in errorUnits is compiled with its DefaultCode, so one
 					// broken unit does not block the build of the others.
-					sb.AppendLine(_units[i].DefaultCode);
+					else
+						sb.AppendLine(_units[i].DefaultCode);
 				}
 				catch (ExprException exc)
 				{
@@ -262,7 +264,7 @@ namespace FunctionLibrary
 			List<string> oMethodsReferenced = new List<string>();
 			// The temp file name has "tmp" replaced by "dll", so the compiled image is written to
 			// a separate path. A "tmp" elsewhere in the path is replaced as well.
-			var fi = new FileInfo(Path.GetTempFileName()).FullName.Replace("tmp", "dll");
+			var fi = new FileInfo(System.IO.Path.GetTempFileName()).FullName.Replace("tmp", "dll");
 			var src = BuildCode(_name == null ? "Tmp" : _name, null);
 
 			EmitResult result;

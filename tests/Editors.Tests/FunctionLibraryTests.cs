@@ -106,7 +106,7 @@ namespace Editors.Tests
                 compiler.Path = folder;
                 compiler.Units.Add(script);
                 // The script's header imports the function library and the language editor (see LogicTests).
-                compiler.AdditionalSourceCode.Add("namespace PHIFunctionLibrary.Libs { } namespace LanguageEditor { }");
+                compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { }");
                 Assert.True(compiler.Compile(false));
                 Assert.True(compiler.Load());
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using ConfigSuite.Internationalization;
-using RuleBasedSystemEditor.Helper.Compiler;
 using RuleBasedSystemEditor.Properties;
 using WPFHelpers.Dialogs;
 using Action = RuleBasedSystemEditor.Properties.Action;

@@ -11,7 +11,6 @@ namespace RuleBasedSystemEditor
 
     using Editors;
 
-    using RuleBasedSystemEditor.Objects.Main;
     using RuleBasedSystemEditor.Objects;
     using RuleBasedSystemEditor.Properties;
 

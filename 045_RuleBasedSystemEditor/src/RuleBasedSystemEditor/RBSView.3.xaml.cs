@@ -1,5 +1,4 @@
 using Editors;
-using ICSharpCode.AvalonEdit.Search;
 using Kernel;
 using Kernel.Collections;
 using Memento;

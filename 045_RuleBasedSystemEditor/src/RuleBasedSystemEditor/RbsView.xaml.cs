@@ -7,12 +7,8 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Ink;
-using SVLibrary = SVFunctionLibrary.StandAloneSvrClient;
-using Message = Kernel.Messages.Message;
-using MessageCode = Kernel.Messages.Codes;
 using WPFHelpers.Controls;
 using RuleBasedSystemEditor.Controls;
-using RuleBasedSystemEditor.DataStructures;
 using Memento;
 
 namespace RuleBasedSystemEditor

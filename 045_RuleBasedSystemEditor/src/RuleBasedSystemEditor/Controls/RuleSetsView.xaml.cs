@@ -3,9 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using ConfigSuite;
-using RuleBasedSystemEditor.Trace;
-using Kernel.Scripting.Classes;
-using Kernel.TagClasses;
 
 namespace RuleBasedSystemEditor.Controls
 {

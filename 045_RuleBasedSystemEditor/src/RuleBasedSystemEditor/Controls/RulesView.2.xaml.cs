@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ConfigSuite.Editor;
 using RuleBasedSystemEditor.Helpers;
 using RuleBasedSystemEditor.Properties;
 using ConfigSuite.Internationalization;
-using RuleBasedSystemEditor.Documents;
 using RuleBasedSystemEditor.Dialogs;
 
 

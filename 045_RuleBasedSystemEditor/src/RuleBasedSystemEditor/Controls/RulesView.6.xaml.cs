@@ -1,12 +1,5 @@
-using Kernel.Classes.RuleBased_System.Classes;
-using Kernel.Classes.RuleBased_System.Classes.Rules.LogicalOperator.Classes;
-using Kernel.RuleBased_System.Classes.Rules;
-using Kernel.RuleBased_System.Classes.Rules.VariableCondition.Classes;
-using Kernel.RuleBased_System.Classes.Rules.VariableCondition.Classes.Enums;
 using Microsoft.Win32;
-using RuleBasedSystemEditor.Controls.ActionsControls;
 using RuleBasedSystemEditor.Properties;
-using RuleBasedSystemEditor.Windows;
 using ZentaDex.Libs;
 using System;
 using System.Collections;

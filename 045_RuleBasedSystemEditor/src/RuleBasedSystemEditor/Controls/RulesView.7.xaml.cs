@@ -9,7 +9,6 @@ using ConfigSuite.Log;
 using WPFHelpers;
 
 using RuleBasedSystemEditor.Dialogs;
-using RuleBasedSystemEditor.Logging;
 using RuleBasedSystemEditor.Properties;
 
 using System.Windows.Markup;
@@ -18,10 +17,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using Memento;
-using RuleBasedSystemEditor.Actions;
 
 using Kernel.Helpers;
-using RuleBasedSystemEditor.EditorApp;
 
 namespace RuleBasedSystemEditor.Controls
 {

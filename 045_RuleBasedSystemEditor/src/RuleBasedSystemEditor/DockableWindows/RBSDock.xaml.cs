@@ -11,7 +11,6 @@ namespace RuleBasedSystemEditor.DockableWindows
     using Kernel;
     using Kernel.Messages;
 
-    using RuleBasedSystemEditor.Resources;
 
     /// <summary>
     /// Interaction logic for RBSDock.xaml

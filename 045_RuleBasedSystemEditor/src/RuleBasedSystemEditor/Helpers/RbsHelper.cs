@@ -24,7 +24,6 @@ using WPFHelpers.Dialogs;
 using WPFHelpers;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
-using Kernel.Globalization;
 
 namespace RuleBasedSystemEditor.Helpers
 {

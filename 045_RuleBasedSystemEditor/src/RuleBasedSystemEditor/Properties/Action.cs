@@ -16,7 +16,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows.Media;
-using static RuleBasedSystemEditor.Properties.ConditionExpression;
+using RuleBasedSystemEditor.Properties.ConditionExpression;
 
 namespace RuleBasedSystemEditor.Properties
 {

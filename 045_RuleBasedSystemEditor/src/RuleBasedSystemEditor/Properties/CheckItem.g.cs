@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using Kernel.Logic;
 using Kernel.Collections;
-using Kernel.Model;
 
 namespace RuleBasedSystemEditor.Properties
 {

@@ -15,7 +15,7 @@ namespace RuleBasedSystemEditor.Properties
         [DataMember(Name = "Id")]
         private Guid _id;
         [DataMember(Name = "ConnectorsTo")]
-        private Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo> _connectorsTo;
+        private Kernel.Collections.PHIObservableCollection<SvConnectorInfo> _connectorsTo;
         [DataMember(Name = "Position")]
         private Nullable<Point> _position;
         [DataMember(Name = "Size")]
@@ -35,7 +35,7 @@ namespace RuleBasedSystemEditor.Properties
 
         public LogicalOperator()
         {
-            _connectorsTo = new Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo>();
+            _connectorsTo = new Kernel.Collections.PHIObservableCollection<SvConnectorInfo>();
             _operator = "";
             _id = Guid.NewGuid();
         }
@@ -82,14 +82,14 @@ namespace RuleBasedSystemEditor.Properties
             }
         }
 
-        public Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo> ConnectorsTo
+        public Kernel.Collections.PHIObservableCollection<SvConnectorInfo> ConnectorsTo
         {
             get
             {
                 // A deserialized instance skips the constructor, so the collection may be null
                 // here; it is created lazily.
                 if (_connectorsTo == null)
-                    _connectorsTo = new Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo>();
+                    _connectorsTo = new Kernel.Collections.PHIObservableCollection<SvConnectorInfo>();
                 return _connectorsTo;
             }
             set
@@ -252,7 +252,7 @@ namespace RuleBasedSystemEditor.Properties
 
             // Clearing first keeps connectors from adding up across repeated copies.
             if (ConnectorsTo == null)
-                ConnectorsTo = new Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo>();
+                ConnectorsTo = new Kernel.Collections.PHIObservableCollection<SvConnectorInfo>();
             else
             {
                 if (ConnectorsTo.Count > 0)
@@ -265,7 +265,7 @@ namespace RuleBasedSystemEditor.Properties
             this.Size = lo.Size.HasValue ? new Size?(new Size(lo.Size.Value.Width, lo.Size.Value.Height)) : new Size?();
 
             // Each connector is cloned, so the two items do not share connector objects.
-            foreach (Kernel.DataFlow.SvConnectorInfo pConnectorInfo in (Collection<Kernel.DataFlow.SvConnectorInfo>)lo.ConnectorsTo)
+            foreach (SvConnectorInfo pConnectorInfo in (Collection<SvConnectorInfo>)lo.ConnectorsTo)
                 ConnectorsTo.Add(pConnectorInfo.Clone());
         }
 
@@ -278,13 +278,13 @@ namespace RuleBasedSystemEditor.Properties
             LogicalOperator pClone = new LogicalOperator()
             {
                 _id = this._id,
-                ConnectorsTo = new Kernel.Collections.PHIObservableCollection<Kernel.DataFlow.SvConnectorInfo>(),
+                ConnectorsTo = new Kernel.Collections.PHIObservableCollection<SvConnectorInfo>(),
                 Position = this.Position.HasValue ? new Point?(new Point(this.Position.Value.X, this.Position.Value.Y)) : new Point?(),
                 Size = this.Size.HasValue ? new Size?(new Size(this.Size.Value.Width, this.Size.Value.Height)) : new Size?(),
                 Operator = this._operator
             };
             // Connectors are cloned one by one into the clone's own new collection.
-            foreach (Kernel.DataFlow.SvConnectorInfo pConnectorInfo in (Collection<Kernel.DataFlow.SvConnectorInfo>)this.ConnectorsTo) pClone.ConnectorsTo.Add(pConnectorInfo.Clone());
+            foreach (SvConnectorInfo pConnectorInfo in (Collection<SvConnectorInfo>)this.ConnectorsTo) pClone.ConnectorsTo.Add(pConnectorInfo.Clone());
             return pClone;
         }
 

@@ -4,10 +4,8 @@ namespace RuleBasedSystemEditor.Properties
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using Kernel.Collections;
-    using RuleBasedSystemAdvancedEngine.Logic;
     using RuleBasedSystemAdvancedEngine.Classes;
     using Microsoft.CodeAnalysis.CSharp;
-    using RuleBasedSystemAdvancedEngine.Enums;
     using ValneNix.PropertyGrid;
 
 

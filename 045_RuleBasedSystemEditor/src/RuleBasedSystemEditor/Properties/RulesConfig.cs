@@ -1,9 +1,7 @@
 using ConfigSuite;
 using ConfigSuite.Internationalization;
 using Kernel.Collections;
-using RuleBasedSystemEditor.BindingEntities;
 using RuleBasedSystemEditor.Dialogs;
-using RuleBasedSystemEditor.Runtime;
 using System;
 using System.Runtime.Serialization;
 
@@ -11,12 +9,9 @@ using System.Collections.Generic;
 
 using System.IO;
 using ZentaDex.Libs;
-using SVFunctionLibrary.Base;
-using Kernel.Data.Evaluator;
 using System.Linq;
 using Kernel.Helpers;
 using System.ComponentModel;
-using Kernel.Collections.Bindings;
 using Kernel.Logic;
 using Kernel;
 using ConfigSuite.ProjectSettings;

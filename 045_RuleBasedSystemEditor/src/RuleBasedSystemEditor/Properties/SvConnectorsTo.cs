@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using RuleBasedSystemEditor.Objects;
-using RuleBasedSystemEditor.Objects.Tasks;
 using Kernel;
 using Kernel.Helpers;
-using SVFunctionLibrary.Helpers;
-using RuleBasedSystemEditor.Objects.SQL;
 
 namespace RuleBasedSystemEditor.Properties
 {

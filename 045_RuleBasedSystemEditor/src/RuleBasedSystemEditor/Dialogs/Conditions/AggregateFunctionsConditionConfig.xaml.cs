@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.QueryEditor;
 
 using WPFHelpers.Controls;
 

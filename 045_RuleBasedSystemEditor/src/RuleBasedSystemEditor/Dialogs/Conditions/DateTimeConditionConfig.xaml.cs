@@ -6,7 +6,6 @@ using Editors.Dialogs;
 using Microsoft.Windows.Controls;
 using ConfigSuite.ProjectSettings;
 using System.Globalization;
-using ConfigSuite.References;
 using WPFHelpers;
 
 namespace RuleBasedSystemEditor.Dialogs.Conditions

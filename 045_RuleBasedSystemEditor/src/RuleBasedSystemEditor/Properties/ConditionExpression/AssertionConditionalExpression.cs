@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ConfigSuite;
 using Kernel.Helpers;
-using static ConfigSuite.Tokenizer;
 
 namespace RuleBasedSystemEditor.Properties.ConditionExpression
 {

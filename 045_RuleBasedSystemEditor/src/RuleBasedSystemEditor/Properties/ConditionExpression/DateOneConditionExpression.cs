@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using ConfigSuite.ProjectSettings;
 using Kernel.Helpers;
-using static ConfigSuite.Tokenizer;
 
 namespace RuleBasedSystemEditor.Properties.ConditionExpression
 {

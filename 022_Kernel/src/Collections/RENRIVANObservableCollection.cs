@@ -9,7 +9,7 @@ using System.Collections.Specialized;
 
 namespace Kernel.Collections
 {
-    public class PHIObservableCollection<T> : ObservableCollection<T>, ICloneable, INotifyPropertyChanging
+    public partial class PHIObservableCollection<T> : ObservableCollection<T>, ICloneable, INotifyPropertyChanging
     {
 
         private bool DontNotifyCollectionChanged = false;

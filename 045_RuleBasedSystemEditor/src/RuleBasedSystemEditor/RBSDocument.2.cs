@@ -113,7 +113,7 @@ namespace RuleBasedSystemEditor
             action.ConnectorsTo.RegisterOnCollectionChanged(OnConnectorsCollectionChanged);
             }
             RulesConfig.Actions.RegisterOnCollectionChanged(OnActionsCollectionChanged);
-            RulesConfig.Actions.RegisterOnPropertyChanging(OnActionsChanging);
+            RulesConfig.Actions.RegisterOnPropertyChanging(AddRemove_CollectionActionChanging);
             }
             // Facts and their container share the generic OnActionPropertyChanged/Changing
             // handlers with every other element. The collection events go to fact-specific
@@ -259,7 +259,7 @@ namespace RuleBasedSystemEditor
             }
             }
             RulesConfig.Actions.UnregisterOnCollectionChanged(OnActionsCollectionChanged);
-            RulesConfig.Actions.UnregisterOnPropertyChanging(OnActionsChanging);
+            RulesConfig.Actions.UnregisterOnPropertyChanging(AddRemove_CollectionActionChanging);
             }
             // Each config section is checked for null on its own, so a document missing facts or
             // assertions still unhooks the sections it has.

@@ -129,7 +129,7 @@ namespace RuleBasedSystemEditor
                     {
                         // Copying the delegate to a local keeps it from becoming null between the
                         // check and the call if it is unsubscribed meanwhile.
-                        var handler = rbsUpdateStatusHandler;
+                        var handler = RbsUpdateStatusEvent;
                         if (handler != null)
                             handler(Path, RulesConfig.RuleStatus);
 

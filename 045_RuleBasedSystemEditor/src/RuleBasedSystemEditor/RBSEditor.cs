@@ -11,6 +11,12 @@ namespace RuleBasedSystemEditor
     {
         private RbsTypes _rbsType;
 
+        /// <summary>The studio's rule-based system editor (005 Main.4.xaml.cs): its documents and their views.</summary>
+        public RBSEditor()
+            : base(new RBSDocumentFactory(), new RBSViewFactory())
+        {
+        }
+
         public override System.Windows.Media.Imaging.BitmapImage DocumentIcon
         {
             get
@@ -86,7 +92,7 @@ namespace RuleBasedSystemEditor
             // and reuses gaps left by deleted files; it is never kept at the highest found value.
             _unnamedIndex = 1;
             // Only the bare name is returned, for example "Rule1".
-            return Path.GetFileNameWithoutExtension(nextDocName);
+            return System.IO.Path.GetFileNameWithoutExtension(nextDocName);
         }
 
         public RBSDocument GetFactDocument(string folderPath)
@@ -94,7 +100,7 @@ namespace RuleBasedSystemEditor
             if (!Directory.Exists(folderPath))
                 return null;
 
-            var filename = Path.Combine(folderPath, "Fact.rbs");
+            var filename = System.IO.Path.Combine(folderPath, "Fact.rbs");
             if (!File.Exists(filename))
                 return null;
 

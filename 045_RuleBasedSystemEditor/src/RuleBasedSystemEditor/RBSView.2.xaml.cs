@@ -79,7 +79,7 @@ namespace RuleBasedSystemEditor
             if (action == null)
                 return;
             int actionIndex = this.document.RulesConfig.Actions.IndexOf(action);
-            InsertActionMemento memento = new InsertActionMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
+            EqcJ1CgEHy0tCJFobylp.ActionInsertMemento memento = new EqcJ1CgEHy0tCJFobylp.ActionInsertMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
             this.AddUndoEntry(memento);
         }
 

@@ -142,7 +142,7 @@ namespace RuleBasedSystemEditor
             {
                 if ((this.document.RulesConfig != null) && (this.document.RulesConfig.LogicalOperators != null))
                 {
-                    LogicalOperator o = this.document.RulesConfig.LogicalOperators.FirstOrDefault(t => t.Modifiable);
+                    LogicalOperator o = this.document.RulesConfig.LogicalOperators.FirstOrDefault(t => t.IsSelected);
                     if (o != null)
                     {
                         int index = this.document.RulesConfig.LogicalOperators.IndexOf(o);
@@ -162,7 +162,7 @@ namespace RuleBasedSystemEditor
             {
                 if ((this.document.RulesConfig != null) && (this.document.RulesConfig.FlowchartRules != null))
                 {
-                    FlowchartRule r = this.document.RulesConfig.FlowchartRules.FirstOrDefault(t => t.Modifiable);
+                    FlowchartRule r = this.document.RulesConfig.FlowchartRules.FirstOrDefault(t => t.IsSelected);
                     if (r != null)
                     {
                         int index = this.document.RulesConfig.FlowchartRules.IndexOf(r);
@@ -182,7 +182,7 @@ namespace RuleBasedSystemEditor
             {
                 if ((this.document.RulesConfig != null) && (this.document.RulesConfig.Goals != null))
                 {
-                    Goal r = this.document.RulesConfig.Goals.FirstOrDefault(t => t.Modifiable);
+                    Goal r = this.document.RulesConfig.Goals.FirstOrDefault(t => t.IsSelected);
                     if (r != null)
                     {
                         int index = this.document.RulesConfig.Goals.IndexOf(r);

@@ -57,6 +57,8 @@ public partial class RBSView : Grid, IView, ISelectable, IDisposable, INotifyPro
         viewsGrid.Children.Add(FactsView);
         viewsGrid.Children.Add(AssertionsView);
 
+        ShowDocumentViews();
+
         EditorScrollViewer.Content = viewsGrid;
         Children.Add(EditorScrollViewer);
 

@@ -61,14 +61,14 @@ namespace RuleBasedSystemEditor.Controls
             context.Panel = WPFHelpers.WPFHelper.GetVisualParent<StackPanel>(sender as Visual);
             if (context.Panel != null)
             {
-                context.SelectedRule = context.Panel.Tag as Rule;
-                if (context.SelectedRule != null)
+                context.Rule = context.Panel.Tag as Rule;
+                if (context.Rule != null)
                 {
                     ShowOperatorDialog(true, false, "And");
                     // The popup can be replaced by a later ShowOperatorDialog call, so the context
                     // is notified only when this particular instance closes.
                     if (editOperatorDialog != null)
-                        editOperatorDialog.Closed += context.OnClosed;
+                        editOperatorDialog.Closed += context.OnOperatorChosen;
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace RuleBasedSystemEditor.Controls
             addButton.Padding = new Thickness(2.0, 0, 2.0, 0);
             addButton.Content = op.ToUpper();
             addButton.Tag = rule;
-            addButton.PreviewMouseDown += OnOperatorLabelMouseDown;
+            addButton.PreviewMouseDown += Btn_Modifier_Click;
 
             spRules.Children.Add(addButton);
         }

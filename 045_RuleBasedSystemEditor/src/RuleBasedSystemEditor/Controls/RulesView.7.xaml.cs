@@ -53,7 +53,7 @@ namespace RuleBasedSystemEditor.Controls
                             rec.UnregisterExpressionChanged(OnExpressionChanged);
                             rec.UnregisterDeleteExpression(SyncExpressionPanels);
                         }
-                        re.UnregisterGetRuleFacts(ReteNetwork_GetRuleFactsEvent);
+                        re.UnregisterGetRuleFacts(Expression_GetRuleFactsEvent);
                         re.UnregisterGetDocName(Expression_GetDocNameEvent);
                         re.Dispose(disposing);
                     }
@@ -67,7 +67,7 @@ namespace RuleBasedSystemEditor.Controls
                         l.PreviewMouseDown -= OnOperatorLabelClick;
                     else if (l.Tag is Rule)
                     {
-                        l.PreviewMouseDown -= label_PreviewMouseDown;
+                        l.PreviewMouseDown -= Btn_Modifier_Click;
                     }
                     if ((l.Content != null) && (l.Content.ToString() == StringTable.Rbs_Rules_PlusAdd))
                     {
@@ -82,9 +82,9 @@ namespace RuleBasedSystemEditor.Controls
                         // Delete and edit images are told apart by their source path, so this
                         // depends on the image file names containing these words.
                         if (im.Source.ToString().Contains("Delete"))
-                            im.PreviewMouseDown -= deleteExpression_MouseUp;
+                            im.PreviewMouseDown -= Image_PreviewMouseDown;
                         else if (im.Source.ToString().Contains("Edit"))
-                            im.PreviewMouseDown -= editExpression_MouseUp;
+                            im.PreviewMouseDown -= Image_Edit_PreviewMouseDown;
                     }
                 }
 

@@ -635,7 +635,7 @@ namespace RuleBasedSystemEditor.Dialogs
             {
                 // The chosen file is stored relative or absolute, according to the check box.
                 tbCsvPath.Text = ckbCsvRelativePath.IsChecked.Value ?
-                        Paths.ChangePathMode(dlg.FileName, Paths.RuleBasedSystemPath, exportMode: true) :
+                        Paths.ChangePathMode(dlg.FileName, Paths.RuleBasedSystemPath, relative: true) :
                     dlg.FileName;
 
                 UpdateCsvColumnInfo();
@@ -647,7 +647,7 @@ namespace RuleBasedSystemEditor.Dialogs
         /// </summary>
         private void ckbCsvRelativePath_Checked(object sender, RoutedEventArgs e)
         {
-            tbCsvPath.Text = Paths.ChangePathMode(tbCsvPath.Text, Paths.RuleBasedSystemPath, exportMode: true);
+            tbCsvPath.Text = Paths.ChangePathMode(tbCsvPath.Text, Paths.RuleBasedSystemPath, relative: true);
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace RuleBasedSystemEditor.Dialogs
         /// </summary>
         private void ckbCsvRelativePath_Unchecked(object sender, RoutedEventArgs e)
         {
-            tbCsvPath.Text = Paths.ChangePathMode(tbCsvPath.Text, Paths.RuleBasedSystemPath, exportMode: false);
+            tbCsvPath.Text = Paths.ChangePathMode(tbCsvPath.Text, Paths.RuleBasedSystemPath, relative: false);
         }
 
         private void btnNewDatabaseSelection_Click(object sender, RoutedEventArgs e)
@@ -691,7 +691,7 @@ namespace RuleBasedSystemEditor.Dialogs
             if (ckbCsvRelativePath.IsChecked.Value)
             {
                 // A relative path is converted back to absolute before the file is read.
-                fullPath = Paths.ChangePathMode(fullPath, Paths.RuleBasedSystemPath, exportMode: false);
+                fullPath = Paths.ChangePathMode(fullPath, Paths.RuleBasedSystemPath, relative: false);
             }
 
             if (!string.IsNullOrEmpty(fullPath) && File.Exists(fullPath))

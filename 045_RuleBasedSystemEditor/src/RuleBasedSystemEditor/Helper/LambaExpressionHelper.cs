@@ -528,7 +528,7 @@ namespace RuleBasedSystemEditor.Helper
                     if (int.TryParse(val, out var intValue))
                         value = Expression.Constant(intValue);
                 }
-                else if (computedType == EnumTagType.Double.ToString())
+                else if (computedType == EnumTagType.Float.ToString())
                 {
                     if (double.TryParse(val, out var doubleValue))
                         value = Expression.Constant(doubleValue);
@@ -625,7 +625,7 @@ namespace RuleBasedSystemEditor.Helper
                     val = LocalizedCompareString(val);
                     value = Expression.Constant(Convert.ToDecimal(val));
                 }
-                else if (enumType == EnumTagType.Double.ToString() || tagType == typeof(float) || tagType == typeof(double))
+                else if (enumType == EnumTagType.Float.ToString() || tagType == typeof(float) || tagType == typeof(double))
                 {
                     val = LocalizedCompareString(val);
                     if (tagType == typeof(float))

@@ -162,7 +162,7 @@ namespace RuleBasedSystemEditor.Helper
                     }
 
                     string newExpression;
-                    if (tp.Type == EnumTagType.Real)
+                    if (tp.Type == EnumTagType.Float)
                     {
                         int decimals = ProjectSettingsHandler.Decimals;
                         // Real values use the project's decimal count. With Decimals = 2, 3.14159

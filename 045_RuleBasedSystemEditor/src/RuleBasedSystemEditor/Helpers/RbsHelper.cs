@@ -1282,7 +1282,7 @@ namespace RuleBasedSystemEditor.Helpers
 
                 // The open flowchart view is updated whether or not the file changed, and its
                 // blocks are reloaded only after a save.
-                rbsView = view == null ? null : view.Container as RBSView;
+                rbsView = (view as DockableWindows.RBSDock)?.Container as RBSView;
                 if (rbsView != null)
                 {
                     if (newName != null)
@@ -1342,7 +1342,7 @@ namespace RuleBasedSystemEditor.Helpers
                     }
 
                     view = container.IsViewOpened(_path);
-                    rbsView = view == null ? null : view.Container as RBSView;
+                    rbsView = (view as DockableWindows.RBSDock)?.Container as RBSView;
                     if (rbsView != null)
                     {
                         rbsView.AddFlowchartRule(_name);

@@ -883,10 +883,10 @@ namespace RuleBasedSystemEditor.Properties
                         }
 
                         var subject = this.Subject;
-                        subject = TagManager.UpdateTags(subject);
+                        subject = TagManager.UpdateTagsFromDataGridFilter(subject);
 
                         var body = this.Body; 
-                        body = TagManager.UpdateTags(body);
+                        body = TagManager.UpdateTagsFromDataGridFilter(body);
 
                         // Tags are resolved before facts, both in the subject and in the body.
                         subject = TagManager.ThreatRbsFact(facts, subject);

@@ -186,7 +186,7 @@ namespace RuleBasedSystemEditor.Properties
 
                     // A plain value, anything that is not an AssertionValue, is stored by its
                     // ToString text under the dictionary key.
-                    if (!(obj is RuleBasedSystemAdvancedEngine.Classes.AssertionValue assertionValue))
+                    if (!(obj is AssertionValue assertionValue))
                     {
                         Guid groupId;
                         // An index reached for the first time gets a new id; later keys with a

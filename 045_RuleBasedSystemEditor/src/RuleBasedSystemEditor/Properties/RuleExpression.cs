@@ -28,7 +28,7 @@ namespace RuleBasedSystemEditor.Properties {
                                   System.ComponentModel.INotifyPropertyChanged, 
                                   Objects.IDiagramItem {
 
-        public delegate string GetRuleFactsHandler();
+        public delegate System.Collections.Generic.Dictionary<string, Kernel.Helpers.IFact> GetRuleFactsHandler();
         public event GetRuleFactsHandler GetRuleFactsEvent;
 
         public delegate string GetDocNameHandler();

@@ -48,7 +48,7 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
 
             // Qualities are offered as the numeric enum values, not their names, so a saved value
             // reads like "0" rather than a label.
-            _qualities = Enum.GetValues(typeof(EnumQuality)).Cast<EnumQuality>().Select(q => ((int)q).ToString())
+            _qualities = Enum.GetValues(typeof(TagQuality)).Cast<TagQuality>().Select(q => ((int)q).ToString())
                 .ToList();
         }
 

@@ -45,6 +45,12 @@ namespace Editors.Tests
                 // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).
                 "namespace System.Windows.Media { public abstract class Brush { } public sealed class SolidColorBrush : Brush { }" +
                 " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush(); } }",
+            // 045's rule documents keep their blocks' positions and sizes (Nullable<Point>, Nullable<Size> fields). The
+            // runtime ships a WindowsBase 4.0.0.0 of its own, so the default context takes no other: this one has its own.
+            ["WindowsBase"] =
+                "[assembly: System.Reflection.AssemblyVersion(\"10.0.0.0\")]" +
+                "namespace System.Windows { public struct Point { public double X { get; set; } public double Y { get; set; } }" +
+                " public struct Size { public double Width { get; set; } public double Height { get; set; } } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
             // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.
@@ -80,7 +86,7 @@ namespace Editors.Tests
             if (!result.Success)
                 throw new InvalidOperationException(string.Join(Environment.NewLine, result.Diagnostics));
             image.Position = 0;
-            return AssemblyLoadContext.Default.LoadFromStream(image);
+            return (assemblyName == "WindowsBase" ? new AssemblyLoadContext(assemblyName) : AssemblyLoadContext.Default).LoadFromStream(image);
         }
     }
 }

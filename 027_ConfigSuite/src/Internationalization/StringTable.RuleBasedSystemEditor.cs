@@ -9,5 +9,31 @@ namespace ConfigSuite.Internationalization {
                 return ResourceManager.GetString("Rbs_Action_InvalidName", o3oUdgGF9ZV);
             }
         }
+        /// <summary>
+        ///   Looks up a localized string similar to Action {0} of rule {1} failed: {2}.
+        /// </summary>
+        public static string Rbs_Engine_Action_Error {
+            get {
+                return ResourceManager.GetString("Rbs_Engine_Action_Error", o3oUdgGF9ZV);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Rule {0} could not be run: {1}.
+        /// </summary>
+        public static string Rbs_Engine_Rule_Error {
+            get {
+                return ResourceManager.GetString("Rbs_Engine_Rule_Error", o3oUdgGF9ZV);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The condition of rule {0} is not valid: the rule is not run.
+        /// </summary>
+        public static string Rbs_Engine_Rule_InvalidCondition {
+            get {
+                return ResourceManager.GetString("Rbs_Engine_Rule_InvalidCondition", o3oUdgGF9ZV);
+            }
+        }
     }
 }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Timers;
 using System.Windows;
 using ConfigSuite.ProjectSettings;
-using WPFHelpers.Common;
 
 namespace OutputTabs
 {

@@ -51,19 +51,19 @@ namespace OutputTabs
                         // The Debug tag may contain spaces, so they are stripped before comparing;
                         // the other tags must match the enum name exactly. Any tag that matches
                         // none of them falls through to Fatal.
-                        if (MessageSeverity.Debug.ToString() == value.Replace(" ", ""))
+                        if (nameof(MessageSeverity.Debug) == value.Replace(" ", ""))
                         {
                             LogLevel = MessageSeverity.Debug;
                         }
-                        else if (MessageSeverity.Info.ToString() == value)
+                        else if (nameof(MessageSeverity.Info) == value)
                         {
                             LogLevel = MessageSeverity.Info;
                         }
-                        else if (MessageSeverity.Error.ToString() == value)
+                        else if (nameof(MessageSeverity.Error) == value)
                         {
                             LogLevel = MessageSeverity.Error;
                         }
-                        else if (MessageSeverity.Warning.ToString() == value)
+                        else if (nameof(MessageSeverity.Warning) == value)
                         {
                             LogLevel = MessageSeverity.Warning;
                         }
@@ -95,7 +95,7 @@ namespace OutputTabs
 
             // Spaces are stripped so a spaced tag still matches the current level and the right
             // button starts checked when the radio buttons load.
-            if (LogLevel.ToString() == value.Replace(" ", ""))
+            if (Enum.TryParse(value.Replace(" ", ""), out MessageSeverity level) && level == LogLevel)
             {
                 (sender as System.Windows.Controls.Primitives.ToggleButton).IsChecked = true;
             }

@@ -3,15 +3,12 @@ using Editors;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Editing;
 using ICSharpCode.AvalonEdit.Rendering;
-using ICSharpCode.AvalonEdit.Search;
 using Kernel;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.Diagnostics;
 using Microsoft.CodeAnalysis.Text;
-using RuleBasedSystemEditor.Completion;
 using RuleBasedSystemEditor.Controls;
-using RuleBasedSystemEditor.Language;
 using RuleBasedSystemEditor.Properties;
 using System;
 using System.ComponentModel;
@@ -59,6 +56,8 @@ public partial class RBSView : Grid, IView, ISelectable, IDisposable, INotifyPro
         viewsGrid.Children.Add(RulesView);
         viewsGrid.Children.Add(FactsView);
         viewsGrid.Children.Add(AssertionsView);
+
+        ShowDocumentViews();
 
         EditorScrollViewer.Content = viewsGrid;
         Children.Add(EditorScrollViewer);

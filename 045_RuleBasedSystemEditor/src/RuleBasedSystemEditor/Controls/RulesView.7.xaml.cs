@@ -9,7 +9,6 @@ using ConfigSuite.Log;
 using WPFHelpers;
 
 using RuleBasedSystemEditor.Dialogs;
-using RuleBasedSystemEditor.Logging;
 using RuleBasedSystemEditor.Properties;
 
 using System.Windows.Markup;
@@ -18,10 +17,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using Memento;
-using RuleBasedSystemEditor.Actions;
 
 using Kernel.Helpers;
-using RuleBasedSystemEditor.EditorApp;
 
 namespace RuleBasedSystemEditor.Controls
 {
@@ -56,7 +53,7 @@ namespace RuleBasedSystemEditor.Controls
                             rec.UnregisterExpressionChanged(OnExpressionChanged);
                             rec.UnregisterDeleteExpression(SyncExpressionPanels);
                         }
-                        re.UnregisterGetRuleFacts(ReteNetwork_GetRuleFactsEvent);
+                        re.UnregisterGetRuleFacts(Expression_GetRuleFactsEvent);
                         re.UnregisterGetDocName(Expression_GetDocNameEvent);
                         re.Dispose(disposing);
                     }
@@ -70,7 +67,7 @@ namespace RuleBasedSystemEditor.Controls
                         l.PreviewMouseDown -= OnOperatorLabelClick;
                     else if (l.Tag is Rule)
                     {
-                        l.PreviewMouseDown -= label_PreviewMouseDown;
+                        l.PreviewMouseDown -= Btn_Modifier_Click;
                     }
                     if ((l.Content != null) && (l.Content.ToString() == StringTable.Rbs_Rules_PlusAdd))
                     {
@@ -85,9 +82,9 @@ namespace RuleBasedSystemEditor.Controls
                         // Delete and edit images are told apart by their source path, so this
                         // depends on the image file names containing these words.
                         if (im.Source.ToString().Contains("Delete"))
-                            im.PreviewMouseDown -= deleteExpression_MouseUp;
+                            im.PreviewMouseDown -= Image_PreviewMouseDown;
                         else if (im.Source.ToString().Contains("Edit"))
-                            im.PreviewMouseDown -= editExpression_MouseUp;
+                            im.PreviewMouseDown -= Image_Edit_PreviewMouseDown;
                     }
                 }
 

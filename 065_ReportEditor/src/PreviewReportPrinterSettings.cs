@@ -11,7 +11,7 @@ namespace ReportEditor{
     /// </summary>
     [DataContract(Namespace="ReportEditor",Name="ReportPrinterSettings")]
     [Serializable()]
-    public class ReportPrinterSettings{
+    public partial class ReportPrinterSettings{
         /// <sumary>
         /// printer settings
         /// </sumary>

@@ -19,6 +19,10 @@ namespace ReportEditor
 {
     public class RepEditor : AbstractEditor
     {
+        public RepEditor() : base(new ReportDocumentFactory(), new ViewFactories.ReportViewFactory())
+        {
+        }
+
         public override BitmapImage DocumentIcon
         {
             get

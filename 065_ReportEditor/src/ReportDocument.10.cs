@@ -27,7 +27,7 @@ namespace ReportEditor
                 tags = new TagEnumerator("@" + this.triggerValue.Replace("@", ""), null);
                 while (tags.MoveNext())
                 {
-                    if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.None)
+                    if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", tags.Current.ErrorCode.Key, tags.Current.ErrorCode.Value), this.Name, "Enable"), this.FullNameDocument, this.GetEditorReference("Trigger")));
                         value = false;
@@ -45,7 +45,7 @@ namespace ReportEditor
                 tags = new TagEnumerator(this.enableValue, null);
                 while (tags.MoveNext())
                 {
-                    if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.None)
+                    if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                     {
                         errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", tags.Current.ErrorCode.Key, tags.Current.ErrorCode.Value), this.Name, "Enable"), this.FullNameDocument, this.GetEditorReference("Enable")));
                         value = false;
@@ -81,7 +81,7 @@ namespace ReportEditor
                             tags = new TagEnumerator(parts[i].Trim(), null);
                             while (tags.MoveNext())
                             {
-                                if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.None)
+                                if (tags.Current != null && tags.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
                                 {
                                     // The column is Position + 1, so a position of 0 is shown as
                                     // column 1. The length is that of the full tag, and the stored
@@ -115,7 +115,7 @@ namespace ReportEditor
             // At runtime a library already built in the document folder,
             // "SmartView.CustomLogic.<Name>.dll", is loaded instead of compiled again. In every
             // other case the library is compiled.
-            if (isRuntime && File.Exists(Path.Combine(this.Folder, "SmartView.CustomLogic." + this.Name) + ".dll"))
+            if (isRuntime && File.Exists(System.IO.Path.Combine(this.Folder, "SmartView.CustomLogic." + this.Name) + ".dll"))
                 return this.logicalCompiler.Load();
             else
                 return this.logicalCompiler.Compile(false);

@@ -1,9 +1,7 @@
 using Editors;
 using Kernel.Logic;
 using Kernel.Tag;
-using ReportEditor.SubDocuments;
 using Kernel;
-using Editors.Frames;
 using System.Windows;
 using ReportEditor.Objects;
 using Editors.Controls;

@@ -9,7 +9,6 @@ using Kernel;
 using System.Text.RegularExpressions;
 using Kernel.Messages;
 using Kernel.Helpers;
-using ConfigSuite.Project;
 using ConfigSuite.ProjectSettings;
 using Kernel.Tag;
 using System.Windows;

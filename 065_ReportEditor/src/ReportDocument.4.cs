@@ -16,15 +16,12 @@ using Kernel.Logic;
 using Kernel.Tag;
 
 using ReportEditor.Objects;
-using ReportXamlParser;
-using WPFHelpers.Attributes;
 using WPFHelpers.Collections;
 using WPFHelpers.MockHelper;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
 using System.Windows.Xps.Packaging;
 using System.Printing;
-using WWSettingsManager;
 using System.Windows.Markup;
 using System.Security.AccessControl;
 using System.Windows.Threading;

@@ -31,7 +31,7 @@ namespace ReportEditor
                         while (currInline != null)
                         {
                             Inline nextInline = currInline.NextInline;
-                            if (currInline is InlineUIContainer && (currInline as InlineUIContainer).Child is ReportChart)
+                            if (currInline is InlineUIContainer && (currInline as InlineUIContainer).Child is MyChart)
                             {
                                 (currBlock as Paragraph).Inlines.Remove(currInline);
                             }

@@ -11,7 +11,6 @@ namespace ReportEditor
     using Kernel.Tag;
     using Kernel.Logic;
     using Kernel.Engine;
-    using static ConfigSuite.ProjectSettings;
 
     /// <summary>
     /// Document that describes a report. 
@@ -237,7 +236,7 @@ namespace ReportEditor
 
             // Candidates run Chart0, Chart1, and so on; the first one not already used is
             // returned. For example, with Chart0 and Chart1 taken, the result is Chart2.
-            names = charts.Cast<ReportEditor.Objects.RChart>().Select(c => c.ChartName).ToList();
+            names = charts.Cast<ReportEditor.Objects.RChart>().Select(c => c.Name).ToList();
             name = "";
             i = 0;
 

@@ -8,13 +8,10 @@ using System.Runtime.Serialization;
 using System.Windows.Ink;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using ReportEditor.Codes;
 using WPFHelpers;
-using ReportEditor.ChartTransforms;
 using WPFHelpers.Collections;
 using System.Xml.XPath;
 using Kernel.Logic;
-using QueryDesignerControl;
 using System.Windows.Shapes;
 using System.Text.RegularExpressions;
 using Kernel.Messages;
@@ -59,7 +56,6 @@ namespace ReportEditor
 
         bool forceXamlSave;
 
-        public Brush FontColor { get; set; }
 
         private Dictionary<int, System.Windows.Documents.Table> tableDictionary;
         private Dictionary<int, System.Windows.Documents.Figure> tableVisualDictionary;
@@ -401,7 +397,7 @@ namespace ReportEditor
             if (this.Enable.Contains('@'))
             {
                 tempItemAmt = totalAmtOfItems.Count;
-                base.SearchTags(searchEntry, Enable, totalAmtOfItems, base.GetEditorReference("Enable"),
+                SearchTags(searchEntry, Enable, totalAmtOfItems, GetEditorReference("Enable"),
                 IsCaseSensitive, isMatchWholeWord, replace, -1, -1, -1, -1,
                 -1, -1, -1);
                 if (replace && totalAmtOfItems.Count > tempItemAmt)
@@ -429,7 +425,7 @@ namespace ReportEditor
             {
                 // Inside this branch Trigger always contains '@', so the conditional always passes
                 // Trigger unchanged.
-                base.SearchTags(searchEntry, (Trigger.Contains('@') ? Trigger : "@" + Trigger), totalAmtOfItems, base.GetEditorReference("Trigger"),
+                SearchTags(searchEntry, (Trigger.Contains('@') ? Trigger : "@" + Trigger), totalAmtOfItems, GetEditorReference("Trigger"),
                     IsCaseSensitive, isMatchWholeWord, replace, -1, -1, -1, -1,
                     -1, -1, -1);
                 if (replace && totalAmtOfItems.Count > tempItemAmt)

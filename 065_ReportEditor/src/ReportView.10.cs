@@ -201,7 +201,7 @@ namespace ReportEditor
 					return;
 				}
 
-				string[] members = null;
+				List<string> members = null;
 
 				if (resolved is TagManager)
 				{

@@ -1,14 +1,6 @@
 using Editors;
-using Editors.Views;
 using Graphics;
 using ReportEditor.Objects;
-using ReportEditor.Report;
-using ReportEditor.Report.DataBinding;
-using ReportEditor.Report.Dialogs;
-using ReportEditor.Report.Expressions;
-using ReportEditor.Report.Objects;
-using ReportEditor.Report.Renderers;
-using ReportEditor.Report.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Documents;
 using WPFHelpers;
-using WPFHelpers.Theming;
 
 namespace ReportEditor
 {

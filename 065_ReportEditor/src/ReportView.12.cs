@@ -9,12 +9,9 @@ using System.Windows.Controls.DataVisualization.Charting;
 using Editors;
 using Editors.Controls;
 using ReportEditor.Objects;
-using ReportEditor.PreviewWindows;
 using System.Windows.Documents.Serialization;
 using System.Printing;
 using Memento;
-using Phi.Conversions;
-using ReportEditor.Helpers;
 using WPFHelpers;
 using WPFHelpers.Controls;
 namespace ReportEditor

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Documents;
-using ReportEditor.Editors;
+using Editors;
 
 namespace ReportEditor
 {

@@ -50,7 +50,7 @@ namespace ReportEditor
                     // reportDocument.DataGrids, so a tagged table reuses its existing RDataGrid
                     // instead of creating a duplicate.
                     if (table.Tag != null && !string.IsNullOrEmpty(table.Tag.ToString()))
-                        _selectedDataGrid = reportDocument.DataGrids.FirstOrDefault(d => d.DataGridID.Equals(table.Tag.ToString())); // for existing datagrid, just load it
+                        _selectedDataGrid = reportDocument.DataGrids.FirstOrDefault(d => d.Name.Equals(table.Tag.ToString())); // for existing datagrid, just load it
 
                     // Reached for an untagged grid table or one whose Tag matches no entry; the
                     // new RDataGrid is added to the document so the next click finds it.

@@ -312,7 +312,7 @@ namespace ReportEditor
 									{
 										_selectedTable = new RTable(figureTable.Value);
 										_selectedTable._figure = figureTable.Key;
-										RemoveTable();
+										RemoveTableEx();
 									}
 
 									// Clearing the selection can throw after tables are removed;

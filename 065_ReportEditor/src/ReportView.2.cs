@@ -12,10 +12,7 @@ using TableRow = System.Windows.Documents.TableRow;
 using ListBox = System.Windows.Controls.ListBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 
-using ReportEditor.Controls;
-using Utilities;
 using System.Windows.Forms;
-using ReportEditor.Printing;
 
 namespace ReportEditor 
 {

@@ -17,16 +17,7 @@ namespace ReportEditor
     /// </summary>
     public partial class ReportView : ScrollViewer, INotifyPropertyChanged, IView, ISelectable, IDisposable
     {
-        private ReportDocument reportDocument;
 
-        public ReportEditor.Objects.RDataGrid _selectedDataGrid;
-        public ReportEditor.Objects.RTable _selectedTable;
-
-        public IDocument Document
-        {
-            get;
-            set;
-        }
 
         private void ApplyTableGridLines(object sender, PropertyChangedEventArgs e)
         {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Editors;
-using Fonts = ReportEditor.Objects.Fonts;
 using ReportEditor.Objects;
 using Kernel.Helpers;
 using System.Windows.Xps.Packaging;
@@ -14,7 +13,6 @@ using System.Collections.Generic;
 using System.Windows.Xps;
 using System.Printing;
 using Graphics;
-using static Editors.SelectionElement;
 
 namespace ReportEditor
 {
@@ -143,7 +141,7 @@ namespace ReportEditor
                     // The image is removed by its Name, so images that share a name are handled as
                     // one.
                     if (icontainer.Child is Image im)
-                        RemoveImage(im.Name);
+                        RemoveImage(reportDocument.GetRImageByName(im.Name));
                     else
                     {
                         foreach (var block in (inlie as Figure).Blocks)

@@ -14,10 +14,6 @@ namespace ReportEditor
 	/// </summary>
 	public partial class ReportView : ScrollViewer, INotifyPropertyChanged, IView, ISelectable, IDisposable, IComponentConnector
 	{
-		private ReportDocument reportDocument;
-		public RTable                      _selectedTable;
-		public RichTextBox                   RTBReport { get; set; }
-		public IDocument Document                 { get; set; }
 
 		/// <summary>
 		/// Drops the selected table's registry entries and its figure from the open document; does

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using WPFHelpers.Controls.Base;
 using WPFHelpers.Controls.ColorPicker;
 using WPFHelpers.MockHelper;
 using System.Threading;
@@ -10,15 +9,12 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using Kernel;
 using Kernel.Helpers;
-using Kernel.Memento;
 using ReportEditor.Objects;
-using ReportEditor.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Table = Kernel.Table;
 
 namespace ReportEditor
 {
@@ -157,7 +153,7 @@ namespace ReportEditor
                 case "RemoveTable":
                     if (_selectedTable == null)
                         return;
-                    RemoveTable();
+                    RemoveTableEx();
                     reportDocument.IsDirty = true;
                     break;
                 case "RemoveChart":

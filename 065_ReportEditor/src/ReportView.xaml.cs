@@ -9,32 +9,25 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using ReportEditor.Commands;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using ReportEditor.Objects;
 using System.Runtime.InteropServices;
 using Editors;
 using Editors.Controls;
-using Editors.ReferenceSelector;
 using Kernel.Messages;
 using System.Windows.Threading;
 using System.Printing;
 using System.Windows.Xps.Serialization;
 using System.Xml.Serialization;
 using ColorConverter = System.Windows.Media.ColorConverter;
-using Editors.ReportEditor;
 using ReportEditor.Objects.Properties;
-using StringOrigin = ReportEditor.Objects.Variables.StringOrigin;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using WpfPoint = System.Windows.Point;
 using Collections;
 
 using WPFHelpers.Controls;
-using WPFHelpers.Library;
-using WPFHelpers.Library.Helpers;
-using WPFHelpers.Library.HelperClasses;
 
 
 namespace ReportEditor

@@ -9,21 +9,6 @@ using DriverEditor;
 
 #region Memento Operations to restore
 
-namespace Commands
-{
-	/// <summary>
-	/// Each entry holds one earlier value plus the position of its target in the list passed to
-	/// Restore; Restore writes that value back and returns an entry holding the value it replaced,
-	/// so undo and redo share one type.
-	/// </summary>
-	abstract class MementoBase : IMemento<ArrayList>
-	{
-		public abstract IMemento<ArrayList> Restore(ArrayList o);
-
-		protected MementoBase() { }
-	}
-}
-
 namespace ExpressionMementos
 {
 	class ExpressionMemento : MementoBase

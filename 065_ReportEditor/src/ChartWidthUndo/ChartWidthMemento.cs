@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Linq;
-using hGhDbbLtNdSeIXxsBPxA;
+using Commands;
 using Memento;
 using ReportEditor.Objects;
 using WPFHelpers.Collections;

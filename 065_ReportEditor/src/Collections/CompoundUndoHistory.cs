@@ -1,17 +1,12 @@
 using System;
 using Memento;
 using ReportEditor.Mementos;
-using ReportEditor.Components;
-using ReportEditor.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using ConfigSuite.WPF;
 using WPFHelpers;
 using ConfigSuite;
 using ReportEditor.Objects;
-using Logging;
 using ConfigSuite.Internationalization;
-using ReportEditor.ParserInterface;
 
 namespace Collections
 {

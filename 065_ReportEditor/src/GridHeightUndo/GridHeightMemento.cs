@@ -6,15 +6,11 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Windows;
-using Logging;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using ReportEditor.Components;
 using System.Windows.Controls.DataVisualization.Charting;
 using ReportEditor.Objects;
-using GraphicsMSGDI;
 using WPFHelpers;
-using WPFHelper.Helpers;
 using WPFHelpers.Collections;
 
 namespace ReportEditor.GridHeightUndo {
@@ -22,7 +18,7 @@ namespace ReportEditor.GridHeightUndo {
     /// One undo step for the header or cell height of a data grid found by name; restoring it
     /// yields the inverse step for redo.
     /// </summary>
-    class GridHeightMemento : hGhDbbLtNdSeIXxsBPxA.MementoBase {
+    class GridHeightMemento : Commands.MementoBase {
         private bool isHeaderHeight;
         private int dataGridIndex;
         private double value;

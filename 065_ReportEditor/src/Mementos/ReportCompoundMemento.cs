@@ -1,7 +1,7 @@
 namespace ReportEditor.Mementos
 {
     using Memento;
-    using Memento.Mementos;
+    using Commands;
     using System.Collections;
 
     /// <summary>

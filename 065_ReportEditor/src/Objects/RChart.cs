@@ -14,7 +14,6 @@ using WPFHelpers.Collections;
 using Microsoft.Windows.Controls.PropertyGrid.Attributes;
 using Kernel.Helpers;
 using ConfigSuite.AttributeHelper;
-using ReportEditor.Enums;
 using Graphics.Objects.Properties;
 
 namespace ReportEditor.Objects

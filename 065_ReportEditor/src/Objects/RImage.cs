@@ -12,7 +12,6 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using Editors.PropertyObjects;
 using Graphics;
-using Graphics.Objects.Attributes;
 using Graphics.Objects.Properties;
 using Kernel.AppClient;
 using Kernel.Helpers;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Drawing.Printing;
-using hGhDbbLtNdSeIXxsBPxA;
+using Commands;
 using Memento;
 using ReportEditor;
 

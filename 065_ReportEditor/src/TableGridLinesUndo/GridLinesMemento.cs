@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Editors.PropertyObjects;
-using hGhDbbLtNdSeIXxsBPxA;
+using Commands;
 using Memento;
 using ReportEditor;
 using ReportEditor.Objects;

@@ -50,7 +50,7 @@ namespace ReportEditor.Utils
                         if (enumerator.MoveNext()) {
                             var current = ((TagEnumerator)enumerator).Current;
                             KeyValuePair<EnumTagStringErrors, string> error = current.ErrorCode;
-                            if (error.Key == EnumTagStringErrors.None) {
+                            if (error.Key == EnumTagStringErrors.NoError) {
                                 ITag tag = enumerator.FindTag(current) as ITag;
                                 if (tag != null) {
                                     ITagProperty property = TagManager.GetRuntimeTagPropertyFromTagName(tagName, true);
@@ -60,8 +60,8 @@ namespace ReportEditor.Utils
                                     value = value.Replace("\t", "");
 
                                     bool isNumber = property != null
-                                        ? property.Type == EnumTagType.Number
-                                        : tag.Type == EnumTagType.Number;
+                                        ? property.Type == EnumTagType.Float
+                                        : tag.Type == EnumTagType.Float;
                                     // Number tags go through ExponentialToDoubleConverter using
                                     // the current thread's culture, so exponent notation is turned
                                     // into plain double text.

@@ -7,9 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ConfigSuite.ProjectSettings;
-using Kernel.Classes;
 using Kernel.Helpers;
-using Editors.WPF;
 
 namespace ReportEditor.Utils;
 

@@ -1,11 +1,7 @@
 using ConfigSuite.ProjectSettings.LogLevel;
-using Kernel.CommonTypes;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Messages;
-using ReportEditor.Controls;
-using ReportEditor.Controls.DataGrids;
-using ReportEditor.Models;
 using ReportEditor.Objects;
 using ReportEditor.Util;
 using System;
@@ -39,8 +35,8 @@ namespace ReportEditor.Utils
             try
             {
                 PrintTimerHandler timerHandler = new PrintTimerHandler();
-                timerHandler.Timer = a as DispatcherTimer;
-                if (timerHandler.Timer != null)
+                timerHandler.PrintTimer = a as DispatcherTimer;
+                if (timerHandler.PrintTimer != null)
                     Application.Current.Dispatcher.Invoke(new Action(timerHandler.OnTimerTick));
             }
             catch (Exception)

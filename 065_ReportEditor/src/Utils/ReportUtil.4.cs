@@ -32,7 +32,7 @@ namespace ReportEditor.Utils
                 LineReader = new StreamReader(filePath);
                 try
                 {
-                    PrintFont = new Font("Arial", 10);
+                    PrintFont = new System.Drawing.Font("Arial", 10);
                     // Print the File.
                     PrintDocument pd = new PrintDocument{PrinterSettings = { PrinterName = printerName }};
                     pd.PrintPage += new PrintPageEventHandler(PrintReportPage);

@@ -122,7 +122,7 @@ namespace ReportEditor.Utils
       Dictionary<string, TextPointer> dictionary = new Dictionary<string, TextPointer>();
       if (block is BlockUIContainer)
       {
-        ImageBinding binding = new ImageBinding();
+        ImageSelector binding = new ImageSelector();
         binding.TargetImage = ((BlockUIContainer) block).Child as Image;
         if (binding.TargetImage != null)
         {

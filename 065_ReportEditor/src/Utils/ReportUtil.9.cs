@@ -5,13 +5,11 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 
-using ReportEditor.Controls;
 using Microsoft.Win32;
 using Graphics;
 using System.Windows.Controls;
 using System.Windows.Xps.Packaging;
 
-using ReportEditor.Window.Report;
 
 namespace ReportEditor.Utils
 {

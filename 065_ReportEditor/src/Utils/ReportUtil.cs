@@ -7,11 +7,8 @@ using Kernel.Logic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Kernel.Queries;
 using OpenHtmlToPdf;
 using System.Drawing;
-using ReportProcedure;
-using ReportProcedure.Utility;
 using static Kernel.Logic.LogicalExpr;
 using System.Windows;
 using System.Windows.Markup;
@@ -20,12 +17,11 @@ using System.Windows.Documents;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Controls;
-using ElvanorWindow;
 using System.Threading;
 using System.Threading.Tasks;
 using WPFHelpers.Converters;
 using static Kernel.DataBaseHelper.DbHelperUI;
-using static ConfigSuite.ProjectSettings.LogLevel;
+using ConfigSuite.ProjectSettings.LogLevel;
 using static Kernel.Helpers.RuntimeLogger;
 using Kernel.DataBaseHelper;
 using Kernel.Tag;
@@ -269,15 +265,15 @@ namespace ReportEditor.Utils
                             var PandasNetTagEnumerator = new GeneralTagEnumerator("@" + tagName, null);
 
                             // A tag is replaced only when the enumerator yields an entry whose
-                            // error code is NotSet. Otherwise its text stays in the document.
-                            if (PandasNetTagEnumerator.MoveNext() && PandasNetTagEnumerator.Current.ErrorCode.Key == EnumTagStringErrors.NotSet)
+                            // error code is NoError. Otherwise its text stays in the document.
+                            if (PandasNetTagEnumerator.MoveNext() && PandasNetTagEnumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                             {
                                 if (PandasNetTagEnumerator.FindTag(PandasNetTagEnumerator.Current) is ITag ituple)
                                 {
                                     // A property value on the current entry takes precedence over
                                     // the tag's own value.
                                     var val = PandasNetTagEnumerator.Current == null || PandasNetTagEnumerator.Current.Prop == null ? ituple.Value.ValueString : PandasNetTagEnumerator.Current.Prop.ValueString;
-                                    if (ituple.Type == EnumTagType.Double)
+                                    if (ituple.Type == EnumTagType.Float)
                                     {
                                         // Double tags are passed through the exponential converter
                                         // using the current thread's culture.
@@ -315,7 +311,7 @@ namespace ReportEditor.Utils
                     if (!stringList.Contains(dataGrid.Name))
                     {
                         stringList.Add(dataGrid.Name);
-                        threadList.Add(new Thread(() => { ObjectsList[dataGrid] = (dataGrid.QueryOutput(DatabaseManagerList, true)); }));
+                        threadList.Add(new Thread(() => { ObjectsList[dataGrid] = (dataGrid.GetTableValues(ref DatabaseManagerList)); }));
 
                         threadList.Last().SetApartmentState(ApartmentState.STA);
                         threadList.Last().Start();

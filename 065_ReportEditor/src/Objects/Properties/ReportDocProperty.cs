@@ -2,7 +2,6 @@ namespace ReportEditor.Objects.Properties
 {
     using AvalonDock;
     using Kernel;
-    using ReportEditor.Documents;
     using ConfigSuite.AttributeHelper;
     /// <summary>
     /// Display name is a resource key resolved by the attribute helper, not literal text.

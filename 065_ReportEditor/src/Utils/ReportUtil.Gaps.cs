@@ -1,10 +1,24 @@
 using System;
+using System.Text;
 
 namespace ReportEditor.Utils
 {
     // Members of ReportUtil that its pieces use and none declares, written from those calls.
     public abstract partial class ReportUtil
     {
+        /// <summary>
+        /// The RTF of a report names its text's Windows code page (ansicpg1252), which .NET reads only
+        /// once the code pages are registered: RtfPipe's conversion to HTML (the HTML and PDF outputs)
+        /// needs them. Registered with ReportUtil's static fields, before any of its methods runs.
+        /// </summary>
+        private static readonly bool codePagesRegistered = RegisterCodePages();
+
+        private static bool RegisterCodePages()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            return true;
+        }
+
         private sealed partial class ReportInfoHolder
         {
             /// <summary>The report whose charts BuildCharts lays out (InvokeOnDispatcher hands it in and reads it back).</summary>

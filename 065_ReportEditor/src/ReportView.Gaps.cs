@@ -13,6 +13,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Collections;
+using ConfigSuite.Internationalization;
 using Editors.Controls;
 using Microsoft.Win32;
 using ReportEditor.Objects;
@@ -117,7 +118,7 @@ namespace ReportEditor
             m_oComboBoxOutput.ItemsSource = new[] { eReportOutput.Screen, eReportOutput.Printer, eReportOutput.File };
             m_oComboBoxPageSize.ItemsSource = new[] { eReportPageSize.A4, eReportPageSize.Letter };
             m_oComboBoxOrientation.ItemsSource = new[] { eReportOrientation.Portrait, eReportOrientation.Landscape };
-            m_oButtonBrowser.Content = "...";
+            m_oButtonBrowser.Content = StringTable.Browse;
 
             Bind(m_oTagPickerTrigger, TagPicker.TagPickerProperty, "Trigger", null);
             Bind(m_oComboBoxOutput, Selector.SelectedIndexProperty, "Output", new OutputToIndexConverter());
@@ -133,7 +134,7 @@ namespace ReportEditor
             {
                 if (child is Button button && button != m_oButtonBrowser)
                 {
-                    button.Content = "Print setup";
+                    button.Content = StringTable.ReportView_PrintSetup;
                     button.SetBinding(VisibilityProperty, new Binding("Output") { Source = reportDocument, Converter = new OutputToPrinterConverter() });
                 }
             }

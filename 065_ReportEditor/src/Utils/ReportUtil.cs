@@ -178,18 +178,18 @@ namespace ReportEditor.Utils
                                     // PadLeft(1) only changes empty text, which becomes a single
                                     // space, so every marker is followed by at least one
                                     // character.
-                                    run.Text = "$R3ELVANOR0HERE$f$R3ELVANOR0HEREFF$" + run.FontFamily.Source.Replace(" ", "_") + "$R3ELVANOR0HEREFFEND$" + run.Text.PadLeft(1, ' ');
+                                    run.Text = "$R3BLAC0HERE$f$R3BLAC0HEREFF$" + run.FontFamily.Source.Replace(" ", "_") + "$R3BLAC0HEREFFEND$" + run.Text.PadLeft(1, ' ');
                                     // Foreground must be a SolidColorBrush here; any other brush
                                     // makes the cast throw.
-                                    run.Text = $"$R3ELVANOR0HERE$cf$R3ELVANOR0HEREFG$\\red{((SolidColorBrush)run.Foreground).Color.R}\\green{((SolidColorBrush)run.Foreground).Color.G}\\blue{((SolidColorBrush)run.Foreground).Color.B}$R3ELVANOR0HEREFGEND${run.Text.PadLeft(1, ' ')}";
+                                    run.Text = $"$R3BLAC0HERE$cf$R3BLAC0HEREFG$\\red{((SolidColorBrush)run.Foreground).Color.R}\\green{((SolidColorBrush)run.Foreground).Color.G}\\blue{((SolidColorBrush)run.Foreground).Color.B}$R3BLAC0HEREFGEND${run.Text.PadLeft(1, ' ')}";
                                     // Size code is the font size times 0.74, rounded, then
                                     // doubled. For example, 16 gives 11.84, which rounds to 12 and
                                     // becomes 24.
-                                    run.Text = $"$R3ELVANOR0HERE$fs{(int)(Math.Round(run.FontSize * 0.74) * 2)}" + run.Text.PadLeft(1, ' ');
+                                    run.Text = $"$R3BLAC0HERE$fs{(int)(Math.Round(run.FontSize * 0.74) * 2)}" + run.Text.PadLeft(1, ' ');
 
                                     if (run.FontWeight.ToString().ToUpper() == "BOLD")
                                     {
-                                        run.Text = $"$R3ELVANOR0HERE$b{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3ELVANOR0HEREEND$b0";
+                                        run.Text = $"$R3BLAC0HERE$b{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3BLAC0HEREEND$b0";
                                         // Bold is now carried by the markers, so the run itself
                                         // goes back to normal weight.
                                         run.FontWeight = FontWeight.FromOpenTypeWeight(400);
@@ -197,7 +197,7 @@ namespace ReportEditor.Utils
 
                                     if (run.FontStyle.ToString().ToUpper() == "ITALIC")
                                     {
-                                        run.Text = $"$R3ELVANOR0HERE$i{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3ELVANOR0HEREEND$i0";
+                                        run.Text = $"$R3BLAC0HERE$i{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3BLAC0HEREEND$i0";
                                         run.FontStyle = (System.Windows.FontStyle)new FontStyleConverter().ConvertFrom("Normal")!;
                                     }
 
@@ -206,7 +206,7 @@ namespace ReportEditor.Utils
                                         var underlineTextDecorations = run.TextDecorations.FirstOrDefault(t => t.Location == TextDecorationLocation.Underline);
                                         if (underlineTextDecorations != null)
                                         {
-                                            run.Text = $"$R3ELVANOR0HERE$ul{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3ELVANOR0HEREEND$ul0";
+                                            run.Text = $"$R3BLAC0HERE$ul{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3BLAC0HEREEND$ul0";
                                             run.TextDecorations.Remove(underlineTextDecorations);
                                         }
                                     }

@@ -9,7 +9,7 @@ public partial class DriverEngine : AbstractEngine
     /// Runs LoadProperties on a thread-pool thread so the caller is not blocked while settings
     /// load.
     /// </summary>
-    public override async Task LoadDocumentAsync(DriverEditor.DriverDocument doc, bool tryReconnect = false, bool isAutoReadEnabledChanged = false)
+    public async Task LoadDocumentAsync(DriverEditor.DriverDocument doc, bool tryReconnect = false, bool isAutoReadEnabledChanged = false)
     {
         // Exceptions thrown by LoadProperties surface here when awaited.
         await Task.Run(() => doc.LoadProperties(this, tryReconnect, isAutoReadEnabledChanged));

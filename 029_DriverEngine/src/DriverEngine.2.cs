@@ -2,25 +2,17 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System;
 using System.Threading;
-using ConfigSuite.Driver;
 using DriverEditor;
 using DriverEditor.Helpers;
 using Editors;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using DriverEditor.Tag;
-using DriverEditor.UndoRedo;
-using DriverEngine.IOSimulator;
 using Kernel;
-using Kernel.Database;
-using Kernel.Drivers;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Tag;
 using static System.String;
-using Date = Kernel.Date;
 using Timer = System.Threading.Timer;
-using ConfigSuite.Helper;
 using Kernel.Security;
 
 namespace DriverEngine

@@ -35,7 +35,7 @@ namespace DriverEngine
                             var localString = item as ITag;
                             if (localString == null) continue;
 
-                            if (localString.CommUri.Server != ServerType.Memory.ToString()) continue;
+                            if (localString.CommUri.Server != ServerType.Driver.ToString()) continue;
 
                             // сбор открытых uff документов в память
                             var editor = new DriverEditor.DriverEditor();

@@ -47,13 +47,13 @@ namespace DriverEngine
             //Retrieve tagmanagers
             IList<TagManager> listTagManupulatorToRead = TagManager.RetrieveAllTagManagersBeforeSerializing();
 
-            // Only tags served on the client side are queued as pending; plain, dynamic and
+            // Only tags served by the driver server are queued as pending; plain, dynamic and
             // tag-manager tags are filtered the same way.
             lock (pendingTags)
             {
                 foreach (ITag tag in tags)
                 {
-                    if (tag.CommUri.Server == ServerType.Client.ToString())
+                    if (tag.CommUri.Server == ServerType.Driver.ToString())
                     {
                         pendingTags.Add(tag);
                     }
@@ -61,7 +61,7 @@ namespace DriverEngine
 
                 foreach (DynamicVector tag in dynamicTags)
                 {
-                    if (tag.CommUri.Server == ServerType.Client.ToString())
+                    if (tag.CommUri.Server == ServerType.Driver.ToString())
                     {
                         pendingTags.Add(tag);
                     }
@@ -69,7 +69,7 @@ namespace DriverEngine
 
                 foreach (TagManager tagManager in listTagManupulatorToRead)
                 {
-                    if (tagManager.CommUri.Server == ServerType.Client.ToString())
+                    if (tagManager.CommUri.Server == ServerType.Driver.ToString())
                     {
                         pendingTags.Add(tagManager);
                     }

@@ -9,7 +9,6 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using DriverEditor;
 using Editors;
-using Kernel.Disk.Interface;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
@@ -221,7 +220,7 @@ namespace DriverEngine
 
                 var tgEnum = new GeneralTagEnumerator("@" + tgStr);
                 if (tgEnum.MoveNext()
-                    && tgEnum.Current.ErrorCode.Key == EnumTagStringErrors.Ok)
+                    && tgEnum.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                 {
                     var tag_ = tgEnum.FindTag(tgEnum.Current);
                     if (tag_ is DynamicVector)

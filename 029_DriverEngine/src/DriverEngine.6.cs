@@ -7,6 +7,8 @@ using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 using Kernel.Messages;
 using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 
 namespace DriverEngine

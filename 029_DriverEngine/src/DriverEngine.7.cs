@@ -1,6 +1,4 @@
-using Kernel.Common.Constants;
 using Kernel.Engine;
-using Kernel.HWClasses;
 using Kernel.Helpers;
 using System;
 using DriverEditor;
@@ -9,8 +7,6 @@ using System.Reflection;
 using Editors;
 using System.Threading.Tasks;
 using DriverEditor.Objects;
-using Kernel.Common.DataSource;
-using Kernel.Common.Data;
 using DriverEditor.Objects.Properties;
 using Kernel;
 using System.Collections.Generic;

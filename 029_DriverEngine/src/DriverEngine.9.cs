@@ -9,10 +9,8 @@ using System.Reflection;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using DriverEditor;
-using DriverEditor.Internationalization;
 using Editors;
 using Kernel.Engine;
-using Kernel.Execution;
 using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 using Kernel.Messages;
@@ -142,7 +140,7 @@ namespace DriverEngine
 
                                             // Discrete tags are rounded to a whole number after
                                             // scaling, so 0.6 is written as 1.
-                                            if (tag.Type == EnumTagType.Discrete && double.TryParse(value.ToString(), out var arg2)) value = Math.Round(arg2, 0);
+                                            if (tag.Type == EnumTagType.Integer && double.TryParse(value.ToString(), out var arg2)) value = Math.Round(arg2, 0);
                                         }
 
                                         // For a name with a slash, the key is the second segment

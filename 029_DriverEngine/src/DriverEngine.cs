@@ -9,7 +9,6 @@ using DriverEditor.Util;
 using Kernel.Helpers;
 using Editors;
 using Kernel.Tag;
-using Kernel.Model;
 
 namespace DriverEngine
 {

@@ -11,7 +11,7 @@ namespace DriverEditor.Objects.Properties
     /// Class used to represent a property of a driver
     /// </summary>
     [DataContract(Name = "DriverDocumentProperty", Namespace = "DriverEditor.Objects.Properties")]
-    public class DriverDocumentProperty : INotifyPropertyChanged, INotifyPropertyChanging
+    public partial class DriverDocumentProperty : INotifyPropertyChanged, INotifyPropertyChanging
     {
         #region Notify overload
         /// <summary>

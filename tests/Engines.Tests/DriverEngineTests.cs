@@ -142,5 +142,32 @@ namespace Engines.Tests
             Assert.Equal("1234", level.Value.Value?.ToString());
             Assert.Equal(192, Convert.ToInt32(level.Quality.Value));
         }
+
+        [Fact]
+        public void WritesAChangedTagToItsRegister()
+        {
+            DriverDocument document = SaveDocument(server.Port);
+            ITag level = BoundTag("Level", document, "HoldingRegister¨11¨Word¨1");
+            engine.Run(EngType.Threaded);
+            WaitFor(() => Convert.ToInt32(level.Quality.Value) == 192);
+
+            level.Value.Value = 77;
+
+            WaitFor(() => server.HoldingRegisters[10] == 77);
+            Assert.Equal(77, server.HoldingRegisters[10]);
+        }
+
+        [Fact]
+        public void ADisabledDocumentIsNotRead()
+        {
+            server.HoldingRegisters[10] = 1234;
+            DriverDocument document = SaveDocument(server.Port, "FALSE");
+            ITag level = BoundTag("Level", document, "HoldingRegister¨11¨Word¨1");
+
+            engine.Run(EngType.Threaded);
+            Thread.Sleep(1500);
+
+            Assert.NotEqual("1234", level.Value.Value?.ToString());
+        }
     }
 }

@@ -152,7 +152,7 @@ public abstract partial class AbstractEventEngine : IEventEngine
 		{
 			// If the trigger tag string has errors, the trigger does not fire. An empty
 			// enumeration also returns false.
-			if (generalTagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.None)
+			if (generalTagEnumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
 			{
 				return false;
 			}
@@ -164,7 +164,7 @@ public abstract partial class AbstractEventEngine : IEventEngine
 				tagProperty = item.Member.Prop as TagProperty;
 				item = item.Member;
 			}
-			if (tagProperty != null && (tagProperty.Type == EnumTagType.Numeric || tagProperty.Type == EnumTagType.Real))
+			if (tagProperty != null && (tagProperty.Type == EnumTagType.Integer || tagProperty.Type == EnumTagType.Float))
 			{
 				AbstractEvent abstractEvent = (AbstractEvent)_ev;
 				// Deadband example: last value 10, deadband 2. A reading of 11.5 gives a change of

@@ -354,10 +354,9 @@ namespace SvOpcHDA
                 {
                     if (!string.IsNullOrEmpty(itemValue.ToString()))
                     {
-                        // The lookup is by exact enum member name, so a string not in
-                        // OPCHDA_AGGREGATE throws KeyNotFoundException; it is not caught here and
-                        // reaches the caller.
-                        val = (int)aggIndices[itemValue.ToString()];
+                        // The editor's item types name the aggregates as GetAggregatesIndex reads
+                        // them ("Average"); Raw and unknown names give -1.
+                        val = GetAggregatesIndex(itemValue.ToString());
                     }
                 }
 
@@ -366,8 +365,8 @@ namespace SvOpcHDA
                 if (attrIDs == null)
                     return false;
 
-                // A zero val means no aggregate was named (null or empty itemValue), and that case
-                // reports true without consulting the server's list.
+                // A val of zero or less means no aggregate was named (null or empty itemValue, Raw),
+                // and that case reports true without consulting the server's list.
                 if (val > 0)
                 {
                     if (attrIDs.Contains((int)val))

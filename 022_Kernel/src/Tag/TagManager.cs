@@ -757,6 +757,7 @@ namespace Kernel.Tag
             m.Save();
             savedVersion++;
             OnUpdateTagPickerFeeder(tagName, (tag as ITypeString)?.StringType, m.Name);
+            OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedAction.Add, tag);
             return true;
         }
 
@@ -775,6 +776,7 @@ namespace Kernel.Tag
                 tagsMap.Remove(t.AtomicName.ToUpper());
             m.Save();
             savedVersion++;
+            OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, t);
             return true;
         }
 

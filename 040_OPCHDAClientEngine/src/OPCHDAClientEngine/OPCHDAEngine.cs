@@ -541,7 +541,7 @@ namespace OPCHDAClientEngine
 
             if (subscribe)
             {
-                ITagEvent triggerEvent = CreateEvent(EngEventType.UI, TagEventType.CHANGED) as ITagEvent;
+                ITagEvent triggerEvent = CreateEvent(EngEventType.Simple, TagEventType.Asynchronous) as ITagEvent;
                 triggerEvent.Id = TriggerEventId;
                 triggerEvent.Tag = triggerTag;
                 triggerEvent.Info = new object[] { this, document };

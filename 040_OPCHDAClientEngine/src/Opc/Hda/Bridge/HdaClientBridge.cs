@@ -120,11 +120,9 @@ namespace Opc.Hda.Bridge
             OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
-                // The outputs are cleared before the call because they are passed by ref, and a
-                // ref argument must be definitely assigned.
                 pFirst = null;
                 pSecond = null;
-                return OpcHdaClient.GetItemHandles(itemIds, tags, ref pFirst, ref pSecond);
+                return OpcHdaClient.GetItemHandles(itemIds, tags, out pFirst, out pSecond);
             }
             else
             {
@@ -206,7 +204,7 @@ namespace Opc.Hda.Bridge
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
                 errors = null;
-                return OpcHdaClient.InsertReplace(pClntHandle, timeStamps, values, statuses, ref errors);
+                return OpcHdaClient.InsertReplace(pClntHandle, timeStamps, values, statuses, out errors);
             }
             else
             {
@@ -224,7 +222,7 @@ namespace Opc.Hda.Bridge
             {
                 pCount = -1;
                 ppErrors = null;
-                return OpcHdaClient.InsertReplace(itemHandle, pClntHandle, timeStamps, values, statuses, ref pCount, ref ppErrors);
+                return OpcHdaClient.InsertReplace(itemHandle, pClntHandle, timeStamps, values, statuses, out pCount, out ppErrors);
             }
             else
             {

@@ -69,7 +69,12 @@ namespace OPCHDA.NET
                 TreeNodeCollection nodes = tree.Nodes;
                 foreach (string part in itemID.Split('.'))
                 {
-                    TreeNode node = nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == part);
+                    TreeNode node = null;
+                    foreach (TreeNode child in nodes)
+                    {
+                        if (child.Text == part)
+                            node = child;
+                    }
                     if (node == null)
                         nodes.Add(node = new TreeNode(part));
                     nodes = node.Nodes;

@@ -69,6 +69,10 @@ namespace Editors.Tests
 
         private static Assembly Compile(string assemblyName, string source)
         {
+            // Asked again from another load context (a library loaded by file): the one already made.
+            Assembly made = AssemblyLoadContext.Default.Assemblies.FirstOrDefault(a => a.GetName().Name == assemblyName);
+            if (made != null)
+                return made;
             string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
             var references = new[] { "System.Private.CoreLib.dll", "System.Runtime.dll" }
                 .Select(file => MetadataReference.CreateFromFile(Path.Combine(runtime, file)));

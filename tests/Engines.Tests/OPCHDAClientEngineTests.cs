@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
@@ -206,6 +207,31 @@ namespace Engines.Tests
                 Assert.True(helper.CheckItemTypeImplemented("Average"));
                 Assert.False(helper.CheckItemTypeImplemented("StDev"));
             }
+        }
+
+        /// <summary>
+        /// The editor's browse (OPCHDAView): the server's item IDs fill the Windows Forms tree, one node a
+        /// part of the dotted ID. The tree is made from the helper's parameter: this project doesn't reference Windows Forms.
+        /// </summary>
+        [Fact]
+        public void BrowseFillsTheTreeWithTheServersItems()
+        {
+            OpcHDAServer.Register(ProgId, new Dictionary<string, SortedList<DateTime, object>>
+            {
+                ["Tank1.Level"] = level, ["Tank1.Flow"] = new SortedList<DateTime, object>(), ["Pump"] = new SortedList<DateTime, object>()
+            });
+            MethodInfo browse = typeof(OpcHdaDllHelper).GetMethod("Browse");
+            dynamic tree = Activator.CreateInstance(browse.GetParameters()[0].ParameterType);
+            using (OpcHdaDllHelper helper = new OpcHdaDllHelper())
+            {
+                Assert.Equal("", helper.Connect("", ProgId));
+                Assert.Same(tree, browse.Invoke(helper, new object[] { tree }));
+            }
+
+            Assert.Equal(2, tree.Nodes.Count);
+            Assert.Equal("Pump", tree.Nodes[0].Text);
+            Assert.Equal("Tank1", tree.Nodes[1].Text);
+            Assert.Equal(new[] { "Flow", "Level" }, new[] { (string)tree.Nodes[1].Nodes[0].Text, (string)tree.Nodes[1].Nodes[1].Text });
         }
     }
 }

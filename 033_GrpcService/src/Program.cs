@@ -1,8 +1,6 @@
 using ConfigSuite.ProjectSettings;
-using GraphicsPipe;
 using Grpc.Core;
 using Kernel.Helpers;
-using KernelServices;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Server.Kestrel.Core;

@@ -3,7 +3,7 @@ namespace Kernel.Helpers
     /// <summary>
     /// Path and platform questions the code asks the same way on Windows and Linux.
     /// </summary>
-    public static class CrossPlataformHelper
+    public static partial class CrossPlataformHelper
     {
         /// <summary>
         /// A path written the Unix way: it starts with '/' (an absolute Linux path) or holds '/'

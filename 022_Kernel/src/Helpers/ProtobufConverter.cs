@@ -1033,7 +1033,7 @@ namespace Kernel.Helpers
         /// Alias and Email are copied without a null guard and must be set. The other optional
         /// strings fall back to "". The port is sent as text.
         /// </summary>
-        public static EmailSettingProto ConvertToEmailSettingProto(EmailSetting emailSetting)
+        public static EmailSettingProto ConvertToEmailSettingProto(this EmailSetting emailSetting)
         {
             EmailSettingProto proto = new EmailSettingProto()
             {
@@ -1050,7 +1050,7 @@ namespace Kernel.Helpers
         }
 
 
-        public static WhatsAppSettingProto ConvertToWhatsAppSettingProto(WhatsAppSetting whatsAppSetting)
+        public static WhatsAppSettingProto ConvertToWhatsAppSettingProto(this WhatsAppSetting whatsAppSetting)
         {
             WhatsAppSettingProto proto = new WhatsAppSettingProto()
             {

@@ -47,6 +47,8 @@ namespace Kernel.Helpers
             Idle,
             MonitoringActive,
             Synchronized,
+            // The state the redundancy service (033) sets on activation, after the values above.
+            WaitingForPeer,
         }
 
         public enum StatusOfServer
@@ -64,6 +66,12 @@ namespace Kernel.Helpers
             Failed,
             Listening,
             InitError,
+            // The states the gRPC services (033) set and report by name, after the values above.
+            NOT_CONNECTED,
+            Deactivated,
+            ReceivedTags,
+            Active,
+            Server1Inactive,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

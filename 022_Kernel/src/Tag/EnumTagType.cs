@@ -15,5 +15,9 @@ namespace Kernel.Tag
         Float = 3,
         Boolean = 4,
         DateTime = 5,
+        // The names the gRPC services (033) use for the same types.
+        _Double = Float,
+        TIMESTAMP = DateTime,
+        TagTypeDateTime = DateTime,
     }
 }

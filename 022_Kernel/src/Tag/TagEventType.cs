@@ -12,5 +12,8 @@ namespace Kernel.Tag
         DataWatcher = 2,
         PROPERTIESCHANGED = 3,
         ExternalCallRequest = 4,
+        // The events the tags service (033) subscribes for its clients, after the values above.
+        PLC,
+        Value,
     }
 }

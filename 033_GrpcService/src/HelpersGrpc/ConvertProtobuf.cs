@@ -8,8 +8,6 @@ using Kernel.DataBaseHelper;
 using Kernel.Helpers;
 using Kernel.History;
 using Kernel.Messages;
-using Kernel.Messages.Interfaces;
-using GrpcService.GrpcServices;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using ConfigSuite.Security;
@@ -24,7 +22,7 @@ namespace GrpcService.HelpersGrpc;
 /// <summary>
 /// Classe padrão para conversões de objetos do Systemformat para objeto definido em proto.
 /// </summary>
-public class ConvertProtobuf
+public static class ConvertProtobuf
 {
     public static MultiTagViewerConfigProto ConvertMultiTagViewerConfigToProto(MultiTagViewerConfig config)
     {
@@ -179,7 +177,7 @@ public class ConvertProtobuf
     /// <summary>
     /// Convert array of grpc proto ChangedItem to ChangedItem
     /// </summary>
-    public static ChangedItem[] CovertToChangedItems(ChangedItemProto[] protoItems)
+    public static ChangedItem[] CovertToChangedItems(this ChangedItemProto[] protoItems)
     {
         ChangedItem[] items = new ChangedItem[protoItems.Length];
         for (int i = 0; i < items.Length; i++)
@@ -435,7 +433,7 @@ public class ConvertProtobuf
         return result;
     }
 
-    public static EventItem ConvetToEventItem(EventItemProto itemProto)
+    public static EventItem ConvetToEventItem(this EventItemProto itemProto)
     {
         EventItem item = new EventItem();
         // EventTime must be set on the proto, otherwise ToDateTime is called on null.
@@ -447,7 +445,7 @@ public class ConvertProtobuf
         return item;
     }
 
-    public static EventItemProto ConvetToEventItemProto(EventItem item)
+    public static EventItemProto ConvetToEventItemProto(this EventItem item)
     {
         EventItemProto itemProto = new EventItemProto();
         // EventTime is sent as UTC and restored to local time by ConvetToEventItem.
@@ -531,7 +529,7 @@ public class ConvertProtobuf
         return tagDictionary;
     }
 
-    public static AlarmHistFilter ConvetToAlarmHistFilter(AlarmHistFilterProto proto)
+    public static AlarmHistFilter ConvetToAlarmHistFilter(this AlarmHistFilterProto proto)
     {
         if (proto is null) return null;
         Dictionary<string, List<object>> filters = ConvertToDictionary(proto.Filters.ToList());
@@ -589,7 +587,7 @@ public class ConvertProtobuf
     {
         return alarmNotificationItems.Select(item => ConvertAlarmNotificationItemProto(item)).ToList();
     }
-    public static Dictionary<string, List<int>> ConvertUpdateTagProtoToDic(List<UpdateTagProto> protos)
+    public static Dictionary<string, List<int>> ConvertUpdateTagProtoToDic(this List<UpdateTagProto> protos)
     {
         Dictionary<string, List<int>> dic = new Dictionary<string, List<int>>();
         foreach (UpdateTagProto item in protos)
@@ -711,7 +709,7 @@ public class ConvertProtobuf
         return proto;
     }
 
-    public static Dictionary<string, string> ConvertToDictionary(MapField<string, string> mapField)
+    public static Dictionary<string, string> ConvertToDictionary(this MapField<string, string> mapField)
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         foreach (var keyPair in mapField)

@@ -1,7 +1,5 @@
 using Kernel.DataBaseHelper;
-using Kernel.Logging;
 using System.ServiceModel;
-using SystemServiceHelper;
 
 namespace GrpcService.HelpersGrpc;
 

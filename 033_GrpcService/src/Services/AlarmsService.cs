@@ -10,13 +10,12 @@ using System.Threading.Tasks;
 using AlarmsEditor.Util;
 using Google.Protobuf.WellKnownTypes;
 using System.IO;
-using Kernel.Tag.TagBibliothek;
 using System.Linq;
 using System.Threading;
 
 namespace GrpcService.Services
 {
-    public class AlarmsService : Alarms.AlarmsBase
+    public class AlarmsService : GrpcProto.Protos.Alarms.AlarmsBase
     {
         private const int MAXCHUNK = 16382;
 

@@ -7,7 +7,7 @@ using GrpcService.HelpersGrpc;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using ZentaDex.Libs.SVApplications;
+using static ZentaDex.Libs.SVApplications;
 using System.Threading;
 
 namespace GrpcService.Services

@@ -1,9 +1,7 @@
 using Editors;
 using Grpc.Core;
 using HistoryEditor.Utils;
-using Kernel.ConnectionItems;
 using Kernel.History;
-using Kernel.Tags;
 using Microsoft.Extensions.Logging;
 using ZentaDex.Libs;
 using ProtoBuf;

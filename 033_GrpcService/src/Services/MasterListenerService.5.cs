@@ -205,6 +205,7 @@ namespace GrpcService.Services
         }
 
              
+#if false // repeat of MasterListenerService.6.cs DownloadAlarmFilesStream (the client sends AlarmFilesNames and reads Items)
         public override async Task DownloadAlarmFilesStream(DownloadAlarmFilesRequest request, IServerStreamWriter<DownloadAlarmFilesReply> responseStream,ServerCallContext context)
         {
             string alarmRelPath = System.IO.Path.Combine(KERNEL.Paths.AlarmsFolder, request.FileName);
@@ -229,6 +230,7 @@ namespace GrpcService.Services
                 }
             }
         }
+#endif
 
         public override Task<UploadEventHistoryFileReply> UploadEventHistoryFile(UploadEventHistoryFileRequest request, ServerCallContext context)
         {
@@ -284,6 +286,7 @@ namespace GrpcService.Services
             });
         }
         
+#if false // repeat of MasterListenerService.6.cs DownloadEventFilesStream (the client sends EventFilesNames and reads Items)
         public override async Task DownloadEventFilesStream(DownloadEventFilesRequest request, IServerStreamWriter<DownloadEventFilesReply> responseStream,ServerCallContext context)
         {
             string eventRelPath = System.IO.Path.Combine(KERNEL.Paths.AlarmsFolder, request.FileName);
@@ -308,6 +311,7 @@ namespace GrpcService.Services
                 }
             }
         }
+#endif
 
         public override Task<GetRunningProjectInfoReply> GetRunningProjectInfo(GetRunningProjectInfoRequest request, ServerCallContext context)
         {

@@ -2,7 +2,6 @@ using Grpc.Core;
 using GrpcService.HelpersGrpc;
 using Kernel.Alarm;
 using Kernel.ProjectInfo;
-using Kernel.Recipe;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;

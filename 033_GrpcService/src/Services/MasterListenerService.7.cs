@@ -11,12 +11,7 @@ using Kernel.History;
 using Editors;
 using HistoryEditor;
 using TagsGroupEditor;
-using TagsGroupEditor.Helpers;
 using ReportEditor;
-using SVForms;
-using SVForms.AlarmViewer;
-using EventViewerForm;
-using AlarmsEditor.AlarmLogViewer;
 
 namespace GrpcService.Services
 {

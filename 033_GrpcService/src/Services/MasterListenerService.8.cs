@@ -9,7 +9,7 @@ namespace GrpcService.Services
 {
     public partial class MasterListenerService : MasterListener.MasterListenerBase
     {
-        public override async Task DownloadRecipeFiles(DownloadRecipeFilesRequest request,
+        public override async Task DownloadRecipeFilesStream(DownloadRecipeFilesRequest request,
             IServerStreamWriter<DownloadRecipeFilesReply> responseStream, ServerCallContext context)
         {
             List<string> files = RecipeEditor.Utils.RecipeUtil.GetRecipesFilesToSync();

@@ -6,10 +6,9 @@ using GrpcProto.Protos;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Requests;
 using Kernel.Tag;
 using Core = Kernel;
-using History = Kernel.Messages.History;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 
 namespace GrpcService.Services;
 

@@ -3,7 +3,6 @@ using GrpcProto.Protos;
 using Kernel;
 using Kernel.Collections;
 using Kernel.Tag;
-using Kernel.Utils;
 using ZentaDex.Libs;
 using ProtoBuf;
 using ServiceCommonTypes.Tags;
@@ -75,6 +74,7 @@ public partial class TagsService : Tags.TagsBase
     }
 
 
+#if false // repeat of TagsService.11.cs CheckTagsChangedStream (the client reads Info)
     /// <summary>
     /// Streams the latest alarm states for the client whose Id is in the request, keyed by that Id
     /// as a string, until cancelled.
@@ -148,5 +148,6 @@ public partial class TagsService : Tags.TagsBase
         catch (Exception ee) { }
     }
 
+#endif
 
 }

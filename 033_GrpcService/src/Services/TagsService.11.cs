@@ -93,7 +93,7 @@ namespace GrpcService.Services
             }
             finally
             {
-                RemoveClient(id);
+                RemoveTagStateInfo(id);
             }
         }
     }

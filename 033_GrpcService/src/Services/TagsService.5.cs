@@ -1,22 +1,19 @@
 using System.Globalization;
 using System.Reflection;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.ProjectSettings.Enums;
 using Kernel.Engine;
 using Kernel.Tag;
-using kernel_SafetyEncodings;
 using GrpcProto.Protos;
 using Grpc.Core;
 using GrpcService.HelpersGrpc;
 using ServiceCommonTypes.Tags;
-using GrpcProto;
 
 namespace GrpcService.Services
 {
     /// <summary>
     /// Service per gestire la struttura ad albero delle Tag
     /// </summary>
-    public partial class TagsService : Protos.Tags.TagsBase
+    public partial class TagsService : Tags.TagsBase
     {
         /// <summary>
         /// Restituisce il nome della Tag a partire dal nome della Tag usato nella pagina
@@ -383,7 +380,7 @@ namespace GrpcService.Services
                     lProperties = null;
 
                     // Esegue effettivamente la subscribe con il metodo definitivo
-                    lItems = GetSubscribedItems(lTagsProperties, request.ViewerId);
+                    lItems = BuildChangedItem(lTagsProperties, request.ViewerId);
                 }
             }
             catch

@@ -296,7 +296,7 @@ namespace GrpcService.Services
             }
             catch (Exception ex)
             {
-                Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.error, ex);
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.error, ex);
                 return new ChangedItem[0];
             }
             finally

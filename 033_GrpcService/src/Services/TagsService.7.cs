@@ -10,6 +10,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.Internationalization;
+using LogLevel = ConfigSuite.ProjectSettings.LogLevel;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

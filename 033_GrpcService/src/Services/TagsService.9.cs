@@ -91,7 +91,7 @@ namespace GrpcService.Services
           Key = name
         };
 
-        SendStateInfoToClients(changedEvent);
+        AddStateInfoToAllTags(changedEvent);
       }
       return Task.FromResult(new DeleteTagReply { HasDeleted = deleted });
     }

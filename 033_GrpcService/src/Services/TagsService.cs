@@ -174,6 +174,7 @@ namespace GrpcService.Services
             }
         }
 
+#if false // repeat of TagsService.11.cs CheckTagsChangedStream (the client sends Id and reads Info)
         /// <summary>
         /// Check tags changed stream
         /// </summary>
@@ -249,6 +250,7 @@ namespace GrpcService.Services
                 RemoveTagStateInfo(request.TagKey);
             }
         }
+#endif
 
         /// <summary>
         /// Remove a lista de estados associada à chave informada, liberando os seus itens
@@ -335,6 +337,7 @@ namespace GrpcService.Services
             }
         }
 
+#if false // repeat of TagsService.10.cs CheckCommunicationChangedStream (the client reads TmName)
         /// <summary>
         /// Check comunication changed stream
         /// </summary>
@@ -386,6 +389,7 @@ namespace GrpcService.Services
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Always answers true, so the client only learns that the server can be reached.
@@ -497,7 +501,7 @@ namespace GrpcService.Services
         /// <returns></returns>
         public override Task<GetPropertyFromNameReply> GetPropertyFromName(GetPropertyFromNameRequest request, ServerCallContext context)
         {
-            string result = TagManager.GetPropertyFromName(request.TagName);
+            string result = TagManager.GetPropertyFromName(request.TagName) is ITagProperty property && property.Tag is ITypeString owner ? new ServiceCommonTypes.Tags.TagKey(TagManager.GetVectorFullName(owner), property.Index).ToString() : "";
 
             return Task.FromResult(new GetPropertyFromNameReply
             {
@@ -513,7 +517,7 @@ namespace GrpcService.Services
         /// <returns></returns>
         public override Task<GetTagTypeReply> GetTagType(GetTagTypeRequest request, ServerCallContext context)
         {
-            TagType result = TagManager.GetTagType(request.TagName, false);
+            string result = TagManager.GetTagType(request.TagName, false);
 
             return Task.FromResult(new GetTagTypeReply
             {

@@ -5,8 +5,7 @@ using Kernel.Helpers;
 using GrpcProto.Protos;
 using System.Threading.Tasks;
 using System.IO;
-using Vlc.DotNet.Core;
-using Vlc.DotNet.Core.Interops.Signatures;
+using LibVLCSharp.Shared;
 
 namespace GrpcService.Services;
 
@@ -15,7 +14,7 @@ public class VideoPlayerService : GrpcProto.Protos.VideoPlayer.VideoPlayerBase
     public delegate void NotifyPlayerStarted();
 
     private static Task? streamTask;
-    private static VlcMediaPlayer? mediaPlayer;
+    private static MediaPlayer? mediaPlayer;
 
     public event NotifyPlayerStarted PlayerStarted;
 
@@ -34,11 +33,11 @@ public class VideoPlayerService : GrpcProto.Protos.VideoPlayer.VideoPlayerBase
         eventHandler();
     }
 
-    public static MediaStates GetBrowserMediaPlayerState()
+    public static VLCState GetBrowserMediaPlayerState()
     {
         if (mediaPlayer == null)
         {
-            return MediaStates.NothingSpecial;
+            return VLCState.NothingSpecial;
         }
         return mediaPlayer.State;
     }
@@ -94,14 +93,16 @@ public class VideoPlayerService : GrpcProto.Protos.VideoPlayer.VideoPlayerBase
         int size = System.IntPtr.Size;
         string text = ((size == 4) ? "win-x86" : "win-x64");
         directoryInfo = new DirectoryInfo(Path.Combine(rootPath, path, text));
-        if (mediaPlayer != null && mediaPlayer.State == MediaStates.Playing)
+        if (mediaPlayer != null && mediaPlayer.State == VLCState.Playing)
         {
-            if (sourceUrl == mediaPlayer.GetMedia().URL)
+            if (sourceUrl == mediaPlayer.Media?.Mrl)
             {
                 return;
             }
         }
-        mediaPlayer = new VlcMediaPlayer(directoryInfo);
+        Core.Initialize(directoryInfo.FullName);
+        LibVLC libVLC = new LibVLC();
+        mediaPlayer = new MediaPlayer(libVLC);
 
         array = new string[3] { ":sout=#transcode{vcodec=theo,vb=800,acodec=vorb,ab=128,channels=2,samplerate=44100,scodec=none}:http{mux=ogg,dst=:" + outputPort + "/stream}", ":no-sout-all", ":sout-keep" };
         if (!enableAudio)
@@ -111,7 +112,7 @@ public class VideoPlayerService : GrpcProto.Protos.VideoPlayer.VideoPlayerBase
             array = array.Append("--no-sout-display-audio").ToArray();
         }
 
-        mediaPlayer.SetMedia(sourceUrl, array);
+        mediaPlayer.Media = new Media(libVLC, sourceUrl, FromType.FromLocation, array);
         mediaPlayer.Play();
     }
 }

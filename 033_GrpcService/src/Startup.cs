@@ -1,0 +1,37 @@
+using GrpcService.Services;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace GrpcService
+{
+    /// <summary>
+    /// The runtime's gRPC server (Program.CreateHostBuilder: UseStartup), written from that caller
+    /// (issue 32): the services the runtime's clients call, on the schemas built in Kernel.
+    /// </summary>
+    public class Startup
+    {
+        public void ConfigureServices(IServiceCollection services)
+        {
+            services.AddGrpc();
+        }
+
+        public void Configure(IApplicationBuilder app)
+        {
+            app.UseRouting();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.MapGrpcService<TagsService>();
+                endpoints.MapGrpcService<AlarmsService>();
+                endpoints.MapGrpcService<HistoryService>();
+                endpoints.MapGrpcService<FileService>();
+                endpoints.MapGrpcService<HelpersService>();
+                endpoints.MapGrpcService<LoggerService>();
+                endpoints.MapGrpcService<ClientsService>();
+                endpoints.MapGrpcService<RecipeService>();
+                endpoints.MapGrpcService<AuditService>();
+                endpoints.MapGrpcService<VideoPlayerService>();
+                endpoints.MapGrpcService<MasterListenerService>();
+            });
+        }
+    }
+}

@@ -28,6 +28,7 @@ namespace GrpcService
                 endpoints.MapGrpcService<LoggerService>();
                 endpoints.MapGrpcService<ClientsService>();
                 endpoints.MapGrpcService<RecipeService>();
+                endpoints.MapGrpcService<ReportsService>();
                 endpoints.MapGrpcService<AuditService>();
                 endpoints.MapGrpcService<VideoPlayerService>();
                 endpoints.MapGrpcService<MasterListenerService>();

@@ -6,12 +6,8 @@ using System.Linq;
 using Editors;
 using RuleBasedSystemEditor.Controls;
 using RuleBasedSystemEditor.Mementos;
-using RuleBasedSystemEditor.Operators;
 using RuleBasedSystemEditor.Properties;
-using RuleBasedSystemEditor.Ui;
-using RuleBasedSystemEditor.Properties.Utils;
 using WPFHelpers;
-using ConfigSuite.Utils;
 using Kernel;
 using AssertionInsertion;
 using AssertionRemoval;
@@ -83,7 +79,7 @@ namespace RuleBasedSystemEditor
             if (action == null)
                 return;
             int actionIndex = this.document.RulesConfig.Actions.IndexOf(action);
-            InsertActionMemento memento = new InsertActionMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
+            EqcJ1CgEHy0tCJFobylp.ActionInsertMemento memento = new EqcJ1CgEHy0tCJFobylp.ActionInsertMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
             this.AddUndoEntry(memento);
         }
 

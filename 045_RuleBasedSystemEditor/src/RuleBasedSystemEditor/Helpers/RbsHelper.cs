@@ -24,7 +24,6 @@ using WPFHelpers.Dialogs;
 using WPFHelpers;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
-using Kernel.Globalization;
 
 namespace RuleBasedSystemEditor.Helpers
 {
@@ -1283,7 +1282,7 @@ namespace RuleBasedSystemEditor.Helpers
 
                 // The open flowchart view is updated whether or not the file changed, and its
                 // blocks are reloaded only after a save.
-                rbsView = view == null ? null : view.Container as RBSView;
+                rbsView = (view as DockableWindows.RBSDock)?.Container as RBSView;
                 if (rbsView != null)
                 {
                     if (newName != null)
@@ -1343,7 +1342,7 @@ namespace RuleBasedSystemEditor.Helpers
                     }
 
                     view = container.IsViewOpened(_path);
-                    rbsView = view == null ? null : view.Container as RBSView;
+                    rbsView = (view as DockableWindows.RBSDock)?.Container as RBSView;
                     if (rbsView != null)
                     {
                         rbsView.AddFlowchartRule(_name);

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
+using ConfigSuite.Configuration;
+using Grpc.Core;
+using GrpcProto.Protos;
+using Kernel.Alarm;
+using Kernel.Clients;
+using Kernel.Helpers;
+using Kernel.Tag;
+using Xunit;
+
+namespace GrpcService.Tests
+{
+    /// <summary>
+    /// The runtime's gRPC server started as the runtime starts it (GrpcService.Program.Main) on a free
+    /// port, with the certificates its Kestrel options and the clients' channel read from the install
+    /// folder; the Kernel's own clients read and write the runtime's TagManager through it.
+    /// </summary>
+    public class GrpcServerTests : IDisposable
+    {
+        private static readonly object serverLock = new object();
+        private static bool started;
+        private static readonly string installPath = Path.Combine(Path.GetTempPath(), "GrpcServerTests-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "GrpcServerTags-" + Guid.NewGuid().ToString("N"));
+
+        // Self-signed, with the name and e-mail the server and the clients check
+        // (GrpcCertificateHelper.ValidateCertificate).
+        private static byte[] Certificate(string password)
+        {
+            using RSA key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=Quamelin, E=info@quamelin.example", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            return certificate.Export(X509ContentType.Pfx, password);
+        }
+
+        // One server for the process, as the runtime has: Program keeps its host in a static field.
+        private static void StartServer()
+        {
+            lock (serverLock)
+            {
+                if (started)
+                    return;
+                Directory.CreateDirectory(Path.Combine(installPath, "certs"));
+                File.WriteAllBytes(Path.Combine(installPath, "certs", "SmartViewGrpcServer.pfx"), Certificate("CERTIFICATE_PASSWORD_PLACEHOLDER"));
+                File.WriteAllBytes(Path.Combine(installPath, "certs", "SmartViewGrpcClient.pfx"), Certificate("<certificate-password>"));
+                Paths.InstallPath = installPath + Path.DirectorySeparatorChar;
+
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                SmartViewPorts.GrpcServerPort = port;
+                ConfigSuite.RuntimeConfiguration.Program.RemoteIP = "127.0.0.1";
+                GrpcCertificateHelper.CloseGrpcChannel();
+
+                GrpcService.Program.Main(new string[0]);
+                // Main does not wait for the host; the port answers once Kestrel listens.
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        using (var client = new TcpClient())
+                        {
+                            client.Connect(IPAddress.Loopback, port);
+                            break;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                started = true;
+            }
+        }
+
+        public GrpcServerTests()
+        {
+            StartServer();
+            TagManager.Reset();
+            TagManager doc = TagManager.CreateManager("Plant", false);
+            doc.FilePath = Path.Combine(folder, "Plant.tg");
+            TagManager.CreateTag("Plant", "Level", "Float");
+        }
+
+        public void Dispose()
+        {
+            TagManager.Reset();
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void TagsAreReadAndWrittenThroughTheTagsClient()
+        {
+            ITag level = TagManager.GetITag("Level");
+            level.Value.Value = 12.5;
+            var engine = new TagsClientEngine();
+            try
+            {
+                engine.RunServers();
+
+                ServiceCommonTypes.Tags.ChangedItemWithTypeServer item = engine.GetPropertyFromTag("Level", level.Value.Index);
+                Assert.Equal(12.5, Convert.ToDouble(item.Value));
+
+                engine.ChangeTagProperty("Level", 7.25);
+                Assert.Equal(7.25, level.Value.ValueReal);
+
+                // An unknown tag is answered with an item that has no key (GetChangedItemWithType).
+                ServiceCommonTypes.Tags.ChangedItemWithTypeServer unknown = engine.GetPropertyFromTag("Missing", level.Value.Index);
+                Assert.True(string.IsNullOrEmpty(unknown?.Key));
+            }
+            finally
+            {
+                engine.StopServers();
+            }
+        }
+
+        [Fact]
+        public void AnAlarmIsAcknowledgedThroughTheTagsClient()
+        {
+            TagManager.EnableHi("Level", 10);
+            ITag level = TagManager.GetITag("Level");
+            level.Value.Value = 16.0;
+            Assert.Equal("Active", TagManager.GetTagAlarmStatus("Level", "Hi"));
+            var engine = new TagsClientEngine();
+            try
+            {
+                engine.RunServers();
+
+                engine.Ack("Level", new List<string> { "Hi" });
+
+                Assert.Equal("ActiveAck", TagManager.GetTagAlarmStatus("Level", "Hi"));
+            }
+            finally
+            {
+                engine.StopServers();
+            }
+        }
+
+        [Fact]
+        public async Task ADeletedTagReachesTheOpenChangeStream()
+        {
+            var client = new Tags.TagsClient(GrpcCertificateHelper.CreateGrpcChannel());
+            using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            using var call = client.CheckTagsChangedStream(new CheckTagsChangedStreamRequest { Id = "viewer-1" }, cancellationToken: cancel.Token);
+            // The stream registers its client on its first pass; a change is queued only for
+            // registered clients.
+            await Task.Delay(500);
+
+            DeleteTagReply deleted = client.DeleteTag(new DeleteTagRequest { TagName = "Level" });
+
+            Assert.True(deleted.HasDeleted);
+            Assert.True(await call.ResponseStream.MoveNext(cancel.Token));
+            StateInfoWithTypeServerProto state = Assert.Single(call.ResponseStream.Current.Info);
+            Assert.Equal("Level", Assert.Single(state.TagsData).Key);
+            cancel.Cancel();
+        }
+    }
+}

@@ -641,6 +641,10 @@ namespace Kernel.Engine
                 // Accumulated events are created the same way as simple ones; any other type gives
                 // null.
                 case EngEventType.Accumulated:
+                // The tag events of the client engines (042, 061) are simple ones too.
+                case EngEventType.TAG_EVENT:
+                case EngEventType.ON_TAG_EVENT:
+                case EngEventType.Unsolicited:
                     {
                         return new SimpleTagEvent(this, tagEventType);
                     }

@@ -18,5 +18,11 @@ namespace Kernel.Helpers
         Initialize,
         Select,
         NoAction,
+        // The engines' states of a document (061 VXLGroup, 042 OPCUAGroup and client engine).
+        Execution,
+        Initializing = Initialize,
+        Delete,
+        Pause,
+        Stop,
     }
 }

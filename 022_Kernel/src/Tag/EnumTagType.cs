@@ -15,5 +15,7 @@ namespace Kernel.Tag
         Float = 3,
         Boolean = 4,
         DateTime = 5,
+        // The name 061, 009, 045 and 005 give Float (Float stays its name).
+        Real = Float,
     }
 }

@@ -18,9 +18,10 @@ namespace Kernel.Helpers
         Initialize,
         Select,
         NoAction,
-        // The engines' states of a document (061 VXLGroup, 042 OPCUAGroup and client engine).
-        Execution,
-        Initializing = Initialize,
+        // The engines' states of a document (061 VXLGroup, 042 OPCUAGroup and client engine), numbered
+        // apart: the values above follow WRITE = Write, so Initialize shares ReadWrite's number.
+        Execution = 20,
+        Initializing,
         Delete,
         Pause,
         Stop,

@@ -1,11 +1,8 @@
 using System;
 using System.Threading.Tasks;
 
-using Kernel.Device;
 using Kernel.Tag;
 using Kernel.Engine;
-using Kernel.Enums;
-using Kernel.ErrorHandling;
 
 using ConfigSuite;
 

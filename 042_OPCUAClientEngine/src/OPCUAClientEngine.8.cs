@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using Kernel.Engine;
-using Kernel.Triggers;
 using System.Xml.Serialization;
 using LibUA;
 using LibUA.Core;

@@ -19,5 +19,7 @@ namespace Kernel.Tag
         _Double = Float,
         TIMESTAMP = DateTime,
         TagTypeDateTime = DateTime,
+        // The name 061, 009, 045 and 005 give Float (Float stays its name).
+        Real = Float,
     }
 }

@@ -15,5 +15,11 @@ namespace Kernel.Tag
         // The events the tags service (033) subscribes for its clients, after the values above.
         PLC,
         Value,
+        // The client engines' names (042 OPCUAItem, 061 VXLItem) and their own kinds.
+        SYNC_COMMAND = Synchronous,
+        ASYNC_COMMAND = Asynchronous,
+        ON_VALUE_SET,
+        Change,
+        EngineEvent,
     }
 }

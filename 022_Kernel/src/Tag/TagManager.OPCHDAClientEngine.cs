@@ -6,7 +6,7 @@ using Kernel.Engine;
 namespace Kernel.Tag
 {
     /// <summary>
-    /// What the communication engines (040 OPCHDAEngine, 042, 061) ask of the tag list: the tags their
+    /// What the communication engines (040 OPCHDAEngine, 042 OPC UA client, 061 VXL) ask of the tag list: the tags their
     /// listener rule accepts, and word when such a tag is added to or deleted from a document, which
     /// they answer by reloading.
     /// </summary>
@@ -28,19 +28,20 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// The tags and dynamic vectors with a communication server (RetrieveEngineTags) that the rule accepts.
+        /// The tags and dynamic vectors with a communication server (RetrieveEngineTags) that the rule accepts
+        /// (all of them without a rule, as 061's engine has none).
         /// </summary>
         public static IList<ITypeString> RetrieveEngineTags(IListenerRule rule)
         {
-            return RetrieveEngineTags(rule.Name).Where(t => Accepts(rule, t)).ToList();
+            return RetrieveEngineTags(rule?.Name).Where(t => Accepts(rule, t)).ToList();
         }
 
         private static bool Accepts(IListenerRule rule, object tag)
         {
             if (tag is ITag t)
-                return t.CommUri != null && rule.IsValid(t);
+                return t.CommUri != null && (rule == null || rule.IsValid(t));
             if (tag is DynamicVector v)
-                return v.CommUri != null && rule.IsValid(v);
+                return v.CommUri != null && (rule == null || rule.IsValid(v));
             return false;
         }
 

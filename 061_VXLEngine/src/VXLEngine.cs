@@ -365,6 +365,7 @@ namespace VXLEngine
 				_server.Subscribe(this, false);
 
             docByName.Clear();
+            TagManager.UnregisterCollectionChanged(ListenerRule, VXLEngine_CollectionChanged);
 
             servers.Clear();
 

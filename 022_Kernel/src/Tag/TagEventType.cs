@@ -15,11 +15,12 @@ namespace Kernel.Tag
         // The events the tags service (033) subscribes for its clients, after the values above.
         PLC,
         Value,
-        // The client engines' names (042 OPCUAItem, 061 VXLItem) and their own kinds.
-        SYNC_COMMAND = Synchronous,
-        ASYNC_COMMAND = Asynchronous,
+        // The client engines' own kinds (042 OPCUAItem, 061 VXLItem, 066), after the values above, and their names
+        // of the first two.
         ON_VALUE_SET,
         Change,
         EngineEvent,
+        SYNC_COMMAND = Synchronous,
+        ASYNC_COMMAND = Asynchronous,
     }
 }

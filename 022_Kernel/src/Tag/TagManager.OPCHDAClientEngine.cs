@@ -46,7 +46,8 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// Tells the handlers whose rule accepts the tag that it was added or removed.
+        /// Tells the handlers whose rule accepts the tag that it was added or removed; the event carries the
+        /// batch of tags as its one item, as 042's and 061's handlers read it.
         /// </summary>
         private static void OnCollectionChanged(NotifyCollectionChangedAction action, object tag)
         {
@@ -56,7 +57,7 @@ namespace Kernel.Tag
             foreach (KeyValuePair<IListenerRule, NotifyCollectionChangedEventHandler> handler in handlers)
             {
                 if (Accepts(handler.Key, tag))
-                    handler.Value(null, new NotifyCollectionChangedEventArgs(action, tag));
+                    handler.Value(null, new NotifyCollectionChangedEventArgs(action, (object)new List<ITypeString> { (ITypeString)tag }));
             }
         }
     }

@@ -634,6 +634,8 @@ namespace Kernel.Engine
         {
             switch (type)
             {
+                // The report engine's (066) trigger events are simple ones too.
+                case EngEventType.Tag:
                 case EngEventType.Simple:
                     {
                         return new SimpleTagEvent(this, tagEventType);

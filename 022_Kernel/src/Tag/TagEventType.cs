@@ -12,5 +12,11 @@ namespace Kernel.Tag
         DataWatcher = 2,
         PROPERTIESCHANGED = 3,
         ExternalCallRequest = 4,
+        // The client engines' names (042 OPCUAItem, 061 VXLItem) and their own kinds.
+        SYNC_COMMAND = Synchronous,
+        ASYNC_COMMAND = Asynchronous,
+        ON_VALUE_SET,
+        Change,
+        EngineEvent,
     }
 }

@@ -34,8 +34,6 @@ namespace Editors.Tests
                 " public class ValidationResult { public ValidationResult(bool isValid, object errorContent) { } }" +
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
                 "namespace System.Windows.Documents { public class Block { } }" +
-                // 066's TableInfo (the report engine's list of tables) holds a figure's anchor.
-                "namespace System.Windows { public enum FigureHorizontalAnchor { } }" +
                 "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
                 " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }" +
                 "namespace Microsoft.Win32 { public class SaveFileDialog { } }" +
@@ -52,9 +50,7 @@ namespace Editors.Tests
             ["WindowsBase"] =
                 "[assembly: System.Reflection.AssemblyVersion(\"10.0.0.0\")]" +
                 "namespace System.Windows { public struct Point { public double X { get; set; } public double Y { get; set; } }" +
-                " public struct Size { public double Width { get; set; } public double Height { get; set; }" +
-                // 066's RepEngine keeps its pictures' sizes.
-                " public Size(double width, double height) { Width = width; Height = height; } } }",
+                " public struct Size { public double Width { get; set; } public double Height { get; set; } } }",
             ["System.Xaml"] =
                 "namespace System.Windows.Markup { public interface IComponentConnector { void Connect(int connectionId, object target); void InitializeComponent(); } }",
             // 037's MibTreeBuilder fills a WinForms tree: a tree view and nodes that hold their children.

@@ -1,17 +1,7 @@
 using Kernel;
 using Microsoft.Win32;
-using RuntimeSuite.UI.Common;
-using RuntimeSuite.UI.Runtime;
-using RuntimeSuite.UI.Runtime.Run;
-using RuntimeSuite.UI.Runtime.Widgets;
-using RuntimeSuite.UI.Settings;
-using Suite.Commands;
-using Suite.Configuration;
 using Suite.Diagnostics;
-using Suite.Initialization;
 using Suite.Properties;
-using Suite.Themes;
-using Suite.Views;
 using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using ConfigSuite.Internationalization;
 using Editors;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using WPFHelpers.Controls;
 using WPFHelpers.Dialogs;
 

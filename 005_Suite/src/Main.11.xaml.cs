@@ -2,6 +2,7 @@ using AvalonDock;
 using Editors;
 using Graphics.Objects.Properties.BrushControl;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -18,6 +18,7 @@ using Kernel.Messages;
 using Kernel.ProjectInfo;
 using LanguageEditor.DockableWindows;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using OutputTabs;
 using RuleBasedSystemEditor.Controls;
 using Suite.Controls;

@@ -9,6 +9,7 @@ using Graphics.DockableWindows;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using OPCDAClientEditor;
 using OPCUAClientEditor;
 using ReportEditor;

@@ -7,6 +7,7 @@ using Kernel.Exceptions;
 using Kernel.Helpers;
 using Editors;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,7 @@
 #region
 
 using Microsoft.Windows.Controls.Ribbon;
-using Microsoft.Windows.Shell;
+using System.Windows.Controls.Ribbon;
 using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,6 @@ using TabControl = System.Windows.Controls.TabControl;
 using TableRow = System.Windows.Documents.TableRow;
 using TextAlignment = System.Windows.TextAlignment;
 using MessageBox = System.Windows.MessageBox;
-using WPFHelpers.Advanced;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using System.Linq;

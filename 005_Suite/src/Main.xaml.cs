@@ -3,6 +3,7 @@ using Kernel.AppClient;
 using Kernel.Clients;
 using Kernel.Helpers;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Suite.Controls;
 using Suite.Controls.RibbonControls;
 using Suite.DockableWindows;
@@ -269,6 +270,7 @@ namespace Suite
         private bool? DialogResult;
         private List<string> PendingFileNames;
 
+#if false // repeat of Main.11.xaml.cs (the named elements of the window)
         internal Main ribbonWindow;
         internal DockPanel oDockPanel;
         internal NoWheelRibbon m_oRibbonDock;
@@ -504,6 +506,7 @@ namespace Suite
         internal Label lblDescriptionFindTags;
         internal ProgressBar prgBarFindTags;
         internal AvalonDock.DockingManager dockManager;
+#endif
 
         private bool HasUnsavedChanges;
 

@@ -27,7 +27,6 @@ using FunctionLibrary;
 
 using Graphics;
 using Graphics.DockableWindows;
-using Graphics.OutputTabs;
 
 using Kernel;
 using Kernel.AppClient;
@@ -35,20 +34,17 @@ using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.ProjectInfo;
-using Kernel.Project;
 using Kernel.Tag;
 
 using ServiceCommonTypes.Tags;
 
 using ZentaDex.Libs;
 
-using Suite.Commands.CustomCommands;
 using Suite.Controls.RibbonControls;
 using Suite.Dialogs;
 
 using WPFHelpers.Controls;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Win32;
 
 using Xceed.Wpf.Toolkit;
 using System.Windows.Controls;
@@ -58,8 +54,6 @@ using LanguageEditor;
 using Editors.PropertyObjects.DecimalValidation;
 using System.Xml.Serialization;
 using Kernel.License;
-using LicenseRegister;
-using Editors.PropertyGrid2;
 
 namespace Suite
 {

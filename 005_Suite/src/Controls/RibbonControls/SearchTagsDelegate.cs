@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using FunctionLibrary;
-using WPFHelpers.WPFBases;
 
 #endregion
 

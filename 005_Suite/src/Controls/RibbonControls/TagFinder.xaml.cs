@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using DatabaseEditor.UserControls;
 
 using ConfigSuite.Configuration;
 using WPFHelpers.Controls;

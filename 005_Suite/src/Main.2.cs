@@ -41,6 +41,7 @@ using ReportEditor;
 using ScriptEditor;
 using ZentaDex.Libs;
 using Suite.DockableWindows;
+using System.Windows.Controls.Ribbon;
 using TagsEditor;
 using TagsGroupEditor;
 

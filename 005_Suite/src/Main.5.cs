@@ -151,6 +151,7 @@ namespace Suite
                 });
             }
         }
+#if false // repeat of StartTagSearch in SuiteMainWindow.xaml.cs (another version: scriptEditor, belowViews, SearchTypes.FindAllProject are declared nowhere)
         #region search tag
         /// <summary>
         /// Counts tag occurrences in the chosen scope and reports the total once through the
@@ -223,6 +224,7 @@ namespace Suite
             }
         }
         #endregion
+#endif
         #region demo
         /// <summary>
         /// Shows an indeterminate progress window and extracts the bundled demo archive. It then

@@ -46,8 +46,6 @@ using WPFHelpers.Dialogs;
 using WPFHelpers.Compilers;
 using WPFHelpers.Guide;
 using WPFHelpers.Utils;
-using DataGrid = ReportEditor.DockableWindow.DataGrid;
-using Table = ReportEditor.DockableWindow.Table;
 
 namespace Suite
 {

@@ -24,7 +24,7 @@ using System.ComponentModel;
 
 namespace Suite
 {
-    public partial class Main : Microsoft.Windows.Controls.Ribbon.RibbonWindow, IViewContainer, INotifyPropertyChanged
+    public partial class Main : System.Windows.Controls.Ribbon.RibbonWindow, IViewContainer, INotifyPropertyChanged
     {
         
 

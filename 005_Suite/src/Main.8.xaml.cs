@@ -40,7 +40,6 @@ using Graphics.DockableWindows;
 using OPCDAClientEditor;
 using OPCUAClientEditor;
 using RecipeEditor;
-using Timer = Kernel.Timer;
 using TunnelingEditor;
 using ImagesEditor;
 using Xceed.Wpf.Toolkit;

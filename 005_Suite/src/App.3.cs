@@ -10,8 +10,6 @@ using ConfigSuite.Internationalization;
 using Kernel.Helpers;
 
 using ConfigSuite.ProjectSettings;
-using Suite.AI.Api;
-using Suite.AI.Testing;
 #endregion
 
 namespace Suite
@@ -59,6 +57,7 @@ namespace Suite
 
         internal static App GetInstance() => instance;
 
+#if false // the AI builder's headless run: its Suite.AI.* library is declared nowhere (App.cs, App.4.cs, App.xaml.cs stay out)
         /// <summary>
         /// Shared state read by every suite closure below. Lane decides both the suite name and the
         /// lane passed to the runner.
@@ -173,5 +172,6 @@ namespace Suite
             internal int GetActualProviderReasoningOutputTokens(AIBuilderScenarioResult item) => item.ActualProviderReasoningOutputTokens;
             internal double GetProviderTotalCostUsd(AIBuilderScenarioResult item) => item.ProviderTotalCostUsd;
         }
+#endif
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
+using ConfigSuite.Configuration;
 using Kernel.Helpers;
 using Launch.Options;
 

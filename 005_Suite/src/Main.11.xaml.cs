@@ -3,6 +3,7 @@ using Editors;
 using Graphics.Objects.Properties.BrushControl;
 using Microsoft.Windows.Controls.Ribbon;
 using System.Windows.Controls.Ribbon;
+using RibbonComboBox = Microsoft.Windows.Controls.Ribbon.RibbonComboBox;
 using System;
 using System.ComponentModel;
 using System.Windows;

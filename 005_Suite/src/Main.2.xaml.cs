@@ -332,7 +332,7 @@ namespace Suite
 					}
 				}
 			}
-			LogWindow.RegisterUpdateRuntimeLoggerEvent(UpdateRuntimeLogger);
+			OutputTabs.LogWindow.RegisterUpdateRuntimeLoggerEvent(UpdateRuntimeLogger);
 
 			// Watches the "Language" property in appsettings.json under the install path.
 			string path = Paths.InstallPath + "\\appsettings.json";

@@ -47,6 +47,7 @@ using WPFHelpers;
 using WPFHelpers.Dialogs;
 using Microsoft.Windows.Controls.Ribbon;
 using System.Windows.Controls.Ribbon;
+using RibbonComboBox = Microsoft.Windows.Controls.Ribbon.RibbonComboBox;
 using DriverEditor;
 
 namespace Suite
@@ -237,9 +238,9 @@ namespace Suite
             {
                 GOCreateTool gocreatool = new GOCreateTool(this.currentView.Container as Canvas);
 
-                foreach (RibbonGroup ribbongroup in this.m_oRibbonTabGraphics.Groups)
+                foreach (RibbonGroup ribbongroup in this.m_oRibbonTabGraphics.Items)
                 {
-                    foreach (Control control in ribbongroup.Controls)
+                    foreach (Control control in ribbongroup.Items)
                     {
                         if (control is RibbonToggleButton ribbonToggleButton)
                         {

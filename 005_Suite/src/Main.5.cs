@@ -6,6 +6,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.Windows.Controls.Ribbon;
 using System.Windows.Controls.Ribbon;
+using RibbonComboBox = Microsoft.Windows.Controls.Ribbon.RibbonComboBox;
 using Suite.Controls.RibbonControls;
 using Suite.Dialogs;
 using System;

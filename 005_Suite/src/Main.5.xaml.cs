@@ -693,13 +693,13 @@ namespace Suite
                     // Only the first checked toggle button in the graphics tab is cleared, and the
                     // view's drawing mode is reset with an empty command.
                     bool isMatched = false;
-                    foreach (RibbonGroup group in m_oRibbonTabGraphics.Groups)
+                    foreach (RibbonGroup group in m_oRibbonTabGraphics.Items)
                     {
                         if (isMatched)
                         {
                             break;
                         }
-                        foreach (Control control in group.Controls)
+                        foreach (Control control in group.Items)
                         {
                             if (control is RibbonToggleButton)
                             {
@@ -743,13 +743,13 @@ namespace Suite
                             ((currentView).GetType().ToString() == "Graphics.DockableWindows.GraphicsDock"))
                         {
                             bool isMatched = false;
-                            foreach (RibbonGroup group in m_oRibbonTabGraphics.Groups)
+                            foreach (RibbonGroup group in m_oRibbonTabGraphics.Items)
                             {
                                 if (isMatched)
                                 {
                                     break;
                                 }
-                                foreach (Control control in group.Controls)
+                                foreach (Control control in group.Items)
                                 {
                                     if (control is RibbonToggleButton)
                                     {

@@ -236,7 +236,7 @@ namespace Suite
 
         private void FocusTagFinder(object sender, RoutedEventArgs e)
         {
-            m_oRibbonDock.SelectedTab = m_oRibbonTabEdit;
+            m_oRibbonDock.SelectedItem = m_oRibbonTabEdit;
             m_oTagFinder.GetFocus();
         }
 

@@ -160,7 +160,7 @@ namespace Suite
         /// </summary>
         private void SelectLastTab(object sender, MouseButtonEventArgs e)
         {
-            m_oRibbonDock.SelectedTab = m_oRibbonDock.Tabs[m_oRibbonDock.Tabs.Count-1];
+            m_oRibbonDock.SelectedItem = m_oRibbonDock.Items[m_oRibbonDock.Items.Count-1];
         }
 
         private object GetPropertyValue(TextRange range, DependencyProperty property)
@@ -191,7 +191,7 @@ namespace Suite
         {
             e.Handled = true;
             // Any selection change in the report brings the control ribbon tab to the front.
-            m_oRibbonDock.SelectedTab = ControlRibbonTab;
+            m_oRibbonDock.SelectedItem = ControlRibbonTab;
             RichTextBox rTB = sender as RichTextBox;
             if (rTB != null)
             {

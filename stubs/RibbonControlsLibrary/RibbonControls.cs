@@ -8,6 +8,55 @@ using System.Windows.Input;
 
 namespace Microsoft.Windows.Controls.Ribbon
 {
+    /// <summary>
+    /// The ribbon's combo box: a combo box (its items RibbonComboBoxItem), which WPF's RibbonComboBox, a menu button
+    /// over a gallery, is not. Like the ribbon's other controls it executes its command: when the selection changes,
+    /// with the chosen item as the parameter unless CommandParameter is set.
+    /// </summary>
+    public class RibbonComboBox : ComboBox, ICommandSource
+    {
+        public static readonly DependencyProperty CommandProperty =
+            DependencyProperty.Register("Command", typeof(ICommand), typeof(RibbonComboBox));
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(RibbonComboBox));
+        public static readonly DependencyProperty CommandTargetProperty =
+            DependencyProperty.Register("CommandTarget", typeof(IInputElement), typeof(RibbonComboBox));
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
+        public object CommandParameter
+        {
+            get { return GetValue(CommandParameterProperty); }
+            set { SetValue(CommandParameterProperty, value); }
+        }
+
+        public IInputElement CommandTarget
+        {
+            get { return (IInputElement)GetValue(CommandTargetProperty); }
+            set { SetValue(CommandTargetProperty, value); }
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            if (Command == null)
+                return;
+            object parameter = CommandParameter ?? SelectedItem;
+            RoutedCommand routed = Command as RoutedCommand;
+            if (routed != null)
+            {
+                if (routed.CanExecute(parameter, CommandTarget ?? this))
+                    routed.Execute(parameter, CommandTarget ?? this);
+            }
+            else if (Command.CanExecute(parameter))
+                Command.Execute(parameter);
+        }
+    }
+
     /// <summary>An item of a ribbon combo box.</summary>
     public class RibbonComboBoxItem : ComboBoxItem
     {

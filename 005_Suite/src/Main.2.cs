@@ -120,40 +120,40 @@ namespace Suite
             Type type = null;
             // If the reference is a Script Editor
             if (d.m_Reference is ScriptEditorReference)
-                type = typeof(ScriptEditor.ScriptEditor);
+                type = typeof(ScriptEditor.SEditor);
             // If the reference is a Tag Editor
             else if (d.m_Reference is TagEditorReference)
-                type = typeof(TagsEditor.TagEditor);
+                type = typeof(TagsEditor.TEditor);
             // If the reference is a Graphics Editor
             else if (d.m_Reference is GraphicEditorReference)
-                type = typeof(Graphics.GraphicEditor);
+                type = typeof(Graphics.GEditor);
             // If the reference is a Function Library Editor
             else if (d.m_Reference is FunctionLibraryEditorReference)
                 type = typeof(FunctionLibrary.FunctionLibraryEditor);
             // If the reference is a Events Editor
             else if (d.m_Reference is EventsEditorReference)
-                type = typeof(EventsEditor.EventsEditor);
+                type = typeof(EventsEditor.Events_Editor);
             // If the reference is a Alarm Editor
             else if (d.m_Reference is AlarmEditorReference)
                 type = typeof(AlarmsEditor.AEditor);
             // If the reference is a History Editor
             else if (d.m_Reference is HistoryEditorReference)
-                type = typeof(HistoryEditor.HistoryEditor);
+                type = typeof(HistoryEditor.HistEditor);
             // If the reference is a Tunneling Editor
             else if (d.m_Reference is TunnelingEditorReference)
-                type = typeof(TunnelingEditor.TunnelingEditor);
+                type = typeof(TunnelingEditor.TunEditor);
             // If the reference is a Recipe Editor
             else if (d.m_Reference is RecipeEditorReference)
                 type = typeof(RecipeEditor.RecipeEditor);
             // If the reference is a Database Editor
             else if (d.m_Reference is DataBaseEditorReference)
-                type = typeof(DatabaseEditor.DataBaseEditor);
+                type = typeof(DatabaseEditor.DBEditor);
             // If the reference is a Recipe Editor
             else if (d.m_Reference is RecipeEditorReference)
                 type = typeof(RecipeEditor.RecipeEditor);
             // If the reference is a Report Editor
             else if (d.m_Reference is ReportEditorReference)
-                type = typeof(ReportEditor.ReportEditor);
+                type = typeof(ReportEditor.RepEditor);
             // If the reference is a Driver Editor
             else if (d.m_Reference is DriverEditorReference)
                 type = typeof(DriverEditor.DriverEditor);
@@ -167,7 +167,7 @@ namespace Suite
                 type = typeof(DriverEditor.DriverEditor);
             // If the reference is a Rule Based System Editor
             else if (d.m_Reference is RuleBasedSystemEditorReference)
-                type = typeof(RuleBasedSystemEditor.RuleBasedSystemEditor);
+                type = typeof(RuleBasedSystemEditor.RBSEditor);
 
             // Any reference type not handled in the chain above stops here. GetEditorFromType is
             // only called for types that have passed this check.
@@ -218,8 +218,8 @@ namespace Suite
                     // If that path does not exist, the file is looked for in the Graphics document
                     // folder under d.m_sFilePath. After that, the search goes through the
                     // subfolders of this editor's document folder in the project.
-                    directorypath = Path.Combine(d.m_sFilePath, GetEditorFromType(typeof(Graphics.GraphicEditor)).DocDirectory);
-                    string name = d.m_sFile + "." + GetEditorFromType(typeof(Graphics.GraphicEditor)).Extention;
+                    directorypath = Path.Combine(d.m_sFilePath, GetEditorFromType(typeof(Graphics.GEditor)).DocDirectory);
+                    string name = d.m_sFile + "." + GetEditorFromType(typeof(Graphics.GEditor)).Extention;
                     directorypath = Path.Combine(directorypath, name);
                     if (File.Exists(directorypath))
                         filename = directorypath;

@@ -453,7 +453,7 @@ namespace Suite
         {
             MyTree.Items.Clear();
             logicalTreeViewDock.Tree.ClearLogicalTree();
-            SetSplashProgress(100, StringTable.SplashDescr_LoadingFinish);
+            UpdateSplash(100, StringTable.SplashDescr_LoadingFinish);
 
             m_oRibbonTabBuild.Visibility = Visibility.Hidden;
 

@@ -271,11 +271,11 @@ namespace Suite
                 }
                 else if (extenstion == "plb")
                 {
-                    if (d is ZentaDex.DockableWindows.PHIFunctionLibraryDock)
+                    if (d is ZentaDex.DockableWindows.ZentaDexDock)
                     {
-                        if ((d as ZentaDex.DockableWindows.PHIFunctionLibraryDock).Document != null)
+                        if ((d as ZentaDex.DockableWindows.ZentaDexDock).Document != null)
                         {
-                            list.Add((d as ZentaDex.DockableWindows.PHIFunctionLibraryDock).Document.Path);
+                            list.Add((d as ZentaDex.DockableWindows.ZentaDexDock).Document.Path);
                         }
                     }
                 }
@@ -408,8 +408,8 @@ namespace Suite
                 ((dc.GetType() == typeof(Graphics.DockableWindows.GraphicsDock) &&
                  (dc as Graphics.DockableWindows.GraphicsDock).Document.Path == newDocPath)
                           ||
-                          (dc.GetType() == typeof(ZentaDex.DockableWindows.PHIFunctionLibraryDock) &&
-                           (dc as ZentaDex.DockableWindows.PHIFunctionLibraryDock).Document.Path == newDocPath)
+                          (dc.GetType() == typeof(ZentaDex.DockableWindows.ZentaDexDock) &&
+                           (dc as ZentaDex.DockableWindows.ZentaDexDock).Document.Path == newDocPath)
                           ||
                           (dc.GetType() == typeof(RecipeEditor.DockableWindows.RecipeDock) &&
                            (dc as RecipeEditor.DockableWindows.RecipeDock).Document.Path == newDocPath)
@@ -896,13 +896,13 @@ namespace Suite
 
         private void OnProjectRenaming(object sender, EventArgs e)
         {
-            threadSplash = new Thread(new ThreadStart(Main_DoSplash));
+            threadSplash = new Thread(new ThreadStart(ShowSplash));
             threadSplash.SetApartmentState(ApartmentState.STA);
             threadSplash.Start();
             // The short sleep gives the splash thread time to create its window before progress is
             // shown.
             Thread.Sleep(100);
-            ShowSplashProgress(5, StringTable.SplashDescr_RenamingProject);
+            UpdateSplash(5, StringTable.SplashDescr_RenamingProject);
         }
 
         private void OnProjectOpenRequested(object sender, EventArgs e)

@@ -7,7 +7,7 @@ namespace Suite
     /// <summary>
     /// The members of IViewContainer and INotifyPropertyChanged that Main's pieces and the editors call and no piece
     /// held: the open views are the docking manager's, and the window's bound properties are announced by name
-    /// (UpdateBindingInfo, Main.4.xaml.cs).
+    /// (UpdateBindingInfo, Main.4.xaml.cs, and the same under the names other pieces call).
     /// </summary>
     public partial class Main
     {
@@ -36,6 +36,27 @@ namespace Suite
         private void UpdateBindingInfo(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        // The same announcement under the other names the pieces call it by.
+        private void NotifyPropertyChange(string propertyName)
+        {
+            UpdateBindingInfo(propertyName);
+        }
+
+        private void NotifyPropertyChanged(string propertyName)
+        {
+            UpdateBindingInfo(propertyName);
+        }
+
+        private void QueryPropertyChanged(string propertyName)
+        {
+            UpdateBindingInfo(propertyName);
+        }
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            UpdateBindingInfo(propertyName);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Suite
                 !(currentView is DatabaseDock) &&
                 !(currentView is RecipeDock) &&
                 !(currentView is OPCDock) &&
-                !(currentView is ZentaDex.DockableWindows.PHIFunctionLibraryDock) &&
+                !(currentView is ZentaDex.DockableWindows.ZentaDexDock) &&
                 !(currentView is FunctionLibraryDock))
                 (currentView as ManagedContent).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(SelectLastTab);
 

@@ -9,6 +9,7 @@ using Graphics.DockableWindows;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using OPCDAClientEditor;
 using OPCUAClientEditor;
 using ReportEditor;
@@ -452,7 +453,7 @@ namespace Suite
         {
             MyTree.Items.Clear();
             logicalTreeViewDock.Tree.ClearLogicalTree();
-            SetSplashProgress(100, StringTable.SplashDescr_LoadingFinish);
+            UpdateSplash(100, StringTable.SplashDescr_LoadingFinish);
 
             m_oRibbonTabBuild.Visibility = Visibility.Hidden;
 

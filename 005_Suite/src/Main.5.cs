@@ -5,11 +5,10 @@ using Editors;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
+using RibbonComboBox = Microsoft.Windows.Controls.Ribbon.RibbonComboBox;
 using Suite.Controls.RibbonControls;
-using Suite.Controls.RibbonControls.IHM;
 using Suite.Dialogs;
-using Suite.Interfaces;
-using Suite.Static;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -153,6 +152,7 @@ namespace Suite
                 });
             }
         }
+#if false // repeat of StartTagSearch in SuiteMainWindow.xaml.cs (another version: scriptEditor, belowViews, SearchTypes.FindAllProject are declared nowhere)
         #region search tag
         /// <summary>
         /// Counts tag occurrences in the chosen scope and reports the total once through the
@@ -225,6 +225,7 @@ namespace Suite
             }
         }
         #endregion
+#endif
         #region demo
         /// <summary>
         /// Shows an indeterminate progress window and extracts the bundled demo archive. It then

@@ -19,28 +19,21 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.LogLevel;
 using ConfigSuite.Security;
-using DatabaseEditor.Forms;
 using DriverEditor;
 using EventsEditor.DockableWindows;
 using Editors;
-using FunctionLibrary.ConsoleWindow;
-using FunctionLibrary.Forms;
-using FunctionLibrary.Properties;
 using Graphics;
 using HistoryEditor.DockableContent;
-using Kernel.Application;
-using Kernel.Database;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using LanguageEditor;
 using LanguageEditor.DockableWindows;
-using LicenseRegister.Administration;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using OutputTabs;
 using RecipeEditor;
 using RecipeEditor.DockableWindows;
-using ReportEditor.DockableWindow;
 using ScriptEditor;
 using ServiceCommonTypes;
 using Suite.Controls;
@@ -51,11 +44,8 @@ using TagsEditor;
 using TagsEditor.DockableWindow;
 using WPFHelpers.Dialogs;
 using WPFHelpers.Compilers;
-using WPFHelpers.Forms;
 using WPFHelpers.Guide;
 using WPFHelpers.Utils;
-using DataGrid = ReportEditor.DockableWindow.DataGrid;
-using Table = ReportEditor.DockableWindow.Table;
 
 namespace Suite
 {
@@ -246,7 +236,7 @@ namespace Suite
 
         private void FocusTagFinder(object sender, RoutedEventArgs e)
         {
-            m_oRibbonDock.SelectedTab = m_oRibbonTabEdit;
+            m_oRibbonDock.SelectedItem = m_oRibbonTabEdit;
             m_oTagFinder.GetFocus();
         }
 

@@ -1,11 +1,11 @@
 using Editors;
-using Editors.Parameters;
 using OPCDAClientEditor.DockableWindows;
 using RecipeEditor.DockableWindows;
 using ConfigSuite.Configuration;
 using ConfigSuite.Internationalization;
 using Microsoft.Win32;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Ookii.Dialogs.Wpf;
 using Suite.Properties;
 using System;
@@ -33,21 +33,13 @@ using System.Data;
 using ReportEditor.DockableWindows;
 using ReportEditor;
 using Graphics;
-using OdbcDatabases;
-using HistoryEditor.DockableWindows;
 using DatabaseEditor.DockableWindows;
 using HistoryEditor;
-using RBS.DockableWindows;
 using Graphics.DockableWindows;
-using Editors.OutputTab;
 using Editors.Controls;
 using FunctionLibrary.DockableWindows;
-using SVFunctionLibrary.DockableWindows;
 using OPCUAClientEditor.DockableWindows;
 using ImagesEditor.DockableWindows;
-using Driver.DockableWindows;
-using ReportEditor.Controls;
-using HMI.Authorization.DockableWindows;
 using TagsGroupEditor;
 using OPCHDAClientEditor.DockableWindows;
 using SimulationEngine;
@@ -91,7 +83,7 @@ namespace Suite
                 !(currentView is DatabaseDock) &&
                 !(currentView is RecipeDock) &&
                 !(currentView is OPCDock) &&
-                !(currentView is ZentaDex.DockableWindows.PHIFunctionLibraryDock) &&
+                !(currentView is ZentaDex.DockableWindows.ZentaDexDock) &&
                 !(currentView is FunctionLibraryDock))
                 (currentView as ManagedContent).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(SelectLastTab);
 
@@ -168,7 +160,7 @@ namespace Suite
         /// </summary>
         private void SelectLastTab(object sender, MouseButtonEventArgs e)
         {
-            m_oRibbonDock.SelectedTab = m_oRibbonDock.Tabs[m_oRibbonDock.Tabs.Count-1];
+            m_oRibbonDock.SelectedItem = m_oRibbonDock.Items[m_oRibbonDock.Items.Count-1];
         }
 
         private object GetPropertyValue(TextRange range, DependencyProperty property)
@@ -199,7 +191,7 @@ namespace Suite
         {
             e.Handled = true;
             // Any selection change in the report brings the control ribbon tab to the front.
-            m_oRibbonDock.SelectedTab = ControlRibbonTab;
+            m_oRibbonDock.SelectedItem = ControlRibbonTab;
             RichTextBox rTB = sender as RichTextBox;
             if (rTB != null)
             {

@@ -1,8 +1,4 @@
-using Kernel.ComponentModel;
 using Kernel.Engine;
-using Kernel.Functions;
-using Kernel.Refactory;
-using Kernel.Scada;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Kernel.ConfigManager;
 using Kernel.Tag;
 using Kernel.History;
-using Editors.CS.General;
-using Editors.CS.History;
 using HistoryEditor;
+using HistoryItem = Kernel.History.HistoryItem;
 using Kernel;
 using Kernel.Engine;
 using GrpcService;
@@ -18,7 +16,7 @@ namespace HistoryEngine
 {
     public partial class HistoryEngine : AbstractEngine
     {
-        void ApplyItemTag(HistoryDocument d, HistoryItem i, ITypeString t, bool subscribe)
+        void ApplyItemTag(HistoryDocument d, HistoryEditor.HistoryItem i, ITypeString t, bool subscribe)
         {
             if (d == null) return;
             // Disabling on-change logging blocks only subscribing; unsubscribing still proceeds so
@@ -30,7 +28,7 @@ namespace HistoryEngine
             RegisterTagsRecursive(t, subscribe);
         }
 
-        void SyncTimeFrequency(HistoryDocument d, HistoryItem i, bool subscribe)
+        void SyncTimeFrequency(HistoryDocument d, HistoryEditor.HistoryItem i, bool subscribe)
         {
             if (d == null) return;
             if (subscribe && d.DefaultItem != null && !d.DefaultItem.IsTimeFrequency) return;

@@ -2,7 +2,6 @@ using ConfigSuite;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using HistoryEditor;
-using HistoryEditor.History.Manager;
 using HistoryEditor.Utils;
 using Kernel;
 using Kernel.Engine;
@@ -43,7 +42,7 @@ namespace HistoryEngine
 
             // Newest first, so a single tag gets the most recent record and vector element 0 holds
             // the newest.
-            hDataItems = hDataItems.OrderByDescending(HistItem => HistItem.DateTimeOrigFormatted).ToList();
+            hDataItems = hDataItems.OrderByDescending(HistItem => HistItem.TimeFormatted).ToList();
 
             try
             {
@@ -217,7 +216,7 @@ namespace HistoryEngine
                 foreach (var hi in histDoc.Items)
                 {
                     // Check if the Historian Editor is requesting an update to a known Tag.
-                    if (tagsToChange.FirstOrDefault(requestedName => requestedName == hi.DevTagShortName) != null)
+                    if (tagsToChange.FirstOrDefault(requestedName => requestedName == hi.TagName) != null)
                         SaveItemForTag(histDoc, hi, adding);
                 }
                 // The save expression is reloaded only when tags are added. Removal leaves it as

@@ -102,7 +102,7 @@ namespace HistoryEngine
             {
                 // In mode 1 timer events are (un)subscribed even when no tag frequency was read,
                 // but the tag-driven timer is only created when a value exists.
-                SubscribeTimerEvents(document, pIsForward);
+                freqTagEvent(document, pIsForward);
                 if (value != null)
                 {
                     historyManager.timerCreateByTagFrequency(document, this);

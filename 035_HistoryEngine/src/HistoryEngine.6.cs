@@ -12,6 +12,7 @@ using Kernel.Messages;
 using Kernel.Tag;
 using ZentaDex.Libs;
 using WebAppServerApi.Controllers;
+using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace HistoryEngine
 {

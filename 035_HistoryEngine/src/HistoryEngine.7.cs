@@ -1,21 +1,14 @@
 using Kernel.Engine;
 using Kernel.DataBaseHelper;
-using Kernel.LogHelper;
 using System;
 using System.Linq;
 using System.Threading;
-using SVFunctionLibrary.Funciones;
 using Kernel.History;
-using Kernel.Databases;
-using Editors.ChatBox;
 using System.Globalization;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Projects;
 using ConfigSuite.ProjectSettings;
 using HistoryEditor;
-using ConfigSuite.Configurations;
 using GrpcService;
-using Kernel.History.GlobalDefines;
 
 namespace HistoryEngine
 {

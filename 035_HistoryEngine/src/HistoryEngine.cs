@@ -114,7 +114,7 @@ namespace HistoryEngine
 
             // Any history type other than OWNER_FILE is read from the database connection
             // configured on the item.
-            if (item.HistoryType != HistoryType.OWNER_FILE)
+            if (item.HistoryType != HistoryType.Proprietary)
             {
                 var history = GetHistoryFromDatabase(name, item, start, end);
                 return history.ToArray();
@@ -146,7 +146,7 @@ namespace HistoryEngine
                 if (item == null)
                     continue;
 
-                if (item.HistoryType == HistoryType.OWNER_FILE)
+                if (item.HistoryType == HistoryType.Proprietary)
                 {
                     lstHistoryEngItem.AddRange(GetHistoryFromOwnerFile(tagName, start, end, interval));
                     lsthErledigteTags.Add(tagName);
@@ -180,7 +180,7 @@ namespace HistoryEngine
                             myTag.Name.ValueString;
                         if (names.Contains(varName, StringComparer.OrdinalIgnoreCase))
                         {
-                            var vHistory = history.Where(x => x.Name.Equals(varName,
+                            var vHistory = history.Where(x => x.TagName.Equals(varName,
                                 StringComparison.CurrentCultureIgnoreCase)).ToList();
                             if (vHistory != null)
                             {
@@ -202,7 +202,7 @@ namespace HistoryEngine
                                 tag.Name.ValueString;
                             if (names.Contains(vectorTagName, StringComparer.OrdinalIgnoreCase))
                             {
-                                var vHistory = history.Where(x => x.Name.Equals(vectorTagName,
+                                var vHistory = history.Where(x => x.TagName.Equals(vectorTagName,
                                     StringComparison.CurrentCultureIgnoreCase)).ToList();
                                 if (vHistory != null)
                                 {
@@ -262,8 +262,8 @@ namespace HistoryEngine
             // are dropped here and the rest sorted by time before conversion.
             var allHisDates = hisList
                 .Cast<HistoryEngItem>()
-                .Where(x => (x.TimeStamp >= start && x.TimeStamp <= end))
-                .OrderBy(x => x.TimeStamp);
+                .Where(x => (x.TimeFormatted >= start && x.TimeFormatted <= end))
+                .OrderBy(x => x.TimeFormatted);
 
             var hisItems = Manager.ConvertItems(tagName, allHisDates.ToList(), interval);
 
@@ -336,7 +336,7 @@ namespace HistoryEngine
                 {
                     // The filter is deferred, so it is evaluated when the caller enumerates the
                     // result, after the mutex has been released.
-                    var hisDates = hisDatesTemp.Where(x => (x.TimeStamp >= start && x.TimeStamp <= end));
+                    var hisDates = hisDatesTemp.Where(x => (x.TimeFormatted >= start && x.TimeFormatted <= end));
 
                     // Tags with no entries in any of the requested day files are left out of the
                     // result.
@@ -436,7 +436,7 @@ namespace HistoryEngine
             }
 
             ITagEvent ev = null;
-            ev = CreateEvent(EngEventType.TAG_EVENT, TagEventType.STATUS_CHANGE);
+            ev = CreateEvent(EngEventType.TAG_EVENT, TagEventType.STATUS_CHANGE) as ITagEvent;
             ev.Tag = tag;
             ev.Id = id;
             ev.Info = tagProperty;

@@ -7,25 +7,15 @@ using System.Threading.Tasks;
 using ConfigSuite.Internationalization;
 using Editors;
 using HistoryEditor;
-using HistoryEditor.Src.Helpers;
-using HistoryEditor.Src.Templates;
+using HistoryItem = HistoryEditor.HistoryItem;
 using Kernel.DataBaseHelper;
-using Kernel.Documents;
-using Kernel.EditorServices;
 using Kernel.History;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.TagServices;
-using ConfigSuite.EditorItems.Util;
 using ConfigSuite.ProjectSettings;
 using Kernel;
-using Kernel.Daemon;
 using Kernel.Engine;
-using Kernel.Helpers.LogHelper;
-using Kernel.Parsing;
 using Kernel.Tag;
-using Kernel.Unit;
-using Kernel.Unit.Messages;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace HistoryEngine
@@ -97,7 +87,7 @@ namespace HistoryEngine
 
                 // Items whose tag name does not resolve cleanly are skipped silently; the
                 // enumerator is disposed on every path out of the loop body.
-                if (!tags.MoveNext() || !(tags.Current.ErrorCode.Key is EnumTagStringErrors.None))
+                if (!tags.MoveNext() || !(tags.Current.ErrorCode.Key is EnumTagStringErrors.NoError))
                 {
                     tags.Dispose();
                     continue;

@@ -79,7 +79,7 @@ namespace HistoryEngine
                     // redundancy file again adds no duplicates, provided HistoryEngItem defines
                     // equality. The merged list is then sorted by Time, so local and received
                     // entries end up interleaved in time order.
-                    List<HistoryEngItem> merged = Serializer.DeserializeItems<HistoryEngItem>(fs, PrefixStyle.Base128, 0).ToList().Union(history).OrderBy(s => s.Time).ToList();
+                    List<HistoryEngItem> merged = Serializer.DeserializeItems<HistoryEngItem>(fs, PrefixStyle.Base128, 0).ToList().Union(history).OrderBy(s => s.Timestamp).ToList();
                     // The whole file has just been read into merged, so it is truncated and
                     // rewritten from the start. If the process fails between here and the final
                     // write, the file is left holding only part of the merged items.
@@ -428,7 +428,7 @@ namespace HistoryEngine
                         // Text after the first "/" is used as the returned tag name. Names without
                         // "/" are kept whole.
                         string nameWithoutLocid = t.Name.ValueString.Contains('/') ? t.Name.ValueString.Split('/')[1] : t.Name.ValueString;
-                        string colName = TagNameToColumnName(t.Name.ValueString).ToLower();
+                        string colName = FormatTagName(t.Name.ValueString).ToLower();
                         int indValue = -1;
                         if (!doc.SingleTableColumnsOrder.TryGetValue(colName + "_value", out indValue) || indValue < 0)
                         {

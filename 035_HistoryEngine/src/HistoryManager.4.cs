@@ -1,4 +1,5 @@
 using HistoryEditor;
+using HistoryItem = HistoryEditor.HistoryItem;
 using Kernel.Helpers;
 using Kernel.History;
 using Kernel.Messages;
@@ -9,7 +10,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Threading;
 using WPFHelpers;
-using static ConfigSuite.ProjectSettings.LogLevel;
+using ConfigSuite.ProjectSettings.LogLevel;
 using Timer = System.Threading.Timer;
 
 namespace HistoryEngine
@@ -160,7 +161,7 @@ namespace HistoryEngine
 			}
 			// Writes frontBuffer synchronously on the calling thread, whether or not a timer
 			// existed.
-			OnWriteWorkerDoWork(this, new DoWorkEventArgs(frontBuffer));
+			SortWorkspace(this, new DoWorkEventArgs(frontBuffer));
 		}
 
 		public void WriteFiles(object sender)
@@ -192,7 +193,7 @@ namespace HistoryEngine
 						if (dictionary.Count > 1000)
 						{
 							historyWorker = new BackgroundWorker();
-							historyWorker.DoWork += OnWriteWorkerDoWork;
+							historyWorker.DoWork += SortWorkspace;
 							historyWorker.RunWorkerCompleted += OnWriteWorkerCompleted;
 							historyWorker.RunWorkerAsync(new Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>>(dictionary));
 							dictionary.Clear();
@@ -201,7 +202,7 @@ namespace HistoryEngine
 					if (dictionary.Count > 0)
 					{
 						historyWorker = new BackgroundWorker();
-						historyWorker.DoWork += OnWriteWorkerDoWork;
+						historyWorker.DoWork += SortWorkspace;
 						historyWorker.RunWorkerCompleted += OnWriteWorkerCompleted;
 						historyWorker.RunWorkerAsync(new Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>>(dictionary));
 						dictionary.Clear();

@@ -148,7 +148,7 @@ namespace HistoryEngine
             if (!c.Key.EvaluateSaveTrigger()) return;
 
             // Only DiskON goes to disk. Every other HistoryType goes to the database.
-            if (c.Key.HistoryType == HistoryType.DiskON)
+            if (c.Key.HistoryType == HistoryType.Proprietary)
                 // Write in disk
                 WriteHistoryItemOnDisk(c);
             else
@@ -243,10 +243,10 @@ namespace HistoryEngine
             Task.Run(() => // Create a task for execute a test connection
             {
                 // Create a database manager to connect
-                DatabaseManager historyDb = new DatabaseManager();
+                DatabaseManager historyDb = new DatabaseManager(databaseConnection);
 
                 // Create database connection
-                historyDb.StartDatabaseConnections(ProjectSettingsHandler.DatabaseSettings[databaseConnection].FilterDataBaseValues(), databaseConnection);
+                historyDb.TryConnect();
 
                 if (string.IsNullOrEmpty(historyDb.ConnectionError ?? null))
                 {

@@ -2,17 +2,12 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
 using HistoryEditor;
-using HistoryEditor.Commands;
 using Kernel;
-using Kernel.CommonInterfaces;
 using Kernel.Helpers;
 using Kernel.History;
 using Kernel.Messages;
-using Kernel.Project;
-using Kernel.Serialization;
 using Kernel.Tag;
 using ProtoBuf.Meta;
-using SpecialFunctions.SVFunctions.SVIndexFunctions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,10 +15,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.SqlTypes;
 using System.Linq;
-using Kernel.Tag.FixedVector;
-using HistoryEditor.Tag;
-using Kernel.Tag.Attribute;
-using Kernel.Tag.MesTag;
 
 namespace HistoryEngine
 {

@@ -94,7 +94,7 @@ namespace HistoryEngine
             return false;
 
           string s = String.Format(StringTable.History_SingleTable_CreateTable, doc.Name, doc.TableName);
-          RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.Error, RuntimeSource.Editor, s);
+          RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Editor, s);
         }
       }
 
@@ -143,7 +143,7 @@ namespace HistoryEngine
       
       foreach (ITag tag in tags)
       {
-        var tagname = BuildDataBaseColumnNameFromTagName(tag.Name.ValueString);
+        var tagname = FormatTagName(tag.Name.ValueString);
         if (!columInDictionary.ContainsKey(tagname.ToLower() + "_value"))
         {
           string valueType = "VARCHAR";

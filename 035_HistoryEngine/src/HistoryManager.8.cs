@@ -9,6 +9,7 @@ using System.Threading;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using HistoryEditor;
+using HistoryItem = HistoryEditor.HistoryItem;
 using Kernel.DataBaseHelper;
 using Kernel.Helpers;
 using Kernel.History;

@@ -1,16 +1,11 @@
-using ConfigSuite.Project;
 using Editors;
-using Editors.PropertyPages;
 using GrpcService;
 using HistoryEditor;
-using HistoryEditor.History;
 using Kernel;
 using Kernel.DataBaseHelper;
-using Kernel.DataBaseHelper.Device;
 using Kernel.Helpers;
 using System;
 using ConfigSuite;
-using ConfigSuite.Documents.Data;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections.Concurrent;

@@ -6,15 +6,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ConfigSuite;
-using EYE.SVFunctionLibrary;
 using HistoryEditor;
-using HistoryEditor.CalculationEditor;
+using HistoryItem = HistoryEditor.HistoryItem;
 using Kernel;
-using Kernel.Configuration;
 using Kernel.DataBaseHelper;
 using Kernel.Engine;
-using Kernel.Engine.Rule_Expression;
-using Kernel.General;
 using Kernel.History;
 using Kernel.Tag;
 
@@ -172,7 +168,7 @@ namespace HistoryEngine
 
             // Returns the first loaded document with an exactly matching name, or null when none
             // matches.
-            return loadedDocuments?.FirstOrDefault(X => X.DocumentName == docName);
+            return loadedDocuments?.FirstOrDefault(X => X.FullName == docName);
         }
 
         public void UnloadSaveTriggers(IEngine eng)
@@ -201,7 +197,7 @@ namespace HistoryEngine
 
                 {
                     HistoryDocument? prevDoc =
-                        activeDocuments.FirstOrDefault(X => X.ProcessTitle == doc.ProcessTitle);
+                        activeDocuments.FirstOrDefault(X => X.FullName == doc.FullName);
                     if (prevDoc != null)
                         activeDocuments.Remove(prevDoc);
 

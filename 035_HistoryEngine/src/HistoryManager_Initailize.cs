@@ -7,6 +7,7 @@ using Kernel.Engine;
 using Kernel.Tag;
 using Kernel.DataBaseHelper;
 using HistoryEditor;
+using HistoryItem = HistoryEditor.HistoryItem;
 
 namespace HistoryEngine
 {
@@ -120,7 +121,7 @@ namespace HistoryEngine
             // drops by one per drain call rather than per item.
             while (historyQueue.TryDequeue(out KeyValuePair<HistoryItem, Dictionary<string, List<HistoryEngItem>>> result))
             {
-                WriteToDataBase(result, true);
+                SaveHistoryBuffer(result, true);
             }
 
             pendingWriteCount--;

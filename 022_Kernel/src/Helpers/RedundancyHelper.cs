@@ -72,6 +72,14 @@ namespace Kernel.Helpers
             ReceivedTags,
             Active,
             Server1Inactive,
+            // The states the history engine (035) tests before writing history, after the values above.
+            BackupOfflineStatus,
+            BackupOnlineStatus,
+            OFFDUTY,
+            ONDUTY,
+            ONEIGHBOUR,
+            ChangingToInactive,
+            Inactivating,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

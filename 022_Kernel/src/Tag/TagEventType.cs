@@ -22,5 +22,8 @@ namespace Kernel.Tag
         EngineEvent,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
+        // The history engine's (035) names of the queued kind.
+        ValueUpdate = Asynchronous,
+        STATUS_CHANGE = Asynchronous,
     }
 }

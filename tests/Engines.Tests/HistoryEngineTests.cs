@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using HistoryEngine;
+using Kernel.Helpers;
+using Kernel.History;
+using Kernel.Tag;
+using Xunit;
+
+namespace Engines.Tests
+{
+    /// <summary>
+    /// HistoryEngine (035): the HistoryManager the engine samples through. A tag configured for on-change history
+    /// (the project's default: HistoryType 0, the protobuf-net files of the project's History folder) is sampled as
+    /// the engine's OnEvent hands its changes on, the samples are written by the manager's queue and read back from
+    /// the day's file. The engine class itself waits for 086 (see build/HistoryEngine/parts).
+    /// </summary>
+    [Collection("TagManager")]
+    public class HistoryEngineTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "history-" + Guid.NewGuid().ToString("N"));
+
+        private readonly string projectPath = Paths.ProjectPath;
+
+        private readonly HistoryManager manager;
+
+        public HistoryEngineTests()
+        {
+            Directory.CreateDirectory(folder);
+            Paths.ProjectPath = folder + Path.DirectorySeparatorChar;
+            TagManager.Reset();
+            TagManager.CreateManager("Plant", false).FilePath = Path.Combine(folder, "Plant.tg");
+            TagManager.CreateTag("Plant", "Level", "Integer");
+            manager = new HistoryManager();
+
+            // The item as a history document holds it; the engine (SubscribeItemStatus) hands it its document's
+            // save trigger, here an enabled one.
+            HistoryEditor.HistoryItem item = new HistoryEditor.HistoryItem { TagName = "Level", IsOnTagChanged = true, IsTimeFrequency = false };
+            item.RegisterOnCheckDocumentStatus(() => true);
+            manager.AddHistoryItem("Level", item);
+        }
+
+        public void Dispose()
+        {
+            TagManager.Reset();
+            Paths.ProjectPath = projectPath;
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+                // The runtime log (RuntimeLogger, in the project's Logs folder) is written in the background.
+            }
+        }
+
+        /// <summary>The tag changes, and the engine hands the change on as its OnEvent does.</summary>
+        private void Change(int value)
+        {
+            ITag tag = TagManager.GetITag("Level");
+            tag.Value.Value = value;
+            manager.OnTagEvent("Level", new HistoryEngItem(tag), true);
+        }
+
+        /// <summary>Waits for the manager's writer task to put the day's file's records there.</summary>
+        private int WaitForRecords(int count)
+        {
+            string file = Path.Combine(Paths.HistoryPath, string.Format("LEVEL_{0:yyyyMMdd}.HF", DateTime.Now));
+            Stopwatch watch = Stopwatch.StartNew();
+            int records = 0;
+            while (watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                if (File.Exists(file))
+                {
+                    using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        records = ProtoBuf.Serializer.DeserializeItems<HistoryEngItem>(stream, ProtoBuf.PrefixStyle.Base128, 0).Count();
+                    if (records >= count)
+                        break;
+                }
+                Thread.Sleep(50);
+            }
+            return records;
+        }
+
+        [Fact]
+        public void SamplesWrittenOnChangeAreReadBackForTheirDay()
+        {
+            DateTime before = DateTime.Now;
+            Change(10);
+            Assert.Equal(1, WaitForRecords(1));
+            Change(20);
+            // The same value again: the dead band drops it, so the file keeps two records.
+            Change(20);
+            Thread.Sleep(500);
+            Assert.Equal(2, WaitForRecords(2));
+
+            IList<HistoryEngItem> read = manager.GetHistoryDataFromFile("Level", DateTime.Today);
+            Assert.Equal(new[] { "10", "20" }, read.Select(i => i.Value));
+            Assert.All(read, i => Assert.InRange(i.TimeFormatted, before.AddSeconds(-1), DateTime.Now));
+
+            // The items a history read returns (HistoryService, the web's history), in time order.
+            List<Kernel.History.HistoryItem> items = manager.ConvertItems("Level", read.ToList(), 0);
+            Assert.Equal(new[] { "10", "20" }, items.Select(i => i.Value));
+            Assert.All(items, i => Assert.Equal("Level", i.TagName));
+        }
+
+        [Fact]
+        public void ADayOrATagWithoutSamplesReadsEmpty()
+        {
+            Change(10);
+            Assert.Equal(1, WaitForRecords(1));
+
+            Assert.Empty(manager.GetHistoryDataFromFile("Level", DateTime.Today.AddDays(-1)));
+            Assert.Empty(manager.GetHistoryDataFromFile("Other", DateTime.Today));
+        }
+    }
+}

@@ -150,7 +150,7 @@ namespace OPCUAClientEngine
                 // The old wrappers are disconnected and released before new ones are created.
                 clientWrappers = null;
 
-                CreateClientWrappers();
+                LoadAndStartChannels();
 
                 RuntimeLogger.Log(MessageSeverity.Information, RuntimeSource.User, string.Format(StringTable.ReloadedEngine, "OPC UA Client"));
             }

@@ -21,7 +21,7 @@ namespace OPCUAClientEngine
             {
                 IsStartingOPCUA = true;
 
-                RetrieveOPCUAitems();
+                LoadAndStartChannels();
 
                 /*LOGICAL THREAD FOR MONITORED OPCUArequests*/
                 IList<ITypeString> data = TagManager.RetrieveEngineTags(ListenerRule);
@@ -40,7 +40,7 @@ namespace OPCUAClientEngine
                         // subscriptions, and those tags are never added to the tags list.
                         if (tag.CommUri.Item.Contains("#"))
                         {
-                            OPCUATrigger(tag, true, tag.CommUri.Item);
+                            SubscribeTag(tag, true, tag.CommUri.Item);
                         }
                         else if (SubscribeItem(tag, tag.CommUri))
                         {

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using Kernel.Engine;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using ConfigSuite;
 using Editors;
 using ConfigSuite.Internationalization;
@@ -22,6 +23,7 @@ namespace OPCUAClientEngine
             RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Info, RuntimeSource.Engine,
                 string.Format(StringTable.StoppingEngine, "OPC UA Client"));
 
+            TagManager.UnregisterCollectionChanged(ListenerRule, new NotifyCollectionChangedEventHandler(OnTagCollectionChanged));
             // Releases the channel resources before the base class stops, so the stopped message
             // is logged last.
             Dispose();

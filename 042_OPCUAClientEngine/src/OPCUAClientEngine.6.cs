@@ -21,7 +21,7 @@ namespace OPCUAClientEngine
             get
             {
                 if (listenerRule == null)
-                    listenerRule = new CommListenerRule(EngineName, ServerType.OPC_UA_Client.ToString());
+                    listenerRule = new CommListenerRule(EngineName, ServerType.Butano.ToString());
                 return listenerRule;
             }
         }
@@ -152,7 +152,7 @@ namespace OPCUAClientEngine
 
                 // Returns rather than skips, so the first tag whose server is not the OPC UA
                 // client stops subscribing for every tag after it.
-                if (tag.CommUri.Server != ServerType.OPC_UA_Client.ToString()) 
+                if (tag.CommUri.Server != ServerType.Butano.ToString()) 
                     return;
 
                 var db_str = Paths.ReturnCompiledGroupName(tag.CommUri.Group, WatchedDirectory);

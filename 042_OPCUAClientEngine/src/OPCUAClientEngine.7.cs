@@ -22,7 +22,7 @@ namespace OPCUAClientEngine
         //
         private bool SubscribeItem(ITag i, ICommURI o)
         {
-            if (o.Server != ServerType.OPCUA.ToString())
+            if (o.Server != ServerType.Butano.ToString())
                 return false;
 
             OPCUADocument driver = FindDocument(o);

@@ -39,7 +39,7 @@ namespace OPCUAClientEngine
 
         private void ReleaseResources()
         {
-            GKO5dosschl();
+            EngineThread();
         }
 
         /// <summary>

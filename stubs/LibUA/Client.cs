@@ -13,7 +13,7 @@ using LibUA.Core;
 
 namespace LibUA
 {
-    public class Client : IDisposable
+    public partial class Client : IDisposable
     {
         private const int BufferSize = 1 << 16;
 

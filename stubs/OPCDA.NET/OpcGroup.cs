@@ -11,7 +11,7 @@ using OPC;
 
 namespace OPCDA.NET
 {
-    public class OpcGroup
+    public partial class OpcGroup
     {
         private class Item
         {

@@ -11,7 +11,7 @@ using OPCDA;
 
 namespace OPCDA.NET
 {
-    public class OpcServer
+    public partial class OpcServer
     {
         private static readonly ConcurrentDictionary<string, IDictionary<string, object>> servers =
             new ConcurrentDictionary<string, IDictionary<string, object>>(StringComparer.OrdinalIgnoreCase);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LibUA
 {
     /// <summary>
@@ -11,5 +13,8 @@ namespace LibUA
         public string Type { get; set; }
 
         public string Value { get; set; }
+
+        /// <summary>The output arguments of the method the item is an argument of.</summary>
+        public List<MethodItem> Outputs { get; set; }
     }
 }

@@ -32,7 +32,7 @@ namespace LibUA
         private readonly string securityPolicy;
         private readonly bool tryReconnect;
         private readonly string docName;
-        private readonly AbstractEngine engine;
+        private AbstractEngine engine;
         private readonly DriverStatus driverStatus;
         private readonly int arrayBrowseMode;
 
@@ -148,11 +148,13 @@ namespace LibUA
 
         /// <summary>
         /// The input arguments of a method node (its InputArguments property): one item a
-        /// argument, with its name, its data type's node id as Type and no value yet.
+        /// argument, with its name, its data type's node id as Type, no value yet, and the method's
+        /// output arguments (its OutputArguments property) as Outputs.
         /// </summary>
         public List<MethodItem> GetMethodInfo(string methodNodeId)
         {
             var items = new List<MethodItem>();
+            var outputs = new List<MethodItem>();
             NodeId method = NodeId.TryParse(methodNodeId);
             if (method == null)
                 return items;
@@ -160,20 +162,23 @@ namespace LibUA
             foreach (BrowseResult result in Browse(method, new NodeId(HasProperty), false, BrowseDirection.Forward))
                 foreach (ReferenceDescription reference in result.Refs)
                 {
-                    if (reference?.BrowseName?.Name != "InputArguments")
+                    string name = reference?.BrowseName?.Name;
+                    if (name != "InputArguments" && name != "OutputArguments")
                         continue;
                     DataValue[] values = Read(reference.TargetId);
                     if (values == null || values.Length == 0 || !(values[0]?.Value is Array arguments))
                         continue;
                     foreach (object argument in arguments)
                         if (argument is byte[] body)
-                            items.Add(DecodeArgument(body));
+                            (name == "InputArguments" ? items : outputs).Add(DecodeArgument(body));
                 }
+            items.ForEach(item => item.Outputs = outputs);
             return items;
         }
 
         public void Disconnect()
         {
+            StopEngineWork();
             lock (sync)
             {
                 keepAliveTimer?.Dispose();
@@ -221,7 +226,7 @@ namespace LibUA
             {
                 client?.Disconnect();
                 sessionActive = false;
-                client = new Client(host, port, timeoutSeconds);
+                client = new EngineClient(this, host, port, timeoutSeconds);
 
                 statusCode = client.Connect();
                 if (statusCode != StatusCode.Good)

@@ -43,6 +43,8 @@ namespace LibUA.Core
         public const uint PublishResponse = 829;
         public const uint DeleteSubscriptionsRequest = 847;
         public const uint DeleteSubscriptionsResponse = 850;
+        public const uint CallRequest = 712;
+        public const uint CallResponse = 715;
     }
 
     public class RequestHeader

@@ -206,6 +206,7 @@ namespace LibUA.Core
         BadSubscriptionIdInvalid = 0x80280000,
         BadRequestHeaderInvalid = 0x802A0000,
         BadNoSubscription = 0x80790000,
+        BadMethodInvalid = 0x80750000,
         BadNodeIdInvalid = 0x80330000,
         BadNodeIdUnknown = 0x80340000,
         BadAttributeIdInvalid = 0x80350000,

@@ -77,6 +77,12 @@ namespace LibUA.Server
             return results;
         }
 
+        /// <summary>Runs a method of an object; by default no node is a method that can run.</summary>
+        public virtual CallMethodResult HandleCallRequest(object session, CallMethodRequest request)
+        {
+            return new CallMethodResult(StatusCode.BadMethodInvalid, null);
+        }
+
         /// <summary>The references of a node in the asked direction and of the asked node classes.</summary>
         public virtual StatusCode HandleBrowseRequest(object session, BrowseDescription browseDesc, List<ReferenceDescription> results)
         {

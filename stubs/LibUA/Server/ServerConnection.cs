@@ -465,6 +465,21 @@ namespace LibUA.Server
                     }
                     return;
                 }
+                case RequestCode.CallRequest:
+                {
+                    CallMethodRequest[] calls = d.Array(() => new CallMethodRequest(d.NodeId(), d.NodeId(), d.Array(d.Variant))) ?? new CallMethodRequest[0];
+                    Encoder e = Response(RequestCode.CallResponse, header.RequestHandle, StatusCode.Good);
+                    e.Array(calls.Select(call => master.App.HandleCallRequest(session, call)).ToArray(), result =>
+                    {
+                        e.UInt32((uint)result.StatusCode);
+                        e.Array(new uint[0], e.UInt32);
+                        e.DiagnosticInfos();
+                        e.Array(result.OutputArguments, e.Variant);
+                    });
+                    e.DiagnosticInfos();
+                    channel.Send("MSG", message.RequestId, e.ToArray());
+                    return;
+                }
                 default:
                     Fault(message, header.RequestHandle, StatusCode.BadServiceUnsupported);
                     return;

@@ -27,6 +27,7 @@ namespace Engines.Tests
         private readonly string projectPath = Paths.ProjectPath;
         private readonly NodeVariable level = new NodeVariable(new NodeId(2, "Tank.Level"), new QualifiedName(2, "Level"), new LocalizedText("Level"),
             new LocalizedText(""), new NodeId(6), AccessLevel.CurrentRead | AccessLevel.CurrentWrite);
+        private readonly DoublingServer application = new DoublingServer();
         private readonly Master server;
         private readonly int port;
         private readonly OPCUAClientEngine.OPCUAClientEngine engine = new OPCUAClientEngine.OPCUAClientEngine();
@@ -44,7 +45,6 @@ namespace Engines.Tests
             probe.Start();
             port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Application application = new Application();
             application.AddNode(level);
             server = new Master(application, port, 10, 30, 10, null, 1 << 20);
             server.Start();
@@ -85,6 +85,37 @@ namespace Engines.Tests
             TagManager.GetITag("Level").Comm.Value = ServerType.Butano + "\t" + document.FullName + "\tns=2;s=Tank.Level";
         }
 
+        /// <summary>A server whose object Tank has a method Double (one Int32 in, twice it out).</summary>
+        private sealed class DoublingServer : Application
+        {
+            public readonly NodeObject Tank = new NodeObject(new NodeId(2, "Tank"), new QualifiedName(2, "Tank"), new LocalizedText("Tank"));
+            public readonly NodeMethod Double = new NodeMethod(new NodeId(2, "Tank.Double"), new QualifiedName(2, "Double"), new LocalizedText("Double"));
+
+            public DoublingServer()
+            {
+                AddNode(Tank);
+                AddChild(Tank, Double, UAConst.HasComponent);
+                AddChild(Double, Arguments("InputArguments", "value"), UAConst.HasProperty);
+                AddChild(Double, Arguments("OutputArguments", "twice"), UAConst.HasProperty);
+            }
+
+            private static NodeVariable Arguments(string name, string argument)
+            {
+                Encoder e = new Encoder();
+                e.String(argument);
+                e.NodeId(new NodeId(6));
+                return new NodeVariable(new NodeId(2, "Tank.Double." + name), new QualifiedName(0, name), new LocalizedText(name), null,
+                    new NodeId(296), AccessLevel.CurrentRead, 1) { Value = new[] { e.ToArray() } };
+            }
+
+            public override CallMethodResult HandleCallRequest(object session, CallMethodRequest request)
+            {
+                if (!request.ObjectId.Equals(Tank.Id) || !request.MethodId.Equals(Double.Id))
+                    return base.HandleCallRequest(session, request);
+                return new CallMethodResult(StatusCode.Good, new object[] { 2 * (int)request.InputArguments[0] });
+            }
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 200 && !condition(); i++)
@@ -103,6 +134,23 @@ namespace Engines.Tests
             Assert.True(WaitFor(() => TagManager.GetITag("Level").Value.ValueInt == 42));
             TagManager.GetITag("Level").Value.Value = 7;
             Assert.True(WaitFor(() => Equals(level.Value, 7)));
+        }
+
+        [Fact]
+        public void ATagWhoseItemNamesAMethodCallsItWithItsInputsAndPutsTheOutputsIntoTags()
+        {
+            TagManager.CreateTag("Tags", "Start", "Integer");
+            TagManager.CreateTag("Tags", "Result", "Integer");
+            level.Value = 1;
+            Save();
+            ITag start = TagManager.GetITag("Start");
+            start.Comm.Value = ServerType.Butano + "\t" + TagManager.GetITag("Level").CommUri.Group + "\tns=2;s=Tank.Double#\"21\"#Result";
+
+            engine.Run(EngType.Threaded);
+            Assert.True(WaitFor(() => TagManager.GetITag("Level").Value.ValueInt == 1));
+            start.Value.Value = 1;
+
+            Assert.True(WaitFor(() => TagManager.GetITag("Result").Value.ValueInt == 42));
         }
     }
 }

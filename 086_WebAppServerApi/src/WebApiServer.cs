@@ -352,7 +352,7 @@ namespace WebAppServerApi
                     {
                         s = "----";
                     }
-                    else if (property.Type == EnumTagType.DECIMAL)
+                    else if (property.Type == EnumTagType.Float)
                     {
                         // Decimal values always go out with '.' as the separator, whatever the
                         // current culture writes. For example "12,5" is sent as "12.5".
@@ -361,11 +361,11 @@ namespace WebAppServerApi
                         else
                             s = property.ValueString;
                     }
-                    else if (property.Type == EnumTagType.TIME)
+                    else if (property.Type == EnumTagType.Integer)
                     {
                         s = Convert.ToString(property.Value) + "#";
                     }
-                    else if (property.Type == EnumTagType.DATETIME)
+                    else if (property.Type == EnumTagType.DateTime)
                     {
                         DateTime d = (DateTime)property.Value;
                         CultureInfo culture = CultureInfo.InvariantCulture;

@@ -12,7 +12,7 @@ namespace Kernel.ProjectInfo;
 /// Static licence state for the runtime; every member is shared, so one process holds one licence
 /// and one set of connected viewers.
 /// </summary>
-public class LicenseInfo
+public partial class LicenseInfo
 {
 	public static string LicenseVersion
 	{

@@ -20,6 +20,8 @@ namespace Kernel.Tag
         ON_VALUE_SET,
         Change,
         EngineEvent,
+        // The web API (086): its pages are told of every change of the property.
+        Any,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
     }

@@ -777,6 +777,7 @@ namespace Kernel.Tag
             m.Save();
             savedVersion++;
             OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, t);
+            OnTagRemoved(new string[] { t.AtomicName }, ServiceCommonTypes.Tags.ActionType.TagRemoved);
             return true;
         }
 

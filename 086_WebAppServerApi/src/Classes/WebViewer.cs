@@ -4,7 +4,6 @@ using ServiceCommonTypes.Tags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebAppServerApi.Data;
 using Timer = System.Timers.Timer;
 using ConfigSuite.Security;
 using Kernel.Security;

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using ZentaDex.Libs;
 using WebAppServerApi.Helpers;
+using WebAppServerApi.Models;
 
 namespace WebAppServerApi.Controllers
 {

@@ -70,7 +70,7 @@ namespace WebAppServerApi.Controllers
             if (model.B != 0)
             {
                 var divRemResult = new DivRemResult();
-                divRemResult.Value = Converters.ToString(ZentaDex.Libs.SVMath.DivRem(model.A, model.B, ref remainder));
+                divRemResult.Value = Converters.ToString(ZentaDex.Libs.SVMath.DivRem(model.A, model.B, out remainder));
                 divRemResult.Result = remainder;
                 return JsonHelper.ConvertToJsonString(divRemResult);
             }

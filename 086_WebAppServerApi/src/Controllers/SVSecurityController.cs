@@ -14,7 +14,6 @@ using Libs = ZentaDex.Libs;
 using System.Reflection.Metadata;
 using WebAppServerApi.Classes;
 using WebAppServerApi.Models;
-using static Graphics.HtmlViewer.WebApiViewer;
 using static System.Collections.Specialized.BitVector32;
 
 namespace WebAppServerApi.Controllers

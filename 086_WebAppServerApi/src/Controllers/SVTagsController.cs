@@ -8,7 +8,6 @@ using GrpcService.Services;
 using ServiceCommonTypes.Tags;
 using System;
 using System.Text.Json.Nodes;
-using SmartVis2D;
 using Kernel;
 using System.Windows.Media.Media3D;
 using System.Diagnostics.Eventing.Reader;

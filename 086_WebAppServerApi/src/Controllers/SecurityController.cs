@@ -105,7 +105,7 @@ namespace WebAppServerApi.Controllers
                 JsonElement elem = (JsonElement)requestData;
                 if(elem.TryGetProperty("pageGuid", out JsonElement pageGuidPropertyValue))
                 {
-                    var webViewer = WebApiServer.GetWebViewer(pageGuidPropertyValue.GetString());
+                    var webViewer = WebApiServer.GetWebViewer(pageGuidPropertyValue.GetString(), false);
                     if (webViewer is null)
                     {
                         return;
@@ -204,11 +204,11 @@ namespace WebAppServerApi.Controllers
                 string tpltPath = Paths.FormPath(Paths.TemplatesPath, $"{path}.tplt")
                                    .Replace(Path.DirectorySeparatorChar.ToString(), "/");
 
-                gExists = File.Exists(gPath);
+                gExists = System.IO.File.Exists(gPath);
                 tpltIsNew = !gExists;
                 graphicPath = tpltIsNew ? tpltPath : gPath;
 
-                if (!gExists && !File.Exists(tpltPath))
+                if (!gExists && !System.IO.File.Exists(tpltPath))
                 {
                     returnValue = CanOpenGraphicResponse.Invalid;
                     return (int)returnValue;
@@ -288,7 +288,7 @@ namespace WebAppServerApi.Controllers
             string gPath = Paths.FormPath(Paths.GraphicsPath, path + "." + gEditor.Extention).Replace("\\", "/");
             string tpltPath = Paths.FormPath(Paths.TemplatesPath, path + "." + tpltEditor.Extention).Replace("\\", "/");
 
-            var doc = OpenGraphicDocument(!File.Exists(gPath), File.Exists(gPath) ? gPath : tpltPath);
+            var doc = OpenGraphicDocument(!System.IO.File.Exists(gPath), System.IO.File.Exists(gPath) ? gPath : tpltPath);
             
             var webViewer = WebApiServer.getCurrentWebViewer(guid);
             if (doc is not null && webViewer is not null && webViewer.CurrentUser is not null)

@@ -447,7 +447,7 @@ namespace WebAppServerApi.Controllers
                 }
                 lock (Kernel.Security.PermissionHandler.ServerUpdateLocker)
                 {
-                    if (prop.Type == EnumTagType.INTEGER)
+                    if (prop.Type == EnumTagType.Integer)
                     {
                         if (int.TryParse(value, out int intValue))
                         {
@@ -478,7 +478,7 @@ namespace WebAppServerApi.Controllers
                             }
                         }
                     }
-                    else if (prop.Type == EnumTagType.DOUBLE)
+                    else if (prop.Type == EnumTagType.Float)
                     {
                         if (value.ToUpper().Equals("TRUE"))
                         {
@@ -510,7 +510,7 @@ namespace WebAppServerApi.Controllers
                         {
                             engineInfo.Info = model.docName;
                         }
-                        if (prop.Type == EnumTagType.TIME)
+                        if (prop.Type == EnumTagType.DateTime)
                         {
                             try
                             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Kernel.Helpers;
 using ServiceCommonTypes;
-using ServiceCommonTypes.Models;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using WebAppServerApi.Helpers;

@@ -1,4 +1,3 @@
-using Editors.Settings;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using ServiceCommonTypes;

@@ -24,7 +24,7 @@ namespace WebAppServerApi.Controllers
             while (true)
             {
                 // If the player is already stopped, it starts at once with no sleep.
-                if (VideoPlayerService.GetBrowserMediaPlayerState() == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Stopped)
+                if (VideoPlayerService.GetBrowserMediaPlayerState() == LibVLCSharp.Shared.VLCState.Stopped)
                     break;
                 Thread.Sleep(500);
 

@@ -6,7 +6,7 @@ namespace WebAppServerApi.Helpers
     /// <summary>
     /// Class Converters.
     /// </summary>
-    public class Converters
+    public static class Converters
     {
         /// <summary>
         /// Converts to double.
@@ -70,7 +70,7 @@ namespace WebAppServerApi.Helpers
         /// </summary>
         /// <param name="value">The value.</param>
         /// <returns>System.Nullable&lt;DateTime&gt;.</returns>
-        public static DateTime? ConvertToDateTime(string value)
+        public static DateTime? ConvertToDateTime(this string value)
         {
             try
             {

@@ -1,7 +1,6 @@
 using Editors.PropertyObjects;
 using Kernel.DataBaseHelper;
 using Kernel.Helpers;
-using Kernel.Log;
 using Kernel.Tag;
 using System.Text.RegularExpressions;
 using static System.String;
@@ -193,7 +192,7 @@ namespace WebAppServerApi.Helpers
 
             if (ViewerTagManager.IsRunning)
             {
-                var key = new ServiceCommonTypes.Tags.TagKey(name, Tag.TagResponse);
+                var key = new ServiceCommonTypes.Tags.TagKey(name, (byte)0);
                 var at = ViewerTagManager.GetTagProperty(key);
                 if (at != null)
                 {

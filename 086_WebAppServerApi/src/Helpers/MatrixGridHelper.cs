@@ -15,7 +15,7 @@ public class MatrixGridHelper
 
         try
         {
-            IDynamicTagType matrixType = null;
+            ITypeString matrixType = null;
 
             string tagName;
             // The reference may arrive with or without a leading "@"; it is stripped here and
@@ -32,7 +32,7 @@ public class MatrixGridHelper
                 var error = loopItems.Current.ErrorCode;
                 // Entries whose error key is not Ok are skipped; only the first resolvable entry
                 // is used.
-                if (error.Key != EnumTagStringErrors.Ok) continue;
+                if (error.Key != EnumTagStringErrors.NoError) continue;
 
                 object tagObject = TagManager.TagsMap[loopItems.Current.MainTag.ToUpper()];
                 matrixType = loopItems.FindTag(loopItems.Current);

@@ -419,7 +419,7 @@ namespace WebAppServerApi.Helpers
                 {
                     result[i].Value = "";
                 }
-                else if (prop.Type == EnumTagType.Double)
+                else if (prop.Type == EnumTagType.Float)
                 {
                     // Any quality other than 192 is shown as "----" instead of a number.
                     if (quality != null && quality.ValueInt != 192)
@@ -437,7 +437,7 @@ namespace WebAppServerApi.Helpers
                         result[i].Value = prop.ValueString;
                     }
                 }
-                else if (prop.Type == EnumTagType.Int)
+                else if (prop.Type == EnumTagType.Integer)
                 {
                     // Integer values carry a trailing "#", e.g. 42 is sent as "42#", so the page
                     // can tell them from doubles.

@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+using ConfigSuite.ProjectSettings;
+
+namespace WebAppServerApi.Classes
+{
+    /// <summary>
+    /// One row of the web viewer's alarm and event history (TagController, WebApiServer.SetEventAlarm),
+    /// written from those callers: an alarm carries StartTime, an event EventTime, both already quoted
+    /// and formatted with ProjectSettingsHandler.DateTimeFormatWithSeparator.
+    /// </summary>
+    public class AlarmEventHistItem
+    {
+        public string Message { get; set; }
+        public int Priority { get; set; }
+        public string StartTime { get; set; }
+        public string ReturnTime { get; set; }
+        public string AckTime { get; set; }
+        public string EventTime { get; set; }
+        public int AlarmState { get; set; }
+        public int LastAlarmState { get; set; }
+        public string TagName { get; set; }
+        public string Group { get; set; }
+        public string Type { get; set; }
+        public string ObjectType { get; set; }
+        public string TagValue { get; set; }
+        public string Commentary { get; set; }
+        public string Description { get; set; }
+
+        /// <summary>
+        /// The time the rows are sorted by: the alarm's start, else the event's time.
+        /// </summary>
+        public DateTime OrderTime
+        {
+            get
+            {
+                string time = string.IsNullOrEmpty(StartTime) ? EventTime : StartTime;
+                if (string.IsNullOrEmpty(time))
+                    return DateTime.MinValue;
+                DateTime.TryParseExact(time.Trim('"'), ProjectSettingsHandler.DateTimeFormatWithSeparator, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result);
+                return result;
+            }
+        }
+    }
+}

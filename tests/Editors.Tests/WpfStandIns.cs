@@ -35,7 +35,10 @@ namespace Editors.Tests
                 " public abstract class ValidationRule { public abstract ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo); } }" +
                 "namespace System.Windows.Documents { public class Block { } }" +
                 "namespace System.Windows.Data { public class CollectionView { public void Refresh() { } }" +
-                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } } }" +
+                " public class ListCollectionView : CollectionView { public bool IsAddingNew => false; public bool IsEditingItem => false; public void CommitEdit() { } }" +
+                // 087's converters (086's writeTag converts a written number with ExponentialToDoubleConverter).
+                " public interface IValueConverter { object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture);" +
+                "  object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture); } }" +
                 "namespace Microsoft.Win32 { public class SaveFileDialog { } }" +
                 "namespace System.Windows { public enum MessageBoxButton { OK } public enum MessageBoxImage { None } }",
             ["PresentationCore"] =

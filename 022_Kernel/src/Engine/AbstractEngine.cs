@@ -647,6 +647,8 @@ namespace Kernel.Engine
                 case EngEventType.TAG_EVENT:
                 case EngEventType.ON_TAG_EVENT:
                 case EngEventType.Unsolicited:
+                // The web API's (086) subscriptions of the pages' tags.
+                case EngEventType.TagValueChanged:
                     {
                         return new SimpleTagEvent(this, tagEventType);
                     }

@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ConfigSuite.ProjectSettings;
+using Kernel.Tag;
+using Xunit;
+
+namespace WebAppServerApi.Tests
+{
+    /// <summary>
+    /// The runtime's web API started as the runtime starts it (WebAppServerApi.Program.Main, then
+    /// WebApiServer.InitWebApiServer) on a free port of this machine, called over HTTP with the JSON bodies
+    /// the web viewer sends.
+    /// </summary>
+    public class WebApiServerTests : IDisposable
+    {
+        private static readonly object serverLock = new object();
+        private static HttpClient client;
+        private static readonly string projectFolder = Path.Combine(Path.GetTempPath(), "WebApiServerTests-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "WebApiServerTags-" + Guid.NewGuid().ToString("N"));
+
+        // One server for the process, as the runtime has: Program keeps its host in a static field.
+        private static void StartServer()
+        {
+            lock (serverLock)
+            {
+                if (client != null)
+                    return;
+                Directory.CreateDirectory(projectFolder);
+                ProjectSettingsHandler.newProjectSettings(Path.Combine(projectFolder, "Plant.svprj"));
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                ProjectSettingsHandler.WebPort = port;
+
+                WebAppServerApi.Program.Main(new string[0]);
+                WebApiServer.InitWebApiServer();
+                // Main does not wait for the host; the port answers once Kestrel listens.
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        using (var probe = new TcpClient())
+                        {
+                            probe.Connect(IPAddress.Loopback, port);
+                            break;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port + "/") };
+            }
+        }
+
+        private static HttpResponseMessage Post(string route, string json)
+        {
+            return client.PostAsync(route, new StringContent(json, Encoding.UTF8, "application/json")).Result;
+        }
+
+        private static string PostForText(string route, string json)
+        {
+            HttpResponseMessage response = Post(route, json);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        public WebApiServerTests()
+        {
+            StartServer();
+            TagManager.Reset();
+            TagManager doc = TagManager.CreateManager("Plant", false);
+            doc.FilePath = Path.Combine(folder, "Plant.tg");
+            TagManager.CreateTag("Plant", "Level", "Float");
+        }
+
+        public void Dispose()
+        {
+            TagManager.Reset();
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void SVMathAndSVStringActionsAnswerComputedValues()
+        {
+            Assert.Equal("1024", PostForText("SVMath/Pow", "{\"value\": 2, \"value2\": 10}"));
+            Assert.Equal("2.5", PostForText("SVMath/Abs", "{\"value\": -2.5}"));
+            // The quotient as text and the remainder that DivRem hands back through its out argument.
+            Assert.Equal("{\"Value\":\"3\",\"Result\":2}", PostForText("SVMath/DivRem", "{\"a\": 17, \"b\": 5}"));
+
+            Assert.Equal("0", PostForText("SVString/Compare2", "{\"strA\": \"pump\", \"strB\": \"PUMP\", \"ignoreCase\": true}"));
+            // The arguments arrive as JSON elements and are unwrapped (JsonHelper.GetValue) before formatting.
+            Assert.Equal("Pump-7", PostForText("SVString/Format2", "{\"format\": \"{0}-{1}\", \"arg0\": \"Pump\", \"arg1\": 7}"));
+        }
+
+        [Fact]
+        public void ATagWrittenThroughTheTagControllerReadsBackThroughTheTagManager()
+        {
+            ITag level = TagManager.GetITag("Level");
+            level.Value.Value = 1.5;
+            // The page subscribes first (the subscription is what writeTag looks the property up by) and gets
+            // the current value with the tag's type.
+            string subscribed = PostForText("Tag/subscribeWithType", "{\"pageGuid\": \"page1\", \"tags\": \"['Level']\", \"properties\": \"[0]\"}");
+            Assert.Contains("\"Key\":\"LEVEL;0\"", subscribed);
+            Assert.Contains("\"Value\":\"1.5\"", subscribed);
+
+            PostForText("Tag/writeTag", "{\"property\": \"LEVEL;0\", \"value\": \"7.25\", \"pageGuid\": \"page1\"}");
+
+            Assert.Equal(7.25, level.Value.ValueReal);
+        }
+
+        [Fact]
+        public void ABadRequestGetsTheControllersStatus()
+        {
+            // A body that does not bind to the action's model is refused by the controller ([ApiController]).
+            HttpResponseMessage response = Post("SVMath/Pow", "{\"value\": \"two\"}");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            // A division by zero is answered "null", without calling the library.
+            Assert.Equal("null", PostForText("SVMath/DivRem", "{\"a\": 17, \"b\": 0}"));
+        }
+    }
+}

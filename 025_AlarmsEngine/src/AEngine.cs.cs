@@ -287,10 +287,10 @@ namespace AlarmsEngine
 
             if (oTagNumeric != null)
             {
-                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.LimitLoLo, mapTagsGroup);
-                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.LimitLo, mapTagsGroup);
-                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.LimitHi, mapTagsGroup);
-                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.LimitHiHi, mapTagsGroup);
+                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.LoLo, mapTagsGroup);
+                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.Lo, mapTagsGroup);
+                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.Hi, mapTagsGroup);
+                SubscribeAlarmNumeric(oTagNumeric, AlarmFields.HiHi, mapTagsGroup);
                 SubscribeAlarmNumeric(oTagNumeric, AlarmFields.Deviation, mapTagsGroup);
                 SubscribeAlarmNumeric(oTagNumeric, AlarmFields.Freeze, mapTagsGroup);
                 SubscribeAlarmNumeric(oTagNumeric, AlarmFields.WatchDog, mapTagsGroup);
@@ -302,8 +302,8 @@ namespace AlarmsEngine
             
             if (oTagBoolean != null)
             {
-                SubscribeAlarmBoolean(oTagBoolean, AlarmFields.BooleanTrue, mapTagsGroup);
-                SubscribeAlarmBoolean(oTagBoolean, AlarmFields.BooleanFalse, mapTagsGroup);
+                SubscribeAlarmBoolean(oTagBoolean, AlarmFields.True, mapTagsGroup);
+                SubscribeAlarmBoolean(oTagBoolean, AlarmFields.False, mapTagsGroup);
                 oTagBoolean.UpdateAlarmActive();
             }
         }
@@ -330,40 +330,40 @@ namespace AlarmsEngine
                 oTagNumeric.FreezeAlarm.Check();
 
             }
-            if (alarm == AlarmFields.LimitHi && oTagNumeric.IsLimitAlarmHiEnabled)
+            if (alarm == AlarmFields.Hi && oTagNumeric.IsLimitAlarmHiEnabled)
             {
                 if (!oTagNumeric.IsPropertiesInitialized)
                 {
                     oTagNumeric.LimitAlarmHi.initProperties(oTagNumeric);
                 }
-                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmHi.AlarmState, oTagNumeric.LimitAlarmHi, (int)AlarmFields.LimitHi, mapTagsGroup);
+                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmHi.AlarmState, oTagNumeric.LimitAlarmHi, (int)AlarmFields.Hi, mapTagsGroup);
                 oTagNumeric.LimitAlarmHi.Check();
             }
-            if (alarm == AlarmFields.LimitHiHi && oTagNumeric.IsLimitAlarmHiHiEnabled)
+            if (alarm == AlarmFields.HiHi && oTagNumeric.IsLimitAlarmHiHiEnabled)
             {
                 if (!oTagNumeric.IsPropertiesInitialized)
                 {
                     oTagNumeric.LimitAlarmHiHi.initProperties(oTagNumeric);
                 }
-                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmHiHi.AlarmState, oTagNumeric.LimitAlarmHiHi, (int)AlarmFields.LimitHiHi, mapTagsGroup);
+                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmHiHi.AlarmState, oTagNumeric.LimitAlarmHiHi, (int)AlarmFields.HiHi, mapTagsGroup);
                 oTagNumeric.LimitAlarmHiHi.Check();
             }
-            if (alarm == AlarmFields.LimitLo  && oTagNumeric.IsLimitAlarmLoEnabled)
+            if (alarm == AlarmFields.Lo  && oTagNumeric.IsLimitAlarmLoEnabled)
             {
                 if (!oTagNumeric.IsPropertiesInitialized)
                 {
                     oTagNumeric.LimitAlarmLo.initProperties(oTagNumeric);
                 }
-                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmLo.AlarmState, oTagNumeric.LimitAlarmLo, (int)AlarmFields.LimitLo, mapTagsGroup);
+                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmLo.AlarmState, oTagNumeric.LimitAlarmLo, (int)AlarmFields.Lo, mapTagsGroup);
                 oTagNumeric.LimitAlarmLo.Check();
             }
-            if (alarm == AlarmFields.LimitLoLo  && oTagNumeric.IsLimitAlarmLoLoEnabled)
+            if (alarm == AlarmFields.LoLo  && oTagNumeric.IsLimitAlarmLoLoEnabled)
             {
                 if (!oTagNumeric.IsPropertiesInitialized)
                 {
                     oTagNumeric.LimitAlarmLoLo.initProperties(oTagNumeric);
                 }
-                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmLoLo.AlarmState, oTagNumeric.LimitAlarmLoLo, (int)AlarmFields.LimitLoLo, mapTagsGroup);
+                Subscribe(oTagNumeric, oTagNumeric.LimitAlarmLoLo.AlarmState, oTagNumeric.LimitAlarmLoLo, (int)AlarmFields.LoLo, mapTagsGroup);
                 oTagNumeric.LimitAlarmLoLo.Check();
             }
             if (alarm == AlarmFields.WatchDog && oTagNumeric.IsWatchDogAlarmEnabled)
@@ -389,22 +389,22 @@ namespace AlarmsEngine
 
         private void SubscribeAlarmBoolean(ITagBool oTagBoolean,  AlarmFields alarm, Dictionary<string, List<string>> mapTagsGroup)
         {
-            if(alarm == AlarmFields.BooleanTrue && oTagBoolean.IsBooleanAlarmTrueEnabled)
+            if(alarm == AlarmFields.True && oTagBoolean.IsBooleanAlarmTrueEnabled)
             {
                 if (!oTagBoolean.IsPropertiesInitialized)
                 {
                     oTagBoolean.BooleanAlarm.initProperties(oTagBoolean);
                 }
-                Subscribe(oTagBoolean, oTagBoolean.BooleanAlarm.AlarmState, oTagBoolean.BooleanAlarm, (int)AlarmFields.BooleanTrue, mapTagsGroup);
+                Subscribe(oTagBoolean, oTagBoolean.BooleanAlarm.AlarmState, oTagBoolean.BooleanAlarm, (int)AlarmFields.True, mapTagsGroup);
                 oTagBoolean.BooleanAlarm.Check();
             }
-            if (alarm == AlarmFields.BooleanFalse && oTagBoolean.IsBooleanAlarmFalseEnabled)
+            if (alarm == AlarmFields.False && oTagBoolean.IsBooleanAlarmFalseEnabled)
             {
                 if (!oTagBoolean.IsPropertiesInitialized)
                 {
                     oTagBoolean.BooleanAlarmFalse.initProperties(oTagBoolean);
                 }
-                Subscribe(oTagBoolean, oTagBoolean.BooleanAlarmFalse.AlarmState, oTagBoolean.BooleanAlarmFalse, (int)AlarmFields.BooleanFalse, mapTagsGroup);
+                Subscribe(oTagBoolean, oTagBoolean.BooleanAlarmFalse.AlarmState, oTagBoolean.BooleanAlarmFalse, (int)AlarmFields.False, mapTagsGroup);
                 oTagBoolean.BooleanAlarmFalse.Check();
             }
             
@@ -825,16 +825,16 @@ namespace AlarmsEngine
                             // Deviation, Freeze, WatchDog and Enumeration in that order. For
                             // boolean tags, 0 and 1 select True and False.
                             if ((lstAlarmProperties.Contains(0)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoLoEnabled))
-                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLoLo, AlarmFields.LimitLoLo, mapTagsGroup);
+                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLoLo, AlarmFields.LoLo, mapTagsGroup);
                             
                             if ((lstAlarmProperties.Contains(1)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoEnabled))
-                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLo, AlarmFields.LimitLo, mapTagsGroup);
+                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLo, AlarmFields.Lo, mapTagsGroup);
                             
                             if ((lstAlarmProperties.Contains(2)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiEnabled))
-                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHi, AlarmFields.LimitHi, mapTagsGroup);
+                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHi, AlarmFields.Hi, mapTagsGroup);
 
                             if ((lstAlarmProperties.Contains(3)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiHiEnabled))
-                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHiHi, AlarmFields.LimitHiHi, mapTagsGroup);
+                                SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHiHi, AlarmFields.HiHi, mapTagsGroup);
                             
                             if ((lstAlarmProperties.Contains(4)) && (AbstractRuntimeTagTmp.IsDeviationAlarmEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.DeviationAlarm, AlarmFields.Deviation, mapTagsGroup);
@@ -854,10 +854,10 @@ namespace AlarmsEngine
                             if(AbstractRuntimeTagTmp2 != null)
                             {
                                 if ((lstAlarmProperties.Contains(0)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmTrueEnabled))
-                                    SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarm, AlarmFields.BooleanTrue, mapTagsGroup);
+                                    SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarm, AlarmFields.True, mapTagsGroup);
 
                                 if ((lstAlarmProperties.Contains(1)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmFalseEnabled))
-                                    SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarmFalse, AlarmFields.BooleanFalse, mapTagsGroup);
+                                    SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarmFalse, AlarmFields.False, mapTagsGroup);
                             }
                         }
                     }

@@ -125,7 +125,7 @@ namespace AlarmsEngine
             }
             catch (Exception ex)
             {
-                RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, "EventsManager AssembleFilename", ex);
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, "EventsManager AssembleFilename", ex);
                 filename = String.Empty;
             }
 
@@ -263,11 +263,11 @@ namespace AlarmsEngine
                 eventItem = new EventEngItem(item);
                 eventFileWriter.WriteLine(eventItem.Serialize());
 
-                RuntimeLogger.Log(LogLevel.ALL, RuntimeSource.APP, string.Format(StringTable.EventsManager_DebugLog_Disk, item.MessageString, item.GroupString, item.EventTime));
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Debug, RuntimeSource.APP, string.Format(StringTable.EventsManager_DebugLog_Disk, item.MessageString, item.GroupString, item.EventTime));
             }
             catch (Exception ex)
             {
-                RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, "WriteHistoryItemOnDisk -- ", ex);
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, "WriteHistoryItemOnDisk -- ", ex);
             }
             finally
             {
@@ -406,7 +406,7 @@ namespace AlarmsEngine
                 // dropped, not queued.
                 if (string.IsNullOrEmpty(ProjectSettingsHandler.DatabaseConnection))
                 {
-                    RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, string.Format(StringTable.Event_NoDatabaseItem, item.MessageString));
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, string.Format(StringTable.Event_NoDatabaseItem, item.MessageString));
                 }
                 else
                 {
@@ -424,18 +424,18 @@ namespace AlarmsEngine
                     // which may carry a suffix derived from the connection.
                     if (databaseManager.SaveItem("", valuesLists, "ev", ProjectSettingsHandler.DatabaseConnection, false, true))
                     {
-                        RuntimeLogger.Log(LogLevel.ALL, RuntimeSource.APP, string.Format(StringTable.EventsManager_DebugLog_Database, item.MessageString, item.GroupString, item.EventTime));
+                        RuntimeLogger.Log(LogLevel.MessageSeverity.Debug, RuntimeSource.APP, string.Format(StringTable.EventsManager_DebugLog_Database, item.MessageString, item.GroupString, item.EventTime));
                     }
                     else
                     {
-                        RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, String.Format(StringTable.EventsManager_DebugLog_Database_Error,
+                        RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, String.Format(StringTable.EventsManager_DebugLog_Database_Error,
                             item.MessageString, item.GroupString, item.EventTime, string.IsNullOrEmpty(databaseManager.ConnectionError) ? StringTable.Database_Connection_Error : databaseManager.ConnectionError));
                     }
                 }
             }
             catch (Exception ex)
             {
-                RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, "WriteEventItemOnDatabase -- ", ex);
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, "WriteEventItemOnDatabase -- ", ex);
             }
             finally
             {
@@ -546,7 +546,7 @@ namespace AlarmsEngine
 				}
 				catch (Exception ex)
 				{
-					RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, "getAlarmDataFromFile -- ", ex);
+					RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, "getAlarmDataFromFile -- ", ex);
 				}
 				finally
 				{
@@ -665,7 +665,7 @@ namespace AlarmsEngine
                 }
                 catch (Exception ex)
                 {
-                    RuntimeLogger.Log(LogLevel.LOG_ERROR, RuntimeSource.APP, "Merging alarm history redundancy files -- ", ex);
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.APP, "Merging alarm history redundancy files -- ", ex);
                 }
                 finally
                 {

@@ -48,7 +48,7 @@ namespace Kernel.Alarm
 
         string MessageString { get; set; }
 
-        string GroupString { get; }
+        string GroupString { get; set; }
 
         EnumAlarmState AlarmStateEnum { get; }
 

@@ -72,6 +72,13 @@ namespace Kernel.Helpers
             ReceivedTags,
             Active,
             Server1Inactive,
+            // The states the alarms engine (025) tests before writing history, after the values above.
+            BackupInactive,
+            PrimaryInactive,
+            Synchronizing,
+            SERVER_STANDBY,
+            SERVER_TRANSITION_STANDBY,
+            SERVER_STANDBY_TRANSITION,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

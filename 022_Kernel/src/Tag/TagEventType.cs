@@ -20,6 +20,8 @@ namespace Kernel.Tag
         ON_VALUE_SET,
         Change,
         EngineEvent,
+        // The alarms engine's (025) subscription to a tag's alarm properties, after the values above.
+        Alarm,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
     }

@@ -145,6 +145,7 @@ namespace Kernel.Tag
                         default: return null;
                     }
                     numeric.UpdateAlarmActive();
+                    OnAlarmSwitched(numeric, tagName, field, on);
                     return on ? GetAlarm(numeric, field) : null;
                 case ITagBool boolean:
                     if (field == AlarmFields.True)
@@ -154,6 +155,7 @@ namespace Kernel.Tag
                     else
                         return null;
                     boolean.UpdateAlarmActive();
+                    OnAlarmSwitched(boolean, tagName, field, on);
                     return on ? GetAlarm(boolean, field) : null;
             }
             return null;

@@ -3,14 +3,14 @@ using AlarmsEditor.Util;
 namespace AlarmsEngine
 {
     /// <summary>
-    /// Where an alarm document keeps its history (ADocument.AlarmType, the index of the alarm view's box):
-    /// the editor's EventSaveType numbers; none is the box with no selection.
+    /// Where an alarm document keeps its history (ADocument.AlarmType): the editor's EventSaveType numbers, and
+    /// none, the last number the document's AlarmType takes (0 to 2).
     /// </summary>
     public enum AlarmHistSaveType
     {
-        none = -1,
         file = EventSaveType.Proprietary,
         database = EventSaveType.Database,
+        none = 2,
     }
 
     /// <summary>

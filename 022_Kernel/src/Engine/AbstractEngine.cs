@@ -636,6 +636,8 @@ namespace Kernel.Engine
             {
                 // The report engine's (066) trigger events are simple ones too.
                 case EngEventType.Tag:
+                // The alarms engine's (025) subscriptions to the tags' alarm states.
+                case EngEventType.NormalEvent:
                 case EngEventType.Simple:
                     {
                         return new SimpleTagEvent(this, tagEventType);

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Xml;
+using AlarmsEditor;
+using AlarmsEngine;
+using ConfigSuite.ProjectSettings;
+using Kernel.Alarm;
+using Kernel.Engine;
+using Kernel.Helpers;
+using Kernel.Tag;
+using Npgsql;
+using Xunit;
+using Program = ConfigSuite.RuntimeConfiguration.Program;
+
+namespace Engines.Tests
+{
+    /// <summary>
+    /// The runtime's alarms engine (025's AEngine): an alarm document saved in the project (024's ADocument) keeps
+    /// the history of a tag's alarm in a database connection of the project, the PostgreSQL that .ci/services starts
+    /// (KERNEL_TEST_* settings); the engine is run as the runtime runs it. Each test has its own project folder and
+    /// table suffix.
+    /// </summary>
+    [Collection("TagManager")]
+    public class AlarmsEngineTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "alarmsengine-" + Guid.NewGuid().ToString("N"));
+
+        private readonly string suffix = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        private readonly string projectPath = Paths.ProjectPath;
+
+        private readonly AEngine engine = new AEngine();
+
+        public AlarmsEngineTests()
+        {
+            Directory.CreateDirectory(folder);
+            Paths.ProjectPath = folder + Path.DirectorySeparatorChar;
+            Program.IsRuntime = true;
+            ProjectSettingsHandler.newProjectSettings(Path.Combine(folder, "Project.xml"));
+            // The positional settings of a connection: connection string, data source, provider, use of the
+            // database name, table suffix.
+            ProjectSettingsHandler.DataBaseConnections = new Dictionary<string, List<string>>
+            {
+                ["PostgreSQL"] = new List<string> { ConnectionString, "PostgreSQL", "PostgresSQL", "false", suffix },
+            };
+            TagManager.Reset();
+            TagManager.CreateManager("Tags", false).FilePath = Path.Combine(folder, "Tags.tg");
+        }
+
+        public void Dispose()
+        {
+            engine.Stop();
+            Run($"DROP TABLE IF EXISTS alr_Plant_{suffix}");
+            TagManager.Reset();
+            ProjectSettingsHandler.CloseProjectSettings(false);
+            Program.IsRuntime = false;
+            Paths.ProjectPath = projectPath;
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+                // The runtime log (RuntimeLogger, in the project's Logs folder) is written in the background.
+            }
+        }
+
+        private static string Setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) ?? fallback;
+
+        private static string ConnectionString =>
+            $"Host=127.0.0.1;Port={Setting("KERNEL_TEST_PG_PORT", "5432")};Database={Setting("KERNEL_TEST_DB_NAME", "kernel_test")};" +
+            $"Username={Setting("KERNEL_TEST_DB_USER", "kernel_test")};Password={Setting("KERNEL_TEST_DB_PASSWORD", "kernel_test")}";
+
+        private static object Run(string sql)
+        {
+            using NpgsqlConnection connection = new NpgsqlConnection(ConnectionString);
+            connection.Open();
+            using NpgsqlCommand command = new NpgsqlCommand(sql, connection);
+            return command.ExecuteScalar();
+        }
+
+        /// <summary>
+        /// The alarm document as the studio saves it in the project: the tag's alarm kinds, kept in the database.
+        /// </summary>
+        private static void SaveDocument(string name, string tag, AlarmFields fields)
+        {
+            AEditor editor = new AEditor();
+            ADocument document = new ADocument { Editor = editor, Path = Path.Combine(editor.Path, name + ".alm") };
+            document.AlarmType = (int)AlarmHistSaveType.database;
+            document.DatabaseConnection = "PostgreSQL";
+            document.Alarms.Add(new AlarmItem { Tag = tag, Fields = fields, Days = 1 });
+            // Written as AbstractDocument.Save writes it (Save itself reaches WPF's dispatcher and dialogs).
+            Directory.CreateDirectory(editor.Path);
+            using (FileStream stream = File.Create(document.Path))
+            using (XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(stream))
+                new DataContractSerializer(typeof(ADocument)).WriteObject(writer, document);
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(20))
+                Thread.Sleep(100);
+        }
+
+        private AlarmHistItem[] History(DateTime start) =>
+            engine.getAlarmHistoryItems(new List<Tuple<string, AlarmFields>> { Tuple.Create("Level", AlarmFields.Hi) },
+                start, DateTime.Now.AddMinutes(1), new AlarmHistFilter(100));
+
+        [Fact]
+        public void ATagCrossingItsLimitRaisesAnAlarmThatIsAcknowledgedWithItsHistoryInTheDatabase()
+        {
+            SaveDocument("Plant", "Level", AlarmFields.Hi);
+            TagManager.CreateTag("Tags", "Level", "Float");
+            TagManager.EnableHi("Level", 10);
+            ITag level = TagManager.GetITag("Level");
+            DateTime start = DateTime.Now.AddMinutes(-1);
+
+            engine.Run(EngType.Threaded);
+            level.Value.Value = 16.0;
+            WaitFor(() => History(start).Length == 1);
+            TagManager.Ack("Level", new List<string> { "Hi" });
+            WaitFor(() => History(start).Length == 2);
+
+            AlarmHistItem[] rows = History(start).OrderBy(r => r.AlarmStateEnum).ToArray();
+            Assert.Equal(2, rows.Length);
+            Assert.Equal(EnumAlarmState.Active, rows[0].AlarmStateEnum);
+            Assert.Null(rows[0].AckTimeDate);
+            Assert.Equal(EnumAlarmState.ActiveAck, rows[1].AlarmStateEnum);
+            Assert.NotNull(rows[1].AckTimeDate);
+            Assert.All(rows, r => Assert.Equal("Level", r.TagName));
+        }
+    }
+}

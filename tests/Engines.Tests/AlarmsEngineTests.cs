@@ -21,8 +21,8 @@ namespace Engines.Tests
 {
     /// <summary>
     /// The runtime's alarms engine (025's AEngine): an alarm document saved in the project (024's ADocument) keeps
-    /// the history of a tag's alarm in a database connection of the project, the PostgreSQL that .ci/services starts
-    /// (KERNEL_TEST_* settings); the engine is run as the runtime runs it. Each test has its own project folder and
+    /// the history of a tag's alarm in the project's daily files or in a database connection of the project, the
+    /// PostgreSQL that .ci/services starts (KERNEL_TEST_* settings); the engine is run as the runtime runs it. Each test has its own project folder and
     /// table suffix.
     /// </summary>
     [Collection("TagManager")]
@@ -85,13 +85,14 @@ namespace Engines.Tests
         }
 
         /// <summary>
-        /// The alarm document as the studio saves it in the project: the tag's alarm kinds, kept in the database.
+        /// The alarm document as the studio saves it in the project: the tag's alarm kinds, kept in the project's
+        /// files or in the database.
         /// </summary>
-        private static void SaveDocument(string name, string tag, AlarmFields fields)
+        private static void SaveDocument(string name, string tag, AlarmFields fields, AlarmHistSaveType saveType)
         {
             AEditor editor = new AEditor();
             ADocument document = new ADocument { Editor = editor, Path = Path.Combine(editor.Path, name + ".alm") };
-            document.AlarmType = (int)AlarmHistSaveType.database;
+            document.AlarmType = (int)saveType;
             document.DatabaseConnection = "PostgreSQL";
             document.Alarms.Add(new AlarmItem { Tag = tag, Fields = fields, Days = 1 });
             // Written as AbstractDocument.Save writes it (Save itself reaches WPF's dispatcher and dialogs).
@@ -112,10 +113,12 @@ namespace Engines.Tests
             engine.getAlarmHistoryItems(new List<Tuple<string, AlarmFields>> { Tuple.Create("Level", AlarmFields.Hi) },
                 start, DateTime.Now.AddMinutes(1), new AlarmHistFilter(100));
 
-        [Fact]
-        public void ATagCrossingItsLimitRaisesAnAlarmThatIsAcknowledgedWithItsHistoryInTheDatabase()
+        [Theory]
+        [InlineData(AlarmHistSaveType.database)]
+        [InlineData(AlarmHistSaveType.file)]
+        public void ATagCrossingItsLimitRaisesAnAlarmThatIsAcknowledgedAndKeptInItsHistory(AlarmHistSaveType saveType)
         {
-            SaveDocument("Plant", "Level", AlarmFields.Hi);
+            SaveDocument("Plant", "Level", AlarmFields.Hi, saveType);
             TagManager.CreateTag("Tags", "Level", "Float");
             TagManager.EnableHi("Level", 10);
             ITag level = TagManager.GetITag("Level");

@@ -22,6 +22,8 @@ namespace Kernel.Tag
         EngineEvent,
         // The web API (086): its pages are told of every change of the property.
         Any,
+        // The alarms engine's (025) subscription to a tag's alarm properties, after the values above.
+        Alarm,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
         // The history engine's (035) names of the queued kind.

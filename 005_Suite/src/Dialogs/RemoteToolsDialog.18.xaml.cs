@@ -11,7 +11,7 @@ using Graphics;
 using Graphics.Objects;
 using Kernel.AppClient;
 using Kernel.Helpers;
-using Kernel.License.LicenseApi;
+using static Kernel.License.LicenseApi;
 using Kernel.Messages;
 using Microsoft.Win32;
 using Ookii.Dialogs.Wpf;
@@ -36,6 +36,7 @@ using System.Windows.Media.Animation;
 using WPFHelpers.Controls;
 using WPFHelpers.Dialogs;
 using static Kernel.Helpers.RedundancyHelper;
+using StaTaskScheduler = ReportEditor.Utils.StaTaskScheduler;
 
 namespace Suite.Dialogs
 {

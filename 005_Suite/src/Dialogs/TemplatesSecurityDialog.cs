@@ -13,6 +13,7 @@ using Graphics;
 using Graphics.Objects.Properties;
 using Kernel;
 using Kernel.Helpers;
+using ProjectInfo = Kernel.ProjectInfo;
 using Microsoft.Win32;
 using WPFHelpers.Dialogs;
 

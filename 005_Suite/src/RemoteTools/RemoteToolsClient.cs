@@ -432,7 +432,7 @@ namespace Suite.RemoteTools
             catch
             {
                 // If the query fails, this falls back to the locally configured gRPC port.
-                result = Configuration.SmartViewPorts.GrpcServerPort;
+                result = ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort;
             }
 
             return result;

@@ -49,6 +49,11 @@ namespace Kernel.Helpers
             Synchronized,
             // The state the redundancy service (033) sets on activation, after the values above.
             WaitingForPeer,
+            // The states the studio's remote tools dialog (005) shows for a target's server, after the values above.
+            Building,
+            AloneWithoutLogger,
+            Redundant,
+            Party,
         }
 
         public enum StatusOfServer
@@ -80,6 +85,12 @@ namespace Kernel.Helpers
             ONEIGHBOUR,
             ChangingToInactive,
             Inactivating,
+            // The states the studio's remote tools dialog (005) reads from a target's master listener, after the values above.
+            MasterSleeping,
+            MasterAlone,
+            Phantom,
+            Master,
+            Loading,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

@@ -44,7 +44,15 @@ namespace Kernel.License
             DemoMode = 24,
             DemoExpired = 25,
             Deactivated = 26,
-            Activated = 27
+            Activated = 27,
+            // The states the studio's remote tools dialog (005) reads by name from a target's licence fields.
+            LMSeats_DongleNotFound = 28,
+            Dongle_LicenseFound = 29,
+            Hardkey_DongleNotFound = 30,
+            Trial_StatusAvailable = 31,
+            Trial_LicenseFound = 32,
+            Trial_LicenseValid = 33,
+            Trial_LicenseAlreadyExpired = 34
         }
 
         /// <summary>

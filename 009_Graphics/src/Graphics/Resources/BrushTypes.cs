@@ -6,7 +6,10 @@ namespace Graphics.Resources
     public enum ColorType
     {
         SOLID_COLOR,
-        GRADIENT
+        GRADIENT,
+        // The names the studio's colours dialog (005 Dialogs/Colors.cs) writes.
+        Plain = SOLID_COLOR,
+        Gradient = GRADIENT
     }
 
     /// <summary>
@@ -15,6 +18,9 @@ namespace Graphics.Resources
     public enum GradientType
     {
         LINEAR_GRADIENT,
-        RADIAL_GRADIENT
+        RADIAL_GRADIENT,
+        // The names the studio's colours dialog (005 Dialogs/Colors.cs) writes.
+        Linear = LINEAR_GRADIENT,
+        Radial = RADIAL_GRADIENT
     }
 }

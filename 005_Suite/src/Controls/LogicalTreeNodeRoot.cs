@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Kernel;
-using Kernel.SVG;
 using Kernel.Tag;
 
 using Suite.Controls;

@@ -9,23 +9,19 @@ using System.Windows.Shapes;
 using Kernel;
 using Editors;
 using Kernel.Helpers;
-using Suite.Code;
-using Suite.Docking;
-using Suite.ImageEditor;
 using Suite.Controls;
-using Suite.OverviewPage;
 using RuleBasedSystemEditor;
 using Graphics;
 using Kernel.Exceptions;
 using Microsoft.Win32;
 using TagsEditor;
 using DatabaseEditor;
-using MachineLearningEditor;
 
 namespace Suite.Controls
 {
     public partial class StudioTreeView : TreeView
     {
+#if false // repeat of StudioTreeView.13.xaml.cs
         private RoutedCommand FindCommand(string name)
         {
             for (int i = 0; i < CommandBindings.Count; i++)
@@ -36,6 +32,7 @@ namespace Suite.Controls
             }
             return null;
         }
+#endif
 
         private void Node_ContextMenuClosing(object sender, ContextMenuEventArgs e)
         {

@@ -81,13 +81,16 @@ namespace Suite.Controls
             return true;
         }
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsSystemTemplate
         {
             // Both conditions are required: a user object whose path begins with the system
             // templates folder.
             get { return HasUserObject() && Path.StartsWith(Paths.SystemTemplatesPath); }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsLocked
         {
             get
@@ -109,7 +112,9 @@ namespace Suite.Controls
                 propertyChanged.Invoke(this, eventArgs);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsOpen
         {
             get
@@ -119,12 +124,16 @@ namespace Suite.Controls
                     !isClosed;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsEditor
         {
             get { return isDocumentNode; }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsImages
         {
             get
@@ -133,7 +142,9 @@ namespace Suite.Controls
                     editor != null && editor.IsImages;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsLanguage
         {
             get
@@ -143,7 +154,9 @@ namespace Suite.Controls
                     editor.IsLanguage;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsSymbolLibrary
         {
             get
@@ -153,7 +166,9 @@ namespace Suite.Controls
                     editor.IsSymbolLibrary;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsDriver
         {
             get
@@ -163,7 +178,9 @@ namespace Suite.Controls
                     editor.Name == StringTable.DriverEditor_Name;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsFunctionLibEditor
         {
             get
@@ -173,7 +190,9 @@ namespace Suite.Controls
                     editor is FunctionLibraryEditor;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsFunctionLibDocument
         {
             get
@@ -183,7 +202,9 @@ namespace Suite.Controls
                     editor is FunctionLibraryEditor;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsGraphicsEditor
         {
             get
@@ -195,7 +216,9 @@ namespace Suite.Controls
                     editor is GEditor && !((GEditor)editor).IsUserObject;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsUserObjectEditor
         {
             get
@@ -205,9 +228,11 @@ namespace Suite.Controls
                     editor is GEditor && ((GEditor)editor).IsUserObject;
             }
         }
+#endif
 
         #region INotifyPropertyChanged Members
 
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// Subscribe and unsubscribe use a compare-and-swap loop instead of a lock, so concurrent
         /// callers never lose each other's handlers.
@@ -250,7 +275,9 @@ namespace Suite.Controls
                 } while (currentHandler != oldHandler);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool InvalidName
         {
             get { return invalidNameFlag; }
@@ -265,7 +292,9 @@ namespace Suite.Controls
                 propertyChanged.Invoke(this, eventArgs);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool SameName
         {
             get
@@ -287,17 +316,21 @@ namespace Suite.Controls
                 propertyChanged.Invoke(this, eventArgs);
             }
         }
+#endif
 
         #endregion
 
         #region IDataErrorInfo Members
 
+#if false // repeat of StudioTreeNode.11.cs
         public string Error
         {
             // Errors are only reported per property and never for the whole object.
             get { return null; }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public string this[string columnName]
         {
             get
@@ -327,6 +360,7 @@ namespace Suite.Controls
                 return errorMessage;
             }
         }
+#endif
 
         #endregion
 

@@ -3,44 +3,29 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using DatabaseEditor;
 using DriverEditor;
-using DriverEditor.BUS;
-using DriverEditor.BUS.TreeNodeCommands;
 using DriverEditor.Util;
 using Editors;
 using Editors.Controls;
 using FunctionLibrary;
 using Graphics;
-using Graphics.Commands.Connect;
 using Graphics.Helpers;
-using Graphics.LTLSimulators;
 using HistoryEditor;
 using ImagesEditor;
 using Kernel;
-using Kernel.Config;
 using Kernel.Exceptions;
 using Kernel.Helpers;
 using Kernel.Models;
-using Kernel.Models.Drivers;
 using Kernel.Security;
-using Kernel.Serialization;
 using Kernel.Tag;
-using MigratorVersionHelper;
 using OPCDAClientEditor;
 using OPCHDAClientEditor;
 using OPCUAClientEditor;
 using OutputTabs;
 using RecipeEditor;
-using RecipeEditor.BUS;
 using ReportEditor;
-using RibbonControlsLibrary;
 using RuleBasedSystemEditor;
 using ScriptEditor;
-using Suite.Controls.Managers;
-using Suite.Enviroment;
-using Suite.Export;
 using Suite.Properties;
-using Suite.Utils;
-using Suite.Windows;
 using ZentaDex.Libs;
 using System;
 using System.Collections.Generic;
@@ -59,7 +44,7 @@ using WPFHelpers.Dialogs;
 
 namespace Suite.Controls
 {
-    public class StudioTreeNode : System.Windows.Controls.TreeViewItem, System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.IDataErrorInfo
+    public partial class StudioTreeNode : System.Windows.Controls.TreeViewItem, System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.IDataErrorInfo
     {
         private EventHandler currentPopUpEvent;
 
@@ -375,6 +360,7 @@ namespace Suite.Controls
             }
         }
 
+#if false // another version of the delegates of StudioTreeNode.10.cs (Main's handlers and RenameNode fit those) and of the events of StudioTreeNode.2.cs
         public delegate void CheckOpenGraphicsBeforeRename(StudioTreeNode node);
         public static event CheckOpenGraphicsBeforeRename CheckOpenGraphicsBeforeRenameEvent;
 
@@ -393,6 +379,7 @@ namespace Suite.Controls
         public delegate void UpdateGraphicsControls(GDocument doc);
 
         public static event UpdateGraphicsControls UpdateGraphicsControlsEvent;
+#endif
 
         private bool IsUserObjectInstance()
         {
@@ -643,11 +630,11 @@ namespace Suite.Controls
                             this.Items.Add(node);
 
                             // this will update the splash screen string
-                            if (updateSplashDelegate != null)
+                            if (updateSplash != null)
                             {
                                 // The splash is updated after each added document. It receives the
                                 // editor's DocDirectory and the node name, not the file path.
-                                updateSplashDelegate(node.Editor.DocDirectory, node.nodeName);
+                                updateSplash(node.Editor.DocDirectory, node.nodeName);
                             }
                         }
                     }
@@ -1429,9 +1416,9 @@ namespace Suite.Controls
 
 
             // The .rv file is moved only when RenameTitleViewEvent has subscribers.
-            if (RenameTitleViewEvent != null)
+            if (renameTitleView != null)
             {
-                RenameTitleViewEvent(node, newPath + "." + node.Editor.Extention);
+                renameTitleView(node, newPath + "." + node.Editor.Extention);
                 string basePath = Path.Remove(Path.Length - 3);
                 if (System.IO.File.Exists(basePath + ".rv"))
                     System.IO.File.Move(basePath + ".rv", newPath + ".rv");
@@ -1448,9 +1435,9 @@ namespace Suite.Controls
                 }
             }
             // Safety Rename used by Scripteditor, Service = Script, to rename Script or service script use this 
-            if (TurnNameEvent != null)
+            if (nodeRenamedCallback != null)
             {
-                TurnNameEvent(node, newName);
+                nodeRenamedCallback(node, newName);
             }
 
             if (node.Editor.Name != StringTable.DataTypes_Name && node.Editor.Name != StringTable.Tags_Name && System.IO.File.Exists(Path))

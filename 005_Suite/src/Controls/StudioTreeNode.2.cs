@@ -12,6 +12,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeNode : TreeViewItem, System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.IDataErrorInfo
     {
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsDriversSubFolder
         {
             get
@@ -41,7 +42,9 @@ namespace Suite.Controls
                 return false;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsDriveViewFolder
         {
             get
@@ -62,7 +65,9 @@ namespace Suite.Controls
                 return false;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsDriveViewDoc
         {
             get
@@ -83,10 +88,13 @@ namespace Suite.Controls
                 return false;
             }
         }
+#endif
 
         #region events
 
+#if false // another version of the delegates of StudioTreeNode.10.cs
         public delegate void CheckOpenGraphicsBeforeRename();
+#endif
 
         /// <summary>
         /// These events are static, so a handler outlives any single node until it is removed.
@@ -97,7 +105,9 @@ namespace Suite.Controls
             remove { checkOpenGraphicsBeforeRename -= value; }
         }
 
+#if false // another version of the delegates of StudioTreeNode.10.cs
         public delegate void RenameTitleView(string oldName, string newName, bool renameFromDBManager, bool renameFromRapidCoder, string oldFilePath = null);
+#endif
 
         public static event RenameTitleView RenameTitleViewEvent
         {
@@ -105,7 +115,9 @@ namespace Suite.Controls
             remove { renameTitleView -= value; }
         }
 
+#if false // another version of the delegates of StudioTreeNode.10.cs
         public delegate void TurnName(string name);
+#endif
 
         /// <summary>
         /// This event feeds nodeRenamedCallback, not a field named after the event.
@@ -116,7 +128,9 @@ namespace Suite.Controls
             remove { nodeRenamedCallback -= value; }
         }
 
+#if false // another version of the delegates of StudioTreeNode.10.cs
         public delegate void UpdateSplash();
+#endif
 
         public static event UpdateSplash updateSplashDelegate
         {
@@ -124,7 +138,9 @@ namespace Suite.Controls
             remove { updateSplash -= value; }
         }
 
+#if false // another version of the delegates of StudioTreeNode.10.cs
         public delegate void UpdateGraphicsControls(bool ShowRibbonForm);
+#endif
 
         public static event UpdateGraphicsControls UpdateGraphicsControlsEvent
         {

@@ -19,6 +19,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
 
     #region StudioTreeNodeMethods_Private
 
+#if false // repeat of StudioTreeNode.11.cs
     public void UpdateRbsIcon(string nodePath)
     {
         RuleBasedSystemEditor.RBSDocument? doc;
@@ -37,6 +38,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         }
         this.ApplyRbsStatusIcon(ruleStatus);
     }
+#endif
 
     private void ApplyRbsStatusIcon(RbsStatus status)
     {
@@ -128,6 +130,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
 
     #region StudioTreeNodeMethods_Internal
 
+#if false // repeat of StudioTreeNode.11.cs
     public void SortItems()
     {
         base.Items.SortDescriptions.Clear();
@@ -141,7 +144,9 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         }
         base.Items.SortDescriptions.Add(new SortDescription("NodeName", ListSortDirection.Ascending));
     }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
     public void LoadServiceTree(string[] files)
     {
         int startupIndex = -1;
@@ -173,6 +178,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
             }
         }
     }
+#endif
 
     #endregion StudioTreeNodeMethods_Internal
 

@@ -15,6 +15,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDataErrorInfo
     {
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// The editor must be non-null because its icon is read at once. A document node with its
         /// own icon keeps it. Any other non-RBS node gets the folder icon.
@@ -83,7 +84,9 @@ namespace Suite.Controls
             // icon, and all non-RBS editors, return earlier and leave isDocumentMissing unset.
             isDocumentMissing = true;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public StudioTreeNode(string name, BitmapImage icon, IEditor editor)
         {
             nodeLabel = "";
@@ -91,7 +94,9 @@ namespace Suite.Controls
             this.icon = icon;
             this.editor = editor;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public IEditor Editor
         {
             get
@@ -99,7 +104,9 @@ namespace Suite.Controls
                 return editor;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public string ParentPath
         {
             get
@@ -113,7 +120,9 @@ namespace Suite.Controls
                 return "";
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// Returns the first child whose name and folder flag both match. The default comparison is
         /// ordinal and case-sensitive. Every item must be a StudioTreeNode, or the cast throws.
@@ -164,7 +173,9 @@ namespace Suite.Controls
             }
             return null;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// Compares directories ordinally and case-sensitively. Every child needs a non-null
         /// Editor.
@@ -191,6 +202,7 @@ namespace Suite.Controls
             }
             return null;
         }
+#endif
 
         /// <summary>
         /// Drops the cached document and view.
@@ -201,6 +213,7 @@ namespace Suite.Controls
             view = null;
         }
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool IsRenaming
         {
             get
@@ -229,6 +242,7 @@ namespace Suite.Controls
                 propertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsRenaming"));
             }
         }
+#endif
 
         public bool IsDeprecated
         {
@@ -238,6 +252,7 @@ namespace Suite.Controls
             }
         }
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool HasPIInstalled
         {
             get
@@ -245,7 +260,9 @@ namespace Suite.Controls
                 return ConfigHelper.HasPIInstalled;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool HasAscommInstalled
         {
             get
@@ -254,6 +271,7 @@ namespace Suite.Controls
                 return File.Exists(Paths.AppendInstallPath("AutomatedSolutions.ASComm.dll"));
             }
         }
+#endif
 
         /// <summary>
         /// Refreshes the bindings that depend on the node's state. If there are no subscribers,
@@ -270,6 +288,7 @@ namespace Suite.Controls
             propertyChanged.Invoke(this, new PropertyChangedEventArgs("IsFolder"));
         }
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool CanCreateDocument
         {
             get
@@ -277,7 +296,9 @@ namespace Suite.Controls
                 return editor.CanCreateDocument;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool CanDeleteDocument
         {
             get
@@ -285,7 +306,9 @@ namespace Suite.Controls
                 return editor.CanDeleteDocument;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public bool CanCreateFolderDoc
         {
             get
@@ -297,7 +320,9 @@ namespace Suite.Controls
                 return editor.CanCreateFolderDoc;
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public BitmapImage Icon
         {
             get
@@ -309,6 +334,7 @@ namespace Suite.Controls
                 icon = value;
             }
         }
+#endif
 
         private void RaiseNamePropertiesChanged()
         {

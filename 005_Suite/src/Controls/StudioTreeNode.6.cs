@@ -15,6 +15,7 @@ namespace Suite.Controls
   {
     #region Properties
 
+#if false // repeat of StudioTreeNode.11.cs
     /// <summary>
     /// Exists the document.
     /// </summary>
@@ -72,6 +73,7 @@ namespace Suite.Controls
       }
       return Exist;
     }
+#endif
 
     /// <summary>
     /// Gets the name of the display.
@@ -138,6 +140,7 @@ namespace Suite.Controls
       }
     }
 
+#if false // repeat of StudioTreeNode.11.cs
     /// <summary>
     /// Gets the name of the node.
     /// </summary>
@@ -157,6 +160,7 @@ namespace Suite.Controls
         RenameNode(value);
       }
     }
+#endif
     #endregion
   }
 }

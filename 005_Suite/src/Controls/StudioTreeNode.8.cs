@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Suite.Utility;
 using Editors;
 using Ookii.Dialogs.Wpf;
-using Drivers.DriverStudio;
 
 namespace Suite.Controls
 {
@@ -16,6 +14,7 @@ namespace Suite.Controls
     {
         #region DriverControlMethods
 
+#if false // repeat of StudioTreeNode.11.cs
         public IEditor GetDriverEditor(IViewContainer container)
         {
             // Falls back to Editor when Path is empty or names none of these drivers.
@@ -45,6 +44,7 @@ namespace Suite.Controls
                 driverEditor.Container = container;
             return driverEditor;
         }
+#endif
 
         #endregion
 
@@ -118,6 +118,7 @@ namespace Suite.Controls
         }
 
         // Rename Sub Folders 
+#if false // repeat of StudioTreeNode.11.cs
         public void RenameSubFolders(StudioTreeNode node, string Path, string newPath)
         {
             // Does nothing for a non-folder node. Every item must be a StudioTreeNode, or the cast
@@ -135,13 +136,16 @@ namespace Suite.Controls
                 }
             }
         }
+#endif
 
 
+#if false // repeat of StudioTreeNode.11.cs
         public string OldName
         {
             get => nodeLabel;
             set => nodeLabel = value;
         }
+#endif
 
         // Moving files and sub folders into the target folder
         private static void MergeDirectories(string source, string target)

@@ -17,6 +17,7 @@ namespace Suite.Controls
     public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDataErrorInfo
     {
         private event EventHandler closeProjectHandler;
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// Raising with no subscribers does nothing. Subscribers run synchronously on the caller's
         /// thread, in the order they were added.
@@ -28,7 +29,9 @@ namespace Suite.Controls
                 closeProjectHandler(sender, e);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// Removes any earlier subscription of this handler before adding it, so registering the
         /// same handler twice still runs it only once per notification. The other three Register
@@ -43,7 +46,9 @@ namespace Suite.Controls
 
             closeProjectHandler += handler;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void UnregisterOnCloseProject(EventHandler handler)
         {
             // With no subscribers nothing is removed and the handler is not read. A null handler
@@ -61,8 +66,10 @@ namespace Suite.Controls
                 }
             }
         }
+#endif
 
         private event EventHandler initSplashHandler;
+#if false // repeat of StudioTreeNode.11.cs
         public void OnInitSplash(Object sender, EventArgs e)
         {
             if (initSplashHandler != null)
@@ -70,7 +77,9 @@ namespace Suite.Controls
                 initSplashHandler(sender, e);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void RegisterOnInitSplash(EventHandler handler)
         {
             if (initSplashHandler != null)
@@ -80,7 +89,9 @@ namespace Suite.Controls
 
             initSplashHandler += handler;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void UnregisterOnInitSplash(EventHandler handler)
         {
             if (initSplashHandler != null)
@@ -93,8 +104,10 @@ namespace Suite.Controls
                 }
             }
         }
+#endif
 
         private event EventHandler stopSplashHandler;
+#if false // repeat of StudioTreeNode.11.cs
         public void OnStopSplash(Object sender, EventArgs e)
         {
             if (stopSplashHandler != null)
@@ -102,7 +115,9 @@ namespace Suite.Controls
                 stopSplashHandler(sender, e);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void RegisterOnStopSplash(EventHandler handler)
         {
             if (stopSplashHandler != null)
@@ -112,7 +127,9 @@ namespace Suite.Controls
 
             stopSplashHandler += handler;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void UnregisterOnStopSplash(EventHandler handler)
         {
             if (stopSplashHandler != null)
@@ -125,8 +142,10 @@ namespace Suite.Controls
                 }
             }
         }
+#endif
 
         private event EventHandler initProjectHandler;
+#if false // repeat of StudioTreeNode.11.cs
         public void OnInitProject(Object sender, EventArgs e)
         {
             if (initProjectHandler != null)
@@ -134,7 +153,9 @@ namespace Suite.Controls
                 initProjectHandler(sender, e);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void RegisterOnInitProject(EventHandler handler)
         {
             if (initProjectHandler != null)
@@ -144,7 +165,9 @@ namespace Suite.Controls
 
             initProjectHandler += handler;
         }
+#endif
 
+#if false // repeat of StudioTreeNode.11.cs
         public void UnregisterOnInitProject(EventHandler handler)
         {
             if (initProjectHandler != null)
@@ -157,29 +180,38 @@ namespace Suite.Controls
                 }
             }
         }
+#endif
 
         private BitmapImage icon;
+#if false // repeat of StudioTreeNode.11.cs
         private String nodeName;
+#endif
         private Boolean isDocumentNode;
         private Boolean isClosed;
         private Boolean isSelected;
         private Boolean isModified;
+#if false // repeat of StudioTreeNode.11.cs
         private Boolean isLocked;
+#endif
         private Boolean isFlowchartNode;
         private Boolean isDocumentMissing;
         private Boolean isCreatingDocument;
         private Int32 rbsRulesetDataType;
         private Boolean isActive;
         private IDocument document;
+#if false // repeat of StudioTreeNode.11.cs
         private IView view;
+#endif
         private List<String> driverNames;
         private IEditor editor;
         private Boolean isRetrying;
         private Boolean isRenamePending;
+#if false // repeat of StudioTreeNode.11.cs
         /// <summary>
         /// These static fields hold one value shared by every node, not a value per node.
         /// </summary>
         public static Char[] _invalidFolderChars;
+#endif
         private static StudioTreeNode activeNode;
         private static CheckOpenGraphicsBeforeRename checkOpenGraphicsBeforeRename;
         private static RenameTitleView renameTitleView;

@@ -4,19 +4,13 @@ using System.Windows.Controls;
 
 using System.Collections.Generic;
 
-using Suite.Helpers;
-using Suite.Forms;
-using Suite.Windows;
 
-using Export;
 
 using ConfigSuite;
 
 using AvalonDock;
 
-using AssetManager;
 
-using Integrator;
 namespace Suite.Controls
 {
     /// <summary>

@@ -2,7 +2,6 @@ using AvalonDock;
 using Kernel;
 using Kernel.Helpers;
 using Microsoft.Win32;
-using Suite.Studio;
 using System;
 using System.Collections.Generic;
 using System.IO;

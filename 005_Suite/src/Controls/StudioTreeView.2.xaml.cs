@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
-using Image = WPFHelpers.Image;
 
 namespace Suite.Controls
 {

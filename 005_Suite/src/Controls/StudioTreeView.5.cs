@@ -5,7 +5,6 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using Graphics;
 using Graphics.DockableWindows;
-using Graphics.ThumbnailGenerator;
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Messages;
@@ -19,8 +18,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Suite.AddSymbols;
-using Suite.AddTags;
 using TagsEditor;
 using WPFHelpers.Dialogs;
 

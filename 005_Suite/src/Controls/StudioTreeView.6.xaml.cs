@@ -9,12 +9,8 @@ using Parameter = System.Collections.Generic.KeyValuePair<string, object>;
 
 // Kernel
 using Kernel;
-using Kernel.IO;
 using Kernel.Tag;
-using Kernel.DB;
 using Kernel.Helpers;
-using Kernel.Interfaces;
-using Kernel.Threads;
 
 // Gui
 using WPFHelpers.Controls;

@@ -7,11 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Kernel;
 using System.IO;
-using Kernel.SuiteLib;
 using Kernel.Helpers;
-using Kernel.SuiteLib.ConfigSpace;
 using System.Timers;
-using Kernel.ConfigSpace;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
 using DatabaseEditor;
@@ -25,7 +22,6 @@ using Editors;
 using TagsEditor;
 using ReportEditor;
 using TagsGroupEditor;
-using ReportV2Editor;
 using OPCDAClientEditor;
 using TunnelingEditor;
 using RuleBasedSystemEditor;
@@ -35,10 +31,7 @@ using OPCUAClientEditor;
 using RecipeEditor;
 using ConfigSuite;
 using ConfigSuite.Internationalization;
-using MachineLearningEditor;
-using Suite.Commands;
 using ScriptEditor;
-using OutputHelpers;
 
 namespace Suite.Controls
 {
@@ -50,6 +43,7 @@ namespace Suite.Controls
       #region MenuFunctions
 
       #region device
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void NewDevice()
       {
          // Devices can only be created under driver, database, OPC DA or OPC UA client nodes;
@@ -91,17 +85,23 @@ namespace Suite.Controls
             }
          }
       }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void OpenDevice_Executed(object sender, ExecutedRoutedEventArgs e)
       {
          OpenDevice();
       }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void OpenDevice_CanExecute(object sender, CanExecuteRoutedEventArgs e)
       {
          e.CanExecute = SelectedNode != null && SelectedNode.IsDriverDevice;
       }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void OpenDevice()
       {
          if (SelectedNode == null)
@@ -127,7 +127,9 @@ namespace Suite.Controls
                _container.OpenView(filePath, SelectedNode.GetDriverEditor(_container));
          }
       }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void DriverDocument_CreateChannellEvent(string newDocPath, string parentPath)
       {
          // Nothing is added when either the document path or the parent path is null or empty.
@@ -172,6 +174,7 @@ namespace Suite.Controls
             return;
          }
       }
+#endif
       #endregion
       #region machinelearning
       private void NewMachineLearningDocument()
@@ -217,6 +220,7 @@ namespace Suite.Controls
 
       #endregion
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
       private void DataType_Import_Click(object sender, RoutedEventArgs e)
       {
          var main = Application.Current.MainWindow as Main;
@@ -251,5 +255,6 @@ namespace Suite.Controls
          // Every opened document is given the importer's list of modified documents.
          tDocks.ForEach(item => FillModifiedDocumentView(item, modifiedDocuments));
       }
+#endif
    }
 }

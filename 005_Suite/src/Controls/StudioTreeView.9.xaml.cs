@@ -1,21 +1,15 @@
-using ConfigSuite.Events;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
-using Controls.TreeViewDragDrop.StudioControls;
 using Editors;
 using Graphics;
 using Graphics.Objects;
-using Graphics.Objects._2D;
 using Graphics.Objects.Properties;
 using Kernel.Helpers;
-using Suite.Controls.Dialogs;
-using Suite.Models.Extensions;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Xceed.Wpf.Toolkit.Core.Utilities;
 using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
@@ -44,6 +38,7 @@ namespace Suite.Controls
 
         #region EventHandlers
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
         private void ExportUserObject_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             try
@@ -166,7 +161,9 @@ namespace Suite.Controls
                 Logger.Log(LogLevel.MessageSeverity.Error, ex);
             }
         }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
         /// <summary>
         /// With no selection, CanExecute keeps its default of false. Otherwise it is true only for
         /// a collapsed node that has children.
@@ -179,7 +176,9 @@ namespace Suite.Controls
                 else
                     e.CanExecute = false;
         }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
         private void ExpanderAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (SelectedNode.HasItems)
@@ -187,7 +186,9 @@ namespace Suite.Controls
             else
                 SelectedNode.IsExpanded = true;
         }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
         /// <summary>
         /// Mirrors ExpanderAll_CanExecute: enabled only for an expanded node that has children.
         /// </summary>
@@ -199,7 +200,9 @@ namespace Suite.Controls
                 else
                     e.CanExecute = false;
         }
+#endif
 
+#if false // repeat of StudioTreeView.2.2.xaml.cs
         private void CollapseAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (SelectedNode.HasItems)
@@ -207,6 +210,7 @@ namespace Suite.Controls
             else
                 SelectedNode.IsExpanded = false;
         }
+#endif
         #endregion
     }
 }

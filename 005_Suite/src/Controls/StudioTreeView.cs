@@ -1,5 +1,4 @@
 using AvalonDock;
-using ConfigSuite.Attributes;
 using ConfigSuite.Internationalization;
 using Editors;
 using Kernel;
@@ -16,7 +15,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Helpers;
 
 using ITDock = TagsEditor.DockableWindow.TDock;
 

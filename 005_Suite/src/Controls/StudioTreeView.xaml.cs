@@ -1,13 +1,10 @@
 using ConfigSuite;
-using ConfigSuite.Application;
 using ConfigSuite.ProjectSettings;
 using DatabaseEditor;
 using EventsEditor;
 using HistoryEditor;
 using Kernel;
-using MachineLearningEditor;
 using ReportEditor;
-using ReportV2Editor;
 using LanguageEditor;
 using OutputTabs;
 using OPCDAClientEditor;
@@ -23,9 +20,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Suite.Views;
 using Editors;
-using LicenseRegister;
 using WPFHelpers;
 using System.Security.Authentication;
 namespace Suite.Controls

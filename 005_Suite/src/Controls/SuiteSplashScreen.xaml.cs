@@ -6,7 +6,6 @@ using System.CodeDom.Compiler;
 using ConfigSuite;
 using AvalonDock;
 
-using Suite.Helpers;
 using System.Runtime.CompilerServices;
 
 namespace Suite.Controls

@@ -13,12 +13,8 @@ using System.Windows.Data;
 using System.Windows.Forms;
 using Kernel;
 using Kernel.Security.FR3;
-using MigratorVersionHelper;
-using Tunnel.Manifest;
 using TunnelingEditor;
 using WPFHelpers.Dialogs;
-using Kernel.Controls;
-using ScriptLibrary;
 using ConfigSuite;
 
 namespace Suite.Controls

@@ -12,7 +12,6 @@ using ImagesEditor;
 
 using ReportEditor;
 
-using ReportV2Editor;
 
 using Suite;
 

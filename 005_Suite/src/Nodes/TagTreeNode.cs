@@ -2,18 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Nodes;
-using ConfigSuite.FolderConfigurationLogicalObject.Base;
-using ConfigSuite.FolderConfigurationLogicalObject.Discrete;
-using ConfigSuite.FolderConfigurationLogicalObject.GroupOfTags;
-using ConfigSuite.FolderConfigurationLogicalObject.Map;
-using ConfigSuite.FolderConfigurationLogicalObject.Real;
-using ConfigSuite.FolderConfigurationLogicalObject.String;
 using ReferencedNodes;
 using Kernel;
-using Kernel.Interfaces;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Types;
 using Suite.Controls;
 
 namespace Nodes;

@@ -1,6 +1,5 @@
 using System;
 using Nodes;
-using ConfigSuite.FolderConfigurationLogicalObject.Base;
 using Kernel;
 using Kernel.Messages;
 using Kernel.Tag;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Kernel;
-using Kernel.SVG;
 using Kernel.Tag;
 
 using TunnelingEditor;

@@ -1,11 +1,18 @@
 using AlarmsEditor;
+using AutomatedBuilderEditor;
 using DatabaseEditor;
+using DocumentEditor;
+using DocumentManager;
 using DriverEditor;
 using EventsEditor;
 using FunctionLibrary;
 using HistoryEditor;
+using ImageEditor;
 using ImagesEditor;
 using LanguageEditor;
+using LicenseRegister;
+using LogicalTree;
+using MachineLearningEditor;
 using Model;
 using OPCDAClientEditor;
 using OPCHDAClientEditor;
@@ -14,13 +21,17 @@ using OutputTabs;
 using RuleBasedSystemEditor;
 using ScriptEditor;
 using TagsEditor;
+using TagsEditor.Selector;
 using TagsGroupEditor;
 using TunnelingEditor;
+using UdtEditor;
 using WPFHelpers;
+using Xceed.Wpf.Toolkit.Core.Converters;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using VXLEditor;
+using VXLEditor.Configuration;
 
 namespace Suite.Controls
 {

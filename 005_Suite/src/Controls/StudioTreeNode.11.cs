@@ -1103,10 +1103,12 @@ namespace Suite.Controls
             }
         }
 
+#if false // another version of NodeName in StudioTreeNode.6.cs, whose setter renames the node (RenameNode)
         public String NodeName
         {
             get { return this.nodeName; }
         }
+#endif
 
         /// <summary>
         /// Picks the editor by the driver folder in Path and returns a new instance on each call.

@@ -140,7 +140,6 @@ namespace Suite.Controls
       }
     }
 
-#if false // repeat of StudioTreeNode.11.cs
     /// <summary>
     /// Gets the name of the node.
     /// </summary>
@@ -160,7 +159,6 @@ namespace Suite.Controls
         RenameNode(value);
       }
     }
-#endif
     #endregion
   }
 }

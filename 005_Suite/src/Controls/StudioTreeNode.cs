@@ -182,7 +182,9 @@ namespace Suite.Controls
         }
 #endif
 
+#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
         private BitmapImage icon;
+#endif
 #if false // repeat of StudioTreeNode.11.cs
         private String nodeName;
 #endif
@@ -196,14 +198,20 @@ namespace Suite.Controls
         private Boolean isFlowchartNode;
         private Boolean isDocumentMissing;
         private Boolean isCreatingDocument;
+#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
         private Int32 rbsRulesetDataType;
+#endif
         private Boolean isActive;
+#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
         private IDocument document;
+#endif
 #if false // repeat of StudioTreeNode.11.cs
         private IView view;
 #endif
         private List<String> driverNames;
+#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
         private IEditor editor;
+#endif
         private Boolean isRetrying;
         private Boolean isRenamePending;
 #if false // repeat of StudioTreeNode.11.cs

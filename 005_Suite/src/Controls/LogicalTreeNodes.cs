@@ -33,7 +33,7 @@ namespace Suite.Controls
 
         public LogicalTreeNodeBase Parent { get; }
 
-        public ObservableCollection<LogicalTreeNodeBase> Items { get; }
+        public ObservableCollection<LogicalTreeNodeBase> Items { get; set; }
 
         public Uri Icon { get; protected set; }
 

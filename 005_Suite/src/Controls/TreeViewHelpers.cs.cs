@@ -200,9 +200,9 @@ namespace Suite.Controls
                 }
 
                 // Folders and editor nodes fall through to the project handler.
-                if (openProjectHandler != null)
+                if (OpenProjectEvent != null)
                 {
-                    openProjectHandler(sender, args);
+                    OpenProjectEvent(sender, args);
                 }
             }
             catch (Kernel.Exceptions.PINotInstalledException ex1)

@@ -30,6 +30,7 @@ using System.ComponentModel;
 using Nodes;
 using Tunneling;
 using ReferencedNodes;
+using LogicalTreeFiltering;
 
 
 namespace Suite.Controls

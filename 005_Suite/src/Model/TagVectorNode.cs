@@ -9,6 +9,15 @@ namespace Model
 	
 	internal partial class TagVectorNode : LogicalTreeNodeDocument
 	{
+		/// <summary>The node of a vector element; source is the element its children come from.</summary>
+		public TagVectorNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, object source) : base(parent, document, referencedObject)
+		{
+			Payload = referencedObject;
+			Source = source;
+			EditorRef = referencedObject.GetEditorReference();
+			ObjectType = source.GetType();
+		}
+
 		protected object Payload;
 
 		protected object Source;

@@ -12,6 +12,15 @@ namespace Nodes;
 
 internal partial class TagTreeNode : LogicalTreeNodeDocument
 {
+	/// <summary>The node of a tag's referenced object; container is what its children come from (a vector).</summary>
+	public TagTreeNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, object container) : base(parent, document, referencedObject)
+	{
+		SourceObject = referencedObject;
+		Container = container;
+		Reference = referencedObject.GetEditorReference();
+		LogicalType = referencedObject.GetType();
+	}
+
 	protected object SourceObject;
 
 	protected object Container;

@@ -8,6 +8,15 @@ using Suite.Controls;
 
 namespace TagEditing{
 	internal partial class TagNodeDocument : LogicalTreeNodeDocument{
+		/// <summary>The node of a tag or vector element; vectorData is the vector its children come from.</summary>
+		public TagNodeDocument(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, object vectorData) : base(parent, document, referencedObject)
+		{
+			data = referencedObject;
+			vector = vectorData;
+			reference = referencedObject.GetEditorReference();
+			LogicalType = referencedObject.GetType();
+		}
+
 		protected object data;
         protected object vector;
 		protected object reference;

@@ -11,6 +11,18 @@ namespace Tunneling;
 
 internal class TunnelingTreeNode : LogicalTreeNodeDocument
 {
+	public TunnelingTreeNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject) : this(parent, document, referencedObject, System.Convert.ToString(referencedObject))
+	{
+	}
+
+	/// <summary>The node of a tunnel item (its left and right ends below it).</summary>
+	public TunnelingTreeNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, string name) : base(parent, document, referencedObject, name)
+	{
+		Item = referencedObject;
+		Reference = referencedObject.GetEditorReference();
+		LogicalType = referencedObject.GetType();
+	}
+
 	protected object Item;
 
 	protected EditorReference Reference;

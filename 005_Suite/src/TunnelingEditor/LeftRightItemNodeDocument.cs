@@ -8,6 +8,14 @@ namespace TunnelingEditor
 {
 	internal class LeftRightItemNodeDocument : Suite.Controls.LogicalTreeNodeDocument
 	{
+		/// <summary>The node of a tunnel item (its left and right ends below it).</summary>
+		public LeftRightItemNodeDocument(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject) : base(parent, document, referencedObject)
+		{
+			logicalObject = referencedObject;
+			editorReference = referencedObject.GetEditorReference();
+			logicalObjectType = referencedObject.GetType();
+		}
+
 		protected object logicalObject = null;
 		protected object editorReference = null;
 		protected Type logicalObjectType = null;

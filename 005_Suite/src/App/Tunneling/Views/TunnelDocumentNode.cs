@@ -11,6 +11,18 @@ namespace App.Tunneling.Views
     /// </summary>
     class TunnelDocumentNode : LogicalTreeNodeDocument
     {
+        public TunnelDocumentNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject) : this(parent, document, referencedObject, System.Convert.ToString(referencedObject))
+        {
+        }
+
+        /// <summary>The node of a tunnel item (its left and right ends below it).</summary>
+        public TunnelDocumentNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, string name) : base(parent, document, referencedObject, name)
+        {
+            Source = referencedObject;
+            Reference = referencedObject.GetEditorReference();
+            ObjectType = referencedObject.GetType();
+        }
+
         protected object Source;
         protected EditorReference Reference;
         protected Type ObjectType;

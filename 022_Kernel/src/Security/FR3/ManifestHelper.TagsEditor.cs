@@ -12,7 +12,7 @@ namespace Kernel.Security.FR3
     /// project folder and the SHA-256 of its content, kept up to date as the editors save their
     /// documents (the tags editor after writing a tags document).
     /// </summary>
-    public static class ManifestHelper
+    public static partial class ManifestHelper
     {
         public const string ManifestFileName = "Manifest.sha256";
 

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Configuration = ConfigSuite.Configuration;
 using System.ComponentModel;
 using System.CodeDom.Compiler;
 

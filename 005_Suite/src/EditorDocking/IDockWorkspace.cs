@@ -27,9 +27,9 @@ namespace EditorDocking
     {
         void AttachLayoutChanged(EventHandler value);
         void DetachLayoutChanged(EventHandler value);
-        ManagedContent ActiveContent { get; }
-        DockableContent[] DockedContents { get; }
-        int ContentCount { get; }
+        ManagedContent ActiveContent();
+        DockableContent[] DockedContents();
+        int ContentCount();
         List<IView> GetChannelDriversOpened(string channelName);
         List<IDocument> GetOpenDocuments(string channelName);
         /// <summary>

@@ -19,19 +19,19 @@ namespace Workspace
 
         public void DetachLayoutChanged(System.EventHandler handler) => dockManager.ActiveContentChanged -= handler;
 
-        public AvalonDock.ManagedContent ActiveContent => dockManager.ActiveContent;
+        public AvalonDock.ManagedContent ActiveContent() => dockManager.ActiveContent;
 
         /// <summary>
         /// A null DockableContents gives an empty array, so callers can loop without a null check.
         /// ToArray takes a snapshot, so showing content while looping does not change the array.
         /// </summary>
-        public AvalonDock.DockableContent[] DockedContents => 
+        public AvalonDock.DockableContent[] DockedContents() => 
             dockManager.DockableContents?.ToArray() ?? System.Array.Empty<AvalonDock.DockableContent>();
 
         /// <summary>
         /// Only floating windows are counted here, not docked contents.
         /// </summary>
-        public int ContentCount => dockManager.FloatingWindows.Count();
+        public int ContentCount() => dockManager.FloatingWindows.Count();
 
         public List<IView> GetChannelDriversOpened(string a) => dockManager.GetChannelDriversOpened(a);
 

@@ -1,12 +1,12 @@
 using System;
 using System.Windows;
+using Configuration = ConfigSuite.Configuration;
 using System.ComponentModel;
 using System.CodeDom.Compiler;
 
 using ConfigSuite;
 using AvalonDock;
 
-using Suite.Helpers;
 using System.Runtime.CompilerServices;
 
 namespace Suite.Controls

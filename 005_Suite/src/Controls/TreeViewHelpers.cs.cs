@@ -13,12 +13,8 @@ using System.Windows.Data;
 using System.Windows.Forms;
 using Kernel;
 using Kernel.Security.FR3;
-using MigratorVersionHelper;
-using Tunnel.Manifest;
 using TunnelingEditor;
 using WPFHelpers.Dialogs;
-using Kernel.Controls;
-using ScriptLibrary;
 using ConfigSuite;
 
 namespace Suite.Controls
@@ -204,9 +200,9 @@ namespace Suite.Controls
                 }
 
                 // Folders and editor nodes fall through to the project handler.
-                if (openProjectHandler != null)
+                if (OpenProjectEvent != null)
                 {
-                    openProjectHandler(sender, args);
+                    OpenProjectEvent(sender, args);
                 }
             }
             catch (Kernel.Exceptions.PINotInstalledException ex1)

@@ -14,7 +14,6 @@ using AvalonDock;
 using ConfigSuite.Internationalization;
 using DatabaseEditor;
 using DriverEditor;
-using Kernel.Configuration;
 using Kernel.Messages;
 using Kernel.Tag;
 using OPCDAClientEditor;
@@ -24,16 +23,14 @@ using TagsEditor;
 using TunnelingEditor;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Tooltips;
 using Editors;
 using ConfigSuite.Configuration;
 using Kernel.Helpers;
 using System.ComponentModel;
-using Configuration.Suite;
-using LicenseRegister;
 using Nodes;
 using Tunneling;
 using ReferencedNodes;
+using LogicalTreeFiltering;
 
 
 namespace Suite.Controls

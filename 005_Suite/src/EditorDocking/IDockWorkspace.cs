@@ -12,7 +12,6 @@ using ImagesEditor;
 
 using ReportEditor;
 
-using ReportV2Editor;
 
 using Suite;
 
@@ -28,9 +27,9 @@ namespace EditorDocking
     {
         void AttachLayoutChanged(EventHandler value);
         void DetachLayoutChanged(EventHandler value);
-        ManagedContent ActiveContent { get; }
-        DockableContent[] DockedContents { get; }
-        int ContentCount { get; }
+        ManagedContent ActiveContent();
+        DockableContent[] DockedContents();
+        int ContentCount();
         List<IView> GetChannelDriversOpened(string channelName);
         List<IDocument> GetOpenDocuments(string channelName);
         /// <summary>

@@ -2,24 +2,25 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Nodes;
-using ConfigSuite.FolderConfigurationLogicalObject.Base;
-using ConfigSuite.FolderConfigurationLogicalObject.Discrete;
-using ConfigSuite.FolderConfigurationLogicalObject.GroupOfTags;
-using ConfigSuite.FolderConfigurationLogicalObject.Map;
-using ConfigSuite.FolderConfigurationLogicalObject.Real;
-using ConfigSuite.FolderConfigurationLogicalObject.String;
 using ReferencedNodes;
 using Kernel;
-using Kernel.Interfaces;
 using Kernel.Messages;
 using Kernel.Tag;
-using Kernel.Types;
 using Suite.Controls;
 
 namespace Nodes;
 
 internal partial class TagTreeNode : LogicalTreeNodeDocument
 {
+	/// <summary>The node of a tag's referenced object; container is what its children come from (a vector).</summary>
+	public TagTreeNode(global::Suite.Controls.LogicalTreeNodeBase parent, global::Editors.IDocument document, global::Kernel.Tag.IReferencedObject referencedObject, object container) : base(parent, document, referencedObject)
+	{
+		SourceObject = referencedObject;
+		Container = container;
+		Reference = referencedObject.GetEditorReference();
+		LogicalType = referencedObject.GetType();
+	}
+
 	protected object SourceObject;
 
 	protected object Container;

@@ -2,7 +2,6 @@ using Editors;
 using Editors.Controls;
 using Graphics;
 using Graphics.Objects;
-using Graphics.Transactions.Items;
 using Graphics.Objects.Properties;
 using System;
 using System.ComponentModel;

@@ -19,7 +19,6 @@ using WPFHelpers;
 using WPFHelpers.Collections;
 using Graphics.Objects;
 using Graphics.Objects.Properties;
-using Graphics.Objects.Window;
 
 namespace Suite.Controls.GridProperty.UserControls
 {

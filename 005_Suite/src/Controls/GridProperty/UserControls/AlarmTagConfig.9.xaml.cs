@@ -12,6 +12,7 @@ namespace Suite.Controls.GridProperty.UserControls
     using Xceed.Wpf.Toolkit.PropertyGrid;
     using WPFHelpers.Controls;
     using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
     using System.Windows;
     using Kernel.Tag;
     using Kernel.Helpers;
@@ -24,6 +25,7 @@ namespace Suite.Controls.GridProperty.UserControls
     using System.IO;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;
+    using ScreenTagItem = Graphics.Objects.Properties.ScreenTagItem;
 
     /// <summary>
     /// Interaction logic for AlarmTagConfig.xaml

@@ -411,7 +411,7 @@ public partial class DataGridConfig : UserControl
             break;
           default:
             DataGridConfiguration.CsvConfig.Path =
-                Paths.GetPathRelativeFromProjectPath(fileDialog.FileName);
+                Paths.GetPathRelativeFromProjectPath(fileDialog.FileName, true);
             break;
         }
 

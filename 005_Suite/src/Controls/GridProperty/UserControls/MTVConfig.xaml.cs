@@ -1,5 +1,4 @@
 using Graphics;
-using Graphics.Graph;
 using Graphics.Objects;
 using Graphics.Objects.Properties.BrushControl;
 using Graphics.Objects.ItemObjects;

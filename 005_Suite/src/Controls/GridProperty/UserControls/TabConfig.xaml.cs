@@ -19,7 +19,6 @@ using WPFHelpers.Collections;
 using WPFHelpers.Controls;
 using WPFHelpers.InterfacesWpf;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
-using NotifyCollectionChangedEventArgs = WPFHelpers.Events.NotifyCollectionChangedEventArgs;
 
 #pragma warning disable 1591
 

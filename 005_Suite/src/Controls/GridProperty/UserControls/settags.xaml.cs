@@ -166,7 +166,7 @@ namespace Suite.Controls.GridProperty.UserControls
                     // check if the name already exists
                     if (!(tagName.Replace("@", "").ToLower() == (dgItems.SelectedItem as Graphics.Objects.Properties.TagToSet).Tag.Replace("@", "").ToLower()))
                     {
-                        System.Collections.IEnumerator enumerator = dgItems.Items.GetEnumerator();
+                        System.Collections.IEnumerator enumerator = ((System.Collections.IEnumerable)dgItems.Items).GetEnumerator();
                         try
                         {
                             while (enumerator.MoveNext())

@@ -26,10 +26,11 @@ namespace Kernel.Helpers
     }
 
     /// <summary>
-    /// Marks an item whose tag pickers also offer the screen's tags (009's GAlarmItem; 005's alarm tag
-    /// configuration asks a picker's data context for it).
+    /// An item whose tag pickers also offer the screen's tags (009's GAlarmItem; 005's alarm tag
+    /// configuration gives a picker the dictionary of its data context: name to type).
     /// </summary>
     public interface ScreenTagDic
     {
+        System.Collections.Generic.Dictionary<string, string> ScreenTagDic { get; }
     }
 }

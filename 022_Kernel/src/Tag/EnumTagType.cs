@@ -21,5 +21,8 @@ namespace Kernel.Tag
         TagTypeDateTime = DateTime,
         // The name 061, 009, 045 and 005 give Float (Float stays its name).
         Real = Float,
+        // The scrambled names 005's trend configuration gives DateTime and String (the pen's refused types).
+        UnsignedByteTrioInt64 = DateTime,
+        LiteralFormatedReference = String,
     }
 }

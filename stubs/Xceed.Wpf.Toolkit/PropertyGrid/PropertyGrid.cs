@@ -1,6 +1,7 @@
 // Stand-in for the Extended WPF Toolkit's PropertyGrid (in the form the program uses, with its tag and
 // settings button switches, FocusTagMember/FocusProperty and GetWindowsFolder): lists the browsable
-// properties of SelectedObject by category, each as a PropertyItem with an editor for its type, and opens
+// properties of SelectedObject by category, each as a PropertyItem with an editor for its type (the one of
+// EditorDefinitions that targets it, else its own), and opens
 // properties marked ExpandableObject into their own sub-properties.
 using System;
 using System.Collections;
@@ -48,6 +49,9 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
             get { return GetValue(SelectedObjectProperty); }
             set { SetValue(SelectedObjectProperty, value); }
         }
+
+        /// <summary>The editors that replace the grid's own for the properties they target.</summary>
+        public EditorDefinitionCollection EditorDefinitions { get; } = new EditorDefinitionCollection();
 
         /// <summary>The rows shown, a PropertyItemCollection.</summary>
         public IList Properties { get; }

@@ -120,6 +120,16 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         private FrameworkElement BuildEditor()
         {
             Type type = PropertyDescriptor.PropertyType;
+            PropertyItem top = this;
+            while (top.ParentItem != null)
+                top = top.ParentItem;
+            EditorTemplateDefinition definition = (top.ParentElement as PropertyGrid)?.EditorDefinitions.FirstOrDefault(d => d.Matches(PropertyDescriptor));
+            if (definition != null && definition.EditingTemplate != null)
+            {
+                FrameworkElement custom = (FrameworkElement)definition.EditingTemplate.LoadContent();
+                custom.DataContext = this;
+                return custom;
+            }
             Binding binding = new Binding("Value") { Source = this, Mode = IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay };
             if (IsExpandable || IsReadOnly)
             {

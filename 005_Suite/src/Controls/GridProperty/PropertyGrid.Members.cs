@@ -16,7 +16,7 @@ namespace Suite.Controls.GridProperty
     /// The property grid's state and the members the studio window calls (written from the pieces' uses and
     /// Main's calls): the object shown (Properties), the toolkit grid that lists its properties, the
     /// pending focus requests and the expression dialog's write-back. The view has no XAML: InitializeComponent
-    /// builds it.
+    /// builds it (the toolkit grid with the configuration controls as its editors, PropertyGrid.Editors.cs).
     /// </summary>
     public partial class PropertyGrid
     {
@@ -126,6 +126,7 @@ namespace Suite.Controls.GridProperty
                 return;
             contentLoaded = true;
             ToolkitGrid = new XceedPropertyGrid();
+            AddEditorDefinitions();
             Content = ToolkitGrid;
         }
 

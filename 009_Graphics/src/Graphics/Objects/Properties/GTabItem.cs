@@ -17,7 +17,7 @@ namespace Graphics.Objects
     /// its expressions take the tab as their container while the tab is loaded.
     /// </summary>
     [DataContract(Name = "GTabItem", Namespace = "Graphics.Objects.Properties")]
-    public class GTabItem : AbstractPropertyContainer, ICloneable, IComparable
+    public partial class GTabItem : AbstractPropertyContainer, ICloneable, IComparable
     {
         [DataMember(Name = "Header")]
         private GPropEdit pHeader;

@@ -55,7 +55,7 @@ namespace Editors
     /// <summary>
     /// A view that shows a document.
     /// </summary>
-    public interface IView
+    public partial interface IView
     {
         IDocument Document { get; }
 

@@ -20,7 +20,7 @@ namespace Suite
         /// <summary>The crash file the crash window and WriteCrashLog append to.</summary>
         private static string AppVersionText;
         /// <summary>Milliseconds between two rounds of the resource monitor.</summary>
-        private static int IntervalCPUUsage;
+        internal static int IntervalCPUUsage;
         private static DriveInfo projectDriver;
         private static DriveInfo installDriver;
         private bool contentLoaded;

@@ -588,8 +588,8 @@ namespace Suite
 
             // Both tag server radio buttons share one handler, so that handler has to tell them
             // apart by the sender or by reading their state.
-            rbTagServerLocal.Checked += OnTagServerLocationChecked;
-            rbTagServerRemote.Checked += OnTagServerLocationChecked;
+            rbTagServerLocal.Checked += rbButtonChange;
+            rbTagServerRemote.Checked += rbButtonChange;
 
             // PasswordBox does not expose its password through data binding, so changes are caught
             // through the PasswordChanged event instead.

@@ -106,12 +106,12 @@ namespace Suite
 			// from it while it loads.
 			Resources.MergedDictionaries.Add(PopularApplicationSkins.Office2007Silver);
 			InitializeComponent();
-			StartupScreen.refresh += new StartupScreen.Refresh(SelectStartupScreenByText);
+			ConfigSuite.StartupScreen.StartupScreen.refresh += new ConfigSuite.StartupScreen.StartupScreen.Refresh(SelectStartupScreenByText);
 			TDocument.SaveMTVTagEvent += TDocument_SaveMTVTagEvent;
 			TView.CanSaveDataTypeEvent += TView_CanSaveDataTypeEvent;
 			TView.AlarmViewGridVisibilityChanged += OnAlarmViewGridVisibilityChanged;
 			GView.ClearReferenceEvent += Main_ClearReferenceControl;
-			StudioTreeView.OpenProjectEvent += MyTree_FileSelected;
+			StudioTreeView.OpenProjectEvent += OnProjectOpenRequested;
 			AbstractDocument.RegisterRenameDocument(OnDocumentRenamed);
 			treeViewDock = new TreeViewDock();
 			DockableContent.DockStateChangedEvent += TDock_DockStateChanged;

@@ -70,7 +70,7 @@ namespace Suite
 
         private void OnViewContainerChanged(object view, EventArgs e)
         {
-            IViewContainer container = ((IView)view).Container;
+            FrameworkElement container = ((IView)view).Container;
 
             // Renames in database, OPC DA, OPC UA or tag containers affect the tag panels. A tag
             // container change refreshes the tag types; the other containers refresh the

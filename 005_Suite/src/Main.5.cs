@@ -27,6 +27,7 @@ namespace Suite
     // public methods part for Main
     public partial class Main : RibbonWindow, IViewContainer, INotifyPropertyChanged
     {
+#if false // another version of Main's start (InitializeAny, StartRedundancyCheck, LoadDemo, InitialUserBox_TextChanged): called by nothing, over fields of that version declared nowhere (splashScreen2, staticProxy, downloadWindow, InitialUserBox)
         #region events
         /// <summary>
         /// Moves a typed name from the combo's edit field into the item list. Each name is added
@@ -329,6 +330,7 @@ namespace Suite
             });
         }
         #endregion
+#endif
     }
 
     public partial class Main

@@ -76,7 +76,7 @@ namespace Suite
                 // Subfolders are watched too, so documents kept in nested folders still raise
                 // change, create, delete and rename events.
                 watcher.IncludeSubdirectories = true;
-                watcher.Changed += new FileSystemEventHandler(HandleFileChanged);
+                watcher.Changed += new FileSystemEventHandler(ProjectWatcherChanged);
                 watcher.Created += new FileSystemEventHandler(HandleFileCreated);
                 watcher.Deleted += new FileSystemEventHandler(HandleFileDeleted);
                 watcher.Renamed += new RenamedEventHandler(HandleFileRenamed);

@@ -364,9 +364,9 @@ namespace Suite
             }
             catch {
             }
-            OutputTabs.FindWindow.HighLightErrorEvent += FindWindow_HighLightErrorEvent;
-            OutputTabs.OutputWindow.HighLightErrorEvent += HighLightErrorEvent;
-            OutputTabs.BuildWindow.HighLightErrorEvent += HighLightErrorEvent;
+            OutputTabs.FindWindow.HighLightErrorEvent += HighlightAndFocusObject;
+            OutputTabs.OutputWindow.HighLightErrorEvent += HighLightObject;
+            OutputTabs.BuildWindow.HighLightErrorEvent += HighLightObject;
         }
 
        

@@ -74,7 +74,7 @@ namespace Suite
                 return;
 
             // The path is checked with backslashes, the form the project path prefixes below use.
-            if (!IsValidPath(e.FullPath.Replace("/", "\\")))
+            if (!IsDocumentPathReferencedInManager(e.FullPath.Replace("/", "\\")))
                 return;
 
             #region RenameEvent

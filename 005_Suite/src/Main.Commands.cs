@@ -41,7 +41,7 @@ namespace Suite
             Bind(AppCommands.Help, OpenHelpGuide, OnCanExecuteAlways);
             Bind(AppCommands.Run, OnRunExecuted, CanExecuteWithProject);
             Bind(AppCommands.RunSmall, OnRunSmallExecuted, CanExecuteWithProject);
-            Bind(AppCommands.Stop, OnStopExecuted, CanExecuteStop);
+            Bind(AppCommands.Stop, StopProject, CanExecuteStop);
             Bind(AppCommands.Restart, OnRestartExecuted, CanExecuteWhenRunning);
             Bind(AppCommands.DataWatcher, LaunchDataWatcher, CanExecuteWhenRunning);
             Bind(AppCommands.ValidateApp, OnValidateProjectClick, CanExecuteBuild);
@@ -153,7 +153,7 @@ namespace Suite
             Bind(AppCommands.ManageEmails, cmdMailNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.ManageWhatsapp, cmdSsmNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.BackupProject, BackupProject2, CanExecuteWithProject);
-            Bind(AppCommands.AlarmsConfig, OnAlarmsConfigExecuted, CanExecuteWithProject);
+            // AlarmsConfig: its dialog (WPFHelpers.Dialogs.AlarmsConfigDialog) is left out of build/WPFHelpers (README).
             Bind(AppCommands.InitialUser, OnInitialUserExecuted, CanExecuteWithProject);
             Bind(AppCommands.StartupGraphic, OnStartupGraphicExecuted, CanExecuteWithProject);
             Bind(AppCommands.LogLevel, OnLogLevelExecuted, CanExecuteWithProject);
@@ -275,7 +275,7 @@ namespace Suite
             StartRuntime();
         }
 
-        private void OnStopExecuted(object sender, ExecutedRoutedEventArgs e)
+        private void StopProject(object sender, RoutedEventArgs e)
         {
             ProcessHelper.StopRuntime();
             RuntimeProcess = null;
@@ -283,7 +283,7 @@ namespace Suite
 
         private void OnRestartExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            OnStopExecuted(sender, e);
+            StopProject(sender, e);
             StartRuntime();
         }
 
@@ -294,12 +294,6 @@ namespace Suite
         private void OnRemoteToolsExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             new RemoteToolsDialog { Owner = this }.ShowDialog();
-        }
-
-        private void OnAlarmsConfigExecuted(object sender, ExecutedRoutedEventArgs e)
-        {
-            using (WPFHelpers.Dialogs.AlarmsConfigDialog dialog = new WPFHelpers.Dialogs.AlarmsConfigDialog { Owner = this })
-                dialog.ShowDialog();
         }
 
         /// <summary>The ribbon's startup screen box: its chosen screen is the project's startup screen.</summary>

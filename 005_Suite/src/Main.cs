@@ -61,7 +61,7 @@ namespace Suite
             // re-attached further down only if the new view's editor is a supported server, so it
             // is never left on an old view.
             if (currentView != null && currentView.Document != null && AbstractEditor.SupportedServers.Contains(currentView.Document.Editor))
-                Editors.Controls.TagsGrid.DocumentExistsEvent -= HasDocumentFile;
+                global::Editors.Controls.TagsGrid.DocumentExistsEvent -= HasDocumentFile;
 
             currentView = view;
 
@@ -88,7 +88,7 @@ namespace Suite
                 (currentView as ManagedContent).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(SelectLastTab);
 
             if (currentView.Document != null && AbstractEditor.SupportedServers.Contains(currentView.Document.Editor))
-                Editors.Controls.TagsGrid.DocumentExistsEvent += HasDocumentFile;
+                global::Editors.Controls.TagsGrid.DocumentExistsEvent += HasDocumentFile;
 
             FocusManager.SetFocusedElement(this, currentView as ManagedContent);
             

@@ -132,4 +132,10 @@ namespace Microsoft.Windows.Controls.Ribbon
             }
         }
     }
+
+    /// <summary>The ribbon's message line: the text shown at its end (the tag search's total, Main.3.cs).</summary>
+    public static class RibbonMessage
+    {
+        public static string CaptionEnd { get; set; }
+    }
 }

@@ -1,16 +1,17 @@
 #region
 
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using FunctionLibrary;
+using Kernel.Messages;
 
 #endregion
 
 namespace Suite.Controls.RibbonControls
 {
     /// <summary>
-    /// Takes and returns nothing, so any search input must come from state the handler already
-    /// holds.
+    /// Takes the messages a tag search found (one batch), as the searches hand them to the find pane.
     /// </summary>
-    public delegate void SearchTagsDelegate();
+    public delegate void SearchTagsDelegate(List<MessageData> messages);
 }

@@ -254,7 +254,7 @@ namespace Suite
                             {
                                 if (Path.IsPathRooted(ProjectSettingsHandler.ImportedNetControls[i]))
                                 {
-                                    ProjectSettingsHandler.ImportedNetControls[i] = Paths.GetPathRelativeFromProjectPath(ProjectSettingsHandler.ImportedNetControls[i]);
+                                    ProjectSettingsHandler.ImportedNetControls[i] = Paths.GetPathRelativeFromProjectPath(ProjectSettingsHandler.ImportedNetControls[i], true);
                                 }
                             }
 

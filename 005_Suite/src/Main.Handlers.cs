@@ -10,6 +10,7 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using Editors.Controls;
 using Graphics;
+using Graphics.DockableWindows;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
@@ -300,6 +301,83 @@ namespace Suite
                 StopProject(sender, e);
             else
                 StartRuntime();
+        }
+
+        #endregion
+
+        #region graphics and tags
+
+        /// <summary>The screens (the graphics views' GView, the container or its data context).</summary>
+        private IEnumerable<GView> OpenedGraphicViews()
+        {
+            foreach (IView view in dockManager.DockableContents.OfType<GraphicsDock>())
+            {
+                GView gview = view.Container as GView ?? view.Container?.DataContext as GView;
+                if (gview != null)
+                    yield return gview;
+            }
+        }
+
+        /// <summary>A tags document saved with tags whose dimension changed: the open screens update their multi tag viewers.</summary>
+        private void TDocument_SaveMTVTagEvent(List<string> changedTags)
+        {
+            foreach (GView gview in OpenedGraphicViews())
+                gview.UpdateMTVTag(changedTags);
+        }
+
+        /// <summary>A data type may be saved only while every open tags editor allows it.</summary>
+        private bool TView_CanSaveDataTypeEvent(string datatype)
+        {
+            return dockManager.DockableContents.OfType<TagsEditor.DockableWindow.TDock>().All(dock => dock.CanSaveDataType(datatype));
+        }
+
+        /// <summary>Objects were copied in screen graphicName: the other screens forget where they pasted last.</summary>
+        private void Main_ClearReferenceControl(string graphicName)
+        {
+            foreach (GView gview in OpenedGraphicViews())
+                if (gview.Document == null || gview.Document.FullName != graphicName)
+                    gview.ClearLastReference();
+        }
+
+        /// <summary>An object was inserted: the graphics tab's insert toggles are released.</summary>
+        private bool OnUnCheckRibbonEvent()
+        {
+            return cleanRibbon("");
+        }
+
+        private bool cleanRibbon(BoolEventArgs e)
+        {
+            return cleanRibbon("");
+        }
+
+        private void StudioTreeNode_UpdateGraphicsControlsEvent()
+        {
+            cleanRibbon("");
+        }
+
+        /// <summary>The font colour button shows the report's font colour, black for other views.</summary>
+        private void RefreshFontColorMenu(IView view)
+        {
+            rb_FontColor.Background = (view?.Document as ReportEditor.ReportDocument)?.FontColor ?? System.Windows.Media.Brushes.Black;
+        }
+
+        #endregion
+
+        #region resources
+
+        /// <summary>The resources monitor's reading: the processor, the memory and the project's and installation's drives.</summary>
+        public void UpdateSystemResources()
+        {
+            try
+            {
+                UpdateSystemResources((float)WPFHelpers.PerformanceInfo.GetCpuUsage(), WPFHelpers.PerformanceInfo.GetMemoryOccupiedPercent(),
+                    WPFHelpers.PerformanceInfo.GetDriverMemoryOccupiedPercent(new DriveInfo(Paths.ProjectPath)),
+                    WPFHelpers.PerformanceInfo.GetDriverMemoryOccupiedPercent(new DriveInfo(Paths.InstallPath)));
+            }
+            catch (Exception)
+            {
+                // No project (or drive) yet: nothing to report this round.
+            }
         }
 
         #endregion

@@ -44,6 +44,12 @@ namespace Suite
             splash.Dispatcher.BeginInvoke(new Action(() => splash.LoadDescription = documentName));
         }
 
+        /// <summary>A step of the project's loading described alone (the splash keeps its bar).</summary>
+        private void UpdateSplash(string description)
+        {
+            UpdateSplash(null, description);
+        }
+
         private void StopSplash()
         {
             SuiteSplashScreen splash = spl;

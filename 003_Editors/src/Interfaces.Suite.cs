@@ -55,6 +55,8 @@ namespace Editors
     {
         FrameworkElement Container => null;
 
+        object Content => null;
+
         int UndoCount => 0;
 
         int RedoCount => 0;

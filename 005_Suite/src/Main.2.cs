@@ -567,7 +567,7 @@ namespace Suite
                 // This polls every 500 ms while a user function is being saved, so the function
                 // list is not parsed from a half-written library. It blocks the watcher thread for
                 // the whole save.
-                while (FunctionLibraryView.IsSavingUserFunction)
+                while (FunctionLibrary.FunctionLibraryView.IsSavingUserFunction)
                     Thread.Sleep(500);
 
                 ConfigHelper.AutoCompleteUserFunctions = functionLibraryEditor.LoadAllFunctions();

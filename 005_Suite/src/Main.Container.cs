@@ -58,5 +58,10 @@ namespace Suite
         {
             UpdateBindingInfo(propertyName);
         }
+
+        private void DependantTabsVisibility(string propertyName)
+        {
+            UpdateBindingInfo(propertyName);
+        }
     }
 }

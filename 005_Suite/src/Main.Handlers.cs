@@ -76,6 +76,25 @@ namespace Suite
             Title = title;
         }
 
+        /// <summary>The view the docking manager shows as active becomes the current view (after a close).</summary>
+        private void RenderActiveView()
+        {
+            Change(dockManager.ActiveDocument as IView);
+        }
+
+        /// <summary>The selection handler run by hand for the current view (Activate).</summary>
+        private void _xamLytAnchorablePane_IsSelectedChanged(object sender)
+        {
+            OnActiveViewChanged(currentView, (SelectionChangedEventArgs)null);
+        }
+
+        /// <summary>The project opened last (the LastProject setting the constructor read) is opened again.</summary>
+        private void LoadLastProjectOpened()
+        {
+            if (!string.IsNullOrEmpty(project) && File.Exists(project))
+                InitializeProject(project, false, -1);
+        }
+
         /// <summary>The active view changed (or none is left): the ribbon and the title follow it.</summary>
         private void Change(IView view)
         {

@@ -1002,7 +1002,7 @@ namespace Suite
             // changes to open documents can change it during the loop.
             Dispatcher.Invoke(new Action(() =>
             {
-                m_oDocuments = this.OpenedDocumentsSection.DocumentContainer.DocumentViews;
+                m_oDocuments = this.dockManager.DockableContents.ToList();
             }));
 
             ResetSearchProgress(m_oDocuments.Count);

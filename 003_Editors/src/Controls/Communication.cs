@@ -13,7 +13,7 @@ namespace Editors.Controls
     /// Opens the browsers of the communication editors for a cell of their tags grid: the studio
     /// registers how the owner window is found, the editors ask for an address.
     /// </summary>
-    public static class Communication
+    public static partial class Communication
     {
         private static event GetCurrentWindowHandler GetCurrentWindowEvent;
 

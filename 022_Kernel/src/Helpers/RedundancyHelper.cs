@@ -72,6 +72,11 @@ namespace Kernel.Helpers
             ReceivedTags,
             Active,
             Server1Inactive,
+            // The states the studio's redundancy indicator reads (005 SuiteMainWindow, Main.3.cs), after the values above.
+            Single,
+            RedundantMaster,
+            RedundantTransitive,
+            Offline,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

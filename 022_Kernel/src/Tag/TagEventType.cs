@@ -20,6 +20,9 @@ namespace Kernel.Tag
         ON_VALUE_SET,
         Change,
         EngineEvent,
+        // The kinds the studio's tags clients are made with (005 Main, SuiteMainWindow), after the values above.
+        AnyOpcQualityValue,
+        TagConfigured,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
     }

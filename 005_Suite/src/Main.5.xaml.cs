@@ -77,8 +77,8 @@ namespace Suite
                 // change, create, delete and rename events.
                 watcher.IncludeSubdirectories = true;
                 watcher.Changed += new FileSystemEventHandler(ProjectWatcherChanged);
-                watcher.Created += new FileSystemEventHandler(HandleFileCreated);
-                watcher.Deleted += new FileSystemEventHandler(HandleFileDeleted);
+                watcher.Created += new FileSystemEventHandler(ProjectWatcherCreated);
+                watcher.Deleted += new FileSystemEventHandler(ProjectWatcherDeleted);
                 watcher.Renamed += new RenamedEventHandler(HandleFileRenamed);
                 // Events start only once every handler is attached, so no change is missed between
                 // creation and subscription.

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Markup;
 
 namespace Suite
@@ -33,6 +34,11 @@ namespace Suite
 
             ConnectLayoutEvents();
             BindCommands();
+            // The view's handlers that ConnectLayoutEvents does not hook: the application menu's About and Exit, and
+            // the tag finder's search.
+            ((MenuItem)FindName("AboutMenuItem")).Click += OnAboutClicked;
+            ((MenuItem)FindName("ExitMenuItem")).Click += OnExitClicked;
+            m_oTagFinder.EntryChanged += m_oTagFinder_EntryChanged;
         }
 
         void IComponentConnector.Connect(int connectionId, object target)

@@ -88,6 +88,12 @@ namespace Suite
             OnActiveViewChanged(currentView, (SelectionChangedEventArgs)null);
         }
 
+        /// <summary>The logical scripts are compiled in the background while the window starts (CompileLogicalScripts).</summary>
+        private void StartAsyncInitialization()
+        {
+            System.Threading.Tasks.Task.Run(() => CompileLogicalScripts());
+        }
+
         /// <summary>The project opened last (the LastProject setting the constructor read) is opened again.</summary>
         private void LoadLastProjectOpened()
         {
@@ -106,29 +112,12 @@ namespace Suite
 
         #region project files
 
-        private void HandleFileCreated(object sender, FileSystemEventArgs e)
-        {
-            if (IsPaused || !IsDocumentPathReferencedInManager(e.FullPath.Replace("/", "\\")))
-                return;
-            treeViewDock.Tree.Dispatcher.BeginInvoke(treeViewDock.Tree.DocCreatedHandler, e.FullPath);
-            logicalTreeViewDock.Tree.Dispatcher.Invoke(logicalTreeViewDock.Tree.DocCreatedHandler, e.FullPath);
-        }
-
-        private void HandleFileDeleted(object sender, FileSystemEventArgs e)
-        {
-            if (IsPaused || !IsDocumentPathReferencedInManager(e.FullPath.Replace("/", "\\")))
-                return;
-            // As HandleFileRenamed: a path gone whose last segment has no dot was a folder.
-            bool isFolder = !e.FullPath.Split('\\').Last().Contains('.');
-            treeViewDock.Tree.Dispatcher.BeginInvoke(treeViewDock.Tree.DocDeletedHandler, e.FullPath, isFolder);
-            logicalTreeViewDock.Tree.Dispatcher.Invoke(logicalTreeViewDock.Tree.DocDeletedHandler, e.FullPath);
-            Dispatcher.BeginInvoke(ViewDocDeletedHandler, e.FullPath);
-        }
-
         /// <summary>An image added through the images browser: the trees take the new file.</summary>
         private void NotifyFileChanged(string filePath)
         {
-            HandleFileCreated(this, new FileSystemEventArgs(WatcherChangeTypes.Created, Path.GetDirectoryName(filePath), Path.GetFileName(filePath)));
+            string folder = Path.GetDirectoryName(filePath);
+            using (FileSystemWatcher watcher = new FileSystemWatcher(folder))
+                ProjectWatcherCreated(watcher, new FileSystemEventArgs(WatcherChangeTypes.Created, folder, Path.GetFileName(filePath)));
         }
 
         #endregion

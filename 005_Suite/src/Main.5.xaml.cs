@@ -76,9 +76,9 @@ namespace Suite
                 // Subfolders are watched too, so documents kept in nested folders still raise
                 // change, create, delete and rename events.
                 watcher.IncludeSubdirectories = true;
-                watcher.Changed += new FileSystemEventHandler(HandleFileChanged);
-                watcher.Created += new FileSystemEventHandler(HandleFileCreated);
-                watcher.Deleted += new FileSystemEventHandler(HandleFileDeleted);
+                watcher.Changed += new FileSystemEventHandler(ProjectWatcherChanged);
+                watcher.Created += new FileSystemEventHandler(ProjectWatcherCreated);
+                watcher.Deleted += new FileSystemEventHandler(ProjectWatcherDeleted);
                 watcher.Renamed += new RenamedEventHandler(HandleFileRenamed);
                 // Events start only once every handler is attached, so no change is missed between
                 // creation and subscription.
@@ -549,7 +549,7 @@ namespace Suite
                             {
                                 // RBS documents update the editor icon for their rule type before
                                 // the icon is read on the next line.
-                                rbs.UpdateEditorIcon((RbsTypes)rdoc.Type);
+                                rbs.UpdateEditorIcon((RuleBasedSystemEditor.RbsTypes)rdoc.Type);
                             }
                         }
                         dcShellWindowAnchorable.EditorIcon = doc.Editor.EditorIconUri;

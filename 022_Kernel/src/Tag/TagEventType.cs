@@ -24,6 +24,9 @@ namespace Kernel.Tag
         Any,
         // The alarms engine's (025) subscription to a tag's alarm properties, after the values above.
         Alarm,
+        // The kinds the studio's tags clients are made with (005 Main, SuiteMainWindow), after the values above.
+        AnyOpcQualityValue,
+        TagConfigured,
         SYNC_COMMAND = Synchronous,
         ASYNC_COMMAND = Asynchronous,
         // The history engine's (035) names of the queued kind.

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Globalization;
-using Kernel.Units;
 using Kernel.DataExchange;
 using Ookii.Dialogs.Wpf;
 using ConfigSuite.ProjectSettings.Classes;

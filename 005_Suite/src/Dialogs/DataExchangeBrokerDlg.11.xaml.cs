@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Kernel;
 using ServiceCommonTypes;
 using ServiceCommonTypes.DataExchange;
-using ReportV2Editor.Dialogs;
 using WPFHelpers;
 
 namespace Suite.Dialogs

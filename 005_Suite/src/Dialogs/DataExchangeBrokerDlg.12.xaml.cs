@@ -7,6 +7,7 @@ using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.Classes;
 using Kernel.Tag;
 using ServiceCommonTypes.DataExchange;
+using DataExchangeWriteAclRule = ConfigSuite.ProjectSettings.Classes.DataExchangeWriteAclRule;
 
 namespace Suite.Dialogs
 {

@@ -1,11 +1,7 @@
-using Configuration.DriverProvider;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.Classes;
 using Kernel.DataExchange;
-using Kernel.Interfaces;
-using ManagedCommon;
-using Suite.Drivers;
 using ServiceCommonTypes.DataExchange;
 using System;
 using System.Buffers;

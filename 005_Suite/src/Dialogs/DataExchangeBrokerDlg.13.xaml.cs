@@ -1,8 +1,6 @@
 using ConfigSuite;
-using ConfigSuite.Common.Helpers;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.Classes;
-using ConfigSuite.TagsEditors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Helpers;
 
 namespace Suite.Dialogs
 {

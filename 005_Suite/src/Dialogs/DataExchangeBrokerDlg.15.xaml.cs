@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using App.MqttSecurity;
 using ConfigSuite.ProjectSettings.Classes;
-using ConfigSuite.Tools.DataExchange;
 using Kernel.DataExchange;
 using Kernel.Tag;
 using ServiceCommonTypes.DataExchange;

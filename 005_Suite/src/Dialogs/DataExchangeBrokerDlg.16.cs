@@ -175,28 +175,6 @@ namespace Suite.Dialogs
             private double peakLatencyMs;
             private double p95LatencyMs;
             private double medianLatencyMs;
-            private double loadFactor;
-            private long ignoredMessageCount;
-            private readonly int dataQueueDepth;
-            private int controlQueueDepth;
-            private readonly long commandCount;
-            private readonly long publishCount;
-            private double averageWindow;
-            private double commandPublishLatencyMs;
-            private double ackPublishLatencyMs;
-            private readonly int pendingWriteCount;
-            private readonly long maxBytes;
-            private readonly long minBytes;
-            private readonly long sentWriteCount;
-            private readonly long acceptedWriteCount;
-            private readonly long appliedWriteCount;
-            private readonly long failedWriteCount;
-            private readonly long pendingBytes;
-            private readonly long queuedBytes;
-            private readonly long ackedBytes;
-            private double ratio;
-            private readonly IReadOnlyList<DataExchangeWriteEventSnapshot> recentWrites;
-            private readonly string brokerName;
             private readonly string diagnosticSummary2;
             private readonly string defaultLabel;
 

@@ -1,13 +1,8 @@
 using Kernel;
 using Kernel.Alarm;
-using Kernel.Common;
 using Kernel.DataExchange;
-using Kernel.DatasourcePlanner;
-using Kernel.Driver;
 using Kernel.Exceptions;
 using Kernel.History;
-using Kernel.HMICore;
-using Kernel.Objects.Generators;
 using Kernel.Tag;
 using Ookii.Dialogs.Wpf;
 using ServiceCommonTypes.DataExchange;

@@ -1,8 +1,6 @@
 using ConfigSuite.ProjectSettings.Classes;
 using Kernel.DataExchange;
-using Kernel.ServiceConnectionManager;
 using Kernel.Tag;
-using Kernel.Tag.IOTags;
 using Microsoft.Win32;
 using Ookii.Dialogs.Wpf;
 using System;

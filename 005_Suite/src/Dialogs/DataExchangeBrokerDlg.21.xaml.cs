@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using WPFHelpers.Dialogs;
-using WPFHelpers.Dialogs.Common;
 
 namespace Suite.Dialogs
 {

@@ -9,8 +9,6 @@ using System.Windows.Controls;
 using Ookii.Dialogs.Wpf;
 using WPFHelpers.Dialogs;
 using Kernel.DataExchange;
-using Kernel.Language;
-using Kernel.Misc;
 using Kernel.Tag;
 
 namespace Suite.Dialogs

@@ -1,7 +1,6 @@
 using FunctionLibrary;
 using Kernel;
 using ServiceCommonTypes.DataExchange;
-using Suite.Localization;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,3 @@
-using ConfigSuite.Resources;
 using ServiceCommonTypes.DataExchange;
 using System;
 using System.Windows;
@@ -6,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Kernel.DataExchange;
-using Kernel.Machine;
 
 namespace Suite.Dialogs
 {

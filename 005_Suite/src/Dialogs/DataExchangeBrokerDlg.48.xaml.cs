@@ -147,11 +147,6 @@ namespace Suite.Dialogs
                 return DataExchangeNamespaceBulkPlanner.IsSelectedApplicableAction(item, "RelinkRemote");
             }
 
-            internal string GetTagAtomicName(ITag item)
-            {
-                return item.AtomicName;
-            }
-
             internal bool IsItemPresent(DataExchangeBulkPlanItem item)
             {
                 return item != null;
@@ -465,11 +460,6 @@ namespace Suite.Dialogs
             internal bool HasTagNameValue(BrokerRow item)
             {
                 return item != null && !string.IsNullOrWhiteSpace(item.TagName);
-            }
-
-            internal string GetRowTagName(BrokerRow item)
-            {
-                return item.TagName;
             }
 
             internal string GetTagGroupKey3(IGrouping<string, BrokerRow> group)

@@ -306,11 +306,6 @@ namespace Suite.Dialogs
                 return item?.LocalRootPath;
             }
 
-            internal bool IsNonBlankValue(string item)
-            {
-                return !string.IsNullOrWhiteSpace(item);
-            }
-
             internal int GetMappedLeafCount(DataExchangeConsumeMappingSnapshot item)
             {
                 // A null snapshot contributes 0, so summing over a list that holds nulls does not
@@ -347,11 +342,6 @@ namespace Suite.Dialogs
             internal bool IsAmbiguousItem(DataExchangeBulkPlanItem item)
             {
                 return item.IsAmbiguous;
-            }
-
-            internal bool IsBreakingRenameItem(DataExchangeBulkPlanItem item)
-            {
-                return item.IsBreakingRename;
             }
 
             internal bool HasErrorMessage(DataExchangeBulkPlanItem item)

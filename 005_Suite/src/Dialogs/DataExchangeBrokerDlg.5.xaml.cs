@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ConfigSuite.Dialogs;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.ProjectSettings.Classes;
 using Kernel;

@@ -1,16 +1,10 @@
-using ClosedXML.Excel;
 using ServiceCommonTypes;
 using ServiceCommonTypes.DataExchange;
-using ServiceCommonTypes.OpcUa;
-using ServiceCommonTypes.Runtime;
-using ServiceImplementation.DataExchange;
 using Suite.Controls;
-using Suite.Controls.CustomControls;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Suite.Controls.CustomControls.UAClients;
 
 namespace Suite.Dialogs
 {

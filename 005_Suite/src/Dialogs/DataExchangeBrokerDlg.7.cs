@@ -12,7 +12,6 @@ namespace Suite.Dialogs
 {
     public partial class DataExchangeBrokerDlg : Window
     {
-        private readonly ObservableCollection<DataExchangeBulkPlanItem> BulkPlanItems;
 
         /// <summary>
         /// Applies one set of consume settings to every selected linked remote tag, queues only

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Editors.Controls;
-using Editors.ObjectModel;
 using Kernel;
 using Kernel.DataExchange;
 using LanguageEditor;
 using Microsoft.Win32;
 using ServiceCommonTypes.DataExchange;
-using TabPage = RibbonControlsLibrary.RibbonTabPage;
 
 namespace Suite.Dialogs;
 

@@ -11,6 +11,7 @@ using ConfigSuite.ProjectSettings.Classes;
 using Editors;
 using Kernel.DataExchange;
 using ServiceCommonTypes.DataExchange;
+using DataExchangeWriteAclRule = ConfigSuite.ProjectSettings.Classes.DataExchangeWriteAclRule;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Suite.Dialogs

@@ -111,7 +111,7 @@ namespace Editors
     /// <summary>
     /// An object whose properties are shown in the property grid.
     /// </summary>
-    public interface IPropertyContainer
+    public partial interface IPropertyContainer
     {
         IList<object> Items { get; }
 

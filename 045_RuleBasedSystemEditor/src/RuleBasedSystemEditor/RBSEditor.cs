@@ -7,7 +7,7 @@ using WPFHelpers;
 
 namespace RuleBasedSystemEditor
 {
-    public class RBSEditor : AbstractEditor
+    public partial class RBSEditor : AbstractEditor
     {
         private RbsTypes _rbsType;
 

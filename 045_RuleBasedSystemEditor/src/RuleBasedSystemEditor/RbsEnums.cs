@@ -35,8 +35,11 @@ namespace RuleBasedSystemEditor
         FACT
     }
 
-    /// <summary>A rule document's status changed (RBSDocument.RbsUpdateStatusEvent): its path and its status.</summary>
-    public delegate void RbsUpdateStatusHandler(string path, int status);
+    public partial class RBSDocument
+    {
+        /// <summary>A rule document's status changed (RbsUpdateStatusEvent): its path and its status.</summary>
+        public delegate void RbsUpdateStatusHandler(string path, int status);
+    }
 }
 
 namespace RuleBasedSystemEditor

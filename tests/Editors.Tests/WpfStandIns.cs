@@ -76,7 +76,16 @@ namespace Editors.Tests
                 Sources.TryGetValue(name.Name, out string source) ? Compile(name.Name, source) : null;
         }
 
+        private static readonly object compiling = new object();
+
         private static Assembly Compile(string assemblyName, string source)
+        {
+            // Tests of several classes run at once and may ask for the same assembly together: one compiles it.
+            lock (compiling)
+                return CompileOnce(assemblyName, source);
+        }
+
+        private static Assembly CompileOnce(string assemblyName, string source)
         {
             // Asked again from another load context (a library loaded by file): the one already made.
             Assembly made = AssemblyLoadContext.Default.Assemblies.FirstOrDefault(a => a.GetName().Name == assemblyName);

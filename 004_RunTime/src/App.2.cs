@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 using ConfigSuite.Configuration;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
@@ -25,11 +28,9 @@ using VXLEngine;
 using AlarmsEngine;
 using WPFHelpers;
 using Editors.Controls;
-using Kernel.Tag.TagExpression;
 using AlarmsEditor;
 using WebAppServerApi;
 using Kernel.Alarm;
-using Kernel.Alarm.TagEvent;
 using System.Timers;
 using System.Windows.Threading;
 
@@ -102,12 +103,12 @@ namespace RunTime
                 // version that differs keeps this server out of standby and logs a conflict.
                 if (sVersion != ConfigSuite.Configuration.Version.JalleTixVersion)
                 {
-                    RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.ServerOnlineButVersionMismatching;
+                    RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.VersionConflit;
                     RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, RuntimeSource.Redundancy, StringTable.Runtime_RedundancyVersionConflit);
                 }
                 else
                 {
-                    RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.ServerStandbyOnline;
+                    RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.StandBy;
                     RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Standby);
 
                     // On the standby server only non-communication engines run. Engines that talk

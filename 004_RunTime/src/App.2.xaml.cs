@@ -1,5 +1,4 @@
 using Kernel.Engine;
-using Kernel.Logger;
 using Kernel.Helpers;
 using RecipeEngine;
 using System;
@@ -13,7 +12,6 @@ using System.Windows;
 using System.Windows.Threading;
 using FunctionLibrary;
 using ConfigSuite.ProjectSettings;
-using Kernel.Model;
 using System.Security.Cryptography.X509Certificates;
 using ConfigSuite.Internationalization;
 using System.Net.Sockets;
@@ -130,18 +128,21 @@ namespace RunTime
                 for (int i = 0; i < files.Length; i++)
                 {
                     string name = Path.GetFileNameWithoutExtension(files[i]);
-                    // A driver config file "X.xml" maps to assembly "DriverXEngine.dll" in the
-                    // install folder and to the type "DriverXEngine.DriverXEngine"; configs
-                    // without a matching dll are skipped.
-                    string engineName = $"Driver{name}Engine";
+                    // Any driver config starts the one driver engine (029: "DriverEngine.dll" in the
+                    // install folder, type "DriverEngine.DriverEngine"), which runs every driver
+                    // document; without the dll no driver engine runs.
+                    string engineName = "DriverEngine";
                     string path = Paths.AppendInstallPath($"{engineName}.dll");
                     if (File.Exists(path))
                     {
-                        Assembly assembly = Assembly.LoadFile(path);
+                        Assembly assembly = Assembly.LoadFrom(path);
                         // Types that are not an IEngine come back as null and are not added.
                         var engine = Activator.CreateInstance(assembly.GetType($"{engineName}.{engineName}")) as IEngine;
                         if (engine != null)
+                        {
                             _engines.Add(engine);
+                            break;
+                        }
                     }
                 }
             }

@@ -5,13 +5,10 @@ using ConfigSuite.ProjectSettings;
 
 
 using Kernel.Helpers;
-using ConfigSuite.Engine.Utility;
-using Kernel.Log;
 using Kernel.ProjectInfo;
 using Kernel.Tag;
 using Kernel.Alarm;
 using Kernel.Engine;
-using ConfigSuite.ProjectSettings.Editor;
 using GrpcService.Services;
 using WPFHelpers;
 using Kernel.History;
@@ -41,7 +38,7 @@ namespace RunTime
             // The redundancy status is set to RUNNING before startup, while the server status
             // reaches RUNNING_RESYNCING_DATA only after startup and the handler registrations
             // below.
-            RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.RUNNING);
+            RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Running);
 
             FailoverApplicationStartup();
 
@@ -98,7 +95,7 @@ namespace RunTime
             RedundancyHelper.IsRedundancyServer = true;
 
             RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.AVAILABLE;
-            RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.IDLE);
+            RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Idle);
 
             //PROJECT SETTINGS : UPDATE REDUNDANT ACTIVATED TIME VARIABLE IF CONFIGURED
             ITag t;
@@ -171,13 +168,13 @@ namespace RunTime
                             fieldsCheck.Add(item.Tag.ToUpper(), generalCheck);
                             // Only the alarm kinds checked on the item are passed to the engine as
                             // that tag's filter.
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.HighHigh)) { generalCheck.Add(AlarmFields.HighHigh); }
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.High)) { generalCheck.Add(AlarmFields.High); }
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Low)) { generalCheck.Add(AlarmFields.Low); }
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.LowLow)) { generalCheck.Add(AlarmFields.LowLow); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.HiHi)) { generalCheck.Add(AlarmFields.HiHi); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Hi)) { generalCheck.Add(AlarmFields.Hi); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Lo)) { generalCheck.Add(AlarmFields.Lo); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.LoLo)) { generalCheck.Add(AlarmFields.LoLo); }
 
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Boolean0to1)) { generalCheck.Add(AlarmFields.Boolean0to1); }
-                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Boolean1to0)) { generalCheck.Add(AlarmFields.Boolean1to0); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.True)) { generalCheck.Add(AlarmFields.True); }
+                            if (AlarmUtils.IsChecked(item.Fields, AlarmFields.False)) { generalCheck.Add(AlarmFields.False); }
                             if (AlarmUtils.IsChecked(item.Fields, AlarmFields.Deviation)) { generalCheck.Add(AlarmFields.Deviation); }
                             if (AlarmUtils.IsChecked(item.Fields, AlarmFields.RateOfChange)) { generalCheck.Add(AlarmFields.RateOfChange); }
                             if (AlarmUtils.IsChecked(item.Fields, AlarmFields.ChangeOfState)) { generalCheck.Add(AlarmFields.ChangeOfState); }

@@ -10,17 +10,13 @@ using AlarmsEditor;
 using ConfigSuite;
 using ConfigSuite.ProjectSettings;
 
-using Communication;
-using Drivers;
 using Editors;
-using Events_Editor;
 
 using GrpcService;
 
 using Kernel;
 using Kernel.Helpers;
 using Kernel.Tag;
-using Kernel.Drivers;
 
 using OPCDAClientEngine;
 using OPCDAClientEngine.Tag;
@@ -41,22 +37,15 @@ using TunnelingEngine;
 using VXLEngine;
 using RecipeEngine;
 
-using MigratorVersionHelper;
 using Kernel.Messages;
 using Kernel.ProjectInfo;
 using Kernel.AppClient;
-using Kernel.RuntimeVersion;
-using Kernel.Storage;
 using EventsEngine;
-using RunTime.Logging;
 using ReportEngine;
-using Kernel.ProcessCommunication;
-using ReportEditor.Control;
 using DriverEngine;
 using WPFHelpers;
 using ConfigSuite.Internationalization;
 using FunctionLibrary;
-using Kernel.Tag.Group;
 
 namespace RunTime
 {
@@ -146,7 +135,7 @@ namespace RunTime
                         // Stopped.
                         if (Client.ServerStatus(1000) != RedundancyHelper.StatusOfServer.Stopped)
                         {
-                            Client.RequestProjectSettings(RedundancyHelper.KeyOfServer);
+                            Client.GetProjectSettings();
                         }
 
                         // With the peer already active, this machine defers unless it is the

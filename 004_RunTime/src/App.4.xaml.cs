@@ -12,16 +12,8 @@ namespace RunTime
     using System.Security.Cryptography;
     using ProtoBuf;
     using Kernel.Helpers;
-    using Kernel.Device;
-    using Kernel.Intf;
     using Kernel.Tag;
-    using Kernel.Variable;
-    using Kernel.Frame;
-    using Kernel.Recipe;
-    using Kernel.Script;
-    using Kernel.Db.Internal;
     using Kernel.ProjectInfo;
-    using Kernel.Driver;
     using Kernel.AppClient;
     using Kernel.History;
     using Kernel.Messages;
@@ -34,20 +26,15 @@ namespace RunTime
     using ReportEngine;
     using DatabaseEngine;
     using OPCDAClientEngine;
-    using OPCUAServerEngine;
     using OPCUAClientEngine;
     using ConfigSuite.Internationalization;
     using ConfigSuite.ProjectSettings;
-    using ConfigSuite.TagSettings;
 
-    using ConfigSuite.DriverSettings;
     using System.Runtime.Versioning;
     using System.Security.Principal;
     using System.Security.AccessControl;
-    using Kernel.Users;
     using Kernel.Alarm;
     using System.Net.NetworkInformation;
-    using Kernel.SQL;
 
     /// <summary>
     /// Provides managed execution of Runtime.

@@ -75,7 +75,7 @@ namespace RunTime
             else
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.App, StringTable.Redundancy_RecipeSynchro_R_M);
-                Client.DownloadRecipeFiles(paths);
+                Client.BringRecipeFilesAsync(paths);
             }
 
             RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.History, StringTable.Redundancy_HistorySynchronized);

@@ -20,7 +20,7 @@ namespace RunTime
         {
             // Names must match exactly (ordinal, case-sensitive). Only the first engine with a
             // matching name is stopped.
-            var handler = _engines.FirstOrDefault(x => x.Name.Equals(engine));
+            var handler = _engines.FirstOrDefault(x => x.EngineName.Equals(engine));
             if (handler == null)
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Warn, RuntimeSource.Runtime, String.Format(StringTable.RuntimeApp_StopUnknownEngine, engine));

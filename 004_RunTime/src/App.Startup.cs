@@ -183,6 +183,7 @@ namespace RunTime
 
         private static void StartPhiOPCServer()
         {
+            new Thread(StartPhiOPCServerThread).Start();
         }
     }
 }

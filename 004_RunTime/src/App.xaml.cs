@@ -6,6 +6,7 @@ using Kernel.Engine;
 using ConfigSuite.Internationalization;
 using MasterListenerClientHelper = Kernel.AppClient.MasterListenerClientHelper;
 using StringTable = ConfigSuite.Internationalization.StringTable;
+using SplashScreen = WPFHelpers.Splash.SplashScreen;
 
 namespace RunTime
 {

@@ -1,8 +1,6 @@
 using System;
 
 using System.Windows.Forms;
-using DatabaseEngine.GenericEngine;
-using DatabaseEngine.TransactionEngine;
 using Kernel.Helpers;
 
 namespace SharedRunTimeLibrary

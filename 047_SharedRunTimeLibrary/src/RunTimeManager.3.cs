@@ -9,7 +9,6 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using ConfigSuite.Interfaces;
 using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using ConfigSuite.RuntimeConfiguration;

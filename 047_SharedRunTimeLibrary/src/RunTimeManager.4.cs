@@ -18,7 +18,6 @@ using Editors.Controls;
 using GrpcService.Services;
 
 using TagsGroupEditor.Util;
-using Kernel.Start;
 
 namespace SharedRunTimeLibrary
 {

@@ -8,7 +8,6 @@ using ConfigSuite.ProjectSettings;
 using Kernel;
 using Kernel.AppClient;
 using Kernel.Messages;
-using Kernel.Configuration;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ProtoBuf;
@@ -17,8 +16,6 @@ using AlarmsEngine;
 using Kernel.History;
 using Kernel.ProjectInfo;
 using Kernel.Alarm;
-using Kernel.Migration;
-using Kernel.Recipe;
 using Kernel.Security;
 
 namespace SharedRunTimeLibrary
@@ -694,7 +691,7 @@ namespace SharedRunTimeLibrary
             } else {
                 RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.RECIPES, StringTable.Redundancy_RecipeSynchro_R_M);
                 // The receiving side hands the same path list to the other server.
-                Client.DownloadRecipeFiles(paths);
+                Client.BringRecipeFilesAsync(paths);
             }
 
             RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.TRENDING, StringTable.Redundancy_HistorySynchronized);

@@ -1,4 +1,3 @@
-using ConfigSuite.ProjectFiles;
 using ConfigSuite.ProjectSettings;
 using Editors.Dialogs;
 using EventsEngine;
@@ -6,18 +5,9 @@ using FunctionLibrary;
 using HistoryEngine;
 using Kernel;
 using Kernel.AppClient;
-using Kernel.Cache;
 using Kernel.Helpers;
-using Kernel.Login;
-using Kernel.Project;
 using Kernel.ProjectInfo;
-using Kernel.ServerManager;
 using Kernel.Tag;
-using Kernel.Tag.TagDictionaries;
-using Kernel.Tag.Tags;
-using Kernel.UserManagementSystem.WPFLogin;
-using Kernel.UserManagementSystem.WPFUsersManager;
-using Kernel.Windows;
 using ReportEngine;
 using RuleBasedSystemEngine;
 using ScriptEngine;
@@ -32,7 +22,6 @@ using TagsGroupEditor;
 using WebAppServerApi;
 using WPFHelpers;
 using WPFHelpers.Splash;
-using TXS = Kernel.ProjectInfo.TXS;
 
 namespace SharedRunTimeLibrary
 {

@@ -7,7 +7,6 @@ using RecipeEditor.Utils;
 using System;
 using System.Linq;
 using System.Timers;
-using Client = Kernel.AppClient.Client;
 using Timer = System.Threading.Timer;
 
 namespace SharedRunTimeLibrary

@@ -20,6 +20,9 @@ namespace Kernel.Alarm
         True = 128,
         False = 256,
         Enumeration = 512,
+        // The kinds the runtime's redundancy alarm sync (004 App.3.cs) filters on besides the above.
+        RateOfChange = 1024,
+        ChangeOfState = 2048,
 
         Limit = HiHi | Hi | Lo | LoLo,
         Bool = True | False,

@@ -60,6 +60,9 @@ namespace Kernel.AppClient
         /// async void: callers cannot await completion or observe errors, and every exception,
         /// including stream and file failures, is swallowed by the empty catch.
         /// </summary>
+        // Left out (#if false): this copy downloads alarm files into a viewer's resource folder and reports to its status
+        // bar; the runtime's recipe synchronisation takes the recipe files through BringRecipeFilesAsync (.9).
+#if false
         public async void DownloadRecipeFiles(List<string> paths)
         {
 
@@ -171,6 +174,7 @@ namespace Kernel.AppClient
         /// starts with the base plus a separator; this rejects "..\" escapes and sibling folders
         /// whose names merely begin with the base name, e.g. "ServerRelatedX".
         /// </summary>
+#endif
         private static bool IsWithinAlarmFolder(string baseDir, string path)
         {
             string fullBase = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);

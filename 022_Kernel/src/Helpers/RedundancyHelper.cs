@@ -49,6 +49,10 @@ namespace Kernel.Helpers
             Synchronized,
             // The state the redundancy service (033) sets on activation, after the values above.
             WaitingForPeer,
+            // The states the runtime (004, 047) sets, after the values above.
+            InactivatedByTimeOut,
+            ServerOffline,
+            Error,
         }
 
         public enum StatusOfServer
@@ -72,6 +76,14 @@ namespace Kernel.Helpers
             ReceivedTags,
             Active,
             Server1Inactive,
+            // The states the runtime (004, 047) sets and compares, after the values above.
+            ServerActiveOnline,
+            RUNNING_RESYNCING_DATA,
+            AVAILABLE,
+            Activated,
+            Stopped,
+            ActivateWithoutMaster,
+            Master,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

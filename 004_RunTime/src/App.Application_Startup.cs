@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows;
+using ConfigSuite.Configuration;
+using ConfigSuite.Internationalization;
+using ConfigSuite.ProjectSettings;
+using GrpcService.Services;
+using Kernel.Engine;
+using Kernel.Helpers;
+using Kernel.Security;
+using Kernel.Tag;
+
+namespace RunTime
+{
+    public partial class App : System.Windows.Application
+    {
+        /// <summary>
+        /// The runtime's start (hooked in InitializeComponent): RunTime.exe "project folder" (the shortcut
+        /// WPFHelpers.FileHelper writes), else the last project. The work the uncalled pieces hold, in their order:
+        /// licence check, splash, gRPC and web API servers, engines, handlers, timers, MainServer_ApplicationStartup.
+        /// </summary>
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            Instance = this;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            AppDomain.CurrentDomain.AssemblyResolve += WPFHelpers.Utils.Events.currentDomain_AssemblyResolve;
+
+            _singleInstance = new Mutex(true, "RunTime", out bool single);
+            if (!single)
+            {
+                Shutdown();
+                return;
+            }
+
+            if (e.Args.Length > 0)
+                Paths.ProjectPath = e.Args[0].TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            _runningSignal = new Mutex(true, Paths.ProjectPath.Replace(Path.DirectorySeparatorChar, '_'), out bool owned);
+
+            threadSplash = new Thread(() =>
+            {
+                splashScreen = new WPFHelpers.Splash.SplashScreen();
+                splashScreen.Show();
+                System.Windows.Threading.Dispatcher.Run();
+            });
+            threadSplash.SetApartmentState(ApartmentState.STA);
+            threadSplash.IsBackground = true;
+            threadSplash.Start();
+
+            ProjectSettingsHandler.initProjectSettings(ProjectSettingsHandler.ProjectSettingsPath);
+            PermissionHandler.IsInitializingTagManager = true;
+            TagManager.Init(false, true);
+            projectInfo = Kernel.ProjectInfo.ProjectInfo.Info;
+
+            string error = null;
+            if (!CheckLicense(ref error))
+            {
+                KillRuntime(error, true);
+                return;
+            }
+            UpdateSplash(10, StringTable.Runtime_Started);
+
+            IsPortInUse(ProjectSettingsHandler.WebPort, true);
+            StartGrpcServer();
+            StartWebApiServer();
+
+            _alarmEngine = new AlarmsEngine.AEngine();
+            _historyEngine = new HistoryEngine.HistoryEngine();
+            _engines.Add(_alarmEngine);
+            _engines.Add(_historyEngine);
+            _engines.Add(new EventsEngine.EvEngine());
+            StartDriversEngines();
+            _engines.Add(new OPCDAClientEngine.OPCDAEngine());
+            _engines.Add(new OPCUAClientEngine.OPCUAClientEngine());
+            _engines.Add(new OPCHDAClientEngine.OPCHDAEngine());
+            _engines.Add(new VXLEngine.VXLEngine());
+            _engines.Add(new DatabaseEngine.DBEngine());
+            _engines.Add(new SimulationEngine.SimEngine());
+            _engines.Add(new ScriptEngine.SEngine());
+            _engines.Add(new RecipeEngine.RecipeEngine());
+            _engines.Add(new TunnelingEngine.TunnelingEngine());
+            _engines.Add(new RuleBasedSystemEngine.RbsEngine());
+            _engines.Add(new ReportEngine.RepEngine());
+
+            MasterListenerService.RegisterOnStandBy(OnStandBy);
+            MasterListenerService.RegisterOnProjectSaved(ProjectSaved);
+            MasterListenerService.RegisterStartSecondaryAloneHandler(StartRedundancyAlone);
+            MasterListenerService.RegisterOnActivateRuntime(ActivateRedundancyRuntime);
+            AlarmsService.RegisterOnSetEvent(OnSetEvent);
+            AbstractEngine.StartEngine = StartEngineHandler;
+            AbstractEngine.StopEngine = StopEngineHandler;
+            AbstractEngine.StopApp = StopAppHandler;
+
+            m_tGarbageCollector = new System.Threading.Timer(GarbageCollectorTimer, null, 60000, 60000);
+            m_timerClientsAlive = new System.Threading.Timer(VerifyClientsAlive, null, 10000, 10000);
+            if (Kernel.License.LicenseApi.ExpirationDate.HasValue)
+                m_timerLicense = new System.Threading.Timer(WaitLicenseCallback, null, 0, Timeout.Infinite);
+
+            MainServer_ApplicationStartup(owned);
+            CloseSplash();
+        }
+    }
+}

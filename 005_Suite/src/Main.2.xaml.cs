@@ -18,6 +18,7 @@ using Kernel.Messages;
 using Kernel.ProjectInfo;
 using LanguageEditor.DockableWindows;
 using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using OutputTabs;
 using RuleBasedSystemEditor.Controls;
 using Suite.Controls;
@@ -331,7 +332,7 @@ namespace Suite
 					}
 				}
 			}
-			LogWindow.RegisterUpdateRuntimeLoggerEvent(UpdateRuntimeLogger);
+			OutputTabs.LogWindow.RegisterUpdateRuntimeLoggerEvent(UpdateRuntimeLogger);
 
 			// Watches the "Language" property in appsettings.json under the install path.
 			string path = Paths.InstallPath + "\\appsettings.json";

@@ -1,109 +1,53 @@
-using ADUR;
-using ArticleEditor;
 using AvalonDock;
 using ConfigSuite;
 using ConfigSuite.Configuration;
-using ConfigSuite.DiagnosticsSingleton;
-using ConfigSuite.Editor;
-using ConfigSuite.Editor.Language;
-using ConfigSuite.FilesPortingAssistant;
-using ConfigSuite.Help;
 using ConfigSuite.Internationalization;
-using ConfigSuite.Messages;
-using ConfigSuite.NoAvalonDock;
-using ConfigSuite.NoAvalonDock.Collection;
-using ConfigSuite.NoAvalonDock.Layout;
-using ConfigSuite.NoAvalonDock.Layout.Serialization;
 using ConfigSuite.ProjectSettings;
-using ConfigSuite.RedundancyEditor;
-using ConfigSuite.RedundancyEditor.Snapshot;
-using ConfigSuite.RedundancyEditor.Util;
-using ConfigSuite.Search;
-using ConfigSuite.Validations;
-using ConfigSuite.XmlInternationalization;
-using ConfigSuiteToolControl;
 using DatabaseEditor;
 using DatabaseEditor.DockableWindows;
-using DatabaseEditor.Proxies;
 using Editors;
-using Editors.Analytic;
-using Editors.ConfigPreview;
-using Editors.Designer;
-using Editors.DockableWindows;
-using Editors.History;
-using Editors.ProjectTree;
-using Editors.Shortcut;
-using Editors.Treeview;
-using Editors.Tunneling;
-using Editors.UndoRedoMgr;
-using Editors.Views;
 using EventsEditor;
 using FunctionLibrary.DockableWindows;
 using Graphics;
-using Helper;
 using Kernel;
 using Kernel.AppClient;
-using Kernel.Entities;
 using Kernel.Helpers;
 using Kernel.Messages;
-using Kernel.Migration;
-using Kernel.Model;
 using Kernel.ProjectInfo;
-using Kernel.Redundancy;
-using Kernel.Watcher;
-using Kernel.Workers;
 using Ookii.Dialogs.Wpf;
 using OPCDAClientEditor;
 using OPCDAClientEditor.DockableWindows;
 using OPCHDAClientEditor.DockableWindows;
 using OPCUAClientEditor;
 using OPCUAClientEditor.DockableWindows;
-using ProServer;
 using RecipeEditor;
-using Scalable_Vector_Functions;
 using ScriptEditor;
-using ScriptItemEditor;
-using Shell.Execute;
-using Shell.File;
 using Suite.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Driver;
-using System.Emulation;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Dialogs.Configuration.Migration;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
-using System.Windows.Widget.ProvisoryChangedLanguage;
-using TagConverter;
 using TagsEditor;
 using TagsGroupEditor;
 using Timer = System.Timers.Timer;
-using Kernel.ProjectInfo.Library;
 using Microsoft.Win32;
-using Tasks.TaskFactoryEditor;
 using ReportEditor;
-using Protocol;
 using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.Core.DevToolsProtocolExtension;
 using Microsoft.Web.WebView2.Core.Raw;
-using OPCHDAClientEditor.ClientManagement;
 using OPCHDAClientEditor;
-using ConfigSuite.Licenses;
-using LicenseRegister;
-using V24.Enum;
-using V24.IO.File.Types;
 using WPFHelpers;
 using WPFHelpers.Dialogs;
 using Microsoft.Windows.Controls.Ribbon;
-using Kernel.IService;
+using System.Windows.Controls.Ribbon;
+using RibbonComboBox = Microsoft.Windows.Controls.Ribbon.RibbonComboBox;
 using DriverEditor;
 
 namespace Suite
@@ -294,9 +238,9 @@ namespace Suite
             {
                 GOCreateTool gocreatool = new GOCreateTool(this.currentView.Container as Canvas);
 
-                foreach (RibbonGroup ribbongroup in this.m_oRibbonTabGraphics.Groups)
+                foreach (RibbonGroup ribbongroup in this.m_oRibbonTabGraphics.Items)
                 {
-                    foreach (Control control in ribbongroup.Controls)
+                    foreach (Control control in ribbongroup.Items)
                     {
                         if (control is RibbonToggleButton ribbonToggleButton)
                         {

@@ -76,6 +76,14 @@ namespace Kernel.Helpers
             ReceivedTags,
             Active,
             Server1Inactive,
+            // The states the history engine (035) tests before writing history, after the values above.
+            BackupOfflineStatus,
+            BackupOnlineStatus,
+            OFFDUTY,
+            ONDUTY,
+            ONEIGHBOUR,
+            ChangingToInactive,
+            Inactivating,
             // The states the runtime (004, 047) sets and compares, after the values above.
             ServerActiveOnline,
             RUNNING_RESYNCING_DATA,

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using ConfigSuite.Internationalization;
 using Editors;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Kernel.Messages;
 using Kernel.Tag;
 using RecipeEditor;
 using Xunit;
@@ -95,7 +97,13 @@ namespace Engines.Tests
             WaitFor(() => Value("Speed").ValueInt == 42);
             Assert.Equal(42, Value("Speed").ValueInt);
 
+            // A threaded engine stops on its own thread: its trigger stays subscribed until it logs that it stopped.
+            bool stopped = false;
+            MessageData.RuntimeMessage logged = message => stopped |= message.m_sMessage == string.Format(StringTable.StoppedEngine, engine.EngineName);
+            MessageData.RegisterOnRuntimeMessage(logged);
             engine.Stop();
+            WaitFor(() => stopped);
+            MessageData.UnregisterOnRuntimeMessage(logged);
             Value("Speed").Value = 0;
             Value("Load").Value = 2;
             Thread.Sleep(500);

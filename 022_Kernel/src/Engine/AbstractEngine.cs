@@ -636,6 +636,8 @@ namespace Kernel.Engine
             {
                 // The report engine's (066) trigger events are simple ones too.
                 case EngEventType.Tag:
+                // The alarms engine's (025) subscriptions to the tags' alarm states.
+                case EngEventType.NormalEvent:
                 case EngEventType.Simple:
                     {
                         return new SimpleTagEvent(this, tagEventType);
@@ -647,6 +649,8 @@ namespace Kernel.Engine
                 case EngEventType.TAG_EVENT:
                 case EngEventType.ON_TAG_EVENT:
                 case EngEventType.Unsolicited:
+                // The web API's (086) subscriptions of the pages' tags.
+                case EngEventType.TagValueChanged:
                     {
                         return new SimpleTagEvent(this, tagEventType);
                     }

@@ -84,6 +84,13 @@ namespace Kernel.Helpers
             ONEIGHBOUR,
             ChangingToInactive,
             Inactivating,
+            // The states the alarms engine (025) tests before writing history, after the values above.
+            BackupInactive,
+            PrimaryInactive,
+            Synchronizing,
+            SERVER_STANDBY,
+            SERVER_TRANSITION_STANDBY,
+            SERVER_STANDBY_TRANSITION,
             // The states the runtime (004, 047) sets and compares, after the values above.
             ServerActiveOnline,
             RUNNING_RESYNCING_DATA,

@@ -23,7 +23,6 @@ using HistoryEngine;
 using EventsEngine;
 using DatabaseEngine;
 using ScriptEngine.Helper;
-using HistoryEngine.Helpers;
 
 namespace RunTime
 {

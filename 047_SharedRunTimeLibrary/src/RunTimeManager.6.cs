@@ -153,7 +153,7 @@ namespace SharedRunTimeLibrary
                     }
                     // Two tags with the same name make Add throw, which aborts sending for every
                     // tag.
-                    sendingdata.Add(tg.Name.Value, dict);
+                    sendingdata.Add(tg.Name.Value.ToString(), dict);
                 }
 
                 Client.ProcessTagValues(sendingdata);

@@ -17,6 +17,7 @@ using Kernel.History;
 using Kernel.ProjectInfo;
 using Kernel.Alarm;
 using Kernel.Security;
+using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace SharedRunTimeLibrary
 {

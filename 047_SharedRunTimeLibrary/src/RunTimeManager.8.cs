@@ -11,7 +11,6 @@ using System.Threading;
 using Kernel.ProjectInfo;
 using WPFHelpers;
 using Kernel.Helpers;
-using AlarmsEngine.Alarm;
 using Kernel.Messages;
 using Kernel.Security;
 using ConfigSuite;

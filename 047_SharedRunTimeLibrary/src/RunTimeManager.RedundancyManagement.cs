@@ -105,16 +105,16 @@ namespace SharedRunTimeLibrary
                             // suppressNotification keeps these background syncs from notifying.
                             var proprietaryInfo = Client.GetProprietaryFilesInfo();
                             if (ContainsHistoryFiles(projectInfo))
-                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, suppressNotification: true);
+                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, true);
 
                             if (ContainsAlarmsHistoryFiles())
-                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, suppressNotification: true);
+                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, true);
 
                             if (ContainsEventsHistoryFiles())
-                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, suppressNotification: true);
+                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, true);
 
                             var filesToSync = RecipeUtil.GetRecipesFilesToSync();
-                            SyncronizeRecipeFiles(projectInfo, filesToSync, suppressNotification: true);
+                            SyncronizeRecipeFiles(projectInfo, filesToSync, true);
 
                             // When a main server is configured and it is the partner, this server
                             // has only seeded the master and now steps back to be the redundancy
@@ -146,16 +146,16 @@ namespace SharedRunTimeLibrary
 
                             var proprietaryInfo = Client.GetProprietaryFilesInfo();
                             if (ContainsHistoryFiles(projectInfo))
-                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, suppressNotification: true);
+                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, true);
 
                             if (ContainsAlarmsHistoryFiles())
-                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, suppressNotification: true);
+                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, true);
 
                             if (ContainsEventsHistoryFiles())
-                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, suppressNotification: true);
+                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, true);
 
                             var filesToSync = RecipeUtil.GetRecipesFilesToSync();
-                            SyncronizeRecipeFiles(projectInfo, filesToSync, suppressNotification: true);
+                            SyncronizeRecipeFiles(projectInfo, filesToSync, true);
 
                             if (mainServer != "" && !localIps.Contains(mainServer))
                             {

@@ -3,7 +3,6 @@ using ConfigSuite.ProjectSettings;
 using Editors;
 using EventsEngine;
 using Kernel;
-using Kernel.Constants;
 using Kernel.Helpers;
 using Kernel.License;
 using Kernel.Messages;

@@ -23,6 +23,15 @@ namespace Kernel.Alarm
         // The kinds the runtime's redundancy alarm sync (004 App.3.cs) filters on besides the above.
         RateOfChange = 1024,
         ChangeOfState = 2048,
+        // The columns 047's redundancy alarm sync (RunTimeManager.5.cs) and 009's GAlarm select.
+        ConditionText = 4096,
+        Message = 8192,
+        Priority = 16384,
+        Value = 32768,
+        Operator = 65536,
+        ResetType = 131072,
+        SubAreas = 262144,
+        EDMValue = 524288,
 
         Limit = HiHi | Hi | Lo | LoLo,
         Bool = True | False,

@@ -99,6 +99,14 @@ namespace Kernel.Helpers
             Stopped,
             ActivateWithoutMaster,
             Master,
+            Alone,
+            Secondary,
+            Disabled,
+            Offline,
+            EnabledSync,
+            // Other spellings 047 uses, each the state it names.
+            Standby = StandBy,
+            STANDBY = StandBy,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

@@ -184,7 +184,7 @@ namespace RunTime
 
                 // The engine fills this list in place rather than returning it.
                 List<AlarmHistItem> dummy = new List<AlarmHistItem>();
-                _alarmEngine.getAlarmDataFromFile(fileName, fieldsCheck, startDate, endDate, dummy);
+                _alarmEngine.getAlarmDataFromFile(fileName, fieldsCheck, startDate, endDate, dummy, null);
 
                 List<AlarmEngItem> newList = new List<AlarmEngItem>();
                 foreach (var dItem in dummy)
@@ -215,7 +215,7 @@ namespace RunTime
         {
             List<EventEngItem> toReturn = new List<EventEngItem>();
 
-            List<EventItem> list = _alarmEngine.GetEvents(startDate, endDate);
+            List<EventItem> list = new List<EventItem>(_alarmEngine.GetEvents(startDate, endDate, null));
 
             foreach (var item in list)
             {

@@ -49,9 +49,12 @@ namespace Engines.Tests
         [Fact]
         public void TheEnginesTheRuntimeCreatesStartUnderTheModeItsStartPasses()
         {
+            engines.Add(new AlarmsEngine.AEngine());
+            engines.Add(new HistoryEngine.HistoryEngine());
             engines.Add(new EventsEngine.EvEngine());
             engines.Add(new DriverEngine.DriverEngine());
             engines.Add(new OPCDAClientEngine.OPCDAEngine());
+            engines.Add(new OPCUAClientEngine.OPCUAClientEngine());
             engines.Add(new OPCHDAClientEngine.OPCHDAEngine());
             engines.Add(new VXLEngine.VXLEngine());
             engines.Add(new DatabaseEngine.DBEngine());

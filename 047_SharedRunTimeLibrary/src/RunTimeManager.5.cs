@@ -42,7 +42,7 @@ namespace SharedRunTimeLibrary
             RedundancyHelper.MasterInfo.MasterIP = this.GetLocalIP();
             projectInfo = RedundancyHelper.MasterInfo.ProjInfo;
 
-            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.Standby;
+            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.StandBy;
             RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Active);
 
             //Start the runtime which will failover the runtime on the machine.

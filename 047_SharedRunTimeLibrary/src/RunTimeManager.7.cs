@@ -133,7 +133,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void AddDynamicTagRedundant(string tagName, Dictionary<string, object> properties)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.AddDynamicTag(tagName, properties);
             }
@@ -144,7 +144,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void ClearDynamicTagRedundant(string tagName)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.ClearDynamicTag(tagName);
             }
@@ -155,7 +155,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void RemoveDynamicTagRedundant(string tagName, int index)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.RemoveDynamicTag(tagName, index);
             }
@@ -170,7 +170,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void ProjectSetting_SendToRedundant()
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.SendProjectSettings();
             }

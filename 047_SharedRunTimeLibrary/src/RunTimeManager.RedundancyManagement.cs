@@ -34,7 +34,7 @@ namespace SharedRunTimeLibrary
                 // Each flag is cleared before its call, so a request or send is made once per flag
                 // raise, even when the call throws.
                 if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Active ||
-                    RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Standby)
+                    RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     if (RedundancyHelper.RequestRedundancyProject)
                     {
@@ -171,7 +171,7 @@ namespace SharedRunTimeLibrary
                     }
                 }
                 else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Offline &&
-                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Standby)
+                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     // A single Offline reading is not trusted: the partner is polled up to twice
                     // more, 500 ms apart, so a standby server only takes over after three Offline
@@ -270,8 +270,8 @@ namespace SharedRunTimeLibrary
                     if (isBackupServer)
                         DeactivateRedundancyRuntime();
                 }
-                else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Standby &&
-                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Standby &&
+                else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy &&
+                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy &&
                          RedundancyHelper.IsRedundancyServer)
                 {
                     var settings = ProjectSettingsHandler.CurrentProjectSetting;

@@ -104,9 +104,6 @@ namespace Kernel.Helpers
             Disabled,
             Offline,
             EnabledSync,
-            // Other spellings 047 uses, each the state it names.
-            Standby = StandBy,
-            STANDBY = StandBy,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

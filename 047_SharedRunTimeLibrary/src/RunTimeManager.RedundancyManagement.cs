@@ -7,7 +7,6 @@ using RecipeEditor.Utils;
 using System;
 using System.Linq;
 using System.Timers;
-using Client = Kernel.AppClient.Client;
 using Timer = System.Threading.Timer;
 
 namespace SharedRunTimeLibrary
@@ -35,7 +34,7 @@ namespace SharedRunTimeLibrary
                 // Each flag is cleared before its call, so a request or send is made once per flag
                 // raise, even when the call throws.
                 if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Active ||
-                    RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Standby)
+                    RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     if (RedundancyHelper.RequestRedundancyProject)
                     {
@@ -106,16 +105,16 @@ namespace SharedRunTimeLibrary
                             // suppressNotification keeps these background syncs from notifying.
                             var proprietaryInfo = Client.GetProprietaryFilesInfo();
                             if (ContainsHistoryFiles(projectInfo))
-                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, suppressNotification: true);
+                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, true);
 
                             if (ContainsAlarmsHistoryFiles())
-                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, suppressNotification: true);
+                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, true);
 
                             if (ContainsEventsHistoryFiles())
-                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, suppressNotification: true);
+                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, true);
 
                             var filesToSync = RecipeUtil.GetRecipesFilesToSync();
-                            SyncronizeRecipeFiles(projectInfo, filesToSync, suppressNotification: true);
+                            SyncronizeRecipeFiles(projectInfo, filesToSync, true);
 
                             // When a main server is configured and it is the partner, this server
                             // has only seeded the master and now steps back to be the redundancy
@@ -147,16 +146,16 @@ namespace SharedRunTimeLibrary
 
                             var proprietaryInfo = Client.GetProprietaryFilesInfo();
                             if (ContainsHistoryFiles(projectInfo))
-                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, suppressNotification: true);
+                                SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, true);
 
                             if (ContainsAlarmsHistoryFiles())
-                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, suppressNotification: true);
+                                SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, true);
 
                             if (ContainsEventsHistoryFiles())
-                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, suppressNotification: true);
+                                SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, true);
 
                             var filesToSync = RecipeUtil.GetRecipesFilesToSync();
-                            SyncronizeRecipeFiles(projectInfo, filesToSync, suppressNotification: true);
+                            SyncronizeRecipeFiles(projectInfo, filesToSync, true);
 
                             if (mainServer != "" && !localIps.Contains(mainServer))
                             {
@@ -172,7 +171,7 @@ namespace SharedRunTimeLibrary
                     }
                 }
                 else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Offline &&
-                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Standby)
+                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     // A single Offline reading is not trusted: the partner is polled up to twice
                     // more, 500 ms apart, so a standby server only takes over after three Offline
@@ -271,8 +270,8 @@ namespace SharedRunTimeLibrary
                     if (isBackupServer)
                         DeactivateRedundancyRuntime();
                 }
-                else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Standby &&
-                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Standby &&
+                else if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy &&
+                         RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy &&
                          RedundancyHelper.IsRedundancyServer)
                 {
                     var settings = ProjectSettingsHandler.CurrentProjectSetting;

@@ -54,9 +54,9 @@ namespace ZentaDex.Tests
                     }
                 }
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
-                // Stopped.
+                // Stopped (while waiting, or before the thread first waited).
             }
         }
 

@@ -8,7 +8,6 @@ using ConfigSuite.ProjectSettings;
 using Kernel;
 using Kernel.AppClient;
 using Kernel.Messages;
-using Kernel.Configuration;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ProtoBuf;
@@ -17,9 +16,8 @@ using AlarmsEngine;
 using Kernel.History;
 using Kernel.ProjectInfo;
 using Kernel.Alarm;
-using Kernel.Migration;
-using Kernel.Recipe;
 using Kernel.Security;
+using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace SharedRunTimeLibrary
 {
@@ -135,7 +133,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void AddDynamicTagRedundant(string tagName, Dictionary<string, object> properties)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.AddDynamicTag(tagName, properties);
             }
@@ -146,7 +144,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void ClearDynamicTagRedundant(string tagName)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.ClearDynamicTag(tagName);
             }
@@ -157,7 +155,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void RemoveDynamicTagRedundant(string tagName, int index)
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.RemoveDynamicTag(tagName, index);
             }
@@ -172,7 +170,7 @@ namespace SharedRunTimeLibrary
         /// </summary>
         private void ProjectSetting_SendToRedundant()
         {
-            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.STANDBY)
+            if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.StandBy)
             {
                 Client.SendProjectSettings();
             }
@@ -694,7 +692,7 @@ namespace SharedRunTimeLibrary
             } else {
                 RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.RECIPES, StringTable.Redundancy_RecipeSynchro_R_M);
                 // The receiving side hands the same path list to the other server.
-                Client.DownloadRecipeFiles(paths);
+                Client.BringRecipeFilesAsync(paths);
             }
 
             RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.TRENDING, StringTable.Redundancy_HistorySynchronized);

@@ -54,6 +54,10 @@ namespace Kernel.Helpers
             AloneWithoutLogger,
             Redundant,
             Party,
+            // The states the runtime (004, 047) sets, after the values above.
+            InactivatedByTimeOut,
+            ServerOffline,
+            Error,
         }
 
         public enum StatusOfServer
@@ -103,6 +107,17 @@ namespace Kernel.Helpers
             RedundantMaster,
             RedundantTransitive,
             Offline,
+            // The states the runtime (004, 047) sets and compares, after the values above.
+            ServerActiveOnline,
+            RUNNING_RESYNCING_DATA,
+            AVAILABLE,
+            Activated,
+            Stopped,
+            ActivateWithoutMaster,
+            Alone,
+            Secondary,
+            Disabled,
+            EnabledSync,
         }
 
         public static StatusOfServer serverStatus = StatusOfServer.NotAvailable;

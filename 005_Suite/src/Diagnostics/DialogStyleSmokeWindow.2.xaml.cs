@@ -146,10 +146,10 @@ namespace Suite.Diagnostics
 
         private void OnPropertyChanged(string name)
         {
-            if (propertyChanged == null)
+            if (PropertyChanged == null)
                 return;
 
-            propertyChanged(this, new PropertyChangedEventArgs(name));
+            PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
     }
 }

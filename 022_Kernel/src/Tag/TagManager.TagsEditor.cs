@@ -89,11 +89,16 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// A data type may be deleted (or saved empty) only while no tag is an instance of it.
+        /// A data type may be deleted (or saved empty) only while no tag is an instance of it; else the studio is
+        /// asked to say so (RegisterOnUDTDeleteDlg).
         /// </summary>
         public static bool OnDeleteUDT(string path)
         {
-            return getTagsWithDataType(NameInFolder(Paths.UDTPath, path)) == 0;
+            string name = NameInFolder(Paths.UDTPath, path);
+            if (getTagsWithDataType(name) == 0)
+                return true;
+            RaiseUDTDeleteDlg(name);
+            return false;
         }
 
         /// <summary>
@@ -116,6 +121,7 @@ namespace Kernel.Tag
                         RenameDataType(t, oldName, newName);
                 savedVersion++;
             }
+            RaiseUDTChanged(oldName, newName);
             return replaces;
         }
 
@@ -142,6 +148,7 @@ namespace Kernel.Tag
         {
             for (int i = 0; i < oldNames.Count && i < newNames.Count; i++)
                 OnUDTChanged(Path.ChangeExtension(oldNames[i], null), newNames[i]);
+            RaiseUDTFolderRenamed(oldNames, newNames);
         }
 
         /// <summary>

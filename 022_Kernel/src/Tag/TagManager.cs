@@ -808,6 +808,7 @@ namespace Kernel.Tag
                 return last;
             }
 
+            RaiseTagManagerReloading(path);
             TagManager m = LoadFromFile(path, isUDT);
             TagManager old = GetManager(m.Name, isUDT);
             if (old != null)

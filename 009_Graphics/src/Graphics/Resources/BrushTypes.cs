@@ -9,7 +9,10 @@ namespace Graphics.Resources
         GRADIENT,
         // The names the studio's colours dialog (005 Dialogs/Colors.cs) writes.
         Plain = SOLID_COLOR,
-        Gradient = GRADIENT
+        Gradient = GRADIENT,
+        // The names the studio's dialog style check (005 Diagnostics) writes.
+        Solid = SOLID_COLOR,
+        BackgroundColor = SOLID_COLOR
     }
 
     /// <summary>

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using AvalonDock;
+using ConfigSuite.Internationalization;
+using Editors;
+using Kernel.Helpers;
+using Kernel.Logic;
+using Kernel.Tag;
+using WPFHelpers.Dialogs;
+
+namespace Suite
+{
+    /// <summary>
+    /// The hooks that Main's constructor and pieces register or call and that no piece held, each written from its name
+    /// and its callers: the data types (UDT) followed through the tag manager, the code checks the editors ask for, the
+    /// report's selections, the layout, the help window and the project's migration backup.
+    /// </summary>
+    public partial class Main
+    {
+        #region data types
+
+        // A data type renamed, changed or deleted: the open tags views list the types anew.
+        private void TagManager_OnUDTRenamed(string oldName, string newName) { Dispatcher.Invoke(UpdateCMBTagTypes); }
+
+        private void TagManager_OnUDTFolderRenamed(List<string> oldNames, List<string> newNames) { Dispatcher.Invoke(UpdateCMBTagTypes); }
+
+        private void TagManager_OnUDTChanged(string oldName, string newName) { Dispatcher.Invoke(UpdateCMBTagTypes); }
+
+        private void TagManager_OnUDTDeleted(string name) { Dispatcher.Invoke(UpdateCMBTagTypes); }
+
+        private void TagManager_OnTagManagerReloading(string name) { Dispatcher.Invoke(UpdateCMBTagTypes); }
+
+        /// <summary>A data type still used by tags is not deleted: the user is told which.</summary>
+        private void TagManager_OnUDTDeleteDlg(string name)
+        {
+            CustomMessageBox.Show(string.Format(StringTable.TView_CanSaveDataType, name), StringTable.Warning, MessageBoxButton.OK, MessageBoxImage.Warning);
+        }
+
+        private void TagManager_OnUDTFolderDeleteDlg(List<string> namesInUse)
+        {
+            TagManager_OnUDTDeleteDlg(string.Join(", ", namesInUse));
+        }
+
+        #endregion
+
+        #region code checks asked by the editors
+
+        /// <summary>
+        /// Compiles a script (or, with isExpression, an expression) alone through Kernel's script compiler and gives its
+        /// errors, one a line ("line: error"); empty when it compiles.
+        /// </summary>
+        private string ValidateCode(string code, string name, string parameters, bool isMultiTagViewer, bool isExpression, bool isEvent, IDocument document)
+        {
+            if (string.IsNullOrWhiteSpace(code))
+                return "";
+            using (LogicalFactory factory = new LogicalFactory())
+            using (ILogicalCompiler compiler = factory.CreateCompilerScript(false))
+            {
+                ILogicalUnit unit = isExpression ? (ILogicalUnit)factory.CreateExpr() : factory.CreateUnit();
+                unit.SourceCode = code;
+                compiler.Units.Add(unit);
+                compiler.Compile();
+                return string.Join(Environment.NewLine, compiler.Errors.Select(e => e.Line + ": " + e.Error));
+            }
+        }
+
+        /// <summary>An event's trigger expression (EventExpressionWrapper), checked as an expression.</summary>
+        private string ValidateEventCode(string code, string documentName)
+        {
+            return ValidateCode(code, documentName, "", false, true, true, null);
+        }
+
+        #endregion
+
+        #region views and panes
+
+        private void OnUpdateLogicalTreeEvent(string hostName, ITag item)
+        {
+            logicalTreeViewDock.Tree.UpdateLogicalTreeViewEvent(hostName, item);
+        }
+
+        /// <summary>A node's document was renamed: the title follows the active view.</summary>
+        private void StudioTreeView_UpdateDocNameHandler(Suite.Controls.StudioTreeNode node)
+        {
+            UpdateTitle();
+        }
+
+        // A report's chart or image selected: the property grid shows it (as OnTableOrDataGridSelected does tables).
+        private void FlatChartControl_ChartSelectedEvent(object sender, MouseButtonEventArgs e) { ShowSelectedProperties(sender); }
+
+        private void ReportView_ImageSelected(object sender, MouseButtonEventArgs e) { ShowSelectedProperties(sender); }
+
+        private void ShowSelectedProperties(object sender)
+        {
+            IPropertyContainer pc = sender as IPropertyContainer;
+            if (pc != null && PropertiesSection.Properties != pc)
+                PropertiesSection.Properties = pc;
+        }
+
+        // Event handlers whose subscription stands in Main's constructor and that nothing says more of: empty.
+        private void OnWindowSizeChanged(object sender, SizeChangedEventArgs e) { }
+
+        private void TDock_DockStateChanged(DockableContent content, DockableContentState state) { }
+
+        private void RulesView_RbsRuleViewSwitchMode(bool isBlockSettings) { }
+
+        /// <summary>The layout saved when the project closed (Main.6.xaml.cs SaveLayout(ProductTitle)).</summary>
+        private bool RestoreLayout(DockingManager manager, Dictionary<string, IEditor> editors, Dictionary<string, string> parameters)
+        {
+            return File.Exists(ProductTitle) && manager.RestoreLayout(ProductTitle);
+        }
+
+        /// <summary>The style templates' licence changed: the project tree lists the templates anew.</summary>
+        private void RefreshStyleTemplates()
+        {
+            treeViewDock.Tree.RefreshTemplates();
+        }
+
+        private void SVButton_Click(object sender, RoutedEventArgs e)
+        {
+            OnSaveExecuted(sender, null);
+        }
+
+        public string EngineeringSecurityMode
+        {
+            get { return HasEngineeringAccess ? StringTable.Yes : StringTable.No; }
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool MoveWindow(IntPtr hWnd, int x, int y, int width, int height, bool repaint);
+
+        /// <summary>Puts the help program's window over the studio's, in the bounds given.</summary>
+        private void ArrangeHelpWindow(Process helpProcess, System.Drawing.Rectangle bounds)
+        {
+            if (!helpProcess.HasExited)
+                MoveWindow(helpProcess.MainWindowHandle, bounds.X, bounds.Y, bounds.Width, bounds.Height, true);
+        }
+
+        // The old ribbon's application menu as Main.3.xaml.cs reads it: its popout holds the recent projects list.
+        private ApplicationMenu RibbonApplicationMenu
+        {
+            get { return new ApplicationMenu { MruStackPane = lstRecentItems }; }
+        }
+
+        private sealed class ApplicationMenu
+        {
+            public ApplicationMenu RibbonPopout { get { return this; } }
+
+            public ItemsControl MruStackPane;
+        }
+
+        #endregion
+
+        #region project
+
+        /// <summary>Before a project of an older version migrates: a backup (zip) of it beside its folder.</summary>
+        private void BackupProjectForMigration()
+        {
+            BackupHelper.BeginProjectBackup(Path.GetDirectoryName(Paths.ProjectPath.TrimEnd('\\', '/')), false);
+        }
+
+        /// <summary>
+        /// Stand-in: the project's registration data went to the maker's registration service, which is not here, so
+        /// nothing is sent.
+        /// </summary>
+        private void CheckInfoSendRegister()
+        {
+        }
+
+        #endregion
+    }
+}

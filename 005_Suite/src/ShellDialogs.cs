@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using ConfigSuite.Internationalization;
+using ConfigSuite.ProjectSettings;
+using Editors;
+using Kernel.Helpers;
+using Suite.Controls;
+
+// The dialogs and helpers that Main opens and that no file declared, written in their plainest working form from Main's
+// calls (Main.2.cs, Main.2.xaml.cs, Main.4.xaml.cs, Main.8.xaml.cs, Main.9.xaml.cs, SuiteMainWindow.xaml.cs): a code-built
+// window each, with the members the calls name.
+namespace Suite
+{
+    /// <summary>A code-built dialog: a content above an OK and a Cancel button; OK runs Accept and closes with true.</summary>
+    public class ShellDialog : Window, IDisposable
+    {
+        protected readonly StackPanel Body = new StackPanel { Margin = new Thickness(10) };
+
+        public ShellDialog(string title)
+        {
+            Title = title;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            ResizeMode = ResizeMode.NoResize;
+            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            Button ok = new Button { Content = "OK", IsDefault = true, MinWidth = 75, Margin = new Thickness(4) };
+            ok.Click += (s, e) => { if (Accept()) DialogResult = true; };
+            buttons.Children.Add(ok);
+            buttons.Children.Add(new Button { Content = StringTable.Cancel, IsCancel = true, MinWidth = 75, Margin = new Thickness(4) });
+            DockPanel root = new DockPanel();
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            root.Children.Add(buttons);
+            root.Children.Add(Body);
+            Content = root;
+        }
+
+        /// <summary>Keeps what the dialog edits; false keeps it open.</summary>
+        protected virtual bool Accept() { return true; }
+
+        protected TextBox AddField(string label, string value)
+        {
+            Body.Children.Add(new TextBlock { Text = label });
+            TextBox box = new TextBox { Text = value ?? "", MinWidth = 300, Margin = new Thickness(0, 2, 0, 8) };
+            Body.Children.Add(box);
+            return box;
+        }
+
+        public void Dispose() { }
+    }
+
+    /// <summary>The project's users (ProjectSettingsHandler.Users), by login.</summary>
+    public class UsersList : ShellDialog
+    {
+        public UsersList() : base("Users")
+        {
+            Body.Children.Add(new ListBox { MinWidth = 300, MinHeight = 200, ItemsSource = (ProjectSettingsHandler.Users ?? Enumerable.Empty<ConfigSuite.Security.User>()).Select(u => u.Login).ToList() });
+        }
+    }
+
+    /// <summary>The initial user's profile: a new name for the initial user (empty keeps it).</summary>
+    public class UserProfile : ShellDialog
+    {
+        private readonly TextBox name;
+
+        public UserProfile() : base("Initial user")
+        {
+            name = AddField("Initial user", ProjectSettingsHandler.InitialUser);
+        }
+
+        public string InitialUserNewName { get; private set; }
+
+        protected override bool Accept()
+        {
+            InitialUserNewName = name.Text == ProjectSettingsHandler.InitialUser ? "" : name.Text;
+            return true;
+        }
+    }
+
+    /// <summary>The engineering access password of the project (ProjectSettingsHandler.EngineeringAccessPassword).</summary>
+    public class AccessEngineeringConfigDlg : ShellDialog
+    {
+        private readonly PasswordBox password = new PasswordBox { MinWidth = 300 };
+
+        public AccessEngineeringConfigDlg(bool isLogin) : base(StringTable.Password)
+        {
+            Body.Children.Add(password);
+        }
+
+        protected override bool Accept()
+        {
+            ProjectSettingsHandler.EngineeringAccessPassword = password.Password;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Saves the documents that took the new engineering password (their open views through MenuCommand "Save", the
+    /// others directly) and closes.
+    /// </summary>
+    public class ApplyingEngineeringPassword : Window
+    {
+        public ApplyingEngineeringPassword(List<IDocument> documents, List<IView> views)
+        {
+            Title = StringTable.Password;
+            Width = 300;
+            Height = 80;
+            Content = new ProgressBar { IsIndeterminate = true, Margin = new Thickness(10) };
+            Loaded += (s, e) =>
+            {
+                foreach (IView view in views)
+                    view.MenuCommand("Save");
+                foreach (IDocument document in documents.Where(d => !views.Any(v => v.Document == d)))
+                    document.Save();
+                Close();
+            };
+        }
+    }
+
+    /// <summary>The references of the project's scripts (ProjectSettingsHandler.ScriptReferences): one path a line.</summary>
+    public class AddRefScriptDlg : ShellDialog
+    {
+        private readonly TextBox refs;
+
+        public AddRefScriptDlg() : base("Script references")
+        {
+            refs = AddField("Script references (one path a line)", string.Join(Environment.NewLine, (ProjectSettingsHandler.ScriptReferences ?? new Dictionary<string, string>()).Values));
+            refs.AcceptsReturn = true;
+            refs.MinHeight = 150;
+        }
+
+        public Dictionary<string, string> AddedRefs { get; private set; }
+
+        protected override bool Accept()
+        {
+            AddedRefs = refs.Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Trim()).Where(p => p.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase)
+                .ToDictionary(p => System.IO.Path.GetFileName(p), p => p, StringComparer.OrdinalIgnoreCase);
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Stand-in for the demo project's download: the demo comes from the maker's server, which the code does not
+    /// name, so nothing is downloaded; the progress shows nothing and the demo folder is only created.
+    /// </summary>
+    public class DemoDownloader : Window
+    {
+        public string DemoDirectory { get; set; }
+
+        public string ProjectDirectory { get; set; }
+
+        public void ShowDownloadProgress() { }
+
+        public void DownloadAndExtractDemo()
+        {
+            if (!string.IsNullOrEmpty(DemoDirectory))
+                System.IO.Directory.CreateDirectory(DemoDirectory);
+        }
+    }
+
+    /// <summary>The window shown while the documents of a project load (Main.2.cs repaints and closes it).</summary>
+    public class LoadingView : Window
+    {
+        public void Refresh()
+        {
+            UIExtensions.Refresh(this);
+        }
+    }
+
+    /// <summary>The loading window in use, if any (Main.2.cs reads it before looking among Main's own windows).</summary>
+    public static class OutputHandler
+    {
+        public static LoadingView LoadingView { get; set; }
+    }
+
+    /// <summary>
+    /// The migration of a project made by an older version: the project's settings take the current version (and are
+    /// saved) so that the version checks of the next opening pass.
+    /// </summary>
+    public class Migrator
+    {
+        private readonly SuiteSplashScreen splash;
+
+        public Migrator(SuiteSplashScreen splash)
+        {
+            this.splash = splash;
+        }
+
+        public void CheckVersions()
+        {
+            if (ProjectSettingsHandler.CurrentProjectSetting == null || string.IsNullOrEmpty(ProjectSettingsHandler.JalleTixVersion))
+                return;
+            if (ConfigSuite.Configuration.Version.CompareProjectVersion(ConfigSuite.Configuration.Version.treatBetaVersion(ProjectSettingsHandler.JalleTixVersion)) > 0)
+            {
+                ProjectSettingsHandler.CurrentProjectSetting.UpdateVersion(ConfigSuite.Configuration.Version.JalleTixVersion);
+                ProjectSettingsHandler.saveProjectSettings();
+            }
+        }
+    }
+}
+
+namespace Suite.Dialogs
+{
+    /// <summary>The date format of the project (ProjectSettingsHandler.DateFormat).</summary>
+    public class DateTimeSettings : ShellDialog
+    {
+        private readonly TextBox date;
+
+        public DateTimeSettings() : base("Date format")
+        {
+            date = AddField("Date format", ProjectSettingsHandler.DateFormat);
+        }
+
+        protected override bool Accept()
+        {
+            ProjectSettingsHandler.DateFormat = date.Text;
+            return true;
+        }
+    }
+
+    /// <summary>The folder the web pages of the project are published to (ProjectSettingsHandler.DefaultWebFolder).</summary>
+    public class WebPath : ShellDialog
+    {
+        private readonly TextBox path;
+
+        public WebPath() : base("Web folder")
+        {
+            path = AddField("Web folder", "");
+        }
+
+        public string CompleteFileName
+        {
+            get { return path.Text; }
+            set { path.Text = value; }
+        }
+
+        protected override bool Accept()
+        {
+            ProjectSettingsHandler.DefaultWebFolder = CompleteFileName;
+            return true;
+        }
+    }
+}
+
+namespace LicenseRegister
+{
+    /// <summary>
+    /// Stand-in for the licence registration program's window: registering goes to the maker's licence service,
+    /// which is not here, so the window only says so and registers nothing (no licence check is passed).
+    /// </summary>
+    public class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            Title = "License";
+            SizeToContent = SizeToContent.WidthAndHeight;
+            Content = new TextBlock { Text = "Registration is not available in this build.", Margin = new Thickness(20) };
+        }
+    }
+}

@@ -156,6 +156,27 @@ namespace Suite
             public ItemsControl MruStackPane;
         }
 
+        /// <summary>The loading window Main shows while a project's documents load (none unless one is set).</summary>
+        public LoadingView LoadingView { get; set; }
+
+        #endregion
+
+        #region licence
+
+        // The engineering tag count the ribbon falls back to when a smaller one is refused (the default of
+        // SuiteMainWindow.xaml.cs EngineeringNumberOfTags).
+        private const string LIMITED_TAGS_LIC = "1500";
+
+        /// <summary>Without an engineering licence (or in demo mode) nothing is edited: the open documents close.</summary>
+        private void ifDemoModeRemoveDocuments()
+        {
+            foreach (ManagedContent content in dockManager.DockableContents.OfType<IView>().OfType<ManagedContent>().ToList())
+            {
+                if (((IView)content).Document == null || ((IView)content).Document.Close())
+                    content.Close();
+            }
+        }
+
         #endregion
 
         #region project
@@ -164,6 +185,12 @@ namespace Suite
         private void BackupProjectForMigration()
         {
             BackupHelper.BeginProjectBackup(Path.GetDirectoryName(Paths.ProjectPath.TrimEnd('\\', '/')), false);
+        }
+
+        /// <summary>A project without its ProjectInfo file (opened next by InitializeProject) gets a new one.</summary>
+        private void InsertScriptInProject(string project)
+        {
+            new Kernel.ProjectInfo.ProjectInfo().Save(false);
         }
 
         /// <summary>

@@ -109,6 +109,8 @@ namespace DriverEngine
             lock (pendingTags)
                 pendingTags.Clear();
             base.Stopping();
+
+            RuntimeLogger.Log(LogLevel.MessageSeverity.Local, RuntimeSource.DriverEngine, string.Format(StringTable.StoppedEngine, EngineName));
         }
 
         /// <summary>

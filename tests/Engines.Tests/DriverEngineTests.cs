@@ -5,11 +5,13 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml;
+using ConfigSuite.Internationalization;
 using DriverEditor;
 using DriverEditor.Objects.Properties;
 using Drivers.Tests;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Kernel.Messages;
 using Kernel.Tag;
 using Xunit;
 using Program = ConfigSuite.RuntimeConfiguration.Program;
@@ -45,7 +47,16 @@ namespace Engines.Tests
 
         public void Dispose()
         {
+            // A threaded engine stops on its own thread, where it reads the documents' names under the project path:
+            // the path stays until it logs that it stopped.
+            bool stopped = false;
+            MessageData.RuntimeMessage logged = message => stopped |= message.m_sMessage == string.Format(StringTable.StoppedEngine, engine.EngineName);
+            MessageData.RegisterOnRuntimeMessage(logged);
+            bool running = engine.IsRunning;
             engine.Stop();
+            for (int i = 0; i < 100 && running && !stopped; i++)
+                Thread.Sleep(50);
+            MessageData.UnregisterOnRuntimeMessage(logged);
             server.Dispose();
             TagManager.Reset();
             Program.IsRuntime = false;

@@ -125,7 +125,7 @@ namespace Suite.Controls
                         "Database"
                     };
 
-                        string[] driversJsonFileName = Kernel.Helpers.Drivers.JsonHelper.GetAllDriversJson();
+                        List<string> driversJsonFileName = Kernel.Helpers.Drivers.JsonHelper.GetAllDriversJson();
 
                         foreach (var json in driversJsonFileName)
                         {
@@ -1349,7 +1349,7 @@ namespace Suite.Controls
             {
                 fullPath = Paths.GetNamePath(fullPath);
                 fullNewPath = Paths.GetNamePath(fullNewPath);
-                if (TagManager.GetManager(fullPath, isUDT: true) != null)
+                if (TagManager.GetManager(fullPath, isDTE: true) != null)
                 {
                     TagManager.RenameManager(fullPath, fullNewPath, isUDT: true);
                     TagManager.OnUDTRenamed(fullPath, fullNewPath);

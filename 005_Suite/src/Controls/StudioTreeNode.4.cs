@@ -3,6 +3,7 @@ using Editors;
 using Kernel;
 using Kernel.Exceptions;
 using Kernel.Helpers;
+using RuleBasedSystemEditor;
 
 using System;
 using System.ComponentModel;

@@ -266,7 +266,7 @@ namespace Suite.Controls
                 // lookup. "struct" becomes "Struct" and is caught by the case-insensitive Struct
                 // comparison as well.
                 string typeName = WPFHelper.ToUpperFirst(newName);
-                if (Enum.IsDefined(typeof(EnumTagType), typeName) || typeName.ToUpper().Equals(EnumTagType.Struct.ToString().ToUpper()))
+                if (Enum.IsDefined(typeof(EnumTagType), typeName) || typeName.ToUpper().Equals(RowStructType.Struct.ToString().ToUpper()))
                 {
                     InvalidName = true;
                     Logger.Log(MessageSeverity.Error, new MessageData(string.Format(StringTable.TDocument_NameError_PredefinedType, typeName), "",

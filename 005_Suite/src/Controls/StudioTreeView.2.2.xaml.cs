@@ -877,11 +877,11 @@ namespace Suite.Controls
                     List<TagsEditor.DockableWindow.TDock> list = main.GetOpenedTDocks();
                     // Dirty tag documents must be saved before the import, since it may change
                     // them on disk; declining cancels the import.
-                    if (list.Any(f => f.View.Document.IsDirty))
+                    if (list.Any(f => f.TViewGrid.Document.IsDirty))
                     {
                         if (WPFHelpers.Dialogs.CustomMessageBox.Show(System.Windows.Window.GetWindow(this), ConfigSuite.Internationalization.StringTable.TView_ImportDataTypeXml_Confirm_Text, ConfigSuite.Internationalization.StringTable.TView_Import_Confirm_Caption, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {
-                            list.ForEach(x => x.View.Document.Save());
+                            list.ForEach(x => x.TViewGrid.Document.Save());
                         }
                         else
                         {
@@ -899,7 +899,7 @@ namespace Suite.Controls
                     }
                     var modifiedDocuments = TagsEditor.XmlPlcOpenImporter.ImportDataTypes(openFileDialog.FileName);
                     // Every open tag view is given the list of documents the import changed.
-                    list.ForEach(x => x.View.ExitGroupMonitoring(modifiedDocuments));
+                    list.ForEach(x => x.TViewGrid.ExitGroupMonitoring(modifiedDocuments));
                 }
             }
         }

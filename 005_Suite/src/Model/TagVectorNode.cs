@@ -124,7 +124,7 @@ namespace Model
                     else
                     {
                         AbstractVector dynamicVector = TagManager.GetDynamicVector(name);
-                        VectorIndexBase sample = dynamicVector.getSample();
+                        AbstractTypeString sample = dynamicVector.getSample();
 						result = sample.StringType;
                     }
                 }

@@ -124,7 +124,7 @@ namespace Workspace
                     {
                         var rbsEditor = document.Editor as RuleBasedSystemEditor.RBSEditor;
                         if (rbsEditor != null)
-                            rbsEditor.UpdateEditorIcon((Kernel.Helpers.RbsTypes)rbsDocument.Type);
+                            rbsEditor.UpdateEditorIcon((RuleBasedSystemEditor.RbsTypes)rbsDocument.Type);
                     }
                     dockableContent.EditorIcon = document.Editor.EditorIconUri;
                     AssignTooltip(dockableContent, document);
@@ -147,7 +147,7 @@ namespace Workspace
             }
         }
 
-        internal static string BuildDocumentTooltip(Editors.IDocument document) => Editors.DocumentTitle.BuildTooltip(document);
+        internal static string BuildDocumentTooltip(Editors.IDocument document) => document.Path.Replace("\\", "/");
 
         private static void AssignTooltip(AvalonDock.ManagedContent content, Editors.IDocument document)
         {

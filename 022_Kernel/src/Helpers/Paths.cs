@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 
 namespace Kernel.Helpers
 {
-    public abstract class Paths
+    public abstract partial class Paths
     {
         public const string PROJECT_EXT = "prj";
 

@@ -1,0 +1,53 @@
+using System.IO;
+using Editors;
+
+namespace Suite
+{
+    /// <summary>
+    /// The members of IViewContainer that the project and logical trees call (open a document in the editor the tree
+    /// node names, delete a document) and no piece of Main held, written from those callers.
+    /// </summary>
+    public partial class Main
+    {
+        /// <summary>
+        /// OpenView(path) with the editor given by the caller (a folder document, a device, the symbol library) instead
+        /// of the one registered for the extension: an open view is brought to the front and null is returned.
+        /// </summary>
+        public IView OpenView(string path, IEditor editor)
+        {
+            IView view = IsViewOpened(path);
+            if (view != null)
+            {
+                Activate(view);
+                return null;
+            }
+
+            view = editor?.CreateView(path);
+            if (view != null)
+                Add(view);
+            return view;
+        }
+
+        /// <summary>
+        /// Closes the document's view (false when its document refuses to close) and deletes the document: the
+        /// editor clears what points at it (AbstractEditor.DeleteDocument), then the file goes.
+        /// </summary>
+        public bool DeleteViewDocument(string path)
+        {
+            IView view = IsViewOpened(path);
+            if (view != null)
+            {
+                if (view.Document != null && !view.Document.Close())
+                    return false;
+                (view as AvalonDock.ManagedContent)?.Close();
+            }
+
+            IEditor editor;
+            if (Editors.TryGetValue(Path.GetExtension(path).ToUpper(), out editor))
+                (editor as AbstractEditor)?.DeleteDocument(path);
+            if (File.Exists(path))
+                File.Delete(path);
+            return true;
+        }
+    }
+}

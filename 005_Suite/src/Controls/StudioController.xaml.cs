@@ -175,10 +175,12 @@ namespace Suite.Controls
                         return;
                     }
                 }
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
                 else if (editor is MLEditor)
                 {
                     docNode.UpdateMLIcon(sPath);
                 }
+#endif
 
                 curNode.Items.Add(docNode);
                 curNode.Items.Refresh();

@@ -41,12 +41,14 @@ namespace Suite.Controls
             bool flag = false;
             // A machine learning editor is validated through a new rule-based editor, and the flag
             // tells the tree that this substitution was made.
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
             if (Editor is MachineLearningEditor.MLEditor)
             {
                 rbsEditor = new RuleBasedSystemEditor.RBSEditor();
                 flag = true;
             }
             else
+#endif
             {
                 rbsEditor = Editor as RuleBasedSystemEditor.RBSEditor;
             }

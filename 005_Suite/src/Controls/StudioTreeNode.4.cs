@@ -81,6 +81,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         }
     }
 
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
     public void UpdateMLIcon(string nodePath)
     {
         MachineLearningEditor.MLDocument? document;
@@ -126,6 +127,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         PropertyChangedEventArgs e = new("Icon");
         propertyChanged.Invoke(this, e);
     }
+#endif
 
     #endregion StudioTreeNodeMethods_Private
 

@@ -88,7 +88,7 @@ namespace Suite.Controls
         if (!isDocumentNode || editor == null)
           return OGG8MMyIlib;
 
-        if (editor is ReportV2Editor.RptEditor || OGG8MMyIlib == "Reports")
+        if (editor is ReportEditor.RepEditor || OGG8MMyIlib == "Reports")
           return StringTable.Main_Reports_Label;
         if (editor is TunnelingEditor.TunEditor || OGG8MMyIlib == "Tunneling")
           return StringTable.Main_Tunneling_Label;
@@ -96,8 +96,10 @@ namespace Suite.Controls
             || OGG8MMyIlib == "Rule Based System"
             || OGG8MMyIlib == "RuleBasedSystem")
           return StringTable.DisplayName_RuleBasedSystem;
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
         if (editor is MachineLearningEditor.MLEditor || OGG8MMyIlib == "Machine Learning")
           return StringTable.DisplayName_MachineLearningDocument;
+#endif
         return OGG8MMyIlib;
       }
       set

@@ -37,6 +37,7 @@ using WPFHelpers;
 using WPFHelpers.Controls;
 using WPFHelpers.Dialogs;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
+using MockHelper = WPFHelpers.MockHelper;
 
 namespace Suite.Controls
 {

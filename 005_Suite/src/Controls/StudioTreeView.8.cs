@@ -177,6 +177,7 @@ namespace Suite.Controls
 #endif
       #endregion
       #region machinelearning
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
       private void NewMachineLearningDocument()
       {
          var mlEditor = SelectedNode?.Editor as MachineLearningEditor.MLEditor;
@@ -216,6 +217,7 @@ namespace Suite.Controls
       }
 
 
+#endif
       #endregion
 
       #endregion

@@ -15,6 +15,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ReportEditor.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -187,7 +188,7 @@ namespace Suite.Controls
             // while the task runs.
             var documentPath = SelectedNode.Path;
 
-            var enumerator = ((Main)_container).dockManager.Documents.GetEnumerator();
+            var enumerator = ((Main)_container).dockManager.DockableContents.GetEnumerator();
 
             try
             {
@@ -286,7 +287,7 @@ namespace Suite.Controls
                 string errMsg = String.Format(StringTable.ErrorHTMLProcess, e.Message);
 
                 MessageData messageData = new MessageData(errMsg, document == null ? "" : document.Name,
-                    document?.FullName?.Replace('/', Path.DirectorySeparatorChar), null, document?.Folder, document?.GetEditorReference())
+                    document?.FullName?.Replace('/', Path.DirectorySeparatorChar), document?.Folder, document?.GetEditorReference())
                 {m_sExceptionMessage = e.Message, m_sExceptionStackTrace = e.StackTrace};
 
                 Logger.Log(LogLevel.MessageSeverity.error, messageData);

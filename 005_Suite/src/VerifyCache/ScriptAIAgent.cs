@@ -124,7 +124,7 @@ namespace VerifyCache
 
             return new FileVerification
             {
-                FolderPath = document?.DocDirectory ?? string.Empty,
+                AbsolutePath = document?.DocDirectory ?? string.Empty,
                 RelativePath = normalizedRelativePath,
                 Checksum = BuildFileSignature(GetDocumentPath(document, normalizedRelativePath)),
                 ErrorMessage = codeText ?? string.Empty,

@@ -58,3 +58,22 @@ namespace Suite.Controls
         }
     }
 }
+
+namespace Suite.Controls
+{
+    public partial class StudioTreeView
+    {
+        // The forms with isML that the rename and delete callers use (StudioTreeNode.10, StudioTreeView.4; the left-out
+        // StudioTreeView.7.cs held them over a CanChangeRuleNode overload no part declares): isML marks a machine
+        // learning node, whose editor no part declares, so the rules are checked as for any rule node.
+        public bool CanRenameRule(RuleBasedSystemEditor.RBSEditor rbsEditor, string oldPath, string newName, bool isML)
+        {
+            return CanRenameRule(rbsEditor, oldPath, newName);
+        }
+
+        private bool CanDeleteRule(RuleBasedSystemEditor.RBSEditor rbsEditor, string path, bool isML)
+        {
+            return CanDeleteRule(rbsEditor, path);
+        }
+    }
+}

@@ -1,9 +1,16 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
 using Graphics;
+using Graphics.DockableWindows;
+using ConfigSuite.Internationalization;
+using ConfigSuite.ProjectSettings;
+using Kernel.Helpers;
+using WPFHelpers.Dialogs;
 using ReportEditor.Utils;
 
 namespace Suite.Controls
@@ -23,8 +30,34 @@ namespace Suite.Controls
             if (SelectedNode == null || !(SelectedNode.Editor is GEditor) || !Directory.Exists(SelectedNode.Path))
                 return;
 
-            string[] files = Directory.GetFiles(SelectedNode.Path, "*." + SelectedNode.Editor.Extention, SearchOption.AllDirectories);
-            bool isUserObjectValue = SelectedNode.IsUserObjectEditor;
+            bool isUserObject = SelectedNode.IsUserObjectEditor;
+            SaveHTMLDocuments(Directory.GetFiles(SelectedNode.Path, "*." + SelectedNode.Editor.Extention, SearchOption.AllDirectories)
+                .Select(file => (file, isUserObject)).ToList());
+        }
+
+        /// <summary>The project's screens as HTML (Main's save-all-for-web command, Main.Commands).</summary>
+        private void SaveHTMLAllDocs_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            string folder = new GEditor().Path;
+            if (!isSavingHTMLDocs && Directory.Exists(folder))
+                SaveHTMLDocuments(Directory.GetFiles(folder, "*.gra", SearchOption.AllDirectories).Select(file => (file, false)).ToList());
+        }
+
+        /// <summary>The open screens and user objects as HTML (Main's save-all-for-web of the open documents).</summary>
+        private void SaveHTMLAllOpenDocs_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            var docks = ((Main)_container).dockManager.DockableContents;
+            if (!isSavingHTMLDocs && docks != null)
+                SaveHTMLDocuments(docks.OfType<GraphicsDock>().Select(dock => dock.Document as GDocument).Where(doc => doc != null)
+                    .Select(doc => (doc.Path, doc.IsUserObject)).ToList());
+        }
+
+        /// <summary>
+        /// Runs SaveHTMLDocument for each document, one after the other, on the STA scheduler as
+        /// SaveHTMLDocument_Executed does for one; a cancel stops between documents.
+        /// </summary>
+        private void SaveHTMLDocuments(List<(string path, bool isUserObject)> documents)
+        {
             isSavingHTMLDocs = true;
             if (tokenSource != null)
                 tokenSource.Cancel();
@@ -34,13 +67,38 @@ namespace Suite.Controls
             var scheduler = new StaTaskScheduler(4);
             Task.Factory.StartNew(() =>
             {
-                foreach (string file in files)
+                foreach (var document in documents)
                 {
                     if (token.IsCancellationRequested)
                         break;
-                    SaveHTMLDocument(file, isUserObjectValue);
+                    SaveHTMLDocument(document.path, document.isUserObject);
                 }
             }, token, TaskCreationOptions.None, scheduler);
+        }
+
+        /// <summary>
+        /// Imports function libraries into the selected function library folder: the library's own import dialog, as
+        /// the library view's Import opens it (FunctionLibraryView.Import) for its document's folder.
+        /// </summary>
+        private void ImportLibDocuments_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedNode == null)
+                return;
+            var importDialog = new FunctionLibrary.Dialogs.ImportFunctionLib { SelectedPathNode = SelectedNode.Path, Owner = Window.GetWindow(this) };
+            if (importDialog.Owner != null)
+                importDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            if (importDialog.ShowDialog() == true)
+            {
+                CustomMessageBox.Show(StringTable.ImportFunctionLibrary_Success_Message, StringTable.ImportFunctionLibrary_Success_Message,
+                    MessageBoxButton.OK, MessageBoxImage.Information);
+                Logger.Log(LogLevel.MessageSeverity.INFOS, StringTable.ImportFunctionLibrary_Success_Message);
+            }
+        }
+
+        /// <summary>Exports the selected function library document through its view's Export (FunctionLibraryView).</summary>
+        private void ExportLibDocument_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            (SelectedNode?.OpenView() as FunctionLibrary.FunctionLibraryView)?.Export();
         }
 
         /// <summary>

@@ -135,3 +135,45 @@ namespace Suite.Controls
         }
     }
 }
+
+namespace Suite.Controls
+{
+    public partial class StudioTreeView
+    {
+        /// <summary>The project's root node, on which Main registers its project and splash handlers (Main.4).</summary>
+        public StudioTreeNode ReturnRoot()
+        {
+            return _root;
+        }
+
+        /// <summary>
+        /// An editor's node under the project's root (Main.AddEditor, as the logical tree's Insert does), its folders
+        /// and documents read below it (StudioTreeNode.Init); the drivers' editor's place is kept (driveNodePosition).
+        /// </summary>
+        public void Insert(Editors.IEditor editor)
+        {
+            if (_root == null)
+                return;
+            StudioTreeNode node = new StudioTreeNode(editor.Name, editor, true);
+            if (editor is DriverEditor.DriverEditor)
+                driveNodePosition = _root.Items.Count;
+            _root.Items.Add(node);
+            node.Init();
+        }
+
+        /// <summary>
+        /// Reads the user objects (templates) again after their security changed (Main's template security dialog), so
+        /// their nodes show whether they are locked.
+        /// </summary>
+        public void RefreshTemplates()
+        {
+            if (_root == null)
+                return;
+            foreach (StudioTreeNode node in _root.Items.OfType<StudioTreeNode>().Where(n => n.Editor is GEditor gEditor && gEditor.IsUserObject).ToList())
+            {
+                node.Items.Clear();
+                node.Init();
+            }
+        }
+    }
+}

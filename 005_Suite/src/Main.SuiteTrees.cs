@@ -34,13 +34,13 @@ namespace Suite
         /// </summary>
         public bool DeleteViewDocument(string path)
         {
+            // A docked view is closed as its tab is (OnDocumentClosing closes the document, asking first for a dirty
+            // one; a cancel there throws to the caller); another view's document is closed directly.
             IView view = IsViewOpened(path);
-            if (view != null)
-            {
-                if (view.Document != null && !view.Document.Close())
-                    return false;
-                (view as AvalonDock.ManagedContent)?.Close();
-            }
+            if (view is AvalonDock.ManagedContent content)
+                content.Close();
+            else if (view?.Document != null && !view.Document.Close())
+                return false;
 
             IEditor editor;
             if (Editors.TryGetValue(Path.GetExtension(path).ToUpper(), out editor))

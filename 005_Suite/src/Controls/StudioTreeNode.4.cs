@@ -3,6 +3,7 @@ using Editors;
 using Kernel;
 using Kernel.Exceptions;
 using Kernel.Helpers;
+using RuleBasedSystemEditor;
 
 using System;
 using System.ComponentModel;
@@ -80,6 +81,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         }
     }
 
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
     public void UpdateMLIcon(string nodePath)
     {
         MachineLearningEditor.MLDocument? document;
@@ -125,6 +127,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         PropertyChangedEventArgs e = new("Icon");
         propertyChanged.Invoke(this, e);
     }
+#endif
 
     #endregion StudioTreeNodeMethods_Private
 

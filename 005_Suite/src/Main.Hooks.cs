@@ -10,9 +10,12 @@ using System.Windows.Input;
 using AvalonDock;
 using ConfigSuite.Internationalization;
 using Editors;
+using Graphics;
+using Graphics.DockableWindows;
 using Kernel.Helpers;
 using Kernel.Logic;
 using Kernel.Tag;
+using Suite.Dialogs;
 using WPFHelpers.Dialogs;
 
 namespace Suite
@@ -199,6 +202,117 @@ namespace Suite
         /// </summary>
         private void CheckInfoSendRegister()
         {
+        }
+
+        #endregion
+
+        #region timers and watchers
+
+        /// <summary>
+        /// The ribbon's font boxes get their lists (FontFamilyCollection and CommonlyUsedFontSizes, Main.3.cs), which
+        /// nothing else hands them.
+        /// </summary>
+        private void InitDictionaries()
+        {
+            cmbFontFamily.ItemsSource = FontFamilyCollection;
+            cmbFontSize.ItemsSource = CommonlyUsedFontSizes;
+        }
+
+        /// <summary>SplashCloseTimer's tick (off the UI thread): a splash still shown once no project is loading closes.</summary>
+        private void UpdateVRTNavigationBar(object state)
+        {
+            if (IsSplashShown && !HasPendingChanges)
+                StopSplash();
+        }
+
+        /// <summary>
+        /// TagRefreshTimer's tick: the tags files deleted and not created again since (PendingTagFiles, Main.2.cs) lose
+        /// their tag manager and their alarms, as a tags document closed after its file went (OnDocumentClosing).
+        /// </summary>
+        private void UpdateVrtTreeViewSearchForDeletedNodes(object state)
+        {
+            List<string> deleted;
+            lock (PendingTagFiles)
+            {
+                deleted = PendingTagFiles.Where(path => !File.Exists(path)).ToList();
+                PendingTagFiles.RemoveAll(deleted.Contains);
+            }
+            foreach (string path in deleted)
+            {
+                TagManager.RemoveManagersToSave(path);
+                AlarmsEditor.Util.AlarmsUtil.RemoveAlarmDocument(path);
+            }
+        }
+
+        /// <summary>The polling tick while the runtime runs (RunOnDispatcher): the ribbon asks its commands again (Run, Stop).</summary>
+        private void ApplyDispatchedChanges()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>At the window's start: a runtime already running from the install folder is the studio's (IsRunning).</summary>
+        private void RefreshRunningAppsStatus()
+        {
+            if (RuntimeProcess == null)
+                RuntimeProcess = Process.GetProcessesByName("RunTime").FirstOrDefault(process => !process.HasExited
+                    && process.MainModule.FileName.Equals(Paths.AppendInstallPath("RunTime.exe")));
+        }
+
+        // The project's graphics pages by full path, kept on the window's thread (Main.2.cs drops a deleted page).
+        private readonly GraphicsPages Wallpaper = new GraphicsPages();
+
+        private sealed class GraphicsPages : System.Windows.Threading.DispatcherObject
+        {
+            public readonly List<string> GraphicsList = new List<string>();
+        }
+
+        /// <summary>A page or template renamed: the open screens build their scripts' structure anew.</summary>
+        private void RefreshGraphicSceneVariables()
+        {
+            foreach (IView view in dockManager.DockableContents.OfType<GraphicsDock>())
+                (view.Document as GDocument)?.UpdateCsToJsStructure();
+        }
+
+        #endregion
+
+        #region documents
+
+        /// <summary>The recent project chosen: it opens as any project does (OnProjectOpenRequested).</summary>
+        private void OpenProjectSuite(string project)
+        {
+            InitializeProject(project, false);
+        }
+
+        /// <summary>
+        /// A user object among the product's system templates (StudioTreeNode.IsSystemTemplate) is not saved from a
+        /// project.
+        /// </summary>
+        private bool SkipUserObjectSave()
+        {
+            return ActiveView?.Document != null && ActiveView.Document.Path.StartsWith(Paths.SystemTemplatesPath + "\\");
+        }
+
+        /// <summary>The page the dock shows, written as HTML to the project's web folder (its save with HTML on).</summary>
+        public void HTMLFileSave(DockableContent dock)
+        {
+            GDocument document = (GDocument)((IView)dock).Document;
+            document.SaveHTML();
+            Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.INFO, string.Format(StringTable.HTMLFileSaveSuccessfully, document.FullNameDocument));
+        }
+
+        /// <summary>A tags document asks before renamed tags are replaced in the project: one replace at a time.</summary>
+        private bool Document_CanReplaceTags()
+        {
+            return !IsReplacingTags;
+        }
+
+        /// <summary>The renamed tags (old name, new name) go through the project's documents in the replace dialog.</summary>
+        private void Document_ReplaceTags(Dictionary<string, string> tagsToReplace)
+        {
+            IsReplacingTags = true;
+            ReplaceTagsDialog = new ReplaceTagsProgressDialog(dockManager, Editors, tagsToReplace) { Owner = this };
+            ReplaceTagsDialog.Closed += (sender, e) => { ReplaceTagsDialog = null; IsReplacingTags = false; };
+            ReplaceTagsDialog.Show();
         }
 
         #endregion

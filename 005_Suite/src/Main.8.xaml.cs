@@ -117,7 +117,7 @@ namespace Suite
                     treeViewDock.Tree.Dispatcher.BeginInvoke(new Action(
                     () =>
                     {
-                        MyTree.Tree.AddRemoveProjectFile(e.FullPath, VisibilityEnum.always, true);
+                        MyTree.DocCreated(e.FullPath);
                     }
                     ));
 

@@ -163,7 +163,7 @@ namespace Suite
         }
 
         /// <summary>The runtime the studio started runs until it exits.</summary>
-        private bool IsRunning
+        internal static bool IsRunning
         {
             get { return RuntimeProcess != null && !RuntimeProcess.HasExited; }
         }

@@ -179,7 +179,7 @@ namespace Suite
         }
 
         /// <summary>A function library validating its documents: the validation's progress bar follows it.</summary>
-        private void UpdateValidating_Event(string documentName, int count, bool ended)
+        internal void UpdateValidating_Event(string documentName, int count, bool ended)
         {
             Dispatcher.Invoke(new Action(() =>
             {

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using AvalonDock;
 using ConfigSuite.Internationalization;
+using ConfigSuite.ProjectSettings;
 using Editors;
 using Graphics;
 using Graphics.DockableWindows;
@@ -313,6 +314,32 @@ namespace Suite
             ReplaceTagsDialog = new ReplaceTagsProgressDialog(dockManager, Editors, tagsToReplace) { Owner = this };
             ReplaceTagsDialog.Closed += (sender, e) => { ReplaceTagsDialog = null; IsReplacingTags = false; };
             ReplaceTagsDialog.Show();
+        }
+
+        #endregion
+        #region written for the trees (StudioTreeNode.7, StudioTreeView.2.2)
+
+        /// <summary>
+        /// An opened library document's reserved words changed (StudioTreeNode.7 registers it); nothing in the code says
+        /// what the studio did with them, so it does nothing.
+        /// </summary>
+        internal void Document_UpdateReservedWordsEnvet(object sender, Dictionary<ReservedWordsErrors, List<string>> reservedWords)
+        {
+        }
+
+        /// <summary>
+        /// A document's protection changes only while the project's engineering password hash holds, the check
+        /// ConfigureEngineeringAccess makes before its dialog.
+        /// </summary>
+        internal bool ValidateEngineeringPassword(IDocument document, bool hasPassword)
+        {
+            return ProjectSettingsHandler.ValidateHashCode();
+        }
+
+        /// <summary>A page saved under a name (Main.3): the tree reads its templates and library entries again.</summary>
+        private void RefreshLibraryMenu(string document)
+        {
+            MyTree.RefreshTemplates();
         }
 
         #endregion

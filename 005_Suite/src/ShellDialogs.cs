@@ -7,6 +7,7 @@ using ConfigSuite.Internationalization;
 using ConfigSuite.ProjectSettings;
 using Editors;
 using Kernel.Helpers;
+using ConfigSuite.Security;
 using Suite.Controls;
 
 // The dialogs and helpers that Main opens and that no file declared, written in their plainest working form from Main's
@@ -74,23 +75,6 @@ namespace Suite
         protected override bool Accept()
         {
             InitialUserNewName = name.Text == ProjectSettingsHandler.InitialUser ? "" : name.Text;
-            return true;
-        }
-    }
-
-    /// <summary>The engineering access password of the project (ProjectSettingsHandler.EngineeringAccessPassword).</summary>
-    public class AccessEngineeringConfigDlg : ShellDialog
-    {
-        private readonly PasswordBox password = new PasswordBox { MinWidth = 300 };
-
-        public AccessEngineeringConfigDlg(bool isLogin) : base(StringTable.Password)
-        {
-            Body.Children.Add(password);
-        }
-
-        protected override bool Accept()
-        {
-            ProjectSettingsHandler.EngineeringAccessPassword = password.Password;
             return true;
         }
     }
@@ -257,6 +241,37 @@ namespace LicenseRegister
             Title = "License";
             SizeToContent = SizeToContent.WidthAndHeight;
             Content = new TextBlock { Text = "Registration is not available in this build.", Margin = new Thickness(20) };
+        }
+    }
+}
+
+namespace Suite.Dialogs
+{
+    /// <summary>
+    /// The engineering access password: a new one for the project (ProjectSettingsHandler.EngineeringAccessPassword), or
+    /// with isLogin the one a document is protected with (GetPasswordHash); either in the form the project keeps it in.
+    /// </summary>
+    public class AccessEngineeringConfigDlg : ShellDialog
+    {
+        private readonly PasswordBox password = new PasswordBox { MinWidth = 300 };
+        private readonly bool isLogin;
+
+        public AccessEngineeringConfigDlg(bool isLogin) : base(StringTable.Password)
+        {
+            this.isLogin = isLogin;
+            Body.Children.Add(password);
+        }
+
+        public string GetPasswordHash()
+        {
+            return PermissionConfig._crypt.Encrypt(password.Password);
+        }
+
+        protected override bool Accept()
+        {
+            if (!isLogin)
+                ProjectSettingsHandler.EngineeringAccessPassword = GetPasswordHash();
+            return true;
         }
     }
 }

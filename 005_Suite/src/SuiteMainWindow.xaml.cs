@@ -68,7 +68,7 @@ namespace Suite
                 TagsClient = new TagsClientEngine(TagEventType.TagConfigured);
             }
 
-            bool d = this.IsRunning;
+            bool d = IsRunning;
 
             if (d)
             {

@@ -549,7 +549,7 @@ namespace Suite
                             {
                                 // RBS documents update the editor icon for their rule type before
                                 // the icon is read on the next line.
-                                rbs.UpdateEditorIcon((RuleBasedSystemEditor.RbsTypes)rdoc.Type);
+                                rbs.UpdateEditorIcon((RbsTypes)rdoc.Type);
                             }
                         }
                         dcShellWindowAnchorable.EditorIcon = doc.Editor.EditorIconUri;

@@ -36,21 +36,10 @@ namespace Suite
         /// </summary>
         public IView OpenView(string path)
         {
-            IView view = IsViewOpened(path);
-            if (view != null)
-            {
-                Activate(view);
-                return null;
-            }
-
-            IEditor editor;
-            if (string.IsNullOrEmpty(path) || !Editors.TryGetValue(Path.GetExtension(path).ToUpper(), out editor))
-                return null;
-
-            view = editor.CreateView(path);
-            if (view != null)
-                Add(view);
-            return view;
+            IEditor editor = null;
+            if (!string.IsNullOrEmpty(path))
+                Editors.TryGetValue(Path.GetExtension(path).ToUpper(), out editor);
+            return OpenView(path, editor);
         }
 
         private void OpenViewHandler(string path)

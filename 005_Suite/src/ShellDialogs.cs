@@ -12,7 +12,8 @@ using Suite.Controls;
 
 // The dialogs and helpers that Main opens and that no file declared, written in their plainest working form from Main's
 // calls (Main.2.cs, Main.2.xaml.cs, Main.4.xaml.cs, Main.8.xaml.cs, Main.9.xaml.cs, SuiteMainWindow.xaml.cs): a code-built
-// window each, with the members the calls name.
+// window each, with the members the calls name. DemoDownloader and LicenseRegister.MainWindow are stand-ins for the
+// maker's download and registration services: they download and register nothing.
 namespace Suite
 {
     /// <summary>A code-built dialog: a content above an OK and a Cancel button; OK runs Accept and closes with true.</summary>

@@ -124,7 +124,7 @@ namespace Workspace
                     {
                         var rbsEditor = document.Editor as RuleBasedSystemEditor.RBSEditor;
                         if (rbsEditor != null)
-                            rbsEditor.UpdateEditorIcon((RuleBasedSystemEditor.RbsTypes)rbsDocument.Type);
+                            rbsEditor.UpdateEditorIcon((Kernel.Helpers.RbsTypes)rbsDocument.Type);
                     }
                     dockableContent.EditorIcon = document.Editor.EditorIconUri;
                     AssignTooltip(dockableContent, document);

@@ -1,12 +1,15 @@
 namespace Kernel.Helpers
 {
     /// <summary>
-    /// The kind of rule document the studio creates (005 NewRbsFileDlg, StudioTreeView): a rule set or a rule, in the
-    /// order of RuleBasedSystemEditor.RbsTypes (RULESET, RULE) that DockLayoutController casts a document's Type to.
+    /// The kind of rule document: the rule-set editor's icon (045 RBSEditor.UpdateEditorIcon, from a document's Type:
+    /// RULESET, RULE, FACT) and the kind the studio creates (005 NewRbsFileDlg, StudioTreeView: RuleSet, Rule).
     /// </summary>
     public enum RbsTypes
     {
-        RuleSet,
-        Rule
+        RULESET,
+        RULE,
+        FACT,
+        RuleSet = RULESET,
+        Rule = RULE
     }
 }

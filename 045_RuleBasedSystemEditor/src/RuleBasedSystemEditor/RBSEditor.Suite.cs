@@ -3,15 +3,6 @@ namespace RuleBasedSystemEditor
     public partial class RBSEditor
     {
         /// <summary>
-        /// The studio's docking (005 DockLayoutController) names the document's type as Kernel's RbsTypes, whose
-        /// RuleSet and Rule stand in the order of this editor's RULESET and RULE.
-        /// </summary>
-        public void UpdateEditorIcon(Kernel.Helpers.RbsTypes type)
-        {
-            UpdateEditorIcon((RbsTypes)(int)type);
-        }
-
-        /// <summary>
         /// The tree's rule set that is not open (005 StudioTreeView.7 OpenRuleSets_Click, given the folder's path and
         /// name without ".rbs"): its rule set document is created when absent, type 0 and status 0 as the tree creates
         /// a rule set (StudioTreeView.2.2).

@@ -27,14 +27,6 @@ namespace RuleBasedSystemEditor
         BS_TYPE_OPERATOR = LogicalOperators
     }
 
-    /// <summary>The kind of document whose icon the editor shows (RBSEditor.EditorIconUri).</summary>
-    public enum RbsTypes
-    {
-        RULESET,
-        RULE,
-        FACT
-    }
-
     public partial class RBSDocument
     {
         /// <summary>A rule document's status changed (RbsUpdateStatusEvent): its path and its status.</summary>

@@ -9,13 +9,14 @@ namespace WPFHelpers
     /// </summary>
     public static class Res
     {
-        /// <summary>The pack URI of the resource at path in the given assembly (the studio's, Suite, by default).</summary>
+        /// <summary>The pack URI of the resource at path in the given assembly (the studio's, Suite, by default;
+        /// null names the running program's own assembly).</summary>
         public static Uri GetBmpPackedImageUri(string path, string assembly = "Suite")
         {
             string resource = path.Replace('\\', '/');
             if (!resource.StartsWith("/"))
                 resource = "/" + resource;
-            return new Uri("pack://application:,,,/" + assembly + ";component" + resource, UriKind.Absolute);
+            return new Uri("pack://application:,,," + (assembly == null ? "" : "/" + assembly + ";component") + resource, UriKind.Absolute);
         }
 
         /// <summary>The image of the resource at path in the given assembly, loaded at once.</summary>

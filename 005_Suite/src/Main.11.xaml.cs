@@ -656,7 +656,8 @@ namespace Suite
 
             // Picking an entry from the recent-files list in the application menu is routed
             // through this event.
-            lstRecentItems.MostRecentFileSelected += OnRecentFileSelected;
+            lstRecentItems.MostRecentFileSelected += RecentOpen_MostRecentFileSelected;
+            lstRecentItems.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding("RecentFiles") { Source = this });
 
             ApplicationMenuCommand.Executed += NoOpExecutedHandler;
 

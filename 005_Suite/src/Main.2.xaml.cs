@@ -111,7 +111,7 @@ namespace Suite
 			TView.CanSaveDataTypeEvent += TView_CanSaveDataTypeEvent;
 			TView.AlarmViewGridVisibilityChanged += OnAlarmViewGridVisibilityChanged;
 			GView.ClearReferenceEvent += Main_ClearReferenceControl;
-			StudioTreeView.OpenProjectEvent += OnProjectOpenRequested;
+			StudioTreeView.OpenProjectEvent += MyTree_FileSelected;
 			AbstractDocument.RegisterRenameDocument(OnDocumentRenamed);
 			treeViewDock = new TreeViewDock();
 			DockableContent.DockStateChangedEvent += TDock_DockStateChanged;

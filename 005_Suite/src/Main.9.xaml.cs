@@ -82,10 +82,8 @@ namespace Suite
         #region RecentFilesMethods
         private void RecentOpen_MostRecentFileSelected(object sender, MostRecentFileSelectedEventArgs e)
         {
-            // The path comes from the LastProject setting, not from the clicked item, and it is
-            // opened before the running and close checks below.
+            // The open project's folder (LastProject) is kept as the folder last opened; the chosen one opens below.
             string lastProjectDirPath = Configuration.Config.GetConfigurationValue("LastProject");
-            OpenProjectSuite(lastProjectDirPath);
             Configuration.Config.SetConfigurationValue("LastProjectDirOpened", string.IsNullOrEmpty(lastProjectDirPath) ? "" : System.IO.Path.GetDirectoryName(lastProjectDirPath));
             UIExtensions.Refresh(this);
             // A running engine must be stopped before another project loads. Answering No leaves

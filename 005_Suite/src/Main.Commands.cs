@@ -176,7 +176,7 @@ namespace Suite
             NewProject dialog = new NewProject { Owner = this };
             if (dialog.ShowDialog() != true || !CloseProject())
                 return;
-            string folder = dialog.CreateSubfolder ? Path.Combine(dialog.Path, dialog.ProjName) : dialog.Path;
+            string folder = dialog.Path;
             Directory.CreateDirectory(folder);
             string project = Path.Combine(folder, dialog.ProjName + ".prj");
             ProjectSettingsHandler.newProjectSettings(project);
@@ -205,12 +205,12 @@ namespace Suite
             public ManagedContent Content;
         }
 
-        /// <summary>Saves the document of a pane that shows one.</summary>
+        /// <summary>Saves the document of a pane that shows one, through its view (which hands its rows to the document).</summary>
         private void dockManager_String3(ManagedContent content)
         {
             IView view = content as IView;
-            if (view != null && view.Document is AbstractDocument document)
-                document.Save();
+            if (view != null && view.Document is AbstractDocument)
+                view.MenuCommand("Save");
         }
 
         private void SaveDockableContents(List<DockableContent> contents)

@@ -278,12 +278,6 @@ namespace Suite
 
         #region documents
 
-        /// <summary>The recent project chosen: it opens as any project does (OnProjectOpenRequested).</summary>
-        private void OpenProjectSuite(string project)
-        {
-            InitializeProject(project, false);
-        }
-
         /// <summary>
         /// A user object among the product's system templates (StudioTreeNode.IsSystemTemplate) is not saved from a
         /// project.

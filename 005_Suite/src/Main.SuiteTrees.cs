@@ -29,6 +29,18 @@ namespace Suite
         }
 
         /// <summary>
+        /// "Open" on a project tree node that is no document (an editor or a folder, StudioTreeView.OpenProjectEvent):
+        /// the node's document (a device's channel) is opened or created with its editor and shown.
+        /// </summary>
+        private void MyTree_FileSelected(object sender, System.Windows.RoutedEventArgs args)
+        {
+            Suite.Controls.StudioTreeNode node = MyTree.SelectedItem as Suite.Controls.StudioTreeNode;
+            IDocument document = node?.OpenDocument();
+            if (document != null)
+                OpenView(document.Path, document.Editor ?? node.Editor);
+        }
+
+        /// <summary>
         /// Closes the document's view (false when its document refuses to close) and deletes the document: the
         /// editor clears what points at it (AbstractEditor.DeleteDocument), then the file goes.
         /// </summary>

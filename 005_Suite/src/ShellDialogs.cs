@@ -271,7 +271,7 @@ namespace Suite.Dialogs
         protected override bool Accept()
         {
             if (!isLogin)
-                ProjectSettingsHandler.EngineeringAccessPassword = GetPasswordHash();
+                ProjectSettingsHandler.EngineeringAccessPassword = PermissionConfig._crypt.Encrypt("ADISRASV" + password.Password);
             return true;
         }
     }

@@ -8,13 +8,11 @@ namespace Suite.Controls
 {
     /// <summary>
     /// Members of the project tree that its pieces call and no piece declares, written from their callers: the lookup
-    /// of a node by its project path, the name of a new folder, the "New" folder command (MyCommand), the node of the
+    /// of a node by its project path, the name of a new folder, the "New" document command (MyCommand), the node of the
     /// drivers' branch that is selected, and the selection of a node.
     /// </summary>
     public partial class StudioTreeView
     {
-        private const string NewFolderName = "New Folder";
-
         /// <summary>Called with each document node added or removed (StudioController); nothing sets it.</summary>
         private Action<StudioTreeNode> docNodeCallback;
 
@@ -102,10 +100,14 @@ namespace Suite.Controls
             return name;
         }
 
-        /// <summary>The "New" entry of a folder's menu (MyCommand): a new folder under the selected node, named by the user.</summary>
+        /// <summary>
+        /// The "New" entry of a folder's menu (MyCommand, shown as "New document", FolderMenu_Opened): a new document of
+        /// the node's editor in the selected folder (AbstractEditor.CreateDocument names it there), shown in its view.
+        /// </summary>
         private void NewFolder_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            CreateNewFolder(NewFolderName);
+            if (SelectedNode?.Editor != null && SelectedNode.IsFolder)
+                _container.OpenView(SelectedNode.Path + "\\", SelectedNode.Editor);
         }
 
         /// <summary>Selects a node of the tree and shows it.</summary>

@@ -134,7 +134,7 @@ namespace Suite.Controls
             DocDeletedHandler = new DocDeletedDelegate(DocDeleted);
 
             // Executing MyCommand with this tree in its route runs NewFolder_Click.
-            CommandBinding binding = new CommandBinding(MyCommand, this.NewFolder_Click);
+            CommandBinding binding = new CommandBinding(MyCommand, this.NewFolder_Click, this.NewDocumentContext_CanExecute);
             this.CommandBindings.Add(binding);
         }
         public static RoutedCommand MyCommand = new RoutedCommand();

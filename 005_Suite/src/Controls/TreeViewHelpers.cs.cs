@@ -150,9 +150,9 @@ namespace Suite.Controls
 
                 StudioTreeNode item = null;
 
-                // Defaults to the drive selection. When the tree itself raises the event, its own
-                // SelectedNode is used instead.
-                item = DriveSelectedNode;
+                // Defaults to the drive selection, else the tree's selection (a double-clicked node). When the tree
+                // itself raises the event, its own SelectedNode is used instead.
+                item = DriveSelectedNode ?? SelectedNode;
 
                 if (sender is StudioTreeView)
                     item = ((StudioTreeView)sender).SelectedNode;

@@ -374,13 +374,13 @@ namespace DriverEditor
 		}
 
 		/// <summary>
-		/// This writes the file straight away, without creating the folder or building the library,
-		/// and then marks the document as having a file.
+		/// This marks the document as having a file and writes it straight away, without asking for a
+		/// name, creating the folder or building the library.
 		/// </summary>
 		public void SaveForced()
 		{
-			base.Save();
 			HasFile = true;
+			base.Save();
 		}
 
 		public override void SaveFileDialog_FileOk(object sender, CancelEventArgs e)

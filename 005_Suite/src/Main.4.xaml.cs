@@ -417,6 +417,18 @@ namespace Suite
                 AddEditor(tagEditor, true);
                 AbstractEditor.SupportedServers.Add(tagEditor);
 
+                tagEditor = new OPCHDAClientEditor.OPCHDAEditor();
+                TunEditor.SupportedEditors.Add(tagEditor);
+
+                AddEditor(tagEditor, true);
+                AbstractEditor.SupportedServers.Add(tagEditor);
+
+                tagEditor = new VXLEditor.VXL_Editor();
+                TunEditor.SupportedEditors.Add(tagEditor);
+
+                AddEditor(tagEditor, true);
+                AbstractEditor.SupportedServers.Add(tagEditor);
+
                 UpdateSplash(6, StringTable.SplashDescr_LoadingTunn);
                 AddEditor(new TunnelingEditor.TunEditor(), true);
 
@@ -438,6 +450,7 @@ namespace Suite
 
                 UpdateSplash(5, StringTable.SplashDescr_LoadingLanguage);
                 AddEditor(new LanguageEditor.LanguageEditor(), true);
+                AddEditor(new SymbolLibraryEditor.SymbolLibraryEditor(), false);
 
                 LanguageDocument languageDocument = LanguageEditor.LanguageEditor.GetLanguageDocument();
                 Kernel.Helpers.LanguageHelper.IsLanguageEnabled = languageDocument != null ? languageDocument.IsLanguageEnabled : false;

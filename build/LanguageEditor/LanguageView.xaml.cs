@@ -127,6 +127,10 @@ namespace LanguageEditor
                 case "RemoveLanguage":
                     RemoveLanguage();
                     break;
+                case "Save":
+                case "SaveAll":
+                    document.Save();
+                    break;
             }
         }
 

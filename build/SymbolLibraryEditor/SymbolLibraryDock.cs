@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Controls;
+using System.Windows.Input;
 using AvalonDock;
 using Editors;
 using Kernel.Messages;
@@ -11,8 +12,11 @@ namespace SymbolLibraryEditor
     /// The library's pane in the studio: a tree of its categories with their symbols (file names without
     /// extension; the full path as tooltip).
     /// </summary>
-    public class SymbolLibraryDock : DockableContent, IView
+    public class SymbolLibraryDock : DockableContent, IView, ISelectable
     {
+        /// <summary>The studio's selection handler (Main.Add); the library selects nothing for the property grid.</summary>
+        public event MouseButtonEventHandler Selected;
+
         private SymbolLibraryDocument document;
         private readonly TreeView tree = new TreeView();
 

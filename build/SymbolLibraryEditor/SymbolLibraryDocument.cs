@@ -19,6 +19,13 @@ namespace SymbolLibraryEditor
             get { return categories; }
         }
 
+        /// <summary>Never dirty, though it has no file of its own (the studio marks such a document dirty, Main.Add).</summary>
+        public override bool IsDirty
+        {
+            get { return false; }
+            set { }
+        }
+
         /// <summary>Reads the categories and symbols of the library folder; a missing folder gives none.</summary>
         public void Load(string folder)
         {

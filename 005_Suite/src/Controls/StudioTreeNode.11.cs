@@ -520,11 +520,12 @@ namespace Suite.Controls
                     {
                         node.Icon = Res.LoadBmpPackedImage("/Icons/ImagesFolder.png");
                     }
-                    else if (this.nodeEditor is DriverEditor.DriverEditor && IsDriversSubFolder)
+                    else if ((this.nodeEditor is DriverEditor.DriverEditor && IsDriversSubFolder) || IsDriveViewFolder)
                     {
                         // IsDriversSubFolder is read on this node, not on the child. Every folder
-                        // inside a driver subfolder therefore becomes a device node with the
-                        // server icon.
+                        // inside a driver subfolder, or inside the Database, OPC DA and OPC UA
+                        // folders (their editors' own nodes), therefore becomes a device node with
+                        // the server icon.
                         node.Icon = Res.LoadBmpPackedImage("/images/server.png", "Suite");
                         node.IsDriverDevice = true;
                     }

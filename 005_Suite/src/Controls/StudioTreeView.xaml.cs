@@ -136,6 +136,7 @@ namespace Suite.Controls
             // Executing MyCommand with this tree in its route runs NewFolder_Click.
             CommandBinding binding = new CommandBinding(MyCommand, this.NewFolder_Click, this.NewDocumentContext_CanExecute);
             this.CommandBindings.Add(binding);
+            this.CommandBindings.Add(new CommandBinding(new RoutedCommand("Select", typeof(StudioTreeView)), this.CreateFolderDriver_Click));
         }
         public static RoutedCommand MyCommand = new RoutedCommand();
         #endregion

@@ -95,13 +95,22 @@ namespace FunctionLibrary
 
         /// <summary>
         /// Runs a command of the dock's menu (Save, SaveAs, SaveAll, Verify, ExportUserFunction,
-        /// ImportUserFunction) through HandleCommand on a worker; a command given while another one of
-        /// this view runs, and any other command, is ignored.
+        /// ImportUserFunction) through HandleCommand on a worker (the save of a library that has no file
+        /// yet as SaveAs, whose dialog HandleCommand opens on the UI thread); Undo and Redo run here; a
+        /// command given while another one of this view runs, and any other command, is ignored.
         /// </summary>
         public void MenuCommand(string cmd)
         {
+            if ((cmd == "Save" || cmd == "SaveAll") && currentDocument?.HasFile == false)
+                cmd = "SaveAs";
             switch (cmd)
             {
+                case "Undo":
+                    Undo();
+                    return;
+                case "Redo":
+                    Redo();
+                    return;
                 case "Save":
                 case "SaveAs":
                 case "SaveAll":

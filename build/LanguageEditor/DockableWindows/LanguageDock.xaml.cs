@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using Editors;
 using Kernel.Messages;
 
@@ -6,9 +7,12 @@ namespace LanguageEditor.DockableWindows
     /// <summary>
     /// The language document's pane in the studio, holding its LanguageView.
     /// </summary>
-    public partial class LanguageDock : AvalonDock.DockableContent, IView
+    public partial class LanguageDock : AvalonDock.DockableContent, IView, ISelectable
     {
         private LanguageView view;
+
+        /// <summary>The studio's selection handler (Main.Add); the language table selects nothing for the property grid.</summary>
+        public event MouseButtonEventHandler Selected;
 
         public LanguageDock()
         {

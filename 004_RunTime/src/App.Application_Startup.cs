@@ -76,7 +76,10 @@ namespace RunTime
             _engines.Add(new VXLEngine.VXLEngine());
             _engines.Add(new DatabaseEngine.DBEngine());
             _engines.Add(new SimulationEngine.SimEngine());
-            _engines.Add(new ScriptEngine.SEngine());
+            ScriptEngine.SEngine serviceEngine = new ScriptEngine.SEngine();
+            _engines.Add(serviceEngine);
+            // Services run by name: an event's service action, the web API and the gRPC Services service.
+            EventsEngine.AbstractEventEngine.RunService += serviceEngine.RunService;
             _engines.Add(new RecipeEngine.RecipeEngine());
             _engines.Add(new TunnelingEngine.TunnelingEngine());
             _engines.Add(new RuleBasedSystemEngine.RbsEngine());

@@ -32,6 +32,7 @@ namespace GrpcService
                 endpoints.MapGrpcService<AuditService>();
                 endpoints.MapGrpcService<VideoPlayerService>();
                 endpoints.MapGrpcService<MasterListenerService>();
+                endpoints.MapGrpcService<ServicesService>();
             });
         }
     }

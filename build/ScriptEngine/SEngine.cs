@@ -84,6 +84,23 @@ namespace ScriptEngine
             base.Stopping();
         }
 
+        /// <summary>
+        /// Runs the service of that document name as its trigger runs it: one event queued on the
+        /// engine, which runs the service on its own thread (OnEvent). A name no service has runs
+        /// nothing. The runtime hands on to it the events' service action, the web API and the gRPC
+        /// Services service (AbstractEventEngine.RunService).
+        /// </summary>
+        public void RunService(string serviceName)
+        {
+            ServiceRuntime service = services.FirstOrDefault(s => s.Document.Name == serviceName);
+            if (service == null)
+                return;
+
+            IEvent ev = CreateEvent(EngEventType.Simple);
+            ev.Info = service;
+            ev.Set();
+        }
+
         public override void OnEvent(IEvent ev)
         {
             if (ev.Info is ServiceRuntime service)

@@ -56,7 +56,7 @@ namespace Engines.Tests
         /// An events document of the project's Events folder, written as it saves itself: its library built, its
         /// events list written (EventsList_Contract.Save shows its errors in a WPF box, which does not load here).
         /// </summary>
-        private static void Save(string enable, params AbstractEvent[] events)
+        internal static void Save(string enable, params AbstractEvent[] events)
         {
             Events_Editor editor = new Events_Editor();
             EventsDocument document = (EventsDocument)editor.DocFactory.Create();

@@ -1,30 +1,17 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Threading;
+using EventsEditor;
+using EventsEditor.EventKernel;
+using EventsEngine;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Tag;
 using ScriptEditor;
 using ScriptEngine;
 using Xunit;
-
-// The services library imports the function library and the language editor, installed beside the
-// program; on Linux the compiler references the test host's assemblies, so these stand in for them.
-namespace ZentaDex.Libs
-{
-    internal static class ScriptEngineTestsLibrary
-    {
-    }
-}
-
-namespace LanguageEditor
-{
-    internal static class ScriptEngineTestsLanguage
-    {
-    }
-}
+using static Engines.Tests.ServiceDocuments;
 
 namespace Engines.Tests
 {
@@ -64,23 +51,6 @@ namespace Engines.Tests
             {
                 // The runtime log (RuntimeLogger, in the project's Logs folder) is written in the background.
             }
-        }
-
-        /// <summary>
-        /// A service of the project's Service folder, written as its document saves itself (SDocument.Save also
-        /// shows its errors in a WPF box, which does not load here).
-        /// </summary>
-        private static SDocument Save(string name, string logic, Action<SDocument> set = null)
-        {
-            SEditor editor = new SEditor();
-            SDocument document = (SDocument)editor.DocFactory.Create();
-            document.Editor = editor;
-            document.Path = Path.Combine(Paths.ServicePath, name + "." + editor.Extention);
-            document.Logic = logic;
-            set?.Invoke(document);
-            using (FileStream file = File.Create(document.Path))
-                new DataContractSerializer(typeof(SDocument)).WriteObject(file, document);
-            return document;
         }
 
         private static int Value(string tag) => Convert.ToInt32(TagManager.GetITag(tag).Value.Value);
@@ -143,6 +113,31 @@ namespace Engines.Tests
             int counted = Value("Counter");
             Thread.Sleep(300);
             Assert.Equal(counted, Value("Counter"));
+        }
+
+        [Fact]
+        public void AnEventsServiceActionRunsTheServiceOfThatName()
+        {
+            // Fill runs only by its name here: its trigger tag does not change.
+            Save("Fill", "@Target = 7;", d => { d.STypeIndex = 1; d.Tag = "Run"; });
+            EventTagTrigger trigger = new EventTagTrigger { ActionTypeIndex = (int)EventActionTypes.Service, Service = "Fill", TagTrigger = "Level" };
+            EventEngineTests.Save("true", trigger);
+            EvEngine events = new EvEngine();
+            // As the runtime's start hands the events' service action on (004 App.Application_Startup).
+            AbstractEventEngine.RunService += engine.RunService;
+            try
+            {
+                engine.Run(EngType.Threaded);
+                events.Run(EngType.Threaded);
+
+                TagManager.GetITag("Level").Value.Value = 1;
+                Assert.True(Eventually(() => Value("Target") == 7));
+            }
+            finally
+            {
+                AbstractEventEngine.RunService -= engine.RunService;
+                events.Stop();
+            }
         }
     }
 }

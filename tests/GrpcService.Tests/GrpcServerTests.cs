@@ -8,9 +8,11 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using ConfigSuite.Configuration;
+using Engines.Tests;
 using Grpc.Core;
 using GrpcProto.Protos;
 using Kernel.Alarm;
+using Kernel.AppClient;
 using Kernel.Clients;
 using Kernel.Helpers;
 using Kernel.Tag;
@@ -162,6 +164,23 @@ namespace GrpcService.Tests
             StateInfoWithTypeServerProto state = Assert.Single(call.ResponseStream.Current.Info);
             Assert.Equal("Level", Assert.Single(state.TagsData).Key);
             cancel.Cancel();
+        }
+
+        [Fact]
+        public void AServiceRunThroughTheServicesClientRuns()
+        {
+            TagManager.CreateTag("Plant", "Target", "Integer");
+            // Fill runs only by its name here: its trigger tag does not change.
+            using (new RunningServices(() => ServiceDocuments.Save("Fill", "@Target = 7;", d => { d.STypeIndex = 1; d.Tag = "Level"; })))
+            {
+                // A name no service has is answered with the empty reply.
+                Assert.NotNull(RunServiceClientHelper.Client.RunService(new RunServiceRequest { SServiceName = "Missing" }));
+
+                // As screen scripts and the generated service stubs call it.
+                RunServiceClientHelper.RunServiceClient("Fill");
+
+                Assert.True(ServiceDocuments.Eventually(() => Convert.ToInt32(TagManager.GetITag("Target").Value.Value) == 7));
+            }
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using ConfigSuite.ProjectSettings;
+using Engines.Tests;
 using Kernel.Tag;
 using Xunit;
 
@@ -125,6 +126,21 @@ namespace WebAppServerApi.Tests
             Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
             // A division by zero is answered "null", without calling the library.
             Assert.Equal("null", PostForText("SVMath/DivRem", "{\"a\": 17, \"b\": 0}"));
+        }
+
+        [Fact]
+        public void AServicePostedByItsNameRuns()
+        {
+            TagManager.CreateTag("Plant", "Target", "Integer");
+            // Fill runs only by its name here: its trigger tag does not change.
+            using (new RunningServices(() => ServiceDocuments.Save("Fill", "@Target = 7;", d => { d.STypeIndex = 1; d.Tag = "Level"; })))
+            {
+                // A name no service has is answered as a run one: the action returns nothing.
+                Assert.Equal(HttpStatusCode.OK, Post("Service/executeService", "{\"serviceName\": \"Missing\"}").StatusCode);
+                Assert.Equal(HttpStatusCode.OK, Post("Service/executeService", "{\"serviceName\": \"Fill\"}").StatusCode);
+
+                Assert.True(ServiceDocuments.Eventually(() => Convert.ToInt32(TagManager.GetITag("Target").Value.Value) == 7));
+            }
         }
     }
 }

@@ -51,7 +51,8 @@ namespace DataTreeViewer
         private void RemoveSelectedRowEvents(object sender, RoutedEventArgs e)
         {
             selNode = WPFHelpers.WPFHelper.GetVisualParent<TreeListItem>(sender as System.Windows.Media.Visual);
-            if (selNode == null)
+            // The last row (the empty one a new tag is typed in) stays, as with the Delete key.
+            if (selNode == null || (tree.Rows.Count > 0 && tree.Rows[tree.Rows.Count - 1].Equals(selNode.Node)))
                 return;
             RowStruct item = (RowStruct)selNode.Node.Tag;
             RemoveNodeTags(selNode.Node);

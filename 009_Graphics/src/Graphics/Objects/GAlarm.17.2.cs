@@ -136,9 +136,9 @@ namespace Graphics.Objects
 				{
 					var vmAlarm = new Graphics.Objects.ViewModel.VMAlarm(infoAlarm, alarmType, null, this.alarmConfiguration.AlarmDates);
 
-					// When the graphic is opened, alarms in state PsWUnack are not added to the
-					// list.
-					if (openGraphic && vmAlarm.AlarmStateEnum == Kernel.Alarm.EnumAlarmState.Active)
+					// When the graphic is opened, alarms in state PsWUnack (returned to normal,
+					// unacknowledged) are not added to the list.
+					if (openGraphic && vmAlarm.AlarmStateEnum == Kernel.Alarm.EnumAlarmState.ReturnedUnack)
 						return;
 
 					if (ExtensionObservableCollection.ContainsItem(this.alarmEvents, vmAlarm))

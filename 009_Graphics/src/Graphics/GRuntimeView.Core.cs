@@ -132,8 +132,8 @@ namespace Graphics
         }
 
         /// <summary>
-        /// Opens a screen through the graphics engine (screen tag name to tag name), owned by this window
-        /// unless KeepOwnerNull is set.
+        /// Opens a screen through the graphics engine (screen tag name to tag name), owned by this window,
+        /// or by none when KeepOwnerNull is set (the engine may have given it this window as owner).
         /// </summary>
         public void OpenGraphic(string graphic, Dictionary<string, string> tags)
         {
@@ -141,8 +141,8 @@ namespace Graphics
             if (window == null)
                 return;
 
-            if (!KeepOwnerNull && window != this)
-                window.Owner = this;
+            if (window != this)
+                window.Owner = KeepOwnerNull ? null : this;
             if (!window.IsVisible)
                 window.Show();
             window.Activate();

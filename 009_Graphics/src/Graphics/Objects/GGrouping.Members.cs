@@ -167,6 +167,8 @@ namespace Graphics.Objects
                 AddChild(child);
             if (canvas != null)
                 LoadGroupChildren();
+            else
+                _ = Component; // the canvas, with the members on it, before the group takes their bounds
         }
 
         /// <summary>

@@ -46,6 +46,7 @@ namespace Graphics
 			{
 				if (g == oGraphicObject) continue;
 					
+				m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(g), g.Size, g.Location));
 				double f = d - g.Size._Height/2.0;
 				Canvas.SetTop(g.Component, f);
 				// Objects defined by points get only their canvas position moved; their Location
@@ -70,6 +71,7 @@ namespace Graphics
 			{
 				if (g == oGraphicObject) continue;
 					
+				m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(g), g.Size, g.Location));
 				double dWidth = g.Size._Width;
 				Canvas.SetLeft(g.Component, dMax - dWidth);
 				if(g is AbstractGObjectWithPoints == false)
@@ -91,6 +93,7 @@ namespace Graphics
 			{
 				if (g == oGraphicObject) continue;
 					
+				m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(g), g.Size, g.Location));
 				double f = d - g.Size._Width/2.0;
 				Canvas.SetLeft(g.Component, f);
 				if(g is AbstractGObjectWithPoints == false)
@@ -110,6 +113,7 @@ namespace Graphics
 			{
 				if (g == oGraphicObject) continue;
 					
+				m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(g), g.Size, g.Location));
 				Canvas.SetLeft(g.Component, oGraphicObject.Location._Left);
 				if(g is AbstractGObjectWithPoints == false)
 					g.Location._Left = oGraphicObject.Location._Left;
@@ -128,6 +132,7 @@ namespace Graphics
 			{
 				if (g == oGraphicObject) continue;
 					
+				m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(g), g.Size, g.Location));
 				Canvas.SetTop(g.Component, oGraphicObject.Location._Top);
 				if(g is AbstractGObjectWithPoints == false)
 					g.Location._Top = oGraphicObject.Location._Top;

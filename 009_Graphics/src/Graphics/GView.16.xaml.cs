@@ -146,6 +146,7 @@ namespace Graphics
                 if (graph == oGraphicObject)
                     continue;
 
+                m_oUndoRedoHistory.Do(new SizeActions.SizeLocationMemento(m_oGraphicsArray.IndexOf(graph), graph.Size, graph.Location));
                 double dbHeight = graph.Size._Height;
 
                 // This is on purpose because there was some probleme while trying to directly move the rect (gros rectangle noir)

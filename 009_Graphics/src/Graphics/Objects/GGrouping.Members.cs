@@ -152,6 +152,45 @@ namespace Graphics.Objects
             return xs;
         }
 
+        /// <summary>
+        /// The group's background and lock report through the group under their own names: GView follows
+        /// "IsLocked" (GGrouping_IsLockedChanged) and records the undo step of each, and a new background is
+        /// painted on the canvas (ApplyBackground).
+        /// </summary>
+        public override bool SetNotificationChange()
+        {
+            base.SetNotificationChange();
+            Dr8S1OLSWI?.RegisterOnPropertyChanged(ProcessPropertyChanged);
+            Dr8S1OLSWI?.RegisterOnPropertyChanging(ProcessPropertyChanging);
+            IsLocked?.RegisterOnPropertyChanged(ProcessPropertyChanged);
+            IsLocked?.RegisterOnPropertyChanging(ProcessPropertyChanging);
+            return true;
+        }
+
+        protected override void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
+        {
+            if (obj == IsLocked)
+                SetChanging("IsLocked");
+            else if (obj == Dr8S1OLSWI)
+                SetChanging("Background");
+            else
+                base.ProcessPropertyChanging(obj, e);
+        }
+
+        protected override void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)
+        {
+            if (obj == IsLocked)
+                SetChanged("IsLocked");
+            else if (obj == Dr8S1OLSWI)
+            {
+                if (canvas != null)
+                    ApplyBackground();
+                SetChanged("Background");
+            }
+            else
+                base.ProcessPropertyChanged(obj, e);
+        }
+
         #endregion
 
         #region Members

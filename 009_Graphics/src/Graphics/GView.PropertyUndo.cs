@@ -4,6 +4,8 @@ using System.Linq;
 using Graphics.Objects;
 using Graphics.Objects.ChartObjects;
 using Graphics.Objects.Properties;
+using Graphics.Objects.Trend;
+using WPFHelpers.Collections;
 using WPFHelpers.Controls;
 
 namespace Graphics
@@ -162,6 +164,31 @@ namespace Graphics
                     GPropBrush plotArea = (target as GTrend)?.PlotAreaBrush ?? (target as GTrendScottPlot)?.PlotAreaBrush;
                     if (plotArea != null)
                         m_oUndoRedoHistory.Do(new global::PlotAreaBrushMementos.PlotAreaBrushMemento(index, childName, (GPropBrush)plotArea.Clone()));
+                    break;
+
+                case "TrendDefinitions":
+                case "TrendScottPlotDefinitions":
+                    GTrendDefinitions d = (target as GTrend)?.TrendDefinitions ?? (target as GTrendScottPlot)?.TrendDefinitions;
+                    if (d != null)
+                        m_oUndoRedoHistory.Do(new global::TrendDefinitionsMementos.TrendDefinitionsMemento(index, childName, d.TrendGridIndex,
+                            d.PenAreaGridIndex, d.ToolbarGridIndex, d.TimestampAreaGridIndex, d.StartPaused, d.StartCursor, d.ShowPenArea,
+                            d.ShowMultipleScales, d.ShowToolbar, d.ShowTimestampArea, d.LockYAxis, d.ShowTooltip, d.SpcThickness,
+                            d.SpcIndexLineStyle, d.InitialDuration, d.TagInitialDate, d.TagEndDate, (PHIObservableCollectionWpf<Pena>)d.InitialPens.Clone(),
+                            d.LimitAdditionalPens, d.CloneAdditionalPens(), d.LegendPosition, d.ShowCursorValueInLegend, d.ShowTagValueInLegend,
+                            d.UseDownsampling, d.SamplingFactor));
+                    break;
+
+                case "TrendShownSettings":
+                case "TrendScottPlotShownSettings":
+                    GTrendShownSettings s = (target as GTrend)?.TrendShownSettings ?? (target as GTrendScottPlot)?.TrendShownSettings;
+                    if (s != null)
+                        m_oUndoRedoHistory.Do(new global::TrendShownSettingsMementos.TrendShownSettingsMemento(index, childName, s.ShowPlay.Value,
+                            s.ShowPause.Value, s.ShowAddPen.Value, s.ShowSingleMultiScale.Value, s.ShowAdjustScale.Value, s.ShowPensDatagrid.Value,
+                            s.ShowZoomPositive.Value, s.ShowZoomNegative.Value, s.ShowCursorColor.Value, s.ShowTag.Value, s.ShowDescription.Value,
+                            s.ShowSample.Value, s.ShowLineStyle.Value, s.ShowThickness.Value, s.ShowPenColor.Value, s.ShowInterpolated.Value,
+                            s.ShowMin.Value, s.ShowCursorValue.Value, s.ShowMax.Value, s.ShowReset.Value, s.ShowMarker.Value, s.ShowShowLegend.Value,
+                            s.ShowHide.Value, s.ShowSPC.Value, s.ShowRemove.Value, s.ShowTagValue.Value, s.ShowFitToNow.Value,
+                            s.ShowTooltipButton.Value, s.ShowLockYAxis.Value, s.ShowExportToCsv.Value));
                     break;
 
                 case "PFillCollor":

@@ -145,6 +145,41 @@ namespace GrpcService.Tests
             }
         }
 
+        // The viewer's and DataWatcher's live values: ViewerTagManager subscribes the row's value
+        // (TagsService.Subscribe, one Immediate event of TagsEngine a tag key), a change on the runtime
+        // comes back on the client's change stream, and the value the user types reaches the tag
+        // under the key the client sends ("LEVEL;0").
+        [Fact]
+        public async Task ARuntimeChangeReachesTheViewerAndItsWriteReachesTheTag()
+        {
+            ITag level = TagManager.GetITag("Level");
+            level.Value.Value = 1.5;
+            Assert.True(ViewerTagManager.Init(default(TagEventType)));
+            try
+            {
+                ITagProperty value = ViewerTagManager.GetTagProperty("Level", level.Value.Index, true);
+                for (int i = 0; i < 100 && value.ValueReal != 1.5; i++)
+                    await Task.Delay(100);
+                Assert.Equal(1.5, value.ValueReal);
+
+                level.Value.Value = 20.0;
+                for (int i = 0; i < 100 && value.ValueReal != 20.0; i++)
+                    await Task.Delay(100);
+                Assert.Equal(20.0, value.ValueReal);
+
+                // DataWatcher.UpdateTagValue: the row's tag key gives the property, the text is
+                // written through ValueScript.
+                ViewerTagManager.GetTagProperty(value.Tag.ToString(), false).ValueScript = (ScriptVar)"12.5";
+                for (int i = 0; i < 100 && level.Value.ValueReal != 12.5; i++)
+                    await Task.Delay(100);
+                Assert.Equal(12.5, level.Value.ValueReal);
+            }
+            finally
+            {
+                ViewerTagManager.StopRemote(true);
+            }
+        }
+
         [Fact]
         public async Task ADeletedTagReachesTheOpenChangeStream()
         {

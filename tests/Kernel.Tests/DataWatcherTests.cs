@@ -255,7 +255,8 @@ namespace Kernel.Tests
                     written = TagsServer.Written.FirstOrDefault(w => w.Value == "12.5");
                 }
                 Assert.NotNull(written);
-                Assert.Equal(new TagKey("TANK1", (byte)0), new TagKey(written.Key));
+                // The key as 033's SetTags builds it from the written item.
+                Assert.Equal(new TagKey("TANK1", (byte)0), new TagKey(ProtobufConverter.CovertToChangedItem(written)));
                 Assert.Equal(0, written.PropertyIndex);
             }
             finally

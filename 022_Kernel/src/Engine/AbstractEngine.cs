@@ -634,23 +634,13 @@ namespace Kernel.Engine
         {
             switch (type)
             {
-                // The report engine's (066) trigger events are simple ones too.
-                case EngEventType.Tag:
-                // The alarms engine's (025) subscriptions to the tags' alarm states.
-                case EngEventType.NormalEvent:
                 case EngEventType.Simple:
                     {
                         return new SimpleTagEvent(this, tagEventType);
                     }
-                // Accumulated events are created the same way as simple ones; any other type gives
-                // null.
+                // Accumulated events are created the same way as simple ones, and so is every other
+                // kind the callers ask (the runtime's tag subscriptions, the screen objects' events).
                 case EngEventType.Accumulated:
-                // The tag events of the client engines (042, 061) are simple ones too.
-                case EngEventType.TAG_EVENT:
-                case EngEventType.ON_TAG_EVENT:
-                case EngEventType.Unsolicited:
-                // The web API's (086) subscriptions of the pages' tags.
-                case EngEventType.TagValueChanged:
                     {
                         return new SimpleTagEvent(this, tagEventType);
                     }
@@ -658,7 +648,7 @@ namespace Kernel.Engine
                     break;
             }
 
-            return null;
+            return new SimpleTagEvent(this, tagEventType);
         }
 
         #endregion

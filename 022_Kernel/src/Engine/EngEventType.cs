@@ -1,8 +1,8 @@
 namespace Kernel.Engine
 {
     /// <summary>
-    /// Kind of event an engine creates (AbstractEngine.CreateEvent); Simple and Accumulated
-    /// create a <see cref="SimpleTagEvent"/>.
+    /// Kind of event an engine creates (AbstractEngine.CreateEvent); every kind creates a
+    /// <see cref="SimpleTagEvent"/>.
     /// </summary>
     public enum EngEventType
     {

@@ -71,8 +71,12 @@ namespace ServiceCommonTypes.Tags
             propertyName = null;
         }
 
+        /// <summary>
+        /// The key of an item as a client sends it: "NAME;INDEX" (the subscribed key's ToString) or
+        /// a plain name with the item's PropertyIndex.
+        /// </summary>
         public TagKey(ChangedItem item)
-            : this(item.Key, item.PropertyIndex)
+            : this(new TagKey(item.Key).Name, item.PropertyIndex)
         {
         }
 

@@ -162,10 +162,17 @@ namespace GrpcService.Tests
                     await Task.Delay(100);
                 Assert.Equal(1.5, value.ValueReal);
 
-                level.Value.Value = 20.0;
-                for (int i = 0; i < 100 && value.ValueReal != 20.0; i++)
+                // A change made before the client's change stream has opened is queued for no one
+                // (CheckTagsChangedStream registers its client on its first pass): the runtime
+                // changes the tag once a second until the viewer has the value.
+                double changed = 0;
+                for (int i = 0; i < 200 && value.ValueReal != changed; i++)
+                {
+                    if (i % 10 == 0)
+                        level.Value.Value = changed = 20.0 + i / 10;
                     await Task.Delay(100);
-                Assert.Equal(20.0, value.ValueReal);
+                }
+                Assert.Equal(changed, value.ValueReal);
 
                 // DataWatcher.UpdateTagValue: the row's tag key gives the property, the text is
                 // written through ValueScript.

@@ -22,6 +22,8 @@ namespace GrpcService
             // Set before the host is built so Kestrel allows HTTP/2 on Windows 8.1, where it is
             // otherwise turned off.
             AppContext.SetSwitch("Microsoft.AspNetCore.Server.Kestrel.EnableWindows81Http2", true);
+            // The queue of runtime messages the studio's output pane reads (getMessages).
+            Services.LoggerService.Register();
             Program.host = Program.CreateHostBuilder(args).Build();
             // RunAsync is not awaited, so Main returns as soon as the host has started; the
             // process lives only as long as something else keeps it running.

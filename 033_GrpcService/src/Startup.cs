@@ -32,6 +32,9 @@ namespace GrpcService
                 endpoints.MapGrpcService<AuditService>();
                 endpoints.MapGrpcService<VideoPlayerService>();
                 endpoints.MapGrpcService<MasterListenerService>();
+                // The services the viewer, its scripts and the studio call (issue 55).
+                endpoints.MapGrpcService<SecurityService>();
+                endpoints.MapGrpcService<DbconnectionService>();
             });
         }
     }

@@ -23,6 +23,7 @@ namespace GrpcService.Tests
     /// port, with the certificates its Kestrel options and the clients' channel read from the install
     /// folder; the Kernel's own clients read and write the runtime's TagManager through it.
     /// </summary>
+    [Collection("GrpcServer")]
     public class GrpcServerTests : IDisposable
     {
         private static readonly object serverLock = new object();
@@ -41,7 +42,7 @@ namespace GrpcService.Tests
         }
 
         // One server for the process, as the runtime has: Program keeps its host in a static field.
-        private static void StartServer()
+        internal static void StartServer()
         {
             lock (serverLock)
             {

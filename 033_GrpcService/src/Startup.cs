@@ -35,6 +35,11 @@ namespace GrpcService
                 // The services the viewer, its scripts and the studio call (issue 55).
                 endpoints.MapGrpcService<SecurityService>();
                 endpoints.MapGrpcService<DbconnectionService>();
+                endpoints.MapGrpcService<EnginesService>();
+                endpoints.MapGrpcService<EventsService>();
+                endpoints.MapGrpcService<DriversService>();
+                endpoints.MapGrpcService<GraphicsService>();
+                endpoints.MapGrpcService<RuleBasedSystemService>();
             });
         }
     }

@@ -202,5 +202,23 @@ namespace Engines.Tests
             Assert.True(WaitFor(() => log.Any(m => m.Contains("TagNumber"))), string.Join(Environment.NewLine, log));
             Assert.Equal(0, Value("Alarm").ValueInt);
         }
+
+        [Fact]
+        public void AScriptChangesAndReadsTheAssertionsOfARunningRuleSet()
+        {
+            Rule(RuleSet(), "#Tank.Value", ">", "50");
+            // The rule set's folder, where its documents are saved.
+            Directory.CreateDirectory(Path.Combine(Paths.RuleBasedSystemPath, "Plant"));
+            Start();
+            Assert.True(WaitFor(() => RuleBasedSystemHelper.GetAssertionsEvent != null));
+
+            Assert.Equal(0, ZentaDex.Libs.SVRuleBasedSystem.InsertNewAssertions("Plant", new List<string> { "pump running", "valve open" }));
+            Assert.Equal(new[] { "pump running", "valve open" }, ZentaDex.Libs.SVRuleBasedSystem.GetAssertions("Plant"));
+            Assert.Equal(0, ZentaDex.Libs.SVRuleBasedSystem.DeleteAssertionsContaining("Plant", "pump"));
+            Assert.Equal(new[] { "valve open" }, ZentaDex.Libs.SVRuleBasedSystem.GetAssertions("Plant"));
+            Assert.Equal(0, ZentaDex.Libs.SVRuleBasedSystem.ResetAssertionList(""));
+            Assert.Empty(ZentaDex.Libs.SVRuleBasedSystem.GetAssertions("Plant"));
+            Assert.Equal(-1, ZentaDex.Libs.SVRuleBasedSystem.InsertNewAssertion("Missing", "pump running"));
+        }
     }
 }

@@ -33,6 +33,14 @@ namespace GrpcService
                 endpoints.MapGrpcService<VideoPlayerService>();
                 endpoints.MapGrpcService<MasterListenerService>();
                 endpoints.MapGrpcService<ServicesService>();
+                // The services the viewer, its scripts and the studio call.
+                endpoints.MapGrpcService<SecurityService>();
+                endpoints.MapGrpcService<DbconnectionService>();
+                endpoints.MapGrpcService<EnginesService>();
+                endpoints.MapGrpcService<EventsService>();
+                endpoints.MapGrpcService<DriversService>();
+                endpoints.MapGrpcService<GraphicsService>();
+                endpoints.MapGrpcService<RuleBasedSystemService>();
             });
         }
     }

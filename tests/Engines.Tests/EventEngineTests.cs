@@ -180,5 +180,23 @@ namespace Engines.Tests
             Assert.Equal(0, Value("Counter"));
             Assert.True(Eventually(() => Value("Counter") == 1));
         }
+
+        [Fact]
+        public void AOneOffCalendarEventRunsOnceAtItsTime()
+        {
+            DateTime at = DateTime.Now.AddSeconds(2);
+            if (at.Date != DateTime.Today)
+                return;
+            // No recurrence: the editor's one-off calendar event (EventCalendarWrapper clears evWrapper).
+            EventCalendar calendar = Event<EventCalendar>("@Counter = @Counter + 1;");
+            calendar.CalendarTrigger = at;
+            Save("true", calendar);
+
+            engine.Run(EngType.Threaded);
+            Assert.Equal(0, Value("Counter"));
+            Assert.True(Eventually(() => Value("Counter") == 1));
+            Thread.Sleep(1500);
+            Assert.Equal(1, Value("Counter"));
+        }
     }
 }

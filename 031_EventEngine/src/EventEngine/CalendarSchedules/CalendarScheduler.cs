@@ -47,7 +47,12 @@ namespace EventEngine.CalendarSchedules
             DateTime d;
             List<Int32> w;
 
-            if (((EventCalendar)e).evWrapper is EventDailyCalendar)
+            // A one-off event (no recurrence) is due on its own date only.
+            if (((EventCalendar)e).evWrapper == null)
+            {
+                if (((EventCalendar)e).CalendarTrigger.Date == DateTime.Today) { d = ((EventCalendar)e).CalendarTrigger; return new TimeSpan(d.Hour, d.Minute, d.Second); }
+            }
+            else if (((EventCalendar)e).evWrapper is EventDailyCalendar)
             {
                 if (IsDueByDayInterval(((EventDailyCalendar)((EventCalendar)e).evWrapper).RecurEvery_Days, ((EventCalendar)e).CalendarTrigger))
                 {

@@ -663,8 +663,9 @@ namespace ReportEngine
 				case EngineEventTypes.Creation:
 					// For creation events, the document is at index 1, not index 0.
 					doc = vars.Length > 1 ? vars[1] as ReportDocument : null;
+					// An Enable change only updates the document's Enabled; the report waits for its trigger.
 					doc.EnableChanged();
-					break;
+					return;
 				default:
 					return;
 			}
@@ -693,9 +694,9 @@ namespace ReportEngine
 						if (rInfo.window != null)
 							System.Windows.Application.Current.Dispatcher.Invoke(new Action(()=>rInfo.window.Close()));
 
-						// Only Preview_Html and Printer outputs produce anything. Other outputs
+						// Only File and Printer outputs produce anything. Other outputs
 						// are built and then dropped.
-						if (rInfo.doc.Output == eReportOutput.Preview_Html)
+						if (rInfo.doc.Output == eReportOutput.File)
 							ReportUtil.ProcessFileOutput(rInfo, false);
 						else if (rInfo.doc.Output == eReportOutput.Printer)
 							ReportUtil.PrintReport(rInfo);

@@ -821,31 +821,29 @@ namespace AlarmsEngine
                         ITagNumeric AbstractRuntimeTagTmp = runtimeTagTmp as ITagNumeric;
                         if (AbstractRuntimeTagTmp != null)
                         {
-                            // For numeric tags, the list values 0 to 7 select LoLo, Lo, Hi, HiHi,
-                            // Deviation, Freeze, WatchDog and Enumeration in that order. For
-                            // boolean tags, 0 and 1 select True and False.
-                            if ((lstAlarmProperties.Contains(0)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoLoEnabled))
+                            // The list holds the AlarmFields values of the tag's monitored kinds.
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.LoLo)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoLoEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLoLo, AlarmFields.LoLo, mapTagsGroup);
                             
-                            if ((lstAlarmProperties.Contains(1)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.Lo)) && (AbstractRuntimeTagTmp.IsLimitAlarmLoEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmLo, AlarmFields.Lo, mapTagsGroup);
                             
-                            if ((lstAlarmProperties.Contains(2)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.Hi)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHi, AlarmFields.Hi, mapTagsGroup);
 
-                            if ((lstAlarmProperties.Contains(3)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiHiEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.HiHi)) && (AbstractRuntimeTagTmp.IsLimitAlarmHiHiEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.LimitAlarmHiHi, AlarmFields.HiHi, mapTagsGroup);
                             
-                            if ((lstAlarmProperties.Contains(4)) && (AbstractRuntimeTagTmp.IsDeviationAlarmEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.Deviation)) && (AbstractRuntimeTagTmp.IsDeviationAlarmEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.DeviationAlarm, AlarmFields.Deviation, mapTagsGroup);
 
-                            if ((lstAlarmProperties.Contains(5)) && (AbstractRuntimeTagTmp.IsFreezeAlarmEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.Freeze)) && (AbstractRuntimeTagTmp.IsFreezeAlarmEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.FreezeAlarm, AlarmFields.Freeze, mapTagsGroup);
                             
-                            if ((lstAlarmProperties.Contains(6)) && (AbstractRuntimeTagTmp.IsWatchDogAlarmEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.WatchDog)) && (AbstractRuntimeTagTmp.IsWatchDogAlarmEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.WatchDogAlarm, AlarmFields.WatchDog, mapTagsGroup);
                             
-                            if ((lstAlarmProperties.Contains(7)) && (AbstractRuntimeTagTmp.IsEnumerationAlarmEnabled))
+                            if ((lstAlarmProperties.Contains((int)AlarmFields.Enumeration)) && (AbstractRuntimeTagTmp.IsEnumerationAlarmEnabled))
                                 SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp.EnumerationAlarm, AlarmFields.Enumeration, mapTagsGroup);
                         }
                         else
@@ -853,10 +851,10 @@ namespace AlarmsEngine
                             ITagBool AbstractRuntimeTagTmp2 = runtimeTagTmp as ITagBool;
                             if(AbstractRuntimeTagTmp2 != null)
                             {
-                                if ((lstAlarmProperties.Contains(0)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmTrueEnabled))
+                                if ((lstAlarmProperties.Contains((int)AlarmFields.True)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmTrueEnabled))
                                     SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarm, AlarmFields.True, mapTagsGroup);
 
-                                if ((lstAlarmProperties.Contains(1)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmFalseEnabled))
+                                if ((lstAlarmProperties.Contains((int)AlarmFields.False)) && (AbstractRuntimeTagTmp2.IsBooleanAlarmFalseEnabled))
                                     SetSubscriptionForAlarmInspection(AbstractRuntimeTagTmp2.BooleanAlarmFalse, AlarmFields.False, mapTagsGroup);
                             }
                         }

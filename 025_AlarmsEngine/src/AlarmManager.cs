@@ -475,10 +475,10 @@ public class AlarmManager
         Dictionary<AlarmFields, AlarmConfigItem>? items;
 
         if (string.IsNullOrEmpty(tagName)) return;
-        // "Group/Tag" is reduced to its second segment. Any segments after it are ignored.
+        // "Group/Tag" is reduced to its last segment, as the alarm configuration names the tag.
         if (tagName.Contains("/"))
         {
-            tagName = tagName.Split('/')[1];
+            tagName = tagName.Split('/').Last();
         }
 
         if (!_alarmConfigItems.TryGetValue(tagName.ToUpper(), out items)) return;

@@ -109,9 +109,7 @@ namespace Engines.Tests
                 Thread.Sleep(100);
         }
 
-        private AlarmHistItem[] History(DateTime start) =>
-            engine.getAlarmHistoryItems(new List<Tuple<string, AlarmFields>> { Tuple.Create("Level", AlarmFields.Hi) },
-                start, DateTime.Now.AddMinutes(1), new AlarmHistFilter(100));
+        private AlarmHistItem[] History(DateTime start) => Rows(start, AlarmFields.Hi);
 
         [Theory]
         [InlineData(AlarmHistSaveType.database)]
@@ -138,5 +136,29 @@ namespace Engines.Tests
             Assert.NotNull(rows[1].AckTimeDate);
             Assert.All(rows, r => Assert.Equal("Level", r.TagName));
         }
+
+        [Fact]
+        public void SwitchingAnAlarmKindOnRecordsTheTagsActiveMonitoredAlarmsOfTheirKind()
+        {
+            // The document named after the tags' manager, whose configuration a script's switch updates; the
+            // tag is already in its LoLo alarm when the engine starts, so no change of state records it.
+            SaveDocument("Tags", "Level", AlarmFields.LoLo, AlarmHistSaveType.file);
+            TagManager.CreateTag("Tags", "Level", "Float");
+            TagManager.EnableLoLo("Level", 5);
+            DateTime start = DateTime.Now.AddMinutes(-1);
+            engine.Run(EngType.Threaded);
+            WaitFor(() => engine.IsRunning);
+
+            TagManager.EnableHi("Level", 100);
+
+            WaitFor(() => Rows(start, AlarmFields.LoLo).Length == 1);
+            AlarmHistItem row = Assert.Single(Rows(start, AlarmFields.LoLo));
+            Assert.Equal(EnumAlarmState.Active, row.AlarmStateEnum);
+            Assert.Empty(Rows(start, AlarmFields.Hi));
+        }
+
+        private AlarmHistItem[] Rows(DateTime start, AlarmFields field) =>
+            engine.getAlarmHistoryItems(new List<Tuple<string, AlarmFields>> { Tuple.Create("Level", field) },
+                start, DateTime.Now.AddMinutes(1), new AlarmHistFilter(100));
     }
 }

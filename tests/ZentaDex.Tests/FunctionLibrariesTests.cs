@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml;
 using ConfigSuite.Notifications;
 using ConfigSuite.ProjectSettings;
+using DriverEditor;
+using DriverEditor.Objects.Properties;
 using Kernel.Alarm;
 using Kernel.Engine;
 using Kernel.Helpers;
@@ -28,6 +32,8 @@ namespace ZentaDex.Tests
 
         private readonly string projectPath = Paths.ProjectPath;
 
+        private readonly string installPath = Paths.InstallPath;
+
         public FunctionLibrariesTests()
         {
             Directory.CreateDirectory(folder);
@@ -48,6 +54,7 @@ namespace ZentaDex.Tests
             ProjectSettingsHandler.CloseProjectSettings(false);
             TagManager.Reset();
             Paths.ProjectPath = projectPath;
+            Paths.InstallPath = installPath;
             try
             {
                 Directory.Delete(folder, true);
@@ -214,6 +221,37 @@ namespace ZentaDex.Tests
             // The numeric library's functions are listed only while a project uses it.
             Assert.DoesNotContain(math.FunctionLibraryElements, e => e.Signature.StartsWith("Matrix "));
             Assert.Null(editor.CreateDocument(Path.Combine(editor.Path, "SVNothing.plb")));
+        }
+
+        [Fact]
+        public void AScriptReadsTheHeaderOfAModbusDriverDocument()
+        {
+            // The install folder's driver configurations, and a sheet of a Modbus device as the studio saves it.
+            Paths.InstallPath = Path.Combine(folder, "install");
+            Directory.CreateDirectory(Paths.DriverConfigPath);
+            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Directory.Build.props")))
+                root = root.Parent;
+            File.Copy(Path.Combine(root.FullName, "002_DriverEditor", "DriversConfiguration", "Modbus.json"), Path.Combine(Paths.DriverConfigPath, "Modbus.json"));
+            DriverEditor.DriverEditor editor = new DriverEditor.DriverEditor();
+            DriverDocument document = (DriverDocument)editor.DocFactory.Create();
+            document.Editor = editor;
+            document.Path = Path.Combine(editor.Path, "Modbus", "Device1", "Sheet1." + editor.Extention);
+            document.PropsDocument.Add(new DriverDocumentProperty { Name = "Port", Type = "string", Value = "1502" });
+            document.Enable = "TRUE";
+            document.IsTriggerRead = true;
+            document.TriggerRead = "Level";
+            Directory.CreateDirectory(Path.GetDirectoryName(document.Path));
+            using (FileStream stream = File.Create(document.Path))
+            using (XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(stream))
+                new DataContractSerializer(typeof(DriverDocument)).WriteObject(writer, document);
+
+            // Read only: the functions that change a document save it through WPF's dispatcher, which does not load here.
+            List<string> header = DorvaRex.GetDriverHeader("Device1/Sheet1", "Modbus");
+            Assert.Equal("true", header[0]);
+            Assert.Contains("1502", header);
+            // The read trigger's switch and tag follow the driver's own properties.
+            Assert.Equal("true", header[header.IndexOf("Level") - 1]);
         }
     }
 }

@@ -162,7 +162,7 @@ namespace DriverEditor.Util
                 return null;
             }
             ServerType driverServerType = GetDriverServerType(type);
-            AbstractEditor abstractEditor = DriverEditors[(int)driverServerType];
+            AbstractEditor abstractEditor = DriverEditors.GetValueOrDefault(driverServerType);
             if (!(abstractEditor != null))
             {
                 return null;
@@ -183,7 +183,7 @@ namespace DriverEditor.Util
                 return null;
             }
             ServerType driverServerType = GetDriverServerType(type);
-            AbstractEditor abstractEditor = DriverEditors[(int)driverServerType];
+            AbstractEditor abstractEditor = DriverEditors.GetValueOrDefault(driverServerType);
             if (!(abstractEditor != null))
             {
                 return null;
@@ -206,7 +206,7 @@ namespace DriverEditor.Util
             {
                 return null;
             }
-            AbstractEditor abstractEditor = DriverEditors[(int)driverServerType];
+            AbstractEditor abstractEditor = DriverEditors.GetValueOrDefault(driverServerType);
             if (abstractEditor == null)
             {
                 return null;
@@ -225,14 +225,14 @@ namespace DriverEditor.Util
                 }
                 return docName;
             }
-            string text2 = vtSUscuLywQ[(int)driverServerType];
+            string text2 = vtSUscuLywQ.GetValueOrDefault(driverServerType);
             if (text2 == null)
             {
                 return null;
             }
             // Plugin drivers sit in a subfolder named after their type. With type "X" and name
             // "D", the path is the prefix, then "X", a separator and "D." plus the extension.
-            if (driverServerType == ServerType.PLUGIN_FINDER)
+            if (driverServerType == ServerType.Driver)
             {
                 text2 = text2 + type + System.IO.Path.DirectorySeparatorChar;
             }
@@ -255,17 +255,17 @@ namespace DriverEditor.Util
             {
                 return null;
             }
-            AbstractEditor abstractEditor = DriverEditors[(int)driverServerType];
+            AbstractEditor abstractEditor = DriverEditors.GetValueOrDefault(driverServerType);
             if (abstractEditor == null)
             {
                 return null;
             }
-            string text = vtSUscuLywQ[(int)driverServerType];
+            string text = vtSUscuLywQ.GetValueOrDefault(driverServerType);
             if (text == null)
             {
                 return null;
             }
-            if (driverServerType == ServerType.PLUGIN_FINDER)
+            if (driverServerType == ServerType.Driver)
             {
                 text = text + type + System.IO.Path.DirectorySeparatorChar + docName + System.IO.Path.DirectorySeparatorChar;
             }
@@ -292,16 +292,16 @@ namespace DriverEditor.Util
             {
                 return null;
             }
-            if (DriverEditors[(int)driverServerType] == null)
+            if (DriverEditors.GetValueOrDefault(driverServerType) == null)
             {
                 return null;
             }
-            text = vtSUscuLywQ[(int)driverServerType];
+            text = vtSUscuLywQ.GetValueOrDefault(driverServerType);
             if (text == null)
             {
                 return null;
             }
-            if (driverServerType == ServerType.PLUGIN_FINDER)
+            if (driverServerType == ServerType.Driver)
             {
                 text = text + type + System.IO.Path.DirectorySeparatorChar + docName;
             }
@@ -331,7 +331,7 @@ namespace DriverEditor.Util
                 {
                     return result;
                 }
-                return ServerType.PLUGIN_FINDER;
+                return ServerType.Driver;
             }
             return ServerType.DEVICE_RTU;
         }

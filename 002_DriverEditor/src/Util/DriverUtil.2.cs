@@ -507,7 +507,7 @@ namespace DriverEditor.Util
                 doc?.Save();
 
                 // Set editor:
-                droDoc.Editor = DriverEditors[(int)serverType];
+                droDoc.Editor = DriverEditors.GetValueOrDefault(serverType);
 
                 // Create document:
                 droDoc.Path = channelFileName;

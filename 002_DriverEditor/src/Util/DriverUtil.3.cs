@@ -43,7 +43,7 @@ namespace DriverEditor.Util
 
                 switch (serverType)
                 {
-                    case ServerType.OpcHda:
+                    case ServerType.OPCHdaClient:
                         {
                             var debugMessage = string.Format(ConfigSuite.Internationalization.StringTable.TordaLin_Delete_InvalidFunctionality, "OPC HDA Client");
                             Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.debug, Kernel.Messages.RuntimeSource.SVActiveX, debugMessage);
@@ -51,12 +51,12 @@ namespace DriverEditor.Util
                             return false;
                         }
 
-                    case ServerType.OpcDa:
+                    case ServerType.OPCDaClient:
                         tagGroup = "OPC Client";
                         extention = ".opcdacl";
                         break;
 
-                    case ServerType.OpcUa:
+                    case ServerType.OPCUaClient:
                         tagGroup = "OPC UA Client";
                         extention = ".opcuacl";
                         break;

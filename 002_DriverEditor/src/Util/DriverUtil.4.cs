@@ -37,7 +37,7 @@ namespace DriverEditor.Util
                 // Separators are normalized before docName is used to build the driver file path.
                 NormalizePathSeparators(ref docName);
                 ServerType serverType = GetDriverServerType(type);
-                if (serverType == ServerType.OPC_HDA_Client)
+                if (serverType == ServerType.OPCHdaClient)
                 {
                     logMessage = string.Format(StringTable.TordaLin_GetHeader_InvalidFunctionality, "OPC HDA Client");
                     RuntimeLogger.Log(MessageSeverity.WARN, RuntimeSource.Server, logMessage);
@@ -56,9 +56,9 @@ namespace DriverEditor.Util
                     // Modbus-FC23 check below rely on.
                     type = driverType;
                 }
-                else if (serverType != ServerType.OPC_DA_Client
-                    && serverType != ServerType.OPC_UA_Client
-                    && serverType != ServerType.DatabaseClient)
+                else if (serverType != ServerType.OPCDaClient
+                    && serverType != ServerType.OPCUaClient
+                    && serverType != ServerType.Database)
                 {
                     logMessage = string.Format(StringTable.TordaLin_InvalidParameter, "DorvaRex.GetDriverHeader");
                     RuntimeLogger.Log(MessageSeverity.WARN, RuntimeSource.Server, logMessage);
@@ -74,7 +74,7 @@ namespace DriverEditor.Util
                     return data;
                 }
                 //DBServer
-                if (serverType == ServerType.DatabaseClient)
+                if (serverType == ServerType.Database)
                 {
                     var dbDoc = doc as DatabaseEditor.DBDocument;
                     //Enable
@@ -214,7 +214,7 @@ namespace DriverEditor.Util
 
                 }
                 //OPC DA Client
-                else if (serverType == ServerType.OPC_DA_Client)
+                else if (serverType == ServerType.OPCDaClient)
                 {
                     OPCDAClientEditor.OPCDADocument daDoc = doc as OPCDAClientEditor.OPCDADocument;
                     //Enable
@@ -242,7 +242,7 @@ namespace DriverEditor.Util
                     data.Add(daDoc.ForceV2String);
                 }
                 //OPC UA Client
-                else if (serverType == ServerType.OPC_UA_Client)
+                else if (serverType == ServerType.OPCUaClient)
                 {
                     OPCUAClientEditor.OPCUADocument uaDoc = doc as OPCUAClientEditor.OPCUADocument;
                     // The OPC UA document builds its own header list, which replaces the empty
@@ -293,15 +293,15 @@ namespace DriverEditor.Util
                 NormalizePathSeparators(ref docName);
                 ServerType serverType = GetDriverServerType(type);
                 AbstractEditor channelEditor = null;
-                if (serverType == ServerType.DatabaseClient)
+                if (serverType == ServerType.Database)
                 {
                     channelEditor = new DatabaseEditor.DBEditor();
                 }
-                else if (serverType == ServerType.OPC_DA_Client)
+                else if (serverType == ServerType.OPCDaClient)
                 {
                     channelEditor = new OPCDAClientEditor.OPCDAEditor();
                 }
-                else if (serverType == ServerType.OPC_UA_Client)
+                else if (serverType == ServerType.OPCUaClient)
                 {
                     channelEditor = new OPCUAClientEditor.OPCUAEditor();
                 }
@@ -317,7 +317,7 @@ namespace DriverEditor.Util
                     }
                     type = driverType;
                 }
-                else if (serverType == ServerType.OPC_HDA_Client)
+                else if (serverType == ServerType.OPCHdaClient)
                 {
                     logMessage = string.Format(StringTable.TordaLin_SetHeader_InvalidFunctionality, "OPC HDA Client");
                     RuntimeLogger.Log(MessageSeverity.WARN, RuntimeSource.Server, logMessage);
@@ -406,11 +406,11 @@ namespace DriverEditor.Util
                         {
                             parentFolder = Path.Combine(Paths.DriverPath, type + Path.DirectorySeparatorChar);
                         }
-                        else if (serverType == ServerType.OPC_UA_Client)
+                        else if (serverType == ServerType.OPCUaClient)
                         {
                             parentFolder = Paths.OPCUAClientPath;
                         }
-                        else if (serverType == ServerType.OPC_DA_Client)
+                        else if (serverType == ServerType.OPCDaClient)
                         {
                             parentFolder = Paths.OPCDAClientPath;
                         }

@@ -45,31 +45,31 @@ namespace DriverEditor.Util
                 {
                     // Client and database drivers have no trigger property; each is rejected with
                     // its own readable kind name in the log.
-                    case ServerType.OPCHDACLIENT:
+                    case ServerType.OPCHdaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnRead",
                             "Trigger", "OPC HDA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.ERROR, RuntimeSource.DRIVER_EDITOR, errorMessage);
                         return result = false;
 
-                    case ServerType.OPCDACLIENT:
+                    case ServerType.OPCDaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnRead",
                             "Trigger", "OPC DA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.ERROR, RuntimeSource.DRIVER_EDITOR, errorMessage);
                         return result = false;
 
-                    case ServerType.OPCUACLIENT:
+                    case ServerType.OPCUaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnRead",
                             "Trigger", "OPC UA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.ERROR, RuntimeSource.DRIVER_EDITOR, errorMessage);
                         return result = false;
 
-                    case ServerType.DATABASE:
+                    case ServerType.Database:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnRead",
                             "Trigger", "Database");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.ERROR, RuntimeSource.DRIVER_EDITOR, errorMessage);
                         return result = false;
 
-                    case ServerType.PROTOCOL_DRIVER:
+                    case ServerType.Driver:
                         fType = GetVendorName(type, out cConfig);
 
                         if (string.IsNullOrEmpty(fType))

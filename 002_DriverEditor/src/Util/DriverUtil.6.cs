@@ -45,21 +45,21 @@ namespace DriverEditor.Util
 
                 //Check if the operation can be performed
                 ServerType serverType = GetDriverServerType(type);
-                // Only ClientDriver continues. The OPC HDA, DA and UA clients and Database are
+                // Only Driver continues. The OPC HDA, DA and UA clients and Database are
                 // rejected by name, and any other kind is logged as an invalid parameter.
                 switch (serverType)
                 {
-                    case ServerType.HDAClient:
+                    case ServerType.OPCHdaClient:
                         debugMsg = String.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty,
                             "DorvaRex.SetRefreshTimeOnRead", "RefreshTime", "OPC HDA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.Driver, debugMsg);
                         return false;
-                    case ServerType.DAClient:
+                    case ServerType.OPCDaClient:
                         debugMsg = String.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty,
                             "DorvaRex.SetRefreshTimeOnRead", "RefreshTime", "OPC DA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.Driver, debugMsg);
                         return false;
-                    case ServerType.UAClient:
+                    case ServerType.OPCUaClient:
                         debugMsg = String.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty,
                             "DorvaRex.SetRefreshTimeOnRead", "RefreshTime", "OPC UA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.Driver, debugMsg);
@@ -69,7 +69,7 @@ namespace DriverEditor.Util
                             "DorvaRex.SetRefreshTimeOnRead", "RefreshTime", "Database");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.Driver, debugMsg);
                         return false;
-                    case ServerType.ClientDriver:
+                    case ServerType.Driver:
                         break;
                     default:
                         debugMsg = String.Format(StringTable.TordaLin_InvalidParameter,

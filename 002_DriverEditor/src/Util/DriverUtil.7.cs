@@ -51,7 +51,7 @@ namespace DriverEditor.Util
                 serverType = GetDriverServerType(type);
                 switch (serverType)
                 {
-                    case ServerType.ModbusOrDnp:
+                    case ServerType.Driver:
                         vendorName = GetVendorName(type, out driverJInfo);
                         if (string.IsNullOrEmpty(vendorName))
                         {
@@ -62,7 +62,7 @@ namespace DriverEditor.Util
 
                         switch (vendorName)
                         {
-                            // These vendor kinds share the Modbus/DNP server type but have no
+                            // These vendor kinds share the Driver server type but have no
                             // trigger-on-write property, so they are rejected before any document
                             // is touched.
                             case "Modbus-FC23":
@@ -80,7 +80,7 @@ namespace DriverEditor.Util
                         type = vendorName;
                         break;
 
-                    case ServerType.OpcHdaClient:
+                    case ServerType.OPCHdaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnWrite",
                                                      "Trigger", "OPC HDA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Plugin, errorMessage);
@@ -92,13 +92,13 @@ namespace DriverEditor.Util
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Plugin, errorMessage);
                         return false;
 
-                    case ServerType.OpcUaClient:
+                    case ServerType.OPCUaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnWrite",
                                                      "Trigger", "OPC UA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Plugin, errorMessage);
                         return false;
 
-                    case ServerType.OpcDaClient:
+                    case ServerType.OPCDaClient:
                         errorMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTriggerOnWrite",
                                                      "Trigger", "OPC DA Client");
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Plugin, errorMessage);

@@ -46,22 +46,22 @@ namespace DriverEditor.Util
                 // the call is logged as invalid and returns false.
                 switch (serverType)
                 {
-                    case ServerType.DATABASE:
+                    case ServerType.Database:
                         sMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTagChangedOnWrite", "TagChanged", "Database");
                         RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.DRIVEREDITOR, sMessage);
                         return retVal;
 
-                    case ServerType.OPC_UA_CLIENT:
+                    case ServerType.OPCUaClient:
                         sMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTagChangedOnWrite", "TagChanged", "OPC UA Client");
                         RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.DRIVEREDITOR, sMessage);
                         return retVal;
 
-                    case ServerType.OPC_DA_CLIENT:
+                    case ServerType.OPCDaClient:
                         sMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTagChangedOnWrite", "TagChanged", "OPC DA Client");
                         RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.DRIVEREDITOR, sMessage);
                         return retVal;
 
-                    case ServerType.OPC_HDA_CLIENT:
+                    case ServerType.OPCHdaClient:
                         sMessage = string.Format(StringTable.TordaLin_SetReadWrite_InvalidProperty, "DorvaRex.SetTagChangedOnWrite", "TagChanged", "OPC HDA Client");
                         RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.DRIVEREDITOR, sMessage);
                         return retVal;

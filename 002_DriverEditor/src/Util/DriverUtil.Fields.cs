@@ -1,20 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Kernel.Helpers;
 using Kernel.Helpers.Drivers;
 
 namespace DriverEditor.Util
 {
     /// <summary>
-    /// The names the pieces call and no piece declared: the folder of each editor's documents (indexed as
+    /// The names the pieces call and no piece declared: the folder of each editor's documents (by kind, as
     /// DriverEditors is) and the small classes their lambdas were compiled to.
     /// </summary>
     public abstract partial class DriverUtil
     {
         /// <summary>
-        /// The documents folder of each editor of DriverEditors, at the same index, with a closing separator.
+        /// The documents folder of each editor of DriverEditors, by the same kind, with a closing separator.
         /// </summary>
-        private static string[] vtSUscuLywQ => DriverEditors.Select(editor => editor.Path + Path.DirectorySeparatorChar).ToArray();
+        private static Dictionary<ServerType, string> vtSUscuLywQ => DriverEditors.ToDictionary(editor => editor.Key, editor => editor.Value.Path + Path.DirectorySeparatorChar);
 
         /// <summary>
         /// A file found below a driver's folder, as the tags' group names it: the path from the driver's folder

@@ -42,13 +42,18 @@ namespace DriverEditor.Util
           { ServerType.S7.ToString(), ServerType.S7 },
           { ServerType.TCPNET.ToString(), ServerType.TCPNET },
           { ServerType.UDP.ToString(), ServerType.UDP },
+          // The kinds that are no driver, as the scripts name them ("Database", "OPC DA Client", ...).
+          { ServerType.Database.ToString(), ServerType.Database },
+          { ServerType.OPCDaClient.ToString(), ServerType.OPCDaClient },
+          { ServerType.OPCUaClient.ToString(), ServerType.OPCUaClient },
+          { ServerType.OPCHdaClient.ToString(), ServerType.OPCHdaClient },
         };
         /// <summary>
-        /// The editors in this array are the same instances the document-list properties use.
+        /// The editor of each kind of document; the same instances the document-list properties use.
         /// </summary>
-        private static readonly AbstractEditor[] DriverEditors =
+        private static readonly Dictionary<ServerType, AbstractEditor> DriverEditors = new()
         {
-          dbEditor, driverEditor, opcDaEditor, opcUaEditor
+          { ServerType.Database, dbEditor }, { ServerType.Driver, driverEditor }, { ServerType.OPCDaClient, opcDaEditor }, { ServerType.OPCUaClient, opcUaEditor }
         };
         /// <summary>
         /// DB and HDA appear in the name map but not in this list.
@@ -317,10 +322,10 @@ namespace DriverEditor.Util
                 var serverType = GetDriverServerType(type);
                 switch (serverType)
                 {
-                    case ServerType.OPC:
+                    case ServerType.Driver:
                         {
                             // The vendor name replaces type for the document lookup below, while
-                            // serverType stays OPC, so the saved Server field still reads OPC and
+                            // serverType stays Driver, so the saved Server field still reads Driver and
                             // not the vendor.
                             string driverType = GetVendorName(type, out JObject item);
                             if (string.IsNullOrEmpty(driverType))
@@ -333,13 +338,13 @@ namespace DriverEditor.Util
                             commProperties = JsonHelper.GetItemsProperties(item);
                             type = driverType;
                         }
-                        // OPC falls through here so it shares the document lookup, with
+                        // Driver falls through here so it shares the document lookup, with
                         // commProperties and the vendor type already set above; every other path
                         // that reaches this block leaves commProperties null.
-                        goto case ServerType.ADS;
+                        goto case ServerType.Database;
 
                     // OPC HDA cannot take appended tags and is always refused.
-                    case ServerType.HDA:
+                    case ServerType.OPCHdaClient:
                         {
                             var msg = string.Format(StringTable.TordaLin_AppendTags_InvalidFunctionality, "OPC HDA Client");
                             RuntimeLogger.Log(LogLevel.MessageSeverity.ERROR, RuntimeSource.Drivers, msg);
@@ -355,9 +360,9 @@ namespace DriverEditor.Util
                             return false;
                         }
 
-                    case ServerType.ADS:
-                    case ServerType.DA:
-                    case ServerType.DB:
+                    case ServerType.Database:
+                    case ServerType.OPCDaClient:
+                    case ServerType.OPCUaClient:
                         string docName;
                         AbstractDocument doc;
 

@@ -168,7 +168,7 @@ namespace ZentaDex.Libs
 
             // Browsing is only supported for OPC UA client configurations. Every other server type
             // falls through to code 2.
-            if (DriverUtil.GetDriverServerType(type) == ServerType.OPCUAClient)
+            if (DriverUtil.GetDriverServerType(type) == ServerType.OPCUaClient)
             {
                 List<string> header = DriversClientHelper.GetDriverHeader(docName, type);
 

@@ -961,6 +961,21 @@ namespace Suite
             }
         }
 
+        /// <summary>
+        /// The other insert commands, in the form of the four above: the toggle's state arms GView's create tool with
+        /// the command's object or clears it. Graphics_InsertTrend has no toggle on the ribbon (null): it arms the tool.
+        /// </summary>
+        private void InsertGraphicsObject(RibbonToggleButton toggle, string command)
+        {
+            if (((GView)((Grid)ActiveView.Content).Children[0]).IsCreating())
+                currentView.MenuCommand("");
+
+            if (toggle == null || toggle.IsChecked.GetValueOrDefault())
+                currentView.MenuCommand(command);
+            else
+                currentView.MenuCommand("");
+        }
+
         private void OnTagPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             bool isValid = false;

@@ -57,18 +57,36 @@ namespace Suite
         #region code checks asked by the editors
 
         /// <summary>
-        /// Compiles a script (or, with isExpression, an expression) alone through Kernel's script compiler and gives its
-        /// errors, one a line ("line: error"); empty when it compiles.
+        /// Compiles a script (or, with isExpression, an expression) as its owner compiles it and gives its errors, one a
+        /// line ("line: error"); empty when it compiles. A multi-tag viewer's item takes its parameters (GItemLogic's val,
+        /// index, when none are given); a screen's object is compiled with the screen's compiler and context (its unit, objects and
+        /// screen tags), as GLogic.Validate does.
         /// </summary>
         private string ValidateCode(string code, string name, string parameters, bool isMultiTagViewer, bool isExpression, bool isEvent, IDocument document)
         {
             if (string.IsNullOrWhiteSpace(code))
                 return "";
+            GDocument screen = document as GDocument;
             using (LogicalFactory factory = new LogicalFactory())
-            using (ILogicalCompiler compiler = factory.CreateCompilerScript(false))
+            using (ILogicalCompiler compiler = screen == null ? factory.CreateCompilerScript(false) : GDocument.CreateLogicalCompiler())
             {
-                ILogicalUnit unit = isExpression ? (ILogicalUnit)factory.CreateExpr() : factory.CreateUnit();
+                ILogicalUnit unit;
+                if (isExpression)
+                    unit = isMultiTagViewer ? factory.CreateGExprItem(name) : factory.CreateExpr();
+                else if (!string.IsNullOrEmpty(parameters) || isMultiTagViewer)
+                    unit = factory.CreateGUnitWithParameters(name, string.IsNullOrEmpty(parameters) ? Graphics.Objects.ItemObjects.GItemLogic.Parameters : parameters);
+                else
+                    unit = screen == null ? factory.CreateUnit() : factory.CreateGUnit(name);
                 unit.SourceCode = code;
+                if (screen != null)
+                {
+                    compiler.GenerateDll = false;
+                    compiler.Units.Add(screen.getDocumentUnit());
+                    compiler.Objects = screen.ObjectsName();
+                    compiler.ScreenTagsDic = screen.ScreenTags.Dic;
+                    compiler.Name = screen.Name;
+                    compiler.Path = screen.Folder;
+                }
                 compiler.Units.Add(unit);
                 compiler.Compile();
                 return string.Join(Environment.NewLine, compiler.Errors.Select(e => e.Line + ": " + e.Error));

@@ -63,7 +63,7 @@ namespace Graphics
         /// <summary>
         /// Creates the default script header for the PHI Document
         /// </summary>
-        internal static Kernel.Logic.ILogicalCompiler CreateLogicalCompiler()
+        public static Kernel.Logic.ILogicalCompiler CreateLogicalCompiler()
         {
             Kernel.Logic.ILogicalCompiler oReturning = null;
 

@@ -52,6 +52,11 @@ namespace Suite
         private void AppStartup(object sender, StartupEventArgs e)
         {
             instance = this;
+            // The language chosen in the studio (Config "Language") applies from its start on, as the runtime applies it.
+            System.Globalization.CultureInfo culture = ConfigSuite.Internationalization.InternationalizationHelper.getCulture();
+            ConfigSuite.Internationalization.StringTable.Culture = culture;
+            Thread.CurrentThread.CurrentUICulture = culture;
+            Thread.CurrentThread.CurrentCulture = culture;
             // The scripts' and editors' assemblies are loaded from the install and project folders.
             AppDomain.CurrentDomain.AssemblyResolve += WPFHelpers.Utils.Events.currentDomain_AssemblyResolve;
             dialogStyleSource = LaunchOptions.Parse(e.Args);

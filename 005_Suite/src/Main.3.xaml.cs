@@ -308,7 +308,7 @@ namespace Suite
                     // The last 4 characters are cut off, which removes ".gra". For example,
                     // "pages/main.gra" becomes "pages/main".
                     string oldName = TreeView_Old_Graph_Name.Substring(0, TreeView_Old_Graph_Name.Length - 4);
-                    string startup_scr = ((ContentControl)this.StartupScreen).Content as string;
+                    string startup_scr = (this.StartupScreen as ContentControl)?.Content as string;
                     // The combo is refilled before matching so it already holds the renamed page.
                     // The old startup choice follows the rename only if it was the renamed page.
                     fill_startup_scr_cmb();

@@ -505,8 +505,15 @@ namespace Suite
                 rbTagServerLocal.IsChecked = IsLocalTagServer;
                 rbTagServerRemote.IsChecked = !IsLocalTagServer;
 
+                // The box lists the project's screens; the stored startup screen is selected, the first screen only when none is stored.
+                fill_startup_scr_cmb();
                 List<RibbonComboBoxItem> items = cmbStartupScreen.Items.Cast<RibbonComboBoxItem>().Where(x => x.Visibility == Visibility.Visible).ToList();
-                if (items.Count > 0)
+                RibbonComboBoxItem stored = items.FirstOrDefault(x => string.Equals(x.Content as string, ProjectSettingsHandler.StartupScreen, StringComparison.OrdinalIgnoreCase));
+                if (stored != null)
+                {
+                    cmbStartupScreen.SelectedItem = stored;
+                }
+                else if (items.Count > 0 && string.IsNullOrEmpty(ProjectSettingsHandler.StartupScreen))
                 {
                     StartupScreen = items.First();
                 }

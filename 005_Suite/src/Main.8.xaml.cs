@@ -343,6 +343,7 @@ namespace Suite
                 // the dialog closes, whatever its result.
                 OnPropertyChanged("Users");
                 OnPropertyChanged("InitialUser");
+                SelectInitialUserItem();
             }
         }
         private void ShowUserProfileDialog(object sender, ExecutedRoutedEventArgs e)
@@ -429,6 +430,11 @@ namespace Suite
             // The displayed initial user wins; the stored setting is only the fallback when
             // nothing is selected.
             string usr = initialUser != null && initialUser.Content != null ? initialUser.Content.ToString() : ProjectSettingsHandler.InitialUser;
+            // The box lists the project's users by the name the runtime matches the initial user with (SecurityHandler).
+            cbIntialUser.Items.Clear();
+            if (ProjectSettingsHandler.Users != null)
+                foreach (ConfigSuite.Security.User user in ProjectSettingsHandler.Users)
+                    cbIntialUser.Items.Add(new RibbonComboBoxItem { Content = user.Name });
             // If no item matches, the current selection is left as it is.
             for (int i = 0; i < cbIntialUser.Items.Count; i++)
             {

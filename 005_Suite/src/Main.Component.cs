@@ -34,10 +34,12 @@ namespace Suite
 
             ConnectLayoutEvents();
             BindCommands();
-            // The view's handlers that ConnectLayoutEvents does not hook: the application menu's About and Exit, and
-            // the tag finder's search.
+            // The view's handlers that ConnectLayoutEvents does not hook: the application menu's About and Exit, the web
+            // folder and splash image buttons (Web and Runtime groups), and the tag finder's search.
             ((MenuItem)FindName("AboutMenuItem")).Click += OnAboutClicked;
             ((MenuItem)FindName("ExitMenuItem")).Click += OnExitClicked;
+            ((System.Windows.Controls.Primitives.ButtonBase)FindName("WebFolderButton")).Click += ConfigureWebFolder;
+            ((System.Windows.Controls.Primitives.ButtonBase)FindName("SplashImageButton")).Click += ConfigureSplashImage;
             m_oTagFinder.EntryChanged += m_oTagFinder_EntryChanged;
         }
 

@@ -52,30 +52,81 @@ namespace Suite
         public void Dispose() { }
     }
 
-    /// <summary>The project's users (ProjectSettingsHandler.Users), by login.</summary>
+    /// <summary>
+    /// The project's users (ProjectSettingsHandler.Users): a user is added (name, login, password, profile) or removed
+    /// through SecurityHandler, which saves the settings, or given the chosen profile.
+    /// </summary>
     public class UsersList : ShellDialog
     {
+        private readonly ListBox users = new ListBox { MinWidth = 300, MinHeight = 150, DisplayMemberPath = "Name" };
+        private readonly TextBox name, login;
+        private readonly PasswordBox password = new PasswordBox { Margin = new Thickness(0, 2, 0, 8) };
+        private readonly ComboBox profile = new ComboBox { Margin = new Thickness(0, 2, 0, 8), DisplayMemberPath = "Name" };
+
         public UsersList() : base("Users")
         {
-            Body.Children.Add(new ListBox { MinWidth = 300, MinHeight = 200, ItemsSource = (ProjectSettingsHandler.Users ?? Enumerable.Empty<ConfigSuite.Security.User>()).Select(u => u.Login).ToList() });
+            Body.Children.Add(users);
+            name = AddField("Name", "");
+            login = AddField("Login", "");
+            Body.Children.Add(new TextBlock { Text = "Password" });
+            Body.Children.Add(password);
+            Body.Children.Add(new TextBlock { Text = "Profile" });
+            Body.Children.Add(profile);
+            profile.ItemsSource = ProjectSettingsHandler.UserProfiles;
+            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            AddButton(buttons, "Add", () => Kernel.Security.SecurityHandler.addUser(name.Text, login.Text, password.Password, (profile.SelectedItem as Profile)?.Name));
+            AddButton(buttons, "Remove", () => users.SelectedItem is User user && Kernel.Security.SecurityHandler.removeUser(user.Name));
+            AddButton(buttons, "Change profile", () => users.SelectedItem is User user && profile.SelectedItem is Profile chosen
+                && Kernel.Security.SecurityHandler.ChangeUserProfile(user.Name, chosen.Name));
+            Body.Children.Add(buttons);
+            users.SelectionChanged += (s, e) => profile.SelectedItem = (users.SelectedItem as User)?.UserProfile;
+            users.ItemsSource = ProjectSettingsHandler.Users;
+        }
+
+        /// <summary>A button that runs the change, saves the settings and lists the users anew; a refused change is told.</summary>
+        private void AddButton(Panel panel, string text, Func<bool> change)
+        {
+            Button button = new Button { Content = text, MinWidth = 75, Margin = new Thickness(0, 0, 4, 8) };
+            button.Click += (s, e) =>
+            {
+                if (!change())
+                {
+                    MessageBox.Show(this, StringTable.Error, text, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                ProjectSettingsHandler.saveProjectSettings();
+                users.ItemsSource = ProjectSettingsHandler.Users;
+            };
+            panel.Children.Add(button);
         }
     }
 
-    /// <summary>The initial user's profile: a new name for the initial user (empty keeps it).</summary>
+    /// <summary>
+    /// The project's profiles and their rights: copies edited in a grid (a new row is a new profile), kept on OK
+    /// (ProjectSettings.AddNewProfile for the new ones) and saved. The dialog renames no user: InitialUserNewName stays empty.
+    /// </summary>
     public class UserProfile : ShellDialog
     {
-        private readonly TextBox name;
+        private readonly List<Profile> profiles = ProjectSettingsHandler.CopyProfiles;
 
-        public UserProfile() : base("Initial user")
+        public UserProfile() : base("Profiles")
         {
-            name = AddField("Initial user", ProjectSettingsHandler.InitialUser);
+            Body.Children.Add(new DataGrid { ItemsSource = profiles, MinWidth = 500, MinHeight = 200, CanUserAddRows = true, CanUserDeleteRows = false });
         }
 
         public string InitialUserNewName { get; private set; }
 
         protected override bool Accept()
         {
-            InitialUserNewName = name.Text == ProjectSettingsHandler.InitialUser ? "" : name.Text;
+            foreach (Profile edited in profiles.Where(p => !string.IsNullOrEmpty(p.Name)))
+            {
+                Profile stored = ProjectSettingsHandler.UserProfiles.FirstOrDefault(p => p.Id == edited.Id);
+                if (stored != null)
+                    stored.copyData(edited);
+                else
+                    ProjectSettingsHandler.CurrentProjectSetting.AddNewProfile(edited);
+            }
+            ProjectSettingsHandler.saveProjectSettings();
             return true;
         }
     }
@@ -103,14 +154,18 @@ namespace Suite
         }
     }
 
-    /// <summary>The references of the project's scripts (ProjectSettingsHandler.ScriptReferences): one path a line.</summary>
+    /// <summary>
+    /// The references of the project's scripts (ProjectSettingsHandler.ScriptReferences: the DLL's path → the alias the
+    /// scripts give its namespace, "" for none): one a line, "path" or "alias = path".
+    /// </summary>
     public class AddRefScriptDlg : ShellDialog
     {
         private readonly TextBox refs;
 
         public AddRefScriptDlg() : base("Script references")
         {
-            refs = AddField("Script references (one path a line)", string.Join(Environment.NewLine, (ProjectSettingsHandler.ScriptReferences ?? new Dictionary<string, string>()).Values));
+            refs = AddField("Script references (one a line: path, or alias = path)", string.Join(Environment.NewLine,
+                (ProjectSettingsHandler.ScriptReferences ?? new Dictionary<string, string>()).Select(r => string.IsNullOrEmpty(r.Value) ? r.Key : r.Value + " = " + r.Key)));
             refs.AcceptsReturn = true;
             refs.MinHeight = 150;
         }
@@ -119,9 +174,14 @@ namespace Suite
 
         protected override bool Accept()
         {
-            AddedRefs = refs.Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(p => p.Trim()).Where(p => p.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase)
-                .ToDictionary(p => System.IO.Path.GetFileName(p), p => p, StringComparer.OrdinalIgnoreCase);
+            AddedRefs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string line in refs.Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = line.IndexOf('=');
+                string path = line.Substring(equals + 1).Trim();
+                if (path.Length > 0)
+                    AddedRefs[path] = equals < 0 ? "" : line.Substring(0, equals).Trim();
+            }
             return true;
         }
     }
@@ -201,6 +261,7 @@ namespace Suite.Dialogs
         protected override bool Accept()
         {
             ProjectSettingsHandler.DateFormat = date.Text;
+            ProjectSettingsHandler.saveProjectSettings();
             return true;
         }
     }

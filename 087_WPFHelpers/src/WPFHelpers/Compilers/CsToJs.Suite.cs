@@ -17,7 +17,7 @@ namespace WPFHelpers.Compilers
         {
             RemoveProjectDlls();
             if (ProjectSettingsHandler.ScriptReferences != null)
-                ProjectDlls.AddRange(ProjectSettingsHandler.ScriptReferences.Values.Where(File.Exists));
+                ProjectDlls.AddRange(ProjectSettingsHandler.ScriptReferences.Keys.Where(File.Exists));
         }
 
         public static void RemoveProjectDlls()

@@ -596,6 +596,12 @@ namespace Suite
 
             view.Document.ReplaceExistent += new ReplaceExistentHandler(CloseReplacedDocument);
             view.Document.CheckFileSameNameOpened += new CheckFileSameNameOpenedHandler(IsDocumentAlreadyOpened);
+            // A tags document asks the studio before its renamed tags are replaced across the project (unregistered on close).
+            if (view.Document is TagsEditor.TDocument tags)
+            {
+                tags.RegisterCanReplaceTags(Document_CanReplaceTags);
+                tags.RegisterReplaceTagsEvent(Document_ReplaceTags);
+            }
         }
 
         bool IsDocumentAlreadyOpened(AbstractDocument doc)

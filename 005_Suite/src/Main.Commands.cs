@@ -200,7 +200,7 @@ namespace Suite
             Bind(AppCommands.ManageEmails, cmdMailNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.ManageWhatsapp, cmdSsmNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.BackupProject, BackupProject2, CanExecuteWithProject);
-            // AlarmsConfig: its dialog (WPFHelpers.Dialogs.AlarmsConfigDialog) is left out of build/WPFHelpers (README).
+            Bind(AppCommands.AlarmsConfig, OnAlarmsConfigExecuted, CanExecuteWithProject);
             Bind(AppCommands.InitialUser, OnInitialUserExecuted, CanExecuteWithProject);
             Bind(AppCommands.StartupGraphic, OnStartupGraphicExecuted, CanExecuteWithProject);
             Bind(AppCommands.LogLevel, OnLogLevelExecuted, CanExecuteWithProject);
@@ -357,6 +357,13 @@ namespace Suite
             Microsoft.Windows.Controls.Ribbon.RibbonComboBoxItem item = cbIntialUser.SelectedItem as Microsoft.Windows.Controls.Ribbon.RibbonComboBoxItem;
             if (item != null)
                 ProjectSettingsHandler.InitialUser = item.Content as string;
+        }
+
+        /// <summary>The project's alarm enumerations: the dialog keeps them in the project's settings and renames them in the tags.</summary>
+        private void OnAlarmsConfigExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            using (WPFHelpers.Dialogs.AlarmsConfigDialog dialog = new WPFHelpers.Dialogs.AlarmsConfigDialog { Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner })
+                dialog.ShowDialog();
         }
 
         /// <summary>The log level box's chosen severity (its item's text) is the project's log level.</summary>

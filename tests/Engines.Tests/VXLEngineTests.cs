@@ -104,8 +104,10 @@ namespace Engines.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(document.Path));
             using (FileStream file = File.Create(document.Path))
                 new DataContractSerializer(typeof(VXLDocument)).WriteObject(file, document);
-            // The editor writes no server name a CommURI keeps (VXL_Editor.Server is empty): TCPNET stands for it.
-            TagManager.GetITag("Level").Comm.Value = ServerType.TCPNET + "\t" + document.FullName + "\tTank.Level";
+            // The link as the VXL view's tags grid writes it (the editor's server, the document, the item), read back.
+            TagManager.GetITag("Level").Comm.Value = editor.Server + "\t" + document.FullName + "\tTank.Level";
+            ICommURI link = TagManager.GetITag("Level").CommUri;
+            Assert.Equal(new[] { editor.Server, document.FullName, "Tank.Level" }, new[] { link.Server, link.Group, link.Item });
         }
 
         private static bool WaitFor(Func<bool> condition)

@@ -85,6 +85,46 @@ namespace Kernel.Tests
             Assert.False(TagManager.CreateTag("Plant", "Other", "NoSuchType"));
         }
 
+        /// <summary>
+        /// The rule a script's tag reference passes (TagsValidationRules.ValidateScript asks it with the name without its
+        /// '@'), and the screens' form with the '@': an existing tag is accepted, a new valid name goes on to be offered
+        /// as a new tag (it is no tag yet), a name of bad syntax or a reserved word is refused.
+        /// </summary>
+        [Fact]
+        public void ReferenceRuleAcceptsExistingTagsAndValidNewNamesAndRefusesBadOnes()
+        {
+            NewDocument("Plant");
+            TagManager.CreateTag("Plant", "Level", "Float");
+
+            Assert.True(TagManager.IsValidTagName("Level", true));
+            Assert.True(TagManager.TagsMap.ContainsKey("LEVEL"));
+            Assert.True(TagManager.IsValidTagName("@Level", true));
+            Assert.True(TagManager.IsValidTagName("Pump2", true));
+            Assert.False(TagManager.TagsMap.ContainsKey("PUMP2"));
+            Assert.False(TagManager.IsValidTagName("2Pump", true));
+            Assert.False(TagManager.IsValidTagName("class", true));
+            Assert.False(TagManager.IsValidTagName("@Pump2", true));
+        }
+
+        /// <summary>The alarms configuration's rename (old name, new name; "" when removed) reaches the alarms grids' handler.</summary>
+        [Fact]
+        public void AlarmEnumerationRenameReachesItsSubscribers()
+        {
+            var seen = new System.Collections.Generic.List<string>();
+            TagManager.UpdateAlarmEnumerationHandler handler = (oldName, newName) => seen.Add(oldName + ">" + newName);
+            TagManager.RegisterUpdateAlarmEnumerationEvent(handler);
+            try
+            {
+                TagManager.UpdateAlarmEnumeration("Levels", "TankLevels");
+                TagManager.UpdateAlarmEnumeration("Pumps", "");
+            }
+            finally
+            {
+                TagManager.UnregisterUpdateAlarmEnumerationEvent(handler);
+            }
+            Assert.Equal(new[] { "Levels>TankLevels", "Pumps>" }, seen);
+        }
+
         [Fact]
         public void NewTagDialogSaveMakesATagOrAVectorAndExplainsARefusal()
         {

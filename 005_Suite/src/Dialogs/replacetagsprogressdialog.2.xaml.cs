@@ -140,6 +140,26 @@ namespace Suite.Dialogs
 					_documents.AddRange(object_value.LoadAllDocuments());
 			}
 			this.PropertyChanged += new PropertyChangedEventHandler(this.OnProperty_changed);
+			Loaded += (sender, e) => ReplaceInNextDocument(tagsList);
+		}
+
+		/// <summary>
+		/// Replaces each renamed tag (old name, new name) in the next document, which saves itself when it changed
+		/// (its GetTagReferences with replace), then lets the progress show before the next one; closes after the last.
+		/// </summary>
+		private void ReplaceInNextDocument(Dictionary<string, string> tagsList)
+		{
+			ProgressBarIncr = _progBarIncr + 1;
+			if (_progBarIncr >= _documents.Count)
+			{
+				Close();
+				return;
+			}
+			ActualDocument = _documents[_progBarIncr];
+			Description = ActualDocument.Name;
+			foreach (KeyValuePair<string, string> pair in tagsList)
+				ActualDocument.GetTagReferences(pair.Key, false, true, true, pair.Value);
+			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => ReplaceInNextDocument(tagsList)));
 		}
 
 		void OnProperty_changed(object sender, PropertyChangedEventArgs e)

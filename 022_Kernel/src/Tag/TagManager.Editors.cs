@@ -35,7 +35,7 @@ namespace Kernel.Tag
             name = name.Trim();
             if (withAt && !name.StartsWith("@"))
                 return false;
-            if (IsValidTagName(name, withAt))
+            if (GetTypeString(name) != null)
                 return true;
             if (!RegularExpressions.TagPickerWithTagInIndexSintax.IsMatch(name))
                 return false;

@@ -207,5 +207,14 @@ namespace Kernel.Tag
         {
             updateAlarmEnumeration -= handler;
         }
+
+        /// <summary>
+        /// An alarm enumeration renamed (newName empty when it was removed, 087 AlarmsConfigDialog): the subscribers
+        /// (013's alarms grids) give their alarms the new name.
+        /// </summary>
+        public static void UpdateAlarmEnumeration(string oldName, string newName)
+        {
+            updateAlarmEnumeration?.Invoke(oldName, newName);
+        }
     }
 }

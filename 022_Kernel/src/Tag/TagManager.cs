@@ -645,13 +645,18 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// True if the name (with or without '@') is the name of a tag, vector or structure.
+        /// A reference ("@Name", as the screens' expressions hold it) is valid when it names a tag, vector or structure;
+        /// a bare name (a new tag's, or a script reference's name without its '@', TagsValidationRules) when it has a
+        /// tag name's syntax (ValidSintax) and is no reserved word: whether such a tag exists is the caller's next check.
         /// </summary>
         public static bool IsValidTagName(string name, bool withAt)
         {
-            if (name == null || (withAt && !name.Trim().StartsWith("@")))
+            if (name == null)
                 return false;
-            return GetTypeString(name) != null;
+            name = name.Trim();
+            if (name.StartsWith("@"))
+                return GetTypeString(name) != null;
+            return ValidSintax.IsMatch(name) && new Kernel.Helpers.ReservedWords().IsValid(name, false);
         }
 
         public static bool IsUDT(object o)

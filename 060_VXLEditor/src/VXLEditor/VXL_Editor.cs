@@ -34,8 +34,9 @@ namespace VXLEditor
         /// <summary>Document extention for save</summary>
         public override string Extention => "VXL";
 
-        /// <summary>Server name</summary>
-        public override string Server => "";
+        /// <summary>Server name: the one the tags grid gives the VXL links (TCPNET, a server a CommURI keeps, so the
+        /// link keeps its group and item when reloaded and reaches the VXL engine).</summary>
+        public override string Server => Kernel.Helpers.ServerType.TCPNET.ToString();
 
         /// <summary>Subdirectory to save</summary>
         public override string DocDirectory => "VXL";

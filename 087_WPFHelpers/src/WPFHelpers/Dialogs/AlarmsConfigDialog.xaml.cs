@@ -24,7 +24,7 @@ namespace WPFHelpers.Dialogs
         private ObservableCollection<string>? m_ocItems;
         /// <summary>
         /// Maps each loaded enumeration's hash code to its name at load time. On save, every key is
-        /// matched against the current list so tags holding that hash get the new name, or an empty
+        /// matched against the current list so tags holding that name get the new name, or an empty
         /// one if the enumeration was removed.
         /// </summary>
         private Dictionary<long, string> m_dKeys;
@@ -265,10 +265,10 @@ namespace WPFHelpers.Dialogs
                 Kernel.Alarm.AlarmEnumeration ae = m_lAlarmEnumerations.FirstOrDefault(ae => ae.GetHashCode() == key.Key);
 
                 if (ae != null)
-                    Kernel.Tag.TagManager.UpdateAlarmEnumeration(key.Key, ae.Name);
+                    Kernel.Tag.TagManager.UpdateAlarmEnumeration(key.Value, ae.Name);
 
                 else
-                    Kernel.Tag.TagManager.UpdateAlarmEnumeration(key.Key, "");
+                    Kernel.Tag.TagManager.UpdateAlarmEnumeration(key.Value, "");
             }
 
             // Cleared before DialogResult is set, because setting it closes the window and raises

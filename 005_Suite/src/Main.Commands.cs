@@ -59,6 +59,53 @@ namespace Suite
             Bind(AppCommands.Graphics_InsertBrowser, OnInsertBrowserExecuted, OnCanExecuteRibbons);
             Bind(AppCommands.Graphics_InsertDateTimePicker, OnInsertDateTimePickerExecuted, OnCanExecuteRibbons);
             Bind(AppCommands.Graphics_InsertVideoPlayer, OnInsertVideoPlayerExecuted, OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertBitmap, (s, e) => InsertGraphicsObject(InsBitmap, "GraphicsInsertBitmap"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertButton, (s, e) => InsertGraphicsObject(InsButton, "GraphicsInsertButton"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertCheckBox, (s, e) => InsertGraphicsObject(InsChBox, "GraphicsInsertCheckBox"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertComboBox, (s, e) => InsertGraphicsObject(InsCbBox, "GraphicsInsertComboBox"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertLabel, (s, e) => InsertGraphicsObject(InsLabel, "GraphicsInsertLabel"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertRadioButton, (s, e) => InsertGraphicsObject(InsRdButton, "GraphicsInsertRadioButton"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertEditBox, (s, e) => InsertGraphicsObject(InsEdBox, "GraphicsInsertEditBox"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertSymbol, (s, e) => InsertGraphicsObject(insSymbol, "GraphicsInsertSymbol"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertListBox, (s, e) => InsertGraphicsObject(InsListBox, "GraphicsInsertListBox"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertRectangle, (s, e) => InsertGraphicsObject(insRect, "GraphicsInsertRectangle"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertPolygon, (s, e) => InsertGraphicsObject(insPolygon, "GraphicsInsertPolygon"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertLine, (s, e) => InsertGraphicsObject(insLine, "GraphicsInsertLine"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertEllipse, (s, e) => InsertGraphicsObject(insEllipse, "GraphicsInsertEllipse"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertPolyLine, (s, e) => InsertGraphicsObject(insPolLine, "GraphicsInsertPolyLine"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertGroupScreen, (s, e) => InsertGraphicsObject(insGrpScr, "GraphicsInsertGroupScreen"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertMenu, (s, e) => InsertGraphicsObject(insMenu, "GraphicsInsertMenu"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertTab, (s, e) => InsertGraphicsObject(insTab, "GraphicsInsertTab"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertAlarm, (s, e) => InsertGraphicsObject(insAlarm, "GraphicsInsertAlarm"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertMultiTagViewer, (s, e) => InsertGraphicsObject(insMTV, "GraphicsInsertMultiTagViewer"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertTrendScottPlot, (s, e) => InsertGraphicsObject(insTrendScottPlot, "GraphicsInsertTrendScottPlot"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertMatrixGrid, (s, e) => InsertGraphicsObject(insMatrixGrid, "GraphicsInsertMatrixGrid"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertUserObject, (s, e) => InsertGraphicsObject(insUserObject, "GraphicsInsertUserObject"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertDataGrid, (s, e) => InsertGraphicsObject(insDataGrid, "GraphicsInsertDataGrid"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertDashboard, (s, e) => InsertGraphicsObject(insDashboard, "GraphicsInsertDashboard"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertSmartMessage, (s, e) => InsertGraphicsObject(InsSmartMessage, "GraphicsInsertSmartMessage"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertBarGraph, (s, e) => InsertGraphicsObject(InsBarGraph, "GraphicsInsertBarGraph"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertScatterGraph, (s, e) => InsertGraphicsObject(InsScatterGraph, "GraphicsInsertScatterGraph"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertPieGraph, (s, e) => InsertGraphicsObject(InsPieGraph, "GraphicsInsertPieGraph"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertTrend, (s, e) => InsertGraphicsObject(null, "GraphicsInsertTrend"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_MoveToFront, (s, e) => currentView.MenuCommand("MoveToFront"), OnCanExecuteZIndex);
+            Bind(AppCommands.Graphics_MoveToBack, (s, e) => currentView.MenuCommand("MoveToBack"), OnCanExecuteZIndex);
+            Bind(AppCommands.Graphics_MoveTopmost, (s, e) => currentView.MenuCommand("MoveTopmost"), OnCanExecuteZIndex);
+            Bind(AppCommands.Graphics_MoveBackmost, (s, e) => currentView.MenuCommand("MoveBackmost"), OnCanExecuteZIndex);
+            Bind(AppCommands.Del, (s, e) => currentView.MenuCommand("GraphicsDelete"), OnCanExecuteRibbons);
+            Bind(AppCommands.ImportTagsGroup, ImportShortcut, CanExecuteDocumentEdit);
+            Bind(AppCommands.ExportTagsGroup, ExportShortcut, CanExecuteDocumentEdit);
+            Bind(AppCommands.RemoveTags_TagsGroup, DeleteGroupsCommand, CanExecuteDocumentEdit);
+            Bind(AppCommands.ImportAlarmNotification, ImportShortcut, CanExecuteDocumentEdit);
+            Bind(AppCommands.ExportAlarmNotification, ExportShortcut, CanExecuteDocumentEdit);
+            Bind(AppCommands.OpcUaTagIntegration, TagIntegrationShortcut, CanExecuteDocumentEdit);
+            Bind(AppCommands.RbsNewFact, (s, e) => currentView.MenuCommand("NewFact"), CanExecuteDocumentEdit);
+            Bind(AppCommands.RbsNewAssertion, (s, e) => currentView.MenuCommand("NewAssertion"), CanExecuteDocumentEdit);
+            Bind(AppCommands.RbsNewAction, (s, e) => currentView.MenuCommand("NewAction"), CanExecuteDocumentEdit);
+            Bind(AppCommands.RbsImport, ImportCommand, CanExecuteDocumentEdit);
+            Bind(AppCommands.RbsExport, ExportCommand, CanExecuteDocumentEdit);
+            Bind(AppCommands.SearchTags, FocusTagFinder, OnCanExecuteAlways);
+            Bind(AppCommands.AccessEngineering, ConfigureEngineeringAccess, CanExecuteWithProject);
             Bind(AppCommands.Graphics_Resize_Width, OnResizeWidthExecuted, OnCanResizeExecute);
             Bind(AppCommands.Graphics_Resize_Height, OnResizeHeightExecuted, OnCanResizeExecute);
             Bind(AppCommands.Graphics_Resize_Width_Height, OnResizeWidthHeightExecuted, OnCanResizeExecute);
@@ -153,7 +200,7 @@ namespace Suite
             Bind(AppCommands.ManageEmails, cmdMailNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.ManageWhatsapp, cmdSsmNotifications_Executed, CanExecuteWithProject);
             Bind(AppCommands.BackupProject, BackupProject2, CanExecuteWithProject);
-            // AlarmsConfig: its dialog (WPFHelpers.Dialogs.AlarmsConfigDialog) is left out of build/WPFHelpers (README).
+            Bind(AppCommands.AlarmsConfig, OnAlarmsConfigExecuted, CanExecuteWithProject);
             Bind(AppCommands.InitialUser, OnInitialUserExecuted, CanExecuteWithProject);
             Bind(AppCommands.StartupGraphic, OnStartupGraphicExecuted, CanExecuteWithProject);
             Bind(AppCommands.LogLevel, OnLogLevelExecuted, CanExecuteWithProject);
@@ -310,6 +357,13 @@ namespace Suite
             Microsoft.Windows.Controls.Ribbon.RibbonComboBoxItem item = cbIntialUser.SelectedItem as Microsoft.Windows.Controls.Ribbon.RibbonComboBoxItem;
             if (item != null)
                 ProjectSettingsHandler.InitialUser = item.Content as string;
+        }
+
+        /// <summary>The project's alarm enumerations: the dialog keeps them in the project's settings and renames them in the tags.</summary>
+        private void OnAlarmsConfigExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            using (WPFHelpers.Dialogs.AlarmsConfigDialog dialog = new WPFHelpers.Dialogs.AlarmsConfigDialog { Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner })
+                dialog.ShowDialog();
         }
 
         /// <summary>The log level box's chosen severity (its item's text) is the project's log level.</summary>

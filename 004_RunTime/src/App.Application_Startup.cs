@@ -16,8 +16,8 @@ namespace RunTime
     public partial class App : System.Windows.Application
     {
         /// <summary>
-        /// The runtime's start (hooked in InitializeComponent): RunTime.exe "project folder" (the shortcut
-        /// WPFHelpers.FileHelper writes), else the last project. The work the uncalled pieces hold, in their order:
+        /// The runtime's start (hooked in InitializeComponent): RunTime.exe "folder\name.prj" (the studio's Run and
+        /// the shortcut WPFHelpers.FileHelper writes). The work the uncalled pieces hold, in their order:
         /// licence check, splash, gRPC and web API servers, engines, handlers, timers, MainServer_ApplicationStartup.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
@@ -33,8 +33,11 @@ namespace RunTime
                 return;
             }
 
-            if (e.Args.Length > 0)
-                Paths.ProjectPath = e.Args[0].TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            // The project file as the studio's Run, the desktop shortcut and the remote tools pass it; the other
+            // arguments (IsRedundancyServer=true, the redundancy window's flags) name no project.
+            string project = Array.Find(e.Args, a => a.EndsWith("." + Paths.PROJECT_EXT, StringComparison.OrdinalIgnoreCase));
+            if (project != null)
+                Paths.Project = project;
             _runningSignal = new Mutex(true, Paths.ProjectPath.Replace(Path.DirectorySeparatorChar, '_'), out bool owned);
 
             threadSplash = new Thread(() =>
@@ -47,7 +50,7 @@ namespace RunTime
             threadSplash.IsBackground = true;
             threadSplash.Start();
 
-            ProjectSettingsHandler.initProjectSettings(ProjectSettingsHandler.ProjectSettingsPath);
+            ProjectSettingsHandler.initProjectSettings(Paths.Project);
             PermissionHandler.IsInitializingTagManager = true;
             TagManager.Init(false, true);
             projectInfo = Kernel.ProjectInfo.ProjectInfo.Info;

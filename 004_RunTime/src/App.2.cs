@@ -56,6 +56,8 @@ namespace RunTime
         #region Public methods
         public void ProjectSaved()
         {
+            // The peer of the project just received: the static constructor's client was made before any project.
+            Client = new MasterListenerClientHelper(GetOtherServerIP());
             EnableVerifyRedundancyTime();
 
             // The flag stays set only for the duration of the reload, so permission checks can
@@ -139,7 +141,7 @@ namespace RunTime
             if (!ProjectSettingsHandler.IsAppRedundant)
                 return;
 
-            if (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.ServerActiveOnline)
+            if (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Running)
             {
                 AlarmServiceClients oClient = new AlarmServiceClients(GetOtherServerIP());
                 oClient.setEvent(eventItem);
@@ -246,7 +248,7 @@ namespace RunTime
                 if (oTag != null)
                     oTag.Value.Value = DateTime.Now;
 
-                RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.ServerActiveOnline;
+                RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.Running;
                 RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Active);
 
                 RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.INFO, RuntimeSource.Runtime, "Runtime activated with success.");
@@ -255,7 +257,7 @@ namespace RunTime
             // The handler removes itself so a later offline signal does not run activation again.
             GrpcService.Services.MasterListenerService.UnRegisterStartSecondaryAloneHandler(StartRedundancyAlone);
 
-            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.ServerActiveOnline;
+            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.Running;
             RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Active);
         }
 

@@ -35,9 +35,8 @@ namespace RunTime
             MasterListenerService.UnregisterOnGetDiscrepantAlarm(GetDiscrepantAlarm);
             MasterListenerService.UnregisterOnGetDiscrepantHistory(GetDiscrepantHistory);
 
-            // The redundancy status is set to RUNNING before startup, while the server status
-            // reaches RUNNING_RESYNCING_DATA only after startup and the handler registrations
-            // below.
+            // The redundancy status is set to Running before startup, while the server status
+            // reaches Running only after startup and the handler registrations below.
             RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Running);
 
             FailoverApplicationStartup();
@@ -51,18 +50,32 @@ namespace RunTime
             //REDUNDANCY : REGISTER DEACTIVATE
             MasterListenerService.RegisterOnDeactivateRuntime(DeactivateRedundancyRuntime);
 
-            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.RUNNING_RESYNCING_DATA;
+            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.Running;
 
             // The activate handler is removed last and registered again by
             // DeactivateRedundancyRuntime, so each handler is subscribed only while it can fire.
             MasterListenerService.UnregisterOnActivateRuntime(ActivateRedundancyRuntime);
+
+            // The new master sends its files to a peer that answers, as 047's tick does once the master is set:
+            // the peer's newest records (GetProprietaryFilesInfo) keep what it holds from being sent again.
+            if (RedundancyHelper.OtherServerStatus != RedundancyHelper.StatusOfServer.NotAvailable)
+            {
+                var proprietaryInfo = Client.GetProprietaryFilesInfo();
+                if (ContainsHistoryFiles(projectInfo))
+                    SyncronizeHistoryFiles(projectInfo, proprietaryInfo.Histories, true);
+                if (ContainsAlarmsHistoryFiles())
+                    SyncronizeAlarmHistoryFiles(projectInfo, proprietaryInfo.Alarms, true);
+                if (ContainsEventsHistoryFiles())
+                    SyncronizeEventsHistoryFiles(projectInfo, proprietaryInfo.Events, true);
+                SyncronizeRecipeFiles(projectInfo, RecipeEditor.Utils.RecipeUtil.GetRecipesFilesToSync(), true);
+            }
         }
 
         #region DeactivateRuntime
 
         /// <summary>
         /// Reverses ActivateRedundancyRuntime: communication engines stop, the standby-side
-        /// handlers come back, and the server reports AVAILABLE and IDLE.
+        /// handlers come back, and the server reports StandBy and Idle.
         /// </summary>
         private void DeactivateRedundancyRuntime()
         {
@@ -94,7 +107,7 @@ namespace RunTime
 
             RedundancyHelper.IsRedundancyServer = true;
 
-            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.AVAILABLE;
+            RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.StandBy;
             RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.Idle);
 
             //PROJECT SETTINGS : UPDATE REDUNDANT ACTIVATED TIME VARIABLE IF CONFIGURED

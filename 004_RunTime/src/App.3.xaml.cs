@@ -85,10 +85,19 @@ namespace RunTime
                 if (RedundancyHelper.RequestRedundancyProject)
                     Client.RequestRedundancyProject();
 
-                // Any state other than Activated forces this runtime down before the role checks
+                // Any state other than Running forces this runtime down before the role checks
                 // run.
-                if (RedundancyHelper.ServerStatus != RedundancyHelper.StatusOfServer.Activated)
+                if (RedundancyHelper.ServerStatus != RedundancyHelper.StatusOfServer.Running)
                     DeactivateRedundancyRuntime();
+
+                // The peer does not answer (a stopped runtime reads NotAvailable) while this one stands by: it
+                // runs alone, as 047's tick takes over from an offline peer.
+                if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.NotAvailable &&
+                    RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy)
+                {
+                    StartRedundancyAlone();
+                    goto Exit;
+                }
 
                 if (RedundancyHelper.IsRedundancyServer)
                 {
@@ -117,9 +126,9 @@ namespace RunTime
 
 
 
-                // A machine that claims the server role but is not yet Activated re-checks the
+                // A machine that claims the server role but is not yet Running re-checks the
                 // master project and may hand over to the peer.
-                if ((RedundancyHelper.IsRedundancyServer && RedundancyHelper.ServerStatus != RedundancyHelper.StatusOfServer.Activated))
+                if ((RedundancyHelper.IsRedundancyServer && RedundancyHelper.ServerStatus != RedundancyHelper.StatusOfServer.Running))
                 {
                     //obtendo o Id do projeto ativo
                     var proj = Client.HasMasterConfigured();
@@ -131,9 +140,8 @@ namespace RunTime
                     else
                     {
                         Client.SetMasterServer(this.projectInfo, NetworkHelper.GetRedundancyLocalIp(), Int32.Parse(RedundancyHelper.RedundancyPort));
-                        // Settings are only pulled when the peer answers with a state other than
-                        // Stopped.
-                        if (Client.ServerStatus(1000) != RedundancyHelper.StatusOfServer.Stopped)
+                        // Settings are only pulled when the peer answers.
+                        if (Client.ServerStatus(1000) != RedundancyHelper.StatusOfServer.NotAvailable)
                         {
                             Client.GetProjectSettings();
                         }
@@ -141,7 +149,7 @@ namespace RunTime
                         // With the peer already active, this machine defers unless it is the
                         // configured default main server; under "None" it stands down if it is
                         // either configured server.
-                        if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Activated)
+                        if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Running)
                         {
                             if (ProjectSettingsHandler.CurrentProjectSetting.DefaultMainServer == "Server 1")
                             {
@@ -170,7 +178,7 @@ namespace RunTime
 
                         // Reached when the peer is active and this machine is the configured
                         // default main; it still yields to the running peer.
-                        if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Activated)
+                        if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Running)
                         {
                             DeactivateRedundancyRuntime();
                             goto Exit;
@@ -184,39 +192,40 @@ namespace RunTime
 
                 // This machine is active and the peer is down, so the current role is kept
                 // unchanged.
-                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Stopped) &&
-                    (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Activated))
+                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.NotAvailable) &&
+                    (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Running))
                     goto Exit;
 
                 // With "Server 1" as default main and the peer stopped, no takeover is attempted
                 // from here.
                 if ((ConfigSuite.ProjectSettings.ProjectSettingsHandler.CurrentProjectSetting.DefaultMainServer == "Server 1") &&
-                    (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Stopped))
+                    (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.NotAvailable))
                     goto Exit;
 
                 // The peer is running without a master while this machine is stopped; wait and
                 // leave the peer in charge.
-                if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.ActivateWithoutMaster && RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Stopped)
+                if (RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.ActivateWithoutMaster && RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     Thread.Sleep(500);
                     goto Exit;
                 }
 
-                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Stopped) &&
+                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.NotAvailable) &&
                     (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.ActivateWithoutMaster))
                     goto Exit;
 
                 // Any other case with the peer stopped is recorded as an inactivation by timeout.
-                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.Stopped))
+                if ((RedundancyHelper.OtherServerStatus == RedundancyHelper.StatusOfServer.NotAvailable))
                 {
                     RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.InactivatedByTimeOut);
                     Thread.Sleep(500);
                     goto Exit;
                 }
 
-                // This machine is stopped while the peer answers; first clear the activation tags,
-                // then publish identity and decide the role from the default main server setting.
-                if (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.Stopped)
+                // This machine is stopped (stood by: past the first check it is Running or StandBy) while the peer
+                // answers; first clear the activation tags, then publish identity and decide the role from the
+                // default main server setting.
+                if (RedundancyHelper.ServerStatus == RedundancyHelper.StatusOfServer.StandBy)
                 {
                     Thread.Sleep(500);
                     RedundancyHelper.SetRedundancyServerStatusAndLog(RedundancyHelper.StatusOfRedundancy.ServerOffline);

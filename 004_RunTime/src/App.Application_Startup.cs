@@ -51,6 +51,8 @@ namespace RunTime
             threadSplash.Start();
 
             ProjectSettingsHandler.initProjectSettings(Paths.Project);
+            // The redundancy peer the project's settings name (the static constructor ran before them).
+            Client = new Kernel.AppClient.MasterListenerClientHelper(GetOtherServerIP());
             PermissionHandler.IsInitializingTagManager = true;
             TagManager.Init(false, true);
             projectInfo = Kernel.ProjectInfo.ProjectInfo.Info;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -10,9 +11,12 @@ using System.Threading.Tasks;
 using ConfigSuite.Configuration;
 using Grpc.Core;
 using GrpcProto.Protos;
+using GrpcService.Services;
 using Kernel.Alarm;
+using Kernel.AppClient;
 using Kernel.Clients;
 using Kernel.Helpers;
+using Kernel.History;
 using Kernel.Tag;
 using Xunit;
 
@@ -162,6 +166,58 @@ namespace GrpcService.Tests
             StateInfoWithTypeServerProto state = Assert.Single(call.ResponseStream.Current.Info);
             Assert.Equal("Level", Assert.Single(state.TagsData).Key);
             cancel.Cancel();
+        }
+
+        /// <summary>
+        /// The redundancy's history-files rpc (MasterListenerService.7): a standby's request, as the runtime's
+        /// SyncronizeHistoryFiles sends it through the Kernel's client, is answered with the records of the primary's
+        /// history file, read by the history engine through the handler the runtime registers.
+        /// </summary>
+        [Fact]
+        public async Task TheHistoryFilesRpcAnswersWithTheRecordsOfTheFile()
+        {
+            string projectPath = Paths.ProjectPath;
+            string project = Path.Combine(Path.GetTempPath(), "MasterListenerTests-" + Guid.NewGuid().ToString("N"));
+            Paths.ProjectPath = project + Path.DirectorySeparatorChar;
+            var engine = new HistoryEngine.HistoryEngine();
+            // The runtime's handler (App.GetDiscrepantHistory): the engine's records of the range as history items.
+            GetDiscrepantHistoryHandler history = (names, start, end) => engine.getHistoryData(names, start, end).ToDictionary(
+                p => p.Key, p => p.Value.Select(i => new HistoryItem { Value = i.Value, Quality = i.Quality, Timestamp = i.TimeFormatted }).ToList());
+            try
+            {
+                engine.Manager.AddHistoryItem("Level", new HistoryEditor.HistoryItem { TagName = "Level", IsOnTagChanged = true });
+                ITag level = TagManager.GetITag("Level");
+                Directory.CreateDirectory(Paths.HistoryPath);
+                // The day's file as the engine writes it: length-prefixed protobuf-net records.
+                using (FileStream file = File.Create(Path.Combine(Paths.HistoryPath, string.Format("LEVEL_{0:yyyyMMdd}.HF", DateTime.Now))))
+                {
+                    foreach (double value in new[] { 10.5, 20.25 })
+                    {
+                        level.Value.Value = value;
+                        ProtoBuf.Serializer.SerializeWithLengthPrefix(file, new HistoryEngItem(level), ProtoBuf.PrefixStyle.Base128);
+                    }
+                }
+                MasterListenerService.RegisterOnGetDiscrepantHistory(history);
+
+                var received = new TaskCompletionSource<Dictionary<string, HistoryItem[]>>();
+                var client = new MasterListenerClientHelper("127.0.0.1");
+                // The standby's tick asks the peer's status first (the primary runs); the download goes over the same client.
+                RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.Running;
+                Assert.Equal(RedundancyHelper.StatusOfServer.Running, client.ServerStatus(5000));
+                client.RegisterOnProcessHistItemRedundancyEvent(items => received.TrySetResult(items));
+                client.DownloadHistoryFiles(new Dictionary<string, long> { { "LEVEL", DateTime.Today.AddDays(-1).Ticks } });
+
+                Dictionary<string, HistoryItem[]> answer = await received.Task.WaitAsync(TimeSpan.FromSeconds(20));
+                Assert.Equal(new[] { "10.5", "20.25" }, answer["LEVEL"].Select(i => i.Value.Replace(',', '.')));
+            }
+            finally
+            {
+                MasterListenerService.UnregisterOnGetDiscrepantHistory(history);
+                RedundancyHelper.ServerStatus = RedundancyHelper.StatusOfServer.NotAvailable;
+                Paths.ProjectPath = projectPath;
+                if (Directory.Exists(project))
+                    Directory.Delete(project, true);
+            }
         }
     }
 }

@@ -235,7 +235,7 @@ namespace Kernel.AppClient
         }
 
         /// <summary>
-        /// Same request and stream pattern as DownloadHistoryFiles, but each item goes to the
+        /// Same stream pattern as DownloadHistoryFiles, but each item goes to the
         /// static alarm event, so every instance's subscribers share it.
         /// </summary>
         public async void DownloadAlarmFiles(Dictionary<string, long> dic)
@@ -243,14 +243,8 @@ namespace Kernel.AppClient
             if (_client is null)
                 return;
 
-            DownloadAlarmFilesRequest request = new();
-
-            foreach (var (key, value) in dic)
-            {
-                request.Files.Add(new DownloadFileFromTimeRequest() { Name = key, From = value });
-            }
-
-            using (var call = Client.DownloadAlarmFiles(request))
+            // The served stream rpc, in the form of DownLoadAlarmFiles (.5): the names with the ticks held.
+            using (var call = Client.DownloadAlarmFilesStream(new DownloadAlarmFilesRequest { AlarmFilesNames = { dic } }))
             {
                 while (await call.ResponseStream.MoveNext())
                 {
@@ -327,14 +321,7 @@ namespace Kernel.AppClient
             if (_client is null)
                 return;
 
-            DownloadEventFilesRequest request = new();
-
-            foreach (var (key, value) in dic)
-            {
-                request.Files.Add(new DownloadFileFromTimeRequest() { Name = key, From = value });
-            }
-
-            using (var call = Client.DownloadEventFiles(request))
+            using (var call = Client.DownloadEventFilesStream(new DownloadEventFilesRequest { EventFilesNames = { dic } }))
             {
                 while (await call.ResponseStream.MoveNext())
                 {

@@ -108,11 +108,6 @@ namespace Kernel.Helpers
             RedundantTransitive,
             Offline,
             // The states the runtime (004, 047) sets and compares, after the values above.
-            ServerActiveOnline,
-            RUNNING_RESYNCING_DATA,
-            AVAILABLE,
-            Activated,
-            Stopped,
             ActivateWithoutMaster,
             Alone,
             Secondary,

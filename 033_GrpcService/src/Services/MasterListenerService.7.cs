@@ -8,10 +8,6 @@ using Grpc.Core;
 
 using GrpcService.HelpersGrpc;
 using Kernel.History;
-using Editors;
-using HistoryEditor;
-using TagsGroupEditor;
-using ReportEditor;
 
 namespace GrpcService.Services
 {
@@ -21,22 +17,23 @@ namespace GrpcService.Services
         #region Rpc Rest methods
 
         /// <summary>
-        /// Streams history for the named files, from the earliest file date up to now.
+        /// Streams history for the named files (the client's Files: a name and the ticks it holds up to), from the
+        /// earliest of those dates up to now.
         /// </summary>
         public override async Task DownloadHistoryFiles(DownloadHistoryFilesRequest request
-                                                           , IServerStreamWriter<DownloadHistoryFilesReply> responseStream)
+                                                           , IServerStreamWriter<DownloadHistoryFilesReply> responseStream, ServerCallContext context)
         {
             var historyFiles = new List<string>();
 
             DateTime? startDate = null;
 
-            foreach (var i in request.HistoryFilesNames)
+            foreach (var i in request.Files)
             {
-                historyFiles.Add(i.Key);
+                historyFiles.Add(i.Name);
 
-                // Each map value is read as DateTime ticks; the smallest across all entries
+                // Each From is read as DateTime ticks; the smallest across all entries
                 // becomes the start of the range.
-                var st = new DateTime(i.Value);
+                var st = new DateTime(i.From);
                 if (!startDate.HasValue || startDate.Value > st)
                     startDate = st;
             }
@@ -51,7 +48,7 @@ namespace GrpcService.Services
             foreach (var k in itemsToSend)
                 d.Add(k.Key, k.Value.ToArray());
 
-            var items = d.ConvertToMapHistoryProto();
+            var items = ConvertProtobuf.ConvertToMapHistoryProto(d);
 
             var reply1 = new DownloadHistoryFilesReply();
             reply1.Items.Add(items);
@@ -60,14 +57,14 @@ namespace GrpcService.Services
         }
 
         public override async Task DownloadParcialHistoryFiles(DownloadParcialHistoryFilesRequest request
-                                                                , IServerStreamWriter<DownloadParcialHistoryFilesReply> responseStream)
+                                                                , IServerStreamWriter<DownloadParcialHistoryFilesReply> responseStream, ServerCallContext context)
         {
             var historyFiles = request.TagNames.ToList();
 
-            // Protobuf Timestamps are UTC; converting to local time matches the local range the
+            // The client sends the bounds as UTC file times; converting to local time matches the local range the
             // other handler passes.
-            var startDate = request.StartDate.ToDateTime().ToLocalTime();
-            var endDate = request.EndDate.ToDateTime().ToLocalTime();
+            var startDate = DateTime.FromFileTimeUtc(request.TimeStart).ToLocalTime();
+            var endDate = DateTime.FromFileTimeUtc(request.TimeEnd).ToLocalTime();
 
             var itemsToSend = MasterListenerService.InvokeHistoryHandler(historyFiles, startDate, endDate);
 
@@ -75,7 +72,7 @@ namespace GrpcService.Services
             foreach (var k in itemsToSend)
                 d.Add(k.Key, k.Value.ToArray());
 
-            var items = d.ConvertToMapHistoryProto();
+            var items = ConvertProtobuf.ConvertToMapHistoryProto(d);
 
             var reply1 = new DownloadParcialHistoryFilesReply();
             reply1.Items.Add(items);

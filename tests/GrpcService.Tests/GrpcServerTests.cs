@@ -209,6 +209,40 @@ namespace GrpcService.Tests
             cancel.Cancel();
         }
 
+        // The studio attached to the runtime (SuiteMainWindow.OnPollingTick) registers its reload
+        // callback on its own client (RegisterProjectClient), and a viewer has the size of a
+        // dynamic vector subscribed: an element the runtime removes tells the studio the file of
+        // the tag document and the vector to reload.
+        [Fact]
+        public async Task TheStudioIsToldToReloadADynamicVectorTheRuntimeResized()
+        {
+            Assert.True(TagManager.CreateDynamicTag("Plant", "Queue", "Integer"));
+            DynamicVector queue = TagManager.GetDynamicVector("Queue");
+            queue.Add();
+            queue.Add();
+            var reloaded = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var callback = new ServiceCommonTypes.Tags.TagChangedCallback();
+            callback.RegisterOnReloadChangedTagsCallback((path, name) => reloaded.TrySetResult(path + " " + name));
+            var studio = new TagsClientEngine(TagEventType.TagConfigured);
+            try
+            {
+                studio.RegisterReloadTagsClient(callback);
+                var viewer = new Tags.TagsClient(GrpcCertificateHelper.CreateGrpcChannel());
+                viewer.Subscribe(new SubscribeRequest { Tags = { "PLANT/QUEUE" }, Properties = Google.Protobuf.ByteString.CopyFrom(queue.Size1.Index) });
+                // The registration reaches the server on the client's own task.
+                await Task.Delay(1000);
+
+                Assert.True(TagManager.RemoveTagFromDynamicVector("Queue", 0));
+
+                Assert.Same(reloaded.Task, await Task.WhenAny(reloaded.Task, Task.Delay(20000)));
+                Assert.Equal(Path.Combine(folder, "Plant.tg") + " QUEUE", reloaded.Task.Result);
+            }
+            finally
+            {
+                studio.UnregisterReloadTagsClient();
+            }
+        }
+
         [Fact]
         public void AServiceRunThroughTheServicesClientRuns()
         {

@@ -186,13 +186,12 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 		{
 			try
 			{
+				// The studio starts no servers on this client: the registration creates it.
+				this.CreateTagsClient();
 				Task.Factory.StartNew((Action)(() =>
 			   {
 					try
 					{
-						if (this.xyGiiVGZNr == null)
-							return;
-
 						ServerHandlerCallback @object = new ServerHandlerCallback(callback);
 						// The same two token source fields are also assigned by
 						// RegisterCommunicationChanged, so when both registrations run, the later

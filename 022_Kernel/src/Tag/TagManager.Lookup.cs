@@ -68,16 +68,16 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// Path of a manager from its document: "Document/Structure".
+        /// The file of the tag document the manager (a document or a structure in it) belongs to:
+        /// what the studio reloads (ReloadPersistent).
         /// </summary>
         public static string GetManagerPath(TagManager manager)
         {
             if (manager == null)
                 return "";
-            string path = manager.AtomicName;
-            for (TagManager m = manager.GetParent(); m != null; m = m.GetParent())
-                path = m.AtomicName + "/" + path;
-            return path;
+            while (manager.GetParent() != null)
+                manager = manager.GetParent();
+            return manager.FilePath ?? "";
         }
 
         /// <summary>

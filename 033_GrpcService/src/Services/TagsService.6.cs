@@ -222,7 +222,7 @@ namespace GrpcService.Services
                             t = ((DynamicVector)tag).Size1;
                         }
 
-                        if (t is null || TagManager.IsDummyTag(t.Tag as ITag))
+                        if (t is null || TagManager.IsDummyTag(t.Tag as ITypeString))
                         {
                             val[k].Key = "";
                             k++;

@@ -82,6 +82,8 @@ namespace GrpcService.Services
         /// </summary>
         private static TagsEngine engine;
 
+        private static readonly object setUpLock = new object();
+
         /// <summary>
         /// Member de stream do serviço
         /// </summary>
@@ -148,28 +150,32 @@ namespace GrpcService.Services
             callbackList = new List<ITagChangedCallback>();
 
             // gRPC services are created per call by default, so this constructor runs for every
-            // request. Shared state lives in static fields, and the engine is created only by the
-            // first instance.
-            if (engine == null)
-                engine = new TagsEngine();
-
-            // The logger field is always null in a new instance, so this branch runs on every
-            // construction. The isSetUp flag is what limits the registration to once.
-            if (this.logger == null)
+            // request, and the first requests come at the same time. Shared state lives in static
+            // fields; the lock lets only the first instance create the engine and register on it.
+            lock (setUpLock)
             {
-                this.logger = logger;
+                if (engine == null)
+                    engine = new TagsEngine();
 
-                //Registra os eventos apenas uma vez
-                if (!isSetUp)
+                // The logger field is always null in a new instance, so this branch runs on every
+                // construction. The isSetUp flag is what limits the registration to once.
+                if (this.logger == null)
                 {
-                    // The handlers are bound to the first instance created and keep it alive. They
-                    // still serve every later call because they only touch static lists.
-                    engine.RegisterOnReceiveSetEventEvent(new TagsEngine.OnReceiveSetEventHandler(AddStateInfoToAllTags));
+                    this.logger = logger;
 
-                    TagManager.RegisterCommunicationChangedEvent(new TagManager.CommunicationChanged(RecordCommunicationChange));
-                    TagManager.RegisterRemoveEventSubscribeEvent(new TagManager.RemoveEventSubscribe(RemoveEventReply));
+                    //Registra os eventos apenas uma vez
+                    if (!isSetUp)
+                    {
+                        // The handlers are bound to the first instance created and keep it
+                        // alive. They still serve every later call because they only touch
+                        // static lists.
+                        engine.RegisterOnReceiveSetEventEvent(new TagsEngine.OnReceiveSetEventHandler(AddStateInfoToAllTags));
 
-                    isSetUp = true;
+                        TagManager.RegisterCommunicationChangedEvent(new TagManager.CommunicationChanged(RecordCommunicationChange));
+                        TagManager.RegisterRemoveEventSubscribeEvent(new TagManager.RemoveEventSubscribe(RemoveEventReply));
+
+                        isSetUp = true;
+                    }
                 }
             }
         }

@@ -1,12 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
+using System.Xml;
+using AlarmsEditor;
+using AlarmsEngine;
 using ConfigSuite.ProjectSettings;
 using Engines.Tests;
+using Kernel.Alarm;
+using Kernel.Engine;
+using Kernel.Helpers;
 using Kernel.Tag;
 using Xunit;
 
@@ -140,6 +149,72 @@ namespace WebAppServerApi.Tests
                 Assert.Equal(HttpStatusCode.OK, Post("Service/executeService", "{\"serviceName\": \"Fill\"}").StatusCode);
 
                 Assert.True(ServiceDocuments.Eventually(() => Convert.ToInt32(TagManager.GetITag("Target").Value.Value) == 7));
+            }
+        }
+
+        [Fact]
+        public void APollingPageKeepsReceivingTagChangesAcrossTheLivenessTick()
+        {
+            TagManager.CreateTag("Plant", "Pressure", "Float");
+            string poll = "{\"pageGuid\": \"poller\", \"DocumentName\": \"Main\", \"screenPath\": \"/\"}";
+            Assert.Equal("true", PostForText("Security/registerViewer", "{\"pageGuid\": \"poller\", \"graphicName\": \"Main\", \"screenPath\": \"/\"}"));
+            PostForText("Tag/subscribeWithType", "{\"pageGuid\": \"poller\", \"DocumentName\": \"Main\", \"tags\": \"['Pressure']\", \"properties\": \"[0]\"}");
+            for (int i = 0; i < 3; i++)
+                PostForText("Tag/CheckData", poll);
+            // The tag changes after the page's last poll; the liveness tick (what the 30 s timer of
+            // InitWebApiServer calls) comes before its next one.
+            TagManager.GetITag("Pressure").Value.Value = 4.5;
+            WebApiServer.CheckViewer(null);
+
+            Assert.Contains("\"Key\":\"PRESSURE;0\",\"Value\":\"4.5\"", PostForText("Tag/CheckData", poll));
+            Assert.Equal("true", PostForText("Security/CheckServer", "{\"pageGuid\": \"poller\"}"));
+            // A tick that finds no check-in since the last one drops the page.
+            WebApiServer.CheckViewer(null);
+            WebApiServer.CheckViewer(null);
+            Assert.Equal("false", PostForText("Security/CheckServer", "{\"pageGuid\": \"poller\"}"));
+        }
+
+        [Fact]
+        public void AnAlarmsHistoryIsListedAsOneRowPerAlarm()
+        {
+            string projectPath = Paths.ProjectPath;
+            Paths.ProjectPath = folder + Path.DirectorySeparatorChar;
+            ConfigSuite.RuntimeConfiguration.Program.IsRuntime = true;
+            AEngine engine = new AEngine();
+            try
+            {
+                // The alarm document as the studio saves it: the tag's Hi alarm kept in the project's files.
+                AEditor editor = new AEditor();
+                ADocument document = new ADocument { Editor = editor, Path = Path.Combine(editor.Path, "PlantAlarms.alm") };
+                document.AlarmType = (int)AlarmHistSaveType.file;
+                document.Alarms.Add(new AlarmItem { Tag = "Level", Fields = AlarmFields.Hi, Days = 1 });
+                Directory.CreateDirectory(editor.Path);
+                using (FileStream stream = File.Create(document.Path))
+                using (XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(stream))
+                    new DataContractSerializer(typeof(ADocument)).WriteObject(writer, document);
+                TagManager.EnableHi("Level", 10);
+                const string format = "yyyy-MM-dd HH:mm:ss";
+                string query = "{\"tagNames\": [\"Level\"], \"fieldsList\": [[\"Hi\"]], \"isAbsolut\": true, \"dateFormat\": \"" + format +
+                    "\", \"start\": \"" + DateTime.Now.AddMinutes(-1).ToString(format) + "\", \"end\": \"" + DateTime.Now.AddMinutes(5).ToString(format) + "\", \"GroupHistItems\": ";
+                Func<bool, JsonElement> rows = grouped => JsonDocument.Parse(PostForText("Tag/GetAlarmHistoryBatch", query + (grouped ? "true}" : "false}"))).RootElement;
+
+                engine.Run(EngType.Threaded);
+                TagManager.GetITag("Level").Value.Value = 16.0;
+                Assert.True(ServiceDocuments.Eventually(() => rows(false).GetArrayLength() == 1));
+                // Acknowledged in a later second than it started (the rows' times are written to the second).
+                Thread.Sleep(1100);
+                TagManager.Ack("Level", new List<string> { "Hi" });
+                Assert.True(ServiceDocuments.Eventually(() => rows(false).GetArrayLength() == 2));
+
+                JsonElement row = Assert.Single(rows(true).EnumerateArray());
+                Assert.Equal((int)EnumAlarmState.ActiveAck, row.GetProperty("AlarmState").GetInt32());
+                Assert.NotEqual("", row.GetProperty("AckTime").GetString());
+            }
+            finally
+            {
+                engine.Stop();
+                ConfigSuite.RuntimeConfiguration.Program.IsRuntime = false;
+                Paths.ProjectPath = projectPath;
             }
         }
     }

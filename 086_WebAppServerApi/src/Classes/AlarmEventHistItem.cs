@@ -28,18 +28,34 @@ namespace WebAppServerApi.Classes
         public string Description { get; set; }
 
         /// <summary>
-        /// The time the rows are sorted by: the alarm's start, else the event's time.
+        /// The time the rows are sorted by, as Kernel's AlarmHistItem.OrderTime: the latest of the
+        /// alarm's start, return and acknowledge times; an event's time.
         /// </summary>
         public DateTime OrderTime
         {
             get
             {
-                string time = string.IsNullOrEmpty(StartTime) ? EventTime : StartTime;
-                if (string.IsNullOrEmpty(time))
-                    return DateTime.MinValue;
-                DateTime.TryParseExact(time.Trim('"'), ProjectSettingsHandler.DateTimeFormatWithSeparator, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result);
-                return result;
+                DateTime ret = ParseTime(string.IsNullOrEmpty(StartTime) ? EventTime : StartTime);
+                DateTime dateTime = ParseTime(ReturnTime);
+                if (dateTime > ret)
+                {
+                    ret = dateTime;
+                }
+                dateTime = ParseTime(AckTime);
+                if (dateTime > ret)
+                {
+                    ret = dateTime;
+                }
+                return ret;
             }
+        }
+
+        private static DateTime ParseTime(string time)
+        {
+            if (string.IsNullOrEmpty(time))
+                return DateTime.MinValue;
+            DateTime.TryParseExact(time.Trim('"'), ProjectSettingsHandler.DateTimeFormatWithSeparator, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result);
+            return result;
         }
     }
 }

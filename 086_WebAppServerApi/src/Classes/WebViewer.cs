@@ -229,13 +229,12 @@ namespace WebAppServerApi.Classes
 
         }
         /// <summary>
-        /// Returns true while fewer than 3 counts have accumulated since the last ResetCount. It
-        /// also discards all pending changes in that case, so call it only once those changes have
-        /// been delivered.
+        /// Returns false when no count has come in since the last ResetCount, and then also
+        /// discards the page's pending changes.
         /// </summary>
         public bool IsAlive()
         {
-            if (this._aliveCount < 3)
+            if (this._aliveCount < 1)
             {
                 lock (this.Items)
                 {
@@ -243,11 +242,11 @@ namespace WebAppServerApi.Classes
                 }
 
 
-                return true;
+                return false;
             }
             else
             {
-                return false;
+                return true;
             }
         }
 

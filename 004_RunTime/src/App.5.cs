@@ -41,27 +41,12 @@ namespace RunTime
             bool closeGrpcError = ConfigSuite.ProjectSettings.ProjectSettingsHandler.CurrentProjectSetting != null;
             if (closeGrpcError)
             {
-                while (true)
-                {
-                    // Gets the running signal only when the process that holds it releases it,
-                    // then passes it back at once and shuts down if permissions allow.
-                    if ( _runningSignal.WaitOne(100))
-                    {
-                        _runningSignal.ReleaseMutex();
-
-                        if (PermissionHandler.CanShutdownApp())
-                            Dispatcher.InvokeShutdown();
-
-                        break;
-                    }
-                    else
-                    {
-                        // closeGrpcError is set once before the loop, so this branch never exits;
-                        // the loop only ends after the mutex is obtained.
-                        if (!closeGrpcError)
-                            break;
-                    }
-                }
+                // The running signal, free while the runtime runs, is taken and passed back at once; held by
+                // another process, it asks the runtime to shut down, if permissions allow (one try a tick).
+                if ( _runningSignal.WaitOne(100))
+                    _runningSignal.ReleaseMutex();
+                else if (PermissionHandler.CanShutdownApp())
+                    Dispatcher.InvokeShutdown();
             }
         }
 

@@ -228,8 +228,8 @@ namespace RunTime
                     {
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Debug, RuntimeSource.Viewer, StringTable.Viewer_OpenWithProject);
                         // With a loaded project setting the viewer connects to this host on
-                        // loopback at the project port. Its process id is kept in pIds.
-                        pIds.Add(System.Diagnostics.Process.Start(viewerAbsolutePath, "127.0.0.1 " + ProjectSettingsHandler.Port.ToString() + " true").Id);
+                        // loopback at the port it serves (the project's, else the gRPC default). Its process id is kept in pIds.
+                        pIds.Add(System.Diagnostics.Process.Start(viewerAbsolutePath, "127.0.0.1 " + (ProjectSettingsHandler.Port ?? ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort) + " true").Id);
                     }
                     else
                     {

@@ -18,9 +18,9 @@ namespace RunTime
     {
         private void StopEngineHandler(string engine)
         {
-            // Names must match exactly (ordinal, case-sensitive). Only the first engine with a
-            // matching name is stopped.
-            var handler = _engines.FirstOrDefault(x => x.EngineName.Equals(engine));
+            // Names must match exactly (ordinal, case-sensitive): the engine's type name, as StartEngineHandler
+            // matches it. Only the first engine with a matching name is stopped.
+            var handler = _engines.FirstOrDefault(x => x.GetType().Name.Equals(engine));
             if (handler == null)
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Warn, RuntimeSource.Runtime, String.Format(StringTable.RuntimeApp_StopUnknownEngine, engine));

@@ -34,8 +34,13 @@ namespace RunTime
             }
 
             // The project file as the studio's Run, the desktop shortcut and the remote tools pass it; the other
-            // arguments (IsRedundancyServer=true, the redundancy window's flags) name no project.
+            // arguments (IsRedundancyServer=true, the redundancy window's flags) name no project. A standby
+            // (IsRedundancyServer=true) opens the last project it received, where the peer's SetProjectName keeps it.
             string project = Array.Find(e.Args, a => a.EndsWith("." + Paths.PROJECT_EXT, StringComparison.OrdinalIgnoreCase));
+            RedundancyHelper.IsRedundancyServer = Array.IndexOf(e.Args, "IsRedundancyServer=true") >= 0;
+            string lastProject = RedundancyHelper.IsRedundancyServer ? RedundancyHelper.RedundancyLastProject : null;
+            if (project == null && !string.IsNullOrEmpty(lastProject))
+                project = Path.Combine(RedundancyHelper.RedundancyProjectsPath, lastProject, lastProject + "." + Paths.PROJECT_EXT);
             if (project != null)
                 Paths.Project = project;
             _runningSignal = new Mutex(true, Paths.ProjectPath.Replace(Path.DirectorySeparatorChar, '_'), out bool owned);
@@ -50,11 +55,15 @@ namespace RunTime
             threadSplash.IsBackground = true;
             threadSplash.Start();
 
+            SecurityHandler.init();
             ProjectSettingsHandler.initProjectSettings(Paths.Project);
             // The redundancy peer the project's settings name (the static constructor ran before them).
             Client = new Kernel.AppClient.MasterListenerClientHelper(GetOtherServerIP());
             PermissionHandler.IsInitializingTagManager = true;
             TagManager.Init(false, true);
+            // The project's info, opened as a standby opens the project it receives.
+            Kernel.ProjectInfo.ProjectInfo.Info = new Kernel.ProjectInfo.ProjectInfo();
+            Kernel.ProjectInfo.ProjectInfo.Info.Open(Path.Combine(Paths.ProjectPath, "ProjectInfo", "ProjectInfo.proj"));
             projectInfo = Kernel.ProjectInfo.ProjectInfo.Info;
 
             string error = null;
@@ -102,9 +111,15 @@ namespace RunTime
             m_tGarbageCollector = new System.Threading.Timer(GarbageCollectorTimer, null, 60000, 60000);
             m_timerClientsAlive = new System.Threading.Timer(VerifyClientsAlive, null, 10000, 10000);
             if (Kernel.License.LicenseApi.ExpirationDate.HasValue)
-                m_timerLicense = new System.Threading.Timer(WaitLicenseCallback, null, 0, Timeout.Infinite);
+            {
+                // Stored before it fires: its callback disposes it first.
+                m_timerLicense = new System.Threading.Timer(WaitLicenseCallback, null, Timeout.Infinite, Timeout.Infinite);
+                m_timerLicense.Change(0, Timeout.Infinite);
+            }
 
             MainServer_ApplicationStartup(owned);
+            // The redundancy peer watch of a redundant project, as ProjectSaved starts it.
+            EnableVerifyRedundancyTime();
             CloseSplash();
         }
     }

@@ -26,6 +26,8 @@ namespace Viewer
             bool connectAtStart = args.Length > 2 && string.Equals(args[2], "true", StringComparison.OrdinalIgnoreCase);
 
             var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            // The style the charts give their legend items (009 GAbstractGraph), found through Application.Current.
+            app.Resources.Add("LegendItemStyle", new Style());
             app.Run(new MainWindow(address, port, connectAtStart));
         }
     }

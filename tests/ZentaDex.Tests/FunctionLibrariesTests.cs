@@ -253,5 +253,26 @@ namespace ZentaDex.Tests
             // The read trigger's switch and tag follow the driver's own properties.
             Assert.Equal("true", header[header.IndexOf("Level") - 1]);
         }
+
+        [Fact]
+        public void AScriptOpensTheDataWatcherOnThePortTheRuntimeServes()
+        {
+            // A project as the studio makes it names no port: the runtime serves the gRPC default.
+            ProjectSettingsHandler.newProjectSettings(Path.Combine(folder, "project.xml"));
+            // The install folder's DataWatcher.exe, here a script that writes the arguments it is started with.
+            Paths.InstallPath = Path.Combine(folder, "install");
+            Directory.CreateDirectory(Paths.InstallPath);
+            string arguments = Path.Combine(folder, "arguments.txt");
+            string watcher = Paths.AppendInstallPath("DataWatcher.exe");
+            File.WriteAllText(watcher, $"#!/bin/sh\necho \"$@\" > '{arguments}.tmp' && mv '{arguments}.tmp' '{arguments}'\n");
+            File.SetUnixFileMode(watcher, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+
+            SVApplications.OpenDataWatcher();
+
+            for (int i = 0; i < 100 && !File.Exists(arguments); i++)
+                System.Threading.Thread.Sleep(100);
+            // Two arguments, address and port, connect the DataWatcher to that runtime (028 App.Application_Startup).
+            Assert.Equal("localhost " + ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort, File.ReadAllText(arguments).Trim());
+        }
     }
 }

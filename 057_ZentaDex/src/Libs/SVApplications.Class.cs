@@ -43,7 +43,7 @@ namespace ZentaDex.Libs
                         // port and "true" as arguments; otherwise it starts with none.
                         if (ProjectSettingsHandler.CurrentProjectSetting != null)
                         {
-                            Process.Start(Paths.AppendInstallPath("Viewer.exe"), Program.RemoteIP + " " + ProjectSettingsHandler.Port + " true");
+                            Process.Start(Paths.AppendInstallPath("Viewer.exe"), Program.RemoteIP + " " + (ProjectSettingsHandler.Port ?? ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort) + " true");
                         }
                         else
                         {

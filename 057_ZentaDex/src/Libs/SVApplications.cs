@@ -173,7 +173,7 @@ namespace ZentaDex.Libs
                 {
                     // With project settings loaded, the viewer is told which host and port to
                     // connect to; otherwise it starts with no arguments.
-                    Process.Start(Paths.AppendInstallPath("Viewer.exe"), $"{Program.RemoteIP} {ProjectSettingsHandler.Port} true");
+                    Process.Start(Paths.AppendInstallPath("Viewer.exe"), $"{Program.RemoteIP} {ProjectSettingsHandler.Port ?? ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort} true");
                 }
                 else
                 {
@@ -230,7 +230,7 @@ namespace ZentaDex.Libs
             {
                 // The tool always connects to localhost on the project port, even when the viewer
                 // was started against a remote IP.
-                Process.Start(Paths.AppendInstallPath("DataWatcher.exe"), "localhost " + ConfigSuite.ProjectSettings.ProjectSettingsHandler.Port);
+                Process.Start(Paths.AppendInstallPath("DataWatcher.exe"), "localhost " + (ConfigSuite.ProjectSettings.ProjectSettingsHandler.Port ?? ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort));
                 return;
             }
 

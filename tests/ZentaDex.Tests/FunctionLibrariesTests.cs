@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using ConfigSuite.Notifications;
 using ConfigSuite.ProjectSettings;
+using DatabaseEditor;
 using DriverEditor;
 using DriverEditor.Objects.Properties;
 using Kernel.Alarm;
@@ -252,6 +253,26 @@ namespace ZentaDex.Tests
             Assert.Contains("1502", header);
             // The read trigger's switch and tag follow the driver's own properties.
             Assert.Equal("true", header[header.IndexOf("Level") - 1]);
+        }
+
+        [Fact]
+        public void AScriptListsTheTagsOfADatabaseDocumentAndAppendsOneAsItsEditorBindsThem()
+        {
+            // A database document as the studio saves it, and a tag its grid bound: the editor's server, the document's group.
+            DBEditor editor = new DBEditor();
+            DBDocument document = new DBDocument { Editor = editor, Path = Path.Combine(editor.Path, "Tank.db") };
+            Directory.CreateDirectory(editor.Path);
+            using (FileStream stream = File.Create(document.Path))
+            using (XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(stream))
+                new DataContractSerializer(typeof(DBDocument)).WriteObject(writer, document);
+            TagManager.GetITag("Level").Comm.Value = string.Join(CommURI.COMM_SEP, editor.Server, "Database/Tank", "Query1/Level");
+
+            Assert.Equal(new[] { "Plant/Level" }, DorvaRex.GetDriverTagsList("Tank", "Database"));
+
+            // A tag the script appends is bound to the server the editor's documents and the database engine look for.
+            Dictionary<string, string> address = new Dictionary<string, string> { { "Item", "Query1/Copy" } };
+            Assert.True(DorvaRex.AppendTags("Tank", "Database", new Dictionary<string, Dictionary<string, string>> { { "Copy", address } }));
+            Assert.Equal(editor.Server, new CommURI(TagManager.GetITag("Copy").Comm.ValueString).Server);
         }
     }
 }

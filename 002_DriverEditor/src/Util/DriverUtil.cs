@@ -42,10 +42,9 @@ namespace DriverEditor.Util
           { ServerType.S7.ToString(), ServerType.S7 },
           { ServerType.TCPNET.ToString(), ServerType.TCPNET },
           { ServerType.UDP.ToString(), ServerType.UDP },
-          // The kinds that are no driver, as the scripts name them ("Database", "OPC DA Client", ...).
-          { ServerType.Database.ToString(), ServerType.Database },
-          { ServerType.OPCDaClient.ToString(), ServerType.OPCDaClient },
-          { ServerType.OPCUaClient.ToString(), ServerType.OPCUaClient },
+          // The kinds that are no driver, as the scripts name them ("OPC DA Client", ...; "Database" is DB's name).
+          { nameof(ServerType.OPCDaClient), ServerType.OPCDaClient },
+          { nameof(ServerType.OPCUaClient), ServerType.OPCUaClient },
           { ServerType.OPCHdaClient.ToString(), ServerType.OPCHdaClient },
         };
         /// <summary>

@@ -41,14 +41,12 @@ namespace Kernel.Helpers
                 case ServerType.Database:
                 case ServerType.DATABASE:
                 case ServerType.DataBase:
-                case ServerType.DB:
                 case ServerType.DatabaseClient:
                     return Paths.DatabasePath;
 
                 case ServerType.OpcDA:
                 case ServerType.OPCDA:
                 case ServerType.OpcDa:
-                case ServerType.Opcda:
                 case ServerType.OPC_DA:
                 case ServerType.DA:
                 case ServerType.DAClient:

@@ -14,7 +14,6 @@ namespace Kernel.Helpers
         Internal,
         OPCUA,
         ADS,
-        Butano,
         CLIENT,
         CURRENT,
         CUSTOM,
@@ -24,7 +23,6 @@ namespace Kernel.Helpers
         DA,
         DAClient,
         DATABASE,
-        DB,
         DEVICE_RTU,
         DataBase,
         DatabaseClient,
@@ -66,7 +64,6 @@ namespace Kernel.Helpers
         OpcHdaClient,
         OpcUa,
         OpcUaClient,
-        Opcda,
         PHI,
         PLUGIN_FINDER,
         PROTOCOL_DRIVER,
@@ -81,6 +78,11 @@ namespace Kernel.Helpers
         UAClient,
         UDP,
         Unrecognized,
-        native
+        native,
+        // The names the editors write for the kinds the driver functions name, one value a kind; these print
+        // Database, Opcda and Butano, so DriverUtil looks the scripts' names up by nameof.
+        DB = Database,
+        Opcda = OPCDaClient,
+        Butano = OPCUaClient
     }
 }

@@ -75,6 +75,7 @@ namespace Suite
 			OutputDockPanel = new OutputDock();
 			BuildDockPanel = new BuildDock();
 			LogDockPanel = new LogDock();
+			FindDockPanel = new FindDock();
 			Editors = new Dictionary<string, Editors.IEditor>();
 			FileWatchers = new List<System.IO.FileSystemWatcher>();
 			PendingTagFiles = new List<string>();

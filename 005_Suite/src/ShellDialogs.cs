@@ -188,10 +188,13 @@ namespace Suite
 
     /// <summary>
     /// Stand-in for the demo project's download: the demo comes from the maker's server, which the code does not
-    /// name, so nothing is downloaded; the progress shows nothing and the demo folder is only created.
+    /// name, so nothing is downloaded; the progress shows nothing and the demo folder is only created. It is no window:
+    /// the studio gives it its owner before the main window is shown.
     /// </summary>
-    public class DemoDownloader : Window
+    public class DemoDownloader
     {
+        public Window Owner { get; set; }
+
         public string DemoDirectory { get; set; }
 
         public string ProjectDirectory { get; set; }

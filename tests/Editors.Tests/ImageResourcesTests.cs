@@ -89,6 +89,46 @@ namespace Editors.Tests
             Assert.True(missing.Count == 0, "missing image resources:\n" + string.Join("\n", missing));
         }
 
+        private static readonly Regex VersionedUri = new(@"""/([A-Za-z][\w.]*);V([\d.]+);component/");
+
+        /// <summary>
+        /// WPF loads a "/X;V&lt;version&gt;;component/..." view only from an assembly X of that version: every such URI in
+        /// the compiled sources names the version of the built X.dll.
+        /// </summary>
+        [Fact]
+        public void EveryVersionedUriNamesTheVersionOfTheBuiltAssembly()
+        {
+            string root = FindRepoRoot();
+            var uris = new List<(string Assembly, string Version, string Where)>();
+            foreach (string listing in Directory.EnumerateFiles(Path.Combine(root, "build"), "*.*", SearchOption.AllDirectories)
+                .Where(f => f.EndsWith(".csproj") || f.EndsWith(".props")))
+                foreach (Match item in Item.Matches(File.ReadAllText(listing)))
+                {
+                    string include = Regex.Match(item.Value, @"Include=""\$\(RepoRoot\)([^""*]+\.cs)""").Groups[1].Value;
+                    if (include.Length > 0 && File.Exists(Path.Combine(root, include)))
+                        foreach (Match u in VersionedUri.Matches(File.ReadAllText(Path.Combine(root, include))))
+                            uris.Add((u.Groups[1].Value, u.Groups[2].Value, include));
+                }
+            var wrong = uris.Where(u => VersionOf(root, u.Assembly) != u.Version)
+                .Select(u => $"{u.Assembly} {VersionOf(root, u.Assembly)}: V{u.Version} ({u.Where})").Distinct().ToList();
+
+            Assert.True(uris.Count > 5, "the versioned URIs were not found");
+            Assert.True(wrong.Count == 0, "built versions that differ from the URIs':\n" + string.Join("\n", wrong));
+        }
+
+        /// <summary>The version of the newest built X.dll (null where none is built).</summary>
+        private static string VersionOf(string root, string assembly)
+        {
+            string file = Directory.EnumerateFiles(Path.Combine(root, "build"), assembly + ".dll", SearchOption.AllDirectories)
+                .Where(f => f.Contains(Path.DirectorySeparatorChar + "bin" + Path.DirectorySeparatorChar))
+                .OrderByDescending(File.GetLastWriteTimeUtc)
+                .FirstOrDefault();
+            if (file == null)
+                return null;
+            using var pe = new PEReader(File.OpenRead(file));
+            return pe.GetMetadataReader().GetAssemblyDefinition().Version.ToString();
+        }
+
         /// <summary>The path as a WPF resource key: "/Icons/../images\X.png" → "images/x.png".</summary>
         private static string Normalize(string path)
         {

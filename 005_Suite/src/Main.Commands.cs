@@ -12,6 +12,7 @@ using Editors;
 using Kernel.Helpers;
 using Microsoft.Win32;
 using Suite.Controls;
+using Graphics.DockableWindows;
 using Suite.Dialogs;
 using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
@@ -55,44 +56,44 @@ namespace Suite
             Bind(AppCommands.ResetLayout, ResetDockLayout, OnCanExecuteAlways);
             Bind(AppCommands.New, OnNewProjectExecuted, OnCanExecuteAlways);
             Bind(AppCommands.CreateShortcut, CreateProjectShortcut, CanExecuteWithProject);
-            Bind(AppCommands.Graphics_InsertSlider, OnInsertSliderExecuted, OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertBrowser, OnInsertBrowserExecuted, OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertDateTimePicker, OnInsertDateTimePickerExecuted, OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertVideoPlayer, OnInsertVideoPlayerExecuted, OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertBitmap, (s, e) => InsertGraphicsObject(InsBitmap, "GraphicsInsertBitmap"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertButton, (s, e) => InsertGraphicsObject(InsButton, "GraphicsInsertButton"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertCheckBox, (s, e) => InsertGraphicsObject(InsChBox, "GraphicsInsertCheckBox"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertComboBox, (s, e) => InsertGraphicsObject(InsCbBox, "GraphicsInsertComboBox"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertLabel, (s, e) => InsertGraphicsObject(InsLabel, "GraphicsInsertLabel"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertRadioButton, (s, e) => InsertGraphicsObject(InsRdButton, "GraphicsInsertRadioButton"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertEditBox, (s, e) => InsertGraphicsObject(InsEdBox, "GraphicsInsertEditBox"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertSymbol, (s, e) => InsertGraphicsObject(insSymbol, "GraphicsInsertSymbol"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertListBox, (s, e) => InsertGraphicsObject(InsListBox, "GraphicsInsertListBox"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertRectangle, (s, e) => InsertGraphicsObject(insRect, "GraphicsInsertRectangle"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertPolygon, (s, e) => InsertGraphicsObject(insPolygon, "GraphicsInsertPolygon"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertLine, (s, e) => InsertGraphicsObject(insLine, "GraphicsInsertLine"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertEllipse, (s, e) => InsertGraphicsObject(insEllipse, "GraphicsInsertEllipse"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertPolyLine, (s, e) => InsertGraphicsObject(insPolLine, "GraphicsInsertPolyLine"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertGroupScreen, (s, e) => InsertGraphicsObject(insGrpScr, "GraphicsInsertGroupScreen"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertMenu, (s, e) => InsertGraphicsObject(insMenu, "GraphicsInsertMenu"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertTab, (s, e) => InsertGraphicsObject(insTab, "GraphicsInsertTab"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertAlarm, (s, e) => InsertGraphicsObject(insAlarm, "GraphicsInsertAlarm"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertMultiTagViewer, (s, e) => InsertGraphicsObject(insMTV, "GraphicsInsertMultiTagViewer"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertTrendScottPlot, (s, e) => InsertGraphicsObject(insTrendScottPlot, "GraphicsInsertTrendScottPlot"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertMatrixGrid, (s, e) => InsertGraphicsObject(insMatrixGrid, "GraphicsInsertMatrixGrid"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertUserObject, (s, e) => InsertGraphicsObject(insUserObject, "GraphicsInsertUserObject"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertDataGrid, (s, e) => InsertGraphicsObject(insDataGrid, "GraphicsInsertDataGrid"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertDashboard, (s, e) => InsertGraphicsObject(insDashboard, "GraphicsInsertDashboard"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertSmartMessage, (s, e) => InsertGraphicsObject(InsSmartMessage, "GraphicsInsertSmartMessage"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertBarGraph, (s, e) => InsertGraphicsObject(InsBarGraph, "GraphicsInsertBarGraph"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertScatterGraph, (s, e) => InsertGraphicsObject(InsScatterGraph, "GraphicsInsertScatterGraph"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertPieGraph, (s, e) => InsertGraphicsObject(InsPieGraph, "GraphicsInsertPieGraph"), OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertTrend, (s, e) => InsertGraphicsObject(null, "GraphicsInsertTrend"), OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertSlider, OnInsertSliderExecuted, OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertBrowser, OnInsertBrowserExecuted, OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertDateTimePicker, OnInsertDateTimePickerExecuted, OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertVideoPlayer, OnInsertVideoPlayerExecuted, OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertBitmap, (s, e) => InsertGraphicsObject(InsBitmap, "GraphicsInsertBitmap"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertButton, (s, e) => InsertGraphicsObject(InsButton, "GraphicsInsertButton"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertCheckBox, (s, e) => InsertGraphicsObject(InsChBox, "GraphicsInsertCheckBox"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertComboBox, (s, e) => InsertGraphicsObject(InsCbBox, "GraphicsInsertComboBox"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertLabel, (s, e) => InsertGraphicsObject(InsLabel, "GraphicsInsertLabel"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertRadioButton, (s, e) => InsertGraphicsObject(InsRdButton, "GraphicsInsertRadioButton"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertEditBox, (s, e) => InsertGraphicsObject(InsEdBox, "GraphicsInsertEditBox"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertSymbol, (s, e) => InsertGraphicsObject(insSymbol, "GraphicsInsertSymbol"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertListBox, (s, e) => InsertGraphicsObject(InsListBox, "GraphicsInsertListBox"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertRectangle, (s, e) => InsertGraphicsObject(insRect, "GraphicsInsertRectangle"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertPolygon, (s, e) => InsertGraphicsObject(insPolygon, "GraphicsInsertPolygon"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertLine, (s, e) => InsertGraphicsObject(insLine, "GraphicsInsertLine"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertEllipse, (s, e) => InsertGraphicsObject(insEllipse, "GraphicsInsertEllipse"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertPolyLine, (s, e) => InsertGraphicsObject(insPolLine, "GraphicsInsertPolyLine"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertGroupScreen, (s, e) => InsertGraphicsObject(insGrpScr, "GraphicsInsertGroupScreen"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertMenu, (s, e) => InsertGraphicsObject(insMenu, "GraphicsInsertMenu"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertTab, (s, e) => InsertGraphicsObject(insTab, "GraphicsInsertTab"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertAlarm, (s, e) => InsertGraphicsObject(insAlarm, "GraphicsInsertAlarm"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertMultiTagViewer, (s, e) => InsertGraphicsObject(insMTV, "GraphicsInsertMultiTagViewer"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertTrendScottPlot, (s, e) => InsertGraphicsObject(insTrendScottPlot, "GraphicsInsertTrendScottPlot"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertMatrixGrid, (s, e) => InsertGraphicsObject(insMatrixGrid, "GraphicsInsertMatrixGrid"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertUserObject, (s, e) => InsertGraphicsObject(insUserObject, "GraphicsInsertUserObject"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertDataGrid, (s, e) => InsertGraphicsObject(insDataGrid, "GraphicsInsertDataGrid"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertDashboard, (s, e) => InsertGraphicsObject(insDashboard, "GraphicsInsertDashboard"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertSmartMessage, (s, e) => InsertGraphicsObject(InsSmartMessage, "GraphicsInsertSmartMessage"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertBarGraph, (s, e) => InsertGraphicsObject(InsBarGraph, "GraphicsInsertBarGraph"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertScatterGraph, (s, e) => InsertGraphicsObject(InsScatterGraph, "GraphicsInsertScatterGraph"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertPieGraph, (s, e) => InsertGraphicsObject(InsPieGraph, "GraphicsInsertPieGraph"), OnCanExecuteInsert);
+            Bind(AppCommands.Graphics_InsertTrend, (s, e) => InsertGraphicsObject(null, "GraphicsInsertTrend"), OnCanExecuteInsert);
             Bind(AppCommands.Graphics_MoveToFront, (s, e) => currentView.MenuCommand("MoveToFront"), OnCanExecuteZIndex);
             Bind(AppCommands.Graphics_MoveToBack, (s, e) => currentView.MenuCommand("MoveToBack"), OnCanExecuteZIndex);
             Bind(AppCommands.Graphics_MoveTopmost, (s, e) => currentView.MenuCommand("MoveTopmost"), OnCanExecuteZIndex);
             Bind(AppCommands.Graphics_MoveBackmost, (s, e) => currentView.MenuCommand("MoveBackmost"), OnCanExecuteZIndex);
-            Bind(AppCommands.Del, (s, e) => currentView.MenuCommand("GraphicsDelete"), OnCanExecuteRibbons);
+            Bind(AppCommands.Del, (s, e) => currentView.MenuCommand("GraphicsDelete"), OnCanExecuteZIndex);
             Bind(AppCommands.ImportTagsGroup, ImportShortcut, CanExecuteDocumentEdit);
             Bind(AppCommands.ExportTagsGroup, ExportShortcut, CanExecuteDocumentEdit);
             Bind(AppCommands.RemoveTags_TagsGroup, DeleteGroupsCommand, CanExecuteDocumentEdit);
@@ -123,10 +124,10 @@ namespace Suite
             Bind(AppCommands.Graphics_InsertIncreaseVerticalSpacing, ExecuteIncreaseVerticalSpacing, OnCanExecuteRibbons);
             Bind(AppCommands.Graphics_InsertDecreaseVerticalSpacing, ExecuteDecreaseVerticalSpacing, OnCanExecuteRibbons);
             Bind(AppCommands.Graphics_InsertRemoveVerticalSpacing, ExecuteRemoveVerticalSpacing, OnCanExecuteRibbons);
-            Bind(AppCommands.Graphics_InsertGroupbox, ExecuteInsertGroupbox, OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertGroupbox, ExecuteInsertGroupbox, OnCanExecuteInsert);
             Bind(AppCommands.Graphics_InsertObjGrouping, ExecuteInsertObjGrouping, OnCanGroupExecute);
             Bind(AppCommands.Graphics_InsertObjUngrouping, ExecuteInsertObjUngrouping, OnCanUngroupExecute);
-            Bind(AppCommands.Graphics_InsertNetControl, ExecuteInsertNetControl, OnCanExecuteRibbons);
+            Bind(AppCommands.Graphics_InsertNetControl, ExecuteInsertNetControl, OnCanExecuteInsert);
             Bind(AppCommands.Find, FocusTagFinder, OnCanExecuteAlways);
             Bind(AppCommands.PropertyW, TogglePropertyVisibility, OnCanExecuteDockableState);
             Bind(AppCommands.SearchWindow, ToggleFindVisibility, OnCanExecuteAlways);
@@ -207,6 +208,13 @@ namespace Suite
             Bind(AppCommands.RemoteTools, OnRemoteToolsExecuted, OnCanExecuteAlways);
             foreach (string key in LanguageCommandKeys)
                 Bind((ICommand)FindResource(key), OnLanguageChangeRequested, OnCanExecuteAlways);
+        }
+
+        /// <summary>An object can be inserted whenever a screen is the active view (OnCanExecuteRibbons is the align
+        /// commands' check: two objects selected).</summary>
+        private void OnCanExecuteInsert(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = currentView is GraphicsDock;
         }
 
         /// <summary>The runtime the studio started runs until it exits.</summary>

@@ -335,7 +335,11 @@ namespace Suite.Dialogs
         protected override bool Accept()
         {
             if (!isLogin)
+            {
                 ProjectSettingsHandler.EngineeringAccessPassword = PermissionConfig._crypt.Encrypt("ADISRASV" + password.Password);
+                // A password turns the engineering access on; an empty one turns it off.
+                ProjectSettingsHandler.HasEngineeringAccess = password.Password.Length > 0;
+            }
             return true;
         }
     }

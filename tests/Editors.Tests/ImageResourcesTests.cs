@@ -18,7 +18,7 @@ namespace Editors.Tests
     {
         private const string Ext = @"\.(?:png|ico|jpg|jpeg|gif|bmp|ani|cur)";
         private static readonly Regex Item = new(@"<(?:Compile|Page|ApplicationDefinition)\s[^>]*>");
-        private static readonly Regex ResCall = new(@"(?:LoadBmpPackedImage|GetBmpPackedImageUri)\(\s*(@?)""([^""{]+)""\s*(?:,\s*(?:@?""(\w+)""|(?:\(string\)\s*)?(null)))?\s*\)");
+        private static readonly Regex ResCall = new(@"(?:LoadBmpPackedImage|GetBmpPackedImageUri)\(\s*(@?)""([^""{]+)""\s*(?:,\s*(?:@?""(\w+)""|(?:\(string\)\s*)?(null)|(?:this\.)?(\w+)))?\s*\)");
         private static readonly Regex Pack = new(@"""(?:pack://application:,,,)?/([A-Za-z][\w.]*)(?:;[^;/""]*)?;component/([^""]+?" + Ext + @")""", RegexOptions.IgnoreCase);
         private static readonly Regex AppPack = new(@"""pack://application:,,,(/[^;""]+?" + Ext + @")""", RegexOptions.IgnoreCase);
         private static readonly Regex RelativeUri = new(@"new Uri\(\s*@?""([^"";]+?" + Ext + @")""\s*,\s*UriKind\.Relative", RegexOptions.IgnoreCase);
@@ -65,7 +65,9 @@ namespace Editors.Tests
                     foreach (Match c in ResCall.Matches(source))
                     {
                         string path = c.Groups[1].Value == "@" ? c.Groups[2].Value : c.Groups[2].Value.Replace(@"\\", @"\");
-                        references.Add((c.Groups[4].Success ? application : c.Groups[3].Success ? c.Groups[3].Value : "Suite", path, include));
+                        // A member argument (this.DocDirectory) is the literal its getter in that file returns.
+                        string member = c.Groups[5].Success ? Regex.Match(source, @"\b" + c.Groups[5].Value + @"\s*\{\s*get\s*\{\s*return\s+@?""(\w+)""").Groups[1].Value : null;
+                        references.Add((c.Groups[4].Success ? application : c.Groups[3].Success ? c.Groups[3].Value : member ?? "Suite", path, include));
                     }
                     foreach (Match p in Pack.Matches(source))
                         references.Add((p.Groups[1].Value, p.Groups[2].Value, include));

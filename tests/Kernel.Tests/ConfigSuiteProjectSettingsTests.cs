@@ -88,5 +88,23 @@ namespace Kernel.Tests
             Assert.False(ProjectSettingsHandler.initProjectSettings(_file));
             Assert.Null(ProjectSettingsHandler.CurrentProjectSetting);
         }
+
+        /// <summary>
+        /// The studio's engineering password dialog stores the password and turns the access on; the hash written with
+        /// them is the one ValidateHashCode checks (the access dialog and the document protection), after reopening too.
+        /// </summary>
+        [Fact]
+        public void EngineeringPasswordSetThenValidates()
+        {
+            ProjectSettingsHandler.newProjectSettings(_file);
+            ProjectSettingsHandler.EngineeringAccessPassword = PermissionConfig._crypt.Encrypt("ADISRASV" + "Valve7");
+            ProjectSettingsHandler.HasEngineeringAccess = true;
+            Assert.True(ProjectSettingsHandler.ValidateHashCode());
+            ProjectSettingsHandler.CloseProjectSettings(false);
+
+            Assert.True(ProjectSettingsHandler.initProjectSettings(_file));
+            Assert.True(ProjectSettingsHandler.HasEngineeringAccess);
+            Assert.True(ProjectSettingsHandler.ValidateHashCode());
+        }
     }
 }

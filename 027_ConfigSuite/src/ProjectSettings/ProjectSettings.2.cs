@@ -114,22 +114,12 @@ namespace ConfigSuite.ProjectSettings
         }
 
         /// <summary>
-        /// The profiles with their permissions in one string, hashed with the engineering access
-        /// flag to detect edits made outside the program.
+        /// The part of the settings' hash between the engineering access flag and EPHC (RegenerateHashCode): the
+        /// engineering access password, which ValidateHashCode reads back from the written file in that place.
         /// </summary>
         public string AllProfilesScreens()
         {
-            StringBuilder sb = new StringBuilder();
-            foreach (Profile profile in this._userProfiles.OrderBy(p => p.Id))
-            {
-                sb.Append(profile.Id).Append(profile.Name)
-                  .Append(profile.CanOpenGraphics).Append(profile.CanCloseGraphics)
-                  .Append(profile.CanStartApp).Append(profile.CanShutdownApp)
-                  .Append(profile.CanSwitchTask).Append(profile.CanOpenTaskManager)
-                  .Append(profile.CanEditDoAction).Append(profile.CanEsign)
-                  .Append(profile.IsReadOnly);
-            }
-            return sb.ToString();
+            return this.EngineeringAccessPassword;
         }
 
         /// <summary>

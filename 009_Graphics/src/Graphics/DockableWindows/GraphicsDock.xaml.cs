@@ -253,6 +253,7 @@ namespace Graphics.DockableWindows
                 case "Save":
                     // SaveAs raises the same Saved event but leaves EnabledSave unchanged.
                     GraphicsDock.EnabledSave = true;
+                    this.m_oGView.MenuCommand(cmd);
                     if (m_evSavedHandler != null)
                     {
                         this.m_evSavedHandler(this, new EventArgs());

@@ -18,7 +18,7 @@ namespace Editors.Tests
     {
         private const string Ext = @"\.(?:png|ico|jpg|jpeg|gif|bmp|ani|cur)";
         private static readonly Regex Item = new(@"<(?:Compile|Page|ApplicationDefinition)\s[^>]*>");
-        private static readonly Regex ResCall = new(@"(?:LoadBmpPackedImage|GetBmpPackedImageUri)\(\s*(@?)""([^""{]+)""\s*(?:,\s*(?:@?""(\w+)""|(?:\(string\)\s*)?(null)))?\s*\)");
+        private static readonly Regex ResCall = new(@"(?:LoadBmpPackedImage|GetBmpPackedImageUri)\(\s*(@?)""([^""{]+)""\s*(?:,\s*(?:@?""(\w+)""|(?:\(string\)\s*)?(null)|(?:this\.)?(\w+)))?\s*\)");
         private static readonly Regex Pack = new(@"""(?:pack://application:,,,)?/([A-Za-z][\w.]*)(?:;[^;/""]*)?;component/([^""]+?" + Ext + @")""", RegexOptions.IgnoreCase);
         private static readonly Regex AppPack = new(@"""pack://application:,,,(/[^;""]+?" + Ext + @")""", RegexOptions.IgnoreCase);
         private static readonly Regex RelativeUri = new(@"new Uri\(\s*@?""([^"";]+?" + Ext + @")""\s*,\s*UriKind\.Relative", RegexOptions.IgnoreCase);
@@ -65,7 +65,9 @@ namespace Editors.Tests
                     foreach (Match c in ResCall.Matches(source))
                     {
                         string path = c.Groups[1].Value == "@" ? c.Groups[2].Value : c.Groups[2].Value.Replace(@"\\", @"\");
-                        references.Add((c.Groups[4].Success ? application : c.Groups[3].Success ? c.Groups[3].Value : "Suite", path, include));
+                        // A member argument (this.DocDirectory) is the literal its getter in that file returns.
+                        string member = c.Groups[5].Success ? Regex.Match(source, @"\b" + c.Groups[5].Value + @"\s*\{\s*get\s*\{\s*return\s+@?""(\w+)""").Groups[1].Value : null;
+                        references.Add((c.Groups[4].Success ? application : c.Groups[3].Success ? c.Groups[3].Value : member ?? "Suite", path, include));
                     }
                     foreach (Match p in Pack.Matches(source))
                         references.Add((p.Groups[1].Value, p.Groups[2].Value, include));
@@ -87,6 +89,46 @@ namespace Editors.Tests
 
             Assert.True(references.Count > 100, "the image references were not found");
             Assert.True(missing.Count == 0, "missing image resources:\n" + string.Join("\n", missing));
+        }
+
+        private static readonly Regex VersionedUri = new(@"""/([A-Za-z][\w.]*);V([\d.]+);component/");
+
+        /// <summary>
+        /// WPF loads a "/X;V&lt;version&gt;;component/..." view only from an assembly X of that version: every such URI in
+        /// the compiled sources names the version of the built X.dll.
+        /// </summary>
+        [Fact]
+        public void EveryVersionedUriNamesTheVersionOfTheBuiltAssembly()
+        {
+            string root = FindRepoRoot();
+            var uris = new List<(string Assembly, string Version, string Where)>();
+            foreach (string listing in Directory.EnumerateFiles(Path.Combine(root, "build"), "*.*", SearchOption.AllDirectories)
+                .Where(f => f.EndsWith(".csproj") || f.EndsWith(".props")))
+                foreach (Match item in Item.Matches(File.ReadAllText(listing)))
+                {
+                    string include = Regex.Match(item.Value, @"Include=""\$\(RepoRoot\)([^""*]+\.cs)""").Groups[1].Value;
+                    if (include.Length > 0 && File.Exists(Path.Combine(root, include)))
+                        foreach (Match u in VersionedUri.Matches(File.ReadAllText(Path.Combine(root, include))))
+                            uris.Add((u.Groups[1].Value, u.Groups[2].Value, include));
+                }
+            var wrong = uris.Where(u => VersionOf(root, u.Assembly) != u.Version)
+                .Select(u => $"{u.Assembly} {VersionOf(root, u.Assembly)}: V{u.Version} ({u.Where})").Distinct().ToList();
+
+            Assert.True(uris.Count > 5, "the versioned URIs were not found");
+            Assert.True(wrong.Count == 0, "built versions that differ from the URIs':\n" + string.Join("\n", wrong));
+        }
+
+        /// <summary>The version of the newest built X.dll (null where none is built).</summary>
+        private static string VersionOf(string root, string assembly)
+        {
+            string file = Directory.EnumerateFiles(Path.Combine(root, "build"), assembly + ".dll", SearchOption.AllDirectories)
+                .Where(f => f.Contains(Path.DirectorySeparatorChar + "bin" + Path.DirectorySeparatorChar))
+                .OrderByDescending(File.GetLastWriteTimeUtc)
+                .FirstOrDefault();
+            if (file == null)
+                return null;
+            using var pe = new PEReader(File.OpenRead(file));
+            return pe.GetMetadataReader().GetAssemblyDefinition().Version.ToString();
         }
 
         /// <summary>The path as a WPF resource key: "/Icons/../images\X.png" → "images/x.png".</summary>

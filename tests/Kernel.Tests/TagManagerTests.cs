@@ -200,5 +200,15 @@ namespace Kernel.Tests
             Assert.Equal("level 3 m, @Missing", TagManager.ChangeTagsNameToValue("level @Level m, @Missing"));
             Assert.Equal("@Missing: 3 m", TagManager.ChangeTagsNameToValue("@Missing: @Level m"));
         }
+
+        [Fact]
+        public void TheDayOfWeekSystemTagReadsTheDayTheRuntimeWrites()
+        {
+            TagManager.CreateSystemTags();
+            DayOfWeek today = DateTime.Now.DayOfWeek;
+            TagManager.GetSystemTag("DayOfWeek").Value.Value = today;
+
+            Assert.Equal(today.ToString(), TagManager.GetSystemTag("DayOfWeek").Value.Value.ToString());
+        }
     }
 }

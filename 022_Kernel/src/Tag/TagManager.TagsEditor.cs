@@ -185,9 +185,9 @@ namespace Kernel.Tag
         {
             RemoveManager(SystemTagsName, false, true);
             Create(SystemTagsName);
-            string[] integers = { "Year", "Month", "Day", "Hour", "Hour24", "Minute", "Second", "DayOfWeek", "RuntimeActiveTime", "UserActiveTime", "InactiveTime" };
+            string[] integers = { "Year", "Month", "Day", "Hour", "Hour24", "Minute", "Second", "RuntimeActiveTime", "UserActiveTime", "InactiveTime" };
             string[] booleans = { "RedundancyActivated", "RunTimeActivated" };
-            string[] strings = { "DateTime", "Date", "Time", "QUAMELINSmartViewVersion", "ExecutingProject", "MachineName", "MachineIP", "ActiveMachine",
+            string[] strings = { "DateTime", "Date", "Time", "DayOfWeek", "QUAMELINSmartViewVersion", "ExecutingProject", "MachineName", "MachineIP", "ActiveMachine",
                 "ActivatedTime", "RedundancyActivatedTime", "RuntimeActivatedTime", "CurrentUser", "CurrentUserProfile", "UserActivatedTime", "ViewerIP", "ViewerMachineName" };
             foreach (string name in integers)
                 CreateTag(SystemTagsName, name, EnumTagType.Integer.ToString());

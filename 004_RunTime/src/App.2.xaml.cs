@@ -123,7 +123,7 @@ namespace RunTime
 
             if (Directory.Exists(confPath))
             {
-                string[] files = Directory.GetFiles(confPath, "*.xml");
+                string[] files = Directory.GetFiles(confPath, "*.json");
 
                 for (int i = 0; i < files.Length; i++)
                 {

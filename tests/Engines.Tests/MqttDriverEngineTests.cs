@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml;
@@ -19,10 +21,12 @@ using Program = ConfigSuite.RuntimeConfiguration.Program;
 namespace Engines.Tests
 {
     /// <summary>
-    /// The driver engine run from the runtime's own folder (build/bin/&lt;Configuration&gt;/net10.0-windows, its
-    /// Paths.InstallPath): a sheet of an MQTT device as the studio saves it and a tag bound to a topic; the engine loads
-    /// TordaLinMqttLnx and the shipped DriversConfiguration/Mqtt.json from there, reads the broker's value into the tag
-    /// and publishes the tag's new value.
+    /// The driver engine the runtime's start creates (004 App.StartDriversEngines, on an App of the RunTime.dll in the
+    /// runtime's own folder build/bin/&lt;Configuration&gt;/net10.0-windows, its Paths.InstallPath; WpfStandIns gives
+    /// App's base class), run as MainServer_ApplicationStartup runs it: a sheet of an MQTT device as the studio saves
+    /// it and tags bound to topics; the engine loads TordaLinMqttLnx and the shipped DriversConfiguration/Mqtt.json from
+    /// there, reads the broker's retained value into a tag, keeps the live values that follow (the document subscribes
+    /// once) and publishes a tag's new value.
     /// </summary>
     [Collection("TagManager")]
     public class MqttDriverEngineTests : IDisposable
@@ -30,7 +34,7 @@ namespace Engines.Tests
         private readonly string folder = Path.Combine(Path.GetTempPath(), "mqttdriver-" + Guid.NewGuid().ToString("N"));
         private readonly string projectPath = Paths.ProjectPath;
         private readonly string installPath = Paths.InstallPath;
-        private readonly DriverEngine.DriverEngine engine = new DriverEngine.DriverEngine();
+        private IEngine engine;
         private readonly MqttServer broker;
         private readonly int port;
 
@@ -58,7 +62,7 @@ namespace Engines.Tests
 
         public void Dispose()
         {
-            engine.Stop();
+            engine?.Stop();
             Thread.Sleep(500);
             broker.StopAsync().Wait();
             broker.Dispose();
@@ -113,11 +117,26 @@ namespace Engines.Tests
             TagManager.CreateTag("Tags", "Speed", "Integer");
             ITag speed = TagManager.GetITag("Speed");
             speed.Comm.Value = string.Join(CommURI.COMM_SEP, editor.Server, document.FullNameDocument, "plant/line1/speed¨1¨false");
+            TagManager.CreateTag("Tags", "Load", "Integer");
+            ITag load = TagManager.GetITag("Load");
+            load.Comm.Value = string.Join(CommURI.COMM_SEP, editor.Server, document.FullNameDocument, "plant/line1/load¨1¨false");
 
-            engine.Run(EngType.Threaded);
+            object app = Activator.CreateInstance(Assembly.LoadFrom(Path.Combine(Paths.InstallPath, "RunTime.dll")).GetType("RunTime.App"));
+            app.GetType().GetMethod("StartDriversEngines", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(app, null);
+            engine = Assert.Single((IList<IEngine>)app.GetType().GetField("_engines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app));
+            engine.Run(EngType.ExternalProcess);
 
             WaitFor(() => Equals(speed.Value.Value?.ToString(), "42"));
             Assert.Equal("42", speed.Value.Value?.ToString());
+
+            // Live values after the retained one, on two topics, stay over several read periods.
+            foreach ((string topic, string payload) in new[] { ("plant/line1/speed", "1234"), ("plant/line1/load", "56") })
+                broker.InjectApplicationMessage(new InjectedMqttApplicationMessage(new MqttApplicationMessageBuilder()
+                    .WithTopic(topic).WithPayload(payload).Build())).Wait();
+            WaitFor(() => Equals(load.Value.Value?.ToString(), "56"));
+            Thread.Sleep(2000);
+            Assert.Equal("1234", speed.Value.Value?.ToString());
+            Assert.Equal("56", load.Value.Value?.ToString());
 
             speed.Value.Value = 77;
 

@@ -58,6 +58,8 @@ namespace Graphics
             string js;
             int pos;
             int indexIniCur;
+            string original;
+            List<int[]> inserted = new List<int[]>();
 
 
             // Scripts without tag values come back unchanged and without the ident prefix.
@@ -67,6 +69,7 @@ namespace Graphics
             tags = new List<string>();
 
             jsCode = ident + jsCode;
+            original = jsCode;
 
             //----------------------------------------------------------------------------
             //Prima parte: cerco gli assegnamenti in cui sono presenti i tag (es. T1.value.value=T1.value.value+T2.value.value), 
@@ -74,7 +77,10 @@ namespace Graphics
             foreach(Match match in Kernel.Helpers.RegularExpressions.ScriptTagAssignOperation.Matches(jsCode)) {
                 // Matches were found in the unmodified text, so each index is shifted by the
                 // length of all commands inserted before it.
-                indexIniCur = match.Index + injectCode.Length;
+                indexIniCur = match.Index;
+                foreach(int[] ins in inserted)
+                    if(ins[0] <= match.Index)
+                        indexIniCur += ins[1];
                 js = jsCode.Substring(indexIniCur, match.Length);
 
                 var indexAss = js.IndexOf("=");
@@ -107,6 +113,9 @@ namespace Graphics
 
                 // Cleared so each command lists only its own statement's tags.
                 tags.Clear();
+
+                int origNl = original.IndexOf('\n', match.Index);
+                inserted.Add(new int[] { origNl > -1 ? origNl : match.Index + match.Length, command.Length });
 
                 injectCode += command;
             }

@@ -108,10 +108,18 @@ namespace Graphics
                     // The net control is kept in gNetControl and only copied to newGObject inside
                     // its placement case. This lets that case catch construction and placement
                     // errors together.
-                    GNetControl netControl = copyObj != null ? copyObj.Clone() as GNetControl : new GNetControl(NetControl);
-                    // makiere als Browser
-                    netControl.IsBrowseable = NetControlBrowseable;
-                    gNetControl = netControl;
+                    try
+                    {
+                        GNetControl netControl = copyObj != null ? copyObj.Clone() as GNetControl : new GNetControl(NetControl);
+                        // makiere als Browser
+                        netControl.IsBrowseable = NetControlBrowseable;
+                        gNetControl = netControl;
+                    }
+                    catch (Exception)
+                    {
+                        // Left null, placing it below fails into that case's error message.
+                        gNetControl = null;
+                    }
                     break;
                 case GView.GraphicsObjects.GroupBox:
                     newGObject = copyObj != null ? copyObj.Clone() as GGroupbox : new GGroupbox();

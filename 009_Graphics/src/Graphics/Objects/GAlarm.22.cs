@@ -286,7 +286,8 @@ namespace Graphics.Objects
                     {
                         foreach (var hist in alarms)
                         {
-                            hist.OriginalName = i.Item1.OriginalName;
+                            if (string.Equals(hist.TagName, i.Item1.TagName, StringComparison.OrdinalIgnoreCase))
+                                hist.OriginalName = i.Item1.OriginalName;
                         }
                     }
                 }

@@ -157,7 +157,7 @@ namespace Graphics.Objects
             // When the item name extends past the placeholder, the suffix is carried over. With
             // OriginalName "#Pump.Level" resolving to "#Pump", the placeholder's value "Tank1"
             // becomes "Tank1.Level".
-            if (!prevTagName.Equals(showAlarmItem.OriginalName))
+            if (!String.IsNullOrEmpty(newTagName) && !prevTagName.Equals(showAlarmItem.OriginalName))
                 newTagName += showAlarmItem.OriginalName.Substring(prevTagName.Length);
 
             // Leaves the item bound to its old tag when the placeholder has no value.

@@ -74,6 +74,9 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
     // back to this instance.
     templateParent.Parent = this;
 
+    if (objectTags == null)
+      objectTags = new GDictionaryOfObjectTags();
+
     objectTags.RegisterOnPropertyChanged(ProcessPropertyChanged);
   }
 

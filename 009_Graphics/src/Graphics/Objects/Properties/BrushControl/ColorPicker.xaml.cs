@@ -82,7 +82,7 @@ namespace Graphics.Objects.Properties.BrushControl
                     if (SelectedColor.SelectedBrush is SolidColorBrush)
                     {
                         aux = ((SolidColorBrush)SelectedColor.SelectedBrush).Color;
-                        changed = !aux.Equals(getBrush().ToString());
+                        changed = !aux.Equals(getBrush());
                     }
                     else
                         changed = true;

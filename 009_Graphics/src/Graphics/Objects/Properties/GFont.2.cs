@@ -155,9 +155,12 @@ namespace Graphics.Objects.Properties
             set
             {
                 // A negative index, such as -1 from a cleared selection, falls back to the last
-                // index computed by the getter. If that cached index is also -1, ElementAt throws.
+                // index computed by the getter. If that cached index is also -1, Family is left as it is.
                 if (value < 0)
-                    Family = FontFamilyCollection.ElementAt(_familyIndex).ToString();
+                {
+                    if (_familyIndex >= 0)
+                        Family = FontFamilyCollection.ElementAt(_familyIndex).ToString();
+                }
                 else
                     Family = FontFamilyCollection.ElementAt(value).ToString();
             }

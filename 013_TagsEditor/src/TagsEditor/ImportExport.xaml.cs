@@ -202,9 +202,9 @@ namespace TagsEditor
 				}
 				else
 				{
-					string text2 = string.IsNullOrEmpty(parentName) ? "" : "__" + parentName;
-					// The file name is built as main file name, then "__parent" for nested types,
-					// then "__type", with "\" in the type name encoded as "&&folder&&". For main
+					string text2 = string.IsNullOrEmpty(parentName) ? "" : Path.GetFileNameWithoutExtension(file).Substring(mainName.Length);
+					// The file name is built as main file name, then "__parent" for each enclosing
+					// type, then "__type", with "\" in type names encoded as "&&folder&&". For main
 					// "tags.csv" with no parent and type "Motor", this gives "tags__Motor.csv" in
 					// the side folder.
 					path = Paths.FormPath(path, mainName + text2 + "__" + typeName.Replace("\\", "&&folder&&") + Path.GetExtension(file));

@@ -181,9 +181,9 @@ namespace TagsEditor
 					// lines gives lastRow 4, so rows 3 and 4 are removed and the other two lines
 					// are added as new tags.
 					int lastRow = Math.Min(Items.Count, lines.Count + startIndex) - 1;
-					int lineIndex = lines.Count - 1;
+					int lineIndex = lastRow - startIndex;
 
-					// Walks both rows and lines from the end, so the last line pairs with lastRow.
+					// Walks both rows and lines from lastRow back, so each line pairs with its own row.
 					// Descending indexes also keep earlier positions valid while RemoveMany runs.
 					for (int row = lastRow; row >= startIndex; row--)
 					{
@@ -315,8 +315,8 @@ namespace TagsEditor
 
 				if (name == null)
 				{
-					// The free-name search runs only once per paste. After that, number is simply
-					// incremented, so later names are not checked again against existing names.
+					// The free-name search runs for each generated name and continues from the
+					// last number used, so every name is checked against existing names.
 					if (number == 0)
 					{
 						string candidate = "";
@@ -341,7 +341,14 @@ namespace TagsEditor
 					}
 					else
 					{
-						number++;
+						bool checkMap = !((TDocument)Document).IsDTE;
+						string candidate;
+						do
+						{
+							number++;
+							candidate = StringTable.InsertTag_NewTag + number.ToString();
+						}
+						while ((checkMap && TagManager.TagsMap.ContainsKey(candidate.ToUpper())) || TagNames.Contains(candidate) || excludedNames.Contains(candidate));
 					}
 
 					name = StringTable.InsertTag_NewTag + number.ToString();

@@ -214,7 +214,8 @@ namespace GraphicsEngine
 				{
 					container.ContentControl.Dispatcher.VerifyAccess();
 
-					GEngineHelper.AddOnOpenActionToExecute(initReferences.FullName, () => InitializeRuntimeInitFunc(initReferences));
+					if (!needsRefresh)
+						GEngineHelper.AddOnOpenActionToExecute(initReferences.FullName, () => InitializeRuntimeInitFunc(initReferences));
 					GEngineHelper.ExecutePendingActions();
 
 					// A pre-cached view enters cache mode and then leaves it through

@@ -16,8 +16,7 @@ namespace GraphicsEngine
     /// </summary>
     public partial class GEngine
     {
-        // The screens whose open logic has run, so a screen opened in a group screen runs it once
-        // though OpenScreen asks for it at once and again on the view's dispatcher.
+        // The screens whose open logic has run, so a screen opened in a group screen runs it once.
         private static readonly ConditionalWeakTable<GDocument, object> initializedDocuments = new ConditionalWeakTable<GDocument, object>();
 
         private DispatcherTimer tasksTimer;

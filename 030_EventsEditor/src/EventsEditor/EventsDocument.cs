@@ -166,6 +166,10 @@ namespace EventsEditor
                 return;
             }
 
+            // A save to the document's own file is not cancelled, whatever an earlier Save As
+            // dialog left in SaveCancel; the view reads it to raise Saved.
+            SaveCancel = false;
+
             try
             {
                 // The library is rebuilt before the file is written. A failed compile does not

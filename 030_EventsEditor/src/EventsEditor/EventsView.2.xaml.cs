@@ -116,13 +116,13 @@ namespace EventsEditor
 				
 				document.Save(Items, headerWrapper.HeaderProperties, itemBuffer, m_listChangedEvents);
 				
-				// Undo history is kept when the save was cancelled, but Saved is still raised
-				// either way.
+				// Undo history is kept and Saved is not raised when the save was
+				// cancelled.
 				if (((EventsDocument)Document).SaveCancel == false) 
 				{
 					history.Clear();
 				}
-				if (eventHandler != null)
+				if (((EventsDocument)Document).SaveCancel == false && eventHandler != null)
 				{
 					eventHandler(this, null);
 				}
@@ -137,7 +137,7 @@ namespace EventsEditor
 				{
 					history.Clear();
 				}
-				if (eventHandler != null)
+				if (((EventsDocument)Document).SaveCancel == false && eventHandler != null)
 				{
 					eventHandler(this, null);
 				}
@@ -153,7 +153,7 @@ namespace EventsEditor
 				{	
 					history.Clear();
 				}
-				if (eventHandler != null)
+				if (((EventsDocument)Document).SaveCancel == false && eventHandler != null)
 				{
 					eventHandler(this, null);
 				}

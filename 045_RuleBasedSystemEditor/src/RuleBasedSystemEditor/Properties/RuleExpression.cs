@@ -339,12 +339,10 @@ namespace RuleBasedSystemEditor.Properties {
                     }
                     // Guids are created lazily by index; the first variable whose list reaches
                     // index i fixes the Guid for that row.
-                    if(lGuids.Count <= i) {
-                        g = Guid.NewGuid();
-                        lGuids.Add(g);
-                    } else {
-                        g = lGuids[i];
+                    while(lGuids.Count <= i) {
+                        lGuids.Add(Guid.NewGuid());
                     }
+                    g = lGuids[i];
                     List<RuleBasedSystemAdvancedEngine.Classes.AssertionParam> assertionParams = new List<RuleBasedSystemAdvancedEngine.Classes.AssertionParam>();
                     // An AssertionValue expands into one param per inner variable under the same
                     // row Guid; any other object becomes a single param keyed by the dictionary

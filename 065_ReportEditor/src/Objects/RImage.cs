@@ -305,8 +305,11 @@ namespace ReportEditor.Objects
 
             AcceptedSizeValues();
 
-            // This reads _image.Source without a null check, unlike the constructor.
-            _source.SourceFile = _image.Source.ToString().Replace(@"file:///", @"");
+            // An image with no Source leaves SourceFile as it is, like the constructor.
+            if (_image.Source is not null)
+            {
+                _source.SourceFile = _image.Source.ToString().Replace(@"file:///", @"");
+            }
 
             _source.SrcEnabled = true;
 
@@ -428,7 +431,7 @@ namespace ReportEditor.Objects
                 img.BeginInit();
 
                 // A new Path that throws while building the Uri falls back to the previous source.
-                // When that previous source is empty, the fallback Uri itself throws.
+                // When there is no previous source, the image is left without one.
                 if (!string.IsNullOrEmpty(_source.SourceFile))
                 {
                     try
@@ -437,7 +440,10 @@ namespace ReportEditor.Objects
                     }
                     catch
                     {
-                        img.UriSource = new Uri(srcImage);
+                        if (!string.IsNullOrEmpty(srcImage))
+                        {
+                            img.UriSource = new Uri(srcImage);
+                        }
                     }
                 }
                 else
@@ -445,9 +451,12 @@ namespace ReportEditor.Objects
                     img.UriSource = new Uri(Paths.AppendInstallPath(@"Quamelin.ico"));
                 }
 
-                img.EndInit();
+                if (img.UriSource is not null)
+                {
+                    img.EndInit();
 
-                _image.Source = img;
+                    _image.Source = img;
+                }
             }
             else if (e.PropertyName == @"Expression" || e.PropertyName == @"Width" || e.PropertyName == @"Height")
             {

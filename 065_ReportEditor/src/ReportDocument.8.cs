@@ -152,11 +152,13 @@ namespace ReportEditor
                     else if (adjacent is TableRow)
                     {
                         // When no paragraph is found among the row's ancestors, nothing is
-                        // inserted, yet the element is still returned.
+                        // inserted and null is returned.
                         pv = FindParentParagraph(adjacent as TableRow);
 
                         if (pv != null)
                             pv.Inlines.Add(fd);
+                        else
+                            return null;
                     }
                     else
                     {

@@ -102,10 +102,17 @@ namespace Graphics
                 case GView.GraphicsObjects.NetControl:
                     // Only this case fills w instead of en. en is set from w once the control is
                     // placed.
-                    GNetControl netControl = copyObj == null ? new GNetControl(NetControl) : copyObj.Clone() as GNetControl;
-                    // Both new and cloned controls take the browseable setting of the tool.
-                    netControl.IsBrowseable = NetControlBrowseable;
-                    w = netControl;
+                    try
+                    {
+                        GNetControl netControl = copyObj == null ? new GNetControl(NetControl) : copyObj.Clone() as GNetControl;
+                        // Both new and cloned controls take the browseable setting of the tool.
+                        netControl.IsBrowseable = NetControlBrowseable;
+                        w = netControl;
+                    }
+                    catch (Exception)
+                    {
+                        // w stays null, so placing it below fails into that case's error message.
+                    }
                     break;
                 case GView.GraphicsObjects.GroupBox:
                     en = copyObj == null ? new GGroupbox() : copyObj.Clone() as GGroupbox;

@@ -40,13 +40,16 @@ namespace Graphics
     var initialCode = string.Concat(ident, jsCode);
     var finalCode = "";
     var matches = Kernel.Helpers.RegularExpressions.ScriptTagAssignOperation.Matches(initialCode);
-    var offset = 0;
+    var originalCode = initialCode;
+    var inserted = new List<int[]>();
 
     foreach (Match match in matches)
     {
-        // Each earlier insertion shifts later text by the inserted length, which is added to the
-        // original match index here.
-        var beginIdx = match.Index + offset;
+        // Only the calls inserted at or before this match shift it; one put at the end of this
+        // same line does not.
+        var beginIdx = match.Index;
+        foreach (var ins in inserted)
+            if (ins[0] <= match.Index) beginIdx += ins[1];
         var begin = initialCode.Substring(beginIdx, match.Length);
         var posIdx = begin.IndexOf("=");
         var slices = FindGetKeyCalls(match.Value);
@@ -75,7 +78,8 @@ namespace Graphics
         }
 
         tagsAlreadyAdded.Clear();
-        offset += finalCode.Length;
+        var lineEnd = originalCode.IndexOf('\n', match.Index);
+        inserted.Add(new[] { lineEnd > -1 ? lineEnd : match.Index + match.Length, finalCode.Length });
     }
 
     return initialCode;

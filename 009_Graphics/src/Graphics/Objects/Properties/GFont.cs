@@ -112,9 +112,10 @@ namespace Graphics.Objects.Properties
         }
         /// <summary>
         /// The getter caches the found index, or -1 when Family is not a system font. A set value
-        /// of 0 or below reuses that cached index, so index 0 cannot be chosen here.
+        /// of 0 or below reuses that cached index, so index 0 cannot be chosen here; with -1 cached,
+        /// Family is left as it is.
         /// </summary>
-        [HideProperty] public int FamilyIndex { get { List<FontFamily> fontFamilies = FontFamilyCollection.ToList(); return _fontFamilyIndex = fontFamilies.FindIndex(a => a.ToString() == Family); } set { if (value > 0) Family = FontFamilyCollection.ElementAt(value).ToString(); else Family = FontFamilyCollection.ElementAt(_fontFamilyIndex).ToString(); } }
+        [HideProperty] public int FamilyIndex { get { List<FontFamily> fontFamilies = FontFamilyCollection.ToList(); return _fontFamilyIndex = fontFamilies.FindIndex(a => a.ToString() == Family); } set { if (value > 0) Family = FontFamilyCollection.ElementAt(value).ToString(); else if (_fontFamilyIndex >= 0) Family = FontFamilyCollection.ElementAt(_fontFamilyIndex).ToString(); } }
         /// <summary>
         /// Negative stored sizes read as 12, while 0 reads as 0. The setter compares against the
         /// getter, so assigning 12 over a stored -1 changes nothing.

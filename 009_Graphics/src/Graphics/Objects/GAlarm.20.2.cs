@@ -288,13 +288,13 @@ namespace Graphics.Objects
                 {
                     RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warn, RuntimeSource.Alarm, "queryService -- ", e);
                 }
-                // Every alarm in the batch gets the original name of each renamed tag in turn, so
-                // with several renamed tags the last one wins for all rows.
+                // Each renamed tag gives its original name to its own rows only.
                 foreach (var t in tagList)
                 {
                     if (!t.Item1.OriginalName.Equals(t.Item1.TagName))
                         foreach (var alarm in alarms)
-                            alarm.OriginalName = t.Item1.OriginalName;
+                            if (string.Equals(alarm.TagName, t.Item1.TagName, StringComparison.OrdinalIgnoreCase))
+                                alarm.OriginalName = t.Item1.OriginalName;
                 }
                 // Rows are added on the UI thread; Invoke blocks this worker until the dispatcher
                 // has run AddNewRow.

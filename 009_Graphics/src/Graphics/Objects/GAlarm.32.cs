@@ -269,7 +269,7 @@ namespace Graphics.Objects
         {
             string newTagName = GetScreenTagValue(screenTagName);
 
-            if (!newScreenTagValue.Equals(item.OriginalName))
+            if (!string.IsNullOrEmpty(newTagName) && !newScreenTagValue.Equals(item.OriginalName))
             {
                 // The part of the name after the screen tag is kept; for "#ST.Alarm1" with "#ST"
                 // resolved, ".Alarm1" is appended to the new value.

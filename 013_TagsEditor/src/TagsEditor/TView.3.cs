@@ -242,7 +242,7 @@ namespace TagsEditor
             int count = pastedTags.Count;
 
             int i1 = Math.Min(Items.Count, count + indexToPaste) - 1;
-            int i2 = pastedTags.Count - 1;
+            int i2 = i1 - indexToPaste;
 
             for (int i = i1; i >= indexToPaste; i--)
             {
@@ -431,8 +431,8 @@ namespace TagsEditor
                 // Give an "decent" default name
                 if (name == null)
                 {
-                  // Only the first unnamed row searches for a free number. Later unnamed rows
-                  // continue from it by incrementing cpt.
+                  // Each unnamed row searches for a free number, continuing from the last one
+                  // used.
                   if (cpt == 0)
                   {
                     string tagName = "";
@@ -455,7 +455,12 @@ namespace TagsEditor
                   }
                   else
                   {
-                    cpt++;
+                    string tagName;
+                    do
+                    {
+                      cpt++;
+                      tagName = "NewTag" + cpt.ToString();
+                    } while ((!this.document.IsDTE && TagManager.TagsMap.ContainsKey(tagName.ToUpper())) || this.tagNames.Contains(tagName) || reservedNames.Contains(tagName));
                   }
 
                   name = "NewTag" + cpt.ToString();

@@ -187,18 +187,18 @@ namespace TagsEditor
                     string udtParentFolder;
                     if (!string.IsNullOrEmpty(parentName))
                     {
-                        udtParentFolder = "__" + parentName;
+                        udtParentFolder = Path.GetFileNameWithoutExtension(file).Substring(Path.GetFileNameWithoutExtension(mainFile).Length);
                     }
                     else
                     {
                         udtParentFolder = "";
                     }
                     
-                    // The companion file name is the main file's base name, then "__" plus the
-                    // parent type when nested, then "__" plus the type with backslashes escaped as
-                    // "&&folder&&". For main "tags.csv", parent "Motor" and type "Lib\Valve" this
-                    // gives "tags__Motor__Lib&&folder&&Valve.csv", which must match the names
-                    // ExportUdts writes.
+                    // The companion file name is the main file's base name, then "__" plus each
+                    // enclosing type when nested, then "__" plus the type, with backslashes in type
+                    // names escaped as "&&folder&&". For main "tags.csv", parent "Motor" and type
+                    // "Lib\Valve" this gives "tags__Motor__Lib&&folder&&Valve.csv", which must match
+                    // the names ExportUdts writes.
                     string udtFileName = Path.GetFileNameWithoutExtension(mainFile) + udtParentFolder + "__" + type.Replace("\\", "&&folder&&") + Path.GetExtension(file);
                     string udtPath = Paths.FormPath(udtFolder, udtFileName);
                     if (!File.Exists(udtPath))

@@ -188,16 +188,11 @@ namespace RuleBasedSystemEditor.Properties
                     // ToString text under the dictionary key.
                     if (!(obj is AssertionValue assertionValue))
                     {
-                        Guid groupId;
-                        // An index reached for the first time gets a new id; later keys with a
-                        // value at that index reuse it.
-                        if (groupsNames.Count > v)
-                            groupId = groupsNames[v];
-                        else
-                        {
-                            groupId = Guid.NewGuid();
-                            groupsNames.Add(groupId);
-                        }
+                        // An index reached for the first time gets a new id, as does every index
+                        // before it that has none yet; later keys with a value at that index reuse it.
+                        while (groupsNames.Count <= v)
+                            groupsNames.Add(Guid.NewGuid());
+                        Guid groupId = groupsNames[v];
 
                         AssertionsResult.Add(new RuleBasedSystemAdvancedEngine.Classes.AssertionParam(groupId, pair.Key, obj.ToString(), true));
                         continue;

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using RuleBasedSystemEditor.Properties;
+using Xunit;
+
+namespace Editors.Tests
+{
+    /// <summary>
+    /// 045 RuleBasedSystemEditor: a rule expression turns its assertion variables into rows, the i-th
+    /// values of every variable forming one row under one Guid.
+    /// </summary>
+    public class RuleBasedSystemEditorTests
+    {
+        [Fact]
+        public void AssertionRowsFollowTheListIndexWhenAListStartsWithNull()
+        {
+            RuleExpression expression = new RuleExpression();
+            expression.AssertionVariables = new Dictionary<string, List<object>>
+            {
+                ["a"] = new List<object> { null, "a1" },
+                ["b"] = new List<object> { "b0", "b1" },
+            };
+
+            expression.ExecuteAssertionsExpressions(null);
+
+            Dictionary<string, System.Guid> rows = expression.AssertionsResult.ToDictionary(p => p.Value, p => p.Guid);
+            Assert.Equal(rows["b1"], rows["a1"]);
+            Assert.NotEqual(rows["b0"], rows["a1"]);
+        }
+    }
+}

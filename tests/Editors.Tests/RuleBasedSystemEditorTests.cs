@@ -6,8 +6,8 @@ using Xunit;
 namespace Editors.Tests
 {
     /// <summary>
-    /// 045 RuleBasedSystemEditor: a rule expression turns its assertion variables into rows, the i-th
-    /// values of every variable forming one row under one Guid.
+    /// 045 RuleBasedSystemEditor: a rule expression and a logical operator turn their assertion variables
+    /// into rows, the i-th values of every variable forming one row under one Guid.
     /// </summary>
     public class RuleBasedSystemEditorTests
     {
@@ -26,6 +26,23 @@ namespace Editors.Tests
             Dictionary<string, System.Guid> rows = expression.AssertionsResult.ToDictionary(p => p.Value, p => p.Guid);
             Assert.Equal(rows["b1"], rows["a1"]);
             Assert.NotEqual(rows["b0"], rows["a1"]);
+        }
+
+        [Fact]
+        public void LogicalOperatorGroupsFollowTheListIndexWhenAListStartsWithNull()
+        {
+            LogicalOperator logicalOperator = new LogicalOperator();
+            logicalOperator.AssertionVariables = new Dictionary<string, List<object>>
+            {
+                ["a"] = new List<object> { null, "a1" },
+                ["b"] = new List<object> { "b0", "b1" },
+            };
+
+            logicalOperator.ExecuteAssertionsExpressions(null);
+
+            Dictionary<string, System.Guid> groups = logicalOperator.AssertionsResult.ToDictionary(p => p.Value, p => p.Guid);
+            Assert.Equal(groups["b1"], groups["a1"]);
+            Assert.NotEqual(groups["b0"], groups["a1"]);
         }
     }
 }

@@ -50,9 +50,8 @@ namespace Graphics.Objects
                     return;
                 }
 
-                // FamilyIndex must be a valid index into FontFamilyCollection, otherwise ElementAt
-                // throws.
-                ContentControl.FontFamily = FontFamily.FontFamilyCollection.ElementAt(FontFamily.FamilyIndex);
+                // A negative FamilyIndex (a family that is not installed) keeps the current family.
+                if (FontFamily.FamilyIndex >= 0) ContentControl.FontFamily = FontFamily.FontFamilyCollection.ElementAt(FontFamily.FamilyIndex);
                 SetChanged("Format");
                 return;
             }

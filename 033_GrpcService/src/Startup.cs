@@ -5,8 +5,8 @@ using Microsoft.Extensions.DependencyInjection;
 namespace GrpcService
 {
     /// <summary>
-    /// The runtime's gRPC server (Program.CreateHostBuilder: UseStartup), written from that caller
-    /// (issue 32): the services the runtime's clients call, on the schemas built in Kernel.
+    /// The runtime's gRPC server (Program.CreateHostBuilder: UseStartup), written from that caller:
+    /// the services the runtime's clients call, on the schemas built in Kernel.
     /// </summary>
     public class Startup
     {

@@ -8,7 +8,7 @@ using HistoryItem = HistoryEditor.HistoryItem;
 
 namespace HistoryEngine
 {
-    // Written from their callers (issue 35): the names HistoryManager's pieces use and none declares.
+    // Written from their callers: the names HistoryManager's pieces use and none declares.
     public partial class HistoryManager
     {
         // The scrambled names HistoryManager.5.cs gives the fields the other pieces declare: the two sample

@@ -4,7 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace WebAppServerApi
 {
     /// <summary>
-    /// The web API's routes (Program.CreateHostBuilder: UseStartup), written from that caller (issue 34):
+    /// The web API's routes (Program.CreateHostBuilder: UseStartup), written from that caller:
     /// the controllers of this assembly, each under its [Route("[controller]")].
     /// </summary>
     public class Startup

@@ -4,7 +4,7 @@ namespace Editors.Controls
 {
     /// <summary>
     /// The screen tags a screen hands to the tag pickers when its list of screen tags changes (009's
-    /// DictionaryOfScreenTags and GDictionaryOfObjectTags), written from those callers (issue 22): the
+    /// DictionaryOfScreenTags and GDictionaryOfObjectTags), written from those callers: the
     /// pickers registered with RegisterOnUpdateScreenTags are told and find the names here.
     /// </summary>
     public partial class TagPicker

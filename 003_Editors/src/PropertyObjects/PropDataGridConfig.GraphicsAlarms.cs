@@ -5,7 +5,7 @@ namespace Editors.PropertyObjects
         /// <summary>
         /// The values of GridLinesVisibility, as the screen's data grid (009 GDataGrid) compares them through
         /// GPropDataGridConfig.GridLinesVisibilityType and its other piece by number: 0 all lines, 1 the
-        /// horizontal ones, 2 the vertical ones, 3 none. Written from those callers (issue 25).
+        /// horizontal ones, 2 the vertical ones, 3 none. Written from those callers.
         /// </summary>
         public static class GridLinesVisibilityType
         {

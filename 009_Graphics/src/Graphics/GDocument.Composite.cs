@@ -15,7 +15,7 @@ namespace Graphics
 {
     /// <summary>
     /// GDocument members that the composite slice's files call (the user object and its library
-    /// browser, the tab's web export) and no piece declares, written from those callers (issue 26).
+    /// browser, the tab's web export) and no piece declares, written from those callers.
     /// </summary>
     public partial class GDocument
     {

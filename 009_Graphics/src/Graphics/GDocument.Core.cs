@@ -13,7 +13,7 @@ namespace Graphics
     /// <summary>
     /// GDocument members the core slice calls (the document's property sheets GraphicsDocProperty and
     /// UserObjectDocProperty, the mementos, AbstractGObject) and no piece declares, written from those
-    /// callers (issue 22). The window settings are saved with the screen under their property names; the
+    /// callers. The window settings are saved with the screen under their property names; the
     /// fields carry the names GDocument.cs's ResetWindowDefaults gives them.
     /// </summary>
     public partial class GDocument

@@ -7,7 +7,7 @@ namespace Graphics
 {
     /// <summary>
     /// GDocument members the screen designer (GView) calls and no piece declares, written from those callers
-    /// (issue 23, GView's share): the list and map of the screen's objects as the designer edits them, the
+    /// (GView's share): the list and map of the screen's objects as the designer edits them, the
     /// flags it sets while copying and opening, and the events it listens to.
     /// </summary>
     public partial class GDocument

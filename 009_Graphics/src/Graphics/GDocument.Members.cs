@@ -14,8 +14,8 @@ using WPFHelpers.Compilers;
 namespace Graphics
 {
     /// <summary>
-    /// GDocument's fields and helpers that its pieces use and none declares, written from those pieces
-    /// (issue 23). Saved members carry the names of their properties.
+    /// GDocument's fields and helpers that its pieces use and none declares, written from those pieces.
+    /// Saved members carry the names of their properties.
     /// </summary>
     public partial class GDocument
     {

@@ -2,7 +2,7 @@ namespace Graphics
 {
     /// <summary>
     /// GDocument members that the studio's template security dialog (005 TemplatesSecurityDialog) calls and no piece
-    /// declares, written from that caller (issue 41).
+    /// declares, written from that caller.
     /// </summary>
     public partial class GDocument
     {

@@ -5,7 +5,7 @@ namespace Graphics
 {
     /// <summary>
     /// GDocument members that the studio's project tree (005 StudioController, StudioTreeNode) calls and no piece
-    /// declares, written from those callers (issue 39).
+    /// declares, written from those callers.
     /// </summary>
     public partial class GDocument
     {

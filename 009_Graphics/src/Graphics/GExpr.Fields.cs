@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace Graphics
 {
     /// <summary>
-    /// GExpr's fields its pieces use and declare nowhere (issue 22). The serializer runs no constructor,
+    /// GExpr's fields its pieces use and declare nowhere. The serializer runs no constructor,
     /// so the flags that start on get their value before a saved expression is read as well.
     /// </summary>
     public partial class GExpr

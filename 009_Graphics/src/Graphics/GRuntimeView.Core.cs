@@ -9,7 +9,7 @@ namespace Graphics
 {
     /// <summary>
     /// GRuntimeView members the core slice calls through the script window wrapper (ScriptGWindow) and
-    /// the cache helper, and no piece declares, written from those callers (issue 22).
+    /// the cache helper, and no piece declares, written from those callers.
     /// </summary>
     public partial class GRuntimeView
     {

@@ -17,7 +17,7 @@ namespace Graphics
     /// <summary>
     /// The runtime window of a screen: its constructor, which the graphics engine calls
     /// (020 GraphicsManager.OpenGraphicView, GViewer: new GRuntimeView(document)), and the fields and
-    /// members its pieces use and none declares, written from those pieces (issue 23). The window
+    /// members its pieces use and none declares, written from those pieces. The window
     /// shows the screen's objects on a canvas over its background, inside a scroll viewer; when it has
     /// loaded it connects the objects to the screen's compiled logic (OnOpen).
     /// </summary>

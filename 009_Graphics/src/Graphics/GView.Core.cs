@@ -4,7 +4,7 @@ namespace Graphics
 {
     /// <summary>
     /// GView members the core slice calls (thumbs, mementos, the script undo steps) and no piece declares,
-    /// written from those callers (issue 22).
+    /// written from those callers.
     /// </summary>
     public partial class GView
     {

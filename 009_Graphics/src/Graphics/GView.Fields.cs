@@ -22,7 +22,7 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 namespace Graphics
 {
     /// <summary>
-    /// The state of the screen designer that its pieces share and no piece declares (issue 23): the parts of
+    /// The state of the screen designer that its pieces share and no piece declares: the parts of
     /// the surface built by InitializeComponent (GView.Build.cs), the selection, the undo history over the
     /// screen's objects and the flags of the mouse gestures, typed after their use in the pieces.
     /// </summary>

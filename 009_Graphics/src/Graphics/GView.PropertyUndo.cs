@@ -11,7 +11,7 @@ using WPFHelpers.Controls;
 namespace Graphics
 {
     /// <summary>
-    /// The undo step of a property edit (issue 23): GView_PropertyChanging is registered on the document,
+    /// The undo step of a property edit: GView_PropertyChanging is registered on the document,
     /// its window object and property containers and every object of the screen, and called just before a
     /// property changes, while the old value can still be read. It records the step of the property named by
     /// the change, with the memento the part holds for it, for an object or a member of a group: the place

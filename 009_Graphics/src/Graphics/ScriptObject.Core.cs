@@ -7,7 +7,7 @@ namespace Graphics
     /// <summary>
     /// ScriptObject's member the core's script undo steps call (and the view, on a screen's scripts) and no
     /// piece declares, written from those callers and from ValidateOnFocusChange, which reaches the
-    /// script a tab edits the same way (issue 22).
+    /// script a tab edits the same way.
     /// </summary>
     public partial class ScriptObject
     {

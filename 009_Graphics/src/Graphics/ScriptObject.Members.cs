@@ -10,7 +10,7 @@ namespace Graphics
 {
     /// <summary>
     /// The script editor's members its pieces use and none declares, written from those pieces and the
-    /// members beside them (issue 23): an object's scripts loaded into the editor tabs, the handlers
+    /// members beside them: an object's scripts loaded into the editor tabs, the handlers
     /// that follow a script changed elsewhere (undo, the property grid) as MouseWhile_PropertyChanged
     /// and GView.15's screen-script handlers do, and two fields under their other names.
     /// </summary>

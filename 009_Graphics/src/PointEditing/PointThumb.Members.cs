@@ -2,7 +2,7 @@ namespace PointEditing
 {
     /// <summary>
     /// PointThumb's members that its pieces use under their own names and declare nowhere, written from
-    /// those uses (issue 22).
+    /// those uses.
     /// </summary>
     internal partial class PointThumb
     {

@@ -2,7 +2,7 @@ namespace Kernel.Helpers
 {
     /// <summary>
     /// What AuditClient's constructor prepares before its first call, written from that caller (the audit
-    /// rows a screen's data grid shows come through AuditClient.Read; issue 22).
+    /// rows a screen's data grid shows come through AuditClient.Read).
     /// </summary>
     public abstract partial class GrpcCertificateHelper
     {

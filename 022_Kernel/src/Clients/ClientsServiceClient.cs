@@ -11,7 +11,7 @@ namespace Kernel.Clients
     /// <summary>
     /// The viewer's calls of the runtime's Clients gRPC service (the connected viewers), as the
     /// script functions make them (057 SVApplications.GetConnectedViewers, DisconnectViewerByIp,
-    /// DisconnectViewerById; issue 30). A failed call is logged and gives an empty list.
+    /// DisconnectViewerById). A failed call is logged and gives an empty list.
     /// </summary>
     public static class ClientsServiceClient
     {

@@ -5,7 +5,7 @@ namespace Kernel.Helpers
 {
     /// <summary>
     /// The alarm kinds by the names scripts give them and the columns of the alarm history CSV that
-    /// 057 SVAlarms.ExportAlarmsToCsv writes (issue 30), in the order of
+    /// 057 SVAlarms.ExportAlarmsToCsv writes, in the order of
     /// AlarmHistItem.ConvertToCsvLineFields(null).
     /// </summary>
     public static partial class Constants

@@ -4,7 +4,7 @@ namespace Kernel.Helpers
 {
     /// <summary>
     /// The runtime's operating system, as the helpers and redundancy services (033) and the runtime's
-    /// start (004 App.Startup) ask it; written from those callers (issue 32). The runtime answers for
+    /// start (004 App.Startup) ask it; written from those callers. The runtime answers for
     /// the machine it runs on, so the flag the callers pass does not change the answer.
     /// </summary>
     public static partial class CrossPlataformHelper

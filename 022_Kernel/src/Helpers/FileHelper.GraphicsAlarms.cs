@@ -9,7 +9,7 @@ namespace Kernel.Helpers
     /// <summary>
     /// Writing a cell of a data grid's CSV file, as the grid edits it (009 GDataGrid.OnCellEditEnding) and
     /// the runtime's file service writes it for remote clients (033 FileService.WriteCsv); written from
-    /// those callers (issue 25).
+    /// those callers.
     /// </summary>
     public static partial class FileHelper
     {

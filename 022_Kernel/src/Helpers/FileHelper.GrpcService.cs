@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Kernel.Helpers
 {
-    /// <summary>Written from its caller, the files service's CSV check (033 FileService, issue 32).</summary>
+    /// <summary>Written from its caller, the files service's CSV check (033 FileService).</summary>
     public static partial class FileHelper
     {
         /// <summary>Whether another process holds the file open so that it cannot be read.</summary>

@@ -3,7 +3,7 @@ namespace Kernel.Messages
     /// <summary>
     /// The event a screen script answers (Graphics' GLogic.getGraphicFunctionType reads it from the end
     /// of the script's function name). Declared nowhere in the first commit; written from that caller
-    /// (Graphics document slice, issue 23).
+    /// (Graphics document slice).
     /// </summary>
     public enum GraphicFunction
     {

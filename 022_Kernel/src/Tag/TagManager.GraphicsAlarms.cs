@@ -5,7 +5,7 @@ namespace Kernel.Tag
     /// <summary>
     /// The kinds of alarm a tag has switched on, for an alarm viewer that reads them without the alarm
     /// service (009 GAlarm.LoadAlarmFields) and for the service that answers them (033
-    /// AlarmsService.GetAlarmConfiguration); written from those callers (issue 25).
+    /// AlarmsService.GetAlarmConfiguration); written from those callers.
     /// </summary>
     public partial class TagManager
     {

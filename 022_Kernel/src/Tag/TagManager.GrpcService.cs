@@ -9,7 +9,7 @@ using Kernel.Tag.Retentive;
 namespace Kernel.Tag
 {
     /// <summary>
-    /// The members the runtime's gRPC services (033) call, written from those callers (issue 32).
+    /// The members the runtime's gRPC services (033) call, written from those callers.
     /// </summary>
     public partial class TagManager
     {

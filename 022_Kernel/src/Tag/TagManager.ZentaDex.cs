@@ -9,7 +9,7 @@ namespace Kernel.Tag
     /// <summary>
     /// What the script function libraries (057 SVAlarms, SVTags, SVHistory) ask of the tags where no
     /// viewer runs (in the runtime, the server side of the viewer's calls, 033 TagsService), written
-    /// from those callers (issue 30): a tag's alarms switched and configured, the tags and alarms
+    /// from those callers: a tag's alarms switched and configured, the tags and alarms
     /// found by alarm state, properties changed by name, data types copied, the elements of the
     /// dynamic vectors added with their properties, a tag's communication and simulation.
     /// </summary>

@@ -5,7 +5,7 @@ namespace Kernel.Tag
     /// <summary>
     /// The alarm and alarm-history settings of a tag asked of the runtime from the viewer, as the
     /// script functions call them (057 SVTags.GetAlarmConfig, SetAlarmConfig, GetSaveHist,
-    /// SetSaveHist; issue 30); the tags client answers them.
+    /// SetSaveHist); the tags client answers them.
     /// </summary>
     public partial class ViewerTagManager
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Kernel.Alarm;
 using Kernel.History;
 
-// Written from their callers (issue 32): the handlers the services' static events hold, with the
+// Written from their callers: the handlers the services' static events hold, with the
 // signatures of the methods the runtime (004, 047), the alarms engine (025), the history engine (035)
 // and the web API (086) register.
 namespace GrpcService.Services

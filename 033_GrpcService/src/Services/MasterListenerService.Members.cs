@@ -3,7 +3,7 @@ using Kernel.Helpers;
 namespace GrpcService.Services
 {
     /// <summary>
-    /// Members the MasterListenerService pieces call and none declares (issue 32).
+    /// Members the MasterListenerService pieces call and none declares.
     /// </summary>
     public partial class MasterListenerService
     {

@@ -1,7 +1,7 @@
 namespace GrpcService.Services
 {
     /// <summary>
-    /// Members the TagsService pieces use and none declares (issue 32): the chunk buffers of the tag
+    /// Members the TagsService pieces use and none declares: the chunk buffers of the tag
     /// name transfers (their scrambled names as the pieces write them) and the reader of the tag
     /// picker feeder transfer.
     /// </summary>

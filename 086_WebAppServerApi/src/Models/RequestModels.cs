@@ -1,6 +1,6 @@
 namespace WebAppServerApi.Models
 {
-    // The JSON bodies of the controllers' actions (issue 34), written from the actions: each model holds the
+    // The JSON bodies of the controllers' actions, written from the actions: each model holds the
     // fields its actions read, typed as the library call or the action uses them; a JSON value the action
     // unwraps itself (JsonHelper.GetValue) stays an object.
     public class AlarmExportModel

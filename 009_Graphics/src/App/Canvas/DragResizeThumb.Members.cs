@@ -7,8 +7,7 @@ namespace App.Canvas
     internal delegate void ResetHandler();
 
     /// <summary>
-    /// DragResizeThumb's members that its pieces use and declare nowhere, written from those uses
-    /// (issue 22).
+    /// DragResizeThumb's members that its pieces use and declare nowhere, written from those uses.
     /// </summary>
     internal partial class DragResizeThumb
     {

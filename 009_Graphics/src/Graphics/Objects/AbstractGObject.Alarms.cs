@@ -6,7 +6,7 @@ namespace Graphics.Objects
         /// The screen tag a source expression names, as the screen's tag dictionary keys it: the part
         /// before the first dot, without the leading '#' ("#Motor[2].Speed" gives "Motor[2]"; the
         /// callers take the index off themselves). Written from its callers, the matrix grid's tag
-        /// resolution (issue 25), as GPropBrush reduces a tag path before the same lookup.
+        /// resolution, as GPropBrush reduces a tag path before the same lookup.
         /// </summary>
         public static string GetStrippedSourceName(string source)
         {

@@ -1,7 +1,7 @@
 namespace Graphics.Objects
 {
     /// <summary>
-    /// AbstractGObject members the composite slice's files call and no piece declares (issue 26).
+    /// AbstractGObject members the composite slice's files call and no piece declares.
     /// </summary>
     public abstract partial class AbstractGObject
     {

@@ -6,7 +6,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// Members of AbstractGObject that GDocument.UpdateSecurity and GLogic.Clone call and no piece
-    /// declares (document share, issue 23).
+    /// declares (document share).
     /// </summary>
     public abstract partial class AbstractGObject
     {

@@ -6,7 +6,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// AbstractGObject members the screen designer (GView) calls and no piece declares, written from those
-    /// callers (issue 23, GView's share).
+    /// callers (GView's share).
     /// </summary>
     public abstract partial class AbstractGObject
     {

@@ -6,7 +6,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// AbstractGObject members the objects of every slice call in their web export and runtime code,
-    /// written from those callers (issue 22): the base inline style their GetStyle overrides extend,
+    /// written from those callers: the base inline style their GetStyle overrides extend,
     /// the static tooltip text, the CSS class of objects that react to the mouse, the screen tag
     /// spelling of the web runtime, and the screen tag notices of the compiled screen.
     /// </summary>

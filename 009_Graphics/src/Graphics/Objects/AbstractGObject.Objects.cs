@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// AbstractGObject members the objects' pieces call and no piece declares (issue 24).
+    /// AbstractGObject members the objects' pieces call and no piece declares.
     /// </summary>
     public abstract partial class AbstractGObject
     {

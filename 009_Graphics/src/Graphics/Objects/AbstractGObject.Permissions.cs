@@ -8,7 +8,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The object's permissions a screen script reads and sets per user profile (ScriptAbstracGObject's
-    /// GetCanDoAction/SetCanDoAction/GetCanESign/SetCanESign), written from those callers (issue 22): the
+    /// GetCanDoAction/SetCanDoAction/GetCanESign/SetCanESign), written from those callers: the
     /// object's own setting for the profile where it has one, else the profile's.
     /// </summary>
     public abstract partial class AbstractGObject

@@ -6,7 +6,7 @@ using Graphics.Objects.Properties;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// AbstractGObjectWithPoints members GPolygon calls and no piece declares (issue 24): the component
+    /// AbstractGObjectWithPoints members GPolygon calls and no piece declares: the component
     /// data of a shape drawn through points, the points of the web export's SVG shape, and the redraw of a
     /// dynamic fill bound to a screen tag.
     /// </summary>

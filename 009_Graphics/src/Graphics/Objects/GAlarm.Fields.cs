@@ -16,7 +16,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The names GAlarm's pieces give the fields of GAlarm.cs (whose constructor, GAlarm.2.cs, the callers
-    /// use) and of GAlarm.37.cs (the grid): each value is kept once (issue 25).
+    /// use) and of GAlarm.37.cs (the grid): each value is kept once.
     /// </summary>
     public partial class GAlarm
     {

@@ -12,7 +12,7 @@ using WPFHelpers.Controls;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// What GAlarm's pieces call and none declares, written from those callers (issue 25): the alarm list
+    /// What GAlarm's pieces call and none declares, written from those callers: the alarm list
     /// (CreateComponent; its columns, rows and filters come from BuildGrid and LoadComponentData), its
     /// colours, the column sort, the removal of an alarm whose time left the window, and the modes of a
     /// date of the window.
@@ -109,7 +109,7 @@ namespace Graphics.Objects
 
     /// <summary>
     /// The test the alarm lists make before adding a row: an equal row is there already (VMAlarm compares
-    /// what it shows). Written from those callers (issue 25).
+    /// what it shows). Written from those callers.
     /// </summary>
     public static class ExtensionObservableCollection
     {

@@ -4,7 +4,7 @@ using Graphics.Objects.Properties;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// GButton members its pieces call and none declares (issue 24): the pieces name the vertical text
+    /// GButton members its pieces call and none declares: the pieces name the vertical text
     /// alignment and the hold timer under other names, and ask whether the button works as a momentary one.
     /// </summary>
     public partial class GButton

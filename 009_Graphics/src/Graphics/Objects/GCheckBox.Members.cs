@@ -15,8 +15,8 @@ using Kernel.Tag;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// The check box: the members its pieces use and none declares, written from its pieces and callers
-    /// (issue 24): its saved settings (the caption's expression, the tag the check state reads and writes,
+    /// The check box: the members its pieces use and none declares, written from its pieces and callers:
+    /// its saved settings (the caption's expression, the tag the check state reads and writes,
     /// font, brushes, three-state, e-signature, decimals), its element (a grid holding the CheckBox, as
     /// GetPreviewObject and the wrapper find it), the writing of the check state to the tag when the
     /// operator clicks it (with the e-signature where asked for), and the subscription of its settings.

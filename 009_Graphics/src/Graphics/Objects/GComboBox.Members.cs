@@ -6,7 +6,7 @@ using Kernel.Tag;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// GComboBox members its pieces call and none declares (issue 24). GComboBox.cs and GComboBox.27.cs
+    /// GComboBox members its pieces call and none declares. GComboBox.cs and GComboBox.27.cs
     /// declare the same fields in the same order under other names; GComboBox.27.cs's are kept (its
     /// constructor's piece names them) and the other names are ref properties over them. The small classes
     /// hold what the pieces' lookups (Find, FirstOrDefault) compare.

@@ -4,7 +4,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The dashboard's look GOCreateTool copies while a dashboard is being placed on a screen
-    /// (document share, issue 23), as the other objects hand theirs: its component.
+    /// (document share), as the other objects hand theirs: its component.
     /// </summary>
     public partial class GDashboard
     {

@@ -5,7 +5,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// GDataGrid's header and cell format settings, which the core slice's undo steps (GDataGfxs.cs) read
-    /// and write and no piece declares, written from those callers (issue 22). The fields carry the names
+    /// and write and no piece declares, written from those callers. The fields carry the names
     /// the grid's pieces give them (its defaults after deserialization, its handlers, its clone).
     /// </summary>
     public partial class GDataGrid

@@ -19,7 +19,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// What GDataGrid's pieces, its script wrapper (ScriptGDataGrid), GOCreateTool and the web export
-    /// (GDocument) use and no piece declares, written from those callers (issue 25): the saved grid
+    /// (GDocument) use and no piece declares, written from those callers: the saved grid
     /// configuration (Config, also read as gridConfig and dataGridConfig) and the background-load flag,
     /// the constructor with the defaults the pieces' OnDeserialized gives older screens, the grid element
     /// (CreateComponent), the data reload that every piece asks for under its own name, the tags of the

@@ -5,7 +5,7 @@ using Kernel.Logic;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// What GDateTimePicker needs to follow the property grid (issue 24): a change of its time choice or
+    /// What GDateTimePicker needs to follow the property grid: a change of its time choice or
     /// alignment is applied to the picker.
     /// </summary>
     public partial class GDateTimePicker

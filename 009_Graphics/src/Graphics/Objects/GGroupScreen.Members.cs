@@ -17,7 +17,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The group screen (a frame that shows another screen of the project): the members its piece and
-    /// callers use and none declares, written from them (issue 24): the screen shown first, the frame's
+    /// callers use and none declares, written from them: the screen shown first, the frame's
     /// scroll bars, the screens it can show (for the property grid's choice, the pre-cache list and the
     /// web export's sizes), the check that a screen does not show itself, and its element: a frame whose
     /// ContentControl receives, at run time, the screen the engine opens in it (a ScrollViewer holding the

@@ -18,7 +18,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The group box (a framed, titled area of the screen): the members its pieces use and none declares,
-    /// written from its pieces and callers (issue 24): its saved settings (the title's expression, font,
+    /// written from its pieces and callers: its saved settings (the title's expression, font,
     /// corner radius, brushes; the border thickness is GObjects.Core.cs's), its element (a WPF GroupBox),
     /// the title following its expression, the borders GView refreshes (UpdateBorders), and what every
     /// object overrides. GGroupbox.cs names the settings by their handler names (_expression,

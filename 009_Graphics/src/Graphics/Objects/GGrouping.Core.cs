@@ -7,8 +7,8 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// GGrouping members the core slice calls (the mementos that find a grouped object by name, the
-    /// resize and point thumbs, the group undo steps) and no piece declares, written from those callers
-    /// (issue 22): the grouped objects, the group's background and lock, and the switch that keeps the
+    /// resize and point thumbs, the group undo steps) and no piece declares, written from those callers:
+    /// the grouped objects, the group's background and lock, and the switch that keeps the
     /// group's box still while its members are moved one by one.
     /// </summary>
     public partial class GGrouping

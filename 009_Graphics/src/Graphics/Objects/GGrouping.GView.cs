@@ -5,9 +5,9 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The GGrouping member the screen designer (GView) calls and no piece declares, written from its
-    /// caller (issue 23, GView's share). The group's other members GView calls (AddChildren,
+    /// caller (GView's share). The group's other members GView calls (AddChildren,
     /// GetAllChildren, getLogicalObjects, UpdateChildrenNames, UpdateChildrenTabsOwner,
-    /// Register/UnregisterIsLockedChanged, LoadGroupChildren) come with the objects slice (issue 24).
+    /// Register/UnregisterIsLockedChanged, LoadGroupChildren) come with the objects slice.
     /// </summary>
     public partial class GGrouping
     {

@@ -12,7 +12,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The group of objects: the members its pieces and GView/GDocument use and none declares, written
-    /// from them (issue 24): its element (a canvas holding its members' elements at their places within
+    /// from them: its element (a canvas holding its members' elements at their places within
     /// the group), the loading of its members (parent, style, place), the members at its four edges that
     /// fix its bounds (GGrouping.6.cs names the top one firstMember, the right one pVESAchdDu), the lists
     /// of its members for the designer, the script editor and the compiled screen logic (the members are

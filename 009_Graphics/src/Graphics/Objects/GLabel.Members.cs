@@ -20,7 +20,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The label (a text, or a tag's value, shown on the screen): declared by no piece but in part (the
-    /// pieces hold its web export), written from its callers (issue 24): the saved settings the web export,
+    /// pieces hold its web export), written from its callers: the saved settings the web export,
     /// GUserObject and ScriptLabel read, its element (a grid holding a read-only, borderless TextBox, as
     /// ScriptLabel finds it), the text shown from the expression (updated when a tag of it changes), and
     /// what every object overrides (script wrapper, clone, validation). A label with a Url opens it when

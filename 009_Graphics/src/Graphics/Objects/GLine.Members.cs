@@ -8,7 +8,7 @@ using Kernel.Logic;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// What GLine needs to follow the property grid and the tags, as its sibling GPolygon does (issue 24):
+    /// What GLine needs to follow the property grid and the tags, as its sibling GPolygon does:
     /// its colours gathered for the grid's brushes panel, its expressions given their container, and each
     /// change of a setting drawn again (a colour's expression on a tag change: the colour it gives).
     /// </summary>

@@ -4,7 +4,7 @@ using Graphics.Objects.Properties;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// GListBox members its pieces call and none declares (issue 24): the fields of the tag item, the
+    /// GListBox members its pieces call and none declares: the fields of the tag item, the
     /// small classes holding what the pieces' lookups (Find, FirstOrDefault) compare, and the style
     /// refresh queued after a background change.
     /// </summary>

@@ -7,7 +7,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The names GMatrixGrid's pieces give the fields of GMatrixGrid.21.cs (whose constructor the callers
-    /// use; each value kept once), and the closure its Subscribe queues (issue 25).
+    /// use; each value kept once), and the closure its Subscribe queues.
     /// </summary>
     public partial class GMatrixGrid
     {

@@ -5,7 +5,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The names GMenu's pieces give the fields of GMenu.12.cs (whose constructor the callers use), and
-    /// the engine the entries' scripts are subscribed with when they run (issue 25).
+    /// the engine the entries' scripts are subscribed with when they run.
     /// </summary>
     public partial class GMenu
     {

@@ -4,7 +4,7 @@ using Graphics.Objects.Properties;
 
 // Members of the objects' classes (the objects slice's) that the core calls - the undo steps, the resize
 // thumbs, the brushes' sheet, AbstractGObjectWithAction's mouse handling and web export - and no piece
-// declares, written from those callers (issue 22). Each saved setting is a data member under its property's
+// declares, written from those callers. Each saved setting is a data member under its property's
 // name; the serializer runs no constructor, so a setting missing from a saved screen is made when it is read.
 
 namespace Graphics.Objects

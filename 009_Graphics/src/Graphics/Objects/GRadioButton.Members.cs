@@ -20,7 +20,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The radio button: declared by no piece but in part (the pieces hold its web export and its property
-    /// handler), written from its pieces and callers (issue 24): its saved settings (the caption, the tag
+    /// handler), written from its pieces and callers: its saved settings (the caption, the tag
     /// it reads and writes, the value it writes when chosen, font, brushes, e-signature, decimals), its
     /// element (a grid holding the RadioButton, as RadioButtonScript finds it), chosen while its tag holds
     /// its value, the value written to the tag when the operator chooses it, and what every object

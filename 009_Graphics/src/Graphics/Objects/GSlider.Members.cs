@@ -17,8 +17,8 @@ using Kernel.Tag;
 namespace Graphics.Objects
 {
     /// <summary>
-    /// The slider: the members its pieces use and none declares, written from its pieces and callers
-    /// (issue 24): its saved settings (the value's expression in GObjects.Core.cs, minimum, maximum, step,
+    /// The slider: the members its pieces use and none declares, written from its pieces and callers:
+    /// its saved settings (the value's expression in GObjects.Core.cs, minimum, maximum, step,
     /// thickness, vertical alignment, brushes), its element (a UniformGrid holding the Slider, as
     /// ScriptSlider finds it), the slider following its expressions and the value the operator sets
     /// written to the value's tag. GSlider.6.cs's and GSlider.2.2.cs's names are the fields; the other

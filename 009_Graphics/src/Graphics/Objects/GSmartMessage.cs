@@ -19,7 +19,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// A smart message: a box whose text and colours follow the value of a tag. Declared nowhere in the
-    /// first commit; written from its callers (issue 24): GOCreateTool places it, saved screens name it
+    /// first commit; written from its callers: GOCreateTool places it, saved screens name it
     /// as a KnownType, ScriptSmartMessage reads its message and text colour, the web export passes its
     /// expression and its table (GetEncodedConfigJson). Its table (GPropSmartMessageSettings) holds a row
     /// a state: the value of the tag, the message, the text, background and border colours and whether

@@ -15,7 +15,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The symbol (a drawing of the symbol library, recoloured through the SYROZA.SymbolFactory stand-in):
-    /// the members its pieces use and none declares, written from its pieces and callers (issue 24): the
+    /// the members its pieces use and none declares, written from its pieces and callers: the
     /// symbol chosen, its flip and its fill and background colours (colour mode and stretch are
     /// GObjects.Core.cs's), its element (the Viewbox generateComponent builds, named qeMr4qLOAC in
     /// GSymbol.cs), the keeping of its proportions while resized, and the PNG of a symbol the web export

@@ -23,7 +23,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The text box: declared by no piece but in part (the pieces hold its web export, its property
-    /// handler and its Dispose), written from its callers (issue 24): the saved settings the pieces and
+    /// handler and its Dispose), written from its callers: the saved settings the pieces and
     /// TextBoxScript read, the WPF element (a grid holding a TextBox, or a PasswordBox in password mode),
     /// the writing of the typed value to the expression's tag (Enter; with the value limits and the
     /// e-signature), and what every object overrides (script wrapper, clone, validation).

@@ -11,7 +11,7 @@ namespace Graphics.Objects
     /// <summary>
     /// An entry of a screen menu (GMenu, its configuration GMenuConfig and the studio's menu editor,
     /// 005 MenuConfig): its caption, its sub-entries, the script that runs when it is clicked or its hot
-    /// key is pressed, its icon and hot key. Written from those callers (issue 25). The root of a menu
+    /// key is pressed, its icon and hot key. Written from those callers. The root of a menu
     /// has no caption; its entries have it as Parent, so a script walk up the tree ends at the root.
     /// </summary>
     [DataContract(Name = "GTreeItem", Namespace = "Graphics.Objects")]

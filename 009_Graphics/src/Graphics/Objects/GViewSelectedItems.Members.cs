@@ -6,7 +6,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// Fields of GViewSelectedItems that GViewSelectedItems.2.2 and 3.2 name otherwise, as ref names of
-    /// the ones GViewSelectedItems.11 declares (issue 23).
+    /// the ones GViewSelectedItems.11 declares.
     /// </summary>
     public partial class GViewSelectedItems
     {

@@ -1,7 +1,7 @@
 namespace Graphics.Objects
 {
     /// <summary>
-    /// Small text helpers the objects' web export calls (GLabel) and no file declares (issue 24).
+    /// Small text helpers the objects' web export calls (GLabel) and no file declares.
     /// </summary>
     internal static class GlobalFunctions
     {

@@ -3,7 +3,7 @@ namespace Graphics.Objects
     /// <summary>
     /// An object with a script of its own that the runtime window asks whether it has run and tells to
     /// run its value-changed function (GRuntimeView.RefreshGraphicObjects). Declared nowhere in the
-    /// first commit; written from that caller (issue 23). No object of the sources implements it.
+    /// first commit; written from that caller. No object of the sources implements it.
     /// </summary>
     public interface IScriptable
     {

@@ -8,7 +8,7 @@ namespace Graphics.Objects
 {
     /// <summary>
     /// The collection a data grid shows while its rows are read on a background task (GDataGrid.LoadData,
-    /// written from that caller, issue 25): AddBatch adds the rows a batch at a time and tells the view
+    /// written from that caller): AddBatch adds the rows a batch at a time and tells the view
     /// once a batch instead of once a row.
     /// </summary>
     public class ObservableCollectionBatch<T> : ObservableCollection<T>

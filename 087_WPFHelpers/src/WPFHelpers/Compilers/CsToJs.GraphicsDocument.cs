@@ -1,7 +1,7 @@
 namespace WPFHelpers.Compilers
 {
     /// <summary>
-    /// The module templates and the module compile GDocument's web export calls (issue 23). The
+    /// The module templates and the module compile GDocument's web export calls. The
     /// compile of a whole C# module to JavaScript is an outside compiler that is not in the sources:
     /// this stand-in reports that nothing was compiled, and GDocument then keeps the JavaScript each
     /// object's code was already turned into by CsToJsObject.

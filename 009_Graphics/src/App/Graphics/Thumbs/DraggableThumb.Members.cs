@@ -5,7 +5,7 @@ namespace App.Graphics.Thumbs
 {
     /// <summary>
     /// DraggableThumb's members that its pieces use under their own names and declare nowhere, written
-    /// from those uses (issue 22); DragResizeThumb (App.Canvas) is the same thumb under other names.
+    /// from those uses; DragResizeThumb (App.Canvas) is the same thumb under other names.
     /// </summary>
     internal partial class DraggableThumb
     {

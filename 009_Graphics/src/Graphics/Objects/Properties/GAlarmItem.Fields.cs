@@ -7,7 +7,7 @@ namespace Graphics.Objects.Properties
 {
     /// <summary>
     /// The names GAlarmItem.cs and its pieces give the fields of GAlarmItem.10.cs: each value is kept
-    /// once, and saved once under its DataMember name (issue 25).
+    /// once, and saved once under its DataMember name.
     /// </summary>
     public partial class GAlarmItem
     {

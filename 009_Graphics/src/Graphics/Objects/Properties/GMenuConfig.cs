@@ -16,7 +16,7 @@ namespace Graphics.Objects.Properties
     /// <summary>
     /// The entries of a screen menu (GMenu.MenuConfig), edited in the studio's property grid (005 MenuConfig)
     /// and shown by the menu: a tree of GTreeItem under a root without caption. Written from its callers
-    /// (GMenu's pieces, GViewSelectedItems, 005 MenuConfig, issue 25). A change of the entries is told to
+    /// (GMenu's pieces, GViewSelectedItems, 005 MenuConfig). A change of the entries is told to
     /// the menu as a change of "TreeViewItems", which builds the menu again.
     /// </summary>
     [DataContract(Name = "GMenuConfig", Namespace = "Graphics.Objects.Properties")]

@@ -4,7 +4,7 @@ using System.Windows;
 namespace Graphics.Objects.Properties
 {
     /// <summary>
-    /// GPropBool members the button's action settings call (issue 24): whether its row in the property
+    /// GPropBool members the button's action settings call: whether its row in the property
     /// grid can be edited, and the margin of that row, set when the action's type changes.
     /// </summary>
     public partial class GPropBool

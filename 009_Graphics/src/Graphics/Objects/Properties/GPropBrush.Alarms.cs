@@ -4,8 +4,7 @@ namespace Graphics.Objects.Properties
     {
         /// <summary>
         /// Undoes SetItemsExprNotificationChanges: the handler no longer checks the values given to the
-        /// brush's expression (the matrix grid calls it when it is disposed). Written from that caller
-        /// (issue 25).
+        /// brush's expression (the matrix grid calls it when it is disposed). Written from that caller.
         /// </summary>
         public void UnregisterOnAcceptExpressionValueEvent(AcceptExpressionValueHandler handler)
         {

@@ -4,7 +4,7 @@ using Kernel.Tag;
 namespace Graphics.Objects.Properties
 {
     /// <summary>
-    /// GPropBrush's members its pieces use under other names and declare nowhere (issue 22): where a piece
+    /// GPropBrush's members its pieces use under other names and declare nowhere: where a piece
     /// declares the same thing (same type and role), the other name is a ref property over it.
     /// </summary>
     public partial class GPropBrush

@@ -1,7 +1,7 @@
 namespace Graphics.Objects.Properties
 {
     /// <summary>
-    /// GPropEditTag members the objects' web export calls (GCheckBox) and no piece declares (issue 24).
+    /// GPropEditTag members the objects' web export calls (GCheckBox) and no piece declares.
     /// </summary>
     public partial class GPropEditTag
     {

@@ -4,7 +4,7 @@ namespace Graphics.Objects.Trend
 {
     /// <summary>
     /// The trend control GOCreateTool draws while a trend is being placed on a screen
-    /// (new SuiteTrendObject(), document share, issue 23): no pens of its own, every part of its
+    /// (new SuiteTrendObject(), document share): no pens of its own, every part of its
     /// toolbar and pen table shown, running.
     /// </summary>
     public partial class SuiteTrendObject

@@ -112,7 +112,7 @@ namespace Graphics.Objects
                     new ObservableCollection<IOrderedAlarmEvent>(listaOrd);
 
                 // The grid is rebound because alarmEvents now refers to a new collection.
-                ANVAd9ABLV.ItemsSource = alarmEvents;
+                alarmGrid.ItemsSource = alarmEvents;
 
                 RefreshFilters(false);
                 // The argument is false only when alarm type index 3 is selected.

@@ -51,13 +51,13 @@ namespace Graphics.Objects
             bool changed = false ;
 
             // Alarm type index 2 shows only the event brush and hides the three alarm-state
-            // brushes. The guard on vGycPtr71g skips the work when they are already hidden.
+            // brushes. The guard on activeAckBrush skips the work when they are already hidden.
             if(alarmConfiguration.AlarmType.SelectedIndex == 2)
             {
-                if(!vGycPtr71g.HideBrush)
+                if(!activeAckBrush.HideBrush)
                 {
                     eventBrush.HideBrush = false ;
-                    vGycPtr71g.HideBrush = true ;
+                    activeAckBrush.HideBrush = true ;
                     activeUnackBrush.HideBrush = true ;
                     returnedUnackBrush.HideBrush = true ;
                     changed = true ;
@@ -68,7 +68,7 @@ namespace Graphics.Objects
             // shown or hidden together.
             if(ActiveAckBrush.HideBrush)
             {
-                vGycPtr71g.HideBrush = false ;
+                activeAckBrush.HideBrush = false ;
                 activeUnackBrush.HideBrush = false ;
                 returnedUnackBrush.HideBrush = false ;
                 changed = true ;
@@ -130,9 +130,9 @@ namespace Graphics.Objects
             {
                 SetChanging("AActiveUnackBrush");
             }
-            else if (obj == vGycPtr71g)
+            else if (obj == activeAckBrush)
             {
-                // vGycPtr71g is reported under the active-acknowledged brush name.
+                // activeAckBrush is reported under the active-acknowledged brush name.
                 SetChanging("AActiveAckBrush");
             }
             else if (obj == returnedUnackBrush)
@@ -151,7 +151,7 @@ namespace Graphics.Objects
             {
                 SetChanging("AFont");
             }
-            else if (obj == xMacheMolf)
+            else if (obj == esignConfig)
             {
                 SetChanging("AEsign");
             }

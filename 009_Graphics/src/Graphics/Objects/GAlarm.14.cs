@@ -28,7 +28,7 @@ namespace Graphics.Objects
             lineStyleBrush.SetNotificationChanges(IsSubscribed);
             alternatedLineStyleBrush.SetNotificationChanges(IsSubscribed);
             selectedLineStyleBrush.SetNotificationChanges(IsSubscribed);
-            tpn3YCEN3J.SetNotificationChanges(IsSubscribed);
+            headerForegroundBrush.SetNotificationChanges(IsSubscribed);
             activeAckBrush.SetNotificationChanges(IsSubscribed);
             activeUnackBrush.SetNotificationChanges(IsSubscribed);
             returnedUnackBrush.SetNotificationChanges(IsSubscribed);
@@ -40,11 +40,11 @@ namespace Graphics.Objects
                 backgroundBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 headerBackgroundBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 headerForegroundBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                tpn3YCEN3J.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                headerForegroundBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 lineStyleBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 alternatedLineStyleBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 selectedLineStyleBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                tpn3YCEN3J.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                headerForegroundBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 activeAckBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 activeUnackBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 returnedUnackBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -52,7 +52,7 @@ namespace Graphics.Objects
                 alarmConfiguration.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 selectedGridIndexExpr.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 showGridLinesProp.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                iSR324xmlL.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                font.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 orderCombo.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 autoScrollProp.RegisterOnPropertyChanged(ProcessPropertyChanged);
             }
@@ -73,7 +73,7 @@ namespace Graphics.Objects
                     lineStyleBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     alternatedLineStyleBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     selectedLineStyleBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                    tpn3YCEN3J.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                    headerForegroundBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     activeAckBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     activeUnackBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     returnedUnackBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -81,7 +81,7 @@ namespace Graphics.Objects
                     alarmConfiguration.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     selectedGridIndexExpr.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     showGridLinesProp.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                    iSR324xmlL.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                    font.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     orderCombo.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     autoScrollProp.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 }

@@ -21,7 +21,7 @@ namespace Graphics.Objects
             // The dispatcher is taken from the thread that calls Subscribe, so activation is
             // expected to run on the UI thread that owns the grid.
             dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            h8ecyWiliw = e;
+            engine = e;
 
             base.Subscribe(e, activate);
 

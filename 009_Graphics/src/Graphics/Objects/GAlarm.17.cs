@@ -134,7 +134,7 @@ namespace Graphics.Objects
                     lastAlarms.Cast<IOrderedAlarmEvent>().OrderByDescending(p => p.OrderTime));
                 // The view must be pointed at the new list, since the old one is no longer the
                 // field's value.
-                ANVAd9ABLV.ItemsSource = alarmEvents;
+                alarmGrid.ItemsSource = alarmEvents;
                 RefreshFilters(false);
             }
             finally

@@ -71,10 +71,10 @@ namespace Graphics.Objects
             headerForeground.ShowDynamic = Visibility.Collapsed;
             headerForeground.ShowImage = Visibility.Collapsed;
 
-            vGycPtr71g.SelectedBrush = Brushes.Green;
-            vGycPtr71g.OpacityVisibility = Visibility.Visible;
-            vGycPtr71g.ShowDynamic = Visibility.Collapsed;
-            vGycPtr71g.ShowImage = Visibility.Collapsed;
+            activeAckBrush.SelectedBrush = Brushes.Green;
+            activeAckBrush.OpacityVisibility = Visibility.Visible;
+            activeAckBrush.ShowDynamic = Visibility.Collapsed;
+            activeAckBrush.ShowImage = Visibility.Collapsed;
 
             activeUnackBrush.SelectedBrush = Brushes.Red;
             activeUnackBrush.OpacityVisibility = Visibility.Visible;
@@ -93,7 +93,7 @@ namespace Graphics.Objects
             eventBrush.ShowDynamic = Visibility.Collapsed;
             eventBrush.ShowImage = Visibility.Collapsed;
 
-            xMacheMolf.HasEsign = false;
+            esignConfig.HasEsign = false;
 
             selectedGridIndex.PropertyName = "Selected Grid Index";
 

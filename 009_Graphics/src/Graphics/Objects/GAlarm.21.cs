@@ -62,9 +62,9 @@ namespace Graphics.Objects
 
                 // The position is only kept when auto-scroll is off. With auto-scroll on, the view
                 // is left to follow new rows.
-                if (!autoScrollProp.Value && lQr3SIBP62 != null)
+                if (!autoScrollProp.Value && scrollViewer != null)
                 {
-                    offset = lQr3SIBP62.VerticalOffset;
+                    offset = scrollViewer.VerticalOffset;
                 }
 
                 pos = GetSortedAlarmIndex(a);
@@ -81,8 +81,8 @@ namespace Graphics.Objects
                         height += 1.0;
                     }
 
-                    lQr3SIBP62.ScrollToVerticalOffset(height);
-                    lQr3SIBP62.UpdateLayout();
+                    scrollViewer.ScrollToVerticalOffset(height);
+                    scrollViewer.UpdateLayout();
                 }
 
                 return pos;

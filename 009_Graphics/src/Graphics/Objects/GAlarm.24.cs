@@ -37,7 +37,7 @@ namespace Graphics.Objects
                     return;
                 string sortPath = hasHistorySort ? historyFilter.SortProperty : eventFilter.SortProperty;
                 sortPath = ResolveColumnKey(sortPath, true);
-                DataGridColumn column = ANVAd9ABLV == null ? null : ANVAd9ABLV.Columns.FirstOrDefault(col => col.SortMemberPath == sortPath);
+                DataGridColumn column = alarmGrid == null ? null : alarmGrid.Columns.FirstOrDefault(col => col.SortMemberPath == sortPath);
                 if (column == null)
                     return;
                 // A missing direction counts as ascending.
@@ -70,7 +70,7 @@ namespace Graphics.Objects
                 // A new collection is built instead of sorting in place, and the grid is pointed
                 // at it.
                 alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(sorted);
-                ANVAd9ABLV.ItemsSource = alarmEvents;
+                alarmGrid.ItemsSource = alarmEvents;
                 RefreshFilters(false);
                 ApplySelectedGridIndex(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
             }
@@ -176,11 +176,11 @@ namespace Graphics.Objects
                 {
                     var prop = alarmConfiguration.GridConfig.ColumnsFields[i];
                     // Configured fields beyond the grid's current column count are skipped.
-                    if (ANVAd9ABLV.Columns.Count > i)
+                    if (alarmGrid.Columns.Count > i)
                     {
                         // Underscores are doubled so the column header shows them literally
                         // instead of treating one as an access-key marker.
-                        ANVAd9ABLV.Columns[i].Header = LanguageHelper.GetLanguageValue(prop.Header).Replace("_", "__");
+                        alarmGrid.Columns[i].Header = LanguageHelper.GetLanguageValue(prop.Header).Replace("_", "__");
                     }
                 }
                 base.UpdateLanguageChanged();

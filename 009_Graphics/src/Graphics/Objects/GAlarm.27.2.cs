@@ -93,7 +93,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
                    || headerForeground.HasError
                    || selectedGridIndex.HasError
                    || activeUnackBrush.HasError
-                   || vGycPtr71g.HasError
+                   || activeAckBrush.HasError
                    || returnedUnackBrush.HasError
                    || eventBrush.HasError
                    || alarmConfiguration.HasError;
@@ -114,7 +114,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
                & headerForeground.Validate("", ref errors, "Header Foreground", Name.Text, fileName)
                & selectedGridIndex.Validate("", ref errors, "Selected Grid Index", Name.Text, fileName)
                & activeUnackBrush.Validate("", ref errors, "Active Unack Brush", Name.Text, fileName)
-               & vGycPtr71g.Validate("", ref errors, "Active Ack Brush", Name.Text, fileName)
+               & activeAckBrush.Validate("", ref errors, "Active Ack Brush", Name.Text, fileName)
                & returnedUnackBrush.Validate("", ref errors, "Returned Ack Brush", Name.Text, fileName)
                & eventBrush.Validate("", ref errors, "Event Brush", Name.Text, fileName)
                & alarmConfiguration.Validate("", ref errors, "Alarm Configuration", Name.Text, fileName);
@@ -183,7 +183,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
         clearPending = true;
         alarmConfiguration.EventsFilter.EventsFilter.Clear();
         filterData?.Clear();
-        MbocOeLtHO?.Refresh();
+        alarmView?.Refresh();
         IsFilterPending = true;
 
         // The field and the property are handled separately. When both are non-null, the alarms
@@ -309,7 +309,7 @@ public partial class GAlarm : AbstractGObjectWithoutAction, ICloneable, IEventHa
                 {
                     // Subscription is forced once per tag, after all the flags are checked, not
                     // once per flag.
-                    alarmItem.Subscribe(this, h8ecyWiliw, force: true, GetSubscriptionMode());
+                    alarmItem.Subscribe(this, engine, force: true, GetSubscriptionMode());
                 }
 
                 // A new item is registered once; an item found in TagConfig is reused, so repeated

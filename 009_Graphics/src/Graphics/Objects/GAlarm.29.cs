@@ -70,7 +70,7 @@ namespace Graphics.Objects
         public DataGrid GetPreviewObject()
         {
             var component = Component;
-            return ANVAd9ABLV;
+            return alarmGrid;
         }
 
         public override bool HasError
@@ -81,7 +81,7 @@ namespace Graphics.Objects
                 // setting has to be added to both.
                 if (base.HasError || lineStyleBrush.HasError || alternatedLineStyleBrush.HasError || selectedLineStyleBrush.HasError || backgroundBrush.HasError ||
                     headerBackgroundBrush.HasError || headerForegroundBrush.HasError || selectedGridIndexExpr.HasError || activeUnackBrush.HasError || activeAckBrush.HasError ||
-                    returnedUnackBrush.HasError || tpn3YCEN3J.HasError || alarmConfiguration.HasError)
+                    returnedUnackBrush.HasError || headerForegroundBrush.HasError || alarmConfiguration.HasError)
                     return true;
 
                 return false;
@@ -104,7 +104,7 @@ namespace Graphics.Objects
                 activeUnackBrush.Validate("", ref errors, "Active Unack Brush", Name.Text, fileName, "") &
                 activeAckBrush.Validate("", ref errors, "Active Ack Brush", Name.Text, fileName, "") &
                 returnedUnackBrush.Validate("", ref errors, "Returned Ack Brush", Name.Text, fileName, "") &
-                tpn3YCEN3J.Validate("", ref errors, "Event Brush", Name.Text, fileName, "") &
+                headerForegroundBrush.Validate("", ref errors, "Event Brush", Name.Text, fileName, "") &
                 alarmConfiguration.Validate("", ref errors, "Alarm Configuration", Name.Text, fileName, "");
         }
 
@@ -218,7 +218,7 @@ namespace Graphics.Objects
             // Clearing is only allowed in Event mode. Any other mode only logs an error.
             if (alarmConfiguration.AlarmType.SelectedIndex == (int)AlarmTypes.Event)
             {
-                (ANVAd9ABLV.ItemsSource as IList<IOrderedAlarmEvent>).Clear();
+                (alarmGrid.ItemsSource as IList<IOrderedAlarmEvent>).Clear();
             }
             else
             {

@@ -30,7 +30,7 @@ namespace Graphics.Objects
         /// </summary>
         public void AckAll(string commentary)
         {
-            var items = ANVAd9ABLV.ItemsSource as IList<IOrderedAlarmEvent>;
+            var items = alarmGrid.ItemsSource as IList<IOrderedAlarmEvent>;
 
             if (ConfigSuite.ProjectSettings.ProjectSettingsHandler.AuditEnabled)
             {

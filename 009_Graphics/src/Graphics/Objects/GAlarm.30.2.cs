@@ -181,9 +181,9 @@ namespace Graphics.Objects
                         pendingAlarms = new ObservableCollection<IOrderedAlarmEvent>();
 
                         VMAlarm alarm;
-                        for (int i = 0; i < LOFVJocoR5.Count; i++)
+                        for (int i = 0; i < historyAlarmEvents.Count; i++)
                         {
-                            alarm = LOFVJocoR5[i] as VMAlarm;
+                            alarm = historyAlarmEvents[i] as VMAlarm;
 
                             // Alarms that EventsFilter rejects are left untouched and not
                             // disposed.
@@ -204,7 +204,7 @@ namespace Graphics.Objects
 
                         // The displayed list is only swapped when the rebuild produced something,
                         // so an empty or fully filtered pass keeps the previous alarms.
-                        if (LOFVJocoR5.Count > 0 && pendingAlarms.Count > 0)
+                        if (historyAlarmEvents.Count > 0 && pendingAlarms.Count > 0)
                         {
                             alarmEvents = pendingAlarms;
                         }

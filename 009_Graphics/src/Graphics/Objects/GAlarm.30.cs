@@ -159,8 +159,8 @@ namespace Graphics.Objects
         public string GetTagNameSelected()
         {
             // Returns an empty string when the grid is absent or the selection is not a VMAlarm.
-            if (ANVAd9ABLV == null) return "";
-            VMAlarm selected = ANVAd9ABLV.SelectedItem as VMAlarm;
+            if (alarmGrid == null) return "";
+            VMAlarm selected = alarmGrid.SelectedItem as VMAlarm;
             if (selected == null) return "";
             return selected.TagName;
         }

@@ -50,7 +50,7 @@ namespace Graphics.Objects
 
                     // Resubscribes this item with false, as opposed to the true passed after it is
                     // rebound in ApplyAlarmTag.
-                    item.Subscribe(this, h8ecyWiliw, false, HasGroupColumn());
+                    item.Subscribe(this, engine, false, HasGroupColumn());
 
                     List<VMAlarm> alarmData = new List<VMAlarm>();
                     if (alarmEvents == null)
@@ -169,7 +169,7 @@ namespace Graphics.Objects
 
             LoadAlarmFields(showAlarmItem, newTagName);
 
-            showAlarmItem.Subscribe(this, h8ecyWiliw, true, HasGroupColumn());
+            showAlarmItem.Subscribe(this, engine, true, HasGroupColumn());
         }
 
         private void PublishAlarms(List<GAlarmItem> sItems)

@@ -79,23 +79,23 @@ namespace Graphics.Objects
 
 #if false // repeat of GAlarm.33.cs
         /// <summary>
-        /// With no xMacheMolf no signature is required.
+        /// With no esignConfig no signature is required.
         /// </summary>
         public bool HasEsign()
         {
-            if (this.xMacheMolf == null)
+            if (this.esignConfig == null)
             {
                 return false;
             }
-            return this.xMacheMolf.HasEsign;
+            return this.esignConfig.HasEsign;
         }
 
         public override string GetAuditMessage()
         {
-            // Returns an empty message when xMacheMolf is null.
-            if (this.xMacheMolf != null)
+            // Returns an empty message when esignConfig is null.
+            if (this.esignConfig != null)
             {
-                return this.xMacheMolf.GetMessage();
+                return this.esignConfig.GetMessage();
             }
             return "";
         }

@@ -71,11 +71,11 @@ namespace Graphics.Objects
                 return;
             }
 
-            MbocOeLtHO = (CollectionView)CollectionViewSource.GetDefaultView(alarmGrid.ItemsSource);
+            alarmView = (CollectionView)CollectionViewSource.GetDefaultView(alarmGrid.ItemsSource);
 
-            if (MbocOeLtHO != null)
+            if (alarmView != null)
             {
-                MbocOeLtHO.Filter = Contains;
+                alarmView.Filter = Contains;
             }
         }
 

@@ -192,8 +192,8 @@ namespace Graphics.Objects
         /// The grid and the stored Size are both set so they stay the same.
         /// </summary>
         public void Resize(int width, int height) {
-            ANVAd9ABLV.Width = width;
-            ANVAd9ABLV.Height = height;
+            alarmGrid.Width = width;
+            alarmGrid.Height = height;
 
             Size._Width = width;
             Size._Height = height;
@@ -220,7 +220,7 @@ namespace Graphics.Objects
 
         public void SetLineStyle(DataGridGridLinesVisibility oDataGridGridLinesVisibility)
         {
-            ANVAd9ABLV.GridLinesVisibility = oDataGridGridLinesVisibility;
+            alarmGrid.GridLinesVisibility = oDataGridGridLinesVisibility;
         }
 
         private void ApplyHeaderStyle(DataGridColumn oDataGridcolumn, GAlarmPropItem oGAlarmMultiItem)
@@ -234,7 +234,7 @@ namespace Graphics.Objects
 
         public void SetLineBackgroundColor(Brush oBrush)
         {
-            ANVAd9ABLV.RowBackground = oBrush;
+            alarmGrid.RowBackground = oBrush;
         }
 
         public override Size getDefaultSize()

@@ -120,13 +120,13 @@ namespace Graphics.Objects
                 }
 
                 {
-                    if (this.tpn3YCEN3J != null && this.tpn3YCEN3J.SelectedBrush != null)
+                    if (this.headerForegroundBrush != null && this.headerForegroundBrush.SelectedBrush != null)
                     {
-                        if (this.tpn3YCEN3J.SelectedBrush is ImageBrush)
+                        if (this.headerForegroundBrush.SelectedBrush is ImageBrush)
                         {
-                            if (((BitmapImage)((ImageBrush)this.tpn3YCEN3J.SelectedBrush).ImageSource).UriSource == null)
+                            if (((BitmapImage)((ImageBrush)this.headerForegroundBrush.SelectedBrush).ImageSource).UriSource == null)
                             {
-                                ((ImageBrush)this.tpn3YCEN3J.SelectedBrush).ImageSource = new BitmapImage(new Uri(this.tpn3YCEN3J.PathPicture));
+                                ((ImageBrush)this.headerForegroundBrush.SelectedBrush).ImageSource = new BitmapImage(new Uri(this.headerForegroundBrush.PathPicture));
                             }
                         }
                     }
@@ -134,7 +134,7 @@ namespace Graphics.Objects
 
                 this.ApplyGridFont();
                 // Selection changes are written into SelectedGridIndex by OnGridSelectionChanged.
-                this.ANVAd9ABLV.SelectionChanged += new SelectionChangedEventHandler(OnGridSelectionChanged);
+                this.alarmGrid.SelectionChanged += new SelectionChangedEventHandler(OnGridSelectionChanged);
 
                 // The option order must match AlarmTypes, because SelectedIndex is cast straight
                 // to that enum below.
@@ -172,8 +172,8 @@ namespace Graphics.Objects
                 if (base.IsSubscribed)
                 {
                     this.alarmConfiguration.AlarmDates.isRunning = true;
-                    this.ANVAd9ABLV.SelectionMode = DataGridSelectionMode.Single;
-                    this.ANVAd9ABLV.SelectionUnit = DataGridSelectionUnit.FullRow;
+                    this.alarmGrid.SelectionMode = DataGridSelectionMode.Single;
+                    this.alarmGrid.SelectionUnit = DataGridSelectionUnit.FullRow;
                     this.BuildGrid();
 
                     Dictionary<string, object> filters = this.AlarmConfiguration.EventsFilter.GetDicFilter();
@@ -187,7 +187,7 @@ namespace Graphics.Objects
                         this.SelectedGridIndex.OnOpenValue = null;
                     }
 
-                    this.ANVAd9ABLV.CanUserSortColumns = true;
+                    this.alarmGrid.CanUserSortColumns = true;
                 }
                 else if (!ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
@@ -351,15 +351,15 @@ namespace Graphics.Objects
         /// </summary>
         private void ApplyGridFont()
         {
-            // Nothing is applied while ANVAd9ABLV is null.
-            if (this.ANVAd9ABLV != null)
+            // Nothing is applied while alarmGrid is null.
+            if (this.alarmGrid != null)
             {
-                this.ANVAd9ABLV.FontFamily = this.iSR324xmlL.GetFontFamily();
-                this.ANVAd9ABLV.FontSize = this.iSR324xmlL.Size;
+                this.alarmGrid.FontFamily = this.font.GetFontFamily();
+                this.alarmGrid.FontSize = this.font.Size;
                 // Only a Bold or Italic value of true turns the style on. Any other value gives
                 // the normal weight or style.
-                this.ANVAd9ABLV.FontWeight = this.iSR324xmlL.Bold == true ? FontWeights.Bold : FontWeights.Normal;
-                this.ANVAd9ABLV.FontStyle = this.iSR324xmlL.Italic == true ? FontStyles.Italic : FontStyles.Normal;
+                this.alarmGrid.FontWeight = this.font.Bold == true ? FontWeights.Bold : FontWeights.Normal;
+                this.alarmGrid.FontStyle = this.font.Italic == true ? FontStyles.Italic : FontStyles.Normal;
             }
         }
 

@@ -63,7 +63,7 @@ namespace Graphics.Objects
             // alive after a rebuild.
             this.DisposeAndClearAlarms();
             this.alarmEvents = new ObservableCollection<IOrderedAlarmEvent>();
-            this.LOFVJocoR5 = new ObservableCollection<IOrderedAlarmEvent>();
+            this.historyAlarmEvents = new ObservableCollection<IOrderedAlarmEvent>();
 
             this.alarmGrid.Columns.Clear();
 

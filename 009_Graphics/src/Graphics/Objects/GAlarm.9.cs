@@ -26,13 +26,13 @@ namespace Graphics.Objects
 			historyAlarmEvents = new ObservableCollection<IOrderedAlarmEvent>();
 
 			// Clearing first keeps repeated rebuilds from stacking duplicate columns.
-			ANVAd9ABLV.Columns.Clear();
+			alarmGrid.Columns.Clear();
 
 			foreach (var item in alarmConfiguration.GridConfig.ColumnsFields)
-				ANVAd9ABLV.Columns.Add(BuildAlarmColumn(item));
+				alarmGrid.Columns.Add(BuildAlarmColumn(item));
 
 			// Bind after replacing the collection, or the grid keeps showing the old list.
-			ANVAd9ABLV.ItemsSource = alarmEvents;
+			alarmGrid.ItemsSource = alarmEvents;
 
 			if (!IsSubscribed)
 			{
@@ -52,9 +52,9 @@ namespace Graphics.Objects
 				}
 			}
 
-			ANVAd9ABLV.AutoGenerateColumns = false;
+			alarmGrid.AutoGenerateColumns = false;
 			// Alternation index cycles 0, 1, 0, 1, which gives the two-colour row striping.
-			ANVAd9ABLV.AlternationCount = 2;
+			alarmGrid.AlternationCount = 2;
 
 			WXMoeZ0XHV();
 

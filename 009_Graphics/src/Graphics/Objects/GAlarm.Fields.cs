@@ -21,16 +21,12 @@ namespace Graphics.Objects
     public partial class GAlarm
     {
         // The alarm list.
-        private ref DataGridFix ANVAd9ABLV => ref alarmGrid;
         private ref DataGridFix alarmsDataGrid => ref alarmGrid;
         private ref DataGridFix _gridAlarm => ref alarmGrid;
         private ref DataGridFix alarmsListView => ref alarmGrid;
         private ref ScrollViewer _scrollViewer => ref scrollViewer;
-        private ref ScrollViewer lQr3SIBP62 => ref scrollViewer;
         private ref ScrollViewer alarmScrollViewer => ref scrollViewer;
-        private ref CollectionView MbocOeLtHO => ref alarmView;
         private ref CollectionView view => ref alarmView;
-        private ref ObservableCollection<IOrderedAlarmEvent> LOFVJocoR5 => ref historyAlarmEvents;
         private ref ObservableCollection<IOrderedAlarmEvent> alarmRows => ref historyAlarmEvents;
         private ref ObservableCollection<IOrderedAlarmEvent> pendingAlarms => ref newAlarms;
 
@@ -45,22 +41,17 @@ namespace Graphics.Objects
         private ref GPropBrush background => ref backgroundBrush;
         private ref GPropBrush headerBackground => ref headerBackgroundBrush;
         private ref GPropBrush headerForeground => ref headerForegroundBrush;
-        private ref GPropBrush tpn3YCEN3J => ref headerForegroundBrush;
         private ref GExpr selectedGridIndex => ref selectedGridIndexExpr;
         private ref GPropBrush cellBrushActiveAndAckBrush => ref activeAckBrush;
-        private ref GPropBrush vGycPtr71g => ref activeAckBrush;
         private ref GPropBrush foregroundBrush => ref eventBrush;
         private ref GPropBool showGridLines => ref showGridLinesProp;
         private ref GPropCombo order => ref orderCombo;
         private ref GPropBool autoScroll => ref autoScrollProp;
         private ref GPropCombo filterCombo => ref alarmType;
         private ref GPropCombo displayOptionProp => ref alarmType;
-        private ref GFont iSR324xmlL => ref font;
-        private ref GEsignConfig xMacheMolf => ref esignConfig;
         private ref GEsignConfig _Esign => ref esignConfig;
 
         // The runtime state.
-        private ref IEngine h8ecyWiliw => ref engine;
         private ref Hashtable itemCache => ref itemTable;
         private ref Dictionary<ITagProperty, IEvent> Subscriptions => ref subscriptions;
         private ref Dictionary<string, object> filterData => ref activeFilters;

@@ -83,8 +83,8 @@ public partial class GAlarm
     /// <returns></returns>
     private Kernel.Alarm.IExportToCsv[]? GetSelectedAlarms()
     {
-        // Uses alarmEvents only when ANVAd9ABLV is null; otherwise its items.
-        return ANVAd9ABLV is null ? alarmEvents?.OfType<Kernel.Alarm.IExportToCsv>().ToArray() : ANVAd9ABLV.Items.Cast<object>().OfType<Kernel.Alarm.IExportToCsv>().ToArray();
+        // Uses alarmEvents only when alarmGrid is null; otherwise its items.
+        return alarmGrid is null ? alarmEvents?.OfType<Kernel.Alarm.IExportToCsv>().ToArray() : alarmGrid.Items.Cast<object>().OfType<Kernel.Alarm.IExportToCsv>().ToArray();
     }
 
     /// <summary>

@@ -70,19 +70,19 @@ namespace Graphics.Objects
           foregroundBrush = null;
         }
 
-        if (p8jmbaH77J != null)
+        if (m_oPressedBrush != null)
         {
-          p8jmbaH77J.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-          p8jmbaH77J.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-          if (p8jmbaH77J.Expression != null)
+          m_oPressedBrush.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+          m_oPressedBrush.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+          if (m_oPressedBrush.Expression != null)
           {
-            p8jmbaH77J.Expression.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-            p8jmbaH77J.Expression.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-            p8jmbaH77J.Expression.Dispose();
-            p8jmbaH77J.Expression = null;
+            m_oPressedBrush.Expression.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+            m_oPressedBrush.Expression.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+            m_oPressedBrush.Expression.Dispose();
+            m_oPressedBrush.Expression = null;
           }
-          p8jmbaH77J.Dispose();
-          p8jmbaH77J = null;
+          m_oPressedBrush.Dispose();
+          m_oPressedBrush = null;
         }
 
         if (menuConfig != null)

@@ -110,12 +110,12 @@ namespace Graphics.Objects
                     menuConfig = null;
                 }
 
-                if (P30ykoItsa != null)
+                if (font != null)
                 {
-                    P30ykoItsa.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
-                    P30ykoItsa.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
-                    P30ykoItsa.Dispose();
-                    P30ykoItsa = null;
+                    font.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
+                    font.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
+                    font.Dispose();
+                    font = null;
                 }
 
                 // WPF controls may only be touched on the thread that owns their dispatcher. The

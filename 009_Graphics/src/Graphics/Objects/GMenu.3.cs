@@ -26,8 +26,8 @@ namespace Graphics.Objects
 
             base.LoadComponentData();
             VerifyTreeViewItems();
-            m_oMenu.FontFamily = P30ykoItsa.GetFontFamily();
-            P30ykoItsa.Load(m_oMenu);
+            m_oMenu.FontFamily = font.GetFontFamily();
+            font.Load(m_oMenu);
 
             // A dynamically changed background is left alone so this load does not overwrite it.
             if (!backgroundBrush.DynamicChanged)

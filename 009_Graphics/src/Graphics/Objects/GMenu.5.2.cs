@@ -146,7 +146,7 @@ namespace Graphics.Objects
                     MenuItemSV menuItemEx = item as MenuItemSV;
                     if (menuItemEx != null)
                     {
-                        menuItemEx.SelectedColor = p8jmbaH77J.SelectedBrush;
+                        menuItemEx.SelectedColor = m_oPressedBrush.SelectedBrush;
                     }
                 }
             }
@@ -180,7 +180,7 @@ namespace Graphics.Objects
                 MenuItemSV menuItemEx = mchild as MenuItemSV;
                 if (menuItemEx != null)
                 {
-                    menuItemEx.SelectedColor = p8jmbaH77J.SelectedBrush;
+                    menuItemEx.SelectedColor = m_oPressedBrush.SelectedBrush;
                 }
             }
         }

@@ -91,7 +91,7 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (a == p8jmbaH77J)
+			if (a == m_oPressedBrush)
 			{
 				PaintHeader();
 				SetChanged("PressedBrush");
@@ -150,14 +150,14 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (a == p8jmbaH77J.Expression)
+			if (a == m_oPressedBrush.Expression)
 			{
 				// The pressed brush has no target on the menu here, so the converted brush is used
 				// only as a check that the expression is valid before repainting.
-				if (p8jmbaH77J.IsDynamic && p8jmbaH77J.ConvertToBrush(true) != null)
+				if (m_oPressedBrush.IsDynamic && m_oPressedBrush.ConvertToBrush(true) != null)
 				{
 					PaintHeader();
-					p8jmbaH77J.DynamicChanged = true;
+					m_oPressedBrush.DynamicChanged = true;
 				}
 				SetChanged("PressedBrush.Expression");
 				return;

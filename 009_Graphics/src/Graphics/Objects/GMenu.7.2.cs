@@ -42,7 +42,7 @@ namespace Graphics.Objects
                 SetChanging("MForeground");
                 return;
             }
-            if (obj == p8jmbaH77J || obj == p8jmbaH77J.Expression)
+            if (obj == m_oPressedBrush || obj == m_oPressedBrush.Expression)
             {
                 SetChanging("MPressedBrush");
                 return;
@@ -89,7 +89,7 @@ namespace Graphics.Objects
                     new AcceptExpressionValueHandler(AcceptExpression));
                 backgroundBrush.Expression.UnregisterOnAcceptExpressionValueEvent(
                     new AcceptExpressionValueHandler(AcceptExpression));
-                p8jmbaH77J.Expression.UnregisterOnAcceptExpressionValueEvent(
+                m_oPressedBrush.Expression.UnregisterOnAcceptExpressionValueEvent(
                     new AcceptExpressionValueHandler(AcceptExpression));
             }
             else
@@ -104,9 +104,9 @@ namespace Graphics.Objects
                         new PropertyChangingEventHandler(ProcessPropertyChanging));
                     foregroundBrush.Expression.RegisterOnPropertyChanging(
                         new PropertyChangingEventHandler(ProcessPropertyChanging));
-                    p8jmbaH77J.RegisterOnPropertyChanging(
+                    m_oPressedBrush.RegisterOnPropertyChanging(
                         new PropertyChangingEventHandler(ProcessPropertyChanging));
-                    p8jmbaH77J.Expression.RegisterOnPropertyChanging(
+                    m_oPressedBrush.Expression.RegisterOnPropertyChanging(
                         new PropertyChangingEventHandler(ProcessPropertyChanging));
                     font.RegisterOnPropertyChanging(
                         new PropertyChangingEventHandler(ProcessPropertyChanging));
@@ -120,7 +120,7 @@ namespace Graphics.Objects
                     new AcceptExpressionValueHandler(AcceptExpression));
                 backgroundBrush.Expression.RegisterOnAcceptExpressionValueEvent(
                     new AcceptExpressionValueHandler(AcceptExpression));
-                p8jmbaH77J.Expression.RegisterOnAcceptExpressionValueEvent(
+                m_oPressedBrush.Expression.RegisterOnAcceptExpressionValueEvent(
                     new AcceptExpressionValueHandler(AcceptExpression));
             }
 
@@ -134,9 +134,9 @@ namespace Graphics.Objects
                     new PropertyChangedEventHandler(ProcessPropertyChanged));
                 foregroundBrush.Expression.RegisterOnPropertyChanged(
                     new PropertyChangedEventHandler(ProcessPropertyChanged));
-                p8jmbaH77J.RegisterOnPropertyChanged(
+                m_oPressedBrush.RegisterOnPropertyChanged(
                     new PropertyChangedEventHandler(ProcessPropertyChanged));
-                p8jmbaH77J.Expression.RegisterOnPropertyChanged(
+                m_oPressedBrush.Expression.RegisterOnPropertyChanged(
                     new PropertyChangedEventHandler(ProcessPropertyChanged));
                 font.RegisterOnPropertyChanged(
                     new PropertyChangedEventHandler(ProcessPropertyChanged));
@@ -150,7 +150,7 @@ namespace Graphics.Objects
             // follow the menu's.
             backgroundBrush.SetNotificationChanges(IsSubscribed);
             foregroundBrush.SetNotificationChanges(IsSubscribed);
-            p8jmbaH77J.SetNotificationChanges(IsSubscribed);
+            m_oPressedBrush.SetNotificationChanges(IsSubscribed);
             menuConfig.SetNotificationChanges(IsSubscribed);
 
             return true;
@@ -229,16 +229,16 @@ namespace Graphics.Objects
                 orientationCombo.Options = options;
                 orientationCombo.SelectedIndex = 0;
             }
-            if (p8jmbaH77J==null)
+            if (m_oPressedBrush==null)
             {
-                p8jmbaH77J = new GPropBrush
+                m_oPressedBrush = new GPropBrush
                 {
                     SelectedBrush = Brushes.Gray
                 };
             }
             // As with the foreground, the pressed colour never offers an image, even when it was
             // loaded from the file.
-            p8jmbaH77J.ShowImage = Visibility.Collapsed;
+            m_oPressedBrush.ShowImage = Visibility.Collapsed;
 
             // Parent links of the menu tree are rebuilt after loading, before any tree traversal
             // uses them.

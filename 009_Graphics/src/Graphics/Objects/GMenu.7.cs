@@ -38,10 +38,10 @@ namespace Graphics.Objects
                 PaintHeader();
                 SetChanged("MenuConfig");
             }
-            else if (sender == P30ykoItsa)
+            else if (sender == font)
             {
-                ((System.Windows.Controls.Control)m_oMenu).FontFamily = P30ykoItsa.GetFontFamily();
-                P30ykoItsa.Load(m_oMenu);
+                ((System.Windows.Controls.Control)m_oMenu).FontFamily = font.GetFontFamily();
+                font.Load(m_oMenu);
                 // Items are rebuilt after the format is loaded so they pick up the new font.
                 FromGTree(menuConfig.TreeViewItems);
                 PaintHeader();

@@ -44,7 +44,7 @@ namespace Graphics.Objects
             {
                 SetChanging("MPressedBrush");
             }
-            else if (obj == P30ykoItsa)
+            else if (obj == font)
             {
                 SetChanging("MFormat");
             }
@@ -91,7 +91,7 @@ namespace Graphics.Objects
                     foregroundBrush.Expression.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     pressedBrush.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     pressedBrush.Expression.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                    P30ykoItsa.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                    font.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     menuConfig.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     orientationCombo.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 }
@@ -111,7 +111,7 @@ namespace Graphics.Objects
                 foregroundBrush.Expression.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 pressedBrush.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 pressedBrush.Expression.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                P30ykoItsa.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                font.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 menuConfig.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 orientationCombo.RegisterOnPropertyChanged(ProcessPropertyChanged);
             }

@@ -79,7 +79,7 @@ namespace Graphics.Objects
                 Code = "\t\t<style>\n";
                 Code += $"\t\t\t.{Name.Text} {{ padding:0; margin:0; list-style:none; position:relative; z-index:500; {CodeSize}; }}\n";
                 Code += $"\t\t\t.{Name.Text}.clearfix:after {{ content:'.'; display:block; clear:both; height:0; line-height:0; font-size:0; visibility:hidden; overflow:hidden; }}\n";
-                Code += $"\t\t\t.{Name.Text}.menu a {{ text-decoration:none; display:block; padding:6px; color: {CodeForegroundColor}; {P30ykoItsa.CSSFontCode} }}\n";
+                Code += $"\t\t\t.{Name.Text}.menu a {{ text-decoration:none; display:block; padding:6px; color: {CodeForegroundColor}; {font.CSSFontCode} }}\n";
 
                 if (IsHorizontal)
                 {

@@ -12,10 +12,6 @@ namespace Graphics.Objects
         // The pressed (selected entry) colour.
         private ref GPropBrush pressedBrush => ref m_oPressedBrush;
         private ref GPropBrush selectionColor => ref m_oPressedBrush;
-        private ref GPropBrush p8jmbaH77J => ref m_oPressedBrush;
-
-        // The entries' font (Format).
-        private ref GFont P30ykoItsa => ref font;
 
         // The widest and tallest entry measured while the menu is built (FromGTree), which the web
         // export sizes its entries with.

@@ -38,18 +38,18 @@ namespace Graphics.Objects
                 tagEvent.Info = c;
                 tagEvent.Handler = d;
 
-                lock (SbU5ayewUI)
+                lock (itemEvents)
                 {
                     // If an event already exists for this key, it is kept, so another item with
                     // the same property and index shares the first item's event.
-                    if (!SbU5ayewUI.ContainsKey(runtimeItem))
+                    if (!itemEvents.ContainsKey(runtimeItem))
                     {
-                        SbU5ayewUI.Add(runtimeItem, tagEvent);
+                        itemEvents.Add(runtimeItem, tagEvent);
                     }
                 }
 
-                SbU5ayewUI[runtimeItem].Set();
-                b.Subscribe(SbU5ayewUI[runtimeItem], a, false);
+                itemEvents[runtimeItem].Set();
+                b.Subscribe(itemEvents[runtimeItem], a, false);
 
                 lock (tagItems)
                 {
@@ -69,14 +69,14 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (b != null && SbU5ayewUI.ContainsKey(runtimeItem))
+            if (b != null && itemEvents.ContainsKey(runtimeItem))
             {
                 // With a false here, the same Subscribe call unlinks the point from the stored
                 // event.
-                b.Subscribe(SbU5ayewUI[runtimeItem], a, false);
-                lock (SbU5ayewUI)
+                b.Subscribe(itemEvents[runtimeItem], a, false);
+                lock (itemEvents)
                 {
-                    SbU5ayewUI.Remove(runtimeItem);
+                    itemEvents.Remove(runtimeItem);
                 }
             }
 

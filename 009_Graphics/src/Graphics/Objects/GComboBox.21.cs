@@ -32,9 +32,9 @@ namespace Graphics.Objects
             {
                 tagProperties = new Dictionary<GComboBoxRuntimeItem, ITagProperty>();
             }
-            if (SbU5ayewUI == null)
+            if (itemEvents == null)
             {
-                SbU5ayewUI = new Dictionary<GComboBoxRuntimeItem, IEvent>();
+                itemEvents = new Dictionary<GComboBoxRuntimeItem, IEvent>();
             }
             // The key joins the resolved tag name and relatedTagName in upper case, with the item
             // index beside it. For example "Tank1" with no related name gives "TANK1;".
@@ -46,14 +46,14 @@ namespace Graphics.Objects
             if (tagProperties.ContainsKey(key))
             {
                 // unsubcribe and remove from hash table
-                if (SbU5ayewUI.ContainsKey(key))
+                if (itemEvents.ContainsKey(key))
                 {
-                    tagProperties[key].Subscribe(SbU5ayewUI[key], false, false);
-                    // SbU5ayewUI is only changed under its own lock, so keep any new Add or Remove
+                    tagProperties[key].Subscribe(itemEvents[key], false, false);
+                    // itemEvents is only changed under its own lock, so keep any new Add or Remove
                     // inside one.
-                    lock (SbU5ayewUI)
+                    lock (itemEvents)
                     {
-                        SbU5ayewUI.Remove(key);
+                        itemEvents.Remove(key);
                     }
                 }
                 tagProperties.Remove(key);
@@ -73,9 +73,9 @@ namespace Graphics.Objects
                     tempEvent.Id = 2;
                     tempEvent.Info = tagProperties[key];
                     tempEvent.Handler = this as IEventHandler;
-                    lock (SbU5ayewUI)
+                    lock (itemEvents)
                     {
-                        SbU5ayewUI.Add(key, tempEvent);
+                        itemEvents.Add(key, tempEvent);
                     }
                     tagProperties[key].Subscribe(tempEvent, subscribe, false);
                 }

@@ -52,15 +52,15 @@ namespace Graphics.Objects
                         runtimeItem.TagName = tagItem.Property;
                         runtimeItem.Index = tagItem.TagIndex;
 
-                        // If the tag property is not found, the stored entry stays in SbU5ayewUI;
+                        // If the tag property is not found, the stored entry stays in itemEvents;
                         // it is removed only after being handed back to the property.
                         if (property != null &&
-                            SbU5ayewUI.ContainsKey(runtimeItem))
+                            itemEvents.ContainsKey(runtimeItem))
                         {
-                            property.Subscribe(SbU5ayewUI[runtimeItem], false, false);
+                            property.Subscribe(itemEvents[runtimeItem], false, false);
 
-                            lock (SbU5ayewUI)
-                                SbU5ayewUI.Remove(runtimeItem);
+                            lock (itemEvents)
+                                itemEvents.Remove(runtimeItem);
                         }
 
                         if (tagItems.Contains(tagItem))
@@ -84,7 +84,7 @@ namespace Graphics.Objects
 
                 #region UPDATE TAG VALIDITY
                 if ((tagProperties != null && tags != null && tags.Count > 0) ||
-                    (SbU5ayewUI != null && SbU5ayewUI.Count > 0))
+                    (itemEvents != null && itemEvents.Count > 0))
                     SynchronizeRuntimeItems(tagProperties.Keys.ToList());
                 #endregion
 

@@ -112,9 +112,9 @@ namespace Graphics.Objects
                 // Editability is read once, when the control is first created, so later changes to
                 // InputEnabled do not reach an existing control.
                 comboBox.IsEditable = inputEnabled.ExpressionBool;
-                ulpt6qKO8f = new Label();
+                templabel = new Label();
                 layoutGrid.Children.Add(comboBox);
-                layoutGrid.Children.Add(ulpt6qKO8f);
+                layoutGrid.Children.Add(templabel);
             }
             // Brushes are applied on every call so that colour changes reach a control that
             // already exists.

@@ -54,12 +54,12 @@ namespace Graphics.Objects
                     if (ContentControlComponent != null)
                     {
                         ((ComboBox)((Grid)ContentControlComponent).Children[0]).Background = background.SelectedBrush;
-                        DispatcherObject?.InvokeAsync(TXR5rfW42g);
+                        DispatcherObject?.InvokeAsync(RefreshContentBackground);
                     }
                     else
                     {
                         ((ComboBox)((Grid)Component).Children[0]).Background = background.SelectedBrush;
-                        DispatcherObject?.InvokeAsync(JFx5vNT0cA);
+                        DispatcherObject?.InvokeAsync(RefreshComponentBackground);
                     }
                 }
 
@@ -88,7 +88,7 @@ namespace Graphics.Objects
                 if (!background.DynamicChanged)
                 {
                     ((ComboBox)((Grid)ContentControlComponent).Children[0]).Background = background.SelectedBrush;
-                    DispatcherObject?.InvokeAsync(s2T58Z8gXb);
+                    DispatcherObject?.InvokeAsync(RefreshContentBackground);
                 }
             }
 

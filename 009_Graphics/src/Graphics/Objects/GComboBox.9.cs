@@ -111,8 +111,8 @@ namespace Graphics.Objects
         runtimeItems = new List<GComboBoxRuntimeItem>();
       if (enabledByItem == null)
         enabledByItem = new Dictionary<GComboBoxRuntimeItem, bool>();
-      if (SbU5ayewUI == null)
-        SbU5ayewUI = new Dictionary<GComboBoxRuntimeItem, IEvent>();
+      if (itemEvents == null)
+        itemEvents = new Dictionary<GComboBoxRuntimeItem, IEvent>();
       if (tagProperties == null)
         tagProperties = new Dictionary<GComboBoxRuntimeItem, ITagProperty>();
 

@@ -38,18 +38,13 @@ namespace Graphics.Objects
 
         // The other pieces' names of the items' tag events and of the item label.
         private ref Dictionary<GComboBoxRuntimeItem, IEvent> m_TagAssociationIntEvent => ref itemEvents;
-        private ref Dictionary<GComboBoxRuntimeItem, IEvent> SbU5ayewUI => ref itemEvents;
         private ref Dictionary<GComboBoxRuntimeItem, IEvent> tagEventItems => ref itemEvents;
-        private ref Label ulpt6qKO8f => ref templabel;
 
         // The style is built again once the new background is in place (queued on the dispatcher).
         private void RefreshContentBackground() { UpdateComboBoxStyle(); }
         private void RefreshComponentBackground() { UpdateComboBoxStyle(); }
         private void RefreshContentDynamicBackground() { UpdateComboBoxStyle(); }
         private void RefreshComponentDynamicBackground() { UpdateComboBoxStyle(); }
-        private void TXR5rfW42g() { UpdateComboBoxStyle(); }
-        private void JFx5vNT0cA() { UpdateComboBoxStyle(); }
-        private void s2T58Z8gXb() { UpdateComboBoxStyle(); }
 
         // A selection set before the list was loaded is applied when the screen opens.
         private void ProcessSelectedIndexChangedOnOpen() { ProcessSelectedIndexChanged(); }

@@ -71,7 +71,7 @@ namespace Graphics.Objects.Properties
             }
         }
 
-        public Dictionary<int, List<GAlarmTagProperty>> AlarmProperties => uFbend8fxu;
+        public Dictionary<int, List<GAlarmTagProperty>> AlarmProperties => alarmProperties;
 
 
         public event PropertyChangedEventHandler PropertyChanged

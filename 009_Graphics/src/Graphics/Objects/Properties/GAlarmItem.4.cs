@@ -110,7 +110,7 @@ namespace Graphics.Objects.Properties
 
             if(activate)
             {
-                foreach (var alarmType in uFbend8fxu.Keys)
+                foreach (var alarmType in alarmProperties.Keys)
                 {
                     // Runs for every key, enabled or not, ahead of the enabled check.
                     subscribeAlarmPropEnable(handler, eng, activate, alarmType);
@@ -153,8 +153,8 @@ namespace Graphics.Objects.Properties
         /// </summary>
         public void UpdateAlarm(GAlarm alarm)
         {
-            if (uFbend8fxu != null)
-                foreach (var alarmType in uFbend8fxu.Keys)
+            if (alarmProperties != null)
+                foreach (var alarmType in alarmProperties.Keys)
                 {
                     if (!IsPropEnabled(alarmType)) continue;
 

@@ -87,11 +87,11 @@ namespace Graphics.Objects.Properties
         public void UnsubscribeAlarmViewer(int alarmType)
         {
             // If there is no entry for this alarm type, nothing is removed.
-            if (this.uFbend8fxu.ContainsKey(alarmType))
+            if (this.alarmProperties.ContainsKey(alarmType))
             {
-                foreach (GAlarmTagProperty elem in this.uFbend8fxu[alarmType])
+                foreach (GAlarmTagProperty elem in this.alarmProperties[alarmType])
                 {
-                    ViewerTagManager.RemoveSubscription(new TagKey(pcteBw1nt9, (byte)elem.Index));
+                    ViewerTagManager.RemoveSubscription(new TagKey(tagFullName, (byte)elem.Index));
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace Graphics.Objects.Properties
                     aux = "Enable_LoLo";
                     break;
             }
-            p = ViewerTagManager.GetTagProperty(pcteBw1nt9, i, true);
+            p = ViewerTagManager.GetTagProperty(tagFullName, i, true);
             // Id -1 marks this as an enable-switch event. The alarm flag goes in Aux as text, so
             // 16 arrives as "16".
             SubscribeTagProperty(handler, p, eng, activate, -1, aux, alarmIndex.ToString());
@@ -172,9 +172,9 @@ namespace Graphics.Objects.Properties
             ITagProperty p;
             // The indexer throws if alarmType has no entry, so callers must pass only types
             // present in the dictionary.
-            List<GAlarmTagProperty> h = this.uFbend8fxu[alarmType];
-            string type = ViewerTagManager.GetTagType(pcteBw1nt9);
-            ITagProperty desp = ViewerTagManager.GetTagProperty(pcteBw1nt9, 2, true);
+            List<GAlarmTagProperty> h = this.alarmProperties[alarmType];
+            string type = ViewerTagManager.GetTagType(tagFullName);
+            ITagProperty desp = ViewerTagManager.GetTagProperty(tagFullName, 2, true);
             // The description is read from property 2 only for non-Boolean tags; Boolean tags keep
             // their current description.
             if (!type.Equals("Boolean"))
@@ -183,7 +183,7 @@ namespace Graphics.Objects.Properties
             }
             foreach (GAlarmTagProperty alarm in h)
             {
-                p = ViewerTagManager.GetTagProperty(pcteBw1nt9, alarm.Index, true);
+                p = ViewerTagManager.GetTagProperty(tagFullName, alarm.Index, true);
                 // Alarms whose property is missing or whose Subscribe flag is off are skipped.
                 if (p != null && alarm.Subscribe)
                 {
@@ -282,7 +282,7 @@ namespace Graphics.Objects.Properties
         {
             // Refreshes the tag name used as the key for all tag lookups. Call it before
             // re-subscribing after a rename.
-            pcteBw1nt9 = Tag.Name.ValueString;
+            tagFullName = Tag.Name.ValueString;
         }
         #endregion Metoda UpdateTagFullName
 

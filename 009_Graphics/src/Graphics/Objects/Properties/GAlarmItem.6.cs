@@ -71,7 +71,7 @@ namespace Graphics.Objects.Properties
         {
             // A new dictionary replaces the old one on every call, so a tag that is neither
             // numeric nor boolean leaves it empty.
-            uFbend8fxu = new Dictionary<int, List<GAlarmTagProperty>>();
+            alarmProperties = new Dictionary<int, List<GAlarmTagProperty>>();
 
             //Numeric tag
             ITagNumeric numericTag = Tag as ITagNumeric;

@@ -45,44 +45,44 @@ namespace Graphics.Objects.Properties
                 switch (prop)
                 {
                     case 2:
-                        uFbend8fxu.Add(2, props);
+                        alarmProperties.Add(2, props);
                         break;
 
                     case 4:
-                        uFbend8fxu.Add(4, props);
+                        alarmProperties.Add(4, props);
                         break;
 
                     case 8:
-                        uFbend8fxu.Add(8, props);
+                        alarmProperties.Add(8, props);
                         break;
 
                     case 16:
-                        uFbend8fxu.Add(16, props);
+                        alarmProperties.Add(16, props);
                         break;
 
                     case 32:
-                        uFbend8fxu.Add(32, props);
+                        alarmProperties.Add(32, props);
                         break;
 
                     case 64:
-                        uFbend8fxu.Add(64, props);
+                        alarmProperties.Add(64, props);
                         break;
 
                     case 128:
-                        uFbend8fxu.Add(128, props);
+                        alarmProperties.Add(128, props);
                         break;
 
                     case 256:
-                        uFbend8fxu.Add(256, props);
+                        alarmProperties.Add(256, props);
                         break;
 
                     case 512:
-                        uFbend8fxu.Add(512, props);
+                        alarmProperties.Add(512, props);
                         break;
 
                     case 1:
                     default:
-                        uFbend8fxu.Add(1, props);
+                        alarmProperties.Add(1, props);
                         break;
                 }
             }
@@ -95,9 +95,9 @@ namespace Graphics.Objects.Properties
         {
             // Clearing empties the map so the lists can be built again through AddAlarmProperties
             // or BuildBooleanAlarmProperties.
-            if (uFbend8fxu != null)
+            if (alarmProperties != null)
             {
-                uFbend8fxu.Clear();
+                alarmProperties.Clear();
             }
         }
 
@@ -133,12 +133,12 @@ namespace Graphics.Objects.Properties
         /// </summary>
         public ITagProperty GetAlarmProperty(int alarmType, string propertyName)
         {
-            if (uFbend8fxu.ContainsKey(alarmType))
+            if (alarmProperties.ContainsKey(alarmType))
             {
                 // Names are compared with string ==, which is exact and case-sensitive.
-                GAlarmTagProperty alarmpg = uFbend8fxu[alarmType].FirstOrDefault(x => { return x.Name == propertyName; });
+                GAlarmTagProperty alarmpg = alarmProperties[alarmType].FirstOrDefault(x => { return x.Name == propertyName; });
 
-                return ViewerTagManager.GetTagProperty(pcteBw1nt9, alarmpg.Index, true);
+                return ViewerTagManager.GetTagProperty(tagFullName, alarmpg.Index, true);
             }
 
             // Null means no property list is stored for this alarm kind.
@@ -174,7 +174,7 @@ namespace Graphics.Objects.Properties
                 props.Add(new GAlarmTagProperty(oTagBool.GetPropertyIndex(oTagBool.BooleanAlarm.Type + ".Message"), "Message", true, false));
                 props.Add(new GAlarmTagProperty(oTagBool.GetPropertyIndex(oTagBool.BooleanAlarm.Type + ".IsEnabled"), "IsEnabled", true, false));
                 // AddAlarmProperties with prop 128 uses this same key.
-                uFbend8fxu.Add(128, props);
+                alarmProperties.Add(128, props);
             }
 
             // The false-state alarm is handled separately from the true-state one, so either, both
@@ -192,7 +192,7 @@ namespace Graphics.Objects.Properties
                 props2.Add(new GAlarmTagProperty(oTagBool.GetPropertyIndex(oTagBool.BooleanAlarmFalse.Type + ".Priority"), "Priority", true, false));
                 props2.Add(new GAlarmTagProperty(oTagBool.GetPropertyIndex(oTagBool.BooleanAlarmFalse.Type + ".Message"), "Message", true, false));
                 props2.Add(new GAlarmTagProperty(oTagBool.GetPropertyIndex(oTagBool.BooleanAlarmFalse.Type + ".IsEnabled"), "IsEnabled", true, false));
-                uFbend8fxu.Add(256, props2);
+                alarmProperties.Add(256, props2);
             }
         }
 	}

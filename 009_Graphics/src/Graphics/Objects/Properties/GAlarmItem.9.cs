@@ -21,7 +21,7 @@ namespace Graphics.Objects.Properties
         public bool Validate(ref List<MessageData> errors, string propertyName = "", string objectName = "", string fileName = "")
         {
             // An empty or null reference passes with no message.
-            if (!string.IsNullOrEmpty(pcteBw1nt9))
+            if (!string.IsNullOrEmpty(tagFullName))
             {
                 if (isGroup)
                 {
@@ -30,7 +30,7 @@ namespace Graphics.Objects.Properties
                     foreach (var groupName in tagGroupNames)
                     {
                         // Both names are upper-cased, so "pump" matches "PUMP".
-                        if (groupName.ToUpper() == pcteBw1nt9.ToUpper())
+                        if (groupName.ToUpper() == tagFullName.ToUpper())
                         {
                             found = true;
                             break;
@@ -39,14 +39,14 @@ namespace Graphics.Objects.Properties
 
                     if (!found)
                     {
-                        errors.Add(new MessageData(string.Format("There is no tags group with the name '{0}'", pcteBw1nt9), fileName));
+                        errors.Add(new MessageData(string.Format("There is no tags group with the name '{0}'", tagFullName), fileName));
                     }
                 }
                 else
                 {
                     // Every "@" is stripped and one is put in front, so "Tank@1", "@Tank1" and
                     // "@@Tank1" all resolve as "@Tank1".
-                    using (var tagEnum = new TagEnumerator("@" + pcteBw1nt9.Replace("@", ""), null))
+                    using (var tagEnum = new TagEnumerator("@" + tagFullName.Replace("@", ""), null))
                     {
                         // Only the first enumerated tag is checked. If the enumerator yields
                         // nothing, or a null, no message is added.

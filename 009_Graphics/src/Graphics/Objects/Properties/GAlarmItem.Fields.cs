@@ -13,9 +13,7 @@ namespace Graphics.Objects.Properties
     {
         private ref string m_ackCommentary => ref ackCommentary;
         private ref string m_tagFullName => ref tagFullName;
-        private ref string pcteBw1nt9 => ref tagFullName;
         private ref Dictionary<int, List<GAlarmTagProperty>> m_alarmTagProperties => ref alarmProperties;
-        private ref Dictionary<int, List<GAlarmTagProperty>> uFbend8fxu => ref alarmProperties;
         private ref ITag resolvedTag => ref tagInstance;
         private ref Dictionary<ITagProperty, IEvent> propertySubscriptions => ref eventsByTagProperty;
         private ref bool isInitialized => ref isActive;

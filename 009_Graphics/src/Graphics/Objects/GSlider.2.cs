@@ -21,9 +21,9 @@ namespace Graphics.Objects
                  base.SetChanging("SStepFrequency"); 
             else if (obj == this.minimum)
                 base.SetChanging("SMinimum");
-            else if (obj == this.NVD8OXEX8j)
+            else if (obj == this.maximum)
                 base.SetChanging("SMaximum");
-            else if (obj == this.v5x8Z1GNID)
+            else if (obj == this.sliderValue)
                 base.SetChanging("SValue");
             else if (obj == this.thickness)
                 base.SetChanging("SThickness");
@@ -70,12 +70,12 @@ namespace Graphics.Objects
                     new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged)
                     );
 
-                this.NVD8OXEX8j.RegisterOnPropertyChanged
+                this.maximum.RegisterOnPropertyChanged
                     (
                     new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged)
                     );
 
-                this.v5x8Z1GNID.RegisterOnPropertyChanged
+                this.sliderValue.RegisterOnPropertyChanged
                     (
                     new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged)
                     );
@@ -136,12 +136,12 @@ namespace Graphics.Objects
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );
 
-                this.NVD8OXEX8j.UnregisterOnAcceptExpressionValueEvent
+                this.maximum.UnregisterOnAcceptExpressionValueEvent
                     (
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );
 
-                this.v5x8Z1GNID.UnregisterOnAcceptExpressionValueEvent
+                this.sliderValue.UnregisterOnAcceptExpressionValueEvent
                     (
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );
@@ -170,12 +170,12 @@ namespace Graphics.Objects
                         new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
                         );
 
-                    this.NVD8OXEX8j.RegisterOnPropertyChanging
+                    this.maximum.RegisterOnPropertyChanging
                         (
                         new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
                         );
 
-                    this.v5x8Z1GNID.RegisterOnPropertyChanging
+                    this.sliderValue.RegisterOnPropertyChanging
                         (
                         new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
                         );
@@ -223,12 +223,12 @@ namespace Graphics.Objects
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );
 
-                this.NVD8OXEX8j.RegisterOnAcceptExpressionValueEvent
+                this.maximum.RegisterOnAcceptExpressionValueEvent
                     (
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );
 
-                this.v5x8Z1GNID.RegisterOnAcceptExpressionValueEvent
+                this.sliderValue.RegisterOnAcceptExpressionValueEvent
                     (
                     new AcceptExpressionValueHandler(AcceptExpression)
                     );

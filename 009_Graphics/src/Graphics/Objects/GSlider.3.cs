@@ -88,52 +88,52 @@ namespace Graphics.Objects
                         min = minimum.Expression;
                 }
 
-                // The same rules give the max attribute text from NVD8OXEX8j.
-                if ((NVD8OXEX8j.Expression.StartsWith("\"") && NVD8OXEX8j.Expression.EndsWith("\"")) ||
-                    (NVD8OXEX8j.Expression.StartsWith("\"") && NVD8OXEX8j.Expression.EndsWith("\";")))
+                // The same rules give the max attribute text from maximum.
+                if ((maximum.Expression.StartsWith("\"") && maximum.Expression.EndsWith("\"")) ||
+                    (maximum.Expression.StartsWith("\"") && maximum.Expression.EndsWith("\";")))
                 {
-                    if (NVD8OXEX8j.Expression.Contains("\""))
-                        max = NVD8OXEX8j.Expression.Replace("\"", "&quot;");
+                    if (maximum.Expression.Contains("\""))
+                        max = maximum.Expression.Replace("\"", "&quot;");
                     else
-                        max = NVD8OXEX8j.Expression;
+                        max = maximum.Expression;
                 }
-                else if (NVD8OXEX8j.Expression.Contains("@@"))
+                else if (maximum.Expression.Contains("@@"))
                 {
-                    if (NVD8OXEX8j.Expression.Contains("\""))
-                        max = NVD8OXEX8j.Expression.Replace("@@", "@");
+                    if (maximum.Expression.Contains("\""))
+                        max = maximum.Expression.Replace("@@", "@");
                     else
-                        max = NVD8OXEX8j.Expression;
+                        max = maximum.Expression;
                 }
                 else
                 {
-                    if (NVD8OXEX8j.Expression.Contains("\""))
-                        max = NVD8OXEX8j.Expression.Replace("\"", "'");
+                    if (maximum.Expression.Contains("\""))
+                        max = maximum.Expression.Replace("\"", "'");
                     else
-                        max = NVD8OXEX8j.Expression;
+                        max = maximum.Expression;
                 }
 
-                // The same rules give the value attribute text from v5x8Z1GNID.
-                if ((v5x8Z1GNID.Expression.StartsWith("\"") && v5x8Z1GNID.Expression.EndsWith("\"")) ||
-                    (v5x8Z1GNID.Expression.StartsWith("\"") && v5x8Z1GNID.Expression.EndsWith("\";")))
+                // The same rules give the value attribute text from sliderValue.
+                if ((sliderValue.Expression.StartsWith("\"") && sliderValue.Expression.EndsWith("\"")) ||
+                    (sliderValue.Expression.StartsWith("\"") && sliderValue.Expression.EndsWith("\";")))
                 {
-                    if (v5x8Z1GNID.Expression.Contains("\""))
-                        value = v5x8Z1GNID.Expression.Replace("\"", "&quot;");
+                    if (sliderValue.Expression.Contains("\""))
+                        value = sliderValue.Expression.Replace("\"", "&quot;");
                     else
-                        value = v5x8Z1GNID.Expression;
+                        value = sliderValue.Expression;
                 }
-                else if (v5x8Z1GNID.Expression.Contains("@@"))
+                else if (sliderValue.Expression.Contains("@@"))
                 {
-                    if (v5x8Z1GNID.Expression.Contains("\""))
-                        value = v5x8Z1GNID.Expression.Replace("@@", "@");
+                    if (sliderValue.Expression.Contains("\""))
+                        value = sliderValue.Expression.Replace("@@", "@");
                     else
-                        value = v5x8Z1GNID.Expression;
+                        value = sliderValue.Expression;
                 }
                 else
                 {
-                    if (v5x8Z1GNID.Expression.Contains("\""))
-                        value = v5x8Z1GNID.Expression.Replace("\"", "'");
+                    if (sliderValue.Expression.Contains("\""))
+                        value = sliderValue.Expression.Replace("\"", "'");
                     else
-                        value = v5x8Z1GNID.Expression;
+                        value = sliderValue.Expression;
                 }
 
                 // Vertical offset of the slider inside its box, from the box height and four times

@@ -57,8 +57,6 @@ namespace Graphics.Objects
         // The pieces' other names of the fields (the value's field is GObjects.Core.cs's).
         private ref GExpr valueExpr => ref sliderValue;
         private ref GExpr value => ref sliderValue;
-        private ref GExpr v5x8Z1GNID => ref sliderValue;
-        private ref GExpr NVD8OXEX8j => ref maximum;
         private ref GPropCombo verticalAlignment => ref verticalAlignmentCombo;
 
         public GSlider()

@@ -28,9 +28,9 @@ namespace Graphics.Objects
 
 			peccn585gu(minimum, "Minimum");
 
-			peccn585gu(NVD8OXEX8j, "Maximum");
+			peccn585gu(maximum, "Maximum");
 
-			peccn585gu(v5x8Z1GNID, "Value");
+			peccn585gu(sliderValue, "Value");
 
 			if (thickness == null)
 			{
@@ -110,7 +110,7 @@ namespace Graphics.Objects
 
 			// AcceptReservedWords changes on these objects skip this branch and reach the base
 			// handler instead.
-			if ((a == stepFrequency || a == minimum || a == NVD8OXEX8j || a == v5x8Z1GNID || a == thickness)
+			if ((a == stepFrequency || a == minimum || a == maximum || a == sliderValue || a == thickness)
 				&& b.PropertyName != "AcceptReservedWords")
 			{
 				UpdateProperties();
@@ -119,9 +119,9 @@ namespace Graphics.Objects
 					SetChanged("SStepFrequency");
 				else if (a == minimum)
 					SetChanged("SMinimum");
-				else if (a == NVD8OXEX8j)
+				else if (a == maximum)
 					SetChanged("SMaximum");
-				else if (a == v5x8Z1GNID)
+				else if (a == sliderValue)
 					SetChanged("SValue");
 				else
 					SetChanged("Thickness");

@@ -59,7 +59,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (sender == Unu2pmAITR)
+            if (sender == depthIndex)
             {
                 SetChanged(nameof(DepthIndex));
                 return;
@@ -95,14 +95,14 @@ namespace Graphics.Objects
                         dataGrid.ColumnWidth = DataGridLength.SizeToCells;
                     // Fixed height and width inputs are disabled while auto size is on, since
                     // their values are not applied.
-                    wc02AlsrTY.IsEnabled = false;
+                    rowHeight.IsEnabled = false;
                     columnWidth.IsEnabled = false;
                 }
                 else
                 {
-                    dataGrid.RowHeight = wc02AlsrTY.Value;
+                    dataGrid.RowHeight = rowHeight.Value;
                     dataGrid.ColumnWidth = (DataGridLength)columnWidth.Value;
-                    wc02AlsrTY.IsEnabled = true;
+                    rowHeight.IsEnabled = true;
                     columnWidth.IsEnabled = true;
                 }
 
@@ -187,9 +187,9 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (sender == wc02AlsrTY)
+            if (sender == rowHeight)
             {
-                dataGrid.RowHeight = wc02AlsrTY.Value;
+                dataGrid.RowHeight = rowHeight.Value;
                 SetChanged(nameof(RowHeight));
                 return;
             }

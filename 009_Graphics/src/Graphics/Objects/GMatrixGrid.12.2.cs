@@ -48,7 +48,7 @@ namespace Graphics.Objects
                 dataSource.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 columnIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 rowIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                Unu2pmAITR.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                depthIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 selectedValue.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 inputEnable.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 cellAutoSize.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -61,7 +61,7 @@ namespace Graphics.Objects
                 lineColor.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 alternatedLineColor.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 selectedLine.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                wc02AlsrTY.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                rowHeight.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 columnWidth.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 showGridLines.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 font.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -78,7 +78,7 @@ namespace Graphics.Objects
                 dataSource.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
                 columnIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
                 rowIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
-                Unu2pmAITR.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
+                depthIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
                 selectedValue.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
                 return false;
             }
@@ -90,7 +90,7 @@ namespace Graphics.Objects
                 dataSource.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 columnIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 rowIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                Unu2pmAITR.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                depthIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 selectedValue.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 inputEnable.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 cellAutoSize.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -103,7 +103,7 @@ namespace Graphics.Objects
                 lineColor.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 alternatedLineColor.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 selectedLine.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                wc02AlsrTY.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                rowHeight.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 columnWidth.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 showGridLines.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 font.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -114,7 +114,7 @@ namespace Graphics.Objects
             dataSource.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
             columnIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
             rowIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
-            Unu2pmAITR.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
+            depthIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
             selectedValue.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
 
             return false;

@@ -20,22 +20,22 @@ namespace Graphics.Objects
     public override bool SetNotificationChange()
     {
       base.SetNotificationChange();
-      GoopOXOxxL.RegisterScreenTag(new GPropEditTag.ScreenTags(GetScreenTags));
+      dataSource.RegisterScreenTag(new GPropEditTag.ScreenTags(GetScreenTags));
       // Colour properties are told whether this object is subscribed before any handler is
       // attached.
       columnHeaderBgd.SetNotificationChanges(IsSubscribed);
       columnHeaderFgd.SetNotificationChanges(IsSubscribed);
       rowHeaderBgd.SetNotificationChanges(IsSubscribed);
       rowHeaderFgd.SetNotificationChanges(IsSubscribed);
-      f1ep5UcrsI.SetNotificationChanges(IsSubscribed);
+      background.SetNotificationChanges(IsSubscribed);
       foreground.SetNotificationChanges(IsSubscribed);
       lineColor.SetNotificationChanges(IsSubscribed);
-      eDipsLJr5U.SetNotificationChanges(IsSubscribed);
+      alternatedLineColor.SetNotificationChanges(IsSubscribed);
       selectedLine.SetNotificationChanges(IsSubscribed);
       // Property-changed handlers are not registered while the application is being validated.
       if (!LogicalCompiler.ValidatingApplication)
       {
-        GoopOXOxxL.RegisterOnPropertyChanged(ProcessPropertyChanged);
+        dataSource.RegisterOnPropertyChanged(ProcessPropertyChanged);
         columnIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
         rowIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
         depthIndex.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -46,10 +46,10 @@ namespace Graphics.Objects
         columnHeaderFgd.RegisterOnPropertyChanged(ProcessPropertyChanged);
         rowHeaderBgd.RegisterOnPropertyChanged(ProcessPropertyChanged);
         rowHeaderFgd.RegisterOnPropertyChanged(ProcessPropertyChanged);
-        f1ep5UcrsI.RegisterOnPropertyChanged(ProcessPropertyChanged);
+        background.RegisterOnPropertyChanged(ProcessPropertyChanged);
         foreground.RegisterOnPropertyChanged(ProcessPropertyChanged);
         lineColor.RegisterOnPropertyChanged(ProcessPropertyChanged);
-        eDipsLJr5U.RegisterOnPropertyChanged(ProcessPropertyChanged);
+        alternatedLineColor.RegisterOnPropertyChanged(ProcessPropertyChanged);
         selectedLine.RegisterOnPropertyChanged(ProcessPropertyChanged);
         rowHeight.RegisterOnPropertyChanged(ProcessPropertyChanged);
         columnWidth.RegisterOnPropertyChanged(ProcessPropertyChanged);
@@ -63,7 +63,7 @@ namespace Graphics.Objects
       // validating.
       if (IsSubscribed || Program.IsRuntime)
       {
-        GoopOXOxxL.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
+        dataSource.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
         columnIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
         rowIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
         depthIndex.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
@@ -73,7 +73,7 @@ namespace Graphics.Objects
       {
         if (!LogicalCompiler.ValidatingApplication)
         {
-          GoopOXOxxL.RegisterOnPropertyChanging(ProcessPropertyChanging);
+          dataSource.RegisterOnPropertyChanging(ProcessPropertyChanging);
           columnIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
           rowIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
           depthIndex.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -84,10 +84,10 @@ namespace Graphics.Objects
           columnHeaderFgd.RegisterOnPropertyChanging(ProcessPropertyChanging);
           rowHeaderBgd.RegisterOnPropertyChanging(ProcessPropertyChanging);
           rowHeaderFgd.RegisterOnPropertyChanging(ProcessPropertyChanging);
-          f1ep5UcrsI.RegisterOnPropertyChanging(ProcessPropertyChanging);
+          background.RegisterOnPropertyChanging(ProcessPropertyChanging);
           foreground.RegisterOnPropertyChanging(ProcessPropertyChanging);
           lineColor.RegisterOnPropertyChanging(ProcessPropertyChanging);
-          eDipsLJr5U.RegisterOnPropertyChanging(ProcessPropertyChanging);
+          alternatedLineColor.RegisterOnPropertyChanging(ProcessPropertyChanging);
           selectedLine.RegisterOnPropertyChanging(ProcessPropertyChanging);
           rowHeight.RegisterOnPropertyChanging(ProcessPropertyChanging);
           columnWidth.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -96,7 +96,7 @@ namespace Graphics.Objects
           numberOfDecimals.RegisterOnPropertyChanging(ProcessPropertyChanging);
           esign.RegisterOnPropertyChanging(ProcessPropertyChanging);
         }
-        GoopOXOxxL.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
+        dataSource.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
         columnIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
         rowIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
         depthIndex.RegisterOnAcceptExpressionValueEvent(AcceptExpression);
@@ -126,9 +126,9 @@ namespace Graphics.Objects
       ((MultiSelector) dataGrid).UnselectAll();
       // The tag name and z-order are only updated when the tag name differs from the data source's
       // initial value.
-      if (CurrentTagName != GoopOXOxxL.InitialValue)
+      if (CurrentTagName != dataSource.InitialValue)
       {
-        CurrentTagName = GoopOXOxxL.InitialValue;
+        CurrentTagName = dataSource.InitialValue;
         UpdateZIndex();
       }
       // Paging goes back to the first page. The pager buttons are only refreshed when the page

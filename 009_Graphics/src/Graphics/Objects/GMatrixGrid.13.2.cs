@@ -36,9 +36,9 @@ namespace Graphics.Objects
 			// when it actually has a logical expression.
 			base.Subscribe(handler.engine, handler.updateFlag);
 
-			if (Unu2pmAITR.LogicalExpr != null)
+			if (depthIndex.LogicalExpr != null)
 			{
-				SubscribeExpression(handler.engine, Unu2pmAITR, handler.updateFlag);
+				SubscribeExpression(handler.engine, depthIndex, handler.updateFlag);
 				// When activating, the derived state is recomputed right away so the grid reflects
 				// current values before any change event arrives.
 				if (handler.updateFlag)

@@ -91,7 +91,7 @@ namespace Graphics.Objects
             int depth;
             // The depth must be in the range [0, size). For example, a size of 4 accepts depths 0
             // to 3. Negative or unparsable values are ignored.
-            if (!int.TryParse(Unu2pmAITR.Expression, out depth) || depth < 0)
+            if (!int.TryParse(depthIndex.Expression, out depth) || depth < 0)
                 return;
 
             // Names that start with "#" are passed through zxS25d0SXh before the size lookup.

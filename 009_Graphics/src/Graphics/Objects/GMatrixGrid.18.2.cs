@@ -65,8 +65,8 @@ namespace Graphics.Objects
 
                     // This expression sets the depth. Validate reports its errors under the name
                     // "DepthIndex".
-                    if (!string.IsNullOrWhiteSpace(Unu2pmAITR.Expression) && !Unu2pmAITR.Expression.Contains('@') && !Unu2pmAITR.Expression.Contains('#'))
-                        script += "\t\t\t\t" + Name.Text + ".set_DepthIndex(" + Unu2pmAITR.Expression + ");\n";
+                    if (!string.IsNullOrWhiteSpace(depthIndex.Expression) && !depthIndex.Expression.Contains('@') && !depthIndex.Expression.Contains('#'))
+                        script += "\t\t\t\t" + Name.Text + ".set_DepthIndex(" + depthIndex.Expression + ");\n";
 
                     // The control is refreshed only after the data source and any starting row,
                     // column and depth have been applied.
@@ -244,7 +244,7 @@ namespace Graphics.Objects
                     dataSource.Validate(dataSource.Expression, ref errors, "DataSource", Name.Text, fileName, "") &
                     columnIndex.Validate(columnIndex.Expression, ref errors, "ColumnIndex", Name.Text, fileName, "") &
                     rowIndex.Validate(rowIndex.Expression, ref errors, "RowIndex", Name.Text, fileName, "") &
-                    Unu2pmAITR.Validate(Unu2pmAITR.Expression, ref errors, "DepthIndex", Name.Text, fileName, "") &
+                    depthIndex.Validate(depthIndex.Expression, ref errors, "DepthIndex", Name.Text, fileName, "") &
                     selectedValue.Validate(selectedValue.Expression, ref errors, "SelectedValue", Name.Text, fileName, "") &
                     columnHeaderBackground.Validate("", ref errors, "ColumnHeaderBackground", Name.Text, fileName, "") &
                     columnHeaderFgd.Validate("", ref errors, "ColumnHeaderForeground", Name.Text, fileName, "") &

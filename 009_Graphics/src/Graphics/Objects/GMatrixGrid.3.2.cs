@@ -34,7 +34,7 @@ namespace Graphics.Objects
             dataSource.Container = this;
             columnIndex.Container = this;
             rowIndex.Container = this;
-            Unu2pmAITR.Container = this;
+            depthIndex.Container = this;
             selectedValue.Container = this;
         }
 
@@ -45,7 +45,7 @@ namespace Graphics.Objects
             selectedValue.Container = null;
             columnIndex.Container = null;
             rowIndex.Container = null;
-            Unu2pmAITR.Container = null;
+            depthIndex.Container = null;
         }
 
         protected override void LoadComponentData()
@@ -73,7 +73,7 @@ namespace Graphics.Objects
                 // Design-time editing enables the index and selection properties and turns off
                 // scrolling.
                 columnIndex.IsEnabled = true;
-                Unu2pmAITR.IsEnabled = true;
+                depthIndex.IsEnabled = true;
                 rowIndex.IsEnabled = true;
                 selectedValue.IsEnabled = true;
                 dataGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;

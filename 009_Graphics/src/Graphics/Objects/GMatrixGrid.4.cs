@@ -38,7 +38,7 @@ namespace Graphics.Objects
             if (RuntimeConfiguration.Program.IsRuntime)
                 return;
 
-            string tagName = GoopOXOxxL.Tag;
+            string tagName = dataSource.Tag;
             if (!string.IsNullOrEmpty(tagName) && ResolveTagSize(tagName, 2) > 0)
                 SetNavigationVisible(true);
             else

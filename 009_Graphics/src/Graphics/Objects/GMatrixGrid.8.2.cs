@@ -80,7 +80,7 @@ namespace Graphics.Objects
             }
             else
             {
-                dataGrid.RowHeight = wc02AlsrTY.Value;
+                dataGrid.RowHeight = rowHeight.Value;
                 dataGrid.ColumnWidth = (DataGridLength)columnWidth.Value;
             }
             StackPanel _sp = new StackPanel();

@@ -12,14 +12,9 @@ namespace Graphics.Objects
     public partial class GMatrixGrid
     {
         // The data source (the matrix tag).
-        private ref GPropEditTag GoopOXOxxL => ref dataSource;
         private ref GPropEditTag tagDataSource => ref dataSource;
         private ref GPropEditTag matrixSource => ref dataSource;
         private ref GPropEditTag screenTag => ref dataSource;
-
-        // The depth and row-height settings.
-        private ref GExpr Unu2pmAITR => ref depthIndex;
-        private ref GPropEditDouble wc02AlsrTY => ref rowHeight;
 
         // The brushes.
         private ref GPropBrush columnHeaderBgd => ref columnHeaderBackground;
@@ -28,10 +23,8 @@ namespace Graphics.Objects
         private ref GPropBrush altLineColor => ref alternatedLineColor;
         private ref GPropBrush secondaryLineColor => ref alternatedLineColor;
         private ref GPropBrush alternateLineColor => ref alternatedLineColor;
-        private ref GPropBrush eDipsLJr5U => ref alternatedLineColor;
         private ref GPropBrush borderColor => ref alternatedLineColor;
         private ref GPropBrush backgroundColor => ref background;
-        private ref GPropBrush f1ep5UcrsI => ref background;
 
         private ref GFont gFont => ref font;
         private ref GEsignConfig esign => ref esignConfig;

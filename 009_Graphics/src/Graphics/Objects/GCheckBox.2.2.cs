@@ -88,7 +88,7 @@ namespace Graphics.Objects {
                 SetChanged("IsThreeState");
                 return;
             }
-            if (obj == (object)WSinF0KZaF) {
+            if (obj == (object)esignConfig) {
                 SetChanged("Esign");
                 return;
             }

@@ -216,8 +216,8 @@ namespace Graphics.Objects
         {
             // Without an action object there is nothing that could request a signature, so the
             // result is false.
-            if (WSinF0KZaF != null)
-                return WSinF0KZaF.HasEsign;
+            if (esignConfig != null)
+                return esignConfig.HasEsign;
             return false;
         }
 #endif

@@ -22,11 +22,11 @@ namespace Graphics.Objects
 		public override string GetAuditMessage()
 		{
 			// With no signature setting, the audit message is an empty string rather than null.
-			if (WSinF0KZaF == null)
+			if (esignConfig == null)
 			{
 				return ""; 
 			}
-			return WSinF0KZaF.GetMessage(); 
+			return esignConfig.GetMessage(); 
 		}
 #endif
 
@@ -122,12 +122,12 @@ namespace Graphics.Objects
 					ThreeState = null;
 				}
 
-				if (WSinF0KZaF != null)
+				if (esignConfig != null)
 				{
-					WSinF0KZaF.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-					WSinF0KZaF.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-					WSinF0KZaF.Dispose();
-					WSinF0KZaF = null;
+					esignConfig.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+					esignConfig.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+					esignConfig.Dispose();
+					esignConfig = null;
 				}
 
 				if (textExpression != null)

@@ -45,9 +45,9 @@ namespace Graphics.Objects {
         [AttributeDescription("Description_Esign")]
         [AttributeDisplayName("DisplayName_Esign")]
         public GEsignConfig Esign {
-            get => this.WSinF0KZaF;
+            get => this.esignConfig;
             set {
-                this.WSinF0KZaF = value;
+                this.esignConfig = value;
             }
         }
 
@@ -173,9 +173,9 @@ namespace Graphics.Objects {
             }
 
             // A screen saved without signature settings loads with signing turned off.
-            if(this.WSinF0KZaF == null) {
-                this.WSinF0KZaF = new();
-                this.WSinF0KZaF.HasEsign = false;
+            if(this.esignConfig == null) {
+                this.esignConfig = new();
+                this.esignConfig.HasEsign = false;
             }
 
             if(this.foregroundBrush == null) {

@@ -62,10 +62,8 @@ namespace Graphics.Objects
         // The other pieces' names of the fields above.
         private ref CheckBox CheckBoxControl => ref checkBox;
         private ref Grid HostGrid => ref mainGrid;
-        private ref Grid Lotx9hQINc => ref mainGrid;
         private ref GFont fontFormat => ref formatFont;
         private ref GPropBool ThreeState => ref threeStateFlag;
-        private ref GEsignConfig WSinF0KZaF => ref esignConfig;
         private ref GNumberOfDecimals NumberOfDecimals2 => ref numberOfDecimals;
         private ref GPropEditTag checkBoxGOStateTag => ref expressionTag;
         private ref GPropEditTag GO_StateTag => ref expressionTag;

@@ -193,7 +193,7 @@ namespace Graphics.Objects
             {
                 backgroundBrush = new GPropBrush();
                 if (checkBox != null)
-                    backgroundBrush.SelectedBrush = Lotx9hQINc.Background;
+                    backgroundBrush.SelectedBrush = mainGrid.Background;
                 else
                     backgroundBrush.SelectedBrush = Brushes.Transparent;
             }

@@ -78,11 +78,11 @@ namespace Graphics.Objects.Properties
                         // The fill is only generated once the screen tag has a value in
                         // ScriptTagValues.
                         code += $"{indent}\tif (ScriptTagValues[GetKey('{screenTag}')] != undefined)\n";
-                        code += $"{indent}\t\t{name}.generateDynamicFill(GetTagFromScreenTag('{screenTag}'), '{name}', {dynamicFillOrientation.ToString()}, {daAWhoni0o.ToString().ToLower()}{limits});\n";
+                        code += $"{indent}\t\t{name}.generateDynamicFill(GetTagFromScreenTag('{screenTag}'), '{name}', {dynamicFillOrientation.ToString()}, {dynamicFillFlip.ToString().ToLower()}{limits});\n";
                     }
                     else
                     {
-                        code += $"{indent}\t{name}.generateDynamicFill('{dynamicFillTag}', '{name}', {dynamicFillOrientation.ToString()}, {daAWhoni0o.ToString().ToLower()}{limits});\n";
+                        code += $"{indent}\t{name}.generateDynamicFill('{dynamicFillTag}', '{name}', {dynamicFillOrientation.ToString()}, {dynamicFillFlip.ToString().ToLower()}{limits});\n";
                     }
 
                     code += indent + "}\n";

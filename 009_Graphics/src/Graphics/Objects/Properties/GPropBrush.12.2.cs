@@ -225,7 +225,7 @@ namespace Graphics.Objects.Properties {
             gProp.DynamicFillMaxValue = DynamicFillMaxValue;
             gProp.DynamicFill = dynamicFillColor;
             gProp.DynamicFillOrientation = dynamicFillOrientation;
-            gProp.DynamicFillFlip = daAWhoni0o;
+            gProp.DynamicFillFlip = dynamicFillFlip;
             gProp.HasDynDlgGrad = HasDynDlgGrad;
             gProp.HasDynDlgImage = HasDynDlgImage;
             gProp.TooltipPG = TooltipPG;
@@ -265,7 +265,7 @@ namespace Graphics.Objects.Properties {
                 return 1;
             else if(!cmpBrushes.dynamicFillOrientation.Equals(DynamicFillOrientation))
                 return 1;
-            else if(!cmpBrushes.daAWhoni0o.Equals(DynamicFillFlip))
+            else if(!cmpBrushes.dynamicFillFlip.Equals(DynamicFillFlip))
                 return 1;
             else if(cmpBrushes.UriToPicture != UriToPicture)
                 return 1;

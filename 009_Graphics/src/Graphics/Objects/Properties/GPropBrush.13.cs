@@ -212,7 +212,7 @@ namespace Graphics.Objects.Properties
 
             this.brushChanged = null;
 
-            this.g7OnU53MAX = null;
+            this._eventDTColorLowLimit = null;
             this.dynamicFillChanged = null;
 
             this.DisposeAnimator();

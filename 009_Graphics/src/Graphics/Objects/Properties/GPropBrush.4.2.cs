@@ -100,13 +100,13 @@ namespace Graphics.Objects.Properties
 
         public bool DynamicFillFlip
         {
-            get => daAWhoni0o; set
+            get => dynamicFillFlip; set
             {
-                if (daAWhoni0o != value)
+                if (dynamicFillFlip != value)
                 {
                     if (!InUndoRedo)
                         SetChanging("DynamicFillFlip");
-                    daAWhoni0o = value;
+                    dynamicFillFlip = value;
                     SetChanged("DynamicFillFlip");
                 }
 

@@ -37,12 +37,12 @@ namespace Graphics.Objects.Properties
             double dynamicFillCurrentValue = 0;
 
             if (minValue != null && maxValue != null && currentValue != null)
-                return CreateLinearFillBrush(minValue.ValueReal, maxValue.ValueReal, currentValue.ValueReal, dynamicFillOrientation, daAWhoni0o);
+                return CreateLinearFillBrush(minValue.ValueReal, maxValue.ValueReal, currentValue.ValueReal, dynamicFillOrientation, dynamicFillFlip);
 
             // When no live tag is found, dynamicFillTag may itself be a number. It is then used as
             // min, max and current at once.
             if (double.TryParse(dynamicFillTag.Trim(), out dynamicFillCurrentValue))
-                return CreateLinearFillBrush(dynamicFillCurrentValue, dynamicFillCurrentValue, dynamicFillCurrentValue, dynamicFillOrientation, daAWhoni0o);
+                return CreateLinearFillBrush(dynamicFillCurrentValue, dynamicFillCurrentValue, dynamicFillCurrentValue, dynamicFillOrientation, dynamicFillFlip);
 
             return new LinearGradientBrush();
         }
@@ -85,7 +85,7 @@ namespace Graphics.Objects.Properties
             else
                 maximum = ResolveTagValue(maxValueName, gDocument, compiledObject, 100);
 
-            return SelectFillBrush(minimum, maximum, current, dynamicFillOrientation, daAWhoni0o);
+            return SelectFillBrush(minimum, maximum, current, dynamicFillOrientation, dynamicFillFlip);
         }
 
 
@@ -279,7 +279,7 @@ namespace Graphics.Objects.Properties
         private Brush CreateDefaultFill()
         {
             // The editor preview shows a fill at 60 on a 0..100 scale.
-            return SelectFillBrush(0, 100, 60, dynamicFillOrientation, daAWhoni0o);
+            return SelectFillBrush(0, 100, 60, dynamicFillOrientation, dynamicFillFlip);
         }
     }
 }

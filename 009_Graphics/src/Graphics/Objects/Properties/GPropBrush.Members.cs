@@ -9,11 +9,7 @@ namespace Graphics.Objects.Properties
     /// </summary>
     public partial class GPropBrush
     {
-        // The dynamic fill drawn from the other end (DynamicFillFlip).
-        private ref bool daAWhoni0o => ref dynamicFillFlip;
-
         // The event of the fill tag's low limit (its property 9, or the tag named as the minimum).
-        private ref IEvent g7OnU53MAX => ref _eventDTColorLowLimit;
         private ref IEvent dynamicFillMinChanged => ref _eventDTColorLowLimit;
 
         // The fill tag's name as it was subscribed, so the unsubscription reaches the same tag.

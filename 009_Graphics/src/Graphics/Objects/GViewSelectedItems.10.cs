@@ -33,9 +33,9 @@ namespace Graphics.Objects
         {
             if (string.IsNullOrEmpty(parentName))
             {
-                if (RsuxAG9GVh.Count > 0)
+                if (selectedItems.Count > 0)
                 {
-                    GDocument parent = ((IGraphicObject)RsuxAG9GVh[0]).ParentSecurity as GDocument;
+                    GDocument parent = ((IGraphicObject)selectedItems[0]).ParentSecurity as GDocument;
                     
                     if (parent != null)
                     {
@@ -57,11 +57,11 @@ namespace Graphics.Objects
             }
             else
             {
-                if (RsuxAG9GVh.Count > 0)
+                if (selectedItems.Count > 0)
                 {
                     // The first selected object stands for the whole selection; the other items
                     // are not checked against it.
-                    return ((IGraphicObject)RsuxAG9GVh[0]).ParentSecurity as GDocument;
+                    return ((IGraphicObject)selectedItems[0]).ParentSecurity as GDocument;
                 }
                 
                 return null;
@@ -312,11 +312,11 @@ namespace Graphics.Objects
         /// </summary>
         private bool CanSetScreenForSelection(string name)
         {
-            if (RsuxAG9GVh.Count > 0)
+            if (selectedItems.Count > 0)
             {
-                if (RsuxAG9GVh[0] is AbstractGObject)
+                if (selectedItems[0] is AbstractGObject)
                 {
-                    GDocument doc = (RsuxAG9GVh[0] as AbstractGObject).ParentDocument;
+                    GDocument doc = (selectedItems[0] as AbstractGObject).ParentDocument;
                     string parentname = Kernel.Helpers.Paths.GetDocumentFullNameFromPath(doc.Path, doc.Editor.Path, doc.Editor.Extention);
                     string message = string.Empty;
                     return GGroupScreen.CanSetScreen(name, parentname, doc, ref message);

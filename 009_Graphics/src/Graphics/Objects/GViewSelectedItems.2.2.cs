@@ -19,7 +19,7 @@ namespace Graphics.Objects
 #if false // repeat of GViewSelectedItems.cs
         public void Clear()
         {
-            RsuxAG9GVh.Clear();
+            selectedItems.Clear();
 
             // Clearing the selection also drops every cached descriptor, container and common
             // property, because they describe only the items that were selected.
@@ -35,7 +35,7 @@ namespace Graphics.Objects
             objectPropertyDescriptors.Clear();
             PropertyContainers.Clear();
 
-            wg0FooAmfA.Clear();
+            subProperties.Clear();
             ChangedContainers.Clear();
 
             ClearEventHandlers();
@@ -94,12 +94,12 @@ namespace Graphics.Objects
 
         public GViewSelectedItems()
         {
-            RsuxAG9GVh = new PHIObservableCollectionWpf<object>();
+            selectedItems = new PHIObservableCollectionWpf<object>();
 
             objectPropertyDescriptors = new Dictionary<string, Dictionary<object, PropertyDescriptor>>();
             EqualityStates = new Dictionary<string, bool?>();
 
-            wg0FooAmfA = new Dictionary<string, Dictionary<object, PropertyInfo>>();
+            subProperties = new Dictionary<string, Dictionary<object, PropertyInfo>>();
             ChangeFlags = new Dictionary<string, bool?>();
 
             PropertyContainers = new Dictionary<string, INotifyPropertyChanged>();

@@ -100,8 +100,8 @@ namespace Graphics.Objects
                 }
             }
 
-            if (o1IxleBYJG != null && !(remember.Value is GBrushes))
-                o1IxleBYJG();
+            if (endChangedHandler != null && !(remember.Value is GBrushes))
+                endChangedHandler();
         }
 
 #if false // repeat of GViewSelectedItems.2.cs (NotifyItemMoving/NotifyItemMoved, the ones GViewSelectedItems.6 registers)
@@ -150,7 +150,7 @@ namespace Graphics.Objects
             // Each item narrows the running list, starting from null, so an empty selection leaves
             // it null and the return throws.
             List<PropertyDescriptor> common = null;
-            foreach (var item in RsuxAG9GVh)
+            foreach (var item in selectedItems)
                 common = MergeCommonProperties(common, item);
 
             // A copy is walked because entries are removed from the dictionary inside the loop.

@@ -10,8 +10,5 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GViewSelectedItems
     {
-        private ref PHIObservableCollectionWpf<object> RsuxAG9GVh => ref selectedItems;
-        private ref Dictionary<string, Dictionary<object, PropertyInfo>> wg0FooAmfA => ref subProperties;
-        private ref EndPropertiesChangedHandler o1IxleBYJG => ref endChangedHandler;
     }
 }

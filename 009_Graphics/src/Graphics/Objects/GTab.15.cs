@@ -24,7 +24,7 @@ namespace Graphics.Objects
 
         private void DetachTabEvents()
         {
-            CoiaTrdZ10.Clear();
+            tabItems.Clear();
 
             // Unsubscribing keeps the tab control from calling OnSelectionChanged on this object
             // after its pages are cleared; subscribing again without this would fire the handler

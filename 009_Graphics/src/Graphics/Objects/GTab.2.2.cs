@@ -21,7 +21,7 @@ namespace Graphics.Objects
             backgroundBrush.SelectedBrush = System.Windows.Media.Brushes.White;
             foregroundBrush.SelectedBrush = System.Windows.Media.Brushes.Black;
 
-            tXfat351vc.CornerRadius = 0;
+            cornerRadius.CornerRadius = 0;
             Spacing2.CornerRadius = 0;
             foregroundBrush.ShowImage = Visibility.Collapsed;
 
@@ -89,7 +89,7 @@ namespace Graphics.Objects
             tabItemSV.Background = Background.SelectedBrush is ImageBrush ? System.Windows.Media.Brushes.White : Background.SelectedBrush;
             tabItemSV.TabItemHeaderBackground = backgroundHeaderBrush.SelectedBrush;
 
-            double rounded = tXfat351vc.CornerRadius;
+            double rounded = cornerRadius.CornerRadius;
             // Index 0 is Top and 1 is Left, matching the option order set in the constructor; an
             // unselected index (-1) is treated as Top.
             bool IsVertical = Orientation.SelectedIndex <= 0;
@@ -106,7 +106,7 @@ namespace Graphics.Objects
 
             tabItemSV.IsEnabled = enabled;
 
-            CoiaTrdZ10.Add(newTab);
+            tabItems.Add(newTab);
         }
         #endregion
 

@@ -48,7 +48,7 @@ namespace Graphics.Objects
                 // A subscribed tab with no configured tab items has its collection cleared.
                 if (TabConfig.ColumnsFields.Count == 0)
                 {
-                    CoiaTrdZ10.Clear();
+                    tabItems.Clear();
                 }
                 // At runtime, selection changes have to reach the TabControl, so the design-time
                 // handler that swallows them is removed.
@@ -109,7 +109,7 @@ namespace Graphics.Objects
             }
             // The top-left corner is kept square so that it meets the tab strip, and the other
             // three corners use the configured radius.
-            double dRadius = tXfat351vc.CornerRadius;
+            double dRadius = cornerRadius.CornerRadius;
             m_oTab.TabCornerRadius = new CornerRadius(0, dRadius, dRadius, dRadius);
             m_oTab.Style = CreateTabStyle(true);
         }

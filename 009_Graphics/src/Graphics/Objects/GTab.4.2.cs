@@ -76,14 +76,14 @@ namespace Graphics.Objects
         {
             base.Subscribe(engine, activate);
             
-            co4adJar5X.Subscribe(engine, activate);
+            format.Subscribe(engine, activate);
         }
 #endif
 
         private int FindTabByTag(string tag)
         {
             int z = 0;
-            foreach (TabItem item in CoiaTrdZ10)
+            foreach (TabItem item in tabItems)
             {
                 // The cast to string compares by string value, since the result type is string; a
                 // non-string Tag throws InvalidCastException.
@@ -125,7 +125,7 @@ namespace Graphics.Objects
         public override void GetLogics(IList<ILogicalUnit> units)
         {
             base.GetLogics(units);
-            co4adJar5X.GetLogics(units);
+            format.GetLogics(units);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace Graphics.Objects
 
             // A new collection is built each time and bound later through ItemsSource, so old
             // TabItems are dropped rather than changed in place.
-            CoiaTrdZ10 = new ObservableCollection<TabItem>();
+            tabItems = new ObservableCollection<TabItem>();
 
             if (tabConfig != null && m_oTab != null)
             {
@@ -222,13 +222,13 @@ namespace Graphics.Objects
 
             // The first visible tab is selected, so a collapsed first tab is not left selected; if
             // every tab is collapsed, nothing is selected.
-            TabItem selected = CoiaTrdZ10.FirstOrDefault(x => x.Visibility == Visibility.Visible);
+            TabItem selected = tabItems.FirstOrDefault(x => x.Visibility == Visibility.Visible);
             if (selected != null)
                 selected.IsSelected = true;
 
-            for (int i = 0; i < CoiaTrdZ10.Count; i++)
+            for (int i = 0; i < tabItems.Count; i++)
             {
-                TabItem tab = CoiaTrdZ10[i];
+                TabItem tab = tabItems[i];
                 tab.Style = CreateTabStyle(false);
 
                 // At runtime the header becomes a TextBlock so SetForeground can recolour it
@@ -236,23 +236,23 @@ namespace Graphics.Objects
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
                     TextBlock header = new TextBlock { Text = tab.Header.ToString(), Foreground = foregroundBrush.SelectedBrush };
-                    co4adJar5X.Load(header);
+                    format.Load(header);
                     tab.Header = header;
                 }
                 else
                 {
-                    tab.FontFamily = co4adJar5X.GetFontFamily();
-                    co4adJar5X.Load(tab);
+                    tab.FontFamily = format.GetFontFamily();
+                    format.Load(tab);
                 }
             }
 
             if (m_oTab == null)
                 return;
 
-            double radius = tXfat351vc.CornerRadius;
+            double radius = cornerRadius.CornerRadius;
             // The top-left corner is kept square, so a radius of 4 gives corners (0, 4, 4, 4).
             m_oTab.TabCornerRadius = new System.Windows.CornerRadius(0, radius, radius, radius);
-            m_oTab.ItemsSource = CoiaTrdZ10;
+            m_oTab.ItemsSource = tabItems;
             m_oTab.Style = CreateTabStyle(true);
         }
 

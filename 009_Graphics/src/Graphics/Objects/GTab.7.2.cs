@@ -34,9 +34,9 @@ namespace Graphics.Objects
                 SetChanging("GTabBackgroundHeader");
             else if (obj is GExpr && obj != IsVisible && obj != IsEnabled)
                 SetChanging("TItemExpression");
-            else if (obj == tXfat351vc)
+            else if (obj == cornerRadius)
                 SetChanging("GTabCornerRadius");
-            else if (obj == co4adJar5X)
+            else if (obj == format)
                 SetChanging("GTabFormat");
             else if (obj == Spacing2)
                 SetChanging("GTabSpacing");
@@ -77,9 +77,9 @@ namespace Graphics.Objects
                 orientationCombo.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 m_bHorizontalScroll.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 m_bVerticalScroll.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                tXfat351vc.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                cornerRadius.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 Spacing2.RegisterOnPropertyChanged(ProcessPropertyChanged);
-                co4adJar5X.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                format.RegisterOnPropertyChanged(ProcessPropertyChanged);
             }
 
             foregroundBrush.SetNotificationChanges(IsSubscribed);
@@ -97,7 +97,7 @@ namespace Graphics.Objects
                 backgroundBrush.Expression.UnregisterOnAcceptExpressionValueEvent(AcceptExpression);
 
                 Spacing2.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                co4adJar5X.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                format.RegisterOnPropertyChanging(ProcessPropertyChanging);
             }
             else if (!LogicalCompiler.ValidatingApplication)
             {
@@ -112,9 +112,9 @@ namespace Graphics.Objects
                 orientationCombo.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 m_bHorizontalScroll.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 m_bVerticalScroll.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                tXfat351vc.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                cornerRadius.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 Spacing2.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                co4adJar5X.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                format.RegisterOnPropertyChanging(ProcessPropertyChanging);
             }
 
             // Runs in every mode, including validation, so foreground and background expression

@@ -13,10 +13,7 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GTab
     {
-        private ref ObservableCollection<TabItem> CoiaTrdZ10 => ref tabItems;
-        private ref GCornerRadius tXfat351vc => ref cornerRadius;
         private ref GCornerRadius tabOption2 => ref cornerRadius;
-        private ref GFont co4adJar5X => ref format;
         private ref GFont tabFont => ref format;
         private ref GFont tabOption1 => ref format;
         private ref GCornerRadius Spacing2 => ref spacing;

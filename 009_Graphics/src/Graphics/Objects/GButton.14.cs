@@ -76,9 +76,9 @@ namespace Graphics.Objects
                 this.buttonType.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 // Only this member and the text alignment are checked for null before wiring;
                 // every other setting must already exist when this runs.
-                if ((this.MxYx4RSESP != null))
+                if ((this.textVerticalAlign != null))
                 {
-                    this.MxYx4RSESP.RegisterOnPropertyChanging(ProcessPropertyChanging);
+                    this.textVerticalAlign.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 }
                 if ((this.textHorizontalAlign != null))
                 {
@@ -148,9 +148,9 @@ namespace Graphics.Objects
                     this.numberOfDecimals.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     this.setTags.RegisterOnPropertyChanging(ProcessPropertyChanging);
                     this.buttonType.RegisterOnPropertyChanging(ProcessPropertyChanging);
-                    if ((this.MxYx4RSESP != null))
+                    if ((this.textVerticalAlign != null))
                     {
-                        this.MxYx4RSESP.RegisterOnPropertyChanged(ProcessPropertyChanged);
+                        this.textVerticalAlign.RegisterOnPropertyChanged(ProcessPropertyChanged);
                     }
                     if ((this.textHorizontalAlign != null))
                     {

@@ -26,13 +26,13 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 	{
 		if (released)
 		{
-			Timer timer = TmpU4wMQRR;
+			Timer timer = _timer;
 			if (timer != null)
 			{
 				// The timer is disposed on release so hold logic stops repeating once the button
 				// is let go.
 				timer.Dispose();
-				TmpU4wMQRR = null;
+				_timer = null;
 			}
 			if (MouseUp != null && MouseUp.LogicalUnit != null)
 			{
@@ -48,13 +48,13 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 		{
 			// Any earlier timer is disposed first so a second press never leaves two timers
 			// firing.
-			if (TmpU4wMQRR != null)
+			if (_timer != null)
 			{
-				TmpU4wMQRR.Dispose();
+				_timer.Dispose();
 			}
-			TmpU4wMQRR = new Timer(OnRefreshTick);
+			_timer = new Timer(OnRefreshTick);
 			// The first tick comes 300 ms after the press, then every 300 ms.
-			TmpU4wMQRR.Change(300, 300);
+			_timer.Change(300, 300);
 		}
 		// Press logic is skipped while a key is already held.
 		if (MouseDown != null && MouseDown.LogicalUnit != null && !isKeyHeld)

@@ -131,12 +131,12 @@ namespace Graphics.Objects {
 		/// Helper method to apply vertical aligment rules.
 		/// </summary>
 		void ApplyVerticalContentAlignment() {
-			if (this.MxYx4RSESP == null) return;
+			if (this.textVerticalAlign == null) return;
 
 			if (this.buttonElement is System.Windows.Controls.Button) {
 				// Indexes 0, 1 and 2 map to Top, Center and Bottom, in the order filled by
 				// PopulateAlignmentOptions. Any other index leaves the alignment unchanged.
-				switch (this.MxYx4RSESP.SelectedIndex) {
+				switch (this.textVerticalAlign.SelectedIndex) {
 					case 0:
 						((System.Windows.Controls.Button)this.buttonElement).VerticalContentAlignment = System.Windows.VerticalAlignment.Top;
 						break;
@@ -152,7 +152,7 @@ namespace Graphics.Objects {
 			}
 
 			if (this.buttonElement is System.Windows.Controls.Primitives.ToggleButton) {
-				switch (this.MxYx4RSESP.SelectedIndex) {
+				switch (this.textVerticalAlign.SelectedIndex) {
 					case 0:
 						((System.Windows.Controls.Primitives.ToggleButton)this.buttonElement).VerticalContentAlignment = System.Windows.VerticalAlignment.Top;
 						break;
@@ -229,7 +229,7 @@ namespace Graphics.Objects {
 			this.textHorizontalAlign.Options = options;
 			// A new list is created so the two properties do not share one instance.
 			options = new List<string>() { ConfigSuite.Internationalization.StringTable.TextAlignTop, ConfigSuite.Internationalization.StringTable.TextAlignCenter, ConfigSuite.Internationalization.StringTable.TextAlignBottom };
-			this.MxYx4RSESP.Options = options;
+			this.textVerticalAlign.Options = options;
 		}
 
 	}

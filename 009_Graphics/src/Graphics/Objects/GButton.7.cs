@@ -179,7 +179,7 @@ namespace Graphics.Objects
         [OrderCategory((short)5)]
         [AttributeDisplayName("DisplayName_VerticalAlignment")]
         [AttributeDescription("Description_VerticalAlignment")]
-        public GPropCombo TextVerticalAlign { get { return MxYx4RSESP; } set { MxYx4RSESP = value; } }
+        public GPropCombo TextVerticalAlign { get { return textVerticalAlign; } set { textVerticalAlign = value; } }
         /// <summary>
         /// Shares OrderCategory 5 with TextVerticalAlign and TextWrapping, so the three text layout
         /// settings appear together.

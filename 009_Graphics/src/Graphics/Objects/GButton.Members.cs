@@ -10,8 +10,6 @@ namespace Graphics.Objects
     public partial class GButton
     {
         // Second names of GButton.23.cs's fields.
-        private ref GPropCombo MxYx4RSESP => ref textVerticalAlign;
-        private ref Timer TmpU4wMQRR => ref _timer;
         private ref Timer refreshTimer => ref _timer;
         private ref Timer tempResource => ref _timer;
 

@@ -55,12 +55,12 @@ namespace Graphics.Objects.ChartObjects
       if (tagType.Equals(EnumTagType.Float))
       {
         // The converter is created on first use and kept for later calls.
-        if (l8mzHQUrig == null)
+        if (_toSecExp == null)
         {
-          l8mzHQUrig = new ExponentialToDoubleConverter();
+          _toSecExp = new ExponentialToDoubleConverter();
         }
 
-        string barDescription = l8mzHQUrig.Convert(tag.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
+        string barDescription = _toSecExp.Convert(tag.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
         if (itemsSource != null)
         {
           itemsSource[itemIndex] = new KeyValuePair<string, double>(barDescription, barVal);
@@ -171,12 +171,12 @@ namespace Graphics.Objects.ChartObjects
       var tagType = tag.Type;
       if (tagType.Equals(EnumTagType.Float))
       {
-        if (l8mzHQUrig == null)
+        if (_toSecExp == null)
         {
-          l8mzHQUrig = new ExponentialToDoubleConverter();
+          _toSecExp = new ExponentialToDoubleConverter();
         }
 
-        (legendItems[legendItemIndex] as LegendItem).Content = l8mzHQUrig.Convert(tag.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
+        (legendItems[legendItemIndex] as LegendItem).Content = _toSecExp.Convert(tag.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
         return;
       }
 

@@ -53,9 +53,9 @@ namespace Graphics.Objects.ChartObjects
             {
                 if (disposing)
                 {
-                    if (l8mzHQUrig != null)
+                    if (_toSecExp != null)
                     {
-                        l8mzHQUrig = null;
+                        _toSecExp = null;
                     }
 
                     // Pending work is cancelled before the series are released, so a continuation

@@ -17,7 +17,6 @@ namespace Graphics.Objects.ChartObjects
         private ref bool isReloading => ref reloadPending;
         private ref List<DataPointSeries> seriesList => ref dataSeries;
         private ref ExponentialToDoubleConverter exponentialConverter => ref _toSecExp;
-        private ref ExponentialToDoubleConverter l8mzHQUrig => ref _toSecExp;
 
         private void UpdatePointCategory(ITagProperty model, int serieIndex, int dataPointIndex, string order)
         {

@@ -148,7 +148,7 @@ namespace Graphics.Objects.Trend {
                     }
                 }
                 // The font colour is stored here as well as being applied to the axes.
-                IdC9CoqlUN = color;
+                axisColor = color;
             }
             // The plot is refreshed once after all changes are made, so the updates appear
             // together.

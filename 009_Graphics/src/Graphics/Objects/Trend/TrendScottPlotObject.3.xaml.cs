@@ -21,25 +21,25 @@ namespace Graphics.Objects.Trend
             {
                 case 0:
                     {
-                        godCINGB2F = Alignment.UpperLeft;
+                        alignment = Alignment.UpperLeft;
                         break;
                     }
 
                 case 1:
                     {
-                        godCINGB2F = Alignment.UpperCenter;
+                        alignment = Alignment.UpperCenter;
                         break;
                     }
 
                 case 2:
                     {
-                        godCINGB2F = Alignment.LowerLeft;
+                        alignment = Alignment.LowerLeft;
                         break;
                     }
 
                 case 3:
                     {
-                        godCINGB2F = Alignment.LowerCenter;
+                        alignment = Alignment.LowerCenter;
                         break;
                     }
 
@@ -47,7 +47,7 @@ namespace Graphics.Objects.Trend
                 // same as 3.
                 default:
                     {
-                        godCINGB2F = Alignment.LowerCenter;
+                        alignment = Alignment.LowerCenter;
                         break;
                     }
             }

@@ -125,12 +125,12 @@ namespace Graphics.Objects.Trend
 
 				// Skips relabel and refresh when the same point of the same series is still
 				// nearest.
-				if (lastMouseX == nearestPoint.X && cC3OwalDl4 == labelText)
+				if (lastMouseX == nearestPoint.X && lastCursorInfo == labelText)
 				{
 					return;
 				}
 
-				cC3OwalDl4 = labelText;
+				lastCursorInfo = labelText;
 				lastMouseX = nearestPoint.X;
 				string dateText = string.Empty;
 				try

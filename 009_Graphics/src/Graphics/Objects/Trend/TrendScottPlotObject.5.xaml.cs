@@ -68,10 +68,10 @@ namespace Graphics.Objects.Trend
         /// <param name="interval">интервал в мс</param>
         public void InitTimerAddFakePoints(int interval)
         {
-            // Intervals under 200 ms still drive the timer but leave OYPC2Rnier unchanged.
+            // Intervals under 200 ms still drive the timer but leave ScrollStepMs unchanged.
             if (interval >= 200)
             {
-                OYPC2Rnier = interval;
+                ScrollStepMs = interval;
             }
             // The first tick comes after one interval. Ticks run on a thread-pool thread, not the
             // UI thread.

@@ -71,9 +71,9 @@ namespace Graphics.Objects.Trend
                     if (!isPaused)
                     {
                         var limits = Trend.Plot.Axes.GetLimits();
-                        // With OYPC2Rnier at 1000, val is about 1.157e-05, and both axis limits
+                        // With ScrollStepMs at 1000, val is about 1.157e-05, and both axis limits
                         // and the cursor move by that same amount.
-                        var val = 1.1574076779652387e-05 * (OYPC2Rnier * 0.001);
+                        var val = 1.1574076779652387e-05 * (ScrollStepMs * 0.001);
                         SetLimitsX(limits.Left + val, limits.Right + val);
                         MoveCursor(val);
                     }
@@ -143,7 +143,7 @@ namespace Graphics.Objects.Trend
                 UpdateBtnScale(isMultiScale);
             }
             StyleSignal(sx, p);
-            Trend.Plot.ShowLegend().Alignment = godCINGB2F;
+            Trend.Plot.ShowLegend().Alignment = alignment;
             return sx;
         }
 #endif

@@ -178,14 +178,14 @@ namespace Graphics.Objects.Trend
             if (a == null) return;
 
             // The built-in left axis is never removed; it is only cleared of the first pen's label
-            // and recolored with IdC9CoqlUN. Every other pen's added axis is removed from the
+            // and recolored with axisColor. Every other pen's added axis is removed from the
             // plot.
             if (isFirst)
             {
                 Trend.Plot.Axes.Left.Label.Text = "";
                 LeftAxis axis = Trend.Plot.Axes.Left as LeftAxis;
                 if (axis != null)
-                    axis.Color(IdC9CoqlUN);
+                    axis.Color(axisColor);
             }
             else if (a.ScottPlotSource != null && a.ScottPlotSource.YAxis is not null)
             {

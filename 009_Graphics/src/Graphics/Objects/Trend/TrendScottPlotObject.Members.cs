@@ -39,10 +39,6 @@ namespace Graphics.Objects.Trend
         private ref TimeSpan duration => ref Duration2;
         private ref string durationText => ref dateFormat;
         private ref DateTime currentEndDate => ref endDate;
-        private ref int OYPC2Rnier => ref ScrollStepMs;
-        private ref Alignment godCINGB2F => ref alignment;
-        private ref Color IdC9CoqlUN => ref axisColor;
-        private ref string cC3OwalDl4 => ref lastCursorInfo;
 
         /// <summary>
         /// The values a pen's history is read in: the plot's width in pixels times the project's

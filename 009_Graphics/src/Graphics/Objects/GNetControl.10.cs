@@ -85,7 +85,7 @@ namespace Graphics.Objects
         // Events
         // этот объект необходим для того, чтобы подписаться на события у плагина. коллекция уже есть, но нет объекта, в котором будет калбэк механизм
         // по событиям
-        lunyFir8ps = new UniversalEventHandler(GNetControl_GenericEvent);
+        universalEventHandler = new UniversalEventHandler(GNetControl_GenericEvent);
 
         // Any earlier worker is disposed before a new one replaces it, so at most one loop is held
         // per element.
@@ -101,7 +101,7 @@ namespace Graphics.Objects
 
         for (int ev_count = 0; ev_count < Config.ControlEvents.Count(); ev_count++)
         {
-          eventInspector = new EventInspector(controlInstance, lunyFir8ps, Config.ControlEvents[ev_count].EventInfo.Name);
+          eventInspector = new EventInspector(controlInstance, universalEventHandler, Config.ControlEvents[ev_count].EventInfo.Name);
           // Keys are event names. Add throws if a name is already present, so a deactivating call
           // must clear the dictionary before the next activation.
           eventConfigurations.Add(Config.ControlEvents[ev_count].EventName, Config.ControlEvents[ev_count]);
@@ -109,7 +109,7 @@ namespace Graphics.Objects
         return;
       }
 
-      lunyFir8ps -= new UniversalEventHandler(GNetControl_GenericEvent);
+      universalEventHandler -= new UniversalEventHandler(GNetControl_GenericEvent);
       if (changedInspector != null)
         changedInspector.Dettach("");
 

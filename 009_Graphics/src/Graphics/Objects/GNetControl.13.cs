@@ -71,7 +71,7 @@ namespace Graphics.Objects
                 this.controlBaseType = (Type)null;
                 this.eventInspector = (EventInspector)null;
                 this.changedInspector = (EventInspector)null;
-                this.lunyFir8ps = (UniversalEventHandler)null;
+                this.universalEventHandler = (UniversalEventHandler)null;
             }
             base.Dispose(disposing);
             this.disposed = true;

@@ -17,7 +17,6 @@ namespace Graphics.Objects
     /// </summary>
     public partial class GNetControl
     {
-        private ref UniversalEventHandler lunyFir8ps => ref universalEventHandler;
         private ref GControlGAC ControlContent => ref content;
         private ref string ControlAssemblyName2 => ref controlAssemblyName;
 

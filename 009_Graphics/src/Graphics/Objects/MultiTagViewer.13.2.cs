@@ -152,7 +152,7 @@ namespace Graphics.Objects
 				lineStyle.Expression.Container = this;
 				alternatedLineStyle.Expression.Container = this;
 				selectedLineStyle.Expression.Container = this;
-				ssyNipyPyy.Expression.Container = this;
+				background.Expression.Container = this;
 				headerBackgroundBrush.Expression.Container = this;
 				headerForegroundBrush.Expression.Container = this;
 				borderColorBrush.Expression.Container = this;
@@ -178,7 +178,7 @@ namespace Graphics.Objects
 				lineStyle.Expression.Container = null;
 				alternatedLineStyle.Expression.Container = null;
 				selectedLineStyle.Expression.Container = null;
-				ssyNipyPyy.Expression.Container = null;
+				background.Expression.Container = null;
 				headerBackgroundBrush.Expression.Container = null;
 				headerForegroundBrush.Expression.Container = null;
 				borderColorBrush.Expression.Container = null;

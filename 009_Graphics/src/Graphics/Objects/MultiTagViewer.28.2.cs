@@ -85,8 +85,8 @@ namespace Graphics.Objects
             {
                 // The delegate is created once and reused, so RemoveHandler can detach the same
                 // instance that AddHandler attached.
-                if (PAWNIcoQ6G == null) PAWNIcoQ6G = OnComboSelectionChanged;
-                comboBox.AddHandler(ComboBox.SelectionChangedEvent, PAWNIcoQ6G);
+                if (selectionChangedHandler == null) selectionChangedHandler = OnComboSelectionChanged;
+                comboBox.AddHandler(ComboBox.SelectionChangedEvent, selectionChangedHandler);
             }
         }
 #endif
@@ -96,8 +96,8 @@ namespace Graphics.Objects
             ComboBox comboBox = WPFHelper.FindVisualChild<ComboBox>(content);
             if (comboBox != null)
             {
-                if (PAWNIcoQ6G != null)
-                    comboBox.RemoveHandler(ComboBox.SelectionChangedEvent, PAWNIcoQ6G);
+                if (selectionChangedHandler != null)
+                    comboBox.RemoveHandler(ComboBox.SelectionChangedEvent, selectionChangedHandler);
             }
         }
 

@@ -121,9 +121,9 @@ namespace Graphics.Objects
                 {
                     dataGrid.RowBackground = lineStyle.SelectedBrush;
                 }
-                if (ssyNipyPyy.SelectedBrush != null)
+                if (background.SelectedBrush != null)
                 {
-                    dataGrid.Background = ssyNipyPyy.SelectedBrush;
+                    dataGrid.Background = background.SelectedBrush;
                     // Queues ApplyGifBackground after the plain background is set. It runs only
                     // when a dispatcher is available.
                     System.Windows.Threading.Dispatcher dispatcher = DispatcherObject;

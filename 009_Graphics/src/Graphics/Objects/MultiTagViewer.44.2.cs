@@ -81,15 +81,15 @@ namespace Graphics.Objects
                     selectedLineStyle = null;
                     // The same unregister, dispose and clear order is repeated for every
                     // brush-like setting that carries an expression.
-                    ssyNipyPyy?.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                    ssyNipyPyy?.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                    ssyNipyPyy?.Expression?.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                    ssyNipyPyy?.Expression?.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                    ssyNipyPyy?.Expression?.Dispose();
-                    if (ssyNipyPyy?.Expression != null)
-                        ssyNipyPyy.Expression = null;
-                    ssyNipyPyy?.Dispose();
-                    ssyNipyPyy = null;
+                    background?.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                    background?.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                    background?.Expression?.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                    background?.Expression?.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                    background?.Expression?.Dispose();
+                    if (background?.Expression != null)
+                        background.Expression = null;
+                    background?.Dispose();
+                    background = null;
                     headerBackgroundBrush?.UnregisterOnPropertyChanged(ProcessPropertyChanged);
                     headerBackgroundBrush?.UnregisterOnPropertyChanging(ProcessPropertyChanging);
                     headerBackgroundBrush?.Expression?.UnregisterOnPropertyChanged(ProcessPropertyChanged);

@@ -27,7 +27,7 @@ namespace Graphics.Objects
                 // index, row height and spacing are checked only in Validate.
                 return base.HasError
                     || config.HasError
-                    || ssyNipyPyy.HasError
+                    || background.HasError
                     || borderColorBrush.HasError
                     || headerBackgroundBrush.HasError
                     || headerForegroundBrush.HasError
@@ -51,7 +51,7 @@ namespace Graphics.Objects
                 & rowHeight.Validate("", ref errors, "RowHeight", Name.Text, fileName)
                 & spaceBetweenCells.Validate("", ref errors, "SpaceBetweenCells", Name.Text, fileName)
 
-                & ssyNipyPyy.Validate("", ref errors, "Background", Name.Text, fileName)
+                & background.Validate("", ref errors, "Background", Name.Text, fileName)
                 & borderColorBrush.Validate("", ref errors, "BorderColor", Name.Text, fileName)
                 & headerBackgroundBrush.Validate("", ref errors, "HeaderBackground", Name.Text, fileName)
                 & headerForegroundBrush.Validate("", ref errors, "HeaderForeground", Name.Text, fileName)

@@ -15,8 +15,6 @@ namespace Graphics.Objects
         private ref GPropBrush borderColor => ref borderColorBrush;
         private ref GEsignConfig esign => ref esignConfig;
         private ref GPropBrush backgroundBrush => ref background;
-        private ref GPropBrush ssyNipyPyy => ref background;
-        private ref SelectionChangedEventHandler PAWNIcoQ6G => ref selectionChangedHandler;
 
         /// <summary>
         /// Reloads the rows from the data source off the calling thread (after the header's brushes

@@ -21,8 +21,7 @@ namespace Graphics.Objects
     /// scroll bars, the screens it can show (for the property grid's choice, the pre-cache list and the
     /// web export's sizes), the check that a screen does not show itself, and its element: a frame whose
     /// ContentControl receives, at run time, the screen the engine opens in it (a ScrollViewer holding the
-    /// screen's view). The selected-screen expression and the cache settings are GObjects.Core.cs's;
-    /// GGroupScreen.cs names the former Hvdigdg6R4 and the list of screens rnRiFi0RNn.
+    /// screen's view). The selected-screen expression and the cache settings are GObjects.Core.cs's.
     /// </summary>
     [DataContract(Name = "GGroupScreen", Namespace = "Graphics.Objects")]
     public partial class GGroupScreen
@@ -39,9 +38,6 @@ namespace Graphics.Objects
         private Border frame;
         private ContentControl contentControl;
         private List<string> screens;
-
-        private ref GExpr Hvdigdg6R4 => ref selectedScreen;
-        private ref List<string> rnRiFi0RNn => ref screens;
 
         public GGroupScreen()
         {

@@ -128,12 +128,12 @@ public partial class GGroupScreen : AbstractGObjectWithoutAction, ICloneable
             var html = "<script>\n\t\t\tvar Sizes = new Object();";
 
             // The screen list is loaded on first use only.
-            if (rnRiFi0RNn == null)
+            if (screens == null)
             {
                 LoadScreensExpression();
             }
 
-            foreach (var screen in rnRiFi0RNn)
+            foreach (var screen in screens)
             {
                 // A screen that fails to load is only logged. The remaining screens still get
                 // their sizes.
@@ -161,9 +161,9 @@ public partial class GGroupScreen : AbstractGObjectWithoutAction, ICloneable
 
             var groupFunction = "";
 
-            if (Hvdigdg6R4 != null && Hvdigdg6R4.LogicalExpr != null)
+            if (selectedScreen != null && selectedScreen.LogicalExpr != null)
             {
-                var tagName = Hvdigdg6R4.Expression;
+                var tagName = selectedScreen.Expression;
                 var tag = TagManager.GetITag(tagName);
 
                 if (tag != null)
@@ -176,7 +176,7 @@ public partial class GGroupScreen : AbstractGObjectWithoutAction, ICloneable
                     }
                 }
 
-                var expression = "var a = " + Hvdigdg6R4.Expression + ";";
+                var expression = "var a = " + selectedScreen.Expression + ";";
                 expression = ParentDocument
                     .ParseWithScreenTagCalls(expression, out var parseOutput, out _, false, false, true)
                     .TrimEnd('\n');

@@ -70,17 +70,17 @@ namespace Graphics.Objects
         {
             get
             {
-                return y2ZUsyd19q;
+                return _ShowTagValueInLegend;
             }
             set
             {
                 bool v = value;
-                if (y2ZUsyd19q != v)
+                if (_ShowTagValueInLegend != v)
                 {
                     if (!InUndoRedo)
                         SetChanging("ShowTagValueInLegend");
 
-                    y2ZUsyd19q = v;
+                    _ShowTagValueInLegend = v;
                     SetChanged("ShowTagValueInLegend");
                 }
             }

@@ -85,10 +85,10 @@ namespace Graphics.Objects.Trend {
 
         // Enables edit of the plotted tag
         public bool IsTagEditEnabled {
-            get { return r4F8dJ6div; }
+            get { return autoScale; }
             set {
-                if (r4F8dJ6div != value) {
-                    r4F8dJ6div = value;
+                if (autoScale != value) {
+                    autoScale = value;
                 }
             }
         }

@@ -172,7 +172,7 @@ namespace Graphics.Objects.Trend
 	/// <summary>
 	/// Built on first read and kept, so later reads return the same list instance.
 	/// </summary>
-	public List<string> SigmaSource { get { return AsehEOnaPH ??= new List<string> { "1s", "2s", "3s" }; } }
+	public List<string> SigmaSource { get { return colorNames ??= new List<string> { "1s", "2s", "3s" }; } }
 
 #if false // repeat of Pena+.cs
 		public double SpcMinValue { get => this.lowerLimit;

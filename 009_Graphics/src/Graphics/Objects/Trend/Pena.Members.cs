@@ -43,8 +43,6 @@ namespace Graphics.Objects.Trend
         private ref bool cached => ref isCached;
         private ref string descriptionText => ref description;
         private ref string originalDescription => ref notes;
-        private ref bool r4F8dJ6div => ref autoScale;
-        private ref List<string> AsehEOnaPH => ref colorNames;
         private ref double thicknessValue => ref thickness;
 
         /// <summary>

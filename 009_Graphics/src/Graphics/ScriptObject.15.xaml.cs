@@ -69,7 +69,7 @@ namespace Graphics
 
 		public TabItem LastGrapTabItem
 		{
-			get { return nstK3hLLBI; }
+			get { return currentScrTab; }
 			set
 			{
 				// Only the three script-event tabs are stored, so the two remembered tabs never
@@ -79,9 +79,9 @@ namespace Graphics
 					(((FrameworkElement)value).Name == "tabItemSCR_OnWhile" ||
 					((FrameworkElement)value).Name == "tabItemSCR_OnClose" ||
 					((FrameworkElement)value).Name == "tabItemSCR_OnOpen") &&
-					nstK3hLLBI != value)
+					currentScrTab != value)
 				{
-					nstK3hLLBI = value;
+					currentScrTab = value;
 				}
 			}
 		}

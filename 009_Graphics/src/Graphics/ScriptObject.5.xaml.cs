@@ -76,13 +76,13 @@ namespace Graphics
 		private bool ConsumeFocusPending()
 		{
 			// Returns true only once per raised flag and clears the flag.
-			if (H2MGIT725a)
+			if (focusPending)
 			{
-				H2MGIT725a = false;
+				focusPending = false;
 				return true;
 			}
 
-			return H2MGIT725a;
+			return focusPending;
 		}
 
 		public bool ChangeFocusToScript

@@ -12,14 +12,10 @@ namespace Graphics
     /// The script editor's members its pieces use and none declares, written from those pieces and the
     /// members beside them (issue 23): an object's scripts loaded into the editor tabs, the handlers
     /// that follow a script changed elsewhere (undo, the property grid) as MouseWhile_PropertyChanged
-    /// and GView.15's screen-script handlers do, and two fields under their other names.
+    /// and GView.15's screen-script handlers do.
     /// </summary>
     public partial class ScriptObject
     {
-        // ConsumeFocusPending's flag and LastGrapTabItem's tab, under the names ScriptObject.cs gives them.
-        private ref bool H2MGIT725a => ref focusPending;
-        private ref TabItem nstK3hLLBI => ref currentScrTab;
-
         // Set when the script that lost the focus did not validate.
         private bool hasScriptErrors;
 

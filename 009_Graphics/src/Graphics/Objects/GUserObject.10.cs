@@ -30,10 +30,10 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
     if (childObjects == null)
       childObjects = new PHIObservableCollectionWpf<IGraphicObject>();
 
-    if (uHtxTiDbid == null)
+    if (_RunOnTagChangedScriptOnBeggining == null)
     {
-      uHtxTiDbid = new GPropBool();
-      uHtxTiDbid.Value = false;
+      _RunOnTagChangedScriptOnBeggining = new GPropBool();
+      _RunOnTagChangedScriptOnBeggining.Value = false;
     }
 
     if (backgroundBrush == null)
@@ -138,12 +138,12 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, IEventHan
         stretch = null;
       }
 
-      if (uHtxTiDbid != null)
+      if (_RunOnTagChangedScriptOnBeggining != null)
       {
-        uHtxTiDbid.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-        uHtxTiDbid.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-        uHtxTiDbid.Dispose();
-        uHtxTiDbid = null;
+        _RunOnTagChangedScriptOnBeggining.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+        _RunOnTagChangedScriptOnBeggining.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+        _RunOnTagChangedScriptOnBeggining.Dispose();
+        _RunOnTagChangedScriptOnBeggining = null;
       }
 
       if (canvas != null)

@@ -164,7 +164,7 @@ namespace Graphics.Objects
                 SetChanging("UserObjectBackground");
                 return;
             }
-            else if (obj == uHtxTiDbid)
+            else if (obj == _RunOnTagChangedScriptOnBeggining)
             {
                 SetChanging("UORunOnTagChangedScriptOnBeggining");
                 return;

@@ -63,11 +63,11 @@ namespace Graphics.Objects
             }
             if (sender == this.Size)
             {
-                if (LJFx27ileh == true)
+                if (isSizeUpdating == true)
                     return;
                 // Re-entrancy guard: the Size writes below raise this handler again, and without
                 // the flag the clamp and aspect steps would recurse.
-                LJFx27ileh = true;
+                isSizeUpdating = true;
                 // Stretch index 2 is treated as a fixed size, the same as when the template does
                 // not allow resizing.
                 if (CanResize == true && Stretch.SelectedIndex != 2)
@@ -118,7 +118,7 @@ namespace Graphics.Objects
                     // restores and aspect ratios.
                     size = (GSize)Size.Clone();
                 }
-                LJFx27ileh = false;
+                isSizeUpdating = false;
                 return;
             }
             if (sender == this.objectTags)
@@ -167,7 +167,7 @@ namespace Graphics.Objects
                 SetChanged("Stretch");
                 return;
             }
-            if (sender == this.uHtxTiDbid)
+            if (sender == this._RunOnTagChangedScriptOnBeggining)
             {
                 SetChanged("UORunOnTagChangedScriptOnBeggining");
                 return;
@@ -179,8 +179,8 @@ namespace Graphics.Objects
         {
             // Every child object is routed to ProcessPropertyChanged, so the sender checks in the
             // handler decide which branch runs.
-            this.uHtxTiDbid.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
-            this.uHtxTiDbid.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
+            this._RunOnTagChangedScriptOnBeggining.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
+            this._RunOnTagChangedScriptOnBeggining.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
             this.stretch.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
             this.stretch.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
             this.backgroundBrush.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));

@@ -18,10 +18,8 @@ namespace Graphics.Objects
         private ref GTemplateParent templateParentInfo => ref templateParent;
         private ref GPropCombo stretchCombo => ref stretch;
         private ref GPropBool runOnTagChangedScript => ref _RunOnTagChangedScriptOnBeggining;
-        private ref GPropBool uHtxTiDbid => ref _RunOnTagChangedScriptOnBeggining;
         private ref PHIObservableCollectionWpf<IGraphicObject> childItems => ref childObjects;
         private ref GSize cachedSize => ref size;
-        private ref bool LJFx27ileh => ref isSizeUpdating;
 
         /// <summary>
         /// True when a tag value of the user object is an expression over tags ("@Tank.Level * 2"), to be

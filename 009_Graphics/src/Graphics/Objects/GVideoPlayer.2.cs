@@ -40,7 +40,7 @@ namespace Graphics.Objects
             {
                 SetChanging("MRL");
             }
-            else if (obj == LIuFGhacvO)
+            else if (obj == _port)
             {
                 SetChanging("Port");
             }
@@ -75,7 +75,7 @@ namespace Graphics.Objects
 
             if (!LogicalCompiler.ValidatingApplication)
             {
-                LIuFGhacvO.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
+                _port.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
                 mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
                 cd1FurDMUM.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
             }
@@ -91,7 +91,7 @@ namespace Graphics.Objects
             {
                 if (!LogicalCompiler.ValidatingApplication)
                 {
-                    LIuFGhacvO.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
+                    _port.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
                     mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
                     cd1FurDMUM.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
                 }
@@ -166,7 +166,7 @@ namespace Graphics.Objects
 
             mrlConfig.SrcFile.SourceFile.SubscribeDynamicSize(e, this, activate);
 
-            LIuFGhacvO.Subscribe(e, activate);
+            _port.Subscribe(e, activate);
 
             // After deactivation the source must be set again on the next activation.
             if (!activate)

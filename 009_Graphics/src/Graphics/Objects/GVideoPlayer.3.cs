@@ -215,15 +215,15 @@ namespace Graphics.Objects
                     break;
                 case VideoTypeEnum.WebCam:
                     _tag = "func_" + Name.Text + "()";
-                    // The page reads from the port in LIuFGhacvO.Value, and the same value is sent
+                    // The page reads from the port in _port.Value, and the same value is sent
                     // as outputPort, so both sides use one port.
-                    var streamUrl = "http://127.0.0.1:" + LIuFGhacvO.Value + "/stream";
+                    var streamUrl = "http://127.0.0.1:" + _port.Value + "/stream";
 
                     html = html + "\t\t\t\t<script>\n";
                     html = html + "\t\t\t\t\tfunction " + _tag + "{\n";
                     html = html + "\t\t\t\t\t\tvar param" + Name.Text + " = JSON.stringify({\n";
                     html = html + "\t\t\t\t\t\tsourceUrl: \"" + MRL + "\",\n";
-                    html = html + "\t\t\t\t\t\toutputPort: \"" + LIuFGhacvO.Value + "\",\n";
+                    html = html + "\t\t\t\t\t\toutputPort: \"" + _port.Value + "\",\n";
                     html = html + "\t\t\t\t\t\taudio: " + enableAudio + "\n";
                     html = html + "\t\t\t\t\t});\n";
 

@@ -13,7 +13,6 @@ namespace Graphics.Objects
     {
         private ref PropEditInt portEditor => ref _port;
         private ref PropEditInt port => ref _port;
-        private ref PropEditInt LIuFGhacvO => ref _port;
         private ref GPropBool enableAudioProp => ref _enableAudio;
         private ref FrameworkElement previewElement => ref videoView;
     }

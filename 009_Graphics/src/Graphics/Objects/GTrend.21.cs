@@ -111,7 +111,7 @@ namespace Graphics.Objects
             // Queues a date-range update when stored start/end/duration values or live date tags
             // exist; WaitingTagChanges stays true until UpdateDatesFromTags clears it on the
             // dispatcher.
-            if (OmTBEsspiO.HasValue || endDate.HasValue || duration.HasValue || initialDateTag != null || endDateTag != null)
+            if (initialDate.HasValue || endDate.HasValue || duration.HasValue || initialDateTag != null || endDateTag != null)
             {
                 suiteTrendObject.trendObject.WaitingTagChanges = true;
                 Dispatcher.CurrentDispatcher.BeginInvoke(new Action(UpdateDatesFromTags), Array.Empty<object>());
@@ -137,9 +137,9 @@ namespace Graphics.Objects
         /// </summary>
         private void UpdateDatesFromTags()
         {
-            if (OmTBEsspiO.HasValue)
+            if (initialDate.HasValue)
             {
-                UpdateInitialDate(OmTBEsspiO.Value);
+                UpdateInitialDate(initialDate.Value);
             }
             else if (endDate.HasValue)
             {
@@ -160,7 +160,7 @@ namespace Graphics.Objects
             }
 
             // Stored values are used once; later calls fall back to the date tags.
-            OmTBEsspiO = null;
+            initialDate = null;
             endDate = null;
             duration = null;
 

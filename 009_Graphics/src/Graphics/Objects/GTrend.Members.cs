@@ -24,7 +24,6 @@ namespace Graphics.Objects
         private ref DateTime lastInteractionTime => ref lastMouseActionTime;
         private ref IEvent tagEvent => ref firstTagEvent;
         private ref DateTime? beginDate => ref initialDate;
-        private ref DateTime? OmTBEsspiO => ref initialDate;
         private ref DateTime lastRefreshTime => ref endTime;
         private ref DateTime createdAt => ref lastEndDateUpdate;
         private ref Dictionary<IPena, Dictionary<string, string>> penSettings => ref penProperties;

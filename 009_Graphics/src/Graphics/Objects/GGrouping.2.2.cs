@@ -64,10 +64,10 @@ namespace Graphics.Objects
                 ((AbstractGObject)firstMember).Size.RegisterOnPropertyChanged(OnChildPropertyChanged);
             }
 
-            if (pVESAchdDu != null)
+            if (rightItem != null)
             {
-                ((AbstractGObject)pVESAchdDu).Location.RegisterOnPropertyChanged(OnChildPropertyChanged);
-                ((AbstractGObject)pVESAchdDu).Size.RegisterOnPropertyChanged(OnChildPropertyChanged);
+                ((AbstractGObject)rightItem).Location.RegisterOnPropertyChanged(OnChildPropertyChanged);
+                ((AbstractGObject)rightItem).Size.RegisterOnPropertyChanged(OnChildPropertyChanged);
             }
 
             if (bottomItem != null)

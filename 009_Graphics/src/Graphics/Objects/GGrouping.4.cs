@@ -64,8 +64,8 @@ namespace Graphics.Objects
                 style += "top: " + String.Format("{0:0}", Location._Top) + "px; ";
                 // A transparent brush writes no background rule, so the group stays see-through in
                 // the page.
-                if(!Dr8S1OLSWI.IsTransparentBrush)
-                style += "background: " + Dr8S1OLSWI.GetSelectedColorHexaWithOpacity() + "; ";
+                if(!backgroundBrush.IsTransparentBrush)
+                style += "background: " + backgroundBrush.GetSelectedColorHexaWithOpacity() + "; ";
                 style += "position: absolute; ";
                 style += "z-index: " + ZIndex + ";"; 
 

@@ -25,11 +25,11 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
     /// Reports an error when the base object, the background property or any child reports one; the
     /// child check runs over every entry, so it expects no null entries in childObjects.
     /// </summary>
-    public override bool HasError => base.HasError || Dr8S1OLSWI.HasError || childObjects.Any(t => t.HasError);
+    public override bool HasError => base.HasError || backgroundBrush.HasError || childObjects.Any(t => t.HasError);
     public override bool Validate(ref List<MessageData> errors, string fileName = Configurator.EmptyString, string filePath = Configurator.EmptyString)
     {
         bool tOut = base.Validate(ref errors, fileName, filePath);
-        tOut &= Dr8S1OLSWI.Validate(Configurator.EmptyString, ref errors, "Background", Name.Text!, fileName, Configurator.EmptyString);
+        tOut &= backgroundBrush.Validate(Configurator.EmptyString, ref errors, "Background", Name.Text!, fileName, Configurator.EmptyString);
         try
         {
             LoadGroupChildren();
@@ -64,45 +64,45 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
                 if (leftItem is not null)
                 {
                     if (((AbstractGObject)leftItem).Location is not null)
-                        ((AbstractGObject)leftItem).Location!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)leftItem).Location!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                     if (((AbstractGObject)leftItem).Size is not null)
-                        ((AbstractGObject)leftItem).Size!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)leftItem).Size!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                 }
                 if (firstMember is not null)
                 {
                     if (((AbstractGObject)firstMember).Location is not null)
-                        ((AbstractGObject)firstMember).Location!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)firstMember).Location!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                     if (((AbstractGObject)firstMember).Size is not null)
-                        ((AbstractGObject)firstMember).Size!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)firstMember).Size!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                 }
-                if (pVESAchdDu is not null)
+                if (rightItem is not null)
                 {
-                    if (((AbstractGObject)pVESAchdDu).Location is not null)
-                        ((AbstractGObject)pVESAchdDu).Location!.UnregisterOnPropertyChanged(wJNS9Oys1D);
-                    if (((AbstractGObject)pVESAchdDu).Size is not null)
-                        ((AbstractGObject)pVESAchdDu).Size!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                    if (((AbstractGObject)rightItem).Location is not null)
+                        ((AbstractGObject)rightItem).Location!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
+                    if (((AbstractGObject)rightItem).Size is not null)
+                        ((AbstractGObject)rightItem).Size!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                 }
                 if (bottomItem is not null)
                 {
                     if (((AbstractGObject)bottomItem).Location is not null)
-                        ((AbstractGObject)bottomItem).Location!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)bottomItem).Location!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                     if (((AbstractGObject)bottomItem).Size is not null)
-                        ((AbstractGObject)bottomItem).Size!.UnregisterOnPropertyChanged(wJNS9Oys1D);
+                        ((AbstractGObject)bottomItem).Size!.UnregisterOnPropertyChanged(OnChildPropertyChanged);
                 }
 
-                if (Dr8S1OLSWI is not null)
+                if (backgroundBrush is not null)
                 {
-                    Dr8S1OLSWI.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                    Dr8S1OLSWI.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                    if (Dr8S1OLSWI.Expression is not null)
+                    backgroundBrush.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                    backgroundBrush.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                    if (backgroundBrush.Expression is not null)
                     {
-                        Dr8S1OLSWI.Expression.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                        Dr8S1OLSWI.Expression.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                        Dr8S1OLSWI.Expression.Dispose();
-                        Dr8S1OLSWI.Expression = null;
+                        backgroundBrush.Expression.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                        backgroundBrush.Expression.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                        backgroundBrush.Expression.Dispose();
+                        backgroundBrush.Expression = null;
                     }
-                    Dr8S1OLSWI.Dispose();
-                    Dr8S1OLSWI = null;
+                    backgroundBrush.Dispose();
+                    backgroundBrush = null;
                 }
                 if (IsLocked is not null)
                 {
@@ -117,7 +117,7 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
                     // running; BeginInvoke queues the work without waiting, and the field is set
                     // to null right after, whether or not anything was queued.
                     if (canvas.Dispatcher.Thread.IsAlive && canvas.Dispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
-                        canvas.Dispatcher.BeginInvoke(new Action(A0SSkP9q15));
+                        canvas.Dispatcher.BeginInvoke(new Action(ClearCanvas));
                     canvas = null;
                 }
 
@@ -143,10 +143,10 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
                     leftItem.Dispose();
                     leftItem = null;
                 }
-                if (pVESAchdDu is not null)
+                if (rightItem is not null)
                 {
-                    pVESAchdDu.Dispose();
-                    pVESAchdDu = null;
+                    rightItem.Dispose();
+                    rightItem = null;
                 }
                 if (firstMember is not null)
                 {
@@ -169,8 +169,8 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
     private void ApplyBackground()
     {
         // Without a background property the canvas keeps its current brush.
-        if (Dr8S1OLSWI is not null)
-            canvas.Background = Dr8S1OLSWI.SelectedBrush;
+        if (backgroundBrush is not null)
+            canvas.Background = backgroundBrush.SelectedBrush;
     }
 
     private void ReloadChildren()

@@ -23,8 +23,8 @@ namespace Graphics.Objects
 				Left = leftItem.Location._Left;
 			else
 				Left = childObjects[0].Location._Left;
-			if (pVESAchdDu != null)
-				Right = pVESAchdDu.Location._Left + pVESAchdDu.Size._Width;
+			if (rightItem != null)
+				Right = rightItem.Location._Left + rightItem.Size._Width;
 			else
 				Right = childObjects[0].Location._Left + childObjects[0].Size._Width;
 			var childEnumerator = childObjects.GetEnumerator();
@@ -50,9 +50,9 @@ namespace Graphics.Objects
 									Left = _pom[_idx];
 								}
 
-								if (_pom[_idx] > Right || pVESAchdDu == null)
+								if (_pom[_idx] > Right || rightItem == null)
 								{
-									pVESAchdDu = _child;
+									rightItem = _child;
 									Right = _pom[_idx];
 								}
 							}
@@ -96,10 +96,10 @@ namespace Graphics.Objects
 						Down = bottomItem.Location._Top + bottomItem.Size._Height;
 					}
 
-					if (_child.Location._Left + _child.Size._Width > Right || pVESAchdDu == null)
+					if (_child.Location._Left + _child.Size._Width > Right || rightItem == null)
 					{
-						pVESAchdDu = _child;
-						Right = pVESAchdDu.Location._Left + pVESAchdDu.Size._Width;
+						rightItem = _child;
+						Right = rightItem.Location._Left + rightItem.Size._Width;
 					}
 				}
 			}
@@ -114,7 +114,7 @@ namespace Graphics.Objects
 			// for example, Up 10 and Down 60 against a height of 40 gives Down 50.
 			if (bottomItem.Location._Top + bottomItem.Size._Height - Up != Size._Height)
 				Down = Down - Up;
-			if (pVESAchdDu.Location._Left + pVESAchdDu.Size._Width - Left != Size._Width)
+			if (rightItem.Location._Left + rightItem.Size._Width - Left != Size._Width)
 				Right = Right - Left;
 		}
 	}

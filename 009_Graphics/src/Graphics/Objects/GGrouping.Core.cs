@@ -17,7 +17,7 @@ namespace Graphics.Objects
         private PHIObservableCollectionWpf<IGraphicObject> childObjects = new PHIObservableCollectionWpf<IGraphicObject>();
 
         [DataMember(Name = "Background")]
-        private GPropBrush Dr8S1OLSWI = new GPropBrush();
+        private GPropBrush backgroundBrush = new GPropBrush();
 
         [DataMember(Name = "IsLocked")]
         private GPropBool isLocked = new GPropBool();
@@ -30,8 +30,8 @@ namespace Graphics.Objects
 
         public GPropBrush Background
         {
-            get { return Dr8S1OLSWI; }
-            set { Dr8S1OLSWI = value; }
+            get { return backgroundBrush; }
+            set { backgroundBrush = value; }
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Graphics.Objects
     /// The group of objects: the members its pieces and GView/GDocument use and none declares, written
     /// from them (issue 24): its element (a canvas holding its members' elements at their places within
     /// the group), the loading of its members (parent, style, place), the members at its four edges that
-    /// fix its bounds (GGrouping.6.cs names the top one firstMember, the right one pVESAchdDu), the lists
+    /// fix its bounds (GGrouping.6.cs names the top one firstMember, the right one rightItem), the lists
     /// of its members for the designer, the script editor and the compiled screen logic (the members are
     /// reached as Group.Children[i]), the renaming of pasted members and the lock notice. The members,
     /// background and lock are GGrouping.Core.cs's.
@@ -26,13 +26,7 @@ namespace Graphics.Objects
         private IGraphicObject firstMember;
         private IGraphicObject bottomItem;
         private IGraphicObject leftItem;
-        private IGraphicObject pVESAchdDu;
-
-        private ref GPropBrush backgroundBrush => ref Dr8S1OLSWI;
-
-        // The handler that follows the edge members' place and size (registered in
-        // UpdateLocationAndHelpers).
-        private PropertyChangedEventHandler wJNS9Oys1D => OnChildPropertyChanged;
+        private IGraphicObject rightItem;
 
         /// <summary>
         /// Whether the group's width may be set: only while its size is not being kept to its members
@@ -51,7 +45,7 @@ namespace Graphics.Objects
                 return null;
             if (canvas == null)
             {
-                canvas = new Canvas { Background = Dr8S1OLSWI.SelectedBrush, ClipToBounds = false };
+                canvas = new Canvas { Background = backgroundBrush.SelectedBrush, ClipToBounds = false };
                 LoadGroupChildren();
             }
             return canvas;
@@ -106,7 +100,7 @@ namespace Graphics.Objects
         }
 
         // The canvas lets go of the members' elements (queued on its thread by Dispose).
-        private void A0SSkP9q15()
+        private void ClearCanvas()
         {
             canvas?.Children.Clear();
         }
@@ -160,8 +154,8 @@ namespace Graphics.Objects
         public override bool SetNotificationChange()
         {
             base.SetNotificationChange();
-            Dr8S1OLSWI?.RegisterOnPropertyChanged(ProcessPropertyChanged);
-            Dr8S1OLSWI?.RegisterOnPropertyChanging(ProcessPropertyChanging);
+            backgroundBrush?.RegisterOnPropertyChanged(ProcessPropertyChanged);
+            backgroundBrush?.RegisterOnPropertyChanging(ProcessPropertyChanging);
             IsLocked?.RegisterOnPropertyChanged(ProcessPropertyChanged);
             IsLocked?.RegisterOnPropertyChanging(ProcessPropertyChanging);
             return true;
@@ -171,7 +165,7 @@ namespace Graphics.Objects
         {
             if (obj == IsLocked)
                 SetChanging("IsLocked");
-            else if (obj == Dr8S1OLSWI)
+            else if (obj == backgroundBrush)
                 SetChanging("Background");
             else
                 base.ProcessPropertyChanging(obj, e);
@@ -181,7 +175,7 @@ namespace Graphics.Objects
         {
             if (obj == IsLocked)
                 SetChanged("IsLocked");
-            else if (obj == Dr8S1OLSWI)
+            else if (obj == backgroundBrush)
             {
                 if (canvas != null)
                     ApplyBackground();
@@ -373,10 +367,10 @@ namespace Graphics.Objects
         public override object Clone()
         {
             GGrouping clone = (GGrouping)base.Clone();
-            clone.Background = Dr8S1OLSWI.Clone() as GPropBrush;
+            clone.Background = backgroundBrush.Clone() as GPropBrush;
             clone.IsLocked = IsLocked.Clone() as GPropBool;
             clone.canvas = null;
-            clone.firstMember = clone.bottomItem = clone.leftItem = clone.pVESAchdDu = null;
+            clone.firstMember = clone.bottomItem = clone.leftItem = clone.rightItem = null;
             clone.childObjects = new WPFHelpers.Collections.PHIObservableCollectionWpf<IGraphicObject>();
             foreach (IGraphicObject child in childObjects.Where(c => c != null))
                 clone.AddChild((IGraphicObject)child.Clone());

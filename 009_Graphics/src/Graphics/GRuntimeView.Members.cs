@@ -38,7 +38,7 @@ namespace Graphics
         private static extern bool DrawMenuBar(IntPtr hWnd);
 
         // The screen shown (GRuntimeView.cs names it so).
-        private GDocument bba4TetjgS;
+        private GDocument gDocument;
 
         private PropertyChangedEventHandler propertyChanged;
 
@@ -75,7 +75,7 @@ namespace Graphics
         public GRuntimeView(GDocument document)
         {
             Document = document;
-            bba4TetjgS = document;
+            gDocument = document;
             document.Window = this;
 
             Title = document.Title?.Expression;
@@ -180,13 +180,13 @@ namespace Graphics
         /// </summary>
         public void OnOpen()
         {
-            IDocumentLogic logic = bba4TetjgS?.DocLogic;
+            IDocumentLogic logic = gDocument?.DocLogic;
             if (logic == null || logic == registeredLogic)
                 return;
 
             UnregisterScreenTagObjects();
             registeredLogic = logic;
-            foreach (IGraphicObject graphicObject in bba4TetjgS.Items)
+            foreach (IGraphicObject graphicObject in gDocument.Items)
                 RegisterScreenTagObject(graphicObject);
         }
 
@@ -223,35 +223,35 @@ namespace Graphics
         /// </summary>
         private void DeserializeWPFObjectContainer(string objectName, object value)
         {
-            IGraphicObject graphicObject = bba4TetjgS?.Items == null ? null : FindObject(objectName);
+            IGraphicObject graphicObject = gDocument?.Items == null ? null : FindObject(objectName);
             if (graphicObject?.ContentControlComponent is ContentControl host && value is string xaml && !string.IsNullOrEmpty(xaml))
                 host.Content = XamlReader.Parse(xaml);
         }
 
         private IGraphicObject FindObject(string objectName)
         {
-            foreach (IGraphicObject graphicObject in bba4TetjgS.Items)
+            foreach (IGraphicObject graphicObject in gDocument.Items)
                 if (graphicObject.Name?.Text == objectName)
                     return graphicObject;
             return null;
         }
 
         // The scaling modifier of the screen the window is on: its height and its width.
-        private double L4E4anGM3T()
+        private double GetPrimaryScreenHeight()
         {
             return SystemParameters.PrimaryScreenHeight;
         }
 
-        private double Xi9497iUeS()
+        private double GetPrimaryScreenWidth()
         {
             return SystemParameters.PrimaryScreenWidth;
         }
 
         // Brings the canvas to the screen's size, scaled, before the window is fitted around it.
-        private void Uu64rKI3KA()
+        private void ScaleToWindowSize()
         {
-            if (bba4TetjgS?.WindowSize != null)
-                ApplyScaling(bba4TetjgS.WindowSize._Width, bba4TetjgS.WindowSize._Height);
+            if (gDocument?.WindowSize != null)
+                ApplyScaling(gDocument.WindowSize._Width, gDocument.WindowSize._Height);
         }
 
         #region IGWindow, IRuntimeView
@@ -271,7 +271,7 @@ namespace Graphics
                 Activate();
                 return;
             }
-            if (bba4TetjgS != null && bba4TetjgS.Dialog)
+            if (gDocument != null && gDocument.Dialog)
                 ShowDialog();
             else
                 Show();
@@ -279,12 +279,12 @@ namespace Graphics
 
         public void Print(string title)
         {
-            bba4TetjgS?.Print(PanelContainer, title);
+            gDocument?.Print(PanelContainer, title);
         }
 
         public void PrintTo(string printerName)
         {
-            bba4TetjgS?.PrintTo(PanelContainer, printerName);
+            gDocument?.PrintTo(PanelContainer, printerName);
         }
 
         public bool IsAdornerVisible { get; set; }
@@ -308,11 +308,11 @@ namespace Graphics
                 mainHwndSource.RemoveHook(windowProcHook);
             if (secondHwndSource != null && sysCommandHook != null)
                 secondHwndSource.RemoveHook(sysCommandHook);
-            if (bba4TetjgS != null)
+            if (gDocument != null)
             {
-                bba4TetjgS.RemoveRegisteredHotKeys(hotKeyObjects);
-                if (bba4TetjgS.Window == this)
-                    bba4TetjgS.Window = null;
+                gDocument.RemoveRegisteredHotKeys(hotKeyObjects);
+                if (gDocument.Window == this)
+                    gDocument.Window = null;
             }
             hotKeyObjects.Clear();
             hitActionObjects.Clear();

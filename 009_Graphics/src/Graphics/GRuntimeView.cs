@@ -70,8 +70,8 @@ namespace Graphics
         void ExecuteTemplatesWhenDocumentReady()
         {
             WPFHelper.DoEvents();
-            if (bba4TetjgS != null)
-                bba4TetjgS.ExecuteTemplatesAllOnTagChanged();
+            if (gDocument != null)
+                gDocument.ExecuteTemplatesAllOnTagChanged();
         }
 
         void HandleClosing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -150,7 +150,7 @@ namespace Graphics
         public void UpdateScreenTagReference()
         {
             // Tag references are updated first so the queued scripts read the new references.
-            UpdateScreenTags(ref bba4TetjgS);
+            UpdateScreenTags(ref gDocument);
             RefreshGraphicObjects();
         }
 
@@ -180,7 +180,7 @@ namespace Graphics
         {
             // ToList takes a snapshot, so objects queued below do not change the set being
             // enumerated.
-            var actualObjects = bba4TetjgS.Items.Cast<Objects.IGraphicObject>().Where(o => o.GetType().GetInterfaces().Contains(typeof(Objects.IScriptable)) && (o as Objects.IScriptable).getVarI(Objects.ScriptObjects.ScriptManager.CSIsScriptExecuted) == "0").ToList();
+            var actualObjects = gDocument.Items.Cast<Objects.IGraphicObject>().Where(o => o.GetType().GetInterfaces().Contains(typeof(Objects.IScriptable)) && (o as Objects.IScriptable).getVarI(Objects.ScriptObjects.ScriptManager.CSIsScriptExecuted) == "0").ToList();
 
             foreach (var o in actualObjects)
             {

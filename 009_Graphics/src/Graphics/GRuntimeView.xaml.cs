@@ -117,7 +117,7 @@ namespace Graphics
             // changes do not reach OnWindowSizeChanged. Both are restored at the end.
             var prevResizeMode = ResizeMode;
             ResizeMode = ResizeMode.CanResize;
-            Uu64rKI3KA();
+            ScaleToWindowSize();
             SizeChanged -= OnWindowSizeChanged;
             // The window size is the canvas size plus the fixed difference. For example, a canvas
             // 800 wide with WidthDifference 16 gives a window 816 wide.
@@ -151,8 +151,8 @@ namespace Graphics
                 }
                 else
                 {
-                    s.Height = L4E4anGM3T();
-                    s.Width = Xi9497iUeS();
+                    s.Height = GetPrimaryScreenHeight();
+                    s.Width = GetPrimaryScreenWidth();
                 }
 
                 if (!s.IsEmpty)

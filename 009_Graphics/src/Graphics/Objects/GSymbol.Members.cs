@@ -17,7 +17,7 @@ namespace Graphics.Objects
     /// The symbol (a drawing of the symbol library, recoloured through the SYROZA.SymbolFactory stand-in):
     /// the members its pieces use and none declares, written from its pieces and callers (issue 24): the
     /// symbol chosen, its flip and its fill and background colours (colour mode and stretch are
-    /// GObjects.Core.cs's), its element (the Viewbox generateComponent builds, named qeMr4qLOAC in
+    /// GObjects.Core.cs's), its element (the Viewbox generateComponent builds, named symbolViewbox in
     /// GSymbol.cs), the keeping of its proportions while resized, and the PNG of a symbol the web export
     /// writes. GSymbol.3.2.cs names the colour mode and stretch colorModeCombo and stretchCombo.
     /// </summary>
@@ -35,7 +35,7 @@ namespace Graphics.Objects
         [DataMember(Name = "BackgroundColor")]
         private GPropBrush backgroundBrush;
 
-        private FrameworkElement qeMr4qLOAC;
+        private FrameworkElement symbolViewbox;
         private GBrushes brushes;
 
         private ref GPropCombo colorModeCombo => ref colorMode;
@@ -135,8 +135,8 @@ namespace Graphics.Objects
         {
             if (disposed)
                 return null;
-            qeMr4qLOAC ??= generateComponent();
-            return qeMr4qLOAC;
+            symbolViewbox ??= generateComponent();
+            return symbolViewbox;
         }
 
         protected override void LoadComponentData()
@@ -144,7 +144,7 @@ namespace Graphics.Objects
             if (!CheckViability())
                 return;
             base.LoadComponentData();
-            if (qeMr4qLOAC is Viewbox box && box.Child == null)
+            if (symbolViewbox is Viewbox box && box.Child == null)
                 box.Child = getChild();
         }
 
@@ -154,7 +154,7 @@ namespace Graphics.Objects
         /// </summary>
         private void ReajustResize(bool widthChanged)
         {
-            if (IsResizingByMouse || !(qeMr4qLOAC is Viewbox box) || !(box.Child is FrameworkElement child)
+            if (IsResizingByMouse || !(symbolViewbox is Viewbox box) || !(box.Child is FrameworkElement child)
                 || child.ActualWidth <= 0 || child.ActualHeight <= 0)
                 return;
 

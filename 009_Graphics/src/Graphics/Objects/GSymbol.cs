@@ -43,25 +43,25 @@ namespace Graphics.Objects
             // that raises "SelectedIndex" falls through to the stretch branch.
             if (obj.Equals(symbolConfig))
             {
-                ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("Config");
             }
             else if (obj.Equals(fillBrush))
             {
-                ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("FillColor");
             }
             else if (obj.Equals(backgroundBrush))
             {
-                ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("BackgroundColor");
             }
             else if (obj == (object)colorMode)
             {
-                ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 // Index 0 disables the brush controls, and any other index enables them.
                 if (colorMode.SelectedIndex == 0)
@@ -73,17 +73,17 @@ namespace Graphics.Objects
             }
             else if (obj == (object)flipCombo)
             {
-                ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("Flip");
             }
             else if (e.PropertyName == "SelectedIndex")
             {
-                ((Viewbox)qeMr4qLOAC).Stretch = GetStretchFromIndex(stretchSymbolCombo.SelectedIndex);
+                ((Viewbox)symbolViewbox).Stretch = GetStretchFromIndex(stretchSymbolCombo.SelectedIndex);
 
                 // Index 1 keeps the proportions. The shorter side is rebuilt from the longer one.
                 // For example, a width of 300 with a child of 400x100 gives a height of 75.
-                if (stretchSymbolCombo.SelectedIndex == 1 && ((Viewbox)qeMr4qLOAC).Child is FrameworkElement child)
+                if (stretchSymbolCombo.SelectedIndex == 1 && ((Viewbox)symbolViewbox).Child is FrameworkElement child)
                 {
                     IsResizingByMouse = true;
 
@@ -111,14 +111,14 @@ namespace Graphics.Objects
             {
                 // The redraw happens only for dynamic brushes, but the undo mark is always set.
                 if (fillBrush.IsDynamic)
-                    ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                    ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("FillColor.Expression");
             }
             else if (obj == (object)backgroundBrush.Expression)
             {
                 if (backgroundBrush.IsDynamic)
-                    ((Viewbox)qeMr4qLOAC).Child = (UIElement)getChild();
+                    ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
 
                 SetChanged("Background.Expression");
             }
@@ -140,7 +140,7 @@ namespace Graphics.Objects
 
             // This runs after the branches above. A newly chosen symbol gets 200 on its longer
             // side, and the other side keeps the ratio. For example, 400x100 becomes 200x50.
-            if (e.PropertyName == "SelectedSymbolPath" && ((Viewbox)qeMr4qLOAC).Child is FrameworkElement symbol)
+            if (e.PropertyName == "SelectedSymbolPath" && ((Viewbox)symbolViewbox).Child is FrameworkElement symbol)
             {
                 IsResizingByMouse = true;
 

@@ -42,7 +42,7 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
             child.Size.Width.InUndoRedo = true;
             child.Size.Height.InUndoRedo = true;
 
-            if (ChildThumbs[^1].ebwEraraCp is GLocation displayLocation)
+            if (ChildThumbs[^1].targetLocation is GLocation displayLocation)
             {
                 displayLocation.DisplayTopTag.InUndoRedo = true;
                 displayLocation.DisplayLeftTag.InUndoRedo = true;
@@ -55,7 +55,7 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
             }
 
             if (ChildThumbs[^1] is not null)
-                ChildThumbs[^1].ebwEraraCp = child.Location;
+                ChildThumbs[^1].targetLocation = child.Location;
 
             if (ChildThumbs[^1].ScratchState is not null)
                 ChildThumbs[^1].ScratchState = child.Size;
@@ -131,7 +131,7 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
                 oldValues.Add(index);
                 oldValues.Add(gPosition);
                 oldValues.Add(LocationBackup);
-                oldValues.Add(KB6EItHIMC);
+                oldValues.Add(startTranslateTransform);
 
                 ((GView)((FrameworkElement)DataContextControl).DataContext).CreateThumbUndoRedo((IGraphicObject)GraphicObject, oldValues, this);
             }

@@ -46,7 +46,7 @@ namespace App.Graphics.Thumbs
             // This is true only when Shift alone is held, because Modifiers is compared for
             // equality. Shift+Ctrl gives false.
             this.IsAltPressed = Keyboard.Modifiers == ModifierKeys.Shift;
-            this.ebwEraraCp = ((AbstractGObject)this.GraphicObject).Location;
+            this.targetLocation = ((AbstractGObject)this.GraphicObject).Location;
             this.ScratchState = ((AbstractGObject)this.GraphicObject).Size;
             this.AnchorState = ((AbstractGObjectWithPoints)this.GraphicObject).Points[this.PointIndex];
             // Each earlier snapshot is disposed before it is replaced, so repeated drags do not
@@ -57,7 +57,7 @@ namespace App.Graphics.Thumbs
                 ((AbstractPropertyContainer)this.LocationBackup).Dispose();
                 this.LocationBackup = null;
             }
-            this.LocationBackup = ((GLocation)this.ebwEraraCp).Clone() as GLocation;
+            this.LocationBackup = ((GLocation)this.targetLocation).Clone() as GLocation;
             bool flag4 = this.OldSize != null;
             if (flag4)
             {
@@ -75,7 +75,7 @@ namespace App.Graphics.Thumbs
             ((AbstractGObjectWithPoints)this.GraphicObject).StartPreview();
             // The canvas must not shrink while a drag can push the shape outward.
             DynamicCanvas.CanShrink = false;
-            this.g3xcZ9Voro();
+            this.CaptureBaseBounds();
             this.CapturePoints();
             GGrouping parentGroup = ((AbstractGObject)this.GraphicObject).ParentGroup;
             bool flag6 = parentGroup != null;
@@ -96,14 +96,14 @@ namespace App.Graphics.Thumbs
                 ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Location.Left.InUndoRedo = true;
                 ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Size.Width.InUndoRedo = true;
                 ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Size.Height.InUndoRedo = true;
-                bool flag7 = ChildThumbs[ChildThumbs.Count - 1].ebwEraraCp != null;
+                bool flag7 = ChildThumbs[ChildThumbs.Count - 1].targetLocation != null;
                 if (flag7)
                 {
-                    ((GLocation)ChildThumbs[ChildThumbs.Count - 1].ebwEraraCp).DisplayTopTag.InUndoRedo = true;
-                    ((GLocation)ChildThumbs[ChildThumbs.Count - 1].ebwEraraCp).DisplayLeftTag.InUndoRedo = true;
+                    ((GLocation)ChildThumbs[ChildThumbs.Count - 1].targetLocation).DisplayTopTag.InUndoRedo = true;
+                    ((GLocation)ChildThumbs[ChildThumbs.Count - 1].targetLocation).DisplayLeftTag.InUndoRedo = true;
                     // The display tags are flagged on the previously held location before it is
                     // swapped for the group's own location.
-                    ChildThumbs[ChildThumbs.Count - 1].ebwEraraCp = parentGroup.Location;
+                    ChildThumbs[ChildThumbs.Count - 1].targetLocation = parentGroup.Location;
                 }
                 bool flag8 = ChildThumbs[ChildThumbs.Count - 1].ScratchState != null;
                 if (flag8)

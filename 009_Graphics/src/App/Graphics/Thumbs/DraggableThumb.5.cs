@@ -191,7 +191,7 @@ namespace App.Graphics.Thumbs
                 newValueList.Add(PointIndex);
                 newValueList.Add(ActiveSession);
                 newValueList.Add(LocationBackup);
-                newValueList.Add(KB6EItHIMC);
+                newValueList.Add(startTranslateTransform);
 
                 currentView.CreateThumbUndoRedo(GraphicObject, newValueList, this);
 

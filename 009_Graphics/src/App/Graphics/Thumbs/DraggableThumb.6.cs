@@ -110,7 +110,7 @@ namespace App.Graphics.Thumbs
                 // are ignored.
                 if (ReferenceEquals(sender, ((AbstractGObjectWithPoints)GraphicObject).Points[PointIndex]))
                 {
-                    mBtcLpix13(sender as GPosition);
+                    SetPointPosition(sender as GPosition);
                 }
             }
             catch
@@ -160,8 +160,8 @@ namespace App.Graphics.Thumbs
                 if (CenterMarker != null)
                 { CenterMarker = null; }
 
-                if (YIDES6or9T != null)
-                { ((AbstractPropertyContainer)YIDES6or9T).Dispose(); YIDES6or9T = null; }
+                if (savedPropertyContainer != null)
+                { ((AbstractPropertyContainer)savedPropertyContainer).Dispose(); savedPropertyContainer = null; }
 
                 if (LocationBackup != null)
                 { ((AbstractPropertyContainer)LocationBackup).Dispose(); LocationBackup = null; }
@@ -190,8 +190,8 @@ namespace App.Graphics.Thumbs
                 { MarkerRect = null; }
                 if (ExternalState != null)
                 { ExternalState = null; }
-                if (KB6EItHIMC != null)
-                { KB6EItHIMC = null; }
+                if (startTranslateTransform != null)
+                { startTranslateTransform = null; }
                 if (translateTransform != null)
                 { translateTransform = null; }
 

@@ -10,24 +10,12 @@ namespace App.Graphics.Thumbs
     internal partial class DraggableThumb
     {
         // The object's location while a point is dragged (the point's child thumbs keep their object's).
-        private object ebwEraraCp;
+        private object targetLocation;
 
         // The object's translation as the drag started (a clone of translateTransform).
-        private TranslateTransform KB6EItHIMC;
+        private TranslateTransform startTranslateTransform;
 
         // A saved property container released with the thumb.
-        private object YIDES6or9T;
-
-        // The bounds the drag measures its changes from.
-        private void g3xcZ9Voro()
-        {
-            CaptureBaseBounds();
-        }
-
-        // Moves the thumb and its marker onto the point.
-        private void mBtcLpix13(GPosition position)
-        {
-            SetPointPosition(position);
-        }
+        private object savedPropertyContainer;
     }
 }

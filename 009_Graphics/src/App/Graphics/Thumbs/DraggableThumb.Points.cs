@@ -136,7 +136,7 @@ namespace App.Graphics.Thumbs
                 TransformGroup transformGroup = (TransformGroup)((UIElement)this.DataContextControl).RenderTransform;
                 this.PendingState = (transformGroup.Children[0] as RotateTransform);
                 this.translateTransform = (transformGroup.Children[1] as TranslateTransform);
-                this.KB6EItHIMC = ((TranslateTransform)this.translateTransform).Clone();
+                this.startTranslateTransform = ((TranslateTransform)this.translateTransform).Clone();
             }
             else
             {

@@ -48,7 +48,7 @@ namespace App.Canvas
 
             Location = ((AbstractGObject)TargetObject).Location;
             SavedSize = ((AbstractGObject)TargetObject).Size;
-            LLd1UdfeyK = ((AbstractGObjectWithPoints)TargetObject).Points[PointIndex];
+            draggedPoint = ((AbstractGObjectWithPoints)TargetObject).Points[PointIndex];
 
             // Each drag start disposes the previous snapshot before cloning a fresh one. The
             // clones keep the starting location, size and point while the preview edits the live
@@ -72,7 +72,7 @@ namespace App.Canvas
                 ((AbstractPropertyContainer)BodyPropertyContainer).Dispose();
                 BodyPropertyContainer = null;
             }
-            BodyPropertyContainer = ((GPosition)LLd1UdfeyK).Clone() as GPosition;
+            BodyPropertyContainer = ((GPosition)draggedPoint).Clone() as GPosition;
 
             ((AbstractGObjectWithPoints)TargetObject).StartPreview();
 

@@ -13,6 +13,6 @@ namespace App.Canvas
     internal partial class DragResizeThumb
     {
         // The point being dragged.
-        private object LLd1UdfeyK;
+        private object draggedPoint;
     }
 }

@@ -71,7 +71,7 @@ namespace Graphics {
 
             // Service names are read here, after all units are collected and before the parse
             // handlers are attached to them.
-            WsayqHDdim = Paths.GetServiceNames();
+            serviceNames = Paths.GetServiceNames();
 
             // Each unit gets the service-call rewrite handler so its lines pass through
             // RewriteServiceCalls when parsed; parsed code is reset only while the document is not

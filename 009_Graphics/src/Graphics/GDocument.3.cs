@@ -65,7 +65,7 @@ public partial class GDocument:AbstractDocument, IGDocumentWrapper, IGraphicSecu
         if (loadingAssembly)
 	        loadAssemblyNetControl(logicalCompiler);
 
-	    ungk4nwiC7 = Paths.GetServiceNames();
+	    serviceNames = Paths.GetServiceNames();
 
 	    // Every unit must already be gathered here, since a unit added later gets no parse-line
 	    // hook. Parsed code is reset only while IsSubscribed is false.

@@ -22,11 +22,11 @@ namespace Graphics
 
             string scriptReplaced = script;
 
-            if (WsayqHDdim != null)
+            if (serviceNames != null)
             {
                 // Each name is searched in the original script, so only the last name that matches
                 // survives in the result; earlier replacements are overwritten.
-                foreach (string use in WsayqHDdim)
+                foreach (string use in serviceNames)
                 {
                     // Only the first occurrence of each name is considered, matched without regard
                     // to case.

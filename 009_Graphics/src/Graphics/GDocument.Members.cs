@@ -77,8 +77,7 @@ namespace Graphics
 
         // The names of the project's services, which a screen script calls as statements (read when
         // the compiler is built).
-        private List<string> ungk4nwiC7;
-        private ref List<string> WsayqHDdim => ref ungk4nwiC7;
+        private List<string> serviceNames;
 
         // The web page's converted code (GDocument.36.cs), and its two other names in SaveHTML.
         private CsToJsStructure csToJsObjects;
@@ -130,11 +129,11 @@ namespace Graphics
         public bool NeedDeleteSystemImages { get; set; }
 
         /// <summary>
-        /// The names of the project's services (see ungk4nwiC7).
+        /// The names of the project's services (see serviceNames).
         /// </summary>
         public List<string> ListOfObjectsImplants
         {
-            get { return ungk4nwiC7; }
+            get { return serviceNames; }
         }
 
         /// <summary>

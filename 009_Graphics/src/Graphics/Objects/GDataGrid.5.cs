@@ -28,9 +28,9 @@ namespace Graphics.Objects
 
             lock (initLock)
             {
-                // A running load blocks a new one, except at run time while usws0Fg6UK is false,
+                // A running load blocks a new one, except at run time while queryRunning is false,
                 // when a further load starts anyway.
-                if (!(ConfigSuite.RuntimeConfiguration.Program.IsRuntime && !usws0Fg6UK) && loadTask != null && !loadTask.IsCompleted)
+                if (!(ConfigSuite.RuntimeConfiguration.Program.IsRuntime && !queryRunning) && loadTask != null && !loadTask.IsCompleted)
                     return;
 
                 if (rowBatches == null)

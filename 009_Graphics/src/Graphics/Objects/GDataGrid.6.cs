@@ -53,7 +53,7 @@ namespace Graphics.Objects {
                     }
                     rowBatches.Add(items);
                 } else if (this.IsSubscribed && gridConfig != null) {
-                    usws0Fg6UK = true;
+                    queryRunning = true;
                     DispatcherObject.BeginInvoke(new Action(OnLoadStarted));
                     var sortBy = gridConfig.OrderBy;
                     // The whole filter string is passed as the screen tag name. It yields an empty

@@ -55,7 +55,7 @@ namespace Graphics.Objects
         private ObservableCollectionBatch<List<object>> rowBatches;
         private Task loadTask;
         /// <summary>True from the start of a runtime query until its rows are shown.</summary>
-        private bool usws0Fg6UK;
+        private bool queryRunning;
 
         public GDataGrid()
         {
@@ -162,7 +162,7 @@ namespace Graphics.Objects
 
         private void OnLoadCompleted()
         {
-            usws0Fg6UK = false;
+            queryRunning = false;
             if (dataGrid != null)
                 dataGrid.Cursor = null;
         }

@@ -15,7 +15,7 @@ namespace Graphics
         private bool refreshEnabled = true;
 
         // Set once the expression has been read back from a saved screen.
-        private bool cyly38wv6V;
+        private bool isDeserialized;
 
         // The "AssignToGTextBox" data member, which GExpr.cs holds as assignToTextBox.
         private ref bool assignToGTextBox => ref assignToTextBox;

@@ -243,7 +243,7 @@ namespace Graphics
             acceptNumericConstants = true;
             isInitialized = true;
             addressesTag = true;
-            cyly38wv6V = true;
+            isDeserialized = true;
 
             if (_lexpr != null)
             {

@@ -99,7 +99,7 @@ namespace Graphics.Objects
             alarmGrid.AutoGenerateColumns = false;
             //Default satırları boyamak için alterante olayı yapılır.
             alarmGrid.AlternationCount = 2;
-            this.WXMoeZ0XHV(); // the grid colours (GAlarm.Grid.cs)
+            this.ApplyGridColors(); // the grid colours (GAlarm.Grid.cs)
 
             // Only an explicit true shows grid lines; false or null hides them.
             if (ShowGridLines.Value == true)

@@ -56,7 +56,7 @@ namespace Graphics.Objects
 			// Alternation index cycles 0, 1, 0, 1, which gives the two-colour row striping.
 			alarmGrid.AlternationCount = 2;
 
-			WXMoeZ0XHV();
+			ApplyGridColors();
 
             if (ShowGridLines.Value)
             {

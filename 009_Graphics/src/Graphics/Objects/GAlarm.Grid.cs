@@ -55,7 +55,7 @@ namespace Graphics.Objects
         /// <summary>
         /// The list's colours: background, rows, alternated rows, the selected row and the headers.
         /// </summary>
-        private void WXMoeZ0XHV()
+        private void ApplyGridColors()
         {
             if (alarmGrid == null)
                 return;

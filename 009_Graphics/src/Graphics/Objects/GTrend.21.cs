@@ -42,7 +42,7 @@ namespace Graphics.Objects
                         {
                             foreach (IPena pena in penSettings.Keys)
                             {
-                                cX76vmO2hv((Pena)pena);
+                                InitializePena((Pena)pena);
                             }
 
                             foreach (KeyValuePair<IPena, Dictionary<string, string>> entry in penSettings)

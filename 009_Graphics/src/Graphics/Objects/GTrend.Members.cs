@@ -29,11 +29,6 @@ namespace Graphics.Objects
         private ref Dictionary<IPena, Dictionary<string, string>> penSettings => ref penProperties;
         private ref string displayText => ref legendText;
 
-        private void cX76vmO2hv(Pena pena)
-        {
-            InitializePena(pena);
-        }
-
         private void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             OnMouseWheelScrolled(sender, e);

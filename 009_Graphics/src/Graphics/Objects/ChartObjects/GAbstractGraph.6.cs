@@ -222,6 +222,6 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
             return;
         }
 
-        aMizoTg5qb(tagName);
+        unSubscribeRunTimeTags(tagName);
     }
 }

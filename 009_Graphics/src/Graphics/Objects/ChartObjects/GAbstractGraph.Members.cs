@@ -28,11 +28,6 @@ namespace Graphics.Objects.ChartObjects
             return GetScreenTags();
         }
 
-        private void aMizoTg5qb(string tagName)
-        {
-            unSubscribeRunTimeTags(tagName);
-        }
-
         private void SubscribeArrayMember(string tagName)
         {
             ProcessTagMembers(tagName);

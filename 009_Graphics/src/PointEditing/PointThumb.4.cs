@@ -34,24 +34,24 @@ namespace PointEditing
             }
 
             double zoom = ((Graphics.Objects.Adorners.ResizeRotateChrome)((FrameworkElement)base.Parent).TemplatedParent).ZoomLevel;
-            ichYRexcqB = e.VerticalChange;
+            verticalChange = e.VerticalChange;
             deltaY = e.HorizontalChange;
             // The mouse change is scaled by the zoom: multiplied below 1, divided otherwise. At
             // zoom 2, a 10-pixel drag becomes 5.
             if (zoom < 1.0)
             {
                 deltaY *= zoom;
-                ichYRexcqB *= zoom;
+                verticalChange *= zoom;
             }
             else
             {
                 deltaY /= zoom;
-                ichYRexcqB /= zoom;
+                verticalChange /= zoom;
             }
 
             if (!AltPressed)
             {
-                etiYSgeBuf(deltaY, ichYRexcqB);
+                DragPoint(deltaY, verticalChange);
             }
             else if (graphicObject is GLine)
             {
@@ -65,16 +65,16 @@ namespace PointEditing
 
                     if (atStart)
                     {
-                        etiYSgeBuf(deltaY, ichYRexcqB);
+                        DragPoint(deltaY, verticalChange);
                     }
                     else
                     {
                         var P = GetSnappedPoint((Canvas)canvas);
                         // The snapped position is turned into an offset from the current end
-                        // point, so etiYSgeBuf receives a change, not a position.
+                        // point, so DragPoint receives a change, not a position.
                         var xval = P.X - line.Points[1]._X;
                         var yval = P.Y - line.Points[1]._Y;
-                        etiYSgeBuf(xval, yval);
+                        DragPoint(xval, yval);
                     }
                 }
             }
@@ -94,11 +94,11 @@ namespace PointEditing
                         var P = ComputeProjectedPoint(polyLine != null, (Canvas)canvas);
                         var xval = P.X - connPos.X.Value.Value;
                         var yval = P.Y - connPos.Y.Value.Value;
-                        etiYSgeBuf(xval, yval);
+                        DragPoint(xval, yval);
                     }
                     else
                     {
-                        etiYSgeBuf(deltaY, ichYRexcqB);
+                        DragPoint(deltaY, verticalChange);
                     }
                 }
             }

@@ -106,16 +106,16 @@ namespace PointEditing
           bool heightChanged = originalHeight != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeightPoint();
           bool widthChanged = originalWidth != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getWidthPoint();
 
-          ichYRexcqB = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeight() - ((Graphics.Objects.Properties.GSize)SizeClone)._Height;
+          verticalChange = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeight() - ((Graphics.Objects.Properties.GSize)SizeClone)._Height;
           deltaY = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getWidth() - ((Graphics.Objects.Properties.GSize)SizeClone)._Width;
           newWidth = ((Graphics.Objects.Properties.GLocation)LocationClone)._Left;
           newHeight = ((Graphics.Objects.Properties.GLocation)LocationClone)._Top;
           // A moved top edge shifts the position. If only the height changed, the rotation
           // compensation is applied to Y instead.
           if (topChanged)
-              OffsetRotated(ichYRexcqB, originalTop - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop());
+              OffsetRotated(verticalChange, originalTop - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop());
           else if (heightChanged)
-              ApplyRotationY(-ichYRexcqB);
+              ApplyRotationY(-verticalChange);
           // The same rule applies to the left edge and the width.
           if (leftChanged)
               MoveByDelta(deltaY, originalLeft - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft());

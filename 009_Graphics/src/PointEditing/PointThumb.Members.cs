@@ -8,12 +8,6 @@ namespace PointEditing
     {
         // The vertical change of the drag in progress (scaled by the zoom), or of the shape's height
         // while its bounds are applied.
-        private double ichYRexcqB;
-
-        // Moves the dragged point by (offsetX, offsetY).
-        private void etiYSgeBuf(double offsetX, double offsetY)
-        {
-            DragPoint(offsetX, offsetY);
-        }
+        private double verticalChange;
     }
 }

@@ -57,7 +57,7 @@ public partial class GGrouping : AbstractGObjectWithActionRotatable
             if (disposing)
             {
                 if (Size?.Width is not null)
-                    Size.Width.UnregisterCanChanging(uLnSOKeqqg);
+                    Size.Width.UnregisterCanChanging(CanSetWidth);
 
                 // Handlers are removed from the four neighbour items before those items are
                 // disposed further down, so a disposed item never calls back into this group.

@@ -32,7 +32,7 @@ namespace Graphics.Objects
         /// Whether the group's width may be set: only while its size is not being kept to its members
         /// (CanChangeSizeLocation). Dispose takes it off the width.
         /// </summary>
-        private bool uLnSOKeqqg()
+        private bool CanSetWidth()
         {
             return CanChangeSizeLocation;
         }

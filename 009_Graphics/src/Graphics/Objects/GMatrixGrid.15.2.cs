@@ -94,7 +94,7 @@ namespace Graphics.Objects
             if (!int.TryParse(depthIndex.Expression, out depth) || depth < 0)
                 return;
 
-            // Names that start with "#" are passed through zxS25d0SXh before the size lookup.
+            // Names that start with "#" are passed through ResolveTagName before the size lookup.
             string tagName = CurrentTagName.StartsWith("#") ? ResolveTagName(CurrentTagName, false) : CurrentTagName;
             int size = Kernel.Tag.ViewerTagManager.GetTagSize(tagName, 2);
             if (depth >= size)

@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataBaseConnDlg_InUsedRemoveConfirmMsg {
             get {
-                return ResourceManager.GetString("DataBaseConnDlg_InUsedRemoveConfirmMsg", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataBaseConnDlg_InUsedRemoveConfirmMsg", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataBaseConnDlg_RemoveConfirmMsg {
             get {
-                return ResourceManager.GetString("DataBaseConnDlg_RemoveConfirmMsg", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataBaseConnDlg_RemoveConfirmMsg", resourceCulture);
             }
         }
 
@@ -24,7 +24,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataBaseConnDlg_Type {
             get {
-                return ResourceManager.GetString("DataBaseConnDlg_Type", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataBaseConnDlg_Type", resourceCulture);
             }
         }
 
@@ -33,7 +33,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DatabaseConnection_Import_ConnectionAlreadyExists {
             get {
-                return ResourceManager.GetString("DatabaseConnection_Import_ConnectionAlreadyExists", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DatabaseConnection_Import_ConnectionAlreadyExists", resourceCulture);
             }
         }
 
@@ -42,7 +42,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DatabaseConnection_ImportFail {
             get {
-                return ResourceManager.GetString("DatabaseConnection_ImportFail", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DatabaseConnection_ImportFail", resourceCulture);
             }
         }
 
@@ -51,7 +51,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Main_ManageDBConnCommand_Label {
             get {
-                return ResourceManager.GetString("Main_ManageDBConnCommand_Label", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Main_ManageDBConnCommand_Label", resourceCulture);
             }
         }
     }

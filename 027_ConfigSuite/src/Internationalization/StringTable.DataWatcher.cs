@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_AlwaysOnTop {
             get {
-                return ResourceManager.GetString("DataWatcher_AlwaysOnTop", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_AlwaysOnTop", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_Clean {
             get {
-                return ResourceManager.GetString("DataWatcher_Clean", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_Clean", resourceCulture);
             }
         }
 
@@ -24,7 +24,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_ClearFilter {
             get {
-                return ResourceManager.GetString("DataWatcher_ClearFilter", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_ClearFilter", resourceCulture);
             }
         }
 
@@ -33,7 +33,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_LoadAllTags {
             get {
-                return ResourceManager.GetString("DataWatcher_LoadAllTags", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_LoadAllTags", resourceCulture);
             }
         }
 
@@ -42,7 +42,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_LoadTree {
             get {
-                return ResourceManager.GetString("DataWatcher_LoadTree", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_LoadTree", resourceCulture);
             }
         }
 
@@ -51,7 +51,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_Remove {
             get {
-                return ResourceManager.GetString("DataWatcher_Remove", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_Remove", resourceCulture);
             }
         }
 
@@ -60,7 +60,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_SaveTree {
             get {
-                return ResourceManager.GetString("DataWatcher_SaveTree", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_SaveTree", resourceCulture);
             }
         }
 
@@ -69,7 +69,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string DataWatcher_ShowSystemTags {
             get {
-                return ResourceManager.GetString("DataWatcher_ShowSystemTags", o3oUdgGF9ZV);
+                return ResourceManager.GetString("DataWatcher_ShowSystemTags", resourceCulture);
             }
         }
     }

@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Driver_Data_Changed {
             get {
-                return ResourceManager.GetString("Driver_Data_Changed", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Driver_Data_Changed", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Driver_RoutePath {
             get {
-                return ResourceManager.GetString("Driver_RoutePath", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Driver_RoutePath", resourceCulture);
             }
         }
     }

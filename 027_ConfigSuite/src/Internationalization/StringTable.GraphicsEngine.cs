@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string StartedGraphicsEngine {
             get {
-                return ResourceManager.GetString("StartedGraphicsEngine", o3oUdgGF9ZV);
+                return ResourceManager.GetString("StartedGraphicsEngine", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string StartingGraphicsEngine {
             get {
-                return ResourceManager.GetString("StartingGraphicsEngine", o3oUdgGF9ZV);
+                return ResourceManager.GetString("StartingGraphicsEngine", resourceCulture);
             }
         }
     }

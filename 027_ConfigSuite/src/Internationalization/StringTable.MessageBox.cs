@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string btnCancel {
             get {
-                return ResourceManager.GetString("btnCancel", o3oUdgGF9ZV);
+                return ResourceManager.GetString("btnCancel", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string btnNo {
             get {
-                return ResourceManager.GetString("btnNo", o3oUdgGF9ZV);
+                return ResourceManager.GetString("btnNo", resourceCulture);
             }
         }
 
@@ -24,7 +24,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string btnYes {
             get {
-                return ResourceManager.GetString("btnYes", o3oUdgGF9ZV);
+                return ResourceManager.GetString("btnYes", resourceCulture);
             }
         }
     }

@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string AnchorNotUnique {
             get {
-                return ResourceManager.GetString("AnchorNotUnique", o3oUdgGF9ZV);
+                return ResourceManager.GetString("AnchorNotUnique", resourceCulture);
             }
         }
     }

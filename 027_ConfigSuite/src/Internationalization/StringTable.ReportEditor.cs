@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ReportView_PrintSetup {
             get {
-                return ResourceManager.GetString("ReportView_PrintSetup", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ReportView_PrintSetup", resourceCulture);
             }
         }
     }

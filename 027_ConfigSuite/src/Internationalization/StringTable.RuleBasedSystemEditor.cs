@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Rbs_Action_InvalidName {
             get {
-                return ResourceManager.GetString("Rbs_Action_InvalidName", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Rbs_Action_InvalidName", resourceCulture);
             }
         }
         /// <summary>
@@ -14,7 +14,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Rbs_Engine_Action_Error {
             get {
-                return ResourceManager.GetString("Rbs_Engine_Action_Error", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Rbs_Engine_Action_Error", resourceCulture);
             }
         }
 
@@ -23,7 +23,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Rbs_Engine_Rule_Error {
             get {
-                return ResourceManager.GetString("Rbs_Engine_Rule_Error", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Rbs_Engine_Rule_Error", resourceCulture);
             }
         }
 
@@ -32,7 +32,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Rbs_Engine_Rule_InvalidCondition {
             get {
-                return ResourceManager.GetString("Rbs_Engine_Rule_InvalidCondition", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Rbs_Engine_Rule_InvalidCondition", resourceCulture);
             }
         }
     }

@@ -6,7 +6,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WatchDog_IsEnabled {
             get {
-                return ResourceManager.GetString("WatchDog_IsEnabled", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WatchDog_IsEnabled", resourceCulture);
             }
         }
 
@@ -15,7 +15,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WatchDog_Message {
             get {
-                return ResourceManager.GetString("WatchDog_Message", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WatchDog_Message", resourceCulture);
             }
         }
 
@@ -24,7 +24,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WatchDog_Priority {
             get {
-                return ResourceManager.GetString("WatchDog_Priority", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WatchDog_Priority", resourceCulture);
             }
         }
 
@@ -33,7 +33,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WatchDog_Time {
             get {
-                return ResourceManager.GetString("WatchDog_Time", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WatchDog_Time", resourceCulture);
             }
         }
 
@@ -42,7 +42,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Web_User_Without_Permission {
             get {
-                return ResourceManager.GetString("Web_User_Without_Permission", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Web_User_Without_Permission", resourceCulture);
             }
         }
 
@@ -51,7 +51,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebClose {
             get {
-                return ResourceManager.GetString("WebClose", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebClose", resourceCulture);
             }
         }
 
@@ -60,7 +60,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebFunction_NotSupported {
             get {
-                return ResourceManager.GetString("WebFunction_NotSupported", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebFunction_NotSupported", resourceCulture);
             }
         }
 
@@ -69,7 +69,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebLogError {
             get {
-                return ResourceManager.GetString("WebLogError", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebLogError", resourceCulture);
             }
         }
 
@@ -78,7 +78,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebOpen {
             get {
-                return ResourceManager.GetString("WebOpen", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebOpen", resourceCulture);
             }
         }
 
@@ -89,7 +89,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebPath_FolderNonExist {
             get {
-                return ResourceManager.GetString("WebPath_FolderNonExist", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebPath_FolderNonExist", resourceCulture);
             }
         }
 
@@ -98,7 +98,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebPath_FolderView {
             get {
-                return ResourceManager.GetString("WebPath_FolderView", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebPath_FolderView", resourceCulture);
             }
         }
 
@@ -107,7 +107,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebPort_Changed {
             get {
-                return ResourceManager.GetString("WebPort_Changed", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebPort_Changed", resourceCulture);
             }
         }
 
@@ -116,7 +116,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebPort_PortAreadyInUse {
             get {
-                return ResourceManager.GetString("WebPort_PortAreadyInUse", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebPort_PortAreadyInUse", resourceCulture);
             }
         }
 
@@ -125,7 +125,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebStarting {
             get {
-                return ResourceManager.GetString("WebStarting", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebStarting", resourceCulture);
             }
         }
 
@@ -134,7 +134,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WebStopping {
             get {
-                return ResourceManager.GetString("WebStopping", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WebStopping", resourceCulture);
             }
         }
 
@@ -143,7 +143,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WhatsApp_ConfirmDelete {
             get {
-                return ResourceManager.GetString("WhatsApp_ConfirmDelete", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WhatsApp_ConfirmDelete", resourceCulture);
             }
         }
 
@@ -152,7 +152,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WhatsApp_PhoneNumber {
             get {
-                return ResourceManager.GetString("WhatsApp_PhoneNumber", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WhatsApp_PhoneNumber", resourceCulture);
             }
         }
 
@@ -161,7 +161,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WhatsApp_TwilioAccountSID {
             get {
-                return ResourceManager.GetString("WhatsApp_TwilioAccountSID", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WhatsApp_TwilioAccountSID", resourceCulture);
             }
         }
 
@@ -170,7 +170,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string WhatsApp_TwilioAuthToken {
             get {
-                return ResourceManager.GetString("WhatsApp_TwilioAuthToken", o3oUdgGF9ZV);
+                return ResourceManager.GetString("WhatsApp_TwilioAuthToken", resourceCulture);
             }
         }
 
@@ -179,7 +179,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string XmlFilesFilter {
             get {
-                return ResourceManager.GetString("XmlFilesFilter", o3oUdgGF9ZV);
+                return ResourceManager.GetString("XmlFilesFilter", resourceCulture);
             }
         }
 
@@ -188,7 +188,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string Yes {
             get {
-                return ResourceManager.GetString("Yes", o3oUdgGF9ZV);
+                return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
 
@@ -197,7 +197,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ZipProjectError {
             get {
-                return ResourceManager.GetString("ZipProjectError", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ZipProjectError", resourceCulture);
             }
         }
 
@@ -206,7 +206,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ZoomControler_FitToWindow {
             get {
-                return ResourceManager.GetString("ZoomControler_FitToWindow", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ZoomControler_FitToWindow", resourceCulture);
             }
         }
 
@@ -215,7 +215,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ZoomIn {
             get {
-                return ResourceManager.GetString("ZoomIn", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ZoomIn", resourceCulture);
             }
         }
 
@@ -224,7 +224,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ZoomOut {
             get {
-                return ResourceManager.GetString("ZoomOut", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ZoomOut", resourceCulture);
             }
         }
 
@@ -233,7 +233,7 @@ namespace ConfigSuite.Internationalization {
         /// </summary>
         public static string ZoomSelectLevel {
             get {
-                return ResourceManager.GetString("ZoomSelectLevel", o3oUdgGF9ZV);
+                return ResourceManager.GetString("ZoomSelectLevel", resourceCulture);
             }
         }
     }

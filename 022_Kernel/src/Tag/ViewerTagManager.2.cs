@@ -23,7 +23,7 @@ namespace Kernel.Tag
             ITagProperty newT = null;
             try
             {
-                ChangedItemWithTypeServer itemOnServer = hGVJz3qZMs.GetPropertyFromTag(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex);
+                ChangedItemWithTypeServer itemOnServer = m_oTagClient.GetPropertyFromTag(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex);
 
                 if (itemOnServer != null)
                 {
@@ -31,27 +31,27 @@ namespace Kernel.Tag
                     {
                         newT = TagPropertyFactory(itemOnServer, (TagKey)tagName);
 
-                        Monitor.Enter(yGWutOvA6e);
+                        Monitor.Enter(TagList);
                         lockTaken = true;
                         try
                         {
-                            yGWutOvA6e.Add((TagKey)tagName, newT);
+                            TagList.Add((TagKey)tagName, newT);
 
                             if (((TagKey)tagName).PropertyIndex == 0)
                                 if (IsViewerTag(((TagKey)tagName).Name))
                                     retentive = true;
 
-                            hGVJz3qZMs.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
+                            m_oTagClient.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
                         }
                         catch (ArgumentException)
                         {
                             try
                             {
-                                hGVJz3qZMs.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
-                                if (!hGVJz3qZMs.IsPropertySubscribed(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex))
-                                    if (yGWutOvA6e.ContainsKey((TagKey)tagName))
+                                m_oTagClient.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
+                                if (!m_oTagClient.IsPropertySubscribed(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex))
+                                    if (TagList.ContainsKey((TagKey)tagName))
                                     {
-                                        hGVJz3qZMs.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
+                                        m_oTagClient.AddPropertyToSubscribe(((TagKey)tagName).Name, ((TagKey)tagName).PropertyIndex, retentive);
                                     }
                             }
                             catch (Exception exc)
@@ -85,7 +85,7 @@ namespace Kernel.Tag
             finally
             {
                 if (lockTaken)
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
             }
 
             return lockTaken;
@@ -106,9 +106,9 @@ namespace Kernel.Tag
             {
                 Byte propertyIndex = tagPropertiesIndex[x];
                 TagKey key = new TagKey(((String)tagName), propertyIndex);
-                if (yGWutOvA6e.ContainsKey(key))
+                if (TagList.ContainsKey(key))
                 {
-                    Result.Add(propertyIndex, yGWutOvA6e[key]);
+                    Result.Add(propertyIndex, TagList[key]);
                     tagPropertiesIndex.RemoveAt(x);
                 }
                 else
@@ -119,7 +119,7 @@ namespace Kernel.Tag
             {
                 if (tagPropertiesIndex.Count > 0)
                 {
-                    List<ChangedItemWithTypeServer> serverTags = hGVJz3qZMs.GetPropertiesFromTag(((String)tagName).ToUpper(), tagPropertiesIndex.ToArray()).ToList<ChangedItemWithTypeServer>();
+                    List<ChangedItemWithTypeServer> serverTags = m_oTagClient.GetPropertiesFromTag(((String)tagName).ToUpper(), tagPropertiesIndex.ToArray()).ToList<ChangedItemWithTypeServer>();
 
 
                     for (Int32 i = 0; i < serverTags.Count; i++)
@@ -127,31 +127,31 @@ namespace Kernel.Tag
                         if (!String.IsNullOrEmpty(serverTags[i].Key))
                         {
                             TagKey key = new TagKey(serverTags[i]);
-                            if (!yGWutOvA6e.ContainsKey(key))
+                            if (!TagList.ContainsKey(key))
                             {
                                 ITagProperty newT = TagPropertyFactory(serverTags[i], key);
 
                                 if (!lockTaken)
                                 {
-                                    Monitor.Enter(yGWutOvA6e);
+                                    Monitor.Enter(TagList);
                                     lockTaken = true;
                                 }
                                 try
                                 {
                                     Result.Add(key.PropertyIndex, newT);
-                                    yGWutOvA6e.Add(key, newT);
-                                    hGVJz3qZMs.AddPropertyToSubscribe(((String)tagName).ToUpper(), key.PropertyIndex, false);
+                                    TagList.Add(key, newT);
+                                    m_oTagClient.AddPropertyToSubscribe(((String)tagName).ToUpper(), key.PropertyIndex, false);
                                 }
                                 catch (ArgumentException)
                                 {
-                                    if (yGWutOvA6e.ContainsKey(key))
-                                        if (!hGVJz3qZMs.IsPropertySubscribed(((String)tagName).ToUpper(), key.PropertyIndex))
-                                            hGVJz3qZMs.AddPropertyToSubscribe(((String)tagName).ToUpper(), key.PropertyIndex, false);
+                                    if (TagList.ContainsKey(key))
+                                        if (!m_oTagClient.IsPropertySubscribed(((String)tagName).ToUpper(), key.PropertyIndex))
+                                            m_oTagClient.AddPropertyToSubscribe(((String)tagName).ToUpper(), key.PropertyIndex, false);
                                 }
                             }
                             else
                             {
-                                Result.Add(key.PropertyIndex, yGWutOvA6e[key]);
+                                Result.Add(key.PropertyIndex, TagList[key]);
                             }
                         }
 
@@ -167,7 +167,7 @@ namespace Kernel.Tag
             finally
             {
                 if (lockTaken)
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
             }
 
             return Result;
@@ -175,9 +175,9 @@ namespace Kernel.Tag
 
         public static void DownloadAllTags()
         {
-            if(hGVJz3qZMs != null)
+            if(m_oTagClient != null)
             {
-                ChangedItemDownload[] all_tags = hGVJz3qZMs.DownloadAllTags();
+                ChangedItemDownload[] all_tags = m_oTagClient.DownloadAllTags();
 
                 for (int i = 0; i < all_tags.Length; i++)
                 {
@@ -196,28 +196,28 @@ namespace Kernel.Tag
                             bool lockTaken = false;
                             try
                             {
-                                Monitor.Enter(yGWutOvA6e);
+                                Monitor.Enter(TagList);
                                 lockTaken = true;
 
                                 try
                                 {
-                                    hGVJz3qZMs.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
-                                    yGWutOvA6e.Add(key, cpp);
+                                    m_oTagClient.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
+                                    TagList.Add(key, cpp);
                                 }
                                 catch (ArgumentException)
                                 {
                                     // Already in cache -> no need to do nothing here
-                                    if (yGWutOvA6e.ContainsKey(key))
-                                        if (!hGVJz3qZMs.IsPropertySubscribed(key.Name, key.PropertyIndex))
+                                    if (TagList.ContainsKey(key))
+                                        if (!m_oTagClient.IsPropertySubscribed(key.Name, key.PropertyIndex))
                                         {
-                                            hGVJz3qZMs.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
+                                            m_oTagClient.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
                                         }
                                 }
                             }
                             finally
                             {
                                 if (lockTaken)
-                                    Monitor.Exit(yGWutOvA6e);
+                                    Monitor.Exit(TagList);
                             }
 #endif
                         }
@@ -230,13 +230,13 @@ namespace Kernel.Tag
 
         public static string ChangeTagsNameToValue(string expr)
         {
-            string s = hGVJz3qZMs.ChangeTagsNameToValue(expr);
+            string s = m_oTagClient.ChangeTagsNameToValue(expr);
             return s;
         }
 
         private static long GetId()
         {
-            return Interlocked.Increment(ref LLtuu3uJKZ);
+            return Interlocked.Increment(ref lastId);
         }
 
         private static Dictionary<ServiceCommonTypes.Tags.TagKey, ITagProperty> GetTagsByName(List<string> tagsName)
@@ -285,7 +285,7 @@ namespace Kernel.Tag
             {
                 long id = GetId();
 
-                XWyudsA3Pn.Add(id, new List<ChangedItemWithTypeServer>());
+                CacheTagChanged.Add(id, new List<ChangedItemWithTypeServer>());
 
                 using (ThreadingManager readStates = new ThreadingManager(new ParameterizedThreadStart(GetProperty), "GetProperties Thread"))
                 {
@@ -301,16 +301,16 @@ namespace Kernel.Tag
                     readStates.Join();                    
                 }
 
-                serverTags.AddRange(XWyudsA3Pn[id]);
+                serverTags.AddRange(CacheTagChanged[id]);
 
-                XWyudsA3Pn[id].Clear();
-                XWyudsA3Pn[id] = null;
+                CacheTagChanged[id].Clear();
+                CacheTagChanged[id] = null;
 
-                XWyudsA3Pn.Remove(id);
+                CacheTagChanged.Remove(id);
             }
             else if (tagsNameList.Count == 1)
             {
-                serverTags = hGVJz3qZMs.GetPropertiesFromTags(tagsNameList[0].ToArray()).ToList<ChangedItemWithTypeServer>();
+                serverTags = m_oTagClient.GetPropertiesFromTags(tagsNameList[0].ToArray()).ToList<ChangedItemWithTypeServer>();
             }
             return serverTags;
         }
@@ -331,13 +331,13 @@ namespace Kernel.Tag
 
                             if (!lockTaken)
                             {
-                                Monitor.Enter(yGWutOvA6e);
+                                Monitor.Enter(TagList);
                                 lockTaken = true;
                             }
                             try
                             {
                                 cache.Add(key, newT);
-                                yGWutOvA6e.Add(key, newT);
+                                TagList.Add(key, newT);
                             }
                             catch (ArgumentException)
                             { /*nothing to do*/ }
@@ -348,25 +348,25 @@ namespace Kernel.Tag
             finally
             {
                 if (lockTaken)
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
             }
         }
 
         private static void SearchCachedTagsByName(List<string> tagsName, Dictionary<ServiceCommonTypes.Tags.TagKey, ITagProperty> cache)
         {
             int i = 0;
-            if (yGWutOvA6e.Count > 0)
+            if (TagList.Count > 0)
             {
                 List<int> keyToRemove = new List<int>();
                 for (; i < tagsName.Count; i++)
                 {
                     ServiceCommonTypes.Tags.TagKey key = new TagKey(ServiceCommonTypes.Tags.TagKey.FormatTagName(tagsName[i]));
-                    bool contains = yGWutOvA6e.ContainsKey(key);
+                    bool contains = TagList.ContainsKey(key);
                     bool containsResponse = cache.ContainsKey(key);
 
                     if (contains && !containsResponse)
                     {
-                        cache.Add(key, yGWutOvA6e[key]);
+                        cache.Add(key, TagList[key]);
                         keyToRemove.Add(i);
                     }
                     else
@@ -438,7 +438,7 @@ namespace Kernel.Tag
         private static void SearchCachedTagsByName(List<string> tagsName, List<byte> tagsPropertyIndex, Dictionary<ServiceCommonTypes.Tags.TagKey, ITagProperty> cache)
         {
             int i = 0;
-            if (yGWutOvA6e.Count > 0)
+            if (TagList.Count > 0)
             {
                 List<int> keyToRemove = new List<int>();
                 for (; i < tagsName.Count; i++)
@@ -450,12 +450,12 @@ namespace Kernel.Tag
                     foreach (byte tagPropIndex in tagsPropertyIndex)
                     {
                         ServiceCommonTypes.Tags.TagKey key = new TagKey(tagsName[i], tagPropIndex);
-                        bool contains = yGWutOvA6e.ContainsKey(key);
+                        bool contains = TagList.ContainsKey(key);
                         containsRes = cache.ContainsKey(key);
 
                         if (contains && !containsRes)
                         {
-                            cache.Add(key, yGWutOvA6e[key]);
+                            cache.Add(key, TagList[key]);
                             ++containsResponses;
                         }
                         else

@@ -19,8 +19,8 @@ namespace Kernel.Tag
             {
                 // A fresh id keys a private result list, so concurrent callers never mix their
                 // results.
-                long propertyThreadId = TlpJEpRLM6();
-                XWyudsA3Pn.Add(propertyThreadId, new List<ChangedItemWithTypeServer>());
+                long propertyThreadId = GetId();
+                CacheTagChanged.Add(propertyThreadId, new List<ChangedItemWithTypeServer>());
 
                 using (ThreadingManager tp = new ThreadingManager(GetProperty, "GetProperties Thread"))
                 {
@@ -38,11 +38,11 @@ namespace Kernel.Tag
 
                 // Copy the results out, then drop the entry so the shared map does not grow with
                 // each call.
-                properties.AddRange(XWyudsA3Pn[propertyThreadId]);
+                properties.AddRange(CacheTagChanged[propertyThreadId]);
 
-                XWyudsA3Pn[propertyThreadId].Clear();
-                XWyudsA3Pn[propertyThreadId] = null;
-                XWyudsA3Pn.Remove(propertyThreadId);
+                CacheTagChanged[propertyThreadId].Clear();
+                CacheTagChanged[propertyThreadId] = null;
+                CacheTagChanged.Remove(propertyThreadId);
 
             }
             else
@@ -51,7 +51,7 @@ namespace Kernel.Tag
                 // list.
                 foreach (var t in toGetTags)
                 {
-                    properties.AddRange(hGVJz3qZMs.GetPropertyFromTags(t.ToArray(), toSubscribe.ToArray()));
+                    properties.AddRange(m_oTagClient.GetPropertyFromTags(t.ToArray(), toSubscribe.ToArray()));
                 }
 
             }
@@ -76,27 +76,27 @@ namespace Kernel.Tag
                     List<string> toGetTags = genericobj[0] as List<string>;
                     List<byte> toSubscribe = genericobj[1] as List<byte>;
                     propertyThreadId = (long)genericobj[2];
-                    cits = hGVJz3qZMs.GetPropertyFromTags(toGetTags.ToArray(), toSubscribe.ToArray());
+                    cits = m_oTagClient.GetPropertyFromTags(toGetTags.ToArray(), toSubscribe.ToArray());
                     toGetTags.Clear();
                 }
                 else if (genericobj.Length == 2)
                 {
                     List<string> toGetTags = genericobj[0] as List<string>;
                     propertyThreadId = (long)genericobj[1];
-                    cits = hGVJz3qZMs.GetPropertiesFromTags(toGetTags.ToArray());
+                    cits = m_oTagClient.GetPropertiesFromTags(toGetTags.ToArray());
                     toGetTags.Clear();
                 }
 
                 if (cits != null)
                 {
-                    List<ChangedItemWithTypeServer> changedItems = XWyudsA3Pn[propertyThreadId];
+                    List<ChangedItemWithTypeServer> changedItems = CacheTagChanged[propertyThreadId];
                     bool entered = false;
                     try
                     {
                         // Several worker threads append to this one list, so each append is locked
                         // on the list itself.
                         Monitor.Enter(changedItems, ref entered);
-                        XWyudsA3Pn[propertyThreadId].AddRange(cits);
+                        CacheTagChanged[propertyThreadId].AddRange(cits);
                     }
                     finally { if (entered) Monitor.Exit(changedItems); }
                 }
@@ -114,7 +114,7 @@ namespace Kernel.Tag
             {
                 // Items are re-subscribed before they are disposed, because a disposed item cannot
                 // be passed on.
-                hGVJz3qZMs.AddPropertyToSubscribe(cits.ToArray(), false);
+                m_oTagClient.AddPropertyToSubscribe(cits.ToArray(), false);
                 for (int i = 0; i < cits.Count; i++)
                 {
                     if (cits[i] != null) cits[i].Dispose();
@@ -130,13 +130,13 @@ namespace Kernel.Tag
             {
                 // A null key does nothing, and errors below are swallowed.
                 if (viewerTag == null) return;
-                lock (yGWutOvA6e)
+                lock (TagList)
                 {
-                    if (yGWutOvA6e.ContainsKey(viewerTag))
+                    if (TagList.ContainsKey(viewerTag))
                     {
-                        hGVJz3qZMs.Unsubscribe(viewerTag.ToString());
+                        m_oTagClient.Unsubscribe(viewerTag.ToString());
 
-                        yGWutOvA6e.Remove(viewerTag);
+                        TagList.Remove(viewerTag);
                     }
                 }
             }
@@ -158,14 +158,14 @@ namespace Kernel.Tag
                     if (!mutexCreated) return;
                 }
 
-                Monitor.Enter(yGWutOvA6e);
+                Monitor.Enter(TagList);
 
                 string viewerTag = TagKey.FormatTagName(GetFullTagName(name));
 
                 // Matching keys are gathered first, because removing from the dictionary while
                 // enumerating it throws.
                 List<TagKey> tagKeys = new List<TagKey>();
-                foreach (TagKey key in yGWutOvA6e.Keys)
+                foreach (TagKey key in TagList.Keys)
                 {
                     // The match is a case-sensitive prefix test against the upper-cased name, so
                     // every key under that name is caught.
@@ -174,8 +174,8 @@ namespace Kernel.Tag
 
                 foreach (TagKey key in tagKeys)
                 {
-                    hGVJz3qZMs.Unsubscribe(key.ToString());
-                    yGWutOvA6e.Remove(key);
+                    m_oTagClient.Unsubscribe(key.ToString());
+                    TagList.Remove(key);
                 }
             }
             catch { }
@@ -186,7 +186,7 @@ namespace Kernel.Tag
                 if (goAhead != null && mutexCreated)
                 {
                     goAhead.ReleaseMutex();
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
                 }
             }
         }

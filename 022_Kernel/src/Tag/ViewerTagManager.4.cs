@@ -32,11 +32,11 @@ namespace Kernel.Tag
                 // it does not own.
                 if (waitForRelease)
                 {
-                    Monitor.Enter(yGWutOvA6e);
+                    Monitor.Enter(TagList);
 
                     string formmatedName = FormatTagName(GetFullTagName(name));
 
-                    var ito = yGWutOvA6e.Keys.GetEnumerator();
+                    var ito = TagList.Keys.GetEnumerator();
                     List<TagKey> clearmembers = new List<TagKey>();
                     while (ito.MoveNext())
                     {
@@ -82,8 +82,8 @@ namespace Kernel.Tag
                     while (iterator.MoveNext())
                     {
                         TagKey clear = iterator.Current;
-                        hGVJz3qZMs.Unsubscribe(clear.ToString());
-                        yGWutOvA6e.Remove(clear);
+                        m_oTagClient.Unsubscribe(clear.ToString());
+                        TagList.Remove(clear);
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace Kernel.Tag
                 if (Clear_Mutex != null && waitForRelease)
                 {
                     Clear_Mutex.ReleaseMutex();
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace Kernel.Tag
 
                 if (waitForRelease)
                 {
-                    Monitor.Enter(yGWutOvA6e);
+                    Monitor.Enter(TagList);
 
                     Console.WriteLine(">> Clearing Tag Subscription " + string.Join("", names));
 
@@ -133,7 +133,7 @@ namespace Kernel.Tag
                     {
                         string formmatedName = FormatTagName(GetFullTagName(tags[i]));
 
-                        var ite = yGWutOvA6e.Keys.GetEnumerator();
+                        var ite = TagList.Keys.GetEnumerator();
                         while (ite.MoveNext())
                         {
                             TagKey it = ite.Current;
@@ -150,8 +150,8 @@ namespace Kernel.Tag
                     while (iterator.MoveNext())
                     {
                         TagKey clear = iterator.Current;
-                        hGVJz3qZMs.Unsubscribe(clear.ToString());
-                        yGWutOvA6e.Remove(clear);
+                        m_oTagClient.Unsubscribe(clear.ToString());
+                        TagList.Remove(clear);
                     }
 
                     Console.WriteLine(">> Cleared {0} Tags Subscription ", clearmembers.Count);
@@ -162,7 +162,7 @@ namespace Kernel.Tag
                 if (Clear_Mutex != null && waitForRelease)
                 {
                     Clear_Mutex.ReleaseMutex();
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
                 }
             }
         }

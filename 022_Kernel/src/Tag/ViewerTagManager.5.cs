@@ -45,7 +45,7 @@ namespace Kernel.Tag
 
                 // The in-process lock on the cache dictionary is taken only after the mutex. Both
                 // are released together in the finally block.
-                Monitor.Enter(yGWutOvA6e);
+                Monitor.Enter(TagList);
 
                 Console.WriteLine(">> Clearing Tag Subscription " + string.Concat(names));
 
@@ -57,7 +57,7 @@ namespace Kernel.Tag
                     //is the name that will be subscribed
                     var tag = TagKey.FormatTagName(GetFullTagName(name));
 
-                    foreach (var tagName in yGWutOvA6e.Keys)
+                    foreach (var tagName in TagList.Keys)
                     {
                  
                         // Assumes every cached key name contains ';'. A name without it would
@@ -102,14 +102,14 @@ namespace Kernel.Tag
                     try
                     {
 
-                        yGWutOvA6e.Remove(tag);
+                        TagList.Remove(tag);
                         // If Remove or the first Unsubscribe throws, a second unsubscribe is tried
                         // with the bare Name instead of the full key string.
-                        hGVJz3qZMs.Unsubscribe(tag.ToString());
+                        m_oTagClient.Unsubscribe(tag.ToString());
                     }
                     catch
                     {
-                        hGVJz3qZMs.Unsubscribe(tag.Name);
+                        m_oTagClient.Unsubscribe(tag.Name);
                     }
                 }
 
@@ -126,7 +126,7 @@ namespace Kernel.Tag
                 {
                     // Release mutex to other waiting threads
                     singleMutex.ReleaseMutex();
-                    Monitor.Exit(yGWutOvA6e);
+                    Monitor.Exit(TagList);
                 }
             }
         }
@@ -224,13 +224,13 @@ namespace Kernel.Tag
             {
                 if (tagKey == null) return null;
                 
-                if (yGWutOvA6e.ContainsKey(tagKey))
+                if (TagList.ContainsKey(tagKey))
                 {
-                    tagProperty = yGWutOvA6e[tagKey];
+                    tagProperty = TagList[tagKey];
                 }
                 else if (CanAddSubscriptions)
                 {
-                    if (AddTagSubscribed(tagKey, syncSubscription)) tagProperty = yGWutOvA6e[tagKey];
+                    if (AddTagSubscribed(tagKey, syncSubscription)) tagProperty = TagList[tagKey];
                 }
             }
             catch (Exception exception)

@@ -13,39 +13,39 @@ namespace Kernel.Tag
     {
         public static ITagProperty GetDynamicVectorSize(string name)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return null;
-            if (yGWutOvA6e == null)
+            if (TagList == null)
                 return null;
 
             TagKey key = null;
             ITagProperty prop = null;
             // The cache of size properties is shared across threads, so the lookup and the insert
             // run as one step under its lock. This keeps two callers from adding the same key.
-            lock (yGWutOvA6e)
+            lock (TagList)
             {
                 try
                 {
-                    string sizePropName = hGVJz3qZMs.GetSizePropertyName(name);
+                    string sizePropName = m_oTagClient.GetSizePropertyName(name);
                     key = new TagKey(sizePropName);
 
                     // An empty size property name means the tag has no dynamic size. In that case
                     // nothing is subscribed, and the result is null unless a cached entry exists
                     // for the key.
-                    if (!string.IsNullOrEmpty(key.Name) && !yGWutOvA6e.ContainsKey(key))
+                    if (!string.IsNullOrEmpty(key.Name) && !TagList.ContainsKey(key))
                     {
-                        prop = TagPropertyFactory(hGVJz3qZMs.SubscribeDynamicSize(name), key);
-                        yGWutOvA6e.Add(key, prop);
+                        prop = TagPropertyFactory(m_oTagClient.SubscribeDynamicSize(name), key);
+                        TagList.Add(key, prop);
 
                         // The property is registered for subscription only on the first request
                         // for this key. Later calls return the cached instance without subscribing
                         // again.
-                        hGVJz3qZMs.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
+                        m_oTagClient.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
                     }
                     else
                     {
-                        if (yGWutOvA6e.ContainsKey(key))
-                            prop = yGWutOvA6e[key];
+                        if (TagList.ContainsKey(key))
+                            prop = TagList[key];
                     }
 
                     key = null;
@@ -68,29 +68,29 @@ namespace Kernel.Tag
             List<ITagProperty> retorno = new List<ITagProperty>();
             // Unlike GetDynamicVectorSize, there is no null check here, so this throws if the
             // engine or the cache has not been set.
-            lock (yGWutOvA6e)
+            lock (TagList)
             {
-                string[] tagNames = hGVJz3qZMs.RetrieveDynamicTagsNames(retrieveDatatype);
+                string[] tagNames = m_oTagClient.RetrieveDynamicTagsNames(retrieveDatatype);
                 if (tagNames != null)
                 {
                     ITagProperty prop = null;
                     foreach (var name in tagNames)
                     {
-                        TagKey key = new TagKey(hGVJz3qZMs.GetSizePropertyName(name));
+                        TagKey key = new TagKey(m_oTagClient.GetSizePropertyName(name));
                         if (!string.IsNullOrEmpty(key.Name))
                         {
-                            if (!yGWutOvA6e.ContainsKey(key))
+                            if (!TagList.ContainsKey(key))
                             {
-                                prop = TagPropertyFactory(hGVJz3qZMs.SubscribeDynamicSize(name), key);
-                                yGWutOvA6e.Add(key, prop);
+                                prop = TagPropertyFactory(m_oTagClient.SubscribeDynamicSize(name), key);
+                                TagList.Add(key, prop);
 
-                                hGVJz3qZMs.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
+                                m_oTagClient.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
 
                                 retorno.Add(prop);
                             }
                             else if (returnSubscribedProps)
                             {
-                                retorno.Add(yGWutOvA6e[key]);
+                                retorno.Add(TagList[key]);
                             }
                         }
                     }
@@ -103,11 +103,11 @@ namespace Kernel.Tag
         public static List<ITagProperty> GetSubscribedDynamicVectorMembers(string dynamicVectorName)
         {
             List<ITagProperty> retorno = new List<ITagProperty>();
-            lock (yGWutOvA6e)
+            lock (TagList)
             {
                 // This is a substring match, not a prefix match. For "Vec" it also returns keys
                 // such as "MyVec.Size" or "A.Vec.X".
-                retorno = (from kvp in yGWutOvA6e
+                retorno = (from kvp in TagList
                           where kvp.Key.Name != null && kvp.Key.Name.Contains(dynamicVectorName + ".")
                           select kvp.Value).ToList();
             }
@@ -131,23 +131,23 @@ namespace Kernel.Tag
 
         public static string GetPropertyFromName(string tagName)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return "";
-            return TagKey.FormatTagName(hGVJz3qZMs.GetPropertyFromName(tagName));
+            return TagKey.FormatTagName(m_oTagClient.GetPropertyFromName(tagName));
         }
 
         public static string[] GetTagValues(string tagName, string members)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return new string[0];
-            return hGVJz3qZMs.GetTagValues(tagName, members);
+            return m_oTagClient.GetTagValues(tagName, members);
         }
 
         public static string[] GetTagMembers(string tagName)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return new string[0];
-            return hGVJz3qZMs.GetTagMembers(tagName);
+            return m_oTagClient.GetTagMembers(tagName);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Kernel.Tag
             // This calls GetTagValues before the null check. With no engine, it still gets an
             // empty member list and returns an empty dictionary.
             List<string> members = GetTagValues(tagName, "").ToList();
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return new Dictionary<TagKey, ITagProperty>();
             else
                 return (GetTagsProperties(members));
@@ -185,9 +185,9 @@ namespace Kernel.Tag
 
         public static int[] GetAlarmPropsIndex(string tagName, string prop)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return new int[0];
-            return hGVJz3qZMs.GetAlarmPropsIndex(tagName, prop);
+            return m_oTagClient.GetAlarmPropsIndex(tagName, prop);
         }
 
         /// <summary>
@@ -195,15 +195,15 @@ namespace Kernel.Tag
         /// </summary>
         public static string GetTagType(string tagName)
         {
-            if (hGVJz3qZMs == null)
+            if (m_oTagClient == null)
                 return "";
-            return hGVJz3qZMs.GetTagType(tagName);
+            return m_oTagClient.GetTagType(tagName);
         }
 
         public static void ChangeTagProperty(string propertyName, object value)
         {
-            if (hGVJz3qZMs != null)
-                hGVJz3qZMs.ChangeTagProperty(propertyName, value);
+            if (m_oTagClient != null)
+                m_oTagClient.ChangeTagProperty(propertyName, value);
         }
 
         /// <summary>
@@ -211,12 +211,12 @@ namespace Kernel.Tag
         /// </summary>
         public static void ChangeTagProperty(Dictionary<string, object> properties)
         {
-            hGVJz3qZMs.ChangeTagProperty(properties);
+            m_oTagClient.ChangeTagProperty(properties);
         }
 
         public static int AddTagToDynamicVector(string vectorName, Dictionary<string, object> properties, bool canPauseUnpause = true, bool canSaveManager = true)
         {
-            return hGVJz3qZMs.AddTagToDynamicVector(vectorName, properties, canPauseUnpause, canSaveManager);
+            return m_oTagClient.AddTagToDynamicVector(vectorName, properties, canPauseUnpause, canSaveManager);
         }
 
         public static void RemoveTagFromDynamicVector(string vectorName, int index, bool isRemovingTun, bool canPauseUnpause = true)
@@ -248,7 +248,7 @@ namespace Kernel.Tag
                 {
                     if (index < size)
                     {
-                        hGVJz3qZMs.RemoveTagFromDynamicVector(vectorName, index, isRemovingTun, canPauseUnpause);
+                        m_oTagClient.RemoveTagFromDynamicVector(vectorName, index, isRemovingTun, canPauseUnpause);
                     }
                     else
                     {
@@ -277,12 +277,12 @@ namespace Kernel.Tag
 
         public static int DynamicLength(string tagName)
         {
-            return hGVJz3qZMs.DynamicLength(tagName);
+            return m_oTagClient.DynamicLength(tagName);
         }
 
         public static int GetTagSize(string tagName, int dim)
         {
-            return hGVJz3qZMs.GetTagSize(tagName, dim);
+            return m_oTagClient.GetTagSize(tagName, dim);
         }
 
         public static void ClearDynamicVector(string vectorName, bool isRemovingTun, bool canPauseUnpause = true)
@@ -290,32 +290,32 @@ namespace Kernel.Tag
             // A vector with size zero or less is left alone and the engine is not called.
             if (GetTagSize(vectorName, 0) <= 0)
                 return;
-            hGVJz3qZMs.ClearDynamicVector(vectorName, isRemovingTun, canPauseUnpause);
+            m_oTagClient.ClearDynamicVector(vectorName, isRemovingTun, canPauseUnpause);
         }
 
         public static MultiTagViewerRowConfig[] GetMTVRowConfiguration(string dataSource, string[] columnsPaths)
         {
-            return hGVJz3qZMs.GetMTVRowConfiguration(dataSource, columnsPaths);
+            return m_oTagClient.GetMTVRowConfiguration(dataSource, columnsPaths);
         }
 
         public static string[] GetMTVColumnsFields(string dataSource, string[] columnsPaths)
         {
-            return hGVJz3qZMs.GetMTVColumnsFields(dataSource, columnsPaths);
+            return m_oTagClient.GetMTVColumnsFields(dataSource, columnsPaths);
         }
 
         public static List<TagPickerFeederItem> RetrieveFeederItems()
         {
-            return hGVJz3qZMs.RetrieveFeederItems();
+            return m_oTagClient.RetrieveFeederItems();
         }
 
         public static string GetFullTagName(string tagName)
         {
-            return hGVJz3qZMs.GetFullTagName(tagName);
+            return m_oTagClient.GetFullTagName(tagName);
         }
         public static string IsValidTag(string tagName, string type, bool adressesITag, bool acceptTagIndex, bool acceptsScreenTag,bool acceptsDynamicVector)
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.IsValidTag(tagName, type, adressesITag, acceptTagIndex, acceptsScreenTag,acceptsDynamicVector);
+            if (m_oTagClient != null)
+                return m_oTagClient.IsValidTag(tagName, type, adressesITag, acceptTagIndex, acceptsScreenTag,acceptsDynamicVector);
             // With no engine, the error text is returned in place of the validation result, so
             // callers must treat any non-success string as a failure.
             return ConfigSuite.Internationalization.StringTable.ViewerTagManager_EngineError;
@@ -323,9 +323,9 @@ namespace Kernel.Tag
 
         public static string[] GetChartCategoryTagNames(string tagName)
         {
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                return hGVJz3qZMs.GetChartCategoryTagNames(tagName);
+                return m_oTagClient.GetChartCategoryTagNames(tagName);
             }
             // With no engine, the returned array holds a single entry, the error message, not tag
             // names.
@@ -334,36 +334,36 @@ namespace Kernel.Tag
 
         public static string[] GetChartValuesName(string tagName, int chartType, string serieName)
         {
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                return hGVJz3qZMs.GetChartValuesName(tagName, chartType, serieName);
+                return m_oTagClient.GetChartValuesName(tagName, chartType, serieName);
             }
             return new string[] { ConfigSuite.Internationalization.StringTable.ViewerTagManager_EngineError };
         }
 
         public static string[] GetChartValuesName(string[] tagNames, int chartType, string serieName)
         {
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                return hGVJz3qZMs.GetChartValuesName(tagNames, chartType, serieName);
+                return m_oTagClient.GetChartValuesName(tagNames, chartType, serieName);
             }
             return new string[] { ConfigSuite.Internationalization.StringTable.ViewerTagManager_EngineError };
         }
 
         public static string GetManagerNameFromTagName(string tagName)
         {
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                return hGVJz3qZMs.GetManagerNameFromTagName(tagName);
+                return m_oTagClient.GetManagerNameFromTagName(tagName);
             }
             return ConfigSuite.Internationalization.StringTable.ViewerTagManager_EngineError;
         }
 
         public static int GetRowStructTypeFromTagName(string tagName)
         {
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                return hGVJz3qZMs.GetRowStructTypeFromTagName(tagName);
+                return m_oTagClient.GetRowStructTypeFromTagName(tagName);
             }
             // -1 signals that no engine is available.
             return -1;
@@ -371,22 +371,22 @@ namespace Kernel.Tag
 
         public static void StartStopTagSimulation(string tagName, bool startSimulation)
         {
-            if (hGVJz3qZMs != null)
-                hGVJz3qZMs.StartStopTagSimulation(tagName, startSimulation);
+            if (m_oTagClient != null)
+                m_oTagClient.StartStopTagSimulation(tagName, startSimulation);
         }
 
         public static void RemoveTagCommunication(string tagName)
         {
-            if (hGVJz3qZMs != null)
-                hGVJz3qZMs.RemoveTagCommunication(tagName);
+            if (m_oTagClient != null)
+                m_oTagClient.RemoveTagCommunication(tagName);
         }
 
         public static List<DataWatcherItem> LoadAllTagsDataWatcher(bool loadSystemTags, bool LoadAll, List<string> tagsToImport = null)
         {
             List<DataWatcherItem> ret = null;
-            if (hGVJz3qZMs != null)
+            if (m_oTagClient != null)
             {
-                ret = hGVJz3qZMs.LoadAllTagsDataWatcher(loadSystemTags, LoadAll, tagsToImport);
+                ret = m_oTagClient.LoadAllTagsDataWatcher(loadSystemTags, LoadAll, tagsToImport);
             }
             // Returns null, not an empty list, when there is no engine.
             return ret;

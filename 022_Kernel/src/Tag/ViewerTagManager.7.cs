@@ -14,11 +14,11 @@ public partial class ViewerTagManager
     {
         get
         {
-            return p14uHaUa5B;
+            return _currentUserName;
         }
         set
         {
-            p14uHaUa5B = value;
+            _currentUserName = value;
         }
     }
 
@@ -26,11 +26,11 @@ public partial class ViewerTagManager
     {
         get
         {
-            return QbtujTypO2;
+            return _currentUserProfileName;
         }
         set
         {
-            QbtujTypO2 = value;
+            _currentUserProfileName = value;
         }
     }
 
@@ -38,11 +38,11 @@ public partial class ViewerTagManager
     {
         get
         {
-            return Tvdu8Ar277;
+            return _lastActivatedTime;
         }
         set
         {
-            Tvdu8Ar277 = value;
+            _lastActivatedTime = value;
         }
     }
 
@@ -50,11 +50,11 @@ public partial class ViewerTagManager
     {
         get
         {
-            return w9Wu5x1UL8;
+            return _lastUserInteraction;
         }
         set
         {
-            w9Wu5x1UL8 = value;
+            _lastUserInteraction = value;
         }
     }
 
@@ -64,15 +64,15 @@ public partial class ViewerTagManager
     /// </summary>
     public static void UnsubscribeAll()
     {
-        if (yGWutOvA6e == null)
+        if (TagList == null)
         {
             return;
         }
-        using Dictionary<TagKey, ITagProperty>.Enumerator enumerator = yGWutOvA6e.GetEnumerator();
+        using Dictionary<TagKey, ITagProperty>.Enumerator enumerator = TagList.GetEnumerator();
         while (enumerator.MoveNext())
         {
             KeyValuePair<TagKey, ITagProperty> current = enumerator.Current;
-            hGVJz3qZMs.UnsubscribeProperty(current.Value);
+            m_oTagClient.UnsubscribeProperty(current.Value);
         }
     }
 
@@ -158,7 +158,7 @@ public partial class ViewerTagManager
         }
         try
         {
-            if (yGWutOvA6e == null)
+            if (TagList == null)
             {
                 return;
             }
@@ -167,103 +167,103 @@ public partial class ViewerTagManager
             if ("CurrentUser" == viewerTag)
             {
                 TagKey tagKey = new TagKey("CurrentUser".ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey))
+                if (TagList.ContainsKey(tagKey))
                 {
-                    yGWutOvA6e[tagKey].Value = value?.ToString() ?? "";
+                    TagList[tagKey].Value = value?.ToString() ?? "";
                     return;
                 }
                 // On the first call for a tag only the property is registered, and the value
                 // passed is not written. It shows only from the next call on.
                 ITagProperty tagProperty = GetTagProperty(tagKey, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey))
+                if (!TagList.ContainsKey(tagKey))
                 {
-                    yGWutOvA6e.Add(tagKey, tagProperty);
+                    TagList.Add(tagKey, tagProperty);
                 }
             }
             else if ("CurrentUserProfile" == viewerTag)
             {
                 TagKey tagKey2 = new TagKey("CurrentUserProfile".ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey2))
+                if (TagList.ContainsKey(tagKey2))
                 {
-                    yGWutOvA6e[tagKey2].Value = value?.ToString() ?? "";
+                    TagList[tagKey2].Value = value?.ToString() ?? "";
                     return;
                 }
                 ITagProperty tagProperty2 = GetTagProperty(tagKey2, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey2))
+                if (!TagList.ContainsKey(tagKey2))
                 {
-                    yGWutOvA6e.Add(tagKey2, tagProperty2);
+                    TagList.Add(tagKey2, tagProperty2);
                 }
             }
             else if ("UserActiveTime" == viewerTag)
             {
                 TagKey tagKey3 = new TagKey("UserActiveTime".ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey3) && yGWutOvA6e[tagKey3] != null)
+                if (TagList.ContainsKey(tagKey3) && TagList[tagKey3] != null)
                 {
                     // Only a boxed int is written. A long or any other type writes 0, so callers
                     // must cast to int as UpdateViewerTags does.
                     if (value != null && value is int)
                     {
-                        yGWutOvA6e[tagKey3].Value = (int)value;
+                        TagList[tagKey3].Value = (int)value;
                     }
                     else
                     {
-                        yGWutOvA6e[tagKey3].Value = 0;
+                        TagList[tagKey3].Value = 0;
                     }
                     return;
                 }
                 // An entry can be present but null here, and that is the only way to reach this
                 // line with the key present. It is removed so a fresh property can be added.
-                if (yGWutOvA6e.ContainsKey(tagKey3))
+                if (TagList.ContainsKey(tagKey3))
                 {
-                    yGWutOvA6e.Remove(tagKey3);
+                    TagList.Remove(tagKey3);
                 }
                 ITagProperty tagProperty3 = GetTagProperty(tagKey3, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey3))
+                if (!TagList.ContainsKey(tagKey3))
                 {
-                    yGWutOvA6e.Add(tagKey3, tagProperty3);
+                    TagList.Add(tagKey3, tagProperty3);
                 }
             }
             else if ("UserActivatedTime" == viewerTag)
             {
                 TagKey tagKey4 = new TagKey("UserActivatedTime".ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey4))
+                if (TagList.ContainsKey(tagKey4))
                 {
                     // The tag is set to DateTime.MinValue before the type check, so it ends at
                     // MinValue unless a positive long arrives. A long of zero or less also gives
                     // MinValue.
-                    yGWutOvA6e[tagKey4].Value = DateTime.MinValue;
+                    TagList[tagKey4].Value = DateTime.MinValue;
                     if (value != null && value is long)
                     {
-                        yGWutOvA6e[tagKey4].Value = (((long)value <= 0L) ? DateTime.MinValue : new DateTime(long.Parse(value.ToString())));
+                        TagList[tagKey4].Value = (((long)value <= 0L) ? DateTime.MinValue : new DateTime(long.Parse(value.ToString())));
                         return;
                     }
-                    yGWutOvA6e[tagKey4].Value = DateTime.MinValue;
+                    TagList[tagKey4].Value = DateTime.MinValue;
                     return;
                 }
                 ITagProperty tagProperty4 = GetTagProperty(tagKey4, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey4))
+                if (!TagList.ContainsKey(tagKey4))
                 {
-                    yGWutOvA6e.Add(tagKey4, tagProperty4);
+                    TagList.Add(tagKey4, tagProperty4);
                 }
             }
             else if ("InactiveTime" == viewerTag)
             {
                 TagKey tagKey6 = new TagKey("InactiveTime".ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey6))
+                if (TagList.ContainsKey(tagKey6))
                 {
                     // A non-long value, or having no logged-in user, writes 0 instead of a gap.
                     // UpdateViewerTags passes 0 as an int when there is no user, so that case
                     // lands here.
                     if (value == null || !(value is long) || string.IsNullOrEmpty(CurrentUserName))
                     {
-                        yGWutOvA6e[tagKey6].Value = 0;
+                        TagList[tagKey6].Value = 0;
                         return;
                     }
                     // Ticks older than now give elapsed seconds, e.g. ticks from 90 seconds ago
                     // give 90. A value of zero or less gives 0, and any fractional part is
                     // dropped.
                     long num = (((long)value > 0L) ? ((int)(DateTime.Now - new DateTime(long.Parse(value.ToString()))).TotalSeconds) : 0);
-                    object currentValue = yGWutOvA6e[tagKey6].Value;
+                    object currentValue = TagList[tagKey6].Value;
                     // When the stored value is still an int 0 and the new gap is over one second,
                     // LastUserInteraction is reset to now. The value written next is a long, so
                     // this only happens while an int 0 is in place.
@@ -271,41 +271,41 @@ public partial class ViewerTagManager
                     {
                         LastUserInteraction = DateTime.Now;
                     }
-                    yGWutOvA6e[tagKey6].Value = num;
+                    TagList[tagKey6].Value = num;
                     return;
                 }
                 ITagProperty tagProperty6 = GetTagProperty(tagKey6, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey6))
+                if (!TagList.ContainsKey(tagKey6))
                 {
-                    yGWutOvA6e.Add(tagKey6, tagProperty6);
+                    TagList.Add(tagKey6, tagProperty6);
                 }
             }
             else if ("ViewerIP" == viewerTag)
             {
                 TagKey tagKey7 = new TagKey(viewerTag.ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey7))
+                if (TagList.ContainsKey(tagKey7))
                 {
-                    yGWutOvA6e[tagKey7].Value = value?.ToString() ?? "";
+                    TagList[tagKey7].Value = value?.ToString() ?? "";
                     return;
                 }
                 ITagProperty tagProperty7 = GetTagProperty(tagKey7, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey7))
+                if (!TagList.ContainsKey(tagKey7))
                 {
-                    yGWutOvA6e.Add(tagKey7, tagProperty7);
+                    TagList.Add(tagKey7, tagProperty7);
                 }
             }
             else if ("ViewerMachineName" == viewerTag)
             {
                 TagKey tagKey8 = new TagKey(viewerTag.ToUpper());
-                if (yGWutOvA6e.ContainsKey(tagKey8))
+                if (TagList.ContainsKey(tagKey8))
                 {
-                    yGWutOvA6e[tagKey8].Value = value?.ToString() ?? "";
+                    TagList[tagKey8].Value = value?.ToString() ?? "";
                     return;
                 }
                 ITagProperty tagProperty8 = GetTagProperty(tagKey8, false);
-                if (!yGWutOvA6e.ContainsKey(tagKey8))
+                if (!TagList.ContainsKey(tagKey8))
                 {
-                    yGWutOvA6e.Add(tagKey8, tagProperty8);
+                    TagList.Add(tagKey8, tagProperty8);
                 }
             }
         }
@@ -316,9 +316,9 @@ public partial class ViewerTagManager
 
     public static string[] RetrieveAllTagsName(bool includeSystemTags = true)
     {
-        if (hGVJz3qZMs != null)
+        if (m_oTagClient != null)
         {
-            return hGVJz3qZMs.RetrieveAllTagsName(includeSystemTags);
+            return m_oTagClient.RetrieveAllTagsName(includeSystemTags);
         }
         // When the engine is missing, a one-element array holding the error text is returned
         // instead of tag names.

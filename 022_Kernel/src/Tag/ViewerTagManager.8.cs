@@ -16,16 +16,16 @@ namespace Kernel.Tag
             // When no engine is connected, this returns a one-element array holding the localized
             // engine error instead of throwing. Callers that list the result will show that text
             // as if it were a manager name.
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.RetrieveAllManagersNames();
+            if (m_oTagClient != null)
+                return m_oTagClient.RetrieveAllManagersNames();
             else
                 return new string[] { StringTable.ViewerTagManager_EngineError };
         }
 
         public static string[] RetrieveTagsNameByManager(string managerName, bool flatTags)
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.RetrieveTagsNameByManager(managerName, flatTags);
+            if (m_oTagClient != null)
+                return m_oTagClient.RetrieveTagsNameByManager(managerName, flatTags);
             else
                 return new string[] { StringTable.ViewerTagManager_EngineError };
         }
@@ -36,24 +36,24 @@ namespace Kernel.Tag
         /// </summary>
         public static Dictionary<string, string> RetrieveTagsNameTypeByManager(string managerName, bool flatTags)
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.RetrieveTagsNameTypeByManager(managerName, flatTags);
+            if (m_oTagClient != null)
+                return m_oTagClient.RetrieveTagsNameTypeByManager(managerName, flatTags);
             else
                 return new Dictionary<string, string>();
         }
 
         public static string[] GetManagers()
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.GetManagers();
+            if (m_oTagClient != null)
+                return m_oTagClient.GetManagers();
             else
                 return new string[] { StringTable.ViewerTagManager_EngineError };
         }
 
         public static string[] GetUDTs()
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.GetUDTs();
+            if (m_oTagClient != null)
+                return m_oTagClient.GetUDTs();
             else
                 return new string[] { StringTable.ViewerTagManager_EngineError };
         }
@@ -64,8 +64,8 @@ namespace Kernel.Tag
         /// </summary>
         public static bool IsManagerValid(string managerName)
         {
-            if (hGVJz3qZMs != null)
-                return hGVJz3qZMs.IsManagerValid(managerName);
+            if (m_oTagClient != null)
+                return m_oTagClient.IsManagerValid(managerName);
             // Reached only when the engine reference is null.
             return false;
         }
@@ -76,7 +76,7 @@ namespace Kernel.Tag
         /// </summary>
         public static void EnableLoLo(string tag, double limit)
         {
-            hGVJz3qZMs.EnableLoLo(tag, limit);
+            m_oTagClient.EnableLoLo(tag, limit);
         }
 
         /// <summary>
@@ -89,41 +89,41 @@ namespace Kernel.Tag
         {
             PrepareEvent(tag, "LoLo");
 
-            hGVJz3qZMs.EnableLoLo(tag, limit, message, priority);
+            m_oTagClient.EnableLoLo(tag, limit, message, priority);
         }
 
         public static void DisableLoLo(string tag)
         {
-            hGVJz3qZMs.DisableLoLo(tag);
+            m_oTagClient.DisableLoLo(tag);
         }
 
         public static void EnableLo(string tag, double limit)
         {
-            hGVJz3qZMs.EnableLo(tag, limit);
+            m_oTagClient.EnableLo(tag, limit);
         }
 
         public static void EnableLo(string tag, double limit, string message, int priority)
         {
             PrepareEvent(tag, "Lo");
 
-            hGVJz3qZMs.EnableLo(tag, limit, message, priority);
+            m_oTagClient.EnableLo(tag, limit, message, priority);
         }
 
         public static void DisableLo(string tag)
         {
-            hGVJz3qZMs.DisableLo(tag);
+            m_oTagClient.DisableLo(tag);
         }
 
         public static void EnableHi(string tag, double limit)
         {
-            hGVJz3qZMs.EnableHi(tag, limit);
+            m_oTagClient.EnableHi(tag, limit);
         }
 
         public static void EnableHi(string tag, double limit, string message, int priority)
         {
             PrepareEvent(tag, "Hi");
 
-            hGVJz3qZMs.EnableHi(tag, limit, message, priority);
+            m_oTagClient.EnableHi(tag, limit, message, priority);
         }
 
         /// <summary>
@@ -134,26 +134,26 @@ namespace Kernel.Tag
         {
             PrepareEvent(tag, "Hi");
 
-            hGVJz3qZMs.DisableHi(tag);
+            m_oTagClient.DisableHi(tag);
         }
 
         public static void EnableHiHi(string tag, double limit)
         {
-            hGVJz3qZMs.EnableHiHi(tag, limit);
+            m_oTagClient.EnableHiHi(tag, limit);
         }
 
         public static void EnableHiHi(string tag, double limit, string message, int priority)
         {
             PrepareEvent(tag, "HiHi");
 
-            hGVJz3qZMs.EnableHiHi(tag, limit, message, priority);
+            m_oTagClient.EnableHiHi(tag, limit, message, priority);
         }
 
         public static void DisableHiHi(string tag)
         {
             PrepareEvent(tag, "HiHi");
 
-            hGVJz3qZMs.DisableHiHi(tag);
+            m_oTagClient.DisableHiHi(tag);
         }
 
         /// <summary>
@@ -161,19 +161,19 @@ namespace Kernel.Tag
         /// </summary>
         public static void EnableDeviation(string tag, double variance, int timeToLevelUp)
         {
-            hGVJz3qZMs.EnableDeviation(tag, variance, timeToLevelUp);
+            m_oTagClient.EnableDeviation(tag, variance, timeToLevelUp);
         }
 
         public static void EnableDeviation(string tag, double variance, int timeToLevelUp, string message, int priority)
         {
             PrepareEvent(tag, "Deviation");
 
-            hGVJz3qZMs.EnableDeviation(tag, variance, timeToLevelUp, message, priority);
+            m_oTagClient.EnableDeviation(tag, variance, timeToLevelUp, message, priority);
         }
 
         public static void DisableDeviation(string tag)
         {
-            hGVJz3qZMs.DisableDeviation(tag);
+            m_oTagClient.DisableDeviation(tag);
         }
 
         /// <summary>
@@ -181,53 +181,53 @@ namespace Kernel.Tag
         /// </summary>
         public static void EnableWatchDog(string tag, int time)
         {
-            hGVJz3qZMs.EnableWatchDog(tag, time);
+            m_oTagClient.EnableWatchDog(tag, time);
         }
 
         public static void EnableWatchDog(string tag, int time, string message, int priority)
         {
             PrepareEvent(tag, "WatchDog");
 
-            hGVJz3qZMs.EnableWatchDog(tag, time, message, priority);
+            m_oTagClient.EnableWatchDog(tag, time, message, priority);
         }
 
         public static void DisableWatchDog(string tag)
         {
-            hGVJz3qZMs.DisableWatchDog(tag);
+            m_oTagClient.DisableWatchDog(tag);
         }
 
         public static void EnableFreeze(string tag, double deadband, int time)
         {
-            hGVJz3qZMs.EnableFreeze(tag, deadband, time);
+            m_oTagClient.EnableFreeze(tag, deadband, time);
         }
 
         public static void EnableFreeze(string tag, double deadband, int time, string message, int priority)
         {
             PrepareEvent(tag, "Freeze");
 
-            hGVJz3qZMs.EnableFreeze(tag, deadband, time, message, priority);
+            m_oTagClient.EnableFreeze(tag, deadband, time, message, priority);
         }
 
         public static void DisableFreeze(string tag)
         {
-            hGVJz3qZMs.DisableFreeze(tag);
+            m_oTagClient.DisableFreeze(tag);
         }
 
         public static void EnableBooleanTrue(string tag)
         {
-            hGVJz3qZMs.EnableBooleanTrue(tag);
+            m_oTagClient.EnableBooleanTrue(tag);
         }
 
         public static void EnableBooleanTrue(string tag, string message, int priority)
         {
             PrepareEvent(tag, "True");
 
-            hGVJz3qZMs.EnableBooleanTrue(tag, message, priority);
+            m_oTagClient.EnableBooleanTrue(tag, message, priority);
         }
 
         public static void DisableBooleanTrue(string tag)
         {
-            hGVJz3qZMs.DisableBooleanTrue(tag);
+            m_oTagClient.DisableBooleanTrue(tag);
         }
 
         /// <summary>
@@ -238,17 +238,17 @@ namespace Kernel.Tag
         {
             PrepareEvent(tag, "False");
 
-            hGVJz3qZMs.EnableBooleanFalse(tag);
+            m_oTagClient.EnableBooleanFalse(tag);
         }
 
         public static void EnableBooleanFalse(string tag, string message, int priority)
         {
-            hGVJz3qZMs.EnableBooleanFalse(tag, message, priority);
+            m_oTagClient.EnableBooleanFalse(tag, message, priority);
         }
 
         public static void DisableBooleanFalse(string tag)
         {
-            hGVJz3qZMs.DisableBooleanFalse(tag);
+            m_oTagClient.DisableBooleanFalse(tag);
         }
     }
 }

@@ -58,47 +58,47 @@ namespace Kernel.Tag
 		/// </summary>
 		public static List<string> GetAllAlarmedTags(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetAllAlarmedTags(startDate, types, state);
+			return m_oTagClient.GetAllAlarmedTags(startDate, types, state);
 		}
 
 		public static List<string> GetAllAcknowledgedTags(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetAllAcknowledgedTags(startDate, types, state);
+			return m_oTagClient.GetAllAcknowledgedTags(startDate, types, state);
 		}
 
 		public static List<string> GetAllNormalizedTags(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetAllNormalizedTags(startDate, types, state);
+			return m_oTagClient.GetAllNormalizedTags(startDate, types, state);
 		}
 
 		public static int GetAlarmedTagsNumber(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetAlarmedTagsNumber(startDate, types, state);
+			return m_oTagClient.GetAlarmedTagsNumber(startDate, types, state);
 		}
 
 		public static int GetAcknowledgedTagsNumber(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetAcknowledgedTagsNumber(startDate, types, state);
+			return m_oTagClient.GetAcknowledgedTagsNumber(startDate, types, state);
 		}
 
 		public static int GetNormalizedTagsNumber(DateTime? startDate, List<string> types, int state)
 		{
-			return hGVJz3qZMs.GetNormalizedTagsNumber(startDate, types, state);
+			return m_oTagClient.GetNormalizedTagsNumber(startDate, types, state);
 		}
 
 		public static string GetTagAlarmStatus(string tagName, string type)
 		{
-			return hGVJz3qZMs.GetTagAlarmStatus(tagName, type);
+			return m_oTagClient.GetTagAlarmStatus(tagName, type);
 		}
 
 		public static List<string> GetTagAlarmsByState(string tagName, int state)
 		{
-			return hGVJz3qZMs.GetTagAlarmsByState(tagName, state);
+			return m_oTagClient.GetTagAlarmsByState(tagName, state);
 		}
 
 		public static void Ack(string tagName, List<string> types)
 		{
-			hGVJz3qZMs.Ack(tagName, types);
+			m_oTagClient.Ack(tagName, types);
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace Kernel.Tag
 		/// </summary>
 		public static List<string> Filter(string tagName, Dictionary<string, List<string>> filters, bool satisfies, bool excludeMembers)
 		{
-			return hGVJz3qZMs.Filter(tagName, filters, satisfies, excludeMembers).ToList();
+			return m_oTagClient.Filter(tagName, filters, satisfies, excludeMembers).ToList();
 		}
 
 		/// <summary>
@@ -115,32 +115,32 @@ namespace Kernel.Tag
 		/// </summary>
 		public static List<string> GetTagsFromGroup(string groupName, bool showError = true)
 		{
-			return hGVJz3qZMs.GetTagsFromGroup(groupName, showError);
+			return m_oTagClient.GetTagsFromGroup(groupName, showError);
 		}
 
 		public static List<string> GetTagsFromGroupId(string groupId)
 		{
-			return hGVJz3qZMs.GetTagsFromGroupId(groupId);
+			return m_oTagClient.GetTagsFromGroupId(groupId);
 		}
 
 		public static List<Dictionary<string, string>> GetNotificationInfo(string groupName)
 		{
-			return hGVJz3qZMs.GetNotificationInfo(groupName);
+			return m_oTagClient.GetNotificationInfo(groupName);
 		}
 
 		public static Dictionary<string, string> GetNotificationInfo(string groupName, string notificationAlias)
 		{
-			return hGVJz3qZMs.GetNotificationInfo(groupName, notificationAlias);
+			return m_oTagClient.GetNotificationInfo(groupName, notificationAlias);
 		}
 
 		public static int CreateNotification(string groupName, string alias, Dictionary<string, string> properties)
 		{
-			return hGVJz3qZMs.CreateNotification(groupName, alias, properties);
+			return m_oTagClient.CreateNotification(groupName, alias, properties);
 		}
 
 		public static int DeleteNotification(string groupName, string alias)
 		{
-			return hGVJz3qZMs.DeleteNotification(groupName, alias);
+			return m_oTagClient.DeleteNotification(groupName, alias);
 		}
 
 		/// <summary>
@@ -157,29 +157,29 @@ namespace Kernel.Tag
 				case "Integer":
 					// The check and assignment are not locked, so two threads calling this
 					// together may each create a placeholder before one is kept.
-					if (cEDuInKU29 == null)
-						cEDuInKU29 = factory.Create(EnumTagType.Integer) as TagInteger;
-					return cEDuInKU29;
+					if (newIntegerTag == null)
+						newIntegerTag = factory.Create(EnumTagType.Integer) as TagInteger;
+					return newIntegerTag;
 
 				case "Boolean":
-					if (CXeuLxbTDK == null)
-						CXeuLxbTDK = factory.Create(EnumTagType.Boolean) as TagBool;
-					return CXeuLxbTDK;
+					if (newTag == null)
+						newTag = factory.Create(EnumTagType.Boolean) as TagBool;
+					return newTag;
 
 				case "DateTime":
-					if (mecu2J66ty == null)
-						mecu2J66ty = factory.Create(EnumTagType.DateTime) as TagDateTime;
-					return mecu2J66ty;
+					if (newDateTimeTag == null)
+						newDateTimeTag = factory.Create(EnumTagType.DateTime) as TagDateTime;
+					return newDateTimeTag;
 
 				case "Float":
-					if (cdCupk8B0q == null)
-						cdCupk8B0q = factory.Create(EnumTagType.Float) as TagFloat;
-					return cdCupk8B0q;
+					if (newFloatTag == null)
+						newFloatTag = factory.Create(EnumTagType.Float) as TagFloat;
+					return newFloatTag;
 
 				case "String":
-					if (atgulNwKYF == null)
-						atgulNwKYF = factory.Create(EnumTagType.String) as TagString;
-					return atgulNwKYF;
+					if (newStringTag == null)
+						newStringTag = factory.Create(EnumTagType.String) as TagString;
+					return newStringTag;
 			}
 
 			// Unknown or null type names fall through to a new untyped tag, which is never cached
@@ -191,17 +191,17 @@ namespace Kernel.Tag
 		{
 			// When the service field is null this returns false rather than throwing, so false can
 			// mean either no service or a refused creation.
-			return hGVJz3qZMs != null && hGVJz3qZMs.Create(docName);
+			return m_oTagClient != null && m_oTagClient.Create(docName);
 		}
 
 		public static bool CreateTag(string docName, string tagName, string type)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.CreateTag(docName, tagName, type);
+			return m_oTagClient != null && m_oTagClient.CreateTag(docName, tagName, type);
 		}
 
 		public static bool CreateArray(string docName, string tagName, string type, int dim1, int dim2, int dim3)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.CreateArray(docName, tagName, type, dim1, dim2, dim3);
+			return m_oTagClient != null && m_oTagClient.CreateArray(docName, tagName, type, dim1, dim2, dim3);
 		}
 
 		/// <summary>
@@ -210,103 +210,103 @@ namespace Kernel.Tag
 		/// </summary>
 		public static int CopyDataTypes(string tagToCopy, string tagToPaste, bool CopyAllProperties) 
 		{
-			return hGVJz3qZMs.CopyDataTypes(tagToCopy, tagToPaste, CopyAllProperties)
+			return m_oTagClient.CopyDataTypes(tagToCopy, tagToPaste, CopyAllProperties)
 			;
 		}
 
 		public static bool CreateDynamicTag(string docName, string tagName, string type)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.CreateDynamicTag(docName, tagName, type);
+			return m_oTagClient != null && m_oTagClient.CreateDynamicTag(docName, tagName, type);
 		}
 
 		public static bool DeleteTag(string tagName)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.DeleteTag(tagName);
+			return m_oTagClient != null && m_oTagClient.DeleteTag(tagName);
 		}
 
 		public static List<string> GetCommunicationInfo(string tagName)
 		{
 			// Returning an empty list when the service field is null lets callers iterate without
 			// a null check, but an empty result cannot be told apart from a tag with no settings.
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetCommunicationInfo(tagName);
+			return m_oTagClient.GetCommunicationInfo(tagName);
 		}
 
 		public static List<string> GetSimulationInfo(string tagName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetSimulationInfo(tagName);
+			return m_oTagClient.GetSimulationInfo(tagName);
 		}
 
 		public static List<string> GetHistoryInfo(string tagName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetHistoryInfo(tagName);
+			return m_oTagClient.GetHistoryInfo(tagName);
 		}
 
 		public static List<string> GetAlarmHistoryInfo(string tagName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetAlarmHistoryInfo(tagName);
+			return m_oTagClient.GetAlarmHistoryInfo(tagName);
 		}
 
 		public static List<string> GetAlarmInfo(string tagName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetAlarmInfo(tagName);
+			return m_oTagClient.GetAlarmInfo(tagName);
 		}
 
 		public static List<string> GetTriggersInfo(string tagName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetTriggersInfo(tagName);
+			return m_oTagClient.GetTriggersInfo(tagName);
 		}
 
 		public static List<string> GetListOfTags(string docName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return new List<string>();
 
-			return hGVJz3qZMs.GetListOfTags(docName);
+			return m_oTagClient.GetListOfTags(docName);
 		}
 
 		public static bool CreateTagsGroup(string groupName)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.CreateTagsGroup(groupName);
+			return m_oTagClient != null && m_oTagClient.CreateTagsGroup(groupName);
 		}
 
 		public static bool DeleteTagsGroup(string groupName)
 		{
-			return hGVJz3qZMs != null && hGVJz3qZMs.DeleteTagsGroup(groupName);
+			return m_oTagClient != null && m_oTagClient.DeleteTagsGroup(groupName);
 		}
 
 		public static bool AddTagsToGroup(string groupName, List<string> tagsName)
 		{
 			// With no service this reports failure without touching the list of tag names.
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return false;
 
-			return hGVJz3qZMs.AddTagsToGroup(groupName, tagsName);
+			return m_oTagClient.AddTagsToGroup(groupName, tagsName);
 		}
 
 		public static bool RemoveTagsFromGroup(string groupName, List<string> tagsName)
 		{
-			if (hGVJz3qZMs == null)
+			if (m_oTagClient == null)
 				return false;
 
-			return hGVJz3qZMs.RemoveTagsFromGroup(groupName, tagsName);
+			return m_oTagClient.RemoveTagsFromGroup(groupName, tagsName);
 		}
 	}
 }

@@ -11,22 +11,22 @@ namespace Kernel.Tag
     {
         public static List<string> GetAlarmConfig(string docName)
         {
-            return hGVJz3qZMs?.GetAlarmConfig(docName);
+            return m_oTagClient?.GetAlarmConfig(docName);
         }
 
         public static bool SetAlarmConfig(string docName, int saveType, string connItem)
         {
-            return hGVJz3qZMs != null && hGVJz3qZMs.SetAlarmConfig(docName, saveType, connItem);
+            return m_oTagClient != null && m_oTagClient.SetAlarmConfig(docName, saveType, connItem);
         }
 
         public static List<string> GetSaveHist(string tagName)
         {
-            return hGVJz3qZMs?.GetSaveHist(tagName);
+            return m_oTagClient?.GetSaveHist(tagName);
         }
 
         public static bool SetSaveHist(string tagName, bool saveAlarmHist, int daysToKeep)
         {
-            return hGVJz3qZMs != null && hGVJz3qZMs.SetSaveHist(tagName, saveAlarmHist, daysToKeep);
+            return m_oTagClient != null && m_oTagClient.SetSaveHist(tagName, saveAlarmHist, daysToKeep);
         }
     }
 }

@@ -19,10 +19,10 @@ namespace Kernel.DataBaseHelper {
         /// <summary>
         /// Returns true as soon as a probe query against the table succeeds, and false on any
         /// exception, so a missing table, a connection error or bad SQL all read as "does not
-        /// exist". Names that probed successfully are cached in iemlLgMVmN and never probed again.
+        /// exist". Names that probed successfully are cached in _tablesCreated and never probed again.
         /// </summary>
         public bool CheckTableExists(string tableName) {
-            if (iemlLgMVmN.Contains(tableName)) {
+            if (_tablesCreated.Contains(tableName)) {
                 return true;
             }
 
@@ -31,7 +31,7 @@ namespace Kernel.DataBaseHelper {
             try {
                 // Blocks until IsConnected() reports true, re-checking once per second with no
                 // timeout, so an unreachable database keeps the caller here indefinitely.
-                ConnectToDatabase(hlOlj83Nch, lcsl86fOqp);
+                ConnectToDatabase(_connectionString, _storagePath);
 
                 while (!IsConnected) {
                     System.Threading.Thread.Sleep(1000);
@@ -40,8 +40,8 @@ namespace Kernel.DataBaseHelper {
                 // Commands on the shared connection are serialized by locking on its
                 // ConnectionString instance, and every method in this class takes the same lock
                 // object.
-                lock (g16lJhuQBq.ConnectionString) {
-                    IDbCommand command = g16lJhuQBq.CreateCommand();
+                lock (_dbConnection.ConnectionString) {
+                    IDbCommand command = _dbConnection.CreateCommand();
                     // tableName is spliced into the SQL text rather than bound, so it must already
                     // be a valid identifier for the target database.
                     command.CommandText = string.Format("SELECT COUNT(*) FROM {0}", tableName);
@@ -49,7 +49,7 @@ namespace Kernel.DataBaseHelper {
                     // read.
                     command.ExecuteNonQuery();
                     command.Dispose();
-                    iemlLgMVmN.Add(tableName);
+                    _tablesCreated.Add(tableName);
                 }
                 c = true;
             } catch {
@@ -88,14 +88,14 @@ namespace Kernel.DataBaseHelper {
                 if (IsOracle) {
                     return "VARCHAR2(1000)";
                 }
-                if (lcsl86fOqp == "System.Data.SqlClient") {
+                if (_storagePath == "System.Data.SqlClient") {
                     return "VARCHAR(MAX)";
                 }
-                if (lcsl86fOqp == "System.Data.Odbc" || lcsl86fOqp == "MySQL") {
+                if (_storagePath == "System.Data.Odbc" || _storagePath == "MySQL") {
                     return "TEXT";
                 }
             } else if (c == "DECIMAL") {
-                if (lcsl86fOqp == "System.Data.Odbc" || lcsl86fOqp == "MySQL") {
+                if (_storagePath == "System.Data.Odbc" || _storagePath == "MySQL") {
                     return "DECIMAL(20,0)";
                 }
             }
@@ -112,8 +112,8 @@ namespace Kernel.DataBaseHelper {
 
 
             try {
-                lock (g16lJhuQBq.ConnectionString) {
-                    IDbCommand command = g16lJhuQBq.CreateCommand();
+                lock (_dbConnection.ConnectionString) {
+                    IDbCommand command = _dbConnection.CreateCommand();
                     // Column names are double-quoted, which keeps their case on databases that
                     // honour ANSI quoting.
                     string o = string.Join(", ", item.Select(GetColumnDefinitionKeyType));
@@ -140,22 +140,22 @@ namespace Kernel.DataBaseHelper {
         public int CreateTable(string tableName, DataBaseItems pk, string fk, List<DataBaseItems> items0) {
             int result = -1;
             try {
-                if (g16lJhuQBq == null) {
+                if (_dbConnection == null) {
                     return result;
                 }
-                lock (g16lJhuQBq.ConnectionString) {
+                lock (_dbConnection.ConnectionString) {
                     IDbCommand command = null;
                     string identityClause = "";
                     string sequenceTrigger = "";
                     string pkType = pk.ColumnType;
 
                     if (pk.IsIdentity) {
-                        if (lcsl86fOqp == "PostgresSQL") {
+                        if (_storagePath == "PostgresSQL") {
                             identityClause = "GENERATED ALWAYS AS IDENTITY";
-                        } else if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client") {
+                        } else if (_storagePath == "Oracle.ManagedDataAccess.Client") {
                             identityClause = "";
                             string sequenceCommand = $"CREATE SEQUENCE {tableName}_seq START WITH 1 INCREMENT BY 1 NOCACHE";
-                            command = g16lJhuQBq.CreateCommand();
+                            command = _dbConnection.CreateCommand();
                             command.CommandText = sequenceCommand;
                             result = command.ExecuteNonQuery();
                             command.Dispose();
@@ -169,9 +169,9 @@ namespace Kernel.DataBaseHelper {
                                             FROM dual;
                                         END IF;
                                     END;";
-                        } else if (lcsl86fOqp == "MySQL" || IsOdbcMySql()) {
+                        } else if (_storagePath == "MySQL" || IsOdbcMySql()) {
                             identityClause = "AUTO_INCREMENT";
-                        } else if (lcsl86fOqp == "System.Data.Odbc") {
+                        } else if (_storagePath == "System.Data.Odbc") {
                             identityClause = "AUTOINCREMENT";
                         } else {
                             identityClause = "IDENTITY(1,1)";
@@ -179,16 +179,16 @@ namespace Kernel.DataBaseHelper {
                     } else {
                         // VARCHAR keys are capped at 255 on these providers because an unbounded
                         // text type cannot serve as a key there.
-                        if (lcsl86fOqp == "System.Data.SqlClient" || lcsl86fOqp == "System.Data.Odbc" || lcsl86fOqp == "MySQL") {
+                        if (_storagePath == "System.Data.SqlClient" || _storagePath == "System.Data.Odbc" || _storagePath == "MySQL") {
                             if (pkType == "VARCHAR") {
                                 pkType = "VARCHAR(255)";
                             }
-                        } else if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client" && pkType == "VARCHAR") {
+                        } else if (_storagePath == "Oracle.ManagedDataAccess.Client" && pkType == "VARCHAR") {
                             pkType = "VARCHAR2(255)";
                         }
                     }
 
-                    command = g16lJhuQBq.CreateCommand();
+                    command = _dbConnection.CreateCommand();
                     string commandText = $"CREATE TABLE {tableName} ({pk.ColumnName} {pkType} PRIMARY KEY {identityClause}";
 
                     foreach (DataBaseItems item in items0) {
@@ -206,7 +206,7 @@ namespace Kernel.DataBaseHelper {
                         }
                         string columnType = item.ColumnType;
                         if (item.ColumnType == "DECIMAL") {
-                            if (lcsl86fOqp == "System.Data.Odbc" || lcsl86fOqp == "MySQL") {
+                            if (_storagePath == "System.Data.Odbc" || _storagePath == "MySQL") {
                                 columnType = "DECIMAL(20,0)";
                             }
                         }
@@ -214,17 +214,17 @@ namespace Kernel.DataBaseHelper {
                         // VARCHAR(255), not TEXT, so the two CreateTable overloads produce
                         // different schemas.
                         if (item.ColumnType == "VARCHAR") {
-                            if (lcsl86fOqp == "System.Data.SqlClient" || lcsl86fOqp == "MySQL" || IsOdbcMySql()) {
+                            if (_storagePath == "System.Data.SqlClient" || _storagePath == "MySQL" || IsOdbcMySql()) {
                                 columnType = "VARCHAR(255)";
-                            } else if (lcsl86fOqp == "System.Data.Odbc") {
+                            } else if (_storagePath == "System.Data.Odbc") {
                                 columnType = "VARCHAR(1000)";
-                            } else if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client") {
+                            } else if (_storagePath == "Oracle.ManagedDataAccess.Client") {
                                 columnType = "VARCHAR2(1000)";
                             }
                         } else if (item.ColumnType == "Boolean") {
-                            if (lcsl86fOqp == "System.Data.SqlClient") {
+                            if (_storagePath == "System.Data.SqlClient") {
                                 columnType = "BIT";
-                            } else if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client") {
+                            } else if (_storagePath == "Oracle.ManagedDataAccess.Client") {
                                 columnType = "NUMBER(1)";
                             }
                         }
@@ -239,7 +239,7 @@ namespace Kernel.DataBaseHelper {
                     // The trigger is created only after the table exists, because it references
                     // that table.
                     if (!string.IsNullOrEmpty(sequenceTrigger)) {
-                        command = g16lJhuQBq.CreateCommand();
+                        command = _dbConnection.CreateCommand();
                         command.CommandText = sequenceTrigger;
                         result = command.ExecuteNonQuery();
                         command.Dispose();
@@ -258,14 +258,14 @@ namespace Kernel.DataBaseHelper {
         public int UpdateGoals(string tableGoals, string id, string name) {
             int result = -1;
             try {
-                ConnectToDatabase(hlOlj83Nch, lcsl86fOqp);
+                ConnectToDatabase(_connectionString, _storagePath);
                 while (!IsConnected) {
                     System.Threading.Thread.Sleep(1000);
                 }
 
-                if (g16lJhuQBq != null) {
-                    lock (g16lJhuQBq.ConnectionString) {
-                        IDbCommand command = g16lJhuQBq.CreateCommand();
+                if (_dbConnection != null) {
+                    lock (_dbConnection.ConnectionString) {
+                        IDbCommand command = _dbConnection.CreateCommand();
                         string commandText = $"UPDATE {tableGoals} SET Name = {GetParameterPlaceholder("name")} WHERE Id = {GetParameterPlaceholder("id")}";
 
                         // Parameters are added in name-then-id order, while the SQL lists name
@@ -304,10 +304,10 @@ namespace Kernel.DataBaseHelper {
             string sqlLockObject = "";
 
             try {
-                if (g16lJhuQBq != null) {
-                    sqlLockObject = g16lJhuQBq.ConnectionString;
+                if (_dbConnection != null) {
+                    sqlLockObject = _dbConnection.ConnectionString;
                     lock (sqlLockObject) {
-                        IDbCommand command = g16lJhuQBq.CreateCommand();
+                        IDbCommand command = _dbConnection.CreateCommand();
                         string commandText = $"INSERT INTO {table} (id, name) VALUES ({GetParameterPlaceholder("id")}, {GetParameterPlaceholder("name")})";
 
                         IDbDataParameter idParam = command.CreateParameter();

@@ -21,24 +21,24 @@ namespace Kernel.DataBaseHelper
 
         /// <summary>
         /// Returns default(DateTime) when there is no connection, the table is empty or the read
-        /// fails; the error goes to dTxIOT75t2.
+        /// fails; the error goes to LogException.
         /// </summary>
         public DateTime ReadFirstAlarmDate(string tableName)
         {
             var firstDate = default(DateTime);
 
-            if (g16lJhuQBq != null)
+            if (_dbConnection != null)
             {
                 // The lock is taken on the connection string object, so reads through this
                 // connection run one at a time.
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
                     IDbCommand command = null;
                     IDataReader dataReader = null;
 
                     try
                     {
-                        command = g16lJhuQBq.CreateCommand();
+                        command = _dbConnection.CreateCommand();
                         var query = "";
                         long tsValue;
                         var decimalValue = 0.00m;
@@ -48,13 +48,13 @@ namespace Kernel.DataBaseHelper
                         // instead.
                         query = string.Format("SELECT TOP 1 ts FROM {0} ORDER BY ts", tableName);
 
-                        if ((lcsl86fOqp == "MySQL") || (lcsl86fOqp == "System.Data.Odbc"))
+                        if ((_storagePath == "MySQL") || (_storagePath == "System.Data.Odbc"))
                             query = string.Format("SELECT ts FROM {0} ORDER BY ts limit 1;", tableName);
 
-                        if (lcsl86fOqp == "PostgresSQL")
+                        if (_storagePath == "PostgresSQL")
                             query = string.Format("SELECT ts FROM {0} ORDER BY ts limit 1;", tableName);
 
-                        if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+                        if (_storagePath == "Oracle.ManagedDataAccess.Client")
                             query = string.Format("SELECT ts FROM {0} WHERE rownum = 1 ORDER BY ts", tableName);
 
                         command.CommandText = query;
@@ -77,7 +77,7 @@ namespace Kernel.DataBaseHelper
                     }
                     catch (Exception e)
                     {
-                        dTxIOT75t2(e);
+                        LogException(e);
                     }
                     finally
                     {
@@ -106,11 +106,11 @@ namespace Kernel.DataBaseHelper
         /// <returns>First alarm date</returns>
         public DateTime GetFirstAlarmDate(string tableName)
         {
-            // Keeps retrying the connection every second until tb6lw5NRU7 reports success, and it
+            // Keeps retrying the connection every second until IsConnected reports success, and it
             // never returns while the database stays unreachable.
-            while (tb6lw5NRU7() == false)
+            while (IsConnected == false)
             {
-                TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
+                TryConnect(_connectionString, _storagePath);
                 Thread.Sleep(1000);
             }
 
@@ -125,15 +125,15 @@ namespace Kernel.DataBaseHelper
         {
             var list = new List<object[]>();
 
-            if (g16lJhuQBq != null)
+            if (_dbConnection != null)
             {
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
                     IDbCommand command = null;
                     IDataReader dataReader = null;
                     try
                     {
-                        command = g16lJhuQBq.CreateCommand();
+                        command = _dbConnection.CreateCommand();
                         var commandText = string.Format("SELECT * FROM {0}", tableName);
                         
 
@@ -145,7 +145,7 @@ namespace Kernel.DataBaseHelper
 
                             if (start.HasValue)
                             {
-                                var startVar = O7FI4S4mmi("startDate");
+                                var startVar = GetTableColumnPrefix("startDate");
                                 commandText += "ts >= " + startVar;
                                 var startParam = command.CreateParameter();
                                 startParam.DbType = DbType.Decimal;
@@ -161,7 +161,7 @@ namespace Kernel.DataBaseHelper
                                 if (start.HasValue)
                                     commandText += " and ";
 
-                                var endVar = O7FI4S4mmi("endDate");
+                                var endVar = GetTableColumnPrefix("endDate");
                                 commandText += "ts <= " + endVar;
                                 var endParam = command.CreateParameter();
                                 endParam.DbType = DbType.Decimal;
@@ -221,7 +221,7 @@ namespace Kernel.DataBaseHelper
                     }
                     catch (Exception e)
                     {
-                        dTxIOT75t2(e);
+                        LogException(e);
                     }
                     finally
                     {
@@ -258,16 +258,16 @@ namespace Kernel.DataBaseHelper
         {
             var val = new List<object[]>();
 
-            if (g16lJhuQBq != null)
+            if (_dbConnection != null)
             {
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
                     IDbCommand command = null;
                     IDataReader dataReader = null;
 
                     try
                     {
-                        command = g16lJhuQBq.CreateCommand();
+                        command = _dbConnection.CreateCommand();
                         var query = "";
 
                         // LIMIT FIELD ON TSAlarms.DataLogs
@@ -288,7 +288,7 @@ namespace Kernel.DataBaseHelper
 
                             if (start.HasValue)
                             {
-                                var startVar = O7FI4S4mmi("startDate");
+                                var startVar = GetTableColumnPrefix("startDate");
                                 query += "ts >= " + startVar;
                                 var param = command.CreateParameter();
                                 // Outside Access the ticks are sent as a string parameter; the
@@ -310,7 +310,7 @@ namespace Kernel.DataBaseHelper
                                 if (start.HasValue)
                                     query += " AND ";
 
-                                var endVar = O7FI4S4mmi("endDate");
+                                var endVar = GetTableColumnPrefix("endDate");
                                 query += "ts <= " + endVar;
                                 var param = command.CreateParameter();
                                 param.DbType = isMicrosoftAccess ? DbType.Decimal : DbType.Int64;
@@ -373,8 +373,8 @@ namespace Kernel.DataBaseHelper
                                 if (count > 0)
                                     query += "OR";
 
-                                var tagNameVar = O7FI4S4mmi("tagname" + count);
-                                var typeVar = O7FI4S4mmi("type" + count);
+                                var tagNameVar = GetTableColumnPrefix("tagname" + count);
+                                var typeVar = GetTableColumnPrefix("type" + count);
 
                                 // Tag names are compared in upper case on both sides, so matching
                                 // ignores case. Access uses UCase instead of UPPER.

@@ -15,7 +15,7 @@ namespace Kernel.DataBaseHelper
         /// <summary>
         /// Deletes rows whose ts is below timestamp, limited to rows with a matching tagname when
         /// tag is non-empty. Returns the number of rows affected, or -1 when the connection is
-        /// unavailable or the delete throws; the exception is passed to dTxIOT75t2 rather than
+        /// unavailable or the delete throws; the exception is passed to LogException rather than
         /// raised.
         /// </summary>
         public int RemoveItemByTimestamp(string tableName, long timestamp, string tag = null)
@@ -23,20 +23,20 @@ namespace Kernel.DataBaseHelper
             var result = -1;
             try
             {
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
                     // Tries to reconnect once before giving up and returning -1.
-                    if (!tb6lw5NRU7())
+                    if (!IsConnected)
                     {
-                        TLqI70Pnn3(hlOlj83Nch,
-                                   lcsl86fOqp);
-                        if (!tb6lw5NRU7())
+                        TryConnect(_connectionString,
+                                   _storagePath);
+                        if (!IsConnected)
                         {
                             return result;
                         }
                     }
 
-                    using (var command = g16lJhuQBq.CreateCommand())
+                    using (var command = _dbConnection.CreateCommand())
                     {
                         if (string.IsNullOrEmpty(tag))
                         {
@@ -46,7 +46,7 @@ namespace Kernel.DataBaseHelper
                         }
                         else
                         {
-                            var tagParameterName = O7FI4S4mmi("tagname");
+                            var tagParameterName = GetTableColumnPrefix("tagname");
                             command.CommandText =
                                 $"DELETE FROM {tableName} WHERE ts < {timestamp} AND tagname = {tagParameterName}";
                             var tagParameter = command.CreateParameter();
@@ -62,7 +62,7 @@ namespace Kernel.DataBaseHelper
             }
             catch (Exception ex)
             {
-                dTxIOT75t2(
+                LogException(
                            ex
                           );
             }
@@ -173,12 +173,12 @@ namespace Kernel.DataBaseHelper
                 // "MySQL" providers instead of being parsed into a decimal.
                 if (dbType == DbType.Decimal)
                 {
-                    if (lcsl86fOqp == "System.Data.Odbc")
+                    if (_storagePath == "System.Data.Odbc")
                     {
                         return columnValue;
                     }
 
-                    if (lcsl86fOqp == "MySQL")
+                    if (_storagePath == "MySQL")
                     {
                         return columnValue;
                     }
@@ -213,7 +213,7 @@ namespace Kernel.DataBaseHelper
                 }
                 catch
                 {
-                    zdsISBJqOs(string.Format(message, attempt),
+                    LogMessage(string.Format(message, attempt),
                                ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.warning,
                                RuntimeSource.System);
                     if (attempt == 3)
@@ -237,14 +237,14 @@ namespace Kernel.DataBaseHelper
         public int InsertItem(string tableName, List<DataBaseItems> item)
         {
             var result = -1;
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 return result;
             }
 
             try
             {
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
                     // Access column names are wrapped in brackets. On Oracle, names are
                     // upper-cased and COMMENT becomes COMMENTARY, and the same rename is applied
@@ -266,15 +266,15 @@ namespace Kernel.DataBaseHelper
                                              ", ", columnNames);
                     var parameterNames =
                         IsOracle
-                            ? item.Select(sr7lUJYpNe)
-                            : item.Select(TFflNm2OTC);
-                    var idParameterName = O7FI4S4mmi(
+                            ? item.Select(GetTableColumnPrefix)
+                            : item.Select(GetParamPrefix);
+                    var idParameterName = GetTableColumnPrefix(
                                            "id");
                     var parameterList = string.Join(
                                              ", ", parameterNames);
                     var commandText =
                         $"INSERT INTO {tableName} (id, {columnList}) VALUES ({idParameterName}, {parameterList})";
-                    using (var command = g16lJhuQBq.CreateCommand())
+                    using (var command = _dbConnection.CreateCommand())
                     {
                         command.CommandText = commandText;
                         var maxId =
@@ -300,15 +300,15 @@ namespace Kernel.DataBaseHelper
                             // The DbType is left unset only for a Decimal column when the provider
                             // is "System.Data.Odbc"; every other case, including "MySQL", sets it,
                             // since the first test already holds for any provider other than Odbc.
-                            if (lcsl86fOqp !=
-                                "System.Data.Odbc" || ((lcsl86fOqp ==
-                                                                "System.Data.Odbc" || lcsl86fOqp == "MySQL") && dataBaseItem.DbType !=
+                            if (_storagePath !=
+                                "System.Data.Odbc" || ((_storagePath ==
+                                                                "System.Data.Odbc" || _storagePath == "MySQL") && dataBaseItem.DbType !=
                                                                DbType.Decimal))
                             {
                                 parameter.DbType = dataBaseItem.DbType;
                             }
 
-                            parameter.ParameterName = O7FI4S4mmi(columnName);
+                            parameter.ParameterName = GetTableColumnPrefix(columnName);
                             parameter.Value = ConvertParameterValue(
                                                          dataBaseItem.DbType, dataBaseItem.ColumnValue);
                             command.Parameters.Add(parameter);
@@ -321,7 +321,7 @@ namespace Kernel.DataBaseHelper
             }
             catch (Exception ex)
             {
-                zdsISBJqOs(
+                LogMessage(
                     "Error on InsertItem: " +
                     ex.Message, ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.err,
                     RuntimeSource.Database);
@@ -338,7 +338,7 @@ namespace Kernel.DataBaseHelper
         public int InsertItems(string tableName, List<List<DataBaseItems>> items, int splitAmount = 149)
         {
             var result = -1;
-            if (!tb6lw5NRU7() || items.Count == 0)
+            if (!IsConnected || items.Count == 0)
             {
                 return result;
             }
@@ -381,9 +381,9 @@ namespace Kernel.DataBaseHelper
 
             try
             {
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
-                    using (var command = g16lJhuQBq.CreateCommand())
+                    using (var command = _dbConnection.CreateCommand())
                     {
                         // The column list is taken from the first row only, so every row must have
                         // the same columns in the same order.
@@ -412,13 +412,13 @@ namespace Kernel.DataBaseHelper
                             // "value0" and "value1".
                             var parameterNames =
                                 row.Select(
-                                              column => O7FI4S4mmi(column.ColumnName) +
+                                              column => GetTableColumnPrefix(column.ColumnName) +
                                                              rowIndex);
                             var parameterList =
                                 string.Join(
                                             ", ", parameterNames);
 
-                            var idParameterName = O7FI4S4mmi($"id{rowIndex}");
+                            var idParameterName = GetTableColumnPrefix($"id{rowIndex}");
                             commandBuilder.AppendLine($"({idParameterName}, {parameterList}), ");
                             var idParameter = command.CreateParameter();
                             idParameter.ParameterName = idParameterName;
@@ -433,9 +433,9 @@ namespace Kernel.DataBaseHelper
                                 // "System.Data.Odbc" and the column is Decimal; for every other
                                 // provider, "MySQL" included, it is always set, because the first
                                 // test is already true.
-                                if (lcsl86fOqp !=
-                                    "System.Data.Odbc" || ((lcsl86fOqp ==
-                                                                    "System.Data.Odbc" || lcsl86fOqp == "MySQL") &&
+                                if (_storagePath !=
+                                    "System.Data.Odbc" || ((_storagePath ==
+                                                                    "System.Data.Odbc" || _storagePath == "MySQL") &&
                                                                    dataBaseItem.DbType !=
                                                                    DbType.Decimal))
                                     // No DbType.Decimal on Odbc. Dbtype may cause exception because wrong value conversion
@@ -443,7 +443,7 @@ namespace Kernel.DataBaseHelper
                                     parameter.DbType = dataBaseItem.DbType;
                                 }
 
-                                parameter.ParameterName = O7FI4S4mmi(dataBaseItem.ColumnName) + rowIndex;
+                                parameter.ParameterName = GetTableColumnPrefix(dataBaseItem.ColumnName) + rowIndex;
                                 parameter.Value = ConvertParameterValue(
                                                           dataBaseItem.DbType, dataBaseItem.ColumnValue);
                                 command.Parameters.Add(parameter);
@@ -469,7 +469,7 @@ namespace Kernel.DataBaseHelper
             }
             catch (Exception ex)
             {
-                zdsISBJqOs(
+                LogMessage(
                     "Error on InsertItem: " +
                     ex.Message, ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.err,
                     RuntimeSource.Database);

@@ -31,7 +31,7 @@ namespace Kernel.DataBaseHelper
 
             try
             {
-                ConnectToTheDataBase(this.hlOlj83Nch, this.lcsl86fOqp);
+                ConnectToTheDataBase(this._connectionString, this._storagePath);
 
                 bool flag = false;
 
@@ -49,10 +49,10 @@ namespace Kernel.DataBaseHelper
                     return 0;
                 }
 
-                if (this.g16lJhuQBq == null)
+                if (this._dbConnection == null)
                     return num;
 
-                string text = this.g16lJhuQBq.ConnectionString;
+                string text = this._dbConnection.ConnectionString;
 
                 try
                 {
@@ -60,9 +60,9 @@ namespace Kernel.DataBaseHelper
 
                     int tries2 = 1;
 
-                    IDbCommand command = g16lJhuQBq.CreateCommand();
+                    IDbCommand command = _dbConnection.CreateCommand();
 
-                    command.CommandText = "ALTER TABLE " + tableName + " ADD " + columnName + " " + dataType + ((this.lcsl86fOqp == "Oracle.ManagedDataAccess.Client") ? "" : ";");
+                    command.CommandText = "ALTER TABLE " + tableName + " ADD " + columnName + " " + dataType + ((this._storagePath == "Oracle.ManagedDataAccess.Client") ? "" : ";");
 
                     while (tries2 <= 3)
                     {
@@ -113,7 +113,7 @@ namespace Kernel.DataBaseHelper
 
             try
             {
-                ConnectToTheDataBase(this.hlOlj83Nch, this.lcsl86fOqp);
+                ConnectToTheDataBase(this._connectionString, this._storagePath);
 
                 if (!IsConnected)
                     Thread.Sleep(1000);
@@ -143,12 +143,12 @@ namespace Kernel.DataBaseHelper
                     return 0;
                 }
 
-                if (this.g16lJhuQBq == null)
+                if (this._dbConnection == null)
                 {
                     return result;
                 }
 
-                string connectionString = this.g16lJhuQBq.ConnectionString;
+                string connectionString = this._dbConnection.ConnectionString;
 
                 bool flag = false;
 
@@ -156,7 +156,7 @@ namespace Kernel.DataBaseHelper
                 {
                     Monitor.Enter(connectionString, ref flag);
 
-                    IDbCommand command = g16lJhuQBq.CreateCommand();
+                    IDbCommand command = _dbConnection.CreateCommand();
 
                     command.CommandText = "ALTER TABLE " + tableName + " DROP COLUMN " + columnName + (this.IsOracle ? "" : ";");
 
@@ -209,12 +209,12 @@ namespace Kernel.DataBaseHelper
             var NombreColumna = new List<string>();
             try
             {
-                if (this.g16lJhuQBq != null)
+                if (this._dbConnection != null)
                 {
-                    lock (this.g16lJhuQBq.ConnectionString)
+                    lock (this._dbConnection.ConnectionString)
                     {
                         // Olebd
-                        if (g16lJhuQBq is OleDbConnection oledata)
+                        if (_dbConnection is OleDbConnection oledata)
                         {
                             var oleDbSchemaTable = oledata.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, tableName, null });
                             if (oleDbSchemaTable != null)
@@ -230,15 +230,15 @@ namespace Kernel.DataBaseHelper
                         }
                         else
                         {
-                            bool flag = this.lcsl86fOqp == "System.Data.Odbc";
+                            bool flag = this._storagePath == "System.Data.Odbc";
                             string escapedTableName = (tableName ?? string.Empty).Replace("'", "''");
 
-                            IDbCommand idbCommand = this.g16lJhuQBq.CreateCommand();
-                            if (this.lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+                            IDbCommand idbCommand = this._dbConnection.CreateCommand();
+                            if (this._storagePath == "Oracle.ManagedDataAccess.Client")
                             {
                                 idbCommand.CommandText = $"SELECT column_name FROM user_tab_cols WHERE UPPER(table_name) = UPPER ('{escapedTableName}')";
                             }
-                            else if (flag || this.lcsl86fOqp == "MySQL")
+                            else if (flag || this._storagePath == "MySQL")
                             {
                                 idbCommand.CommandText = $"SELECT * FROM {tableName} LIMIT 0";
                             }
@@ -249,7 +249,7 @@ namespace Kernel.DataBaseHelper
 
                             using (IDataReader dataReader = idbCommand.ExecuteReader())
                             {
-                                if (flag || this.lcsl86fOqp == "MySQL")
+                                if (flag || this._storagePath == "MySQL")
                                 {
                                     DataTable schemaTable = dataReader.GetSchemaTable();
                                     if (schemaTable != null)
@@ -304,19 +304,19 @@ namespace Kernel.DataBaseHelper
         /// </summary>
         public void Close()
         {
-            if (this.g16lJhuQBq != null)
+            if (this._dbConnection != null)
             {
                 try
                 {
-                    if (this.g16lJhuQBq is NpgsqlConnection)
+                    if (this._dbConnection is NpgsqlConnection)
                     {
-                        NpgsqlConnection.ClearPool(this.g16lJhuQBq as NpgsqlConnection);
+                        NpgsqlConnection.ClearPool(this._dbConnection as NpgsqlConnection);
                     }
 
-                    this.g16lJhuQBq.Close();
-                    this.g16lJhuQBq.Dispose();
+                    this._dbConnection.Close();
+                    this._dbConnection.Dispose();
 
-                    this.g16lJhuQBq = null;
+                    this._dbConnection = null;
                 }
                 catch
                 {

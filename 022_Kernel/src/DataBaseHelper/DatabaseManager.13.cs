@@ -33,15 +33,15 @@ namespace Kernel.DataBaseHelper
 
         private string GetParamPrefix()
         {
-            if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+            if (_storagePath == "Oracle.ManagedDataAccess.Client")
             {
                 return ":";
             }
-            else if (lcsl86fOqp == "System.Data.Odbc")
+            else if (_storagePath == "System.Data.Odbc")
             {
                 return "?";
             }
-            else if (lcsl86fOqp == "MySQL")
+            else if (_storagePath == "MySQL")
             {
                 return "?";
             }
@@ -53,15 +53,15 @@ namespace Kernel.DataBaseHelper
 
         private string GetTableColumnPrefix(string columnName)
         {
-            if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+            if (_storagePath == "Oracle.ManagedDataAccess.Client")
             {
                 return ":" + columnName;
             }
-            else if (lcsl86fOqp == "System.Data.Odbc")
+            else if (_storagePath == "System.Data.Odbc")
             {
                 return "?";
             }
-            else if (lcsl86fOqp == "MySQL")
+            else if (_storagePath == "MySQL")
             {
                 return "?";
             }
@@ -87,25 +87,25 @@ namespace Kernel.DataBaseHelper
         {
             Dictionary<string, string> columnsName = new();
 
-            TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
+            TryConnect(_connectionString, _storagePath);
 
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 Thread.Sleep(1000);
             }
 
-            if (tb6lw5NRU7())
+            if (IsConnected)
             {
                 IDbCommand readCommand = null;
                 IDataReader readDataReader = null;
 
                 try
                 {
-                    if (g16lJhuQBq is object)
+                    if (_dbConnection is object)
                     {
-                        lock (g16lJhuQBq.ConnectionString)
+                        lock (_dbConnection.ConnectionString)
                         {
-                            readCommand = g16lJhuQBq.CreateCommand();
+                            readCommand = _dbConnection.CreateCommand();
 
                             bool isAccess = (dataSource == "MicrosoftAccess");
                             bool isOracle = (dataSource == "Oracle");
@@ -157,7 +157,7 @@ namespace Kernel.DataBaseHelper
                 }
                 catch (Exception e)
                 {
-                    dTxIOT75t2(e);
+                    LogException(e);
                 }
                 finally
                 {
@@ -181,25 +181,25 @@ namespace Kernel.DataBaseHelper
         {
             Dictionary<string, int> columnsName = new();
 
-            TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
+            TryConnect(_connectionString, _storagePath);
 
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 Thread.Sleep(1000);
             }
 
-            if (tb6lw5NRU7())
+            if (IsConnected)
             {
                 IDbCommand readCommand = null;
                 IDataReader readDataReader = null;
 
                 try
                 {
-                    if (g16lJhuQBq is object)
+                    if (_dbConnection is object)
                     {
-                        lock (g16lJhuQBq.ConnectionString)
+                        lock (_dbConnection.ConnectionString)
                         {
-                            readCommand = g16lJhuQBq.CreateCommand();
+                            readCommand = _dbConnection.CreateCommand();
                             bool isAccess = (dataSource == "MicrosoftAccess");
                             bool isOracle = (dataSource == "Oracle");
                             bool isOdbc = (readCommand is OdbcCommand);
@@ -246,7 +246,7 @@ namespace Kernel.DataBaseHelper
                 }
                 catch (Exception e)
                 {
-                    dTxIOT75t2(e);
+                    LogException(e);
                 }
                 finally
                 {
@@ -308,21 +308,21 @@ namespace Kernel.DataBaseHelper
 
             List<List<object>> table = new();
 
-            TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
+            TryConnect(_connectionString, _storagePath);
 
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 Thread.Sleep(1000);
             }
 
-            if (tb6lw5NRU7())
+            if (IsConnected)
             {
                 IDbCommand readCommand = null;
                 IDataReader readDataReader = null;
 
-                if (g16lJhuQBq is object)
+                if (_dbConnection is object)
                 {
-                    lock (g16lJhuQBq.ConnectionString)
+                    lock (_dbConnection.ConnectionString)
                     {
                         try
                         {
@@ -337,7 +337,7 @@ namespace Kernel.DataBaseHelper
                                 ci = CultureInfo.CreateSpecificCulture("en-US");
                             }
 
-                            readCommand = g16lJhuQBq.CreateCommand();
+                            readCommand = _dbConnection.CreateCommand();
                             readCommand.CommandText = queryString;
                             readDataReader = readCommand.ExecuteReader();
 
@@ -377,7 +377,7 @@ namespace Kernel.DataBaseHelper
                         }
                         catch (Exception e)
                         {
-                            dTxIOT75t2(e);
+                            LogException(e);
                         }
                         finally
                         {
@@ -547,13 +547,13 @@ namespace Kernel.DataBaseHelper
 
         private void ResetConnectionParams(Task task)
         {
-            p05l5E28TU = null;
+            _connectionError = null;
         }
 
         private string GetColumnDefinitionKeyType(DataBaseItems columnData)
         {
-            string dataBaseItemFieldSql = lQVIkFxGqA(columnData.ColumnName);
-            string dataBaseItemFieldType = YuyInLQMyN(columnData.ColumnType);
+            string dataBaseItemFieldSql = EscapeColumnName(columnData.ColumnName);
+            string dataBaseItemFieldType = MapColumnType(columnData.ColumnType);
 
             return $"{dataBaseItemFieldSql} {dataBaseItemFieldType}";
         }

@@ -22,16 +22,16 @@ namespace Kernel.DataBaseHelper
 	{
 		public void TruncateTable(string tableName)
 		{
-			if (string.IsNullOrEmpty(hlOlj83Nch) && string.IsNullOrEmpty(lcsl86fOqp))
+			if (string.IsNullOrEmpty(_connectionString) && string.IsNullOrEmpty(_storagePath))
 			{
 				return;
 			}
 
-			lock (hlOlj83Nch)
+			lock (_connectionString)
 			{
 				try
 				{
-					TryConnect(hlOlj83Nch, lcsl86fOqp);
+					TryConnect(_connectionString, _storagePath);
 
 					if (!IsConnected)
 					{
@@ -50,7 +50,7 @@ namespace Kernel.DataBaseHelper
 							throw new ArgumentException("Invalid table name.", nameof(tableName));
 						}
 
-						var dbCommand = g16lJhuQBq.CreateCommand();
+						var dbCommand = _dbConnection.CreateCommand();
 						var sql = string.Format("TRUNCATE TABLE {0}", tableName);
 						dbCommand.CommandText = sql;
 						dbCommand.ExecuteNonQuery();
@@ -63,8 +63,8 @@ namespace Kernel.DataBaseHelper
 				}
 
 				// The connection is closed and disposed after every call, including a failed one.
-				g16lJhuQBq.Close();
-				g16lJhuQBq.Dispose();
+				_dbConnection.Close();
+				_dbConnection.Dispose();
 			}
 		}
 
@@ -81,9 +81,9 @@ namespace Kernel.DataBaseHelper
 					return false;
 				}
 
-				// Unless UYaldAifik is set, an open connection or a pending error is returned
+				// Unless _forceReconnect is set, an open connection or a pending error is returned
 				// without a new attempt.
-				if (!UYaldAifik)
+				if (!_forceReconnect)
 				{
 					if (IsConnected)
 					{
@@ -96,44 +96,44 @@ namespace Kernel.DataBaseHelper
 					}
 				}
 
-				if (VhrluHX1of == null)
+				if (_timeout == null)
 				{
-					VhrluHX1of = new TimeoutCounter(PyflHJ0O0D, true);
-					VhrluHX1of.Reset();
+					_timeout = new TimeoutCounter(_connectTimeout, true);
+					_timeout.Reset();
 				}
-				else if (VhrluHX1of.IsTimedOut)
+				else if (_timeout.IsTimedOut)
 				{
 					ConnectionError = StringTable.Database_Connection_Error_Timeout;
-					if (UGolpnLPSt != null)
+					if (_databaseConnectionCheckLoop != null)
 					{
-						UGolpnLPSt.Interrupt();
-						UGolpnLPSt = null;
+						_databaseConnectionCheckLoop.Interrupt();
+						_databaseConnectionCheckLoop = null;
 					}
-					VhrluHX1of = null;
+					_timeout = null;
 					return false;
 				}
-				else if (UGolpnLPSt != null && UGolpnLPSt.IsAlive)
+				else if (_databaseConnectionCheckLoop != null && _databaseConnectionCheckLoop.IsAlive)
 				{
 					// Gives an attempt that is still running one more second before checking
 					// whether it has finished.
-					UGolpnLPSt.Join(1000);
+					_databaseConnectionCheckLoop.Join(1000);
 				}
 
-				if (UGolpnLPSt != null && !UGolpnLPSt.IsAlive)
+				if (_databaseConnectionCheckLoop != null && !_databaseConnectionCheckLoop.IsAlive)
 				{
-					UGolpnLPSt.Interrupt();
-					UGolpnLPSt = null;
+					_databaseConnectionCheckLoop.Interrupt();
+					_databaseConnectionCheckLoop = null;
 				}
 
 				container.res = false;
 
-				if (UGolpnLPSt == null)
+				if (_databaseConnectionCheckLoop == null)
 				{
-					UGolpnLPSt = new Thread(container.TryCreateConnection);
-					UGolpnLPSt.Start();
+					_databaseConnectionCheckLoop = new Thread(container.TryCreateConnection);
+					_databaseConnectionCheckLoop.Start();
 					// Waits at most one second, so this call can return false while the background
 					// thread is still connecting.
-					UGolpnLPSt.Join(1000);
+					_databaseConnectionCheckLoop.Join(1000);
 				}
 
 				return container.res;
@@ -142,11 +142,11 @@ namespace Kernel.DataBaseHelper
 			{
 				try
 				{
-					if (g16lJhuQBq != null)
+					if (_dbConnection != null)
 					{
-						g16lJhuQBq.Close();
-						g16lJhuQBq.Dispose();
-						g16lJhuQBq = null;
+						_dbConnection.Close();
+						_dbConnection.Dispose();
+						_dbConnection = null;
 					}
 					ConnectionError = StringTable.Database_Connection_Error;
 				}
@@ -159,22 +159,22 @@ namespace Kernel.DataBaseHelper
 		{
 			try
 			{
-				if (g16lJhuQBq != null)
+				if (_dbConnection != null)
 				{
 					// Close is called only when the state is past Connecting; Dispose is always
 					// called.
-					if (g16lJhuQBq.State > ConnectionState.Connecting)
+					if (_dbConnection.State > ConnectionState.Connecting)
 					{
-						g16lJhuQBq.Close();
+						_dbConnection.Close();
 					}
-					g16lJhuQBq.Dispose();
-					g16lJhuQBq = null;
+					_dbConnection.Dispose();
+					_dbConnection = null;
 				}
 
 				ConnectionError = error;
 				ReportException(ex);
-				UGolpnLPSt = null;
-				VhrluHX1of = null;
+				_databaseConnectionCheckLoop = null;
+				_timeout = null;
 			}
 			catch { }
 			return false;
@@ -184,12 +184,12 @@ namespace Kernel.DataBaseHelper
 		{
 			get
 			{
-				return p05l5E28TU;
+				return _connectionError;
 			}
 			set
 			{
-				p05l5E28TU = value;
-				if (!string.IsNullOrEmpty(p05l5E28TU))
+				_connectionError = value;
+				if (!string.IsNullOrEmpty(_connectionError))
 				{
 					// A non-empty error clears itself after ten seconds; until then TryConnect
 					// returns early, which gives a cool-down before the next attempt.
@@ -200,13 +200,13 @@ namespace Kernel.DataBaseHelper
 
 		public bool TryConnect(int tries = 1)
 		{
-			bool connected = TryConnect(hlOlj83Nch, lcsl86fOqp);
+			bool connected = TryConnect(_connectionString, _storagePath);
 			// The pre-decrement means tries = 1 makes a single attempt, and tries = 3 makes up to
 			// three attempts spaced one second apart.
 			while (!connected && --tries != 0)
 			{
 				Thread.Sleep(1000);
-				connected = TryConnect(hlOlj83Nch, lcsl86fOqp);
+				connected = TryConnect(_connectionString, _storagePath);
 			}
 			return connected;
 		}
@@ -215,17 +215,17 @@ namespace Kernel.DataBaseHelper
 		{
 			get
 			{
-				if (g16lJhuQBq == null)
+				if (_dbConnection == null)
 				{
 					return false;
 				}
-				return g16lJhuQBq.State == ConnectionState.Open;
+				return _dbConnection.State == ConnectionState.Open;
 			}
 		}
 
 		public bool IsOdbcMySql()
 		{
-			if (g16lJhuQBq is MySqlConnection)
+			if (_dbConnection is MySqlConnection)
 			{
 				return true;
 			}

@@ -26,18 +26,18 @@ namespace Kernel.DataBaseHelper
             {
                 return false;
             }
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 // Unlike GetTables, this reconnects only when the link is down, then waits one
                 // second without checking again.
-                TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
+                TryConnect(_connectionString, _storagePath);
                 Thread.Sleep(1000);
             }
-            if (p == "myodbc" && g16lJhuQBq is MySqlConnector.MySqlConnection)
+            if (p == "myodbc" && _dbConnection is MySqlConnector.MySqlConnection)
             {
                 return true;
             }
-            OdbcConnection odbcConnection = g16lJhuQBq as OdbcConnection;
+            OdbcConnection odbcConnection = _dbConnection as OdbcConnection;
             if (odbcConnection != null)
             {
                 if (odbcConnection.Driver != null)
@@ -61,7 +61,7 @@ namespace Kernel.DataBaseHelper
         {
             get
             {
-                return lcsl86fOqp == "Oracle.ManagedDataAccess.Client";
+                return _storagePath == "Oracle.ManagedDataAccess.Client";
             }
         }
 
@@ -69,7 +69,7 @@ namespace Kernel.DataBaseHelper
         {
             get
             {
-                return lcsl86fOqp == "System.Data.SqlClient";
+                return _storagePath == "System.Data.SqlClient";
             }
         }
 
@@ -77,7 +77,7 @@ namespace Kernel.DataBaseHelper
         {
             get
             {
-                return lcsl86fOqp == "PostgresSQL";
+                return _storagePath == "PostgresSQL";
             }
         }
 
@@ -85,27 +85,27 @@ namespace Kernel.DataBaseHelper
         {
             // Reconnects first, then waits one second once if the link is still down before
             // testing again; returns empty if it never comes up.
-            TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
-            if (!tb6lw5NRU7())
+            TryConnect(_connectionString, _storagePath);
+            if (!IsConnected)
             {
                 Thread.Sleep(1000);
             }
-            if (tb6lw5NRU7())
+            if (IsConnected)
             {
-                return GetTables(lcsl86fOqp);
+                return GetTables(_storagePath);
             }
             return new string[0];
         }
 
         public string[] GetTables(string provider)
         {
-            if (!(g16lJhuQBq is DbConnection))
+            if (!(_dbConnection is DbConnection))
             {
                 return new string[0];
             }
             try
             {
-                string connectionString = g16lJhuQBq.ConnectionString;
+                string connectionString = _dbConnection.ConnectionString;
                 // Locks on the connection string instance, so callers serialize only when they
                 // share that same string object.
                 lock (connectionString)
@@ -121,7 +121,7 @@ namespace Kernel.DataBaseHelper
                             restrictions = new string[] { null, null, null, "BASE TABLE" };
                             break;
                         case "MySQL":
-                            restrictions = new string[] { null, g16lJhuQBq.Database, null, "BASE TABLE" };
+                            restrictions = new string[] { null, _dbConnection.Database, null, "BASE TABLE" };
                             break;
                         case "OracleClient":
                         case "Oracle.ManagedDataAccess.Client":
@@ -138,13 +138,13 @@ namespace Kernel.DataBaseHelper
                     }
 
                     DataTable schema;
-                    if (g16lJhuQBq is OleDbConnection oleDbConnection)
+                    if (_dbConnection is OleDbConnection oleDbConnection)
                     {
                         schema = oleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, restrictions);
                     }
                     else
                     {
-                        schema = ((DbConnection)g16lJhuQBq).GetSchema("Tables", restrictions);
+                        schema = ((DbConnection)_dbConnection).GetSchema("Tables", restrictions);
                     }
 
                     // Rows with a null TABLE_NAME keep a null slot, so the array length always
@@ -160,7 +160,7 @@ namespace Kernel.DataBaseHelper
             }
             catch (Exception ex)
             {
-                dTxIOT75t2(ex);
+                LogException(ex);
                 return new string[0];
             }
         }
@@ -168,20 +168,20 @@ namespace Kernel.DataBaseHelper
         public void DropTable(string tableName)
         {
             // With both values empty there is nothing to connect with, so the drop is abandoned.
-            if (string.IsNullOrEmpty(hlOlj83Nch) && string.IsNullOrEmpty(lcsl86fOqp))
+            if (string.IsNullOrEmpty(_connectionString) && string.IsNullOrEmpty(_storagePath))
             {
                 return;
             }
-            TLqI70Pnn3(hlOlj83Nch, lcsl86fOqp);
-            if (!tb6lw5NRU7())
+            TryConnect(_connectionString, _storagePath);
+            if (!IsConnected)
             {
                 Thread.Sleep(1000);
             }
-            if (!tb6lw5NRU7())
+            if (!IsConnected)
             {
                 return;
             }
-            lock (hlOlj83Nch)
+            lock (_connectionString)
             {
                 try
                 {
@@ -189,24 +189,24 @@ namespace Kernel.DataBaseHelper
                     // the pattern is skipped silently.
                     if (tableName != null && SafeTableName.IsMatch(tableName))
                     {
-                        IDbCommand dbCommand = g16lJhuQBq.CreateCommand();
+                        IDbCommand dbCommand = _dbConnection.CreateCommand();
                         string text2 = dbCommand.CommandText = string.Format("DROP TABLE {0}", tableName);
                         dbCommand.ExecuteNonQuery();
                         dbCommand.Dispose();
-                        if (iemlLgMVmN.Contains(tableName))
+                        if (_tablesCreated.Contains(tableName))
                         {
-                            iemlLgMVmN.Remove(tableName);
+                            _tablesCreated.Remove(tableName);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    dTxIOT75t2(ex);
+                    LogException(ex);
                 }
                 // The connection is closed and disposed whether the drop worked or threw, so later
-                // calls depend on TLqI70Pnn3 opening it again.
-                g16lJhuQBq.Close();
-                g16lJhuQBq.Dispose();
+                // calls depend on TryConnect opening it again.
+                _dbConnection.Close();
+                _dbConnection.Dispose();
             }
         }
     }

@@ -34,7 +34,7 @@ namespace Kernel.DataBaseHelper
 
             try
             {
-                ThinkAboutToLive(hlOlj83Nch, lcsl86fOqp);
+                ThinkAboutToLive(_connectionString, _storagePath);
 
                 // One retry after a one-second wait before the operation gives up and returns -1.
                 if (!IsConnectionAlive())
@@ -42,17 +42,17 @@ namespace Kernel.DataBaseHelper
                     Thread.Sleep(1000);
                 }
 
-                if (!IsConnectionAlive() || g16lJhuQBq == null)
+                if (!IsConnectionAlive() || _dbConnection == null)
                 {
                     return result;
                 }
 
                 // The lock is taken on the connection string object, so callers that lock the same
                 // instance are serialized.
-                lock (g16lJhuQBq.ConnectionString)
+                lock (_dbConnection.ConnectionString)
                 {
 
-                    IDbCommand cmd = g16lJhuQBq.CreateCommand();
+                    IDbCommand cmd = _dbConnection.CreateCommand();
 
                     string returningClause = "RETURNING id";
                     string outputClause = "";
@@ -60,19 +60,19 @@ namespace Kernel.DataBaseHelper
 
                     // SQL Server reports the new id as a result row through OUTPUT INSERTED.ID, so
                     // it is read with ExecuteScalar instead of RETURNING.
-                    if (lcsl86fOqp == "System.Data.SqlClient")
+                    if (_storagePath == "System.Data.SqlClient")
                     {
                         returningClause = "";
                         outputClause = "OUTPUT INSERTED.ID";
                     }
-                    else if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+                    else if (_storagePath == "Oracle.ManagedDataAccess.Client")
                     {
                         // The isSuccessful flag is sent as 1 or 0 here instead of a boolean, and
                         // RETURNING writes the id into a bind variable.
                         paramIsSuccessfulType = DbType.Int32;
                         returningClause = returningClause + " INTO :insertedId";
                     }
-                    else if (lcsl86fOqp == "MySQL" || IsOdbcMySql() || IsOdbcSqlLite())
+                    else if (_storagePath == "MySQL" || IsOdbcMySql() || IsOdbcSqlLite())
                     {
                         returningClause = "";
                     }
@@ -134,7 +134,7 @@ namespace Kernel.DataBaseHelper
 
                     cmd.CommandText = query;
 
-                    if (lcsl86fOqp == "System.Data.SqlClient")
+                    if (_storagePath == "System.Data.SqlClient")
                     {
                         var returnedValue = cmd.ExecuteScalar();
                         // A null or non-numeric scalar is reported as -1, the same as a failure.
@@ -152,7 +152,7 @@ namespace Kernel.DataBaseHelper
 
                     // The row count is replaced with the output value only for the provider string
                     // "PostgresSQL" and only when the insert did not report a negative count.
-                    if (lcsl86fOqp == "PostgresSQL" && paramReturnId.Value != null && result >= 0)
+                    if (_storagePath == "PostgresSQL" && paramReturnId.Value != null && result >= 0)
                     {
                         int.TryParse(paramReturnId.Value.ToString(), out result);
                     }
@@ -162,7 +162,7 @@ namespace Kernel.DataBaseHelper
                     if (IsOdbcSqlLite())
                     {
                         cmd.Dispose();
-                        cmd = g16lJhuQBq.CreateCommand();
+                        cmd = _dbConnection.CreateCommand();
                         cmd.CommandText = "SELECT LAST_INSERT_ROWID()";
                         var lastId = cmd.ExecuteScalar();
                         if (lastId == null || !int.TryParse(lastId.ToString(), out result))

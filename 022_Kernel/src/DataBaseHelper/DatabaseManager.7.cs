@@ -17,13 +17,13 @@ namespace Kernel.DataBaseHelper
             {
                 // With no connection object the method reports true, so a missing connection never
                 // blocks callers that only add columns when this returns false.
-                if (g16lJhuQBq != null)
+                if (_dbConnection != null)
                 {
                     // Locking on the connection string serialises schema queries that share this
                     // connection.
-                    lock (g16lJhuQBq.ConnectionString)
+                    lock (_dbConnection.ConnectionString)
                     {
-                        if (g16lJhuQBq is OleDbConnection oledbConnection)
+                        if (_dbConnection is OleDbConnection oledbConnection)
                         {
                             // The restriction array is catalog, schema, table, column; only the
                             // table is restricted, and matching on the column is done below,
@@ -40,7 +40,7 @@ namespace Kernel.DataBaseHelper
                             return false;
                         }
 
-                        var command = g16lJhuQBq.CreateCommand();
+                        var command = _dbConnection.CreateCommand();
 
                         if (command is OdbcCommand)
                         {
@@ -77,7 +77,7 @@ namespace Kernel.DataBaseHelper
 
                         // Oracle binds with a colon prefix; the other providers use @ names and
                         // values lowered in advance.
-                        if (lcsl86fOqp == "Oracle.ManagedDataAccess.Client")
+                        if (_storagePath == "Oracle.ManagedDataAccess.Client")
                         {
                             command.CommandText =
                                 "SELECT 1 FROM USER_TAB_COLUMNS WHERE LOWER(TABLE_NAME) = LOWER(:tableName) AND LOWER(COLUMN_NAME) = LOWER(:columnName)";
@@ -113,14 +113,14 @@ namespace Kernel.DataBaseHelper
             // -1 is returned whenever the table name is rejected, the connection fails, the table
             // is empty, or the query throws.
             var id = -1L;
-            // The lock below uses hlOlj83Nch, so an empty-but-non-null value still works while a
+            // The lock below uses _connectionString, so an empty-but-non-null value still works while a
             // null value would throw.
-            if (string.IsNullOrEmpty(hlOlj83Nch) && string.IsNullOrEmpty(lcsl86fOqp)) return id;
+            if (string.IsNullOrEmpty(_connectionString) && string.IsNullOrEmpty(_storagePath)) return id;
             if (!IsValidIdentifier(tableName)) return id;
 
-            lock (hlOlj83Nch)
+            lock (_connectionString)
             {
-                CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+                CreateHMIConnectionString(_connectionString, _storagePath);
 
                 // One retry after a one-second pause covers a connection that is slow to come up.
                 if (!TestConnection()) Thread.Sleep(1000);
@@ -132,7 +132,7 @@ namespace Kernel.DataBaseHelper
 
                 try
                 {
-                    cmd = g16lJhuQBq.CreateCommand();
+                    cmd = _dbConnection.CreateCommand();
                     cmd.CommandText = string.Format("SELECT max(id) FROM {0}", tableName);
                     dr = cmd.ExecuteReader();
                     object value = null;
@@ -175,7 +175,7 @@ namespace Kernel.DataBaseHelper
         {
             var rows = new List<HistoryItem>();
 
-            CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+            CreateHMIConnectionString(_connectionString, _storagePath);
 
             // The one-second wait happens only when the failed test left ConnectionError empty; a
             // recorded error skips the pause.
@@ -198,8 +198,8 @@ namespace Kernel.DataBaseHelper
 
                 // The shared connection is closed and disposed after every successful read, so
                 // later callers depend on CreateHMIConnectionString rebuilding it.
-                g16lJhuQBq.Close();
-                g16lJhuQBq.Dispose();
+                _dbConnection.Close();
+                _dbConnection.Dispose();
             }
 
             return rows;
@@ -207,14 +207,14 @@ namespace Kernel.DataBaseHelper
 
         public List<object[]> GetHistSingleTableItems(string tableName, DateTime start, DateTime end)
         {
-            if (g16lJhuQBq == null) CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+            if (_dbConnection == null) CreateHMIConnectionString(_connectionString, _storagePath);
 
-            if (g16lJhuQBq != null)
-                lock (g16lJhuQBq.ConnectionString)
+            if (_dbConnection != null)
+                lock (_dbConnection.ConnectionString)
                 {
                     // The connection string is rebuilt inside the lock even when the check above
                     // already built it, so every read starts from the current settings.
-                    CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+                    CreateHMIConnectionString(_connectionString, _storagePath);
 
                     if (!TestConnection() && string.IsNullOrEmpty(ConnectionError)) Thread.Sleep(1000);
 
@@ -222,8 +222,8 @@ namespace Kernel.DataBaseHelper
                     {
                         var rows = ReadHistory(tableName, start, end, true, true);
 
-                        g16lJhuQBq.Close();
-                        g16lJhuQBq.Dispose();
+                        _dbConnection.Close();
+                        _dbConnection.Dispose();
 
                         return rows;
                     }
@@ -239,12 +239,12 @@ namespace Kernel.DataBaseHelper
         {
             var historyEngItem = new List<HistoryEngItem>();
 
-            if (g16lJhuQBq == null) CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+            if (_dbConnection == null) CreateHMIConnectionString(_connectionString, _storagePath);
 
-            if (g16lJhuQBq != null)
-                lock (g16lJhuQBq.ConnectionString)
+            if (_dbConnection != null)
+                lock (_dbConnection.ConnectionString)
                 {
-                    CreateHMIConnectionString(hlOlj83Nch, lcsl86fOqp);
+                    CreateHMIConnectionString(_connectionString, _storagePath);
 
                     if (!TestConnection()) Thread.Sleep(1000);
 
@@ -277,8 +277,8 @@ namespace Kernel.DataBaseHelper
                         // next read.
                         if (closeConnection)
                         {
-                            g16lJhuQBq.Close();
-                            g16lJhuQBq.Dispose();
+                            _dbConnection.Close();
+                            _dbConnection.Dispose();
                         }
                     }
                 }

@@ -35,20 +35,20 @@ namespace Kernel.DataBaseHelper
             // The connection string serves as the lock object so that readers sharing this
             // connection run one at a time; with no connection this is null and the lock is never
             // entered.
-            string sync = g16lJhuQBq?.ConnectionString;
+            string sync = _dbConnection?.ConnectionString;
             try
             {
-                if (g16lJhuQBq != null)
+                if (_dbConnection != null)
                     lock (sync)
                     {
                         IDataReader reader = null;
                         try
                         {
-                            command = g16lJhuQBq.CreateCommand();
+                            command = _dbConnection.CreateCommand();
                             // This fallback form is kept only for the Oracle provider, whose case
                             // leaves it unchanged.
                             string sql = string.Format("SELECT ts FROM {0} WHERE rownum = 1 ORDER BY ts", tableName);
-                            switch (lcsl86fOqp)
+                            switch (_storagePath)
                             {
                                 case "MySQL":
                                 case "System.Data.Odbc":
@@ -125,7 +125,7 @@ namespace Kernel.DataBaseHelper
         public DateTime GetFirstHistoricDate(string tableName)
         {
             DateTime dt = new DateTime();
-            OpenConnection(hlOlj83Nch, lcsl86fOqp);
+            OpenConnection(_connectionString, _storagePath);
             if (!verifyConn())
                 System.Threading.Thread.Sleep(1000);
             if (verifyConn())
@@ -147,14 +147,14 @@ namespace Kernel.DataBaseHelper
             if (!IsSafeTableName(tableName))
                 return ret;
 
-            if (g16lJhuQBq != null)
-                lock (g16lJhuQBq.ConnectionString)
+            if (_dbConnection != null)
+                lock (_dbConnection.ConnectionString)
                 {
                     IDbCommand cmd = null;
                     IDataReader reader = null;
                     try
                     {
-                        cmd = g16lJhuQBq.CreateCommand();
+                        cmd = _dbConnection.CreateCommand();
                         cmd.CommandText = string.Format("SELECT * FROM {0}", tableName);
 
                         // A second copy of the SQL with the literal tick values is built only for
@@ -333,7 +333,7 @@ namespace Kernel.DataBaseHelper
         {
             var retVal = new List<EventItem>();
 
-            OpenConnection(hlOlj83Nch, lcsl86fOqp);
+            OpenConnection(_connectionString, _storagePath);
             if (!verifyConn())
                 System.Threading.Thread.Sleep(1000);
 
@@ -352,8 +352,8 @@ namespace Kernel.DataBaseHelper
                 }
                 // The shared connection is closed and disposed here once the items are built;
                 // later reads depend on OpenConnection opening it again.
-                g16lJhuQBq.Close();
-                g16lJhuQBq.Dispose();
+                _dbConnection.Close();
+                _dbConnection.Dispose();
             }
 
             return retVal;
@@ -367,7 +367,7 @@ namespace Kernel.DataBaseHelper
         {
             var list = new List<EventItem>();
 
-            OpenConnection(hlOlj83Nch, lcsl86fOqp);
+            OpenConnection(_connectionString, _storagePath);
             if (!verifyConn())
                 System.Threading.Thread.Sleep(1000);
 

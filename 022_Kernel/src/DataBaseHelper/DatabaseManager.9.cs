@@ -21,16 +21,16 @@ namespace Kernel.DataBaseHelper {
             IDataReader reader = null;
             object Monitor_Lock = new object();
             try {
-                if (this.g16lJhuQBq != null) {
+                if (this._dbConnection != null) {
                     // Locks on the connection string object, so calls sharing that string instance
                     // are serialized; Monitor_Lock is only the holder of that reference.
-                    lock (Monitor_Lock = this.g16lJhuQBq.ConnectionString) {
-                        dbComm = this.g16lJhuQBq.CreateCommand();
+                    lock (Monitor_Lock = this._dbConnection.ConnectionString) {
+                        dbComm = this._dbConnection.CreateCommand();
                         // Each engine needs its own form of "first row only": LIMIT for
                         // PostgreSQL, rownum over an ordered subquery for Oracle, TOP otherwise.
-                        if (this.lcsl86fOqp == "PostgresSQL") {
+                        if (this._storagePath == "PostgresSQL") {
                             Query = string.Format("SELECT ts FROM {0} ORDER BY ts limit 1;", tableName);
-                        } else if (this.lcsl86fOqp == "Oracle.ManagedDataAccess.Client") {
+                        } else if (this._storagePath == "Oracle.ManagedDataAccess.Client") {
                             Query = string.Format("SELECT ts FROM (SELECT ts FROM {0} ORDER BY ts) WHERE rownum = 1", tableName);
                         } else {
                             Query = string.Format("SELECT TOP 1 ts FROM {0} ORDER BY ts", tableName);
@@ -69,7 +69,7 @@ namespace Kernel.DataBaseHelper {
             return time2;
         }
         public DateTime GetFirstEventDate(string tableName) {
-            this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
+            this.OpenConnection(this._connectionString, this._storagePath);
             if (!this.IsConnected) {
                 // One short retry when the first open has not connected yet; a second failure
                 // returns default(DateTime).
@@ -90,9 +90,9 @@ namespace Kernel.DataBaseHelper {
             IDbCommand command = null;
             IDataReader reader = null;
             try {
-                if (this.g16lJhuQBq != null) {
-                    lock (this.g16lJhuQBq.ConnectionString) {
-                        command = this.g16lJhuQBq.CreateCommand();
+                if (this._dbConnection != null) {
+                    lock (this._dbConnection.ConnectionString) {
+                        command = this._dbConnection.CreateCommand();
                         string str = "";
                         if (((eventHistFilter != null) && (eventHistFilter.Limit > 0)) && this.IsMicrosoftAccess) {
                             str = string.Format("TOP {0}", eventHistFilter.Limit);
@@ -257,7 +257,7 @@ namespace Kernel.DataBaseHelper {
         public List<AlarmHistItem> GetAlarmItems(string tableName, DateTime? start, DateTime? end) {
             AlarmHistItem item2;
             List<AlarmHistItem> source = new List<AlarmHistItem>();
-            this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
+            this.OpenConnection(this._connectionString, this._storagePath);
             if (!this.IsConnected) {
                 Thread.Sleep(500);
             }
@@ -300,8 +300,8 @@ namespace Kernel.DataBaseHelper {
                 }
                 // The connection is closed and disposed after every call, so the next call must
                 // open it again.
-                this.g16lJhuQBq.Close();
-                this.g16lJhuQBq.Dispose();
+                this._dbConnection.Close();
+                this._dbConnection.Dispose();
             }
             return source;
         }
@@ -310,12 +310,12 @@ namespace Kernel.DataBaseHelper {
             List<AlarmHistItem> source = new List<AlarmHistItem>();
             // Serializes callers that share the same connection settings, so one caller cannot
             // close the connection another is reading.
-            lock (this.hlOlj83Nch) {
-                this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
+            lock (this._connectionString) {
+                this.OpenConnection(this._connectionString, this._storagePath);
                 int num = 0;
                 // Waits up to 50 x 100 ms = 5 s, but only while the connection still reports
                 // Connecting.
-                while (!this.IsConnected && ((this.g16lJhuQBq.State == ConnectionState.Connecting) && (num < 50))) {
+                while (!this.IsConnected && ((this._dbConnection.State == ConnectionState.Connecting) && (num < 50))) {
                     Thread.Sleep(100);
                     num++;
                 }
@@ -357,8 +357,8 @@ namespace Kernel.DataBaseHelper {
                             source.Add(item2);
                         }
                     }
-                    this.g16lJhuQBq.Close();
-                    this.g16lJhuQBq.Dispose();
+                    this._dbConnection.Close();
+                    this._dbConnection.Dispose();
                 }
             }
             return source;
@@ -366,7 +366,7 @@ namespace Kernel.DataBaseHelper {
         public List<AlarmEngItem> GetAlarmEngItem(string tableName, DateTime start, DateTime end, bool closeConnection) {
             AlarmEngItem item2;
             List<AlarmEngItem> source = new List<AlarmEngItem>();
-            this.OpenConnection(this.hlOlj83Nch, this.lcsl86fOqp);
+            this.OpenConnection(this._connectionString, this._storagePath);
             if (!this.IsConnected) {
                 // Waits 1000 ms once before checking the connection again.
                 Thread.Sleep(0x3e8);
@@ -406,8 +406,8 @@ namespace Kernel.DataBaseHelper {
                 }
                 // When the caller passes false, the connection stays open for further reads.
                 if (closeConnection) {
-                    this.g16lJhuQBq.Close();
-                    this.g16lJhuQBq.Dispose();
+                    this._dbConnection.Close();
+                    this._dbConnection.Dispose();
                 }
             }
             return source;

@@ -20,39 +20,25 @@ namespace Kernel.DataBaseHelper
     {
         #region Fields under their other names
 
-        private IDbConnection g16lJhuQBq { get => _dbConnection; set => _dbConnection = value; }
-
         private IDbConnection _connection { get => _dbConnection; set => _dbConnection = value; }
 
         private IDbConnection ConnOdbc { get => _dbConnection; set => _dbConnection = value; }
 
-        private string hlOlj83Nch => _connectionString;
-
         /// <summary>
         /// The provider name (third entry of the connection settings).
         /// </summary>
-        private string lcsl86fOqp => _storagePath;
-
         private string _databaseType => _storagePath;
-
-        private TimeoutCounter VhrluHX1of { get => _timeout; set => _timeout = value; }
-
-        private int PyflHJ0O0D => _connectTimeout;
-
-        private Thread UGolpnLPSt { get => _databaseConnectionCheckLoop; set => _databaseConnectionCheckLoop = value; }
-
-        private HashSet<string> iemlLgMVmN => _tablesCreated;
 
         /// <summary>
         /// Holds ConnectionError.
         /// </summary>
-        private string p05l5E28TU;
+        private string _connectionError;
 
         /// <summary>
         /// When set, TryConnect makes a new attempt even with an open connection or a pending
         /// error.
         /// </summary>
-        private bool UYaldAifik;
+        private bool _forceReconnect;
 
         private bool HAS_DATABASE;
 
@@ -63,8 +49,6 @@ namespace Kernel.DataBaseHelper
         #region Connecting under other names
 
         private bool Connect(string connectionString, string providerName) => TryConnect(connectionString, providerName);
-
-        private bool TLqI70Pnn3(string connectionString, string providerName) => TryConnect(connectionString, providerName);
 
         private bool ConnectToDatabase(string connectionString, string providerName) => TryConnect(connectionString, providerName);
 
@@ -77,8 +61,6 @@ namespace Kernel.DataBaseHelper
         private bool ConnectToTheDataBase(string connectionString, string providerName) => TryConnect(connectionString, providerName);
 
         private bool CheckConnection() => IsConnected;
-
-        private bool tb6lw5NRU7() => IsConnected;
 
         private bool IsConnectionAlive() => IsConnected;
 
@@ -117,15 +99,11 @@ namespace Kernel.DataBaseHelper
 
         #region Logging under other names
 
-        private static void dTxIOT75t2(Exception ex) => LogException(ex);
-
         private static void LogError(Exception ex) => LogException(ex);
 
         private static void HandleError(Exception ex) => LogException(ex);
 
         private static void ReportException(Exception ex) => LogException(ex);
-
-        private static void zdsISBJqOs(string message, MessageSeverity severity, RuntimeSource source) => LogMessage(message, severity, source);
 
         private static void InternalLogMessages(string message, MessageSeverity severity, RuntimeSource source) => LogMessage(message, severity, source);
 
@@ -139,8 +117,6 @@ namespace Kernel.DataBaseHelper
         /// The name of a parameter as it stands in the SQL text and in the parameter list:
         /// "@name", ":name" on Oracle, "?" on ODBC and MySQL.
         /// </summary>
-        private string O7FI4S4mmi(string name) => GetTableColumnPrefix(name);
-
         private string GetParameterName(string name) => GetTableColumnPrefix(name);
 
         private string GetParameterPlaceholder(string name) => GetTableColumnPrefix(name);
@@ -152,14 +128,6 @@ namespace Kernel.DataBaseHelper
         private string GetParameterPrefix() => GetParamPrefix();
 
         private string AtParameterSign() => GetParamPrefix();
-
-        private string sr7lUJYpNe(DataBaseItems item) => GetTableColumnPrefix(item);
-
-        private string TFflNm2OTC(DataBaseItems item) => GetParamPrefix(item);
-
-        private string lQVIkFxGqA(string columnName) => EscapeColumnName(columnName);
-
-        private string YuyInLQMyN(string columnType) => MapColumnType(columnType);
 
         #endregion
     }

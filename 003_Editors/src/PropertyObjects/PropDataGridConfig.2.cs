@@ -19,63 +19,63 @@ namespace Editors.PropertyObjects
 
         public PropBrush CellBackground
         {
-            get { return vXUw6YXolho; }
+            get { return _cellBackground; }
             set
             {
-                if (vXUw6YXolho == value)
+                if (_cellBackground == value)
                     return;
                 
                 // During undo or redo SetChanging is skipped so that replaying a change is not
                 // recorded again, while SetChanged still notifies.
                 if (!InUndoRedo)
                     SetChanging("CellBackground");
-                vXUw6YXolho = value;
+                _cellBackground = value;
                 SetChanged("CellBackground");
             }
         }
 
         public PropBrush SelectedCellForeground
         {
-            get { return yfMw6OLD1bQ; }
+            get { return _selectedCellForeground; }
             set
             {
-                if (yfMw6OLD1bQ == value)
+                if (_selectedCellForeground == value)
                     return;
                 
                 if (!InUndoRedo)
                     SetChanging("SelectedCellForeground");
-                yfMw6OLD1bQ = value;
+                _selectedCellForeground = value;
                 SetChanged("SelectedCellForeground");
             }
         }
 
         public PropBrush SelectedCellBackground
         {
-            get { return t2pw6Sem5r2; }
+            get { return _selectedCellBackground; }
             set
             {
-                if (t2pw6Sem5r2 == value)
+                if (_selectedCellBackground == value)
                     return;
                 
                 if (!InUndoRedo)
                     SetChanging("SelectedCellBackground");
-                t2pw6Sem5r2 = value;
+                _selectedCellBackground = value;
                 SetChanged("SelectedCellBackground");
             }
         }
 
         public CsvPropConfig CsvConfig
         {
-            get => kwlw6PhyouG;
+            get => _csvconfig;
             set
             {
                 // The comparison uses the type's own equality, so an equal but separate
                 // configuration does not count as a change.
-                if(kwlw6PhyouG != value)
+                if(_csvconfig != value)
                 {
                     if(!InUndoRedo)   
                         SetChanging("CsvConfig");
-                    kwlw6PhyouG = value;
+                    _csvconfig = value;
                     SetChanged("CsvConfig");
                 }
             }
@@ -83,15 +83,15 @@ namespace Editors.PropertyObjects
 
         public string TagError
         {
-            get => NTEw67kAxBL;
+            get => _tag;
             set
             {
-                if (NTEw67kAxBL != value)
+                if (_tag != value)
                 {
                     // Unlike the other tracked setters, this one calls SetChanging even during
                     // undo or redo.
                     SetChanging("TagError");
-                    NTEw67kAxBL = value;
+                    _tag = value;
                     SetChanged("TagError");
                 }
             }
@@ -99,69 +99,69 @@ namespace Editors.PropertyObjects
 
         public PHIObservableCollectionWpf<DataGridColumn> Columns
         {
-            get { return RMvw6b0PEMG; }
+            get { return _columns; }
             // Replacing the collection raises only SetChanged, so the swap is not recorded with
             // SetChanging.
             set
             { 
-                RMvw6b0PEMG = value; 
+                _columns = value; 
                 SetChanged("Columns");
             }
         }
 
         public PropEditDateTime FilterDates
         {
-            get { return kVcw6c9WHYB; }
+            get { return _filterDates; }
             // The date filter is replaced without SetChanging, so the swap is not recorded with
             // SetChanging either.
             set
             { 
-                kVcw6c9WHYB = value;
+                _filterDates = value;
                 SetChanged("FilterDates");
             }
         }
 
         public int HistoryOffset
         {
-            get { return mfdw6k3IFQI; }
+            get { return _historyOffset; }
             set
             {
-                if (mfdw6k3IFQI == value)
+                if (_historyOffset == value)
                     return;
                 
                 if (!InUndoRedo)
                     SetChanging("HistoryOffset");
-                mfdw6k3IFQI = value;
+                _historyOffset = value;
                 SetChanged("HistoryOffset");
             }
         }
 
         public bool MultiSelection
         {
-            get { return lmLw6nJAbTe; }
+            get { return _multiSelection; }
             // There is no equality check here, so assigning the current value still records a
             // change and raises a notification.
             set
             { 
                 if(!InUndoRedo)
                     SetChanging("MultiSelection");
-                lmLw6nJAbTe = value;
+                _multiSelection = value;
                 SetChanged("MultiSelection");
             }
         }
 
         public int GridLinesVisibility
         {
-            get { return QjHw6MLGxnL; }
+            get { return _gridLinesVisibility; }
             set
             {
-                if (QjHw6MLGxnL == value)
+                if (_gridLinesVisibility == value)
                     return;
                 if (!InUndoRedo)
                 {
                     SetChanging("GridLinesVisibility");
                 }
-                QjHw6MLGxnL = value;
+                _gridLinesVisibility = value;
                 SetChanged("GridLinesVisibility");
             }
         }
@@ -172,30 +172,30 @@ namespace Editors.PropertyObjects
 
         public void CreateAuditColumns()
         {
-            if (RMvw6b0PEMG != null)
-                RMvw6b0PEMG.Clear();
+            if (_columns != null)
+                _columns.Clear();
             else
-                RMvw6b0PEMG = new PHIObservableCollectionWpf<DataGridColumn>();
+                _columns = new PHIObservableCollectionWpf<DataGridColumn>();
 
             // The audit columns are fixed; only the timestamp column is marked with a flag and
             // given the DateTime filter type.
-            RMvw6b0PEMG.Add(new DataGridColumn("user_login", "User", string.Empty, 50, false, false, 0, "", 1));
-            RMvw6b0PEMG.Add(new DataGridColumn("action", "Action", string.Empty, 50, false, false, 0, "", 1));
-            RMvw6b0PEMG.Add(new DataGridColumn("message", "Message", string.Empty, 120, false, false, 0, "", 1));
-            RMvw6b0PEMG.Add(new DataGridColumn("comment", "Comment", string.Empty, 120, false, false, 0, "", 1));
-            RMvw6b0PEMG.Add(new DataGridColumn("timestamp", "Timestamp", string.Empty, 140, true, false, DataGridColumn.DataGridFilterType.DateTime, "", 1));
+            _columns.Add(new DataGridColumn("user_login", "User", string.Empty, 50, false, false, 0, "", 1));
+            _columns.Add(new DataGridColumn("action", "Action", string.Empty, 50, false, false, 0, "", 1));
+            _columns.Add(new DataGridColumn("message", "Message", string.Empty, 120, false, false, 0, "", 1));
+            _columns.Add(new DataGridColumn("comment", "Comment", string.Empty, 120, false, false, 0, "", 1));
+            _columns.Add(new DataGridColumn("timestamp", "Timestamp", string.Empty, 140, true, false, DataGridColumn.DataGridFilterType.DateTime, "", 1));
         }
 
         public void CreateCsvColumns()
         {
-            if (RMvw6b0PEMG != null)
-                RMvw6b0PEMG.Clear();
+            if (_columns != null)
+                _columns.Clear();
             else
-                RMvw6b0PEMG = new PHIObservableCollectionWpf<DataGridColumn>();
+                _columns = new PHIObservableCollectionWpf<DataGridColumn>();
 
             // Only the first row of the parsed file is used, taken as the header; an empty file
             // yields no columns, and null cells are skipped.
-            List<List<object>> buflines = fu2w6v2bosy(true, "");
+            List<List<object>> buflines = GetCsvValuesScreenTag(true, "");
 
             List<object> line = buflines.Count > 0 ? buflines[0] : new List<object>();
 
@@ -204,7 +204,7 @@ namespace Editors.PropertyObjects
                 if (l != null)
                 {
                     string t = l.ToString();
-                    RMvw6b0PEMG.Add(new DataGridColumn(t, t, string.Empty, 50, false, false, 0, "", 1));
+                    _columns.Add(new DataGridColumn(t, t, string.Empty, 50, false, false, 0, "", 1));
                 }
             }
         }
@@ -214,23 +214,23 @@ namespace Editors.PropertyObjects
         /// </summary>
         private void CreateColumnsFilter()
         {
-            if (RMvw6b0PEMG != null)
-                RMvw6b0PEMG.Clear();
+            if (_columns != null)
+                _columns.Clear();
             else
-                RMvw6b0PEMG = new PHIObservableCollectionWpf<DataGridColumn>();
+                _columns = new PHIObservableCollectionWpf<DataGridColumn>();
         }
 
         private void CreateTableColumns()
         {
             // Unlike the other builders, the column names are read after the collection exists and
             // before it is cleared, so every source is re-read on each call.
-            if (RMvw6b0PEMG == null)
-                RMvw6b0PEMG = new PHIObservableCollectionWpf<DataGridColumn>();
+            if (_columns == null)
+                _columns = new PHIObservableCollectionWpf<DataGridColumn>();
 
             List<string> arr = GetColumnsName();
-            RMvw6b0PEMG.Clear();
+            _columns.Clear();
             foreach (var c in arr)
-                RMvw6b0PEMG.Add(new DataGridColumn(c, c, string.Empty, 50, false, false, 0, "", 1));
+                _columns.Add(new DataGridColumn(c, c, string.Empty, 50, false, false, 0, "", 1));
         }
         #endregion
 

@@ -30,18 +30,18 @@ namespace Editors.PropertyObjects
 
             if (!string.IsNullOrEmpty(ConnectionItem) && dbDrivers.ContainsKey(ConnectionItem))
             {
-                if (knuw6s7cuiO == null)
+                if (_dbmanager == null)
                 {
-                    knuw6s7cuiO = dbDrivers[ConnectionItem];
+                    _dbmanager = dbDrivers[ConnectionItem];
                 }
-                dbManager = knuw6s7cuiO;
+                dbManager = _dbmanager;
             }
             else
             {
                 dbManager = GetDbManager();
                 if (dbManager != null && !string.IsNullOrEmpty(ConnectionItem))
                 {
-                    dbDrivers.Add(ConnectionItem, knuw6s7cuiO);
+                    dbDrivers.Add(ConnectionItem, _dbmanager);
                 }
             }
 
@@ -51,9 +51,9 @@ namespace Editors.PropertyObjects
             }
 
             // if isFreeQuery use the DB to run arbitrary SQL query
-            if (N7jw6EQRyjS)
+            if (_isFreeQuery)
             {
-                if (string.IsNullOrEmpty(fn3w6GSAay2))
+                if (string.IsNullOrEmpty(_query))
                 {
                     return result;
                 }
@@ -119,19 +119,19 @@ namespace Editors.PropertyObjects
 
                 if (ViewerTagManager.IsRunning)
                 {
-                    result = Kernel.AppClient.DbConnectionClientHelper.ReadTable(ConnectionItem, sqlQuery, RMvw6b0PEMG.Count);
+                    result = Kernel.AppClient.DbConnectionClientHelper.ReadTable(ConnectionItem, sqlQuery, _columns.Count);
                 }
                 else
                 {
-                    result = dbManager.ReadTable(sqlQuery, RMvw6b0PEMG.Count, false, "");
+                    result = dbManager.ReadTable(sqlQuery, _columns.Count, false, "");
                 }
             }
             else
             {
                 // use the DB via generated SQL query
-                if (!string.IsNullOrEmpty(wt5w6Vf7QnC) && RMvw6b0PEMG.Count > 0)
+                if (!string.IsNullOrEmpty(_table) && _columns.Count > 0)
                 {
-                    string columnNames = dbManager.IsOdbcMySql() ? String.Empty : "\"" + string.Join("\", \"", RMvw6b0PEMG.Select(x => x.Name)) + "\"";
+                    string columnNames = dbManager.IsOdbcMySql() ? String.Empty : "\"" + string.Join("\", \"", _columns.Select(x => x.Name)) + "\"";
                     // Removing the "WHERE" Word before the filter
                     filter = (filter ?? "").Replace("\r\n", " ").Replace("\n", " ");
                     filter = Regex.Replace(filter, "WHERE ", "", RegexOptions.IgnoreCase).Trim();
@@ -145,17 +145,17 @@ namespace Editors.PropertyObjects
                         orderBy = orderBy[..orderBy.LastIndexOf(";")].Trim();
                     }
 
-                    foreach (var column in RMvw6b0PEMG)
+                    foreach (var column in _columns)
                         if (column.IsDateTime)
                             if (column.Header.Equals("timestamp") || column.Header.Equals("ts"))
                                 filter = ChangeFilterTimestampToTicks(filter);
                     if (ViewerTagManager.IsRunning)
                     {
-                        result = Kernel.AppClient.DbConnectionClientHelper.ReadTable(ConnectionItem, wt5w6Vf7QnC, columnNames, filter, RMvw6b0PEMG.Count, orderBy);
+                        result = Kernel.AppClient.DbConnectionClientHelper.ReadTable(ConnectionItem, _table, columnNames, filter, _columns.Count, orderBy);
                     }
                     else
                     {
-                        result = dbManager.ReadTable(wt5w6Vf7QnC, columnNames, filter, RMvw6b0PEMG.Count, orderBy);
+                        result = dbManager.ReadTable(_table, columnNames, filter, _columns.Count, orderBy);
                     }
                 }
             }
@@ -483,17 +483,17 @@ namespace Editors.PropertyObjects
             }
             var aux = new List<List<object>>();
 
-            if (kwlw6PhyouG != null)
+            if (_csvconfig != null)
             {
                 var err = "";
-                aux = FileHelper.GetCsvValues(kwlw6PhyouG.FullPath, kwlw6PhyouG.Separator, isCsvIgnoreHeader, ref err, filter, varType, columnNames.ToArray(), false);
+                aux = FileHelper.GetCsvValues(_csvconfig.FullPath, _csvconfig.Separator, isCsvIgnoreHeader, ref err, filter, varType, columnNames.ToArray(), false);
 
                 if (IsRuntime)
                 {
                     if (string.IsNullOrEmpty(err))
                     {
-                        var ticks = FileHelper.CheckCsvLastModified(kwlw6PhyouG.Path);
-                        kwlw6PhyouG.CsvLastTicks = ticks;
+                        var ticks = FileHelper.CheckCsvLastModified(_csvconfig.Path);
+                        _csvconfig.CsvLastTicks = ticks;
                     }
                     UpdateTagError(err);
                 }

@@ -87,26 +87,26 @@ public partial class PropDataGridConfig : AbstractPropertyContainer, IScreenTagP
 	{
 		if (!resgister)
 		{
-			RMvw6b0PEMG.UnregisterOnCollectionChanged(Columns_CollectionChanged);
-			iy5w6Dbf64k.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			CR6w6C0p9xP.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			ppmw6F8u7oo.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			vXUw6YXolho.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			yfMw6OLD1bQ.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			t2pw6Sem5r2.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			kVcw6c9WHYB.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			kwlw6PhyouG.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-			iy5w6Dbf64k.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			CR6w6C0p9xP.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			ppmw6F8u7oo.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			vXUw6YXolho.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			yfMw6OLD1bQ.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			t2pw6Sem5r2.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			kVcw6c9WHYB.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-			kwlw6PhyouG.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_columns.UnregisterOnCollectionChanged(Columns_CollectionChanged);
+			_headerForeground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_headerBackground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_cellForeground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_cellBackground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_selectedCellForeground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_selectedCellBackground.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_filterDates.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_csvconfig.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+			_headerForeground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_headerBackground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_cellForeground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_cellBackground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_selectedCellForeground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_selectedCellBackground.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_filterDates.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+			_csvconfig.UnregisterOnPropertyChanging(ProcessPropertyChanging);
 			// Each column holds its own five subscriptions, so they are detached one column at a
 			// time alongside the collection handler.
-			foreach (DataGridColumn col in RMvw6b0PEMG)
+			foreach (DataGridColumn col in _columns)
 			{
 				col.UnregisterOnPropertyChanged(ProcessPropertyChanged);
 				col.UnregisterOnPropertyChanging(ProcessPropertyChanging);
@@ -117,24 +117,24 @@ public partial class PropDataGridConfig : AbstractPropertyContainer, IScreenTagP
 		}
 		else
 		{
-			RMvw6b0PEMG.RegisterOnCollectionChanged(Columns_CollectionChanged);
-			iy5w6Dbf64k.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			CR6w6C0p9xP.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			ppmw6F8u7oo.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			vXUw6YXolho.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			yfMw6OLD1bQ.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			t2pw6Sem5r2.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			kVcw6c9WHYB.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			kwlw6PhyouG.RegisterOnPropertyChanged(ProcessPropertyChanged);
-			iy5w6Dbf64k.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			CR6w6C0p9xP.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			ppmw6F8u7oo.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			vXUw6YXolho.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			yfMw6OLD1bQ.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			t2pw6Sem5r2.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			kVcw6c9WHYB.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			kwlw6PhyouG.RegisterOnPropertyChanging(ProcessPropertyChanging);
-			foreach (DataGridColumn col in RMvw6b0PEMG)
+			_columns.RegisterOnCollectionChanged(Columns_CollectionChanged);
+			_headerForeground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_headerBackground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_cellForeground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_cellBackground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_selectedCellForeground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_selectedCellBackground.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_filterDates.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_csvconfig.RegisterOnPropertyChanged(ProcessPropertyChanged);
+			_headerForeground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_headerBackground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_cellForeground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_cellBackground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_selectedCellForeground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_selectedCellBackground.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_filterDates.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			_csvconfig.RegisterOnPropertyChanging(ProcessPropertyChanging);
+			foreach (DataGridColumn col in _columns)
 			{
 				col.RegisterOnPropertyChanged(ProcessPropertyChanged);
 				col.RegisterOnPropertyChanging(ProcessPropertyChanging);
@@ -190,7 +190,7 @@ public partial class PropDataGridConfig : AbstractPropertyContainer, IScreenTagP
 		switch (e.Action)
 		{
 			case NotifyCollectionChangedAction.Add:
-				UJWw6hy3R1n(e.NewItems);
+				RegisterDelegateForColumnCollection(e.NewItems);
 				break;
 			case NotifyCollectionChangedAction.Remove:
 			case NotifyCollectionChangedAction.Reset:
@@ -201,7 +201,7 @@ public partial class PropDataGridConfig : AbstractPropertyContainer, IScreenTagP
 			case NotifyCollectionChangedAction.Replace:
 			case NotifyCollectionChangedAction.Move:
 				UnregisterColumns(e.OldItems);
-				UJWw6hy3R1n(e.NewItems);
+				RegisterDelegateForColumnCollection(e.NewItems);
 				break;
 			default:
 				return;

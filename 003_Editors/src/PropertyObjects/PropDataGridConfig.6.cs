@@ -43,7 +43,7 @@ namespace Editors.PropertyObjects
                 SetChanged("SelectedCellForeground");
             else if (obj == SelectedCellBackground)
                 SetChanged("SelectedCellBackground");
-            else if (obj == kwlw6PhyouG)
+            else if (obj == _csvconfig)
                 SetChanged(e.PropertyName);
             else
                 SetChanged("dgc" + e.PropertyName);
@@ -59,55 +59,55 @@ namespace Editors.PropertyObjects
         [OnDeserialized]
         void OnDeserialized(StreamingContext ctx)
         {
-            if (QsKw6qv6abC != null)
+            if (_isAudit != null)
             {
                 // A legacy boolean is converted to a mode index: true becomes 0 and false becomes
                 // 1, and the value alongside it is set to 30.
-                yEfw6AN8i8w = ((bool)QsKw6qv6abC == true) ? 0 : 1;
-                mfdw6k3IFQI = 30;
+                _type = ((bool)_isAudit == true) ? 0 : 1;
+                _historyOffset = 30;
                 // Clearing the legacy value makes this conversion run only once, so a later save
                 // and reload keeps the converted values.
-                QsKw6qv6abC = null;
+                _isAudit = null;
             }
 
             // This copy runs on every load, so the field on the left always matches the field on
             // the right after deserialization.
-            GoDw6oyHaK7 = cG6w60psq6G;
+            _initialFilter = _filter;
 
             // Для совместимости
-            if (yfMw6OLD1bQ == null)
+            if (_selectedCellForeground == null)
             {
                 // Settings saved without this object get one built around the brush already
                 // stored, so the configured colour carries over.
-                yfMw6OLD1bQ = new()
-                { SelectedBrush = aj1w6eEMI7g };
+                _selectedCellForeground = new()
+                { SelectedBrush = DefaultSelectedForeground };
             }
 
-            if (t2pw6Sem5r2 == null)
+            if (_selectedCellBackground == null)
             {
-                t2pw6Sem5r2 = new()
-                { SelectedBrush = Bf4w61FaZI3 };
+                _selectedCellBackground = new()
+                { SelectedBrush = DefaultSelectedBackground };
             }
 
             // An empty string replaces null so that the copy below and later string use never see
             // null.
-            if (Q1Aw6Z0D7w5 == null)
-                Q1Aw6Z0D7w5 = "";
+            if (_orderBy == null)
+                _orderBy = "";
 
-            bK6w6ygKtaG = Q1Aw6Z0D7w5;
+            _initialOrderBy = _orderBy;
 
-            if(kwlw6PhyouG == null)
+            if(_csvconfig == null)
             {
-                kwlw6PhyouG = new();
+                _csvconfig = new();
             }
 
             // Для совместимости
 
-            if (kVcw6c9WHYB == null)
+            if (_filterDates == null)
             {
                 // Settings saved without a date range default to the last hour up to the moment of
                 // loading, with no tags bound to either end.
-                kVcw6c9WHYB = new()
+                _filterDates = new()
                 {
                     StartDate = DateTime.Now.AddHours(-1),
                     EndDate = DateTime.Now,
@@ -125,10 +125,10 @@ namespace Editors.PropertyObjects
         public void InitializeColumnsAlign(int headerAlign, int cellAlign)
         {
             // Does nothing when no column list exists.
-            if (RMvw6b0PEMG == null)
+            if (_columns == null)
                 return;
 
-            foreach (var column in RMvw6b0PEMG)
+            foreach (var column in _columns)
             {
                 column.HeaderAlign = headerAlign;
                 column.CellAlign = cellAlign;

@@ -17,8 +17,8 @@ namespace Editors.PropertyObjects
         /// </summary>
         static PropDataGridConfig()
         {
-            aj1w6eEMI7g = Brushes.White;
-            Bf4w61FaZI3 = Brushes.DodgerBlue;
+            DefaultSelectedForeground = Brushes.White;
+            DefaultSelectedBackground = Brushes.DodgerBlue;
         }
 
         /// <summary>
@@ -28,22 +28,22 @@ namespace Editors.PropertyObjects
             : base()
         {
             // Text fields start as empty strings rather than null.
-            u2Aw6WYLerj = "";
-            cG6w60psq6G = "";
-            Q1Aw6Z0D7w5 = "";
-            fn3w6GSAay2 = "";
-            iy5w6Dbf64k = new PropBrush() { SelectedBrush = Brushes.Black };
-            CR6w6C0p9xP = new PropBrush() { SelectedBrush = Brushes.White };
-            ppmw6F8u7oo = new PropBrush() { SelectedBrush = Brushes.Black };
-            vXUw6YXolho = new PropBrush() { SelectedBrush = Brushes.White };
-            yfMw6OLD1bQ = new PropBrush() { SelectedBrush = aj1w6eEMI7g };
-            t2pw6Sem5r2 = new PropBrush() { SelectedBrush = Bf4w61FaZI3 };
-            kwlw6PhyouG = new CsvPropConfig();
-            NTEw67kAxBL = "";
-            RMvw6b0PEMG = new PHIObservableCollectionWpf<DataGridColumn>();
+            _connectionItem = "";
+            _filter = "";
+            _orderBy = "";
+            _query = "";
+            _headerForeground = new PropBrush() { SelectedBrush = Brushes.Black };
+            _headerBackground = new PropBrush() { SelectedBrush = Brushes.White };
+            _cellForeground = new PropBrush() { SelectedBrush = Brushes.Black };
+            _cellBackground = new PropBrush() { SelectedBrush = Brushes.White };
+            _selectedCellForeground = new PropBrush() { SelectedBrush = DefaultSelectedForeground };
+            _selectedCellBackground = new PropBrush() { SelectedBrush = DefaultSelectedBackground };
+            _csvconfig = new CsvPropConfig();
+            _tag = "";
+            _columns = new PHIObservableCollectionWpf<DataGridColumn>();
             // The default date range covers the last hour, from one hour before construction up to
             // the time of construction.
-            kVcw6c9WHYB = new PropEditDateTime()
+            _filterDates = new PropEditDateTime()
             {
                 StartDate = DateTime.Now.AddHours(-1),
                 EndDate = DateTime.Now,
@@ -53,9 +53,9 @@ namespace Editors.PropertyObjects
                 TagNameEndDate = string.Empty
             };
             // By default 1000 entries are returned.
-            mfdw6k3IFQI = 1000;
-            GoDw6oyHaK7 = "";
-            bK6w6ygKtaG = "";
+            _historyOffset = 1000;
+            _initialFilter = "";
+            _initialOrderBy = "";
         }
         /// <summary>
         /// Dispose
@@ -71,57 +71,57 @@ namespace Editors.PropertyObjects
                 // Change notification is switched off first so that setting the fields to null
                 // below raises no change events while the object is torn down.
                 SetNotificationChanges(false);
-                if (CR6w6C0p9xP != null)
+                if (_headerBackground != null)
                 {
-                    CR6w6C0p9xP.Dispose();
-                    CR6w6C0p9xP = null;
+                    _headerBackground.Dispose();
+                    _headerBackground = null;
                 }
-                if (iy5w6Dbf64k != null)
+                if (_headerForeground != null)
                 {
-                    iy5w6Dbf64k.Dispose();
-                    iy5w6Dbf64k = null;
+                    _headerForeground.Dispose();
+                    _headerForeground = null;
                 }
-                if (vXUw6YXolho != null)
+                if (_cellBackground != null)
                 {
-                    vXUw6YXolho.Dispose();
-                    vXUw6YXolho = null;
+                    _cellBackground.Dispose();
+                    _cellBackground = null;
                 }
-                if (ppmw6F8u7oo != null)
+                if (_cellForeground != null)
                 {
-                    ppmw6F8u7oo.Dispose();
-                    ppmw6F8u7oo = null;
+                    _cellForeground.Dispose();
+                    _cellForeground = null;
                 }
-                if (t2pw6Sem5r2 != null)
+                if (_selectedCellBackground != null)
                 {
-                    t2pw6Sem5r2.Dispose();
-                    t2pw6Sem5r2 = null;
+                    _selectedCellBackground.Dispose();
+                    _selectedCellBackground = null;
                 }
-                if (yfMw6OLD1bQ != null)
+                if (_selectedCellForeground != null)
                 {
-                    yfMw6OLD1bQ.Dispose();
-                    yfMw6OLD1bQ = null;
+                    _selectedCellForeground.Dispose();
+                    _selectedCellForeground = null;
                 }
-                if (kVcw6c9WHYB != null)
+                if (_filterDates != null)
                 {
-                    kVcw6c9WHYB.Dispose();
-                    kVcw6c9WHYB = null;
+                    _filterDates.Dispose();
+                    _filterDates = null;
                 }
-                if (kwlw6PhyouG != null)
+                if (_csvconfig != null)
                 {
-                    kwlw6PhyouG.Dispose();
-                    kwlw6PhyouG = null;
+                    _csvconfig.Dispose();
+                    _csvconfig = null;
                 }
-                NTEw67kAxBL = null;
-                if (RMvw6b0PEMG != null)
+                _tag = null;
+                if (_columns != null)
                 {
                     // Each column in the collection is disposed before the collection is cleared,
                     // because Clear only removes the items.
-                    foreach (var item in RMvw6b0PEMG)
+                    foreach (var item in _columns)
                     {
                         item.Dispose();
                     }
-                    RMvw6b0PEMG.Clear();
-                    RMvw6b0PEMG = null;
+                    _columns.Clear();
+                    _columns = null;
                 }
             }
             // The base class is disposed after this class has released its own objects, and

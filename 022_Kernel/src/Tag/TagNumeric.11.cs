@@ -20,54 +20,54 @@ namespace Kernel.Tag
             ret._maxValue = ((TagProperty)(_maxValue.Clone(ret)));
             // The remaining members are optional; a null member stays as whatever the base clone
             // left in ret.
-            if ((OAuQNf8Fkx != null))
+            if ((_engUnits != null))
             {
-                ret.OAuQNf8Fkx = ((TagProperty)(OAuQNf8Fkx.Clone(ret)));
+                ret._engUnits = ((TagProperty)(_engUnits.Clone(ret)));
             }
 
-            if ((oCWQwwKvYJ != null))
+            if ((_limitAlarmLoLo != null))
             {
-                ret.oCWQwwKvYJ = ((LimitAlarm)(oCWQwwKvYJ.Clone(ret)));
+                ret._limitAlarmLoLo = ((LimitAlarm)(_limitAlarmLoLo.Clone(ret)));
             }
 
-            if ((pWkQQHUDrf != null))
+            if ((_limitAlarmLo != null))
             {
-                ret.pWkQQHUDrf = ((LimitAlarm)(pWkQQHUDrf.Clone(ret)));
+                ret._limitAlarmLo = ((LimitAlarm)(_limitAlarmLo.Clone(ret)));
             }
 
-            if ((Oa8QJqHpKP != null))
+            if ((_watchdogAlarm != null))
             {
-                ret.Oa8QJqHpKP = ((WatchDogAlarm)(Oa8QJqHpKP.Clone(ret)));
+                ret._watchdogAlarm = ((WatchDogAlarm)(_watchdogAlarm.Clone(ret)));
             }
 
-            if ((XQeQuxNwhg != null))
+            if ((_freezeAlarm != null))
             {
-                ret.XQeQuxNwhg = ((FreezeAlarm)(XQeQuxNwhg.Clone(ret)));
+                ret._freezeAlarm = ((FreezeAlarm)(_freezeAlarm.Clone(ret)));
             }
 
-            if ((ehWQd6GEHD != null))
+            if ((_deviationAlarm != null))
             {
-                ret.ehWQd6GEHD = ((DeviationAlarm)(ehWQd6GEHD.Clone(ret)));
+                ret._deviationAlarm = ((DeviationAlarm)(_deviationAlarm.Clone(ret)));
             }
 
-            if ((IWGQHB2BVc != null))
+            if ((_limitAlarmHi != null))
             {
-                ret.IWGQHB2BVc = ((LimitAlarm)(IWGQHB2BVc.Clone(ret)));
+                ret._limitAlarmHi = ((LimitAlarm)(_limitAlarmHi.Clone(ret)));
             }
 
-            if ((UXPQju9OUf != null))
+            if ((_limitAlarmHiHi != null))
             {
-                ret.UXPQju9OUf = ((LimitAlarm)(UXPQju9OUf.Clone(ret)));
+                ret._limitAlarmHiHi = ((LimitAlarm)(_limitAlarmHiHi.Clone(ret)));
             }
 
-            if ((knUQ5at4on != null))
+            if ((_setpoint != null))
             {
-                ret.knUQ5at4on = ((TagProperty)(knUQ5at4on.Clone(ret)));
+                ret._setpoint = ((TagProperty)(_setpoint.Clone(ret)));
             }
 
-            if ((G8gQLjmHtm != null))
+            if ((_enumerationAlarm != null))
             {
-                ret.G8gQLjmHtm = ((EnumerationAlarm)(G8gQLjmHtm.Clone(ret)));
+                ret._enumerationAlarm = ((EnumerationAlarm)(_enumerationAlarm.Clone(ret)));
             }
 
             return ret;
@@ -82,54 +82,54 @@ namespace Kernel.Tag
             base.initClone(ret);
             ret._minValue = ((TagProperty)(_minValue.Clone(ret)));
             ret._maxValue = ((TagProperty)(_maxValue.Clone(ret)));
-            if ((OAuQNf8Fkx != null))
+            if ((_engUnits != null))
             {
-                ret.OAuQNf8Fkx = ((TagProperty)(OAuQNf8Fkx.Clone(ret)));
+                ret._engUnits = ((TagProperty)(_engUnits.Clone(ret)));
             }
 
-            if ((oCWQwwKvYJ != null))
+            if ((_limitAlarmLoLo != null))
             {
-                ret.oCWQwwKvYJ = ((LimitAlarm)(oCWQwwKvYJ.Clone(ret)));
+                ret._limitAlarmLoLo = ((LimitAlarm)(_limitAlarmLoLo.Clone(ret)));
             }
 
-            if ((pWkQQHUDrf != null))
+            if ((_limitAlarmLo != null))
             {
-                ret.pWkQQHUDrf = ((LimitAlarm)(pWkQQHUDrf.Clone(ret)));
+                ret._limitAlarmLo = ((LimitAlarm)(_limitAlarmLo.Clone(ret)));
             }
 
-            if ((Oa8QJqHpKP != null))
+            if ((_watchdogAlarm != null))
             {
-                ret.Oa8QJqHpKP = ((WatchDogAlarm)(Oa8QJqHpKP.Clone(ret)));
+                ret._watchdogAlarm = ((WatchDogAlarm)(_watchdogAlarm.Clone(ret)));
             }
 
-            if ((XQeQuxNwhg != null))
+            if ((_freezeAlarm != null))
             {
-                ret.XQeQuxNwhg = ((FreezeAlarm)(XQeQuxNwhg.Clone(ret)));
+                ret._freezeAlarm = ((FreezeAlarm)(_freezeAlarm.Clone(ret)));
             }
 
-            if ((ehWQd6GEHD != null))
+            if ((_deviationAlarm != null))
             {
-                ret.ehWQd6GEHD = ((DeviationAlarm)(ehWQd6GEHD.Clone(ret)));
+                ret._deviationAlarm = ((DeviationAlarm)(_deviationAlarm.Clone(ret)));
             }
 
-            if ((IWGQHB2BVc != null))
+            if ((_limitAlarmHi != null))
             {
-                ret.IWGQHB2BVc = ((LimitAlarm)(IWGQHB2BVc.Clone(ret)));
+                ret._limitAlarmHi = ((LimitAlarm)(_limitAlarmHi.Clone(ret)));
             }
 
-            if ((UXPQju9OUf != null))
+            if ((_limitAlarmHiHi != null))
             {
-                ret.UXPQju9OUf = ((LimitAlarm)(UXPQju9OUf.Clone(ret)));
+                ret._limitAlarmHiHi = ((LimitAlarm)(_limitAlarmHiHi.Clone(ret)));
             }
 
-            if ((knUQ5at4on != null))
+            if ((_setpoint != null))
             {
-                ret.knUQ5at4on = ((TagProperty)(knUQ5at4on.Clone(ret)));
+                ret._setpoint = ((TagProperty)(_setpoint.Clone(ret)));
             }
 
-            if ((G8gQLjmHtm != null))
+            if ((_enumerationAlarm != null))
             {
-                ret.G8gQLjmHtm = ((EnumerationAlarm)(G8gQLjmHtm.Clone(ret)));
+                ret._enumerationAlarm = ((EnumerationAlarm)(_enumerationAlarm.Clone(ret)));
             }
 
             // Returns the same ret it was given, typed as object.

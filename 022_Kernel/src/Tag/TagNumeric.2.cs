@@ -31,13 +31,13 @@ namespace Kernel.Tag
                     _maxValue.ValueInt = int.MaxValue;
             }
 
-            OAuQNf8Fkx = (TagProperty)GetProperty(AddProperty(TagPropertyType.EngUnits, OAuQNf8Fkx, EnumTagType.String));
+            _engUnits = (TagProperty)GetProperty(AddProperty(TagPropertyType.EngUnits, _engUnits, EnumTagType.String));
 
             // The set point is stored as a String property, so emptiness is tested on ValueString;
             // a null or empty string is replaced by 0.
-            knUQ5at4on = (TagProperty)GetProperty(AddProperty(TagPropertyType.SetPoint, knUQ5at4on, EnumTagType.String));
-            if (string.IsNullOrEmpty(knUQ5at4on.ValueString))
-                knUQ5at4on.Value = 0;
+            _setpoint = (TagProperty)GetProperty(AddProperty(TagPropertyType.SetPoint, _setpoint, EnumTagType.String));
+            if (string.IsNullOrEmpty(_setpoint.ValueString))
+                _setpoint.Value = 0;
             // Handlers are registered after the limit defaults are written, so those writes do not
             // pass through the handlers registered here.
             Value.RegisterOnChanging(ValueChanging);
@@ -48,115 +48,115 @@ namespace Kernel.Tag
             // Each alarm follows one pattern: initProperties runs whenever the alarm exists,
             // SetTag only in runtime mode and only when the alarm is enabled, and AlarmType is set
             // in every mode after SetTag.
-            if (oCWQwwKvYJ != null)
+            if (_limitAlarmLoLo != null)
             {
-                oCWQwwKvYJ.initProperties(this);
+                _limitAlarmLoLo.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (oCWQwwKvYJ.IsEnabled.ValueBool)
+                    if (_limitAlarmLoLo.IsEnabled.ValueBool)
                     {
-                        oCWQwwKvYJ.SetTag(this);
+                        _limitAlarmLoLo.SetTag(this);
                     }
                 }
-                oCWQwwKvYJ.AlarmType = AlarmFields.LoLo;
+                _limitAlarmLoLo.AlarmType = AlarmFields.LoLo;
             }
 
-            if (pWkQQHUDrf != null)
+            if (_limitAlarmLo != null)
             {
-                pWkQQHUDrf.initProperties(this);
+                _limitAlarmLo.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (pWkQQHUDrf.IsEnabled.ValueBool)
+                    if (_limitAlarmLo.IsEnabled.ValueBool)
                     {
-                        pWkQQHUDrf.SetTag(this);
+                        _limitAlarmLo.SetTag(this);
                     }
                 }
-                pWkQQHUDrf.AlarmType = AlarmFields.Lo;
+                _limitAlarmLo.AlarmType = AlarmFields.Lo;
             }
 
-            if (IWGQHB2BVc != null)
+            if (_limitAlarmHi != null)
             {
-                IWGQHB2BVc.initProperties(this);
+                _limitAlarmHi.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (IWGQHB2BVc.IsEnabled.ValueBool)
+                    if (_limitAlarmHi.IsEnabled.ValueBool)
                     {
-                        IWGQHB2BVc.SetTag(this);
+                        _limitAlarmHi.SetTag(this);
                     }
                 }
-                IWGQHB2BVc.AlarmType = AlarmFields.Hi;
+                _limitAlarmHi.AlarmType = AlarmFields.Hi;
             }
 
-            if (UXPQju9OUf != null)
+            if (_limitAlarmHiHi != null)
             {
-                UXPQju9OUf.initProperties(this);
+                _limitAlarmHiHi.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (UXPQju9OUf.IsEnabled.ValueBool)
+                    if (_limitAlarmHiHi.IsEnabled.ValueBool)
                     {
-                        UXPQju9OUf.SetTag(this);
+                        _limitAlarmHiHi.SetTag(this);
                     }
                 }
-                UXPQju9OUf.AlarmType = AlarmFields.HiHi;
+                _limitAlarmHiHi.AlarmType = AlarmFields.HiHi;
             }
 
-            if (ehWQd6GEHD != null)
+            if (_deviationAlarm != null)
             {
-                ehWQd6GEHD.initProperties(this);
+                _deviationAlarm.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (ehWQd6GEHD.IsEnabled.ValueBool)
+                    if (_deviationAlarm.IsEnabled.ValueBool)
                     {
-                        ehWQd6GEHD.SetTag(this);
+                        _deviationAlarm.SetTag(this);
                     }
                 }
-                ehWQd6GEHD.AlarmType = AlarmFields.Deviation;
+                _deviationAlarm.AlarmType = AlarmFields.Deviation;
             }
 
-            if (XQeQuxNwhg != null)
+            if (_freezeAlarm != null)
             {
-                XQeQuxNwhg.initProperties(this);
+                _freezeAlarm.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (XQeQuxNwhg.IsEnabled.ValueBool)
+                    if (_freezeAlarm.IsEnabled.ValueBool)
                     {
-                        XQeQuxNwhg.SetTag(this);
+                        _freezeAlarm.SetTag(this);
                     }
                 }
-                XQeQuxNwhg.AlarmType = AlarmFields.Freeze;
+                _freezeAlarm.AlarmType = AlarmFields.Freeze;
             }
 
             // The enabled check here reads WatchDogAlarm, not the field it guards.
-            if (Oa8QJqHpKP != null)
+            if (_watchdogAlarm != null)
             {
-                Oa8QJqHpKP.initProperties(this);
+                _watchdogAlarm.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
                     if (WatchDogAlarm.IsEnabled.ValueBool)
                     {
-                        Oa8QJqHpKP.SetTag(this);
+                        _watchdogAlarm.SetTag(this);
                     }
                 }
-                Oa8QJqHpKP.AlarmType = AlarmFields.WatchDog;
+                _watchdogAlarm.AlarmType = AlarmFields.WatchDog;
             }
 
-            if (G8gQLjmHtm != null)
+            if (_enumerationAlarm != null)
             {
-                G8gQLjmHtm.initProperties(this);
+                _enumerationAlarm.initProperties(this);
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    if (G8gQLjmHtm.IsEnabled.ValueBool)
+                    if (_enumerationAlarm.IsEnabled.ValueBool)
                     {
-                        G8gQLjmHtm.SetTag(this);
+                        _enumerationAlarm.SetTag(this);
                     }
                 }
-                G8gQLjmHtm.AlarmType = AlarmFields.Enumeration;
+                _enumerationAlarm.AlarmType = AlarmFields.Enumeration;
             }
 
             // AlarmActive is created as a Boolean property after all alarms are prepared, and its
             // handler is attached right away.
-            mOhQ8bGhQx = GetProperty(AddProperty(TagPropertyType.AlarmActive, mOhQ8bGhQx, EnumTagType.Boolean));
-            mOhQ8bGhQx.RegisterOnChanging(AlarmActiveChanging);
+            _alarmActive = GetProperty(AddProperty(TagPropertyType.AlarmActive, _alarmActive, EnumTagType.Boolean));
+            _alarmActive.RegisterOnChanging(AlarmActiveChanging);
         }
     }
 }

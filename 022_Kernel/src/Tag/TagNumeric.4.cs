@@ -13,136 +13,136 @@ namespace Kernel.Tag
         /// </summary>
         private void _alarm_AlarmChanged(IAlarm alarm)
         {
-            if (alarm == oCWQwwKvYJ)
+            if (alarm == _limitAlarmLoLo)
             {
                 // Ids 12 to 22 belong to this alarm. Each id is passed with the alarm's current
                 // value for that property.
-                RemoveProperty(12, oCWQwwKvYJ.Limit);
-                RemoveProperty(13, oCWQwwKvYJ.IsEnabled);
-                RemoveProperty(14, oCWQwwKvYJ.Message);
-                RemoveProperty(15, oCWQwwKvYJ.Priority);
-                RemoveProperty(16, oCWQwwKvYJ.AlarmState);
-                RemoveProperty(17, oCWQwwKvYJ.LastAlarmState);
-                RemoveProperty(18, oCWQwwKvYJ.Ack);
-                RemoveProperty(19, oCWQwwKvYJ.StartTime);
-                RemoveProperty(20, oCWQwwKvYJ.ReturnTime);
-                RemoveProperty(21, oCWQwwKvYJ.AckTime);
-                RemoveProperty(22, oCWQwwKvYJ.Group);
+                RemoveProperty(12, _limitAlarmLoLo.Limit);
+                RemoveProperty(13, _limitAlarmLoLo.IsEnabled);
+                RemoveProperty(14, _limitAlarmLoLo.Message);
+                RemoveProperty(15, _limitAlarmLoLo.Priority);
+                RemoveProperty(16, _limitAlarmLoLo.AlarmState);
+                RemoveProperty(17, _limitAlarmLoLo.LastAlarmState);
+                RemoveProperty(18, _limitAlarmLoLo.Ack);
+                RemoveProperty(19, _limitAlarmLoLo.StartTime);
+                RemoveProperty(20, _limitAlarmLoLo.ReturnTime);
+                RemoveProperty(21, _limitAlarmLoLo.AckTime);
+                RemoveProperty(22, _limitAlarmLoLo.Group);
             }
-            else if (alarm == pWkQQHUDrf)
+            else if (alarm == _limitAlarmLo)
             {
                 // Ids 23 to 33 are laid out the same way as the block above, shifted by 11.
-                RemoveProperty(23, pWkQQHUDrf.Limit);
-                RemoveProperty(24, pWkQQHUDrf.IsEnabled);
-                RemoveProperty(25, pWkQQHUDrf.Message);
-                RemoveProperty(26, pWkQQHUDrf.Priority);
-                RemoveProperty(27, pWkQQHUDrf.AlarmState);
-                RemoveProperty(28, pWkQQHUDrf.LastAlarmState);
-                RemoveProperty(29, pWkQQHUDrf.Ack);
-                RemoveProperty(30, pWkQQHUDrf.StartTime);
-                RemoveProperty(31, pWkQQHUDrf.ReturnTime);
-                RemoveProperty(32, pWkQQHUDrf.AckTime);
-                RemoveProperty(33, pWkQQHUDrf.Group);
+                RemoveProperty(23, _limitAlarmLo.Limit);
+                RemoveProperty(24, _limitAlarmLo.IsEnabled);
+                RemoveProperty(25, _limitAlarmLo.Message);
+                RemoveProperty(26, _limitAlarmLo.Priority);
+                RemoveProperty(27, _limitAlarmLo.AlarmState);
+                RemoveProperty(28, _limitAlarmLo.LastAlarmState);
+                RemoveProperty(29, _limitAlarmLo.Ack);
+                RemoveProperty(30, _limitAlarmLo.StartTime);
+                RemoveProperty(31, _limitAlarmLo.ReturnTime);
+                RemoveProperty(32, _limitAlarmLo.AckTime);
+                RemoveProperty(33, _limitAlarmLo.Group);
             }
-            else if (alarm == IWGQHB2BVc)
+            else if (alarm == _limitAlarmHi)
             {
                 // Ids 34 to 44 follow the same 11-entry layout.
-                RemoveProperty(34, IWGQHB2BVc.Limit);
-                RemoveProperty(35, IWGQHB2BVc.IsEnabled);
-                RemoveProperty(36, IWGQHB2BVc.Message);
-                RemoveProperty(37, IWGQHB2BVc.Priority);
-                RemoveProperty(38, IWGQHB2BVc.AlarmState);
-                RemoveProperty(39, IWGQHB2BVc.LastAlarmState);
-                RemoveProperty(40, IWGQHB2BVc.Ack);
-                RemoveProperty(41, IWGQHB2BVc.StartTime);
-                RemoveProperty(42, IWGQHB2BVc.ReturnTime);
-                RemoveProperty(43, IWGQHB2BVc.AckTime);
-                RemoveProperty(44, IWGQHB2BVc.Group);
+                RemoveProperty(34, _limitAlarmHi.Limit);
+                RemoveProperty(35, _limitAlarmHi.IsEnabled);
+                RemoveProperty(36, _limitAlarmHi.Message);
+                RemoveProperty(37, _limitAlarmHi.Priority);
+                RemoveProperty(38, _limitAlarmHi.AlarmState);
+                RemoveProperty(39, _limitAlarmHi.LastAlarmState);
+                RemoveProperty(40, _limitAlarmHi.Ack);
+                RemoveProperty(41, _limitAlarmHi.StartTime);
+                RemoveProperty(42, _limitAlarmHi.ReturnTime);
+                RemoveProperty(43, _limitAlarmHi.AckTime);
+                RemoveProperty(44, _limitAlarmHi.Group);
             }
-            else if (alarm == UXPQju9OUf)
+            else if (alarm == _limitAlarmHiHi)
             {
                 // Ids 45 to 55 follow the same 11-entry layout.
-                RemoveProperty(45, UXPQju9OUf.Limit);
-                RemoveProperty(46, UXPQju9OUf.IsEnabled);
-                RemoveProperty(47, UXPQju9OUf.Message);
-                RemoveProperty(48, UXPQju9OUf.Priority);
-                RemoveProperty(49, UXPQju9OUf.AlarmState);
-                RemoveProperty(50, UXPQju9OUf.LastAlarmState);
-                RemoveProperty(51, UXPQju9OUf.Ack);
-                RemoveProperty(52, UXPQju9OUf.StartTime);
-                RemoveProperty(53, UXPQju9OUf.ReturnTime);
-                RemoveProperty(54, UXPQju9OUf.AckTime);
-                RemoveProperty(55, UXPQju9OUf.Group);
+                RemoveProperty(45, _limitAlarmHiHi.Limit);
+                RemoveProperty(46, _limitAlarmHiHi.IsEnabled);
+                RemoveProperty(47, _limitAlarmHiHi.Message);
+                RemoveProperty(48, _limitAlarmHiHi.Priority);
+                RemoveProperty(49, _limitAlarmHiHi.AlarmState);
+                RemoveProperty(50, _limitAlarmHiHi.LastAlarmState);
+                RemoveProperty(51, _limitAlarmHiHi.Ack);
+                RemoveProperty(52, _limitAlarmHiHi.StartTime);
+                RemoveProperty(53, _limitAlarmHiHi.ReturnTime);
+                RemoveProperty(54, _limitAlarmHiHi.AckTime);
+                RemoveProperty(55, _limitAlarmHiHi.Group);
             }
-            else if (alarm == ehWQd6GEHD)
+            else if (alarm == _deviationAlarm)
             {
                 // This alarm has 13 entries, ids 56 to 68. It has Variance and TimeToLevelUp where
                 // the blocks above have Limit, and it adds PropLastValidValue.
-                RemoveProperty(56, ehWQd6GEHD.Variance);
-                RemoveProperty(57, ehWQd6GEHD.TimeToLevelUp);
-                RemoveProperty(58, ehWQd6GEHD.IsEnabled);
-                RemoveProperty(59, ehWQd6GEHD.Message);
-                RemoveProperty(60, ehWQd6GEHD.Priority);
-                RemoveProperty(61, ehWQd6GEHD.AlarmState);
-                RemoveProperty(62, ehWQd6GEHD.LastAlarmState);
-                RemoveProperty(63, ehWQd6GEHD.Ack);
-                RemoveProperty(64, ehWQd6GEHD.PropLastValidValue);
-                RemoveProperty(65, ehWQd6GEHD.StartTime);
-                RemoveProperty(66, ehWQd6GEHD.ReturnTime);
-                RemoveProperty(67, ehWQd6GEHD.AckTime);
-                RemoveProperty(68, ehWQd6GEHD.Group);
+                RemoveProperty(56, _deviationAlarm.Variance);
+                RemoveProperty(57, _deviationAlarm.TimeToLevelUp);
+                RemoveProperty(58, _deviationAlarm.IsEnabled);
+                RemoveProperty(59, _deviationAlarm.Message);
+                RemoveProperty(60, _deviationAlarm.Priority);
+                RemoveProperty(61, _deviationAlarm.AlarmState);
+                RemoveProperty(62, _deviationAlarm.LastAlarmState);
+                RemoveProperty(63, _deviationAlarm.Ack);
+                RemoveProperty(64, _deviationAlarm.PropLastValidValue);
+                RemoveProperty(65, _deviationAlarm.StartTime);
+                RemoveProperty(66, _deviationAlarm.ReturnTime);
+                RemoveProperty(67, _deviationAlarm.AckTime);
+                RemoveProperty(68, _deviationAlarm.Group);
             }
-            else if (alarm == XQeQuxNwhg)
+            else if (alarm == _freezeAlarm)
             {
                 // In this block the ids run DeadBand at 69 and Time at 70, so the first two calls
                 // do not follow the usual ascending order. Both ids are still dropped before the
                 // shared settings from 71 on.
-                RemoveProperty(70, XQeQuxNwhg.Time);
-                RemoveProperty(69, XQeQuxNwhg.DeadBand);
-                RemoveProperty(71, XQeQuxNwhg.IsEnabled);
-                RemoveProperty(72, XQeQuxNwhg.Message);
-                RemoveProperty(73, XQeQuxNwhg.Priority);
-                RemoveProperty(74, XQeQuxNwhg.AlarmState);
-                RemoveProperty(75, XQeQuxNwhg.LastAlarmState);
-                RemoveProperty(76, XQeQuxNwhg.Ack);
-                RemoveProperty(77, XQeQuxNwhg.PropLastValidValue);
-                RemoveProperty(78, XQeQuxNwhg.StartTime);
-                RemoveProperty(79, XQeQuxNwhg.ReturnTime);
-                RemoveProperty(80, XQeQuxNwhg.AckTime);
-                RemoveProperty(81, XQeQuxNwhg.Group);
+                RemoveProperty(70, _freezeAlarm.Time);
+                RemoveProperty(69, _freezeAlarm.DeadBand);
+                RemoveProperty(71, _freezeAlarm.IsEnabled);
+                RemoveProperty(72, _freezeAlarm.Message);
+                RemoveProperty(73, _freezeAlarm.Priority);
+                RemoveProperty(74, _freezeAlarm.AlarmState);
+                RemoveProperty(75, _freezeAlarm.LastAlarmState);
+                RemoveProperty(76, _freezeAlarm.Ack);
+                RemoveProperty(77, _freezeAlarm.PropLastValidValue);
+                RemoveProperty(78, _freezeAlarm.StartTime);
+                RemoveProperty(79, _freezeAlarm.ReturnTime);
+                RemoveProperty(80, _freezeAlarm.AckTime);
+                RemoveProperty(81, _freezeAlarm.Group);
             }
-            else if (alarm == Oa8QJqHpKP)
+            else if (alarm == _watchdogAlarm)
             {
                 // This alarm has 12 entries, ids 82 to 93. It has a single Time setting before the
                 // shared state entries.
-                RemoveProperty(82, Oa8QJqHpKP.Time);
-                RemoveProperty(83, Oa8QJqHpKP.IsEnabled);
-                RemoveProperty(84, Oa8QJqHpKP.Message);
-                RemoveProperty(85, Oa8QJqHpKP.Priority);
-                RemoveProperty(86, Oa8QJqHpKP.AlarmState);
-                RemoveProperty(87, Oa8QJqHpKP.LastAlarmState);
-                RemoveProperty(88, Oa8QJqHpKP.Ack);
-                RemoveProperty(89, Oa8QJqHpKP.PropLastValidValue);
-                RemoveProperty(90, Oa8QJqHpKP.StartTime);
-                RemoveProperty(91, Oa8QJqHpKP.ReturnTime);
-                RemoveProperty(92, Oa8QJqHpKP.AckTime);
-                RemoveProperty(93, Oa8QJqHpKP.Group);
+                RemoveProperty(82, _watchdogAlarm.Time);
+                RemoveProperty(83, _watchdogAlarm.IsEnabled);
+                RemoveProperty(84, _watchdogAlarm.Message);
+                RemoveProperty(85, _watchdogAlarm.Priority);
+                RemoveProperty(86, _watchdogAlarm.AlarmState);
+                RemoveProperty(87, _watchdogAlarm.LastAlarmState);
+                RemoveProperty(88, _watchdogAlarm.Ack);
+                RemoveProperty(89, _watchdogAlarm.PropLastValidValue);
+                RemoveProperty(90, _watchdogAlarm.StartTime);
+                RemoveProperty(91, _watchdogAlarm.ReturnTime);
+                RemoveProperty(92, _watchdogAlarm.AckTime);
+                RemoveProperty(93, _watchdogAlarm.Group);
             }
-            else if (alarm == G8gQLjmHtm)
+            else if (alarm == _enumerationAlarm)
             {
                 // This alarm's ids start at 117, not 94. Ids 94 to 116 are never dropped by this
                 // handler, so a change to this alarm leaves those entries untouched.
-                RemoveProperty(117, G8gQLjmHtm.Name);
-                RemoveProperty(118, G8gQLjmHtm.IsEnabled);
-                RemoveProperty(119, G8gQLjmHtm.Message);
-                RemoveProperty(120, G8gQLjmHtm.Priority);
-                RemoveProperty(121, G8gQLjmHtm.AlarmState);
-                RemoveProperty(122, G8gQLjmHtm.LastAlarmState);
-                RemoveProperty(123, G8gQLjmHtm.Ack);
-                RemoveProperty(124, G8gQLjmHtm.StartTime);
-                RemoveProperty(125, G8gQLjmHtm.ReturnTime);
-                RemoveProperty(126, G8gQLjmHtm.AckTime);
-                RemoveProperty(127, G8gQLjmHtm.Group);
+                RemoveProperty(117, _enumerationAlarm.Name);
+                RemoveProperty(118, _enumerationAlarm.IsEnabled);
+                RemoveProperty(119, _enumerationAlarm.Message);
+                RemoveProperty(120, _enumerationAlarm.Priority);
+                RemoveProperty(121, _enumerationAlarm.AlarmState);
+                RemoveProperty(122, _enumerationAlarm.LastAlarmState);
+                RemoveProperty(123, _enumerationAlarm.Ack);
+                RemoveProperty(124, _enumerationAlarm.StartTime);
+                RemoveProperty(125, _enumerationAlarm.ReturnTime);
+                RemoveProperty(126, _enumerationAlarm.AckTime);
+                RemoveProperty(127, _enumerationAlarm.Group);
             }
         }
     }

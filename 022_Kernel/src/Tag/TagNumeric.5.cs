@@ -175,13 +175,13 @@ namespace Kernel.Tag
                 // The sum is cast to byte, so a total above 255 wraps. Each alarm adds its own
                 // count only while enabled, matching what GetParams writes.
                 return (byte)(base.NumParams + 3 +
-                (IsLimitAlarmLoLoEnabled ? oCWQwwKvYJ.NumParams : 0) +
-                               (IsLimitAlarmLoEnabled ? pWkQQHUDrf.NumParams : 0) +
-                               (IsLimitAlarmHiEnabled ? IWGQHB2BVc.NumParams : 0) +
-                               (IsLimitAlarmHiHiEnabled ? UXPQju9OUf.NumParams : 0) +
-                               (IsDeviationAlarmEnabled ? ehWQd6GEHD.NumParams : 0) +
-                               (IsFreezeAlarmEnabled ? XQeQuxNwhg.NumParams : 0) +
-                               (IsWatchDogAlarmEnabled ? Oa8QJqHpKP.NumParams : 0));
+                (IsLimitAlarmLoLoEnabled ? _limitAlarmLoLo.NumParams : 0) +
+                               (IsLimitAlarmLoEnabled ? _limitAlarmLo.NumParams : 0) +
+                               (IsLimitAlarmHiEnabled ? _limitAlarmHi.NumParams : 0) +
+                               (IsLimitAlarmHiHiEnabled ? _limitAlarmHiHi.NumParams : 0) +
+                               (IsDeviationAlarmEnabled ? _deviationAlarm.NumParams : 0) +
+                               (IsFreezeAlarmEnabled ? _freezeAlarm.NumParams : 0) +
+                               (IsWatchDogAlarmEnabled ? _watchdogAlarm.NumParams : 0));
             }
         }
 
@@ -196,31 +196,31 @@ namespace Kernel.Tag
             base.GetParams(sl);
             sl.Add(_minValue.ValueString);
             sl.Add(_maxValue.ValueString);
-            sl.Add(OAuQNf8Fkx.ValueString);
-            sl.Add(knUQ5at4on.ValueString);
+            sl.Add(_engUnits.ValueString);
+            sl.Add(_setpoint.ValueString);
 
             // Alarm blocks follow a fixed order (LoLo, Lo, Hi, HiHi, deviation, freeze, watchdog).
             // A disabled alarm writes nothing, so later blocks shift left.
             if (IsLimitAlarmLoLoEnabled)
-                oCWQwwKvYJ.GetParams(sl);
+                _limitAlarmLoLo.GetParams(sl);
 
             if (IsLimitAlarmLoEnabled)
-                pWkQQHUDrf.GetParams(sl);
+                _limitAlarmLo.GetParams(sl);
 
             if (IsLimitAlarmHiEnabled)
-                IWGQHB2BVc.GetParams(sl);
+                _limitAlarmHi.GetParams(sl);
 
             if (IsLimitAlarmHiHiEnabled)
-                UXPQju9OUf.GetParams(sl);
+                _limitAlarmHiHi.GetParams(sl);
 
             if (IsDeviationAlarmEnabled)
-                ehWQd6GEHD.GetParams(sl);
+                _deviationAlarm.GetParams(sl);
 
             if (IsFreezeAlarmEnabled)
-                XQeQuxNwhg.GetParams(sl);
+                _freezeAlarm.GetParams(sl);
 
             if (IsWatchDogAlarmEnabled)
-                Oa8QJqHpKP.GetParams(sl);
+                _watchdogAlarm.GetParams(sl);
         }
 
         /// <summary>
@@ -237,25 +237,25 @@ namespace Kernel.Tag
             sl.Add(Internationalization.StringTable.TagNumeric_Header_EngUnits);
             sl.Add(Internationalization.StringTable.DisplayName_SetPoint);
             if (IsLimitAlarmLoLoEnabled)
-                oCWQwwKvYJ.GetHeader(sl);
+                _limitAlarmLoLo.GetHeader(sl);
 
             if (IsLimitAlarmLoEnabled)
-                pWkQQHUDrf.GetHeader(sl);
+                _limitAlarmLo.GetHeader(sl);
 
             if (IsLimitAlarmHiEnabled)
-                IWGQHB2BVc.GetHeader(sl);
+                _limitAlarmHi.GetHeader(sl);
 
             if (IsLimitAlarmHiHiEnabled)
-                UXPQju9OUf.GetHeader(sl);
+                _limitAlarmHiHi.GetHeader(sl);
 
             if (IsDeviationAlarmEnabled)
-                ehWQd6GEHD.GetHeader(sl);
+                _deviationAlarm.GetHeader(sl);
 
             if (IsFreezeAlarmEnabled)
-                XQeQuxNwhg.GetHeader(sl);
+                _freezeAlarm.GetHeader(sl);
 
             if (IsWatchDogAlarmEnabled)
-                Oa8QJqHpKP.GetHeader(sl);
+                _watchdogAlarm.GetHeader(sl);
         }
     }
 }

@@ -34,45 +34,45 @@ namespace Kernel.Tag
 			}
 			_maxValue.ValueString = maxText;
 
-			OAuQNf8Fkx.ValueString = sl.GetElement(base.NumParams + 2);
-			knUQ5at4on.ValueString = sl.GetElement(base.NumParams + 3);
+			_engUnits.ValueString = sl.GetElement(base.NumParams + 2);
+			_setpoint.ValueString = sl.GetElement(base.NumParams + 3);
 
 			// Enabled alarms are packed back to back. Each reads at index and advances it by its
 			// own NumParams, so reordering these blocks shifts every later alarm's fields.
 			int index = base.NumParams + 4;
 			if (IsLimitAlarmLoLoEnabled)
 			{
-				oCWQwwKvYJ.SetParams(sl, index);
-				index += oCWQwwKvYJ.NumParams;
+				_limitAlarmLoLo.SetParams(sl, index);
+				index += _limitAlarmLoLo.NumParams;
 			}
 			if (IsLimitAlarmLoEnabled)
 			{
-				pWkQQHUDrf.SetParams(sl, index);
-				index += pWkQQHUDrf.NumParams;
+				_limitAlarmLo.SetParams(sl, index);
+				index += _limitAlarmLo.NumParams;
 			}
 			if (IsLimitAlarmHiEnabled)
 			{
-				IWGQHB2BVc.SetParams(sl, index);
-				index += IWGQHB2BVc.NumParams;
+				_limitAlarmHi.SetParams(sl, index);
+				index += _limitAlarmHi.NumParams;
 			}
 			if (IsLimitAlarmHiHiEnabled)
 			{
-				UXPQju9OUf.SetParams(sl, index);
-				index += UXPQju9OUf.NumParams;
+				_limitAlarmHiHi.SetParams(sl, index);
+				index += _limitAlarmHiHi.NumParams;
 			}
 			if (IsDeviationAlarmEnabled)
 			{
-				ehWQd6GEHD.SetParams(sl, index);
-				index += ehWQd6GEHD.NumParams;
+				_deviationAlarm.SetParams(sl, index);
+				index += _deviationAlarm.NumParams;
 			}
 			if (IsFreezeAlarmEnabled)
 			{
-				XQeQuxNwhg.SetParams(sl, index);
-				index += XQeQuxNwhg.NumParams;
+				_freezeAlarm.SetParams(sl, index);
+				index += _freezeAlarm.NumParams;
 			}
 			if (IsWatchDogAlarmEnabled)
 			{
-				Oa8QJqHpKP.SetParams(sl, index);
+				_watchdogAlarm.SetParams(sl, index);
 			}
 		}
 
@@ -87,8 +87,8 @@ namespace Kernel.Tag
 			}
 			_minValue.CopyEvents(tagNumeric._minValue);
 			_maxValue.CopyEvents(tagNumeric._maxValue);
-			OAuQNf8Fkx.CopyEvents(tagNumeric.OAuQNf8Fkx);
-			knUQ5at4on.CopyEvents(tagNumeric.knUQ5at4on);
+			_engUnits.CopyEvents(tagNumeric._engUnits);
+			_setpoint.CopyEvents(tagNumeric._setpoint);
 		}
 	}
 }

@@ -4,9 +4,9 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// The members the pieces of TagNumeric use and none declares. The pieces name each alarm
-    /// and property of the tag under several names (the fields of TagNumeric.cs, scrambled
-    /// names, and the names of TagNumeric.3, .8 and .10); the other names are bound here to the
-    /// fields of TagNumeric.cs.
+    /// and property of the tag under several names (the fields of TagNumeric.cs and the names
+    /// of TagNumeric.3, .8 and .10); the other names are bound here to the fields of
+    /// TagNumeric.cs.
     /// </summary>
     public abstract partial class TagNumeric
     {
@@ -139,15 +139,9 @@ namespace Kernel.Tag
         }
 
         // The AlarmActive property.
-        private ITagProperty mOhQ8bGhQx;
+        private ITagProperty _alarmActive;
 
         private bool _disposed;
-
-        private LimitAlarm oCWQwwKvYJ
-        {
-            get { return _limitAlarmLoLo; }
-            set { _limitAlarmLoLo = value; }
-        }
 
         private LimitAlarm _limitAlarm1
         {
@@ -165,12 +159,6 @@ namespace Kernel.Tag
         {
             get { return _limitAlarmLoLo; }
             set { _limitAlarmLoLo = value; }
-        }
-
-        private LimitAlarm pWkQQHUDrf
-        {
-            get { return _limitAlarmLo; }
-            set { _limitAlarmLo = value; }
         }
 
         private LimitAlarm _limitAlarm2
@@ -191,12 +179,6 @@ namespace Kernel.Tag
             set { _limitAlarmLo = value; }
         }
 
-        private LimitAlarm IWGQHB2BVc
-        {
-            get { return _limitAlarmHi; }
-            set { _limitAlarmHi = value; }
-        }
-
         private LimitAlarm _limitAlarm3
         {
             get { return _limitAlarmHi; }
@@ -213,12 +195,6 @@ namespace Kernel.Tag
         {
             get { return _limitAlarmHi; }
             set { _limitAlarmHi = value; }
-        }
-
-        private LimitAlarm UXPQju9OUf
-        {
-            get { return _limitAlarmHiHi; }
-            set { _limitAlarmHiHi = value; }
         }
 
         private LimitAlarm _limitAlarm4
@@ -239,12 +215,6 @@ namespace Kernel.Tag
             set { _limitAlarmHiHi = value; }
         }
 
-        private DeviationAlarm ehWQd6GEHD
-        {
-            get { return _deviationAlarm; }
-            set { _deviationAlarm = value; }
-        }
-
         private DeviationAlarm _varianceAlarm
         {
             get { return _deviationAlarm; }
@@ -257,12 +227,6 @@ namespace Kernel.Tag
             set { _deviationAlarm = value; }
         }
 
-        private FreezeAlarm XQeQuxNwhg
-        {
-            get { return _freezeAlarm; }
-            set { _freezeAlarm = value; }
-        }
-
         private FreezeAlarm _deadBandAlarm
         {
             get { return _freezeAlarm; }
@@ -273,12 +237,6 @@ namespace Kernel.Tag
         {
             get { return _freezeAlarm; }
             set { _freezeAlarm = value; }
-        }
-
-        private WatchDogAlarm Oa8QJqHpKP
-        {
-            get { return _watchdogAlarm; }
-            set { _watchdogAlarm = value; }
         }
 
         private WatchDogAlarm _timeAlarm
@@ -299,12 +257,6 @@ namespace Kernel.Tag
             set { _watchdogAlarm = value; }
         }
 
-        private EnumerationAlarm G8gQLjmHtm
-        {
-            get { return _enumerationAlarm; }
-            set { _enumerationAlarm = value; }
-        }
-
         private EnumerationAlarm _namedAlarm
         {
             get { return _enumerationAlarm; }
@@ -317,22 +269,10 @@ namespace Kernel.Tag
             set { _enumerationAlarm = value; }
         }
 
-        private TagProperty OAuQNf8Fkx
-        {
-            get { return _engUnits; }
-            set { _engUnits = value; }
-        }
-
         private TagProperty _auxiliaryObjectA
         {
             get { return _engUnits; }
             set { _engUnits = value; }
-        }
-
-        private TagProperty knUQ5at4on
-        {
-            get { return _setpoint; }
-            set { _setpoint = value; }
         }
 
         private TagProperty _auxiliaryObjectB
@@ -343,14 +283,14 @@ namespace Kernel.Tag
 
         private ITagProperty _isAlarmActive
         {
-            get { return mOhQ8bGhQx; }
-            set { mOhQ8bGhQx = value; }
+            get { return _alarmActive; }
+            set { _alarmActive = value; }
         }
 
         private ITagProperty mTagAlarmActive
         {
-            get { return mOhQ8bGhQx; }
-            set { mOhQ8bGhQx = value; }
+            get { return _alarmActive; }
+            set { _alarmActive = value; }
         }
 
         private bool ScanAlarmStatus()

@@ -167,25 +167,25 @@ namespace Kernel.Tag
         public ITagProperty MaxValue { get => _maxValue; }
 
         /// <summary>
-        /// OAuQNf8Fkx
+        /// _engUnits
         /// </summary>
-        public ITagProperty EngUnits { get => OAuQNf8Fkx; }
+        public ITagProperty EngUnits { get => _engUnits; }
 
         /// <summary>
-        /// knUQ5at4on
+        /// _setpoint
         /// </summary>
-        public ITagProperty SetPoint { get => knUQ5at4on; }
+        public ITagProperty SetPoint { get => _setpoint; }
 
 
         // Limit Hi
         /// <summary>
-        /// check, set IWGQHB2BVc
+        /// check, set _limitAlarmHi
         /// </summary>
         public bool IsLimitAlarmHiEnabled
         {
             // Reports false while the alarm object does not exist; otherwise the alarm's own
             // IsEnabled flag decides, so an existing but disabled alarm also reads false.
-            get { if (IWGQHB2BVc != null) return IWGQHB2BVc.IsEnabled.ValueBool; else return false; }
+            get { if (_limitAlarmHi != null) return _limitAlarmHi.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
@@ -193,22 +193,22 @@ namespace Kernel.Tag
                     // Enabling always builds a fresh alarm, replacing any existing instance
                     // without removing or disposing it first. The second argument is true for the
                     // Hi and HiHi limits and false for Lo and LoLo.
-                    IWGQHB2BVc = new LimitAlarm(this, true, AlarmFields.Hi, true);
+                    _limitAlarmHi = new LimitAlarm(this, true, AlarmFields.Hi, true);
                     // The new alarm goes through InitOptional before use, as for every optional
                     // alarm in this class.
-                    InitOptional(IWGQHB2BVc);
+                    InitOptional(_limitAlarmHi);
                 }
                 else
                 {
                     // Disabling an alarm that was never created does nothing except update
                     // IsAlarmEnabled below.
-                    if (IWGQHB2BVc != null)
+                    if (_limitAlarmHi != null)
                     {
                         // Removed from the alarm list before Dispose, so the list never holds a
                         // disposed alarm; the field is then cleared so the getter reports false.
-                        RemoveAlarm(IWGQHB2BVc);
-                        IWGQHB2BVc.Dispose();
-                        IWGQHB2BVc = null;
+                        RemoveAlarm(_limitAlarmHi);
+                        _limitAlarmHi.Dispose();
+                        _limitAlarmHi = null;
                     }
                 }
                 // IsAlarmEnabled follows the last alarm switched: turning off any one optional
@@ -219,26 +219,26 @@ namespace Kernel.Tag
 
         // Limit HiHi
         /// <summary>
-        /// check, set UXPQju9OUf
+        /// check, set _limitAlarmHiHi
         /// </summary>
         public bool IsLimitAlarmHiHiEnabled
         {
-            get { if (UXPQju9OUf != null) return UXPQju9OUf.IsEnabled.ValueBool; else return false; }
+            get { if (_limitAlarmHiHi != null) return _limitAlarmHiHi.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
                     // Same pattern as the Hi limit, with the HiHi field.
-                    UXPQju9OUf = new LimitAlarm(this, true, AlarmFields.HiHi, true);
-                    InitOptional(UXPQju9OUf);
+                    _limitAlarmHiHi = new LimitAlarm(this, true, AlarmFields.HiHi, true);
+                    InitOptional(_limitAlarmHiHi);
                 }
                 else
                 {
-                    if (UXPQju9OUf != null)
+                    if (_limitAlarmHiHi != null)
                     {
-                        RemoveAlarm(UXPQju9OUf);
-                        UXPQju9OUf.Dispose();
-                        UXPQju9OUf = null;
+                        RemoveAlarm(_limitAlarmHiHi);
+                        _limitAlarmHiHi.Dispose();
+                        _limitAlarmHiHi = null;
                     }
                 }
                 IsAlarmEnabled = value;
@@ -247,26 +247,26 @@ namespace Kernel.Tag
 
         // Limit Lo
         /// <summary>
-        /// check, set pWkQQHUDrf
+        /// check, set _limitAlarmLo
         /// </summary>
         public bool IsLimitAlarmLoEnabled
         {
-            get { if (pWkQQHUDrf != null) return pWkQQHUDrf.IsEnabled.ValueBool; else return false; }
+            get { if (_limitAlarmLo != null) return _limitAlarmLo.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
                     // Lo and LoLo limits pass false as the second argument, unlike Hi and HiHi.
-                    pWkQQHUDrf = new LimitAlarm(this, false, AlarmFields.Lo, true);
-                    InitOptional(pWkQQHUDrf);
+                    _limitAlarmLo = new LimitAlarm(this, false, AlarmFields.Lo, true);
+                    InitOptional(_limitAlarmLo);
                 }
                 else
                 {
-                    if (pWkQQHUDrf != null)
+                    if (_limitAlarmLo != null)
                     {
-                        RemoveAlarm(pWkQQHUDrf);
-                        pWkQQHUDrf.Dispose();
-                        pWkQQHUDrf = null;
+                        RemoveAlarm(_limitAlarmLo);
+                        _limitAlarmLo.Dispose();
+                        _limitAlarmLo = null;
                     }
                 }
                 IsAlarmEnabled = value;
@@ -275,25 +275,25 @@ namespace Kernel.Tag
 
         // Limit LoLo
         /// <summary>
-        /// check, set oCWQwwKvYJ
+        /// check, set _limitAlarmLoLo
         /// </summary>
         public bool IsLimitAlarmLoLoEnabled
         {
-            get { if (oCWQwwKvYJ != null) return oCWQwwKvYJ.IsEnabled.ValueBool; else return false; }
+            get { if (_limitAlarmLoLo != null) return _limitAlarmLoLo.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
-                    oCWQwwKvYJ = new LimitAlarm(this, false, AlarmFields.LoLo, true);
-                    InitOptional(oCWQwwKvYJ);
+                    _limitAlarmLoLo = new LimitAlarm(this, false, AlarmFields.LoLo, true);
+                    InitOptional(_limitAlarmLoLo);
                 }
                 else
                 {
-                    if (oCWQwwKvYJ != null)
+                    if (_limitAlarmLoLo != null)
                     {
-                        RemoveAlarm(oCWQwwKvYJ);
-                        oCWQwwKvYJ.Dispose();
-                        oCWQwwKvYJ = null;
+                        RemoveAlarm(_limitAlarmLoLo);
+                        _limitAlarmLoLo.Dispose();
+                        _limitAlarmLoLo = null;
                     }
                 }
                 IsAlarmEnabled = value;
@@ -307,21 +307,21 @@ namespace Kernel.Tag
         /// </summary>
         public bool IsDeviationAlarmEnabled
         {
-            get { if (ehWQd6GEHD != null) return ehWQd6GEHD.IsEnabled.ValueBool; else return false; }
+            get { if (_deviationAlarm != null) return _deviationAlarm.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
-                    ehWQd6GEHD = new Kernel.Alarm.DeviationAlarm(this, true);
-                    InitOptional(ehWQd6GEHD);
+                    _deviationAlarm = new Kernel.Alarm.DeviationAlarm(this, true);
+                    InitOptional(_deviationAlarm);
                 }
                 else
                 {
-                    if (ehWQd6GEHD != null)
+                    if (_deviationAlarm != null)
                     {
-                        RemoveAlarm(ehWQd6GEHD);
-                        ehWQd6GEHD.Dispose();
-                        ehWQd6GEHD = null;
+                        RemoveAlarm(_deviationAlarm);
+                        _deviationAlarm.Dispose();
+                        _deviationAlarm = null;
                     }
                 }
                 IsAlarmEnabled = value;
@@ -334,21 +334,21 @@ namespace Kernel.Tag
         /// </summary>
         public bool IsFreezeAlarmEnabled
         {
-            get { if (XQeQuxNwhg != null) return XQeQuxNwhg.IsEnabled.ValueBool; else return false; }
+            get { if (_freezeAlarm != null) return _freezeAlarm.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
-                    XQeQuxNwhg = new Kernel.Alarm.FreezeAlarm(this, true);
-                    InitOptional(XQeQuxNwhg);
+                    _freezeAlarm = new Kernel.Alarm.FreezeAlarm(this, true);
+                    InitOptional(_freezeAlarm);
                 }
                 else
                 {
-                    if (XQeQuxNwhg != null)
+                    if (_freezeAlarm != null)
                     {
-                        RemoveAlarm(XQeQuxNwhg);
-                        XQeQuxNwhg.Dispose();
-                        XQeQuxNwhg = null;
+                        RemoveAlarm(_freezeAlarm);
+                        _freezeAlarm.Dispose();
+                        _freezeAlarm = null;
                     }
                 }
                 IsAlarmEnabled = value;
@@ -361,21 +361,21 @@ namespace Kernel.Tag
         /// </summary>
         public bool IsWatchDogAlarmEnabled
         {
-            get { if (Oa8QJqHpKP != null) return Oa8QJqHpKP.IsEnabled.ValueBool; else return false; }
+            get { if (_watchdogAlarm != null) return _watchdogAlarm.IsEnabled.ValueBool; else return false; }
             set
             {
                 if (value)
                 {
-                    Oa8QJqHpKP = new Kernel.Alarm.WatchDogAlarm(this, true);
-                    InitOptional(Oa8QJqHpKP);
+                    _watchdogAlarm = new Kernel.Alarm.WatchDogAlarm(this, true);
+                    InitOptional(_watchdogAlarm);
                 }
                 else
                 {
-                    if (Oa8QJqHpKP != null)
+                    if (_watchdogAlarm != null)
                     {
-                        RemoveAlarm(Oa8QJqHpKP);
-                        Oa8QJqHpKP.Dispose();
-                        Oa8QJqHpKP = null;
+                        RemoveAlarm(_watchdogAlarm);
+                        _watchdogAlarm.Dispose();
+                        _watchdogAlarm = null;
                     }
                 }
                 // As with every optional alarm here, the shared IsAlarmEnabled flag takes the

@@ -26,12 +26,12 @@ namespace Kernel.Clients
                 // The named mutex is machine-wide, so only one process runs this transfer at a
                 // time. The lock is requested at creation, but it is only granted to the creator.
                 // Any other process must wait for it with WaitOne.
-                mutex = new Mutex(true, ErEivH49I2, out bool createdNew);
+                mutex = new Mutex(true, m_RetrieveTagsNameByManagerName, out bool createdNew);
                 if (!createdNew)
                 {
                     mutex.WaitOne();
                 }
-                var client = xyGiiVGZNr;
+                var client = m_TagsServer;
                 var initRequest = new InitRetrieveTagsNameTypeByManagerRequest()
                 {
                     ManagerName = managerName,
@@ -102,7 +102,7 @@ namespace Kernel.Clients
                         // The finalize call runs whenever init succeeded, even if a read or
                         // deserialization threw. This lets the service close the transfer it
                         // opened.
-                        client = xyGiiVGZNr;
+                        client = m_TagsServer;
                         var finalizeRequest = new FinalizeRetrieveTagsNameTypeByManagerRequest();
                         deadline = DateTime.UtcNow.AddMilliseconds(1000 * 60);
                         client.FinalizeRetrieveTagsNameTypeByManager(finalizeRequest, null, deadline);
@@ -138,17 +138,17 @@ namespace Kernel.Clients
             // A local instance returns the stored array without contacting the service.
             if (IsLocalInstance)
             {
-                return fklidxpXA4;
+                return emptyDynamicTagsNames;
             }
             Mutex? mutex = null;
             try
             {
-                mutex = new Mutex(true, Ogkir6Yxek, out bool createdNew);
+                mutex = new Mutex(true, m_RetrieveDynamicTagsNamesName, out bool createdNew);
                 if (!createdNew)
                 {
                     mutex.WaitOne();
                 }
-                var client = xyGiiVGZNr;
+                var client = m_TagsServer;
                 var initRequest = new InitRetrieveDynamicTagsNamesRequest()
                 {
                     RetriveDataType = retriveDatatype
@@ -208,7 +208,7 @@ namespace Kernel.Clients
                     {
                         // Finalize runs whenever init succeeded, even if reading failed, so the
                         // service can close the transfer.
-                        client = xyGiiVGZNr;
+                        client = m_TagsServer;
                         var finalizeRequest = new FinalizeRetrieveDynamicTagsNamesRequest();
                         deadline = DateTime.UtcNow.AddMilliseconds(1000 * 60);
                         client.FinalizeRetrieveDynamicTagsNames(finalizeRequest, null, deadline);
@@ -237,7 +237,7 @@ namespace Kernel.Clients
                 }
             }
             // Reached when init did not succeed or the inner transfer failed.
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Kernel.Clients
     {
         /// <summary>
         /// Asks the server whether the named manager is valid. Returns false without a call when
-        /// VjPiUeRin0() is true, and also when the call throws. The exception is logged as
+        /// IsTagsServerNull is true, and also when the call throws. The exception is logged as
         /// Critical.
         /// </summary>
         public bool IsManagerValid(String managerName)
@@ -25,11 +25,11 @@ namespace Kernel.Clients
             bool res = false;
             try
             {
-                if (!VjPiUeRin0())
+                if (!IsTagsServerNull)
                 {
                     IsManagerValidRequest req = new IsManagerValidRequest();
                     req.ManagerName = managerName;
-                    res = xyGiiVGZNr.IsManagerValid(req, deadline: DateTime.UtcNow.AddMilliseconds(60000)).IsValid;
+                    res = m_TagsServer.IsManagerValid(req, deadline: DateTime.UtcNow.AddMilliseconds(60000)).IsValid;
                 }
                 else
                 {
@@ -79,7 +79,7 @@ namespace Kernel.Clients
 
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return false;
 
                 if (ev.From != null)
@@ -147,9 +147,9 @@ namespace Kernel.Clients
                         changedItems[0].Value = tp.Value;
                 }
 
-                // VjPiUeRin0() is checked again because the state can change while the item is
+                // IsTagsServerNull is checked again because the state can change while the item is
                 // being built. If it is true, nothing is sent, yet the method still returns true.
-                if (!VjPiUeRin0())
+                if (!IsTagsServerNull)
                 {
                     ChangedItemProto[] changedItemsProto = new ChangedItemProto[changedItems.Length];
                     for (int i = 0; i < changedItems.Length; i++)
@@ -159,7 +159,7 @@ namespace Kernel.Clients
                     // Every server call in this class uses a 60 s deadline measured from the
                     // moment of the call. When it expires, the call throws and the catch returns
                     // false.
-                    xyGiiVGZNr.SetTags(new SetTagsRequest() { Items = { changedItemsProto } }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    m_TagsServer.SetTags(new SetTagsRequest() { Items = { changedItemsProto } }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
                 }
 
                 return true;
@@ -183,7 +183,7 @@ namespace Kernel.Clients
                     return true;
 
                 // This uses a new channel from GrpcCertificateHelper rather than the shared client
-                // xyGiiVGZNr. Any failure reads as not connected.
+                // m_TagsServer. Any failure reads as not connected.
                 TagsClient clientup = new TagsClient(GrpcCertificateHelper.CreateGrpcChannel(false));
                 return clientup.IsConnected(new IsConnectedRequest() { Id = id }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).IsConnected;
             }
@@ -216,7 +216,7 @@ namespace Kernel.Clients
         {
             try
             {
-                return xyGiiVGZNr.CheckNumberOfViewers(new CheckNumberOfViewersRequest(), deadline: DateTime.UtcNow.AddMilliseconds(60000)).NumberOfViewersOk;
+                return m_TagsServer.CheckNumberOfViewers(new CheckNumberOfViewersRequest(), deadline: DateTime.UtcNow.AddMilliseconds(60000)).NumberOfViewersOk;
             }
             catch (Exception exc)
             {
@@ -229,7 +229,7 @@ namespace Kernel.Clients
         {
             try
             {
-                return xyGiiVGZNr.ViewPing(new ViewPingRequest() { Id = id, Ip = ip }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).PingOk;
+                return m_TagsServer.ViewPing(new ViewPingRequest() { Id = id, Ip = ip }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).PingOk;
             }
             catch (Exception exc)
             {
@@ -242,7 +242,7 @@ namespace Kernel.Clients
         {
             try
             {
-                return xyGiiVGZNr.RemoveViewer(new RemoveViewerRequest() { Id = id }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).RemoveViewerOk;
+                return m_TagsServer.RemoveViewer(new RemoveViewerRequest() { Id = id }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).RemoveViewerOk;
             }
             catch (Exception exc)
             {

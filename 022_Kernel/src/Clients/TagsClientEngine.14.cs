@@ -23,11 +23,11 @@ namespace Kernel.Clients
             {
                 // When Stop() is true, the method returns before any request is built, and nothing
                 // is logged. The caller cannot tell this case apart from a call that succeeded.
-                if (VjPiUeRin0()) return;
+                if (IsTagsServerNull) return;
                 // The deadline is an absolute UTC time, taken fresh on each call: 60000 ms puts it
                 // one minute after the call starts. If the service has not answered by then, gRPC
                 // fails the call with DeadlineExceeded, and the catch below logs it.
-                xyGiiVGZNr.DisableLoLo(new DisableLoLoRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                m_TagsServer.DisableLoLo(new DisableLoLoRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
             {
@@ -42,8 +42,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableLo(new DisableLoRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableLo(new DisableLoRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
             {
@@ -55,8 +55,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableHiHi(new DisableHiHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableHiHi(new DisableHiHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
             {
@@ -68,8 +68,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableHi(new DisableHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableHi(new DisableHiRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
             {
@@ -85,8 +85,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableDeviationEx(
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableDeviationEx(
                     new EnableDeviationExRequest
                     {
                         Tag = tag,
@@ -110,8 +110,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableDeviation(new EnableDeviationRequest
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableDeviation(new EnableDeviationRequest
                 {
                     Tag = tag,
                     Variance = variance,
@@ -129,8 +129,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableDeviation(new DisableDeviationRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableDeviation(new DisableDeviationRequest { Tag = tag }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
             {
@@ -146,8 +146,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableWatchDogEx(new EnableWatchDogExRequest
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableWatchDogEx(new EnableWatchDogExRequest
                 {
                     Tag = tag,
                     Time = time,
@@ -168,8 +168,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableWatchDog(new EnableWatchDogRequest { Tag = tag, Time = time },
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableWatchDog(new EnableWatchDogRequest { Tag = tag, Time = time },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -182,8 +182,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableWatchDog(new DisableWatchDogRequest { Tag = tag },
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableWatchDog(new DisableWatchDogRequest { Tag = tag },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)
@@ -200,8 +200,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableFreezeEx(new EnableFreezeExRequest
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableFreezeEx(new EnableFreezeExRequest
                 {
                     Tag = tag,
                     Deadband = deadband,
@@ -223,8 +223,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.EnableFreeze(new EnableFreezeRequest
+                if (IsTagsServerNull) return;
+                m_TagsServer.EnableFreeze(new EnableFreezeRequest
                 {
                     Tag = tag,
                     Deadband = deadband,
@@ -242,8 +242,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return;
-                xyGiiVGZNr.DisableFreeze(new DisableFreezeRequest { Tag = tag },
+                if (IsTagsServerNull) return;
+                m_TagsServer.DisableFreeze(new DisableFreezeRequest { Tag = tag },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
             }
             catch (Exception e)

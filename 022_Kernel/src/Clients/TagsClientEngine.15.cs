@@ -41,14 +41,14 @@ namespace Kernel.Clients
         {
             try
             {
-                // When VjPiUeRin0() returns true the call is skipped with nothing sent and nothing
+                // When IsTagsServerNull returns true the call is skipped with nothing sent and nothing
                 // logged.
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
                 // The deadline is 60000 ms, one minute from now in UTC as gRPC requires; a call
                 // still running then fails with DeadlineExceeded and is caught below.
-                xyGiiVGZNr.EnableBooleanTrueEx(new EnableBooleanTrueExRequest
+                m_TagsServer.EnableBooleanTrueEx(new EnableBooleanTrueExRequest
                     {
                         Tag = tag,
                         Message = message,
@@ -72,10 +72,10 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
-                xyGiiVGZNr.EnableBooleanFalseEx(new EnableBooleanFalseExRequest
+                m_TagsServer.EnableBooleanFalseEx(new EnableBooleanFalseExRequest
                     {
                         Tag = tag,
                         Message = message,
@@ -94,12 +94,12 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
                 // A null tag makes the protobuf setter throw; that is caught and logged like a
                 // transport error.
-                xyGiiVGZNr.EnableBooleanTrue(
+                m_TagsServer.EnableBooleanTrue(
                     new EnableBooleanTrueRequest
                         { Tag = tag },
                     null, DateTime.UtcNow.AddMilliseconds(60000),
@@ -116,10 +116,10 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
-                xyGiiVGZNr.EnableBooleanFalse(
+                m_TagsServer.EnableBooleanFalse(
                     new EnableBooleanFalseRequest
                     {
                         Tag = tag
@@ -137,10 +137,10 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
-                xyGiiVGZNr.DisableBooleanTrue(new DisableBooleanTrueRequest
+                m_TagsServer.DisableBooleanTrue(new DisableBooleanTrueRequest
                     {
                         Tag = tag
                     }, null, DateTime.UtcNow.AddMilliseconds(60000),
@@ -157,10 +157,10 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
-                xyGiiVGZNr.DisableBooleanFalse(new DisableBooleanFalseRequest
+                m_TagsServer.DisableBooleanFalse(new DisableBooleanFalseRequest
                     {
                         Tag = tag
                     }, null, DateTime.UtcNow.AddMilliseconds(60000),
@@ -182,12 +182,12 @@ namespace Kernel.Clients
             var allAlarmedTags = new List<string>();
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                 {
                     return allAlarmedTags;
                 }
 
-                allAlarmedTags = xyGiiVGZNr.GetAllAlarmedTags(
+                allAlarmedTags = m_TagsServer.GetAllAlarmedTags(
                     new GetAllAlarmedTagsRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -210,12 +210,12 @@ namespace Kernel.Clients
             var allAcknowledgedTags = new List<string>();
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                 {
                     return allAcknowledgedTags;
                 }
 
-                allAcknowledgedTags = xyGiiVGZNr.GetAllAcknowledgedTags(
+                allAcknowledgedTags = m_TagsServer.GetAllAcknowledgedTags(
                     new GetAllAcknowledgedTagsRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -238,12 +238,12 @@ namespace Kernel.Clients
             var allNormalizedTags = new List<string>();
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                 {
                     return allNormalizedTags;
                 }
 
-                allNormalizedTags = xyGiiVGZNr.GetAllNormalizedTags(
+                allNormalizedTags = m_TagsServer.GetAllNormalizedTags(
                     new GetAllNormalizedTagsRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -268,8 +268,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return 0;
-                return xyGiiVGZNr.GetAlarmedTagsNumber(
+                if (IsTagsServerNull) return 0;
+                return m_TagsServer.GetAlarmedTagsNumber(
                     new GetAlarmedTagsNumberRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -291,8 +291,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return 0;
-                return xyGiiVGZNr.GetAcknowledgedTagsNumber(
+                if (IsTagsServerNull) return 0;
+                return m_TagsServer.GetAcknowledgedTagsNumber(
                     new GetAcknowledgedTagsNumberRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -314,8 +314,8 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0()) return 0;
-                return xyGiiVGZNr.GetNormalizedTagsNumber(
+                if (IsTagsServerNull) return 0;
+                return m_TagsServer.GetNormalizedTagsNumber(
                     new GetNormalizedTagsNumberRequest
                     {
                         StartDate = startDate?.ToUniversalTime().ToTimestamp(),
@@ -341,9 +341,9 @@ namespace Kernel.Clients
             var status = "";
             try
             {
-                if (VjPiUeRin0()) return status;
+                if (IsTagsServerNull) return status;
 
-                status = xyGiiVGZNr.GetTagAlarmStatus(
+                status = m_TagsServer.GetTagAlarmStatus(
                     new GetTagAlarmStatusRequest
                     {
                         TagName = tagName,
@@ -369,12 +369,12 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                 {
                     return new List<string>();
                 }
 
-                return xyGiiVGZNr.GetTagAlarmsByState(
+                return m_TagsServer.GetTagAlarmsByState(
                     new GetTagAlarmsByStateRequest
                     {
                         TagName = tagName,
@@ -397,14 +397,14 @@ namespace Kernel.Clients
         /// </summary>
         public void Ack(string tagName, List<string> types)
         {
-            if (VjPiUeRin0())
+            if (IsTagsServerNull)
             {
                 return;
             }
 
             try
             {
-                xyGiiVGZNr.Ack(new AckRequest
+                m_TagsServer.Ack(new AckRequest
                 {
                     TagName = tagName,
                     AlarmTypes = { types }
@@ -445,7 +445,7 @@ namespace Kernel.Clients
                     mutex.WaitOne();
 
                 // Nothing is read or finalized unless the service reports the filter initialized.
-                if (xyGiiVGZNr.InitializeFilter(new InitializeFilterRequest
+                if (m_TagsServer.InitializeFilter(new InitializeFilterRequest
                     {
                         DocName = docName ?? string.Empty,
                         Filters = Helpers.ProtobufConverter.ConvertToTagFilterProto(filter),
@@ -460,7 +460,7 @@ namespace Kernel.Clients
 
                         byte[] bytes = null;
 
-                        var result = xyGiiVGZNr.ReadFilter(new ReadFilterRequest(), null, null,
+                        var result = m_TagsServer.ReadFilter(new ReadFilterRequest(), null, null,
                             default(CancellationToken));
                         // If the first reply has no bytes, the stream is dropped and the method
                         // falls through to an empty list.
@@ -485,7 +485,7 @@ namespace Kernel.Clients
 
                             msFull.Write(bytes, 2, size);
 
-                            result = xyGiiVGZNr.ReadFilter(new ReadFilterRequest(), null, null,
+                            result = m_TagsServer.ReadFilter(new ReadFilterRequest(), null, null,
                                 default(CancellationToken));
                             if (result.FileBytes != null)
                             {
@@ -512,7 +512,7 @@ namespace Kernel.Clients
                     {
                         // Finalize runs whether reading returned or threw, so every successful
                         // initialize is paired with a finalize.
-                        xyGiiVGZNr.FinalizeFilter(new FinalizeFilterRequest(), null, null,
+                        m_TagsServer.FinalizeFilter(new FinalizeFilterRequest(), null, null,
                             default(CancellationToken));
 
                         if (msFull != null)

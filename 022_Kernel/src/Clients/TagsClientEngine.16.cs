@@ -23,7 +23,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    xyGiiVGZNr.StartStopTagSimulation(new GrpcProto.Protos.StartStopTagSimulationRequest { TagName = tagName, StartSimulation = startSimulation }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    m_TagsServer.StartStopTagSimulation(new GrpcProto.Protos.StartStopTagSimulationRequest { TagName = tagName, StartSimulation = startSimulation }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
                 }
             }
             catch (Exception exception)
@@ -47,7 +47,7 @@ namespace Kernel.Clients
                 {
                     if (!IsDisconnected())
                     {
-                        xyGiiVGZNr.RemoveTagCommunication(new GrpcProto.Protos.RemoveTagCommunicationRequest { TagName = tagName });
+                        m_TagsServer.RemoveTagCommunication(new GrpcProto.Protos.RemoveTagCommunicationRequest { TagName = tagName });
                     }
                 }
             }
@@ -84,7 +84,7 @@ namespace Kernel.Clients
 
                     // The service's reply items are copied into a new list before conversion, so
                     // the result does not hold on to the protobuf message.
-                    returnValue = ProtobufConverter.ConvertToListDataWatcherItem(xyGiiVGZNr.LoadAllTagsDataWatcher(request).Items.ToList());
+                    returnValue = ProtobufConverter.ConvertToListDataWatcherItem(m_TagsServer.LoadAllTagsDataWatcher(request).Items.ToList());
                 }
             }
             catch (Exception)
@@ -107,7 +107,7 @@ namespace Kernel.Clients
                         // The 60000 ms deadline is taken from the current UTC time, giving each
                         // call 60 seconds. Expiry raises an RpcException, which is logged below
                         // and yields false.
-                        return xyGiiVGZNr.CreateTagDocument(new GrpcProto.Protos.CreateTagDocumentRequest { DocName = docName }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
+                        return m_TagsServer.CreateTagDocument(new GrpcProto.Protos.CreateTagDocumentRequest { DocName = docName }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
                     }
                     while (false);
                 }
@@ -128,7 +128,7 @@ namespace Kernel.Clients
                 {
                     do
                     {
-                        return xyGiiVGZNr.CreateTag(new GrpcProto.Protos.CreateTagRequest { DocName = docName, TagName = tagName, Type = type }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
+                        return m_TagsServer.CreateTag(new GrpcProto.Protos.CreateTagRequest { DocName = docName, TagName = tagName, Type = type }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
                     }
                     while (false);
                 }
@@ -150,7 +150,7 @@ namespace Kernel.Clients
                     do
                     {
                         // The three dimensions are sent as given, with no range check here.
-                        return xyGiiVGZNr.CreateArray(new GrpcProto.Protos.CreateArrayRequest { DocName = docName, TagName = tagName, Type = type, Dim1 = dim1, Dim2 = dim2, Dim3 = dim3 }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
+                        return m_TagsServer.CreateArray(new GrpcProto.Protos.CreateArrayRequest { DocName = docName, TagName = tagName, Type = type, Dim1 = dim1, Dim2 = dim2, Dim3 = dim3 }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasCreated;
                     }
                     while (false);
                 }
@@ -173,7 +173,7 @@ namespace Kernel.Clients
                     {
                         // This request carries no deadline, unlike CreateTag. Failures are
                         // swallowed and appear only as false.
-                        return xyGiiVGZNr.CreateDynamicTag(new GrpcProto.Protos.CreateDynamicTagRequest { DocName = docName, TagName = tagName, Type = type }).HasCreated;
+                        return m_TagsServer.CreateDynamicTag(new GrpcProto.Protos.CreateDynamicTagRequest { DocName = docName, TagName = tagName, Type = type }).HasCreated;
                     }
                     while (false);
                 }
@@ -195,7 +195,7 @@ namespace Kernel.Clients
                     {
                         // HasDeleted is false both when the service refuses the delete and when
                         // this client is disconnected or the call fails.
-                        return xyGiiVGZNr.DeleteTag(new GrpcProto.Protos.DeleteTagRequest { TagName = tagName }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasDeleted;
+                        return m_TagsServer.DeleteTag(new GrpcProto.Protos.DeleteTagRequest { TagName = tagName }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasDeleted;
                     }
                     while (false);
                 }
@@ -218,7 +218,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetCommunicationInfo(new GrpcProto.Protos.GetCommunicationInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetCommunicationInfo(new GrpcProto.Protos.GetCommunicationInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -234,7 +234,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetSimulationInfo(new GrpcProto.Protos.GetSimulationInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetSimulationInfo(new GrpcProto.Protos.GetSimulationInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -250,7 +250,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetHistoryInfo(new GrpcProto.Protos.GetHistoryInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetHistoryInfo(new GrpcProto.Protos.GetHistoryInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -266,7 +266,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetAlarmHistoryInfo(new GrpcProto.Protos.GetAlarmHistoryInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetAlarmHistoryInfo(new GrpcProto.Protos.GetAlarmHistoryInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -282,7 +282,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetAlarmInfo(new GrpcProto.Protos.GetAlarmInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetAlarmInfo(new GrpcProto.Protos.GetAlarmInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -298,7 +298,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetTriggersInfo(new GrpcProto.Protos.GetTriggersInfoRequest { TagName = tagName }).Info.ToList();
+                    return m_TagsServer.GetTriggersInfo(new GrpcProto.Protos.GetTriggersInfoRequest { TagName = tagName }).Info.ToList();
                 }
             }
             catch (Exception)
@@ -321,7 +321,7 @@ namespace Kernel.Clients
 
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetListOfTags(new GrpcProto.Protos.GetListOfTagsRequest { DocName = docName }).Tags.ToList();
+                    return m_TagsServer.GetListOfTags(new GrpcProto.Protos.GetListOfTagsRequest { DocName = docName }).Tags.ToList();
                 }
             }
             catch (Exception)
@@ -346,7 +346,7 @@ namespace Kernel.Clients
                 {
                     // ShowError is passed through to the service unchanged, and this client does
                     // not act on it.
-                    return xyGiiVGZNr.GetTagsFromGroup(new GrpcProto.Protos.GetTagsFromGroupRequest { GroupName = groupName, ShowError = showError }).Tags.ToList();
+                    return m_TagsServer.GetTagsFromGroup(new GrpcProto.Protos.GetTagsFromGroupRequest { GroupName = groupName, ShowError = showError }).Tags.ToList();
                 }
             }
             catch (Exception)
@@ -365,7 +365,7 @@ namespace Kernel.Clients
             {
                 if (!IsDisconnected())
                 {
-                    return xyGiiVGZNr.GetTagsFromGroupId(new GrpcProto.Protos.GetTagsFromGroupIdRequest { GroupId = groupId }).Tags.ToList();
+                    return m_TagsServer.GetTagsFromGroupId(new GrpcProto.Protos.GetTagsFromGroupIdRequest { GroupId = groupId }).Tags.ToList();
                 }
             }
             catch (Exception)
@@ -388,7 +388,7 @@ namespace Kernel.Clients
                 {
                     do
                     {
-                        return xyGiiVGZNr.CopyDataTypes(new GrpcProto.Protos.CopyDataTypesRequest { TagToCopy = tagToCopy, TagToPaste = tagToPaste, CopyAllProperties = copyAllProperties }).Error;
+                        return m_TagsServer.CopyDataTypes(new GrpcProto.Protos.CopyDataTypesRequest { TagToCopy = tagToCopy, TagToPaste = tagToPaste, CopyAllProperties = copyAllProperties }).Error;
                     }
                     while (false);
                 }
@@ -411,7 +411,7 @@ namespace Kernel.Clients
                     {
                         // The service's Created flag is passed back directly. False also covers a
                         // disconnected client and swallowed exceptions.
-                        return xyGiiVGZNr.CreateTagsGroup(new GrpcProto.Protos.CreateTagsGroupRequest { GroupName = groupName }).Created;
+                        return m_TagsServer.CreateTagsGroup(new GrpcProto.Protos.CreateTagsGroupRequest { GroupName = groupName }).Created;
                     }
                     while (false);
                 }

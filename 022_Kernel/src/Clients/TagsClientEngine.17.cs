@@ -37,7 +37,7 @@ namespace Kernel.Clients
 
                 if (!ClientUnavailable())
                 {
-                    return xyGiiVGZNr.DeleteTagsGroup(new DeleteTagsGroupRequest() { GroupName = groupName }).Deleted;
+                    return m_TagsServer.DeleteTagsGroup(new DeleteTagsGroupRequest() { GroupName = groupName }).Deleted;
                 }
             }
             catch (Exception ex)
@@ -73,7 +73,7 @@ namespace Kernel.Clients
                     // The collection initializer adds every name to the repeated protobuf field. A
                     // null list throws inside the try and ends as false. The service creates the
                     // group if it does not exist yet.
-                    return xyGiiVGZNr.AddTagsToGroup(new AddTagsToGroupRequest() { GroupName = groupName, TagsName = { tagsName } }).Added;
+                    return m_TagsServer.AddTagsToGroup(new AddTagsToGroupRequest() { GroupName = groupName, TagsName = { tagsName } }).Added;
                 }
             }
             catch (Exception ex)
@@ -104,7 +104,7 @@ namespace Kernel.Clients
                 {
                     // Tags are matched by the full name format given in the summary, with or
                     // without the index.
-                    return xyGiiVGZNr.RemoveTagsFromGroup(new RemoveTagsFromGroupRequest() { GroupName = groupName, TagsName = { tagsName } }).Removed;
+                    return m_TagsServer.RemoveTagsFromGroup(new RemoveTagsFromGroupRequest() { GroupName = groupName, TagsName = { tagsName } }).Removed;
                 }
             }
             catch (Exception ex)
@@ -160,7 +160,7 @@ namespace Kernel.Clients
 
                 if (!ClientUnavailable())
                 {
-                    var resp = xyGiiVGZNr.GetNotificationsInfo(new GetNotificationsInfoRequest() { GroupName = groupName }).Notifications;
+                    var resp = m_TagsServer.GetNotificationsInfo(new GetNotificationsInfoRequest() { GroupName = groupName }).Notifications;
                     // Each proto notification is flattened through CreateDictionary, so every
                     // entry has the same key set.
                     return resp.Select(c => CreateDictionary(c)).ToList();
@@ -193,7 +193,7 @@ namespace Kernel.Clients
 
                 if (!ClientUnavailable())
                 {
-                    var resp = xyGiiVGZNr.GetNotificationInfo(new GetNotificationInfoRequest() { GroupName = groupName, NotificationAlias = notificationAlias }).Notification;
+                    var resp = m_TagsServer.GetNotificationInfo(new GetNotificationInfoRequest() { GroupName = groupName, NotificationAlias = notificationAlias }).Notification;
                     return CreateDictionary(resp);
                 }
             }
@@ -229,7 +229,7 @@ namespace Kernel.Clients
                     // The properties are copied into the request's map field. The return value is
                     // the service's own error code; -1 below is this client's own value for no
                     // reply.
-                    return xyGiiVGZNr.CreateNotification(new CreateNotificationRequest() { GroupName = groupName, Alias = alias, Properties = { properties } }).Error;
+                    return m_TagsServer.CreateNotification(new CreateNotificationRequest() { GroupName = groupName, Alias = alias, Properties = { properties } }).Error;
                 }
             }
             catch
@@ -259,7 +259,7 @@ namespace Kernel.Clients
 
                 if (!ClientUnavailable())
                 {
-                    return xyGiiVGZNr.DeleteNotification(new DeleteNotificationRequest() { GroupName = groupName, Alias = alias }).Error;
+                    return m_TagsServer.DeleteNotification(new DeleteNotificationRequest() { GroupName = groupName, Alias = alias }).Error;
                 }
             }
             catch
@@ -276,7 +276,7 @@ namespace Kernel.Clients
             {
                 if (!ClientUnavailable())
                 {
-                    var resp = xyGiiVGZNr.GetViewerTags(new GetViewerTagsRequest() { });
+                    var resp = m_TagsServer.GetViewerTags(new GetViewerTagsRequest() { });
                     if (retentives is not null)
                     {
                         // Retentive tags are appended to the caller's list, not put in its place,
@@ -302,7 +302,7 @@ namespace Kernel.Clients
             {
                 if (!ClientUnavailable())
                 {
-                    var resp = xyGiiVGZNr.GetAlarmConfig(new GetAlarmConfigRequest() { DocName = docName });
+                    var resp = m_TagsServer.GetAlarmConfig(new GetAlarmConfigRequest() { DocName = docName });
                     if (!resp.HasError)
                     {
                         // Null here means the service sent no config. The same null is returned on
@@ -327,7 +327,7 @@ namespace Kernel.Clients
                 {
                     // saveType and connItem go through unchanged. Their meaning is decided by the
                     // service.
-                    return xyGiiVGZNr.SetAlarmConfig(new SetAlarmConfigRequest() { DocName = docName, SaveType = saveType, ConnItem = connItem }).Ok;
+                    return m_TagsServer.SetAlarmConfig(new SetAlarmConfigRequest() { DocName = docName, SaveType = saveType, ConnItem = connItem }).Ok;
                 }
             }
             catch (Exception ex)
@@ -343,7 +343,7 @@ namespace Kernel.Clients
             {
                 if (!ClientUnavailable())
                 {
-                    var resp = xyGiiVGZNr.GetSaveHist(new GetSaveHistRequest() { TagName = tagName });
+                    var resp = m_TagsServer.GetSaveHist(new GetSaveHistRequest() { TagName = tagName });
                     if (!resp.HasError)
                     {
                         // Null follows the same rules as GetAlarmConfig: no config, a service
@@ -367,7 +367,7 @@ namespace Kernel.Clients
                 {
                     // daysToKeep is sent without a range check. The service decides what zero or
                     // negative values mean.
-                    return xyGiiVGZNr.SetSaveHist(new SetSaveHistRequest() { TagName = tagName, SaveAlarmHist = saveAlarmHist, DaysToKeep = daysToKeep }).Ok;
+                    return m_TagsServer.SetSaveHist(new SetSaveHistRequest() { TagName = tagName, SaveAlarmHist = saveAlarmHist, DaysToKeep = daysToKeep }).Ok;
                 }
             }
             catch (Exception ex)

@@ -30,13 +30,13 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			// The timer is stopped before the token sources are cancelled so that a tick cannot
 			// start a new check while the connection is being torn down.
 			this.StopCheckCommunicationTimer();
-			this.JJslFtP8cj();
+			this.ClearSubscriptions();
 
-			if (this.LlgilDSFdF != null)
+			if (this.reloadTokenSource != null)
 			{
-				this.LlgilDSFdF.Cancel();
-				this.LlgilDSFdF.Dispose();
-				this.LlgilDSFdF = (CancellationTokenSource)null;
+				this.reloadTokenSource.Cancel();
+				this.reloadTokenSource.Dispose();
+				this.reloadTokenSource = (CancellationTokenSource)null;
 			}
 			if (this.vNtiIkP7sK != null)
 			{
@@ -44,20 +44,20 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				this.vNtiIkP7sK.Dispose();
 				this.vNtiIkP7sK = (CancellationTokenSource)null;
 			}
-			if (this.DfMipBdfwL != null)
+			if (this.tagsChangedTokenSource != null)
 			{
-				this.DfMipBdfwL.Cancel();
-				this.DfMipBdfwL.Dispose();
-				this.DfMipBdfwL = (CancellationTokenSource)null;
+				this.tagsChangedTokenSource.Cancel();
+				this.tagsChangedTokenSource.Dispose();
+				this.tagsChangedTokenSource = (CancellationTokenSource)null;
 			}
 			// Unregistering is best effort: any failure from the server call is swallowed so
 			// shutdown always completes.
 			try
 			{
-				if (this.xyGiiVGZNr != null)
+				if (this.m_TagsServer != null)
 				{
-					this.xyGiiVGZNr.UnregisterClientCallback(new UnregisterClientCallbackRequest(), (Metadata)null, new DateTime?(), new CancellationToken());
-					this.xyGiiVGZNr = (GrpcProto.Protos.Tags.TagsClient)null;
+					this.m_TagsServer.UnregisterClientCallback(new UnregisterClientCallbackRequest(), (Metadata)null, new DateTime?(), new CancellationToken());
+					this.m_TagsServer = (GrpcProto.Protos.Tags.TagsClient)null;
 				}
 			}
 			catch
@@ -72,25 +72,25 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			if (Tag.ViewerTagManager.IsRunning)
 				return;
 
-			if (this.FQHix630GD == null)
-				this.FQHix630GD = new FileServiceClients();
+			if (this.m_FileServiceClients == null)
+				this.m_FileServiceClients = new FileServiceClients();
 		}
 
 		private void CreateTagsClient()
 		{
 			// The client is created once and reused until a close or unregister clears the field.
-			if (this.xyGiiVGZNr != null)
+			if (this.m_TagsServer != null)
 				return;
 
 			var channel = GrpcCertificateHelper.CreateGrpcChannel(true);
-			this.xyGiiVGZNr = new GrpcProto.Protos.Tags.TagsClient((ChannelBase)channel);
+			this.m_TagsServer = new GrpcProto.Protos.Tags.TagsClient((ChannelBase)channel);
 		}
 
 		private void ConnectTagsServer()
 		{
 			try
 			{
-				if (this.xyGiiVGZNr == null)
+				if (this.m_TagsServer == null)
 				{
 					this.CreateTagsClient();
 					this.CheckTagsChanges();
@@ -108,7 +108,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			{
 				try
 				{
-					if (this.RYBiHrA4u3)
+					if (this._stoppingServers)
 						return;
 
 					this.CheckCommunicationTagsIsOnline();
@@ -122,22 +122,22 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 
 		public void CheckCommunicationTagsIsOnline()
 		{
-			if (this.yx0ij9Qn27 != null)
+			if (this.m_Timer != null)
 			{
-				this.yx0ij9Qn27.Dispose();
-				this.yx0ij9Qn27 = (System.Threading.Timer)null;
+				this.m_Timer.Dispose();
+				this.m_Timer = (System.Threading.Timer)null;
 			}
 			// Due time and period are both 1000 ms, so the first check runs one second after start
 			// and then each second; any earlier timer is disposed first so only one is ever live.
-			this.yx0ij9Qn27 = new System.Threading.Timer(new TimerCallback(this.OnCheckCommunicationTimerTick), (object)null, 1000, 1000);
+			this.m_Timer = new System.Threading.Timer(new TimerCallback(this.OnCheckCommunicationTimerTick), (object)null, 1000, 1000);
 		}
 
 		public void StopCheckCommunicationTimer()
 		{
-			if (this.yx0ij9Qn27 != null)
+			if (this.m_Timer != null)
 			{
-				this.yx0ij9Qn27.Dispose();
-				this.yx0ij9Qn27 = (System.Threading.Timer)null;
+				this.m_Timer.Dispose();
+				this.m_Timer = (System.Threading.Timer)null;
 			}
 		}
 
@@ -150,7 +150,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				return;
 			try
 			{
-				if (this.RYBiHrA4u3)
+				if (this._stoppingServers)
 					return;
 
 				// Each tick queues another task that calls back into this method, which rebuilds
@@ -172,9 +172,9 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 		/// </summary>
 		public string GetTagNameFromScreenTagName(string screenName)
 		{
-			if (this.xyGiiVGZNr != null)
+			if (this.m_TagsServer != null)
 			{
-				string name = this.xyGiiVGZNr.GetTagNameFromScreenTagName(new GetTagNameFromScreenTagNameRequest()
+				string name = this.m_TagsServer.GetTagNameFromScreenTagName(new GetTagNameFromScreenTagNameRequest()
 				{
 					TagName = screenName
 				}).TagName;
@@ -201,11 +201,11 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 						// The call's own token comes from a source that is never kept, so the
 						// stream is ended only through the token source passed to the handler
 						// below.
-						AsyncDuplexStreamingCall<RegisterProjectRequest, RegisterProjectResponse> ac = this.xyGiiVGZNr.RegisterProjectClient(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
+						AsyncDuplexStreamingCall<RegisterProjectRequest, RegisterProjectResponse> ac = this.m_TagsServer.RegisterProjectClient(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
 
-						this.LlgilDSFdF = new CancellationTokenSource();
+						this.reloadTokenSource = new CancellationTokenSource();
 
-						new ServerUnaryCall(ac, (ServerHandler)@object, this.LlgilDSFdF).TwJlscDKn5();
+						new ServerUnaryCall(ac, (ServerHandler)@object, this.reloadTokenSource).TwJlscDKn5();
 					}
 					catch (Exception ex)
 					{
@@ -222,13 +222,13 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 		{
 			try
 			{
-				if (this.xyGiiVGZNr != null)
+				if (this.m_TagsServer != null)
 				{
-					if (this.LlgilDSFdF != null)
+					if (this.reloadTokenSource != null)
 					{
-						this.LlgilDSFdF.Cancel();
-						this.LlgilDSFdF.Dispose();
-						this.LlgilDSFdF = (CancellationTokenSource)null;
+						this.reloadTokenSource.Cancel();
+						this.reloadTokenSource.Dispose();
+						this.reloadTokenSource = (CancellationTokenSource)null;
 					}
 					if (this.vNtiIkP7sK != null)
 					{
@@ -236,7 +236,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 						this.vNtiIkP7sK.Dispose();
 						this.vNtiIkP7sK = (CancellationTokenSource)null;
 					}
-					this.xyGiiVGZNr = (GrpcProto.Protos.Tags.TagsClient)null;
+					this.m_TagsServer = (GrpcProto.Protos.Tags.TagsClient)null;
 				}
 			}
 			catch (Exception ex)
@@ -246,9 +246,9 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 		}
 		public void SubscribeProperty(ITagProperty prop, bool forceSendProperties = false)
 		{
-			lock (jUxi8x5dA9)
+			lock (m_PendingItems)
 			{
-				jUxi8x5dA9.Add(prop);
+				m_PendingItems.Add(prop);
 			}
 
 			// Without the force flag the property only waits in the pending set until the next
@@ -262,7 +262,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			string str;
 			try
 			{
-				Monitor.Enter(this.jUxi8x5dA9);
+				Monitor.Enter(this.m_PendingItems);
 				if (prop.Tag is ITag)
 					str = string.Format("{0};{1}", (object)((ITag)prop.Tag).Name.ValueString.Split('/')[1], (object)prop.Index).ToUpper();
 				else if (prop.Tag is DynamicVector)
@@ -279,7 +279,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			}
 			finally
 			{
-				Monitor.Exit((object)this.jUxi8x5dA9);
+				Monitor.Exit((object)this.m_PendingItems);
 			}
 		}
 	}

@@ -24,7 +24,7 @@ namespace Kernel.Clients
     {
         /// <summary>
         /// Cancels one property's subscription and drops its local entry; the remote call runs only
-        /// when VjPiUeRin0() returns false, and its failures are ignored so the local entry is
+        /// when IsTagsServerNull returns false, and its failures are ignored so the local entry is
         /// still removed.
         /// </summary>
         public void Unsubscribe(string propertyName)
@@ -33,17 +33,17 @@ namespace Kernel.Clients
             {
                 // Monitor.Enter sits inside the try, so if it throws, the finally's Monitor.Exit
                 // throws SynchronizationLockException on a lock never taken.
-                Monitor.Enter(Js8iLSfcbw);
+                Monitor.Enter(m_Subscriptions);
                 var subscription = new TagKey(propertyName);
-                if (Js8iLSfcbw.ContainsKey(subscription))
+                if (m_Subscriptions.ContainsKey(subscription))
                 {
-                    if (!VjPiUeRin0())
+                    if (!IsTagsServerNull)
                     {
                         try
                         {
-                            // A 60000 ms deadline bounds how long the lock on Js8iLSfcbw is held
+                            // A 60000 ms deadline bounds how long the lock on m_Subscriptions is held
                             // if the server does not answer.
-                            xyGiiVGZNr.Unsubscribe(new UnsubscribeRequest { PropertyName = propertyName }, 
+                            m_TagsServer.Unsubscribe(new UnsubscribeRequest { PropertyName = propertyName }, 
                                 deadline: DateTime.UtcNow.AddMilliseconds(60000));
                         }
                         catch{}
@@ -51,8 +51,8 @@ namespace Kernel.Clients
 
                     // Dispose comes before Remove while the entry is still reachable; an unknown
                     // property name leaves the dictionary untouched.
-                    Js8iLSfcbw[subscription].Dispose();
-                    Js8iLSfcbw.Remove(subscription);
+                    m_Subscriptions[subscription].Dispose();
+                    m_Subscriptions.Remove(subscription);
                 }
             }
             catch
@@ -72,12 +72,12 @@ namespace Kernel.Clients
             }
             finally
             {
-                Monitor.Exit(Js8iLSfcbw);
+                Monitor.Exit(m_Subscriptions);
             }
         }
 
         /// <summary>
-        /// True while jUxi8x5dA9 holds at least one queued change, read under its lock.
+        /// True while m_PendingItems holds at least one queued change, read under its lock.
         /// </summary>
         public bool HasPendingTags
         {
@@ -87,12 +87,12 @@ namespace Kernel.Clients
 
                 try
                 {
-                    Monitor.Enter(jUxi8x5dA9);
-                    response = jUxi8x5dA9.Count > 0;
+                    Monitor.Enter(m_PendingItems);
+                    response = m_PendingItems.Count > 0;
                 }
                 finally
                 {
-                    Monitor.Exit(jUxi8x5dA9);
+                    Monitor.Exit(m_PendingItems);
                 }
 
                 return response;
@@ -108,7 +108,7 @@ namespace Kernel.Clients
         {
             try
             {
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
                 if (stateInfo is null)
@@ -142,10 +142,10 @@ namespace Kernel.Clients
                                 // value is applied.
                                 ViewerTagManager.ClearTagMembersSubscription(tagData.Key);
                             }
-                            // Js8iLSfcbw is read here without the lock that Unsubscribe takes.
-                            if (Js8iLSfcbw != null && Js8iLSfcbw.Count > 0)
+                            // m_Subscriptions is read here without the lock that Unsubscribe takes.
+                            if (m_Subscriptions != null && m_Subscriptions.Count > 0)
                             {
-                                if (Js8iLSfcbw.ContainsKey(subscription))
+                                if (m_Subscriptions.ContainsKey(subscription))
                                 {
                                     tagProperty = ViewerTagManager.GetTagProperty
                                         (tagData.Key, (int)tagData.PropertyIndex, false);

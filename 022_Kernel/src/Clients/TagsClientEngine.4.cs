@@ -20,12 +20,12 @@ namespace Kernel.Clients
             try
             {
                 var pendings = (List<ChangedItem>)((object[])state)[0];
-                if (!VjPiUeRin0())
+                if (!IsTagsServerNull)
                 {
                     // The call gets a deadline of 60 seconds from now; a failure is only logged
                     // here, because this runs on a worker thread where an exception would not
                     // reach the caller.
-                    xyGiiVGZNr.SetTags(new SetTagsRequest() { Items = { ProtobufConverter.CovertToChangedItemsProto(pendings.ToArray()) } }, null, DateTime.UtcNow.AddMilliseconds(60000));
+                    m_TagsServer.SetTags(new SetTagsRequest() { Items = { ProtobufConverter.CovertToChangedItemsProto(pendings.ToArray()) } }, null, DateTime.UtcNow.AddMilliseconds(60000));
                 }
             }
             catch (Exception ex)
@@ -36,7 +36,7 @@ namespace Kernel.Clients
 
         private static long GetNextTaskId()
         {
-            return Interlocked.Increment(ref iyVi9bTQqV);
+            return Interlocked.Increment(ref m_PacketId);
         }
 
         private void SlpitConvert(List<ChangedItem> pends, List<List<ChangedItem>> list)
@@ -94,11 +94,11 @@ namespace Kernel.Clients
             {
                 foreach (var p in pendings)
                 {
-                    if (VjPiUeRin0())
+                    if (IsTagsServerNull)
                         continue;
 
                     // Unlike the threaded path, an exception here propagates to the caller.
-                    xyGiiVGZNr.SetTags(new SetTagsRequest() { Items = { ProtobufConverter.CovertToChangedItemsProto(p.ToArray()) } }, null, DateTime.UtcNow.AddMilliseconds(60000));
+                    m_TagsServer.SetTags(new SetTagsRequest() { Items = { ProtobufConverter.CovertToChangedItemsProto(p.ToArray()) } }, null, DateTime.UtcNow.AddMilliseconds(60000));
                 }
             }
         }
@@ -110,32 +110,32 @@ namespace Kernel.Clients
                 List<object> strs;
                 // The pending set is copied and cleared under the lock, so changes added
                 // afterwards wait for the next call instead of being lost or sent twice.
-                lock (jUxi8x5dA9)
+                lock (m_PendingItems)
                 {
                     // Nothing is cleared when the list is empty or the check below returns true,
                     // so the queued entries stay for a later call.
-                    if (jUxi8x5dA9.Count == 0)
+                    if (m_PendingItems.Count == 0)
                         return;
 
-                    if (VjPiUeRin0())
+                    if (IsTagsServerNull)
                         return;
 
-                    strs = jUxi8x5dA9.ToList();
-                    jUxi8x5dA9.Clear();
+                    strs = m_PendingItems.ToList();
+                    m_PendingItems.Clear();
 
-                    if (xmri3j3OsL == null)
-                        xmri3j3OsL = new Dictionary<long, List<ChangedItem>>();
+                    if (m_ReceivedPackets == null)
+                        m_ReceivedPackets = new Dictionary<long, List<ChangedItem>>();
                 }
                 var pendings = new List<ChangedItem>();
 
                 List<KeyValuePair<string[], byte[]>> cPendings = new List<KeyValuePair<string[], byte[]>>();
 
-                RJXlMkGgEt(strs, cPendings);
+                FillTagKeys(strs, cPendings);
                 pendings = SendSubscribeProperties(cPendings);
                 strs.Clear();
                 strs = null;
 
-                fcAlye9CAv(pendings);
+                ProcessChangedItems(pendings);
 
                 // A forced full collection is run only after large sends, to reclaim the memory
                 // held by many change records.
@@ -164,15 +164,15 @@ namespace Kernel.Clients
         {
             try
             {
-                if (EaSi53YoXM.Count < 1)
+                if (m_Events.Count < 1)
                     return;
 
-                if (VjPiUeRin0())
+                if (IsTagsServerNull)
                     return;
 
                 List<List<ChangedItem>> changed = null;
                 List<ChangedItem> c = null;
-                List<IEvent> pends = EaSi53YoXM;
+                List<IEvent> pends = m_Events;
 
                 // The events are turned into change records and the list is cleared in one locked
                 // step, so events added during sending are kept for the next pass.
@@ -180,9 +180,9 @@ namespace Kernel.Clients
                 {
                     c = new List<ChangedItem>();
                     int cLoop;
-                    for (cLoop = 0; cLoop < EaSi53YoXM.Count; cLoop++)
+                    for (cLoop = 0; cLoop < m_Events.Count; cLoop++)
                     {
-                        var ev = EaSi53YoXM[cLoop];
+                        var ev = m_Events[cLoop];
 
                         ChangedItem item = new ChangedItem();
                         ITagProperty tp = null;
@@ -233,7 +233,7 @@ namespace Kernel.Clients
                         item = null;
                     }
 
-                    EaSi53YoXM.Clear();
+                    m_Events.Clear();
                 }
 
                 changed = new List<List<ChangedItem>>();

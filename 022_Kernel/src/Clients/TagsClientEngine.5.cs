@@ -47,7 +47,7 @@ namespace Kernel.Clients
                     byte propIndex = 0;
                     FillTag(out eventObject, tag, ref name, ref propIndex);
 
-                    // A null event means the key is already in Js8iLSfcbw or no event was created;
+                    // A null event means the key is already in m_Subscriptions or no event was created;
                     // the tag is skipped and not subscribed again.
                     if (eventObject == null)
                     {
@@ -90,8 +90,8 @@ namespace Kernel.Clients
 		{
 			ServiceCommonTypes.Tags.TagKey key;
 
-			if (Js8iLSfcbw == null)
-				Js8iLSfcbw = new Dictionary<TagKey, Kernel.Tag.IEvent>();
+			if (m_Subscriptions == null)
+				m_Subscriptions = new Dictionary<TagKey, Kernel.Tag.IEvent>();
 
 			key = null;
 
@@ -132,13 +132,13 @@ namespace Kernel.Clients
 				propertyIndex = key.PropertyIndex;
 			}
 
-			if (!Js8iLSfcbw.ContainsKey(key))
+			if (!m_Subscriptions.ContainsKey(key))
 			{
-				eventObject = CreateEvent(EngEventType.Simple, NAPi2KIqxD);
+				eventObject = CreateEvent(EngEventType.Simple, m_EventType);
 				if (eventObject != null)
 				{
 					eventObject.Info = key;
-					Js8iLSfcbw.Add(key, eventObject);
+					m_Subscriptions.Add(key, eventObject);
 				}
 			}
 			else
@@ -152,8 +152,8 @@ namespace Kernel.Clients
 			// a fresh id; a single batch is sent on the calling thread.
 			if (request.Count > 1)
 			{
-				long randomId = rOelnPs0oD();
-				xmri3j3OsL.Add(randomId, new List<ChangedItem>());
+				long randomId = GetNextTaskId();
+				m_ReceivedPackets.Add(randomId, new List<ChangedItem>());
 
 				using (ThreadingManager threadingManager = new ThreadingManager(DoSendSubscribeProperties, "SendSubscribeProperties Thread"))
 				{
@@ -165,10 +165,10 @@ namespace Kernel.Clients
 				}
 				// Join has returned, so all threads are done and the list is read without the
 				// lock.
-				properties.AddRange(xmri3j3OsL[randomId]);
-				xmri3j3OsL[randomId].Clear();
-				xmri3j3OsL[randomId] = null;
-				xmri3j3OsL.Remove(randomId);
+				properties.AddRange(m_ReceivedPackets[randomId]);
+				m_ReceivedPackets[randomId].Clear();
+				m_ReceivedPackets[randomId] = null;
+				m_ReceivedPackets.Remove(randomId);
 			}
 			else
 			{
@@ -179,7 +179,7 @@ namespace Kernel.Clients
 						var bytes = ByteString.CopyFrom(p.Value);
 						if (bytes != null)
 						{
-							var reply = xyGiiVGZNr.Subscribe(
+							var reply = m_TagsServer.Subscribe(
 								new SubscribeRequest
 								{
 									Tags = { p.Key },
@@ -216,7 +216,7 @@ namespace Kernel.Clients
 				var p = (KeyValuePair<string[], byte[]>)obj[0];
 				var randomId = (long)obj[1];
 
-				var reply = xyGiiVGZNr.Subscribe(
+				var reply = m_TagsServer.Subscribe(
 					new SubscribeRequest
 					{
 						Tags = { p.Key },
@@ -227,12 +227,12 @@ namespace Kernel.Clients
 
 				// The shared dictionary is the lock object, so results from parallel threads are
 				// added one thread at a time.
-				var locker = xmri3j3OsL;
+				var locker = m_ReceivedPackets;
 				bool lockTaken = false;
 				try
 				{
 					Monitor.Enter(locker, ref lockTaken);
-					xmri3j3OsL[randomId].AddRange(reply.Items != null ?
+					m_ReceivedPackets[randomId].AddRange(reply.Items != null ?
 						ProtobufConverter.CovertToChangedItems(reply.Items.ToArray()) : new ChangedItem[0]);
 				}
 				finally
@@ -287,10 +287,10 @@ namespace Kernel.Clients
 
 					ServiceCommonTypes.Tags.TagKey info = new ServiceCommonTypes.Tags.TagKey(changedItem);
 					// A value is applied only to keys subscribed through FillTag, whose events are
-					// in Js8iLSfcbw.
-					if (prop != null && Js8iLSfcbw.ContainsKey(info))
+					// in m_Subscriptions.
+					if (prop != null && m_Subscriptions.ContainsKey(info))
 					{
-						Kernel.Tag.IEvent eventObject = Js8iLSfcbw[info];
+						Kernel.Tag.IEvent eventObject = m_Subscriptions[info];
 						prop.Subscribe(eventObject, true, false);
 						prop.Value = changedItem.Value;
 					}
@@ -329,9 +329,9 @@ namespace Kernel.Clients
 				{
 					StopServers();
 
-					lock (jUxi8x5dA9)
+					lock (m_PendingItems)
 					{
-						jUxi8x5dA9.Clear();
+						m_PendingItems.Clear();
 					}
 
 					TagManager.ReloadPersistent("", false);
@@ -371,9 +371,9 @@ namespace Kernel.Clients
 
 			try
 			{
-				if (!VjPiUeRin0())
+				if (!IsTagsServerNull)
 				{
-					xyGiiVGZNr.SetValuesToTagProperties(
+					m_TagsServer.SetValuesToTagProperties(
 						new SetValuesToTagPropertiesRequest
 						{
 							VectorName = vectorName,

@@ -36,7 +36,7 @@ namespace Kernel.Clients
 				try
 				{
                     // Every server call uses a 60-second deadline measured from UTC now.
-                    GetSizePropertyNameReply reply = xyGiiVGZNr.GetSizePropertyName(new GetSizePropertyNameRequest {TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
+                    GetSizePropertyNameReply reply = m_TagsServer.GetSizePropertyName(new GetSizePropertyNameRequest {TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
                     result = reply.SizePropName;
 				}
 				catch (Exception ex)
@@ -63,7 +63,7 @@ namespace Kernel.Clients
                 {
                     // A failure anywhere in the call or the conversion yields null, which callers
                     // must treat as no dynamic size.
-                    result = xyGiiVGZNr.GetDynamicSizeProperty(new GetDynamicSizePropertyRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).TagSizeProp.CovertToChangedItemWithTypeServer();
+                    result = m_TagsServer.GetDynamicSizeProperty(new GetDynamicSizePropertyRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).TagSizeProp.CovertToChangedItemWithTypeServer();
                 }
                 catch (Exception ex)
                 {
@@ -83,18 +83,18 @@ namespace Kernel.Clients
 			{
 				// The disconnected and failure paths both return the shared fallback array rather
 				// than a new empty one.
-				result = fklidxpXA4;
+				result = emptyDynamicTagsNames;
 			}
 			else
 			{
 				try
 				{
-                    result = (xyGiiVGZNr.GetTagValues(new GetTagValuesRequest { TagName = tagName, Members = members }, null, DateTime.UtcNow.AddMilliseconds(60000))).Values.ToArray();
+                    result = (m_TagsServer.GetTagValues(new GetTagValuesRequest { TagName = tagName, Members = members }, null, DateTime.UtcNow.AddMilliseconds(60000))).Values.ToArray();
 				}
 				catch (Exception ex)
 				{
 					Logger.Log(MessageSeverity.error, ex, "TagsClientEngine.GetTagValues");
-					result = fklidxpXA4;
+					result = emptyDynamicTagsNames;
 				}
 			}
 
@@ -107,19 +107,19 @@ namespace Kernel.Clients
 
 			if (!IsEnabledAndIsServerConnected())
 			{
-				result = fklidxpXA4;
+				result = emptyDynamicTagsNames;
 			}
 			else
 			{
 				try
 				{
-                    GetTagMembersReply reply = xyGiiVGZNr.GetTagMembers(new GetTagMembersRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
+                    GetTagMembersReply reply = m_TagsServer.GetTagMembers(new GetTagMembersRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000));
                     result = reply.Members.ToArray();
 				}
 				catch (Exception ex)
 				{
 					Logger.Log(MessageSeverity.error, ex, "TagsClientEngine.GetTagMember");
-					result = fklidxpXA4;
+					result = emptyDynamicTagsNames;
 				}
 			}
 			
@@ -138,7 +138,7 @@ namespace Kernel.Clients
 			{
 				try
 				{
-                    result = xyGiiVGZNr.GetTagType(new GetTagTypeRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).TagType;
+                    result = m_TagsServer.GetTagType(new GetTagTypeRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).TagType;
 				}
 				catch (Exception ex)
 				{
@@ -159,7 +159,7 @@ namespace Kernel.Clients
 			int[] result = new int[] { };
 			try
             {
-                result = xyGiiVGZNr.GetAlarmPropsIndex(new GetAlarmPropsIndexRequest { TagName = tagName, Prop = prop }, null, DateTime.UtcNow.AddMilliseconds(60000)).Indexes.ToArray();
+                result = m_TagsServer.GetAlarmPropsIndex(new GetAlarmPropsIndexRequest { TagName = tagName, Prop = prop }, null, DateTime.UtcNow.AddMilliseconds(60000)).Indexes.ToArray();
 			}
 			catch (Exception ex)
 			{
@@ -197,7 +197,7 @@ namespace Kernel.Clients
 					serviceValuesFilterMutex.WaitOne();
 				}
 
-                if (xyGiiVGZNr.InitializeRetrieveFeederItems(new InitializeRetrieveFeederItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000)).HasOpened)
+                if (m_TagsServer.InitializeRetrieveFeederItems(new InitializeRetrieveFeederItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000)).HasOpened)
 				{
 					MemoryStream _memoryStreamForPacketOperations = null;
 
@@ -206,7 +206,7 @@ namespace Kernel.Clients
 						_memoryStreamForPacketOperations = new MemoryStream();
 						byte[] frame = null;
 
-						ReadFeededItemsReply reply = xyGiiVGZNr.ReadFeededItems(new ReadFeededItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
+						ReadFeededItemsReply reply = m_TagsServer.ReadFeededItems(new ReadFeededItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
                         if (reply.FileBytes != null)
                         {
                             frame = reply.FileBytes.ToByteArray();
@@ -230,7 +230,7 @@ namespace Kernel.Clients
 							// 300 bytes copied from offset 2.
 							_memoryStreamForPacketOperations.Write(frame, 2, size);
 
-							reply = xyGiiVGZNr.ReadFeededItems(new ReadFeededItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
+							reply = m_TagsServer.ReadFeededItems(new ReadFeededItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
                             if (reply.FileBytes != null)
                             {
                                 frame = reply.FileBytes.ToByteArray();
@@ -260,7 +260,7 @@ namespace Kernel.Clients
                         // The finalize call runs whenever initialization reported the stream open,
                         // even after a read or deserialize failure, so the server side is always
                         // told the transfer ended.
-                        xyGiiVGZNr.FinalizeRetrieveFeederItems(new FinalizeRetrieveFeederItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
+                        m_TagsServer.FinalizeRetrieveFeederItems(new FinalizeRetrieveFeederItemsRequest(), null, DateTime.UtcNow.AddMilliseconds(60000));
 
                         if (_memoryStreamForPacketOperations != null)
 						{
@@ -323,7 +323,7 @@ namespace Kernel.Clients
 						serviceValuesFilterMutex.WaitOne();
 					}
 
-                    retValue = xyGiiVGZNr.IsValidTag(new IsValidTagRequest
+                    retValue = m_TagsServer.IsValidTag(new IsValidTagRequest
                     {
                         TagName = tagName,
                         Type = type ?? "",
@@ -378,7 +378,7 @@ namespace Kernel.Clients
 						serviceValuesFilterMutex.WaitOne();
 					}
 
-                    ret_val = xyGiiVGZNr.GetManagerNameFromTagName(new GetManagerNameFromTagNameRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).ManagerName;
+                    ret_val = m_TagsServer.GetManagerNameFromTagName(new GetManagerNameFromTagNameRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).ManagerName;
 				}
 				catch (Exception exp)
 				{
@@ -424,7 +424,7 @@ namespace Kernel.Clients
                         serviceValuesFilterMutex.WaitOne();
                     }
 
-                    intRowStructType = xyGiiVGZNr.GetRowStructTypeFromTagName(new GetRowStructTypeFromTagNameRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).RowStructType;
+                    intRowStructType = m_TagsServer.GetRowStructTypeFromTagName(new GetRowStructTypeFromTagNameRequest { TagName = tagName }, null, DateTime.UtcNow.AddMilliseconds(60000)).RowStructType;
                 }
                 catch (Exception exp)
                 {

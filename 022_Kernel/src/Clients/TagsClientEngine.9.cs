@@ -21,11 +21,11 @@ namespace Kernel.Clients
                 // empty list is returned.
                 if (CheckServerAvailability())
                 {
-                    return fklidxpXA4;
+                    return emptyDynamicTagsNames;
                 }
 
                 // Each remote call gets a deadline of 60 seconds from now.
-                var reply = xyGiiVGZNr.GetChartCategoryTagNames(new GetChartCategoryTagNamesRequest
+                var reply = m_TagsServer.GetChartCategoryTagNames(new GetChartCategoryTagNamesRequest
                     { TagName = tagName },deadline: DateTime.UtcNow.AddMilliseconds(60000));
                 return reply.Categories.ToArray();
             }
@@ -34,7 +34,7 @@ namespace Kernel.Clients
                 Logger.Log(MessageSeverity.Error, ex, "TagsClientEngine.GetChartCategoryTagName");
             }
 
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
 
 
@@ -45,9 +45,9 @@ namespace Kernel.Clients
             try
             {
                 if (CheckServerAvailability())
-                    return fklidxpXA4;
+                    return emptyDynamicTagsNames;
 
-                var reply = xyGiiVGZNr.GetChartValuesName(new GetChartValuesNameRequest
+                var reply = m_TagsServer.GetChartValuesName(new GetChartValuesNameRequest
                 {
                     TagName = tagName,
                     ChartType = chartType,
@@ -60,7 +60,7 @@ namespace Kernel.Clients
                 Logger.Log(MessageSeverity.Error, ex, "TagsClientEngine.GetChartValuesName");
             }
 
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Kernel.Clients
         public string[] GetChartValuesName(string[] tagNames, int chartType, string serieName)
         {
             if (CheckServerAvailability())
-                return fklidxpXA4;
+                return emptyDynamicTagsNames;
 
             string[] retValues;
             Mutex m = null;
@@ -79,16 +79,16 @@ namespace Kernel.Clients
             {
                 // The mutex is requested already owned; if the name existed, ownership was not
                 // granted, so the thread waits on it before going on.
-                m = new Mutex(initiallyOwned: true, csqiXb0Oqu, out var created);
+                m = new Mutex(initiallyOwned: true, m_GetChartValuesName, out var created);
                 if (!created)
                     m.WaitOne();
 
-                if (!xyGiiVGZNr.InitGetChartValuesNameVector(new InitGetChartValuesNameVectorRequest
+                if (!m_TagsServer.InitGetChartValuesNameVector(new InitGetChartValuesNameVectorRequest
                 {
                     TagNames = { tagNames },
                     ChartType = chartType,
                     SerieName = serieName
-                },deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasInitialized) return fklidxpXA4;
+                },deadline: DateTime.UtcNow.AddMilliseconds(60000)).HasInitialized) return emptyDynamicTagsNames;
 
                 MemoryStream ms = null;
 
@@ -102,7 +102,7 @@ namespace Kernel.Clients
                         while (true)
                         {
                             var reply =
-                                xyGiiVGZNr.ReadChartValuesNameVector(new ReadChartValuesNameVectorRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                                m_TagsServer.ReadChartValuesNameVector(new ReadChartValuesNameVectorRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
                             if (reply.FileBytes == null)
                             {
                                 // A reply without bytes drops the buffer, so the method returns
@@ -137,13 +137,13 @@ namespace Kernel.Clients
                         Logger.Log(MessageSeverity.Error, ex, "TagsClientEngine.GetChartValuesName - Internal");
                     }
 
-                    return fklidxpXA4;
+                    return emptyDynamicTagsNames;
                 }
                 finally
                 {
                     // Finalize runs on every path after a successful init, including when reading
                     // or deserializing throws.
-                    xyGiiVGZNr.FinalizeGetChartValuesNameVector(new FinalizeGetChartValuesNameVectorRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    m_TagsServer.FinalizeGetChartValuesNameVector(new FinalizeGetChartValuesNameVectorRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
                     ms?.Close();
                     ms?.Dispose();
                 }
@@ -163,7 +163,7 @@ namespace Kernel.Clients
                 }
             }
 
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
 
 
@@ -177,15 +177,15 @@ namespace Kernel.Clients
             {
                 if (!CheckServerAvailability())
                 {
-                    var reply = xyGiiVGZNr.RetrieveAllManagersNames(new RetrieveAllManagersNamesRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    var reply = m_TagsServer.RetrieveAllManagersNames(new RetrieveAllManagersNamesRequest(),deadline: DateTime.UtcNow.AddMilliseconds(60000));
                     return reply.Managers.ToArray();
                 }
-                return fklidxpXA4;
+                return emptyDynamicTagsNames;
             }
             catch (Exception ex)
             {
                 Logger.Log(MessageSeverity.Error, ex, "TagsClientEngine.RetrieveAllManagersNames");
-                return fklidxpXA4;
+                return emptyDynamicTagsNames;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Kernel.Clients
                 try
                 {
                     // Send grpc request for following function calls
-                    id = xyGiiVGZNr.InitializeGetPropertiesFromTags(new InitializeGetPropertiesFromTagsRequest()
+                    id = m_TagsServer.InitializeGetPropertiesFromTags(new InitializeGetPropertiesFromTagsRequest()
                     {
                         TagNames = { tagNames }
                     }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).Id;
@@ -48,7 +48,7 @@ namespace Kernel.Clients
                             int length;
 
                             // First buffer from server
-                            response = xyGiiVGZNr.ReadGetPropertiesFromTags(new ReadGetPropertiesFromTagsRequest { Id = id },
+                            response = m_TagsServer.ReadGetPropertiesFromTags(new ReadGetPropertiesFromTagsRequest { Id = id },
                                                                             deadline: DateTime.UtcNow.AddMilliseconds(60000));
                             // If the first reply is empty, mem is dropped here, so nothing is
                             // deserialized and tmp stays null.
@@ -73,7 +73,7 @@ namespace Kernel.Clients
                                 currentBuffer = null;
                                 // Each call gets its own 60 s deadline, so a long stream can take
                                 // more than 60 s in total.
-                                response = xyGiiVGZNr.ReadGetPropertiesFromTags(new ReadGetPropertiesFromTagsRequest { Id = id },
+                                response = m_TagsServer.ReadGetPropertiesFromTags(new ReadGetPropertiesFromTagsRequest { Id = id },
                                                                                 deadline: DateTime.UtcNow.AddMilliseconds(60000));
                                 if (response.FileBytes != null)
                                     currentBuffer = response.FileBytes.ToByteArray();
@@ -95,7 +95,7 @@ namespace Kernel.Clients
                             // This runs whenever an id was granted, even after a read or
                             // deserialization failure. It lets the server release the state held
                             // under that id. If this call throws, the outer catch logs it.
-                            xyGiiVGZNr.FinalizeGetPropertiesFromTags(new FinalizeGetPropertiesFromTagsRequest
+                            m_TagsServer.FinalizeGetPropertiesFromTags(new FinalizeGetPropertiesFromTagsRequest
                             {
                                 Id = id
                             }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
@@ -116,7 +116,7 @@ namespace Kernel.Clients
                 }
             }
             else
-                tmp = spDiu5kAGI;
+                tmp = emptyChangedItems;
             return tmp;
         }
 
@@ -134,7 +134,7 @@ namespace Kernel.Clients
                 if (!IsSingleMode())
                 {
                     // Property tag
-                    tmp = Helpers.ProtobufConverter.CovertToChangedItemWithTypeServer(xyGiiVGZNr.GetPropertyFromTag(new GetPropertyFromTagRequest()
+                    tmp = Helpers.ProtobufConverter.CovertToChangedItemWithTypeServer(m_TagsServer.GetPropertyFromTag(new GetPropertyFromTagRequest()
                     {
                         TagName = tagName,
                         Property = property
@@ -170,7 +170,7 @@ namespace Kernel.Clients
                 if (!IsSingleMode())
                 {
                     // Property tag
-                    tmp = xyGiiVGZNr.GetPropertiesFromTags(new GetPropertiesFromTagsRequest { TagNames = { tagNames } }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).Items.ToArray();
+                    tmp = m_TagsServer.GetPropertiesFromTags(new GetPropertiesFromTagsRequest { TagNames = { tagNames } }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).Items.ToArray();
 
                     // The result array keeps the server's item order, one converted item per proto
                     // item.
@@ -181,13 +181,13 @@ namespace Kernel.Clients
                     }
                 }
                 else
-                    ret = spDiu5kAGI;
+                    ret = emptyChangedItems;
             }
             catch (Exception e)
             {
                 Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, e, "TagsClientEngine.GetPropertiesFromTag");
                 // On failure, callers get the same value as in single mode rather than null.
-                ret = spDiu5kAGI;
+                ret = emptyChangedItems;
             }
             return ret;
         }
@@ -207,7 +207,7 @@ namespace Kernel.Clients
                 if (!IsSingleMode())
                 {
                     // Property tag
-                    tmp = xyGiiVGZNr.GetPropertiesFromTag(new GetPropertiesFromTagRequest { TagName = tagName, Properties = Google.Protobuf.ByteString.CopyFrom(properties) }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).Items.ToArray();
+                    tmp = m_TagsServer.GetPropertiesFromTag(new GetPropertiesFromTagRequest { TagName = tagName, Properties = Google.Protobuf.ByteString.CopyFrom(properties) }, deadline: DateTime.UtcNow.AddMilliseconds(60000)).Items.ToArray();
 
                     ret = new ChangedItemWithTypeServer[tmp.Length];
                     for (int i = 0; i < tmp.Length; i++)
@@ -216,13 +216,13 @@ namespace Kernel.Clients
                     }
                 }
                 else
-                    ret = spDiu5kAGI;
+                    ret = emptyChangedItems;
             }
             catch (Exception e)
             {
                 Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, e, "TagsClientEngine.GetPropertiesFromTag");
                 // On failure, callers get the same value as in single mode rather than null.
-                ret = spDiu5kAGI;
+                ret = emptyChangedItems;
             }
             return ret;
         }

@@ -13,12 +13,12 @@ namespace Kernel.Clients
     {
         /// <summary>
         /// Returns the tag names, with system tags included by default. On any failure it logs the
-        /// error and returns fklidxpXA4.
+        /// error and returns emptyDynamicTagsNames.
         /// </summary>
         public String[] RetrieveAllTagsName(Boolean includeSystemTags = true)
         {
-            // When VjPiUeRin0 is true, no request is sent and the lock is not taken.
-            if (VjPiUeRin0()) return fklidxpXA4;
+            // When IsTagsServerNull is true, no request is sent and the lock is not taken.
+            if (IsTagsServerNull) return emptyDynamicTagsNames;
 
             Mutex mutex = null;
 
@@ -27,17 +27,17 @@ namespace Kernel.Clients
                 // When the named lock is newly created, this call already owns it. Otherwise the
                 // lock is held elsewhere, so the method waits for it before starting its own
                 // Init/Read/Finalize sequence.
-                mutex = new Mutex(true, oRbiBS0Kol, out var createdNew);
+                mutex = new Mutex(true, m_RetrieveAllTagsName, out var createdNew);
                 if (!createdNew) mutex.WaitOne();
 
                 // Initialize the RetrieveAllTags
-                var responseInit = xyGiiVGZNr.InitRetrieveAllTagsName(
+                var responseInit = m_TagsServer.InitRetrieveAllTagsName(
                     new() { IncludeSystemTags = includeSystemTags },
                     deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
-                // If the service does not report initialization, fklidxpXA4 is returned. Finalize
+                // If the service does not report initialization, emptyDynamicTagsNames is returned. Finalize
                 // is not called on this path, but the lock is still released.
-                if (!responseInit.HasInitialized) return fklidxpXA4;
+                if (!responseInit.HasInitialized) return emptyDynamicTagsNames;
 
                 MemoryStream memoryStream = null;
 
@@ -46,7 +46,7 @@ namespace Kernel.Clients
                     memoryStream = new MemoryStream();
                     int lenPacket = 0;
                     Byte[] lenBytes = null;
-                    var resp = xyGiiVGZNr.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    var resp = m_TagsServer.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
                     while (resp.FileBytes != null)
                     {
@@ -65,7 +65,7 @@ namespace Kernel.Clients
                         // Any bytes past that length in the chunk are ignored.
                         memoryStream.Write(lenBytes, 2, lenPacket);
 
-                        resp = xyGiiVGZNr.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                        resp = m_TagsServer.ReadAllTagsName(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
                     }
 
                     // The stream must be rewound before deserializing, because the writes left its
@@ -86,7 +86,7 @@ namespace Kernel.Clients
                 {
                     // This runs after a successful read, after a read failure, and when the read
                     // loop returns early. It only runs once Init has reported HasInitialized.
-                    xyGiiVGZNr.FinalizeRetrieveAllTagsName(
+                    m_TagsServer.FinalizeRetrieveAllTagsName(
                         new(),
                         deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
@@ -105,7 +105,7 @@ namespace Kernel.Clients
                 mutex?.ReleaseMutex();
             }
 
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
 
         /// <summary>
@@ -114,21 +114,21 @@ namespace Kernel.Clients
         /// </summary>
         public String[] RetrieveTagsNameByManager(String managerName, Boolean flatTags)
         {
-            if (VjPiUeRin0()) return fklidxpXA4;
+            if (IsTagsServerNull) return emptyDynamicTagsNames;
 
             Mutex mutex = null;
 
             try
             {
-                mutex = new Mutex(true, ErEivH49I2, out var createdNew);
+                mutex = new Mutex(true, m_RetrieveTagsNameByManagerName, out var createdNew);
                 if (!createdNew) mutex.WaitOne();
 
-                var responseInit = xyGiiVGZNr.InitRetrieveTagsNameByManager(
+                var responseInit = m_TagsServer.InitRetrieveTagsNameByManager(
                         new() { ManagerName = managerName, FlatTags = flatTags },
                         deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
                 if (!responseInit.HasInitialized)
-                    return fklidxpXA4;
+                    return emptyDynamicTagsNames;
 
                 MemoryStream memoryStream = null;
 
@@ -137,7 +137,7 @@ namespace Kernel.Clients
                     memoryStream = new MemoryStream();
                     int lenPacket = 0;
                     Byte[] lenBytes = null;
-                    var resp = xyGiiVGZNr.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                    var resp = m_TagsServer.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
                     while (resp.FileBytes != null)
                     {
@@ -150,7 +150,7 @@ namespace Kernel.Clients
 
                         memoryStream.Write(lenBytes, 2, lenPacket);
 
-                        resp = xyGiiVGZNr.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
+                        resp = m_TagsServer.ReadTagsNameByManager(new(), deadline: DateTime.UtcNow.AddMilliseconds(60000));
                     }
 
                     memoryStream.Seek(0, SeekOrigin.Begin);
@@ -165,7 +165,7 @@ namespace Kernel.Clients
                 }
                 finally
                 {
-                    xyGiiVGZNr.FinalizeRetrieveTagsNameByManager(
+                    m_TagsServer.FinalizeRetrieveTagsNameByManager(
                         new(),
                         deadline: DateTime.UtcNow.AddMilliseconds(60000));
 
@@ -182,7 +182,7 @@ namespace Kernel.Clients
                 mutex?.ReleaseMutex();
             }
 
-            return fklidxpXA4;
+            return emptyDynamicTagsNames;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Editors.Controls
 
         protected virtual void Dispose(bool disposing)
         {
-            if (XQ4wmFKnLGO)
+            if (_disposed)
             {
                 return;
             }
@@ -30,27 +30,27 @@ namespace Editors.Controls
                 ViewUpdater.UnregisterUpdateOpenedViewGridEvent(
                     new ViewUpdater.UpdateOpenedViewGrid(this.TagsGrid_UpdateOpenedTagsGridEvent));
 
-                if (RZ4wmrNO21c != null)
+                if (cachedItems != null)
                 {
-                    foreach (TagsListItem item in RZ4wmrNO21c)
+                    foreach (TagsListItem item in cachedItems)
                     {
                         item.Dispose();
                     }
 
-                    RZ4wmrNO21c.Clear();
-                    RZ4wmrNO21c = null;
+                    cachedItems.Clear();
+                    cachedItems = null;
                 }
 
-                if (PXHwmVF4Os7 != null)
+                if (itemOldValue != null)
                 {
-                    PXHwmVF4Os7.Dispose();
-                    PXHwmVF4Os7 = null;
+                    itemOldValue.Dispose();
+                    itemOldValue = null;
                 }
 
-                if (Uopwm0mVHNp != null)
+                if (editingItem != null)
                 {
-                    Uopwm0mVHNp.Dispose();
-                    Uopwm0mVHNp = null;
+                    editingItem.Dispose();
+                    editingItem = null;
                 }
 
                 if (UpdatedItems != null)
@@ -65,27 +65,27 @@ namespace Editors.Controls
                     UpdatedItems = null;
                 }
 
-                if (JrHwmWjiGUc != null)
+                if (changedManagers != null)
                 {
-                    JrHwmWjiGUc.Clear();
-                    JrHwmWjiGUc = null;
+                    changedManagers.Clear();
+                    changedManagers = null;
                 }
 
-                if (SElwmKOwjtJ != null)
-                    SElwmKOwjtJ = null;
+                if (gridGroup != null)
+                    gridGroup = null;
 
-                if (teiwmq3F0GU != null)
-                    teiwmq3F0GU = null;
+                if (gridServer != null)
+                    gridServer = null;
 
-                if (wjhwmAxqM9L != null)
+                if (changedTags != null)
                 {
-                    for (int i = 0; i < wjhwmAxqM9L.Count; i++)
+                    for (int i = 0; i < changedTags.Count; i++)
                     {
-                        wjhwmAxqM9L[i] = null;
+                        changedTags[i] = null;
                     }
 
-                    wjhwmAxqM9L.Clear();
-                    wjhwmAxqM9L = null;
+                    changedTags.Clear();
+                    changedTags = null;
                 }
 
                 if (HostName != null)
@@ -103,23 +103,23 @@ namespace Editors.Controls
                     oTagsList = null;
                 }
 
-                if (dH8wmZ7cMoA != null)
+                if (saveErrors != null)
                 {
-                    for (int i = 0; i < dH8wmZ7cMoA.Count; i++)
+                    for (int i = 0; i < saveErrors.Count; i++)
                     {
-                        dH8wmZ7cMoA[i].Dispose();
-                        dH8wmZ7cMoA[i] = null;
+                        saveErrors[i].Dispose();
+                        saveErrors[i] = null;
                     }
 
-                    dH8wmZ7cMoA.Clear();
-                    dH8wmZ7cMoA = null;
+                    saveErrors.Clear();
+                    saveErrors = null;
                 }
 
                 if (QLcwmEGZLOw != null)
                     QLcwmEGZLOw = null;
             }
 
-            XQ4wmFKnLGO = true;
+            _disposed = true;
         }
 
         #endregion variables
@@ -128,9 +128,9 @@ namespace Editors.Controls
 
         public static bool IsUpdateViewEventHandlerRegistered(UpdateView prospectiveHandler)
         {
-            if (ts0wmBoH9T6 != null)
+            if (updateViewEvent != null)
             {
-                Delegate[] invocationList = ts0wmBoH9T6.GetInvocationList();
+                Delegate[] invocationList = updateViewEvent.GetInvocationList();
 
                 for (int i = 0; i < invocationList.Length; i++)
                 {
@@ -146,9 +146,9 @@ namespace Editors.Controls
 
         public static bool IsRefreshEventHandlerRegistered(Refresh prospectiveHandler)
         {
-            if (UVhwm6yvlFc != null)
+            if (RefreshEvent != null)
             {
-                Delegate[] invocationList = UVhwm6yvlFc.GetInvocationList();
+                Delegate[] invocationList = RefreshEvent.GetInvocationList();
 
                 for (int i = 0; i < invocationList.Length; i++)
                 {
@@ -164,9 +164,9 @@ namespace Editors.Controls
 
         public static bool IsSaveDocumentEventHandlerRegistered(SaveDocument prospectiveHandler)
         {
-            if (XBhwmR04b3N != null)
+            if (SaveDocumentEvent != null)
             {
-                Delegate[] invocationList = XBhwmR04b3N.GetInvocationList();
+                Delegate[] invocationList = SaveDocumentEvent.GetInvocationList();
 
                 for (int i = 0; i < invocationList.Length; i++)
                 {
@@ -188,12 +188,12 @@ namespace Editors.Controls
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public void InitializeComponent()
         {
-            if (IeVwmYrvbbI)
+            if (_contentLoaded)
             {
                 return;
             }
 
-            IeVwmYrvbbI = true;
+            _contentLoaded = true;
             System.Uri resourceLocater =
                 new System.Uri("/Editors;V4.1.5.0;component/controls/tagsgrid.xaml", System.UriKind.Relative);
 
@@ -217,7 +217,7 @@ namespace Editors.Controls
                     return;
             }
 
-            this.IeVwmYrvbbI = true;
+            this._contentLoaded = true;
         }
 
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "9.0.8.0")]

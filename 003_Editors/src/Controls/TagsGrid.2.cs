@@ -30,8 +30,8 @@ namespace Editors.Controls {
             }
             // The dictionary is created lazily because managers are only recorded on the dynamic
             // vector path.
-            if (null == JrHwmWjiGUc) {
-                this.JrHwmWjiGUc = new Dictionary<string, TagManager>();
+            if (null == changedManagers) {
+                this.changedManagers = new Dictionary<string, TagManager>();
             }
             // The enumerator is given the name with a leading "@"; the manager lookup below also
             // tries the name without it.
@@ -98,20 +98,20 @@ namespace Editors.Controls {
                             }
                             vectorNames.Dispose();
                         }
-                        yyBwh4D3sKZ(item, tag, tagManager);
+                        CheckTagOnServer(item, tag, tagManager);
                     } else {
                         // No single tag was found, so the name must refer to a dynamic vector or a
                         // manager group; anything else is ignored.
                         DynamicVector dynamicVector = found as DynamicVector;
                         if (dynamicVector != null) {
-                            S3YwmQUy4Ip(item, dynamicVector as ITag);
+                            InitializeDummyTag(item, dynamicVector as ITag);
                             // Tags already configured on another server are recorded as errors
                             // with action New, but processing continues.
-                            if (e7CwmtjS8DK(item, tag)) {
+                            if (HasDriverConnection(item, tag)) {
                                 TagsListErrorItem errorItem = new TagsListErrorItem();
                                 errorItem.Tag = new TagsListItem() { Tag = item.Tag, Action = TGAction.New };
                                 errorItem.Message = string.Format(StringTable.TagsGrid_CommConfiguredAnotherServer, item.Tag);
-                                dH8wmZ7cMoA.Add(errorItem);
+                                saveErrors.Add(errorItem);
                             }
                             // Element communication strings and URIs are cleared before the vector
                             // gets its own URI, so elements keep no old addresses.
@@ -126,18 +126,18 @@ namespace Editors.Controls {
                             }
                             // The vector's server, group, item and full URI are all taken from the
                             // same URI built for the row.
-                            ICommURI commUri = X79whzIrv6g(item);
+                            ICommURI commUri = GetCommURI(item);
                             dynamicVector.CommUri.Server = commUri.Server;
                             dynamicVector.CommUri.Group = commUri.Group;
                             dynamicVector.CommUri.Item = commUri.Item;
                             dynamicVector.Comm = commUri.Uri;
                             // Manager and vector are each recorded at most once, even when the
                             // same row is edited again.
-                            if (!JrHwmWjiGUc.ContainsKey(tagManager.Name)) {
-                                JrHwmWjiGUc.Add(tagManager.Name, tagManager);
+                            if (!changedManagers.ContainsKey(tagManager.Name)) {
+                                changedManagers.Add(tagManager.Name, tagManager);
                             }
-                            if (!wjhwmAxqM9L.Contains(dynamicVector)) {
-                                wjhwmAxqM9L.Add(dynamicVector);
+                            if (!changedTags.Contains(dynamicVector)) {
+                                changedTags.Add(dynamicVector);
                             }
                         } else {
                             TagManager childManager = found as TagManager;
@@ -149,7 +149,7 @@ namespace Editors.Controls {
                                 for (int index = 0; index < children.Count; index++) {
                                     object child = children[index];
                                     if (child is ITag) {
-                                        yyBwh4D3sKZ(item, child as ITag, tagManager);
+                                        CheckTagOnServer(item, child as ITag, tagManager);
                                         continue;
                                     }
                                     AbstractVector childVector = null;
@@ -162,7 +162,7 @@ namespace Editors.Controls {
                                         childVector.Reset();
                                         while (childVector.MoveNext()) {
                                             ITag element = childVector.Current as ITag;
-                                            yyBwh4D3sKZ(item, element, tagManager);
+                                            CheckTagOnServer(item, element, tagManager);
                                         }
                                     } else {
                                         TagManager nestedManager = child as TagManager;
@@ -170,7 +170,7 @@ namespace Editors.Controls {
                                             foreach (ITypeString nestedTag in nestedManager.Tags) {
                                                 ITag nested = nestedTag as ITag;
                                                 if (nested != null) {
-                                                    yyBwh4D3sKZ(item, nested, tagManager);
+                                                    CheckTagOnServer(item, nested, tagManager);
                                                 }
                                             }
                                         }

@@ -29,7 +29,7 @@ namespace Editors.Controls
         /// </summary>
         private void SaveManagers()
         {
-            foreach (KeyValuePair<string, TagManager> manager in JrHwmWjiGUc)
+            foreach (KeyValuePair<string, TagManager> manager in changedManagers)
             {
                 TagManager tagManager = manager.Value;
                 // The lock is taken on the manager instance itself, so its Save is serialized with
@@ -42,7 +42,7 @@ namespace Editors.Controls
 
             // Clearing after the loop means each pending tag manager is saved once per call, and a
             // later call saves only managers added since.
-            JrHwmWjiGUc.Clear();
+            changedManagers.Clear();
         }
 
         /// <summary>
@@ -54,9 +54,9 @@ namespace Editors.Controls
             string ItemTag;
             ITag tag;
             DynamicVector dyn;
-            for (int i = 0; i < wjhwmAxqM9L.Count; i++)
+            for (int i = 0; i < changedTags.Count; i++)
             {
-                iTypeString = wjhwmAxqM9L[i];
+                iTypeString = changedTags[i];
                 // Reset on each pass so an item that is neither an ITag nor a DynamicVector
                 // reaches the view updater with an empty name instead of the previous item's name.
                 ItemTag = "";
@@ -84,11 +84,11 @@ namespace Editors.Controls
                     // such as "a/b/c" becomes "b".
                     ItemTag = ItemTag.Split('/')[1];
                 }
-                ViewUpdater.OnUpdateOpenedViewGrid(ItemTag, SElwmKOwjtJ);
+                ViewUpdater.OnUpdateOpenedViewGrid(ItemTag, gridGroup);
             }
             // The pending list is emptied once every view has been refreshed, so the same items
             // are not refreshed on the next save.
-            wjhwmAxqM9L.Clear();
+            changedTags.Clear();
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Editors.Controls
                     item.Item = "";
                     if (!deleting)
                     {
-                        MessageData message = new MessageData(StringTable.TagsGrid_TagEmpty, SElwmKOwjtJ);
+                        MessageData message = new MessageData(StringTable.TagsGrid_TagEmpty, gridGroup);
                         Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Information, message);
                     }
                     // An item without a tag name is removed from the grid instead of being saved;
@@ -227,7 +227,7 @@ namespace Editors.Controls
                         error.Tag.Tag = item.Tag;
                         error.Tag.Action = TGAction.New;
                         error.Message = string.Format(StringTable.TagsGrid_CommConfiguredAnotherServer, item.Tag);
-                        dH8wmZ7cMoA.Add(error);
+                        saveErrors.Add(error);
                     }
 
                     bool isModified;
@@ -247,15 +247,15 @@ namespace Editors.Controls
                         // An open tag file with unsaved edits stops the whole check; the collected
                         // errors are cleared so they are not shown on a later call.
                         WPFHelpers.MockHelper.Mock.notification.Show(string.Format(StringTable.TagsGrid_TagsModifiedError, tagManager.Name));
-                        dH8wmZ7cMoA.Clear();
+                        saveErrors.Clear();
                         return false;
                     }
                 }
             }
 
-            if (dH8wmZ7cMoA.Count > 0)
+            if (saveErrors.Count > 0)
             {
-                ShowErrors(dH8wmZ7cMoA);
+                ShowErrors(saveErrors);
                 List<object> tagsCheckAction = Mock.notification.updateCommItems;
 
                 // Only when the user selected entries in the message dialog are those items
@@ -269,7 +269,7 @@ namespace Editors.Controls
                     ReInitializeTagsGrid();
                     UpdatedItems.Clear();
                 }
-                dH8wmZ7cMoA.Clear();
+                saveErrors.Clear();
             }
             return true;
         }

@@ -18,14 +18,14 @@ namespace Editors.Controls
         private void CheckTagOnServer(TagsListItem curr, ITag t, TagManager manager)
         {
             TagsListErrorItem conflictitem;
-            S3YwmQUy4Ip(curr, t);
+            InitializeDummyTag(curr, t);
 
-            if (e7CwmtjS8DK(curr, t))
+            if (HasDriverConnection(curr, t))
             {
                 conflictitem = new TagsListErrorItem();
                 conflictitem.Tag = new TagsListItem() { Tag = ((ITypeString)t).AtomicName, Action = TGAction.New };
                 conflictitem.Message = string.Format(StringTable.TagsGrid_CommConfiguredAnotherServer, curr.Tag);
-                dH8wmZ7cMoA.Add(conflictitem);
+                saveErrors.Add(conflictitem);
             }
 
             // The whole URI is first reset from an empty CommURI, so any part not set again below
@@ -43,18 +43,18 @@ namespace Editors.Controls
             t.Comm.Value = oldvaluecomm.Uri;
 
             // Keyed by manager name, so a second manager with the same name is not added.
-            if (!JrHwmWjiGUc.ContainsKey(manager.Name))
-                JrHwmWjiGUc.Add(manager.Name, manager);
+            if (!changedManagers.ContainsKey(manager.Name))
+                changedManagers.Add(manager.Name, manager);
 
-            if (!wjhwmAxqM9L.Contains((ITypeString)t))
-                wjhwmAxqM9L.Add((ITypeString)t);
+            if (!changedTags.Contains((ITypeString)t))
+                changedTags.Add((ITypeString)t);
         }
 
         private ICommURI GetCommURI(TagsListItem curr)
         {
             ICommURI commuri = new CommURI("");
-            commuri.Server = teiwmq3F0GU;
-            commuri.Group = SElwmKOwjtJ;
+            commuri.Server = gridServer;
+            commuri.Group = gridGroup;
             commuri.Item = curr.Item;
             return commuri;
         }

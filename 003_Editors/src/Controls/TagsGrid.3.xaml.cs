@@ -45,7 +45,7 @@ namespace Editors.Controls
             {
                 if (item.Action == TGAction.Deleted)
                 {
-                    S3YwmQUy4Ip(item, null);
+                    InitializeDummyTag(item, null);
                     // After a deleted row is removed, TryAddNewItem is called.
                     oTagsList.Remove(item);
                     TryAddNewItem();
@@ -53,7 +53,7 @@ namespace Editors.Controls
                 else
                 {
                     EditTag(item, false);
-                    BbMwmXn7oyN(HostName, TagManager.GetITagFromVector(item.Tag));
+                    UpdateLogicalTreeEvent(HostName, TagManager.GetITagFromVector(item.Tag));
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace Editors.Controls
         public void SaveGrid(List<TagsListItem> aux)
         {
             IsPasting = false;
-            if (ERpwmel8KHr)
+            if (isEditingCell)
             {
                 if (CurrentItem != null)
                 {
@@ -80,7 +80,7 @@ namespace Editors.Controls
                         ContentPresenter presenter = cell.Content as ContentPresenter;
                         presenter.ApplyTemplate();
                         presenter.UpdateLayout();
-                        VVVwmHoNTsQ(this, new DataGridCellEditEndingEventArgs(CurrentColumn, DataGridHelper.GetRow(this, Items.IndexOf(CurrentItem as TagsListItem)), cell, DataGridEditAction.Commit));
+                        TagsGrid_CellEditEnding(this, new DataGridCellEditEndingEventArgs(CurrentColumn, DataGridHelper.GetRow(this, Items.IndexOf(CurrentItem as TagsListItem)), cell, DataGridEditAction.Commit));
                     }
                 }
                 for (int i = 0; i < Items.Count; i++)
@@ -90,7 +90,7 @@ namespace Editors.Controls
                     {
                         rowCell.IsEditing = false;
                     }
-                    ERpwmel8KHr = false;
+                    isEditingCell = false;
                 }
                 TGrid.TGCellChanged = true;
             }
@@ -112,7 +112,7 @@ namespace Editors.Controls
             {
                 if (item.Action == TGAction.Deleted)
                 {
-                    S3YwmQUy4Ip(item, null);
+                    InitializeDummyTag(item, null);
                 }
                 if (item.Action == TGAction.Replaced)
                 {
@@ -121,33 +121,33 @@ namespace Editors.Controls
             }
             foreach (TagsListItem item in deletedItems)
             {
-                S3YwmQUy4Ip(item, null);
+                InitializeDummyTag(item, null);
             }
             // The dialog is shown only when errors were gathered, and the comm items are updated
             // only if it returns true. The error list is cleared in either case so the same errors
             // are not reported by the next save.
-            if (dH8wmZ7cMoA.Count > 0 && ShowErrors(dH8wmZ7cMoA))
+            if (saveErrors.Count > 0 && ShowErrors(saveErrors))
             {
                 UpdateCommItems((List<object>)Mock.notification.updateCommItems);
             }
-            dH8wmZ7cMoA.Clear();
-            i7UwhMIQZ0u();
+            saveErrors.Clear();
+            SaveManagers();
             // Ordering is enabled before OrderCollection is called.
             TGrid.CanOrderCollection = true;
             OrderCollection();
             // Each collected tag is passed to OnUpdateView once, then the list is emptied so the
             // next save starts fresh.
-            if (wjhwmAxqM9L != null)
+            if (changedTags != null)
             {
-                for (int i = 0; i < wjhwmAxqM9L.Count; i++)
+                for (int i = 0; i < changedTags.Count; i++)
                 {
-                    ITag tag = wjhwmAxqM9L[i] as ITag;
+                    ITag tag = changedTags[i] as ITag;
                     if (tag != null)
                     {
                         OnUpdateView(tag, null);
                     }
                 }
-                wjhwmAxqM9L.Clear();
+                changedTags.Clear();
             }
         }
 
@@ -176,13 +176,13 @@ namespace Editors.Controls
             }
             foreach (TagsListItem item in taggedItems)
             {
-                S3YwmQUy4Ip(item, null);
+                InitializeDummyTag(item, null);
             }
             foreach (TagsListItem item in emptyItems)
             {
                 oTagsList.Remove(item);
             }
-            foreach (KeyValuePair<string, TagManager> entry in JrHwmWjiGUc)
+            foreach (KeyValuePair<string, TagManager> entry in changedManagers)
             {
                 TagManager value = entry.Value;
                 // Locking the manager instance only serializes with other code that locks the same
@@ -193,15 +193,15 @@ namespace Editors.Controls
                 }
             }
             int ix = 0;
-            while (ix < wjhwmAxqM9L.Count)
+            while (ix < changedTags.Count)
             {
-                OnUpdateView((ITag)wjhwmAxqM9L[ix], null);
+                OnUpdateView((ITag)changedTags[ix], null);
                 ix = ix + 1;
             }
             // Both caches are cleared only after every manager has been saved and every view
             // updated.
-            JrHwmWjiGUc.Clear();
-            wjhwmAxqM9L.Clear();
+            changedManagers.Clear();
+            changedTags.Clear();
         }
 
         private bool HasTagManager(TagsListItem tagItem)
@@ -253,9 +253,9 @@ namespace Editors.Controls
                 // With checkExisting false the edit is always applied. Otherwise it is applied
                 // only when the helper returns false for the item and the tag found in its
                 // manager.
-                if (!checkExisting || !e7CwmtjS8DK(listItem, replacedFoundTag))
+                if (!checkExisting || !HasDriverConnection(listItem, replacedFoundTag))
                 {
-                    e9jwhy0HQGH(listItem);
+                    RunTagUpdate(listItem);
                 }
             }
             finally

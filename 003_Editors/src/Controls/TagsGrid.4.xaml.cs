@@ -39,7 +39,7 @@ namespace Editors.Controls
 	    // Slashes become backslashes, e.g. "Pumps/P1" becomes "Pumps\P1", the form that is
 	    // compared with CommUri.Group.
 	    name = name.Replace("/", "\\");
-	    SElwmKOwjtJ = name;
+	    gridGroup = name;
 	}
 
 	/// <summary>
@@ -73,21 +73,21 @@ namespace Editors.Controls
 			ICommURI commuri = new CommURI("");
 			vector.Comm = commuri.Uri;
 			// Each manager and each tag is collected only once, however many rows refer to it.
-			if (!JrHwmWjiGUc.ContainsKey(manager.Name))
+			if (!changedManagers.ContainsKey(manager.Name))
 			{
-			    JrHwmWjiGUc.Add(manager.Name, manager);
+			    changedManagers.Add(manager.Name, manager);
 			}
-			if (!wjhwmAxqM9L.Contains((ITypeString)vector))
+			if (!changedTags.Contains((ITypeString)vector))
 			{
-			    wjhwmAxqM9L.Add((ITypeString)vector);
+			    changedTags.Add((ITypeString)vector);
 			}
 			((IDisposable)commuri).Dispose();
 			commuri = null;
 		    }
 		}
-		else if (SElwmKOwjtJ == modelTag.CommUri.Group)
+		else if (gridGroup == modelTag.CommUri.Group)
 		{
-		    // Only tags whose group equals SElwmKOwjtJ are reset here: the value, group and URI
+		    // Only tags whose group equals gridGroup are reset here: the value, group and URI
 		    // are cleared and the server is set to SCADA.
 		    ICommURI commuri = new CommURI("");
 		    modelTag.Comm.Value = "";
@@ -97,17 +97,17 @@ namespace Editors.Controls
 		    ((IDisposable)commuri).Dispose();
 		    commuri = null;
 
-		    if (JrHwmWjiGUc == null)
+		    if (changedManagers == null)
 		    {
-			JrHwmWjiGUc = new Dictionary<string, TagManager>();
+			changedManagers = new Dictionary<string, TagManager>();
 		    }
-		    if (!JrHwmWjiGUc.ContainsKey(manager.Name))
+		    if (!changedManagers.ContainsKey(manager.Name))
 		    {
-			JrHwmWjiGUc.Add(manager.Name, manager);
+			changedManagers.Add(manager.Name, manager);
 		    }
-		    if (!wjhwmAxqM9L.Contains((ITypeString)modelTag))
+		    if (!changedTags.Contains((ITypeString)modelTag))
 		    {
-			wjhwmAxqM9L.Add((ITypeString)modelTag);
+			changedTags.Add((ITypeString)modelTag);
 		    }
 		}
 	    }
@@ -116,10 +116,10 @@ namespace Editors.Controls
 		// Reached when the enumerator yields nothing, so only the modelTag argument can name the
 		// tag.
 		string message = string.Format(StringTable.TagsGrid_TagPropertyError, ((ITypeString)modelTag).AtomicName);
-		// Leywmm5ALTb is true only while the message box is open.
-		Leywmm5ALTb = true;
+		// isMessageBoxOpen is true only while the message box is open.
+		isMessageBoxOpen = true;
 		CustomMessageBox.Show(message, "Tag is UDT");
-		Leywmm5ALTb = false;
+		isMessageBoxOpen = false;
 	    }
 	    path.Dispose();
 	    path = null;

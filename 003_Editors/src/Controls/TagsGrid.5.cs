@@ -31,7 +31,7 @@ namespace Editors.Controls
                 // list. Other rows fall through to the shortcut handling.
                 if (oTagsList.IndexOf(CurrentItem as TagsListItem) > -1) // Cell being edited is in the tag grid
                 {
-                    if (ERpwmel8KHr)
+                    if (isEditingCell)
                     {
                         if (Keyboard.Modifiers == ModifierKeys.None || Keyboard.Modifiers == ModifierKeys.Shift)
                         {
@@ -60,7 +60,7 @@ namespace Editors.Controls
 
                 if (e.Key == Key.Delete)
                 {
-                    MVmwmu40UWu(dataGrid);
+                    DeleteSelectedCells(dataGrid);
                 }
                 else if (e.Key == Key.V && Keyboard.Modifiers == ModifierKeys.Control && Clipboard.ContainsText())
                 {
@@ -78,7 +78,7 @@ namespace Editors.Controls
 
                     if (!clipboardContent.Contains('\t') && !clipboardContent.Contains("\r\n"))
                     {
-                        n3MwmldWoyo(dataGrid, rowIndex, colIndex, clipboardContent);
+                        AddNewItem(dataGrid, rowIndex, colIndex, clipboardContent);
                     }
                     else if (!clipboardContent.Contains("\r\n"))            // Wide paste
                     {
@@ -95,7 +95,7 @@ namespace Editors.Controls
                             CellEditEnding += TagsGrid_CellEditEnding;
                         }
 
-                        W4QwmIpfMaf(dataGrid, rowIndex, clipboardContent);
+                        PasteRow(dataGrid, rowIndex, clipboardContent);
                     }
                     else if (!clipboardContent.Contains('\t'))              // Tall paste
                     {
@@ -107,13 +107,13 @@ namespace Editors.Controls
 
                         foreach (string r in cbLines)
                         {
-                            n3MwmldWoyo(dataGrid, rowIndex, colIndex, r);
+                            AddNewItem(dataGrid, rowIndex, colIndex, r);
 
                             // When this flag is set by the paste, the row index is not advanced,
                             // so the next line lands on the same row. The flag is reset each time.
-                            if (F7IwmfFxWsl)
+                            if (pastedEmptyRow)
                             {
-                                F7IwmfFxWsl = false;
+                                pastedEmptyRow = false;
                                 continue;
                             }
                             rowIndex++;
@@ -137,11 +137,11 @@ namespace Editors.Controls
 
                         foreach (string r in cbLines)
                         {
-                            W4QwmIpfMaf(dataGrid, rowIndex, r);
+                            PasteRow(dataGrid, rowIndex, r);
 
-                            if (F7IwmfFxWsl || a3vwmhyRW7v)
+                            if (pastedEmptyRow || a3vwmhyRW7v)
                             {
-                                F7IwmfFxWsl = false;
+                                pastedEmptyRow = false;
                                 continue;
                             }
                             rowIndex++;
@@ -150,7 +150,7 @@ namespace Editors.Controls
                 }
                 else if (e.Key == Key.C && Keyboard.Modifiers == ModifierKeys.Control)
                 {
-                    lprwm2cfs4w(dataGrid);
+                    CopySelectedCellsToClipboard(dataGrid);
                     // Copy and cut are marked handled so the built-in grid copy does not run as
                     // well.
                     e.Handled = true;
@@ -162,9 +162,9 @@ namespace Editors.Controls
                 }
                 else if (e.Key == Key.A && Keyboard.Modifiers == ModifierKeys.Control)
                 {
-                    if (RZ4wmrNO21c.Count > 0)
+                    if (cachedItems.Count > 0)
                     {
-                        f6Jwhk2CVBA();
+                        CachItemsToList();
                     }
                 }
             }
@@ -179,8 +179,8 @@ namespace Editors.Controls
         /// </summary>
         private void CutCells(DataGrid dataGrid)
         {
-            lprwm2cfs4w(dataGrid);
-            MVmwmu40UWu(dataGrid);
+            CopySelectedCellsToClipboard(dataGrid);
+            DeleteSelectedCells(dataGrid);
         }
         #endregion
 #pragma warning restore 1591

@@ -23,7 +23,7 @@ namespace Editors.Controls
             if (DataGridTagsControl.SelectedItems.Count > 0)
             {
                 // Remembers the selected index before the rows are queued for removal.
-                iCGwmGEiRnI = SelectedIndex;
+                oldSelectedIndex = SelectedIndex;
 
                 // ToList snapshots the selection, which can change while rows are queued for
                 // removal.
@@ -128,10 +128,10 @@ namespace Editors.Controls
                 // Each entry is made the edited and selected one, and cloned, before the change
                 // event so listeners see it prior to its removal.
                 EditingItem = ciItem;
-                iCGwmGEiRnI = oTagsList.IndexOf(ciItem);
-                SelectedIndex = iCGwmGEiRnI;
+                oldSelectedIndex = oTagsList.IndexOf(ciItem);
+                SelectedIndex = oldSelectedIndex;
 
-                PXHwmVF4Os7 = (TagsListItem)ciItem.Clone();
+                itemOldValue = (TagsListItem)ciItem.Clone();
 
                 TGChangedRoutedEventArgs e = new TGChangedRoutedEventArgs(OnChangeEvent);
                 RaiseEvent(e);

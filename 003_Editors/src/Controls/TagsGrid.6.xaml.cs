@@ -46,11 +46,11 @@ namespace Editors.Controls
 
             ((DataGrid)sender).Items.IndexOf(e.Row.Item);
             changedEventArgs = new TGChangedRoutedEventArgs(OnChangeEvent);
-            ERpwmel8KHr = false;
+            isEditingCell = false;
 
             // An empty tag on the stored copy means the row had no tag before this edit, so a
             // non-empty result counts as a new link rather than a replacement.
-            if (String.IsNullOrEmpty(PXHwmVF4Os7.Tag))
+            if (String.IsNullOrEmpty(itemOldValue.Tag))
             {
                 if (((TagsListItem)e.Row.Item).Tag == "")
                 {
@@ -77,7 +77,7 @@ namespace Editors.Controls
                     return;
                 }
 
-                if (((TagsListItem)e.Row.Item).Tag != PXHwmVF4Os7.Tag)
+                if (((TagsListItem)e.Row.Item).Tag != itemOldValue.Tag)
                 {
                     changedEventArgs.Action = TGAction.New;
                     RaiseEvent(changedEventArgs);
@@ -102,16 +102,16 @@ namespace Editors.Controls
                 {
                     changedEventArgs.Action = TGAction.Replaced;
                     RaiseEvent(changedEventArgs);
-                    AddItemToRemove((TagsListItem)PXHwmVF4Os7.Clone());
+                    AddItemToRemove((TagsListItem)itemOldValue.Clone());
                 }
-                else if (((TagsListItem)e.Row.Item).Tag != PXHwmVF4Os7.Tag)
+                else if (((TagsListItem)e.Row.Item).Tag != itemOldValue.Tag)
                 {
                     isChanged = true;
                     // When both tags contain "[", spaces are ignored in the comparison, so "A[ 1
                     // ]" and "A[1]" count as unchanged and queue nothing.
-                    if (((TagsListItem)e.Row.Item).Tag.Contains("[") && PXHwmVF4Os7.Tag.Contains("["))
+                    if (((TagsListItem)e.Row.Item).Tag.Contains("[") && itemOldValue.Tag.Contains("["))
                     {
-                        isChanged = ((TagsListItem)e.Row.Item).Tag.Replace(" ", "") != PXHwmVF4Os7.Tag.Replace(" ", "");
+                        isChanged = ((TagsListItem)e.Row.Item).Tag.Replace(" ", "") != itemOldValue.Tag.Replace(" ", "");
                     }
 
                     if (isChanged)
@@ -121,10 +121,10 @@ namespace Editors.Controls
                         AddItemToUpdate(EditingItem);
                         // A changed tag queues the new state for update and the old one for
                         // removal; both lookups match on Item.
-                        AddItemToRemove((TagsListItem)PXHwmVF4Os7.Clone());
+                        AddItemToRemove((TagsListItem)itemOldValue.Clone());
                     }
                 }
-                else if (PXHwmVF4Os7.Item != ((TagsListItem)e.Row.Item).Item)
+                else if (itemOldValue.Item != ((TagsListItem)e.Row.Item).Item)
                 {
                     changedEventArgs.Action = TGAction.Replaced;
                     RaiseEvent(changedEventArgs);
@@ -142,14 +142,14 @@ namespace Editors.Controls
             {
                 // Store a copy as the baseline for the next edit of this row; a row left with
                 // neither tag nor item is dropped from the list.
-                PXHwmVF4Os7 = (TagsListItem)EditingItem.Clone();
+                itemOldValue = (TagsListItem)EditingItem.Clone();
                 if (String.IsNullOrEmpty(EditingItem.Tag) && String.IsNullOrEmpty(EditingItem.Item))
                 {
                     oTagsList.Remove(EditingItem);
                 }
             }
 
-            ERpwmel8KHr = false;
+            isEditingCell = false;
             TryAddNewItem();
         }
 

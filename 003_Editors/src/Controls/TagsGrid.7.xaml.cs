@@ -142,27 +142,27 @@ namespace Editors.Controls
             // columns are left as they were.
             if (string.IsNullOrEmpty(cells[0]) && string.IsNullOrEmpty(cells[1]))
             {
-                F7IwmfFxWsl = true;
+                pastedEmptyRow = true;
                 return;
             }
             // If the call returns true for the Tag column, the Item column is not written.
-            if (n3MwmldWoyo(grid, rowIndex, 0, cells[0]))
+            if (AddNewItem(grid, rowIndex, 0, cells[0]))
             {
                 a3vwmhyRW7v = false;
                 return;
             }
-            n3MwmldWoyo(grid, rowIndex, 1, cells[1]);
+            AddNewItem(grid, rowIndex, 1, cells[1]);
         }
 
         public bool IsPasting
         {
             get
             {
-                return F8LwmCPAIq7;
+                return isPasting;
             }
             set
             {
-                F8LwmCPAIq7 = value;
+                isPasting = value;
             }
         }
     }

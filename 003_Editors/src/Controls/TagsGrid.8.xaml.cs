@@ -67,7 +67,7 @@ namespace Editors.Controls
         public void UpdateGrid(Kernel.Tag.ITag tag, string oldGroup)
         {
             // Ignores updates while this flag is set and ignores null tags.
-            if (OT9wmTWBujg) return;
+            if (ignoreUpdates) return;
             if (tag == null) return;
             GeneralTagEnumerator iterator = new GeneralTagEnumerator("@" + tag.Name.ValueString, null);
             if (iterator.MoveNext())
@@ -92,7 +92,7 @@ namespace Editors.Controls
         {
             // Skips reloading while a cell is being edited or a paste is running, so the reload
             // cannot replace rows under an active editor.
-            if (UVhwm6yvlFc == null)
+            if (RefreshEvent == null)
             {
                 return;
             }
@@ -114,7 +114,7 @@ namespace Editors.Controls
                     previousTags.Add(item.Tag.Replace('@'.ToString(), "").Trim());
                 }
             }
-            InitializeTagsGrid(SElwmKOwjtJ, teiwmq3F0GU);
+            InitializeTagsGrid(gridGroup, gridServer);
             ((System.Windows.Data.CollectionView)base.Items).Refresh();
             foreach (string previousTag in previousTags)
             {
@@ -123,23 +123,23 @@ namespace Editors.Controls
                 // once per name.
                 if (oTagsList.ToList().Find(t => t.Tag != null && t.Tag.Replace('@'.ToString(), "").Trim().ToUpper() == upperTag) == null)
                 {
-                    Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, new MessageData(string.Format(StringTable.DriverView_TagHasBeenRemoved, "@" + previousTag, SElwmKOwjtJ), SElwmKOwjtJ));
+                    Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, new MessageData(string.Format(StringTable.DriverView_TagHasBeenRemoved, "@" + previousTag, gridGroup), gridGroup));
                 }
             }
         }
 
         public static void RefreshGrid()
         {
-            if (UVhwm6yvlFc != null)
+            if (RefreshEvent != null)
             {
-                UVhwm6yvlFc();
+                RefreshEvent();
             }
         }
         public void OnInsertNewTag(Object oTag)
         {
-            if (APswmvn5b4p != null)
+            if (insertNewTagEvent != null)
             {
-                APswmvn5b4p(oTag);
+                insertNewTagEvent(oTag);
             }
         }
 
@@ -168,8 +168,8 @@ namespace Editors.Controls
                 cp.UpdateLayout();
                 if (cp.Content is TagsListItem)
                 {
-                    PXHwmVF4Os7.Tag = ((TagsListItem)cp.Content).Tag;
-                    PXHwmVF4Os7.Item = ((TagsListItem)cp.Content).Item;
+                    itemOldValue.Tag = ((TagsListItem)cp.Content).Tag;
+                    itemOldValue.Item = ((TagsListItem)cp.Content).Item;
                 }
                 else
                 {
@@ -177,8 +177,8 @@ namespace Editors.Controls
                     // created and added to the list, and the cached tag/item start empty.
                     cp.Content = new TagsListItem();
                     oTagsList.Add(cp.Content as TagsListItem);
-                    PXHwmVF4Os7.Tag = "";
-                    PXHwmVF4Os7.Item = "";
+                    itemOldValue.Tag = "";
+                    itemOldValue.Item = "";
                 }
                 if (colindex == 0)
                 {
@@ -208,17 +208,17 @@ namespace Editors.Controls
                 grid.OnCellEditEnding(new DataGridCellEditEndingEventArgs(cell.Column, row, cp, DataGridEditAction.Commit));
                 // A row that is still empty after the commit is removed again, so a paste into the
                 // new-item row leaves no blank tag behind.
-                if (F7IwmfFxWsl && ((TagsListItem)cp.Content).Item == "" && PXHwmVF4Os7.Tag == "")
+                if (pastedEmptyRow && ((TagsListItem)cp.Content).Item == "" && itemOldValue.Tag == "")
                 {
                     oTagsList.Remove(cp.Content as TagsListItem);
                 }
                 else
                 {
-                    F7IwmfFxWsl = false;
+                    pastedEmptyRow = false;
                 }
             }
             TryAddNewItem();
-            if (!F7IwmfFxWsl)
+            if (!pastedEmptyRow)
             {
                 return a3vwmhyRW7v;
             }

@@ -44,8 +44,8 @@ namespace Editors.Controls
             if (canOrder)
                 OrderCollection();
 
-            if (ts0wmBoH9T6 != null)
-                ts0wmBoH9T6(oTag, oldGroup);
+            if (updateViewEvent != null)
+                updateViewEvent(oTag, oldGroup);
         }
 
         public void RemoveEmptyTags()
@@ -79,14 +79,14 @@ namespace Editors.Controls
 
         public void OnSaveDocument()
         {
-            if (XBhwmR04b3N != null)
-                XBhwmR04b3N();
+            if (SaveDocumentEvent != null)
+                SaveDocumentEvent();
         }
 
         public bool OnDocumentExists(string docName)
         {
-            if (SPkwm3op7gV != null)
-                return SPkwm3op7gV(docName);
+            if (DocumentExistsEvent != null)
+                return DocumentExistsEvent(docName);
 
             // With no handler attached, every document name is reported as existing.
             return true;
@@ -117,10 +117,10 @@ namespace Editors.Controls
 
         void ps1wmiOivs4()
         {
-            if (BbMwmXn7oyN == null)
+            if (UpdateLogicalTreeEvent == null)
                 return;
 
-            if (!WU1wm1gLh5m)
+            if (!updateTreeOnSelection)
                 return;
 
             if (CurrentItem == null)
@@ -142,7 +142,7 @@ namespace Editors.Controls
                 tag = TagManager.TagsMap[name] as ITag;
             }
 
-            BbMwmXn7oyN(HostName, tag);
+            UpdateLogicalTreeEvent(HostName, tag);
         }
 
         void dvDwmxuHmYn(object sender, SelectionChangedEventArgs e)
@@ -151,13 +151,13 @@ namespace Editors.Controls
             // and no tree notification is sent.
             if (!(CurrentItem is TagsListItem))
             {
-                PXHwmVF4Os7.Tag = "";
-                PXHwmVF4Os7.Item = "";
+                itemOldValue.Tag = "";
+                itemOldValue.Item = "";
                 return;
             }
 
             // A clone is kept, so later edits to the row do not change this copy of its values.
-            PXHwmVF4Os7 = (TagsListItem)((TagsListItem)CurrentItem).Clone();
+            itemOldValue = (TagsListItem)((TagsListItem)CurrentItem).Clone();
             EditingItem = CurrentItem as TagsListItem;
 
             ps1wmiOivs4();
@@ -196,7 +196,7 @@ namespace Editors.Controls
                 }
             }
 
-            ERpwmel8KHr = true;
+            isEditingCell = true;
         }
 
         public static List<String> SearchTagsGrid(string type, string serverName)
@@ -224,12 +224,12 @@ namespace Editors.Controls
 
         void IHXwm9YBmm1(object sender, ScrollChangedEventArgs e)
         {
-            // Near the bottom of the list, meaning within 30 units of the extent, f6Jwhk2CVBA runs
-            // only on a vertical scroll and only while RZ4wmrNO21c is not empty.
-            if (e.VerticalChange != 0 && RZ4wmrNO21c.Count > 0)
+            // Near the bottom of the list, meaning within 30 units of the extent, CachItemsToList runs
+            // only on a vertical scroll and only while cachedItems is not empty.
+            if (e.VerticalChange != 0 && cachedItems.Count > 0)
                 if (e.VerticalOffset + e.ViewportHeight > e.ExtentHeight - 30)
                 {
-                    f6Jwhk2CVBA();
+                    CachItemsToList();
                 }
         }
 

@@ -19,14 +19,14 @@ namespace Editors.Controls
     {
         #region GLOBAL VARIABLES
 
-        public TagsListItem ItemOldValue{ get { return PXHwmVF4Os7; } set { PXHwmVF4Os7 = value; } }
+        public TagsListItem ItemOldValue{ get { return itemOldValue; } set { itemOldValue = value; } }
 
-        public List<TagsListItem> UpdatedItems { get { return scMwmDZDNXd; } set { scMwmDZDNXd = value; } }
+        public List<TagsListItem> UpdatedItems { get { return updatedItems; } set { updatedItems = value; } }
 
         /// <summary>
         /// Get stored value of previous selected index to set selectedItem back on re-order
         /// </summary>
-        public int OldSelectedIndex { get { return iCGwmGEiRnI; } set { iCGwmGEiRnI = value; } }
+        public int OldSelectedIndex { get { return oldSelectedIndex; } set { oldSelectedIndex = value; } }
 
         /// <summary>
         /// Gets Index of row currently in edit.
@@ -36,19 +36,19 @@ namespace Editors.Controls
         /// <summary>
         /// Get binary if grid is self is currently in edit
         /// </summary>
-        public bool IsEditingCell { get { return ERpwmel8KHr; } }
+        public bool IsEditingCell { get { return isEditingCell; } }
 
         /// <summary>
         /// Gets TagListItem that is currently in edit
         /// </summary>
-        public TagsListItem EditingItem { get { return Uopwm0mVHNp; } set { Uopwm0mVHNp = value; } }
+        public TagsListItem EditingItem { get { return editingItem; } set { editingItem = value; } }
         #endregion GLOBAL VARIABLES
 
         public TagsGrid() : base()
         {
             //set Id on STARTUP
-            SElwmKOwjtJ = "";
-            teiwmq3F0GU = default(ServerType).ToString();
+            gridGroup = "";
+            gridServer = default(ServerType).ToString();
 
             InitializeComponent();
 
@@ -83,8 +83,8 @@ namespace Editors.Controls
         /// </summary>
         public static event UpdateView UpdateViewEvent
         {
-            add { ts0wmBoH9T6 += value; }
-            remove { ts0wmBoH9T6 -= value; }
+            add { updateViewEvent += value; }
+            remove { updateViewEvent -= value; }
         }
 
         /// <summary>
@@ -93,8 +93,8 @@ namespace Editors.Controls
         /// </summary>
         public static event InsertNewTag InsertNewTagEvent
         {
-            add { APswmvn5b4p += value; }
-            remove { APswmvn5b4p -= value; }
+            add { insertNewTagEvent += value; }
+            remove { insertNewTagEvent -= value; }
         }
 
         #region Global Static Events
@@ -108,7 +108,7 @@ namespace Editors.Controls
         {
             // Any earlier matching delegate is removed before the handler is added, which keeps at
             // most one UpdateView listener per grid Id or target.
-            if (ts0wmBoH9T6 == null)
+            if (updateViewEvent == null)
             {
                 UpdateViewEvent += handler;
             }
@@ -128,11 +128,11 @@ namespace Editors.Controls
             // Removes every delegate in the invocation list that matches the handler, so
             // duplicates left by earlier registrations are all dropped together. A null or empty
             // event is left untouched.
-            if (ts0wmBoH9T6 != null)
+            if (updateViewEvent != null)
             {
                 // Copies the invocation list first, because each removal replaces the multicast
                 // delegate while the loop is running.
-                Delegate[] delegates = ts0wmBoH9T6.GetInvocationList();
+                Delegate[] delegates = updateViewEvent.GetInvocationList();
 
                 for (int i = 0; i < delegates.Length; i++)
                 {
@@ -145,7 +145,7 @@ namespace Editors.Controls
                     if (d.Method == handler.Method)
                     {
                         if (handler.Target is TagsGrid && d.Target is TagsGrid
-                            && (d.Target as TagsGrid).SElwmKOwjtJ == (handler.Target as TagsGrid).SElwmKOwjtJ)
+                            && (d.Target as TagsGrid).gridGroup == (handler.Target as TagsGrid).gridGroup)
                         {
                             UpdateViewEvent -= (TagsGrid.UpdateView)d;
                         }
@@ -167,7 +167,7 @@ namespace Editors.Controls
         {
             // Any earlier matching delegate is removed before the handler is added, which keeps at
             // most one InsertNewTag listener per grid Id or target.
-            if (APswmvn5b4p == null)
+            if (insertNewTagEvent == null)
             {
                 InsertNewTagEvent += handler;
             }
@@ -184,9 +184,9 @@ namespace Editors.Controls
         /// <param name="handler"></param>
         public static void UnregisterInsertNewTag(InsertNewTag handler)
         {
-            if (APswmvn5b4p != null)
+            if (insertNewTagEvent != null)
             {
-                Delegate[] delegates = APswmvn5b4p.GetInvocationList();
+                Delegate[] delegates = insertNewTagEvent.GetInvocationList();
 
                 for (int i = 0; i < delegates.Length; i++)
                 {
@@ -197,7 +197,7 @@ namespace Editors.Controls
                     if (d.Method == handler.Method)
                     {
                         if (handler.Target is TagsGrid && d.Target is TagsGrid
-                            && (d.Target as TagsGrid).SElwmKOwjtJ == (handler.Target as TagsGrid).SElwmKOwjtJ)
+                            && (d.Target as TagsGrid).gridGroup == (handler.Target as TagsGrid).gridGroup)
                         {
                             InsertNewTagEvent -= (TagsGrid.InsertNewTag)d;
                         }
@@ -228,10 +228,10 @@ namespace Editors.Controls
                     int index = oTagsList.IndexOf(item);
                     // The flag is cleared while the selection changes and set again afterwards. If
                     // no row matches, the selection and the flag stay as they were.
-                    WU1wm1gLh5m = false;
+                    updateTreeOnSelection = false;
                     this.UnselectAllCells();
                     this.SelectedIndex = index;
-                    WU1wm1gLh5m = true;
+                    updateTreeOnSelection = true;
                     return;
                 }
             }

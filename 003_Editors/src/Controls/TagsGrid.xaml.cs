@@ -24,7 +24,7 @@ namespace Editors.Controls
             if (tgitem != null)
             {
                 // The tag still belongs to this document, so the row stays.
-                if (document == SElwmKOwjtJ)
+                if (document == gridGroup)
                     return;
 
                 // A pending addition, change or deletion wins over the move, so the user's edit is
@@ -41,7 +41,7 @@ namespace Editors.Controls
 
         private void TagsGrid_CurrentCellChanged(object sender, EventArgs e)
         {
-            if (Leywmm5ALTb)
+            if (isMessageBoxOpen)
                 return;
 
             DataGrid dataGrid = sender as DataGrid;
@@ -51,7 +51,7 @@ namespace Editors.Controls
             currentCell = dataGrid.CurrentCell;
             // Keeps a copy of the row as it was before editing, then remembers the row being
             // edited.
-            PXHwmVF4Os7 = (TagsListItem)((TagsListItem)currentCell.Item).Clone();
+            itemOldValue = (TagsListItem)((TagsListItem)currentCell.Item).Clone();
             currentCell = dataGrid.CurrentCell;
             EditingItem = (TagsListItem)currentCell.Item;
             ps1wmiOivs4();
@@ -73,25 +73,25 @@ namespace Editors.Controls
             // separators are then turned into '\' to match the group form.
             int num1 = docFullName.IndexOf("/");
             if (num1 > 0)
-                SElwmKOwjtJ = docFullName.Substring(num1 + 1);
+                gridGroup = docFullName.Substring(num1 + 1);
             else
-                SElwmKOwjtJ = docFullName;
-            SElwmKOwjtJ = SElwmKOwjtJ.Replace("/", "\\");
-            teiwmq3F0GU = docServer;
+                gridGroup = docFullName;
+            gridGroup = gridGroup.Replace("/", "\\");
+            gridServer = docServer;
 
-            if (RZ4wmrNO21c != null)
-                RZ4wmrNO21c.Clear();
+            if (cachedItems != null)
+                cachedItems.Clear();
             else
-                RZ4wmrNO21c = new List<TagsListItem>();
+                cachedItems = new List<TagsListItem>();
 
             IList<Kernel.Tag.ITag> all = TagManager.RetrieveAllTagsBeforeSerializing();
             foreach (Kernel.Tag.ITag tag in all)
             {
                 // The tag's group can use either separator, so both forms are compared.
-                if (!(SElwmKOwjtJ == tag.CommUri.Group) && !(SElwmKOwjtJ == tag.CommUri.Group.Replace("/", "\\")))
+                if (!(gridGroup == tag.CommUri.Group) && !(gridGroup == tag.CommUri.Group.Replace("/", "\\")))
                     continue;
 
-                if (!(teiwmq3F0GU == tag.CommUri.Server))
+                if (!(gridServer == tag.CommUri.Server))
                     continue;
 
                 // Keeps only the part after the first '/', so a tag name with no '/' throws
@@ -109,7 +109,7 @@ namespace Editors.Controls
                 else
                     item.Item = tag.CommUri.Item;
 
-                RZ4wmrNO21c.Add(item);
+                cachedItems.Add(item);
                 enumerator.Dispose();
             }
             all.Clear();
@@ -119,29 +119,29 @@ namespace Editors.Controls
             foreach (TagsListItem updatedItem in UpdatedItems)
             {
                 string updatedTag = updatedItem.Tag.Replace(" ", "").ToUpper();
-                int index2 = RZ4wmrNO21c.FindIndex(g => g.Tag == updatedTag);
+                int index2 = cachedItems.FindIndex(g => g.Tag == updatedTag);
                 if (updatedItem.Action == TGAction.Deleted)
                 {
                     if (index2 != -1)
                     {
-                        RZ4wmrNO21c.RemoveAt(index2);
+                        cachedItems.RemoveAt(index2);
                         // A deletion is applied only when the tag still exists in the loaded list.
-                        S3YwmQUy4Ip(updatedItem, null);
+                        InitializeDummyTag(updatedItem, null);
                     }
                 }
                 else if (index2 != -1)
                 {
-                    RZ4wmrNO21c[index2] = updatedItem;
+                    cachedItems[index2] = updatedItem;
                 }
-                else if (IrRwmNZT3Q2(updatedItem))
+                else if (HasTagManager(updatedItem))
                 {
-                    RZ4wmrNO21c.Add(updatedItem);
+                    cachedItems.Add(updatedItem);
                 }
             }
 
             // Sorted before batching so the batches follow the sort order.
             OrderCollection();
-            if (RZ4wmrNO21c.Count > 0)
+            if (cachedItems.Count > 0)
                 CachItemsToList();
             else
                 oTagsList.Add(new TagsListItem());
@@ -153,35 +153,35 @@ namespace Editors.Controls
         /// </summary>
         private void CachItemsToList()
         {
-            if (RZ4wmrNO21c == null)
+            if (cachedItems == null)
                 return;
 
-            lock (RZ4wmrNO21c)
+            lock (cachedItems)
             {
-                if (RZ4wmrNO21c.Count <= 0)
+                if (cachedItems.Count <= 0)
                     return;
 
-                if (RZ4wmrNO21c.Count <= 200)
+                if (cachedItems.Count <= 200)
                 {
-                    for (int i = 0; i < RZ4wmrNO21c.Count; ++i)
-                        oTagsList.Add(RZ4wmrNO21c[i]);
-                    RZ4wmrNO21c.Clear();
+                    for (int i = 0; i < cachedItems.Count; ++i)
+                        oTagsList.Add(cachedItems[i]);
+                    cachedItems.Clear();
                     // Only after the last batch is a new-item row tried.
                     TryAddNewItem();
                 }
                 else
                 {
                     for (int i = 0; i < 200; ++i)
-                        oTagsList.Add(RZ4wmrNO21c[i]);
+                        oTagsList.Add(cachedItems[i]);
                     // Removes the batch just shown so the next call starts at the following tag.
-                    RZ4wmrNO21c.RemoveRange(0, 200);
+                    cachedItems.RemoveRange(0, 200);
                 }
             }
         }
 
         public void ReInitializeTagsGrid()
         {
-            this.InitializeTagsGrid(SElwmKOwjtJ, teiwmq3F0GU);
+            this.InitializeTagsGrid(gridGroup, gridServer);
         }
 
         //--------------------------------------------------------------------------

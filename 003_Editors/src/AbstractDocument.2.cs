@@ -42,8 +42,8 @@ namespace Editors
            XmlDictionaryWriter writer = null;
            bool writing = false;
            // The backup sits next to the target file, e.g. "Main.flb" gets "Main.flb.bak".
-           string backUpFilePath = string.Format("{0}.bak", ghaw9mXx0yR);
-           if (File.Exists(ghaw9mXx0yR))
+           string backUpFilePath = string.Format("{0}.bak", _filePath);
+           if (File.Exists(_filePath))
            {
               // File.Copy without overwrite throws when the target exists, so any stale backup is
               // removed first.
@@ -52,7 +52,7 @@ namespace Editors
                  File.Delete(backUpFilePath);
               }
 
-              File.Copy(ghaw9mXx0yR, backUpFilePath);
+              File.Copy(_filePath, backUpFilePath);
            }
 
            // If the folder cannot be created, the save is dropped silently and any backup stays on
@@ -82,7 +82,7 @@ namespace Editors
 
            try
            {
-              if (ghaw9mXx0yR != null)
+              if (_filePath != null)
               {
 
                  if (_hasFile)
@@ -112,8 +112,8 @@ namespace Editors
                     writing = true;
                     // Empties the file first, because FileMode.OpenOrCreate alone would leave old
                     // bytes past the end of shorter output.
-                    File.WriteAllText(ghaw9mXx0yR, string.Empty);
-                    stream = new FileStream(ghaw9mXx0yR, FileMode.OpenOrCreate);
+                    File.WriteAllText(_filePath, string.Empty);
+                    stream = new FileStream(_filePath, FileMode.OpenOrCreate);
                     writer = XmlDictionaryWriter.CreateTextWriter(stream);
                     DataContractSerializer serializer = new DataContractSerializer(this.GetType());
                     try
@@ -135,9 +135,9 @@ namespace Editors
                     // The dirty flag is cleared and the project is saved even when serialization
                     // failed.
                     IsDirty = false;
-                    if (JvMw9kXq8GS != null)
+                    if (_saved != null)
                     {
-                       JvMw9kXq8GS(this, new EventArgs());
+                       _saved(this, new EventArgs());
                     }
 
                     if (ProjectInfo.Info != null)
@@ -219,7 +219,7 @@ namespace Editors
                  {
                     if (_newFile)
                     {
-                       File.Delete(ghaw9mXx0yR);
+                       File.Delete(_filePath);
                     }
                  }
                  else if (_newFile)
@@ -251,12 +251,12 @@ namespace Editors
                  {
                     if (File.Exists(backUpFilePath))
                     {
-                       if (File.Exists(ghaw9mXx0yR))
+                       if (File.Exists(_filePath))
                        {
-                          File.Delete(ghaw9mXx0yR);
+                          File.Delete(_filePath);
                        }
 
-                       File.Copy(backUpFilePath, ghaw9mXx0yR);
+                       File.Copy(backUpFilePath, _filePath);
                     }
                  }
                  else if (File.Exists(backUpFilePath))

@@ -42,17 +42,17 @@ namespace Editors
 			return sBuilder.ToString();
 		}
 
-		public string EPHC { get { return baGw9Gd2S45; } set { baGw9Gd2S45 = value; } }
+		public string EPHC { get { return _engineeringPasswordHashCode; } set { _engineeringPasswordHashCode = value; } }
 
 		public int GridSize
 		{
-			get { return Vijw9EOmWMy ?? 10; }
+			get { return _gridSize ?? 10; }
 			set
 			{
-				if (Vijw9EOmWMy != value)
+				if (_gridSize != value)
 				{
 					SetChanging("GridSize");
-					Vijw9EOmWMy = value;
+					_gridSize = value;
 					SetChanged("GridSize");
 				}
 			}
@@ -60,10 +60,10 @@ namespace Editors
 
 		public string EngineeringPassword
 		{
-			get { return VFcw9VRaSeB ?? ""; }
+			get { return _engineeringPassword ?? ""; }
 			set
 			{
-				VFcw9VRaSeB = value;
+				_engineeringPassword = value;
 			}
 		}
 
@@ -75,12 +75,12 @@ namespace Editors
 		
 		public virtual bool IsDirty
 		{
-			get { return tTiw9eIo2T6; }
+			get { return _isDirty; }
 			set
 			{
-				if (tTiw9eIo2T6 != value)
+				if (_isDirty != value)
 				{
-					tTiw9eIo2T6 = value;
+					_isDirty = value;
 					if (IsReadOnly) return; // Ignore if this is a read-only document.
 
 					SetChanged("IsDirty");
@@ -90,8 +90,8 @@ namespace Editors
 		
 		public bool IsReadOnly
 		{
-			get { return c7hw9WYDLQZ; }
-			protected set { c7hw9WYDLQZ = value; }
+			get { return _isReadOnly; }
+			protected set { _isReadOnly = value; }
 		}
 
 		public void Delete()

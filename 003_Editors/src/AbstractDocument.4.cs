@@ -194,22 +194,22 @@ namespace Editors
         {
             add
             {
-                UpdateReservedWordsEnvetHandler current = SDnw9OdHoAb;
+                UpdateReservedWordsEnvetHandler current = _updateReservedWords;
                 UpdateReservedWordsEnvetHandler previous;
                 do
                 {
                     previous = current;
                     var combined = (UpdateReservedWordsEnvetHandler)Delegate.Combine(previous, value);
-                    // Publishes the combined list only if SDnw9OdHoAb still holds the value read
+                    // Publishes the combined list only if _updateReservedWords still holds the value read
                     // at the start of this pass. If another thread changed it in between, the loop
                     // retries on the newer value, so no concurrent subscription is lost without a
                     // lock.
-                    current = Interlocked.CompareExchange(ref SDnw9OdHoAb, combined, previous);
+                    current = Interlocked.CompareExchange(ref _updateReservedWords, combined, previous);
                 } while (current != previous);
             }
             remove
             {
-                UpdateReservedWordsEnvetHandler current = SDnw9OdHoAb;
+                UpdateReservedWordsEnvetHandler current = _updateReservedWords;
                 UpdateReservedWordsEnvetHandler previous;
                 do
                 {
@@ -218,7 +218,7 @@ namespace Editors
                     // This is the same compare-and-swap retry as in add. Delegate.Remove takes out
                     // the last matching entry and leaves the list unchanged when there is no
                     // match.
-                    current = Interlocked.CompareExchange(ref SDnw9OdHoAb, reduced, previous);
+                    current = Interlocked.CompareExchange(ref _updateReservedWords, reduced, previous);
                 } while (current != previous);
             }
         }
@@ -228,7 +228,7 @@ namespace Editors
         /// </summary>
         public void RegisterOnUpdateReservedWords(UpdateReservedWordsEnvetHandler handler)
         {
-            if (SDnw9OdHoAb == null)
+            if (_updateReservedWords == null)
                 UpdateReservedWordsEnvet += handler;
             else
             {
@@ -240,9 +240,9 @@ namespace Editors
         }
         public void UnregisterOnUpdateReservedWords(UpdateReservedWordsEnvetHandler handler)
         {
-            if (SDnw9OdHoAb != null)
+            if (_updateReservedWords != null)
             {
-                Delegate[] Invocations = SDnw9OdHoAb.GetInvocationList();
+                Delegate[] Invocations = _updateReservedWords.GetInvocationList();
 
                 for (int i = 0; i < Invocations.Length; ++i)
                 {
@@ -259,8 +259,8 @@ namespace Editors
         {
             Dictionary<ReservedWordsErrors, List<string>> result = new Dictionary<ReservedWordsErrors, List<string>>();
 
-            if (SDnw9OdHoAb != null)
-                SDnw9OdHoAb(this, result);
+            if (_updateReservedWords != null)
+                _updateReservedWords(this, result);
 
             return result;
         }

@@ -39,7 +39,7 @@ public abstract partial class AbstractDocument : IDocument {
         TimeSpan diff;
         Stream input = null;
         XmlDictionaryReader reader = null;
-        object lockThis = tZ6w9bXhtGf;
+        object lockThis = _openLock;
         bool lockTaken = false;
 
         try {
@@ -109,15 +109,15 @@ public abstract partial class AbstractDocument : IDocument {
 
         // The flag is set while a backup restore is in progress, so the nested Open call cannot
         // start another restore.
-        if (!rMRw91n1i3n) {
-            backupPath = string.Format("{0}.bak", ghaw9mXx0yR);
+        if (!_restoringBackup) {
+            backupPath = string.Format("{0}.bak", _filePath);
             if (File.Exists(backupPath)) {
                 try {
                     // A matching message counts as a retry; a third matching failure falls through
                     // to the restore prompt instead of retrying.
-                    if (exc.Message.StartsWith(hmgw9PiLC2s) && exc.Message.EndsWith(AJFw97n9jK0)) {
-                        G2cw9Sod6GL++;
-                        if (G2cw9Sod6GL <= 2) {
+                    if (exc.Message.StartsWith(_fileInUseMessageStart) && exc.Message.EndsWith(_fileInUseMessageEnd)) {
+                        _fileInUseCount++;
+                        if (_fileInUseCount <= 2) {
                             // wait one second before retrying
                             creationTime = DateTime.Now;
                             lastTime = DateTime.Now;
@@ -140,20 +140,20 @@ public abstract partial class AbstractDocument : IDocument {
                         StringTable.Error_Open_Document,
                         MessageBoxButton.YesNo,
                         MessageBoxImage.Question) == MessageBoxResult.Yes) {
-                        rMRw91n1i3n = true;
+                        _restoringBackup = true;
                         // The current file is kept as .tmp so it survives if the backup also fails
                         // to load; an older .tmp is deleted first because File.Copy does not
                         // overwrite.
-                        tempPath = string.Format("{0}.tmp", ghaw9mXx0yR);
+                        tempPath = string.Format("{0}.tmp", _filePath);
 
                         if (File.Exists(tempPath)) {
                             File.Delete(tempPath);
                         }
-                        File.Copy(ghaw9mXx0yR, tempPath);
-                        File.Delete(ghaw9mXx0yR);
+                        File.Copy(_filePath, tempPath);
+                        File.Delete(_filePath);
                         // The backup replaces the document file, then the document is opened again
                         // from the same path.
-                        File.Copy(backupPath, ghaw9mXx0yR);
+                        File.Copy(backupPath, _filePath);
 
                         backupDocument = Open(path);
                         // Only a successful load removes the .tmp copy and the .bak file; on
@@ -161,12 +161,12 @@ public abstract partial class AbstractDocument : IDocument {
                         if (backupDocument != null) {
                             File.Delete(tempPath);
                             File.Delete(backupPath);
-                            rMRw91n1i3n = false;
+                            _restoringBackup = false;
 
                             restoredDocument = backupDocument;
                             return restoredDocument;
                         }
-                        rMRw91n1i3n = false;
+                        _restoringBackup = false;
                     }
                 } catch (Exception e2) {
                     backupErrorText = string.Format(StringTable.Backup_Error, e2.Message);
@@ -180,8 +180,8 @@ public abstract partial class AbstractDocument : IDocument {
 		strErrorText = StringTable.Error_Open_Document + ": '" + exc.Message + "'";
         // A matching message that was retried is not logged; it is logged only once the retry
         // count has passed 2.
-        if (exc.Message.StartsWith(hmgw9PiLC2s) && exc.Message.EndsWith(AJFw97n9jK0)) {
-            if (G2cw9Sod6GL > 2) {
+        if (exc.Message.StartsWith(_fileInUseMessageStart) && exc.Message.EndsWith(_fileInUseMessageEnd)) {
+            if (_fileInUseCount > 2) {
                 Kernel.Helpers.Logger.Log(MessageSeverity.ERROR, new MessageData(strErrorText, Name));
             }
             return null;
@@ -197,8 +197,8 @@ public abstract partial class AbstractDocument : IDocument {
 	/// <c>true</c>.
 	/// </returns>
 	public virtual bool Close() {
-		if (vOdw9nkJyHR != null) {
-			vOdw9nkJyHR(this, new EventArgs());
+		if (_closed != null) {
+			_closed(this, new EventArgs());
 		}
 		return true;
 	}
@@ -221,10 +221,10 @@ public abstract partial class AbstractDocument : IDocument {
 	/// </value>
 	public virtual string RelativeFolder {
 		get {
-			if (String.IsNullOrEmpty(ghaw9mXx0yR)) {
+			if (String.IsNullOrEmpty(_filePath)) {
 				return "";
 			}
-			return Kernel.Helpers.Paths.GetRelativeFolderFromPath(ghaw9mXx0yR.Replace("/", @"\"));
+			return Kernel.Helpers.Paths.GetRelativeFolderFromPath(_filePath.Replace("/", @"\"));
 		}
 	}
 
@@ -241,14 +241,14 @@ public abstract partial class AbstractDocument : IDocument {
 			// Strips the old name, the dot and the extension from the end of Path, e.g.
 			// "a/doc.xml" with name "doc" leaves "a/"; assumes Path ends in the current name and
 			// extension.
-			var folder = Path.Substring(0, Path.Length - name.Length - ifdw9A5QqFh.Extention.Length - 1);
+			var folder = Path.Substring(0, Path.Length - name.Length - _editor.Extention.Length - 1);
 			folder += value;
-			Path = folder + @"." + ifdw9A5QqFh.Extention;
+			Path = folder + @"." + _editor.Extention;
 
-			if (IUGw9cPXQw6 == null) {
+			if (_renamed == null) {
 				return;
 			}
-            IUGw9cPXQw6(this, new EventArgs());
+            _renamed(this, new EventArgs());
 		}
 	}
 
@@ -259,12 +259,12 @@ public abstract partial class AbstractDocument : IDocument {
 	/// Path and the document name.
 	/// </value>
 	public virtual string Path {
-		get { return ghaw9mXx0yR; }
+		get { return _filePath; }
 		set {
 			// Notifications fire only on a real change, and only when ba is set; Name, FullName
 			// and the folders derive from Path, so they are raised together.
-			bool pathChanged = ghaw9mXx0yR != value;
-			ghaw9mXx0yR = value;
+			bool pathChanged = _filePath != value;
+			_filePath = value;
 			if (ba != null && pathChanged) {
 				SetChanged("Path");
 				SetChanged("Name");
@@ -327,7 +327,7 @@ public abstract partial class AbstractDocument : IDocument {
 	/// <param name="eng">Engine to use for communications.</param>
 	/// <param name="activate">The activation flag to store.</param>
 	public virtual void Subscribe(Kernel.Engine.IEngine eng, bool activate) {
-		tBDw9qpus4B = activate;
+		_isSubscribed = activate;
 	    SetChanged("IsSubscribed");
 	}
 

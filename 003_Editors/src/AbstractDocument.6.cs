@@ -14,17 +14,17 @@ namespace Editors
     [KnownType(typeof(GroupItem))]
     public abstract partial class AbstractDocument : IDocument, INotifyPropertyChanging, INotifyPropertyChanged, ISelectable, IDisposable
     {
-        public bool IsSubscribed { get { return tBDw9qpus4B; } }
+        public bool IsSubscribed { get { return _isSubscribed; } }
 
         public IEditor Editor
         {
             get
             {
-                return ifdw9A5QqFh;
+                return _editor;
             }
             set
             {
-                ifdw9A5QqFh = value;
+                _editor = value;
             }
 
         }
@@ -37,12 +37,12 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = IUGw9cPXQw6;
+                    x1 = _renamed;
                     EventHandler x3 = (EventHandler)Delegate.Combine(x1, value);
                     // Lock-free add: if another thread changed the field between the read and the
                     // exchange, CompareExchange returns a different delegate and the loop retries
                     // with the new value, so no concurrent subscription is lost.
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref IUGw9cPXQw6, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _renamed, x3, x1);
                 } while (x1 != x2);
             }
             remove
@@ -50,11 +50,11 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = IUGw9cPXQw6;
+                    x1 = _renamed;
                     EventHandler x3 = (EventHandler)Delegate.Remove(x1, value);
                     // Same retry loop as add; Delegate.Remove returns the list unchanged when the
                     // handler is absent, so removing an unknown handler is harmless.
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref IUGw9cPXQw6, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _renamed, x3, x1);
                 } while (x1 != x2);
             }
         }
@@ -69,9 +69,9 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = JvMw9kXq8GS;
+                    x1 = _saved;
                     EventHandler x3 = (EventHandler)Delegate.Combine(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref JvMw9kXq8GS, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _saved, x3, x1);
                 } while (x1 != x2);
             }
             remove
@@ -79,9 +79,9 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = JvMw9kXq8GS;
+                    x1 = _saved;
                     EventHandler x3 = (EventHandler)Delegate.Remove(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref JvMw9kXq8GS, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _saved, x3, x1);
                 } while (x1 != x2);
             }
         }
@@ -96,9 +96,9 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = vOdw9nkJyHR;
+                    x1 = _closed;
                     EventHandler x3 = (EventHandler)Delegate.Combine(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref vOdw9nkJyHR, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _closed, x3, x1);
                 } while (x1 != x2);
             }
             remove
@@ -106,9 +106,9 @@ namespace Editors
                 EventHandler x1, x2;
                 do
                 {
-                    x1 = vOdw9nkJyHR;
+                    x1 = _closed;
                     EventHandler x3 = (EventHandler)Delegate.Remove(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref vOdw9nkJyHR, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _closed, x3, x1);
                 } while (x1 != x2);
             }
         }
@@ -118,16 +118,16 @@ namespace Editors
         {
            get
             {
-                return MIvw902Hxkg;
+                return action;
             }
             set
             {
                 // Keep the old value so the changed notification fires only on a real change; the
                 // changing notification is raised even when the same value is assigned.
-                Actions tmp = MIvw902Hxkg;
+                Actions tmp = action;
                 SetChanging("Action");
-                MIvw902Hxkg = value;
-                if (tmp != MIvw902Hxkg)
+                action = value;
+                if (tmp != action)
                     SetChanged("Action");
             }
         }
@@ -139,11 +139,11 @@ namespace Editors
         {
             get
             {
-                return w3sw9Zjbij0;
+                return _items;
             }
             set
             {
-                w3sw9Zjbij0 = value;
+                _items = value;
             }
         }
 
@@ -155,10 +155,10 @@ namespace Editors
 
             // The list is created on the first add, so GroupItems stays null until then unless it
             // is assigned.
-            if (w3sw9Zjbij0 == null)
-                w3sw9Zjbij0 = new List<IGroupItem>();
+            if (_items == null)
+                _items = new List<IGroupItem>();
 
-            w3sw9Zjbij0.Add(item);
+            _items.Add(item);
         }
 
         public virtual string BrowseItem(Window parent, string item)
@@ -193,9 +193,9 @@ namespace Editors
                 FinalizeValidationHandler x1, x2;
                 do
                 {
-                    x1 = T85w9MwMEk7;
+                    x1 = _finalizeValidationEvent;
                     FinalizeValidationHandler x3 = (FinalizeValidationHandler)Delegate.Combine(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<FinalizeValidationHandler>(ref T85w9MwMEk7, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<FinalizeValidationHandler>(ref _finalizeValidationEvent, x3, x1);
                 } while (x1 != x2);
             }
             remove
@@ -203,9 +203,9 @@ namespace Editors
                 FinalizeValidationHandler x1, x2;
                 do
                 {
-                    x1 = T85w9MwMEk7;
+                    x1 = _finalizeValidationEvent;
                     FinalizeValidationHandler x3 = (FinalizeValidationHandler)Delegate.Remove(x1, value);
-                    x2 = System.Threading.Interlocked.CompareExchange<FinalizeValidationHandler>(ref T85w9MwMEk7, x3, x1);
+                    x2 = System.Threading.Interlocked.CompareExchange<FinalizeValidationHandler>(ref _finalizeValidationEvent, x3, x1);
                 } while (x1 != x2);
             }
         }
@@ -214,8 +214,8 @@ namespace Editors
         {
             // Raises nothing when no handler is subscribed; handlers receive the same errors list
             // that was passed in.
-            if (T85w9MwMEk7 != null)
-                T85w9MwMEk7(errors);
+            if (_finalizeValidationEvent != null)
+                _finalizeValidationEvent(errors);
         }
         #endregion
 
@@ -228,7 +228,7 @@ namespace Editors
         public virtual void RegisterSaved(EventHandler handler)
         {
             // With no subscribers there is nothing to scan, so the handler is added directly.
-            if (JvMw9kXq8GS == null)
+            if (_saved == null)
                 Saved += handler;
             else
             {
@@ -244,11 +244,11 @@ namespace Editors
         /// <param name="handler"></param>
         public virtual void UnregisterSaved(EventHandler handler)
         {
-            if (JvMw9kXq8GS != null)
+            if (_saved != null)
             {
                 // Work on a snapshot of the invocation list so removals inside the loop do not
                 // affect the iteration.
-                Delegate[] list = JvMw9kXq8GS.GetInvocationList();
+                Delegate[] list = _saved.GetInvocationList();
                 for (int i = 0; i < list.Length; i++)
                 {
                     // Matches on the method only. The removal runs once per matching entry, and
@@ -271,7 +271,7 @@ namespace Editors
         public void RegisterOnFinalizeValidation(FinalizeValidationHandler handler)
         {
             // With no subscribers there is nothing to scan, so the handler is added directly.
-            if (T85w9MwMEk7 == null)
+            if (_finalizeValidationEvent == null)
                 FinalizeValidationEvent += handler;
             else
             {
@@ -287,10 +287,10 @@ namespace Editors
         /// <param name="handler"></param>
         public void UnregisterOnFinalizeValidation(FinalizeValidationHandler handler)
         {
-            if (T85w9MwMEk7 != null)
+            if (_finalizeValidationEvent != null)
             {
                 // Snapshot of the current subscribers; removals below do not change this array.
-                Delegate[] list = T85w9MwMEk7.GetInvocationList();
+                Delegate[] list = _finalizeValidationEvent.GetInvocationList();
                 for (int i = 0; i < list.Length; i++)
                 {
                     // Method-only comparison, the same rule as for UnregisterSaved: each matching

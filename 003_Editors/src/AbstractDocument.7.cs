@@ -85,25 +85,25 @@ namespace Editors
         {
             add
             {
-                PropertyChangingEventHandler changingEventHandler1 = Gdjw9s9AWYa;
+                PropertyChangingEventHandler changingEventHandler1 = _propertyChanging;
                 PropertyChangingEventHandler changingEventHandler2;
                 do
                 {
                     changingEventHandler2 = changingEventHandler1;
                     PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Combine(changingEventHandler2, value);
-                    changingEventHandler1 = Interlocked.CompareExchange(ref this.Gdjw9s9AWYa, value2, changingEventHandler2);
+                    changingEventHandler1 = Interlocked.CompareExchange(ref this._propertyChanging, value2, changingEventHandler2);
                 }
                 while (changingEventHandler1 != changingEventHandler2);
             }
             remove
             {
-                PropertyChangingEventHandler changingEventHandler1 = Gdjw9s9AWYa;
+                PropertyChangingEventHandler changingEventHandler1 = _propertyChanging;
                 PropertyChangingEventHandler changingEventHandler2;
                 do
                 {
                     changingEventHandler2 = changingEventHandler1;
                     PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Remove(changingEventHandler2, value);
-                    changingEventHandler1 = Interlocked.CompareExchange(ref this.Gdjw9s9AWYa, value2, changingEventHandler2);
+                    changingEventHandler1 = Interlocked.CompareExchange(ref this._propertyChanging, value2, changingEventHandler2);
                 }
                 while (changingEventHandler1 != changingEventHandler2);
             }
@@ -114,19 +114,19 @@ namespace Editors
         /// </summary>
         protected void SetChanging(string name)
         {
-            if (this.Gdjw9s9AWYa == null)
+            if (this._propertyChanging == null)
                 return;
             PropertyChangingEventArgs args = new PropertyChangingEventArgs(name);
-            this.Gdjw9s9AWYa(this, args);
+            this._propertyChanging(this, args);
         }
         /// <summary>
         /// Passes the collection-changing arguments directly to the PropertyChanging handlers.
         /// </summary>
         protected void SetChanging(PHINotifyCollectionChangingEventArgs args)
         {
-            if (this.Gdjw9s9AWYa == null)
+            if (this._propertyChanging == null)
                 return;
-            this.Gdjw9s9AWYa(this, args);
+            this._propertyChanging(this, args);
         }
         /// <summary>
         /// Required if one wishes to be notified of application scope events
@@ -137,15 +137,15 @@ namespace Editors
         {
             if (LogicalCompiler.ValidatingApplication)
                 return;
-            else if (Gdjw9s9AWYa != null)
+            else if (_propertyChanging != null)
                 UnregisterOnPropertyChanging(handler);
             PropertyChanging += handler;
         }
         public void UnregisterOnPropertyChanging(PropertyChangingEventHandler handler)
         {
-            if (this.Gdjw9s9AWYa == null)
+            if (this._propertyChanging == null)
                 return;
-            Delegate[] invocationList = Gdjw9s9AWYa.GetInvocationList();
+            Delegate[] invocationList = _propertyChanging.GetInvocationList();
             for (int index = 0; index < invocationList.Length; ++index)
             {
                 Delegate @delegate = invocationList[index];
@@ -324,24 +324,24 @@ namespace Editors
         protected virtual void Dispose(bool disposing)
         {
             // The disposed flag is set at the end either way, so a second Dispose does nothing.
-            if (!this.HjXw9odO8KI)
+            if (!this._disposed)
             {
                 if (disposing)
                 {
                     // Dispose managed resources.
-                    if (this.w3sw9Zjbij0 != null)
+                    if (this._items != null)
                     {
                         try
                         {
                             // Each item is disposed and its slot cleared; an exception from any
                             // item is swallowed, so the items after it are skipped and Clear does
                             // not run.
-                            for (int i = 0; i < this.w3sw9Zjbij0.Count; i++)
+                            for (int i = 0; i < this._items.Count; i++)
                             {
-                                this.w3sw9Zjbij0[i].Dispose();
-                                this.w3sw9Zjbij0[i] = null;
+                                this._items[i].Dispose();
+                                this._items[i] = null;
                             }
-                            this.w3sw9Zjbij0.Clear();
+                            this._items.Clear();
                         }
                         catch
                         {
@@ -349,31 +349,31 @@ namespace Editors
                     }
                     try
                     {
-                        this.w3sw9Zjbij0 = null;
+                        this._items = null;
                     }
                     catch
                     {
                     }
-                    this.ghaw9mXx0yR = null;
-                    this.ifdw9A5QqFh = null;
+                    this._filePath = null;
+                    this._editor = null;
                 }
             }
-            HjXw9odO8KI = true;
+            _disposed = true;
         }
         #endregion
 
         protected AbstractDocument()
         {
-            this.MIvw902Hxkg = Kernel.Helpers.Actions.COPY;
+            this.action = Kernel.Helpers.Actions.COPY;
             // The constructor sets defaults; the two strings are the start and end of the text of
             // a file-in-use error.
-            this.Vijw9EOmWMy = 10;
-            this.hmgw9PiLC2s = "The process cannot access the file";
-            this.AJFw97n9jK0 = "because it is being used by another process.";
+            this._gridSize = 10;
+            this._fileInUseMessageStart = "The process cannot access the file";
+            this._fileInUseMessageEnd = "because it is being used by another process.";
         }
         static AbstractDocument()
         {
-            tZ6w9bXhtGf = "SV_AbstractDocument_Open_lock";
+            _openLock = "SV_AbstractDocument_Open_lock";
         }
 
         #region DataContract Part

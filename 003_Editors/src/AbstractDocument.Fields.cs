@@ -7,45 +7,34 @@ namespace Editors
 {
     public abstract partial class AbstractDocument
     {
-        // The pieces read the fields of AbstractDocument.cs under these names.
-        private ref string ghaw9mXx0yR => ref _filePath;
-        private ref IEditor ifdw9A5QqFh => ref _editor;
-        private ref string VFcw9VRaSeB => ref _engineeringPassword;
-        private ref Actions MIvw902Hxkg => ref action;
-        private ref IList<IGroupItem> w3sw9Zjbij0 => ref _items;
-        private ref string baGw9Gd2S45 => ref _engineeringPasswordHashCode;
-        private ref int? Vijw9EOmWMy => ref _gridSize;
-        private ref UpdateReservedWordsEnvetHandler SDnw9OdHoAb => ref _updateReservedWords;
-        private ref bool HjXw9odO8KI => ref _disposed;
-
         /// <summary>Set when the document changed since it was last saved.</summary>
-        private bool tTiw9eIo2T6;
+        private bool _isDirty;
 
         /// <summary>Set when the document may not be saved.</summary>
-        private bool c7hw9WYDLQZ;
+        private bool _isReadOnly;
 
         /// <summary>Set by Subscribe: the document's tags are subscribed to the engine.</summary>
-        private bool tBDw9qpus4B;
+        private bool _isSubscribed;
 
         /// <summary>Set while a backup is being restored, so the nested Open starts no other restore.</summary>
-        private bool rMRw91n1i3n;
+        private bool _restoringBackup;
 
         /// <summary>How many times Open met the file in use by another process.</summary>
-        private int G2cw9Sod6GL;
+        private int _fileInUseCount;
 
         /// <summary>Start and end of the text of a file-in-use error.</summary>
-        private string hmgw9PiLC2s;
-        private string AJFw97n9jK0;
+        private string _fileInUseMessageStart;
+        private string _fileInUseMessageEnd;
 
         /// <summary>Lock taken by Open.</summary>
-        private static object tZ6w9bXhtGf;
+        private static object _openLock;
 
-        private EventHandler IUGw9cPXQw6;
-        private EventHandler JvMw9kXq8GS;
-        private EventHandler vOdw9nkJyHR;
-        private FinalizeValidationHandler T85w9MwMEk7;
+        private EventHandler _renamed;
+        private EventHandler _saved;
+        private EventHandler _closed;
+        private FinalizeValidationHandler _finalizeValidationEvent;
         private PropertyChangedEventHandler ba;
-        private PropertyChangingEventHandler Gdjw9s9AWYa;
+        private PropertyChangingEventHandler _propertyChanging;
 
         /// <summary>
         /// The document was written to its file: it is no longer modified.

@@ -72,10 +72,10 @@ namespace Editors.PropertyObjects
 					}
 				}
 
-				if (V5cwRlaWH3Z != null)
+				if (vectorIndexValue != null)
 				{
 					// For each index defined, add them to the list to subscribe
-					foreach (ChartVectorIndexItem item in V5cwRlaWH3Z)
+					foreach (ChartVectorIndexItem item in vectorIndexValue)
 					{
 						string strTagName = TagKey.FormatTagName(item.TagIndex);
 
@@ -131,13 +131,13 @@ namespace Editors.PropertyObjects
 					object category = null;
 					// Dynamic-column tags take priority over the category map; a tag found in
 					// neither is not subscribed.
-					if (UIgwRiP2Ue4.Contains(strTagName))
+					if (tagNamesToSubscribe.Contains(strTagName))
 					{
 						category = COLUMN_CATEGORY_DYNAMIC_TYPE;
 					}
-					else if (eHOwRIeQVrH.ContainsKey(strTagName))
+					else if (subscribedChartValues.ContainsKey(strTagName))
 					{
-						category = eHOwRIeQVrH[strTagName];
+						category = subscribedChartValues[strTagName];
 					}
 
 					if (category == null)

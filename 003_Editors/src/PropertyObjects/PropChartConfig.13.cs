@@ -197,9 +197,9 @@ namespace Editors.PropertyObjects
             {
                 m_dTagsToSubscribe.Add(strTagValue, tagToConn);
             }
-            if (!UIgwRiP2Ue4.Contains(strTagValue))
+            if (!tagNamesToSubscribe.Contains(strTagValue))
             {
-                UIgwRiP2Ue4.Add(strTagValue);
+                tagNamesToSubscribe.Add(strTagValue);
             }
         }
 

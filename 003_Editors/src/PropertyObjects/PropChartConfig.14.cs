@@ -38,22 +38,22 @@ namespace Editors.PropertyObjects
 
             // Records, for each point name, row and column, which column types read that point.
             // Missing levels are made on first use.
-            if (!eHOwRIeQVrH.ContainsKey(tagName))
+            if (!subscribedChartValues.ContainsKey(tagName))
             {
-                eHOwRIeQVrH.Add(tagName, new Dictionary<int, Dictionary<int, List<string>>>());
+                subscribedChartValues.Add(tagName, new Dictionary<int, Dictionary<int, List<string>>>());
             }
 
-            if (!eHOwRIeQVrH[tagName].ContainsKey(row))
+            if (!subscribedChartValues[tagName].ContainsKey(row))
             {
-                eHOwRIeQVrH[tagName].Add(row, new Dictionary<int, List<string>>());
+                subscribedChartValues[tagName].Add(row, new Dictionary<int, List<string>>());
             }
 
-            if (!eHOwRIeQVrH[tagName][row].ContainsKey(column))
+            if (!subscribedChartValues[tagName][row].ContainsKey(column))
             {
-                eHOwRIeQVrH[tagName][row].Add(column, new List<string>());
+                subscribedChartValues[tagName][row].Add(column, new List<string>());
             }
 
-            List<string> columnTypes = eHOwRIeQVrH[tagName][row][column];
+            List<string> columnTypes = subscribedChartValues[tagName][row][column];
             object converted;
 
             // Category cells are shown as text. A non-real point gives its string value as it
@@ -269,7 +269,7 @@ namespace Editors.PropertyObjects
             propChartConfig.Categories = categories;
             chartType = (ChartType.Clone() as PropCombo);
             propChartConfig.ChartType = chartType;
-            showMarkers = (GQCwRH4X0ac.Clone() as PropBool);
+            showMarkers = (this.showMarkers.Clone() as PropBool);
             propChartConfig.ShowMarkers = showMarkers;
             historicalData = (HistoricalData.Clone() as PropBool);
             propChartConfig.HistoricalData = historicalData;
@@ -291,17 +291,17 @@ namespace Editors.PropertyObjects
             propChartConfig.ShowVerticalLines = showVerticalLines;
             showHorizontalLines = (m_bShowHorizontalLines.Clone() as PropBool);
             propChartConfig.ShowHorizontalLines = showHorizontalLines;
-            axisColor = (W3FwRd3Rnby.Clone() as PropBrush);
+            axisColor = (this.axisColor.Clone() as PropBrush);
             propChartConfig.AxisColor = axisColor;
-            backgroundColor = (rX8wRwbvsC6.Clone() as PropBrush);
+            backgroundColor = (this.backgroundColor.Clone() as PropBrush);
             propChartConfig.BackgroundColor = backgroundColor;
-            plotAreaColor = (eVqwRQ4NNf3.Clone() as PropBrush);
+            plotAreaColor = (this.plotAreaColor.Clone() as PropBrush);
             propChartConfig.PlotAreaColor = plotAreaColor;
-            titleColor = (A4swRJRnv81.Clone() as PropBrush);
+            titleColor = (this.titleColor.Clone() as PropBrush);
             propChartConfig.TitleColor = titleColor;
-            legendColor = (EYcwRujtD8n.Clone() as PropBrush);
+            legendColor = (this.legendColor.Clone() as PropBrush);
             propChartConfig.LegendColor = legendColor;
-            historicalDataDates = (klWwRjo7B9o.Clone() as PropEditDateTime);
+            historicalDataDates = (_historicalDataDates.Clone() as PropEditDateTime);
             propChartConfig.HistoricalDataDates = historicalDataDates;
             return val;
         }

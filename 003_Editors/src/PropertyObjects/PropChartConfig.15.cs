@@ -161,7 +161,7 @@ namespace Editors.PropertyObjects
 
             // The left side reads backing fields directly, while the right side goes through the
             // other instance's properties.
-            if (this.GQCwRH4X0ac.CompareTo(propChartConfig.ShowMarkers) != 0)
+            if (this.showMarkers.CompareTo(propChartConfig.ShowMarkers) != 0)
                 return 1;
 
             if (this.StrCategories.CompareTo(propChartConfig.StrCategories) != 0)
@@ -173,19 +173,19 @@ namespace Editors.PropertyObjects
             if (this.m_bHistoricalData.CompareTo(propChartConfig.HistoricalData) != 0)
                 return 1;
 
-            if (this.eVqwRQ4NNf3.CompareTo(propChartConfig.PlotAreaColor) != 0)
+            if (this.plotAreaColor.CompareTo(propChartConfig.PlotAreaColor) != 0)
                 return 1;
 
-            if (this.W3FwRd3Rnby.CompareTo(propChartConfig.AxisColor) != 0)
+            if (this.axisColor.CompareTo(propChartConfig.AxisColor) != 0)
                 return 1;
 
-            if (this.rX8wRwbvsC6.CompareTo(propChartConfig.BackgroundColor) != 0)
+            if (this.backgroundColor.CompareTo(propChartConfig.BackgroundColor) != 0)
                 return 1;
 
-            if (this.A4swRJRnv81.CompareTo(propChartConfig.TitleColor) != 0)
+            if (this.titleColor.CompareTo(propChartConfig.TitleColor) != 0)
                 return 1;
 
-            if (this.EYcwRujtD8n.CompareTo(propChartConfig.LegendColor) != 0)
+            if (this.legendColor.CompareTo(propChartConfig.LegendColor) != 0)
                 return 1;
 
             if (this.m_bShowGridBorder.CompareTo(propChartConfig.ShowGridBorder) != 0)

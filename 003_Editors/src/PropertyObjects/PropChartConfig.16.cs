@@ -144,10 +144,10 @@ namespace Editors.PropertyObjects
                     }
 
                     // Released last among the members, right before the base container.
-                    if (klWwRjo7B9o != null)
+                    if (_historicalDataDates != null)
                     {
-                        klWwRjo7B9o.Dispose();
-                        klWwRjo7B9o = null;
+                        _historicalDataDates.Dispose();
+                        _historicalDataDates = null;
                     }
                 }
 

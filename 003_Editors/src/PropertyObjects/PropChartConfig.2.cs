@@ -38,7 +38,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return GQCwRH4X0ac;
+                return showMarkers;
             }
             set
             {
@@ -46,7 +46,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("ShowMarkers");
                 }
-                GQCwRH4X0ac = value;
+                showMarkers = value;
                 SetChanged("ShowMarkers");
             }
         }
@@ -55,7 +55,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return klWwRjo7B9o;
+                return _historicalDataDates;
             }
             set
             {
@@ -63,7 +63,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("HistoricalDataDates");
                 }
-                klWwRjo7B9o = value;
+                _historicalDataDates = value;
                 SetChanged("HistoricalDataDates");                
             }
         }
@@ -72,7 +72,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return W3FwRd3Rnby;
+                return axisColor;
             }
             set
             {
@@ -80,7 +80,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("AxisColor");
                 }
-                W3FwRd3Rnby = value;
+                axisColor = value;
                 SetChanged("AxisColor");
             }
         }
@@ -92,7 +92,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return rX8wRwbvsC6;
+                return backgroundColor;
             }
             set
             {
@@ -100,7 +100,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("BackgroundColor");
                 }
-                rX8wRwbvsC6 = value;
+                backgroundColor = value;
                 SetChanged("BackgroundColor");
             }
         }
@@ -112,7 +112,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return eVqwRQ4NNf3;
+                return plotAreaColor;
             }
             set
             {
@@ -120,7 +120,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("PlotAreaColor");
                 }
-                eVqwRQ4NNf3 = value;
+                plotAreaColor = value;
                 SetChanged("PlotAreaColor");
             }
         }
@@ -132,7 +132,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return A4swRJRnv81;
+                return titleColor;
             }
             set
             {
@@ -140,7 +140,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("TitleColor");
                 }
-                A4swRJRnv81 = value;
+                titleColor = value;
                 SetChanged("TitleColor");
             }
         }
@@ -152,7 +152,7 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return EYcwRujtD8n;
+                return legendColor;
             }
             set
             {
@@ -160,7 +160,7 @@ namespace Editors.PropertyObjects
                 {
                     SetChanging("LegendColor");
                 }
-                EYcwRujtD8n = value;
+                legendColor = value;
                 SetChanged("LegendColor");
             }
         }
@@ -170,18 +170,18 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return reXwR8YeIlo;
+                return _seriesIndex;
             }
             // The selection change notification is raised only when the index really changes,
             // while ConfigIsEnabled is re-announced on every assignment, including the same value.
             // An index of -1 means nothing is selected and also clears SelectedSerie.
             set
             {
-                if (reXwR8YeIlo != value)
+                if (_seriesIndex != value)
                 {
-                    reXwR8YeIlo = value;
+                    _seriesIndex = value;
 
-                    if (reXwR8YeIlo == -1)
+                    if (_seriesIndex == -1)
                         SelectedSerie = null;
 
                     SetChanged("SeriesIndex");
@@ -196,14 +196,14 @@ namespace Editors.PropertyObjects
         { 
             get 
             { 
-                return uQVwRLUBIuO; 
+                return _toLog; 
             } 
             
             // Only code in the same assembly can replace the list; callers elsewhere can still
             // change its contents.
             internal set 
             { 
-                uQVwRLUBIuO = value; 
+                _toLog = value; 
             } 
         }
 
@@ -211,15 +211,15 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return e9vwR28FHGF;
+                return editSerie;
             }
             // Assigning the current series is ignored, so no notifications or colour visibility
             // refresh happen. No SetChanging is raised, so the selection is not recorded for undo.
             set
             {
-                if (e9vwR28FHGF == value)
+                if (editSerie == value)
                     return;
-                e9vwR28FHGF = value;
+                editSerie = value;
 
                 SetChanged("SelectedSerie");
                 // Raised together with SelectedSerie because bindings on SerieVisibility depend on
@@ -305,12 +305,12 @@ namespace Editors.PropertyObjects
         {
             get
             {
-                return this.V0ZwRpkltDu;
+                return this.isGood;
             }
 
             set
             {
-                this.V0ZwRpkltDu = value;
+                this.isGood = value;
             }
         }
 

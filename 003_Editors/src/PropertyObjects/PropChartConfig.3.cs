@@ -63,44 +63,44 @@ namespace Editors.PropertyObjects
             // A value of -1 is the default point count whenever the saved settings have none.
             if (m_iInitialPointsCount == null)
                 m_iInitialPointsCount = new PropEditInt { Value = -1 };
-            if (GQCwRH4X0ac == null)
-                GQCwRH4X0ac = new PropBool { Value = false };
+            if (showMarkers == null)
+                showMarkers = new PropBool { Value = false };
             if (m_bShowGridBorder == null)
                 m_bShowGridBorder = new PropBool { Value = false };
             if (m_bShowVerticalLines == null)
                 m_bShowVerticalLines = new PropBool { Value = false };
             if (m_bShowHorizontalLines == null)
                 m_bShowHorizontalLines = new PropBool { Value = false };
-            if (W3FwRd3Rnby == null)
+            if (axisColor == null)
             {
-                W3FwRd3Rnby = new PropBrush();
-                W3FwRd3Rnby.SelectedBrush = System.Windows.Media.Brushes.Black;
+                axisColor = new PropBrush();
+                axisColor.SelectedBrush = System.Windows.Media.Brushes.Black;
             }
-            if (rX8wRwbvsC6 == null)
+            if (backgroundColor == null)
             {
-                rX8wRwbvsC6 = new PropBrush();
-                rX8wRwbvsC6.SelectedBrush = System.Windows.Media.Brushes.Transparent;
+                backgroundColor = new PropBrush();
+                backgroundColor.SelectedBrush = System.Windows.Media.Brushes.Transparent;
             }
-            if (eVqwRQ4NNf3 == null)
+            if (plotAreaColor == null)
             {
-                eVqwRQ4NNf3 = new PropBrush();
-                eVqwRQ4NNf3.SelectedBrush = System.Windows.Media.Brushes.Transparent;
+                plotAreaColor = new PropBrush();
+                plotAreaColor.SelectedBrush = System.Windows.Media.Brushes.Transparent;
             }
-            if (A4swRJRnv81 == null)
+            if (titleColor == null)
             {
-                A4swRJRnv81 = new PropBrush();
-                A4swRJRnv81.SelectedBrush = System.Windows.Media.Brushes.Black;
+                titleColor = new PropBrush();
+                titleColor.SelectedBrush = System.Windows.Media.Brushes.Black;
             }
-            if (EYcwRujtD8n == null)
+            if (legendColor == null)
             {
-                EYcwRujtD8n = new PropBrush();
-                EYcwRujtD8n.SelectedBrush = System.Windows.Media.Brushes.Black;
+                legendColor = new PropBrush();
+                legendColor.SelectedBrush = System.Windows.Media.Brushes.Black;
             }
             // The default history range is the hour before load time, so it differs from one load
             // to the next. Both tag-name fields start empty and both selector indexes start at
             // zero.
-            if (klWwRjo7B9o == null)
-                klWwRjo7B9o = new PropEditDateTime
+            if (_historicalDataDates == null)
+                _historicalDataDates = new PropEditDateTime
                 {
                     StartDate = DateTime.Now.AddHours(-1),
                     EndDate = DateTime.Now,
@@ -135,33 +135,33 @@ namespace Editors.PropertyObjects
             {
                 m_bShowLine.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 m_bHistoricalData.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                GQCwRH4X0ac.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                showMarkers.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 _chartType.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 m_iInitialPointsCount.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 m_bShowGridBorder.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 m_bShowVerticalLines.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
                 m_bShowHorizontalLines.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                rX8wRwbvsC6.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                eVqwRQ4NNf3.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                W3FwRd3Rnby.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                A4swRJRnv81.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                EYcwRujtD8n.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-                klWwRjo7B9o.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                backgroundColor.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                plotAreaColor.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                axisColor.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                titleColor.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                legendColor.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+                _historicalDataDates.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
             }
             m_bShowLine.RegisterOnPropertyChanged(ProcessPropertyChanged);
             m_bHistoricalData.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            GQCwRH4X0ac.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            showMarkers.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
             _chartType.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
             m_iInitialPointsCount.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
             m_bShowGridBorder.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
             m_bShowVerticalLines.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
             m_bShowHorizontalLines.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            rX8wRwbvsC6.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            eVqwRQ4NNf3.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            W3FwRd3Rnby.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            A4swRJRnv81.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            EYcwRujtD8n.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
-            klWwRjo7B9o.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            backgroundColor.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            plotAreaColor.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            axisColor.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            titleColor.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            legendColor.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            _historicalDataDates.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
         }
     }
 }

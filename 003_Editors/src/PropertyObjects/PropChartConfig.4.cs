@@ -51,23 +51,23 @@ namespace Editors.PropertyObjects
             // removed for each setting, and the order between them does not matter.
             m_bShowVerticalLines.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
             m_bShowHorizontalLines.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            rX8wRwbvsC6.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            eVqwRQ4NNf3.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            W3FwRd3Rnby.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            A4swRJRnv81.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            EYcwRujtD8n.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            backgroundColor.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            plotAreaColor.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            axisColor.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            titleColor.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            legendColor.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
             m_bShowGridBorder.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
             m_bShowVerticalLines.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
             m_bShowHorizontalLines.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            rX8wRwbvsC6.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            eVqwRQ4NNf3.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            W3FwRd3Rnby.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            A4swRJRnv81.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            EYcwRujtD8n.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            GQCwRH4X0ac.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            GQCwRH4X0ac.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-            klWwRjo7B9o.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
-            klWwRjo7B9o.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            backgroundColor.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            plotAreaColor.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            axisColor.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            titleColor.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            legendColor.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            showMarkers.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            showMarkers.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
+            _historicalDataDates.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.ProcessPropertyChanging));
+            _historicalDataDates.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
         }
 
         /// <summary>
@@ -97,31 +97,31 @@ namespace Editors.PropertyObjects
             {
                 SetChanged("ShowHorizontalLines");
             }
-            else if (sender == GQCwRH4X0ac)
+            else if (sender == showMarkers)
             {
                 SetChanged("ShowMarkers");
             }
-            else if (sender == W3FwRd3Rnby)
+            else if (sender == axisColor)
             {
                 SetChanged("AxisColor");
             }
-            else if (sender == rX8wRwbvsC6)
+            else if (sender == backgroundColor)
             {
                 SetChanged("BackgroundColor");
             }
-            else if (sender == eVqwRQ4NNf3)
+            else if (sender == plotAreaColor)
             {
                 SetChanged("PlotAreaColor");
             }
-            else if (sender == A4swRJRnv81)
+            else if (sender == titleColor)
             {
                 SetChanged("TitleColor");
             }
-            else if (sender == EYcwRujtD8n)
+            else if (sender == legendColor)
             {
                 SetChanged("LegendColor");
             }
-            else if (sender == klWwRjo7B9o)
+            else if (sender == _historicalDataDates)
             {
                 SetChanged("HistoricalDataDates");
             }
@@ -133,9 +133,9 @@ namespace Editors.PropertyObjects
                 // The flag is cleared while the selected series is reset and set again afterwards,
                 // so the reset happens with the flag off; the flag must be restored even though
                 // the selection is now null.
-                V0ZwRpkltDu = false;
+                isGood = false;
                 SelectedSerie = null;
-                V0ZwRpkltDu = true;
+                isGood = true;
 
                 SetChanged("ChartType");
                 // The axis name is reported along with the chart type, so the editor refreshes it

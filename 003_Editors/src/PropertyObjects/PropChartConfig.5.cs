@@ -14,17 +14,17 @@ namespace Editors.PropertyObjects
         /// </summary>
         public bool RemovingChangingCategory
         {
-            get { return VUtwRxdVeBJ; }
+            get { return _removingChangingCategory; }
             set
             {
                 // Only a real change updates the series and raises the notification, so assigning
                 // the current value again does nothing.
-                if (VUtwRxdVeBJ != value)
+                if (_removingChangingCategory != value)
                 {
-                    VUtwRxdVeBJ = value;
+                    _removingChangingCategory = value;
                     foreach (var item in Series)
                     {
-                        item.RemovingChangingCategory = VUtwRxdVeBJ;
+                        item.RemovingChangingCategory = _removingChangingCategory;
                     }
                     // The series are updated before SetChanged is raised, so the notification
                     // already sees the new value on each of them.
@@ -57,7 +57,7 @@ namespace Editors.PropertyObjects
                     SetChanging("HistoricalData");
                 return;
             }
-            else if (sender == GQCwRH4X0ac)
+            else if (sender == showMarkers)
             {
                 if (!InUndoRedo)
                     SetChanging("ShowMarkers");
@@ -69,7 +69,7 @@ namespace Editors.PropertyObjects
                     SetChanging("ChartType");
                 return;
             }
-            else if (sender == W3FwRd3Rnby)
+            else if (sender == axisColor)
             {
                 if (!InUndoRedo)
                     SetChanging("AxisColor");
@@ -145,27 +145,27 @@ namespace Editors.PropertyObjects
                 if (!InUndoRedo)
                     SetChanging("ShowHorizontalLines");
             }
-            else if (sender == rX8wRwbvsC6)
+            else if (sender == backgroundColor)
             {
                 if (!InUndoRedo)
                     SetChanging("BackgroundColor");
             }
-            else if (sender == eVqwRQ4NNf3)
+            else if (sender == plotAreaColor)
             {
                 if (!InUndoRedo)
                     SetChanging("PlotAreaColor");
             }
-            else if (sender == A4swRJRnv81)
+            else if (sender == titleColor)
             {
                 if (!InUndoRedo)
                     SetChanging("TitleColor");
             }
-            else if (sender == EYcwRujtD8n)
+            else if (sender == legendColor)
             {
                 if (!InUndoRedo)
                     SetChanging("LegendColor");
             }
-            else if (sender == klWwRjo7B9o)
+            else if (sender == _historicalDataDates)
             {
                 if (!InUndoRedo)
                     SetChanging("HistoricalDataDates");

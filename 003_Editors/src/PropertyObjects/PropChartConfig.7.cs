@@ -93,7 +93,7 @@ namespace Editors.PropertyObjects
             object[] oCategories = new object[0];
             // Rebuilt on every call: maps each upper-cased category member to the index-tag
             // properties found in its header, read later by RegisterCategories.
-            e70wRglI7hu = new Dictionary<string, Dictionary<string, ITagProperty>>();
+            subscribedTagGroups = new Dictionary<string, Dictionary<string, ITagProperty>>();
             Dictionary<string, string> dicHeaderBeforeRuntimeModif = new Dictionary<string, string>();
             foreach (ChartValue item in this.Categories)
             {
@@ -171,8 +171,8 @@ namespace Editors.PropertyObjects
                 {
                     // The first header that produces a member wins; later duplicates keep the
                     // earlier properties.
-                    if (!e70wRglI7hu.ContainsKey(member_.ToString().ToUpper()))
-                        e70wRglI7hu.Add(member_.ToString().ToUpper(), oMembersProperties);
+                    if (!subscribedTagGroups.ContainsKey(member_.ToString().ToUpper()))
+                        subscribedTagGroups.Add(member_.ToString().ToUpper(), oMembersProperties);
                 }
                 memberValues.AddRange(members);
                 oCategories = memberValues.ToArray();
@@ -221,14 +221,14 @@ namespace Editors.PropertyObjects
                         value_ = GetCellValue(iSerieIndex, iCategorieIndex, value_, sTagName, oTag, COLUMN_CATEGORY_TYPE, ProjectSettingsHandler.Decimals) as string;
                         // Each index member of this category's tag is recorded so it can be
                         // tracked under the serie and category position.
-                        if (e70wRglI7hu.ContainsKey(sTagName))
+                        if (subscribedTagGroups.ContainsKey(sTagName))
                         {
-                            foreach (KeyValuePair<string, ITagProperty> member in e70wRglI7hu[sTagName])
+                            foreach (KeyValuePair<string, ITagProperty> member in subscribedTagGroups[sTagName])
                             {
                                 ChartVectorIndexItem oVectorIndexItem = new ChartVectorIndexItem(member.Key, cValue_.HeaderWithAt, member.Value, iSerieIndex, iCategorieIndex, COLUMN_VECTOR_INDEX_CATEGORY);
-                                if (V5cwRlaWH3Z == null)
-                                    V5cwRlaWH3Z = new List<ChartVectorIndexItem>();
-                                V5cwRlaWH3Z.Add(oVectorIndexItem);
+                                if (vectorIndexValue == null)
+                                    vectorIndexValue = new List<ChartVectorIndexItem>();
+                                vectorIndexValue.Add(oVectorIndexItem);
                             }
                         }
                     }                    

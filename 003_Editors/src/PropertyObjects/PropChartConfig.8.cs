@@ -76,7 +76,7 @@ namespace Editors.PropertyObjects
             {
                 // SetChanging is raised only when this flag is set and no undo or redo is being
                 // replayed.
-                if (V0ZwRpkltDu)
+                if (isGood)
                     SetChanging("Series");
             }
         }

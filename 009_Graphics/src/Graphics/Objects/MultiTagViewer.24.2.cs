@@ -178,8 +178,8 @@ namespace Graphics.Objects
             }
             if (ctrl.GraphicObject is GItemCheckBox)
             {
-                // This call passes only ctrl, so it resolves back to this same method with
-                // skipStyle false.
+                // This call passes only ctrl, so it resolves to the one-parameter CreateColumn,
+                // which builds the check box column.
                 return CreateColumn(ctrl);
             }
             if (ctrl.GraphicObject is GItemImage)

@@ -23,7 +23,7 @@ namespace RecipeEditor
         {
             add
             {
-                UpdateMTVDynamicHandler current = GmR5Bjb1uD2;
+                UpdateMTVDynamicHandler current = _updateDynamicHandler;
                 UpdateMTVDynamicHandler previous;
                 do
                 {
@@ -32,19 +32,19 @@ namespace RecipeEditor
                     // The compare-exchange loop retries when another thread changed the list
                     // between the read and the swap, so concurrent add or remove calls never lose
                     // an update.
-                    current = Interlocked.CompareExchange(ref GmR5Bjb1uD2, combined, previous);
+                    current = Interlocked.CompareExchange(ref _updateDynamicHandler, combined, previous);
                 }
                 while (current != previous);
             }
             remove
             {
-                UpdateMTVDynamicHandler current = GmR5Bjb1uD2;
+                UpdateMTVDynamicHandler current = _updateDynamicHandler;
                 UpdateMTVDynamicHandler previous;
                 do
                 {
                     previous = current;
                     UpdateMTVDynamicHandler reduced = (UpdateMTVDynamicHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref GmR5Bjb1uD2, reduced, previous);
+                    current = Interlocked.CompareExchange(ref _updateDynamicHandler, reduced, previous);
                 }
                 while (current != previous);
             }
@@ -53,15 +53,15 @@ namespace RecipeEditor
         public void OnUpdateMTVDynamic(string tagName)
         {
             // With no listeners the field is null, and the call is skipped.
-            if (GmR5Bjb1uD2 != null)
-                GmR5Bjb1uD2(tagName);
+            if (_updateDynamicHandler != null)
+                _updateDynamicHandler(tagName);
         }
 
         public static void RegisterOnUpdateMTVDynamic(UpdateMTVDynamicHandler handler)
         {
             // Removing first keeps at most one copy of the handler, so calling Register twice does
             // not make it fire twice.
-            if (GmR5Bjb1uD2 != null)
+            if (_updateDynamicHandler != null)
             {
                 UnregisterOnUpdateMTVDynamic(handler);
             }
@@ -70,9 +70,9 @@ namespace RecipeEditor
 
         public static void UnregisterOnUpdateMTVDynamic(UpdateMTVDynamicHandler handler)
         {
-            if (GmR5Bjb1uD2 != null)
+            if (_updateDynamicHandler != null)
             {
-                Delegate[] handlerArray = GmR5Bjb1uD2.GetInvocationList();
+                Delegate[] handlerArray = _updateDynamicHandler.GetInvocationList();
                 for (int i = 0; i < handlerArray.Length; ++i)
                 {
                     // Matches by method only, ignoring the target instance, so a handler from any
@@ -88,9 +88,9 @@ namespace RecipeEditor
 
         public bool IsOnUpdateMTVDynamicEventHandlerRegistered(UpdateMTVDynamicHandler prospectiveHandler)
         {
-            if (GmR5Bjb1uD2 != null)
+            if (_updateDynamicHandler != null)
             {
-                var invocations = GmR5Bjb1uD2.GetInvocationList();
+                var invocations = _updateDynamicHandler.GetInvocationList();
                 {
                     for (int i = 0; i < invocations.Length; i++)
                     {

@@ -81,7 +81,7 @@ namespace RecipeEditor
 
             // The field read here picks which item set is checked: value 1 checks smart-config
             // items, value 0 checks recipe items, and any other value checks neither.
-            if (this.ccH5Bw0nqjO == 1)
+            if (this._typeIndex == 1)
             {
                 foreach (var item in this.SmartConfig.SmartItems)
                 {
@@ -109,9 +109,9 @@ namespace RecipeEditor
                 }
             }
 
-            if (this.ccH5Bw0nqjO == 0)
+            if (this._typeIndex == 0)
             {
-                foreach (var recipeItem in this.bsj5X4GKMfH)
+                foreach (var recipeItem in this._recipeItems)
                 {
                     if (!String.IsNullOrEmpty(recipeItem.TagName))
                     {
@@ -130,7 +130,7 @@ namespace RecipeEditor
                                 refName.Line = this.RecipeItems.IndexOf(recipeItem);
 
                                 KeyValuePair<EnumTagStringErrors, String> errorString = tagEnumerator.Current.ErrorCode;
-                                errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", errorString.Key, errorString.Value), String.Format("Item {0}", this.bsj5X4GKMfH.IndexOf(recipeItem) + 1), "Tag Name"), this.FullNameDocument, refName));
+                                errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", errorString.Key, errorString.Value), String.Format("Item {0}", this._recipeItems.IndexOf(recipeItem) + 1), "Tag Name"), this.FullNameDocument, refName));
                                 result = false;
                             }
                         }
@@ -150,58 +150,58 @@ namespace RecipeEditor
         {
             // The flag set at the end makes repeated Dispose calls do nothing, so items are never
             // disposed twice.
-            if (this.GdC5B8nBkXN == false)
+            if (this._documentFlag == false)
             {
                 if (disposing)
                 {
-                    if (this.trR5BQVSn1F != null)
+                    if (this._smartConfig != null)
                     {
-                        this.trR5BQVSn1F.Dispose();
-                        this.trR5BQVSn1F = null;
+                        this._smartConfig.Dispose();
+                        this._smartConfig = null;
                     }
 
                     // Each recipe item is disposed and its slot cleared before the list itself is
                     // dropped, so later code cannot reach a disposed item through the list.
-                    if (this.bsj5X4GKMfH != null)
+                    if (this._recipeItems != null)
                     {
-                        for (int i = 0; i < this.bsj5X4GKMfH.Count; i++)
+                        for (int i = 0; i < this._recipeItems.Count; i++)
                         {
-                            this.bsj5X4GKMfH[i].Dispose();
-                            this.bsj5X4GKMfH[i] = null;
+                            this._recipeItems[i].Dispose();
+                            this._recipeItems[i] = null;
                         }
-                        this.bsj5X4GKMfH.Clear();
-                        this.bsj5X4GKMfH = null;
+                        this._recipeItems.Clear();
+                        this._recipeItems = null;
                     }
 
-                    if (this.sqM5Bu60JTn != null)
+                    if (this._recipeViewItems != null)
                     {
-                        for (int i = 0; i < this.sqM5Bu60JTn.Count; i++)
+                        for (int i = 0; i < this._recipeViewItems.Count; i++)
                         {
-                            this.sqM5Bu60JTn[i].Dispose();
-                            this.sqM5Bu60JTn[i] = null;
+                            this._recipeViewItems[i].Dispose();
+                            this._recipeViewItems[i] = null;
                         }
-                        this.sqM5Bu60JTn.Clear();
-                        this.sqM5Bu60JTn = null;
+                        this._recipeViewItems.Clear();
+                        this._recipeViewItems = null;
                     }
 
-                    if (this.f9j5XyGiZCS != null)
+                    if (this._engineInfo != null)
                     {
-                        this.f9j5XyGiZCS.Dispose();
-                        this.f9j5XyGiZCS = null;
+                        this._engineInfo.Dispose();
+                        this._engineInfo = null;
                     }
 
                     // These fields are only set to null, not disposed; the constructor starts
                     // three of them as empty strings.
-                    this.Ikk5XzJoWyi = null;
-                    this.KgH5BUNOFf7 = null;
-                    this.ehp5BaNaIoF = null;
-                    this.bRS5XoJFp2w = null;
+                    this._recipePath = null;
+                    this._triggerLoad = null;
+                    this._triggerSave = null;
+                    this._saveResult = null;
                 }
 
                 // The base class is disposed before the flag is set; if it throws, the flag stays
                 // false and a later call will run cleanup again.
                 base.Dispose(disposing);
-                this.GdC5B8nBkXN = true;
+                this._documentFlag = true;
             }
         }
         #endregion
@@ -212,14 +212,14 @@ namespace RecipeEditor
         /// </summary>
         public RecipeDocument()
         {
-            this.bsj5X4GKMfH = new List<RcpItem>();
-            this.Ikk5XzJoWyi = "";
-            this.ehp5BaNaIoF = "";
-            this.KgH5BUNOFf7 = "";
+            this._recipeItems = new List<RcpItem>();
+            this._recipePath = "";
+            this._triggerSave = "";
+            this._triggerLoad = "";
             // This constructor always starts with an empty recipe item list, empty strings and a
             // new smart config, so Validate and Dispose do not meet null on a new document.
-            this.B1d5BNwOw21 = true;
-            this.trR5BQVSn1F = new SmartConfig(true);
+            this._isRelativePath = true;
+            this._smartConfig = new SmartConfig(true);
         }
         #endregion
     }

@@ -31,8 +31,8 @@ namespace RecipeEditor{
 		{
 			// Skipping a null delegate avoids a NullReferenceException when no view has
 			// registered.
-			if (gJX5XMLkBBc != null){
-				gJX5XMLkBBc.Invoke(this);
+			if (_fillView != null){
+				_fillView.Invoke(this);
 			}
 		}
 		#endregion Kernel.Tag.IReferencedObject
@@ -44,8 +44,8 @@ namespace RecipeEditor{
 		/// </summary>
 		static RecipeDocument()
 		{
-			Ius5XkjaAoy = ConfigHelper.GetSmartRecipeSepTokens();
-			rQd5XnWZ2Yk = ConfigHelper.SmartRecipeTokens;
+			_nullChars = ConfigHelper.GetSmartRecipeSepTokens();
+			_controlChars = ConfigHelper.SmartRecipeTokens;
 		}
 		#endregion Static methods and fields
 	}

@@ -35,7 +35,7 @@ namespace RecipeEditor
             }
 
             // Set before any work so that each failure path below only has to clear it.
-            bRS5XoJFp2w = true;
+            _saveResult = true;
 
             // A path that is already absolute is left as is by the Uri combine, so only relative
             // input depends on the base folder.
@@ -71,7 +71,7 @@ namespace RecipeEditor
                 catch (Exception ex)
                 {
                     RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.RECIPE_EDITOR, StringTable.RecipeDocument_ErrorFileNotFound, ex);
-                    bRS5XoJFp2w = false;
+                    _saveResult = false;
                 }
             }
 
@@ -107,7 +107,7 @@ namespace RecipeEditor
             {
                 if (string.IsNullOrEmpty(path))
                 {
-                    bRS5XoJFp2w = false;
+                    _saveResult = false;
                     return;
                 }
 
@@ -154,7 +154,7 @@ namespace RecipeEditor
                         z = string.Format(StringTable.Recipe_Save_Error_Directory, folder, this.Name);
 
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.RECIPE_EDITOR, z);
-                        bRS5XoJFp2w = false;
+                        _saveResult = false;
                         return;
                     }
                 }
@@ -178,7 +178,7 @@ namespace RecipeEditor
             catch (Exception ex)
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.RECIPE_EDITOR, string.Format(StringTable.RecipeDocument_ErrorProcessingDocument, this.Name), ex);
-                bRS5XoJFp2w = false;
+                _saveResult = false;
             }
             finally
             {

@@ -24,14 +24,14 @@ namespace RecipeEditor
         /// </summary>
         private void SaveRecipe(string sPath, Recipe recipe)
         {
-            // Saves the recipe as XML; a null or empty path or any exception clears bRS5XoJFp2w,
+            // Saves the recipe as XML; a null or empty path or any exception clears _saveResult,
             // and a failure is logged instead of thrown.
             FileStream fs = null;
             try
             {
                 if (string.IsNullOrEmpty(sPath))
                 {
-                    bRS5XoJFp2w = false;
+                    _saveResult = false;
                     return;
                 }
 
@@ -75,7 +75,7 @@ namespace RecipeEditor
             catch (Exception e)
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.General, string.Format(StringTable.RecipeDocument_ErrorProcessingDocument, Name), e);
-                bRS5XoJFp2w = false;
+                _saveResult = false;
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace RecipeEditor
                 }
 
                 // Set before loading and cleared on a null recipe or on a failed tag write.
-                fIX5Xsa0biv = true;
+                _loadResult = true;
 
                 if (IsRelativePath)
                 {
@@ -141,23 +141,23 @@ namespace RecipeEditor
                 // and the load ends early.
                 if (mode == default(RecipeSaveMode))
                 {
-                    recipe = WtH5X7boZaV(sPath);
+                    recipe = ReadRecipeText(sPath);
                 }
                 else if (mode == RecipeSaveMode.XML)
                 {
-                    recipe = g2F5XPV06y3(sPath);
+                    recipe = ReadRecipeXml(sPath);
                 }
 
                 if (recipe == null)
                 {
-                    fIX5Xsa0biv = false;
+                    _loadResult = false;
                     return;
                 }
 
                 // Dynamic vectors are cleared before the recipe is applied, so no entries from an
                 // earlier load remain.
                 ClearDynamicVectors();
-                xPq5XGu0Brs(recipe);
+                GrabParameteres(recipe);
 
                 var tags = new List<ITag>();
                 foreach (var vector in RecipeItems)
@@ -201,13 +201,13 @@ namespace RecipeEditor
 
                                 // The EngineInfo is created once and reused, so every write
                                 // carries the recipe engine and this document's Name.
-                                if (f9j5XyGiZCS == null)
+                                if (_engineInfo == null)
                                 {
-                                    f9j5XyGiZCS = new EngineInfo(RecipeUtil.RecipeEngine);
-                                    f9j5XyGiZCS.Info = Name;
+                                    _engineInfo = new EngineInfo(RecipeUtil.RecipeEngine);
+                                    _engineInfo.Info = Name;
                                 }
 
-                                tag.SetValueWithEngineInfo(value, f9j5XyGiZCS);
+                                tag.SetValueWithEngineInfo(value, _engineInfo);
                             }
                         }
                     }
@@ -216,7 +216,7 @@ namespace RecipeEditor
                         // A failure on one tag is logged and the loop continues with the remaining
                         // tags.
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.General, string.Format(StringTable.RecipeDocument_ErrorProcessingDocument, Name), e);
-                        fIX5Xsa0biv = false;
+                        _loadResult = false;
                     }
                 }
 

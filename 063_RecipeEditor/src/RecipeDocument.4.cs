@@ -61,7 +61,7 @@ namespace RecipeEditor
 			//store current blocks of the document
 			oEditor.BeginInit();
 			// Snapshot of the document blocks, kept in a field only between BeginInit and EndInit.
-			ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+			_blocks = oEditor.Document.Blocks.ToList();
 
 			if (isClean)
 			{
@@ -124,8 +124,8 @@ namespace RecipeEditor
 			}
 
 			// The snapshot is released before EndInit so it does not outlive this pass.
-			ikn5BHBTKU3.Clear();
-			ikn5BHBTKU3 = null;
+			_blocks.Clear();
+			_blocks = null;
 			oEditor.EndInit();
 		}
 		#endregion

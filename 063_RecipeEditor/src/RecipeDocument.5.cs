@@ -37,19 +37,19 @@ namespace RecipeEditor
                 return true;
             }
             var SmartAnchors = item.Anchors;
-            // The block list is cached in ikn5BHBTKU3 and only rebuilt when it is null or under
+            // The block list is cached in _blocks and only rebuilt when it is null or under
             // unit test, so edits made after the first call are not seen until the cache is
             // cleared.
-            if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest)
+            if (_blocks == null || ProjectSettingsHandler.IsUnitTest)
             {
-                ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+                _blocks = oEditor.Document.Blocks.ToList();
             }
-            int NumParagraphs = ikn5BHBTKU3.Count;
+            int NumParagraphs = _blocks.Count;
             int i = 0;
             // Check forward anchor
             for (int j = 0; j < NumParagraphs; j++)
             {
-                Block ActualBlock = ikn5BHBTKU3[j];
+                Block ActualBlock = _blocks[j];
                 Paragraph ActualParagraph = ActualBlock as Paragraph;
                 if (ActualParagraph == null || ActualParagraph.Inlines.Count == 0)
                 {
@@ -66,7 +66,7 @@ namespace RecipeEditor
                     continue; // Not found
                 }
                 // Check if it is catched by a legend, check one paragraph before and one paragraph after the match
-                int InternalPosAnchorActual = ikn5BHBTKU3.IndexOf(ActualBlock) - AnchorActual.Line;
+                int InternalPosAnchorActual = _blocks.IndexOf(ActualBlock) - AnchorActual.Line;
 
                 Block BlockCheck;
                 if (AnchorBefore.IsEmpty())
@@ -82,7 +82,7 @@ namespace RecipeEditor
                     {
                         if (SearchBlock < NumParagraphs)
                         {
-                            BlockCheck = ikn5BHBTKU3[SearchBlock];
+                            BlockCheck = _blocks[SearchBlock];
                         }
                         else
                         {
@@ -114,7 +114,7 @@ namespace RecipeEditor
                     {
                         if (SearchBlock < NumParagraphs)
                         {
-                            BlockCheck = ikn5BHBTKU3[SearchBlock];
+                            BlockCheck = _blocks[SearchBlock];
                         }
                         else
                         {

@@ -114,19 +114,19 @@ namespace RecipeEditor
             TextPointer textPointer;
 
             // inizializzare l'highlight generale
-            if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest)
-                ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+            if (_blocks == null || ProjectSettingsHandler.IsUnitTest)
+                _blocks = oEditor.Document.Blocks.ToList();
 
             // se il numero della linea selezionata è negativo
             if (line < 0)
                 return;
 
             // il numero della riga è maggiore del numero delle righe dell'highlight
-            if (line >= ikn5BHBTKU3.Count)
+            if (line >= _blocks.Count)
                 return;
 
             // impostare l'highlight corrente all'indice corrente
-            paragraph = ikn5BHBTKU3[line];
+            paragraph = _blocks[line];
 
             // ottenere un oggetto di indici determinato dalla linea corrente
             range = GetElementAt(paragraph, token, true) as int[];

@@ -47,14 +47,14 @@ namespace RecipeEditor
             int nAnchor3Token = item.Anchors[2].Token;
 
             //Get only blocks once to the movement in the document
-            if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest)
-                ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+            if (_blocks == null || ProjectSettingsHandler.IsUnitTest)
+                _blocks = oEditor.Document.Blocks.ToList();
 
-            int nMaxBlocks = ikn5BHBTKU3.Count;
+            int nMaxBlocks = _blocks.Count;
 
             for (int i = 0; i < nMaxBlocks; i++)
             {
-                Block line = ikn5BHBTKU3[i];
+                Block line = _blocks[i];
 
                 if (!(line is Paragraph))
                     continue;
@@ -62,7 +62,7 @@ namespace RecipeEditor
                 // The index of the current block minus the first anchor's relative line offset
                 // gives the candidate target line. For example, at block 10 with an anchor line
                 // offset of 2, the candidate is line 8.
-                int nLimit = (ikn5BHBTKU3.IndexOf(line) - nAnchor1Line);
+                int nLimit = (_blocks.IndexOf(line) - nAnchor1Line);
 
                 Block possibleLine = null;
 
@@ -73,7 +73,7 @@ namespace RecipeEditor
                     // Adding the offset back to the candidate recovers the block that should hold
                     // the first anchor text. An index outside the block list leaves the block
                     // null, so this anchor is not checked at all.
-                    possibleLine = ((nLimit + nAnchor1Line) >= 0) && ((nLimit + nAnchor1Line) < nMaxBlocks) ? ikn5BHBTKU3[(nLimit + nAnchor1Line)] : null;
+                    possibleLine = ((nLimit + nAnchor1Line) >= 0) && ((nLimit + nAnchor1Line) < nMaxBlocks) ? _blocks[(nLimit + nAnchor1Line)] : null;
 
                     //Check if the anchor line is correct
                     if (possibleLine != null && GetElementAt(possibleLine, nAnchor1Token, false).ToString() != sLineAnchor1)
@@ -83,7 +83,7 @@ namespace RecipeEditor
 
                 if (!String.IsNullOrEmpty(sLineAnchor2))
                 {
-                    possibleLine = ((nLimit + nAnchor2Line) >= 0) && ((nLimit + nAnchor2Line) < nMaxBlocks) ? ikn5BHBTKU3[(nLimit + nAnchor2Line)] : null;
+                    possibleLine = ((nLimit + nAnchor2Line) >= 0) && ((nLimit + nAnchor2Line) < nMaxBlocks) ? _blocks[(nLimit + nAnchor2Line)] : null;
 
                     //Check if the anchor line is correct
                     if (possibleLine != null && GetElementAt(possibleLine, nAnchor2Token, false).ToString() != sLineAnchor2)
@@ -93,7 +93,7 @@ namespace RecipeEditor
 
                 if (!String.IsNullOrEmpty(sLineAnchor3))
                 {
-                    possibleLine = ((nLimit + nAnchor3Line) >= 0) && ((nLimit + nAnchor3Line) < nMaxBlocks) ? ikn5BHBTKU3[(nLimit + nAnchor3Line)] : null;
+                    possibleLine = ((nLimit + nAnchor3Line) >= 0) && ((nLimit + nAnchor3Line) < nMaxBlocks) ? _blocks[(nLimit + nAnchor3Line)] : null;
 
                     //Check if the anchor line is correct
                     if (possibleLine != null && GetElementAt(possibleLine, nAnchor3Token, false).ToString() != sLineAnchor3)
@@ -103,7 +103,7 @@ namespace RecipeEditor
 
                 // The candidate can be negative when the first anchor lies below the target. Such
                 // candidates are discarded here rather than returned.
-                Block foundLine = nLimit >= 0 && nLimit < nMaxBlocks ? ikn5BHBTKU3[nLimit] : null;
+                Block foundLine = nLimit >= 0 && nLimit < nMaxBlocks ? _blocks[nLimit] : null;
 
                 if (foundLine != null)
                     return nLimit;
@@ -144,17 +144,17 @@ namespace RecipeEditor
                 if (m_list.Count == 3)
                 {
                     //Get only blocks once to the movement in the document
-                    if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest)
-                        ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+                    if (_blocks == null || ProjectSettingsHandler.IsUnitTest)
+                        _blocks = oEditor.Document.Blocks.ToList();
 
-                    int nMaxBlocks = ikn5BHBTKU3.Count;
+                    int nMaxBlocks = _blocks.Count;
 
 
                     // The stored line is tried first, so a document whose layout has not changed
                     // needs no full scan.
                     if (item.Line >= 0 && item.Line < nMaxBlocks)
                     {
-                        SetTAnchorv2(oEditor, item, runtimeTag, ikn5BHBTKU3[item.Line], item.Line, m_list, m_bDeserialize, ref fAnyChanges);
+                        SetTAnchorv2(oEditor, item, runtimeTag, _blocks[item.Line], item.Line, m_list, m_bDeserialize, ref fAnyChanges);
                     }
 
 
@@ -166,7 +166,7 @@ namespace RecipeEditor
                     {
                         for (int i = 0; i < nMaxBlocks; i++)
                         {
-                            var line = ikn5BHBTKU3[i];
+                            var line = _blocks[i];
                             SetTAnchorv2(oEditor, item, runtimeTag, line, i, m_list, m_bDeserialize, ref fAnyChanges);
 
                             if (fAnyChanges) break;
@@ -216,7 +216,7 @@ namespace RecipeEditor
 
             // This uses the cached block list filled by the caller, which must already be
             // populated before this method runs.
-            int nMaxBlocks = ikn5BHBTKU3.Count;
+            int nMaxBlocks = _blocks.Count;
 
 
             var line = foundLine;
@@ -231,7 +231,7 @@ namespace RecipeEditor
                 {
                     int lim1 = posline + nAnchor1Line; ;
 
-                    possibleLine = lim1 >= 0 && lim1 < nMaxBlocks ? ikn5BHBTKU3[lim1] : null;
+                    possibleLine = lim1 >= 0 && lim1 < nMaxBlocks ? _blocks[lim1] : null;
                     //Check if the anchor line is correct
                     if (possibleLine != null)
                     {
@@ -251,7 +251,7 @@ namespace RecipeEditor
                 {
                     int lim2 = posline + nAnchor2Line;
 
-                    possibleLine = lim2 >= 0 && lim2 < nMaxBlocks ? ikn5BHBTKU3[lim2] : null;
+                    possibleLine = lim2 >= 0 && lim2 < nMaxBlocks ? _blocks[lim2] : null;
 
                     //Check if the anchor line is correct
                     if (possibleLine != null)
@@ -270,7 +270,7 @@ namespace RecipeEditor
                 {
                     int lim3 = posline + nAnchor3Line;
 
-                    possibleLine = lim3 >= 0 && lim3 < nMaxBlocks ? ikn5BHBTKU3[lim3] : null;
+                    possibleLine = lim3 >= 0 && lim3 < nMaxBlocks ? _blocks[lim3] : null;
 
                     //Check if the anchor line is correct
                     if (possibleLine != null)
@@ -288,7 +288,7 @@ namespace RecipeEditor
                 int nQuant1 = item.Quant1;
                 int nQuant2 = item.Quant2;
 
-                foundLine = posline >= 0 && posline < nMaxBlocks ? ikn5BHBTKU3[posline] : null;
+                foundLine = posline >= 0 && posline < nMaxBlocks ? _blocks[posline] : null;
 
                 if (foundLine != null)
                 {
@@ -374,7 +374,7 @@ namespace RecipeEditor
                             // document end are skipped.
                             if (nOffsetLine != 0)
                             {
-                                foundLine = posline + nOffsetLine >= 0 && posline + nOffsetLine < nMaxBlocks ? ikn5BHBTKU3[posline + nOffsetLine] : null;
+                                foundLine = posline + nOffsetLine >= 0 && posline + nOffsetLine < nMaxBlocks ? _blocks[posline + nOffsetLine] : null;
                                 if (foundLine == null)
                                     continue;
                             }
@@ -390,7 +390,7 @@ namespace RecipeEditor
                             {
                                 nOffsetLine = 0;
                                 nOffsetLine2++;
-                                foundLine = posline + nOffsetLine2 >= 0 && posline + nOffsetLine2 < nMaxBlocks ? ikn5BHBTKU3[posline + nOffsetLine2] : null;
+                                foundLine = posline + nOffsetLine2 >= 0 && posline + nOffsetLine2 < nMaxBlocks ? _blocks[posline + nOffsetLine2] : null;
                                 if (foundLine == null)
                                     continue;
                             }
@@ -420,11 +420,11 @@ namespace RecipeEditor
 
                             StringBuilder sb = new StringBuilder(strVal);
                             strVal = "";
-                            // The value text is cut at the first character found in Ius5XkjaAoy,
+                            // The value text is cut at the first character found in _nullChars,
                             // so that characters in that set cannot enter the written text.
                             for (int ni = 0; ni < sb.Length; ni++)
                             {
-                                if (Ius5XkjaAoy.Contains(sb[ni])) break;
+                                if (_nullChars.Contains(sb[ni])) break;
                                 else strVal += sb[ni].ToString();
                             }
                             sb = null;
@@ -459,7 +459,7 @@ namespace RecipeEditor
                                                 // KeepIndentation pads a short value with spaces to
                                                 // the original width. A longer value may only grow
                                                 // while the character after the field is in
-                                                // Ius5XkjaAoy or the run ends there. Otherwise it is
+                                                // _nullChars or the run ends there. Otherwise it is
                                                 // reported as exceeding the digits.
                                                 if (item.KeepIndentation)
                                                 {
@@ -472,7 +472,7 @@ namespace RecipeEditor
                                                         else
                                                             while (strVal.Length > aQuant)
                                                             {
-                                                                if (oRun.Text.Length <= aPosition + aQuant + 1 || Ius5XkjaAoy.Contains(oRun.Text[aPosition + aQuant + 1]))
+                                                                if (oRun.Text.Length <= aPosition + aQuant + 1 || _nullChars.Contains(oRun.Text[aPosition + aQuant + 1]))
                                                                     aQuant++;
                                                                 else
                                                                 { isError = true; break; }

@@ -110,11 +110,11 @@ namespace RecipeEditor
                 for (int j = 0; j < tr.Text.Length; j++)
                 {
                     char c = tr.Text[j];
-                    // A comma or dot starts a token only when the other one is in Ius5XkjaAoy.
+                    // A comma or dot starts a token only when the other one is in _nullChars.
                     bool startsToken = char.IsLetterOrDigit(c)
-                        || rQd5XnWZ2Yk.Contains(c)
-                        || (c == ',' && Ius5XkjaAoy.Contains('.'))
-                        || (c == '.' && Ius5XkjaAoy.Contains(','));
+                        || _controlChars.Contains(c)
+                        || (c == ',' && _nullChars.Contains('.'))
+                        || (c == '.' && _nullChars.Contains(','));
 
                     if (startsToken && !inToken)
                     {
@@ -135,7 +135,7 @@ namespace RecipeEditor
 
                     // A separator ends the current token. It is checked after the start test, so a
                     // character in both sets opens a token and closes it at once.
-                    if (Ius5XkjaAoy.Contains(c))
+                    if (_nullChars.Contains(c))
                     {
                         inToken = false;
                     }
@@ -173,14 +173,14 @@ namespace RecipeEditor
 
             if (oEditor != null && line >= 0 && line < oEditor.Document.Blocks.Count)
             {
-                // The block list is cached in ikn5BHBTKU3 and rebuilt only when unset or under
+                // The block list is cached in _blocks and rebuilt only when unset or under
                 // unit tests, so later edits are not seen.
-                if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest) ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+                if (_blocks == null || ProjectSettingsHandler.IsUnitTest) _blocks = oEditor.Document.Blocks.ToList();
 
                 while (true)
                 {
                     text = null;
-                    block = ikn5BHBTKU3[line];
+                    block = _blocks[line];
                     if (block is Paragraph)
                     {
                         inlines = (block as Paragraph).Inlines.ToList();

@@ -14,7 +14,7 @@ namespace RecipeEditor
         /// The recipe of the text file Save_Text wrote (its extension made ".rpf" as Save_Text
         /// does); null when the file can't be read.
         /// </summary>
-        private Recipe WtH5X7boZaV(string path)
+        private Recipe ReadRecipeText(string path)
         {
             try
             {
@@ -38,7 +38,7 @@ namespace RecipeEditor
         /// The recipe of the XML file SaveRecipe(path, recipe) wrote (its extension made ".xml" as
         /// SaveRecipe does); null when the file can't be read.
         /// </summary>
-        private Recipe g2F5XPV06y3(string path)
+        private Recipe ReadRecipeXml(string path)
         {
             try
             {

@@ -23,9 +23,9 @@ namespace RecipeEditor
             foreach (char c in text ?? "")
             {
                 bool startsToken = char.IsLetterOrDigit(c)
-                    || rQd5XnWZ2Yk.Contains(c)
-                    || (c == ',' && Ius5XkjaAoy.Contains('.'))
-                    || (c == '.' && Ius5XkjaAoy.Contains(','));
+                    || _controlChars.Contains(c)
+                    || (c == ',' && _nullChars.Contains('.'))
+                    || (c == '.' && _nullChars.Contains(','));
 
                 if (startsToken && !inToken)
                 {
@@ -33,7 +33,7 @@ namespace RecipeEditor
                     count++;
                 }
 
-                if (Ius5XkjaAoy.Contains(c))
+                if (_nullChars.Contains(c))
                 {
                     inToken = false;
                 }
@@ -51,10 +51,10 @@ namespace RecipeEditor
             if (oEditor == null || line < 0 || line >= oEditor.Document.Blocks.Count)
                 return 0;
 
-            if (ikn5BHBTKU3 == null || ProjectSettingsHandler.IsUnitTest)
-                ikn5BHBTKU3 = oEditor.Document.Blocks.ToList();
+            if (_blocks == null || ProjectSettingsHandler.IsUnitTest)
+                _blocks = oEditor.Document.Blocks.ToList();
 
-            Paragraph paragraph = ikn5BHBTKU3[line] as Paragraph;
+            Paragraph paragraph = _blocks[line] as Paragraph;
             if (paragraph == null)
                 return 0;
 
@@ -98,7 +98,7 @@ namespace RecipeEditor
         /// </summary>
         public void FixItemsLine(RichTextBox oEditor)
         {
-            ikn5BHBTKU3 = null;
+            _blocks = null;
 
             foreach (SmartItem item in SmartConfig.SmartItems)
             {
@@ -110,7 +110,7 @@ namespace RecipeEditor
                     item.Line = line;
             }
 
-            ikn5BHBTKU3 = null;
+            _blocks = null;
         }
     }
 }

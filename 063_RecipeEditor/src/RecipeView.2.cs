@@ -36,23 +36,23 @@ namespace RecipeEditor
                     break;
 
                 case "TypeIndex":
-                    tID5BnJLeNK();
+                    PushTypeIndexMemento();
                     return;
 
                 case "RecipePath":
-                    dbT5BS6aR8i();
+                    PushRecipePathMemento();
                     return;
 
                 case "TriggerLoad":
-                    XqX5BcCmDEC();
+                    PushTriggerLoadMemento();
                     return;
 
                 case "TriggerSave":
-                    EKr5BbkBQuf();
+                    PushTriggerSaveMemento();
                     return;
 
                 case "RelativePath":
-                    o945BkGWXML();
+                    PushRelativePathMemento();
                     return;
 
                 default:
@@ -64,8 +64,8 @@ namespace RecipeEditor
                 if (eventArgs.ChildObject is SmartItem smartData)
                 {
                     memento = new RecipeSmartItemChangedMemento(
-                        hWU5v2oPDum.IndexOf(Document),
-                        sIZ5v9CKUHJ.SmartConfig.SmartItems.IndexOf(smartData),
+                        referencedElements.IndexOf(Document),
+                        settings.SmartConfig.SmartItems.IndexOf(smartData),
                         smartData.Clone() as SmartItem);
                 }
                 else if (eventArgs.ChildObject is object[] indices)
@@ -97,8 +97,8 @@ namespace RecipeEditor
                     if (smartItem != null && anchorItem != null)
                     {
                         memento = new RecipeAnchorItemChangedMemento(
-                            hWU5v2oPDum.IndexOf(Document),
-                            sIZ5v9CKUHJ.SmartConfig.SmartItems.IndexOf(smartItem),
+                            referencedElements.IndexOf(Document),
+                            settings.SmartConfig.SmartItems.IndexOf(smartItem),
                             anchorItem.Clone() as AnchorItem,
                             smartItem.Anchors.IndexOf(anchorItem));
                     }
@@ -108,16 +108,16 @@ namespace RecipeEditor
                     if (eventArgs.ChildObject is int removeIndex)
                     {
                         memento = new RecipeSmartItemsRemoveMemento(
-                            hWU5v2oPDum.IndexOf(Document),
-                            sIZ5v9CKUHJ.SmartConfig.SmartItems[removeIndex],
+                            referencedElements.IndexOf(Document),
+                            settings.SmartConfig.SmartItems[removeIndex],
                             removeIndex);
                     }
                 }
                 else if (eventArgs.ChangingType == "Add")
                 {
                     memento = new RecipeSmartItemsAddMemento(
-                        hWU5v2oPDum.IndexOf(Document),
-                        sIZ5v9CKUHJ.SmartConfig.SmartItems.Count);
+                        referencedElements.IndexOf(Document),
+                        settings.SmartConfig.SmartItems.Count);
                 }
             }
 
@@ -127,27 +127,27 @@ namespace RecipeEditor
             }
             else
             {
-                cFF5BMXow3V();
+                SaveSmart();
             }
         }
 
         public void PushRecipeMemento(RecipeMemento memento)
         {
             // leave it we're already in an undo/redo scenario.
-            if (lyR5vL5MXRl.InUndoRedo)
+            if (history.InUndoRedo)
             {
                 return;
             }
 
-            lyR5vL5MXRl.Do(memento);
+            history.Do(memento);
         }
 
-        private void dbT5BS6aR8i()
+        private void PushRecipePathMemento()
         {
             RecipePathMemento memento;
 
-            int pathIndex = hWU5v2oPDum.IndexOf(ptbPath);
-            int saveModeIndex = hWU5v2oPDum.IndexOf(cBoxSaveMode);
+            int pathIndex = referencedElements.IndexOf(ptbPath);
+            int saveModeIndex = referencedElements.IndexOf(cBoxSaveMode);
             memento = new RecipePathMemento(
                 pathIndex,
                 Settings.RecipePath,
@@ -157,21 +157,21 @@ namespace RecipeEditor
             PushRecipeMemento(memento);
         }
 
-        private void DGo5BPAfYmO(int arg)
+        private void PushEditingTagMemento(int arg)
         {
             RecipeEditingTagMemento memento;
 
-            int itemsIndex = hWU5v2oPDum.IndexOf(RecipeItems);
+            int itemsIndex = referencedElements.IndexOf(RecipeItems);
             string tagName = SelectedTagCopy == null ? "" : SelectedTagCopy.TagName;
             memento = new RecipeEditingTagMemento(itemsIndex, tagName, arg);
 
             PushRecipeMemento(memento);
         }
 
-        private void xXe5B7po3Iq(int arg, bool shiftKey)
+        private void PushItemsRemoveMemento(int arg, bool shiftKey)
         {
             RecipeItemsRemoveMemento memento;
-            int index = hWU5v2oPDum.IndexOf(RecipeItems);
+            int index = referencedElements.IndexOf(RecipeItems);
 
             if (shiftKey)
             {
@@ -185,38 +185,38 @@ namespace RecipeEditor
             PushRecipeMemento(memento);
         }
 
-        private void EKr5BbkBQuf()
+        private void PushTriggerSaveMemento()
         {
             RecipeTriggerMemento memento;
 
-            memento = new RecipeTriggerMemento(hWU5v2oPDum.IndexOf(tpTriggerSave), Settings.TriggerSave);
+            memento = new RecipeTriggerMemento(referencedElements.IndexOf(tpTriggerSave), Settings.TriggerSave);
 
             PushRecipeMemento(memento);
         }
 
-        private void XqX5BcCmDEC()
+        private void PushTriggerLoadMemento()
         {
             RecipeTriggerMemento memento;
 
-            memento = new RecipeTriggerMemento(hWU5v2oPDum.IndexOf(tpTriggerLoad), Settings.TriggerLoad);
+            memento = new RecipeTriggerMemento(referencedElements.IndexOf(tpTriggerLoad), Settings.TriggerLoad);
 
             PushRecipeMemento(memento);
         }
 
-        private void o945BkGWXML()
+        private void PushRelativePathMemento()
         {
             RecipeRelativePathMemento memento;
 
-            memento = new RecipeRelativePathMemento(hWU5v2oPDum.IndexOf(m_oRelative), Settings.IsRelativePath);
+            memento = new RecipeRelativePathMemento(referencedElements.IndexOf(m_oRelative), Settings.IsRelativePath);
 
             PushRecipeMemento(memento);
         }
 
-        private void tID5BnJLeNK()
+        private void PushTypeIndexMemento()
         {
             RecipeTypeIndexMemento memento;
 
-            memento = new RecipeTypeIndexMemento(hWU5v2oPDum.IndexOf(Document), Settings.TypeIndex);
+            memento = new RecipeTypeIndexMemento(referencedElements.IndexOf(Document), Settings.TypeIndex);
 
             PushRecipeMemento(memento);
         }

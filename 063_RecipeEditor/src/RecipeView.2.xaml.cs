@@ -66,12 +66,12 @@ namespace RecipeEditor
         {
             set
             {
-                xZU5vRuPU9r = value;
+                lastSelectedRecipeItem = value;
                 RaisePropertyChanged("SelectedTag");
             }
             get
             {
-                return xZU5vRuPU9r;
+                return lastSelectedRecipeItem;
             }
         }
 
@@ -79,12 +79,12 @@ namespace RecipeEditor
         {
             set
             {
-                Wwo5v66wGRj = value;
+                lastSelectedRecipeItemCell = value;
                 RaisePropertyChanged("SelectedTagCopy");
             }
             get
             {
-                return Wwo5v66wGRj;
+                return lastSelectedRecipeItemCell;
             }
         }
 
@@ -96,12 +96,12 @@ namespace RecipeEditor
         {
             Keyboard.Focus(this);
 
-            // Reads the recipe path from sIZ5v9CKUHJ; a relative path is resolved against its
+            // Reads the recipe path from settings; a relative path is resolved against its
             // Folder so the file timestamp is read from the real location.
-            string currentPath = sIZ5v9CKUHJ.RecipePath;
+            string currentPath = settings.RecipePath;
 
-            if (sIZ5v9CKUHJ.IsRelativePath)
-                currentPath = Paths.GetPathAbsolutFromProjectPath(sIZ5v9CKUHJ.RecipePath, sIZ5v9CKUHJ.Folder);
+            if (settings.IsRelativePath)
+                currentPath = Paths.GetPathAbsolutFromProjectPath(settings.RecipePath, settings.Folder);
 
             // With no resolvable path the method returns before the smart-content text is copied,
             // so SmartContent keeps its previous value.
@@ -111,7 +111,7 @@ namespace RecipeEditor
             // ModifiedDate is updated only when the file exists; for a recipe not yet written to
             // disk it keeps its last value.
             if (Paths.Exists(currentPath))
-                sIZ5v9CKUHJ.SmartConfig.ModifiedDate = File.GetLastWriteTime(currentPath);
+                settings.SmartConfig.ModifiedDate = File.GetLastWriteTime(currentPath);
 
             MemoryStream ms = null;
 
@@ -129,7 +129,7 @@ namespace RecipeEditor
             textRange.Save(ms, DataFormats.Xaml);
 
             // Copy the content of the memory stream into a string.
-            sIZ5v9CKUHJ.SmartConfig.SmartContent = Encoding.Default.GetString(ms.ToArray());
+            settings.SmartConfig.SmartContent = Encoding.Default.GetString(ms.ToArray());
 
             ms.Close();
             ms.Dispose();
@@ -150,12 +150,12 @@ namespace RecipeEditor
                 UpdateData();
                 Document.Save();
 
-                if (nco5vvpvdHs != null)
-                    nco5vvpvdHs(this, new EventArgs());
+                if (savedHandler != null)
+                    savedHandler(this, new EventArgs());
 
                 // The undo history is cleared after a Save and a SaveAll, but it is kept after a
                 // SaveAs.
-                lyR5vL5MXRl.Clear();
+                history.Clear();
             }
             else if (cmd == "SaveAs")
             {
@@ -165,8 +165,8 @@ namespace RecipeEditor
                 UpdateData();
                 Document.SaveAs();
 
-                if (nco5vvpvdHs != null)
-                    nco5vvpvdHs(this, new EventArgs());
+                if (savedHandler != null)
+                    savedHandler(this, new EventArgs());
             }
             else if (cmd == "SaveAll")
             {
@@ -176,10 +176,10 @@ namespace RecipeEditor
                 UpdateData();
                 Document.Save();
                 
-                if (nco5vvpvdHs != null)
-                    nco5vvpvdHs(this, new EventArgs());
+                if (savedHandler != null)
+                    savedHandler(this, new EventArgs());
 
-                lyR5vL5MXRl.Clear();
+                history.Clear();
             }
             else if (cmd == "Undo")
             {
@@ -234,7 +234,7 @@ namespace RecipeEditor
                                  "Trigger Save" + separator + "Trigger Load");
                     // The trailing "\r\n" together with WriteLine leaves a blank line before the
                     // tag-name section.
-                    sw.WriteLine(sIZ5v9CKUHJ.RecipePath +
+                    sw.WriteLine(settings.RecipePath +
                                  separator +
                                  cbType.SelectedItem +
                                  separator +

@@ -30,15 +30,15 @@ namespace RecipeEditor
     {
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { PmW5vffDfll += value; }
-            remove { PmW5vffDfll -= value; }
+            add { PropertyChangedEventHandler += value; }
+            remove { PropertyChangedEventHandler -= value; }
         }
 
         private void RaisePropertyChanged(String info)
         {
-            if (PmW5vffDfll != null)
+            if (PropertyChangedEventHandler != null)
             {
-                PmW5vffDfll(this, new PropertyChangedEventArgs(info));
+                PropertyChangedEventHandler(this, new PropertyChangedEventArgs(info));
             }
         }
 
@@ -51,7 +51,7 @@ namespace RecipeEditor
         {
             // Snapshots a clone of the smart config together with the document index, so later
             // edits do not change the stored state.
-            RecipeSmartItemsMemento mementoSmartItems = new RecipeSmartItemsMemento(this.hWU5v2oPDum.IndexOf(Document), (Settings.SmartConfig.Clone() as SmartConfig));
+            RecipeSmartItemsMemento mementoSmartItems = new RecipeSmartItemsMemento(this.referencedElements.IndexOf(Document), (Settings.SmartConfig.Clone() as SmartConfig));
 
             PushRecipeMemento(mementoSmartItems); 
         }
@@ -62,7 +62,7 @@ namespace RecipeEditor
         private void SaveItemsRec()
         {
             // Clones the item collection for the same reason as the smart memento.
-            RecipeItemsMemento mementoRecipeItems = new RecipeItemsMemento(this.hWU5v2oPDum.IndexOf(Document), (Settings.RecipeViewItems.Clone() as PHIObservableCollectionWpf<RcpItem>));
+            RecipeItemsMemento mementoRecipeItems = new RecipeItemsMemento(this.referencedElements.IndexOf(Document), (Settings.RecipeViewItems.Clone() as PHIObservableCollectionWpf<RcpItem>));
             PushRecipeMemento(mementoRecipeItems); 
         }
 
@@ -140,7 +140,7 @@ namespace RecipeEditor
                 // Reads the plain file only when forced or when the file's last write time differs
                 // from the stored ModifiedDate; otherwise the cached content is reused, so a stale
                 // ModifiedDate keeps showing old content.
-                if (force || File.GetLastWriteTime(path) != sIZ5v9CKUHJ.SmartConfig.ModifiedDate)
+                if (force || File.GetLastWriteTime(path) != settings.SmartConfig.ModifiedDate)
                 {
                     sr = new StreamReader(path, Encoding.Default);
                     textRange.Text = sr.ReadToEnd();
@@ -153,7 +153,7 @@ namespace RecipeEditor
                     // The cached content is loaded as XAML, so it keeps formatting, while the file
                     // branch assigns raw text; both sides must agree on Encoding.Default for the
                     // bytes to round-trip.
-                    byte[] buffer = Encoding.Default.GetBytes(sIZ5v9CKUHJ.SmartConfig.SmartContent);
+                    byte[] buffer = Encoding.Default.GetBytes(settings.SmartConfig.SmartContent);
 
                     mem = new MemoryStream();
                     mem.Write(buffer, 0, buffer.Length);
@@ -168,9 +168,9 @@ namespace RecipeEditor
 
                 // Same condition as above, so line fixing runs only after a fresh plain-text read,
                 // never on the cached XAML.
-                if (force || File.GetLastWriteTime(path) != sIZ5v9CKUHJ.SmartConfig.ModifiedDate)
+                if (force || File.GetLastWriteTime(path) != settings.SmartConfig.ModifiedDate)
                 {
-                    sIZ5v9CKUHJ.FixItemsLine(this.rtbSmartEditor);
+                    settings.FixItemsLine(this.rtbSmartEditor);
                 }
             }
             catch (Exception ex)
@@ -246,7 +246,7 @@ namespace RecipeEditor
         {
             // Forces a reload from disk, then recolors anchors on the new content.
             this.UpdateSmarteditor(true);
-            this.sIZ5v9CKUHJ.ColorAnchors(false, this.rtbSmartEditor);
+            this.settings.ColorAnchors(false, this.rtbSmartEditor);
         }
 
         /// <summary>

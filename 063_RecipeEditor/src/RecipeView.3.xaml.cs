@@ -88,7 +88,7 @@ namespace RecipeEditor
                             // the tag handling below.
                             StringLine strLine = new StringLine(Data, txtSeparator[0]);
 
-                            sIZ5v9CKUHJ.RecipePath = strLine.GetElement(0).ToString();
+                            settings.RecipePath = strLine.GetElement(0).ToString();
                             cbType.SelectedItem = strLine.GetElement(1).ToString();
                             ((ContentControl)cBoxSaveMode.SelectedItem).Content =  strLine.GetElement(2).ToString();
                             tpTriggerSave.NameTag = strLine.GetElement(3).ToString();
@@ -112,7 +112,7 @@ namespace RecipeEditor
                         {
                             // This call runs only before the first tag is added in this import.
                             if (!ise)
-                                Q9M5Bseyf0o();
+                                SaveItemsRec();
 
                             // An item with an empty tag name is filled in before a new item is
                             // created. For example, the blank trailing row takes the first
@@ -140,7 +140,7 @@ namespace RecipeEditor
                                 DataGridCell _cellError = WPFHelpers.MockHelper.Mock.GetCell(dgTags, i, 0);
 
                                 if (_cellError != null)
-                                    TPF5ByP1ini(_cellError, i);
+                                    ValidateTagName(_cellError, i);
                             }
 
                             Data = imn.ReadLine();
@@ -186,13 +186,13 @@ namespace RecipeEditor
         {
             bool dup_Flag = true; ;
 
-            if (sIZ5v9CKUHJ.TypeIndex == 1)
+            if (settings.TypeIndex == 1)
             {
-                foreach (SmartItem smt in sIZ5v9CKUHJ.SmartConfig.SmartItems)
+                foreach (SmartItem smt in settings.SmartConfig.SmartItems)
                 { 
-                    List<SmartItem> itemSmart = sIZ5v9CKUHJ.SmartConfig.SmartItems.Where(p => p.Tag == smt.Tag).ToList();
+                    List<SmartItem> itemSmart = settings.SmartConfig.SmartItems.Where(p => p.Tag == smt.Tag).ToList();
 
-                    if (sIZ5v9CKUHJ.SmartConfig.SmartItems.Count(p => p.Tag == smt.Tag) > 1)
+                    if (settings.SmartConfig.SmartItems.Count(p => p.Tag == smt.Tag) > 1)
                     {
                         foreach (var p in itemSmart)
                         {
@@ -211,7 +211,7 @@ namespace RecipeEditor
             }
             else
             {
-                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(StringTable.Recipe_Error_SameName, sIZ5v9CKUHJ.Name));
+                Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(StringTable.Recipe_Error_SameName, settings.Name));
                 return false;
             }
         }
@@ -221,7 +221,7 @@ namespace RecipeEditor
         /// </summary>
         public int UndoCount
         {
-            get { return lyR5vL5MXRl.UndoCount; }
+            get { return history.UndoCount; }
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace RecipeEditor
         /// </summary>
         public int RedoCount
         {
-            get { return lyR5vL5MXRl.RedoCount; }
+            get { return history.RedoCount; }
         }
 
         /// <summary>
@@ -237,12 +237,12 @@ namespace RecipeEditor
         /// </summary>
         public void Undo()
         {
-            if (!lyR5vL5MXRl.CanUndo)
+            if (!history.CanUndo)
                 return;
 
             // The memento is peeked before Undo because Undo moves it off the undo stack. For a
             // compound memento with entries, its first entry is used instead.
-            IMemento<ArrayList> _peekMemento = lyR5vL5MXRl.PeekUndo();
+            IMemento<ArrayList> _peekMemento = history.PeekUndo();
 
             if (_peekMemento is RecipeCompoundMemento<ArrayList> cMemento1 && cMemento1.Size > 0)
             {
@@ -250,11 +250,11 @@ namespace RecipeEditor
             }
 
             // The history's dirty tracking is reset against the recipe object after the undo.
-            lyR5vL5MXRl.Undo();
-            lyR5vL5MXRl.ClearIsDirty(sIZ5v9CKUHJ);
+            history.Undo();
+            history.ClearIsDirty(settings);
 
             // This receives null when the peeked memento is not a RecipeMemento.
-            fL15BC2mhlt(_peekMemento as RecipeMemento);
+            PushStackEvent(_peekMemento as RecipeMemento);
         }
 
         /// <summary>
@@ -262,22 +262,22 @@ namespace RecipeEditor
         /// </summary>
         public void Redo()
         {
-            if (!lyR5vL5MXRl.CanRedo)
+            if (!history.CanRedo)
                 return;
 
             // The peek happens before Redo for the same reason as in Undo.
-            IMemento<ArrayList> _peekMemento = lyR5vL5MXRl.PeekRedo();
+            IMemento<ArrayList> _peekMemento = history.PeekRedo();
 
             if (_peekMemento is RecipeCompoundMemento<ArrayList> cMemento1 && cMemento1.Size > 0)
             {
                 _peekMemento = cMemento1.PeekAt(0);
             }
 
-            lyR5vL5MXRl.Redo();
+            history.Redo();
             // Unlike Undo, a redo always leaves the document dirty.
             Document.IsDirty = true;
 
-            fL15BC2mhlt(_peekMemento as RecipeMemento);
+            PushStackEvent(_peekMemento as RecipeMemento);
         }
     }
 }

@@ -13,18 +13,18 @@ namespace RecipeEditor
         /// <summary> Hooks the event handlers of the view's controls. </summary>
         private void HookControlEvents()
         {
-            ptbPath.ValorChangedEvent += nhb5vJay0eg;
-            cBoxSaveMode.SelectionChanged += kcB5vQ19Pet;
-            btRefresh.Click += pmj5B4RSsbM;
+            ptbPath.ValorChangedEvent += AddRemoveNewTag;
+            cBoxSaveMode.SelectionChanged += cBoxSaveMode_SelectionChanged;
+            btRefresh.Click += rv_SmartConfigUpdate;
 
             // RichTextBox has no ScrollChanged event of its own, so the routed event bubbling up
             // from its inner ScrollViewer is caught here.
-            rtbSmartEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(ECu5vax7TLP));
-            rtbSmartEditor.LostFocus += hkw5vtFfZqB;
-            rtbSmartEditor.PreviewKeyDown += ONK5vN2aD1C;
-            rtbSmartEditor.MouseDoubleClick += O9g5vwH0p9E;
+            rtbSmartEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(rtbSmartEditor_ScrollChanged));
+            rtbSmartEditor.LostFocus += rtbSmartEditor_SelectionChanged;
+            rtbSmartEditor.PreviewKeyDown += SmartEditor_KeyDown;
+            rtbSmartEditor.MouseDoubleClick += rtbSmartEditor_MouseDoubleClick;
 
-            cmRichTextBox.Opened += hd55vUHr2Uw;
+            cmRichTextBox.Opened += UpdateAnchors;
             // OfType skips separators and other non-MenuItem entries, so index 0 is the first
             // MenuItem, not necessarily the first item in the menu.
             var menuItems = cmRichTextBox.Items.OfType<MenuItem>().ToList();
@@ -33,9 +33,9 @@ namespace RecipeEditor
                 // Only the first menu item gets its own click handler. Every later item shares one
                 // handler, so reordering the menu changes which action runs.
                 if (i == 0)
-                    menuItems[i].Click += fIQ5BiHFQsb;
+                    menuItems[i].Click += rtbSmartEditor_MouseDoubleClick;
                 else
-                    menuItems[i].Click += n6g5Bxw4KNN;
+                    menuItems[i].Click += SmartEditor_MouseMenuItemClick;
             }
         }
         #endregion

@@ -29,24 +29,24 @@ namespace RecipeEditor
 				// Lock-free add: retry the CompareExchange until no other thread has replaced the
 				// handler list between the read and the swap, so concurrent subscriptions are
 				// never lost.
-				EventHandler eventHandler, eventHandler2 = nco5vvpvdHs;
+				EventHandler eventHandler, eventHandler2 = savedHandler;
 				do
 				{
 					eventHandler = eventHandler2;
 					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-					eventHandler2 = Interlocked.CompareExchange<EventHandler>(ref nco5vvpvdHs, value2, eventHandler);
+					eventHandler2 = Interlocked.CompareExchange<EventHandler>(ref savedHandler, value2, eventHandler);
 				}
 				while ((object)eventHandler2 != eventHandler);
 			}
 			remove
 			{
 				// Same retry loop as add, so a concurrent add or remove is not overwritten.
-				EventHandler eventHandler, eventHandler2 = nco5vvpvdHs;
+				EventHandler eventHandler, eventHandler2 = savedHandler;
 				do
 				{
 					eventHandler = eventHandler2;
 					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-					eventHandler2 = Interlocked.CompareExchange<EventHandler>(ref nco5vvpvdHs, value2, eventHandler);
+					eventHandler2 = Interlocked.CompareExchange<EventHandler>(ref savedHandler, value2, eventHandler);
 				}
 				while ((object)eventHandler2 != eventHandler);
 			}
@@ -69,11 +69,11 @@ namespace RecipeEditor
 		{
 			get
 			{
-				return j0Y5vrSD7W8;
+				return editorRefIC;
 			}
 			set
 			{
-				j0Y5vrSD7W8 = value;
+				editorRefIC = value;
 			}
 		}
 
@@ -82,14 +82,14 @@ namespace RecipeEditor
 			// Undo/redo replay depends on the active type: 0 reselects the grid row of a tag
 			// memento, 1 re-announces a smart item; other values and other memento types do
 			// nothing.
-			if (sIZ5v9CKUHJ.TypeIndex == 0)
+			if (settings.TypeIndex == 0)
 			{
 				if (a is RecipeEditingTagMemento)
 				{
 					dgTags.SelectedIndex = ((RecipeEditingTagMemento)a).ItemIndex;
 				}
 			}
-			else if (sIZ5v9CKUHJ.TypeIndex == 1)
+			else if (settings.TypeIndex == 1)
 			{
 				if (a is RecipeSmartItemMemento)
 				{
@@ -165,14 +165,14 @@ namespace RecipeEditor
 				// With a listener present and not in document properties, hand the reference
 				// straight over; otherwise open the smart configuration and store it for a
 				// deferred highlight.
-				if (NxR5vX6dHO6 != null && !isDocProps)
+				if (HighlightSmartItemToColor != null && !isDocProps)
 				{
-					NxR5vX6dHO6(recipeReference);
+					HighlightSmartItemToColor(recipeReference);
 					return;
 				}
-				if (hmG5vlI1YLE != null)
+				if (SelectSmartPropertiesEvent != null)
 				{
-					hmG5vlI1YLE(Settings.SmartConfig);
+					SelectSmartPropertiesEvent(Settings.SmartConfig);
 					isDocProps = false;
 				}
 				Events.LateHighlight = recipeReference;
@@ -209,9 +209,9 @@ namespace RecipeEditor
 
 		public static void OnHighlightSmartItem(EditorReference reference)
 		{
-			if (NxR5vX6dHO6 != null)
+			if (HighlightSmartItemToColor != null)
 			{
-				NxR5vX6dHO6(reference);
+				HighlightSmartItemToColor(reference);
 			}
 		}
 
@@ -219,69 +219,69 @@ namespace RecipeEditor
 		{
 			// Drop an existing registration first so the same handler method is never invoked
 			// twice.
-			if (NxR5vX6dHO6 != null)
+			if (HighlightSmartItemToColor != null)
 			{
 				UnregisterHighlightSmartItemEvent(handler);
 			}
-			NxR5vX6dHO6 += handler;
+			HighlightSmartItemToColor += handler;
 		}
 
 		public static void UnregisterHighlightSmartItemEvent(HighlightSmartItem handler)
 		{
-			if (NxR5vX6dHO6 == null)
+			if (HighlightSmartItemToColor == null)
 			{
 				return;
 			}
-			Delegate[] array = NxR5vX6dHO6.GetInvocationList();
+			Delegate[] array = HighlightSmartItemToColor.GetInvocationList();
 			for (int i = 0; i < array.Length; i++)
 			{
 				// Matches by method only, so handlers with the same method on different targets
 				// count as the same handler.
 				if (array[i].Method == handler.Method)
 				{
-					NxR5vX6dHO6 -= handler;
+					HighlightSmartItemToColor -= handler;
 				}
 			}
 		}
 
 		public static void OnSelectSmartItem(int index)
 		{
-			if (VCb5vBC9tJK != null)
+			if (SelectSmartItemEvent != null)
 			{
-				VCb5vBC9tJK(index);
+				SelectSmartItemEvent(index);
 			}
 		}
 
 		public static void RegisterSelectSmartItemEvent(SelectSmartItem handler)
 		{
-			if (VCb5vBC9tJK != null)
+			if (SelectSmartItemEvent != null)
 			{
 				UnregisterSelectSmartItemEvent(handler);
 			}
-			VCb5vBC9tJK += handler;
+			SelectSmartItemEvent += handler;
 		}
 
 		public static void UnregisterSelectSmartItemEvent(SelectSmartItem handler)
 		{
-			if (VCb5vBC9tJK == null)
+			if (SelectSmartItemEvent == null)
 			{
 				return;
 			}
-			Delegate[] array = VCb5vBC9tJK.GetInvocationList();
+			Delegate[] array = SelectSmartItemEvent.GetInvocationList();
 			for (int i = 0; i < array.Length; i++)
 			{
 				if (array[i].Method == handler.Method)
 				{
-					VCb5vBC9tJK -= handler;
+					SelectSmartItemEvent -= handler;
 				}
 			}
 		}
 
 		public void OnSelected()
 		{
-			if (Wdu5vTQdG88 != null)
+			if (selectedHandler != null)
 			{
-				Wdu5vTQdG88(getPropertyForDoc(), null);
+				selectedHandler(getPropertyForDoc(), null);
 			}
 		}
 	}

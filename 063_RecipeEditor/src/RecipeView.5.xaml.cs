@@ -26,17 +26,17 @@ public void OnSelected(BoolEventArgs e)
 {
     // The handler is called with a null MouseButtonEventArgs, so a subscriber must not read mouse
     // data from it.
-    if(Wdu5vTQdG88 != null)
-        Wdu5vTQdG88(getPropertyForDoc(), null);
+    if(selectedHandler != null)
+        selectedHandler(getPropertyForDoc(), null);
 }
 
 public IPropertyContainer getPropertyForDoc()
 {
     // Created on first request and reused afterwards, so every selection passes the same property
     // object.
-    if(hGb5vKjrFKP == null)
-        hGb5vKjrFKP = new RecipeDocProperty((RecipeDocument)Document);
-    return hGb5vKjrFKP;
+    if(_docProps == null)
+        _docProps = new RecipeDocProperty((RecipeDocument)Document);
+    return _docProps;
 }
 
 /// <summary>
@@ -51,9 +51,9 @@ public event MouseButtonEventHandler Selected {
 			// value read; if another thread swapped it in between, the loop rereads and combines
 			// again.
 			do {
-				h = Wdu5vTQdG88;
+				h = selectedHandler;
 				v = (MouseButtonEventHandler)Delegate.Combine(h, value);
-			} while (h != Interlocked.CompareExchange(ref Wdu5vTQdG88, v, h));
+			} while (h != Interlocked.CompareExchange(ref selectedHandler, v, h));
 		}
 		remove {
 			// Remove is retried the same way as add, so a concurrent add or remove is never lost
@@ -62,9 +62,9 @@ public event MouseButtonEventHandler Selected {
 			MouseButtonEventHandler	v;
 
 			do {
-				h = Wdu5vTQdG88;
+				h = selectedHandler;
 				v = (MouseButtonEventHandler)Delegate.Remove(h, value);
-			} while (h != Interlocked.CompareExchange(ref Wdu5vTQdG88, v, h));
+			} while (h != Interlocked.CompareExchange(ref selectedHandler, v, h));
 		}
 	}
 
@@ -76,14 +76,14 @@ private void AnchorBrushChanged(SmartItem item, Brush brush, AnchorItem anchor =
     {
         // Anchor lines are relative to their smart item, so the editor line is the sum of both. A
         // null brush clears the mark.
-        sIZ5v9CKUHJ.SetAnchorBackgroundColor(anchor.Line + item.Line, null, anchor.Token, rtbSmartEditor);
+        settings.SetAnchorBackgroundColor(anchor.Line + item.Line, null, anchor.Token, rtbSmartEditor);
         return;
     }
     if(String.IsNullOrEmpty(item.ValueAnchored))
         return;
     // A null brush means the mark is being cleared, which is passed on as "Remove"; any other
     // brush is passed on as "Changed".
-    sIZ5v9CKUHJ.ColorAnchors(true, rtbSmartEditor, item, (brush == null) ? "Remove" : "Changed");
+    settings.ColorAnchors(true, rtbSmartEditor, item, (brush == null) ? "Remove" : "Changed");
 }
 
 /// <summary>
@@ -146,25 +146,25 @@ protected virtual void ProcessPropertyChanged(object obj, PropertyChangedEventAr
             }
         }
         if((e2.SubPropertyName == "ValueAnchored" || e2.SubPropertyName == "TypeIndex" || e2.SubPropertyName == "Quant1" || e2.SubPropertyName == "UntilEnd1" || e2.SubPropertyName == "Quant2" || e2.SubPropertyName == "UntilEnd2" || e2.SubPropertyName == "Anchors" || e2.SubPropertyName == "SmartItems") && smartitem != null)
-            sIZ5v9CKUHJ.ColorAnchors(true, rtbSmartEditor, smartitem, e2.ChangedType);
+            settings.ColorAnchors(true, rtbSmartEditor, smartitem, e2.ChangedType);
         else
         if(e2.SubPropertyName == "Anchor" && smartitem != null && anchoritem != null)
         {
             if(e2.ChangedType == "Remove")
-                sIZ5v9CKUHJ.SetAnchorBackgroundColor(anchoritem.Line + smartitem.Line, null, anchoritem.Token, rtbSmartEditor);
+                settings.SetAnchorBackgroundColor(anchoritem.Line + smartitem.Line, null, anchoritem.Token, rtbSmartEditor);
             else
             {
                 // One uniqueness result colours all anchors of the item: lime when unique, yellow
                 // when not. Empty anchors keep their current mark.
-                Boolean okanchors = sIZ5v9CKUHJ.IsAnchorsUnique(smartitem, rtbSmartEditor, true);
+                Boolean okanchors = settings.IsAnchorsUnique(smartitem, rtbSmartEditor, true);
                 foreach(AnchorItem anchor in smartitem.Anchors)
                 {
                     if(anchor.IsEmpty())
                         continue;
                     if(okanchors)
-                        sIZ5v9CKUHJ.SetAnchorBackgroundColor(anchor.Line + smartitem.Line, Brushes.Lime, anchor.Token, rtbSmartEditor);
+                        settings.SetAnchorBackgroundColor(anchor.Line + smartitem.Line, Brushes.Lime, anchor.Token, rtbSmartEditor);
                     else
-                        sIZ5v9CKUHJ.SetAnchorBackgroundColor(anchor.Line + smartitem.Line, Brushes.Yellow, anchor.Token, rtbSmartEditor);
+                        settings.SetAnchorBackgroundColor(anchor.Line + smartitem.Line, Brushes.Yellow, anchor.Token, rtbSmartEditor);
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace RecipeEditor
 			
 		  // The flag is set after the first pass, so later calls do nothing and handlers,
 		  // collections and the document are released only once.
-		  if(!this.QMX5vhwdFJU) {
+		  if(!this.disposed) {
 		     if(disposing) {
 				dgTags.SizeChanged -= dgTags_SizeChanged;
 				dgTags.BeginningEdit -= dgTags_BeginningEdit;
@@ -82,20 +82,20 @@ namespace RecipeEditor
 				WPFHelpers.Utils.Events.UnregisterGViewBeginCompoundDoHandlerEvent(BeginUndo, Document.FullName, true);
 				WPFHelpers.Utils.Events.UnregisterGViewEndCompoundDoHandlerEvent(EndUndo, Document.FullName, true);
 				rtbSmartEditor.Loaded -=rtbLoad;
-				if (lyR5vL5MXRl != null) {
-					lyR5vL5MXRl.Clear();
-					lyR5vL5MXRl=null;
+				if (history != null) {
+					history.Clear();
+					history=null;
 				}
-				if (hWU5v2oPDum != null) {
-					hWU5v2oPDum.Clear();
-					hWU5v2oPDum=null;
+				if (referencedElements != null) {
+					referencedElements.Clear();
+					referencedElements=null;
 				}
 				// Brush-editor and collection handlers are removed from the smart items before the
 				// document is disposed, so no item keeps this view alive.
-				if (sIZ5v9CKUHJ != null) {
+				if (settings != null) {
 					IEnumerator<SmartItem>mEnum;
-					if (sIZ5v9CKUHJ.SmartConfig!=null) {
-				     mEnum = sIZ5v9CKUHJ.SmartConfig.SmartItems.GetEnumerator();
+					if (settings.SmartConfig!=null) {
+				     mEnum = settings.SmartConfig.SmartItems.GetEnumerator();
 						try{
 							while(mEnum.MoveNext()){
 								mEnum.Current.UnregisterBrushEditorEvent(AnchorBrushChanged);
@@ -105,18 +105,18 @@ namespace RecipeEditor
 								mEnum.Dispose();
 							}
 						}
-						sIZ5v9CKUHJ.SmartConfig.SmartItems.UnregisterOnCollectionChanged(SmartItemsChanged);
+						settings.SmartConfig.SmartItems.UnregisterOnCollectionChanged(SmartItemsChanged);
 					}
-					sIZ5v9CKUHJ.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-					sIZ5v9CKUHJ.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-					sIZ5v9CKUHJ.Dispose();
-					sIZ5v9CKUHJ=null;
+					settings.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+					settings.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+					settings.Dispose();
+					settings=null;
 				}
 				zc05vi3OjiR=null;
 				N755vx9jF11=null;
 			 }
 
-		     this.QMX5vhwdFJU=true;
+		     this.disposed=true;
 			}
 		}
 		#endregion		
@@ -128,7 +128,7 @@ namespace RecipeEditor
 		{
 			// The extension is swapped only when TypeIndex is 0; paths starting with "@" are tag
 			// references and keep their text.
-			if(sIZ5v9CKUHJ.TypeIndex != 0)
+			if(settings.TypeIndex != 0)
 				return;
 			string val = this.ptbPath.Text;
 			if(val.StartsWith(@"@"))

@@ -56,7 +56,7 @@ namespace RecipeEditor
             if (row < 0)
                 return;
 
-            DGo5BPAfYmO(row);
+            PushEditingTagMemento(row);
             Document.IsDirty = true;
         }
 
@@ -76,7 +76,7 @@ namespace RecipeEditor
             if (index < 0)
                 return;
 
-            xXe5B7po3Iq(index, true);
+            PushItemsRemoveMemento(index, true);
             RecipeItems.RemoveAt(index);
             Document.IsDirty = true;
             e.Handled = true;

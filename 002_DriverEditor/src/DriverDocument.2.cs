@@ -122,18 +122,18 @@ namespace DriverEditor
         {
             set
             {
-                if (lXjUkntRGST != value)
+                if (refreshTime != value)
                 {
                     SetChanging ("RefreshTime");
-                    // lXjUkntRGST is the backing field for the refresh time. No range check is
+                    // refreshTime is the backing field for the refresh time. No range check is
                     // applied here, so zero and negative values are stored as given.
-                    lXjUkntRGST = value;
+                    refreshTime = value;
                     SetChanged ("RefreshTime");
                 }
             }
             get
             {
-                return lXjUkntRGST;
+                return refreshTime;
             }
         }
 

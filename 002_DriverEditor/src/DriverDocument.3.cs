@@ -11,22 +11,22 @@ namespace DriverEditor
 
 		public void ClearExpression()
 		{
-			if (COoUnKCHB5p != null)
-				COoUnKCHB5p.Unload();
+			if (compiler != null)
+				compiler.Unload();
 		}
 
 		public bool IsEnabled {
 			get {
 				// With no enable expression the driver counts as enabled.
-				if (RBbUkFXp3uN == null)
+				if (enableLogic == null)
 					return true;
-				return ((Kernel.Logic.ILogicalUnit)RBbUkFXp3uN).Execute<bool>(null);
+				return ((Kernel.Logic.ILogicalUnit)enableLogic).Execute<bool>(null);
 			}
 		}
 
 		public void EnableChanged()
 		{
-			JUtUnRqvfbk = ((Kernel.Logic.ILogicalUnit)RBbUkFXp3uN).Execute<bool>(null);
+			enableDefault = ((Kernel.Logic.ILogicalUnit)enableLogic).Execute<bool>(null);
 		}
 
 		public override System.Collections.Generic.IList<object> getLogicalObjects()
@@ -76,8 +76,8 @@ namespace DriverEditor
 
 		public void Subscribe(Kernel.Engine.IEngine eng, bool activate, System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, Kernel.Tag.ITagEvent>> _valueEvent)
 		{
-			((Kernel.Logic.ILogicalUnit)RBbUkFXp3uN).Subscribe(eng, new object[] { this, null, false }, 2, activate);
-			foreach (System.Collections.Generic.KeyValuePair<int, Kernel.Logic.ILogicalExpr> logic in FfqUnxuwoJd) {
+			((Kernel.Logic.ILogicalUnit)enableLogic).Subscribe(eng, new object[] { this, null, false }, 2, activate);
+			foreach (System.Collections.Generic.KeyValuePair<int, Kernel.Logic.ILogicalExpr> logic in propsDocumentLogics) {
 				((Kernel.Logic.ILogicalUnit)logic.Value).Subscribe(eng, new object[] { this, null, true }, 2, activate);
 			}
 			// A trigger is subscribed only when its flag is set and its tag name is non-empty.
@@ -275,11 +275,11 @@ namespace DriverEditor
 					Status = newName;
 				}
 			}
-			foreach (System.Collections.Generic.KeyValuePair<int, Kernel.Logic.ILogicalExpr> logic in FfqUnxuwoJd) {
+			foreach (System.Collections.Generic.KeyValuePair<int, Kernel.Logic.ILogicalExpr> logic in propsDocumentLogics) {
 				count = messages.Count;
 				string value = GetPropsDocumentValue(logic.Key);
 				if (value != null && value.Contains('@')) {
-					Objects.Properties.DriverDocumentProperty property = u0hUnit41le[logic.Key];
+					Objects.Properties.DriverDocumentProperty property = propsDocument[logic.Key];
 					SearchTags(searchEntry, value.StartsWith(prefix.ToString()) ? value : prefix.ToString() + value, messages, GetEditorReference(property.Name), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
 					if (replace && messages.Count > count) {
 						Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - 1].m_Reference;

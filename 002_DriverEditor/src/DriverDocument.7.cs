@@ -183,8 +183,8 @@ namespace DriverEditor
             if (snmpWriteCommunity == null) snmpWriteCommunity = "public";
             if (bacnetDeviceId == null) bacnetDeviceId = "";
 
-            if (u0hUnit41le == null)
-                u0hUnit41le = new List<Objects.Properties.DriverDocumentProperty>();
+            if (propsDocument == null)
+                propsDocument = new List<Objects.Properties.DriverDocumentProperty>();
 
             if (propsDocumentLogics == null)
                 propsDocumentLogics = new Dictionary<int, ILogicalExpr>();
@@ -210,7 +210,7 @@ namespace DriverEditor
                 }
                 else if (driverType == DriverTypes.Opc)
                 {
-                    gUhUken4VTF();
+                    BuildTcpIpProperties();
                 }
                 else if (driverType == DriverTypes.Server)
                 {
@@ -249,11 +249,11 @@ namespace DriverEditor
         /// </summary>
         public override bool UpdateDocProperty(string key, string newValue)
         {
-            if (u0hUnit41le == null) return false;
+            if (propsDocument == null) return false;
             if (string.IsNullOrEmpty(key)) return false;
             if (newValue == null) return false;
 
-            var valueInDocument = u0hUnit41le.FirstOrDefault(item => item.Name == key);
+            var valueInDocument = propsDocument.FirstOrDefault(item => item.Name == key);
             if (valueInDocument == null) //not exist
                 return false;
 

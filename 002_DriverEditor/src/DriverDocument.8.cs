@@ -18,7 +18,7 @@ namespace DriverEditor
                 prIp.Name = "Ip";
                 prIp.Type = "string";
                 prIp.Value = ip;
-                u0hUnit41le.Add(prIp);
+                propsDocument.Add(prIp);
                 // Clearing the field marks the value as migrated; the property list is now the
                 // only copy.
                 ip = null;
@@ -33,26 +33,26 @@ namespace DriverEditor
                 // The port is stored as text, so 502 becomes the string "502" with Type "int"
                 // telling readers how to parse it.
                 prPort.Value = port.ToString();
-                u0hUnit41le.Add(prPort);
+                propsDocument.Add(prPort);
                 port = -1;
             }
-            if (wR3Unuf5JGT != null)
+            if (mqttDeviceId != null)
             {
                 DriverDocumentProperty prMqttId = new DriverDocumentProperty();
                 prMqttId.Name = "ClientId";
                 prMqttId.Type = "string";
-                prMqttId.Value = wR3Unuf5JGT;
-                u0hUnit41le.Add(prMqttId);
-                wR3Unuf5JGT = null;
+                prMqttId.Value = mqttDeviceId;
+                propsDocument.Add(prMqttId);
+                mqttDeviceId = null;
             }
-            if (oi5UnduCyug != null)
+            if (mqttUser != null)
             {
                 DriverDocumentProperty prUser = new DriverDocumentProperty();
                 prUser.Name = "User";
                 prUser.Type = "string";
-                prUser.Value = oi5UnduCyug;
-                u0hUnit41le.Add(prUser);
-                oi5UnduCyug = null;
+                prUser.Value = mqttUser;
+                propsDocument.Add(prUser);
+                mqttUser = null;
             }
             if (mqttPassword != null)
             {
@@ -60,7 +60,7 @@ namespace DriverEditor
                 prPassword.Name = "Password";
                 prPassword.Type = "string";
                 prPassword.Value = mqttPassword;
-                u0hUnit41le.Add(prPassword);
+                propsDocument.Add(prPassword);
                 mqttPassword = null;
             }
         }
@@ -75,14 +75,14 @@ namespace DriverEditor
             prType.Name = "Type";
             prType.Type = "string";
             prType.Value = "TCP/IP";
-            u0hUnit41le.Add(prType);
+            propsDocument.Add(prType);
             if (ip != null)
             {
                 DriverDocumentProperty prIp = new DriverDocumentProperty();
                 prIp.Name = "Ip";
                 prIp.Type = "string";
                 prIp.Value = ip;
-                u0hUnit41le.Add(prIp);
+                propsDocument.Add(prIp);
                 ip = null;
             }
             if (port != -1)
@@ -91,7 +91,7 @@ namespace DriverEditor
                 prPort.Name = "Port";
                 prPort.Type = "int";
                 prPort.Value = port.ToString();
-                u0hUnit41le.Add(prPort);
+                propsDocument.Add(prPort);
                 port = -1;
             }
         }
@@ -108,7 +108,7 @@ namespace DriverEditor
                 prIp.Name = "Ip";
                 prIp.Type = "string";
                 prIp.Value = ip;
-                u0hUnit41le.Add(prIp);
+                propsDocument.Add(prIp);
                 ip = null;
             }
             if (port != -1)
@@ -117,7 +117,7 @@ namespace DriverEditor
                 prPort.Name = "Port";
                 prPort.Type = "int";
                 prPort.Value = port.ToString();
-                u0hUnit41le.Add(prPort);
+                propsDocument.Add(prPort);
                 port = -1;
             }
             // The device id is kept as a string with no numeric check.
@@ -127,7 +127,7 @@ namespace DriverEditor
                 prDeviceId.Name = "DeviceId";
                 prDeviceId.Type = "string";
                 prDeviceId.Value = bacnetDeviceId;
-                u0hUnit41le.Add(prDeviceId);
+                propsDocument.Add(prDeviceId);
                 bacnetDeviceId = null;
             }
         }

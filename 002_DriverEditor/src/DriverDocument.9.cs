@@ -26,7 +26,7 @@ namespace DriverEditor
                 p.Name = "Ip";
                 p.Type = "string";
                 p.Value = ip;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 ip = null;
             }
 
@@ -37,7 +37,7 @@ namespace DriverEditor
                 p.Type = "int";
                 // Ints are stored as their text form, for example port 161 becomes "161".
                 p.Value = port.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 port = -1;
             }
 
@@ -47,7 +47,7 @@ namespace DriverEditor
                 p.Name = "PrivPassword";
                 p.Type = "string";
                 p.Value = privPassword;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 privPassword = null;
             }
 
@@ -57,11 +57,11 @@ namespace DriverEditor
                 p.Name = "AuthPassword";
                 p.Type = "string";
                 p.Value = authPassword;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 authPassword = null;
             }
 
-            // The properties are appended in this fixed order, so u0hUnit41le keeps that sequence
+            // The properties are appended in this fixed order, so propsDocument keeps that sequence
             // after earlier entries.
             if (snmpTrapPortReceiver != -1)
             {
@@ -69,7 +69,7 @@ namespace DriverEditor
                 p.Name = "PortTrapReceiver";
                 p.Type = "int";
                 p.Value = snmpTrapPortReceiver.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 snmpTrapPortReceiver = -1;
             }
 
@@ -79,7 +79,7 @@ namespace DriverEditor
                 p.Name = "PortTrapSender";
                 p.Type = "int";
                 p.Value = snmpTrapPortSender.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 snmpTrapPortSender = -1;
             }
 
@@ -89,7 +89,7 @@ namespace DriverEditor
                 p.Name = "ReadCommunity";
                 p.Type = "string";
                 p.Value = snmpReadCommunity;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 snmpReadCommunity = null;
             }
 
@@ -99,7 +99,7 @@ namespace DriverEditor
                 p.Name = "WriteCommunity";
                 p.Type = "string";
                 p.Value = snmpWriteCommunity;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 snmpWriteCommunity = null;
             }
         }
@@ -115,7 +115,7 @@ namespace DriverEditor
                 p.Name = "Ip";
                 p.Type = "string";
                 p.Value = ip;
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 ip = null;
             }
 
@@ -125,7 +125,7 @@ namespace DriverEditor
                 p.Name = "Timeout";
                 p.Type = "int";
                 p.Value = timeout.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 timeout = -1;
             }
 
@@ -143,7 +143,7 @@ namespace DriverEditor
                 p.Name = "Model";
                 p.Type = "int";
                 p.Value = modelIndex.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 modelIndex = -1;
             }
 
@@ -153,7 +153,7 @@ namespace DriverEditor
                 p.Name = "LegacyDriver";
                 p.Type = "int";
                 p.Value = abLegacyDriverIndex.ToString();
-                u0hUnit41le.Add(p);
+                propsDocument.Add(p);
                 abLegacyDriverIndex = -1;
             }
         }

@@ -51,14 +51,14 @@ namespace DriverEditor
         private void LoadOptions(XmlDocument xmlDocument)
         {
             #region Initialize dictionaries
-            HurUs9UEvss = new Dictionary<string, List<string>>();
+            virtualCollectionContents = new Dictionary<string, List<string>>();
 
             tagOptions = new Dictionary<string, Dictionary<string, List<string>>>();
 
             ComboBoxesItemsSource = new Dictionary<IDriverItem, Dictionary<string, List<string>>>();
             #endregion
 
-            LoadComboBoxItems(xmlDocument, ref HurUs9UEvss, ref tagOptions);
+            LoadComboBoxItems(xmlDocument, ref virtualCollectionContents, ref tagOptions);
         }
 
         //Just get the selected item from the selected combobox and from the correct row
@@ -118,15 +118,15 @@ namespace DriverEditor
             if (comboBoxesItemsSource == null)
                 return;
 
-            if (HurUs9UEvss == null)
+            if (virtualCollectionContents == null)
                 return;
 
             // Calling this a second time for the same item removes its entry. A new entry starts
-            // as a shallow copy of HurUs9UEvss, so its lists are shared with that dictionary.
+            // as a shallow copy of virtualCollectionContents, so its lists are shared with that dictionary.
             if (comboBoxesItemsSource.ContainsKey(driverItem))
                 comboBoxesItemsSource.Remove(driverItem);
             else
-                comboBoxesItemsSource.Add(driverItem, new Dictionary<string, List<string>>(HurUs9UEvss));
+                comboBoxesItemsSource.Add(driverItem, new Dictionary<string, List<string>>(virtualCollectionContents));
         }
 
         private void RefreshGrid2()

@@ -11,12 +11,6 @@ namespace DriverEditor
     /// </summary>
     public partial class DriverView
     {
-        /// <summary>The rows of the document's own (not worksheet) properties, by row number.</summary>
-        private ref Dictionary<int, StackPanel> KPFUsw6Ogeq => ref statusREpanels;
-
-        /// <summary>The items of each combo box column of an XML-described driver, by column.</summary>
-        private ref Dictionary<string, List<string>> HurUs9UEvss => ref virtualCollectionContents;
-
         /// <summary>The item last selected in the grid; undo and redo forget it.</summary>
         private ref IDriverItem SelectedElement => ref selectedItem;
 

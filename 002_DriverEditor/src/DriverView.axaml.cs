@@ -183,10 +183,10 @@ namespace DriverEditor
                             stackPanelsById = null;
                         }
 
-                        if (KPFUsw6Ogeq != null)
+                        if (statusREpanels != null)
                         {
-                            KPFUsw6Ogeq.Clear();
-                            KPFUsw6Ogeq = null;
+                            statusREpanels.Clear();
+                            statusREpanels = null;
                         }
 
                         tagsView = null;

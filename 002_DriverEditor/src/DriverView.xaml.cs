@@ -208,11 +208,11 @@ namespace DriverEditor
             }
             else
             {
-                if (KPFUsw6Ogeq == null)
+                if (statusREpanels == null)
                 {
-                    KPFUsw6Ogeq = new Dictionary<int, StackPanel>();
+                    statusREpanels = new Dictionary<int, StackPanel>();
                 }
-                oRows = KPFUsw6Ogeq;
+                oRows = statusREpanels;
             }
 
             StackPanel oSPUse = null;

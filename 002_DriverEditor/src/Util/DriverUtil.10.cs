@@ -225,7 +225,7 @@ namespace DriverEditor.Util
                 }
                 return docName;
             }
-            string text2 = vtSUscuLywQ.GetValueOrDefault(driverServerType);
+            string text2 = DriverEditorFolders.GetValueOrDefault(driverServerType);
             if (text2 == null)
             {
                 return null;
@@ -260,7 +260,7 @@ namespace DriverEditor.Util
             {
                 return null;
             }
-            string text = vtSUscuLywQ.GetValueOrDefault(driverServerType);
+            string text = DriverEditorFolders.GetValueOrDefault(driverServerType);
             if (text == null)
             {
                 return null;
@@ -296,7 +296,7 @@ namespace DriverEditor.Util
             {
                 return null;
             }
-            text = vtSUscuLywQ.GetValueOrDefault(driverServerType);
+            text = DriverEditorFolders.GetValueOrDefault(driverServerType);
             if (text == null)
             {
                 return null;

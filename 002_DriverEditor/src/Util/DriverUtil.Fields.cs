@@ -16,7 +16,7 @@ namespace DriverEditor.Util
         /// <summary>
         /// The documents folder of each editor of DriverEditors, by the same kind, with a closing separator.
         /// </summary>
-        private static Dictionary<ServerType, string> vtSUscuLywQ => DriverEditors.ToDictionary(editor => editor.Key, editor => editor.Value.Path + Path.DirectorySeparatorChar);
+        private static Dictionary<ServerType, string> DriverEditorFolders => DriverEditors.ToDictionary(editor => editor.Key, editor => editor.Value.Path + Path.DirectorySeparatorChar);
 
         /// <summary>
         /// A file found below a driver's folder, as the tags' group names it: the path from the driver's folder

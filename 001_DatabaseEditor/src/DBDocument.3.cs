@@ -28,14 +28,14 @@ namespace DatabaseEditor
             document.TimeOut = timeOut;
             document.ColumnPrefix = columnPrefix;
             document.ColumnSuffix = columnSuffix;
-            document.VarName = aUqUXItsu9k;
+            document.VarName = _varName;
             document.VarIncrement = varIncrement;
-            document.SupportMS = K2sUXiemX8V;
+            document.SupportMS = _supportMS;
             document.DBFilePath = dbFilePath;
             document.IsRelativePath = relativePath;
             document.SelectedSource = selectedSource;
             document.SelectedProvider = selectedProvider;
-            document.CopyQueries(eONUX9PaOoy);
+            document.CopyQueries(_queries);
             // When the copy counts as a change, the target is saved with IsUpdateingDeviceInfo set
             // for the duration of Save, then cleared.
             if (isChanged)
@@ -50,7 +50,7 @@ namespace DatabaseEditor
         /// </summary>
         public override void Subscribe(IEngine eng, bool activate)
         {
-            foreach (var q in eONUX9PaOoy.Values)
+            foreach (var q in _queries.Values)
             {
                 q.Subscribe(eng, activate);
             }
@@ -82,9 +82,9 @@ namespace DatabaseEditor
             EnableValue = "TRUE";
             columnPrefix = "";
             columnSuffix = "";
-            aUqUXItsu9k = "?";
+            _varName = "?";
             dbFilePath = "";
-            eONUX9PaOoy = new Dictionary<string, DBQuery>();
+            _queries = new Dictionary<string, DBQuery>();
             selectedSource = DBSource.Unspecified;
             selectedProvider = DBProvider.OleDB;
             isBusy = true;
@@ -121,9 +121,9 @@ namespace DatabaseEditor
                 isConnectionDirty = true;
                 // Only the first query is asked to refresh its query list; an empty dictionary
                 // skips this step.
-                if (eONUX9PaOoy.Count > 0)
+                if (_queries.Count > 0)
                 {
-                    var q = eONUX9PaOoy.ElementAt(0);
+                    var q = _queries.ElementAt(0);
                     if (q.Value != null)
                         q.Value.UpdateQueriesList();
                 }
@@ -189,13 +189,13 @@ namespace DatabaseEditor
         }
         public string VarName
         {
-            get { return aUqUXItsu9k; }
+            get { return _varName; }
             set
             {
-                if (aUqUXItsu9k != value)
+                if (_varName != value)
                 {
                     SetChanging("VarName");
-                    aUqUXItsu9k = value;
+                    _varName = value;
                     SetChanged("VarName");
                 }
             }
@@ -245,13 +245,13 @@ namespace DatabaseEditor
         }
         public bool SupportMS
         {
-            get { return K2sUXiemX8V; }
+            get { return _supportMS; }
             set
             {
-                if (K2sUXiemX8V != value)
+                if (_supportMS != value)
                 {
                     SetChanging("SupportMS");
-                    K2sUXiemX8V = value;
+                    _supportMS = value;
                     SetChanged("SupportMS");
                 }
             }

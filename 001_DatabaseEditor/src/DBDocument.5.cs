@@ -286,7 +286,7 @@ namespace DatabaseEditor
         {
             get
             {
-                return eONUX9PaOoy;
+                return _queries;
             }
         }
 
@@ -296,7 +296,7 @@ namespace DatabaseEditor
             {
                 // Builds a new array snapshot on every call. Callers can not modify the dictionary
                 // through it.
-                return eONUX9PaOoy.Values.ToArray();
+                return _queries.Values.ToArray();
             }
         }
 
@@ -310,18 +310,18 @@ namespace DatabaseEditor
             if (queries == null)
                 return;
 
-            if (eONUX9PaOoy == null)
-                eONUX9PaOoy = new Dictionary<string, DBQuery>();
+            if (_queries == null)
+                _queries = new Dictionary<string, DBQuery>();
             else
             {
-                eONUX9PaOoy.Clear();
+                _queries.Clear();
             }
 
             foreach (var kv in queries)
             {
                 string name = kv.Key;
                 DBQuery q = kv.Value.Clone();
-                eONUX9PaOoy.Add(name, q);
+                _queries.Add(name, q);
             }
         }
 
@@ -330,9 +330,9 @@ namespace DatabaseEditor
         {
             // A duplicate name is ignored, so the existing query stays in place. QueriesForCombo
             // is still notified either way.
-            if (!eONUX9PaOoy.ContainsKey(q.Name))
+            if (!_queries.ContainsKey(q.Name))
             {
-                eONUX9PaOoy.Add(q.Name, q);
+                _queries.Add(q.Name, q);
 
                 q.RegisterOnPropertyChanged(OnQueryPropertyChanged);
 
@@ -347,11 +347,11 @@ namespace DatabaseEditor
             // The entry under the old name is not removed, so after a rename the query is stored
             // under both names. Add throws if the new name already exists. Registration repeats on
             // every rename.
-            if (eONUX9PaOoy.ContainsKey(q.Name))
+            if (_queries.ContainsKey(q.Name))
             {
                 q.Name = nome;
 
-                eONUX9PaOoy.Add(nome, q);
+                _queries.Add(nome, q);
 
                 q.RegisterOnPropertyChanged(OnQueryPropertyChanged);
 
@@ -377,9 +377,9 @@ namespace DatabaseEditor
             if (q == null)
                 return;
 
-            if (eONUX9PaOoy.ContainsKey(q.Name))
+            if (_queries.ContainsKey(q.Name))
             {
-                eONUX9PaOoy.Remove(q.Name);
+                _queries.Remove(q.Name);
                 this.SetChanged("Queries");
                 this.SetChanged("QueriesForCombo");
             }
@@ -420,9 +420,9 @@ namespace DatabaseEditor
         [OnDeserialized]
         private void RestoreQueriesOnDeserialized(StreamingContext context)
         {
-            if (eONUX9PaOoy != null)
+            if (_queries != null)
             {
-                foreach (DBQuery q in eONUX9PaOoy.Values)
+                foreach (DBQuery q in _queries.Values)
                 {
                     q.SetDoc(this);
                 }

@@ -64,7 +64,7 @@ namespace DatabaseEditor
 
             // Monitor.TryEnter never blocks. If another thread holds the lock on this document,
             // that query is skipped for this pass and its FirstUpdate stays unchanged.
-            foreach (DBQuery q in eONUX9PaOoy.Values)
+            foreach (DBQuery q in _queries.Values)
             {
                 if (!Monitor.TryEnter(this))
                     continue;

@@ -8,12 +8,9 @@ namespace DatabaseEditor
     /// </summary>
     public partial class DBDocument
     {
-        private ref string aUqUXItsu9k => ref _varName;
         private ref string _VarName => ref _varName;
         private ref string varName => ref _varName;
-        private ref bool K2sUXiemX8V => ref _supportMS;
         private ref bool _SupportMS => ref _supportMS;
-        private ref Dictionary<string, DBQuery> eONUX9PaOoy => ref _queries;
         private ref Dictionary<string, DBQuery> queries => ref _queries;
         private ref Dictionary<string, DBQuery> _Queries => ref _queries;
     }

@@ -130,11 +130,11 @@ namespace DatabaseEditor
 
         private void ConnectionItemMemento()
         {
-            // Each memento keeps the index of its target in iLoUBsynQHr rather than the object
+            // Each memento keeps the index of its target in UndoableControls rather than the object
             // itself; if the target is absent, IndexOf gives -1, and the list order must not
             // change between recording and undo.
             ConnectionItemState.ConnectionItemMementoData oMemento = (new ConnectionItemState.ConnectionItemMementoData(
-                iLoUBsynQHr.IndexOf(cbConnectionItem),
+                UndoableControls.IndexOf(cbConnectionItem),
                 dbDocument.ConnectionItem));
                 
             PushMemento(oMemento);
@@ -143,7 +143,7 @@ namespace DatabaseEditor
         private void ConnectionStringMemento()
         {
             ConnectionStringMementoData oMemento = (new ConnectionStringMementoData(
-                iLoUBsynQHr.IndexOf(m_oTextBoxConnString),
+                UndoableControls.IndexOf(m_oTextBoxConnString),
                 dbDocument.ConnectionString));
                                         
             PushMemento(oMemento);
@@ -153,7 +153,7 @@ namespace DatabaseEditor
         {
             // Numeric values are stored as text, matching the text box they are restored into.
             TimeOutMementoData oMemento = (new TimeOutMementoData(
-                iLoUBsynQHr.IndexOf(m_oTextBoxTimeout),
+                UndoableControls.IndexOf(m_oTextBoxTimeout),
                 dbDocument.TimeOut.ToString()));
                                         
             PushMemento(oMemento);
@@ -164,7 +164,7 @@ namespace DatabaseEditor
             // Prefix, suffix, variable name, increment, SupportMS, path and status all belong to
             // Settings, so they share one index and differ only in the memento type.
             ColumnPrefixMementoData oMemento = (new ColumnPrefixMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.ColumnPrefix));
                 
             PushMemento(oMemento);
@@ -173,7 +173,7 @@ namespace DatabaseEditor
         private void ColumnSuffixMemento()
         {
             ColumnSuffixMementoData oMemento = (new ColumnSuffixMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.ColumnSuffix));
                 
             PushMemento(oMemento);
@@ -182,7 +182,7 @@ namespace DatabaseEditor
         private void VarNameMemento()
         {
             VarNameMementoData oMemento = (new VarNameMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.VarName));
                 
             PushMemento(oMemento);
@@ -191,7 +191,7 @@ namespace DatabaseEditor
         private void VarIncrementMemento()
         {
             VarIncrementMementoData oMemento = (new VarIncrementMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.VarIncrement));
                 
             PushMemento(oMemento);
@@ -200,7 +200,7 @@ namespace DatabaseEditor
         private void SupportMSMemento()
         {
             SupportMSMementoData oMemento = (new SupportMSMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.SupportMS));
                 
             PushMemento(oMemento);
@@ -209,7 +209,7 @@ namespace DatabaseEditor
         public void IsRelativePathMemento()
         {
             RelativePathMementoData oMemento = (new RelativePathMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.IsRelativePath,
                 Settings.DBFilePath));
                 
@@ -219,7 +219,7 @@ namespace DatabaseEditor
         public void DBFilePathMemento()
         {
             DBFilePathMementoData oMemento = (new DBFilePathMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.DBFilePath));
                 
             PushMemento(oMemento);
@@ -228,7 +228,7 @@ namespace DatabaseEditor
         public void StatusMemento()
         {
             StatusMementoData oMemento = (new StatusMementoData(
-                iLoUBsynQHr.IndexOf(Settings),
+                UndoableControls.IndexOf(Settings),
                 Settings.Status,
                 Settings.StatusRead,
                 Settings.StatusWrite));
@@ -242,7 +242,7 @@ namespace DatabaseEditor
         private void NameQueryMemento()
         {
             NameQueryMementoData oMemento = (new NameQueryMementoData(
-                iLoUBsynQHr.IndexOf(cbNameQuery),
+                UndoableControls.IndexOf(cbNameQuery),
                 currentQuery));
                 
             PushMemento(oMemento);
@@ -251,7 +251,7 @@ namespace DatabaseEditor
         private void EnableMemento()
         {
             EnableMementoData oMemento = (new EnableMementoData(
-                iLoUBsynQHr.IndexOf(BControl),
+                UndoableControls.IndexOf(BControl),
                 dbDocument.Enable));
                 
             PushMemento(oMemento);
@@ -260,7 +260,7 @@ namespace DatabaseEditor
         private void ActionMemento()
         {
             ActionMementoData oMemento = (new ActionMementoData(
-                iLoUBsynQHr.IndexOf(m_oComboboxActions),
+                UndoableControls.IndexOf(m_oComboboxActions),
                 (int) (dbDocument.Action)));
                 
             PushMemento(oMemento);
@@ -269,7 +269,7 @@ namespace DatabaseEditor
         private void RetryIntervalMemento()
         {
             RetryIntervalMementoData oMemento = (new RetryIntervalMementoData(
-                iLoUBsynQHr.IndexOf(m_oTextBoxRetryInterval),
+                UndoableControls.IndexOf(m_oTextBoxRetryInterval),
                 dbDocument.RetryInterval.ToString()));
                                         
             PushMemento(oMemento);
@@ -298,7 +298,7 @@ namespace DatabaseEditor
         public void PushQueryTypeMemento(DBQuery oDBQuery)
         {
             QueryTypeMementoData oMemento = (new QueryTypeMementoData(
-                iLoUBsynQHr.IndexOf(oDBQuery),
+                UndoableControls.IndexOf(oDBQuery),
                 oDBQuery.QueryType,
                 oDBQuery.ConfigColumn1,
                 oDBQuery.ConfigColumn2,
@@ -315,7 +315,7 @@ namespace DatabaseEditor
         public void PushEnableQueryMemento(DBQuery oDBQuery)
         {
             EnableQueryMementoData oMemento = (new EnableQueryMementoData(
-                iLoUBsynQHr.IndexOf(oDBQuery),
+                UndoableControls.IndexOf(oDBQuery),
                 oDBQuery.EnableQuery));
 
             PushMemento(oMemento);

@@ -55,7 +55,7 @@ namespace DatabaseEditor
                     }
                 }
                 dbDocument.AddQuery(q);
-                int idx = iLoUBsynQHr.Add(q);
+                int idx = UndoableControls.Add(q);
                 // The undo step for an add is a removal of the same query at the index it was
                 // registered under.
                 PushMemento(new RemoveQueryArgs(idx, q));
@@ -115,7 +115,7 @@ namespace DatabaseEditor
                     }
                 }
 
-                int idx = iLoUBsynQHr.Add(selQ);
+                int idx = UndoableControls.Add(selQ);
                 // The memento, the document change, the combo refresh and the tag renaming form
                 // one compound step, so a single undo reverts them all.
                 undoHistory.BeginCompoundDo();
@@ -140,7 +140,7 @@ namespace DatabaseEditor
                 return;
             if (Mock.notification.Show(Window.GetWindow(this), StringTable.DBView_DeleteQuery_Confirm_Text, StringTable.StudioTreeView_Delete_Confirm_Caption, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
-                int idx = iLoUBsynQHr.Add(currentQuery);
+                int idx = UndoableControls.Add(currentQuery);
                 undoHistory.BeginCompoundDo();
                 PushMemento(new AddQueryArgs(idx, currentQuery));
                 string name = currentQuery.Name;

@@ -102,10 +102,10 @@ namespace DatabaseEditor
         {
             TagsGrid grid = (TagsGrid)sender;
             TGChangedRoutedEventArgs args = (TGChangedRoutedEventArgs)e;
-            // The undo steps store list positions in iLoUBsynQHr, not the lists themselves, so
+            // The undo steps store list positions in UndoableControls, not the lists themselves, so
             // replay depends on both lists keeping their places.
-            int listIndex = iLoUBsynQHr.IndexOf(TGrid.oTagsList);
-            int updatedIndex = iLoUBsynQHr.IndexOf(TGrid.UpdatedItems);
+            int listIndex = UndoableControls.IndexOf(TGrid.oTagsList);
+            int updatedIndex = UndoableControls.IndexOf(TGrid.UpdatedItems);
             // While a cell is being edited no undo step is pushed, but the document is still
             // marked dirty below.
             if (!grid.IsEditingCell)

@@ -178,10 +178,10 @@ namespace DatabaseEditor
                     undoHistory.Clear();
                     undoHistory = null;
                 }
-                if (iLoUBsynQHr != null)
+                if (UndoableControls != null)
                 {
-                    iLoUBsynQHr.Clear();
-                    iLoUBsynQHr = null;
+                    UndoableControls.Clear();
+                    UndoableControls = null;
                 }
                 // Grid and document callbacks are unregistered before disposal so no event reaches
                 // a disposed view.

@@ -21,43 +21,43 @@ namespace DatabaseEditor {
         /// table selection as a single step.
         /// </summary>
         public void PushDatabaseTableMemento( DBQuery oDBQuery ) {
-            var oMemento = new TableMemento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.Table, oDBQuery.ConfigColumn1, oDBQuery.ConfigColumn2, oDBQuery.ConfigColumn3, oDBQuery.ConfigColumn4);
+            var oMemento = new TableMemento(UndoableControls.IndexOf(oDBQuery), oDBQuery.Table, oDBQuery.ConfigColumn1, oDBQuery.ConfigColumn2, oDBQuery.ConfigColumn3, oDBQuery.ConfigColumn4);
             PushMemento(oMemento);
         }
         public void PushConfigColumn1Memento( DBQuery oDBQuery ) {
-            var oMemento = new Column1Memento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.ConfigColumn1);
+            var oMemento = new Column1Memento(UndoableControls.IndexOf(oDBQuery), oDBQuery.ConfigColumn1);
             PushMemento(oMemento);
         }
         public void PushConfigColumn2Memento( DBQuery oDBQuery ) {
-            var oMemento = new Column2Memento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.ConfigColumn2);
+            var oMemento = new Column2Memento(UndoableControls.IndexOf(oDBQuery), oDBQuery.ConfigColumn2);
             PushMemento(oMemento);
         }
         public void PushConfigColumn3Memento( DBQuery oDBQuery ) {
-            var oMemento = new Column3Memento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.ConfigColumn3);
+            var oMemento = new Column3Memento(UndoableControls.IndexOf(oDBQuery), oDBQuery.ConfigColumn3);
             PushMemento(oMemento);
         }
         public void PushConfigColumn4Memento( DBQuery oDBQuery ) {
-            var oMemento = new Column4Memento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.ConfigColumn4);
+            var oMemento = new Column4Memento(UndoableControls.IndexOf(oDBQuery), oDBQuery.ConfigColumn4);
             PushMemento(oMemento);
         }
         /// <summary>
-        /// Each Push*Memento records the query's position in iLoUBsynQHr and the current value of
+        /// Each Push*Memento records the query's position in UndoableControls and the current value of
         /// one field; it should be called before that field is changed.
         /// </summary>
         public void PushSQLQueryMemento( DBQuery oDBQuery ) {
-            var oMemento = new SqlQueryMemento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.SQLQuery);
+            var oMemento = new SqlQueryMemento(UndoableControls.IndexOf(oDBQuery), oDBQuery.SQLQuery);
             PushMemento(oMemento);
         }
         public void PushSQLUpdateMemento( DBQuery oDBQuery ) {
-            var oMemento = new SqlUpdateMemento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.SQLUpdate);
+            var oMemento = new SqlUpdateMemento(UndoableControls.IndexOf(oDBQuery), oDBQuery.SQLUpdate);
             PushMemento(oMemento);
         }
         public void PushSimultaneousUpdatesMemento( DBQuery oDBQuery ) {
-            var oMemento = new SimultaneousUpdatesMemento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.SimultaneousUpdates);
+            var oMemento = new SimultaneousUpdatesMemento(UndoableControls.IndexOf(oDBQuery), oDBQuery.SimultaneousUpdates);
             PushMemento(oMemento);
         }
         public void PushPoolingRateMemento( DBQuery oDBQuery ) {
-            var oMemento = new PoolingRateMemento(iLoUBsynQHr.IndexOf(oDBQuery), oDBQuery.PoolingRate);
+            var oMemento = new PoolingRateMemento(UndoableControls.IndexOf(oDBQuery), oDBQuery.PoolingRate);
             PushMemento(oMemento);
         }
         /// <summary>
@@ -158,7 +158,7 @@ namespace DatabaseEditor {
                 currentQuery = value;
 
                 if(currentQuery != null) {
-                    iLoUBsynQHr.Add( currentQuery );
+                    UndoableControls.Add( currentQuery );
                     currentQuery.SetView( dbDocument, this );
                 }
 

@@ -8,7 +8,7 @@ namespace DatabaseEditor
 {
     /// <summary>
     /// Undo step of one setting of the database document shown in the view (DBView's Push*Memento and
-    /// *Memento methods): Index is the place in the view's undoable list (iLoUBsynQHr) of the control
+    /// *Memento methods): Index is the place in the view's undoable list (UndoableControls) of the control
     /// or object that shows the setting, the values are the setting before the change. Restore writes
     /// them into the document of that list and returns the step that writes back the values it
     /// replaced.

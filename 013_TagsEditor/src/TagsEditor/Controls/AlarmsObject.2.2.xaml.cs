@@ -25,7 +25,7 @@ namespace TagsEditor.Controls
         /// When the backing list is null, each read returns a fresh empty collection, so anything
         /// added to that result is lost.
         /// </summary>
-        public ObservableCollection<TagAlarmItem> Items => BsPIE5lVLOW == null ? new ObservableCollection<TagAlarmItem>() : BsPIE5lVLOW;
+        public ObservableCollection<TagAlarmItem> Items => items == null ? new ObservableCollection<TagAlarmItem>() : items;
         /// <summary>
         /// Builds one grid row from a tag. It reads the backing list directly, so that list must
         /// exist before this is called.
@@ -41,7 +41,7 @@ namespace TagsEditor.Controls
             tagAlarmItem.WrapperIndex = wrapperIndex;
             // The row index is the backing list's count at this moment, so it matches the row's
             // position only if the row is appended before the next one is built.
-            tagAlarmItem.RowIndex = BsPIE5lVLOW.Count;
+            tagAlarmItem.RowIndex = items.Count;
             // History entries are matched by the short name, so two tags with the same last
             // segment share the first matching entry.
             var containAlarm = alarmItems.FirstOrDefault(l => l.Tag == name);
@@ -130,15 +130,15 @@ namespace TagsEditor.Controls
         /// </summary>
         public void RegisterItemsPropertyChanged(PropertyChangedEventHandler handler)
         {
-            if(BsPIE5lVLOW != null)
-                foreach (var item in BsPIE5lVLOW)
+            if(items != null)
+                foreach (var item in items)
                     item.RegisterOnPropertyChanged(handler);
         }
 
         public void RegisterItemsPropertyChanging(PropertyChangingEventHandler handler)
         {
-            if (BsPIE5lVLOW != null)
-                foreach (var item in BsPIE5lVLOW)
+            if (items != null)
+                foreach (var item in items)
                     item.RegisterOnPropertyChanging(handler);
         }
         #region INotifyPropertyChanged

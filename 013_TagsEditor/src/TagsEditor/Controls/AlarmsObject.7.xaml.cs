@@ -23,7 +23,7 @@ namespace TagsEditor.Controls
                 return FirstValue == other.FirstValue
                     && SecondValue == other.SecondValue
                     && ThirdValue == other.ThirdValue
-                    && FUsH8pummio == other.FUsH8pummio;
+                    && FourthValue == other.FourthValue;
             }
 
             /// <summary>

@@ -19,39 +19,11 @@ namespace TagsEditor.Controls
         private bool isContentLoaded;
 
         /// <summary>
-        /// The rows FillView builds (AlarmsObject.9.xaml.cs).
-        /// </summary>
-        private ObservableCollection<TagAlarmItem> BsPIE5lVLOW
-        {
-            get { return items; }
-        }
-
-        /// <summary>
-        /// The tag name kept for the selection of the detail view.
-        /// </summary>
-        private string OsaIajupKna
-        {
-            get { return selectedTagName; }
-            set { selectedTagName = value; }
-        }
-
-        /// <summary>
         /// The attribute T of the property of the type, as the tag viewer reads it.
         /// </summary>
         private static T GetCustomAttribute<T>(Type type, PropertyInfo property, bool inherit) where T : Attribute
         {
             return property.GetCustomAttribute<T>(inherit);
-        }
-
-        private partial struct AlarmKey
-        {
-            /// <summary>
-            /// The fourth bound, the last column.
-            /// </summary>
-            private int FUsH8pummio
-            {
-                get { return FourthValue; }
-            }
         }
 
         /// <summary>

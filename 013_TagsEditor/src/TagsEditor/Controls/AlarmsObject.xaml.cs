@@ -31,7 +31,7 @@ namespace TagsEditor.Controls {
 
             // Fallback: try by stored tag name
             if ((alarm == null || !collectionView.Cast<object>().Contains(alarm)) && IsDetailViewSelected)
-                alarm = FindAlarmItemByTagName(OsaIajupKna);
+                alarm = FindAlarmItemByTagName(selectedTagName);
 
             // If the view is empty, alarm stays null. The selection is then cleared and the grid
             // is left with nothing selected.
@@ -57,7 +57,7 @@ namespace TagsEditor.Controls {
             // selection keeps the last name, so RefreshSelection can find that row again later.
             if (IsDetailViewSelected)
                 if (a != null)
-                    OsaIajupKna = a.TagName;
+                    selectedTagName = a.TagName;
         }
 
 

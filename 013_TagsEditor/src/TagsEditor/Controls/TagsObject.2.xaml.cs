@@ -43,7 +43,7 @@ namespace TagsEditor.Controls
 
                 if (selectedItem != null)
                 {
-                    puXIZX3y3JR?.Invoke(selectedItem.Data, CompareSelectedItemsWithOne());
+                    dataGridSelectionChangedDelegate?.Invoke(selectedItem.Data, CompareSelectedItemsWithOne());
                 }
                 return;
             }
@@ -69,7 +69,7 @@ namespace TagsEditor.Controls
 
                     if (selectedItem != null)
                     {
-                        puXIZX3y3JR?.Invoke(selectedItem.Data, CompareSelectedItemsWithOne());
+                        dataGridSelectionChangedDelegate?.Invoke(selectedItem.Data, CompareSelectedItemsWithOne());
                     }
                     return;
                 }
@@ -77,7 +77,7 @@ namespace TagsEditor.Controls
 
             // An empty selection reports null with the flag true.
             if (dgTags.SelectedCells.Count == 0)
-                puXIZX3y3JR?.Invoke(null, true);
+                dataGridSelectionChangedDelegate?.Invoke(null, true);
         }
 
         public bool CompareSelectedItemsWithOne(bool equal = true, bool more = false, bool less = false)

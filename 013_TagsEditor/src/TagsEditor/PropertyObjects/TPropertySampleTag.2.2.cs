@@ -20,7 +20,7 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public void RegisterItemsChanging(PropertyChangingEventHandler handler)
         {
-            foreach (TProperty property in lSpIAZpMoyt)
+            foreach (TProperty property in Properties)
                 property.RegisterOnPropertyChanging(handler);
         }
 
@@ -31,15 +31,15 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public TPropertySampleTag(List<dynamic> selectedTags)
         {
-            this.F4FIASU4Ie2 = new Dictionary<string, ICommonTagProperty>();
-            this.undoHistory = new UndoRedoHistory<Dictionary<string, ICommonTagProperty>>(F4FIASU4Ie2);
+            this.commonTagProperties = new Dictionary<string, ICommonTagProperty>();
+            this.undoHistory = new UndoRedoHistory<Dictionary<string, ICommonTagProperty>>(commonTagProperties);
 
             foreach (AbstractTypeString at in selectedTags)
             {
                 if (at is ITagNumeric)
-                    this.lSpIAZpMoyt.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)at, false));
+                    this.Properties.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)at, false));
                 else if (at is ITagBool)
-                    this.lSpIAZpMoyt.Add(new TPropertyBool(at.AtomicName, (ITagBool)at, false));
+                    this.Properties.Add(new TPropertyBool(at.AtomicName, (ITagBool)at, false));
                 else if (at is AbstractVector)
                 {
                     // A vector is expanded only when its sample element is an ITag; any other
@@ -52,11 +52,11 @@ namespace TagsEditor.PropertyObjects
                             AbstractTypeString atcc = ((AbstractVector)at).Current;
 
                             if (atcc is ITagNumeric)
-                                this.lSpIAZpMoyt.Add(new TPropertyTagNumeric(atcc.AtomicName, (ITagNumeric)atcc, false));
+                                this.Properties.Add(new TPropertyTagNumeric(atcc.AtomicName, (ITagNumeric)atcc, false));
                             else if (atcc is ITagBool)
-                                this.lSpIAZpMoyt.Add(new TPropertyBool(atcc.AtomicName, (ITagBool)atcc, false));
+                                this.Properties.Add(new TPropertyBool(atcc.AtomicName, (ITagBool)atcc, false));
                             else
-                                this.lSpIAZpMoyt.Add(new TPropertyTag(atcc.AtomicName, (ITag)atcc, false));
+                                this.Properties.Add(new TPropertyTag(atcc.AtomicName, (ITag)atcc, false));
                         }
                     }
                 }
@@ -84,16 +84,16 @@ namespace TagsEditor.PropertyObjects
                             // entry here falls through to a plain TPropertyTag named after the
                             // manager.
                             if (at is ITagNumeric)
-                                this.lSpIAZpMoyt.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)atcc, false));
+                                this.Properties.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)atcc, false));
                             else if (at is ITagBool)
-                                this.lSpIAZpMoyt.Add(new TPropertyBool(at.AtomicName, (ITagBool)atcc, false));
+                                this.Properties.Add(new TPropertyBool(at.AtomicName, (ITagBool)atcc, false));
                             else
-                                this.lSpIAZpMoyt.Add(new TPropertyTag(at.AtomicName, (ITag)atcc, false));
+                                this.Properties.Add(new TPropertyTag(at.AtomicName, (ITag)atcc, false));
                         }
                     }
                 }
                 else
-                    this.lSpIAZpMoyt.Add(new TPropertyTag(at.AtomicName, (ITag)at, false));
+                    this.Properties.Add(new TPropertyTag(at.AtomicName, (ITag)at, false));
             }
         }
 
@@ -106,8 +106,8 @@ namespace TagsEditor.PropertyObjects
             this.m_oTagArray = oTagArray;
 
 
-            this.F4FIASU4Ie2 = new Dictionary<string, ICommonTagProperty>();
-            this.undoHistory = new UndoRedoHistory<Dictionary<string, ICommonTagProperty>>(F4FIASU4Ie2);
+            this.commonTagProperties = new Dictionary<string, ICommonTagProperty>();
+            this.undoHistory = new UndoRedoHistory<Dictionary<string, ICommonTagProperty>>(commonTagProperties);
 
             // Reset is needed before walking so entries left over from an earlier walk of the same
             // vector are not skipped.
@@ -117,11 +117,11 @@ namespace TagsEditor.PropertyObjects
                 AbstractTypeString at = m_oTagArray.Current;
 
                 if (at is ITagNumeric)
-                    this.lSpIAZpMoyt.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)at, false));
+                    this.Properties.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)at, false));
                 else if (at is ITagBool)
-                    this.lSpIAZpMoyt.Add(new TPropertyBool(at.AtomicName, (ITagBool)at, false));
+                    this.Properties.Add(new TPropertyBool(at.AtomicName, (ITagBool)at, false));
                 else
-                    this.lSpIAZpMoyt.Add(new TPropertyTag(at.AtomicName, (ITag)at, false));//Basico
+                    this.Properties.Add(new TPropertyTag(at.AtomicName, (ITag)at, false));//Basico
             }
             this.CreateCommomProps(); //Cria propriedades comuns.
         }

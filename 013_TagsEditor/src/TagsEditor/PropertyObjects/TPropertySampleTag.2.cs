@@ -29,7 +29,7 @@ namespace TagsEditor.PropertyObjects
             ExtraFlagStates = new Dictionary<string, bool?>();
             ChangeNotifiers = new Dictionary<string, INotifyPropertyChanged>();
             PropertyNotifiers = new Dictionary<string, INotifyPropertyChanged>();
-            p8mIhQ9EAXE = new Dictionary<string, INotifyPropertyChanged>();
+            propertyNotifiers = new Dictionary<string, INotifyPropertyChanged>();
             isUpdating = true;
             primaryProperties = new Dictionary<string, object>();
             secondaryProperties = new Dictionary<string, object>();
@@ -137,7 +137,7 @@ namespace TagsEditor.PropertyObjects
             ExtraFlagStates = new Dictionary<string, bool?>();
             ChangeNotifiers = new Dictionary<string, INotifyPropertyChanged>();
             PropertyNotifiers = new Dictionary<string, INotifyPropertyChanged>();
-            p8mIhQ9EAXE = new Dictionary<string, INotifyPropertyChanged>();
+            propertyNotifiers = new Dictionary<string, INotifyPropertyChanged>();
             isUpdating = true;
             primaryProperties = new Dictionary<string, object>();
             secondaryProperties = new Dictionary<string, object>();
@@ -274,11 +274,11 @@ namespace TagsEditor.PropertyObjects
                                 commonEntryRedo = secondaryProperties[entry.GetPropertyName()] as ICommonTagProperty;
 
                                 // Dependent enabled states are restored only for secondary
-                                // properties whose notifier in p8mIhQ9EAXE lists them, and only
+                                // properties whose notifier in propertyNotifiers lists them, and only
                                 // when the saved value is a PropBool.
-                                if (p8mIhQ9EAXE.ContainsKey(entry.GetPropertyName()))
+                                if (propertyNotifiers.ContainsKey(entry.GetPropertyName()))
                                 {
-                                    INotifyPropertyChanged prop = p8mIhQ9EAXE[entry.GetPropertyName()];
+                                    INotifyPropertyChanged prop = propertyNotifiers[entry.GetPropertyName()];
 
                                     // Each listed name is updated only if it is in
                                     // PropertyNotifiers and implements IPropertyEnabled. Its

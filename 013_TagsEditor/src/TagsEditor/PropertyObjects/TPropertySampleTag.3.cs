@@ -171,7 +171,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         continue;
                     }
-                    INotifyPropertyChanged notifyPropertyChanged = this.p8mIhQ9EAXE[equalsSubProp.Key];
+                    INotifyPropertyChanged notifyPropertyChanged = this.propertyNotifiers[equalsSubProp.Key];
                     ICommonTagProperty currentProperty = notifyPropertyChanged.GetType().GetProperty(equalsSubProp.Key).GetValue((object)notifyPropertyChanged, (object[])null) as ICommonTagProperty;
                     // A null currentProperty is still passed to SetValue below.
                     if (currentProperty != null)
@@ -190,7 +190,7 @@ namespace TagsEditor.PropertyObjects
                     {
                         continue;
                     }
-                    _ = this.p8mIhQ9EAXE[equalsSubProp.Key];
+                    _ = this.propertyNotifiers[equalsSubProp.Key];
                     ICommonTagProperty previousProperty = this.PropertyNotifiers[equalsSubProp.Key] as ICommonTagProperty;
                     if (previousProperty == null)
                     {

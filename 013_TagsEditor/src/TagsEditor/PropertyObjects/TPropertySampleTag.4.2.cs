@@ -81,12 +81,12 @@ namespace TagsEditor.PropertyObjects
 
                         // Only the first property registered under a name is kept, because adding
                         // a duplicate key would throw.
-                        if (!F4FIASU4Ie2.ContainsKey(item.Name))
+                        if (!commonTagProperties.ContainsKey(item.Name))
                         {//if it is a common property
                             if (o is ICommonTagProperty)
                             {
 
-                                F4FIASU4Ie2.Add(item.Name, o as ICommonTagProperty);
+                                commonTagProperties.Add(item.Name, o as ICommonTagProperty);
 
                             }
                         }
@@ -151,11 +151,11 @@ namespace TagsEditor.PropertyObjects
                 // The sender is found by its position among the registered common properties. The
                 // index is also stored in the record, so the dictionary order has to stay the same
                 // between recording and undo.
-                int index = F4FIASU4Ie2.Values.ToList().IndexOf(sender as ICommonTagProperty);
+                int index = commonTagProperties.Values.ToList().IndexOf(sender as ICommonTagProperty);
 
                 // If the sender is not in the map, IndexOf gives -1 and ElementAt throws. Only
                 // properties that were added to the map should raise this event.
-                KeyValuePair<string, ICommonTagProperty> objeto = F4FIASU4Ie2.ElementAt(index);
+                KeyValuePair<string, ICommonTagProperty> objeto = commonTagProperties.ElementAt(index);
 
                 // The value is cloned before the change is applied, so the record keeps the old
                 // value and not a live reference that is about to change.

@@ -24,7 +24,7 @@ namespace TagsEditor.PropertyObjects
         {
             // Set only around the SetValue calls below; it stops the handler from re-entering
             // itself.
-            if (f6mIAbnfr2U)
+            if (isSettingValues)
             {
                 return;
             }
@@ -71,12 +71,12 @@ namespace TagsEditor.PropertyObjects
                                 // While the flag is set, the change events raised by SetValue on
                                 // the other tags return at the top of this handler, so one edit is
                                 // not echoed back to every selected tag.
-                                f6mIAbnfr2U = true;
+                                isSettingValues = true;
                                 // Once the edited value is copied to every tag, they match, so the
                                 // flag is set before the value is written.
                                 v.IsCommonPropertyEqual = true;
                                 v.SetValue(pr.Value, e.PropertyName);
-                                f6mIAbnfr2U = false;
+                                isSettingValues = false;
                             }
                     }
 
@@ -96,10 +96,10 @@ namespace TagsEditor.PropertyObjects
                         if (subprop.Value != null)
                             if (subprop.Value.GetValue(subprop.Key) is ICommonTagProperty v)
                             {
-                                f6mIAbnfr2U = true;
+                                isSettingValues = true;
                                 v.IsCommonPropertyEqual = true;
                                 v.SetValue(pr.Value, e.PropertyName);
-                                f6mIAbnfr2U = false;
+                                isSettingValues = false;
                             }
                     }
 
@@ -121,7 +121,7 @@ namespace TagsEditor.PropertyObjects
         {
             List<PropertyDescriptor> CommonProperties = null;
 
-            foreach (var prop in lSpIAZpMoyt)
+            foreach (var prop in Properties)
                 CommonProperties = CollectCommonProperties(CommonProperties, prop);
 
             // With an empty selection no property is shared, so an empty collection is returned
@@ -203,15 +203,15 @@ namespace TagsEditor.PropertyObjects
                     else if (commonBoolValues[itemProperty.Name] == true)
                     {
                         IComparable o = null;
-                        if (xlcIAM6Svax.ContainsKey(itemProperty.Name))
-                            o = xlcIAM6Svax[itemProperty.Name] as IComparable;
+                        if (referenceValues.ContainsKey(itemProperty.Name))
+                            o = referenceValues[itemProperty.Name] as IComparable;
                         else
                         {
                             var refobj = nestedDescriptors[itemProperty.Name][objectForTest];
                             if (refobj != null)
                             {
                                 o = refobj.GetValue(objectForTest) as IComparable;
-                                xlcIAM6Svax.Add(itemProperty.Name, o);
+                                referenceValues.Add(itemProperty.Name, o);
                             }
                         }
                         // With a single object the first-pass value is equal to itself, so the
@@ -275,9 +275,9 @@ namespace TagsEditor.PropertyObjects
                         {
                             IComparable o = null;
                             IComparable o1 = null;
-                            if (xlcIAM6Svax.ContainsKey(prop.Name))
+                            if (referenceValues.ContainsKey(prop.Name))
                             {
-                                o = xlcIAM6Svax[prop.Name] as IComparable;
+                                o = referenceValues[prop.Name] as IComparable;
                             }
                             else
                             {
@@ -286,7 +286,7 @@ namespace TagsEditor.PropertyObjects
                                 // with.
                                 var kvp = nestedDescriptors[prop.Name].ElementAt(0);
                                 o = kvp.Value.GetValue(kvp.Key) as IComparable;
-                                xlcIAM6Svax.Add(prop.Name, o);
+                                referenceValues.Add(prop.Name, o);
                             }
                             PropertyDescriptor refob = nestedDescriptors[prop.Name][objectForTest];
                             if (refob != null)

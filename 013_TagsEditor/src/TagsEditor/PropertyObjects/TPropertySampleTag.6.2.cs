@@ -135,9 +135,9 @@ namespace TagsEditor.PropertyObjects
                   }
                }
 
-               if (!F4FIASU4Ie2.ContainsKey(oProperty.Name))
+               if (!commonTagProperties.ContainsKey(oProperty.Name))
                {
-                  F4FIASU4Ie2.Add(oProperty.Name, oResult as ICommonTagProperty);
+                  commonTagProperties.Add(oProperty.Name, oResult as ICommonTagProperty);
                }
             }
          }

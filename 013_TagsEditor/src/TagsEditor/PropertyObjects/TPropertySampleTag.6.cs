@@ -118,8 +118,8 @@ namespace TagsEditor.PropertyObjects
                             continue;
                         PropertyNotifiers.Add(oProperty.Name, result as INotifyPropertyChanged);
 
-                        if (!p8mIhQ9EAXE.ContainsKey(oProperty.Name))
-                            p8mIhQ9EAXE.Add(oProperty.Name, instance as INotifyPropertyChanged);
+                        if (!propertyNotifiers.ContainsKey(oProperty.Name))
+                            propertyNotifiers.Add(oProperty.Name, instance as INotifyPropertyChanged);
 
                         if (!propertyInfosByName.ContainsKey(oProperty.Name))
                             propertyInfosByName.Add(oProperty.Name, new Dictionary<object, PropertyInfo>());

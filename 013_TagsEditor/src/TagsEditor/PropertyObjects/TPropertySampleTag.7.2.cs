@@ -321,9 +321,9 @@ namespace TagsEditor.PropertyObjects
                 return new TagEditorReference(m_oTagArray.GetParent().Name, m_oTagArray.AtomicName, false);
             }
 
-            if (lSpIAZpMoyt.Count > 0 && lSpIAZpMoyt[0] != null)
+            if (Properties.Count > 0 && Properties[0] != null)
             {
-                var itemObjct = lSpIAZpMoyt[0].TagObject as ITypeString;
+                var itemObjct = Properties[0].TagObject as ITypeString;
                 if (itemObjct != null)
                 {
                     if (itemObjct.GetParent() != null)
@@ -346,18 +346,18 @@ namespace TagsEditor.PropertyObjects
         {
             get
             {
-                if (lSpIAZpMoyt != null)
+                if (Properties != null)
                 {
-                    var names = new string[lSpIAZpMoyt.Count];
+                    var names = new string[Properties.Count];
 
-                    for (var i = 0; i < lSpIAZpMoyt.Count; i++)
+                    for (var i = 0; i < Properties.Count; i++)
                     {
                         // A slot whose TagObject is null stays null in the array, and string.Join
                         // writes it as an empty string.
-                        if (lSpIAZpMoyt[i].TagObject == null)
+                        if (Properties[i].TagObject == null)
                             continue;
 
-                        names[i] = ((ITypeString)lSpIAZpMoyt[i].TagObject).AtomicName;
+                        names[i] = ((ITypeString)Properties[i].TagObject).AtomicName;
                     }
 
                     // Only the first three names are listed, so a large selection does not produce

@@ -287,7 +287,7 @@ namespace TagsEditor.PropertyObjects
 
         private void RefreshCommonProperties(string propertyName)
         {
-            ICommonTagProperty one = this.p8mIhQ9EAXE[propertyName] as ICommonTagProperty;
+            ICommonTagProperty one = this.propertyNotifiers[propertyName] as ICommonTagProperty;
 
             if (one != null)
             {

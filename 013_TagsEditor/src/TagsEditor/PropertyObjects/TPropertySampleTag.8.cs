@@ -123,11 +123,11 @@ namespace TagsEditor.PropertyObjects
                     PropertyNotifiers = null;
                 }
 
-                if (p8mIhQ9EAXE != null)
+                if (propertyNotifiers != null)
                 {
-                    if (p8mIhQ9EAXE.Values != null)
+                    if (propertyNotifiers.Values != null)
                     {
-                        foreach (INotifyPropertyChanged scalarValue in p8mIhQ9EAXE.Values)
+                        foreach (INotifyPropertyChanged scalarValue in propertyNotifiers.Values)
                         {
                             if (scalarValue is IDisposable)
                             {
@@ -135,8 +135,8 @@ namespace TagsEditor.PropertyObjects
                             }
                         }
                     }
-                    p8mIhQ9EAXE.Clear();
-                    p8mIhQ9EAXE = null;
+                    propertyNotifiers.Clear();
+                    propertyNotifiers = null;
                 }
 
                 if (subPropertyDescriptors != null)

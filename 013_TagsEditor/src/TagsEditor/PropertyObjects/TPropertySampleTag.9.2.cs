@@ -114,24 +114,24 @@ namespace TagsEditor.PropertyObjects
                     nestedDescriptors = null;
                 }
 
-                if (F4FIASU4Ie2 != null)
+                if (commonTagProperties != null)
                 {
-                    if ((F4FIASU4Ie2.Values != null))
+                    if ((commonTagProperties.Values != null))
                     {
-                        foreach (ICommonTagProperty item in F4FIASU4Ie2.Values)
+                        foreach (ICommonTagProperty item in commonTagProperties.Values)
                         {
                             IDisposable disposable = item as IDisposable;
                             if (disposable != null) disposable.Dispose();
                         }
                     }
 
-                    F4FIASU4Ie2.Clear();
-                    F4FIASU4Ie2 = null;
+                    commonTagProperties.Clear();
+                    commonTagProperties = null;
                 }
 
-                if (lSpIAZpMoyt != null)
+                if (Properties != null)
                 {
-                    foreach (TProperty item in lSpIAZpMoyt)
+                    foreach (TProperty item in Properties)
                     {
                         // Every item is a TProperty, so it is used as IDisposable directly without
                         // a cast; the null check covers null entries in the list.
@@ -139,23 +139,23 @@ namespace TagsEditor.PropertyObjects
                         if (disposable != null) disposable.Dispose();
                     }
 
-                    lSpIAZpMoyt.Clear();
-                    lSpIAZpMoyt = null;
+                    Properties.Clear();
+                    Properties = null;
                 }
 
-                if (xlcIAM6Svax != null)
+                if (referenceValues != null)
                 {
-                    if ((xlcIAM6Svax.Values != null))
+                    if ((referenceValues.Values != null))
                     {
-                        foreach (object item2 in xlcIAM6Svax.Values)
+                        foreach (object item2 in referenceValues.Values)
                         {
                             IDisposable disposable = item2 as IDisposable;
                             if (disposable != null) disposable.Dispose();
                         }
                     }
 
-                    xlcIAM6Svax.Clear();
-                    xlcIAM6Svax = null;
+                    referenceValues.Clear();
+                    referenceValues = null;
                 }
 
                 // The tag array is only dropped, not disposed.

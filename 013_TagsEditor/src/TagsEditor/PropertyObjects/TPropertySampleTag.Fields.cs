@@ -10,6 +10,6 @@ namespace TagsEditor.PropertyObjects
         /// common properties are built (TPropertySampleTag.6.cs), read when a shared value changes
         /// and released on dispose.
         /// </summary>
-        private Dictionary<string, INotifyPropertyChanged> p8mIhQ9EAXE;
+        private Dictionary<string, INotifyPropertyChanged> propertyNotifiers;
     }
 }

@@ -585,7 +585,7 @@ namespace RuleBasedSystemEditor
         {
             // The list is rebuilt on every call in the order expressions, actions, logical
             // operators, flowchart rules, goals; with no rules loaded it comes back empty.
-            r0dgAkgClfi = new List<IDiagramItem>();
+            flowchartItems = new List<IDiagramItem>();
 
             if (rulesConfig != null)
             {
@@ -594,7 +594,7 @@ namespace RuleBasedSystemEditor
                 {
                     foreach (RuleExpression re in rule.Expressions)
                     {
-                        r0dgAkgClfi.Add(re);
+                        flowchartItems.Add(re);
                     }
                 }
 
@@ -603,7 +603,7 @@ namespace RuleBasedSystemEditor
                 {
                     foreach (Properties.Action a in rulesConfig.Actions)
                     {
-                        r0dgAkgClfi.Add(a);
+                        flowchartItems.Add(a);
                     }
                 }
 
@@ -612,7 +612,7 @@ namespace RuleBasedSystemEditor
                 {
                     foreach (LogicalOperator lg in rulesConfig.LogicalOperators)
                     {
-                        r0dgAkgClfi.Add(lg);
+                        flowchartItems.Add(lg);
                     }
                 }
 
@@ -621,7 +621,7 @@ namespace RuleBasedSystemEditor
                 {
                     foreach (FlowchartRule fr in rulesConfig.FlowchartRules)
                     {
-                        r0dgAkgClfi.Add(fr);
+                        flowchartItems.Add(fr);
                     }
                 }
 
@@ -630,11 +630,11 @@ namespace RuleBasedSystemEditor
                 {
                     foreach (Properties.Goal g in rulesConfig.Goals)
                     {
-                        r0dgAkgClfi.Add(g);
+                        flowchartItems.Add(g);
                     }
                 }
             }
-            return r0dgAkgClfi;
+            return flowchartItems;
         }
     }
 }

@@ -101,28 +101,28 @@ namespace RuleBasedSystemEditor
             List<IDiagramItem> ret = null;
             // The data is prepared on first use. If RulesConfig is null it stays unprepared and an
             // empty list comes back.
-            if (r0dgAkgClfi == null || connectorsById == null)
+            if (flowchartItems == null || connectorsById == null)
             {
                 PrepareFlowchartCycles();
             }
-            if (r0dgAkgClfi != null && connectorsById != null)
+            if (flowchartItems != null && connectorsById != null)
             {
-                if (SupgAMkCRDf == null)
+                if (flowchartCycles == null)
                 {
-                    SupgAMkCRDf = new Dictionary<int, List<IDiagramItem>>();
+                    flowchartCycles = new Dictionary<int, List<IDiagramItem>>();
                 }
                 // Each cycle's result is cached, empty results included.
-                if (!SupgAMkCRDf.TryGetValue(cycle, out ret))
+                if (!flowchartCycles.TryGetValue(cycle, out ret))
                 {
                     ret = new List<IDiagramItem>();
                     if (cycle == 0)
                     {
-                        foreach (var item in r0dgAkgClfi)
+                        foreach (var item in flowchartItems)
                         {
                             // Cycle 0 holds the items that no other item links to, the entry
                             // points. Each item is checked against all the others, so the cost
                             // grows with the square of the item count.
-                            if (r0dgAkgClfi.FirstOrDefault(i => i.ConnectorsTo.Select(c => c.Id).Contains(item.Id)) == null)
+                            if (flowchartItems.FirstOrDefault(i => i.ConnectorsTo.Select(c => c.Id).Contains(item.Id)) == null)
                             {
                                 ret.Add(item);
                             }
@@ -132,19 +132,19 @@ namespace RuleBasedSystemEditor
                     {
                         // A cycle at or past the item count returns empty and is not cached. With
                         // 5 items, cycle 5 gives an empty list.
-                        if (cycle >= r0dgAkgClfi.Count)
+                        if (cycle >= flowchartItems.Count)
                             return ret;
                         List<IDiagramItem> prevItems;
                         // Cycle n is built only from the cached cycle n-1. If n-1 was never asked
                         // for, an empty list is cached for n and kept. Ask for cycles in order
                         // from 0.
-                        if (SupgAMkCRDf.TryGetValue(cycle - 1, out prevItems))
+                        if (flowchartCycles.TryGetValue(cycle - 1, out prevItems))
                         {
                             foreach (var item in prevItems)
                             {
                                 foreach (var conn in item.ConnectorsTo)
                                 {
-                                    var connItem = r0dgAkgClfi.FirstOrDefault(i => i.Id == conn.Id);
+                                    var connItem = flowchartItems.FirstOrDefault(i => i.Id == conn.Id);
                                     // A target reached from several items in the previous cycle is
                                     // listed once.
                                     if (connItem != null && !ret.Contains(connItem))
@@ -156,7 +156,7 @@ namespace RuleBasedSystemEditor
                             }
                         }
                     }
-                    SupgAMkCRDf.Add(cycle, ret);
+                    flowchartCycles.Add(cycle, ret);
                 }
             }
             return ret;
@@ -164,11 +164,11 @@ namespace RuleBasedSystemEditor
 
         public void InitFlowchartItems()
         {
-            if (r0dgAkgClfi == null)
+            if (flowchartItems == null)
             {
                 PrepareFlowchartCycles();
             }
-            foreach (var item in r0dgAkgClfi)
+            foreach (var item in flowchartItems)
             {
                 item.AlreadyExecuted = false;
             }
@@ -184,9 +184,9 @@ namespace RuleBasedSystemEditor
         public List<IDiagramItem> GetConnectorsFrom(IDiagramItem item)
         {
             List<IDiagramItem> ret = new List<IDiagramItem>();
-            if (r0dgAkgClfi != null && item != null)
+            if (flowchartItems != null && item != null)
             {
-                ret = r0dgAkgClfi.FindAll(i => i.ConnectorsTo.Select(c => c.Id).Contains(item.Id)).ToList();
+                ret = flowchartItems.FindAll(i => i.ConnectorsTo.Select(c => c.Id).Contains(item.Id)).ToList();
             }
             return ret;
         }

@@ -96,10 +96,10 @@ namespace RuleBasedSystemEditor
                     this.FactsConfig = null;
                 }
 
-                if (this.r0dgAkgClfi != null)
+                if (this.flowchartItems != null)
                 {
-                    this.r0dgAkgClfi.Clear();
-                    this.r0dgAkgClfi = null;
+                    this.flowchartItems.Clear();
+                    this.flowchartItems = null;
                 }
 
                 if (this.connectorsById != null)
@@ -108,10 +108,10 @@ namespace RuleBasedSystemEditor
                     this.connectorsById = null;
                 }
 
-                if (this.SupgAMkCRDf != null)
+                if (this.flowchartCycles != null)
                 {
-                    this.SupgAMkCRDf.Clear();
-                    this.SupgAMkCRDf = null;
+                    this.flowchartCycles.Clear();
+                    this.flowchartCycles = null;
                 }
 
                 if (this.documentSize != null)

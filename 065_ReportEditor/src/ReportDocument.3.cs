@@ -529,17 +529,17 @@ namespace ReportEditor
         {
             get
             {
-                return WSD5sCalyRX;
+                return fontColor;
             }
             set
             {
                 // Brushes are compared by reference, so assigning the same instance sends no
                 // notifications. SetChanging runs before the field changes and SetChanged runs
                 // after it.
-                if (value != WSD5sCalyRX)
+                if (value != fontColor)
                 {
                     SetChanging("FontColor");
-                    WSD5sCalyRX = value;
+                    fontColor = value;
                     SetChanged("FontColor");
                 }
             }

@@ -12,7 +12,7 @@ namespace ReportEditor
     public partial class ReportDocument : AbstractDocument, IReferencedObject
     {
         /// <summary>The brush FontColor keeps (the colour the editor's SetColor command applies).</summary>
-        private Brush WSD5sCalyRX;
+        private Brush fontColor;
 
         /// <summary>Released with the document (Dispose).</summary>
         private object documentSource;

@@ -43,7 +43,7 @@ namespace ReportEditor
 
 			// Assigned before any early return, so it always holds the end of the typed range,
 			// even when no suggestions follow.
-			r5254HmJjec = end;
+			tagListEnd = end;
 
 			// A new list on every call keeps earlier suggestions from surviving an early return.
 			chartList = new ObjectsList();

@@ -120,10 +120,10 @@ namespace ReportEditor
                 var rChart = new ReportEditor.Objects.RChart(name);
                 // The new chart is held as the current one and firstKeyDown is reset, so the next
                 // key press is treated as the first after insertion.
-                Inc5ykL4Wiq = rChart;
+                currentChart = rChart;
                 _insertPointer = insertPointer;
                 firstKeyDown = true;
-                reportDocument.Charts.Add(Inc5ykL4Wiq);
+                reportDocument.Charts.Add(currentChart);
 
                 var pieChartImagePath = global::System.IO.Path.GetDirectoryName(global::System.Reflection.Assembly.GetEntryAssembly().Location);
                 reportDocument.IsDirty = true;

@@ -140,8 +140,8 @@ namespace ReportEditor
 		{
 			FindMatchingChart();
 			// When no matching chart is found, no snapshot is taken.
-			if (Inc5ykL4Wiq == null) return;
-			SaveMemento(new ChartMemento( controlList.IndexOf(this.reportDocument.Charts), Inc5ykL4Wiq.Name, Inc5ykL4Wiq.Config.ChartType.SelectedIndex));
+			if (currentChart == null) return;
+			SaveMemento(new ChartMemento( controlList.IndexOf(this.reportDocument.Charts), currentChart.Name, currentChart.Config.ChartType.SelectedIndex));
 		}
 
 		private void PushPrintSettingsMemento()

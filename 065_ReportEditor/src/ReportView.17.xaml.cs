@@ -140,7 +140,7 @@ namespace ReportEditor
 		#region Edit charts
 
 		/// <summary>
-		/// Any selected MyChart that is not null overwrites Inc5ykL4Wiq, so the result reflects the
+		/// Any selected MyChart that is not null overwrites currentChart, so the result reflects the
 		/// last chart found under the selection. When nothing matches, the previous value is kept
 		/// and can still return true.
 		/// </summary>
@@ -149,9 +149,9 @@ namespace ReportEditor
 			foreach (MyChart myChart in reportDocument.GetChart(rtbReport.Selection).Keys.ToList())
 			{
 				if (myChart != null)
-					Inc5ykL4Wiq = reportDocument.Charts.FirstOrDefault(c => c.Name == myChart.Name);
+					currentChart = reportDocument.Charts.FirstOrDefault(c => c.Name == myChart.Name);
 			}
-			return Inc5ykL4Wiq != null;
+			return currentChart != null;
 		}
 
 		private void OnChartsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -161,7 +161,7 @@ namespace ReportEditor
 			if (reportDocument.isCleaningParallelLists)
 				return;
 
-			// Remove and Reset take out one inline chart container, preferring Inc5ykL4Wiq over
+			// Remove and Reset take out one inline chart container, preferring currentChart over
 			// _selectedChart, and stop at the first paragraph holding it.
 			if (e.Action == NotifyCollectionChangedAction.Remove ||
 					e.Action == NotifyCollectionChangedAction.Reset)
@@ -172,8 +172,8 @@ namespace ReportEditor
 					{
 						var paragraph = (Paragraph)block;
 						InlineUIContainer inline = null;
-						if (Inc5ykL4Wiq != null)
-							inline = FindChartContainer(Inc5ykL4Wiq.Name);
+						if (currentChart != null)
+							inline = FindChartContainer(currentChart.Name);
 						else if (_selectedChart != null)
 							inline = FindChartContainer(_selectedChart.Name);
 						if (inline != null)
@@ -191,11 +191,11 @@ namespace ReportEditor
 				}
 				return;
 			}
-			// Add restores the chart, again preferring Inc5ykL4Wiq over _selectedChart.
+			// Add restores the chart, again preferring currentChart over _selectedChart.
 			if (e.Action == NotifyCollectionChangedAction.Add)
 			{
-				if (Inc5ykL4Wiq != null)
-					EnsureChart(Inc5ykL4Wiq, false);
+				if (currentChart != null)
+					EnsureChart(currentChart, false);
 				else if (_selectedChart != null)
 					EnsureChart(_selectedChart, false);
 			}

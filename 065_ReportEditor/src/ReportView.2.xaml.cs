@@ -38,7 +38,7 @@ namespace ReportEditor
             string text = new TextRange(a.Paragraph.ContentStart, a).Text;
             // RightToLeft makes the matches run from the caret backwards, so the first match is
             // the nearest bracket or "@" before the caret.
-            MatchCollection matches = new Regex("[@\\[\\]]|" + lAu54Uustr9, RegexOptions.RightToLeft).Matches(text);
+            MatchCollection matches = new Regex("[@\\[\\]]|" + separatorPattern, RegexOptions.RightToLeft).Matches(text);
 
             // Only the nearest match decides which branch runs. Every branch returns, so the loop
             // never gets past its first pass.

@@ -27,7 +27,7 @@ namespace ReportEditor
 
             // The first bracket or other-pattern match decides which of the three cases below
             // applies.
-            Match first = new Regex("[\\[\\]]|" + lAu54Uustr9).Match(text);
+            Match first = new Regex("[\\[\\]]|" + separatorPattern).Match(text);
 
             if (!first.Success)
             {
@@ -44,7 +44,7 @@ namespace ReportEditor
                 Tag.TagManager manager = null;
                 bool invalid = false;
 
-                MatchCollection matches = new Regex("[\\[\\]\\.]|" + lAu54Uustr9).Matches(text);
+                MatchCollection matches = new Regex("[\\[\\]\\.]|" + separatorPattern).Matches(text);
 
                 foreach (Group group in matches)
                 {

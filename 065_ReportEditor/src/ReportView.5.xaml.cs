@@ -113,7 +113,7 @@ namespace ReportEditor
 		{
 			if(dragSource != null)
 			{
-				taq5yMAOC5S = false;
+				isDropPending = false;
 				dragSource = null;
 				if (undoManager.IsCompoundindDo)
 					undoManager.EndCompoundDo();

@@ -31,19 +31,19 @@ namespace ReportEditor
         private static readonly char[] TagSeparators = { ' ', '\t', '\r', '\n', ',', ';', ':', '(', ')', '+', '-', '*', '/', '=', '<', '>', '!', '&', '|', '{', '}', '"', '\'' };
 
         /// <summary>The chart being inserted or whose type is recorded (InsertChart, PushChartMemento).</summary>
-        private RChart Inc5ykL4Wiq;
+        private RChart currentChart;
 
         /// <summary>The chart the Delete key removes.</summary>
         private RChart ItemForRemoveChart;
 
         /// <summary>The end of the text the tag list was built from (CollectTagNames).</summary>
-        private TextPointer r5254HmJjec;
+        private TextPointer tagListEnd;
 
         /// <summary>The pattern of one separator, which ends a tag (FindTagPointer, FindBracketIndex).</summary>
-        private string lAu54Uustr9;
+        private string separatorPattern;
 
         /// <summary>Set while a drop is pending (CheckDropContainer clears it).</summary>
-        private bool taq5yMAOC5S;
+        private bool isDropPending;
 
         /// <summary>Set while the dropped text is inserted, whose change comes back to OnReportTextChanged.</summary>
         private bool isProcessingDrop;
@@ -74,7 +74,7 @@ namespace ReportEditor
             instance = this;
             separators = TagSeparators;
             memberSeparator = ".";
-            lAu54Uustr9 = "[" + string.Concat(TagSeparators.Select(c => "\\u" + ((int)c).ToString("X4"))) + "]";
+            separatorPattern = "[" + string.Concat(TagSeparators.Select(c => "\\u" + ((int)c).ToString("X4"))) + "]";
             InitializeComponent();
 
             reportDocument = document;

@@ -74,7 +74,7 @@ public abstract partial class ReportUtil
                 // the path.
                 if (!closer.LoadedReport.HasValue)
                 {
-                    Td75zNSxYRr(FilePath);
+                    LogReportNotWritten(FilePath);
                     return;
                 }
 
@@ -86,7 +86,7 @@ public abstract partial class ReportUtil
                 if (closer.LoadedReport.Value.fileName != "")
                     ProcessFileOutput(closer.LoadedReport.Value, false);
                 else
-                    Td75zNSxYRr(FilePath);
+                    LogReportNotWritten(FilePath);
             }
         }
     }

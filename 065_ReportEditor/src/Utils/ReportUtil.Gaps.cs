@@ -57,7 +57,7 @@ namespace ReportEditor.Utils
         /// <summary>
         /// The file of a report that could not be built or has no file name (ReportWorker).
         /// </summary>
-        private static void Td75zNSxYRr(string path)
+        private static void LogReportNotWritten(string path)
         {
             LogInvalidSavePath(path);
         }

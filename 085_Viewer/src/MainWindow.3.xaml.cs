@@ -133,7 +133,7 @@ namespace Viewer
                     cancelSource.Cancel();
                 }
 
-                ioDlpQKlat7();
+                StopDestroyTimer();
 
                 if (cacheTimer != null)
                 {
@@ -146,7 +146,7 @@ namespace Viewer
 
                 Paths.FinalizeCacheThread();
                 // This call runs on the window's dispatcher thread and blocks until it completes.
-                base.Dispatcher.Invoke(new Action(OydlpemLQot));
+                base.Dispatcher.Invoke(new Action(CloseScreens));
 
                 isConnected = false;
                 SetChanged(nameof(IsConnectedEnable));
@@ -157,18 +157,18 @@ namespace Viewer
                 AbstractEngine.StartEngine -= OnEngineStarted;
                 AbstractEngine.StopEngine -= OnEngineStopped;
 
-                if (JT3lpFayr6M != null)
+                if (m_engines != null)
                 {
                     // Engines are stopped one at a time from the front, removing each after its
                     // Stop call, until the list is empty; the field is then cleared even when it
                     // was already null.
-                    while (JT3lpFayr6M.Count > 0)
+                    while (m_engines.Count > 0)
                     {
-                        JT3lpFayr6M[0].Stop();
-                        JT3lpFayr6M.RemoveAt(0);
+                        m_engines[0].Stop();
+                        m_engines.RemoveAt(0);
                     }
                 }
-                JT3lpFayr6M = null;
+                m_engines = null;
 
                 if (runtimeRunning)
                 {
@@ -199,7 +199,7 @@ namespace Viewer
 
                 RebuildGraphicsMenu(false);
                 m_graphicsEngine = null;
-                c13l24gL2DQ(false);
+                SetViewerState(false);
             }
             catch (Exception)
             {

@@ -80,9 +80,6 @@ namespace Viewer
         private PhiTextBox txtResolutionHeight;
         private System.Windows.Controls.Button btConect;
 
-        // The engines the viewer runs; Disconnect names the list so.
-        private ref List<IEngine> JT3lpFayr6M => ref m_engines;
-
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -202,12 +199,6 @@ namespace Viewer
             RebuildGraphicsMenu(connected);
         }
 
-        // Disconnect ends with the viewer's state under this name.
-        private void c13l24gL2DQ(bool connected)
-        {
-            SetViewerState(connected);
-        }
-
         /// <summary>
         /// Opens the project's startup screen.
         /// </summary>
@@ -259,7 +250,7 @@ namespace Viewer
         }
 
         // Stops the timer that would end the viewer after the runtime went (none is set by the viewer).
-        private void ioDlpQKlat7()
+        private void StopDestroyTimer()
         {
             m_destroyTimer?.Dispose();
             m_destroyTimer = null;
@@ -269,7 +260,7 @@ namespace Viewer
         /// On the window's thread: the graphics engine lets go of its screens (GEngine.Dispose: the
         /// screen cache no longer keeps their windows open) and their windows close.
         /// </summary>
-        private void OydlpemLQot()
+        private void CloseScreens()
         {
             m_graphicsEngine?.Dispose();
             foreach (Window window in Application.Current.Windows.OfType<Graphics.GRuntimeView>().ToList())

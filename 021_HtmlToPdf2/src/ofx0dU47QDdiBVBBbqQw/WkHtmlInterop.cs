@@ -50,10 +50,10 @@ internal static class WkHtmlInterop
 	public static extern IntPtr wkhtmltopdf_create_object_settings();
 
 	[DllImport(LibraryName, EntryPoint = "wkhtmltopdf_set_global_setting", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int G174NXhicJ7(IntPtr settings, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
+	public static extern int wkhtmltopdf_set_global_setting(IntPtr settings, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
 
 	[DllImport(LibraryName, EntryPoint = "wkhtmltopdf_set_object_setting", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int Sql4NHJ676u(IntPtr settings, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
+	public static extern int wkhtmltopdf_set_object_setting(IntPtr settings, [MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string value);
 
 	[DllImport(LibraryName, CallingConvention = CallingConvention.Cdecl)]
 	public static extern IntPtr wkhtmltopdf_create_converter(IntPtr globalSettings);

@@ -3,6 +3,6 @@ internal sealed class StaticInitTrigger
 	static StaticInitTrigger()
 	{
 		// Runs once, when the runtime first initializes this type, not on every use.
-		Bootstrap2.ModuleInitializer.z9L3nzeU64C();
+		Bootstrap2.ModuleInitializer.Initialize();
 	}
 }

@@ -31,7 +31,7 @@ namespace LayoutModel
 		/// <summary>
 		/// The children, in order.
 		/// </summary>
-		public IEnumerable<LayoutNode<T>> P9qabtBuxEP()
+		public IEnumerable<LayoutNode<T>> GetChildren()
 		{
 			return children.ToArray();
 		}
@@ -39,7 +39,7 @@ namespace LayoutModel
 		/// <summary>
 		/// The layout element this node holds.
 		/// </summary>
-		public T gHAabUgfIjf()
+		public T GetElement()
 		{
 			return element;
 		}
@@ -47,7 +47,7 @@ namespace LayoutModel
 		/// <summary>
 		/// The next child of the same parent; null for the last one and for a root.
 		/// </summary>
-		public LayoutNode<T> tgYabagkrYl()
+		public LayoutNode<T> GetNextSibling()
 		{
 			if (parent == null)
 				return null;

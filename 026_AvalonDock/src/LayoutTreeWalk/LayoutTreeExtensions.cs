@@ -7,9 +7,9 @@ namespace LayoutTreeWalk
 	{
 		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkDescendants<T>(this LayoutModel.LayoutNode<T> node)
 		{
-			foreach (LayoutModel.LayoutNode<T> child in node.P9qabtBuxEP())
+			foreach (LayoutModel.LayoutNode<T> child in node.GetChildren())
 			{
-				if (child.gHAabUgfIjf() is DockingManager)
+				if (child.GetElement() is DockingManager)
 				{
 					continue;
 				}
@@ -23,17 +23,17 @@ namespace LayoutTreeWalk
 
 		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkSiblings<T>(this LayoutModel.LayoutNode<T> node)
 		{
-			LayoutModel.LayoutNode<T> sibling = node.tgYabagkrYl();
+			LayoutModel.LayoutNode<T> sibling = node.GetNextSibling();
 			while (sibling != null)
 			{
 				yield return sibling;
-				sibling = sibling.tgYabagkrYl();
+				sibling = sibling.GetNextSibling();
 			}
 		}
 
 		public static IEnumerable<LayoutModel.LayoutNode<T>> WalkChildren<T>(this LayoutModel.LayoutNode<T> node)
 		{
-			foreach (LayoutModel.LayoutNode<T> child in node.P9qabtBuxEP())
+			foreach (LayoutModel.LayoutNode<T> child in node.GetChildren())
 			{
 				yield return child;
 			}

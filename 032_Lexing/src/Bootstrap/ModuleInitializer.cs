@@ -6,7 +6,7 @@ namespace Bootstrap2
     /// </summary>
     internal static class ModuleInitializer
     {
-        internal static void z9L3nzeU64C()
+        internal static void Initialize()
         {
             Bootstrap.BootstrapHelper.Initialize();
         }

@@ -30,8 +30,8 @@ namespace EventsEditor
 			if (newEvent == null)
 			{
 				eventWrapper = new EventsWrapper(this);
-				fTowcdR9J9f = eventWrapper.Wrapper as EventTagWrapper;
-				((EventsDocument)Document).eventsList._eventsSerialization.Add(fTowcdR9J9f.Event);
+				m_objEventTagHeader = eventWrapper.Wrapper as EventTagWrapper;
+				((EventsDocument)Document).eventsList._eventsSerialization.Add(m_objEventTagHeader.Event);
 			}
 			else
 			{

@@ -94,7 +94,7 @@ namespace TagsGroupEditor
                             // The line after the empty line that ends the tag list must match the
                             // notification header exactly. If the file ends right after the tag
                             // list, line is null here, and null is reported as a header error.
-                            if (line != unmHGOS84dM)
+                            if (line != NotificationHeader)
                             {
                                 errorImport = ConfigSuite.Internationalization.StringTable.TagsGroup_Import_AlarmNotificationHeaderError;
                                 break;

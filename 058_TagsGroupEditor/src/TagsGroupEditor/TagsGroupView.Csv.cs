@@ -9,7 +9,7 @@ namespace TagsGroupEditor
         /// the thirteen column names joined by the project's export separator. Import accepts the
         /// block only under this line.
         /// </summary>
-        string unmHGOS84dM
+        string NotificationHeader
         {
             get
             {

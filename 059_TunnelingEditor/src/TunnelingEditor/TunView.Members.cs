@@ -49,11 +49,6 @@ namespace TunnelingEditor
             Rebuild(addArray);
         }
 
-        private void p5JI40Ghedo(bool addArray)
-        {
-            Rebuild(addArray);
-        }
-
         /// <summary>
         /// Leaves the document and its items, so they no longer call back into the view.
         /// </summary>

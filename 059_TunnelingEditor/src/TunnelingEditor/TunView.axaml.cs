@@ -199,7 +199,7 @@ namespace TunnelingEditor
 			{
 				if (Settings.InsertNonAddedItems())
 				{
-					p5JI40Ghedo(false);
+					Rebuild(false);
 				}
 			}
 		}

@@ -22,7 +22,7 @@ namespace DriverEngine
             tag.SetValueWithEngineInfo(root, engine);
             if (syncRead)
             {
-                T3sNHd75kWR(tag, 0, true);
+                UpdateTagState(tag, 0, true);
             }
             if (logEnabled)
             {
@@ -43,7 +43,7 @@ namespace DriverEngine
         {
             if (plcType == null) return;
             string type = plcType.ToString() ?? string.Empty;
-            if (CTONH9DmGnF != null && CTONH9DmGnF.TryGetValue(type, out DriverStructure structure))
+            if (driverStructures != null && driverStructures.TryGetValue(type, out DriverStructure structure))
             {
                 if (value is List<object> objs)
                 {
@@ -56,7 +56,7 @@ namespace DriverEngine
                         // array.
                         if (structure.Items.Count <= ci) break;
                         DriverStructureItem ds = structure.Items[ci];
-                        if (CTONH9DmGnF.TryGetValue(ds.PlcType, out DriverStructure structure2))
+                        if (driverStructures.TryGetValue(ds.PlcType, out DriverStructure structure2))
                         {
                             // Nested members are matched to child tags by position, not by name.
                             // Members beyond the child count are skipped.
@@ -176,7 +176,7 @@ namespace DriverEngine
             // The write item is looked up in three maps in this order: plain tags, a single status
             // tag by name, then structured tag managers. Unknown items return without touching
             // lastWriteTimes.
-            if (NiLNHTeCDBE.TryGetValue(item, out List<ITag>? mTags))
+            if (tagsByItem.TryGetValue(item, out List<ITag>? mTags))
             {
                 refAddrs.AddRange(mTags);
             }
@@ -240,7 +240,7 @@ namespace DriverEngine
                             }
                             // Called once for the whole manager after its members are marked,
                             // rather than once per member.
-                            T3sNHd75kWR(varManager, 0, false);
+                            UpdateTagState(varManager, 0, false);
                         }
                     }
                 }
@@ -268,7 +268,7 @@ namespace DriverEngine
             itag.Quality.Value = 192;
             if (notify)
             {
-                T3sNHd75kWR(itag, 0, false);
+                UpdateTagState(itag, 0, false);
             }
             // Quality and notification are still updated for tags in groups that are not
             // configured; only the log line is skipped.

@@ -30,7 +30,7 @@ namespace DriverEngine
 
             // The tag lists are searched before the tag manager lists, so when both hold the comm,
             // the key from the tag lists wins.
-            foreach (var item in NiLNHTeCDBE)
+            foreach (var item in tagsByItem)
             {
                 if (item.Value.Contains<ITagComm>(driverComm))
                 {
@@ -146,7 +146,7 @@ namespace DriverEngine
                 DocumentTypeStrings = new Dictionary<DriverDocument, List<Kernel.Tag.ITypeString>>();
                 documentTagManagers = new Dictionary<DriverDocument, List<TagManager>>();
                 externDlls = new Dictionary<string, DriverExternDll>();
-                NiLNHTeCDBE = new Dictionary<object, List<ITag>>();
+                tagsByItem = new Dictionary<object, List<ITag>>();
                 itemTagManagers = new Dictionary<object, List<TagManager>>();
                 objectNames = new Dictionary<object, string>();
                 lastWriteTimes = new Dictionary<object, DateTime>();
@@ -156,7 +156,7 @@ namespace DriverEngine
                 blockedKeys = new List<string>();
                 LoadedDriverKeys = new List<string>();
                 driverStatuses = new Dictionary<string, DriverStatus>();
-                CTONH9DmGnF = new Dictionary<string, DriverStructure>();
+                driverStructures = new Dictionary<string, DriverStructure>();
                 readPropertyMap = new Dictionary<string, string>();
             }
             catch (Exception ex)

@@ -146,9 +146,9 @@ namespace DriverEngine
                                     {
                                         externDll.DriverItemsDic[localDriverDocument].Remove(ownerKey);
 
-                                        if (NiLNHTeCDBE.ContainsKey(ownerKey))
+                                        if (tagsByItem.ContainsKey(ownerKey))
                                         {
-                                            NiLNHTeCDBE.Remove(ownerKey);
+                                            tagsByItem.Remove(ownerKey);
                                         }
                                     }
                                 }

@@ -328,9 +328,9 @@ namespace DriverEngine
 
             // Only the first tag list recorded for a driver item is kept; later duplicates are
             // ignored.
-            if ((tags.Count > 0) && !NiLNHTeCDBE.ContainsKey(targetItem))
+            if ((tags.Count > 0) && !tagsByItem.ContainsKey(targetItem))
             {
-                NiLNHTeCDBE.Add(targetItem, tags);
+                tagsByItem.Add(targetItem, tags);
             }
 
             if ((tagMgr.Count > 0) && !itemTagManagers.ContainsKey(targetItem))

@@ -56,7 +56,7 @@ namespace DriverEngine
                             {
                                 // Every item's tags get the disconnected value, even though the
                                 // log below names items only when there is a single one.
-                                if (NiLNHTeCDBE.TryGetValue(item, out var value))
+                                if (tagsByItem.TryGetValue(item, out var value))
                                     foreach (var tag in value) SetToDisconectedValue(tag, 0);
                                 else if (itemTagManagers.TryGetValue(item, out var manager))
                                     foreach (var tag in manager) foreach (var t in tag.FlatTags) SetToDisconectedValue(t, 0);
@@ -67,7 +67,7 @@ namespace DriverEngine
                                     RuntimeLogger.Log(MessageSeverity.Critical, RuntimeSource.DriverEnfine, string.Format("Document: '{0}' write error - Not Connected", doc.Name));
                                 else
                                 {
-                                    if (NiLNHTeCDBE.TryGetValue(items[0], out var value))
+                                    if (tagsByItem.TryGetValue(items[0], out var value))
                                         foreach (var tag in value)
                                         {
                                             var itemName = tag.Name.ValueString.Contains("/") ? tag.Name.ValueString.Split('/')[1] : tag.AtomicName;
@@ -111,7 +111,7 @@ namespace DriverEngine
                             {
                                 var valueIsArray = false;
                                 var keyValue = new Dictionary<string, object>();
-                                if (NiLNHTeCDBE.TryGetValue(item, out var tags))
+                                if (tagsByItem.TryGetValue(item, out var tags))
                                 {
                                     foreach (ITag tag in tags)
                                     {
@@ -233,7 +233,7 @@ namespace DriverEngine
                                                         strucPropertyName = pNames[1];
                                                         var structInfo = item.GetType().GetProperty(strucPropertyName);
                                                         if (structInfo != null)
-                                                            if (CTONH9DmGnF.TryGetValue(tag.StringType, out var driverStructure))
+                                                            if (driverStructures.TryGetValue(tag.StringType, out var driverStructure))
                                                             {
                                                                 structNameValue = structInfo.GetValue(item);
                                                                 var nameWithoutReferencedStruct = singleTagName.Split('.');

@@ -36,7 +36,7 @@ namespace DriverEngine
         private Dictionary<string, List<DriverDocument>> documentsByName;
 
         // The tags of each driver item, in the order of its Values.
-        private Dictionary<object, List<ITag>> NiLNHTeCDBE = new Dictionary<object, List<ITag>>();
+        private Dictionary<object, List<ITag>> tagsByItem = new Dictionary<object, List<ITag>>();
         private Dictionary<object, List<TagManager>> itemTagManagers = new Dictionary<object, List<TagManager>>();
         private Dictionary<DriverDocument, List<TagManager>> documentTagManagers;
         private Dictionary<object, string> objectNames;
@@ -47,7 +47,7 @@ namespace DriverEngine
         private Dictionary<ITag, double> tagOffsets;
         private List<string> blockedKeys;
         private Dictionary<string, DriverStatus> driverStatuses;
-        private Dictionary<string, DriverStructure> CTONH9DmGnF;
+        private Dictionary<string, DriverStructure> driverStructures;
         // The driver item property that holds a structure's type, by driver type.
         private Dictionary<string, string> readPropertyMap;
         private EngineInfo engineInfo;
@@ -58,7 +58,7 @@ namespace DriverEngine
         public DriverEngine()
         {
             engineInfo = new EngineInfo(this);
-            _alreadyWrittenTags = NiLNHTeCDBE;
+            _alreadyWrittenTags = tagsByItem;
         }
 
         public override string EngineName => "Driver";
@@ -67,7 +67,7 @@ namespace DriverEngine
 
         // The read finish names the tags of an item under this name; the values are set on the pool when the
         // project asks for it (ProjectSettingsHandler.SetTagsOnReadAsync).
-        private Dictionary<object, List<ITag>> itemTags => NiLNHTeCDBE;
+        private Dictionary<object, List<ITag>> itemTags => tagsByItem;
 
         private bool asyncReads => setTagsOnReadAsync;
 
@@ -76,7 +76,7 @@ namespace DriverEngine
             RuntimeLogger.Log(LogLevel.MessageSeverity.Local, RuntimeSource.DriverEngine, string.Format(StringTable.StartingEngine, EngineName));
 
             SyncTagsAndDocuments();
-            _alreadyWrittenTags = NiLNHTeCDBE;
+            _alreadyWrittenTags = tagsByItem;
 
             // The tags bound to the documents are waiting: each gets its driver item, as a tag added later does.
             List<ITypeString> waiting;
@@ -303,7 +303,7 @@ namespace DriverEngine
                 return;
             foreach (List<object> items in dll.DriverItemsDic.Values)
                 foreach (object item in items)
-                    if (NiLNHTeCDBE.TryGetValue(item, out List<ITag> tags))
+                    if (tagsByItem.TryGetValue(item, out List<ITag> tags))
                         foreach (ITag tag in tags)
                             SetTagQualityToBadConfig(tag, error);
         }
@@ -313,7 +313,7 @@ namespace DriverEngine
         /// <summary>
         /// A read or write of the tag finished: good quality on success (0), bad otherwise.
         /// </summary>
-        private void T3sNHd75kWR(ITypeString tag, int result, bool isRead)
+        private void UpdateTagState(ITypeString tag, int result, bool isRead)
         {
             if (tag is ITag itag)
             {
@@ -326,13 +326,12 @@ namespace DriverEngine
             {
                 foreach (ITag member in manager.FlatTags)
                     if (member != null)
-                        T3sNHd75kWR(member, result, isRead);
+                        UpdateTagState(member, result, isRead);
             }
         }
 
-        private void UpdateTagState(ITypeString tag, int result, bool isRead) => T3sNHd75kWR(tag, result, isRead);
 
-        private void tagCommResultFinish(ITagComm tag, int result, bool isRead) => T3sNHd75kWR(tag as ITypeString, result, isRead);
+        private void tagCommResultFinish(ITagComm tag, int result, bool isRead) => UpdateTagState(tag as ITypeString, result, isRead);
 
         private static void SetTagQualityToBadConfig(ITag tag, int error)
         {
@@ -394,7 +393,7 @@ namespace DriverEngine
                 if (item == null)
                     return null;
                 type = item.PlcType;
-                CTONH9DmGnF.TryGetValue(type ?? "", out structure);
+                driverStructures.TryGetValue(type ?? "", out structure);
             }
             return type;
         }

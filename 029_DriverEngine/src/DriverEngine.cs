@@ -36,7 +36,7 @@ namespace DriverEngine
                     {
                         //判断是否需要设置值槽点
                         List<ITag> iTags = null;
-                        if (NiLNHTeCDBE.TryGetValue(driver, out iTags)
+                        if (tagsByItem.TryGetValue(driver, out iTags)
                            && iTags != null)
                         {
                             // Values are collected in the order of the tag list, so position i in
@@ -126,9 +126,9 @@ namespace DriverEngine
                         {
                             // Each driver instance of this document loses its tag list, so
                             // BindDriverValues no longer reaches it.
-                            if (NiLNHTeCDBE.ContainsKey(driver))
+                            if (tagsByItem.ContainsKey(driver))
                             {
-                                NiLNHTeCDBE.Remove(driver);
+                                tagsByItem.Remove(driver);
                             }
                         }
                         driverExternDll.DriverItemsDic.Remove(driverDoc);

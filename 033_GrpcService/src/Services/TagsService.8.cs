@@ -88,7 +88,7 @@ namespace GrpcService.Services
                 // Nulling the stream makes later Read calls return null instead of touching a
                 // disposed stream.
                 AllTagsNameStream = null;
-                C6udM8lCUPQ = null;
+                allTagsNameBuffer = null;
             }
 
             return Task.FromResult(
@@ -264,7 +264,7 @@ namespace GrpcService.Services
                 TagsNameTypeStream.Dispose();
 
                 TagsNameTypeStream = null;
-                jxedMIL9kWb = null;
+                tagsNameTypeBuffer = null;
             }
 
             return Task.FromResult(
@@ -285,24 +285,24 @@ namespace GrpcService.Services
                 return null;
             }
 
-            jxedMIL9kWb = new byte[16 * 1024];
+            tagsNameTypeBuffer = new byte[16 * 1024];
 
             // The buffer is 16 KiB (16384 bytes). The first two bytes are a length header, so each
             // chunk carries at most 16382 payload bytes. When the stream is exhausted, Read
             // returns 0 and the method returns null, which is how the client learns the transfer
             // is over.
-            while ((bytesRead = TagsNameTypeStream.Read(jxedMIL9kWb, 2, jxedMIL9kWb.Length - 2)) > 0 && jxedMIL9kWb is not null)
+            while ((bytesRead = TagsNameTypeStream.Read(tagsNameTypeBuffer, 2, tagsNameTypeBuffer.Length - 2)) > 0 && tagsNameTypeBuffer is not null)
 #pragma warning disable 618
             {
                 // The payload length is written big-endian into bytes 0 and 1. For example, 300
                 // bytes gives 0x01, 0x2C. The whole 16384-byte array is returned, so the client
                 // must trust the header rather than the array length; bytes past the header length
                 // may hold leftovers from nothing or zeros.
-                jxedMIL9kWb[0] = (byte)((bytesRead & 0xFF00) >> 8);
-                jxedMIL9kWb[1] = (byte)((bytesRead & 0x00FF));
+                tagsNameTypeBuffer[0] = (byte)((bytesRead & 0xFF00) >> 8);
+                tagsNameTypeBuffer[1] = (byte)((bytesRead & 0x00FF));
                 // Returns after the first successful read, so each call hands out exactly one
                 // chunk and advances the stream position for the next call.
-                return jxedMIL9kWb;
+                return tagsNameTypeBuffer;
             }
 
             return null;
@@ -552,16 +552,16 @@ namespace GrpcService.Services
 
             // A fresh buffer is allocated per chunk. Because of that, the array handed to
             // ByteString.CopyFrom is not overwritten by the next read.
-            C6udM8lCUPQ = new byte[16 * 1024];
+            allTagsNameBuffer = new byte[16 * 1024];
 
-            while ((bytesRead = AllTagsNameStream.Read(C6udM8lCUPQ, 2, C6udM8lCUPQ.Length - 2)) > 0 && C6udM8lCUPQ is not null)
+            while ((bytesRead = AllTagsNameStream.Read(allTagsNameBuffer, 2, allTagsNameBuffer.Length - 2)) > 0 && allTagsNameBuffer is not null)
             #pragma warning disable 618
             {
                 // The header is the same big-endian two-byte payload length as in the other
                 // readers. 16382 fits in 16 bits, so the mask and shift never lose bits.
-                C6udM8lCUPQ[0] = (byte)((bytesRead & 0xFF00) >> 8);
-                C6udM8lCUPQ[1] = (byte)((bytesRead & 0x00FF));
-                return C6udM8lCUPQ;
+                allTagsNameBuffer[0] = (byte)((bytesRead & 0xFF00) >> 8);
+                allTagsNameBuffer[1] = (byte)((bytesRead & 0x00FF));
+                return allTagsNameBuffer;
             }
 
             return null;

@@ -2,14 +2,13 @@ namespace GrpcService.Services
 {
     /// <summary>
     /// Members the TagsService pieces use and none declares (issue 32): the chunk buffers of the tag
-    /// name transfers (their scrambled names as the pieces write them) and the reader of the tag
-    /// picker feeder transfer.
+    /// name transfers and the reader of the tag picker feeder transfer.
     /// </summary>
     public partial class TagsService
     {
-        private static byte[] C6udM8lCUPQ;
+        private static byte[] allTagsNameBuffer;
 
-        private static byte[] jxedMIL9kWb;
+        private static byte[] tagsNameTypeBuffer;
 
         /// <summary>
         /// The next chunk of the feeder items InitializeRetrieveFeederItems serialized, after a

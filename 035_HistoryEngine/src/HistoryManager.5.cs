@@ -31,19 +31,19 @@ namespace HistoryEngine
         /// <param name="items">Items save</param>
         public void WriteDiscrepantItems(Dictionary<string, Kernel.History.HistoryItem[]> items)
         {
-            // Nothing is written while uOOHl2RAgZu is above zero. sortDataOnCompleted decrements
+            // Nothing is written while ProcessedCount is above zero. sortDataOnCompleted decrements
             // it when a worker finishes.
-            if (uOOHl2RAgZu > 0) return;
+            if (ProcessedCount > 0) return;
 
             try
             {
-                // Each call flips MtqHl8r05AQ, so calls alternate between Cs1HIsQoZTf and
-                // x97HIoWgXwG as the buffer that is locked and later cleared.
-                MtqHl8r05AQ = !MtqHl8r05AQ;
+                // Each call flips isBackBufferActive, so calls alternate between frontBuffer and
+                // backBuffer as the buffer that is locked and later cleared.
+                isBackBufferActive = !isBackBufferActive;
 
-                if (!Directory.Exists(xb1HIMuZ73L)) Directory.CreateDirectory(xb1HIMuZ73L);
+                if (!Directory.Exists(BasePath)) Directory.CreateDirectory(BasePath);
 
-                Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>> sortDatavalues = MtqHl8r05AQ ? Cs1HIsQoZTf : x97HIoWgXwG;
+                Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>> sortDatavalues = isBackBufferActive ? frontBuffer : backBuffer;
 
                 lock (sortDatavalues)
                 {
@@ -56,22 +56,22 @@ namespace HistoryEngine
                         // Then save the data for avoid that happen
                         if (data.Count > 1000)
                         {
-                            v3yHl5Qm3U9 = new BackgroundWorker();
-                            v3yHl5Qm3U9.DoWork += WriteHistoryWork;
-                            v3yHl5Qm3U9.RunWorkerCompleted += sortDataOnCompleted;
+                            historyWorker = new BackgroundWorker();
+                            historyWorker.DoWork += WriteHistoryWork;
+                            historyWorker.RunWorkerCompleted += sortDataOnCompleted;
                             // Pass a copy, because data.Clear() on the next line would otherwise
                             // empty the dictionary the worker is still reading.
-                            v3yHl5Qm3U9.RunWorkerAsync(new Dictionary<string, List<Kernel.History.HistoryItem>>(data));
+                            historyWorker.RunWorkerAsync(new Dictionary<string, List<Kernel.History.HistoryItem>>(data));
                             data.Clear();
                         }
                     }
 
                     if (data.Count > 0)
                     {
-                        v3yHl5Qm3U9 = new BackgroundWorker();
-                        v3yHl5Qm3U9.DoWork += WriteHistoryWork;
-                        v3yHl5Qm3U9.RunWorkerCompleted += sortDataOnCompleted;
-                        v3yHl5Qm3U9.RunWorkerAsync(new Dictionary<string, List<Kernel.History.HistoryItem>>(data));
+                        historyWorker = new BackgroundWorker();
+                        historyWorker.DoWork += WriteHistoryWork;
+                        historyWorker.RunWorkerCompleted += sortDataOnCompleted;
+                        historyWorker.RunWorkerAsync(new Dictionary<string, List<Kernel.History.HistoryItem>>(data));
                         data.Clear();
                     }
 
@@ -87,7 +87,7 @@ namespace HistoryEngine
         private void SortWorkspace(object sender, DoWorkEventArgs e)
         {
             // Counts each SortWorkspace run.
-            Y9oHlj1nhPs++;
+            pendingWorkers++;
             using (Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>>.Enumerator eventEnum = (e.Argument as Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>>).GetEnumerator())
             {
                 while (eventEnum.MoveNext())
@@ -284,7 +284,7 @@ namespace HistoryEngine
                 if (!noCreator) myMutex.WaitOne();
 
                 // Get format for TS value
-                string tsFormatting = v4jHlLt1Y6b[c.Key.TsFormatIndex];
+                string tsFormatting = excludedNames[c.Key.TsFormatIndex];
 
                 foreach (KeyValuePair<string, List<HistoryEngItem>> tagHistoryValues in c.Value)
                 {
@@ -366,8 +366,8 @@ namespace HistoryEngine
         {
             List<HistoryEngItem> unsaveHistories = new List<HistoryEngItem>();
 
-            unsaveHistories.AddRange(VerifyUnsavedHistories(Cs1HIsQoZTf, tagName));
-            unsaveHistories.AddRange(VerifyUnsavedHistories(x97HIoWgXwG, tagName));
+            unsaveHistories.AddRange(VerifyUnsavedHistories(frontBuffer, tagName));
+            unsaveHistories.AddRange(VerifyUnsavedHistories(backBuffer, tagName));
 
             return unsaveHistories;
         }
@@ -396,7 +396,7 @@ namespace HistoryEngine
 
         private void sortDataOnCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            uOOHl2RAgZu--;
+            ProcessedCount--;
         }
 
         /// <summary>

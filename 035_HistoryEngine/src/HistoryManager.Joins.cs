@@ -11,18 +11,6 @@ namespace HistoryEngine
     // Written from their callers (issue 35): the names HistoryManager's pieces use and none declares.
     public partial class HistoryManager
     {
-        // The scrambled names HistoryManager.5.cs gives the fields the other pieces declare: the two sample
-        // buffers, the flag of the active one, the write workers and their counters, the history folder and
-        // the timestamp formats (set in the constructor).
-        private bool MtqHl8r05AQ { get => isBackBufferActive; set => isBackBufferActive = value; }
-        private Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>> Cs1HIsQoZTf => frontBuffer;
-        private Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>> x97HIoWgXwG => backBuffer;
-        private int uOOHl2RAgZu { get => ProcessedCount; set => ProcessedCount = value; }
-        private int Y9oHlj1nhPs { get => pendingWorkers; set => pendingWorkers = value; }
-        private BackgroundWorker v3yHl5Qm3U9 { get => historyWorker; set => historyWorker = value; }
-        private string xb1HIMuZ73L => BasePath;
-        private string[] v4jHlLt1Y6b => excludedNames;
-
         // A tag's history file of one day, "<NAME>_<yyyyMMdd>.HF" in the project's History folder: the name
         // the writers (BuildHistoryEntry, WriteHistoryItemOnDisk) and the reader (ReadHistoryFromFile) use.
         private string getHistoryFullPath(string tagName, DateTime date) => getLogFileName(tagName, date);

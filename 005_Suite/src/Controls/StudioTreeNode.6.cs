@@ -86,21 +86,21 @@ namespace Suite.Controls
         // Only document nodes with an editor get a localized caption, chosen by the editor type or
         // the stored raw name.
         if (!isDocumentNode || editor == null)
-          return OGG8MMyIlib;
+          return nodeName;
 
-        if (editor is ReportEditor.RepEditor || OGG8MMyIlib == "Reports")
+        if (editor is ReportEditor.RepEditor || nodeName == "Reports")
           return StringTable.Main_Reports_Label;
-        if (editor is TunnelingEditor.TunEditor || OGG8MMyIlib == "Tunneling")
+        if (editor is TunnelingEditor.TunEditor || nodeName == "Tunneling")
           return StringTable.Main_Tunneling_Label;
         if (editor is RuleBasedSystemEditor.RBSEditor
-            || OGG8MMyIlib == "Rule Based System"
-            || OGG8MMyIlib == "RuleBasedSystem")
+            || nodeName == "Rule Based System"
+            || nodeName == "RuleBasedSystem")
           return StringTable.DisplayName_RuleBasedSystem;
 #if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
-        if (editor is MachineLearningEditor.MLEditor || OGG8MMyIlib == "Machine Learning")
+        if (editor is MachineLearningEditor.MLEditor || nodeName == "Machine Learning")
           return StringTable.DisplayName_MachineLearningDocument;
 #endif
-        return OGG8MMyIlib;
+        return nodeName;
       }
       set
       {
@@ -148,7 +148,7 @@ namespace Suite.Controls
     /// <value>The name of the node.</value>
     public string NodeName
     {
-      get => OGG8MMyIlib;
+      get => nodeName;
       set
       {
         if (!isRenamePending)

@@ -63,7 +63,7 @@ namespace Suite.Controls
                     {
                         if (((StudioTreeNode)this.Parent).Editor != null)
                         {
-                            path = Paths.FormPath(ParentPath, OGG8MMyIlib);
+                            path = Paths.FormPath(ParentPath, nodeName);
                         }
                         else
                         {
@@ -72,7 +72,7 @@ namespace Suite.Controls
                     }
                     else
                     {
-                        path = Paths.AppendProjectPath(OGG8MMyIlib);
+                        path = Paths.AppendProjectPath(nodeName);
                     }
                 }
                 else

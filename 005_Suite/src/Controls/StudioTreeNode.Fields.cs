@@ -21,8 +21,6 @@ namespace Suite.Controls
 
         private string _nodeName { get => nodeName; set => nodeName = value; }
 
-        private string OGG8MMyIlib { get => nodeName; set => nodeName = value; }
-
         private bool _renaming;
 
         private bool WZg8M45utwa;

@@ -35,7 +35,7 @@ namespace Suite.Controls.GridProperty
 			var title = val.Container is AbstractGObject c ? c.Name.Text + "_" + StringTable.Expression : StringTable.Expression;
 
 			var logicDlg = new LogicDlg(title, "", false, true) { PropertyName = val.PropertyName, SourceCode = val.Expr, Owner = Application.Current.MainWindow, WindowStartupLocation = WindowStartupLocation.CenterOwner };
-			logicDlg.Closed += dnn8sItaXvR;
+			logicDlg.Closed += OnLogicDlgClosed;
 			if (!val.ShowAutoComplete)
 				logicDlg.HideAutoComplete();
 			logicDlg.ShowDialog();

@@ -113,10 +113,10 @@ namespace Suite.Controls.GridProperty
             cachedExpression = null;
         }
 
-        private void dnn8sItaXvR(object sender, EventArgs e)
+        private void OnLogicDlgClosed(object sender, EventArgs e)
         {
             if (sender is LogicDlg dlg)
-                dlg.Closed -= dnn8sItaXvR;
+                dlg.Closed -= OnLogicDlgClosed;
             LogicDlg_Closed(sender, e);
         }
 

@@ -73,11 +73,11 @@ internal static class HtmlToPdfProgram
 		// Global settings are applied before object settings, both before conversion starts.
 		foreach (KeyValuePair<string, string> item in source.GlobalSettings)
 		{
-			ofx0dU47QDdiBVBBbqQw.WkHtmlInterop.wkhtmltopdf_set_global_setting(wkHtmlToPdfContext.GlobalSettingsPointer, item.Key, item.Value);
+			WkHtmlInterop.wkhtmltopdf_set_global_setting(wkHtmlToPdfContext.GlobalSettingsPointer, item.Key, item.Value);
 		}
 		foreach (KeyValuePair<string, string> item2 in source.ObjectSettings)
 		{
-			ofx0dU47QDdiBVBBbqQw.WkHtmlInterop.wkhtmltopdf_set_object_setting(wkHtmlToPdfContext.ObjectSettingsPointer, item2.Key, item2.Value);
+			WkHtmlInterop.wkhtmltopdf_set_object_setting(wkHtmlToPdfContext.ObjectSettingsPointer, item2.Key, item2.Value);
 		}
 		WkHtmlToPdfHelper.Convert(wkHtmlToPdfContext, source.Html);
 	}

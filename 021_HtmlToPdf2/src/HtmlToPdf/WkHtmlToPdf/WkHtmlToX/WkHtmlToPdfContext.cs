@@ -1,5 +1,4 @@
 using System;
-using ofx0dU47QDdiBVBBbqQw;
 
 namespace HtmlToPdf.WkHtmlToPdf.WkHtmlToX;
 

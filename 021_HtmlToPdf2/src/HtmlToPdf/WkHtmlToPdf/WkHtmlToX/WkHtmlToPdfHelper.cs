@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using HtmlPdfErrors;
-using ofx0dU47QDdiBVBBbqQw;
 
 namespace HtmlToPdf.WkHtmlToPdf.WkHtmlToX;
 

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using App.Archives;
 using App.NativeLoading;
 
-namespace ofx0dU47QDdiBVBBbqQw;
+namespace HtmlToPdf.WkHtmlToPdf.WkHtmlToX;
 
 /// <summary>
 /// The calls into wkhtmltopdf's C library (wkhtmltox). On Windows the library is first extracted

@@ -26,8 +26,8 @@ namespace QuaveTo
 			{
 				int port = ProjectSettingsHandler.OpcUaServerPort;
 				SVServerUa svServerUa = new SVServerUa();
-				var myCertificate = new X32tKW9ZBRwn9qYje8x9.ServerLogger();
-				sv = new Master(svServerUa, port, 10, 30, 100, myCertificate, 1024 * 1024);
+				var logger = new ServerLogger();
+				sv = new Master(svServerUa, port, 10, 30, 100, logger, 1024 * 1024);
 				if (sv.Start())
 				{
 					RuntimeLogger.Log(LogLevel.MessageSeverity.INFO, RuntimeSource.SERVER, StringTable.OPCUAServer_Started);

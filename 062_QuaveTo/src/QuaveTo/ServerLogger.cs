@@ -4,7 +4,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using LibUA.Core;
 
-namespace X32tKW9ZBRwn9qYje8x9
+namespace QuaveTo
 {
     public class ServerLogger : ILogger
     {

@@ -22,25 +22,25 @@ namespace Kernel.Tag
                 // subscribers never lose each other's updates and no lock is taken. The loop
                 // repeats whenever another thread replaced the delegate between the read and the
                 // swap.
-                PropertyChangingHandler current = VryQyMHdUN;
+                PropertyChangingHandler current = _propertyChanging;
                 PropertyChangingHandler previous;
                 do
                 {
                     previous = current;
                     var combined = (PropertyChangingHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref VryQyMHdUN, combined, previous);
+                    current = Interlocked.CompareExchange(ref _propertyChanging, combined, previous);
                 }
                 while (current != previous);
             }
             remove
             {
-                PropertyChangingHandler current = VryQyMHdUN;
+                PropertyChangingHandler current = _propertyChanging;
                 PropertyChangingHandler previous;
                 do
                 {
                     previous = current;
                     var reduced = (PropertyChangingHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref VryQyMHdUN, reduced, previous);
+                    current = Interlocked.CompareExchange(ref _propertyChanging, reduced, previous);
                 }
                 while (current != previous);
             }
@@ -51,25 +51,25 @@ namespace Kernel.Tag
             add
             {
                 // This uses the same lock-free retry pattern as Changing.
-                CanChangingHandler current = YpbQ44cCOW;
+                CanChangingHandler current = _canChanging;
                 CanChangingHandler previous;
                 do
                 {
                     previous = current;
                     var combined = (CanChangingHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref YpbQ44cCOW, combined, previous);
+                    current = Interlocked.CompareExchange(ref _canChanging, combined, previous);
                 }
                 while (current != previous);
             }
             remove
             {
-                CanChangingHandler current = YpbQ44cCOW;
+                CanChangingHandler current = _canChanging;
                 CanChangingHandler previous;
                 do
                 {
                     previous = current;
                     var reduced = (CanChangingHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref YpbQ44cCOW, reduced, previous);
+                    current = Interlocked.CompareExchange(ref _canChanging, reduced, previous);
                 }
                 while (current != previous);
             }
@@ -85,8 +85,8 @@ namespace Kernel.Tag
         /// </summary>
 
         public string FromViewerId {
-            get { return o2jQb4Fs04; }
-            set { o2jQb4Fs04 = value; }
+            get { return _clientId; }
+            set { _clientId = value; }
         }
 
         /// <summary>
@@ -96,8 +96,8 @@ namespace Kernel.Tag
         {
             // The getter and setter lock on this instance. Any other code that locks the same
             // TagProperty therefore serializes with them.
-            get { lock (this) { return thLQnXltCC; } }
-            set { lock (this) { thLQnXltCC = value; } }
+            get { lock (this) { return _needsSync; } }
+            set { lock (this) { _needsSync = value; } }
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Kernel.Tag
         /// </summary>
         public bool UpdateQuality
         {
-            get { return BYKQMelRj8; }
+            get { return _updateQuality; }
         }
 
         /// <summary>
@@ -119,14 +119,14 @@ namespace Kernel.Tag
                 // This flag marks the write as a driver state/quality update for the duration of
                 // the call, so UpdateQuality is true only while SetValue and the follow-up run on
                 // this thread. It is cleared afterwards, and it stays set if SetValue throws.
-                BYKQMelRj8 = true;
+                _updateQuality = true;
                 SetValue(value, true, true); // true- syn (set ChangedEvent), true - isRead (Коммуникационные драйверы работают с любыми свойствами)
-                // The follow-up call is made only when the f4mQsUtNpO field is false.
-                if (!f4mQsUtNpO)
+                // The follow-up call is made only when the _valueChanged field is false.
+                if (!_valueChanged)
                 {
-                    jPlQBHRKyF();
+                    RefreshOwnerQualityTimestamp();
                 }
-                BYKQMelRj8 = false;
+                _updateQuality = false;
             }
         }
 
@@ -141,7 +141,7 @@ namespace Kernel.Tag
             // The client id is stored before the write so that handlers raised by SetValue can see
             // which viewer initiated it. It is not cleared afterwards, so it remains set for later
             // writes that come from other sources.
-            o2jQb4Fs04 = clientId;
+            _clientId = clientId;
             SetValue(value,false, true); //false - async ( raise Events Changing and Changed), isRead = true (Если изменения tag статические, то его могут менять из вьюверов)
         }
 
@@ -166,11 +166,11 @@ namespace Kernel.Tag
             {
                 // Float tags are returned through ValueReal, so readers always get a double no
                 // matter whether the raw value was stored as text, a float or an int.
-                if (gXNQ7iRs4R == EnumTagType.Float)
+                if (_type == EnumTagType.Float)
                 {
                     return ValueReal;
                 }
-                return JUTQP7v8cG;
+                return _value;
             }
             set
             {
@@ -222,14 +222,14 @@ namespace Kernel.Tag
                     // because their text form would not parse as a number.
                     if (Type == EnumTagType.Boolean)
                     {
-                        Temp = Convert.ToDouble(JUTQP7v8cG);
+                        Temp = Convert.ToDouble(_value);
                     }
                     else
                     {
                         // Non-Boolean values go through their text form. The separator swap lets
                         // "3,5" and "3.5" both parse under either culture, but a value that has
                         // thousands separators will have them swapped as well.
-                        var sTemp = JUTQP7v8cG.ToString();
+                        var sTemp = _value.ToString();
 
                         if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "." && sTemp.Contains(","))
                             sTemp = sTemp.Replace(",", ".");
@@ -346,16 +346,16 @@ namespace Kernel.Tag
         public byte Index
         {
             // Index is a byte, so it only holds values from 0 to 255.
-            get => TFEQkCiAbg;
-            set => TFEQkCiAbg = value;
+            get => _propIndex;
+            set => _propIndex = value;
         }
 
         /// <summary>
         /// Введенный пользователем тег использный в коде модулей пользователей, библиотеки клиента (viewer/dlls), скриптах.
         /// </summary>
         public object Tag {
-            get => yT9QoHqS1O;
-            set => yT9QoHqS1O = value;
+            get => _tag;
+            set => _tag = value;
         }
         #endregion Public Properties
     }

@@ -19,10 +19,10 @@ namespace Kernel.Tag
                 // changed the field meanwhile, otherwise it retries.
                 do
                 {
-                    oldHandler = c3hQzKXwP5;
+                    oldHandler = _getEngineName;
                     newHandler = (GetEngineName)Delegate.Combine(oldHandler, value);
                 }
-                while (Interlocked.CompareExchange(ref c3hQzKXwP5, newHandler, oldHandler) != oldHandler);
+                while (Interlocked.CompareExchange(ref _getEngineName, newHandler, oldHandler) != oldHandler);
             }
             remove
             {
@@ -30,10 +30,10 @@ namespace Kernel.Tag
                 GetEngineName newHandler;
                 do
                 {
-                    oldHandler = c3hQzKXwP5;
+                    oldHandler = _getEngineName;
                     newHandler = (GetEngineName)Delegate.Remove(oldHandler, value);
                 }
-                while (Interlocked.CompareExchange(ref c3hQzKXwP5, newHandler, oldHandler) != oldHandler);
+                while (Interlocked.CompareExchange(ref _getEngineName, newHandler, oldHandler) != oldHandler);
             }
         }
 
@@ -46,24 +46,24 @@ namespace Kernel.Tag
                 switch (type)
                 {
                     case EnumTagType.Integer:
-                        this.JUTQP7v8cG = 0;
+                        this._value = 0;
                         break;
                     case EnumTagType.Float:
-                        this.JUTQP7v8cG = 0.0;
+                        this._value = 0.0;
                         break;
                     case EnumTagType.Boolean:
-                        this.JUTQP7v8cG = false;
+                        this._value = false;
                         break;
                     case EnumTagType.DateTime:
-                        this.JUTQP7v8cG = DateTime.MinValue;
+                        this._value = DateTime.MinValue;
                         break;
                     case EnumTagType.String:
-                        this.JUTQP7v8cG = "";
+                        this._value = "";
                         break;
                 }
                 // A type outside the listed cases leaves the old value unchanged but is still
                 // recorded.
-                this.gXNQ7iRs4R = type;
+                this._type = type;
             }
         }
 
@@ -75,7 +75,7 @@ namespace Kernel.Tag
             lock (this)
             {
                 // Only the type changes; the stored value keeps its current contents.
-                this.gXNQ7iRs4R = EnumTagType.String;
+                this._type = EnumTagType.String;
             }
         }
 
@@ -83,7 +83,7 @@ namespace Kernel.Tag
         {
             lock (this)
             {
-                this.TFEQkCiAbg = propIndex;
+                this._propIndex = propIndex;
                 SetType(type);
             }
         }
@@ -92,7 +92,7 @@ namespace Kernel.Tag
         {
             // The list is read once into a local so the null check and the lock apply to the same
             // instance.
-            List<IEvent> e = this.ap7QcuaJFi;
+            List<IEvent> e = this._events;
             if (e == null)
                 return;
 
@@ -109,7 +109,7 @@ namespace Kernel.Tag
                             continue;
                         }
 
-                        e[i].From = this.Q2bJtGDDVf;
+                        e[i].From = this._engineInfo;
                         e[i].Set();
                         // Clearing the sender after Set keeps this property from staying attached
                         // to a shared event object once the notification is done.
@@ -127,7 +127,7 @@ namespace Kernel.Tag
         /// </summary>
         public void SendSystemEvents()
         {
-            List<IEvent> e = this.ap7QcuaJFi;
+            List<IEvent> e = this._events;
             if (e == null)
                 return;
 

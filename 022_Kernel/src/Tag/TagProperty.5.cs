@@ -53,18 +53,18 @@ namespace Kernel.Tag
             {
                 // The value is built lazily from the factory on first read and cached; a null
                 // result is not cached, so the factory runs again on the next read.
-                if (Q2bJtGDDVf == null)
+                if (_engineInfo == null)
                 {
-                    if (c3hQzKXwP5 != null)
+                    if (_getEngineName != null)
                     {
-                        Q2bJtGDDVf = c3hQzKXwP5();
+                        _engineInfo = _getEngineName();
                     }
                 }
-                return Q2bJtGDDVf;
+                return _engineInfo;
             }
             set
             {
-                Q2bJtGDDVf = value;
+                _engineInfo = value;
             }
         }
 
@@ -107,14 +107,14 @@ namespace Kernel.Tag
             }
 
             RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Debug, RuntimeSource.Tags, string.Format(StringTable.RuntimeLogger_TagChanged, 
-                TagName, JUTQP7v8cG, oldValue, newValue));
+                TagName, _value, oldValue, newValue));
         }
 
         private void Write2Logbook()
         {
             if (!Program.IsRuntime) return;
 
-            if (TFEQkCiAbg != 0) return;
+            if (_propIndex != 0) return;
 
             if (EngineInfo == null) return;
 
@@ -223,13 +223,13 @@ namespace Kernel.Tag
             lock (this)
             {
                 List<IEvent> events = new List<IEvent>();
-                if (ap7QcuaJFi == null)
+                if (_events == null)
                 {
                     return events;
                 }
-                for (int x = 0; x < ap7QcuaJFi.Count; x++)
+                for (int x = 0; x < _events.Count; x++)
                 {
-                    events.Add(ap7QcuaJFi[x]);
+                    events.Add(_events[x]);
                 }
                 return events;
             }
@@ -247,12 +247,12 @@ namespace Kernel.Tag
                 // change the list being walked.
                 List<IEvent> getEvents = ((TagProperty)source).GetEvents();
 
-                if (ap7QcuaJFi != null)
+                if (_events != null)
                 {
                     // Unsubscribe and dispose the existing events.
-                    for (int x = 0; x < ap7QcuaJFi.Count; x++)
+                    for (int x = 0; x < _events.Count; x++)
                     {
-                        IEvent subscribedEvent = ap7QcuaJFi[x];
+                        IEvent subscribedEvent = _events[x];
                         // Existing events are unsubscribed before they are disposed, so no
                         // disposed handler stays attached to this property.
                         Subscribe(subscribedEvent, false, false);
@@ -260,11 +260,11 @@ namespace Kernel.Tag
                     }
 
                     // Null out the current event list
-                    ap7QcuaJFi.Clear();
+                    _events.Clear();
                     // Setting the list to null, not just clearing it, puts this property back in
                     // the same state as one that never had events; GetEvents returns an empty list
                     // for it.
-                    ap7QcuaJFi = null;
+                    _events = null;
                 }
                 
                 // Subscribe the new events.
@@ -273,7 +273,7 @@ namespace Kernel.Tag
                     IEvent subscribedEvent = getEvents[x];
                     if (subscribedEvent is ITagEvent)
                     {
-                        ((ITagEvent)subscribedEvent).Tag = yT9QoHqS1O;
+                        ((ITagEvent)subscribedEvent).Tag = _tag;
                     }
                     // Moving each event from the source to this property keeps it subscribed to
                     // exactly one property, so one value change never fires it twice.

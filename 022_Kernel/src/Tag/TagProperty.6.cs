@@ -50,9 +50,9 @@ namespace Kernel.Tag {
             } else {
                 // A raw value is wrapped in a temporary property of this property's type, then
                 // compared through the tag branch above.
-                TagProperty tbk = new TagProperty(yT9QoHqS1O);
+                TagProperty tbk = new TagProperty(_tag);
 
-                tbk.Init(gXNQ7iRs4R, 255);
+                tbk.Init(_type, 255);
                 tbk.Value = obj;
 
                 int ret = CompareTo(tbk);
@@ -73,7 +73,7 @@ namespace Kernel.Tag {
 
         private void UpdateOwnerQualityTimestamp(AbstractTag c) {
             if(c is not null)
-                c.UpdateQualityTimestamp(TFEQkCiAbg);
+                c.UpdateQualityTimestamp(_propIndex);
         }
 
         private void CheckOwnerAlarm(AbstractTag c) {
@@ -96,7 +96,7 @@ namespace Kernel.Tag {
                 UpdateOwnerQualityTimestamp(at);
                 // Set after the quality timestamp update and before the alarm and retentive
                 // checks, which may read it.
-                f4mQsUtNpO = true;
+                _valueChanged = true;
                 CheckOwnerAlarm(at);
                 CheckOwnerRetentive(at);
                 return;
@@ -104,8 +104,8 @@ namespace Kernel.Tag {
 
             TagKey t = this.Tag as TagKey;
 
-            // Viewer tags only persist retained values when TFEQkCiAbg is zero.
-            if(t != null && TFEQkCiAbg == 0) {
+            // Viewer tags only persist retained values when _propIndex is zero.
+            if(t != null && _propIndex == 0) {
                 ViewerTagManager.CheckViewerTagRetentive(t.Name, Value);
             }
         }
@@ -120,7 +120,7 @@ namespace Kernel.Tag {
             TagProperty result = Clone() as TagProperty;
 
             // Rebinds the copy to a different owner; the parameterless Clone keeps the same owner.
-            result.yT9QoHqS1O = tag;
+            result._tag = tag;
 
             return result;
         }
@@ -131,22 +131,22 @@ namespace Kernel.Tag {
         /// <returns>返回一个和原资料内容完全相等的TagProperty</returns>
         public object Clone() {
             return new TagProperty(this.Tag) {
-                gXNQ7iRs4R = this.gXNQ7iRs4R,
-                JUTQP7v8cG = this.JUTQP7v8cG
+                _type = this._type,
+                _value = this._value
             };
         }
         #endregion
 
         public void RegisterOnChanging(PropertyChangingHandler handler) {
             // Removing first keeps one handler from being subscribed twice.
-            if(VryQyMHdUN != null)
+            if(_propertyChanging != null)
                 UnregisterOnChanging(handler);
 
             Changing += handler;
         }
 
         public void UnregisterOnChanging(PropertyChangingHandler handler) {
-            Delegate[] list = (VryQyMHdUN == null) ? null : VryQyMHdUN.GetInvocationList();
+            Delegate[] list = (_propertyChanging == null) ? null : _propertyChanging.GetInvocationList();
 
             if(list != null)
                 for(int i = 0; i < list.Length; i++) {
@@ -160,14 +160,14 @@ namespace Kernel.Tag {
         }
 
         public void RegisterOnCanChanging(CanChangingHandler handler) {
-            if(YpbQ44cCOW != null)
+            if(_canChanging != null)
                 UnregisterOnCanChanging(handler);
 
             CanChanging += handler;
         }
 
         public void UnregisterOnCanChanging(CanChangingHandler handler) {
-            Delegate[] list = (YpbQ44cCOW == null) ? null : YpbQ44cCOW.GetInvocationList();
+            Delegate[] list = (_canChanging == null) ? null : _canChanging.GetInvocationList();
 
             if(list != null)
                 for(int i = 0; i < list.Length; i++) {

@@ -115,27 +115,27 @@ namespace Kernel.Tag
 		public virtual void Dispose(bool disposing)
 		{
 			// Repeat calls return here, so the list items are disposed only once.
-			if (YCDJaS1b77)
+			if (_disposed)
 			{
 				return;
 			}
 			if (disposing)
 			{
-				VryQyMHdUN = null;
-				YpbQ44cCOW = null;
-				if (ap7QcuaJFi != null)
+				_propertyChanging = null;
+				_canChanging = null;
+				if (_events != null)
 				{
-					for (int i = 0; i < ap7QcuaJFi.Count; i++)
+					for (int i = 0; i < _events.Count; i++)
 					{
 						// Each item is disposed before the list is cleared and dropped.
-						ap7QcuaJFi[i].Dispose();
+						_events[i].Dispose();
 					}
-					ap7QcuaJFi.Clear();
-					ap7QcuaJFi = null;
+					_events.Clear();
+					_events = null;
 				}
-				yT9QoHqS1O = null;
+				_tag = null;
 			}
-			YCDJaS1b77 = true;
+			_disposed = true;
 		}
 	}
 }

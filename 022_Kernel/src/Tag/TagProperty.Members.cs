@@ -6,8 +6,8 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// The members the pieces of TagProperty use and none declares. The pieces name the same
-    /// state under three sets of names (TagProperty.cs, the scrambled names, TagProperty.4.cs);
-    /// here the other names are bound to the fields of TagProperty.cs, so a value set under one
+    /// state under two sets of names (TagProperty.cs, TagProperty.4.cs); here the names of
+    /// TagProperty.4.cs are bound to the fields of TagProperty.cs, so a value set under one
     /// name is read under the others.
     /// </summary>
     public partial class TagProperty
@@ -20,32 +20,21 @@ namespace Kernel.Tag
         private const bool _defaultValueBool = false;
         private static readonly DateTime _defaultValueDate = DateTime.MinValue;
 
-        // Handlers of the Changing and CanChanging events and of GetEngineNameEvent.
-        private PropertyChangingHandler VryQyMHdUN;
-        private CanChangingHandler YpbQ44cCOW;
-        private static GetEngineName c3hQzKXwP5;
-
         // Set once the property is disposed.
-        private bool YCDJaS1b77;
+        private bool _disposed;
 
         // True when the last write changed the value and reached the owner tag; false when the
         // value was unchanged.
-        private bool f4mQsUtNpO;
+        private bool _valueChanged;
 
         // True while a driver write (ValueComm) runs.
-        private bool BYKQMelRj8;
+        private bool _updateQuality;
 
         // NeedsSync.
-        private bool thLQnXltCC;
+        private bool _needsSync;
 
         // FromViewerId: the viewer that made the last write.
-        private string o2jQb4Fs04;
-
-        private object JUTQP7v8cG
-        {
-            get { return _value; }
-            set { _value = value; }
-        }
+        private string _clientId;
 
         private object _previousValue
         {
@@ -53,33 +42,9 @@ namespace Kernel.Tag
             set { _value = value; }
         }
 
-        private EnumTagType gXNQ7iRs4R
-        {
-            get { return _type; }
-            set { _type = value; }
-        }
-
-        private List<IEvent> ap7QcuaJFi
-        {
-            get { return _events; }
-            set { _events = value; }
-        }
-
-        private byte TFEQkCiAbg
-        {
-            get { return _propIndex; }
-            set { _propIndex = value; }
-        }
-
         private byte _thisTagKey
         {
             get { return _propIndex; }
-        }
-
-        private object yT9QoHqS1O
-        {
-            get { return _tag; }
-            set { _tag = value; }
         }
 
         private object _tagKey
@@ -87,30 +52,12 @@ namespace Kernel.Tag
             get { return _tag; }
         }
 
-        private EngineInfo Q2bJtGDDVf
-        {
-            get { return _engineInfo; }
-            set { _engineInfo = value; }
-        }
-
-        private string _clientId
-        {
-            get { return o2jQb4Fs04; }
-            set { o2jQb4Fs04 = value; }
-        }
-
-        private bool _valueChanged
-        {
-            get { return f4mQsUtNpO; }
-            set { f4mQsUtNpO = value; }
-        }
-
         /// <summary>
         /// The CanChanging handlers: asked before a write; false refuses it.
         /// </summary>
         public CanChangingHandler CanSetValueCallBack
         {
-            get { return YpbQ44cCOW; }
+            get { return _canChanging; }
         }
 
         /// <summary>
@@ -118,7 +65,7 @@ namespace Kernel.Tag
         /// </summary>
         public PropertyChangingHandler ValueSetCallBack
         {
-            get { return VryQyMHdUN; }
+            get { return _propertyChanging; }
         }
 
         /// <summary>
@@ -149,7 +96,7 @@ namespace Kernel.Tag
         /// A driver wrote the value it already had: the owner's quality and timestamp are
         /// refreshed all the same.
         /// </summary>
-        private void jPlQBHRKyF()
+        private void RefreshOwnerQualityTimestamp()
         {
             UpdateOwnerQualityTimestamp(Tag as AbstractTag);
         }

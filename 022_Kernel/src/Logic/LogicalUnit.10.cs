@@ -39,11 +39,11 @@ namespace Kernel.Logic
                 if (_isSubscribed)
                 {
                     if (eng != null && eng.EngineName.Equals("Graphics"))
-                        wj4jevwGYY();
+                        RegisterEventHandler();
                 }
                 else if (eng != null && eng.EngineName.Equals("Graphics"))
                 {
-                    zrYj1YqSPx();
+                    UnregisterEventHandler();
                 }
 
                 if (activate)
@@ -71,11 +71,11 @@ namespace Kernel.Logic
                 }
                 else
                 {
-                    if (goHjEb37eB != null)
+                    if (_methods != null)
                     {
-                        a4mjGhM86G = null;
-                        goHjEb37eB.Clear();
-                        goHjEb37eB = null;
+                        _compiledObjectType = null;
+                        _methods.Clear();
+                        _methods = null;
                     }
                     if (_subscribedProperties != null)
                     {
@@ -122,8 +122,8 @@ namespace Kernel.Logic
         /// </summary>
         public bool IsServiceLogic
         {
-            get { return JCnjDtmEd6; }
-            set { JCnjDtmEd6 = value; }
+            get { return _isServiceLogic; }
+            set { _isServiceLogic = value; }
         }
         #endregion
 

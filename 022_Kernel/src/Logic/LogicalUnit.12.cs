@@ -57,7 +57,7 @@ namespace Kernel.Logic
             }
         }
 
-        public static LogicalUnit CurrentExecutingUnit => dCVjCVOJpe;
+        public static LogicalUnit CurrentExecutingUnit => _currentExecutingUnit;
 
         public virtual object Execute(object[] lst = null)
         {
@@ -105,11 +105,11 @@ namespace Kernel.Logic
                 TagProperty.GetEngineNameEvent += GetEngineInfo;
                 // The running unit is published here and cleared after a normal return, so
                 // CurrentExecutingUnit reads this unit only while its function runs.
-                dCVjCVOJpe = this;
+                _currentExecutingUnit = this;
                 result = Methods[_functionName].Invoke(CompiledObject, lst);
                 // Values the function gave back through its ref parameters reach the caller's array.
                 if (callerArgs != null && callerArgs != lst) Array.Copy(lst, callerArgs, Math.Min(lst.Length, callerArgs.Length));
-                dCVjCVOJpe = null;
+                _currentExecutingUnit = null;
 
                 return result;
             }
@@ -170,13 +170,13 @@ namespace Kernel.Logic
         {
             // Built once and reused on later calls; its Info holds the function name at the time
             // of the first call.
-            if (eMWjFUOaPW == null)
-                eMWjFUOaPW = new EngineInfo(_engine)
+            if (_engineInfo == null)
+                _engineInfo = new EngineInfo(_engine)
                 {
                     Info = _functionName
                 };
 
-            return eMWjFUOaPW;
+            return _engineInfo;
         }
 
         public string DefaultCode => GetFunctionFromCode(string.Empty, false);
@@ -200,8 +200,8 @@ namespace Kernel.Logic
 
         public event ParseLineHandler ParseLineEvent
         {
-            add => U1YjYgaLTV += value;
-            remove => U1YjYgaLTV -= value;
+            add => m_postParseLine += value;
+            remove => m_postParseLine -= value;
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace Kernel.Logic
         /// </summary>
         public void RegisterOnParseLineEvent(ParseLineHandler handler)
         {
-            if (U1YjYgaLTV != null)
+            if (m_postParseLine != null)
             {
                 UnregisterOnParseLineEvent(handler);
                 ParseLineEvent += handler;
@@ -221,9 +221,9 @@ namespace Kernel.Logic
 
         public void UnregisterOnParseLineEvent(ParseLineHandler handler)
         {
-            if (U1YjYgaLTV != null)
+            if (m_postParseLine != null)
             {
-                var delList = U1YjYgaLTV.GetInvocationList();
+                var delList = m_postParseLine.GetInvocationList();
 
                 foreach (var deleg in delList)
                     if (deleg.Method == handler.Method)
@@ -238,8 +238,8 @@ namespace Kernel.Logic
 
         public Dictionary<string, string> ScreenTagsDic
         {
-            get => qG7jO1jSue;
-            set => qG7jO1jSue = value;
+            get => m_vectorTagContext;
+            set => m_vectorTagContext = value;
         }
 
         public void Dispose()
@@ -251,7 +251,7 @@ namespace Kernel.Logic
         protected virtual void Dispose(bool disposing)
         {
             // Repeated Dispose calls do nothing after the first.
-            if (lIsjSTZA5N) return;
+            if (_disposed) return;
             if (disposing)
             {
                 _id = null;
@@ -260,11 +260,11 @@ namespace Kernel.Logic
                 _retType = null;
                 _compiledObject = null;
                 _parsedCode = null;
-                IWAj0A36f4 = null;
+                _errorMessage = null;
                 _funcParams = null;
             }
 
-            lIsjSTZA5N = true;
+            _disposed = true;
         }
 
 

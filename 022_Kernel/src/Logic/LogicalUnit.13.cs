@@ -15,7 +15,7 @@ namespace Kernel.Logic
         /// </summary>
         internal static bool IsSharedInstanceMissing()
         {
-            return dyPWig17ZMpufo16yjF == null;
+            return _sharedInstance == null;
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Kernel.Logic
         /// </summary>
         internal static LogicalUnit GetSharedInstance()
         {
-            return dyPWig17ZMpufo16yjF;
+            return _sharedInstance;
         }
     }
     

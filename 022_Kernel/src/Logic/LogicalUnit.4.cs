@@ -135,7 +135,7 @@ namespace Kernel.Logic
 
                 if (!string.IsNullOrEmpty(warning.Message))
                 {
-                    Jk8jVEXZbv.Add(warning);
+                    _unitWarnings.Add(warning);
                 }
             }
         }

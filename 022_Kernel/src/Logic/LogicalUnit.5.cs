@@ -25,10 +25,10 @@ namespace Kernel.Logic
             string sCodeLine;
 
             // Reset the warnings
-            if (Jk8jVEXZbv != null)
-                Jk8jVEXZbv.Clear();
+            if (_unitWarnings != null)
+                _unitWarnings.Clear();
             else
-                Jk8jVEXZbv = new List<ExpressionWarning>();
+                _unitWarnings = new List<ExpressionWarning>();
 
             strbld = new StringBuilder();
             txtToEscapeLst = new List<TextToEscape>();

@@ -38,11 +38,11 @@ namespace Kernel.Logic
         {
             get
             {
-                return IWAj0A36f4;
+                return _errorMessage;
             }
             set
             {
-                IWAj0A36f4 = value;
+                _errorMessage = value;
             }
         }
 
@@ -53,11 +53,11 @@ namespace Kernel.Logic
         {
             get
             {
-                return YT4jZ1Rfv1;
+                return _line;
             }
             set
             {
-                YT4jZ1Rfv1 = value;
+                _line = value;
             }
         }
 

@@ -62,7 +62,7 @@ namespace Kernel.Logic
 
 				// Without tag expressions no helper methods are appended, and the return type and
 				// parameters keep whatever SetParams left.
-				if (!HasTagExpression && !JCnjDtmEd6)
+				if (!HasTagExpression && !_isServiceLogic)
 					return _parsedCode;
 
 				// Helpers are emitted with an object return type and reset to void with fresh
@@ -173,9 +173,9 @@ namespace Kernel.Logic
 			get 
 			{
 				// Filled lazily when the object was set before the type was read.
-				if (a4mjGhM86G == null && _compiledObject != null)
-					a4mjGhM86G = _compiledObject.GetType();
-				return a4mjGhM86G;
+				if (_compiledObjectType == null && _compiledObject != null)
+					_compiledObjectType = _compiledObject.GetType();
+				return _compiledObjectType;
 			}
 		}
 
@@ -187,10 +187,10 @@ namespace Kernel.Logic
 			{
 				_compiledObject = value;
 				if (_compiledObject != null)
-					a4mjGhM86G = _compiledObject.GetType();
+					_compiledObjectType = _compiledObject.GetType();
 				// Cached MethodInfos belong to the previous object's type and must be dropped.
-				if (goHjEb37eB != null)
-					goHjEb37eB.Clear();
+				if (_methods != null)
+					_methods.Clear();
 			}
 		}
 
@@ -198,23 +198,23 @@ namespace Kernel.Logic
 		{
 			get
 			{
-				if (goHjEb37eB == null)
-					goHjEb37eB = new Dictionary<string, MethodInfo>();
+				if (_methods == null)
+					_methods = new Dictionary<string, MethodInfo>();
 				if (CompiledObjectType != null)
 				{
 					// Only methods found are cached; a missing name stays absent from the
 					// dictionary instead of mapping to null.
 					MethodInfo m = CompiledObjectType.GetMethod(_functionName, BindingFlags.Instance | BindingFlags.Public);
-					if (!goHjEb37eB.ContainsKey(_functionName) && m != null)
-						goHjEb37eB.Add(_functionName, m);
+					if (!_methods.ContainsKey(_functionName) && m != null)
+						_methods.Add(_functionName, m);
 					m = CompiledObjectType.GetMethod(RetrieveTagsName, BindingFlags.Instance | BindingFlags.Public);
-					if (!goHjEb37eB.ContainsKey(RetrieveTagsName) && m != null)
-						goHjEb37eB.Add(RetrieveTagsName, m);
+					if (!_methods.ContainsKey(RetrieveTagsName) && m != null)
+						_methods.Add(RetrieveTagsName, m);
 					m = CompiledObjectType.GetMethod(RetrieveScreenTagsName, BindingFlags.Instance | BindingFlags.Public);
-					if (!goHjEb37eB.ContainsKey(RetrieveScreenTagsName) && m != null)
-						goHjEb37eB.Add(RetrieveScreenTagsName, m);
+					if (!_methods.ContainsKey(RetrieveScreenTagsName) && m != null)
+						_methods.Add(RetrieveScreenTagsName, m);
 				}
-				return goHjEb37eB;
+				return _methods;
 			}
 		}
 	}

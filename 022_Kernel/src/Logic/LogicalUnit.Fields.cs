@@ -12,58 +12,39 @@ namespace Kernel.Logic
     public partial class LogicalUnit
     {
         /// <summary>Method infos of the compiled object's type, cached by name (see Methods).</summary>
-        private Dictionary<string, MethodInfo> goHjEb37eB;
+        private Dictionary<string, MethodInfo> _methods;
 
         /// <summary>Type of the compiled object (see CompiledObjectType).</summary>
-        private Type a4mjGhM86G;
+        private Type _compiledObjectType;
 
         /// <summary>Handlers of ParseLineEvent.</summary>
-        private ParseLineHandler U1YjYgaLTV;
-
-        /// <summary>Warnings of the last parse.</summary>
-        private List<ExpressionWarning> Jk8jVEXZbv
-        {
-            get => _unitWarnings;
-            set => _unitWarnings = value;
-        }
+        private ParseLineHandler m_postParseLine;
 
         /// <summary>Engine info handed to the tags written while the function runs.</summary>
-        private EngineInfo eMWjFUOaPW;
+        private EngineInfo _engineInfo;
 
         /// <summary>The unit whose function is running (see CurrentExecutingUnit).</summary>
-        private static LogicalUnit dCVjCVOJpe;
+        private static LogicalUnit _currentExecutingUnit;
 
         /// <summary>Backing field of IsServiceLogic.</summary>
-        private bool JCnjDtmEd6;
+        private bool _isServiceLogic;
 
         /// <summary>Backing field of ErrorMessage.</summary>
-        private string IWAj0A36f4;
+        private string _errorMessage;
 
         /// <summary>Backing field of ScreenTagsDic.</summary>
-        private Dictionary<string, string> qG7jO1jSue;
+        private Dictionary<string, string> m_vectorTagContext;
 
         /// <summary>Set once Dispose has run.</summary>
-        private bool lIsjSTZA5N;
+        private bool _disposed;
 
         /// <summary>The shared unit (see GetSharedInstance).</summary>
-        private static LogicalUnit dyPWig17ZMpufo16yjF;
+        private static LogicalUnit _sharedInstance;
 
         /// <summary>Backing field of Line.</summary>
-        private int YT4jZ1Rfv1;
+        private int _line;
 
         /// <summary>Parser of the screen tags of a line, the ScreenTagExprCallEvent handlers; when none is registered every line is read with ScreenTagEnumerator.</summary>
         private ScreenTagExprCallHandler m_screenTagsParser => ScreenTagExprCallEvent;
-
-        /// <summary>Rewrites each parsed line: the ParseLineEvent handlers.</summary>
-        private ParseLineHandler m_postParseLine => U1YjYgaLTV;
-
-        /// <summary>Screen tags the tag names of a line are resolved against: the ScreenTagsDic.</summary>
-        private Dictionary<string, string> m_vectorTagContext => qG7jO1jSue;
-
-        /// <summary>Attaches ScreenTagsChangedHandler to the compiled object's ScreenTagChanged event.</summary>
-        private void wj4jevwGYY() => RegisterEventHandler();
-
-        /// <summary>Detaches ScreenTagsChangedHandler from the compiled object's ScreenTagChanged event.</summary>
-        private void zrYj1YqSPx() => UnregisterEventHandler();
     }
 }

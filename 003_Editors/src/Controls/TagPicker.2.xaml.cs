@@ -15,8 +15,8 @@ namespace Editors.Controls
     {
 
         /// <summary>
-        /// Accepts txt if it is a valid tag name or, when jo5whTngipL is set, a constant of the
-        /// expected Type. On success it raises "NameTag" and the SZKwh9Vp2gs callback; on failure
+        /// Accepts txt if it is a valid tag name or, when m_acceptsConstants is set, a constant of the
+        /// expected Type. On success it raises "NameTag" and the ValidateTagHandler callback; on failure
         /// it may offer tag creation.
         /// </summary>
         void TryToChangeTag(string txt)
@@ -24,47 +24,47 @@ namespace Editors.Controls
             bool _valid;
 
             _valid = IsValidDynTag(txt);
-            if (!_valid && jo5whTngipL)
+            if (!_valid && m_acceptsConstants)
                 _valid = IsValidConstant(txt);
 
             if (_valid)
             {
-                Lqswhmc8oaU = false;
+                m_hasValidationError = false;
                 TPHasError = false;
-                PDewh69G5va = txt;
-                if (TPNameTag != PDewh69G5va)
-                    TPNameTag = PDewh69G5va;
+                m_nameTag = txt;
+                if (TPNameTag != m_nameTag)
+                    TPNameTag = m_nameTag;
 
                 eXDwhJdSLoZ("NameTag");
-                if (SZKwh9Vp2gs != null)
-                    SZKwh9Vp2gs();
+                if (ValidateTagHandler != null)
+                    ValidateTagHandler();
                 return;
             }
 
             // A failure whose message is neither the tag nor the path error is only flagged; the
             // entered text and NameTag stay unchanged.
-            if (!T9WwhXBE7yS.Contains(StringTable.tpErrorTag) && !T9WwhXBE7yS.Contains(StringTable.tpErrorPath))
+            if (!m_validationMessage.Contains(StringTable.tpErrorTag) && !m_validationMessage.Contains(StringTable.tpErrorPath))
             {
-                Lqswhmc8oaU = true;
+                m_hasValidationError = true;
                 TPHasError = true;
                 return;
             }
 
             // The tag and path errors are cleared before offering creation, so a tag created
             // through OnCanCreateNewTag does not leave a stale message.
-            if (T9WwhXBE7yS.Equals(StringTable.tpErrorTag) || T9WwhXBE7yS.Equals(StringTable.tpErrorPath))
-                T9WwhXBE7yS = "";
+            if (m_validationMessage.Equals(StringTable.tpErrorTag) || m_validationMessage.Equals(StringTable.tpErrorPath))
+                m_validationMessage = "";
 
             // If OnCanCreateNewTag returns true, the error state and NameTag are left untouched.
             if (OnCanCreateNewTag())
                 return;
 
-            Lqswhmc8oaU = true;
+            m_hasValidationError = true;
             TPHasError = true;
             // A rejected name clears NameTag so it never holds text that failed validation.
-            PDewh69G5va = "";
-            if (TPNameTag != PDewh69G5va)
-                TPNameTag = PDewh69G5va;
+            m_nameTag = "";
+            if (TPNameTag != m_nameTag)
+                TPNameTag = m_nameTag;
 
             eXDwhJdSLoZ("NameTag");
             ptbTagName.Focus();
@@ -109,32 +109,32 @@ namespace Editors.Controls
 
         public HashSet<string> TagsTypeFilter
         {
-            get { return GH8wh3huK10; }
-            set { GH8wh3huK10 = value; }
+            get { return m_tagsTypeFilter; }
+            set { m_tagsTypeFilter = value; }
         }
 
         public string TagsExcludedTypesString
         {
-            get { return ikRwh0nBZwA; }
+            get { return m_tagsExcludedTypesString; }
             set
             {
-                ikRwh0nBZwA = value;
+                m_tagsExcludedTypesString = value;
                 // The comma list is not trimmed per item, so "a, b" yields "a" and " b".
-                GH8wh3huK10 = new HashSet<string>(
+                m_tagsTypeFilter = new HashSet<string>(
                     value.Trim().Split(','));
             }
         }
 
         public bool WasValidated
         {
-            get { return nYmwhBCGUbB; }
+            get { return m_wasValidated; }
             set
             {
                 // A blank NameTag always forces WasValidated to false.
                 if (NameTag == "")
-                    nYmwhBCGUbB = false;
+                    m_wasValidated = false;
                 else
-                    nYmwhBCGUbB = value;
+                    m_wasValidated = value;
             }
         }
         /// <summary>
@@ -142,16 +142,16 @@ namespace Editors.Controls
         /// </summary>
         public bool AcceptsScreenTag
         {
-            get { return S4VwhvOP0mt; }
-            set { S4VwhvOP0mt = value; }
+            get { return m_acceptsScreenTag; }
+            set { m_acceptsScreenTag = value; }
         }
         /// <summary>
         /// Indica se este TagPicker está habilitado a aceitar genericTags
         /// </summary>
         public bool AcceptsGenericTag
         {
-            get { return UbXwhryauWT; }
-            set { UbXwhryauWT = value; }
+            get { return m_acceptsGenericTag; }
+            set { m_acceptsGenericTag = value; }
         }
 
         private bool IsValidDynTag(string a)
@@ -163,12 +163,12 @@ namespace Editors.Controls
             if (base.Tag is bool && (bool)base.Tag)
                 return true;
 
-            T9WwhXBE7yS = Kernel.Tag.ViewerTagManager.IsValidTag(a, Type, AdressesITag, AcceptTagIndex, AcceptsScreenTag, AcceptsDynamicVector);
-            _return = string.IsNullOrEmpty(T9WwhXBE7yS);
+            m_validationMessage = Kernel.Tag.ViewerTagManager.IsValidTag(a, Type, AdressesITag, AcceptTagIndex, AcceptsScreenTag, AcceptsDynamicVector);
+            _return = string.IsNullOrEmpty(m_validationMessage);
 
             // Screen-tag parsing runs only when screen tags are accepted and the ordinary check
             // failed.
-            if (!S4VwhvOP0mt || _return)
+            if (!m_acceptsScreenTag || _return)
                 return _return;
 
             // Before parsing, text is normalized to start with a single '#'. For example "@x"
@@ -191,12 +191,12 @@ namespace Editors.Controls
                 // the result, and when it is invalid, the message from IsValidTag is kept.
                 if (!enumerator.MoveNext())
                 {
-                    T9WwhXBE7yS = StringTable.tpErrorSintax;
+                    m_validationMessage = StringTable.tpErrorSintax;
                     _return = false;
                 }
-                else if (enumerator.Current.IsValid(IoywhA5kZTT))
+                else if (enumerator.Current.IsValid(screenTags))
                 {
-                    T9WwhXBE7yS = "";
+                    m_validationMessage = "";
                     _return = true;
                 }
                 else

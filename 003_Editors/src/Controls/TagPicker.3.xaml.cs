@@ -43,20 +43,20 @@ namespace Editors.Controls
 
         public bool AcceptsDynamicVector
         {
-            get { return eLewhKLIIEV; }
-            set { eLewhKLIIEV = value; }
+            get { return m_acceptsDynamicVector; }
+            set { m_acceptsDynamicVector = value; }
         }
 
         public bool AcceptsConstants
         {
-            get { return jo5whTngipL; }
-            set { jo5whTngipL = value; }
+            get { return m_acceptsConstants; }
+            set { m_acceptsConstants = value; }
         }
 
         public bool ValidateBeforeLoaded
         {
-            get { return gOSwhfB5IVd; }
-            set { gOSwhfB5IVd = value; }
+            get { return m_validateBeforeLoaded; }
+            set { m_validateBeforeLoaded = value; }
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace Editors.Controls
         /// </summary>
         public bool IsMTV
         {
-            get { return MSowhhRGgLS; }
-            set { MSowhhRGgLS = value; }
+            get { return m_isMTV; }
+            set { m_isMTV = value; }
         }
 
         /// <summary>
@@ -73,12 +73,12 @@ namespace Editors.Controls
         /// </summary>
         public List<string> BlockedTagDocuments
         {
-            get { return bM2wh11Ixvd; }
+            get { return m_blockedTagDocuments; }
             set 
             { 
                 if(value != null)
                 {
-                    bM2wh11Ixvd = value;
+                    m_blockedTagDocuments = value;
                     // A null value is ignored, so the control and the inner picker keep sharing
                     // the same list.
                     ptbTagName.BlockedTagDocuments = value; 
@@ -92,8 +92,8 @@ namespace Editors.Controls
         /// </summary>
 		public Dictionary<string, string> ScreenTagsDictionary 
 		{
-			get { return IoywhA5kZTT; } 
-			set { IoywhA5kZTT = value;
+			get { return screenTags; } 
+			set { screenTags = value;
 			// Setting the dictionary reassigns NameTag when it differs from TPNameTag, which
 			// brings the tag back in line with it.
 			if(NameTag != TPNameTag) NameTag =TPNameTag;
@@ -126,11 +126,11 @@ namespace Editors.Controls
                 // error.
                 if (columnName == "NameTag")
                 {
-                    if (Lqswhmc8oaU)
+                    if (m_hasValidationError)
                     {
                         // The message is whatever the last validation stored, and the text box
                         // colors are set again each time the indexer is read.
-                        strErrorList = T9WwhXBE7yS;
+                        strErrorList = m_validationMessage;
                         if (ptbTagName != null && ptbTagName.TextBox != null)
                         {
                             ptbTagName.TextBox.Background = System.Windows.Media.Brushes.MistyRose;
@@ -160,16 +160,16 @@ namespace Editors.Controls
             switch(tagError.Key)
             {
                 case EnumTagStringErrors.InvalidIndex:
-                    T9WwhXBE7yS = tagError.Value + StringTable.tpErrorIndex;
+                    m_validationMessage = tagError.Value + StringTable.tpErrorIndex;
                     return false;
                 case EnumTagStringErrors.InvalidMember:
-                    T9WwhXBE7yS = tagError.Value + StringTable.tpErrorMember;
+                    m_validationMessage = tagError.Value + StringTable.tpErrorMember;
                     return false;
                 case EnumTagStringErrors.MissingMember:
-                    T9WwhXBE7yS = tagError.Value + StringTable.tpErrorPath;
+                    m_validationMessage = tagError.Value + StringTable.tpErrorPath;
                     return false;
                 case EnumTagStringErrors.InvalidProperty:
-                    T9WwhXBE7yS = tagError.Value + StringTable.tpErrorProperty;
+                    m_validationMessage = tagError.Value + StringTable.tpErrorProperty;
                     return false;
                 case EnumTagStringErrors.InvalidTag:
                     // When the missing name is neither the data type name nor empty, the message
@@ -177,21 +177,21 @@ namespace Editors.Controls
                     // stays unchanged.
                     if (tagError.Value != dataTypeName && tagError.Value != "")
                     {
-                        T9WwhXBE7yS = dataTypeName + StringTable.tpErrorPath;
+                        m_validationMessage = dataTypeName + StringTable.tpErrorPath;
                     }
                     else
                     {
-                        T9WwhXBE7yS = tagError.Value + StringTable.tpErrorTag;
+                        m_validationMessage = tagError.Value + StringTable.tpErrorTag;
                         // An empty name, or one equal to the data type name, is flagged as a
                         // possible constant for the caller, even though the check still fails.
                         bIsConstant = true;
                     }
                     return false;
                 case EnumTagStringErrors.InvalidDynamicVector:
-                    T9WwhXBE7yS = tagError.Value + StringTable.tpErrorDynamicVector;
+                    m_validationMessage = tagError.Value + StringTable.tpErrorDynamicVector;
                     return false;
                 case EnumTagStringErrors.NoError:
-                    T9WwhXBE7yS = "";
+                    m_validationMessage = "";
                     bIsConstant = false;
                     return true;
             }

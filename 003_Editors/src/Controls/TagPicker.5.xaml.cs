@@ -31,9 +31,9 @@ namespace Editors.Controls
         /// <param name="msg"></param>
         public void SetError(string msg)
         {
-            Lqswhmc8oaU = true;
+            m_hasValidationError = true;
             TPHasError = true;
-            T9WwhXBE7yS = msg;
+            m_validationMessage = msg;
             return;
         }
 
@@ -41,14 +41,14 @@ namespace Editors.Controls
 
         private void ButtonOpenTagWindowClick(object sender, RoutedEventArgs e)
         {
-            if (bx != null)
-                bx(this);
+            if (EditorButtonClick != null)
+                EditorButtonClick(this);
 
-            if (bz != null)
-                bz();
+            if (EditorButtonShowing != null)
+                EditorButtonShowing();
 
             // The browser is opened with the current filter values held by this control.
-            var browser = new TagBrowser(GH8wh3huK10, bM2wh11Ixvd);
+            var browser = new TagBrowser(m_tagsTypeFilter, m_blockedTagDocuments);
 
             try
             {
@@ -114,22 +114,22 @@ namespace Editors.Controls
 
             ptbTagName.Focus();
 
-            if (ca != null)
-                ca(this);
+            if (EditorButtonClosing != null)
+                EditorButtonClosing(this);
         }
         #endregion
 
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { cb += value; }
-            remove { cb -= value; }
+            add { m_propertyChanged += value; }
+            remove { m_propertyChanged -= value; }
         }
 
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
             // Any handler with the same method as this one is removed first, so registering twice
             // does not raise the event twice.
-            if (cb != null)
+            if (m_propertyChanged != null)
                 UnregisterOnPropertyChanged(handler);
 
             PropertyChanged += handler;
@@ -141,8 +141,8 @@ namespace Editors.Controls
         /// </summary>
         public void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
-            if (cb != null)
-                foreach (var deleg in cb.GetInvocationList())
+            if (m_propertyChanged != null)
+                foreach (var deleg in m_propertyChanged.GetInvocationList())
                     if (deleg.Method == handler.Method)
                     {
                         PropertyChanged -= (PropertyChangedEventHandler)deleg;
@@ -153,7 +153,7 @@ namespace Editors.Controls
         {
             // Copies the delegate to a local so a handler removed on another thread between the
             // check and the call cannot cause a null invocation.
-            PropertyChangedEventHandler handler = cb;
+            PropertyChangedEventHandler handler = m_propertyChanged;
             if (handler != null)
             {
                 handler(this, new PropertyChangedEventArgs(nomePropriedade));

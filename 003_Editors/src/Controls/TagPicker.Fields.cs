@@ -5,9 +5,7 @@ namespace Editors.Controls
 {
     /// <summary>
     /// The fields the pieces of TagPicker read and no piece declares. The validation state is kept
-    /// once: the scrambled names of TagPicker.2/.3/.5 are properties over the fields the
-    /// DataBaseBrowser piece names, and the browse-button callbacks of TagPicker.5 over the fields
-    /// of the first piece.
+    /// once, in the fields the DataBaseBrowser piece names.
     /// </summary>
     public partial class TagPicker
     {
@@ -23,91 +21,38 @@ namespace Editors.Controls
         /// <summary>An unknown tag is rejected without offering to create it.</summary>
         private bool m_rejectUnknownTag;
 
-        private bool Lqswhmc8oaU
-        {
-            get { return m_hasValidationError; }
-            set { m_hasValidationError = value; }
-        }
-
-        private string PDewh69G5va
-        {
-            get { return m_nameTag; }
-            set { m_nameTag = value; }
-        }
-
-        private string T9WwhXBE7yS
-        {
-            get { return m_validationMessage; }
-            set { m_validationMessage = value; }
-        }
-
-        /// <summary>The screen tags the picker accepts (ScreenTagsDictionary).</summary>
-        private Dictionary<string, string> IoywhA5kZTT
-        {
-            get { return screenTags; }
-            set { screenTags = value; }
-        }
-
-        private TagBrowserButtonClick bx
-        {
-            get { return EditorButtonClick; }
-            set { EditorButtonClick = value; }
-        }
-
-        private TagBrowserShow bz
-        {
-            get { return EditorButtonShowing; }
-            set { EditorButtonShowing = value; }
-        }
-
-        private TagBrowserClose ca
-        {
-            get { return EditorButtonClosing; }
-            set { EditorButtonClosing = value; }
-        }
-
         /// <summary>The handlers of PropertyChanged.</summary>
-        private PropertyChangedEventHandler cb;
+        private PropertyChangedEventHandler m_propertyChanged;
 
         /// <summary>AcceptsConstants.</summary>
-        private bool jo5whTngipL;
+        private bool m_acceptsConstants;
 
         /// <summary>The tag types the picker does not offer (TagsTypeFilter).</summary>
-        private HashSet<string> GH8wh3huK10;
+        private HashSet<string> m_tagsTypeFilter;
 
         /// <summary>TagsExcludedTypesString.</summary>
-        private string ikRwh0nBZwA;
+        private string m_tagsExcludedTypesString;
 
         /// <summary>WasValidated.</summary>
-        private bool nYmwhBCGUbB;
+        private bool m_wasValidated;
 
         /// <summary>AcceptsScreenTag.</summary>
-        private bool S4VwhvOP0mt;
+        private bool m_acceptsScreenTag;
 
         /// <summary>AcceptsGenericTag.</summary>
-        private bool UbXwhryauWT;
+        private bool m_acceptsGenericTag;
 
         /// <summary>AcceptsDynamicVector.</summary>
-        private bool eLewhKLIIEV;
+        private bool m_acceptsDynamicVector;
 
         /// <summary>ValidateBeforeLoaded.</summary>
-        private bool gOSwhfB5IVd;
+        private bool m_validateBeforeLoaded;
 
         /// <summary>IsMTV.</summary>
-        private bool MSowhhRGgLS;
+        private bool m_isMTV;
 
         /// <summary>The tag documents whose tags the picker does not offer (BlockedTagDocuments).</summary>
-        private List<string> bM2wh11Ixvd;
-
-        /// <summary>
-        /// The handlers of OnValidateTagEvent, raised when a tag was accepted (TryToChangeTag) or
-        /// created (ValidateNameTag).
-        /// </summary>
-        private OnValidateTag SZKwh9Vp2gs
-        {
-            get { return ValidateTagHandler; }
-            set { ValidateTagHandler = value; }
-        }
+        private List<string> m_blockedTagDocuments;
 
         private OnValidateTag TagValidated
         {

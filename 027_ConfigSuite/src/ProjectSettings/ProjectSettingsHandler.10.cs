@@ -73,13 +73,13 @@ namespace ConfigSuite.ProjectSettings
                 {
                     return 0;
                 }
-                return HlJUuFO5Xlb;
+                return _auxScalingModifierHeight;
             }
             // Assignments are stored in memory only, with no project check and no save, so they
             // are lost when the process ends.
             set
             {
-                HlJUuFO5Xlb = value;
+                _auxScalingModifierHeight = value;
             }
         }
         public static double AuxScalingModifierWidth
@@ -92,11 +92,11 @@ namespace ConfigSuite.ProjectSettings
                 {
                     return 0;
                 }
-                return umAUuY2tKqr;
+                return _auxScalingModifierWidth;
             }
             set
             {
-                umAUuY2tKqr = value;
+                _auxScalingModifierWidth = value;
             }
         }
 

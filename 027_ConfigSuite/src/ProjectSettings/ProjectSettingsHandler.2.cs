@@ -76,8 +76,8 @@ namespace ConfigSuite.ProjectSettings
                 file = null;
                 // The path is recorded only after deserialization succeeds, so later saves never
                 // target a file that failed to load.
-                ProjectSettingsHandler.Lj7UuCrScQy = sProjectFile;
-                ProjectSettingsHandler.wjRUuG4awiS?.Invoke();
+                ProjectSettingsHandler._ProjectSettingsPath = sProjectFile;
+                ProjectSettingsHandler.pProjectSettingsStarted?.Invoke();
             }
             catch (Exception)
             {
@@ -87,10 +87,10 @@ namespace ConfigSuite.ProjectSettings
         public static void newProjectSettings(string sProjectFile)
         {
             ProjectSettingsHandler.CurrentProjectSetting = new ProjectSettings();
-            ProjectSettingsHandler.Lj7UuCrScQy = sProjectFile;
+            ProjectSettingsHandler._ProjectSettingsPath = sProjectFile;
             // The reload listener is cleared before the first save, so creating a file fires no
             // reload.
-            ProjectSettingsHandler.wjRUuG4awiS = null;
+            ProjectSettingsHandler.pProjectSettingsStarted = null;
             // Clearing the error lets the following save stamp the current suite version.
             ConfigSuite.Configuration.Version.VersionError = false;
             ProjectSettingsHandler.saveProjectSettings();
@@ -121,7 +121,7 @@ namespace ConfigSuite.ProjectSettings
                     if (ProjectSettingsHandler.ValidateHashCode())
                         ProjectSettingsHandler.RegenerateHashCode();
                     // FileMode.Create truncates an existing file before writing.
-                    FileStream fileStream = new FileStream(ProjectSettingsHandler.Lj7UuCrScQy, FileMode.Create);
+                    FileStream fileStream = new FileStream(ProjectSettingsHandler._ProjectSettingsPath, FileMode.Create);
                     XmlDictionaryWriter nodeWriter = XmlDictionaryWriter.CreateTextWriter(fileStream);
                     new DataContractSerializer(typeof(ProjectSettings)).WriteObject(nodeWriter, ProjectSettingsHandler.CurrentProjectSetting);
                     nodeWriter.Close();
@@ -133,14 +133,14 @@ namespace ConfigSuite.ProjectSettings
                     ProjectSettingsHandler.CurrentProjectSetting.Changed = false;
                     if (ProjectSettingsHandler.CurrentProjectSetting != null && ProjectSettingsHandler.CurrentProjectSetting.IsAppRedundant)
                     {
-                        ProjectSettingsHandler.SendToRedundantHandler toRedundantHandlerFunc = ProjectSettingsHandler.oviUuEpkwG1;
+                        ProjectSettingsHandler.SendToRedundantHandler toRedundantHandlerFunc = ProjectSettingsHandler.pSendToRedundant;
                         if (toRedundantHandlerFunc != null)
                             toRedundantHandlerFunc();
                     }
                     // Listeners are told to reload only after the file and the redundant peer are
                     // up to date.
                     if (reload)
-                        ProjectSettingsHandler.wjRUuG4awiS?.Invoke();
+                        ProjectSettingsHandler.pProjectSettingsStarted?.Invoke();
                 }
             }
             catch (Exception)
@@ -191,7 +191,7 @@ namespace ConfigSuite.ProjectSettings
         public static void CloseProjectSettings(bool saveProject)
         {
             // The listener is dropped before the optional save, so closing never fires a reload.
-            ProjectSettingsHandler.wjRUuG4awiS = null;
+            ProjectSettingsHandler.pProjectSettingsStarted = null;
             if (ProjectSettingsHandler.CurrentProjectSetting == null)
                 return;
             if (saveProject)

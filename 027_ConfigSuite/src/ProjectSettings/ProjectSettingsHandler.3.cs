@@ -23,7 +23,7 @@ public abstract partial class ProjectSettingsHandler
 
         try
         {
-            settingsPath = Lj7UuCrScQy;
+            settingsPath = _ProjectSettingsPath;
 
             if (string.IsNullOrEmpty(settingsPath))
                 return false;

@@ -9,27 +9,9 @@ namespace ConfigSuite.ProjectSettings
         /// </summary>
         public delegate void SendToRedundantHandler();
 
-        // The saving and closing code reads the listeners and the path under these names.
-        private static ProjectSettingsStartedHandler wjRUuG4awiS
-        {
-            get { return pProjectSettingsStarted; }
-            set { pProjectSettingsStarted = value; }
-        }
-
-        private static SendToRedundantHandler oviUuEpkwG1
-        {
-            get { return pSendToRedundant; }
-        }
-
-        private static string Lj7UuCrScQy
-        {
-            get { return _ProjectSettingsPath; }
-            set { _ProjectSettingsPath = value; }
-        }
-
         // The auxiliary scaling modifiers, kept in memory only.
-        private static double HlJUuFO5Xlb;
-        private static double umAUuY2tKqr;
+        private static double _auxScalingModifierHeight;
+        private static double _auxScalingModifierWidth;
 
         // Hex text of the hash of a string; the hash code and EPHC code call it under these names.
         private static string GetMd5Hash(HashAlgorithm hashAlgorithm, string input)

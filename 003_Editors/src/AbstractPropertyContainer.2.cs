@@ -207,7 +207,7 @@ namespace Editors
                                 break;
                             case 2:
                                 string dl = de[1].Trim();
-                                dl = ye9w3JpnPGH(dl);
+                                dl = ExpandDictionaryArgument(dl);
                                 a = df + da.Value + de[0] + "," + dl;
                                 dj = a.Length;
                                 a = a + dg;

@@ -17,13 +17,13 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
         // between the read and the exchange.
         add
         {
-            PropertyChangedEventHandler propertyChangedEventHandler = bb;
+            PropertyChangedEventHandler propertyChangedEventHandler = _propertyChanged;
             PropertyChangedEventHandler propertyChangedEventHandler2;
             do
             {
                 propertyChangedEventHandler2 = propertyChangedEventHandler;
                 PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-                propertyChangedEventHandler = Interlocked.CompareExchange(ref bb, value2, propertyChangedEventHandler2);
+                propertyChangedEventHandler = Interlocked.CompareExchange(ref _propertyChanged, value2, propertyChangedEventHandler2);
             }
             while (propertyChangedEventHandler != propertyChangedEventHandler2);
         }
@@ -31,13 +31,13 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
         // unchanged.
         remove
         {
-            PropertyChangedEventHandler propertyChangedEventHandler = bb;
+            PropertyChangedEventHandler propertyChangedEventHandler = _propertyChanged;
             PropertyChangedEventHandler propertyChangedEventHandler2;
             do
             {
                 propertyChangedEventHandler2 = propertyChangedEventHandler;
                 PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-                propertyChangedEventHandler = Interlocked.CompareExchange(ref bb, value2, propertyChangedEventHandler2);
+                propertyChangedEventHandler = Interlocked.CompareExchange(ref _propertyChanged, value2, propertyChangedEventHandler2);
             }
             while (propertyChangedEventHandler != propertyChangedEventHandler2);
         }
@@ -45,9 +45,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
     public void SetChanged(string name)
 	{
-		if (bb != null)
+		if (_propertyChanged != null)
 		{
-			bb(this, new PropertyChangedEventArgs(name));
+			_propertyChanged(this, new PropertyChangedEventArgs(name));
 		}
 	}
 
@@ -57,9 +57,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
     /// </summary>
     protected void SetChildChanged(PHIPropertyChangedEventArgs e)
     {
-        if (bb != null)
+        if (_propertyChanged != null)
         {
-            bb(this, e);
+            _propertyChanged(this, e);
         }
     }
 	
@@ -72,7 +72,7 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 	{
 		if(Kernel.Logic.LogicalCompiler.ValidatingApplication)
 			return;
-		if (bb != null)
+		if (_propertyChanged != null)
 		{
 			// In case it already exists, make sure we don't create holes, do this first:
 			UnregisterOnPropertyChanged(handler);
@@ -82,9 +82,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
 	public virtual void UnregisterOnPropertyChanged(PropertyChangedEventHandler handler)
 	{
-		if(bb == null)
+		if(_propertyChanged == null)
 			return;
-        foreach (PropertyChangedEventHandler item in bb.GetInvocationList())
+        foreach (PropertyChangedEventHandler item in _propertyChanged.GetInvocationList())
         {
             // Matches on the target method alone, ignoring the target object, so every handler
             // built on the same method is removed, even one bound to a different instance.
@@ -101,25 +101,25 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 	{
 		add
 		{
-			PropertyChangingEventHandler propertyChangingEventHandler = UsCw35e3pjx;
+			PropertyChangingEventHandler propertyChangingEventHandler = _propertyChanging;
 			PropertyChangingEventHandler propertyChangingEventHandler2;
 			do
 			{
 				propertyChangingEventHandler2 = propertyChangingEventHandler;
 				PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Combine(propertyChangingEventHandler2, value);
-				propertyChangingEventHandler = Interlocked.CompareExchange(ref UsCw35e3pjx, value2, propertyChangingEventHandler2);
+				propertyChangingEventHandler = Interlocked.CompareExchange(ref _propertyChanging, value2, propertyChangingEventHandler2);
 			}
 			while (propertyChangingEventHandler != propertyChangingEventHandler2);
 		}
 		remove
 		{
-			PropertyChangingEventHandler propertyChangingEventHandler = UsCw35e3pjx;
+			PropertyChangingEventHandler propertyChangingEventHandler = _propertyChanging;
 			PropertyChangingEventHandler propertyChangingEventHandler2;
 			do
 			{
 				propertyChangingEventHandler2 = propertyChangingEventHandler;
 				PropertyChangingEventHandler value2 = (PropertyChangingEventHandler)Delegate.Remove(propertyChangingEventHandler2, value);
-				propertyChangingEventHandler = Interlocked.CompareExchange(ref UsCw35e3pjx, value2, propertyChangingEventHandler2);
+				propertyChangingEventHandler = Interlocked.CompareExchange(ref _propertyChanging, value2, propertyChangingEventHandler2);
 			}
 			while (propertyChangingEventHandler != propertyChangingEventHandler2);
 		}
@@ -127,17 +127,17 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
 	public void SetChanging(string name)
 	{
-		if (UsCw35e3pjx != null)
+		if (_propertyChanging != null)
 		{
-			UsCw35e3pjx(this, new PropertyChangingEventArgs(name));
+			_propertyChanging(this, new PropertyChangingEventArgs(name));
 		}
 	}
 
     protected void SetChildChanging(PHIPropertyChangingEventArgs e)
     {
-        if (UsCw35e3pjx != null)
+        if (_propertyChanging != null)
         {
-            UsCw35e3pjx(this, e);
+            _propertyChanging(this, e);
         }
     }
 
@@ -149,7 +149,7 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 	{
 		if(Kernel.Logic.LogicalCompiler.ValidatingApplication)
 			return;
-		if (UsCw35e3pjx != null)
+		if (_propertyChanging != null)
 		{
 			// In case it already exists, make sure we don't create holes, do this first:
 			UnregisterOnPropertyChanging(handler);
@@ -159,9 +159,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
 	public void UnregisterOnPropertyChanging(PropertyChangingEventHandler handler)
 	{
-		if (UsCw35e3pjx != null)
+		if (_propertyChanging != null)
 		{
-		    Delegate[] invocationList = UsCw35e3pjx.GetInvocationList();
+		    Delegate[] invocationList = _propertyChanging.GetInvocationList();
 		    for (int i = 0; i < invocationList.Length; i++)
 		    {
 		        // Matches on the method alone, so instances sharing the method are all detached.
@@ -178,9 +178,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 	/// </summary>
 	public bool IsPropertyChangingEventHandlerRegistered(PropertyChangingEventHandler prospectiveHandler)
 	{
-		if (UsCw35e3pjx != null)
+		if (_propertyChanging != null)
 		{
-			foreach (PropertyChangingEventHandler item in UsCw35e3pjx.GetInvocationList())
+			foreach (PropertyChangingEventHandler item in _propertyChanging.GetInvocationList())
 			{
 				// Compares only the method name, not its type or target, so a same-named method on
 				// an unrelated class also counts as registered.
@@ -196,9 +196,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
 	public bool IsPropertyChangedEventHandlerRegistered(PropertyChangedEventHandler prospectiveHandler)
 	{
-		if (bb != null)
+		if (_propertyChanged != null)
 		{
-			foreach (PropertyChangedEventHandler item in bb.GetInvocationList())
+			foreach (PropertyChangedEventHandler item in _propertyChanged.GetInvocationList())
 			{
 				// Matches by method name only, so handlers from different classes that share a
 				// name are treated as the same.

@@ -31,8 +31,8 @@ namespace Editors
                 {
                     // Dropping subscribers first stops disposal from raising change events to
                     // views that may already be gone.
-                    bb = null;
-                    UsCw35e3pjx = null;
+                    _propertyChanged = null;
+                    _propertyChanging = null;
 
                     if (_helpIndexes != null)
                     {

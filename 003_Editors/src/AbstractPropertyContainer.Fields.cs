@@ -39,7 +39,7 @@ namespace Editors
         /// ScriptTagValues lookup is passed as it is, any other is a dictionary expanded into its
         /// keys and values.
         /// </summary>
-        private static string ye9w3JpnPGH(string argument)
+        private static string ExpandDictionaryArgument(string argument)
         {
             if (!Regex.IsMatch(argument, "\\\"[\\w]+\\\"") && !Regex.IsMatch(argument, " ScriptTagValues\\[.+\\]"))
                 return argument + htmlDictionaryKeysSufix + ", " + argument + htmlDictionaryValuesSufix;

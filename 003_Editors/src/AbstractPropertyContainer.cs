@@ -372,12 +372,12 @@ namespace Editors
         /// <summary>
         /// Event triggered when any object's property changes.
         /// </summary>
-        private PropertyChangedEventHandler bb;
+        private PropertyChangedEventHandler _propertyChanged;
 
         /// <summary>
         /// Event triggered when any object's property is about to change.
         /// </summary>
-        private PropertyChangingEventHandler UsCw35e3pjx;
+        private PropertyChangingEventHandler _propertyChanging;
 
         /// <summary>
         /// Flag denoting change is caused by an undo.

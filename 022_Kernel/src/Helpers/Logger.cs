@@ -86,7 +86,7 @@ namespace Kernel.Helpers
             if (msg.m_Reference == null && OnGetActiveViewReference != null)
                 msg.m_Reference = OnGetActiveViewReference();
 
-            sui5Eir2Jl(msg, MessageType.OutputMessage, true);
+            Publish(msg, MessageType.OutputMessage, true);
 
             if (severity == MessageSeverity.CriticalError)
                 OnAppCrash?.Invoke(msg);
@@ -130,10 +130,10 @@ namespace Kernel.Helpers
         /// </summary>
         public static void Log(MessageData msg, MessageType type, bool logToFile)
         {
-            sui5Eir2Jl(msg, type, logToFile);
+            Publish(msg, type, logToFile);
         }
 
-        internal static void sui5Eir2Jl(MessageData msg, MessageType type, bool logToFile)
+        internal static void Publish(MessageData msg, MessageType type, bool logToFile)
         {
             if (msg == null)
                 return;

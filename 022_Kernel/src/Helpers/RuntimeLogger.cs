@@ -97,7 +97,7 @@ namespace Kernel.Helpers
                     // Severity is set on the message before it is handed on, so the logger,
                     // console and file all see the filtered severity.
                     msg.m_Severity = severity;
-                    Logger.sui5Eir2Jl(msg, s_LogMessageType, s_PublishToLogger);
+                    Logger.Publish(msg, s_LogMessageType, s_PublishToLogger);
                     if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                     {
                         // Console output runs on a pool task, so lines from concurrent messages
@@ -357,7 +357,7 @@ namespace Kernel.Helpers
                 thresholdMessage.m_Severity = LogLevel.MessageSeverity.warn;
                 if (ProjectSettingsHandler.LogLevel >= thresholdMessage.m_Severity && IsSourceEnabled(RuntimeSource.Logger))
                 {
-                    Logger.sui5Eir2Jl(thresholdMessage, s_LogMessageType, s_PublishToLogger);
+                    Logger.Publish(thresholdMessage, s_LogMessageType, s_PublishToLogger);
                     if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                     {
                         Task.Run(() => ShowRunTimeLogOnConsoleAsync(thresholdMessage, RuntimeSource.Logger));

@@ -120,7 +120,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
             // Any exception reports the upload as failed rather than rethrowing.
             uploaded = false;
         }
@@ -146,7 +146,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
 
         return res;
@@ -173,7 +173,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
 
         return inf;
@@ -198,7 +198,7 @@ public partial class MasterListenerClientHelper
             // before indexing.
             ret = new object[] { };
 
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
 
         return ret;
@@ -216,7 +216,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
             // Failure returns an empty string instead of null.
             prName = "";
         }
@@ -242,7 +242,7 @@ public partial class MasterListenerClientHelper
         }
         catch 
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
 
             return false;
         }
@@ -258,7 +258,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
     }
 
@@ -271,7 +271,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
     }
 
@@ -287,7 +287,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
             // Failure returns an empty string instead of null.
             projName = "";
         }
@@ -305,7 +305,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
     }
 
@@ -318,7 +318,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
     }
 
@@ -331,7 +331,7 @@ public partial class MasterListenerClientHelper
         }
         catch
         {
-            N73iDS9qfE = null;
+            _masterClient = null;
         }
     }
 
@@ -346,12 +346,12 @@ public partial class MasterListenerClientHelper
 
             do
             {
-                saveCopy = WqSiCemcdK;
+                saveCopy = _onProcessHistItemRedundancyEvent;
                 newvalue = (OnProcessHistItemRedundancyHandler)System.Delegate.Combine(saveCopy, value);
                 // Lock-free update: if another thread swapped the handler between the read and the
                 // exchange, the loop retries with the newer value, so no concurrent subscription
                 // is lost.
-                curvalue = System.Threading.Interlocked.CompareExchange(ref WqSiCemcdK, newvalue, saveCopy);
+                curvalue = System.Threading.Interlocked.CompareExchange(ref _onProcessHistItemRedundancyEvent, newvalue, saveCopy);
             } while (curvalue != saveCopy);
         }
         remove
@@ -362,10 +362,10 @@ public partial class MasterListenerClientHelper
 
             do
             {
-                saveCopy = WqSiCemcdK;
+                saveCopy = _onProcessHistItemRedundancyEvent;
                 // Same retry loop as add, so a concurrent add or remove is not overwritten.
                 newvalue = (OnProcessHistItemRedundancyHandler)System.Delegate.Remove(saveCopy, value);
-                curvalue = System.Threading.Interlocked.CompareExchange(ref WqSiCemcdK, newvalue, saveCopy);
+                curvalue = System.Threading.Interlocked.CompareExchange(ref _onProcessHistItemRedundancyEvent, newvalue, saveCopy);
             } while (curvalue != saveCopy);
         }
     }

@@ -50,8 +50,8 @@ namespace Kernel.AppClient
             }
             catch
             {
-                // On any failure the cached N73iDS9qfE is cleared before reporting false.
-                N73iDS9qfE = null;
+                // On any failure the cached _masterClient is cleared before reporting false.
+                _masterClient = null;
                 return false;
             }
 
@@ -246,7 +246,7 @@ namespace Kernel.AppClient
             }
             catch
             {
-                N73iDS9qfE = null;
+                _masterClient = null;
                 redundancyLicense = null;
             }
             // Returns null whenever the call or mapping failed.

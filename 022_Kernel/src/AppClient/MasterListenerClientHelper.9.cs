@@ -43,12 +43,12 @@ namespace Kernel.AppClient
                 }
                 catch (Exception e)
                 {
-                    N73iDS9qfE = null;
+                    _masterClient = null;
                 }
             }
             catch (Exception error)
             {
-                N73iDS9qfE = null;
+                _masterClient = null;
             }
         }
     }

@@ -13,13 +13,11 @@ namespace Kernel.AppClient
     public partial class MasterListenerClientHelper
     {
         // The master listener client (Client creates it, a failed call clears it).
-        private ref MasterListener.MasterListenerClient N73iDS9qfE => ref _masterClient;
         private ref MasterListener.MasterListenerClient _client => ref _masterClient;
 
         // History items downloaded from the partner server.
-        private static OnProcessHistItemRedundancyHandler WqSiCemcdK;
-        private static ref OnProcessHistItemRedundancyHandler _onProcessHistItemRedundancyEvent => ref WqSiCemcdK;
-        private static ref OnProcessHistItemRedundancyHandler ProcessHistItemRedundancy => ref WqSiCemcdK;
+        private static OnProcessHistItemRedundancyHandler _onProcessHistItemRedundancyEvent;
+        private static ref OnProcessHistItemRedundancyHandler ProcessHistItemRedundancy => ref _onProcessHistItemRedundancyEvent;
 
         // Alarm items downloaded from the partner server.
         private static OnProcessAlarmItemRedundancyHandler _onProcessAlarmItemRedundancyEvent;

@@ -52,7 +52,7 @@ namespace Kernel.Clients
             m_Cancellation = cancellation;
         }
 
-        public void TwJlscDKn5()
+        public void Start()
         {
             Task.Run(async () =>
             {

@@ -205,7 +205,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 
 						this.reloadTokenSource = new CancellationTokenSource();
 
-						new ServerUnaryCall(ac, (ServerHandler)@object, this.reloadTokenSource).TwJlscDKn5();
+						new ServerUnaryCall(ac, (ServerHandler)@object, this.reloadTokenSource).Start();
 					}
 					catch (Exception ex)
 					{

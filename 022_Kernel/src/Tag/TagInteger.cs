@@ -8,7 +8,7 @@ namespace Kernel.Tag
     /// 整型变量
     /// </summary>
     [DataContract(Name = "TagInteger", Namespace = "Kernel.Tag")]
-    class TagInteger : TagNumeric, sI8uXKasWOAE8R7DNcj
+    class TagInteger : TagNumeric, IIntegerTag
     {
         public override EnumTagType Type { get { return EnumTagType.Integer; } }
 

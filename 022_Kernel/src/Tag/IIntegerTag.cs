@@ -4,7 +4,7 @@ namespace Kernel.Tag
     /// Mark of the integer tags (TagInteger): SetParams of TagNumeric reads their limits as
     /// whole numbers.
     /// </summary>
-    internal interface sI8uXKasWOAE8R7DNcj
+    internal interface IIntegerTag
     {
     }
 }

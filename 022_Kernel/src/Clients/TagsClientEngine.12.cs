@@ -178,8 +178,8 @@ namespace Kernel.Clients
         {
             try
             {
-                // When VKWiRTJ6J4 is set, the method reports true without contacting the server.
-                if (VKWiRTJ6J4)
+                // When _restartingServers is set, the method reports true without contacting the server.
+                if (_restartingServers)
                     return true;
 
                 // This uses a new channel from GrpcCertificateHelper rather than the shared client
@@ -197,9 +197,9 @@ namespace Kernel.Clients
         {
             try
             {
-                // When VKWiRTJ6J4 is set, or when the call fails, the result is 0. A 0 therefore
+                // When _restartingServers is set, or when the call fails, the result is 0. A 0 therefore
                 // does not tell those cases apart from a real status of 0.
-                if (VKWiRTJ6J4)
+                if (_restartingServers)
                     return 0;
 
                 TagsClient clientup = new TagsClient(GrpcCertificateHelper.CreateGrpcChannel(false));

@@ -38,11 +38,11 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				this.reloadTokenSource.Dispose();
 				this.reloadTokenSource = (CancellationTokenSource)null;
 			}
-			if (this.vNtiIkP7sK != null)
+			if (this.reloadClientTokenSource != null)
 			{
-				this.vNtiIkP7sK.Cancel();
-				this.vNtiIkP7sK.Dispose();
-				this.vNtiIkP7sK = (CancellationTokenSource)null;
+				this.reloadClientTokenSource.Cancel();
+				this.reloadClientTokenSource.Dispose();
+				this.reloadClientTokenSource = (CancellationTokenSource)null;
 			}
 			if (this.tagsChangedTokenSource != null)
 			{
@@ -197,7 +197,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 						// RegisterCommunicationChanged, so when both registrations run, the later
 						// one replaces the earlier sources and only the latest pair is cancelled
 						// on close.
-						this.vNtiIkP7sK = new CancellationTokenSource();
+						this.reloadClientTokenSource = new CancellationTokenSource();
 						// The call's own token comes from a source that is never kept, so the
 						// stream is ended only through the token source passed to the handler
 						// below.
@@ -230,11 +230,11 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 						this.reloadTokenSource.Dispose();
 						this.reloadTokenSource = (CancellationTokenSource)null;
 					}
-					if (this.vNtiIkP7sK != null)
+					if (this.reloadClientTokenSource != null)
 					{
-						this.vNtiIkP7sK.Cancel();
-						this.vNtiIkP7sK.Dispose();
-						this.vNtiIkP7sK = (CancellationTokenSource)null;
+						this.reloadClientTokenSource.Cancel();
+						this.reloadClientTokenSource.Dispose();
+						this.reloadClientTokenSource = (CancellationTokenSource)null;
 					}
 					this.m_TagsServer = (GrpcProto.Protos.Tags.TagsClient)null;
 				}

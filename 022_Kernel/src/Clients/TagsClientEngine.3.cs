@@ -59,15 +59,15 @@ namespace Kernel.Clients
             (Exception e)
             {
                 RuntimeLogger.Log(MessageSeverity.Error,RuntimeSource.TagsClientEngine,e);
-                // VKWiRTJ6J4 keeps a failure raised during RestartServers from logging and
+                // _restartingServers keeps a failure raised during RestartServers from logging and
                 // restarting again; if RestartServers throws, the flag stays true and later
                 // failures here skip the restart.
-                if (!VKWiRTJ6J4)
+                if (!_restartingServers)
                 {
-                    VKWiRTJ6J4 = true;
+                    _restartingServers = true;
                     Logger.LogDumpFile(e, nameof(Unsubscribe));
                     RestartServers();
-                    VKWiRTJ6J4 = false;
+                    _restartingServers = false;
                 }
             }
             finally

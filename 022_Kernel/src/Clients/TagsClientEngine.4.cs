@@ -149,11 +149,11 @@ namespace Kernel.Clients
             {
                 // The flag stops a failure raised while a restart is already under way from
                 // starting a second restart.
-                if (!VKWiRTJ6J4)
+                if (!_restartingServers)
                 {
-                    VKWiRTJ6J4 = true;
+                    _restartingServers = true;
                     RestartServers();
-                    VKWiRTJ6J4 = false;
+                    _restartingServers = false;
                 }
                 Logger.Log(MessageSeverity.Error, ex, "TagsClientEngine.SendPendingProperties");
                 Logger.LogDumpFile(ex, "SendPendingProperties");

@@ -321,7 +321,7 @@ namespace Kernel.Clients
 			if (!created)
 				mMutex.WaitOne();
 
-			VKWiRTJ6J4 = true;
+			_restartingServers = true;
 
 			try
 			{
@@ -344,7 +344,7 @@ namespace Kernel.Clients
 
 				// Stays set if the reload throws, since the exception is swallowed and this line
 				// is skipped.
-				VKWiRTJ6J4 = false;
+				_restartingServers = false;
 			}
 			catch
 			{

@@ -55,7 +55,7 @@ namespace Kernel.Clients
 
         // Token sources of the server streams (reload, communication, tag changes), cancelled on close.
         private CancellationTokenSource reloadTokenSource;
-        private CancellationTokenSource vNtiIkP7sK;
+        private CancellationTokenSource reloadClientTokenSource;
         private CancellationTokenSource tagsChangedTokenSource;
         private CancellationTokenSource cancelToken;
         private ref CancellationTokenSource _cancellationTokenSource => ref tagsChangedTokenSource;
@@ -64,8 +64,8 @@ namespace Kernel.Clients
         // Set while the servers are being stopped: the periodic check stops rescheduling itself.
         private bool _stoppingServers;
 
-        // Set while a restart after a failure is under way, so a second failure does not restart again.
-        private bool VKWiRTJ6J4;
+        // Set while a reload or a restart after a failure is under way, so a second failure does not restart again.
+        private bool _restartingServers;
 
         // Set while pending properties are being processed; ProcessTasks skips its cycle meanwhile.
         private bool _processPendingProperties;

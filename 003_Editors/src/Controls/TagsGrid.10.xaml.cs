@@ -210,9 +210,9 @@ namespace Editors.Controls
                 case 1:
                     this.TGrid = ((Editors.Controls.TagsGrid) (target));
                     this.TGrid.AddHandler(ScrollViewer.ScrollChangedEvent,
-                        new ScrollChangedEventHandler(IHXwm9YBmm1));
+                        new ScrollChangedEventHandler(TGrid_ScrollChanged));
 
-                    this.TGrid.SelectionChanged += new SelectionChangedEventHandler(dvDwmxuHmYn);
+                    this.TGrid.SelectionChanged += new SelectionChangedEventHandler(TGrid_SelectionChanged);
 
                     return;
             }

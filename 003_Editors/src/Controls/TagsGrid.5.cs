@@ -50,7 +50,7 @@ namespace Editors.Controls
 
                         if (cell != null)
                         {
-                            Q2qwmgad1kR(cell, e.Key.ToString());
+                            BeginEditCell(cell, e.Key.ToString());
                         }
                         return;
                     }

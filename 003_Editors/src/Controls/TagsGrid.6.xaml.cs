@@ -168,7 +168,7 @@ namespace Editors.Controls
             item = DataGridHelper.GetCell(this, Items.IndexOf(CurrentItem as TagsListItem), e.Column.DisplayIndex);
             if (item != null)
             {
-                Q2qwmgad1kR(item, null);
+                BeginEditCell(item, null);
             }
         }
 

@@ -115,7 +115,7 @@ namespace Editors.Controls
             }
         }
 
-        void ps1wmiOivs4()
+        void RaiseUpdateLogicalTree()
         {
             if (UpdateLogicalTreeEvent == null)
                 return;
@@ -145,7 +145,7 @@ namespace Editors.Controls
             UpdateLogicalTreeEvent(HostName, tag);
         }
 
-        void dvDwmxuHmYn(object sender, SelectionChangedEventArgs e)
+        void TGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // When the current row is not a TagsListItem, the fields of the kept copy are blanked
             // and no tree notification is sent.
@@ -160,10 +160,10 @@ namespace Editors.Controls
             itemOldValue = (TagsListItem)((TagsListItem)CurrentItem).Clone();
             EditingItem = CurrentItem as TagsListItem;
 
-            ps1wmiOivs4();
+            RaiseUpdateLogicalTree();
         }
 
-        void Q2qwmgad1kR(DataGridCell cell, string columnName)
+        void BeginEditCell(DataGridCell cell, string columnName)
         {
             cell.IsEditing = true;
 
@@ -222,7 +222,7 @@ namespace Editors.Controls
             return output;
         }
 
-        void IHXwm9YBmm1(object sender, ScrollChangedEventArgs e)
+        void TGrid_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             // Near the bottom of the list, meaning within 30 units of the extent, CachItemsToList runs
             // only on a vertical scroll and only while cachedItems is not empty.

@@ -54,7 +54,7 @@ namespace Editors.Controls
             itemOldValue = (TagsListItem)((TagsListItem)currentCell.Item).Clone();
             currentCell = dataGrid.CurrentCell;
             EditingItem = (TagsListItem)currentCell.Item;
-            ps1wmiOivs4();
+            RaiseUpdateLogicalTree();
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Editors.Controls
                 if (TPNameTag != m_nameTag)
                     TPNameTag = m_nameTag;
 
-                eXDwhJdSLoZ("NameTag");
+                InformarMudanca("NameTag");
                 if (ValidateTagHandler != null)
                     ValidateTagHandler();
                 return;
@@ -66,7 +66,7 @@ namespace Editors.Controls
             if (TPNameTag != m_nameTag)
                 TPNameTag = m_nameTag;
 
-            eXDwhJdSLoZ("NameTag");
+            InformarMudanca("NameTag");
             ptbTagName.Focus();
         }
 

@@ -141,11 +141,6 @@ namespace Editors.Controls
             InformarMudanca(propertyName);
         }
 
-        private void eXDwhJdSLoZ(string propertyName)
-        {
-            InformarMudanca(propertyName);
-        }
-
         /// <summary>
         /// Shows the error state in the text box: the NameTag indexer colours it.
         /// </summary>

@@ -10,31 +10,31 @@ namespace Editors.PropertyObjects
         private sealed partial class v
         {
             /// <summary>
-            /// True when the value's InitialHeader equals JW6wqHxmfqF or begins with it, so one
+            /// True when the value's InitialHeader equals header or begins with it, so one
             /// header text selects a whole family of values.
             /// </summary>
             internal bool MatchesHeader(ChartValue oValue)
             {
-                if (oValue.InitialHeader.Equals(JW6wqHxmfqF))
+                if (oValue.InitialHeader.Equals(header))
                 {
                     return true;
                 }
                 // StartsWith also covers the equal case, so the Equals check above only returns
                 // earlier.
-                return oValue.InitialHeader.StartsWith(JW6wqHxmfqF);
+                return oValue.InitialHeader.StartsWith(header);
             }
 
             /// <summary>
             /// Same rule as MatchesHeader, but the prefix is taken from the InitialHeader of the
-            /// value held in gwhwqj3mooS.
+            /// value held in chartValue.
             /// </summary>
             internal bool MatchesValueHeader(ChartValue oValue)
             {
-                if (oValue.InitialHeader.Equals(gwhwqj3mooS.InitialHeader))
+                if (oValue.InitialHeader.Equals(chartValue.InitialHeader))
                 {
                     return true;
                 }
-                return oValue.InitialHeader.StartsWith(gwhwqj3mooS.InitialHeader);
+                return oValue.InitialHeader.StartsWith(chartValue.InitialHeader);
             }
         }
     }

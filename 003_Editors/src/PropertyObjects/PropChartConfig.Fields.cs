@@ -60,10 +60,10 @@ namespace Editors.PropertyObjects
         private sealed partial class v
         {
             /// <summary>The header the values are matched against.</summary>
-            internal string JW6wqHxmfqF;
+            internal string header;
 
             /// <summary>The value whose InitialHeader they are matched against.</summary>
-            internal ChartValue gwhwqj3mooS;
+            internal ChartValue chartValue;
         }
     }
 }

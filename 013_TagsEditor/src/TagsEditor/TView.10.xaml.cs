@@ -172,7 +172,7 @@ namespace TagsEditor
 
 		public PropertyObjects.TProperty SelectedTProperty
 		{
-			get { return NCUI1mxsTDK; }
+			get { return currentProperty; }
 		}
 
 		public int LastSelectedItemIndex

@@ -36,22 +36,22 @@ namespace TagsEditor
                 PreviewMouseDown -= OnPreviewMouseDown;
                 PreviewMouseRightButtonDown -= OnPreviewMouseRightButtonDown;
 
-                if (NCUI1mxsTDK != null)
+                if (currentProperty != null)
                 {
-                    NCUI1mxsTDK.UnregisterOnPropertyChanged(TPropertyChanged);
-                    NCUI1mxsTDK.UnregisterOnPropertyChanging(HandlePropertyChanging);
-                    NCUI1mxsTDK.UnregisterOnUpdateProperty(OnUpdateProperty);
-                    NCUI1mxsTDK.Dispose();
-                    NCUI1mxsTDK = null;
+                    currentProperty.UnregisterOnPropertyChanged(TPropertyChanged);
+                    currentProperty.UnregisterOnPropertyChanging(HandlePropertyChanging);
+                    currentProperty.UnregisterOnUpdateProperty(OnUpdateProperty);
+                    currentProperty.Dispose();
+                    currentProperty = null;
                 }
 
-                if (MNqI1epgeED != null)
+                if (alarmProperty != null)
                 {
-                    MNqI1epgeED.UnregisterOnPropertyChanged(TPropertyChanged);
-                    MNqI1epgeED.UnregisterOnPropertyChanging(HandlePropertyChanging);
-                    MNqI1epgeED.UnregisterOnUpdateProperty(OnUpdateProperty);
-                    MNqI1epgeED.Dispose();
-                    MNqI1epgeED = null;
+                    alarmProperty.UnregisterOnPropertyChanged(TPropertyChanged);
+                    alarmProperty.UnregisterOnPropertyChanging(HandlePropertyChanging);
+                    alarmProperty.UnregisterOnUpdateProperty(OnUpdateProperty);
+                    alarmProperty.Dispose();
+                    alarmProperty = null;
                 }
 
                 if (DocProperty != null)

@@ -58,7 +58,7 @@ namespace TagsEditor
                 SetButtonColors(btTag, btAlarm);
                 TagsViewGridVisibility = Visibility.Visible;
                 AlarmViewGridVisibility = Visibility.Collapsed;
-                NCUI1mxsTDK = null;
+                currentProperty = null;
 
                 // The dock is reached through the parent grid; if the view is hosted elsewhere, no
                 // property panel update happens.
@@ -91,14 +91,14 @@ namespace TagsEditor
                 {
                     this.CreateAlarmHistory();
                 }
-                NCUI1mxsTDK = m_oAlarmHistoryProperty;
+                currentProperty = m_oAlarmHistoryProperty;
 
                 var container = this.Parent as Grid;
                 if (container != null)
                 {
                     var parent = container.Parent as TDock;
                     if (parent != null)
-                        parent.OnSelected(NCUI1mxsTDK);
+                        parent.OnSelected(currentProperty);
                 }
 
                 if (!btAlarm.IsMouseOver)

@@ -52,7 +52,7 @@ namespace TagsEditor
 		void InsertTag()
 		{
 			// The flag is set for the whole insert and cleared at the end.
-			hRUI1EdccS1 = true;
+			isInsertingTag = true;
 			string name = "";
 			int number = 0;
 
@@ -93,7 +93,7 @@ namespace TagsEditor
 			}
 
 			document.IsDirty = true;
-			hRUI1EdccS1 = false;
+			isInsertingTag = false;
 		}
 
 		void RemoveTag()

@@ -73,7 +73,7 @@ namespace TagsEditor
             inUse.Background = backgroundBrush;
             inDisable.Background = Brushes.Transparent;
             inUse.Foreground = buttonForeground;
-            inDisable.Foreground = dIqIi4wLITO;
+            inDisable.Foreground = mutedForeground;
             inDisable.BorderBrush = Brushes.Transparent;
             inUse.BorderBrush = borderBrush;
         }

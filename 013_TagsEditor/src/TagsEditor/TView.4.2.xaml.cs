@@ -296,11 +296,11 @@ namespace TagsEditor
 		{
 			get
 			{
-				return f9pI11tubyC;
+				return isFocusPending;
 			}
 			set
 			{
-				f9pI11tubyC = value;
+				isFocusPending = value;
 			}
 		}
 		#endregion

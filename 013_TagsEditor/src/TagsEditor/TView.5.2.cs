@@ -80,7 +80,7 @@ namespace TagsEditor
                 {
                     // Focus moves only outside undo/redo and only when one of these two flags is
                     // set.
-                    if (hRUI1EdccS1 || f9pI11tubyC)
+                    if (isInsertingTag || isFocusPending)
                     {
                         TagList.SetFocusTagName(item.Index, true);
                     }
@@ -239,7 +239,7 @@ namespace TagsEditor
                     CreateAlarmHistory();
                 }
 
-                NCUI1mxsTDK = m_oAlarmHistoryProperty;
+                currentProperty = m_oAlarmHistoryProperty;
 
                 Grid parentGrid = Parent as Grid;
                 if (parentGrid == null)
@@ -253,7 +253,7 @@ namespace TagsEditor
                     return;
                 }
 
-                dock.OnSelected(NCUI1mxsTDK);
+                dock.OnSelected(currentProperty);
                 return;
             }
 

@@ -64,9 +64,9 @@ namespace TagsEditor
 
             // The current objects are captured before the field is cleared, so the background
             // thread gets the ones that are no longer shown.
-            TProperty unselectedProperty = NCUI1mxsTDK;
-            TProperty unselectedDetailProperty = MNqI1epgeED;
-            NCUI1mxsTDK = null;
+            TProperty unselectedProperty = currentProperty;
+            TProperty unselectedDetailProperty = alarmProperty;
+            currentProperty = null;
 
             backgroundThread = new Thread(new ParameterizedThreadStart(DisposeUnselectedProperties));
             backgroundThread.Priority = ThreadPriority.Highest;
@@ -87,14 +87,14 @@ namespace TagsEditor
             if (item == null)
                 return;
 
-            if (NCUI1mxsTDK != null && NCUI1mxsTDK.TagObject != null && NCUI1mxsTDK.PGName != null)
+            if (currentProperty != null && currentProperty.TagObject != null && currentProperty.PGName != null)
             {
                 // The same tag with an unchanged detail property is not rebuilt, but array
                 // properties are always rebuilt.
-                if (NCUI1mxsTDK.PGName.Equals(item.Name) == true && MNqI1epgeED == NCUI1mxsTDK
-                    && !(NCUI1mxsTDK is TPropertyTagArray1Dim)
-                    && !(NCUI1mxsTDK is TPropertyTagArray2Dim)
-                    && !(NCUI1mxsTDK is TPropertyTagArray3Dim))
+                if (currentProperty.PGName.Equals(item.Name) == true && alarmProperty == currentProperty
+                    && !(currentProperty is TPropertyTagArray1Dim)
+                    && !(currentProperty is TPropertyTagArray2Dim)
+                    && !(currentProperty is TPropertyTagArray3Dim))
                     return;
             }
 
@@ -126,7 +126,7 @@ namespace TagsEditor
             // alive for one more selection.
             if (lastProperty != null)
             {
-                TProperty lastDetailProperty = MNqI1epgeED;
+                TProperty lastDetailProperty = alarmProperty;
                 backgroundThread = new Thread(new ParameterizedThreadStart(DisposeUnselectedProperties));
                 backgroundThread.Priority = ThreadPriority.Highest;
                 backgroundThread.IsBackground = true;
@@ -136,12 +136,12 @@ namespace TagsEditor
             }
 
             // Both fields are cleared before the new property is assigned.
-            lastProperty = NCUI1mxsTDK;
-            NCUI1mxsTDK = null;
-            MNqI1epgeED = null;
-            NCUI1mxsTDK = selectedProperty;
+            lastProperty = currentProperty;
+            currentProperty = null;
+            alarmProperty = null;
+            currentProperty = selectedProperty;
 
-            if (NCUI1mxsTDK == null)
+            if (currentProperty == null)
             {
                 // The side panel is only updated while this document is the active view.
                 if (Document.Editor.Container.ActiveView == null || Document.Editor.Container.ActiveView.Document != Document)
@@ -156,9 +156,9 @@ namespace TagsEditor
             }
 
             // Handlers are only registered on a property that was actually built.
-            NCUI1mxsTDK.RegisterOnPropertyChanged(TPropertyChanged);
-            NCUI1mxsTDK.RegisterOnPropertyChanging(HandlePropertyChanging);
-            NCUI1mxsTDK.RegisterOnUpdateProperty(yfTI1ahM8EJ);
+            currentProperty.RegisterOnPropertyChanged(TPropertyChanged);
+            currentProperty.RegisterOnPropertyChanging(HandlePropertyChanging);
+            currentProperty.RegisterOnUpdateProperty(OnUpdateProperty);
 
             if (Document.Editor.Container.ActiveView == null || Document.Editor.Container.ActiveView.Document != Document)
                 return;
@@ -168,7 +168,7 @@ namespace TagsEditor
 
             if (!(base.Parent is Grid parentGrid) || !(parentGrid.Parent is TDock container))
                 return;
-            container.OnSelected(NCUI1mxsTDK);
+            container.OnSelected(currentProperty);
         }
         #region method
 

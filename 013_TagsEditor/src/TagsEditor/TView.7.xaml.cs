@@ -114,9 +114,9 @@ namespace TagsEditor
         private void OnButtonMouseLeave(object sender, RoutedEventArgs e)
         {
             // The button with backgroundBrush keeps buttonForeground; the other returns to
-            // dIqIi4wLITO.
+            // mutedForeground.
             if ((sender as Button) != null)
-                (sender as Button).Foreground = ((sender as Button).Background == backgroundBrush) ? buttonForeground : dIqIi4wLITO;
+                (sender as Button).Foreground = ((sender as Button).Background == backgroundBrush) ? buttonForeground : mutedForeground;
         }
 
         /// <summary>

@@ -24,14 +24,6 @@ namespace TagsEditor
     {
         private bool contentLoaded;
 
-        /// <summary>
-        /// The foreground of the mode button not in use.
-        /// </summary>
-        private Brush dIqIi4wLITO
-        {
-            get { return mutedForeground; }
-        }
-
         public int UndoCount
         {
             get { return undoRedoHistory == null ? 0 : undoRedoHistory.UndoCount; }

@@ -128,13 +128,13 @@ namespace Suite.Controls.GridProperty.UserControls
             {
                 logicItem = ((FrameworkElement)activeTextBox).DataContext as GItemLogic;
                 exprItem = ((FrameworkElement)activeTextBox).DataContext as GItemExpr;
-                END82ylHf9V = ((FrameworkElement)activeTextBox).DataContext as GItemText;
+                textItem = ((FrameworkElement)activeTextBox).DataContext as GItemText;
             }
             else
             {
                 logicItem = ((FrameworkElement)sender).DataContext as GItemLogic;
                 exprItem = ((FrameworkElement)sender).DataContext as GItemExpr;
-                END82ylHf9V = ((FrameworkElement)sender).DataContext as GItemText;
+                textItem = ((FrameworkElement)sender).DataContext as GItemText;
             }
 
             lgdlg = null;
@@ -170,10 +170,10 @@ namespace Suite.Controls.GridProperty.UserControls
                     lgdlg.SourceCode = exprItem.Expression;
                 }
             }
-            else if (END82ylHf9V != null)
+            else if (textItem != null)
             {
                 lgdlg = new LogicDlg("Text", "(ref object val, int index)", true, true);
-                lgdlg.SourceCode = END82ylHf9V.Text.Expression;
+                lgdlg.SourceCode = textItem.Text.Expression;
             }
 
             // No dialog opens when the DataContext is none of the three item types.

@@ -79,7 +79,7 @@ namespace Suite.Dialogs
                     names.Add(row.ConnectionName);
             }
 
-            foreach (var activity in lBUbZOxilDY)
+            foreach (var activity in activityEntries)
             {
                 if (!string.IsNullOrWhiteSpace(activity?.ConnectionName))
                     names.Add(activity.ConnectionName);
@@ -121,7 +121,7 @@ namespace Suite.Dialogs
 
         private void OnClearActivityClick(object sender, RoutedEventArgs e)
         {
-            lBUbZOxilDY.Clear();
+            activityEntries.Clear();
             RefreshActivityEmptyState();
         }
 

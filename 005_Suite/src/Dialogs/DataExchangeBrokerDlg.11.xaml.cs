@@ -161,8 +161,8 @@ namespace Suite.Dialogs
             // back when the filters are widened later.
             if (!PassesFilters(activity)) return;
             // The list is capped at 300 entries, and the oldest entries are dropped first.
-            lBUbZOxilDY.Add(activity);
-            while (lBUbZOxilDY.Count > 300) lBUbZOxilDY.RemoveAt(0);
+            activityEntries.Add(activity);
+            while (activityEntries.Count > 300) activityEntries.RemoveAt(0);
             RefreshActivityEmptyState();
         }
 

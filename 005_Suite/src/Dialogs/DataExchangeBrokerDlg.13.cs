@@ -25,7 +25,7 @@ public partial class DataExchangeBrokerDlg : Window
         if (btnApplySelectedReview != null)
         {
             btnApplySelectedReview.Background = hasSelectedItems ? BrushLink : ApplyButtonBackground;
-            btnApplySelectedReview.BorderBrush = hasSelectedItems ? ActiveSectionBrush : CotbZpB8dte;
+            btnApplySelectedReview.BorderBrush = hasSelectedItems ? ActiveSectionBrush : ApplyButtonBorderBrush;
             btnApplySelectedReview.Foreground = hasSelectedItems ? ActiveSectionBrush : ApplyButtonForeground;
             btnApplySelectedReview.FontWeight = hasSelectedItems ? FontWeights.SemiBold : FontWeights.Normal;
         }

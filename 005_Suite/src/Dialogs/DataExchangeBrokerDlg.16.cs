@@ -493,7 +493,7 @@ namespace Suite.Dialogs
                 direction = "";
                 tagName = "";
                 namespacePath = "";
-                sK98997FPay = "";
+                detail = "";
                 message = "";
             }
         }

@@ -19,7 +19,7 @@ namespace Suite.Dialogs
             ActiveConnections = new ObservableCollection<DataExchangeConnection>();
             ConnectionLabels = new Dictionary<DataExchangeConnection, string>();
             ActivityRecords = new ObservableCollection<ConnectionStatusRow>();
-            lBUbZOxilDY = new ObservableCollection<ActivityEntry>();
+            activityEntries = new ObservableCollection<ActivityEntry>();
             BulkPlanItems = new ObservableCollection<DataExchangeBulkPlanItem>();
             BrowseRows = new ObservableCollection<BrowseNode>();
             AclRuleRows = new ObservableCollection<BrokerRow>();

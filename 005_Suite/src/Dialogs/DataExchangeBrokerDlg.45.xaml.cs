@@ -56,7 +56,7 @@ namespace Suite.Dialogs
                 // A null plan or action becomes "", which matches no action. In that case, and for
                 // UnlinkConsume, the row shows the tag's own settings unchanged.
                 string action = ((planItem == null ? null : planItem.Action) ?? "").Trim();
-                string tagName = nbub6gXaTR2(tag);
+                string tagName = GetTagName(tag);
                 string tagDocumentName = GetTargetDocumentName(tag);
                 // With a null tag every field starts empty, unwritable, with timeout 0 and
                 // UseFallback, so a plan-only row still builds.
@@ -109,8 +109,8 @@ namespace Suite.Dialogs
                 remotePath = timeout > 0 ? timeout.ToString(System.Globalization.CultureInfo.InvariantCulture) : "";
                 localPath = quality.ToString();
                 message = statusMessage ?? "";
-                rjs8fQECAGR = planItem;
-                eyL8fkOpceG = tag != null && tag.IsRemoteTag;
+                this.planItem = planItem;
+                isChecked = tag != null && tag.IsRemoteTag;
             }
 
             public string LocalTagName { get { return localTagName; } }
@@ -127,8 +127,8 @@ namespace Suite.Dialogs
             public string TimeoutMs { get { return remotePath; } }
             public string QualityBehavior { get { return localPath; } }
             public string StatusMessage { get { return message; } }
-            public DataExchangeBulkPlanItem PlanItem() { return rjs8fQECAGR; }
-            public bool IsRemoteTag() { return eyL8fkOpceG; }
+            public DataExchangeBulkPlanItem PlanItem() { return planItem; }
+            public bool IsRemoteTag() { return isChecked; }
             public bool IsManualConsume()
             {
                 DataExchangeBulkPlanItem plan = PlanItem();

@@ -118,11 +118,11 @@ namespace Suite
             public IReadOnlyList<AIBuilderScenarioCase> Cases;
             public RunContext Context;
             /// <summary>
-            /// The suite name comes from progressTimer.cU2bGKDYasQ() instead of a fixed string, so
+            /// The suite name comes from progressTimer.ResolveSuiteName() instead of a fixed string, so
             /// it may differ from run to run. The lane and flag follow the same rules as the other
             /// suites.
             /// </summary>
-            internal Task<AIBuilderScenarioSuiteResult> RunConfiguredSuiteAsync() => Context.Runner.RunSuiteAsync(Context.Owner.progressTimer.cU2bGKDYasQ(), Context.Lane, Cases, Context.Provider, string.IsNullOrWhiteSpace(Context.Owner.progressTimer.GcobGZYygIu()), CancellationToken.None);
+            internal Task<AIBuilderScenarioSuiteResult> RunConfiguredSuiteAsync() => Context.Runner.RunSuiteAsync(Context.Owner.progressTimer.ResolveSuiteName(), Context.Lane, Cases, Context.Provider, string.IsNullOrWhiteSpace(Context.Owner.progressTimer.GcobGZYygIu()), CancellationToken.None);
         }
         private sealed class LaneFilter
         {

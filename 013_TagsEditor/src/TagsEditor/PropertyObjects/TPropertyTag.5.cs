@@ -12,11 +12,11 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public virtual void SetNotificationChanges()
         {
-            // deoIoIHnkur is set to true only after every registration below succeeds, so later
+            // m_bNotificationsRegistered is set to true only after every registration below succeeds, so later
             // calls add nothing. Without it, each call would attach the handlers again and one
             // edit would be processed once per call. If a registration throws partway through, the
             // flag stays false and a retry re-registers the handlers that were already attached.
-            if ((!this.deoIoIHnkur))
+            if ((!this.m_bNotificationsRegistered))
             {
                 // Each test stops at the first match, so a more specific type must stay before any
                 // type it derives from. An initial value that matches none of these types gets no
@@ -133,7 +133,7 @@ namespace TagsEditor.PropertyObjects
 
                 // Set last so that the guard means every subscription above has been made, not
                 // just some of them.
-                deoIoIHnkur = true;
+                m_bNotificationsRegistered = true;
             }
         }
         /// <summary>

@@ -6,6 +6,6 @@ namespace TagsEditor.PropertyObjects
         /// Set once SetNotificationChanges has connected the tag's properties, so they are
         /// connected only once.
         /// </summary>
-        private bool deoIoIHnkur;
+        private bool m_bNotificationsRegistered;
     }
 }

@@ -35,11 +35,11 @@ namespace TagsEditor.Controls
         private void SetCellValue(int line, int column, string text)
         {
             
-            // For a row one past the end, gEAIZAKIedn is invoked first. The write goes ahead only
+            // For a row one past the end, insertTagHandler is invoked first. The write goes ahead only
             // if Items.Count is then greater than line.
             if (Items.Count == line)
             {
-                gEAIZAKIedn?.Invoke();
+                insertTagHandler?.Invoke();
             }
             if (Items.Count <= line || line < 0)
             {

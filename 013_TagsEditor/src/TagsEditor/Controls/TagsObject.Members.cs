@@ -16,15 +16,6 @@ namespace TagsEditor.Controls
         private bool contentLoaded;
 
         /// <summary>
-        /// The handler invoked before a paste writes one row past the end: the grid's insert-tag
-        /// handler.
-        /// </summary>
-        private InsertTagHandler gEAIZAKIedn
-        {
-            get { return insertTagHandler; }
-        }
-
-        /// <summary>
         /// True when exactly one tag is selected (as CompareSelectedItemsWithOne(equal, false, false)).
         /// </summary>
         public bool CompareSelectedItemsWithOne(bool equal)

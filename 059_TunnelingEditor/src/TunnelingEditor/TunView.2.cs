@@ -178,7 +178,7 @@ namespace TunnelingEditor
         {
             get
             {
-                return this.unEIzainGTM;
+                return this.groupFromValue;
             }
             set
             {
@@ -189,13 +189,13 @@ namespace TunnelingEditor
                 // never be null. Its starting value is therefore assumed to be non-null.
                 if (value != null && this.fromEditor != FindEditorByName(StringTable.AllEditor_Name))
                 {
-                    RefreshTag = !this.unEIzainGTM.Equals(value);
-                    this.unEIzainGTM = value;
+                    RefreshTag = !this.groupFromValue.Equals(value);
+                    this.groupFromValue = value;
                 }
                 else
                 {
-                    RefreshTag = !this.unEIzainGTM.Equals("");
-                    this.unEIzainGTM = "";
+                    RefreshTag = !this.groupFromValue.Equals("");
+                    this.groupFromValue = "";
                 }
 
                 // The filter runs and the notification is raised only when the value really

@@ -13,15 +13,6 @@ namespace TunnelingEditor
         public delegate void SelectDocPropertiesHandler();
 
         /// <summary>
-        /// The group of the source side (GroupFrom), the field the constructor starts empty.
-        /// </summary>
-        private string unEIzainGTM
-        {
-            get { return groupFromValue; }
-            set { groupFromValue = value; }
-        }
-
-        /// <summary>
         /// Brings the rows up to date once the document's items are in the view (after the view is
         /// built, the rows left to load are loaded, an undo or redo, a removal): numbers them,
         /// hooks the duplicate check on each one and keeps one blank row at the end for a new link.

@@ -137,7 +137,7 @@ namespace Suite.Dialogs
             private readonly string localPath;
             private readonly string message;
             private readonly Kernel.DataExchange.DataExchangeBulkPlanItem planItem;
-            private readonly bool isChecked;
+            private readonly bool isRemoteTag;
         }
     }
 }

@@ -110,7 +110,7 @@ namespace Suite.Dialogs
                 localPath = quality.ToString();
                 message = statusMessage ?? "";
                 this.planItem = planItem;
-                isChecked = tag != null && tag.IsRemoteTag;
+                isRemoteTag = tag != null && tag.IsRemoteTag;
             }
 
             public string LocalTagName { get { return localTagName; } }
@@ -128,7 +128,7 @@ namespace Suite.Dialogs
             public string QualityBehavior { get { return localPath; } }
             public string StatusMessage { get { return message; } }
             public DataExchangeBulkPlanItem PlanItem() { return planItem; }
-            public bool IsRemoteTag() { return isChecked; }
+            public bool IsRemoteTag() { return isRemoteTag; }
             public bool IsManualConsume()
             {
                 DataExchangeBulkPlanItem plan = PlanItem();

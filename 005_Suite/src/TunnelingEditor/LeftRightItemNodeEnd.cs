@@ -1,7 +1,7 @@
 using Kernel.Tag;
 using Suite.Controls;
 
-namespace nqUA6KB1p5lkiriuxsr
+namespace TunnelingEditor
 {
     /// <summary>
     /// The left or right end of a tunnel item under a LeftRightItemNodeDocument, declared in no file under the code's

@@ -11,7 +11,7 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using ConfigSuite.Internationalization;
 
-namespace RMCW46rdtC7a5iGfVen
+namespace ScriptGroupingWrappers
 {
 	class GroupingScriptObject : RotatableScriptObject, IGrouping
 	{

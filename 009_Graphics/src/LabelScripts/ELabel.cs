@@ -7,7 +7,7 @@ using Graphics.Objects;
 using Graphics.Objects.ScriptObjects;
 using RotatableObjects;
 
-namespace aGda9WrUWdpCn98bu6T
+namespace LabelScripts
 {
     class ELabel : RotatableScriptObject, ILabel
     {

@@ -1,7 +1,7 @@
 using Graphics.Objects.ScriptObjects;
 using System.Collections.Generic;
 
-namespace msyFQndGUgtOxefr3Hd
+namespace DashboardScripts
 {
     /// <summary>
     /// A thin script-facing wrapper; every member forwards to the wrapped dashboard.

@@ -16,7 +16,7 @@ using Newtonsoft.Json.Converters;
 using System.Text.Json.Serialization;
 using Newtonsoft.Json;
 
-namespace XkM02vpEsQmQFx0bU0
+namespace Containers
 {
 	/// <summary>
 	/// Each concrete element type stored in the interface-typed list must be listed here; otherwise

@@ -61,7 +61,7 @@ namespace Graphics
 
 				// Read after ReorderGraphicsArray so undo records the object's final position.
 				int nAutoRow = m_oGraphicsArray.IndexOf(obj);
-				m_oUndoRedoHistory.Do(new HgndY2EPyTL4KfbvbK6.GraphicsDeleteMemento(nAutoRow, nPosAfterInsertion));
+				m_oUndoRedoHistory.Do(new Graphics.Mementos.GraphicsDeleteMemento(nAutoRow, nPosAfterInsertion));
 
 				AddObjectToSelection(obj, moreObjToSelect);
 				_document.IsDirty = true;

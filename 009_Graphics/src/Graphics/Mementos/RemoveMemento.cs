@@ -26,7 +26,7 @@ namespace Graphics
         {
             int position = System.Math.Max(0, System.Math.Min(index, list.Count));
             list.Insert(position, graphicObject);
-            return new HgndY2EPyTL4KfbvbK6.GraphicsDeleteMemento(position, docIndex);
+            return new Graphics.Mementos.GraphicsDeleteMemento(position, docIndex);
         }
     }
 }

@@ -5,7 +5,7 @@ using Graphics.Mementos;
 using Graphics.Objects;
 using Memento;
 
-namespace HgndY2EPyTL4KfbvbK6
+namespace Graphics.Mementos
 {
     internal class GraphicsDeleteMemento :
         GraphicsMemento

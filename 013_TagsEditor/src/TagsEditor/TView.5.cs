@@ -22,7 +22,6 @@ using TagQualityMementos;
 using TagsEditor.Mementos;
 using TagValueMementos;
 using TagViewerMementos;
-using VqX3PYIxj4uxQwiZuveR;
 namespace TagsEditor;
 
 public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentConnector

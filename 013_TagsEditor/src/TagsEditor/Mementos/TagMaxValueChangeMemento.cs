@@ -8,7 +8,7 @@ using TagsEditor.Controls.TagsList;
 using TagsEditor.Mementos;
 
 // ReSharper disable once CheckNamespace
-namespace VqX3PYIxj4uxQwiZuveR
+namespace TagsEditor.Mementos
 {
     /// <summary>
     /// Undo step for a numeric tag's maximum. The returned step holds the maximum in force before

@@ -7,7 +7,6 @@ using BooleanAlarmFalseMementos;
 using BooleanAlarmTrueMementos;
 using Editors;
 using InitialValueMementos;
-using k9ECJWIx68UhIhE62aia;
 using Kernel.Alarm;
 using Kernel.Tag;
 using MinValueMementos;

@@ -8,7 +8,7 @@ using TagsEditor.Controls.TagsList;
 using TagsEditor.Mementos;
 
 // ReSharper disable once CheckNamespace
-namespace k9ECJWIx68UhIhE62aia
+namespace TagsEditor.Mementos
 {
     /// <summary>
     /// Undo step for a numeric tag's engineering units text.

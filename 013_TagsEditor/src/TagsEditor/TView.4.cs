@@ -18,7 +18,7 @@ using AlarmHiHiMementos;
 using TagTypeMementos;
 using AlarmLoMementos;
 using TagPathMementos;
-using rsA1oZIvIwlHWqtGdtyo;
+using TagsEditor.Mementos;
 using TagLocationMementos;
 using TagMoveMementos;
 using TagDescriptionMementos;

@@ -6,7 +6,7 @@ using TagsEditor.Mementos;
 using WPFHelpers.DataVirtualization;
 using TagsEditor.Controls.TagsList;
 
-namespace rsA1oZIvIwlHWqtGdtyo
+namespace TagsEditor.Mementos
 {
     /// <summary>
     /// Undo step for the low-low limit alarm of one numeric tag. Restore applies the stored values

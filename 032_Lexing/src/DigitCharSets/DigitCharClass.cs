@@ -1,6 +1,6 @@
 namespace DigitCharSets
 {
-    internal class DigitCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class DigitCharClass : Lexing.CharMatcher
     {
         public DigitCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
             : base(context)
@@ -20,7 +20,7 @@ namespace DigitCharSets
             return ch >= '0' && ch <= '9';
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new DigitCharClass(context);
         }

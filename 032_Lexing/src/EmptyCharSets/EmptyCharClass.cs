@@ -1,6 +1,6 @@
 namespace EmptyCharSets
 {
-    internal class EmptyCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class EmptyCharClass : Lexing.CharMatcher
     {
         public EmptyCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
             : base(context)
@@ -21,7 +21,7 @@ namespace EmptyCharSets
             return false;
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new EmptyCharClass(context);
         }

@@ -1,6 +1,6 @@
 namespace NewLineCharSets
 {
-    internal class NewLineCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class NewLineCharClass : Lexing.CharMatcher
     {
         public NewLineCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
             : base(context)
@@ -33,7 +33,7 @@ namespace NewLineCharSets
             }
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new NewLineCharClass(context);
         }

@@ -8,7 +8,7 @@ namespace RegexCharSets
     /// Matches a char against listed chars and inclusive ranges. The result is flipped when the set
     /// is inverted.
     /// </summary>
-    internal class CharSetClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class CharSetClass : Lexing.CharMatcher
     {
         private bool inverted;
         private bool ignoreCase;
@@ -96,7 +96,7 @@ namespace RegexCharSets
             }
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             // The copy reuses this instance's chars and ranges lists, not copies of them.
             return new CharSetClass(inverted, ignoreCase, context)

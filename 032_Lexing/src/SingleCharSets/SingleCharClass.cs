@@ -1,6 +1,6 @@
 namespace SingleCharSets
 {
-    internal class SingleCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class SingleCharClass : Lexing.CharMatcher
     {
         private char character;
 
@@ -25,7 +25,7 @@ namespace SingleCharSets
             return character == ch;
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new SingleCharClass(character, context);
         }

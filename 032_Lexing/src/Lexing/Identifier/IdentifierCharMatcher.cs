@@ -1,6 +1,6 @@
 namespace Lexing.Identifier
 {
-    internal class IdentifierCharMatcher : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class IdentifierCharMatcher : Lexing.CharMatcher
     {
         public IdentifierCharMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
 
@@ -29,7 +29,7 @@ namespace Lexing.Identifier
             return (c == '_');
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new IdentifierCharMatcher(context);
         }

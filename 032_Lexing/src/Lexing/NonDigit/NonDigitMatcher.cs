@@ -1,6 +1,6 @@
 namespace Lexing.NonDigit
 {
-    internal class NonDigitMatcher : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class NonDigitMatcher : Lexing.CharMatcher
     {
         public NonDigitMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
 
@@ -17,7 +17,7 @@ namespace Lexing.NonDigit
             return (c > '9');
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new NonDigitMatcher(context);
         }

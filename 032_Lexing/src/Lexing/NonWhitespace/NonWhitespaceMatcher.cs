@@ -2,7 +2,7 @@ using System;
 
 namespace Lexing.NonWhitespace
 {
-    internal class NonWhitespaceMatcher : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class NonWhitespaceMatcher : Lexing.CharMatcher
     {
         public NonWhitespaceMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
 
@@ -18,7 +18,7 @@ namespace Lexing.NonWhitespace
             return !char.IsWhiteSpace(c);
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
         {
             return new NonWhitespaceMatcher(context);
         }

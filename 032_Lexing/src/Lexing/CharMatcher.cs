@@ -1,4 +1,4 @@
-namespace a0h6Fe3bqLC1cOoWldp2
+namespace Lexing
 {
     /// <summary>
     /// Base of the character classes: tells whether one char belongs to the class.

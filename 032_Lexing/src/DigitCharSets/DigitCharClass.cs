@@ -2,7 +2,7 @@ namespace DigitCharSets
 {
     internal class DigitCharClass : Lexing.CharMatcher
     {
-        public DigitCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public DigitCharClass(Lexing.MatchContext context)
             : base(context)
         {
         }
@@ -20,7 +20,7 @@ namespace DigitCharSets
             return ch >= '0' && ch <= '9';
         }
 
-        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             return new DigitCharClass(context);
         }

@@ -2,7 +2,7 @@ namespace EmptyCharSets
 {
     internal class EmptyCharClass : Lexing.CharMatcher
     {
-        public EmptyCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public EmptyCharClass(Lexing.MatchContext context)
             : base(context)
         {
         }
@@ -21,7 +21,7 @@ namespace EmptyCharSets
             return false;
         }
 
-        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             return new EmptyCharClass(context);
         }

@@ -5,13 +5,13 @@ namespace Lexing
     /// </summary>
     internal abstract class CharMatcher
     {
-        protected CharMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        protected CharMatcher(MatchContext context)
         {
             this.Context = context;
         }
 
         /// <summary>The match this class belongs to.</summary>
-        public Itq5dD37oMoB7mRj9RyG.MatchContext Context { get; private set; }
+        public MatchContext Context { get; private set; }
 
         public abstract bool Matches(char ch);
 
@@ -28,7 +28,7 @@ namespace Lexing
         }
 
         /// <summary>The same class, for another match.</summary>
-        public virtual CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public virtual CharMatcher Copy(MatchContext context)
         {
             CharMatcher copy = (CharMatcher)this.MemberwiseClone();
             copy.Context = context;
@@ -36,7 +36,7 @@ namespace Lexing
         }
 
         /// <summary>A new class of the same kind, for another match.</summary>
-        public virtual CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public virtual CharMatcher Create(MatchContext context)
         {
             return this.Copy(context);
         }

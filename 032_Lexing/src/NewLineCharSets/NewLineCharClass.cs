@@ -2,7 +2,7 @@ namespace NewLineCharSets
 {
     internal class NewLineCharClass : Lexing.CharMatcher
     {
-        public NewLineCharClass(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public NewLineCharClass(Lexing.MatchContext context)
             : base(context)
         {
         }
@@ -33,7 +33,7 @@ namespace NewLineCharSets
             }
         }
 
-        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             return new NewLineCharClass(context);
         }

@@ -15,7 +15,7 @@ namespace RegexCharSets
         private List<char> chars;
         private List<CharRange> ranges;
 
-        public CharSetClass(bool inverted, bool ignoreCase, Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public CharSetClass(bool inverted, bool ignoreCase, Lexing.MatchContext context)
             : base(context)
         {
             chars = new List<char>();
@@ -96,7 +96,7 @@ namespace RegexCharSets
             }
         }
 
-        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             // The copy reuses this instance's chars and ranges lists, not copies of them.
             return new CharSetClass(inverted, ignoreCase, context)

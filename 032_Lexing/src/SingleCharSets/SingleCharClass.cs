@@ -4,7 +4,7 @@ namespace SingleCharSets
     {
         private char character;
 
-        public SingleCharClass(char ch, Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public SingleCharClass(char ch, Lexing.MatchContext context)
             : base(context)
         {
             character = ch;
@@ -25,7 +25,7 @@ namespace SingleCharSets
             return character == ch;
         }
 
-        public override Lexing.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             return new SingleCharClass(character, context);
         }

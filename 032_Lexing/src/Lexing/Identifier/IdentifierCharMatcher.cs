@@ -2,7 +2,7 @@ namespace Lexing.Identifier
 {
     internal class IdentifierCharMatcher : Lexing.CharMatcher
     {
-        public IdentifierCharMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
+        public IdentifierCharMatcher(Lexing.MatchContext context) : base(context) { }
 
         public override bool IsNegated()
         {
@@ -29,7 +29,7 @@ namespace Lexing.Identifier
             return (c == '_');
         }
 
-        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Lexing.MatchContext context)
         {
             return new IdentifierCharMatcher(context);
         }

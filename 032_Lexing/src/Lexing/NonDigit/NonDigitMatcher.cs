@@ -2,7 +2,7 @@ namespace Lexing.NonDigit
 {
     internal class NonDigitMatcher : Lexing.CharMatcher
     {
-        public NonDigitMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
+        public NonDigitMatcher(Lexing.MatchContext context) : base(context) { }
 
         public override bool IsNegated()
         {
@@ -17,7 +17,7 @@ namespace Lexing.NonDigit
             return (c > '9');
         }
 
-        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Lexing.MatchContext context)
         {
             return new NonDigitMatcher(context);
         }

@@ -4,7 +4,7 @@ namespace Lexing.NonWhitespace
 {
     internal class NonWhitespaceMatcher : Lexing.CharMatcher
     {
-        public NonWhitespaceMatcher(Itq5dD37oMoB7mRj9RyG.MatchContext context) : base(context) { }
+        public NonWhitespaceMatcher(Lexing.MatchContext context) : base(context) { }
 
         public override bool IsNegated()
         {
@@ -18,7 +18,7 @@ namespace Lexing.NonWhitespace
             return !char.IsWhiteSpace(c);
         }
 
-        public override Lexing.CharMatcher Create(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Create(Lexing.MatchContext context)
         {
             return new NonWhitespaceMatcher(context);
         }

@@ -1,4 +1,4 @@
-namespace Itq5dD37oMoB7mRj9RyG
+namespace Lexing
 {
     /// <summary>
     /// The match a character class is used in; the classes keep it and hand it on to their copies.

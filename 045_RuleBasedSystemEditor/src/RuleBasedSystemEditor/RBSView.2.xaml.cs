@@ -11,7 +11,6 @@ using WPFHelpers;
 using Kernel;
 using AssertionInsertion;
 using AssertionRemoval;
-using EqcJ1CgEHy0tCJFobylp;
 using Action = RuleBasedSystemEditor.Properties.Action;
 
 
@@ -79,7 +78,7 @@ namespace RuleBasedSystemEditor
             if (action == null)
                 return;
             int actionIndex = this.document.RulesConfig.Actions.IndexOf(action);
-            EqcJ1CgEHy0tCJFobylp.ActionInsertMemento memento = new EqcJ1CgEHy0tCJFobylp.ActionInsertMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
+            ActionInsertMemento memento = new ActionInsertMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
             this.AddUndoEntry(memento);
         }
 

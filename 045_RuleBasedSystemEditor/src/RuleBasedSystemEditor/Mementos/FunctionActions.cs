@@ -1,4 +1,4 @@
-namespace EqcJ1CgEHy0tCJFobylp
+namespace RuleBasedSystemEditor.Mementos
 {
 	using Kernel.Collections;
 	using Memento;

@@ -1,4 +1,4 @@
-namespace EqcJ1CgEHy0tCJFobylp
+namespace RuleBasedSystemEditor.Mementos
 {
 	/// <summary>
 	/// The undo of an action's removal (RemoveActionMemento.Restore) under the name it calls: it puts

@@ -7,7 +7,6 @@ using BooleanAlarmFalseMementos;
 using BooleanAlarmTrueMementos;
 using Editors;
 using InitialValueMementos;
-using k9ECJWIx68UhIhE62aia;
 using Kernel.Alarm;
 using Kernel.Tag;
 using MinValueMementos;
@@ -22,7 +21,6 @@ using TagQualityMementos;
 using TagsEditor.Mementos;
 using TagValueMementos;
 using TagViewerMementos;
-using VqX3PYIxj4uxQwiZuveR;
 namespace TagsEditor;
 
 public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentConnector

@@ -8,14 +8,14 @@ namespace RegexCharSets
     /// Matches a char against listed chars and inclusive ranges. The result is flipped when the set
     /// is inverted.
     /// </summary>
-    internal class CharSetClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class CharSetClass : Lexing.CharMatcher
     {
         private bool inverted;
         private bool ignoreCase;
         private List<char> chars;
         private List<CharRange> ranges;
 
-        public CharSetClass(bool inverted, bool ignoreCase, Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public CharSetClass(bool inverted, bool ignoreCase, Lexing.MatchContext context)
             : base(context)
         {
             chars = new List<char>();
@@ -96,7 +96,7 @@ namespace RegexCharSets
             }
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             // The copy reuses this instance's chars and ranges lists, not copies of them.
             return new CharSetClass(inverted, ignoreCase, context)

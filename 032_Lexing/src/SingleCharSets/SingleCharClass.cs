@@ -1,10 +1,10 @@
 namespace SingleCharSets
 {
-    internal class SingleCharClass : a0h6Fe3bqLC1cOoWldp2.CharMatcher
+    internal class SingleCharClass : Lexing.CharMatcher
     {
         private char character;
 
-        public SingleCharClass(char ch, Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public SingleCharClass(char ch, Lexing.MatchContext context)
             : base(context)
         {
             character = ch;
@@ -25,7 +25,7 @@ namespace SingleCharSets
             return character == ch;
         }
 
-        public override a0h6Fe3bqLC1cOoWldp2.CharMatcher Copy(Itq5dD37oMoB7mRj9RyG.MatchContext context)
+        public override Lexing.CharMatcher Copy(Lexing.MatchContext context)
         {
             return new SingleCharClass(character, context);
         }

@@ -23,7 +23,7 @@ namespace RemoveActionMementos
             var actions = document.RulesConfig.Actions;
             // Out of range gives a null action, which is still passed to the returned step.
             var oldAction = actions.Count > _actionIndex ? actions[_actionIndex] : null;
-            var memento = new Rsna6ZgEdeooOqIlyQUu(_rbsIndex, _actionIndex, oldAction);
+            var memento = new ActionInsertMemento(_rbsIndex, _actionIndex, oldAction);
             //Core process
             if (actions.Count > _actionIndex)
                 actions.RemoveAt(_actionIndex);

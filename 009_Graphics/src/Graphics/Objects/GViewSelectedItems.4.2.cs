@@ -27,8 +27,8 @@ namespace Graphics.Objects
             // properties become the first shared set.
             if (l == null)
             {
-                SU9xRJuhMK.Clear();
-                rj9FyLoZ0x.Clear();
+                descriptorCaches.Clear();
+                notifiersByName.Clear();
 
                 var Properties = TypeDescriptor.GetProperties(obj.GetType(), new Attribute[] { BrowsableAttribute.Yes });
 
@@ -50,24 +50,24 @@ namespace Graphics.Objects
                         pi.Name.Equals("IsGrouped") == false)
                     {
                         hasCommon.Add(pi);
-                        SU9xRJuhMK.Add(pi.Name, new());
-                        SU9xRJuhMK[pi.Name].Add(obj, pi);
-                        rj9FyLoZ0x.Add(pi.Name, null);
+                        descriptorCaches.Add(pi.Name, new());
+                        descriptorCaches[pi.Name].Add(obj, pi);
+                        notifiersByName.Add(pi.Name, null);
 
-                        if (GMtxzRKBbB.ContainsKey(pi.Name) == false)
-                            GMtxzRKBbB.Add(pi.Name, null);
-                        if (GMtxzRKBbB[pi.Name] == null)
-                            GMtxzRKBbB[pi.Name] = IsUniform(SU9xRJuhMK[pi.Name]);
-                        else if (GMtxzRKBbB[pi.Name] == true)
+                        if (equalityFlags.ContainsKey(pi.Name) == false)
+                            equalityFlags.Add(pi.Name, null);
+                        if (equalityFlags[pi.Name] == null)
+                            equalityFlags[pi.Name] = IsUniform(descriptorCaches[pi.Name]);
+                        else if (equalityFlags[pi.Name] == true)
                         {
-                            var (_, Item2) = SU9xRJuhMK[pi.Name].ElementAt(0);
-                            var Value1 = Item2.GetValue(SU9xRJuhMK[pi.Name].ElementAt(0).Key) as IComparable;
-                            var (_, Item21) = SU9xRJuhMK[pi.Name].ElementAt(SU9xRJuhMK[pi.Name].Count - 1);
-                            var Value2 = Item21.GetValue(SU9xRJuhMK[pi.Name].ElementAt(SU9xRJuhMK[pi.Name].Count - 1).Key) as IComparable;
+                            var (_, Item2) = descriptorCaches[pi.Name].ElementAt(0);
+                            var Value1 = Item2.GetValue(descriptorCaches[pi.Name].ElementAt(0).Key) as IComparable;
+                            var (_, Item21) = descriptorCaches[pi.Name].ElementAt(descriptorCaches[pi.Name].Count - 1);
+                            var Value2 = Item21.GetValue(descriptorCaches[pi.Name].ElementAt(descriptorCaches[pi.Name].Count - 1).Key) as IComparable;
 
                             // A null value, or one that is not IComparable, on either side marks
                             // the property as not uniform.
-                            GMtxzRKBbB[pi.Name] = (Value1 is not null && Value2 is not null) && Value1.CompareTo(Value2) == 0;
+                            equalityFlags[pi.Name] = (Value1 is not null && Value2 is not null) && Value1.CompareTo(Value2) == 0;
                         }
                     }
                 }
@@ -98,41 +98,41 @@ namespace Graphics.Objects
                     // typed properties with the same name are dropped.
                     if (itemL.Name is not null && (itemPI.PropertyType == itemL.PropertyType) && itemPI.Name == itemL.Name)
                     {
-                        if (rj9FyLoZ0x.ContainsKey(itemPI.Name) == false)
-                            rj9FyLoZ0x.Add(itemPI.Name, null);
+                        if (notifiersByName.ContainsKey(itemPI.Name) == false)
+                            notifiersByName.Add(itemPI.Name, null);
 
-                        if (SU9xRJuhMK.ContainsKey(itemPI.Name) == false)
+                        if (descriptorCaches.ContainsKey(itemPI.Name) == false)
                         {
-                            SU9xRJuhMK.Add(itemPI.Name, new());
-                            if (GMtxzRKBbB.ContainsKey(itemPI.Name) == false)
+                            descriptorCaches.Add(itemPI.Name, new());
+                            if (equalityFlags.ContainsKey(itemPI.Name) == false)
                             {
-                                GMtxzRKBbB.Add(itemPI.Name, null);
-                                GMtxzRKBbB[itemPI.Name] = IsUniform(SU9xRJuhMK[itemPI.Name]);
+                                equalityFlags.Add(itemPI.Name, null);
+                                equalityFlags[itemPI.Name] = IsUniform(descriptorCaches[itemPI.Name]);
                             }
                         }
 
-                        if (SU9xRJuhMK[itemPI.Name].ContainsKey(obj) == false)
+                        if (descriptorCaches[itemPI.Name].ContainsKey(obj) == false)
                         {
-                            SU9xRJuhMK[itemPI.Name].Add(obj, itemPI);
-                            if (GMtxzRKBbB.ContainsKey(itemPI.Name) == false)
-                                GMtxzRKBbB.Add(itemPI.Name, null);
-                            if (GMtxzRKBbB[itemPI.Name] == null)
-                                GMtxzRKBbB[itemPI.Name] = IsUniform(SU9xRJuhMK[itemPI.Name]);
-                            else if (GMtxzRKBbB[itemPI.Name] == true)
+                            descriptorCaches[itemPI.Name].Add(obj, itemPI);
+                            if (equalityFlags.ContainsKey(itemPI.Name) == false)
+                                equalityFlags.Add(itemPI.Name, null);
+                            if (equalityFlags[itemPI.Name] == null)
+                                equalityFlags[itemPI.Name] = IsUniform(descriptorCaches[itemPI.Name]);
+                            else if (equalityFlags[itemPI.Name] == true)
                             {
-                                var (_, Item2) = SU9xRJuhMK[itemPI.Name].ElementAt(0);
-                                var Value1 = Item2.GetValue(SU9xRJuhMK[itemPI.Name].ElementAt(0).Key) as IComparable;
+                                var (_, Item2) = descriptorCaches[itemPI.Name].ElementAt(0);
+                                var Value1 = Item2.GetValue(descriptorCaches[itemPI.Name].ElementAt(0).Key) as IComparable;
 
                                 if (Value1 is not null)
                                 {
-                                    var (_, Item21) = SU9xRJuhMK[itemPI.Name].ElementAt(SU9xRJuhMK[itemPI.Name].Count - 1);
-                                    var Value2 = Item21.GetValue(SU9xRJuhMK[itemPI.Name].ElementAt(SU9xRJuhMK[itemPI.Name].Count - 1).Key) as IComparable;
+                                    var (_, Item21) = descriptorCaches[itemPI.Name].ElementAt(descriptorCaches[itemPI.Name].Count - 1);
+                                    var Value2 = Item21.GetValue(descriptorCaches[itemPI.Name].ElementAt(descriptorCaches[itemPI.Name].Count - 1).Key) as IComparable;
 
                                     // Only the first and the newly added object are compared.
                                     // Earlier objects already matched the first while the flag
                                     // stayed true, so this keeps the check linear. Once the flag
                                     // is false it is never rechecked, so a mismatch sticks.
-                                    GMtxzRKBbB[itemPI.Name] = Value1.CompareTo((object)Value2) == 0;
+                                    equalityFlags[itemPI.Name] = Value1.CompareTo((object)Value2) == 0;
 
                                     // Chart settings that cannot be edited together are dropped
                                     // from every map. The break skips hasCommon.Add, so the
@@ -142,11 +142,11 @@ namespace Graphics.Objects
                                         Value2 is Graphics.Objects.Properties.GPropChartConfig gpcc2 &&
                                         gpcc.IsCompatible(gpcc2) == false)
                                     {
-                                        rj9FyLoZ0x.Remove(itemPI.Name);
-                                        SU9xRJuhMK.Remove(itemPI.Name);
-                                        QEyFH5EpIL.Remove(itemPI.Name);
-                                        GMtxzRKBbB.Remove(itemPI.Name);
-                                        JJcFV8SBlI.Remove(itemPI.Name);
+                                        notifiersByName.Remove(itemPI.Name);
+                                        descriptorCaches.Remove(itemPI.Name);
+                                        commonProperties.Remove(itemPI.Name);
+                                        equalityFlags.Remove(itemPI.Name);
+                                        extraValuesByName.Remove(itemPI.Name);
                                         break;
                                     }
                                 }

@@ -36,11 +36,11 @@ namespace Graphics.Objects
 
             // Both the expression and the format affect the displayed text. A change to
             // AcceptReservedWords on either is skipped without redrawing or recording.
-            if ((sender == wUmSPNj4Jc || sender == PfJSBoshfd) && e.PropertyName != "AcceptReservedWords")
+            if ((sender == expression || sender == format) && e.PropertyName != "AcceptReservedWords")
             {
                 // The text is refreshed before the change is recorded, for either sender.
                 UpdateText();
-                if (sender == wUmSPNj4Jc)
+                if (sender == expression)
                 {
                     SetChanged("Expression");
                 }
@@ -48,41 +48,41 @@ namespace Graphics.Objects
                 {
                     // The font family is copied to the box only for a format change, because the
                     // expression does not carry a font.
-                    QbCS8EteyQ.FontFamily = PfJSBoshfd.GetFontFamily();
+                    GroupboxContentComponent.FontFamily = format.GetFontFamily();
                     SetChanged("Format");
                 }
             }
-            else if (sender == j5sSxFljIR)
+            else if (sender == Thickness)
             {
                 // A single thickness value is applied to all four sides.
-                System.Windows.Thickness newThickness = new System.Windows.Thickness(j5sSxFljIR.Thickness);
+                System.Windows.Thickness newThickness = new System.Windows.Thickness(Thickness.Thickness);
                 // Borders are redrawn and the change is recorded only when the thickness actually
                 // differs, so repeated notifications with the same value do nothing.
-                if (QbCS8EteyQ.BorderThickness != newThickness)
+                if (GroupboxContentComponent.BorderThickness != newThickness)
                 {
-                    QbCS8EteyQ.BorderThickness = newThickness;
+                    GroupboxContentComponent.BorderThickness = newThickness;
                     UpdateBorders();
                     SetChanged("Thickness");
                 }
             }
-            else if (sender == V7BSF4lIag)
+            else if (sender == cornerRadius)
             {
                 // The corner radius is applied through the style rather than a property, so the
                 // whole style is rebuilt.
-                if (QbCS8EteyQ != null)
-                    QbCS8EteyQ.Style = GetGroupBoxStyle();
+                if (GroupboxContentComponent != null)
+                    GroupboxContentComponent.Style = GetGroupBoxStyle();
                 SetChanged("CornerRadius");
             }
-            else if (sender == kwwS5eUUBe)
+            else if (sender == background)
             {
                 // When a content control exists, the colour goes to it; otherwise it goes to the
                 // base component. The same choice is made for background, foreground and border
                 // colour.
                 if (ContentControlComponent != null)
                 {
-                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).Background != kwwS5eUUBe.SelectedBrush)
+                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).Background != background.SelectedBrush)
                     {
-                        (ContentControlComponent as System.Windows.Controls.GroupBox).Background = kwwS5eUUBe.SelectedBrush;
+                        (ContentControlComponent as System.Windows.Controls.GroupBox).Background = background.SelectedBrush;
                         // The follow-up runs later on the dispatcher, after the new brush is set,
                         // and only when a dispatcher is present.
                         if (DispatcherObject != null)
@@ -91,17 +91,17 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    (Component as System.Windows.Controls.GroupBox).Background = kwwS5eUUBe.SelectedBrush;
+                    (Component as System.Windows.Controls.GroupBox).Background = background.SelectedBrush;
                     if (DispatcherObject != null)
                         DispatcherObject.InvokeAsync(new Action(OnComponentBackgroundChanged));
                 }
                 SetChanged("Background");
             }
-            else if (sender == kwwS5eUUBe.Expression)
+            else if (sender == background.Expression)
             {
                 // A null brush from the expression leaves the current background unchanged, but
                 // the change is still recorded.
-                System.Windows.Media.Brush tempBrush = kwwS5eUUBe.ConvertToBrush(true);
+                System.Windows.Media.Brush tempBrush = background.ConvertToBrush(true);
                 if (tempBrush != null)
                 {
                     if (ContentControlComponent != null)
@@ -118,74 +118,74 @@ namespace Graphics.Objects
                     }
                     // This marks that the brush now comes from the expression rather than a fixed
                     // selection.
-                    kwwS5eUUBe.DynamicChanged = true;
+                    background.DynamicChanged = true;
                 }
                 SetChanged("Background.Expression");
             }
-            else if (sender == YYwSN90cfy)
+            else if (sender == foreground)
             {
                 if (ContentControlComponent != null)
                 {
-                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).Foreground != YYwSN90cfy.SelectedBrush)
-                        (ContentControlComponent as System.Windows.Controls.GroupBox).Foreground = YYwSN90cfy.SelectedBrush;
+                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).Foreground != foreground.SelectedBrush)
+                        (ContentControlComponent as System.Windows.Controls.GroupBox).Foreground = foreground.SelectedBrush;
                 }
                 else
-                    (Component as System.Windows.Controls.GroupBox).Foreground = YYwSN90cfy.SelectedBrush;
+                    (Component as System.Windows.Controls.GroupBox).Foreground = foreground.SelectedBrush;
                 SetChanged("Foreground");
             }
-            else if (sender == YYwSN90cfy.Expression)
+            else if (sender == foreground.Expression)
             {
                 // Expression changes only alter the foreground when the colour is dynamic;
                 // otherwise only the change is recorded.
-                if (YYwSN90cfy.IsDynamic)
+                if (foreground.IsDynamic)
                 {
-                    System.Windows.Media.Brush tempBrush = YYwSN90cfy.ConvertToBrush(true);
+                    System.Windows.Media.Brush tempBrush = foreground.ConvertToBrush(true);
                     if (tempBrush != null)
                     {
                         if (ContentControlComponent != null)
                             (ContentControlComponent as System.Windows.Controls.GroupBox).Foreground = tempBrush;
                         else
                             (Component as System.Windows.Controls.GroupBox).Foreground = tempBrush;
-                        YYwSN90cfy.DynamicChanged = true;
+                        foreground.DynamicChanged = true;
                     }
                 }
                 SetChanged("Foreground.Expression");
             }
-            else if (sender == tdMShQV6fG)
+            else if (sender == borderBrush)
             {
                 // Borders are redrawn only after the border colour is set, so the redraw uses the
                 // new brush.
                 if (ContentControlComponent != null)
                 {
-                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).BorderBrush != tdMShQV6fG.SelectedBrush)
+                    if ((ContentControlComponent as System.Windows.Controls.GroupBox).BorderBrush != borderBrush.SelectedBrush)
                     {
-                        (ContentControlComponent as System.Windows.Controls.GroupBox).BorderBrush = tdMShQV6fG.SelectedBrush;
+                        (ContentControlComponent as System.Windows.Controls.GroupBox).BorderBrush = borderBrush.SelectedBrush;
                         UpdateBorders();
                     }
                 }
                 else
                 {
-                    (Component as System.Windows.Controls.GroupBox).BorderBrush = tdMShQV6fG.SelectedBrush;
+                    (Component as System.Windows.Controls.GroupBox).BorderBrush = borderBrush.SelectedBrush;
                     UpdateBorders();
                 }
                 SetChanged("BorderBrush");
             }
-            else if (sender == tdMShQV6fG.Expression)
+            else if (sender == borderBrush.Expression)
             {
-                if (tdMShQV6fG.IsDynamic)
+                if (borderBrush.IsDynamic)
                 {
-                    System.Windows.Media.Brush tempBrush = tdMShQV6fG.ConvertToBrush(true);
+                    System.Windows.Media.Brush tempBrush = borderBrush.ConvertToBrush(true);
                     if (tempBrush != null)
                     {
                         (Component as System.Windows.Controls.GroupBox).BorderBrush = tempBrush;
-                        tdMShQV6fG.DynamicChanged = true;
+                        borderBrush.DynamicChanged = true;
                     }
                 }
                 // Borders are redrawn even when no new brush was produced.
                 UpdateBorders();
                 SetChanged("BorderBrush.Expression");
             }
-            else if (sender == KoOSIH7n9r)
+            else if (sender == numberOfDecimals)
             {
                 // Nothing is redrawn here; only the change is recorded.
                 SetChanged("NumberOfDecimals");
@@ -203,21 +203,21 @@ namespace Graphics.Objects
         /// </summary>
         protected override void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
         {
-            if (obj == wUmSPNj4Jc)
+            if (obj == expression)
                 SetChanging("GBExpression");
-            else if (obj == PfJSBoshfd)
+            else if (obj == format)
                 SetChanging("GBFormat");
-            else if (obj == j5sSxFljIR)
+            else if (obj == Thickness)
                 SetChanging("GBThickness");
-            else if (obj == V7BSF4lIag)
+            else if (obj == cornerRadius)
                 SetChanging("GBCornerRadius");
-            else if (obj == kwwS5eUUBe || obj == kwwS5eUUBe.Expression)
+            else if (obj == background || obj == background.Expression)
                 SetChanging("GBBackground");
-            else if (obj == YYwSN90cfy || obj == YYwSN90cfy.Expression)
+            else if (obj == foreground || obj == foreground.Expression)
                 SetChanging("GBForeground");
-            else if (obj == tdMShQV6fG || obj == tdMShQV6fG.Expression)
+            else if (obj == borderBrush || obj == borderBrush.Expression)
                 SetChanging("GBBorderBrush");
-            else if (obj == KoOSIH7n9r)
+            else if (obj == numberOfDecimals)
                 SetChanging("INumberOfDecimals");
             else
                 base.ProcessPropertyChanging(obj, e);

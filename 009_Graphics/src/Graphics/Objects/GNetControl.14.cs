@@ -24,60 +24,60 @@ namespace Graphics.Objects
             if (disposed) return;
             if (disposing)
             {
-                if (vosDK4EEjP != null)
+                if (backgroundWorker != null)
                 {
-                    vosDK4EEjP.Dispose();
-                    vosDK4EEjP = null;
+                    backgroundWorker.Dispose();
+                    backgroundWorker = null;
                 }
 
-                if (DtJDV0GFFM != null)
+                if (content != null)
                 {
-                    // Handlers are detached before Dispose so DtJDV0GFFM holds no callbacks into
+                    // Handlers are detached before Dispose so content holds no callbacks into
                     // this control.
-                    DtJDV0GFFM.UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                    DtJDV0GFFM.UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                    DtJDV0GFFM.Dispose();
-                    DtJDV0GFFM = null;
+                    content.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                    content.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                    content.Dispose();
+                    content = null;
                 }
 
-                if (nQSmA0rAG9 != null)
+                if (eventConfigurations != null)
                 {
-                    // Each entry leaves nQSmA0rAG9 before its value is disposed, so the map never
+                    // Each entry leaves eventConfigurations before its value is disposed, so the map never
                     // holds a disposed value.
-                    while (nQSmA0rAG9.Count > 0)
+                    while (eventConfigurations.Count > 0)
                     {
-                        var kv = nQSmA0rAG9.ElementAt(0);
+                        var kv = eventConfigurations.ElementAt(0);
                         var config = kv.Value;
-                        nQSmA0rAG9.Remove(kv.Key);
+                        eventConfigurations.Remove(kv.Key);
                         config.Dispose();
                     }
 
-                    nQSmA0rAG9.Clear();
-                    nQSmA0rAG9 = null;
+                    eventConfigurations.Clear();
+                    eventConfigurations = null;
                 }
 
-                if (i6mDukjYaq != null)
+                if (pollTimer != null)
                 {
                     // Stopped before disposal so no further tick runs.
-                    i6mDukjYaq.Stop();
-                    i6mDukjYaq.Dispose();
-                    i6mDukjYaq = null;
+                    pollTimer.Stop();
+                    pollTimer.Dispose();
+                    pollTimer = null;
                 }
 
                 // References are dropped only when disposing; the finalizer path skips straight to
                 // the base call.
-                dk7DgXt3Tm = null;
-                aWMDT8m4OL = null;
+                controlAssemblyName = null;
+                controlTypeName = null;
                 m_assembly = null;
                 m_tControl = null;
-                jKpm7XdvGV = null;
-                U30mloKpaQ = null;
-                RWCmRWWt31 = null;
-                pTVmz20EI3 = null;
-                KTDDoN032Q = null;
-                DuvDrEVMrY = null;
-                pZODyijE25 = null;
-                i49DwDP7Wx = null;
+                controlEventInfo = null;
+                controlInstance = null;
+                controlName = null;
+                classSourceCode = null;
+                controlBaseType = null;
+                eventInspector = null;
+                changedInspector = null;
+                universalEventHandler = null;
             }
             base.Dispose(disposing);
             disposed = true;

@@ -24,17 +24,17 @@ namespace Graphics.Objects
             Graphics.Objects.Adorners.AdornedControl adorn = null;
             GUserObject userObject = null;
 
-            // Position is taken relative to El0Z8QSbZW; negative coordinates mean the press lies
+            // Position is taken relative to DashboardCanvas; negative coordinates mean the press lies
             // left of or above it and is ignored.
-            position = Mouse.GetPosition(El0Z8QSbZW);
+            position = Mouse.GetPosition(DashboardCanvas);
 
             if (position.X < 0 || position.Y < 0)
             {
                 return;
             }
 
-            // While HZRZ3iDKqi is set, presses start nothing.
-            if (HZRZ3iDKqi)
+            // While isDragAllowed is set, presses start nothing.
+            if (isDragAllowed)
             {
                 return;
             }
@@ -60,16 +60,16 @@ namespace Graphics.Objects
                 return;
             }
 
-            E54Zeso3Fw = userObject;
-            eLTZW4US7T = adorn;
-            MZ5ZC8CcQj = DragMode.move;
+            selectedObject = userObject;
+            adornedControl = adorn;
+            dragMode = DragMode.move;
 
             // The press point and the control's Canvas offset are stored so later moves can be
             // applied as a delta from this start.
-            hqhZkgQ2Oj = position;
+            dragOrigin = position;
 
-            IvHZX17ZpT.Y = Canvas.GetTop(adorn);
-            IvHZX17ZpT.X = Canvas.GetLeft(adorn);
+            elementPosition.Y = Canvas.GetTop(adorn);
+            elementPosition.X = Canvas.GetLeft(adorn);
 
             Mouse.OverrideCursor = System.Windows.Input.Cursors.ScrollAll;
         }
@@ -80,14 +80,14 @@ namespace Graphics.Objects
             Graphics.Objects.Adorners.AdornedControl adorn = null;
             GUserObject userObject = null;
 
-            position = Mouse.GetPosition(El0Z8QSbZW);
+            position = Mouse.GetPosition(DashboardCanvas);
 
             if (position.X < 0 || position.Y < 0)
             {
                 return;
             }
 
-            if (HZRZ3iDKqi)
+            if (isDragAllowed)
             {
                 return;
             }
@@ -101,13 +101,13 @@ namespace Graphics.Objects
 
             // Only one adorner is visible at a time: the previously selected control loses its
             // frame before the new one shows it.
-            if (EuUZ41OUos != null && adorn != EuUZ41OUos)
+            if (hoveredAdorner != null && adorn != hoveredAdorner)
             {
-                EuUZ41OUos.IsAdornerVisible = false;
+                hoveredAdorner.IsAdornerVisible = false;
             }
 
-            EuUZ41OUos = adorn;
-            EuUZ41OUos.IsAdornerVisible = true;
+            hoveredAdorner = adorn;
+            hoveredAdorner.IsAdornerVisible = true;
 
             userObject = GetUserObject(adorn.Content as FrameworkElement);
 
@@ -117,14 +117,14 @@ namespace Graphics.Objects
                 return;
             }
 
-            E54Zeso3Fw = userObject;
-            eLTZW4US7T = adorn;
-            MZ5ZC8CcQj = DragMode.move;
+            selectedObject = userObject;
+            adornedControl = adorn;
+            dragMode = DragMode.move;
 
-            hqhZkgQ2Oj = position;
+            dragOrigin = position;
 
-            IvHZX17ZpT.X = Canvas.GetLeft(adorn);
-            IvHZX17ZpT.Y = Canvas.GetTop(adorn);
+            elementPosition.X = Canvas.GetLeft(adorn);
+            elementPosition.Y = Canvas.GetTop(adorn);
 
             Mouse.OverrideCursor = System.Windows.Input.Cursors.ScrollAll;
         }
@@ -146,29 +146,29 @@ namespace Graphics.Objects
                 return;
             }
 
-            eLTZW4US7T = adorn;
+            adornedControl = adorn;
 
             userObject = GetUserObject(adorn.Content as FrameworkElement);
 
-            // The handle's Name keys WUNZM4gIE3; the same value, cast to int, indexes IOaZJgX3Ua
+            // The handle's Name keys handleLookup; the same value, cast to int, indexes resizeCursors
             // for the cursor.
-            pBvZ11pmob = WUNZM4gIE3[rect.Name];
+            activeHandle = handleLookup[rect.Name];
 
-            MZ5ZC8CcQj = DragMode.resize;
+            dragMode = DragMode.resize;
 
-            Mouse.OverrideCursor = IOaZJgX3Ua[(int)WUNZM4gIE3[rect.Name]];
-            P4tZ70609a = Mouse.OverrideCursor;
+            Mouse.OverrideCursor = resizeCursors[(int)handleLookup[rect.Name]];
+            previousCursor = Mouse.OverrideCursor;
 
-            hqhZkgQ2Oj = Mouse.GetPosition(El0Z8QSbZW);
+            dragOrigin = Mouse.GetPosition(DashboardCanvas);
 
             // Start size, position and cursor are captured so the resize is computed relative to
             // them.
-            Bo0ZltMg6s.X = userObject.Size._Width;
-            Bo0ZltMg6s.Y = userObject.Size._Height;
-            IvHZX17ZpT.X = Canvas.GetLeft(adorn);
-            IvHZX17ZpT.Y = Canvas.GetTop(adorn);
+            startSize.X = userObject.Size._Width;
+            startSize.Y = userObject.Size._Height;
+            elementPosition.X = Canvas.GetLeft(adorn);
+            elementPosition.Y = Canvas.GetTop(adorn);
 
-            E54Zeso3Fw = userObject;
+            selectedObject = userObject;
 
             // Marked handled so the press does not also reach the move handlers.
             e.Handled = true;

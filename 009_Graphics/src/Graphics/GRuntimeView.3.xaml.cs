@@ -15,28 +15,28 @@ namespace Graphics
         {
             try
             {
-                if (vAMuqGmvXg != null)
+                if (windowData != null)
                 {
                     // Queued entries are replayed under the same lock that guards the queue. The
                     // field is then nulled so later calls take the direct path instead of
                     // queueing.
-                    lock (vAMuqGmvXg)
+                    lock (windowData)
                     {
-                        foreach (var pair in vAMuqGmvXg)
-                            KFEqEjXZan(pair.Key, pair.Value);
+                        foreach (var pair in windowData)
+                            DeserializeWPFObjectContainer(pair.Key, pair.Value);
                     }
-                    vAMuqGmvXg = null;
+                    windowData = null;
                 }
 
-                tEruTsmtXY = new HwndSourceHook(mdph);
-                pSquwc4kj6 = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
-                pSquwc4kj6.AddHook(tEruTsmtXY);
+                windowProcHook = new HwndSourceHook(mdph);
+                mainHwndSource = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
+                mainHwndSource.AddHook(windowProcHook);
 
-                if (uBRucuBbKO)
+                if (isSuppressed)
                 {
-                    ERgugAe7d7 = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
-                    YDvuVw32aO = new HwndSourceHook(mdph2);
-                    ERgugAe7d7.AddHook(YDvuVw32aO);
+                    secondHwndSource = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
+                    sysCommandHook = new HwndSourceHook(mdph2);
+                    secondHwndSource.AddHook(sysCommandHook);
                 }
                 else
                 {
@@ -46,9 +46,9 @@ namespace Graphics
                         // Clears bit 19 of the window style (index -16), which removes the system
                         // menu and with it the title-bar buttons. It is only done when the
                         // document hides its header buttons.
-                        pOfq52ee74(handle, -16, TaUqFcqmMs(handle, -16) & ~(1 << 19));
+                        SetWindowLong(handle, -16, GetWindowLong(handle, -16) & ~(1 << 19));
                     }
-                    fjSqNYGNp4(handle);
+                    DrawMenuBar(handle);
                 }
 
                 OnLoad();
@@ -59,8 +59,8 @@ namespace Graphics
         private void executeTemplatesAllOnTagChanged()
         {
             WPFHelpers.WPFHelper.DoEvents();
-            if (zCiqJoeDrL != null)
-                zCiqJoeDrL.ExecuteTemplatesAllOnTagChanged();
+            if (gDocument != null)
+                gDocument.ExecuteTemplatesAllOnTagChanged();
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -130,7 +130,7 @@ namespace Graphics
 
         public void UpdateScreenTagReference()
         {
-            updateScreenTagReference(ref zCiqJoeDrL);
+            updateScreenTagReference(ref gDocument);
 
             // We must launch the webbrowser refresh process
             updateWebBrowserActive();
@@ -152,7 +152,7 @@ namespace Graphics
 
         private void updateWebBrowserActive()
         {
-            System.Collections.Generic.List<IGraphicObject> WebBrowserList = zCiqJoeDrL.Items.Cast<IGraphicObject>().Where(x => x is GWebBrowser).ToList();
+            System.Collections.Generic.List<IGraphicObject> WebBrowserList = gDocument.Items.Cast<IGraphicObject>().Where(x => x is GWebBrowser).ToList();
 
             foreach (GWebBrowser go in WebBrowserList)
             {

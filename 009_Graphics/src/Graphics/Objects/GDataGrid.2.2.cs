@@ -57,61 +57,61 @@ namespace Graphics.Objects
 
 			// Only the first matching object is reported; a change on any other object reports
 			// nothing.
-			if (obj == aBKdPN6mHi)
+			if (obj == gridConfig)
 			{
 				SetChanging("DGConfig");
 				return;
 			}
 
-			if (obj == t3edxGB3a5)
+			if (obj == headerFont)
 			{
 				SetChanging("DGHeaderFormat");
 				return;
 			}
 
-			if (obj == R0GdFO66jp)
+			if (obj == cellFont)
 			{
 				SetChanging("DGCellFormat");
 				return;
 			}
 
-			if (obj == Lqsd5Vi2Iw)
+			if (obj == headerTextAlignment)
 			{
 				SetChanging("DGHeaderTextAlignment");
 				return;
 			}
 
-			if (obj == d0QdNbIGXX)
+			if (obj == cellTextAlignment)
 			{
 				SetChanging("DGCellTextAlignment");
 				return;
 			}
 
-			if (obj == WQwdGnvogl)
+			if (obj == textWrapping)
 			{
 				SetChanging("DGTextWrapping");
 				return;
 			}
 
-			if (obj == WiLd9ThQfT)
+			if (obj == headerWrapping)
 			{
 				SetChanging("DGHeaderWrapping");
 				return;
 			}
 
-			if (obj == ATSdhaxQSZ)
+			if (obj == headerHeight)
 			{
 				SetChanging("DGHeaderHeight");
 				return;
 			}
 
-			if (obj == X4VdIewdXn)
+			if (obj == cellHeight)
 			{
 				SetChanging("DGCellHeight");
 				return;
 			}
 
-			if (obj == v33d8VkKRZ)
+			if (obj == loadDataBackground)
 			{
 				SetChanging("DGLoadDataInBackground");
 			}
@@ -130,7 +130,7 @@ namespace Graphics.Objects
 
 			// Headers are always rebuilt from OriginalHeader, so repeated language switches never
 			// look up text that was already translated.
-			foreach (var column in aBKdPN6mHi.Columns)
+			foreach (var column in gridConfig.Columns)
 			{
 				var originalHeader = LanguageHelper.GetLanguageValue(column.OriginalHeader);
 				column.Header = originalHeader;
@@ -146,9 +146,9 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (aBKdPN6mHi != null)
+			if (gridConfig != null)
 			{
-				foreach (var column in aBKdPN6mHi.Columns)
+				foreach (var column in gridConfig.Columns)
 				{
 					if (!LanguageHelper.IsLanguageEnabled)
 					{

@@ -83,7 +83,7 @@ namespace Graphics.Objects
         public override void InitializeCacheFunctions()
         {
             base.InitializeCacheFunctions();
-            M1cdfOrBvl();
+            Refresh();
         }
 
         public override void SetObjectInitValues()

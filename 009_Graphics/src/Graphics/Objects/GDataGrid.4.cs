@@ -133,17 +133,17 @@ namespace Graphics.Objects
                             dataGrid.CellEditEnding += OnCellEditEnding;
 
                             if (gridConfig.CsvConfig.AutomaticReload)
-                                qresVYx3Jp = new Timer(CheckCsvModified, null, 1000, 1000);
+                                refreshTimer = new Timer(CheckCsvModified, null, 1000, 1000);
                         }
                         else
                         {
                             // This removes the handler added on activation.
                             dataGrid.CellEditEnding -= OnCellEditEnding;
 
-                            if (qresVYx3Jp != null)
+                            if (refreshTimer != null)
                             {
-                                qresVYx3Jp.Dispose();
-                                qresVYx3Jp = null;
+                                refreshTimer.Dispose();
+                                refreshTimer = null;
                             }
 
                             if (fileClient != null)

@@ -82,7 +82,7 @@ namespace Graphics.Objects
             else if (IsSubscribed && dataGridConfig != null)
             {
                 orderBy = dataGridConfig.OrderBy;
-                filter = this.mpqdctd7ey(dataGridConfig.Filter);
+                filter = this.GetScreenTagText(dataGridConfig.Filter);
 
                 // The column list is only built when Type is 0; for other types GetTable receives
                 // an empty selectParams.
@@ -155,11 +155,11 @@ namespace Graphics.Objects
                     // isPopulated is set and the dispatcher call is posted before the query runs,
                     // so that work is queued ahead of the rows.
                     isPopulated = true;
-                    this.dataGrid.Dispatcher.BeginInvoke((Delegate)new System.Action(this.A1UdECh99N),
+                    this.dataGrid.Dispatcher.BeginInvoke((Delegate)new System.Action(this.OnLoadStarted),
                                                                                                                                 Array.Empty<object>());
                     orderBy = dataGridConfig.OrderBy;
 
-                    filter = this.mpqdctd7ey(dataGridConfig.Filter);
+                    filter = this.GetScreenTagText(dataGridConfig.Filter);
 
                     if (Config.Type == 0)
                     {
@@ -187,7 +187,7 @@ namespace Graphics.Objects
 
             // Runs outside the lock, so the posted delegate does not wait on lockTarget while this
             // thread holds it.
-            this.dataGrid.Dispatcher.BeginInvoke((Delegate)new System.Action(this.VZBdaYHZdx),
+            this.dataGrid.Dispatcher.BeginInvoke((Delegate)new System.Action(this.OnLoadCompleted),
                                                                                                                             Array.Empty<object>());
 
         }
@@ -265,11 +265,11 @@ namespace Graphics.Objects
             // the grid; screenTagName itself is never checked.
             if (dataGridConfig.Filter.Contains('#'))
             {
-                M1cdfOrBvl();
+                Refresh();
             }
             else if (dataGridConfig.HasScreenTagConfig())
             {
-                M1cdfOrBvl();
+                Refresh();
             }
         }
 

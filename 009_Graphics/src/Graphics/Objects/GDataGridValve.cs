@@ -68,10 +68,10 @@ namespace Graphics.Objects
                     dataGrid.BorderThickness = new System.Windows.Thickness(0);
                 }
             }
-            // M1cdfOrBvl runs only when the grid has no screen tag configuration.
+            // Refresh runs only when the grid has no screen tag configuration.
             if (!dataGridConfig.HasScreenTagConfig())
             {
-                M1cdfOrBvl();
+                Refresh();
             }
             if (dataGridConfig.MultiSelection)
             {

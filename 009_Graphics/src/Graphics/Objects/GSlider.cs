@@ -24,13 +24,13 @@ namespace Graphics.Objects
 			if (stepFrequency == null)
 				stepFrequency = new GExpr();
 
-			peccn585gu(stepFrequency, "StepFrequency");
+			ConfigureExpression(stepFrequency, "StepFrequency");
 
-			peccn585gu(minimum, "Minimum");
+			ConfigureExpression(minimum, "Minimum");
 
-			peccn585gu(maximum, "Maximum");
+			ConfigureExpression(maximum, "Maximum");
 
-			peccn585gu(sliderValue, "Value");
+			ConfigureExpression(sliderValue, "Value");
 
 			if (thickness == null)
 			{
@@ -42,7 +42,7 @@ namespace Graphics.Objects
 			{
 				backgroundBrush = new GPropBrush()
 				{
-					SelectedBrush = ALO80OtacI == null ? Brushes.White : ((Slider)ALO80OtacI).Background
+					SelectedBrush = sliderElement == null ? Brushes.White : ((Slider)sliderElement).Background
 				};
 			}
 
@@ -50,10 +50,10 @@ namespace Graphics.Objects
 			{
 				foregroundBrush = new GPropBrush();
 
-				if (ALO80OtacI == null)
+				if (sliderElement == null)
 					foregroundBrush.SelectedBrush = Brushes.Black;
 				else
-					foregroundBrush.SelectedBrush = ((Slider)ALO80OtacI).Foreground;
+					foregroundBrush.SelectedBrush = ((Slider)sliderElement).Foreground;
 			}
 			else if (foregroundBrush.SelectedBrush is ImageBrush)
 			{
@@ -70,7 +70,7 @@ namespace Graphics.Objects
 			MouseRightUp.IsEnabled = true;
 			MouseDoubleClick.IsEnabled = true;
 
-			Iokc7pLDov();
+			ResetTag();
 		}
 
 		#endregion Private methods
@@ -126,7 +126,7 @@ namespace Graphics.Objects
 				else
 					SetChanged("Thickness");
 
-				wcocqKgSGR(foregroundBrush.SelectedBrush);
+				SetForeground(foregroundBrush.SelectedBrush);
 			}
 			else if (a == verticalAlignment)
 			{
@@ -150,7 +150,7 @@ namespace Graphics.Objects
 							((Slider)((UniformGrid)ContentControlComponent).Children[0]).Background = Brushes.Transparent;
 
 							if (dispatcher != null)
-								dispatcher.InvokeAsync(Y9PcD4D79T);
+								dispatcher.InvokeAsync(RefreshContentControlDynamicBackground);
 						}
 						else
 						{
@@ -158,7 +158,7 @@ namespace Graphics.Objects
 							((Slider)((UniformGrid)Component).Children[0]).Background = Brushes.Transparent;
 
 							if (dispatcher != null)
-								dispatcher.InvokeAsync(q6Qc6lHCak);
+								dispatcher.InvokeAsync(RefreshComponentDynamicBackground);
 						}
 
 						// Set only when the expression yielded a brush; the change is still marked
@@ -179,7 +179,7 @@ namespace Graphics.Objects
 					((Slider)((UniformGrid)ContentControlComponent).Children[0]).Background = Brushes.Transparent;
 
 					if (dispatcher != null)
-						dispatcher.InvokeAsync(zsTcd017Ww);
+						dispatcher.InvokeAsync(RefreshContentControlBackground);
 				}
 				else
 				{
@@ -187,7 +187,7 @@ namespace Graphics.Objects
 					((Slider)((UniformGrid)Component).Children[0]).Background = Brushes.Transparent;
 
 					if (dispatcher != null)
-						dispatcher.InvokeAsync(SQmcXYcKrH);
+						dispatcher.InvokeAsync(RefreshComponentBackground);
 				}
 
 				SetChanged("Background");
@@ -200,7 +200,7 @@ namespace Graphics.Objects
 
 					if (brush != null)
 					{
-						wcocqKgSGR(brush);
+						SetForeground(brush);
 						foregroundBrush.DynamicChanged = true;
 					}
 				}
@@ -209,7 +209,7 @@ namespace Graphics.Objects
 			}
 			else if (a == foregroundBrush)
 			{
-				wcocqKgSGR(foregroundBrush.SelectedBrush);
+				SetForeground(foregroundBrush.SelectedBrush);
 				SetChanged("Foreground");
 			}
 			else
@@ -218,7 +218,7 @@ namespace Graphics.Objects
 			}
 
 			// Runs after every branch, including the base handler.
-			mtBcBf64HC();
+			UpdateSlider();
 		}
 	}
 }

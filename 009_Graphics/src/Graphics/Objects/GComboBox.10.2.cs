@@ -67,7 +67,7 @@ namespace Graphics.Objects
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             // Set before the queued actions run, so those actions see the element as loaded.
-            Bait3GvE3s = true;
+            esignInProgress = true;
             InvokeOpenActions();
             UpdateLanguageChanged();
         }

@@ -146,10 +146,10 @@ namespace Graphics.Objects
 
             highlightItem.ShowImage = Visibility.Hidden;
 
-            if (RUTtD4Jefa == null)
+            if (numberOfDecimals == null)
             {
-                RUTtD4Jefa = new GNumberOfDecimals();
-                RUTtD4Jefa.UseDefault = true;
+                numberOfDecimals = new GNumberOfDecimals();
+                numberOfDecimals.UseDefault = true;
             }
         }
 
@@ -185,13 +185,13 @@ namespace Graphics.Objects
 
                 // The flag is cleared while SelectedIndex is set from code and set again right
                 // after; if Convert throws, it stays false, because the catch does not restore it.
-                Bait3GvE3s = false;
+                esignInProgress = false;
                 // A negative stored index becomes -1, which clears the selection, while a value
                 // past the item count is passed through unchanged.
                 comboBox.SelectedIndex = Convert.ToInt32(selectedIndex.Expression) < 0
                     ? -1
                     : Convert.ToInt32(selectedIndex.Expression);
-                Bait3GvE3s = true;
+                esignInProgress = true;
             }
             catch (FormatException)
             {

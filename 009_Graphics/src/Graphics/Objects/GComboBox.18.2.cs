@@ -48,9 +48,9 @@ namespace Graphics.Objects {
 					break;
 				}
 			}
-			// Bait3GvE3s is held false while the selection and text are being set, and set back to
+			// esignInProgress is held false while the selection and text are being set, and set back to
 			// true on every path that gets past the empty-list check.
-			Bait3GvE3s = false;
+			esignInProgress = false;
 
 			if (luSelectedComboItem != null) {
 				if (this.comboBox.SelectedItem == null || !this.comboBox.SelectedItem.Equals(luSelectedComboItem))
@@ -61,14 +61,14 @@ namespace Graphics.Objects {
 				luSelectedText.OnOpenValue = luValue;
 				if (this.comboBox.Text != luValue)
 					this.comboBox.Text = luValue;
-				Bait3GvE3s = true;
+				esignInProgress = true;
 				return;
 			}
 
 			// With the runtime stopped and no matching entry, a non-empty text keeps the current
 			// selection and display.
 			if (!string.IsNullOrEmpty(this.selectedTextExpr.Expression) && !ViewerTagManager.IsRunning) {
-				Bait3GvE3s = true;
+				esignInProgress = true;
 				return;
 			}
 
@@ -78,7 +78,7 @@ namespace Graphics.Objects {
 				this.selectedIndex.Expression = "-1";
 			if (this.selectedTextExpr.Expression != this.comboBox.Text)
 				this.comboBox.Text = this.selectedTextExpr.Expression;
-			Bait3GvE3s = true;
+			esignInProgress = true;
 		}
 	}
 }

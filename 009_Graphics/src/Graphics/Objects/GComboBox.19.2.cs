@@ -58,7 +58,7 @@ public partial class GComboBox :
 			selectedIndex.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
 			inputEnabled.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
 			cornerRadius.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
-			RUTtD4Jefa.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
+			numberOfDecimals.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
 			// The electronic signature configuration is optional. With no configuration, no
 			// handler is attached.
 			if (esignConfig != null)
@@ -135,7 +135,7 @@ public partial class GComboBox :
 		highlightItem.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
 		highlightItem.Expression.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
 		highlightItem.Expression.RegisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(AcceptExpression));
-		RUTtD4Jefa.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
+		numberOfDecimals.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
 		selectedTextExpr.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));
 		selectedTextExpr.RegisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(AcceptExpression));
 		selectedIndex.RegisterOnPropertyChanging(new PropertyChangingEventHandler(ProcessPropertyChanging));

@@ -132,10 +132,10 @@ namespace Graphics.Objects
 
                 // The screen list is filled on first use, so the loop below never iterates a null
                 // list.
-                if (iiMLTpUhGO == null)
-                    BMnLrykC6Z();
+                if (screens == null)
+                    LoadScreensExpression();
 
-                foreach (string screen in iiMLTpUhGO)
+                foreach (string screen in screens)
                 {
                     try
                     {
@@ -155,11 +155,11 @@ namespace Graphics.Objects
 
                 string tagCode = "";
 
-                if (this.TLHLfUJol5 != null && this.TLHLfUJol5.LogicalExpr != null)
+                if (this.selectedScreen != null && this.selectedScreen.LogicalExpr != null)
                 {
                     #region From Tag
 
-                    string tag = this.TLHLfUJol5.Expression;
+                    string tag = this.selectedScreen.Expression;
                     ITag tagObject = TagManager.GetITag(tag);
                     if (tagObject != null)
                     {
@@ -170,7 +170,7 @@ namespace Graphics.Objects
                             tag = tag.Split('/')[1];
                     }
 
-                    string tagScreensOnlyCode = "var a = " + this.TLHLfUJol5.Expression + ";";
+                    string tagScreensOnlyCode = "var a = " + this.selectedScreen.Expression + ";";
                     {
                         List<string> urlCalls;
                         tagScreensOnlyCode = ParentDocument.ParseWithScreenTagCalls(tagScreensOnlyCode, out string unparsedExpr, out urlCalls, false, false, true).TrimEnd(new char[] { '\n' });

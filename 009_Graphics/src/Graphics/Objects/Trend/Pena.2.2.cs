@@ -93,10 +93,10 @@ namespace Graphics.Objects.Trend
             }
         }
         public String TagValue { 
-            get { return iASIA2su2y; }
+            get { return tagValue; }
             set 
             {
-                iASIA2su2y = value;
+                tagValue = value;
                 SetChanged("TagValue");
             }
         }
@@ -107,14 +107,14 @@ namespace Graphics.Objects.Trend
         /// </summary>
         public double Thickness
         {
-            get { return acaIRdoyNO; }
+            get { return thickness; }
             set
             {
-                if (acaIRdoyNO != value)
+                if (thickness != value)
                 {
                     if (!InUndoRedo)
                         SetChanging("Thickness");
-                    acaIRdoyNO = value;
+                    thickness = value;
                     SetChanged("Thickness");
                 }
             }

@@ -185,12 +185,12 @@ namespace Graphics.Objects.Trend
         }
         public int Spc_StandardDeviationSigmaIndex
         {
-            get { return cfhhO6PYBO; }
+            get { return sigmaIndex; }
             set
             {
-                if (cfhhO6PYBO != value)
+                if (sigmaIndex != value)
                 {
-                    cfhhO6PYBO = value;
+                    sigmaIndex = value;
                     SetChanged("Spc_StandardDeviationSigmaIndex");
                     if (!InUndoRedo) SetChanging("Spc_StandardDeviationSigmaIndex");
                 }
@@ -199,7 +199,7 @@ namespace Graphics.Objects.Trend
         /// <summary>
         /// The index is zero-based, so index 2 gives a sigma of 3.
         /// </summary>
-        public int Spc_StandardDeviationSigma { get { return  cfhhO6PYBO+1; } }
+        public int Spc_StandardDeviationSigma { get { return  sigmaIndex+1; } }
 
         #endregion
 

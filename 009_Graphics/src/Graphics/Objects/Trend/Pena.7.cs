@@ -46,7 +46,7 @@ namespace Graphics.Objects.Trend
             autoScale2 = spcMaxEnabled;
             isRecording = spcAverageEnabled;
             isRealtime = serializedSpcStandardDeviation;
-            historyLength = cfhhO6PYBO;
+            historyLength = sigmaIndex;
         }
 
         public override string ToString()

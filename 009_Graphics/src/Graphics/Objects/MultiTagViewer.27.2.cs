@@ -158,9 +158,9 @@ namespace Graphics.Objects
                     cellClickHandler = new MouseButtonEventHandler(OnRowMouseUp);
                 }
 
-                if (sluN9Trek6 == null)
+                if (contextMenuHandler == null)
                 {
-                    sluN9Trek6 = new MouseButtonEventHandler(OnRowMouseDoubleClick);
+                    contextMenuHandler = new MouseButtonEventHandler(OnRowMouseDoubleClick);
                 }
 
                 if (doubleClickHandler == null)
@@ -175,7 +175,7 @@ namespace Graphics.Objects
 
                 tb.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent, mouseLeftDownHandler);
                 tb.AddHandler(UIElement.PreviewMouseLeftButtonUpEvent, cellClickHandler);
-                tb.AddHandler(Control.MouseDoubleClickEvent, sluN9Trek6);
+                tb.AddHandler(Control.MouseDoubleClickEvent, contextMenuHandler);
                 tb.AddHandler(UIElement.PreviewMouseDownEvent, doubleClickHandler);
                 tb.AddHandler(UIElement.GotKeyboardFocusEvent, focusChangedHandler);
             }
@@ -203,10 +203,10 @@ namespace Graphics.Objects
 
                 if (doubleClickHandler != null)
                 {
-                    tb.RemoveHandler(Control.MouseDoubleClickEvent, sluN9Trek6);
+                    tb.RemoveHandler(Control.MouseDoubleClickEvent, contextMenuHandler);
                 }
 
-                if (sluN9Trek6 != null)
+                if (contextMenuHandler != null)
                 {
                     tb.RemoveHandler(UIElement.PreviewMouseDownEvent, doubleClickHandler);
                 }

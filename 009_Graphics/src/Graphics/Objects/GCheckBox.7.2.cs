@@ -158,10 +158,10 @@ namespace Graphics.Objects
 				{
 					// One handler serves all three state events, so it is detached from each of
 					// them.
-					CheckBoxControl.Checked -= Xgjnca31C5;
-					CheckBoxControl.Unchecked -= Xgjnca31C5;
-					CheckBoxControl.Indeterminate -= Xgjnca31C5;
-					CheckBoxControl.PreviewMouseLeftButtonDown -= LShnVQAOaE; 
+					CheckBoxControl.Checked -= Changed;
+					CheckBoxControl.Unchecked -= Changed;
+					CheckBoxControl.Indeterminate -= Changed;
+					CheckBoxControl.PreviewMouseLeftButtonDown -= CheckBox_PreviewMouseLeftButtonDown; 
 					CheckBoxControl = null;
 				}
 

@@ -138,16 +138,16 @@ namespace Graphics.Objects
         {
             get
             {
-                return R6AUprtX9P;
+                return nSpcIndexLineStyle;
             }
             set
             {
-                if (R6AUprtX9P != value)
+                if (nSpcIndexLineStyle != value)
                 {
                     if (!InUndoRedo)
                         SetChanging("SpcIndexLineStyle");
 
-                    R6AUprtX9P = value;
+                    nSpcIndexLineStyle = value;
                     SetChanged("SpcIndexLineStyle");
                 }
             }
@@ -202,11 +202,11 @@ namespace Graphics.Objects
         {
             get
             {
-                return c7eUcLysca;
+                return strTagInitialDate;
             }
             set
             {
-                if (c7eUcLysca != value)
+                if (strTagInitialDate != value)
                 {
                     if (!InUndoRedo)
                         SetChanging("TagInitialDate");
@@ -217,7 +217,7 @@ namespace Graphics.Objects
                     if (value.StartsWith("@"))
                         ValidationHelper.ValidateTag(value);
 
-                    c7eUcLysca = value;
+                    strTagInitialDate = value;
                     SetChanged("TagInitialDate");
                 }
             }

@@ -176,8 +176,8 @@ namespace Graphics.Objects
             // Reads screenTagHandler once and keeps the result in the backing field. With no
             // handler it returns null and tries again on the next read. An assigned value takes
             // precedence over the handler.
-            get => LIBU2ToeOe ?? ( screenTagHandler != null ? LIBU2ToeOe = screenTagHandler() : null);
-            set => LIBU2ToeOe = value;
+            get => screenTagDic ?? ( screenTagHandler != null ? screenTagDic = screenTagHandler() : null);
+            set => screenTagDic = value;
         }
 
         #endregion

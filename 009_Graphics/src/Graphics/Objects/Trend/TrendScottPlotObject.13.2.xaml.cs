@@ -65,17 +65,17 @@ namespace Graphics.Objects.Trend
 #if false // repeat of TrendScottPlotObject.17.xaml.cs, TrendScottPlotObject.xaml.cs
         public bool ShowPenArea
         {
-            get { return IOYOPA8eSd; }
+            get { return isTooltipEnabled; }
             set
             {
                 // Returning on an equal value keeps PropertyChanged from firing when nothing
                 // changed.
-                if (IOYOPA8eSd == value)
+                if (isTooltipEnabled == value)
                 {
                     return;
                 }
 
-                IOYOPA8eSd = value;
+                isTooltipEnabled = value;
                 RaisePropertyChanged("ShowPenArea");
             }
         }

@@ -48,12 +48,12 @@ namespace Graphics.Objects.Trend
 #if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
-            get => lwKCaflroT;
+            get => isAutoScale;
             set
             {
-                if (lwKCaflroT == value)
+                if (isAutoScale == value)
                     return;
-                lwKCaflroT = value;
+                isAutoScale = value;
                 RaisePropertyChanged("ShowToolbar");
                 // ToolbarVisibility is derived from ShowToolbar, so it is raised as well.
                 RaisePropertyChanged("ToolbarVisibility");

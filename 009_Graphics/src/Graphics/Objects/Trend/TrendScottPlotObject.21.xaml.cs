@@ -55,15 +55,15 @@ namespace Graphics.Objects.Trend
         {
             set
             {
-                if (value != oCSKA9G7Z5)
+                if (value != penAreaVisibility)
                 {
-                    oCSKA9G7Z5 = value;
+                    penAreaVisibility = value;
                     RaisePropertyChanged("YAxisLockIconVisibility");
                 }
             }
             get
             {
-                return oCSKA9G7Z5;
+                return penAreaVisibility;
             }
         }
 #endif

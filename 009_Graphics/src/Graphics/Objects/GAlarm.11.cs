@@ -116,7 +116,7 @@ namespace Graphics.Objects
 
                 RefreshFilters(false);
                 // The argument is false only when alarm type index 3 is selected.
-                BIXo7RnU01(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
+                ApplySelectedGridIndex(!(alarmConfiguration.AlarmType.SelectedIndex == 3));
             }
         }
     }

@@ -28,9 +28,9 @@ namespace Graphics.Objects
         public GAlarm()
         {
             this.itemCache = new Hashtable();
-            // Minus one is a sentinel that no zero-based index can equal, so it reads as "none
+            // Minus one is a sentinel that no scroll offset can equal, so it reads as "none
             // yet".
-            this.et6ccgBHKE = -1;
+            this.lastVerticalOffset = -1;
 
             Size._Height = 200;
             Size._Width = 200;

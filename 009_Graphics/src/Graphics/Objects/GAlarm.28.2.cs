@@ -107,7 +107,7 @@ namespace Graphics.Objects
                 {
                     // For the matched item, Subscribe is called with false before the item is
                     // taken out of the list.
-                    t.Subscribe(this, engine, false, c1dVeelk70());
+                    t.Subscribe(this, engine, false, HasGroupColumn());
                     tag = t;
                     break;
                 }

@@ -44,7 +44,7 @@ namespace Graphics.Objects
             {
                 SetChanging("Port");
             }
-            else if (obj == cd1FurDMUM)
+            else if (obj == _enableAudio)
             {
                 SetChanging("Audio");
             }
@@ -77,7 +77,7 @@ namespace Graphics.Objects
             {
                 _port.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
                 mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
-                cd1FurDMUM.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
+                _enableAudio.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(ProcessPropertyChanged));
             }
 
             // At runtime, or once subscribed, no changing handlers are registered and the
@@ -93,7 +93,7 @@ namespace Graphics.Objects
                 {
                     _port.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
                     mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
-                    cd1FurDMUM.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
+                    _enableAudio.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging));
                 }
 
                 mrlConfig.SrcFile.SourceFile.RegisterOnAcceptExpressionValueEvent(new AcceptExpressionValueHandler(this.AcceptExpression));

@@ -219,7 +219,7 @@ namespace Graphics
             // DataContract deserialization skips constructors and field initializers, so the
             // editing flags are set again here after loading.
             _isLoading = true;
-            Sadk6sV5om = true;
+            canEvaluate = true;
             acceptStringConstants = true;
             acceptNumericConstants = true;
             isHandled = true;

@@ -63,8 +63,8 @@ namespace Graphics.Objects.ChartObjects
                     if (cancellationSource != null)
                         cancellationSource.Cancel();
 
-                    if (ry1zoHIOIF != null)
-                        ry1zoHIOIF = null;
+                    if (chartDispatcher != null)
+                        chartDispatcher = null;
 
                     if (dataSeries != null)
                     {

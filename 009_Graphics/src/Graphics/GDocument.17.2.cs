@@ -71,7 +71,7 @@ namespace Graphics
 
                             // Indexes that fail this pattern become string concatenations, so the
                             // key is built at run time from the index's value.
-                            if (!bnHyKDbDb2.IsMatch(index))
+                            if (!IndexLiteralRegex.IsMatch(index))
                             {
                                 if (isMTVModel)
                                     index = string.Concat("\" + Number(", ParseLineWithScreenTagCalls(index, line, ref tags, ref screenTagCalls, nesting + 1, true, false, true).Replace("\\", ""), ") + \"");
@@ -293,7 +293,7 @@ namespace Graphics
                         // stay inside the index.
                         index = property.Substring(open + 1, close - open - 1);
 
-                        if (!bnHyKDbDb2.IsMatch(index))
+                        if (!IndexLiteralRegex.IsMatch(index))
                         {
                             if (isMTVModel || index.StartsWith("@") || index.StartsWith("#"))
                             {

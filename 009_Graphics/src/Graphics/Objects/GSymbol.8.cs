@@ -214,7 +214,7 @@ namespace Graphics.Objects
                 // fits that box.
                 viewbox.Height = element.Height;
                 viewbox.Width = element.Width;
-                fporkRlVRd(viewbox, pathToSave);
+                generatePngFromFrameWorkElement(viewbox, pathToSave);
                 return true;
             }
             catch (Exception ex)

@@ -108,7 +108,7 @@ namespace Graphics.Objects
                 this.Component.Height = size._Height;
             }
 
-            this.Component.Name = UNSTZ0LI7P.Text;
+            this.Component.Name = nameEditor.Text;
             tooltipExpression.IsEnabled = true;
             if (base.IsSubscribed)
             {

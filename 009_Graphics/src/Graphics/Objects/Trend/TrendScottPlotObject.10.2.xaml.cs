@@ -27,13 +27,13 @@ namespace Graphics.Objects.Trend
         {
             get
             {
-                return isAutoScale;
+                return showToolbar;
             }
             set
             {
-                if (isAutoScale != value)
+                if (showToolbar != value)
                 {
-                    isAutoScale = value;
+                    showToolbar = value;
                     RaisePropertyChanged("ShowToolbar");
                     RaisePropertyChanged("ToolbarVisibility");
                 }

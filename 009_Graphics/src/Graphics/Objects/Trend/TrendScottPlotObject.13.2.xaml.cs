@@ -65,17 +65,17 @@ namespace Graphics.Objects.Trend
 #if false // repeat of TrendScottPlotObject.17.xaml.cs, TrendScottPlotObject.xaml.cs
         public bool ShowPenArea
         {
-            get { return isTooltipEnabled; }
+            get { return showPenArea; }
             set
             {
                 // Returning on an equal value keeps PropertyChanged from firing when nothing
                 // changed.
-                if (isTooltipEnabled == value)
+                if (showPenArea == value)
                 {
                     return;
                 }
 
-                isTooltipEnabled = value;
+                showPenArea = value;
                 RaisePropertyChanged("ShowPenArea");
             }
         }

@@ -77,16 +77,16 @@ namespace Graphics.Objects.Trend
             {
                 // Skipping equal values stops redundant PropertyChanged notifications to the bound
                 // icon.
-                if (value == penAreaVisibility)
+                if (value == yAxisLockIconVisibility)
                 {
                     return;
                 }
-                penAreaVisibility = value;
+                yAxisLockIconVisibility = value;
                 RaisePropertyChanged("YAxisLockIconVisibility");
             }
             get
             {
-                return penAreaVisibility;
+                return yAxisLockIconVisibility;
             }
         }
 

@@ -48,12 +48,12 @@ namespace Graphics.Objects.Trend
 #if false // repeat of TrendScottPlotObject.xaml.cs
         public bool ShowToolbar
         {
-            get => isAutoScale;
+            get => showToolbar;
             set
             {
-                if (isAutoScale == value)
+                if (showToolbar == value)
                     return;
-                isAutoScale = value;
+                showToolbar = value;
                 RaisePropertyChanged("ShowToolbar");
                 // ToolbarVisibility is derived from ShowToolbar, so it is raised as well.
                 RaisePropertyChanged("ToolbarVisibility");

@@ -231,12 +231,12 @@ namespace Graphics.Objects.Trend
 
 		public bool ShowPenArea
 		{
-			get { return isTooltipEnabled; }
+			get { return showPenArea; }
 			set
 			{
-				if (isTooltipEnabled != value)
+				if (showPenArea != value)
 				{
-					isTooltipEnabled = value;
+					showPenArea = value;
 					RaisePropertyChanged("ShowPenArea");
 				}
 			}

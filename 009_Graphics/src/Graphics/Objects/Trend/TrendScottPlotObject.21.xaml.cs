@@ -55,15 +55,15 @@ namespace Graphics.Objects.Trend
         {
             set
             {
-                if (value != penAreaVisibility)
+                if (value != yAxisLockIconVisibility)
                 {
-                    penAreaVisibility = value;
+                    yAxisLockIconVisibility = value;
                     RaisePropertyChanged("YAxisLockIconVisibility");
                 }
             }
             get
             {
-                return penAreaVisibility;
+                return yAxisLockIconVisibility;
             }
         }
 #endif

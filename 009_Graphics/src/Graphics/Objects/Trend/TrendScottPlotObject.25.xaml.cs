@@ -85,7 +85,7 @@ namespace Graphics.Objects.Trend
         /// </summary>
         int selectedCursorColorIndex = -1;
 
-        private bool isAutoScale = true;
+        private bool showToolbar = true;
         private bool isDateTimeAxis = true;
         private DateTime startDate = DateTime.Now;
         private DateTime endDate = DateTime.Now;
@@ -119,7 +119,7 @@ namespace Graphics.Objects.Trend
         private List<CheckBox> checkBoxes = new List<CheckBox>();
         private List<TextBox> textBoxes = new List<TextBox>();
         private bool isPenAreaVisible = true;
-        private Visibility penAreaVisibility = Visibility.Collapsed;
+        private Visibility yAxisLockIconVisibility = Visibility.Collapsed;
         /// <summary>
         /// Axis ranges saved as (start, end, axis) so each axis's view can be restored later.
         /// </summary>

@@ -163,7 +163,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   bool isPenAreaVisible;
 #endif
-  bool isTooltipEnabled = true;
+  bool showPenArea = true;
   bool isTimestampAreaVisible;
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   List<CheckBox> checkBoxes = new ();

@@ -28,9 +28,14 @@ namespace DatabaseEditor
 					string folder = System.IO.Path.GetDirectoryName(text);
 					if (Directory.Exists(folder))
 					{
-						// Any database document anywhere under the channel folder blocks the save.
+						// Any other database document anywhere under the channel folder blocks the save.
 						string[] files = Directory.GetFiles(folder, "*.db", SearchOption.AllDirectories);
-						if (files.Length != 0)
+						string ownFile = System.IO.Path.GetFullPath(Path);
+						int others = 0;
+						foreach (string file in files)
+							if (!string.Equals(System.IO.Path.GetFullPath(file), ownFile, System.StringComparison.OrdinalIgnoreCase))
+								others++;
+						if (others != 0)
 						{
 							CustomMessageBox.Show(string.Format(StringTable.Channel_CannotSave_MoreThanOne, "Database"), StringTable.Information, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
 							cannotSave = true;

@@ -108,11 +108,13 @@ namespace DatabaseEditor
                     rewriteFrameDoc = true;
                     DataBaseEditorReference reference =
                         (DataBaseEditorReference)list[list.Count - 1].m_Reference;
-                    // Column points at the '@'. Removing Length - 1 characters from Column + 1
+                    // Column points at the '@' within its line, so the start of that line is added.
+                    // Removing Length - 1 characters from Column + 1
                     // keeps the '@' and deletes the tag name. For example, "@Pump1" at column 0
                     // with length 6 removes "Pump1" and leaves "@".
-                    Enable = Enable.Remove(reference.Column + 1, reference.Length - 1);
-                    Enable = Enable.Insert(reference.Column + 1, newName);
+                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, isCaseSensitive, isMatchWholeWord);
+                    Enable = Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                    Enable = Enable.Insert(lineOffset + reference.Column + 1, newName);
                 }
             }
 
@@ -260,6 +262,23 @@ namespace DatabaseEditor
         public override EditorReference GetEditorReference()
         {
             return new DataBaseEditorReference();
+        }
+
+        private int GetLastMatchLineOffset(string searchEntry, string property, bool isCaseSensitive,
+            bool isMatchWholeWord)
+        {
+            int offset = 0;
+            int lastOffset = 0;
+            foreach (string pro in property.Split('\n'))
+            {
+                List<MessageData> found = new List<MessageData>();
+                SearchTags(searchEntry, pro, found, GetEditorReference("Enable"), isCaseSensitive, isMatchWholeWord);
+                if (found.Count > 0)
+                    lastOffset = offset;
+                offset += pro.Length + 1;
+            }
+
+            return lastOffset;
         }
 
         public EditorReference GetEditorReference(string info)

@@ -235,10 +235,10 @@ namespace DatabaseEditor
 
             if (doc != null)
             {
-                // The Access test reads the opened document, but the SqlServerFile test reads this
-                // instance's SelectedSource. Repair runs only when no file path is stored yet, so
+                // Both the Access and the SqlServerFile tests read the opened document's
+                // SelectedSource. Repair runs only when no file path is stored yet, so
                 // a stored path is never overwritten.
-                if ((doc.SelectedSource == DBSource.Access || SelectedSource == DBSource.SqlServerFile)
+                if ((doc.SelectedSource == DBSource.Access || doc.SelectedSource == DBSource.SqlServerFile)
                     && doc.ConnectionString.Contains("Data Source")
                     && string.IsNullOrEmpty(doc.DBFilePath))
                 {

@@ -26,17 +26,17 @@ namespace DatabaseEditor
                 dbDocument.RemoveQuery((DBQuery)removeArgs.GetQuery());
                 cbNameQuery.ItemsSource = null;
                 cbNameQuery.ItemsSource = SettingsForCombo.QueriesForCombo;
-                // Selection moves to the last query in the list before currentQuery is removed
-                // from it, so the removed query is no longer selected when it leaves the list.
+                // Selection moves to the last query in the list before the record's query is removed
+                // from it.
                 SelectedQuery = queries[queries.Count - 1];
-                queries.Remove(currentQuery);
+                queries.Remove((DBQuery)removeArgs.GetQuery());
             }
             else if (e == 1)
             {
                 AddQueryArgs addArgs = (AddQueryArgs)o;
-                // currentQuery goes back into the local list before the document gets the query
-                // from the change record.
-                queries.Add(currentQuery);
+                // The record's query goes back into the local list before the document gets the
+                // same query.
+                queries.Add((DBQuery)addArgs.GetQuery());
                 dbDocument.AddQuery((DBQuery)addArgs.GetQuery());
                 cbNameQuery.ItemsSource = null;
                 cbNameQuery.ItemsSource = SettingsForCombo.QueriesForCombo;
@@ -183,9 +183,9 @@ namespace DatabaseEditor
                 else if (reference.GetReferenceInfo() == "Tags List")
                 {
                     TGrid.TagsGrid_Highlight(((DataBaseEditorReference)reference).TagName);
-                    // Unlike the tag reference branch, this one does not check SelectedIndex
-                    // before indexing Items.
-                    TGrid.ScrollIntoView(TGrid.Items[TGrid.SelectedIndex]);
+                    // A negative index means the tag was not found, so there is nothing to scroll to.
+                    if (TGrid.SelectedIndex >= 0)
+                        TGrid.ScrollIntoView(TGrid.Items[TGrid.SelectedIndex]);
                 }
             }
         }

@@ -444,13 +444,12 @@ namespace DatabaseEditor.Utils
                             else
                             {
                                 string server = runtimeTagFromTagName.CommUri.Server;
-                                bool group = DatabaseUtil.IsBoundToGroup(runtimeTagFromTagName, str3);
+                                bool group = runtimeTagFromTagName.CommUri.Group != null && DatabaseUtil.IsBoundToGroup(runtimeTagFromTagName, str3);
                                 // A tag is unbound only when its server is SVDatabase and its
                                 // group matches this document's group. Tags bound to another
                                 // database group are left untouched and logged as a warning.
-                                // Throws when server is null, unlike the null check in
-                                // AppendTagsToDatabase.
-                                if (server.ToUpper() != ServerType.SVDatabase.ToString().ToUpper() || !group)
+                                // A tag with no server or no group is treated as not configured.
+                                if (string.IsNullOrEmpty(server) || server.ToUpper() != ServerType.SVDatabase.ToString().ToUpper() || !group)
                                 {
                                     string str5 = string.Format(StringTable.SVDatabase_RemoveTagsFromDatabase_TagNotConfig, tag, docName);
                                     RuntimeLogger.Log(MessageSeverity.Warn, RuntimeSource.SVDatabase, str5);

@@ -159,9 +159,9 @@ namespace DriverEditor
                     Value = siemensTypeConnection
                 };
                 Properties.Add(typeConnection);
-                // This resets modelIndex, not siemensTypeConnection, so TypeConnection is added on
-                // every call.
-                modelIndex = -1;
+                // Clearing siemensTypeConnection keeps a later call from adding TypeConnection
+                // again.
+                siemensTypeConnection = null;
             }
         }
 

@@ -23,8 +23,8 @@ namespace DriverEditor
         /// </summary>
         public override bool Validate(ref List<MessageData> errors, bool detailedValition)
         {
-            // Only the detailed branch can ever set this to true, through the base validation. The
-            // non-detailed branch always returns false, even when compilation succeeds.
+            // The detailed branch starts from the base validation result. The non-detailed branch
+            // starts from true, and any problem found sets it to false.
             bool returns = false;
             if (detailedValition)
             {
@@ -171,6 +171,7 @@ namespace DriverEditor
             }
             else
             {
+                returns = true;
                 var factory = new LogicalFactory();
                 using (var myComp = factory.CreateCompiler(true))
                 {

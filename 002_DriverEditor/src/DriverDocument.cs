@@ -200,16 +200,16 @@ namespace DriverEditor
       }
 
       /// <summary>
-      /// Reads the raw field, so a null enable throws here; text that is neither TRUE nor FALSE in
+      /// Reads Enable, so a null enable counts as empty; text that is neither TRUE nor FALSE in
       /// any case falls back to enableDefault.
       /// </summary>
       public bool IsEnable
       {
          get
          {
-            if (enable.ToUpper().Equals("FALSE"))
+            if (Enable.ToUpper().Equals("FALSE"))
             { return false; }
-            if (enable.ToUpper().Equals("TRUE"))
+            if (Enable.ToUpper().Equals("TRUE"))
             { return true; }
             return enableDefault;
          }

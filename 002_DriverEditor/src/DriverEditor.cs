@@ -320,9 +320,9 @@ namespace DriverEditor
                     // these alone decide which sheets share a device.
                     var deviceProps = currentDoc.PropsDocument.Where(item => !props.Contains(item.Name)).ToList();
 
-                    // Sheets share a device only when their device properties match in the same
-                    // order. The driver type is not part of this comparison.
-                    Objects.DriverDeviceMigrator migratorOrigin = devices.FirstOrDefault(item => item.PropsDocument != null && item.PropsDocument.SequenceEqual(deviceProps));
+                    // Sheets share a device only when their driver type matches and their device
+                    // properties match in the same order.
+                    Objects.DriverDeviceMigrator migratorOrigin = devices.FirstOrDefault(item => item.Type == currentDoc.DriverType && item.PropsDocument != null && item.PropsDocument.SequenceEqual(deviceProps));
 
                     if (migratorOrigin == null)
                     {

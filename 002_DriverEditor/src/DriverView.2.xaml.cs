@@ -115,7 +115,7 @@ namespace DriverEditor
                 return;
             foreach (XmlNode column in xDoc.GetElementsByTagName("column"))
             {
-                def = XmlHelper.GetAttributeValue(column, "DefaultValue");
+                def = XmlHelper.GetAttributeValue(column, "DefaultValue") ?? "";
                 // Defaults are joined with "¨" in document order, so a column without a
                 // DefaultValue attribute still takes up one slot.
                 if (defaultItemName == null)

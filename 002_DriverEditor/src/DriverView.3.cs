@@ -23,7 +23,7 @@ namespace DriverEditor
         /// <summary>
         /// Rebuilds the grid from the project's tags bound to this document and warns about every
         /// tag shown before that is no longer bound. The docName argument is never read; the
-        /// document comes from the view itself. Any exception is swallowed, so a failure partway
+        /// document comes from the view itself. Any exception is logged, and a failure partway
         /// leaves the grid as far as it got.
         /// </summary>
         public void InitializeGrid(string docName)
@@ -225,7 +225,10 @@ namespace DriverEditor
                         Logger.Log(LogLevel.MessageSeverity.Warning, new MessageData(string.Format(StringTable.DriverView_TagHasBeenRemoved, "@" + oldTag, Document.Name), Document.Name));
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.Log(LogLevel.MessageSeverity.Warning, new MessageData(ex.Message, Document != null ? Document.Name : string.Empty));
+            }
         }
         #endregion
     }

@@ -75,7 +75,7 @@ namespace DriverEditor
             DataGridFix oGrid = GetTagsGrid();
             if (oGrid == null)
                 return;
-            int index = FindItemRowIndex(oGrid, null);
+            int index = FindItemRowIndex(oGrid, e.Row.Item as IDriverItem);
             DataGridCell el = WPFHelpers.MockHelper.Mock.GetCell(oGrid, index, e.Column.DisplayIndex);
             if (el != null)
                 BeginCellEdit(el, true, null);

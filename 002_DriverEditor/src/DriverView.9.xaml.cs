@@ -131,8 +131,9 @@ namespace DriverEditor
                     DataGridRow dgr = (DataGridRow)global::WPFHelpers.MockHelper.Mock.ContainerFromItem(dataGridFix, item.Item);
                     if (dgr == null) continue;
                     if (l.Contains((IDriverItem)dgr.Item)) continue;
-                    // Only items for which ShouldKeepItem returns true are passed on for removal.
-                    if (ShouldKeepItem((IDriverItem)dgr.Item))
+                    // In a Driver document only items for which ShouldKeepItem returns false are
+                    // passed on for removal.
+                    if ((m_oDocument.Type != DriverTypes.Driver) || !ShouldKeepItem((IDriverItem)dgr.Item))
                     {
                         l.Add((IDriverItem)dgr.Item);
                     }

@@ -95,7 +95,7 @@ namespace DriverEditor
 
                         if (m_oDocument != null)
                         {
-                            m_oDocument.RegisterOnPropertyChanging(HandleDriverPropertyChanging);
+                            m_oDocument.UnregisterOnPropertyChanging(HandleDriverPropertyChanging);
                             m_oDocument.UnregisterFillViewEvent(LoadDocument);
                             m_oDocument.Dispose();
                             m_oDocument = null;

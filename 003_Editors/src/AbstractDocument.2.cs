@@ -119,7 +119,7 @@ namespace Editors
                     try
                     {
                        serializer.WriteObject(writer, this);
-                       // Cleared only after WriteObject succeeds, so a swallowed serialization
+                       // Cleared only after WriteObject succeeds, so a serialization
                        // error still restores the backup.
                        writing = false;
                        writer.Close();
@@ -130,10 +130,11 @@ namespace Editors
                     }
                     catch
                     {
+                       throw;
                     }
 
-                    // The dirty flag is cleared and the project is saved even when serialization
-                    // failed.
+                    // The dirty flag is cleared and the project is saved only when serialization
+                    // succeeded.
                     IsDirty = false;
                     if (_saved != null)
                     {

@@ -69,9 +69,9 @@ namespace Editors
             for (int index = 0; index < invocationList.Length; ++index)
             {
                 Delegate @delegate = invocationList[index];
-                // Handlers are matched by method only, not by target, so this removes every
-                // subscriber that uses the same method, even on another instance.
-                if (@delegate.Method == handler.Method)
+                // Handlers are matched by method and target, so subscribers that use the same
+                // method on another instance are kept.
+                if (@delegate.Method == handler.Method && Equals(@delegate.Target, handler.Target))
                 {//reference compare might not work
                     this.PropertyChanged -= (PropertyChangedEventHandler)@delegate;
                 }
@@ -149,7 +149,7 @@ namespace Editors
             for (int index = 0; index < invocationList.Length; ++index)
             {
                 Delegate @delegate = invocationList[index];
-                if (@delegate.Method == handler.Method)
+                if (@delegate.Method == handler.Method && Equals(@delegate.Target, handler.Target))
                 {//reference compare might not work
                     PropertyChanging -= (PropertyChangingEventHandler)@delegate;
                 }

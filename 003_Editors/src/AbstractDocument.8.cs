@@ -104,7 +104,7 @@ namespace Editors {
                     }
                     else {
                         string content;
-                        content = encoding.GetString(ms.ToArray());
+                        content = Encoding.UTF8.GetString(ms.ToArray());
                         System.IO.File.WriteAllText(file.FullName, content, encoding);
                     }
                     ms.Close();

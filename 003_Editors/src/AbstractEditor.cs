@@ -301,9 +301,9 @@ namespace Editors
 
             if (file.Contains(" Client"))
             {
-                // The removal starts at fixed index 3 and spans the length of " Client". It does
-                // not remove at the position where the substring was found.
-                file = file.Remove(3, " Client".Length);
+                // The removal starts at the position where " Client" was found and spans its
+                // length.
+                file = file.Remove(file.IndexOf(" Client"), " Client".Length);
             }
 
             // Every tag whose communication string points at the deleted document gets its
@@ -519,8 +519,8 @@ namespace Editors
             // Only .gra files with exactly this file name are matched, searching all subfolders.
             IEnumerable<string> files = Directory.EnumerateFiles(path, "*.*", SearchOption.AllDirectories).Where(s => s.EndsWith(".gra")).Where(t => (System.IO.Path.GetFileName(t).Equals(filename + ".gra"))).ToList();
 
-            // First() throws when no file matches. Only a missing folder returns an empty string.
-            return files.First();
+            // A missing folder or no matching file returns an empty string.
+            return files.FirstOrDefault() ?? "";
         }
 
         public virtual void GetDocuments(string path, IList<string> docs)

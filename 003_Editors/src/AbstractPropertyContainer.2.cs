@@ -276,7 +276,7 @@ namespace Editors
                             a = ef + ea.Value + ej + ", " + ek + ")";
                             int el = a.Length;
                             a = a + eg;
-                            dz = dz + (el - ei);
+                            dz = dz + (el - ei - 1);
                         }
                     }
                 }
@@ -510,8 +510,9 @@ namespace Editors
                 }
             }
             // Turns length(type, expr) into expr.length.
-            if (a.Contains("System.Linq.Enumerable.length(System.String,") || a.Contains("System.Linq.Enumerable.length(System.String,")) {
+            if (a.Contains("System.Linq.Enumerable.length(System.String.ctor,") || a.Contains("System.Linq.Enumerable.length(System.String,")) {
                 string gg = "System.Linq.Enumerable.length(System.String,";
+                a = a.Replace("System.Linq.Enumerable.length(System.String.ctor,", gg);
                 while (a.Contains(gg)) {
                     int gh = a.IndexOf(gg) + gg.Length;
                     int gi = a.IndexOf(")", gh);

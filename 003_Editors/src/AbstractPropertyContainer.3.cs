@@ -65,8 +65,8 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 	
 	/// <summary>
 	/// Skipped entirely while the application is being validated, so no listener is attached then.
-	/// Any earlier handler with the same method is removed first, so the same handler never ends up
-	/// in the list twice.
+	/// Any earlier handler with the same method and target is removed first, so the same handler
+	/// never ends up in the list twice.
 	/// </summary>
 	public virtual void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
 	{
@@ -86,9 +86,9 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 			return;
         foreach (PropertyChangedEventHandler item in _propertyChanged.GetInvocationList())
         {
-            // Matches on the target method alone, ignoring the target object, so every handler
-            // built on the same method is removed, even one bound to a different instance.
-            if (item.Method == handler.Method)
+            // Matches on both the target method and the target object, so only handlers bound to
+            // the same instance are removed.
+            if (item.Method == handler.Method && item.Target == handler.Target)
             {
                 PropertyChanged -= item;
             }
@@ -143,7 +143,7 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 
     /// <summary>
     /// Same rules as RegisterOnPropertyChanged: nothing is attached while validating, and an
-    /// existing handler with the same method is detached before this one is added.
+    /// existing handler with the same method and target is detached before this one is added.
     /// </summary>
     public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
 	{
@@ -164,8 +164,8 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 		    Delegate[] invocationList = _propertyChanging.GetInvocationList();
 		    for (int i = 0; i < invocationList.Length; i++)
 		    {
-		        // Matches on the method alone, so instances sharing the method are all detached.
-		        if (invocationList[i].Method == handler.Method)
+		        // Matches on the method and its target, so only the same instance is detached.
+		        if (invocationList[i].Method == handler.Method && invocationList[i].Target == handler.Target)
 		        {
 		            PropertyChanging -= (PropertyChangingEventHandler)invocationList[i];
 		        }
@@ -182,9 +182,8 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 		{
 			foreach (PropertyChangingEventHandler item in _propertyChanging.GetInvocationList())
 			{
-				// Compares only the method name, not its type or target, so a same-named method on
-				// an unrelated class also counts as registered.
-				if (item.Method.Name == prospectiveHandler.Method.Name)
+				// Compares the method and its target, so only the same handler counts as registered.
+				if (item.Method == prospectiveHandler.Method && item.Target == prospectiveHandler.Target)
 				{
 					return true;
 				}
@@ -200,9 +199,8 @@ public partial class AbstractPropertyContainer : IPropertyContainer, INotifyProp
 		{
 			foreach (PropertyChangedEventHandler item in _propertyChanged.GetInvocationList())
 			{
-				// Matches by method name only, so handlers from different classes that share a
-				// name are treated as the same.
-				if (item.Method.Name == prospectiveHandler.Method.Name)
+				// Matches by method and target, so only the same handler is treated as registered.
+				if (item.Method == prospectiveHandler.Method && item.Target == prospectiveHandler.Target)
 				{
 					return true;
 				}

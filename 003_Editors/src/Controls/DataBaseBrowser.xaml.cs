@@ -160,9 +160,9 @@ namespace Editors.Controls
 
                     var chhoiceIsMade = MockHelper.Mock.notification.GenericShowDialog();
 
-                    // The non-short-circuit '&' means CreateTag(value) runs even when the dialog
-                    // was cancelled or closed without a result.
-                    if (chhoiceIsMade.GetValueOrDefault() & CreateTag(value))
+                    // The short-circuit '&&' means CreateTag(value) runs only when the dialog
+                    // was confirmed.
+                    if (chhoiceIsMade.GetValueOrDefault() && CreateTag(value))
                     {
                         m_nameTag = value;
                         m_hasValidationError = false;

@@ -281,6 +281,7 @@ namespace Editors.Controls.Driver
                 Instance = this.Instance,
                 PropertyIndex = this.PropertyIndex,
                 PropertySource = this.PropertySource,
+                Item = this.Item,
                 OldTag = this.OldTag
             };
         }

@@ -139,7 +139,7 @@ namespace Editors.Controls.Driver
                 if (_item != value)
                 {
                     if (!_inUndoRedo)
-                        SetChanging("Address");
+                        SetChanging("Item");
                     _item = value;
                     SetChanged("Item");
                 }
@@ -317,6 +317,8 @@ namespace Editors.Controls.Driver
             newItem.Tag = this.Tag;
             newItem.TagName = this.TagName;
             newItem.DataFormatIndex = this.DataFormatIndex;
+            newItem.SimulationTypeIndex = this.SimulationTypeIndex;
+            newItem.Item = this.Item;
             newItem.OldTag = this.OldTag;
 
             return newItem;

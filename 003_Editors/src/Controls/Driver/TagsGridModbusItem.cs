@@ -167,6 +167,7 @@ namespace Editors.Controls.Driver
 
                 // Resetting from Address revalidates the address against the new IOIndex, since
                 // the bit rule depends on it.
+                _displayAddress = null;
                 DisplayAddress = Address;
 
                 // IOIndex 0 and 1 take no bit suffix or data type. For example, "100.3" is shown
@@ -178,12 +179,14 @@ namespace Editors.Controls.Driver
                         DisplayAddress = Address.Split(new[] { '.' })[0];
 
                     // This writes the fields directly, so no PropertyChanging is raised for
-                    // TypeIndex or Length and undo will not restore them on its own. DisplayLength
-                    // is not updated, so it can differ from Length.
+                    // TypeIndex or Length: the undo step of the IOIndex change holds the whole row.
+                    // DisplayLength is reset with Length, so the two match.
                     if (_typeIndex != 0)
                     {
                         _typeIndex = 0;
                         _length = 1;
+                        _displayLength = 1;
+                        _vDisplayLength = "";
                         SetChanged("TypeIndex");
                         SetChanged("DisplayLength");
                     }

@@ -324,6 +324,7 @@ namespace Editors.Controls.Driver
 			clonedItem.Topic = Topic;
 			clonedItem.QoS = QoS;
 			clonedItem.Retain = Retain;
+			clonedItem.Item = Item;
 
 			// OldTag is assigned after Tag so the clone gets the source's value, not the null its
 			// own Tag setter recorded.

@@ -150,11 +150,10 @@ namespace Editors.Controls.Driver
             {
                 if (_item != value)
                 {
-                    // The changing notification names "Address" while the changed notification
-                    // names "Item"; listeners keyed on the property name see two different names
-                    // for this one setter.
+                    // The changing and changed notifications both name "Item", so listeners keyed
+                    // on the property name see one name for this setter.
                     if (!_inUndoRedo)
-                        SetChanging("Address");
+                        SetChanging("Item");
                     _item = value;
                     SetChanged("Item");
                 }

@@ -62,6 +62,11 @@ namespace Editors.Controls
             btnCancel.Click += buttonCancel_Click;
             tvItems.AfterSelect += tvItems_AfterSelect;
             tvItems.BeforeExpand += tvItems_BeforeExpand;
+            Closed += (s, e) =>
+            {
+                if (OPCuaClient != null && OPCuaClient.IsConnected())
+                    OPCuaClient.Disconnect();
+            };
 
             LoadImageList();
 
@@ -166,12 +171,13 @@ namespace Editors.Controls
         //La chiusura puo' avvenire cancellando la CancellationTokenSource
         void OpenWaitWindowDelayed()
         {
+            Window formWait = null;
             try
             {
                 CheckCancellation();
 
                 //Finestra di info da usare 
-                Window formWait = new System.Windows.Window();
+                formWait = new System.Windows.Window();
 
                 //
                 // infoWindow
@@ -219,6 +225,11 @@ namespace Editors.Controls
             }
             catch (OperationCanceledException)
             {
+                if (formWait != null)
+                {
+                    formWait.Closing -= infoWindow_Closing;
+                    formWait.Close();
+                }
             }
             catch (Exception e)
             {
@@ -411,6 +422,9 @@ namespace Editors.Controls
 
                     int.TryParse(url, out port);
                 }
+
+                if (OPCuaClient != null && OPCuaClient.IsConnected())
+                    OPCuaClient.Disconnect();
 
                 OPCuaClient = new SVClientUaWrapper(host, port, transportProfileUri, 120, IsAnonymous, Username, Password, SecurityMode, SecurityPolicy, false, "", null, null, 0);
 

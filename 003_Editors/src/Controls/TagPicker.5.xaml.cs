@@ -174,9 +174,8 @@ namespace Editors.Controls
 #pragma warning disable CA1416 // Validate platform compatibility
             Clipboard.SetData(DataFormats.Text, strB);
 #pragma warning restore CA1416 // Validate platform compatibility
-            // Clears the whole text box, not just the selection, after the selected text is put on
-            // the clipboard.
-            tb.TextBox.Clear();
+            // Removes only the selection after the selected text is put on the clipboard.
+            tb.TextBox.SelectedText = "";
 
         }
 

@@ -180,7 +180,7 @@ namespace Editors.Controls
 
                 // Adjust feeder type UPDATE
                 for (i = 0; i < feeder.Count; ++i)
-                    if (feeder[i].Name == s.AtomicName)
+                    if (feeder[i].Name == s.AtomicName && feeder[i].Document == manager.Name)
                     {
                         feeder[i].Type = s.StringType;
                         break;
@@ -231,8 +231,8 @@ namespace Editors.Controls
         {
             bool add = false;
 
-            // Stops after the first run of matching entries, assuming one document's entries are
-            // contiguous; matches after a gap stay under the old name.
+            // Renames every matching entry, whether or not one document's entries are
+            // contiguous.
             foreach (var item in Feeder)
                 if (item.Document == oldName)
                 {
@@ -240,7 +240,7 @@ namespace Editors.Controls
                     add = true;
                 }
                 else if (add)
-                    break;
+                    continue;
         }
 
         /// <summary>

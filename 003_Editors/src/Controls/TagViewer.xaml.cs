@@ -409,8 +409,8 @@ namespace Editors.Controls
         public System.Collections.ObjectModel.ObservableCollection<string> ValidServerTypes
         {
             // Keeps the server list consistent with the tag kind. Numeric tags also offer
-            // INTERNAL, other tags do not. The counts are compared with the number of ServerType
-            // values so the entry is added or removed only once.
+            // INTERNAL, other tags do not. The list is checked for INTERNAL so the entry is added
+            // or removed only once.
             get
             {
                 CommURI uri = new CommURI("");
@@ -420,16 +420,14 @@ namespace Editors.Controls
 
                 if (m_oTempTag is ITagNumeric)
                 {
-                    if (m_strValidServerTypes.Count != System.Enum.GetValues(
-                        typeof(Kernel.Helpers.ServerType)).Length)
+                    if (!m_strValidServerTypes.Contains(Kernel.Helpers.ServerType.INTERNAL.ToString()))
                     {
                         m_strValidServerTypes.Add(Kernel.Helpers.ServerType.INTERNAL.ToString());
                     }
                 }
                 else
                 {
-                    if (m_strValidServerTypes.Count != System.Enum.GetValues(
-                        typeof(Kernel.Helpers.ServerType)).Length - 1)
+                    if (m_strValidServerTypes.Contains(Kernel.Helpers.ServerType.INTERNAL.ToString()))
                     {
                         m_strValidServerTypes.RemoveAt(
                             m_strValidServerTypes.IndexOf(Kernel.Helpers.ServerType.INTERNAL.ToString()));

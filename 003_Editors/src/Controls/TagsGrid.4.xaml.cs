@@ -113,9 +113,9 @@ namespace Editors.Controls
 	    }
 	    else
 	    {
-		// Reached when the enumerator yields nothing, so only the modelTag argument can name the
-		// tag.
-		string message = string.Format(StringTable.TagsGrid_TagPropertyError, ((ITypeString)modelTag).AtomicName);
+		// Reached when the enumerator yields nothing, so the modelTag argument names the tag when
+		// given, else the row's tag name is used.
+		string message = string.Format(StringTable.TagsGrid_TagPropertyError, modelTag != null ? ((ITypeString)modelTag).AtomicName : tag.Tag);
 		// isMessageBoxOpen is true only while the message box is open.
 		isMessageBoxOpen = true;
 		CustomMessageBox.Show(message, "Tag is UDT");

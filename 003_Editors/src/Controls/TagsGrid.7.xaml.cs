@@ -136,8 +136,10 @@ namespace Editors.Controls
         {
             IsPasting = true;
             // Values are split on tabs, one per column; a row text without a tab gives a single
-            // value, so cells[1] needs a second field.
+            // value, so an empty second field is added for cells[1].
             List<string> cells = rowText.Split('\t').ToList();
+            if (cells.Count < 2)
+                cells.Add("");
             // A row whose first two values are empty is not pasted; the flag is set and both
             // columns are left as they were.
             if (string.IsNullOrEmpty(cells[0]) && string.IsNullOrEmpty(cells[1]))

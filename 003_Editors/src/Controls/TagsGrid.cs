@@ -69,8 +69,9 @@ namespace Editors.Controls
             this.CellEditEnding += new EventHandler<DataGridCellEditEndingEventArgs>(TagsGrid_CellEditEnding);
             this.PreviewKeyDown += new KeyEventHandler(dataGrid_KeyDown);
             this.CurrentCellChanged += new EventHandler<EventArgs>(TagsGrid_CurrentCellChanged);
-            // The same handler is attached a second time, so TagsGrid_BeginningEdit runs twice for
-            // each edit.
+            // The handler is detached before it is attached again, so TagsGrid_BeginningEdit runs
+            // once for each edit.
+            this.BeginningEdit -= new EventHandler<DataGridBeginningEditEventArgs>(TagsGrid_BeginningEdit);
             this.BeginningEdit += new EventHandler<DataGridBeginningEditEventArgs>(TagsGrid_BeginningEdit);
 
             ViewUpdater.RegisterUpdateOpenedViewGridEvent(new ViewUpdater.UpdateOpenedViewGrid(TagsGrid_UpdateOpenedTagsGridEvent));

@@ -157,7 +157,7 @@ namespace Editors.Controls.Validation {
                         }
                     }
                     /// Don't validate twice the same tag in the same script
-                    if (matchsOk.Contains(tagMatch.Value)) { res = true; continue; }
+                    if (matchsOk.Contains(tagMatch.Value)) { continue; }
                     matchsOk.Add(tagMatch.Value);
                     // Takes the text after the first '@', so "@Motor" gives "Motor".
                     currentTagName = tagMatch.Value.Split('@')[1];
@@ -209,9 +209,9 @@ namespace Editors.Controls.Validation {
                     // cannot follow a match, so this skips only when no ']' follows the tag.
                     if (script.IndexOf("]", tagMatch.Index) <= 0) continue;
                     try {
-                        // res is reset before the index check and set back to true only when no
-                        // bound is exceeded. It therefore holds the outcome of the last checked
-                        // tag, not of all tags together.
+                        // res is reset before the index check and set back to its earlier value
+                        // only when no bound is exceeded, so a failure of any tag is kept.
+                        bool prevRes = res;
                         res = false;
                         int tagIndex = -1;
                         /// Now we take the substring from '[' + 1 to ']' - 1 which holds the indexes
@@ -236,7 +236,7 @@ namespace Editors.Controls.Validation {
                         } else if (obj is Vector3Dim && indexes.Contains(",") && int.TryParse(indexes.Split(',')[2].Trim(), out tagIndex) && tagIndex >= ((Vector3Dim)obj).Size3.ValueInt) {
                             Logger.Log(MessageSeverity.ERROR, new MessageData(String.Format(ConfigSuite.Internationalization.StringTable.TagException_InvalidMatrixIndex, currentTagName, ((Vector3Dim)obj).Size3.ValueInt, "Z"), WPFHelpers.WPFHelper.GetActiveView(), ((script.Substring(0, tagMatch.Index)).Split('\r').Length).ToString(), WPFHelpers.WPFHelper.GetActiveViewPath()));
                         } else {
-                            res = true;
+                            res = prevRes;
                         }
                     } catch {
                     }

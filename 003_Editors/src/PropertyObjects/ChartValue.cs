@@ -88,10 +88,10 @@ namespace Editors.PropertyObjects
                 }
                 enumerator.Dispose();
                 // When the new header does not parse, the initial header is re-checked, and it is
-                // replaced only if it was itself valid. An invalid initial header is kept as it
+                // replaced only if it was itself invalid. A valid initial header is kept as it
                 // stands.
                 enumerator = new GeneralTagEnumerator(initialHeader, null);
-                if (enumerator.MoveNext() && enumerator.Current.ErrorCode.Key == default(EnumTagStringErrors))
+                if (!(enumerator.MoveNext() && enumerator.Current.ErrorCode.Key == default(EnumTagStringErrors)))
                 {
                     initialHeader = header;
                 }

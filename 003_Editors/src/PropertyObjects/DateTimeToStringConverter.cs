@@ -8,8 +8,8 @@ namespace Editors.PropertyObjects
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only a nullable date target is handled; any other target type yields null.
-            if (targetType == typeof(Nullable<DateTime>))
+            // Only a string or nullable date target is handled; any other target type yields null.
+            if (targetType == typeof(string) || targetType == typeof(Nullable<DateTime>))
             {
                 Nullable<DateTime> d = value as Nullable<DateTime>;
                 // A missing date displays as an empty string.

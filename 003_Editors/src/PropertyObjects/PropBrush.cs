@@ -133,7 +133,7 @@ namespace Editors.PropertyObjects {
             // Despite the name, true here means "equal". A null value with a null m_Brush returns
             // true.
             bool ischanged = true;
-            if (m_Brush == null && value != null) {
+            if ((m_Brush == null) != (value == null)) {
                 return false;
             }
             // Brushes of different concrete types are never equal. The later type checks in the
@@ -176,12 +176,11 @@ namespace Editors.PropertyObjects {
                     // unguarded, so a gradient with fewer than two stops throws here.
                     ischanged &= ((GradientBrush)m_Brush).GradientStops[0].Color.Equals(((GradientBrush)value).GradientStops[0].Color);
                     ischanged &= ((GradientBrush)m_Brush).GradientStops[1].Color.Equals(((GradientBrush)value).GradientStops[1].Color);
-                    // Stops 2 and 3 are compared only when both brushes have more than three
-                    // stops. A brush with exactly three stops has its third stop ignored.
-                    if (((GradientBrush)m_Brush).GradientStops.Count > 3
-                        && ((GradientBrush)value).GradientStops.Count > 3) {
-                        ischanged &= ((GradientBrush)m_Brush).GradientStops[2].Color.Equals(((GradientBrush)value).GradientStops[2].Color);
-                        ischanged &= ((GradientBrush)m_Brush).GradientStops[3].Color.Equals(((GradientBrush)value).GradientStops[3].Color);
+                    // Brushes with different stop counts differ, and every further stop color is
+                    // compared.
+                    ischanged &= ((GradientBrush)m_Brush).GradientStops.Count == ((GradientBrush)value).GradientStops.Count;
+                    for (int i = 2; ischanged && i < ((GradientBrush)value).GradientStops.Count; i++) {
+                        ischanged &= ((GradientBrush)m_Brush).GradientStops[i].Color.Equals(((GradientBrush)value).GradientStops[i].Color);
                     }
                 }
             }
@@ -270,7 +269,7 @@ namespace Editors.PropertyObjects {
         #region methods
 
         /// <summary> Gets the hexa format of the selected brush </summary> 
-        public string GetSelectedColorHexaWithoutOpacity() { return "#" + SelectedBrushDesc.Substring(3); }
+        public string GetSelectedColorHexaWithoutOpacity() { return m_Brush is SolidColorBrush ? "#" + SelectedBrushDesc.Substring(3) : ""; }
 
         /// <summary> gets the selected color of a dynamic property </summary> 
         public string GetSelectedColorHexaWithOpacity(string path = null) {
@@ -317,8 +316,8 @@ namespace Editors.PropertyObjects {
             }
 
             image = SelectedBrush as ImageBrush;
-            // Anything other than solid, gradient or image falls back to the description text. For
-            // those brushes this is not a color.
+            // Anything other than solid, gradient or image has no color to give, so the result is
+            // empty.
             if (image == null) return GetSelectedColorHexaWithoutOpacity();
             // This strips the file URI prefix to get a local path. If the image file is missing
             // and a different replacement path is given, the brush's source is repointed to it.
@@ -328,7 +327,7 @@ namespace Editors.PropertyObjects {
                 image.ImageSource = new BitmapImage(new Uri(path));
             }
             pr = image.ImageSource.ToString().Replace(@"file:///", "");
-            // A missing image falls back to the description text. Otherwise the file is copied
+            // A missing image gives an empty result. Otherwise the file is copied
             // once into the web Images folder, and an existing file with the same name is kept.
             // The return value is the relative CSS path.
             if (!File.Exists(pr)) return GetSelectedColorHexaWithoutOpacity();
@@ -450,10 +449,9 @@ namespace Editors.PropertyObjects {
                         Logger.Log(LogLevel.MessageSeverity.EXCEPTION, string.Format(StringTable.ImageError, Path.GetFileName(PicturePath)));
                 }
                 bi.EndInit();
-                // A frozen brush cannot be modified, so a clone receives the image. That clone is
-                // not stored back into SelectedBrush, so the new source does not reach this
-                // property.
-                if (ib.IsFrozen) ib = (ImageBrush)ib.Clone();
+                // A frozen brush cannot be modified, so a clone receives the image. That clone
+                // replaces the stored brush.
+                if (ib.IsFrozen) { ib = (ImageBrush)ib.Clone(); m_Brush = ib; }
                 ib.ImageSource = bi;
             } catch (Exception ex) {
                 Logger.Log(LogLevel.MessageSeverity.EXCEPTION, ex);
@@ -492,7 +490,7 @@ namespace Editors.PropertyObjects {
                     result.SelectedBrush = SelectedBrush.Clone();
                 }
             } else {
-                result.SelectedBrush = SelectedBrush.Clone();
+                result.SelectedBrush = SelectedBrush == null ? null : SelectedBrush.Clone();
             }
 
             result.PicturePath = this.PicturePath;

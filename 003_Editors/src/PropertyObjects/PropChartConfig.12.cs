@@ -127,7 +127,7 @@ namespace Editors.PropertyObjects
 							{
 								// Only the header of the first data value names the historical
 								// tag.
-								if (oSerie.DataValues.Count > 0)
+								if (oSerie.DataValues.Count > 0 && ReferenceEquals(item, oSerie.DataValues[0]))
 								{
 									String tagName = oSerie.DataValues[0].Header;
 									if (string.IsNullOrEmpty(tagName) == false)
@@ -372,10 +372,10 @@ namespace Editors.PropertyObjects
 											{
 												string sInnerTag = element.Substring(element.IndexOf('[') + 1, element.Length - element.IndexOf('[') - 2);
 
-												if (!ViewerTagManager.IsRunning)
-													TagManager.GetTagsPropertiesFromTagName(sInnerTag);
-												else
-													ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+												Dictionary<TagKey, ITagProperty> dInnerTags = !ViewerTagManager.IsRunning ? TagManager.GetTagsPropertiesFromTagName(sInnerTag) : ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+												foreach (KeyValuePair<TagKey, ITagProperty> dTag in dInnerTags)
+													if (!dInnerTagProperties.ContainsKey(dTag.Key.Name))
+														dInnerTagProperties.Add(dTag.Key.Name, dTag.Value);
 											}
 											sTags += (string.IsNullOrEmpty(sTags) ? string.Empty : ".") + element;
 										}
@@ -552,10 +552,10 @@ namespace Editors.PropertyObjects
 											string sInnerTag = element.Substring(element.IndexOf('[') + 1, element.Length - element.IndexOf('[') - 2);
 
 											ViewerTagManager.GetTagValues(sInnerTag, "").ToList();
-											if (!ViewerTagManager.IsRunning)
-												TagManager.GetTagsPropertiesFromTagName(sInnerTag);
-											else
-												ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+											Dictionary<TagKey, ITagProperty> dInnerTags = !ViewerTagManager.IsRunning ? TagManager.GetTagsPropertiesFromTagName(sInnerTag) : ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+											foreach (KeyValuePair<TagKey, ITagProperty> dTag in dInnerTags)
+												if (!dInnerTagProperties.ContainsKey(dTag.Key.Name))
+													dInnerTagProperties.Add(dTag.Key.Name, dTag.Value);
 										}
 
 										sTags += (string.IsNullOrEmpty(sTags) ? string.Empty : ".") + element;
@@ -670,10 +670,10 @@ namespace Editors.PropertyObjects
 											{
 												string sInnerTag = element.Substring(element.IndexOf('[') + 1, element.Length - element.IndexOf('[') - 2);
 
-												if (!ViewerTagManager.IsRunning)
-													TagManager.GetTagsPropertiesFromTagName(sInnerTag);
-												else
-													ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+												Dictionary<TagKey, ITagProperty> dInnerTags = !ViewerTagManager.IsRunning ? TagManager.GetTagsPropertiesFromTagName(sInnerTag) : ViewerTagManager.GetTagsPropertiesFromTagName(sInnerTag);
+												foreach (KeyValuePair<TagKey, ITagProperty> dTag in dInnerTags)
+													if (!dInnerTagProperties.ContainsKey(dTag.Key.Name))
+														dInnerTagProperties.Add(dTag.Key.Name, dTag.Value);
 											}
 
 											sTags += (string.IsNullOrEmpty(sTags) ? string.Empty : ".") + element;

@@ -52,9 +52,9 @@ namespace Editors.PropertyObjects
                     }
             }
          
-            // This compares references, not values, so two separately built InitialPointsCount
-            // objects are never merged here.
-            if (ReferenceEquals(this.InitialPointsCount, propChartConfig.InitialPointsCount))
+            // This compares values, not references, so two separately built InitialPointsCount
+            // objects holding the same setting are merged here.
+            if (this.InitialPointsCount.CompareTo(propChartConfig.InitialPointsCount) == 0)
             {
                 propChartConfig2.InitialPointsCount = this.InitialPointsCount.Clone() as PropEditInt;
             }

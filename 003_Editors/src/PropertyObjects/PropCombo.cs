@@ -78,14 +78,14 @@ namespace Editors.PropertyObjects
         #region ICloneable Members
 
         /// <summary>
-        /// The copy shares the same Options list instance, so adding or removing options on one is
-        /// seen by the other.
+        /// The copy gets its own Options list holding the same strings, so adding or removing
+        /// options on one is not seen by the other.
         /// </summary>
         public Object Clone()
         {
             PropCombo prop = new PropCombo();
             prop.SelectedIndex = this.SelectedIndex;
-            prop.Options = this.Options;
+            prop.Options = new List<string>(this.Options);
             return prop;
         }
 
@@ -107,7 +107,7 @@ namespace Editors.PropertyObjects
             }
 
             if (SelectedIndex != ((PropCombo)obj).SelectedIndex)
-                prop.SelectedIndex = -1;
+                prop.itemID = -1;
             else
                 prop.SelectedIndex = SelectedIndex;
 

@@ -208,8 +208,12 @@ namespace Editors.PropertyObjects
                 if (validServerTypes.Contains(ServerType.PiHda.ToString()) && !ConfigHelper.HasPIInstalled)
                     validServerTypes.RemoveAt(validServerTypes.IndexOf(ServerType.PiHda.ToString()));
 
-                // The named list is only ever added to here, so entries taken out of
-                // validServerTypes above, such as OpcHDA, stay in it.
+                // Entries taken out of validServerTypes above, such as OpcHDA, are dropped from
+                // the named list too.
+                for (int i = validServerTypesWithNames.Count - 1; i >= 0; i--)
+                    if (!validServerTypes.Contains(validServerTypesWithNames[i].Key))
+                        validServerTypesWithNames.RemoveAt(i);
+
                 foreach (string s in validServerTypes)
                 {
                     KeyValuePair<string, string> pair =
@@ -252,14 +256,15 @@ namespace Editors.PropertyObjects
         public object Clone()
         {
             // Activator keeps the runtime type, so a subclass clones as that subclass. It needs a
-            // public parameterless constructor, and the clone has no Tag.
+            // public parameterless constructor, and the clone shares this Tag.
             PropComm newComm = (PropComm)Activator.CreateInstance(GetType());
+            newComm.Tag = this.Tag;
 
-            // newComm.ValidServerTypes dereferences Tag, which is null on the new instance, so
-            // this loop throws on Clone.
+            // The lists are copied through the fields so the clone keeps the same choices.
             foreach (KeyValuePair<string, string> pair in this.ValidServerTypes)
             {
-                newComm.ValidServerTypes.Add(pair);
+                newComm.validServerTypes.Add(pair.Key);
+                newComm.validServerTypesWithNames.Add(pair);
             }
             
             newComm.IsVisible = this.IsVisible;
@@ -302,10 +307,10 @@ namespace Editors.PropertyObjects
                 if (isCommonPropertyEqual == value)
                     return;
 
-                // The notification fires before the field changes, so a handler reading the
-                // property during the event sees the old value.
-                SetChanged("IsCommonPropertyEqual");
+                // The field changes before the notification fires, so a handler reading the
+                // property during the event sees the new value.
                 isCommonPropertyEqual = value;
+                SetChanged("IsCommonPropertyEqual");
             }
         }
 

@@ -35,6 +35,8 @@ namespace Editors.PropertyObjects
                     return new List<string>();
             }
 
+            query = _TableName;
+
             var database = GetDbManager();
 
             return database?.GetColumnsName(query).Keys.ToList() ?? new List<string>();

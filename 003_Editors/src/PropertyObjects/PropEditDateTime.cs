@@ -458,16 +458,15 @@ namespace Editors.PropertyObjects
 
         public bool HasScreenTagConfig()
         {
-            // TagNameStartDate and TagNameEndDate must not be null when their index is 1, because
-            // StartsWith is called on them without a null check.
-            if (IndexCBStart == 1 && TagNameStartDate.StartsWith('#'))
+            // A null TagNameStartDate or TagNameEndDate counts as not being a screen tag.
+            if (IndexCBStart == 1 && TagNameStartDate?.StartsWith('#') == true)
             {
                 return true;
             }
 
             if (IndexCBEnd == 1)
             {
-                return TagNameEndDate.StartsWith('#');
+                return TagNameEndDate?.StartsWith('#') == true;
             }
 
             return false;
@@ -525,12 +524,12 @@ namespace Editors.PropertyObjects
                 if (isStart)
                 {
                     string startTagName;
-                    if (TagNameStartDate.StartsWith('@'))
+                    if (TagNameStartDate?.StartsWith('@') == true)
                     {
                         // The '@' prefix is dropped, matching the runtime lookup in GetTagValue.
                         startTagName = "'" + TagNameStartDate.Substring(1) + "'";              
                     }
-                    else if(TagNameStartDate.StartsWith('#'))
+                    else if(TagNameStartDate?.StartsWith('#') == true)
                     {
                         startTagName = "GetTagFromScreenTag('" + ParseScreenTagIds(TagNameStartDate.Substring(1)) + "')";
                     }
@@ -547,11 +546,11 @@ namespace Editors.PropertyObjects
                 else
                 {
                     string endTagName;
-                    if (TagNameEndDate.StartsWith('@'))
+                    if (TagNameEndDate?.StartsWith('@') == true)
                     {
                         endTagName = "'" + TagNameEndDate.Substring(1) + "'";
                     }
-                    else if(TagNameEndDate.StartsWith('#'))
+                    else if(TagNameEndDate?.StartsWith('#') == true)
                     {
                         endTagName = "GetTagFromScreenTag('" + ParseScreenTagIds(TagNameEndDate.Substring(1)) + "')";
                     } 

@@ -157,7 +157,7 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
                                 break;
                             }
 
-                            if (value.Contains("@"))
+                            if (bb.Contains("@"))
                             {
                                 if (TagManager.IsValidTagPickerTagName(bb, true))
                                 {
@@ -170,8 +170,8 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
                             {
                                 Dictionary<string, string> ScreenTags = GetScreenTags();
                                 if (ScreenTags != null &&
-                                    ScreenTags.ContainsKey(value.Trim().Substring(1))) continue;
-                                ErrorSerie = "Screen tag '" + value.Trim() + "' does not exists";
+                                    ScreenTags.ContainsKey(bb.Trim().Substring(1))) continue;
+                                ErrorSerie = "Screen tag '" + bb.Trim() + "' does not exists";
                             }
                         }
                     }
@@ -317,10 +317,9 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
             LinearGradientBrush linearGradientBrush = Color as LinearGradientBrush;
 
             
-            // A Point printed under a culture with a decimal comma looks like "0,5;1". The two
-            // Replace calls turn it into the "0.5,1" form that XAML expects, and offsets get the
-            // same comma-to-dot change.
-            result = "<Rectangle><Rectangle.Fill><LinearGradientBrush StartPoint='" + linearGradientBrush!.StartPoint.ToString().Replace(",", ".").Replace(";", ",") + "' EndPoint='" + linearGradientBrush.EndPoint.ToString().Replace(",", ".").Replace(";", ",") + "'><GradientStop Color='" + linearGradientBrush.GradientStops[0].Color.ToString() + "' Offset='" + linearGradientBrush.GradientStops[0].Offset.ToString().Replace(",", ".") + "'/><GradientStop Color='" + linearGradientBrush.GradientStops[1].Color.ToString() + "' Offset='" + linearGradientBrush.GradientStops[1].Offset.ToString().Replace(",", ".") + "'/></LinearGradientBrush></Rectangle.Fill></Rectangle>";
+            // Points are printed with the invariant culture, giving the "0.5,1" form that XAML
+            // expects, and offsets get a comma-to-dot change.
+            result = "<Rectangle><Rectangle.Fill><LinearGradientBrush StartPoint='" + linearGradientBrush!.StartPoint.ToString(System.Globalization.CultureInfo.InvariantCulture) + "' EndPoint='" + linearGradientBrush.EndPoint.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'><GradientStop Color='" + linearGradientBrush.GradientStops[0].Color.ToString() + "' Offset='" + linearGradientBrush.GradientStops[0].Offset.ToString().Replace(",", ".") + "'/><GradientStop Color='" + linearGradientBrush.GradientStops[1].Color.ToString() + "' Offset='" + linearGradientBrush.GradientStops[1].Offset.ToString().Replace(",", ".") + "'/></LinearGradientBrush></Rectangle.Fill></Rectangle>";
         }
         else
         {
@@ -458,7 +457,7 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
         clone.Color = Color.Clone();
         clone.CategoryValues = CategoryValues;
         clone.DataValues = DataValues;
-        clone.Values = Values;
+        clone._DataValues = Values;
         clone.Error = Error;
         clone.InUndoRedo = false;
 
@@ -642,9 +641,9 @@ public partial class Serie : INotifyPropertyChanged, INotifyPropertyChanging, IC
             return 1;
         }
 
-        // Brushes are compared by their ToString text, so two gradients with the same first colour
-        // text can compare equal.
-        if (Color.ToString().Equals(objEV.Color.ToString()) && NameSerie.Equals(objEV.NameSerie))
+        // Brushes are compared by their XAML fill text, so only the first two gradient stops are
+        // taken into account.
+        if (GetXamlFill().Equals(objEV.GetXamlFill()) && NameSerie.Equals(objEV.NameSerie))
         {
             if (CompareToCategory(objEV.CategoryValues))
             {

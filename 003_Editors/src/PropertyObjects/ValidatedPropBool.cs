@@ -59,8 +59,8 @@ namespace Editors.PropertyObjects
 				}
 
 				// m_AcceptedValue keeps the result of the last check for true. An assignment of
-				// false reuses that stored result instead of checking again.
-				if (!m_AcceptedValue)
+				// false is not checked.
+				if (value && !m_AcceptedValue)
 				{
 					return;
 				}

@@ -99,10 +99,10 @@ namespace Editors.PropertyObjects
                 }
                 else
                 {
-                    // Setting the same value before any validation has run marks the property as
-                    // valid with an empty message. This keeps the indexer from reading a null
-                    // _validationError.
-                    if (!_validationError.HasValue)
+                    // Setting the stored value again, before any validation has run or after a
+                    // rejected value, marks the property as valid with an empty message. This keeps
+                    // the indexer from reading a null _validationError.
+                    if (_validationError != true)
                     {
                         
                         _validationError = (bool?)true;
@@ -229,22 +229,21 @@ namespace Editors.PropertyObjects
                 {
                     case "Value":
                         // Error always returns null here, so without a callback the "Value" column
-                        // always reports the generic number message.
+                        // reports the generic number message only for a rejected value.
                         if (AcceptValueDoubleEvent == null)
                         {
                             if (Error != null)
                                 result = Error;
-                            else
+                            else if (_validationError == false)
                                 result = StringTable.InvalidTagRagerException_Number;
                         }
                         else
                         {
                             try
                             {
-                                // If no value has been validated yet, _validationError is null.
-                                // Reading .Value then throws InvalidOperationException, and that
-                                // exception's message is returned as the error.
-                                if (_validationError.Value == false)
+                                // If no value has been validated yet, _validationError is null
+                                // and no error is reported.
+                                if (_validationError == false)
                                 {
                                     result = !string.IsNullOrEmpty(_msgValidation) ? _msgValidation : StringTable.InvalidTagRagerException_Number;
                                 }

@@ -192,7 +192,7 @@ namespace Editors.PropertyObjects
                     }
                     else if (Error != null)
                         result = Error;
-                    else
+                    else if (_valid.HasValue && !_valid.Value)
                         result = StringTable.InvalidTagRagerException_Number;
                 }
 

@@ -191,7 +191,7 @@ namespace Editors
 		/// </summary>
 		private void OnInnerPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == Name)
+			if (!_disposed && e.PropertyName == Name)
 				InvokeStandardPropertyChangedEvent();
 		}
 

@@ -257,6 +257,8 @@ namespace RunTime
             if (!bCreatedNew)
                 mutex.WaitOne();
 
+            try
+            {
             if (sendToRedundant) //envia arquivos de historico para o destino
             {
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Action, RuntimeSource.Redundancy, StringTable.Redundancy_HistorySynchro_M_R);
@@ -390,11 +392,15 @@ namespace RunTime
                 }
             }
 
+            }
+            finally
+            {
             // Released on both the send and receive paths, after the whole exchange.
             if(mutex != null)
             {
                 mutex.ReleaseMutex();
                 mutex = null;
+            }
             }
             RuntimeLogger.Log(LogLevel.MessageSeverity.Action, RuntimeSource.Redundancy, StringTable.Redundancy_HistorySynchronized);
         }
@@ -454,7 +460,10 @@ namespace RunTime
 
                         foreach (FileInfo fi in files)
                         {
-                            FileStream fs = fi.Open(FileMode.Open, FileAccess.Read);
+                            FileStream fs = null;
+                            try
+                            {
+                            fs = fi.Open(FileMode.Open, FileAccess.Read);
                             var pureName = fi.Name;
                             if (pureName.Contains("_"))
                                 pureName = pureName.Split("_")[0];
@@ -537,6 +546,11 @@ namespace RunTime
                             {
                                 File.Delete(redFileName);
                             }
+                            }
+                            catch
+                            {
+                                fs?.Close();
+                            }
                         }
                     }
                     catch
@@ -613,7 +627,10 @@ namespace RunTime
 
                         foreach (FileInfo fi in files)
                         {
-                            FileStream fs = fi.Open(FileMode.Open, FileAccess.Read);
+                            FileStream fs = null;
+                            try
+                            {
+                            fs = fi.Open(FileMode.Open, FileAccess.Read);
                             var pureName = fi.Name;
                             if (pureName.Contains("_"))
                                 pureName = pureName.Split("_")[0];
@@ -691,6 +708,11 @@ namespace RunTime
                             if (File.Exists(redFileName))
                             {
                                 File.Delete(redFileName);
+                            }
+                            }
+                            catch
+                            {
+                                fs?.Close();
                             }
                         }
                     }

@@ -31,6 +31,8 @@ namespace RunTime
             Mutex m = new Mutex(true, "MUTEX_RECIPE", out bool lockheld);
             if (!lockheld)
                 m.WaitOne();
+            try
+            {
 
             if (sendToRedundant)
             {
@@ -79,10 +81,15 @@ namespace RunTime
             }
 
             RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.History, StringTable.Redundancy_HistorySynchronized);
+            }
+            finally
+            {
             if (m != null)
             {
                 m.ReleaseMutex();
+                m.Dispose();
                 m = null;
+            }
             }
             RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.App, StringTable.Redundancy_RecipeSynchronized);
         }

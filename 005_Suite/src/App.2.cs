@@ -204,25 +204,6 @@ namespace Suite
 
         private void OnApplicationExit(object sender, ExitEventArgs e)
         {
-            // Leftover processes are ended only while progressTimer is stopped. Kill failures are
-            // swallowed so that exit still reaches the mutex release.
-            if (!progressTimer.Enabled)
-            {
-                lock (ConfigSuite.RuntimeConfiguration.Program._processLock)
-                {
-                    try
-                    {
-                        foreach (Process process in Process.GetProcessesByName("Suite.vshost"))
-                            process.Kill();
-                        foreach (Process process in Process.GetProcessesByName("Suite"))
-                            process.Kill();
-                    }
-                    catch
-                    {
-                    }
-                }
-            }
-
             // WaitOne blocks until this thread owns the mutex, and ReleaseMutex may only be called
             // by the owning thread.
             if (singleInstanceMutex != null && singleInstanceMutex.WaitOne())

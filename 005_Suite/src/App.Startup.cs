@@ -65,8 +65,8 @@ namespace Suite
             singleInstanceMutex = new Mutex(true, "QUAMELIN SmartView Suite", out createdNew);
             if (!createdNew)
             {
-                // Another studio runs: this one ends at once, without the Exit handler, which would end every
-                // "Suite" process, the running one too.
+                // Another studio runs: this one ends at once, without the Exit handler, whose wait for the mutex
+                // would block until the running studio ends.
                 Environment.Exit(0);
             }
 

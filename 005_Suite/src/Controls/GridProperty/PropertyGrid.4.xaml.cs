@@ -226,7 +226,10 @@ namespace Suite.Controls.GridProperty
             // flushed and the row scrolled into view first. A row that still has no container is
             // skipped without marking.
             datagrid.UpdateLayout();
-            datagrid.ScrollIntoView(index);
+            if (index < datagrid.Items.Count)
+            {
+                datagrid.ScrollIntoView(datagrid.Items[index]);
+            }
             var row =
                 datagrid.ItemContainerGenerator.ContainerFromIndex(index) as DataGridRow;
 

@@ -395,12 +395,18 @@ namespace Suite.Controls.GridProperty.UserControls
 
 		private void lsbColumns_MouseDoubleClick(object d, RoutedEventArgs e)
 		{
-			lsbSelectedColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+			if (lsbSelectedColumns.SelectedIndex > -1)
+			{
+				lsbSelectedColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+			}
 		}
 
 		private void lsbSelectedColumns_MouseDoubleClick_1(object d, RoutedEventArgs e)
 		{
-			lsbColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+			if (lsbSelectedColumns.SelectedIndex > -1)
+			{
+				lsbColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+			}
 		}
 
 		private void PhiTextBox_LostFocus(object d, RoutedEventArgs e)

@@ -134,6 +134,11 @@ namespace Suite.Controls.GridProperty.UserControls
                 else
                 {
                     op = e.Data.GetData(typeof(GAlarmPropItem)) as GAlarmPropItem;
+                    if (op == null)
+                    {
+                        AlarmConfiguration.IsMoving = false;
+                        return;
+                    }
                     if (target == null)
                     {
                         // The removal is raised while IsMoving is still true, between OnItemMoving

@@ -40,19 +40,28 @@ namespace Suite.Controls.GridProperty.UserControls
             if (HeaderHi == null || HeaderHiHi == null || HeaderLo == null || HeaderLoLo == null ||
                 HeaderDeviation == null || HeaderWatchDog == null || HeaderFreeze == null ||
                 HeaderTrue == null || HeaderFalse == null)
+            {
+                isEditing = false;
                 return;
-            // With no numeric tags, every header keeps whatever state it already had.
-            if (numCount == 0)
+            }
+            // With no numeric or bool tags, every header keeps whatever state it already had.
+            if (numCount == 0 && boolCount == 0)
+            {
+                isEditing = false;
                 return;
+            }
             // Every header starts checked, and the loop below can only lower it to mixed or
-            // unchecked.
-            HeaderHi.IsChecked = true;
-            HeaderHiHi.IsChecked = true;
-            HeaderLo.IsChecked = true;
-            HeaderLoLo.IsChecked = true;
-            HeaderDeviation.IsChecked = true;
-            HeaderWatchDog.IsChecked = true;
-            HeaderFreeze.IsChecked = true;
+            // unchecked. With no numeric tags, the numeric headers keep their state.
+            if (numCount != 0)
+            {
+                HeaderHi.IsChecked = true;
+                HeaderHiHi.IsChecked = true;
+                HeaderLo.IsChecked = true;
+                HeaderLoLo.IsChecked = true;
+                HeaderDeviation.IsChecked = true;
+                HeaderWatchDog.IsChecked = true;
+                HeaderFreeze.IsChecked = true;
+            }
             HeaderTrue.IsChecked = true;
             HeaderFalse.IsChecked = true;
             foreach (Graphics.Objects.Properties.GAlarmItem item in lvItems.ItemsSource)

@@ -185,7 +185,7 @@ namespace Suite.Controls.GridProperty.UserControls
 												if (index > -1)
 												{
 														lsbItemsGroups.SelectedIndex = index;
-														GAlarmItem selected_item = lsbItems.SelectedItem as GAlarmItem;
+														GAlarmItem selected_item = lsbItemsGroups.SelectedItem as GAlarmItem;
 														if (selected_item != null)
 																selected_item.ShowTagPicker = Visibility.Visible;
 												}

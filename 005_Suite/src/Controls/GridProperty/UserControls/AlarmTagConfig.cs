@@ -118,7 +118,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 {
                     return;
                 }
-                foreach (GAlarmItem i in TagsConfiguration.Items)
+                foreach (GAlarmItem i in new List<GAlarmItem>(TagsConfiguration.Items))
                 {
                     if (i == null)
                     {

@@ -213,7 +213,12 @@ namespace Suite.Controls.GridProperty.UserControls
 
             // Removal works on a clone and hands the whole list to UpdateItems in one call, so the
             // list being enumerated is never the one being changed.
-            WPFHelpers.Collections.PHIObservableCollectionWpf<GAlarmItem> items = this.TagsConfiguration.Items.Clone() as WPFHelpers.Collections.PHIObservableCollectionWpf<GAlarmItem>;
+            GAlarmTagEdit tagsConfiguration = GetSelectedTagEdit();
+
+            if (tagsConfiguration == null)
+                return;
+
+            WPFHelpers.Collections.PHIObservableCollectionWpf<GAlarmItem> items = tagsConfiguration.Items.Clone() as WPFHelpers.Collections.PHIObservableCollectionWpf<GAlarmItem>;
 
             foreach (GAlarmItem gAlarmItemEx in items)
             {
@@ -225,7 +230,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 }
             }
 
-            this.TagsConfiguration.UpdateItems(items);
+            tagsConfiguration.UpdateItems(items);
 
             PhiTextBox ptbTag = WPFHelper.FindVisualChild<PhiTextBox>(this.oTagPickerGeral);
 
@@ -244,7 +249,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 }
                 else
                 {
-                    this.TagsConfiguration.UpdateTags(true);
+                    tagsConfiguration.UpdateTags(true);
                     break;
                 }
             }

@@ -136,9 +136,9 @@ namespace Suite.Controls.GridProperty.UserControls
             MultiTagViewerItem item = (MultiTagViewerItem)ItemsList.SelectedItem;
             // This is null when the row is not an image.
             SelectedImage = item.GraphicObject as GItemImage;
-            // Only text items with a dynamic background reload the pickers. Other rows leave the
+            // Only text items reload the pickers. Other rows leave the
             // pickers showing their previous contents.
-            if (item.GraphicObject is GItemText && item.Background.IsDynamic)
+            if (item.GraphicObject is GItemText)
                 ApplyDynamicState(item, item.Background.IsDynamic, item.Foreground.IsDynamic);
             RaisePropertyChanged("DynamicColorsVisibility");
 

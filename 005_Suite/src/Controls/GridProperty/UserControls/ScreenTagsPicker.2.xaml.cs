@@ -281,7 +281,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 List<PairTagScreenTag> pairs_list = pairs.ToList();
 
                 // Remove pair
-                if (pairs_list.Count > 1 && tagsPicker.SelectedIndex != pairs_list.Count - 1)
+                if (pairs_list.Count > 1 && tagsPicker.SelectedIndex >= 0 && tagsPicker.SelectedIndex != pairs_list.Count - 1)
                 {
                     pairs.Remove(pairs_list[tagsPicker.SelectedIndex]);
                     return;
@@ -324,7 +324,7 @@ namespace Suite.Controls.GridProperty.UserControls
             {
                 // Nothing is saved while the picker is still validating or when no row is
                 // selected, since the edit has no target row yet.
-                if (_curPickerDataGrid.SelectedItem == null || tp.IsValidating)
+                if (_curPickerDataGrid == null || _curPickerDataGrid.SelectedItem == null || tp.IsValidating)
                     return;
 
                 _pair.Tag = tp.GetText();
@@ -358,6 +358,10 @@ namespace Suite.Controls.GridProperty.UserControls
                 if (!string.IsNullOrEmpty(point.Tag) || !string.IsNullOrEmpty(point.ScreenTag))
                 {
                     _oldPairValue = (PairTagScreenTag)point.Clone();
+                }
+                else
+                {
+                    _oldPairValue = null;
                 }
 
                 // The working pair is replaced only when a different row is chosen, so an edit

@@ -257,10 +257,12 @@ namespace Suite.Controls.GridProperty.UserControls
                 return;
 
             var selected = (PairTagScreenTag) _dg.SelectedItem;
-            // Blank rows do not replace the snapshot, so selecting the trailing entry row keeps
-            // the last filled row for UpdateScreenTags to find.
+            // Selecting a blank row clears the snapshot, so a pair entered there is added as a
+            // new row.
             if (!string.IsNullOrEmpty(selected.Tag) || !string.IsNullOrEmpty(selected.ScreenTag))
                 _lastBtnSelected = (PairTagScreenTag) selected.Clone();
+            else
+                _lastBtnSelected = null;
 
             // The buffer is a clone, so typing changes nothing in the collection until
             // UpdateScreenTags commits it.

@@ -441,7 +441,16 @@ namespace Suite.Controls.GridProperty.UserControls
                 var bResult = HasReference(_graphicDocuments[sNewScreen], _rootDoc);
 
                 if (bResult == false)
+                {
+                    // A screen met again while it was still being walked counted as allowed, so
+                    // after a walk that found a loop the screens it marked allowed are walked again.
+                    foreach (var key in _referenceResults.Keys.ToList())
+                    {
+                        if (_referenceResults[key] == true)
+                            _referenceResults[key] = null;
+                    }
                     return false;
+                }
             }
 
             return true;
@@ -465,6 +474,9 @@ namespace Suite.Controls.GridProperty.UserControls
 
                 var sOwnerScreen = Paths.GetDocumentFullNameFromPath(oDocument.Path, Paths.GraphicsPath, oDocument.Editor.Extention);
                 var sRootScreen = Paths.GetDocumentFullNameFromPath(sNewScreen.Path, Paths.GraphicsPath, sNewScreen.Editor.Extention);
+
+                // Marked before the walk, so a path that comes back to this screen stops here.
+                _referenceResults[sRootScreen] = true;
 
                 // A screen with no tabs and no group screens cannot lead anywhere, so it is
                 // allowed straight away.
@@ -510,7 +522,12 @@ namespace Suite.Controls.GridProperty.UserControls
                                 // Each nested result overwrites the entry for sRootScreen; only a
                                 // false ends the walk, and line 613 sets true once every branch
                                 // has passed.
-                                _referenceResults[sRootScreen] = HasReference(_graphicDocuments[item.Path], oDocument);
+                                // A screen already checked or still being walked is not walked
+                                // again; only a stored false is carried up.
+                                if (_referenceResults[item.Path] == null)
+                                    _referenceResults[sRootScreen] = HasReference(_graphicDocuments[item.Path], oDocument);
+                                else if (_referenceResults[item.Path] == false)
+                                    _referenceResults[sRootScreen] = false;
                                 if (_referenceResults[sRootScreen] == false)
                                 {
                                     _referenceResults[sRootScreen] = false;
@@ -555,7 +572,10 @@ namespace Suite.Controls.GridProperty.UserControls
                                     _referenceResults.Add(sScreen, null);
                                 }
 
-                                _referenceResults[sRootScreen] = HasReference(_graphicDocuments[sScreen], oDocument);
+                                if (_referenceResults[sScreen] == null)
+                                    _referenceResults[sRootScreen] = HasReference(_graphicDocuments[sScreen], oDocument);
+                                else if (_referenceResults[sScreen] == false)
+                                    _referenceResults[sRootScreen] = false;
 
                                 if (_referenceResults[sRootScreen] == false)
                                 {

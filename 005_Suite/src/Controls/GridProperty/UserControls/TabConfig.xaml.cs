@@ -333,6 +333,7 @@ namespace Suite.Controls.GridProperty.UserControls
 				oNewPosition = this.lsbSelectedTabs.Items.IndexOf(oTargetItem.Content);
 			}
 
+			this.TabConfiguration.IsMoving = true;
 			oItems.Remove(oTabItem);
 			this.TabConfiguration.OnItemMoving();
 			this.TabConfiguration.IsMoving = false;
@@ -443,6 +444,19 @@ namespace Suite.Controls.GridProperty.UserControls
 			if (oVisited == null)
 			{
 				oVisited = LoopVerification(this._tabsGrapDocs[path], this._currentTabGDocument);
+
+				// A document met again while it was still being checked counted as loop-free, so
+				// after a walk that found a loop the documents it marked loop-free are checked again.
+				if (oVisited == false)
+				{
+					foreach (var key in this._visited.Keys.ToList())
+					{
+						if (this._visited[key] == true)
+						{
+							this._visited[key] = null;
+						}
+					}
+				}
 			}
 
 			return oVisited != false;
@@ -467,6 +481,8 @@ namespace Suite.Controls.GridProperty.UserControls
 
 			var currTabDocPath = Paths.GetDocumentFullNameFromPath(currentTabDoc.Path, Paths.GraphicsPath, currentTabDoc.Editor.Extention);
 			var tabDocPath = Paths.GetDocumentFullNameFromPath(tabDoc.Path, Paths.GraphicsPath, tabDoc.Editor.Extention);
+			// The document is marked while it is being checked, so a cycle back to it stops here.
+			this._visited[tabDocPath] = true;
 			if (currentTabsGroup.Count == 0 && currentScreensGroup.Count == 0)
 			{
 				this._visited[tabDocPath] = true;
@@ -512,7 +528,7 @@ namespace Suite.Controls.GridProperty.UserControls
 						this._visited.Add(tabItem.Path, null);
 					}
 
-					this._visited[tabDocPath] = this.LoopVerification(this._tabsGrapDocs[tabItem.Path], currentTabDoc);
+					this._visited[tabDocPath] = this._visited[tabItem.Path] ?? this.LoopVerification(this._tabsGrapDocs[tabItem.Path], currentTabDoc);
 					if (this._visited[tabDocPath] == false) return this._visited[tabDocPath];
 				}
 			}
@@ -520,8 +536,8 @@ namespace Suite.Controls.GridProperty.UserControls
 			foreach (GGroupScreen oObject in currentScreensGroup)
 			{
 
-				// Index 0 counts as no initial screen, so it cannot close a loop.
-				if (oObject.InitialScreenList.SelectedIndex == 0)
+				// Index 0 or below counts as no initial screen, so it cannot close a loop.
+				if (oObject.InitialScreenList.SelectedIndex <= 0)
 				{
 					this._visited[tabDocPath] = true;
 					continue;
@@ -556,7 +572,7 @@ namespace Suite.Controls.GridProperty.UserControls
 					this._visited.Add(oItem, null);
 				}
 
-				this._visited[tabDocPath] = this.LoopVerification(this._tabsGrapDocs[oItem], currentTabDoc);
+				this._visited[tabDocPath] = this._visited[oItem] ?? this.LoopVerification(this._tabsGrapDocs[oItem], currentTabDoc);
 				if (this._visited[tabDocPath] == false) return this._visited[tabDocPath];
 			}
 

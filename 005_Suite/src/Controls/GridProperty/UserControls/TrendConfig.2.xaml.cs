@@ -216,7 +216,7 @@ namespace Suite.Controls.GridProperty.UserControls
             {
                 // _TmpPena may already hold the tag stored when the picker lost focus. It is
                 // rebuilt only when that is empty.
-                if (_TmpPena.Tag == null)
+                if (_TmpPena == null || _TmpPena.Tag == null)
                 {
                     _TmpPena = new Pena(null);
                     _TmpPena.Tag = oTagPickerGeral.NameTag;
@@ -360,7 +360,7 @@ namespace Suite.Controls.GridProperty.UserControls
         {
             if (TrendConfiguration.InitialPens != null)
             {
-                foreach (Pena pena in TrendConfiguration.InitialPens)
+                foreach (Pena pena in TrendConfiguration.InitialPens.Cast<Pena>().ToList())
                 {
                     if (pena.Tag == null)
                         TrendConfiguration.InitialPens.Remove(pena);

@@ -280,7 +280,7 @@ namespace Suite.Controls.GridProperty.UserControls
             if (oTagPickerGeral.TPHasError)
                 return;
 
-            if (_auxPena.Tag == null)
+            if (_auxPena == null || _auxPena.Tag == null)
             {
                 _auxPena = new Pena((GPropBrush)null);
                 _auxPena.Tag = oTagPickerGeral.NameTag;

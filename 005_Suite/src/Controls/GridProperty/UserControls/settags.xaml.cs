@@ -126,7 +126,8 @@ namespace Suite.Controls.GridProperty.UserControls
                 TagsConfiguration.UpdateItems(items);
             }
             // This runs even when nothing was removed.
-            TagsConfiguration.ValidateEmptyItem();
+            if (TagsConfiguration != null)
+                TagsConfiguration.ValidateEmptyItem();
         }
 
         /// <summary>

@@ -81,6 +81,11 @@ namespace Suite.Controls
                     // When the editor hides its documents, the logical objects hang directly under
                     // the editor node.
                     c = a;
+                    if (d == null)
+                    {
+                        d = a.Editor.CreateDocument(sPath);
+                    }
+                    if (d != null)
                     foreach (object l in d.getLogicalObjects())
                     {
                         View._cancelTask(View.tokenDocCreated);
@@ -124,7 +129,7 @@ namespace Suite.Controls
                         }
                     }
                     View._cancelTask(View.tokenDocCreated);
-                    if (d.Editor is TagsEditor.TEditor && !((TagsEditor.TDocument)d).IsDTE)
+                    if (d != null && d.Editor is TagsEditor.TEditor && !((TagsEditor.TDocument)d).IsDTE)
                     {
                         RefreshEditorNode(Kernel.Helpers.Paths.OPCDAClientPath);
                         View._cancelTask(View.tokenDocCreated);

@@ -62,17 +62,16 @@ namespace Suite.Controls
 					{
 						if (o is LogicalTreeNodeLogicalObject)
 						{
-							// The node's path never changes inside this loop, so it ends only when
-							// getDocNode finds no node left for sPath.
-							while (((LogicalTreeNodeLogicalObject)o).DocumentPath == sPath)
+							// The loop ends only when getDocNode finds no node left for sPath,
+							// whichever document the first item belongs to.
+							while (true)
 							{
 								LogicalTreeNodeBase node = getDocNode(editorNode, sPath);
 								if (node == null) break;
 								editorNode.Items.Remove(node);
 							}
 						}
-						// Only the first item is examined, and the foreach never goes on over
-						// Items after a removal.
+						// The foreach never goes on over Items after a removal.
 						break;
 					}
 				}

@@ -115,7 +115,7 @@ namespace Suite.Controls
 				{
 					// lastItem is compared by reference, so a different object that equals the
 					// last one still counts as a new request.
-					if ((string.IsNullOrEmpty(sPath) && text != sPath) || (oItem != null && lastItem != oItem))
+					if ((!string.IsNullOrEmpty(sPath) && text != sPath) || (oItem != null && lastItem != oItem))
 					{
 						// Remember the request just posted so the same one is not posted again on
 						// every 10 ms poll.
@@ -162,14 +162,16 @@ namespace Suite.Controls
 				editorReference = ((IReferencedObject)oItem).GetEditorReference();
 			}
 			LogicalTreeNodeBase logicalTreeNodeBase = null;
-			foreach (LogicalTreeNodeDocument logicalTreeNodeDocument in parentNode.Items)
+			foreach (LogicalTreeNodeBase childNode in parentNode.Items)
 			{
+				LogicalTreeNodeDocument logicalTreeNodeDocument = childNode as LogicalTreeNodeDocument;
 				if (logicalTreeNodeDocument == null)
 				{
 					continue;
 				}
-				foreach (LogicalTreeNodeLogicalObject logicalObject in logicalTreeNodeDocument.Items)
+				foreach (LogicalTreeNodeBase documentChild in logicalTreeNodeDocument.Items)
 				{
+					LogicalTreeNodeLogicalObject logicalObject = documentChild as LogicalTreeNodeLogicalObject;
 					if (logicalObject != null && logicalObject.LogicalObjectReference.CompareTo(editorReference) == 0)
 					{
 						logicalTreeNodeBase = logicalObject;
@@ -195,7 +197,7 @@ namespace Suite.Controls
 
 		protected void showItem(LogicalTreeNodeBase item)
 		{
-			if (item.Parent != null && item is LogicalTreeNodeLogicalObject && item is TunnelItemNode)
+			if (item.Parent != null && (item is LogicalTreeNodeLogicalObject || item is TunnelItemNode))
 			{
 				scrollItemIntoView(item);
 			}

@@ -233,7 +233,7 @@ namespace Suite.Controls
             {
                 if (editorNode.Editor.IncludeDocsInLogicalTree)
                 {
-                    foreach (LogicalTreeNodeEditor item in editorNode.Items)
+                    foreach (LogicalTreeNodeBase item in editorNode.Items)
                     {
                         // Children that are objects, or no children at all, are filtered directly.
                         // Otherwise the children are documents, and each document's objects get

@@ -107,6 +107,9 @@ namespace Suite.Controls
                         case "OPC DA Client":
                             editor = new OPCDAClientEditor.OPCDAEditor();
                             break;
+                        case "OPC HDA Client":
+                            editor = new OPCHDAClientEditor.OPCHDAEditor();
+                            break;
                         case "OPC UA Client":
                             editor = new OPCUAClientEditor.OPCUAEditor();
                             break;

@@ -1472,7 +1472,7 @@ namespace Suite.Controls
 
         /// <summary>
         /// Merges source into target recursively, overwriting existing files. A file that fails to
-        /// copy is skipped silently, and the rest continue.
+        /// copy stops the merge and its exception reaches the caller.
         /// </summary>
         public static void CopyAll(DirectoryInfo source, DirectoryInfo target)
         {
@@ -1488,6 +1488,7 @@ namespace Suite.Controls
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 

@@ -35,9 +35,8 @@ namespace Suite.Controls
           {
             var FileInfo = new FileInfo(Paths.GetFiles(Paths.FunctionLibraryPath,"*")[i]);
             // Only the part before the first dot is compared, ignoring case, so "Calc.script"
-            // blocks "calc". A file name without a dot makes Substring throw, and the catch
-            // returns whatever was found so far.
-            if (FileInfo.Name.Substring(0, FileInfo.Name.IndexOf(".")).ToUpper() == NewName.ToUpper())
+            // blocks "calc". A file name without a dot is compared whole.
+            if ((FileInfo.Name.IndexOf(".") < 0 ? FileInfo.Name : FileInfo.Name.Substring(0, FileInfo.Name.IndexOf("."))).ToUpper() == NewName.ToUpper())
               Exist = true;
           }
 
@@ -62,7 +61,7 @@ namespace Suite.Controls
           for (int i = 0; i < Paths.GetFiles(Paths.ServicePath, "*").Length; i++)
           {
             var fi = new FileInfo(Paths.GetFiles(Paths.ServicePath, "*")[i]);
-            if (fi.Name.Substring(0, fi.Name.IndexOf(".")).ToUpper() == NewName.ToUpper())
+            if ((fi.Name.IndexOf(".") < 0 ? fi.Name : fi.Name.Substring(0, fi.Name.IndexOf("."))).ToUpper() == NewName.ToUpper())
               Exist = true;
           }
         }

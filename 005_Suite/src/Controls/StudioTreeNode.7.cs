@@ -240,7 +240,7 @@ namespace Suite.Controls
             // From here the edit box accepts the new name. Later rejections set it back to keeping
             // the old one.
             SetKeepOldName(WPFHelper.FindVisualChild<PhiTextBox>(this), false);
-            List<TDock> otherDocks = main.GetOpenedTDocks().Where(IsOtherEditorInPath).ToList();
+            List<TDock> otherDocks = main != null ? main.GetOpenedTDocks().Where(IsOtherEditorInPath).ToList() : new List<TDock>();
 
             // A tag folder cannot be renamed while any tag document open under it has unsaved
             // changes.
@@ -253,7 +253,9 @@ namespace Suite.Controls
                         TagManager manager = ((TDocument)dock.Document).Manager;
                         Logger.Log(MessageSeverity.Error, string.Format(StringTable.TagsGrid_TagsModifiedError, manager.Name));
                         IsRenaming = true;
+                        SetKeepOldName(WPFHelper.FindVisualChild<PhiTextBox>(this), true);
                         RaiseNamePropertiesChanged();
+                        IsRenaming = false;
                         _renaming = false;
                         return;
                     }
@@ -527,7 +529,10 @@ namespace Suite.Controls
                             // folder if the second did. The project is moved back from whichever
                             // holds it, with its old name.
                             MoveProject(targetFolder, projectFolder, tempName, OldName);
+                            _nodeName = OldName;
                             Logger.Log(MessageSeverity.Error, StringTable.StudioTreeNode_NodeName_ErroOnRename);
+                            RaiseNamePropertiesChanged();
+                            OnStopSplash(projectFolder.FullName, null);
                             _renaming = false;
                             return;
                         }

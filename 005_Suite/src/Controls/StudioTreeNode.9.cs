@@ -147,6 +147,10 @@ namespace Suite.Controls
                 if (this.IsDriverDevice == false)
                     return null;
 
+                // A device's channel document follows the node's current name, so it is read
+                // again on each call; the one it replaces is closed first.
+                if (document != null)
+                    document.Close();
                 OpenDeviceDriverDocument();
                 return document;
             }

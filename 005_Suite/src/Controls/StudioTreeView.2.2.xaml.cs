@@ -56,13 +56,20 @@ namespace Suite.Controls
                     using (ZipArchive zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
                     {
                         // Same file
-                        zip.CreateEntryFromFile(SelectedNode.Path, Path.GetFileName(SelectedNode.Path));
+                        if (Directory.Exists(SelectedNode.Path))
+                        {
+                            string root = SelectedNode.Path.TrimEnd('\\');
+                            foreach (string f in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+                                zip.CreateEntryFromFile(f, Path.Combine(Path.GetFileName(root), f.Substring(root.Length + 1)));
+                        }
+                        else
+                            zip.CreateEntryFromFile(SelectedNode.Path, Path.GetFileName(SelectedNode.Path));
                         // The template is opened a second time as a graphic document only to find
                         // the image files it refers to.
                         Graphics.GDocument bb = new Graphics.GDocument(false);
 
                         // Zip graphic image files
-                        if (bb.Open(SelectedNode.Path) is Graphics.GDocument document && document != null)
+                        if (File.Exists(SelectedNode.Path) && bb.Open(SelectedNode.Path) is Graphics.GDocument document && document != null)
                         {
                             foreach (var graphicObj in document.Items)
                             {

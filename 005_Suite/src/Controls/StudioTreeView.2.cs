@@ -86,7 +86,7 @@ namespace Suite.Controls
                 // reports.
                 fromNode.RenameDocument(fromNode, oldPath, toPath.Substring(0, toPath.LastIndexOf('.')), nodeName);
 
-                if (File.Exists(oldLogicPath))
+                if (File.Exists(oldLogicPath) && !string.Equals(oldLogicPath, newLogicPath, StringComparison.OrdinalIgnoreCase))
                 {
                     File.Delete(oldLogicPath);
                     ManifestHelper.RefreshManifestAfterFileDelete(oldLogicPath, null);

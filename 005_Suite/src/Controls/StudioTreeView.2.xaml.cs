@@ -153,7 +153,7 @@ namespace Suite.Controls
                         bool wasOpened = true;
 
                         // Tree children are matched by file name without its extension.
-                        StudioTreeNode child = node.FindChildByName(fi.Name.Replace(fi.Extension, ""), false, false);
+                        StudioTreeNode child = node.FindChildByName(string.IsNullOrEmpty(fi.Extension) ? fi.Name : fi.Name.Replace(fi.Extension, ""), false, false);
 
                         if (null != child)
                         {

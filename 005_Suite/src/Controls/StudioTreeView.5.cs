@@ -233,7 +233,8 @@ namespace Suite.Controls
 
             // If the token is cancelled before the task starts, the delegate never runs, so none
             // of the state resets inside SaveHTMLDocument happen.
-            Task.Factory.StartNew(() => SaveHTMLDocument(documentPath, isUserObjectValue), token, TaskCreationOptions.None, scheduler);
+            var taskToken = token;
+            Task.Factory.StartNew(() => { currentTaskToken.Value = taskToken; SaveHTMLDocument(documentPath, isUserObjectValue); }, token, TaskCreationOptions.None, scheduler);
         }
 
         /// <summary>
@@ -350,14 +351,17 @@ namespace Suite.Controls
         }
 
         /// <summary>
-        /// Throws OperationCanceledException, which SaveHTMLDocument catches, once the current
-        /// token has been cancelled.
+        /// Throws OperationCanceledException, which SaveHTMLDocument catches, once the running
+        /// export's token has been cancelled.
         /// </summary>
         public void CheckTaskCancelled()
         {
-            if (token.IsCancellationRequested)
-                token.ThrowIfCancellationRequested();
+            var current = currentTaskToken.Value.CanBeCanceled ? currentTaskToken.Value : token;
+            if (current.IsCancellationRequested)
+                current.ThrowIfCancellationRequested();
         }
+
+        private readonly AsyncLocal<CancellationToken> currentTaskToken = new AsyncLocal<CancellationToken>();
 
         private void SaveHTMLFolder_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {

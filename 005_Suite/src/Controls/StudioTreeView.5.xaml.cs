@@ -73,7 +73,7 @@ namespace Suite.Controls
                     string.Format(StringTable.RenameDocument_IsDirty, fullName,
                         document.FullName.Replace("/", "\\")), StringTable.RenameDocument, MessageBoxButton.YesNoCancel,
                     MessageBoxImage.Question);
-            if (res == MessageBoxResult.No)
+            if (res != MessageBoxResult.Yes)
                 return false;
 
             // Function library docks save the document directly; other views save through their
@@ -199,7 +199,7 @@ namespace Suite.Controls
 
                 if (textBox != null)
                 {
-                    textBox.GetBindingExpression(TagAutoCompleteBox.TextProperty).UpdateSource();
+                    textBox.GetBindingExpression(PhiTextBox.ValorProperty)?.UpdateSource();
                     textBox.Valor = node.NodeName;
                 }
 

@@ -87,7 +87,7 @@ namespace Suite.Controls
                                 if (overrides.Contains(entry.FullName))
                                     continue;
 
-                                if (entry.Name.EndsWith(".dll"))
+                                if (entry.Name.EndsWith(".dll") || string.IsNullOrEmpty(entry.Name))
                                     continue;
 
                                 overrides.Add(entry.FullName);

@@ -64,14 +64,14 @@ public partial class StudioTreeView
 				"zip";
 			try
 			{
-				// The folder goes in first; a failure here is logged and the export goes on with
-				// whatever archive Open yields.
+				// The folder goes in first; a failure here is logged and the export stops.
 				ZipFile.CreateFromDirectory(dialog.InitialDirectory,
 					zipFileName);
 			}
 			catch(Exception exc)
 			{
 				Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.critical, exc);
+				return;
 			}
 
 			// The using block must close before the move, so that every entry is written to disk.

@@ -251,7 +251,7 @@ namespace Suite.Controls
                     // CanDropNode alone decides.
                     if (dropNode != null)
                     {
-                        if (CanDropNode(dropNode, dragNode, out string reason))
+                        if (CanDropNode(dragNode, dropNode, out string reason))
                             e.Effects = DragDropEffects.Move;
 
                         else

@@ -157,6 +157,9 @@ namespace Suite.Controls
                 if (sender is StudioTreeView)
                     item = ((StudioTreeView)sender).SelectedNode;
 
+                if (item == null)
+                    return;
+
                 if (item != null && item.IsLocked)
                 {
                     string msg =

@@ -1441,11 +1441,11 @@ namespace Suite.Controls
             }
             //Busco el nodo asociado al objeto en el arbol
             LogicalTreeNodeBase logicalNode = null;
-            foreach (LogicalTreeNodeDocument documentNode in parentOfLogicalObject.Items) //Verifica Si en el objeto CommHost (PlcConnectNode) hay un documento editable con objetos logicos seleccionables
+            foreach (LogicalTreeNodeDocument documentNode in parentOfLogicalObject.Items.OfType<LogicalTreeNodeDocument>()) //Verifica Si en el objeto CommHost (PlcConnectNode) hay un documento editable con objetos logicos seleccionables
             {
                 if (documentNode != null)
                 {
-                    foreach (LogicalTreeNodeLogicalObject n in documentNode.Items)
+                    foreach (LogicalTreeNodeLogicalObject n in documentNode.Items.OfType<LogicalTreeNodeLogicalObject>())
                     {
                         if (n != null)
                         {
@@ -1484,7 +1484,7 @@ namespace Suite.Controls
         protected void showItem(LogicalTreeNodeBase item)
         {
             if (item.Parent != null)
-                if ((item is LogicalTreeNodeLogicalObject) && (item is TunnelItemNode))
+                if ((item is LogicalTreeNodeLogicalObject) || (item is TunnelItemNode))
                     scrollItemIntoView(item);
         }
 

@@ -23,7 +23,7 @@ namespace Suite.Diagnostics
         {
             // Without a FrameworkElement root, the case fails with zero occupancy and no elements.
             if (!(dialog.Content is FrameworkElement content))
-                return new DialogStyleMeasurement(dialog.ActualWidth, dialog.ActualHeight, 0, 0, false, false, true,
+                return new DialogStyleMeasurement(dialog.ActualWidth, dialog.ActualHeight, 0, 0, false, false, false,
                     "Dialog has no measurable root.");
 
             // The root size is floored at 1 so the occupancy division can never be by zero, even

@@ -158,9 +158,9 @@ namespace Suite.Dialogs
 
         private static bool IsMappingResolved(DataExchangeConsumeMappingState state)
         {
-            return state == DataExchangeConsumeMappingState.Partial
-                || state == DataExchangeConsumeMappingState.Unmapped
-                || state == DataExchangeConsumeMappingState.Missing;
+            return state != DataExchangeConsumeMappingState.Partial
+                && state != DataExchangeConsumeMappingState.Unmapped
+                && state != DataExchangeConsumeMappingState.Missing;
         }
 
         private string GetSelectedConnectionName()

@@ -239,7 +239,7 @@ namespace Suite.Dialogs
                     SourceRole = ProjectSettingsHandler.NormalizeDataExchangeWriteRuleIdentity(rule.SourceRole),
                     TargetRole = ProjectSettingsHandler.NormalizeDataExchangeWriteRuleIdentity(rule.TargetRole),
                     IsaEnterpriseWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaEnterpriseWildcard),
-                    IsaSiteWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaSiteWildcard, "please specify target site"),
+                    IsaSiteWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaSiteWildcard),
                     IsaAreaWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaAreaWildcard),
                     IsaLineWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaLineWildcard),
                     IsaCellWildcard = ProjectSettingsHandler.NormalizeDataExchangeIsa95Wildcard(rule.IsaCellWildcard),

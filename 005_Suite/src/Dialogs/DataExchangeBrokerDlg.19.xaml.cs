@@ -84,10 +84,10 @@ public partial class DataExchangeBrokerDlg
             return;
         }
 
-        // This is taken before RemovePlanItems below. Names already in the plan are excluded from
-        // newPlanItems.
+        // This is taken before RemovePlanItems below. Names already planned for localServerPath are
+        // excluded from newPlanItems.
         var existingTagNames = BulkPlanItems
-            .Where(p => seenTagNames.Contains(p.TagName))
+            .Where(p => string.Equals(p.ServerPath, localServerPath, StringComparison.OrdinalIgnoreCase) && seenTagNames.Contains(p.TagName))
             .Select(p => p.TagName)
             .ToHashSet(StringComparer.OrdinalIgnoreCase);
 
@@ -101,7 +101,7 @@ public partial class DataExchangeBrokerDlg
             planItem.IsWritable = accessMode == PublishAccess.ReadWrite;
         }
 
-        RemovePlanItems(p => seenTagNames.Contains(p.TagName));
+        RemovePlanItems(p => !string.Equals(p.ServerPath, localServerPath, StringComparison.OrdinalIgnoreCase) && seenTagNames.Contains(p.TagName));
 
         IReadOnlyList<DataExchangeBulkPlanItem> newPlanItems = targetTags
             .Select(tag => new { Tag = tag, Name = GetPublishTagName(tag) })

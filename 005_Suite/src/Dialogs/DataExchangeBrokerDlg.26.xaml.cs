@@ -123,6 +123,7 @@ namespace Suite.Dialogs
                         // Earlier rows are not rolled back. The highlight shows which rows were
                         // already applied.
                         SelectGridItems(row => processedItems.Contains(row));
+                        MarkAppliedChanges(processedItems);
                         StoreSummaryForMode(MessageSeverity.Consume, $"Import stopped after {createdCount} tag(s): {importError}");
                         return;
                     }
@@ -141,6 +142,7 @@ namespace Suite.Dialogs
                         planItem.ErrorMessage = typeError;
                         ((CollectionView)dgNamespace.Items).Refresh();
                         SelectGridItems(row => processedItems.Contains(row));
+                        MarkAppliedChanges(processedItems);
                         StoreSummaryForMode(MessageSeverity.Consume, typeError);
                         return;
                     }
@@ -175,6 +177,7 @@ namespace Suite.Dialogs
                         planItem.ErrorMessage = fieldError;
                         ((CollectionView)dgNamespace.Items).Refresh();
                         SelectGridItems(row => processedItems.Contains(row));
+                        MarkAppliedChanges(processedItems);
                         StoreSummaryForMode(MessageSeverity.Consume, fieldError);
                         return;
                     }
@@ -214,6 +217,7 @@ namespace Suite.Dialogs
                         planItem.ErrorMessage = createError;
                         ((CollectionView)dgNamespace.Items).Refresh();
                         SelectGridItems(row => processedItems.Contains(row));
+                        MarkAppliedChanges(processedItems);
                         StoreSummaryForMode(MessageSeverity.Consume, createError);
                         return;
                     }
@@ -243,6 +247,7 @@ namespace Suite.Dialogs
                         planItem.LocalTagName);
                     ((CollectionView)dgNamespace.Items).Refresh();
                     SelectGridItems(row => processedItems.Contains(row));
+                    MarkAppliedChanges(processedItems);
                     StoreSummaryForMode(MessageSeverity.Consume, planItem.ErrorMessage);
                     return;
                 }
@@ -265,6 +270,7 @@ namespace Suite.Dialogs
                         planItem.ErrorMessage = settingsError;
                         ((CollectionView)dgNamespace.Items).Refresh();
                         SelectGridItems(row => processedItems.Contains(row));
+                        MarkAppliedChanges(processedItems);
                         StoreSummaryForMode(MessageSeverity.Consume, settingsError);
                         return;
                     }
@@ -284,6 +290,7 @@ namespace Suite.Dialogs
                     planItem.ErrorMessage = remoteError;
                     ((CollectionView)dgNamespace.Items).Refresh();
                     SelectGridItems(row => processedItems.Contains(row));
+                    MarkAppliedChanges(processedItems);
                     StoreSummaryForMode(MessageSeverity.Consume, remoteError);
                     return;
                 }
@@ -301,12 +308,20 @@ namespace Suite.Dialogs
             }
 
             SelectGridItems(row => processedItems.Contains(row));
-            // Reached only when every selected row succeeded. An early return skips this call, the
-            // picker refresh and the full summary.
+            // Reached only when every selected row succeeded. An early return marks earlier
+            // changes itself but skips the full summary.
             TagManager.SetChanged();
             RefreshPickers();
             StoreSummaryForMode(MessageSeverity.Consume, string.Format(CultureInfo.InvariantCulture,
                 GetLocalizedText("DataExchangeBroker_ApplyConsumeSummaryFormat", "DataExchangeBroker_ApplyConsumeSummaryFormat"), createdCount, updatedCount));
+        }
+
+        private void MarkAppliedChanges(List<DataExchangeBulkPlanItem> processedItems)
+        {
+            if (processedItems.Count == 0)
+                return;
+            TagManager.SetChanged();
+            RefreshPickers();
         }
     }
 }

@@ -26,7 +26,7 @@ public partial class DataExchangeBrokerDlg : Window, IDisposable
 
     private void OnSelectConsumeClick(object a, RoutedEventArgs c)
     {
-        ApplySelectionFilter(IsApplicablePublish);
+        ApplySelectionFilter(IsApplicableConsume);
     }
 
     private void OnSelectPublishClick(object a, RoutedEventArgs c)

@@ -177,6 +177,8 @@ namespace Suite.Dialogs
 
                 AclRuleRows.Add(row);
                 addedTagPaths.Add(tagPath);
+                if (planItem?.LocalTagName != null)
+                    addedTagPaths.Add(planItem.LocalTagName);
             }
 
             // Plan items with no tag in the list still get a row. addedTagPaths keeps a path from

@@ -160,11 +160,6 @@ namespace Suite.Dialogs
 
         private void UpdateStructurePanelVisibility()
         {
-            if (structureMode == StructureMode.UnlinkStructure)
-            {
-                structureMode = StructureMode.UseExistingStructure;
-            }
-
             SetModeButtonState(btnStructureUseExistingMode, structureMode == StructureMode.UseExistingStructure);
             SetModeButtonState(btnStructureCreateMode, structureMode == StructureMode.CreateStructure);
             SetModeButtonState(btnStructureUnlinkMode, structureMode == StructureMode.UnlinkStructure);

@@ -53,6 +53,7 @@ namespace Suite.Dialogs
                 try
                 {
                     DirectorySearcher search = new DirectorySearcher(new DirectoryEntry("LDAP://" + this.domain));
+                    search.PageSize = 1000;
                     SearchResultCollection results = search.FindAll();
                     if (results != null)
                         for (int x = 0; x < results.Count; x++)
@@ -132,8 +133,9 @@ namespace Suite.Dialogs
                             users.Remove(user);
                             break;
                         }
-                // The sorted copy replaces the bound list.
-                users = ordAssigned;
+                // The sorted entries are put back into the bound list.
+                users.Clear();
+                users.AddRange(ordAssigned);
                 this.lvUsers.ItemsSource = this.users;
                 this.lvUsers.Items.Refresh();
             }

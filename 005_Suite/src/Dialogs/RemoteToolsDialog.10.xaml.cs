@@ -23,10 +23,10 @@ namespace Suite.Dialogs
                 // A version mismatch only warns; the user can still choose to go on.
                 if (!CheckRemoteToolsVersion(StringTable.RemoteTools_CheckVersion_Run))
                     return;
-                // The listener client is reopened when the port box no longer matches its port, so
-                // the start and the status polling both use the entered port. The box must hold an
-                // integer here.
-                if (this.masterListenerClient.Port != int.Parse(this.tbRedundancyTargetPort.Text))
+                // The listener client is opened when missing, or reopened when the port box no longer
+                // matches its port, so the start and the status polling both use the entered port.
+                // The box must hold an integer here.
+                if (this.masterListenerClient == null || this.masterListenerClient.Port != int.Parse(this.tbRedundancyTargetPort.Text))
                 {
                     OpenRedundancyClient();
                 }

@@ -49,6 +49,7 @@ namespace Suite.Dialogs
             }
             catch
             {
+                isAutoRefreshEnabled = false;
             }
         }
         #endregion //Redundancy Status Refresh

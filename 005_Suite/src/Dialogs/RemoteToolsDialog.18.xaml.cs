@@ -113,6 +113,10 @@ namespace Suite.Dialogs
             {
                 e.Cancel = true;
             }
+            else
+            {
+                Dispose();
+            }
         }
 
         private bool CanCloseWebHtml()
@@ -301,6 +305,7 @@ namespace Suite.Dialogs
             if (client != null)
             {
                 client.Dispose();
+                client = null;
             }
             if (masterClient != null)
             {
@@ -760,9 +765,10 @@ namespace Suite.Dialogs
                                     sendSmartViewProject(uploadPath, projectPath, localProject.Name, true);
                                     UpdateWebTargetFolder();
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
-
+                                    RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Runtime, ex);
+                                    MessageBox.Show(StringTable.RemoteTools_UploadProject_UnexpectedError, StringTable.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                                 }
                                 finally
                                 {
@@ -2155,8 +2161,8 @@ namespace Suite.Dialogs
                         return;
 
                     // The redundancy client is rebuilt only when the port typed in differs from
-                    // the one it was opened with. int.Parse throws on a non-numeric field.
-                    if (masterClient.Port != int.Parse(tbRedundancyTargetPort.Text))
+                    // the one it was opened with. A non-numeric field keeps the current client.
+                    if (int.TryParse(tbRedundancyTargetPort.Text, out var redundancyPort) && masterClient.Port != redundancyPort)
                     {
                         OpenRedundancyClient();
                     }
@@ -2211,6 +2217,7 @@ namespace Suite.Dialogs
             }
             catch
             {
+                redundacyRunning = false;
             }
         }
 

@@ -129,10 +129,10 @@ namespace Suite.Dialogs
 
                 SetConnectionLostVisible(false);
 
-                // A client is only built when none exists, so a later connect keeps the first host
-                // and port.
-                if (remoteToolsClient == null)
-                    remoteToolsClient = new Suite.RemoteTools.RemoteToolsClient(host, port);
+                // A new client is built on each connect, so the current host and port are used.
+                if (remoteToolsClient != null)
+                    remoteToolsClient.Dispose();
+                remoteToolsClient = new Suite.RemoteTools.RemoteToolsClient(host, port);
 
                 if (masterListenerClient == null)
                     OpenRedundancyClient();
@@ -213,6 +213,7 @@ namespace Suite.Dialogs
             if (remoteToolsClient != null)
             {
                 remoteToolsClient.Dispose();
+                remoteToolsClient = null;
             }
             if (masterListenerClient != null)
             {

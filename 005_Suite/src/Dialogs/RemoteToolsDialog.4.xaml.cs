@@ -220,6 +220,8 @@ namespace Suite.Dialogs
                 }
                 catch (Exception ex)
                 {
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Suite, ex);
+                    CustomMessageBox.Show(this, StringTable.RemoteTools_UploadProject_UnexpectedError, StringTable.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 finally
                 {

@@ -130,7 +130,7 @@ namespace Suite.Dialogs
                 }
 
                 ProgressBarPopup.Update(1,
-                                        StringTable.RemoteTools_ProjectUpload_Success);
+                                        ret ? StringTable.RemoteTools_ProjectUpload_Success : StringTable.RedudancyServer_Lost_Communication);
 
                 // A failed send is only logged; no message box is shown.
                 if (!ret)

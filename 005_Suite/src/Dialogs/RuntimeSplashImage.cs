@@ -165,7 +165,7 @@ namespace Suite.Dialogs
                 // Backslashes are normalized so that picking a file that already sits in the
                 // images folder is not deleted before it is copied. When source and destination
                 // match, nothing is deleted or copied.
-                if (File.Exists(destination) && destination != dialog.FileName.Replace("/", "\\"))
+                if (File.Exists(destination) && !string.Equals(destination, dialog.FileName.Replace("/", "\\"), StringComparison.OrdinalIgnoreCase))
                 {
                     File.Delete(destination);
                 }
@@ -175,7 +175,10 @@ namespace Suite.Dialogs
                     File.Copy(dialog.FileName, destination);
                 }
             }
-            catch { }
+            catch
+            {
+                return;
+            }
 
             // Only the bare file name is kept. Readers resolve it against Paths.ImagesPath.
             CompleteFileName = Path.GetFileName(dialog.FileName);
@@ -193,12 +196,10 @@ namespace Suite.Dialogs
 
         private void Btn_Click_1(object sender, RoutedEventArgs e)
         {
-            // A null setting makes the constructor fall back to the default file name next time.
-            ProjectSettingsHandler.RuntimeSplashImage = null;
-
+            // The default file name is stored when OK is clicked.
             try
             {
-                SelectedImage = CompleteFileName;
+                SelectedImage = "QuamelinLogoSplash.png";
             }
             catch { }
 

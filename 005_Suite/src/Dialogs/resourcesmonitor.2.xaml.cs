@@ -26,7 +26,7 @@ namespace Suite.Dialogs
 		{
 			// A new delegate over the same method and target compares equal, so this detaches the
 			// handler that was registered earlier.
-			if (this.Parent != null && this.Parent is Main form)
+			if ((this.Owner ?? Application.Current?.MainWindow) is Main form)
 				form.UnregisterSystemResourcesChanged(new Main.SystemResourcesChangedDelegate(UpdateSystemResources));
 		}
 

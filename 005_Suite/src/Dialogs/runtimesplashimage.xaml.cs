@@ -61,9 +61,9 @@ namespace Suite.Dialogs
 				try
 				{
 					// An image of the same name in the images folder is replaced, unless the
-					// picked file is that very file. The comparison is exact text after turning
-					// forward slashes into backslashes.
-					if (File.Exists(Paths.ImagesPath + Path.GetFileName(fileDialog.FileName)) && Paths.ImagesPath + Path.GetFileName(fileDialog.FileName) != (fileDialog.FileName).Replace("/", @"\"))
+					// picked file is that very file. The comparison uses normalised full paths
+					// and ignores letter case.
+					if (File.Exists(Paths.ImagesPath + Path.GetFileName(fileDialog.FileName)) && !string.Equals(Path.GetFullPath(Paths.ImagesPath + Path.GetFileName(fileDialog.FileName)), Path.GetFullPath(fileDialog.FileName), StringComparison.OrdinalIgnoreCase))
 						File.Delete(Paths.ImagesPath + Path.GetFileName(fileDialog.FileName));
 
 					if (!File.Exists(Paths.ImagesPath + Path.GetFileName(fileDialog.FileName)))

@@ -759,13 +759,13 @@ namespace Suite
                     {
                         string dataType = Path.GetFileNameWithoutExtension(e.FullPath);
 
-                        // Entries in the driver structure config that contain the deleted data
-                        // type's name are removed. This is a substring match, so deleting "Motor"
-                        // also drops entries for "MotorX". The setting is written back only when
-                        // something was actually removed.
+                        // Entries in the driver structure config whose data type is the deleted
+                        // data type are removed. Deleting "Motor" does not drop entries for
+                        // "MotorX". The setting is written back only when something was actually
+                        // removed.
                         List<string> structConfig = ProjectSettingsHandler.DriverStructureConfig;
                         List<string> newConfig = structConfig
-                            .Where(str => !str.Contains(dataType))
+                            .Where(str => Kernel.Helpers.Drivers.DriverStructure.Deserialize(str).DataType != dataType)
                             .ToList();
 
                         if (newConfig.Count != structConfig.Count)

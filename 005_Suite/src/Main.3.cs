@@ -384,6 +384,7 @@ namespace Suite
             // sends "ChangeFontSize 16.2". UpdateFontSizeBox divides by the same factor, so both
             // places must change together.
             FontSize = Convert.ToString((double)((ContentControl)item).Content * 1.35);
+            if (this.currentView == null) return;
             this.currentView.MenuCommand("ChangeFontSize " + FontSize);
         }
 
@@ -420,15 +421,14 @@ namespace Suite
             if (this.currentView != null && this.currentView is ReportEditor.DockableWindows.ReportDock)
             {
                 // "12" is shown when the selection has no single size. GetPropertyValue then
-                // returns UnsetValue rather than null, so the cast below only works on a uniform
-                // selection.
+                // returns UnsetValue rather than null, so the cast below is skipped for it.
                 string fontSize = "12";
                 var fSize = (((Grid)(this.currentView as ReportEditor.DockableWindows.ReportDock).Content).Children[0] as ReportEditor.ReportView)
                     .RTBReport.Selection.GetPropertyValue(TextElement.FontSizeProperty);
 
                 // This reverses the 1.35 factor applied in OnFontSizeChanged. A selection size of
                 // 16.2 shows as 12. Convert.ToInt32 rounds, so 21.6 / 1.35 = 16 is shown as "16".
-                if (fSize != null)
+                if (fSize != null && fSize != DependencyProperty.UnsetValue)
                     fontSize = Convert.ToInt32((double)fSize / 1.35).ToString();
 
                 if (string.IsNullOrWhiteSpace((sender as RibbonComboBox).Text) || (fSize != null && !fontSize.Equals((sender as RibbonComboBox).Text)))
@@ -534,9 +534,9 @@ namespace Suite
 
         public virtual void UnregisterSystemResourcesChanged(SystemResourcesChangedDelegate handler)
         {
-            if (PropertyChangedHandler != null)
+            if (this.SystemResourcesChanged != null)
             {
-                foreach (Delegate d in PropertyChangedHandler.GetInvocationList())
+                foreach (Delegate d in this.SystemResourcesChanged.GetInvocationList())
                 {
                     if (d.Method == handler.Method)
                         this.SystemResourcesChanged -= ((SystemResourcesChangedDelegate)d);

@@ -249,10 +249,14 @@ namespace Suite
                                                              System.Windows.MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                 {
                                     // Saving goes through the save button handler, so it acts on
-                                    // the current view. The library menu is then refreshed from
-                                    // the current view, which must be a GraphicsDock here.
+                                    // the current view; the modified page is made current for the
+                                    // save and the previous view is restored afterwards. The library
+                                    // menu is then refreshed from the saved page.
+                                    IView previousView = currentView;
+                                    currentView = dock as IView;
                                     SVButton_Click(null, null);
-                                    RefreshLibraryMenu(((GraphicsDock)currentView).Document.FullNameDocument);
+                                    currentView = previousView;
+                                    RefreshLibraryMenu(document.FullNameDocument);
                                     return true;
                                 }
                                 return false;
@@ -321,7 +325,7 @@ namespace Suite
 
                     var startupScreen = ((ComboBox)cmbStartupScreen).Items
                         .Cast<RibbonComboBoxItem>()
-                        .Where(item => ((string)item.Content).Trim().ToLower().Equals(tmp))
+                        .Where(item => ((string)item.Content).Trim().Equals(tmp, StringComparison.OrdinalIgnoreCase))
                         .ToList();
 
                     if (startupScreen.Count > 0)

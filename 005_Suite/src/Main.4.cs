@@ -147,14 +147,13 @@ namespace Suite
                     try
                     {
                         // FirstOrDefault on a dictionary returns a default pair with a null Value
-                        // when no editor matches, so the LoadAllDocuments calls below throw and
-                        // jump to the outer catch before the Key checks are reached.
+                        // when no editor matches, so the document list is null for that editor.
                         KeyValuePair<String, IEditor> functionLibrar = Owner.Editors.FirstOrDefault(pair => { return pair.Value is FunctionLibraryEditor; });
-                        IList<IDocument> functionLibraryvalidatedDocs = functionLibrar.Value.LoadAllDocuments();
+                        IList<IDocument> functionLibraryvalidatedDocs = functionLibrar.Value?.LoadAllDocuments();
                         KeyValuePair<String, IEditor> alarm = Owner.Editors.FirstOrDefault(pair => { return pair.Value is AlarmsEditor.AEditor; });
-                        IList<IDocument> alarmValidatedDocs = alarm.Value.LoadAllDocuments();
+                        IList<IDocument> alarmValidatedDocs = alarm.Value?.LoadAllDocuments();
                         KeyValuePair<String, IEditor> phiFuncton = Owner.Editors.FirstOrDefault(pair => { return pair.Value is ZentaDex.PHIFunctionLibraryEditor; });
-                        IList<IDocument> phiFunctionValidatedDocs = phiFuncton.Value.LoadAllDocuments();
+                        IList<IDocument> phiFunctionValidatedDocs = phiFuncton.Value?.LoadAllDocuments();
 
                         // A null Key marks the default pair, meaning no editor of that type was
                         // registered.
@@ -164,9 +163,8 @@ namespace Suite
                         if (alarm.Key != null)
                             Main.ValidateAppDialog.DocumentsToVerify.AddRange(alarmValidatedDocs);
 
-                        // The PHI function documents are added under the alarm editor's Key check,
-                        // not the PHI editor's.
-                        if (alarm.Key != null)
+                        // The PHI function documents are added under the PHI editor's Key check.
+                        if (phiFuncton.Key != null)
                             Main.ValidateAppDialog.DocumentsToVerify.AddRange(phiFunctionValidatedDocs);
 
                         // Function library, alarm and PHI documents were collected above; script,

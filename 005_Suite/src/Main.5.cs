@@ -209,7 +209,7 @@ namespace Suite
                     });
                     break;
                 case SearchTypes.FindInCurrentFile:
-                    DockableContent selectedFile = this.belowViews.GetSelectedDocumentOrWindow();
+                    DockableContent selectedFile = Dispatcher.Invoke(() => this.belowViews.GetSelectedDocumentOrWindow());
                     // When nothing is selected or the selection is not a view, a count of zero is
                     // still reported.
                     if (selectedFile != null && selectedFile is IView)
@@ -301,8 +301,8 @@ namespace Suite
                 {
                     try
                     {
-                        // The overwrite flag replaces files that already exist under dir.
-                        ZipFile.ExtractToDirectory(path, dir, true);
+                        // The overwrite flag replaces files that already exist under projectDir.
+                        ZipFile.ExtractToDirectory(path, projectDir, true);
                     }
                     catch { }
                 }

@@ -469,6 +469,7 @@ namespace Suite
 
             // Encrypt the project file, keeping a backup to restore if something goes wrong.
             string fileBakPath = $"{Paths.Project}.bak";
+            bool backupTaken = false;
 
             // The project file is encrypted on every close. A copy is taken first so that, if
             // reading, encrypting or writing fails partway, the catch block can delete the
@@ -483,6 +484,7 @@ namespace Suite
                     if (System.IO.File.Exists(fileBakPath))
                         System.IO.File.Delete(fileBakPath);
                     System.IO.File.Copy(Paths.Project, fileBakPath);
+                    backupTaken = true;
                     string config = System.IO.File.ReadAllText(Paths.Project, Encoding.UTF8);
                     // Double quotes become single quotes before encryption, so the encrypted text
                     // never contains a double quote. Any code that decrypts this file gets the
@@ -498,12 +500,15 @@ namespace Suite
             catch
             {
                 //If something goes wrong, just delete the project file and recover the temporal bak.
-                if (System.IO.File.Exists(Paths.Project))
-                    System.IO.File.Delete(Paths.Project);
-                // Restore path. It copies the backup taken above over the deleted project file. If
-                // the failure happened before that copy existed, this Copy throws out of
-                // CloseProject.
-                System.IO.File.Copy(fileBakPath, Paths.Project);
+                if (backupTaken)
+                {
+                    if (System.IO.File.Exists(Paths.Project))
+                        System.IO.File.Delete(Paths.Project);
+                    // Restore path. It copies the backup taken above over the deleted project
+                    // file. If the failure happened before that copy existed, the project file is
+                    // left untouched.
+                    System.IO.File.Copy(fileBakPath, Paths.Project);
+                }
             }
 
             // Hide the build tab

@@ -252,7 +252,7 @@ namespace Suite
                         // so the stored setting always reflects each replaced entry.
                         List<string> driversData = ProjectSettingsHandler.DriverStructureConfig;
                         //verify each driver data structure
-                        foreach (string driver in driversData)
+                        foreach (string driver in driversData.ToList())
                         {
                             DriverStructure ds = DriverStructure.Deserialize(driver);
 

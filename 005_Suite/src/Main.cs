@@ -125,9 +125,9 @@ namespace Suite
                 foreach (KeyValuePair<string, string> kvp in ((currentView as GraphicsDock).Document as GDocument).ScreenTags.Dic)
                 {
                     // A leading '#' is dropped from the key, so "#Speed" becomes "Speed". If both
-                    // "#Speed" and "Speed" exist, Add throws because the key would be a duplicate.
+                    // "#Speed" and "Speed" exist, the later entry replaces the earlier one.
                     string key = kvp.Key.StartsWith("#") ? kvp.Key.Substring(1) : kvp.Key;
-                    screenTags.Add(key, kvp.Value);
+                    screenTags[key] = kvp.Value;
                 }
                 ConfigHelper.AutoCompleteScreenTags = screenTags;
             }

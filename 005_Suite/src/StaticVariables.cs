@@ -122,11 +122,11 @@ namespace Suite
                     }
                 }
 
-                // The marker is true only when no change is pending and the value differs, so
-                // setting the value back clears it. Example: stored true and Changed false;
+                // The marker flips only when the value differs, so setting the same value keeps
+                // it and setting the value back clears it. Example: stored true and Changed false;
                 // setting false writes changed=true; setting true again sees Changed true and
                 // writes changed=false.
-                bool success = TryToChangeConfig(!Changed && value != LastKnownValue);
+                bool success = TryToChangeConfig(Changed != (value != LastKnownValue));
                 if (success == true)
                 {
                     // Only the in-memory value changes here; the file keeps the old value until

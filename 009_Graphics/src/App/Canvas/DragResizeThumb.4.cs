@@ -114,7 +114,7 @@ namespace App.Canvas
             var obviousLine_ = (TargetObject as GLine).GetPreviewObject();
             var offsetX = (int)Math.Abs(mousePostion.X - obviousLine_.X1);
             var offsetY = (int)Math.Abs(mousePostion.Y - obviousLine_.Y1);
-            var angle = Math.Abs((mousePostion.Y - obviousLine_.Y1) / (mousePostion.X - obviousLine_.X1) * (180 / Math.PI));
+            var angle = Math.Abs(Math.Atan((mousePostion.Y - obviousLine_.Y1) / (mousePostion.X - obviousLine_.X1)) * (180 / Math.PI));
 
             // Values from 30 to 60 choose the diagonal snap; all other values snap horizontal or
             // vertical.

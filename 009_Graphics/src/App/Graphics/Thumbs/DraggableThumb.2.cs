@@ -87,10 +87,10 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
             graphicObject.Location.Left.InUndoRedo = false;
             graphicObject.Size.Width.InUndoRedo = false;
             graphicObject.Size.Height.InUndoRedo = false;
-            graphicObject.Location.DisplayTopTag.InUndoRedo = true;
-            graphicObject.Location.DisplayLeftTag.InUndoRedo = true;
-            graphicObject.Size.DisplayWidthTag.InUndoRedo = true;
-            graphicObject.Size.DisplayHeightTag.InUndoRedo = true;
+            graphicObject.Location.DisplayTopTag.InUndoRedo = false;
+            graphicObject.Location.DisplayLeftTag.InUndoRedo = false;
+            graphicObject.Size.DisplayWidthTag.InUndoRedo = false;
+            graphicObject.Size.DisplayHeightTag.InUndoRedo = false;
         }
     }
 

@@ -119,10 +119,10 @@ namespace App.Graphics.Thumbs;
             int dx = (int)Math.Abs(_point.X - line.X1);
             int dy = (int)Math.Abs(_point.Y - line.Y1);
 
-            // Slope ratio times 180/π gives the angle in degrees, folded into 0–90 by Math.Abs. A
-            // vertical move divides by zero and yields infinity, which falls to the axis snap
-            // below.
-            double angle = Math.Abs((_point.Y - line.Y1) / (_point.X - line.X1) * 57.29577951308232);
+            // Arctangent of the slope ratio times 180/π gives the angle in degrees, folded into
+            // 0–90 by Math.Abs. A vertical move divides by zero and yields 90 degrees, which falls
+            // to the axis snap below.
+            double angle = Math.Abs(Math.Atan((_point.Y - line.Y1) / (_point.X - line.X1)) * 57.29577951308232);
 
             // Angles from 30 to 60 degrees snap to a 45-degree diagonal. Anything flatter or
             // steeper snaps to horizontal or vertical.

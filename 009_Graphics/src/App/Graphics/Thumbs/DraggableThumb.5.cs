@@ -220,7 +220,7 @@ namespace App.Graphics.Thumbs
                 CachedState = null;
             }
 
-            if (GraphicObject is GLine)
+            if (GraphicObject is GLine && currentView != null)
             {
                 currentView.Sizing = false;
                 currentView.Moving = false;

@@ -205,7 +205,7 @@ namespace App.Mementos.ZOrder
 			var oldDocumentIndex = document.Items.IndexOf(graph);
 			// The inverse swaps target and current and records the present document position, so
 			// applying it moves the object back.
-			IMemento<List<object>> memento = new ZOrderMemento(currentIndex, targetIndex, oldDocumentIndex);
+			IMemento<List<object>> memento = new ZOrderMemento(currentIndex, targetIndex, oldDocumentIndex, (string)parentGrouping);
 			// The list removal comes first, so targetIndex counts positions after the object has
 			// left the list.
 			objects.RemoveAt(currentIndex);
@@ -469,6 +469,7 @@ namespace App.Mementos.CornerRadius
 			// The present radius is saved before the old one is assigned.
 			var memento = new CornerRadiusMemento(objIndex, gCornerRadius.CornerRadius, (string)parentGrouping);
 			gCornerRadius.CornerRadius = cornerRadius;
+			gCornerRadius.InUndoRedo = false;
 			return memento;
 		}
 	}

@@ -68,6 +68,7 @@ namespace App.Mementos.CornerRadius
             // this restore.
             CornerRadiusMemento pMemento = new CornerRadiusMemento(m_nObjectIndex, pProp.CornerRadius, m_sChildName);
             pProp.CornerRadius = m_fRadius;
+            pProp.InUndoRedo = false;
 
             return pMemento;
         }

@@ -93,8 +93,8 @@ namespace App.Undo.EditPermissions
                     i++;
                 }
 
-                for (; i < g.CanEditDoAction.Permissions.Count; i++)
-                    g.CanEditDoAction.Permissions.Remove( 9 );
+                foreach (long stale in g.CanEditDoAction.Permissions.Keys.Where( k => !grps.Contains( k ) ).ToList())
+                    g.CanEditDoAction.Permissions.Remove( stale );
             }
 
             // Updates the items source so the restored permissions appear in the editor.

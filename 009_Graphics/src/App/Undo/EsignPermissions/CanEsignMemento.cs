@@ -93,8 +93,8 @@ namespace App.Undo.EsignPermissions
                     i++;
                 }
 
-                for (; i < g.CanEsign.Permissions.Count; i++)
-                    g.CanEsign.Permissions.Remove( 9 );
+                foreach (long k in g.CanEsign.Permissions.Keys.Where( x => !grps.Contains( x ) ).ToList())
+                    g.CanEsign.Permissions.Remove( k );
             }
 
             // Refreshes the bound list so the editor shows the restored permissions.

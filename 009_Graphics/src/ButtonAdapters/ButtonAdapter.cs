@@ -99,8 +99,9 @@ namespace ButtonAdapters
 			get 
             {
 				string value = "";
-				// Unlike the other accessors this getter does not go through the dispatcher, so it
-				// reads the control on the calling thread.
+				// Like the other accessors this getter reads the control on the UI thread.
+				return this._aGObject.Component.Dispatcher.Invoke(() =>
+				{
 				try
 				{
 					if (this._aGObject.Component is UniformGrid)
@@ -126,6 +127,7 @@ namespace ButtonAdapters
 				catch (Exception ex) 
 				{ }
 				return "";
+				});
 			}
 			set 
             {
@@ -161,6 +163,8 @@ namespace ButtonAdapters
 			get 
             {
 				bool? result = false;
+				this._aGObject.Component.Dispatcher.Invoke(() =>
+				{
 				if (this._aGObject.Component is UniformGrid)
                 {
 					if ( ((UniformGrid)this._aGObject.Component).Children.Count > 0 )
@@ -171,6 +175,7 @@ namespace ButtonAdapters
                         }
                     }
 				}
+				});
 
                 // A three-state ToggleButton can report null for the indeterminate state, which is
                 // returned as false.

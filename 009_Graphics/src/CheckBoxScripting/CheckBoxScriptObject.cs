@@ -15,9 +15,8 @@ using ConfigSuite.ProjectSettings;
 namespace CheckBoxScripting
 {
     /// <summary>
-    /// Exposes a GCheckBox to scripts. Every member except IsCheckedInt's getter and FontColor's
-    /// getter marshals its work onto the component's UI thread through small helper objects that
-    /// carry the owner and the value.
+    /// Exposes a GCheckBox to scripts. Every member marshals its work onto the component's UI
+    /// thread, mostly through small helper objects that carry the owner and the value.
     /// </summary>
     class CheckBoxScriptObject : RotatableScriptObject, ICheckBox
     {
@@ -80,12 +79,16 @@ namespace CheckBoxScripting
         /// </summary>
         public int IsCheckedInt
         {
-             // Unlike the other accessors, this getter reads the control directly rather than
-             // through the dispatcher.
+             // Unlike the other accessors, this getter re-enters itself on the UI thread rather
+             // than using a helper object.
              get
             {
                 try
                 {
+                    if (!((GCheckBox)this.checkBoxObject).Component.Dispatcher.CheckAccess())
+                    {
+                        return (int)((GCheckBox)this.checkBoxObject).Component.Dispatcher.Invoke(new Func<int>(() => this.IsCheckedInt));
+                    }
                     if (!(((GCheckBox)this.checkBoxObject).Component is Grid))
                     {
                         return -1;
@@ -132,6 +135,10 @@ namespace CheckBoxScripting
             {
                 try
                 {
+                    if (!((GCheckBox)this.checkBoxObject).Component.Dispatcher.CheckAccess())
+                    {
+                        return (string)((GCheckBox)this.checkBoxObject).Component.Dispatcher.Invoke(new Func<string>(() => this.FontColor));
+                    }
                     string colorText;
 
                     // BrushConverter writes a solid colour as "#AARRGGBB"; dropping the first

@@ -94,9 +94,9 @@ namespace CheckBoxScripts
 
 		public int IsCheckedInt
 		{
-			// Unlike the other accessors this getter does not go through the Dispatcher, so it
-			// reads the control on the calling thread.
+			// Like the other accessors this getter reads the control through the Dispatcher.
 			get {
+				return ((AbstractGObject)gb).Component.Dispatcher.Invoke<int>(() => {
 				try
 				{
 					if ((((AbstractGObject)gb).Component as System.Windows.Controls.Grid)?.Children.Count>0)
@@ -116,6 +116,7 @@ namespace CheckBoxScripts
 				}
 				catch (System.Exception){}
 				return 0;
+				});
 			}
 			set {
 				((AbstractGObject)gb).Component.Dispatcher.Invoke(delegate()
@@ -143,6 +144,7 @@ namespace CheckBoxScripts
 		
 		public string FontColor {
 			get {
+				return ((AbstractGObject)gb).Component.Dispatcher.Invoke<string>(() => {
 				try
 				{
 					var st = new BrushConverter().ConvertToString((gb as GCheckBox).Format.Control.Foreground);
@@ -154,6 +156,7 @@ namespace CheckBoxScripts
 					return st;
 				}catch (System.Exception){}
 				return "";
+				});
 			}
 			set {
 				((AbstractGObject)gb).Component.Dispatcher.Invoke(delegate()

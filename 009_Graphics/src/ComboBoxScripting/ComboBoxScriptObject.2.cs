@@ -40,12 +40,14 @@ namespace ComboBoxScripting
         /// </summary>
         public List<string> Items
         {
-            // Reads the WPF collection without the dispatcher, so a call from another thread
-            // throws; the empty catch turns that, or a missing ComboBox, into an empty list.
+            // Reads the WPF collection through the dispatcher; the empty catch turns a missing
+            // ComboBox into an empty list.
             get
             {
                 List<string> result = new List<string>();
 
+                gComboBox.Component.Dispatcher.Invoke(() =>
+                {
                 try
                 {
                     if ((gComboBox.Component as Grid).Children.Count > 0 && (gComboBox.Component as Grid).Children[0] is ComboBox)
@@ -58,6 +60,7 @@ namespace ComboBoxScripting
                     }
                 }
                 catch { }
+                });
 
                 return result;
             }
@@ -137,10 +140,12 @@ namespace ComboBoxScripting
         {
             get
             {
+                return gComboBox.Component.Dispatcher.Invoke(() =>
+                {
                 try
                 {
                     // Returns "" when there is no ComboBox or no selection. Like the Items getter,
-                    // this read does not go through the dispatcher.
+                    // this read goes through the dispatcher.
                     if (!((gComboBox.Component as Grid) is Grid && (gComboBox.Component as Grid).Children.Count > 0 && (gComboBox.Component as Grid).Children[0] is ComboBox))
                         return "";
 
@@ -156,6 +161,7 @@ namespace ComboBoxScripting
                 }
 
                 return "";
+                });
             }
             set
             {
@@ -165,10 +171,15 @@ namespace ComboBoxScripting
                     // through Invoke to the script.
                     gComboBox.SelectedIndex.OnOpenValue = value.ToString();
 
-                    // On a subscribed box, the stored value is followed by a call to
-                    // RemoveSelectedItem.
-                    if (gComboBox.IsSubscribed)
-                        gComboBox.RemoveSelectedItem();
+                    // On a subscribed box, the entry with the given text is also selected on the
+                    // control.
+                    if (gComboBox.IsSubscribed && gComboBox.Component is Grid && (gComboBox.Component as Grid).Children.Count > 0 && (gComboBox.Component as Grid).Children[0] is ComboBox)
+                    {
+                        ComboBox control = (ComboBox)(gComboBox.Component as Grid).Children[0];
+                        ComboBoxItem match = control.Items.OfType<ComboBoxItem>().FirstOrDefault(ci => (ci.Content ?? "").ToString() == value.ToString());
+                        if (match != null)
+                            control.SelectedItem = match;
+                    }
                 });
             }
         }

@@ -181,6 +181,8 @@ namespace Designer.Resizing
 			// not fight a shrinking extent. It is turned back on in DragCompleted.
 			DynamicCanvas.CanShrink = false;
 
+			tUndoRedoThumbsArray.Clear();
+
 			GGrouping topGroup = (content as AbstractGObject).ParentGroup;
 
 			if (topGroup != null)

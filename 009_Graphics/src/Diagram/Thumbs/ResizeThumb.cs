@@ -189,6 +189,7 @@ namespace Diagram.Thumbs
             // OnDragCompleted.
             DynamicCanvas.CanShrink = false;
 
+            groupThumbs.Clear();
             GGrouping topGroup = graphicObject.ParentGroup;
             if (topGroup != null)
             {

@@ -230,7 +230,7 @@ namespace Graphics.Controls
                             OffsetOriginToPixelLeft = left;
                             OffsetOriginToPixelRight = size.Width - ChildCanvas.Width + left;
                         }
-                        else if (left > OffsetOriginToPixelRight && left > ChildCanvas.Width - size.Width)
+                        else if (left + size.Width - ChildCanvas.Width > OffsetOriginToPixelRight && left > ChildCanvas.Width - size.Width)
                         {
                             if (left > ChildCanvas.Width)
                             {
@@ -264,7 +264,7 @@ namespace Graphics.Controls
                             OffsetOriginToPixelTop = top;
                             OffsetOriginToPixelBottom = size.Height - ChildCanvas.Height + top;
                         }
-                        else if (top > OffsetOriginToPixelBottom && top > ChildCanvas.Height - size.Height)
+                        else if (top + size.Height - ChildCanvas.Height > OffsetOriginToPixelBottom && top > ChildCanvas.Height - size.Height)
                         {
                             if (top > ChildCanvas.Height)
                             {

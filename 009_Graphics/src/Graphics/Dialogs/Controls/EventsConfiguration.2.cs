@@ -216,7 +216,18 @@ namespace Graphics.Dialogs.Controls
 #if false // repeat of EventsConfiguration.cs
         public object Clone()
         {
-            var event_ = new EventsConfiguration(Type, EventInfo, IsBrowseable, AssemblyPath);
+            var event_ = Type != null && EventInfo != null
+                ? new EventsConfiguration(Type, EventInfo, IsBrowseable, AssemblyPath)
+                : new EventsConfiguration
+                {
+                    TypeName = TypeName,
+                    AssemblyName = AssemblyName,
+                    IsBrowseable = IsBrowseable,
+                    AssemblyPath = AssemblyPath,
+                    EventName = EventName,
+                    Type = Type,
+                    EventInfo = EventInfo
+                };
             var events = EventsScript != null ? EventsScript.Clone() as GLogic : null;
             event_.EventsScript = events;
             return event_;

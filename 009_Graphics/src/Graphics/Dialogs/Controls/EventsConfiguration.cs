@@ -204,6 +204,8 @@ namespace Graphics.Dialogs.Controls
         public object Clone()
         {
             // Tipo and EventInfo are shared with the copy; only the script is cloned.
+            if (Tipo == null || EventInfo == null)
+                return new EventsConfiguration() { _type = Tipo, _eventsInfo = EventInfo, _typeName = _typeName, _assemblyName = _assemblyName, _eventName = _eventName, _isBrowseable = _isBrowseable, _assemblyPath = AssemblyPath, EventsScript = (this.EventsScript != null ? (this.EventsScript.Clone() as GLogic) : null) };
             return new EventsConfiguration(Tipo, EventInfo, IsBrowseable, AssemblyPath) { EventsScript = (this.EventsScript != null ? (this.EventsScript.Clone() as GLogic) : null) };
         }
         #endregion

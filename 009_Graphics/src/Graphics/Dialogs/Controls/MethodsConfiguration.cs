@@ -127,7 +127,7 @@ namespace Graphics.Dialogs.Controls
 			get
 			{
 				string qname = string.Format("{0} {1}(", MethodReturn, MethodName);
-				ParameterInfo[] parameters = _methodInfo.GetParameters();
+				ParameterInfo[] parameters = _methodInfo?.GetParameters();
 				if (parameters != null)
 				{
 					for (int i = 0; i < parameters.Length; ++i)
@@ -246,6 +246,8 @@ namespace Graphics.Dialogs.Controls
 				{
 					Type ptype;
 					ptype = Assembly.Load(item.Key).GetType(item.Value);
+					if (ptype == null)
+						return;
 					types.Add(ptype);
 				}
 				MethodInfo = type.GetMethod(MethodName, types.ToArray());
@@ -259,6 +261,8 @@ namespace Graphics.Dialogs.Controls
 		#region ICloneable
 		public object Clone()
 		{
+			if (_type == null || MethodInfo == null)
+				return new MethodsConfiguration() { TriggerTag = TriggerTag, ReturnTag = ReturnTag, _type = _type, _assemblyName = _assemblyName, _assemblyPath = AssemblyPath, _isBrowseable = _isBrowseable, _typeName = _typeName, _methodName = _methodName, _paramTypes = new List<KeyValuePair<string, string>>(_paramTypes) };
 			return new MethodsConfiguration(_type, MethodInfo, IsBrowseable, AssemblyPath) { TriggerTag = TriggerTag, ReturnTag = ReturnTag,};
 		}
 		#endregion

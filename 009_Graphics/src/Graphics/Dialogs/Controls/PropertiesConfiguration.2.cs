@@ -288,6 +288,21 @@ namespace Graphics.Dialogs.Controls
 #if false // repeat of PropertiesConfiguration.cs
         public object Clone()
         {
+            if (PTipo == null || PropertyInfo == null)
+            {
+                return new PropertiesConfiguration()
+                {
+                    PTipo = this.PTipo,
+                    PropertyInfo = this.PropertyInfo,
+                    TypeName = this.TypeName,
+                    AssemblyName = this.AssemblyName,
+                    PropertyName = this.PropertyName,
+                    IsBrowseable = this.IsBrowseable,
+                    AssemblyPath = this.AssemblyPath,
+                    PropertyTag = this.PropertyTag,
+                    PropertyType = this.PropertyType
+                };
+            }
             return new PropertiesConfiguration(PTipo, PropertyInfo, IsBrowseable, AssemblyPath)
             { 
                 PropertyTag = this.PropertyTag,

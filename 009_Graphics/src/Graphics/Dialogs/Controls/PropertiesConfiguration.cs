@@ -258,6 +258,8 @@ namespace Graphics.Dialogs.Controls
         }
         public object Clone()
         {
+            if (this.Type == null || this.PropertyInfo == null)
+                return new PropertiesConfiguration() { Tipo = this.Tipo, AssemblyName = this.AssemblyName, IsBrowseable = this.IsBrowseable, AssemblyPath = this.AssemblyPath, PropertyName = this.PropertyName, PropertyTag = this.PropertyTag, PropertyType = PropertyType };
             return new PropertiesConfiguration(this.Type, this.PropertyInfo, this.IsBrowseable, this.AssemblyPath) { PropertyTag = this.PropertyTag, PropertyType=PropertyType};
         }
 

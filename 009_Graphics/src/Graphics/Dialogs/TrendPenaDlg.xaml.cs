@@ -109,7 +109,6 @@ namespace Graphics.Dialogs
             {
                 CustomMessageBox.Show(string.Format(StringTable.Pena_InvalidType, type));
                 this.tagPicker.Focus();
-                this.DialogResult = false;
                 return;
             }
             else if ((this.tagPicker.Visibility != System.Windows.Visibility.Visible))
@@ -143,6 +142,7 @@ namespace Graphics.Dialogs
                     Edited.Max = Edited.InitialMax;
                     Edited.Min = Edited.InitialMin;
 
+                    DialogResult = true;
                     return;
                 }
 
@@ -155,6 +155,7 @@ namespace Graphics.Dialogs
                     Edited.Max = Edited.InitialMax;
                     Edited.Min = Edited.InitialMin;
 
+                    DialogResult = true;
                     return;
                 }
 

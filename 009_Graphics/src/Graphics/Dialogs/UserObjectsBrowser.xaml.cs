@@ -225,7 +225,9 @@ namespace Graphics.Dialogs
                             {
                                 // Existing images are overwritten; a copy that fails is skipped so
                                 // the remaining files are still copied.
-                                File.Copy(item2, item2.Replace(imagesFolder, imDst), true);
+                                string target = item2.Replace(imagesFolder, imDst);
+                                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                                File.Copy(item2, target, true);
                             }
                             catch
                             {

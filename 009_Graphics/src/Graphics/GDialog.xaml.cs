@@ -241,6 +241,7 @@ namespace Graphics
                             // Text starting with "#" is checked as a screen tag against the parent
                             // document's screen tag table. Any other text with "@" or "#" is
                             // checked as a script.
+                            m_sError = "";
                             if (text.StartsWith("#"))
                                 m_sError = GetScreenTagError(text);
                             else if (!TagsValidationRules.ValScript(text, true, showMessageBox, true))
@@ -252,8 +253,10 @@ namespace Graphics
                         }
 
                         if (!string.IsNullOrEmpty(m_sError))
+                        {
                             Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(m_sError, ParentDocument != null ? ParentDocument.Name : Name.Text));
-                        return false;
+                            return false;
+                        }
                     }
                 }
             }

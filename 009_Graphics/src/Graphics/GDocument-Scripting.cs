@@ -103,9 +103,9 @@ namespace Graphics
 
                 string tagName = "";
 
-                // 27 is the length of the search text, so reading starts at the first character of
-                // the quoted tag name.
-                for (int k = 27; index1 + k < expression.Length; ++k)
+                // 27 is the length of the search text and index1 already sits 3 characters past its
+                // start, so reading starts at the first character of the quoted tag name.
+                for (int k = 27 - 3; index1 + k < expression.Length; ++k)
                 {
                     char c = expression[index1 + k];
 

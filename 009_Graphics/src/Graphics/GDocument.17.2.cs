@@ -146,8 +146,8 @@ namespace Graphics
             names = string.Concat(names.Substring(0, names.Length - 1), ")");
 
             // Group 1 is the screen-tag alternation and group 2 is the quoted tag name, as in Name
-            // = "Tank.Level". The property is taken up to the first space, so a form without a
-            // space before '=' matches but yields the wrong prefix.
+            // = "Tank.Level". The property is taken from group 1, so spacing around '=' does not
+            // change it.
             Regex regexParse = new Regex(string.Concat(names, " *= *\"([_A-Za-z][_A-Za-z0-9\\[\\],.]*)\""));
             MatchCollection findRegex = regexParse.Matches(expr);
 
@@ -155,7 +155,7 @@ namespace Graphics
             {
                 foreach (Match z in findRegex)
                 {
-                    string property = z.Value.Substring(0, z.Value.IndexOf(" "));
+                    string property = z.Groups[1].Value;
                     string value = z.Groups[2].Value;
                     string tagName = "";
 
@@ -209,7 +209,7 @@ namespace Graphics
                 {
                     foreach (Match z in findRegex)
                     {
-                        string property = z.Value.Substring(0, z.Value.IndexOf(" "));
+                        string property = z.Groups[1].Value;
                         string value = z.Groups[2].Value;
 
                         expr = expr.Replace(z.Value, string.Concat("SetScreenTag(", escape, "\"", property, escape, "\", ", escape, value, escape, ", true, false)"));

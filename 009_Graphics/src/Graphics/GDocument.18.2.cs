@@ -72,7 +72,7 @@ namespace Graphics
             // prefix of it and would otherwise turn it into "DialogResult.Cancele".
             ReplaceResultText(ref code, "DialogResult.No", result);
             ReplaceResultText(ref code, "System.Windows.Forms.DialogResult.No", result);
-            result = "DialogResult.Cancel";
+            result = "MessageBoxResult.Cancel";
             ReplaceResultText(ref code, "MessageBoxResult.None", result);
             ReplaceResultText(ref code, "System.Windows.MessageBoxResult.None", result);
             // The None lines above must run first, for the same prefix reason as the DialogResult
@@ -141,8 +141,14 @@ namespace Graphics
                         cleaned.Append(line.Substring(0, commentIndex) + "\n");
                     else if (line.Contains("/*"))
                     {
-                        cleaned.Append(line.Substring(0, line.IndexOf("/*")) + "\n");
-                        blockComment = true;
+                        int closeIndex = line.IndexOf("*/", line.IndexOf("/*") + 2);
+                        if (closeIndex != -1)
+                            cleaned.Append(line.Substring(0, line.IndexOf("/*")) + " " + line.Substring(closeIndex + 2) + "\n");
+                        else
+                        {
+                            cleaned.Append(line.Substring(0, line.IndexOf("/*")) + "\n");
+                            blockComment = true;
+                        }
                     }
                     else
                         cleaned.Append(line + "\n");

@@ -94,8 +94,8 @@ namespace Graphics
 				{
 					var temp = userFunctionLine;
 
-					// The loop ends only once no "SmartView." remains in temp, so each pass has to
-					// either rewrite that call or cut temp down past the marker it found.
+					// The loop ends once no "SmartView." remains in temp or no call can follow, so each
+					// pass has to rewrite that call, cut temp down past the marker it found, or leave the loop.
 					while (temp.Contains("SmartView."))
 					{
 						var nextIndex = temp.IndexOf("SmartView.");
@@ -104,8 +104,7 @@ namespace Graphics
 						// Normal şekilde bir fonksiyon ise
 						if (!temp.Contains(")"))
 						{
-							temp = temp.Substring(nextIndex + "SmartView.".Length);
-							continue;
+							break;
 						}
 
 						var keptParameters = new Dictionary<int, string>();
@@ -154,6 +153,12 @@ namespace Graphics
 						nextIndex = temp.IndexOf("SmartView.");
 						var functionStart = temp.IndexOf("(", nextIndex);
 						var functionEnd = StringExtension.GetClosingCharIndex(temp, functionStart, '(', ')');
+						if (functionEnd == -1)
+						{
+							for (int k = keptParameters.Count - 1; k >= 0; k--)
+								temp = temp.Replace("param" + k, keptParameters[k]);
+							break;
+						}
 
 						var userFunctionPart = temp.Substring(nextIndex, functionEnd - nextIndex + 1);
 
@@ -228,7 +233,7 @@ namespace Graphics
 								}
 								else if (openingCount > closingCount)
 								{
-									userFunctionParamsGraphicResult += userFunctionParamsGraphic[k].Trim();
+									userFunctionParamsGraphicResult += (k != 0 ? ", " : "") + userFunctionParamsGraphic[k].Trim();
 									insideCall = true;
 								}
 								else
@@ -254,8 +259,14 @@ namespace Graphics
 
 							var key = "param" + k;
 
-							if (!temp.Contains(key) || assignmentIndex <= 0 || temp.IndexOf(key) >= assignmentIndex)
+							if (!temp.Contains(key))
 								continue;
+
+							if (assignmentIndex <= 0 || temp.IndexOf(key) >= assignmentIndex)
+							{
+								temp = temp.Replace(key, keptParameters[k]);
+								continue;
+							}
 
 							// Only the first such target receives "var"; later ones are skipped
 							// once the line begins with it.

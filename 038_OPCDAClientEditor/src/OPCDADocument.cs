@@ -655,8 +655,8 @@ namespace OPCDAClientEditor
 			{
 				//verify the channel data exist
 				var chnlPath = GetChannelName(true);
-				// Once a .chnl file exists, any .opcdacl already under its folder blocks the save,
-				// so this check permits only one client file per channel.
+				// Once a .chnl file exists, any other .opcdacl already under its folder blocks the
+				// save, so this check permits only one client file per channel.
 				if (File.Exists(chnlPath))
 				{
 					var directory = System.IO.Path.GetDirectoryName(chnlPath);
@@ -665,7 +665,7 @@ namespace OPCDAClientEditor
 						var projectFiles = Directory.GetFiles(directory, "*.opcdacl", SearchOption.AllDirectories);
 						if (projectFiles != null)
 						{
-							if (projectFiles.Length > 0)
+							if (projectFiles.Any(file => !string.Equals(System.IO.Path.GetFullPath(file), System.IO.Path.GetFullPath(Path), StringComparison.OrdinalIgnoreCase)))
 							{
 								CustomMessageBox.Show(string.Format(StringTable.Channel_CannotSave_MoreThanOne, "OPC DA Client"), StringTable.Information, MessageBoxButton.OK, MessageBoxImage.Error);
 								cannotSave = true;

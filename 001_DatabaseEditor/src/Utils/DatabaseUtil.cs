@@ -72,16 +72,17 @@ namespace DatabaseEditor.Utils
                     docName = Path.Combine(channelName, docName);
                     bool flag1 = false;
                     DBDocument channelDocument = DatabaseUtil.GetOrCreateChannelDocument(channelName, out flag1);
-                    // A channel that already existed may hold at most one database. When any *.db
-                    // file is found under its folder, creation is refused. This check also runs
-                    // when docName is that existing database, so updating it here fails.
+                    // A channel that already existed may hold at most one database. When any other
+                    // *.db file is found under its folder, creation is refused; docName's own file
+                    // does not count, so an existing database is updated.
                     if (!flag1)
                     {
                         string str1 = Path.Combine(Paths.DatabasePath, channelName);
                         if (Directory.Exists(str1))
                         {
                             string[] files = Directory.GetFiles(str1, "*.db", SearchOption.AllDirectories);
-                            if (files != null && files.Length != 0)
+                            string ownFile = Path.GetFullPath(string.Concat(Paths.DatabasePath, docName, ".", DatabaseUtil.theEditor.Extention));
+                            if (files != null && files.Any(file => !string.Equals(Path.GetFullPath(file), ownFile, StringComparison.OrdinalIgnoreCase)))
                             {
                                 string str = string.Format(StringTable.Channel_CannotSave_MoreThanOne, ServerType.SVDatabase);
                                 RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Channel, str);

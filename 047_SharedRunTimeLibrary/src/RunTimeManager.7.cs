@@ -225,6 +225,8 @@ namespace SharedRunTimeLibrary
                 mtx.WaitOne();
             }
 
+            try
+            {
             if (sendToRedundant)
             {
                 RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.TRENDING, StringTable.Redundancy_HistorySynchro_M_R);
@@ -338,11 +340,15 @@ namespace SharedRunTimeLibrary
                 }
             }
 
+            }
+            finally
+            {
             // Ownership was obtained in both branches, so the mutex is released after either one.
             if (mtx != null)
             {
                 mtx.ReleaseMutex();
                 mtx = null;
+            }
             }
 
             RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.TRENDING, StringTable.Redundancy_HistorySynchronized);
@@ -400,7 +406,10 @@ namespace SharedRunTimeLibrary
                         DirectoryInfo dirInfo = new DirectoryInfo(Paths.AlarmsPath);
                         foreach (var fileInfo in dirInfo.GetFiles("*.ALR", SearchOption.AllDirectories).ToList())
                         {
-                            FileStream fs = fileInfo.Open(FileMode.Open, FileAccess.Read);
+                            FileStream fs = null;
+                            try
+                            {
+                            fs = fileInfo.Open(FileMode.Open, FileAccess.Read);
                             string file = fileInfo.Name;
                             if (file.Contains("_"))
                             {
@@ -468,6 +477,11 @@ namespace SharedRunTimeLibrary
                             if (File.Exists(tempFile))
                             {
                                 File.Delete(tempFile);
+                            }
+                            }
+                            catch
+                            {
+                                fs?.Close();
                             }
                         }
                     }
@@ -540,7 +554,10 @@ namespace SharedRunTimeLibrary
                         DirectoryInfo dirInfo = new DirectoryInfo(Paths.AlarmsPath);
                         foreach (var fileInfo in dirInfo.GetFiles("*.EV", SearchOption.AllDirectories).ToList())
                         {
-                            FileStream fs = fileInfo.Open(FileMode.Open, FileAccess.Read);
+                            FileStream fs = null;
+                            try
+                            {
+                            fs = fileInfo.Open(FileMode.Open, FileAccess.Read);
                             string file = fileInfo.Name;
                             if (file.Contains("_"))
                             {
@@ -607,6 +624,11 @@ namespace SharedRunTimeLibrary
                             {
                                 File.Delete(tempFile);
                             }
+                            }
+                            catch
+                            {
+                                fs?.Close();
+                            }
                         }
                     }
                     catch { }
@@ -657,6 +679,8 @@ namespace SharedRunTimeLibrary
                 mtx.WaitOne();
             }
 
+            try
+            {
             if (sendToRedundant) {
                 RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.RECIPES, StringTable.Redundancy_RecipeSynchro_M_R);
                              
@@ -696,11 +720,16 @@ namespace SharedRunTimeLibrary
             }
 
             RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.TRENDING, StringTable.Redundancy_HistorySynchronized);
+            }
+            finally
+            {
             // Released after both branches, since ownership was obtained before the branch.
             if (mtx != null)
             {
                 mtx.ReleaseMutex();
+                mtx.Dispose();
                 mtx = null;
+            }
             }
 
             RuntimeLogger.Log(MessageSeverity.INFO, RuntimeSource.RECIPES, StringTable.Redundancy_RecipeSynchronized);

@@ -561,8 +561,10 @@ namespace OPCDAClientEditor
 					// characters of the old name are replaced with newName while the '@' stays in
 					// place. Only the last reference added for this field is rewritten, so a
 					// second match in the same Enable string is reported but left unchanged.
-					this.Enable = this.Enable.Remove(editorReference.Column + 1, editorReference.Length - 1);
-					this.Enable = this.Enable.Insert(editorReference.Column + 1, newName);
+					// Column counts within its line, so the start of that line is added.
+					var lineOffset = GetLastMatchLineOffset(searchEntry, this.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+					this.Enable = this.Enable.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
+					this.Enable = this.Enable.Insert(lineOffset + editorReference.Column + 1, newName);
 				}
 			}
 			if (this.SyncWrite.Contains('@'))
@@ -575,8 +577,9 @@ namespace OPCDAClientEditor
 					var editorReference = (OPCDAEditorReference)reference[reference.Count - 1].m_Reference;
 					// Same splice as for Enable: the '@' at Column is kept and only the name after
 					// it is swapped, and only the last match found in SyncWrite is rewritten.
-					this.SyncWrite = this.SyncWrite.Remove(editorReference.Column + 1, editorReference.Length - 1);
-					this.SyncWrite = this.SyncWrite.Insert(editorReference.Column + 1, newName);
+					var lineOffset = GetLastMatchLineOffset(searchEntry, this.SyncWrite, "Sync Write", isCaseSensitive, isMatchWholeWord);
+					this.SyncWrite = this.SyncWrite.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
+					this.SyncWrite = this.SyncWrite.Insert(lineOffset + editorReference.Column + 1, newName);
 				}
 			}
 
@@ -1183,6 +1186,22 @@ namespace OPCDAClientEditor
 		public EditorReference GetEditorReference(string info)
 		{
 			return new OPCDAEditorReference(info);
+		}
+
+		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		{
+			var offset = 0;
+			var lastOffset = 0;
+			foreach (var line in property.Split('\n'))
+			{
+				var found = new List<MessageData>();
+				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+				if (found.Count > 0)
+					lastOffset = offset;
+				offset += line.Length + 1;
+			}
+
+			return lastOffset;
 		}
 
 		public override IList<object> getLogicalObjects()

@@ -622,8 +622,10 @@ namespace TunnelingEditor
                 {
                     replacedEntries = true;
                     TunnelingEditorReference _ref = ((TunnelingEditorReference)_list[_list.Count - 1].m_Reference);
-                    Enable = Enable.Remove(_ref.Column + 1, _ref.Length - 1);
-                    Enable = Enable.Insert(_ref.Column + 1, newName);
+                    // Column counts within its line, so the start of that line is added.
+                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+                    Enable = Enable.Remove(lineOffset + _ref.Column + 1, _ref.Length - 1);
+                    Enable = Enable.Insert(lineOffset + _ref.Column + 1, newName);
                 }
             }
 
@@ -801,6 +803,22 @@ namespace TunnelingEditor
         public EditorReference GetEditorReference(string info)
         {
             return new TunnelingEditorReference(info);
+        }
+
+        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+        {
+            int offset = 0;
+            int lastOffset = 0;
+            foreach (string line in property.Split('\n'))
+            {
+                List<MessageData> found = new List<MessageData>();
+                SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+                if (found.Count > 0)
+                    lastOffset = offset;
+                offset += line.Length + 1;
+            }
+
+            return lastOffset;
         }
 
         /// <summary>

@@ -309,12 +309,13 @@ namespace VXLEditor
                     // The reference is the last match, i.e. the last tag found in Enable, so one
                     // call replaces a single occurrence. Column + 1 skips the leading '@'. Length
                     // - 1 is the tag length without the '@', so the '@' stays and newName follows
-                    // it.
-                    Enable = Enable.Remove(vr.Column + 1, vr.Length - 1);
+                    // it. Column counts within its line, so the start of that line is added.
+                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enabled", isCaseSensitive, isMatchWholeWord);
+                    Enable = Enable.Remove(lineOffset + vr.Column + 1, vr.Length - 1);
                     // Setting Enable twice fires the change notifications and rebuilds the logic
                     // source both times; the intermediate text, with the tag removed, is briefly
                     // visible to listeners.
-                    Enable = Enable.Insert(vr.Column + 1, newName);
+                    Enable = Enable.Insert(lineOffset + vr.Column + 1, newName);
                 }
             }
 
@@ -473,6 +474,22 @@ namespace VXLEditor
         public EditorReference GetEditorReference(string info)
         {
             return new VXLEditorReference(info);
+        }
+
+        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+        {
+            int offset = 0;
+            int lastOffset = 0;
+            foreach (string line in property.Split('\n'))
+            {
+                List<MessageData> found = new List<MessageData>();
+                SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+                if (found.Count > 0)
+                    lastOffset = offset;
+                offset += line.Length + 1;
+            }
+
+            return lastOffset;
         }
 
         public override bool Validate(ref List<MessageData> errors, bool detailedValition)

@@ -264,8 +264,10 @@ namespace EventsEditor
                     {
                         savedChanges = true;
                         EventsEditorReference ed = (EventsEditorReference)tagReferences[tagReferences.Count - 1].m_Reference;
-                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Remove(ed.Column + 1, ed.Length - 1);
-                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Insert(ed.Column + 1, newName);
+                        // Column counts within its (1-based) line, so the start of that line is added.
+                        int lineOffset = this.eventsList.EventsHeader.Enable.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
+                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
+                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Insert(lineOffset + ed.Column + 1, newName);
                     }
                 }
             }
@@ -427,8 +429,9 @@ namespace EventsEditor
                         {
                             savedChanges = true;
                             EventsEditorReference ed = (EventsEditorReference)tagReferences[tagReferences.Count - 1].m_Reference;
-                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Remove(ed.Column + 1, ed.Length - 1);
-                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Insert(ed.Column + 1, newName);
+                            int lineOffset = ((IEventConditionTrigger)evnt).ConditionTrigger.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
+                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
+                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Insert(lineOffset + ed.Column + 1, newName);
                         }
 
                         for (int k = count; k < tagReferences.Count; k++)

@@ -873,9 +873,11 @@ namespace OPCHDAClientEditor
 						outReplace = true;
 						OPCHDAEditorReference tempReference = returnValue[returnValue.Count - 1].m_Reference as OPCHDAEditorReference;
 						// Only the last match is rewritten. The character at Column is kept, the
-						// following Length-1 characters are replaced by newName.
-						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Remove(tempReference.Column + 1, tempReference.Length - 1);
-						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Insert(tempReference.Column + 1, newName);
+						// following Length-1 characters are replaced by newName. Column counts within
+						// its line, so the start of that line is added.
+						int lineOffset = GetLastMatchLineOffset(searchEntry, contract.OPCHDASerialization.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Remove(lineOffset + tempReference.Column + 1, tempReference.Length - 1);
+						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Insert(lineOffset + tempReference.Column + 1, newName);
 					}
 				}
 				previousSize = returnValue.Count;
@@ -1077,6 +1079,22 @@ namespace OPCHDAClientEditor
 		public EditorReference GetEditorReference(string info)
 		{
 			return new OPCHDAEditorReference(info);
+		}
+
+		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		{
+			int offset = 0;
+			int lastOffset = 0;
+			foreach (string line in property.Split('\n'))
+			{
+				List<MessageData> found = new List<MessageData>();
+				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+				if (found.Count > 0)
+					lastOffset = offset;
+				offset += line.Length + 1;
+			}
+
+			return lastOffset;
 		}
 
 		///<summary>

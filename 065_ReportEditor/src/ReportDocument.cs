@@ -384,6 +384,23 @@ namespace ReportEditor
             }
         }
 
+        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive,
+                    bool isMatchWholeWord, bool toReplace)
+        {
+            int offset = 0;
+            int lastOffset = 0;
+            foreach (string line in property.Split('\n'))
+            {
+                List<MessageData> found = new List<MessageData>();
+                SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord, toReplace);
+                if (found.Count > 0)
+                    lastOffset = offset;
+                offset += line.Length + 1;
+            }
+
+            return lastOffset;
+        }
+
         public override List<MessageData> GetTagReferences(string searchEntry, bool IsCaseSensitive,
                     bool isMatchWholeWord, bool replace, string newName)
         {
@@ -411,9 +428,10 @@ namespace ReportEditor
                     // Column points at the '@', so the text removed starts one character after it
                     // and keeps the '@'. Length - 1 drops only the old name. For example, with
                     // Enable "@Tag1" and newName "Tag2", Remove(1, 4) leaves "@" and Insert gives
-                    // "@Tag2".
-                    this.Enable = this.Enable.Remove(reference.Column + 1, reference.Length - 1);
-                    this.Enable = this.Enable.Insert(reference.Column + 1, newName);
+                    // "@Tag2". Column counts within its line, so the start of that line is added.
+                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", IsCaseSensitive, isMatchWholeWord, replace);
+                    this.Enable = this.Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                    this.Enable = this.Enable.Insert(lineOffset + reference.Column + 1, newName);
                 }
 
             }

@@ -220,6 +220,20 @@ namespace DriverEditor
 			return new Kernel.Messages.DriverEditorReference(Name, info);
 		}
 
+		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		{
+			int offset = 0;
+			int lastOffset = 0;
+			foreach (string line in property.Split('\n')) {
+				System.Collections.Generic.List<Kernel.Messages.MessageData> found = new System.Collections.Generic.List<Kernel.Messages.MessageData>();
+				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+				if (found.Count > 0)
+					lastOffset = offset;
+				offset += line.Length + 1;
+			}
+			return lastOffset;
+		}
+
 		public Kernel.Messages.EditorReference GetEditorReference(string info, string tag)
 		{
 			return new Kernel.Messages.DriverEditorReference(Name, info, tag);
@@ -262,9 +276,11 @@ namespace DriverEditor
 					// Keeps the character at Column and swaps the Length-1 characters after it for
 					// newName. For example, with Column 5 and Length 5, the text from 6 to 9 is
 					// removed and newName goes in at 6. Only the last message added is used, so
-					// only the last match found is rewritten.
-					Enable = Enable.Remove(reference.Column + 1, reference.Length - 1);
-					Enable = Enable.Insert(reference.Column + 1, newName);
+					// only the last match found is rewritten. Column counts within its line, so the
+					// start of that line is added.
+					int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+					Enable = Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+					Enable = Enable.Insert(lineOffset + reference.Column + 1, newName);
 				}
 			}
 			count = messages.Count;
@@ -285,8 +301,9 @@ namespace DriverEditor
 						Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - 1].m_Reference;
 						// Splices the property text the same way as Enable, keeping the character
 						// at Column. These edits do not set changed.
-						property.Value = property.Value.Remove(reference.Column + 1, reference.Length - 1);
-						property.Value = property.Value.Insert(reference.Column + 1, newName);
+						int lineOffset = GetLastMatchLineOffset(searchEntry, property.Value, property.Name, isCaseSensitive, isMatchWholeWord);
+						property.Value = property.Value.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+						property.Value = property.Value.Insert(lineOffset + reference.Column + 1, newName);
 					}
 				}
 			}

@@ -118,5 +118,15 @@ namespace Editors.Tests
             Assert.Equal("10.0.0.2", document.GetPropsDocumentValue(0));
             Assert.False(document.UpdateDocProperty("Port", "502"));
         }
+
+        [Fact]
+        public void ADocumentWithoutAnEnableExpressionTakesItsDefault()
+        {
+            DriverDocument document = NewDocument("Modbus", false);
+            // A document saved without its Enable expression reads it back as null.
+            document.Enable = null;
+
+            Assert.False(document.IsEnable);
+        }
     }
 }

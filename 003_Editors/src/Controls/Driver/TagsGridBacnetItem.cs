@@ -220,7 +220,7 @@ namespace Editors.Controls.Driver
                 {
                     if (!_inUndoRedo)
                     {
-                        this.SetChanging("Address");
+                        this.SetChanging("Item");
                     }
                     _item = value;
                     this.SetChanged("Item");

@@ -285,7 +285,7 @@ namespace Editors.Controls.Driver
 				{
 					if (!_inUndoRedo)
 					{
-						this.SetChanging("Address");
+						this.SetChanging("Item");
 					}
 					_item = value;
 					this.SetChanged("Item");
@@ -298,7 +298,7 @@ namespace Editors.Controls.Driver
 		{
 			// The setters run on a fresh object with no handlers, so no events are raised. The Tag
 			// setter stores null as OldTag, which the OldTag assignment after it then overwrites.
-			return new Editors.Controls.Driver.TagsGridABItem() { Tag = this.Tag, Address = this.Address, TagTypeIndex = this.TagTypeIndex, SimulationTypeIndex = this.SimulationTypeIndex, IsABLegacy = this.IsABLegacy, Quantity = this.Quantity, OldTag = this.OldTag };
+			return new Editors.Controls.Driver.TagsGridABItem() { Tag = this.Tag, Address = this.Address, TagTypeIndex = this.TagTypeIndex, SimulationTypeIndex = this.SimulationTypeIndex, IsABLegacy = this.IsABLegacy, Quantity = this.Quantity, Item = this.Item, OldTag = this.OldTag };
 		}
 		#endregion
 

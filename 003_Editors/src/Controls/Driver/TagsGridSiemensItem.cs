@@ -144,7 +144,7 @@ namespace Editors.Controls.Driver
                     return;
 
                 if (!_inUndoRedo)
-                    SetChanging("Address");
+                    SetChanging("Item");
 
                 _item = value;
                 SetChanged("Item");
@@ -316,6 +316,7 @@ namespace Editors.Controls.Driver
                 Tag = Tag,
                 Address = Address,
                 DataTypeIndex = DataTypeIndex,
+                Item = Item,
                 OldTag = OldTag
             };
             return clone;

@@ -229,8 +229,8 @@ namespace Editors.Controls.Driver
 
         public object Clone() 
         {
-            // Item is not copied; the clone's Item is null. Setters run during the copy, but the
-            // new object has no subscribers yet, so nothing is notified.
+            // Setters run during the copy, but the new object has no subscribers yet, so nothing
+            // is notified.
             return new TagsGridSnmpItem
             {
                 Tag = Tag,
@@ -239,6 +239,7 @@ namespace Editors.Controls.Driver
                 Type = Type,
                 TypeTrap = TypeTrap,
                 Oid = Oid,
+                Item = Item,
                 OldTag = OldTag
             };
         }

@@ -330,6 +330,7 @@ namespace Editors.Controls.Driver
                 IOIndex = IOIndex,
                 TypeIndex = TypeIndex,
                 Length = Length,
+                Item = Item,
                 OldTag=OldTag
             };
         }

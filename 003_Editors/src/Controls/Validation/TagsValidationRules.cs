@@ -173,6 +173,7 @@ namespace Editors.Controls.Validation {
                     }
                     /// Search if there is some tag in the loaded list of tags that has the same name as this one
                     if (!((System.Collections.Generic.Dictionary<string, object>)TagManager.TagsMap).ContainsKey(currentTagName.ToUpper())) {
+                        bool prevRes = res;
                         res = false;
                         // While the whole application is being validated, a missing tag makes the
                         // result false without any dialog.
@@ -188,8 +189,9 @@ namespace Editors.Controls.Validation {
                                 Owner = Application.Current.MainWindow
                             }.ShowDialog();
                             // A closed or cancelled dialog gives null, which still counts as
-                            // created; only an explicit false marks the script invalid.
-                            res = created != false;
+                            // created; only an explicit false marks the script invalid. A failure
+                            // of an earlier tag is kept.
+                            res = prevRes && created != false;
                         } else if (dr == MessageBoxResult.No) {
                             WPFHelpers.MockHelper.Mock.notification.Show(Application.Current.MainWindow, string.Format(StringTable.InvalidTagName, newTagName), StringTable.Notification);
                             // This static flag stays set after the call and changes later

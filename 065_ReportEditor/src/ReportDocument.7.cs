@@ -452,9 +452,8 @@ namespace ReportEditor
                 BuildDll(false);
                 base.Save();
 
-                // Cleared only after every step succeeded; on an exception the document stays
-                // dirty and the error is shown to the user instead of being thrown.
-                IsDirty = false;
+                // base.Save clears the dirty flag once the file is written; after a failed or
+                // cancelled save the document stays dirty.
 
             }
             catch (Exception err)

@@ -61,7 +61,7 @@ namespace Editors.PropertyObjects
                         Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, _lastValidationErrorText);
                     }
                 }
-                else if (!_valid.HasValue)
+                else if (_valid != true)
                 {
                     _valid = true;
                     _lastValidationErrorText = "";

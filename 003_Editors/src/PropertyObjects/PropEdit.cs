@@ -13,8 +13,7 @@ namespace Editors.PropertyObjects
 		#region Privates
 
 		/// <summary>
-		/// Null until the first Text assignment; the indexer reads .Value and, while null, returns
-		/// the caught exception message instead.
+		/// Null until the first Text assignment; while null, the indexer reports no error.
 		/// </summary>
 		private bool? _isValidate;
 		[DataMember(Name = "Text")] private string _text;
@@ -176,7 +175,7 @@ namespace Editors.PropertyObjects
 				
 				try
 				{
-					if(_isValidate.Value == false)
+					if(_isValidate == false)
 					{
 						if(string.IsNullOrEmpty(_tagName))
 							result = StringTable.InvalidTagRagerException_Number;

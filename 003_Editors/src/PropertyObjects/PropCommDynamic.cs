@@ -76,10 +76,10 @@ namespace Editors.PropertyObjects
             get { return isVisible; }
             set
             {
-                // The notification is raised before the field is assigned, so listeners reading it
-                // during the event see the old visibility.
-                SetChanged("IsVisible");
+                // The field is assigned before the notification is raised, so listeners reading it
+                // during the event see the new visibility.
                 isVisible = value;
+                SetChanged("IsVisible");
             }
         }
 

@@ -19,7 +19,7 @@ namespace Graphics.Objects.Properties
         public bool BrushesEquals(Brush value)
         {
             bool flag = true;
-            if (m_Brush == null && value != null)
+            if ((m_Brush == null) != (value == null))
                 return false;
             if (m_Brush != null && value != null && !m_Brush.GetType().Equals(value.GetType()))
                 return false;
@@ -84,12 +84,11 @@ namespace Graphics.Objects.Properties
                 // the stop offsets.
                 flag = flag && brush2.GradientStops[0].Color.Equals((value as GradientBrush).GradientStops[0].Color);
                 flag = flag && brush2.GradientStops[1].Color.Equals((value as GradientBrush).GradientStops[1].Color);
-                // Stops 2 and 3 are compared only when both gradients have at least four stops.
-                if (brush2.GradientStops.Count > 3 && (value as GradientBrush).GradientStops.Count > 3)
-                {
-                    flag = flag && brush2.GradientStops[2].Color.Equals((value as GradientBrush).GradientStops[2].Color);
-                    flag = flag && brush2.GradientStops[3].Color.Equals((value as GradientBrush).GradientStops[3].Color);
-                }
+                // Gradients with different stop counts differ, and every further stop colour is
+                // compared.
+                flag = flag && brush2.GradientStops.Count == (value as GradientBrush).GradientStops.Count;
+                for (int i = 2; flag && i < brush2.GradientStops.Count; i++)
+                    flag = flag && brush2.GradientStops[i].Color.Equals((value as GradientBrush).GradientStops[i].Color);
             }
             return flag;
         }

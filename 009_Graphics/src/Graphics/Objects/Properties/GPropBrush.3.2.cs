@@ -106,8 +106,7 @@ namespace Graphics.Objects.Properties
 
         /// <summary>
         /// Compares this fill with value by the properties the editor can set, not by reference.
-        /// When types differ it returns false, and a null value against a non-null fill falls
-        /// through as equal.
+        /// When types differ it returns false, and so does a null value against a non-null fill.
         /// </summary>
         public bool BrushesEquals(Brush value)
         {
@@ -118,7 +117,7 @@ namespace Graphics.Objects.Properties
                 if (value != null)
                     return false;
             }
-            else  if (value != null && !m_Brush.GetType().Equals(value.GetType()))
+            else  if (value == null || !m_Brush.GetType().Equals(value.GetType()))
             {
                 return false;
             }
@@ -166,22 +165,15 @@ namespace Graphics.Objects.Properties
                         return false;
                 }
 
-                // Only the first two stops are compared, and stops 2 and 3 are compared only when
-                // both brushes have more than three stops. A gradient with fewer than two stops
-                // throws here.
+                // Gradients with different stop counts differ, and every stop colour is compared.
+                // A gradient with fewer than two stops throws here.
                 equals = ((GradientBrush)m_Brush).GradientStops[0].Color.Equals(((GradientBrush)value).GradientStops[0].Color);
                 equals &= ((GradientBrush)m_Brush).GradientStops[1].Color.Equals(((GradientBrush)value).GradientStops[1].Color);
                
 
-                if (((GradientBrush)value).GradientStops.Count > 3)
-                {
-                    if (((GradientBrush)m_Brush).GradientStops.Count > 3)
-                    {
-                        equals &= ((GradientBrush)m_Brush).GradientStops[2].Color.Equals(((GradientBrush)value).GradientStops[2].Color);
-                        equals &= ((GradientBrush)m_Brush).GradientStops[3].Color.Equals(((GradientBrush)value).GradientStops[3].Color);
-
-                    }
-                }
+                equals &= ((GradientBrush)m_Brush).GradientStops.Count == ((GradientBrush)value).GradientStops.Count;
+                for (int i = 2; equals && i < ((GradientBrush)value).GradientStops.Count; i++)
+                    equals &= ((GradientBrush)m_Brush).GradientStops[i].Color.Equals(((GradientBrush)value).GradientStops[i].Color);
              
             }
             return equals;

@@ -253,9 +253,10 @@ namespace Graphics.Objects.Properties
 
         public string GetSelectedColorHexaWithoutOpacity()
         {
-            // Drops the two alpha hex digits after "#", so "#80FF0000" becomes "#FF0000"; this
-            // assumes an "#AARRGGBB" description of at least three characters.
-            return "#" + SelectedBrushDesc.Substring(3); //Remove opacity
+            // Drops the two alpha hex digits after "#", so "#80FF0000" becomes "#FF0000". Only a
+            // solid colour has such an "#AARRGGBB" description; no brush or any other brush gives "".
+            string desc = SelectedBrushDesc;
+            return desc != null && desc.StartsWith("#") ? "#" + desc.Substring(3) : ""; //Remove opacity
         }
     }
 }

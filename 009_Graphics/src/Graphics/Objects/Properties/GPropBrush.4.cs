@@ -244,8 +244,9 @@ namespace Graphics.Objects.Properties
         public string GetSelectedColorHexaWithoutOpacity()
         {
             // Drops the first three characters of SelectedBrushDesc. For a description of the form
-            // #AARRGGBB this leaves RRGGBB.
-            return "#" + this.SelectedBrushDesc.Substring(3);
+            // #AARRGGBB this leaves RRGGBB; no brush or any other brush has no such form and gives "".
+            string desc = this.SelectedBrushDesc;
+            return desc != null && desc.StartsWith("#") ? "#" + desc.Substring(3) : "";
         }
 
     }

@@ -35,8 +35,15 @@ namespace Graphics.Objects.Properties
                 {
                     var img = LoadPictureImage();
 
+                    // A frozen brush cannot be modified, so a clone receives the image; a clone of
+                    // the stored brush replaces it.
                     if (imageBrush.IsFrozen)
+                    {
+                        bool stored = ReferenceEquals(imageBrush, m_Brush);
                         imageBrush = imageBrush.Clone();
+                        if (stored)
+                            m_Brush = imageBrush;
+                    }
                     imageBrush.ImageSource = img;
                 }
             }

@@ -50,7 +50,14 @@ namespace Graphics.Objects.Properties
             {
                 if (SelectedBrush is ImageBrush oImageBrush)
                 {
-                    if (oImageBrush.IsFrozen) oImageBrush = oImageBrush.Clone();
+                    // A frozen brush cannot be modified, so a clone receives the image; a clone of
+                    // the stored brush replaces it.
+                    if (oImageBrush.IsFrozen)
+                    {
+                        bool stored = ReferenceEquals(oImageBrush, m_Brush);
+                        oImageBrush = oImageBrush.Clone();
+                        if (stored) m_Brush = oImageBrush;
+                    }
 
                     if (oImageBrush != null)
                         oImageBrush.ImageSource = oBitmapImage = LoadPictureImage();

@@ -184,6 +184,11 @@ namespace Suite.Controls.GridProperty.UserControls
 				else
 				{
 					GAlarmPropItem gAlarmPropItem2 = e.Data.GetData(typeof(GAlarmPropItem)) as GAlarmPropItem;
+					if (gAlarmPropItem2 == null)
+					{
+						AlarmConfiguration.IsMoving = false;
+						return;
+					}
 					if (visualParent != null)
 					{
 						int num2 = lsbSelectedColumns.Items.IndexOf(((ContentControl)visualParent).Content);

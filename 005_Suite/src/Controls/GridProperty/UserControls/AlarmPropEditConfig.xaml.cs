@@ -364,12 +364,18 @@ namespace Suite.Controls.GridProperty.UserControls
 
         private void btnSelectSourceFile_Click(object sender, RoutedEventArgs e)
         {
-            lsbSelectedColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+            if (lsbSelectedColumns.SelectedIndex > -1)
+            {
+                lsbSelectedColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+            }
         }
 
         private void btnSelectDestinationFile_Click(object sender, RoutedEventArgs e)
         {
-            lsbColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+            if (lsbSelectedColumns.SelectedIndex > -1)
+            {
+                lsbColumns.SelectedItem = lsbSelectedColumns.Items[lsbSelectedColumns.SelectedIndex];
+            }
         }
 
         private void LsbColumns_Loaded(object sender, RoutedEventArgs e)

@@ -724,7 +724,7 @@ namespace Suite.Controls.GridProperty.UserControls
             }
 
             // Leaves the headers as they are until all nine are loaded, and when there are no
-            // numeric tags. A list of only boolean tags therefore never refreshes True/False here.
+            // numeric or boolean tags.
             if (HeaderHi == null 
                 || HeaderHiHi == null 
                 || HeaderLo == null 
@@ -734,21 +734,25 @@ namespace Suite.Controls.GridProperty.UserControls
                 || HeaderFreeze == null
                 || HeaderTrue == null
                 || HeaderFalse == null
-                || nAlarmsAdded == 0)
+                || (nAlarmsAdded == 0 && nBoolAlarmsAdded == 0))
             {
                 ignore_Updates = false;
                 return;
             }
 
             // Every header starts as checked. The loop lowers it to null at the first tag that is
-            // off, and to false once every applicable tag is off.
-            HeaderHi.IsChecked = true;
-            HeaderHiHi.IsChecked = true;
-            HeaderLo.IsChecked = true;
-            HeaderLoLo.IsChecked = true;
-            HeaderDeviation.IsChecked = true;
-            HeaderWatchDog.IsChecked = true;
-            HeaderFreeze.IsChecked = true;
+            // off, and to false once every applicable tag is off. With no numeric tags, the
+            // numeric headers keep their state.
+            if (nAlarmsAdded != 0)
+            {
+                HeaderHi.IsChecked = true;
+                HeaderHiHi.IsChecked = true;
+                HeaderLo.IsChecked = true;
+                HeaderLoLo.IsChecked = true;
+                HeaderDeviation.IsChecked = true;
+                HeaderWatchDog.IsChecked = true;
+                HeaderFreeze.IsChecked = true;
+            }
             HeaderTrue.IsChecked = true;
             HeaderFalse.IsChecked = true;
 
@@ -1067,12 +1071,10 @@ namespace Suite.Controls.GridProperty.UserControls
             // is ignored.
             if (_item != null && TagsConfiguration.Items != null)
             {       // Check if the Item already exist. If exists leave the function
-                foreach (GAlarmItem tagItem in TagsConfiguration.Items)
+                foreach (GAlarmItem tagItem in new List<GAlarmItem>(TagsConfiguration.Items))
                 {
                     if (tagItem == null)
                     {
-                        // Removing from the collection being enumerated changes it mid-loop, so
-                        // this branch depends on how PHIObservableCollectionWpf handles that.
                         TagsConfiguration.Items.Remove(tagItem);
                     }
                     else if (tagItem.TagName.ToUpper().CompareTo(_item.TagName.ToUpper()) == 0)

@@ -185,7 +185,7 @@ namespace Suite.Controls.GridProperty.UserControls
 
             // Any row but the last is removed directly. The last row is handled below so that the
             // grid keeps a row for new entries.
-            if (listBaseDictionary.Count > 1 && dg.SelectedIndex != listBaseDictionary.Count - 1)
+            if (listBaseDictionary.Count > 1 && dg.SelectedIndex >= 0 && dg.SelectedIndex != listBaseDictionary.Count - 1)
             {
                 dict.Remove(listBaseDictionary[dg.SelectedIndex]);
                 return;
@@ -227,7 +227,7 @@ namespace Suite.Controls.GridProperty.UserControls
         private void ChangeComboBoxValueAndUpdateDictionary(object sender, KeyboardFocusChangedEventArgs e)
         {
             var tb = sender as TagPicker;
-            if (tb == null || _dg.SelectedItem == null || tb.IsValidating)
+            if (tb == null || _dg == null || _dg.SelectedItem == null || tb.IsValidating)
                 return;
 
             _lbtnSelected.Tag = tb.GetText();

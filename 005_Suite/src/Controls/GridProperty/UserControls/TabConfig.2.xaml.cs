@@ -542,9 +542,9 @@ namespace Suite.Controls.GridProperty.UserControls
                 {
                     if (oObject is GGroupScreen oGroupScreenObj)
                     {
-                        // SelectedIndex 0 is treated as "no initial screen", so only indexes above
-                        // 0 are compared or followed.
-                        if (oGroupScreenObj.InitialScreenList.SelectedIndex == 0)
+                        // SelectedIndex 0 or below is treated as "no initial screen", so only
+                        // indexes above 0 are compared or followed.
+                        if (oGroupScreenObj.InitialScreenList.SelectedIndex <= 0)
                             _referenceResults[sRootScreen] = true;
                         else if (oGroupScreenObj.InitialScreenList.Options[oGroupScreenObj.InitialScreenList.SelectedIndex].Equals(sOwnerScreen))
                         {

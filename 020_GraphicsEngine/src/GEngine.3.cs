@@ -168,9 +168,9 @@ namespace GraphicsEngine
 					#region execute initial screen when loaded
 					GGroupScreen groupScreen = objReferences as GGroupScreen;
 
-					// Index 0 means no initial screen is chosen; any other index picks the
+					// Index 0 or below means no initial screen is chosen; any other index picks the
 					// template name from Options.
-					if (groupScreen.InitialScreenList.SelectedIndex != 0)
+					if (groupScreen.InitialScreenList.SelectedIndex > 0)
 						OpenInitialScreens(groupScreen, groupScreen.InitialScreenList.Options[groupScreen.InitialScreenList.SelectedIndex]);
 					#endregion
 				}
@@ -301,7 +301,7 @@ namespace GraphicsEngine
 			{
 				GGroupScreen groupScreen = objReferences as GGroupScreen;
 
-				if (groupScreen.InitialScreenList.SelectedIndex != 0)
+				if (groupScreen.InitialScreenList.SelectedIndex > 0)
 					OpenInitialScreens(groupScreen, groupScreen.InitialScreenList.Options[groupScreen.InitialScreenList.SelectedIndex]);
 			}
 

@@ -293,6 +293,7 @@ namespace Suite.Controls.GridProperty.UserControls
                     {
                         // A copy of the dragged tab is inserted while the original is removed.
                         var oNewItem = new GTabItem(oOldItem);
+                        TabConfiguration.IsMoving = true;
 
                         if (oTargetItem != null)
                         {

@@ -98,7 +98,7 @@ namespace Suite.Controls.GridProperty.UserControls
             }
             // Runs even when nothing was removed, including a Delete key press with no row
             // selected.
-            TagsConfiguration.ValidateEmptyItem();
+            TagsConfiguration?.ValidateEmptyItem();
         }
 
         private void KeyHandler(object d, KeyEventArgs e)

@@ -501,6 +501,9 @@ namespace Suite.Controls
                         // For editors that do not list documents, the objects of the new document
                         // become direct children of the editor node.
                         parentOfNewNode = editorNode;
+                        if (doc == null)
+                            doc = editorNode.Editor.CreateDocument(sPath);
+                        if (doc != null)
                         foreach (object obj in doc.getLogicalObjects())
                         {
                             _cancelTask(tokenDocCreated);
@@ -552,7 +555,7 @@ namespace Suite.Controls
                         _cancelTask(tokenDocCreated);
 
 
-                        if (doc.Editor is TEditor && !((TDocument)doc).IsDTE)
+                        if (doc != null && doc.Editor is TEditor && !((TDocument)doc).IsDTE)
                         {
                             LogicalTreeNodeEditor editorNodeOPC = getEditorNode(Paths.OPCDAClientPath);
                             editorNodeOPC.Items.Clear();

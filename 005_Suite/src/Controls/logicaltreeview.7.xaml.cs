@@ -1695,7 +1695,7 @@ namespace Suite.Controls
             {
                 if (editorNode.Editor.IncludeDocsInLogicalTree)
                 {
-                    foreach (LogicalTreeNodeEditor docNode in editorNode.Items)
+                    foreach (LogicalTreeNodeBase docNode in editorNode.Items)
                     {
                         // A document whose first child is not a logical object holds folders, so
                         // the filter goes on each folder's items instead of on the document's

@@ -15,8 +15,7 @@ namespace Suite.Controls
     {
         /// <summary>
         /// Copies every file and subfolder of source into target, overwriting files that already
-        /// exist. A file that throws while copying is skipped, so the rest of the tree still gets
-        /// copied.
+        /// exist. A file that fails to copy stops the copy and its exception reaches the caller.
         /// </summary>
         public static void CopyAll(DirectoryInfo source, DirectoryInfo target)
         {
@@ -32,7 +31,7 @@ namespace Suite.Controls
                 {
                     fi.CopyTo(System.IO.Path.Combine(target.ToString(), fi.Name), true);
                 }
-                catch (Exception) { }
+                catch (Exception) { throw; }
             }
 
             // Copy each subdirectory using recursion.

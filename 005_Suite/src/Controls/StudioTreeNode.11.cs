@@ -1073,7 +1073,7 @@ namespace Suite.Controls
                     for (var i = 0; i < Paths.GetFiles(Paths.FunctionLibraryPath, "*").Length; i++)
                     {
                         var file = new System.IO.FileInfo(Paths.GetFiles(Paths.FunctionLibraryPath, "*")[i]);
-                        if (file.Name.Substring(0, file.Name.IndexOf(".")).ToUpper() == NewName.ToUpper())
+                        if ((file.Name.IndexOf(".") < 0 ? file.Name : file.Name.Substring(0, file.Name.IndexOf("."))).ToUpper() == NewName.ToUpper())
                             exist = true;
                     }
                     foreach (string s in AssemblyHelper.GetAssemblyMembersName(Paths.FunctionLibraryPath + "SmartView.CustomLogic.UserFunction.dll"))
@@ -1090,7 +1090,7 @@ namespace Suite.Controls
                     for (var i = 0; i < Paths.GetFiles(Paths.ServicePath, "*").Length; i++)
                     {
                         var file2 = new System.IO.FileInfo(Paths.GetFiles(Paths.ServicePath, "*")[i]);
-                        if (file2.Name.Substring(0, file2.Name.IndexOf(".")).ToUpper() == NewName.ToUpper())
+                        if ((file2.Name.IndexOf(".") < 0 ? file2.Name : file2.Name.Substring(0, file2.Name.IndexOf("."))).ToUpper() == NewName.ToUpper())
                             exist = true;
                     }
                 }

@@ -1611,12 +1611,14 @@ namespace Suite.Controls
         public Editors.IDocument OpenDocument(bool reload = false)
         {
             // Folders yield a document only when they are driver devices, and then a new one on
-            // each call. Documents are cached until closed. When reload is true, the cached one is
-            // closed and replaced.
+            // each call, the one it replaces closed first. Documents are cached until closed. When
+            // reload is true, the cached one is closed and replaced.
             if (this.isFolder)
             {
                 if (this.isDriverDevice)
                 {
+                    if (this.doc != null)
+                        this.doc.Close();
                     OpenDeviceDriverDocument();
                     return this.doc;
                 }

@@ -133,7 +133,7 @@ namespace Suite.Controls
                 else
                 {
                     openedDocument = OpenDocument(false);
-                    if (openedDocument != null)
+                    if (openedDocument != null && main != null)
                         openedDocument.RegisterOnUpdateReservedWords(new Editors.UpdateReservedWordsEnvetHandler(main.Document_UpdateReservedWordsEnvet));
                 }
 

@@ -74,12 +74,20 @@ namespace Suite.Controls
                         using (ZipArchive lZipArchive = ZipFile.Open(lTempPath, ZipArchiveMode.Create))
                         {
                             // The document goes in at the archive root under its bare file name.
-                            // Images below use names relative to that root too.
-                            lZipArchive.CreateEntryFromFile(SelectedNode.Path, Path.GetFileName(SelectedNode.Path)); //add document to zip file!
+                            // Images below use names relative to that root too. A folder goes in
+                            // whole, under its own name.
+                            if (Directory.Exists(SelectedNode.Path))
+                            {
+                                string lRoot = SelectedNode.Path.TrimEnd('\\');
+                                foreach (string lFile in Directory.GetFiles(lRoot, "*", SearchOption.AllDirectories))
+                                    lZipArchive.CreateEntryFromFile(lFile, Path.Combine(Path.GetFileName(lRoot), lFile.Substring(lRoot.Length + 1)));
+                            }
+                            else
+                                lZipArchive.CreateEntryFromFile(SelectedNode.Path, Path.GetFileName(SelectedNode.Path)); //add document to zip file!
                             GDocument lDocument = new GDocument(false);
                             // If Open does not return a GDocument, the archive holds only the
                             // document file.
-                            lDocument = lDocument.Open(SelectedNode.Path) as GDocument;
+                            lDocument = File.Exists(SelectedNode.Path) ? lDocument.Open(SelectedNode.Path) as GDocument : null;
 
                             if (lDocument != null)
                             {

@@ -284,7 +284,7 @@ namespace Suite.Controls
             {
                 if (WPFHelper.FindVisualChild<WPFHelpers.Controls.PhiTextBox>(leavingNode) is { } textBox)
                 {
-                    textBox.TextBox.GetBindingExpression(WPFHelpers.Controls.TagAutoCompleteBox.TextProperty).UpdateSource();
+                    textBox.GetBindingExpression(WPFHelpers.Controls.PhiTextBox.ValorProperty)?.UpdateSource();
                     textBox.Valor = leavingNode.NodeName;
                 }
 

@@ -65,11 +65,13 @@ namespace Suite.Controls
             token = tokenSource.Token;
 
             var scheduler = new StaTaskScheduler(4);
+            var taskToken = token;
             Task.Factory.StartNew(() =>
             {
+                currentTaskToken.Value = taskToken;
                 foreach (var document in documents)
                 {
-                    if (token.IsCancellationRequested)
+                    if (taskToken.IsCancellationRequested)
                         break;
                     SaveHTMLDocument(document.path, document.isUserObject);
                 }

@@ -54,6 +54,7 @@ namespace Suite.Dialogs
                 {
                     System.DirectoryServices.DirectoryEntry myLDAPConnection = new System.DirectoryServices.DirectoryEntry(("LDAP://" + _domain));
                     System.DirectoryServices.DirectorySearcher searcher = new System.DirectoryServices.DirectorySearcher(myLDAPConnection);
+                    searcher.PageSize = 1000;
 
                     System.DirectoryServices.SearchResultCollection results = searcher.FindAll();
                     string str;
@@ -160,8 +161,8 @@ namespace Suite.Dialogs
                         }
                     }
 
-                    // Replace the list and rebind so the view shows the new order.
-                    _users = newlist;
+                    // Put the sorted users back into the bound list and rebind so the view shows the new order.
+                    _users.AddRange(newlist);
                     lvUsers.ItemsSource = _users;
                     lvUsers.Items.Refresh();
                 }

@@ -33,15 +33,15 @@ namespace Suite.Dialogs
         }
 
         /// <summary>
-        /// When the parent is a Main, this removes the update handler from it before the base close
-        /// runs.
+        /// When the owner (else the application's main window) is a Main, this removes the update
+        /// handler from it before the base close runs.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
 
             //Check
-            if (this.Parent != null && this.Parent is Suite.Main)
-                ((Suite.Main)this.Parent).UnregisterSystemResourcesChanged(UpdateSystemResources);
+            if ((this.Owner ?? Application.Current?.MainWindow) is Suite.Main form)
+                form.UnregisterSystemResourcesChanged(UpdateSystemResources);
 
             //Base
             base.OnClosed(e);

@@ -886,7 +886,7 @@ namespace Suite.Dialogs
                             finished = true;
                         }
                     }
-                    ProgressBarPopup.Update(1, StringTable.RemoteTools_ProjectUpload_Success);
+                    ProgressBarPopup.Update(1, cont ? StringTable.RemoteTools_ProjectUpload_Success : StringTable.RedudancyServer_Lost_Communication);
 
                     // cont is false only when the remote side refused a packet, so the upload
                     // stopped early.
@@ -2160,9 +2160,9 @@ namespace Suite.Dialogs
                     if (!checkVersion(StringTable.RemoteTools_CheckVersion_Run))
                         return;
 
-                    // The redundancy client is rebuilt only when the port typed in differs from
-                    // the one it was opened with. A non-numeric field keeps the current client.
-                    if (int.TryParse(tbRedundancyTargetPort.Text, out var redundancyPort) && masterClient.Port != redundancyPort)
+                    // The redundancy client is opened when missing, or rebuilt when the port typed in
+                    // differs from the one it was opened with. A non-numeric field keeps the current client.
+                    if (masterClient == null || (int.TryParse(tbRedundancyTargetPort.Text, out var redundancyPort) && masterClient.Port != redundancyPort))
                     {
                         OpenRedundancyClient();
                     }

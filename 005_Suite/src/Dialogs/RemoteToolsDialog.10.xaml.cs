@@ -25,8 +25,8 @@ namespace Suite.Dialogs
                     return;
                 // The listener client is opened when missing, or reopened when the port box no longer
                 // matches its port, so the start and the status polling both use the entered port.
-                // The box must hold an integer here.
-                if (this.masterListenerClient == null || this.masterListenerClient.Port != int.Parse(this.tbRedundancyTargetPort.Text))
+                // A non-numeric box keeps the current client.
+                if (this.masterListenerClient == null || (int.TryParse(this.tbRedundancyTargetPort.Text, out int redundancyPort) && this.masterListenerClient.Port != redundancyPort))
                 {
                     OpenRedundancyClient();
                 }

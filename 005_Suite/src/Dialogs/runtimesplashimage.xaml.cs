@@ -56,8 +56,8 @@ namespace Suite.Dialogs
 
 			if (fileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				// Copy failures are swallowed. The name below is still shown even if the file
-				// never reached the images folder.
+				// On a copy failure the name is not taken, so only a file that reached the images
+				// folder is shown.
 				try
 				{
 					// An image of the same name in the images folder is replaced, unless the
@@ -71,7 +71,7 @@ namespace Suite.Dialogs
 				}
 				catch
 				{
-					// Do nothing.
+					return;
 				}
 
 				// Only the bare file name is kept, and it is resolved against the images folder
@@ -196,12 +196,10 @@ namespace Suite.Dialogs
 
 		private void Delete_Click(object sender, RoutedEventArgs e)
 		{
-			// The setting is cleared at once, before OK or Cancel is pressed. The shown name is
-			// remembered, and the default name is shown in its place.
-			ProjectSettingsHandler.RuntimeSplashImage = null;
+			// The default name is shown, and OK stores it.
 			try
 			{
-				_oldFileName = CompleteFileName;
+				_oldFileName = "QuamelinLogoSplash.png";
 			}
 			catch
 			{

@@ -42,10 +42,9 @@ namespace Graphics
                 // Blank or whitespace names never become keys.
                 if (string.IsNullOrWhiteSpace(tag.Name))
                     continue;
-                // Only one leading "#" is removed, so "#Level" is offered as "Level".
-                // Dictionary.Add throws on a duplicate key, including two names that differ only
-                // by that "#".
-                aTags.Add(tag.Name.StartsWith("#") ? tag.Name.Substring(1) : tag.Name, tag.Type);
+                // Only one leading "#" is removed, so "#Level" is offered as "Level". Of two
+                // names that differ only by that "#", the later one is kept.
+                aTags[tag.Name.StartsWith("#") ? tag.Name.Substring(1) : tag.Name] = tag.Type;
             }
 
             // Each focus change replaces the whole shared set rather than merging into it.

@@ -35,9 +35,8 @@ namespace Graphics
             // Tags with a blank name are skipped, so they never become keys.
             foreach (var tag in screenTags.Where(i => !string.IsNullOrWhiteSpace(i.Name)))
             {
-                // Add throws on a duplicate key, including "#A" and "A", which collide once the
-                // "#" is removed.
-                autoCompleteScreenTags.Add(tag.Name.StartsWith("#") ? tag.Name.Substring(1) : tag.Name, tag.Type);
+                // "#A" and "A" collide once the "#" is removed; the later one is kept.
+                autoCompleteScreenTags[tag.Name.StartsWith("#") ? tag.Name.Substring(1) : tag.Name] = tag.Type;
             }
             
             // This replaces the whole shared map, so tags from a previously focused screen do not

@@ -231,7 +231,7 @@ namespace Graphics.Controls
                             SetLeftMargin(left);
                             SetRightMargin(size.Width - ChildCanvas.Width + left);
                         }
-                        else if (left > GetRightMargin() && left > ChildCanvas.Width - size.Width)
+                        else if (left + size.Width - ChildCanvas.Width > GetRightMargin() && left > ChildCanvas.Width - size.Width)
                         {
                             // A child that starts past the right edge adds at most one canvas
                             // width. Example: width 500, left 600, size 300 gives 900, which is
@@ -278,7 +278,7 @@ namespace Graphics.Controls
                             SetTopMargin(top);
                             SetBottomMargin(size.Height - ChildCanvas.Height + top);
                         }
-                        else if (top > GetBottomMargin() && top > ChildCanvas.Height - size.Height)
+                        else if (top + size.Height - ChildCanvas.Height > GetBottomMargin() && top > ChildCanvas.Height - size.Height)
                         {
                             if (top > ChildCanvas.Height)
                             {

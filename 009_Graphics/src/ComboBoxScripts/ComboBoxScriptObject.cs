@@ -44,8 +44,7 @@ namespace ComboBoxScripts
 		}
 
 		/// <summary>
-		/// The getter reads the control without going through the Dispatcher, so it only works when
-		/// called on the UI thread. Elsewhere the access throws, and the catch returns an empty or
+		/// The getter reads the control through the Dispatcher; the catch returns an empty or
 		/// partial list.
 		/// </summary>
 		public List<string> Items
@@ -53,6 +52,8 @@ namespace ComboBoxScripts
 			get
 			{
 				List<string> list = new List<string>();
+				this.gComboBox.Component.Dispatcher.Invoke(delegate ()
+				{
 				try
 				{
 					if (this.gComboBox.Component is Grid && (this.gComboBox.Component as Grid).Children.Count > 0)
@@ -69,6 +70,7 @@ namespace ComboBoxScripts
 				catch
 				{
 				}
+				});
 				return list;
 			}
 			set
@@ -162,10 +164,12 @@ namespace ComboBoxScripts
 
 		public string SelectedText
 		{
-			// Like Items, this getter reads the control without the Dispatcher. Any failure, or
+			// Like Items, this getter reads the control through the Dispatcher. Any failure, or
 			// having no selection, gives "".
 			get
 			{
+				return this.gComboBox.Component.Dispatcher.Invoke<string>(delegate ()
+				{
 				try
 				{
 					if (this.gComboBox.Component is Grid && (this.gComboBox.Component as Grid).Children.Count > 0)
@@ -186,6 +190,7 @@ namespace ComboBoxScripts
 				{
 				}
 				return "";
+				});
 			}
 			set
 			{

@@ -52,11 +52,13 @@ namespace ComboBoxScripting
         {
             get
             {
-                // The getter is not dispatched. It only reads the Grid layout, and the other
-                // layout yields an empty list. An entry with null Content becomes "".
+                // The getter is dispatched. It only reads the Grid layout, and the other layout
+                // yields an empty list. An entry with null Content becomes "".
                 System.Collections.Generic.List<string> a = new System.Collections.Generic.List<string>();
                 // Each entry is cast to ComboBoxItem. The first failure ends the loop silently and
                 // returns the entries collected so far.
+                ((Graphics.Objects.AbstractGObject)this.gComboBox).Component.Dispatcher.Invoke((() =>
+                {
                 try
                 {
                     if(((Graphics.Objects.AbstractGObject)this.gComboBox).Component is System.Windows.Controls.Grid)
@@ -65,6 +67,7 @@ namespace ComboBoxScripting
                                 a.Add((((System.Windows.Controls.ComboBoxItem)c).Content ?? "").ToString());
                 }
                 catch { }
+                }));
                 return a;
             }
             set
@@ -143,8 +146,10 @@ namespace ComboBoxScripting
         {
             get
             {
-                // The getter is not dispatched. Every path that does not find a selected
-                // ComboBoxItem with content returns "".
+                // The getter is dispatched. Every path that does not find a selected ComboBoxItem
+                // with content returns "".
+                return ((Graphics.Objects.AbstractGObject)this.gComboBox).Component.Dispatcher.Invoke<string>((() =>
+                {
                 try
                 {
                     if(((System.Windows.UIElement)((Graphics.Objects.AbstractGObject)this.gComboBox).Component) is System.Windows.Controls.Grid)
@@ -161,6 +166,7 @@ namespace ComboBoxScripting
                 }
                 catch(Exception) { }
                 return "";
+                }));
             }
             set
             {

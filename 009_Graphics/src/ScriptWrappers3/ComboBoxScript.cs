@@ -67,9 +67,11 @@ namespace ScriptWrappers3
         {
             get
             {
-                // This getter reads the control directly, without the dispatcher. Any exception is
-                // swallowed and returns the entries collected so far, which may be none.
+                // This getter reads the control through the dispatcher. Any exception is swallowed
+                // and returns the entries collected so far, which may be none.
                 List<string> list = new List<string>();
+                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                {
                 try
                 {
 
@@ -89,6 +91,7 @@ namespace ScriptWrappers3
                 catch
                 {
                 }
+                } ) );
                 return list;
             }
 
@@ -171,8 +174,10 @@ namespace ScriptWrappers3
         {
             get
             {
-                // This getter reads the control without the dispatcher. It returns "" when nothing
+                // This getter reads the control through the dispatcher. It returns "" when nothing
                 // is selected, the selected item is not a ComboBoxItem, or the read fails.
+                return ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Func<string>( delegate ()
+                {
                 try
                 {
                     if ( this.comboBox.Component is Grid && ( ( Grid )this.comboBox.Component ).Children.Count > 0 )
@@ -189,6 +194,7 @@ namespace ScriptWrappers3
                 {
                 }
                 return "";
+                } ) );
             }
 
             set

@@ -85,6 +85,8 @@ namespace GButtonBindings
         {
             get
             {
+                return ((GButton)this.linkedObject).Component.Dispatcher.Invoke(() =>
+                {
                 string s = "";
                 try
                 {
@@ -106,6 +108,7 @@ namespace GButtonBindings
                 }
                 catch (Exception) { }
                 return "";
+                });
             }
             set
             {
@@ -128,12 +131,15 @@ namespace GButtonBindings
             get
             {
                 bool? isChecked = null;
+                ((GButton)this.linkedObject).Component.Dispatcher.Invoke(() =>
+                {
                 if (this.linkedObject.Component is UniformGrid)
                 {
                     if (((UniformGrid)this.linkedObject.Component).Children.Count > 0)
                         if (((UniformGrid)this.linkedObject.Component).Children[0] is System.Windows.Controls.Primitives.ToggleButton)
                             isChecked = ((System.Windows.Controls.Primitives.ToggleButton)((UniformGrid)this.linkedObject.Component).Children[0]).IsChecked;
                 }
+                });
                 
                 // A null state (no toggle child, or the indeterminate state) reads as unchecked.
                 if (isChecked != null)

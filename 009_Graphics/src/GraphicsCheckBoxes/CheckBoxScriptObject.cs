@@ -145,6 +145,8 @@ namespace GraphicsCheckBoxes
         {
             get
             {
+                return ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Func<int>)delegate
+                {
                 try
                 {
                     if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid)
@@ -171,6 +173,7 @@ namespace GraphicsCheckBoxes
                 {
                 }
                 return 0;
+                });
             }
             set
             {
@@ -197,6 +200,8 @@ namespace GraphicsCheckBoxes
         {
             get
             {
+                return ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Func<string>)delegate
+                {
                 try
                 {
                     string text = ((TypeConverter)new BrushConverter()).ConvertToString((object)((Control)((Graphics.Objects.GCheckBox)checkBox).Format.Control).Foreground);
@@ -213,6 +218,7 @@ namespace GraphicsCheckBoxes
                 }
                 // An exception while reading the colour yields an empty string.
                 return "";
+                });
             }
             set
             {

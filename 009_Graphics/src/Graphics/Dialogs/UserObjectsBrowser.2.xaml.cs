@@ -384,7 +384,9 @@ public partial class UserObjectsBrowser : Window, IDisposable
                         {
                             // Overwrites existing copies so project images match the installed
                             // ones; a single failed copy does not stop the others.
-                            File.Copy(image, image.Replace(imagesSource, imagesDest), true);
+                            var target = image.Replace(imagesSource, imagesDest);
+                            Directory.CreateDirectory(Path.GetDirectoryName(target));
+                            File.Copy(image, target, true);
                         }
                         catch
                         {

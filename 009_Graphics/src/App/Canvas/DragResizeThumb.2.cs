@@ -62,16 +62,15 @@ namespace App.Canvas
 				((GView)((FrameworkElement)HostControl).DataContext).CreateThumbUndoRedo((IGraphicObject)oOriginalProperty.TargetObject, oOriginalValues, this);
 
 				AbstractGObject oObject = (AbstractGObject)oOriginalProperty.TargetObject;
-				// The value flags set true in RecordGroup are cleared here, while the display tags
-				// stay true.
+				// The value flags and display tags set true in RecordGroup are cleared here.
 				oObject.Location.Top.InUndoRedo = false;
 				oObject.Location.Left.InUndoRedo = false;
 				oObject.Size.Width.InUndoRedo = false;
 				oObject.Size.Height.InUndoRedo = false;
-				oObject.Location.DisplayTopTag.InUndoRedo = true;
-				oObject.Location.DisplayLeftTag.InUndoRedo = true;
-				oObject.Size.DisplayWidthTag.InUndoRedo = true;
-				oObject.Size.DisplayHeightTag.InUndoRedo = true;
+				oObject.Location.DisplayTopTag.InUndoRedo = false;
+				oObject.Location.DisplayLeftTag.InUndoRedo = false;
+				oObject.Size.DisplayWidthTag.InUndoRedo = false;
+				oObject.Size.DisplayHeightTag.InUndoRedo = false;
 			}
 		}
 

@@ -73,10 +73,10 @@ internal partial class PointThumb : ControlThumb, IDisposable
 			list.Add(item.LocationClone);
 			list.Add(item.SizeClone);
 			((GView)((FrameworkElement)ContentHost).DataContext).CreateThumbUndoRedo((IGraphicObject)(object)item.graphicObject, list, this);
-			((AbstractGObject)item.graphicObject).Location.DisplayLeftTag.InUndoRedo = true;
-			((AbstractGObject)item.graphicObject).Location.DisplayTopTag.InUndoRedo = true;
-			((AbstractGObject)item.graphicObject).Size.DisplayWidthTag.InUndoRedo = true;
-			((AbstractGObject)item.graphicObject).Size.DisplayHeightTag.InUndoRedo = true;
+			((AbstractGObject)item.graphicObject).Location.DisplayLeftTag.InUndoRedo = false;
+			((AbstractGObject)item.graphicObject).Location.DisplayTopTag.InUndoRedo = false;
+			((AbstractGObject)item.graphicObject).Size.DisplayWidthTag.InUndoRedo = false;
+			((AbstractGObject)item.graphicObject).Size.DisplayHeightTag.InUndoRedo = false;
 		}
 	}
 

@@ -81,6 +81,7 @@ namespace App.Canvas
             CacheBounds();
             SnapshotPositions();
 
+            ChildThumbs.Clear();
             GGrouping group = ((AbstractGObject)TargetObject).ParentGroup;
             if (group != null)
             {

@@ -77,6 +77,7 @@ namespace App.Graphics.Thumbs
             DynamicCanvas.CanShrink = false;
             this.CaptureBaseBounds();
             this.CapturePoints();
+            ChildThumbs.Clear();
             GGrouping parentGroup = ((AbstractGObject)this.GraphicObject).ParentGroup;
             bool flag6 = parentGroup != null;
             if (flag6)

@@ -68,6 +68,7 @@ namespace PointEditing
 			DynamicCanvas.CanShrink = false;
 			CaptureBounds();
 			SnapshotPoints();
+			siblingThumbs.Clear();
 			GGrouping parentGroup = ((AbstractGObject)graphicObject).ParentGroup;
 			if (parentGroup != null)
 			{

@@ -249,10 +249,10 @@ public partial class GOCreateTool
 
                     var num = (int)Math.Abs(pt.X - line.X1);
                     var num2 = (int)Math.Abs(pt.Y - line.Y1);
-                    // This is |dy/dx| times 180/π, so the 30..60 window matches slope ratios of
-                    // about 0.52 to 1.05. With dx 0 the result is infinity or NaN, both outside
+                    // This is the arctangent of |dy/dx| in degrees, so the 30..60 window matches
+                    // lines from 30 to 60 degrees. With dx 0 the result is 90 or NaN, both outside
                     // the window, so the line goes vertical.
-                    var angle = Math.Abs((pt.Y - line.Y1) / (pt.X - line.X1) * 57.29577951308232);
+                    var angle = Math.Abs(Math.Atan((pt.Y - line.Y1) / (pt.X - line.X1)) * 57.29577951308232);
                     // Inside the window dx and dy are both nonzero, so one quadrant branch always
                     // sets slope.
                     if (angle >= 30.0 && angle <= 60.0)
@@ -352,7 +352,7 @@ public partial class GOCreateTool
                     var previous = points[points.Count - 2];
                     var num = (int)Math.Abs(pt.X - previous.X);
                     var num2 = (int)Math.Abs(pt.Y - previous.Y);
-                    var angle = Math.Abs((pt.Y - previous.Y) / (pt.X - previous.X) * 57.29577951308232);
+                    var angle = Math.Abs(Math.Atan((pt.Y - previous.Y) / (pt.X - previous.X)) * 57.29577951308232);
                     var point = default(Point);
                     if (angle >= 30.0 && angle <= 60.0)
                     {

@@ -64,7 +64,7 @@ namespace Graphics
                         int iDeltaY = (int)Math.Abs(pt.Y - oLine.Y1);
 
                         // Angle of the line from its start point
-                        double dLineAngle = Math.Abs((pt.Y - oLine.Y1) / (pt.X - oLine.X1) * (180.0 / Math.PI));
+                        double dLineAngle = Math.Abs(Math.Atan((pt.Y - oLine.Y1) / (pt.X - oLine.X1)) * (180.0 / Math.PI));
 
                         // The 30 to 60 band picks diagonal snapping. Outside it, the larger of the
                         // two whole-pixel deltas chooses horizontal or vertical.
@@ -218,7 +218,7 @@ namespace Graphics
 
                         // The same quadrant and tangent rules as for a line are applied, measured
                         // from the previous vertex instead of the line start.
-                        double dLineAngle = Math.Abs((pt.Y - ptPrevious.Y) / (pt.X - ptPrevious.X) * (180.0 / Math.PI));
+                        double dLineAngle = Math.Abs(Math.Atan((pt.Y - ptPrevious.Y) / (pt.X - ptPrevious.X)) * (180.0 / Math.PI));
 
                         Point ptEdit = new Point();
 

@@ -67,10 +67,10 @@ namespace PointEditing
                 y1 = tempoY;
                 y2 = mouse.Y;
 
-                // The 30..60 band is tested on |dy/dx| scaled by 180/π, not on an angle from
-                // Math.Atan. When x2 equals x1 the quotient is infinite or NaN, so the test fails
-                // and the axis snap below is used.
-                angulo = Math.Abs((y2 - y1) / (x2 - x1) * (180 / Math.PI));
+                // The 30..60 band is tested on the angle from Math.Atan of |dy/dx|, in degrees.
+                // When x2 equals x1 the angle is 90 or NaN, so the test fails and the axis snap
+                // below is used.
+                angulo = Math.Abs(Math.Atan((y2 - y1) / (x2 - x1)) * (180 / Math.PI));
 
                 segundoPoint = new System.Windows.Point();
 

@@ -80,7 +80,7 @@ namespace Graphics
             ReplaceIfContained(ref code, "DialogResult.No", o);
             ReplaceIfContained(ref code, "System.Windows.Forms.DialogResult.No", o);
 
-            o = "DialogResult.Cancel";
+            o = "MessageBoxResult.Cancel";
             // None comes before No here for the same prefix reason.
             ReplaceIfContained(ref code, "MessageBoxResult.None", o);
             ReplaceIfContained(ref code, "System.Windows.MessageBoxResult.None", o);
@@ -150,8 +150,14 @@ namespace Graphics
                 }
                 else if (line.Contains("/*"))
                 {
-                    sbCode.Append(line.Substring(0, line.IndexOf("/*")) + "\n");
-                    inside = true;
+                    int closeIndex = line.IndexOf("*/", line.IndexOf("/*") + 2);
+                    if (closeIndex != -1)
+                        sbCode.Append(line.Substring(0, line.IndexOf("/*")) + " " + line.Substring(closeIndex + 2) + "\n");
+                    else
+                    {
+                        sbCode.Append(line.Substring(0, line.IndexOf("/*")) + "\n");
+                        inside = true;
+                    }
                 }
                 else
                 {

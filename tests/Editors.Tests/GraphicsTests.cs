@@ -37,5 +37,20 @@ namespace Editors.Tests
 
             Assert.Contains("y = 2;", document.ParseWithScreenTagCalls("x = 1; /* note */\ny = 2;", out _, out List<string> _));
         }
+
+        /// <summary>
+        /// The web page's rewrite of user function library calls (SmartView.Lib.Fn(...)).
+        /// </summary>
+        [Theory]
+        [InlineData("y = 2; z = SmartView.Lib", "y = 2; z = SmartView.Lib")]
+        [InlineData("x = g(1) + SmartView.Lib;", "x = g(1) + SmartView.Lib;")]
+        [InlineData("x = SmartView.Lib.Fn(a, g(b, c));", "x = ExecuteUserFunction(\"Lib\", \"Fn\", [a, g(b,c).toString()]);")]
+        [InlineData("x = ScriptTagValues[GetKey(\"A\")] + SmartView.Lib.Fn(1);", "x = ScriptTagValues[GetKey(\"A\")] + ExecuteUserFunction(\"Lib\", \"Fn\", [1]);")]
+        public void UserFunctionCallsAreRewrittenForTheWeb(string script, string expected)
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+
+            Assert.Equal(expected, document.ParseUserFunctionLibraryScript(script));
+        }
     }
 }

@@ -52,5 +52,18 @@ namespace Editors.Tests
 
             Assert.Equal(expected, document.ParseUserFunctionLibraryScript(script));
         }
+
+        /// <summary>
+        /// A net control's configuration read from a screen whose control library is not found (no type
+        /// resolved) is copied, as when the control is copied or its change undone.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(MethodsConfiguration))]
+        [InlineData(typeof(PropertiesConfiguration))]
+        [InlineData(typeof(EventsConfiguration))]
+        public void AConfigurationWithoutItsTypeIsCopied(Type configuration)
+        {
+            Assert.IsType(configuration, ((ICloneable)Activator.CreateInstance(configuration)).Clone());
+        }
     }
 }

@@ -94,15 +94,14 @@ namespace Graphics
                     // The logic unit must be subscribed before it executes.
                     viewElement.OnOpen.LogicalUnit.Execute(viewElement.OnOpen.LogicalUnit);
                 }
-
-                // The timer starts even when the view has no on-open logic. An exception from
-                // Subscribe or Execute skips this call.
-                viewElement.StartTimer();
             }
             catch (Exception e)
             {
-
+                Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, Kernel.Messages.RuntimeSource.Graphics, Name, e);
             }
+
+            // The timer starts even when the view has no on-open logic or that logic failed.
+            viewElement.StartTimer();
         }
 
         /// <summary>

@@ -237,7 +237,11 @@ namespace Kernel.Tests
             WebApplication server = await Connect(installPath);
             try
             {
-                // The row of TANK1 is built and subscribed before the user edits its value.
+                // The row of TANK1 is built and subscribed before the user edits its value. The
+                // runtime has the Subscribe before the client has applied its reply (the engine's
+                // event on the property, the reply's value: ProcessChangedItems), and an edit in
+                // between is lost, so the value is subscribed at once (syncSubscription) first.
+                ViewerTagManager.GetTagProperty("TANK1", 0, true);
                 ITagProperty value = ViewerTagManager.GetTagProperties("TANK1", new List<byte> { 0, 3, 4 })[0];
                 for (int i = 0; i < 100 && !TagsServer.Subscribed.Contains("TANK1;0"); i++)
                     await Task.Delay(100);

@@ -91,9 +91,8 @@ namespace Graphics
 							if (plot.Contains('/'))
 								plot = plot.Split('/')[plot.Split('/').Length - 1];
 
-							// The '$' check uses only this list's count, so consecutive lists or
-							// following entries can be joined without a separator.
-							newTags += plot + lastPart + (i < tgs.Count - 1 ? "$" : "");
+							// Every expanded tag is followed by '$'; a trailing one is trimmed on return.
+							newTags += plot + lastPart + "$";
 						}
 					}
 
@@ -103,7 +102,7 @@ namespace Graphics
 				newTags += tag + (x < splitTags.Length - 1 ? "$" : "");
 			}
 
-			return newTags;
+			return newTags.TrimEnd('$');
         }
     }
 }

@@ -243,6 +243,8 @@ namespace Graphics
                 int length = FindTokenEnd(expr.Substring(xo.Index));
                 string token = expr.Substring(xo.Index, length);
                 string propr = "";
+                index = "";
+                newIndex = "";
 
                 if (tagName.Length != token.Length)
                 {
@@ -319,9 +321,9 @@ namespace Graphics
                 }
 
                 string modTag;
-                // When the index is empty or an integer, the reference is kept as it is. Otherwise
-                // every occurrence of the index text is replaced with its rewritten form.
-                if (string.IsNullOrEmpty(index) || int.TryParse(index, out _))
+                // When the index is empty, an integer or a literal, the reference is kept as it is.
+                // Otherwise every occurrence of the index text is replaced with its rewritten form.
+                if (string.IsNullOrEmpty(index) || int.TryParse(index, out _) || string.IsNullOrEmpty(newIndex))
                     modTag = propr;
                 else
                     modTag = propr.Replace(index, newIndex);

@@ -111,20 +111,23 @@ namespace Graphics
 
                     if (functionName.EndsWith(")"))
                     {
-                        // When the header is not found IndexOf gives -1, so index becomes the
-                        // header length minus one rather than -1; the check below relies on index
-                        // being positive and not past indexEnd.
-                        index = jsClass.IndexOf(string.Format("function {0}\r\n{{\r\n", functionName)) + string.Format("function {0}\r\n{{\r\n", functionName).Length;
+                        // When the header is not found index stays -1; otherwise it points just
+                        // past the header.
+                        var header = string.Format("function {0}\r\n{{\r\n", functionName);
+                        index = jsClass.IndexOf(header);
+                        if (index > -1) index += header.Length;
                     }
                     else
                     {
-                        index = jsClass.IndexOf(string.Format("function {0}()\r\n{{\r\n", functionName)) + string.Format("function {0}()\r\n{{\r\n", functionName).Length;
+                        var header = string.Format("function {0}()\r\n{{\r\n", functionName);
+                        index = jsClass.IndexOf(header);
+                        if (index > -1) index += header.Length;
                     }
 
                     // The body ends at the first "};" followed only by whitespace and then either
                     // end of text or another "function"; a "};" inside the body followed by other
                     // code is skipped.
-                    indexEnd = jsClass.IndexOf("};", index);
+                    indexEnd = index > -1 ? jsClass.IndexOf("};", index) : -1;
                     while (indexEnd > -1 && indexEnd < jsClass.Length)
                     {
                         rnm = jsClass.Substring(indexEnd + 2).TrimEnd('\r', '\n', ' ').TrimStart('\r', '\n', ' ');
@@ -136,15 +139,19 @@ namespace Graphics
                         indexEnd = jsClass.IndexOf("};", indexEnd + 1);
                     }
 
-                    // If no valid end was found (indexEnd is -1) or the header was missing, the
-                    // rest of the text from index is taken as the body.
+                    // If no valid end was found (indexEnd is -1), the rest of the text from index
+                    // is taken as the body; a missing header gives an empty result.
                     if (index <= indexEnd && index > 0)
                     {
                         r = jsClass.Substring(index, indexEnd - index).TrimEnd('\r', '\n', ' ').TrimStart('\r', '\n', ' ');
                     }
-                    else
+                    else if (index > -1)
                     {
                         r = jsClass.Substring(index).TrimEnd('\r', '\n', ' ').TrimStart('\r', '\n', ' ');
+                    }
+                    else
+                    {
+                        r = "";
                     }
                 }
                 else

@@ -50,9 +50,10 @@ namespace Graphics
                         match = regArrayIndexer.Match(result);
                     }
 
-                    // Replaces every occurrence of the matched text with "[", so identical
+                    // Replaces every occurrence of the matched text with "[" (or "[];" for a
+                    // constructor without arguments), so identical
                     // constructors elsewhere in the script are rewritten in the same pass.
-                    result = result.Replace(match.ToString(), "[");
+                    result = result.Replace(match.ToString(), match.ToString().EndsWith(";") ? "[];" : "[");
 
                     // The loop ends only when rescanning finds no constructor left; each pass must
                     // remove the text it matched or it will not terminate.

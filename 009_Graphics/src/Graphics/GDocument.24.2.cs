@@ -86,13 +86,14 @@ namespace Graphics
             // Each match is the text from the character before "set_SelectedArrayIndex(" to the
             // end of the line. The prefix before it ends with the object name.
             int npi = 0;
+            int shift = 0;
 
             while (npi < matches.Count)
             {
                 var m = matches[npi];
                 if (!string.IsNullOrEmpty(m.ToString()))
                 {
-                    string name = parsedCode.Substring(0, m.Index);
+                    string name = parsedCode.Substring(0, m.Index + shift);
                     bool trimmed = true;
                     // Cuts the prefix after the last separator until none is left. With the prefix
                     // "x = tbl1", this leaves "tbl1".
@@ -115,7 +116,7 @@ namespace Graphics
                     {
                         // The generated code goes right after the ';' that ends the setter call,
                         // so it runs once the index is set.
-                        var ii = parsedCode.IndexOf(";", m.Index + m.ToString().Length) + 1;
+                        var ii = parsedCode.IndexOf(";", m.Index + shift + m.ToString().Length) + 1;
                         var newStr = "";
                         // If the selected index is bound to a tag expression, the new value is
                         // written back to that expression's target. Otherwise the row is
@@ -149,6 +150,7 @@ namespace Graphics
                                 $"\t}});";
                         }
                         parsedCode = parsedCode.Substring(0, ii) + newStr + parsedCode.Substring(ii);
+                        shift += newStr.Length;
                     }
                 }
                 npi++;
@@ -189,8 +191,13 @@ namespace Graphics
                 vdc = inst.Substring(startIndex, len - startIndex).Trim();
                 // Matches the declaration with an initializer or null, the bare declaration, and
                 // any statement that starts with the name followed by '.', '=' or '['.
-                Regex rgInst = new Regex($@"Dictionary( )*<.*>( )*{vdc}( )*=( )*(new( )+Dictionary( )*<.*>( )*(.*)( )*|null);|Dictionary( )*<.*>( )*{vdc}( )*;|{vdc}(\.|( )*=|\[).*;");
+                Regex rgInst = new Regex($@"Dictionary( )*<.*>( )*{vdc}( )*=( )*(new( )+Dictionary( )*<.*>( )*(.*)( )*|null);|Dictionary( )*<.*>( )*{vdc}( )*;|\b{vdc}(\.|( )*=|\[).*;");
                 MatchCollection mc = rgInst.Matches(js);
+                if (mc.Count == 0)
+                {
+                    start = js.IndexOf("Dictionary", start + "Dictionary".Length);
+                    continue;
+                }
                 // Matches are taken one at a time and the search is rerun, because each removal
                 // shifts the positions of later matches.
                 while (mc.Count > 0)

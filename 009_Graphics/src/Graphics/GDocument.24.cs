@@ -115,10 +115,16 @@ namespace Graphics
 
                 // The header must match exactly, with CRLF line breaks and the brace on its own
                 // line.
+                String header;
                 if (functionName.EndsWith(")"))
-                    startIndex = jsClass.IndexOf(String.Format("function {0}\r\n{{\r\n", functionName)) + String.Format("function {0}\r\n{{\r\n", functionName).Length;
+                    header = String.Format("function {0}\r\n{{\r\n", functionName);
                 else
-                    startIndex = jsClass.IndexOf(String.Format("function {0}()\r\n{{\r\n", functionName)) + String.Format("function {0}()\r\n{{\r\n", functionName).Length;
+                    header = String.Format("function {0}()\r\n{{\r\n", functionName);
+
+                startIndex = jsClass.IndexOf(header);
+                if (startIndex < 0)
+                    return "";
+                startIndex += header.Length;
 
                 // A "};" inside the body, such as one closing a nested block, is skipped. The body
                 // ends at the first "};" followed only by whitespace or by another "function".

@@ -40,15 +40,13 @@ namespace Graphics
             }
 
             //SE AÑADEN OTRAS CLASES AL CÓDIGO FUENTE
-            if (logicalCompiler.AdditionalSourceCode.Count > 1)
+            if (logicalCompiler.AdditionalSourceCode.Count > 0)
             {
-                // The first two additional sources are appended, and only when more than one
-                // exists.
-                csCode = new StringBuilder()
-                    .AppendFormat("{0}\n{1}\n{2}",
-                    csCode,
-                    logicalCompiler.AdditionalSourceCode[0],
-                    logicalCompiler.AdditionalSourceCode[1]);
+                // Every additional source is appended, each on its own line.
+                for (int i = 0; i < logicalCompiler.AdditionalSourceCode.Count; i++)
+                {
+                    csCode.AppendFormat("\n{0}", logicalCompiler.AdditionalSourceCode[i]);
+                }
             }
 
             jsCode = csCode.ToString();
@@ -174,6 +172,10 @@ namespace Graphics
                 if (index != -1)
                 {
                     jsCode = jsCode.Insert(index, d);
+                }
+                else
+                {
+                    break;
                 }
 
                 // Searching on from the insertion point skips the call just handled and finds the

@@ -49,7 +49,7 @@ namespace Graphics
 						items = items.Replace(match.ToString(), match.ToString().Replace("(", "[").Replace(")", "]"));
 						match = jsmu.Match(items);
 					}
-					items = items.Replace(match.ToString(), "[");
+					items = items.Replace(match.ToString(), match.ToString().EndsWith(";") ? "[];" : "[");
 					// Matching restarts from the top after each rewrite because Replace changes
 					// every equal occurrence and shifts the positions.
 					array = new Regex(@"(new)\s+\w*(Array)\s*(\(\s*\w+(,\s*\w+)*\s*\))?;");
@@ -150,10 +150,11 @@ namespace Graphics
 						endindex = items.IndexOf(";", startindex);
 						if (structureType.ToString() == "List")
 						{
-							// For a List, the replacement stops at the first comma so that the
-							// following declarators are kept.
-							if (items.Substring(startindex, endindex - startindex).Contains(","))
-								endindex = items.IndexOf(",", startindex);
+							// For a List, the replacement stops at the first comma outside brackets
+							// so that the following declarators are kept.
+							int comma = IndexOfTopLevelComma(items, startindex, endindex);
+							if (comma >= 0)
+								endindex = comma;
 						}
 
 						string dt = items.Substring(startindex, endindex - startindex);
@@ -201,6 +202,22 @@ namespace Graphics
 			values.Clear();
 			return items;
 
+		}
+
+		private static int IndexOfTopLevelComma(string text, int start, int end)
+		{
+			int depth = 0;
+			for (int k = start; k < end; k++)
+			{
+				char c = text[k];
+				if (c == '<' || c == '(' || c == '[' || c == '{')
+					depth++;
+				else if (c == '>' || c == ')' || c == ']' || c == '}')
+					depth--;
+				else if (c == ',' && depth == 0)
+					return k;
+			}
+			return -1;
 		}
 
 #endregion

@@ -37,9 +37,9 @@ namespace Graphics
             {
                 CsToJsObject element = csToJsObjects[index];
                 // Strips the float-parsing wrapper around tag reads so the scanners below see the
-                // bare ScriptTagValues[GetKey(...)] access. This removes every "))))" in the
-                // script, not only the one closing this wrapper.
-                string csString = element.CsCode.Replace("CheckNumberOfDecimals(ParseTagFloat(GetTagNumber(parseFloat(", "").Replace("))))", "");
+                // bare ScriptTagValues[GetKey(...)] access. Only the "))))" closing each wrapper
+                // is removed.
+                string csString = StripFloatWrapper(element.CsCode);
                 int i, j, k = 0;
 
                 // Tag accesses followed on their line by balanced parentheses and written to
@@ -196,7 +196,7 @@ namespace Graphics
                         {
                             // An unresolved tag still gets a declaration so the converted script
                             // stays syntactically complete. Its type falls back to object.
-                            csString = string.Concat(declaration, " = new object();\n", csString);
+                            csString = string.Concat(declaration.TrimEnd(), " = new object();\n", csString);
                             continue;
                         }
 
@@ -293,7 +293,7 @@ namespace Graphics
                 {
                     Dictionary<int, string> elementReplaces = replaces[element];
 
-                    for (int n = 0; n < elementReplaces.Count; n++)
+                    for (int n = elementReplaces.Count - 1; n >= 0; n--)
                     {
                         foreach (string declarationType in declarationTypes)
                         {
@@ -318,8 +318,8 @@ namespace Graphics
                         // the listed spaced, comparison and parenthesised forms are rewritten.
                         if (element.JsCode.Substring(element.JsCode.IndexOf(name)).Substring(name.Length).IndexOfAny(operatorChars) == 0)
                         {
-                            // Plain Replace also matches longer indexes. With n = 1, "toReplace12"
-                            // would become the original expression followed by "2".
+                            // Plain Replace also matches longer indexes, so placeholders are handled
+                            // from the highest index down and longer names are already gone.
                             element.JsCode = element.JsCode.Replace(name, elementReplaces[n]);
                         }
                         else
@@ -363,6 +363,39 @@ namespace Graphics
             }
 
             return csToJsObjects;
+
+            string StripFloatWrapper(string code)
+            {
+                const string wrapper = "CheckNumberOfDecimals(ParseTagFloat(GetTagNumber(parseFloat(";
+                int start = code.IndexOf(wrapper);
+                while (start >= 0)
+                {
+                    int pos = start + wrapper.Length;
+                    int depth = 0;
+                    for (; pos < code.Length; pos++)
+                    {
+                        if (code[pos] == '(')
+                        {
+                            depth++;
+                        }
+                        else if (code[pos] == ')')
+                        {
+                            if (depth == 0)
+                            {
+                                break;
+                            }
+                            depth--;
+                        }
+                    }
+                    if (pos + 4 > code.Length || string.CompareOrdinal(code, pos, "))))", 0, 4) != 0)
+                    {
+                        break;
+                    }
+                    code = string.Concat(code.Substring(0, start), code.Substring(start + wrapper.Length, pos - start - wrapper.Length), code.Substring(pos + 4));
+                    start = code.IndexOf(wrapper, start);
+                }
+                return code;
+            }
 
             bool IsAfterParenthesis(string code, string token, int from)
             {

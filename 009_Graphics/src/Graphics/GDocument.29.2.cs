@@ -235,9 +235,9 @@ namespace Graphics
                     int indexOfStartBrace = newCode.IndexOf("(", index);
                     if (indexOfStartBrace < 0)
                         break;
-                    // The end is the first ")" after the match, so the kept argument is the text
-                    // up to that character.
-                    int indexOfEndBrace = newCode.IndexOf(")", index);
+                    // The end is the ")" that matches the opening parenthesis, so the kept argument
+                    // is the text up to that character.
+                    int indexOfEndBrace = FindMatchingCloseBrace(newCode, indexOfStartBrace);
                     if (indexOfEndBrace < 0)
                         break;
                     newCode = newCode.Substring(0, index) + newCode.Substring(indexOfStartBrace + 1, indexOfEndBrace - indexOfStartBrace - 1) +
@@ -254,7 +254,7 @@ namespace Graphics
                     int indexOfStartBrace = newCode.IndexOf("(", index);
                     if (indexOfStartBrace < 0)
                         break;
-                    int indexOfEndBrace = newCode.IndexOf(")", index);
+                    int indexOfEndBrace = FindMatchingCloseBrace(newCode, indexOfStartBrace);
                     if (indexOfEndBrace < 0)
                         break;
                     newCode = newCode.Substring(0, index) + newCode.Substring(indexOfStartBrace + 1, indexOfEndBrace - indexOfStartBrace - 1) +
@@ -263,6 +263,23 @@ namespace Graphics
             }
 
             return newCode;
+        }
+
+        private static int FindMatchingCloseBrace(string code, int indexOfStartBrace)
+        {
+            int depth = 0;
+            for (int i = indexOfStartBrace; i < code.Length; i++)
+            {
+                if (code[i] == '(')
+                    depth++;
+                else if (code[i] == ')')
+                {
+                    depth--;
+                    if (depth == 0)
+                        return i;
+                }
+            }
+            return -1;
         }
 
         public string ChangeFunctionName(string csCode)

@@ -66,7 +66,7 @@ namespace Graphics
 			for (int objectIndex = 0; objectIndex < csToJsObjects.Count; objectIndex++)
 			{
 				CsToJsObject current = csToJsObjects[objectIndex];
-				code = current.CsCode.Replace("CheckNumberOfDecimals(ParseTagFloat(GetTagNumber(parseFloat(", "").Replace("))))", "");
+				code = RemoveNumberWrapper(current.CsCode);
 
 				searchFrom = 0;
 				while (searchFrom < code.Length)
@@ -77,6 +77,10 @@ namespace Graphics
 						break;
 					}
 					tagEnd = code.IndexOf(")]", tagStart) + 2;
+					if (tagEnd == 1)
+					{
+						break;
+					}
 					bool equalsOutside = AfterClosingParenthesis("==", tagEnd);
 					bool lessOutside = AfterClosingParenthesis("<", tagEnd);
 					bool greaterOutside = AfterClosingParenthesis(">", tagEnd);
@@ -106,6 +110,10 @@ namespace Graphics
 						break;
 					}
 					tagEnd = code.IndexOf(")]", tagStart) + 2;
+					if (tagEnd == 1)
+					{
+						break;
+					}
 					bool equalsOutside = AfterClosingParenthesis("==", tagEnd);
 					bool lessOutside = AfterClosingParenthesis("<", tagEnd);
 					bool greaterOutside = AfterClosingParenthesis(">", tagEnd);
@@ -210,7 +218,7 @@ namespace Graphics
 						if (tagType == null)
 						{
 							// A tag whose type cannot be resolved gets an untyped declaration.
-							code = declaration + " = new object();\n" + code;
+							code = declaration.Trim() + " = new object();\n" + code;
 							continue;
 						}
 
@@ -375,6 +383,36 @@ namespace Graphics
 				}
 			}
 			return csToJsObjects;
+		}
+
+		private static string RemoveNumberWrapper(string source)
+		{
+			const string wrapper = "CheckNumberOfDecimals(ParseTagFloat(GetTagNumber(parseFloat(";
+			int wrapperStart = source.IndexOf(wrapper);
+			while (wrapperStart >= 0)
+			{
+				source = source.Remove(wrapperStart, wrapper.Length);
+				int depth = 0;
+				int closeIndex = wrapperStart;
+				while (closeIndex < source.Length && (source[closeIndex] != ')' || depth > 0))
+				{
+					if (source[closeIndex] == '(')
+					{
+						depth++;
+					}
+					else if (source[closeIndex] == ')')
+					{
+						depth--;
+					}
+					closeIndex++;
+				}
+				if (closeIndex + 4 <= source.Length && source.Substring(closeIndex, 4) == "))))")
+				{
+					source = source.Remove(closeIndex, 4);
+				}
+				wrapperStart = source.IndexOf(wrapper, wrapperStart);
+			}
+			return source;
 		}
 	}
 }

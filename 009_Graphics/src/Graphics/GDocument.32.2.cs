@@ -134,7 +134,7 @@ namespace Graphics
                 // Marker and historical-data arguments carry their own leading comma, so for
                 // non-scatter graphs they add nothing to the call.
                 sHTML += tab + string.Format("var {0} = new {1}({2}, {3}, {4}, {5}{6}{7});\n", a.Name.Text, a.GetType().Name, parameters,
-                    temp.Config.SubType.SelectedIndex, temp.LegendSize.Width.Value.Value, temp.LegendSize.Height.Value.Value, showMarkers, historicalData);
+                    temp.Config.SubType.SelectedIndex, temp.LegendSize.Width.Value.Value.ToString(CultureInfo.InvariantCulture), temp.LegendSize.Height.Value.Value.ToString(CultureInfo.InvariantCulture), showMarkers, historicalData);
             }
             else if (a is GTrend || a is GTrendScottPlot)
             {
@@ -182,6 +182,10 @@ namespace Graphics
                         // after the control type.
                         sHTML += tab + string.Format("var {0} = new {1}();\n", a.Name.Text, "NetControl_" + netControl.ControlType.Name);
                     }
+                }
+                else
+                {
+                    return sHTML;
                 }
             }
             else if (a is GBitmap)

@@ -101,20 +101,18 @@ namespace Graphics
                                         break;
                                     }
                                 }
-                                else if ((letra == ',') && (cantparentesis == 1))
+                                else if ((letra == ',') && (cantparentesis == 1) && (poscoma < 0))
                                 {
                                     poscoma = posicion;
-                                    break;
                                 }
                             }
 
                             posicion = posicion + 1;
                         }
 
-                        // This is the first ')' after the opening parenthesis, found without
-                        // regard to quotes or nesting. The scan above only supplies the comma
-                        // position.
-                        posfinpar = code.IndexOf(")", posinicpar);
+                        // This is the ')' that closes the opening parenthesis, found by the scan
+                        // above, which also supplies the first comma position.
+                        posfinpar = (posicion < code.Length) ? posicion : -1;
 
                         if ((poscoma >= 0) && (posfinpar > poscoma))
                         {
@@ -216,10 +214,23 @@ namespace Graphics
                             if ((posigual > inicio) && (posigual < item.CsCode.Length))
                             {
                                 string variable = item.CsCode.Substring(inicio, posfin + 1 - inicio);
+                                // The right-hand side ends at the first ';' outside a string
+                                // literal, or at the end of the text.
+                                int posfinexpr = posigual + 1;
+                                bool entexto = false;
+                                while ((posfinexpr < item.CsCode.Length) && (entexto || (item.CsCode[posfinexpr] != ';')))
+                                {
+                                    if ((item.CsCode[posfinexpr] == '"') && (item.CsCode[posfinexpr - 1] != '\\'))
+                                    {
+                                        entexto = !(entexto);
+                                    }
+                                    posfinexpr = posfinexpr + 1;
+                                }
+                                item.CsCode = item.CsCode.Insert(posfinexpr, ")");
                                 // Removes from the tag reference through the '=' and rebuilds it.
-                                // The right-hand side after '=' is kept as it was.
+                                // The right-hand side after '=' is kept, wrapped in parentheses.
                                 item.CsCode = item.CsCode.Remove(inicio, ((posigual + 1) - inicio));
-                                item.CsCode = item.CsCode.Insert(inicio, variable + " = " + variable + " " + operacion);
+                                item.CsCode = item.CsCode.Insert(inicio, variable + " = " + variable + " " + operacion + " (");
                             }
 
                             // The search runs backward from inicio, so the copy inserted after it

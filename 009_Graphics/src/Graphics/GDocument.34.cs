@@ -66,19 +66,24 @@ namespace Graphics
 						else if (isFound)
 						{
 							strBuilder.Append(codeLine + "\n");
-							isFound = matches.Count > 0;
+							isFound = false;
 							isClosed = true;
 						}
 						else if (isClosed)
 						{
 							strBuilder.Append(codeLine + "\n");
-							isFound = true;
+							isFound = !codeLine.Contains("{");
 						}
 						else
 						{
 							strBuilder.Append(codeLine.Insert(0, "\n}\n"));
 							openBrace--;
-							isFound = true;
+							isFound = !codeLine.Contains("{");
+							if (!isFound)
+							{
+								strBuilder.Append("\n");
+								isClosed = true;
+							}
 						}
 					}
 					else if (codeLine.Contains("}"))
@@ -101,7 +106,11 @@ namespace Graphics
 						{
 							strBuilder.Append(codeLine.Insert(0, "\n}\n"));
 							isClosed = true;
-							isFound = true;
+							isFound = !codeLine.Contains("{");
+							if (!isFound)
+							{
+								strBuilder.Append("\n");
+							}
 							openBrace--;
 						}
 					}
@@ -111,10 +120,9 @@ namespace Graphics
 					}
 					else if (isLastLine)
 					{
-						// Replace acts on every occurrence of the last line's text in the output
-						// built so far.
-						codeLine = strBuilder.ToString().Replace(codeLine, codeLine.Insert(codeLine.Length, "\n}\n"));
-						strBuilder = new StringBuilder(codeLine);
+						// The last line is already at the end of the output built so far, so the
+						// brace is closed right after it.
+						strBuilder.Append("\n}\n");
 						isClosed = true;
 						openBrace--;
 					}

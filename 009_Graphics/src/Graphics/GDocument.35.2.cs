@@ -115,16 +115,16 @@ namespace Graphics
                 unit.SourceCode = $"Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, Kernel.Messages.RuntimeSource.Graphics, \"{string.Format(StringTable.Log_CompilationError_Graphics, item.Unit.FunctionName, Name)}\");";
             }
 
-            // The result of this second compile is ignored; the method returns true once the first
+            // The result of this second compile is what the method returns once the first
             // compile has failed.
-            this.logicalCompiler.Compile(true);
+            bool compiled = this.logicalCompiler.Compile(true);
 
             // Originals are restored after compiling, so the editor keeps the user's scripts while
             // the library holds the warning stubs.
             foreach (var source in originalSources)
                 source.Key.SourceCode = source.Value;
 
-            return (true);
+            return (compiled);
         }
     }
 }

@@ -161,9 +161,13 @@ namespace Graphics
             else if (igraphic is GNetControl)
             {
                 GNetControl gnc = (GNetControl)igraphic;
-                // A null ControlType emits no declaration, but the element is still registered and
-                // pushed below.
-                if (gnc.ControlType != null)
+                // A null ControlType emits no declaration, so the element is neither registered
+                // nor pushed below.
+                if (gnc.ControlType == null)
+                {
+                    return content;
+                }
+                else
                 {
                     if (!gnc.IsSupported)
                     {
@@ -459,8 +463,8 @@ namespace Graphics
                 }
             }
 
-            // Every element except the window is pushed here, including group children and .NET
-            // controls that emitted no declaration.
+            // Every element except the window is pushed here, including group children, but not a
+            // .NET control without a type.
             content += indent + string.Format("Window.listObjects.push({0});{1}\n", igraphic.Name.Text, hasCode);
 
             return content;

@@ -133,14 +133,13 @@ namespace Graphics
 
 			if (objectsByName != null)
 			{
-				do
+				while (objectsByName.Count > 0)
 				{
 					KeyValuePair<string, IGraphicObject> item = this.objectsByName.ElementAt(0);
 					IGraphicObject obj = item.Value;
 					this.objectsByName.Remove(item.Key);
 					obj.Dispose();
 				}
-				while (objectsByName.Count > 0);
 
 				this.objectsByName.Clear();
 				objectsByName = null;

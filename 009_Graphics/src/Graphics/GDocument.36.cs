@@ -74,7 +74,7 @@ namespace Graphics
                 char f = expression[a + e];
                 b = b.Insert(b.Length, f.ToString());
                 f = expression[a + e + 1];
-                if (f.ToString() == ";")
+                if (f.ToString() == "\"")
                 {
                     // Moves the insert point past "= (" so that ReformatDate( lands directly
                     // before ScriptTagValues.

@@ -135,7 +135,7 @@ function GetLanguageTranslation(text, targetLanguage = null, sourceLanguage = nu
         return text;
     }
 
-    return translation.replace(""*SV_SQ*"", ""'"");
+    return translation.split(""*SV_SQ*"").join(""'"");
 }";
                     // With languages disabled, only an identity GetLanguageValue is emitted, so
                     // page scripts that call it keep working.
@@ -146,8 +146,8 @@ function GetLanguageTranslation(text, targetLanguage = null, sourceLanguage = nu
                         data += "\tif (dic !== null && dic !== undefined) {\n";
                         data += "\t\tvar value = dic[key];\n";
                         data += "\t\tif (value !== undefined && value !== '' && value !== null) {\n";
-                        data += "\t\t\tif(value.Contains(\"*SV_SQ*\"))\n";
-                        data += "\t\t\t\tvalue = value.replace(\"*SV_SQ*\", \"'\");\n";
+                        data += "\t\t\tif(value.includes(\"*SV_SQ*\"))\n";
+                        data += "\t\t\t\tvalue = value.split(\"*SV_SQ*\").join(\"'\");\n";
                         data += "\t\t\treturn value;\n";
                         data += "\t\t}\n";
                         data += "\t}\n";
@@ -167,7 +167,7 @@ function GetLanguageTranslation(text, targetLanguage = null, sourceLanguage = nu
                         data += "\t\tAppLanguage = language;\n";
                         data += "\t\twindow.document.cookie = \"selectedLanguage=\" + AppLanguage + \"; path=/\";\n";
                         data += "\t\tlet languageFuncName = docName;\n";
-                        data += "\t\tif (docName.Contains('/')) {\n;";
+                        data += "\t\tif (docName.includes('/')) {\n;";
                         data += "\t\t\tlet splitDocName = docName.split('/');\n";
                         data += "\t\t\tlanguageFuncName = splitDocName[splitDocName.length - 1];\n";
                         data += "\t\t}";

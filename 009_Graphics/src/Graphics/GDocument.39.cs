@@ -69,6 +69,8 @@ namespace Graphics
                 {
                     foreach (var item in m_dTypeMembers)
                     {
+                        ItemsName = new List<string>();
+
                         foreach (string member in item.Value)
                         {
                             if (ItemsName.Contains(member))

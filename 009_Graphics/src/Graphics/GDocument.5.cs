@@ -118,17 +118,18 @@ namespace Graphics
 
                     // A key directly followed by '.' is a member access on the object and is left
                     // unchanged.
-                    if (a[implantsCodeStart + implantKey.Length] == '.')
+                    if (implantsCodeStart + implantKey.Length < a.Length &&
+                        a[implantsCodeStart + implantKey.Length] == '.')
                         continue;
 
                     implantCodeEnd = implantsCodeStart + implantKey.Length;
 
                     // Scan to the end of the statement. If a '{' comes first, the match opens a
                     // block and is not rewritten.
-                    while (a[implantCodeEnd] != ';' && a[implantCodeEnd] != '{')
+                    while (implantCodeEnd < a.Length && a[implantCodeEnd] != ';' && a[implantCodeEnd] != '{')
                         implantCodeEnd++;
 
-                    if (a[implantCodeEnd] == '{')
+                    if (implantCodeEnd >= a.Length || a[implantCodeEnd] == '{')
                         continue;
 
                     // The key up to the ';' becomes a service call, e.g. "v = Pump1;" gives "v =
@@ -139,6 +140,7 @@ namespace Graphics
                                                                                         implantKey,
                                                                                         "\")",
                                                                                         a.Substring(implantCodeEnd));
+                    a = b;
                 }//foreach
             }//if (ListOfObjectsImplants != null)
 

@@ -44,9 +44,12 @@ namespace Graphics
       if (webPath == null)
         webPath = ProjectSettingsHandler.DefaultWebFolder;
       this.ObserveCancellation(tokenSource);
-      // Marks the editor as generating HTML for the whole save. It is cleared only after the last
-      // file is written.
+      // Marks the editor as generating HTML for the whole save. Its previous value is restored when
+      // the save ends, also when the save fails.
+      bool wasGeneratingHTML = GEditor.IsGeneratingHTML;
       GEditor.IsGeneratingHTML = true;
+      try
+      {
       this.SetCurrentObjectName("");
       this.PrepareLanguageTagsHTML();
       this.UpdateCsToJsStructure();
@@ -895,7 +898,11 @@ namespace Graphics
       this.WriteLanguageScript(webPath);
       this.WriteNetControlScript(webPath, registeredNetControlOperationGroup);
       ProjectSettingsHandler.SaveConfigJs(webPath);
-      GEditor.IsGeneratingHTML = false;
+      }
+      finally
+      {
+        GEditor.IsGeneratingHTML = wasGeneratingHTML;
+      }
     }
   }
 }

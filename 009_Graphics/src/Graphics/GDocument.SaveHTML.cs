@@ -37,7 +37,10 @@ namespace Graphics
                 webPath = ProjectSettingsHandler.DefaultWebFolder;
 
             ThrowIfCancellationRequested(tokenSource);
+            bool wasGeneratingHTML = GEditor.IsGeneratingHTML;
             GEditor.IsGeneratingHTML = true;
+            try
+            {
             SetProcessingObjectName("");
             PrepareHTMLGeneration();
             UpdateCsToJsStructure();
@@ -954,7 +957,11 @@ namespace Graphics
             WriteLanguageScript(webPath);
             WriteNetControlScript(webPath, netControlScripts);
             ProjectSettingsHandler.SaveConfigJs(webPath);
-            GEditor.IsGeneratingHTML = false;
+            }
+            finally
+            {
+                GEditor.IsGeneratingHTML = wasGeneratingHTML;
+            }
         }
 
         /// <summary>

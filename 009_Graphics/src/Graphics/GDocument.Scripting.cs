@@ -46,11 +46,12 @@ namespace Graphics
                     end = declaration.IndexOf(";");
                 }
 
+                start = declaration.LastIndexOf(">", end) + 1;
                 name = declaration.Substring(start, end - start).Trim();
 
                 // Matches an initialised or bare declaration, or any statement starting with the
                 // name followed by '.', '=' or '[', up to ';'.
-                var regex = new Regex(string.Format(@"Dictionary( )*<.*>( )*{0}( )*=( )*(new( )+Dictionary( )*<.*>( )*(.*)( )*|null);|Dictionary( )*<.*>( )*{0}( )*;|{0}(\.|( )*=|\[).*;", name));
+                var regex = new Regex(string.Format(@"Dictionary( )*<.*>( )*{0}( )*=( )*(new( )+Dictionary( )*<.*>( )*(.*)( )*|null);|Dictionary( )*<.*>( )*{0}( )*;|\b{0}(\.|( )*=|\[).*;", name));
                 MatchCollection matches = regex.Matches(cs);
 
                 // Matches again after each removal because earlier removals shift the later

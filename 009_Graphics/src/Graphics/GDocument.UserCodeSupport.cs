@@ -42,21 +42,21 @@ namespace Graphics
             oSourceCode.AppendLine("}}"); // End of Setter and Document
 
             #region Screen Properties
-            // The window field is static, so every instance of this unit shares the window of the
-            // last Document assigned. The object fields are per instance.
-            oSourceCode.AppendLine("private static Graphics.Objects.ScriptObjects.IGWindow m_oWindow;");
-            oSourceCode.AppendLine("private static Graphics.Objects.ScriptObjects.IGWindow Window {get { return m_oWindow; } }");
-            oSourceCode.AppendLine("private static double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }");
-            oSourceCode.AppendLine("private static double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }");
-            oSourceCode.AppendLine("private static double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }");
-            oSourceCode.AppendLine("private static double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }");
-            oSourceCode.AppendLine("private static string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }");
-            oSourceCode.AppendLine("private static void Maximize() { m_oWindow.Maximize(); }");
-            oSourceCode.AppendLine("private static void Minimize() { m_oWindow.Minimize(); }");
-            oSourceCode.AppendLine("private static void Restore() { m_oWindow.Restore(); }");
-            oSourceCode.AppendLine("private static void Close() { m_oWindow.Close(); }");
-            oSourceCode.AppendLine("private static void Print(string title) { m_oWindow.Print(title); }");
-            oSourceCode.AppendLine("private static void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }");
+            // The window field and the object fields are per instance, so each instance of this
+            // unit uses the window of its own Document.
+            oSourceCode.AppendLine("private Graphics.Objects.ScriptObjects.IGWindow m_oWindow;");
+            oSourceCode.AppendLine("private Graphics.Objects.ScriptObjects.IGWindow Window {get { return m_oWindow; } }");
+            oSourceCode.AppendLine("private double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }");
+            oSourceCode.AppendLine("private double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }");
+            oSourceCode.AppendLine("private double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }");
+            oSourceCode.AppendLine("private double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }");
+            oSourceCode.AppendLine("private string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }");
+            oSourceCode.AppendLine("private void Maximize() { m_oWindow.Maximize(); }");
+            oSourceCode.AppendLine("private void Minimize() { m_oWindow.Minimize(); }");
+            oSourceCode.AppendLine("private void Restore() { m_oWindow.Restore(); }");
+            oSourceCode.AppendLine("private void Close() { m_oWindow.Close(); }");
+            oSourceCode.AppendLine("private void Print(string title) { m_oWindow.Print(title); }");
+            oSourceCode.AppendLine("private void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }");
             oSourceCode.AppendLine("private static bool IsRunningWeb = false;");
             #endregion
 

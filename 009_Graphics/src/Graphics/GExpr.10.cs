@@ -32,7 +32,8 @@ namespace Graphics
                 // A copy of the keys is iterated because UnsubscribeTagProperty removes entries
                 // from subscriptionCounts during the loop.
                 foreach (ITagProperty tp in new List<ITagProperty>(subscriptionCounts.Keys))
-                    UnsubscribeTagProperty(tp);
+                    while (subscriptionCounts.ContainsKey(tp))
+                        UnsubscribeTagProperty(tp);
                 return;
             }
 

@@ -227,9 +227,9 @@ namespace Graphics
                 {
                     var t = list[i];
 
-                    // Matching by Method alone also removes entries of that method that were bound
-                    // to another instance.
-                    if (t.Method == handler.Method)
+                    // Matching uses both Method and Target, so entries of that method bound to
+                    // another instance are kept.
+                    if (t.Method == handler.Method && t.Target == handler.Target)
                     {
                         PropertyChanged -= (PropertyChangedEventHandler)t;
                     }
@@ -285,7 +285,7 @@ namespace Graphics
                 return;
             }
 
-            // Unlike PropertyChanged there is no opt-out; a repeated method always replaces its
+            // Unlike PropertyChanged there is no opt-out; a repeated handler always replaces its
             // earlier registrations.
             if (propertyChangingHandler != null)
             {
@@ -306,7 +306,7 @@ namespace Graphics
                 {
                     var t = list[i];
 
-                    if(t.Method == handler.Method)
+                    if(t.Method == handler.Method && t.Target == handler.Target)
                     {
                         PropertyChanging -= (PropertyChangingEventHandler)t;
                     }

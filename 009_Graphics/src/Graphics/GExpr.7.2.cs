@@ -63,9 +63,9 @@ namespace Graphics
                 for (int index = 0; index < invocationList.Length; ++index)
                 {
                     Delegate @delegate = invocationList[index];
-                    // Matching is by Method only, not by target, so removing a handler also
-                    // removes any delegate from another instance that points at the same method.
-                    if (@delegate.Method == handler.Method)
+                    // Matching is by Method and target, so only delegates of the same instance
+                    // that point at the same method are removed.
+                    if (@delegate.Method == handler.Method && ReferenceEquals(@delegate.Target, handler.Target))
                         AcceptExpressionValueEvent -= (AcceptExpressionValueHandler)@delegate;
                 }
             }
@@ -313,8 +313,9 @@ namespace Graphics
             if (!Expression.Replace(((char)64).ToString(), "").Equals(gExpr.Expression.Replace(((char)64).ToString(), "")))
             {
                 CanValidate = false;
-                // String constants are accepted only while the new expression is assigned and then
-                // turned off again, whatever the flag held before.
+                // String constants are accepted while the new expression is assigned, and then
+                // the flag is set back to what it held before.
+                bool acceptStringConstantsBefore = AcceptStringConstants;
                 AcceptStringConstants = true;
                 // The cached expression is held aside and blanked during the assignment, then put
                 // back, so the assignment does not see the old cached value.
@@ -322,7 +323,7 @@ namespace Graphics
                 cachedExpression = "";
                 Expression = gExpr.Expression;
                 cachedExpression = error;
-                AcceptStringConstants = false;
+                AcceptStringConstants = acceptStringConstantsBefore;
                 Error = gExpr.Error;
                 CanValidate = true;
                 // SetChanged for "Expression" also clears the validated flag, so the copied

@@ -258,7 +258,7 @@ namespace Graphics
                     if (expr.Contains("#"))
                     {
                         screenTagEnumerator = new ScreenTagEnumerator(expr, screenTagValue, false);
-                        if (screenTagEnumerator.MoveNext())
+                        if (!screenTagEnumerator.MoveNext() || aux == null)
                             Error = "";
                         else if (!screenTagEnumerator.Current.IsValid(aux.ScreenTags.Dic))
                             Error = expr + StringTable.tpErrorTagScrenTag;

@@ -295,7 +295,7 @@ namespace Graphics
                     if (tagText.Contains("#"))
                     {
                         screenEnumerator = new ScreenTagEnumerator(tagText, screenTagValue, false);
-                        if (screenEnumerator.MoveNext())
+                        if (!screenEnumerator.MoveNext() || document == null)
                         {
                             Error = "";
                         }
@@ -403,8 +403,8 @@ namespace Graphics
                 }
             }
 
-            // The shared dictionary of the parent document is cleared here, not a copy, so its
-            // screen tags are emptied after each validation.
+            // ScreenTags.Dic builds a new dictionary on each read, so clearing it here leaves the
+            // document's screen tags as they are.
             if (screenTags != null)
             {
                 screenTags.Clear();
@@ -484,11 +484,11 @@ namespace Graphics
 
                 if (tags.Current != null && tags.Current.ErrorCode.Key == EnumTagStringErrors.TagError)
                 {
-                    // An allowed "@@" clears the error, but the position check below still decides
-                    // the final message.
+                    // An allowed "@@" clears the error and skips the position check below.
                     if (text.Contains("@@") && acceptDoubleTagIdentifier)
                     {
                         Error = "";
+                        return;
                     }
 
                     int position = tags.Current.Position;

@@ -114,7 +114,7 @@ namespace Graphics
                 if (addressesITag == value)
                     return;
                 addressesITag = value;
-                SetChanged("AdressesITag");
+                SetChanged("AddressesITag");
             }
         }
 

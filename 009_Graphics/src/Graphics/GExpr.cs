@@ -188,6 +188,8 @@ namespace Graphics
                 // write and execute run, so tag properties resolve their engine from this element
                 // alone.
                 TagProperty.GetEngineNameEvent += GetEngineInfo;
+                try
+                {
 
                 // Only decimal targets convert exponential text, using the current thread culture;
                 // "1.5E3" is written as the converted double's string.
@@ -208,8 +210,11 @@ namespace Graphics
                 }
 
                 ((ILogicalUnit)_lexpr).Execute(new object[0]);
-
+                }
+                finally
+                {
                 TagProperty.GetEngineNameEvent -= GetEngineInfo;
+                }
             }
         }
 #endif

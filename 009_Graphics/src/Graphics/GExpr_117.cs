@@ -24,7 +24,8 @@ namespace Graphics
                 // The keys are copied first because UnsubscribeTag removes entries from
                 // subscriptionCounts while the loop runs.
                 foreach (ITagProperty quality in new List<ITagProperty>(subscriptionCounts.Keys))
-                    UnsubscribeTag(quality);
+                    while (subscriptionCounts.ContainsKey(quality))
+                        UnsubscribeTag(quality);
                 return;
             }
 

@@ -397,9 +397,11 @@ namespace Graphics
 					hasLoadLcUnits = false;
 				// The DLL is not generated during this validation pass and is turned back on
 				// afterwards.
-				Compiler.GenerateDll = false;
+				if (Compiler != null)
+					Compiler.GenerateDll = false;
 				this.Validate(this.Code, ref errors);
-				Compiler.GenerateDll = true;
+				if (Compiler != null)
+					Compiler.GenerateDll = true;
 				// The messages are discarded. Only HasError and Compiled keep the result.
 				errors.Clear();
 				errors = null;
@@ -902,6 +904,7 @@ namespace Graphics
 					// are skipped.
 					foreach (KeyValuePair<Type, List<string>> propAndMethodAssociation in GDocument.m_dTypeMembers)
 					{
+						PropertysMethods.Clear();
 						foreach (string propOrMethod in propAndMethodAssociation.Value)
 						{
 							if (PropertysMethods.Contains(propOrMethod))
@@ -916,7 +919,7 @@ namespace Graphics
 						{
 							continue;
 						}
-						Compiler.PropAndMethods.Add(propAndMethodAssociation.Key, PropertysMethods);
+						Compiler.PropAndMethods.Add(propAndMethodAssociation.Key, new List<string>(PropertysMethods));
 					}
 					PropertysMethods.Clear();
 					PropertysMethods = null;

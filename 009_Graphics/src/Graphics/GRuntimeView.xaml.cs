@@ -268,7 +268,7 @@ namespace Graphics
 
             double width = value + WidthDifference;
 
-            ApplyCanvasSize(width, null);
+            ApplyCanvasSize(value, null);
             Width = width;
         }
     }

@@ -47,9 +47,10 @@ namespace Graphics
 				}
 			}
 
-			// This line is outside the null check above, so a null history throws here; temp
-			// mementos stay kept until the matching End call sets this back to true.
-			m_oUndoRedoHistory.CanCleanTempMemento = false;
+			// When a history is set, temp mementos stay kept until the matching End call sets
+			// this back to true.
+			if (m_oUndoRedoHistory != null)
+				m_oUndoRedoHistory.CanCleanTempMemento = false;
 		}
 
 		/// <summary>
@@ -109,7 +110,8 @@ namespace Graphics
 
 			// Same ordering as the drag case: every keyboard press opens its own compound step,
 			// and temp mementos are protected until key release.
-			m_oUndoRedoHistory.CanCleanTempMemento = false;
+			if (m_oUndoRedoHistory != null)
+				m_oUndoRedoHistory.CanCleanTempMemento = false;
 		}
 
 		/// <summary>

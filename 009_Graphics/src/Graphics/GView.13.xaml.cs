@@ -172,7 +172,7 @@ namespace Graphics
                         }
                     }
 
-                    oGO.StartSecurity();
+                    if (oGO != null) oGO.StartSecurity();
                 }
 
                 if (m_oSelectedObjects.Count == 0)

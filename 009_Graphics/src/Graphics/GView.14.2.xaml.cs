@@ -176,9 +176,9 @@ namespace Graphics
                         }
                     }
 
-                    // gObject is null when the object is not an AbstractGObject; the exception is
-                    // then swallowed by the catch below.
-                    gObject.StartSecurity();
+                    // gObject is null when the object is not an AbstractGObject; security is then
+                    // not started for it.
+                    gObject?.StartSecurity();
                 }
 
                 if (m_oSelectedObjects.Count == 0)

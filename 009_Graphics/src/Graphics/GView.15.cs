@@ -227,15 +227,14 @@ namespace Graphics
                 // Scrolls when a keyboard paste left items out of view, or on any move that is
                 // neither a paste nor an arrow move. Each call overrides the last, so the last
                 // out-of-view item in selection order wins.
-                if ((IsPastingByKeyBoard && bScrollHorizontal) || (!IsPasting && !MovingByArrows))
+                if ((IsPastingByKeyBoard && (bScrollHorizontal || bScrollVertical)) || (!IsPasting && !MovingByArrows))
                 {
                     foreach (var item in oHorizontalObjects)
                     {
                         scroll.ScrollToHorizontalOffset(x[item]);
                     }
 
-                    // Vertical scrolling is only reached when the horizontal condition above also
-                    // held.
+                    // Vertical scrolling has its own check on the vertical result.
                     if ((IsPastingByKeyBoard && bScrollVertical) || (!IsPasting && !MovingByArrows))
                     {
                         foreach (var item in oVerticalObjects)

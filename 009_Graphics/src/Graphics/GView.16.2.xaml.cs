@@ -780,11 +780,11 @@ namespace Graphics
                         string oldPath = null;
                         // The template install path must be read while the flag is still set. The
                         // flag is then cleared, so this runs once per document.
-                        if (_document.NeedDeleteSystemImages)
+                        if (!_document.SaveCancel && _document.NeedDeleteSystemImages)
                         {
                             oldPath = _document.GetSystemImagesTemplateInstallPath();
+                            _document.NeedDeleteSystemImages = false;
                         }
-                        _document.NeedDeleteSystemImages = false;
 
                         // The image folder is moved from the install location to the user images
                         // location by replacing the install root in the old path. For example, an

@@ -113,7 +113,7 @@ namespace Graphics
 					if (obj is GGrouping)
 					{
 						((GGrouping)obj).IsLocked.Value = false;
-						oGroupChildren = ((GGrouping)obj).GetAllChildren();
+						oGroupChildren.AddRange(((GGrouping)obj).GetAllChildren());
 					}
 				}
 				if (!oGroupChildren.Contains(oCurrentObject))

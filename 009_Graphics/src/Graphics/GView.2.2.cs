@@ -23,7 +23,7 @@ namespace Graphics
         /// <summary>
         /// Pastes or moves the objects held by oGContainer. With paste false, objects are placed
         /// relative to startmovepoint instead of the previous paste reference. IsPasting stays true
-        /// only while this runs; an early return from a dialog leaves it set.
+        /// only while this runs; declining a size dialog stops the paste at that object.
         /// </summary>
         private void paste(GraphicContainer oGContainer, bool paste)
         {
@@ -60,7 +60,7 @@ namespace Graphics
                         // Declining here aborts the whole paste, including the objects not yet
                         // processed.
                         if (WPFHelpers.Dialogs.CustomMessageBox.Show(Window.GetWindow(this), StringTable.DialogMsg_ResizeWindow, StringTable.Information, MessageBoxButton.YesNo, MessageBoxImage.Information) != MessageBoxResult.Yes)
-                            return;
+                            break;
 
                         if (oObject.Size._Height > Document.WindowSize._Height)
                             Document.WindowSize._Height = oObject.Size._Height;
@@ -117,7 +117,7 @@ namespace Graphics
                         {
                             // Closing the dialog without choosing a resize aborts the remaining
                             // paste.
-                            return;
+                            break;
                         }
                     }
                 }

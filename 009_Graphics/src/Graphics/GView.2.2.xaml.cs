@@ -54,7 +54,7 @@ namespace Graphics
                     // Header is assumed non-null; an item without a header would throw before any
                     // comparison.
                     var header = child.Header.ToString();
-                    if (SelectedObjects.OfType<GNetControl>() != null)
+                    if (SelectedObjects.OfType<GNetControl>().Any())
                     {
                         // CompareTo is culture-sensitive, so the match depends on the current
                         // culture as well as on the table strings.

@@ -52,9 +52,8 @@ namespace Graphics
                 // if user clicked on background or unselectable Item. Unselectable items cant reference an item.
                 if (referencedObject == null)
                 {
-                    // Returning here skips every other menu action, including the stacking and
-                    // clipboard ones, and leaves _lastReferencedObject set.
-                    return;
+                    // No shape is referenced, so the shape actions below do nothing and the
+                    // stacking and clipboard actions still run on the current selection.
                 }
 
                 if (item.Header.ToString().CompareTo(StringTable.GView_LockGroupChildren) == 0)
@@ -88,7 +87,7 @@ namespace Graphics
                     // Assumes at least one selected object, because index 0 of an empty selection
                     // throws.
                     var selectedWithPoints = SelectedObjects[0] as AbstractGObjectWithPoints;
-                    if (selectedWithPoints != null)
+                    if (selectedWithPoints != null && referencedObject != null)
                     {
                         _clickedMarker = selectedWithPoints.GetNextPoint(startmovepoint, selectedWithPoints);
                         // Both flags are true only for the duration of AddPoint and are cleared

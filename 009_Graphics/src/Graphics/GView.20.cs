@@ -134,6 +134,11 @@ namespace Graphics
                             oComboView.CollectionSelectedItems = null;
                         }
                     }
+                    else
+                    {
+                        ClearSelection();
+                        MakeSelection(oGraphicObject);
+                    }
                 }
             }
             else

@@ -206,7 +206,7 @@ namespace Graphics
                     ((GGrouping)tempObj).Size.Width.UnregisterOnAcceptValueDouble(new AcceptValueDoubleHandler(GroupSize_AcceptValueDoubleEvent));
                     ((GGrouping)tempObj).Size.Height.UnregisterOnAcceptValueDouble(new AcceptValueDoubleHandler(GroupSize_AcceptValueDoubleEvent));
                 }
-                else
+                else if (tempObj is AbstractGObject)
                 {
                     ((AbstractGObject)tempObj).Location.Top.UnregisterCanChanging(new canChanging(Location_CanChanging));
                     ((AbstractGObject)tempObj).Location.Left.UnregisterCanChanging(new canChanging(Location_CanChanging));
@@ -214,7 +214,7 @@ namespace Graphics
                     ((AbstractGObject)tempObj).Size.Height.UnregisterCanChanging(new canChanging(Size_CanChanging));
                 }
 
-                ((AbstractGObject)tempObj).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(GView_PropertyChanging));
+                if (tempObj is AbstractGObject) ((AbstractGObject)tempObj).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(GView_PropertyChanging));
 
                 _document.removeObjectFromList(tempObj, true);
                 GraphicObjectsRemove(tempObj);

@@ -148,6 +148,8 @@ namespace Graphics
                     errorMessage.m_sExceptionMessage = e.Message;
                     errorMessage.m_sExceptionStackTrace = e.StackTrace;
                     Logger.Log(LogLevel.MessageSeverity.Information, errorMessage);
+                    OnUpdateSaveHTMLDocs("", "", true);
+                    isSavingHTMLDoc = false;
                 }
             }
         }
@@ -164,9 +166,9 @@ namespace Graphics
                                           StringTable.SaveHTMLDoc,
                                           MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    // This saves the loaded copy, then clears the dirty flag on the open view so
+                    // This saves the open view's document, then clears its dirty flag so
                     // it is not prompted again.
-                    document.Save();
+                    Document.Save();
                     Document.IsDirty = false;
                 }
             }
@@ -212,16 +214,15 @@ namespace Graphics
         /// <param name="handler"></param>
         public static void RegisterOnStartSaveHTMLDocs(StartSaveHTMLDocsHandler handler)
         {
-            // A handler is added only while the event has no subscribers at all.
+            // The handler is added once; any earlier registration of it is removed first.
             if (StartSaveHTMLDocsEvent == null)
                 StartSaveHTMLDocsEvent += handler;
             else
             {
-                // Adding null leaves the invocation list unchanged, so when a handler is already
-                // subscribed this call ends up removing entries with the given handler's method
-                // instead of adding it.
-                StartSaveHTMLDocsEvent += null;
+                // When handlers are already subscribed, an earlier registration of this handler
+                // is removed before it is added again.
                 UnregisterOnStartSaveHTMLDocs(handler);
+                StartSaveHTMLDocsEvent += handler;
             }
         }
 
@@ -266,14 +267,14 @@ namespace Graphics
         /// <param name="handler"></param>
         public static void RegisterOnUpdateSaveHTMLDocs(UpdateSaveHTMLDocsHandler handler)
         {
-            // A handler is added only while the event has no subscribers at all.
+            // The handler is added once; any earlier registration of it is removed first.
             if (UpdateSaveHTMLDocsEvent == null)
                 UpdateSaveHTMLDocsEvent += handler;
             else
             {
-                // Adding null has no effect; the effective step is the unregister below.
-                UpdateSaveHTMLDocsEvent += null;
+                // An earlier registration of this handler is removed before it is added again.
                 UnregisterOnUpdateSaveHTMLDocs(handler);
+                UpdateSaveHTMLDocsEvent += handler;
             }
         }
 

@@ -194,6 +194,8 @@ namespace Graphics
                 // The owning object is found in _document.Items by its component before it is
                 // removed from that list.
                 IGraphicObject graphicObject = _document.Items.FirstOrDefault(o => o.Component == toBeRemoved[i]);
+                if (graphicObject == null)
+                    continue;
 
                 if (graphicObject is AbstractGObjectWithPoints)
                 {
@@ -228,7 +230,7 @@ namespace Graphics
                     ((GGrouping)graphicObject).Size.Width.UnregisterOnAcceptValueDouble(new AcceptValueDoubleHandler(GroupSize_AcceptValueDoubleEvent));
                     ((GGrouping)graphicObject).Size.Height.UnregisterOnAcceptValueDouble(new AcceptValueDoubleHandler(GroupSize_AcceptValueDoubleEvent));
                 }
-                else
+                else if (graphicObject is AbstractGObject)
                 {
                     ((AbstractGObject)graphicObject).Location.Top.UnregisterCanChanging(new canChanging(Location_CanChanging));
                     ((AbstractGObject)graphicObject).Location.Left.UnregisterCanChanging(new canChanging(Location_CanChanging));
@@ -236,7 +238,8 @@ namespace Graphics
                     ((AbstractGObject)graphicObject).Size.Height.UnregisterCanChanging(new canChanging(Size_CanChanging));
                 }
 
-                ((AbstractGObject)graphicObject).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(GView_PropertyChanging));
+                if (graphicObject is AbstractGObject)
+                    ((AbstractGObject)graphicObject).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(GView_PropertyChanging));
 
                 // The object leaves the document list and the graphic object list, and the
                 // selection is reset, once for each removed element.

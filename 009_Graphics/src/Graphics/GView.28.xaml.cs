@@ -217,10 +217,10 @@ namespace Graphics
             var bottomBorder = topBorder + (obj.Size.Height.Value ?? 0);
             var bottomVisibleBorder = scroll.ContentVerticalOffset + scroll.ViewportHeight;
 
-            // Above zoom 1 the scroll offsets are not rescaled, so the visible window is taken in
-            // scroll units as they stand. Below 1 they are divided by the zoom, e.g. at zoom 0.5
+            // The scroll offsets are in scaled units, so at any zoom other than 1 they are
+            // divided by the zoom, e.g. at zoom 0.5
             // an offset of 300 covers canvas position 600.
-            if(ZoomControler.ZoomLevel < 1)
+            if(ZoomControler.ZoomLevel != 1)
             {
                 horOffset *= 1 / ZoomControler.ZoomLevel;
                 verOffset *= 1 / ZoomControler.ZoomLevel;

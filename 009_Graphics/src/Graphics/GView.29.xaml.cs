@@ -107,10 +107,8 @@ namespace Graphics
       Children = new List<GraphicItem>(Children.OrderBy(selector));
       sortedItems = Children.OrderBy(selector).ToList();
       selector = null;
-      // Each item is disposed before being re-added from sortedItems, so the sorted tree holds the
-      // same, now disposed, item objects.
-      foreach (GraphicItem Child in Children)
-        Child.Dispose();
+      // Children is cleared and refilled from sortedItems, so the sorted tree holds the same item
+      // objects.
       Children.Clear();
       foreach (GraphicItem Item in sortedItems)
       {
@@ -182,9 +180,9 @@ namespace Graphics
 
       if (list.Contains(selectedItemOnView))
       {
-        // Only the root's direct children are searched, so a selected item inside a nested group
-        // will not be matched here.
-        var selectedItem = m_oGraphicObjects[0].Children.FirstOrDefault(child => ((GraphicItem)child).Component == selectedItemOnView);
+        // The items just added under parent are searched, so a selected item inside a nested group
+        // is matched at its own level.
+        var selectedItem = parent.Children.FirstOrDefault(child => ((GraphicItem)child).Component == selectedItemOnView);
         if (selectedItem != null)
         {
           oComboView.SelectedViewItem = selectedItemOnView;

@@ -60,9 +60,9 @@ namespace Graphics
                 IGraphicObject obj = GraphicObjectFromFrameworkElement(_lastReferencedObject);
 
                 if (obj == null)
-                    return;
-
-                if (m.Header.ToString().CompareTo(StringTable.GView_LockGroupChildren) == 0)
+                {
+                }
+                else if (m.Header.ToString().CompareTo(StringTable.GView_LockGroupChildren) == 0)
                 {
                     if (obj is GGrouping gGrouping)
                     {
@@ -90,7 +90,7 @@ namespace Graphics
                     // nearest-point lookup uses the first selected object. Both casts assume these
                     // are the same kind of shape.
                     AbstractGObjectWithPoints l = SelectedObjects[0] as AbstractGObjectWithPoints;
-                    if (l != null)
+                    if (l != null && obj is AbstractGObjectWithPoints)
                     {
                         _clickedMarker = l.GetNextPoint(startmovepoint, l);
                         // The moving and sizing flags are raised only for the duration of AddPoint

@@ -69,6 +69,7 @@ namespace Graphics
                         // processed are not inserted.
                         if (CustomMessageBox.Show(Window.GetWindow(this), StringTable.DialogMsg_ResizeWindow, StringTable.Information, MessageBoxButton.YesNo, MessageBoxImage.Information) != MessageBoxResult.Yes)
                         {
+                            IsPasting = false;
                             return;
                         }
                         // Only the object's size is compared with the window, not its position
@@ -132,6 +133,7 @@ namespace Graphics
                         {
                             // Any answer other than the two resize buttons cancels the remaining
                             // paste.
+                            IsPasting = false;
                             return;
                         }
                     }

@@ -240,7 +240,20 @@ namespace Graphics
 
                 XmlDictionaryReader oReader = XmlDictionaryReader.CreateTextReader(fsIn, aQuotas);
 
-                GraphicContainer oData = (GraphicContainer)oSerializer.ReadObject(oReader);
+                GraphicContainer oData;
+                try
+                {
+                    oData = (GraphicContainer)oSerializer.ReadObject(oReader);
+                }
+                catch (SerializationException)
+                {
+                    // Clipboard XAML that is not a serialized container is treated as nothing to paste.
+                    oReader.Close();
+                    fsIn.Close();
+                    fsIn.Dispose();
+                    File.Delete(tempFile);
+                    return;
+                }
                 oReader.Close();
                 oReader = null;
 

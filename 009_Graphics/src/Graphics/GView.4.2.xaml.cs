@@ -217,21 +217,38 @@ namespace Graphics
 					fs.Close();
 
 					FileStream fs1 = new FileStream(file, FileMode.Open);
-					DataContractSerializer ser = new DataContractSerializer(typeof(GraphicContainer));
-					// Quotas bound the size of strings (1 MiB), arrays (4 Mi elements) and the
-					// nesting depth (1024) accepted from the clipboard XML.
-					XmlDictionaryReaderQuotas quotas = new XmlDictionaryReaderQuotas();
-					quotas.MaxStringContentLength = 1024 * 1024;
-					quotas.MaxDepth = 1024;
-					quotas.MaxArrayLength = 4096 * 1024;
-					System.Xml.XmlDictionaryReader reader = System.Xml.XmlDictionaryReader.CreateTextReader(fs1, quotas);
-					GraphicContainer template = (GraphicContainer)ser.ReadObject(reader);
-					reader.Close();
-					reader = null;
-					fs1.Close();
-					fs1.Dispose();
-					ser = null;
-					File.Delete(file);
+					System.Xml.XmlDictionaryReader reader = null;
+					GraphicContainer template;
+					try
+					{
+						DataContractSerializer ser = new DataContractSerializer(typeof(GraphicContainer));
+						// Quotas bound the size of strings (1 MiB), arrays (4 Mi elements) and the
+						// nesting depth (1024) accepted from the clipboard XML.
+						XmlDictionaryReaderQuotas quotas = new XmlDictionaryReaderQuotas();
+						quotas.MaxStringContentLength = 1024 * 1024;
+						quotas.MaxDepth = 1024;
+						quotas.MaxArrayLength = 4096 * 1024;
+						reader = System.Xml.XmlDictionaryReader.CreateTextReader(fs1, quotas);
+						template = (GraphicContainer)ser.ReadObject(reader);
+						ser = null;
+					}
+					catch (SerializationException)
+					{
+						return;
+					}
+					catch (XmlException)
+					{
+						return;
+					}
+					finally
+					{
+						if (reader != null)
+							reader.Close();
+						reader = null;
+						fs1.Close();
+						fs1.Dispose();
+						File.Delete(file);
+					}
 
 					ClearSelection();
 					HideMarkers();

@@ -148,12 +148,21 @@ namespace Graphics
             MenuItem tmp = new MenuItem();
             // Menu names drop spaces, combining marks and other punctuation. For example, "Édition
             // rapide" becomes "Editionrapide".
-            tmp.Name = RemoveDiacritics(header);
+            tmp.Name = ToMenuElementName(RemoveDiacritics(header));
             tmp.Header = header;
             tmp.Click += menu_Click;
             base.ContextMenu.Items.Add(tmp);
 
             return tmp;
+        }
+
+        private static string ToMenuElementName(string text)
+        {
+            var sb = new StringBuilder(text.Length + 1);
+            foreach (char c in text)
+                if (char.IsLetterOrDigit(c) || c == '_') sb.Append(c);
+            if (sb.Length > 0 && char.IsDigit(sb[0])) sb.Insert(0, '_');
+            return sb.ToString();
         }
 
         private string RemoveDiacritics(string text)

@@ -768,7 +768,7 @@ namespace Graphics
         {
             get
             {
-                return pName.Text;
+                return Name.Text;
             }
         }
 

@@ -126,6 +126,9 @@ namespace Graphics
 
             // Validation is attached only after the editors are visible and the selected tab is
             // settled.
+            textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus += ValidateOnFocusChange;
             textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
             textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus += ValidateOnFocusChange;

@@ -381,7 +381,7 @@ namespace Graphics
         #region IDisposer
         public override void Dispose()
         {
-            base.Dispose(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
         private bool disposed = false;

@@ -394,7 +394,7 @@ namespace Graphics
 
         public override void Dispose()
         {
-            base.Dispose(true);
+            this.Dispose(true);
             GC.SuppressFinalize(this);
         }
 

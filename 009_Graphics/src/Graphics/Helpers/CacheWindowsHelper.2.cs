@@ -205,7 +205,7 @@ namespace Graphics.Helpers
                 else
                     {
                     dicCacheWindows = new Dictionary<string, List<GRuntimeView>>();
-
+                    dicCacheWindows.Add(validName(graphicName), new List<GRuntimeView> { view });
                     }
 
                 }

@@ -234,6 +234,9 @@ public class CacheWindowsHelper
         var oldPath = TreatGraphicName(oldName);
         var newPath = TreatGraphicName(newName);
 
+        if (ProjectSettingsHandler.DicCacheWindows == null)
+            return;
+
         // Only the project settings change. The loaded options keep the old name until
         // LoadCacheWindows runs again.
         if (ProjectSettingsHandler.DicCacheWindows.TryGetValue(oldPath, out var cacheValue))
@@ -259,7 +262,7 @@ public class CacheWindowsHelper
 
         graphicName = TreatGraphicName(graphicName);
 
-        if (ProjectSettingsHandler.DicCacheWindows.ContainsKey(graphicName))
+        if (ProjectSettingsHandler.DicCacheWindows?.ContainsKey(graphicName) == true)
             ProjectSettingsHandler.DicCacheWindows.Remove(graphicName);
     }
 

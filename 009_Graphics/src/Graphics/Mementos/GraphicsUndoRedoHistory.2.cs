@@ -10,8 +10,8 @@ namespace Graphics.Mementos
     public class GraphicsUndoRedoHistory<T> : UndoRedoHistory<T>
     {
         /// <summary>
-        /// When false, EndCompoundDo keeps the compound memento after recording it instead of
-        /// clearing it.
+        /// When false, EndCompoundDo keeps the compound memento open without recording it, so later
+        /// edits join the same step.
         /// </summary>
         public bool CanCleanTempMemento = true;
 
@@ -33,7 +33,7 @@ namespace Graphics.Mementos
             if (tempMemento == null)
                 return;
             // An empty compound is not recorded, so no blank undo step appears.
-            if (tempMemento.Size > 0) base._Do(tempMemento);
+            if (CanCleanTempMemento && tempMemento.Size > 0) base._Do(tempMemento);
             if (CanCleanTempMemento) tempMemento = null;
         }
 

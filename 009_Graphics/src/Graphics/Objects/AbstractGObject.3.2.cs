@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Shapes;
@@ -131,9 +132,9 @@ namespace Graphics.Objects
                 // anything else is tried as a number or checked as an expression.
                 if (!sValue.Contains('@') || !Editors.Controls.Validation.TagsValidationRules.ValidateTag(sValue, true))
                 {
-                    // Dots become commas before parsing, so "12.5" and "12,5" both parse under a
-                    // comma-decimal culture, giving 12.5.
-                    if (double.TryParse(sValue.Replace(".", ","), out dValue))
+                    // Commas become dots before parsing with the invariant culture, so "12.5" and
+                    // "12,5" both parse under any culture, giving 12.5.
+                    if (double.TryParse(sValue.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out dValue))
                     {
                         double temp = 0;
 

@@ -66,9 +66,8 @@ namespace Graphics.Objects
 			{
 				// An empty message means valid, while null means the text was not a screen tag.
 				var validationMsg = "";
-				// ScreenTags is not null-checked here, unlike above; a null dictionary reaching
-				// this call fails.
-				if (!screenTagEnumerator.Current.IsValid(ScreenTags.Dic))
+				// A null ScreenTags is reported as an invalid screen tag.
+				if (ScreenTags == null || !screenTagEnumerator.Current.IsValid(ScreenTags.Dic))
 				{
 					validationMsg = screenTag + StringTable.tpErrorTagScrenTag;
 				}
@@ -167,8 +166,8 @@ namespace Graphics.Objects
             }
             else
             {
-                // Removes every handler whose method matches, so re-registering the same method
-                // leaves exactly one subscription instead of stacking duplicates.
+                // Removes every handler whose method and target match, so re-registering the same
+                // handler leaves exactly one subscription instead of stacking duplicates.
                 UnregisterOnPropertyChanged(handler);
                 PropertyChanged += handler;
             }
@@ -182,9 +181,9 @@ namespace Graphics.Objects
             for (int i = 0; i < invocationList.Length; i++)
             {
                 System.Delegate del = invocationList[i];
-                // Matches on the method alone, not the target, so a handler from another instance
-                // with the same method is removed too.
-                if (del.Method == handler.Method)
+                // Matches on both method and target, so a handler from another instance
+                // with the same method is kept.
+                if (del.Method == handler.Method && del.Target == handler.Target)
                     PropertyChanged -= (System.ComponentModel.PropertyChangedEventHandler)del;
             }
         }

@@ -4,6 +4,7 @@ using Kernel.Tag;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using ConfigSuite.Configuration;
 using ConfigSuite.Security;
 
@@ -156,9 +157,9 @@ namespace Graphics.Objects
                 string[] parts = myParse.Split(new char[] { '+', '-', '*', '/' }, StringSplitOptions.TrimEntries);
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    if (double.TryParse(parts[i], out constant))
+                    if (double.TryParse(parts[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out constant))
                     {
-                        inverseExpression = " " + inverseOperator + " " + constant.ToString();
+                        inverseExpression = " " + inverseOperator + " " + constant.ToString(CultureInfo.InvariantCulture);
                         break;
                     }
                 }

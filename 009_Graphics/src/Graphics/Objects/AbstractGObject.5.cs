@@ -158,16 +158,20 @@ namespace Graphics.Objects
 				int castIndex = line.IndexOf("(int)");
 				while (castIndex >= 0)
 				{
-					// If no separator follows the cast, the line keeps that cast unchanged.
+					// If no separator follows the cast, its operand runs to the end of the line.
 					int semicolonIndex = line.IndexOfAny(seps, castIndex + "(int)".Length);
 					if (semicolonIndex >= 0)
 						semicolonIndex = FindDelimiterOutsideEscapes(line, seps, castIndex, "(int)".Length, commentsOrStrings);
+					if (semicolonIndex < 0)
+						semicolonIndex = line.Length;
 					if (semicolonIndex >= 0)
 					{
 						var before = line.Substring(0, castIndex);
 						var total = line.Substring(castIndex + "(int)".Length, semicolonIndex - castIndex - "(int)".Length) + ")";
 						var after = line.Substring(semicolonIndex);
 						line = before + "parseInt(" + total + after;
+						commentsOrStrings = new List<TextToEscape>();
+						LogicalHelper.CleanQuotes(line, ref commentsOrStrings);
 					}
 					// Searching from castIndex + 1 moves past the "parseInt(" just inserted, so
 					// the same cast isn't matched again.

@@ -89,7 +89,7 @@ namespace Graphics.Objects
             }
             else
             {
-                VectorTagEnumerator vectorTags = new VectorTagEnumerator(tagName, ParentDocument.ScreenTags.Dic);
+                VectorTagEnumerator vectorTags = new VectorTagEnumerator(tagName, (ParentDocument != null) ? (ParentDocument.ScreenTags.Dic) : new Dictionary<string, string>());
                 // Tags may appear inside an index expression, for example a vector indexed by
                 // another tag.
                 vectorTags.AllowTagInIndex = true;
@@ -167,6 +167,7 @@ namespace Graphics.Objects
                 }
                 from = next;
             }
+            HashSet<string> wrapped = new HashSet<string>();
             foreach (Tuple<int, int> tuple in partIndex)
             {
                 int x = tuple.Item1;
@@ -174,7 +175,7 @@ namespace Graphics.Objects
                 // Offsets come from the unmodified script, but Replace rewrites every occurrence
                 // of the same text in s. Identical calls are wrapped together, and each carries n
                 // as its decimal count.
-                if (y > x)
+                if (y > x && wrapped.Add(script.Substring(x, y - x)))
                     s = s.Replace(script.Substring(x, y - x), "ParseTagFloat(GetTagNumber(" + script.Substring(x, y - x) + "), " + n.ToString() + ") ");
             }
             return s;

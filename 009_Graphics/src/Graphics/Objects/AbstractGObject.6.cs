@@ -125,6 +125,7 @@ namespace Graphics.Objects
             script = "\n\t\t\t" + Name.Text + ".writeScriptTagExprSizeLocation = function() {\n";
 
             var operation = "";
+            var prefix = "";
             string? inverseOperator = null;
             // The first operator found in this order decides. For "x * 2", the script computes
             // get_X() / 2.
@@ -145,7 +146,10 @@ namespace Graphics.Objects
                 {
                     if (double.TryParse(operand, out double constant))
                     {
-                        operation = " " + inverseOperator + " " + constant.ToString();
+                        if (operand == operands[0] && (inverseOperator == "+" || inverseOperator == "*"))
+                            prefix = constant.ToString() + " " + (inverseOperator == "+" ? "-" : "/") + " ";
+                        else
+                            operation = " " + inverseOperator + " " + constant.ToString();
                         break;
                     }
                 }
@@ -153,7 +157,7 @@ namespace Graphics.Objects
 
             // With no operator or constant, operation is empty and the property value is written
             // unchanged.
-            script += "\t\t\t\tvar newValue = " + Name.Text + ".get_" + propertyName + "()" + operation + ";\n";
+            script += "\t\t\t\tvar newValue = " + prefix + Name.Text + ".get_" + propertyName + "()" + operation + ";\n";
             script += "\t\t\t\tDirectWriteTag(\"" + tag + "\", " + tagIndex.ToString() + ", newValue);\n";
             script += "\t\t\t}\n";
             return script;

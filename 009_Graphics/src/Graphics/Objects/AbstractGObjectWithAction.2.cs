@@ -85,13 +85,16 @@ namespace Graphics.Objects
 					// it and resets the variable to undefined, which allows the next press to
 					// start a new one. The logic first runs 300 ms after the press and then every
 					// 300 ms.
-					jsMouseDown += "\t\t\t\t\tif (" + timeoutVar + " == undefined)\n\t\t\t\t\t{\n";
-					jsMouseDown += "\t\t\t\t\t\t// " + Name.Text + " MouseWhile Logic\n";
-					jsMouseDown +=
-						"\t\t\t\t\t\t" + timeoutVar + " = setInterval(function()\n\t\t\t\t\t\t{\n" +
-						ParentDocument.MakeLeftIdentation(jsLogic.TrimStart(), "\t\t\t\t\t\t\t") +
-						"\t\t\t\t\t\t}, " + 300.ToString() + ");\n";
-					jsMouseDown += "\t\t\t\t\t}\n";
+					if (MouseWhile.HasCode)
+					{
+						jsMouseDown += "\t\t\t\t\tif (" + timeoutVar + " == undefined)\n\t\t\t\t\t{\n";
+						jsMouseDown += "\t\t\t\t\t\t// " + Name.Text + " MouseWhile Logic\n";
+						jsMouseDown +=
+							"\t\t\t\t\t\t" + timeoutVar + " = setInterval(function()\n\t\t\t\t\t\t{\n" +
+							ParentDocument.MakeLeftIdentation(jsLogic.TrimStart(), "\t\t\t\t\t\t\t") +
+							"\t\t\t\t\t\t}, " + 300.ToString() + ");\n";
+						jsMouseDown += "\t\t\t\t\t}\n";
+					}
 
 					// jsLogic still holds the MouseWhile code here, so the 'hold' shortcut repeats
 					// the hold logic. It must be built before jsLogic is reassigned. The mask
@@ -274,8 +277,16 @@ namespace Graphics.Objects
 					(this is GLabel && !string.IsNullOrEmpty(((GLabel)this).Url.Expression)) ||
 					this is GCheckBox)
 				{
-					// Buttons with an e-sign get no mouseup handler.
-					if (btn == null || !btn.Esign.HasEsign)
+					// Buttons with an e-sign get only a mouseup handler that stops the MouseWhile timer.
+					if (btn != null && btn.Esign.HasEsign)
+					{
+						jsValueInitializations += "\t\t\tvar " + timeoutVar + ";\n";
+						jsValueInitializations += "\t\t\t$('#" + (btn.ButtonToggleButton.ToggleButton.Value ? "lbl" : "") + Name.Text + "').on('mouseup',function(e)\n\t\t\t{\n";
+						jsValueInitializations +=
+							"\t\t\t\tif (" + timeoutVar + " != undefined)\n\t\t\t\t{\n\t\t\t\t\tclearInterval(" + timeoutVar + ");\n\t\t\t\t\t" +
+							timeoutVar + " = undefined;\n\t\t\t\t}\n\t\t\t});\n";
+					}
+					else
 					{
 						if (isActionButton)
 							jsLogic = "";

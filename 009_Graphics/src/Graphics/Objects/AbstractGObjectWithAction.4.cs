@@ -59,14 +59,14 @@ namespace Graphics.Objects
 
             if (this is GLabel)
             {
-                // An empty link marks the click handled and returns, so no mouse-up logic or
-                // pass-through runs for it.
+                // An empty link marks the click handled and opens nothing; timers, mouse-up logic
+                // and pass-through still run below.
                 if (string.IsNullOrEmpty(((GLabel)this).Url.Expression))
                 {
                     e.Handled = true;
-                    return;
                 }
-
+                else
+                {
                 string url = ((GLabel)this).Url.Expression.Trim();
                 // Anything starting with "http" is opened exactly as written; a failure to open is
                 // ignored.
@@ -121,6 +121,7 @@ namespace Graphics.Objects
                         }
                         catch { }
                     }
+                }
                 }
             }
 

@@ -142,6 +142,7 @@ namespace Graphics.Objects.Adorners
             ((IGraphicObject)cc.Tag).DefineDecorator(this);
             // ShowAdorner is public and can run while ShowDecorator is false, so the new adorner
             // starts hidden in that case.
+            ((ResizeRotateAdorner)m_adorner).changeChromeColor((int)state);
             m_adorner.Visibility = ShowDecorator ? Visibility.Visible : Visibility.Hidden;
             ((ResizeRotateAdorner)m_adorner).changeZoom(ZoomLevel);
         }

@@ -32,13 +32,12 @@ public class DecimalCountConverter : IValueConverter {
         if (value == null)
             return value;
 
-        // Dots become commas before parsing, so the input is only read as a number when the
-        // current culture uses a comma as its decimal separator; e.g. "3.14159" with DecimalCount
-        // 2 gives 3,14.
-        string result = value.ToString().Replace(".", ",");
+        // Dots become the current culture's decimal separator before parsing; e.g. "3.14159" with
+        // DecimalCount 2 gives 3,14 under a comma culture and 3.14 under a dot culture.
+        string result = value.ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
         try {
             double val;
-            // Text that does not parse is returned as the comma-replaced string, not the original
+            // Text that does not parse is returned as the separator-replaced string, not the original
             // value.
             if (double.TryParse(result, out val)) {
                 double vl = Math.Round(val, DecimalCount);

@@ -33,8 +33,8 @@ namespace Graphics.Objects.ChartObjects
                 return value;
 
             // Parsing and formatting use the current thread culture, not the culture argument.
-            // Text that fails to parse is returned with its dots already replaced.
-            var converted = value.ToString().Replace(".", ",");
+            // Text that fails to parse is returned with its dots already replaced by the culture's decimal separator.
+            var converted = value.ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             try
             {
                 double d = 0;

@@ -32,7 +32,7 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
 
             string jscode;
             if (!string.IsNullOrEmpty(Title.Expression))
-                jscode = $"'{Title.Expression}'";
+                jscode = $"'{Title.Expression.Replace("'", "\\'")}'";
             else
                 jscode = "'NoTitle'";
 
@@ -100,10 +100,11 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
                 var brush = serie.Color;
 
                 // Only scatter subtype 2 fades the colours. Alpha is scaled to 20%, so 255 becomes
-                // 51. The brush object itself is changed, so the serie keeps the faded colour
+                // 51. A copy of the brush is changed, so the serie keeps its own colour
                 // after this call.
                 if (this is GScatterGraph && Config.SubType.SelectedIndex == 2)
                 {
+                    brush = brush?.Clone();
                     if (brush is SolidColorBrush solidBrush)
                     {
                         var color = solidBrush.Color;
@@ -158,7 +159,7 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
                 }
                 else
                 {
-                    seriesLabel += "{label: '" + serie.NameSerie + "'},";
+                    seriesLabel += "{label: '" + serie.NameSerie.Replace("'", "\\'") + "'},";
                 }
             }
 

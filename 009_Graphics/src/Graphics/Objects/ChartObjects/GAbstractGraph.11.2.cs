@@ -137,7 +137,8 @@ namespace Graphics.Objects.ChartObjects
                     _chart.Title = LanguageHelper.GetLanguageValue(titleExpression.Expr);
                 foreach (LegendItem item in _chart.LegendItems)
                 {
-                    var name = item.Content.ToString();
+                    var name = item.Tag as string ?? item.Content.ToString();
+                    item.Tag = name;
                     // Legend entries starting with '#' or '@' keep their literal text.
                     if (name.StartsWith('#')) continue;
                     if (name.StartsWith('@')) continue;

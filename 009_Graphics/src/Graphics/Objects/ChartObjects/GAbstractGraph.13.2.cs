@@ -129,6 +129,15 @@ namespace Graphics.Objects.ChartObjects
                     if (_chart == null)
                         return;
 
+                    // A chart that is not shown never generates its axes, so the refresh waits
+                    // until the chart is shown.
+                    if (!_chart.IsVisible)
+                    {
+                        _chart.IsVisibleChanged -= RefreshChartLayoutWhenShown;
+                        _chart.IsVisibleChanged += RefreshChartLayoutWhenShown;
+                        return;
+                    }
+
                     // Ready once the chart has no series to lay out or the toolkit has generated
                     // its axes; rounding and grid lines both act on the axes, so they must exist
                     // first.
@@ -148,6 +157,14 @@ namespace Graphics.Objects.ChartObjects
             catch
             {
             }
+        }
+
+        private void RefreshChartLayoutWhenShown(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(bool)e.NewValue)
+                return;
+            ((UIElement)sender).IsVisibleChanged -= RefreshChartLayoutWhenShown;
+            ((UIElement)sender).Dispatcher.BeginInvoke(new System.Action(RefreshChartLayout));
         }
 
         private void ApplyBackgroundOnLoad()

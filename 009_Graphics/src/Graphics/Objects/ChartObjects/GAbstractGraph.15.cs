@@ -108,7 +108,15 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
 
             // The previous animator is released before a new one replaces it.
             DisposeAnimator();
-            brushAnimator = await XamlAnimatedGif.BrushAnimator.CreateAsync(new Uri(result2, UriKind.Absolute), RepeatBehavior.Forever, null);
+            try
+            {
+                brushAnimator = await XamlAnimatedGif.BrushAnimator.CreateAsync(new Uri(result2, UriKind.Absolute), RepeatBehavior.Forever, null);
+            }
+            catch (Exception)
+            {
+                // A file that cannot be read as a GIF leaves the current background as it is.
+                return;
+            }
 
             var border = (element as Control);
             if (border != null)

@@ -107,7 +107,7 @@ namespace Graphics.Objects.ChartObjects
                             if (Config.BackgroundBrush.Expression != null)
                                 Config.BackgroundBrush.Expression.Expression = Config.BackgroundColor.Expression;
                             else
-                                Config.BackgroundBrush.Expression = new GExpr();
+                                Config.BackgroundBrush.Expression = new GExpr() { Expression = Config.BackgroundColor.Expression };
 
                             // Each image entry is reloaded from its own PathPicture; entries with
                             // an empty path keep their current image, and entries that are not
@@ -145,7 +145,7 @@ namespace Graphics.Objects.ChartObjects
                             if (backgroundBrush.Expression != null)
                                 backgroundBrush.Expression.Expression = Config.BackgroundColor.Expression;
                             else
-                                backgroundBrush.Expression = new GExpr();
+                                backgroundBrush.Expression = new GExpr() { Expression = Config.BackgroundColor.Expression };
 
                             foreach (DynamicColorColumns item in Config.BackgroundColor.DynamicColors)
                             {
@@ -180,7 +180,7 @@ namespace Graphics.Objects.ChartObjects
                             if (Config.PlotAreaBrush.Expression != null)
                                 Config.PlotAreaBrush.Expression.Expression = Config.PlotAreaColor.Expression;
                             else
-                                Config.PlotAreaBrush.Expression = new GExpr();
+                                Config.PlotAreaBrush.Expression = new GExpr() { Expression = Config.PlotAreaColor.Expression };
 
                             foreach (DynamicColorColumns item in Config.PlotAreaColor.DynamicColors)
                             {
@@ -211,7 +211,7 @@ namespace Graphics.Objects.ChartObjects
                             if (brush2.Expression != null)
                                 brush2.Expression.Expression = Config.PlotAreaColor.Expression;
                             else
-                                brush2.Expression = new GExpr();
+                                brush2.Expression = new GExpr() { Expression = Config.PlotAreaColor.Expression };
 
                             foreach (DynamicColorColumns item in Config.PlotAreaColor.DynamicColors)
                             {
@@ -273,7 +273,7 @@ namespace Graphics.Objects.ChartObjects
                     if (Config.AxisBrush.Expression != null)
                         Config.AxisBrush.Expression.Expression = Config.AxisColor.Expression;
                     else
-                        Config.AxisBrush.Expression = new GExpr();
+                        Config.AxisBrush.Expression = new GExpr() { Expression = Config.AxisColor.Expression };
 
                     Config.AxisBrush.DynamicColors = Config.AxisColor.DynamicColors;
                 }
@@ -299,13 +299,13 @@ namespace Graphics.Objects.ChartObjects
                     // when the wrapper took it from the color; any other brush type throws
                     // InvalidCastException.
                     if ((((ImageBrush)Config.PlotAreaColor.SelectedBrush).ImageSource is BitmapImage imgSrc) && (imgSrc.UriSource == null))
-                        CreateGifBackground(Config.Element, Config.PlotAreaBrush.SelectedBrush, Config.PlotAreaColor.PathPicture, Config.PlotAreaBrush.IsDynamic, Config.PlotAreaBrush.Expression.Expression, Config.PlotAreaBrush.DynamicColors);
+                        CreateGifBackground(Config.Element, Config.PlotAreaBrush.SelectedBrush, Config.PlotAreaColor.PathPicture, Config.PlotAreaBrush.IsDynamic, Config.PlotAreaBrush.Expression?.Expression, Config.PlotAreaBrush.DynamicColors);
                 }
 
                 if (Config.PlotAreaBrush.Expression != null)
                     Config.PlotAreaBrush.Expression.Expression = Config.PlotAreaColor.Expression;
                 else
-                    Config.PlotAreaBrush.Expression = new GExpr();
+                    Config.PlotAreaBrush.Expression = new GExpr() { Expression = Config.PlotAreaColor.Expression };
 
                 Config.PlotAreaBrush.DynamicColors = Config.PlotAreaColor.DynamicColors;
             }
@@ -321,7 +321,7 @@ namespace Graphics.Objects.ChartObjects
                     else
                     {
                         if ((((ImageBrush)Config.BackgroundColor.SelectedBrush).ImageSource is BitmapImage imgSrc) && (imgSrc.UriSource == null))
-                            CreateGifBackground(Config.Element, Config.BackgroundBrush.SelectedBrush, Config.BackgroundColor.PicturePath, Config.BackgroundBrush.IsDynamic, Config.BackgroundBrush.Expression.Expression, Config.BackgroundBrush.DynamicColors);
+                            CreateGifBackground(Config.Element, Config.BackgroundBrush.SelectedBrush, Config.BackgroundColor.PicturePath, Config.BackgroundBrush.IsDynamic, Config.BackgroundBrush.Expression?.Expression, Config.BackgroundBrush.DynamicColors);
                     }
                 }
             }

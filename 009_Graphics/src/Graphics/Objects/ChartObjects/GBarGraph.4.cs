@@ -107,10 +107,10 @@ namespace Graphics.Objects.ChartObjects
                 if (Config.Series[serieIndex].Color == null)
                     continue;
 
-                // The series is skipped only if neither seriesList nor the chart has an entry at
-                // this index.
-                if ((seriesList == null || seriesList.Count < serieIndex + 1)
-                    && (this._chart == null || this._chart.Series == null || this._chart.Series.Count < serieIndex + 1))
+                // The series is skipped if the list in use (seriesList when set, otherwise the
+                // chart's series) has no entry at this index.
+                if ((seriesList != null && seriesList.Count < serieIndex + 1)
+                    || (seriesList == null && (this._chart == null || this._chart.Series == null || this._chart.Series.Count < serieIndex + 1)))
                     continue;
 
                 style = new Style();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Globalization;
 using Editors.PropertyObjects;
 using Kernel.Tag;
 using ConfigSuite.AttributeHelper;
@@ -221,7 +222,7 @@ namespace Graphics.Objects.ChartObjects
                                     // A constant that fails to parse becomes 0, because TryParse
                                     // sets the out value to 0 on failure.
                                     double.TryParse(tagName, out number);
-                                    values += number.ToString() + ",";
+                                    values += number.ToString(CultureInfo.InvariantCulture) + ",";
                                 }
                             }
                         }
@@ -262,6 +263,7 @@ namespace Graphics.Objects.ChartObjects
 
                 if (Config.HistoricalData.Value)
                 {
+                    string histAxis = Config.SubType.SelectedIndex == 0 ? "yaxis" : "xaxis";
                     // With no names, hist is an empty array and Object.keys yields nothing, so
                     // data ends up empty.
                     histScript += "\t\t\t\tvar hist = names.length > 0 ? GetTagsHistory(names, start.getTime(), end.getTime(), 0) : [];\n";
@@ -281,14 +283,14 @@ namespace Graphics.Objects.ChartObjects
                     histScript += "\t\t\t\t\tdataValue.push(serieData);\n";
                     histScript += "\t\t\t\t\tindex++;\n";
                     histScript += "\t\t\t\t});\n";
-                    histScript += "\t\t\t\tif(yaxis.length > 0 && " + Name.Text + ".options.axes.yaxis != undefined)\n";
-                    histScript += "\t\t\t\t\t" + Name.Text + ".options.axes.yaxis.ticks = yaxis;\n";
+                    histScript += "\t\t\t\tif(yaxis.length > 0 && " + Name.Text + ".options.axes." + histAxis + " != undefined)\n";
+                    histScript += "\t\t\t\t\t" + Name.Text + ".options.axes." + histAxis + ".ticks = yaxis;\n";
 
                     // Historical mode replaces the static data list with dataValue. It also sets a
                     // single current-date tick, which the history ticks overwrite when any are
                     // returned.
                     dataArray = "\t\t\t\t" + Name.Text + ".data = dataValue;\n";
-                    yAxisFormat = $"\n\t\t\t\tif({Name.Text}.options.axes.yaxis != undefined)\n\t\t\t\t\t{Name.Text}.options.axes.yaxis.ticks = [ReformatDate(new Date())];\n";
+                    yAxisFormat = $"\n\t\t\t\tif({Name.Text}.options.axes.{histAxis} != undefined)\n\t\t\t\t\t{Name.Text}.options.axes.{histAxis}.ticks = [ReformatDate(new Date())];\n";
                 }
 
                 // seriesData must come before dataArray, because the data line refers to the s{n}

@@ -5,6 +5,7 @@ using Kernel;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using Utils;
@@ -224,11 +225,11 @@ namespace Graphics.Objects.ChartObjects
                                 {
                                     double number;
                                     // A constant that fails to parse becomes 0 because TryParse
-                                    // leaves the default value. ToString uses the current culture,
-                                    // which can emit a comma as the decimal separator in the
-                                    // script.
+                                    // leaves the default value. ToString uses the invariant
+                                    // culture, so the script always gets a dot as the decimal
+                                    // separator.
                                     double.TryParse(member, out number);
-                                    serieValues += number.ToString() + ",";
+                                    serieValues += number.ToString(CultureInfo.InvariantCulture) + ",";
                                 }
                             }
                         }

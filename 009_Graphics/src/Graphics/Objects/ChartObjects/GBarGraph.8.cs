@@ -119,6 +119,8 @@ namespace Graphics.Objects.ChartObjects {
                 #endregion
         #region Preview Graph
                 private void RunPreviewDispatchLoop() {
+                        CancellationTokenSource source = cancellationSource;
+                        CancellationToken token = cancellationToken;
                         while (true) {
                                 try {
                                         // A global abort ends the loop without clearing the
@@ -129,8 +131,8 @@ namespace Graphics.Objects.ChartObjects {
 
                                         // Cancellation is turned into an exception so the catch
                                         // below is the single exit path that clears the source.
-                                        if (cancellationToken.IsCancellationRequested)
-                                                cancellationToken.ThrowIfCancellationRequested();
+                                        if (token.IsCancellationRequested)
+                                                token.ThrowIfCancellationRequested();
 
                                         // The loop posts _validateChanges at most about twice per
                                         // second, e.g. 500 ms between posts plus the time the post
@@ -140,13 +142,13 @@ namespace Graphics.Objects.ChartObjects {
                                         // Read into a local once, because FinalizeReloadChart may
                                         // set the field to null between the check and the call.
                                         Dispatcher current = dispatcher;
-                                        if (current != null)
+                                        if (current != null && !token.IsCancellationRequested)
                                                 current.BeginInvoke(new Action(_validateChanges));
                                 } catch (OperationCanceledException) {
                                         // Clearing the source lets a later InitReloadChart start a
                                         // new loop, since its guard only returns while a source
                                         // exists and is not cancelled.
-                                        cancellationSource = null;
+                                        Interlocked.CompareExchange(ref cancellationSource, null, source);
                                         break;
                                 }
                         }
@@ -191,13 +193,13 @@ namespace Graphics.Objects.ChartObjects {
                         if (!(sender is BarSeries) || !(((BarSeries)sender).ActualDependentRangeAxis is LinearAxis))
                                 return;
 
-                        // Sub type 0 is treated as a bar series; other sub types are cast to
-                        // ColumnSeries, which must then be the runtime type of the sender.
+                        // Sub type 0 scales the chart axes; other sub types update the axis
+                        // ranges instead.
                         if (Config.SubType.SelectedIndex == 0) {
                                 ((LinearAxis)((BarSeries)sender).ActualDependentRangeAxis).ExtendRangeToOrigin = true;
                                 ScaleChartAxes();
                         } else {
-                                ((LinearAxis)((ColumnSeries)sender).ActualDependentRangeAxis).ExtendRangeToOrigin = true;
+                                ((LinearAxis)((BarSeries)sender).ActualDependentRangeAxis).ExtendRangeToOrigin = true;
                                 UpdateAxisRanges();
                         }
                 }

@@ -161,6 +161,9 @@ namespace Graphics.Objects.ChartObjects
 
         private void RunReloadWatcher()
         {
+            var source = cancellationSource;
+            var token = cancellationToken;
+
             while (true)
             {
                 try
@@ -172,7 +175,7 @@ namespace Graphics.Objects.ChartObjects
                         break;
                     }
 
-                    cancellationToken.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     // Cancellation is checked before the 500 ms sleep, so one more tick can follow
                     // Cancel; the cleared dispatcher covers that tick.
                     Thread.Sleep(500);
@@ -189,7 +192,7 @@ namespace Graphics.Objects.ChartObjects
                 {
                     // Clearing the source here lets a later InitReloadChart start a new watcher,
                     // and makes FinalizeReloadChart a no-op until then.
-                    cancellationSource = null;
+                    Interlocked.CompareExchange(ref cancellationSource, null, source);
                     break;
                 }
             }
@@ -297,7 +300,7 @@ namespace Graphics.Objects.ChartObjects
                 {
                     // https://social.msdn.microsoft.com/Forums/en-US/3e3e6031-b768-4fa6-ac43-66ce3eec0370/displaying-negative-values-on-a-columnseries?forum=silverlightbeta
                     // https://silverlight.codeplex.com/SourceControl/latest?appliedFilter=Discussions%5b31550%5d#botc/ToolkitSource/Source/DataVisualization/Charting/NumericAxis.cs
-                    ((LinearAxis)((ColumnSeries)sender).ActualDependentRangeAxis).ExtendRangeToOrigin = true;
+                    ((LinearAxis)((BarSeries)sender).ActualDependentRangeAxis).ExtendRangeToOrigin = true;
                 }
 
                 UpdateAxisRange();

@@ -55,8 +55,8 @@ public partial class GBarGraph : GAbstractGraph
         }
         foreach (ISeries s in ch.Series)
         {
-            // This cast throws if any series is not a ColumnSeries.
-            var cs = (ColumnSeries)s;
+            // This cast throws if any series is not a single series with axes.
+            var cs = (DataPointSingleSeriesWithAxes)s;
             LinearAxis li;
             if (cs.ActualDependentRangeAxis is LinearAxis)
             {
@@ -91,7 +91,7 @@ public partial class GBarGraph : GAbstractGraph
 
             Style style = new Style();
             // Bars get their 1-pixel gap above and below, columns to the left and right.
-            bool isBar = dataSeries != null
+            bool isBar = dataSeries != null && dataSeries.Count >= i + 1
                 ? dataSeries[i] is System.Windows.Controls.DataVisualization.Charting.BarSeries
                 : _chart.Series[i] is System.Windows.Controls.DataVisualization.Charting.BarSeries;
             
@@ -114,7 +114,7 @@ public partial class GBarGraph : GAbstractGraph
                     Control.BackgroundProperty,
                     Config.Series[i].Color));
 
-            if (dataSeries != null)
+            if (dataSeries != null && dataSeries.Count >= i + 1)
                 dataSeries[i].DataPointStyle = style;
             else
                 ((DataPointSeries)_chart.Series[i]).DataPointStyle = style;

@@ -258,7 +258,7 @@ namespace Graphics.Objects.ChartObjects
             subscribeRuntimeItem(v, tagName, item);
 
             ObservableCollection<KeyValuePair<string, int>> values = (chart.Series[serieIndex] as DataPointSeries).ItemsSource as ObservableCollection<KeyValuePair<string, int>>;
-            ObservableCollection<KeyValuePair<string, double>> realValues = (chart.Series[serieIndex] as DataPointSeries).ItemsSource as ObservableCollection<KeyValuePair<string, double>>;
+            ObservableCollection<ChartDataPoint> realValues = (chart.Series[serieIndex] as DataPointSeries).ItemsSource as ObservableCollection<ChartDataPoint>;
 
             if (sender.ToString() == "Vector_Index_Legend")
             {
@@ -529,6 +529,7 @@ namespace Graphics.Objects.ChartObjects
                         }
                         else
                         {
+                            serieLabel = string.Empty;
                             javaScriptFunctions += "\n\t\t\t\t[\"" + serie.NameSerie;
                         }
                     }
@@ -582,12 +583,16 @@ namespace Graphics.Objects.ChartObjects
                             javaScriptFunctions += separator + value.ToString() + "]";
                         }
 
-                        // The comma between slice arrays is added only when the series has a data
-                        // value and is not the last one. A series without values leaves its label
-                        // array unclosed.
-                        if (serieIndex < Config.Series.Count - 1)
-                            javaScriptFunctions += ",";
                     }
+                    else
+                    {
+                        // A series without values gets the value 0, as in the preview.
+                        javaScriptFunctions += (serieLabel == string.Empty ? "\", " : ", ") + "0]";
+                    }
+
+                    // The comma between slice arrays is added when the series is not the last one.
+                    if (serieIndex < Config.Series.Count - 1)
+                        javaScriptFunctions += ",";
 
                     serieIndex++;
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Collections.Specialized;
@@ -502,6 +503,7 @@ namespace Graphics.Objects.ChartObjects
                 {
                     string parsed = "";
                     string tagExpression = "";
+                    bool quotedName = false;
 
                     if (item.NameSerie.StartsWith("#") || item.NameSerie.StartsWith("@"))
                     {
@@ -517,6 +519,7 @@ namespace Graphics.Objects.ChartObjects
                         if (string.IsNullOrEmpty(tagType) && !item.NameSerie.StartsWith("#"))
                         {
                             Datas += "\n\t\t\t\t[\"" + item.NameSerie;
+                            quotedName = true;
                         }
                         else
                         {
@@ -538,6 +541,7 @@ namespace Graphics.Objects.ChartObjects
                     else
                     {
                         Datas += "\n\t\t\t\t[\"" + item.NameSerie;
+                        quotedName = true;
                     }
 
                     m_brush.Add(item.Color);
@@ -549,9 +553,9 @@ namespace Graphics.Objects.ChartObjects
                         string header = item.DataValues.First().Header;
                         List<object> lo = PropChartConfig.ExtractMembers(header, false);
                         string first = lo.First().ToString();
-                        // For a literal name (written with an opening quote in the else branch)
+                        // For a literal name (written with an opening quote)
                         // the separator closes that quote.
-                        string separator = tagExpression.ToString() == string.Empty ? "\", " : ", ";
+                        string separator = quotedName ? "\", " : ", ";
 
                         if (first.StartsWith("@"))
                         {
@@ -588,14 +592,18 @@ namespace Graphics.Objects.ChartObjects
                         {
                             // A header that is not numeric is written as 0.
                             double.TryParse(first, out value);
-                            Datas += separator + value.ToString() + "]";
+                            Datas += separator + value.ToString(CultureInfo.InvariantCulture) + "]";
                         }
+                    }
+                    else
+                    {
+                        Datas += (quotedName ? "\", " : ", ") + "0]";
+                    }
 
-                        // Adds a comma after every entry but the last series.
-                        if (serieIndex < Config.Series.Count - 1)
-                        {
-                            Datas += ",";
-                        }
+                    // Adds a comma after every entry but the last series.
+                    if (serieIndex < Config.Series.Count - 1)
+                    {
+                        Datas += ",";
                     }
 
                     serieIndex++;

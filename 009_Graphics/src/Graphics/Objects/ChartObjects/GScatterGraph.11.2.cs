@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Shapes;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Graphics.Objects.ChartObjects
 {
@@ -222,7 +223,7 @@ namespace Graphics.Objects.ChartObjects
                     string tagvalues = string.Format(serieTemplate, serieIndex);
                     seriesLogics = seriesLogics + string.Format("s{0}, ", serieIndex);
 
-                    // tagscounter counts every member, including literal constants, so each live
+                    // tagscounter counts every member written to the array, including literal constants, so each live
                     // tag's key is its position inside the series array. The later per-point
                     // updates depend on these positions.
                     int tagscounter = 0;
@@ -241,7 +242,7 @@ namespace Graphics.Objects.ChartObjects
 
                                 // A '@' member is used only when the tag resolves and has a
                                 // parent. Otherwise it is skipped entirely, with no slot in the
-                                // array, though tagscounter still advances.
+                                // array, and tagscounter does not advance.
                                 if (nITag != null && nITag.GetParent() != null)
                                 {
                                     ParentDocument.Parse(memberName, out screenTag, true, false);
@@ -263,6 +264,8 @@ namespace Graphics.Objects.ChartObjects
                                     tags[i].Add(tagscounter, tagValue);
                                     tagvalues = tagvalues + tagValue + ",";
                                 }
+                                else
+                                    continue;
                             }
                             else if (memberName.StartsWith("#"))
                             {
@@ -282,9 +285,9 @@ namespace Graphics.Objects.ChartObjects
                             {
                                 // A member that is neither '@' nor '#' is a constant. If it does
                                 // not parse, TryParse leaves 0, so 0 is written. Note that
-                                // ToString uses the current culture.
+                                // ToString uses the invariant culture.
                                 double.TryParse(memberName, out double nValue);
-                                tagvalues = tagvalues + nValue.ToString() + ",";
+                                tagvalues = tagvalues + nValue.ToString(CultureInfo.InvariantCulture) + ",";
                             }
 
                             tagscounter++;
@@ -326,7 +329,7 @@ namespace Graphics.Objects.ChartObjects
                     }
                     else
                     {
-                        seriesOptions = seriesOptions + "{label: '" + newSerie.NameSerie + "'},";
+                        seriesOptions = seriesOptions + "{label: " + JsonConvert.ToString(newSerie.NameSerie) + "},";
                     }
 
                     seriesValues = seriesValues + tagvalues + "];";
@@ -377,15 +380,15 @@ namespace Graphics.Objects.ChartObjects
                 }
                 else if (minaxisy != maxaxisy)
                 {
-                    scriptLogics = scriptLogics + "\n\t\t\t\t\t" + Name.Text + ".options.axes.yaxis = {min:" + minaxisy.ToString() + ", max:" + maxaxisy.ToString() +
-                        ", tickInterval:" + (Config.IntervalAxisY.Value <= 0 ? (maxaxisy - minaxisy) * 0.2 : Config.IntervalAxisY.Value).ToString() + "};\n";
+                    scriptLogics = scriptLogics + "\n\t\t\t\t\t" + Name.Text + ".options.axes.yaxis = {min:" + minaxisy.ToString(CultureInfo.InvariantCulture) + ", max:" + maxaxisy.ToString(CultureInfo.InvariantCulture) +
+                        ", tickInterval:" + (Config.IntervalAxisY.Value <= 0 ? (maxaxisy - minaxisy) * 0.2 : Config.IntervalAxisY.Value).ToString(CultureInfo.InvariantCulture) + "};\n";
                 }
 
                 // XAxis config logic
                 if (Config.AxisXVisibility == System.Windows.Visibility.Visible && minaxisx != maxaxisx)
                 {
-                    scriptLogics = scriptLogics + "\n\t\t\t\t\t" + Name.Text + ".options.axes.xaxis = {min:" + minaxisx.ToString() + ", max:" + maxaxisx.ToString() +
-                        ", tickInterval:" + (Config.IntervalAxisX.Value <= 0 ? (maxaxisx - minaxisx) * 0.2 : Config.IntervalAxisX.Value).ToString() + "};\n";
+                    scriptLogics = scriptLogics + "\n\t\t\t\t\t" + Name.Text + ".options.axes.xaxis = {min:" + minaxisx.ToString(CultureInfo.InvariantCulture) + ", max:" + maxaxisx.ToString(CultureInfo.InvariantCulture) +
+                        ", tickInterval:" + (Config.IntervalAxisX.Value <= 0 ? (maxaxisx - minaxisx) * 0.2 : Config.IntervalAxisX.Value).ToString(CultureInfo.InvariantCulture) + "};\n";
                 }
 
                 scriptLogics = scriptLogics + ticksLogics + seriesValues + seriesLogics + seriesOptions + "\n";
@@ -423,12 +426,11 @@ namespace Graphics.Objects.ChartObjects
                     // Interval logics
                     scriptLogics = scriptLogics + "\t\t\t\tfor (var i = 0; i < " + nObjectName + ".data.length; i++) {\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\tfor (var j = 0; j < " + nObjectName + ".data[i].length; j++) {\n";
-                    // The minimum and maximum reset whenever j == 0, so a later series can
-                    // overwrite the extremes of earlier ones. Only valueCount is carried across
+                    // The minimum and maximum, like valueCount, are carried across
                     // all series.
-                    scriptLogics = scriptLogics + "\t\t\t\t\t\tif (j == 0 || " + nObjectName + ".data[i][j] < minValue)\n";
+                    scriptLogics = scriptLogics + "\t\t\t\t\t\tif (minValue === undefined || " + nObjectName + ".data[i][j] < minValue)\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\t\t\tminValue = " + nObjectName + ".data[i][j];\n";
-                    scriptLogics = scriptLogics + "\t\t\t\t\t\tif (j == 0 || " + nObjectName + ".data[i][j] > maxValue)\n";
+                    scriptLogics = scriptLogics + "\t\t\t\t\t\tif (maxValue === undefined || " + nObjectName + ".data[i][j] > maxValue)\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\t\t\tmaxValue = " + nObjectName + ".data[i][j];\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\t}\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\tif (" + nObjectName + ".data[i].length > valueCount)\n";
@@ -493,7 +495,8 @@ namespace Graphics.Objects.ChartObjects
                     scriptLogics = scriptLogics + "\t\t\t\tif (" + nObjectName + ".plot != null) {\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\trefreshData_" + nObjectName + "();\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\t" + nObjectName + ".plot.data = " + nObjectName + ".data;\n";
-                    scriptLogics = scriptLogics + "\t\t\t\t\tUpdateAxis_" + nObjectName + "();\n";
+                    if (Config.AutoValueAxis.Value)
+                        scriptLogics = scriptLogics + "\t\t\t\t\tUpdateAxis_" + nObjectName + "();\n";
                     scriptLogics = scriptLogics + "\t\t\t\t\tChart_Replot(" + nObjectName + ", " + nObjectName + ".options);\n";
                     scriptLogics = scriptLogics + "\t\t\t\t}\n";
                 }

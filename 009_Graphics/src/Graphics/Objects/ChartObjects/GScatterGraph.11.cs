@@ -210,8 +210,8 @@ namespace Graphics.Objects.ChartObjects
                     var seriesIndex = Config.Series.IndexOf(series);
                     var seriesArray = string.Format(seriesVarFormat, seriesIndex);
                     dataArray += string.Format("s{0}, ", seriesIndex);
-                    // Counts every member of every data value in this series and keys
-                    // initialValues. It also advances for members that add no array element.
+                    // Counts the members of every data value in this series and keys
+                    // initialValues. It advances only for members that add an array element.
                     var valueIndex = 0;
 
                     for (var dataIndex = 0; dataIndex < series.DataValues.Count; dataIndex++)
@@ -246,6 +246,10 @@ namespace Graphics.Objects.ChartObjects
                                     // increases within a series, so keys stay unique.
                                     initialValues[serieIndex].Add(valueIndex, tagValue);
                                     seriesArray += tagValue + ",";
+                                }
+                                else
+                                {
+                                    continue;
                                 }
                             }
                             else if (member.StartsWith("#"))
@@ -378,9 +382,9 @@ namespace Graphics.Objects.ChartObjects
                     script += "\t\t\t\tvar valueCount = 0, minValue, maxValue;\n";
                     script += "\t\t\t\tfor (var i = 0; i < " + idFormat + ".data.length; i++) {\n";
                     script += "\t\t\t\t\tfor (var j = 0; j < " + idFormat + ".data[i].length; j++) {\n";
-                    script += "\t\t\t\t\t\tif (j == 0 || " + idFormat + ".data[i][j] < minValue)\n";
+                    script += "\t\t\t\t\t\tif (minValue === undefined || " + idFormat + ".data[i][j] < minValue)\n";
                     script += "\t\t\t\t\t\t\tminValue = " + idFormat + ".data[i][j];\n";
-                    script += "\t\t\t\t\t\tif (j == 0 || " + idFormat + ".data[i][j] > maxValue)\n";
+                    script += "\t\t\t\t\t\tif (maxValue === undefined || " + idFormat + ".data[i][j] > maxValue)\n";
                     script += "\t\t\t\t\t\t\tmaxValue = " + idFormat + ".data[i][j];\n";
                     script += "\t\t\t\t\t}\n";
                     script += "\t\t\t\t\tif (" + idFormat + ".data[i].length > valueCount)\n";
@@ -436,7 +440,10 @@ namespace Graphics.Objects.ChartObjects
                     script += "\t\t\t\tif (" + idFormat + ".plot != null) {\n";
                     script += "\t\t\t\t\trefreshData_" + idFormat + "();\n";
                     script += "\t\t\t\t\t" + idFormat + ".plot.data = " + idFormat + ".data;\n";
-                    script += "\t\t\t\t\tUpdateAxis_" + idFormat + "();\n";
+                    if (Config.AutoValueAxis.Value)
+                    {
+                        script += "\t\t\t\t\tUpdateAxis_" + idFormat + "();\n";
+                    }
                     script += "\t\t\t\t\tChart_Replot(" + idFormat + ", " + idFormat + ".options);\n";
                     script += "\t\t\t\t}\n";
                 }

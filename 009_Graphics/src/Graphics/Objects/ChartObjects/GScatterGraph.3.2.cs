@@ -199,15 +199,20 @@ namespace Graphics.Objects.ChartObjects
                 // nserie.
                 for (int serie_num = 0; serie_num < Config.Series.Count; serie_num++)
                 {
+                    if (_chart.Series.Count <= serie_num)
+                        continue;
+
                     if (categoryIsInt)
                     {
                         ObservableCollection<KeyValuePair<double, double>> result = GetNumericSeriesItems(categoryIsInt, serie_num);
-                        UpdateNumericSeriesPoint(tagValue, serie_num, index, result, result[index].Value);
+                        if (index >= 0 && result.Count > index)
+                            UpdateNumericSeriesPoint(tagValue, serie_num, index, result, result[index].Value);
                     }
                     else
                     {
                         ObservableCollection<KeyValuePair<string, double>> result = GetLabelSeriesItems(categoryIsInt, serie_num);
-                        UpdateLabelSeriesPoint(tagValue, serie_num, index, result, result[index].Value);
+                        if (index >= 0 && result.Count > index)
+                            UpdateLabelSeriesPoint(tagValue, serie_num, index, result, result[index].Value);
                     }
                 }
 
@@ -224,9 +229,15 @@ namespace Graphics.Objects.ChartObjects
                 ObservableCollection<KeyValuePair<double, double>> result = GetNumericSeriesItems(categoryIsInt, nserie);
 
                 if (categoryIsInt)
-                    UpdateNumericPointByX(tagValue, nserie, index, result, result[index].Key);
+                {
+                    if (index >= 0 && result.Count > index)
+                        UpdateNumericPointByX(tagValue, nserie, index, result, result[index].Key);
+                }
                 else
-                    UpdateLabelPointByX(tagValue, nserie, index, labels, labels[index].Key);
+                {
+                    if (index >= 0 && labels.Count > index)
+                        UpdateLabelPointByX(tagValue, nserie, index, labels, labels[index].Key);
+                }
 
                 UpdateSeriesMinMaxValues();
             }

@@ -175,22 +175,29 @@ namespace Graphics.Objects.ChartObjects
                     if (integercat)
                     {
                         ObservableCollection<KeyValuePair<Double, Double>> destination = GetNumericSeriesItems(integercat, i);
-                        UpdateNumericPoint(tagValue, i, index, destination, destination[index].Value);
+                        if (index >= 0 && destination.Count > index)
+                            UpdateNumericPoint(tagValue, i, index, destination, destination[index].Value);
                     }
                     else
                     {
                         ObservableCollection<KeyValuePair<string, double>> destination = GetLabelSeriesItems(integercat, i);
-                        UpdateLabelPoint(tagValue, i, index, destination, destination[index].Value);
+                        if (index >= 0 && destination.Count > index)
+                            UpdateLabelPoint(tagValue, i, index, destination, destination[index].Value);
                     }
                 }
                 return;
             }
 
+            if (serieNumber < 0 || serieNumber >= Config.Series.Count)
+                return;
             ObservableCollection<KeyValuePair<string, double>> labelItems = GetLabelSeriesItems(integercat, serieNumber);
             ObservableCollection<KeyValuePair<Double, Double>> numericItems = GetNumericSeriesItems(integercat, serieNumber);
             if (integercat)
-                UpdateLinePoint(tagValue, serieNumber, index, numericItems, numericItems[index].Key);
-            else
+            {
+                if (index >= 0 && numericItems.Count > index)
+                    UpdateLinePoint(tagValue, serieNumber, index, numericItems, numericItems[index].Key);
+            }
+            else if (index >= 0 && labelItems.Count > index)
                 UpdateLineLabelPoint(tagValue, serieNumber, index, labelItems, labelItems[index].Key);
 
             UpdateSeriesMinMaxValues();

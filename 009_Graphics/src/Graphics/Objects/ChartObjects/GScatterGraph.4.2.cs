@@ -408,7 +408,7 @@ namespace Graphics.Objects.ChartObjects
                             {
                                 // In the marker branch, a series with no colour keeps whatever
                                 // DataPointStyle it already has.
-                                if (Config.Series[position_series].Color != null)
+                                if (Config.Series[position_series].Color != null && _chart.Series.Count > position_series)
                                 {
                                     // Float tags switch the marker style into its interval form,
                                     // which uses NumberOfDecimals.

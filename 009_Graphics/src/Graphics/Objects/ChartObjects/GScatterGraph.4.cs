@@ -32,6 +32,8 @@ public partial class GScatterGraph : GAbstractGraph
         {
             if (tagProperty.Type.Equals(EnumTagType.Float))
             {
+                while (data.Count < index)
+                    data.Add(new KeyValuePair<double, double>(0, 0));
                 var obj = new KeyValuePair<double, double>(tagProperty.ValueReal, 0);
                 data.Add(obj);
             }
@@ -347,7 +349,8 @@ public partial class GScatterGraph : GAbstractGraph
 
                 bool isDouble = ValidateTagList(Config.Series[i].Values);
 
-                var dataPointStyle = Editors.PropertyObjects.PropChartConfig.GetDataPointStyleWithMarker((DataPointSeries)this._chart.Series[i],
+                var dataPointStyle = Editors.PropertyObjects.PropChartConfig.GetDataPointStyleWithMarker(
+                    (this._chart != null && this._chart.Series != null && this._chart.Series.Count > i) ? (DataPointSeries)this._chart.Series[i] : (DataPointSeries)this.dataPointSeries[i],
                     Config.Series[i].Color, isDouble, this.NumberOfDecimals.Value);
 
                 // The style goes to both dataPointSeries and _chart, each only if it holds an

@@ -108,7 +108,7 @@ namespace Graphics.Objects.ChartObjects
             bool lCategories = Config.IsCategoryInteger();
             Chart lChart = _component is Chart lComponentChart ? lComponentChart : (Chart)((ContentControl)_component).Content;
 
-            foreach (LineSeries lLineSeries in lChart.Series)
+            foreach (DataPointSingleSeriesWithAxes lLineSeries in lChart.Series)
             {
                 if (lCategories)
                 {
@@ -134,7 +134,7 @@ namespace Graphics.Objects.ChartObjects
 
             // Only the dependent (Y) axis of each series is rescaled; the X axis keeps its current
             // range.
-            foreach (LineSeries lLineSeries in lChart.Series)
+            foreach (DataPointSingleSeriesWithAxes lLineSeries in lChart.Series)
             {
                 if (lLineSeries.ActualDependentRangeAxis is LinearAxis lLinearAxis)
                 {

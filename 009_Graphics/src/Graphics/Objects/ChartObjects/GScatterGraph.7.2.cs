@@ -130,10 +130,10 @@ namespace Graphics.Objects.ChartObjects
 
                 if (linearAxis.Orientation == AxisOrientation.Y)
                 {
-                    // flag is never set in this method, so useData equals AutoValueAxis. With
-                    // automatic scaling off but collapsed bounds, the scan results are ignored and
-                    // the configured bounds are applied anyway.
-                    bool useData = Config.AutoValueAxis.Value && !flag;
+                    // flag is never set in this method. With automatic scaling off but collapsed
+                    // bounds, the scanned range is used when any Y value parsed; otherwise the
+                    // configured bounds are applied.
+                    bool useData = (Config.AutoValueAxis.Value || (Config.MinAxisY.Value == Config.MaxAxisY.Value && minY.HasValue && maxY.HasValue)) && !flag;
                     double? axisMin = useData ? minY : Config.MinAxisY.Value;
                     double? axisMax = useData ? maxY : Config.MaxAxisY.Value;
                     // Reversed bounds are swapped before being applied, e.g. a configured min of
@@ -166,8 +166,9 @@ namespace Graphics.Objects.ChartObjects
                 }
                 else if (linearAxis.Orientation == AxisOrientation.X)
                 {
-                    double? axisMin = Config.AutoValueAxis.Value ? minX : Config.MinAxisX.Value;
-                    double? axisMax = Config.AutoValueAxis.Value ? maxX : Config.MaxAxisX.Value;
+                    bool useDataX = Config.AutoValueAxis.Value || (Config.MinAxisX.Value == Config.MaxAxisX.Value && minX.HasValue && maxX.HasValue);
+                    double? axisMin = useDataX ? minX : Config.MinAxisX.Value;
+                    double? axisMax = useDataX ? maxX : Config.MaxAxisX.Value;
                     double? lower = axisMin > axisMax ? axisMax : axisMin;
                     double? upper = axisMin > axisMax ? axisMin : axisMax;
                     if (linearAxis.Minimum != axisMin || linearAxis.Maximum != axisMax)
@@ -178,7 +179,7 @@ namespace Graphics.Objects.ChartObjects
                         linearAxis.Maximum = upper;
                     }
                     double interval;
-                    if (Config.AutoValueAxis.Value)
+                    if (useDataX)
                         interval = intervalX;
                     else if (!(Config.IntervalAxisX.Value <= 0.0))
                         interval = Config.IntervalAxisX.Value;

@@ -117,8 +117,8 @@ namespace Graphics.Objects.ChartObjects
                     continue;
                 if (((LinearAxis)_chart.ActualAxes[i]).Orientation == AxisOrientation.Y)
                 {
-                    double? valueData = Config.AutoValueAxis.Value ? yMin : Config.MinAxisY.Value;
-                    double? configData = Config.AutoValueAxis.Value ? yMax : Config.MaxAxisY.Value;
+                    double? valueData = Config.AutoValueAxis.Value || Config.MinAxisY.Value == Config.MaxAxisY.Value ? yMin : Config.MinAxisY.Value;
+                    double? configData = Config.AutoValueAxis.Value || Config.MinAxisY.Value == Config.MaxAxisY.Value ? yMax : Config.MaxAxisY.Value;
                     // Reversed limits are swapped so that Minimum never exceeds Maximum. For
                     // example, a configured min of 100 and max of 0 gives an axis from 0 to 100.
                     double? lowData = valueData > configData ? configData : valueData;
@@ -136,13 +136,13 @@ namespace Graphics.Objects.ChartObjects
                         ((LinearAxis)_chart.ActualAxes[i]).Minimum = lowData.Value;
                         ((LinearAxis)_chart.ActualAxes[i]).Maximum = highData.Value;
                     }
-                    ((LinearAxis)_chart.ActualAxes[i]).Interval = Config.AutoValueAxis.Value ? yInterval :
+                    ((LinearAxis)_chart.ActualAxes[i]).Interval = Config.AutoValueAxis.Value || Config.MinAxisY.Value == Config.MaxAxisY.Value ? yInterval :
                         Config.IntervalAxisY.Value <= 0 ? (highData.GetValueOrDefault(10) - lowData.GetValueOrDefault(5)) * 0.2 : Config.IntervalAxisY.Value;
                 }
                 else if (((LinearAxis)_chart.ActualAxes[i]).Orientation == AxisOrientation.X)
                 {
-                    double? valueData = Config.AutoValueAxis.Value ? xMin : Config.MinAxisX.Value;
-                    double? configData = Config.AutoValueAxis.Value ? xMax : Config.MaxAxisX.Value;
+                    double? valueData = Config.AutoValueAxis.Value || Config.MinAxisX.Value == Config.MaxAxisX.Value ? xMin : Config.MinAxisX.Value;
+                    double? configData = Config.AutoValueAxis.Value || Config.MinAxisX.Value == Config.MaxAxisX.Value ? xMax : Config.MaxAxisX.Value;
                     // Same swap and fifth-of-range interval fallback as the Y axis, using the X
                     // settings.
                     double? lowData = valueData > configData ? configData : valueData;
@@ -155,7 +155,7 @@ namespace Graphics.Objects.ChartObjects
                         ((LinearAxis)_chart.ActualAxes[i]).Minimum = lowData;
                         ((LinearAxis)_chart.ActualAxes[i]).Maximum = highData;
                     }
-                    ((LinearAxis)_chart.ActualAxes[i]).Interval = Config.AutoValueAxis.Value ? xInterval :
+                    ((LinearAxis)_chart.ActualAxes[i]).Interval = Config.AutoValueAxis.Value || Config.MinAxisX.Value == Config.MaxAxisX.Value ? xInterval :
                         Config.IntervalAxisX.Value <= 0 ? (highData.GetValueOrDefault(10) - lowData.GetValueOrDefault(5)) * 0.2 : Config.IntervalAxisX.Value;
                 }
             }

@@ -62,9 +62,11 @@ namespace Graphics.Objects
                 {
                     il.Emit(OpCodes.Ldloc_0);
                     il.Emit(OpCodes.Ldc_I4, x);
-                    // Ldarg starts at 1 because argument 0 is the bound inspector. Stelem_Ref with
-                    // no box means value-type event arguments are not boxed here.
+                    // Ldarg starts at 1 because argument 0 is the bound inspector. Value-type event
+                    // arguments are boxed before Stelem_Ref.
                     il.Emit(OpCodes.Ldarg, x + 1);
+                    if (paramTypes[x + 1].IsValueType)
+                        il.Emit(OpCodes.Box, paramTypes[x + 1]);
                     il.Emit(OpCodes.Stelem_Ref);
                 }
                 il.Emit(OpCodes.Ldarg_0);

@@ -74,6 +74,8 @@ namespace Graphics.Objects
                     il.Emit(OpCodes.Ldc_I4, iArg);
                     // Argument 0 is the inspector, so incoming event arguments start at index 1.
                     il.Emit(OpCodes.Ldarg, iArg + 1);
+                    Type argType = ProducesELParameterTypes(einfo.EventHandlerType)[iArg + 1];
+                    if (argType.IsValueType) il.Emit(OpCodes.Box, argType);
 
                     //Store as array element
                     il.Emit(OpCodes.Stelem_Ref);

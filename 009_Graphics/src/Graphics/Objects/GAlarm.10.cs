@@ -130,7 +130,7 @@ namespace Graphics.Objects
                 cellTemplate.DataType = typeof (IUserEvent);
                 FrameworkElementFactory mtp = new FrameworkElementFactory (typeof (TextBlock));
 
-                string propName = prop.Prop.Name;
+                string propName = prop.Prop != null ? prop.Prop.Name : null;
                 if (propName == "Message") {
                     column.SortMemberPath = "MessageString";
                     mtp.SetBinding (TextBlock.TextProperty, new System.Windows.Data.Binding ("MessageString") { Mode = System.Windows.Data.BindingMode.OneWay });
@@ -143,7 +143,7 @@ namespace Graphics.Objects
                     column.SortMemberPath = "GroupString";
                     mtp.SetBinding (TextBlock.TextProperty, new System.Windows.Data.Binding ("GroupString") { Mode = System.Windows.Data.BindingMode.OneWay });
                 }
-                else {
+                else if (prop.Prop != null) {
                     column.SortMemberPath = prop.Prop.Name;
                     if (prop.Prop.Name == "EventTime") {
                         mtp.SetBinding (TextBlock.TextProperty, new System.Windows.Data.Binding (prop.Prop.Name) { StringFormat = "{0:" + ConfigSuite.ProjectSettings.ProjectSettingsHandler.DateTimeFormatWithSeparator + "}", Mode = System.Windows.Data.BindingMode.TwoWay, NotifyOnSourceUpdated = true });

@@ -87,9 +87,12 @@ namespace Graphics.Objects
                     else
                         orderel = alarmEvents.OrderByDescending(colsort);
 
-                    // Sorting builds a new collection instead of reordering in place. The grid is
-                    // still bound to the old instance, so ItemsSource must be reassigned next.
-                    alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(orderel);
+                    // Sorting reorders the existing collection in place, so the locked instance
+                    // and the grid binding stay the same.
+                    var sorted = orderel.ToList();
+                    alarmEvents.Clear();
+                    foreach (var ev in sorted)
+                        alarmEvents.Add(ev);
                     alarmGrid.ItemsSource = alarmEvents;
                     RefreshView(false);
                     // The selection behaviour depends on whether the alarm type's selected index

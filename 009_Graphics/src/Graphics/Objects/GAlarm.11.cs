@@ -101,17 +101,21 @@ namespace Graphics.Objects
                         break;
                 }
 
-                // OrderBy is lazy and stable. The sequence is only enumerated when the new
-                // collection is built below, still inside the lock, and equal keys keep their
+                // OrderBy is lazy and stable. The sequence is only enumerated when the sorted
+                // list is built below, still inside the lock, and equal keys keep their
                 // current relative order.
                 IEnumerable<IOrderedAlarmEvent> listaOrd = seletor.UseMinimumDate
                                  ? listaOriginal.OrderBy(chave)
                                  : listaOriginal.OrderByDescending(chave);
 
-                alarmEvents = 
-                    new ObservableCollection<IOrderedAlarmEvent>(listaOrd);
+                List<IOrderedAlarmEvent> listaOrdenada = listaOrd.ToList();
+                alarmEvents.Clear();
+                foreach (IOrderedAlarmEvent evento in listaOrdenada)
+                {
+                    alarmEvents.Add(evento);
+                }
 
-                // The grid is rebound because alarmEvents now refers to a new collection.
+                // The grid is rebound to the reordered collection.
                 alarmGrid.ItemsSource = alarmEvents;
 
                 RefreshFilters(false);

@@ -18,8 +18,10 @@ namespace Graphics.Objects {
                 var result = new StringBuilder(base.HTMLHeadCode);
                 result.Append("\t\t<style type='text/css'>\n");
 
+                int col = 0;
                 foreach (GAlarmPropItem item in alarmConfiguration.GridConfig.ColumnsFields) {
-                    result.AppendFormat("\t\t#{0} td {{\n", Name.Text);
+                    col++;
+                    result.AppendFormat("\t\t#{0} td:nth-child({1}) {{\n", Name.Text, col);
                     result.AppendFormat("\t\t\twidth: {0}px;\n", item.Width);
                     result.AppendFormat("\t\t\tmin-width: {0}px;\n", item.Width);
                     result.AppendFormat("\t\t\tmax-width: {0}px;\n", item.Width);
@@ -156,8 +158,8 @@ namespace Graphics.Objects {
                 string tooltip = GetTooltipValue();
 
                 // Name.Text becomes the element id, which the "#name" selectors in the head code
-                // rely on. The tooltip is placed inside single quotes, so any single quote in it
-                // ends the attribute.
+                // rely on. GetTooltipValue returns the text HTML-encoded, so quotes and markup in
+                // it stay inside the single-quoted attribute.
                 return "\t\t\t<regular-table id=\"" + Name.Text + "\" name=\"div" + Name.Text + "\" style=\"position:absolute; background-color: " + colorBackground + "; top:" + (int)Location._Top + "px; left:" + (int)Location._Left + "px; z-index: " + ZIndex + ";width:" + width + "px;height: " + height + "px;border: 1px solid black;\"  title='" + tooltip + "'>\n" +
                        "\t\t\t</regular-table>" + "\n\n";
             }

@@ -140,15 +140,19 @@ namespace Graphics.Objects
 
             // The options are rebuilt every load, so the list always holds exactly Date then
             // Priority, with no stale or duplicate entries from saved data.
+            int storedOrderIndex = 0;
             if (orderCombo == null)
                 orderCombo = new GPropCombo();
             else
+            {
+                storedOrderIndex = orderCombo.SelectedIndex;
                 orderCombo.Options.Clear();
+            }
             orderCombo.Options.Add(AlarmOrder.Date.ToString());
             orderCombo.Options.Add(AlarmOrder.Priority.ToString());
-            // After every load the sort order starts at the first option, Date, whatever index was
-            // stored.
-            orderCombo.SelectedIndex = 0;
+            // After every load the stored sort order is kept; a new or out-of-range index starts at
+            // the first option, Date.
+            orderCombo.SelectedIndex = storedOrderIndex >= 0 && storedOrderIndex < orderCombo.Options.Count ? storedOrderIndex : 0;
 
             // Runs last, once every brush it may touch exists.
             ShouldShowAlarmBrushes();

@@ -30,6 +30,8 @@ namespace Graphics.Objects
         {
             if (date.Equals(StringTable.AlamDatesNow))
             {
+                if (alarmConfiguration.AlarmDates.IndexCBEnd == 1)
+                    SubscribeAlarmTags(mEngine, false, false, 1, alarmConfiguration.AlarmDates.TagNameEndDate);
                 alarmConfiguration.AlarmDates.IndexCBEnd = 2;
                 SetAbsolutEndDate(DateTime.Now);
 
@@ -180,8 +182,10 @@ namespace Graphics.Objects
             {
                 SetAbsolutStartDate(dtSD);
             }
-            else if (indicateDateSD == 1)
+            else if (indicateDateSD == 2)
             {
+                if (alarmConfiguration.AlarmDates.IndexCBStart == 1)
+                    SubscribeAlarmTags(mEngine, false, true, 1, alarmConfiguration.AlarmDates.TagNameStartDate);
                 alarmConfiguration.AlarmDates.IndexCBStart = 2;
                 alarmConfiguration.AlarmDates.TagNameStartDate = startDate;
                 SetAbsolutStartDate(DateTime.Now);
@@ -200,8 +204,10 @@ namespace Graphics.Objects
             {
                 SetAbsolutEndDate(dtED);
             }
-            else if (indicateDateED == 1)
+            else if (indicateDateED == 2)
             {
+                if (alarmConfiguration.AlarmDates.IndexCBEnd == 1)
+                    SubscribeAlarmTags(mEngine, false, false, 1, alarmConfiguration.AlarmDates.TagNameEndDate);
                 alarmConfiguration.AlarmDates.IndexCBEnd = 2;
                 alarmConfiguration.AlarmDates.TagNameEndDate = endDate;
                 SetAbsolutEndDate(DateTime.Now);

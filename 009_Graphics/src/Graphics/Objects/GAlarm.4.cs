@@ -137,6 +137,8 @@ namespace Graphics.Objects
                 case 2:
                     // Now mode keeps the keyword in the tag-name field and pins the date to the
                     // current time.
+                    if (alarmConfiguration.AlarmDates.IndexCBStart == AbsolutEnum.Tag)
+                        SubscribeTagAndUpdate(engine, false, true, 1, alarmConfiguration.AlarmDates.TagNameStartDate);
                     alarmConfiguration.AlarmDates.IndexCBStart = AbsolutEnum.Now;
                     alarmConfiguration.AlarmDates.TagNameStartDate = startDate;
                     SetAbsolutStartDate(DateTime.Now);
@@ -157,6 +159,8 @@ namespace Graphics.Objects
                     galarmConfigSetProperty();
                     break;
                 case 2:
+                    if (alarmConfiguration.AlarmDates.IndexCBEnd == AbsolutEnum.Tag)
+                        SubscribeTagAndUpdate(engine, false, false, 1, alarmConfiguration.AlarmDates.TagNameEndDate);
                     alarmConfiguration.AlarmDates.IndexCBEnd = AbsolutEnum.Now;
                     alarmConfiguration.AlarmDates.TagNameEndDate = endDate;
                     SetAbsolutEndDate(DateTime.Now);

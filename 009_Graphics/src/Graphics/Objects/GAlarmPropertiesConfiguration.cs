@@ -592,16 +592,19 @@ namespace Graphics.Objects
             if (string.IsNullOrEmpty(propertyName))
             {
                 // Only a whole configuration is accepted here; any other value is ignored. Each
-                // child gets the configuration and the empty name.
+                // child gets its counterpart in the configuration and the empty name.
                 GAlarmPropertiesConfiguration configuration = newValue as GAlarmPropertiesConfiguration;
                 if (configuration == null)
                     return;
 
-                _alarmType.SetValue(configuration, propertyName);
-                _config.SetValue(configuration, propertyName);
-                _alarmTags.SetValue(configuration, propertyName);
-                _alarmDates.SetValue(configuration, propertyName);
-                _eventsFilter.SetValue(configuration, propertyName);
+                _alarmType.SetValue(configuration._alarmType, propertyName);
+                _config.SetValue(configuration._config, propertyName);
+                _alarmTags.SetValue(configuration._alarmTags, propertyName);
+                _alarmDates.SetValue(configuration._alarmDates, propertyName);
+                _eventsFilter.SetValue(configuration._eventsFilter, propertyName);
+                _typeFilter.SetValue(configuration._typeFilter, propertyName);
+                _groupHistAlarms.SetValue(configuration._groupHistAlarms, propertyName);
+                _enableCommentary.SetValue(configuration._enableCommentary, propertyName);
                 return;
             }
 

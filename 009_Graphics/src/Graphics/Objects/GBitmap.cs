@@ -459,6 +459,7 @@ namespace Graphics.Objects
                     }
                     else
                     {
+                        AnimationBehavior.SetSourceStream(_subItemComp, null);
                         _subItemComp.Source = imgBitmapImage;
                     }
 
@@ -1082,7 +1083,7 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    auxiliarTooltip = GetTooltipValue();
+                    auxiliarTooltip = GetTooltipValue().Replace("'", "&#39;");
                 }
 
                 // The id is Name.Text, which the generated scripts use as their selector.
@@ -1172,7 +1173,7 @@ namespace Graphics.Objects
         {
             get
             {
-                var expressionCode = base.HTMLExpressions;
+                var expressionCode = "";
                 var exprStatement = "var a = " + Source.DynamicSource.DynamicExpression.Expression + ";";
                 var snippet = base.HTMLExpressions;
 

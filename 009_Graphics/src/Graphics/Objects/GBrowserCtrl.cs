@@ -563,7 +563,7 @@ namespace Graphics.Objects
 					str = string.Empty;
 				}
 
-				s.AppendLine(string.Format("<iframe title='" + Tooltip?.ToString() + "' id='{0}' src='{1}' {2}></iframe>", Name.Text, str, GetStyle));
+				s.AppendLine(string.Format("<iframe title='{3}' id='{0}' src='{1}' {2}></iframe>", Name.Text, str, GetStyle, Tooltip?.ToString()));
 
 				return s.ToString();
 			}

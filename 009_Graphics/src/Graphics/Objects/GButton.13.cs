@@ -120,8 +120,9 @@ namespace Graphics.Objects
 
             // The tag value is compared as text, so both sides are normalised first. With two
             // project decimals, "1.5" and "1.50" then compare equal.
+            var tagExp = FormatValue(momentaryButton.Tag.Expression);
             var pressedExp = FormatValue(momentaryButton.Pressed.Expression);
-            if (momentaryButton.Tag.Expression == pressedExp)
+            if (tagExp == pressedExp)
             {
                 // Script buttons run the MouseDown logic here before the shared mouse-down handler
                 // runs.
@@ -133,7 +134,7 @@ namespace Graphics.Objects
 
             // Not pressed
             var notPressedExp = FormatValue(momentaryButton.NotPressed.Expression);
-            if (momentaryButton.Tag.Expression != notPressedExp) return;
+            if (tagExp != notPressedExp) return;
             // During subscription only the pressed state is replayed. A released tag replays the
             // mouse-up handling only when subscribe is false.
             if (subscribe) return;

@@ -61,7 +61,7 @@ namespace Graphics.Objects
                 // CSS shorthand order: top, right, bottom, left.
                 string _style =
                 "style=\"display: flex; justify-content: " + _justify_content + "; overflow:hidden; text-overflow:ellipsis; white-space:" + ((this.textWrapping.SelectedValue == StringTable.TextWrappingNoWrap) ? "nowrap" : "normal") + "; position:absolute; outline:none; left:{0}px; top:{1}px; width:{2}px; height:{3}px; Color:{4}; {5}; font-size:{6}px; font-family:'{7}', sans; font-weight:{8}; font-style:{9}; vertical-align:{10}; z-index:{11};" +
-                "{12}{13} box-sizing: border-box; border-radius:{14}px; border-style:solid; border-width:{15}px {16}px {17}px {18}px; {19}\"";
+                "{12}{13} box-sizing: border-box; border-radius:{14}px; border-style:solid; border-width:{15}px {16}px {17}px {18}px; {19}{20}\"";
                 // Left and top are truncated but width and height are rounded. For example, a left
                 // of 10.6 gives 10px while a width of 10.6 gives 11px.
                 return string.Format(_style,

@@ -61,7 +61,7 @@ namespace Graphics.Objects
 
 				string Message = "";
 				double ImageTotaSize = Format.Size;
-				int multibyteSize = (int.Parse(ImageTotaSize + ""));
+				int multibyteSize = (int)ImageTotaSize;
 				if (ImageTotaSize > 0)
 				{
 					// The measured line height in pixels replaces the size, so the image sizes
@@ -134,7 +134,7 @@ namespace Graphics.Objects
 										// width minus one line height minus the font size. For
 										// example, a width of 100, a line height of 16 and a size
 										// of 12 give 72px.
-										int imageHeight = int.Parse(Math.Round(Size._Width - multibyteSize) + "") - int.Parse(fontFormat.Size + "");
+										int imageHeight = int.Parse(Math.Round(Size._Width - multibyteSize) + "") - (int)Convert.ToDouble(fontFormat.Size);
 										if (image.Width <= image.Height)
 										{
 											Message += imageRowStart + " width: auto; height:" + imageHeight + imageRowEnd;
@@ -172,7 +172,7 @@ namespace Graphics.Objects
 								}
 								else
 								{
-									Message += imageRowStart + " width:" + Size._Width + "px; height:" + (int.Parse(Math.Round(Size._Width - multibyteSize) + "") - int.Parse(fontFormat.Size + "")) + imageRowEnd;
+									Message += imageRowStart + " width:" + Size._Width + "px; height:" + (int.Parse(Math.Round(Size._Width - multibyteSize) + "") - (int)Convert.ToDouble(fontFormat.Size)) + imageRowEnd;
 								};
 							};
 							Message += "\n\t\t<tr>\n\t\t\t<td id=\"td" + elementName + "\" accessKey=\"innerChild\" style=\"overflow:hidden; text-overflow: ellipsis; text-align: center; white-space: " + (textWrapping.SelectedValue == StringTable.TextWrappingNoWrap ? "nowrap" : "normal") + ";word-break: break-word;\">" + expression.Expression + "</td>\n\t\t</tr>\n\t</table>\n</center>\n";

@@ -31,7 +31,7 @@ namespace Graphics.Objects
 
         /// <summary>
         /// Builds the inline style attribute for the exported HTML element. Placeholders {0} to
-        /// {19} are filled by position from ARG, so both must change together.
+        /// {20} are filled by position from ARG, so both must change together.
         /// </summary>
         public override string GetStyle
         {
@@ -77,7 +77,7 @@ namespace Graphics.Objects
                 // Only the no-wrap option gives nowrap; every other wrapping choice exports as
                 // normal. Ellipsis and hidden overflow clip text that does not fit.
                 string STYLE =
-                    "style=\"display: flex; justify-content: " + horizontal_align + "; overflow:hidden; text-overflow:ellipsis; white-space:" + (textWrapping.SelectedValue == StringTable.TextWrappingNoWrap ? "nowrap" : "normal") + "; position:absolute; outline:none; left:{0}px; top:{1}px; width:{2}px; height:{3}px; Color:{4}; {5}; font-size:{6}px; font-family:'{7}', sans; font-weight:{8}; font-style:{9}; vertical-align:{10}; z-index:{11};{12}{13} box-sizing: border-box; border-radius:{14}px; border-style:solid; border-width:{15}px {16}px {17}px {18}px; {19}\"";
+                    "style=\"display: flex; justify-content: " + horizontal_align + "; overflow:hidden; text-overflow:ellipsis; white-space:" + (textWrapping.SelectedValue == StringTable.TextWrappingNoWrap ? "nowrap" : "normal") + "; position:absolute; outline:none; left:{0}px; top:{1}px; width:{2}px; height:{3}px; Color:{4}; {5}; font-size:{6}px; font-family:'{7}', sans; font-weight:{8}; font-style:{9}; vertical-align:{10}; z-index:{11};{12}{13} box-sizing: border-box; border-radius:{14}px; border-style:solid; border-width:{15}px {16}px {17}px {18}px; {19}{20}\"";
                 // Position is truncated to int while size is rounded, so a width of 99.6 gives 100
                 // and a left of 10.9 gives 10. Border widths are in top, right, bottom, left
                 // order, matching the CSS shorthand.
@@ -108,9 +108,9 @@ namespace Graphics.Objects
                             (" padding-top:" + (Size._Height / 2 - Format.Size * 0.75).ToString(CultureInfo.InvariantCulture) + "px;") : ""
                     };
 
-                // Values are formatted with the current culture, so font size follows the
-                // machine's decimal separator.
-                return String.Format(STYLE, ARG);
+                // Values are formatted with the invariant culture, so font size always uses a
+                // dot as decimal separator.
+                return String.Format(CultureInfo.InvariantCulture, STYLE, ARG);
             }
         }
 

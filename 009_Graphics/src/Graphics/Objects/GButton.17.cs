@@ -87,7 +87,7 @@ namespace Graphics.Objects
                     string mouseOverBackground = hasMouseOver ? string.Concat(Name.Text, "CurrentMouseOverBackground") : string.Concat(Name.Text, ".CurrentBackground");
 
                     string mouseOverFunction = string.Concat("\n\t\t\tvar ", Name.Text, "InMouseOver = false;");
-                    mouseOverFunction = string.Concat(mouseOverFunction, "\n\t\t\tfunction ", Name.Text, "MouseOver() {\n");
+                    mouseOverFunction = string.Concat(mouseOverFunction, "\n\t\t\tfunction ", Name.Text, "MouseOver(e) {\n");
                     if (hasMouseOver)
                     {
                         mouseOverFunction = string.Concat(new string[] { mouseOverFunction, "\t\t\t\tif(e != undefined) \n\t\t\t\t\t", Name.Text, "InMouseOver = true; ", saveBackgroundStyle, "\n" });
@@ -184,8 +184,15 @@ namespace Graphics.Objects
                                 // keeps the pressed look while the tag still reads pressed.
                                 mouseReleaseScript = string.Concat("\n\t\t\t\tif(", Name.Text, "InMouseDown &&  (e == undefined || e.button == 0)) { \n");
                                 mouseReleaseScript = string.Concat(new string[] { mouseReleaseScript, "\t\t\t\t\tWriteScriptTag(", momentaryTag, " + ';0',", notPressedValue, ");", Name.Text, "InMouseDown = false;\n\t\t\t\t}\n" });
-                                mouseReleaseScript = string.Concat(mouseReleaseScript, "\t\t\t\tvar tagPressed = ", pressedValue, ";\n");
-                                mouseReleaseScript = string.Concat(mouseReleaseScript, "\t\t\t\tvar isMomentaryPressed = ScriptTagValues[GetKey(", momentaryTag, ")].toString() == tagPressed.toString();\n\t\t\t\t");
+                                if (!string.IsNullOrEmpty(pressedValue))
+                                {
+                                    mouseReleaseScript = string.Concat(mouseReleaseScript, "\t\t\t\tvar tagPressed = ", pressedValue, ";\n");
+                                    mouseReleaseScript = string.Concat(mouseReleaseScript, "\t\t\t\tvar isMomentaryPressed = ScriptTagValues[GetKey(", momentaryTag, ")].toString() == tagPressed.toString();\n\t\t\t\t");
+                                }
+                                else
+                                {
+                                    mouseReleaseScript += "\t\t\t\tvar isMomentaryPressed = false;\n\t\t\t\t";
+                                }
                             }
 
                             // The Expr_ wrapper is what the tag-change list calls, with loading

@@ -99,7 +99,7 @@ namespace Graphics.Objects
                     + "\t\t\t\t\t}\n"
                     + "\t\t\t\t\telse\n"
                     + "\t\t\t\t\t{\t\t\t\t\t\tdocument.getElementById(\"" + Name.Text + "\").checked = true;\n"
-                    + "\t\t\t\t\t\tdocument.getElementById(\"lbl" + Name.Text + "\").style.background = \"" + Background.GetSelectedColorHexaWithoutOpacity() + "\";\n"
+                    + "\t\t\t\t\t\tdocument.getElementById(\"lbl" + Name.Text + "\").style.background = \"" + PressedBrush.GetSelectedColorHexaWithoutOpacity() + "\";\n"
                     + "\t\t\t\t\t\tDirectWriteTag('" + SEXE + "',0,\"1\");\n"
                     + "\t\t\t\t\t}\n";
                 // The toggle logic is spliced in by replacing the shortcut header found in the

@@ -64,7 +64,7 @@ namespace Graphics.Objects
                     string mouseOverBackground = showMouseOver ? Name.Text + "CurrentMouseOverBackground" : Name.Text + ".CurrentBackground";
 
                     onMouseOver = "\n\t\t\tvar " + Name.Text + "InMouseOver = false;";
-                    onMouseOver += "\n\t\t\tfunction " + Name.Text + "MouseOver() {\n";
+                    onMouseOver += "\n\t\t\tfunction " + Name.Text + "MouseOver(e) {\n";
                     if (showMouseOver)
                     {
                         onMouseOver += "\t\t\t\tif(e != undefined) \n\t\t\t\t\t" + Name.Text + "InMouseOver = true; " + backgroundVars + "\n";
@@ -142,10 +142,15 @@ namespace Graphics.Objects
                                 // mouse-out writes nothing.
                                 condBtnMomentary = "\n\t\t\t\tif(" + Name.Text + "InMouseDown &&  (e == undefined || e.button == 0)) { \n";
                                 condBtnMomentary += "\t\t\t\t\tWriteScriptTag(" + momentaryTag + " + ';0'," + notPressedValue + ");" + Name.Text + "InMouseDown = false;\n\t\t\t\t}\n";
-                                condBtnMomentary += "\t\t\t\tvar tagPressed = " + pressedValue + ";\n";
-                                // Both sides are compared as strings, so a numeric tag value still
-                                // matches a pressed value that came back as text.
-                                condBtnMomentary += "\t\t\t\tvar isMomentaryPressed = ScriptTagValues[GetKey(" + momentaryTag + ")].toString() == tagPressed.toString();\n\t\t\t\t";
+                                if (string.IsNullOrEmpty(pressedValue))
+                                    condBtnMomentary += "\t\t\t\tvar isMomentaryPressed = false;\n\t\t\t\t";
+                                else
+                                {
+                                    condBtnMomentary += "\t\t\t\tvar tagPressed = " + pressedValue + ";\n";
+                                    // Both sides are compared as strings, so a numeric tag value still
+                                    // matches a pressed value that came back as text.
+                                    condBtnMomentary += "\t\t\t\tvar isMomentaryPressed = ScriptTagValues[GetKey(" + momentaryTag + ")].toString() == tagPressed.toString();\n\t\t\t\t";
+                                }
                             }
 
                             string onMomentaryTagChanged = "\n\t\t\tfunction Expr_" + Name.Text + "_MomentaryTagChanged() {\n";

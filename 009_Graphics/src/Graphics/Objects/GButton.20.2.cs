@@ -91,7 +91,7 @@ namespace Graphics.Objects
                     {
                         tagLink = tag.Name.ValueString;
                         if(tagLink.Contains('/'))
-                            tagLink = tagLink.Split('/')[1];
+                            tagLink = tagLink.Substring(tagLink.IndexOf('/') + 1);
                     }
 
                     // The handler flips the checkbox state and writes "0" when it was checked and

@@ -203,7 +203,8 @@ namespace Graphics.Objects
                 {
                     buttonElement = new ToggleButton();
                 }
-                ((ToggleButton)buttonElement).ClickMode = ClickMode.Press;
+                if (buttonElement is ToggleButton)
+                    ((ToggleButton)buttonElement).ClickMode = ClickMode.Press;
             }
             else if (buttonElement == null)
             {
@@ -352,13 +353,13 @@ namespace Graphics.Objects
         public void ChangeBorderThickness(int left, int top, int right, int bottom)
         {
             Thickness t = new Thickness(left, top, right, bottom);
-            // The local BorderThickness is set as well, and a local value takes precedence over
-            // style setters, so the new idle thickness shows at once.
+            // Any local BorderThickness is cleared, because a local value would take precedence
+            // over the style's idle setter and its pressed and checked triggers.
             buttonElement.Style = BuildButtonStyle(t, null, null, null);
             ButtonBase b = buttonElement as ButtonBase;
             if (b != null)
             {
-                b.BorderThickness = t;
+                b.ClearValue(Control.BorderThicknessProperty);
             }
         }
     }

@@ -148,6 +148,8 @@ namespace Graphics.Objects
                     // Entries without a tag carry no logic to collect.
                     if (string.IsNullOrEmpty(setTags.TagsAndValues[i].Tag))
                         continue;
+                    if (setTags.TagsAndValues[i].Logic == null)
+                        continue;
                     // The same unit can serve several tags, and it is added only once.
                     if (units.Contains(setTags.TagsAndValues[i].Logic.LogicalUnit))
                         continue;

@@ -132,7 +132,8 @@ namespace Graphics.Objects
         /// </summary>
         private void OnToggleCheckChanged(object sender, RoutedEventArgs e)
         {
-            toggleButton.Tag.Expression = ((ToggleButton)buttonElement).IsChecked == true ? "1" : "0";
+            if (toggleButton.Tag != null)
+                toggleButton.Tag.Expression = ((ToggleButton)buttonElement).IsChecked == true ? "1" : "0";
             ApplyButtonAppearance(((ToggleButton)buttonElement).IsChecked.Value);
         }
 

@@ -269,7 +269,7 @@ namespace Graphics.Objects
                             TagToSet tagToSet = enumerator.Current;
                             // Entries with a null or empty Tag are skipped, so a row left blank in
                             // the list writes nothing.
-                            if (!(string.IsNullOrEmpty(tagToSet.Tag)))
+                            if (!(string.IsNullOrEmpty(tagToSet.Tag)) && tagToSet.Logic != null && tagToSet.Logic.LogicalUnit != null)
                             {
                                 // A logical unit is subscribed only on the first click that
                                 // reaches it; later clicks skip straight to Execute, so

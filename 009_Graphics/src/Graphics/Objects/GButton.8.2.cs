@@ -58,8 +58,12 @@ namespace Graphics.Objects
                     ApplyButtonAppearance(false);
                 }
             }
+            else
+            {
+                return;
+            }
 
-            // Runs whether or not the permission and enabled check passed, so a "SCRIPT" action
+            // Runs only after the permission and enabled check passed; a "SCRIPT" action
             // stops here before any toggle, open or close step.
             if (ButtonAction.ToString().ToUpper() == "SCRIPT")
             {
@@ -90,7 +94,7 @@ namespace Graphics.Objects
                 }
             }
 
-            if (ButtonAction.ActionTarget.IsEnabledChecked && ButtonAction.ActionTarget.SelectedValue != null)
+            if (ButtonAction.ActionTarget.IsEnabledChecked && ButtonAction.ActionTarget.SelectedValue != null && action == HotKeyExecuteAction.KeyDown)
             {
                 // The path cache is reset before opening so the target screen is looked up fresh.
                 Kernel.Helpers.Paths.ResetCache();
@@ -130,9 +134,8 @@ namespace Graphics.Objects
             // close.
             ParentDocument.Window.KeepOwnerNull = ButtonAction.SelfClose.Value;
 
-            // A picker holding exactly one entry opens the screen with no parameters, so that
-            // single mapping is never applied.
-            if (ButtonAction.ScreenTagsPicker != null && ButtonAction.ScreenTagsPicker.ScreenTagsDictionary.Count == 1)
+            // A picker holding no entries opens the screen with no parameters.
+            if (ButtonAction.ScreenTagsPicker != null && ButtonAction.ScreenTagsPicker.ScreenTagsDictionary.Count == 0)
             {
                 ParentDocument.Window.OpenGraphic(ButtonAction.ActionTarget.SelectedValue);
                 return;

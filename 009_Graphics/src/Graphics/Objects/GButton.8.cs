@@ -100,7 +100,7 @@ namespace Graphics.Objects
                     }
                 }
 
-                if (button.ButtonAction.ActionTarget.IsEnabledChecked && ButtonAction.ActionTarget.SelectedValue != null)
+                if (action == Properties.HotKeyExecuteAction.Execute && button.ButtonAction.ActionTarget.IsEnabledChecked && ButtonAction.ActionTarget.SelectedValue != null)
                 {
                     Kernel.Helpers.Paths.ResetCache();
                     executeOpenGraphicAction();

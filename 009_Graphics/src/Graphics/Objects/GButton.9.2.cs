@@ -44,9 +44,9 @@ namespace Graphics.Objects
             }
 
             System.Windows.Controls.TextBlock txt = new System.Windows.Controls.TextBlock();
-            // Every underscore is doubled, so a single "_" in the text is shown literally rather
-            // than being consumed by WPF as an access-key marker.
-            txt.Text = this.GetExpressionText().Replace("_", "__");
+            // A TextBlock does not treat "_" as an access-key marker, so the text is shown
+            // literally as it is.
+            txt.Text = this.GetExpressionText();
 
             if (img == null)
             {
@@ -87,9 +87,9 @@ namespace Graphics.Objects
             }
 
             System.Windows.Controls.TextBlock txt = new System.Windows.Controls.TextBlock();
-            // Underscores are doubled here for the same reason as in CreateContentPanel, so the
-            // text shows them literally.
-            txt.Text = this.GetExpressionText().Replace("_", "__");
+            // Underscores are kept as they are here for the same reason as in CreateContentPanel,
+            // so the text shows them literally.
+            txt.Text = this.GetExpressionText();
 
             System.Windows.Controls.Grid grid = new System.Windows.Controls.Grid();
 

@@ -203,12 +203,20 @@ namespace Graphics.Objects
 			BrushConverter converter = new BrushConverter();
 
 			// A toggle changes state on press instead of release. buttonElement is kept across
-			// calls, so its type is fixed by the first call.
+			// calls and is replaced only when toggle mode needs a toggle button.
 			if (ButtonToggleButton.ToggleButton.Value)
 			{
-				if (buttonElement == null)
+				if (!(buttonElement is ToggleButton))
 				{
+					if (layoutGrid != null && buttonElement != null)
+					{
+						layoutGrid.Children.Remove(buttonElement);
+					}
 					buttonElement = new ToggleButton();
+					if (layoutGrid != null)
+					{
+						layoutGrid.Children.Add(buttonElement);
+					}
 				}
 				((ToggleButton)buttonElement).ClickMode = ClickMode.Press;
 			}
@@ -246,6 +254,13 @@ namespace Graphics.Objects
 				((ButtonBase)buttonElement).BorderBrush = BorderBrush.SelectedBrush;
 			}
 
+			buttonElement.MouseEnter -= OnMouseEnter;
+			buttonElement.MouseLeave -= OnMouseMove;
+			buttonElement.PreviewMouseDown -= OnMouseLeftButtonDown;
+			buttonElement.PreviewMouseUp -= OnMouseButtonUp;
+			buttonElement.PreviewTouchUp -= OnTouchUp;
+			buttonElement.LostTouchCapture -= OnTouchLeave;
+			buttonElement.LostMouseCapture -= OnMouseLeave;
 			buttonElement.MouseEnter += OnMouseEnter;
 			buttonElement.MouseLeave += OnMouseMove;
 			buttonElement.PreviewMouseDown += OnMouseLeftButtonDown;

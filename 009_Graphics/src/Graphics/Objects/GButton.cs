@@ -74,7 +74,7 @@ namespace Graphics.Objects
             Thickness thickness = GetBorderThickness(pressed);
             if (border == "Left")
                 return thickness.Left;
-            else if (border == "Rigth")
+            else if (border == "Right" || border == "Rigth")
                 return thickness.Right;
             else if (border == "Top")
                 return thickness.Top;

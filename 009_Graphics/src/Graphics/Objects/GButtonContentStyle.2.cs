@@ -426,7 +426,8 @@ namespace Graphics.Objects
         [OnDeserialized]
         public void Deserialized(StreamingContext context)
         {
-            // A missing srcFile is not restored here.
+            if (srcFile == null)
+                srcFile = new GBrowser();
             if (contentStyle == null)
                 contentStyle = new GPropCombo();
 

@@ -463,6 +463,11 @@ namespace Graphics.Objects
                  _contentStyle = new GPropCombo();
              }
 
+             if (_srcFile == null)
+             {
+                 _srcFile = new GBrowser();
+             }
+
              // Stored options are kept as they are. Only missing ones are rebuilt from StringTable
              // in the current language, in the same order as the constructor.
              if (_contentStyle.Options == null || _contentStyle.Options.Count == 0)

@@ -28,7 +28,7 @@ namespace Graphics.Objects
             {
                 SetChanging("CBBackground");
             }
-            else if (obj == selectionBorderBrush || obj == selectionBorderBrush.Expression)
+            else if (selectionBorderBrush != null && (obj == selectionBorderBrush || obj == selectionBorderBrush.Expression))
             {
                 SetChanging("CBSelectionBorder");
             }
@@ -165,7 +165,7 @@ namespace Graphics.Objects
             p.Esign = Esign.Clone() as GEsignConfig;
             p.Background = Background.Clone() as GPropBrush;
             p.Foreground = Foreground.Clone() as GPropBrush;
-            p.SelectionBorder = SelectionBorder.Clone() as GPropBrush;
+            p.SelectionBorder = SelectionBorder?.Clone() as GPropBrush;
             p.NumberOfDecimals = NumberOfDecimals.Clone() as GNumberOfDecimals;
             return p;
         }

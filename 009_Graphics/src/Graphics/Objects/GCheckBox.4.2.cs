@@ -59,7 +59,7 @@ namespace Graphics.Objects
                 {
                     // The fixed angle GAngle.DoubleAngle is always added to the live part, so the
                     // element's angle is the live value plus the fixed offset.
-                    retval += "\n\t\t\t\t" + this.Name.Text + ".set_Angle(" + strToRotateOnCenterMarker + " + " + GAngle.DoubleAngle + ");";
+                    retval += "\n\t\t\t\t" + this.Name.Text + ".set_Angle(" + strToRotateOnCenterMarker + " + " + Convert.ToString(GAngle.DoubleAngle, System.Globalization.CultureInfo.InvariantCulture) + ");";
                     // The centre marker is set on the Grp wrapper div rather than the input, so
                     // label, input and indicators rotate together about the marker point,
                     // truncated to whole pixels.
@@ -67,7 +67,7 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    retval += "\n\t\t\t\t" + this.Name.Text + ".set_Angle(" + strToRotateOnCenterMarker + " + " + GAngle.DoubleAngle + ");";
+                    retval += "\n\t\t\t\t" + this.Name.Text + ".set_Angle(" + strToRotateOnCenterMarker + " + " + Convert.ToString(GAngle.DoubleAngle, System.Globalization.CultureInfo.InvariantCulture) + ");";
                 }
 
                 return retval;

@@ -47,9 +47,9 @@ namespace Graphics.Objects
                     checkboxState = obj.Name.ValueString;
 
                     // Only the part after the first '/' is kept. For "A/B" the script writes "B",
-                    // and for "A/B/C" it still writes "B".
+                    // and for "A/B/C" it writes "B/C".
                     if (checkboxState.Contains('/'))
-                        checkboxState = checkboxState.Split('/')[1];
+                        checkboxState = checkboxState.Substring(checkboxState.IndexOf('/') + 1);
                 }
 
                 // These flags are global page variables prefixed with the element name, so two

@@ -40,7 +40,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                 }
                 else
                     chOnClick = oOnClick.Name.ValueString;
-                s += "\t\tif (checked)\n";
+                s += "\t\tif (this.checked)\n";
                 s += "\t\t{\n";
                 // A leading '#' marks a screen tag. It is stripped, formatted and resolved in the
                 // browser, while any other name is written as a process tag.
@@ -63,7 +63,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                     s += "\t\t\t\tDirectWriteTag(\"" + chOnClick + "\", 0, \"0\");\n";
                 s += "\t\t\t}\n";
                 //konec pouzivani promenych v ramci funkce
-                s = s + "\t}\n";
+                s = s + "\t}\n\t});\n";
 
                 //Zakladni nastaveni udalosti onrightclick
                 s = s + "\t\t$('#" + idOfObject + "').mouseup(function(e) {\n";
@@ -77,7 +77,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                 s = s + " }, 0);\n";
                 s = s + "\t\t\t\t\t}\n";
                 s = s + "\t\t\t\t\telse {\n";
-                s = s + "\t\t\t\t\t\t$('#" + idOfObject + "').trigger({ type: 'mouseup', which: 1 });";
+                s = s + "\t\t\t\t\t\t" + Name.Text + "_ForceMouseUp = true; $('#" + idOfObject + "').trigger({ type: 'mouseup', which: 1 }); " + Name.Text + "_ForceMouseUp = false;";
                 s = s + "\t\t\t\t\t}\n";
                 s = s + "\t\t\t\t\tbreak;\n";
                 s = s + "\t\t\t\tcase 3:\n";
@@ -86,7 +86,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                 s = s + " }, 0);\n";
                 s = s + "\t\t\t\t\t}\n";
                 s = s + "\t\t\t\t\telse {\n";
-                s = s + "\t\t\t\t\t\t$('#" + idOfObject + "').trigger({ type: 'mouseup', which: 3 });";
+                s = s + "\t\t\t\t\t\t" + Name.Text + "_ForceMouseRightUp = true; $('#" + idOfObject + "').trigger({ type: 'mouseup', which: 3 }); " + Name.Text + "_ForceMouseRightUp = false;";
                 s = s + "\t\t\t\t\t}\n";
                 s = s + "\t\t\t\t\tbreak;\n";
                 s = s + "\t\t\t}\n";
@@ -139,7 +139,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                 s = s + "\t\t}, 0);\n";
             }
             s += "\t\t" + Name.Text + "_ForceMouseUp = " + Name.Text + "_ForceMouseRightUp = false;\n";
-            s += "\t\t" + objectName + ".writeCheckedTag();\n";
+            s += "\t\t" + objectName + ".writeCheckedTag($('#" + Name.Text + "').is(':checked'));\n";
             s = s + "\t}\n\n";
             s = s + "\t" + objectName + ".writeCheckedTag = function(checked) {\n";
 
@@ -150,7 +150,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
             {
                 if (checkBoxGOStateTag.Expression.StartsWith("#"))
                 {
-                    scrTag = FormatScreenTag(checkBoxGOStateTag.Expression.Substring(1));
+                    scrTag = checkBoxGOStateTag.Expression;
                 }
                 else
                 {
@@ -162,7 +162,7 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
             {
                 if (GO_StateTag.Expression.StartsWith("#"))
                 {
-                    scrTag = FormatScreenTag(GO_StateTag.Expression.Substring(1));
+                    scrTag = GO_StateTag.Expression;
                 }
                 else
                 {
@@ -173,19 +173,20 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
             {
                 if (IsThreeState.Value)
                 {
+                    string write = scrTag.StartsWith("#") ? "DirectWriteScreenTag(GetTagFromScreenTag('" + FormatScreenTag(scrTag.Substring(1)) + "')" : "DirectWriteTag(\"" + scrTag + "\"";
                     // The 'indeterminate' test must come first, because that non-empty string
                     // would also pass the plain if (checked) test and write 1.
                     s += "\t\t\tif (checked == 'indeterminate')\n";
                     s += "\t\t\t{\n";
-                    s += "\t\t\t\tDirectWriteTag(\"" + scrTag + "\",0,'-1');\n";
+                    s += "\t\t\t\t" + write + ",0,'-1');\n";
                     s += "\t\t\t}\n";
                     s += "\t\t\telse if (checked)\n";
                     s += "\t\t\t{\n";
-                    s += "\t\t\t\tDirectWriteTag(\"" + scrTag + "\", 0, '1');\n";
+                    s += "\t\t\t\t" + write + ", 0, '1');\n";
                     s += "\t\t\t}\n";
                     s += "\t\t\telse\n";
                     s += "\t\t\t{\n";
-                    s += "\t\t\t\tDirectWriteTag(\"" + scrTag + "\",0,'0');\n";
+                    s += "\t\t\t\t" + write + ",0,'0');\n";
                     s += "\t\t\t}\n";
                 }
                 else
@@ -194,8 +195,8 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                     s += "\t\t\t{\n";
                     if (scrTag.StartsWith("#"))
                     {
-                        scrTag = FormatScreenTag(scrTag.Substring(1));
-                        s += "\t\t\t\tDirectWriteScreenTag(GetTagFromScreenTag('" + scrTag + "'), 0, \"1\");\n";
+                        string scrTag5 = FormatScreenTag(scrTag.Substring(1));
+                        s += "\t\t\t\tDirectWriteScreenTag(GetTagFromScreenTag('" + scrTag5 + "'), 0, \"1\");\n";
                     }
                     else
                         s += "\t\t\t\tDirectWriteTag(\"" + scrTag + "\", 0, \"1\");\n";
@@ -204,8 +205,8 @@ public partial class GCheckBox : AbstractGObjectWithActionRotatable, ICloneable,
                     s += "\t\t\t{\n";
                     if (scrTag.StartsWith("#"))
                     {
-                        scrTag = FormatScreenTag(scrTag.Substring(1));
-                        s += "\t\t\t\tDirectWriteScreenTag(GetTagFromScreenTag('" + scrTag + "'), 0, \"0\");\n";
+                        string scrTag6 = FormatScreenTag(scrTag.Substring(1));
+                        s += "\t\t\t\tDirectWriteScreenTag(GetTagFromScreenTag('" + scrTag6 + "'), 0, \"0\");\n";
                     }
                     else
                         s += "\t\t\t\tDirectWriteTag(\"" + scrTag + "\", 0, \"0\");\n";

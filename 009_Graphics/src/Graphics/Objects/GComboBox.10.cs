@@ -27,14 +27,13 @@ namespace Graphics.Objects
                 if (actionsByName.ContainsKey(name))
                     actionsByName.Remove(name);
 
-                // Registering an index action also stores it under ProcessSelectedTextChanged,
-                // unless a text action is already there, in which case that older entry is kept.
+                // Registering an index action replaces any action stored under ProcessSelectedTextChanged.
                 if (name != "ProcessSelectedTextChanged")
                 {
                     if (name == "ProcessSelectedIndexChanged")
                     {
-                        if (!actionsByName.ContainsKey("ProcessSelectedTextChanged"))
-                            actionsByName.Add("ProcessSelectedTextChanged", oAction);
+                        if (actionsByName.ContainsKey("ProcessSelectedTextChanged"))
+                            actionsByName.Remove("ProcessSelectedTextChanged");
                     }
 
                     actionsByName.Add(name, oAction);

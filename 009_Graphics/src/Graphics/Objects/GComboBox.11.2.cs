@@ -54,6 +54,10 @@ namespace Graphics.Objects
                 itemUpper.TagName = string.Format("{0};{1}", itemName.ToUpper(), member.ToUpper());
                 // Index is taken before the add, so the first runtime item gets 0, the next 1, and
                 // so on.
+                if (ItemSelections == null)
+                {
+                    ItemSelections = new Dictionary<GComboBoxRuntimeItem, bool>();
+                }
                 itemUpper.Index = ItemSelections.Count;
                 if (!ItemSelections.ContainsKey(itemUpper))
                 {
@@ -196,7 +200,7 @@ namespace Graphics.Objects
                 runtimeItems.Add((GComboBoxRuntimeItem)comboBoxItem.Tag);
             }
 
-            if (itemTextMap != null)
+            if (itemTextMap != null && comboBoxItem != null)
             {
                 if (itemTextMap.ContainsKey(comboBoxItem))
                     itemTextMap.Remove(comboBoxItem);

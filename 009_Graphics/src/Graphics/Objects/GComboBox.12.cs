@@ -169,7 +169,7 @@ namespace Graphics.Objects
         }
         GText text = new GText();
         text.LoadContainer(this);
-        text.Text.Expression = item.LastValidItem.Trim();
+        text.Text.Expression = item.LastValidItem?.Trim() ?? "";
         if (item.LastValidItem != null)
           text.LastValidText.Expression = item.LastValidItem.Trim();
         text.setExpressionAddressITag();

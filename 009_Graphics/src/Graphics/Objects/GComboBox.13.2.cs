@@ -35,12 +35,13 @@ namespace Graphics.Objects
                     }
                     GText cbText = new GText();
                     cbText.LoadContainer(this);
-                    // Trim is called before the null check below, so a LastValidItem that is still
-                    // null throws here; an item whose header has an error falls back to its last
-                    // valid text.
-                    cbText.Text.Expression = item.LastValidItem.Trim();
+                    // Trim is called only when LastValidItem is set; an item whose header has an
+                    // error falls back to its last valid text.
                     if (item.LastValidItem != null)
+                    {
+                        cbText.Text.Expression = item.LastValidItem.Trim();
                         cbText.LastValidText.Expression = item.LastValidItem.Trim();
+                    }
                     cbText.setExpressionAddressITag();
                     comboItems.Add(cbText);
                 }

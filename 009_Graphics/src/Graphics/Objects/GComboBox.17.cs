@@ -73,7 +73,7 @@ namespace Graphics.Objects
                     {
                         if ((((ComboBoxItem) item).Content).ToString() == selectedText.Expression)
                         {
-                            matchingItem.Content = ((ComboBoxItem) item).Content;
+                            matchingItem = (ComboBoxItem) item;
                             break;
                         }
                     }

@@ -96,7 +96,10 @@ namespace Graphics.Objects
                     }
                 }
             }
-            comboBox.SelectedIndex = num;
+            if (ev.Id != 0)
+            {
+                comboBox.SelectedIndex = num;
+            }
         }
 
         /// <summary>

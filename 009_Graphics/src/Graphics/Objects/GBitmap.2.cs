@@ -359,6 +359,7 @@ namespace Graphics.Objects
                         AnimationBehavior.SetRepeatBehavior(_usrComponent, GIFRepeatBehavior.IsInfinityLoop ? System.Windows.Media.Animation.RepeatBehavior.Forever : (GIFRepeatBehavior.IsDuration ? new System.Windows.Media.Animation.RepeatBehavior(GIFRepeatBehavior.TimeSpanDuration) : new System.Windows.Media.Animation.RepeatBehavior(GIFRepeatBehavior.Count)));
                     }
                     else {
+                        AnimationBehavior.SetSourceStream(_usrComponent, null);
                         _usrComponent.Source = imageSource;
                     }
                 }
@@ -1121,6 +1122,7 @@ namespace Graphics.Objects
                 tooltip = GetTooltipValue();
                 if (tooltip == null)
                     tooltip = "";
+                tooltip = tooltip.Replace("'", "&#39;");
 
                 res += "\n\t\t\t<img " + ignorestyle + "src=\"" + path + imagesource + "\" id='" + Name.Text + "' title='" + tooltip + "'" + GetStyle + disabled + " decoding='async'>\n";
 
@@ -1214,7 +1216,7 @@ namespace Graphics.Objects
             {
                 string exprString, fieldName, binder, sExpr, jsCode, functionName, res;
 
-                exprString = base.HTMLExpressions;
+                exprString = "";
 
                 binder = "var a = " + this.Source.DynamicSource.DynamicExpression.Expression + ";";
                 res = base.HTMLExpressions;

@@ -675,10 +675,10 @@ namespace Graphics.Objects
                 // fills in. A static address that cannot be corrected also gives an empty src.
                 var url = m_sUrl.LogicalExpr == null ? GetCorrectedWebUrl() ?? string.Empty : string.Empty;
 
-                builder.AppendLine(string.Format(@"<iframe title='" + Tooltip?.ToString() + "' id='{0}' src='{1}' {2}></iframe>",
+                builder.AppendLine(string.Format(@"<iframe title='{3}' id='{0}' src='{1}' {2}></iframe>",
                                                         Name.Text,
                                                         url,
-                                                        GetStyle));
+                                                        GetStyle, Tooltip?.ToString()));
 
                 return builder.ToString();
             }

@@ -138,7 +138,7 @@ namespace Graphics.Objects
             pressedtag = FormatExpressionValue(momentaryButton.Pressed.Expression);
             // The pressed match is checked first and returns, so if the pressed and released
             // values format the same, the pressed look wins.
-            if (momentaryButton.Tag.Expression == pressedtag)
+            if (FormatExpressionValue(momentaryButton.Tag.Expression) == pressedtag)
             {
                 if (ButtonAction.ButtonType.SelectedValue.Equals("Script"))
                 {
@@ -151,7 +151,7 @@ namespace Graphics.Objects
             notpressedtag = FormatExpressionValue(momentaryButton.NotPressed.Expression);
             // The released look is only applied when the caller passes pressed as false; a true
             // argument with the tag at the released value leaves the visuals unchanged.
-            if (momentaryButton.Tag.Expression == notpressedtag && !pressed)
+            if (FormatExpressionValue(momentaryButton.Tag.Expression) == notpressedtag && !pressed)
             {
                 if (ButtonAction.ButtonType.SelectedValue.Equals("Script"))
                 {

@@ -64,7 +64,7 @@ namespace Graphics.Objects
                 "{12}{13} box-sizing: border-box; border-radius:{14}px; border-style:solid; border-width:{15}px {16}px {17}px {18}px; {19}{20}\"";
                 // Left and top are truncated but width and height are rounded. For example, a left
                 // of 10.6 gives 10px while a width of 10.6 gives 11px.
-                return string.Format(_style,
+                return string.Format(CultureInfo.InvariantCulture, _style,
 		                                (int)Location.Left.Value,
                                         (int)Location.Top.Value,
                                         (int)Math.Round(Size.Width.Value.Value),

@@ -57,9 +57,9 @@ namespace Graphics.Objects
 
                 // fontHeight starts as the nominal size. For a positive size it becomes the
                 // rendered line height of the family at that pixel size, which is usually a little
-                // larger. For zero or negative sizes the parse result is used as is.
+                // larger. For zero or negative sizes the size cut to a whole number is used.
                 var fontSize = Format.Size;
-                var fontHeight = int.Parse(fontSize.ToString());
+                var fontHeight = (int)fontSize;
                 if (fontSize > 0)
                 {
                     // The font is created only to measure its height and is disposed at once. It
@@ -122,11 +122,11 @@ namespace Graphics.Objects
                                         var imgHeight = Convert.ToInt32(Math.Round(Size._Width - fontHeight));
                                         if (img.Width <= img.Height)
                                         {
-                                            h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width: auto; height:" + (imgHeight - int.Parse(fontFormat.Size.ToString())) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
+                                            h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width: auto; height:" + (imgHeight - (int)fontFormat.Size) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
                                         }
                                         else
                                         {
-                                            h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width:" + (int)(Size._Width * ((double)img.Height / (double)img.Width)) + "px; height:" + (imgHeight - int.Parse(fontFormat.Size.ToString())) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
+                                            h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width:" + (int)(Size._Width * ((double)img.Height / (double)img.Width)) + "px; height:" + (imgHeight - (int)fontFormat.Size) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
                                         }
                                     }
                                 }
@@ -168,7 +168,7 @@ namespace Graphics.Objects
                                 else
                                 {
                                     var imgHeight = Convert.ToInt32(Math.Round(Size._Width - fontHeight));
-                                    h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width:" + Size._Width + "px; height:" + (imgHeight - int.Parse(fontFormat.Size.ToString())) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
+                                    h += "\n\t\t<tr style=\"text-align: center; vertical-align: middle;\">\n\t\t\t<td accessKey=\"innerChild\" style=\"display: inline-block;\"><img src='" + imgSrc + "' align='left' style=\" width:" + Size._Width + "px; height:" + (imgHeight - (int)fontFormat.Size) + "px;object-fit: contain;\" decoding='async'/></td>\n\t\t</tr>";
                                 }
                             }
                             // This closes a center tag that style 4 never opens.

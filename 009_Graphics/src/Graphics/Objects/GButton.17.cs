@@ -576,15 +576,15 @@ namespace Graphics.Objects
                     }
                     else
                     {
-                        // When the runtime tag is found, only the segment after the first '/' is
-                        // kept. "A/B/C" gives "B".
+                        // When the runtime tag is found, everything after the first '/' is
+                        // kept. "A/B/C" gives "B/C".
                         ITag runtimeTag = TagManager.GetRuntimeTagFromTagName(toggleTag) as ITag;
                         if (runtimeTag != null)
                         {
                             toggleTag = runtimeTag.Name.ValueString;
                             if (toggleTag.Contains('/'))
                             {
-                                toggleTag = toggleTag.Split('/')[1];
+                                toggleTag = toggleTag.Substring(toggleTag.IndexOf('/') + 1);
                             }
                         }
 

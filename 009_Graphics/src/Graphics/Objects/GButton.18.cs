@@ -82,10 +82,10 @@ namespace Graphics.Objects
                 {
                     SEXE = tagExpr.Name.ValueString;
 
-                    // Only the segment after the first slash is kept, so "a/b" becomes "b" and
-                    // "a/b/c" also becomes "b".
+                    // Everything after the first slash is kept, so "a/b" becomes "b" and
+                    // "a/b/c" becomes "b/c".
                     if (SEXE.Contains('/'))
-                        SEXE = SEXE.Split('/')[1];
+                        SEXE = SEXE.Substring(SEXE.IndexOf('/') + 1);
                 }
 
                 // A checked box is unchecked and 0 is written; an unchecked box is checked and 1

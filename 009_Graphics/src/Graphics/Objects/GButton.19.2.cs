@@ -439,11 +439,11 @@ namespace Graphics.Objects
                         Kernel.Tag.ITag runtimeTag = Kernel.Tag.TagManager.GetRuntimeTagFromTagName(toggleTag) as Kernel.Tag.ITag;
                         if (runtimeTag != null)
                         {
-                            // Only the part after the first '/' is kept when the runtime name
+                            // Everything after the first '/' is kept when the runtime name
                             // contains one.
                             toggleTag = runtimeTag.Name.ValueString;
                             if (toggleTag.Contains('/'))
-                                toggleTag = toggleTag.Split('/')[1];
+                                toggleTag = toggleTag.Substring(toggleTag.IndexOf('/') + 1);
                         }
 
                         codigo += "\t\t\t$(document).ready(function()\n\t\t\t{\n";

@@ -106,7 +106,7 @@ namespace Graphics.Objects
                     "\t\t\t\t\telse\n" +
                     "\t\t\t\t\t{" +
                     "\t\t\t\t\t\tdocument.getElementById(\"" + Name.Text + "\").checked = true;\n" +
-                    "\t\t\t\t\t\tdocument.getElementById(\"lbl" + Name.Text + "\").style.background = \"" + Background.GetSelectedColorHexaWithoutOpacity() + "\";\n" +
+                    "\t\t\t\t\t\tdocument.getElementById(\"lbl" + Name.Text + "\").style.background = \"" + PressedBrush.GetSelectedColorHexaWithoutOpacity() + "\";\n" +
                     "\t\t\t\t\t\tDirectWriteTag('" + tagLink + "'," + 0 + ",\"1\");\n" +
                     "\t\t\t\t\t}\n";
                     // If logicId is absent from the base script, the result is returned unchanged.

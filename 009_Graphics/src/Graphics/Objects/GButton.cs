@@ -21,9 +21,10 @@ namespace Graphics.Objects
         {
             Thickness border = new Thickness(left, top, right, bottom);
             buttonElement.Style = BuildButtonStyle(border, null, null, null);
-            // Setting the value locally as well takes precedence over any style setter.
+            // Any local value is cleared, because it would take precedence over the style's idle
+            // setter and its pressed and checked triggers.
             if (buttonElement is ButtonBase button)
-                button.BorderThickness = border;
+                button.ClearValue(Control.BorderThicknessProperty);
         }
 
         /// <summary>

@@ -230,7 +230,7 @@ namespace Graphics.Objects
                 {
                     // Tag entries with an empty tag name are skipped, and a unit already in the
                     // list is not added twice.
-                    if (!string.IsNullOrEmpty(current.Tag) && !units.Contains(current.Logic.LogicalUnit))
+                    if (!string.IsNullOrEmpty(current.Tag) && current.Logic != null && !units.Contains(current.Logic.LogicalUnit))
                     {
                         units.Add(current.Logic.LogicalUnit);
                     }

@@ -110,7 +110,8 @@ namespace Graphics.Objects
 		private void OnToggleChanged(object a, System.Windows.RoutedEventArgs b)
 		{
 			// A null IsChecked is written as "0".
-			toggleButton.Tag.Expression = ((System.Windows.Controls.Primitives.ToggleButton)buttonElement).IsChecked.GetValueOrDefault() ? "1" : "0";
+			if (toggleButton.Tag != null)
+				toggleButton.Tag.Expression = ((System.Windows.Controls.Primitives.ToggleButton)buttonElement).IsChecked.GetValueOrDefault() ? "1" : "0";
 			ApplyVisualState(((System.Windows.Controls.Primitives.ToggleButton)buttonElement)!.IsChecked!.Value);
 		}
 

@@ -217,7 +217,7 @@ namespace Graphics.Objects
                     foreach (TagToSet item in setTags.TagsAndValues)
                     {
                         //Subscribe if didn't
-                        if (!string.IsNullOrEmpty(item.Tag))
+                        if (!string.IsNullOrEmpty(item.Tag) && item.Logic != null && item.Logic.LogicalUnit != null)
                         {
                             if (!item.Logic.LogicalUnit.IsSubscribed)
                             {

@@ -38,7 +38,7 @@ namespace Graphics.Objects
                             {
                                 TagToSet current = enumerator.Current;
                                 // Entries with an empty tag name are skipped and write nothing.
-                                if (!string.IsNullOrEmpty(current.Tag))
+                                if (!string.IsNullOrEmpty(current.Tag) && current.Logic != null && current.Logic.LogicalUnit != null)
                                 {
                                     if (!current.Logic.LogicalUnit.IsSubscribed)
                                     {

@@ -13,6 +13,8 @@ namespace Graphics.Objects
         {
             GButton button = this;
             bool canDoAction = Kernel.Security.PermissionHandler.CanEditDoAction(this);
+            if (!canDoAction || !IsEnabled.ExpressionBool)
+                return;
             if (canDoAction)
             {
                 if (IsEnabled.ExpressionBool)
@@ -32,7 +34,7 @@ namespace Graphics.Objects
                         {
                             foreach (var ttv in setTags.TagsAndValues)
                             {
-                                if (!string.IsNullOrEmpty(ttv.Tag))
+                                if (!string.IsNullOrEmpty(ttv.Tag) && ttv.Logic != null && ttv.Logic.LogicalUnit != null)
                                 {
                                     // Subscription happens on first use only, before the logic
                                     // executes.
@@ -52,8 +54,7 @@ namespace Graphics.Objects
                 }
             }
 
-            // This block checks permission but not IsEnabled, and is skipped when the action is
-            // SCRIPT.
+            // This block is skipped when the action is SCRIPT.
             if (canDoAction && button.ButtonAction.ToString().ToUpper() != "SCRIPT")
             {
                 if (button.ButtonAction.ToogleTag.IsEnabledChecked && !string.IsNullOrEmpty(button.ButtonAction.ToogleTag.Expr))
@@ -108,8 +109,7 @@ namespace Graphics.Objects
                 }
             }
 
-            // Self-close is checked outside the permission and IsEnabled gates, so it runs for
-            // both Execute and KeyUp.
+            // Self-close runs for both Execute and KeyUp.
             if (button.ButtonAction.SelfClose.Value)
             {
                 WPFHelpers.WPFHelper.DoEvents();
@@ -142,9 +142,8 @@ namespace Graphics.Objects
             if (windowToClose != null)
                 windowToClose.KeepOwnerNull = ButtonAction.SelfClose.Value;
 
-            // With exactly one screen-tag entry, the target opens without arguments, even if that
-            // entry is filled in.
-            if (ButtonAction.ScreenTagsPicker != null && ButtonAction.ScreenTagsPicker.ScreenTagsDictionary.Count == 1)
+            // With no screen-tag entries, the target opens without arguments.
+            if (ButtonAction.ScreenTagsPicker != null && ButtonAction.ScreenTagsPicker.ScreenTagsDictionary.Count == 0)
             {
                 ParentDocument.Window.OpenGraphic(ButtonAction.ActionTarget.SelectedValue);
                 return;

@@ -94,7 +94,7 @@ namespace Graphics.Objects
 
             // TextBox
             TextBlock textBox = new TextBlock();
-            textBox.Text = GetDisplayText().Replace("_", "__");
+            textBox.Text = GetDisplayText();
 
             if (image == null)
             {
@@ -130,7 +130,7 @@ namespace Graphics.Objects
             }
 
             TextBlock textBox = new TextBlock();
-            textBox.Text = GetDisplayText().Replace("_", "__");
+            textBox.Text = GetDisplayText();
 
             Grid grid = new Grid();
 

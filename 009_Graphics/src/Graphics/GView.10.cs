@@ -103,9 +103,9 @@ namespace Graphics
                         UpdateTabsOwners();
                         BeforeUpdateData();
 
-                        // This block runs whether or not SaveAs was cancelled. The flag is reset
+                        // This block runs only when SaveAs was not cancelled. The flag is reset
                         // first so the images are handled once.
-                        if (_document.NeedDeleteSystemImages)
+                        if (!((GDocument)Document).SaveCancel && _document.NeedDeleteSystemImages)
                         {
                             _document.NeedDeleteSystemImages = false;
                             if (!string.IsNullOrEmpty(sSystemImagesPath) && Directory.Exists(sSystemImagesPath))

@@ -135,8 +135,8 @@ namespace Graphics
             {
                 m_oOutsideSelectedObject = GraphicObject;
                 // An object outside m_oGraphicsArray is highlighted only if it is a child of a
-                // grouping there. Only the children of the last grouping in the array are kept,
-                // and each grouping passed is unlocked.
+                // grouping there. The children of every grouping in the array are searched, and
+                // each grouping passed is unlocked.
                 if (!m_oGraphicsArray.Contains(GraphicObject))
                 {
                     List<Graphics.Objects.IGraphicObject> ChildrenArray = new List<IGraphicObject>();
@@ -145,7 +145,7 @@ namespace Graphics
                         if (m_oGraphics is GGrouping)
                         {
                             ((GGrouping)m_oGraphics).IsLocked.Value = false;
-                            ChildrenArray = ((GGrouping)m_oGraphics).GetAllChildren();
+                            ChildrenArray.AddRange(((GGrouping)m_oGraphics).GetAllChildren());
                         }
                     }
 

@@ -87,7 +87,7 @@ namespace Graphics
                     // Assumes at least one selected object, because index 0 of an empty selection
                     // throws.
                     var selectedWithPoints = SelectedObjects[0] as AbstractGObjectWithPoints;
-                    if (selectedWithPoints != null && referencedObject != null)
+                    if (selectedWithPoints != null && referencedObject is AbstractGObjectWithPoints)
                     {
                         _clickedMarker = selectedWithPoints.GetNextPoint(startmovepoint, selectedWithPoints);
                         // Both flags are true only for the duration of AddPoint and are cleared

@@ -149,6 +149,8 @@ namespace Graphics
                     messageData.m_sExceptionMessage = ex.Message;
                     messageData.m_sExceptionStackTrace = ex.StackTrace;
                     Logger.Log(LogLevel.MessageSeverity.INFO, messageData);
+                    OnUpdateSaveHTMLDocs("", "", true);
+                    isSavingHTMLDoc = false;
                 }
             }
         }
@@ -162,7 +164,7 @@ namespace Graphics
             {
                 if (CustomMessageBox.Show(StringTable.Save_before_HTML_question, StringTable.SaveHTMLDoc, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    document.Save();
+                    Document.Save();
                     Document.IsDirty = false;
                 }
             }

@@ -253,7 +253,7 @@ namespace Graphics
             visRight = scroll.ContentHorizontalOffset + scroll.ViewportWidth;
 
             //translates from zoomed view to actual pixels
-            if (ZoomControler.ZoomLevel < 1)
+            if (ZoomControler.ZoomLevel != 1)
             {
                 visTop *= 1 / ZoomControler.ZoomLevel;
                 visLeft *= 1 / ZoomControler.ZoomLevel;

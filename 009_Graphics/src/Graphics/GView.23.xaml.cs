@@ -131,10 +131,6 @@ namespace Graphics
             // cleared because the parameter is rebound to the new list.
             Children = new List<GraphicItem>(Children.OrderBy(x => x.Name));
             List<GraphicItem> Children1 = new List<GraphicItem>(Children.OrderBy(x => x.Name));
-            foreach (var item in Children)
-            {
-                item.Dispose();
-            }
             Children.Clear();
             foreach (GraphicItem obj in Children1)
             {
@@ -225,9 +221,9 @@ namespace Graphics
             //To find item nested + grand nested 
             if (list.Contains(selectedItemOnView)) //e.g. item on 1st level or any deeper level.
             {
-                // Only the root's direct children are searched, and the match is by Name, not by
+                // The items just added under parent are searched, and the match is by Name, not by
                 // reference.
-                GraphicItem parent_item = (GraphicItem)this.m_oGraphicObjects[0].Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name.Text);
+                GraphicItem parent_item = (GraphicItem)parent.Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name.Text);
 
                 if (parent_item != null)
                 {

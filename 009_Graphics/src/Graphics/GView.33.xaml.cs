@@ -187,12 +187,25 @@ namespace Graphics
         {
             MenuItem menu = new MenuItem();
             menu.Header = header;
-            // The header, stripped of spaces, marks and punctuation, becomes the element name,
-            // which WPF rejects if it is not a valid identifier.
-            menu.Name = RemoveDiacritics(header);
+            // The header, stripped of spaces, marks and punctuation, becomes the element name;
+            // any character that is not a letter, digit or '_' is dropped so that WPF accepts it.
+            menu.Name = ToMenuElementName(RemoveDiacritics(header));
             menu.Click += new RoutedEventHandler(menu_Click);
             base.ContextMenu.Items.Add(menu);
             return menu;
+        }
+
+        private static string ToMenuElementName(string text)
+        {
+            var sb = new StringBuilder(text.Length + 1);
+            foreach (char c in text)
+            {
+                if (char.IsLetterOrDigit(c) || c == '_')
+                    sb.Append(c);
+            }
+            if (sb.Length > 0 && char.IsDigit(sb[0]))
+                sb.Insert(0, '_');
+            return sb.ToString();
         }
 
         /// <summary>    

@@ -155,8 +155,8 @@ namespace Graphics
 
 
         /// <summary>
-        /// Registering a method already present replaces every earlier registration of that method,
-        /// so each method is called at most once per raise.
+        /// Registering a method already present for the same object replaces its earlier
+        /// registration, so each handler is called at most once per raise.
         /// </summary>
         public void RegisterOnAcceptExpressionValueEvent(AcceptExpressionValueHandler handler)
         {
@@ -182,9 +182,9 @@ namespace Graphics
                 {
                     var t = list[i];
 
-                    // Matching is by method only, not by target, so every registration of the same
-                    // method, including one bound to another object, is removed together.
-                    if (t.Method == handler.Method)
+                    // Matching uses both Method and Target, so entries of that method bound to
+                    // another object are kept.
+                    if (t.Method == handler.Method && t.Target == handler.Target)
                     {
                         AcceptExpressionValueEvent -= (AcceptExpressionValueHandler)t;
                     }

@@ -119,7 +119,7 @@ namespace Graphics
                 for (int index = 0; index < invocationList.Length; ++index)
                 {
                     Delegate @delegate = invocationList[index];
-                    if (@delegate.Method == handler.Method)
+                    if (@delegate.Method == handler.Method && ReferenceEquals(@delegate.Target, handler.Target))
                          PropertyChanged -= (PropertyChangedEventHandler)@delegate;
                 }
             }
@@ -208,7 +208,7 @@ namespace Graphics
                 for (int index = 0; index < invocationList.Length; ++index)
                 {
                     Delegate @delegate = invocationList[index];
-                    if (@delegate.Method == handler.Method)
+                    if (@delegate.Method == handler.Method && ReferenceEquals(@delegate.Target, handler.Target))
                         PropertyChanging -= (PropertyChangingEventHandler)@delegate;
                 }
             }

@@ -130,6 +130,7 @@ namespace Graphics
                 // Validation is paused and string constants accepted while the new text is
                 // assigned; its error comes from the source instead of being recomputed.
                 CanValidate = false;
+                bool acceptStringConstantsBefore = AcceptStringConstants;
                 AcceptStringConstants = true;
                 oldPropertyName = this.propertyName;
                 // The property name is blanked only for the assignment and put back right after.
@@ -138,7 +139,7 @@ namespace Graphics
                 Expression = g.Expression;
 
                 this.propertyName = oldPropertyName;
-                AcceptStringConstants = false;
+                AcceptStringConstants = acceptStringConstantsBefore;
                 Error = g.Error;
                 CanValidate = true;
                 SetChanged("Expression");

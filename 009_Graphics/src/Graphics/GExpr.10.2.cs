@@ -96,7 +96,7 @@ namespace Graphics
         if(addressesTag != value)
         {
           addressesTag = value;
-          SetChanged("AdressesITag");
+          SetChanged("AddressesITag");
         }
       }
     }

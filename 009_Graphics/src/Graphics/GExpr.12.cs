@@ -222,6 +222,7 @@ namespace Graphics
             // engine and object started it. It must be removed after Execute, or later writes from
             // other expressions would report this object.
             TagProperty.GetEngineNameEvent += GetEngineNameEvent;
+            try {
             // Exponent text such as "1.5E3" is turned into a plain double first, so a decimal tag
             // gets 1500 and not the raw string. Only the letter is checked; a string holding an E
             // that is not a number still goes through the converter.
@@ -233,7 +234,9 @@ namespace Graphics
             else
                 _lexpr.Write(value);
             ((ILogicalUnit)_lexpr).Execute(new object[0]);
-            TagProperty.GetEngineNameEvent -= GetEngineNameEvent;
+            } finally {
+                TagProperty.GetEngineNameEvent -= GetEngineNameEvent;
+            }
         }
 
         EngineInfo GetEngineNameEvent() {

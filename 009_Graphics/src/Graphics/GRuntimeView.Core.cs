@@ -97,7 +97,7 @@ namespace Graphics
                 value = 0;
 
             double height = value + HeightDifference;
-            ApplyCanvasSize(null, height);
+            ApplyCanvasSize(null, value);
             Height = height;
         }
 

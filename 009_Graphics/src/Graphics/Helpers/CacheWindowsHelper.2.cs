@@ -258,7 +258,7 @@ namespace Graphics.Helpers
                 {
                 string oldN = validName(oldName); string newN = validName(newName);
                 string cache;
-                if (ProjectSettingsHandler.DicCacheWindows.TryGetValue(oldN, out cache))
+                if (ProjectSettingsHandler.DicCacheWindows != null && ProjectSettingsHandler.DicCacheWindows.TryGetValue(oldN, out cache))
                     {
                     ProjectSettingsHandler.DicCacheWindows.Remove(oldN);
                     if (ProjectSettingsHandler.DicCacheWindows.ContainsKey(newN))
@@ -276,7 +276,7 @@ namespace Graphics.Helpers
             if (!String.IsNullOrEmpty(graphicName))
                 {
                 graphicName = validName(graphicName);
-                if (ProjectSettingsHandler.DicCacheWindows.ContainsKey(graphicName))
+                if (ProjectSettingsHandler.DicCacheWindows?.ContainsKey(graphicName) == true)
                     ProjectSettingsHandler.DicCacheWindows.Remove(graphicName);
                 }
             }

@@ -65,5 +65,30 @@ namespace Editors.Tests
         {
             Assert.IsType(configuration, ((ICloneable)Activator.CreateInstance(configuration)).Clone());
         }
+
+        private sealed class ExpressionListener
+        {
+            public readonly List<string> Heard = new List<string>();
+
+            public void OnChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) => Heard.Add(e.PropertyName);
+        }
+
+        /// <summary>
+        /// Two objects register the same method for an expression's changes: each is still told.
+        /// </summary>
+        [Fact]
+        public void EveryObjectListeningWithTheSameMethodHearsAnExpression()
+        {
+            var expression = new GExpr();
+            var first = new ExpressionListener();
+            var second = new ExpressionListener();
+            expression.RegisterOnPropertyChanged(first.OnChanged);
+            expression.RegisterOnPropertyChanged(second.OnChanged);
+
+            expression.AddressesITag = !expression.AddressesITag;
+
+            Assert.Single(first.Heard);
+            Assert.Single(second.Heard);
+        }
     }
 }

@@ -90,5 +90,20 @@ namespace Editors.Tests
             Assert.Single(first.Heard);
             Assert.Single(second.Heard);
         }
+
+        /// <summary>
+        /// A change of AddressesITag is told under the property's own name.
+        /// </summary>
+        [Fact]
+        public void AddressesITagChangeIsToldUnderItsName()
+        {
+            var expression = new GExpr();
+            var listener = new ExpressionListener();
+            expression.RegisterOnPropertyChanged(listener.OnChanged);
+
+            expression.AddressesITag = !expression.AddressesITag;
+
+            Assert.Equal(new[] { nameof(GExpr.AddressesITag) }, listener.Heard);
+        }
     }
 }

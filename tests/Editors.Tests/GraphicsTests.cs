@@ -105,5 +105,19 @@ namespace Editors.Tests
 
             Assert.Equal(new[] { nameof(GExpr.AddressesITag) }, listener.Heard);
         }
+
+        /// <summary>
+        /// An expression that accepts string constants still accepts them after a value is copied in.
+        /// </summary>
+        [Fact]
+        public void CopyingAValueKeepsStringConstantsAccepted()
+        {
+            var expression = new GExpr();
+            Assert.True(expression.AcceptStringConstants);
+
+            expression.SetValue(new GExpr { Expression = "1" }, "");
+
+            Assert.True(expression.AcceptStringConstants);
+        }
     }
 }

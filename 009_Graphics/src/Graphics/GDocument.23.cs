@@ -55,7 +55,8 @@ namespace Graphics
                             if (newTag.Contains('/'))
                                 newTag = newTag.Split('/')[(newTag.Split('/').Length - 1)];
 
-                            result += newTag + scriptAppendation + (r < tagList.Count - 1 ? "$" : "");
+                            // Every expanded tag is followed by '$'; a trailing one is trimmed on return.
+                            result += newTag + scriptAppendation + "$";
                         }
                     }
                 }
@@ -65,7 +66,7 @@ namespace Graphics
                 }
             }
 
-            return result;
+            return result.TrimEnd('$');
         }
     }
 }

@@ -175,10 +175,11 @@ namespace Graphics
                         int stop = result.IndexOf(";", start);
 
                         // For a list declared with other variables, only the constructor up to the
-                        // first comma is replaced.
-                        if (typeName == "List" && result.Substring(start, stop - start).Contains(","))
+                        // first comma outside brackets is replaced.
+                        int comma = typeName == "List" ? IndexOfTopLevelComma(result, start, stop) : -1;
+                        if (comma >= 0)
                         {
-                            stop = result.IndexOf(",", start);
+                            stop = comma;
                         }
 
                         string dt = result.Substring(start, stop - start);
@@ -225,6 +226,22 @@ namespace Graphics
             }
 
             return result;
+        }
+
+        private static int IndexOfTopLevelComma(string text, int start, int end)
+        {
+            int depth = 0;
+            for (int k = start; k < end; k++)
+            {
+                char c = text[k];
+                if (c == '<' || c == '(' || c == '[' || c == '{')
+                    depth++;
+                else if (c == '>' || c == ')' || c == ']' || c == '}')
+                    depth--;
+                else if (c == ',' && depth == 0)
+                    return k;
+            }
+            return -1;
         }
     }
 }

@@ -133,12 +133,10 @@ namespace Graphics
             csModuleCode = string.Format(CsToJs.csModuleTemplateObject, BuildUsingDirective(), csObjectDeclarationJoin.ToString(),
                 "theService", BuildStaticDeclarations(), csObjectsCode);
 
-            // Only the first two additional sources are appended, and only when at least two
-            // exist.
-            if (logicalCompiler.AdditionalSourceCode.Count > 1)
+            // Every additional source is appended, each on its own line.
+            foreach (string source in logicalCompiler.AdditionalSourceCode)
             {
-                csModuleCode = string.Format("{0}\n{1}\n{2}", csModuleCode,
-                    logicalCompiler.AdditionalSourceCode[0], logicalCompiler.AdditionalSourceCode[1]);
+                csModuleCode = string.Format("{0}\n{1}", csModuleCode, source);
             }
 
             jsCode = new SkcResult();

@@ -23,12 +23,12 @@ namespace Graphics
                 if(open < 0)
                     break;
 
-                close = result.IndexOf(")", start);
+                close = FindMatchingCloseBrace(result, open);
                 if(close < 0)
                     break;
 
                 // Keeps only the argument text, so "new Kernel.Tag.ScriptTagWrapper.ctor(x)"
-                // becomes "x". The argument ends at the first ")" after the call name.
+                // becomes "x". The argument ends at the ")" that matches the opening one.
                 result = result.Substring(0, start) + result.Substring(open + 1, close - open - 1) + result.Substring(close + 1);
             }
 
@@ -41,7 +41,7 @@ namespace Graphics
                 if(open < 0)
                     break;
 
-                close = result.IndexOf(")", start);
+                close = FindMatchingCloseBrace(result, open);
                 if(close < 0)
                     break;
 

@@ -53,6 +53,10 @@ namespace Graphics
                     // j points just past the ")]" closing the key. If no ")]" follows, IndexOf
                     // gives -1 and j becomes 1.
                     j = csString.IndexOf(")]", i) + 2;
+                    if (j == 1)
+                    {
+                        break;
+                    }
 
                     int lineEnd = csString.IndexOf("\r", j);
                     string rest = lineEnd >= 0 ? csString.Substring(j, lineEnd - j) : csString.Substring(j);
@@ -84,6 +88,10 @@ namespace Graphics
                         break;
                     }
                     j = csString.IndexOf(")]", i) + 2;
+                    if (j == 1)
+                    {
+                        break;
+                    }
 
                     // An access counts as outside a call when no ")" follows it on the same line.
                     // If the line has no "\r", IndexOf gives -1 and any found ")" counts as

@@ -320,7 +320,9 @@ namespace Graphics
 				if (replacedTags.ContainsKey(jsObject))
 				{
 					Dictionary<int, string> jsReplacements = replacedTags[jsObject];
-					for (int replacementIndex = 0; replacementIndex < jsReplacements.Count; replacementIndex++)
+					// From the highest index down, so a plain Replace of "toReplace1" finds no
+					// "toReplace10" left.
+					for (int replacementIndex = jsReplacements.Count - 1; replacementIndex >= 0; replacementIndex--)
 					{
 						// Only the first matching declaration form is removed for each
 						// placeholder.

@@ -199,7 +199,7 @@ namespace Graphics.Objects.ChartObjects
             // Top leaves room for the title: a title size of 12 gives 8 + 12 = 20. Right is the
             // legend width plus 19 when there is a legend (width 100 gives 119), and 9 when the
             // width is 0.
-            return "\t\t\t\t" + Name.Text + ".options.gridPadding = {top:" + (8 + (int)TitleFormat.Size).ToString() + ", bottom:9, left:9, right:" + (LegendSize.Width.Value.Value + (LegendSize.Width.Value.Value > 0 ? 19 : 9)).ToString() + "};\n";
+            return "\t\t\t\t" + Name.Text + ".options.gridPadding = {top:" + (8 + (int)TitleFormat.Size).ToString() + ", bottom:9, left:9, right:" + (LegendSize.Width.Value.Value + (LegendSize.Width.Value.Value > 0 ? 19 : 9)).ToString(System.Globalization.CultureInfo.InvariantCulture) + "};\n";
         }
 
         protected string getTitleHorizontalAlignmentHtml()

@@ -223,7 +223,7 @@ namespace Graphics.Objects.ChartObjects
             // Top padding grows with the title font size, e.g. a 14 px title gives 22. Right
             // padding leaves room for the legend: width 120 gives 139, width 0 gives 9.
             return "\t\t\t\t" + Name.Text +
-                   ".options.gridPadding = {top:" + (8 +  (int)TitleFormat.Size ) + ", bottom:9, left:9, right:" + (LegendSize.Width.Value.Value + (LegendSize.Width.Value.Value>0?19:9 )) + "};\n";
+                   ".options.gridPadding = {top:" + (8 +  (int)TitleFormat.Size ) + ", bottom:9, left:9, right:" + (LegendSize.Width.Value.Value + (LegendSize.Width.Value.Value>0?19:9 )).ToString(System.Globalization.CultureInfo.InvariantCulture) + "};\n";
         }
 
 		protected string getTitleHorizontalAlignmentHtml()

@@ -119,5 +119,17 @@ namespace Editors.Tests
 
             Assert.True(expression.AcceptStringConstants);
         }
+
+        /// <summary>
+        /// The web page's body of a function the compiled script does not hold is empty, not a slice
+        /// of another function.
+        /// </summary>
+        [Fact]
+        public void AMissingFunctionGivesAnEmptyBody()
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+
+            Assert.Equal("", document.GetJSCode("function Other()\r\n{\r\nx = 1;\r\n};", "Run"));
+        }
     }
 }

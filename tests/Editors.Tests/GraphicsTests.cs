@@ -131,5 +131,16 @@ namespace Editors.Tests
 
             Assert.Equal("", document.GetJSCode("function Other()\r\n{\r\nx = 1;\r\n};", "Run"));
         }
+
+        /// <summary>
+        /// An array created without arguments becomes an empty JavaScript array.
+        /// </summary>
+        [Fact]
+        public void AnArrayWithoutArgumentsBecomesAnEmptyArray()
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+
+            Assert.Equal("var a = [];", document.ParseDictionariesArraysOrLists("var a = new Array;", "", GDocument.EnumJSStructureTypes.Array));
+        }
     }
 }

@@ -142,5 +142,21 @@ namespace Editors.Tests
 
             Assert.Equal("var a = [];", document.ParseDictionariesArraysOrLists("var a = new Array;", "", GDocument.EnumJSStructureTypes.Array));
         }
+
+        /// <summary>
+        /// A screen tag reference after one with a computed index keeps its own key.
+        /// </summary>
+        [Fact]
+        public void AScreenTagReferenceDoesNotTakeTheIndexOfTheOneBefore()
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+            var screenTags = new DictionaryOfScreenTags();
+            screenTags.Items.Add(new ScreenTagItem("A", "Integer"));
+            typeof(GDocument).GetField("screenTags", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(document, screenTags);
+            string tags = "";
+            var calls = new List<string>();
+
+            Assert.Contains("GetKey(\"A#.Min\")", document.ParseLineWithScreenTagCalls("x = #A[i]; y = #A.Min;", 0, ref tags, ref calls));
+        }
     }
 }

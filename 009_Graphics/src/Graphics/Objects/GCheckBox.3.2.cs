@@ -26,7 +26,7 @@ namespace Graphics.Objects
             r.Esign = this.Esign.Clone() as GEsignConfig;
             r.Background = this.Background.Clone() as GPropBrush;
             r.Foreground = this.Foreground.Clone() as GPropBrush;
-            r.SelectionBorder = this.SelectionBorder.Clone() as GPropBrush;
+            r.SelectionBorder = this.SelectionBorder?.Clone() as GPropBrush;
             r.NumberOfDecimals = this.NumberOfDecimals.Clone() as GNumberOfDecimals;
             
             return r;
@@ -69,7 +69,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == selectionBorderBrush || obj == selectionBorderBrush.Expression)
+            if (selectionBorderBrush != null && (obj == selectionBorderBrush || obj == selectionBorderBrush.Expression))
             {
                 SetChanging("CBSelectionBorder");
                 return;

@@ -132,7 +132,7 @@ namespace Graphics.Objects
 					// The inner element stays at 0 and the rotation goes on the Grp div, so the
 					// label and the box turn together.
 					script += $"\n\t\t\t\t{Name.Text}.set_Angle(0 + 0);";
-					script += $"\n\t\t\t\tGrp{Name.Text}.set_Angle({command} + {GAngle.DoubleAngle});";
+					script += $"\n\t\t\t\tGrp{Name.Text}.set_Angle({command} + {GAngle.DoubleAngle.ToString(System.Globalization.CultureInfo.InvariantCulture)});";
 
 					return script;
 		    }

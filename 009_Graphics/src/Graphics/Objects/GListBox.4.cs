@@ -150,7 +150,7 @@ namespace Graphics.Objects
                 }
 
                 // A queued index wins over a text. A text request is dropped while an index is
-                // pending, and queuing an index also fills the text slot with the index action.
+                // pending, and queuing an index removes a pending text action.
                 if (name == PROCESS_SELECTED_TEXT)
                 {
                     if (m_dActionToExecuteAfterLoad.ContainsKey(PROCESS_SELECTED_INDEX))
@@ -161,9 +161,9 @@ namespace Graphics.Objects
 
                 if (name == PROCESS_SELECTED_INDEX)
                 {
-                    if (!m_dActionToExecuteAfterLoad.ContainsKey(PROCESS_SELECTED_TEXT))
+                    if (m_dActionToExecuteAfterLoad.ContainsKey(PROCESS_SELECTED_TEXT))
                     {
-                        m_dActionToExecuteAfterLoad.Add(PROCESS_SELECTED_TEXT, oAction);
+                        m_dActionToExecuteAfterLoad.Remove(PROCESS_SELECTED_TEXT);
                     }
                 }
 

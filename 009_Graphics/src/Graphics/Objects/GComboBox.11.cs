@@ -28,6 +28,8 @@ namespace Graphics.Objects
 
             if (isTag)
             {
+                if (enabledByItem == null)
+                    enabledByItem = new Dictionary<GComboBoxRuntimeItem, bool>();
                 if (isScreenTag)
                 {
                     // Any '#' in the name is stripped and one is put in front, so "A#B" becomes
@@ -151,7 +153,7 @@ namespace Graphics.Objects
                     if (keys.Find(holder.MatchesItem) != null && index - cachedItemCount < enabledByItem.Count)
                         runtimeItems.Add(enabledByItem.ElementAt(index - cachedItemCount).Key);
                 }
-                if (itemTexts != null && itemTexts.ContainsKey(holder.Item))
+                if (itemTexts != null && holder.Item != null && itemTexts.ContainsKey(holder.Item))
                     itemTexts.Remove(holder.Item);
 
                 // The item is removed only after the lookups above, which read it at this index.

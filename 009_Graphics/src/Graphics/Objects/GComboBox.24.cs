@@ -30,7 +30,7 @@ public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable,
 
             GText gItem = new();
             gItem.LoadContainer(this);
-            gItem.Text.Expression = item.LastValidItem.Trim();
+            gItem.Text.Expression = item.LastValidItem?.Trim() ?? "";
             if (item.LastValidItem != null)
             {
                 gItem.LastValidText.Expression = item.LastValidItem.Trim();

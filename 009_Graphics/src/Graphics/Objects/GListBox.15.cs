@@ -126,7 +126,7 @@ namespace Graphics.Objects
 
                 var text = new GText();
                 text.LoadContainer(this);
-                text.Text.Expression = item.LastValidItem.Trim();
+                text.Text.Expression = item.LastValidItem?.Trim() ?? "";
                 if (item.LastValidItem != null)
                     text.LastValidText.Expression = item.LastValidItem.Trim();
 

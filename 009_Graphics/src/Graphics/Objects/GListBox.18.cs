@@ -39,7 +39,7 @@ namespace Graphics.Objects
 
                 Properties.GText lbItem = new Properties.GText();
                 lbItem.LoadContainer(this);
-                lbItem.Text.Expression = gitem.LastValidItem!.Trim();
+                lbItem.Text.Expression = gitem.LastValidItem?.Trim() ?? "";
 
                 if (gitem.LastValidItem != null)
                 {

@@ -47,7 +47,7 @@ namespace Graphics.Objects
         // match its item list.
         GText temp = new GText();
         temp.LoadContainer(this);
-        temp.Text.Expression = item.LastValidItem.Trim();
+        temp.Text.Expression = item.LastValidItem?.Trim() ?? "";
 
         if (item.LastValidItem != null)
         {

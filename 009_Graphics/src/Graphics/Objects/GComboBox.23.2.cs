@@ -99,7 +99,8 @@ namespace Graphics.Objects
                     break;
             }
 
-            comboBox.SelectedIndex = iOldIndex;
+            if (ev.Id != 0)
+                comboBox.SelectedIndex = iOldIndex;
         }
 
         private void InitTagItemsRuntimeSelectionItems(List<GComboBoxRuntimeItem> items)

@@ -158,5 +158,22 @@ namespace Editors.Tests
 
             Assert.Contains("GetKey(\"A#.Min\")", document.ParseLineWithScreenTagCalls("x = #A[i]; y = #A.Min;", 0, ref tags, ref calls));
         }
+
+        /// <summary>
+        /// A combo box's selected-index action queued for its load, registered again (a second
+        /// registration replaces the first): each load runs the newest action once.
+        /// </summary>
+        [Fact]
+        public void AComboBoxIndexActionRegisteredTwiceRunsOncePerLoad()
+        {
+            var comboBox = (Graphics.Objects.GComboBox)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GComboBox));
+            var runs = new List<string>();
+
+            comboBox.AddOnOpenActionToExecute("ProcessSelectedIndexChanged", () => runs.Add("old"));
+            comboBox.AddOnOpenActionToExecute("ProcessSelectedIndexChanged", () => runs.Add("new"));
+            typeof(Graphics.Objects.GComboBox).GetMethod("InvokeOpenActions", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(comboBox, null);
+
+            Assert.Equal(new[] { "new" }, runs);
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace Graphics.Objects.ChartObjects
                 string titleText = ParentDocument.ParseExpression(Title.Expression);
                 string title;
                 if (!String.IsNullOrEmpty(Title.Expression))
-                    title = "'" + Title.Expression + "'";
+                    title = "'" + Title.Expression.Replace("'", "\\'") + "'";
                 else
                     title = "'NoTitle'";
                 // Once the expression parses to text, the quoted literal is replaced by the live
@@ -82,6 +82,7 @@ namespace Graphics.Objects.ChartObjects
                     // Only scatter charts of subtype 2 get faded series colours.
                     if (this is GScatterGraph && Config.SubType.SelectedIndex == 2)
                     {
+                        brush = brush?.Clone();
                         if (brush is SolidColorBrush)
                         {
                             c = ((SolidColorBrush)brush).Color;
@@ -142,7 +143,7 @@ namespace Graphics.Objects.ChartObjects
                     }
                     else
                     {
-                        seriesList += "{label: '" + serie.NameSerie + "'},";
+                        seriesList += "{label: '" + serie.NameSerie.Replace("'", "\\'") + "'},";
                     }
                 }
                 seriesColorslist += "];";

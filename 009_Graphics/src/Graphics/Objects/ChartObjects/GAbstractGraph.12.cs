@@ -126,7 +126,8 @@ namespace Graphics.Objects.ChartObjects
             }
             foreach (LegendItem item in _chart.LegendItems)
             {
-                var element = item.Content.ToString();
+                var element = item.Tag as string ?? item.Content.ToString();
+                item.Tag = element;
                 if (element.StartsWith('@'))
                 {
                     continue;

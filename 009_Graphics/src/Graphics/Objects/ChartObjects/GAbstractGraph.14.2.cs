@@ -105,7 +105,15 @@ namespace Graphics.Objects.ChartObjects {
 				// The previous animator is released before a new one is created, so two animations
 				// never drive the same element.
 				ReleaseGifAnimator();
-				brushAnimator = await BrushAnimator.CreateAsync(new Uri(imagePath, UriKind.Absolute), RepeatBehavior.Forever);
+				try
+				{
+					brushAnimator = await BrushAnimator.CreateAsync(new Uri(imagePath, UriKind.Absolute), RepeatBehavior.Forever);
+				}
+				catch (Exception)
+				{
+					// A file that cannot be read as a GIF leaves the current background as it is.
+					return;
+				}
 				Control targetControl = element as Control;
 				if (targetControl != null)
 				{

@@ -48,10 +48,7 @@ namespace Graphics.Objects.ChartObjects
                         Config.BackgroundBrush.IsDynamic = true;
                         if (Config.BackgroundBrush.Expression == null)
                         {
-                            // When a new GExpr is created here, the colour's expression text is
-                            // not copied into it on this pass. The text is copied only when an
-                            // Expression object already exists.
-                            Config.BackgroundBrush.Expression = new GExpr();
+                            Config.BackgroundBrush.Expression = new GExpr() { Expression = Config.BackgroundColor.Expression };
                         }
                         else
                         {
@@ -134,7 +131,7 @@ namespace Graphics.Objects.ChartObjects
                         Config.PlotAreaBrush.IsDynamic = true;
                         if (Config.PlotAreaBrush.Expression == null)
                         {
-                            Config.PlotAreaBrush.Expression = new GExpr();
+                            Config.PlotAreaBrush.Expression = new GExpr() { Expression = Config.PlotAreaColor.Expression };
                         }
                         else
                         {
@@ -208,7 +205,7 @@ namespace Graphics.Objects.ChartObjects
                     Config.AxisBrush.IsDynamic = true;
                     if (Config.AxisBrush.Expression == null)
                     {
-                        Config.AxisBrush.Expression = new GExpr();
+                        Config.AxisBrush.Expression = new GExpr() { Expression = Config.AxisColor.Expression };
                     }
                     else
                     {

@@ -251,7 +251,7 @@ namespace Graphics.Objects.ChartObjects
                             }
                         }
                         else
-                            seriesLabels += "{label: '" + serie.NameSerie + "'},";
+                            seriesLabels += "{label: '" + serie.NameSerie.Replace("'", "\\'") + "'},";
 
                         seriesData += values + "];";
                     }

@@ -276,6 +276,7 @@ namespace Graphics.Objects.ChartObjects
 
                 if (Config.HistoricalData.Value)
                 {
+                    string histAxis = Config.SubType.SelectedIndex == 0 ? "yaxis" : "xaxis";
                     // The history call runs only when names were collected; otherwise hist is an
                     // empty array, so the loop adds nothing and the chart keeps the placeholder
                     // data.
@@ -296,17 +297,17 @@ namespace Graphics.Objects.ChartObjects
                     dataRefresh += "\t\t\t\t\tdataValue.push(serieData);\n";
                     dataRefresh += "\t\t\t\t\tindex++;\n";
                     dataRefresh += "\t\t\t\t});\n";
-                    dataRefresh += "\t\t\t\tif(yaxis.length > 0 && " + Name.Text + ".options.axes.yaxis != undefined)\n";
-                    dataRefresh += "\t\t\t\t\t" + Name.Text + ".options.axes.yaxis.ticks = yaxis;\n";
+                    dataRefresh += "\t\t\t\tif(yaxis.length > 0 && " + Name.Text + ".options.axes." + histAxis + " != undefined)\n";
+                    dataRefresh += "\t\t\t\t\t" + Name.Text + ".options.axes." + histAxis + ".ticks = yaxis;\n";
 
                     // In history mode the static series text is replaced by the fetched data.
                     // seriesValues is still empty here because the live-value branch did not run.
                     commoneSerie = "\t\t\t\t" + Name.Text + ".data = dataValue;\n";
 
-                    // Until history arrives, the y axis shows a single tick holding the current
-                    // time. The check guards against a chart that has no y axis options.
-                    ticks = "\n\t\t\t\tif(" + Name.Text + ".options.axes.yaxis != undefined)\n\t\t\t\t\t";
-                    ticks += Name.Text + ".options.axes.yaxis.ticks = [ReformatDate(new Date())];\n";
+                    // Until history arrives, the category axis shows a single tick holding the
+                    // current time. The check guards against a chart that has no such axis options.
+                    ticks = "\n\t\t\t\tif(" + Name.Text + ".options.axes." + histAxis + " != undefined)\n\t\t\t\t\t";
+                    ticks += Name.Text + ".options.axes." + histAxis + ".ticks = [ReformatDate(new Date())];\n";
                 }
 
                 strr += ticks + dataRefresh + seriesValues + commoneSerie + labels + "\n";

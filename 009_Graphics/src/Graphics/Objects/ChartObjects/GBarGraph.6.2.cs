@@ -264,7 +264,7 @@ namespace Graphics.Objects.ChartObjects
                         }
                         else
                         {
-                            labels += "{label: '" + serie.NameSerie + "'},";
+                            labels += "{label: '" + serie.NameSerie.Replace("'", "\\'") + "'},";
                         }
 
                         seriesValues += serieValues + "];";

@@ -580,7 +580,7 @@ namespace Graphics.Objects.ChartObjects
                         {
                             double value;
                             double.TryParse(members.First().ToString(), out value);
-                            javaScriptFunctions += separator + value.ToString() + "]";
+                            javaScriptFunctions += separator + value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "]";
                         }
 
                     }

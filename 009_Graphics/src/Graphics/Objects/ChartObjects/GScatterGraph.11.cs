@@ -316,7 +316,7 @@ namespace Graphics.Objects.ChartObjects
                     }
                     else
                     {
-                        seriesLabels += "{label: '" + series.NameSerie + "'},";
+                        seriesLabels += "{label: " + Newtonsoft.Json.JsonConvert.ToString(series.NameSerie) + "},";
                     }
 
                     seriesArrays += seriesArray + "];";

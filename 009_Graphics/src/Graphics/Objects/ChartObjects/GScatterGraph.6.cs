@@ -88,7 +88,7 @@ namespace Graphics.Objects.ChartObjects
                 }
 
                 // Cycle for find the min and max values
-                foreach (LineSeries lineSeries in uiChart.Series)
+                foreach (DataPointSingleSeriesWithAxes lineSeries in uiChart.Series)
                 {
                     if (isCategoryInteger)
                     {
@@ -129,7 +129,7 @@ namespace Graphics.Objects.ChartObjects
                 }
 
                 // Set min and max of the Y axis of each series in UI
-                foreach (LineSeries lineSeries in uiChart.Series)
+                foreach (DataPointSingleSeriesWithAxes lineSeries in uiChart.Series)
                 {
                     // Only linear dependent (Y) axes are rescaled here. X axes keep their current
                     // bounds.

@@ -175,5 +175,26 @@ namespace Editors.Tests
 
             Assert.Equal(new[] { "new" }, runs);
         }
+
+        /// <summary>
+        /// A chart's decimal count converter under a culture whose decimal separator is a dot: the
+        /// value is rounded, not read with its dot as a group separator.
+        /// </summary>
+        [Fact]
+        public void DecimalCountConverterRoundsUnderADotCulture()
+        {
+            var saved = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                var converter = new Graphics.Objects.ChartObjects.DecimalCountConverter { DecimalCount = 2 };
+
+                Assert.Equal("3.14", converter.Convert(3.14159, typeof(string), null, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = saved;
+            }
+        }
     }
 }

@@ -120,9 +120,9 @@ using System.Linq;
                 // as is.
                 if (!text.Contains('@') || !TagsValidationRules.ValidateTag(text, true))
                 {
-                    // Dots become commas before parsing with the current culture. Under a culture
-                    // with a comma decimal separator, "12.5" parses as 12.5.
-                    if (double.TryParse(text.Replace(".", ","), out num))
+                    // Commas become dots before parsing with the invariant culture, so "12.5" and
+                    // "12,5" both parse as 12.5 under any culture.
+                    if (double.TryParse(text.Replace(",", "."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num))
                     {
                         double num2 = 0.0;
 

@@ -111,6 +111,7 @@ namespace Graphics.Objects
             string lastTag;
             string inverseOperator;
             string inverseExpression;
+            string inversePrefix;
             int tagIndex;
             double constant;
 
@@ -137,6 +138,7 @@ namespace Graphics.Objects
             lastTag = lastTag.Substring(0, lastTag.LastIndexOf(";"));
             retValue = "\n\t\t\t" + Name.Text + ".writeScriptTagExprSizeLocation = function() {\n";
             inverseExpression = "";
+            inversePrefix = "";
             inverseOperator = null;
 
             // The first operator found, checked in the order + - * /, sets the inverse. A mixed
@@ -153,19 +155,22 @@ namespace Graphics.Objects
             if (!string.IsNullOrEmpty(inverseOperator))
             {
                 // Only the first numeric operand is used in the inverse. For "Tag * 2", the
-                // write-back becomes get_Width() / 2.
+                // write-back becomes get_Width() / 2; for "10 - Tag", 10 - get_Width().
                 string[] parts = myParse.Split(new char[] { '+', '-', '*', '/' }, StringSplitOptions.TrimEntries);
                 for (int i = 0; i < parts.Length; i++)
                 {
                     if (double.TryParse(parts[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out constant))
                     {
-                        inverseExpression = " " + inverseOperator + " " + constant.ToString(CultureInfo.InvariantCulture);
+                        if (i == 0 && (inverseOperator == "+" || inverseOperator == "*"))
+                            inversePrefix = constant.ToString(CultureInfo.InvariantCulture) + " " + (inverseOperator == "+" ? "-" : "/") + " ";
+                        else
+                            inverseExpression = " " + inverseOperator + " " + constant.ToString(CultureInfo.InvariantCulture);
                         break;
                     }
                 }
             }
 
-            retValue += "\t\t\t\tvar newValue = " + Name.Text + ".get_" + variable + "()" + inverseExpression + ";\n";
+            retValue += "\t\t\t\tvar newValue = " + inversePrefix + Name.Text + ".get_" + variable + "()" + inverseExpression + ";\n";
             retValue += "\t\t\t\tDirectWriteTag(\"" + lastTag + "\", " + tagIndex.ToString() + ", newValue);\n";
             retValue += "\t\t\t}\n";
 

@@ -144,12 +144,12 @@ namespace Graphics.Objects
                 var operands = parsed.Split(new[] { '+', '-', '*', '/' }, StringSplitOptions.TrimEntries);
                 foreach (var operand in operands)
                 {
-                    if (double.TryParse(operand, out double constant))
+                    if (double.TryParse(operand, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out double constant))
                     {
                         if (operand == operands[0] && (inverseOperator == "+" || inverseOperator == "*"))
-                            prefix = constant.ToString() + " " + (inverseOperator == "+" ? "-" : "/") + " ";
+                            prefix = constant.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (inverseOperator == "+" ? "-" : "/") + " ";
                         else
-                            operation = " " + inverseOperator + " " + constant.ToString();
+                            operation = " " + inverseOperator + " " + constant.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     }
                 }

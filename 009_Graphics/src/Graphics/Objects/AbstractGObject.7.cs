@@ -165,7 +165,7 @@ public abstract partial class AbstractGObject : AbstractPropertyContainer, IGrap
         }
         else
         {
-            var tag = new VectorTagEnumerator(tagName, ParentDocument.ScreenTags.Dic);
+            var tag = new VectorTagEnumerator(tagName, ParentDocument != null ? ParentDocument.ScreenTags.Dic : new Dictionary<string, string>());
             tag.AllowTagInIndex = true;
             while (tag.MoveNext())
             {

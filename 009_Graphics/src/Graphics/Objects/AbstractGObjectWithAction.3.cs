@@ -26,8 +26,8 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
             // mouse up.
             bool flag = this is GButton actionButton && actionButton.ButtonAction.ButtonType.SelectedValue == "Action";
             // With an e-signature, mouse buttons open the signature window instead of calling the
-            // handlers directly. Mouse-up binding is skipped entirely, so the signed event is
-            // expected to drive the handler afterwards.
+            // handlers directly. Mouse-up gets only a binding that stops the MouseWhile timer, so
+            // the signed event is expected to drive the handler afterwards.
             bool hasEsign = this is GButton esignButton && esignButton.Esign.HasEsign;
             const string preventBlock = "\t\t\t\t{\n\t\t\t\t\tevent.preventDefault();\n\t\t\t\t\tevent.stopPropagation();\n\t\t\t\t\treturn;\n\t\t\t\t}\n\n";
             const string childrenItemCall = ".get_Children().get_Item$$Int32(";
@@ -105,14 +105,17 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                 }
 
                 string hotkeyFunctions = "";
-                // Starts the repeating MouseWhile timer only if none is running, so repeated
-                // mousedowns without a mouseup do not stack intervals. The mouseup handler clears
-                // the timer and resets it to undefined.
-                mouseDownFunction += "\t\t\t\t\tif (" + key + " == undefined)\n\t\t\t\t\t{\n";
-                mouseDownFunction += "\t\t\t\t\t\t// " + Name.Text + " MouseWhile Logic\n";
-                // MouseWhile code repeats every 300 ms while the button is held.
-                mouseDownFunction += "\t\t\t\t\t\t" + key + " = setInterval(function()\n\t\t\t\t\t\t{\n" + ParentDocument.MakeLeftIdentation(code.TrimStart(), "\t\t\t\t\t\t\t") + "\t\t\t\t\t\t}, " + 300 + ");\n";
-                mouseDownFunction += "\t\t\t\t\t}\n";
+                // Starts the repeating MouseWhile timer only if there is MouseWhile code and none
+                // is running, so repeated mousedowns without a mouseup do not stack intervals. The
+                // mouseup handler clears the timer and resets it to undefined.
+                if (MouseWhile.HasCode)
+                {
+                    mouseDownFunction += "\t\t\t\t\tif (" + key + " == undefined)\n\t\t\t\t\t{\n";
+                    mouseDownFunction += "\t\t\t\t\t\t// " + Name.Text + " MouseWhile Logic\n";
+                    // MouseWhile code repeats every 300 ms while the button is held.
+                    mouseDownFunction += "\t\t\t\t\t\t" + key + " = setInterval(function()\n\t\t\t\t\t\t{\n" + ParentDocument.MakeLeftIdentation(code.TrimStart(), "\t\t\t\t\t\t\t") + "\t\t\t\t\t\t}, " + 300 + ");\n";
+                    mouseDownFunction += "\t\t\t\t\t}\n";
+                }
                 if (!string.IsNullOrEmpty(HotKey.HKKey))
                     hotkeyFunctions += Shortcut("hold", code);
 
@@ -279,6 +282,13 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                 mouseUpScript += "\n\t\t\t\tif (" + key + " != undefined)\n\t\t\t\t{\n\t\t\t\t\tclearInterval(" + key + ");\n\t\t\t\t\t" + key + " = undefined;\n\t\t\t\t}\n";
                 // Unlike mousedown, mouseup stops propagation after the fall-through call.
                 mouseUpScript += "\t\t\t\tExecuteEventsFallThrough(e);\n\t\t\t\te.stopPropagation();\n\t\t\t});\n" + hotkeyUpFunctions + "\n";
+            }
+            else if (writeMouseUp)
+            {
+                // An e-signature button gets only the mouseup binding that stops the MouseWhile timer.
+                mouseUpScript += "\t\t\tvar " + key + ";\n";
+                mouseUpScript += EventBinding("mouseup");
+                mouseUpScript += "\t\t\t\tif (" + key + " != undefined)\n\t\t\t\t{\n\t\t\t\t\tclearInterval(" + key + ");\n\t\t\t\t\t" + key + " = undefined;\n\t\t\t\t}\n\t\t\t});\n";
             }
 
             if (ProjectSettingsHandler.EventFallThroughObjects || MouseDoubleClick.HasCode)

@@ -154,9 +154,8 @@ namespace Graphics.Objects
                 cellTemplate.DataType = typeof(IUserEvent);
                 FrameworkElementFactory factory = new FrameworkElementFactory(typeof(TextBlock));
 
-                // In this branch Prop is read without a null check, so every user event column
-                // must have a property.
-                string propName = item.Prop.Name;
+                // A column without a property gets no sort path and no binding.
+                string propName = item.Prop != null ? item.Prop.Name : null;
                 if (propName == "Message")
                 {
                     column.SortMemberPath = "MessageString";
@@ -172,7 +171,7 @@ namespace Graphics.Objects
                     column.SortMemberPath = "GroupString";
                     factory.SetBinding(TextBlock.TextProperty, new Binding("GroupString") { Mode = BindingMode.OneWay });
                 }
-                else
+                else if (item.Prop != null)
                 {
                     column.SortMemberPath = item.Prop.Name;
                     if (item.Prop.Name == "EventTime")

@@ -124,11 +124,13 @@ namespace Graphics.Objects
             {
                 var listToSort = alarmEvents;
 
-                // Every element must implement IOrderedAlarmEvent, or Cast throws. The field is
-                // replaced by a new collection sorted newest first.
-                alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(listToSort.Cast<IOrderedAlarmEvent>().OrderByDescending(x => x.OrderTime));
+                // Every element must implement IOrderedAlarmEvent, or Cast throws. The locked
+                // collection is reordered in place, newest first.
+                var sorted = listToSort.Cast<IOrderedAlarmEvent>().OrderByDescending(x => x.OrderTime).ToList();
+                alarmEvents.Clear();
+                foreach (var ev in sorted)
+                    alarmEvents.Add(ev);
 
-                // The grid is rebound because the sorted list is a new instance.
                 alarmGrid.ItemsSource = alarmEvents;
 
                 RefreshView(false);

@@ -118,8 +118,8 @@ namespace Graphics.Objects
             {
                 return;
             }
-            // The old list is kept in a local because the field is replaced inside the lock;
-            // Monitor.Exit must be given the same object that Monitor.Enter locked.
+            // The list is kept in a local so that Monitor.Exit is given the same object that
+            // Monitor.Enter locked.
             var alarms = alarmEvents;
 
             bool lockWasTaken = false;
@@ -129,11 +129,11 @@ namespace Graphics.Objects
                 System.Threading.Monitor.Enter(alarms, ref lockWasTaken);
 
                 var lastAlarms = alarmEvents;
-                //Always ordering by the most recent
-                alarmEvents = new ObservableCollection<IOrderedAlarmEvent>(
-                    lastAlarms.Cast<IOrderedAlarmEvent>().OrderByDescending(p => p.OrderTime));
-                // The view must be pointed at the new list, since the old one is no longer the
-                // field's value.
+                //Always ordering by the most recent; the locked list is reordered in place
+                var sorted = lastAlarms.Cast<IOrderedAlarmEvent>().OrderByDescending(p => p.OrderTime).ToList();
+                alarmEvents.Clear();
+                foreach (var ev in sorted)
+                    alarmEvents.Add(ev);
                 alarmGrid.ItemsSource = alarmEvents;
                 RefreshFilters(false);
             }

@@ -138,6 +138,8 @@ namespace Graphics.Objects
         {
             if (date.Equals(StringTable.AlamDatesNow))
             {
+                if (alarmConfiguration.AlarmDates.IndexCBStart == 1)
+                    SubscribeTagAndUpdate(engine, false, true, 1, alarmConfiguration.AlarmDates.TagNameStartDate);
                 alarmConfiguration.AlarmDates.IndexCBStart = 2;
                 SetAbsolutStartDate(DateTime.Now);
                 return true;
@@ -172,6 +174,8 @@ namespace Graphics.Objects
         {
             if (date.Equals(StringTable.AlamDatesNow))
             {
+                if (alarmConfiguration.AlarmDates.IndexCBEnd == 1)
+                    SubscribeTagAndUpdate(engine, false, false, 1, alarmConfiguration.AlarmDates.TagNameEndDate);
                 alarmConfiguration.AlarmDates.IndexCBEnd = 2;
                 SetAbsolutEndDate(DateTime.Now);
                 return true;

@@ -196,5 +196,27 @@ namespace Editors.Tests
                 System.Globalization.CultureInfo.CurrentCulture = saved;
             }
         }
+
+        /// <summary>
+        /// An event whose handler takes a value type reaches the event inspector's callback, the value boxed.
+        /// </summary>
+        [Fact]
+        public void AnEventWithAValueTypeArgumentReachesTheInspector()
+        {
+            var source = new ValueEventSource();
+            object[] received = null;
+            new Graphics.Objects.EventInspector(source, (name, args) => received = args, nameof(ValueEventSource.Changed));
+
+            source.Raise(7);
+
+            Assert.Equal(new object[] { 7 }, received);
+        }
+
+        public class ValueEventSource
+        {
+            public event Action<int> Changed;
+
+            public void Raise(int value) => Changed?.Invoke(value);
+        }
     }
 }

@@ -218,5 +218,21 @@ namespace Editors.Tests
 
             public void Raise(int value) => Changed?.Invoke(value);
         }
+
+        /// <summary>
+        /// A web script's integer casts become parseInt calls: a cast with nothing after its operand, and a
+        /// cast after another one whose operand holds a string with a separator in it.
+        /// </summary>
+        [Theory]
+        [InlineData("(int)x", "parseInt(x)")]
+        [InlineData("(int)a+(int)f(\"x-y\");", "parseInt(a)+parseInt(f(\"x-y\"));")]
+        public void AnIntegerCastBecomesParseInt(string code, string expected)
+        {
+            var graphicObject = (Graphics.Objects.GLine)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GLine));
+            graphicObject.ParentDocument = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+            var parseCastInt = typeof(Graphics.Objects.AbstractGObject).GetMethod("ParseCastInt", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.Equal(expected, parseCastInt.Invoke(graphicObject, new object[] { code }));
+        }
     }
 }

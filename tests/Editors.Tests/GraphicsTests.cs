@@ -234,5 +234,14 @@ namespace Editors.Tests
 
             Assert.Equal(expected, parseCastInt.Invoke(graphicObject, new object[] { code }));
         }
+
+        /// <summary>
+        /// A screen tag checked on an object with no screen tags (no parent document) is reported as invalid.
+        /// </summary>
+        [Fact]
+        public void AScreenTagWithoutScreenTagsIsReportedInvalid()
+        {
+            Assert.Equal("#Pump" + ConfigSuite.Internationalization.StringTable.tpErrorTagScrenTag, Graphics.Objects.AbstractGObject.ValidateScreenTags("#Pump", null));
+        }
     }
 }

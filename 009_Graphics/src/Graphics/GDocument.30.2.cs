@@ -129,7 +129,7 @@ namespace Graphics
                 else if (add)
                 {
                     sb.Append(string.Concat(line, "\n"));
-                    add = matches.Count > 0;
+                    add = false;
                     bracesProcessed = true;
                 }
                 else if (matches.Count > 0)
@@ -144,8 +144,13 @@ namespace Graphics
                         // brace is closed ahead of the header.
                         sb.Append(line.Insert(0, "\n}\n"));
                         nestedTabs--;
+                        if (line.Contains("{"))
+                        {
+                            sb.Append("\n");
+                            bracesProcessed = true;
+                        }
                     }
-                    add = true;
+                    add = !line.Contains("{");
                 }
                 else if (line.Contains("}"))
                 {
@@ -167,7 +172,11 @@ namespace Graphics
                     {
                         sb.Append(line.Insert(0, "\n}\n"));
                         bracesProcessed = true;
-                        add = true;
+                        add = !line.Contains("{");
+                        if (!add)
+                        {
+                            sb.Append("\n");
+                        }
                         nestedTabs--;
                     }
                 }

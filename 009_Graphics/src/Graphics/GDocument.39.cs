@@ -117,7 +117,7 @@ namespace Graphics
                             string.Format(StringTable.Log_CompilationError_Graphics, item.Key.FunctionName, Name) + "\");";
                 }
 
-                logicalCompiler.Compile(true);
+                result = logicalCompiler.Compile(true);
 
                 // Original sources are restored only after the second compile.
                 foreach (var item in originalSources)
@@ -126,7 +126,7 @@ namespace Graphics
                 }
             }
 
-            return true;
+            return result;
         }
         #endregion
     }

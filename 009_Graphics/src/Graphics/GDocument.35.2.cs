@@ -68,12 +68,13 @@ namespace Graphics
 
                 List<string> members = new List<string>();
 
-                // One members list is shared by every type key, so each key maps to the same list
-                // holding the union of all types' members.
+                // Each type key gets its own members list, holding that type's members once.
                 if (m_dTypeMembers != null)
                 {
                     foreach (var typeMembers in m_dTypeMembers)
                     {
+                        members = new List<string>();
+
                         foreach (string member in typeMembers.Value)
                         {
                             if (!members.Contains(member))

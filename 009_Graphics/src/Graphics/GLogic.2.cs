@@ -391,9 +391,11 @@ namespace Graphics
                 hasLoadLcUnits = false;
             // Validation compiles without producing a DLL; DLL generation is switched back on
             // afterwards. Errors collected here are discarded.
-            Compiler.GenerateDll = false;
+            if (Compiler != null)
+                Compiler.GenerateDll = false;
             Validate(Code, ref errors);
-            Compiler.GenerateDll = true;
+            if (Compiler != null)
+                Compiler.GenerateDll = true;
             errors.Clear();
         }
 

@@ -819,17 +819,18 @@ namespace Graphics
                         Compiler.Objects = td.ObjectsName();
 
                     members = new List<string>();
-                    // The same members list is shared by all types and grows with each, then is
-                    // cleared at the end, which empties it for every type added in this call.
+                    // The members list is refilled for each type, and each type gets its own copy,
+                    // so the clear at the end empties no list the compiler holds.
                     foreach (KeyValuePair<Type, List<string>> typeMembers in GDocument.m_dTypeMembers)
                     {
+                        members.Clear();
                         foreach (string member in typeMembers.Value)
                         {
                             if (!members.Contains(member))
                                 members.Add(member);
                         }
                         if (!Compiler.PropAndMethods.ContainsKey(typeMembers.Key))
-                            Compiler.PropAndMethods.Add(typeMembers.Key, members);
+                            Compiler.PropAndMethods.Add(typeMembers.Key, new List<string>(members));
                     }
                     members.Clear();
 

@@ -24,8 +24,8 @@ namespace Graphics
 
             if (serviceNames != null)
             {
-                // Each name is searched in the original script, so only the last name that matches
-                // survives in the result; earlier replacements are overwritten.
+                // Each name is searched in the script as rewritten for the names before it, so
+                // every name that matches is replaced.
                 foreach (string use in serviceNames)
                 {
                     // Only the first occurrence of each name is considered, matched without regard
@@ -56,6 +56,7 @@ namespace Graphics
                         continue;
 
                     scriptReplaced = script.Substring(0, idx) + string.Format("Kernel.AppClient.RunServiceClientHelper.RunServiceClient(\"{0}\")", use) + script.Substring(idx2);
+                    script = scriptReplaced;
                 }
             }
 

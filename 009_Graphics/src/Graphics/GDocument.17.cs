@@ -57,21 +57,21 @@ namespace Graphics
                 #endregion
 
                 #region "Get Window"
-                // The window members are static and read m_oWindow directly. They only work after
-                // Document has been set and until Dispose clears the field.
-                xBuilder.AppendLine("private static Graphics.Objects.ScriptObjects.IGWindow m_oWindow;");
-                xBuilder.AppendLine("private static Graphics.Objects.ScriptObjects.IGWindow Window {get { return m_oWindow; } }");
-                xBuilder.AppendLine("private static double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }");
-                xBuilder.AppendLine("private static double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }");
-                xBuilder.AppendLine("private static double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }");
-                xBuilder.AppendLine("private static double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }");
-                xBuilder.AppendLine("private static string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }");
-                xBuilder.AppendLine("private static void Maximize() { m_oWindow.Maximize(); }");
-                xBuilder.AppendLine("private static void Minimize() { m_oWindow.Minimize(); }");
-                xBuilder.AppendLine("private static void Restore() { m_oWindow.Restore(); }");
-                xBuilder.AppendLine("private static void Close() { m_oWindow.Close(); }");
-                xBuilder.AppendLine("private static void Print(string title) { m_oWindow.Print(title); }");
-                xBuilder.AppendLine("private static void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }");
+                // The window members belong to each instance and read its own m_oWindow. They only
+                // work after Document has been set and until Dispose clears the field.
+                xBuilder.AppendLine("private Graphics.Objects.ScriptObjects.IGWindow m_oWindow;");
+                xBuilder.AppendLine("private Graphics.Objects.ScriptObjects.IGWindow Window {get { return m_oWindow; } }");
+                xBuilder.AppendLine("private double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }");
+                xBuilder.AppendLine("private double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }");
+                xBuilder.AppendLine("private double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }");
+                xBuilder.AppendLine("private double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }");
+                xBuilder.AppendLine("private string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }");
+                xBuilder.AppendLine("private void Maximize() { m_oWindow.Maximize(); }");
+                xBuilder.AppendLine("private void Minimize() { m_oWindow.Minimize(); }");
+                xBuilder.AppendLine("private void Restore() { m_oWindow.Restore(); }");
+                xBuilder.AppendLine("private void Close() { m_oWindow.Close(); }");
+                xBuilder.AppendLine("private void Print(string title) { m_oWindow.Print(title); }");
+                xBuilder.AppendLine("private void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }");
                 xBuilder.AppendLine("private static bool IsRunningWeb = false;");
                 #endregion
 

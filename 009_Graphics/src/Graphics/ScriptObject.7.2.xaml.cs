@@ -234,8 +234,10 @@ namespace Graphics
             }
 
             // Removing a handler that is not attached does nothing, but adding one twice runs it
-            // twice. These += lines run on every call, so repeated calls without a
-            // CaptureGraphTabState in between stack duplicate handlers.
+            // twice, so each handler is removed before it is added again.
+            this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
+            this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemSCR_OnWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
             this.textBoxtabItemSCR_OnOpen.PreviewLostKeyboardFocus += ValidateOnFocusChange;
             this.textBoxtabItemSCR_OnClose.PreviewLostKeyboardFocus += ValidateOnFocusChange;

@@ -243,5 +243,16 @@ namespace Editors.Tests
         {
             Assert.Equal("#Pump" + ConfigSuite.Internationalization.StringTable.tpErrorTagScrenTag, Graphics.Objects.AbstractGObject.ValidateScreenTags("#Pump", null));
         }
+
+        /// <summary>
+        /// A Split$$ call whose first argument holds a call keeps only that first argument.
+        /// </summary>
+        [Fact]
+        public void SplitWithACallInItsFirstArgumentKeepsOnlyThatArgument()
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+
+            Assert.Equal("x = split(f(a));", document.ParseSplit("x = Split$$(f(a), \",\");"));
+        }
     }
 }

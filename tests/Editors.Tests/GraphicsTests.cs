@@ -254,5 +254,18 @@ namespace Editors.Tests
 
             Assert.Equal("x = split(f(a));", document.ParseSplit("x = Split$$(f(a), \",\");"));
         }
+
+        /// <summary>
+        /// A compound assignment on a tag value keeps its whole right-hand side as one operand.
+        /// </summary>
+        [Fact]
+        public void ACompoundAssignmentOnATagKeepsItsRightHandSideWhole()
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+            var scripts = new WPFHelpers.Compilers.CsToJsStructure();
+            scripts.Add(new WPFHelpers.Compilers.CsToJsObject("F", "ScriptTagValues[GetKey(\"A\")] *= 2 + 3;"));
+
+            Assert.Equal("ScriptTagValues[GetKey(\"A\")] = ScriptTagValues[GetKey(\"A\")] * ( 2 + 3);", document.parseOperationsEqualCsToJs(scripts)[0].CsCode);
+        }
     }
 }

@@ -267,5 +267,19 @@ namespace Editors.Tests
 
             Assert.Equal("ScriptTagValues[GetKey(\"A\")] = ScriptTagValues[GetKey(\"A\")] * ( 2 + 3);", document.parseOperationsEqualCsToJs(scripts)[0].CsCode);
         }
+
+        /// <summary>
+        /// Braces are injected only around a one-statement body: a block opened on its header's line
+        /// is kept whole, and a script that ends right after a header gets its brace closed.
+        /// </summary>
+        [Theory]
+        [InlineData("if (x) {\n let a = 1;\n y = a;\n}", "if (x) {\n let a = 1;\n y = a;\n}\n")]
+        [InlineData("if (x)\n", "if (x)\n{\n\n}\n")]
+        public void BracesGoOnlyAroundAOneStatementBody(string script, string expected)
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+
+            Assert.Equal(expected, document.InjectBracesCode(script));
+        }
     }
 }

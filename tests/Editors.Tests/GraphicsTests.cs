@@ -281,5 +281,22 @@ namespace Editors.Tests
 
             Assert.Equal(expected, document.InjectBracesCode(script));
         }
+
+        /// <summary>
+        /// Every service named as a statement in a screen script becomes a service call, not only the
+        /// last one.
+        /// </summary>
+        [Theory]
+        [InlineData("ReplaceRunServiceCalls")]
+        [InlineData("RewriteServiceCalls")]
+        public void EveryServiceNamedInAScriptIsCalled(string method)
+        {
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+            typeof(GDocument).GetField("serviceNames", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(document, new List<string> { "Pump", "Fan" });
+
+            Assert.Equal(
+                "Kernel.AppClient.RunServiceClientHelper.RunServiceClient(\"Pump\"); Kernel.AppClient.RunServiceClientHelper.RunServiceClient(\"Fan\");",
+                typeof(GDocument).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { "Pump; Fan;" }));
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace Graphics.Objects
                     item.Text = item.Header.Expression;
                 }
                 GText newItem = new GText();
-                newItem.LoadContainer(this);
+                newItem.LoadContainer(clone);
                 // An entry with no valid value yet gets a preview item with empty text, so the
                 // indexes still line up.
                 if (item.LastValidItem != null)

@@ -176,7 +176,7 @@ namespace Graphics.Objects
                 // declarations. Example: for style="color: #000;font-size: 12px" it keeps color:
                 // #000;font-size: 12px. If GetLegendStyle ever changes its wrapping, this slice
                 // must change with it.
-                return base.GetStyle + this.Background.GetHTML("background", this.Size._Width, this.Size._Height, this.ParentDocument?.WebRelativePath) + ";" + ogstyle + extrastyle + this.GetLegendStyle.Substring(this.GetLegendStyle.IndexOf("\"") + 1, this.GetLegendStyle.Length - this.GetLegendStyle.IndexOf("\"") - 2);
+                return base.GetStyle + (this.Background == null ? "" : this.Background.GetHTML("background", this.Size._Width, this.Size._Height, this.ParentDocument?.WebRelativePath) + ";") + ogstyle + extrastyle + this.GetLegendStyle.Substring(this.GetLegendStyle.IndexOf("\"") + 1, this.GetLegendStyle.Length - this.GetLegendStyle.IndexOf("\"") - 2);
             }
         }
 
@@ -365,6 +365,7 @@ namespace Graphics.Objects
                 // The checked option of the rendered select takes the highlight colour. The
                 // opacity is left out of this colour, unlike the foreground colour used in the
                 // inline style.
+                if (this.HighlightItem != null)
                 headcode +=
                 "\t\t<style type='text/css'>\n" +
                     "\t\t\tselect option:checked {\n" +

@@ -48,9 +48,10 @@ namespace Graphics.Objects {
                         {
                             // Option ids are "opt" + index + Name; index 0 on "cb1" gives
                             // "#opt0cb1".
-                            html += "\t\t\t\t$('#opt" + i++ + name + "').text(" + LanguageHelper.GetHtmlLanguegeValue(title, false) + ");\n";
+                            html += "\t\t\t\t$('#opt" + i + name + "').text(" + LanguageHelper.GetHtmlLanguegeValue(title, false) + ");\n";
                         }
                     }
+                    i++;
                 }
 
                 return html;

@@ -21,10 +21,6 @@ namespace Graphics.Objects
                 int optionIndex = 0;
                 int itemIndex = 0;
                 var expressions = base.HTMLExpressions;
-                // These test against "" only, so a null expression counts as present here. The
-                // trimmed, null-safe checks below decide whether a tag binding exists.
-                bool hasSelectedText = selectedTextExpr.Expression != "";
-                bool hasSelectedIndex = selectedIndex.Expression != "";
                 string readyCode = string.Empty;
 
                 string selectedText = selectedTextExpr.Expression != null ? selectedTextExpr.Expression.Trim() : string.Empty;
@@ -99,7 +95,7 @@ namespace Graphics.Objects
 
                         // When the text is also bound, the new selection is written to the text
                         // tag as well, keeping both tags in step.
-                        if (hasSelectedText)
+                        if (selectedTextIsTag)
                             expressions += "\n\t\t\t\t\t" + changeTextFunction + "();\n";
 
                         string tagArgument = "'" + indexTag + "'";
@@ -191,7 +187,7 @@ namespace Graphics.Objects
 
                     // Pushes the newly found index back to the index tag, so a text change also
                     // updates the index binding.
-                    if (hasSelectedIndex)
+                    if (indexIsTag)
                         expressions += "\n\t\t\t\t" + changeIndexFunction + "()";
 
                     expressions += "\n" +

@@ -34,9 +34,6 @@ namespace Graphics.Objects
 
                 string resultExpressionScript = base.HTMLExpressions;
 
-                bool hasSelectedTextExpression = selectedText.Expression != "";
-                bool hasSelectedIndexExpression = selectedIndex.Expression != "";
-
                 // Script run once the document is ready (translations, tooltip).
                 string languageScript = string.Empty;
 
@@ -79,7 +76,7 @@ namespace Graphics.Objects
                 #endregion
 
                 // Both the index section and the text section use these names so each can call the
-                // other. A call is only emitted when the other expression exists.
+                // other. A call is only emitted when the other expression is bound to a tag.
                 string changeIndexFunction = "Expr_" + item + "_ChangeSelectedIndex";
                 string changeTextFunction = "Expr_" + item + "_ChangeSelectedText";
 
@@ -123,7 +120,7 @@ namespace Graphics.Objects
 
                         // After the index moves the selection, the new text is also written to the
                         // text tag.
-                        if (hasSelectedTextExpression)
+                        if (selectedTextIsDynamic)
                             resultExpressionScript += "\n\t\t\t\t\t" + changeTextFunction + "();\n";
 
                         string tagNameScript = "'" + indexTag + "'";
@@ -219,7 +216,7 @@ namespace Graphics.Objects
                         resultExpressionScript += "\n\n\t\t\t\tcomboEdit.value = text;\n";
 
                     // Keeps the index tag in step after the text tag has changed the selection.
-                    if (hasSelectedIndexExpression)
+                    if (selectedIndexIsDynamic)
                         resultExpressionScript += "\n\t\t\t\t" + changeIndexFunction + "()";
 
                     resultExpressionScript +=

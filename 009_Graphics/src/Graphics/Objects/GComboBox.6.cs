@@ -201,7 +201,7 @@ namespace Graphics.Objects
                     // Only options created by the refill carry a tag property, and the rest are
                     // left untouched.
                     scriptCode += "\t\t\tif(opt !== undefined && opt.tag !== undefined) {\n";
-                    scriptCode += "\t\t\t\tvar tagValue = ScriptTagValues[GetKey(opt.tag)];\n";
+                    scriptCode += "\t\t\t\tvar tagValue = ScriptTagValues[GetKey(opt.tag.toUpperCase() + ';0')];\n";
                     scriptCode += "\t\t\t\topt.text = tagValue;\n";
                     scriptCode += "\t\t\t}\n";
                     scriptCode += "\t\t}\n";

@@ -163,7 +163,7 @@ namespace Graphics.Objects
           enabledByItem.Clear();
 
         comboBox.SelectionChanged -= OnComboSelectionChanged;
-        comboBox.KeyUp -= OnComboKeyDown;
+        comboBox.PreviewKeyUp -= OnComboKeyDown;
         comboBox.PreviewLostKeyboardFocus -= OnKeyboardFocusChanged;
         comboBox.Loaded -= OnLoaded;
         comboBox.DropDownOpened -= OnComboDropDownOpened;

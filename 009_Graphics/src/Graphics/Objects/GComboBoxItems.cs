@@ -17,7 +17,7 @@ namespace Graphics.Objects
         /// <summary>
         /// Returns the hash calculated on TagName and Index.
         /// </summary>
-        public override int GetHashCode() { return TagName.GetHashCode() + Index; }
+        public override int GetHashCode() { return StringComparer.CurrentCultureIgnoreCase.GetHashCode(TagName) + Index; }
 
         public bool Equals(GComboBoxRuntimeItem other)
         {
@@ -97,10 +97,10 @@ namespace Graphics.Objects
         {
             // The sum runs in the default unchecked context, so large string hashes wrap around
             // instead of throwing. A null string, as left by Dispose, makes this throw
-            // NullReferenceException.
-            return TagName.GetHashCode() +
-                   MemberName.GetHashCode() +
-                   Property.GetHashCode() +
+            // ArgumentNullException.
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(TagName) +
+                   StringComparer.CurrentCultureIgnoreCase.GetHashCode(MemberName) +
+                   StringComparer.CurrentCultureIgnoreCase.GetHashCode(Property) +
                    Index +
                    TagIndex;
         }

@@ -38,9 +38,9 @@ public class GComboBoxRuntimeItem : IEquatable<GComboBoxRuntimeItem>, IDisposabl
 	
 	public override int GetHashCode()
 	{
-		// The hash is the tag name's hash plus Index. A null TagName, as left after Dispose,
+		// The hash is the tag name's case-insensitive hash plus Index. A null TagName, as left after Dispose,
 		// throws here.
-		return TagName.GetHashCode() + Index;
+		return StringComparer.CurrentCultureIgnoreCase.GetHashCode(TagName) + Index;
 	}
 
 	public bool Equals(GComboBoxRuntimeItem other)

@@ -46,7 +46,7 @@ public class GComboBoxTagItem : IEquatable<GComboBoxTagItem>, IDisposable
 	{
 		// Sum of the three text hashes plus Index and TagIndex. Int addition wraps on overflow
 		// unless checked arithmetic is on.
-		return TagName.GetHashCode() + MemberName.GetHashCode() + Property.GetHashCode() + Index + TagIndex;
+		return StringComparer.CurrentCultureIgnoreCase.GetHashCode(TagName) + StringComparer.CurrentCultureIgnoreCase.GetHashCode(MemberName) + StringComparer.CurrentCultureIgnoreCase.GetHashCode(Property) + Index + TagIndex;
 	}
 
 

@@ -104,6 +104,8 @@ namespace Graphics.Objects
             AdornedControl control = (((ResizeAdornerContent)((Canvas)rectangle.Parent).Parent).Parent as FrameworkElementAdorner).AdornedElement as AdornedControl;
             adornedControl = control;
             GUserObject userObject = FindUserObject(control.Content as FrameworkElement);
+            if (userObject == null)
+                return;
             // The handle's Name must be a key in handleLookup, or this throws.
             activeHandle = handleLookup[rectangle.Name];
             dragMode = DragMode.Resize;

@@ -153,7 +153,8 @@ namespace Graphics.Objects
                 }
                 if (obj == headerWrapping)
                 {
-                    SetChanged("TextWrapping");
+                    BuildHeaderStyle();
+                    SetChanged("HeaderWrapping");
                     return;
                 }
 

@@ -153,10 +153,11 @@ namespace Graphics.Objects
 			if (e.Column == null) return;
 			if (e.Row == null || e.Row.Item == null)
 				return;
-			// DisplayIndex is the on-screen column position, so the written CSV column follows the
-			// current column order.
-			int columnIndex = e.Column.DisplayIndex;
-			int rowIndex = dataGrid.Items.IndexOf(e.Row.Item);
+			// The column's place in the Columns collection and the item's place in the source list
+			// are used, so reordering or sorting on screen does not change the written CSV cell.
+			int columnIndex = dataGrid.Columns.IndexOf(e.Column);
+			System.Collections.IList source = dataGrid.ItemsSource as System.Collections.IList;
+			int rowIndex = source != null ? source.IndexOf(e.Row.Item) : dataGrid.Items.IndexOf(e.Row.Item);
 
 			if (columnIndex < 0) return;
 			if (rowIndex < 0) return;

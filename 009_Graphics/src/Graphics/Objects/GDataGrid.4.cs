@@ -217,12 +217,13 @@ namespace Graphics.Objects
             if (e.Row.Item == null)
                 return;
 
-            // This is the display position of the column, and WriteCsv receives it as the column
-            // index.
-            int columnIndex = e.Column.DisplayIndex;
-            // This is the position within the grid's current item order, and WriteCsv receives it
-            // as the row index.
-            int rowIndex = dataGrid.Items.IndexOf(e.Row.Item);
+            // This is the position of the column in the grid's column collection, which does not
+            // change when columns are reordered, and WriteCsv receives it as the column index.
+            int columnIndex = dataGrid.Columns.IndexOf(e.Column);
+            // This is the position of the row in the grid's source list, which does not change when
+            // the grid is sorted, and WriteCsv receives it as the row index.
+            System.Collections.IList source = dataGrid.ItemsSource as System.Collections.IList;
+            int rowIndex = source != null ? source.IndexOf(e.Row.Item) : dataGrid.Items.IndexOf(e.Row.Item);
 
             if (columnIndex < 0)
                 return;

@@ -192,14 +192,19 @@ namespace Graphics.Objects
                 if (item.DateColumn == "")
                     item.DateColumn = "null";
 
-                // Header, Tag and DateColumn are put inside single quotes without escaping, so a
-                // quote in any of them changes the produced text.
-                columns += "{ header: '" + item.Header + "', tag: '" + item.Tag + "', width: " + item.Width.ToString() + ", isDatetime: " + item.IsDateTime.ToString().ToLower() + ", TypeColumn: " + item.TypeColumn.ToString() + ", DateColumn: '" + item.DateColumn + "'}";
+                // Header, Tag and DateColumn are put inside single quotes with backslashes and
+                // quotes escaped.
+                columns += "{ header: '" + EscapeSingleQuoted(item.Header) + "', tag: '" + EscapeSingleQuoted(item.Tag) + "', width: " + item.Width.ToString() + ", isDatetime: " + item.IsDateTime.ToString().ToLower() + ", TypeColumn: " + item.TypeColumn.ToString() + ", DateColumn: '" + EscapeSingleQuoted(item.DateColumn) + "'}";
             }
 
             columns += "]";
 
             return columns;
+        }
+
+        private static string EscapeSingleQuoted(string value)
+        {
+            return value == null ? string.Empty : value.Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
         /// <summary>

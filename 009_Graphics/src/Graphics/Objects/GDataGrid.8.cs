@@ -107,13 +107,15 @@ namespace Graphics.Objects
 				return;
 			}
 
-			// A change to headerWrapping rebuilds only the cell styles and not the header styles,
+			// A change to headerWrapping rebuilds the cell styles and the header styles,
 			// and it is recorded as "TextWrapping".
 			if (obj == cellFont || obj == cellTextAlignment || obj == textWrapping || obj == headerWrapping || obj == cellHeight ||
 				(obj == dataGridConfig && (e.PropertyName == "CellForeground" || e.PropertyName == "CellBackground" ||
 					e.PropertyName == "SelectedCellForeground" || e.PropertyName == "SelectedCellBackground")))
 			{
 				BuildCellStyles();
+				if (obj == headerWrapping)
+					BuildHeaderStyles();
 
 				if (obj == cellTextAlignment)
 				{

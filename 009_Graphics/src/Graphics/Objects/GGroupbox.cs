@@ -135,13 +135,17 @@ namespace Graphics.Objects {
                 return;
             }
 
-            // The expression brush always goes to Component, even when a content control exists.
+            // The expression brush goes to the content control when one exists, else to Component.
             // Borders are refreshed and the change reported even if no brush was produced.
             if (obj == BorderBrush.Expression) {
                 if (BorderBrush.IsDynamic) {
                     Brush brush = BorderBrush.ConvertToBrush(true);
                     if (brush != null) {
-                        ((GroupBox)Component).BorderBrush = brush;
+                        if (ContentControlComponent != null) {
+                            ((GroupBox)ContentControlComponent).BorderBrush = brush;
+                        } else {
+                            ((GroupBox)Component).BorderBrush = brush;
+                        }
                         BorderBrush.DynamicChanged = true;
                     }
                 }

@@ -115,7 +115,7 @@ namespace Graphics.Objects
                 }
 
                 this.Location._Top += offsetTop;
-                Canvas.SetLeft(this.canvas, this.Location._Left);
+                Canvas.SetTop(this.canvas, this.Location._Top);
             }
 
             // Same shift on the horizontal axis, using this item's left.

@@ -35,11 +35,15 @@ namespace Graphics.Objects
 
                 foreach (IGraphicObject child in Children)
                 {
-                    // Reading this markup has a side effect: when the group is disabled, each
-                    // child with an action gets a constant false enable value in place of its own,
-                    // and nothing here puts the old value back.
+                    // When the group is disabled, each child with an action gets a constant false
+                    // enable value in place of its own while its markup is written, and the old
+                    // value is put back afterwards.
+                    AbstractGObjectWithAction disabledChild = null;
+                    GBool savedEnable = default(GBool);
                     if (!IsEnabled.ExpressionBool && child is AbstractGObjectWithAction)
                     {
+                        disabledChild = child as AbstractGObjectWithAction;
+                        savedEnable = disabledChild.IsEnabled;
                         (child as AbstractGObjectWithAction).IsEnabled = new GBool()
                         {
                             Text = "FALSE",
@@ -51,13 +55,20 @@ namespace Graphics.Objects
                     {
                         // A user object without a component writes no markup at all.
                         if ((child as GUserObject).Component == null)
+                        {
+                            if (disabledChild != null)
+                                disabledChild.IsEnabled = savedEnable;
                             continue;
+                        }
                     }
 
                     // Strips empty title attributes and empty title elements from each child's
                     // markup, so an empty child title does not hide the group's tooltip; for
                     // example, <div title="" > becomes <div>.
                     htmlString += "\t\t\t" + System.Text.RegularExpressions.Regex.Replace(child.HTMLBodyCode, @"\s*title\s*=\s*(['""])\1\s*(?=\s|/|>)|<title>\s*</title>", "", RegexOptions.IgnoreCase);
+
+                    if (disabledChild != null)
+                        disabledChild.IsEnabled = savedEnable;
                 }
 
                 htmlString += "\t\t</div>\n";

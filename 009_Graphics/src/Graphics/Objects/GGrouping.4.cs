@@ -92,12 +92,15 @@ namespace Graphics.Objects
                 foreach (IGraphicObject child in Children)
                 {
                     #region Enabled Elements
-                    // Disabling is written into each child's own IsEnabled, so a disabled group
-                    // leaves its elements disabled after this getter runs, not only in the
-                    // generated page.
+                    // Disabling is written into each child's own IsEnabled while its HTML is
+                    // generated, and the child's own setting is put back afterwards.
+                    GBool savedEnabled = null;
+                    bool restoreEnabled = false;
                     if (!IsEnabled.ExpressionBool && child is AbstractGObjectWithAction)
                     {
                         GBool disable = new GBool();
+                        savedEnabled = ((AbstractGObjectWithAction)child).IsEnabled;
+                        restoreEnabled = true;
 
                         disable.Text = "FALSE";
                         disable.Expression = "false";
@@ -108,12 +111,19 @@ namespace Graphics.Objects
 
                     // A user object with no component has nothing to render and is skipped.
                     if (child is GUserObject && child.Component is null)
+                    {
+                        if (restoreEnabled)
+                            ((AbstractGObjectWithAction)child).IsEnabled = savedEnabled;
                         continue;
+                    }
 
                     // Removes empty title attributes (single or double quoted) and empty title
                     // elements from each child, so an empty child tooltip does not hide the
                     // group's tooltip in the browser.
                     htmlBodyCode += "\t\t\t" + Regex.Replace(child.HTMLBodyCode, @"\s*title\s*=\s*([''""])\1\s*(?=\s|/|>)|<title>\s*</title>", "", RegexOptions.IgnoreCase);
+
+                    if (restoreEnabled)
+                        ((AbstractGObjectWithAction)child).IsEnabled = savedEnabled;
                 }
 
                 htmlBodyCode += "\t\t</div>\n";

@@ -46,7 +46,7 @@ namespace Graphics.Objects
 
             // An empty list returns at once, leaving the selection and checkEsignOnChanged
             // untouched.
-            if (lstbox?.Items.Count <= 0) return;
+            if (lstbox == null || lstbox.Items.Count <= 0) return;
             // If the entry already selected matches the expression, nothing is reselected.
             if (lstbox.SelectedIndex >= 0)
             {

@@ -132,6 +132,10 @@ namespace Graphics.Objects
             catch (FormatException)
             {
             }
+            finally
+            {
+                checkEsignOnChanged = true;
+            }
 
             SetChanged("SelectedIndex");
         }

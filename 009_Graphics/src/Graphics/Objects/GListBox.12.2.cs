@@ -128,8 +128,9 @@ namespace Graphics.Objects
 				// Clearing the flag keeps this programmatic selection from raising the signature
 				// prompt in m_oListBox_SelectionChanged; a negative stored index maps to -1, which
 				// clears the selection.
+				int selectedIndex = Convert.ToInt32(m_exprSelectedIndex.Expression) < 0 ? -1 : Convert.ToInt32(m_exprSelectedIndex.Expression);
 				checkEsignOnChanged = false;
-				((Selector)m_oListBox).SelectedIndex = Convert.ToInt32(m_exprSelectedIndex.Expression) < 0 ? -1 : Convert.ToInt32(m_exprSelectedIndex.Expression);
+				((Selector)m_oListBox).SelectedIndex = selectedIndex;
 				checkEsignOnChanged = true;
 			}
 			catch (FormatException)

@@ -113,14 +113,15 @@ internal partial class GListBox
         // text expression is not.
         if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
         {
-            if (!string.IsNullOrEmpty(m_exprSelectedIndex.Expression.Trim()))
+            if (!string.IsNullOrEmpty(m_exprSelectedIndex?.Expression?.Trim()))
             {
-                if (m_exprSelectedIndex.Expression.Trim() == m_exprSelectedText.Expression.Trim())
+                if (m_exprSelectedText != null &&
+                    m_exprSelectedIndex.Expression.Trim() == m_exprSelectedText.Expression?.Trim())
                 {
                     m_exprSelectedText.AcceptReservedWords = true;
                 }
             }
-            else if (!string.IsNullOrEmpty(m_exprSelectedText.Expression.Trim()))
+            else if (!string.IsNullOrEmpty(m_exprSelectedText?.Expression?.Trim()))
             {
                 m_exprSelectedText.AcceptReservedWords = true;
             }
@@ -194,17 +195,17 @@ internal partial class GListBox
             m_exprSelectedText.Container = null;
         }
 
-        if (_foreground != null)
+        if (_foreground != null && _foreground.Expression != null)
         {
             _foreground.Expression.Container = null;
         }
 
-        if (_background != null)
+        if (_background != null && _background.Expression != null)
         {
             _background.Expression.Container = null;
         }
 
-        if (_highlightItem != null)
+        if (_highlightItem != null && _highlightItem.Expression != null)
         {
             _highlightItem.Expression.Container = null;
         }

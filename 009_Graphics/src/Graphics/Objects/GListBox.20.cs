@@ -79,7 +79,7 @@ namespace Graphics.Objects
                 if (italicTest.HasValue)
                 {
                     if (italicTest.Value)
-                        style = style + " font-style: italic ";
+                        style = style + "; font-style: italic ";
                 }
 
                 // Family
@@ -166,7 +166,7 @@ namespace Graphics.Objects
                         // The legend's closing quote is dropped so that the direction can be added
                         // inside the same attribute.
                         valueItems = GetLegendStyle.Substring(0, GetLegendStyle.Length - 1) + sDirection + "\"";
-                        html = html + $"\t\t\t\t<option id=\"opt{j}{sName}\" {valueItems} value='{stringToSearch}'>{sTxtHtml}</option>";
+                        html = html + $"\t\t\t\t<option id=\"opt{j}{sName}\" {valueItems} value='{sTxtHtml}'>{sTxtHtml}</option>";
                         j++;
                     }
                 }

@@ -72,8 +72,9 @@ namespace Graphics.Objects
 					if (Kernel.Helpers.LanguageHelper.IsLanguageEnabled)
 					{
 						if (!string.IsNullOrEmpty(textExpression))
-							result += "\t\t\t\t$('#opt" + ii++ + id + "').text(" + Kernel.Helpers.LanguageHelper.GetHtmlLanguegeValue(textExpression, false) + ");\n";
+							result += "\t\t\t\t$('#opt" + ii + id + "').text(" + Kernel.Helpers.LanguageHelper.GetHtmlLanguegeValue(textExpression, false) + ");\n";
 					}
+					ii++;
 				}
 
 				return result;

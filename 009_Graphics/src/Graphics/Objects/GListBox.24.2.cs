@@ -198,7 +198,7 @@ namespace Graphics.Objects
 
                     // The reverse direction: a text change also writes the index tag when that tag
                     // is bound.
-                    if (bIndexReadOnly)
+                    if (bIndexReadOnly && TagManager.GetITag(m_exprSelectedIndex.Expression) != null)
                         html += "\n\t\t\t\t" + functionChangeSelectedIndex + "()";
 
                     html += "\n\t\t" + name + "_SelectionChanged(true);\n";

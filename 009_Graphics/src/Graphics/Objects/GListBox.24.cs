@@ -54,7 +54,7 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         /// </summary>
         public override System.Int32 GetHashCode()
         {
-            return (this.TagName.GetHashCode() + this.Index);
+            return (System.StringComparer.CurrentCultureIgnoreCase.GetHashCode((System.String)this.TagName) + this.Index);
         }
 
         public System.Boolean Equals(GListBoxRuntimeItem other)

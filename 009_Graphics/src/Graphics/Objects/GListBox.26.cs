@@ -271,7 +271,7 @@ namespace Graphics.Objects
             {
                 // An equal brush returns before any change notification, so reassigning the same
                 // highlight raises no SetChanging/SetChanged pair.
-                if (_highlightItem.CompareTo(value) == 0)
+                if (_highlightItem != null && _highlightItem.CompareTo(value) == 0)
                     return;
                 SetChanging("ListHighlightItem");
                 _highlightItem = value;

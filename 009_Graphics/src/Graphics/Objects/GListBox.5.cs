@@ -15,7 +15,7 @@ namespace Graphics.Objects
         {
             if(m_oListBox == null) return;
 
-            // Captured before any branch runs and reassigned after all of them, so a rebuild or a
+            // Captured before any branch runs and reassigned after the non-selection branches, so a rebuild or a
             // content change leaves the selection index unchanged.
             int iSelectedIndex = ((ListBox)m_oListBox).SelectedIndex;
 
@@ -89,7 +89,7 @@ namespace Graphics.Objects
                 UpdateGListBox();
             }
 
-            ((ListBox)m_oListBox).SelectedIndex = iSelectedIndex;
+            if(ev.Id != 0) ((ListBox)m_oListBox).SelectedIndex = iSelectedIndex;
         }
 
         #endregion

@@ -243,7 +243,7 @@ namespace Graphics.Objects
     {
       _ = Component;
       // Yields null when the grid's first child is not a ListBox.
-      return ((Grid)ContentControlComponent).Children[0] as ListBox;
+      return ((Grid)((object)ContentControlComponent != null ? ContentControlComponent : Component)).Children[0] as ListBox;
     }
   }
 }

@@ -223,7 +223,7 @@ namespace Graphics.Objects
             {
                 // An equal brush returns before SetChanging/SetChanged, so no change notification
                 // is raised.
-                if (_highlightItem.CompareTo(value) == 0)
+                if (_highlightItem != null && _highlightItem.CompareTo(value) == 0)
                     return;
 
                 SetChanging("ListHighlightItem");

@@ -150,18 +150,23 @@ namespace Graphics.Objects
 								sizeEvent.Info = binding;
 								sizeEvent.Handler = (IEventHandler)this;
 								sizeTagProperty.Subscribe(sizeEvent, activate, false);
-								// A property shared by several cells is subscribed once per cell
-								// but stored only once, so deactivation releases only the first
-								// event stored for it.
+								// A property shared by several cells is subscribed once per cell;
+								// the first event is stored in the map and the others in the
+								// extra list, so deactivation releases all of them.
 								if (!subscriptions.ContainsKey(sizeTagProperty))
 								{
 									subscriptions.Add(sizeTagProperty, sizeEvent);
+								}
+								else
+								{
+									extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(sizeTagProperty, sizeEvent));
 								}
 							}
 							else if (subscriptions.ContainsKey(sizeTagProperty))
 							{
 								sizeTagProperty.Subscribe(subscriptions[sizeTagProperty], activate, false);
 								subscriptions.Remove(sizeTagProperty);
+								ReleaseExtraSubscriptions(sizeTagProperty);
 							}
 						}
 					}
@@ -177,14 +182,30 @@ namespace Graphics.Objects
 						{
 							subscriptions.Add(cellTagProperty, cellEvent);
 						}
+						else
+						{
+							extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(cellTagProperty, cellEvent));
+						}
 					}
 					else if (subscriptions.ContainsKey(cellTagProperty))
 					{
 						cellTagProperty.Subscribe(subscriptions[cellTagProperty], activate, false);
 						subscriptions.Remove(cellTagProperty);
+						ReleaseExtraSubscriptions(cellTagProperty);
 					}
 				}
 			}
+		}
+
+		private readonly List<KeyValuePair<ITagProperty, IEvent>> extraSubscriptions = new List<KeyValuePair<ITagProperty, IEvent>>();
+
+		private void ReleaseExtraSubscriptions(ITagProperty property)
+		{
+			foreach (KeyValuePair<ITagProperty, IEvent> extra in extraSubscriptions.Where(s => s.Key.Equals(property)).ToList())
+			{
+				property.Subscribe(extra.Value, false, false);
+			}
+			extraSubscriptions.RemoveAll(s => s.Key.Equals(property));
 		}
 
 #if false // repeat of GMatrixGrid.13.cs
@@ -213,11 +234,16 @@ namespace Graphics.Objects
 					{
 						subscriptions.Add(current.Value, eventRaised);
 					}
+					else
+					{
+						extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(current.Value, eventRaised));
+					}
 				}
 				else if (subscriptions.ContainsKey(current.Value))
 				{
 					current.Value.Subscribe(subscriptions[current.Value], activate, false);
 					subscriptions.Remove(current.Value);
+					ReleaseExtraSubscriptions(current.Value);
 				}
 			}
 		}

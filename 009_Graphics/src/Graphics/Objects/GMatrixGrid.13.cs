@@ -131,15 +131,18 @@ namespace Graphics.Objects
                                 eventDef.Info = bindingInfo;
                                 eventDef.Handler = this;
                                 value.Subscribe(eventDef, activate, false);
-                                // Only the first event per property is kept. Deactivation
-                                // unsubscribes that stored event and drops the entry.
+                                // The first event per property is kept in subscriptions, later ones
+                                // in extraSubscriptions. Deactivation unsubscribes all of them.
                                 if(!subscriptions.ContainsKey(value))
                                     subscriptions.Add(value, eventDef);
+                                else
+                                    extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(value, eventDef));
                             }
                             else if(subscriptions.ContainsKey(value))
                             {
                                 value.Subscribe(subscriptions[value], activate, false);
                                 subscriptions.Remove(value);
+                                ReleaseExtraSubscriptions(value);
                             }
                         }
                     }

@@ -112,7 +112,7 @@ namespace Graphics.Objects
                     script += "\t\t\t\t\tDirectWriteTag(tagAttr[0], tagAttr[1], cell.value);\n";
                     script += "\t\t\t\t\tif(" + Name.Text + ".SelectedValueTag != '' && " + Name.Text + ".SelectedValueTag != undefined) {\n";
                     script += "\t\t\t\t\t\tvar selValueTagAttr = " + Name.Text + ".SelectedValueTag.split(';');\n";
-                    script += "\t\t\t\t\t\tDirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], this.value);\n";
+                    script += "\t\t\t\t\t\tDirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], cell.value);\n";
                     script += "\t\t\t\t\t}\n";
                     script += "\t\t\t\t}\n";
                     // When the write is refused, the cell is restored to the value held in

@@ -93,7 +93,7 @@ namespace Graphics.Objects
                            "\t\t\t\t\tDirectWriteTag(tagAttr[0], tagAttr[1], cell.value);\n" +
                            "\t\t\t\t\tif(" + Name.Text + ".SelectedValueTag != '' && " + Name.Text + ".SelectedValueTag != undefined) {\n" +
                            "\t\t\t\t\t\tvar selValueTagAttr = " + Name.Text + ".SelectedValueTag.split(';');\n" +
-                           "\t\t\t\t\t\tDirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], this.value);\n" +
+                           "\t\t\t\t\t\tDirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], cell.value);\n" +
                            "\t\t\t\t\t}\n" +
                            "\t\t\t\t}\n" +
                            "\t\t\t\telse {\n" +

@@ -56,7 +56,8 @@ namespace Graphics.Objects
             // early.
             if (String.IsNullOrEmpty(CurrentTagName))
             {
-                cellItems.Clear();
+                if (cellItems != null)
+                    cellItems.Clear();
                 dataGrid.EndInit();
                 SetNavigationVisible(false);
                 return; //no data to display

@@ -98,7 +98,7 @@ namespace Graphics.Objects
                             dataGrid.Columns.Add(new DataGridTextColumn { CanUserSort = false, Header = k.ToString(), Binding = new Binding("List[" + k.ToString() + "][1]") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus, NotifyOnSourceUpdated = true, NotifyOnTargetUpdated = true } });
                         // Element index order is column, row, slice.
                         path = fullTagName + "[" + k.ToString() + ", " + i.ToString() + ", " + depth.ToString() + "]";
-                        lst.Add(new object[] { TagKey.FormatTagName(path), "val" + i.ToString(), null });
+                        lst.Add(new object[] { TagKey.FormatTagName(path), "val" + k.ToString(), null });
                     }
 
                     cellItems.Add(new CellHelper(lst, i.ToString()));
@@ -115,7 +115,7 @@ namespace Graphics.Objects
                     if (i == 0)
                         dataGrid.Columns.Add(new DataGridTextColumn { CanUserSort = false, Header = k.ToString(), Binding = new Binding("List[" + k.ToString() + "][1]") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus, NotifyOnSourceUpdated = true, NotifyOnTargetUpdated = true } });
                     path = fullTagName + "[" + k.ToString() + ", " + i.ToString() + "]";
-                    lst.Add(new object[] { TagKey.FormatTagName(path), "val" + i.ToString(), null });
+                    lst.Add(new object[] { TagKey.FormatTagName(path), "val" + k.ToString(), null });
                 }
 
                 cellItems.Add(new CellHelper(lst, i.ToString()));

@@ -97,7 +97,7 @@ namespace Graphics.Objects
                             // column per index rather than one per cell.
                             if (j == 0)
                                 AddColumn(i);
-                            var values = new object[] { (vector[j, i] as ITag).Name.ValueString, "val" + i.ToString(), null };
+                            var values = new object[] { (vector[i, j] as ITag).Name.ValueString, "val" + i.ToString(), null };
                             lItemby.Add(values);
                         }
 
@@ -111,7 +111,7 @@ namespace Graphics.Objects
                     int rows = vector.Size2.ValueInt;
                     // Only the depth slice chosen by currentDepth is shown; Size1 gives the
                     // columns and Size2 the rows of that slice.
-                    int fresh = currentDepth;
+                    int fresh = Math.Max(0, Math.Min(currentDepth, vector.Size3.ValueInt - 1));
 
                     for (int j = 0; j < rows; j++)
                     {
@@ -121,7 +121,7 @@ namespace Graphics.Objects
                         { // per l'intestazione delle colonne
                             if (j == 0)
                                 AddColumn(i);
-                            var values = new object[] { (vector[j, i, fresh] as ITag).Name.ValueString, "val" + i.ToString(), null };
+                            var values = new object[] { (vector[i, j, fresh] as ITag).Name.ValueString, "val" + i.ToString(), null };
                             lItem3D.Add(values);
                         }
 

@@ -159,7 +159,7 @@ namespace Graphics.Objects
                     if (binding.TagProperty != null && binding.TagProperty.Type == EnumTagType.Float)
                     {
                         ExponentialToDoubleConverter ec = new ExponentialToDoubleConverter();
-                        tb.Text = ec.Convert(selectedValue.Expression, binding.TagProperty.GetType(), NumberOfDecimals.Value, CultureInfo.CurrentCulture).ToString();
+                        tb.Text = ec.Convert(binding.TagProperty.ValueString, binding.TagProperty.GetType(), NumberOfDecimals.Value, CultureInfo.CurrentCulture).ToString();
                     }
                     else
                     {

@@ -129,7 +129,10 @@ namespace Graphics.Objects
                 return;
             }
 
-            CellInfo cellInfo = cellTags[key];
+            if (!cellTags.TryGetValue(key, out CellInfo cellInfo))
+            {
+                return;
+            }
             // Unchanged text writes nothing and asks for no signature.
             if (cellInfo.Property.ValueString == textBox.Text)
             {

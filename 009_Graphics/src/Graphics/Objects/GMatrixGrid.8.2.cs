@@ -59,11 +59,15 @@ namespace Graphics.Objects
             dataGrid.DataContext = this;
             dataGrid.AutoGenerateColumns = false;
             dataGrid.SelectionMode = DataGridSelectionMode.Single;
-            // Each call adds these handlers again, so a reused DataGrid gets them once more every
-            // time CreateComponent runs.
+            // Each handler is removed before it is added, so a reused DataGrid keeps a single
+            // subscription every time CreateComponent runs.
+            dataGrid.PreviewMouseUp -= OnGridPreviewMouseUp;
             dataGrid.PreviewMouseUp += OnGridPreviewMouseUp;
+            dataGrid.CellEditEnding -= OnCellEditEnding;
             dataGrid.CellEditEnding += OnCellEditEnding;
+            dataGrid.SelectedCellsChanged -= OnSelectedCellsChanged;
             dataGrid.SelectedCellsChanged += OnSelectedCellsChanged;
+            dataGrid.PreviewKeyUp -= OnGridKeyUp;
             dataGrid.PreviewKeyUp += OnGridKeyUp;
             dataGrid.RowHeaderWidth = 20;
             dataGrid.FontFamily = font.GetFontFamily();
@@ -86,6 +90,8 @@ namespace Graphics.Objects
             StackPanel _sp = new StackPanel();
             _sp.VerticalAlignment = VerticalAlignment.Stretch;
             _sp.Margin = new Thickness(0);
+            Panel _op = dataGrid.Parent as Panel;
+            if (_op != null) _op.Children.Remove(dataGrid);
             _sp.Children.Add(dataGrid);
             //
             Button _rj = new Button() { Content = "|<<", Name = "btnFirst", VerticalAlignment = VerticalAlignment.Center, Width = 30, Height = 22, Margin = new Thickness(0), VerticalContentAlignment = VerticalAlignment.Center };

@@ -96,6 +96,9 @@ namespace Graphics.Objects
             StackPanel baseStackPanel = new StackPanel();
             baseStackPanel.VerticalAlignment = VerticalAlignment.Stretch;
             baseStackPanel.Margin = new Thickness(0);
+            Panel previousPanel = dataGrid.Parent as Panel;
+            if (previousPanel != null)
+                previousPanel.Children.Remove(dataGrid);
             baseStackPanel.Children.Add(dataGrid);
 
             Button btnFirst = new Button();

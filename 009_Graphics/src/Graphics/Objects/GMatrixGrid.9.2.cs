@@ -167,7 +167,7 @@ namespace Graphics.Objects
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Grid height leaves room for the toolbar plus a 10-unit margin.
-            this.dataGrid.Height = WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Height - this.ToolbarPanel.Height - 10;
+            this.dataGrid.Height = Math.Max(0, WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Height - this.ToolbarPanel.Height - 10);
 
             this.dataGrid.Width = WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Width;
 

@@ -178,7 +178,7 @@ namespace Graphics.Objects
                 // plus 10, for example 26 for a font height of 16.
                 if (double.IsNaN(menuItem.Width))
                 {
-                    width += font.Height + 10;
+                    width += (font != null ? font.Height : 24) + 10;
                     if (width > layoutPass)
                     {
                         layoutPass = System.Convert.ToInt32(width);
@@ -190,8 +190,8 @@ namespace Graphics.Objects
                 }
                 else
                 {
-                    width += font.Height + 10;
-                    menuItem.Width += font.Height + 10;
+                    width += (font != null ? font.Height : 24) + 10;
+                    menuItem.Width += (font != null ? font.Height : 24) + 10;
                     if (menuItem.Width > layoutPass)
                     {
                         layoutPass = System.Convert.ToInt32(menuItem.Width);

@@ -278,9 +278,10 @@ namespace Graphics.Objects
                         && !string.IsNullOrEmpty(item.HotKey.HKKey)
                         && registeredHotKeys.ContainsKey(item.HotKey))
                     {
-                        // When there is a single user, the whole entry is dropped. Otherwise only
-                        // this menu is taken out of the list.
-                        if (registeredHotKeys[item.HotKey].Count == 1)
+                        // When this menu is the single user, the whole entry is dropped. Otherwise
+                        // only this menu is taken out of the list.
+                        if (registeredHotKeys[item.HotKey].Count == 1
+                            && registeredHotKeys[item.HotKey].Exists(IsThisObject))
                         {//only 1 user has this shortcut
                             registeredHotKeys.Remove(item.HotKey);
                         }

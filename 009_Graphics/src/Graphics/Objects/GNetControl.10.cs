@@ -155,7 +155,7 @@ namespace Graphics.Objects
           int int_prop;
           if (int.TryParse(pc.PropertyTag, out int_prop))
           {
-            pc.PropertyInfo.SetValue(_c, int_prop);
+            pc.PropertyInfo.SetValue(_c, Convert.ChangeType(int_prop, pc.PropertyInfo.PropertyType));
             ApplyDimension(pc.PropertyName, int_prop);
             return;
           }
@@ -165,7 +165,7 @@ namespace Graphics.Objects
           double double_prop;
           if (double.TryParse(pc.PropertyTag, out double_prop))
           {
-            pc.PropertyInfo.SetValue(_c, double_prop);
+            pc.PropertyInfo.SetValue(_c, Convert.ChangeType(double_prop, pc.PropertyInfo.PropertyType));
             ApplyDimension(pc.PropertyName, double_prop);
             return;
           }

@@ -29,11 +29,11 @@ namespace Graphics.Objects
             {
                 case "Single":
                     double s;
-                    // Single is parsed as a double, so the reflected setter receives a double
-                    // rather than a float.
+                    // Single is parsed as a double and converted to a float for the reflected
+                    // setter.
                     if (double.TryParse(prop.PropertyTag, out s))
                     {
-                        prop.PropertyInfo.SetValue(value, s, null);
+                        prop.PropertyInfo.SetValue(value, (float)s, null);
                         SetDimension(prop.PropertyName, s);
                     }
                     break;
@@ -63,11 +63,11 @@ namespace Graphics.Objects
                     prop.PropertyInfo.SetValue(value, se, null);
                     break;
                 case "Int16":
-                    int i;
-                    // Every integer type, from Int16 to UInt64, is parsed with int.TryParse and
-                    // passed as an int. Values outside the Int32 range therefore never parse and
+                    short i;
+                    // Every integer type, from Int16 to UInt64, is parsed with its own TryParse and
+                    // passed as that type. Values outside the type's range therefore never parse and
                     // are skipped.
-                    if (int.TryParse(prop.PropertyTag, out i))
+                    if (short.TryParse(prop.PropertyTag, out i))
                     {
                         prop.PropertyInfo.SetValue(value, i, null);
                         // Numeric values also go to SetDimension, so stored Width or Height
@@ -76,8 +76,8 @@ namespace Graphics.Objects
                     }
                     break;
                 case "UInt16":
-                    int ui16;
-                    if (int.TryParse(prop.PropertyTag, out ui16))
+                    ushort ui16;
+                    if (ushort.TryParse(prop.PropertyTag, out ui16))
                     {
                         prop.PropertyInfo.SetValue(value, ui16, null);
                         SetDimension(prop.PropertyName, ui16);
@@ -92,24 +92,24 @@ namespace Graphics.Objects
                     }
                     break;
                 case "UInt32":
-                    int ui32;
-                    if (int.TryParse(prop.PropertyTag, out ui32))
+                    uint ui32;
+                    if (uint.TryParse(prop.PropertyTag, out ui32))
                     {
                         prop.PropertyInfo.SetValue(value, ui32, null);
                         SetDimension(prop.PropertyName, ui32);
                     }
                     break;
                 case "Int64":
-                    int i64;
-                    if (int.TryParse(prop.PropertyTag, out i64))
+                    long i64;
+                    if (long.TryParse(prop.PropertyTag, out i64))
                     {
                         prop.PropertyInfo.SetValue(value, i64, null);
                         SetDimension(prop.PropertyName, i64);
                     }
                     break;
                 case "UInt64":
-                    int ui64;
-                    if (int.TryParse(prop.PropertyTag, out ui64))
+                    ulong ui64;
+                    if (ulong.TryParse(prop.PropertyTag, out ui64))
                     {
                         prop.PropertyInfo.SetValue(value, ui64, null);
                         SetDimension(prop.PropertyName, ui64);

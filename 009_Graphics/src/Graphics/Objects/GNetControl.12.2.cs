@@ -12,7 +12,7 @@ namespace Graphics.Objects
 {
     [DataContract(Name = "GNetControl", Namespace = "Graphics.Objects")]
     [AttributeDisplayName("DisplayName_GNetControl")]
-    public class GNetControl : AbstractGObjectNetControls, ICloneable, IEventHandler
+    public partial class GNetControl : AbstractGObjectNetControls, ICloneable, IEventHandler
     {
         public GControlGAC Config { get; set; }
         public string ControlTypeName { get; set; }        

@@ -73,32 +73,32 @@ namespace Graphics.Objects
                                 }
                             case "UInt32":
                                 {
-                                    ret = tp.ValueInt;
+                                    ret = unchecked((uint)tp.ValueInt);
                                     break;
                                 }
                             case "Int16":
                                 {
-                                    ret = tp.ValueInt;
+                                    ret = unchecked((short)tp.ValueInt);
                                     break;
                                 }
                             case "UInt16":
                                 {
-                                    ret = tp.ValueInt;
+                                    ret = unchecked((ushort)tp.ValueInt);
                                     break;
                                 }
                             case "Int64":
                                 {
-                                    ret = tp.ValueInt;
+                                    ret = (long)tp.ValueInt;
                                     break;
                                 }
                             case "UInt64":
                                 {
-                                    ret = tp.ValueInt;
+                                    ret = unchecked((ulong)tp.ValueInt);
                                     break;
                                 }
                             case "Single":
                                 {
-                                    ret = tp.ValueReal;
+                                    ret = (float)tp.ValueReal;
                                     break;
                                 }
                             case "Double":
@@ -126,13 +126,21 @@ namespace Graphics.Objects
                                     ret = tp.Value;
                                     break;
                                 }
-                            // Only a nullable DateTime gets the date value; every other nullable
-                            // type gets the boolean value.
+                            // A nullable DateTime gets the date value, a nullable int or double the
+                            // numeric value; every other nullable type gets the boolean value.
                             case "Nullable`1":
                                 {
                                     if (config.PropertyInfo.PropertyType.FullName.Contains("System.DateTime"))
                                     {
                                         ret = tp.ValueDateTime;
+                                    }
+                                    else if (Nullable.GetUnderlyingType(config.PropertyInfo.PropertyType) == typeof(int))
+                                    {
+                                        ret = (int)tp.ValueInt;
+                                    }
+                                    else if (Nullable.GetUnderlyingType(config.PropertyInfo.PropertyType) == typeof(double))
+                                    {
+                                        ret = (double)tp.ValueReal;
                                     }
                                     else
                                     {

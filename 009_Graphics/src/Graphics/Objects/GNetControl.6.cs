@@ -215,10 +215,10 @@ namespace Graphics.Objects
                                     script += "\t\t\tExpr_" + Name.Text + "_ChangeSelectedIndex();\n";
                                     script += "\t\t});\n";
                                     script += "\t});\n";
-                                    // The name and index come from the first ';' split of the tag
-                                    // list, e.g. "Level;2$" gives "Level" and 2. The index is
+                                    // The name and index come from the first tag of the tag list,
+                                    // e.g. "Level;2$Speed;0$" gives "Level" and 2. The index is
                                     // emitted unquoted, so it reaches WriteTag as a number.
-                                    string[] tagParts = expressionLogic.TrimEnd('$').Split(';');
+                                    string[] tagParts = expressionLogic.TrimEnd('$').Split('$')[0].Split(';');
                                     script += "\tfunction Expr_" + Name.Text + "_ChangeSelectedIndex()\n";
                                     script += "\t{\n";
                                     script += "\t\tWriteTag(\"" + tagParts[0] + "\"," + tagParts[1] + ",'" + Name.Text + "','SelectedIndex');\n";

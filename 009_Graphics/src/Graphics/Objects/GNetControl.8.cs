@@ -104,9 +104,10 @@ public partial class GNetControl : AbstractGObjectNetControls, ICloneable, Kerne
                     codeMethod.ReturnType = new CodeTypeReference(method.ReturnType);
                 codeMethod.Attributes = MemberAttributes.Public | MemberAttributes.Final;
                 string statement = null;
-                // Unlike the property branch, this one reads ControlType.FullName without checking
-                // it for null.
-                if (true == Config.IsWPF)
+                // As in the property branch, ControlTypeName is used when ControlType is null.
+                if (null == ControlType)
+                    statement = string.Format("(({0})m_oControl.Component).{1}(", ControlTypeName, method.Name);
+                else if (true == Config.IsWPF)
                     statement = string.Format("(({0})m_oControl.Component).{1}(", ControlType.FullName, method.Name);
                 else
                     statement = string.Format("(({0})((NetControlWrapper)m_oControl.Component).FormsControl).{1}(", ControlType.FullName, method.Name);

@@ -709,7 +709,7 @@ namespace Graphics.Objects
                         }
                         if (!this.Tooltip.LogicalExpr.HasTagExpression)
                         {
-                            tempResult += "\t\t\t\t" + "document.getElementById('" + result + "').lastChild.textContent = " + LanguageHelper.GetHtmlLanguegeValue(this.Tooltip.Expression, true) + "";
+                            tempResult += "\t\t\t\t" + "document.getElementById('" + result + "').querySelector('title').textContent = " + LanguageHelper.GetHtmlLanguegeValue(this.Tooltip.Expression, true) + "";
                         }
                     }
                 }

@@ -205,10 +205,13 @@ namespace Graphics.Objects
                         new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
                         );
 
-                    this.verticalAlignment.RegisterOnPropertyChanging
-                        (
-                        new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
-                        );
+                    if (this.verticalAlignment != null)
+                    {
+                        this.verticalAlignment.RegisterOnPropertyChanging
+                            (
+                            new System.ComponentModel.PropertyChangingEventHandler(ProcessPropertyChanging)
+                            );
+                    }
                 }
 
                 // These run even while validating, unlike the property listeners, so expression

@@ -68,9 +68,12 @@ namespace Graphics.Objects
                     this.foregroundBrush.Expression.RegisterOnPropertyChanging(base.ProcessPropertyChanging);
                     this.backgroundBrush.RegisterOnPropertyChanging(base.ProcessPropertyChanging);
                     this.backgroundBrush.Expression.RegisterOnPropertyChanging(base.ProcessPropertyChanging);
-                    // Unlike the changed-registration above, this call has no null check on
-                    // verticalAlignmentCombo.
-                    this.verticalAlignmentCombo.RegisterOnPropertyChanging(base.ProcessPropertyChanging);
+                    // As with the changed-registration above, this call is made only when
+                    // verticalAlignmentCombo is not null.
+                    if (this.verticalAlignmentCombo != null)
+                    {
+                        this.verticalAlignmentCombo.RegisterOnPropertyChanging(base.ProcessPropertyChanging);
+                    }
                 }
 
                 this.stepFrequency.RegisterOnAcceptExpressionValueEvent(base.AcceptExpression);

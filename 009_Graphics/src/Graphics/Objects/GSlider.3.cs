@@ -152,10 +152,10 @@ namespace Graphics.Objects
                 // Commas in the step become dots, so a decimal-comma step such as "0,5" is emitted
                 // as "0.5". The step is written twice, as step and as data-step. The change
                 // handler is named from Name.Text plus "_OnChange".
-                sb.AppendLine(string.Format("title='" + tooltipValue + @"' id=""{0}"" type=""{1}"" step=""{2}"" min=""{3}"" max=""{4}"" {5} value=""{6}"" onchange=""{0}_OnChange(this.value)"" data-step=""{2}"">{7}", Name.Text, "range",
+                sb.AppendLine(string.Format(@"title='{8}' id=""{0}"" type=""{1}"" step=""{2}"" min=""{3}"" max=""{4}"" {5} value=""{6}"" onchange=""{0}_OnChange(this.value)"" data-step=""{2}"">{7}", Name.Text, "range",
                 step.Replace(",", "."), min, max,
                 "style=\"position:absolute; left:-2px; top:" + helth + "px; width:" + width + "px; height:" + height + "px;\""
-               , value, "</div>"));
+               , value, "</div>", tooltipValue));
 
                 return sb.ToString();
             }

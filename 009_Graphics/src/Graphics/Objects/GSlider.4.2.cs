@@ -70,7 +70,7 @@ namespace Graphics.Objects
                 string value = valueExpr.Expression;
                 if (value.StartsWith("\"") && (value.EndsWith("\"") || value.EndsWith("\";")))
                     textStr = value.Contains("\"") ? value.Replace("\"", "&quot;") : value;
-                else if (maximum.Expression.Contains("@@"))
+                else if (value.Contains("@@"))
                     textStr = value.Contains("\"") ? value.Replace("@@", "@") : value;
                 else
                     textStr = value.Contains("\"") ? value.Replace("\"", "'") : value;
@@ -91,11 +91,11 @@ namespace Graphics.Objects
                 double? fixedheight = Size.Height.Value;
                 double height = (int)Math.Round((decimal)fixedheight.Value, 0);
 
-                // The tooltip and the other concatenated parts become part of the format string,
-                // so a brace in them makes string.Format throw FormatException. The element id and
+                // The tooltip and the other concatenated parts have their braces doubled, so
+                // string.Format reads them as literal text. The element id and
                 // the change handler are both built from Name.
                 builder.AppendLine(string.Format(
-                    output + prefixStr + "title='" + tootipvalue + "' id=\"{0}\" type=\"{1}\" step=\"{2}\" min=\"{3}\" max=\"{4}\" {5} value=\"{6}\" onchange=\"{0}_OnChange(this.value)\" data-step=\"{2}\">{7}",
+                    (output + prefixStr + "title='" + tootipvalue + "'").Replace("{", "{{").Replace("}", "}}") + " id=\"{0}\" type=\"{1}\" step=\"{2}\" min=\"{3}\" max=\"{4}\" {5} value=\"{6}\" onchange=\"{0}_OnChange(this.value)\" data-step=\"{2}\">{7}",
                     this.Name.Text,
                     "range",
                     stepStr.Replace(",", "."),

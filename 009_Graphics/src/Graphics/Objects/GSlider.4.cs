@@ -183,6 +183,7 @@ namespace Graphics.Objects
                     else if (GetTagType(StepFrequency.Expression) == "Integer")
                         stepValue = ParseTagIntHtml(stepValue);
                     stepJs += $"{indent}\t\t\t\tdocument.getElementById('{Name.Text}').step = {stepValue};\n";
+                    stepJs += $"{indent}\t\t\t\tdocument.getElementById('{Name.Text}').setAttribute('data-step', {stepValue});\n";
                     stepJs += $"\t\t\t}}\n\t\t\tAddExpressionToList('{ParentDocument.ParseAddExpressionTags(valueVarStep + "$" + screenTagCalls)}');\n";
                     js += stepJs;
                 }

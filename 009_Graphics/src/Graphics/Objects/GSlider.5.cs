@@ -417,10 +417,11 @@ namespace Graphics.Objects
                     else if (GetTagType(StepFrequency.Expression) == "Integer")
                         _slider_StepFrequency = ParseTagIntHtml(_slider_StepFrequency);
 
-                    // The native step attribute is set here, while the 'input' handler reads
-                    // data-step, where a ',' decimal separator is replaced by '.' and "any" or a
-                    // missing value counts as 1.
+                    // The native step attribute and the data-step attribute read by the 'input'
+                    // handler are both set here; in data-step a ',' decimal separator is replaced
+                    // by '.' and "any" or a missing value counts as 1.
                     stepScript += $"{stepIndent}\t\t\t\tdocument.getElementById('{Name.Text}').step = {_slider_StepFrequency};\n";
+                    stepScript += $"{stepIndent}\t\t\t\tdocument.getElementById('{Name.Text}').setAttribute('data-step', {_slider_StepFrequency});\n";
                     stepScript += "\t\t\t}\n\t\t\tAddExpressionToList('" + ParentDocument.ParseAddExpressionTags(string.Concat(stepFunction, "$", exprTags)) + "');\n";
                     screenScriptText.Append(stepScript);
                 }
@@ -585,6 +586,7 @@ namespace Graphics.Objects
                         foreach (string function in dynamicFunctions)
                             screenScriptText.Append("\t\t\t" + function + "();\n");
                         screenScriptText.Append("\t\t\t});\n");
+                        readyAdded = true;
                     }
                 }
 
@@ -594,6 +596,8 @@ namespace Graphics.Objects
                 {
                     screenScriptText.Append("\n\t\t\t$(document).ready(function() {\n");
                     screenScriptText.Append(_scriptHTMLCode);
+                    foreach (string function in dynamicFunctions)
+                        screenScriptText.Append("\t\t\t" + function + "();\n");
                     screenScriptText.Append("});\n");
                 }
 

@@ -24,6 +24,13 @@ namespace Graphics.Objects
                     ex.Expression = "100";
                 else if (name == "Value")
                     ex.Expression = "50";
+
+                if (name == "Minimum")
+                    minimum = ex;
+                else if (name == "Maximum")
+                    maximum = ex;
+                else if (name == "Value")
+                    valueExpr = ex;
             }
 
             if (ex != null)

@@ -84,11 +84,11 @@ namespace Graphics.Objects
                 // true/false checks exclude booleans, which isNaN treats as numbers.
                 ret += tabs + "\t\telse if(!isNaN(value) && value != true && value != false)\n";
                 ret += tabs + "\t\t\tvalue = parseFloat(value);\n";
-                // The value is assumed to be a string by now. A non-numeric non-string, e.g. an
-                // object, has no toLowerCase and throws.
-                ret += tabs + "\t\telse if(value.toLowerCase() === 'true')\n";
+                // The value is converted to a string before comparison, so booleans and other
+                // non-strings are handled as well.
+                ret += tabs + "\t\telse if(String(value).toLowerCase() === 'true')\n";
                 ret += tabs + "\t\t\tvalue = 'true';\n";
-                ret += tabs + "\t\telse if(value.toLowerCase() === 'false')\n";
+                ret += tabs + "\t\telse if(String(value).toLowerCase() === 'false')\n";
                 ret += tabs + "\t\t\tvalue = 'false';\n";
 
                 ret += tabs + "\t\tvar newColor = undefined;\n";
@@ -139,6 +139,11 @@ namespace Graphics.Objects
                             wdValue = herz[0];
                     }
 
+                    if (wdValue.ToUpper() == "TRUE")
+                        wdValue = "1";
+                    else if (wdValue.ToUpper() == "FALSE")
+                        wdValue = "0";
+
                     ret += string.Format("\t\t\tBackgroundColors" + Name.Text + "['{0}'] = \"{1}\";\n", wdValue, dynamicColorColumns.Color);
 
                     // Mirrors the fill loop. Pairs already rendered there are requested again
@@ -158,8 +163,7 @@ namespace Graphics.Objects
                 ret += tabs + "\t\telse if(!isNaN(value) && value != true && value != false)\n";
                 ret += tabs + "\t\t\tvalue = parseFloat(value);\n";
                 // Unlike the fill function, booleans map straight to numeric keys 1/0, matching
-                // the "1"/"0" keys that would come from TRUE/FALSE values. Here, though, the
-                // stored keys keep "TRUE"/"FALSE" as typed.
+                // the "1"/"0" keys that come from TRUE/FALSE values.
                 ret += tabs + "\t\telse if(value.toLowerCase() === 'true')\n";
                 ret += tabs + "\t\t\tvalue = 1;\n";
                 ret += tabs + "\t\telse if(value.toLowerCase() === 'false')\n";

@@ -34,14 +34,17 @@ namespace Graphics.Objects
 
                         // A value such as "5,00" in a comma culture becomes "5", because the
                         // page's parseFloat turns a numeric input into 5 and looks up the key "5".
-                        // A value with a nonzero fraction keeps its text. The check only runs when
-                        // the text parses as a number in the current culture.
+                        // A value with a nonzero fraction is written as parseFloat prints it, such
+                        // as "5.5". The check only runs when the text parses as a number in the
+                        // current culture.
                         if (value.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) && Double.TryParse(fillColors.Value, out num))
                         {
                             string[] sa = value.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
                             int decimals = -1;
                             if (int.TryParse(sa[1], out decimals) && decimals == 0)
                                 value = sa[0];
+                            else
+                                value = num.ToString("R", CultureInfo.InvariantCulture);
                         }
 
                         // Boolean rows are stored under "1" and "0". The page function maps 'true'
@@ -87,9 +90,9 @@ namespace Graphics.Objects
                     result += tabs + "\t\t\tvalue = \"_default_\";\n";
                     result += tabs + "\t\telse if(!isNaN(value) && value != true && value != false)\n";
                     result += tabs + "\t\t\tvalue = parseFloat(value);\n";
-                    result += tabs + "\t\telse if(value.toLowerCase() === 'true')\n";
+                    result += tabs + "\t\telse if(String(value).toLowerCase() === 'true')\n";
                     result += tabs + "\t\t\tvalue = 'true';\n";
-                    result += tabs + "\t\telse if(value.toLowerCase() === 'false')\n";
+                    result += tabs + "\t\telse if(String(value).toLowerCase() === 'false')\n";
                     result += tabs + "\t\t\tvalue = 'false';\n";
                     result += tabs + "\t\tvar newColor = undefined;\n";
                     result += tabs + "\t\tif (value in FillColors" + Name.Text + ")\n";
@@ -139,6 +142,15 @@ namespace Graphics.Objects
                                 value = sa[0];
                         }
 
+                        if (value.ToUpper() == "TRUE")
+                        {
+                            value = "1";
+                        }
+                        else if (value.ToUpper() == "FALSE")
+                        {
+                            value = "0";
+                        }
+
                         result += String.Format("\t\t\tBackgroundColors" + Name.Text + "['{0}'] = \"{1}\";\n", value, bgColors.Color);
                         TryGenerateSymbol(
                                 Config.SelectedSymbolTitle,
@@ -160,10 +172,10 @@ namespace Graphics.Objects
                     result += tabs + "\t\t\tvalue = \"_default_\";\n";
                     result += tabs + "\t\telse if(!isNaN(value) && value != true && value != false)\n";
                     result += tabs + "\t\t\tvalue = parseFloat(value);\n";
-                    result += tabs + "\t\telse if(value.toLowerCase() === 'true')\n";
+                    result += tabs + "\t\telse if(String(value).toLowerCase() === 'true')\n";
                     // Unlike the fill function, booleans map straight to the 1 and 0 keys.
                     result += tabs + "\t\t\tvalue = 1;\n";
-                    result += tabs + "\t\telse if(value.toLowerCase() === 'false')\n";
+                    result += tabs + "\t\telse if(String(value).toLowerCase() === 'false')\n";
                     result += tabs + "\t\t\tvalue = 0;\n";
                     result += tabs + "\t\tif (value in BackgroundColors" + Name.Text + ")\n";
                     result += tabs + "\t\t\tvar newColor = BackgroundColors" + Name.Text + "[value]\n";

@@ -166,10 +166,19 @@ namespace Graphics.Objects
                 }
                 else if (BackgroundColor.IsDynamic)
                 {
-                    // The dynamic branch without tag code is written straight into the script,
-                    // outside any function, and passes an empty colour string.
-                    codeHTMLScript += indent + "\tchangeSymbolBackgroundColor" + Name.Text + "(";
-                    codeHTMLScript += "(\"\").toString());\n";
+                    // The dynamic branch without tag code is written into its own background
+                    // function and passes the expression as the colour.
+                    string backgroundExpression = BackgroundColor.Expression.Expression;
+
+                    if (backgroundExpression.StartsWith('#'))
+                    {
+                        backgroundExpression = "ScriptTagValues[GetKey(GetTagFromScreenTag('" + FormatScreenTag(backgroundExpression.Substring(1)) + "') + \";0\")]";
+                    }
+
+                    codeHTMLScript += indent + "function Expr_" + Name.Text + "_BackgroundColor()\n";
+                    codeHTMLScript += indent + "{\n";
+                    codeHTMLScript += indent + "\tchangeSymbolBackgroundColor" + Name.Text + "((" + backgroundExpression + ").toString());\n";
+                    codeHTMLScript += indent + "}\n";
                 }
             }
 

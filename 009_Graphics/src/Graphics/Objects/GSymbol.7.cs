@@ -16,7 +16,7 @@ namespace Graphics.Objects
 
             string screenTag;
 
-            expression = "var a = " + FillColor.Expression.Expression + ";";
+            expression = "var a = " + FillColor.Expression?.Expression + ";";
 
             bool isBackgroundColorSet = BackgroundColor.Expression != null && !string.IsNullOrWhiteSpace(BackgroundColor.Expression.Expression);
             bool isFillColorSet = FillColor.Expression != null && !string.IsNullOrWhiteSpace(FillColor.Expression.Expression);
@@ -120,7 +120,7 @@ namespace Graphics.Objects
                     html += startTag + "AddExpressionToList('" + ParentDocument.ParseAddExpressionTags(functionName + "$" + screenTag) + "', true);\n";
             }
 
-            expression = "var a = " + BackgroundColor.Expression.Expression + ";";
+            expression = "var a = " + BackgroundColor.Expression?.Expression + ";";
             expression = ParentDocument.Parse(expression, out screenTag, false, false).TrimEnd('\n');
 
             bool isBackgroundColorDynamic = isBackgroundColorSet && (!string.IsNullOrWhiteSpace(screenTag) || BackgroundColor.IsDynamic);
@@ -132,8 +132,16 @@ namespace Graphics.Objects
                     if (BackgroundColor.Expression.LogicalExpr == null)
                         BackgroundColor.Expression.Container = this;
 
-                    var functionname = GenerateCsToJsFunctionName(BackgroundColor.Expression.LogicalExpr.FunctionName);
-                    expression = ParentDocument.GetJsCodeByFunctionName(functionname);
+                    if (BackgroundColor.Expression.LogicalExpr != null)
+                    {
+                        var functionname = GenerateCsToJsFunctionName(BackgroundColor.Expression.LogicalExpr.FunctionName);
+                        expression = ParentDocument.GetJsCodeByFunctionName(functionname);
+                    }
+                    else
+                    {
+                        // With no logical expression, the colour function receives an empty string.
+                        expression = "\"\"";
+                    }
                     expression = expression.Substring(expression.IndexOf('=') + 1).Trim().TrimEnd(new char[] { ';' });
 
                     functionName = "Expr_" + Name.Text + "_BackgroundColor";
@@ -148,8 +156,17 @@ namespace Graphics.Objects
                 }
                 else if (BackgroundColor.IsDynamic)
                 {
+                    string symbolbackgroundcolor = BackgroundColor.Expression.Expression;
+
+                    if (symbolbackgroundcolor.StartsWith('#'))
+                        symbolbackgroundcolor = "ScriptTagValues[GetKey(GetTagFromScreenTag('" + FormatScreenTag(symbolbackgroundcolor.Substring(1)) + "') + \";0\")]";
+
+                    functionName = "Expr_" + Name.Text + "_BackgroundColor";
+                    html += startTag + "function " + functionName + "()\n";
+                    html += startTag + "{\n";
                     html += startTag + "\tchangeSymbolBackgroundColor" + Name.Text + "(";
-                    html += "(\"\").toString());\n";
+                    html += "(" + symbolbackgroundcolor + ").toString());\n";
+                    html += startTag + "}\n";
                 }
             }
 
@@ -191,7 +208,7 @@ namespace Graphics.Objects
                 else if (Kernel.Helpers.LanguageHelper.IsLanguageEnabled && !string.IsNullOrEmpty(Tooltip.Expression))
                 {
                     html += "\n\t\t\t$(document).ready(function() {\n";
-                    html += "\t\t\t\tdocument.getElementById('" + Name.Text + "').title = GetLanguageValue('" + Tooltip.Expression + "');\n";
+                    html += "\t\t\t\tdocument.getElementById('" + Name.Text + "').title = GetLanguageValue('" + Tooltip.Expression.Replace("\\", "\\\\").Replace("'", "\\'") + "');\n";
                     html += "\t\t\t});\n";
                 }
             }

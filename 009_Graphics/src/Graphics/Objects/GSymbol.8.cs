@@ -151,10 +151,14 @@ namespace Graphics.Objects
                 // Read runs before the first check, so the element MoveToContent stopped on is
                 // passed over. ReadFrom consumes each element whole. The first element with
                 // attributes is kept.
-                while (reader.Read())
+                reader.Read();
+                while (!reader.EOF)
                 {
                     if (reader.NodeType != XmlNodeType.Element)
+                    {
+                        reader.Read();
                         continue;
+                    }
 
                     rootElement = XNode.ReadFrom(reader) as XElement;
 

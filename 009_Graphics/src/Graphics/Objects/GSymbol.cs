@@ -94,7 +94,7 @@ namespace Graphics.Objects
 
                         Size.Height.Value = Math.Round(height, 0);
                     }
-                    else
+                    else if (child.ActualHeight > 0)
                     {
                         double width = Size._Height * (child.ActualWidth / child.ActualHeight);
 

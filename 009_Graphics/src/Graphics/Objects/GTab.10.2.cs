@@ -18,9 +18,9 @@ namespace Graphics.Objects
                     Math.Round(Size._Width) + "px; height:" + Math.Round(Size._Height) + "px; left:" +
                     Math.Round(Location._Left) + "px; z-index:" + ZIndex +
                     "; background:transparent; border:1px !important; border-color:red; font-size:" +
-                    Format.Size + "px; font-family:'" + Format.Family + "', sans; font-weight:" +
-                    (Format.Bold == true ? "bold" : "normal") + "; font-style:" +
-                    (Format.Italic == true ? "italic" : "normal") + "; padding:0px;\">\n";
+                    Format?.Size + "px; font-family:'" + Format?.Family + "', sans; font-weight:" +
+                    (Format?.Bold == true ? "bold" : "normal") + "; font-style:" +
+                    (Format?.Italic == true ? "italic" : "normal") + "; padding:0px;\">\n";
 
                 c += "\t\t\t\t<ul class=\"ui-tabs-nav\" style=\"background:transparent; border:0px !important;\">";
 
@@ -166,7 +166,7 @@ namespace Graphics.Objects
                     string background = Background.GetSelectedColorHexaWithOpacity();
                     string headerBackground = BackgroundHeader.GetSelectedColorHexaWithOpacity();
                     string foreColor = Foreground.GetSelectedColorHexaWithOpacity();
-                    string fontWeight = Format.Bold == true ? "bold" : "normal";
+                    string fontWeight = Format?.Bold == true ? "bold" : "normal";
                     string borderRadius;
                     double widthOffset;
                     double heightOffset;
@@ -248,7 +248,7 @@ namespace Graphics.Objects
                         }
 
                         spanStyle += "line-height:20px; vertical-align:middle; font-weight:" +
-                                     (Format.Bold == true ? "bold" : "normal") + ";color: " +
+                                     (Format?.Bold == true ? "bold" : "normal") + ";color: " +
                                      Foreground.GetSelectedColorHexaWithoutOpacity() + "\"";
                         linkStyle += " padding:0px 12px;";
                         string radius = Orientation == null || Orientation.SelectedIndex != 0
@@ -268,9 +268,10 @@ namespace Graphics.Objects
 
                     if (Orientation == null || Orientation.SelectedIndex == 0)
                     {
-                        // Horizontally, the panel starts below all measured rows, pulled up 7px so
-                        // it overlaps the tab strip.
-                        padTop = maxHeight * (linesNum + 1) - 7;
+                        // Horizontally, the panel starts below the last row the tabs were dealt
+                        // to, including rows of leftover tabs, pulled up 7px so it overlaps the
+                        // tab strip.
+                        padTop = maxHeight * ((dicColLen.Count > 0 ? dicColLen.Values.Max() : linesNum) + 1) - 7;
                     }
                     else
                     {

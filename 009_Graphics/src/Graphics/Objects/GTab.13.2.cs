@@ -229,7 +229,7 @@ namespace Graphics.Objects {
 							if (registeredHotKeys.ContainsKey(fieldItem.HotKey)) {
 								// The key entry is dropped only when this object is its sole
 								// owner; otherwise just this object is removed.
-								if (registeredHotKeys[fieldItem.HotKey].Count == 1)
+								if (registeredHotKeys[fieldItem.HotKey].Count == 1 && registeredHotKeys[fieldItem.HotKey].Exists(IsSelf))
 									registeredHotKeys.Remove(fieldItem.HotKey);
 								else if (registeredHotKeys[fieldItem.HotKey].Count > 1)
 									registeredHotKeys[fieldItem.HotKey].Remove(this);

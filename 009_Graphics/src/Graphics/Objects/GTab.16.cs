@@ -223,7 +223,7 @@ namespace Graphics.Objects
 				{
 					return;
 				}
-				SetChanged("GTabBackground");
+				SetChanging("GTabBackground");
 				backgroundBrush = value;
 				SetChanged("Background");
 			}

@@ -68,7 +68,7 @@ namespace Graphics.Objects
 
             m_oTab.Width = 200;
             m_oTab.Height = 200;
-            m_oTab.TabStripPlacement = Dock.Left;
+            m_oTab.TabStripPlacement = Orientation.SelectedIndex <= 0 ? Dock.Top : Dock.Left;
 
             List<string> list = new List<string>();
             Paths.GetDocumentsWithSubFolders(Paths.GraphicsPath, list, "*.gra", "");

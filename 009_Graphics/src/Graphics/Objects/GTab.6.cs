@@ -163,6 +163,8 @@ namespace Graphics.Objects
 						continue;
 
 					GTabItem item = tabConfig.ColumnsFields[index];
+					if (item.PHeader == null)
+						continue;
 					TabItem childItem = tabItems[index];
 					string val = LanguageHelper.GetLanguageValue(item.PHeader.Text);
 					if (childItem.Header is TextBlock txtItem)
@@ -174,9 +176,9 @@ namespace Graphics.Objects
 							page.Content = val;
 					}
 						
-					// Whatever element the header held before, it always ends up as the plain
-					// translated string.
-					childItem.Header = val;
+					// Headers other than a TextBlock end up as the plain translated string.
+					if (!(childItem.Header is TextBlock))
+						childItem.Header = val;
 				}
 				// Base is called only when languages are enabled, whereas UpdateLanguageExpression
 				// always calls it.

@@ -249,9 +249,9 @@ public partial class GTab : AbstractGObjectWithoutAction, ICloneable
 					html += "\n\t\t\t\t\t<li id=\"link" + gIdDiv + backgroundNames[index].Replace("-", "") + "\" style=\"background:" + Background.GetSelectedColorHexaWithOpacity(null, null, null) + "; border-width: " + borderWidth + "px; border-radius:" + tabRadius + "; border-color:#808080; margin-right:" + (orientationCombo.SelectedIndex == 0 ? spacing.CornerRadius + 2 : 0) + "px; margin-bottom:0px; margin-left:-2px;" + itemStyle + "\"><a href=\"#" + gIdDiv + backgroundNames[index] + "\" style=\"" + linkStyle + "outline:none; min-height: 20px;\"><span id=\"span" + gIdDiv + backgroundNames[index] + "\"" + spanStyle + ">" + item.PHeader.Text.Replace("\\", "\\\\") + "</span></a></li>";
 				}
 				bool horizontal = Orientation == null || Orientation.SelectedIndex == 0;
-				// The content sits just under the measured rows and overlaps them by 7px. A height
+				// The content sits just under the assigned rows and overlaps them by 7px. A height
 				// of 26 over 2 rows gives 45.
-				top = horizontal ? maxHeight * (lastRow + 1) - 7 : 0;
+				top = horizontal ? maxHeight * ((tabRows.Count > 0 ? tabRows.Values.Max() : lastRow) + 1) - 7 : 0;
 				left = horizontal ? 0 : maxWidth + 1;
 			}
 

@@ -224,7 +224,8 @@ namespace Graphics.Objects
                 if (!Password.Value && TextWrapping.SelectedIndex != 1)
                 {
                     logic += "\t\t\tif (e.shiftKey) {\n";
-                    // tb is declared inside <Name>_OnChange, not in this handler.
+                    // tb is declared in this handler as well as inside <Name>_OnChange.
+                    logic += "\t\t\t\tvar tb = document.getElementById('" + Name.Text + "');\n";
                     logic += "\t\t\t\tvar caretIndex = tb.selectionStart;\n";
                     logic += "\t\t\t\tif (tb.selectionEnd > tb.selectionStart)\n";
                     logic += "\t\t\t\t\ttb.value = tb.value.substring(0, caretIndex) + tb.value.substring(tb.selectionEnd);\n";

@@ -194,6 +194,7 @@ namespace Graphics.Objects {
                 // TextWrapping index is not 1.
                 if (!Password.Value && TextWrapping.SelectedIndex != 1) {
                     strLogic += "\t\t\tif (e.shiftKey) {\n";
+                    strLogic += $"\t\t\t\tvar tb = document.getElementById('{strId}');\n";
                     strLogic += "\t\t\t\tvar caretIndex = tb.selectionStart;\n";
                     strLogic += "\t\t\t\tif (tb.selectionEnd > tb.selectionStart)\n";
                     strLogic += "\t\t\t\t\ttb.value = tb.value.substring(0, caretIndex) + tb.value.substring(tb.selectionEnd);\n";

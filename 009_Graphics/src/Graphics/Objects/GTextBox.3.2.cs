@@ -81,7 +81,7 @@ namespace Graphics.Objects
                 else
                 if (expressionValue.Expression.Contains("@@"))
                 {
-                    _exp = expressionValue.Expression.Contains("\"") ? expressionValue.Expression.Replace("@@", "@") : expressionValue.Expression;
+                    _exp = expressionValue.Expression.Contains("\"") ? expressionValue.Expression.Replace("@@", "@").Replace("\"", "&quot;") : expressionValue.Expression;
                 }
                 else
                 {

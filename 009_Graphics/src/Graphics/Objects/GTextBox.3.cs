@@ -56,7 +56,7 @@ namespace Graphics.Objects
 
                 var expression = this.expressionHolder.Expression;
                 var _Value_ = (!expression.Contains("\"")) ? expression : expression.Replace("\"", "&quot;");
-                var _Value_WithExpression = (!expression.Contains("\"")) ? expression : expression.Replace("@@", "@");
+                var _Value_WithExpression = (!expression.Contains("\"")) ? expression : expression.Replace("@@", "@").Replace("\"", "&quot;");
                 var _Value_WithExpression_Enum = (!expression.Contains("\"")) ? expression : expression.Replace("\"", "'");
 
                 var title = " title='";

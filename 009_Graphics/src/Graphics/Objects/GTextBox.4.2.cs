@@ -83,7 +83,7 @@ namespace Graphics.Objects
 
               valuesCalled = true;
             }
-            else
+            else if (tagName != string.Empty)
             {
               // The last entry in tagName has the form "path;index". For "Area/Pump1;3",
               // arrangedTag becomes "Area/Pump1" and arrangedIndex becomes 3. An entry without ';'
@@ -236,6 +236,17 @@ namespace Graphics.Objects
 
             result += "\t\t\t});\n";
           }
+        }
+        else if (!valuesCalled && valueList.Count > 0)
+        {
+          result += "\n\t\t\t$(document).ready(function() {\n";
+
+          foreach (var value in valueList)
+          {
+            result += "\t\t\t" + value + "();\n";
+          }
+
+          result += "\t\t\t});\n";
         }
 
         if (Limits.Enabled)

@@ -146,7 +146,15 @@ namespace Graphics.Objects
 					// BeginInvoke does not wait, so Dispose may run on any thread.
 					if (hostPanel.Dispatcher.Thread.IsAlive && hostPanel.Dispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
 					{
-						hostPanel.Dispatcher.BeginInvoke(new System.Action(ClearPanelChildren));
+						var panel = hostPanel;
+						hostPanel.Dispatcher.BeginInvoke(new System.Action(() =>
+						{
+							while (panel.Children.Count > 0)
+							{
+								System.Windows.UIElement child = panel.Children[0];
+								panel.Children.Remove(child);
+							}
+						}));
 					}
 					hostPanel = null;
 				}

@@ -184,7 +184,7 @@ namespace Graphics.Objects
             {
                 if (suiteTrend.trendObject.Plotter.Viewport.ShowMultipleScales)
                 {
-                    suiteTrend.trendObject.ShowMultipleScales = true;
+                    suiteTrend.trendObject.ShowMultipleScales = false;
                 }
             }
             else if (suiteTrend.trendObject.Plotter.Viewport.ShowMultipleScales == false)

@@ -162,9 +162,9 @@ namespace Graphics.Objects
 
             if (((Plotter2D)suiteTrendObject.trendObject.Plotter).Viewport.ShowMultipleScales != TrendDefinitions.InitialShowMultipleScales)
             {
-                // ShowMultipleScales is set to true here whenever it differs from the initial
-                // setting, and is set to true again at the end regardless.
-                suiteTrendObject.trendObject.ShowMultipleScales = true;
+                // ShowMultipleScales is restored to the initial setting here whenever it differs,
+                // and the initial setting is applied again at the end.
+                suiteTrendObject.trendObject.ShowMultipleScales = TrendDefinitions.InitialShowMultipleScales;
             }
             if (TrendDefinitions.InitialDuration != ((Plotter2D)suiteTrendObject.trendObject.Plotter).Viewport.Duration)
             {
@@ -182,7 +182,7 @@ namespace Graphics.Objects
 
             ((Plotter2D)suiteTrendObject.trendObject.Plotter).FitTimeToView();
 
-            suiteTrendObject.trendObject.ShowMultipleScales = true;
+            suiteTrendObject.trendObject.ShowMultipleScales = TrendDefinitions.InitialShowMultipleScales;
         }
     }
 }

@@ -22,18 +22,13 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 			var num = 0;
 			foreach (var pena in TrendDefinitions.InitialPens)
 			{
-				// Set only when the enumerator finds a screen variable valid in this document.
+				// Set for a screen tag: a leading '#', or a name the enumerator finds valid in this document.
 				var flag = false;
 				string text2;
 				if (!pena.Tag.StartsWith("#"))
 				{
-					text2 = FormatScreenTag(pena.Tag);
-				}
-				else
-				{
 					var screenTagEnumerator = new ScreenTagEnumerator("#" + pena.Tag);
-					// The key passed to GetKey omits the leading '#'.
-					text2 = FormatScreenTag(pena.Tag.Substring(1));
+					text2 = FormatScreenTag(pena.Tag);
 					using (screenTagEnumerator)
 					{
 						while (screenTagEnumerator.MoveNext())
@@ -46,6 +41,12 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 						}
 					}
 				}
+				else
+				{
+					// A tag with a leading '#' is a screen tag; the key passed to GetKey omits the '#'.
+					flag = true;
+					text2 = FormatScreenTag(pena.Tag.Substring(1));
+				}
 
 				// Colour.ToString gives "#AARRGGBB"; Substring(3) drops the '#' and alpha, so
 				// "#FF336699" becomes '#336699'. Invariant culture keeps a '.' in thickness, and
@@ -56,10 +57,13 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "if(GetKey(\"" + text2 + "\") >= 0)";
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "{";
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "\t" + "\t" + Name.Text + ".addPen(Pena" + num + ");";
+					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "\t" + "\t" + "for(var i=0;i<Pena" + num + ".spcPens.length;i++)";
+					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "\t" + "\t" + "\t" + Name.Text + ".addPen(Pena" + num + ".spcPens[i]);";
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "}";
 				}
 				else
 				{
+					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + Name.Text + ".addPen(Pena" + num + ");";
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "for(var i=0;i<Pena" + num + ".spcPens.length;i++)";
 					text = text + "\n" + "\t" + "\t" + "\t" + "\t" + "\t" + Name.Text + ".addPen(Pena" + num + ".spcPens[i]);";
 				}

@@ -61,7 +61,7 @@ namespace Graphics.Objects
                     // WPF Color.ToString() gives "#AARRGGBB"; Substring(3) drops the '#' and
                     // alpha, so "#FF1E90FF" becomes "#1E90FF". Single quotes in the description
                     // are escaped because it sits inside a quoted script string.
-                    str = $"{str}\n{indent}\t\t\t\tPena{penNumber.ToString()} = createPen('{pen.Tag}', {enabled.ToString().ToLower()}, '{pen.Description.Replace("'", "\\'")}', '#{pen.PenColor.ToString().Substring(3)}', '{(int)pen.IndexMarkerType}', {pen.Thickness}, {pen.IsInterpol.ToString().ToLower()}, {(int)pen.IndexLineStyle}, {pen.ShowInLegend.ToString().ToLower()}, false, {pen.SPC_Min.ToString().ToLower()}, {pen.SPC_Max.ToString().ToLower()}, {pen.SPC_Average.ToString().ToLower()}, {pen.SPC_StandardDeviation.ToString().ToLower()}, {(int)pen.Spc_StandardDeviationSigma});";
+                    str = $"{str}\n{indent}\t\t\t\tPena{penNumber.ToString()} = createPen('{pen.Tag}', {enabled.ToString().ToLower()}, '{pen.Description.Replace("'", "\\'")}', '#{pen.PenColor.ToString().Substring(3)}', '{(int)pen.IndexMarkerType}', {Convert.ToString(pen.Thickness, System.Globalization.CultureInfo.InvariantCulture)}, {pen.IsInterpol.ToString().ToLower()}, {(int)pen.IndexLineStyle}, {pen.ShowInLegend.ToString().ToLower()}, false, {pen.SPC_Min.ToString().ToLower()}, {pen.SPC_Max.ToString().ToLower()}, {pen.SPC_Average.ToString().ToLower()}, {pen.SPC_StandardDeviation.ToString().ToLower()}, {(int)pen.Spc_StandardDeviationSigma});";
 
                     str = $"{str}\n{indent}\t\t\t\t{Name.Text}.addPen(Pena{penNumber.ToString()});";
                     // The statistics pens built by createPen are added to the chart as separate

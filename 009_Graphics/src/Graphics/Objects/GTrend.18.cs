@@ -87,13 +87,13 @@ namespace Graphics.Objects
                     s += "\t\t\t\tvar startDate = (" + exprEndDate + ");\n";
 
                     s = s + "\t\t\t\tvar startDateString = startDate.toLocaleString();\n";
-                    s = s + "\t\t\t\tvar currentDate = func('#" + Name.Text + "_StartDate').data('date');\n";
+                    s = s + "\t\t\t\tvar currentDate = func('#" + Name.Text + "_EndDate').data('date');\n";
                     s = s + "\t\t\t\tif(startDateString !== currentDate){\n";
                     s = s + "\t\t\t\t\t" + Name.Text + ".isUpdatingTag = true;\n";
-                    s = s + "\t\t\t\t\t" + Name.Text + ".UpdateStartDate(startDate);\n";
+                    s = s + "\t\t\t\t\t" + Name.Text + ".UpdateEndDate(startDate);\n";
                     s = s + "\t\t\t\t\t" + Name.Text + ".isUpdatingTag = false;\n";
                     s = s + "\t\t\t\t}\n";
-                    s = s + "\t\t\t\t" + Name.Text + ".UpdateStartDate(startDate)\n";
+                    s = s + "\t\t\t\t" + Name.Text + ".UpdateEndDate(startDate)\n";
                     s = s + "\t\t\t}\n" + "\t\t\tAddExpressionToList('" + ParentDocument.ParseAddExpressionTags(newExpr) + "');\n";
                 }
 

@@ -101,13 +101,13 @@ namespace Graphics.Objects
                     String endCode = "\n\t\t\tfunction " + endFunction + "()\n\t\t\t{\n" +
                     "\t\t\t\tvar startDate = " + endDate + "\n" +
                     "\t\t\t\tvar startDateString = startDate.toLocaleString();\n" +
-                    "\t\t\t\tvar currentDate = func('#" + Name.Text + "_StartDate').data('date');\n" +
+                    "\t\t\t\tvar currentDate = func('#" + Name.Text + "_EndDate').data('date');\n" +
                     "\t\t\t\tif(startDateString !== currentDate){\n" +
                     "\t\t\t\t\t" + Name.Text + ".isUpdatingTag = true;\n" +
-                    "\t\t\t\t\t" + Name.Text + ".UpdateStartDate(startDate);\n" +
+                    "\t\t\t\t\t" + Name.Text + ".UpdateEndDate(startDate);\n" +
                     "\t\t\t\t\t" + Name.Text + ".isUpdatingTag = false;\n" +
                     "\t\t\t\t}\n" +
-                    "\t\t\t\t" + Name.Text + ".UpdateStartDate(startDate)\n";
+                    "\t\t\t\t" + Name.Text + ".UpdateEndDate(startDate)\n";
                     endCode += "\t\t\t}\n\t\t\tAddExpressionToList('" + ParentDocument.ParseAddExpressionTags(endExpression) + "');\n";
 
                     sb += endCode;

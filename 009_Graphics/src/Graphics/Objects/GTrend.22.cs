@@ -180,9 +180,11 @@ namespace Graphics.Objects {
                 suiteTrendObject.Height = Size._Height;
             }
 
-            // The grid is reused, so adding the same control again on a second call can fail in
-            // WPF, since an element may have only one parent.
-            grid.Children.Add(suiteTrendObject);
+            // The grid is reused, so the control is added only when the grid does not hold it yet:
+            // a WPF element may have only one parent.
+            if (!grid.Children.Contains(suiteTrendObject)) {
+                grid.Children.Add(suiteTrendObject);
+            }
             grid.Width = Size._Width;
             grid.Height = Size._Height;
 

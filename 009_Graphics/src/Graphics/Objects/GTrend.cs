@@ -128,7 +128,8 @@ namespace Graphics.Objects
 				suiteTrend.Width = Size._Width;
 				suiteTrend.Height = Size._Height;
 			}
-			containerGrid.Children.Add(suiteTrend);
+			if (!containerGrid.Children.Contains(suiteTrend))
+				containerGrid.Children.Add(suiteTrend);
 			containerGrid.Width = Size._Width;
 			containerGrid.Height = Size._Height;
 			scrollViewer.Content = containerGrid;

@@ -148,6 +148,7 @@ namespace Graphics.Objects
             destino.ShowCursorValueInLegend = origem.ShowCursorValueInLegend;
             destino.ShowTagValueInLegend = origem.ShowTagValueInLegend;
             destino.LegendPosition = origem.LegendPosition;
+            destino.ZoomMouseWheelType = origem.ZoomMouseWheelType;
 
             destino.UseDownsampling = origem.UseDownsampling;
             destino.SamplingFactor = origem.SamplingFactor;

@@ -345,9 +345,8 @@ namespace Graphics.Objects
                     SetChanging("TagInitialDate");
 
                 // Values starting with @ are tag references and are checked by the tag validator;
-                // other text is stored as is. Assigning null throws here unless the stored value
-                // is already null.
-                if (value.StartsWith(char.ToString('@')))
+                // other text is stored as is. A null value is stored without validation.
+                if (value != null && value.StartsWith(char.ToString('@')))
                     ValidationHelper.ValidateTag(value);
 
                 strTagInitialDate = value;
@@ -366,7 +365,7 @@ namespace Graphics.Objects
                 if (!InUndoRedo)
                     SetChanging("TagEndDate");
                 
-                if (value.StartsWith(char.ToString('@')))
+                if (value != null && value.StartsWith(char.ToString('@')))
                     ValidationHelper.ValidateTag(value);
 
                 strTagEndDate = value;
@@ -631,6 +630,8 @@ namespace Graphics.Objects
 
         public void SetAdditionalPens(List<string> pens)
         {
+            if (!InUndoRedo)
+                SetChanging("AdditionalPens");
             AdditionalPens.Clear();
 
             foreach (string pen in pens)
@@ -638,8 +639,8 @@ namespace Graphics.Objects
 
             SetChanged("AdditionalPens");
             // Toggling twice leaves LimitAdditionalPens as it was, but each setter call raises a
-            // changing and a changed notification, so listeners see the new AdditionalPens list as
-            // an undoable edit.
+            // changing and a changed notification, so listeners refresh from the new
+            // AdditionalPens list.
             LimitAdditionalPens = !LimitAdditionalPens;
             LimitAdditionalPens = !LimitAdditionalPens;
         }

@@ -39,7 +39,7 @@ namespace Graphics.Objects
 
         public void UpdateStartDate(DateTime date)
         {
-            var trendDate = this.plotObject.StartDate;
+            var trendDate = this.plotObject?.StartDate;
             // When the date is unchanged the plot is not asked to update again.
             if (trendDate.Equals(date))
             {
@@ -51,7 +51,7 @@ namespace Graphics.Objects
 
         public void UpdateEndDate(DateTime date)
         {
-            var trendDate = this.plotObject.EndDate;
+            var trendDate = this.plotObject?.EndDate;
             // When the end date is unchanged the plot is not asked to update again.
             if (trendDate.Equals(date))
             {
@@ -63,7 +63,7 @@ namespace Graphics.Objects
 
         public void UpdateDuration(TimeSpan duration)
         {
-            var trendDuration = this.plotObject.Duration;
+            var trendDuration = this.plotObject?.Duration;
             // When the duration is unchanged the plot is not asked to update again.
             if (trendDuration.Equals(duration))
             {

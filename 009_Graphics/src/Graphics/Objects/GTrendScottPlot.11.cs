@@ -73,6 +73,9 @@ namespace Graphics.Objects
 
         public void UpdateStartDate(DateTime date)
         {
+            if (trendPlot == null)
+                return;
+
             var thisDate = trendPlot.StartDate;
             if (thisDate.Equals(date))
                 return;
@@ -82,6 +85,9 @@ namespace Graphics.Objects
 
         public void UpdateEndDate(DateTime date)
         {
+            if (trendPlot == null)
+                return;
+
             var thisDate = trendPlot.EndDate;
             if (thisDate.Equals(date))
                 return;
@@ -91,6 +97,9 @@ namespace Graphics.Objects
 
         public void UpdateDuration(TimeSpan duration)
         {
+            if (trendPlot == null)
+                return;
+
             var thisDuration = trendPlot.Duration;
             if (thisDuration.Equals(duration))
                 return;
@@ -160,7 +169,7 @@ namespace Graphics.Objects
 
         public void ShowSingleScale()
         {
-            if (trendDefinitions == null)
+            if (trendDefinitions == null || trendPlot == null)
                 return;
 
             // Returns early when the scale mode already matches, so the rebuild is not repeated.
@@ -175,7 +184,7 @@ namespace Graphics.Objects
 
         public void ShowMultipleScales()
         {
-            if (trendDefinitions == null)
+            if (trendDefinitions == null || trendPlot == null)
                 return;
 
             if (trendPlot.IsMultipleScales)

@@ -49,7 +49,7 @@ namespace Graphics.Objects
 				var pen = FindPen(tag);
 				if (pen != null) pens.Add(pen);
 			}
-			return trendPlot.ExportToCsv(path, pens);
+			return trendPlot != null ? trendPlot.ExportToCsv(path, pens) : false;
 		}
 
 		/// <summary>

@@ -97,7 +97,7 @@ namespace Graphics.Objects
                 // A paused trend gets no live updates, so it is drawn once here.
                 if (trendDefinitions.StartPaused)
                 {
-                    strResult += "\n\t\t\t" + Name.Text + ".plotter.draw();\n";
+                    strResult += "\n\t\t\t$(document).ready(function(){ " + Name.Text + ".plotter.draw(); });\n";
                 }
 
                 strResult += "\n\t\t\tfunction addInitialPens" + Name.Text + "(){";

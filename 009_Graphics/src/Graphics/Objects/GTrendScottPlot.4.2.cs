@@ -152,9 +152,9 @@ namespace Graphics.Objects
                         isStartTime = true;
                     }
                 }
-                else if (endDateTag != null)
+                else if (endDateTag != null || (endDateTag2 == null && string.IsNullOrEmpty(plotObject.TagEndDate)))
                 {
-                    // With only a start tag, the window always begins at that tag's value.
+                    // With only a start tag or start date text, the window always begins at that start.
                     isStartTime = true;
                 }
 

@@ -123,10 +123,15 @@ namespace Graphics.Objects
             {
                 startDate = endDateTag.ValueDateTime - TrendDefinitions.InitialDuration;
             }
-            else if (!tagEndDate.StartsWith('#'))
+            else if (!string.IsNullOrEmpty(tagEndDate) && !tagEndDate.StartsWith('#'))
             {
                 var format = ProjectSettingsHandler.DateTimeFormatWithSeparator;
                 startDate = DateTime.ParseExact(tagEndDate, format, Thread.CurrentThread.CurrentCulture) - TrendDefinitions.InitialDuration;
+            }
+            else if (!string.IsNullOrEmpty(tagInitialDate) && !tagInitialDate.StartsWith('#'))
+            {
+                var format = ProjectSettingsHandler.DateTimeFormatWithSeparator;
+                startDate = DateTime.ParseExact(tagInitialDate, format, Thread.CurrentThread.CurrentCulture);
             }
 
             // Without a start date the time window is left as it is.

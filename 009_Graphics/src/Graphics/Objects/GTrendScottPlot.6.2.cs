@@ -157,7 +157,7 @@ namespace Graphics.Objects
             // instead.
             if (((string.IsNullOrEmpty(this.plotObject.TagInitialDate) || this.plotObject.TagInitialDate.StartsWith('#'))
                     && string.IsNullOrEmpty(this.plotObject.TagEndDate))
-                || this.plotObject.TagEndDate.StartsWith('#'))
+                || (!string.IsNullOrEmpty(this.plotObject.TagEndDate) && this.plotObject.TagEndDate.StartsWith('#')))
             {
                 this.plotObject.UpdateTime(refInitialDate + duration, duration, "", 2);
                 // Limits are given as OLE Automation dates, which are days as doubles. A one-hour

@@ -28,7 +28,7 @@ namespace Graphics.Objects
                 TimeSpan span = trendDefinitions.InitialDuration;
 
                 DateTime? start = null;
-                bool useInitialDate = false;
+                bool useInitialDate = string.IsNullOrEmpty(trendPlot.TagEndDate);
 
                 if (initialDateTag != null || endDateTag != null)
                 {

@@ -127,7 +127,7 @@ namespace Graphics.Objects
 
             // The axis and limits are set here only when neither date is given, or when the end
             // date begins with '#'. Otherwise they are left as they are.
-            if ((noFixedStart && string.IsNullOrEmpty(trendPlot.TagEndDate)) || trendPlot.TagEndDate.StartsWith('#'))
+            if ((noFixedStart && string.IsNullOrEmpty(trendPlot.TagEndDate)) || (!string.IsNullOrEmpty(trendPlot.TagEndDate) && trendPlot.TagEndDate.StartsWith('#')))
             {
                 trendPlot.UpdateTime(dtInitial + tspan, tspan, "", 2);
 

@@ -39,11 +39,11 @@ namespace Graphics.Objects {
         [Browsable(false)]
         public GPropBrush Background {
             get { return backgroundBrush; }
-            // Outside template loading, SetChanged is raised both before and after the brush is
-            // assigned. During loading, neither call is made.
+            // Outside template loading, SetChanging is raised before the brush is assigned and
+            // SetChanged after. During loading, neither call is made.
             set {
                 if (!LoadingTemplate)
-                    SetChanged("UserObjectBackground");
+                    SetChanging("UserObjectBackground");
                 backgroundBrush = value;
                 if (LoadingTemplate)
                     return; 

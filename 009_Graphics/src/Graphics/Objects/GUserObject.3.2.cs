@@ -85,10 +85,10 @@ namespace Graphics.Objects
             }
             double topLeftX = double.MaxValue;
             double topLeftY = double.MaxValue;
-            // The loop starts at index 1, so items[0] never contributes to the offset when there
-            // are two or more items; GViewElement items are skipped as well. If every item from
-            // index 1 on is skipped, both values stay double.MaxValue.
-            for (int i = 1; i < items.Count; i++)
+            // Every item contributes to the offset when there are two or more items, except
+            // GViewElement items, which are skipped. If every item is skipped, both values stay
+            // double.MaxValue.
+            for (int i = 0; i < items.Count; i++)
             {
                 IGraphicObject item = items[i];
                 if (!(item is GViewElement))
@@ -117,15 +117,12 @@ namespace Graphics.Objects
                 return (Math.Round(newLeftOffset, 2), Math.Round(newTopOffset, 2),
                     Math.Round(newRigthOffset, 2), Math.Round(newButtomOffset, 2));
             }
-            // Seeding comes from items[1], not items[0], and the seed is taken even when items[1]
-            // is a GViewElement; the loop then starts at index 2 so the seed is not compared
-            // twice.
-            IGraphicObject item1 = items[1];
-            var leftOffset = item1.Location._Left;
-            var topOffset = item1.Location._Top;
-            var rightOffset = leftOffset + item1.Size._Width;
-            var buttomOffset = topOffset + item1.Size._Height;
-            for (int i = 2; i < items.Count; i++)
+            // The bounds start empty and every item except GViewElement items widens them.
+            double leftOffset = double.MaxValue;
+            double topOffset = double.MaxValue;
+            double rightOffset = double.MinValue;
+            double buttomOffset = double.MinValue;
+            for (int i = 0; i < items.Count; i++)
             {
                 IGraphicObject item = items[i];
                 if (!(item is GViewElement))

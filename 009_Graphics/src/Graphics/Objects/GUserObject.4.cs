@@ -190,7 +190,7 @@ namespace Graphics.Objects
                     ch.Add(rectangle);
                 }
 
-                var bbox = GetChildrenBoundingBox();
+                var bbox = GetObjectsBoundingBox(ch.AsReadOnly());
                 minX = bbox.minX;
                 minY = bbox.minY;
                 maxX = bbox.maxX;

@@ -206,8 +206,16 @@ namespace Graphics.Objects
                 // cached size is not restored.
                 if (isSizeChanged)
                 {
+                    bool ownsCompound = isBrushUpdating;
                     if (stretchCombo.SelectedIndex != 0)
                         stretchCombo.SelectedIndex = 0;
+                    if (ownsCompound)
+                    {
+                        var parentView = WPFHelper.GetVisualParent<GView>((Visual)this.Component);
+                        if (parentView != null && parentView.IsCompoundindDo)
+                            parentView.EndCompoundDo();
+                        isBrushUpdating = false;
+                    }
                     SetChanged("Stretch");
                     return;
                 }

@@ -24,6 +24,11 @@ namespace Graphics.Objects
 {
     public partial class GUserObject : AbstractGObjectWithActionRotatable, Kernel.Tag.IEventHandler
     {
+        // Points already added to the children's fonts, measured against cachedSize. A new
+        // cachedSize (taken when the children are rebuilt from the template) starts again at 0.
+        private int appliedFontSizeDelta = 0;
+        private GSize appliedFontSizeBase;
+
         public void UpdateChildrenFontSizeInHTML()
         {
             double currentProportionX = 0;
@@ -37,6 +42,12 @@ namespace Graphics.Objects
             // against it.
             if (cachedSize == null)
                 cachedSize = GetSize(false);
+
+            if (!ReferenceEquals(appliedFontSizeBase, cachedSize))
+            {
+                appliedFontSizeBase = cachedSize;
+                appliedFontSizeDelta = 0;
+            }
 
             proportionY = Size._Height / cachedSize._Height;
             proportionX = Size._Width / cachedSize._Width;
@@ -64,8 +75,12 @@ namespace Graphics.Objects
                     toAdd = (int)(Math.Round(currentProportionX) / 18);
             }
 
-            if (toAdd == 0)
+            if (toAdd == appliedFontSizeDelta)
                 return;
+
+            int totalToAdd = toAdd;
+            toAdd -= appliedFontSizeDelta;
+            appliedFontSizeDelta = totalToAdd;
 
             using (IEnumerator<IGraphicObject> enumerator = childItems.GetEnumerator())
             {

@@ -143,6 +143,8 @@ namespace Graphics.Objects
         }
 #endif
 
+        private List<KeyValuePair<ITagProperty, IEvent>>? extraTagEvents;
+
         void SyncTagEvents(IEngine? e, bool activate, ObjectTagItem tagItem, List<string> tagNames, bool isIndexTypes = false)
         {
             foreach (string tagname in tagNames)
@@ -170,11 +172,16 @@ namespace Graphics.Objects
                         {
                             tagEventMap = new Dictionary<ITagProperty, IEvent>();
                         }
-                        // Only the first event per tag property is kept, and that is the one
-                        // removed on unsubscribe.
+                        // The first event per tag property is kept in the map; further events for
+                        // the same property are kept aside and removed with it on unsubscribe.
                         if (!tagEventMap.ContainsKey(prop))
                         {
                             tagEventMap.Add(prop, ev);
+                        }
+                        else
+                        {
+                            extraTagEvents ??= new List<KeyValuePair<ITagProperty, IEvent>>();
+                            extraTagEvents.Add(new KeyValuePair<ITagProperty, IEvent>(prop, ev));
                         }
                     }
                     else
@@ -186,6 +193,19 @@ namespace Graphics.Objects
                             tagEventMap.Remove(prop);
                             ev.Dispose();
                             ev = null;
+                            if (extraTagEvents != null)
+                            {
+                                for (int i = extraTagEvents.Count - 1; i >= 0; i--)
+                                {
+                                    if (Equals(extraTagEvents[i].Key, prop))
+                                    {
+                                        IEvent extra = extraTagEvents[i].Value;
+                                        prop.Subscribe(extra, activate);
+                                        extra.Dispose();
+                                        extraTagEvents.RemoveAt(i);
+                                    }
+                                }
+                            }
                         }
                     }
                 }

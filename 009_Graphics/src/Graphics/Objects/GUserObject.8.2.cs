@@ -107,7 +107,7 @@ namespace Graphics.Objects
                         val = val.Replace("\\\"", "\"");
                         val = val.Replace("\"", "\\\"");
 
-                        foreach (string expr_var_name in tag_names)
+                        foreach (string expr_var_name in tag_names.OrderByDescending(n => n.Length))
                         {
                             // Each "@name" becomes a concatenation with ScriptTagValues, so the
                             // value is rebuilt from the current tag value whenever the handler

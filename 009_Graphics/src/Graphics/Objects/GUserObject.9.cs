@@ -310,7 +310,7 @@ namespace Graphics.Objects
                 g.Children.Add(child.Clone() as IGraphicObject);
 
             // Tag items are copied into the clone's own collection owned by the clone.
-            g.ObjectTags.ResetDic(ObjectTags.Items.ToList(), this, false);
+            g.ObjectTags.ResetDic(ObjectTags.Items.ToList(), g, false);
 
             g.Background = this.Background.Clone() as GPropBrush;
             g.Stretch = this.Stretch.Clone() as GPropCombo;

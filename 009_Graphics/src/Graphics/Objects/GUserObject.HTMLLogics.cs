@@ -91,8 +91,11 @@ namespace Graphics.Objects
                             {
                             // Runs after quote escaping so the quotes this format inserts stay
                             // unescaped and form real script code.
-                            lcTag = lcTag.Replace("@" + lcScreenTag, string.Format(lcTagValueFormat, lcScreenTag));
+                            lcTag = Regex.Replace(lcTag, "@" + Regex.Escape(lcScreenTag) + "(?![\\w.])", string.Format(lcTagValueFormat, lcScreenTag).Replace("$", "$$"));
+                            }
 
+                        foreach (string lcScreenTag in hScreenTags)
+                            {
                             //Screen tag key not found
                             if (!hTags.TryGetValue(lcScreenTag, out var lcTags))
                                 {

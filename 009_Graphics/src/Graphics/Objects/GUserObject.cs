@@ -124,7 +124,7 @@ public partial class GUserObject : AbstractGObjectWithActionRotatable, Tag.IEven
             // While a template loads, no change notice is raised on either side of the assignment.
             if (!this.LoadingTemplate)
             {
-                SetChanged("UserObjectBackground");
+                SetChanging("UserObjectBackground");
             }
             this.backgroundBrush = value;
             if (!this.LoadingTemplate)

@@ -16,7 +16,7 @@ namespace Graphics.Objects
         public static string YouTubeVideoIdFromUrl(string url)
         {
             if (url.Contains("https://youtu.be/"))
-                return url.Replace("https://youtu.be/", "");
+                return url.Replace("https://youtu.be/", "").Split('?', '#')[0];
 
             if (url.Contains("http://y2u.be/"))
                 return url.Replace("http://y2u.be/", "");

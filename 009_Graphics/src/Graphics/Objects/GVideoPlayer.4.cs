@@ -50,7 +50,7 @@ namespace Graphics.Objects
             {
                 try
                 {
-                    if (((VideoView)videoView).MediaPlayer.IsPlaying)
+                    if (((VideoView)videoView).MediaPlayer.IsPlaying || ((VideoView)videoView).MediaPlayer.State == LibVLCSharp.Shared.VLCState.Paused)
                     {
                         ((VideoView)videoView)?.MediaPlayer?.Stop();
                     }

@@ -21,8 +21,8 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
             remove { beginChangedHandler -= value; }
         }
         /// <summary>
-        /// Removes any handler with the same method before adding, so repeated registration leaves
-        /// a single subscription per method and the notice is raised once.
+        /// Removes any handler with the same method and target before adding, so repeated registration
+        /// leaves a single subscription per method and target and the notice is raised once.
         /// </summary>
         public void RegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
 	    {
@@ -37,14 +37,13 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
         {
 	        if (beginChangedHandler != null)
 	        {
-		        // Matching is by handler.Method only, so every subscribed delegate with the same
-		        // method is removed whatever its target instance; one object's handler can drop
-		        // another object's handler of the same type.
+		        // Matching is by handler.Method and handler.Target, so only a subscribed delegate
+		        // with the same method on the same target instance is removed.
 		        Delegate[] del = beginChangedHandler.GetInvocationList();
 		        for (int i = 0; i < del.Length; i++)
 		        {
 			        Delegate temp = del[i];
-			        if (temp.Method == handler.Method)
+			        if (temp.Method == handler.Method && ReferenceEquals(temp.Target, handler.Target))
 			        {
 				        // Removal goes through the event accessor, which leaves the invocation
 				        // list being walked as it was, so the loop stays valid while entries are
@@ -66,7 +65,7 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
 		}
 		/// <summary>
 		/// Same once-only rule as RegisterBeginPropertiesChanged: an existing handler with the same
-		/// method is removed first.
+		/// method and target is removed first.
 		/// </summary>
 		public void RegisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
 		{
@@ -84,7 +83,7 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
 				for (int i = 0; i < del.Length; i++)
 				{
 					Delegate temp = del[i];
-					if (temp.Method == handler.Method)
+					if (temp.Method == handler.Method && ReferenceEquals(temp.Target, handler.Target))
 					{
 						CanCleanTempMementoEvent -= (CanCleanTempMementoHandler)temp;
 					}
@@ -121,7 +120,7 @@ public partial class GViewSelectedItems : IPropertyContainer, INotifyPropertyCha
 				for (int i = 0; i < del.Length; i++)
 				{
 					Delegate temp = del[i];
-					if (temp.Method == handler.Method)
+					if (temp.Method == handler.Method && ReferenceEquals(temp.Target, handler.Target))
 					{
 						EndPropertiesChangedEvent -= (EndPropertiesChangedHandler)temp;
 					}

@@ -47,7 +47,8 @@ namespace Graphics.Objects
             var value = extraValuesByName.SingleOrDefault(x => x.Value == sender);
 
             // Invokes the begin event before changing the properties.
-            if (beginPropertiesChanged != null && value.Value is not GBrushes) beginPropertiesChanged();
+            var isBrushValue = value.Value is GBrushes;
+            if (beginPropertiesChanged != null && !isBrushValue) beginPropertiesChanged();
 
             // Checks whether the null.
             if (value.Key != null)
@@ -102,7 +103,7 @@ namespace Graphics.Objects
             }
 
             // Checks whether the end event is null.
-            if (endPropertiesChanged == null || value.Value is GBrushes) return;
+            if (endPropertiesChanged == null || isBrushValue) return;
 
             // Invokes the end event when changing the properties.
             endPropertiesChanged();

@@ -36,7 +36,7 @@ namespace Graphics.Objects
                 }
             }
 
-            return new PropertyDescriptorCollection(CommonProperties.ToArray());
+            return new PropertyDescriptorCollection(CommonProperties == null ? new PropertyDescriptor[0] : CommonProperties.ToArray());
         }
 #endif
 

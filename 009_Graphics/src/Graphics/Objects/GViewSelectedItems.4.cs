@@ -96,9 +96,13 @@ namespace Graphics.Objects
 
                             // A null flag means equality has not been worked out yet, so it is
                             // computed across every item's descriptor. A cached true is rechecked
-                            // against only the first and last stored values. A cached false is
-                            // never recomputed here.
+                            // against only the first and last stored values, or recomputed when
+                            // none are stored. A cached false is never recomputed here.
                             if (!cachedEqualityFlags[sPropertyName].HasValue)
+                            {
+                                cachedEqualityFlags[sPropertyName] = ArePropertyValuesEqual(oClass.Value, oProperty.Name);
+                            }
+                            else if (cachedEqualityFlags[sPropertyName].GetValueOrDefault() && !propertyInfoGroups.ContainsKey(sPropertyName))
                             {
                                 cachedEqualityFlags[sPropertyName] = ArePropertyValuesEqual(oClass.Value, oProperty.Name);
                             }

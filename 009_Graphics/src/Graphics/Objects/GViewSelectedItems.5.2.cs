@@ -82,7 +82,7 @@ namespace Graphics.Objects {
                             bool? equal = ChangeFlags[identifier];
                             if (!equal.HasValue) {
                                 ChangeFlags[identifier] = new bool?(AreAllNamedPropertyValuesEqual(item.Value, oProperty.Name));
-                            } else if (equal.GetValueOrDefault()) {
+                            } else if (equal.GetValueOrDefault() && propertyInfos.ContainsKey(identifier)) {
                                 KeyValuePair<object, PropertyInfo> first = propertyInfos[identifier].ElementAt(0);
                                 IComparable firstValue = first.Value.GetValue(first.Key, null) as IComparable;
                                 KeyValuePair<object, PropertyInfo> last = propertyInfos[identifier].ElementAt(propertyInfos[identifier].Count - 1);
@@ -121,7 +121,9 @@ namespace Graphics.Objects {
                             }
                         }
 
-                        ((ICommonProperty)source.GetType().GetProperty(oProperty.Name).GetValue(source, null)).CloneValidationEvents(property);
+                        ICommonProperty sourceProperty = source.GetType().GetProperty(oProperty.Name).GetValue(source, null) as ICommonProperty;
+                        if (sourceProperty != null)
+                            sourceProperty.CloneValidationEvents(property);
                     }
 
                     // Only the first property found for a name is kept. Later calls with the same

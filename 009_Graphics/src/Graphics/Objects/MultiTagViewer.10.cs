@@ -162,7 +162,7 @@ namespace Graphics.Objects
                     // The registered name carries the formatted screen tag after "$", e.g.
                     // Epxr_Grid1_ScreenTag$ followed by that tag.
                     string completeName = functionName + "$" + FormatScreenTag(stringScreenTag); ;
-                    l += $"\t\t\tfunction {completeName}() {{\n";
+                    l += $"\t\t\tfunction {functionName}() {{\n";
                     l += $"\t\t\t\t{Name.Text}.Reload(GetTagFromScreenTag('{FormatScreenTag(stringScreenTag)}'), false);";
                     l += $"\t\t\t}}\n";
                     l += $"\t\t\tAddExpressionToList('{ParentDocument.ParseAddExpressionTags(completeName)}');\n";
@@ -185,7 +185,6 @@ namespace Graphics.Objects
                 }
 
 
-                s += "\t\t\t});\n";
 
                 return s;
 

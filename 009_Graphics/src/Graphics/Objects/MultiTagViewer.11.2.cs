@@ -10,6 +10,7 @@ namespace Graphics.Objects
     using Kernel.Tag;
     using System;
     using System.ComponentModel;
+    using System.Globalization;
     using System.IO;
     using System.Windows;
     using System.Windows.Controls;
@@ -105,20 +106,17 @@ namespace Graphics.Objects
             }
 
             string text = "";
-            // Builds a quoted list such as ['a','b']; with no columns it stays empty and no
-            // brackets are added.
+            // Builds a quoted list such as ['a','b']; with no columns it becomes an empty
+            // list [].
             for (int i = 0; i < this.Config.ColumnsFields.Count; i++)
             {
                 text = string.Concat(text, i == 0 ? "['" : ",'", this.Config.ColumnsFields[i].Path, "'");
             }
 
-            if (this.Config.ColumnsFields.Count > 0)
-            {
-                text += "]";
-            }
+            text += this.Config.ColumnsFields.Count > 0 ? "]" : "[]";
 
             // Output starts with ", " so it can be appended after earlier arguments. Booleans are
-            // lower-cased to "true"/"false"; numbers use the current culture's ToString.
+            // lower-cased to "true"/"false"; the cell spacing is written with the invariant culture.
             return string.Concat(new string[]
             {
                 ", '",
@@ -128,7 +126,7 @@ namespace Graphics.Objects
                 ", '",
                 this.NumberOfDecimals.Value.ToString(),
                 "', ",
-                this.SpaceBetweenCells.Value.ToString(),
+                this.SpaceBetweenCells.Value.ToString(CultureInfo.InvariantCulture),
                 ", ",
                 this.Esign.HasEsign.ToString().ToLower(),
                 ", ",

@@ -276,10 +276,10 @@ namespace Graphics.Objects
                 {
                     foreach (KeyValuePair<int, bool> visibility in colVisOnOpenValues)
                     {
-                        // This returns from the whole method, not just the loop. Any later entries
-                        // are skipped, and so are the log flush and the brush image updates below.
+                        // An entry beyond the current column count is skipped. Later entries,
+                        // the log flush and the brush image updates below still run.
                         if (visibility.Key >= Config.ColumnsFields.Count)
-                            return;
+                            continue;
 
                         if (visibility.Value)
                         {

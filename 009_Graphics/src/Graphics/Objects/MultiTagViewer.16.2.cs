@@ -158,6 +158,8 @@ namespace Graphics.Objects
                         if (!procFinished)
                         {
                             // On timeout the existing rows stay as they are.
+                            tableAccessMutex.Close();
+                            tableAccessMutex = null;
                             return false;
                         }
                     }
@@ -187,6 +189,7 @@ namespace Graphics.Objects
                             }
                         }
 
+                        tableAccessMutex.ReleaseMutex();
                         tableAccessMutex.Close();
                         tableAccessMutex = null;
 
@@ -291,8 +294,9 @@ namespace Graphics.Objects
                     }
                 }
 
-                // Covers exits where the mutex was not already closed after teardown, such as a
-                // timeout or an exception.
+                // Covers exits where the owned mutex was not already released and closed after
+                // teardown, such as an exception.
+                tableAccessMutex?.ReleaseMutex();
                 tableAccessMutex?.Close();
             }
         }

@@ -224,7 +224,7 @@ namespace Graphics.Objects
             {
                 foreach (var path in tagPaths.Values)
                 {
-                    if (path.Value == null)
+                    if (path.Value != null)
                         rows.Add(path.Key, path.Value, Config.StartIndex);
                     else
                         rows.Add(path.Key, Config.StartIndex);

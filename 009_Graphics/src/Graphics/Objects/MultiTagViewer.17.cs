@@ -140,6 +140,8 @@ namespace Graphics.Objects
           }
           if (!acquiredNew)
           {
+            mutex.Close();
+            mutex = null;
             return false;
           }
 
@@ -165,8 +167,9 @@ namespace Graphics.Objects
               }
             }
 
-            // Closes the named mutex once the old rows are detached, before the new rows are
+            // Releases and closes the named mutex once the old rows are detached, before the new rows are
             // built. Setting it to null keeps the finally block from closing it a second time.
+            mutex.ReleaseMutex();
             mutex.Close();
             mutex = null;
             rows = new TagViewerRowList(config.ColumnsFields);
@@ -264,6 +267,7 @@ namespace Graphics.Objects
 
         if (mutex != null)
         {
+          mutex.ReleaseMutex();
           mutex.Close();
         }
       }

@@ -143,7 +143,7 @@ namespace Graphics.Objects
                 {
                     // Climbs to the topmost parent so VisitTags receives the whole structure's
                     // root.
-                    ITypeString root = tmptstr.GetParent();
+                    ITypeString root = tmptstr;
                     if (root != null)
                     {
                         while (root.GetParent() != null)
@@ -206,7 +206,7 @@ namespace Graphics.Objects
             {
                 foreach (KeyValuePair<ITypeString, int[]> x in arrayTypes.Values)
                 {
-                    if (x.Value == null)
+                    if (x.Value != null)
                         rows.Add(x.Key, x.Value, Config.StartIndex);
                     else
                         rows.Add(x.Key, Config.StartIndex);

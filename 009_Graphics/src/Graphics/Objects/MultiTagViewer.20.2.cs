@@ -6,6 +6,7 @@ using Kernel.Helpers;
 using Kernel.Messages;
 using Kernel.Tag;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using WPFHelpers;
@@ -97,8 +98,29 @@ namespace Graphics.Objects
                 return;
             }
 
+            List<MultiTagViewerRow> registeredRows = new List<MultiTagViewerRow>();
+            if (rows != null)
+            {
+                lock (rows)
+                {
+                    foreach (MultiTagViewerRow row in rows)
+                    {
+                        if (row.IsHandlerRegistered)
+                        {
+                            registeredRows.Add(row);
+                        }
+                    }
+                }
+            }
+
             for (int columnIndex = 0; columnIndex < Config.ColumnsFields.Count; columnIndex++)
             {
+                // Rows registered at the start are detached in every column, not only the first.
+                foreach (MultiTagViewerRow row in registeredRows)
+                {
+                    row.IsHandlerRegistered = true;
+                }
+
                 RefreshColumnCells(columnIndex);
             }
         }

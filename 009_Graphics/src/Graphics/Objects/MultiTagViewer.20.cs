@@ -193,7 +193,7 @@ private void RefreshRowsForTag(string newValue)
         dataSource = dataSource.Split('.')[0];
 
     if (dataSource.Equals(newValue.Replace("#", "").ToUpper()))
-        System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(new Action(BuildContextMenu), DispatcherPriority.Send);
+        (dataGrid != null ? dataGrid.Dispatcher : System.Windows.Threading.Dispatcher.CurrentDispatcher).Invoke(new Action(BuildContextMenu), DispatcherPriority.Send);
 }
 
 private ITypeString ResolveMember(ITypeString typeString, string[] path)

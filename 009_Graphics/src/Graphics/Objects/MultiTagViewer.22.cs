@@ -114,9 +114,18 @@ namespace Graphics.Objects
         private void RefreshAllColumns()
         {
             if (Config?.ColumnsFields == null) return;
+            if (rows == null) return;
 
-            for (int i = 0; i < Config.ColumnsFields.Count; i++)
-                RefreshColumn(i);
+            lock (rows)
+            {
+                var waiting = rows.Where(t => t.IsHandlerRegistered).ToArray();
+                for (int i = 0; i < Config.ColumnsFields.Count; i++)
+                {
+                    foreach (var t in waiting)
+                        t.IsHandlerRegistered = true;
+                    RefreshColumn(i);
+                }
+            }
         }
 
         private void LoadColumns()

@@ -15,7 +15,7 @@ namespace Graphics.Objects
         {
             string FormatSegment(ITypeString node)
             {
-                return (TagManager.FormatName(((AbstractTypeString)(node as TagManager)).AtomicName).Substring(1) + ".").ToUpper();
+                return (TagManager.FormatName(((AbstractTypeString)node).AtomicName).Substring(1) + ".").ToUpper();
             }
 
             bool flag = false;

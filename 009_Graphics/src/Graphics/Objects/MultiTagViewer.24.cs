@@ -16,7 +16,7 @@ namespace Graphics.Objects
         /// <param name="source">Источник тегов</param>
         /// <param name="target">Приёмник</param>
         /// <param name="matched">Найден подходящий тег</param>
-        private void VisitTags(ITypeString source, ITypeString target, ref bool matched)
+        private void VisitTags(ITypeString source, ITypeString target, ref bool matched, bool subscribeRows = true)
         {
             // The grid is detached while the tag table and rows are rebuilt, and rebound at the
             // end, so it never shows rows that are half filled.
@@ -56,7 +56,7 @@ namespace Graphics.Objects
                         {
                             // An enclosing manager stays the target. Otherwise the nested manager
                             // becomes the target for its own elements.
-                            VisitTags(item, target is TagManager ? target : item, ref matched);
+                            VisitTags(item, target is TagManager ? target : item, ref matched, false);
                             continue;
                         }
                         var itemPositions=new int[3];
@@ -73,18 +73,18 @@ namespace Graphics.Objects
                     var tag=manager.Tags[index] as ITypeString;
                     if (tag is AbstractVector tagVector)
                     {
-                        VisitTags(tag, tagVector.getSample() is TagManager ? tag : target, ref matched);
+                        VisitTags(tag, tagVector.getSample() is TagManager ? tag : target, ref matched, false);
                         // A match found in a child stays set, so one hit anywhere marks the whole
                         // manager as matched.
                         matched=matched || MatchTag(tag, positions);
                     }
                     else if (tag is TagManager)
                     {
-                        VisitTags(tag, target is TagManager ? target : tag, ref matched);
+                        VisitTags(tag, target is TagManager ? target : tag, ref matched, false);
                     }
                     else if (tag is ITag)
                     {
-                        VisitTags(tag, target, ref matched);
+                        VisitTags(tag, target, ref matched, false);
                     }
                 }
 
@@ -102,7 +102,7 @@ namespace Graphics.Objects
                             while (resolved.MoveNext())
                             {
                                 var item=resolved.Current;
-                                if (!arrayTypes.ContainsKey(item.GetHashCode()))
+                                if (item != null && !arrayTypes.ContainsKey(item.GetHashCode()))
                                     arrayTypes.Add(item.GetHashCode(), new KeyValuePair<ITypeString, int[]>(item, null));
                             }
                         }
@@ -137,6 +137,7 @@ namespace Graphics.Objects
                 }
             }
 
+            if (subscribeRows)
             lock (rows)
                 foreach (var row in rows)
                 {

@@ -161,7 +161,7 @@ namespace Graphics.Objects
             }
             else
             {
-                var partText = WPFHelper.FindVisualChild<TextBox>(b);
+                var partText = WPFHelper.FindVisualChild<System.Windows.Controls.Label>(b);
                 if (partText == null)
                     return;
                 partText.PreviewMouseLeftButtonDown += checkBoxMouseDownHandler;
@@ -187,7 +187,7 @@ namespace Graphics.Objects
             }
             else
             {
-                var partText = WPFHelper.FindVisualChild<TextBox>(b);
+                var partText = WPFHelper.FindVisualChild<System.Windows.Controls.Label>(b);
                 if (partText == null)
                     return;
                 if (checkBoxMouseDownHandler != null)

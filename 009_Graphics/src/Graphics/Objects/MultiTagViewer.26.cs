@@ -133,7 +133,7 @@ namespace Graphics.Objects
             {
                 if (item.GraphicObject is GItemImage)
                 {
-                    if (((GItemImage)item.GraphicObject).DynamicImages.IsDynamic)
+                    if (((GItemImage)item.GraphicObject).DynamicImages != null && ((GItemImage)item.GraphicObject).DynamicImages.IsDynamic)
                     {
                         column = item.DataGridColumnObject;
                     }

@@ -217,10 +217,10 @@ namespace Graphics.Objects
             if (focusCandidate == null)
                 return;
 
-            if (((TextBox)focusCandidate).Tag == null)
+            if (focusCandidate.Tag == null)
                 return;
 
-            if (!((MultiTagViewerRowItemWrapper)((TextBox)focusCandidate).Tag).MultiTagItem.SelectTextOnFocus)
+            if (!((MultiTagViewerRowItemWrapper)focusCandidate.Tag).MultiTagItem.SelectTextOnFocus)
                 return;
 
             Control c = new Control();

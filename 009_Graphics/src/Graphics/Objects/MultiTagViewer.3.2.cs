@@ -188,17 +188,16 @@ namespace Graphics.Objects
                 ITypeString tag = en.FindTag(en.Current);
                 if (tag is ITag)
                 {
-                    // This prefixes the raw data source, so a source that already starts with '@'
-                    // keeps both marks.
-                    result[0] = "@" + config.DataSource;
+                    // This prefixes the data source without its own '@' marks, so only one mark
+                    // is kept.
+                    result[0] = "@" + config.DataSource.Replace("@", "");
                 }
                 else if (tag is AbstractVector vector)
                 {
                     vector.Reset();
                     int index = 0;
-                    // A vector with more members than Number overflows the array and throws
-                    // IndexOutOfRangeException.
-                    while (vector.MoveNext())
+                    // A vector with more members than Number fills only the first Number entries.
+                    while (index < result.Length && vector.MoveNext())
                     {
                         result[index] = "@" + vector.Current.AtomicName;
                         index++;

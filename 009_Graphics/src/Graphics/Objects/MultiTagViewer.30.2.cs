@@ -58,8 +58,8 @@ namespace Graphics.Objects
                     var rowStyle = new Style(typeof(DataGridRow));
                     var bgSetter = new Setter(Control.BackgroundProperty, LineStyle.PGBackground);
                     rowStyle.Setters.Add(bgSetter);
-                    // The row style is stored under the inactive selection brush key.
-                    dataGrid.Resources.Add(SystemColors.InactiveSelectionHighlightBrushKey, rowStyle);
+                    // The row style is stored under the row type so it applies to every row.
+                    dataGrid.Resources.Add(typeof(DataGridRow), rowStyle);
                     #endregion
 
                     dataGrid.IsReadOnly = false;

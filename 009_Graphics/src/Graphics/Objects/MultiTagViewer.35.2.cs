@@ -109,7 +109,7 @@ namespace Graphics.Objects
 
                 if (((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr != null
                     && ((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr != null
-                    && string.IsNullOrEmpty(((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode.Trim())
+                    && !string.IsNullOrEmpty(((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode.Trim())
                     && ((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode.Trim() == ((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr.SourceCode.Trim())
                 {
                     // The conflict is logged only on activation, so closing the panel does not log
@@ -177,6 +177,7 @@ namespace Graphics.Objects
                     }
                     i++;
                 }
+                eventHandlersByName.Remove(key);
                 return;
             }
 

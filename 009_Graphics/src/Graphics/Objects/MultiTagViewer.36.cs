@@ -124,7 +124,7 @@ namespace Graphics.Objects
 				}
 				if (((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr != null &&
 					((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr != null &&
-					string.IsNullOrEmpty(((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode.Trim()) &&
+					!string.IsNullOrEmpty(((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode.Trim()) &&
 					((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode.Trim() == ((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr).SourceCode.Trim())
 				{
 					// Logged only on activation, so unsubscribing does not repeat the warning.

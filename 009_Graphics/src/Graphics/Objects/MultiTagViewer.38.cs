@@ -74,6 +74,10 @@ namespace Graphics.Objects
                 {
                     MultiTagViewerRow current = rows[rowIndex];
 
+                    current.Reset();
+                    for (int current_column = 0; current_column <= column; current_column++)
+                        current.MoveNext();
+
 
                     RenderCellText(item, column, current);
 

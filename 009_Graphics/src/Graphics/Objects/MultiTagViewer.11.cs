@@ -176,14 +176,13 @@ namespace Graphics.Objects
 				}
 				parameters += "]";
 			}
-			else { parameters = ""; }
+			else { parameters = "[]"; }
 
 			// The result starts with a comma so it can be appended to an existing argument list.
 			// For example, DataSource "ds", paths a and b, 2 decimals, spacing 0, no esign,
 			// UseCount true, start 0 and count 10 give ", 'ds', ['a','b'], '2', 0, false, true, 0,
-			// 10". Only the decimals are quoted. With no columns, the list slot stays empty
-			// between two commas.
-			return ", '" + config.DataSource + "', " + parameters + ", '" + NumberOfDecimals.Value + "', " + SpaceBetweenCells.Value + ", " + Esign.HasEsign.ToString().ToLower() + ", " + Config.UseCount.ToString().ToLower() + ", " + Config.StartIndex + ", " + Config.Count;
+			// 10". Only the decimals are quoted. With no columns, the list is an empty [].
+			return ", '" + config.DataSource + "', " + parameters + ", '" + NumberOfDecimals.Value + "', " + SpaceBetweenCells.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + Esign.HasEsign.ToString().ToLower() + ", " + Config.UseCount.ToString().ToLower() + ", " + Config.StartIndex + ", " + Config.Count;
 		}
 
         /// <summary>

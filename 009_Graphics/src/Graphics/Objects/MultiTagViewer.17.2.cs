@@ -152,9 +152,9 @@ namespace Graphics.Objects
             {
                 if (tagstr is ITag)
                 {
-                    // Climbs GetParent until it returns null; root stays null when the tag has no
-                    // parent.
-                    ITypeString root = tagstr.GetParent();
+                    // Climbs GetParent until it returns null; a tag with no parent is its own
+                    // root.
+                    ITypeString root = tagstr;
                     if (root != null)
                     {
                         while (root.GetParent() != null)

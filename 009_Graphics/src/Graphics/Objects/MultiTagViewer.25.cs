@@ -34,7 +34,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
         }
 
         string ParentPrefix(ITypeString node) =>
-            (TagManager.FormatName(((AbstractTypeString)(node as TagManager)).AtomicName).Substring(1) + ".").ToUpper();
+            (TagManager.FormatName(((AbstractTypeString)node).AtomicName).Substring(1) + ".").ToUpper();
 
         foreach (MultiTagViewerItem column in Config.ColumnsFields)
         {

@@ -19,10 +19,11 @@ namespace Graphics.Objects
     {
         /// <summary>
         /// Records in tagPaths, keyed by GetHashCode, each value that maps to a column. It then
-        /// subscribes every cell and rebinds the grid. It recurses into vectors and TagManagers,
-        /// and b carries the nearest enclosing manager down for nested column paths.
+        /// subscribes every cell (outermost call only) and rebinds the grid. It recurses into
+        /// vectors and TagManagers, and b carries the nearest enclosing manager down for nested
+        /// column paths.
         /// </summary>
-        private void WalkTags(ITypeString a, ITypeString b, ref bool hasUpdate)
+        private void WalkTags(ITypeString a, ITypeString b, ref bool hasUpdate, bool subscribeRows = true)
         {
             // The grid is unbound while tagPaths and the row subscriptions change, and it is
             // rebound at the end.
@@ -65,7 +66,7 @@ namespace Graphics.Objects
                         {
                             // The outer manager is kept as b if there is one, so a nested manager
                             // does not replace the context for dotted paths.
-                            WalkTags(a0, b is TagManager ? b : a0, ref hasUpdate);
+                            WalkTags(a0, b is TagManager ? b : a0, ref hasUpdate, false);
                         }
                         else if (TryResolveColumnIndices(a0, new int[3]) && !tagPaths.ContainsKey(a0.GetHashCode()))
                         {
@@ -86,18 +87,18 @@ namespace Graphics.Objects
                     {
                         // If the vector's sample is itself a manager, the vector becomes the
                         // context. Otherwise the current context is passed down.
-                        WalkTags(x, vectorX.getSample() is TagManager ? x : b, ref hasUpdate);
+                        WalkTags(x, vectorX.getSample() is TagManager ? x : b, ref hasUpdate, false);
 
                         if (!hasUpdate)
                             hasUpdate = TryResolveColumnIndices(x, indices);
                     }
                     else if (x is TagManager)
                     {
-                        WalkTags(x, b is TagManager ? b : x, ref hasUpdate);
+                        WalkTags(x, b is TagManager ? b : x, ref hasUpdate, false);
                     }
                     else if (x is ITag)
                     {
-                        WalkTags(x, b, ref hasUpdate);
+                        WalkTags(x, b, ref hasUpdate, false);
                     }
                 }
 
@@ -112,7 +113,7 @@ namespace Graphics.Objects
                         while (dynamicTags.MoveNext())
                         {
                             ITypeString current = dynamicTags.Current;
-                            if (!tagPaths.ContainsKey(current.GetHashCode()))
+                            if (current != null && !tagPaths.ContainsKey(current.GetHashCode()))
                                 tagPaths.Add(current.GetHashCode(), new KeyValuePair<ITypeString, int[]>(current, null));
                         }
                     }
@@ -142,6 +143,7 @@ namespace Graphics.Objects
                 }
             }
 
+            if (subscribeRows)
             lock (rows)
             {
                 foreach (MultiTagViewerRow multiTagViewerRow in rows)

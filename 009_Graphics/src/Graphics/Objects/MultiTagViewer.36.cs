@@ -225,6 +225,7 @@ namespace Graphics.Objects
 							(((List<object>)evt.Info)[0] as ITagProperty).Subscribe(evt, activate, false);
 						}
 					}
+					eventSubscriptions.Remove(item.ItemID.ToString() + c.ToString());
 				}
 			}
 		}

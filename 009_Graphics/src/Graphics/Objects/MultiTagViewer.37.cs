@@ -92,6 +92,7 @@ namespace Graphics.Objects
                     if (ev.Info is List<object>)
                         (((List<object>) ev.Info)[0] as ITagProperty).Subscribe (ev, writer, false);
                 }
+                eventSubscriptions.Remove (item.ItemID.ToString () + _eventID.ToString ());
             }
         }
 

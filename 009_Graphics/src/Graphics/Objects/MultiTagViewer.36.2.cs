@@ -97,6 +97,7 @@ namespace Graphics.Objects
                     }
                     index2++;
                 }
+                eventHandlersByName.Remove(item.ItemID.ToString() + index.ToString());
             }
         }
 

@@ -65,6 +65,9 @@ namespace Graphics.Objects
                 // Out-of-range row indexes are ignored.
                 if (rows.Count > rowIndex)
                 {
+                    rows[rowIndex].Reset();
+                    for (int position = 0; position <= index; position++)
+                        rows[rowIndex].MoveNext();
                     AddItemToRange(item, index, rows[rowIndex]);
                 }
             }

@@ -91,7 +91,7 @@ namespace Graphics.Objects
                 tagOrVector = tagVectorEnumerator.FindTag(tagVectorEnumerator.Current);
                 if (tagOrVector is ITag)
                 {
-                    str = "@" + this.config.DataSource;
+                    str = "@" + this.config.DataSource.Replace('@'.ToString(), "");
 
                     result[0] = str;
                 }
@@ -101,7 +101,7 @@ namespace Graphics.Objects
                     // each, in enumeration order.
                     int number = 0;
                     ((AbstractVector)tagOrVector).Reset();
-                    while (((AbstractVector)tagOrVector).MoveNext())
+                    while (number < result.Length && ((AbstractVector)tagOrVector).MoveNext())
                     {
                         str = ((ITypeString)((AbstractVector)tagOrVector).Current).AtomicName;
                         result[number] = '@' + str;

@@ -98,7 +98,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (((GItemImage)item.GraphicObject).DynamicImages.IsDynamic)
+            if (((GItemImage)item.GraphicObject).DynamicImages != null && ((GItemImage)item.GraphicObject).DynamicImages.IsDynamic)
             {
                 // The cell is addressed by the item's position in ColumnsFields. An item not in
                 // that list gives -1.

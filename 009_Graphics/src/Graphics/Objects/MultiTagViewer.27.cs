@@ -199,7 +199,7 @@ namespace Graphics.Objects
             }
             else
             {
-                TextBox textBox = WPFHelper.FindVisualChild<TextBox>(presenter);
+                Label textBox = WPFHelper.FindVisualChild<Label>(presenter);
                 if (textBox == null)
                 {
                     return;
@@ -238,7 +238,7 @@ namespace Graphics.Objects
             }
             else
             {
-                TextBox textBox = WPFHelper.FindVisualChild<TextBox>(presenter);
+                Label textBox = WPFHelper.FindVisualChild<Label>(presenter);
                 if (textBox == null)
                 {
                     return;

@@ -147,7 +147,7 @@ namespace Graphics.Objects
                         style = new Style(typeof(DataGridRow));
                         setter = new Setter(Control.BackgroundProperty, LineStyle.PGBackground);
                         style.Setters.Add(setter);
-                        dataGrid.Resources.Add(SystemColors.InactiveSelectionHighlightBrushKey, style);
+                        dataGrid.Resources.Add(typeof(DataGridRow), style);
 
                         style = new Style(typeof(TextBlock));
                         setter = new Setter(FrameworkElement.MarginProperty, 0);

@@ -177,7 +177,10 @@ namespace Graphics.Objects
                     System.Windows.Media.Brush tempBrush = borderBrush.ConvertToBrush(true);
                     if (tempBrush != null)
                     {
-                        (Component as System.Windows.Controls.GroupBox).BorderBrush = tempBrush;
+                        if (ContentControlComponent != null)
+                            (ContentControlComponent as System.Windows.Controls.GroupBox).BorderBrush = tempBrush;
+                        else
+                            (Component as System.Windows.Controls.GroupBox).BorderBrush = tempBrush;
                         borderBrush.DynamicChanged = true;
                     }
                 }

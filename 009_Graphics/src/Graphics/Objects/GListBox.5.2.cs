@@ -28,7 +28,7 @@ namespace Graphics.Objects
                 return;
             }
             // Saved before any branch runs so the selection from before the event is put back at
-            // the end, even after a rebuild or a content change.
+            // the end of a rebuild or a content change.
             int iCurrentSelectedIndex = ((Selector)m_oListBox).SelectedIndex;
             int iType = ev.Id;
             if (iType == 0)
@@ -97,7 +97,10 @@ namespace Graphics.Objects
                     }
                 }
             }
-            ((Selector)m_oListBox).SelectedIndex = iCurrentSelectedIndex;
+            if (iType != 0)
+            {
+                ((Selector)m_oListBox).SelectedIndex = iCurrentSelectedIndex;
+            }
         }
     }
 }

@@ -15,13 +15,13 @@ namespace Graphics.Objects
     {
         /// <summary>
         /// Returns the ListBox only when it is the first child of the content panel, otherwise
-        /// null; the cast to Panel assumes ContentControlComponent is a Panel with at least one
-        /// child.
+        /// null; the cast to Panel assumes ContentControlComponent, or Component when there is
+        /// none, is a Panel with at least one child.
         /// </summary>
         public System.Windows.Controls.ListBox GetPreviewObject()
         {
-            if (((Panel)ContentControlComponent).Children[0] is System.Windows.Controls.ListBox)
-                return ((Panel)ContentControlComponent).Children[0] as System.Windows.Controls.ListBox;
+            if (((Panel)(ContentControlComponent ?? Component)).Children[0] is System.Windows.Controls.ListBox)
+                return ((Panel)(ContentControlComponent ?? Component)).Children[0] as System.Windows.Controls.ListBox;
             return null;
         }
 

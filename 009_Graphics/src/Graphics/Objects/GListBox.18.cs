@@ -38,7 +38,7 @@ namespace Graphics.Objects
                 }
 
                 Properties.GText lbItem = new Properties.GText();
-                lbItem.LoadContainer(this);
+                lbItem.LoadContainer(lb);
                 lbItem.Text.Expression = gitem.LastValidItem?.Trim() ?? "";
 
                 if (gitem.LastValidItem != null)

@@ -46,7 +46,7 @@ namespace Graphics.Objects
         // One display text is built per cloned item, in list order, so the clone's visible entries
         // match its item list.
         GText temp = new GText();
-        temp.LoadContainer(this);
+        temp.LoadContainer(clone);
         temp.Text.Expression = item.LastValidItem?.Trim() ?? "";
 
         if (item.LastValidItem != null)
@@ -95,6 +95,7 @@ namespace Graphics.Objects
             m_exprSelectedIndex.HasError ||
             m_exprSelectedText.HasError ||
             _foreground.HasError ||
+            _background.HasError ||
             _highlightItem.HasError)
         {
           return true;

@@ -46,9 +46,10 @@ namespace Graphics.Objects
                     if (LanguageHelper.IsLanguageEnabled && !string.IsNullOrEmpty(sText))
                     {
                         code += $@"
-                $('#opt{j++}').text({LanguageHelper.GetHtmlLanguegeValue(sText, false)});
+                $('#opt{j}').text({LanguageHelper.GetHtmlLanguegeValue(sText, false)});
 ";
                     }
+                    j++;
                 }
 
                 return code;

@@ -164,7 +164,7 @@ namespace Graphics.Objects
           js += "\n\t\t\t\t\t{\n\t\t\t\t\t\tfound = true;\n\t\t\t\t\t\tcombo[cont].selected=true; \n\t\t\t\t\t\tbreak;";
           js += "\n\t\t\t\t\t}\n\t\t\t\t} \n\t\t\t\tif(!found)\n\t\t\t\t\tcombo.selectedIndex = -1;";
           // Keeps the index tag in step with the text selection.
-          if(bHasIndexExpr)
+          if(bHasIndexExpr && TagManager.GetITag(m_exprSelectedIndex.Expression) != null)
             js = js + "\n\t\t\t\t" + strFunctionPropSelectionName + "()";
           js = js + "\n\t\t" + name + "_SelectionChanged(true);\n";
           js = js + "\n\t\t\t}\n\t\t\tAddExpressionToList('" + strExpressionSelectedText + "$" + ScriptTagValuesText.TrimEnd('$') + "');\n";

@@ -43,7 +43,7 @@ namespace Graphics.Objects
 
             public int Index = default;
 
-            public override int GetHashCode() => TagName.GetHashCode() + Index;
+            public override int GetHashCode() => StringComparer.CurrentCultureIgnoreCase.GetHashCode((string)TagName) + Index;
 
             public bool Equals(GListBoxRuntimeItem other)
             {

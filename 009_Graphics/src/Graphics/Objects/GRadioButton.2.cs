@@ -235,7 +235,7 @@ namespace Graphics.Objects
                     {
                         if ((ContentControlComponent != null))
                         {
-                            ((RadioButton)((Grid)ContentControlComponent).Children[0]).Background = SelectionBorder.SelectedBrush;
+                            ((RadioButton)((Grid)ContentControlComponent).Children[0]).Background = selectionBrush;
                         }
                         else
                         {

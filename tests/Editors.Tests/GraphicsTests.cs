@@ -298,5 +298,20 @@ namespace Editors.Tests
                 "Kernel.AppClient.RunServiceClientHelper.RunServiceClient(\"Pump\"); Kernel.AppClient.RunServiceClientHelper.RunServiceClient(\"Fan\");",
                 typeof(GDocument).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { "Pump; Fan;" }));
         }
+
+        /// <summary>
+        /// A list box's runtime items whose tag names differ only in case are equal, and so hash alike.
+        /// </summary>
+        [Fact]
+        public void ListBoxRuntimeItemsEqualIgnoringCaseHashAlike()
+        {
+            var type = typeof(Graphics.Objects.GComboBox).Assembly.GetType("Graphics.Objects.GListBox+GListBoxRuntimeItem");
+            object first = Activator.CreateInstance(type), second = Activator.CreateInstance(type);
+            type.GetField("TagName").SetValue(first, "Pump");
+            type.GetField("TagName").SetValue(second, "PUMP");
+
+            Assert.True((bool)type.GetMethod("Equals", new[] { type }).Invoke(first, new[] { second }));
+            Assert.Equal(first.GetHashCode(), second.GetHashCode());
+        }
     }
 }

@@ -156,11 +156,14 @@ namespace Graphics.Objects
                         cellProperty.Subscribe(eventDef2, activate, false);
                         if(!subscriptions.ContainsKey(cellProperty))
                             subscriptions.Add(cellProperty, eventDef2);
+                        else
+                            extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(cellProperty, eventDef2));
                     }
                     else if(subscriptions.ContainsKey(cellProperty))
                     {
                         cellProperty.Subscribe(subscriptions[cellProperty], activate, false);
                         subscriptions.Remove(cellProperty);
+                        ReleaseExtraSubscriptions(cellProperty);
                     }
                 }
             }
@@ -181,11 +184,14 @@ namespace Graphics.Objects
                     item.Value.Subscribe(eventDef, activate, false);
                     if(!subscriptions.ContainsKey(item.Value))
                         subscriptions.Add(item.Value, eventDef);
+                    else
+                        extraSubscriptions.Add(new KeyValuePair<ITagProperty, IEvent>(item.Value, eventDef));
                 }
                 else if(subscriptions.ContainsKey(item.Value))
                 {
                     item.Value.Subscribe(subscriptions[item.Value], activate, false);
                     subscriptions.Remove(item.Value);
+                    ReleaseExtraSubscriptions(item.Value);
                 }
             }
         }

@@ -141,7 +141,8 @@ namespace Graphics.Objects
             // called to balance BeginInit.
             if (string.IsNullOrEmpty(CurrentTagName))
             {
-                cellItems.Clear();
+                if (cellItems != null)
+                    cellItems.Clear();
                 dataGrid.EndInit();
                 SetPagerVisible(false);
                 return;

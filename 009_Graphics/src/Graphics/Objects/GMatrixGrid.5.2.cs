@@ -105,9 +105,9 @@ namespace Graphics.Objects
                             this.dataGrid.Columns.Add(new DataGridTextColumn { CanUserSort = false, Header = currentColumns.ToString(), Binding = new Binding("List[" + currentColumns.ToString() + "][1]") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus, NotifyOnSourceUpdated = true, NotifyOnTargetUpdated = true } });
 
                         string key = str_full + "[" + currentColumns + ", " + currentRows + "]";
-                        // The value name uses the row index, so every cell in one row shares the
-                        // same "valN" name.
-                        keys.Add(new object[] { TagKey.FormatTagName(key), "val" + currentRows.ToString(), null });
+                        // The value name uses the column index, so the cells of one row get
+                        // distinct "valN" names.
+                        keys.Add(new object[] { TagKey.FormatTagName(key), "val" + currentColumns.ToString(), null });
                     }
 
                     this.cellItems.Add(new CellHelper(keys, currentRows.ToString()));
@@ -130,7 +130,7 @@ namespace Graphics.Objects
 
                     // Only the chosen depth layer is shown; the other layers get no keys.
                     string key = str_full + "[" + currentColumns + ", " + currentRows + ", " + depth + "]";
-                    keys.Add(new object[] { TagKey.FormatTagName(key), "val" + currentRows.ToString(), null });
+                    keys.Add(new object[] { TagKey.FormatTagName(key), "val" + currentColumns.ToString(), null });
                 }
 
                 this.cellItems.Add(new CellHelper(keys, currentRows.ToString()));

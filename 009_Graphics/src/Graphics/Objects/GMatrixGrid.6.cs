@@ -75,7 +75,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
 
             if (value is Vector2Dim vect2Dim)
             {
-                // Size2 gives the rows and Size1 the columns, read as [row, column]. For example,
+                // Size2 gives the rows and Size1 the columns, read as [column, row]. For example,
                 // Size2 = 3 and Size1 = 4 gives columns "0" to "3" and rows "0" to "2".
                 int lines = vect2Dim.Size2.ValueInt;
                 int charNames = vect2Dim.Size1.ValueInt;
@@ -102,7 +102,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                     line = new();
                     for (int j = 0; j < charNames; j++)
                     {
-                        line.Add(new object[] { (vect2Dim[l, j] as ITag).Name.ValueString, "val" + j, (string)null });
+                        line.Add(new object[] { (vect2Dim[j, l] as ITag).Name.ValueString, "val" + j, (string)null });
                     }
                     cellItems.Add(new CellHelper(line, l.ToString()));
                 }
@@ -115,7 +115,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                 int charNames = vect3Dim.Size1.ValueInt;
                 // Only the layer chosen by currentIndex is shown. Other layers need another
                 // rebuild.
-                int z_axis = currentIndex;
+                int z_axis = Math.Max(0, Math.Min(currentIndex, vect3Dim.Size3.ValueInt - 1));
 
                 for (int j = 0; j < charNames; j++)
                 {
@@ -138,7 +138,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                     line = new();
                     for (int j = 0; j < charNames; j++)
                     {
-                        line.Add(new object[] { (vect3Dim[l, j, z_axis] as ITag).Name.ValueString, "val" + j, (string)null });
+                        line.Add(new object[] { (vect3Dim[j, l, z_axis] as ITag).Name.ValueString, "val" + j, (string)null });
                     }
                     cellItems.Add(new CellHelper(line, l.ToString()));
                 }

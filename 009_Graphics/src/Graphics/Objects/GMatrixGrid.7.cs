@@ -148,7 +148,7 @@ namespace Graphics.Objects
                     if (cellInfo.Property != null && cellInfo.Property.Type == EnumTagType.Float)
                     {
                         ExponentialToDoubleConverter converter = new ExponentialToDoubleConverter();
-                        textBox.Text = converter.Convert(selectedValue.Expression, cellInfo.Property.GetType(), NumberOfDecimals.Value, System.Globalization.CultureInfo.CurrentCulture).ToString();
+                        textBox.Text = converter.Convert(cellInfo.Property.ValueString, cellInfo.Property.GetType(), NumberOfDecimals.Value, System.Globalization.CultureInfo.CurrentCulture).ToString();
                     }
                     else
                     {

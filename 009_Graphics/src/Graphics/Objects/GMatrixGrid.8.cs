@@ -68,10 +68,16 @@ namespace Graphics.Objects
             dataGrid.DataContext = this;
             dataGrid.AutoGenerateColumns = false;
             dataGrid.SelectionMode = DataGridSelectionMode.Extended;
+            // Each handler is removed before it is added, so a reused DataGrid keeps a single
+            // subscription every time CreateComponent runs.
+            dataGrid.PreviewMouseUp -= OnGridMouseDown;
             dataGrid.PreviewMouseUp += OnGridMouseDown;
+            dataGrid.CellEditEnding -= OnCellEditEnding;
             dataGrid.CellEditEnding += OnCellEditEnding;
+            dataGrid.SelectedCellsChanged -= OnSelectedCellsChanged;
             dataGrid.SelectedCellsChanged += OnSelectedCellsChanged;
 
+            dataGrid.PreviewKeyUp -= OnPreviewKeyUp;
             dataGrid.PreviewKeyUp += OnPreviewKeyUp;
             dataGrid.RowHeaderWidth = 20;
             dataGrid.FontFamily = gFont.GetFontFamily();

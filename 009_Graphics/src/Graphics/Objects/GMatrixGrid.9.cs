@@ -137,7 +137,7 @@ namespace Graphics.Objects
             dataGrid.Width = WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Width;
             // The footer height and a 10-unit margin are reserved. A 300-high control with a
             // 40-high footer gives the grid 250.
-            dataGrid.Height = WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Height - footerPanel.Height - 10;
+            dataGrid.Height = Math.Max(0, WPFHelpers.MockHelper.Mock.GetSizeChangedValues(e, 0).Height - footerPanel.Height - 10);
         }
 
         protected override void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)

@@ -108,7 +108,7 @@ namespace Graphics.Objects
 			}
 
 			// A change to headerWrapping rebuilds the cell styles and the header styles,
-			// and it is recorded as "TextWrapping".
+			// and it is recorded as "HeaderWrapping".
 			if (obj == cellFont || obj == cellTextAlignment || obj == textWrapping || obj == headerWrapping || obj == cellHeight ||
 				(obj == dataGridConfig && (e.PropertyName == "CellForeground" || e.PropertyName == "CellBackground" ||
 					e.PropertyName == "SelectedCellForeground" || e.PropertyName == "SelectedCellBackground")))
@@ -132,9 +132,14 @@ namespace Graphics.Objects
 					SetChanged("CellHeight");
 					return;
 				}
-				if (obj == textWrapping || obj == headerWrapping)
+				if (obj == textWrapping)
 				{
 					SetChanged("TextWrapping");
+					return;
+				}
+				if (obj == headerWrapping)
+				{
+					SetChanged("HeaderWrapping");
 					return;
 				}
 

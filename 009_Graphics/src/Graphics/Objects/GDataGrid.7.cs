@@ -68,11 +68,11 @@ namespace Graphics.Objects
                 if (dgc.DateColumn == null || dgc.DateColumn == "")
                     dgc.DateColumn = "null";
 
-                result += "{ header: '" + dgc.Header + "'," +
-                    " tag: '" + dgc.Tag + "', width: " + dgc.Width +
+                result += "{ header: '" + EscapeSingleQuoted(dgc.Header) + "'," +
+                    " tag: '" + EscapeSingleQuoted(dgc.Tag) + "', width: " + dgc.Width +
                     ", isDatetime: " + dgc.IsDateTime.ToString().ToLower() +
                     ", TypeColumn: " + dgc.TypeColumn +
-                    ", DateColumn: '" + dgc.DateColumn +
+                    ", DateColumn: '" + EscapeSingleQuoted(dgc.DateColumn) +
                     "'}";
             }
 

@@ -313,5 +313,23 @@ namespace Editors.Tests
             Assert.True((bool)type.GetMethod("Equals", new[] { type }).Invoke(first, new[] { second }));
             Assert.Equal(first.GetHashCode(), second.GetHashCode());
         }
+
+        /// <summary>
+        /// The web page's column list of a data grid: a quote or a backslash in a column's header, tag or
+        /// date column stays inside its JavaScript string.
+        /// </summary>
+        [Theory]
+        [InlineData("Operator's note", "T'1", "d'", "[{ header: 'Operator\\'s note', tag: 'T\\'1', width: 80, isDatetime: false, TypeColumn: -1, DateColumn: 'd\\''}]")]
+        [InlineData("C:\\temp", "a\\b", "", "[{ header: 'C:\\\\temp', tag: 'a\\\\b', width: 80, isDatetime: false, TypeColumn: -1, DateColumn: 'null'}]")]
+        public void ADataGridColumnsTextsStayInsideTheirQuotes(string header, string tag, string dateColumn, string expected)
+        {
+            var config = (Graphics.Objects.Properties.GPropDataGridConfig)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.Properties.GPropDataGridConfig));
+            typeof(Editors.PropertyObjects.PropDataGridConfig).GetField("_columns", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config,
+                new WPFHelpers.Collections.PHIObservableCollectionWpf<Editors.PropertyObjects.DataGridColumn> { new Editors.PropertyObjects.DataGridColumn("c", header, tag, 80, dateColumn: dateColumn) });
+            var grid = (Graphics.Objects.GDataGrid)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GDataGrid));
+            typeof(Graphics.Objects.GDataGrid).GetField("gridConfig", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(grid, config);
+
+            Assert.Equal(expected, grid.GetColumnsInfo());
+        }
     }
 }

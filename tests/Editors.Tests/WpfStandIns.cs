@@ -45,9 +45,11 @@ namespace Editors.Tests
                 "namespace System.Windows { public enum Visibility { Visible, Hidden, Collapsed } }" +
                 "namespace System.Windows.Input { public class MouseButtonEventHandler { } }" +
                 "namespace System.Windows.Media.Imaging { public class BitmapImage { } }" +
-                // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one).
+                // 038's OPCDADocument paints its text black (the OPC DA client engine's tests create one); 003's
+                // data grid configuration keeps white and dodger blue as its default selected-cell brushes.
                 "namespace System.Windows.Media { public abstract class Brush { } public sealed class SolidColorBrush : Brush { }" +
-                " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush(); } }",
+                " public static class Brushes { public static SolidColorBrush Black => new SolidColorBrush();" +
+                " public static SolidColorBrush White => new SolidColorBrush(); public static SolidColorBrush DodgerBlue => new SolidColorBrush(); } }",
             // 045's rule documents keep their blocks' positions and sizes (Nullable<Point>, Nullable<Size> fields). The
             // runtime ships a WindowsBase 4.0.0.0 of its own, so the default context takes no other: this one has its own.
             ["WindowsBase"] =

@@ -331,5 +331,24 @@ namespace Editors.Tests
 
             Assert.Equal(expected, grid.GetColumnsInfo());
         }
+
+        /// <summary>
+        /// A matrix grid's web page: an edited cell's value, not that of the page, is written to the
+        /// selected-value tag.
+        /// </summary>
+        [Fact]
+        public void AMatrixGridCellEditWritesTheCellValueToTheSelectedValueTag()
+        {
+            var grid = (Graphics.Objects.GMatrixGrid)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GMatrixGrid));
+            void Set(Type type, object target, string field, Type value) =>
+                type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, RuntimeHelpers.GetUninitializedObject(value));
+            Set(typeof(Graphics.Objects.AbstractGObject), grid, "nameValue", typeof(GValidatedPropEdit));
+            Set(typeof(Graphics.Objects.GMatrixGrid), grid, "dataSource", typeof(GPropEditTag));
+            foreach (string index in new[] { "rowIndex", "columnIndex", "depthIndex" })
+                Set(typeof(Graphics.Objects.GMatrixGrid), grid, index, typeof(GExpr));
+            Set(typeof(Graphics.Objects.GMatrixGrid), grid, "esignConfig", typeof(GEsignConfig));
+
+            Assert.Contains("DirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], cell.value);", grid.HTMLLogics);
+        }
     }
 }

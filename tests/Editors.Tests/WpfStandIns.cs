@@ -27,7 +27,8 @@ namespace Editors.Tests
         private static readonly Dictionary<string, string> Sources = new Dictionary<string, string>
         {
             ["PresentationFramework"] =
-                "namespace System.Windows { public class Window { }" +
+                // 009's tag data source (GPropEditTag) keeps a Thickness field, laid out when a matrix grid's is made.
+                "namespace System.Windows { public class Window { } public struct Thickness { }" +
                 " public class Application { public static Application Current => null; public Window MainWindow => null; }" +
                 " public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 } }" +
                 "namespace System.Windows.Controls { public class ScrollViewer { }" +

@@ -140,6 +140,8 @@ namespace Graphics.Objects
                             int decimals = -1;
                             if (int.TryParse(sa[1], out decimals) && decimals == 0)
                                 value = sa[0];
+                            else
+                                value = num.ToString("R", CultureInfo.InvariantCulture);
                         }
 
                         if (value.ToUpper() == "TRUE")

@@ -43,15 +43,17 @@ namespace Graphics.Objects
                     var wdValue = dynamicColorColumns.Value;
 
                     // Trims a zero fraction so the key matches the number JavaScript produces,
-                    // e.g. "5.0" becomes "5", matching parseFloat("5") printed as a key. "5.25" is
-                    // kept as typed.
-                    if (wdValue.Contains(decimalSeparator) && double.TryParse(dynamicColorColumns.Value, out _))
+                    // e.g. "5.0" becomes "5", matching parseFloat("5") printed as a key. "5,25" is
+                    // written as parseFloat prints it, "5.25".
+                    if (wdValue.Contains(decimalSeparator) && double.TryParse(dynamicColorColumns.Value, out double num))
                     {
                         var herz = wdValue.Split(decimalSeparator[0]);
                         // int.TryParse fails when the fraction overflows int, so a long run of
-                        // zeros keeps the key unchanged.
+                        // zeros is written as the number too.
                         if (int.TryParse(herz[1], out int in2) && in2 == 0)
                             wdValue = herz[0];
+                        else
+                            wdValue = num.ToString("R", CultureInfo.InvariantCulture);
                     }
 
                     // Boolean values are stored under "1"/"0". The generated function falls back
@@ -132,11 +134,13 @@ namespace Graphics.Objects
                 {
                     var wdValue = dynamicColorColumns.Value;
 
-                    if (wdValue.Contains(decimalSeparator) && double.TryParse(dynamicColorColumns.Value, out _))
+                    if (wdValue.Contains(decimalSeparator) && double.TryParse(dynamicColorColumns.Value, out double num))
                     {
                         var herz = wdValue.Split(decimalSeparator[0]);
                         if (int.TryParse(herz[1], out int in2) && in2 == 0)
                             wdValue = herz[0];
+                        else
+                            wdValue = num.ToString("R", CultureInfo.InvariantCulture);
                     }
 
                     if (wdValue.ToUpper() == "TRUE")
@@ -164,9 +168,9 @@ namespace Graphics.Objects
                 ret += tabs + "\t\t\tvalue = parseFloat(value);\n";
                 // Unlike the fill function, booleans map straight to numeric keys 1/0, matching
                 // the "1"/"0" keys that come from TRUE/FALSE values.
-                ret += tabs + "\t\telse if(value.toLowerCase() === 'true')\n";
+                ret += tabs + "\t\telse if(String(value).toLowerCase() === 'true')\n";
                 ret += tabs + "\t\t\tvalue = 1;\n";
-                ret += tabs + "\t\telse if(value.toLowerCase() === 'false')\n";
+                ret += tabs + "\t\telse if(String(value).toLowerCase() === 'false')\n";
                 ret += tabs + "\t\t\tvalue = 0;\n";
 
                 ret += tabs + "\t\tif (value in BackgroundColors" + Name.Text + ")\n";

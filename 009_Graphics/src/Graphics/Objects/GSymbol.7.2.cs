@@ -12,7 +12,7 @@ namespace Graphics.Objects
             string indent = "\t\t";
             string parsedCode;
 
-            string jsCode = "var a = " + FillColor.Expression.Expression + ";";
+            string jsCode = "var a = " + FillColor.Expression?.Expression + ";";
 
             bool hasBackgroundColorExpression = BackgroundColor.Expression != null &&
                                                 !string.IsNullOrWhiteSpace(BackgroundColor.Expression.Expression);
@@ -127,9 +127,7 @@ namespace Graphics.Objects
                 }
             }
 
-            // Unlike the fill colour, BackgroundColor.Expression is dereferenced here without the
-            // null check used for hasBackgroundColorExpression.
-            jsCode = "var a = " + BackgroundColor.Expression.Expression + ";";
+            jsCode = "var a = " + BackgroundColor.Expression?.Expression + ";";
             jsCode = ParentDocument.Parse(jsCode, out parsedCode, false, false).TrimEnd('\n');
 
             bool generateBackgroundColorCode = hasBackgroundColorExpression &&
@@ -146,10 +144,11 @@ namespace Graphics.Objects
                         BackgroundColor.Expression.Container = this;
                     }
 
-                    string backgroundColorCode = ParentDocument.GetJsCodeByFunctionName(
+                    string backgroundColorCode = BackgroundColor.Expression.LogicalExpr != null
+                      ? ParentDocument.GetJsCodeByFunctionName(
                       GenerateCsToJsFunctionName(
                           ((ILogicalUnit)BackgroundColor.Expression.LogicalExpr).FunctionName),
-                      false, null);
+                      false, null) : "\"\"";
 
                     backgroundColorCode = backgroundColorCode.Substring(backgroundColorCode.IndexOf('=') + 1).Trim().TrimEnd(';');
 
@@ -227,7 +226,7 @@ namespace Graphics.Objects
                 else if (LanguageHelper.IsLanguageEnabled && !string.IsNullOrEmpty(Tooltip.Expression))
                 {
                     codeHTMLScript += "\n\t\t\t$(document).ready(function() {\n";
-                    codeHTMLScript += "\t\t\t\tdocument.getElementById('" + Name.Text + "').title = GetLanguageValue('" + Tooltip.Expression + "');\n";
+                    codeHTMLScript += "\t\t\t\tdocument.getElementById('" + Name.Text + "').title = GetLanguageValue('" + Tooltip.Expression.Replace("\\", "\\\\").Replace("'", "\\'") + "');\n";
                     codeHTMLScript += "\t\t\t});\n";
                 }
             }

@@ -214,10 +214,12 @@ namespace Graphics.Objects
                     // consumes the whole element subtree, so that element becomes the root of the
                     // symbol to render. Elements without attributes are skipped along with their
                     // children.
-                    while(reader.Read())
+                    reader.Read();
+                    while(!reader.EOF)
                     {
                         if(reader.NodeType != XmlNodeType.Element)
                         {
+                            reader.Read();
                             continue;
                         }
 

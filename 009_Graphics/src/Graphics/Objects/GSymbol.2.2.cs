@@ -132,7 +132,8 @@ namespace Graphics.Objects
 				// The loop keeps the first element that carries attributes; if none is found,
 				// xElement can end up null or attribute-less, and the later Save call throws into
 				// the empty catch, which falls back to the placeholder.
-				while (xmlReader.Read())
+				xmlReader.Read();
+				while (!xmlReader.EOF)
 				{
 					if (xmlReader.NodeType == XmlNodeType.Element)
 					{
@@ -141,6 +142,10 @@ namespace Graphics.Objects
 						{
 							break;
 						}
+					}
+					else
+					{
+						xmlReader.Read();
 					}
 				}
 				SymbolExtraction symbolExtraction = new SymbolExtraction();

@@ -186,10 +186,12 @@ namespace Graphics.Objects
                     // it and the root element itself is never taken as the symbol.
                     r.MoveToContent();
 
-                    while (r.Read())
+                    r.Read();
+                    while (!r.EOF)
                     {
                         if (r.NodeType != XmlNodeType.Element)
                         {
+                            r.Read();
                             continue;
                         }
 

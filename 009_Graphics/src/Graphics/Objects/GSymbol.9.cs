@@ -88,12 +88,11 @@ namespace Graphics.Objects
                     IsResizingByMouse = true;
                     if (((FrameworkElement)((Viewbox)contentHost).Child).ActualWidth > ((FrameworkElement)((Viewbox)contentHost).Child).ActualHeight)
                     {
-                        // A zero ActualWidth gives an infinite or NaN height, as happens before
-                        // the child has been laid out.
                         x = Size._Width * ((((FrameworkElement)((Viewbox)contentHost).Child).ActualHeight / ((FrameworkElement)((Viewbox)contentHost).Child).ActualWidth));
                         Size.Height.Value = Math.Round(x, 0);
                     }
-                    else
+                    // A child not laid out yet (both sides zero) leaves the size as it is.
+                    else if (((FrameworkElement)((Viewbox)contentHost).Child).ActualHeight > 0)
                     {
                         y = Size._Height * ((((FrameworkElement)((Viewbox)contentHost).Child).ActualWidth / ((FrameworkElement)((Viewbox)contentHost).Child).ActualHeight));
                         Size.Width.Value = Math.Round(y, 0);

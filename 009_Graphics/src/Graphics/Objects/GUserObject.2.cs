@@ -147,7 +147,7 @@ namespace Graphics.Objects
 
       // Bounds come from GetItemBounds here, but the single-item case above uses Location
       // directly. GViewElement items never affect the minimum.
-      for (int i = 1; i < items.Count; i++)
+      for (int i = 0; i < items.Count; i++)
       {
         IGraphicObject item = items[i];
         if (item is not GViewElement)
@@ -182,13 +182,13 @@ namespace Graphics.Objects
         return ((Math.Round(dleftOffset, 2), Math.Round(dtopOffset, 2), Math.Round(drightLocation, 2), Math.Round(dbottomLocation, 2)));
       }
 
-      double leftOffset = items[1].Location._Left;
-      double topOffset = items[1].Location._Top;
-      double rightLocation = leftOffset + items[1].Size._Width;
-      double bottomLocation = topOffset + items[1].Size._Height;
+      double leftOffset = double.MaxValue;
+      double topOffset = double.MaxValue;
+      double rightLocation = double.MinValue;
+      double bottomLocation = double.MinValue;
 
       // Right and bottom are far edges, Left plus Width: Left 10 and Width 30 give 40.
-      for (int i = 2; i < items.Count; i++)
+      for (int i = 0; i < items.Count; i++)
       {
         IGraphicObject item = items[i];
         if (item is not GViewElement)

@@ -133,8 +133,16 @@ namespace Graphics.Objects
                 // While a background is loaded, the stretch selection is forced back to index 0.
                 if (isBackgroundLoaded == true)
                 {
+                    bool ownsCompoundUndo = isCompoundUndoActive;
                     if (this.stretch.SelectedIndex != 0)
                         this.stretch.SelectedIndex = 0;
+                    if (ownsCompoundUndo == true)
+                    {
+                        gv = WPFHelper.GetVisualParent<GView>((Visual)this.Component);
+                        if (gv != null && gv.IsCompoundindDo == true)
+                            gv.EndCompoundDo();
+                        isCompoundUndoActive = false;
+                    }
                 }
                 else if (isSizeUpdating == false)
                 {

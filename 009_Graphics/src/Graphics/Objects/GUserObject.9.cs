@@ -190,6 +190,8 @@ namespace Graphics.Objects
             return result;
         }
 
+        private List<KeyValuePair<ITagProperty, IEvent>> extraEventsByProperty;
+
         private void SetTagEventSubscriptions(IEngine e, bool activate, ObjectTagItem tagItem, List<string> tps, bool changeVisibility)
         {
             foreach (string s in tps)
@@ -220,11 +222,19 @@ namespace Graphics.Objects
                         eventsByProperty = new Dictionary<ITagProperty, IEvent>();
                     }
 
-                    // Only the first event per tag property is kept, so a tag used by several
-                    // parameters is unsubscribed only once, with that first event.
+                    // The first event per tag property is kept in the map; the events of further
+                    // parameters using the same tag are kept aside and unsubscribed with it.
                     if(eventsByProperty.ContainsKey(t) == false)
                     {
                         eventsByProperty.Add(t, ev);
+                    }
+                    else
+                    {
+                        if (extraEventsByProperty == null)
+                        {
+                            extraEventsByProperty = new List<KeyValuePair<ITagProperty, IEvent>>();
+                        }
+                        extraEventsByProperty.Add(new KeyValuePair<ITagProperty, IEvent>(t, ev));
                     }
                 }
                 else
@@ -236,6 +246,19 @@ namespace Graphics.Objects
                         eventsByProperty.Remove(t);
                         ((IDisposable)ev).Dispose();
                         ev = null;
+
+                        if (extraEventsByProperty != null)
+                        {
+                            for (int i = extraEventsByProperty.Count - 1; i >= 0; i--)
+                            {
+                                if (Equals(extraEventsByProperty[i].Key, t))
+                                {
+                                    t.Subscribe(extraEventsByProperty[i].Value, activate, false);
+                                    ((IDisposable)extraEventsByProperty[i].Value).Dispose();
+                                    extraEventsByProperty.RemoveAt(i);
+                                }
+                            }
+                        }
                     }
                 }
             }

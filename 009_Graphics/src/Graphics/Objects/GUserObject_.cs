@@ -28,7 +28,7 @@ namespace Graphics.Objects
 
             // ToList hands over a separate snapshot of this object's tag items, so the call does
             // not work on this object's live collection.
-            u.ObjectTags.ResetDic(this.ObjectTags.Items.ToList(), this, false);
+            u.ObjectTags.ResetDic(this.ObjectTags.Items.ToList(), u, false);
 
             u.Background = this.Background.Clone() as Properties.GPropBrush;
             u.Stretch = this.Stretch.Clone() as Properties.GPropCombo;

@@ -113,7 +113,11 @@ namespace Graphics.Objects
                             // value is rebuilt from the current tag value whenever the handler
                             // runs.
                             val = val.Replace("@" + expr_var_name, string.Format("\" + ScriptTagValues[GetKey(\"{0};0\")] + \"", expr_var_name));
+                        }
 
+                        // Every name is substituted before the value is stored for any of them.
+                        foreach (string expr_var_name in tag_names)
+                        {
                             Dictionary<string, string> dict_object_tags;
 
                             if (dictOfExpr.TryGetValue(expr_var_name, out dict_object_tags) == false)

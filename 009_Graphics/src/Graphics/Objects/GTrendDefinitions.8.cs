@@ -938,6 +938,7 @@ namespace Graphics.Objects
             def1.InitialDuration = def.InitialDuration;
             def1.TagInitialDate = def.TagInitialDate;
             def1.TagEndDate = def.TagEndDate;
+            def1.ZoomMouseWheelType = def.ZoomMouseWheelType;
             // A fresh collection is assigned first; since it is empty the setter replaces the
             // current pens before the clones are added.
             def1.InitialPens = new PHIObservableCollectionWpf<Pena>();

@@ -211,10 +211,9 @@ namespace Graphics.Objects
                     if (!InUndoRedo)
                         SetChanging("TagInitialDate");
 
-                    // Only values beginning with "@" are checked as tag references; other text is
-                    // stored as given. A null value that differs from the current one reaches
-                    // StartsWith, so callers pass non-null strings.
-                    if (value.StartsWith("@"))
+                    // Only values beginning with "@" are checked as tag references; other text,
+                    // and null, is stored as given.
+                    if (value != null && value.StartsWith("@"))
                         ValidationHelper.ValidateTag(value);
 
                     strTagInitialDate = value;
@@ -237,7 +236,7 @@ namespace Graphics.Objects
                         SetChanging("TagEndDate");
 
                     // Same rule as TagInitialDate.
-                    if (value.StartsWith("@"))
+                    if (value != null && value.StartsWith("@"))
                         ValidationHelper.ValidateTag(value);
 
                     tagEndDate = value;

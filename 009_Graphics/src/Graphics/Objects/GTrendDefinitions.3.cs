@@ -179,6 +179,8 @@ Kernel.Helpers.ITooltip
 
         public void SetAdditionalPens(List<string> pens)
         {
+            if (!InUndoRedo)
+                SetChanging("AdditionalPens");
             AdditionalPens.Clear();
             foreach (var p in pens)
             {

@@ -146,7 +146,7 @@ namespace Graphics.Objects
         {
             // Returns when already in single scale mode, so repeated calls do not rebuild the
             // axes.
-            if (this.trendDefinitions is null || !this.plotObject.IsMultipleScales)
+            if (this.trendDefinitions is null || this.plotObject is null || !this.plotObject.IsMultipleScales)
             {
                 return;
             }
@@ -160,7 +160,7 @@ namespace Graphics.Objects
         public void ShowMultipleScales()
         {
             // Acts only when switching from single scale. Otherwise it does nothing.
-            if (this.trendDefinitions is not null && !this.plotObject.IsMultipleScales)
+            if (this.trendDefinitions is not null && this.plotObject is not null && !this.plotObject.IsMultipleScales)
             {
                 this.plotObject.IsMultipleScales = true;
 

@@ -431,7 +431,7 @@ namespace Graphics.Objects
                 }
             }
 
-            return plotObject.ExportToCsv(path, trendPensList);
+            return plotObject != null ? plotObject.ExportToCsv(path, trendPensList) : false;
         }
 
         /// <summary>

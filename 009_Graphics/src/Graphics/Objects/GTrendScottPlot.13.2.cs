@@ -367,7 +367,7 @@ namespace Graphics.Objects
                 var lDisplayHideGrid = "style= \"border: 1px solid #2196F3; background-color: transparent;"
                                            + (TrendShownSettings.ShowHide.Value ? "" : "display:none;")
                                            + "\"";
-                var lDisplay_SPC = "style= \"border: 1px solid #2196F3; background-color: transparent;"
+                var lDisplay_SPC = "style= \"border: 1px solid #2196F3; background-color: transparent;min-width:460px;"
                                            + (TrendShownSettings.ShowSPC.Value ? "" : "display:none;")
                                            + "\"";
 
@@ -392,7 +392,7 @@ namespace Graphics.Objects
                 HTML += "\n\t\t\t<th class=\"thick\" " + lDisplayLineThicknessGrid + ">Thickness</th><th class=\"pencolor\" " + lDisplayAlignmentGrid + ">Pen Color</th><th class=\"interpol\" " + lDisplayLineInterpolGrid + ">Interpol</th>";
                 HTML += "\n\t\t\t<th class=\"min\" " + lDisplayMinGrid + ">Min</th><th class=\"cursorValue\" " + lDisplayCursorValueGrid + ">Cursor Value</th><th class=\"tagValue\" " + lDisplayTagValueGrid + ">Tag Value</th>";
                 HTML += "\n\t\t\t<th class=\"max\" " + lDisplayMaxGrid + ">Max</th><th class=\"resetScales\" " + lDisplayResetGrid + ">Reset</th>";
-                HTML += "\n\t\t\t<th class=\"marker\" " + lDisplayMarkerGrid + ">Marker</th><th class=\"legend\" " + lDisplayShowLegendGrid + ">Legend</th><th class=\"hidePen\" " + lDisplayHideGrid + ">Hide</th><th class=\"spc\" style='" + lDisplay_SPC + "min-width:460px; border: 1px solid #2196F3; background-color: transparent;'>Statistical Process Control (SPC)</th><th class=\"remove\" " + lDisplay_Remove + "></th></tr>";
+                HTML += "\n\t\t\t<th class=\"marker\" " + lDisplayMarkerGrid + ">Marker</th><th class=\"legend\" " + lDisplayShowLegendGrid + ">Legend</th><th class=\"hidePen\" " + lDisplayHideGrid + ">Hide</th><th class=\"spc\" " + lDisplay_SPC + ">Statistical Process Control (SPC)</th><th class=\"remove\" " + lDisplay_Remove + "></th></tr>";
 
                 // The closing tags end, in order, the grid table, the pen area, the _Details div
                 // and the outer widget div. The timestamp block closed earlier with its table, so

@@ -28,7 +28,7 @@ namespace Graphics.Objects
                 {
                     TimeSpan defaultDuration = trendDefinitions.InitialDuration;
                     DateTime? initialDate = null;
-                    bool useInitialTag = false;
+                    bool useInitialTag = string.IsNullOrEmpty(plotObject.TagEndDate);
 
                     // With both tags bound, the initial tag wins only while initialDateValue
                     // differs from its current value; with one bound, that one is used.

@@ -73,7 +73,7 @@ namespace Graphics.Objects
 
                 if (trendDefinitions.StartPaused)
                 {
-                    rString += "\n\t\t\t" + Name.Text + ".plotter.draw();\n";
+                    rString += "\n\t\t\t$(document).ready(function(){ " + Name.Text + ".plotter.draw(); });\n";
                 }
 
                 // This is a function declaration, so it is hoisted and can already be called from
@@ -145,7 +145,7 @@ namespace Graphics.Objects
                     // PenColor.ToString() yields "#AARRGGBB", so Substring(3) drops the '#' and
                     // the alpha pair. For example, "#FF1E90FF" is sent as '#1E90FF'. Single quotes
                     // in the description are escaped so the script string literal stays closed.
-                    rString += "\n\t\t\t\tPena" + j + " = createPen('" + pen.Tag + "', " + isExpression.ToString().ToLower() + ", '" + pen.Description.Replace("'", "\\'") + "', '#" + pen.PenColor.ToString().Substring(3) + "', '" + pen.IndexMarkerType + "', " + pen.Thickness + ", " + pen.IsInterpol.ToString().ToLower() + ", " + pen.IndexLineStyle + ", " + pen.ShowInLegend.ToString().ToLower() + ", false, " + pen.SPC_Min.ToString().ToLower() + ", " + pen.SPC_Max.ToString().ToLower() + ", " + pen.SPC_Average.ToString().ToLower() + ", " + pen.SPC_StandardDeviation.ToString().ToLower() + ", " + pen.Spc_StandardDeviationSigma + ");";
+                    rString += "\n\t\t\t\tPena" + j + " = createPen('" + pen.Tag + "', " + isExpression.ToString().ToLower() + ", '" + pen.Description.Replace("'", "\\'") + "', '#" + pen.PenColor.ToString().Substring(3) + "', '" + pen.IndexMarkerType + "', " + pen.Thickness.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + pen.IsInterpol.ToString().ToLower() + ", " + pen.IndexLineStyle + ", " + pen.ShowInLegend.ToString().ToLower() + ", false, " + pen.SPC_Min.ToString().ToLower() + ", " + pen.SPC_Max.ToString().ToLower() + ", " + pen.SPC_Average.ToString().ToLower() + ", " + pen.SPC_StandardDeviation.ToString().ToLower() + ", " + pen.Spc_StandardDeviationSigma + ");";
                     rString += "\n\t\t\t\tPena" + j + ".screenTag = \"" + (pen.Tag.Contains("#") ? pen.Tag.Substring(1) : pen.Tag) + "\";";
                     rString += "\n\t\t\t\t" + Name.Text + ".addPen(Pena" + j + ");";
                     rString += $"\n\t\t\t\tfor(var i=0;i<Pena{j}.spcPens.length;i++)";

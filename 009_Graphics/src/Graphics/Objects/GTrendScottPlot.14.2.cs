@@ -182,7 +182,7 @@ namespace Graphics.Objects
                         // description are escaped for the quoted script string.
                         strResult += "\n\t\t\t\tPena" + nPenIndex + " = createPen('" + pena.Tag + "', " +
                             bIsValid.ToString().ToLower() + ", '" + pena.Description.Replace("'", "\\'") + "', '#" +
-                            pena.PenColor.ToString().Substring(3) + "', '" + pena.IndexMarkerType + "', " + pena.Thickness + ", " +
+                            pena.PenColor.ToString().Substring(3) + "', '" + pena.IndexMarkerType + "', " + pena.Thickness.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " +
                             pena.IsInterpol.ToString().ToLower() + ", " + pena.IndexLineStyle + ", " +
                             pena.ShowInLegend.ToString().ToLower() + ", false, " + pena.SPC_Min.ToString().ToLower() + ", " +
                             pena.SPC_Max.ToString().ToLower() + ", " + pena.SPC_Average.ToString().ToLower() + ", " +

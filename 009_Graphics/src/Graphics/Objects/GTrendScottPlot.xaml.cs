@@ -54,7 +54,7 @@ namespace Graphics.Objects
                         + "', " + multiPen.ToString().ToLower() + ", '" +
                         pen.Description.Replace("'", "\\'")
                         + "', '#" + pen.PenColor.ToString().Substring(3) + "', '" + pen.IndexMarkerType + "', "
-                        + pen.Thickness + ", " + pen.IsInterpol.ToString().ToLower() + ", "
+                        + pen.Thickness.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + pen.IsInterpol.ToString().ToLower() + ", "
                         + pen.IndexLineStyle + ", " + pen.ShowInLegend.ToString().ToLower() + ", false, "
                         + pen.SPC_Min.ToString().ToLower() + ", " + pen.SPC_Max.ToString().ToLower() + ", "
                         + pen.SPC_Average.ToString().ToLower() + ", " + pen.SPC_StandardDeviation.ToString().ToLower() + ", "

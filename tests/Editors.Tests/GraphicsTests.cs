@@ -350,5 +350,30 @@ namespace Editors.Tests
 
             Assert.Contains("DirectWriteTag(selValueTagAttr[0], selValueTagAttr[1], cell.value);", grid.HTMLLogics);
         }
+
+        /// <summary>
+        /// A trend whose end date follows a tag: the page function of that tag compares with and
+        /// updates the end date, not the start date.
+        /// </summary>
+        [Fact]
+        public void ATrendEndDateTagUpdatesTheEndDate()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var definitions = (Graphics.Objects.GTrendDefinitions)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GTrendDefinitions));
+            typeof(Graphics.Objects.GTrendDefinitions).GetField("strTagEndDate", flags).SetValue(definitions, "@EndTag");
+            var trend = (Graphics.Objects.GTrend)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GTrend));
+            trend.TrendDefinitions = definitions;
+            typeof(Graphics.Objects.AbstractGObject).GetField("tooltipExpression", flags).SetValue(trend, RuntimeHelpers.GetUninitializedObject(typeof(GExpr)));
+            typeof(Graphics.Objects.AbstractGObject).GetField("nameValue", flags).SetValue(trend, new GValidatedPropEdit { Text = "T1" });
+            var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));
+            typeof(GDocument).GetField("screenTags", flags).SetValue(document, new DictionaryOfScreenTags());
+            trend.ParentDocument = document;
+
+            string script = trend.HTMLExpressions;
+
+            Assert.Contains("func('#T1_EndDate')", script);
+            Assert.Contains("T1.UpdateEndDate(startDate);", script);
+            Assert.DoesNotContain("StartDate", script.Replace("startDate", ""));
+        }
     }
 }

@@ -375,5 +375,23 @@ namespace Editors.Tests
             Assert.Contains("T1.UpdateEndDate(startDate);", script);
             Assert.DoesNotContain("StartDate", script.Replace("startDate", ""));
         }
+
+        /// <summary>
+        /// A trend's date tag set back to null (a copy of a definition whose date was never set) is
+        /// stored, not validated as a tag.
+        /// </summary>
+        [Theory]
+        [InlineData("TagInitialDate")]
+        [InlineData("TagEndDate")]
+        public void ATrendDateCanBeSetBackToNull(string property)
+        {
+            var definitions = RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GTrendDefinitions));
+            var date = typeof(Graphics.Objects.GTrendDefinitions).GetProperty(property);
+            date.SetValue(definitions, "");
+
+            date.SetValue(definitions, null);
+
+            Assert.Null(date.GetValue(definitions));
+        }
     }
 }

@@ -248,7 +248,7 @@ namespace Graphics.Objects
                                     script += "\t\t\tExpr_" + Name.Text + "_ChangeSelectedItem();\n";
                                     script += "\t\t});\n";
                                     script += "\t});\n";
-                                    string[] tagParts = expressionLogic.TrimEnd('$').Split(';');
+                                    string[] tagParts = expressionLogic.TrimEnd('$').Split('$')[0].Split(';');
                                     script += "\tfunction Expr_" + Name.Text + "_ChangeSelectedItem()\n";
                                     script += "\t{\n";
                                     script += "\t\tWriteTag(\"" + tagParts[0] + "\"," + tagParts[1] + ",'" + Name.Text + "','SelectedItem');\n";

@@ -194,9 +194,9 @@ namespace Graphics.Objects
                             expression += "\t\t});\n";
                             expression += "\t});\n";
 
-                            // indexData has the form "name;index$". For example, "T1;2$" splits
-                            // into "T1" and "2", and these become the WriteTag arguments.
-                            string[] couput = indexData.TrimEnd('$').Split(';');
+                            // indexData has the form "name;index$" for each tag. The first tag
+                            // gives the WriteTag arguments: "T1;2$T2;0$" gives "T1" and "2".
+                            string[] couput = indexData.TrimEnd('$').Split('$')[0].Split(';');
                             expression += $"\tfunction Expr_{Name.Text}_ChangeSelectedIndex()\n";
                             expression += "\t{\n";
                             expression += $"\t\tWriteTag(\"{couput[0]}\",{couput[1]},'{Name.Text}','SelectedIndex');\n";
@@ -222,7 +222,7 @@ namespace Graphics.Objects
                             expression += "\t\t});\n";
                             expression += "\t});\n";
 
-                            string[] couput = itemData.TrimEnd('$').Split(';');
+                            string[] couput = itemData.TrimEnd('$').Split('$')[0].Split(';');
                             expression += $"\tfunction Expr_{Name.Text}_ChangeSelectedItem()\n";
                             expression += "\t{\n";
                             expression += $"\t\tWriteTag(\"{couput[0]}\",{couput[1]},'{Name.Text}','SelectedItem');\n";

@@ -152,11 +152,11 @@ namespace Graphics.Objects
         case "UInt16":
         case "UInt32":
         case "UInt64":
-          int int_prop;
-          if (int.TryParse(pc.PropertyTag, out int_prop))
+          decimal int_prop;
+          if (decimal.TryParse(pc.PropertyTag, System.Globalization.NumberStyles.Integer, null, out int_prop))
           {
             pc.PropertyInfo.SetValue(_c, Convert.ChangeType(int_prop, pc.PropertyInfo.PropertyType));
-            ApplyDimension(pc.PropertyName, int_prop);
+            ApplyDimension(pc.PropertyName, (double)int_prop);
             return;
           }
           return;

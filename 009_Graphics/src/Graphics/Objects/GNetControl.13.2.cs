@@ -39,24 +39,24 @@ namespace Graphics.Objects
 
 					object assingObj = null;
 
-					// Dispatch is on the short type name, so every integer width gets ValueInt and
-					// a property of any unlisted type is left untouched.
+					// Dispatch is on the short type name, so every integer width gets ValueInt cast to
+					// that width, and a property of any unlisted type is left untouched.
 					switch (pr.PropertyInfo.PropertyType.Name)
 					{
-						case "Int16": assingObj = info.ValueInt; break;
-						case "UInt16": assingObj = info.ValueInt; break;
+						case "Int16": assingObj = unchecked((short)info.ValueInt); break;
+						case "UInt16": assingObj = unchecked((ushort)info.ValueInt); break;
 						case "Int32": assingObj = info.ValueInt; break;
-						case "UInt32": assingObj = info.ValueInt; break;
-						case "Int64": assingObj = info.ValueInt; break;
-						case "UInt64": assingObj = info.ValueInt; break;
-						case "Single": assingObj = info.ValueReal; break;
+						case "UInt32": assingObj = unchecked((uint)info.ValueInt); break;
+						case "Int64": assingObj = (long)info.ValueInt; break;
+						case "UInt64": assingObj = unchecked((ulong)info.ValueInt); break;
+						case "Single": assingObj = (float)info.ValueReal; break;
 						case "Double": assingObj = info.ValueReal; break;
 						case "String": assingObj = info.ValueString; break;
 						case "Boolean": assingObj = info.ValueBool; break;
 						case "DateTime": assingObj = info.ValueDateTime; break;
-						// Any Nullable whose full name does not mention DateTime receives
-						// ValueBool.
-						case "Nullable`1": if (pr.PropertyInfo.PropertyType.FullName.Contains("System.DateTime")) assingObj = info.ValueDateTime; else assingObj = info.ValueBool; break;
+						// A nullable int or double receives the numeric value; any other Nullable
+						// whose full name does not mention DateTime receives ValueBool.
+						case "Nullable`1": if (pr.PropertyInfo.PropertyType.FullName.Contains("System.DateTime")) assingObj = info.ValueDateTime; else if (Nullable.GetUnderlyingType(pr.PropertyInfo.PropertyType) == typeof(int)) assingObj = info.ValueInt; else if (Nullable.GetUnderlyingType(pr.PropertyInfo.PropertyType) == typeof(double)) assingObj = info.ValueReal; else assingObj = info.ValueBool; break;
 						case "Object": assingObj = info.Value; break;
 					}
 

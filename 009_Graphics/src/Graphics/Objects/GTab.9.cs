@@ -19,7 +19,7 @@ public partial class GTab : AbstractGObjectWithoutAction, ICloneable
 		{
 			string gIdDiv = Name.Text;
 			string tooltip = GetTooltipValue();
-			string html = "\t\t\t<div title='" + tooltip + "' id=\"" + gIdDiv + "\" class=\"ui-tabs\" name=\"" + gIdDiv + "\" style=\"position:absolute; top:" + Math.Round(Location._Top) + "px; width:" + Math.Round(Size._Width) + "px; height:" + Math.Round(Size._Height) + "px; left:" + Math.Round(Location._Left) + "px; z-index:" + ZIndex + "; background:transparent; border:1px !important; border-color:red; font-size:" + Format.Size + "px; font-family:'" + Format.Family + "', sans; font-weight:" + (Format.Bold == true ? "bold" : "normal") + "; font-style:" + (Format.Italic == true ? "italic" : "normal") + "; padding:0px;\">\n";
+			string html = "\t\t\t<div title='" + tooltip + "' id=\"" + gIdDiv + "\" class=\"ui-tabs\" name=\"" + gIdDiv + "\" style=\"position:absolute; top:" + Math.Round(Location._Top) + "px; width:" + Math.Round(Size._Width) + "px; height:" + Math.Round(Size._Height) + "px; left:" + Math.Round(Location._Left) + "px; z-index:" + ZIndex + "; background:transparent; border:1px !important; border-color:red; font-size:" + Format?.Size + "px; font-family:'" + Format?.Family + "', sans; font-weight:" + (Format?.Bold == true ? "bold" : "normal") + "; font-style:" + (Format?.Italic == true ? "italic" : "normal") + "; padding:0px;\">\n";
 			html += "\t\t\t\t<ul class=\"ui-tabs-nav\" style=\"background:transparent; border:0px !important;\">";
 
 			backgroundNames = new List<string>();
@@ -156,7 +156,7 @@ public partial class GTab : AbstractGObjectWithoutAction, ICloneable
 				string background = Background.GetSelectedColorHexaWithOpacity(null, null, null);
 				string headerBackground = BackgroundHeader.GetSelectedColorHexaWithOpacity(null, null, null);
 				string foreground = Foreground.GetSelectedColorHexaWithOpacity(null, null, null);
-				string fontWeight = Format.Bold == true ? "bold" : "normal";
+				string fontWeight = Format?.Bold == true ? "bold" : "normal";
 				string borderRadius;
 				double widthOffset;
 				double heightOffset;
@@ -234,7 +234,7 @@ public partial class GTab : AbstractGObjectWithoutAction, ICloneable
 						itemStyle = " position:absolute; top:" + ((index == 0 ? 5 : maxHeight * index + 5) + index * spacing.CornerRadius) + "px; left:5px; width:" + maxWidth + "px; height:" + maxHeight + "px;";
 						linkStyle = "left:0px; width:" + (maxWidth - 15) + "px; ";
 					}
-					spanStyle += "line-height:20px; vertical-align:middle; font-weight:" + (Format.Bold == true ? "bold" : "normal") + ";color: " + Foreground.GetSelectedColorHexaWithoutOpacity() + "\"";
+					spanStyle += "line-height:20px; vertical-align:middle; font-weight:" + (Format?.Bold == true ? "bold" : "normal") + ";color: " + Foreground.GetSelectedColorHexaWithoutOpacity() + "\"";
 					linkStyle += " padding:0px 12px;";
 					string tabRadius;
 					if (Orientation != null && Orientation.SelectedIndex == 0)

@@ -243,10 +243,11 @@ namespace Graphics.Objects
                         if (tabItem.HotKey == null || string.IsNullOrEmpty(tabItem.HotKey.HKKey))
                             continue;
 
-                        // A single owner drops the whole entry; with several owners only this
-                        // object is removed, so the other objects keep their binding.
+                        // When this object is the single owner the whole entry is dropped; with
+                        // several owners only this object is removed, so the other objects keep
+                        // their binding.
                         if (registeredHotKeys.ContainsKey(tabItem.HotKey))
-                            if (registeredHotKeys[tabItem.HotKey].Count == 1)
+                            if (registeredHotKeys[tabItem.HotKey].Count == 1 && registeredHotKeys[tabItem.HotKey].Exists(IsSelf))
                             {
                                 registeredHotKeys.Remove(tabItem.HotKey);
                             }

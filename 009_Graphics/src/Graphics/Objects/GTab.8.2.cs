@@ -24,8 +24,8 @@ namespace Graphics.Objects
             for (int count = 0; count < tabConfig.ColumnsFields.Count; count++)
             {
                 // Columns with no matching tab are skipped, so the loop runs over the shorter of
-                // the two lists.
-                if (tabItems.Count <= count)
+                // the two lists; so are columns without a PHeader.
+                if (tabItems.Count <= count || tabConfig.ColumnsFields[count].PHeader == null)
                     continue;
 
                 TabItem tabItem = tabItems[count];

@@ -44,9 +44,9 @@ namespace Graphics.Objects
         public static string? YouTubeVideoIdFromUrl(string url)
         {
             if (url.Contains("https://youtu.be/"))
-                return url.Replace("https://youtu.be/", "");
+                return url.Replace("https://youtu.be/", "").Split('?', '#')[0];
             else if (url.Contains("http://y2u.be/"))
-                return url.Replace("http://y2u.be/", "");
+                return url.Replace("http://y2u.be/", "").Split('?', '#')[0];
             else
             {
                 var uri = new Uri(url);

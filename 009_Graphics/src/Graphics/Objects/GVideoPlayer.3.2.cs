@@ -19,7 +19,7 @@ namespace Graphics.Objects
                 return url.Replace("https://youtu.be/", "").Split('?', '#')[0];
 
             if (url.Contains("http://y2u.be/"))
-                return url.Replace("http://y2u.be/", "");
+                return url.Replace("http://y2u.be/", "").Split('?', '#')[0];
 
             var uri = new Uri(url);
             var qscoll = HttpUtility.ParseQueryString(uri.Query);

@@ -69,8 +69,8 @@ namespace Graphics.Objects{
                 {
                     try
                     {
-                        // Same rule as Pause: Stop only acts while the video is playing.
-                        if (((LibVLCSharp.WPF.VideoView)previewElement).MediaPlayer.IsPlaying)
+                        // Stop acts while the video is playing or paused.
+                        if (((LibVLCSharp.WPF.VideoView)previewElement).MediaPlayer.IsPlaying || ((LibVLCSharp.WPF.VideoView)previewElement).MediaPlayer.State == LibVLCSharp.Shared.VLCState.Paused)
                         {
                             var v = (LibVLCSharp.WPF.VideoView)previewElement;
                             if (v != null)

@@ -393,5 +393,16 @@ namespace Editors.Tests
 
             Assert.Null(date.GetValue(definitions));
         }
+
+        /// <summary>
+        /// A short video link that carries a share token or a start time gives the bare video id.
+        /// </summary>
+        [Theory]
+        [InlineData("https://youtu.be/abc123XYZ?si=Tok3n")]
+        [InlineData("http://y2u.be/abc123XYZ?t=30")]
+        public void AShortVideoLinkWithParametersGivesTheBareId(string url)
+        {
+            Assert.Equal("abc123XYZ", Graphics.Objects.GVideoPlayer.YouTubeVideoIdFromUrl(url));
+        }
     }
 }

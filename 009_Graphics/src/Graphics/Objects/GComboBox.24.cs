@@ -29,7 +29,7 @@ public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable,
             }
 
             GText gItem = new();
-            gItem.LoadContainer(this);
+            gItem.LoadContainer(clone);
             gItem.Text.Expression = item.LastValidItem?.Trim() ?? "";
             if (item.LastValidItem != null)
             {

@@ -326,7 +326,8 @@ namespace Graphics.Objects
                     {
                         if (registeredHotKeys.ContainsKey(item.HotKey))
                         {
-                            if (registeredHotKeys[item.HotKey].Count == 1)
+                            if (registeredHotKeys[item.HotKey].Count == 1
+                                && registeredHotKeys[item.HotKey].Exists(delegate (IGraphicObject obj) { return obj == this; }))
                             {
                                 registeredHotKeys.Remove(item.HotKey);
                             }

@@ -157,7 +157,7 @@ namespace Graphics.Objects
                         html += "\t\tfunction Expr_opt" + i + Name.Text + "_items(id){\n";
                         html += "\t\t\tvar opt = document.getElementById(id);\n";
                         html += "\t\t\tif(opt !== undefined && opt.tag !== undefined) {\n";
-                        html += "\t\t\t\tvar tagValue = ScriptTagValues[GetKey(opt.tag)];\n";
+                        html += "\t\t\t\tvar tagValue = ScriptTagValues[GetKey(opt.tag.toUpperCase() + ';0')];\n";
                         html += "\t\t\t\topt.text = tagValue;\n";
                         html += "\t\t\t}\n";
                         html += "\t\t}\n";

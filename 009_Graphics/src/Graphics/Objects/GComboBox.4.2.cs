@@ -45,11 +45,12 @@ public partial class GComboBox : AbstractGObjectWithActionRotatable, ICloneable,
 
                 if (!string.IsNullOrEmpty(expr))
                 {
-                    // The index grows only when an item has an expression, so items with empty
-                    // text get no line and do not use a number; with item ids "Combo1", the second
-                    // non-empty item targets "#opt1Combo1".
-                    res += "\t\t\t\t$('#opt" + count++ + id +"').text(" + Kernel.Helpers.LanguageHelper.GetHtmlLanguegeValue(expr, false) + ");\n";
+                    // Every item uses a number, as its option does, so items with empty text get
+                    // no line but still count; with item ids "Combo1", the second item targets
+                    // "#opt1Combo1".
+                    res += "\t\t\t\t$('#opt" + count + id +"').text(" + Kernel.Helpers.LanguageHelper.GetHtmlLanguegeValue(expr, false) + ");\n";
                 }         
+                count++;
             }
 
             return res;

@@ -132,7 +132,7 @@ namespace Graphics.Objects
 
             // For a 120×30 size this gives 99px by 24px, offset 1px from Location.
             string value = $" style=\"margin: 2px; position:absolute; top:{(int)Location.Top.Value + 1}px; left:{(int)Location.Left.Value + 1}px; width:{Math.Round((decimal)Size._Width, 0) - 21}px; height:{Math.Round((decimal)Size._Height, 0) - 6}px; z-index: {ZIndex};" +
-                $"{Background.GetHTML("background", Size._Width - 21, Size._Height - 2, ParentDocument?.WebRelativePath)};" +
+                $"{Background?.GetHTML("background", Size._Width - 21, Size._Height - 2, ParentDocument?.WebRelativePath)};" +
                 $"{style}" +
                 $"{selectStyle}" +
                 $"{GetLegendStyle.Substring(GetLegendStyle.IndexOf("\"") + 1, legendLength)}";

@@ -286,7 +286,7 @@ namespace Graphics.Objects
                 List<string> dynamicFunctions = new();
                 // dynamicFunctions collects the names of generated colour functions. They are
                 // called once the document is ready.
-                resultExpressionScript += Background.GetHTMLDynamicExpressions(ParentDocument, Name.Text, "background", ref dynamicFunctions, null, false, "", "", "", "");
+                resultExpressionScript += Background?.GetHTMLDynamicExpressions(ParentDocument, Name.Text, "background", ref dynamicFunctions, null, false, "", "", "", "");
 
                 List<string> optionIds = new();
                 // Option ids here count from 0 across all CBItems, one per item.

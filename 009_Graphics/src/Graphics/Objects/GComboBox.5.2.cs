@@ -239,7 +239,7 @@ namespace Graphics.Objects
                 // expressionNames collects the update functions emitted for the colours, so each
                 // one can be called once on ready to set initial state.
                 List<string> expressionNames = new List<string>();
-                expressions += Background.GetHTMLDynamicExpressions(ParentDocument, Name.Text, "background", ref expressionNames, null, false, "", "", "", "");
+                expressions += Background?.GetHTMLDynamicExpressions(ParentDocument, Name.Text, "background", ref expressionNames, null, false, "", "", "", "");
 
                 List<string> indexExpressionNames = new List<string>();
                 // Builds option ids per CBItems position for per-option foreground colours. These

@@ -382,7 +382,7 @@ namespace Graphics.Objects
                 // repeats the foreground colour, so in the inline style its font and colour rules
                 // override anything declared earlier.
                 txta = base.GetStyle
-                    + Background.GetHTML("background", Size._Width, Size._Height, ParentDocument?.WebRelativePath)
+                    + Background?.GetHTML("background", Size._Width, Size._Height, ParentDocument?.WebRelativePath)
                     + ";"
                     + "border-radius:" + CornerRadius?.CornerRadius + "px; border-color:black; color:" + Foreground.GetSelectedColorHexaWithOpacity(null, null, null)
                     + "; outline:none;"
@@ -438,7 +438,7 @@ namespace Graphics.Objects
                 // The checked option uses the highlight colour without opacity, whereas the
                 // foreground colour elsewhere keeps its opacity.
                 txt1 += "\t\t\tselect option:checked {\n"
-                    + "\t\t\t\tbackground-color:" + HighlightItem.GetSelectedColorHexaWithoutOpacity() + ";\n"
+                    + "\t\t\t\tbackground-color:" + HighlightItem?.GetSelectedColorHexaWithoutOpacity() + ";\n"
                     + "\t\t\t}\n";
                 // The base head code goes in front of this element's opening style tag. The
                 // closing tag is appended last, so the rules added above stay inside one style

@@ -141,7 +141,7 @@ namespace Graphics.Objects
             // and 6 shorter; for a 150 by 30 control this gives 129 by 24 pixels.
             return " style=\"margin: 2px; position:absolute; top:" + ((int)Location.Top.Value + 1) + "px; left:" + ((int)Location.Left.Value + 1) + "px; width:" +
                 (Math.Round((decimal)this.Size._Width, 0) - 21) + "px; height:" + (Math.Round((decimal)this.Size._Height, 0) - 6) + "px; z-index: " + ZIndex + ";"
-                + this.Background.GetHTML("background", this.Size._Width - 21, this.Size._Height - 2, this.ParentDocument?.WebRelativePath) + ";" + a + d + GetLegendStyle.Substring(GetLegendStyle.IndexOf("\"") + 1, offset);
+                + this.Background?.GetHTML("background", this.Size._Width - 21, this.Size._Height - 2, this.ParentDocument?.WebRelativePath) + ";" + a + d + GetLegendStyle.Substring(GetLegendStyle.IndexOf("\"") + 1, offset);
         }
 
         /// <summary>

@@ -404,5 +404,19 @@ namespace Editors.Tests
         {
             Assert.Equal("abc123XYZ", Graphics.Objects.GVideoPlayer.YouTubeVideoIdFromUrl(url));
         }
+
+        /// <summary>
+        /// A combo box's runtime or tag item whose names differ from a stored one only in case:
+        /// a hashed set finds it, as Equals calls them equal.
+        /// </summary>
+        [Fact]
+        public void AComboBoxItemDifferingOnlyInCaseIsFoundInASet()
+        {
+            var runtimeItems = new HashSet<Graphics.Objects.GComboBoxRuntimeItem> { new() { TagName = "Pump.Speed", Index = 1 } };
+            var tagItems = new HashSet<Graphics.Objects.GComboBoxTagItem> { new() { TagName = "Pump", MemberName = "Speed", Property = "Pump.Speed", Index = 1 } };
+
+            Assert.True(runtimeItems.Contains(new() { TagName = "PUMP.SPEED", Index = 1 }));
+            Assert.True(tagItems.Contains(new() { TagName = "PUMP", MemberName = "speed", Property = "pump.speed", Index = 1 }));
+        }
     }
 }

@@ -418,5 +418,26 @@ namespace Editors.Tests
             Assert.True(runtimeItems.Contains(new() { TagName = "PUMP.SPEED", Index = 1 }));
             Assert.True(tagItems.Contains(new() { TagName = "PUMP", MemberName = "speed", Property = "pump.speed", Index = 1 }));
         }
+
+        /// <summary>
+        /// A combo box whose second item is empty: the translation of the third item goes to the
+        /// third option, opt2, as the page numbers every item's option.
+        /// </summary>
+        [Fact]
+        public void AnEmptyComboBoxItemKeepsTheNextItemsTranslationOnItsOwnOption()
+        {
+            var comboBox = (Graphics.Objects.GComboBox)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GComboBox));
+            comboBox.Name = new GValidatedPropEdit { Text = "cb" };
+            comboBox.Tooltip = new GExpr();
+            var items = new List<GText>();
+            foreach (var text in new[] { "A", "", "B" })
+            {
+                items.Add((GText)RuntimeHelpers.GetUninitializedObject(typeof(GText)));
+                typeof(GText).GetField("_ExprValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(items[^1], new GExpr { Expression = text });
+            }
+            typeof(Graphics.Objects.GComboBox).GetField("comboItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(comboBox, items);
+
+            Assert.Contains("$('#opt2cb').text(GetLanguageValue('B'))", comboBox.HTMLLanguageCode);
+        }
     }
 }

@@ -291,7 +291,7 @@ namespace Graphics.Objects
 
                 // The styles are still injected here when no branch has written a ready block.
                 if (!documentReadyWritten)
-                    js += "\n\t\t\t$(document).ready(function() {\n" + topElementStyles + "});\n";
+                    js += DocumentReady("");
 
                 return js;
 

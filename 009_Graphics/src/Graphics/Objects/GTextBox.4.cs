@@ -70,7 +70,7 @@ namespace Graphics.Objects
                             expressions += "\t\t\t}\n";
                             eventHandlersCalled = true;
                         }
-                        else
+                        else if (expressionWithoutScreenTag != string.Empty)
                         {
                             // The trailing '$' is trimmed so the last part is the tag entry,
                             // formatted as "path;bit". For "x$Folder/Tag;3$", bitNumber is 3,
@@ -217,6 +217,15 @@ namespace Graphics.Objects
 
                         expressions += "\t\t\t});\n";
                     }
+                }
+                else if (!eventHandlersCalled && eventHandlers.Count > 0)
+                {
+                    expressions += "\n" + "\t\t\t$(document).ready(function() {\n";
+                    foreach (string eventHandler in eventHandlers)
+                    {
+                        expressions += "\t\t\t" + eventHandler + "();\n";
+                    }
+                    expressions += "\t\t\t});\n";
                 }
 
                 #region Handling Min and max

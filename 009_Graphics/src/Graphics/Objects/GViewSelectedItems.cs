@@ -60,9 +60,8 @@ namespace Graphics.Objects
 		}
 
 		/// <summary>
-		/// Any registered handler with the same method is removed first, so registering twice still
-		/// leaves one subscription. Matching is by method only, so the same method bound to another
-		/// instance is dropped too.
+		/// Any registered handler with the same method and target is removed first, so registering
+		/// twice still leaves one subscription. The same method bound to another instance is kept.
 		/// </summary>
 		public void RegisterBeginPropertiesChanged(BeginPropertiesChangedHandler handler)
 		{
@@ -78,7 +77,7 @@ namespace Graphics.Objects
 				// GetInvocationList returns a snapshot, so removing entries inside this loop is
 				// allowed. Does nothing when no handler is registered.
 				foreach (Delegate del in beginPropertiesChanged.GetInvocationList())
-					if (del.Method == handler.Method)
+					if (del.Method == handler.Method && ReferenceEquals(del.Target, handler.Target))
 						BeginPropertiesChangedEvent -= (BeginPropertiesChangedHandler)del;
 			}
 		}
@@ -96,7 +95,7 @@ namespace Graphics.Objects
 
 		/// <summary>
 		/// Same replace-then-add rule as RegisterBeginPropertiesChanged: one subscription per
-		/// handler method.
+		/// handler method and target.
 		/// </summary>
 		public void RegisterCanCleanTempMemento(CanCleanTempMementoHandler handler)
 		{
@@ -110,7 +109,7 @@ namespace Graphics.Objects
 			if (canCleanTempMementoHandler != null)
 			{
 				foreach (Delegate del in canCleanTempMementoHandler.GetInvocationList())
-					if (del.Method == handler.Method)
+					if (del.Method == handler.Method && ReferenceEquals(del.Target, handler.Target))
 						CanCleanTempMementoEvent -= (CanCleanTempMementoHandler)del;
 			}
 		}
@@ -129,7 +128,7 @@ namespace Graphics.Objects
 
 		/// <summary>
 		/// Same replace-then-add rule as RegisterBeginPropertiesChanged: one subscription per
-		/// handler method.
+		/// handler method and target.
 		/// </summary>
 		public void RegisterEndPropertiesChanged(EndPropertiesChangedHandler handler)
 		{
@@ -143,7 +142,7 @@ namespace Graphics.Objects
 			if (endPropertiesChanged != null)
 			{
 				foreach (Delegate del in endPropertiesChanged.GetInvocationList())
-					if (del.Method == handler.Method)
+					if (del.Method == handler.Method && ReferenceEquals(del.Target, handler.Target))
 						EndPropertiesChangedEvent -= (EndPropertiesChangedHandler)del;
 			}
 		}

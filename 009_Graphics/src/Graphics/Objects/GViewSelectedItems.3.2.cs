@@ -50,7 +50,8 @@ namespace Graphics.Objects
             // The sender is the shared property object, so its key is found by reference; a sender
             // held twice throws here.
             KeyValuePair<string, object> remember = ActiveProperties.SingleOrDefault(c => c.Value == sender);
-            if (beginChangedHandler != null && !(remember.Value is GBrushes))
+            bool isBrush = remember.Value is GBrushes;
+            if (beginChangedHandler != null && !isBrush)
                 beginChangedHandler();
 
             if (remember.Key != null)
@@ -100,7 +101,7 @@ namespace Graphics.Objects
                 }
             }
 
-            if (endChangedHandler != null && !(remember.Value is GBrushes))
+            if (endChangedHandler != null && !isBrush)
                 endChangedHandler();
         }
 

@@ -149,7 +149,7 @@ namespace Graphics.Objects
         public PropertyDescriptorCollection GetSelectionCommonProperties()
         {
             // Each item narrows the running list, starting from null, so an empty selection leaves
-            // it null and the return throws.
+            // it null and gives an empty collection.
             List<PropertyDescriptor> common = null;
             foreach (var item in selectedItems)
                 common = MergeCommonProperties(common, item);
@@ -167,7 +167,7 @@ namespace Graphics.Objects
                 EqualityStates.Remove(property.Key);
             }
 
-            return new PropertyDescriptorCollection(common.ToArray());
+            return new PropertyDescriptorCollection(common == null ? new PropertyDescriptor[0] : common.ToArray());
         }
     }
 }

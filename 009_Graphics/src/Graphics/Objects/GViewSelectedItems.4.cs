@@ -156,7 +156,9 @@ namespace Graphics.Objects
                             }
                         }
 
-                        ((ICommonProperty)subPropertyHolder.GetType().GetProperty(oProperty.Name).GetValue(subPropertyHolder, null)).CloneValidationEvents(tmpProperty);
+                        ICommonProperty holderProperty = subPropertyHolder.GetType().GetProperty(oProperty.Name).GetValue(subPropertyHolder, null) as ICommonProperty;
+                        if (holderProperty != null)
+                            holderProperty.CloneValidationEvents(tmpProperty);
                     }
 
                     // This map is keyed by the plain property name, not the composite key. When

@@ -149,6 +149,10 @@ namespace Graphics.Objects
             adornedControl = adorn;
 
             userObject = GetUserObject(adorn.Content as FrameworkElement);
+            if (userObject == null)
+            {
+                return;
+            }
 
             // The handle's Name keys handleLookup; the same value, cast to int, indexes resizeCursors
             // for the cursor.

@@ -76,9 +76,9 @@ namespace Graphics.Objects
                     _Value_ = _Value_WithExpression_Enum.Replace("\r\n", " ").Replace("\r", " ");
                 }
 
-                var drag = _Header + classNames + title + _TooltipValue + "' id=\"{0}\" type=\"{1}\" {2} value=\"{3}\" data-vertical-align=\"{4}\"[KIOSKCODE]>{5}";
+                var drag = _Header + classNames + title + "{6}' id=\"{0}\" type=\"{1}\" {2} value=\"{3}\" data-vertical-align=\"{4}\"[KIOSKCODE]>{5}";
 
-                var tmpString = string.Format(drag, Name.Text, type, GetStyle, TextWrapping.SelectedIndex == 1 || Password.Value ? _Value_ : "", alignV, TextWrapping.SelectedIndex == 1 || Password.Value ? value : _Value_ + value) + Environment.NewLine;
+                var tmpString = string.Format(drag, Name.Text, type, GetStyle, TextWrapping.SelectedIndex == 1 || Password.Value ? _Value_ : "", alignV, TextWrapping.SelectedIndex == 1 || Password.Value ? value : _Value_ + value, _TooltipValue) + Environment.NewLine;
                 // finalState is always empty here, so the placeholder is simply removed.
                 return tmpString.Replace("[KIOSKCODE]", finalState);
             }

@@ -105,13 +105,13 @@ namespace Graphics.Objects
 
                 // The escaped text goes into value= for an input and between the tags for a
                 // textarea; the same test picks each.
-                html.AppendLine(string.Format(tag1 + _class + " title='" + tooltip + "' id=\"{0}\" type=\"{1}\" {2} value=\"{3}\" data-vertical-align=\"{4}\"[KIOSKCODE]>{5}",
+                html.AppendLine(string.Format(tag1 + _class + " title='{6}' id=\"{0}\" type=\"{1}\" {2} value=\"{3}\" data-vertical-align=\"{4}\"[KIOSKCODE]>{5}",
                     Name.Text, type, GetStyle,
                     (TextWrapping.SelectedIndex == 1) || Password.Value ?
                         _exp : "",
                     verticalAlignText,
                     (TextWrapping.SelectedIndex == 1) || Password.Value ?
-                        tag2 : _exp + tag2));
+                        tag2 : _exp + tag2, tooltip));
 
                 // The placeholder is always cleared, since the kiosk code here is empty.
                 html = html.Replace("[KIOSKCODE]", _kioskCode);

@@ -682,7 +682,7 @@ namespace Graphics.Objects
                 if (hasDefs)
                     htmlString.Append("\t\t\t\t</defs>\t\n");
 
-                htmlString.AppendLine(string.Format("\t\t\t\t<g>\n\t\t\t\t\t<polygon {0} id=\"polygon{1}\" {2}>" + tooltipNolg + "\n\t\t\t\t\t</polygon>\n\t\t\t\t</g>", containerClass, Name.Text, GetStyle));
+                htmlString.AppendLine(string.Format("\t\t\t\t<g>\n\t\t\t\t\t<polygon {0} id=\"polygon{1}\" {2}>{3}\n\t\t\t\t\t</polygon>\n\t\t\t\t</g>", containerClass, Name.Text, GetStyle, tooltipNolg));
                 htmlString.AppendLine("\t\t\t</svg>");
 
                 return htmlString.ToString();

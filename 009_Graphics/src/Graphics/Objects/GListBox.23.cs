@@ -88,8 +88,8 @@ namespace Graphics.Objects
             js = js + "\n\t\t\t}\n\t\t\tAddExpressionToList('" + strExpression + "$" + ScriptTagValues.TrimEnd('$') + "'); \n";
 
             js = js + "\t\t\tfunction " + strFunctionPropSelectionName + "()\n";
-            string[] wtagInfoArr = ScriptTagValues.TrimEnd('$').Split(';');
-            // The parsed key is split on ';'. The first part names the tag, and a missing second
+            string[] wtagInfoArr = ScriptTagValues.TrimEnd('$').Split('$')[0].Split(';');
+            // The first key of the parsed list is split on ';'. The first part names the tag, and a missing second
             // part is written as 0.
             js = js + "\t\t\t{\n\t\t\t\tWriteTag(\"" + (wtagInfoArr.Length == 0 ? "" : wtagInfoArr[0]) + "\"," + (wtagInfoArr.Length > 1 ? wtagInfoArr[1] : "0") + ",'" + name + "','SelectedIndex');";
             js += "\n\t\t\t}";
@@ -173,7 +173,7 @@ namespace Graphics.Objects
           js = js + "\t\t\tfunction " + strFunctionPropTextName + "()\n";
           js = js + "\t\t\t{\n\t\t\t\tvar combo = document.getElementById('" + name + "');\n\t\t\t\tvar text = \"\";\n";
           js += "\t\t\t\tif(combo.selectedIndex >= 0)\n\t\t\t\t\ttext = combo[combo.selectedIndex].text;\n";
-          string[] strArrVarSelectedText = ScriptTagValuesText.TrimEnd('$').Split(';');
+          string[] strArrVarSelectedText = ScriptTagValuesText.TrimEnd('$').Split('$')[0].Split(';');
           if(selectedTextTag.StartsWith('#'))
           {
             string screenTag = FormatScreenTag(selectedTextTag.Substring(1));

@@ -110,7 +110,7 @@ namespace Graphics.Objects
                         html += "\n\t\t\t}\n\t\t\tAddExpressionToList('" + functionSelectIndex + "$" + indexTagName.TrimEnd('$') + "'); \n";
 
                         html += "\t\t\tfunction " + functionChangeSelectedIndex + "()\n";
-                        string[] indexTagParts = indexTagName.TrimEnd('$').Split(';');
+                        string[] indexTagParts = indexTagName.TrimEnd('$').Split('$')[0].Split(';');
                         // The tag name may carry a ';'-separated second part that is passed as the
                         // write argument, with "0" used when it is absent.
                         html += "\t\t\t{\n\t\t\t\tWriteTag(\"" + (indexTagParts.Length != 0 ? indexTagParts[0] : "") + "\"," +
@@ -208,7 +208,7 @@ namespace Graphics.Objects
                     html += "\t\t\t{\n\t\t\t\tvar combo = document.getElementById('" + name + "');\n\t\t\t\tvar text = \"\";\n";
                     html += "\t\t\t\tif(combo.selectedIndex >= 0)\n\t\t\t\t\ttext = combo[combo.selectedIndex].text;\n";
 
-                    string[] textTagParts = tagName.TrimEnd('$').Split(';');
+                    string[] textTagParts = tagName.TrimEnd('$').Split('$')[0].Split(';');
                     if (selectedTextTag.StartsWith('#'))
                     {
                         string screenTag = FormatScreenTag(selectedTextTag.Substring(1));

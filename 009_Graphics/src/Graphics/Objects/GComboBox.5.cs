@@ -93,7 +93,7 @@ namespace Graphics.Objects
                         // Parsed data has the form tag;property with a trailing '$'. For example,
                         // 'T1;2$' gives tag 'T1' and property '2'. Without ';', the property
                         // defaults to '0'.
-                        string[] indexParts = selectedIndexData.TrimEnd('$').Split(';');
+                        string[] indexParts = selectedIndexData.TrimEnd('$').Split('$')[0].Split(';');
                         string indexTag = indexParts.Length != 0 ? indexParts[0] : "";
                         string indexProperty = indexParts.Length > 1 ? indexParts[1] : "0";
 
@@ -240,7 +240,7 @@ namespace Graphics.Objects
                     if (InputEnabled.ExpressionBool)
                         resultExpressionScript += "\t\t\t\telse\n\t\t\t\t\ttext = comboEdit.value;\n";
 
-                    string[] writeParts = selectedTextData.TrimEnd('$').Split(';');
+                    string[] writeParts = selectedTextData.TrimEnd('$').Split('$')[0].Split(';');
 
                     if (textTag.StartsWith("#"))
                     {

@@ -67,7 +67,7 @@ namespace Graphics.Objects
                         ParentDocument.Parse(selectedIndex.Expression, out string parsedIndex, false, false);
                         // The parsed form reads as "tag;property$". After the trailing '$' is
                         // trimmed, a missing property falls back to 0.
-                        string[] indexParts = parsedIndex.TrimEnd('$').Split(';');
+                        string[] indexParts = parsedIndex.TrimEnd('$').Split('$')[0].Split(';');
                         string indexTag = indexParts.Length != 0 ? indexParts[0] : "";
                         string indexProperty = indexParts.Length > 1 ? indexParts[1] : "0";
 
@@ -211,7 +211,7 @@ namespace Graphics.Objects
                     if (InputEnabled.ExpressionBool)
                         expressions += "\t\t\t\telse\n\t\t\t\t\ttext = comboEdit.value;\n";
 
-                    string[] textParts = parsedText.TrimEnd('$').Split(';');
+                    string[] textParts = parsedText.TrimEnd('$').Split('$')[0].Split(';');
                     if (textExpression.StartsWith("#"))
                     {
                         string screenTag = FormatScreenTag(textExpression.Substring(1));

@@ -123,7 +123,7 @@ namespace Graphics.Objects
                             // A cell not yet realized is brought into view so its container is
                             // generated, then looked up again; it can still be null afterwards,
                             // which is why every use below checks for null.
-                            dataGrid.ScrollIntoView(dataGridRow, dataGrid.Columns[columnIndex]);
+                            dataGrid.ScrollIntoView(currentRow, dataGrid.Columns[columnIndex]);
                             cell = (DataGridCell)WPFHelpers.MockHelper.Mock.ContainerFromIndex(dataGridCellsPresenter.ItemContainerGenerator, columnIndex, true);
                         }
 

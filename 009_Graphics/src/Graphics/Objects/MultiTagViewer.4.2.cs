@@ -131,8 +131,8 @@ namespace Graphics.Objects
             }
 
             ITag o = TagManager.ScreenTagDummy;
-            // With an empty DataSource, sourceTag is null here and Trim throws.
-            o.SetName(null, sourceTag.Trim());
+            // With an empty DataSource, sourceTag may be null here and is treated as empty.
+            o.SetName(null, (sourceTag ?? String.Empty).Trim());
             CollectTags(o, ref hasLocal);
         }
     }

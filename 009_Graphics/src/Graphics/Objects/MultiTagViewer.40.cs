@@ -59,7 +59,7 @@ namespace Graphics.Objects
                     if (cell is null)
                     {
                         // Brings the column into view so its cell gets generated, then asks again.
-                        dataGrid.ScrollIntoView(row, dataGrid.Columns[columnIndex]);
+                        dataGrid.ScrollIntoView(item, dataGrid.Columns[columnIndex]);
                         cell = (DataGridCell)Mock.ContainerFromIndex(presenter.ItemContainerGenerator, columnIndex, true);
                     }
 

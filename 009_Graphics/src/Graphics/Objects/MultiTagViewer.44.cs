@@ -190,7 +190,7 @@ namespace Graphics.Objects
                 {
                     // Brushes are compared by their text, so the same colour is not assigned
                     // again.
-                    if (grid.Background.ToString() != cellBrush.ToString())
+                    if (grid.Background?.ToString() != cellBrush.ToString())
                         grid.Background = cellBrush;
                 }
             }

@@ -95,7 +95,7 @@ namespace Graphics.Objects
                 expression = expression.Remove(expression.Length - 1, 1);
 
             using ScreenTagEnumerator enumerator = new(expression, tagValue, false);
-            if (!enumerator.MoveNext() || !enumerator.Current.IsValid(ParentDocument.ScreenTags.Dic))
+            if (!enumerator.MoveNext() || ParentDocument is null || !enumerator.Current.IsValid(ParentDocument.ScreenTags.Dic))
                 return String.Concat(screenTag, StringTable.tpErrorTagScrenTag);
 
             KeyValuePair<EnumTagStringErrors, String> error = enumerator.Current.ErrorCode;

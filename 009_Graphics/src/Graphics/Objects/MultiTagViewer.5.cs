@@ -61,7 +61,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
                 if (source is DynamicVector && !base.IsSubscribed && vector.Count == 0)
                 {
                     int[] sampleIndices = new int[3];
-                    matched = MatchTag(source, sampleIndices);
+                    matched |= MatchTag(source, sampleIndices);
                     if (currentIndex >= Config.StartIndex && (!Config.UseCount || rows.Count < Config.Count))
                     {
                         rows.Add((ITypeString)vector.getSample(), Config.StartIndex);

@@ -974,9 +974,14 @@ namespace Graphics.Objects
                 }
             }
 
-            if (foreground.SelectedBrush is ImageBrush)
+            var foregroundImageBrush = foreground.SelectedBrush as ImageBrush;
+            if (foregroundImageBrush != null)
             {
-                ((ImageBrush)foreground.SelectedBrush).ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(foreground.PathPicture));
+                if (foregroundImageBrush.IsFrozen)
+                    foregroundImageBrush = foregroundImageBrush.Clone();
+
+                foregroundImageBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(foreground.PathPicture));
+                foreground.SelectedBrush = foregroundImageBrush;
             }
 
             if (foreground.IsDynamic)

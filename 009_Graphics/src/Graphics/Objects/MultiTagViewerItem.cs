@@ -806,8 +806,16 @@ namespace Graphics.Objects
                 }
             }
 
-            if (Foreground.SelectedBrush as ImageBrush != null)
-                (Foreground.SelectedBrush as ImageBrush).ImageSource = new BitmapImage(new Uri(Foreground.PathPicture));
+            ImageBrush foreground = Foreground.SelectedBrush as ImageBrush;
+
+            if (foreground != null)
+            {
+                if (foreground.IsFrozen)
+                    foreground = foreground.Clone();
+
+                foreground.ImageSource = new BitmapImage(new Uri(Foreground.PathPicture));
+                Foreground.SelectedBrush = foreground;
+            }
 
             if (Foreground.IsDynamic && Foreground.DynamicColors != null)
             {

@@ -283,8 +283,8 @@ namespace Graphics.Objects
                         continue;
 
                     // The events are keyed by item ID, so activating again does not subscribe the
-                    // same property twice. Deactivating unsubscribes the events but keeps these
-                    // entries, so a later activation reuses no new event for them.
+                    // same property twice. Deactivating unsubscribes the events and clears these
+                    // entries, so a later activation creates new events for them.
                     if (!m_events.ContainsKey(item.Key))
                     {
                         Kernel.Tag.IEvent sleep = eng.CreateEvent(Kernel.Engine.EngEventType.WaitSleepToAppModel, Kernel.Tag.TagEventType.PROPERTIESCHANGED);
@@ -307,6 +307,7 @@ namespace Graphics.Objects
                 {
                     item.Value.Key.Subscribe(item.Value.Value, false, false);
                 }
+                m_events.Clear();
                 // Passing false stops only the engine events and leaves each wrapper's own
                 // subscription in place.
                 if (bPropsAlso)
@@ -412,16 +413,15 @@ namespace Graphics.Objects
         public IEnumerator<KeyValuePair<Guid, MultiTagViewerRowItemWrapper>> GetEnumerator()
         {
             // The row is its own enumerator, so two enumerations over one row share the same
-            // position and disturb each other. Only the generic overload resets the position
-            // first.
+            // position and disturb each other. Both overloads reset the position first.
             Reset();
             return this;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            // This overload does not reset, so a second non-generic enumeration starts wherever
-            // the last one stopped.
+            // This overload also resets, so each non-generic enumeration starts from the first entry.
+            Reset();
             return this;
         }
         #endregion

@@ -288,6 +288,7 @@ namespace Graphics.Objects
 			{
 				info.Value.Key.Subscribe(info.Value.Value, false, false);
 			}
+			m_events.Clear();
 
 			// When bPropsAlso is false, the wrappers keep their own subscriptions.
 			if (bPropsAlso)

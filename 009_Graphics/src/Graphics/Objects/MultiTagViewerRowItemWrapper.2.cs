@@ -387,15 +387,15 @@ public class MultiTagViewerRowItemWrapper : Kernel.Tag.IEventHandler, INotifyPro
 
 		private void StartMouseWhileTimer(int period, object sender, MouseEventArgs e)
 		{
-			object[] args = new object[] { sender, e };
+			object[] args = new object[] { sender, e, Dispatcher.CurrentDispatcher };
 			mMouseWhileTimer = new Timer(new TimerCallback(OnMouseWhileTimerTick), args, 0, period);
 		}
 
 		private void OnMouseWhileTimerTick(object state)
 		{
 			object[] args = state as object[];
-			if (args != null && args.Length > 1)
-				Dispatcher.CurrentDispatcher.Invoke(new MouseButtonEventHandler(MouseWhile), new object[] { args[0], args[1] });
+			if (args != null && args.Length > 2 && args[2] is Dispatcher)
+				((Dispatcher)args[2]).Invoke(new MouseButtonEventHandler(MouseWhile), new object[] { args[0], args[1] });
 		}
 
 		private object AccessorObject(string key, object value, bool getting)

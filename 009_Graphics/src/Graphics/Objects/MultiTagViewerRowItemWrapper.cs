@@ -557,10 +557,13 @@ namespace Graphics.Objects
         #region Timer
         void MouseTimerRegister(int ms, object sender, MouseEventArgs c)
         {
-            object[] array = new object[2];
+            object[] array = new object[3];
             array[0] = sender;
             array[1] = c;
+            array[2] = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
+            if (myTimer != null)
+                myTimer.Dispose();
             myTimer = new System.Threading.Timer(new TimerCallback(MouseTimerFunction), array, 0, ms);
         }
 
@@ -573,9 +576,9 @@ namespace Graphics.Objects
             if (results2.Length < 2)
                 return;
 
-            // The mouse-repeat action is run through a dispatcher with the sender and event
-            // captured at MouseDown.
-            System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(new System.Windows.Input.MouseButtonEventHandler(MouseWhile), new object[] { results2[0], results2[1] });
+            // The mouse-repeat action is run through the dispatcher, sender and event captured at
+            // MouseDown.
+            ((System.Windows.Threading.Dispatcher)results2[2]).Invoke(new System.Windows.Input.MouseButtonEventHandler(MouseWhile), new object[] { results2[0], results2[1] });
         }
         #endregion Timer
 

@@ -336,12 +336,18 @@ namespace Graphics.Objects.Properties
                     text2 = text2 + ident + "var array = [];\n";
                     foreach (object obj2 in list)
                     {
-                        text2 = text2 + ident + "array.push('" + obj2.ToString().Replace(@"\", "/") + "');\n";
+                        text2 = text2 + ident + "array.push('" + EscapeScriptString(obj2.ToString().Replace(@"\", "/")) + "');\n";
                     }
-                    text2 = text2 + ident + "dicFilter.Add('" + o.Key.ToString() + "', array);\n";
+                    text2 = text2 + ident + "dicFilter.Add('" + EscapeScriptString(o.Key.ToString()) + "', array);\n";
                 }
             }
             return text2;
+        }
+
+        private static string EscapeScriptString(string value)
+        {
+            return value.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"")
+                        .Replace("\r", @"\r").Replace("\n", @"\n").Replace("<", @"\x3C");
         }
 
         #region INotifyPropertyChanged

@@ -341,11 +341,18 @@ namespace Graphics.Objects.Properties
                 if (filterItems != null)
                 {
                     foreach(object value in filterItems)
-                        oString += ident + "array.push('" + (value.ToString()).Replace(@"\","/") + "');\n";
-                    oString += ident + "dicFilter.Add('" + filterTypeItem.Key + "', array);\n";
+                        oString += ident + "array.push('" + EscapeJsString((value.ToString()).Replace(@"\","/")) + "');\n";
+                    oString += ident + "dicFilter.Add('" + EscapeJsString(filterTypeItem.Key) + "', array);\n";
                 }
             }
             return oString;
+        }
+        /// <summary>
+        /// Escapes text for use inside a single-quoted JavaScript string literal
+        /// </summary>
+        private static string EscapeJsString(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
         }
         #region public methods
 
@@ -504,7 +511,7 @@ namespace Graphics.Objects.Properties
             // The items are copied only when obj holds an equal filter; otherwise an empty filter
             // is returned.
             if (IsEventsFilterEqual(((GAlarmEventFilter)obj).EventsFilter))
-                oFilter.SetEventsFilter(EventsFilter);
+                oFilter = (GAlarmEventFilter)Clone();
             return oFilter;
         }
         /// <summary>

@@ -177,11 +177,11 @@ namespace Graphics.Objects.Properties
         /// <param name="handler">The handler.</param>
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
-            // Unregisters first so that registering the same method twice leaves one subscription
+            // Unregisters first so that registering the same handler twice leaves one subscription
             // instead of raising the event twice.
             if (PropertyChanged != null)
             {
-                UnregisterOnPropertyChanged(handler);
+                PropertyChanged -= handler;
             }
 
             PropertyChanged += handler;
@@ -318,18 +318,18 @@ namespace Graphics.Objects.Properties
         public object Clone(object obj)
         {
             // Returns null when the argument is not a GAlarmFilterType; otherwise the copy is
-            // built from this instance, not from the argument.
-            if (!(obj is GAlarmFilterType))
+            // built from the argument.
+            if (!(obj is GAlarmFilterType source))
                 return null;
 
             // Only the visibility and the three Show flags are copied; subscribers, InUndoRedo and
             // IsCommonPropertyEqual keep their defaults in the new object.
             return new GAlarmFilterType
             {
-                IsVisible = IsVisible,
-                ShowAcked = ShowAcked,
-                ShowActivated = ShowActivated,
-                ShowNormalized = ShowNormalized
+                IsVisible = source.IsVisible,
+                ShowAcked = source.ShowAcked,
+                ShowActivated = source.ShowActivated,
+                ShowNormalized = source.ShowNormalized
             };
         }
         #endregion

@@ -103,6 +103,7 @@ namespace Graphics.Objects.Properties {
 				// Clearing the cached tag and alarm fields makes the threshold and detail
 				// properties below read fresh values for the new name.
 				tagInstance = null;
+				tagType = "";
 				alarmFields = default(Kernel.Alarm.AlarmFields);
 				// For a group the id follows the new name; it may become null or empty when the
 				// name is not a known group.

@@ -80,11 +80,11 @@ namespace Graphics.Objects.Properties
                 }               
 
                 Kernel.Tag.ITag tag = null;
-                // A name starting with "#" is a screen-local placeholder. This property returns
-                // false for it without resolving it.
+                // A name starting with "#" is a screen-local placeholder. It is resolved through
+                // the screen-local members instead of TagManager.
                 if (Name.StartsWith("#"))
                 {
-                    return false;
+                    tag = ResolveTag(Name);
                 }
                 else
                 {

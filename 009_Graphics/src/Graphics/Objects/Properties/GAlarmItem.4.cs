@@ -20,9 +20,9 @@ namespace Graphics.Objects.Properties
                 // loop does not disturb the iteration.
                 foreach (var x in propertyChangingHandler.GetInvocationList())
                 {
-                    // Only the method is compared, not the target, so every subscribed delegate
-                    // built on that method is removed, whatever object it is bound to.
-                    if (x.Method == handler.Method)
+                    // Both the method and the target are compared, so only delegates built on
+                    // that method and bound to the same object are removed.
+                    if (x.Method == handler.Method && Equals(x.Target, handler.Target))
                     {
                         PropertyChanging -= (PropertyChangingEventHandler)x;
                     }

@@ -12,8 +12,8 @@ namespace Graphics.Objects.Properties
 
         public int GetHashCode(GAlarmItem obj)
         {
-            // Items without a linked Tag hash by their own identity; others hash by TagName.
-            return (obj.Tag == null) ? obj.GetHashCode() : obj.TagName.GetHashCode();
+            // All items hash by TagName, matching Equals.
+            return obj.TagName?.GetHashCode() ?? 0;
         }
     }
 }

@@ -159,6 +159,8 @@ namespace Graphics.Objects.Properties
                     OnPropertyChanging("TagName");
                 }
                 tagName = value;
+                tagType = "";
+                tagDescription = null;
                 // The resolved tag and alarm fields belonged to the old name and must be found
                 // again.
                 resolvedTag = null;
@@ -273,6 +275,8 @@ namespace Graphics.Objects.Properties
             // here.
             tagName = newTag;
             m_tagFullName = newTag;
+            tagType = "";
+            tagDescription = null;
         }
 
         public string Name

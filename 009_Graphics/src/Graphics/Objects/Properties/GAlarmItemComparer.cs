@@ -16,12 +16,12 @@ namespace Graphics.Objects.Properties
         public bool Equals(GAlarmItem x, GAlarmItem y) => x.TagName == y.TagName;
         public int GetHashCode(GAlarmItem x)
         {
-            // Entries without a tag use the entry's own hash.
-            if (x.Tag != null)
+            // Entries without a tag name share one hash.
+            if (x.TagName != null)
             {
                 return x.TagName.GetHashCode();
             }
-            else { return x.GetHashCode(); }
+            else { return 0; }
         }
 
         #endregion

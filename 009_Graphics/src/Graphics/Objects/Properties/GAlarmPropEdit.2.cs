@@ -684,6 +684,7 @@ namespace Graphics.Objects.Properties
             ((GAlarmPropEdit)newObj).DataSource = DataSource;
             ((GAlarmPropEdit)newObj).InitialColumnsWidth = InitialColumnsWidth;
             ((GAlarmPropEdit)newObj).SelectedIndex = SelectedIndex;
+            ((GAlarmPropEdit)newObj).Type = Type;
             ((GAlarmPropEdit)newObj).ColumnsFields = (PHIObservableCollectionWpf<GAlarmPropItem>)ColumnsFields.Clone();
             return newObj;
         }

@@ -480,7 +480,19 @@ namespace Graphics.Objects.Properties
                     if (!InUndoRedo)
                         SetChanging("ColumnsFields");
 
+                    if (_columnsFields != null)
+                    {
+                        _columnsFields.UnregisterOnCollectionChanged(_columnsFields_CollectionChanged);
+                        _columnsFields.UnregisterOnPropertyChanging(_columnsFields_CollectionChanging);
+                        foreach (GAlarmPropItem oFiels in _columnsFields)
+                        {
+                            oFiels.UnregisterOnPropertyChanging(oFiels_PropertyChanging);
+                            oFiels.UnregisterOnPropertyChanged(oFiels_PropertyChanged);
+                        }
+                    }
+
                     _columnsFields = value;
+                    SetNotificationChanges(_bIsSubscribed);
                     SetChanged("ColumnsFields");
                     // The flag makes the next InitialColumnsWidth change silent. That change
                     // raises neither PropertyChanging nor PropertyChanged, and it clears the flag.
@@ -545,8 +557,8 @@ namespace Graphics.Objects.Properties
         {
             _bIsSubscribed = subscribed;
 
-            // This runs only against the current _columnsFields. A collection assigned later
-            // through the ColumnsFields setter is not hooked by this call.
+            // This runs only against the current _columnsFields. The ColumnsFields setter calls it
+            // again for a collection assigned later.
             _columnsFields.RegisterOnCollectionChanged(_columnsFields_CollectionChanged);
 
             if (!_bIsSubscribed)
@@ -816,6 +828,7 @@ namespace Graphics.Objects.Properties
             oClonedObject.DataSource = DataSource;
             oClonedObject.InitialColumnsWidth = InitialColumnsWidth;
             oClonedObject.SelectedIndex = SelectedIndex;
+            oClonedObject.Type = Type;
             // Assigned last, this sets m_bAlreadySet on the clone, so the clone's first later
             // width change is silent.
             oClonedObject.ColumnsFields = (PHIObservableCollectionWpf<GAlarmPropItem>)ColumnsFields.Clone();

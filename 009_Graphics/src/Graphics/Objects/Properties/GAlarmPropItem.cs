@@ -166,9 +166,9 @@ namespace Graphics.Objects.Properties
 		{
 			get
 			{
-				// Returns the display name mapped from the stored key, not the key itself, so the
-				// key must be in AlarmTypesPaths. RealPath returns the key.
-				return GAlarmPropEdit.AlarmTypesPaths[path];
+				// Returns the display name mapped from the stored key, or the key itself when it is
+				// not in AlarmTypesPaths. RealPath returns the key.
+				return GAlarmPropEdit.AlarmTypesPaths.ContainsKey(path) ? GAlarmPropEdit.AlarmTypesPaths[path] : path;
 			}
 			set
 			{
@@ -318,7 +318,8 @@ namespace Graphics.Objects.Properties
 		/// <returns>The width</returns>
 		int GetDefAlarmWidth()
 		{
-			string prop = Prop.Name;
+			PropertyDescriptor descriptor = Prop;
+			string prop = descriptor != null ? descriptor.Name : null;
 			int width = 40;
 
 			if (prop == null)

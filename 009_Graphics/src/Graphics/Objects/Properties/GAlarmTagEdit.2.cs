@@ -198,6 +198,7 @@ namespace Graphics.Objects.Properties
                     this.SetChanging("Items");
 
                 this.items = value;
+                this.items.RegisterOnCollectionChanged(OnItemsCollectionChanged);
                 this.SetChanged("Items");
             }
         }
@@ -262,7 +263,7 @@ namespace Graphics.Objects.Properties
                 this.CompoundDo = true;
 
             Dictionary<string, string> dic = ConvertScreenTagDic();
-            foreach (var item in actualTags == null? this.allTags : actualTags)
+            foreach (var item in actualTags == null? this.AllTags : actualTags)
             {
                 item.ScreenTagDic = dic;
 

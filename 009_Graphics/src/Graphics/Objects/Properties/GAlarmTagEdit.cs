@@ -218,7 +218,16 @@ namespace Graphics.Objects.Properties
                         this.SetChanging("Items");
                     }
 
+                    this.items.UnregisterOnCollectionChanged(this.ItemsCollectionChanged);
+                    this.items.UnregisterOnPropertyChanging(this.PropertyItemChanging);
                     this.items = value;
+                    if (!this.initialized)
+                    {
+                        this.items.RegisterOnPropertyChanging(this.PropertyItemChanging);
+                    }
+
+                    this.items.RegisterOnCollectionChanged(this.ItemsCollectionChanged);
+                    this.SetItemsNotificationChanges();
                     this.SetChanged("Items");
                 }
             }

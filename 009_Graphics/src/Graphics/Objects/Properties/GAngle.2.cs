@@ -297,6 +297,8 @@ namespace Graphics.Objects.Properties
                     double fAngle = 0;
                     // At runtime the tag text is parsed as a number. If it does not parse, the
                     // displayed angle is left unchanged.
+                    if (string.IsNullOrEmpty(_angle.Tag))
+                        return;
                     bool bConverted = double.TryParse(((GPropEditTag)sender).Tag.ToString(), out fAngle);
                     if (!bConverted)
                         return;

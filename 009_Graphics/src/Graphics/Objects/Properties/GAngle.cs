@@ -704,7 +704,7 @@ namespace Graphics.Objects.Properties
             if (Kernel.Logic.LogicalCompiler.ValidatingApplication)
                 return;
 
-            if (_propertyChanging != null)
+            if (_propertyChanged != null)
                 UnregisterOnPropertyChanged(handler);
 
             PropertyChanged += handler;

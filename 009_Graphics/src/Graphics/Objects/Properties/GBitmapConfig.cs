@@ -80,7 +80,7 @@ namespace Graphics.Objects.Properties {
                 SetChanging("SrcFile");
             }
             else if (obj == m_oDynamicSource) {
-                SetChanging("DynImage");
+                SetChanging("DynamicSource");
             }
             else if (obj == m_IsDynamic) {
                 SetChanging("IsDynamic");

@@ -415,7 +415,7 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                return m_errorText.ToString();
+                return m_errorText == null ? string.Empty : m_errorText.ToString();
             }
         }
 

@@ -413,7 +413,7 @@ namespace Graphics.Objects.Properties
                 else
                 {
                     if (propertyName == "MomentaryButton") mMomentaryButton.SetValue(arg.mMomentaryButton, propertyName);
-                    if (propertyName == "ContentStyle")
+                    if (propertyName == "Tag")
                     {
                         mTag.SetValue(arg.mTag, propertyName);
                     }

@@ -481,9 +481,10 @@ public class GButtonMomentaryButton : INotifyPropertyChanged, INotifyPropertyCha
             propertyName == "")
             toggleButton.SetValue(newProperty.toggleButton, propertyName);
 
-        // "ContentStyle" is forwarded to the tag alone.
+        // "Tag" and "ContentStyle" are forwarded to the tag alone.
         if(propertyName == null ||
             propertyName == "" ||
+            propertyName == "Tag" ||
             propertyName == "ContentStyle")
             tag.SetValue(newProperty.tag, propertyName);
 

@@ -178,7 +178,7 @@ namespace Graphics.Objects.Properties
 
             {
 
-                if (!_LeftTag.Expression.StartsWith('@'.ToString()) && !_LeftTag.Expression.StartsWith('#'.ToString()))
+                if (string.IsNullOrEmpty(_LeftTag.Expression) || (!_LeftTag.Expression.StartsWith('@'.ToString()) && !_LeftTag.Expression.StartsWith('#'.ToString())))
 
                 {
 
@@ -192,7 +192,7 @@ namespace Graphics.Objects.Properties
 
             {
 
-                if (!_RightTag.Expression.StartsWith('@'.ToString()) && !_RightTag.Expression.StartsWith('#'.ToString()))
+                if (string.IsNullOrEmpty(_RightTag.Expression) || (!_RightTag.Expression.StartsWith('@'.ToString()) && !_RightTag.Expression.StartsWith('#'.ToString())))
 
                 {
 
@@ -208,7 +208,7 @@ namespace Graphics.Objects.Properties
 
             {
 
-                if (!_TopTag.Expression.StartsWith('@'.ToString()) && !_TopTag.Expression.StartsWith('#'.ToString()))
+                if (string.IsNullOrEmpty(_TopTag.Expression) || (!_TopTag.Expression.StartsWith('@'.ToString()) && !_TopTag.Expression.StartsWith('#'.ToString())))
 
                 {
 
@@ -224,7 +224,7 @@ namespace Graphics.Objects.Properties
 
             {
 
-                if (!_BottomTag.Expression.StartsWith('@'.ToString()) && !_BottomTag.Expression.StartsWith('#'.ToString()))
+                if (string.IsNullOrEmpty(_BottomTag.Expression) || (!_BottomTag.Expression.StartsWith('@'.ToString()) && !_BottomTag.Expression.StartsWith('#'.ToString())))
 
                 {
 

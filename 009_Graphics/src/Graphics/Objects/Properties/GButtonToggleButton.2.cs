@@ -354,8 +354,8 @@ namespace Graphics.Objects.Properties
                 _ToggleButtonBool.SetValue(button._ToggleButtonBool, propertyName);
                 return;
             }
-            // The tag is copied only under the name "ContentStyle", not "Tag".
-            if (propertyName == "ContentStyle")
+            // The tag is copied under the name "Tag".
+            if (propertyName == "Tag")
             {
                 _BTag.SetValue(button._BTag, propertyName);
                 return;

@@ -370,7 +370,7 @@ namespace Graphics.Objects.Properties
 				m_BToggleButton.SetValue(gbuttonToggleButton.m_BToggleButton, propertyName);
 				return;
 			}
-			if (propertyName == "ContentStyle")
+			if (propertyName == "Tag")
 			{
 				m_BTag.SetValue(gbuttonToggleButton.m_BTag, propertyName);
 				return;

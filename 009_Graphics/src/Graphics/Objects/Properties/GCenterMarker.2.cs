@@ -54,8 +54,8 @@ namespace Graphics.Objects.Properties
             get { return m_bInUndoRedo; }
             set
             {
-                // Only forwards the flag to Left and Top; the getter still returns this object's
-                // own field.
+                // Stores the flag in this object's own field and forwards it to Left and Top.
+                m_bInUndoRedo = value;
                 Left.InUndoRedo = value;
                 Top.InUndoRedo = value;
             }

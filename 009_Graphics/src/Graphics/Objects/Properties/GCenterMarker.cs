@@ -45,7 +45,8 @@ namespace Graphics.Objects.Properties
 		public override bool	InUndoRedo
 		{	get{ return m_bInUndoRedo; }
 			set
-			{	Left.InUndoRedo = value;
+			{	m_bInUndoRedo = value;
+				Left.InUndoRedo = value;
 				Top.InUndoRedo = value;
 			}
 		}

@@ -100,6 +100,8 @@ namespace Graphics.Objects.Properties
             // Each entry is cloned into a new list, so edits to the copy do not reach this
             // instance's entries.
             GControlGAC res = new GControlGAC();
+            res.ControlType = ControlType;
+            res.AssemblyPath = AssemblyPath;
             res.ControlMethods = new List<MethodsConfiguration>();
             foreach (var item in ControlMethods)
                 res.ControlMethods.Add(item.Clone() as MethodsConfiguration);
@@ -152,18 +154,21 @@ namespace Graphics.Objects.Properties
                 for (int i = 0; i < ControlMethods.Count; i++)
                     if (ControlMethods[i].CompareTo(gc.ControlMethods[i]) != 0) return 1;
             }
+            else if (ControlMethods != null && gc.ControlMethods != null) return 1;
 
             if (ControlProperties != null && gc.ControlProperties != null && ControlProperties.Count == gc.ControlProperties.Count)
             {
                 for (int i = 0; i < ControlProperties.Count; i++)
                     if (ControlProperties[i].CompareTo(gc.ControlProperties[i]) != 0) return 1;
             }
+            else if (ControlProperties != null && gc.ControlProperties != null) return 1;
 
             if (ControlEvents != null && gc.ControlEvents != null && ControlEvents.Count == gc.ControlEvents.Count)
             {
                 for (int i = 0; i < ControlEvents.Count; i++)
                     if (ControlEvents[i].CompareTo(gc.ControlEvents[i]) != 0) return 1;
             }
+            else if (ControlEvents != null && gc.ControlEvents != null) return 1;
 
             return 0;
         }

@@ -133,7 +133,7 @@ public class GDashboardTagsDocuments : INotifyPropertyChanged, INotifyPropertyCh
         {
             return;
         }
-        // Removes any handler with the same method first, so registering twice leaves one entry
+        // Removes any handler with the same method and target first, so registering twice leaves one entry
         // instead of raising the event twice.
         if (m_evPropertyChanged != null)
         {
@@ -152,9 +152,9 @@ public class GDashboardTagsDocuments : INotifyPropertyChanged, INotifyPropertyCh
         for (int i = 0; i < invocationList.Length; i++)
         {
             Delegate item = invocationList[i];
-            // Matches on method only, not on target, so this removes the handlers of every
-            // instance that share that method, not just the one passed in.
-            if (item.Method == handler.Method)
+            // Matches on method and target, so handlers of other instances that share that
+            // method stay registered.
+            if (item.Method == handler.Method && item.Target == handler.Target)
             {
                 m_evPropertyChanged -= (PropertyChangedEventHandler)item;
             }

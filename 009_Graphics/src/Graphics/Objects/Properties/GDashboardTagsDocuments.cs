@@ -303,10 +303,10 @@ namespace Graphics.Objects.Properties
          GDashboardTagsDocuments loTargetObj = newValue as GDashboardTagsDocuments;
          if (loTargetObj != null)
          {
-            // Clearing first means that if newValue is this same instance, its items are gone
-            // before the copy loop runs.
+            // The items are copied out before clearing, so newValue may be this same instance.
+            List<string> loItems = new List<string>(loTargetObj.IgnoredTags);
             ignoredTags.Clear();
-            foreach (string lolsDetail in loTargetObj.IgnoredTags)
+            foreach (string lolsDetail in loItems)
             {
                ignoredTags.Add(lolsDetail);
             }

@@ -232,8 +232,8 @@ namespace Graphics.Objects.Properties
         }
 
         /// <summary>
-        /// Items with a null or empty name are skipped. Two items with the same non-empty name make
-        /// Dictionary.Add throw before the picker is notified.
+        /// Items with a null or empty name are skipped. When two items share a non-empty name, the
+        /// later item's value is sent to the picker.
         /// </summary>
         private void ObjectTagUpdateMethod()
         {
@@ -242,7 +242,7 @@ namespace Graphics.Objects.Properties
             foreach (ObjectTagItem o in Items)
             {
                 if (string.IsNullOrEmpty(o.Name)) continue;
-                dic.Add(o.Name,o.Value);
+                dic[o.Name] = o.Value;
             }
             TagPicker.RaiseEvent(dic);
         }
@@ -398,12 +398,14 @@ namespace Graphics.Objects.Properties
             // Counts include unnamed items, but other.Dic leaves them out. For example, two lists
             // each holding only the default item have count 1 but an empty Dic.
             if (Items.Count != other.Items.Count) return 1;
+            if (Dic.Count != other.Dic.Count) return 1;
 
             foreach (ObjectTagItem objectTag in Items)
             {
                 // other.Dic is rebuilt on each access, so this lookup costs a full pass over the
                 // other list per item.
-                if (!other.Dic.ContainsKey(objectTag.Name) || !other.Dic[objectTag.Name].Equals(objectTag.Value))
+                if (string.IsNullOrEmpty(objectTag.Name)) continue;
+                if (!other.Dic.ContainsKey(objectTag.Name) || !string.Equals(other.Dic[objectTag.Name], objectTag.Value))
                 {
                     return 1;
                 }

@@ -377,7 +377,7 @@ namespace Graphics.Objects.Properties
 				return 1;
 			}
 
-			// Counts all items, while Dic below leaves out unnamed ones.
+			// Counts all items, unnamed ones included.
 			if (Items.Count != tags.Items.Count)
 			{
 				return 1;
@@ -385,13 +385,14 @@ namespace Graphics.Objects.Properties
 
 			foreach (var item in Items)
 			{
-				// Dic builds a new dictionary on each read, so it is rebuilt once per item here.
-				if (!tags.Dic.TryGetValue(item.Name, out var value))
+				// Items are matched by name directly, so unnamed items are compared too.
+				var other = tags.Items.FirstOrDefault(o => o != null && o.Name == item.Name);
+				if (other == null)
 				{
 					return 1;
 				}
 
-				if (!value.Equals(item.Value))
+				if (!string.Equals(other.Value, item.Value))
 				{
 					return 1;
 				}
@@ -403,7 +404,7 @@ namespace Graphics.Objects.Properties
 		[OnDeserialized]
 		private void OnDeserialized(StreamingContext context)
 		{
-			if (Items == null)
+			if (_items == null)
 			{
 				Items = new PHIObservableCollectionWpf<ObjectTagItem>()
 				{new()};

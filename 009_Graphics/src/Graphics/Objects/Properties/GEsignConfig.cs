@@ -132,7 +132,7 @@ namespace Graphics.Objects.Properties
 
 			if(GEsignConfigObj.HasEsign.Equals(this.m_HasEsign))
 			{				
-				if(GEsignConfigObj.Message.Equals(this.m_Message))
+				if(string.Equals(GEsignConfigObj.Message, this.m_Message))
 				{				
 					return 0;
 				}

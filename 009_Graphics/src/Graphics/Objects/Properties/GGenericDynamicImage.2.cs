@@ -360,6 +360,8 @@ namespace Graphics.Objects.Properties
                 // Set first so the IsDynamic setter can seed or clear rows before the handlers are
                 // rewired.
                 IsDynamic = genDImg.IsDynamic;
+                SrcFile_Private = genDImg.SrcFile.Clone() as GBrowser;
+                SetChanged("SrcFile");
                 // Handlers are removed and then registered again through SetNotificationChanges so
                 // each one is attached only once.
                 DynamicImage.UnregisterOnCollectionChanged(OnDynamicImageCollectionChanged);

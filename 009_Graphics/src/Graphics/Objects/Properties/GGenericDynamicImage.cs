@@ -410,6 +410,9 @@ namespace Graphics.Objects.Properties
 			// This runs before the rows are copied, and it clears or seeds rows on this instance.
 			IsDynamic = img.IsDynamic;
 
+			SrcFile = img.SrcFile.Clone() as GBrowser;
+			SetChanged("SrcFile");
+
 			DynamicImage.UnregisterOnCollectionChanged(new NotifyCollectionChangedEventHandler(_dynColumns_CollectionChanged));
 			DynamicImage.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(Container_PropertyChanging));
 

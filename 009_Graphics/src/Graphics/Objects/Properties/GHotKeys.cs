@@ -590,6 +590,7 @@ namespace Graphics.Objects.Properties
                     HKKey = newHotKeys.HKKey;
                     DisplayHKKey = newHotKeys.DisplayHKKey;
                     SetChanged("HKKey");
+                    SetChanged("DisplayHKKey");
                     return;
                 }
 

@@ -59,7 +59,7 @@ namespace Graphics.Objects.Properties
                 // Rounding happens before the equality check, so 3.141 and 3.14 are treated as the
                 // same value and set nothing.
                 value = Math.Round(value, 2);
-                if (p_dLineX1 == value) return;
+                if (p_dLineX1 == value && p_LineX1.Value == value) return;
 
                 double? d;
                 d = p_LineX1.Value;
@@ -83,7 +83,7 @@ namespace Graphics.Objects.Properties
             {
                 double? d;
                 value = Math.Round(value, 2);
-                if (p_dLineY1 == value) return;
+                if (p_dLineY1 == value && p_LineY1.Value == value) return;
 
                 d = p_LineY1.Value;
                 if (d != value)
@@ -101,7 +101,7 @@ namespace Graphics.Objects.Properties
             set
             {
                 value = Math.Round(value, 2);
-                if (p_dLineX2 == value) return;
+                if (p_dLineX2 == value && p_LineX2.Value == value) return;
 
                 double? d = p_LineX2.Value;
                 if (d != value)
@@ -119,7 +119,7 @@ namespace Graphics.Objects.Properties
             set
             {
                 value = Math.Round(value, 2);
-                if (p_dLineY2 == value) return;
+                if (p_dLineY2 == value && p_LineY2.Value == value) return;
 
                 double? d = p_LineY2.Value;
                 if (d != value)

@@ -429,16 +429,16 @@ namespace Graphics.Objects.Properties
 
         /// <summary>
         /// The text argument is ignored, and each editor validates its own current value.
-        /// Value.Value throws if an editor holds no value.
+        /// An editor that holds no value is validated as empty text.
         /// </summary>
         public virtual bool Validate(string text, ref List<MessageData> errors, string propertyName = "", string objectName = "", string fileName = "", string filePath = "")
         {
-            bool bValid = line_x1_pp.Validate(line_x1_pp.Value.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
+            bool bValid = line_x1_pp.Validate(line_x1_pp.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
             // &= rather than && so that every editor still runs and adds its errors after an
             // earlier failure.
-            bValid &= line_y1_pp.Validate(line_y1_pp.Value.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
-            bValid &= line_x2_pp.Validate(line_x2_pp.Value.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
-            bValid &= line_y2_pp.Validate(line_y2_pp.Value.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
+            bValid &= line_y1_pp.Validate(line_y1_pp.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
+            bValid &= line_x2_pp.Validate(line_x2_pp.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
+            bValid &= line_y2_pp.Validate(line_y2_pp.Value.ToString(), ref errors, propertyName, objectName, fileName, "");
             return bValid;
         }
 

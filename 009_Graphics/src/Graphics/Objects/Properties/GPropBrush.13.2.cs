@@ -22,10 +22,9 @@ namespace Graphics.Objects.Properties
 
             if (brush != null && CompareTo(brush) != 0)
             {
-                // This tests the target's own flag before IsFillDynamic is copied below, so the
-                // dynamic fill settings are copied only when this instance already had dynamic
-                // fill on.
-                if (this.IsFillDynamic)
+                // This tests this instance's flag, before IsFillDynamic is copied below, and the
+                // source's, so the dynamic fill settings are copied if either fill is dynamic.
+                if (this.IsFillDynamic || brush.IsFillDynamic)
                 {
                     this.DynamicFillBackground = brush.DynamicFillBackground;
                     this.DynamicFill = brush.DynamicFill;

@@ -31,9 +31,9 @@ namespace Graphics.Objects.Properties
             var vals = newValue as GPropBrush;
             if (vals != null && this.CompareTo(vals) != 0)
             {
-                // Tests this brush's own IsFillDynamic before it is overwritten further down, so
-                // the dynamic fill settings are copied only if the fill was already dynamic here.
-                if (IsFillDynamic)
+                // Tests both this brush's own IsFillDynamic, before it is overwritten further down,
+                // and the source's, so the dynamic fill settings are copied if either fill is dynamic.
+                if (IsFillDynamic || vals.IsFillDynamic)
                 {
                     DynamicFillBackground   = vals.DynamicFillBackground;
                     DynamicFill         = vals.DynamicFill;

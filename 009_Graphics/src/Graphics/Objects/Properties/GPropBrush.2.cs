@@ -69,6 +69,7 @@ namespace Graphics.Objects.Properties
                     vResult = (aBrush1 as RadialGradientBrush).RadiusX == (aBrush2 as RadialGradientBrush).RadiusX && vResult;
                     vResult = (aBrush1 as RadialGradientBrush).RadiusY == (aBrush2 as RadialGradientBrush).RadiusY && vResult;
                     vResult = (aBrush1 as RadialGradientBrush).GradientOrigin == (aBrush2 as RadialGradientBrush).GradientOrigin && vResult;
+                    vResult = (aBrush1 as RadialGradientBrush).Center == (aBrush2 as RadialGradientBrush).Center && vResult;
                     vResult = (aBrush1 as RadialGradientBrush).Opacity == (aBrush2 as RadialGradientBrush).Opacity && vResult;
                     if (vResult)
                         for (vIndex2 = 0; vIndex2 < (aBrush1 as RadialGradientBrush).GradientStops.Count; vIndex2++)

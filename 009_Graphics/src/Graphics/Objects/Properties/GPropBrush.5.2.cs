@@ -177,15 +177,15 @@ namespace Graphics.Objects.Properties
             if (brush == null)
                 brush = SelectedBrush;
 
-            // When the index is valid, the dynamic colour entry is looked up, but the result
-            // always comes from GetSelectedColorHexaWithoutOpacity(). The looked-up brush does not
-            // reach that call.
+            // When the index is valid, the dynamic colour entry is looked up and its brush is
+            // used for the result.
             if (index != null && DynamicColors != null)
             {
                 if (DynamicColors.Count > index)
                 {
                     brush = DynamicColors[index.Value].Color;
-                    return GetSelectedColorHexaWithoutOpacity();
+                    if (!(brush is GradientBrush))
+                        return GetSelectedColorHexaWithOpacity(brush, path);
                 }
             }
 

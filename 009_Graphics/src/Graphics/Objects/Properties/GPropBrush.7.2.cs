@@ -53,7 +53,7 @@ namespace Graphics.Objects.Properties
             if (!ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 return CreateDefaultFill();
 
-            string tagName = dynamicFillTag;
+            string tagName = dynamicFillTag ?? string.Empty;
             string minValueName = dynamicFillMinValue;
             string maxValueName = dynamicFillMaxValue;
 

@@ -294,7 +294,7 @@ namespace Graphics.Objects.Properties
 
         public void PG_StateChanging()
         {
-            SetChanged(nameof(DynamicColors));
+            SetChanging(nameof(DynamicColors));
         }
         #endregion
     }

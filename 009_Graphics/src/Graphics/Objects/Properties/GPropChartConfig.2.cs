@@ -760,15 +760,15 @@ namespace Graphics.Objects.Properties
             // A deprecated brush that is missing on the other side, or that matches it, is rebuilt
             // from this object's current base colour. This means a clone made after an upgrade
             // carries the live colour, not the stale old value.
-            if ((object)((GPropChartConfig)obj).AxisBrush == null || AxisBrush.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0)
+            if ((object)((GPropChartConfig)obj).AxisBrush == null || AxisBrush?.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0)
                 ((GPropChartConfig)result).AxisBrush = new GPropBrush() { SelectedBrush = base.AxisColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).BackgroundBrush == null || BackgroundBrush.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0)
+            if ((object)((GPropChartConfig)obj).BackgroundBrush == null || BackgroundBrush?.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0)
                 ((GPropChartConfig)result).BackgroundBrush = new GPropBrush() { SelectedBrush = base.BackgroundColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).PlotAreaBrush == null || PlotAreaBrush.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0)
+            if ((object)((GPropChartConfig)obj).PlotAreaBrush == null || PlotAreaBrush?.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0)
                 ((GPropChartConfig)result).PlotAreaBrush = new GPropBrush() { SelectedBrush = base.PlotAreaColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).TitleBrush == null || TitleBrush.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0)
+            if ((object)((GPropChartConfig)obj).TitleBrush == null || TitleBrush?.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0)
                 ((GPropChartConfig)result).TitleBrush = new GPropBrush() { SelectedBrush = base.TitleColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).LegendBrush == null || LegendBrush.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0)
+            if ((object)((GPropChartConfig)obj).LegendBrush == null || LegendBrush?.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0)
                 ((GPropChartConfig)result).LegendBrush = new GPropBrush() { SelectedBrush = base.LegendColor.SelectedBrush };
 
             return result;
@@ -1119,6 +1119,25 @@ namespace Graphics.Objects.Properties
                 m_subType = new GPropCombo();
                 loadSubTypes(base.ChartType.SelectedIndex);
             }
+        }
+
+        /// <summary>
+        /// Deprecated brushes that are still present are written with the current base colours,
+        /// so loading them again keeps those colours.
+        /// </summary>
+        [OnSerializing]
+        private void Serializing(StreamingContext context)
+        {
+            if (m_AxisColorDepreciated != null && base.AxisColor != null)
+                m_AxisColorDepreciated.SelectedBrush = base.AxisColor.SelectedBrush;
+            if (m_BackgroundColorDepreciated != null && base.BackgroundColor != null)
+                m_BackgroundColorDepreciated.SelectedBrush = base.BackgroundColor.SelectedBrush;
+            if (m_PlotAreaColorDepreciated != null && base.PlotAreaColor != null)
+                m_PlotAreaColorDepreciated.SelectedBrush = base.PlotAreaColor.SelectedBrush;
+            if (m_TitleColorDepreciated != null && base.TitleColor != null)
+                m_TitleColorDepreciated.SelectedBrush = base.TitleColor.SelectedBrush;
+            if (m_LegendColorDepreciated != null && base.LegendColor != null)
+                m_LegendColorDepreciated.SelectedBrush = base.LegendColor.SelectedBrush;
         }
 
         #endregion OnDeserialized

@@ -854,27 +854,27 @@ namespace Graphics.Objects.Properties
 
             // A brush counts as shared when obj has none or both compare equal. The copy is then
             // rebuilt from the base-class color rather than from the local brush.
-            if ((((GPropChartConfig)obj).AxisBrush == null) || (AxisBrush.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0))
+            if ((AxisBrush == null) || (((GPropChartConfig)obj).AxisBrush == null) || (AxisBrush.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0))
             {
                 ((GPropChartConfig)oRet).AxisBrush = new GPropBrush() { SelectedBrush = base.AxisColor.SelectedBrush };
             }
 
-            if ((((GPropChartConfig)obj).BackgroundBrush == null) || (BackgroundBrush.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0))
+            if ((BackgroundBrush == null) || (((GPropChartConfig)obj).BackgroundBrush == null) || (BackgroundBrush.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0))
             {
                 ((GPropChartConfig)oRet).BackgroundBrush = new GPropBrush() { SelectedBrush = base.BackgroundColor.SelectedBrush };
             }
 
-            if ((((GPropChartConfig)obj).PlotAreaBrush == null) || (PlotAreaBrush.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0))
+            if ((PlotAreaBrush == null) || (((GPropChartConfig)obj).PlotAreaBrush == null) || (PlotAreaBrush.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0))
             {
                 ((GPropChartConfig)oRet).PlotAreaBrush = new GPropBrush() { SelectedBrush = base.PlotAreaColor.SelectedBrush };
             }
 
-            if ((((GPropChartConfig)obj).TitleBrush == null) || (TitleBrush.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0))
+            if ((TitleBrush == null) || (((GPropChartConfig)obj).TitleBrush == null) || (TitleBrush.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0))
             {
                 ((GPropChartConfig)oRet).TitleBrush = new GPropBrush() { SelectedBrush = base.TitleColor.SelectedBrush };
             }
 
-            if ((((GPropChartConfig)obj).LegendBrush == null) || (LegendBrush.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0))
+            if ((LegendBrush == null) || (((GPropChartConfig)obj).LegendBrush == null) || (LegendBrush.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0))
             {
                 ((GPropChartConfig)oRet).LegendBrush = new GPropBrush() { SelectedBrush = base.LegendColor.SelectedBrush };
             }

@@ -413,6 +413,8 @@ namespace Graphics.Objects.Properties
                     SetChanged("SelectedIndex");
                     MinWidth = c.MinWidth;
                     SetChanged("MinWidth");
+                    MinHeight = c.MinHeight;
+                    SetChanged("MinHeight");
                     GroupBoxVisibility = c.GroupBoxVisibility;
                     SetChanged("GroupBoxVisibility");
                     IsEnabledChecked = c.IsEnabledChecked;

@@ -141,7 +141,7 @@ namespace Graphics.Objects.Properties
             Dictionary<string, string> dictionary = this.Col_GetScreenTagsEvent();
             if (dictionary != null)
             {
-                foreach (KeyValuePair<string, string> kv in dictionary)
+                foreach (KeyValuePair<string, string> kv in dictionary.OrderByDescending(k => k.Key.Length))
                 {
                     string screenTag = GetScreenTag(kv.Key, false);
                     if (string.IsNullOrEmpty(screenTag))

@@ -547,6 +547,7 @@ namespace Graphics.Objects.Properties
             // Only a source set to Tag with a non-empty name is checked. The name is normalised to
             // a single leading '@' by removing every '@' and adding one in front, so "x", "@x" and
             // "x@" all become "@x".
+            hasError = false;
             Kernel.Tag.TagEnumerator te1 = null;
             if (IndexCBStart == (int)Index.Tag && !string.IsNullOrEmpty(TagNameStartDate))
             {
@@ -596,8 +597,8 @@ namespace Graphics.Objects.Properties
                 }
                 te2.Dispose();
             }
-            // hasError is never reset here, so once set, later calls still return false even when
-            // both tag names now pass.
+            // hasError is reset at the start of each call, so this returns true once both tag
+            // names pass.
             return !hasError;
         }
 

@@ -590,6 +590,7 @@ namespace Graphics.Objects.Properties
                     // computed dates.
                     StartDate = newEditDateTime.StartDate;
                     EndDate = newEditDateTime.EndDate;
+                    DateRelative = newEditDateTime.DateRelative;
                     IndexCBStart = newEditDateTime.IndexCBStart;
                     IndexCBEnd = newEditDateTime.IndexCBEnd;
                     TagNameStartDate = newEditDateTime.TagNameStartDate;
@@ -628,6 +629,9 @@ namespace Graphics.Objects.Properties
                     break;
                 case "TagNameEndDate":
                     TagNameEndDate = newEditDateTime.TagNameEndDate;
+                    break;
+                case "DateRelative":
+                    DateRelative = newEditDateTime.DateRelative;
                     break;
 
             }
@@ -711,6 +715,7 @@ namespace Graphics.Objects.Properties
         {
             TagEnumerator deviceEnumerator = null;
             KeyValuePair<EnumTagStringErrors, string> error;
+            iHasError = false;
 
             #region Tag evaluate
 
@@ -728,8 +733,8 @@ namespace Graphics.Objects.Properties
                 {
                     deviceEnumerator.Dispose();
                     deviceEnumerator = null;
-                    // iHasError is set in this method but never cleared, so the result also
-                    // reflects errors flagged by earlier calls.
+                    // iHasError is cleared at the start of this method, so the result reflects
+                    // only this call.
                     return !iHasError;
                 }
 

@@ -327,7 +327,7 @@ namespace Graphics.Objects.Properties
             // Otherwise hasError is cleared.
             if (string.IsNullOrEmpty(this.m_sError) == false)
             {
-                errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, Error, objectName, propertyName), fileName));
+                errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, this.m_sError, objectName, propertyName), fileName));
                 this.hasError = true;
             }
             else
@@ -588,20 +588,15 @@ namespace Graphics.Objects.Properties
         /// </returns>
         public int CompareTo(object obj)
         {
-            // Returns 0 only when both values are exactly equal. Any other case, including null or
-            // another type, returns 1, so this is not a symmetric ordering.
+            // Instances are ordered by their values. A null or another type
+            // returns 1.
             GPropEditDouble other = obj as GPropEditDouble;
             if (other == null)
             {
                 return 1;
             }
 
-            if (other.Value == this.Value)
-            {
-                return 0;
-            }
-
-            return 1;
+            return this.Value.CompareTo(other.Value);
         }
 
         #endregion Methods

@@ -258,13 +258,11 @@ public class GPropSmartMessageSettings : AbstractPropertyContainer, IComparable,
         if (e.Action != DataRowAction.Change) return;
 
         var index = e.Row.Table.Rows.IndexOf(e.Row);
-        // A row not yet in the table is read directly. Otherwise the values are taken from the row
-        // at the same index in the GetChanges copy.
-        var row = (index == -1)
-            ? e.Row
-            : e.Row.Table.GetChanges().Rows[index];
-
-        _oldValue = row.ItemArray;
+        // A row not yet in the table is read directly. Otherwise the values are taken from the
+        // row's current version, which still holds the values from before this edit.
+        _oldValue = (index == -1 || !e.Row.HasVersion(DataRowVersion.Current))
+            ? e.Row.ItemArray
+            : e.Row.Table.Columns.Cast<DataColumn>().Select(c => e.Row[c, DataRowVersion.Current]).ToArray();
     }
 
     /// <summary>

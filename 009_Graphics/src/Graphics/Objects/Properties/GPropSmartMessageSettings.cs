@@ -153,10 +153,9 @@ namespace Graphics.Objects.Properties
                 int rowIndex = e.Row.Table.Rows.IndexOf(e.Row);
                 if (rowIndex != -1)
                 {
-                    // Keeps a snapshot of the row taken from the GetChanges copy at the row's
-                    // position. RowChanged reports it as the "before" values.
-                    DataRow dataRow = e.Row.Table.GetChanges().Rows[rowIndex];
-                    _insertedRow = dataRow.ItemArray;
+                    // Keeps a snapshot of the row's current values before the change.
+                    // RowChanged reports it as the "before" values.
+                    _insertedRow = e.Row.Table.Columns.Cast<DataColumn>().Select(column => e.Row[column, DataRowVersion.Current]).ToArray();
                 }
                 else
                 {
@@ -197,9 +196,14 @@ namespace Graphics.Objects.Properties
             InUndoRedo = true;
             // Starts at 1 so that row 0, the "----" row with a null State, is left as it is. The
             // rest become 1..n-1, for example after deleting row 2 of 4, States 1,3 become 1,2.
+            int state = 1;
             for (int i = 1; i < ConfigurationTable.Rows.Count; i++)
             {
-                ConfigurationTable.Rows[i]["State"] = i;
+                if (ConfigurationTable.Rows[i].RowState == DataRowState.Deleted)
+                {
+                    continue;
+                }
+                ConfigurationTable.Rows[i]["State"] = state++;
             }
             InUndoRedo = tempUndoState;
         }

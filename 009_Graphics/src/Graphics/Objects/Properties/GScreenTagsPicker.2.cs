@@ -136,9 +136,9 @@ namespace Graphics.Objects.Properties
 			if (!updateView)
 			{
 				int i = 0;
-				// The last index is never compared, so lists of equal length that differ only in
-				// their final name are treated as unchanged and no reload happens.
-				while (i < ScreenTags.Count - 1)
+				// Every index is compared, so lists of equal length that differ in any name
+				// trigger a reload.
+				while (i < ScreenTags.Count)
 				{
 					if (ScreenTags[i].Name != oDocument.ScreenTags.Items[i].Name)
 					{

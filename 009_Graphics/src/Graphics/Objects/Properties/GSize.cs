@@ -333,7 +333,7 @@ namespace Graphics.Objects.Properties
                     if (fakeTag != null)
                     {
                         double initialValue = ViewerTagManager.GetTagProperty(_HeightTag.Expr, fakeTag.GetPropertyIndex("INITIALVALUE"), false).ValueReal;
-                        if (loadedHeight != initialValue)
+                        if (loadedHeight != initialValue && _HeightTag.Container != null)
                             OldHeight = (_HeightTag.Container as AbstractGObject).Component.Height;
                     }
                     _IsLoaded = false;
@@ -446,7 +446,7 @@ namespace Graphics.Objects.Properties
                     if (fakeTag != null)
                     {
                         double initialValue = ViewerTagManager.GetTagProperty(_WidthTag.Expr, fakeTag.GetPropertyIndex("INITIALVALUE"), false).ValueReal;
-                        if (loadedWidth != initialValue)
+                        if (loadedWidth != initialValue && _WidthTag.Container != null)
                             OldWidth = (_WidthTag.Container as AbstractGObject).Component.Width;
                     }
                     _IsLoading = false;

@@ -731,7 +731,7 @@ namespace Graphics.Objects.Properties
                     {
                         if (_RightTag.Container != null && _RightTag.Container.IsSubscribed)
                         {
-                            if ((_RightTag.Container as GViewElement).Component is System.Windows.Controls.Primitives.ButtonBase)
+                            if (_RightTag.Container is GViewElement && (_RightTag.Container as GViewElement).Component is System.Windows.Controls.Primitives.ButtonBase)
                             {
                                 System.Windows.Controls.Primitives.ButtonBase button = (_RightTag.Container as GViewElement).Component as System.Windows.Controls.Primitives.ButtonBase;
                                 Thickness tex = button.BorderThickness;

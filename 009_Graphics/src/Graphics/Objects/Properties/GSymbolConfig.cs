@@ -35,6 +35,11 @@ namespace Graphics.Objects.Properties
         /// </summary>
         private string sSelectedSymbolPath;
 
+        /// <summary>
+        /// This holds the category that sSelectedSymbolXamlName was built from.
+        /// </summary>
+        private string sSelectedSymbolCategory;
+
         // Property
         public string SelectedSymbolTitle
         {
@@ -61,9 +66,9 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                // The cached name is reused only while the path still matches the one it was built
-                // from. A change to the category alone does not rebuild it.
-                if (!string.IsNullOrEmpty(sSelectedSymbolXamlName) && sSelectedSymbolPath == selectedSymbolPath)
+                // The cached name is reused only while the path and the category still match the
+                // ones it was built from.
+                if (!string.IsNullOrEmpty(sSelectedSymbolXamlName) && sSelectedSymbolPath == selectedSymbolPath && sSelectedSymbolCategory == selectedSymbolCategory)
                 {
                     return sSelectedSymbolXamlName;
                 }
@@ -75,6 +80,7 @@ namespace Graphics.Objects.Properties
                 }
 
                 sSelectedSymbolPath = selectedSymbolPath;
+                sSelectedSymbolCategory = selectedSymbolCategory;
                 // The name is formed from the library root, the category and the file name of the
                 // stored path, so the folder part of the stored path is dropped. For example,
                 // category "Pumps" and path "C:\x\Valve.xaml" give SymbolLibraryPath, Pumps and

@@ -162,9 +162,10 @@ namespace Graphics.Objects.Properties
 					// not recorded as a new undoable step.
 					if (!InUndoRedo)
 					{
-						SetChanging("ColumnsField");
+						SetChanging("ColumnsFields");
 					}
 					_ColumnsFields = value;
+					SetNotificationChanges(_EnableCheckColumn);
 					SetChanged("ColumnsFields");
 				}
 			}
@@ -496,12 +497,12 @@ namespace Graphics.Objects.Properties
 				_garbagecollect = true;
 				if (_ColumnsFields != null)
 				{
-					_ColumnsFields.RegisterOnCollectionChanged(_ColumnsFields_OnCollectionChanged);
-					_ColumnsFields.RegisterOnPropertyChanging(_ColumnsFields_OnPropertyChanging);
+					_ColumnsFields.UnregisterOnCollectionChanged(_ColumnsFields_OnCollectionChanged);
+					_ColumnsFields.UnregisterOnPropertyChanging(_ColumnsFields_OnPropertyChanging);
 					for (int i = 0; i < _ColumnsFields.Count; i++)
 					{
-						_ColumnsFields[i].RegisterOnPropertyChanged(ColumnsFields_OnPropertyChanged);
-						_ColumnsFields[i].RegisterOnPropertyChanging(ColumnsFields_OnPropertyChanging);
+						_ColumnsFields[i].UnregisterOnPropertyChanged(ColumnsFields_OnPropertyChanged);
+						_ColumnsFields[i].UnregisterOnPropertyChanging(ColumnsFields_OnPropertyChanging);
 						_ColumnsFields[i].Dispose();
 						// Entries are set to null before Clear so the collection no longer holds
 						// the disposed columns.

@@ -228,10 +228,14 @@ namespace Graphics.Objects.Properties
                     // not record a new one.
                     if (!InUndoRedo)
                     {
-                        SetChanging("ColumnsField");
+                        SetChanging("ColumnsFields");
                     }
 
+                    bool subscribed = subscribedEvents;
+                    SetNotificationChanges(false);
+                    columnsFields.UnregisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(OnColumnsFieldsPropertyChanging));
                     columnsFields = value;
+                    SetNotificationChanges(subscribed);
 
                     SetChanged("ColumnsFields");
                 }

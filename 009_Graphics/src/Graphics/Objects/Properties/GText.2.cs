@@ -654,7 +654,6 @@ namespace Graphics.Objects.Properties
                     addressTag = false;
                     isDynamicVector = false;
                     addressVector = false;
-                    return;
                 }
             }
 

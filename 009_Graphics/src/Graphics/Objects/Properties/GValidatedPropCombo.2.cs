@@ -73,9 +73,13 @@ namespace Graphics.Objects.Properties
         /// <returns>Whether the value is accepted.</returns>
         public bool OnAcceptOptionValue(string option)
         {
-            // With several handlers the multicast call returns only the last handler's result;
+            // With several handlers every handler is asked and all must accept;
             // with none the option is accepted.
-            return AcceptOptionValue?.Invoke(option) ?? true;
+            bool accepted = true;
+            if (AcceptOptionValue != null)
+                foreach (AcceptOptionValueHandler h in AcceptOptionValue.GetInvocationList())
+                    accepted &= h(option);
+            return accepted;
         }
 
         public override int SelectedIndex
@@ -242,11 +246,15 @@ namespace Graphics.Objects.Properties
         {
             if (AcceptOptionValue != null)
             {
-                // Re-asks the handlers for the current selection; an accepted result does not
-                // clear an earlier error, so a stale m_sErrorText still fails validation below.
+                // Re-asks the handlers for the current selection; an accepted result clears
+                // an earlier error.
                 if (!OnAcceptOptionValue(Options[SelectedIndex]))
                 {
                     m_sErrorText = string.Format(ConfigSuite.Internationalization.StringTable.GGroupScreen_InitialScreenCrossReference, m_lsOptions[SelectedIndex]);
+                }
+                else
+                {
+                    m_sErrorText = "";
                 }
             }
             // The outcome rests on the error text, not on m_bAcceptValue; an empty text means

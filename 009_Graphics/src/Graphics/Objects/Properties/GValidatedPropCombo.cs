@@ -165,7 +165,7 @@ namespace Graphics.Objects.Properties
 
         public override bool Validate(string text, ref List<MessageData> errors, String propertyName = "", String objectName = "", string fileName = "", String filePath = "")
         {
-            if (!AcceptValueDel(Options[ SelectedIndex ]))
+            if (!OnAcceptOptionValue(Options[ SelectedIndex ]))
             {
                 m_bValidationResult = String.Format(StringTable.GGroupScreen_InitialScreenCrossReference, m_lsOptions[ SelectedIndex ]);
             }

@@ -227,7 +227,7 @@ namespace Graphics.Objects.Properties
                             result = e.Message;
                         }
                     }
-                    else
+                    else if (!OnAcceptValue(this))
                         result = StringTable.InvalidGraphicObjectNameException_Text;
 
                     // A valid Text becomes the last accepted value returned by LastValue.

@@ -90,7 +90,7 @@ namespace Graphics.Objects.Properties
                     m_lastValue = value;
 
                 if (!InUndoRedo)
-                    SetChanging("Name");
+                    SetChanging("Text");
 
                 m_text = value;
                 SetChanged("Text");
@@ -300,7 +300,7 @@ namespace Graphics.Objects.Properties
 
             // Equal text gives 0 and everything else gives 1. The result never orders values, so
             // it only signals equality.
-            if (g.Text.Equals(Text)) return 0;
+            if (string.Equals(g.Text, Text)) return 0;
             
             return 1;
         }

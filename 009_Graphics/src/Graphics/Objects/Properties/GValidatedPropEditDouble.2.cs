@@ -64,11 +64,11 @@ namespace Graphics.Objects.Properties
                 int iDigits = ExponentialToDoubleConverter.getDecimalCount(value, CultureInfo.CurrentCulture);
                 int iDigitsM_nValue = ExponentialToDoubleConverter.getDecimalCount(m_nValue, CultureInfo.CurrentCulture);
 
-                // Validation only runs when both values are non-null and differ numerically or in
-                // their exponential text, or when the last value was not accepted. A null on
-                // either side with the value already accepted skips validation and reuses the
-                // previous AcceptValue.
-                if ((m_nValue.HasValue &&
+                // Validation runs when a non-null value replaces null, when both values are
+                // non-null and differ numerically or in their exponential text, or when the last
+                // value was not accepted. A null new value with the value already accepted skips
+                // validation and reuses the previous AcceptValue.
+                if ((value.HasValue && !m_nValue.HasValue) || (m_nValue.HasValue &&
                     value.HasValue &&
                     (!m_nValue.Equals(value) ||
                      (m_nValue.HasValue && value.HasValue &&

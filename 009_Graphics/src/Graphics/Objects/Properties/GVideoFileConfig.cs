@@ -67,6 +67,10 @@ namespace Graphics.Objects.Properties
             {
                 SetChanging("SrcFile");
             }
+            else if (obj == mGrid.SourceFile)
+            {
+                SetChanging("SrcFile");
+            }
         }
 
         protected void ProcessPropertyChanged(object obj, PropertyChangedEventArgs e)

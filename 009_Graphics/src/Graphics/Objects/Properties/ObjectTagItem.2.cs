@@ -294,13 +294,14 @@ namespace Graphics.Objects.Properties
 
         public Object Clone()
         {
-            // Type is not copied, so a clone reads "" there; the same GLogic instance is shared
+            // Type is copied as well; the same GLogic instance is shared
             // rather than duplicated, and no handlers or the InUndoRedo flag carry over.
             return new ObjectTagItem()
             {
                 name = this.name,
                 value = this.value,
                 oldValue = this.oldValue,
+                type = this.type,
                 onChangeScript = this.onChangeScript
             };
         }

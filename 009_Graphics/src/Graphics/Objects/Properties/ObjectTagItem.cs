@@ -146,7 +146,7 @@ namespace Graphics.Objects.Properties
 
         public object Clone()
         {
-            return new ObjectTagItem() { name = this.name, value = this.value, oldValue = this.oldValue, onChangeScript= this.onChangeScript };
+            return new ObjectTagItem() { name = this.name, value = this.value, type = this.type, oldValue = this.oldValue, onChangeScript= this.onChangeScript };
         }
         private string? error;
         public string? Error

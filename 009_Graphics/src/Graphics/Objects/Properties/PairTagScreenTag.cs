@@ -84,11 +84,12 @@ namespace Graphics.Objects.Properties
             {
                 // An equal value returns early, so a repeated assignment raises no events and does
                 // not call UpdateItems.
-                if (InUndoRedo || _tag == value) return;
+                if (_tag == value) return;
 
                 // Changing fires before the store and Changed after it, so listeners can read the
                 // old value first and the new value second.
-                SetChanging("Tag");
+                if (!InUndoRedo)
+                    SetChanging("Tag");
                 _tag = value;
                 SetChanged("Tag");
 

@@ -271,10 +271,9 @@ namespace Graphics.Objects.Properties
 
         public object Clone()
         {
-            // The clone copies only tag and value. The constructor builds a fresh logic from empty
-            // fields and does not rerun it after these are set, so the clone's script stays empty
-            // until the tag or value changes or UpdateLogic is called. Subscribers are not copied.
-            return new TagToSet() { _Tag = _Tag, _Value = _Value };
+            // The clone copies only tag and value. The constructor builds a fresh logic from these
+            // fields. Subscribers are not copied.
+            return new TagToSet(_Tag, _Value);
         }
 
         

@@ -282,7 +282,7 @@ namespace Graphics.Objects.Properties
         /// </summary>
         public object Clone()
         {
-            TagToSet t = new TagToSet() { _tag = _tag, _value = _value };
+            TagToSet t = new TagToSet(_tag, _value);
             return t;
         }
         #endregion Interface

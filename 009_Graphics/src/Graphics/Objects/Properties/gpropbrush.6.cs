@@ -213,13 +213,15 @@ namespace Graphics.Objects.Properties
                 {
                     // Какой тип параметра мы берем
                     string strPropName = strPieces[strPieces.Length - 1];
-                    // The last segment is always removed, even when it is not a property name;
-                    // "Area.Tank1" becomes tag "Area" with index Value.
-                    strTag = string.Join(".", strPieces.Take(strPieces.Length - 1));
+                    // The last segment is removed only when it parses as a property name;
+                    // "Area.Tank1" stays tag "Area.Tank1" with index Value.
                     // The match ignores case, and a numeric suffix such as "3" also parses as an
                     // enum value.
                     if (Enum.TryParse(strPropName, true, out eType))
+                    {
+                        strTag = string.Join(".", strPieces.Take(strPieces.Length - 1));
                         return eType;
+                    }
                     else
                         return PropArrayNames.Value;
                 }

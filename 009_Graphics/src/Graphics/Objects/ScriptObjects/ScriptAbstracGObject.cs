@@ -95,7 +95,8 @@ namespace Graphics.Objects.ScriptObjects
                 // Any failure, including a null _base after Dispose, reads as false.
                 try
                 {
-                    return _base.Component.IsEnabled;
+                    var component = _base.Component;
+                    return component.Dispatcher.Invoke(() => component.IsEnabled);
                 }
                 catch (Exception)
                 {

@@ -131,12 +131,11 @@ namespace Graphics.Objects.ScriptObjects
                     WpfBrushConverter converter = new WpfBrushConverter();
                     ((WpfSolidColorBrush)Graph.Config.BackgroundColor.SelectedBrush).Color = (converter.ConvertFromString(value) as WpfSolidColorBrush).Color;
 
-                    // If conversion or the cast throws, this line is skipped and
-                    // UpdatingProperties stays true, because the catch below swallows the
-                    // exception without resetting it.
+                    // If conversion or the cast throws, this line is skipped and the catch
+                    // below swallows the exception and resets UpdatingProperties.
                     Graph.UpdatingProperties = false;
                 }
-                catch (Exception) { }
+                catch (Exception) { Graph.UpdatingProperties = false; }
             }
         }
 
@@ -178,11 +177,11 @@ namespace Graphics.Objects.ScriptObjects
                     // above, so the chart picks up the new colour.
                     Graph.createPlotAreaStyle(Graph.Config.PlotAreaColor.SelectedBrush);
 
-                    // As with BackgroundColor, an exception thrown above leaves UpdatingProperties
-                    // set to true.
+                    // As with BackgroundColor, an exception thrown above is swallowed by the catch,
+                    // which resets UpdatingProperties.
                     Graph.UpdatingProperties = false;
                 }
-                catch (Exception) { }
+                catch (Exception) { Graph.UpdatingProperties = false; }
             }
         }
 

@@ -179,8 +179,11 @@ namespace Graphics.Objects.ScriptObjects
                     ((System.Windows.Media.SolidColorBrush)mGObject.Config.BackgroundColor.SelectedBrush).Color = ((SolidColorBrush)converter.ConvertFromString(value)).Color;
                     mGObject.UpdatingProperties = false;
                 }
-                catch (Exception )
-                { }
+                catch (Exception ex)
+                {
+                    mGObject.UpdatingProperties = false;
+                    Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Fatal, new MessageData(ex.Message, mGObject.ParentDocument.Name));
+                }
             }
         }
 
@@ -238,8 +241,11 @@ namespace Graphics.Objects.ScriptObjects
                         // is lowered.
                         mGObject.createPlotAreaStyle(mGObject.Config.PlotAreaColor.SelectedBrush);
                     }
-                    catch (Exception )
-                    { }
+                    catch (Exception ex)
+                    {
+                        mGObject.UpdatingProperties = false;
+                        Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Fatal, new MessageData(ex.Message, mGObject.ParentDocument.Name));
+                    }
                 }
             }
         }

@@ -151,11 +151,11 @@ namespace Graphics.Objects.ScriptObjects
                         int iterations = Math.Min(listX.Count, listY.Count);
                         for (int i = 0; i < iterations; i++)
                         {
-                            // Each '.' is replaced by ',' before parsing with the current culture,
-                            // whatever that culture's separator is. A pair is skipped when either
+                            // Each ',' is replaced by '.' before parsing with the invariant culture,
+                            // whatever the current culture's separator is. A pair is skipped when either
                             // value fails TryParse, and the remaining pairs are still inserted.
-                            if (double.TryParse(listX[i].ToString().Replace('.', ','), out double tempValueX)
-                                && double.TryParse(listY[i].ToString().Replace('.', ','), out double tempValueY))
+                            if (double.TryParse(listX[i].ToString().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double tempValueX)
+                                && double.TryParse(listY[i].ToString().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double tempValueY))
                             {
                                 _GScatterGraph.Config.InsertNumericValue(mDataPoints, tempValueX, tempValueY);
                             }

@@ -148,7 +148,7 @@ namespace Graphics.Objects.ScriptObjects
                         {
                             // A pair in which either value fails to parse is skipped, and the rest
                             // of the batch continues.
-                            if (double.TryParse(listX[i].ToString().Replace('.', ','), out double dX) && double.TryParse(listY[i].ToString().Replace('.', ','), out double dY))
+                            if (double.TryParse(listX[i].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out double dX) && double.TryParse(listY[i].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out double dY))
                             {
                                 this._gObject.Config.InsertNumericValue(itemSource, dX, dY);
                             }

@@ -326,9 +326,11 @@ namespace Graphics.Objects.Thumbs
 	    		// holds the pre-drag marker and offsets.
 	    		parentSurface.CreateThumbUndoRedo(objCenter, tuple, this);
 
-	    		// One delta covering the whole pointer move from drag start to release; it is
-	    		// replayed below on top of the restored pre-drag state.
-	    		DragDeltaEventArgs e1 = new DragDeltaEventArgs(p22.X - p11.X, p22.Y - p11.Y);
+	    		// The marker's whole move from drag start to release, pointer and edge-scroll
+	    		// alike; it is replayed below on top of the restored pre-drag state.
+	    		double zoom = ((ResizeRotateChrome)TemplatedParent).ZoomLevel;
+	    		double fx = this.X;
+	    		double fy = this.Y;
 
 	    		// The angle is set to 0 while the total move is replayed, so the replay works in
 	    		// unrotated coordinates, and is then restored.
@@ -348,6 +350,7 @@ namespace Graphics.Objects.Thumbs
 
 	    		UpdatePosition();
 
+	    		DragDeltaEventArgs e1 = new DragDeltaEventArgs((fx - this.X) / zoom, (fy - this.Y) / zoom);
 	    		CenterThumb_DragDelta(sender, e1);
 
 	    		objCenter.GAngle.DoubleAngle = a;

@@ -84,10 +84,11 @@ namespace Graphics.Objects.Thumbs
 
         private void CenterThumb_DragStarted(object sender, DragStartedEventArgs e)
         {
-            _start = Mouse.GetPosition(Parent as Window);
             _content = DataContext as ContentControl;
             _component = _content.Tag as AbstractGObjectWithActionRotatable;
             _canvas = _content.Parent as Canvas;
+            // Kept in canvas coordinates so that scrolling during the drag is included.
+            _start = Mouse.GetPosition(_canvas);
 
             _gView = UIHelper.FindVisualAncestorByType<GView>(_canvas);
 
@@ -283,7 +284,10 @@ namespace Graphics.Objects.Thumbs
                 _isScroll = false;
                 _timer.Dispose();
                 _timer = null;
-                _end = Mouse.GetPosition(Parent as Window);
+                Window window = Window.GetWindow(this);
+                _end = Mouse.GetPosition(window);
+                if (_canvas != null && window != null)
+                    _start = _canvas.TranslatePoint(_start, window);
                 centerMarker.PositionCenter = false;
 
                 if (_content != null)

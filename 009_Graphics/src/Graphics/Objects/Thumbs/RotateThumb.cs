@@ -132,7 +132,7 @@ namespace Graphics.Objects.Thumbs
             rotateTransform = (((TransformGroup)designer.RenderTransform).Children[0] as RotateTransform);
             if (rotateTransform == null)
             {
-                designer.RenderTransform = new RotateTransform(0);
+                ((TransformGroup)designer.RenderTransform).Children.Insert(0, new RotateTransform(0));
                 initialAngle = 0;
                 return;
             }

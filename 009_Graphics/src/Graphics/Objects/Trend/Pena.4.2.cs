@@ -234,7 +234,7 @@ namespace Graphics.Objects.Trend
                 PropertyChanging += handler;
             else
             {
-                // Removing first keeps at most one handler per method, so repeated registration
+                // Removing first keeps at most one handler per method and target, so repeated registration
                 // does not fire the same callback twice.
                 UnregisterOnPropertyChanging(handler);
                 PropertyChanging += handler;
@@ -247,7 +247,7 @@ namespace Graphics.Objects.Trend
             for (int i = 0; i < invList.Length; i++)
             {
                 Delegate d = invList[i];
-                if (d.Method == handler.Method)
+                if (d.Method == handler.Method && d.Target == handler.Target)
                     PropertyChanging -= (PropertyChangingEventHandler)d;
             }
         }

@@ -105,9 +105,9 @@ namespace Graphics.Objects.Trend
 			for (int i = 0; i < invocationList.Length; i++)
 			{
 				Delegate existing = invocationList[i];
-				// Same rule: all handlers that share this method are dropped, even those bound to
-				// other objects.
-				if (existing.Method == handler.Method)
+				// Only handlers with this method bound to this same target are dropped; those bound
+				// to other objects stay.
+				if (existing.Method == handler.Method && existing.Target == handler.Target)
 					PropertyChanged -= (PropertyChangedEventHandler)existing;
 			}
 		}

@@ -68,12 +68,12 @@ namespace Graphics.Objects.Trend
                     string token2 = "";
                     if (screenTag != null)
                     {
-                        token2 = CompiledObject.getScreenTagValue(pathToResolve).ToString();
+                        token2 = CompiledObject.getScreenTagValue(pathToResolve)?.ToString() ?? "";
                     }
 
                     // For a non-variable property the resolved path replaces Tag, so later calls
                     // resolve it directly.
-                    if (!VariableProperty)
+                    if (!VariableProperty && !string.IsNullOrEmpty(token2))
                     {
                         Tag = token2;
                     }

@@ -162,7 +162,7 @@ public class ScottPlotValue : IDisposable
             return;
         }
 
-        SignalXY.MaxRenderIndex = Index;
+        SignalXY.MaxRenderIndex = Math.Max(Index - 1, 0);
     }
     public void Dispose()
     {

@@ -68,6 +68,7 @@ public class ScottPlotValue : IDisposable
         if (valCount <= 0) return;
         // The slot at valCount is filled but not counted, so the chart draws this repeated value
         // until the next real point overwrites the same slot.
+        CheckValuesLength();
         xValues[valCount] = DateTime.Now.ToOADate();
         yValues[valCount] = yValues[valCount - 1];
         if (SignalXY is not null) SignalXY.MaxRenderIndex = valCount;
@@ -100,7 +101,7 @@ public class ScottPlotValue : IDisposable
             yValues[valCount] = y;
             valCount++;
         }
-        if (SignalXY is not null) SignalXY.MaxRenderIndex = valCount;
+        if (SignalXY is not null) SignalXY.MaxRenderIndex = Math.Max(0, valCount - 1);
     }
 
     #region IDisposable

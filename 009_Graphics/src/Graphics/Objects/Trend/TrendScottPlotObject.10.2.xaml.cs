@@ -117,14 +117,17 @@ namespace Graphics.Objects.Trend
 
                                     // History and live points are merged and sorted by timestamp,
                                     // so the x values passed on are in time order.
-                                    HistoryItem[] allPoints = penHistory.Concat(onlinePoints).OrderBy((item) =>
+                                    HistoryItem[] allPoints = penHistory.Concat(onlinePoints).Where((item) =>
+                                    {
+                                        return double.TryParse(item.Value, out _);
+                                    }).OrderBy((item) =>
                                     {
                                         return item.Timestamp;
                                     }).ToArray();
 
                                     if (allPoints.Length == 0)
                                     {
-                                        // A pen with neither history nor live points gets a single
+                                        // A pen with no numeric history or live points gets a single
                                         // placeholder point instead of an empty series.
                                         pen.AddFakePoint();
                                         continue;
@@ -136,8 +139,8 @@ namespace Graphics.Objects.Trend
                                     for (int i = 0; i < allPoints.Length; i++)
                                     {
                                         HistoryItem item = allPoints[i];
-                                        // A row whose Value does not parse as a double keeps 0 for
-                                        // both x and y at its index, so the array lengths still
+                                        // Rows whose Value does not parse as a double were left
+                                        // out of allPoints above, so the array lengths still
                                         // match allPoints.
                                         if (double.TryParse(item.Value, out double value))
                                         {

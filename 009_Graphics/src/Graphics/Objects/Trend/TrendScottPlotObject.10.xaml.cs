@@ -153,7 +153,7 @@ namespace Graphics.Objects.Trend
                     Pena pen = pens[i];
                     // The first pen keeps the built-in left axis and every other pen gets a newly
                     // added one.
-                    IsMultipleScale(pen.ScottPlotSource.SignalXY, pen, i == 0);
+                    IsMultipleScale(pen.ScottPlotSource?.SignalXY, pen, i == 0);
                 }
             }
             UpdateBtnScale(true);

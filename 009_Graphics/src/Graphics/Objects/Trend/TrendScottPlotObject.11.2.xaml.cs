@@ -394,8 +394,10 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
         }
 
         // The result is transposed. The first row is "Timestamp" followed by the first pen's
-        // timestamps. Every further row is one pen: its tag followed by its values in time order.
+        // timestamps. Every further row is one pen: its tag followed by its value at each header
+        // timestamp, or an empty cell where it has none.
         List<object> headerList = null!;
+        var headerKeys = new List<DateTime>();
         var index = 0;
         foreach (var dictionary in dictionaryList)
         {
@@ -404,6 +406,16 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
             var orderedDictionary = dictionary.OrderBy(d => d.Key).ToDictionary(t => t.Key, t => t.Value);
 
             var lineArray = new List<object>();
+            if (index > 0)
+            {
+                lineArray.Add(tags[index]);
+                foreach (var headerKey in headerKeys)
+                {
+                    var match = orderedDictionary.FirstOrDefault(kv => AreDateTimesEqual(headerKey, kv.Key) == true);
+                    lineArray.Add(match.Value ?? string.Empty);
+                }
+            }
+            else
             foreach (var keyValuePair in orderedDictionary)
             {
                 // The header is taken only from the first pen, so the columns follow its
@@ -418,6 +430,7 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
                     }
 
                     headerList.Add(keyValuePair.Key);
+                    headerKeys.Add(keyValuePair.Key);
                 }
                 if (lineArray.Count == 0)
                 {

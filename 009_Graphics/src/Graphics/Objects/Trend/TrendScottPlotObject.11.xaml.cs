@@ -28,7 +28,8 @@ namespace Graphics.Objects.Trend
 
             // The pen's signal is moved onto the shared left axis in both branches, so every pen
             // uses one value scale after this call.
-            pen.ScottPlotSource.SignalXY.Axes.YAxis = Trend.Plot.Axes.Left;
+            if (pen.ScottPlotSource != null && pen.ScottPlotSource.SignalXY != null)
+                pen.ScottPlotSource.SignalXY.Axes.YAxis = Trend.Plot.Axes.Left;
 
             // SPC series follow their pen onto the same axis; any series without a signal is
             // skipped.
@@ -53,9 +54,9 @@ namespace Graphics.Objects.Trend
         public void Play()
         {
             if (isPaused == false) return;
+            isPaused = false;
             StartDate = pendingStartDate;
             EndDate = endTime;
-            isPaused = false;
         }
         public void PlayNow()
         {

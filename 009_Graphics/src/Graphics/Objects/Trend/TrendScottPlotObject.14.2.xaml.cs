@@ -150,10 +150,18 @@ namespace Graphics.Objects.Trend
             // With one shared scale, every pen gets the same Min and Max as the pen that changed.
             if (!IsScaleEnabled)
             {
-                foreach (Pena pena in pens)
+                isUpdating = true;
+                try
                 {
-                    pena.Min = pen.Min;
-                    pena.Max = pen.Max;
+                    foreach (Pena pena in pens)
+                    {
+                        pena.Min = pen.Min;
+                        pena.Max = pen.Max;
+                    }
+                }
+                finally
+                {
+                    isUpdating = false;
                 }
             }
 

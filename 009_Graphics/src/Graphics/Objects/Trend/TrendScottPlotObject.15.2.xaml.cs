@@ -109,7 +109,7 @@ namespace Graphics.Objects.Trend
                 }
             }
 
-            signal.ConnectStyle = pena.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepVertical;
+            signal.ConnectStyle = pena.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepHorizontal;
 
             // While paused the plot is not redrawn by updates, so the new style must be rendered
             // here.

@@ -197,20 +197,27 @@ namespace Graphics.Objects.Trend
                                     foreach (var item in final)
                                     {
                                         double value = 0;
-                                        // A value that does not parse still takes its slot,
-                                        // because i always advances. For ["1", "abc", "3"], x and
-                                        // y at index 1 stay 0.
+                                        // A value that does not parse is skipped, because i only
+                                        // advances for stored points. For ["1", "abc", "3"], two
+                                        // points are kept.
                                         if (double.TryParse(item.Value, out value))
                                         {
                                             try
                                             {
                                                 HistXVal[i] = item.Timestamp.ToOADate();
                                                 HistYVal[i] = value;
+                                                i++;
                                             }
                                             catch { }
                                         }
-                                        i++;
                                     }
+                                    if (i == 0)
+                                    {
+                                        pen.AddFakePoint();
+                                        continue;
+                                    }
+                                    Array.Resize(ref HistXVal, i);
+                                    Array.Resize(ref HistYVal, i);
                                     pen.AddRealPoints(HistXVal, HistYVal);
                                 }
                             }

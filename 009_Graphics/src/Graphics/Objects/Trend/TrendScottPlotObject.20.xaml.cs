@@ -65,7 +65,7 @@ namespace Graphics.Objects.Trend
             }
 
             // Non-interpolated pens hold each value until the next sample, drawn as steps.
-            signalXY.ConnectStyle = (pen.IsInterpol ? ScottPlot.ConnectStyle.Straight : ScottPlot.ConnectStyle.StepVertical);
+            signalXY.ConnectStyle = (pen.IsInterpol ? ScottPlot.ConnectStyle.Straight : ScottPlot.ConnectStyle.StepHorizontal);
             // A redraw is requested here only while paused.
             if (isPaused)
             {

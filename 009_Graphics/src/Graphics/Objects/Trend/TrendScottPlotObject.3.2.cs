@@ -30,6 +30,11 @@ namespace Graphics.Objects.Trend
                     if (verticalLine != null)
                     {
                         var currentMousePosition = a.GetPosition(Trend);
+                        if (Trend.DisplayScale != 1)
+                        {
+                            currentMousePosition.X *= Trend.DisplayScale;
+                            currentMousePosition.Y *= Trend.DisplayScale;
+                        }
 
                         // Maps the pointer to plot coordinates; only the rectangle's horizontal
                         // center is used as the cursor's X.

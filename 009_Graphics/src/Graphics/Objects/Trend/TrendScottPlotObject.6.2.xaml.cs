@@ -75,9 +75,9 @@ namespace Graphics.Objects.Trend
 
             double[] xVal = new double[items.Length];
             double[] yVal = new double[items.Length];
+            int count = 0;
 
-            // Unparsable values leave their slot at 0 for both X and Y, so the arrays keep
-            // items.Length entries and the failed item shows as a point at OADate 0 with value 0.
+            // Unparsable values are skipped, and the arrays are trimmed to the parsed points.
             for (int i = 0; i < items.Length; i++)
             {
                 try
@@ -86,8 +86,9 @@ namespace Graphics.Objects.Trend
                     double yvalue = 0;
                     if (double.TryParse(item.Value, out yvalue))
                     {
-                        xVal[i] = item.Timestamp.ToOADate();
-                        yVal[i] = yvalue;
+                        xVal[count] = item.Timestamp.ToOADate();
+                        yVal[count] = yvalue;
+                        count++;
                     }
 
                 }
@@ -98,6 +99,9 @@ namespace Graphics.Objects.Trend
 
 
             }
+
+            Array.Resize(ref xVal, count);
+            Array.Resize(ref yVal, count);
 
             // SPC pens return here after their points are added. They stay out of pens, colour
             // updates and limit refresh.

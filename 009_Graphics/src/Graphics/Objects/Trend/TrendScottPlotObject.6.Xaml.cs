@@ -46,11 +46,13 @@ namespace Graphics.Objects.Trend
                                 {
                                     //Сброс общих Xs
                                     Trend.Plot.Remove(item.ScottPlotSource.SignalXY);
+                                    axisLabels?.Remove(((object)item.ScottPlotSource.SignalXY).GetHashCode());
                                     //Добавление серии в график
                                     var signal = Trend.Plot.Add.SignalXY(item.ScottPlotSource.xValues, item.ScottPlotSource.yValues);
                                     // A newly added signal has default styling, so it must be
                                     // restyled before replacing the old one.
                                     StyleSignal(signal, item);
+                                    signal.Axes = item.ScottPlotSource.SignalXY.Axes;
                                     item.ScottPlotSource.SignalXY = signal;
                                 }
                                 //добавление "пустой" точки
@@ -175,7 +177,7 @@ namespace Graphics.Objects.Trend
             if (b.ShowInLegend)
                 a.LegendText = string.IsNullOrEmpty(b.Description) ? b.Tag : b.Description;
             // Without interpolation, each value is held until the next sample.
-            a.ConnectStyle = b.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepVertical;
+            a.ConnectStyle = b.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepHorizontal;
             if (axisLabels == null) axisLabels = new Dictionary<int, string>();
             // Captions are keyed by the hash of the plottable instance, so each re-created signal
             // gets its own entry and an existing key only has its caption replaced.

@@ -117,9 +117,9 @@ namespace Graphics.Objects.Trend
                     Average = sum / count;
                     // Population variance as E[x²] − mean². Example: samples 2 and 4 give 20/2 −
                     // 3² = 1, so the deviation is 1.
-                    double Variance = (sum2 / count) - (Average.Value * Average.Value);
-                    // Rounding can make the variance slightly negative for near-constant data, and
-                    // Sqrt then returns NaN.
+                    double Variance = Math.Max(0, (sum2 / count) - (Average.Value * Average.Value));
+                    // Rounding can make the variance slightly negative for near-constant data, so
+                    // it is clamped at zero before Sqrt.
                     StandardDeviation = Math.Sqrt(Variance);
                     // Spc_StandardDeviationSigma scales the bands. Example: average 10, deviation
                     // 2, sigma 3 gives bands at 16 and 4.

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
@@ -39,10 +40,11 @@ namespace Graphics.Objects.Trend
             ScottPlot.Plottables.SignalXY signal = CreateSignalXY(p.ScottPlotSource.xValues, p.ScottPlotSource.yValues, p, pens.Count == 0);
             signal.MaxRenderIndex = 0;
             p.ScottPlotSource.SignalXY = signal;
-            // xs and ys keep one slot per filtered history item, so a value that fails to parse
-            // leaves its slot at zero instead of shortening the arrays.
+            // xs and ys hold only the history items whose value parses, and are trimmed to
+            // that count after the loop.
             double[] xs = new double[vet.Length];
             double[] ys = new double[vet.Length];
+            int n = 0;
             for (int i = 0; i < vet.Length; i++)
             {
                 HistoryItem item = vet[i];
@@ -53,13 +55,16 @@ namespace Graphics.Objects.Trend
                 }
                 try
                 {
-                    xs[i] = item.Timestamp.ToOADate();
-                    ys[i] = value;
+                    xs[n] = item.Timestamp.ToOADate();
+                    ys[n] = value;
+                    n++;
                 }
                 catch
                 {
                 }
             }
+            Array.Resize(ref xs, n);
+            Array.Resize(ref ys, n);
             p.AddRealPoints(xs, ys);
             // SPC pens get their plotted signal but are never added to pens, recoloured or
             // scheduled for SPC refresh.

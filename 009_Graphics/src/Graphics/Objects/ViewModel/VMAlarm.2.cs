@@ -133,10 +133,10 @@ namespace Graphics.Objects.ViewModel
         public VMAlarm(IAlarm oAlarm, AlarmHandler handler, GPropEditDateTime alarmDates)
 		{
 			_alarm = oAlarm;
-			// A live alarm's own message is used directly when present. Rewrites then land on that
-			// alarm's message object.
+			// A live alarm's own message is cloned when present. Rewrites then land on this row's
+			// copy and the alarm's message keeps the template.
 			if (oAlarm.Message != null)
-				_message = oAlarm.Message;
+				_message = (ITagProperty)((ICloneable)oAlarm.Message).Clone();
 			else if (OriginalMessage != null)
 				_message = (ITagProperty)((ICloneable)this.OriginalMessage).Clone();
 			initProperties(handler,alarmDates);

@@ -140,7 +140,7 @@ namespace Graphics.Objects.ViewModel
                     #region Recherche de l'énumération de l'équipement
                     // The matching enumeration is cached once found. If no configured enumeration
                     // matches, the search repeats on every read.
-                    if (m_enumeration == null)
+                    if (m_enumeration == null && m_alarmItem != null)
                     {
                         var etat = Kernel.Tag.ViewerTagManager.GetTagProperty(m_alarmItem.TagFullName, 117, false);
                         if (etat != null)
@@ -172,7 +172,7 @@ namespace Graphics.Objects.ViewModel
                     }
                     #endregion
 
-                    string type = AlarmsUtil.GetEnumerationType(m_enumeration, m_alarmItem.TagValue);
+                    string type = AlarmsUtil.GetEnumerationType(m_enumeration, TagValue);
                     // A null result from the enumeration lookup falls back to the plain type name.
                     if (type != null)
                     {

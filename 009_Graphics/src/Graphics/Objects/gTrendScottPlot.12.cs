@@ -270,7 +270,7 @@ namespace Graphics.Objects
                     // Unlike FindPen, this compares the whole Tag with no path stripping. A
                     // path-qualified name therefore only matches a pen whose Tag has the same
                     // path. Every matching pen is updated, not just the first.
-                    if (p.Tag.ToUpper().Equals(tagName.ToUpper()))
+                    if (p.Tag != null && p.Tag.ToUpper().Equals(tagName.ToUpper()))
                     {
                         pens.Add(p);
                     }
@@ -345,7 +345,7 @@ namespace Graphics.Objects
         {
             // A null list gives an empty result. Unknown tags are skipped, so the result can be
             // shorter than the input list.
-            if (tags == null)
+            if (tags == null || this.trendPlot == null)
                 return new System.Collections.Generic.List<System.Collections.Generic.List<object>>();
 
             var pens = new List<Pena>();

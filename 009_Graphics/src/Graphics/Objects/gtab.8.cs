@@ -32,7 +32,7 @@ namespace Graphics.Objects
             {
                 var oGTabItem = this.tabConfig.ColumnsFields[index];
 
-                if (oGTabItem.IsVisible != null && !string.IsNullOrEmpty(oGTabItem.IsEnabled.Expression))
+                if (oGTabItem.IsVisible != null && !string.IsNullOrEmpty(oGTabItem.IsVisible.Expression))
                 {
                     // Only an expression that parses as a boolean decides; any other value leaves
                     // the tab visible.

@@ -78,11 +78,10 @@ namespace Graphics.Resources
 
                 switch (ColorType)
                 {
-                    // Returns before line 201, so a solid brush keeps full opacity whatever
-                    // Opacity holds.
+                    // A solid brush uses the primary colour, with Opacity applied below.
                     case ColorType.SOLID_COLOR:
                         brush = new SolidColorBrush(primary);
-                        return brush;
+                        break;
 
                     case ColorType.GRADIENT:
                         

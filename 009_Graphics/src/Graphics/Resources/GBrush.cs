@@ -91,9 +91,8 @@ namespace Graphics.Resources
                     {
                         return null;
                     }
-                    // This returns before Opacity is applied, so a solid brush is always fully
-                    // opaque.
-                    return (new SolidColorBrush(color));
+                    // A solid brush gets Opacity applied below, like the gradient brushes.
+                    result = (new SolidColorBrush(color));
                 }
                 result.Opacity = opacity;
                 return result;

@@ -172,9 +172,8 @@ namespace Graphics
                     textBoxtabItemOBJ_MouseRightDown.KeyUp -= OnEditorKeyUp;
                     textBoxtabItemOBJ_MouseRightDown.TextChanged -= OnEditorTextChanged;
                     textBoxtabItemOBJ_MouseRightDown.Loaded -= textBoxtabItemOBJ_MouseRightDown_Loaded;
-                    // This condition tests the editor field, which the outer check already proved
-                    // non-null. TextArea itself is not tested before it is read below.
-                    if (textBoxtabItemOBJ_MouseRightDown != null)
+                    // This condition tests TextArea itself before it is read below.
+                    if (textBoxtabItemOBJ_MouseRightDown.TextArea != null)
                     {
                         textBoxtabItemOBJ_MouseRightDown.TextArea.TextEntering -= OnTextEnteredIgnored;
                         textBoxtabItemOBJ_MouseRightDown.TextArea.TextEntered -= OnTextEntered;

@@ -92,6 +92,27 @@ namespace Graphics
 			tabItemOBJ_MouseDblClick = CreateScriptTab(out borderDoubleClick, out textBoxtabItemOBJ_MouseDoubleClick, out m_oTextLine_MouseDoubleClick);
 			tabItemOBJ_SelectionChanged = CreateScriptTab(out borderSelectionChanged, out textBoxtabItemOBJ_SelectionChanged, out m_oTextLine_SelectionChenged);
 
+			tabItemSCR_OnOpen.Name = "tabItemSCR_OnOpen";
+			tabItemSCR_OnWhile.Name = "tabItemSCR_OnWhile";
+			tabItemSCR_OnClose.Name = "tabItemSCR_OnClose";
+			tabItemOBJ_MouseUp.Name = "tabItemOBJ_MouseUp";
+			tabItemOBJ_MouseDown.Name = "tabItemOBJ_MouseDown";
+			tabItemOBJ_MouseWhile.Name = "tabItemOBJ_MouseWhile";
+			tabItemOBJ_MouseRightUp.Name = "tabItemOBJ_MouseRightUp";
+			tabItemOBJ_MouseRightDown.Name = "tabItemOBJ_MouseRightDown";
+			tabItemOBJ_MouseDblClick.Name = "tabItemOBJ_MouseDblClick";
+			tabItemOBJ_SelectionChanged.Name = "tabItemOBJ_SelectionChanged";
+			textBoxtabItemSCR_OnOpen.Name = "textBoxtabItemSCR_OnOpen";
+			textBoxtabItemSCR_OnWhile.Name = "textBoxtabItemSCR_OnWhile";
+			textBoxtabItemSCR_OnClose.Name = "textBoxtabItemSCR_OnClose";
+			textBoxtabItemOBJ_MouseUp.Name = "textBoxtabItemOBJ_MouseUp";
+			textBoxtabItemOBJ_MouseDown.Name = "textBoxtabItemOBJ_MouseDown";
+			textBoxtabItemOBJ_MouseWhile.Name = "textBoxtabItemOBJ_MouseWhile";
+			textBoxtabItemOBJ_MouseRightUp.Name = "textBoxtabItemOBJ_MouseRightUp";
+			textBoxtabItemOBJ_MouseRightDown.Name = "textBoxtabItemOBJ_MouseRightDown";
+			textBoxtabItemOBJ_MouseDoubleClick.Name = "textBoxtabItemOBJ_MouseDoubleClick";
+			textBoxtabItemOBJ_SelectionChanged.Name = "textBoxtabItemOBJ_SelectionChanged";
+
 			tabControl1.Items.Add(tabItemSCR_OnOpen);
 			tabControl1.Items.Add(tabItemSCR_OnWhile);
 			tabControl1.Items.Add(tabItemSCR_OnClose);

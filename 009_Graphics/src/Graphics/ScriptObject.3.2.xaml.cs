@@ -95,6 +95,11 @@ namespace Graphics
 		{
 			// Runs before the menu opens and captures the selection while it is still intact;
 			// OnContextMenuOpened depends on these two values.
+			if (SelectedTextEditor == null)
+			{
+				e.Handled = true;
+				return;
+			}
 			caretPosition = SelectedTextEditor!.SelectionStart;
 			savedSelectionLength = SelectedTextEditor!.SelectionLength;
 		}

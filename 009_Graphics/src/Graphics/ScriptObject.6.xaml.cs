@@ -161,12 +161,19 @@ namespace Graphics
             UpdateLineText(textBoxtabItemOBJ_MouseUp, true);
 
             // The preview event fires before keyboard focus leaves each of the seven editors.
+            textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus += ValidateOnFocusChange;
         }
         #endregion

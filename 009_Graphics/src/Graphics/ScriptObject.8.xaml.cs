@@ -60,8 +60,8 @@ namespace Graphics
             if (image == null)
                 return;
 
-            // The border field is shared and overwritten per tab. SetTabErrorIcon later validates
-            // whichever border was assigned last, so the order of these calls matters.
+            // The border field is shared and overwritten per tab. SetTabErrorIcon assigns the
+            // border of its own tab before validating it.
             this.border = GetEventBorder(tabItem.Name);
 
             // A tab without a GLogic hides its marker and flags its event frame as valid.
@@ -112,6 +112,8 @@ namespace Graphics
                 if (image == null)
                     return;
 
+                this.border = GetEventBorder(tabItem.Name);
+
                 TextEditor textBox = WPFHelper.FindVisualChild<TextEditor>(tabItem.Content as Visual);
                 if (textBox != null)
                 {
@@ -123,14 +125,16 @@ namespace Graphics
                         {
                             image.Source = new BitmapImage(new Uri("", UriKind.Relative));
                             image.Visibility = System.Windows.Visibility.Collapsed;
-                            TagsValidationRules.ValidateBorderScript(this.border, true);
+                            if (this.border != null)
+                                TagsValidationRules.ValidateBorderScript(this.border, true);
                         }
                         else
                         {
                             if (error.GetValueOrDefault() == true)
                             {
                                 image.Source = new BitmapImage(new Uri("Icons/ScriptErrorMarker.png", UriKind.Relative));
-                                TagsValidationRules.ValidateBorderScript(this.border, false);
+                                if (this.border != null)
+                                    TagsValidationRules.ValidateBorderScript(this.border, false);
                             }
                             else
                             {

@@ -59,6 +59,7 @@ namespace Graphics
 			{
 				var image = WPFHelper.FindVisualChild<Image>(tabItem);
 				if (image == null) return;
+				border = GetEventBorder(tabItem.Name);
 				var ted = WPFHelper.FindVisualChild<ICSharpCode.AvalonEdit.TextEditor>(tabItem.Content as Visual);
 				if (ted != null)
 				{

@@ -71,8 +71,8 @@ namespace Graphics
                 // When the caret is at the end of the text or the length changed, the baseline
                 // becomes the current text.
                 if (offset == completionText.Length
-                    || completionText.Substring(offset).IndexOfAny(delimiters) == offset
-                    || completionText.Substring(offset).IndexOf(']') == offset
+                    || completionText.Substring(offset).IndexOfAny(delimiters) == 0
+                    || completionText.Substring(offset).IndexOf(']') == 0
                     || oldText.Length != completionText.Length)
                 {
                     oldText = completionText;

@@ -271,9 +271,8 @@ namespace Graphics
             // Built-in type names are recorded here so listbox1_Selected can tell built-in items
             // from imported ones.
             loaded_assemblies.Add(NetControlFullName);
-            // The path always points to PresentationFramework.dll in the folder of the first
-            // qualifying type, even when the type came from the Windows Forms assembly.
-            objecttosynch[1] = string.Format("{0}\\PresentationFramework.dll", SupportedNetControlDirectory);
+            // The path points to the assembly that defines the type.
+            objecttosynch[1] = type.GetTypeInfo().Assembly.Location;
 
             return objecttosynch;
 

@@ -186,10 +186,9 @@ namespace Graphics
                 object[] infos = new object[2];
                 infos[0] = full_name;
                 defaultControls.Add(full_name);
-                // Every reported type, WinForms ones included, is paired with
-                // PresentationFramework.dll in the folder of the first matched type's assembly.
-                // programPath is set once and not refreshed.
-                infos[1] = $@"{programPath}\PresentationFramework.dll";
+                // Every reported type, WinForms ones included, is paired with the location of
+                // its own assembly. programPath is set once and not refreshed.
+                infos[1] = type.GetTypeInfo().Assembly.Location;
                 return infos;
             }
             return null;
@@ -615,6 +614,7 @@ namespace Graphics
             // folders share one slot in NetControlPath. Besides answering, this call scrolls to
             // and selects an existing item.
             bool alreadyListed = IncludesControlToDisplay(item.Name);
+            bool copyFile = true;
 
             if (File.Exists(item.Path))
             {
@@ -630,12 +630,14 @@ namespace Graphics
                     if (alreadyListed)
                     {
                         listBox1.SelectedItem = item;
+                        return;
                     }
-                    return;
+                    copyFile = false;
                 }
             }
 
-            File.Copy(d.FileName, item.Path, true);
+            if (copyFile)
+                File.Copy(d.FileName, item.Path, true);
 
             if (alreadyListed)
             {
@@ -692,6 +694,11 @@ namespace Graphics
         {
             // Handles the Delete button, which is enabled only while IsDefault is true.
             NetControlItem selected_item = (listBox1.SelectedItem as NetControlItem);
+
+            if (selected_item == null)
+            {
+                return;
+            }
 
             GEditor graphicSerializer = new GEditor();
 

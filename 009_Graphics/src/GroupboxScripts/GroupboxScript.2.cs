@@ -71,7 +71,7 @@ namespace GroupboxScripts
             {
                 try
                 {
-                    var color = new BrushConverter().ConvertToString(((GGroupbox)groupbox).Format.Control.Foreground);
+                    var color = ((GGroupbox)groupbox).Component.Dispatcher.Invoke(() => new BrushConverter().ConvertToString(((GGroupbox)groupbox).Format.Control.Foreground));
                     {
                         // For a solid brush ConvertToString gives "#AARRGGBB". Dropping the first
                         // three characters removes the alpha, so "#FF102030" becomes "#102030".

@@ -66,6 +66,8 @@ namespace GroupboxScripts
         {
             get
             {
+                return ((DispatcherObject)_groupbox.Component).Dispatcher.Invoke(() =>
+                {
                 try
                 {
                     // BrushConverter gives "#AARRGGBB". Dropping the first three characters
@@ -78,6 +80,7 @@ namespace GroupboxScripts
                 catch (Exception) { }
                 // Any conversion failure yields "".
                 return "";
+                });
             }
             set
             {

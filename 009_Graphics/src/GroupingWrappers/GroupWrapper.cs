@@ -157,7 +157,7 @@ namespace GroupingWrappers
         {
             // Hidden and Collapsed both read as not visible; the setter only ever uses Collapsed,
             // so hidden elements take no layout space.
-            get => ((UIElement)grouping.Component).Visibility == Visibility.Visible;
+            get => ((UIElement)grouping.Component).Dispatcher.Invoke(() => ((UIElement)grouping.Component).Visibility == Visibility.Visible);
             set
             {
                 ((UIElement)grouping.Component).Dispatcher.Invoke(() =>

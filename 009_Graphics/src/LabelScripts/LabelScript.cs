@@ -212,6 +212,15 @@ label;
 		{
 			get
 			{
+				string
+					result = "";
+				((AbstractGObject)
+				(
+				labelObject)
+				).Component.Dispatcher.Invoke(
+						(System.Action)
+				delegate
+				{
 				try
 				{
 					if
@@ -235,9 +244,10 @@ label;
 						
 						foreground.Length > 3
 						)
-							return "#" + foreground.Substring(3);
+							result = "#" + foreground.Substring(3);
 
-						return
+						else
+							result =
 							foreground;
 					}
 				}
@@ -246,9 +256,12 @@ label;
 				)
 				{
 				}
+				}
+				);
 
-				// Reached when Format.Control is not a Control or anything above throws.
-				return "";
+				// Empty when Format.Control is not a Control or anything above throws.
+				return
+					result;
 			}
 			set
 			{

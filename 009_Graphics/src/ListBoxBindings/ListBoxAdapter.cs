@@ -40,11 +40,12 @@ namespace ListBoxBindings
 
         public List<string> Items
         {
-            // This reads the control without the dispatcher. Called off the UI thread, WPF throws,
-            // the catch swallows it, and an empty list comes back.
+            // This reads the control through the dispatcher, so the call may come from any thread.
             get
             {
                 List<string> list = new List<string>();
+                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                {
                 try
                 {
                     // Only a component that is itself a Grid is read, so a list box wrapped in a
@@ -60,6 +61,7 @@ namespace ListBoxBindings
                 catch
                 {
                 }
+                }));
                 return list;
             }
             set
@@ -136,9 +138,10 @@ namespace ListBoxBindings
         {
             get
             {
-                // Gives "" both when nothing is selected and when the read fails, e.g. when called
-                // off the UI thread.
+                // Gives "" both when nothing is selected and when the read fails.
                 string text = "";
+                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                {
                 try
                 {
                     if (this.gobject.Component is System.Windows.Controls.Grid && ((Grid)this.gobject.Component).Children.Count > 0)
@@ -151,6 +154,7 @@ namespace ListBoxBindings
                 catch (Exception ex)
                 {
                 }
+                }));
                 return text;
             }
             set

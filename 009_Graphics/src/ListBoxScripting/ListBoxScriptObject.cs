@@ -37,10 +37,11 @@ namespace ListBoxScripting {
     }
 
     public System.Collections.Generic.List<string> Items {
-      // Reads off the dispatcher, unlike the other accessors. Any failure, or a component that is
+      // Reads on the dispatcher, like the other accessors. Any failure, or a component that is
       // not a Grid, yields an empty list; a null item content becomes an empty string.
       get {
         System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+        this.gObject.Component.Dispatcher.Invoke(() => {
         try {
           if (this.gObject.Component is Grid && ((Grid)this.gObject.Component).Children.Count > 0) {
             // Assumes every entry is a ListBoxItem; any other entry ends the loop through the
@@ -50,6 +51,7 @@ namespace ListBoxScripting {
             }
           }
         } catch { }
+        });
         return list;
       }
 
@@ -133,6 +135,7 @@ namespace ListBoxScripting {
         // Gives "" when nothing is selected, the selection is not a ListBoxItem, or its content is
         // null.
         string rval = "";
+        this.gObject.Component.Dispatcher.Invoke(() => {
         try {
           if (this.gObject.Component is Grid) {
             switch (((Grid)this.gObject.Component).Children.Count) {
@@ -153,6 +156,7 @@ namespace ListBoxScripting {
           }
         } catch (Exception) {
         }
+        });
 
         return rval;
       }

@@ -42,11 +42,12 @@ namespace ListBoxWrappers
             }
         }
         /// <summary>
-        /// Unlike the other members, this getter does not go through the dispatcher, so it reads
-        /// the ListBox from the calling thread.
+        /// Like the other members, this getter goes through the dispatcher, so it reads
+        /// the ListBox on the component's thread.
         /// </summary>
         public List<string> Items { get {
                 List<string> rResult = new List<string>();
+                ((AbstractGObject)listBoxObject).Component.Dispatcher.Invoke(() => {
                 try
                 {
                     if (((AbstractGObject)listBoxObject).Component is Grid)
@@ -65,6 +66,7 @@ namespace ListBoxWrappers
                 catch
                 {
                 }
+                });
                 return rResult;
             } set {
                 ((AbstractGObject)listBoxObject).Component.Dispatcher.Invoke(() => {

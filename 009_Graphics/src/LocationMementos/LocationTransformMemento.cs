@@ -81,7 +81,7 @@ namespace LocationMementos
             oldRotation.Y = ((AbstractGObjectWithPoints)gObj).GAngle.TranslateOffsetY;
 
             //Create the inverse operation for an undo action
-            PointInsertMemento redo = new PointInsertMemento(m_PosObjectMemento, m_pointNumberToRemove,
+            PointInsertMemento redo = new PointInsertMemento(m_PosObjectMemento, m_strPropertyName, m_pointNumberToRemove,
                                                             m_newPointToRemove, oldPosition, oldRotation);
 
 

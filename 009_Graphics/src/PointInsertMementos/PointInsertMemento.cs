@@ -78,7 +78,7 @@ namespace PointInsertMementos
             oldRotation.Y = ((AbstractGObjectWithPoints)gObj).GAngle.TranslateOffsetY;
 
             //Create the inverse operation for an undo action
-            LocationTransformMemento redo = new LocationTransformMemento(m_PosObjectMemento, m_pointNumberToAdd,
+            LocationTransformMemento redo = new LocationTransformMemento(m_PosObjectMemento, m_strPropertyName, m_pointNumberToAdd,
                                         m_oldPointToAdd, oldPosition, oldRotation);
 
 

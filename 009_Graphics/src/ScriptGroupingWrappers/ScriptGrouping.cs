@@ -43,7 +43,7 @@ namespace ScriptGroupingWrappers
                 {
                     // If Component is not a Canvas or is null, the cast throws and 0 is returned.
                     // An unset WPF Width reads as NaN, not 0.
-                    return ((Canvas)_grouping.Component).Width;
+                    return _grouping.Component.Dispatcher.Invoke(() => ((Canvas)_grouping.Component).Width);
                 }
                 catch (Exception)
                 {
@@ -63,7 +63,7 @@ namespace ScriptGroupingWrappers
             {
                 try
                 {
-                    return ((Canvas)_grouping.Component).Height;
+                    return _grouping.Component.Dispatcher.Invoke(() => ((Canvas)_grouping.Component).Height);
                 }
                 catch (Exception)
                 {
@@ -127,7 +127,7 @@ namespace ScriptGroupingWrappers
         public override bool IsVisible
         {
             // Only the group's own component is read. Hidden and Collapsed both give false.
-            get => ((UIElement)_grouping.Component).Visibility == Visibility.Visible;
+            get => _grouping.Component.Dispatcher.Invoke(() => ((UIElement)_grouping.Component).Visibility == Visibility.Visible);
             set
             {
                 _grouping.Component.Dispatcher.Invoke(() =>

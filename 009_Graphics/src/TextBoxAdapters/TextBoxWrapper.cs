@@ -75,6 +75,7 @@ namespace TextBoxAdapters
 
 		public string FontColor { get
 			{
+				return ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() => {
 				try
 				{
 					if (((GTextBox)gObject).Format.Control is TextBox)
@@ -91,6 +92,7 @@ namespace TextBoxAdapters
 				catch (Exception) { }
 
 				return "";
+				});
 			}
 			// An unparsable colour string throws inside the try, so the brush stays unchanged.
 			set { ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() => { try { ((GTextBox)gObject).Foreground.SelectedBrush = new BrushConverter().ConvertFromString(value) as SolidColorBrush; } catch (Exception) { } }); }

@@ -149,9 +149,11 @@ namespace TextBoxScripting
 
         public string FontColor {
 
-            // Unlike the setter, this reads the control without the dispatcher, so it must be
-            // called where the control is reachable; any failure returns "".
+            // Like the setter, this reads the control through the dispatcher; any failure
+            // returns "".
             get {
+                string result = "";
+                ((DispatcherObject)Component).Dispatcher.Invoke(new Action(() => {
                 try
                 {
                     string color;
@@ -169,12 +171,14 @@ namespace TextBoxScripting
                     // "#FF112233" becomes "#112233".
                     if (color.Length > 3) { color = "#" + color.Substring(3); }
 
-                    return color;
+                    result = color;
                 } 
                 catch (Exception e) 
                 { 
-                    return "";
+                    result = "";
                 }
+                }));
+                return result;
             
             }
             

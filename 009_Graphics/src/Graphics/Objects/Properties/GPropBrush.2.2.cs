@@ -58,9 +58,8 @@ namespace Graphics.Objects.Properties
                 lEqual = true;
                 lEqual = (aBrush1 as RadialGradientBrush).RadiusX == (aBrush2 as RadialGradientBrush).RadiusX && lEqual;
                 lEqual = (aBrush1 as RadialGradientBrush).RadiusY == (aBrush2 as RadialGradientBrush).RadiusY && lEqual;
-                // Center is not among the compared values, so radial brushes that differ only in
-                // their centre still match.
                 lEqual = (aBrush1 as RadialGradientBrush).GradientOrigin == (aBrush2 as RadialGradientBrush).GradientOrigin && lEqual;
+                lEqual = (aBrush1 as RadialGradientBrush).Center == (aBrush2 as RadialGradientBrush).Center && lEqual;
                 lEqual = (aBrush1 as RadialGradientBrush).Opacity == (aBrush2 as RadialGradientBrush).Opacity && lEqual;
 
                 lEqual = (aBrush1 as RadialGradientBrush).ColorInterpolationMode == (aBrush2 as RadialGradientBrush).ColorInterpolationMode && lEqual;

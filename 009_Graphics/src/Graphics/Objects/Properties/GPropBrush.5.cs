@@ -188,8 +188,12 @@ namespace Graphics.Objects.Properties
                 brush = SelectedBrush;
             }
             if (index != null && DynamicColors != null && DynamicColors.Count > index)
+            {
                 brush = DynamicColors[index.Value].Color;
-            else if (brush != null && brush is GradientBrush)
+                if (!(brush is GradientBrush))
+                    return GetSelectedColorHexaWithOpacity(brush, path);
+            }
+            if (brush != null && brush is GradientBrush)
             {
                 Color fromColor = brush is LinearGradientBrush ? ((LinearGradientBrush)brush).GradientStops[0].Color : ((RadialGradientBrush)brush).GradientStops[0].Color;
                 Color toColor = brush is LinearGradientBrush ? ((LinearGradientBrush)brush).GradientStops[1].Color : ((RadialGradientBrush)brush).GradientStops[1].Color;

@@ -157,7 +157,7 @@ namespace Graphics.Objects.Properties
 
 		/// <summary>
 		/// Splits a trailing member off a dotted name and returns it as PropArrayNames. "A.B.Max"
-		/// gives tag "A.B" when "Max" parses. An unparsable last part is still removed and the
+		/// gives tag "A.B" when "Max" parses. An unparsable last part is kept in the name and the
 		/// default is returned.
 		/// </summary>
 		private PropArrayNames SplitPropArrayName(ref string tag)
@@ -175,9 +175,9 @@ namespace Graphics.Objects.Properties
 			if (array.Length != 0)
 			{
 				string text = array[array.Length - 1];
-				tag = string.Join(".", array.Take(array.Length - 1));
 				if (Enum.TryParse<PropArrayNames>(text, ignoreCase: true, out PropArrayNames result))
 				{
+					tag = string.Join(".", array.Take(array.Length - 1));
 					return result;
 				}
 			}

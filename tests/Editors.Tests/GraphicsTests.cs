@@ -439,5 +439,19 @@ namespace Editors.Tests
 
             Assert.Contains("$('#opt2cb').text(GetLanguageValue('B'))", comboBox.HTMLLanguageCode);
         }
+
+        /// <summary>A fill limit whose tag name has a dot but no property suffix ("AREA.TANK1") keeps its whole name.</summary>
+        [Theory]
+        [InlineData("ExtractPropArrayName")]
+        [InlineData("SplitPropArrayName")]
+        public void ADottedFillLimitWithoutAPropertyKeepsItsWholeTagName(string method)
+        {
+            object[] args = { "AREA.TANK1" };
+            object index = typeof(GPropBrush).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(RuntimeHelpers.GetUninitializedObject(typeof(GPropBrush)), args);
+
+            Assert.Equal(Kernel.Tag.PropArrayNames.Value, index);
+            Assert.Equal("AREA.TANK1", args[0]);
+        }
     }
 }

@@ -89,7 +89,8 @@ namespace Graphics.Objects.ScriptObjects
                 // reaching the script.
                 try
                 {
-                    return _abstractGObject.Component.IsEnabled;
+                    var component = _abstractGObject.Component;
+                    return component.Dispatcher.Invoke(() => component.IsEnabled);
                 }
                 catch (Exception)
                 {

@@ -58,6 +58,11 @@ namespace Graphics
     }
     private void SaveSelection(object sender, ContextMenuEventArgs e)
     {
+      if (SelectedTextEditor == null)
+      {
+        e.Handled = true;
+        return;
+      }
       savedSelectionLength = SelectedTextEditor.SelectionLength;
       lastIndex = SelectedTextEditor.SelectionStart;
     }

@@ -215,13 +215,20 @@ namespace Graphics
             this.UpdateEventLine(this.textBoxtabItemOBJ_MouseUp, true);
 
             // Every script editor shares one preview focus-loss handler, so each must be hooked
-            // here. The handler is added again on each call.
+            // here. It is removed first, so repeated calls keep a single subscription.
+            this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseRightDown.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseRightUp.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseWhile.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_MouseDoubleClick.PreviewLostKeyboardFocus += ValidateOnFocusChange;
+            this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus -= ValidateOnFocusChange;
             this.textBoxtabItemOBJ_SelectionChanged.PreviewLostKeyboardFocus += ValidateOnFocusChange;
         }
     }

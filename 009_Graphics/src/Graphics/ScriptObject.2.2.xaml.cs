@@ -74,8 +74,8 @@ namespace Graphics
                 // a delimiter or ']', or when the text length changed since the last search. For
                 // example, typing one character makes 10 become 11, which forces the reset.
                 if (offset == completionText.Length
-                    || completionText.Substring(offset).IndexOfAny(wordDelimiters) == offset
-                    || completionText.Substring(offset).IndexOf(']') == offset
+                    || completionText.Substring(offset).IndexOfAny(wordDelimiters) == 0
+                    || completionText.Substring(offset).IndexOf(']') == 0
                     || lastSearchText.Length != completionText.Length)
                 {
                     lastSearchText = completionText;

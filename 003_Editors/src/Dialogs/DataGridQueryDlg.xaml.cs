@@ -164,8 +164,8 @@ namespace Editors.Dialogs
             // When the caret is at the end of the text, or the text after it is a separator or
             // ']', the current text becomes the baseline that FindCompleteString compares against.
             if (caretOffset == currentWord.Length
-                || currentWord.Substring(caretOffset).IndexOfAny(charArray) == caretOffset
-                || currentWord.Substring(caretOffset).IndexOf(']') == caretOffset)
+                || currentWord.Substring(caretOffset).IndexOfAny(charArray) == 0
+                || currentWord.Substring(caretOffset).IndexOf(']') == 0)
             {
                 oldText = currentWord;
             }

@@ -516,11 +516,12 @@ namespace Graphics
             // This also selects and scrolls to the existing entry if one with the same file name
             // is already listed.
             bool alreadyListed = LinkIsUsedYetCheck(item.Name);
+            bool copyFile = true;
             if (File.Exists(item.Path))
             {
                 List<byte> existingBytes = File.ReadAllBytes(item.Path).ToList();
                 List<byte> newBytes = File.ReadAllBytes(openFileDialog.FileName).ToList();
-                // An identical file is neither copied nor registered again.
+                // An identical file is not copied again; it is registered only if not listed yet.
                 if (existingBytes.SequenceEqual(newBytes))
                 {
                     if (alreadyListed)
@@ -529,22 +530,25 @@ namespace Graphics
                         // an entry in the list; the visible selection comes from
                         // LinkIsUsedYetCheck.
                         listBox1.SelectedItem = item;
+                        return;
                     }
-                    return;
+                    copyFile = false;
                 }
-                if (CustomMessageBox.Show(String.Format(StringTable.GNetControl_ReplaceExistingLibrary, item.Name), StringTable.GNetControl_ReplaceExistingLibrary_Caption, MessageBoxButton.YesNo) ==
+                else if (CustomMessageBox.Show(String.Format(StringTable.GNetControl_ReplaceExistingLibrary, item.Name), StringTable.GNetControl_ReplaceExistingLibrary_Caption, MessageBoxButton.YesNo) ==
                     MessageBoxResult.No)
                 {
                     if (alreadyListed)
                     {
                         listBox1.SelectedItem = item;
+                        return;
                     }
-                    return;
+                    copyFile = false;
                 }
             }
             // Overwrites any file with the same name. This runs only if the file is new, its
             // content differs, or the user agreed to replace it.
-            File.Copy(openFileDialog.FileName, item.Path, true);
+            if (copyFile)
+                File.Copy(openFileDialog.FileName, item.Path, true);
 
             // A listed item already has a settings entry, so only the file is refreshed.
             if (alreadyListed)

@@ -222,10 +222,10 @@ namespace Graphics.Objects.ViewModel
         public VMAlarm(IAlarm oAlarm, AlarmHandler handler, Graphics.Objects.Properties.GPropEditDateTime alarmDates)
         {
             m_alarm = oAlarm;
-            // The alarm's own Message property is used rather than a copy, so substituted text is
-            // written back into the alarm.
+            // The alarm's own Message property is copied, so substituted text is written into the
+            // copy and the alarm's message keeps the template.
             if (oAlarm.Message != null)
-                _Message = oAlarm.Message;
+                _Message = (ITagProperty)((ICloneable)oAlarm.Message).Clone();
             else if (OriginalMessage != null)
                 _Message = (ITagProperty)((ICloneable)OriginalMessage).Clone();
             else

@@ -446,7 +446,7 @@ namespace Graphics.Objects.Properties
             GAlarmEventFilter stateBuffer;
 
             // Returns null when obj is not a GAlarmEventFilter. Returns an empty filter when obj's
-            // list differs from this one, and copies this list only when the two are equal.
+            // list differs from this one, and clones this list only when the two are equal.
             if (!(obj is GAlarmEventFilter))
                 return null;
 
@@ -455,7 +455,7 @@ namespace Graphics.Objects.Properties
             if (!IsEventsFilterEqual(((GAlarmEventFilter)obj).EventsFilter))
                 return stateBuffer;
 
-            stateBuffer.SetEventsFilter(EventsFilter);
+            stateBuffer = (GAlarmEventFilter)Clone();
 
             return stateBuffer;
         }

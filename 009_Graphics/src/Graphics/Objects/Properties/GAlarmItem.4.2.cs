@@ -24,9 +24,8 @@ namespace Graphics.Objects.Properties
         #region INotifyPropertyChanging
 
         /// <summary>
-        /// Removes every registered PropertyChanging handler whose target method matches the given
-        /// handler's method, whatever instance it is bound to. A null list means no handlers, so
-        /// there is nothing to remove.
+        /// Removes every registered PropertyChanging handler whose method and target match the
+        /// given handler's. A null list means no handlers, so there is nothing to remove.
         /// </summary>
         public void UnregisterOnPropertyChanging(PropertyChangingEventHandler handler)
         {
@@ -39,7 +38,7 @@ namespace Graphics.Objects.Properties
             for (int i = 0; i < invocationList.Length; i++)
             {
                 Delegate registered = invocationList[i];
-                if (registered.Method == handler.Method)
+                if (registered.Method == handler.Method && Equals(registered.Target, handler.Target))
                     PropertyChanging -= (PropertyChangingEventHandler)registered;
             }
         }

@@ -125,14 +125,14 @@ namespace Graphics.Objects.Properties
         }
 
         /// <summary>
-        /// Earlier subscriptions of the same method are removed first, so registering twice leaves
+        /// An earlier subscription of the same handler is removed first, so registering twice leaves
         /// a single subscription.
         /// </summary>
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
             if (PropertyChanged != null)
             {
-                UnregisterOnPropertyChanged(handler);
+                PropertyChanged -= handler;
             }
             PropertyChanged += handler;
         }

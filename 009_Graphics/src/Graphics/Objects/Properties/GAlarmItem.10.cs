@@ -104,6 +104,7 @@ namespace Graphics.Objects.Properties {
 				// properties below read fresh values for the new name.
 				tagInstance = null;
 				tagType = "";
+				tagDescription = null;
 				alarmFields = default(Kernel.Alarm.AlarmFields);
 				// For a group the id follows the new name; it may become null or empty when the
 				// name is not a known group.
@@ -188,6 +189,8 @@ namespace Graphics.Objects.Properties {
 			}
 			tagName = newTag;
 			tagFullName = newTag;
+			tagType = "";
+			tagDescription = null;
 		}
 		public string Name {
 			get {

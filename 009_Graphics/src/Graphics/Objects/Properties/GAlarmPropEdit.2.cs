@@ -355,7 +355,18 @@ namespace Graphics.Objects.Properties
                 {
                     if (!InUndoRedo)
                         SetChanging("ColumnsFields");
+                    if (_columnsFields != null)
+                    {
+                        _columnsFields.UnregisterOnCollectionChanged(_columnsFields_CollectionChanged);
+                        _columnsFields.UnregisterOnPropertyChanging(_columnsFields_CollectionChanging);
+                        foreach (GAlarmPropItem item in _columnsFields)
+                        {
+                            item.UnregisterOnPropertyChanging(oFiels_PropertyChanging);
+                            item.UnregisterOnPropertyChanged(oFiels_PropertyChanged);
+                        }
+                    }
                     _columnsFields = value;
+                    SetNotificationChanges(_bIsSubscribed);
                     SetChanged("ColumnsFields");
 
                     // Tells the next InitialColumnsWidth change that the column change already

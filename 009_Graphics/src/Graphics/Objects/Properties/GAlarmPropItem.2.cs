@@ -127,9 +127,9 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                // This throws KeyNotFoundException for a path absent from AlarmTypesPaths. Use
-                // RealPath to read the raw normalized key.
-                return GAlarmPropEdit.AlarmTypesPaths[mPath];
+                // A path absent from AlarmTypesPaths is returned as the key itself. Use RealPath
+                // to read the raw normalized key.
+                return GAlarmPropEdit.AlarmTypesPaths.ContainsKey(mPath) ? GAlarmPropEdit.AlarmTypesPaths[mPath] : mPath;
             }
             set
             {
@@ -248,9 +248,9 @@ namespace Graphics.Objects.Properties
         {
             Int32 value;
 
-            // Prop can be null when the path matches no property of the current Type, and then
-            // this line throws. Width reaches this only while no width has been stored.
-            string path = Prop.Name;
+            // Prop can be null when the path matches no property of the current Type; the null
+            // name then gets the default. Width reaches this only while no width has been stored.
+            string path = Prop?.Name;
 
             // Widths are keyed by the descriptor's own casing, not by mPath. For example, a
             // "Message" column gets 130 and any name not listed gets 40.

@@ -453,5 +453,20 @@ namespace Editors.Tests
             Assert.Equal(Kernel.Tag.PropArrayNames.Value, index);
             Assert.Equal("AREA.TANK1", args[0]);
         }
+
+        /// <summary>Two alarm entries of one tag name and no linked tag count once in a hashed set.</summary>
+        [Fact]
+        public void TwoAlarmEntriesOfOneTagNameCountOnceInASet()
+        {
+            var entries = new HashSet<GAlarmItem>(new GAlarmItemComparer());
+            for (int i = 0; i < 2; i++)
+            {
+                var entry = (GAlarmItem)RuntimeHelpers.GetUninitializedObject(typeof(GAlarmItem));
+                typeof(GAlarmItem).GetField("tagName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(entry, "Pump.Speed");
+                entries.Add(entry);
+            }
+
+            Assert.Single(entries);
+        }
     }
 }

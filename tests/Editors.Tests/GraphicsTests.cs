@@ -468,5 +468,16 @@ namespace Editors.Tests
 
             Assert.Single(entries);
         }
+
+        /// <summary>An enumeration alarm's row built without an alarm item gives the alarm's type text.</summary>
+        [Fact]
+        public void AnEnumerationAlarmRowWithoutAnAlarmItemGivesItsType()
+        {
+            var row = (Graphics.Objects.ViewModel.VMAlarm)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.ViewModel.VMAlarm));
+            var alarm = new Kernel.Alarm.AlarmHistItem { AlarmType = Kernel.Alarm.AlarmFields.Enumeration, Type = "Enumeration", TagValue = "1" };
+            typeof(Graphics.Objects.ViewModel.VMAlarm).GetField("m_alarm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, alarm);
+
+            Assert.Equal("Enumeration", row.TypeAlarm);
+        }
     }
 }

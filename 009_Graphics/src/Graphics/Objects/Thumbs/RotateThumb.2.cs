@@ -132,7 +132,7 @@ namespace Graphics.Objects.Thumbs
 					}
 					else
 					{
-						mainControl.RenderTransform = new RotateTransform(0.0);
+						((TransformGroup)mainControl.RenderTransform).Children.Insert(0, new RotateTransform(0.0));
 						oldAngle = 0.0;
 					}
 				}

@@ -49,7 +49,7 @@ namespace GroupingWrappers
                     // Any failure, such as a component that is not a Canvas, is swallowed and
                     // reported as 0.0. An unset Canvas Width is NaN, which is returned as is, not
                     // as 0.
-                    return ((Canvas)grouping.Component).Width;
+                    return ((UIElement)grouping.Component).Dispatcher.Invoke(() => ((Canvas)grouping.Component).Width);
                 }
                 catch (Exception)
                 {
@@ -77,7 +77,7 @@ namespace GroupingWrappers
                 {
                     // Same rule as Width: a failed read yields 0.0, and an unset Height comes back
                     // as NaN.
-                    return ((Canvas)grouping.Component).Height;
+                    return ((UIElement)grouping.Component).Dispatcher.Invoke(() => ((Canvas)grouping.Component).Height);
                 }
                 catch (Exception)
                 {

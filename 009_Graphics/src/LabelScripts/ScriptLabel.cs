@@ -76,6 +76,8 @@ namespace LabelScripts
         {
             get
             {
+                return graphicsLabelObject.Component.Dispatcher.Invoke(() =>
+                {
                 try
                 {
                     if (graphicsLabelObject.Format.Control is Control)
@@ -98,6 +100,7 @@ namespace LabelScripts
                 {
                     return "";
                 }
+                });
             }
 
             set

@@ -119,6 +119,8 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
     {
         get
         {
+            return ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() =>
+            {
             try
             {
                 // Any control that is not a TextBox is cast as a PasswordBox.
@@ -135,6 +137,7 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
             {
             }
             return "";
+            });
         }
         set
         {

@@ -181,6 +181,10 @@ namespace GraphicsCheckBoxes
                 {
                     if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
                     {
+                        if (ProjectSettingsHandler.AuditEnabled && ((Graphics.Objects.GCheckBox)checkBox).HasEsign() && !Graphics.Helpers.EsignHelper.ShowEsignWindow((ConfigSuite.Security.IObjectSecurity)(object)checkBox, ""))
+                        {
+                            return;
+                        }
                         // -1 becomes indeterminate only on a three-state box. On a two-state box
                         // any nonzero value, -1 included, checks it.
                         if (value == -1 && ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsThreeState)

@@ -291,6 +291,10 @@ namespace CheckBoxScripting
                 {
                     return;
                 }
+                if (ProjectSettingsHandler.AuditEnabled && ((GCheckBox)this.Owner.checkBoxObject).HasEsign() && !EsignHelper.ShowEsignWindow((IObjectSecurity)this.Owner.checkBoxObject, ""))
+                {
+                    return;
+                }
 
                 // -1 clears the state only on a three-state box. On a two-state box, -1, like any
                 // other non-zero value, sets it checked.

@@ -125,6 +125,8 @@ namespace CheckBoxScripts
 				               		{
 				               			if((((AbstractGObject)gb).Component as System.Windows.Controls.Grid)?.Children.Count>0)
 				               			{
+				               				if (ProjectSettingsHandler.AuditEnabled && ((GCheckBox)gb).HasEsign() && !EsignHelper.ShowEsignWindow((IObjectSecurity)gb, ""))
+				               					return;
 				               				(((System.Windows.Controls.CheckBox)(((AbstractGObject)gb).Component as System.Windows.Controls.Grid).Children[0])).IsChecked = 	value == 1;
 				               				
 	               							// The first assignment maps every value other than 1

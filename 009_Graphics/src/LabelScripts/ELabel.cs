@@ -71,7 +71,7 @@ namespace LabelScripts
         }
 
         public string FontColor {
-            get => GetFontColor();
+            get => ((GLabel)label).Component.Dispatcher.Invoke(() => GetFontColor());
             set => SetFontColor(value);
         }
 

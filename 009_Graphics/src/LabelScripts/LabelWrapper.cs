@@ -7,10 +7,10 @@ public string Text{
 get{var context=new TextGetContext();context.Owner=this;context.TextValue="";((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)label).Component).Dispatcher.Invoke(new System.Action(context.LoadExpression));return context.TextValue;}
 set{var context=new TextSetContext();context.Owner=this;context.TextValue=value;((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)label).Component).Dispatcher.Invoke(new System.Action(context.ApplyText));}}
 public string FontColor{
-// Read on the calling thread, unlike the other members. BrushConverter yields "#AARRGGBB" for a
+// Read through the dispatcher, like the other members. BrushConverter yields "#AARRGGBB" for a
 // solid brush, so Substring(3) drops the alpha pair, e.g. "#FF1E90FF" becomes "#1E90FF". Any
 // failure or a non-Control format returns "".
-get{try{var format=((Graphics.Objects.GLabel)label).Format;if(format.Control is System.Windows.Controls.Control){string color=new System.Windows.Media.BrushConverter().ConvertToString(((System.Windows.Controls.Control)format.Control).Foreground);if(color.Length>3){color="#"+color.Substring(3);}return color;}}catch(System.Exception){}return "";}
+get{return ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)label).Component).Dispatcher.Invoke(()=>{try{var format=((Graphics.Objects.GLabel)label).Format;if(format.Control is System.Windows.Controls.Control){string color=new System.Windows.Media.BrushConverter().ConvertToString(((System.Windows.Controls.Control)format.Control).Foreground);if(color.Length>3){color="#"+color.Substring(3);}return color;}}catch(System.Exception){}return "";});}
 set{var context=new FontColorSetContext();context.Owner=this;context.ColorValue=value;((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)label).Component).Dispatcher.Invoke(new System.Action(context.ApplyForeground));}}
 object label=default;
 private sealed class TextGetContext{

@@ -78,10 +78,12 @@ namespace LabelScripts
         {
             get
             {
+                return _MainObject.Component.Dispatcher.Invoke(() =>
+                {
                 try
                 {
-                    // Unlike the other accessors, this getter reads the control without going
-                    // through the dispatcher, and returns "" when the control is not a Control or
+                    // Like the other accessors, this getter reads the control through the
+                    // dispatcher, and returns "" when the control is not a Control or
                     // conversion throws.
                     if (_MainObject.Format.Control is System.Windows.Controls.Control son)
                     {
@@ -98,6 +100,7 @@ namespace LabelScripts
                 {
                 }
                 return "";
+                });
             }
             set
             {

@@ -161,6 +161,8 @@ namespace RadioButtonScripts
         {
             get
             {
+                return ((AbstractGObject)_radioButton).Component.Dispatcher.Invoke(() =>
+                {
                 string s = "";
                 try
                 {
@@ -176,6 +178,7 @@ namespace RadioButtonScripts
 
                 }
                 return "";
+                });
             }
             set
             {

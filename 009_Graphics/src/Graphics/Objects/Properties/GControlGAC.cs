@@ -137,11 +137,13 @@ namespace Graphics.Objects.Properties
 
         /// <summary>
         /// Each entry is cloned, so editing the copy leaves this object's lists untouched.
-        /// ControlType, AssemblyPath and IsBrowseable are not copied and keep their defaults.
+        /// ControlType and AssemblyPath are copied; IsBrowseable is not and keeps its default.
         /// </summary>
         public object Clone()
         {
             GControlGAC gControlGAC = new GControlGAC();
+            gControlGAC.ControlType = ControlType;
+            gControlGAC.AssemblyPath = AssemblyPath;
             gControlGAC.ControlMethods = new List<MethodsConfiguration>();
             foreach(MethodsConfiguration methodsConfiguration in ControlMethods)
                 gControlGAC.ControlMethods.Add(methodsConfiguration.Clone() as MethodsConfiguration);
@@ -180,8 +182,8 @@ namespace Graphics.Objects.Properties
         /// <summary>
         /// The result is only 0 or 1, so it tells equal from different but gives no ordering.
         /// Entries are matched by position, so the same items in another order count as different.
-        /// A list pair is compared only when both are non-null and the same length. For example,
-        /// two methods against three leaves the method lists out of the result.
+        /// A list pair is compared only when both are non-null. For example, two methods against
+        /// three gives 1.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -194,6 +196,8 @@ namespace Graphics.Objects.Properties
                     if(ControlMethods[index].CompareTo(gControlGAC.ControlMethods[index]) != 0)
                         return 1;
             }
+            else if(ControlMethods != null && gControlGAC.ControlMethods != null)
+                return 1;
             if(ControlProperties != null && gControlGAC.ControlProperties != null &&
                ControlProperties.Count == gControlGAC.ControlProperties.Count)
             {
@@ -201,6 +205,8 @@ namespace Graphics.Objects.Properties
                     if(ControlProperties[index].CompareTo(gControlGAC.ControlProperties[index]) != 0)
                         return 1;
             }
+            else if(ControlProperties != null && gControlGAC.ControlProperties != null)
+                return 1;
             if(ControlEvents != null && gControlGAC.ControlEvents != null &&
                ControlEvents.Count == gControlGAC.ControlEvents.Count)
             {
@@ -208,6 +214,8 @@ namespace Graphics.Objects.Properties
                     if(ControlEvents[index].CompareTo(gControlGAC.ControlEvents[index]) != 0)
                         return 1;
             }
+            else if(ControlEvents != null && gControlGAC.ControlEvents != null)
+                return 1;
             return 0;
         }
 

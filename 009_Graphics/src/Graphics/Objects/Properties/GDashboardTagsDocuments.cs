@@ -148,8 +148,8 @@ namespace Graphics.Objects.Properties
          // While the application is being validated, no handler is attached.
          if (LogicalCompiler.ValidatingApplication)
             return;
-         // Handlers with the same Method are removed first, so repeated registration leaves one
-         // subscription per method.
+         // Handlers with the same Method and Target are removed first, so repeated registration
+         // leaves one subscription per method and listener.
          if (propertyChanged != null)
          {
             UnregisterOnPropertyChanged(handler);
@@ -162,15 +162,14 @@ namespace Graphics.Objects.Properties
          if (propertyChanged == null)
             return;
          // The loop walks a snapshot of the invocation list, so removing entries does not disturb
-         // it. Matching is by Method only, so the same method bound to different targets is
-         // removed too.
+         // it. Matching is by Method and Target, so the same method bound to other targets stays.
          Delegate[] array = propertyChanged.GetInvocationList();
          for (int i = 0; i < array.Length; i++)
          {
             Delegate del = array[i];
 
             // Throws if handler is null while subscribers exist.
-            if (del.Method == handler.Method)
+            if (del.Method == handler.Method && del.Target == handler.Target)
             {
                PropertyChanged -= (PropertyChangedEventHandler)del;
             }

@@ -259,8 +259,10 @@ public class GDashboardTagsDocuments : INotifyPropertyChanged, INotifyPropertyCh
     {
         if (newValue is GDashboardTagsDocuments gDashboardTagsDocuments)
         {
+            // The items are copied out before clearing, so newValue may be this same instance.
+            List<string> texts = new List<string>(gDashboardTagsDocuments.IgnoredTags);
             m_oIgnoredTags.Clear();
-            foreach (string text in (Collection<string>)gDashboardTagsDocuments.IgnoredTags)
+            foreach (string text in texts)
             {
                 m_oIgnoredTags.Add(text);
             }

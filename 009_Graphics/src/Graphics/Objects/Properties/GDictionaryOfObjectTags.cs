@@ -214,13 +214,13 @@ namespace Graphics.Objects.Properties
 		{
 			SetChanged("Items");
 
-			// Unnamed tags are skipped and duplicate names throw, as in Dic.
+			// Unnamed tags are skipped; of two tags with the same name, the later value is sent.
 			var dictionary = new Dictionary<string, string>();
 			foreach (var tag in Items)
 			{
 				if (!string.IsNullOrEmpty(tag.Name))
 				{
-					dictionary.Add(tag.Name, tag.Value!);
+					dictionary[tag.Name] = tag.Value!;
 				}
 			}
 

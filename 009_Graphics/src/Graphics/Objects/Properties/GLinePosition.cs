@@ -53,7 +53,7 @@ namespace Graphics.Objects.Properties
                 // Rounding comes before the equality check, so 12.3456 is stored as 12.35, and a
                 // later 12.349 also rounds to 12.35 and is ignored.
                 value = Math.Round(value, 2);
-                if (line_x1 == value)
+                if (line_x1 == value && line_x1_pp.Value == value)
                     return;
                 // The editor is updated before the field. If that assignment raises
                 // PropertyChanged, OnPropertyChanged still sees the old field, re-enters this
@@ -74,7 +74,7 @@ namespace Graphics.Objects.Properties
             set
             {
                 value = Math.Round(value, 2);
-                if (line_y1 == value)
+                if (line_y1 == value && line_y1_pp.Value == value)
                     return;
                 double? currentVal = line_y1_pp.Value;
                 if (currentVal != value)
@@ -91,7 +91,7 @@ namespace Graphics.Objects.Properties
             set
             {
                 value = Math.Round(value, 2);
-                if (line_x2 == value)
+                if (line_x2 == value && line_x2_pp.Value == value)
                     return;
                 double? currentVal = line_x2_pp.Value;
                 if (currentVal != value)
@@ -108,7 +108,7 @@ namespace Graphics.Objects.Properties
             set
             {
                 value = Math.Round(value, 2);
-                if (line_y2 == value)
+                if (line_y2 == value && line_y2_pp.Value == value)
                     return;
                 double? currentVal = line_y2_pp.Value;
                 if (currentVal != value)

@@ -337,7 +337,7 @@ namespace Graphics.Objects.Properties
                     // The displayed angle is the tag value plus the runtime offset. For example,
                     // tag "30" with an offset of 15 displays 45. Text that does not parse leaves
                     // the display unchanged.
-                    if (double.TryParse(((GPropEditTag)sender).Tag.ToString(), out obj1Double))
+                    if (double.TryParse(((GPropEditTag)sender).Tag, out obj1Double))
                     {
                         if (!String.IsNullOrEmpty(_angle.Tag))
                         {

@@ -333,7 +333,7 @@ namespace Graphics.Objects.Properties
         {
             get
             {
-                return m_iErrors.ToString();
+                return m_iErrors == null ? string.Empty : m_iErrors.ToString();
             }
         }
 

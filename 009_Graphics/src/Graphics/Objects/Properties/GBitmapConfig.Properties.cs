@@ -103,10 +103,8 @@ namespace Graphics.Objects.Properties
             }
             else if (obj == DynamicSource)
             {
-                // The changing name for the dynamic source is "DynImage", while the changed
-                // notification uses "DynamicSource"; handlers keyed on one name will not see the
-                // other.
-                SetChanging("DynImage");
+                // The changing and changed notifications both use "DynamicSource".
+                SetChanging("DynamicSource");
                 return;
             }
             else if (obj == m_IsDynamic)

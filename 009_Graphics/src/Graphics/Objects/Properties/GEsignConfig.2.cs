@@ -116,7 +116,7 @@ namespace Graphics.Objects.Properties
             if (_objCasted == null)
                 return 1;
             if (_objCasted.HasEsign.Equals(HasEsign))
-                if (_objCasted.Message.Equals(Message))
+                if (string.Equals(_objCasted.Message, Message))
                     return 0;
             // Any difference gives 1 in both directions, so this only tests equality and does not
             // define an order.

@@ -630,6 +630,7 @@ namespace Graphics.Objects.Properties
                     HKKey = newHotKey.HKKey;
                     DisplayHKKey = newHotKey.DisplayHKKey;
                     SetChanged("HKKey");
+                    SetChanged("DisplayHKKey");
                     return;
 
                 case "HasAltMod":

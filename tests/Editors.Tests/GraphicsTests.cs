@@ -479,5 +479,16 @@ namespace Editors.Tests
 
             Assert.Equal("Enumeration", row.TypeAlarm);
         }
+
+        /// <summary>
+        /// A bool property read from a screen (no constructor run) gives an empty error text, as bindings read it.
+        /// </summary>
+        [Fact]
+        public void ALoadedBoolPropertyReadsAnEmptyError()
+        {
+            var value = (GBool)RuntimeHelpers.GetUninitializedObject(typeof(GBool));
+
+            Assert.Equal("", value.Error);
+        }
     }
 }

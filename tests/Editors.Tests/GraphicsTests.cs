@@ -490,5 +490,14 @@ namespace Editors.Tests
 
             Assert.Equal("", value.Error);
         }
+
+        /// <summary>
+        /// Two new dictionaries of object tags, each holding only the unnamed default item, compare equal.
+        /// </summary>
+        [Fact]
+        public void TwoDefaultObjectTagDictionariesCompareEqual()
+        {
+            Assert.Equal(0, new GDictionaryOfObjectTags().CompareTo(new GDictionaryOfObjectTags()));
+        }
     }
 }

@@ -336,7 +336,7 @@ namespace Graphics.Objects.Properties
                     if (fakeTag != null)
                     {
                         double initialValue = ViewerTagManager.GetTagProperty(_TopTag.Expr, fakeTag.GetPropertyIndex("INITIALVALUE"), false).ValueReal;
-                        if (loadedTop != initialValue)
+                        if (loadedTop != initialValue && _TopTag.Container != null)
                             OldTop = Canvas.GetTop((_TopTag.Container as AbstractGObject).Component);
                     }
                     _IsLoaded = false;
@@ -440,7 +440,7 @@ namespace Graphics.Objects.Properties
                     if (fakeTag != null)
                     {
                         double initialValue = ViewerTagManager.GetTagProperty(_LeftTag.Expr, fakeTag.GetPropertyIndex("INITIALVALUE"), false).ValueReal;
-                        if (loadedLeft != initialValue)
+                        if (loadedLeft != initialValue && _LeftTag.Container != null)
                             OldLeft = Canvas.GetLeft((_LeftTag.Container as AbstractGObject).Component);
                     }
                     _IsLoading = false;

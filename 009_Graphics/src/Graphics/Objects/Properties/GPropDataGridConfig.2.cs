@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using System.Windows.Controls;
 using System.Runtime.Serialization;
@@ -112,7 +113,7 @@ namespace Graphics.Objects.Properties
             if (sbTagsIndex != null)
             {
                 string value;
-                foreach (var item in sbTagsIndex)
+                foreach (var item in sbTagsIndex.OrderByDescending(k => k.Key.Length))
                 {
                     value = GetScreenTag(item.Key, false);
                     if (!string.IsNullOrEmpty(value))

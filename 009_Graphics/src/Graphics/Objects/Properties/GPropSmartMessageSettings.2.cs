@@ -290,18 +290,20 @@ public class GPropSmartMessageSettings : AbstractPropertyContainer, IComparable,
     }
 
     /// <summary>
-    /// Gives rows 1..n-1 the State equal to their position, so States stay contiguous after
-    /// deletions. InUndoRedo is raised while the numbers are rewritten and then restored to
-    /// whatever it was before, not simply cleared.
+    /// Gives the rows after row 0 that are not deleted the States 1, 2, ... in order, so States
+    /// stay contiguous after deletions. InUndoRedo is raised while the numbers are rewritten and
+    /// then restored to whatever it was before, not simply cleared.
     /// </summary>
     public void ReIndexTable()
     {
         var originalChanged = InUndoRedo;
         InUndoRedo = true;
 
+        var state = 1;
         for (var i = 1; i < ConfigurationTable.Rows.Count; i++)
         {
-            ConfigurationTable.Rows[i][(int)ColumnIndex.State] = i;
+            if (ConfigurationTable.Rows[i].RowState == DataRowState.Deleted) continue;
+            ConfigurationTable.Rows[i][(int)ColumnIndex.State] = state++;
         }
 
         InUndoRedo = originalChanged;

@@ -24,6 +24,7 @@ namespace Graphics.Objects.Properties
         private IGraphicObject parent;
         private string m_filePath;
         private string oldPath;
+        private string oldCategory;
         private bool m_InUndoRedo = false;
 
         #endregion Member Variables
@@ -57,10 +58,10 @@ namespace Graphics.Objects.Properties
             get
             {
                 string name;
-                // The cached location is reused only while the path it was built from is
-                // unchanged, so any change to SelectedSymbolPath forces a rebuild on the next
-                // read. A change to the category alone does not.
-                if (!string.IsNullOrEmpty(m_filePath) && oldPath == path)
+                // The cached location is reused only while the path and the category it was built
+                // from are unchanged, so any change to SelectedSymbolPath or SelectedSymbolCategory
+                // forces a rebuild on the next read.
+                if (!string.IsNullOrEmpty(m_filePath) && oldPath == path && oldCategory == category)
                 {
                     return m_filePath;
                 }
@@ -69,6 +70,7 @@ namespace Graphics.Objects.Properties
                     // Remember which path this cache entry belongs to before building it, so the
                     // check above can tell whether the cache is still current.
                     oldPath = path;
+                    oldCategory = category;
                     name = System.IO.Path.GetFileName(path);
 
                     // Only the file name of the stored path is kept. It is placed under the symbol

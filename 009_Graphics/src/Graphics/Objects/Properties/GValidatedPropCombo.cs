@@ -18,9 +18,12 @@ namespace Graphics.Objects.Properties
 
         public bool OnAcceptOptionValue(String option)
         {
+            // With several handlers every handler is asked and all must accept.
+            bool accepted = true;
             if (AcceptValueDel != null)
-                return AcceptValueDel(option);
-            return true;
+                foreach (AcceptOptionValueHandler h in AcceptValueDel.GetInvocationList())
+                    accepted &= h(option);
+            return accepted;
         }
 
         public void RegisterOnAcceptOptionValue(AcceptOptionValueHandler handler)
@@ -85,9 +88,9 @@ namespace Graphics.Objects.Properties
                 return true;
 
             bVal = true;
-            // With several handlers, the multicast call returns only the last handler's result.
+            // With several handlers, every handler must accept.
             if (AcceptValueDel != null)
-                bVal = AcceptValueDel(Options[ option ]);
+                bVal = OnAcceptOptionValue(Options[ option ]);
 
             return bVal;
         }
@@ -169,9 +172,11 @@ namespace Graphics.Objects.Properties
             {
                 m_bValidationResult = String.Format(StringTable.GGroupScreen_InitialScreenCrossReference, m_lsOptions[ SelectedIndex ]);
             }
+            else
+                m_bValidationResult = "";
 
-            // A message left by an earlier rejected selection also counts here, even when the
-            // current selection is accepted.
+            // An accepted current selection clears a message left by an earlier rejected
+            // selection.
             if (!string.IsNullOrEmpty(m_bValidationResult))
             {
                 errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, m_bValidationResult, objectName, propertyName), fileName));

@@ -244,8 +244,8 @@ namespace Graphics.Objects.Properties
                 {
                     case "Text":
                         {
-                            // With no validators registered, Text always reports an error, even if
-                            // m_acceptValue is true.
+                            // With no validators registered, every value is accepted and Text
+                            // reports no error.
                             if (m_onAcceptValue != null)
                             {
                                 try
@@ -259,7 +259,7 @@ namespace Graphics.Objects.Properties
                                 }
 
                             }
-                            else
+                            else if (!OnAcceptValue(this))
                                 result = StringTable.InvalidGraphicObjectNameException_Text;
 
                             if (result == null)

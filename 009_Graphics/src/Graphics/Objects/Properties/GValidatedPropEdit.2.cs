@@ -74,7 +74,7 @@ namespace Graphics.Objects.Properties
                     // Undo/redo replays skip SetChanging so the replay is not recorded as a new
                     // undo step.
                     if (!InUndoRedo)
-                        SetChanging("Name");
+                        SetChanging("Text");
 
                     mText = value;
 
@@ -246,8 +246,7 @@ namespace Graphics.Objects.Properties
             if (null == (obj as GValidatedPropEdit))
                 return 1;
 
-            // Throws if the other object's Text is null.
-            if (!((GValidatedPropEdit)obj).Text.Equals(Text))
+            if (!string.Equals(((GValidatedPropEdit)obj).Text, Text))
                 return 1;
 
             return 0;

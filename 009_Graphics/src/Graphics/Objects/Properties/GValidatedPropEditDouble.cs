@@ -33,11 +33,11 @@ namespace Graphics.Objects.Properties
       {
         int iDecimalCount = ExponentialToDoubleConverter.getDecimalCount(value, CultureInfo.CurrentCulture);
         int iInitialDecimalCount = ExponentialToDoubleConverter.getDecimalCount(m_oValue, CultureInfo.CurrentCulture);
-        // Validation runs only when both the old and new values are non-null and differ, or when
-        // the last value was rejected. A change to or from null skips it and keeps the last
-        // verdict. Values are also compared in exponent form, each with its own decimal count: 1.5
-        // with a count of 2 is "1.50e+000".
-        if (m_oValue.HasValue && value.HasValue &&
+        // Validation runs when a non-null value replaces null, when both the old and new values
+        // are non-null and differ, or when the last value was rejected. A change to null skips it
+        // and keeps the last verdict. Values are also compared in exponent form, each with its
+        // own decimal count: 1.5 with a count of 2 is "1.50e+000".
+        if ((!m_oValue.HasValue && value.HasValue) || m_oValue.HasValue && value.HasValue &&
           ((!m_oValue.Equals(value)) || (m_oValue.HasValue && value.HasValue && (!m_oValue.Value.ToString("e" + iInitialDecimalCount, CultureInfo.InvariantCulture).Equals(value.Value.ToString("e" + iDecimalCount, CultureInfo.InvariantCulture))))) ||
           (!m_bAcceptValue))
         {

@@ -56,9 +56,8 @@ public class GVideoFileConfig : AbstractPropertyContainer, ICloneable, IComparab
 
    protected void ProcessPropertyChanging(object obj, PropertyChangingEventArgs e)
       {
-      // Only the browser itself raises SrcFile changing. Changing notifications from the nested
-      // source file are dropped here.
-      if(obj == m_oSrcFile)
+      // Changing notifications from the nested source file also count as a SrcFile changing.
+      if(obj == m_oSrcFile || obj == m_oSrcFile.SourceFile)
          {
          SetChanging(nameof(SrcFile));
          }

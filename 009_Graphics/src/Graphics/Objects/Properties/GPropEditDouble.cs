@@ -261,7 +261,7 @@ namespace Graphics.Objects.Properties
                 else
                 {
                     m_hasError = true;
-                    errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, Error, objectName, propertyName), fileName));
+                    errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, m_sError, objectName, propertyName), fileName));
                 }
             }
 
@@ -445,20 +445,14 @@ namespace Graphics.Objects.Properties
         /// <returns> An int value.</returns>
         public int CompareTo(object obj)
         {
-            // This gives equality only, not an order. Anything not equal, including another type,
-            // null or NaN, returns 1, never a negative number.
+            // Instances are ordered by their values. A null or another type returns 1.
             GPropEditDouble pD = obj as GPropEditDouble;
             if (pD == null)
             {
                 return 1;
             }
 
-            if (pD.Value == Value)
-            {
-                return 0;
-            }
-
-            return 1;
+            return Value.CompareTo(pD.Value);
         }
 
         #endregion

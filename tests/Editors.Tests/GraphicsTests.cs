@@ -499,5 +499,19 @@ namespace Editors.Tests
         {
             Assert.Equal(0, new GDictionaryOfObjectTags().CompareTo(new GDictionaryOfObjectTags()));
         }
+
+        /// <summary>A smart message row edited after its table's changes were accepted, as on a loaded screen: its old values are reported first.</summary>
+        [Fact]
+        public void EditingAnAcceptedSmartMessageRowReportsItsOldValues()
+        {
+            var settings = new GPropSmartMessageSettings();
+            settings.ConfigurationTable.AcceptChanges();
+            var reported = new List<object>();
+            settings.RowChanged += (sender, rowItems) => reported.Add(rowItems[2]);
+
+            settings.ConfigurationTable.Rows[1]["Value"] = "5";
+
+            Assert.Equal(new object[] { "", "5" }, reported);
+        }
     }
 }

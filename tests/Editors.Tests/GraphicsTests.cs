@@ -513,5 +513,16 @@ namespace Editors.Tests
 
             Assert.Equal(new object[] { "", "5" }, reported);
         }
+
+        /// <summary>A validated combo that no object gave an accept handler validates its selection.</summary>
+        [Fact]
+        public void AValidatedComboWithoutAcceptHandlerValidatesItsSelection()
+        {
+            var combo = (GValidatedPropCombo)RuntimeHelpers.GetUninitializedObject(typeof(GValidatedPropCombo));
+            typeof(GPropCombo).GetField("m_lsOptions", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(combo, new List<string> { "Main" });
+            var errors = new List<Kernel.Messages.MessageData>();
+
+            Assert.True(combo.Validate("", ref errors));
+        }
     }
 }

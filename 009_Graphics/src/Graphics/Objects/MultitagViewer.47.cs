@@ -81,7 +81,7 @@ namespace Graphics.Objects
                 // generic error below is returned.
                 if (e.MoveNext())
                 {
-                    if (!e.Current.IsValid(ParentDocument.ScreenTags.Dic))
+                    if (ParentDocument == null || !e.Current.IsValid(ParentDocument.ScreenTags.Dic))
                         return screenTag + ConfigSuite.Internationalization.StringTable.tpErrorTagScrenTag;
 
                     KeyValuePair<Kernel.Tag.EnumTagStringErrors, string> errorCode = e.Current.ErrorCode;

@@ -89,7 +89,7 @@ namespace Graphics.Objects
                     {
                         int[] columns = new int[3];
 
-                        resolved = TryResolveColumnIndices(item, columns);
+                        resolved |= TryResolveColumnIndices(item, columns);
 
                         if (currentIndex >= Config.StartIndex)
                         {

@@ -388,6 +388,7 @@ public class MultiTagViewerRowItemWrapper : Kernel.Tag.IEventHandler, INotifyPro
 		private void StartMouseWhileTimer(int period, object sender, MouseEventArgs e)
 		{
 			object[] args = new object[] { sender, e, Dispatcher.CurrentDispatcher };
+			mMouseWhileTimer?.Dispose();
 			mMouseWhileTimer = new Timer(new TimerCallback(OnMouseWhileTimerTick), args, 0, period);
 		}
 

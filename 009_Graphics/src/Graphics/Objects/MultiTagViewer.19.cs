@@ -198,7 +198,7 @@ namespace Graphics.Objects
             else if ((dataGrid as System.Windows.Controls.DataGrid).Columns.Count > 0)
             {
                 ITag modt = TagManager.ScreenTagDummy;
-                modt.SetName(null, strTag.Trim());
+                modt.SetName(null, (strTag ?? string.Empty).Trim());
                 VisitTags(modt, modt, ref fromStack);
             }
 

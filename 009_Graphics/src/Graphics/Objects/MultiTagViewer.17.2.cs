@@ -214,7 +214,7 @@ namespace Graphics.Objects
             else if (dataGrid.Columns.Count > 0)
             {
                 ITag screen = TagManager.ScreenTagDummy;
-                ((ITypeString)screen).SetName((TagManager)null, tagname.Trim());
+                ((ITypeString)screen).SetName((TagManager)null, (tagname ?? string.Empty).Trim());
                 WalkTags(screen, screen, ref compiledFlag);
             }
 

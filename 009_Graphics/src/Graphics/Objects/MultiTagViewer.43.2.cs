@@ -88,7 +88,7 @@ namespace Graphics.Objects
                     {
                         // Brushes are compared by their string form so an unchanged colour does
                         // not assign a new brush.
-                        if (panel.Background.ToString() != newValue.ToString())
+                        if (panel.Background?.ToString() != newValue.ToString())
                         {
                             panel.Background = newValue;
                         }

@@ -524,5 +524,17 @@ namespace Editors.Tests
 
             Assert.True(combo.Validate("", ref errors));
         }
+
+        /// <summary>
+        /// A multi-tag viewer with no parent document reports a screen tag as invalid instead of failing.
+        /// </summary>
+        [Fact]
+        public void AMultiTagViewerWithoutADocumentReportsAScreenTagInvalid()
+        {
+            var viewer = RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.MultiTagViewer));
+            var validate = typeof(Graphics.Objects.MultiTagViewer).GetMethod("ValidateScreenTags", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(string) });
+
+            Assert.Equal("#Pump" + ConfigSuite.Internationalization.StringTable.tpErrorTagScrenTag, validate.Invoke(viewer, new object[] { "#Pump" }));
+        }
     }
 }

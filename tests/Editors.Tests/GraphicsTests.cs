@@ -536,5 +536,22 @@ namespace Editors.Tests
 
             Assert.Equal("#Pump" + ConfigSuite.Internationalization.StringTable.tpErrorTagScrenTag, validate.Invoke(viewer, new object[] { "#Pump" }));
         }
+
+        /// <summary>
+        /// A new multi-tag viewer row enumerated as a plain IEnumerable yields its first entry too.
+        /// </summary>
+        [Fact]
+        public void ANewMultiTagViewerRowEnumeratesEveryEntry()
+        {
+            var rowType = typeof(Graphics.Objects.MultiTagViewer).Assembly.GetType("Graphics.Objects.MultiTagViewerRow");
+            var row = RuntimeHelpers.GetUninitializedObject(rowType);
+            var props = new Dictionary<Guid, Graphics.Objects.MultiTagViewerRowItemWrapper> { [Guid.NewGuid()] = null, [Guid.NewGuid()] = null };
+            rowType.GetField("m_mProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, props);
+
+            int count = 0;
+            foreach (object entry in (System.Collections.IEnumerable)row)
+                count++;
+            Assert.Equal(2, count);
+        }
     }
 }

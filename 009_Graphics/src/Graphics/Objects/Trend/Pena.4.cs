@@ -164,7 +164,7 @@ namespace Graphics.Objects.Trend
 			for (int i = 0; i < invocationList.Length; i++)
 			{
 				Delegate existing = invocationList[i];
-				if (existing.Method == handler.Method)
+				if (existing.Method == handler.Method && existing.Target == handler.Target)
 					PropertyChanging -= (PropertyChangingEventHandler)existing;
 			}
 		}

@@ -169,7 +169,7 @@ namespace Graphics.Objects.Trend
                 PropertyChanged += handler;
             else
             {
-                // Removing first keeps at most one handler per method, so repeated registration
+                // Removing first keeps at most one handler per method and target, so repeated registration
                 // does not fire the same callback twice per change.
                 UnregisterOnPropertyChanged(handler);
                 PropertyChanged += handler;
@@ -182,9 +182,9 @@ namespace Graphics.Objects.Trend
             for (int i = 0; i < invList.Length; i++)
             {
                 Delegate d = invList[i];
-                // As with the scales handlers, the match ignores the target instance, so another
-                // object's handler with the same method is removed as well.
-                if (d.Method == handler.Method)
+                // Unlike the scales handlers, the match also takes the target instance, so another
+                // object's handler with the same method stays.
+                if (d.Method == handler.Method && d.Target == handler.Target)
                     PropertyChanged -= (PropertyChangedEventHandler)d;
             }
         }

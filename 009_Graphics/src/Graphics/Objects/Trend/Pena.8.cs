@@ -51,11 +51,11 @@ public partial class Pena
                 var screenTagWrapper = CompiledObject.getScreenTag(screenTag.Replace("_Name", ""));
                 string screenTagValue = "";
                 if (screenTagWrapper != null)
-                    screenTagValue = CompiledObject.getScreenTagValue(screenTag).ToString();
+                    screenTagValue = CompiledObject.getScreenTagValue(screenTag)?.ToString() ?? "";
 
                 // When getTag is false, Tag is overwritten with the screen tag's value, so later
-                // resolutions find the tag directly.
-                if (!getTag)
+                // resolutions find the tag directly; an empty value keeps Tag.
+                if (!getTag && !string.IsNullOrEmpty(screenTagValue))
                     Tag = screenTagValue;
 
                 var generalEnumerator = new GeneralTagEnumerator(string.Concat("@", screenTagValue), (Dictionary<string, string>)null);

@@ -107,11 +107,13 @@ namespace Graphics.Objects.Trend
             // range.
             if (!isMultiScale)
             {
+                isLegendVisible = true;
                 foreach (var p in pens)
                 {
                     p.Min = pen.Min;
                     p.Max = pen.Max;
                 }
+                isLegendVisible = false;
             }
 
             // A paused chart is redrawn here so the new limits show.

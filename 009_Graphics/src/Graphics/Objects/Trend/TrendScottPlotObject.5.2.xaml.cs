@@ -81,7 +81,7 @@ namespace Graphics.Objects.Trend
             if (b.ShowInLegend)
                 a.LegendText = string.IsNullOrEmpty(b.Description) ? b.Tag : b.Description;
 
-            a.ConnectStyle = b.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepVertical;
+            a.ConnectStyle = b.IsInterpol ? ConnectStyle.Straight : ConnectStyle.StepHorizontal;
 
             if (LegendLabels == null)
                 LegendLabels = new Dictionary<int, string>();

@@ -123,6 +123,11 @@ public partial class TrendScottPlotObject : UserControl, INotifyPropertyChanged,
             if (cursorLine is not null && axisLine is VerticalLine verticalLine)
             {
                 var mousePos = e.GetPosition(Trend);
+                if (Trend.DisplayScale != 1d)
+                {
+                    mousePos.X *= Trend.DisplayScale;
+                    mousePos.Y *= Trend.DisplayScale;
+                }
 
                 var coords = Trend.Plot.GetCoordinateRect(
                     (float)mousePos.X, (float)mousePos.Y, 10f);

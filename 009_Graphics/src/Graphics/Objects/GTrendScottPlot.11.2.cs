@@ -272,7 +272,7 @@ namespace Graphics.Objects
                 {
                     // Tags are compared case-insensitively. Every pen with a matching tag is
                     // changed, not only the first.
-                    if (item.Tag.ToUpper().Equals(tagName.ToUpper()))
+                    if (item.Tag != null && item.Tag.ToUpper().Equals(tagName.ToUpper()))
                     {
                         pens.Add(item);
                     }
@@ -358,9 +358,9 @@ namespace Graphics.Objects
         /// <returns>Liste der Datenzeilen</returns>
         public List<List<object>> GetEntireData(List<string> tags)
         {
-            // A null tag list gives no rows. An empty list still reaches the plot object with no
-            // pens.
-            if (tags == null)
+            // A null tag list or a missing plot object gives no rows. An empty list still reaches
+            // the plot object with no pens.
+            if (tags == null || plotObject == null)
             {
                 return new List<List<object>>();
             }

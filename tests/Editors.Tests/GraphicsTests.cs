@@ -553,5 +553,27 @@ namespace Editors.Tests
                 count++;
             Assert.Equal(2, count);
         }
+
+        /// <summary>A trend pen's filler point after real points have filled its arrays grows them instead of writing past their end.</summary>
+        [Fact]
+        public void AFillerPointAfterAFullTrendArrayGrowsIt()
+        {
+            int length = Graphics.Objects.Trend.ScottPlotValue.ValuesLength;
+            try
+            {
+                Graphics.Objects.Trend.ScottPlotValue.ValuesLength = 2;
+                var values = new Graphics.Objects.Trend.ScottPlotValue();
+                values.AddRealPoint(1, 10);
+                values.AddRealPoint(2, 20);
+
+                values.AddFakePoint();
+
+                Assert.Equal(20, values.yValues[2]);
+            }
+            finally
+            {
+                Graphics.Objects.Trend.ScottPlotValue.ValuesLength = length;
+            }
+        }
     }
 }

@@ -575,5 +575,17 @@ namespace Editors.Tests
                 Graphics.Objects.Trend.ScottPlotValue.ValuesLength = length;
             }
         }
+
+        /// <summary>A batch of trend points is drawn up to its last point, not up to the unwritten slot after it.</summary>
+        [Fact]
+        public void ABatchOfTrendPointsIsDrawnUpToItsLastPoint()
+        {
+            var values = new Graphics.Objects.Trend.ScottPlotValue();
+            values.SignalXY = new ScottPlot.Plottables.SignalXY(new ScottPlot.DataSources.SignalXYSourceDoubleArray(values.xValues, values.yValues));
+
+            values.AddRealPoints(new double[] { 1, 2, 3 }, new double[] { 10, 20, 30 });
+
+            Assert.Equal(2, values.SignalXY.MaxRenderIndex);
+        }
     }
 }

@@ -14,7 +14,7 @@ internal class TabScriptObject : Graphics.Objects.ScriptObjects.ScriptAbstracGOb
             try
             {
                 var converter = new System.Windows.Media.BrushConverter();
-                string result = converter.ConvertToString(((Graphics.Objects.GTab)tabObject).m_oTab.Foreground);
+                string result = converter.ConvertToString(((Graphics.Objects.GTab)tabObject).Component.Dispatcher.Invoke(() => ((Graphics.Objects.GTab)tabObject).m_oTab.Foreground));
                 // BrushConverter gives a solid brush as "#AARRGGBB"; dropping the first three
                 // characters drops the alpha byte, so "#FF1E90FF" becomes "#1E90FF". Brushes that
                 // are not solid colours fall through unchanged.

@@ -21,7 +21,7 @@ namespace App.TabScripting {
                 try {
                     // The colour string has the form "#AARRGGBB"; dropping the first three
                     // characters strips the alpha, so "#FF0000FF" becomes "#0000FF".
-                    string tColor = new System.Windows.Media.BrushConverter().ConvertToString(((GTab)tab).m_oTab.Foreground);
+                    string tColor = new System.Windows.Media.BrushConverter().ConvertToString(((AbstractGObject)tab).Component.Dispatcher.Invoke(() => ((GTab)tab).m_oTab.Foreground));
                     if (tColor.Length > 3)
                         tColor = "#" + tColor.Substring(3);
                     return tColor;

@@ -36,7 +36,7 @@ namespace App.TabControl.Scripting
 					// ConvertToString yields "#AARRGGBB"; dropping the first three characters
 					// removes "#" and alpha, e.g. "#FF112233" becomes "#112233".
 					var ais = new BrushConverter();
-					var colstr = ais.ConvertToString(m_oTab.m_oTab.Foreground);
+					var colstr = ais.ConvertToString(m_oTab.Component.Dispatcher.Invoke(() => m_oTab.m_oTab.Foreground));
 
 					if (colstr!.Length > 3)
 					{

@@ -128,6 +128,7 @@ namespace WPFHelpers.Controls
 				if ((aBrush1 as RadialGradientBrush).GradientStops.Count != (aBrush2 as RadialGradientBrush).GradientStops.Count)
 					return false;
 				identical &= (aBrush1 as RadialGradientBrush).GradientOrigin == (aBrush2 as RadialGradientBrush).GradientOrigin;
+				identical &= (aBrush1 as RadialGradientBrush).Center == (aBrush2 as RadialGradientBrush).Center;
 				identical &= (aBrush1 as RadialGradientBrush).RadiusX == (aBrush2 as RadialGradientBrush).RadiusX;
 				identical &= (aBrush1 as RadialGradientBrush).RadiusY == (aBrush2 as RadialGradientBrush).RadiusY;
 				identical &= (aBrush1 as RadialGradientBrush).MappingMode == (aBrush2 as RadialGradientBrush).MappingMode;

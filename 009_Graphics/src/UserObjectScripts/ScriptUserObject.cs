@@ -43,8 +43,8 @@ internal class ScriptUserObject : RotatableScriptObject, IUserObject, IAbstractG
         }
         set
         {
-            // A negative value logs an error and sets the width to zero, but execution then
-            // continues into the scaling step below.
+            // A negative value logs an error and sets the width to zero, and the scaling step
+            // below is skipped.
             if (value < 0.0)
             {
                 string name;
@@ -63,6 +63,7 @@ internal class ScriptUserObject : RotatableScriptObject, IUserObject, IAbstractG
                     ((AbstractGObject)graphicObject).Name.Text, 1);
                 RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, RuntimeSource.Graphics, messageOfObjectsTooSmall);
                 ((AbstractGObject)graphicObject).Component.Width = 0.0;
+                return;
             }
 
             // Only a Canvas component has its children scaled. Dispatcher.Invoke blocks the
@@ -128,6 +129,7 @@ internal class ScriptUserObject : RotatableScriptObject, IUserObject, IAbstractG
                     ((AbstractGObject)graphicObject).Name.Text, 1);
                 RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, RuntimeSource.Graphics, messageOfObjectsTooSmall);
                 ((AbstractGObject)graphicObject).Component.Height = 0.0;
+                return;
             }
 
             if (((AbstractGObject)graphicObject).Component != null && ((AbstractGObject)graphicObject).Component is Canvas)

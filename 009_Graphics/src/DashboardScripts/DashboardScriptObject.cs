@@ -18,6 +18,7 @@ namespace DashboardScripts
         public DashboardScriptObject(Graphics.Objects.GDashboard dashboard) : base(dashboard)
         {
             dashboardObject = dashboard;
+            instance = this;
 
 
         }

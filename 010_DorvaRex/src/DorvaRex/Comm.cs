@@ -20,25 +20,25 @@ namespace DorvaRex
             int nReturnReceive;
             TcpClient tcpClient;
 
-            tcpClient = new TcpClient();
-            udpClient = new UdpClient();
-            serialPort = new SerialPort();
+            tcpClient = null;
+            udpClient = null;
+            serialPort = null;
 
             // The match is on the exact runtime type, so a subclass of a supported channel type
             // falls through to -10.
-            if (obj.GetType() == tcpClient.GetType())
+            if (obj.GetType() == typeof(TcpClient))
             {
                 serialPort = null;
                 tcpClient = (TcpClient)obj;
                 udpClient = null;
             }
-            else if (obj.GetType() == serialPort.GetType())
+            else if (obj.GetType() == typeof(SerialPort))
             {
                 serialPort = (SerialPort)obj;
                 tcpClient = null;
                 udpClient = null;
             }
-            else if (obj.GetType() == udpClient.GetType())
+            else if (obj.GetType() == typeof(UdpClient))
             {
                 serialPort = null;
                 udpClient = (UdpClient)obj;

@@ -182,9 +182,8 @@ namespace DorvaRex{
                         // words are joined into one string that is added at the end.
                         var firstWord = bin2.Length <= 8 ? "0" : bin2.Substring(bin2.Length - 8, 8);
                         // Words of eight bits or fewer give a bin2.Length - 8 that is not
-                        // positive. Here that means an empty string (length 8) or an
-                        // ArgumentOutOfRangeException (length under 8).
-                        var secondWord = bin2.Length > 7 ? bin2.Substring(0, bin2.Length - 8) : bin2;
+                        // positive, so such a word is kept whole as its single character.
+                        var secondWord = bin2.Length > 8 ? bin2.Substring(0, bin2.Length - 8) : bin2;
                         var UInt16Val = BinaryToDecimal(firstWord);
                         var SecondUInt16Val = BinaryToDecimal(secondWord);
                         strComp += (SecondUInt16Val != 0 ? char.ConvertFromUtf32(SecondUInt16Val) : "") + (UInt16Val != 0 ? char.ConvertFromUtf32(UInt16Val) : "");

@@ -12,6 +12,9 @@ namespace DorvaRex
     public partial class Runtime
     {
         private TcpClient client = null;
+        // Host and port the current TCP client was opened with.
+        private string clientIp = null;
+        private int clientPort;
         private UdpClient dgram = null;
         private Object stream = null;
         Configuration config = null;
@@ -46,9 +49,16 @@ namespace DorvaRex
                     // Reaproveita a conexão TCP existente
                     if (this.IsConnected() && client != null)
                     {
-                        return 0;
+                        if (clientIp == config.Ip && clientPort == config.Port)
+                        {
+                            return 0;
+                        }
+                        client.Close();
+                        client = null;
                     }
                     client = new TcpClient(config.Ip, config.Port);
+                    clientIp = config.Ip;
+                    clientPort = config.Port;
                     // A Timeout of zero or less falls back to 10000 ms, for both receive and send.
                     client.ReceiveTimeout = config.Timeout > 0 ? config.Timeout : 10000;
                     client.SendTimeout = config.Timeout > 0 ? config.Timeout : 10000;

@@ -34,7 +34,7 @@ namespace AlarmHistoryTypeMementos
                 // When no connection is selected, an empty string is stored.
                 string sConnection = m_oTView.m_oAlarmHistoryProperty.ConnectionItem.SelectedIndex >= 0 ?
                     m_oTView.m_oAlarmHistoryProperty.ConnectionItem.Options[m_oTView.m_oAlarmHistoryProperty.ConnectionItem.SelectedIndex] : "";
-                rMemento = new AlarmHistoryTypeMemento(m_oTView, m_oTView.m_oAlarmHistoryProperty.SaveType.SelectedIndex, sConnection, m_iIndex);
+                rMemento = new AlarmHistoryTypeMemento(m_oTView, m_oTView.m_oAlarmHistoryProperty.SaveType.SelectedIndex, sConnection, m_oTView.m_oAlarmHistoryProperty.FormattedTs.SelectedIndex);
                 m_oTView.m_oAlarmHistoryProperty.SaveType.SelectedIndex = m_iAlarmIndex;
                 // The connection is restored by name, so it is looked up in the current options. A
                 // name no longer listed gives -1, and that -1 is assigned as the selected index.

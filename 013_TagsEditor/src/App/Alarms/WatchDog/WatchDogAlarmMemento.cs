@@ -112,9 +112,9 @@ if (tag.IsWatchDogAlarmEnabled){inverse =
                 alarmItem.WatchDogPriority = priority.ToString();
             }
 
-            // The restored tag is selected again in the view. Unlike the guarded row update above,
-            // this step runs without checking that View exists.
-            wrapper.View.SetSelectedItem(wrapper, false);
+            // The restored tag is selected again in the view when the view exists.
+            if (wrapper.View != null)
+                wrapper.View.SetSelectedItem(wrapper, false);
 
             return inverse;
         }

@@ -69,8 +69,10 @@ namespace BooleanAlarmFalseMementos
                 // the tag.
                 if (_bOld)
                 {
-                    tA.BooleanAlarmFalse.Message.Value = _m;
-                    tA.BooleanAlarmFalse.Priority.Value = _pOld;
+                    if (tA.BooleanAlarmFalse.Message != null)
+                        tA.BooleanAlarmFalse.Message.Value = _m;
+                    if (tA.BooleanAlarmFalse.Priority != null)
+                        tA.BooleanAlarmFalse.Priority.Value = _pOld;
                 }
             }
 

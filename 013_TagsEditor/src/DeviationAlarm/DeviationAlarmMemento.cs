@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Memento;
 using Kernel;
@@ -65,7 +66,7 @@ namespace DeviationAlarm
                     tag.DeviationAlarm.Message.ValueString,
                     tag.DeviationAlarm.Priority.ValueInt,
                     tag.DeviationAlarm.TimeToLevelUp.ValueInt,
-                    tag.DeviationAlarm.Variance.ValueInt);
+                    Convert.ToDouble(tag.DeviationAlarm.Variance.Value));
             }
             else
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Memento;
 using Kernel;
@@ -63,7 +64,7 @@ namespace FreezeAlarm
                     tag.FreezeAlarm.Message.ValueString,
                     tag.FreezeAlarm.Priority.ValueInt,
                     tag.FreezeAlarm.Time.ValueInt,
-                    tag.FreezeAlarm.DeadBand.ValueInt);
+                    Convert.ToDouble(tag.FreezeAlarm.DeadBand.Value));
             }
             else
             {

@@ -47,9 +47,11 @@ internal class DimensionTagMemento : TagMemento
 		data.Index = _index;
 		data.Dimension = _dimension;
 		// If the setter did not keep the restored dimension, restoring stops and returns null
-		// instead of a redo snapshot; the undo/redo flag stays off and messages stay disabled.
+		// instead of a redo snapshot; the undo/redo flag and messages are re-enabled first.
 		if (data.Dimension != _dimension)
 		{
+			TView.allowUndoRedo = true;
+			data.m_sMessageEnabled = true;
 			return null;
 		}
 		data.Size1 = _size1;

@@ -49,7 +49,12 @@ namespace TagPropertyMementos
             tw.Dimension = dimension;
             // If the dimension setter does not keep the value, the step stops here and returns
             // null instead of a reverse step.
-            if (tw.Dimension != dimension) return null;
+            if (tw.Dimension != dimension)
+            {
+                TView.allowUndoRedo = true;
+                tw.m_sMessageEnabled = true;
+                return null;
+            }
             tw.Size1 = size1;
             tw.Size2 = size2;
             tw.Size3 = size3;

@@ -10,14 +10,14 @@ namespace TagStateMementos
 {
     /// <summary>
     /// Restores a tag's name, dimension and sizes, and sets its address and comment when the tag at
-    /// oldpath is found.
+    /// oldpath is found and they were recorded.
     /// </summary>
     class TagStateMemento : TagMemento
     {
         #region Fields
 
         int index, dimension, size1, size2, size3;
-        string oldpath = "", oldaddress = "", oldcomment = "", name;
+        string oldpath = "", oldaddress, oldcomment, name;
 
         #endregion Fields
 
@@ -56,9 +56,14 @@ namespace TagStateMementos
             tw.Size3 = size3;
             if (tag != null)
             {
-                Kernel.Helpers.ICommURI cbr = new CommURI(oldaddress);
-                tag.Comm.Value = cbr.Uri;
-                tag.Description.ValueString = oldcomment;
+                memento.oldaddress = System.Convert.ToString(tag.Comm.Value);
+                memento.oldcomment = tag.Description.ValueString;
+                if (oldaddress != null)
+                {
+                    Kernel.Helpers.ICommURI cbr = new CommURI(oldaddress);
+                    tag.Comm.Value = cbr.Uri;
+                    tag.Description.ValueString = oldcomment;
+                }
             }
             // The view's selection is set again after the values are written.
             tw.View.SetSelectedProperty(tw, false);

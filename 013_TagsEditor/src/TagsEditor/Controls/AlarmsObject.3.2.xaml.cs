@@ -29,7 +29,7 @@ namespace TagsEditor.Controls
                 // so the editing text box copies its own selected text instead of whole cells.
                 if (gridTags.SelectedCells.Count == 1
                     && gridTags.CurrentColumn != null
-                    && WPFHelpers.DataGridHelper.GetCell(gridTags, gridTags.Items.IndexOf(gridTags.CurrentItem), gridTags.CurrentColumn.DisplayIndex).IsEditing)
+                    && WPFHelpers.DataGridHelper.GetCell(gridTags, gridTags.Items.IndexOf(gridTags.CurrentItem), gridTags.CurrentColumn.DisplayIndex)?.IsEditing == true)
                 {
                     return;
                 }

@@ -190,6 +190,8 @@ namespace TagsEditor.Controls
                 for (int columnOffset = 0; columnOffset < totalColumns; columnOffset++)
                 {
                     int columnIndex = startColumn + columnOffset;
+                    if (columnOffset % sourceColumns >= values.Count)
+                        continue;
                     string value = values[columnOffset % sourceColumns];
                     SetCellValue(rowIndex, columnIndex, value);
                 }

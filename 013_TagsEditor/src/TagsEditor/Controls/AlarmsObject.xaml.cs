@@ -214,19 +214,23 @@ namespace TagsEditor.Controls {
                     mov.mutex.WaitOne();
             }
 
-            // Enumerate all items in the vector, recursively adding alarm rows
-            a.Reset();
-            // Reset first so enumeration always starts at the first element, even if the vector
-            // was enumerated before. Each element goes back through AddAlarmItems, so nested
-            // vectors and tags are flattened with the same wrapper index.
-            while (a.MoveNext()) {
-                var item = a.Current;
-                AddAlarmItems(item, index, alarms);
+            try {
+                // Enumerate all items in the vector, recursively adding alarm rows
+                a.Reset();
+                // Reset first so enumeration always starts at the first element, even if the vector
+                // was enumerated before. Each element goes back through AddAlarmItems, so nested
+                // vectors and tags are flattened with the same wrapper index.
+                while (a.MoveNext()) {
+                    var item = a.Current;
+                    AddAlarmItems(item, index, alarms);
+                }
+            } finally {
+                // Release the mutex if it was locked
+                if (a is DynamicVector mov2) {
+                    mov2.mutex.ReleaseMutex();
+                    mov2.mutex.Dispose();
+                }
             }
-
-            // Release the mutex if it was locked
-            if (a is DynamicVector mov2)
-                mov2.mutex.ReleaseMutex();
         }
 
         /// <summary>

@@ -119,8 +119,10 @@ namespace TagsEditor.Controls
             {
                 return;
             }
-            // The outlined row's current position becomes the target index for the selected row.
-            this.MoveSelectedRow(this.currentRow.GetIndex());
+            // The outlined row's stored Data.Index becomes the target index for the selected row.
+            var target = this.currentRow.Item as DataWrapper<TagWrapper>;
+            if (target?.Data != null)
+                this.MoveSelectedRow(target.Data.Index);
             this.currentRow.BorderThickness = new Thickness(0);
             this.currentRow = null;
         }

@@ -472,8 +472,7 @@ namespace TagsEditor.Controls.TagsList
                     // This is the element budget for the new type. The one extra element is
                     // counted on top of FlatTags.Count times the product of the three sizes. For
                     // example, a type with 50 flat tags at sizes 10x20x1 gives 1 + 50*200 = 10001,
-                    // which is over 10000 and is rejected. When no combo box is found, no return
-                    // happens here and the change continues.
+                    // which is over 10000 and is rejected, whether or not a combo box is found.
                     if (tag != null && 1 + tag.FlatTags.Count * this.Size1 * this.Size2 * this.Size3 > 10000)
                     {
                         CustomMessageBox.Show(System.Windows.Application.Current.MainWindow, string.Format(StringTable.TagView_LimitSizeExceded, Name));
@@ -483,8 +482,8 @@ namespace TagsEditor.Controls.TagsList
                         {
                             cmbType.SelectedIndex = TagTypes != null ? TagTypes.IndexOf(cmbType.Text) : -1;
                             cmbType.Text = cmbType.SelectedItem != null ? cmbType.SelectedItem.ToString() : string.Empty;
-                            return;
                         }
+                        return;
                     }
 
                     if (selectedView != null)
@@ -1177,8 +1176,12 @@ namespace TagsEditor.Controls.TagsList
 
         private T FindColumnContentControl<T>(int column) where T : System.Windows.Media.Visual
         {
-            // View must be non-null here. The cell is switched into edit mode so its template, and
-            // with it the wanted control, exists to be found.
+            // Without a view there is no cell, so null is returned. The cell is switched into edit
+            // mode so its template, and with it the wanted control, exists to be found.
+            if (View == null)
+            {
+                return null;
+            }
             System.Windows.Controls.DataGridCell cell = Editors.Controls.DataGridHelper.GetCell((System.Windows.Controls.DataGrid)View.TagList.dgTags, Index, column);
             if (cell != null)
             {

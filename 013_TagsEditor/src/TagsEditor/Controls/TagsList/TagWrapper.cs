@@ -329,7 +329,8 @@ namespace TagsEditor.Controls.TagsList
             }
             else if (oNewObj is ITag && ((ITag)oNewObj).CommUri.Server == ServerType.OPCHDA.ToString())
             {
-                view.PushTagCommMemento((ITag)oNewObj, view.TagList.SelectedIndex);
+                if (null != view)
+                    view.PushTagCommMemento((ITag)oNewObj, view.TagList.SelectedIndex);
                 commUri = new CommURI("");
                 ((ITag)oNewObj).Comm.Value = commUri.Uri;
                 ((IDisposable)commUri).Dispose();
@@ -338,7 +339,7 @@ namespace TagsEditor.Controls.TagsList
             // Closes the composed memento that the Type setter opens, so the type change and its
             // min, max and initial-value steps undo as one step. It stays open while cells are
             // being pasted.
-            if (view.IsCompoundindDo && !view.IsPastingCells)
+            if ((null != view) && view.IsCompoundindDo && !view.IsPastingCells)
                 view.EndComposedMemento();
 
             // A dimension outside 0..3 leaves oNewObj null, and the wrapper then keeps its current
@@ -553,8 +554,8 @@ namespace TagsEditor.Controls.TagsList
                         {
                             cbox.SelectedIndex = (TagTypes != null) ? TagTypes.IndexOf(cbox.Text) : -1;
                             cbox.Text = (cbox.SelectedItem != null) ? cbox.SelectedItem.ToString() : "";
-                            return;
                         }
+                        return;
                     }
 
                     // Undo steps are grouped only when undo/redo is enabled. The composed memento
@@ -645,7 +646,8 @@ namespace TagsEditor.Controls.TagsList
                             view.Document.IsDirty = true;
                         }
                         ReAllocTagSize1(value);   // size1
-                        view.SetSelectedProperty(this, true);
+                        if (null != view)
+                            view.SetSelectedProperty(this, true);
                     }
                 }
             }
@@ -689,7 +691,8 @@ namespace TagsEditor.Controls.TagsList
                             view.Document.IsDirty = true;
                         }
                         ReAllocTagSize2(value);   // size2
-                        view.SetSelectedProperty(this, true);
+                        if (null != view)
+                            view.SetSelectedProperty(this, true);
                     }
                 }
             }
@@ -733,7 +736,8 @@ namespace TagsEditor.Controls.TagsList
                             view.Document.IsDirty = true;
                         }
                         ReAllocTagSize3(value);   // size3
-                        view.SetSelectedProperty(this, true);
+                        if (null != view)
+                            view.SetSelectedProperty(this, true);
                     }
                 }
             }
@@ -744,14 +748,16 @@ namespace TagsEditor.Controls.TagsList
         }
         /// <summary>
         /// The cell is switched into edit mode and its template applied so that the editing control
-        /// exists to be found. The cell is left in edit mode. Returns null when the row or cell is
-        /// not realised.
+        /// exists to be found. The cell is left in edit mode. Returns null when there is no view or
+        /// when the row or cell is not realised.
         /// </summary>
         private T GetCellControl<T>(int column) where T : Visual
         {
             DataGridCell cell;
             ContentPresenter contentPresenter;
 
+            if (null == view)
+                return default(T);
             // Index is the wrapper's stored row index, not ItemIndex.
             cell = WPFHelpers.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
 

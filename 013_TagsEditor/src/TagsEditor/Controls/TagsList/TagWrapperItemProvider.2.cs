@@ -27,7 +27,7 @@ public class TagWrapperItemProvider : IItemsProvider<TagWrapper>, INotifyPropert
 
         this.addChangedTagHandler = addChangedTagHandler;
         insertChangedTagHandler = insertChangedTagDelegate;
-        removeChangedTagHandler = removeChangedTagHandler;
+        this.removeChangedTagHandler = removeChangedTagHandler;
     }
 
     public event PropertyChangedEventHandler? PropertyChanged;

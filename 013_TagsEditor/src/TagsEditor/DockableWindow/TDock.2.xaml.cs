@@ -352,9 +352,9 @@ public partial class TDock : DockableContent, IView, ISelectable
 
         if (!e.ViewChanged)
         {
-            // This throws if nobody has subscribed to Selected. The document properties are sent,
+            // Nothing is sent if nobody has subscribed to Selected. The document properties are sent,
             // and the grid selection is cleared only when the view did not change.
-            this._selected!(this.getPropertyForDoc(), null);
+            this._selected?.Invoke(this.getPropertyForDoc(), null);
             this.view.TagList.UnselectAll();
         }
     }

@@ -38,8 +38,8 @@ namespace TagsEditor.PropertyObjects
         }
 
         /// <summary>
-        /// Any earlier handler with the same method is removed first, so registering twice never
-        /// leaves duplicate calls.
+        /// Any earlier handler with the same method and target is removed first, so registering
+        /// twice never leaves duplicate calls.
         /// </summary>
         public virtual void RegisterOnUpdateProperty(UpdatePropertyDelegate handler)
         {
@@ -62,9 +62,9 @@ namespace TagsEditor.PropertyObjects
                     Delegate d = delegates[i];
 
 
-                    // Matches by method only, not by target, so this removes every handler bound
-                    // to the same method on any instance, not just the one passed in.
-                    if (d.Method == handler.Method)
+                    // Matches by method and target, so only the handler bound to the same
+                    // instance as the one passed in is removed.
+                    if (d.Method == handler.Method && d.Target == handler.Target)
                     {
                         UpdatePropertyEvent -= ((TProperty.UpdatePropertyDelegate)d);
                     }
@@ -160,10 +160,11 @@ namespace TagsEditor.PropertyObjects
                 return;
 
             // A node expanded before is not rebuilt: the same handler runs on collapse too, and
-            // here it only unsubscribes the node's descendants.
+            // here it only renews the subscriptions of the node's descendants.
             if (tagItem.AlreadyUpdated)
             {
                 CleanTreeViewRecursively(tagItem);
+                RestoreTreeViewRecursively(tagItem);
                 return;
             }
 
@@ -381,6 +382,31 @@ namespace TagsEditor.PropertyObjects
                 {
                     CleanTreeView(tagViewModel);
                     CleanTreeViewRecursively(tagViewModel);
+                }
+            }
+        }
+
+        private void RestoreTreeViewRecursively(TagViewModel viewModel)
+        {
+            if (viewModel.Children == null)
+            {
+                return;
+            }
+
+            for (int i = 0; i < viewModel.Children.Count; i++)
+            {
+                TagViewModel tagViewModel = viewModel.Children[i];
+                if (tagViewModel != null)
+                {
+                    if (tagViewModel.Children != null && tagViewModel.Children.Count > 0)
+                    {
+                        tagViewModel.RegisterOnItemExpanded(this.OnProcureTag);
+
+                        tagViewModel.RegisterOnItemCollapsed(this.OnProcureTag);
+                    }
+
+                    tagViewModel.RegisterOnPropertyChanged(_propChangedHandler);
+                    RestoreTreeViewRecursively(tagViewModel);
                 }
             }
         }

@@ -327,9 +327,9 @@ namespace TagsEditor.PropertyObjects
                 object selected;
                 // The vector is resolved through its dotted path under the parent, e.g. "Root" and
                 // "Arr" give "Root.Arr", searched from TagObject. Its type name comes from the
-                // object found.
+                // object found, or from the vector itself when nothing is found.
                 selected = GetSelectedItem(parent.Name + "." + ((ITypeString)tagObject).AtomicName, TagObject);
-                item = new TagViewModel(((ITypeString)tagObject).AtomicName, parent, ((ITypeString)selected).StringType);
+                item = new TagViewModel(((ITypeString)tagObject).AtomicName, parent, ((ITypeString)(selected ?? tagObject)).StringType);
                 item.ItemType = EnumTagViewModelType.Vector;
                 if (((AbstractVector)tagObject).Count > 0 && item.Children != null)
                 {

@@ -156,6 +156,7 @@ namespace TagsEditor.PropertyObjects
 			{
 				// Index 1 is the database entry, the only save type that uses a connection.
 				_connectionItem.IsEnabled = _saveType.SelectedIndex == 1;
+				_formattedTs.IsEnabled = _connectionItem.IsEnabled && _connectionItem.SelectedIndex != 0;
 				SetChanged("SaveType");
 			}
 			else if (sender == _connectionItem)

@@ -797,8 +797,8 @@ namespace TagsEditor.PropertyObjects
 	    }
 	    private bool m_bDisposed;
 	    /// <summary>
-	    /// Calls with disposing false only set the flag. Alarm-side handlers are removed only while
-	    /// Alarm is non-null. Fields are set to null afterwards, and m_bDisposed makes repeated
+	    /// Calls with disposing false only set the flag. Alarm-side handlers are removed from the
+	    /// tag's alarm object even when the alarm is off. Fields are set to null afterwards, and m_bDisposed makes repeated
 	    /// calls do nothing.
 	    /// </summary>
 	    protected virtual void Dispose(bool disposing)
@@ -807,12 +807,24 @@ namespace TagsEditor.PropertyObjects
             {
                 if (disposing)
                 {
-                    if (Alarm != null)
+                    IBooleanAlarm oAlarm = null;
+                    if (m_oTag != null)
                     {
-                        ((IAlarmEnabled)Alarm).IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)Alarm).Message.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)Alarm).Priority.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)Alarm).UnregisterOnChanged(OnAlarmChanged);
+                        if (m_eAlarmField == AlarmFields.True)
+                        {
+                            oAlarm = m_oTag.BooleanAlarm;
+                        }
+                        else if (m_eAlarmField == AlarmFields.False)
+                        {
+                            oAlarm = m_oTag.BooleanAlarmFalse;
+                        }
+                    }
+                    if (oAlarm != null)
+                    {
+                        ((IAlarmEnabled)oAlarm).IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        ((IAlarm)oAlarm).Message.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        ((IAlarm)oAlarm).Priority.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        ((IAlarm)oAlarm).UnregisterOnChanged(OnAlarmChanged);
                     }
 
 					if ( this.m_bIsEnabled != null )

@@ -201,6 +201,10 @@ namespace TagsEditor.PropertyObjects
             }
             #endregion
 
+            ((INotifyPropertyChanged)(object)DtcVariance).PropertyChanged -= new PropertyChangedEventHandler(ReverseWriting);
+            DtcPriority.PropertyChanged -= new PropertyChangedEventHandler(ReverseWriting);
+            DtcTimeToLevelUp.PropertyChanged -= new PropertyChangedEventHandler(ReverseWriting);
+            Message.PropertyChanged -= new PropertyChangedEventHandler(ReverseWriting);
             ((INotifyPropertyChanged)(object)DtcVariance).PropertyChanged += new PropertyChangedEventHandler(ReverseWriting);
             DtcPriority.PropertyChanged += new PropertyChangedEventHandler(ReverseWriting);
             DtcTimeToLevelUp.PropertyChanged += new PropertyChangedEventHandler(ReverseWriting);
@@ -326,6 +330,7 @@ namespace TagsEditor.PropertyObjects
                     // Run again after a message edit, so the other wrapper values are pushed into
                     // the alarm and the fields are refreshed.
                     CreateWrappers();
+                    return;
                 }
                 else
                        if (sender == DtcVariance)
@@ -364,6 +369,8 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         private bool AlarmEnabled_OnChanged(Kernel.Tag.ITagProperty sender, int propertyNumber, object newValue)
         {
+            if (DeviationAlarm == null)
+                return true;
             if (sender == ((Kernel.Alarm.IAlarmEnabled)DeviationAlarm).IsEnabled)
                 m_IsEnabledAlarm.Value = Convert.ToBoolean(newValue);
             else
@@ -639,7 +646,7 @@ namespace TagsEditor.PropertyObjects
                                 ((PropEditDoubleEnabled)DtcVariance).SetValue(nvn.DtcVariance, "Value");
                         }
                         else
-                            if (propertyName == "DeviationTime")
+                            if (propertyName == "DeviationTime" || propertyName == "DeviationTimeToLevelUp")
                             {
                                 DtcTimeToLevelUp.SetValue(nvn.DtcTimeToLevelUp, "Value");
                             }

@@ -459,6 +459,7 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         private bool OnIsPropertyChanging(ITagProperty property, int index, object value)
         {
+            if (GetFreezeAlarm() == null) return true;
             if (property == GetFreezeAlarm().IsEnabled)
             {
                 // Enable changes are mirrored only while the tag's freeze alarm is on.

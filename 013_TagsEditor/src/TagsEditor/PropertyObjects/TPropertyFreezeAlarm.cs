@@ -295,9 +295,9 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         this.DetachEditors();
         if (this.tag != null)
         {
-          this.tag.IsFreezeAlarmEnabled = false;
           if (this.tag.FreezeAlarm != null)
             ((IAlarmEnabled) this.tag.FreezeAlarm).IsEnabled.ValueBool = false;
+          this.tag.IsFreezeAlarmEnabled = false;
         }
       }
     }
@@ -605,14 +605,14 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       this.freezePriority.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       ((INotifyPropertyChanged) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       ((PropEdit) this.freezeMessage).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-      // Alarm handlers are removed only while GetFreezeAlarm still returns the alarm, that is,
-      // while the freeze alarm is enabled.
-      if (this.GetFreezeAlarm() != null)
+      // Alarm handlers are removed from the tag's freeze alarm whether or not it is enabled.
+      IFreezeAlarm freezeAlarm = this.tag?.FreezeAlarm;
+      if (freezeAlarm != null)
       {
-        ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-        this.GetFreezeAlarm().DeadBand.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-        ((IAlarmEnabled) this.GetFreezeAlarm()).IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-        ((IAlarm) this.GetFreezeAlarm()).UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
+        ((IWatchDogAlarm) freezeAlarm).Time.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
+        freezeAlarm.DeadBand.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
+        ((IAlarmEnabled) freezeAlarm).IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
+        ((IAlarm) freezeAlarm).UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
       }
       this.isFreezeEnabled.Dispose();
       this.isFreezeEnabled = (PropBool) null;

@@ -507,6 +507,15 @@ namespace TagsEditor.PropertyObjects
                 if (m_oTag == null)
                     return;
 
+                if (Alarm != null)
+                {
+                    Alarm.IsEnabled.UnregisterOnChanging(AlarmProperty_OnChanging);
+                    Alarm.Limit.UnregisterOnChanging(AlarmProperty_OnChanging);
+                    Alarm.Priority.UnregisterOnChanging(AlarmProperty_OnChanging);
+                    Alarm.Message.UnregisterOnChanging(AlarmProperty_OnChanging);
+                    Alarm.UnregisterOnChanged(Alarm_OnChanged);
+                }
+
                 // The tag's flag is cleared before the alarm's own IsEnabled. The alarm object is
                 // read through the tag before the null check that follows.
                 switch (m_eAlarm)
@@ -653,7 +662,7 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         private bool AlarmProperty_OnChanging(ITagProperty oProperty, int nIndex, object oValue)
         {
-            if (oValue != null)
+            if (oValue != null && Alarm != null)
             {
                 // Setting the switch here re-enters m_oProperty_OnPropertyChanged, which may write
                 // back to the tag.

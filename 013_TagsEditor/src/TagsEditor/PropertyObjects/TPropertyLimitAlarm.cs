@@ -488,6 +488,8 @@ namespace TagsEditor.PropertyObjects
             // A null new value is ignored for every property, and every path returns true.
             if (oNewValue == null)
                 return true;
+            if (Alarm == null)
+                return true;
             if (((IAlarmEnabled)(Alarm)).IsEnabled == oProperty)
             {
                 m_bIsEnabled.Value = Convert.ToBoolean(oNewValue);
@@ -869,6 +871,24 @@ namespace TagsEditor.PropertyObjects
       #endregion
 
       #region IDisposable Members
+      private ILimitAlarm TagLimitAlarm()
+      {
+          if (m_Tag == null)
+              return null;
+          switch (m_eAlarmField)
+          {
+              case AlarmFields.LoLo:
+                  return m_Tag.LimitAlarmLoLo;
+              case AlarmFields.Lo:
+                  return m_Tag.LimitAlarmLo;
+              case AlarmFields.Hi:
+                  return m_Tag.LimitAlarmHi;
+              case AlarmFields.HiHi:
+                  return m_Tag.LimitAlarmHiHi;
+          }
+          return null;
+      }
+
       public virtual void Dispose()
       {
           Dispose(true);
@@ -876,8 +896,8 @@ namespace TagsEditor.PropertyObjects
       }
 
       /// <summary>
-      /// Runs its cleanup at most once; the alarm handlers are removed only if the alarm is
-      /// reachable at that moment, that is, if the tag still has this level enabled.
+      /// Runs its cleanup at most once; the alarm handlers are removed from the tag's alarm for
+      /// this level whether or not the tag has the level enabled.
       /// </summary>
       protected virtual void Dispose(bool disposing)
       {
@@ -890,13 +910,14 @@ namespace TagsEditor.PropertyObjects
           m_nPriority.UnregisterOnPropertyChanged(OnPropertyChanged);
           m_sMessage.UnregisterOnPropertyChanged(OnPropertyChanged);
 
-          if (Alarm != null)
+          ILimitAlarm oTagAlarm = TagLimitAlarm();
+          if (oTagAlarm != null)
           {
-            ((IAlarmEnabled)(Alarm)).IsEnabled.UnregisterOnChanging(OnPropertyChanging_Tag);
-            Alarm.Limit.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)Alarm).Priority.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)Alarm).Message.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)Alarm).UnregisterOnChanged(OnProperyChanged_Alarm);
+            ((IAlarmEnabled)(oTagAlarm)).IsEnabled.UnregisterOnChanging(OnPropertyChanging_Tag);
+            oTagAlarm.Limit.UnregisterOnChanging(OnPropertyChanging_Tag);
+            ((IAlarm)oTagAlarm).Priority.UnregisterOnChanging(OnPropertyChanging_Tag);
+            ((IAlarm)oTagAlarm).Message.UnregisterOnChanging(OnPropertyChanging_Tag);
+            ((IAlarm)oTagAlarm).UnregisterOnChanged(OnProperyChanged_Alarm);
           }
 
           // The editor objects are disposed and released, so the instance is not usable after

@@ -201,7 +201,8 @@ namespace TagsEditor.PropertyObjects
 			m_oCommonProperties.Clear();
 			// Undo history is cleared together with the helpers, so undo never reaches edits made
 			// before the reset.
-			undoHistory.Clear();
+			if (undoHistory != null)
+				undoHistory.Clear();
 
 			//очистка словаря хелперов изменяемости
 			while (enabledSourceValues.Count > 0)

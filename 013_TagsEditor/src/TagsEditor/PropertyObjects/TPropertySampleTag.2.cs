@@ -98,19 +98,19 @@ namespace TagsEditor.PropertyObjects
                     {
                         for (int y = 0; y < tm.Tags.Count; y++)
                         {
-                            ITypeString itemTag = tm.Tags[y] as ITypeString;
+                            AbstractTypeString itemTag = tm.Tags[y] as AbstractTypeString;
 
-                            if (tag is ITagNumeric)
+                            if (itemTag is ITagNumeric)
                             {
-                                Properties.Add(new TPropertyTagNumeric(tag.AtomicName, (ITagNumeric)itemTag, false));
+                                Properties.Add(new TPropertyTagNumeric(itemTag.AtomicName, (ITagNumeric)itemTag, false));
                             }
-                            else if (tag is ITagBool)
+                            else if (itemTag is ITagBool)
                             {
-                                Properties.Add(new TPropertyBool(tag.AtomicName, (ITagBool)itemTag, false));
+                                Properties.Add(new TPropertyBool(itemTag.AtomicName, (ITagBool)itemTag, false));
                             }
                             else
                             {
-                                Properties.Add(new TPropertyTag(tag.AtomicName, (ITag)itemTag, false));
+                                Properties.Add(new TPropertyTag(itemTag.AtomicName, (ITag)itemTag, false));
                             }
                         }
                     }

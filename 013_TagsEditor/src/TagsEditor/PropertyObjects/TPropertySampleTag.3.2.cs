@@ -134,7 +134,7 @@ namespace TagsEditor.PropertyObjects
                     // The indexer is still evaluated, so a key missing from commonProperties
                     // throws before the reset is attempted.
                     _ = commonProperties[pair.Key];
-                    commonTagProperty = changeNotifiers[pair.Key] as ICommonTagProperty;
+                    commonTagProperty = errorSourceValues[pair.Key] as ICommonTagProperty;
                     if (commonTagProperty == null)
                         continue;
                     commonTagProperty.IsCommonPropertyEqual = false;

@@ -34,10 +34,11 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         public void CreateCommomProps()
         {
-            // Both caches are cleared so a rebuild for a new selection never keeps values from the
+            // The caches are cleared so a rebuild for a new selection never keeps values from the
             // previous one.
             enabledSourceValues.Clear();
             errorSourceValues.Clear();
+            commonTagProperties.Clear();
 
             if (SelectedItems.Count > 0)
             {

@@ -51,11 +51,11 @@ namespace TagsEditor.PropertyObjects
                         {
                             (o as INotifyPropertyChanging).PropertyChanging += OnItemPropertyChanging;
                         }
-                        // commonTagProperties is not cleared above, so this check stops a repeated
-                        // build from adding a duplicate key.
-                        if (commonTagProperties.ContainsKey(_prop.Name) == false && o is ICommonTagProperty)
+                        // commonTagProperties is not cleared above, so a repeated build replaces the
+                        // editor under an existing key instead of adding a duplicate key.
+                        if (o is ICommonTagProperty)
                         {
-                            commonTagProperties.Add(_prop.Name, o as ICommonTagProperty);
+                            commonTagProperties[_prop.Name] = o as ICommonTagProperty;
                         }
                     }
 

@@ -203,8 +203,8 @@ namespace TagsEditor.PropertyObjects
             List<PropertyDescriptor> tcomm = new List<PropertyDescriptor>();
             #endregion
 
-            // Seed pass. These two tables are reset, but FlagStates and ExtraValues keep entries
-            // from earlier builds, so a flag that is already false stays false.
+            // Seed pass. These two tables are reset and ExtraValues is refreshed per name, but
+            // FlagStates keeps entries from earlier builds, so a flag that is already false stays false.
             if (tpComm == null)
             {
                 subPropertyDescriptors.Clear();
@@ -232,6 +232,8 @@ namespace TagsEditor.PropertyObjects
 
                     subPropertyDescriptors.Add(prp.Name, new Dictionary<object, PropertyDescriptor>());
                     subPropertyDescriptors[prp.Name].Add(Item, prp);
+
+                    ExtraValues.Remove(prp.Name);
 
                     ChangeNotifiers.Add(prp.Name, null);
 

@@ -41,11 +41,11 @@ namespace TagsEditor.PropertyObjects
                   oProp.GetValue(sKey);
 
                   // A name already in subPropertyInfos has been gathered on an earlier call, so
-                  // the stored notifier is returned instead of registering the handlers a second
-                  // time.
+                  // the stored notifier (or, when none was stored, the current value) is returned
+                  // instead of registering the handlers a second time.
                   if (subPropertyInfos.ContainsKey(oProperty.Name))
                   {
-                     oResult = changeNotifiers[oProperty.Name];
+                     oResult = (object)changeNotifiers[oProperty.Name] ?? oProperty.GetValue(instance);
                      continue;
                   }
 

@@ -43,11 +43,12 @@ namespace TagsEditor.PropertyObjects
                         oPr.GetValue(oKey);
 
                         // A name already recorded was handled on an earlier call, so the stored
-                        // notifier is returned and no handlers are registered again. Both
-                        // dictionaries receive the name in the same pass.
+                        // notifier, or the current value when none was stored, is returned and no
+                        // handlers are registered again. Both dictionaries receive the name in the
+                        // same pass.
                         if (propertyInfosByName.ContainsKey(oProperty.Name))
                         {
-                            result = PropertyNotifiers[oProperty.Name];
+                            result = PropertyNotifiers[oProperty.Name] ?? oProperty.GetValue(instance);
                             continue;
                         }
 

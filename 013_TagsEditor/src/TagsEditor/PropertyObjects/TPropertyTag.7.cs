@@ -136,9 +136,9 @@ namespace TagsEditor.PropertyObjects
                 // a missing one is skipped rather than throwing.
                 if (m_Tag != null)
                 {
-                    if (m_Comm != null && m_Comm.Tag != null)
+                    if (m_Tag.Comm != null)
                     {
-                        m_Comm.Tag.Comm.UnregisterOnChanging(ApplyPropertyValue);
+                        m_Tag.Comm.UnregisterOnChanging(ApplyPropertyValue);
                     }
                     if (m_Tag.Description != null)
                     {

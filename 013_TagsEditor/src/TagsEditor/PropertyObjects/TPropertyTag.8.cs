@@ -386,9 +386,10 @@ namespace TagsEditor.PropertyObjects
                     }
                     else if (sender is ValidatedPropEditDouble)
                     {
-                        // The double editor holds a nullable value. An empty value throws here
-                        // instead of being written.
-                        m_Tag.InitialValue.ValueReal = ((PropEditDouble)(ValidatedPropEditDouble)m_InitialValue).Value.Value;
+                        // The double editor holds a nullable value. An empty value is not
+                        // written.
+                        if (((PropEditDouble)(ValidatedPropEditDouble)m_InitialValue).Value.HasValue)
+                            m_Tag.InitialValue.ValueReal = ((PropEditDouble)(ValidatedPropEditDouble)m_InitialValue).Value.Value;
                     }
                 }
                 else if (sender == m_Description)
@@ -648,12 +649,13 @@ namespace TagsEditor.PropertyObjects
                 // other in a loop.
                 if (m_Comm.CommUri != newValue.ToString())
                 {
+                    string sOldUri = m_Comm.Tag.Comm.ValueString;
                     m_Comm.CommUri = newValue.ToString();
 
                     // ChangedTypeName is given the old and the new URI. A change whose name is
                     // "IsRead" or "IsEnabled" updates the editor but does not raise
                     // "Communication".
-                    string sTypeName = Kernel.Helpers.HdaURI.ChangedTypeName(m_Comm.Tag.Comm.ValueString, newValue.ToString());
+                    string sTypeName = Kernel.Helpers.HdaURI.ChangedTypeName(sOldUri, newValue.ToString());
                     if (!string.IsNullOrEmpty(sTypeName)
                         && !sTypeName.Equals("IsRead")
                         && !sTypeName.Equals("IsEnabled"))

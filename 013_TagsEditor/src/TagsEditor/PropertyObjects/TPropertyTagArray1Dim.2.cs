@@ -202,7 +202,7 @@ namespace TagsEditor.PropertyObjects
 			
 			if (this.m_DynURI.Tag != null)
 			{
-				this.m_DynURI.Tag.CommUri.RegisterOnPropertyChanged(OnChildPropertyChanged);
+				this.m_DynURI.Tag.CommUri?.RegisterOnPropertyChanged(OnChildPropertyChanged);
 				this.m_DynURI.Tag.RegisterOnPropertyChanged(OnChildPropertyChanged);
 			}
 			this.m_sTagName.RegisterOnPropertyChanged(OnChildPropertyChanged);
@@ -328,6 +328,7 @@ namespace TagsEditor.PropertyObjects
 				{
 					if (this.m_DynURI.Tag != null)
 					{
+						this.m_DynURI.Tag.CommUri?.UnregisterOnPropertyChanged(OnChildPropertyChanged);
 						this.m_DynURI.Tag.UnregisterOnPropertyChanged(OnChildPropertyChanged);
 					}
 					((AbstractPropertyContainer)this.m_DynURI).UnregisterOnPropertyChanged(OnChildPropertyChanged);

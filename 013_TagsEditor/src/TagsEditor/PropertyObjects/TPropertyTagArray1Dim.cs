@@ -229,7 +229,7 @@ namespace TagsEditor.PropertyObjects
                     m_PropCommDynamic.IsVisible = Visibility.Visible;
                 }
 
-                m_PropCommDynamic.Tag.CommUri.RegisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
+                m_PropCommDynamic.Tag.CommUri?.RegisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
                 m_PropCommDynamic.Tag.RegisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
             }
 
@@ -389,6 +389,8 @@ namespace TagsEditor.PropertyObjects
                 {
                     if (m_PropCommDynamic.Tag != null)
                         m_PropCommDynamic.Tag.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
+                    if (m_PropCommDynamic.Tag != null && m_PropCommDynamic.Tag.CommUri != null)
+                        m_PropCommDynamic.Tag.CommUri.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
                     m_PropCommDynamic.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(member_PropertyChanged));
                     m_PropCommDynamic.Dispose();
                     m_PropCommDynamic = null;

@@ -106,7 +106,7 @@ public class TPropertyTagArray2Dim : TProperty, ITPropertyWithMembers, ITagsSett
             // Walks up to the topmost parent; the array is treated as part of a user data type
             // when that root is one.
             var tvar = m_TagArray.GetParent();
-            while (tvar.GetParent() != null)
+            while (tvar != null && tvar.GetParent() != null)
             {
                 tvar = tvar.GetParent();
             }

@@ -663,6 +663,9 @@ namespace TagsEditor.PropertyObjects
         //evenement sur changement des propriétés
         private bool OnAlarmPropertyChanging(ITagProperty sender, int propertyindex, object value)
         {
+            if (GetAlarm() == null)
+                return true;
+
             if (sender == GetAlarm().IsEnabled)
             {
                 m_bIsWatchDogEnabled.Value = Convert.ToBoolean(value);
@@ -704,11 +707,11 @@ namespace TagsEditor.PropertyObjects
             //Appel du code de nettoyage des variables objet uniquement si l'appel à la fonction n'est pas initiée par le GC
             if (disposing)
             {
-                if (GetAlarm() != null)
+                if (m_portItem != null && m_portItem.WatchDogAlarm != null)
                 {
-                    GetAlarm().Time.UnregisterOnChanging(OnAlarmPropertyChanging);
-                    GetAlarm().UnregisterOnChanged(OnAlarmPropertyChanged);
-                    GetAlarm().IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
+                    m_portItem.WatchDogAlarm.Time.UnregisterOnChanging(OnAlarmPropertyChanging);
+                    m_portItem.WatchDogAlarm.UnregisterOnChanged(OnAlarmPropertyChanged);
+                    m_portItem.WatchDogAlarm.IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
                 }
 
                 //relachement de toute reference aux objet pour permetre au GC de disposer de l'objet

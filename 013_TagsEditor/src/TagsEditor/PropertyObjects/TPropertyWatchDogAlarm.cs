@@ -258,11 +258,11 @@ namespace TagsEditor.PropertyObjects
         /// </summary>
         private bool OnTagPropertyChanging(ITagProperty prop, int index, object newValue)
         {
-            if (this.WatchDog.IsEnabled == prop)
+            if (this.mTag.WatchDogAlarm.IsEnabled == prop)
             {
                 this.mIsWatchDogEnabled.Value = Convert.ToBoolean(newValue);
             }
-            else if (this.WatchDog.Time == prop)
+            else if (this.mTag.WatchDogAlarm.Time == prop)
             {
                 this.mWatchDogTime.Value = Convert.ToInt32(newValue);
             }
@@ -468,8 +468,8 @@ namespace TagsEditor.PropertyObjects
 
         /// <summary>
         /// The alarm callbacks are removed first, because they write into the fields that are
-        /// disposed and nulled below. They are removed only when the alarm is reachable through
-        /// WatchDog at dispose time. A second call does nothing.
+        /// disposed and nulled below. They are removed whenever the tag has a watchdog alarm at
+        /// dispose time. A second call does nothing.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -478,11 +478,11 @@ namespace TagsEditor.PropertyObjects
 
                 if (disposing)
                 {
-                    if (this.WatchDog != null)
+                    if (this.mTag != null && this.mTag.WatchDogAlarm != null)
                     {
-                        this.WatchDog.Time.UnregisterOnChanging(new PropertyChangingHandler(this.OnTagPropertyChanging));
-                        this.WatchDog.UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmPropertyChanged));
-                        this.WatchDog.IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnTagPropertyChanging));
+                        this.mTag.WatchDogAlarm.Time.UnregisterOnChanging(new PropertyChangingHandler(this.OnTagPropertyChanging));
+                        this.mTag.WatchDogAlarm.UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmPropertyChanged));
+                        this.mTag.WatchDogAlarm.IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnTagPropertyChanging));
                     }
                     if (this.mWatchDogTime != null)
                     {
@@ -655,7 +655,8 @@ namespace TagsEditor.PropertyObjects
                 if (d.Method == handler.Method)
                 {
                     this.PropertyChanged -= (PropertyChangedEventHandler)d;
-                    i = 0;
+                    delegatelist = this.PropertyChanged == null ? new Delegate[0] : this.PropertyChanged.GetInvocationList();
+                    i = -1;
                 }
             }
         }

@@ -111,6 +111,7 @@ namespace TagsEditor
                 return;
             try
             {
+                var oldPath = this.Path;
                 // With the mock enabled, the file name comes from the mock instead of a dialog, so
                 // automated runs never block on UI.
                 if (MockHelper.Mock.IsEnabled)
@@ -132,10 +133,13 @@ namespace TagsEditor
                         return;
                     this.Path = saveFileDialog.FileName;
                 }
-                // CannotSave is checked after Path has already been assigned, so the new Path
-                // stays in place even when the save is refused.
+                // CannotSave is checked after Path has already been assigned, so the old Path
+                // is restored when the save is refused.
                 if (CannotSave())
+                {
+                    this.Path = oldPath;
                     return;
+                }
                 var name = Paths.GetNameFromPath((this.Path));
                 // Renames the type's manager to the new file name before saving. The comparison
                 // ignores case, so a change of case alone keeps the manager name.
@@ -670,6 +674,7 @@ namespace TagsEditor
             }
             catch (Exception)
             {
+                isSaved = false;
                 return;
             }
             finally

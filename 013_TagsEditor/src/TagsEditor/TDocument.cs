@@ -177,11 +177,12 @@ namespace TagsEditor {
                 dlg.FilterIndex = 0;
                 bool? result = null;
                 // A filename from the mock helper skips the dialog and is accepted as chosen.
-                Path = WPFHelpers.MockHelper.Mock.notification.saveFileDlgWFFileName;
-                if (Path == null) {
+                string mockFileName = WPFHelpers.MockHelper.Mock.notification.saveFileDlgWFFileName;
+                if (mockFileName == null) {
                     dlg.FileOk += new System.ComponentModel.CancelEventHandler(this.SaveFileDialog_FileOk);
                     result = dlg.ShowDialog();
                 } else {
+                    dlg.FileName = mockFileName;
                     result = true; // auto accept filename
                 }
                 if (result == true) {
@@ -192,6 +193,7 @@ namespace TagsEditor {
                     if (!string.Compare(docName, manager.Name, true).Equals(0)) {
                         TagManager.RenameManager(manager.Name, docName, true);
                     }   // end of if
+                    Path = dlg.FileName;
                     Save();
                     AbstractDocument.OnRenameDocument(Path, null);
                 } else {
@@ -623,8 +625,9 @@ namespace TagsEditor {
                 OPCHDAClientEditor.OPCHDAView.RefreshGrid();
                 DriverEditor.DriverView.RefreshGrid();
                 LogSaveTrace("tdocument-stage=refresh-grids name=" + Name + " elapsedMs=" + stageWatch.ElapsedMilliseconds.ToString());
-            } catch(Exception) {
-                
+            } catch(Exception ex) {
+                isSaved = false;
+                CustomMessageBox.Show(Application.Current.MainWindow, ex.Message);
             } finally {
                 // The release runs on every exit: a normal end, an early return, or the
                 // duplicate-name exception.

@@ -113,21 +113,27 @@ namespace TagsEditor
             // More than one .tg file means the folder is already populated, so no default file is
             // added.
             if (files.GetLength(0) > 1)
+            {
+                isInitializing = false;
                 return;
+            }
             string name = "Tags";
             // A single file counts as empty only when it is the system tag file; any other lone
             // file leaves the folder untouched.
             if (files.GetLength(0) == 1)
             {
                 if (!files[0].EndsWith("SystemTags.tg"))
+                {
+                    isInitializing = false;
                     return;
+                }
             }
             path = path + name + "." + this.Extention;
             TDocument tDoc = new TDocument();
             tDoc.Editor = this;
             tDoc.Path = path;
             tDoc.Save();
-            // On either early return above, IsInitializing stays true.
+            // IsInitializing is cleared on this path and on either early return above.
             isInitializing = false;
         }
 

@@ -120,9 +120,15 @@ namespace TagsEditor
             // example, two files means nothing is created.
             string[] files = Directory.GetFiles(path, "*.tg");
             if (files.GetLength(0) > 1)
+            {
+                mb_isInitializing = false;
                 return;
+            }
             if (files.GetLength(0) == 1 && !files[0].EndsWith("SystemTags.tg"))
+            {
+                mb_isInitializing = false;
                 return;
+            }
 
             string docName = "Tags";
             // For example, "Proj\Tags\" becomes "Proj\Tags\Tags.tg".

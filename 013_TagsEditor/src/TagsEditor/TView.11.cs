@@ -46,6 +46,10 @@ namespace TagsEditor
                 // matching against imported tags ignores case.
                 vAlreadyPresentTags = (from ITypeString t in ((TDocument)Document).Manager.Tags select t.AtomicName.ToUpper()).ToList();
 
+                // The importer allocates a new object for every tag it reads, so a tag that still
+                // holds its object after the import was not in the file.
+                HashSet<object> vUntouchedTags = new HashSet<object>(vTagManager.Tags, ReferenceEqualityComparer.Instance);
+
                 ImportExport vImport = new ImportExport(vTagManager, false);
                 OpenFileDialog vOp = new OpenFileDialog();
 
@@ -129,6 +133,12 @@ namespace TagsEditor
                                 {
                                     object vTag = vTagManager.Tags[vIndex];
 
+                                    // Only tags read from the file are applied; the clone also holds the existing ones.
+                                    if (vUntouchedTags.Contains(vTag))
+                                    {
+                                        continue;
+                                    }
+
                                     // The position in the uppercased name list doubles as the
                                     // position in the document's tag collection, because both come
                                     // from the same Manager.Tags order.
@@ -152,7 +162,7 @@ namespace TagsEditor
                                         }
                                     }
 
-                                    vInsertIndexes.Add(vIndex);
+                                    vInsertIndexes.Add(vInsertIndexes.Count);
                                     vTagsToInsert.Add(vTag);
                                 }
 
@@ -166,7 +176,7 @@ namespace TagsEditor
                                     vCollection.RemoveMany(vRemoveIndexes, vRemovedTags);
                                 }
 
-                                // These indexes refer to positions in the clone's tag list,
+                                // These indexes refer to the front positions where the tags are inserted,
                                 // recorded so the inserted tags can be taken out again.
                                 RemoveManyTagsMemento vRemoveMemento = new RemoveManyTagsMemento(vInsertIndexes);
                                 PushTagMemento(vRemoveMemento);

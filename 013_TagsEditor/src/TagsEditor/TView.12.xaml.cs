@@ -39,8 +39,8 @@ namespace TagsEditor
                 if (TagList == null)
                     return false;
 
-                // Pasting is reported as possible only in alarm mode.
-                if (isAlarmMode)
+                // Pasting is reported as possible only in tag mode.
+                if (!isAlarmMode)
                     return TagList.CanPasteTags;
                 return false;
             }

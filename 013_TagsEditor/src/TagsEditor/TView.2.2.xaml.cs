@@ -59,7 +59,10 @@ namespace TagsEditor
                 if (TagList.Items.Count >= 1000)
                     ProgressBarPopup.Start(StringTable.ProgressBar_SavingTags, 0, 0, true);
                 if (!ValidateTags())
+                {
+                    ProgressBarPopup.Close();
                     return;
+                }
                 CheckUdtCrossReferences();
                 bool canSave = true;
                 if (document.IsDTE)
@@ -160,11 +163,16 @@ namespace TagsEditor
             // A document not yet written to disk has nothing for other modules to approve.
             if (!document.HasFile)
                 return true;
-            if (canSaveDataHandler is null)
+            CanSaveDataTypeHandler handlers = canSaveDataHandler;
+            if (handlers is null)
                 return true;
-            // With several subscribers, a multicast delegate returns only the last handler's
-            // result, so earlier vetoes are ignored.
-            return canSaveDataHandler(document.FullNameDocument);
+            // Each subscriber is asked in turn, so a veto from any of them stops the save.
+            foreach (CanSaveDataTypeHandler handler in handlers.GetInvocationList())
+            {
+                if (!handler(document.FullNameDocument))
+                    return false;
+            }
+            return true;
         }
     }
 }

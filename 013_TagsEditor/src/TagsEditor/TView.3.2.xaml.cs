@@ -90,9 +90,9 @@ namespace TagsEditor
         /// <param name="buttonB">Second button</param>
         private void SetButtonColors(Button buttonA, Button buttonB)
         {
-            // Background and foreground share the same brush on the first button.
+            // The first button takes the highlight brush as background, the second as foreground.
             buttonA.Background = highlightBrush;
-            buttonA.Foreground = highlightBrush;
+            buttonA.Foreground = Brushes.White;
             buttonB.Background = Brushes.White;
             buttonB.Foreground = highlightBrush;
         }

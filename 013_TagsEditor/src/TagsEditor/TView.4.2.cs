@@ -91,6 +91,8 @@ namespace TagsEditor
                 return (SelectedProperty as TPropertyTag).Tag;
             if (SelectedProperty is TPropertyTagManager)
                 return FindSelectedTag((SelectedProperty as TPropertyTagManager).SelectedMember);
+            if (SelectedProperty == null)
+                return null;
             // Array entries are matched by exact runtime type name, so a subclass of one of these
             // types falls through to null.
             switch (SelectedProperty.GetType().Name)

@@ -29,6 +29,8 @@ namespace TagsEditor
             if (rootManager.Name != oDoc.Manager.Name)
                 return;
 
+            bool wasDirty = document.IsDirty;
+
             string typeTag;
             // The lookup key is the name with a leading "@". For example, a tag named Motor1 gives
             // "@Motor1".
@@ -98,7 +100,7 @@ namespace TagsEditor
             tagEn.Dispose();
 
             // Copying communication settings onto rows is not treated as an unsaved edit.
-            document.IsDirty = false;
+            document.IsDirty = wasDirty;
         }
 
         public void DeleteDTUpdateView()
@@ -169,6 +171,12 @@ namespace TagsEditor
                         return;
                     }
                     break;
+                }
+
+                if (oModifiedTag == null)
+                {
+                    tagEn.Dispose();
+                    return;
                 }
 
                 foreach (TagViewerItem changedItem in oChangedItems)

@@ -24,6 +24,7 @@ namespace TagsEditor
             ITag tProp;
             string selector;
             int index;
+            bool wasDirty;
 
             if (!(tag is ITag) && !(tag is DynamicVector))
                 return;
@@ -44,6 +45,7 @@ namespace TagsEditor
             if (tParent.Name != tDoc.Manager.Name)
                 return;
 
+            wasDirty = document.IsDirty;
             // index counts the selectedItems entries passed before the match and is then used as a
             // position in TagList.Items, so both lists must be in the same order.
             index = 0;
@@ -121,8 +123,8 @@ namespace TagsEditor
 
             // The enumerator is released on every path that creates it.
             tagsEnum.Dispose();
-            // The dirty flag is cleared whether or not a copy was found.
-            document.IsDirty = false;
+            // The copy is not an edit of this document, so its dirty flag stays as it was.
+            document.IsDirty = wasDirty;
         }
 
         /// <summary>
@@ -171,6 +173,12 @@ namespace TagsEditor
                         break;
                     }
                     i++;
+                }
+
+                if (cMainTag == null)
+                {
+                    tagsEnum.Dispose();
+                    return;
                 }
 
                 IEnumerator endWhile = oChangedItems.GetEnumerator();

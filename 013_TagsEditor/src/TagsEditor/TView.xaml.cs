@@ -53,6 +53,7 @@ namespace TagsEditor
                 UpdateData();
                 if (!ValidateTags())
                 {
+                    ProgressBarPopup.Close();
                     return;
                 }
 
@@ -129,8 +130,9 @@ namespace TagsEditor
             {
                 CustomMessageBox.Show(Window.GetWindow(this), $"Member {exception.Name} cannot be of a type that referecences this DataType!");
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                CustomMessageBox.Show(Window.GetWindow(this), exception.Message, StringTable.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             ProgressBarPopup.Close();
@@ -222,7 +224,15 @@ namespace TagsEditor
                 return true;
             }
 
-            return canSaveDataType(document.FullNameDocument);
+            // Each subscriber is asked in turn, so a veto from any of them stops the save.
+            foreach (CanSaveDataTypeHandler handler in canSaveDataType.GetInvocationList())
+            {
+                if (!handler(document.FullNameDocument))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
         #endregion
     }

@@ -530,7 +530,7 @@ namespace TagsEditor {
                     AppendSeparators(ref line, 6);
                 }
                 else {
-                    AppendSeparators(ref line, 40);
+                    AppendSeparators(ref line, 42);
                 }
             }
 

@@ -309,9 +309,9 @@ namespace TagsEditor
                 {
                     if (_tagManager.CheckExists(tagName))
                     {
-                        // The lookup uses the raw first column and not the reduced tagName. For an
-                        // array line such as A[0] the two names differ.
-                        object oldTag = _tagManager.Get(sl.GetElement(0));
+                        // The lookup uses the reduced tagName, so an array line such as A[0]
+                        // finds the tag A.
+                        object oldTag = _tagManager.Get(tagName);
                         string tagType = sl.GetElement(1);
                         int size1 = sl.GetElementInt(5);
                         int size2 = sl.GetElementInt(6);
@@ -350,7 +350,7 @@ namespace TagsEditor
                                         // The new dynamic vector replaces the old tag before its
                                         // items are added. The later Set call in this branch then
                                         // stores the same object again.
-                                        _tagManager.Set(sl.GetElement(0), tag);
+                                        _tagManager.Set(tagName, tag);
                                         for (int i = 0; i < sl.GetElementInt(5); i++)
                                         {
                                             ((DynamicVector)tag).Add(true, true);
@@ -374,12 +374,12 @@ namespace TagsEditor
                             AbstractTypeString udt = (TagManager)tag;
                             if (((TagManager)tag).Tags.Count > 0 && _tagManager.Name != udt.AtomicName)
                             {
-                                _tagManager.Set(sl.GetElement(0), tag);
+                                _tagManager.Set(tagName, tag);
                             }
                         }
                         else if (tag != null)
                         {
-                            _tagManager.Set(sl.GetElement(0), tag);
+                            _tagManager.Set(tagName, tag);
                         }
                     }
                     else

@@ -380,7 +380,7 @@ namespace TagsEditor
                                     continue;
                                 }
 
-                                string type_name = GetMappedType(baseElem.Name);
+                                string type_name = GetMappedType(baseElem.Name == "derived" ? ((XmlElement)baseElem).GetAttribute("name") : baseElem.Name);
                                 object udt_item = allocator.alloc(type_name, arrSize);
                                 if (udt_item == null)
                                 {
@@ -391,7 +391,7 @@ namespace TagsEditor
                             }
                             else
                             {
-                                var type_name = GetMappedType(type);
+                                var type_name = GetMappedType(type == "derived" ? ((XmlElement)itemType.FirstChild).GetAttribute("name") : type);
                                 var udt_item = allocator.alloc(type_name);
                                 if (udt_item == null)
                                 {

@@ -243,7 +243,7 @@ namespace TagsEditor
                                     XmlNodeList xBaseTypeList = xUserType.GetElementsByTagName("BaseType");
                                     if (xBaseTypeList.Count > 0)
                                     {
-                                        string baseTypeName = xBaseTypeList[0].InnerXml;
+                                        string baseTypeName = xBaseTypeList[0].InnerText.Trim();
                                         if (!String.IsNullOrWhiteSpace(baseTypeName))
                                             valueType = GetTagDataType(baseTypeName);
                                     }
@@ -314,7 +314,10 @@ namespace TagsEditor
                                 continue;
 
                             XmlElement xMemberTypeSpec = xMemberType.FirstChild as XmlElement;
-                            string tagDataType = xMemberTypeSpec.Name;
+                            if (xMemberTypeSpec == null)
+                                continue;
+
+                            string tagDataType = xMemberTypeSpec.Name == "derived" ? xMemberTypeSpec.GetAttribute("name") : xMemberTypeSpec.Name;
                             if (String.IsNullOrEmpty(tagDataType))
                                 continue;
 
@@ -350,7 +353,8 @@ namespace TagsEditor
                                 if (xArrayBaseTypeNode == null)
                                     continue;
 
-                                string arrayTagType = (xArrayBaseTypeNode.FirstChild ?? xTypeSpec).Name;
+                                XmlNode xArrayBaseTypeSpec = xArrayBaseTypeNode.FirstChild ?? xTypeSpec;
+                                string arrayTagType = xArrayBaseTypeSpec.Name == "derived" ? ((XmlElement)xArrayBaseTypeSpec).GetAttribute("name") : xArrayBaseTypeSpec.Name;
                                 arrayTagType = GetTagDataType(arrayTagType);
 
                                 object t = _tagCreator.alloc(arrayTagType, arraySize);

@@ -39,9 +39,8 @@ namespace TagsEditor.Mementos
 
             // Taken before the write below so the returned step keeps the units being replaced.
             oldMemento = new TagEngUnitsChangeMemento(_tagIndex, _propertyName, tag.EngUnits.ValueString);
-            // String Equals is ordinal and case sensitive, so "kg" and "KG" count as changed. The
-            // current units must not be null, or this throws.
-            bool wasObjectSelected = tag.EngUnits.ValueString.Equals(_newValue);
+            // Starts false; set below only when another tag is selected.
+            bool wasObjectSelected = false;
             tag.EngUnits.ValueString = (string)_newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
@@ -52,7 +51,7 @@ namespace TagsEditor.Mementos
                 {
                     wasObjectSelected = true;
                 }
-                // Reached with true when the units were unchanged or another tag is selected. Only
+                // Reached with true only when another tag is selected. Only
                 // then is SetSelectedProperty called.
                 if (wasObjectSelected)
                 {

@@ -141,6 +141,7 @@ namespace DorvaRex {
                     // below runs instead.
                     PLCData.PLC.Open();
                     Connected = true;
+                    WantConnected = true;
 
                  if(SendLogEvent_ != null) SendLogEvent_(Const.INFO, $"Driver Mitsubish-Melsec CONNECT() - Connected!");
                 } else {
@@ -309,7 +310,7 @@ namespace DorvaRex {
                                     SendLogEvent_?.Invoke(Const.INFO, $"Driver Mitsubish-Melsec - Address in the range");
                                     iniAdd -= modAdd;
                                     byteNumber = iniAdd / 10;
-                                    wordNumber = byteNumber / 2 + byteNumber % 2;
+                                    wordNumber = byteNumber / 2 + 1;
                                     iniAdd = 0;
                                     SendLogEvent_?.Invoke(Const.INFO, $"byteNumber: {byteNumber}");
                                     SendLogEvent_?.Invoke(Const.INFO, $"wordNumber: {wordNumber}");
@@ -319,7 +320,7 @@ namespace DorvaRex {
                                 SendLogEvent_?.Invoke(Const.INFO, $"modAdd: {modAdd}");
                                 SendLogEvent_?.Invoke(Const.INFO, $"iniAdd: {iniAdd}");
 
-                                // Addresses below 10 give wordNumber 0, so at least one word is
+                                // At least one word is
                                 // always requested.
                                 PLCData<bool> bitData = new PLCData<bool>(device, iniAdd, wordNumber == 0 ? 1 : wordNumber);
                                 bitData.ReadData();
@@ -604,7 +605,7 @@ namespace DorvaRex {
                                         SendLogEvent_?.Invoke(Const.INFO, $"Driver Mitsubish-Melsec - Address in the range");
                                         iniAdd -= modAdd;
                                         byteNumber = iniAdd / 10;
-                                        wordNumber = byteNumber / 2 + byteNumber % 2;
+                                        wordNumber = byteNumber / 2 + 1;
                                         iniAdd = 0;
                                         SendLogEvent_?.Invoke(Const.INFO, $"byteNumber: {byteNumber}");
                                         SendLogEvent_?.Invoke(Const.INFO, $"wordNumber: {wordNumber}");
@@ -710,7 +711,7 @@ namespace DorvaRex {
                                     // space appended. Example: Length 5 and text "ABCDE" send
                                     // "ABCDE " (6 bytes = 3 words).
                                     if (text.Length % 2 != 1) {
-                                        strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, (int)i.Length));
+                                        strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, Math.Min(text.Length, (int)i.Length)));
                                     } else {
                                         strData.ReadData();
                                         for (int pos = 0; pos < strData.bytes.Count(); pos++) {

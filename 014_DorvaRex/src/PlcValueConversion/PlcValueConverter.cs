@@ -117,7 +117,7 @@ namespace PlcValueConversion
             TElement[] s = (TElement[])i;
             if (s != null)
             {
-                if (s.Length > 1)
+                if (s.Length != 1)
                 {
                     for (int t = 0; t < s.Length; t++)
                     {
@@ -258,11 +258,17 @@ namespace PlcValueConversion
 
             return (((byte[])i)[t] & (1 << o)) != 0;
         }
+
+        private static string ElementText(object i)
+        {
+            Array a = i as Array;
+            return (a != null && a.Length > 0) ? a.GetValue(0).ToString() : i.ToString();
+        }
         /// <summary>
         /// Reads bit o of a number or of the first two characters of a text. The result is a
         /// one-element list holding a bool, or null when the type is unsupported or o lies past the
-        /// value's width. Array type names are matched too, but the value is still parsed from its
-        /// ToString text.
+        /// value's width. Array type names are matched too, and the bit is read from the first
+        /// element.
         /// </summary>
         public static List<object> ExtractBit(object i, int o)
         {
@@ -284,7 +290,7 @@ namespace PlcValueConversion
                     }
                     // The value goes through its text form and is then parsed back, so parsing
                     // follows the current culture's number format.
-                    byte[] t = BitConverter.GetBytes(ushort.Parse(i.ToString()));
+                    byte[] t = BitConverter.GetBytes(ushort.Parse(ElementText(i)));
                     s.Add(IsBitSet(t, o));
                     break;
 
@@ -296,7 +302,7 @@ namespace PlcValueConversion
                         break;
 
                     }
-                    t = BitConverter.GetBytes(short.Parse(i.ToString()));
+                    t = BitConverter.GetBytes(short.Parse(ElementText(i)));
                     s.Add(IsBitSet(t, o));
                     break;
 
@@ -308,7 +314,7 @@ namespace PlcValueConversion
                         break;
 
                     }
-                    t = BitConverter.GetBytes(uint.Parse(i.ToString()));
+                    t = BitConverter.GetBytes(uint.Parse(ElementText(i)));
                     s.Add(IsBitSet(t, o));
                     break;
 
@@ -320,7 +326,7 @@ namespace PlcValueConversion
                         break;
 
                     }
-                    t = BitConverter.GetBytes(int.Parse(i.ToString()));
+                    t = BitConverter.GetBytes(int.Parse(ElementText(i)));
                     s.Add(IsBitSet(t, o));
                     break;
 
@@ -334,7 +340,7 @@ namespace PlcValueConversion
                     }
                     // For floats the bit is read from the IEEE 754 bit pattern, not from the
                     // numeric value.
-                    t = BitConverter.GetBytes(float.Parse(i.ToString()));
+                    t = BitConverter.GetBytes(float.Parse(ElementText(i)));
                     s.Add(IsBitSet(t, o));
                     break;
 
@@ -404,7 +410,11 @@ namespace PlcValueConversion
                 // UInt16 rather than a string.
                 case "String":
                     char[] z = t.ToString().ToCharArray();
-                    u = System.Text.Encoding.UTF8.GetBytes(z, 0, 2);
+                    u = System.Text.Encoding.UTF8.GetBytes(z, 0, Math.Min(z.Length, 2));
+                    if (u.Length < 2)
+                    {
+                        Array.Resize(ref u, 2);
+                    }
                     v = 16;
                     break;
                 default:

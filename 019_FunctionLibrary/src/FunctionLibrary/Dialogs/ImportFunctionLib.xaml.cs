@@ -338,7 +338,7 @@ namespace FunctionLibrary.Dialogs
                     }
                     _importCode.AppendLine("");
                 }
-                foreach (string directive in defaultImportDirectives.Intersect(myImportDirectives))
+                foreach (string directive in defaultImportDirectives)
                 {
                     _importCode.AppendLine(directive);
                 }
@@ -398,7 +398,7 @@ namespace FunctionLibrary.Dialogs
                 {
                     oldCode += ";";
                 }
-                code = code.Replace(oldCode, oFunction.ImportDiretive + "\r\n" + oFunction.Name);
+                code = code.Replace(oldCode, oFunction.ImportDiretive + "\r\n" + oFunction.Name + (oFunction.Name.EndsWith(";") ? "" : ";"));
                 return code;
             }
 
@@ -666,7 +666,7 @@ namespace FunctionLibrary.Dialogs
                 while (methodIndex < methods.Count)
                 {
                     string method = methods[methodIndex];
-                    string summary = summaries.Keys.ToList()[summaryIndex];
+                    string summary = summaryIndex < summaries.Count ? summaries.Keys.ToList()[summaryIndex] : "";
                     bool hasConflict = false;
                     // A function conflicts if its parsed name is among the project document's
                     // methods, if its lowercased signature equals a project signature, or if it
@@ -708,6 +708,10 @@ namespace FunctionLibrary.Dialogs
                             summary = summaries.Values.ToList()[summaryIndex];
                             summaryIndex++;
                         }
+                        else
+                        {
+                            summary = "";
+                        }
                         oClass.Children.Add(new ImportClassViewModel(method, importDirective, false, oClass, hasConflict, "", summary));
                     }
                     else
@@ -716,6 +720,10 @@ namespace FunctionLibrary.Dialogs
                         {
                             summary = summaries.Values.ToList()[summaryIndex];
                             summaryIndex++;
+                        }
+                        else
+                        {
+                            summary = "";
                         }
                         int begin = classCode.IndexOf(method);
                         int end = classCode.IndexOf('{', begin);

@@ -260,6 +260,10 @@ namespace FunctionLibrary
                 {
                     _functionLibraryElements = new List<FunctionLibraryElement>();
                 }
+                else
+                {
+                    _functionLibraryElements.Clear();
+                }
 
                 _compiler = Factory.CreateLogicalLibraryCompiler();
 
@@ -416,7 +420,7 @@ namespace FunctionLibrary
                 FileInfo file = new FileInfo(Paths.GetFiles(Paths.ServicePath, "*")[i]);
                 // Only the part of a file name before its first '.' is compared,
                 // case-insensitively. "Lib.v2.flb" is compared as "LIB".
-                if (file.Name.Substring(0, file.Name.IndexOf(".")).ToUpper() == nameDoc.ToUpper())
+                if (file.Name.Split('.')[0].ToUpper() == nameDoc.ToUpper())
                 {
                     existDoc = true;
                     break;
@@ -495,7 +499,7 @@ namespace FunctionLibrary
             Dictionary<ReservedWordsErrors, List<string>> res = new Dictionary<ReservedWordsErrors, List<string>>();
             res.Add(ReservedWordsErrors.functionLibraryName, new List<string>());
             // Overloads share a name, so each name is added once.
-            foreach (FunctionLibraryElement fle in _functionLibraryElements)
+            foreach (FunctionLibraryElement fle in FunctionLibraryElements)
             {
                 if (!res[ReservedWordsErrors.functionLibraryName].Contains(fle.FunctionName))
                 {
@@ -505,8 +509,8 @@ namespace FunctionLibrary
             return res;
         }
         /// <summary>
-        /// Elements are appended to the existing list, which is not cleared here. On a parse error,
-        /// whatever the list holds at that point is returned.
+        /// The element list is cleared and refilled on each call. On a parse error, whatever the
+        /// list holds at that point is returned.
         /// </summary>
         public override IList<object> getLogicalObjects()
         {
@@ -520,6 +524,10 @@ namespace FunctionLibrary
                 if (_functionLibraryElements == null)
                 {
                     _functionLibraryElements = new List<FunctionLibraryElement>();
+                }
+                else
+                {
+                    _functionLibraryElements.Clear();
                 }
 
                 _compiler = Factory.CreateLogicalLibraryCompiler();
@@ -552,7 +560,7 @@ namespace FunctionLibrary
                         {
                             //The name of the method is between the first space and the '('.
 
-                            if (m.Contains(" "))
+                            if (m.Contains(" ") && m.IndexOf("(") - m.IndexOf(" ") >= 0)
                                 functionLibraryElement.FunctionName = m.Substring(m.IndexOf(" "), m.IndexOf("(") - m.IndexOf(" ")).Trim();
                             else
                                 functionLibraryElement.FunctionName = m.Substring(0, m.IndexOf("(")).Trim();

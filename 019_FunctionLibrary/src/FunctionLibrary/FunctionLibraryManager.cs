@@ -160,15 +160,15 @@ namespace FunctionLibrary
       if (messageLogStack == null)
         messageLogStack = new List<MessageData>();
 
-      // Each pass removes the head of oDocumentList, which has the same order as docs. Validate
-      // therefore receives only the groups after the one being validated.
+      // Each pass removes the head of oDocumentList, which has the same order as docs, after
+      // validating. Validate therefore receives the group being validated and the groups after it.
       foreach (IGrouping<string, IDocument> oGroupDocument in docs)
       {
-        if (oDocumentList.Count > 0)
-          oDocumentList.RemoveAt(0);
         llc.GenerateDll = false;
         // Compile runs first, and its unit, or null, is what Validate checks.
         Validate(ref currentDocument, oGroupDocument.Key, llc, Compile(ref currentDocument, oGroupDocument, true, llc), true, oGroupDocument.ElementAt(0).Name, oDocumentList);
+        if (oDocumentList.Count > 0)
+          oDocumentList.RemoveAt(0);
       }
 
       if (!Kernel.Logic.LogicalCompiler.ValidatingApplication)
@@ -315,13 +315,19 @@ namespace FunctionLibrary
                         var decalage = 1;
                         foundCompile = sCode.IndexOf("{", index);
                         foundCompile++;
-                        while (decalage > 0)
+                        while (decalage > 0 && foundCompile > 0 && foundCompile < sCode.Length)
                         {
                           if (sCode[foundCompile] == '{')
                             decalage++;
                           else if (sCode[foundCompile] == '}')
                             decalage--;
                           foundCompile++;
+                        }
+                        if (decalage > 0)
+                        {
+                          firstLines.Clear();
+                          firstLines = null;
+                          return null;
                         }
                       }
                     else
@@ -430,7 +436,7 @@ namespace FunctionLibrary
 
                         string[] lineFrameworkCodes = Regex.Split(frameWorkCode.ToString(), "\r\n|\r|\n");
                         int index2 = Array.IndexOf(lineFrameworkCodes, "public static class " + logicalUnit.FunctionName + "{");
-                        string[] lines = Regex.Split(oDocument.SourceCode, "\r\n|\r|\n");
+                        string[] lines = Regex.Split(oDocument.FullNameDocument.Equals(currentDocument.FullNameDocument) ? currentDocument.SourceCode : oDocument.SourceCode, "\r\n|\r|\n");
 
                         // lineNumber is 1-based. Lines outside the generated code are not
                         // reported.
@@ -852,10 +858,10 @@ namespace FunctionLibrary
         foreach (ILogicalUnit unit in llc.Units)
         {
           // Each pass rewrites the first remaining "Unit.Method(...)" call. The inserted
-          // dispatcher call writes the unit name inside quotes, and the "[^\"]" keeps the pattern
-          // from matching that quoted name again, so the loop ends once every call of this unit is
-          // replaced.
-          while (new Regex("(^|\\b)" + unit.FunctionName + "[^\"]\\b").IsMatch(codeTmp))
+          // dispatcher call writes the unit name inside quotes, and the required "." keeps the
+          // pattern from matching that quoted name again, so the loop ends once every call of this
+          // unit is replaced.
+          while (new Regex("(^|\\b)" + unit.FunctionName + "\\.\\b").IsMatch(codeTmp))
           {
             int nameStart = codeTmp.IndexOf(".", codeTmp.IndexOf(unit.FunctionName + ".")) + 1;
             int argsStart = codeTmp.IndexOf("(", nameStart) + 1;
@@ -960,7 +966,7 @@ namespace FunctionLibrary
               llc.DllFilename, unit.FunctionName, methodName, arguments);
 
             int unitStart = codeTmp.IndexOf(unit.FunctionName + ".");
-            codeTmp = codeTmp.Replace(codeTmp.Substring(unitStart, argsEnd - unitStart), call);
+            codeTmp = codeTmp.Substring(0, unitStart) + call + codeTmp.Substring(argsEnd);
 
             // The whole expression in code is rewritten alongside the single line in codeTmp, and
             // code is what gets returned. IndexOf(unit.FunctionName + ".") finds the next call

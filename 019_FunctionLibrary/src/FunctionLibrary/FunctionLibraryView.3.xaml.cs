@@ -178,6 +178,8 @@ namespace FunctionLibrary
         {
             textEditor.Redo();
             currentDocument.SourceCode = textEditor.Text;
+            documentDirty = true;
+            currentDocument.IsDirty = true;
             if (textEditor.CanRedo)
                 return;
 

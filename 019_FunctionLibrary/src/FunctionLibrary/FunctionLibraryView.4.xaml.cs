@@ -40,12 +40,12 @@ namespace FunctionLibrary
                 if (line.HasValue)
                 {
                     this.textEditor.TextArea.Caret.Position = line.Value;
+                    ContextMenu = new ContextMenu();
                 }
                 else
                 {
-                    // When no position is found, the menu is replaced; otherwise the items below
-                    // are appended to the existing menu, so each click on a text position adds
-                    // another copy, cut and paste set.
+                    // When no position is found, the menu is replaced as well, so the items below
+                    // always form a single copy, cut and paste set.
                     ContextMenu = new ContextMenu();
                 }
             }

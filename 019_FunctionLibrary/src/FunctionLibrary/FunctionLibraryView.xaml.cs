@@ -96,11 +96,12 @@ namespace FunctionLibrary
                         }
                         catch (Exception)
                         {
+                            IsSavingUserFunction = false;
+                            throw;
                         }
-                        // The inner catch absorbs every exception, including cancellation. Because
-                        // of that, this reset is reached whenever the save block exits through an
-                        // exception, and a cancellation raised here never reaches the outer
-                        // handler.
+                        // The inner catch resets the flag and rethrows every exception, including
+                        // cancellation, so the outer handler deals with it and completion is not
+                        // signalled.
                         IsSavingUserFunction = false;
                     }
                     else if (saveType == "SaveAs")
@@ -117,6 +118,7 @@ namespace FunctionLibrary
                             // and state.Complete is not invoked. The finally block still runs.
                             if (((FunctionLibraryDocument)Document).SaveCancel)
                             {
+                                IsSavingUserFunction = false;
                                 return;
                             }
 
@@ -142,6 +144,9 @@ namespace FunctionLibrary
                         }
                         catch (Exception)
                         {
+                            FunctionLibraryManager.docHashCode = 0;
+                            IsSavingUserFunction = false;
+                            throw;
                         }
                         IsSavingUserFunction = false;
                     }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Forms;
 using Kernel;
@@ -214,7 +215,11 @@ namespace FunctionLibrary
 					// A unit already listed in errorUnits is compiled with its DefaultCode, so one
 					// broken unit does not block the build of the others.
 					else
+					{
 						sb.AppendLine(_units[i].DefaultCode);
+						// The class line and the closing brace are counted with the default code.
+						lineCount += GetLineCount(_units[i].DefaultCode) + 2;
+					}
 				}
 				catch (ExprException exc)
 				{
@@ -506,6 +511,9 @@ namespace FunctionLibrary
 
 			foreach (string module in lines)
 			{
+				if (module.StartsWith("///"))
+					continue;
+
 				// The '(' index must be above 0, so a line that starts with '(' is rejected.
 				if (module.IndexOf('(') > 0 && module.IndexOf(')') > module.IndexOf('('))
 				{
@@ -597,12 +605,10 @@ namespace FunctionLibrary
 				while (sCode.IndexOf("  ") >= 0)
 					sCode = sCode.Replace("  ", " ");
 
-				// Access and static modifiers are removed everywhere, including inside identifiers
-				// and strings, and "public static" is added back later.
-				sCode = sCode.Replace("private", "");
-				sCode = sCode.Replace("protected", "");
-				sCode = sCode.Replace("public", "");
-				sCode = sCode.Replace("static", "");
+				// Access and static modifiers are removed as whole words outside string literals,
+				// and "public static" is added back later. String literals match first and are
+				// kept as they are, and the line ends are left untouched.
+				sCode = Regex.Replace(sCode, @"""(?:\\.|[^""\\\r\n])*""|\b(?:private|protected|public|static)\b", m => m.Value.StartsWith("\"") ? m.Value : "");
 
 				//change summary to phi summary as we don't want it to be removed with the comments
 				while (sCode.Contains("///"))

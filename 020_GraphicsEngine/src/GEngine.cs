@@ -69,11 +69,14 @@ namespace GraphicsEngine
 
         /// <summary>
         /// Registered with the helper in the constructor, so screens can be fetched before
-        /// Starting; the manager is only created there, so a call made earlier would dereference
-        /// null.
+        /// Starting; the manager is only created there, so a call made earlier returns no window.
         /// </summary>
         private Window GetScreenWindow(string file, Dictionary<string, string> extra)
         {
+            if (graphicsManager == null)
+            {
+                return null;
+            }
             return graphicsManager.GetGraphic(file, extra, false);
         }
 

@@ -58,7 +58,7 @@ public partial class GViewer : Window
     private void _ViewerOnClosing(object sender, CancelEventArgs e)
     {
         // Every runtime view this viewer tracks is closed along with it.
-        foreach (var graphicsRunTimeView in m_RunTimeViews)
+        foreach (var graphicsRunTimeView in m_RunTimeViews.ToList())
         {
             graphicsRunTimeView.Close();
         }
@@ -114,6 +114,8 @@ public partial class GViewer : Window
 				var _Graphic = new GEditor().CreateDocument(_OpenFileDialog.FileName) as GDocument;
 
 				var _GViewer = new GRuntimeView(_Graphic);
+				m_RunTimeViews.Add(_GViewer);
+				_GViewer.Closed += (o, a) => m_RunTimeViews.Remove(_GViewer);
 				_GViewer.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
 				// The document is subscribed and opened before the multi-value displays are hooked

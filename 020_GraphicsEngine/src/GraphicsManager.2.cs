@@ -231,14 +231,6 @@ namespace GraphicsEngine
                                 });
                                 WPFHelpers.Utils.GEngineHelper.ExecutePendingActions();
 
-                                // The first view element is initialized and started again directly
-                                // after the queued action has run.
-                                GViewElement firstItem = oDoc1.Items.FirstOrDefault(d => d is GViewElement) as GViewElement;
-                                if(firstItem != null)
-                                {
-                                    firstItem.InitOnWhile();
-                                    firstItem.StartTimer();
-                                }
                                 oDoc1.ExecuteTemplatesAllOnTagChanged();
                             }
 

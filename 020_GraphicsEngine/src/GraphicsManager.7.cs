@@ -30,7 +30,7 @@ namespace GraphicsEngine
             // A GTab sender with no page counts as success, so nothing is readied.
             if (e == null)
                 return true;
-            if (!obj.Cache.IsEnable.Value)
+            if (obj.Cache == null || !obj.Cache.IsEnable.Value)
                 return false;
             var sv = ((ContentControl)e).Content as ScrollViewer;
             if (!(sv?.Content is GTabRuntimeView view))

@@ -80,6 +80,14 @@ namespace HtmlToPdf {
             }
             catch (IOException)
             {
+                // Remove a partly written file so a later run extracts it again.
+                try
+                {
+                    File.Delete(this.ExecutablePath());
+                }
+                catch (IOException)
+                {
+                }
             }
         }
 

@@ -642,6 +642,7 @@ public abstract class AbstractAlarm : IAlarm, ICloneable, IDisposable
         clone._alarmState = (_alarmState == null) ? null : _alarmState.Clone(tag) as TagProperty;
         clone._lastAlarmState = (_lastAlarmState == null) ? null : _lastAlarmState.Clone(tag) as TagProperty;
         clone._ack = (_ack == null) ? null : _ack.Clone(tag) as TagProperty;
+        if (clone._ack != null) { clone._ack.RegisterOnChanging(clone.AckChanged); }
         clone._startTime = (_startTime == null) ? null : _startTime.Clone(tag) as TagProperty;
         clone._returnTime = (_returnTime == null) ? null : _returnTime.Clone(tag) as TagProperty;
         clone._ackTime = (_ackTime == null) ? null : _ackTime.Clone(tag) as TagProperty;
@@ -699,11 +700,11 @@ public abstract class AbstractAlarm : IAlarm, ICloneable, IDisposable
     /// </summary>
     public void RegisterOnChanged(PropertyChangedAlarmHandler handler)
     {
-        // Any handler on the same method is removed first, so registering the same method twice
-        // leaves a single subscription.
+        // An equal handler (same method and target) is removed first, so registering the same
+        // handler twice leaves a single subscription.
         if (m_tOnChanged != null)
         {
-            UnregisterOnChanged(handler);
+            Changed -= handler;
         }
 
         Changed += handler;

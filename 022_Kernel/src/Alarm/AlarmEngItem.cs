@@ -106,9 +106,8 @@ namespace Kernel.Alarm
 			}
 			if (array.Length > 8)
 			{
-				// A stored 0 becomes DateTime.MinValue after ToLocalTime in zones at or behind
-				// UTC, and is then cleared to null.
-				alarmEngItem.AckTimeDate = new DateTime?(new DateTime(long.Parse(array[8])).ToLocalTime());
+				// A stored 0 means no acknowledge time and is read as null.
+				alarmEngItem.AckTimeDate = (long.Parse(array[8]) == 0L) ? null : new DateTime?(new DateTime(long.Parse(array[8])).ToLocalTime());
 				if (alarmEngItem.AckTimeDate != null && alarmEngItem.AckTimeDate.Value == DateTime.MinValue)
 				{
 					alarmEngItem.AckTimeDate = null;
@@ -116,7 +115,7 @@ namespace Kernel.Alarm
 			}
 			if (array.Length > 9)
 			{
-				alarmEngItem.ReturnTimeDate = new DateTime?(new DateTime(long.Parse(array[9])).ToLocalTime());
+				alarmEngItem.ReturnTimeDate = (long.Parse(array[9]) == 0L) ? null : new DateTime?(new DateTime(long.Parse(array[9])).ToLocalTime());
 				if (alarmEngItem.ReturnTimeDate != null && alarmEngItem.ReturnTimeDate.Value == DateTime.MinValue)
 				{
 					alarmEngItem.ReturnTimeDate = null;

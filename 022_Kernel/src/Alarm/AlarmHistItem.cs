@@ -48,7 +48,7 @@ namespace Kernel.Alarm
         [DataMember(Name = "Type", Order = 3)]
         public string Type { get => type; set => type = value; }
         [DataMember(Name = "StartTime", Order = 4)]
-        public DateTime StartTimeDate { get => TimeZoneHelper.GetDateFromTimeZone(startTime); set => startTime = value; }
+        public DateTime StartTimeDate { get => startTime; set => startTime = value; }
         [DataMember(Name = "ReturnTime", Order = 5)]
         public DateTime? ReturnTimeDate
         {
@@ -62,7 +62,7 @@ namespace Kernel.Alarm
                 if (returnTime.HasValue && returnTime.Value == DateTime.MinValue)
                     return null;
 
-                return TimeZoneHelper.GetDateFromTimeZone(returnTime.Value);
+                return returnTime.Value;
             }
 
             set => returnTime = value;
@@ -78,7 +78,7 @@ namespace Kernel.Alarm
                 if (ackTime.HasValue && ackTime.Value == DateTime.MinValue)
                     return null;
 
-                return TimeZoneHelper.GetDateFromTimeZone(ackTime.Value);
+                return ackTime.Value;
             }
             set => ackTime = value;
         }

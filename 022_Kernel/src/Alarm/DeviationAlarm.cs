@@ -149,6 +149,27 @@ namespace Kernel.Alarm
                     // For numeric tags, the tag's own flag overrides the serialized enabled value.
                     this.isEnabledProperty.ValueBool = ((TagNumeric)tag).IsDeviationAlarmEnabled;
                 }
+
+                if (this.isEnabledProperty.ValueBool)
+                {
+                    if (this.varianceProperty == null)
+                    {
+                        this.varianceProperty = new TagProperty(tag);
+                        this.varianceProperty.Init(EnumTagType.Float, base.NumParams);
+                    }
+
+                    if (this.timeToLevelUpProperty == null)
+                    {
+                        this.timeToLevelUpProperty = new TagProperty(tag);
+                        this.timeToLevelUpProperty.Init(EnumTagType.Integer, (byte)(base.NumParams + 1));
+                    }
+
+                    if (this.propLastValidValue == null)
+                    {
+                        this.propLastValidValue = new TagProperty(tag);
+                        this.propLastValidValue.Init(EnumTagType.Float, (byte)(base.NumParams + 2));
+                    }
+                }
             }
 
             // AlarmType is not serialized, so it has to be set again after every init.
@@ -323,8 +344,8 @@ namespace Kernel.Alarm
         {
             base.GetParams(sl);
             sl.Add(this.isEnabledProperty.ValueString);
-            sl.Add(this.timeToLevelUpProperty.ValueString);
-            sl.Add(this.varianceProperty.ValueString);
+            sl.Add(this.timeToLevelUpProperty != null ? this.timeToLevelUpProperty.ValueString : string.Empty);
+            sl.Add(this.varianceProperty != null ? this.varianceProperty.ValueString : string.Empty);
         }
 
         internal override void SetParams(StringLine sl, int offSet)
@@ -333,8 +354,8 @@ namespace Kernel.Alarm
             this.isEnabledProperty.ValueString = sl.GetElement(offSet + base.NumParams);
             // Variance sits at offset +2 and time at +1, which matches GetParams. The assignments
             // run out of order, but the indexes must stay as they are.
-            this.varianceProperty.ValueString = sl.GetElement(offSet + base.NumParams + 2);
-            this.timeToLevelUpProperty.ValueString = sl.GetElement(offSet + base.NumParams + 1);
+            if (this.varianceProperty != null) { this.varianceProperty.ValueString = sl.GetElement(offSet + base.NumParams + 2); }
+            if (this.timeToLevelUpProperty != null) { this.timeToLevelUpProperty.ValueString = sl.GetElement(offSet + base.NumParams + 1); }
         }
 
         internal override void GetHeader(StringLine sl)

@@ -46,7 +46,7 @@ namespace Kernel.Alarm
         public EnumerationAlarm(ITag tag, bool isEnabled)
             : base(tag)
         {
-            // The name property takes parameter slot NumParams here but slot NumParams + 1 in
+            // The name property takes parameter slot NumParams here and in
             // UpdateEnumeration. The enabled flag always takes slot NumParams + 1.
             if (isEnabled)
             {
@@ -170,7 +170,7 @@ namespace Kernel.Alarm
                 if (name == null)
                 {
                     name = new TagProperty(Tag);
-                    name.Init(EnumTagType.String, (byte)(NumParams + 1)); //使用枚举参数[N+1]
+                    name.Init(EnumTagType.String, NumParams); //使用枚举参数[N]
                 }
 
                 updateAlarm(Tag, true);

@@ -72,8 +72,7 @@ namespace Kernel.Alarm
         public DateTime EventTime
         {
             // The getter converts through TimeZoneHelper on every read, while the setter stores
-            // the value raw. Copying EventTime from one item into another can therefore apply the
-            // conversion again.
+            // the value raw, so a copy between items takes the raw field.
             get { return TimeZoneHelper.GetDateFromTimeZone(_EventTime); }
             set { _EventTime = value; }
         }
@@ -153,7 +152,7 @@ namespace Kernel.Alarm
         {
             // Only the four plain values are copied. The tag properties stay null, so Message,
             // Priority and Group return null on the copy.
-            EventTime = eventItem.EventTime;
+            EventTime = eventItem is EventItem ? ((EventItem)eventItem)._EventTime : eventItem.EventTime;
             MessageString = eventItem.MessageString;
             PriorityInt = eventItem.PriorityInt;
             GroupString = eventItem.GroupString;

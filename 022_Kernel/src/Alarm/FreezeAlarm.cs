@@ -195,6 +195,27 @@ namespace Kernel.Alarm
                     // The tag's own setting overrides the deserialized IsEnabled value.
                     m_isEnabled.ValueBool = (c as TagNumeric).IsFreezeAlarmEnabled;
                 }
+
+                if (m_isEnabled.ValueBool)
+                {
+                    if (null == m_deadBand)
+                    {
+                        m_deadBand = new TagProperty(c);
+                        m_deadBand.Init(Kernel.Tag.EnumTagType.Float, base.NumParams);
+                    }
+
+                    if (null == m_time)
+                    {
+                        m_time = new TagProperty(c);
+                        m_time.Init(Kernel.Tag.EnumTagType.Integer, (byte)(base.NumParams + 1));
+                    }
+
+                    if (null == m_propLastValidValue)
+                    {
+                        m_propLastValidValue = new TagProperty(c);
+                        m_propLastValidValue.Init(Kernel.Tag.EnumTagType.Float, (byte)(base.NumParams + 2));
+                    }
+                }
             }
 
             AlarmType = AlarmFields.Freeze;
@@ -302,11 +323,11 @@ namespace Kernel.Alarm
                             if (Math.Abs(currVal - LastValidValue) > DeadBand.ValueReal)
                             {
                                 setAlarm(false, currVal.ToString());
+                                // The reference value and its timestamp are refreshed only when
+                                // the change exceeds DeadBand, so the comparison is against the
+                                // value where the freeze began, not the previous sample.
+                                LastValidValue = m_theTag.Value.ValueReal;
                             }
-                            // The reference value and its timestamp are refreshed on every check,
-                            // even when the change stayed within DeadBand, so the comparison is
-                            // against the previous sample, not the value where the freeze began.
-                            LastValidValue = m_theTag.Value.ValueReal;
                         }
                         else
                         {
@@ -422,8 +443,8 @@ namespace Kernel.Alarm
 
             // Column order must match GetHeader and SetParams: IsEnabled, DeadBand, Time.
             sl.Add(m_isEnabled.ValueString);
-            sl.Add(m_deadBand.ValueString);
-            sl.Add(m_time.ValueString);
+            sl.Add(null != m_deadBand ? m_deadBand.ValueString : string.Empty);
+            sl.Add(null != m_time ? m_time.ValueString : string.Empty);
         }
 
         internal override void SetParams(StringLine sl, int offSet)
@@ -432,9 +453,9 @@ namespace Kernel.Alarm
 
             // Elements are read at the same offsets GetParams writes them: IsEnabled at
             // base.NumParams, DeadBand at +1, Time at +2. A disabled alarm has no DeadBand or Time
-            // property, so this needs them created first.
-            m_time.ValueString = sl.GetElement(offSet + base.NumParams + 2);
-            m_deadBand.ValueString = sl.GetElement(offSet + base.NumParams + 1);
+            // property, so those two are then skipped.
+            if (null != m_time) { m_time.ValueString = sl.GetElement(offSet + base.NumParams + 2); }
+            if (null != m_deadBand) { m_deadBand.ValueString = sl.GetElement(offSet + base.NumParams + 1); }
             m_isEnabled.ValueString = sl.GetElement(offSet + base.NumParams);
         }
 

@@ -104,6 +104,19 @@ namespace Kernel.Alarm
 				// already loaded.
 				if (c is TagNumeric)
 					isEnabled.ValueBool = ((TagNumeric)c).IsWatchDogAlarmEnabled;
+				if (isEnabled.ValueBool)
+				{
+					if (time == null)
+					{
+						time = new TagProperty(c);
+						time.Init(EnumTagType.Integer, base.NumParams);
+					}
+					if (propLastValidValue == null)
+					{
+						propLastValidValue = new TagProperty(c);
+						propLastValidValue.Init(EnumTagType.Float, (byte)(base.NumParams + 1));
+					}
+				}
 			}
 			AlarmType = AlarmFields.WatchDog;
 		}
@@ -120,7 +133,7 @@ namespace Kernel.Alarm
 				if (propLastValidValue == null)
 				{
 					propLastValidValue = new TagProperty(parent);
-					propLastValidValue.Init(EnumTagType.Float, (byte)(base.NumParams + 2));
+					propLastValidValue.Init(EnumTagType.Float, (byte)(base.NumParams + 1));
 				}
 				updateAlarm(parent, true);
 			}
@@ -164,8 +177,10 @@ namespace Kernel.Alarm
 							// Any change in the value clears the alarm; the new value is then
 							// stored, which also restarts the freeze timer.
 							if (currentValue != LastValue)
+							{
 								setAlarm(false, currentValue.ToString());
-							LastValue = currentValue;
+								LastValue = currentValue;
+							}
 						}
 					}
 					else if (parent != null)
@@ -246,7 +261,7 @@ namespace Kernel.Alarm
 		{
 			base.GetParams(sl);
 			sl.Add(isEnabled.ValueString);
-			sl.Add(time.ValueString);
+			sl.Add(time != null ? time.ValueString : string.Empty);
 		}
 
 		internal override void SetParams(StringLine sl, int offSet)
@@ -255,7 +270,8 @@ namespace Kernel.Alarm
 			// Reads must use the same offsets GetParams writes: IsEnabled at the first position
 			// after the base parameters, Time at the second.
 			isEnabled.ValueString = sl.GetElement(offSet + base.NumParams);
-			time.ValueString = sl.GetElement(offSet + base.NumParams + 1);
+			if (time != null)
+				time.ValueString = sl.GetElement(offSet + base.NumParams + 1);
 		}
         internal override void GetHeader(StringLine sl)
         {     

@@ -62,12 +62,12 @@ namespace Kernel.AppClient
             {
                 bool createdNew;
                 // The mutex is requested as initially owned. Only a newly created mutex is granted
-                // to this thread at once. Otherwise the thread waits up to 2 s, and if the wait
-                // times out the call still goes ahead, but ownsMutex stays false.
+                // to this thread at once. Otherwise the thread waits until the current holder
+                // releases it, so chunked sessions never overlap.
                 mutex = new Mutex(true, MutexName, out createdNew);
                 ownsMutex = createdNew;
                 if (!createdNew)
-                    ownsMutex = mutex.WaitOne(2000);
+                    ownsMutex = mutex.WaitOne();
 
                 var funcReply = Client.InitializeGetTagHistory(new InitializeGetTagHistoryRequest
                 {
@@ -174,7 +174,7 @@ namespace Kernel.AppClient
                 mutex = new Mutex(true, MutexName, out createdNew);
                 ownsMutex = createdNew;
                 if (!createdNew)
-                    ownsMutex = mutex.WaitOne(2000);
+                    ownsMutex = mutex.WaitOne();
 
                 var funcReply = Client.InitializeGetTagsHistory(new InitializeGetTagsHistoryRequest()
                 {

@@ -49,8 +49,7 @@ namespace Kernel.AppClient
 
         /// <summary>
         /// async void: the caller cannot await completion or observe exceptions. A failure in the
-        /// stream or in a handler propagates to the synchronization context instead of this caller,
-        /// and _client is not reset here.
+        /// stream or in a handler is caught here and clears _client, like the other calls.
         /// </summary>
         public async void DownloadParcialHistoryFiles(List<string> tagNames, DateTime startDate, DateTime endDate)
         {
@@ -59,6 +58,8 @@ namespace Kernel.AppClient
 
             // Bounds are sent as Windows file times in UTC. startDate and endDate are converted by
             // their Kind, so a Local DateTime is shifted to UTC first.
+            try
+            {
             using (var call = Client.DownloadParcialHistoryFiles(new DownloadParcialHistoryFilesRequest()
             {
                 TagNames = { tagNames },
@@ -80,6 +81,11 @@ namespace Kernel.AppClient
                     _onProcessHistItemRedundancyEvent?.Invoke(iteration);
                 }
             }
+            }
+            catch
+            {
+                _client = null;
+            }
         }
 
         /// <summary>
@@ -98,6 +104,8 @@ namespace Kernel.AppClient
                 request.Files.Add(new DownloadFileFromTimeRequest() { Name = key, From = value });
             }
 
+            try
+            {
             using (var call = Client.DownloadHistoryFiles(request))
             {
                 while (await call.ResponseStream.MoveNext())
@@ -107,6 +115,11 @@ namespace Kernel.AppClient
                     var iteration = ProtobufConverter.ConvertToDicHistoryItems(serverResponse.Items);
                     _onProcessHistItemRedundancyEvent?.Invoke(iteration);
                 }
+            }
+            }
+            catch
+            {
+                _client = null;
             }
         }
 
@@ -244,6 +257,8 @@ namespace Kernel.AppClient
                 return;
 
             // The served stream rpc, in the form of DownLoadAlarmFiles (.5): the names with the ticks held.
+            try
+            {
             using (var call = Client.DownloadAlarmFilesStream(new DownloadAlarmFilesRequest { AlarmFilesNames = { dic } }))
             {
                 while (await call.ResponseStream.MoveNext())
@@ -256,6 +271,11 @@ namespace Kernel.AppClient
 
                     _onProcessAlarmItemRedundancyEvent?.Invoke(iteration);
                 }
+            }
+            }
+            catch
+            {
+                _client = null;
             }
         }
 
@@ -321,6 +341,8 @@ namespace Kernel.AppClient
             if (_client is null)
                 return;
 
+            try
+            {
             using (var call = Client.DownloadEventFilesStream(new DownloadEventFilesRequest { EventFilesNames = { dic } }))
             {
                 while (await call.ResponseStream.MoveNext())
@@ -331,6 +353,11 @@ namespace Kernel.AppClient
 
                     _onProcessEventItemRedundancyEvent?.Invoke(iteration);
                 }
+            }
+            }
+            catch
+            {
+                _client = null;
             }
         }
 

@@ -147,9 +147,8 @@ namespace Kernel.AppClient
                         {
                             Directory.CreateDirectory(strDirectoryName);
                         }
-                        // OpenOrCreate does not truncate, so a shorter new content leaves the old
-                        // file's trailing bytes in place.
-                        using (FileStream fs = new FileStream(fileDir, FileMode.OpenOrCreate, FileAccess.Write))
+                        // Create truncates any existing file, so no old trailing bytes remain.
+                        using (FileStream fs = new FileStream(fileDir, FileMode.Create, FileAccess.Write))
                         {
                             byte[]? buffers = file.FileContent.ToByteArray();
                             await fs.WriteAsync(buffers.AsMemory());

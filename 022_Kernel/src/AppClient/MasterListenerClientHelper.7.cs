@@ -55,19 +55,18 @@ public partial class MasterListenerClientHelper
     }
 
     /// <summary>
-    /// Tag names are sent with a dummy value of 0 because the request reuses the whole-file
-    /// dictionary shape.
+    /// Tag names and the bounds are sent in the partial-files request, as in .8.
     /// </summary>
     public async void DownloadParcialHistoryFilesStream(List<string> tagNames, DateTime startDate, DateTime endDate)
     {
         try
         {
             using (AsyncServerStreamingCall<DownloadParcialHistoryFilesReply> downloadHistoryFileProtoReply =
-                Client.DownloadParcialHistoryFilesStream(new DownloadHistoryFilesRequest
+                Client.DownloadParcialHistoryFilesStream(new DownloadParcialHistoryFilesRequest
                 {
-                    HistoryFilesNames = { tagNames.ToDictionary(p => p, _ => 0L) },
+                    TagNames = { tagNames },
                     StartDate = startDate.ConvertToTimeStamp(),
-                    FinishDate = endDate.ConvertToTimeStamp()
+                    EndDate = endDate.ConvertToTimeStamp()
                 }))
             {
                 try

@@ -170,7 +170,7 @@ namespace Kernel.AppClient
                 if (File.Exists(ProjectSettingsHandler.ProjectSettingsPath))
                 {
                     byte[] file = File.ReadAllBytes(ProjectSettingsHandler.ProjectSettingsPath);
-                    _masterClient.SendProjectSettings(new SendProjectSettingsRequest()
+                    Client.SendProjectSettings(new SendProjectSettingsRequest()
                     {
                         File = ByteString.CopyFrom(file)
                     });
@@ -187,7 +187,7 @@ namespace Kernel.AppClient
         {
             try
             {
-                var response = _masterClient.GetProjectSettings(new GetProjectSettingsRequest());
+                var response = Client.GetProjectSettings(new GetProjectSettingsRequest());
                 var bytes = response.File.ToByteArray();
                 // FileMode.Create overwrites any existing settings file rather than appending to
                 // it.

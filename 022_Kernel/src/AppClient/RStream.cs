@@ -99,9 +99,11 @@ namespace Kernel.AppClient
                         images.Add(file, ToArray());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // Not thrown: ViewerTagManager.Init reads the project through an RStream and goes
+                // on when the runtime cannot serve it.
+                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, ex, "RStream");
             }
             finally
             {

@@ -136,8 +136,7 @@ namespace Kernel.AppClient
         }
                 
         /// <summary>
-        /// Always returns 0, whether the call succeeds or fails; the service reply is not read, so
-        /// callers cannot learn the outcome from the return value.
+        /// Returns 0 when the call completes and -1 when it fails; the service reply is not read.
         /// </summary>
         public static int LoginLocal(string sUser, string sPassword, bool bIsDomainUser = false)
         {
@@ -151,6 +150,7 @@ namespace Kernel.AppClient
             {
                 Logger.Log(MessageSeverity.Error, ex, "ServiceClientHelper.LoginLocal");
                 _client = null;
+                iReturnValue = -1;
             }
 
             return iReturnValue;

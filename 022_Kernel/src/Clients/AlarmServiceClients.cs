@@ -24,6 +24,7 @@ namespace Kernel.Clients
 	public partial class AlarmServiceClients
 	{
 		private GrpcProto.Protos.Alarms.AlarmsClient _client;
+		private readonly string _address;
 
 		public GrpcProto.Protos.Alarms.AlarmsClient Client
 		{
@@ -33,7 +34,7 @@ namespace Kernel.Clients
 				// build a channel; the last assignment wins.
 				if (_client == null)
 				{
-					var channel = GrpcCertificateHelper.CreateGrpcChannel(false);
+					var channel = _address == null ? GrpcCertificateHelper.CreateGrpcChannel(false) : GrpcCertificateHelper.CreateGrpcChannel(_address, false);
 					_client = new GrpcProto.Protos.Alarms.AlarmsClient(channel);
 				}
 
@@ -703,7 +704,8 @@ namespace Kernel.Clients
 		{
 			// This constructor binds to a specific host at once; the default constructor instead
 			// creates its channel lazily on first use of Client.
-			var channel = GrpcCertificateHelper.CreateGrpcChannel($"https://{ip}:{ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort.ToString()}", false);
+			_address = $"https://{ip}:{ConfigSuite.Configuration.SmartViewPorts.GrpcServerPort.ToString()}";
+			var channel = GrpcCertificateHelper.CreateGrpcChannel(_address, false);
 			_client = new GrpcProto.Protos.Alarms.AlarmsClient(channel);
 
 			_getAlarmHistoryId = "AlarmsClientEngine_GetAlarms" + Program.ProcessGuid;
@@ -807,8 +809,8 @@ namespace Kernel.Clients
 
 		public void Close()
 		{
-			// The next use of Client creates a new channel using the default settings, even if
-			// this instance was built with an explicit host.
+			// The next use of Client creates a new channel to the same host this instance was
+			// built with, or the default settings when none was given.
 			_client = null;
 		}
 	}

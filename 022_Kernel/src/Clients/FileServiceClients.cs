@@ -374,13 +374,15 @@ namespace Kernel.Clients
                             // downloads with the same names are replaced.
                             ZipFile.ExtractToDirectory(zipPath, path, true);
                         }
-                        catch
+                        catch (Exception x)
                         {
+                            Logger.Log(LogLevel.MessageSeverity.Error, x, "FileServiceClientHelper.DownloadProjects");
                             if (fileBuffer != null)
                             {
                                 fileBuffer.Close();
                                 fileBuffer.Dispose();
                             }
+                            throw;
                         }
                     }
 

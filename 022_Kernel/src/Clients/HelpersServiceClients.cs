@@ -255,13 +255,16 @@ namespace Kernel.Clients
 
                         // The flag is raised only around the reload so the security handler can
                         // tell a server-driven settings change from a local one. If
-                        // initProjectSettings throws, the inner catch swallows it and the flag
-                        // stays true.
+                        // initProjectSettings throws, the inner catch logs it and lowers the flag.
                         Security.SecurityHandler.ChangingProjectSettingsFile = true;
                         initProjectSettings(ProjectSettingsPath);
                         SecurityHandler.ChangingProjectSettingsFile = false;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        SecurityHandler.ChangingProjectSettingsFile = false;
+                        Logger.Log(MessageSeverity.Error, ex, "HelpersServiceClients.CheckProjectSettingsChanged");
+                    }
                 }
             }
             catch

@@ -139,7 +139,7 @@ namespace Kernel.Clients
                 { "Whatsapp", string.Join(";", c.NotificationItems.Where(oo => oo.IsWhatsApp == true).Select(oo => oo.Alias).ToList()) },
                 { "Subject", c.Subject },
                 { "Body", c.Body },
-                { "IsEnabled", c.IsEnabled },
+                { "IsEnabled", c.IsEnabled.ToString() },
             };
         }
 

@@ -92,6 +92,7 @@ public partial class TagsClientEngine : AbstractEngine
                 {
                     if (checkTagsChangedStream != null)
                         checkTagsChangedStream.Dispose();
+                    throw;
                 }
             }
         }

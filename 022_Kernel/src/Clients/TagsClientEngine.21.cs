@@ -42,7 +42,16 @@ public partial class TagsClientEngine : AbstractEngine
                     continue;
                 };
 
-                Client.MessageQueueAdd(item.additem);
+                try
+                {
+                    Client.MessageQueueAdd(item.additem);
+                }
+                catch
+                {
+                    // put back so the same Id is sent again
+                    _addQueueQue.Enqueue(item);
+                    throw;
+                }
                 
                 item.wasSuccessful = true;
                 item.task.SetResult(item);
@@ -52,7 +61,7 @@ public partial class TagsClientEngine : AbstractEngine
             }
             catch (Exception e)
             {
-                // After a failure the item is not put back and cnt stays, so later Ids wait.
+                // After a failed send the item is put back and cnt stays, so it is retried.
                 RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Kernel, "Const_CallQueue exception:" + e.Message);
                 await Task.Delay(10);
             }

@@ -226,6 +226,7 @@ namespace Kernel.Clients
             }
             catch (Exception e)
             {
+                PermissionHandler.IsServerUpdate = false;
                 Console.WriteLine(e.StackTrace);
                 Logger.Log(MessageSeverity.Warning, e, $"{nameof(TagsClientEngine)}.{nameof(ProcessTagChangedCallback)}");
                 // NullReferenceException is only logged; other exceptions also write a dump file

@@ -61,7 +61,7 @@ namespace Kernel.Clients
                     var c = pends[loop];
                     count = ServiceHelpers.GetObjectSize(c);
 
-                    if ((size + count) >= 1500000)
+                    if ((size + count) >= 1500000 && SubList.Count > 0)
                         break;
 
                     size += count;

@@ -144,7 +144,7 @@ namespace Kernel.Collections
             DontNotifyCollectionChanged = false;
 
             OnCollectionChangedMultiItem(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add,
-                                                                              collection));
+                                                                              collection.ToList()));
         }
 
         public void AddRemoveRange(IList<T> removeCollection, IList<T> addCollection)
@@ -170,22 +170,22 @@ namespace Kernel.Collections
         /// <returns>true if item is successfully removed; otherwise, false. This method also returns false if item was not found in the List.</returns>
         public new bool Remove(T item)
         {
+            bool removed = false;
             try
             {
                 // When the item is absent, IndexOf gives -1 and listeners are still told about a
                 // removal at -1.
                 NotifyChanging("Remove", IndexOf(item));
 
-                base.Remove(item);
+                removed = base.Remove(item);
                 CommitListCollctionViewEditing();
             }
             catch (Exception)
             {
-                // False comes back only when an exception was thrown. An item that was not found
-                // still returns true.
+                // False also comes back when an exception was thrown.
                 return false;
             }
-            return true;
+            return removed;
         }
 
         // **********************************************************************
@@ -218,7 +218,7 @@ namespace Kernel.Collections
             foreach (T i in collection)
                 Items.Remove(i);
 
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, collection));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, collection.ToList()));
             CommitListCollctionViewEditing();
         }
 
@@ -282,13 +282,14 @@ namespace Kernel.Collections
 
             DontNotifyCollectionChanged = true;
 
-            // Only ICloneable items are copied. Any other item is dropped, so the result can hold
-            // fewer items than the source.
+            // ICloneable items are cloned. Any other item is copied as it is.
             foreach (T item in collection)
             {
                 ICloneable cloneable = item as ICloneable;
                 if (cloneable != null)
                     base.Add((T)cloneable.Clone());
+                else
+                    base.Add(item);
             }
 
             DontNotifyCollectionChanged = false;
@@ -529,7 +530,7 @@ namespace Kernel.Collections
         {
             // Creates the copy through its runtime type, so a derived type must have a public
             // parameterless constructor or this throws. The items are cloned by SetCollection, and
-            // items that are not ICloneable are left out of the copy.
+            // items that are not ICloneable are copied as they are.
             object newObject = Activator.CreateInstance(GetType());
             ((PHIObservableCollection<T>)newObject).SetCollection(this);
             return newObject;

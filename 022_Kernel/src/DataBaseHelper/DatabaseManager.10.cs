@@ -55,7 +55,7 @@ namespace Kernel.DataBaseHelper
                             query = string.Format("SELECT ts FROM {0} ORDER BY ts limit 1;", tableName);
 
                         if (_storagePath == "Oracle.ManagedDataAccess.Client")
-                            query = string.Format("SELECT ts FROM {0} WHERE rownum = 1 ORDER BY ts", tableName);
+                            query = string.Format("SELECT ts FROM (SELECT ts FROM {0} ORDER BY ts) WHERE rownum = 1", tableName);
 
                         command.CommandText = query;
                         dataReader = command.ExecuteReader();
@@ -414,14 +414,15 @@ namespace Kernel.DataBaseHelper
                                 foreach (var filter in alarmHistFilter.Filters)
                                 {
                                     // Tag, Type and Group were already used to pick the items
-                                    // above. Every other key with values adds an AND group here,
+                                    // above. Every other key with values adds a group here, opened
+                                    // with WHERE when the query has none yet and with AND otherwise,
                                     // but only Priority and Status write conditions. Any other key
-                                    // produces an empty " AND ()".
+                                    // produces an empty group.
                                     if (filter.Value.Count > 0 && !string.IsNullOrEmpty(filter.Key) &&
                                         filter.Key.ToLower() != "tag" && filter.Key.ToLower() != "type" &&
                                         filter.Key.ToLower() != "group")
                                     {
-                                        filters += " AND (";
+                                        filters += filters.Length == 0 && !query.Contains("WHERE") ? " WHERE (" : " AND (";
                                         for (int i = 0; i < filter.Value.Count; i++)
                                         {
                                             // Null values are skipped. The OR separator depends on
@@ -495,11 +496,9 @@ namespace Kernel.DataBaseHelper
 
                                 if (IsMicrosoftAccess && alarmHistFilter.Offset > 0)
                                 {
-                                    // The exclusion clause below starts with "and", so a WHERE
-                                    // must exist first; with no date range the query would
-                                    // otherwise read "... FROM t and (...)".
-                                    if (!query.Contains("WHERE"))
-                                        query += " WHERE";
+                                    // The exclusion clause below is joined with "and" when a
+                                    // WHERE already exists, and opens the WHERE otherwise.
+                                    var connector = query.Contains("WHERE") ? " and" : " WHERE";
 
                                     // The subquery reuses the whole query built so far, swapping
                                     // the TOP Limit prefix for TOP Offset and selecting only id,
@@ -511,7 +510,7 @@ namespace Kernel.DataBaseHelper
                                         "SELECT TOP " + alarmHistFilter.Offset + " id");
 
                                     query +=
-                                        $" and (id NOT IN (SELECT id FROM ({subQuery} ORDER BY id DESC)))";
+                                        $"{connector} (id NOT IN (SELECT id FROM ({subQuery} ORDER BY {sortingProp} id DESC)))";
                                 }
 
                                 // id DESC is always the last sort key, which keeps paging stable
@@ -553,7 +552,7 @@ namespace Kernel.DataBaseHelper
                             var ackTimeDate = dataReader.GetDecimal(9);//ackTimeDate
                             var returnTimeDate = dataReader.GetDecimal(10);//returnTimeDate
                             var operatorLanName = dataReader.IsDBNull(11) ? "" : dataReader.GetString(11);//operatorLanName
-                            var operatorFullName = dataReader.GetString(12);//operatorFullName
+                            var operatorFullName = dataReader.IsDBNull(12) ? "" : dataReader.GetString(12);//operatorFullName
                             // Older tables may have no details column, so details is read only
                             // when a fourteenth column exists and is empty otherwise.
                             var details = dataReader.FieldCount > 13

@@ -203,10 +203,14 @@ namespace Kernel.DataBaseHelper
                             bool isAccess = (dataSource == "MicrosoftAccess");
                             bool isOracle = (dataSource == "Oracle");
                             bool isOdbc = (readCommand is OdbcCommand);
-                            string parameterMark = (readCommand is OleDbCommand) ? "?" : "@tableName";
-                            if (isAccess || isOdbc)
+                            string parameterMark = (isOdbc || readCommand is OleDbCommand) ? "?" : "@tableName";
+                            if (isOdbc && !IsOdbcSqlServer())
                             {
                                 readCommand.CommandText = string.Format("SELECT * FROM {0} LIMIT 0", tableName); //MySql			 
+                            }
+                            else if (isAccess)
+                            {
+                                readCommand.CommandText = string.Format("SELECT TOP 1 * FROM {0}", tableName);
                             }
                             else if (isOracle)
                             {
@@ -220,7 +224,7 @@ namespace Kernel.DataBaseHelper
                             }
 
                             readDataReader = readCommand.ExecuteReader();
-                            if (isAccess || isOdbc)
+                            if (isAccess || (isOdbc && !IsOdbcSqlServer()))
                             {
                                 DataTable schemaTable = readDataReader.GetSchemaTable();
                                 if (schemaTable != null)

@@ -328,27 +328,30 @@ namespace Kernel.DataBaseHelper
             if (string.IsNullOrEmpty(_connectionString) && string.IsNullOrEmpty(_storagePath))
                 return;
 
-            // This runs without taking the lock on the connection string, unlike the save, check
-            // and rename methods.
-            Connect(_connectionString, _storagePath);
-
-            if (!CheckConnection())
-                Thread.Sleep(1000);
-
-            if (!CheckConnection())
-                return;
-
-            // The table name here is prefix + "_" + suffix; no tag name is part of it.
-            var k = prefix + "_" + GetSuffix(databaseConnection);
-            if (!CheckTableExists(k))
+            // This takes the lock on the connection string, like the save, check and rename
+            // methods.
+            lock (_connectionString)
             {
-                // The table is created only when it is absent, so repeated calls for the same name
-                // do not fail on an existing table.
-                CreateTable(k, item);
-            }
+                Connect(_connectionString, _storagePath);
 
-            _dbConnection.Close();
-            _dbConnection.Dispose();
+                if (!CheckConnection())
+                    Thread.Sleep(1000);
+
+                if (!CheckConnection())
+                    return;
+
+                // The table name here is prefix + "_" + suffix; no tag name is part of it.
+                var k = prefix + "_" + GetSuffix(databaseConnection);
+                if (!CheckTableExists(k))
+                {
+                    // The table is created only when it is absent, so repeated calls for the same name
+                    // do not fail on an existing table.
+                    CreateTable(k, item);
+                }
+
+                _dbConnection.Close();
+                _dbConnection.Dispose();
+            }
         }
     }
 }

@@ -335,7 +335,7 @@ namespace Kernel.Engine
                 }
 
                 //Resolve the situation when the tags were changed by the user
-                if (s_ePause != EnginePauseState.Running && !s_pausedEngines.Contains(EngineName))
+                if (s_ePause == EnginePauseState.Running || !s_pausedEngines.Contains(EngineName))
                 {
                     _reloadPending = true;
                 }
@@ -421,12 +421,11 @@ namespace Kernel.Engine
                 }
             }
 
-            // A changed saved tag version alone only refreshes the stored version; Reloading runs
-            // only when a reload was requested. Either way the flag is cleared and the version
-            // recorded, so the same change is not seen twice.
+            // A reload request or a changed saved tag version runs Reloading. Either way the flag
+            // is cleared and the version recorded, so the same change is not seen twice.
             if (_reloadPending || (_savedTagVersion != TagManager.SavedVersion && EnableReloadOnTagChange))
             {
-                if (_reloadPending)
+                if (_reloadPending || EnableReloadOnTagChange)
                 {
                     Reloading();
                 }

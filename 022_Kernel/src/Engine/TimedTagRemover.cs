@@ -70,7 +70,14 @@ namespace Kernel.Engine
 
                 var timestamp = date.Ticks;
 
-                databaseManager.RemoveItemByTimestamp(tableName, timestamp, tag);
+                try
+                {
+                    databaseManager.RemoveItemByTimestamp(tableName, timestamp, tag);
+                }
+                catch
+                {
+                    // ignore di ogni errore qui
+                }
             }
 
             // I file vengono controllati una sola volta al giorno
@@ -114,11 +121,12 @@ namespace Kernel.Engine
 
                     var baseName = Path.GetFileNameWithoutExtension(file);
 
-                    var prefix = Path.Combine(directory, baseName);
+                    var prefix = Path.Combine(directory, baseName) + "_";
 
-                    // The prefix match is plain string comparison and also picks up other files
-                    // whose names merely start with the same base name.
-                    var toRemove = files.Where(x => x.StartsWith(prefix)).ToArray();
+                    // A file matches when its name is the base name followed by the underscore
+                    // that precedes the date, with no further underscore after it.
+                    var toRemove = files.Where(x => x.StartsWith(prefix)
+                        && Path.GetFileNameWithoutExtension(x).LastIndexOf('_') == baseName.Length).ToArray();
 
                     for (int i = 0; i < toRemove.Length; i++)
                     {

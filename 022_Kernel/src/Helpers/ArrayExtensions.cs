@@ -26,8 +26,8 @@ namespace Kernel.Helpers
         /// </summary>
         public static T[] Split<T>(this T[] buffer, int indexStart, int length) {
             T[] split = new T[length];
-            // If the range is out of bounds, the details go to the console and an array of the
-            // requested length is still returned.
+            // If the range is out of bounds, the details go to the console and the exception is
+            // rethrown to the caller.
             try {
                 Array.Copy(buffer, indexStart, split, 0, length);
             } catch (Exception ex) {
@@ -38,6 +38,7 @@ namespace Kernel.Helpers
                 Console.WriteLine(">> Length = {0}", length);
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
+                throw;
             }
             return split;
         }

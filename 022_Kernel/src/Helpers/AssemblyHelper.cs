@@ -124,10 +124,12 @@ namespace Kernel.Helpers
                 weakRef = new WeakReference(unloadableAssemblyLoadContext);
 
                 // here we take dll instance and types and try to get content of the dll, like which types it contains.
+                try
+                {
                 foreach (var type in unloadableAssemblyLoadContext.LoadFromAssemblyPath((string)dllPath).GetTypes())
                 {
                     // There is no try/catch here, so a GetTypes failure propagates to the caller,
-                    // and the Unload call below is skipped on that path.
+                    // and the Unload call in the finally block still runs on that path.
                     if (type is TypeInfo typeInfo)
                     {
                         if (typeInfo.DeclaredMembers != null)
@@ -150,8 +152,11 @@ namespace Kernel.Helpers
                         }
                     }
                 }
-
-                unloadableAssemblyLoadContext.Unload();
+                }
+                finally
+                {
+                    unloadableAssemblyLoadContext.Unload();
+                }
             }
             else
             {

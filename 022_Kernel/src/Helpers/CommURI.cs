@@ -180,8 +180,8 @@ namespace Kernel.Helpers
 
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
-            // A handler is registered at most once: any handler with the same method is removed
-            // first, so repeated registration does not fire it twice.
+            // A handler is registered at most once: any handler with the same method and target is
+            // removed first, so repeated registration does not fire it twice.
             if (PropertyChanged == null)
             {
                 PropertyChanged += handler;
@@ -199,9 +199,9 @@ namespace Kernel.Helpers
                 for (int i = 0; i < invocationList.Length; i++)
                 {
                     var handlersInInvocationList = invocationList[i];
-                    // Matching is by method only, so handlers of the same method on other target
-                    // objects are removed as well.
-                    if (handlersInInvocationList.Method == handler.Method)
+                    // Matching is by method and target, so handlers of the same method on other
+                    // target objects are kept.
+                    if (handlersInInvocationList.Method == handler.Method && Equals(handlersInInvocationList.Target, handler.Target))
                         PropertyChanged -= (PropertyChangedEventHandler)handlersInInvocationList;
                 }
             }

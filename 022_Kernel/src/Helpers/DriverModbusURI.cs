@@ -51,9 +51,8 @@ namespace Kernel.Helpers
             {
                 if (IOIndex != value)
                 {
-                    // Writes the index as a number, while the getter matches names; both forms
-                    // must agree for a value to round-trip.
-                    this.Item = StringLine.SetElementInt(this.Item, 1, value, 0xa8);
+                    // Writes the IOTypes name at that position, the form the getter matches.
+                    this.Item = StringLine.SetElement(this.Item, 1, Enum.GetNames(typeof(ModbusHelper.IOTypes))[value], 0xa8);
                     SetChanged("IOIndex");
                 }
             }
@@ -78,7 +77,7 @@ namespace Kernel.Helpers
             {
                 if (TypeIndex != value)
                 {
-                    this.Item = StringLine.SetElementInt(this.Item, 3, value, 0xa8);
+                    this.Item = StringLine.SetElement(this.Item, 3, Enum.GetNames(typeof(BitConvertHelper.DataType))[value], 0xa8);
                     SetChanged("TypeIndex");
                 }
             }

@@ -37,12 +37,12 @@ namespace Kernel.Helpers
                 return (index < 0 ? 0 : index).ToString();
             }
 
-            // The value is written to field 1 as given, and the change test compares it with the
-            // getter's index text.
+            // An index text is written to field 1 as the matching name, any other value as given,
+            // and the change test compares it with the getter's index text.
             set
             {
                 bool changed = this.Version != value;
-                this.Item = StringLine.SetElement(this.Item, 1, value, '¨');
+                this.Item = StringLine.SetElement(this.Item, 1, ToEnumName(typeof(DeviceSNMPVersions), value), '¨');
                 if (changed)
                 {
                     this.SetChanged("Version");
@@ -87,7 +87,7 @@ namespace Kernel.Helpers
             set
             {
                 bool changed = this.Type != value;
-                this.Item = StringLine.SetElement(this.Item, 3, value, '¨');
+                this.Item = StringLine.SetElement(this.Item, 3, ToEnumName(typeof(DeviceSNMPTypes), value), '¨');
                 if (changed)
                 {
                     this.SetChanged("Type");
@@ -112,7 +112,7 @@ namespace Kernel.Helpers
             set
             {
                 bool changed = this.TypeTrap != value;
-                this.Item = StringLine.SetElement(this.Item, 4, value, '¨');
+                this.Item = StringLine.SetElement(this.Item, 4, ToEnumName(typeof(TrapDeviceSNMPTypes), value), '¨');
                 if (changed)
                 {
                     this.SetChanged("TypeTrap");
@@ -141,6 +141,12 @@ namespace Kernel.Helpers
         #endregion
 
         #region Methods
+        private static string ToEnumName(System.Type enumType, string value)
+        {
+            int index;
+            string[] names = Enum.GetNames(enumType);
+            return int.TryParse(value, out index) && index >= 0 && index < names.Length ? names[index] : value;
+        }
         #endregion
     }
 }

@@ -100,8 +100,8 @@ namespace Kernel.Helpers.Drivers
         //Registarion/unregisration events
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
-            // Any earlier subscription of the same method is removed first, so a handler is never
-            // attached twice.
+            // Any earlier subscription of the same method on the same target is removed first, so a
+            // handler is never attached twice.
             if (PropertyChanged == null)
             {
                 PropertyChanged += handler;
@@ -122,9 +122,9 @@ namespace Kernel.Helpers.Drivers
             for (int i = 0; i < delegates.Length; i++)
             {
                 Delegate m = delegates[i];
-                // Matching is by method only, not target, so a handler of the same method on
-                // another instance is also removed.
-                if (m.Method == handler.Method)
+                // Matching is by method and target, so a handler of the same method on
+                // another instance stays attached.
+                if (m.Method == handler.Method && m.Target == handler.Target)
                 {
                     PropertyChanged -= m as PropertyChangedEventHandler;
                 }

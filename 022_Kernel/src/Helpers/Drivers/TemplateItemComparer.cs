@@ -37,7 +37,7 @@ namespace Kernel.Helpers.Drivers
             int result;
             // A negative column index means sort by the tag text itself.
             if(columnIndex < 0)
-                result = tagX.Tag.CompareTo(tagY.Tag);
+                result = string.Compare(tagX.Tag, tagY.Tag);
             else
             {
                 // Columns are fields of TemplateItem separated by '¨'; index 2 picks the third

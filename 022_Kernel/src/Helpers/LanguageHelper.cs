@@ -77,10 +77,10 @@ namespace Kernel.Helpers
             // Single quotes are swapped for the *SV_SQ* marker rather than escaped, so the
             // script-side GetLanguageValue is expected to restore them. The CRLF pair is replaced
             // before the bare LF so that it becomes one \n, not two.
-            return "GetLanguageValue('" + text.Replace("'", "*SV_SQ*")
+            return "GetLanguageValue('" + text.Replace("\\", "\\\\")
+                              .Replace("'", "*SV_SQ*")
                               .Replace("\r\n", "\\n")
-                              .Replace("\n", "\\n")
-                              .Replace("\\", "\\\\") + "')" + (endLine ? ";\n" : "");
+                              .Replace("\n", "\\n") + "')" + (endLine ? ";\n" : "");
         }
 
         #endregion

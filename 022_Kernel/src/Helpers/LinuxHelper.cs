@@ -26,7 +26,7 @@ public abstract class LinuxHelper
     /// <remarks>
     /// The method uses the 'geteuid' function from the 'libc' library to retrieve the effective user ID (euid) of the current process.
     /// If the euid is 0, it indicates that the process has administrative privileges, and the method returns true.
-    /// If the 'geteuid' function fails to execute, an exception is caught, and the method returns true.
+    /// If the 'geteuid' function fails to execute, an exception is caught, and the method returns false.
     /// </remarks>
     /// <code>
     /// bool isAdmin = IsCurrentProcessAdmin();
@@ -52,9 +52,9 @@ public abstract class LinuxHelper
             Console.ForegroundColor = ConsoleColor.Red;
             Console.WriteLine("Error checking for sudo privileges: " + ex.Message);
             Console.ResetColor();
-            // A failed geteuid call is treated as privileged, so callers proceed as root rather
-            // than stopping; the error is only printed to the console.
-            isAdmin = true;
+            // A failed geteuid call is treated as unprivileged, so callers do not proceed as root;
+            // the error is only printed to the console.
+            isAdmin = false;
         }
 
         return isAdmin;

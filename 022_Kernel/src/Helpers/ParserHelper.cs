@@ -108,7 +108,7 @@ namespace Kernel.Helpers
 				
 				// The current culture is tried first, so "1,5" reads as 1.5 under a comma culture
 				// but as 15 under a period culture, where the comma is a group separator.
-				if (double.TryParse(input, NumberStyles.Any, CultureInfo.CurrentCulture, out value)) return value;
+				if (double.TryParse(input, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value)) return value;
 				if (double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out value)) return value;
 
 				throw new Exception();

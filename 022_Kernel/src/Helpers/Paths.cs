@@ -805,10 +805,10 @@ namespace Kernel.Helpers
             }
 
             pathAbsoluteUri = new Uri(oPath);
-            // MakeRelativeUri percent-escapes its result; only "%20" is turned back, and '/'
+            // MakeRelativeUri percent-escapes its result; the escapes are decoded, and '/'
             // becomes '\'. For example, base "C:\P\" and "C:\P\Images\a b.png" give "Images\a
             // b.png".
-            path = new Uri(relativeTo).MakeRelativeUri(pathAbsoluteUri).OriginalString.Replace("/", "\\").Replace("%20", " ");
+            path = Uri.UnescapeDataString(new Uri(relativeTo).MakeRelativeUri(pathAbsoluteUri).OriginalString).Replace("/", "\\");
 
             return path;
         }
@@ -1609,8 +1609,8 @@ namespace Kernel.Helpers
 
         /// <summary>
         /// Depth-first search by exact, case-sensitive name; the first match wins, and "" means not
-        /// found or no such folder. Only entries whose attributes are exactly Directory are
-        /// searched into.
+        /// found or no such folder. Every directory is searched into, whatever its other
+        /// attributes, except a link (reparse point), so a link loop cannot recurse forever.
         /// </summary>
         public static string FindFileInSubFolder(string pathFolder, string fileName)
         {
@@ -1635,7 +1635,7 @@ namespace Kernel.Helpers
                     break;
                 }
 
-                if (info.Attributes == FileAttributes.Directory)
+                if ((info.Attributes & (FileAttributes.Directory | FileAttributes.ReparsePoint)) == FileAttributes.Directory)
                 {
                     resultPath = FindFileInSubFolder(info.FullName, fileName);
 

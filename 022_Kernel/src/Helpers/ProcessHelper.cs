@@ -138,7 +138,7 @@ namespace Kernel.Helpers
             }
             else
             {
-                ProcessHelperLinux();
+                ProcessHelperLinux(args);
             }
         }
 
@@ -159,7 +159,7 @@ namespace Kernel.Helpers
             }
             catch { }
         }
-        private static void ProcessHelperLinux()
+        private static void ProcessHelperLinux(string[] args)
         {
             //Get process path
             var exeName = Environment.ProcessPath;
@@ -169,7 +169,12 @@ namespace Kernel.Helpers
             var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".Xauthority");
             // Each value is wrapped in single quotes for the inner bash command; the whole command
             // is itself inside double quotes, which is why embedded double quotes are escaped too.
-            var tempExecuteCommand = $"pkexec env DISPLAY={QuoteForShell(display)} XAUTHORITY={QuoteForShell(xauthority)} {QuoteForShell(exeName)}";
+            var argText = "";
+            for (int i = 0; args != null && i < args.Length; i++)
+            {
+                argText += " " + QuoteForShell(args[i]);
+            }
+            var tempExecuteCommand = $"pkexec env DISPLAY={QuoteForShell(display)} XAUTHORITY={QuoteForShell(xauthority)} {QuoteForShell(exeName)}{argText}";
             var terminal = LinuxHelper.GetTerminalCommand();
 
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo()

@@ -279,9 +279,9 @@ namespace Kernel.Helpers
             if (item == null)
                 return changedItem;
 
-            // Without an empty check, an empty ViewerId string makes new Guid throw
-            // FormatException.
-            if (item.ViewerId != null)
+            // An empty ViewerId string leaves the item's ViewerId unset instead of making new
+            // Guid throw FormatException.
+            if (!string.IsNullOrEmpty(item.ViewerId))
                 changedItem.ViewerId = new Guid(item.ViewerId.ToString());
 
             if (item.Value != null)
@@ -640,7 +640,7 @@ namespace Kernel.Helpers
             {
                 CanCloseThisGraphic = ConvertLocalSecurityConfig((c as GraphicSecurityProto).CanCloseThisGraphic),
                 CanEditDoAction = ConvertLocalSecurityConfig((c as GraphicSecurityProto).CanEditDoAction),
-                CanOpenThisGraphic = ConvertLocalSecurityConfig((c as GraphicSecurityProto).CanEditDoAction)
+                CanOpenThisGraphic = ConvertLocalSecurityConfig((c as GraphicSecurityProto).CanOpenThisGraphic)
             };
 
             return security;

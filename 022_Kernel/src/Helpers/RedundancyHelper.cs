@@ -586,15 +586,14 @@ namespace Kernel.Helpers
                 var redConfig = response.Split(',');
                 {
                     // The two checks only need fields 0 to 2, but the lines below also read fields
-                    // 3 and 4. A reply with fewer than five fields throws IndexOutOfRangeException
-                    // there.
+                    // 3 and 4. A field missing from a shorter reply is read as an empty string.
                     if (IsRedundancyConfigured(redConfig) && AreIPAddressesDefined(redConfig))
                     {
                         var serverIP1 = redConfig[1];
-                        var serverIP2 = redConfig[2];
+                        var serverIP2 = redConfig.ElementAtOrDefault(2) ?? string.Empty;
 
-                        var currentServerStatus = redConfig[3];
-                        var currentServerID = redConfig[4];
+                        var currentServerStatus = redConfig.ElementAtOrDefault(3) ?? string.Empty;
+                        var currentServerID = redConfig.ElementAtOrDefault(4) ?? string.Empty;
 
                         // The status is matched against the enum name, ignoring case. Any other
                         // value, including Waiting or StandBy, takes the swapped order.

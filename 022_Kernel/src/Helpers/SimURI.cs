@@ -50,8 +50,14 @@ namespace Kernel.Helpers
                     //Change default parameters on type changing.
                     if (oldValue.Split(':')[0] == SimulationType.RandomNumbers.ToString())
                     {
+                        Item = StringLine.SetElementInt(Item, 0, 10000, ':');
+                        Group = StringLine.SetElementInt(Group, 1, 10, ':');
                         Frequency = 10000;
                         Samples = 10;
+                        _frequency_string = Frequency.ToString();
+                        _samples_string = Samples.ToString();
+                        SetChanged("FrequencyString");
+                        SetChanged("SamplesString");
                     }
                     SetChanged("SimType");
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 namespace Kernel.Helpers
 {
@@ -14,7 +15,8 @@ namespace Kernel.Helpers
         }
         /// <summary>
         /// An empty field or a value Convert cannot parse gives 0, so 0 cannot be told apart from a
-        /// missing or bad field. Parsing uses the current culture.
+        /// missing or bad field. Parsing uses the invariant culture when sep is a comma and the
+        /// current culture otherwise.
         /// </summary>
         public static double GetElementDouble(string source, int index, char sep)
         {
@@ -23,7 +25,7 @@ namespace Kernel.Helpers
             if(val1.Length == 0)
                 return 0;
             try{
-                val = Convert.ToDouble(val1);
+                val = sep == ',' ? Convert.ToDouble(val1, CultureInfo.InvariantCulture) : Convert.ToDouble(val1);
             }catch(Exception){
                 val = 0;
             }
@@ -170,11 +172,11 @@ namespace Kernel.Helpers
         }
         public static string SetElementDouble(string source, int index, double val)
         {
-            return StringLine.SetElement(source, index, val.ToString());
+            return StringLine.SetElement(source, index, val.ToString(CultureInfo.InvariantCulture));
         }
         public static string SetElementDouble(string source, int index, double val, char sep)
         {
-            return StringLine.SetElement(source, index, val.ToString(), sep);
+            return StringLine.SetElement(source, index, val.ToString(sep == ',' ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture), sep);
         }
         public static string SetElement(string source, int index, string val)
         {

@@ -66,9 +66,8 @@ namespace Kernel.History
                 return false;
             }
 
-            // The counter is created once per instance with waitingTimeout (10), so once
-            // IsTimedOut becomes true every later OpenConnection call returns false, even if the
-            // database is reachable again.
+            // The counter is created with waitingTimeout (10) and cleared after a successful open
+            // or a timeout, so a later OpenConnection call starts a new waiting period.
             if (openningTimeoutCounter == null)
             {
                 openningTimeoutCounter = new TimeoutCounter(waitingTimeout);
@@ -76,6 +75,7 @@ namespace Kernel.History
 
             if (openningTimeoutCounter.IsTimedOut)
             {
+                openningTimeoutCounter = null;
                 return false;
             }
 
@@ -85,6 +85,7 @@ namespace Kernel.History
             {
                 if (isConnected)
                 {
+                    openningTimeoutCounter = null;
                     return true;
                 }
             }
@@ -100,6 +101,7 @@ namespace Kernel.History
                         isConnected = false;
                         connection.Open();
                         isConnected = true;
+                        openningTimeoutCounter = null;
                         return true;
                     }
                 }
@@ -459,13 +461,13 @@ namespace Kernel.History
             {
                 cmd = connection.CreateCommand();
 
-                // "TOP 1" is SQL Server syntax; where the database rejects it, the catch logs the
-                // error and the default DateTime (ticks 0) is returned.
-                var cmdTxt = string.Format("SELECT TOP 1 ts FROM {0} ORDER BY ts", tableName);
+                // MIN is standard SQL; where the query fails, the catch logs the error and the
+                // default DateTime (ticks 0) is returned.
+                var cmdTxt = string.Format("SELECT MIN(ts) FROM {0}", tableName);
 
                 cmd.CommandText = cmdTxt;
                 rdr = cmd.ExecuteReader();
-                if (rdr.Read())
+                if (rdr.Read() && !rdr.IsDBNull(0))
                 {
                     ts = rdr.GetDecimal(0);
                     bool success = long.TryParse(ts.ToString(), out numbers);

@@ -42,14 +42,14 @@ public class HistoryEngItem : IEquatable<HistoryEngItem>
             // Same separator swap as HistoryItem.Value; a null value throws.
             if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ",")
             {
-                if (_value.Contains("."))
+                if (_value.Contains(".") && double.TryParse(_value.Replace(".", ","), out _))
                 {
                     _value = _value.Replace(".", ",");
                 }
             }
             else if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ".")
             {
-                if (_value.Contains(","))
+                if (_value.Contains(",") && double.TryParse(_value.Replace(",", "."), out _))
                 {
                     _value = _value.Replace(",", ".");
                 }
@@ -195,10 +195,13 @@ public class HistoryEngItem : IEquatable<HistoryEngItem>
                     flag = true;
                 }
 
-                // The reference moves to every sample seen, so slow drift below the deadband is
-                // never recorded.
-                confItem.LastValue = Value;
-                confItem.LastQuality = Quality;
+                // The reference moves only when a sample is recorded, so slow drift accumulates
+                // until it exceeds the deadband.
+                if (flag)
+                {
+                    confItem.LastValue = Value;
+                    confItem.LastQuality = Quality;
+                }
             }
             catch
             {

@@ -749,8 +749,15 @@ namespace Kernel.Logic
                     valDiff = true;
                 else if (_lastResult.ToString() != InvalidResult)
                 {
-                    if (val.CompareTo(tc.ConvertFromString(_lastResult.ToString())) != 0)
+                    try
+                    {
+                        if (val.CompareTo(tc.ConvertFromString(_lastResult.ToString())) != 0)
+                            valDiff = true;
+                    }
+                    catch (System.Exception)
+                    {
                         valDiff = true;
+                    }
                 }
             }
 
@@ -818,14 +825,14 @@ namespace Kernel.Logic
                 if (this.Methods != null)
                 {
                     if (this.Methods.ContainsKey(this.RetrieveTagsName) && this.Methods[this.RetrieveTagsName] != null)
-                        result = (Kernel.Tag.ITagProperty[])this.Methods[this.RetrieveTagsName].Invoke(this.CompiledObject, lst);
+                        result = (Kernel.Tag.ITagProperty[])this.Methods[this.RetrieveTagsName].Invoke(this.CompiledObject, this.Methods[this.RetrieveTagsName].GetParameters().Length == 0 ? null : lst);
                 }
 
                 Tag.ITagProperty[] screenResult = null;
                 if (this.Methods != null)
                 {
                     if (this.Methods.ContainsKey(this.RetrieveScreenTagsName) && this.Methods[this.RetrieveScreenTagsName] != null)
-                        screenResult = (Kernel.Tag.ITagProperty[])this.Methods[this.RetrieveScreenTagsName].Invoke(this.CompiledObject, lst);
+                        screenResult = (Kernel.Tag.ITagProperty[])this.Methods[this.RetrieveScreenTagsName].Invoke(this.CompiledObject, this.Methods[this.RetrieveScreenTagsName].GetParameters().Length == 0 ? null : lst);
                 }
 
                 if (result != null)

@@ -835,11 +835,12 @@ namespace Kernel.Logic
 
                     if (!functionCode.Trim().StartsWith("PHI"))
                     {
-                        parentText = parentText.Remove(j + 1, functionCode.Length);
-                        parentText = parentText.Insert(j + 1, $"{methods[i]}(sender);");
+                        int callStart = j + 1 + functionCode.Length - $"{methods[i]}();".Length;
+                        parentText = parentText.Remove(callStart, $"{methods[i]}();".Length);
+                        parentText = parentText.Insert(callStart, $"{methods[i]}(sender);");
                         // After the text is replaced, the search starts again from just past the
                         // inserted call, because the earlier index no longer matches the new text.
-                        index = parentText.IndexOf($"{methods[i]}();", j + 1 + $"{methods[i]}(sender);".Length - 1);
+                        index = parentText.IndexOf($"{methods[i]}();", callStart + $"{methods[i]}(sender);".Length - 1);
                     }
                 }
             }
@@ -990,12 +991,11 @@ namespace Kernel.Logic
                         CSharpCompilation c = GenerateCode(sourceCode);
                         compiled = c.Emit(memoryStream);
 
-                        // The emitted bytes are written even when the emit failed. File.OpenWrite
-                        // does not truncate, so a shorter output leaves old bytes at the end of
-                        // the file.
-                        if (GenerateDll && Directory.Exists(Path))
+                        // The emitted bytes are written only when the emit succeeded, and the
+                        // file is truncated first so no old bytes remain at its end.
+                        if (GenerateDll && compiled.Success && Directory.Exists(Path))
                         {
-                            FileStream cilStream = File.OpenWrite(CompilerFile);
+                            FileStream cilStream = File.Create(CompilerFile);
                             memoryStream.WriteTo(cilStream);
                             cilStream.Flush();
                             cilStream.Close();

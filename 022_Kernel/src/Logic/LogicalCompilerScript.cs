@@ -90,6 +90,7 @@ namespace Kernel.Logic
                 else
                 {
                     var isTrigger = false;
+                    translatedError = null;
                     // Errors are translated only for units whose parent is not a UOChild_ element.
                     // Only the "Trigger" editor type opens the events editor.
                     if (!parentElement.StartsWith("UOChild_"))
@@ -190,10 +191,10 @@ namespace Kernel.Logic
                     {
                         compileResult = GenerateCode(additional_sources).Emit(ms);
                         // The assembly is always emitted to memory. It is written to CompilerFile
-                        // only when GenerateDll is set.
-                        if (GenerateDll)
+                        // only when GenerateDll is set and the emit succeeded.
+                        if (GenerateDll && compileResult.Success)
                         {
-                            FileStream file = File.OpenWrite(CompilerFile);
+                            FileStream file = File.Create(CompilerFile);
                             ms.WriteTo(file);
                             file.Flush();
                             file.Close();

@@ -29,6 +29,11 @@ namespace Kernel.Logic
 		/// </summary>
 		private static char[] extendedASCIIChars;
 
+		/// <summary>
+		/// Remote libraries already loaded, keyed by library path, so each is copied and loaded once.
+		/// </summary>
+		private static readonly Dictionary<string, Assembly> remoteAssemblies = new Dictionary<string, Assembly>();
+
 		static LogicalHelper()
 		{
 			extendedASCIIChars = new char[128];
@@ -93,24 +98,51 @@ namespace Kernel.Logic
 				// because LoadFile needs a path on disk.
 				if (Program.IsRemote)
 				{
-					String tempName = Path.GetTempFileName();
 					AssemblyName = Path.Combine(Paths.FunctionLibraryPath, AssemblyName);
 
-					Stream inStream = new RStream (AssemblyName, null, false);
-					FileStream outStream = new FileStream(tempName, FileMode.Create);
-					Byte[] bytes = new Byte[inStream.Length];
-					// A single Read may return fewer bytes than requested; the result is not
-					// checked.
-					inStream.Read(bytes, 0, (Int32)inStream.Length);
-					inStream.Close();
-					inStream.Dispose();
-					inStream = null;
+					lock (remoteAssemblies)
+					{
+						if (!remoteAssemblies.TryGetValue(AssemblyName, out a))
+						{
+							String tempName = Path.GetTempFileName();
+							Stream inStream = null;
+							FileStream outStream = null;
+							bool loaded = false;
 
-					outStream.Write(bytes,0, bytes.Length);
-					outStream.Close();
-					outStream.Dispose();
+							try
+							{
+								inStream = new RStream (AssemblyName, null, false);
+								outStream = new FileStream(tempName, FileMode.Create);
+								Byte[] bytes = new Byte[inStream.Length];
+								// A single Read may return fewer bytes than requested; the result is not
+								// checked.
+								inStream.Read(bytes, 0, (Int32)inStream.Length);
+								inStream.Close();
+								inStream.Dispose();
+								inStream = null;
 
-					a = Assembly.LoadFile(tempName);
+								outStream.Write(bytes,0, bytes.Length);
+								outStream.Close();
+								outStream.Dispose();
+								outStream = null;
+
+								// The temp file stays while the assembly is loaded, as LoadFile
+								// keeps it open.
+								a = Assembly.LoadFile(tempName);
+								remoteAssemblies.Add(AssemblyName, a);
+								loaded = true;
+							}
+							finally
+							{
+								if (inStream != null)
+									inStream.Dispose();
+								if (outStream != null)
+									outStream.Dispose();
+								if (!loaded)
+									File.Delete(tempName);
+							}
+						}
+					}
 				}
 				else
 				{

@@ -163,7 +163,7 @@ namespace Kernel.Logic {
             // On veut ensuite l'écrire dans un fichier et non en mémoire
             p.GenerateInMemory = false;
             p.OutputAssembly = CompilerFile;
-            if (results.Errors.Count == 0) {
+            if (!results.Errors.HasErrors) {
                 if (_name != null)
                     c.CompileAssemblyFromSource(p, s);
                 return true;
@@ -193,7 +193,7 @@ namespace Kernel.Logic {
                             // No stub is emitted for a name equal, ignoring case, to the first
                             // unit's function name, so that name is not declared twice.
                             if (((LogicalUnit)Units[0]).FunctionName.ToUpper().CompareTo(en[idx].ToUpper()) != 0) {
-                                mth_tpl += $"public void {en[idx]}() {{return;}}\n\n";
+                                mth_tpl += $"public static void {en[idx]}() {{return;}}\n\n";
                             }
                             ++idx;
                         }
@@ -205,8 +205,9 @@ namespace Kernel.Logic {
                         // clean result here is written to CompilerFile and the method returns at
                         // once.
                         results = c.CompileAssemblyFromSource(p, new string[] { s });
-                        if (results.Errors.Count == 0)
+                        if (!results.Errors.HasErrors)
                             return true;
+                        break;
                     }
                 }
             }

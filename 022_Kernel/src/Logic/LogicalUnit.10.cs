@@ -250,7 +250,7 @@ namespace Kernel.Logic
                 {
                     // The inner exception's message is included because Invoke wraps errors thrown
                     // by the compiled method in a TargetInvocationException.
-                    RuntimeLogger.Log(MessageSeverity.error, RuntimeSource.System, string.Format(StringTable.LogicalUnit_ErrorTagScubscription, ex.InnerException != null ? (" { " + ex.InnerException.Message + " }") : string.Empty), ex);
+                    RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.System, string.Format(StringTable.LogicalUnit_ErrorTagScubscription, ex.InnerException != null ? (" { " + ex.InnerException.Message + " }") : string.Empty), ex);
                 }
             }
             #endregion

@@ -204,10 +204,23 @@ namespace Kernel.Logic
 
             List<TextToEscape> textToEscapes = new List<TextToEscape>();
 
-            // Quoted text is set aside before the screen bindings are looked for, and put back
-            // afterwards.
+            // Quoted text holding a '#' is set aside before the screen bindings are looked for, and
+            // put back afterwards. Other quoted text is put back at once, so a binding whose
+            // arguments hold quoted text still matches the restored line.
             if (expr.Contains("\""))
-                LogicalHelper.CleanQuotes(expr, ref textToEscapes);
+            {
+                expr = LogicalHelper.CleanQuotes(expr, ref textToEscapes);
+                int shift = 0;
+                foreach (TextToEscape tte in textToEscapes.ToArray())
+                {
+                    tte.charPositionInLine += shift;
+                    if (tte.text.Contains("#"))
+                        continue;
+                    expr = expr.Remove(tte.charPositionInLine, 2).Insert(tte.charPositionInLine, tte.text);
+                    shift += tte.text.Length - 2;
+                    textToEscapes.Remove(tte);
+                }
+            }
 
             if (!string.IsNullOrEmpty(expr) && m_screenTagsParser != null)
             {
@@ -221,7 +234,7 @@ namespace Kernel.Logic
             }
 
             if (textToEscapes.Count > 0)
-                LogicalHelper.NormalizeQuotes(expr, textToEscapes);
+                expr = LogicalHelper.NormalizeQuotes(expr, textToEscapes);
 
             foreach (ScreenTagEnumerator screenTag in screenTags)
             {

@@ -244,7 +244,7 @@ namespace Kernel.Logic
                     if (_localTag.Prop == null)
                         _localTag = GetTagProperties(_localTag);
 
-                    if (!IsTagValid(_localTag, validTypes))
+                    if (_localTag != null && !IsTagValid(_localTag, validTypes))
                         message = string.Format(StringTable.Script_AssociatingDifferentTypes, _localTag.Prop.Type, tagItem.Prop.Type, wholeMatch);
                 }
             }

@@ -173,7 +173,7 @@ namespace Kernel.Logic
             var function = new StringBuilder();
             // Code that already contains the prototype is kept as written; otherwise it is wrapped
             // in the header and footer.
-            if (!code.Contains(FunctionPrototype))
+            if (!(code ?? "").Contains(FunctionPrototype))
             {
                 function = new StringBuilder(FunctionHeader);
             }
@@ -183,7 +183,7 @@ namespace Kernel.Logic
                 function.AppendLine(line);
             }
 
-            if (!code.Contains(FunctionPrototype))
+            if (!(code ?? "").Contains(FunctionPrototype))
             {
                 function.AppendLine(FunctionFooter);
             }

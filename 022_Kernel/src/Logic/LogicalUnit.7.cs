@@ -126,11 +126,11 @@ namespace Kernel.Logic
                     for (var i = 0; i < split.Length; i++)
                     {
                         string word = split[i];
-                        // A lone brace token recurses from the next line down and takes that
+                        // A lone brace token recurses from the line above and takes that
                         // result as the new position.
                         if (word.Trim() == '{'.ToString())
                         {
-                            current = GetLastPossibleLine(code, current + 1, ref p_hasExceptions);
+                            current = GetLastPossibleLine(code, current, ref p_hasExceptions);
                             hasSpace = false;
                             continue;
                         }

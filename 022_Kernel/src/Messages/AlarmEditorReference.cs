@@ -51,14 +51,15 @@ namespace Kernel.Messages
 
     #region public  methods
 		/// <summary>
-		/// Two references are equal when their alarm ids match; a non-null argument of another type
-		/// throws InvalidCastException instead of returning false.
+		/// Two references are equal when their alarm ids match; an argument of another type
+		/// is never equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			if (obj != null)
+			AlarmEditorReference other = obj as AlarmEditorReference;
+			if (other != null)
 			{
-				if ((m_sAlarmId.CompareTo(( (AlarmEditorReference) obj).m_sAlarmId) == 0) )
+				if ((m_sAlarmId.CompareTo(other.m_sAlarmId) == 0) )
 				{
 					return true;
 				}
@@ -67,12 +68,12 @@ namespace Kernel.Messages
     	}
 
     	/// <summary>
-    	/// Uses the base hash, so two equal references usually hash differently and will not match
+    	/// Hashes the alarm id, so two equal references hash alike and match
     	/// as dictionary or hash set keys.
     	/// </summary>
     	public override int GetHashCode()
     	{
-    		return base.GetHashCode();
+    		return m_sAlarmId.GetHashCode();
     	}
 		public override string GetReferenceInfo()
 		{

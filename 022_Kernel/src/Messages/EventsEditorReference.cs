@@ -208,7 +208,7 @@ namespace Kernel.Messages
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return m_oEventId.GetHashCode();
 		}
 	}
 }

@@ -62,7 +62,16 @@ namespace Kernel.Messages
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int hash = m_iLine.GetHashCode();
+				hash = hash * 31 + m_bIsLast.GetHashCode();
+				if( m_sSignature != null )
+					hash = hash * 31 + StringComparer.CurrentCulture.GetHashCode( m_sSignature );
+				if( m_sRealFile != null )
+					hash = hash * 31 + StringComparer.CurrentCulture.GetHashCode( m_sRealFile );
+				return hash;
+			}
 		}
 	}
 }

@@ -115,7 +115,7 @@ namespace Kernel.Messages {
 
 		public override bool Equals(object obj)
 		{
-			if (obj == null)
+			if (!(obj is GraphicEditorReference))
 				return false;
 
 			// Equality looks only at the graphic object name, compared culture-aware through
@@ -134,14 +134,14 @@ namespace Kernel.Messages {
 
             if (!string.IsNullOrEmpty(m_sFunctionName))
             {
-				// When a function name is set and ItemIndex is above zero, Property must also be
-				// set, because its component type is read here.
+				// When a function name is set and ItemIndex is above zero, the component type of
+				// Property is read here if Property is set.
 				if (this.ItemIndex > 0)
 				{
 					// MultiTagViewer components use the localized column label instead of "Item".
 					// Example: object "Pump1", index 3, function "OnClick" gives "Pump1 - Item 3 -
 					// OnClick".
-					if (m_oProperty.ComponentType.Name == "MultiTagViewer")
+					if (m_oProperty != null && m_oProperty.ComponentType.Name == "MultiTagViewer")
 						sInfo += string.Format(" - {0} {1} - {2}", ConfigSuite.Internationalization.StringTable.MTV_Description_Column, this.ItemIndex, m_sFunctionName);
 					else
 						sInfo += string.Format(" - Item {0} - {1}", this.ItemIndex, m_sFunctionName);

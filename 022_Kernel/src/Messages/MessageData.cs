@@ -944,9 +944,9 @@ namespace Kernel.Messages
 			MessageData m = obj as MessageData;
 			if (m == null) return 1;
 
-			// The message is compared with Equals on this instance's text, so the instance being
-			// compared must have a non-null m_sMessage.
-			if (!m_sMessage.Equals(m.m_sMessage))
+			// The message is compared with string.Equals, so a null message matches only a null
+			// message on the other side.
+			if (!string.Equals(m_sMessage, m.m_sMessage))
 				return 1;
 			// A null file, line or reference matches only a null on the other side. A non-null
 			// value is matched with Equals.

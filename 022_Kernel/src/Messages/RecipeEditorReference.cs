@@ -3,14 +3,16 @@ using System.Runtime.Serialization;
 namespace Kernel.Messages
 {
     /// <summary>
-    /// None of the fields carry DataMember, so serializing this contract writes no document name,
-    /// info or line.
+    /// The document name, info and line are data members, so serializing this contract writes them.
     /// </summary>
     [DataContract(Name= "RecipeEditorReference", Namespace = "Kernel.Messages")]
     public class RecipeEditorReference :EditorReference
     {
+        [DataMember]
         private string m_sDocName;
+        [DataMember]
         private string m_sInfo;
+        [DataMember]
         private int m_iLine = -1;
 
         public RecipeEditorReference(string docName)

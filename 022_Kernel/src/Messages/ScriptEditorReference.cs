@@ -98,14 +98,14 @@ namespace Kernel.Messages
         }
 
         /// <summary>
-        /// Compares name, line, column and length but not the information text. Throws if the other
-        /// object is not a ScriptEditorReference or if this name is null.
+        /// Compares name, line, column and length but not the information text. Returns false if the
+        /// other object is not a ScriptEditorReference; a null name is allowed.
         /// </summary>
         public override bool Equals(object obj)
         {
             if (obj == null)
                 return false;
-            if (!_name.CompareTo(((ScriptEditorReference)obj)._name).Equals(0))
+            if (!(obj is ScriptEditorReference) || String.Compare(_name, ((ScriptEditorReference)obj)._name) != 0)
                 return false;
             else if (this._line != ((ScriptEditorReference)obj)._line)
                 return false;
@@ -123,7 +123,7 @@ namespace Kernel.Messages
         {
             return _Information == "Line: -1" ?
                 String.Format(StringTable.ScriptEditorReference_Line, _line.ToString()) :
-                _Information == "" ?
+                String.IsNullOrEmpty(_Information) ?
                 _name : _Information;
 
         }

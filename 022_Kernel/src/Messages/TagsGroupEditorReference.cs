@@ -6,13 +6,16 @@ namespace Kernel.Messages
 	public class TagsGroupEditorReference : EditorReference
 	{
 		/// <summary>
-		/// Neither field nor m_iLine carries DataMember, so under DataContract serialization they
-		/// are not written and come back as defaults.
+		/// Both fields and m_iLine carry DataMember, so under DataContract serialization they
+		/// are written and restored.
 		/// </summary>
+		[DataMember]
 		private string m_sDocName = "";
 
+		[DataMember]
 		private string m_sTagName = "";
 
+		[DataMember]
 		private int m_iLine;
 
 		public TagsGroupEditorReference(string docName)

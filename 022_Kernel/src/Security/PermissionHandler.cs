@@ -96,7 +96,7 @@ namespace Kernel.Security
 
                 if (res != null) return res.Value;
 
-                if (oGraphicObject.ParentSecurity.CanEditDoAction == null)
+                if (oGraphicObject.ParentSecurity?.CanEditDoAction == null)
                     return true;
 
                 foreach (Profile profile in currentProfile.DependentProfiles)
@@ -114,7 +114,7 @@ namespace Kernel.Security
                 res = oGraphicObject.CanEditDoAction.getLocalPermission(currentProfile.Id);
                 if (res != null) return res.Value;
 
-                res = oGraphicObject.ParentSecurity.CanEditDoAction == null
+                res = oGraphicObject.ParentSecurity?.CanEditDoAction == null
                     ? true
                     : oGraphicObject.ParentSecurity.CanEditDoAction.getLocalPermission(currentProfile.Id);
             }
@@ -304,13 +304,13 @@ namespace Kernel.Security
                     if (res == true)
                         continue;
 
-                    res = oGraphicDocument.CanCloseThisGraphic.getLocalPermission(profile.Id);
+                    res = oGraphicDocument.CanCloseThisGraphic?.getLocalPermission(profile.Id);
                     if (res == null || !res.Value) continue;
                     return true;
                 }
             }
             else
-                res = oGraphicDocument.CanCloseThisGraphic.getLocalPermission(currentProfile.Id);
+                res = oGraphicDocument.CanCloseThisGraphic?.getLocalPermission(currentProfile.Id);
 
             if (res != null)
                 return res.Value;

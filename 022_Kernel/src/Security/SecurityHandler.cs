@@ -282,6 +282,7 @@ namespace Kernel.Security
                 // Update last login attempt time
                 m_LastLoginAttemptTime = DateTime.Now;
                 Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, Messages.RuntimeSource.Security, string.Format(StringTable.SecurityHandler_LoginBlocked_Msg, ProjectSettingsHandler.SecuritySettings.LoginBlockedTime));
+                return LoginError.WRONG_USER;
             }
 
             if (update)
@@ -293,8 +294,7 @@ namespace Kernel.Security
                 AuditHelper.AuditLog(sLogin, "Login failed", "login failed", string.Empty);
 
             // A user that was found but whose password check failed arrives here; an unknown user
-            // also falls through after its own counting above, so it is counted and audited twice
-            // when update is true.
+            // returns above after its own counting.
             if (!ConfigSuite.Security.SecurityHelper.CheckBlockLoginTries(m_FailedLoginAttempts))
             {
                 // Update last login attempt time

@@ -56,10 +56,9 @@ namespace Kernel.Tag
 		private Boolean isAlarmEnabled;
 
 		/// <summary>
-		/// This field and isAlarmEnabled are both given the data member name "IsAlarmEnabled", so
-		/// the serialized form carries that name twice.
+		/// This field is stored under its own data member name, separate from isAlarmEnabled.
 		/// </summary>
-		[DataMember(Name = "IsAlarmEnabled", Order = 32)]
+		[DataMember(Name = "IsViewerTag", Order = 32)]
 		private Boolean isViewerTag;
 
 		/// <summary>
@@ -585,10 +584,10 @@ namespace Kernel.Tag
 
 			CommURI uri = new CommURI( "" );
 			string[ ] ss = sl.GetElement( 3 ).Split( '\t' );
-			// Two row layouts are accepted: the address starts at column 3, or at column 7 when
-			// column 3 does not hold a tag type name. A row that matches neither updates only
+			// Two row layouts are accepted: the address starts at column 3 when column 3 does not
+			// hold a tag type name, or else at column 7. A row that matches neither updates only
 			// description and retentive flag.
-			if ( ss.Length != 0 && Enum.IsDefined( typeof( EnumTagType ), ss[0] ) )
+			if ( ss.Length != 0 && !Enum.IsDefined( typeof( EnumTagType ), ss[0] ) )
 			{
 				uri.Server = sl.GetElement( 3 );
 				uri.Group = sl.GetElement( 4 );

@@ -25,8 +25,10 @@ namespace Kernel.Tag
         public DynamicVector(string sType, int nSize1, Vector1Dim oldTag) : base(sType, nSize1)
         {
             SetName(oldTag.GetParent(), oldTag.AtomicName);
+            var sample = getSample();
             for (int i = 0; i < nSize1; i++)
-                this[i] = getSample();
+                this[i] = sample == null ? null : (AbstractTypeString)((ICloneable)sample).Clone();
+            SetElementsName();
         }
 
         public DynamicVector(Vector1Dim oldTag)

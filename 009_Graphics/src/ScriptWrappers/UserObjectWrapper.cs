@@ -50,6 +50,7 @@ namespace ScriptWrappers
                     message = string.Format(ConfigSuite.Internationalization.StringTable.InvalidGraphicObjectMinWidthException_Number, documentName, ((Graphics.Objects.AbstractGObject)userObject).Name.Text, "1");
                     Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.DATA_ERROR, Kernel.Messages.RuntimeSource.GRAPHIC_OBJECT, message);
                     ((Graphics.Objects.AbstractGObject)userObject).Component.Width = 0;
+                    return;
                 }
                 if (((Graphics.Objects.AbstractGObject)userObject).Component != null)
                 {
@@ -119,6 +120,7 @@ namespace ScriptWrappers
                     message = string.Format(ConfigSuite.Internationalization.StringTable.InvalidGraphicObjectMinHeightException_Number, documentName, ((Graphics.Objects.AbstractGObject)userObject).Name.Text, "1");
                     Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.DATA_ERROR, Kernel.Messages.RuntimeSource.GRAPHIC_OBJECT, message);
                     ((Graphics.Objects.AbstractGObject)userObject).Component.Height = 0;
+                    return;
                 }
                 if (((Graphics.Objects.AbstractGObject)userObject).Component != null)
                 {

@@ -27,7 +27,7 @@ namespace Graphics.Scripting.Wrappers
             set
             {
                 // A negative width is logged as a warning and the component width is set to zero,
-                // but execution continues and the rescale below still uses the negative value.
+                // and the rescale below is skipped.
                 if (value < 0d)
                 {
                     string docName = "";
@@ -40,6 +40,7 @@ namespace Graphics.Scripting.Wrappers
                     Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, Kernel.Messages.RuntimeSource.Wrapper, message);
 
                     ((Graphics.Objects.GUserObject)wrappedObject).Component.Width = 0.0;
+                    return;
                 }
 
                 // Only the null check guards the rescale; a null component in the negative branch
@@ -95,8 +96,7 @@ namespace Graphics.Scripting.Wrappers
             }
             set
             {
-                // A negative height is logged and zeroed, then the rescale still runs with the
-                // negative value.
+                // A negative height is logged and zeroed, and the rescale below is skipped.
                 if (value < 0d)
                 {
                     string docName = "";
@@ -108,6 +108,7 @@ namespace Graphics.Scripting.Wrappers
                     Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, Kernel.Messages.RuntimeSource.Wrapper, message);
 
                     ((Graphics.Objects.GUserObject)wrappedObject).Component.Height = 0.0;
+                    return;
                 }
 
                 if (((Graphics.Objects.GUserObject)wrappedObject).Component == null)

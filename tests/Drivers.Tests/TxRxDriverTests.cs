@@ -69,5 +69,33 @@ namespace Drivers.Tests
             Assert.Equal("Could not connect", driver.Call("GetErrorInfo", result));
             Assert.Equal(false, driver.Call("IsConnected"));
         }
+
+        [Fact]
+        public void ConnectToAnotherPortWhileConnectedOpensTheNewPort()
+        {
+            var first = new TcpListener(IPAddress.Loopback, 0);
+            var second = new TcpListener(IPAddress.Loopback, 0);
+            first.Start();
+            second.Start();
+            try
+            {
+                var driver = LoadedDriver.Load("TordaLinTxRx", "TxRx");
+                var config = driver.Create("DorvaRex.Configuration", ("Type", "TCP/IP"), ("Ip", "127.0.0.1"), ("Port", ((IPEndPoint)first.LocalEndpoint).Port.ToString()));
+                Assert.Equal(0, driver.Call("Connect", config));
+                Assert.Equal(0, driver.Call("Connect", config));
+                using TcpClient peer = first.AcceptTcpClient();
+                Assert.False(first.Pending()); // the same address keeps its one connection
+
+                var moved = driver.Create("DorvaRex.Configuration", ("Type", "TCP/IP"), ("Ip", "127.0.0.1"), ("Port", ((IPEndPoint)second.LocalEndpoint).Port.ToString()));
+                Assert.Equal(0, driver.Call("Connect", moved));
+                Assert.True(second.Pending());
+                Assert.Equal(0, driver.Call("Disconnect"));
+            }
+            finally
+            {
+                first.Stop();
+                second.Stop();
+            }
+        }
     }
 }

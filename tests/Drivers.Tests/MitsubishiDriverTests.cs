@@ -111,5 +111,22 @@ namespace Drivers.Tests
             Assert.Equal("Could not connect", driver.Call("GetErrorInfo", result));
             Assert.Equal(false, driver.Call("IsConnected"));
         }
+
+        [Fact]
+        public void TextShorterThanTheItemLengthIsWrittenWhole()
+        {
+            using var plc = new McTestServer();
+            var driver = LoadedDriver.Load("TordaLinMitsubishi", "Mitsubishi");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", plc.Port.ToString()), ("Type", "TCP/IP"), ("Frame", "MC3E"));
+            Assert.Equal(0, driver.Call("Connect", config));
+
+            var text = driver.Create("DorvaRex.DriverItem", ("Io", "D"), ("Address", "300"), ("Type", "String"), ("Length", "4"));
+            LoadedDriver.Set(text, "Values", new List<object> { "AB" });
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", text)));
+
+            Assert.Single(driver.WriteFinished);
+            Assert.Equal(0, LoadedDriver.Get(text, "Status"));
+            Assert.Equal((ushort)0x4241, plc.D[300]); // "AB", first character in the low byte
+        }
     }
 }

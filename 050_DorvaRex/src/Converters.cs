@@ -161,7 +161,7 @@ namespace DorvaRex
                         // low byte 0x42, which are appended in that order. A zero byte adds no
                         // character.
                         string text = binaryVal.Length > 8 ? binaryVal.Substring(binaryVal.Length - 8, 8) : "0";
-                        string otraVariable = binaryVal.Length > 7 ? binaryVal.Substring(0, binaryVal.Length - 8) : binaryVal;
+                        string otraVariable = binaryVal.Length > 8 ? binaryVal.Substring(0, binaryVal.Length - 8) : binaryVal;
 
                         var valuesString1 = BinaryToDecimal(text);
                         var valuesString2 = BinaryToDecimal(otraVariable);

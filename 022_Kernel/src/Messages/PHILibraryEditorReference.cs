@@ -21,13 +21,12 @@ namespace Kernel.Messages
         }
 
         /// <summary>
-        /// Casts obj without a type check, so comparing with another EditorReference subtype throws
-        /// InvalidCastException; a null signature or code on this instance throws
-        /// NullReferenceException.
+        /// Another EditorReference subtype is never equal; a null signature or code on this
+        /// instance throws NullReferenceException.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj == null)
+            if (!(obj is PHILibraryEditorReference))
                 return false;
             if (this.m_sSignature.CompareTo(((PHILibraryEditorReference)obj).m_sSignature) != 0)
                 return false;

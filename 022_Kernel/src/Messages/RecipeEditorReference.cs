@@ -71,11 +71,11 @@ namespace Kernel.Messages
         }
         /// <summary>
         /// Line and info must both match too, so the same document at line 3 and line 5 are
-        /// different references; the cast throws for other subtypes.
+        /// different references; other subtypes are never equal.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj == null)
+            if (!(obj is RecipeEditorReference))
                 return false;
             if (this.m_sDocName.CompareTo(((RecipeEditorReference)obj).m_sDocName) != 0)
                 return false;

@@ -88,7 +88,7 @@ namespace Kernel.Messages{
 
 		public override bool Equals(object obj)
 		{
-            if (obj == null)
+            if (!(obj is HistoryEditorReference))
 				return false;
 
             // Equality is by history id only. References built without an id share the empty Guid

@@ -170,13 +170,12 @@ namespace Kernel.Messages
         /// <param name="obj">比较对象</param>
         public override bool Equals(object obj)
         {
-            if(obj == null)
+            if(!(obj is OPCHDAEditorReference))
             {
                 return false;
             }
-            // The argument is cast without a type check, so comparing with an object of another
-            // type throws InvalidCastException. Only the id is compared; column, length, line, tag
-            // and text are ignored.
+            // An object of another type is never equal. Only the id is compared; column, length,
+            // line, tag and text are ignored.
             if (this.opchdaId.CompareTo(((OPCHDAEditorReference)obj).opchdaId) != 0)
             {
                 return false;

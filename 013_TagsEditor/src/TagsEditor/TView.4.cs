@@ -230,7 +230,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
         DeviationAlarmMemento m2;
        if (oTag.IsDeviationAlarmEnabled)
         {
-           m2 = new DeviationAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.DeviationAlarm.IsEnabled.ValueBool, oTag.DeviationAlarm.Message.ValueString, oTag.DeviationAlarm.Priority.ValueInt, oTag.DeviationAlarm.TimeToLevelUp.ValueInt, oTag.DeviationAlarm.Variance.ValueInt);        
+           m2 = new DeviationAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.DeviationAlarm.IsEnabled.ValueBool, oTag.DeviationAlarm.Message.ValueString, oTag.DeviationAlarm.Priority.ValueInt, oTag.DeviationAlarm.TimeToLevelUp.ValueInt, oTag.DeviationAlarm.Variance.ValueReal);        
         }
         else
         {
@@ -246,7 +246,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable
         FreezeAlarmMemento m2;
         if (oTag.IsFreezeAlarmEnabled)
         {
-            m2 = new FreezeAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.FreezeAlarm.IsEnabled.ValueBool, oTag.FreezeAlarm.Message.ValueString, oTag.FreezeAlarm.Priority.ValueInt, oTag.FreezeAlarm.Time.ValueInt, oTag.FreezeAlarm.DeadBand.ValueInt);        
+            m2 = new FreezeAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.FreezeAlarm.IsEnabled.ValueBool, oTag.FreezeAlarm.Message.ValueString, oTag.FreezeAlarm.Priority.ValueInt, oTag.FreezeAlarm.Time.ValueInt, oTag.FreezeAlarm.DeadBand.ValueReal);        
         }
         else
         {

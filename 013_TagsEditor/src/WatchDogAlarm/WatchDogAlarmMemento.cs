@@ -105,8 +105,10 @@ namespace WatchDogAlarm
                 }
             }
 
-            // Of the alarm mementos, only this one reselects the tag in the view after restoring.
-            tagWrapper.View.SetSelectedItem(tagWrapper, false);
+            // Of the alarm mementos, only this one reselects the tag in the view after restoring,
+            // when the view exists.
+            if (tagWrapper.View != null)
+                tagWrapper.View.SetSelectedItem(tagWrapper, false);
             return redoMemento;
         }
     }

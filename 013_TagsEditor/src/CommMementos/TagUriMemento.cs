@@ -39,7 +39,7 @@ internal class TagUriMemento : TagMemento
 		bool flag = false;
 		// The property selection is refreshed only when reselection is allowed and another row is
 		// currently selected.
-		if (data.View.CanReselectInUndoRedo && (object)((DataWrapper<TagWrapper>)data.View.TagList.SelectedItem).Data != data)
+		if (data.View.CanReselectInUndoRedo && data.View.TagList.SelectedItem is DataWrapper<TagWrapper> selected && (object)selected.Data != data)
 		{
 			flag = true;
 		}

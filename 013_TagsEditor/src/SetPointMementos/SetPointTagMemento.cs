@@ -38,9 +38,8 @@ namespace SetPointMementos
             var tag = tagWrapper.GetTagFromTagObject(tagWrapper.TagObject, _propertyName.Split('.').ToList()) as ITagNumeric;
 
             oldMemento = new SetPointTagMemento(_tagIndex, _propertyName, tag.SetPoint.ValueString);
-            // Text comparison, so "1.0" and "1" count as different even though they are
-            // numerically equal. It must run before the write, or it would always match.
-            bool wasObjectSelected = tag.SetPoint.ValueString.Equals(_newValue);
+            // Starts false; set below only when another tag is selected.
+            bool wasObjectSelected = false;
             tag.SetPoint.ValueString = (string)_newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 

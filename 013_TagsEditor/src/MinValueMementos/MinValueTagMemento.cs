@@ -36,9 +36,8 @@ namespace MinValueMementos
             var tag = tagWrapper.GetTagFromTagObject(tagWrapper.TagObject, _propertyName.Split('.').ToList()) as ITagNumeric;
 
             oldMemento = new MinValueTagMemento(_tagIndex, _propertyName, tag.MinValue.Value);
-            // Compared before the write, since afterwards both sides would be the same. Equals
-            // follows the boxed type, so an int 5 and a double 5.0 count as different.
-            bool wasObjectSelected = tag.MinValue.Value.Equals(_newValue);
+            // Starts false; set below only when another tag is selected.
+            bool wasObjectSelected = false;
             tag.MinValue.Value = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
@@ -47,8 +46,6 @@ namespace MinValueMementos
                 var dataWrapper = tagWrapper.View.TagList.SelectedItem as DataWrapper<TagWrapper>;
                 if ((dataWrapper != null) && (dataWrapper.Data != tagWrapper))
                 {
-                    // wasObjectSelected may already be true from the comparison above. Here it can
-                    // only go from false to true.
                     wasObjectSelected = true;
                 }
                 if (wasObjectSelected)

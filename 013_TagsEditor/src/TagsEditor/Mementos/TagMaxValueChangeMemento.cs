@@ -37,9 +37,8 @@ namespace TagsEditor.Mementos
             var tag = tagWrapper.GetTagFromTagObject(tagWrapper.TagObject, _propertyName.Split('.').ToList()) as ITagNumeric;
 
             oldMemento = new TagMaxValueChangeMemento(_tagIndex, _propertyName, tag.MaxValue.Value);
-            // Must come before the assignment, or the comparison would always succeed.
-            // Value.Equals throws if the current maximum is null.
-            bool wasObjectSelected = tag.MaxValue.Value.Equals(_newValue);
+            // Starts false; set below only when another tag is selected.
+            bool wasObjectSelected = false;
             tag.MaxValue.Value = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
@@ -50,7 +49,7 @@ namespace TagsEditor.Mementos
                 {
                     wasObjectSelected = true;
                 }
-                // True either when the value did not change or when a different tag is selected.
+                // True only when a different tag is selected.
                 if (wasObjectSelected)
                 {
                     tagWrapper.View.SetSelectedProperty(tagWrapper, false);

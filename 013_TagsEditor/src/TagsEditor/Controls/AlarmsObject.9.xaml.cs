@@ -224,18 +224,24 @@ namespace TagsEditor.Controls
                 if (!createdNew)
                     dv.mutex.WaitOne();
             }
-            vect.Reset();
-            while (vect.MoveNext())
+            try
             {
-                object o = vect.Current;
-                AddTagAlarms(o, extCounter, alarms);
+                vect.Reset();
+                while (vect.MoveNext())
+                {
+                    object o = vect.Current;
+                    AddTagAlarms(o, extCounter, alarms);
+                }
             }
-            DynamicVector dv2 = vect as DynamicVector;
-            if (dv2 != null)
+            finally
             {
-                // Released only after enumeration ends; an exception inside the loop leaves the
-                // mutex held.
-                dv2.mutex.ReleaseMutex();
+                DynamicVector dv2 = vect as DynamicVector;
+                if (dv2 != null)
+                {
+                    // Released after enumeration ends, also when it throws.
+                    dv2.mutex.ReleaseMutex();
+                    dv2.mutex.Dispose();
+                }
             }
         }
     }

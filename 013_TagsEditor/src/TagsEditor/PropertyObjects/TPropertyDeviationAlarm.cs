@@ -392,6 +392,8 @@ namespace TagsEditor.PropertyObjects
             // Mirrors tag-side changes of the switch, the variance and the return time into the
             // editors. When PropBool reports the new value, setting the switch goes on through
             // DeviationPropertyChanged like an edit in the grid.
+            if (this.EAlarmDeviation == null)
+                return true;
             if (sender == (this.EAlarmDeviation as IAlarmEnabled).IsEnabled)
                 this.pbIsEnabled.Value = Convert.ToBoolean(value);
             else if (sender == this.EAlarmDeviation.Variance)
@@ -626,10 +628,10 @@ namespace TagsEditor.PropertyObjects
                 return;
             // Keys are compared exactly. A source that is not this class, or an unknown key,
             // leaves everything unchanged. The return time is copied under the key
-            // "DeviationTime", not under its property name.
+            // "DeviationTime" or its property name.
             if (propertyName == "IsDeviationEnabled")
                 this.pbIsEnabled.SetValue(temp.pbIsEnabled, "Value");
-            else if (propertyName == "DeviationTime")
+            else if (propertyName == "DeviationTime" || propertyName == "DeviationTimeToLevelUp")
                 ((PropEditInt)this.peiTimeToLevelUp).SetValue(temp.peiTimeToLevelUp, "Value");
             else if (propertyName == "DeviationVariance")
             {
@@ -769,14 +771,15 @@ namespace TagsEditor.PropertyObjects
                 return;
             if (disposing)
             {
-                // Alarm callbacks are unregistered only while EAlarmDeviation is reachable, that
-                // is, while the tag's deviation alarm is on.
-                if (this.EAlarmDeviation != null)
+                // Alarm callbacks are unregistered from the tag's deviation alarm whether or not
+                // it is on.
+                IDeviationAlarm deviationAlarm = this.oTag?.DeviationAlarm;
+                if (deviationAlarm != null)
                 {
-                    this.EAlarmDeviation.Variance.UnregisterOnChanging(TagPropertyChanging);
-                    this.EAlarmDeviation.TimeToLevelUp.UnregisterOnChanging(TagPropertyChanging);
-                    (EAlarmDeviation as IAlarmEnabled).IsEnabled.UnregisterOnChanging(TagPropertyChanging);
-                    (this.EAlarmDeviation as IAlarm).UnregisterOnChanged(OnChangedAlarmHandler);
+                    deviationAlarm.Variance.UnregisterOnChanging(TagPropertyChanging);
+                    deviationAlarm.TimeToLevelUp.UnregisterOnChanging(TagPropertyChanging);
+                    (deviationAlarm as IAlarmEnabled).IsEnabled.UnregisterOnChanging(TagPropertyChanging);
+                    (deviationAlarm as IAlarm).UnregisterOnChanged(OnChangedAlarmHandler);
                 }
 
                 this.pbIsEnabled.Dispose();

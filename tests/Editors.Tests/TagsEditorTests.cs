@@ -111,5 +111,18 @@ namespace Editors.Tests
                 string.Format(StringTable.LogError_Message, 4, StringTable.InvalidDimension_Message + " - Flow - 5"),
             }, warnings);
         }
+
+        [Fact]
+        public void ReRegisteringASecondHandlerOnTheWatchDogEditorReturns()
+        {
+            var editor = new TagsEditor.PropertyObjects.TPropertyWatchDogAlarm();
+            System.ComponentModel.PropertyChangedEventHandler first = (s, e) => { };
+            System.ComponentModel.PropertyChangedEventHandler second = (s, e) => { };
+            editor.RegisterOnPropertyChanged(first);
+            editor.RegisterOnPropertyChanged(second);
+
+            // The handler is not the first subscriber, so it is matched past index 0.
+            Assert.True(System.Threading.Tasks.Task.Run(() => editor.RegisterOnPropertyChanged(second)).Wait(5000));
+        }
     }
 }

@@ -124,5 +124,20 @@ namespace Editors.Tests
             // The handler is not the first subscriber, so it is matched past index 0.
             Assert.True(System.Threading.Tasks.Task.Run(() => editor.RegisterOnPropertyChanged(second)).Wait(5000));
         }
+
+        [Fact]
+        public void AMultiSelectionEditOfTheDeviationTimeToLevelUpReachesTheAlarm()
+        {
+            TagFloat source = new TagFloat(true) { IsDeviationAlarmEnabled = true };
+            TagFloat target = new TagFloat(true) { IsDeviationAlarmEnabled = true };
+            var edited = new TagsEditor.PropertyObjects.TPropertyDeviationAlarm(source);
+            var other = new TagsEditor.PropertyObjects.TPropertyDeviationAlarm(target);
+            edited.DeviationTimeToLevelUp.Value = 7;
+
+            // The sample tag passes on the name its editor reported as changed.
+            other.SetValue(edited, "DeviationTimeToLevelUp");
+
+            Assert.Equal(7, target.DeviationAlarm.TimeToLevelUp.ValueInt);
+        }
     }
 }

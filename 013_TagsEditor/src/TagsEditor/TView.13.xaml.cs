@@ -60,6 +60,10 @@ namespace TagsEditor
                     }
                 }
 
+                // The importer allocates a new object for every tag it reads, so a tag that still
+                // holds its object after the import was not in the file.
+                HashSet<object> Untouched = new HashSet<object>(ov.Tags, ReferenceEqualityComparer.Instance);
+
                 i = new ImportExport(ov, false);
                 i.Owner = Application.Current.MainWindow; 
                 System.Windows.Forms.OpenFileDialog o = new System.Windows.Forms.OpenFileDialog();
@@ -143,6 +147,12 @@ namespace TagsEditor
                         while(i14 < ObjList.Count)
                         {
                             object NewTag = ObjList[i14];
+                            // Only tags read from the file are applied; the clone also holds the existing ones.
+                            if (Untouched.Contains(NewTag))
+                            {
+                                i14++;
+                                continue;
+                            }
                             // Matching is by AtomicName upper-cased on both sides, so tags whose
                             // names differ only in case count as the same tag; OldPaths index
                             // equals the tag's position in the list before import.
@@ -164,7 +174,8 @@ namespace TagsEditor
                                     }
                                 }
 
-                                AddedIndexes.Add(i14);
+                                // The tags are inserted at the front, so these are their positions there.
+                                AddedIndexes.Add(AddedIndexes.Count);
                                 AddList.Add(NewTag);
                             }
                             i14++;

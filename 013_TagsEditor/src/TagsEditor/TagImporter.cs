@@ -479,7 +479,7 @@ namespace TagsEditor
                     }
                     else
                     {
-                        object existingTag = _tagManager.Get(values.GetElement(0));
+                        object existingTag = _tagManager.Get(baseName);
 
                         switch (dimension)
                         {
@@ -507,7 +507,7 @@ namespace TagsEditor
                                         tag = tagItemAllocator.alloc(type, size1 == 0 ? 1 : size1);
                                         ((Kernel.Tag.AbstractVector)tag).SetName(_tagManager, ((Kernel.Tag.AbstractVector)tag).AtomicName);
                                         tag = tagItemAllocator.realloc(tag, type, true);
-                                        _tagManager.Add(values.GetElement(0), tag);
+                                        _tagManager.Add(baseName, tag);
                                         for (int index = 0; index < size1; index++)
                                         {
                                             ((Kernel.Tag.DynamicVector)tag).Add(true, true);
@@ -528,7 +528,7 @@ namespace TagsEditor
                             TagManager manager = tag as TagManager;
                             if (manager == null || (manager.Tags.Count > 0 && _tagManager.Name != manager.AtomicName))
                             {
-                                _tagManager.Add(values.GetElement(0), tag);
+                                _tagManager.Add(baseName, tag);
                             }
                         }
                     }

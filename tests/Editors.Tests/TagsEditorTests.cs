@@ -139,5 +139,18 @@ namespace Editors.Tests
 
             Assert.Equal(7, target.DeviationAlarm.TimeToLevelUp.ValueInt);
         }
+
+        [Fact]
+        public void AnExistingArrayFirstMetAsAnElementLineIsResizedInPlace()
+        {
+            TagManager manager = new TagManager("Plant");
+            Import(new TagImporter(WriteCsv("Speeds;Integer;FALSE;;1;4;0;0", "%End"), manager));
+
+            Import(new TagImporter(WriteCsv("Speeds[0];Integer;FALSE;;1;8;0;0", "%End"), manager));
+
+            Assert.Equal(new[] { "Speeds" }, manager.Tags.Cast<ITypeString>().Select(t => t.AtomicName));
+            Vector1Dim speeds = Assert.IsType<Vector1Dim>(manager.Get("Speeds"), false);
+            Assert.Equal(8, speeds.Count);
+        }
     }
 }

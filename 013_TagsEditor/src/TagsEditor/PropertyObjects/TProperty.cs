@@ -59,8 +59,8 @@ namespace TagsEditor.PropertyObjects
                 UpdatePropertyEvent += handler;
                 return;
             }
-            // Removing any delegate with the same method first means repeated registration leaves
-            // it in the invocation list once, so one update fires it once.
+            // Removing any delegate with the same method and target first means repeated
+            // registration leaves it in the invocation list once, so one update fires it once.
             UnregisterOnUpdateProperty(handler);
             UpdatePropertyEvent += handler;
         }
@@ -84,9 +84,9 @@ namespace TagsEditor.PropertyObjects
             for (index = 0; index < invocationList.Length; ++index)
             {
                 Delegate registered = invocationList[index];
-                // Matches by method only, not by target, so every registered delegate over the
-                // same method is removed, whichever instance it belongs to.
-                if (registered.Method == handler.Method)
+                // Matches by method and target, so only the delegate bound to the same instance
+                // as the one passed in is removed.
+                if (registered.Method == handler.Method && registered.Target == handler.Target)
                 {
                     UpdatePropertyEvent -= (UpdatePropertyDelegate)registered;
                 }

@@ -311,9 +311,9 @@ namespace TagsEditor.PropertyObjects
             else if (item is AbstractVector)
             {
                 // Vector elements take their type string from the item found by the dotted path
-                // under TagObject, so that lookup must succeed or the cast below fails.
+                // under TagObject, or from the vector itself when nothing is found.
                 selectedItem = GetSelectedItem(parentItem.Name + "." + ((ITypeString)item).AtomicName, TagObject);
-                tagViewModel = new TagViewModel(((ITypeString)item).AtomicName, parentItem, ((ITypeString)selectedItem).StringType);
+                tagViewModel = new TagViewModel(((ITypeString)item).AtomicName, parentItem, ((ITypeString)(selectedItem ?? item)).StringType);
             }
 
             else

@@ -80,15 +80,12 @@ namespace TagsEditor.PropertyObjects
                         {
                             ITypeString atcc = ((TagManager)at).Tags[i] as ITypeString;
 
-                            // These tests look at the manager itself, not the entry, so every
-                            // entry here falls through to a plain TPropertyTag named after the
-                            // manager.
-                            if (at is ITagNumeric)
-                                this.Properties.Add(new TPropertyTagNumeric(at.AtomicName, (ITagNumeric)atcc, false));
-                            else if (at is ITagBool)
-                                this.Properties.Add(new TPropertyBool(at.AtomicName, (ITagBool)atcc, false));
+                            if (atcc is ITagNumeric)
+                                this.Properties.Add(new TPropertyTagNumeric(atcc.AtomicName, (ITagNumeric)atcc, false));
+                            else if (atcc is ITagBool)
+                                this.Properties.Add(new TPropertyBool(atcc.AtomicName, (ITagBool)atcc, false));
                             else
-                                this.Properties.Add(new TPropertyTag(at.AtomicName, (ITag)atcc, false));
+                                this.Properties.Add(new TPropertyTag(atcc.AtomicName, (ITag)atcc, false));
                         }
                     }
                 }

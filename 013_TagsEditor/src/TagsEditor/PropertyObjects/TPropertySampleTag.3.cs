@@ -191,7 +191,7 @@ namespace TagsEditor.PropertyObjects
                         continue;
                     }
                     _ = this.propertyNotifiers[equalsSubProp.Key];
-                    ICommonTagProperty previousProperty = this.PropertyNotifiers[equalsSubProp.Key] as ICommonTagProperty;
+                    ICommonTagProperty previousProperty = this.secondaryProperties[equalsSubProp.Key] as ICommonTagProperty;
                     if (previousProperty == null)
                     {
                         continue;

@@ -192,6 +192,8 @@ namespace TagsEditor.PropertyObjects
                     nestedDescriptors.Add(itemProperty.Name, new Dictionary<object, PropertyDescriptor>());
                     nestedDescriptors[itemProperty.Name].Add(objectForTest, itemProperty);
 
+                    referenceValues.Remove(itemProperty.Name);
+
                     notifiers.Add(itemProperty.Name, null);
 
                     if (!commonBoolValues.ContainsKey(itemProperty.Name))

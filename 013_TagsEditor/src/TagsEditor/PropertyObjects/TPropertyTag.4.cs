@@ -68,7 +68,7 @@ namespace TagsEditor.PropertyObjects
                     m_Tag.InitialValue.ValueDateTime = ((PropDateTime)m_InitialValue).Value;
                 else if (m_InitialValue is ValidatedPropEditInt)
                     m_Tag.InitialValue.ValueInt = ((PropEditInt)m_InitialValue).Value;
-                else if (m_InitialValue is ValidatedPropEditDouble)
+                else if (m_InitialValue is ValidatedPropEditDouble && ((PropEditDouble)m_InitialValue).Value.HasValue)
                     m_Tag.InitialValue.ValueReal = ((PropEditDouble)m_InitialValue).Value.Value;
             }
             if (sender == m_bRetentiveValue)

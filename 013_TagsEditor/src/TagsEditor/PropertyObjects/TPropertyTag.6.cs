@@ -46,11 +46,12 @@ namespace TagsEditor.PropertyObjects
                             // value.ToString() throws when value is null.
                             if (m_Comm.CommUri != value.ToString())
                             {
+                                string sOldUri = m_Comm.Tag.Comm.ValueString;
                                 m_Comm.CommUri = value.ToString();
                                 // Communication is marked changed only when the returned name is
                                 // non-empty and is neither IsRead nor IsEnabled; a URI change
                                 // alone only updates CommUri.
-                                string sDataType = HdaURI.ChangedTypeName(m_Comm.Tag.Comm.ValueString, value.ToString());
+                                string sDataType = HdaURI.ChangedTypeName(sOldUri, value.ToString());
                                 if (!string.IsNullOrEmpty(sDataType) && !sDataType.Equals("IsRead") && !sDataType.Equals("IsEnabled"))
                                     SetChanged("Communication");
                             }

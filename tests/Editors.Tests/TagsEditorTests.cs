@@ -8,6 +8,8 @@ using Kernel.Messages;
 using Kernel.Tag;
 using TagsEditor;
 using Xunit;
+using Editors.PropertyObjects;
+using TagsEditor.PropertyObjects;
 
 namespace Editors.Tests
 {
@@ -151,6 +153,20 @@ namespace Editors.Tests
             Assert.Equal(new[] { "Speeds" }, manager.Tags.Cast<ITypeString>().Select(t => t.AtomicName));
             Vector1Dim speeds = Assert.IsType<Vector1Dim>(manager.Get("Speeds"), false);
             Assert.Equal(8, speeds.Count);
+        }
+
+        [Fact]
+        public void ClearingAFloatTagsInitialValueKeepsTheTagsValue()
+        {
+            TagManager manager = new TagManager("Plant");
+            ITag level = new TagFactory().Create(EnumTagType.Float);
+            manager.Add("Level", level);
+            level.InitialValue.ValueReal = 2.5;
+            TPropertyTag property = new TPropertyTag("Level", level, false);
+
+            ((ValidatedPropEditDouble)property.InitialValue).Value = null;
+
+            Assert.Equal(2.5, level.InitialValue.ValueReal);
         }
     }
 }

@@ -168,5 +168,18 @@ namespace Editors.Tests
 
             Assert.Equal(2.5, level.InitialValue.ValueReal);
         }
+
+        [Fact]
+        public void SelectingAFolderOfBoolTagsGivesEachTagItsOwnBoolSheet()
+        {
+            TagManager motor = new TagManager("Motor");
+            motor.Add("Run", new TagFactory().Create(EnumTagType.Boolean));
+            motor.Add("Fault", new TagFactory().Create(EnumTagType.Boolean));
+
+            TPropertySampleTag sample = new TPropertySampleTag(new List<object> { motor });
+
+            Assert.All(sample.SelectedItems, p => Assert.IsType<TPropertyBool>(p));
+            Assert.Equal(new[] { "Run", "Fault" }, sample.SelectedItems.Select(p => ((TPropertyTag)p).TagName.Text));
+        }
     }
 }

@@ -182,5 +182,16 @@ namespace Editors.Tests
             Assert.Null(assembly.GetType("SmartView.Scaling")?.GetMethod("Twice"));
             Assert.Equal(12.5, Call(assembly, "Offsets", "AddTen", 2.5));
         }
+
+        [Fact]
+        public void AModifierWordInsideAStringOfALibraryFunctionIsKept()
+        {
+            FunctionLibraryDocument labels = Library("Labels",
+                "string Scope()\r\n{\r\n    return \"public data\";\r\n}\r\n");
+
+            Assert.True(FunctionLibraryManager.CompileAll(ref labels, (FunctionLibraryEditor)labels.Editor));
+            Assert.False(labels.HasError);
+            Assert.Equal("public data", Call(UserFunctions(), "Labels", "Scope"));
+        }
     }
 }

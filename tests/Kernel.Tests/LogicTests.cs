@@ -132,5 +132,19 @@ namespace Kernel.Tests
             Assert.Contains("expression", error.Error);
             Assert.False(compiler.Load());
         }
+
+        [Fact]
+        public void QuotedTextHoldingAHashIsReturnedAsWrittenAndNotReadAsAScreenBinding()
+        {
+            NewTags();
+            LogicalExpr expr = new LogicalExpr { SourceCode = "@Offset > 2 ? \"Pump #A\" : \"Pump #B\"" };
+            ILogicalCompiler compiler = NewCompiler("Label", expr);
+
+            Assert.True(compiler.Compile(false));
+            Assert.True(compiler.Load());
+
+            expr.Subscribe(new NamedEngine("Logic"), null, 1, true);
+            Assert.Equal("Pump #A", expr.Execute<string>(null));
+        }
     }
 }

@@ -138,9 +138,10 @@ namespace Kernel.Tag {
         #endregion
 
         public void RegisterOnChanging(PropertyChangingHandler handler) {
-            // Removing first keeps one handler from being subscribed twice.
+            // Removing the equal handler (same method and target) first keeps one handler from
+            // being subscribed twice.
             if(_propertyChanging != null)
-                UnregisterOnChanging(handler);
+                Changing -= handler;
 
             Changing += handler;
         }
@@ -161,7 +162,7 @@ namespace Kernel.Tag {
 
         public void RegisterOnCanChanging(CanChangingHandler handler) {
             if(_canChanging != null)
-                UnregisterOnCanChanging(handler);
+                CanChanging -= handler;
 
             CanChanging += handler;
         }

@@ -46,8 +46,8 @@ namespace Kernel.DataBaseHelper
                         {
                             command = _dbConnection.CreateCommand();
                             // This fallback form is kept only for the Oracle provider, whose case
-                            // leaves it unchanged.
-                            string sql = string.Format("SELECT ts FROM {0} WHERE rownum = 1 ORDER BY ts", tableName);
+                            // leaves it unchanged; rownum is taken after the ordering.
+                            string sql = string.Format("SELECT ts FROM (SELECT ts FROM {0} ORDER BY ts) WHERE rownum = 1", tableName);
                             switch (_storagePath)
                             {
                                 case "MySQL":

@@ -152,10 +152,10 @@ namespace Kernel.DataBaseHelper {
                                                 where obj2 is int
                                                 select obj2.ToString();
                                             if (source.Any<string>()) {
-                                                // Each key adds its own parenthesised OR group
-                                                // joined by AND. It starts with AND, so it relies on
-                                                // a WHERE already present from the date range.
-                                                str6 = str6 + " AND (";
+                                                // Each key adds its own parenthesised OR group,
+                                                // opened with WHERE when the query has none yet and
+                                                // joined by AND otherwise.
+                                                str6 = str6 + ((str6.Length == 0 && !str2.Contains("WHERE")) ? " WHERE (" : " AND (");
                                                 if (key == "group") {
                                                     key = "gp";
                                                     // Group values are compared as quoted strings
@@ -182,20 +182,18 @@ namespace Kernel.DataBaseHelper {
                                 // lets id DESC follow as a tie-breaker.
                                 string str8 = (string.IsNullOrEmpty(eventHistFilter.SortProperty) || !Regex.IsMatch(eventHistFilter.SortProperty, "^[A-Za-z_][A-Za-z0-9_]*$")) ? "" : (eventHistFilter.SortProperty + " " + ((eventHistFilter.SortDirection == ListSortDirection.Descending.ToString()) ? "DESC" : "ASC") + ", ");
                                 // Access has no OFFSET clause, so the exclusion subquery below
-                                // must be appended to a WHERE; one is opened here when no date
-                                // range or filter has added it.
-                                if ((this.IsMicrosoftAccess && (eventHistFilter.Offset > 0)) && !str2.Contains("WHERE")) {
-                                    str2 = str2 + " WHERE";
-                                }
+                                // is joined with "and" to a WHERE that a date range or filter
+                                // added, and opens the WHERE otherwise.
                                 if (this.IsMicrosoftAccess && (eventHistFilter.Offset > 0)) {
+                                    string connector = str2.Contains("WHERE") ? " and" : " WHERE";
                                     // For Access paging: reuses the query text with TOP Limit *
                                     // swapped for TOP Offset id, so the outer query excludes the
-                                    // first Offset ids in id-descending order. Example: Limit 50,
+                                    // first Offset ids in the same sort order. Example: Limit 50,
                                     // Offset 100 returns 50 rows whose ids are not among the
                                     // newest 100. The swap only matches when TOP Limit was added
                                     // above, which happens only for Access with Limit above zero.
                                     string str9 = str2.Replace("SELECT TOP " + eventHistFilter.Limit.ToString() + " *", "SELECT TOP " + eventHistFilter.Offset.ToString() + " id");
-                                    str2 = str2 + string.Format(" and (id NOT IN (SELECT id FROM ({0} ORDER BY id DESC)))", str9);
+                                    str2 = str2 + string.Format("{0} (id NOT IN (SELECT id FROM ({1} ORDER BY {2} id DESC)))", connector, str9, str8);
                                 }
                                 str2 = str2 + string.Format(" ORDER BY {0} id DESC", str8);
                                 if (this.IsSqlClient || this.IsOracle) {

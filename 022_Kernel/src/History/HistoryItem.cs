@@ -24,18 +24,18 @@ public class HistoryItem
         {
             _value = value;
             // Swaps '.' and ',' so the stored text uses the current culture's decimal separator,
-            // e.g. "3.5" becomes "3,5" under a comma culture. A null value throws here; other
-            // separators leave the text unchanged.
+            // e.g. "3.5" becomes "3,5" under a comma culture; text that is no number then stays
+            // as it is. A null value throws here; other separators leave the text unchanged.
             if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ",")
             {
-                if (_value.Contains("."))
+                if (_value.Contains(".") && double.TryParse(_value.Replace(".", ","), out _))
                 {
                     _value = _value.Replace(".", ",");
                 }
             }
             else if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ".")
             {
-                if (_value.Contains(","))
+                if (_value.Contains(",") && double.TryParse(_value.Replace(",", "."), out _))
                 {
                     _value = _value.Replace(",", ".");
                 }

@@ -210,5 +210,21 @@ namespace Kernel.Tests
 
             Assert.Equal(today.ToString(), TagManager.GetSystemTag("DayOfWeek").Value.Value.ToString());
         }
+
+        [Fact]
+        public void ACsvRowOfATagSetsTheAddressAndInitialValueOfAnother()
+        {
+            ITag source = (ITag)TagFactory.CreateTag(EnumTagType.Integer);
+            source.Description.ValueString = "Belt speed";
+            source.Comm.ValueString = "Driver\tPLC1\tDB1.W4";
+            source.InitialValue.ValueInt = 7;
+
+            ITag target = (ITag)TagFactory.CreateTag(EnumTagType.Integer);
+            target.CSVParams = source.CSVParams;
+
+            Assert.Equal("Belt speed", target.Description.ValueString);
+            Assert.Equal("Driver\tPLC1\tDB1.W4", target.Comm.ValueString);
+            Assert.Equal(7, target.InitialValue.ValueInt);
+        }
     }
 }

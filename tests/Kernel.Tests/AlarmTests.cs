@@ -44,5 +44,25 @@ namespace Kernel.Tests
             tag.Value.ValueInt = 9;
             Assert.Equal(EnumAlarmState.Active, tag.LimitAlarmLo.AlarmStateEnum);
         }
+
+        [Fact]
+        public void AFrozenValueRaisesTheFreezeAlarmThoughItIsCheckedMoreOftenThanItsTime()
+        {
+            ITagNumeric tag = (ITagNumeric)TagFactory.CreateTag(EnumTagType.Float);
+            tag.Value.ValueReal = 20;
+            tag.IsFreezeAlarmEnabled = true;
+            tag.FreezeAlarm.DeadBand.ValueReal = 0.5;
+            tag.FreezeAlarm.Time.ValueInt = 1;
+
+            // Checked every 0.3 s for 1.8 s while the value stays at 20.
+            for (int i = 0; i < 6; i++)
+            {
+                tag.FreezeAlarm.Check();
+                System.Threading.Thread.Sleep(300);
+            }
+            tag.FreezeAlarm.TimeCheck();
+
+            Assert.Equal(EnumAlarmState.Active, tag.FreezeAlarm.AlarmStateEnum);
+        }
     }
 }

@@ -498,7 +498,7 @@ namespace Kernel.Tag
                 for (; length < 1500000 && i < tagsName.Count; i++)
                 {
                     toAdd = tagsName[i].Length * 2;
-                    if (length + toAdd >= 1500000)
+                    if (length + toAdd >= 1500000 && tagsNameBuffer.Count > 0)
                     {
                         break;
                     }

@@ -65,5 +65,15 @@ namespace Kernel.Tests
             ProjectSettingsHandler.SecuritySettings.LoginBlockedTime = 0;
             Assert.Equal(LoginError.SUCCESS, SecurityHandler.Login("bob", "Garden42", null, null, false));
         }
+
+        [Fact]
+        public void AnUnknownUserAtTheLimitIsAWrongUserCountedOnce()
+        {
+            SecurityHandler.Login("alice", "Garden42", null, null);
+            SecurityHandler.Login("alice", "Garden42", null, null);
+
+            Assert.Equal(LoginError.WRONG_USER, SecurityHandler.Login("alice", "Garden42", null, null));
+            Assert.Equal(3, SecurityHandler.FailedLoginAttempts);
+        }
     }
 }

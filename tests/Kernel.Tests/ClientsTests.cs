@@ -145,5 +145,42 @@ namespace Kernel.Tests
                 Directory.Delete(installPath, true);
             }
         }
+
+        // The alarms server of the test: it refuses the first call, then answers; it keeps the host
+        // each call was addressed to.
+        private class AlarmsServer : Alarms.AlarmsBase
+        {
+            public static int Calls;
+            public static string LastHost;
+
+            public override Task<GetAlarmConfigurationReply> GetAlarmConfiguration(GetAlarmConfigurationRequest request, ServerCallContext context)
+            {
+                LastHost = context.Host;
+                if (System.Threading.Interlocked.Increment(ref Calls) == 1)
+                    throw new RpcException(new Status(StatusCode.Unavailable, "restarting"));
+                return Task.FromResult(new GetAlarmConfigurationReply { Fields = 3 });
+            }
+        }
+
+        [Fact]
+        public async Task AnAlarmsClientBuiltForAHostStaysOnItAfterAFailedCall()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "ClientsTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await StartServer<AlarmsServer>(installPath);
+            try
+            {
+                AlarmsServer.Calls = 0;
+                var alarms = new AlarmServiceClients("127.0.0.1");
+
+                Assert.Equal(0, alarms.GetAlarmConfiguration("Tank1"));
+                Assert.Equal(3, alarms.GetAlarmConfiguration("Tank1"));
+                Assert.Equal("127.0.0.1:" + SmartViewPorts.GrpcServerPort, AlarmsServer.LastHost);
+            }
+            finally
+            {
+                await server.StopAsync();
+                Directory.Delete(installPath, true);
+            }
+        }
     }
 }

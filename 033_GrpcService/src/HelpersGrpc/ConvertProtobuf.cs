@@ -194,9 +194,9 @@ public static class ConvertProtobuf
     {
         ChangedItem newItem = new ChangedItem();
         if (item is null) return newItem;
-        // Throws FormatException if ViewerId is not a valid Guid string, including the empty
-        // string protobuf uses for an unset field.
-        if (item.ViewerId != null) newItem.ViewerId = new Guid(item.ViewerId.ToString());
+        // An empty ViewerId, the string protobuf uses for an unset field, leaves ViewerId unset;
+        // any other string that is not a valid Guid throws FormatException.
+        if (!string.IsNullOrEmpty(item.ViewerId)) newItem.ViewerId = new Guid(item.ViewerId.ToString());
         newItem.Key = item.Key;
         newItem.EventHashCode = item.EventHashCode;
         var prop = item.PropertyIndex;

@@ -39,9 +39,9 @@ namespace Kernel.Helpers
                 // untouched and raises no change notice.
                 if (ObjectIndex != value)
                 {
-                    // Stored as a number while the getter looks for a name, so a number written
-                    // here reads back as 0 unless the helper maps it.
-                    this.Item = StringLine.SetElementInt(this.Item, 1, value, 0xa8);
+                    // Writes the eDriverBacnetTypes name at that position, the form the getter
+                    // matches.
+                    this.Item = StringLine.SetElement(this.Item, 1, Enum.GetNames(typeof(eDriverBacnetTypes))[value], 0xa8);
                     SetChanged("ObjectIndex");
                 }
             }

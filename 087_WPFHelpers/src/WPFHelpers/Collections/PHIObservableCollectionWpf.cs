@@ -165,7 +165,7 @@ namespace WPFHelpers.Collections
             suppressOnChanged = false;
             OnCollectionChangedMultiItem(
                 new NotifyCollectionChangedEventArgs(
-                    NotifyCollectionChangedAction.Add, collection));
+                    NotifyCollectionChangedAction.Add, collection.ToList()));
         }
 
         /// <summary>
@@ -188,12 +188,13 @@ namespace WPFHelpers.Collections
 
         public new bool Remove(T item)
         {
+            bool removed = false;
             try
             {
                 // When the item is absent, IndexOf gives -1 and that value is passed to
                 // subscribers.
                 NotifyChanging("Remove", IndexOf(item));
-                base.Remove(item);
+                removed = base.Remove(item);
                 CommitListCollctionViewEditing();
             }
             catch (Exception)
@@ -201,7 +202,7 @@ namespace WPFHelpers.Collections
                 // Reached when a PropertyChanging handler, the removal or a view commit throws.
                 return false;
             }
-            return true;
+            return removed;
         }
 
         public new void RemoveAt(int index)
@@ -298,11 +299,15 @@ namespace WPFHelpers.Collections
             {
                 foreach (T item in collection)
                 {
-                    // Only items that implement ICloneable are copied, and anything else is
-                    // dropped from the result.
+                    // Items that implement ICloneable are cloned, and anything else is copied
+                    // as it is.
                     if (item is ICloneable)
                     {
                         base.Add((T)((ICloneable)item).Clone());
+                    }
+                    else
+                    {
+                        base.Add(item);
                     }
                 }
             }

@@ -37,5 +37,23 @@ namespace Kernel.Tests
             Assert.False(RedundancyHelper.TryGetStableRedundancyStatus(RedundancyHelper.StatusOfServer.Switching, ref state));
             Assert.Equal(RedundancyHelper.StatusOfRedundancy.Stopped, state);
         }
+
+        [Fact]
+        public void AddressFieldsSetByPositionReadBackTheSame()
+        {
+            // The driver editor sets the positions it shows.
+            var modbus = new DriverModbusURI("Driver\tCh1\t¨CoilStatus¨5¨bit¨1");
+            modbus.IOIndex = 3;
+            modbus.TypeIndex = 4;
+            Assert.Equal((3, 4), (modbus.IOIndex, modbus.TypeIndex));
+
+            // A saved SNMP address comes back through the index texts its getters give.
+            var saved = new DriverSnmpURI("Driver\tCh1\t¨v3¨1.3.6.1¨COUNTER64¨AUTHFAIL¨x");
+            var loaded = new DriverSnmpURI("Driver\tCh1\t¨v1¨1.3.6.1¨¨¨x");
+            loaded.Version = saved.Version;
+            loaded.Type = saved.Type;
+            loaded.TypeTrap = saved.TypeTrap;
+            Assert.Equal(("2", "9", "4"), (loaded.Version, loaded.Type, loaded.TypeTrap));
+        }
     }
 }

@@ -37,5 +37,13 @@ namespace Kernel.Tests
             Assert.False(Paths.IsSystemImagesChildPath(system));
             Assert.False(Paths.IsSystemImagesChildPath(Path.Combine(Paths.ImagesPath, "logo.png")));
         }
+
+        [Fact]
+        public void ARelativePathKeepsTheAccentedLettersOfTheFileName()
+        {
+            string file = Path.Combine(folder, "Images", "café é.png");
+
+            Assert.Equal("Images\\café é.png", Paths.GetPathRelativeFromProjectPath(file, true));
+        }
     }
 }

@@ -175,9 +175,9 @@ namespace Kernel.Tag
                         // An index equal to the current Size1 names the slot just past the end, so
                         // with createIfDynamic the vector grows by one through AddFromRecipe and
                         // that new element is returned. With Size1 at 4, index "4" adds a fifth
-                        // element, while "3" reads the existing last one. int.Parse throws on a
-                        // non-numeric index here, so this test needs a plain number.
-                        if (createIfDynamic && (t is DynamicVector) && (int.Parse(tagItem.Indexes[0]) == ((DynamicVector)t).Size1.ValueInt))
+                        // element, while "3" reads the existing last one. The index text is
+                        // resolved through ParseIndex, the same as for a plain read.
+                        if (createIfDynamic && (t is DynamicVector) && (ParseIndex(tagItem, 0) == ((DynamicVector)t).Size1.ValueInt))
                         {
                             t = ((DynamicVector)t).AddFromRecipe();
                             extended = true;
@@ -295,7 +295,7 @@ namespace Kernel.Tag
                         extended = false;
                         // Same grow-on-append rule as FindTag: an index equal to Size1 appends one
                         // element from the recipe instead of indexing.
-                        if (createIfDynamic && (o is DynamicVector) && (int.Parse(tagItem.Indexes[0]) == ((DynamicVector)o).Size1.ValueInt))
+                        if (createIfDynamic && (o is DynamicVector) && (ParseIndex(tagItem, 0) == ((DynamicVector)o).Size1.ValueInt))
                         {
                             o = ((DynamicVector)o).AddFromRecipe();
                             extended = true;

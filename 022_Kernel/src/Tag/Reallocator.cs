@@ -51,6 +51,10 @@ namespace Kernel.Tag
                     (oOldTag as Vector3Dim).Size2.ValueInt,
                     (oOldTag as Vector3Dim).Size3.ValueInt);
             }
+            if (myNewTag == null)
+            {
+                return null;
+            }
             if (membersToReplace != null)
             {
                 copyByTypStructure(ref myNewTag, oOldTag, membersToReplace);
@@ -92,10 +96,9 @@ namespace Kernel.Tag
                 {
                     copyPropsByName(ref c, d, ((TagManager)d).AtomicName);
                 }
-                // Members are matched by name, not by position. The index only walks c's members,
-                // and i stops at the smaller of the two counts. This means members of c beyond the
-                // length of d's member list are never visited, even if a same-named source exists.
-                for (int i = 0; i < ((TagManager)c).Tags.Count && i < ((TagManager)d).Tags.Count; i++)
+                // Members are matched by name, not by position. The index walks all of c's members,
+                // so every member of c is looked up in d's member list by name.
+                for (int i = 0; i < ((TagManager)c).Tags.Count; i++)
                 {
                     Object copySourceTag = null;
                     Object cTag = ((TagManager)c).Tags[i];

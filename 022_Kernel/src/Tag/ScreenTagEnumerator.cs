@@ -64,12 +64,11 @@ namespace Kernel.Tag
         _expectStart = false;
         c++;
       }
-      // No name character follows the '#', so enumeration stops here instead of skipping to the
-      // next '#'.
+      // No name character follows the '#', so the search continues at the next '#'.
       if (_expectStart)
       {
         _position = c;
-        return false;
+        return MoveNext();
       }
 
       string d;
@@ -80,6 +79,7 @@ namespace Kernel.Tag
       _current = new ScreenTagItem(d, _type, _isRbsFact); 
       // Each tag starts its suffix parse in Separator, so only '.' or '[' can continue it.
       _state = ParseState.Separator; 
+      _depth = 0;
 
       // ParseChar consumes member, index and argument characters and stops at the first character
       // that cannot belong to the reference.
@@ -208,7 +208,7 @@ namespace Kernel.Tag
           {
             _depth++;
             _current.AppendIndex(c);
-            _state = ParseState.Separator;
+            _state = ParseState.Index;
             return true;
           }
           else if (c == ']')

@@ -428,6 +428,7 @@ namespace Kernel.Tag
                 memberCall.Append(memberMacro);
 
             bool inner = false;
+            bool rbsOpen = isRbsFact && _listParams.Count != 0;
             foreach (object item in _listParams)
             {
                 ScreenTagMember member = item as ScreenTagMember;
@@ -439,7 +440,7 @@ namespace Kernel.Tag
 
                     // IndexOf finds the first equal item. Items are distinct objects, so this is
                     // the item's own position.
-                    if (_listParams.IndexOf(item) == 0)
+                    if (!isRbsFact && _listParams.IndexOf(item) == 0)
                     {
                         // Each index expression is joined into the string at runtime. [i,j]
                         // becomes "["+i+","+j+"]", so variables in an index are evaluated by the
@@ -500,6 +501,7 @@ namespace Kernel.Tag
                 else if (isRbsFact)
                 {
                     memberCall.Append(string.Format(".{0}\")", member.MemberName));
+                    rbsOpen = false;
                 }
                 else
                 {
@@ -519,6 +521,9 @@ namespace Kernel.Tag
             }
 
             if (inner)
+                memberCall.Append("\")");
+
+            if (rbsOpen)
                 memberCall.Append("\")");
 
             _replacedCall = memberCall.ToString();

@@ -339,7 +339,12 @@ namespace Kernel.Tag
                 RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, RuntimeSource.Graphics, StringTable.ScriptTagWrapper_OldDllVersion);
                 return (string)null;
             }
-            return GetSubscribedProperty((byte)propArrayName).ValueScript;
+            ITagProperty tagProperty = GetSubscribedProperty((byte)propArrayName);
+            if (tagProperty == null)
+            {
+                return "?????";
+            }
+            return tagProperty.ValueScript;
         }
         public ScriptVar Value
         {
@@ -413,7 +418,11 @@ namespace Kernel.Tag
 
                 if (InternalProperty == null)
                 {
-                    GetSubscribedProperty((byte)propArrayName).ValueScript = value;
+                    ITagProperty tagProperty = GetSubscribedProperty((byte)propArrayName);
+                    if (tagProperty != null)
+                    {
+                        tagProperty.ValueScript = value;
+                    }
                     return;
                 }
 

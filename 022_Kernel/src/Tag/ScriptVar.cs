@@ -1017,8 +1017,8 @@ namespace Kernel.Tag
             // true gives 5. Two true booleans give the int 1, and any falsy operand gives 0.
             if (var1.IsBoolean() || var2.IsBoolean())
             {
-                // ToBoolean only handles Int32, float, double, bool, DateTime and string. Other
-                // numeric types such as Int64 always read as false here, so true * 5L gives 0.
+                // ToBoolean handles the integer types, float, double, bool, DateTime and string.
+                // Other types such as Char always read as false here.
                 if (var1.ToBoolean(null) && var2.ToBoolean(null))
                 {
                     if (!var1.IsBoolean())
@@ -1484,7 +1484,7 @@ namespace Kernel.Tag
         /// <summary>
         /// The value is cast according to ScriptVarType. If the stored value has another runtime
         /// type, the unboxing cast throws InvalidCastException, and nothing here catches it.
-        /// Declared types not listed here, such as Int64 or Char, always give false.
+        /// Declared types not listed here, such as Char, always give false.
         /// </summary>
         public bool ToBoolean(IFormatProvider provider)
         {
@@ -1492,6 +1492,11 @@ namespace Kernel.Tag
             if(ScriptVarType == typeof(Int32))
             {
                 retVal = ((int)scriptVarValue != 0);
+            }
+            else if (ScriptVarType == typeof(Int16) || ScriptVarType == typeof(Int64) || ScriptVarType == typeof(UInt16) ||
+                     ScriptVarType == typeof(UInt32) || ScriptVarType == typeof(UInt64))
+            {
+                retVal = (Convert.ToDecimal(scriptVarValue) != 0);
             }
             else if (ScriptVarType == typeof(float))
             {

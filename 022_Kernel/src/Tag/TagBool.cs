@@ -141,7 +141,7 @@ namespace Kernel.Tag
 
 		public void UpdatePropertiesAlarm(IAlarm alarm)
 		{
-			if ((boolAlarmTrue == alarm) || (alarm == null))
+			if ((boolAlarmTrue != null) && ((boolAlarmTrue == alarm) || (alarm == null)))
 			{
 				UpdateProperty(boolAlarmTrue.Message, 95);
 				UpdateProperty(boolAlarmTrue.Priority, 96);
@@ -153,7 +153,7 @@ namespace Kernel.Tag
 				UpdateProperty(boolAlarmTrue.AckTime, 102);
 				UpdateProperty(boolAlarmTrue.Group, 103);
 			}
-			if ((boolAlarmFalse == alarm) || (alarm == null))
+			if ((boolAlarmFalse != null) && ((boolAlarmFalse == alarm) || (alarm == null)))
 			{
 				UpdateProperty(boolAlarmFalse.Message, 105);
 				UpdateProperty(boolAlarmFalse.Priority, 106);

@@ -135,13 +135,15 @@ namespace Kernel.Tag
             // find the dot that starts the member, skipping dots inside the first index
             dotPos = tag.IndexOf('.');
             // Dots inside the first bracket pair are skipped, unless the index text starts with
-            // '@' or '#'. In that case the first dot is kept even if it lies inside the brackets.
+            // '@' or '#'. In that case the search resumes after the closing ']'.
             while (dotPos > bPos && dotPos < ePos
                 && tag[bPos + 1] != '@' && tag[bPos + 1] != '#'
                 && tag.Length > dotPos + 1)
             {
                 dotPos = tag.IndexOf('.', dotPos + 1);
             }
+            if (dotPos > bPos && dotPos < ePos)
+                dotPos = tag.IndexOf('.', ePos);
 
             // A dot after the closing ']' starts a member or property. A dot before the '[' means
             // the brackets belong to the member, so the index bounds are dropped.
@@ -188,6 +190,9 @@ namespace Kernel.Tag
             if (_tm == null)
             {
                 slashPos = tag.Length;
+                // A '/' inside the brackets belongs to a tag named in the index, so separators
+                // are looked for only before the first '['.
+                int nameEnd = tag.IndexOf('[') > 0 ? tag.IndexOf('[') : tag.Length;
                 while (true)
                 {
                     // Walks '/' separators from the right and uses the longest folder prefix that
@@ -196,7 +201,7 @@ namespace Kernel.Tag
                     do
                     {
                         tagEnd = slashPos;
-                        slashPos = tag.LastIndexOf('/', slashPos - 1);
+                        slashPos = tag.LastIndexOf('/', Math.Min(slashPos, nameEnd) - 1);
                         if (slashPos > 0)
                         {
                             folderPath = tag.Substring(0, slashPos);
@@ -435,7 +440,7 @@ namespace Kernel.Tag
         }
 
         /// <summary>
-        /// _tagName keeps only the text after the last '/'. Parsing runs in the constructor, so the
+        /// _tagName keeps only the text after the last '/' before any '['. Parsing runs in the constructor, so the
         /// result is fixed once the constructor returns.
         /// </summary>
         public TagItem(string tag, int pos, TagManager td, bool allowTagInIndex, bool acceptsDynamicVector, bool validateDynamicTagIndex, Dictionary<string, string> screenTagsDic)
@@ -444,10 +449,12 @@ namespace Kernel.Tag
             _tag = tag;
             _tagFull = tag;
             _tagName = _tagFull.Remove(0, 1);
-            if (_tagName.LastIndexOf('/') != -1)
+            int brPos = _tagName.IndexOf('[');
+            int lastSlash = brPos == -1 ? _tagName.LastIndexOf('/') : _tagName.LastIndexOf('/', brPos);
+            if (lastSlash != -1)
             {
-                _tagName = _tagName.Remove(0, _tagName.LastIndexOf('/') + 1);
-                tag = tag.Remove(1, tag.LastIndexOf('/'));
+                _tagName = _tagName.Remove(0, lastSlash + 1);
+                tag = tag.Remove(1, lastSlash + 1);
             }
             _tm = td;
             _allowTagInIndex = allowTagInIndex;
@@ -489,7 +496,7 @@ namespace Kernel.Tag
         /// </summary>
         public virtual TagItem CreateMember(string tag, int pos, TagManager tm, Dictionary<string, string> screenTagsDic)
         {
-            return new TagItem(tag, pos, tm, screenTagsDic);
+            return new TagItem(tag, pos, tm, _allowTagInIndex, _acceptsDynamicVector, _validateDynamicTagIndex, screenTagsDic);
         }
 
         public string Tag

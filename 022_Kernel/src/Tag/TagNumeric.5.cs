@@ -174,7 +174,7 @@ namespace Kernel.Tag
             {
                 // The sum is cast to byte, so a total above 255 wraps. Each alarm adds its own
                 // count only while enabled, matching what GetParams writes.
-                return (byte)(base.NumParams + 3 +
+                return (byte)(base.NumParams + 4 +
                 (IsLimitAlarmLoLoEnabled ? _limitAlarmLoLo.NumParams : 0) +
                                (IsLimitAlarmLoEnabled ? _limitAlarmLo.NumParams : 0) +
                                (IsLimitAlarmHiEnabled ? _limitAlarmHi.NumParams : 0) +

@@ -137,9 +137,8 @@ namespace Kernel.Tag
                 {
                     IEvent evt = e[i];
                     // Only events whose target engine name is empty count as local system events
-                    // here; an entry with a null target or engine name throws, and there is no
-                    // catch in this method.
-                    if (!evt.To.EngineName.Equals(""))
+                    // here; a null entry or an entry with a null target or engine name is skipped.
+                    if (evt == null || evt.To == null || !"".Equals(evt.To.EngineName))
                         continue;
 
                     evt.Set();

@@ -313,7 +313,7 @@ namespace Kernel.Tag
                 TagKey tagKey = _tagKey as TagKey;
                 // Same limit check as on the fast path, but here it runs whether or not the viewer
                 // is running.
-                if (tagKey != null && (_type == EnumTagType.Integer || _type == EnumTagType.Float))
+                if (tagKey != null && _thisTagKey == 0 && (_type == EnumTagType.Integer || _type == EnumTagType.Float))
                 {
                     string name = tagKey.Name;
                     ITagProperty statusTag = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)4), false);

@@ -73,10 +73,10 @@ public partial class TagProperty : ITagProperty
 								dt[i + data.Length] = int.Parse(time[i]);
 
 							// 12-hour times are moved to 24-hour, so 2 PM becomes 14; 12 PM stays
-							// 12 and 12 AM stays 12.
+							// 12 and 12 AM becomes 0.
 							if (str.Contains("PM") && dt[3] < 12)
 								dt[3] += 12;
-							if (dt[3] == 24)
+							if (str.Contains("AM") && dt[3] == 12)
 								dt[3] = 0;
 							// The input must carry hours, minutes and seconds, because dt[5] is
 							// read.
@@ -88,7 +88,7 @@ public partial class TagProperty : ITagProperty
 							result = DateTime.ParseExact(str, ProjectSettingsHandler.TimeFormat, Thread.CurrentThread.CurrentCulture);
 						else if (str.Contains(ProjectSettingsHandler.DateSeparator))
 						{
-							char y = ProjectSettingsHandler.DateSeparator == "/" ? '/' : '-';
+							char y = ProjectSettingsHandler.DateSeparator[0];
 							string[] vals = str.Split(y);
 							str = "";
 							for (int i = 0; i < vals.Length; i++)

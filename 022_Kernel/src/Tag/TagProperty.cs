@@ -205,6 +205,8 @@ namespace Kernel.Tag
                 //------------------------------------------------------------------------------------
                 //remove the viewer from the viewer list and mark the events for deletion
                 //if the viewer list is empty
+                lock (_events)
+                {
                 foreach (var e in _events)
                 {
                     if (e.ViewerIds != null)
@@ -219,6 +221,7 @@ namespace Kernel.Tag
                                 lEventList.Add(e);
                         }
                     }
+                }
                 }
 
                 //------------------------------------------------------------------------------------

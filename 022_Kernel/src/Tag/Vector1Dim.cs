@@ -110,9 +110,9 @@ namespace Kernel.Tag
 				oldTag.Add(oldTag.getSample());
 			}
 			_type = oldTag.StringType;
-			// This shares the source's size property object, so changing one also changes the
+			// This copies the source's size property object, so changing one does not change the
 			// other.
-			Size1 = oldTag.Size1;
+			Size1 = oldTag.Size1.Clone() as TagProperty;
 			// buildVector throws on a size of zero or less, so the size is raised to 1 here.
 			if (Size1.ValueInt <= 0)
 			{

@@ -236,8 +236,11 @@ namespace Kernel.Tag
       {
         for (int j = 0; j < copy.Size2.ValueInt; j++)
         {
-          // Every item is cast to ICloneable and cloned; this needs every slot to hold a value.
-          copy[i, j] = (AbstractTypeString)((System.ICloneable)this[i, j]).Clone();
+          // Every item is cast to ICloneable and cloned; slots that hold null stay null.
+          if (this[i, j] != null)
+          {
+            copy[i, j] = (AbstractTypeString)((System.ICloneable)this[i, j]).Clone();
+          }
         }
       }
 

@@ -173,7 +173,8 @@ namespace Kernel.Tag
                     if (isDynamic)
                         return true;
 
-                    if (Convert.ToInt32(_indexes[i]) < width)
+                    int value = Convert.ToInt32(_indexes[i]);
+                    if (value >= 0 && value < width)
                         return true;
 
                     _error = new KeyValuePair<EnumTagStringErrors, string>(EnumTagStringErrors.InvalidIndex, _mainTag);

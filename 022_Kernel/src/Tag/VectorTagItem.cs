@@ -180,9 +180,10 @@ namespace Kernel.Tag
                 // Dynamic vectors skip the upper-bound check unless _validateDynamicTagIndex is
                 // set, because their size is not fixed.
                 bool checkRange = !isDynamic || _validateDynamicTagIndex;
-                // Only the upper bound is tested, so with size 5 an index of "5" fails and "4"
+                // Both bounds are tested, so with size 5 an index of "5" or "-1" fails and "4"
                 // passes.
-                if (checkRange && System.Convert.ToInt32(_indexes[indexPos]) >= size)
+                if (checkRange && (System.Convert.ToInt32(_indexes[indexPos]) >= size ||
+                                   System.Convert.ToInt32(_indexes[indexPos]) < 0))
                 {
                     _error = new KeyValuePair<EnumTagStringErrors, string>(EnumTagStringErrors.InvalidIndex, _mainTag);
                     return false;
@@ -193,6 +194,11 @@ namespace Kernel.Tag
             catch (System.FormatException)
             {
                 retVal = true;
+            }
+            catch (System.OverflowException)
+            {
+                _error = new KeyValuePair<EnumTagStringErrors, string>(EnumTagStringErrors.InvalidIndex, _mainTag);
+                retVal = false;
             }
 
             return retVal;

@@ -62,6 +62,7 @@ namespace AlarmsEditor
         /// </summary>
         private bool? m_updateOldAlarms;
         private bool m_disposed;
+        private bool m_fileImportFailed;
 
 
         #endregion
@@ -430,9 +431,12 @@ namespace AlarmsEditor
                     return;
                 }
 
-                // Files to database: import the files, then delete them.
+                // Files to database: import the files, then delete them if every file was imported.
                 CreateOldFileDatabase();
-                CreateOldFile();
+                if (!m_fileImportFailed)
+                {
+                    CreateOldFile();
+                }
             }
         }
 
@@ -546,6 +550,11 @@ namespace AlarmsEditor
                             }
                             finally
                             {
+                                if (sw != null)
+                                {
+                                    sw.Close();
+                                    sw = null;
+                                }
                                 if (fileStream != null && fileStream.CanRead)
                                 {
                                     fileStream.Close();
@@ -625,8 +634,9 @@ namespace AlarmsEditor
                     manager.Close();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, RuntimeSource.NONE, "Alarms migrating history -- ", ex);
             }
         }
 
@@ -664,9 +674,9 @@ namespace AlarmsEditor
             for (int i = 0; i < files.Length; i++)
             {
                 string fileName = System.IO.Path.GetFileName(files[i]);
-                // Deletes every .ALR file in Folder whose name starts with the document name,
-                // ignoring case, so another document whose name shares that prefix also matches.
-                if (fileName.EndsWith(".ALR") && fileName.ToUpper().StartsWith(Name.ToUpper()))
+                // Deletes every .ALR file in Folder named as the document name followed by a day,
+                // ignoring case, so another document whose name shares that prefix does not match.
+                if (fileName.EndsWith(".ALR") && fileName.Length == Name.Length + "_yyyyMMdd.ALR".Length && fileName.ToUpper().StartsWith(Name.ToUpper() + "_"))
                 {                    
                     System.IO.File.Delete(files[i]);
                 }
@@ -733,6 +743,11 @@ namespace AlarmsEditor
                     }
                     finally
                     {
+                        if (sw != null)
+                        {
+                            sw.Close();
+                            sw = null;
+                        }
                         if(fs != null && fs.CanRead)
                         {
                             fs.Close();
@@ -773,6 +788,7 @@ namespace AlarmsEditor
         /// </summary>
         private void CreateOldFileDatabase()
         {
+            m_fileImportFailed = false;
             string[] files = System.IO.Directory.GetFiles(Folder);
 
             for (int i = 0; i < files.Length; i++)
@@ -864,6 +880,7 @@ namespace AlarmsEditor
                 catch (Exception ex)
                 {
                     RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, RuntimeSource.NONE, "Alarms creating database -- ", ex);
+                    m_fileImportFailed = true;
                 }
                 finally
                 {
@@ -977,6 +994,7 @@ namespace AlarmsEditor
             object objAux = null;
             for (int i = 0; i < changedItems.Count; i++)
             {
+                objAux = null;
                 if (changedItems[i] != null)
                 {
                     // An edited wrapper takes precedence. Otherwise the original item at Index is
@@ -991,8 +1009,8 @@ namespace AlarmsEditor
                     }
                 }
 
-                // objAux is declared outside the loop. An entry that resolves to nothing leaves
-                // the previous value in place.
+                // objAux is declared outside the loop and reset for each entry, so an entry that
+                // resolves to nothing adds no alarm.
                 AlarmItemWrapper wr = objAux as AlarmItemWrapper;
 
                 if (wr != null)
@@ -1039,6 +1057,7 @@ namespace AlarmsEditor
                 }
 
                 CreateOldChanged();
+                m_updateOldAlarms = null;
             }
 
             // Must run after CreateOldChanged, which needs the old saved type to see that the

@@ -22,8 +22,8 @@ namespace AlarmsEditor
         /// </summary>
         private void MigrateFromOldDatabase()
         {
-            // Every failure in this migration is swallowed, so a partial migration leaves whatever
-            // was saved or deleted up to that point.
+            // Every failure in this migration is logged and not rethrown, so a partial migration
+            // leaves whatever was saved or deleted up to that point.
             try
             {
                 if (ConfigSuite.Configuration.Version.CompareVersion("4.0.4.0") < 0)
@@ -352,8 +352,9 @@ namespace AlarmsEditor
                     #endregion Migration Log
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Critical, RuntimeSource.Editors, "MigrateFromOldDatabase -- ", ex);
             }
         }
 	}

@@ -216,10 +216,10 @@ namespace AlarmsEditor
                                     // When several view rows share the tag, all but the last are
                                     // removed and only the last is overwritten. With three
                                     // matches, the first two are removed and the third is updated.
-                                    int numberOfAlarmsInThisAlarmView = alarmWrappers.Count(x => x is DataWrapper<AlarmItemWrapper> && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag.ToUpper() == lineitem.Tag.ToUpper());
+                                    int numberOfAlarmsInThisAlarmView = alarmWrappers.Count(x => x is DataWrapper<AlarmItemWrapper> && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag != null && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag.ToUpper() == lineitem.Tag.ToUpper());
                                     int itemNumberInAlarmView = 0;
 
-                                    foreach (DataWrapper<AlarmItemWrapper> aiw in alarmWrappers.Where(x => x is DataWrapper<AlarmItemWrapper> && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag.ToUpper() == lineitem.Tag.ToUpper()))
+                                    foreach (DataWrapper<AlarmItemWrapper> aiw in alarmWrappers.Where(x => x is DataWrapper<AlarmItemWrapper> && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag != null && ((DataWrapper<AlarmItemWrapper>)x).Data.Item.Tag.ToUpper() == lineitem.Tag.ToUpper()))
                                     {
                                         if (itemNumberInAlarmView < numberOfAlarmsInThisAlarmView - 1)
                                         {
@@ -351,8 +351,10 @@ namespace AlarmsEditor
                     importnumber++;
                 }
 
-                // The document is marked dirty and the compound step closed only when at least one
-                // row was inserted or overwritten.
+                reader.Dispose();
+
+                // The document is marked dirty only when at least one row was inserted or
+                // overwritten. The compound step is closed either way.
                 if (imported)
                 {
                     Document.IsDirty = true;
@@ -361,6 +363,7 @@ namespace AlarmsEditor
                 }
                 else
                 {
+                    undoHistory.EndCompoundDo();
                     // Only the part of the path after the last backslash is shown in the message.
                     var opendialog = dialog.FileName.Split('\\').Last();
                     Logger.Log(MessageSeverity.error, new MessageData(string.Concat(string.Format(StringTable.Alarm_ImportFail, opendialog), error), Document.Name, null, Document.Path));

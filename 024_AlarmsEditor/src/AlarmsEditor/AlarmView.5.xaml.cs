@@ -156,8 +156,11 @@ namespace AlarmsEditor
             foreach(DataWrapper<AlarmItemWrapper> item in Items)
             {
                 Guid id;
-                // Unlike ReplaceItemInList, this does not check Data for null, so an entry that is
-                // not yet loaded throws here.
+                // As in ReplaceItemInList, an entry whose Data is not yet loaded is skipped.
+                if(item.Data==null)
+                {
+                    continue;
+                }
                 id = item.Data.Id;
 
                 if(id.Equals(((Messages.AlarmEditorReference)reference).m_sAlarmId))

@@ -117,12 +117,18 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
     }
     /// <summary>
     /// Counterpart of GetWrapperRange for a page leaving the view: index must be the page start
-    /// used when the wrappers were fetched, since alarms[i] is matched to position index + i.
+    /// used when the wrappers were fetched, since alarms are matched to positions from index on,
+    /// passing over the same positions that GetWrapperRange skips.
     /// </summary>
     void DetachWrappers(int index, IList<AlarmsEditor.Controls.AlarmItemWrapper> alarms)
     {
-        for (int i = 0; i < alarms.Count; i++)
+        int position = index;
+        for (int i = 0; i < alarms.Count; i++, position++)
         {
+            while (position < this.indexWrappers.Count && IsSkippedPosition(position))
+            {
+                position++;
+            }
             if (alarms[i] != null)
             {
                 alarms[i].PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnDocumentPropertyChanged);
@@ -132,12 +138,19 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                 // time.
                 if (alarms[i].IsCloned &&
                     alarms.Count > i &&
-                    this.indexWrappers.Count > index + i)
+                    this.indexWrappers.Count > position)
                 {
-                    this.indexWrappers[index + i].Wrapper = alarms[i];
+                    this.indexWrappers[position].Wrapper = alarms[i];
                 }
             }
         }
+    }
+
+    private bool IsSkippedPosition(int position)
+    {
+        IndexAlarmWrapper value = this.indexWrappers[position];
+        return value == null ||
+            (value.Wrapper == null && (value.Index < 0 || value.Index >= this.alarmItems.Count));
     }
 
     /// <summary>

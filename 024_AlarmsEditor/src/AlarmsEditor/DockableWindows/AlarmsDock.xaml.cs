@@ -15,6 +15,7 @@ namespace AlarmsEditor.DockableWindows
         /// throw in those windows.
         /// </summary>
         private AlarmView AlarmView;
+        private ADocument _document;
         public static event GotFocusHandler GotFocusEvent;
         public AlarmsDock()
         {
@@ -28,9 +29,9 @@ namespace AlarmsEditor.DockableWindows
         public IView CreateView(ADocument oDocument)
         {
             AlarmView = new AlarmView(oDocument);
+            _document = oDocument;
             AlarmView.SelectDocPropertiesEvent += new AlarmView.SelectDocPropertiesHandler(AlarmPropertiesForDoc);
-            // The document's FillViewEvent gets a handler here that Dispose never removes, so the
-            // document keeps a reference to the view after disposal.
+            // The document's FillViewEvent gets a handler here that Dispose removes again.
             oDocument.FillViewEvent += new ADocument.FillView(AlarmView.FillView);
             // Fills the view once now, because FillViewEvent only covers later refreshes.
             AlarmView.FillView(oDocument);
@@ -211,6 +212,11 @@ namespace AlarmsEditor.DockableWindows
                 AlarmView.SelectDocPropertiesEvent -= new AlarmView.SelectDocPropertiesHandler(AlarmPropertiesForDoc);
                 AlarmView.Selected -= new MouseButtonEventHandler(AlarmsDock_MouseDown);
                 ((FrameworkElement)AlarmView).Loaded -= new RoutedEventHandler(TempFrame_Loaded);
+                if (_document != null)
+                {
+                    _document.FillViewEvent -= new ADocument.FillView(AlarmView.FillView);
+                    _document = null;
+                }
                 AlarmView.Dispose();
                 // Clearing the field makes the null-checked members do nothing afterwards.
                 AlarmView = null;

@@ -53,9 +53,8 @@ namespace AlarmsEditor
         }
         public override int GetHashCode()
         {
-            // The hash is per instance, so two equal wrappers may hash differently in hashed
-            // collections.
-            return base.GetHashCode();
+            // The hash follows the wrapped alarm, matching Equals.
+            return Wrapper == null ? 0 : Wrapper.GetHashCode();
         }
     }
 }

@@ -286,7 +286,7 @@ namespace AlarmsEditor
                 {
                     // The prefix before the first '_' of the .alr file name identifies its
                     // document. For "C:\p\Alarms\TANK1_2020.alr" the prefix is "TANK1".
-                    str = files[i].Replace(@"\", @"/").Split('/').Last().Split('_')[0];
+                    str = files[i].Replace(@"\", @"/").Split('/').Last().Split('_')[0].ToUpper();
 
                     if (!documents.Contains(str))
                         orphanFiles.Add(files[i]);

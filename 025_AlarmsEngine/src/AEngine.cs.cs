@@ -886,11 +886,9 @@ namespace AlarmsEngine
             m_oTimedTagRemover = new TimedTagRemover();
             m_dictionaryITagProperty = new Dictionary<ITagProperty, ITagEvent>();
 
-            // History queries from the web API and the alarms service are routed to this instance
-            // for its whole lifetime.
+            // Alarm history queries from the web API and all alarms service queries are routed to
+            // this instance for its whole lifetime. Web API event queries are registered on start.
             WebAppServerApi.Controllers.TagController.RegisterOnGetAlarmHistoryEventItems(getAlarmHistoryItems);            
-            WebAppServerApi.Controllers.TagController.RegisterOnGetOldestEvent(GetOldestEvent);
-            WebAppServerApi.Controllers.TagController.RegisterOnGetEvents(GetEvents);
             
             AlarmsService.RegisterOnGetEvents(GetEvents);
             AlarmsService.RegisterOnGetOldestEvent(GetOldestEvent);                        
@@ -939,6 +937,8 @@ namespace AlarmsEngine
             // delegate equality.
             TagManager.RegisterUpdateTagsAlarmEvent(UpdateTagsAlarm);
             TagManager.RegisterUpdateTagsAlarmEnabled(UpdateTagsAlarmEnabled);
+            WebAppServerApi.Controllers.TagController.RegisterOnGetOldestEvent(GetOldestEvent);
+            WebAppServerApi.Controllers.TagController.RegisterOnGetEvents(GetEvents);
 
             RuntimeLogger.Log(MessageSeverity.Notification, RuntimeSource.Internal,
                         string.Format(StringTable.StartedEngine, StringTable.AEditor_Name));
@@ -1019,22 +1019,22 @@ namespace AlarmsEngine
             if (RedundancyHelper.HasALRFileToProcess)
             {
                 // A single task slot is shared by the alarm and event merges. A new merge starts
-                // only when no task exists or the previous one ran to completion. Otherwise the
+                // only when no task exists or the previous one has completed. Otherwise the
                 // pending file waits for a later call.
                 if (m_oRedundancyTask == null)
                     m_oRedundancyTask = Task.Run(() => ProcessAlarmHistoryRedundancyFileMerge());
-                else if (m_oRedundancyTask.Status == TaskStatus.RanToCompletion)
+                else if (m_oRedundancyTask.IsCompleted)
                     m_oRedundancyTask = Task.Run(() => ProcessAlarmHistoryRedundancyFileMerge());
             }
 
-            // When the alarm merge has just been started, this status is not RanToCompletion, so
+            // When the alarm merge has just been started, this task is not completed, so
             // the event merge waits for a later call.
             if (!RedundancyHelper.HasEVFileToProcess) return;
 
             // create an asynchronous task to cover the event log redundancy file consumption          
             if (m_oRedundancyTask == null)
                 m_oRedundancyTask = Task.Run(() => ProcessEventHistoryRedundancyFileMerge());
-            else if (m_oRedundancyTask.Status == TaskStatus.RanToCompletion)
+            else if (m_oRedundancyTask.IsCompleted)
                 m_oRedundancyTask = Task.Run(() => ProcessEventHistoryRedundancyFileMerge());
         }
 
@@ -1222,7 +1222,7 @@ namespace AlarmsEngine
                 // Step 2: Consider the result with the limit and the type of sorting
                 // Step 3: Cut the list according to limit
                 // Step 4: Retunr the list in sorting and limited
-                if (dicAlarmDocument.Count > 1)
+                if (dicAlarmDocument.Count > 1 && alarmHistFilter != null)
                 {
                     // With more than one database document, the per-query limit is turned off
                     // (-1). This stops each document from cutting its rows on its own. The
@@ -1298,18 +1298,18 @@ namespace AlarmsEngine
             // The group filter is expanded into tag lists before the database query.
             if (alarmHistFilter != null && alarmHistFilter.Filters != null && alarmHistFilter.Filters.TryGetValue("Group", out listGroup))
             {
+                //Since the previous search contains the group, the tags cannot be filtered from the current 
+                //group.
+
+                if (alarmHistFilter.TagsGroup == null)
+                    alarmHistFilter.TagsGroup = new Dictionary<string, List<string>>();
+                else
+                    alarmHistFilter.TagsGroup.Clear();
+
                 foreach (object group in listGroup)
                 {
                     if (group != null)
                     {
-                        //Since the previous search contains the group, the tags cannot be filtered from the current 
-                        //group.
-
-                        if (alarmHistFilter.TagsGroup == null)
-                            alarmHistFilter.TagsGroup = new Dictionary<string, List<string>>();
-                        else
-                            alarmHistFilter.TagsGroup.Clear();                        
-
                         if (!alarmHistFilter.TagsGroup.ContainsKey(group.ToString()))
                         {
                             List<string> tagsFromGroup = TagsGroupUtil.GetTagsFromGroup(group.ToString());

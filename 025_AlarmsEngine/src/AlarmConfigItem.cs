@@ -62,7 +62,7 @@ namespace AlarmsEngine
 			{
 				base.Group = item.Group;
 			}
-			else if (!base.Group.Contains(item.Group))
+			else if (!string.IsNullOrEmpty(item.Group) && Array.IndexOf(base.Group.Split(new string[] { ", " }, StringSplitOptions.None), item.Group) < 0)
 			{
 				base.Group += ", " + item.Group;
 			}
@@ -72,7 +72,7 @@ namespace AlarmsEngine
 			{
 				base.DatabaseConnection = item.DatabaseConnection;
 			}
-			else if (!base.DatabaseConnection.Contains(item.DatabaseConnection))
+			else if (!string.IsNullOrEmpty(item.DatabaseConnection) && !base.DatabaseConnection.Contains(item.DatabaseConnection))
 			{
 				base.DatabaseConnection += ", " + item.DatabaseConnection;
 			}

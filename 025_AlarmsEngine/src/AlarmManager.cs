@@ -173,9 +173,8 @@ public class AlarmManager
         string suffix;
         if (group.Contains(Path.DirectorySeparatorChar))
         {
-            // Only backslashes are turned into '_'. On a platform whose separator is '/', the
-            // folder part keeps its slashes.
-            suffix = group.Substring(0, group.LastIndexOf(Path.DirectorySeparatorChar)).Replace("\\", "_") + "_";
+            // The platform separators in the folder part are turned into '_'.
+            suffix = group.Substring(0, group.LastIndexOf(Path.DirectorySeparatorChar)).Replace(Path.DirectorySeparatorChar.ToString(), "_") + "_";
         }
         else
         {
@@ -190,10 +189,9 @@ public class AlarmManager
             !string.IsNullOrEmpty(_databaseManager.DatabaseConnection)
                 ? "_" + DatabaseManager.GetSuffixDatabaseConnection(_databaseManager.DatabaseConnection)
                 : "";
-        // The last segment is cut at the platform separator of the original group, not of the
-        // normalised one.
-        string groupName = item.Group.Substring(
-            item.Group.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+        // The last segment is cut at the platform separator of the normalised group.
+        string groupName = group.Substring(
+            group.LastIndexOf(Path.DirectorySeparatorChar) + 1);
         return (prefixSuffix + groupName) + cnnName;
     }
 
@@ -245,26 +243,29 @@ public class AlarmManager
         Dictionary<AlarmFields, AlarmConfigItem>? items;
         AlarmConfigItem? ai;
 
-        if (_alarmConfigItems.TryGetValue(_tagName, out items))
+        lock (_alarmConfigItems)
         {
-            if (items.TryGetValue(_fields, out ai))
+            if (_alarmConfigItems.TryGetValue(_tagName, out items))
             {
-                ai.addItemConfig(e);
+                if (items.TryGetValue(_fields, out ai))
+                {
+                    ai.addItemConfig(e);
+                    return;
+                }
+            }
+            else
+            {
+                // First field for a new tag: the inner dictionary is created already holding it, so
+                // the method returns here.
+                _alarmConfigItems.Add(_tagName, new Dictionary<AlarmFields, AlarmConfigItem>()
+                {
+                    { _fields, new AlarmConfigItem(e, _fields)}
+                });
                 return;
             }
+            // Reached only when the tag exists but this field does not.
+            items.Add(_fields, new AlarmConfigItem(e, _fields));
         }
-        else
-        {
-            // First field for a new tag: the inner dictionary is created already holding it, so
-            // the method returns here.
-            _alarmConfigItems.Add(_tagName, new Dictionary<AlarmFields, AlarmConfigItem>()
-            {
-                { _fields, new AlarmConfigItem(e, _fields)}
-            });
-            return;
-        }
-        // Reached only when the tag exists but this field does not.
-        items.Add(_fields, new AlarmConfigItem(e, _fields));
     }
 
     /// <summary>
@@ -279,7 +280,7 @@ public class AlarmManager
             tagConnected = item.Tag;
             if (!string.IsNullOrEmpty(tagConnected))
             {
-                RemoveMonitoredTag(tagConnected);
+                RemoveMonitoredTag(tagConnected.Replace(", ", ","));
             }
         }
     }
@@ -294,9 +295,12 @@ public class AlarmManager
         // left in place.
         if (_alarmConfigItems == null) return;
         if (string.IsNullOrEmpty(tagName)) return;
-        if (_alarmConfigItems.ContainsKey(tagName))
+        lock (_alarmConfigItems)
         {
-            _alarmConfigItems.Remove(tagName);
+            if (_alarmConfigItems.ContainsKey(tagName))
+            {
+                _alarmConfigItems.Remove(tagName);
+            }
         }
     }
 
@@ -609,10 +613,9 @@ public class AlarmManager
                 tagName = tagName.Replace(", ", ",");
             }
 
-            // The lock is on the event object, so only concurrent handling of the same event is
-            // serialised. Different events can still reach _alarmConfigItems and _databaseManager
-            // at the same time.
-            lock (item)
+            // The lock is on the shared config dictionary, so events are handled one at a time and
+            // do not reach _alarmConfigItems and _databaseManager while items are added or removed.
+            lock (_alarmConfigItems)
             {
                 if (_alarmConfigItems.TryGetValue(tagName.ToUpper(), out items))
                 {
@@ -915,7 +918,7 @@ public class AlarmManager
             prefix = "alr_" + (group.Contains(Path.DirectorySeparatorChar)
                 ? group.Substring(0, group.LastIndexOf(Path.DirectorySeparatorChar)).Replace("\\", "_") + "_"
                 : "");
-            tableName = item.Group.Substring(item.Group.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            tableName = group.Substring(group.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
             var saveSucess = _databaseManager.SaveItem(tableName, items, prefix, item.DatabaseConnection, false, true);
             if (saveSucess)
@@ -1121,6 +1124,7 @@ public class AlarmManager
                     // order first, with new standby entries after.
                     var topOpStandbyUnion = __listCommonAlarmEng
                         .Union(__listStandbyAlarmEng)
+                        .Where(i => i != null)
                         .ToList();
 
                     // This overwrites the daily file with the merged list while the mutex is still

@@ -166,9 +166,8 @@ namespace AlarmsEngine
                     string fileName = assembleFilenameForWriting(itemDateTime);
 
                     var path = System.IO.Path.Combine(Paths.AlarmsPath, fileName);
-                    // Items are grouped into one open writer per daily file. The writer is
-                    // reopened only when an item falls on a different day than the previous one,
-                    // so unsorted input reopens files often.
+                    // Each item opens its daily file inside that file's mutex and closes it again
+                    // before the mutex is released, so no writer is left open between items.
                     if (lastCheckedFile == null || lastCheckedFile != fileName)
                     {
                         if (alarmFileWriter != null)
@@ -180,13 +179,8 @@ namespace AlarmsEngine
                             alarmFileStream.Dispose();
                         }
 
-                        // Append mode creates the daily file if it is missing, so a day never
-                        // needs to be pre-created.
-                        alarmFileStream = new FileStream(path, FileMode.Append, FileAccess.Write);
-                        alarmFileWriter = new StreamWriter(alarmFileStream);
                     }
 
-                    if (alarmFileWriter != null)
                     {
                         Mutex historyFileMutex;
                         bool createdNew;
@@ -203,10 +197,26 @@ namespace AlarmsEngine
 
                         try
                         {
+                            // Append mode creates the daily file if it is missing, so a day never
+                            // needs to be pre-created.
+                            alarmFileStream = new FileStream(path, FileMode.Append, FileAccess.Write);
+                            alarmFileWriter = new StreamWriter(alarmFileStream);
                             alarmFileWriter.WriteLine(item.Serialize());
                         }
                         finally
                         {
+                            if (alarmFileWriter != null)
+                            {
+                                alarmFileWriter.Close();
+                                alarmFileWriter = null;
+                            }
+
+                            if (alarmFileStream != null)
+                            {
+                                alarmFileStream.Dispose();
+                                alarmFileStream = null;
+                            }
+
                             if (historyFileMutex != null)
                             {
                                 historyFileMutex.ReleaseMutex();

@@ -229,10 +229,9 @@ namespace ConfigSuite.Configuration
 					streamWriter.WriteLine("{");
 					foreach (KeyValuePair<string, string> item in dictionary)
 					{
-						// Values get backslashes doubled but quotes and control characters are
-						// left as they are, so a value holding a quote produces invalid JSON. The
-						// validation step in finally then rolls the file back to the clone.
-						streamWriter.WriteLine("\t\"" + item.Key + "\": \"" + (item.Value ?? "").Replace("\\", "\\\\") + "\",");
+						// Values are escaped as JSON strings. If the file still fails to parse, the
+						// validation step in finally rolls the file back to the clone.
+						streamWriter.WriteLine("\t\"" + item.Key + "\": \"" + EscapeJsonString(item.Value ?? "") + "\",");
 					}
 
 					streamWriter.WriteLine("}");
@@ -279,6 +278,27 @@ namespace ConfigSuite.Configuration
 
 				isWriting = false;
 			}
+		}
+
+		// Escapes backslashes, quotes and control characters for a JSON string value.
+		private static string EscapeJsonString(string value)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			foreach (char c in value)
+			{
+				switch (c)
+				{
+					case '\\': stringBuilder.Append("\\\\"); break;
+					case '"': stringBuilder.Append("\\\""); break;
+					default:
+						if (c < ' ')
+							stringBuilder.Append("\\u" + ((int)c).ToString("x4"));
+						else
+							stringBuilder.Append(c);
+						break;
+				}
+			}
+			return stringBuilder.ToString();
 		}
 
 		// Dump informations on crash.

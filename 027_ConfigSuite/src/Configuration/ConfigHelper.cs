@@ -125,9 +125,9 @@ namespace ConfigSuite.Configuration
                 for (int i = 0; i < invocationList.Length; i++)
                 {
                     Delegate del = invocationList[i];
-                    // Handlers are matched by method only, so every instance subscribed with the
-                    // same method is removed, not just the one passed.
-                    if (del.Method == handler.Method)
+                    // Handlers are matched by method and target, so only the instance passed is
+                    // removed.
+                    if (del.Method == handler.Method && ReferenceEquals(del.Target, handler.Target))
                     {
                         UpdateTimeFormatEvent -= (UpdateTimeFormatHandler)del;
                     }

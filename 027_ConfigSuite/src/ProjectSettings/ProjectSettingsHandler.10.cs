@@ -296,6 +296,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 // Writing "1500" while the stored value is empty counts as a change and is saved,
                 // even though the getter already returned "1500".
                 if (value != CurrentProjectSetting.EngineeringNumberOfTags)
@@ -322,8 +326,12 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 // Setters for the collections and objects below always save, even when the same
-                // instance is assigned again. They have no project check.
+                // instance is assigned again. Without a project the write is ignored.
                 CurrentProjectSetting.DataBaseConnections = value;
                 saveProjectSettings();
             }
@@ -344,6 +352,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.Emails = value;
                 saveProjectSettings();
             }
@@ -360,6 +372,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.WhatsApps = value;
                 saveProjectSettings();
             }
@@ -378,6 +394,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.SecuritySettings = value;
                 saveProjectSettings();
             }
@@ -396,6 +416,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.DicCacheWindows = value;
                 saveProjectSettings();
             }
@@ -414,6 +438,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.RemoteToolsSetting = value;
                 saveProjectSettings();
             }
@@ -431,6 +459,10 @@ namespace ConfigSuite.ProjectSettings
             }
             set
             {
+                if (CurrentProjectSetting is null)
+                {
+                    return;
+                }
                 CurrentProjectSetting.AlarmEnumerationConfig = value;
                 saveProjectSettings();
             }

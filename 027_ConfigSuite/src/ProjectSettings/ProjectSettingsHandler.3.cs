@@ -281,7 +281,7 @@ public abstract partial class ProjectSettingsHandler
         {
             if (CurrentProjectSetting == null)
             {
-                return "dd/mm/yyy";
+                return "dd/MM/yyyy";
             }
 
             if (CurrentProjectSetting.LastDateSeparator == null)

@@ -132,10 +132,13 @@ namespace ConfigSuite.ProjectSettings
                         {
                             string sDecryptedContent = ConfigSuite.Security.PermissionConfig._crypt.Decrypt(sContent);
 
-                            XmlUpdate(ref sDecryptedContent);
-                            // The decrypted content is always written back, so after the first
-                            // load the file is stored in readable form.
-                            File.WriteAllText(sProjectFile, sDecryptedContent);
+                            if (sDecryptedContent != null)
+                            {
+                                XmlUpdate(ref sDecryptedContent);
+                                // The decrypted content is written back, so after the first
+                                // load the file is stored in readable form.
+                                File.WriteAllText(sProjectFile, sDecryptedContent);
+                            }
                         }
                     }
                 }

@@ -19,7 +19,7 @@ namespace ConfigSuite.Security
 
         /// <summary>
         /// Only Permissions and Type are serialized. On deserialization constructors do not run, so
-        /// m_lPermissionSource stays null until it is assigned.
+        /// m_lPermissionSource and canUpdateSource are set by the deserializing callback.
         /// </summary>
         [DataMember(Name = "Permissions")]
         protected Dictionary<long, bool> m_mPermissions;
@@ -119,6 +119,13 @@ namespace ConfigSuite.Security
             m_mPermissions = new Dictionary<long, bool>();
             m_lPermissionSource = new List<PermissionConfig>();
             Type = type;
+        }
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            m_lPermissionSource = new List<PermissionConfig>();
+            canUpdateSource = true;
         }
         #endregion
         /// <summary>
@@ -341,8 +348,8 @@ namespace ConfigSuite.Security
         /// <param name="handler">Handler to be registered to the PropertyChanged event.</param>
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
-            // As with ConfigurePermissionsEvent, an earlier handler with the same method is
-            // removed first so it does not fire twice.
+            // An earlier handler with the same method and target is removed first so it does
+            // not fire twice.
             if (this.PropertyChanged != null)
             {
                 this.UnregisterOnPropertyChanged(handler);
@@ -366,9 +373,9 @@ namespace ConfigSuite.Security
             for (int index = 0; index < invocationList.Length; ++index)
             {
                 Delegate d = invocationList[index];
-                // Matches on method only, so a handler for another target object with the same
-                // method is removed as well.
-                if (d.Method == handler.Method)
+                // Matches on method and target, so a handler for another target object with the
+                // same method is kept.
+                if (d.Method == handler.Method && ReferenceEquals(d.Target, handler.Target))
                 {
                     this.PropertyChanged -= (PropertyChangedEventHandler)d;
                 }

@@ -395,15 +395,16 @@ namespace ConfigSuite.Security
             item.GroupName = this.GroupName;
             item.Location = this.Location;
             // Order matters: the pending value and default are set through setters that reset the
-            // pending value, then Permission and UseDefault are applied last; with UseDefault true
-            // the default is copied again and confirmed.
+            // pending value, then UseDefault, Permission and the pending value are applied last so
+            // the confirmed and pending values both match the source.
             item.NewPermission = this.NewPermission;
 
             item.DefaultPermission = this.DefaultPermission;
             item.IsPermissionFalse = this.IsPermissionFalse;
             item.IsPermissionTrue = this.IsPermissionTrue;
-            item.Permission = this.Permission;
             item.UseDefault = this.UseDefault;
+            item.Permission = this.Permission;
+            item.NewPermission = this.NewPermission;
             return item;
         }
 

@@ -329,9 +329,8 @@ namespace ConfigSuite.Security
         /// <returns>A hash code for this instance.</returns>
         public override int GetHashCode()
         {
-            // This hash comes from the object reference, not from Id, so two profiles that Equals
-            // treats as equal can still hash differently in a dictionary or set.
-            return base.GetHashCode();
+            // This hash comes from Id, the same value Equals compares, so equal profiles hash alike.
+            return Id.GetHashCode();
         }
 
         /// <summary>

@@ -427,7 +427,8 @@ namespace DataViewer.Tree
                             {
                                 string tagReference = match.Value;
                                 string tagValue = ViewerTagManager.GetTagProperty(tagReference.Substring(1).ToUpper(), false).ValueString;
-                                script = script.Replace(tagReference, tagValue);
+                                int start = match.Index + script.Length - expression.Length;
+                                script = script.Substring(0, start) + tagValue + script.Substring(start + match.Length);
                                 expressionTags.Add(tagReference);
                             }
 

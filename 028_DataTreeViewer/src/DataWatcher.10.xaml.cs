@@ -204,7 +204,7 @@ namespace DataTreeViewer
                                     // reference stays in the text, which then usually makes
                                     // Compute throw.
                                     var tagValue = ViewerTagManager.GetTagProperty(tagName1.Substring(1).ToUpper(), false).ValueString;
-                                    expression = expression.Replace(tagName1, tagValue);
+                                    expression = Kernel.Helpers.RegularExpressions.ScriptTagSintax.Replace(expression, m => m.Value == tagName1 ? tagValue : m.Value);
                                 }
                                 catch (Exception ex)
                                 {

@@ -122,13 +122,17 @@ namespace DataTreeViewer
         {
             if (ProjectSettingsHandler.HasEngineeringAccess)
             {
-                // The login dialog is shown only once; after the first attempt, engineeringLogin
+                // The login dialog is shown until a login succeeds; after that, engineeringLogin
                 // is non-null, so later calls return true without asking again.
                 if (engineeringLogin == null)
                 {
                     engineeringLogin = new EngineeringLogin();
                     bool? result = engineeringLogin.ShowDialog();
-                    if (result != true) return false;
+                    if (result != true)
+                    {
+                        engineeringLogin = null;
+                        return false;
+                    }
                 }
             }
             return true;

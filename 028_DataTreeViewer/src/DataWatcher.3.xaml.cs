@@ -138,13 +138,12 @@ namespace DataTreeViewer
                                     expressionTagName = expressionTag;
                                 String formattedExpressionTag = TagKey.FormatTagName(expressionTagName);
 
-                                // The returned properties are read at indexes 0, 3 and 4, so a
-                                // missing index throws here and stops the whole refresh through
-                                // the outer catch.
+                                // The returned properties are read at index 0. Indexes 3 and 4
+                                // are optional, as in the tag branch.
                                 var expressionProperties = ViewerTagManager.GetTagProperties(formattedExpressionTag, modeCodes.ToList());
                                 ITagProperty expressionProperty = expressionProperties[0];
-                                _ = expressionProperties[3];
-                                _ = expressionProperties[4];
+                                expressionProperties.TryGetValue(3, out _);
+                                expressionProperties.TryGetValue(4, out _);
 
                                 ev = (ITagEvent)eventFactory.CreateEvent(EngEventType.Simple, TagEventType.DataWatcher);
                                 ev.Info = property;

@@ -67,10 +67,9 @@ namespace DataTreeViewer
             {
                 return;
             }
-            else if (tree.Rows.Count != 1)
+            else
             {
-                // The list stays null when exactly one row exists, so a zero-level row with a tag
-                // name would make the Add below throw; with one row the loader receives null.
+                // The names of the rows are collected for any row count, one row included.
                 tagsToSubscribe = new List<string>();
             }
 

@@ -167,9 +167,9 @@ namespace DataTreeViewer
             // Process open file dialog box results
             if (result == true)
             {
-                // Tree.Rows.Last() throws when the tree has no rows, so a load into an empty tree
-                // fails here.
-                tree.ScrollIntoView(tree.Rows.Last());
+                // The scroll is skipped when the tree has no rows yet.
+                if (tree.Rows.Any())
+                    tree.ScrollIntoView(tree.Rows.Last());
                 tree.UpdateLayout();
                 // Open Stream
                 FileStream stream = new FileStream(MockHelper.Mock.notification.openFileDlgFileName, FileMode.Open, FileAccess.Read);
@@ -191,7 +191,8 @@ namespace DataTreeViewer
                 List<DataWatcherItem> listDwi = ViewerTagManager.LoadAllTagsDataWatcher(false, false, tagNames);
                 BuildTagTree(listDwi);
                 tree.RefreshItens();
-                tree.ScrollIntoView(tree.Rows.Last());
+                if (tree.Rows.Any())
+                    tree.ScrollIntoView(tree.Rows.Last());
             }
         }
     }

@@ -56,6 +56,7 @@ namespace DataTreeViewer
 		private bool isBusy;
 		private bool isConnecting;
 		private bool isPolling;
+		private bool settingsErrorShown;
 
 		private EngineeringLogin engineeringLogin;
 
@@ -241,7 +242,18 @@ namespace DataTreeViewer
 					// is still marked as present.
 					if (!ProjectSettingsHandler.initProjectSettings(Paths.Project))
 					{
-						CustomMessageBox.Show(StringTable.Error_HashDoesntMatch_DlgMsg, StringTable.Error_HashDoesntMatch_DlgTitle, MessageBoxButton.OK);
+						if (!settingsErrorShown)
+						{
+							settingsErrorShown = true;
+							this.Dispatcher.Invoke(() =>
+							{
+								CustomMessageBox.Show(StringTable.Error_HashDoesntMatch_DlgMsg, StringTable.Error_HashDoesntMatch_DlgTitle, MessageBoxButton.OK);
+							});
+						}
+					}
+					else
+					{
+						settingsErrorShown = false;
 					}
 
 					hasRuntimeConnection = true;

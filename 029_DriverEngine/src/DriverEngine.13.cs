@@ -108,7 +108,13 @@ namespace DriverEngine
             timer = refreshTimers[document.FullName];
             if (document.IsEnable)
             {
+                if (timer != null)
+                {
+                    timer.Dispose();
+                }
+
                 timer = new Timer(OnRefreshTimer, document, delay, document.RefreshTime);
+                refreshTimers[document.FullName] = timer;
                 return;
             }
 

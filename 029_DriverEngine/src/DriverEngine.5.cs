@@ -248,9 +248,9 @@ namespace DriverEngine
                     {
                         List<AbstractTypeString> al = vct.GetTags();
 
-                        // The loop stops at the smaller of the tag count and the count, so a count
-                        // larger than the vector reads only the existing tags.
-                        int end = Math.Min(al.Count, conta);
+                        // The loop stops at the smaller of the tag count and the start plus the count,
+                        // so a count larger than the vector reads only the existing tags.
+                        int end = Math.Min(al.Count, Math.Max(index1, 0) + conta);
 
                         // When the vector holds tag managers, changes are subscribed only for the
                         // group of this document's path.

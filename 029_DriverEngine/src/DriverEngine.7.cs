@@ -24,6 +24,7 @@ namespace DriverEngine
         private Dictionary<string, DriverExternDll> externDlls;
         private Dictionary<object, List<ITag>> _alreadyWrittenTags;
         private Dictionary<DriverDocument, List<AutoReadOnlyOnScreenItem>> AutoReadItemsByDocument;
+        private readonly HashSet<DriverDocument> _autoReadItemsBuilding = new HashSet<DriverDocument>();
 
         /// <summary>
         /// Returns false for a null document or when any property or configuration entry is absent.
@@ -126,7 +127,18 @@ namespace DriverEngine
             // CanRead false.
             if (d.ReadOnlyOnScreen)
             {
-                BuildAutoReadOnlyItems(d);
+                if (!_autoReadItemsBuilding.Add(d))
+                {
+                    return res;
+                }
+                try
+                {
+                    BuildAutoReadOnlyItems(d);
+                }
+                finally
+                {
+                    _autoReadItemsBuilding.Remove(d);
+                }
             }
 
             // Argument order must match the initializer's signature: configuration, items, refresh

@@ -259,7 +259,7 @@ namespace DriverEngine
                     exMessage = exMessage.Replace("\t", "/");
                 }
 
-                // The error is logged only when a source is known.
+                // The folder is added to the logged error only when a source is known.
                 if (source != null)
                 {
                     string folder;
@@ -276,6 +276,10 @@ namespace DriverEngine
                     }
 
                     RuntimeLogger.Log(MessageSeverity.ERROR, RuntimeSource.ENGINE, doc.Type.ToString() + " - " + exMessage + " - " + folder + " - " + e.Message, e);
+                }
+                else
+                {
+                    RuntimeLogger.Log(MessageSeverity.ERROR, RuntimeSource.ENGINE, doc.Type.ToString() + " - " + exMessage + " - " + e.Message, e);
                 }
             }
         }

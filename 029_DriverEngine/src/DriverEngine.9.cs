@@ -28,12 +28,11 @@ namespace DriverEngine
             // is queued.
             if (doc == null || doc.IsFinishing || isFilterActive) return;
 
+            var tid = Thread.CurrentThread.ManagedThreadId;
             try
             {
-                var tid = Thread.CurrentThread.ManagedThreadId;
-
-                // Thread ids are queued before any return path below. Only the loop further down
-                // dequeues them, so the early returns leave these ids in place.
+                // Thread ids are queued before any return path below. Ids still queued when the
+                // method leaves, by any path, are removed at the end.
                 foreach (var item in items) EnqueueThread(tid, item);
 
                 string key = doc.GetDriverKey();
@@ -343,20 +342,24 @@ namespace DriverEngine
 
                             // The driver is only called if at least one item was prepared and the
                             // document has a configuration on this connection point.
-                            if (driverValueCollectionArray.Count > 0 && connectionPoint.ConfigurationInstance.ContainsKey(doc.Name))
+                            try
                             {
-                                var parameters = new object[] { connectionPoint.ConfigurationInstance[doc.Name], driverValueCollectionArray };
-                                dllMethod.Invoke(connectionPoint.RuntimeInstance, parameters);
-
+                                if (driverValueCollectionArray.Count > 0 && connectionPoint.ConfigurationInstance.ContainsKey(doc.Name))
+                                {
+                                    var parameters = new object[] { connectionPoint.ConfigurationInstance[doc.Name], driverValueCollectionArray };
+                                    dllMethod.Invoke(connectionPoint.RuntimeInstance, parameters);
+                                }
+                            }
+                            finally
+                            {
                                 if (mateNamesported != null)
                                     foreach (var i in mateNamesported)
                                     {
                                         var tag = i.Key;
                                         // Address and structure name are put back only when their
                                         // original was a string, and length only when it was an
-                                        // int, so nulls and other types stay changed. If Invoke
-                                        // throws, this block is skipped and the changed values
-                                        // stay on the items.
+                                        // int, so nulls and other types stay changed. This runs
+                                        // whether or not Invoke was reached or threw.
                                         if (i.Value.address.orgValue is string)
                                         {
                                             var tp = tag.GetType().GetProperty(i.Value.address.propertyName);
@@ -392,6 +395,11 @@ namespace DriverEngine
                 // others they are dropped without a trace.
                 if (IsDocumentDriverSupported(doc))
                     RuntimeLogger.Log(MessageSeverity.Critical, RuntimeSource.DriverEnfine, e);
+            }
+            finally
+            {
+                if (items != null)
+                    foreach (var item in items) DequeueThread(tid, item);
             }
         }
 
@@ -511,22 +519,22 @@ namespace DriverEngine
             try
             {
                 Monitor.Enter(F33NHVYERES, ref enqueued);
-                // Each item gets its own FIFO of managed thread ids; only creating or finding the
-                // queue happens under the dictionary lock, and the enqueue itself runs outside it.
+                // Each item gets its own FIFO of managed thread ids; creating or finding the queue
+                // and the enqueue itself both happen under the dictionary lock.
                 if (!F33NHVYERES.TryGetValue(item, out queue)) //gets your spot in the timeline
                 {
                     queue = new Queue();
                     F33NHVYERES.Add(item, queue);
                 }
+
+                // A thread id is queued at most once per item, so repeated writes from the same thread
+                // on the same item do not stack up.
+                if (!queue.Contains(tid)) queue.Enqueue(tid);
             }
             finally
             {
                 if (enqueued) Monitor.Exit(F33NHVYERES);
             }
-
-            // A thread id is queued at most once per item, so repeated writes from the same thread
-            // on the same item do not stack up.
-            if (!queue.Contains(tid)) queue.Enqueue(tid);
         }
 
         private void DequeueThread(int tid, object item)
@@ -544,16 +552,18 @@ namespace DriverEngine
                     queue = new Queue();
                     F33NHVYERES.Add(item, queue);
                 }
+
+                // Only this thread's id is removed; the other ids keep their order.
+                for (var n = queue.Count; n > 0; n--)
+                {
+                    var head = queue.Dequeue();
+                    if (!tid.Equals(head)) queue.Enqueue(head);
+                }
             }
             finally
             {
                 if (enqueued) Monitor.Exit(F33NHVYERES);
             }
-
-            // Dequeue takes whatever id is at the head, not necessarily this thread's id; the head
-            // is expected to be this thread once HasQueuedItem has let it through or its wait has
-            // run out.
-            if (queue.Contains(tid)) queue.Dequeue();
         }
     }
 }

@@ -78,7 +78,7 @@ namespace EventCalendarMementos2 {
 
                         (((wrapper.ActionWrapper is EventExpressionWrapper) ? ((EventExpressionWrapper)wrapper.ActionWrapper).EventExpressionTrigger
                             : ((wrapper.ActionWrapper is EventServiceWrapper) ? ((EventServiceWrapper)wrapper.ActionWrapper).EventServiceTrigger
-                                : ""))),
+                                : wrapper.EventActionTxtBlck))),
                         (wrapper.Wrapper is EventTagWrapper) ? ((EventTagWrapper)wrapper.Wrapper).TagTrigger : "",
                         (wrapper.Wrapper is EventConditionWrapper) ? ((EventConditionWrapper)wrapper.Wrapper).ConditionTrigger : "",
                         (wrapper.Wrapper is EventIntervalWrapper) ? ((EventIntervalWrapper)wrapper.Wrapper).IntervalTimeTrigger : new TimeSpan(),

@@ -33,7 +33,7 @@ public class CalendarDaily : WrapperAutomationModel, INotifyPropertyChanged, INo
             {
                 OnPropertyChanging("CDlRecurEvery_Days");
                 ((IEventCalDailyTrigger)((EventCalendar)evr).evWrapper).RecurEvery_Days = value;
-                OnPropertyChanged("RecurEvery_Days");
+                OnPropertyChanged("recurEvery_Days");
             }
         }
     }

@@ -50,7 +50,7 @@ namespace EventsEditor.Controls
             m_SelectedMonths = new List<int>();
 
             // A null evWrapper leaves both mode values at 0 and creates no mode wrapper. The
-            // months are still parsed below.
+            // months are only parsed below when evWrapper is set.
             if (((EventKernel.EventCalendar)this.m_Event).evWrapper != null)//Monthly
             {
                 // Setting the mode value to 1 calls CalendarMthlyChanged. Because the kernel
@@ -70,7 +70,10 @@ namespace EventsEditor.Controls
             // m_SelectedMonths must exist before this call. Each cbXxx setter calls
             // SetMonthlyCheckBox, which returns early while the list is null. With the list in
             // place, it fills the list and writes a normalised string back to the event.
-            ParseSelectedMonthsStr(SelectedMonths);
+            if (((EventKernel.EventCalendar)this.m_Event).evWrapper != null)
+            {
+                ParseSelectedMonthsStr(SelectedMonths);
+            }
 
         }
         #endregion Constructors

@@ -104,6 +104,7 @@ namespace EventsEditor.Controls
 				
 				// validation the expression if it's a change
 				m_sError = ValidateCodeEvent(value, mView?.Document == null ? "Triggers" : mView.Document.Name);
+				m_Event.ErrorMessageExpression = m_sError;
 				
 				if(String.IsNullOrEmpty(m_sError) == false)
 					m_Event.HasErrorExpression = true;

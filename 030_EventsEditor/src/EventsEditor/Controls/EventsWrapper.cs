@@ -558,9 +558,8 @@ namespace EventsEditor.Controls
         {
             get
             {
-                // Compares against the literal "Trigger", not against the localized combo string
-                // used by the EventType setter.
-                if (ItemAllocator.EventType.Equals("Trigger"))
+                // Compares against the localized combo string used by the EventType setter.
+                if (ItemAllocator.EventType.Equals(ConfigSuite.Internationalization.StringTable.ListEvent_ComboTrigger))
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;

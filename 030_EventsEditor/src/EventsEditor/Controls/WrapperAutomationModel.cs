@@ -54,7 +54,7 @@ namespace EventsEditor.Controls
 
         public void UnregisterGetItemIndex(GetItemIndexHandler handler)
         {
-            if (GetItemIndex != null)
+            if (GetItemIndex != null && handler != null)
             {
                 // We need to unregister the old handler because its linked dataContext is refreshed everytime
                 // the user selects a new index and it may not be the same as the old one hence the new one would

@@ -133,12 +133,17 @@ namespace EventsEditor
 			// brings back all the removed triggers.
 			history.BeginCompoundDo();
 
-			selectedIndex = collection.Count - 1;
+			List<DataWrapper<EventsWrapper>> ordered = new List<DataWrapper<EventsWrapper>>();
+			foreach (object selected in collection)
+				ordered.Add(selected as DataWrapper<EventsWrapper>);
+			ordered.Sort((a, b) => (a == null ? -1 : a.Index).CompareTo(b == null ? -1 : b.Index));
 
-			// Walks the selection from last to first, so removing one entry does not shift the
-			// positions of the entries still to be visited.
+			selectedIndex = ordered.Count - 1;
+
+			// Walks the selection from the highest index to the lowest, so removing one entry does
+			// not shift the positions of the entries still to be visited.
 			while (selectedIndex >= 0) {
-				item = collection[selectedIndex] as DataWrapper<EventsWrapper>;
+				item = ordered[selectedIndex];
 				
 				if (item != null) {
 					if (dataRouter.Contains(item))

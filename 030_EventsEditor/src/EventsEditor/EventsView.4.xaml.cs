@@ -215,7 +215,7 @@ namespace EventsEditor
             while (enm.MoveNext())
             {
                 DataWrapper<EventsWrapper> item = enm.Current;
-                if (item.Data.ActionWrapper is EventServiceWrapper)
+                if (item.Data != null && item.Data.ActionWrapper is EventServiceWrapper)
                 {
                     ((EventServiceWrapper)item.Data.ActionWrapper).UpdateServices(newName, oldName);
                 }

@@ -81,8 +81,8 @@ namespace EventsEditor
 			headerWrapper = (EventsHeaderWrapper) FindResource("eventWrapper");
 			headerWrapper.View = this;
 			triggerItems = new ArrayList();
-			// The history tracks the objects in triggerItems; each FillView appends another cached
-			// list to it.
+			// The history tracks the objects in triggerItems; each FillView replaces the cached
+			// list in it.
 			history = new UndoRedoHistory<ArrayList>(triggerItems);
 
 			triggerItems.Add(EnableControl);
@@ -170,6 +170,7 @@ namespace EventsEditor
 			eventsHeaderWr.Enable = ((EventsDocument)Document).eventsList.EventsHeader.Enable;
 			IList<IEvent> eventsList = ((EventsDocument)Document).eventsList._eventsSerialization;
 
+			triggerItems.Remove(m_lsItems);
 			m_lsItems = new List<object>();
 			itemBuffer = new List<object>();
 			

@@ -36,6 +36,8 @@ namespace EventsEditor
         /// </summary>
         private void ImportTrigger()
         {
+            int ctIndex = -1;
+            bool imported = false;
             try
             {
                 OpenFileDialog dialog = new OpenFileDialog();
@@ -55,10 +57,8 @@ namespace EventsEditor
                 history.BeginCompoundDo();
                 StreamReader reader = new StreamReader(new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read));
 
-                int ctIndex = -1;
                 string readLine = reader.ReadLine();
 
-                bool imported = false;
                 int readCount = 0;
                 string versionError = "";
                 bool disableDoc = false;
@@ -304,6 +304,11 @@ namespace EventsEditor
             {
                 MessageData data = new MessageData(string.Format(StringTable.Import_ErrorMessage, ex.Message), Document.Name, ex);
                 Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, data);
+                if (imported && history.IsCompoundindDo)
+                {
+                    Document.IsDirty = true;
+                    history.Do(new TriggerUndo.TriggerMemento(triggerItems.IndexOf(TriggersList), ctIndex));
+                }
                 if (history.IsCompoundindDo)
                     history.EndCompoundDo();
                 return;

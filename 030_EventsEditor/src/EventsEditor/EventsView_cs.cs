@@ -77,7 +77,7 @@ namespace EventsEditor
 				if (document != null)
 				{
 					document.UnregisterOnPropertyChanging(new PropertyChangingEventHandler(HandleIgnoredPropertyChanging));
-					document.RegisterFillViewEvent(new EventsDocument.FillView(OnFillView));
+					document.UnregisterFillViewEvent(new EventsDocument.FillView(OnFillView));
 					document.Dispose();
 				}
 				document = null;

@@ -40,7 +40,7 @@ namespace EventsEditor
       set
       {
         // An equal type string keeps the current item; only a different one creates a replacement.
-        if (string.Compare(EventType, value) != 0)
+        if (_Item == null || string.Compare(EventType, value) != 0)
         {
           _Item = (T)factory.Create(value);
         }

@@ -629,12 +629,12 @@ namespace EventsEditor.Utils
                                     {
                                         var ev2 = ev.evWrapper as EventMonthlyCalendar;
                                         ConfList.Add(StringTable.Event_Monthly);
-                                        // Months are tested by searching the selection text for
-                                        // the month number as a substring.
-                                        ConfList.Add(ev2._selectedMonths != null && ev2._selectedMonths.Contains('1')
+                                        // Months are tested by matching the month number against
+                                        // the numbers in the selection text.
+                                        ConfList.Add(ev2._selectedMonths != null && ContainsNumber(ev2._selectedMonths, 1)
                                             ? "True"
                                             : "False");
-                                        ConfList.Add(ev2._selectedMonths != null && ev2._selectedMonths.Contains('2')
+                                        ConfList.Add(ev2._selectedMonths != null && ContainsNumber(ev2._selectedMonths, 2)
                                             ? "True"
                                             : "False");
                                         ConfList.Add(ev2._selectedMonths != null && ev2._selectedMonths.Contains('3')
@@ -673,39 +673,39 @@ namespace EventsEditor.Utils
                                             var ev3 = ev2.evMthWrapper as EventMonthlyDaysCalendar;
                                             ConfList.Add(StringTable.Event_DaysColon);
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('1')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 1)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('2')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 2)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('3')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 3)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('4')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 4)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('5')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 5)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('6')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 6)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('7')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 7)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('8')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 8)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
-                                                ev3.SelectedDays != null && ev3.SelectedDays.Contains('9')
+                                                ev3.SelectedDays != null && ContainsNumber(ev3.SelectedDays, 9)
                                                     ? "True"
                                                     : "False");
                                             ConfList.Add(
@@ -1081,6 +1081,13 @@ namespace EventsEditor.Utils
         {
             var x = new ReservedWords();
             return x.IsValid((string)c, true);
+        }
+
+        private static bool ContainsNumber(string text, int number)
+        {
+            return text != null && text
+                .Split(text.Where(ch => !char.IsDigit(ch)).Distinct().ToArray(), StringSplitOptions.RemoveEmptyEntries)
+                .Any(part => int.TryParse(part, out var n) && n == number);
         }
 
         /// <summary>

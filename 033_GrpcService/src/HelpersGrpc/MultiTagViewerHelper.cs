@@ -16,7 +16,7 @@ namespace GrpcService.HelpersGrpc
         private const long MaxConfigBytes = 1500000;
 
         /// <summary>
-        /// Keyed by the summed hash of the data source and column paths, so different keys can
+        /// Keyed by an order-sensitive hash of the data source and column paths, so different keys can
         /// collide; every access is done under a lock on this dictionary.
         /// </summary>
         private static Dictionary<int, List<MultiTagViewerRowConfig>> lastMemoryTagViewerConfig = new Dictionary<int, List<MultiTagViewerRowConfig>>();
@@ -26,8 +26,7 @@ namespace GrpcService.HelpersGrpc
         /// </summary>
         public static MultiTagViewerConfig GenerateMTVRows(string dataSource, string[] columnPaths, int lastIndex)
         {
-            // Column order does not change this key, because the string hashes are simply added
-            // together.
+            // Column order changes this key, because each string hash is mixed in by position.
             int idDataSource = GetHashCode(dataSource, columnPaths);
             List<MultiTagViewerItem> columnsPath = new List<MultiTagViewerItem>();
             foreach (string columnPath in columnPaths)
@@ -40,13 +39,13 @@ namespace GrpcService.HelpersGrpc
                 try
                 {
                     // A request from index 0 always rebuilds the rows; the cached list is replaced
-                    // only when the row count differs, so pages keep indexing into one list.
+                    // with them, so later pages index into the same list as page 0.
                     if (lastIndex == 0)
                     {
                         mtvRows = GenerateMTVRowsConfig(dataSource, columnsPath);
                         if (!lastMemoryTagViewerConfig.ContainsKey(idDataSource))
                             lastMemoryTagViewerConfig.Add(idDataSource, mtvRows);
-                        else if (mtvRows.Count != lastMemoryTagViewerConfig[idDataSource].Count)
+                        else
                             lastMemoryTagViewerConfig[idDataSource] = mtvRows;
                     }
                     else if (lastMemoryTagViewerConfig.ContainsKey(idDataSource))
@@ -116,7 +115,7 @@ namespace GrpcService.HelpersGrpc
         }
 
         /// <summary>
-        /// Wrapping addition, so overflow cannot throw. Per-process string hashes make the key
+        /// Wrapping arithmetic, so overflow cannot throw. Per-process string hashes make the key
         /// valid only within the running process.
         /// </summary>
         private static int GetHashCode(object dataSource, object i_Columns)
@@ -125,7 +124,7 @@ namespace GrpcService.HelpersGrpc
             string[] tags = (string[])i_Columns;
             foreach (string tag in tags)
             {
-                hashCode += tag.GetHashCode();
+                hashCode = unchecked(hashCode * 31 + tag.GetHashCode());
             }
             return hashCode;
         }
@@ -158,7 +157,7 @@ namespace GrpcService.HelpersGrpc
             foreach (MultiTagViewerItem columnPath in columnsPath)
             {
                 List<ITagProperty> tagsPropertiesByPath = GetTagsProperties(dataSource, columnPath.Path, tagResource);
-                if (tagsPropertiesByPath.Count > 0)
+                if (tagsPropertiesByPath != null && tagsPropertiesByPath.Count > 0)
                 {
                     tagsColumns.Add(new List<ITagProperty>(tagsPropertiesByPath));
                 }
@@ -247,7 +246,7 @@ namespace GrpcService.HelpersGrpc
             {
                 TagManager localManager = (TagManager)tagResource;
                 ITypeString val = localManager.Get(currentTagPath) as ITypeString;
-                tags.AddRange(GetTagsProperties(dataSource, nextTagPath, val));
+                tags.AddRange(GetTagsProperties(dataSource, nextTagPath, val) ?? new List<ITagProperty>());
             }
             else if (tagResource is Kernel.Tag.AbstractVector)
             {

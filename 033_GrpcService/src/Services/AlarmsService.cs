@@ -428,6 +428,13 @@ namespace GrpcService.Services
             catch
             {
             }
+            finally
+            {
+                lock (_subscribers)
+                {
+                    _subscribers.Remove(request.ClientId);
+                }
+            }
         }
 
         public override Task<GetAlarmHistoryTagsListAlarmReply> GetAlarmHistoryTagsListAlarm(GetAlarmHistoryTagsListAlarmRequest request, ServerCallContext context)
@@ -524,7 +531,10 @@ namespace GrpcService.Services
                 }
                 Serializer.Serialize(ms, alarmConfigItems);
                 ms.Seek(0, SeekOrigin.Begin);
-                _getAlarmsConfigItems.Add(id, ms);
+                lock (_getAlarmsConfigItems)
+                {
+                    _getAlarmsConfigItems.Add(id, ms);
+                }
             }
             catch
             {
@@ -550,14 +560,17 @@ namespace GrpcService.Services
 
         public override Task<FinalizeGetAlarmConfigurationItemsReply> FinalizeGetAlarmConfigurationItems(FinalizeGetAlarmConfigurationItemsRequest request, ServerCallContext context)
         {
-            if (_getAlarmsConfigItems.ContainsKey(request.Id))
+            lock (_getAlarmsConfigItems)
             {
-                var ms = _getAlarmsConfigItems[request.Id];
-                ms.Flush();
-                ms.Close();
-                ms.Dispose();
-                ms = null;
-                _getAlarmsConfigItems.Remove(request.Id);
+                if (_getAlarmsConfigItems.ContainsKey(request.Id))
+                {
+                    var ms = _getAlarmsConfigItems[request.Id];
+                    ms.Flush();
+                    ms.Close();
+                    ms.Dispose();
+                    ms = null;
+                    _getAlarmsConfigItems.Remove(request.Id);
+                }
             }
 
             return Task.FromResult(new FinalizeGetAlarmConfigurationItemsReply());
@@ -570,12 +583,15 @@ namespace GrpcService.Services
                 byte[] bufferSz = null;
                 int read = 0;
                 MemoryStream data;
-                if (_getAlarmsConfigItems.TryGetValue(id, out data))
+                lock (_getAlarmsConfigItems)
                 {
-                    bufferSz = new byte[MAXCHUNK + 2];
-                    read = data.Read(bufferSz, 2, bufferSz.Length - 2);
-                    bufferSz[0] = (byte)((read & 0xFF00) >> 8);
-                    bufferSz[1] = (byte)(read & 0xFF);
+                    if (_getAlarmsConfigItems.TryGetValue(id, out data))
+                    {
+                        bufferSz = new byte[MAXCHUNK + 2];
+                        read = data.Read(bufferSz, 2, bufferSz.Length - 2);
+                        bufferSz[0] = (byte)((read & 0xFF00) >> 8);
+                        bufferSz[1] = (byte)(read & 0xFF);
+                    }
                 }
 
                 if (read <= 0)

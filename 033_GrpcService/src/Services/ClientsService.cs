@@ -15,6 +15,8 @@ namespace GrpcService.Services
 
         private static Dictionary<string, RuntimeCommandsEnum> _commandsFromRuntime = new Dictionary<string, RuntimeCommandsEnum>();
 
+        private static Dictionary<string, object> _streamOwners = new Dictionary<string, object>();
+
 
         public ClientsService(ILogger<HelpersService> logger)
         {
@@ -67,6 +69,7 @@ namespace GrpcService.Services
         public override async Task CheckCommandsFromRuntimeStream(CheckCommandsFromRuntimeStreamRequest request, IServerStreamWriter<CheckCommandsFromRuntimeStreamReply> responseStream, ServerCallContext context)
         {
             string id = request.Id;
+            object owner = new object();
 
             try
             {
@@ -84,6 +87,8 @@ namespace GrpcService.Services
                         _commandsFromRuntime[id] = RuntimeCommandsEnum.NONE;
                     else
                         _commandsFromRuntime.Add(id, RuntimeCommandsEnum.NONE);
+
+                    _streamOwners[id] = owner;
                 }
 
                 while (!cancellationToken.IsCancellationRequested)
@@ -136,8 +141,11 @@ namespace GrpcService.Services
                 // until it opens a new stream.
                 lock (_commandsFromRuntime)
                 {
-                    if (_commandsFromRuntime.ContainsKey(id))
+                    if (_streamOwners.TryGetValue(id, out object current) && current == owner)
+                    {
                         _commandsFromRuntime.Remove(id);
+                        _streamOwners.Remove(id);
+                    }
                 }
             }
         }

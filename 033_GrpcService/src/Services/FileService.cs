@@ -51,9 +51,17 @@ namespace GrpcService.Services
 
         public override Task<WriteReply> Write(WriteRequest request, ServerCallContext context)
         {
-            ProcessWrite(request.FileName, request.Contents.ToByteArray());
+            bool hasWritten = true;
+            try
+            {
+                ProcessWrite(request.FileName, request.Contents.ToByteArray());
+            }
+            catch (Exception)
+            {
+                hasWritten = false;
+            }
 
-            WriteReply writeReply = new WriteReply { HasWritten = true };
+            WriteReply writeReply = new WriteReply { HasWritten = hasWritten };
             return Task.FromResult(writeReply);
         }
 
@@ -66,7 +74,7 @@ namespace GrpcService.Services
 
         void ProcessCloseFile(string fileName)
         {
-            string padlock = fileName;
+            object padlock = _filesLock;
             lock (padlock)
             {
                 if (_openedFiles != null)
@@ -94,6 +102,7 @@ namespace GrpcService.Services
         static Dictionary<string, MemoryStream> _openedFiles = new Dictionary<string, MemoryStream>();
         static Dictionary<string, byte[]> _openedFilesGZip;
         static MemoryStream _fileToWrite;
+        static readonly object _filesLock = new object();
 
         bool ProcessOpenFile(string fileName)
         {
@@ -102,7 +111,7 @@ namespace GrpcService.Services
                 return false;
             }
 
-            string padlock = fileName;
+            object padlock = _filesLock;
             lock (padlock)
             {
                 FileStream fileStream = null;
@@ -214,7 +223,7 @@ namespace GrpcService.Services
 
         byte[] ProcessRead(string fileName)
         {
-            string padlock = fileName;
+            object padlock = _filesLock;
             lock (padlock)
             {
                 byte[] retVal = null;
@@ -259,6 +268,7 @@ namespace GrpcService.Services
         {
             FileStream outputFile = null;
 
+            lock (_filesLock)
             try
             {
                 if (_fileToWrite == null)
@@ -280,13 +290,6 @@ namespace GrpcService.Services
                     _fileToWrite.WriteTo(outputFile);
                     outputFile.Close();
                 }
-                catch (Exception ex)
-                {
-                    RuntimeLogger.Log(LogLevel.MessageSeverity.Error,
-                                      new MessageData(string.Format(StringTable.FileService_ErrorWrite,
-                                                      Paths.ProjectPath, ex.Message), ex.Source));
-                    return;
-                }
                 finally
                 {
                     _fileToWrite.Close();
@@ -299,6 +302,7 @@ namespace GrpcService.Services
                 RuntimeLogger.Log(LogLevel.MessageSeverity.Error,
                                   new MessageData(string.Format(StringTable.FileService_ErrorWrite,
                                                    Paths.ProjectPath, ex.Message), ex.Source));
+                throw;
             }
         }
 
@@ -344,6 +348,7 @@ namespace GrpcService.Services
         }
 
         static Dictionary<long, MemoryStream> _openedFiles2 = new Dictionary<long, MemoryStream>();
+        static readonly object _downloadLock = new object();
         static long _downloadProjectId;
 
         long CreateNewDownloadProjectId()
@@ -402,7 +407,8 @@ namespace GrpcService.Services
                 }
 
                 fileToWrite.Seek(0, SeekOrigin.Begin);
-                _openedFiles2.Add(id, fileToWrite);
+                lock (_downloadLock)
+                    _openedFiles2.Add(id, fileToWrite);
             }
             catch
             {
@@ -416,6 +422,7 @@ namespace GrpcService.Services
         {
             byte[] data = null;
 
+            lock (_downloadLock)
             if (_openedFiles2.ContainsKey(request.Id))
             {
                 MemoryStream mem = _openedFiles2[request.Id];
@@ -449,6 +456,7 @@ namespace GrpcService.Services
 
         public override Task<FinalizeDownloadProjectReply> FinalizeDownloadProject(FinalizeDownloadProjectRequest request, ServerCallContext context)
         {
+            lock (_downloadLock)
             if (_openedFiles2.ContainsKey(request.Id))
             {
                 MemoryStream tempFile = _openedFiles2[request.Id];
@@ -495,7 +503,8 @@ namespace GrpcService.Services
                         archive.CreateEntryFromFile(path, entryName, CompressionLevel.Fastest);
 
                     fileToWrite.Seek(0, SeekOrigin.Begin);
-                    _openedFiles3.Add(id, fileToWrite);
+                    lock (_downloadLock)
+                        _openedFiles3.Add(id, fileToWrite);
 
                     return id;
                 }
@@ -513,6 +522,7 @@ namespace GrpcService.Services
         public override Task<DownloadVideoReply> DownloadVideo(DownloadVideoRequest request, ServerCallContext context)
         {
             byte[] data = null;
+            lock (_downloadLock)
             if (_openedFiles3.ContainsKey(request.Id))
             {
                 MemoryStream mem = _openedFiles3[request.Id];
@@ -546,6 +556,7 @@ namespace GrpcService.Services
 
         public override Task<FinalizeDownloadVideoReply> FinalizeDownloadVideo(FinalizeDownloadVideoRequest request, ServerCallContext context)
         {
+            lock (_downloadLock)
             if (_openedFiles3.ContainsKey(request.Id))
             {
                 MemoryStream tempFile = _openedFiles3[request.Id];
@@ -602,7 +613,8 @@ namespace GrpcService.Services
                 ProtoBuf.Serializer.Serialize(tempFile, list);
                 tempFile.Seek(0, SeekOrigin.Begin);
 
-                _openedFiles4.Add(id, tempFile);
+                lock (_downloadLock)
+                    _openedFiles4.Add(id, tempFile);
 
                 return id;
             }
@@ -617,6 +629,7 @@ namespace GrpcService.Services
         public override Task<ReadCsvReply> ReadCsv(ReadCsvRequest request, ServerCallContext context)
         {
             byte[] data = null;
+            lock (_downloadLock)
             if (_openedFiles4.ContainsKey(request.Id))
             {
                 MemoryStream mem = _openedFiles4[request.Id];
@@ -650,6 +663,7 @@ namespace GrpcService.Services
 
         public override Task<FinalizeReadCsvReply> FinalizeReadCsv(FinalizeReadCsvRequest request, ServerCallContext context)
         {
+            lock (_downloadLock)
             if (_openedFiles4.ContainsKey(request.Id))
             {
                 MemoryStream tempFile = _openedFiles4[request.Id];

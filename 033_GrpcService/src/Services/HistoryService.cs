@@ -47,6 +47,11 @@ namespace GrpcService.Services
         private static MemoryStream mstaghistory = null;
 
         /// <summary>
+        /// Guards mstaghistory and readtaghistory
+        /// </summary>
+        private static readonly object taghistorylock = new object();
+
+        /// <summary>
         /// Gets the historyculture
         /// </summary>
         private static CultureInfo historyculture = null;
@@ -60,6 +65,11 @@ namespace GrpcService.Services
         /// Gets the mstagshistory
         /// </summary>
         private static MemoryStream mstagshistory = null;
+
+        /// <summary>
+        /// Guards mstagshistory and readtagshistory
+        /// </summary>
+        private static readonly object tagshistorylock = new object();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="HistoryService"/> class
@@ -83,6 +93,7 @@ namespace GrpcService.Services
         {
             bool hasinitialized = false;
 
+            lock (taghistorylock)
             try
             {
                 // Any earlier single-tag stream is thrown away before a new one is built. Because
@@ -140,11 +151,15 @@ namespace GrpcService.Services
         /// <returns>The <see cref="Task{ReadGetTagHistoryReply}"/></returns>
         public override Task<GrpcProto.Protos.ReadGetTagHistoryReply> ReadGetTagHistory(GrpcProto.Protos.ReadGetTagHistoryRequest request, ServerCallContext context)
         {
-            var historyValues = ReadGetTagHistory();
-            var reply = historyValues == null ? new GrpcProto.Protos.ReadGetTagHistoryReply() : new GrpcProto.Protos.ReadGetTagHistoryReply
+            GrpcProto.Protos.ReadGetTagHistoryReply reply;
+            lock (taghistorylock)
             {
-                FileBytes = Google.Protobuf.ByteString.CopyFrom(historyValues)
-            };
+                var historyValues = ReadGetTagHistory();
+                reply = historyValues == null ? new GrpcProto.Protos.ReadGetTagHistoryReply() : new GrpcProto.Protos.ReadGetTagHistoryReply
+                {
+                    FileBytes = Google.Protobuf.ByteString.CopyFrom(historyValues)
+                };
+            }
 
             return Task.FromResult(reply);
         }
@@ -159,6 +174,7 @@ namespace GrpcService.Services
         {
             // Releases the single-tag stream and its buffer. Calling this again, or with no open
             // session, does nothing.
+            lock (taghistorylock)
             if (mstaghistory != null)
             {
                 mstaghistory.Flush();
@@ -181,6 +197,7 @@ namespace GrpcService.Services
         {
             bool hasinitialized = false;
 
+            lock (tagshistorylock)
             try
             {
                 // Any earlier multi-tag stream is thrown away first. It is kept apart from the
@@ -229,11 +246,15 @@ namespace GrpcService.Services
         /// <returns>The <see cref="Task{ReadGetTagsHistoryReply}"/></returns>
         public override Task<GrpcProto.Protos.ReadGetTagsHistoryReply> ReadGetTagsHistory(GrpcProto.Protos.ReadGetTagsHistoryRequest request, ServerCallContext context)
         {
-            var historyValues = ReadGetTagsHistory();
-            var reply = historyValues == null ? new GrpcProto.Protos.ReadGetTagsHistoryReply() : new GrpcProto.Protos.ReadGetTagsHistoryReply
+            GrpcProto.Protos.ReadGetTagsHistoryReply reply;
+            lock (tagshistorylock)
             {
-                FileBytes = Google.Protobuf.ByteString.CopyFrom(historyValues)
-            };
+                var historyValues = ReadGetTagsHistory();
+                reply = historyValues == null ? new GrpcProto.Protos.ReadGetTagsHistoryReply() : new GrpcProto.Protos.ReadGetTagsHistoryReply
+                {
+                    FileBytes = Google.Protobuf.ByteString.CopyFrom(historyValues)
+                };
+            }
 
             return Task.FromResult(reply);
         }
@@ -248,6 +269,7 @@ namespace GrpcService.Services
         {
             // Releases the multi-tag stream and its buffer. Calling this again, or with no open
             // session, does nothing.
+            lock (tagshistorylock)
             if (mstagshistory != null)
             {
                 mstagshistory.Flush();

@@ -258,17 +258,25 @@ namespace GrpcService.Services
 					DateTime.TryParse(tagActivations.Value.Value.ToString(), out lastTimeActivationStopped);
 				}
 
-				if (request.ClearRedundancy)
+				try
 				{
-					ClearRedundancy_();
+					if (request.ClearRedundancy)
+					{
+						ClearRedundancy_();
+					}
+				}
+				finally
+				{
+					StopListener();
 				}
 
-				StopListener();
-
-                tagActivations.Value.Value = new DateTime(0);
+                if (tagActivations != null)
+                    tagActivations.Value.Value = new DateTime(0);
             }
-			catch
+			catch (Exception ex)
 			{ 
+				Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, Kernel.Messages.RuntimeSource.Redundancy, "MasterListenerService.StopRedundancyServer", ex);
+				throw new RpcException(new Status(StatusCode.Internal, ex.Message));
 			}
 
             return Task.FromResult(new StopRedundancyServerReply()

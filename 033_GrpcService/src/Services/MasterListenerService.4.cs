@@ -43,6 +43,18 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
         }
     }
 
+    private static string GetAllowedRedundancyFilePath(string fileFullNameAndPath)
+    {
+        var root = Path.TrimEndingDirectorySeparator(Path.GetFullPath(RedundancyHelper.RedundancyProjectsPath)) + Path.DirectorySeparatorChar;
+        var fullPath = Path.GetFullPath(fileFullNameAndPath);
+        if (!fullPath.StartsWith(root, StringComparison.Ordinal))
+        {
+            throw new RpcException(new Status(StatusCode.PermissionDenied, "Access to the requested file is not allowed."));
+        }
+
+        return fullPath;
+    }
+
     public override Task<SendProjectSettingsReply> SendProjectSettings(SendProjectSettingsRequest request, ServerCallContext context)
     {
         var bytes = request.File.ToByteArray();
@@ -474,7 +486,11 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
             string? filecompletepath = "";
             if (Path.GetExtension(request.FileName).ToUpper().Equals("." + "HF".ToUpper()))
             {
-                filecompletepath = Path.Combine(projectHistoryPath, request.FileName + "_redundancy");
+                filecompletepath = Path.GetFullPath(Path.Combine(projectHistoryPath, request.FileName + "_redundancy"));
+                if (!filecompletepath.StartsWith(Path.TrimEndingDirectorySeparator(Path.GetFullPath(projectHistoryPath)) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                {
+                    throw new UnauthorizedAccessException();
+                }
                 if (!Directory.Exists(Path.GetDirectoryName(filecompletepath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(filecompletepath));
@@ -487,6 +503,7 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
                 fileRef.Close();
                 fileRef.Dispose();
                 fileRef = null;
+                retorno = true;
             }
             else
             {
@@ -536,7 +553,7 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
     public override async Task DownloadParcialHistoryFilesStream(DownloadParcialHistoryFilesRequest request, IServerStreamWriter<DownloadParcialHistoryFilesReply> responseStream, ServerCallContext context)
     {
         var buffer = new byte[request.BufferSize];
-        using (var fileStream = new FileStream(request.FileFullNameAndPath, FileMode.Open))
+        using (var fileStream = new FileStream(GetAllowedRedundancyFilePath(request.FileFullNameAndPath), FileMode.Open))
         {
             fileStream.Seek(request.Start, SeekOrigin.Begin);
             var count = fileStream.Read(buffer, 0, buffer.Length);
@@ -569,7 +586,7 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
     {
         var totalCount = 0;
         var buffer = new byte[request.BufferSize];
-        using (var fileStream = new FileStream(request.FileFullNameAndPath, FileMode.Open))
+        using (var fileStream = new FileStream(GetAllowedRedundancyFilePath(request.FileFullNameAndPath), FileMode.Open))
         {
             var count = await fileStream.ReadAsync(buffer);
             while (count > 0)

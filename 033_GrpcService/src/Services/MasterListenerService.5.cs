@@ -169,7 +169,7 @@ namespace GrpcService.Services
 
                 string fullPath = "";
 
-                if (Path.GetExtension(request.FileName).ToUpper().Equals(".ALR"))
+                if (Path.GetExtension(request.FileName).ToUpper().Equals(".ALR") && IsUnderFolder(alarmPath, Path.Combine(alarmPath, request.FileName)))
                 {
                     fullPath = Path.Combine(alarmPath, request.FileName+"_redundancy");
                     if (!Directory.Exists(Path.GetDirectoryName(fullPath)))
@@ -211,7 +211,7 @@ namespace GrpcService.Services
             string alarmRelPath = System.IO.Path.Combine(KERNEL.Paths.AlarmsFolder, request.FileName);
             string alarmFullPath = Path.Combine(GetLocalServerIp(), alarmRelPath);
 
-            if (File.Exists(alarmFullPath))
+            if (IsUnderFolder(Path.Combine(GetLocalServerIp(), KERNEL.Paths.AlarmsFolder), alarmFullPath) && File.Exists(alarmFullPath))
             {
                 using (FileStream fileStream = new FileStream(alarmFullPath, FileMode.Open,
                        FileAccess.Read, FileShare.Read, 1024*1024))
@@ -251,7 +251,7 @@ namespace GrpcService.Services
 
                 string fullPath = "";
 
-                if (Path.GetExtension(request.FileName).ToUpper().Equals(".EV"))
+                if (Path.GetExtension(request.FileName).ToUpper().Equals(".EV") && IsUnderFolder(alarmPath, Path.Combine(alarmPath, request.FileName)))
                 {
                     fullPath = Path.Combine(alarmPath, request.FileName+"_redundancy");
                     if (!Directory.Exists(Path.GetDirectoryName(fullPath)))
@@ -403,6 +403,12 @@ namespace GrpcService.Services
             KERNEL.RedundancyHelper.NeedToSendRedundancyProject = true;
 
             return Task.FromResult(new RequestRedundancyProjectReply());
+        }
+
+        private static bool IsUnderFolder(string folder, string path)
+        {
+            string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
         private string GetLocalServerIp()

@@ -106,7 +106,7 @@ namespace GrpcService.Services
                 {
                     string newFormat = request.NewFormat;
                     string newReportFile = request.ReportFileName;
-                    if (string.IsNullOrEmpty(newFormat))
+                    if (string.IsNullOrEmpty(newFormat) || newFormat.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                     {
                         RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, StringTable.PHIReport_Error_ChangeFormat_EmptyFormat);
                         return Task.FromResult(new ChangeFormatReply());
@@ -188,8 +188,9 @@ namespace GrpcService.Services
             {
                 LinuxHelper.HandleLinuxNotImplementedException("SVReport.SaveFile()");
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                _logger.LogError(exception, "SVReport.SaveFile() failed: {Message}", exception.Message);
             }
 
             return Task.FromResult(new SaveFileReply());

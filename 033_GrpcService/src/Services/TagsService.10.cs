@@ -109,8 +109,8 @@ public partial class TagsService : Tags.TagsBase
                         {
 
                             var state = tmpStates[i];
-                            // A state with no Tag gives a null Id.
-                            var stringId = state.Tag?.Name;
+                            // A state with no Tag gives an empty Id.
+                            var stringId = state.Tag?.Name ?? string.Empty;
 
                             reply.States.Add(new GrpcProto.Protos.StateInfoWithType()
                             {

@@ -20,12 +20,19 @@ namespace GrpcService.Services
     {
       try
       {
-        // Any failure during conversion or the property change is swallowed, and the client always
-        // gets an empty reply.
+        // Any failure during conversion or the property change is reported to the client as an
+        // error status.
         var r = ConvertProtobuf.ConvertToDicStringObject(request.Properties);
         TagManager.ChangeTagProperty(r);
       }
-      catch { }
+      catch (RpcException)
+      {
+        throw;
+      }
+      catch (Exception ex)
+      {
+        throw new RpcException(new Status(StatusCode.Internal, ex.Message));
+      }
       return Task.FromResult(new ChangeTagPropertyExReply());
     }
 

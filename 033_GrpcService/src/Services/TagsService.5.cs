@@ -315,26 +315,29 @@ namespace GrpcService.Services
             if (eventsByTagKey == null)
                 return;
 
-            // The entry is found by reference equality on the event instance, not by key. When
-            // nothing matches, FirstOrDefault returns a default pair whose Key is null.
-            var lKey = eventsByTagKey.FirstOrDefault(cl => ReferenceEquals(ev, cl.Value));
+            lock (eventsByTagKey)
+            {
+                // The entry is found by reference equality on the event instance, not by key. When
+                // nothing matches, FirstOrDefault returns a default pair whose Key is null.
+                var lKey = eventsByTagKey.FirstOrDefault(cl => ReferenceEquals(ev, cl.Value));
 
-            if (lKey.Key == null)
-                return;
-            if (ev == null)
-                return;
-            if (!countsByKey.ContainsKey(ev.Id))
-                return;
+                if (lKey.Key == null)
+                    return;
+                if (ev == null)
+                    return;
+                if (!countsByKey.ContainsKey(ev.Id))
+                    return;
 
-            // Sottraggo 1 alla reference della tag subscribed
-            countsByKey[ev.Id]--;
+                // TagProperty.RemoveEvents raises this once no viewer holds the event, after
+                // taking it off its property, so the entry goes whatever its count: a later
+                // subscriber then gets a new event instead of one that no longer receives changes.
+                countsByKey.Remove(ev.Id);
 
-            // The entry is removed only when the count lands exactly on 1, unlike Unsubscribe,
-            // which removes at 0 or below. This method also does not lock eventsByTagKey.
-            if (countsByKey[ev.Id] != 1)
-                return;
-
-            eventsByTagKey.Remove(lKey.Key);
+                if (ev.Info is ITagProperty)
+                    ((ITagProperty)ev.Info!).Subscribe(ev, false, false);
+                ev.Dispose();
+                eventsByTagKey.Remove(lKey.Key);
+            }
         }
 
         /// <summary>

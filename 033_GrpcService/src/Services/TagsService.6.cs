@@ -52,9 +52,14 @@ namespace GrpcService.Services
 
                         if (eventsByTagKey is not null && eventsByTagKey.Count > 0)
                         {
-                            if (eventsByTagKey.ContainsKey(key))
+                            Kernel.Tag.IEvent anEvent = null;
+                            lock (eventsByTagKey)
                             {
-                                Kernel.Tag.IEvent anEvent = eventsByTagKey[key];
+                                if (eventsByTagKey.ContainsKey(key))
+                                    anEvent = eventsByTagKey[key];
+                            }
+                            if (anEvent is not null)
+                            {
 
                                 if (anEvent.Info is Kernel.Tag.ITagProperty)
                                 {
@@ -97,12 +102,13 @@ namespace GrpcService.Services
                                         {
                                             send = true;
                                             // IsServerUpdate stays true only while the value is
-                                            // written under ServerUpdateLocker, and is reset after
-                                            // the lock is released.
-                                            PermissionHandler.IsServerUpdate = true;
+                                            // written under ServerUpdateLocker, and is reset before
+                                            // the lock is released, even if the write throws.
                                             if (PermissionHandler.ServerUpdateLocker == null) PermissionHandler.ServerUpdateLocker = new object();
                                             lock (PermissionHandler.ServerUpdateLocker)
+                                            try
                                             {
+                                                PermissionHandler.IsServerUpdate = true;
                                                 object? result = null;
                                                 if (tagProp.Type == Kernel.Tag.EnumTagType.DateTime)
                                                 {
@@ -132,7 +138,10 @@ namespace GrpcService.Services
                                                     tagProp.SetValueFromClient(result, receivedItems[i]!.ViewerId.ToString());
                                                 }
                                             }
-                                            PermissionHandler.IsServerUpdate = false;
+                                            finally
+                                            {
+                                                PermissionHandler.IsServerUpdate = false;
+                                            }
 
                                             // The subscription event is raised only if the
                                             // property still compares unequal to the received

@@ -82,11 +82,11 @@ namespace GrpcService.Services
                     ResolveIndexPlaceholders(ref field, en.Current.Member.Indexes);
                 }
 
-                en = new VectorTagEnumerator(tagName, null);
+                en = new VectorTagEnumerator(field, null);
                 en.AllowTagInIndex = true;
                 if (en.MoveNext())
                 {
-                    GeneralTagEnumerator finder = new GeneralTagEnumerator(tagName, null);
+                    GeneralTagEnumerator finder = new GeneralTagEnumerator(field, null);
                     // The tag is looked up only when the expression parses without error.
                     // Otherwise tag stays null and the error below is logged.
                     if (finder.MoveNext() && finder.Current.ErrorCode.Key == EnumTagStringErrors.NONE)

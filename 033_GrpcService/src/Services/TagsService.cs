@@ -194,9 +194,12 @@ namespace GrpcService.Services
             // keys already in the dictionary. Anything raised earlier is never delivered to this
             // client. Each open stream needs its own key: a shared list goes to whichever stream
             // drains it first, and the finally block removes the key for all of them.
-            if (!tagStatesByName.ContainsKey(request.TagKey))
+            lock (tagStatesByName)
             {
-                tagStatesByName[request.TagKey] = new List<StateInfoWithTypeServer>();
+                if (!tagStatesByName.ContainsKey(request.TagKey))
+                {
+                    tagStatesByName[request.TagKey] = new List<StateInfoWithTypeServer>();
+                }
             }
 
             List<StateInfoWithTypeServer> changedList = null;

@@ -231,7 +231,7 @@ namespace HistoryEditor
                     }
                     // The old document is deleted only after all of its split documents have been
                     // saved. If saving throws first, the old file is kept.
-                    if (File.Exists(doc.Path))
+                    if (migrateCounter > 0 && File.Exists(doc.Path))
                         File.Delete(doc.Path);
                 }
             }

@@ -562,9 +562,10 @@ namespace HistoryEditor
                 string filePath = files[i];
                 string fileName = System.IO.Path.GetFileName(filePath);
 
-                // The match is case-insensitive and by prefix only, so a tag whose name begins
-                // with this tag's name also loses its files.
-                if (fileName.EndsWith(".HF") && fileName.ToUpper().StartsWith(item.Tag.ToUpper()))
+                // The match is case-insensitive and takes only this tag's own files, the ones
+                // ImportFilesToDatabase reads: "TAG_yyyyMMdd.HF" or "TAG.HF", and for a vector
+                // its elements' files such as "TAG[0]_yyyyMMdd.HF".
+                if (fileName.EndsWith(".HF") && System.Text.RegularExpressions.Regex.IsMatch(fileName.ToUpper(), "^" + System.Text.RegularExpressions.Regex.Escape(item.Tag.ToUpper()) + @"(\[[\d, ]+\])?(_\d{8})?\.HF$"))
                 {
                     File.Delete(filePath);
                 }
@@ -658,6 +659,7 @@ namespace HistoryEditor
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
@@ -714,11 +716,17 @@ namespace HistoryEditor
             bool hasOldFiles = false;
             bool? deleteFiles = null;
 
+            if (this.DefaultItem == null)
+            {
+                this.tableTypeSaved = this.TableType;
+                return;
+            }
+
             foreach (var item in this.items)
             {
                 // This loop looks for items whose storage changed and that still have data from
-                // the previous storage. It reads DefaultItem before the null check further down,
-                // so it needs a DefaultItem.
+                // the previous storage. It reads DefaultItem, so it runs only when a DefaultItem
+                // is set.
                 if (item.HistoryTypeSaved != this.DefaultItem.HistoryType)
                 {
                     if (!item.IsNew && item.ExistsOldFile())

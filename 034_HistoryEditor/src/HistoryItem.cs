@@ -195,6 +195,7 @@ namespace HistoryEditor
                 HistoryType = doc.DefaultItem.HistoryType;
                 DatabaseConnection = doc.DefaultItem.DatabaseConnection;
                 SaveTsFormatted = doc.DefaultItem.SaveTsFormatted;
+                TsFormatTypeIndex = doc.DefaultItem.TsFormatTypeIndex;
                 TsFormatIndex = doc.DefaultItem.TsFormatIndex;
             }
         }

@@ -71,9 +71,9 @@ namespace HistoryEditor
                 {
                     var item = (HistoryItem)document.DefaultItem.Clone();
                     item.TagName = line.GetElement(0);
-                    // This parse is outside the try, so a bad deadband field here throws out of
-                    // the method instead of returning null.
-                    item.TagChangeDeadBand = double.Parse(line.Count >= 14 ? line.GetElement(7) : line.GetElement(5));
+                    // A deadband field that is not a number keeps the default's deadband.
+                    if (double.TryParse(line.Count >= 14 ? line.GetElement(7) : line.GetElement(5), out double deadBand))
+                        item.TagChangeDeadBand = deadBand;
                     return item;
                 }
             }

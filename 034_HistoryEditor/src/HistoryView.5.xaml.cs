@@ -212,7 +212,7 @@ namespace HistoryEditor
                 Document.DefaultItem.HistoryType = lastAdded.HistoryType;
                 Document.DefaultItem.DatabaseConnection = lastAdded.DatabaseConnection;
                 Document.DefaultItem.TsFormatIndex = lastAdded.TsFormatIndex;
-                Document.DefaultItem.TsFormatTypeIndex = lastAdded.TsFormatIndex;
+                Document.DefaultItem.TsFormatTypeIndex = lastAdded.TsFormatTypeIndex;
                 Document.DefaultItem.SaveTrigger = lastAdded.SaveTrigger;
 
                 Document.DefaultItem.IsTrigger = lastAdded.IsTrigger;

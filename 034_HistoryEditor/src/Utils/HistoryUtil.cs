@@ -648,6 +648,7 @@ namespace HistoryEditor.Utils
 
                 //Adding new tags and saving the History document
                 bool bItemAdded = false;
+                var addedTags = new List<string>();
                 foreach (string tag in tags)
                 {
                     if (!string.IsNullOrEmpty(tag))
@@ -682,6 +683,7 @@ namespace HistoryEditor.Utils
                         var indexToEnter = hi.Items.Count > 0 ? hi.Items.Count - 1 : 0;
                         hi.Items.Insert(indexToEnter, hisItem);
                         bItemAdded = true;
+                        addedTags.Add(tag);
                         var msg = string.Format(StringTable.SVHistory_AppendTags_Debug, tag, historyName);
                         RuntimeLogger.Log(MessageSeverity.Debug, RuntimeSource.Historian, msg);
                     }
@@ -690,12 +692,11 @@ namespace HistoryEditor.Utils
                 if (bItemAdded)
                 {
                     // The save and the event happen only when at least one item was added. The
-                    // event gets the filtered list, which may include tags that were skipped in
-                    // the loop.
+                    // event gets only the tags that were actually added in the loop.
                     hi.Save();
 
                     //Fire event that document's items were updated
-                    UpdateTagsHistoryEvent?.Invoke(historyName, true, tags);
+                    UpdateTagsHistoryEvent?.Invoke(historyName, true, addedTags);
 
                     return true;
                 }

@@ -33,8 +33,9 @@ namespace HistoryEngine
             if (d == null) return;
             if (subscribe && d.DefaultItem != null && !d.DefaultItem.IsTimeFrequency) return;
             // Only frequencies given as "@" plus a tag name are bound to a tag; plain values are
-            // left alone.
-            if (!i.TimeFrequency.StartsWith("@")) return;
+            // left alone. An unsubscribe still goes on when the document holds a frequency event
+            // (Id 5), since subscribing replaced the "@" name by the tag's value.
+            if (!i.TimeFrequency.StartsWith("@") && (subscribe || !Subscriptions.ContainsKey(d) || Subscriptions[d].Id != 5)) return;
 
             freqTagEvent(d, subscribe);
             // Runs after freqTagEvent so the item takes the resolved frequency value rather than
@@ -104,6 +105,13 @@ namespace HistoryEngine
             // DefaultItem is dereferenced here, so a document without one throws instead of
             // returning.
             if (string.IsNullOrEmpty(d.DefaultItem.TimeFrequency)) return;
+            if (!subscribe && Subscriptions.ContainsKey(d) && Subscriptions[d].Id == 5)
+            {
+                ITagEvent stored = Subscriptions[d];
+                Subscriptions.Remove(d);
+                ((ITag)stored.Tag).Value.Subscribe(stored, false, false);
+                return;
+            }
 
             ITagEvent ev = null;
             string s = d.DefaultItem.TimeFrequency;

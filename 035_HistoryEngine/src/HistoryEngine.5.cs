@@ -179,17 +179,17 @@ namespace HistoryEngine
                 historyManager.UnloadSingleTable(currentDocument);
             }
 
-            foreach (var historyItem in pDocument.Items)
+            foreach (var historyItem in currentDocument.Items)
             {
                 if (!string.IsNullOrEmpty(historyItem.TagName))
                 {
-                    historyItem.UnregisterOnCheckDocumentStatus(pDocument.EvaluateSaveTrigger);
+                    historyItem.UnregisterOnCheckDocumentStatus(currentDocument.EvaluateSaveTrigger);
                     var runtimeTag = TagManager.GetRuntimeTagFromTagName(historyItem.TagName);
                     if (runtimeTag != null)
                     {
-                        // Passing false unhooks each item from its live tag; the items come from
-                        // pDocument while triggers and removal act on currentDocument.
-                        ApplyItemTag(pDocument, historyItem, runtimeTag, false);
+                        // Passing false unhooks each item from its live tag; items, triggers and
+                        // removal all act on currentDocument.
+                        ApplyItemTag(currentDocument, historyItem, runtimeTag, false);
                     }
                 }
             }

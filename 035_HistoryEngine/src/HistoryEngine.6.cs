@@ -180,10 +180,9 @@ namespace HistoryEngine
             if (!RedundancyHelper.HasHFFileToProcess)
                 return;
 
-            // Only one merge runs at a time; a new one starts only after the previous task has run
-            // to completion. A faulted or cancelled task also blocks new merges, since only
-            // RanToCompletion is accepted.
-            if (backgroundTask != null && backgroundTask.Status != TaskStatus.RanToCompletion)
+            // Only one merge runs at a time; a new one starts only after the previous task has
+            // finished, whether it ran to completion, faulted or was cancelled.
+            if (backgroundTask != null && !backgroundTask.IsCompleted)
                 return;
 
             backgroundTask = Task.Run(this.RunRedundancyMerge);

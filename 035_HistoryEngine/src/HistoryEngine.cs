@@ -287,9 +287,9 @@ namespace HistoryEngine
 
         private IEnumerable<DateTime> EnumerateDates(DateTime from, DateTime thru)
         {
-            // Only whole days between the two instants are counted, so a span of 36 hours gives
-            // two dates, from and from plus one day.
-            return Enumerable.Range(0, thru.Subtract(from).Days + 1)
+            // Every calendar date touched by the two instants is counted, so a span crossing
+            // midnight gives both dates even when it is shorter than a day.
+            return Enumerable.Range(0, thru.Date.Subtract(from.Date).Days + 1)
                 .Select(d => from.AddDays(d));
         }
 
@@ -314,6 +314,8 @@ namespace HistoryEngine
             {
                 readWriteMutex.WaitOne();
             }
+            try
+            {
             // je Tag...
             foreach (var tagName in tagNames)
             {
@@ -343,9 +345,13 @@ namespace HistoryEngine
                     result.Add(tagName, hisDates);
                 }
             }
-            // The mutex is released only on normal completion; an exception while reading leaves
-            // it owned.
-            readWriteMutex.ReleaseMutex();
+            }
+            finally
+            {
+                // The mutex is released and its handle disposed whether reading completes or throws.
+                readWriteMutex.ReleaseMutex();
+                readWriteMutex.Dispose();
+            }
 
             return result;
         }

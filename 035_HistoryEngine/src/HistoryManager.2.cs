@@ -224,9 +224,12 @@ namespace HistoryEngine
         {
             foreach (var item in vector.GetTags())
             {
-                // An element that is not an ITag becomes null here and is handed to
-                // BuildHistoryEntry as null.
+                // An element that is not an ITag becomes null here and is skipped.
                 var tag = item as ITag;
+                if (tag == null)
+                {
+                    continue;
+                }
                 var element = BuildHistoryEntry(tag, historyItem, timestamp, checkDeadBand, true);
                 if (element.Value != null)
                 {

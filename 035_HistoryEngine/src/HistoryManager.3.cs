@@ -55,10 +55,9 @@ namespace HistoryEngine
                     bool createdNew;
                     // The mutex name is the file path with separators replaced by "_", because a
                     // named mutex cannot contain a backslash. Any process that opens the same file
-                    // must build the same name to be excluded. ReadHistoryFromFile also
-                    // upper-cases its name, so the two names only match where the path is already
-                    // upper case.
-                    mut = new Mutex(true, newFilename.Replace(Path.DirectorySeparatorChar.ToString(), "_"), out createdNew);
+                    // must build the same name to be excluded. ReadHistoryFromFile and the
+                    // writer upper-case their names, so this one is upper-cased too.
+                    mut = new Mutex(true, newFilename.Replace(Path.DirectorySeparatorChar.ToString(), "_").ToUpper(), out createdNew);
 
                     // The constructor asked for initial ownership, but that is only granted when
                     // the mutex is newly created. Otherwise the call has to wait until the current
@@ -148,8 +147,8 @@ namespace HistoryEngine
                 try
                 {
                     bool createdNew;
-                    // The mutex name follows the same path-to-name rule as the merge, with
-                    // upper-casing added here.
+                    // The mutex name follows the same path-to-name rule as the merge and the
+                    // writer, upper-cased.
                     mut = new Mutex(true, path.Replace(Path.DirectorySeparatorChar.ToString(), "_").ToUpper(), out createdNew);
 
                     if (!createdNew)
@@ -362,9 +361,9 @@ namespace HistoryEngine
                 // recent end time, unsaved items are therefore added from memory first.
                 if (end.AddMinutes(2f) > DateTime.Now)
                 {
-                    var unsavedHistories = GetUnsavedHistories(tagName);
+                    var unsavedHistories = GetUnsavedHistories(tagNameExt);
 
-                    result.AddRange(ConvertItems(tagName, unsavedHistories, 0));
+                    result.AddRange(ConvertItems(tagNameExt, unsavedHistories, 0));
                 }
 
                 // tagNameExt keeps the unmapped name, so returned items carry the tag name and not

@@ -330,10 +330,10 @@ namespace HistoryEngine
 
                     // Create the item name fixed
                     string itemName = c.Key.TagName;
-                    // Vector tags take their table name from the first file key, not from the tag
+                    // Vector tags take their table name from the current file key, not from the tag
                     // name.
                     if (TagManager.GetRuntimeTagFromTagName(itemName) is AbstractVector)
-                        itemName = ExtractHistoryName(c.Value.First().Key);
+                        itemName = ExtractHistoryName(tagHistoryValues.Key);
                     if (!DatabaseManager.ValidateTableName(itemName))
                         // Get the correct fixed name of the item
                         itemName = DatabaseManager.TagNameToTableName(itemName);
@@ -374,6 +374,7 @@ namespace HistoryEngine
 
         private List<HistoryEngItem> VerifyUnsavedHistories(Dictionary<HistoryItem, Dictionary<string, List<HistoryEngItem>>> sorteds, string tagName)
         {
+            lock (sorteds)
             if (sorteds.Count > 0)
             {
                 foreach (KeyValuePair<HistoryItem, Dictionary<string, List<HistoryEngItem>>> currentItem in sorteds)
@@ -383,9 +384,8 @@ namespace HistoryEngine
                     {
                         foreach (KeyValuePair<string, List<HistoryEngItem>> valuesUnsaveHistory in currentItem.Value)
                         {
-                            // Returns the first file list of the first matching item, and that
-                            // list is the buffer's own list.
-                            return valuesUnsaveHistory.Value;
+                            // Returns a copy of the first file list of the first matching item.
+                            return new List<HistoryEngItem>(valuesUnsaveHistory.Value);
                         }
                     }
                 }

@@ -84,8 +84,9 @@ namespace HistoryEngine
                         WriteHistoryItemOnDisk(table, engItem, tableName);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, RuntimeSource.HistoryManager, tableName + ": " + ex.Message);
                 }
             }
         }

@@ -341,8 +341,8 @@ namespace MibBrowser.Dialogs
         }
 
         /// <summary>
-        /// Walks with repeated GetNext from initialOid and collects every binding whose OID text
-        /// begins with the start OID. Any failure ends the walk, and the bindings gathered so far
+        /// Walks with repeated GetNext from initialOid and collects every binding whose OID lies
+        /// under the start OID. Any failure ends the walk, and the bindings gathered so far
         /// are returned.
         /// </summary>
         public List<Vb> WalkTo(string initialOid, SnmpVersion version, string community)
@@ -403,10 +403,14 @@ namespace MibBrowser.Dialogs
                             }
 
                             Vb v = result.Pdu.VbList[0];
+                            if (v.Value != null && v.Value.Type == SnmpConstants.SMI_ENDOFMIBVIEW)
+                            {
+                                break;
+                            }
                             // The agent returns the next OID even when it lies outside the
                             // requested subtree. This prefix check is the only end-of-subtree
                             // stop.
-                            if (!(v.Oid).ToString().StartsWith(start.ToString(), StringComparison.Ordinal))
+                            if (!(v.Oid + ".").StartsWith(start + ".", StringComparison.Ordinal))
                             {
                                 break;
                             }

@@ -66,6 +66,7 @@ namespace MibTreeBuilding
 		public void ClearTree()
 		{
 			this.treeView.Nodes.Clear();
+			this.rootNode.Nodes.Clear();
 			this.symbolNodes.Clear();
 		}
 

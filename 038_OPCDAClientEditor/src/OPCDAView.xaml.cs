@@ -652,12 +652,12 @@ namespace OPCDAClientEditor
         }
         private void RecordStatusReadState()
         {
-            StatusReadState oOpcStatus = new StatusReadState(this.m_oFields.IndexOf((object)this.tpStatus), this.m_oOPCDA.StatusRead);
+            StatusReadState oOpcStatus = new StatusReadState(this.m_oFields.IndexOf((object)this.tpStatusRead), this.m_oOPCDA.StatusRead);
             this.AddMemento(oOpcStatus);
         }
         private void RecordStatusWriteState()
         {
-            StatusWriteState oOpcStatus = new StatusWriteState(this.m_oFields.IndexOf((object)this.tpStatus), this.m_oOPCDA.StatusWrite);
+            StatusWriteState oOpcStatus = new StatusWriteState(this.m_oFields.IndexOf((object)this.tpStatusWrite), this.m_oOPCDA.StatusWrite);
             this.AddMemento(oOpcStatus);
         }
         private void RecordServerState()

@@ -156,7 +156,7 @@ namespace OPCHDAClientEditor
         public bool ValidateEPHC(String compare = null)
         {
             if (EPHC == null) return true;
-            if (EngineeringPassword == null && EPHC != "" && String.IsNullOrEmpty(compare)) return false;
+            if (EngineeringPassword == null && String.IsNullOrEmpty(compare)) return false;
 
             MD5 md5 = MD5.Create();
             String toCompare = compare != null? compare : this.EngineeringPassword;

@@ -206,6 +206,7 @@ namespace OPCHDAClientEditor
             ((IOPCHDAItem)ret).EndTime = this.EndTime;
             ((IOPCHDAItem)ret).ItemType = this.ItemType;
             ((IOPCHDAItem)ret).NumValues = this.NumValues;
+            ((AbstractOPCHDAItem)ret).ResampleInterval = this.ResampleInterval;
             ((IOPCHDAItem)ret).Bounds = this.Bounds;
             ((IOPCHDAItem)ret).Sync = this.Sync;
             ((IOPCHDAItem)ret).Id = this.Id;

@@ -209,7 +209,7 @@ namespace OPCHDAClientEditor
 
             foreach (var item in Items)
             {
-                if (String.IsNullOrEmpty(item.Data.Tag) == false)
+                if (item != null && item.Data != null && String.IsNullOrEmpty(item.Data.Tag) == false)
                 {
                     enableTagsInView.Add(item.Data.Tag.Replace("@", "").Trim());
                 }
@@ -227,7 +227,7 @@ namespace OPCHDAClientEditor
                 {
                     // Tags are compared ignoring case, '@' markers and surrounding spaces, so
                     // "@Pump1 " and "pump1" count as the same tag.
-                    if (String.IsNullOrEmpty(item.Data.Tag) == false && enable.ToUpper() == item.Data.Tag.Replace("@", "").Trim().ToUpper())
+                    if (item != null && item.Data != null && String.IsNullOrEmpty(item.Data.Tag) == false && enable.ToUpper() == item.Data.Tag.Replace("@", "").Trim().ToUpper())
                     {
                         itsOK = true;
                         break;

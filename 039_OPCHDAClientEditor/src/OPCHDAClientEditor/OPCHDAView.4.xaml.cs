@@ -62,6 +62,11 @@ namespace OPCHDAClientEditor
             if (TagManager.IsDummyTag(oTag))
             {
                 DynamicVector value = oGen.FindTag(oGen.Current) as DynamicVector;
+                if (value == null)
+                {
+                    oGen.Dispose();
+                    return;
+                }
 
                 ICommURI uri = new CommURI("");
                 value.Comm = uri.Uri;
@@ -69,9 +74,10 @@ namespace OPCHDAClientEditor
                 // of its tags are cleared.
                 if (managersToSave.ContainsKey(oManager.Name) == false)
                     managersToSave.Add(oManager.Name, oManager);
-                // Unlike the branch below, this Add has no ContainsKey guard, so clearing the same
-                // vector twice before the collections are emptied throws on the duplicate key.
-                tagsToUpdateView.Add(value, null);
+                // As in the branch below, each vector is recorded once however many times its
+                // link is cleared before the collections are emptied.
+                if (tagsToUpdateView.ContainsKey(value) == false)
+                    tagsToUpdateView.Add(value, null);
                 ((IDisposable)uri).Dispose();
             }
             else

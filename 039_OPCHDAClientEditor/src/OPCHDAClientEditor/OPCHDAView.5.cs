@@ -73,9 +73,8 @@ namespace OPCHDAClientEditor {
                                     {
                                         managersToSave.Add(man.Name, man);
                                     }
-                                    // Adding a key that is already present throws, and the catch
-                                    // below then skips the old-tag removal.
-                                    tagsToUpdateView.Add((Kernel.Tag.ITypeString)tRef, (string)null);
+                                    // A vector that is already queued keeps a single entry.
+                                    tagsToUpdateView[(Kernel.Tag.ITypeString)tRef] = (string)null;
                                 }
                             }
                             else
@@ -104,7 +103,7 @@ namespace OPCHDAClientEditor {
                                 v.CommUri.Group = commURI.Group;
                                 v.CommUri.Item = commURI.Item;
                                 v.Comm.Value = (object)commURI.Uri;
-                                tagsToUpdateView.Add((Kernel.Tag.ITypeString)v, (string)null);
+                                tagsToUpdateView[(Kernel.Tag.ITypeString)v] = (string)null;
                                 if (!managersToSave.ContainsKey(man.Name))
                                 {
                                     managersToSave.Add(man.Name, man);

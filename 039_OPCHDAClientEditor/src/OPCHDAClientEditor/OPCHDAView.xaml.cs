@@ -64,7 +64,7 @@ namespace OPCHDAClientEditor
                 // Upper-cased so it can be compared with the upper-cased document name further
                 // down.
                 company = dataNode.CommUri.Group.ToUpper();
-                if (company.Contains("\\") || company.Contains("//"))
+                if (company.Contains("\\") || company.Contains("/"))
                 {
                     // Only the last segment of a "\\" or "/" path is kept, so "A\\B" becomes "B".
                     string[] halvedNamed = company.Split('\\', '/');

@@ -57,7 +57,7 @@ namespace OPCHDAClientEditor
 
                     if (a != null)
                     {
-                        dllInstance = a.CreateInstance("SvOpcHDA.Runtime");
+                        dllInstance = dllInstance ?? a.CreateInstance("SvOpcHDA.Runtime");
 
                         if (dllInstance != null)
                         {

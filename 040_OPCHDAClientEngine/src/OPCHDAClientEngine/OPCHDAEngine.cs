@@ -264,6 +264,7 @@ namespace OPCHDAClientEngine
                     {
                         string docFullName = Paths.ReturnCompiledGroupName(document.FullName, document.Editor.DocDirectory);
                         document.Subscribe(this, false);
+                        SubscribeTrigger(document, false);
                         docsToErase.Add(docFullName);
                     }
                 }
@@ -486,7 +487,7 @@ namespace OPCHDAClientEngine
                         while (itemsToWrite.Count > 0)
                         {
                             KeyValuePair<int, ITypeString> item = itemsToWrite.ElementAt(0);
-                            InsertReplace(document.Name, item.Key, item.Value);
+                            InsertReplace(docName, item.Key, item.Value);
                             itemsToWrite.Remove(item.Key);
                         }
 

@@ -609,14 +609,14 @@ namespace OPCUAClientEditor.Dialogs
         }
 
         /// <summary>
-        /// For example, "Temp" becomes "Temp_1", then "Temp_2". Unlike the check in
-        /// GetSuitableTagNameName, the comparison here is case-sensitive.
+        /// For example, "Temp" becomes "Temp_1", then "Temp_2". As in the check in
+        /// GetSuitableTagNameName, the comparison here is case-insensitive.
         /// </summary>
         private string GetUniqueTagName(string tagName)
         {
             int index = 1;
             string uniqueName = tagName;
-            while (_tags.Any(x => x.TagName == uniqueName))
+            while (_tags.Any(x => x.TagName.ToUpper() == uniqueName.ToUpper()))
             {
                 uniqueName = tagName + "_" + index;
                 index++;

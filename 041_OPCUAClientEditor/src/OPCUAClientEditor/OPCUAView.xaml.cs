@@ -389,18 +389,19 @@ namespace OPCUAClientEditor
                     if (cmd == "SaveAs")
                     {
                         TGrid.CanSaveDocuments(Document.Editor.Container, TGrid.oTagsList.ToList());
+                        TGrid.SaveGrid();
                     }
                     else
                     {
                         TGrid.SaveGrid();
-                        // The update handler is reattached only on the plain save path.
-                        TagsGrid.UpdateViewEvent += new TagsGrid.UpdateView(TGrid.UpdateGrid);
 
                         if (TGrid.TGCellChanged)
                             Document.IsDirty = false;
 
                         undoRedoBuffer.Clear();
                     }
+                    // The update handler is reattached on both save paths.
+                    TagsGrid.UpdateViewEvent += new TagsGrid.UpdateView(TGrid.UpdateGrid);
 
                     TGrid.RefreshTGrid();
                     TGrid.UpdatedItems.Clear();
@@ -786,6 +787,10 @@ namespace OPCUAClientEditor
                 if (string.IsNullOrEmpty(oRemovedItem.Tag))
                     continue;
 
+                // The selection is cleared first so it cannot take precedence over
+                // OldSelectedIndex; clearing it raises SelectionChanged, which resets ItemOldValue,
+                // so ItemOldValue is set after it.
+                TGrid.SelectedIndex = -1;
                 TGrid.ItemOldValue = oRemovedItem;
                 // The removal memento reads ItemOldValue and OldSelectedIndex, so both must be set
                 // before the change event is raised.

@@ -112,7 +112,10 @@ namespace OPCUAClientEngine
                                 // Status is 0 when connected and -1 otherwise, and the channel is
                                 // freed for waiting callers.
                                 Engine.UpdateDriverStatus(channel, null, myConnection.IsConnected() ? 0 : -1, 0);
-                                Engine.pendingNames.Remove(channel);
+                                lock (Engine.pendingNames)
+                                {
+                                    Engine.pendingNames.Remove(channel);
+                                }
                             }
                         }
                         else

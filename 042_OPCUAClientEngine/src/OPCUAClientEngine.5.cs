@@ -86,6 +86,12 @@ namespace OPCUAClientEngine
                         var item_opc = aux1[0] as OPCUAItem;
                         var doc_opc = aux1[1] as OPCUADocument;
 
+                        if (item_opc == null)
+                        {
+                            RuntimeLogger.LogInvalidEvent(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, Kernel.Messages.RuntimeSource.Engine, ev);
+                            return;
+                        }
+
                         if (!doc_opc.EvaluateEnable())
                         {
                             return;

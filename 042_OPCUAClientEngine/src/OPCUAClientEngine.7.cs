@@ -114,7 +114,9 @@ namespace OPCUAClientEngine
         {
             bool removed = false;
 
-            foreach (var kp in itemsByDocName)
+            var slotLists = itemsByDocAndSlot.SelectMany(d => d.Value.Select(s => new KeyValuePair<string, List<OPCUAItem>>(d.Key, s.Value)));
+
+            foreach (var kp in itemsByDocName.Concat(slotLists))
             {
                 string group_name = kp.Key.ToUpper();
                 List<OPCUAItem> list = kp.Value;

@@ -110,8 +110,9 @@ namespace OPCUAClientEngine
                         Engine.SubscribeItems(cl, document);
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, Kernel.Messages.RuntimeSource.Engine, "OPC UA document group " + DocumentGroup.Key + " -- ", ex);
                     return;
                 }
             }

@@ -124,7 +124,7 @@ namespace OPCUAClientEngine
 				OPCItemDef[] OPCItems = new OPCItemDef[1];
 				// The client handle is the item's position in the list at this moment (0 for the
 				// first, 1 for the next), and later code uses it as an index into items.
-				OPCItems[0] = new OPCItemDef(item.ItemName, true, items.Count, VarEnum.VT_EMPTY);
+				OPCItems[0] = new OPCItemDef(item.ItemName, true, updateItems ? items.Count : items.IndexOf(item), VarEnum.VT_EMPTY);
 
 				OPCItemResult[] errors;
 				int result = 0;
@@ -237,12 +237,9 @@ namespace OPCUAClientEngine
 					tag.FromItemChanged = true;
 					ownerTag.Value.ValueComm = ret.DataValue;
 
-					// Server quality is copied only while the tag is still good, so a bad quality
-					// set by a failed read or add stays in place.
-					if (ownerTag.Quality.ValueInt == QUALITY_GOOD)
-					{
-						ownerTag.Quality.Value = ret.Quality;
-					}
+					// Server quality is copied on every successful read, so a bad quality set by
+					// an earlier failed read or add is replaced.
+					ownerTag.Quality.Value = ret.Quality;
 
 					tag.FromItemChanged = false;
 
@@ -298,6 +295,7 @@ namespace OPCUAClientEngine
 						if (statusServer.eServerState == OpcServerState.Running)
 						{
 							group.AdviseIOPCDataCallback();
+							group.WriteCompleted -= Group_WriteCompleted;
 							group.WriteCompleted += Group_WriteCompleted;
 
 							error = group.Write(servers, vals, 1, out _, out _);
@@ -362,9 +360,8 @@ namespace OPCUAClientEngine
 
 						if (statusServer.eServerState == OpcServerState.Running)
 						{
-							// Writes block here while ten are pending; the count only drops when a
-							// completion arrives or the write returns 1, so missing callbacks can
-							// stall this loop without end.
+							// Writes block here while ten are pending; the count drops once each
+							// write call returns.
 							while (numThreadRequests >= 10)
 							{
 								Thread.Sleep(100);
@@ -372,6 +369,7 @@ namespace OPCUAClientEngine
 
 							group.AdviseIOPCDataCallback();
 
+							group.WriteCompleted -= Group_WriteCompleted;
 							group.WriteCompleted += Group_WriteCompleted;
 
 							numThreadRequests++;
@@ -401,12 +399,9 @@ namespace OPCUAClientEngine
 												string.Format(StringTable.OPCGroup_WriteError, tag.Tag.AtomicName, tag.ItemName, s));
 							}
 
-							// A result of 1 lowers the pending count here, since no completion
-							// callback is expected for it.
-							if (result == 1)
-							{
-								numThreadRequests--;
-							}
+							// The pending count is lowered here, since the synchronous write raises
+							// no completion callback.
+							numThreadRequests--;
 							return;
 						}
 						else

@@ -85,8 +85,8 @@ namespace OutputTabs.Dialogs
             // Ordering by Status is what lets DRIVER_SYSTEM documents create their driver entries
             // before other documents look up their parent folder; a document whose parent folder
             // name has no entry yet is dropped. Non-RBSDocument items become null and are skipped
-            // below.
-            foreach(var doc in all.Select(t => t as RBSDocument).ToList().OrderBy(u => u.Status))
+            // before ordering.
+            foreach(var doc in all.Select(t => t as RBSDocument).Where(u => u != null).ToList().OrderBy(u => u.Status))
             {
                 if (doc == null) continue;
                 List<String> value = null;

@@ -129,6 +129,7 @@ public partial class LogWindow : DataGridFix, INotifyPropertyChanged
 			}
 
 			SetChanged(nameof(SourceDriver));
+			updateRuntimeLogger?.Invoke();
 		}
 	}
 
@@ -144,6 +145,7 @@ public partial class LogWindow : DataGridFix, INotifyPropertyChanged
 			}
 
 			SetChanged(nameof(SourceDriverRead));
+			updateRuntimeLogger?.Invoke();
 		}
 	}
 
@@ -159,6 +161,7 @@ public partial class LogWindow : DataGridFix, INotifyPropertyChanged
 			}
 
 			SetChanged(nameof(SourceDriverWrite));
+			updateRuntimeLogger?.Invoke();
 		}
 	}
 

@@ -107,7 +107,7 @@ namespace RemoteToolsService.Helpers
                 catch (Exception ex)
                 {
                     Console.ForegroundColor = ConsoleColor.Red;
-                    Console.WriteLine(string.Format("\n" + ConfigSuite.Internationalization.StringTable.RMT_Started_Failed + "\n", Array.Empty<object>()), ex.Message);
+                    Console.WriteLine(string.Format("\n" + ConfigSuite.Internationalization.StringTable.RMT_Started_Failed + "\n", ex.Message));
                     Console.ResetColor();
                     // -1 is returned only when the Linux launch throws; the Windows path never
                     // returns it.

@@ -206,9 +206,9 @@ namespace RemoteToolsService.Helpers
             if (File.Exists(logFile))
                 File.Delete(logFile);
 
-            // Relative path handed to msiexec; it only matches logFile when cmd.exe starts in the
-            // assembly folder.
-            string LogFile = "InstallLogs" + Path.DirectorySeparatorChar.ToString() + fileNameForLogs;
+            // Full quoted path handed to msiexec, so it matches logFile whatever the cmd.exe
+            // working directory is.
+            string LogFile = "\"" + logFile + "\"";
 
 
             string cmd = "\"" + RemoteInstallerFolder + Path.DirectorySeparatorChar.ToString() + "RemoteInstaller" + Path.DirectorySeparatorChar.ToString()

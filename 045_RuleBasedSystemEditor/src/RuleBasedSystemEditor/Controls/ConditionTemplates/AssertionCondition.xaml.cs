@@ -33,9 +33,14 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
             if (expression == null)
                 return;
 
+            wpAssertion.Children.Clear();
+
             var condition = expression.ConditionExpression as AssertionConditionalExpression;
             if (condition == null)
+            {
                 expression.ConditionExpression = new AssertionConditionalExpression();
+                _expression = new AssertionConditionalExpression();
+            }
             else
                 _expression = condition.Clone() as AssertionConditionalExpression;
 
@@ -49,6 +54,7 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
         public void ResetTemplate()
         {
             Visibility = Visibility.Visible;
+            wpAssertion.Children.Clear();
             _expression = new AssertionConditionalExpression();
         }
 

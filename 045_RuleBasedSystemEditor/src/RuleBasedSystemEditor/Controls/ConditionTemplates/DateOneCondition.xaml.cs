@@ -46,7 +46,7 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
             if (tmp != null)
                 _expression = tmp.Clone() as DateOneConditionExpression;
             else
-                expression.ConditionExpression = new DateOneConditionExpression();
+                _expression = new DateOneConditionExpression();
 
             ptbProperty.Valor = expression.Property;
 

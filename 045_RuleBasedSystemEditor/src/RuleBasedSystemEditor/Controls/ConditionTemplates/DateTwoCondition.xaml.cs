@@ -73,7 +73,7 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
             if (c_parsedCondition != null)
                 this.curExpression = c_parsedCondition.Clone() as DateTwoConditionExpression;
             else
-                expression.ConditionExpression = new DateTwoConditionExpression();
+                this.curExpression = new DateTwoConditionExpression();
 
             this.ptbProperty.Valor = expression.Property;
 

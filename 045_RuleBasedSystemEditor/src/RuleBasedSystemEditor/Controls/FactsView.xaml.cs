@@ -920,7 +920,7 @@ namespace RuleBasedSystemEditor.Controls
                     if (returnValue)
                     {
                         returnValue = Like(value,
-                            row.Description.ToUpper());
+                            row.Description?.ToUpper());
                     }
                 }
                 else if (kvp.Key == StringTable.RBS_Facts_Type)
@@ -1195,7 +1195,7 @@ namespace RuleBasedSystemEditor.Controls
                 }
                 else if (property == StringTable.RBS_Facts_Enabled)
                 {
-                    property = "Enable";
+                    property = "Enabled";
                 }
                 else if (property == StringTable.RBS_Facts_Description)
                 {

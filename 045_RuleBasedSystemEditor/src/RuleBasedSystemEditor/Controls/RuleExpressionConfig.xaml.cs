@@ -286,6 +286,14 @@ namespace RuleBasedSystemEditor.Controls
                 }
                 else
                 {
+                    // The property, operator and value bindings are set here as well, because the
+                    // constructor skips them for a control built for an assertion list.
+                    if (converter == null)
+                        converter = new RuleExpressionConverter();
+                    tbProperty.SetBinding(TextBlock.TextProperty, new Binding("Property") { Converter = converter, ConverterParameter = StringTable.Rbs_Rules_Property });
+                    tbOperator.SetBinding(TextBlock.TextProperty, new Binding("Operator") { Converter = converter, ConverterParameter = StringTable.Rbs_Rules_Operator });
+                    tbValue.SetBinding(TextBlock.TextProperty, new Binding("Value") { Converter = converter, ConverterParameter = StringTable.Rbs_Rules_Value });
+
                     if (isBetween)
                     {
                         // The condition is no longer a range, so the stale min operator and value
@@ -297,7 +305,7 @@ namespace RuleBasedSystemEditor.Controls
                         }
 
                         if (editedExpression.ConditionExpression is TagAlarmedConditionExpression)
-                            tbTagAlarmedType.ClearValue(TextBlock.TextProperty);
+                            tbTagAlarmedType.SetBinding(TextBlock.TextProperty, new Binding("ConditionExpression.Type") { Converter = converter, ConverterParameter = StringTable.Rbs_Rules_Condition_Type });
                     }
                     else
                     {

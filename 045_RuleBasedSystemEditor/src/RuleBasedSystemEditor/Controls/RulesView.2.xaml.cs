@@ -38,7 +38,7 @@ namespace RuleBasedSystemEditor.Controls
             // Any sender not named "btBlocks" selects mode 0, the structure view.
             int mode = element?.Name == "btBlocks" ? 1 : 0;
 
-            if (RulesConfiguration?.ModeView != mode)
+            if (RulesConfiguration != null && RulesConfiguration.ModeView != mode)
             {
                 bool hasContent = RulesConfiguration.Rules.Count != 0
                     || RulesConfiguration.Actions.Count != 0

@@ -208,7 +208,7 @@ namespace RuleBasedSystemEditor.Controls
 
             // The tile leaves the panel before the action leaves the configuration; if the
             // confirmation is declined or no hosting grid is found, neither is touched.
-            this.RulesConfiguration.Actions.Remove(action);
+            this.RulesConfiguration?.Actions.Remove(action);
 
             RulesConfig rulesConfig = this.RulesConfiguration;
             if (rulesConfig != null)

@@ -36,10 +36,10 @@ namespace RuleBasedSystemEditor.Dialogs.Conditions
             {
                 rbDate.IsChecked = true;
 
-                // Parsed with the invariant culture and the same project format used on OK, so a
+                // Parsed with the current culture and the same project format used on OK, so a
                 // value written by this dialog reads back; if parsing fails, the picker keeps its
                 // default.
-                if (DateTime.TryParseExact(value, ProjectSettingsHandler.DateTimeFormatWithSeparator, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+                if (DateTime.TryParseExact(value, ProjectSettingsHandler.DateTimeFormatWithSeparator, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date))
                 {
                     oDataTimePicker.Value = date;
                 }

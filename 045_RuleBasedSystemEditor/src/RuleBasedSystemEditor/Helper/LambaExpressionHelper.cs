@@ -155,7 +155,8 @@ namespace RuleBasedSystemEditor.Helper
         {
             Expression filterExpression = null;
             Expression parentPanelExpression = null;
-            Queue<Expression> panelQueue = new Queue<Expression>();
+            Stack<Expression> panelQueue = new Stack<Expression>();
+            Stack<string> operStack = new Stack<string>();
             bool isParentPanel = false;
             string oper = "";
             foreach (var expression in expressions)
@@ -163,18 +164,19 @@ namespace RuleBasedSystemEditor.Helper
                 if (expression.NextOperator != null)
                 {
                     // The operator is remembered in oper and used only when the group closes. Each
-                    // open group overwrites oper, so on closing a nested group the latest opener's
+                    // open group pushes its operator, so on closing a group its own opener's
                     // operator decides how it joins its parent.
                     if (expression.NextOperator.ToUpper() == "And (".ToUpper())
                     {
                         oper = "And";
+                        operStack.Push(oper);
                         // Opening a group inside a group parks the current group's partial result
-                        // on the queue and starts the inner group empty. The queue is first-in,
-                        // first-out, so with more than one parked level the oldest parked
+                        // on the stack and starts the inner group empty. The stack is last-in,
+                        // first-out, so with more than one parked level the innermost parked
                         // expression is taken back first.
                         if (isParentPanel)
                         {
-                            panelQueue.Enqueue(parentPanelExpression);
+                            panelQueue.Push(parentPanelExpression);
                             parentPanelExpression = null;
                         }
                         isParentPanel = true;
@@ -183,9 +185,10 @@ namespace RuleBasedSystemEditor.Helper
                     else if (expression.NextOperator.ToUpper() == "Or (".ToUpper())
                     {
                         oper = "Or";
+                        operStack.Push(oper);
                         if (isParentPanel)
                         {
-                            panelQueue.Enqueue(parentPanelExpression);
+                            panelQueue.Push(parentPanelExpression);
                             parentPanelExpression = null;
                         }
                         isParentPanel = true;
@@ -193,13 +196,15 @@ namespace RuleBasedSystemEditor.Helper
                     }
                     else if (expression.NextOperator.ToUpper() == ")")      //close panel
                     {
-                        // The next outer level is the parked group if one is queued, otherwise the
+                        // The next outer level is the parked group if one is parked, otherwise the
                         // top-level filter. Whether a group is still open after this close is
-                        // decided by the queue alone.
+                        // decided by the stack alone.
+                        if (operStack.Count > 0)
+                            oper = operStack.Pop();
                         isParentPanel = panelQueue.Count > 0 && panelQueue.Count > 0;
-                        var parentExpression = isParentPanel ? panelQueue.Dequeue() : filterExpression;
+                        var parentExpression = isParentPanel ? panelQueue.Pop() : filterExpression;
                         // When nothing exists outside the group yet, the group's result becomes
-                        // the filter as it is, and oper is not applied.
+                        // the outer level's result as it is, and oper is not applied.
                         if (parentExpression != null)
                         {
                             if (oper == "Or")
@@ -226,8 +231,11 @@ namespace RuleBasedSystemEditor.Helper
                                 parentPanelExpression = null;
                             }
                         }
-                        else
+                        else if (!isParentPanel)
+                        {
                             filterExpression = parentPanelExpression;
+                            parentPanelExpression = null;
+                        }
                         continue;
                     }
                 }
@@ -326,6 +334,8 @@ namespace RuleBasedSystemEditor.Helper
                 else
                     operatorValueBefore = conditionBetween.OperatorBefore;
                 var comparisonBefore = GetExpressionOperator(operatorValueBefore, tagValue, tagCompareBefore, isBasicRule);
+                if (comparisonBefore == null)
+                    return null;
                 comparison = Expression.And(comparisonBefore, comparison);
             }
 

@@ -578,6 +578,8 @@ namespace RuleBasedSystemEditor.Helper
                         // clones are not iterated.
                         List<AssertionParam> others = item.AssertionsResult
                             .Where(item1 => item1.Name != reference.Name)
+                            .GroupBy(item1 => item1.Guid)
+                            .Select(g => g.First())
                             .ToList();
                         foreach (AssertionParam other in others)
                         {

@@ -238,22 +238,22 @@ namespace RuleBasedSystemEditor.Helpers
                     // The nested types collected at the top level get their own classes here.
                     if (tagManagers.Count > 0)
                     {
-                        // This loop walks tagManagers with foreach while WriteMembers can add to
-                        // the same list, so a nested manager that has its own nested managers
-                        // changes the collection during enumeration.
-                        foreach (var tagName in tagManagers)
+                        // This loop walks tagManagers by index because WriteMembers can add to
+                        // the same list, so managers nested deeper are handled as they are found.
+                        for (int k = 0; k < tagManagers.Count; k++)
                         {
+                            var tagName = tagManagers[k];
                             var t = TagManager.GetManager(tagName, true);
+                            // These class names replace backslashes with underscores, matching
+                            // the member types in WriteMembers and the top-level class key above.
+                            var _tagName = tagName.Replace("\\", "_");
 
                             // dicDataType is used here without a null check. If nested managers
                             // were found but no dictionary was passed, this line throws.
-                            if (t != null && !dicDataType.ContainsKey(tagName))
+                            if (t != null && !dicDataType.ContainsKey(_tagName))
                             {
                                 StringBuilder sbClass = new StringBuilder();
-                                // These class names come straight from the raw StringType, unlike
-                                // the member types in WriteMembers, which replace backslashes with
-                                // underscores.
-                                sbClass.AppendLine(tab + "public class " + tagName);
+                                sbClass.AppendLine(tab + "public class " + _tagName);
                                 sbClass.AppendLine(tab + "{");
 
                                 foreach (var item in t.Tags)
@@ -263,11 +263,11 @@ namespace RuleBasedSystemEditor.Helpers
                                     WriteMembers(sbClass, null, item, tab, dicDataType, tagManagers);
                                 }
 
-                                sbClass.AppendLine(tab + "	public " + tagName + "()");
+                                sbClass.AppendLine(tab + "	public " + _tagName + "()");
                                 sbClass.AppendLine(tab + "	{");
                                 sbClass.AppendLine(tab + "	}");
                                 sbClass.AppendLine(tab + "}");
-                                dicDataType.Add(tagName, sbClass.ToString());
+                                dicDataType.Add(_tagName, sbClass.ToString());
                             }
                         }
                     }
@@ -979,7 +979,7 @@ namespace RuleBasedSystemEditor.Helpers
                 try
                 {
                     // Leer líneas existentes de forma eficiente
-                    var existingLines = new HashSet<string>(File.ReadLines(path).Select(line => line.Trim()));
+                    var existingLines = File.Exists(path) ? new HashSet<string>(File.ReadLines(path).Select(line => line.Trim())) : new HashSet<string>();
                     
                     // Usar using para asegurar liberación de recursos
                     using (var output = new StreamWriter(path, true))
@@ -998,9 +998,10 @@ namespace RuleBasedSystemEditor.Helpers
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Silenciar excepción pero mantener la robustez
+                    // Registrar la excepción pero mantener la robustez
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Warning, RuntimeSource.RuleSets, ex.Message);
                 }
             }
         }

@@ -254,7 +254,7 @@ namespace RuleBasedSystemEditor.Properties
                 {
                     var newAssertion = assertion.Clone();
 
-                    assertion.Result = true;
+                    newAssertion.Result = true;
 
                     this.AssertionsResult.Add(newAssertion);
                 }

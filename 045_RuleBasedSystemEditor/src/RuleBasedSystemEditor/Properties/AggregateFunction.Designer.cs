@@ -188,7 +188,8 @@ namespace RuleBasedSystemEditor.Properties {
                 global::System.Delegate[] list = PropertyChangedEvent.GetInvocationList();
                 for (int i = 0; (i < list.Length); i = (i + 1)) {
                     System.Delegate currentMethod = list[i];
-                    if ((currentMethod.Method == handler.Method)) {
+                    if (((currentMethod.Method == handler.Method) 
+                                && (currentMethod.Target == handler.Target))) {
                         this.PropertyChanged -= ((System.ComponentModel.PropertyChangedEventHandler)(currentMethod));
                     }
                 }

@@ -186,7 +186,7 @@ namespace RuleBasedSystemEditor.Properties {
     public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler) {
       // Ignore the PropertyChanged event for collection changed events due to validation
       if (LC.ValidatingApplication) return;
-      // Removing any existing copy first keeps one subscription per handler method when
+      // Removing any existing copy first keeps one subscription per handler when
       // registration is repeated.
       if (PropertyChanged != null) {
         UnregisterOnPropertyChanged(handler);
@@ -204,9 +204,9 @@ namespace RuleBasedSystemEditor.Properties {
         Delegate[] dels=PropertyChanged.GetInvocationList();
         for (int i=0; i<dels.Length; i++) {
           Delegate del=dels[i];
-          // Handlers are matched by method only, not by target, so every subscribed delegate with
-          // the same method is removed, including those of other instances.
-          if (del.Method == handler.Method) PropertyChanged -= (PropertyChangedEventHandler)del;
+          // Handlers are matched by method and target, so subscriptions of other instances with
+          // the same method are kept.
+          if (del.Method == handler.Method && del.Target == handler.Target) PropertyChanged -= (PropertyChangedEventHandler)del;
         }
       }
     }
@@ -243,7 +243,7 @@ namespace RuleBasedSystemEditor.Properties {
     public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler) {
       // Ignore the PropertyChanging event for collection changed events due to validation
       if (LC.ValidatingApplication) return;
-      // Removing any existing copy first keeps one subscription per handler method when
+      // Removing any existing copy first keeps one subscription per handler when
       // registration is repeated.
       if (PropertyChanging != null) {
         UnregisterOnPropertyChanging(handler);
@@ -261,8 +261,8 @@ namespace RuleBasedSystemEditor.Properties {
         Delegate[] dels=PropertyChanging.GetInvocationList();
         for (int i=0; i<dels.Length; i++) {
           Delegate del=dels[i];
-          // Handlers are matched by method only, not by target, as in UnregisterOnPropertyChanged.
-          if (del.Method == handler.Method) PropertyChanging -= (PropertyChangingEventHandler)del;
+          // Handlers are matched by method and target, as in UnregisterOnPropertyChanged.
+          if (del.Method == handler.Method && del.Target == handler.Target) PropertyChanging -= (PropertyChangingEventHandler)del;
         }
       }
     }

@@ -174,12 +174,12 @@ namespace RuleBasedSystemEditor.Properties
             {
                 // The literals TRUE and FALSE, in any casing, are answered directly without the
                 // compiled logic; any other text uses the last result of EnableChanged.
-                if (_enable.ToUpper().Equals("TRUE"))
+                if (Enable.ToUpper().Equals("TRUE"))
                 {
                     return true;
                 }
 
-                if (_enable.ToUpper().Equals("FALSE"))
+                if (Enable.ToUpper().Equals("FALSE"))
                 {
                     return false;
                 }
@@ -341,7 +341,7 @@ namespace RuleBasedSystemEditor.Properties
             for (int i = 0; i < array.Length; i++)
             {
                 Delegate @delegate = array[i];
-                if (@delegate.Method == handler.Method)
+                if (@delegate.Method == handler.Method && Equals(@delegate.Target, handler.Target))
                 {
                     PropertyChanging -= (PropertyChangingEventHandler)@delegate;
                 }

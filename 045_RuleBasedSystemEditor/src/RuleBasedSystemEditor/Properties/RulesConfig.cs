@@ -478,6 +478,7 @@ namespace RuleBasedSystemEditor.Properties
 					else
 					{
 						string oMessage = string.Format(StringTable.Rbs_Action_Script_Error, act.Name, name);
+						act.ScriptError = oMessage;
 						oUnit.SourceCode = "Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Warning, Kernel.Messages.RuntimeSource.RuleBasedSystemBasic, \"" +
 							   oMessage + "\");";
 					}

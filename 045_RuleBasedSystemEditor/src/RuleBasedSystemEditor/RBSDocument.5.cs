@@ -61,8 +61,9 @@ namespace RuleBasedSystemEditor {
 		}
 
 		private void OnFactsChanging(object sender, PropertyChangingEventArgs e) {
-			// Any property name other than "Remove" is treated as an add.
-			if (e.PropertyName == "Remove") {
+			// Both "Remove" and "RemoveAt" count as removal here; every other name is treated as
+			// an add.
+			if (e.PropertyName == "Remove" || e.PropertyName == "RemoveAt") {
 				SetChanging("Facts_Remove");
 			} else {
 				SetChanging("Facts_Add");
@@ -87,7 +88,7 @@ namespace RuleBasedSystemEditor {
 					}
 				}
 			}
-			SetChanged("Facts");
+			SetChanged("Assertions");
 		}
 
 		private void OnAssertionsChanging(object sender, PropertyChangingEventArgs e) {

@@ -149,6 +149,7 @@ namespace RuleBasedSystemEditor
                             ruleSetsConfig.Enable = ruleSetsConfig.Enable.Remove(rbsr.Column+1, rbsr.Length-1);
                             ruleSetsConfig.Enable = ruleSetsConfig.Enable.Insert(rbsr.Column+1, newName);
                         }
+                        references.Clear();
                     }
 
                     if (!string.IsNullOrEmpty(ruleSetsConfig.Trigger))
@@ -194,6 +195,7 @@ namespace RuleBasedSystemEditor
                                 // Fact tags are stored as the new name without an '@' prefix,
                                 // unlike rule and action fields.
                                 fact.Tag = newName;
+                                references.Clear();
                             }
                         }
                     }
@@ -215,9 +217,12 @@ namespace RuleBasedSystemEditor
                             RuleBasedSystemEditorReference rbsr = references[references.Count - 1].m_Reference as RuleBasedSystemEditorReference;
                             if (rbsr != null)
                             {
-                                rulesConfig.Trigger = rulesConfig.Trigger.Remove(rbsr.Column+1, rbsr.Length-1);
-                                rulesConfig.Trigger = rulesConfig.Trigger.Insert(rbsr.Column+1, newName);
+                                List<string> triggerLines = rulesConfig.Trigger.Split('\n').ToList();
+                                triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Remove(rbsr.Column+1, rbsr.Length-1);
+                                triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Insert(rbsr.Column+1, newName);
+                                rulesConfig.Trigger = string.Join("\n", triggerLines);
                             }
+                            references.Clear();
                         }
                     }
 
@@ -322,7 +327,7 @@ namespace RuleBasedSystemEditor
 
                                     // Every Script hit is applied, not only the last one, since a
                                     // script may contain the tag many times.
-                                    for (int index = count; index < references.Count; index++)
+                                    for (int index = references.Count - 1; index >= count; index--)
                                     {
                                         RuleBasedSystemEditorReference rbsr = references[index].m_Reference as RuleBasedSystemEditorReference;
                                         if (rbsr != null)
@@ -348,6 +353,7 @@ namespace RuleBasedSystemEditor
                                     // cut off again; '\r' and '\n' are stripped first so a "\r\n"
                                     // script does not end up with doubled breaks.
                                     ra.Script = sb.ToString().Remove(sb.ToString().LastIndexOf("\r\n"));
+                                    references.Clear();
                                 }
 
                                 break;

@@ -152,9 +152,9 @@ namespace RemoteToolsService.Helpers
 
             foreach (KeyValuePair<string, string> command in commands)
             {
-                // The log path is relative, so it resolves against the cmd.exe working directory,
-                // which is not set here.
-                string logName = "InstallLogs" + System.IO.Path.DirectorySeparatorChar.ToString() + command.Key + ".log";
+                // Full quoted path, so the log lands in folderForLogs whatever the cmd.exe working
+                // directory is.
+                string logName = "\"" + Path.Combine(folderForLogs, command.Key + ".log") + "\"";
                 string switches = " /quiet /norestart /log " + logName;
 
                 string cmd = command.Value + switches;

@@ -314,9 +314,9 @@ namespace ConfigSuite.Security
             }
             foreach (Delegate @delegate in this.PropertyChangedEvent.GetInvocationList())
             {
-                // Matching is by method only, not by target, so handlers of the same method on
-                // other instances are removed too.
-                if (@delegate.Method == handler.Method)
+                // Matching is by method and target, so handlers of the same method on other
+                // instances are kept.
+                if (@delegate.Method == handler.Method && ReferenceEquals(@delegate.Target, handler.Target))
                 {
                     PropertyChanged -= (PropertyChangedEventHandler)@delegate;
                 }
@@ -378,7 +378,7 @@ namespace ConfigSuite.Security
             }
             foreach (Delegate @delegate in this.PropertyChangingEvent.GetInvocationList())
             {
-                if (@delegate.Method == handler.Method)
+                if (@delegate.Method == handler.Method && ReferenceEquals(@delegate.Target, handler.Target))
                 {
                     PropertyChanging -= (PropertyChangingEventHandler)@delegate;
                 }

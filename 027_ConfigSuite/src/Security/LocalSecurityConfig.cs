@@ -72,11 +72,11 @@ namespace ConfigSuite.Security
                 return;
             }
 
-            // Removes every registered delegate whose method matches handler's, whatever its
-            // target. Two instances sharing one handler method are therefore both removed.
+            // Removes every registered delegate whose method and target match handler's, so
+            // another instance sharing the handler method keeps its registration.
             foreach (var p in this.ConfigurePermissionsEvent.GetInvocationList())
             {
-                if (p.Method == handler.Method)
+                if (p.Method == handler.Method && ReferenceEquals(p.Target, handler.Target))
                 {
                     this.ConfigurePermissionsEvent -= (ConfigurePermissionsHandler)p;
                 }

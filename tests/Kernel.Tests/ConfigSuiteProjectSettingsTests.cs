@@ -106,5 +106,19 @@ namespace Kernel.Tests
             Assert.True(ProjectSettingsHandler.HasEngineeringAccess);
             Assert.True(ProjectSettingsHandler.ValidateHashCode());
         }
+
+        /// <summary>
+        /// A settings file that is neither XML nor decryptable is not loaded, and is left as it was on disk.
+        /// </summary>
+        [Fact]
+        public void UnreadableSettingsFileIsKept()
+        {
+            string content = Convert.ToBase64String(new byte[32]);
+            File.WriteAllText(_file, content);
+
+            ProjectSettingsHandler.initProjectSettings(_file);
+
+            Assert.Equal(content, File.ReadAllText(_file));
+        }
     }
 }

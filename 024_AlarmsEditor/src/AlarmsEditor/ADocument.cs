@@ -795,9 +795,9 @@ namespace AlarmsEditor
             {
                 string file = files[i];
                 string fileName = System.IO.Path.GetFileName(file);
-                // Only .ALR files whose names start with the document name, ignoring case, are
+                // Only .ALR files named as the document name followed by a day, ignoring case, are
                 // imported. The suffix check is case-sensitive.
-                if (!fileName.EndsWith(".ALR") || !fileName.ToUpper().StartsWith(this.Name.ToUpper()))
+                if (!fileName.EndsWith(".ALR") || fileName.Length != this.Name.Length + "_yyyyMMdd.ALR".Length || !fileName.ToUpper().StartsWith(this.Name.ToUpper() + "_"))
                 {
                     continue;
                 }
@@ -1074,6 +1074,7 @@ namespace AlarmsEditor
             object objAux = null;
             for (int i = 0; i < changedItems.Count; i++)
             {
+                objAux = null;
                 if (changedItems[i] != null)
                 {
                     if (changedItems[i].Wrapper != null)

@@ -655,8 +655,8 @@ public class AlarmManager
     /// <param name="items">O dicionário contendo os itens de alarme discrepantes por tag.</param>
     public void WriteDiscrepantItems(Dictionary<string, AlarmEngItem[]>? items)
     {
-        // Appends each item to its tag's daily file. A file is reopened only when the name
-        // changes, so input grouped by tag and day keeps the number of open/close cycles small.
+        // Appends each item to its tag's daily file. The file is opened and closed again inside
+        // its mutex for each item, so no writer is left open between items.
         if (items != null && items.Count > 0)
         {
             Mutex? _serverMutex;
@@ -683,11 +683,8 @@ public class AlarmManager
                             fileStream.Close();
                             fileStream.Dispose();
                         }
-                        fileStream = new FileStream(fullFilename, FileMode.Append, FileAccess.Write);
-                        streamWriter = new StreamWriter(fileStream);
                     }
 
-                    if (streamWriter != null)
                     {
                         // The mutex name is the full path with separators replaced by '_'. It is
                         // named system-wide so that every writer and reader of this file, in any
@@ -701,10 +698,22 @@ public class AlarmManager
                         }
                         try
                         {
+                            fileStream = new FileStream(fullFilename, FileMode.Append, FileAccess.Write);
+                            streamWriter = new StreamWriter(fileStream);
                             streamWriter.WriteLine(item.Serialize());
                         }
                         finally
                         {
+                            if (streamWriter != null)
+                            {
+                                streamWriter.Close();
+                                streamWriter = null;
+                            }
+                            if (fileStream != null)
+                            {
+                                fileStream.Dispose();
+                                fileStream = null;
+                            }
                             if (_serverMutex != null)
                             {
                                 _serverMutex.ReleaseMutex();
@@ -916,7 +925,7 @@ public class AlarmManager
             // The prefix and table name are built like GetItemTableName, except that SaveItem
             // receives them apart. The connection suffix is left to SaveItem.
             prefix = "alr_" + (group.Contains(Path.DirectorySeparatorChar)
-                ? group.Substring(0, group.LastIndexOf(Path.DirectorySeparatorChar)).Replace("\\", "_") + "_"
+                ? group.Substring(0, group.LastIndexOf(Path.DirectorySeparatorChar)).Replace(Path.DirectorySeparatorChar.ToString(), "_") + "_"
                 : "");
             tableName = group.Substring(group.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 

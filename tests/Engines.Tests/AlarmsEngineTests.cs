@@ -160,5 +160,23 @@ namespace Engines.Tests
         private AlarmHistItem[] Rows(DateTime start, AlarmFields field) =>
             engine.getAlarmHistoryItems(new List<Tuple<string, AlarmFields>> { Tuple.Create("Level", field) },
                 start, DateTime.Now.AddMinutes(1), new AlarmHistFilter(100));
+
+        [Fact]
+        public void MergingTheOtherServersAlarmsKeepsTheDailyFilesHistoryWhenItHoldsABlankLine()
+        {
+            // A day's file with a blank line in it (as the studio's merge of orphan files joins them) and the
+            // standby server's copy of the same day, holding one more alarm.
+            DateTime day = DateTime.Today.AddHours(8);
+            string daily = Path.Combine(Paths.AlarmsPath, "PLANT_" + day.ToString("yyyyMMdd") + ".ALR");
+            string active = new AlarmEngItem { TagName = "Level", AlarmStateEnum = EnumAlarmState.Active, Type = "Hi", GroupString = "Plant", StartTimeDate = day }.Serialize();
+            string standby = new AlarmEngItem { TagName = "Level", AlarmStateEnum = EnumAlarmState.ActiveAck, Type = "Hi", GroupString = "Plant", StartTimeDate = day.AddMinutes(1) }.Serialize();
+            File.WriteAllText(daily, active + "\n\n");
+            File.WriteAllText(daily + "_redundancy", standby + "\n");
+
+            new AlarmManager().ProcessAlarmHistoryRedundancyFileMerge();
+
+            Assert.Equal(new[] { active, standby }, File.ReadAllLines(daily));
+            Assert.False(File.Exists(daily + "_redundancy"));
+        }
     }
 }

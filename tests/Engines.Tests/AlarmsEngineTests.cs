@@ -178,5 +178,19 @@ namespace Engines.Tests
             Assert.Equal(new[] { active, standby }, File.ReadAllLines(daily));
             Assert.False(File.Exists(daily + "_redundancy"));
         }
+
+        [Fact]
+        public void AnAlarmOnAListOfTagsIsNoLongerMonitoredOnceRemoved()
+        {
+            // An alarm whose tag is a list written "A, B", as the engine removes it when its document switches it off.
+            AlarmManager manager = new AlarmManager();
+            AlarmItem item = new AlarmItem { Tag = "Level, Pressure", Fields = AlarmFields.Hi, Group = "Plant", Days = 1 };
+            manager.AddAlarmItem(item);
+            Assert.True(manager.IsTagMonitored("Level,Pressure"));
+
+            manager.RemoveAlarmItem(item);
+
+            Assert.False(manager.IsTagMonitored("Level,Pressure"));
+        }
     }
 }

@@ -116,5 +116,34 @@ namespace Engines.Tests
             Assert.Empty(manager.GetHistoryDataFromFile("Level", DateTime.Today.AddDays(-1)));
             Assert.Empty(manager.GetHistoryDataFromFile("Other", DateTime.Today));
         }
+
+        /// <summary>
+        /// A history read (the engine's getHistoryData, IGetHistoryData) over a range that crosses midnight
+        /// but is shorter than a day: both days' files are read.
+        /// </summary>
+        [Fact]
+        public void ARangeAcrossMidnightReadsBothDaysFiles()
+        {
+            DateTime evening = new DateTime(2024, 3, 1, 23, 30, 0);
+            DateTime morning = new DateTime(2024, 3, 2, 0, 30, 0);
+            Directory.CreateDirectory(Paths.HistoryPath);
+            // Each sample in its day's file, as the manager's writer puts it (UTC ticks, length-prefixed).
+            foreach (var sample in new[] { (evening, "10"), (morning, "20") })
+            {
+                string file = Path.Combine(Paths.HistoryPath, string.Format("LEVEL_{0:yyyyMMdd}.HF", sample.Item1));
+                using (FileStream stream = new FileStream(file, FileMode.Append, FileAccess.Write))
+                {
+                    HistoryEngItem record = new HistoryEngItem { Value = sample.Item2, Quality = 192, Timestamp = sample.Item1.ToUniversalTime().Ticks };
+                    ProtoBuf.Serializer.SerializeWithLengthPrefix(stream, record, ProtoBuf.PrefixStyle.Base128);
+                }
+            }
+
+            HistoryEngine.HistoryEngine engine = new HistoryEngine.HistoryEngine();
+            // The tag's item, as the engine's manager holds it once the document is loaded.
+            engine.Manager.AddHistoryItem("Level", new HistoryEditor.HistoryItem { TagName = "Level", IsOnTagChanged = true, IsTimeFrequency = false });
+            Dictionary<string, IEnumerable<HistoryEngItem>> read = engine.getHistoryData(new List<string> { "Level" }, evening.AddMinutes(-30), morning.AddMinutes(30));
+
+            Assert.Equal(new[] { "10", "20" }, read["Level"].Select(i => i.Value));
+        }
     }
 }

@@ -464,9 +464,11 @@ namespace EventsEditor
                 return;
 
             List<string> lines = property.Split('\n').ToList();
+            int lineNumber = 0;
 
             foreach (string info in lines)
             {
+                lineNumber++;
                 TagEnumerator d = new TagEnumerator(info, null);
 
                 while (d.MoveNext())
@@ -502,7 +504,7 @@ namespace EventsEditor
                         {
                             // In whole-word mode the reference length is the full tag text. The
                             // partial modes below use searchEntry.Length+1.
-                            list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, d.Current.TagFull.Length)));
+                            list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, d.Current.TagFull.Length)));
                         }
                     }
                     else
@@ -512,7 +514,7 @@ namespace EventsEditor
                             searchItem = searchItem.Substring(1);
                             if (tagFull.StartsWith(searchItem) || searchEntry == "@*")
                             {
-                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, searchEntry.Length + 1)));
+                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, searchEntry.Length + 1)));
                             }
                         }
                         else if (searchItem.StartsWith("*") && searchItem.EndsWith("*"))
@@ -520,7 +522,7 @@ namespace EventsEditor
                             searchItem = searchItem.Replace("*", "");
                             if (tagFull.Contains(searchItem))
                             {
-                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, searchEntry.Length + 1)));
+                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, searchEntry.Length + 1)));
                             }
                         }
                         else if (searchItem.StartsWith("*"))
@@ -528,7 +530,7 @@ namespace EventsEditor
                             searchItem = searchItem.Substring(1);
                             if (tagFull.EndsWith(searchItem))
                             {
-                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, searchEntry.Length + 1)));
+                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, searchEntry.Length + 1)));
                             }
                         }
                         else if (searchItem.EndsWith("*"))
@@ -536,12 +538,12 @@ namespace EventsEditor
                             searchItem = searchItem.Replace("*", "");
                             if (tagFull.StartsWith(searchItem))
                             {
-                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, searchEntry.Length + 1)));
+                                list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, searchEntry.Length + 1)));
                             }
                         }
                         else if (tagFull.Contains(searchItem) || searchEntry == "*")
                         {
-                            list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, d.Current.Position, searchEntry.Length + 1)));
+                            list.Add(CreateTagReference(d.Current.TagFull, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, d.Current.Position, searchEntry.Length + 1)));
                         }
                     }
                 }
@@ -579,7 +581,7 @@ namespace EventsEditor
 
                     if (strict)
                     {
-                        for (int i = index; i < info.Length; i++)
+                        for (int i = index + function.Length; i < info.Length; i++)
                         {
                             if (!System.Text.RegularExpressions.Regex.IsMatch(info[i].ToString(), "^[a-zA-Z]+$"))
                             {
@@ -587,7 +589,7 @@ namespace EventsEditor
                             }
                             else
                             {
-                                tempFunction.Insert(tempFunction.Length, info[i].ToString());
+                                tempFunction = tempFunction.Insert(tempFunction.Length, info[i].ToString());
                             }
                         }
                     }
@@ -599,11 +601,11 @@ namespace EventsEditor
                         // header matched.
                         foreach (string header in PHIFunctionLibraryHelper.PHIFunctionLibraryDictionary.Keys)
                         {
-                            if ((isCaseSensitive ? header.ToLower() : header) == (isCaseSensitive ? (isMatchWholeWord ? function : tempFunction).ToLower() : (isMatchWholeWord ? function : tempFunction)))
+                            if ((!isCaseSensitive ? header.ToLower() : header) == (!isCaseSensitive ? (isMatchWholeWord ? function : tempFunction).ToLower() : (isMatchWholeWord ? function : tempFunction)))
                             {
                                 // Function references use the column where the name was found in
                                 // the line, not a tag position.
-                                list.Add(CreateTagReference(header, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, index, (isMatchWholeWord ? function : tempFunction).Length)));
+                                list.Add(CreateTagReference(header, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, index, (isMatchWholeWord ? function : tempFunction).Length)));
                                 indentifiedFunction = true;
                                 break;
                             }
@@ -613,9 +615,9 @@ namespace EventsEditor
                         {
                             foreach (string subproject in ProjectSettingsHandler.SearchHelper.Keys)
                             {
-                                if ((isCaseSensitive ? subproject.ToLower() : subproject) == (isCaseSensitive ? (isMatchWholeWord ? function : tempFunction).ToLower() : (isMatchWholeWord ? function : tempFunction)))
+                                if ((!isCaseSensitive ? subproject.ToLower() : subproject) == (!isCaseSensitive ? (isMatchWholeWord ? function : tempFunction).ToLower() : (isMatchWholeWord ? function : tempFunction)))
                                 {
-                                    list.Add(CreateTagReference(subproject, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, index, (isMatchWholeWord ? function : tempFunction).Length)));
+                                    list.Add(CreateTagReference(subproject, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, index, (isMatchWholeWord ? function : tempFunction).Length)));
                                     break;
                                 }
                             }
@@ -636,7 +638,7 @@ namespace EventsEditor
                                 {
                                     if ((header + "." + libMethod).Equals(isMatchWholeWord ? function : tempFunction))
                                     {
-                                        list.Add(CreateTagReference(header + "." + libMethod, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, index, (isMatchWholeWord ? function : tempFunction).Length)));
+                                        list.Add(CreateTagReference(header + "." + libMethod, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, index, (isMatchWholeWord ? function : tempFunction).Length)));
                                         indentifiedFunction = true;
                                         break;
                                     }
@@ -658,7 +660,7 @@ namespace EventsEditor
                                     {
                                         if ((subproject + "." + variableMethod).Equals(isMatchWholeWord ? function : tempFunction))
                                         {
-                                            list.Add(CreateTagReference(subproject + "." + variableMethod, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lines.IndexOf(info) + 1, index, (isMatchWholeWord ? function : tempFunction).Length)));
+                                            list.Add(CreateTagReference(subproject + "." + variableMethod, new EventsEditorReference(((EventsEditorReference)ed).Id, ((EventsEditorReference)ed).Type, lineNumber, index, (isMatchWholeWord ? function : tempFunction).Length)));
                                             indentifiedFunction = true;
                                             break;
                                         }

@@ -147,10 +147,9 @@ namespace EventsEditor.Controls
         public String SelectedDays { get { return ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).SelectedDays; } set { ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).SelectedDays = value; } }
         /// <summary>
         /// An equal value returns before any event is raised. The changing name "RecurEvery_Week"
-        /// and the changed name "RecurEvery_Days" differ from each other and from this property's
-        /// name.
+        /// differs from this property's name; the changed name is the property's own name.
         /// </summary>
-        public int recurEvery_Weeks { get { return ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks; } set { if (((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks == value ) return; OnPropertyChanging("RecurEvery_Week"); ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks = value; OnPropertyChanged("RecurEvery_Days"); } }
+        public int recurEvery_Weeks { get { return ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks; } set { if (((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks == value ) return; OnPropertyChanging("RecurEvery_Week"); ((IEventCalWeeklyTrigger)((EventKernel.EventCalendar)ev).evWrapper).RecurEvery_Weeks = value; OnPropertyChanged("recurEvery_Weeks"); } }
 
 
         #region INotifyPropertyChanged

@@ -68,5 +68,16 @@ namespace Editors.Tests
             contract.EngineeringPassword = null;
             Assert.False(contract.ValidateEPHC());
         }
+
+        [Fact]
+        public void AnAllocatorWithoutAnEventTakesTheFirstKindSet()
+        {
+            // Data that is not an event leaves the allocator empty until a kind is chosen.
+            ItemAllocator<IEvent> allocator = new ItemAllocator<IEvent>("not an event");
+
+            allocator.EventType = StringTable.ListEvent_ComboInterval;
+            Assert.IsType<EventInterval>(allocator.Selected);
+            Assert.Equal(StringTable.ListEvent_ComboInterval, allocator.EventType);
+        }
     }
 }

@@ -79,5 +79,24 @@ namespace Editors.Tests
             Assert.IsType<EventInterval>(allocator.Selected);
             Assert.Equal(StringTable.ListEvent_ComboInterval, allocator.EventType);
         }
+
+        [Fact]
+        public void ADailyCountChangeNamesTheBoundPropertyAndItsUndoStep()
+        {
+            EventCalendar calendar = new EventCalendar();
+            calendar.evWrapper = new EventDailyCalendar { RecurEvery_Days = 1 };
+            EventsEditor.Controls.CalendarDaily daily = new EventsEditor.Controls.CalendarDaily(calendar);
+            System.Collections.Generic.List<string> changing = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> changed = new System.Collections.Generic.List<string>();
+            daily.PropertyChanging += (sender, e) => changing.Add(e.PropertyName);
+            daily.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            daily.recurEvery_Days = 3;
+
+            Assert.Equal(3, ((EventDailyCalendar)calendar.evWrapper).RecurEvery_Days);
+            // The row records its undo step on the changing name; the view's text box binds recurEvery_Days.
+            Assert.Equal(new[] { "CDlRecurEvery_Days" }, changing);
+            Assert.Equal(new[] { "recurEvery_Days" }, changed);
+        }
     }
 }

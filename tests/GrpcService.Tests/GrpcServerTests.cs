@@ -314,5 +314,39 @@ namespace GrpcService.Tests
                     Directory.Delete(project, true);
             }
         }
+
+        // A viewer that stops pinging is released by the runtime (LicenseInfo.tryRemoveViewerConnected):
+        // the tag's event leaves its property, and the next viewer that subscribes the tag gets a
+        // new event (TagsService.RemoveEventReply), so the runtime's changes reach it.
+        [Fact]
+        public async Task AViewerSubscribingATagAnotherViewerLeftGetsItsChanges()
+        {
+            TagManager.CreateTag("Plant", "Flow", "Float");
+            ITag flow = TagManager.GetITag("Flow");
+            var property = Google.Protobuf.ByteString.CopyFrom((byte)flow.Value.Index);
+            var client = new Tags.TagsClient(GrpcCertificateHelper.CreateGrpcChannel());
+            client.Subscribe(new SubscribeRequest { Tags = { "FLOW" }, Properties = property, ViewerId = "viewer-a" });
+            TagManager.UnsubscribeFromViewerClosed("viewer-a");
+
+            using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            using var call = client.CheckTagsChangedStream(new CheckTagsChangedStreamRequest { Id = "viewer-b" }, cancellationToken: cancel.Token);
+            // The stream registers its client on its first pass.
+            await Task.Delay(500);
+            client.Subscribe(new SubscribeRequest { Tags = { "FLOW" }, Properties = property, ViewerId = "viewer-b" });
+
+            flow.Value.Value = 3.5;
+
+            bool received = false;
+            try
+            {
+                while (!received && await call.ResponseStream.MoveNext(cancel.Token))
+                    received = call.ResponseStream.Current.Info.SelectMany(i => i.TagsData).Any(d => d.Key.ToUpper() == "FLOW" && d.Value.Replace(',', '.') == "3.5");
+            }
+            catch (RpcException) when (cancel.IsCancellationRequested)
+            {
+            }
+            Assert.True(received);
+            cancel.Cancel();
+        }
     }
 }

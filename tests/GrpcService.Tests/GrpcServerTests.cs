@@ -348,5 +348,28 @@ namespace GrpcService.Tests
             Assert.True(received);
             cancel.Cancel();
         }
+
+        // A chart serie on a vector element whose index is another tag, whose tag names the viewer
+        // asks the runtime for (ViewerTagManager.GetChartValuesName): the index is that tag's value.
+        [Fact]
+        public void AChartSerieIndexedByATagNamesTheElementTheTagPointsAt()
+        {
+            Assert.True(TagManager.CreateArray("Plant", "Speeds", "Float", 4, 0, 0));
+            TagManager.CreateTag("Plant", "Idx", "Integer");
+            TagManager.GetITag("Idx").Value.Value = 2;
+            var engine = new TagsClientEngine();
+            try
+            {
+                engine.RunServers();
+
+                string[] names = engine.GetChartValuesName("@Speeds[@Idx]", 0, "Serie1");
+
+                Assert.Equal(new[] { "Plant/Speeds[2]" }, names);
+            }
+            finally
+            {
+                engine.StopServers();
+            }
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace GrpcService.Services
         readonly private ILogger<HelpersService> _logger;
         static private bool projectSettingsHandlerRegisterd = false;
         static private Dictionary<string, bool> streams = new Dictionary<string, bool>();
+        static private Dictionary<string, object> streamOwners = new Dictionary<string, object>();
 
         public HelpersService(ILogger<HelpersService> logger)
         {
@@ -233,6 +234,7 @@ namespace GrpcService.Services
         public override async Task CheckProjectSettingsChangedStream(CheckProjectSettingsChangedStreamRequest request, IServerStreamWriter<CheckProjectSettingsChangedStreamReply> responseStream, ServerCallContext context)
         {
             string key = request.Id;
+            object owner = new object();
 
             try
             {
@@ -255,6 +257,8 @@ namespace GrpcService.Services
                         {
                             streams[key] = false;
                         }
+
+                        streamOwners[key] = owner;
                     }
 
                     while (!context.CancellationToken.IsCancellationRequested)
@@ -298,9 +302,10 @@ namespace GrpcService.Services
             {
                 lock (streams)
                 {
-                    if (streams.ContainsKey(key))
+                    if (streamOwners.TryGetValue(key, out object current) && current == owner)
                     {
                         streams.Remove(key);
+                        streamOwners.Remove(key);
                     }
                 }
             }

@@ -22,6 +22,7 @@ public class LoggerService : GrpcProto.Protos.Logger.LoggerBase
 
     private static RoundQueue<MessageData> messages;
     private static Dictionary<string, bool> watchers = new();
+    private static Dictionary<string, object> watcherOwners = new();
 
     /// <summary>
     /// Each instance registers the handler again, so a message may be enqueued once per
@@ -160,6 +161,7 @@ public class LoggerService : GrpcProto.Protos.Logger.LoggerBase
     public override async Task CheckLogInformationChangedStream(CheckLogInformationChangedStreamRequest request, IServerStreamWriter<UpdateRuntimeLoggerRequest> responseStream, ServerCallContext context)
     {
         var id = request.Id;
+        object owner = new object();
         try
         {
             if (watchers == null)
@@ -179,6 +181,8 @@ public class LoggerService : GrpcProto.Protos.Logger.LoggerBase
                 {
                     watchers[id] = false;
                 }
+
+                watcherOwners[id] = owner;
             }
 
             while (!context.CancellationToken.IsCancellationRequested)
@@ -203,9 +207,10 @@ public class LoggerService : GrpcProto.Protos.Logger.LoggerBase
             // Removing the id on exit keeps a closed stream from being flagged by later updates.
             lock (watchers)
             {
-                if(watchers.ContainsKey(id))
+                if(watcherOwners.TryGetValue(id, out object current) && current == owner)
                 {
                     watchers.Remove(id);
+                    watcherOwners.Remove(id);
                 }
             }
         }

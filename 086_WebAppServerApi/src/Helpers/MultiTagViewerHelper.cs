@@ -20,8 +20,8 @@ namespace WebAppServerApi.Helpers
         public static MultiTagViewerConfig GenerateMTVRows(string dataSource, string[] columnPaths, int lastIndex,
             bool configUseCount, int configStartIndex, int configCount)
         {
-            // The cache key is the data-source hash plus the sum of the column-path hashes, so the
-            // same paths in a different order give the same key. string.GetHashCode is randomized
+            // The cache key mixes the data-source hash and each column-path hash by position, so the
+            // same paths in a different order give another key. string.GetHashCode is randomized
             // per process in .NET 6, so keys are only stable while the process is running.
             int indxhas = Get32BitHashFromStrings(dataSource, columnPaths);
 
@@ -52,13 +52,9 @@ namespace WebAppServerApi.Helpers
                         }
                         else
                         {
-                            // The cached list is replaced only when the row count changes. With an
-                            // equal count the old rows are kept and the freshly read ones are
-                            // dropped.
-                            if (rowsToAdd.Count != dicImport[indxhas].Count)
-                            {
-                                dicImport[indxhas] = rowsToAdd;
-                            }
+                            // The cached list is replaced by the freshly read rows, so the later
+                            // pages come from the same list as this first one.
+                            dicImport[indxhas] = rowsToAdd;
                         }
                     }
                     else
@@ -305,7 +301,7 @@ namespace WebAppServerApi.Helpers
             int num = dataSource.GetHashCode();
             foreach (var str in (string[])columnPaths)
             {
-                num += str.GetHashCode();
+                num = unchecked(num * 31 + str.GetHashCode());
             }
             return num;
         }

@@ -440,13 +440,14 @@ namespace WebAppServerApi.Controllers
                     return;
                 }
 
-                Kernel.Security.PermissionHandler.IsServerUpdate = true;
                 if (Kernel.Security.PermissionHandler.ServerUpdateLocker == null)
                 {
                     Kernel.Security.PermissionHandler.ServerUpdateLocker = new object();
                 }
                 lock (Kernel.Security.PermissionHandler.ServerUpdateLocker)
+                try
                 {
+                    Kernel.Security.PermissionHandler.IsServerUpdate = true;
                     if (prop.Type == EnumTagType.Integer)
                     {
                         if (int.TryParse(value, out int intValue))
@@ -531,7 +532,10 @@ namespace WebAppServerApi.Controllers
                         prop.Value = value;
                     }
                 }
-                Kernel.Security.PermissionHandler.IsServerUpdate = false;
+                finally
+                {
+                    Kernel.Security.PermissionHandler.IsServerUpdate = false;
+                }
 
                 if (((IComparable)prop).CompareTo(value) != 0)
                 {

@@ -261,7 +261,8 @@ namespace RuleBasedSystemEditor.Properties {
                 global::System.Delegate[] list = this.PropertyChangingEvent.GetInvocationList();
                 for (int i = 0; (i < list.Length); i = (i + 1)) {
                     System.Delegate currentMethod = list[i];
-                    if ((currentMethod.Method == handler.Method)) {
+                    if (((currentMethod.Method == handler.Method) 
+                                && (currentMethod.Target == handler.Target))) {
                         this.PropertyChanging -= ((System.ComponentModel.PropertyChangingEventHandler)(currentMethod));
                     }
                 }

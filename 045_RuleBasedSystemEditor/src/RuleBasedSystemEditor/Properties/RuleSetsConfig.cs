@@ -262,7 +262,7 @@ namespace RuleBasedSystemEditor.Properties
                 return;
             }
 
-            // Handlers with the same method are removed first, so registering the same handler
+            // Handlers with the same method and target are removed first, so registering the same handler
             // twice never makes it run twice.
             if (PropertyChanged != null)
             {
@@ -283,9 +283,9 @@ namespace RuleBasedSystemEditor.Properties
             for (int i = 0; i < array.Length; i++)
             {
                 Delegate @delegate = array[i];
-                // Matching is by method only, so delegates bound to other targets with the same
-                // method are removed too.
-                if (@delegate.Method == handler.Method)
+                // Matching is by method and target, so delegates bound to other targets with the
+                // same method are kept.
+                if (@delegate.Method == handler.Method && Equals(@delegate.Target, handler.Target))
                 {
                     PropertyChanged -= (PropertyChangedEventHandler)@delegate;
                 }

@@ -368,7 +368,7 @@ namespace RuleBasedSystemEditor
                                     dirty = true;
                                     List<string> lines = ra.Subject.Split('\n').ToList();
 
-                                    for (int index = count; index < references.Count; index++)
+                                    for (int index = references.Count - 1; index >= count; index--)
                                     {
                                         RuleBasedSystemEditorReference rbsr = references[index].m_Reference as RuleBasedSystemEditorReference;
                                         if (rbsr != null)
@@ -397,7 +397,7 @@ namespace RuleBasedSystemEditor
                                     dirty = true;
                                     List<string> lines = ra.Body.Split('\n').ToList();
 
-                                    for (int index = count; index < references.Count; index++)
+                                    for (int index = references.Count - 1; index >= count; index--)
                                     {
                                         RuleBasedSystemEditorReference rbsr = references[index].m_Reference as RuleBasedSystemEditorReference;
                                         if (rbsr != null)

@@ -44,5 +44,27 @@ namespace Editors.Tests
             Assert.Equal(groups["b1"], groups["a1"]);
             Assert.NotEqual(groups["b0"], groups["a1"]);
         }
+
+        [Fact]
+        public void AnAndGroupHoldingAnOrGroupJoinsItsParentWithAnd()
+        {
+            // 1 == 2 And (1 == 1 Or (1 == 2)): false And (true Or false) is false.
+            List<RuleExpression> rows = new List<RuleExpression>
+            {
+                new RuleExpression { Property = "1", Operator = "==", Value = "2" },
+                new RuleExpression { NextOperator = "And (" },
+                new RuleExpression { Property = "1", Operator = "==", Value = "1" },
+                new RuleExpression { NextOperator = "Or (" },
+                new RuleExpression { Property = "1", Operator = "==", Value = "2" },
+                new RuleExpression { NextOperator = ")" },
+                new RuleExpression { NextOperator = ")" },
+            };
+
+            System.Linq.Expressions.Expression condition = RuleBasedSystemEditor.Helper.LambaExpressionHelper.CreateExpression(
+                new Dictionary<string, System.Linq.Expressions.ParameterExpression>(), new List<RuleBasedSystemEditor.Properties.Fact>(),
+                rows, new List<System.Type>(), new List<AggregateFunction>(), true, null);
+
+            Assert.False(System.Linq.Expressions.Expression.Lambda<System.Func<bool>>(condition).Compile()());
+        }
     }
 }

@@ -66,5 +66,18 @@ namespace Editors.Tests
 
             Assert.False(System.Linq.Expressions.Expression.Lambda<System.Func<bool>>(condition).Compile()());
         }
+
+        [Fact]
+        public void ABetweenRowWhoseLowerBoundDoesNotParseBuildsNoCondition()
+        {
+            RuleExpression between = new RuleExpression { Property = "5", Operator = "<", Value = "10" };
+            between.ConditionExpression = new RuleBasedSystemEditor.Properties.ConditionExpression.NumericBetweenConditionExpression { OperatorBefore = "<", ValueBefore = "ten" };
+
+            System.Linq.Expressions.Expression condition = RuleBasedSystemEditor.Helper.LambaExpressionHelper.CreateExpression(
+                new Dictionary<string, System.Linq.Expressions.ParameterExpression>(), new List<RuleBasedSystemEditor.Properties.Fact>(),
+                new List<RuleExpression> { between }, new List<System.Type>(), new List<AggregateFunction>(), true, null);
+
+            Assert.Null(condition);
+        }
     }
 }

@@ -222,7 +222,8 @@ namespace Kernel.Tag
 #endif
                         }
                     }
-                    all_tags[i].Dispose();
+                    if (current != null)
+                        current.Dispose();
                     all_tags[i] = null;
                 }
             }

@@ -428,7 +428,11 @@ namespace Kernel.Tag
 
                 // Uses the bound property's index rather than propArrayName, so the write reaches
                 // the same property that was read.
-                GetSubscribedProperty((int)InternalProperty.Index).ValueScript = value;
+                ITagProperty subscribedProperty = GetSubscribedProperty((int)InternalProperty.Index);
+                if (subscribedProperty != null)
+                {
+                    subscribedProperty.ValueScript = value;
+                }
             }
         }
 

@@ -162,7 +162,8 @@ namespace Kernel.Tag
 			vector1Dim.buildVector();
 			for (int i = 0; i < vector1Dim.Size1.ValueInt; i++)
 			{
-				vector1Dim[i] = (AbstractTypeString)((ICloneable)this[i]).Clone();
+				if (this[i] != null)
+					vector1Dim[i] = (AbstractTypeString)((ICloneable)this[i]).Clone();
 			}
 			vector1Dim.SetName(_parent, AtomicName);
 			return vector1Dim;

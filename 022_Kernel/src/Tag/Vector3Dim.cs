@@ -226,7 +226,8 @@ namespace Kernel.Tag
 			for(int n=0; n < oClone.Size1.ValueInt; n++)
 				for(int l=0; l < oClone.Size2.ValueInt; l++)
 					for(int m=0; m < oClone.Size3.ValueInt; m++)
-						oClone[n, l, m] = (AbstractTypeString)((System.ICloneable)this[n, l, m]).Clone();
+						if(this[n, l, m] != null)
+							oClone[n, l, m] = (AbstractTypeString)((System.ICloneable)this[n, l, m]).Clone();
 			// ORA POSSO AGGIORNARE IL PARENT.
 			oClone.SetName(_parent, AtomicName);
 			return oClone;

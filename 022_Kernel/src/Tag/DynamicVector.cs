@@ -36,8 +36,8 @@ namespace Kernel.Tag
             if (oldTag == null)
                 throw new ArgumentException();
             _type = oldTag.StringType;
-            Size1 = oldTag.Size1;
-            // Only the size property is taken over, reset to 0 and re-pointed at this tag, so the
+            Size1 = oldTag.Size1.Clone() as TagProperty;
+            // Only a copy of the size property is taken over, reset to 0 and re-pointed at this tag, so the
             // new vector starts empty.
             Size1.ValueInt = 0;
             Size1.Tag = this;

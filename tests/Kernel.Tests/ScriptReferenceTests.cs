@@ -62,5 +62,22 @@ namespace Kernel.Tests
                 Assert.True(compiler.Compile(), string.Join("\n", compiler.Errors.Select(e => e.Error)));
             }
         }
+
+        /// <summary>
+        /// A screen's script or text may hold a '#' that starts no screen tag ("Pump #2"): the screen tags written after
+        /// it are still found.
+        /// </summary>
+        [Fact]
+        public void ScreenTagsAfterAHashWithoutANameAreStillFound()
+        {
+            var found = new List<string>();
+            using (var tags = new Kernel.Tag.ScreenTagEnumerator("Pump #2: #Speed, # #Level"))
+            {
+                while (tags.MoveNext())
+                    found.Add(tags.Current.ScreenTag);
+            }
+
+            Assert.Equal(new[] { "#Speed", "#Level" }, found);
+        }
     }
 }

@@ -226,5 +226,22 @@ namespace Kernel.Tests
             Assert.Equal("Driver\tPLC1\tDB1.W4", target.Comm.ValueString);
             Assert.Equal(7, target.InitialValue.ValueInt);
         }
+
+        /// <summary>
+        /// A vector element whose index is another tag's value ("@Idx.Value") is followed by the property the reference
+        /// names after the brackets.
+        /// </summary>
+        [Fact]
+        public void PropertyAfterAnIndexNamingATagsValueIsTheOneResolved()
+        {
+            NewDocument("Plant");
+            TagManager.CreateTag("Plant", "Idx", "Integer");
+            string error = "";
+            Assert.True(TagManager.SaveNewTag("Levels", "Integer", "Plant", 1, 3, 0, 0, false, ref error));
+            ITag element = (ITag)((Vector1Dim)TagManager.GetTypeString("Levels"))[0];
+
+            Assert.Same(element.Description, TagManager.GetPropertyFromName("@Levels[@Idx].Description"));
+            Assert.Same(element.Description, TagManager.GetPropertyFromName("@Levels[@Idx.Value].Description"));
+        }
     }
 }

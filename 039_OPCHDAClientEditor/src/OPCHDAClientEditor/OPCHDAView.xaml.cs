@@ -113,7 +113,7 @@ namespace OPCHDAClientEditor
                     server = dataNode.CommUri.Group.ToUpper();
                     // Either separator leads to the same split, so this branch and the next give
                     // the same result.
-                    if (server.Contains("//"))
+                    if (server.Contains("/"))
                     {
                         string[] halvedNamed = server.Split('\\', '/');
                         server = halvedNamed[halvedNamed.Length - 1];
@@ -146,7 +146,7 @@ namespace OPCHDAClientEditor
                 {
                     //Empresa/Servidor
                     server = item.CommUri.Group.ToUpper();
-                    if (server.Contains("//"))
+                    if (server.Contains("/"))
                     {
                         string[] halvedNamed = server.Split('\\', '/');
                         server = halvedNamed[halvedNamed.Length - 1];

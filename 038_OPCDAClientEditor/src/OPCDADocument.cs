@@ -556,15 +556,19 @@ namespace OPCDAClientEditor
 				if (replace && reference.Count > count)
 				{
 					isDirty = true;
-					var editorReference = (OPCDAEditorReference)reference[reference.Count - 1].m_Reference;
 					// Column + 1 skips the leading '@' of the matched tag, so Length - 1
 					// characters of the old name are replaced with newName while the '@' stays in
-					// place. Only the last reference added for this field is rewritten, so a
-					// second match in the same Enable string is reported but left unchanged.
+					// place. Every reference added for this field is rewritten, last first, so
+					// the columns of the earlier matches stay valid.
 					// Column counts within its line, so the start of that line is added.
-					var lineOffset = GetLastMatchLineOffset(searchEntry, this.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
-					this.Enable = this.Enable.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
-					this.Enable = this.Enable.Insert(lineOffset + editorReference.Column + 1, newName);
+					var lineOffsets = GetMatchLineOffsets(searchEntry, this.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+					for (int i = reference.Count - 1; i >= count; i--)
+					{
+						var editorReference = (OPCDAEditorReference)reference[i].m_Reference;
+						var lineOffset = lineOffsets[i - count];
+						this.Enable = this.Enable.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
+						this.Enable = this.Enable.Insert(lineOffset + editorReference.Column + 1, newName);
+					}
 				}
 			}
 			if (this.SyncWrite.Contains('@'))
@@ -574,12 +578,16 @@ namespace OPCDAClientEditor
 				if (replace && reference.Count > count)
 				{
 					isDirty = true;
-					var editorReference = (OPCDAEditorReference)reference[reference.Count - 1].m_Reference;
 					// Same splice as for Enable: the '@' at Column is kept and only the name after
-					// it is swapped, and only the last match found in SyncWrite is rewritten.
-					var lineOffset = GetLastMatchLineOffset(searchEntry, this.SyncWrite, "Sync Write", isCaseSensitive, isMatchWholeWord);
-					this.SyncWrite = this.SyncWrite.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
-					this.SyncWrite = this.SyncWrite.Insert(lineOffset + editorReference.Column + 1, newName);
+					// it is swapped, and every match found in SyncWrite is rewritten, last first.
+					var lineOffsets = GetMatchLineOffsets(searchEntry, this.SyncWrite, "Sync Write", isCaseSensitive, isMatchWholeWord);
+					for (int i = reference.Count - 1; i >= count; i--)
+					{
+						var editorReference = (OPCDAEditorReference)reference[i].m_Reference;
+						var lineOffset = lineOffsets[i - count];
+						this.SyncWrite = this.SyncWrite.Remove(lineOffset + editorReference.Column + 1, editorReference.Length - 1);
+						this.SyncWrite = this.SyncWrite.Insert(lineOffset + editorReference.Column + 1, newName);
+					}
 				}
 			}
 
@@ -1188,20 +1196,23 @@ namespace OPCDAClientEditor
 			return new OPCDAEditorReference(info);
 		}
 
-		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		/// <summary>
+		/// The start of the line of each match, in the order SearchTags reports the matches.
+		/// </summary>
+		private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
 		{
 			var offset = 0;
-			var lastOffset = 0;
+			var offsets = new List<int>();
 			foreach (var line in property.Split('\n'))
 			{
 				var found = new List<MessageData>();
 				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
-				if (found.Count > 0)
-					lastOffset = offset;
+				foreach (var match in found)
+					offsets.Add(offset);
 				offset += line.Length + 1;
 			}
 
-			return lastOffset;
+			return offsets;
 		}
 
 		public override IList<object> getLogicalObjects()

@@ -199,6 +199,7 @@ namespace OPCHDAClientEditor
 			// pick from originalItems when it lies within 0..Count-1.
 			for (int i = 0; i < changedItems.Count; i++)
 			{
+				temp = null;
 				if (changedItems[i] != null)
 				{
 					if (changedItems[i].Wrapper != null)
@@ -209,6 +210,12 @@ namespace OPCHDAClientEditor
 					{
 						temp = originalItems[changedItems[i].Index];
 					}
+				}
+
+				// An entry that resolves to no item is skipped.
+				if (temp == null)
+				{
+					continue;
 				}
 
 				// Changing each item in changedItemlist to OPCHDAItemWrapper type, and getting selected OPCHDAItemProperties.
@@ -247,6 +254,7 @@ namespace OPCHDAClientEditor
 			}
 
 			// Removed items are wrappers and are queued for DeleteTag.
+			if (tagsToUpdate != null)
 			foreach (var rItem in removedItems)
 			{
 				tagsToUpdate.Add((rItem as OPCHDAItemWrapper).ItemAllocator.Selected as OPCHDAItemProperties, TGAction.DeleteTag);

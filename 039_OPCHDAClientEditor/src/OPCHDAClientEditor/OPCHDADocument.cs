@@ -879,13 +879,18 @@ namespace OPCHDAClientEditor
 					if (replace && returnValue.Count > previousSize)
 					{
 						outReplace = true;
-						OPCHDAEditorReference tempReference = returnValue[returnValue.Count - 1].m_Reference as OPCHDAEditorReference;
-						// Only the last match is rewritten. The character at Column is kept, the
-						// following Length-1 characters are replaced by newName. Column counts within
-						// its line, so the start of that line is added.
-						int lineOffset = GetLastMatchLineOffset(searchEntry, contract.OPCHDASerialization.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
-						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Remove(lineOffset + tempReference.Column + 1, tempReference.Length - 1);
-						contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Insert(lineOffset + tempReference.Column + 1, newName);
+						// Every match is rewritten, last first, so the columns of the earlier ones stay
+						// valid. The character at Column is kept, the following Length-1 characters are
+						// replaced by newName. Column counts within its line, so the start of that line
+						// is added.
+						List<int> lineOffsets = GetMatchLineOffsets(searchEntry, contract.OPCHDASerialization.Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+						for (int i = returnValue.Count - 1; i >= previousSize; i--)
+						{
+							OPCHDAEditorReference tempReference = returnValue[i].m_Reference as OPCHDAEditorReference;
+							int lineOffset = lineOffsets[i - previousSize];
+							contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Remove(lineOffset + tempReference.Column + 1, tempReference.Length - 1);
+							contract.OPCHDASerialization.Enable = contract.OPCHDASerialization.Enable.Insert(lineOffset + tempReference.Column + 1, newName);
+						}
 					}
 				}
 				previousSize = returnValue.Count;
@@ -1089,20 +1094,23 @@ namespace OPCHDAClientEditor
 			return new OPCHDAEditorReference(info);
 		}
 
-		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		/// <summary>
+		/// The start of the line of each match, in the order SearchTags reports the matches.
+		/// </summary>
+		private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
 		{
 			int offset = 0;
-			int lastOffset = 0;
+			List<int> offsets = new List<int>();
 			foreach (string line in property.Split('\n'))
 			{
 				List<MessageData> found = new List<MessageData>();
 				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
-				if (found.Count > 0)
-					lastOffset = offset;
+				foreach (MessageData match in found)
+					offsets.Add(offset);
 				offset += line.Length + 1;
 			}
 
-			return lastOffset;
+			return offsets;
 		}
 
 		///<summary>

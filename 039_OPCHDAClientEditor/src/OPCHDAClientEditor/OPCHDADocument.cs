@@ -556,7 +556,7 @@ namespace OPCHDAClientEditor
 				// becomes "Doc". The split also cuts at single '/'.
 				string group = tag.CommUri.Group;
 
-				if (group.Contains("\\") || group.Contains("//"))
+				if (group.Contains("\\") || group.Contains("/"))
 				{
 					string[] temp = group.Split(new char[] { '\\', '/' });
 					group = temp[temp.Length - 1];
@@ -581,7 +581,7 @@ namespace OPCHDAClientEditor
 
 				string group = vector.CommUri.Group;
 
-				if (group.Contains("\\") || group.Contains("//"))
+				if (group.Contains("\\") || group.Contains("/"))
 				{
 					string[] temp = group.Split(new char[] { '\\', '/' });
 					group = temp[temp.Length - 1];

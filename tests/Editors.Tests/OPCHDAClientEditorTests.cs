@@ -82,6 +82,20 @@ namespace Editors.Tests
                 Paths.InstallPath = installPath;
             }
         }
+
+        [Fact]
+        public void ACopyOfAnItemKeepsItsResampleInterval()
+        {
+            // OPCHDAItemWrapper edits a clone of the item, and the clone is what the document saves.
+            OPCHDAItemProperties item = new OPCHDAItemProperties();
+            item.Item = "Tank1.Level";
+            item.ItemType = "Average";
+            item.ResampleInterval = 15;
+
+            OPCHDAItemProperties copy = (OPCHDAItemProperties)item.Clone();
+
+            Assert.Equal(15, copy.ResampleInterval);
+        }
     }
 }
 

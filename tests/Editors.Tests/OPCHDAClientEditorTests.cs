@@ -96,6 +96,32 @@ namespace Editors.Tests
 
             Assert.Equal(15, copy.ResampleInterval);
         }
+
+        [Fact]
+        public void HelperStaysConnectedWhenTheLibraryLacksAMethodItIsAskedFor()
+        {
+            string installPath = Paths.InstallPath;
+            string folder = Path.Combine(Path.GetTempPath(), "hda-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Paths.InstallPath = folder;
+                // The test's Runtime has no CheckItemTypeImplemented.
+                File.Copy(typeof(SvOpcHDA.Runtime).Assembly.Location, Path.Combine(folder, "SvOpcHDA.dll"));
+                using (OpcHdaDllHelper helper = new OpcHdaDllHelper())
+                {
+                    Assert.Equal("", helper.Connect("plant-pc", "Vendor.HDA.1"));
+
+                    Assert.False(helper.CheckItemTypeImplemented(1.5));
+
+                    Assert.True(helper.IsConnected());
+                }
+            }
+            finally
+            {
+                Paths.InstallPath = installPath;
+            }
+        }
     }
 }
 

@@ -428,7 +428,7 @@ namespace OPCHDAClientEngine
 
                             // Only the last path segment of a group path is compared with the
                             // document name. Example: "A\\B" gives "B".
-                            if (group.Contains("\\") || group.Contains("//"))
+                            if (group.Contains("\\") || group.Contains("/"))
                             {
                                 string[] parts = group.Split(new char[] { '\\', '/' });
                                 group = parts[parts.Length - 1];
@@ -447,7 +447,7 @@ namespace OPCHDAClientEngine
                         {
                             string group = vector.CommUri.Group;
 
-                            if (group.Contains("\\") || group.Contains("//"))
+                            if (group.Contains("\\") || group.Contains("/"))
                             {
                                 string[] parts = group.Split(new char[] { '\\', '/' });
                                 group = parts[parts.Length - 1];

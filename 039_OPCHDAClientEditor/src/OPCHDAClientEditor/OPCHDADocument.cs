@@ -707,7 +707,7 @@ namespace OPCHDAClientEditor
 			{
 				string group = tag.CommUri.Group;
 
-				if (group.Contains("\\") || group.Contains("//"))
+				if (group.Contains("\\") || group.Contains("/"))
 				{
 					string[] temp = group.Split(new char[] { '\\', '/' });
 					group = temp[temp.Length - 1];
@@ -791,7 +791,7 @@ namespace OPCHDAClientEditor
 			{
 				string group = tag.CommUri.Group;
 
-				if (group.Contains("\\") || group.Contains("//"))
+				if (group.Contains("\\") || group.Contains("/"))
 				{
 					string[] temp = group.Split(new char[] { '\\', '/' });
 					group = temp[temp.Length - 1];

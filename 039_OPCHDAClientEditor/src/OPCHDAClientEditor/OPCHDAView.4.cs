@@ -81,7 +81,7 @@ public partial class OPCHDAView : System.Windows.Controls.Grid, Editors.IView,
 									// Only the last path segment is compared, e.g. "a\b\Doc1"
 									// gives "Doc1", to match the document name.
 									string serverPath = dynamicVector.CommUri.Group;
-									if (serverPath.Contains("\\") || serverPath.Contains("//"))
+									if (serverPath.Contains("\\") || serverPath.Contains("/"))
 									{
 										string[] pathParts = serverPath.Split(new char[] { '\\', '/' });
 										serverPath = pathParts[pathParts.Length - 1];
@@ -126,7 +126,7 @@ public partial class OPCHDAView : System.Windows.Controls.Grid, Editors.IView,
 								}
 
 								string tagPath = internalTag.CommUri.Group;
-								if (tagPath.Contains("\\") || tagPath.Contains("//"))
+								if (tagPath.Contains("\\") || tagPath.Contains("/"))
 								{
 									string[] pathParts = tagPath.Split(new char[] { '\\', '/' });
 									tagPath = pathParts[pathParts.Length - 1];

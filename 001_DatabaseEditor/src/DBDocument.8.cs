@@ -96,8 +96,8 @@ namespace DatabaseEditor
             bool rewriteFrameDoc = false;
             int oldCount = 0;
 
-            // The replace path rewrites only the last reference added, so if Enable holds the
-            // searched tag more than once, only the last match is renamed.
+            // The replace path rewrites every reference added for Enable, last first, so the
+            // columns of the earlier matches stay valid.
             if (Enable.Contains('@'))
             {
                 oldCount = list.Count;
@@ -106,15 +106,18 @@ namespace DatabaseEditor
                 if (replace && list.Count > oldCount)
                 {
                     rewriteFrameDoc = true;
-                    DataBaseEditorReference reference =
-                        (DataBaseEditorReference)list[list.Count - 1].m_Reference;
                     // Column points at the '@' within its line, so the start of that line is added.
                     // Removing Length - 1 characters from Column + 1
                     // keeps the '@' and deletes the tag name. For example, "@Pump1" at column 0
                     // with length 6 removes "Pump1" and leaves "@".
-                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, isCaseSensitive, isMatchWholeWord);
-                    Enable = Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
-                    Enable = Enable.Insert(lineOffset + reference.Column + 1, newName);
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, isCaseSensitive, isMatchWholeWord);
+                    for (int i = list.Count - 1; i >= oldCount; i--)
+                    {
+                        DataBaseEditorReference reference = (DataBaseEditorReference)list[i].m_Reference;
+                        int lineOffset = lineOffsets[i - oldCount];
+                        Enable = Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                        Enable = Enable.Insert(lineOffset + reference.Column + 1, newName);
+                    }
                 }
             }
 
@@ -264,21 +267,24 @@ namespace DatabaseEditor
             return new DataBaseEditorReference();
         }
 
-        private int GetLastMatchLineOffset(string searchEntry, string property, bool isCaseSensitive,
+        /// <summary>
+        /// The start of the line of each match, in the order SearchTags reports the matches.
+        /// </summary>
+        private List<int> GetMatchLineOffsets(string searchEntry, string property, bool isCaseSensitive,
             bool isMatchWholeWord)
         {
             int offset = 0;
-            int lastOffset = 0;
+            List<int> offsets = new List<int>();
             foreach (string pro in property.Split('\n'))
             {
                 List<MessageData> found = new List<MessageData>();
                 SearchTags(searchEntry, pro, found, GetEditorReference("Enable"), isCaseSensitive, isMatchWholeWord);
-                if (found.Count > 0)
-                    lastOffset = offset;
+                foreach (MessageData match in found)
+                    offsets.Add(offset);
                 offset += pro.Length + 1;
             }
 
-            return lastOffset;
+            return offsets;
         }
 
         public EditorReference GetEditorReference(string info)

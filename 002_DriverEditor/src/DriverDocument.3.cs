@@ -220,18 +220,21 @@ namespace DriverEditor
 			return new Kernel.Messages.DriverEditorReference(Name, info);
 		}
 
-		private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+		/// <summary>
+		/// The start of the line of each match, in the order SearchTags reports the matches.
+		/// </summary>
+		private System.Collections.Generic.List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
 		{
 			int offset = 0;
-			int lastOffset = 0;
+			System.Collections.Generic.List<int> offsets = new System.Collections.Generic.List<int>();
 			foreach (string line in property.Split('\n')) {
 				System.Collections.Generic.List<Kernel.Messages.MessageData> found = new System.Collections.Generic.List<Kernel.Messages.MessageData>();
 				SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
-				if (found.Count > 0)
-					lastOffset = offset;
+				foreach (Kernel.Messages.MessageData match in found)
+					offsets.Add(offset);
 				offset += line.Length + 1;
 			}
-			return lastOffset;
+			return offsets;
 		}
 
 		public Kernel.Messages.EditorReference GetEditorReference(string info, string tag)
@@ -272,15 +275,19 @@ namespace DriverEditor
 				SearchTags(searchEntry, Enable.StartsWith(prefix.ToString()) ? Enable : prefix.ToString() + Enable, messages, GetEditorReference("Enable"), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
 				if (replace && messages.Count > count) {
 					changed = true;
-					Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - 1].m_Reference;
 					// Keeps the character at Column and swaps the Length-1 characters after it for
 					// newName. For example, with Column 5 and Length 5, the text from 6 to 9 is
-					// removed and newName goes in at 6. Only the last message added is used, so
-					// only the last match found is rewritten. Column counts within its line, so the
-					// start of that line is added.
-					int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
-					Enable = Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
-					Enable = Enable.Insert(lineOffset + reference.Column + 1, newName);
+					// removed and newName goes in at 6. Every match is rewritten, last first, so the
+					// columns of the earlier matches stay valid. The offsets come from Enable as
+					// written, so they pair with the last messages added (a match made only by the
+					// '@' put in front for the search comes first and is left alone). Column counts
+					// within its line, so the start of that line is added.
+					System.Collections.Generic.List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+					for (int i = lineOffsets.Count - 1; i >= 0; i--) {
+						Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - lineOffsets.Count + i].m_Reference;
+						Enable = Enable.Remove(lineOffsets[i] + reference.Column + 1, reference.Length - 1);
+						Enable = Enable.Insert(lineOffsets[i] + reference.Column + 1, newName);
+					}
 				}
 			}
 			count = messages.Count;
@@ -298,12 +305,14 @@ namespace DriverEditor
 					Objects.Properties.DriverDocumentProperty property = propsDocument[logic.Key];
 					SearchTags(searchEntry, value.StartsWith(prefix.ToString()) ? value : prefix.ToString() + value, messages, GetEditorReference(property.Name), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
 					if (replace && messages.Count > count) {
-						Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - 1].m_Reference;
-						// Splices the property text the same way as Enable, keeping the character
-						// at Column. These edits do not set changed.
-						int lineOffset = GetLastMatchLineOffset(searchEntry, property.Value, property.Name, isCaseSensitive, isMatchWholeWord);
-						property.Value = property.Value.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
-						property.Value = property.Value.Insert(lineOffset + reference.Column + 1, newName);
+						// Splices the property text the same way as Enable, every match, last first,
+						// keeping the character at Column. These edits do not set changed.
+						System.Collections.Generic.List<int> lineOffsets = GetMatchLineOffsets(searchEntry, property.Value, property.Name, isCaseSensitive, isMatchWholeWord);
+						for (int i = lineOffsets.Count - 1; i >= 0; i--) {
+							Kernel.Messages.DriverEditorReference reference = (Kernel.Messages.DriverEditorReference)messages[messages.Count - lineOffsets.Count + i].m_Reference;
+							property.Value = property.Value.Remove(lineOffsets[i] + reference.Column + 1, reference.Length - 1);
+							property.Value = property.Value.Insert(lineOffsets[i] + reference.Column + 1, newName);
+						}
 					}
 				}
 			}

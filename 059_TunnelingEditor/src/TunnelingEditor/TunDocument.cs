@@ -603,8 +603,9 @@ namespace TunnelingEditor
         }
         /// <summary>
         /// Searches Enable, but only when it contains '@', and then both tags of every item in the
-        /// full list. With replace set, only the last match found in each field is rewritten. The
-        /// edit starts at Column+1 and spans Length-1 characters, so the leading '@' is kept. For
+        /// full list. With replace set, every match in Enable is rewritten, last first, and the last
+        /// match found in each item tag. The edit starts at Column+1 and spans Length-1 characters,
+        /// so the leading '@' is kept. For
         /// example, Column 4 and Length 6 remove 5 characters from index 5 and insert newName
         /// there.
         /// </summary>
@@ -621,11 +622,16 @@ namespace TunnelingEditor
                 if (replace && _list.Count > _toRemove)
                 {
                     replacedEntries = true;
-                    TunnelingEditorReference _ref = ((TunnelingEditorReference)_list[_list.Count - 1].m_Reference);
-                    // Column counts within its line, so the start of that line is added.
-                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
-                    Enable = Enable.Remove(lineOffset + _ref.Column + 1, _ref.Length - 1);
-                    Enable = Enable.Insert(lineOffset + _ref.Column + 1, newName);
+                    // Every match is rewritten, last first, so the columns of the earlier ones stay
+                    // valid. Column counts within its line, so the start of that line is added.
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+                    for (int i = _list.Count - 1; i >= _toRemove; i--)
+                    {
+                        TunnelingEditorReference _ref = ((TunnelingEditorReference)_list[i].m_Reference);
+                        int lineOffset = lineOffsets[i - _toRemove];
+                        Enable = Enable.Remove(lineOffset + _ref.Column + 1, _ref.Length - 1);
+                        Enable = Enable.Insert(lineOffset + _ref.Column + 1, newName);
+                    }
                 }
             }
 
@@ -805,20 +811,23 @@ namespace TunnelingEditor
             return new TunnelingEditorReference(info);
         }
 
-        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+        /// <summary>
+        /// The start of the line of each match, in the order SearchTags reports the matches.
+        /// </summary>
+        private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
         {
             int offset = 0;
-            int lastOffset = 0;
+            List<int> offsets = new List<int>();
             foreach (string line in property.Split('\n'))
             {
                 List<MessageData> found = new List<MessageData>();
                 SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
-                if (found.Count > 0)
-                    lastOffset = offset;
+                foreach (MessageData match in found)
+                    offsets.Add(offset);
                 offset += line.Length + 1;
             }
 
-            return lastOffset;
+            return offsets;
         }
 
         /// <summary>

@@ -257,17 +257,20 @@ namespace EventsEditor
                     count = tagReferences.Count;
                     SearchTags(searchEntry, this.eventsList.EventsHeader.Enable, tagReferences, new EventsEditorReference("Enable"), isCaseSensitive, isMatchWholeWord);
 
-                    // Only the last match in the enable text is rewritten. It removes Length-1
+                    // Every match in the enable text is rewritten, last first. Each removes Length-1
                     // characters starting at Column+1 and inserts newName there. For example,
                     // Column 3 and Length 6 remove the five characters at indices 4 to 8.
                     if (replace && tagReferences.Count > count)
                     {
                         savedChanges = true;
-                        EventsEditorReference ed = (EventsEditorReference)tagReferences[tagReferences.Count - 1].m_Reference;
-                        // Column counts within its (1-based) line, so the start of that line is added.
-                        int lineOffset = this.eventsList.EventsHeader.Enable.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
-                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
-                        this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Insert(lineOffset + ed.Column + 1, newName);
+                        for (int r = tagReferences.Count - 1; r >= count; r--)
+                        {
+                            EventsEditorReference ed = (EventsEditorReference)tagReferences[r].m_Reference;
+                            // Column counts within its (1-based) line, so the start of that line is added.
+                            int lineOffset = this.eventsList.EventsHeader.Enable.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
+                            this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
+                            this.eventsList.EventsHeader.Enable = this.eventsList.EventsHeader.Enable.Insert(lineOffset + ed.Column + 1, newName);
+                        }
                     }
                 }
             }
@@ -423,15 +426,18 @@ namespace EventsEditor
                     //save row/collumn values (needed for replace algorithm)
                     if (tagReferences.Count > count)
                     {
-                        // As with the enable text, only the last match in the condition is
-                        // rewritten, using the same Column+1 and Length-1 offsets.
+                        // As with the enable text, every match in the condition is rewritten,
+                        // last first, using the same Column+1 and Length-1 offsets.
                         if (replace)
                         {
                             savedChanges = true;
-                            EventsEditorReference ed = (EventsEditorReference)tagReferences[tagReferences.Count - 1].m_Reference;
-                            int lineOffset = ((IEventConditionTrigger)evnt).ConditionTrigger.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
-                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
-                            ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Insert(lineOffset + ed.Column + 1, newName);
+                            for (int r = tagReferences.Count - 1; r >= count; r--)
+                            {
+                                EventsEditorReference ed = (EventsEditorReference)tagReferences[r].m_Reference;
+                                int lineOffset = ((IEventConditionTrigger)evnt).ConditionTrigger.Split('\n').Take(ed.Line - 1).Sum(l => l.Length + 1);
+                                ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Remove(lineOffset + ed.Column + 1, ed.Length - 1);
+                                ((IEventConditionTrigger)evnt).ConditionTrigger = ((IEventConditionTrigger)evnt).ConditionTrigger.Insert(lineOffset + ed.Column + 1, newName);
+                            }
                         }
 
                         for (int k = count; k < tagReferences.Count; k++)

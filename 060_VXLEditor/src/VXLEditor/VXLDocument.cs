@@ -305,17 +305,21 @@ namespace VXLEditor
                 if (replace && list.Count > count)
                 {
                     needsRewrite = true;
-                    VXLEditorReference vr = (VXLEditorReference)list[list.Count - 1].m_Reference;
-                    // The reference is the last match, i.e. the last tag found in Enable, so one
-                    // call replaces a single occurrence. Column + 1 skips the leading '@'. Length
+                    // Every match found in Enable is rewritten, last first, so the columns of the
+                    // earlier ones stay valid. Column + 1 skips the leading '@'. Length
                     // - 1 is the tag length without the '@', so the '@' stays and newName follows
                     // it. Column counts within its line, so the start of that line is added.
-                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enabled", isCaseSensitive, isMatchWholeWord);
-                    Enable = Enable.Remove(lineOffset + vr.Column + 1, vr.Length - 1);
-                    // Setting Enable twice fires the change notifications and rebuilds the logic
-                    // source both times; the intermediate text, with the tag removed, is briefly
-                    // visible to listeners.
-                    Enable = Enable.Insert(lineOffset + vr.Column + 1, newName);
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enabled", isCaseSensitive, isMatchWholeWord);
+                    for (int i = list.Count - 1; i >= count; i--)
+                    {
+                        VXLEditorReference vr = (VXLEditorReference)list[i].m_Reference;
+                        int lineOffset = lineOffsets[i - count];
+                        Enable = Enable.Remove(lineOffset + vr.Column + 1, vr.Length - 1);
+                        // Setting Enable twice fires the change notifications and rebuilds the logic
+                        // source both times; the intermediate text, with the tag removed, is briefly
+                        // visible to listeners.
+                        Enable = Enable.Insert(lineOffset + vr.Column + 1, newName);
+                    }
                 }
             }
 
@@ -476,20 +480,23 @@ namespace VXLEditor
             return new VXLEditorReference(info);
         }
 
-        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+        /// <summary>
+        /// The start of the line of each match, in the order SearchTags reports the matches.
+        /// </summary>
+        private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
         {
             int offset = 0;
-            int lastOffset = 0;
+            List<int> offsets = new List<int>();
             foreach (string line in property.Split('\n'))
             {
                 List<MessageData> found = new List<MessageData>();
                 SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
-                if (found.Count > 0)
-                    lastOffset = offset;
+                foreach (MessageData match in found)
+                    offsets.Add(offset);
                 offset += line.Length + 1;
             }
 
-            return lastOffset;
+            return offsets;
         }
 
         public override bool Validate(ref List<MessageData> errors, bool detailedValition)

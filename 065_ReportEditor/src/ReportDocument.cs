@@ -384,21 +384,24 @@ namespace ReportEditor
             }
         }
 
-        private int GetLastMatchLineOffset(string searchEntry, string property, string info, bool isCaseSensitive,
+        /// <summary>
+        /// The start of the line of each match, in the order SearchTags reports the matches.
+        /// </summary>
+        private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive,
                     bool isMatchWholeWord, bool toReplace)
         {
             int offset = 0;
-            int lastOffset = 0;
+            List<int> offsets = new List<int>();
             foreach (string line in property.Split('\n'))
             {
                 List<MessageData> found = new List<MessageData>();
                 SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord, toReplace);
-                if (found.Count > 0)
-                    lastOffset = offset;
+                foreach (MessageData match in found)
+                    offsets.Add(offset);
                 offset += line.Length + 1;
             }
 
-            return lastOffset;
+            return offsets;
         }
 
         public override List<MessageData> GetTagReferences(string searchEntry, bool IsCaseSensitive,
@@ -420,18 +423,20 @@ namespace ReportEditor
                 if (replace && totalAmtOfItems.Count > tempItemAmt)
                 {
                     hasChange = true;
-                    // The replacement works from the most recently added reference only. When one
-                    // field holds several matches, just the last one found is rewritten on each
-                    // pass.
-                    ReportEditorReference reference = ((ReportEditorReference)totalAmtOfItems[
-                        totalAmtOfItems.Count - 1].m_Reference);
+                    // Every reference added for Enable is rewritten, last first, so the columns of
+                    // the earlier matches stay valid.
                     // Column points at the '@', so the text removed starts one character after it
                     // and keeps the '@'. Length - 1 drops only the old name. For example, with
                     // Enable "@Tag1" and newName "Tag2", Remove(1, 4) leaves "@" and Insert gives
                     // "@Tag2". Column counts within its line, so the start of that line is added.
-                    int lineOffset = GetLastMatchLineOffset(searchEntry, Enable, "Enable", IsCaseSensitive, isMatchWholeWord, replace);
-                    this.Enable = this.Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
-                    this.Enable = this.Enable.Insert(lineOffset + reference.Column + 1, newName);
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enable", IsCaseSensitive, isMatchWholeWord, replace);
+                    for (int i = totalAmtOfItems.Count - 1; i >= tempItemAmt; i--)
+                    {
+                        ReportEditorReference reference = (ReportEditorReference)totalAmtOfItems[i].m_Reference;
+                        int lineOffset = lineOffsets[i - tempItemAmt];
+                        this.Enable = this.Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                        this.Enable = this.Enable.Insert(lineOffset + reference.Column + 1, newName);
+                    }
                 }
 
             }

@@ -588,6 +588,25 @@ namespace ScriptEditor
             return new ScriptEditorReference(Name, line, column, length);
         }
 
+        /// <summary>
+        /// The start of the line of each match, in the order SearchTags reports the matches.
+        /// </summary>
+        private List<int> GetMatchLineOffsets(string searchEntry, string property, string info, bool isCaseSensitive, bool isMatchWholeWord)
+        {
+            int offset = 0;
+            List<int> offsets = new List<int>();
+            foreach (string line in property.Split('\n'))
+            {
+                List<MessageData> found = new List<MessageData>();
+                SearchTags(searchEntry, line, found, GetEditorReference(info), isCaseSensitive, isMatchWholeWord);
+                foreach (MessageData match in found)
+                    offsets.Add(offset);
+                offset += line.Length + 1;
+            }
+
+            return offsets;
+        }
+
         public override Dictionary<ReservedWordsErrors, List<string>> UpdateReservedWords()
         {
             return base.OnUpdateReservedWords();
@@ -607,13 +626,19 @@ namespace ScriptEditor
                 if (replace && list.Count > count)
                 {
                     shouldRefresh = true;
-                    ReportEditorReference reference = (ReportEditorReference)list[list.Count - 1].m_Reference;
                     // The match column points at the leading '@'. Removing from Column + 1 for
                     // Length - 1 characters keeps that '@' and swaps only the name after it. For
                     // example, "@Tank1" at column 4 with length 6 removes 5 characters from index
-                    // 5.
-                    this.Enable = this.Enable.Remove(reference.Column + 1, reference.Length - 1);
-                    this.Enable = this.Enable.Insert(reference.Column + 1, newName);
+                    // 5. Every match is rewritten, last first, so the columns of the earlier ones
+                    // stay valid. Column counts within its line, so the start of that line is added.
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
+                    for (int i = list.Count - 1; i >= count; i--)
+                    {
+                        ReportEditorReference reference = (ReportEditorReference)list[i].m_Reference;
+                        int lineOffset = lineOffsets[i - count];
+                        this.Enable = this.Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                        this.Enable = this.Enable.Insert(lineOffset + reference.Column + 1, newName);
+                    }
                 }
             }
 
@@ -627,11 +652,16 @@ namespace ScriptEditor
                     if (replace && list.Count > count)
                     {
                         shouldRefresh = true;
-                        ScriptEditorReference reference = (ScriptEditorReference)list[list.Count - 1].m_Reference;
                         // This works the same way as the Enable replacement: the '@' stays and
-                        // only the name after it is replaced.
-                        this.Expression = Expression.Remove(reference.Column + 1, reference.Length - 1);
-                        this.Expression = Expression.Insert(reference.Column + 1, newName);
+                        // only the name after it is replaced, for every match, last first.
+                        List<int> lineOffsets = GetMatchLineOffsets(searchEntry, this.Expression, this.SType.ToString(), isCaseSensitive, isMatchWholeWord);
+                        for (int i = list.Count - 1; i >= count; i--)
+                        {
+                            ScriptEditorReference reference = (ScriptEditorReference)list[i].m_Reference;
+                            int lineOffset = lineOffsets[i - count];
+                            this.Expression = Expression.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                            this.Expression = Expression.Insert(lineOffset + reference.Column + 1, newName);
+                        }
                     }
                 }
             }

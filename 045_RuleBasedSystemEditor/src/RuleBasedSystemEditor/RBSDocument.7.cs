@@ -135,20 +135,24 @@ namespace RuleBasedSystemEditor
                 {
                     SearchTags(searchEntry, ruleSetsConfig.Enable, references, GetEditorReference("Enable"), isCaseSensitive, isMatchWholeWord);
 
-                    // Only the newest reference is applied, so a single replace changes at most
-                    // one occurrence in Enable or Trigger.
+                    // Every Enable hit is applied, last first, each in its own line, since
+                    // Column counts within the line SearchTags split it from. Trigger holds a
+                    // single tag, so only its newest reference is applied.
                     if (replace
                         && references.Count > count)
                     {
                         dirty = true;
-                        RuleBasedSystemEditorReference rbsr = references[references.Count - 1].m_Reference as RuleBasedSystemEditorReference;
-                        if (rbsr != null)
+                        List<string> enableLines = ruleSetsConfig.Enable.Split('\n').ToList();
+                        for (int index = references.Count - 1; index >= count; index--)
                         {
-                            // Enable and Trigger are passed to SearchTags as one string, so Column
-                            // counts from the start of the whole text.
-                            ruleSetsConfig.Enable = ruleSetsConfig.Enable.Remove(rbsr.Column+1, rbsr.Length-1);
-                            ruleSetsConfig.Enable = ruleSetsConfig.Enable.Insert(rbsr.Column+1, newName);
+                            RuleBasedSystemEditorReference rbsr = references[index].m_Reference as RuleBasedSystemEditorReference;
+                            if (rbsr != null)
+                            {
+                                enableLines[rbsr.Line] = enableLines[rbsr.Line].Remove(rbsr.Column+1, rbsr.Length-1);
+                                enableLines[rbsr.Line] = enableLines[rbsr.Line].Insert(rbsr.Column+1, newName);
+                            }
                         }
+                        ruleSetsConfig.Enable = string.Join("\n", enableLines);
                         references.Clear();
                     }
 
@@ -214,14 +218,19 @@ namespace RuleBasedSystemEditor
                             && references.Count > count)
                         {
                             dirty = true;
-                            RuleBasedSystemEditorReference rbsr = references[references.Count - 1].m_Reference as RuleBasedSystemEditorReference;
-                            if (rbsr != null)
+                            // Every hit is applied, last first, so the columns of the earlier
+                            // ones on a line stay valid.
+                            List<string> triggerLines = rulesConfig.Trigger.Split('\n').ToList();
+                            for (int index = references.Count - 1; index >= count; index--)
                             {
-                                List<string> triggerLines = rulesConfig.Trigger.Split('\n').ToList();
-                                triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Remove(rbsr.Column+1, rbsr.Length-1);
-                                triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Insert(rbsr.Column+1, newName);
-                                rulesConfig.Trigger = string.Join("\n", triggerLines);
+                                RuleBasedSystemEditorReference rbsr = references[index].m_Reference as RuleBasedSystemEditorReference;
+                                if (rbsr != null)
+                                {
+                                    triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Remove(rbsr.Column+1, rbsr.Length-1);
+                                    triggerLines[rbsr.Line] = triggerLines[rbsr.Line].Insert(rbsr.Column+1, newName);
+                                }
                             }
+                            rulesConfig.Trigger = string.Join("\n", triggerLines);
                             references.Clear();
                         }
                     }

@@ -634,7 +634,7 @@ namespace ScriptEditor
                     List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Enable, "Enable", isCaseSensitive, isMatchWholeWord);
                     for (int i = list.Count - 1; i >= count; i--)
                     {
-                        ReportEditorReference reference = (ReportEditorReference)list[i].m_Reference;
+                        ScriptEditorReference reference = (ScriptEditorReference)list[i].m_Reference;
                         int lineOffset = lineOffsets[i - count];
                         this.Enable = this.Enable.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
                         this.Enable = this.Enable.Insert(lineOffset + reference.Column + 1, newName);

@@ -76,12 +76,19 @@ namespace ServiceCommonTypes.Tags
         }
 
         /// <summary>
-        /// Reference hash, so two items that Equals calls equal can still land in different hash
-        /// buckets.
+        /// Hash over Key, Value and Type, so two items that Equals calls equal land in the same
+        /// hash bucket.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Key != null ? Key.GetHashCode() : 0);
+                hash = hash * 31 + (Value != null ? Value.GetHashCode() : 0);
+                hash = hash * 31 + Type.GetHashCode();
+                return hash;
+            }
         }
 
         #endregion

@@ -11,14 +11,15 @@ namespace SharedRunTimeLibrary.Helpers
         private static int _port = 9002;
 
         /// <summary>
-        /// The getter overwrites the field from RedundancyHelper on every read, so a value loaded
-        /// from the file is not what gets returned.
+        /// The getter returns the port from RedundancyHelper when it is numeric, otherwise the
+        /// value held in the field (loaded from the file or the default).
         /// </summary>
         public static int Port
         {
             get
             {
-                _port = int.Parse(RedundancyHelper.RedundancyPort);
+                int helperPort;
+                if (int.TryParse(RedundancyHelper.RedundancyPort, out helperPort)) return helperPort;
                 return _port;
             }
         }
@@ -35,8 +36,8 @@ namespace SharedRunTimeLibrary.Helpers
             }
         }
         /// <summary>
-        /// Getter returns the helper's path unless that path is exactly empty and this field is
-        /// also empty, in which case it yields "".
+        /// Getter returns the helper's path unless that path is null or empty, in which case it
+        /// yields this field, or "" when the field is also empty.
         /// </summary>
         private static string _redundancyProjectsPath = "";
 
@@ -44,7 +45,7 @@ namespace SharedRunTimeLibrary.Helpers
         {
             get
             {
-                if (string.IsNullOrEmpty(_redundancyProjectsPath) == true && RedundancyHelper.RedundancyProjectsPath == "") return string.IsNullOrEmpty(_redundancyProjectsPath) ? "" : _redundancyProjectsPath;
+                if (string.IsNullOrEmpty(RedundancyHelper.RedundancyProjectsPath)) return string.IsNullOrEmpty(_redundancyProjectsPath) ? "" : _redundancyProjectsPath;
                 return RedundancyHelper.RedundancyProjectsPath;
             }
         }

@@ -160,8 +160,12 @@ namespace SharedRunTimeLibrary
 
             // Copies the runtime library into the system directory only when it is absent, so an
             // existing copy is never overwritten.
-            if (!File.Exists(system32Dll64StoragePath))
-                File.Copy(Paths.FormPath(Paths.InstallPath, "msvcr100.dll"), system32Dll64StoragePath);
+            try
+            {
+                if (!File.Exists(system32Dll64StoragePath))
+                    File.Copy(Paths.FormPath(Paths.InstallPath, "msvcr100.dll"), system32Dll64StoragePath);
+            }
+            catch { }
 
             string OPCServerBinPath = Paths.FormPath(Paths.InstallPath, "SVOPCServer.exe");
 

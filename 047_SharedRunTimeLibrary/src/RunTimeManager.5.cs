@@ -147,8 +147,8 @@ namespace SharedRunTimeLibrary
                 if (null != aDoc)
                 {
                     // All tags in one document share this same list, so every alarm's checked
-                    // fields are appended to one list. A tag repeated within a document makes
-                    // Dictionary.Add throw.
+                    // fields are appended to one list. A tag repeated within a document keeps
+                    // a single entry.
                     var fields = new List<AlarmFields>();
 
                     foreach (var alarm in aDoc.Alarms)
@@ -156,7 +156,7 @@ namespace SharedRunTimeLibrary
                         if (alarm.Tag != null)
                         {
                             // Tag keys are upper-cased to give the filter a single case.
-                            filter.Add(alarm.Tag.ToUpper(), fields);
+                            filter[alarm.Tag.ToUpper()] = fields;
                             if (AlarmUtils.IsChecked(alarm.Fields, AlarmFields.ConditionText)) fields.Add(AlarmFields.ConditionText);
                             if (AlarmUtils.IsChecked(alarm.Fields, AlarmFields.Message)) fields.Add(AlarmFields.Message);
                             if (AlarmUtils.IsChecked(alarm.Fields, AlarmFields.Priority)) fields.Add(AlarmFields.Priority);

@@ -105,7 +105,7 @@ namespace SharedRunTimeLibrary
                 if (projectSaved)
                 {
                     tg = TagManager.GetSystemTag("RedundancyActivated");
-                    if (tg.Value.ValueBool)
+                    if (!tg.Value.ValueBool)
                         tg.Value.Value = true;
                 }
 

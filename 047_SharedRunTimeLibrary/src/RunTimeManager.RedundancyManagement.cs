@@ -353,8 +353,19 @@ namespace SharedRunTimeLibrary
                 // tick decided.
                 UpdateRedundancyStatus();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Warning, RuntimeSource.Redundancy, ex.ToString());
+
+                // The status is still published when a step of this tick failed.
+                try
+                {
+                    UpdateRedundancyStatus();
+                }
+                catch (Exception statusEx)
+                {
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Warning, RuntimeSource.Redundancy, statusEx.ToString());
+                }
             }
             finally
             {

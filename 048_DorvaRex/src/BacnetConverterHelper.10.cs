@@ -69,7 +69,7 @@ namespace DorvaRex
                 case "Event_Detection_Enable":
                     return BacnetPropertyIds.PROP_EVENT_DETECTION_ENABLE;
                 case "Current_Command_Priority":
-                    return BacnetPropertyIds.PROP_CURRENT_NOTIFY_TIME;
+                    return BacnetPropertyIds.PROP_CURRENT_COMMAND_PRIORITY;
                 case "Event_Message_Texts_Config":
                     return BacnetPropertyIds.PROP_EVENT_MESSAGE_TEXTS_CONFIG;
                 // Unknown, empty and null names all resolve to the object identifier rather than

@@ -94,6 +94,7 @@ namespace DorvaRex {
                 case "Time_Synchronization_Interval":
                     return BacnetPropertyIds.PROP_TIME_SYNCHRONIZATION_INTERVAL;
                 case "Restart_Notification_Supported":
+                case "Restart_Notification_Recipients":
                     return BacnetPropertyIds.PROP_RESTART_NOTIFICATION_RECIPIENTS;
                 case "Protocol_Object_Types_Supported":
                     return BacnetPropertyIds.PROP_PROTOCOL_OBJECT_TYPES_SUPPORTED;

@@ -35,6 +35,7 @@ namespace DorvaRex
         case "Member_Of":
           return BacnetPropertyIds.PROP_MEMBER_OF;
         case "Out_Of_Services":
+        case "Out_Of_Service":
           return BacnetPropertyIds.PROP_OUT_OF_SERVICE;
         case "Present_Value":
           return BacnetPropertyIds.PROP_PRESENT_VALUE;

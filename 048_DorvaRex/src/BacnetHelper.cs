@@ -269,6 +269,7 @@ namespace DorvaRex
                     // For these properties an array that has already been built passes through
                     // unchanged. Any other typed value falls through to the scalar rules below.
                     if (propertyType == BacnetPropertyIds.PROP_PRESENT_VALUE ||
+                        propertyType == BacnetPropertyIds.PROP_OBJECT_PROPERTY_REFERENCE ||
                         propertyType == BacnetPropertyIds.PROP_EFFECTIVE_PERIOD ||
                         propertyType == BacnetPropertyIds.PROP_EXCEPTION_SCHEDULE)
                         arrayValues = typedValue as BacnetValue[];

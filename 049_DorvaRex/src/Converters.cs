@@ -193,7 +193,7 @@ namespace DorvaRex
                         var str1 = binary.Length > 8 ? binary.Substring(binary.Length - 8, 8) : "0";
                         // For a value below 256 the binary string has at most 8 digits, so str1 is
                         // taken as "0" and str2 holds the whole low byte.
-                        var str2 = binary.Length > 7 ? binary.Substring(0, (binary.Length - 8)) : binary;
+                        var str2 = binary.Length > 8 ? binary.Substring(0, (binary.Length - 8)) : binary;
                         var int8 = BinaryToDecimal(str1);
                         var int7 = BinaryToDecimal(str2);
                         // All string registers are concatenated into one text that is added as a
@@ -537,11 +537,10 @@ namespace DorvaRex
             {
                 if (c == null) return null;
                 string hex, hex1, hex2;
-                // Parsing as long accepts the full uint range; negative values are rejected, and
-                // values above 4294967295 make Substring below throw, which is caught and returns
-                // null.
+                // Parsing as long accepts the full uint range; negative values and values above
+                // 4294967295 are rejected and return null.
                 if (!long.TryParse(c.ToString(), out var imput)) return null;
-                if (imput < 0) return null;
+                if (imput < 0 || imput > uint.MaxValue) return null;
                 hex = System.Convert.ToString(imput, 2);
 
                 while (hex.Length < 32)

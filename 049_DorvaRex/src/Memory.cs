@@ -110,13 +110,12 @@ namespace DorvaRex
             // doubled when the end of the buffer is worked out.
             if (type.ToLower().Contains("float") || type.ToLower().Contains("dword"))
             {
-                // The offset is added again on top of an address that already includes it, so
-                // bufferEnd lies one offset past the item's real end.
-                end = (ushort)(address + addressOffset + length * 2);
+                // The address already includes the offset, so only the length is added to it.
+                end = (ushort)(address + length * 2);
             }
             else
             {
-                end = (ushort)(address + addressOffset + length);
+                end = (ushort)(address + length);
             }
             if( end > bufferEnd)
             {
@@ -425,7 +424,7 @@ namespace DorvaRex
                 }
 
                 //Calcula o tamanho final do buffer de leitura
-                readLength = GetItemStartAddress(Item) - readStart + GetItemLenght(Item);
+                readLength = Math.Max(readLength, GetItemStartAddress(Item) - readStart + GetItemLenght(Item));
 
                 if (lastIndex >= ItemsCount())
                 {

@@ -12,10 +12,13 @@ namespace DorvaRex
             {
                 if (int.TryParse(s2, out n2))
                     return n1.CompareTo(n2);
+                return -1;
             }
+            if (int.TryParse(s2, out n2))
+                return 1;
             
-            // Used whenever either address is not an integer; culture-sensitive text order puts
-            // "10" before "9a".
+            // Used when neither address is an integer; culture-sensitive text order puts
+            // "10a" before "9a".
             return s1.CompareTo(s2);
         }
         

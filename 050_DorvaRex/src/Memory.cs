@@ -150,9 +150,8 @@ namespace DorvaRex
                     numberOfEmptyItems++;
                 }
 
-                // After a gap, the block end moves only to the item's start, not past its
-                // registers.
-                writeEndAddress = Address;
+                // After a gap, the block end moves past the item's registers.
+                writeEndAddress = GetWriteEndAddress(Address, item.Length, item.Type);
             }
 
             itemsToWrite.Add(item);
@@ -446,9 +445,9 @@ namespace DorvaRex
         {
             string text = item.Type.ToLower();
             int num = item.Length;
-            // Here "float" must match exactly, while "dword" only needs to appear in the type.
+            // Here "float" and "dword" only need to appear in the type.
             // Other types keep Length registers.
-            if (text.Equals("float"))
+            if (text.Contains("float"))
             {
                 num *= 2;
             }

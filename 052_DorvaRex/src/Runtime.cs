@@ -37,6 +37,11 @@ namespace DorvaRex
         /// </summary>
         private Dictionary<ushort, DriverItem> driversPublished;
 
+        /// <summary>
+        /// Guards driversSubscribed, their item lists and topicValues
+        /// </summary>
+        private readonly object cacheLock = new object();
+
         /// <summary> 
         /// Event ReadFinishEvent
         /// </summary>
@@ -322,20 +327,27 @@ namespace DorvaRex
         /// <param name="e">Event content</param>
         void Driver_MqttMsgPublishedReceived(object sender, MqttMsgPublishEventArgs e)
         {
-            // Messages on topics with no subscribed item are dropped and are not stored in
-            // topicValues.
-            if ((driversSubscribed == null) || !driversSubscribed.ContainsKey(e.Topic))
-                return;
+            string value;
+            List<DriverItem> matches;
+            lock (cacheLock)
+            {
+                // Messages on topics with no subscribed item are dropped and are not stored in
+                // topicValues.
+                if ((driversSubscribed == null) || !driversSubscribed.ContainsKey(e.Topic))
+                    return;
 
-            string value = Encoding.UTF8.GetString(e.Message);
-            // Keeps the last payload per topic. Write compares new values against it to skip
-            // unchanged publishes.
-            if (!topicValues.ContainsKey(e.Topic))
-                topicValues.Add(e.Topic, value);
-            else
-                topicValues[e.Topic] = value;
+                value = Encoding.UTF8.GetString(e.Message);
+                // Keeps the last payload per topic. Write compares new values against it to skip
+                // unchanged publishes.
+                if (!topicValues.ContainsKey(e.Topic))
+                    topicValues.Add(e.Topic, value);
+                else
+                    topicValues[e.Topic] = value;
 
-            foreach (DriverItem driverMatch in driversSubscribed[e.Topic])
+                matches = driversSubscribed[e.Topic].ToList();
+            }
+
+            foreach (DriverItem driverMatch in matches)
             {
                 try
                 {
@@ -387,19 +399,22 @@ namespace DorvaRex
                 driver.MqttMsgPublished -= Driver_MqttMsgPublishedEvent;
 
                 //Clear
-                if (driversSubscribed != null)
+                lock (cacheLock)
                 {
-                    // Unsubscribes every known topic in one call before disconnecting.
-                    if (driversSubscribed.Count > 0)
-                        driver.Unsubscribe(driversSubscribed.Keys.ToArray());
-                    driversSubscribed.Clear();
-                    driversSubscribed = null;
-                }
+                    if (driversSubscribed != null)
+                    {
+                        // Unsubscribes every known topic in one call before disconnecting.
+                        if (driversSubscribed.Count > 0)
+                            driver.Unsubscribe(driversSubscribed.Keys.ToArray());
+                        driversSubscribed.Clear();
+                        driversSubscribed = null;
+                    }
 
-                if (topicValues != null)
-                {
-                    topicValues.Clear();
-                    topicValues = null;
+                    if (topicValues != null)
+                    {
+                        topicValues.Clear();
+                        topicValues = null;
+                    }
                 }
 
                 lock (driversPublished)
@@ -505,6 +520,7 @@ namespace DorvaRex
                             SendStatus(item, 23, false);
                         else
                         {
+                            item.Status = 0;
                             foreach (object o in item.Values)
                             {
                                 // Null values are skipped without any status.
@@ -513,23 +529,23 @@ namespace DorvaRex
                                     //Just send message if value changed
                                     if (!topicValues.ContainsKey(item.Topic) || !topicValues[item.Topic].Equals(o.ToString()))
                                     { 
-                                        ushort msgId = driver.Publish(item.Topic, Encoding.UTF8.GetBytes(o.ToString()), item.QoS, item.Retain);
-                                        // Only QoS 1 and 2 get a broker acknowledgement that
-                                        // raises MqttMsgPublished. QoS 0 messages are never
-                                        // tracked, so they can never time out.
-                                        if (item.QoS > 0)
+                                        lock (driversPublished)
                                         {
-                                            lock (driversPublished)
+                                            ushort msgId = driver.Publish(item.Topic, Encoding.UTF8.GetBytes(o.ToString()), item.QoS, item.Retain);
+                                            // Only QoS 1 and 2 get a broker acknowledgement that
+                                            // raises MqttMsgPublished. QoS 0 messages are never
+                                            // tracked, so they can never time out.
+                                            if (item.QoS > 0)
                                             {
                                                 // The entry stays until Driver_MqttMsgPublishedEvent
                                                 // removes it by the same message id. The timeout
                                                 // check only reports items still present.
                                                 driversPublished.Add(msgId, item);
+                                                // The call is not awaited, so Write goes on at once
+                                                // and the timeout status arrives later through
+                                                // WriteFinishEvent.
+                                                WaitForResponse(msgId);
                                             }
-                                            // The call is not awaited, so Write goes on at once
-                                            // and the timeout status arrives later through
-                                            // WriteFinishEvent.
-                                            WaitForResponse(msgId);
                                         }
                                     }
                                 }
@@ -599,26 +615,29 @@ namespace DorvaRex
         /// <param name="item">Driver subscriber</param>
         void InsertDriverSubscriber(DriverItem item)
         {
-            if (driversSubscribed == null)
-                driversSubscribed = new Dictionary<string, List<DriverItem>>();
-
-            if (topicValues == null)
-                topicValues = new Dictionary<string, string>();
-
-            List<DriverItem> drivers = null;
-            if (driversSubscribed.TryGetValue(item.Topic, out drivers))
+            lock (cacheLock)
             {
-                // Reading the same item again does not add it twice. The topic is still subscribed
-                // again on each Read.
-                if (!drivers.Contains(item))
+                if (driversSubscribed == null)
+                    driversSubscribed = new Dictionary<string, List<DriverItem>>();
+
+                if (topicValues == null)
+                    topicValues = new Dictionary<string, string>();
+
+                List<DriverItem> drivers = null;
+                if (driversSubscribed.TryGetValue(item.Topic, out drivers))
+                {
+                    // Reading the same item again does not add it twice. The topic is still subscribed
+                    // again on each Read.
+                    if (!drivers.Contains(item))
+                        drivers.Add(item);
+                }
+                else
+                {
+                    drivers = new List<DriverItem>();
                     drivers.Add(item);
+                }
+                driversSubscribed[item.Topic] = drivers;
             }
-            else
-            {
-                drivers = new List<DriverItem>();
-                drivers.Add(item);
-            }
-            driversSubscribed[item.Topic] = drivers;
         }
         /// <summary>
         /// Send status to write read functions

@@ -93,7 +93,7 @@ namespace DorvaRex
 
             try
             {
-                lock ("a")
+                lock (disconnectLock)
                 {
                     int lnodesFail;
 
@@ -220,9 +220,9 @@ namespace DorvaRex
                             string error;
                             Accon.AGLink.AGL4.GetErrorMsg(lnodesFail, out error);
                             SendLogEvent?.Invoke(LogType.INFO, "Error Driver Siemens-TIA: " + error);
-                            // Disconnect brings State back to NotInit, but the next line sets
-                            // Connected again, and the symbol loading below still runs.
+                            // Disconnect brings State back to NotInit and the connect attempt ends here.
                             Disconnect();
+                            return 6;
                         }
 
                         connection.State = ConnectionState.Connected;
@@ -364,7 +364,7 @@ namespace DorvaRex
 
             Int32 Fail = Accon.AGLink.AGL4.SetDevType(DevNr, TiaDeviceType);
 
-            while (Fail == DeviceNumberInUse || DevNr > MaxDeviceNumber)
+            while (Fail == DeviceNumberInUse && DevNr < MaxDeviceNumber)
             {
                 DevNr++;
 
@@ -618,8 +618,8 @@ namespace DorvaRex
                             else if (line.Contains("hierarchy-type: ARRAY"))
                             {
                                 line = file.ReadLine();
-                                // Skips past the "array-bounds: " prefix. The start index is the
-                                // number before the first '.'.
+                                // Skips past the "array-bounds: " prefix and the two opening braces
+                                // of "{{0..9}}". The start index is the number before the first '.'.
                                 string str_array = line.Substring(16);
                                 int startIndex = Convert.ToInt32(str_array.Substring(0, str_array.IndexOf('.')));
                                 line = file.ReadLine();

@@ -252,10 +252,10 @@ namespace DorvaRex
             {
                 try
                 {
-                    // This uses its own lock rather than m_lockComm. Read and Write can therefore
-                    // call Disconnect while already holding m_lockComm without waiting on
-                    // themselves.
-                    lock (m_lockDisconnect)
+                    // This takes m_lockComm, so it waits for a running Read, Write or Connect.
+                    // The lock is reentrant, so Write can call Disconnect while already holding
+                    // m_lockComm without waiting on itself.
+                    lock (m_lockComm)
                     {
                         m_connecting = false;
 
@@ -645,13 +645,13 @@ namespace DorvaRex
                     // below to all requested items.
                     write_result = S7CommPlusDriver.ClientApi.PlcTags.WriteTags(m_connection, write_list);
 
-                    // Every item, including ones skipped above, gets its final status from the
-                    // batch result and is reported once.
+                    // Every item gets its final status from the batch result, except that items
+                    // skipped above keep status 9. Each item is reported once.
                     foreach (var aob in items)
                     {
                         if (write_result != 0)
                             aob.Status = 9;
-                        else
+                        else if (aob.Status != 9)
                             aob.Status = 0;
 
                         WriteFinishEvent?.Invoke(aob);
@@ -661,8 +661,9 @@ namespace DorvaRex
                     {
                         SendLogEvent?.Invoke(1, "Driver Siemens-TIA-TLS - Write error: " + write_result.ToString("X8") + " - m_last_Error: " + m_connection.m_LastError.ToString() + " - IDLock: " + m_lockComm.GetHashCode());
 
-                        // This is called while m_lockComm is still held. Disconnect takes only
-                        // m_lockDisconnect, so this does not deadlock.
+                        // This is called while m_lockComm is still held. Disconnect takes
+                        // m_lockComm again on the same thread, which is reentrant, so this does
+                        // not deadlock.
                         Disconnect();
                     }
 

@@ -20,6 +20,9 @@ namespace DorvaRex
         // Synchronization
         private bool mRun;
 
+        // Trap listener socket
+        private Socket mTrapSocket;
+
         // List of trap items
         private List<DriverItem> mTrapItems;
 
@@ -71,6 +74,7 @@ namespace DorvaRex
                 mSnmpConnection = new UdpTarget((IPAddress)ip, config.Port, 2000, 1);
 
                 // Start to listen to trap OIDs.
+                mRun = true;
                 Task.Run(() => { Listen(); });
 
                 // Set result
@@ -111,6 +115,13 @@ namespace DorvaRex
         {
             //-Disable the Trap Listener Callback.
             mRun = false;
+
+            if (mTrapSocket != null)
+            {
+                //-Close the trap listener socket.
+                mTrapSocket.Close();
+                mTrapSocket = null;
+            }
 
             if (mTrapItems != null)
             {
@@ -273,7 +284,7 @@ namespace DorvaRex
                     if (item.Trap)
                     {
                         result = SendTrap(item);
-                        return result;
+                        continue;
                     }
                     else
                     {
@@ -425,6 +436,7 @@ namespace DorvaRex
                             vbCollection.Add(new Oid(item.Oid), asnType);
                         }
                     }
+                }
 
                     //Get the trap types.
                     int specificTrapType = GetTrapSpecificType(item.TrapType);
@@ -472,7 +484,6 @@ namespace DorvaRex
                                 break;
                             }
                     }
-                }
                 item.Status = (int)ReturnValues.Ok;
                 WriteFinishEvent?.Invoke(item);
 
@@ -564,7 +575,7 @@ namespace DorvaRex
                 case "OCTETSTRING":
                     return new OctetString(itemValue.ToString());
                 case "OCTETSTRINGHEX":
-                    return new OctetString(itemValue.ToString());
+                    return new OctetString(HexToBytes(itemValue.ToString()));
                 case "IPADDRESS":
                     return new IpAddress(itemValue.ToString());
                 case "COUNTER32":
@@ -586,6 +597,17 @@ namespace DorvaRex
             return new OctetString(itemValue.ToString());
         }
 
+        private static byte[] HexToBytes(string text)
+        {
+            string hex = new string(text.Where(Uri.IsHexDigit).ToArray());
+            byte[] bytes = new byte[hex.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                bytes[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
+            }
+            return bytes;
+        }
+
         public string GetLocalIPAddress()
         {
             var host = Dns.GetHostEntry(Dns.GetHostName());
@@ -605,9 +627,11 @@ namespace DorvaRex
             int Length;
 
             //Open a socket at the defined trap port.
+            Socket sock = null;
             try
             {
-                Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                mTrapSocket = sock;
 
                 //Obtain a list of listeners.
                 var skListeners = IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners();
@@ -638,6 +662,11 @@ namespace DorvaRex
                         //Received a message...
                         Length = sock.ReceiveFrom(ByteArray, ref sender);
                     }
+                    catch (ObjectDisposedException)
+                    {
+                        //-The socket was closed on release.
+                        break;
+                    }
                     catch (Exception ex)
                     {
                         Console.WriteLine("Exception {0}", ex.Message);
@@ -654,6 +683,10 @@ namespace DorvaRex
             catch (Exception)
             {
                 //-Something wrong happened on socket creation.
+            }
+            finally
+            {
+                sock?.Close();
             }
         }
 
@@ -697,7 +730,7 @@ namespace DorvaRex
 
                         //First look the type of Specific Trap 
                         int specificTrapType = GetTrapSpecificType(item.TrapType);
-                        if (!specificTrapType.Equals(trapPacket.Pdu.Specific))
+                        if (!specificTrapType.Equals(trapPacket.Pdu.Generic))
                         {
                             continue;
                         }

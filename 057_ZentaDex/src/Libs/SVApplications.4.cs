@@ -206,7 +206,8 @@ namespace ZentaDex.Libs
                 var attachmentsList = attachments.Split(';');
                 for(int i = 0; i < attachmentsList.Length; i++)
                 {
-                    var attachment = attachmentsList[i].Replace("/", "\\").Replace("\\\\", "\\").Trim();
+                    var attachment = attachmentsList[i].Replace("/", "\\").Trim();
+                    attachment = (attachment.StartsWith("\\\\") ? "\\" : "") + attachment.Replace("\\\\", "\\");
                     if(string.IsNullOrEmpty(attachment))
                     {
                         continue;
@@ -284,7 +285,7 @@ namespace ZentaDex.Libs
                 {
                     try
                     {
-                        smtpClient.EnableSsl = false;
+                        smtpClient.EnableSsl = true;
                         smtpClient.SendAsync(msg,
                             statusTagProperty);
                     }

@@ -118,9 +118,12 @@ public abstract class SVEvent
         // and run mode.
         if (ViewerTagManager.IsRunning)
         {
-            // This client is not disposed after the call, unlike the clients in the Send
+            // This client is disposed after the call, like the clients in the Send
             // overloads.
-            return new AlarmServiceClients().GetEventProperties();
+            using (var service = new AlarmServiceClients())
+            {
+                return service.GetEventProperties();
+            }
         }
 
         return AlarmsUtil.GetEventProperties();
@@ -196,8 +199,11 @@ public abstract class SVEvent
     {
         if (ViewerTagManager.IsRunning)
         {
-            // As with GetEventProperties, the runtime client here is left undisposed.
-            return new EventsServiceClient().GetTriggerHeader(docName);
+            // As with GetEventProperties, the runtime client here is disposed after the call.
+            using (var service = new EventsServiceClient())
+            {
+                return service.GetTriggerHeader(docName);
+            }
         }
 
         return EventsUtil.GetTriggerHeader(docName);
@@ -208,7 +214,10 @@ public abstract class SVEvent
     {
         if (ViewerTagManager.IsRunning)
         {
-            return new EventsServiceClient().GetTriggerInfo(docName, alias);
+            using (var service = new EventsServiceClient())
+            {
+                return service.GetTriggerInfo(docName, alias);
+            }
         }
 
         return EventsUtil.GetTriggerInfo(docName, alias);

@@ -19,11 +19,13 @@ namespace ZentaDex.Libs
     public abstract class SVFile
     {
         /// <summary>
-        /// Shared by every caller of the class, so two scripts running at the same time reuse the
-        /// same writer field. Each write opens the writer and closes it again before returning; no
+        /// Kept per thread, so two scripts running at the same time each use their own writer
+        /// field. Each write opens the writer and closes it again before returning; no
         /// handle stays open between calls.
         /// </summary>
+        [ThreadStatic]
         private static StreamWriter fileWriter = null;
+        [ThreadStatic]
         private static StreamReader fileReader = null;
 
         /// <summary>

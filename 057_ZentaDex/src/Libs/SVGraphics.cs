@@ -201,6 +201,7 @@ public static class SVGraphics
         if (MP == null) return _offset;
 
         GDocument gd = cw.DataContext as GRuntimeView != null ? (cw.DataContext as GRuntimeView).Document as GDocument : null;
+        if (gd == null) return _offset;
         double dx = 0;
         // When not in full screen, relative mode subtracts 10 from Y, as long as the window is
         // taller than the document plus 10.
@@ -618,12 +619,21 @@ public static class SVGraphics
 
     /// <summary>
     /// The worker ends as soon as the queue is empty. An item queued after that point is handled by
-    /// the next StartSaveThreadIfIdle call, which sees the thread is no longer alive.
+    /// the next StartSaveThreadIfIdle call, which sees that no worker is running.
     /// </summary>
     private static void ProcessSaveQueue()
     {
-        while (_graphicsToSave.TryDequeue(out var queued))
+        while (true)
         {
+            (string? Path, string? Tag, bool IsTemplate) queued;
+            lock (_locker)
+            {
+                if (!_graphicsToSave.TryDequeue(out queued))
+                {
+                    _backgroundThread = null;
+                    return;
+                }
+            }
             if (queued.Path != null)
                 SaveDocumentFromQueue(queued.Path, queued.Tag, queued.IsTemplate);
             else

@@ -33,9 +33,14 @@ namespace ZentaDex.Libs
             // both resolve to the same runtime tag.
             Kernel.Tag.ITypeString inTag = Kernel.Tag.TagManager.GetRuntimeTagFromTagName("@" + sourceTagName.Replace(new string('@',1), ""));
 
-            // The target tag is resolved and checked only when the source resolves to an ITag. In
-            // that case inTag is reassigned and from then on holds the target, which is what is
-            // passed on.
+            // The source must resolve to an ITag, otherwise an error is logged. inTag is then
+            // reassigned and from then on holds the target, which is what is passed on.
+            if (inTag == null || !(inTag is Kernel.Tag.ITag))
+            {
+                Kernel.Helpers.RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.ERROR, Kernel.Messages.RuntimeSource.FUNCTION, ConfigSuite.Internationalization.StringTable.ZentaDex_RENRIVANHistory_LoadHistoryToTag1_TagError);
+                return;
+            }
+
             if (inTag != null && inTag is Kernel.Tag.ITag)
             {
                 inTag = Kernel.Tag.TagManager.GetRuntimeTagFromTagName("@" + targetTagName.Replace(new string('@',1), ""));

@@ -1022,7 +1022,7 @@ namespace ZentaDex.Libs
 				var obj = JsonNode.Parse(json)!.AsObject();
 				foreach (var prop in obj)
 				{
-					result.Add(prop.Key, prop.Value!.ToString());
+					result.Add(prop.Key, prop.Value?.ToString() ?? "undefined");
 				}
 			}
 			catch (Exception e)

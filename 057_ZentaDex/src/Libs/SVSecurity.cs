@@ -680,13 +680,13 @@ namespace ZentaDex.Libs
                 // permission source when that source is at least as long. Only the first
                 // cfg.Length entries are copied.
                 if (obj.CanEditDoAction.PermissionSource != null && obj.CanEditDoAction.PermissionSource.Count >= cfg.Length)
-                    obj.CanEditDoAction.PermissionSource.CopyTo(cfg);
+                    obj.CanEditDoAction.PermissionSource.CopyTo(0, cfg, 0, cfg.Length);
             }
             else
             {
                 cfg = PermissionHandler.getCanEsignPermissions((IObjectSecurity)obj).ToArray();
                 if (obj.CanEsign.PermissionSource != null && obj.CanEsign.PermissionSource.Count >= cfg.Length)
-                    obj.CanEsign.PermissionSource.CopyTo(cfg);
+                    obj.CanEsign.PermissionSource.CopyTo(0, cfg, 0, cfg.Length);
             }
 
             // The entry is removed before Add because Dictionary.Add throws on an existing key.

@@ -99,9 +99,12 @@ namespace ZentaDex
 		[OnSerializing]
 		void OnSerializing(StreamingContext context)
 		{
-			// Makes sure the element list exists, seeded with the defaults if needed, before the
-			// document is serialized.
-			LoadObjects();
+			// Seeds the element list with the defaults before the document is serialized, but
+			// only while there is no source text to keep.
+			if (string.IsNullOrEmpty(sourceCode))
+			{
+				LoadObjects();
+			}
 		}
 
 

@@ -117,6 +117,11 @@ namespace TagsGroupEditor.Dialogs
                 {
                     if (names.Count > 0)
                     {
+                        if (_autoCompleteWindow != null)
+                        {
+                            _autoCompleteWindow.Close();
+                        }
+
                         _autoCompleteWindow = new CompletionWindow(dependencyObject);
 
                         _autoCompleteWindow.Width = 250;
@@ -147,10 +152,14 @@ namespace TagsGroupEditor.Dialogs
                         _autoCompleteWindow.Show();
                         // Clearing the reference and the stored caret on close lets the key
                         // handler tell that no list is open.
+                        CompletionWindow shownWindow = _autoCompleteWindow;
                         _autoCompleteWindow.Closed += delegate
                         {
-                            _autoCompleteWindow = null;
-                            _oldCaretOffset = 0;
+                            if (_autoCompleteWindow == shownWindow)
+                            {
+                                _autoCompleteWindow = null;
+                                _oldCaretOffset = 0;
+                            }
                         };
 
                         // The key handler closes the list as soon as the caret leaves this offset.

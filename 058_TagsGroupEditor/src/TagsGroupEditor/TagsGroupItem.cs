@@ -165,8 +165,8 @@ namespace TagsGroupEditor
             }
         }
         /// <summary>
-        /// Registering first removes any handler with the same method, so subscribing twice leaves
-        /// a single entry.
+        /// Registering first removes any handler with the same method and target, so subscribing
+        /// twice leaves a single entry.
         /// </summary>
         public void RegisterOnPropertyChanged(PropertyChangedEventHandler handler)
         {
@@ -186,9 +186,9 @@ namespace TagsGroupEditor
             for (int i = 0; i < dels.Length; i++)
             {
                 var del = dels[i];
-                // Matching is by method only, not by target. Handlers from different instances of
-                // the same class that use the same method are all removed together.
-                if (del.Method == handler.Method)
+                // Matching is by method and target, so handlers from other instances of the same
+                // class that use the same method are kept.
+                if (del.Method == handler.Method && del.Target == handler.Target)
                 {
                     PropertyChanged -= (PropertyChangedEventHandler)del;
                 }

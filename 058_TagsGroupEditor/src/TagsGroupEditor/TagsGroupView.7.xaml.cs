@@ -24,6 +24,7 @@ namespace TagsGroupEditor
         private void Import()
         {
             string line = null;
+            var compoundOpen = false;
             try
             {
                 var dlg = new Microsoft.Win32.OpenFileDialog
@@ -38,9 +39,10 @@ namespace TagsGroupEditor
                 if (!result.HasValue || !result.Value) return;
 
                 // Opens one compound undo step, so every tag and notification added by this import
-                // is undone together. If an exception is thrown, the catch below never calls
-                // EndCompoundDo, so the step stays open.
+                // is undone together. If an exception is thrown, the catch below calls
+                // EndCompoundDo, so the step is closed.
                 undoHistory.BeginCompoundDo();
+                compoundOpen = true;
                 var sep = ConfigSuite.ProjectSettings.ProjectSettingsHandler.ExportSeparator;
                 var sr = new StreamReader(new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read));
                 line = sr.ReadLine();
@@ -62,10 +64,11 @@ namespace TagsGroupEditor
                         // VERSION
                         var versionLine = new StringLine(line, sep[0]);
                         // Only element 1 of the first line is passed to the version check. A
-                        // rejected version sets only errorDetail and leaves errorImport null, so
-                        // no message box is shown and nothing is logged.
+                        // rejected version sets errorImport and errorDetail, so a message box is
+                        // shown and the failure is logged.
                         if (!new ConfigSuite.Configuration.Version().CanImportFile(versionLine.GetElement(1)))
                         {
+                            errorImport = ConfigSuite.Internationalization.StringTable.ImportFailed_Version;
                             errorDetail = ". " + ConfigSuite.Internationalization.StringTable.ImportFailed_Version;
                             break;
                         }
@@ -178,6 +181,7 @@ namespace TagsGroupEditor
                 // Closing here happens only on normal exit from the loop, including after a break.
                 // If an exception is thrown, the reader stays open.
                 sr.Close();
+                compoundOpen = false;
                 undoHistory.EndCompoundDo();
 
                 // Re-adds the empty trailing row only when tags were imported. The document is
@@ -206,6 +210,11 @@ namespace TagsGroupEditor
             }
             catch (Exception e)
             {
+                if (compoundOpen)
+                {
+                    compoundOpen = false;
+                    undoHistory.EndCompoundDo();
+                }
                 CustomMessageBox.Show(
                     $"{ ConfigSuite.Internationalization.StringTable.Import_ErrorMessage} { e.Message}",
                     ConfigSuite.Internationalization.StringTable.Import_ErrorCaption, MessageBoxButton.OK,

@@ -963,18 +963,18 @@ namespace TagsGroupEditor.Util
                         return 2; // Invalid Notification
                     }
 
-                    // This lookup compares against the alias already used to find the item, not
-                    // newAlias, and the Alias key is removed without being applied to the item.
+                    // This lookup compares against newAlias; the Alias key is applied to the item
+                    // and then removed.
                     AlarmNotificationItem newNotificationAlarmItem =
                         doc.AlarmNotification.AlarmNotificationItems.Find(
                             alarmNotification =>
-                            alarmNotification.Alias == alias);
+                            alarmNotification.Alias == newAlias);
 
-                    // Reference comparison against the clone: when the item already existed, the
-                    // lookup returns the stored original, which is never the same object as the
-                    // clone.
+                    // Position comparison: a match is a duplicate only when it is not the stored
+                    // original that the clone will replace.
                     if (newNotificationAlarmItem != null
-                        && (object)newNotificationAlarmItem != (object)notificationAlarmItem
+                        && doc.AlarmNotification.AlarmNotificationItems.IndexOf(
+                            newNotificationAlarmItem) != alarmNotificationIndex
                     )
                     {
                         string msg = string.Format(CultureInfo.CurrentCulture,
@@ -992,6 +992,7 @@ namespace TagsGroupEditor.Util
                         return 10;
                     }
 
+                    notificationAlarmItem.Alias = newAlias;
                     properties.Remove("Alias");
                 }
 

@@ -35,9 +35,8 @@ namespace InsertItemMementos
             // Inserts a copy held by this step; restoring twice would insert the same instance
             // twice.
             tunItems.Insert(itemCol, item);
-            // Hides the warning at itemRow when it has no text, which assumes itemRow is a valid
-            // position after the insert.
-            if (string.IsNullOrEmpty(tunItems[itemRow].Warning)) tunItems[itemRow].WarningVisibility = System.Windows.Visibility.Collapsed;
+            // Hides the warning on the inserted item when it has no text.
+            if (string.IsNullOrEmpty(item.Warning)) item.WarningVisibility = System.Windows.Visibility.Collapsed;
             return memento;
         }
     }

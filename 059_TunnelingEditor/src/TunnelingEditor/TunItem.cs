@@ -494,7 +494,7 @@ namespace TunnelingEditor
                 // First, validate the expression string code
                 this.HasError = false;
                 // The trimmed texts are passed with the flag true. A null TagLeft or TagRight
-                // throws here, and the catch then leaves the earlier warning in place.
+                // throws here, and the catch then marks the item as invalid.
                 bl = Editors.Controls.Validation.TagsValidationRules.ValidateTag(TagLeft.Trim(), true);
                 br = Editors.Controls.Validation.TagsValidationRules.ValidateTag(TagRight.Trim(), true);
 
@@ -572,7 +572,7 @@ namespace TunnelingEditor
                             }
                             var es = new GeneralTagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
                             // A tag that is not found gives null here. The resulting exception
-                            // goes to the catch, which returns and leaves Warning unchanged.
+                            // goes to the catch, which marks the item as invalid.
                             tagType = (es.FindTag(enumerator.Current) as ITag).Type.ToString();
                             es.Dispose();
                         }
@@ -619,6 +619,10 @@ namespace TunnelingEditor
             }
             catch (Exception)
             {
+                HasError = true;
+                IsWarning = false;
+                WarningVisibility = Visibility.Visible;
+                Warning = string.Format(StringTable.ErrorTag);
                 return;
             }
             finally

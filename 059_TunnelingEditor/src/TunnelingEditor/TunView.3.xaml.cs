@@ -105,6 +105,8 @@ namespace TunnelingEditor
                     // Every paste below becomes one undo step; EndCompoundDo also runs when the
                     // clipboard has no text.
                     undoHistory.BeginCompoundDo();
+                    try
+                    {
                     if (Clipboard.ContainsText())
                     {
                         int rowIndex = dataGrid.Items.IndexOf(dataGrid.SelectedCells[0].Item);
@@ -175,7 +177,11 @@ namespace TunnelingEditor
                             PasteClipboardText(dataGrid, rowIndex, columnIndex);
                         }
                     }
-                    undoHistory.EndCompoundDo();
+                    }
+                    finally
+                    {
+                        undoHistory.EndCompoundDo();
+                    }
                     e.Handled = true;
                 }
                 else if (e.Key == Key.C && Keyboard.Modifiers == ModifierKeys.Control)

@@ -162,10 +162,10 @@ namespace TunnelingEditor {
                     this.RecordEnableChange();
                     return;
                 case "Add":
-                    this.undoHistory.Do(new RemoveItemMementos.RemoveItemMemento(1, this.tunDocument.Items.Count));
+                    this.PushTunnelingMemento(new RemoveItemMementos.RemoveItemMemento(1, this.tunDocument.Items.Count));
                     return;
                 case "Insert":
-                    this.undoHistory.Do(new RemoveAtMementos.RemoveAtMemento(1, t.ItemIndex, t.ItemIndex));
+                    this.PushTunnelingMemento(new RemoveAtMementos.RemoveAtMemento(1, t.ItemIndex, t.ItemIndex));
                     return;
                 case "Remove":
                     this.RemoveTunItem(this.SelectedTunItem);

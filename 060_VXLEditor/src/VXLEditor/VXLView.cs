@@ -200,7 +200,6 @@ namespace VXLEditor
         private void SaveDocument()
         {
             MenuCommand("Save");
-            Document.Save();
             if (this.Parent is Grid && ((Grid)this.Parent).Parent is VXLDock)
                 ((VXLDock)((Grid)this.Parent).Parent).OnSaved();
         }

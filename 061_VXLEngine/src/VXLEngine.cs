@@ -169,15 +169,17 @@ namespace VXLEngine
 						servers.Add(doc.ServerFullAddress, server);
 					}
 
-					// When a group cannot be added, the whole server is disconnected and removed
-					// from the map, including groups that earlier documents already added to it.
-					// Those documents stay in docByName, so lookups through servers for them can
-					// later fail.
+					// When a group cannot be added, the server is disconnected and removed from
+					// the map only if no earlier loaded document uses it; otherwise only this
+					// document is skipped.
 					if (!server.AddGroup(doc))
 					{
-						server.Disconnect();
-						//Quitamos el doc.serverFullAddress a la variable.
-						servers.Remove(doc.ServerFullAddress);
+						if (!docByName.Values.Any(d => d.ServerFullAddress == doc.ServerFullAddress))
+						{
+							server.Disconnect();
+							//Quitamos el doc.serverFullAddress a la variable.
+							servers.Remove(doc.ServerFullAddress);
+						}
 						continue;
 					}
 

@@ -60,7 +60,7 @@ namespace VXLEngine
         #region Properties
 
         //En este punto se debe cargar la unidad de logica del grupo
-        public bool Enabled => _doc.EnableLogic.Execute<bool>(null);
+        public bool Enabled => _doc.EnableLogic?.Execute<bool>(null) ?? true;
         #endregion
 
         #region Publics

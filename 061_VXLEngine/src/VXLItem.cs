@@ -136,7 +136,7 @@ namespace VXLEngine
                 case EnumTagType.Integer:
                     int vRead;
                     
-                    if (!int.TryParse(oValue.ToString(), out vRead))
+                    if (int.TryParse(oValue.ToString(), out vRead))
              
                         oValue = vRead;
                     
@@ -145,7 +145,7 @@ namespace VXLEngine
                 case EnumTagType.Real:
                     float fRead;
                     
-                    if (!float.TryParse(oValue.ToString(), out fRead))
+                    if (float.TryParse(oValue.ToString(), out fRead))
              
                         oValue = fRead;
                     
@@ -157,7 +157,7 @@ namespace VXLEngine
                 case EnumTagType.Boolean:
                     bool bRead;
                     
-                    if (!bool.TryParse(oValue.ToString(), out bRead))
+                    if (bool.TryParse(oValue.ToString(), out bRead))
              
                         oValue = bRead;
                 
@@ -166,7 +166,7 @@ namespace VXLEngine
                 case EnumTagType.DateTime:
                     DateTime tRead;
                     
-                    if (!DateTime.TryParse(oValue.ToString(), out tRead))
+                    if (DateTime.TryParse(oValue.ToString(), out tRead))
              
                         oValue = tRead;
                     

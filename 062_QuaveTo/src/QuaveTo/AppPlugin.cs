@@ -133,13 +133,13 @@ namespace QuaveTo
                 return HRESULTS.S_OK;
 
             // A single id goes through CheckPattern; a batch goes through one bulk property lookup
-            // instead. Both paths return the count of ids rather than an HRESULT.
+            // instead. Both paths return S_OK and report per-item results in err.
             if (FullItemId.Length == 1)
             {
                 if (!CheckPattern(FullItemId[0]))
                     err[0] = HRESULTS.S_FALSE;
 
-                return count;
+                return HRESULTS.S_OK;
             }
 
             CheckBatchValidatation(FullItemId, ref ids);
@@ -147,12 +147,13 @@ namespace QuaveTo
             foreach (int id in ids)
                 err[id] = HRESULTS.S_FALSE;
 
-            return count;
+            return HRESULTS.S_OK;
         }
 
         private bool CheckBatchValidatation(string[] FullItemId, ref List<int> ids)
         {
             Dictionary<string, string> converter = new Dictionary<string, string>();
+            string[] formatted = new string[FullItemId.Length];
 
             for (int n = 0; n < FullItemId.Length; n++)
             {
@@ -166,6 +167,7 @@ namespace QuaveTo
                     correspondentKey = t.Substring(t.IndexOf('.') + 1);
 
                 correspondentKey = TagKey.FormatTagName(correspondentKey);
+                formatted[n] = correspondentKey;
 
                 // Only the first original id per formatted tag name is kept; later duplicates are
                 // not registered again.
@@ -173,7 +175,17 @@ namespace QuaveTo
                     converter.Add(correspondentKey, t);
             }
 
-            return InsertItemsAndValidate(converter, ref ids);
+            List<string> order = converter.Keys.ToList();
+            List<int> positions = new List<int>();
+            bool result = InsertItemsAndValidate(converter, ref positions);
+
+            for (int n = 0; n < formatted.Length; n++)
+            {
+                if (positions.Contains(order.IndexOf(formatted[n])))
+                    ids.Add(n);
+            }
+
+            return result;
         }
 
         private bool InsertItemsAndValidate(Dictionary<string, string> converter, ref List<int> ids)
@@ -186,9 +198,8 @@ namespace QuaveTo
                 Dictionary<TagKey, ITagProperty> tagProps = ViewerTagManager.GetTagsProperties(converter.Keys.ToList(), indexes);
 
                 // validsCounter starts at -1 and is raised first thing in each pass, so it equals
-                // the position of the current key in converter. Because converter drops duplicate
-                // names, this position can differ from the caller's array index once a duplicate
-                // appears.
+                // the position of the current key in converter; CheckBatchValidatation maps it back
+                // to the caller's array indexes.
                 int validsCounter = -1;
 
                 foreach (string name in converter.Keys)
@@ -374,25 +385,28 @@ namespace QuaveTo
                 // One engine subscription is made per tag key; further items on the same tag only
                 // add their handle to the list, and ProcessEvent pushes each change to every
                 // handle in it.
-                if (subscriptions.ContainsKey(tagVal.Tag as TagKey))
+                lock (subscriptions)
                 {
-                    subscriptions[tagVal.Tag as TagKey].Add((int)parameters[3]);
+                    if (subscriptions.ContainsKey(tagVal.Tag as TagKey))
+                    {
+                        subscriptions[tagVal.Tag as TagKey].Add((int)parameters[3]);
 
-                    return;
+                        return;
+                    }
+
+                    ev = engine.CreateEvent(Kernel.Engine.EngEventType.Tagevent, Kernel.Tag.TagEventType.ExternalCallRequest) as ITagEvent;
+
+                    ev.Id = SubscribeValueEventId;
+                    ev.Tag = tagVal.Tag;
+                    ev.Handler = this;
+                    ev.Info = null;
+
+                    tagVal.Subscribe(ev, (bool)parameters[2], false);
+
+                    // The key is added after the engine subscription succeeds, so a failed Subscribe
+                    // leaves no entry and a later request tries again.
+                    subscriptions.Add(tagVal.Tag as TagKey, new List<int>() { (int)parameters[3] });
                 }
-
-                ev = engine.CreateEvent(Kernel.Engine.EngEventType.Tagevent, Kernel.Tag.TagEventType.ExternalCallRequest) as ITagEvent;
-
-                ev.Id = SubscribeValueEventId;
-                ev.Tag = tagVal.Tag;
-                ev.Handler = this;
-                ev.Info = null;
-
-                tagVal.Subscribe(ev, (bool)parameters[2], false);
-
-                // The key is added after the engine subscription succeeds, so a failed Subscribe
-                // leaves no entry and a later request tries again.
-                subscriptions.Add(tagVal.Tag as TagKey, new List<int>() { (int)parameters[3] });
             }
             catch
             {
@@ -671,9 +685,16 @@ namespace QuaveTo
                 }
 
                 // Events for tags with no registered handle are ignored.
-                if (!subscriptions.ContainsKey(key)) return;
+                List<int> handles;
 
-                foreach (int id in subscriptions[key])
+                lock (subscriptions)
+                {
+                    if (!subscriptions.ContainsKey(key)) return;
+
+                    handles = new List<int>(subscriptions[key]);
+                }
+
+                foreach (int id in handles)
                 {
                     SetItemValue(id, value.Value, Convert.ToInt16(quality.Value), timestamp.ValueDateTime);
                 }
@@ -720,6 +741,12 @@ namespace QuaveTo
                 }
 
                 ViewerTagManager.ClearTagMembersSubscription(prefix);
+
+                lock (subscriptions)
+                {
+                    foreach (TagKey cleared in subscriptions.Where(s => items.Any(item => s.Value.Contains(item.handle))).Select(s => s.Key).ToList())
+                        subscriptions.Remove(cleared);
+                }
 
                 string[] members = ViewerTagManager.GetTagValues(prefix, "");
 
@@ -930,9 +957,10 @@ namespace QuaveTo
             {
                 string p = tagsManager[i];
 
-                // Managers are matched with Contains, not a prefix test. The rest after the branch
-                // and its separator is cut at the next '/', so each child branch shows once.
-                if (!p.Contains(branchPath) || !p.Contains('/') || branchPath.Length >= p.Length)
+                // Only managers under the branch (a prefix test up to its separator) are children.
+                // The rest after the branch and its separator is cut at the next '/', so each child
+                // branch shows once.
+                if (!p.StartsWith(branchPath + "/"))
                     continue;
 
                 string rest = p.Substring(branchPath.Length + 1);

@@ -15,7 +15,7 @@ namespace QuaveTo
 		public static void Init()
 		{
 			// Init returns at once; the server runs on its own thread.
-			new System.Threading.Thread(ServerThread).Start();			
+			new System.Threading.Thread(ServerThread) { IsBackground = true }.Start();			
 		}
 
 		private static void ServerThread()
@@ -44,7 +44,13 @@ namespace QuaveTo
 				}
 
 				bool shouldStop = false;
-				while (!shouldStop)
+				var serverThread = System.Threading.Thread.CurrentThread;
+				AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+				{
+					shouldStop = true;
+					serverThread.Join();
+				};
+				while (!System.Threading.Volatile.Read(ref shouldStop))
 				{
 					// Keeps this thread alive so the server and timer keep running, checking every
 					// 100 ms.

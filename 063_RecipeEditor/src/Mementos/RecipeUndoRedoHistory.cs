@@ -8,6 +8,7 @@ namespace RecipeEditor.Mementos
     public class RecipeUndoRedoHistory<T> : UndoRedoHistory<T>
     {
         protected int m_iRecipeDocumentIndex;
+        private int m_iCompoundDepth;
 
         public RecipeUndoRedoHistory(T subject, int recipeDocumentIndex) : base(subject)
         {
@@ -23,7 +24,9 @@ namespace RecipeEditor.Mementos
 	    )
             {
                 tempMemento = new RecipeCompoundMemento<T>();
+                m_iCompoundDepth = 0;
             }
+            m_iCompoundDepth++;
         }
 
         public override void EndCompoundDo()
@@ -32,6 +35,9 @@ namespace RecipeEditor.Mementos
             {
                 throw new System.InvalidOperationException(StringTable.EndCompoundDo_Exception);
             }
+
+            if (--m_iCompoundDepth > 0)
+                return;
 
             // An empty group is dropped instead of leaving a no-op undo step.
             if(tempMemento.Size > 0)

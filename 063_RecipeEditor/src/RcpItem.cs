@@ -146,10 +146,11 @@ namespace RecipeEditor
             RcpItem clone;
 
             clone = new RcpItem();
-            // Copies only the name field, bypassing the setter, so no "@" stripping and no
-            // PropertyChanged is raised. CanPop and the error flag are not copied: a clone has
-            // CanPop true and revalidates its error state.
+            // Copies the name field, bypassing the setter, so no "@" stripping and no
+            // PropertyChanged is raised. CanPop and the error flag are copied as stored.
             clone.tagName_ = this.tagName_;
+            clone.canEditTagName_ = this.canEditTagName_;
+            clone.hasError_ = this.hasError_;
 
             return (clone);
         }

@@ -101,8 +101,8 @@ namespace RecipeEditor
         /// </summary>
         public void LoadRecipe(string sPath)
         {
-            // Any exception outside the per-tag loop is swallowed here, so a failed load never
-            // throws to the caller.
+            // Any exception outside the per-tag loop is logged and clears the result here, so a
+            // failed load never throws to the caller.
             try
             {
                 if (!string.IsNullOrEmpty(sPath))
@@ -120,7 +120,7 @@ namespace RecipeEditor
                     }
                 }
 
-                // Set before loading and cleared on a null recipe or on a failed tag write.
+                // Set before loading and cleared on a null recipe, a failed tag write or any other error.
                 _loadResult = true;
 
                 if (IsRelativePath)
@@ -222,8 +222,10 @@ namespace RecipeEditor
 
                 TagManager.SaveLateManagersList();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.General, string.Format(StringTable.RecipeDocument_ErrorProcessingDocument, Name), e);
+                _loadResult = false;
             }
         }
 

@@ -89,6 +89,13 @@ namespace RecipeEditor
                       LogLevel.MessageSeverity.ERROR,
                       RuntimeSource.Content_Editors,
                       String.Format(StringTable.RecipeView_SaveDocException, path));  
+
+                    if (isSave)
+                    {
+                        IsBackupValid = false;
+                        BackupText = null;
+                        return;
+                    }
                 }
 
                 foreach (SmartItem si in SmartConfig.SmartItems)
@@ -103,8 +110,7 @@ namespace RecipeEditor
 
                 if (isSave)
                 {
-                    // If reading failed, tr still holds the empty text, so an empty document would
-                    // be written.
+                    // A failed read returns before this point, so tr holds the file's text here.
                     DoAtomicWrite(path, tr.Text, BackupText);
                 }
 

@@ -35,9 +35,8 @@ namespace RecipeEditor
             {
                 try
                 {
-                    // With a single inline, or a token beyond the inline count, the last inline is
-                    // taken without counting.
-                    if (inlineCount <= 1 || valueToken - 1 >= inlineCount)
+                    // With a single inline, the last inline is taken without counting.
+                    if (inlineCount <= 1)
                     {
                         selectedInline = inlines[inlineCount - 1];
                         line = inlineCount - 1;
@@ -95,11 +94,11 @@ namespace RecipeEditor
                 string text = "";
 
                 // Text of all earlier inlines is joined so token numbering continues from the
-                // paragraph start. Every earlier inline is cast to Run.
+                // paragraph start. Every earlier inline is read through a TextRange.
                 Inline prv = elem.PreviousInline;
                 while (prv != null)
                 {
-                    text = ((Run)prv).Text + text;
+                    text = new TextRange(prv.ContentStart, prv.ContentEnd).Text + text;
                     prv = prv.PreviousInline;
                 }
 

@@ -103,14 +103,9 @@ namespace RecipeEditor
             if (settings.IsRelativePath)
                 currentPath = Paths.GetPathAbsolutFromProjectPath(settings.RecipePath, settings.Folder);
 
-            // With no resolvable path the method returns before the smart-content text is copied,
-            // so SmartContent keeps its previous value.
-            if (String.IsNullOrEmpty(currentPath))
-                return;
-
-            // ModifiedDate is updated only when the file exists; for a recipe not yet written to
-            // disk it keeps its last value.
-            if (Paths.Exists(currentPath))
+            // ModifiedDate is updated only when a path is set and the file exists; for a recipe not
+            // yet written to disk it keeps its last value.
+            if (!String.IsNullOrEmpty(currentPath) && Paths.Exists(currentPath))
                 settings.SmartConfig.ModifiedDate = File.GetLastWriteTime(currentPath);
 
             MemoryStream ms = null;

@@ -90,7 +90,7 @@ namespace RecipeEditor
 
                             settings.RecipePath = strLine.GetElement(0).ToString();
                             cbType.SelectedItem = strLine.GetElement(1).ToString();
-                            ((ContentControl)cBoxSaveMode.SelectedItem).Content =  strLine.GetElement(2).ToString();
+                            cBoxSaveMode.SelectedItem = cBoxSaveMode.Items.OfType<ContentControl>().FirstOrDefault(p => p.Content?.ToString() == strLine.GetElement(2).ToString()) ?? cBoxSaveMode.SelectedItem;
                             tpTriggerSave.NameTag = strLine.GetElement(3).ToString();
                             tpTriggerLoad.NameTag = strLine.GetElement(4).ToString();
 

@@ -119,7 +119,7 @@ namespace RecipeEditor
             SmartConfigManagement(index, ref smartConfig);
             settings.ColorAnchors(false, rtbSmartEditor, smartItem, "");
 
-            OnUpdateRecipeDatagrid(index);
+            OnUpdateRecipeDatagrid(Settings.SmartConfig.SmartItems.IndexOf(smartItem));
         }
 
         /// <summary>

@@ -420,7 +420,14 @@ namespace RecipeEditor.Utils
 
             bool ok = false;
 
-            LoadSaveSmart(doc, isSave, ref ok);
+            try
+            {
+                LoadSaveSmart(doc, isSave, ref ok);
+            }
+            catch (Exception ex)
+            {
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Error, RuntimeSource.Framework, ex);
+            }
         }
 
         /// <summary>

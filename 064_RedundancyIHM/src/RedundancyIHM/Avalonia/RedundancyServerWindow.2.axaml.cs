@@ -35,9 +35,9 @@ public partial class RedundancyServerWindow
 
             if (isWindows)
             {
-                // Once a server process has been found it is cached, and later calls only check
-                // whether it has exited.
-                if (serverProcess == null)
+                // Once a server process has been found it is cached until it exits, and then a new
+                // search is made.
+                if (serverProcess == null || serverProcess.HasExited)
                 {
                     // If this call creates the named mutex, no server holds it, so it is released
                     // at once and the server is reported as not running.
@@ -59,7 +59,10 @@ public partial class RedundancyServerWindow
                         if (processesByName.Length == 0)
                         {
                             if (searchString != "RunTime")
+                            {
+                                searchString = null;
                                 continue;
+                            }
 
                             searchString = "RunTime.vshost";
                             processesByName = Process.GetProcessesByName(searchString);
@@ -80,6 +83,9 @@ public partial class RedundancyServerWindow
                             found = true;
                             break;
                         }
+
+                        if (!found)
+                            searchString = searchString == "RunTime" ? "RunTime.vshost" : null;
                     }
                 }
 
@@ -101,7 +107,7 @@ public partial class RedundancyServerWindow
                     // the tab.
                     string? ppidLine = System.IO.File
                         .ReadAllText($"/proc/{process.Id}/status").Split('\n')
-                        .FirstOrDefault(data => data.StartsWith("PPId:"))?.Split('\t')[1];
+                        .FirstOrDefault(data => data.StartsWith("PPid:"))?.Split('\t')[1];
 
                     // Only a process whose parent id is "0" counts as the server.
                     if (ppidLine != "0")

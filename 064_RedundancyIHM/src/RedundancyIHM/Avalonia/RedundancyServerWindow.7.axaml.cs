@@ -85,7 +85,7 @@ public partial class RedundancyServerWindow : Window, INotifyPropertyChanged
 
     private async void OnServerPath(object sender, global::Avalonia.Interactivity.RoutedEventArgs e)
     {
-        Window? window = sender as Window;
+        Window? window = sender as Window ?? this;
 
         if (window == null)
             return;

@@ -4,6 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Controls;
@@ -59,7 +60,8 @@ namespace RedundancyIHM.Avalonia;
             }
             // The two-second delay runs before any folder check or service reload.
             await Task.Delay(TimeSpan.FromSeconds(2.0));
-            EnsureProjectsFolder();
+            if (!EnsureProjectsFolder())
+                return;
             SendLog(StringTable.RedundancyServer_Started);
             ReloadServices();
         }
@@ -156,6 +158,11 @@ namespace RedundancyIHM.Avalonia;
 
         private static async Task StopServerAsync()
         {
+            if (!RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
+            {
+                await Task.Run(() => TryCloseServerProcess());
+                return;
+            }
             await Task.Factory.StartNew(KillServerProcessLinux, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
         }
 

@@ -103,7 +103,7 @@ namespace ReportEditor
                 return;
             }
 
-            if (b.PropertyName == "dgcWidth")
+            if (b.PropertyName == "dgcWidth" && _selectedDataGrid != null && _selectedDataGrid.Table != null)
             {
                 var table = _selectedDataGrid.Table;
                 // The width is the sum of the column widths plus the left and right borders of

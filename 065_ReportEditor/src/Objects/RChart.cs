@@ -235,12 +235,14 @@ namespace ReportEditor.Objects
         {
             // Creating the clone through the runtime type keeps subclasses cloning as their own
             // type. The constructor has already set defaults and hooked notifications on its own
-            // parts, and those parts are then replaced by copies. The copies are not hooked to
-            // this clone's handlers.
+            // parts, and those parts are then replaced by copies. The copies are hooked to
+            // this clone's handlers once the copies are in place.
             var clone = Activator.CreateInstance(this.GetType()) as RChart;
+            clone.UnsetNotificationChanges();
             clone.Config = this.config.Clone() as PropChartConfig;
             clone.Title = this.title.Clone() as PropEdit;
             clone.Size = this.size.Clone() as GSize;
+            clone.SetNotificationChanges();
             // Name is never null after construction, but after Dispose it is null and this line
             // throws, as do the other Clone calls.
             clone.Name = this.name.Clone() as string;

@@ -119,12 +119,12 @@ namespace ReportEditor.Objects
             //New Name
             name = datagrid.Name;
 
-            //Table
-            dataTable = datagrid.GetTable(true);
-
             //Config
             config = (PropDataGridConfig) datagrid.config.Clone();
             config.UpdateColumns();
+
+            //Table
+            dataTable = GetTable(true);
 
             CreateTableAlignmentOptions();
         }

@@ -90,13 +90,19 @@ namespace ReportEditor{
                 devMode = new DEVMODE_TYPE();
             hDevNames = PrinterConfig.GetHdevnames();
             lpDevNames = GlobalLock(hDevNames);
-            Marshal.PtrToStructure(lpDevNames,devNames);
-            // The DEVNAMES copy length is the marshalled size of DEVNAMES_TYPE: four shorts plus a
-            // 100-character inline Unicode string, not the length of the names in the native
-            // block.
-            idevNames = Marshal.SizeOf(devNames);
+            // The DEVNAMES copy length is the size of the native global block, so all of the
+            // names it holds are kept, whatever their length.
+            idevNames = (int)GlobalSize(hDevNames).ToUInt64();
             buffer_devNames = new byte[idevNames];
             Marshal.Copy(lpDevNames, buffer_devNames, 0, idevNames);
+            byte[] paddedDevNames = new byte[Math.Max(idevNames, Marshal.SizeOf(devNames))];
+            Array.Copy(buffer_devNames, paddedDevNames, idevNames);
+            GCHandle pinDevNames = GCHandle.Alloc(paddedDevNames, GCHandleType.Pinned);
+            try {
+                Marshal.PtrToStructure(pinDevNames.AddrOfPinnedObject(), devNames);
+            } finally {
+                pinDevNames.Free();
+            }
             // Each handle from GetHdevnames and GetHdevmode is a fresh global block owned by this
             // method, so it is unlocked and freed here once its bytes are copied; the pointer
             // fields hold stale addresses afterwards.
@@ -142,6 +148,9 @@ namespace ReportEditor{
 		
         [DllImport("kernel32.dll")]
 		public static extern IntPtr GlobalLock(IntPtr hMem);
+
+        [DllImport("kernel32.dll")]
+		private static extern UIntPtr GlobalSize(IntPtr hMem);
 
     }
 

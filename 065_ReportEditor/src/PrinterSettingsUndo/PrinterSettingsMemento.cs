@@ -43,6 +43,10 @@ namespace PrinterSettingsUndo
 
             ((ReportDocument)_oldData).RPrinterSettings.buffer_devNames = (byte[])_oldTable;
             ((ReportDocument)_oldData).RPrinterSettings.buffer_devMode = (byte[])_interopReport;
+            // devMode is read back from the restored buffers, so the page width below follows the
+            // restored setup.
+            PrinterSettings restoredSettings = new PrinterSettings();
+            ((ReportPrinterSettings)_reportPrinterSettings).GetPrinterSettings(ref restoredSettings);
 
             // Defaults to A4 for every paper size except code 1, which is mapped to Letter.
             eReportPageSize pageSize = eReportPageSize.A4;

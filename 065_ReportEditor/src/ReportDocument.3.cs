@@ -90,7 +90,7 @@ namespace ReportEditor
                                 // This pre-filter always ignores case, whatever IsCaseSensitive
                                 // says. SearchTags applies the real case rule, so this check can
                                 // only skip runs and never adds matches.
-                                if (text.ToUpper().Contains(searchEntry.ToUpper()))
+                                if (searchEntry == "*" || searchEntry == "@*" || text.ToUpper().Contains(searchEntry.ToUpper()))
                                 {
                                     SearchTags(searchEntry,
                                         text,
@@ -146,7 +146,7 @@ namespace ReportEditor
                                                                         if (runInside != null)
                                                                         {
                                                                             text = runInside.Text;
-                                                                            if (text.ToUpper().Contains(searchEntry.ToUpper()))
+                                                                            if (searchEntry == "*" || searchEntry == "@*" || text.ToUpper().Contains(searchEntry.ToUpper()))
                                                                             {
                                                                                 // The column is always -1 here. i is the figure's
                                                                                 // inline index in the outer paragraph, so the cell
@@ -281,8 +281,8 @@ namespace ReportEditor
                         }
                         else
                         {
-                            // For find, a leading '@' is removed from both sides, so "@Temp" and
-                            // "Temp" compare the same.
+                            // For find, a leading '@' is removed from both sides before the tags
+                            // are compared.
                             if (currentTagFull.StartsWith('@'.ToString()))
                             {
                                 currentTagFull = currentTagFull.Substring(1);
@@ -303,9 +303,8 @@ namespace ReportEditor
                             }
                             else
                             {
-                                if (savedSearchEntry.StartsWith('@'.ToString()))
+                                if (searchEntry.StartsWith('@'.ToString()))
                                 {
-                                    savedSearchEntry = savedSearchEntry.Substring(1);
                                     if (currentTagFull.StartsWith(savedSearchEntry) || searchEntry == "@*")
                                     {
                                         AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
@@ -357,11 +356,11 @@ namespace ReportEditor
                         string clarifiedTag = searching;
                         if (areDots)
                         {
-                            for (int j = position; j < phrase.Length; j++)
+                            for (int j = position + searching.Length; j < phrase.Length; j++)
                             {
                                 if (Regex.IsMatch(phrase[j].ToString(), @"^[a-zA-Z]+$"))
                                 {
-                                    clarifiedTag.Insert(clarifiedTag.Length, phrase[j].ToString());
+                                    clarifiedTag = clarifiedTag.Insert(clarifiedTag.Length, phrase[j].ToString());
                                 }
                                 else
                                 {
@@ -378,7 +377,7 @@ namespace ReportEditor
                                 // Compares each library key with the entry. The first key that
                                 // matches gives one reference, and the project settings are then
                                 // skipped.
-                                if ((isCaseSensitive ? key.ToLower() : key) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag).ToLower() : (isMatchWholeWord ? searching : clarifiedTag)))
+                                if ((isCaseSensitive ? key : key.ToLower()) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag) : (isMatchWholeWord ? searching : clarifiedTag).ToLower()))
                                 {
                                     // The reported line is the first line with identical text,
                                     // plus one. The column is the 0-based hit position plus one,
@@ -392,7 +391,7 @@ namespace ReportEditor
                             {
                                 foreach (string key in ProjectSettingsHandler.SearchHelper.Keys)
                                 {
-                                    if ((isCaseSensitive ? key.ToLower() : key) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag).ToLower() : (isMatchWholeWord ? searching : clarifiedTag)))
+                                    if ((isCaseSensitive ? key : key.ToLower()) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag) : (isMatchWholeWord ? searching : clarifiedTag).ToLower()))
                                     {
                                         list.Add(CreateTagReference(key, new ReportEditorReference(readLines.IndexOf(phrase) + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
                                         break;

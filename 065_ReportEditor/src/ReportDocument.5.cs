@@ -31,9 +31,8 @@ namespace ReportEditor
             // Searches the blocks of a figure, restarting whenever the document changes during the walk
             void SearchInFigure(System.Windows.Documents.Figure figure)
             {
-                // Any exception, including one raised when the blocks change during the walk,
-                // restarts the whole figure from its first block; a failure that repeats every
-                // time keeps this loop running forever.
+                // An exception raised when the blocks change during the walk restarts the whole
+                // figure from its first block.
                 bool done = false;
                 while (!done)
                 {
@@ -69,7 +68,7 @@ namespace ReportEditor
                         }
                         done = true;
                     }
-                    catch
+                    catch (InvalidOperationException)
                     {
                     }
                 }
@@ -83,7 +82,7 @@ namespace ReportEditor
                     while (list2 != null)
                     {
                         // Each list item is retried from its first block until a full pass
-                        // completes without an exception.
+                        // completes without the blocks changing.
                         bool done = false;
                         while (!done)
                         {
@@ -95,7 +94,7 @@ namespace ReportEditor
                                 }
                                 done = true;
                             }
-                            catch
+                            catch (InvalidOperationException)
                             {
                             }
                         }
@@ -113,18 +112,17 @@ namespace ReportEditor
                         if (inline is System.Windows.Documents.InlineUIContainer && ((System.Windows.Documents.InlineUIContainer)inline).Child is MyChart && ((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().StartsWith("Chart"))
                         {
                             // Everything after the first five characters must parse as an integer,
-                            // so "Chart12" gives 12; any other suffix throws.
-                            result = Convert.ToInt32(((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().Substring(5));
+                            // so "Chart12" gives 12; any other suffix is passed over.
+                            int.TryParse(((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().Substring(5), out result);
                         }
                         //Check if is startof an image
-                        else if (inline is System.Windows.Documents.InlineUIContainer && ((System.Windows.Documents.InlineUIContainer)inline).Child is System.Windows.Controls.Image && ((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().Contains("Image"))
+                        else if (inline is System.Windows.Documents.InlineUIContainer && ((System.Windows.Documents.InlineUIContainer)inline).Child is System.Windows.Controls.Image && ((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().StartsWith("Image"))
                         {
                             // The number after the first five characters is recorded as "Image"
-                            // plus that number, so "Image7" keeps "Image7" retained. A name
-                            // holding "Image" at another position, or a suffix that is not a
-                            // number, makes the conversion throw.
-                            result = Convert.ToInt32(((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().Substring(5));
-                            retainedImageNames.Add("Image" + result.ToString());
+                            // plus that number, so "Image7" keeps "Image7" retained. A suffix
+                            // that is not a number is passed over.
+                            if (int.TryParse(((FrameworkElement)((System.Windows.Documents.InlineUIContainer)inline).Child).Name.ToString().Substring(5), out result))
+                                retainedImageNames.Add("Image" + result.ToString());
                         }
                         else if (inline is System.Windows.Documents.Figure)
                         {

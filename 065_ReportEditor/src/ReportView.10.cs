@@ -119,8 +119,8 @@ namespace ReportEditor
 					ITypeString ty = tl[i] as ITypeString;
 
 					// An empty name before "[" lists every type; otherwise matching is a
-					// case-insensitive prefix test on the whole search string.
-					if (lastPart.Length == 0 || ty.AtomicName.ToUpper().StartsWith(searchString.ToUpper()))
+					// case-insensitive prefix test on the name before any "[".
+					if (lastPart.Length == 0 || ty.AtomicName.ToUpper().StartsWith(lastPart.ToUpper()))
 					{
 						if (withNameSpace)
 						{

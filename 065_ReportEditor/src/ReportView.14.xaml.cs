@@ -146,6 +146,8 @@ namespace ReportEditor
                 {
                     // For a list, only the first block of the first list item is searched.
                     System.Windows.Documents.Paragraph tempParagraph = (tempBlock as System.Windows.Documents.List).ListItems.FirstListItem.Blocks.FirstBlock as System.Windows.Documents.Paragraph;
+                    if (tempParagraph == null)
+                        continue;
                     foreach (System.Windows.Documents.Inline tempInline in tempParagraph.Inlines)
                     {
                         if (tempInline is System.Windows.Documents.Figure)

@@ -236,12 +236,11 @@ namespace ReportEditor
 										{
 											List blockList = rtbReport.Document.Blocks.ElementAt(blockIndex) as List;
 											blockList.MarkerStyle = TextMarkerStyle.None;
-											// The head is the paragraph text with the tail text
-											// removed. If the tail text also occurs earlier in the
-											// paragraph, those occurrences are removed as well.
-											string headText = paragraphRange.Text.Replace(tailRange.Text, "").TrimStart();
+											// The head is the paragraph text that comes before the
+											// tail text.
+											string headText = new TextRange(paragraphRange.Start, tailRange.Start).Text.TrimStart();
 											string tailText = tailRange.Text;
-											ListItem firstItem = blockList.ListItems.FirstListItem;
+											ListItem firstItem = rtbReport.CaretPosition.Paragraph.Parent as ListItem ?? blockList.ListItems.FirstListItem;
 											new TextRange(firstItem.ContentStart, firstItem.ContentEnd).Text = headText;
 											newList.ListItems.FirstListItem.ContentStart.InsertTextInRun(tailText);
 											blockList.MarkerStyle = markerStyle;
@@ -369,8 +368,10 @@ namespace ReportEditor
 
 									Block nextBlock = rtbReport.Document.Blocks.ElementAt(blockIndex + 1);
 									TextRange nextRange;
+									TextMarkerStyle nextMarkerStyle = TextMarkerStyle.None;
 									if (nextBlock is List)
 									{
+										nextMarkerStyle = (nextBlock as List).MarkerStyle;
 										(nextBlock as List).MarkerStyle = TextMarkerStyle.None;
 										nextRange = new TextRange((nextBlock as List).ContentStart, (nextBlock as List).ContentEnd);
 									}
@@ -383,7 +384,11 @@ namespace ReportEditor
 									rtbReport.CaretPosition = currentBlock.ContentStart.GetPositionAtOffset(blockLength);
 									// When the current block is not a list, only the caret move is
 									// done and the default Delete takes over.
-									if (!(currentBlock is List)) return;
+									if (!(currentBlock is List))
+									{
+										if (nextBlock is List) (nextBlock as List).MarkerStyle = nextMarkerStyle;
+										return;
+									}
 
 									(currentBlock as List).ListItems.FirstListItem.ContentEnd.InsertTextInRun(nextRange.Text.TrimStart());
 									rtbReport.Document.Blocks.Remove(nextBlock);

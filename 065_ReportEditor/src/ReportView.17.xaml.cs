@@ -127,6 +127,7 @@ namespace ReportEditor
 			System.Windows.Forms.PrintDialog pdlg = new System.Windows.Forms.PrintDialog();
 			pdlg.UseEXDialog = true;
 			pdlg.AllowPrintToFile = false;
+			pdlg.PrinterSettings = default_settings;
 
 			if (pdlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
@@ -141,11 +142,12 @@ namespace ReportEditor
 
 		/// <summary>
 		/// Any selected MyChart that is not null overwrites currentChart, so the result reflects the
-		/// last chart found under the selection. When nothing matches, the previous value is kept
-		/// and can still return true.
+		/// last chart found under the selection. When nothing matches, it is null and false is
+		/// returned.
 		/// </summary>
 		private bool FindMatchingChart()
 		{
+			currentChart = null;
 			foreach (MyChart myChart in reportDocument.GetChart(rtbReport.Selection).Keys.ToList())
 			{
 				if (myChart != null)

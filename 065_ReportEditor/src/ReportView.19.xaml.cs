@@ -54,13 +54,13 @@ namespace ReportEditor
                         #region InlineFigurContainer
                         foreach (Block fc in ((AnchoredBlock)inline).Blocks)
                         {
-                            if (!(fc is Table table))
+                            if (!(fc is Table table) || table.RowGroups.Count <= oReference.RowGroup || table.RowGroups[oReference.RowGroup].Rows.Count <= oReference.Row || table.RowGroups[oReference.RowGroup].Rows[oReference.Row].Cells.Count <= oReference.Cell)
                                 continue;
 
                             foreach (Block cellBlock in table.RowGroups[oReference.RowGroup].Rows[oReference.Row].Cells[oReference.Cell].Blocks)
                             {
                                 TextRange tr = new TextRange(cellBlock.ContentStart, cellBlock.ContentEnd);
-                                foreach (Match matche in new Regex("@" + oReference.Name, RegexOptions.Compiled | RegexOptions.IgnoreCase).Matches(tr.Start.GetTextInRun(LogicalDirection.Forward)))
+                                foreach (Match matche in new Regex(Regex.Escape("@" + oReference.Name), RegexOptions.Compiled | RegexOptions.IgnoreCase).Matches(tr.Start.GetTextInRun(LogicalDirection.Forward)))
                                 {
                                     EnableMementoDuringHighlight = false;
                                     rtbReport.Selection.Select(tr.Start.GetPositionAtOffset(matche.Index, LogicalDirection.Forward), tr.Start.GetPositionAtOffset(matche.Index + matche.Length, LogicalDirection.Forward));

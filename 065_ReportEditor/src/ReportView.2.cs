@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Printing;
 using System.Windows;
@@ -83,7 +84,7 @@ namespace ReportEditor
         private Paragraph FindParagraphInChildren(DependencyObject reference)
         {
             Paragraph result = null;
-            foreach (DependencyObject dObj in LogicalTreeHelper.GetChildren(reference))
+            foreach (DependencyObject dObj in LogicalTreeHelper.GetChildren(reference).OfType<DependencyObject>())
             {
                 // The first child subtree that holds a paragraph ends the loop.
                 result = FindParagraphInChildren(dObj);

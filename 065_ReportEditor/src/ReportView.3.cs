@@ -49,11 +49,18 @@ namespace ReportEditor
 					{
 						int c = rtbReport.Document.Blocks.Count;
 
-						// Checks every block from blockIndex to the end of the document, not only
-						// the selected ones; any non-List block stops the scan and returns false.
+						// Checks the selected blocks from blockIndex onwards; any non-List block
+						// stops the scan and returns false.
 						for (int d = 0; d < c - blockIndex; ++d)
 						{
-							List nextList = rtbReport.Document.Blocks.ElementAt(d + blockIndex) as List;
+							Block nextBlock = rtbReport.Document.Blocks.ElementAt(d + blockIndex);
+
+							if (nextBlock.ContentStart.CompareTo(rtbReport.Selection.End) >= 0)
+							{
+								break;
+							}
+
+							List nextList = nextBlock as List;
 
 							if (nextList != null)
 							{
@@ -104,7 +111,14 @@ namespace ReportEditor
 
 						for (int d = 0; d < c - blockIndex; ++d)
 						{
-							List nextList = rtbReport.Document.Blocks.ElementAt(d + blockIndex) as List;
+							Block nextBlock = rtbReport.Document.Blocks.ElementAt(d + blockIndex);
+
+							if (nextBlock.ContentStart.CompareTo(rtbReport.Selection.End) >= 0)
+							{
+								break;
+							}
+
+							List nextList = nextBlock as List;
 
 							if (nextList != null)
 							{
@@ -145,8 +159,8 @@ namespace ReportEditor
 		{
 			if (rtbReport.Selection != null && !rtbReport.Selection.IsEmpty)
 			{
-				// The first selection change only sets isBusy; every later one pushes an undo
-				// snapshot and marks the document dirty, so the first change records neither.
+				// Every selection change pushes an undo snapshot and marks the document dirty;
+				// the first one also sets isBusy.
 				if (isBusy)
 				{
 					PushReportMemento(null);
@@ -154,6 +168,8 @@ namespace ReportEditor
 				}
 				else
 				{
+					PushReportMemento(null);
+					reportDocument.IsDirty = true;
 					isBusy = true;
 				}
 
@@ -179,7 +195,7 @@ namespace ReportEditor
 				return;
 			}
 
-			// Same pattern as ChangeFontFamily, except the document is marked dirty on every call.
+			// Only later calls push an undo snapshot; the document is marked dirty on every call.
 			if (fontSizeChanged)
 			{
 				PushReportMemento(null);

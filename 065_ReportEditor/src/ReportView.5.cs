@@ -50,7 +50,7 @@ namespace ReportEditor
                                 // image is removed and the span's other content stays.
                                 l.Add(next);
                             }
-                            else
+                            else if (next is Figure)
                             {
                                 foreach (var block in (next as Figure).Blocks)
                                 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
@@ -25,9 +26,8 @@ namespace ReportEditor
 				if (reportDocument.TableDictionary != null)
 					if (_selectedTable != null)
 					{
-						var count = reportDocument.TableDictionary.Count;
-						// Keys are probed as 0..Count-1, so an entry keyed at or above the current
-						// count is never reached.
+						var count = reportDocument.TableDictionary.Count == 0 ? 0 : reportDocument.TableDictionary.Keys.Max() + 1;
+						// Keys are probed from 0 up to the highest key in use.
 						for (var i = 0; i < count; i++)
 							if (reportDocument.TableDictionary.ContainsKey(i) && reportDocument.TableDictionary[i] != null)
 								if (_selectedTable._table == reportDocument.TableDictionary[i])
@@ -40,7 +40,7 @@ namespace ReportEditor
 					}
 
 			if (RTBReport != null)
-				if (RTBReport.Document != null)
+				if (RTBReport.Document != null && _selectedTable != null)
 				{
 					foreach (Block block in RTBReport.Document.Blocks)
 					{
@@ -75,10 +75,10 @@ namespace ReportEditor
 								{
 									if (_selectedTable._figure == i as Figure)
 									{
-										// The inline loop stops only when RemoveTable returns
+										// The search ends only when RemoveTable returns
 										// true.
 										if (RemoveTable(p, i as Figure))
-											break;
+											return;
 									}
 								}
 								else
@@ -105,7 +105,7 @@ namespace ReportEditor
 																(s.NextInline as Span).Inlines.Remove((s.NextInline as Span).Inlines.FirstInline);
 														}
 													}
-													break;
+													return;
 												}
 											}
 											inline = inline.NextInline;

@@ -38,9 +38,9 @@ namespace ReportEditor
                 while (li != null)
                 {
                     strText += "";
-                    // Only the first block of each list item is read, and it is cast to Paragraph,
-                    // so an item starting with another kind of block throws here.
-                    leInline = ((Paragraph)li.Blocks.FirstBlock).Inlines.FirstInline;
+                    // Only the first block of each list item is read, and only when it is a
+                    // Paragraph; an item starting with another kind of block adds no text.
+                    leInline = li.Blocks.FirstBlock is Paragraph ? ((Paragraph)li.Blocks.FirstBlock).Inlines.FirstInline : null;
 
                     while (leInline != null)
                     {
@@ -258,18 +258,9 @@ namespace ReportEditor
                                                 }
                                             }
                                             catch { }
-                                            finally
-                                            {
-                                                // Every cell's blocks are cleared once they have
-                                                // been read, even when reading fails, so the table
-                                                // passed in is emptied by this call.
-                                                c.Blocks.Clear();
-                                            }
                                         }
                                     }
                                     catch { }
-                                    finally
-                                    { trow.Cells.Clear(); }
                                 }
                             }
 

@@ -76,6 +76,8 @@ namespace ReportEditor
 
             cachedText = new TextRange(selStart, rtbReport.Document.ContentEnd).Text;
             selEnd = ResolvePointerForText(selStart, cachedText);
+            if (selEnd == null)
+                return;
             if (rtbReport.CaretPosition.CompareTo(selEnd) < 0 && rtbReport.CaretPosition.GetNextInsertionPosition(LogicalDirection.Forward) != null)
             {
                 rtbReport.CaretPosition = rtbReport.CaretPosition.GetNextInsertionPosition(LogicalDirection.Forward);
@@ -85,7 +87,10 @@ namespace ReportEditor
             // If no tag is found at the caret, one step forward is tried before giving up.
             if (selStart == null)
             {
-                rtbReport.CaretPosition = rtbReport.CaretPosition.GetNextInsertionPosition(LogicalDirection.Forward);
+                TextPointer nextPosition = rtbReport.CaretPosition.GetNextInsertionPosition(LogicalDirection.Forward);
+                if (nextPosition == null)
+                    return;
+                rtbReport.CaretPosition = nextPosition;
                 selStart = FindTagPointer(rtbReport.CaretPosition);
                 if (selStart == null)
                     return;

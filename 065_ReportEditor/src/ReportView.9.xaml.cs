@@ -107,14 +107,18 @@ namespace ReportEditor
                     else
                     {
                         List currentListItem = rtbReport.Document.Blocks.ElementAt(i + blockIndex) as List;
+                        if (currentListItem == null)
+                            continue;
                         if ((marker == TextMarkerStyle.Decimal && isExistingNumbered) || (marker == TextMarkerStyle.Disc && isExistingBullet))//to remove numbering or bullets
                         {
                             Paragraph para = FindParagraphInChildren(currentListItem);
                             // The paragraph is detached from its ListItem so it can be reinserted
                             // as a top-level block.
-                            GetListItemAncestor(para).Blocks.Clear();
-                            rtbReport.Document.Blocks.Remove(currentListItem);
-                            currentListItem.ListItems.Clear();
+                            ListItem paraItem = GetListItemAncestor(para);
+                            paraItem.Blocks.Clear();
+                            currentListItem.ListItems.Remove(paraItem);
+                            if (currentListItem.ListItems.Count == 0)
+                                rtbReport.Document.Blocks.Remove(currentListItem);
 
                             if (rtbReport.Document.Blocks.Count == 0)
                                 rtbReport.Document.Blocks.Add(para);
@@ -123,11 +127,11 @@ namespace ReportEditor
                             else
                                 rtbReport.Document.Blocks.InsertAfter(rtbReport.Document.Blocks.ElementAt(rtbReport.Document.Blocks.Count - 1), para);
 
-                            // This mirrors the +2 and +4 used when wrapping, because each
-                            // unwrapped paragraph loses the same list tags.
+                            // This mirrors the +2 and +4 used when wrapping; the List tags are
+                            // lost only once the last item of the list is unwrapped.
                             if (i == 0)
                                 offsetStart -= 2;
-                            offsetEnd -= 4;
+                            offsetEnd -= currentListItem.ListItems.Count == 0 ? 4 : 2;
                         }
                         else//to switch between bullets and numbering
                         {
@@ -172,9 +176,11 @@ namespace ReportEditor
                     if ((marker == TextMarkerStyle.Decimal && isExistingNumbered) || (marker == TextMarkerStyle.Disc && isExistingBullet))//to remove numbering or bullets
                     {
                         Paragraph para = FindParagraphInChildren(currentListItem);
-                        GetListItemAncestor(para).Blocks.Clear();
-                        rtbReport.Document.Blocks.Remove(currentListItem);
-                        currentListItem.ListItems.Clear();
+                        ListItem paraItem = GetListItemAncestor(para);
+                        paraItem.Blocks.Clear();
+                        currentListItem.ListItems.Remove(paraItem);
+                        if (currentListItem.ListItems.Count == 0)
+                            rtbReport.Document.Blocks.Remove(currentListItem);
 
                         if (rtbReport.Document.Blocks.Count == 0)
                             rtbReport.Document.Blocks.Add(para);

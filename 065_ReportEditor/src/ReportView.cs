@@ -173,7 +173,7 @@ namespace ReportEditor
                 {
                     editRange.Text = autoCompleteBox.AdapterSelectedItem.ToString();
                 }
-                else if (chartList.Count > 0 && chartList[0].ToString().StartsWith(typed, StringComparison.InvariantCultureIgnoreCase))
+                else if (chartList != null && chartList.Count > 0 && chartList[0].ToString().StartsWith(typed, StringComparison.InvariantCultureIgnoreCase))
                 {
                     editRange.Text = chartList[0].ToString();
                 }

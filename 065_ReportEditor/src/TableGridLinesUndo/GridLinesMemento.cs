@@ -56,6 +56,7 @@ namespace TableGridLinesUndo
 
             // The current setting is read first so the reverse step can restore it.
             bool oldGridLinesEnable = oldTable.GridLines.Value;
+            var oldFlowDocument = ((ReportDocument)(_reportView as ReportView).Document).CopyFlowDocument();
             // restore
             (_reportView as ReportView)._selectedTable = (RTable)_newTable;
             (_reportView as ReportView)._selectedTable.GridLines.Value = _enable;
@@ -68,7 +69,7 @@ namespace TableGridLinesUndo
             (_reportView as ReportView).SetNotificationChangesForTable((_reportView as ReportView)._selectedTable);
 
             // a new UndoRedo is create for RedoList
-            return new GridLinesMemento(_servicesHandleIndex, (PropBool)_interopEnable, oldGridLinesEnable, ((ReportDocument)(_reportView as ReportView).Document).CopyFlowDocument(), (ReportView)_reportView, (RTable)_newTable, _numberTable, _collectionTableForBackUp);
+            return new GridLinesMemento(_servicesHandleIndex, (PropBool)_interopEnable, oldGridLinesEnable, oldFlowDocument, (ReportView)_reportView, (RTable)_newTable, _numberTable, _collectionTableForBackUp);
         }
     }
 }

@@ -63,6 +63,7 @@ namespace TableWidthUndo
             // The current width is captured before restoring so the reverse step can bring it
             // back.
             double oldWidth = oldTable._table.Columns[_column].Width.Value;
+            var oldDocument = ((ReportDocument)(_reportView as ReportView).Document).CopyFlowDocument();
 
             // restore
             (_reportView as ReportView)._selectedTable = (RTable)_newTable;
@@ -78,7 +79,7 @@ namespace TableWidthUndo
             (_reportView as ReportView).SetNotificationChangesForTable((_reportView as ReportView)._selectedTable);
 
             // a new UndoRedo is create for RedoList
-            return new TableWidthMemento(_servicesHandleIndex, (PropEditDouble)_interopColumnWidth, oldWidth, ((ReportDocument)(_reportView as ReportView).Document).CopyFlowDocument(), (ReportView)_reportView, (RTable)_newTable, _column, _numberTable, _collectionTableForBackUp);
+            return new TableWidthMemento(_servicesHandleIndex, (PropEditDouble)_interopColumnWidth, oldWidth, oldDocument, (ReportView)_reportView, (RTable)_newTable, _column, _numberTable, _collectionTableForBackUp);
         }
     }
 }

@@ -77,7 +77,9 @@ public abstract partial class ReportUtil
                     if (itemremove != null)
                     {
                         currentBlock.Text = "$R3BLAC0HERE$ul" + currentBlock.Text.PadLeft(1, ' ').PadRight(1, ' ') + "$R3BLAC0HEREEND$ul0";
-                        currentBlock.TextDecorations.Remove(itemremove);
+                        var decorations = currentBlock.TextDecorations.Clone();
+                        decorations.RemoveAt(currentBlock.TextDecorations.IndexOf(itemremove));
+                        currentBlock.TextDecorations = decorations;
                     }
                 }
             }

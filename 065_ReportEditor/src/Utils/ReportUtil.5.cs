@@ -31,6 +31,7 @@ namespace ReportEditor.Utils
             list.Add(tempTable);
             // Set for the duration of the child walk so every table reached through this one's
             // cells is tagged as nested.
+            var wasNestedTable = IsNestedTable;
             IsNestedTable = true;
             foreach (TableRowGroup rowGroup in tempTable.RowGroups)
             {
@@ -54,9 +55,9 @@ namespace ReportEditor.Utils
                     }
                 }
             }
-            // Reset to false rather than restored, so after a nested table returns, later siblings
-            // at the parent level are tagged as not nested.
-            IsNestedTable = false;
+            // Restored to the value it had on entry, so after a nested table returns, later siblings
+            // at the parent level keep the parent's nesting state.
+            IsNestedTable = wasNestedTable;
         }
 
         private static void RemoveTable(Objects.RTable rTable, RichTextBox richTextBox)

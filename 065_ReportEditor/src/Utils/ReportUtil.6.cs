@@ -172,7 +172,7 @@ namespace ReportEditor.Utils
                     selector.TargetImage.Source = (ImageSource) bitmapImage;
                   }
                 }
-                dictionary.Add(selector.TargetImage.Name, inline.ContentStart);
+                dictionary[selector.TargetImage.Name] = inline.ContentStart;
               }
             }
             else

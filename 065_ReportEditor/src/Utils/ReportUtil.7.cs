@@ -160,8 +160,8 @@ namespace ReportEditor.Utils
                             else if(span is Figure)
                             {
                                 bool done = false;
-                                // The whole figure is walked again until one pass finishes without
-                                // an exception. Images added in an earlier pass are skipped by the
+                                // The whole figure is walked once. An exception is logged and ends
+                                // the walk. Images already in the dictionary are skipped by the
                                 // ContainsKey test.
                                 while (!done)
                                 {
@@ -199,8 +199,10 @@ namespace ReportEditor.Utils
                                         }
                                         done = true;
                                     }
-                                    catch
+                                    catch (Exception ex)
                                     {
+                                        Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.error, ex);
+                                        done = true;
                                     }
                                 }
                             }
@@ -209,8 +211,8 @@ namespace ReportEditor.Utils
                     else if (inLine is Figure)
                     {
                         bool done = false;
-                        // As with figures inside spans, the walk is repeated until a pass finishes
-                        // without an exception.
+                        // As with figures inside spans, an exception is logged and ends the
+                        // walk.
                         while (!done)
                         {
                             try
@@ -244,8 +246,10 @@ namespace ReportEditor.Utils
                                 }
                                 done = true;
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                Kernel.Helpers.Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.error, ex);
+                                done = true;
                             }
                         }
                     }
@@ -283,8 +287,11 @@ namespace ReportEditor.Utils
                             List<object> exmValues = new List<object>();
                             exmValues = PropChartConfig.ExtractMembers(s.DataValues.First().Header, true);
                             // Only the first member of the first data value sizes the slice. A
-                            // Serie with no data values, or a non-numeric member, gives 0.
-                            double.TryParse(exmValues.First().ToString(), out value);
+                            // Serie with no data values, no members, or a non-numeric member, gives 0.
+                            if (exmValues.Count > 0)
+                            {
+                                double.TryParse(exmValues.First().ToString(), out value);
+                            }
                         }
                         data.Add(new KeyValuePair<object, object>(s.NameSerie, value));
                     }

@@ -25,6 +25,10 @@ namespace ReportEditor.Utils
                 {
                     endIndex = str.IndexOf("\\row}}\r\n}");
                 }
+                if (endIndex == -1)
+                {
+                    break;
+                }
                 // The table segment includes its "\row}}\r\n" terminator. Scanning then continues
                 // on the remaining text only.
                 string str2 = str.Substring(index, endIndex + "\\row}}\r\n".Length - index);

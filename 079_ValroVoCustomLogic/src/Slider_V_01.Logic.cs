@@ -17,11 +17,10 @@ namespace ValroVo.CustomLogic
         #region IDocumentLogic Members
 
         /// <summary>
-        /// The window is stored in a static field, so it is shared by every instance of this class.
-        /// The last Document assignment wins, and Dispose on any instance clears it for all of
-        /// them.
+        /// The window is stored per instance, so each screen keeps its own window and Dispose
+        /// clears only this instance's window.
         /// </summary>
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
         private static bool IsRunningWeb;
 
         private IRectangle m_Rectangle1;
@@ -61,13 +60,13 @@ namespace ValroVo.CustomLogic
 
 #region IGWindow Methods
 //-----------------------------------------------------------------------
-        private static IGWindow Window { 
+        private IGWindow Window { 
 			get {
 				return m_oWindow;
 			}
 		}
 
-		private static double Width { 
+		private double Width { 
 			get {
 				return m_oWindow.Width;
 			}
@@ -76,7 +75,7 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		private static double Height { 
+		private double Height { 
 			get {
 				return m_oWindow.Height;
 			}
@@ -85,7 +84,7 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		private static double Left { 
+		private double Left { 
 			get {
 				return m_oWindow.Left;
 			}
@@ -94,7 +93,7 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		private static double Top { 
+		private double Top { 
 			get {
 				return m_oWindow.Top;
 			}
@@ -103,7 +102,7 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		private static string Title { 
+		private string Title { 
 			get {
 				return m_oWindow.Title;
 			}
@@ -116,23 +115,23 @@ namespace ValroVo.CustomLogic
 		/// cannot run from the web client. The calls themselves are still made.
 		/// </summary>
 		[Obsolete("This method cannot be executed from web client.")]
-		private static void Maximize() {
+		private void Maximize() {
 			m_oWindow.Maximize();
 		}
 		[Obsolete("This method cannot be executed from web client.")]
-		private static void Minimize() {
+		private void Minimize() {
 			m_oWindow.Minimize();
 		}
 		[Obsolete("This method cannot be executed from web client.")]
-		private static void Restore() {
+		private void Restore() {
 			m_oWindow.Restore();
 		}
 		[Obsolete("This method cannot be executed from web client.")]
-		private static void Close() {
+		private void Close() {
 			m_oWindow.Close();
 		}
 		[Obsolete("This method cannot be executed from web client.")]
-		private static void Print(string title) {
+		private void Print(string title) {
 			m_oWindow.Print(title);
 		}
         
@@ -463,7 +462,7 @@ namespace ValroVo.CustomLogic
 				m_Button2.Dispose();
 				m_Button2 = null;
 			}
-            // This disposes the static window that other instances may still be using.
+            // This disposes the window owned by this instance only.
             if (m_oWindow != null)
             {
                 m_oWindow.Dispose();

@@ -148,10 +148,9 @@ namespace ValroVo.CustomLogic
 
 		public void Button2_MouseWhile(Kernel.Logic.ILogicalUnit sender)
 		{
-		// The value is incremented only when it is at least 0. There is no upper limit, so holding
-		// the button keeps raising the value past sMax, and a negative value is never changed by
-		// this button.
-		int Tipo_Int = (int)( this . vSlider . Value ); if(Tipo_Int >= 0) Tipo_Int ++; this . vSlider . Value = (ScriptVar)Tipo_Int;
+		// The value is incremented only when it is at least 0 and below sMax, so holding the
+		// button stops at sMax, and a negative value is never changed by this button.
+		int Tipo_Int = (int)( this . vSlider . Value ); if(Tipo_Int >= 0 && Tipo_Int < (int)( this . sMax . Value )) Tipo_Int ++; this . vSlider . Value = (ScriptVar)Tipo_Int;
 		}
         public ITagProperty[] GetTags50ecfe2c_a07b_4b59_a27f_e76b1002eb0d() { return new ITagProperty[] {  }; }
 		public ITagProperty[] GetScreenTags50ecfe2c_a07b_4b59_a27f_e76b1002eb0d() {
@@ -167,7 +166,7 @@ namespace ValroVo.CustomLogic
 		{
 		// On release the value steps up by one, so 5 becomes 6. The truncation to int drops any
 		// fraction before the step.
-		int Tipo_Int = (int)( this . vSlider . Value ); if(Tipo_Int >= 0) Tipo_Int ++; this . vSlider . Value = (ScriptVar)Tipo_Int;
+		int Tipo_Int = (int)( this . vSlider . Value ); if(Tipo_Int >= 0 && Tipo_Int < (int)( this . sMax . Value )) Tipo_Int ++; this . vSlider . Value = (ScriptVar)Tipo_Int;
 		}
         public ITagProperty[] GetTags0d23aa4c_2fdd_4854_9904_18d862a60912() { return new ITagProperty[] {  }; }
 		public ITagProperty[] GetScreenTags0d23aa4c_2fdd_4854_9904_18d862a60912() {

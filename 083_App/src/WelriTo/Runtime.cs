@@ -20,6 +20,7 @@ namespace WelriTo
         private int pendingWrites;
         private static string GroupTagChangedFormat = "OPCDAGroupTagChanged_{0}";
         private bool syncWrite;
+        private int syncWritesPending;
         private string browsePath;
         public event DataChangedHandler DataChangedEvent;
         public event FinishWriteHandler FinishWriteEvent;
@@ -193,8 +194,8 @@ namespace WelriTo
         {
             OpcGroup group;
 
-			// This is a single shared field. The value from the most recent Write also decides
-			// whether OnWriteCompleted releases the named semaphore for earlier writes.
+			// This is a single shared field. Sync writes still pending are counted separately, so
+			// OnWriteCompleted releases the named semaphore once for each of them.
 			syncWrite = sync;
             if (dataBind == null)
             {
@@ -225,16 +226,16 @@ namespace WelriTo
 			}
 
 			group.AdviseIOPCDataCallback();
-			// A handler is attached on every call and detached once a completion arrives. Several
-			// writes in flight on one group can therefore fire OnWriteCompleted more than once per
-			// completion.
+			// The handler is removed before it is attached, so it is attached at most once per
+			// group, however many writes are in flight.
+			group.WriteCompleted -= OnWriteCompleted;
 			group.WriteCompleted += OnWriteCompleted;
-			// Counted before the server call, so a write that throws leaves the count raised. A
-			// direct return of 1 undoes it below, because no completion is expected for that
-			// write.
+			// Counted before the server call. A throw or any non-zero return undoes it below,
+			// because no completion is expected for that write.
 			pendingWrites++;
 			if (syncWrite)
 			{
+				syncWritesPending++;
 				try
 				{
 					// Waits on the named system semaphore when it exists. A missing semaphore or
@@ -249,7 +250,18 @@ namespace WelriTo
 
 			int cancelId;
 			int[] errors;
-			int hr = group.Write(new int[] { handleServer }, new object[] { value }, 1, out cancelId, out errors);
+			int hr;
+			try
+			{
+				hr = group.Write(new int[] { handleServer }, new object[] { value }, 1, out cancelId, out errors);
+			}
+			catch
+			{
+				pendingWrites--;
+				if (sync)
+					ReleaseSyncWrite();
+				throw;
+			}
 			string message = "OK";
 			// Only a failed first per-item error is reported here. Success is reported later, from
 			// OnWriteCompleted.
@@ -258,16 +270,19 @@ namespace WelriTo
 				message = server.GetErrorString(errors[0], 0);
 				FinishWriteEvent?.Invoke(handleClient, errors[0], message);
 			}
-			if (hr == 1)
+			if (hr != 0)
 			{
 				pendingWrites--;
+				if (sync)
+					ReleaseSyncWrite();
 			}
 		}
-        private void OnWriteCompleted(object sender, WriteCompleteEventArgs e)
+        private void ReleaseSyncWrite()
         {
-            // Reads the current shared flag, not the mode the finished write started with.
-            if (syncWrite)
+            // Releases once for each sync write that is still pending.
+            if (syncWritesPending > 0)
             {
+                syncWritesPending--;
                 try
                 {
                     Semaphore.OpenExisting("WaitSuiteRuntimeStarted").Release();
@@ -276,11 +291,15 @@ namespace WelriTo
 				{
 				}
 			}
+        }
+        private void OnWriteCompleted(object sender, WriteCompleteEventArgs e)
+        {
+            ReleaseSyncWrite();
             OpcGroup opcGroup = sender as OpcGroup;
-            if (opcGroup != null)
+            if (opcGroup != null && pendingWrites <= 1)
             {
-                // Detaches from the group that raised the callback, so the next Write has to
-                // attach again.
+                // Detaches from the group that raised the callback once no other write is
+                // pending, so the next Write has to attach again.
                 opcGroup.WriteCompleted -= new WriteCompleteEventHandler(OnWriteCompleted);
             }
             for (int i = 0; i < e.res.Count(); i++)

@@ -77,8 +77,8 @@ namespace Viewer
                 items.Add(autoScalingMenuItem);
             }
 
-            /* the project resolution is only offered when it differs from the scaling resolution */
-            if (ProjectSettingsHandler.UsingScalingModifier &&
+            /* the project resolution is offered when the scaling modifier is off or it differs from the scaling resolution */
+            if (!ProjectSettingsHandler.UsingScalingModifier ||
                 (projectResolution.Width  != scalingResolution.Width ||
                  projectResolution.Height != scalingResolution.Height))
             {

@@ -42,8 +42,8 @@ namespace Viewer
             {
                 for (int x = 1; x < 3; x++)
                 {
-                    // The bounds check stops a short list from throwing here, but once a host is
-                    // found, indexes 1 to 4 are read without one.
+                    // The bounds check stops a short list from throwing here; once a host is
+                    // found, any of indexes 1 to 4 that is missing is read as empty.
                     if (x < entries.Length && !string.IsNullOrEmpty(entries[x]))
                     {
                         hasHosts = true;
@@ -53,10 +53,10 @@ namespace Viewer
 
             if (hasHosts)
             {
-                string monitor = entries[1];
-                string backup = entries[2];
-                string monitorStatus = entries[3];
-                string backupStatus = entries[4];
+                string monitor = entries.Length > 1 ? entries[1] : "";
+                string backup = entries.Length > 2 ? entries[2] : "";
+                string monitorStatus = entries.Length > 3 ? entries[3] : "";
+                string backupStatus = entries.Length > 4 ? entries[4] : "";
 
                 bool monitorRunning = monitorStatus.Equals("Running", StringComparison.CurrentCultureIgnoreCase);
                 // Only the first host's status decides; the backup is chosen whenever the first

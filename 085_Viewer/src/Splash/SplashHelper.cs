@@ -15,6 +15,8 @@ public class SplashHelper : ISplash
 
     SplashWindow? _windowSplash;
 
+    ManualResetEventSlim? _shownSplash;
+
     public bool IsRunning 
     {
         get
@@ -43,17 +45,27 @@ public class SplashHelper : ISplash
         // Closes any window already open so that only one splash thread exists at a time.
         Close();
 
+        var shownSplash = new ManualResetEventSlim(false);
+        _shownSplash = shownSplash;
         _threadSplash = new Thread(() => 
         {
-            _windowSplash = new SplashWindow(description) 
+            try
             {
-            };
-            _windowSplash.Closed += (sender, args) => 
+                _windowSplash = new SplashWindow(description) 
+                {
+                };
+                _windowSplash.Closed += (sender, args) => 
+                {
+                    _windowSplash = null;
+                };
+                _windowSplash.Loaded += (sender, args) => shownSplash.Set();
+                _windowSplash?.UpdateLayout();
+                _windowSplash?.ShowDialog();
+            }
+            finally
             {
-                _windowSplash = null;
-            };
-            _windowSplash?.UpdateLayout();
-            _windowSplash?.ShowDialog();
+                shownSplash.Set();
+            }
         });
         _threadSplash.SetApartmentState(ApartmentState.STA);
         _threadSplash.Start();
@@ -66,6 +78,9 @@ public class SplashHelper : ISplash
 
     public void Close()
     {
+        // Waits until the splash window is shown (or its thread has ended) so it can be closed.
+        _shownSplash?.Wait();
+        _shownSplash = null;
         var windowSplash = _windowSplash;
         if ( windowSplash != null )
         {

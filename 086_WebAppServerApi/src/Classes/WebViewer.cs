@@ -138,26 +138,29 @@ namespace WebAppServerApi.Classes
         /// </summary>
         public void AddItemForUpdate(ChangedItemWithType item)
         {          
-            foreach (string tag in this.Screens)
+            lock (this.Items)
             {
-                List<ChangedItemWithType> cit;
-                if (!this.Items.TryGetValue(tag, out cit))
+                foreach (string tag in this.Screens)
                 {
-                    cit = new List<ChangedItemWithType>();
-                    this.Items.Add(tag, cit);
-                }
+                    List<ChangedItemWithType> cit;
+                    if (!this.Items.TryGetValue(tag, out cit))
+                    {
+                        cit = new List<ChangedItemWithType>();
+                        this.Items.Add(tag, cit);
+                    }
 
-                ChangedItemWithType cit2 = cit.FirstOrDefault(i => i.Key == item.Key);
-                if (cit2 != null)
-                {
-                    cit2.Type = item.Type;
-                    cit2.Value = item.Value;
-                }
-                else
-                {
-                    // The same item instance is shared by all screens' lists, so the in-place
-                    // update above is visible to every screen holding it.
-                    cit.Add(item);
+                    ChangedItemWithType cit2 = cit.FirstOrDefault(i => i.Key == item.Key);
+                    if (cit2 != null)
+                    {
+                        cit2.Type = item.Type;
+                        cit2.Value = item.Value;
+                    }
+                    else
+                    {
+                        // The same item instance is shared by all screens' lists, so the in-place
+                        // update above is visible to every screen holding it.
+                        cit.Add(item);
+                    }
                 }
             }
 

@@ -16,6 +16,7 @@ namespace WebAppServerApi.Controllers
     {
         private static FileStream? fileStream = null;
         private static StreamWriter? streamWriter = null;
+        private static readonly object streamLock = new object();
 
         [HttpPost("fileExists")]
         public bool FileExists([FromBody] FileModel model)
@@ -27,47 +28,62 @@ namespace WebAppServerApi.Controllers
         [HttpPost("fileStreamCreate")]
         public void FileStreamCreate([FromBody] FileModel model)
         {
-            if (FileController.fileStream != null)
+            lock (streamLock)
             {
-                FileController.fileStream.Dispose();
-                FileController.fileStream.Close();
-                FileController.fileStream = null;
+                if (FileController.fileStream != null)
+                {
+                    FileController.fileStream.Dispose();
+                    FileController.fileStream.Close();
+                    FileController.fileStream = null;
+                }
+                FileController.fileStream = System.IO.File.Create(model.path);
             }
-            FileController.fileStream = System.IO.File.Create(model.path);
 
         }
 
         [HttpPost("closeFileStream")]
         public void CloseFileStream()
         {
-            if (FileController.fileStream != null) FileController.fileStream.Close();
+            lock (streamLock)
+            {
+                if (FileController.fileStream != null) FileController.fileStream.Close();
+            }
         }
 
 
         [HttpPost("fileAppendText")]
         public void FileAppendText([FromBody] FileModel model)
         {
-            if (FileController.streamWriter != null)
+            lock (streamLock)
             {
-                FileController.streamWriter.Dispose();
-                FileController.streamWriter.Close();
-                FileController.streamWriter = null;
+                if (FileController.streamWriter != null)
+                {
+                    FileController.streamWriter.Dispose();
+                    FileController.streamWriter.Close();
+                    FileController.streamWriter = null;
+                }
+                FileController.streamWriter = System.IO.File.AppendText(model.path);
             }
-            FileController.streamWriter = System.IO.File.AppendText(model.path);
         }
 
         [HttpPost("writeLine")]
         public void WriteLine([FromBody] FileModel model)
         {
-            if (FileController.streamWriter == null) return;
-            FileController.streamWriter.WriteLine(model.text);
+            lock (streamLock)
+            {
+                if (FileController.streamWriter == null) return;
+                FileController.streamWriter.WriteLine(model.text);
+            }
         }
 
         [HttpPost("closeStreamWrite")]
         public void CloseStreamWrite()
         {
-            if (FileController.streamWriter == null) return;
-            FileController.streamWriter.Close();
+            lock (streamLock)
+            {
+                if (FileController.streamWriter == null) return;
+                FileController.streamWriter.Close();
+            }
         }
 
         [HttpPost("WriteFile")]

@@ -32,12 +32,11 @@ namespace WebAppServerApi.Controllers
         [HttpPost("getTagHistoric1")]
         public string getTagHistoric1([FromBody] HistoryTagModel model)
         {
-            var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
             var dtUnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             var startTime = dtUnixEpoch.AddMilliseconds(model.startDate);
-            var startday = startTime.AddHours(offset.Hours);
+            var startday = TimeZoneInfo.ConvertTimeFromUtc(startTime, TimeZoneInfo.Local);
             var endTime = dtUnixEpoch.AddMilliseconds(model.endDate);
-            var endday = endTime.AddHours(offset.Hours);
+            var endday = TimeZoneInfo.ConvertTimeFromUtc(endTime, TimeZoneInfo.Local);
             var results = SVHistory.getTagHistoric(model.tagName, startday, endday);
             return JsonHelper.ConvertToJsonString(results);
         }

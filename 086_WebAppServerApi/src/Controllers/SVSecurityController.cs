@@ -271,6 +271,8 @@ namespace WebAppServerApi.Controllers
             WebViewer w = WebApiServer.getCurrentWebViewer(model.PageGuid);
             if (w == null)
                 return false;
+            if (w.CurrentUser == null || w.CurrentUser == SecurityHandler.DefaultUser)
+                return false;
             var res = Libs.SVSecurity.ChangeUserProfile(model.UserName, model.ProfileName);
             if (!res)
                 return res;
@@ -304,7 +306,8 @@ namespace WebAppServerApi.Controllers
             }
             if (model.OldPassword == null)
             {
-
+                if (w.CurrentUser == null || w.CurrentUser == SecurityHandler.DefaultUser)
+                    return false;
                 res = Libs.SVSecurity.ChangeUserPassword(userName, model.sPassword);
             }
             else

@@ -254,7 +254,15 @@ namespace WebAppServerApi.Controllers
 
             void Open()
             {
-                doc = new GDocument(isTemplate).Open(path);
+                try
+                {
+                    doc = new GDocument(isTemplate).Open(path);
+                }
+                catch (Exception ex)
+                {
+                    RuntimeLogger.Log(LogLevel.MessageSeverity.Info, RuntimeSource.CoreData, ex.Message);
+                    doc = null;
+                }
             }
         }
 

@@ -62,7 +62,7 @@ public class UserFunctionController : ControllerBase
                                 case "Int":
                                     intVal = Converters.ConvertToInt(model.parameters[j]);
                                     if (intVal != null)
-                                        parametersList[j] = (int)intVal;
+                                        parametersList[j] = Convert.ChangeType((int)intVal, parametersInfo[j].ParameterType);
                                     break;
                                 case "Boolean":
                                     bool tempBool;
@@ -83,7 +83,7 @@ public class UserFunctionController : ControllerBase
                                 case "Single":
                                     doubleVal = Converters.ConvertToDouble(model.parameters[j]);
                                     if (doubleVal != null)
-                                        parametersList[j] = (double)doubleVal;
+                                        parametersList[j] = Convert.ChangeType((double)doubleVal, parametersInfo[j].ParameterType);
 
                                     break;
                                 case "Double[]":
@@ -92,7 +92,7 @@ public class UserFunctionController : ControllerBase
                                     break;
                                 case "Single[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, double.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, float.Parse);
                                     break;
                                 case "DateTime":
                                     tempDate = new DateTime();
@@ -126,7 +126,7 @@ public class UserFunctionController : ControllerBase
                                     break;
                                 case "Int64[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, int.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, long.Parse);
                                     break;
                                 case "Int[]":
                                     i = model.parameters[j].Split(',');
@@ -134,19 +134,19 @@ public class UserFunctionController : ControllerBase
                                     break;
                                 case "UInt32[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, int.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, uint.Parse);
                                     break;
                                 case "UInt64[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, int.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, ulong.Parse);
                                     break;
                                 case "UInt16[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, int.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, ushort.Parse);
                                     break;
                                 case "Int16[]":
                                     i = model.parameters[j].Split(',');
-                                    parametersList[j] = Array.ConvertAll(i, int.Parse);
+                                    parametersList[j] = Array.ConvertAll(i, short.Parse);
                                     break;
                                 default:
                                     var str = model.parameters[j];

@@ -370,6 +370,8 @@ namespace WebAppServerApi.Helpers
                 // A subscription is created once per "NAME;PROPERTY" key across all pages; later
                 // pages only register their page id below, so the event is shared and never
                 // re-created here.
+                lock (WebApiServer.IndexToEvent)
+                {
                 if (!WebApiServer.IndexToEvent.ContainsKey(currentTagName))
                 {
                     IEvent eng = engine.CreateEvent(EngEventType.TagValueChanged, TagEventType.Any);
@@ -393,6 +395,7 @@ namespace WebAppServerApi.Helpers
                             WebApiServer.IndexToEvent.Add(qualityTagName, qualityEvent);
                         }
                     }
+                }
                 }
                 #endregion
 
@@ -480,12 +483,15 @@ namespace WebAppServerApi.Helpers
                     }
                 }
 
-                // Dereferences the viewer without a null check; the earlier cache lookup allows a
-                // null viewer but this step does not.
-                HashSet<string> indexes = viewer.PropertyIndexes;
-                lock (indexes)
+                // The viewer may be null, as the earlier cache lookup allows; then no property
+                // index is recorded.
+                if (viewer != null)
                 {
-                    viewer.PropertyIndexes.Add(currentTagName);
+                    HashSet<string> indexes = viewer.PropertyIndexes;
+                    lock (indexes)
+                    {
+                        viewer.PropertyIndexes.Add(currentTagName);
+                    }
                 }
                 i += 1;
             }

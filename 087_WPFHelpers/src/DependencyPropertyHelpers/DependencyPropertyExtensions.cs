@@ -27,7 +27,8 @@ namespace DependencyPropertyHelpers
             // static only, so private registrations or fields named otherwise are not found and
             // yield null.
             var fieldInfo = type.GetField($"{(string)name}Property", System.Reflection.BindingFlags.Static |
-                                                                     System.Reflection.BindingFlags.Public);
+                                                                     System.Reflection.BindingFlags.Public |
+                                                                     System.Reflection.BindingFlags.FlattenHierarchy);
             if (fieldInfo != null)
                 return fieldInfo.GetValue(null) as DependencyProperty;
 

@@ -10,8 +10,8 @@ namespace Point3DConverters
     {
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Subtracting from the origin yields a Vector3D, not a Point3D.
-            return new Point3D(0, 0, 0) - (Point3D)value;
+            // Subtracting from the origin yields a Vector3D, which is cast back to a Point3D.
+            return (Point3D)(new Point3D(0, 0, 0) - (Point3D)value);
         }
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

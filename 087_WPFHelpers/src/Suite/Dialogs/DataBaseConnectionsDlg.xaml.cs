@@ -781,7 +781,7 @@ namespace Suite.Dialogs
                 if (Mock.notification.FileWFShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(new System.IO.FileStream(Mock.notification.fileDlgWFFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
+                using System.IO.StreamReader streamReader = new System.IO.StreamReader(new System.IO.FileStream(Mock.notification.fileDlgWFFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
                 string line = streamReader.ReadLine();
                 string error = "";
 
@@ -811,8 +811,8 @@ namespace Suite.Dialogs
                         // added.
                         if (st_line.Count == 6)
                         {
-                            string oldRelativePath = st_line.GetElement(6);
-                            st_line.Remove(6);
+                            string oldRelativePath = st_line.GetElement(5);
+                            st_line.Remove(5);
                             st_line.Add(Paths.ProjectFile);
                             st_line.Add("TRUE");
                             st_line.Add("");
@@ -950,10 +950,11 @@ namespace Suite.Dialogs
                             continue;
 
                         // Relative-path entries are exported with a Data Source relative to the
-                        // project. This writes into the record list itself, so the record in
-                        // dbcItems changes too.
+                        // project. This writes into a copy of the record list, so the record in
+                        // dbcItems is left as it was.
                         if ((d.Count == 4 || d.Count == 7) && d[3].ToLower().Equals("true"))
                         {
+                            d = new List<string>(d);
                             string path = "";
                             string[] substrings = d[0].Split(';');
                             for (int j = 0; j < substrings.Length; j++)

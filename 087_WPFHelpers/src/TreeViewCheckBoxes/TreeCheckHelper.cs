@@ -48,6 +48,7 @@ namespace TreeViewCheckBoxes
 						{
 							// Once any realized item shows a check box, check turns true, and
 							// every later item reserves check box space.
+							uncheck.Add(item);
 							check = check || item.ShowCheckBox;
 						}
 					}

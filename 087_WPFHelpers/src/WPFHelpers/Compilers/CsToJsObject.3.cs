@@ -106,12 +106,12 @@ namespace WPFHelpers.Compilers
                 }
                 else
                 {
-                    // "newDate" hides this occurrence from IndexOf until it is restored below.
-                    code = string.Concat(code.Substring(0, start), "newDate", code.Substring(start + newDateLength));
+                    // "new\u0001Date" hides this occurrence from IndexOf until it is restored below.
+                    code = string.Concat(code.Substring(0, start), "new\u0001Date", code.Substring(start + newDateLength));
                 }
             }
 
-            code = code.Replace("newDate", "new Date");
+            code = code.Replace("new\u0001Date", "new Date");
 
             // A FormatDate call that is itself followed by ".toString(" has that format folded in
             // as one more argument.

@@ -93,6 +93,10 @@ public partial class CsToJsObject : IDisposable
             {
                 if (position - index - 1 <= 0 || current == ' ')
                 {
+                    if (current == ' ')
+                    {
+                        result = result.Remove(0, 1);
+                    }
                     break;
                 }
                 char previous = text[position - index - 1];

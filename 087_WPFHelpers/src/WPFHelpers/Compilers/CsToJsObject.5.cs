@@ -166,6 +166,7 @@ namespace WPFHelpers.Compilers
                     string closureContent = "";
                     while (stringCode.IndexOf("[R") >= 0)
                     {
+                        closureContent = "";
                         int removedLength = 0;
                         depth = 0;
                         quoteCount = 0;
@@ -292,9 +293,10 @@ namespace WPFHelpers.Compilers
                 stringCode = stringCode.Remove(index, stringCode.LastIndexOf(".GetEnumerator();\r\n") - index + ".GetEnumerator();\r\n".Length);
                 string indentation = "";
                 int currentIndex = index;
+                bool hasLoopStart = stringCode.IndexOf("while ($", currentIndex) >= 0;
                 // Deletes everything up to "while ($" and keeps it. After the "while ($" part is
                 // taken out, what is left serves as the indentation used to find the loop header.
-                while (currentIndex < stringCode.Length)
+                while (hasLoopStart && currentIndex < stringCode.Length)
                 {
                     indentation += stringCode[currentIndex].ToString();
                     if (indentation.EndsWith("while ($")) break;

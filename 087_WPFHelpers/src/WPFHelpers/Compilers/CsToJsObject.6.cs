@@ -51,11 +51,11 @@ public partial class CsToJsObject : IDisposable
                     // parentheses, and stops where the expression ends. Example: in x = (a +
                     // b).toString("N2") it stops at "(" because the character before it is a
                     // space.
-                    while (index > 0)
+                    while (index >= 0)
                     {
                         char current = source[index];
                         varName = varName.Insert(0, current.ToString());
-                        if (current == '"' && source[index - 1] != '\\')
+                        if (current == '"' && (index == 0 || source[index - 1] != '\\'))
                         {
                             inQuotes++;
                         }
@@ -72,7 +72,7 @@ public partial class CsToJsObject : IDisposable
                         }
                         if (nesting == 0 && inQuotes % 2 == 0)
                         {
-                            if (index - 1 <= 0)
+                            if (index - 1 < 0)
                             {
                                 break;
                             }
@@ -213,7 +213,7 @@ public partial class CsToJsObject : IDisposable
             foreach (Match m in executeFunctionRgx.Matches(source))
             {
                 //isolate the ".ToString()", since we're reducing the string parts which reduces the indexing of the highlighted piece away from the end
-                string content = m.Value.Substring(0, m.Value.LastIndexOf("."));
+                string content = m.Value.Substring(0, m.Value.LastIndexOf(".toString"));
                 int startIndex = content.IndexOf("(") + 1;
                 string segment = content.Substring(startIndex).ToString();
                 // Because the greedy (.*) can end inside a nested call, one ")" is added back to
@@ -227,9 +227,9 @@ public partial class CsToJsObject : IDisposable
                 token = m.Value.Substring(m.Value.LastIndexOf('(')).Replace("(", "").Replace(")", "");
                 if (string.IsNullOrWhiteSpace(token))
                 {
-                    // This break ends the whole pass, not only this match, so any later matches in
-                    // this pass are not rewritten.
-                    break;
+                    // A blank token means the call had no format argument, so only this match is
+                    // skipped and later matches in this pass are still rewritten.
+                    continue;
                 }
                 // This is tried first with a trailing ")", so the extra parenthesis added to
                 // content for nested calls is consumed, not left doubled.
@@ -262,7 +262,7 @@ public partial class CsToJsObject : IDisposable
                 token = m.Value.Substring(m.Value.LastIndexOf('(')).Replace("(", "").Replace(")", "");
                 if (string.IsNullOrWhiteSpace(token))
                 {
-                    break;
+                    continue;
                 }
                 result = result.Replace($"{m.Value})", $"PersonalizedToString({content}, {token})");
                 result = result.Replace(m.Value, $"PersonalizedToString({content}, {token})");

@@ -68,9 +68,10 @@ namespace WPFHelpers.Compilers
 
 				//Server tag value update function
 				actualIndex = newCode.IndexOf("\")]++;");
-				if(actualIndex < 0)
+				int firstDecIndex = newCode.IndexOf("\")]--;");
+				if(actualIndex < 0 || (firstDecIndex >= 0 && firstDecIndex < actualIndex))
 				{
-					actualIndex = newCode.IndexOf("\")]--;");
+					actualIndex = firstDecIndex;
 				}
 				while(actualIndex >= 0)
 				{
@@ -88,12 +89,13 @@ namespace WPFHelpers.Compilers
 					// Offset 6 is the length of "\")]++;" or "\")]--;", so the server update call
 					// lands right after the semicolon of the increment statement.
 					newCode = newCode.Insert(actualIndex + 6, " UpdateTagsInServer(GetKey(\"" + tagName + "\"));");
-					// Searching from actualIndex + 1 skips the match just handled. A "--"
-					// statement is looked for only when no further "++" statement exists.
+					// Searching from actualIndex + 1 skips the match just handled. The nearest
+					// following "++" or "--" statement is handled next.
 					int nextIndex = newCode.IndexOf("\")]++;", actualIndex + 1);
-					if(nextIndex < 0)
+					int decIndex = newCode.IndexOf("\")]--;", actualIndex + 1);
+					if(nextIndex < 0 || (decIndex >= 0 && decIndex < nextIndex))
 					{
-						nextIndex = newCode.IndexOf("\")]--;", actualIndex + 1);
+						nextIndex = decIndex;
 					}
 					actualIndex = nextIndex;
 				}
@@ -169,10 +171,11 @@ namespace WPFHelpers.Compilers
 						// follows. Without a member, only the bare name is swapped for its web
 						// name.
 						newCode = newCode.Remove(actualIndex, templateName.Length + (detectedMethod != "" ? 1 : 0));
-						newCode = newCode.Insert(actualIndex, TemplateChildrenWebNames[templateName] + (detectedMethod == "" ? "" : "." + (isget ? "get_" : "set_")));
+						string insertedText = TemplateChildrenWebNames[templateName] + (detectedMethod == "" ? "" : "." + (isget ? "get_" : "set_"));
+						newCode = newCode.Insert(actualIndex, insertedText);
 						// Searching resumes after the replaced text. This keeps the same
 						// occurrence from being rewritten twice.
-						actualIndex = newCode.IndexOf(templateName, actualIndex + 1);
+						actualIndex = newCode.IndexOf(templateName, actualIndex + insertedText.Length);
 					}
 				}
 			}

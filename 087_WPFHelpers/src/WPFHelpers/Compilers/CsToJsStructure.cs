@@ -95,8 +95,9 @@ namespace WPFHelpers.Compilers
             {
                 // The name and the object are both removed here so the two lists stay the same
                 // length and in the same order.
-                this.csToJsObjectsIndex.Remove(oObject.FunctionName);
-                csToJsObjects.Remove(oObject);
+                int position = this.csToJsObjectsIndex.IndexOf(oObject.FunctionName);
+                this.csToJsObjectsIndex.RemoveAt(position);
+                csToJsObjects.RemoveAt(position);
             }
         }
 

@@ -16,8 +16,8 @@ namespace WPFHelpers.Controls
         /// set.
         /// </summary>
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(FileSelectorControl), new PropertyMetadata(OnFontSizePropertyChanged));
-        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(double), typeof(FileSelectorControl), new PropertyMetadata(double.NaN));
-        public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FileSelectorControl), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty WidthProperty = FrameworkElement.WidthProperty;
+        public static readonly DependencyProperty HeightProperty = FrameworkElement.HeightProperty;
 
         public string FileExtensions
         {
@@ -84,13 +84,13 @@ namespace WPFHelpers.Controls
 
 
             string strFilter = "";
-            string[] arrExtensions = FileExtensions.Split(',');
+            string[] arrExtensions = FileExtensions?.Split(',') ?? new string[0];
 
             if (arrExtensions == null)
             {
                 arrExtensions = FileExtensions.Split(";");
             }
-            else if (arrExtensions.Length == 0)
+            else if (arrExtensions.Length == 1)
             {
                 arrExtensions = FileExtensions.Split(";");
             }

@@ -236,7 +236,7 @@ namespace WPFHelpers.Controls
 
 				// Walks brackets, dots and invalid characters in order. nBracketsOpen tracks
 				// nesting, and isClosed marks that the outer index group has just closed.
-				foreach (Match match in new Regex("[\\[\\]\\.]|" + AUTOCOMPLETE_IGNORE_REGEX).Matches(text.Substring(start)))
+				foreach (Match match in new Regex("[\\[\\]\\.]|" + (isScreenTag ? AUTOCOMPLETE_IGNORE_REGEXSCREENTAG : AUTOCOMPLETE_IGNORE_REGEX)).Matches(text.Substring(start)))
 				{
 					if (match.Value == '['.ToString())
 					{
@@ -283,7 +283,7 @@ namespace WPFHelpers.Controls
 
 						// Otherwise the whole prefix, with non-numeric indexes removed, is checked
 						// as a tag. Scanning stops when it is unknown.
-						string prefix = RemoveBracket(text.Substring(0, match.Index));
+						string prefix = RemoveBracket(text.Substring(start, match.Index));
 						bool prefixExists;
 						if (IsViewer)
 							prefixExists = ViewerTagManager.GetTagProperty(prefix, false) != null;

@@ -107,7 +107,7 @@ public partial class ZoomControler : UserControl, INotifyPropertyChanged, ICompo
         {
             // Index 1 is the separator and has no case.
             case 0:
-                if (double.IsFinite(FitToWindow))
+                if (double.IsFinite(FitToWindow) && FitToWindow > 0)
                 {
                     ZoomSlider.Value = Math.Log(FitToWindow, 2.0);
                 }

@@ -116,6 +116,13 @@ namespace WPFHelpers.DataVirtualization
             else
                 itemsChanged = e.OldItems!;
 
+            if (itemsChanged == null)
+            {
+                RefreshDataSource();
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                return;
+            }
+
             int start;
             if (e.Action == NotifyCollectionChangedAction.Add)
                 start = e.NewStartingIndex;
@@ -484,9 +491,8 @@ namespace WPFHelpers.DataVirtualization
                 {
                     IList<T> unwrappedItems = page.Items.Cast<DataWrapper<T>>().Select(wrapper => wrapper.Data).ToList();
                     _itemsProvider.UnloadPage(key * PageSize, unwrappedItems);
-                    // The fetched list and count are not kept, and the cached wrappers stay as
-                    // they are.
-                    _itemsProvider.FetchRange(key * PageSize, unwrappedItems.Count, out _);
+                    // The fetched list fills the page again; the fetched count is not kept.
+                    PopulatePage(key, FetchPage(key, unwrappedItems.Count, out _));
                 }
             }
         }

@@ -107,13 +107,21 @@ namespace WPFHelpers.Dialogs
             }
             else if (this.rbChange.IsChecked == true)
             {
-                // SelectedValue is null when no item is picked in cmbTypes, so ToString() throws
-                // here.
+                // SelectedValue is null when no item is picked in cmbTypes, so the dialog stays
+                // open.
+                if (this.cmbTypes.SelectedValue == null)
+                {
+                    return;
+                }
                 typeSelected = this.cmbTypes.SelectedValue.ToString();
                 DialogResult = true;
             }
             else if (this.rbDelete.IsChecked == true)
             {
+                if (this.cmbDelete.SelectedValue == null)
+                {
+                    return;
+                }
                 // Declining the confirmation closes the dialog as cancelled rather than returning
                 // to the choices.
                 if(CustomMessageBox.Show(this, StringTable.DeleteDTWarning, StringTable.Warning, MessageBoxButton.YesNo) == MessageBoxResult.Yes)

@@ -276,7 +276,6 @@ public partial class ManageEmailDlg : IDisposable
 
             if (aliasList != null)
             {
-                aliasList.Clear();
                 aliasList = null;
             }
         }

@@ -385,6 +385,7 @@ namespace WPFHelpers.Dialogs
                 }
 
                 this.DialogResult = true;
+                return;
             }
 
             this.DialogResult = false;

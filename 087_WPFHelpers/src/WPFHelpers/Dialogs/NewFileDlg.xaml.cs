@@ -63,14 +63,6 @@ namespace WPFHelpers.Dialogs
             // problem found is reported.
             while (true)
             {
-                // Existence is checked before emptiness, so an empty name tests the project folder
-                // itself, which normally exists and yields the duplicate-name message.
-                if (fileExists(newName))
-                {
-                    tbProb = string.Format(StringTable.Duplicate_Name, newName);
-                    break;
-                }
-
                 // Runs before the character checks because the reserved-word branches below read
                 // rw.Error set by this call.
                 rw.IsValid(newName, false);
@@ -83,9 +75,17 @@ namespace WPFHelpers.Dialogs
 
                 // The list rejects spaces, dots, hyphens and most punctuation, so names such as
                 // "my doc" or "a.b" fail here.
-                if (newName.IndexOfAny(invalidPathChars) > -1)
+                if (newName.IndexOfAny(invalidPathChars) > -1 || newName.IndexOfAny(Path.GetInvalidFileNameChars()) > -1)
                 {
                     tbProb = string.Format(StringTable.StudioTreeNode_NodeName_InvalidChar, newName);
+                    break;
+                }
+
+                // Existence is checked after emptiness and character checks, so only non-empty
+                // names made of legal characters are combined with the project path.
+                if (fileExists(newName))
+                {
+                    tbProb = string.Format(StringTable.Duplicate_Name, newName);
                     break;
                 }
 

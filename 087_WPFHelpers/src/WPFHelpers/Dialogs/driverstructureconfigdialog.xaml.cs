@@ -162,13 +162,14 @@ namespace WPFHelpers.Dialogs
 				return;
 			}
 			// On "No", the handler is detached while the old selection is restored so the restore
-			// does not raise this prompt again. The code below still runs against the restored
-			// type and rebuilds the member list from it.
+			// does not raise this prompt again. The handler then returns, leaving the current
+			// members as they are.
 			if (e.RemovedItems != null && e.RemovedItems.Count > 0 && MessageBox.Show(StringTable.DriverStructureConfig_ChangeType_Question, StringTable.Question, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
 			{
 				((Selector)cbDataType).SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
 				((Selector)cbDataType).SelectedItem = e.RemovedItems[0].ToString();
 				((Selector)cbDataType).SelectionChanged += new SelectionChangedEventHandler(CbDataType_SelectionChanged);
+				return;
 			}
 			// The name is only auto-suggested when it is empty or its base (text before a trailing
 			// "_<digits>") matches the base of some data type, so a name the user typed themselves
@@ -217,6 +218,7 @@ namespace WPFHelpers.Dialogs
 					item2.RegisterOnPropertyChanged(Item_PropertyChanged);
 					iList.Add(item2);
 				}
+				UpdateItemOffsets();
 			}
 		}
 

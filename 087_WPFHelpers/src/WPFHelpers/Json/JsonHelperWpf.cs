@@ -65,10 +65,11 @@ namespace WPFHelpers.Json
                             }
                             component = JsonHelper.getValueFromJValue(itemJson, "component");
                             // Only a component that is present is lower-cased. A missing component
-                            // stays null, and CreateElementFactory then returns null, which leaves
-                            // the column without a cell template.
+                            // falls back to the textbox default.
                             if (component != null)
                                 component = component?.ToLower() ?? "textbox";
+                            else
+                                component = "textbox";
                             //values/items
                             var variableItems = false;
                             variableItemsValue = JsonHelper.getValueFromJValue(itemJson, "variableItems");

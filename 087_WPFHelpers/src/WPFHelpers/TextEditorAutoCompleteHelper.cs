@@ -598,9 +598,9 @@ namespace WPFHelpers
                         // Get keys
                         foreach (string key in ConfigHelper.AutoCompleteScreenTags.Keys)
                         {
-                            // The '#' prefix was already removed from str2, so search.Substring(1)
-                            // also drops the first character of the name.
-                            if (key.StartsWith(search) || key.StartsWith(search.Substring(1)))
+                            // The '#' prefix was already removed from str2, so search is
+                            // compared against the key as it is.
+                            if (key.StartsWith(search))
                             {
                                 completionData.Add(new MyCompletionData("#" + key));
                             }

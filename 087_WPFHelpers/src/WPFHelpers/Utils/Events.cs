@@ -104,7 +104,7 @@ namespace WPFHelpers.Utils
                 // rather than a second copy being loaded from disk.
                 if (LogicalHelper.IsAssemblyLoaded(args.Name))
                 {
-                    resService = LogicalHelper.GetLoadedAssembly(args.Name);
+                    return LogicalHelper.GetLoadedAssembly(args.Name);
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace WPFHelpers.Utils
             }
             // An assembly that exposes any public static method marked with the Function attribute
             // is loaded again from its path with LoadFrom. If that path is not a real local file,
-            // the result is dropped and null is returned.
+            // the result is dropped and null is returned, except in remote mode.
             if (resService != null)
             {
                 bool flag = false;
@@ -171,7 +171,7 @@ namespace WPFHelpers.Utils
                     {
                         resService = Assembly.LoadFrom(text);
                     }
-                    else
+                    else if (!Program.IsRemote)
                     {
                         resService = null;
                     }

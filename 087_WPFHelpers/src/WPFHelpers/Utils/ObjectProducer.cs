@@ -188,7 +188,7 @@ namespace WPFHelpers.Utils
 					if(IsCallbackHost())
 						((ICloneSerializeCallback)oldValue).SuspendDeserializationCallback();
 
-					if(IsDoNotTouch())
+					if(IsDoNotTouch() || (IsMarked() && !(oldValue is IEnumerable)))
 					{
 						SetValue2(oldValue);
 						// Nulling the field on the source keeps the serializer from copying it.
@@ -354,12 +354,15 @@ namespace WPFHelpers.Utils
 
 			/// <summary>
 			/// target is the source-side owner and final is the clone-side owner. If the clone side
-			/// is null there is nothing to restore into, and the children are skipped too.
+			/// is null, only the source side and its children are restored.
 			/// </summary>
 			public void RestoreFrom(object target, object final)
 			{
 				if(final == null)
+				{
+					RestoreSourceOnly(target);
 					return;
+				}
 				object oldv = null;
 				object newValue = null;
 				if(IsDoNotTouch())
@@ -372,10 +375,10 @@ namespace WPFHelpers.Utils
 				else if(IsMarked())
 				{
 					oldv = GetValue2();
-					// The element type needs a parameterless constructor, or CreateInstanceOf
+					// A collection type needs a parameterless constructor, or CreateInstanceOf
 					// throws. If the value is neither a list nor a dictionary, the reference is
 					// shared.
-					newValue = ObjectProducer.CreateInstanceOf(oldv.GetType());
+					newValue = oldv is IEnumerable ? ObjectProducer.CreateInstanceOf(oldv.GetType()) : oldv;
 					IList newv_list = newValue as IList;
 					if(newv_list != null)
 					{
@@ -424,7 +427,7 @@ namespace WPFHelpers.Utils
 						m.RestoreFrom(oldv, newValue);
 				}
 
-				if(IsCallbackHost() && newValue != null)
+				if(IsCallbackHost())
 				{
 					ICloneSerializeCallback d2 = oldv as ICloneSerializeCallback;
 					ICloneSerializeCallback d3 = newValue as ICloneSerializeCallback;
@@ -440,6 +443,30 @@ namespace WPFHelpers.Utils
 						d3.ResumeDeserializationCallback();
 						d3.OnDeserialized();
 					}
+				}
+			}
+
+			private void RestoreSourceOnly(object target)
+			{
+				object oldv;
+				if(IsDoNotTouch() || IsMarked())
+				{
+					oldv = GetValue2();
+					GetField().SetValue(target, oldv);
+				}
+				else if(GetIndex() >= 0)
+					oldv = ((IList)target)[GetIndex()];
+				else if(GetKey() != null)
+					oldv = ((IDictionary)target)[GetKey()];
+				else
+					oldv = GetField().GetValue(target);
+				foreach(Mapping m in GetChildren())
+					m.RestoreSourceOnly(oldv);
+				ICloneSerializeCallback d2 = oldv as ICloneSerializeCallback;
+				if(IsCallbackHost() && d2 != null)
+				{
+					d2.ResumeDeserializationCallback();
+					d2.OnDeserialized();
 				}
 			}
 		}
@@ -520,7 +547,18 @@ namespace WPFHelpers.Utils
 				// after. The clone's callback is resumed only after every mapping is restored.
 				if(suspended)
 					cs.SuspendDeserializationCallback();
-				Serializer.Serialize(stream, obj);
+				try
+				{
+					Serializer.Serialize(stream, obj);
+				}
+				catch
+				{
+					if(suspended)
+						cs.ResumeDeserializationCallback();
+					foreach(Mapping m in mapping)
+						m.RestoreFrom(obj, null);
+					throw;
+				}
 				if(suspended)
 					cs.ResumeDeserializationCallback();
 

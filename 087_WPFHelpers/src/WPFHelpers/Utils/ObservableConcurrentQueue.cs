@@ -103,7 +103,7 @@ namespace WPFHelpers.Utils
                     new NotifyCollectionChangedEventArgs(action));
             else
                 CollectionChanged?.Invoke(this,
-                    new NotifyCollectionChangedEventArgs(action, item, item == null ? -1 : Count));
+                    new NotifyCollectionChangedEventArgs(action, item, item == null ? -1 : Count - 1));
             // Count is announced after every collection change, so bindings on Count refresh
             // without a separate call.
             OnPropertyChanged("Count");

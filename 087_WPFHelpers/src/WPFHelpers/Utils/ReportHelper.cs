@@ -91,8 +91,8 @@ public static partial class ReportHelper
 		public ushort nCopies;
 		/// <summary>HMODULE handle to the application that contains hook </summary>
 		public nint hInstance;//HMODULE handle of the application that contains the hook function identified by the lpfnPrintHook member.
-		/// <summary>Specifies a 32-bit, application-defined value that the system passes to the hook when it processes the WM_INITDIALOG message </summary>
-		public int lCustData;
+		/// <summary>Specifies a pointer-sized, application-defined value that the system passes to the hook when it processes the WM_INITDIALOG message </summary>
+		public nint lCustData;
 		/// <summary>Points to a PRINTHOOKPROC hook procedure that can process messages intended for the dialog box.</summary>
 		public PrintHookProc? lpfnPrintHook;
 		/// <summary>(ref required) Points to a SETUPHOOKPROC hook procedure that can process messages intended for the Print Setup dialog box for the PrintDlg.</summary>

@@ -73,9 +73,12 @@ namespace WPFHelpers.Validation
                     //validate max and min
                     if (fieldName.Equals("GValidatedPropSizeDouble"))
                     {
-                        // For the size field, any number that parses is still rejected with the
-                        // size message; limits are not consulted.
-                        return new ValidationResult(false, string.Format(StringTable.ValidationRules_ValidSize));
+                        // For the size field, a number outside the limits is rejected with the
+                        // size message.
+                        if ((aNumber > max) || (aNumber < min))
+                        {
+                            return new ValidationResult(false, string.Format(StringTable.ValidationRules_ValidSize));
+                        }
                     }
                     else if (((fieldName.Equals("GValidatedPropEditDouble")) && ((aNumber > max) || (aNumber < min))) ||
                                 ((value.ToString() != "") && (fieldName.Equals("GValidatedPropLocationDouble")) && (((aNumber > max) || (aNumber < min)))))

@@ -47,9 +47,8 @@ namespace WPFHelpers.Validation
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             int num = 0;
-            // A null value with IsMinMaxValue false still reaches value.ToString() and throws;
-            // only when the flag is true is null reported as an invalid integer.
-            if ((this.IsMinMaxValue && value == null) || !int.TryParse(value.ToString(), out num))
+            // A null value is reported as an invalid integer whether or not IsMinMaxValue is set.
+            if ((this.IsMinMaxValue && value == null) || !int.TryParse(value?.ToString(), out num))
             {
                 return new ValidationResult(false, (string.Format(StringTable.IntegerValidationRules_InvalidInteger, _fieldName)));
             }

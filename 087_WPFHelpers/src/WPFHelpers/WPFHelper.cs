@@ -468,20 +468,31 @@ namespace WPFHelpers
         }
 
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public static BitmapSource GetScreen(System.Windows.Forms.Control wb)
         {
             Rectangle bounds = wb.ClientRectangle;
-            // The bitmap is sized from ClientRectangle, but drawing uses Bounds.
+            // The bitmap is sized from ClientRectangle, and drawing uses the same rectangle.
             Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
-            wb.DrawToBitmap(bitmap, wb.Bounds);
+            wb.DrawToBitmap(bitmap, bounds);
 
-            // The GDI handle from GetHbitmap is passed inline and never kept, so it is not
-            // released here.
-            var bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                      bitmap.GetHbitmap(),
+            // The GDI handle from GetHbitmap is released once the conversion is done.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            BitmapSource bitmapSource;
+            try
+            {
+                bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                      hBitmap,
                       IntPtr.Zero,
                       Int32Rect.Empty,
                       BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
             // Freezing lets the BitmapSource be used from other threads. It also lets the source
             // bitmap be disposed right after conversion.
@@ -515,10 +526,15 @@ namespace WPFHelpers
                         string[] names = rk.GetSubKeyNames();
                         for (int i = 0; i < names.Length; i += 1)
                         {
-                            // This compares subkey names, not the DisplayName values inside them,
+                            // This compares subkey names and the DisplayName values inside them,
                             // ignoring case under the current culture.
                             if (names[i].Equals(displayName, StringComparison.CurrentCultureIgnoreCase))
                                 return true;
+                            using (RegistryKey sk = rk.OpenSubKey(names[i]))
+                            {
+                                if (sk != null && string.Equals(sk.GetValue("DisplayName") as string, displayName, StringComparison.CurrentCultureIgnoreCase))
+                                    return true;
+                            }
                         }
                     }
                     finally

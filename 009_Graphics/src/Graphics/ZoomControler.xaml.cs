@@ -117,8 +117,10 @@ namespace Graphics
             switch(cmbZoomLevel.SelectedIndex)
             {
                 case 0: // Fit To Screen
-                    // FitToWindow is never above 1, so this preset never zooms past 100%.
-                    ZoomSlider.Value = Math.Log(FitToWindow, 2);
+                    // FitToWindow is never above 1, so this preset never zooms past 100%; it is 0
+                    // until the view has set it, and the log of 0 is not a slider value.
+                    if (FitToWindow > 0)
+                        ZoomSlider.Value = Math.Log(FitToWindow, 2);
                     break;
                 case 2: // 400%
                     ZoomSlider.Value = Math.Log(4, 2);

@@ -36,17 +36,14 @@ namespace Graphics.Objects.ChartObjects
                 {
                     var startType = (GraphFlags)Config.HistoricalDataDates.IndexCBStart;
                     var endType = (GraphFlags)Config.HistoricalDataDates.IndexCBEnd;
-                    // The current UTC offset is used for both dates, whatever offset applies on
-                    // those dates.
-                    TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
-
                     var finalDate = Config.HistoricalDataDates.StartDate;
-                    // Milliseconds from EpochStart, shifted from local to UTC. With offset +2h and
-                    // a start one local day after EpochStart: 86,400,000 - 7,200,000 = 79,200,000.
-                    var span = finalDate.Value - EpochStart - utcOffset;
+                    // Milliseconds from EpochStart, shifted from local to UTC by the offset of that
+                    // date. With offset +2h and a start one local day after EpochStart:
+                    // 86,400,000 - 7,200,000 = 79,200,000.
+                    var span = finalDate.Value - EpochStart - TimeZoneInfo.Local.GetUtcOffset(finalDate.Value);
                     var startOffset = (long)span.TotalMilliseconds;
                     finalDate = Config.HistoricalDataDates.EndDate;
-                    span = finalDate.Value - EpochStart - utcOffset;
+                    span = finalDate.Value - EpochStart - TimeZoneInfo.Local.GetUtcOffset(finalDate.Value);
                     var endOffset = (long)span.TotalMilliseconds;
 
                     var startTagName = Config.HistoricalDataDates.TagNameStartDate;

@@ -40,13 +40,11 @@ namespace Graphics.Objects.ChartObjects
                 {
                     DateBoundKind startKind = (DateBoundKind)Config.HistoricalDataDates.IndexCBStart;
                     DateBoundKind endKind = (DateBoundKind)Config.HistoricalDataDates.IndexCBEnd;
-                    TimeSpan nTimeZoneOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
-
                     // The date is stored relative to createdAt and shifted back by the local UTC
-                    // offset of the moment the script is built. For example, a start date two
-                    // hours after createdAt with a +01:00 offset gives 3600000 ms.
-                    long startMilliseconds = (long)(Config.HistoricalDataDates.StartDate.Value - createdAt - nTimeZoneOffset).TotalMilliseconds;
-                    long endMilliseconds = (long)(Config.HistoricalDataDates.EndDate.Value - createdAt - nTimeZoneOffset).TotalMilliseconds;
+                    // offset of that date. For example, a start date two hours after createdAt
+                    // with a +01:00 offset gives 3600000 ms.
+                    long startMilliseconds = (long)(Config.HistoricalDataDates.StartDate.Value - createdAt - TimeZoneInfo.Local.GetUtcOffset(Config.HistoricalDataDates.StartDate.Value)).TotalMilliseconds;
+                    long endMilliseconds = (long)(Config.HistoricalDataDates.EndDate.Value - createdAt - TimeZoneInfo.Local.GetUtcOffset(Config.HistoricalDataDates.EndDate.Value)).TotalMilliseconds;
 
                     string startTagName = Config.HistoricalDataDates.TagNameStartDate;
                     string endTagName = Config.HistoricalDataDates.TagNameEndDate;

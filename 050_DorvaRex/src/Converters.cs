@@ -771,8 +771,8 @@ namespace DorvaRex
                 }
 
                 // Characters are paired into words, first character high and second low. An odd
-                // final character becomes that word's high byte, since padding is added only on
-                // the left up to eight bits.
+                // final character becomes that word's high byte, since its low byte is padded
+                // with zeros on the right.
                 var texto2 = new string[finalUtxo.Length / 2 + finalUtxo.Length % 2];
 
                 for (int j = 0, w = 0; j < texto2.Length; j++, w += 2)
@@ -782,8 +782,8 @@ namespace DorvaRex
 
                 for (int j = 0; j < texto2.Length; j++)
                 {
-                    while (texto2[j].Length < 8)
-                        texto2[j] = '0' + texto2[j];
+                    while (texto2[j].Length < 16)
+                        texto2[j] = texto2[j] + '0';
 
                     valuesU.Add((ushort)BinaryToDecimal(texto2[j]));
                 }

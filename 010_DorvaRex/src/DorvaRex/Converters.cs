@@ -647,11 +647,11 @@ namespace DorvaRex{
                 }
 
                 // An odd number of bytes leaves the last word with only a high byte. For example,
-                // "ABC" gives 0x4142 and 0x43, where 0x43 is not shifted up.
+                // "ABC" gives 0x4142 and 0x4300.
                 var words = new string[binaries.Length / 2 + binaries.Length % 2];
                 for (int i = 0, j = 0; i < words.Length; i++, j += 2)
                 {
-                    words[i] = (binaries.Length > j ? binaries[j] : "") + (binaries.Length > j + 1 ? binaries[j + 1] : "");
+                    words[i] = (binaries.Length > j ? binaries[j] : "") + (binaries.Length > j + 1 ? binaries[j + 1] : "00000000");
                 }
 
                 for (var i = 0; i < words.Length; i++)

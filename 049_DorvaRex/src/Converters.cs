@@ -646,15 +646,15 @@ namespace DorvaRex
                         binaries[i] = "0" + binaries[i];
                 }
 
-                // An odd character count adds one more register whose missing byte is empty,
-                // leaving that character in the low byte for big-endian or high for little-endian
-                // once padded.
+                // An odd character count adds one more register whose missing byte is zero, so
+                // that character lands in the high byte for big-endian and the low byte for
+                // little-endian.
                 string[] words = new string[binaries.Length / 2 + binaries.Length % 2];
                 int index = 0;
                 for (int k = 0; k < words.Length; k++)
                 {
                     string first = binaries.Length > index ? binaries[index] : "";
-                    string second = binaries.Length > index + 1 ? binaries[index + 1] : "";
+                    string second = binaries.Length > index + 1 ? binaries[index + 1] : "00000000";
                     // Big-endian or an empty setting puts the first character in the high byte, so
                     // "AB" becomes 0x4142.
                     if (String.IsNullOrEmpty((string)t) || ((string)t).ToLower().Contains("big-endian"))

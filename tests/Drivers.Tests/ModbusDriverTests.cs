@@ -87,5 +87,19 @@ namespace Drivers.Tests
             Assert.Equal(2, LoadedDriver.Get(item, "Status"));
             Assert.Single(driver.ReadFinished);
         }
+
+        [Fact]
+        public void WritesAnOddLengthStringHighByteFirst()
+        {
+            using var server = new ModbusTestServer();
+            var (driver, config) = Connect(server);
+
+            var text = driver.Create("DorvaRex.DriverItem", ("Io", "HoldingRegister"), ("Address", "41"), ("Type", "String"), ("Length", "2"));
+            LoadedDriver.Set(text, "Values", new List<object> { "ABC" });
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", text)));
+
+            // "ABC" is 0x4142 then 0x4300: the last character takes the high byte as the others do.
+            Assert.Equal(new ushort[] { 0x4142, 0x4300 }, server.HoldingRegisters[40..42]);
+        }
     }
 }

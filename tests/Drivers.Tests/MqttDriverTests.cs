@@ -114,5 +114,31 @@ namespace Drivers.Tests
             driver.Call("Disconnect");
             await broker.StopAsync();
         }
+
+        [Fact]
+        public async Task SuccessfulWriteClearsAnEarlierErrorStatus()
+        {
+            int port = FreePort();
+            var options = new MqttServerOptionsBuilder().WithDefaultEndpoint()
+                .WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointPort(port).Build();
+            using var broker = new MqttServerFactory().CreateMqttServer(options);
+            await broker.StartAsync();
+
+            var driver = LoadedDriver.Load("TordaLinMqtt", "Mqtt");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", port.ToString()));
+            Assert.Equal(0, driver.Call("Connect", config));
+            Assert.Equal(0, driver.Call("Read", config, driver.Items("Read", driver.Create("DorvaRex.DriverItem", ("Topic", "plant/line1/level")))));
+
+            // The item's last write timed out (status 31); this write goes through.
+            var writer = driver.Create("DorvaRex.DriverItem", ("Topic", "plant/line1/level"), ("QoS", "1"));
+            LoadedDriver.Set(writer, "Status", 31);
+            LoadedDriver.Set(writer, "Values", new List<object> { 7 });
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", writer)));
+            Assert.True(driver.WriteFinished.TryTake(out var written, 5000));
+            Assert.Equal(0, LoadedDriver.Get(written, "Status"));
+
+            driver.Call("Disconnect");
+            await broker.StopAsync();
+        }
     }
 }

@@ -174,7 +174,8 @@ namespace ZentaDex.Libs
                         var attachmentsList = attachments.Split(';');
                         for (var i = 0; i < attachmentsList.Length; i++)
                         {
-                            var attachmentPath = attachmentsList[i].Replace("/", "\\").Replace("\\\\", "\\").Trim();
+                            var attachmentPath = attachmentsList[i].Replace("/", "\\").Trim();
+                            attachmentPath = (attachmentPath.StartsWith("\\\\") ? "\\" : "") + attachmentPath.Replace("\\\\", "\\");
                             if (string.IsNullOrEmpty(attachmentPath)) continue;
                             errorString2 = "SVApplications.SendEmail: " + string.Format(StringTable.SVApplications_SendEmail_AttachmentNotFound, attachmentPath);
                             if (!System.IO.File.Exists(attachmentPath))

@@ -1058,7 +1058,7 @@ namespace ZentaDex.Libs
 						continue;
 					}
 					found = true;
-					result = prop.Value!.ToString();
+					result = prop.Value?.ToString() ?? "undefined";
 					break;
 				}
 				if (!found)

@@ -295,5 +295,27 @@ namespace ZentaDex.Tests
             Assert.True(DorvaRex.AppendTags("Tank", "Database", new Dictionary<string, Dictionary<string, string>> { { "Copy", address } }));
             Assert.Equal(editor.Server, new CommURI(TagManager.GetITag("Copy").Comm.ValueString).Server);
         }
+
+        [Fact]
+        public void ALibraryKeepsTheSourceTextItIsSavedWith()
+        {
+            PHIFunctionLibraryDocument library = new PHIFunctionLibraryDocument { SourceCode = "int twice(int a)\r\n{return 2 * a;};\r\n\r\n" };
+            DataContractSerializer serializer = new DataContractSerializer(typeof(PHIFunctionLibraryDocument));
+            using MemoryStream stream = new MemoryStream();
+            serializer.WriteObject(stream, library);
+            stream.Position = 0;
+
+            PHIFunctionLibraryDocument read = (PHIFunctionLibraryDocument)serializer.ReadObject(stream);
+            Assert.Equal("int twice(int a)\r\n{return 2 * a;};\r\n\r\n", read.SourceCode);
+        }
+
+        [Fact]
+        public void AJsonObjectWithANullValueGivesAllItsProperties()
+        {
+            Dictionary<string, string> values = SVIntegration.JsonParseToDictionary("{\"Level\":16,\"Unit\":null,\"Name\":\"Tank\"}");
+
+            Assert.Equal(new[] { "Level", "Unit", "Name" }, values.Keys);
+            Assert.Equal("Tank", values["Name"]);
+        }
     }
 }

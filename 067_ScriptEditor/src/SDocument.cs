@@ -802,8 +802,10 @@ namespace ScriptEditor
                 return;
 
             List<String> splitstrings = property.Split('\n').ToList<String>();
+            int lineNumber = 0;
             foreach (String splitstring in splitstrings)
             {
+                lineNumber++;
                 using (var tagEnumerator = new TagEnumerator(splitstring, null))
                 {
                     while (tagEnumerator.MoveNext())
@@ -833,34 +835,34 @@ namespace ScriptEditor
                             // other branches report the stripped name length + 1, which assumes
                             // the tag started with '@'.
                             if (current1.Equals(keyword1) || searchEntry == "*")
-                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, ed.GetReferenceInfo())));
                         }
                         else if (keyword1.StartsWith('@'.ToString()))
                         {
                             keyword1 = keyword1.Substring(1);
                             if (current1.StartsWith(keyword1) || searchEntry == "@*")
-                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
                         }
                         else if (keyword1.StartsWith("*") && keyword1.EndsWith("*"))
                         {
                             keyword1 = keyword1.Replace("*", "");
                             if (current1.Contains(keyword1))
-                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
                         }
                         else if (keyword1.StartsWith("*"))
                         {
                             keyword1 = keyword1.Substring(1);
                             if (current1.EndsWith(keyword1))
-                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
                         }
                         else if (keyword1.EndsWith("*"))
                         {
                             keyword1 = keyword1.Replace("*", "");
                             if (current1.StartsWith(keyword1))
-                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
                         }
                         else if (current1.Contains(keyword1) || searchEntry == "*")
-                            list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
+                            list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new ScriptEditorReference(Name, lineNumber, tagEnumerator.Current.Position, current1.Length + 1, ed.GetReferenceInfo())));
                     }
                 }
 
@@ -894,7 +896,7 @@ namespace ScriptEditor
                             var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text).ToLower() : (isMatchWholeWord ? str1 : text);
                             if (currently == searching)
                             {
-                                list.Add(CreateTagReference(function, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, count, str1.Length, ed.GetReferenceInfo())));
+                                list.Add(CreateTagReference(function, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));
                                 isFound = true;
                                 break;
                             }
@@ -910,7 +912,7 @@ namespace ScriptEditor
                                 var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text).ToLower() : (isMatchWholeWord ? str1 : text);
                                 if (currently == searching)
                                 {
-                                    list.Add(CreateTagReference(function, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, count, str1.Length, ed.GetReferenceInfo())));
+                                    list.Add(CreateTagReference(function, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));
                                     break;
                                 }
                             }
@@ -931,7 +933,7 @@ namespace ScriptEditor
                                 {
                                     if ((function + "." + argument).Equals(isMatchWholeWord ? str1 : text))
                                     {
-                                        list.Add(CreateTagReference(function + "." + argument, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, count, str1.Length, ed.GetReferenceInfo())));
+                                        list.Add(CreateTagReference(function + "." + argument, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));
                                         isFound = true;
                                         break;
                                     }
@@ -952,7 +954,7 @@ namespace ScriptEditor
                                     {
                                         if ((function + "." + argument).Equals(isMatchWholeWord ? str1 : text))
                                         {
-                                            list.Add(CreateTagReference(function + "." + argument, new ScriptEditorReference(Name, splitstrings.IndexOf(splitstring) + 1, count, str1.Length, ed.GetReferenceInfo())));
+                                            list.Add(CreateTagReference(function + "." + argument, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));
                                             break;
                                         }
                                     }

@@ -759,9 +759,8 @@ namespace ScriptEditor
                         {
                             logic[line] = logic[line].Remove(column, length);
                             logic[line] = logic[line].Insert(column, newName);
-                            // The shift uses searchEntry.Length, so it is only exact when the
-                            // search text is as long as the matched tag name.
-                            offsetPerLine[reference.Line] += (newName.Length - searchEntry.Length);
+                            // The shift is the inserted length minus the removed length.
+                            offsetPerLine[reference.Line] += (newName.Length - length);
                         }
 
 

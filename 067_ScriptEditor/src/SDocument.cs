@@ -1018,6 +1018,9 @@ namespace ScriptEditor
                 return _conditionsResults[e.Name];
             }
 
+            //Marks the service as visited so a loop between called services ends
+            _conditionsResults[e.Name] = true;
+
             //Obtain all functions called by the service e
             MatchCollection mc = _rexFunctions.Matches(_conditionsDocuments[e.Name].Logic);
             foreach (var item in mc)
@@ -1052,7 +1055,7 @@ namespace ScriptEditor
                     }
 
                     //Searches inside this called service for any cross reference
-                    _conditionsResults[e.Name] = ValidateCrossReferenceForService(_conditionsDocuments[match.ToString().Replace("()", "")], m);
+                    _conditionsResults[e.Name] = _conditionsResults[match.ToString().Replace("()", "")] ?? ValidateCrossReferenceForService(_conditionsDocuments[match.ToString().Replace("()", "")], m);
                     bool? isValidResult = _conditionsResults[e.Name];
                     if (isValidResult == false)
                         return _conditionsResults[e.Name];

@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using Kernel.Helpers;
 using Kernel.Tag;
 using RecipeEditor;
+using RecipeEditor.Mementos;
 using Xunit;
 
 namespace Editors.Tests
@@ -123,6 +125,23 @@ namespace Editors.Tests
             TagManager.Reset();
             TagManager.ReloadPersistent(Path.Combine(folder, "Plant.tg"), false);
             Assert.Equal(3, TagManager.DynamicLength("Queue"));
+        }
+
+        [Fact]
+        public void NestedUndoGroupsAreOneStepClosedByTheOuterEnd()
+        {
+            RecipeUndoRedoHistory<ArrayList> history = new RecipeUndoRedoHistory<ArrayList>(new ArrayList(), -1);
+
+            history.BeginCompoundDo();
+            history.Do(new RecipePathMemento(0, "A.rpf", 1, RecipeSaveMode.File));
+            history.BeginCompoundDo();
+            history.Do(new RecipePathMemento(0, "B.rpf", 1, RecipeSaveMode.File));
+            history.EndCompoundDo();
+            history.Do(new RecipePathMemento(0, "C.rpf", 1, RecipeSaveMode.File));
+            history.EndCompoundDo();
+
+            Assert.Equal(1, history.UndoCount);
+            Assert.Equal(3, ((RecipeCompoundMemento<ArrayList>)history.PeekUndo()).Size);
         }
     }
 }

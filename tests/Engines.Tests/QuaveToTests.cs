@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using _Kernel.Misc;
 using ConfigSuite.ProjectSettings;
 using Kernel.Tag;
 using LibUA;
@@ -130,6 +131,16 @@ namespace Engines.Tests
             ProjectSettingsHandler.OpcUaAnonymous = false;
             Assert.False(server.SessionValidateClientUser(null, new AnonymousIdentityToken("0")));
             Assert.False(server.SessionValidateClientUser(null, new UserIdentityToken("1", "bob", new byte[0], null)));
+        }
+
+        [Fact]
+        public void ValidateItemsAnswersAnHresultAndNotTheItemCount()
+        {
+            NewTag("Level", "Float", 12.5);
+            AppPlugin plugin = new AppPlugin();
+
+            Assert.Equal(HRESULTS.S_OK, plugin.ValidateItems(0, new[] { "Srv.Plant/Level" }, 0, out int[] err));
+            Assert.Equal(HRESULTS.S_OK, plugin.ValidateItems(0, new[] { "Srv.Plant/Level", "Srv.Plant/Level" }, 0, out err));
         }
     }
 }

@@ -356,7 +356,7 @@ namespace EventsEditor
                                     {
                                         lines[row] = lines[row].Remove(col, length);
                                         lines[row] = lines[row].Insert(col, newName);
-                                        newPositions[reference.Line] += newName.Length - searchEntry.Length;
+                                        newPositions[reference.Line] += newName.Length - length;
                                     }
                                 }
 

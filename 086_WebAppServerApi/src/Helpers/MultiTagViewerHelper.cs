@@ -149,13 +149,15 @@ namespace WebAppServerApi.Helpers
             List<MultiTagViewerRowConfig> mtvRows = new List<MultiTagViewerRowConfig>();
 
             List<List<ITagProperty>> tagValues = new List<List<ITagProperty>>();
+            List<int> columnIndexes = new List<int>();
 
-            foreach (var item in list)
+            for (int c = 0; c < list.Count; c++)
             {
-                var tv = GetTagValues(dataSource, item.Path, dataSourceTag);
+                var tv = GetTagValues(dataSource, list[c].Path, dataSourceTag);
                 if (tv.Count > 0)
                 {
                     tagValues.Add(new List<ITagProperty>(tv));
+                    columnIndexes.Add(c);
                 }
             }
 
@@ -178,8 +180,7 @@ namespace WebAppServerApi.Helpers
                     for (int j = 0; j < tagValues.Count; j++)
                     {
                         var item = tagValues[j];
-                        // The name is read from item[i] but the index from item[i - startIndx].
-                        // The two match only when startIndx is 0.
+                        // The name and the index are both read from item[i].
                         var str = (string)((ITag)item[i].Tag).Name.Value;
                         str = str.Replace('\\', '/');
                         if (str.Contains('/'))
@@ -196,7 +197,7 @@ namespace WebAppServerApi.Helpers
 
                         // The cell text is "<name>;<index>", with any spaces removed from the
                         // name.
-                        mtvRows[i - startIndx].ColumnsTagPath[j] = str + ";" + item[i - startIndx].Index.ToString();
+                        mtvRows[i - startIndx].ColumnsTagPath[columnIndexes[j]] = str + ";" + item[i].Index.ToString();
                         str = null;
                     }
                 }

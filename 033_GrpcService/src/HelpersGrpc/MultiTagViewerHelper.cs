@@ -153,13 +153,15 @@ namespace GrpcService.HelpersGrpc
         {
             List<MultiTagViewerRowConfig> finalConfig = new List<MultiTagViewerRowConfig>();
             List<List<ITagProperty>> tagsColumns = new List<List<ITagProperty>>();
+            List<int> columnIndexes = new List<int>();
 
-            foreach (MultiTagViewerItem columnPath in columnsPath)
+            for (int c = 0; c < columnsPath.Count; c++)
             {
-                List<ITagProperty> tagsPropertiesByPath = GetTagsProperties(dataSource, columnPath.Path, tagResource);
+                List<ITagProperty> tagsPropertiesByPath = GetTagsProperties(dataSource, columnsPath[c].Path, tagResource);
                 if (tagsPropertiesByPath != null && tagsPropertiesByPath.Count > 0)
                 {
                     tagsColumns.Add(new List<ITagProperty>(tagsPropertiesByPath));
+                    columnIndexes.Add(c);
                 }
             }
 
@@ -169,9 +171,8 @@ namespace GrpcService.HelpersGrpc
                 // columns are indexed by the same k and must have at least as many entries.
                 for (int k = 0; k < tagsColumns[0].Count; k++)
                 {
-                    // Slots are sized by every requested column, but only columns that resolved
-                    // are filled, in order, so a column that was skipped shifts the later ones
-                    // left.
+                    // Slots are sized by every requested column; a column that resolved nothing
+                    // leaves its own slot empty.
                     finalConfig.Add(new MultiTagViewerRowConfig(k, columnsPath.Count));
 
                     for (int j = 0; j < tagsColumns.Count; j++)
@@ -186,7 +187,7 @@ namespace GrpcService.HelpersGrpc
                         {
                             tagPath = tagPath.Split('/')[(tagPath.Split('/').Length-1)];
                         }
-                        finalConfig[k].ColumnsTagPath[j] = tagPath + ";" + auxTagsColumn[k].Index;
+                        finalConfig[k].ColumnsTagPath[columnIndexes[j]] = tagPath + ";" + auxTagsColumn[k].Index;
                         tagPath = null;
                     }
                 }

@@ -1084,13 +1084,11 @@ namespace WebAppServerApi.Controllers
         [HttpPost("getTagHistory")]
         public string GetTagHistory([FromBody] TagHistoryModel model)
         {
-            TimeSpan zoneOffsetHours = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
             DateTime epocDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            epocDate += zoneOffsetHours;
             string[] history = new string[0];
 
-            DateTime start = epocDate.AddMilliseconds(model.startDate);
-            DateTime end = epocDate.AddMilliseconds(model.endDate);
+            DateTime start = TimeZoneInfo.ConvertTimeFromUtc(epocDate.AddMilliseconds(model.startDate), TimeZoneInfo.Local);
+            DateTime end = TimeZoneInfo.ConvertTimeFromUtc(epocDate.AddMilliseconds(model.endDate), TimeZoneInfo.Local);
             if (OnGetTagHistoryEvent != null)
             {
                 history = OnGetTagHistoryEvent.Invoke(getTagNames(model.tagName), start, end, model.interval);
@@ -1139,11 +1137,10 @@ namespace WebAppServerApi.Controllers
         [HttpPost("getTagsHistory")]
         public string GetTagsHistory([FromBody] TagHistoryModel model)
         {
-            TimeSpan zoneOffsetHours = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
-            DateTime epocDate = new DateTime(1970, 1, 1, 0, 0, 0, 0) + zoneOffsetHours;
+            DateTime epocDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             Dictionary<string, List<string>> history = null;
-            DateTime start = epocDate.AddMilliseconds(model.startDate);
-            DateTime end = epocDate.AddMilliseconds(model.endDate);
+            DateTime start = TimeZoneInfo.ConvertTimeFromUtc(epocDate.AddMilliseconds(model.startDate), TimeZoneInfo.Local);
+            DateTime end = TimeZoneInfo.ConvertTimeFromUtc(epocDate.AddMilliseconds(model.endDate), TimeZoneInfo.Local);
             if (OnGetTagsHistoryEvent != null)
             {
                 List<string> tagsName = new();

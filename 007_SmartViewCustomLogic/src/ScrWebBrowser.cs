@@ -17,10 +17,9 @@ namespace SmartView.CustomLogic
     public class ScrWebBrowser : IDocumentLogic, IDisposable
     {
         /// <summary>
-        /// Static, so every instance of this screen shares one window, and the last Document set
-        /// wins; Dispose on any instance clears it for all.
+        /// Per instance, so each screen keeps its own window and Dispose clears only this one.
         /// </summary>
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
 
         /// <summary>
         /// Held per type, not per screen instance.
@@ -46,56 +45,56 @@ namespace SmartView.CustomLogic
             }
         }
         
-        static IGWindow Window
+        IGWindow Window
         {
             get { return m_oWindow; }
         } 
-        static double Width
+        double Width
         { 
 	        get { return m_oWindow.Width;  }
 	        set { m_oWindow.Width = value; }
         }
-        static double Height
+        double Height
         { 
 	        get { return m_oWindow.Height;  }
 	        set { m_oWindow.Height = value; }
         }
-        static double Left
+        double Left
         { 
 	        get { return m_oWindow.Left;  }
 	        set { m_oWindow.Left = value; }
         }
-        static double Top
+        double Top
         { 
 	        get { return m_oWindow.Top;  }
 	        set { m_oWindow.Top = value; }
         }
-        static string Title
+        string Title
         { 
 	        get { return m_oWindow.Title;  }
 	        set { m_oWindow.Title = value; }
         }
-        static void Maximize()
+        void Maximize()
         {
             m_oWindow.Maximize();
         }
-        static void Minimize()
+        void Minimize()
         {
             m_oWindow.Minimize();
         }
-        static void Restore()
+        void Restore()
         {
             m_oWindow.Restore();
         }
-        static void Close()
+        void Close()
         {
         	m_oWindow.Close();
 		}		
-		static void Print(string title)
+		void Print(string title)
 		{
 	        m_oWindow.Print(title);
 		}		
-		static void PrintTo(string printerName)
+		void PrintTo(string printerName)
 		{
 	        m_oWindow.PrintTo(printerName);
 		}		

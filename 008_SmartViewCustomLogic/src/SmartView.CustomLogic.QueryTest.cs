@@ -11,10 +11,9 @@ namespace SmartView.CustomLogic
     public class QueryTest : IDocumentLogic, IDisposable
     {
         /// <summary>
-        /// Static, so every instance shares one window: setting Document on any instance replaces
-        /// it, and disposing any instance clears it for all.
+        /// Per instance, so each screen keeps its own window and Dispose clears only this one.
         /// </summary>
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
         private static bool IsRunningWeb;
         private IGDataGrid m_DataGrid1;
         private IButton m_Button1;
@@ -30,19 +29,19 @@ namespace SmartView.CustomLogic
                 this.m_Button1 = (IButton)value.getScriptGraphicObjectByName("Button1");
             }
         }
-        private static IGWindow Window => m_oWindow;
-        private static double Width { get => m_oWindow.Width; set => m_oWindow.Width = value; }
-        private static double Height { get => m_oWindow.Height; set => m_oWindow.Height = value; }
-        private static double Left { get => m_oWindow.Left; set => m_oWindow.Left = value; }
-        private static double Top { get => m_oWindow.Top; set => m_oWindow.Top = value; }
-        private static string Title { get => m_oWindow.Title; set => m_oWindow.Title = value; }
+        private IGWindow Window => m_oWindow;
+        private double Width { get => m_oWindow.Width; set => m_oWindow.Width = value; }
+        private double Height { get => m_oWindow.Height; set => m_oWindow.Height = value; }
+        private double Left { get => m_oWindow.Left; set => m_oWindow.Left = value; }
+        private double Top { get => m_oWindow.Top; set => m_oWindow.Top = value; }
+        private string Title { get => m_oWindow.Title; set => m_oWindow.Title = value; }
 
-        private static void Maximize() => m_oWindow.Maximize();
-        private static void Minimize() => m_oWindow.Minimize();
-        private static void Restore() => m_oWindow.Restore();
-        private static void Close() => m_oWindow.Close();
-        private static void Print(string title) => m_oWindow.Print(title);
-        private static void PrintTo(string printerName) => m_oWindow.PrintTo(printerName);
+        private void Maximize() => m_oWindow.Maximize();
+        private void Minimize() => m_oWindow.Minimize();
+        private void Restore() => m_oWindow.Restore();
+        private void Close() => m_oWindow.Close();
+        private void Print(string title) => m_oWindow.Print(title);
+        private void PrintTo(string printerName) => m_oWindow.PrintTo(printerName);
 
         private IGDataGrid DataGrid1 => this.m_DataGrid1;
         private IButton Button1 => this.m_Button1;

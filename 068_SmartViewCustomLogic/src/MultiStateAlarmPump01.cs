@@ -290,10 +290,9 @@ namespace SmartView.CustomLogic
         #region Handling Symbol References
 
         /// <summary>
-        /// The window is static, so the last Document set on any instance decides which window all
-        /// instances' window helpers act on.
+        /// Per instance: the window helpers act on this screen's own window.
         /// </summary>
-        static IGWindow m_oWindow;
+        IGWindow m_oWindow;
 
         public IGDocumentWrapper Document
         {
@@ -324,40 +323,40 @@ namespace SmartView.CustomLogic
         #endregion
         #region Window Property Accessors
 
-        static IGWindow Window
+        IGWindow Window
         {
             get { return m_oWindow; }
         }
 
-        static double Width
+        double Width
         {
             get { return m_oWindow.Width; }
 
             set { m_oWindow.Width = value; }
         }
 
-        static double Height
+        double Height
         {
             get { return m_oWindow.Height; }
 
             set { m_oWindow.Height = value; }
         }
 
-        static double Left
+        double Left
         {
             get { return m_oWindow.Left; }
 
             set { m_oWindow.Left = value; }
         }
 
-        static double Top
+        double Top
         {
             get { return m_oWindow.Top; }
 
             set { m_oWindow.Top = value; }
         }
 
-        static string Title
+        string Title
         {
             get { return m_oWindow.Title; }
 
@@ -367,27 +366,27 @@ namespace SmartView.CustomLogic
         #endregion
         #region Window Method Wrappers
 
-        static void Maximize()
+        void Maximize()
         {
             m_oWindow.Maximize();
         }
 
-        static void Minimize()
+        void Minimize()
         {
             m_oWindow.Minimize();
         }
 
-        static void Restore()
+        void Restore()
         {
             m_oWindow.Restore();
         }
 
-        static void Close()
+        void Close()
         {
             m_oWindow.Close();
         }
 
-        static void Print(string title)
+        void Print(string title)
         {
             m_oWindow.Print(title);
         }
@@ -426,8 +425,7 @@ namespace SmartView.CustomLogic
 
         /// <summary>
         /// Each drawing object is disposed once and its field cleared, so a second Dispose call
-        /// does nothing. The window is only dereferenced, not disposed, and since it is static this
-        /// also clears it for other instances.
+        /// does nothing. The window is only dereferenced, not disposed, for this instance only.
         /// </summary>
         public void Dispose()
         {

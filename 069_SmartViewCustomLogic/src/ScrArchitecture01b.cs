@@ -11,7 +11,7 @@ namespace SmartView.CustomLogic
 {
     public class ScrArchitecture01b : IDocumentLogic, IDisposable
     {
-		private static IGWindow m_oWindow;
+		private IGWindow m_oWindow;
 		private static Boolean IsRunningWeb;
   		private IRectangle m_Rectangle4;
         private ILine m_Line29;
@@ -91,12 +91,11 @@ namespace SmartView.CustomLogic
 		/// <summary>
 		/// Binds every named drawing object when the host supplies the document. The names must
 		/// match the objects in the drawing exactly; a cast to the wrong interface throws
-		/// InvalidCastException here. The window is stored in a static field, so the last document
-		/// assigned wins for every instance of this class.
+		/// InvalidCastException here. The window is stored per instance.
 		/// </summary>
 		public IGDocumentWrapper Document {set 
 	     {
-			// The window is taken first so the static window helpers work even if a later lookup
+			// The window is taken first so the window helpers work even if a later lookup
 			// fails.
 			m_oWindow = value.getWindow();
 			m_Rectangle4= (IRectangle) value.getScriptGraphicObjectByName("Rectangle4");
@@ -176,11 +175,10 @@ namespace SmartView.CustomLogic
 		}}
 
 		/// <summary>
-		/// The window helpers below all go through the static m_oWindow. They throw
-		/// NullReferenceException before Document is set and after Dispose clears it, and they act
-		/// on the window of whichever instance set it last.
+		/// The window helpers below all go through this instance's m_oWindow. They throw
+		/// NullReferenceException before Document is set and after Dispose clears it.
 		/// </summary>
-		private static IGWindow Window
+		private IGWindow Window
         {
 			get
             {
@@ -188,7 +186,7 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static double Width
+		private double Width
         {
 			get
             {
@@ -200,7 +198,7 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static double Height
+		private double Height
         {
 			get
             {
@@ -212,7 +210,7 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static double Left
+		private double Left
         {
 			get
             {
@@ -224,7 +222,7 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static double Top
+		private double Top
         {
 			get
             {
@@ -236,7 +234,7 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static string Title
+		private string Title
         {
 			get
             {
@@ -248,32 +246,32 @@ namespace SmartView.CustomLogic
 			}
 		}
 
-		private static void Maximize()
+		private void Maximize()
         {
 			m_oWindow.Maximize();
 		}
 
-		private static void Minimize()
+		private void Minimize()
         {
 			m_oWindow.Minimize();
 		}
 
-		private static void Restore()
+		private void Restore()
         {
 			m_oWindow.Restore();
 		}
 
-		private static void Close()
+		private void Close()
         {
 			m_oWindow.Close();
 		}
 
-		private static void Print(string title)
+		private void Print(string title)
         {
 			m_oWindow.Print(title);
 		}
 		
-		private static void PrintTo(string printerName)
+		private void PrintTo(string printerName)
         {
 			m_oWindow.PrintTo(printerName);
 		}
@@ -1586,8 +1584,7 @@ namespace SmartView.CustomLogic
 		/// <summary>
 		/// Releases each bound top-level object once and nulls the field, so a second Dispose call
 		/// does nothing. Children reached by position are not released one by one; they are only
-		/// reachable through their parent groups. Clearing the static window affects every instance
-		/// of this class, not just this one.
+		/// reachable through their parent groups. The window is cleared for this instance only.
 		/// </summary>
 		public void Dispose()
         {
@@ -1962,7 +1959,7 @@ namespace SmartView.CustomLogic
 				m_Group34 = null;
 			}
 			
-	      	// Clearing the shared window makes the static window helpers unusable until another
+	      	// Clearing the window makes this instance's window helpers unusable until another
 	      	// document is assigned.
 	      	if (m_oWindow != null)
 			{

@@ -17,10 +17,9 @@ namespace SmartView.CustomLogic
     public class ScrDataGrid : IDocumentLogic, IDisposable
     {
         /// <summary>
-        /// This field is static, so every instance shares one window. The last Document assigned
-        /// decides which window Width, Height, Title and the other window helpers act on.
+        /// Per instance: Width, Height, Title and the other window helpers act on this screen's window.
         /// </summary>
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
 
         private static bool IsRunningWeb = false;
 
@@ -109,62 +108,62 @@ namespace SmartView.CustomLogic
             }
         }
 
-        private static IGWindow Window
+        private IGWindow Window
         {
             get { return m_oWindow; }
         }
 
-        private static double Width
+        private double Width
         {
             get { return m_oWindow.Width; }
             set { m_oWindow.Width = value; }
         }
 
-        private static double Height
+        private double Height
         {
             get { return m_oWindow.Height; }
             set { m_oWindow.Height = value; }
         }
 
-        private static double Left
+        private double Left
         {
             get { return m_oWindow.Left; }
             set { m_oWindow.Left = value; }
         }
 
-        private static double Top
+        private double Top
         {
             get { return m_oWindow.Top; }
             set { m_oWindow.Top = value; }
         }
 
-        private static string Title
+        private string Title
         {
             get { return m_oWindow.Title; }
             set { m_oWindow.Title = value; }
         }
 
-        private static void Maximize()
+        private void Maximize()
         {
             m_oWindow.Maximize();
         }
 
-        private static void Minimize()
+        private void Minimize()
         {
             m_oWindow.Minimize();
         }
 
-        private static void Restore()
+        private void Restore()
         {
             m_oWindow.Restore();
         }
 
-        private static void Close()
+        private void Close()
         {
             m_oWindow.Close();
         }
 
-        private static void Print(string title)
+        private void Print(string title)
         {
             m_oWindow.Print(title);
         }
@@ -653,8 +652,7 @@ namespace SmartView.CustomLogic
                 m_Button9 = null;
             }
 
-            // The window is static and is only dropped, not closed. Other instances lose their
-            // shared reference as well.
+            // This instance's window is only dropped, not closed.
             if (m_oWindow != null)
                 m_oWindow = null;
         }

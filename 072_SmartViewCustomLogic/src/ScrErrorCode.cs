@@ -19,10 +19,9 @@ namespace SmartView.CustomLogic
     public class ScrErrorCode : Graphics.IDocumentLogic, System.IDisposable
     {
         /// <summary>
-        /// The window is static, so it is shared by every instance of this class. Setting Document
-        /// on any instance replaces it, and Dispose on any instance clears it for all.
+        /// Per instance, so each screen keeps its own window and Dispose clears only this one.
         /// </summary>
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
         private ILabel m_Label2;
         private IGAlarmViewer m_Alarm1;
         private IButton m_Button1;
@@ -51,14 +50,14 @@ namespace SmartView.CustomLogic
                 m_AlarmEvent1 = (IGAlarmViewer)value.getScriptGraphicObjectByName("AlarmEvent1");
             }
         }
-        private static IGWindow Window
+        private IGWindow Window
         {
             get
             {
                 return m_oWindow;
             }
         }
-        private static double Width
+        private double Width
         {
             get
             {
@@ -69,7 +68,7 @@ namespace SmartView.CustomLogic
                 m_oWindow.Width = value;
             }
         }
-        private static double Height
+        private double Height
         {
             get
             {
@@ -80,7 +79,7 @@ namespace SmartView.CustomLogic
                 m_oWindow.Height = value;
             }
         }
-        private static double Left
+        private double Left
         {
             get
             {
@@ -91,7 +90,7 @@ namespace SmartView.CustomLogic
                 m_oWindow.Left = value;
             }
         }
-        private static double Top
+        private double Top
         {
             get
             {
@@ -102,7 +101,7 @@ namespace SmartView.CustomLogic
                 m_oWindow.Top = value;
             }
         }
-        private static string Title
+        private string Title
         {
             get
             {
@@ -113,27 +112,27 @@ namespace SmartView.CustomLogic
                 m_oWindow.Title = value;
             }
         }
-        private static void Maximize()
+        private void Maximize()
         {
             m_oWindow.Maximize();
         }
-        private static void Minimize()
+        private void Minimize()
         {
             m_oWindow.Minimize();
         }
-        private static void Restore()
+        private void Restore()
         {
             m_oWindow.Restore();
         }
-        private static void Close()
+        private void Close()
         {
             m_oWindow.Close();
         }
-        private static void Print(string title)
+        private void Print(string title)
         {
             m_oWindow.Print(title);
         }
-        private static void PrintTo(string printerName)
+        private void PrintTo(string printerName)
         {
             m_oWindow.PrintTo(printerName);
         }

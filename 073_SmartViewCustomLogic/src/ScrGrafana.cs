@@ -40,54 +40,53 @@ namespace SmartView.CustomLogic
         #region IGWindow
 
         /// <summary>
-        /// Static, so every instance of this screen shares one window reference and the last
-        /// Document assignment wins; Dispose clears it for all of them.
+        /// Per instance, so each screen keeps its own window and Dispose clears only this one.
         /// </summary>
-        static IGWindow m_oWindow;
+        IGWindow m_oWindow;
 
         static bool IsRunningWeb;
 
-        static IGWindow Window
+        IGWindow Window
         {
             get { return m_oWindow; }
         }
 
-        static double Width
+        double Width
         {
             get { return m_oWindow.Width; }
             set { m_oWindow.Width = value; }
         }
 
-        static double Height
+        double Height
         {
             get { return m_oWindow.Height; }
             set { m_oWindow.Height = value; }
         }
 
-        static double Left
+        double Left
         {
             get { return m_oWindow.Left; }
             set { m_oWindow.Left = value; }
         }
 
-        static double Top
+        double Top
         {
             get { return m_oWindow.Top; }
             set { m_oWindow.Top = value; }
         }
 
-        static string Title
+        string Title
         {
             get { return m_oWindow.Title; }
             set { m_oWindow.Title = value; }
         }
 
-        static void Maximize() { m_oWindow.Maximize(); }
-        static void Minimize() { m_oWindow.Minimize(); }
-        static void Restore() { m_oWindow.Restore(); }
-        static void Close() { m_oWindow.Close(); }
-        static void Print(string title) { m_oWindow.Print(title); }
-        static void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
+        void Maximize() { m_oWindow.Maximize(); }
+        void Minimize() { m_oWindow.Minimize(); }
+        void Restore() { m_oWindow.Restore(); }
+        void Close() { m_oWindow.Close(); }
+        void Print(string title) { m_oWindow.Print(title); }
+        void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
 
         #endregion
 

@@ -18,7 +18,7 @@ namespace SmartView.CustomLogic
 		/// <summary>
 		/// 自身のWindowです。
 		/// </summary>
-		private static IGWindow m_oWindow;
+		private IGWindow m_oWindow;
 		/// <summary>
 		/// Never set in this class, so it stays false unless other code of the same class assigns
 		/// it.
@@ -75,7 +75,7 @@ namespace SmartView.CustomLogic
 			// assignment throws. Elements looked up after a failing line are then left null.
 			set
 			{
-				// The window is kept before the elements so the static Window helpers work as soon
+				// The window is kept before the elements so the Window helpers work as soon
 				// as the screen is bound.
 				m_oWindow = value.getWindow();
 				m_PieGraph1 = (IChart)value.getScriptGraphicObjectByName("PieGraph1");
@@ -122,63 +122,63 @@ namespace SmartView.CustomLogic
 		/// <summary>
 		/// 自身のWindowを設定します。
 		/// </summary>
-		private static IGWindow Window { get { return m_oWindow; } }
+		private IGWindow Window { get { return m_oWindow; } }
 
 		/// <summary>
 		/// サイズを取得または設定します。
 		/// </summary>
-		private static double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }
+		private double Width { get { return m_oWindow.Width; } set { m_oWindow.Width = value; } }
 
 		/// <summary>
 		/// サイズを取得または設定します。
 		/// </summary>
-		private static double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }
+		private double Height { get { return m_oWindow.Height; } set { m_oWindow.Height = value; } }
 
 		/// <summary>
 		/// 初期位置を取得または設定します。
 		/// </summary>
-		private static double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }
+		private double Left { get { return m_oWindow.Left; } set { m_oWindow.Left = value; } }
 
 		/// <summary>
 		/// 初期位置を取得または設定します。
 		/// </summary>
-		private static double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }
+		private double Top { get { return m_oWindow.Top; } set { m_oWindow.Top = value; } }
 
 		/// <summary>
 		/// タイトルを取得または設定します。
 		/// </summary>
-		private static string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }
+		private string Title { get { return m_oWindow.Title; } set { m_oWindow.Title = value; } }
 
 		/// <summary>
 		/// 最大化を行います。
 		/// </summary>
-		private static void Maximize() { m_oWindow.Maximize(); }
+		private void Maximize() { m_oWindow.Maximize(); }
 
 		/// <summary>
 		/// 最小化を行います。
 		/// </summary>
-		private static void Minimize() { m_oWindow.Minimize(); }
+		private void Minimize() { m_oWindow.Minimize(); }
 
 		/// <summary>
 		/// 最大化／最小化の状態を戻します。
 		/// </summary>
-		private static void Restore() { m_oWindow.Restore(); }
+		private void Restore() { m_oWindow.Restore(); }
 
 		/// <summary>
 		/// 画面を閉じます。
 		/// </summary>
-		private static void Close() { m_oWindow.Close(); }
+		private void Close() { m_oWindow.Close(); }
 
 		/// <summary>
 		/// 画面全体を印刷を行います。
 		/// </summary>
 		/// <param name="title">印刷時に利用するタイトルを設定する。</param>
-		private static void Print(string title) { m_oWindow.Print(title); }
+		private void Print(string title) { m_oWindow.Print(title); }
 		/// <summary>
 		/// 画面全体を指定されたプリンタ名で印刷を行います。
 		/// </summary>
 		/// <param name="printerName">画面全体を印刷を行います。</param>
-		private static void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
+		private void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
 		
         /// <summary>
         /// PieGraph1を設定します
@@ -536,8 +536,7 @@ namespace SmartView.CustomLogic
 			if (m_Bitmap9 != null) { m_Bitmap9.Dispose(); m_Bitmap9 = null; }
 			if (m_Button2 != null) { m_Button2.Dispose(); m_Button2 = null; }
 			
-        	// The window is not disposed here, only released. Because the field is static, this
-        	// also clears it for any other instance of this class.
+        	// The window is not disposed here, only released, for this instance alone.
         	if (m_oWindow != null) { m_oWindow = null; }
 		}
 

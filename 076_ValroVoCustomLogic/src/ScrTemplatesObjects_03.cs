@@ -10,11 +10,10 @@ namespace ValroVo.CustomLogic
     {
 
         /// <summary>
-        /// Static, so the window and the static Width, Title, Maximize and similar helpers are
-        /// shared by every instance; the last Document set wins, and Dispose on any instance clears
-        /// it for all.
+        /// Per instance, so the window and the Width, Title, Maximize and similar helpers act on
+        /// this screen's own window, and Dispose clears only this one.
         /// </summary>
-        static IGWindow m_oWindow = null;
+        IGWindow m_oWindow = null;
         private static bool IsRunningWeb = false; 
         IUserObject m_Template5 = null;
         IUserObject m_Template1 = null;
@@ -45,7 +44,7 @@ namespace ValroVo.CustomLogic
             }
         }
 
-		static IGWindow Window
+		IGWindow Window
 		{
 			get
 			{
@@ -53,7 +52,7 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		static double Width
+		double Width
 		{
 			get
 			{
@@ -64,7 +63,7 @@ namespace ValroVo.CustomLogic
 				m_oWindow.Width = value;
 			}
 		}
-		static double Height
+		double Height
 		{
 			get
 			{
@@ -75,7 +74,7 @@ namespace ValroVo.CustomLogic
 				m_oWindow.Height = value;
 			}
 		}
-		static double Left
+		double Left
 		{
 			get
 			{
@@ -86,7 +85,7 @@ namespace ValroVo.CustomLogic
 				m_oWindow.Left = value;
 			}
 		}
-		static double Top
+		double Top
 		{
 			get
 			{
@@ -97,7 +96,7 @@ namespace ValroVo.CustomLogic
 				m_oWindow.Top = value;
 			}
 		}
-		static string Title
+		string Title
 		{
 			get
 			{
@@ -109,23 +108,23 @@ namespace ValroVo.CustomLogic
 			}
 		}
 
-		static void Maximize()
+		void Maximize()
 		{
 			m_oWindow.Maximize();
 		}
-		static void Minimize()
+		void Minimize()
 		{
 			m_oWindow.Minimize();
 		}
-		static void Restore()
+		void Restore()
 		{
 			m_oWindow.Restore();
 		}
-		static void Close()
+		void Close()
 		{
 			m_oWindow.Close();
 		}
-		static void Print(string title)
+		void Print(string title)
 		{
 			m_oWindow.Print(title);
 		}

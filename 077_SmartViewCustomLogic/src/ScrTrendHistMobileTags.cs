@@ -11,10 +11,9 @@ namespace SmartView.CustomLogic
 public class ScrTrendHistMobileTags : IDocumentLogic
 {
  	/// <summary>
- 	/// The window is static, so every instance of this screen shares it, and the window wrappers
- 	/// below act on that shared value.
+ 	/// Per instance: the window wrappers below act on this screen's own window.
  	/// </summary>
- 	private static IGWindow m_oWindow;
+ 	private IGWindow m_oWindow;
  	private static bool IsRunningWeb;
  	private ICheckBox m_CheckBox1;
  	private IBitmap m_Image1;
@@ -59,11 +58,11 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_Button1 = (IButton)value.getScriptGraphicObjectByName("Button1");
  		}
  	}
- 	private static IGWindow Window
+ 	private IGWindow Window
  	{
  		get { return m_oWindow; }
  	}
- 	private static double Width
+ 	private double Width
  	{
  		get
  		{
@@ -74,7 +73,7 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_oWindow.Width = value;
  		}
  	}
- 	private static double Height
+ 	private double Height
  	{
  		get
  		{
@@ -85,7 +84,7 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_oWindow.Height = value;
  		}
  	}
- 	private static double Left
+ 	private double Left
  	{
  		get
  		{
@@ -96,7 +95,7 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_oWindow.Left = value;
  		}
  	}
- 	private static double Top
+ 	private double Top
  	{
  		get
  		{
@@ -107,7 +106,7 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_oWindow.Top = value;
  		}
  	}
- 	private static string Title
+ 	private string Title
  	{
  		get
  		{
@@ -118,27 +117,27 @@ public class ScrTrendHistMobileTags : IDocumentLogic
  			m_oWindow.Title = value;
  		}
  	}
- 	private static void Maximize()
+ 	private void Maximize()
  	{
  		m_oWindow.Maximize();
  	}
- 	private static void Minimize()
+ 	private void Minimize()
  	{
  		m_oWindow.Minimize();
  	}
- 	private static void Restore()
+ 	private void Restore()
  	{
  		m_oWindow.Restore();
  	}
- 	private static void Close()
+ 	private void Close()
  	{
  		m_oWindow.Close();
  	}
- 	private static void Print(string title)
+ 	private void Print(string title)
  	{
  		m_oWindow.Print(title);
  	}
- 	private static void PrintTo(string printerName)
+ 	private void PrintTo(string printerName)
  	{
  		m_oWindow.PrintTo(printerName);
  	}

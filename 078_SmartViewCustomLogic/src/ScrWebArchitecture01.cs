@@ -17,7 +17,7 @@ namespace SmartView.CustomLogic
     {
         #region Document
         // ReSharper disable once FieldCanBeMadeReadOnly.Local
-        private static IGWindow m_oWindow;
+        private IGWindow m_oWindow;
         /// <summary>
         /// This flag is static, so it is shared by every instance of this screen.
         /// </summary>
@@ -49,8 +49,7 @@ namespace SmartView.CustomLogic
         {
             set
             {
-                // The window field is static, so the last screen instance to receive a document
-                // owns the window that all window helpers below act on.
+                // Each screen instance keeps its own window for the window helpers below.
                 m_oWindow = value.getWindow();
                 // Each object is looked up by its name in the screen and cast to the expected
                 // kind; a name whose object has another kind makes the cast throw and stops the
@@ -83,51 +82,51 @@ namespace SmartView.CustomLogic
         #region Window
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once MemberCanBePrivate.Local
-        private static IGWindow Window => m_oWindow;
+        private IGWindow Window => m_oWindow;
 
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static double Width { get => m_oWindow.Width; set => m_oWindow.Width = value; }
+        private double Width { get => m_oWindow.Width; set => m_oWindow.Width = value; }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static double Height { get => m_oWindow.Height; set => m_oWindow.Height = value; }
+        private double Height { get => m_oWindow.Height; set => m_oWindow.Height = value; }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static double Left { get => m_oWindow.Left; set => m_oWindow.Left = value; }
+        private double Left { get => m_oWindow.Left; set => m_oWindow.Left = value; }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static double Top { get => m_oWindow.Top; set => m_oWindow.Top = value; }
+        private double Top { get => m_oWindow.Top; set => m_oWindow.Top = value; }
 
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static string Title { get => m_oWindow.Title; set => m_oWindow.Title = value; }
+        private string Title { get => m_oWindow.Title; set => m_oWindow.Title = value; }
 
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void Maximize() { m_oWindow.Maximize(); }
+        private void Maximize() { m_oWindow.Maximize(); }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void Minimize() { m_oWindow.Minimize(); }
+        private void Minimize() { m_oWindow.Minimize(); }
 
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void Restore() { m_oWindow.Restore(); }
+        private void Restore() { m_oWindow.Restore(); }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void Close() { m_oWindow.Close(); }
+        private void Close() { m_oWindow.Close(); }
 
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void Print(string title) { m_oWindow.Print(title); }
+        private void Print(string title) { m_oWindow.Print(title); }
         
         // ReSharper disable once UnusedMember.Local
         // ReSharper disable once PossibleNullReferenceException
-        private static void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
+        private void PrintTo(string printerName) { m_oWindow.PrintTo(printerName); }
         #endregion
         #region Properties
         /// <summary>
@@ -494,8 +493,7 @@ namespace SmartView.CustomLogic
                 m_Label13.Dispose();
                 m_Label13=null;
             }
-            // The window is only released here, not closed or disposed, and since the field is
-            // static this also clears it for other instances.
+            // The window is only released here, not closed or disposed, for this instance only.
             if(m_oWindow != null)
             {
                 m_oWindow = null;

@@ -17,63 +17,62 @@ namespace SmartView.CustomLogic
     /// </summary>
     public class TesteDTWeb : IDocumentLogic, IDisposable
     {
-        private static IGWindow m_oWindow = null;
+        private IGWindow m_oWindow = null;
 
         public IGDocumentWrapper Document
         {
             set
             {
-                // The window is held in a static field, so every instance of this class shares the
-                // last window assigned here.
+                // Each instance keeps its own window.
                 m_oWindow = value.getWindow();
                 m_Button1 = (IButton)value.getScriptGraphicObjectByName("Button1");
             }
         }
 
         #region Window
-        private static IGWindow Window { get { return m_oWindow; } }
-        private static double Width
+        private IGWindow Window { get { return m_oWindow; } }
+        private double Width
         {
             get { return m_oWindow.Width; }
             set { m_oWindow.Width = value; }
         }
-        private static double Height
+        private double Height
         {
             get { return m_oWindow.Height; }
             set { m_oWindow.Height = value; }
         }
-        private static double Left
+        private double Left
         {
             get { return m_oWindow.Left; }
             set { m_oWindow.Left = value; }
         }
-        private static double Top
+        private double Top
         {
             get { return m_oWindow.Top; }
             set { m_oWindow.Top = value; }
         }
-        private static string Title
+        private string Title
         {
             get { return m_oWindow.Title; }
             set { m_oWindow.Title = value; }
         }
-        private static void Maximize()
+        private void Maximize()
         {
             m_oWindow.Maximize();
         }
-        private static void Minimize()
+        private void Minimize()
         {
             m_oWindow.Minimize();
         }
-        private static void Restore()
+        private void Restore()
         {
             m_oWindow.Restore();
         }
-        private static void Close()
+        private void Close()
         {
             m_oWindow.Close();
         }
-        private static void Print(string title)
+        private void Print(string title)
         {
             m_oWindow.Print(title);
         }
@@ -202,7 +201,7 @@ namespace SmartView.CustomLogic
         {
             if (Button1 != null)
                 Button1.Dispose();
-            // The window is cleared for all instances, because the field is static.
+            // The window is cleared for this instance only.
             m_oWindow = null;
         }
 

@@ -95,5 +95,16 @@ namespace Kernel.Tests
                 Assert.Equal((true, "127.0.0.1", ""), TryConnect());
             });
         }
+
+        [Fact]
+        public async Task WithRedundancyAReplyWithoutStatusesConnectsToTheSecondServer()
+        {
+            await WithServer(() =>
+            {
+                // Only the flag and the two servers: no status says server 1 runs.
+                HelpersServer.RedundancyInfo = "true,127.0.0.2,127.0.0.3";
+                Assert.Equal((true, "127.0.0.3", "127.0.0.2"), TryConnect());
+            });
+        }
     }
 }

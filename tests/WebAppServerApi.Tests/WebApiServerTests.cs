@@ -16,6 +16,7 @@ using Engines.Tests;
 using Kernel.Alarm;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Kernel.Logic;
 using Kernel.Tag;
 using Xunit;
 
@@ -214,6 +215,32 @@ namespace WebAppServerApi.Tests
             {
                 engine.Stop();
                 ConfigSuite.RuntimeConfiguration.Program.IsRuntime = false;
+                Paths.ProjectPath = projectPath;
+            }
+        }
+
+        [Fact]
+        public void AUserFunctionWithAFloatParameterIsCalled()
+        {
+            string projectPath = Paths.ProjectPath;
+            Paths.ProjectPath = folder + Path.DirectorySeparatorChar;
+            try
+            {
+                // The function library as the project keeps it: SmartView.CustomLogic.UserFunction.dll in its
+                // FunctionLibrary folder, its classes in the SmartView namespace.
+                ILogicalCompiler compiler = new LogicalFactory().CreateCompiler(true);
+                compiler.Name = "UserFunction";
+                compiler.Path = Paths.FunctionLibraryPath;
+                compiler.Units.Add(new LogicalFactory().CreateUnitWithoutFunctionHeader());
+                compiler.AdditionalSourceCode.Add("namespace ZentaDex.Libs { } namespace LanguageEditor { } " +
+                    "namespace SmartView { public class Pumps { public static float Half(float flow) { return flow / 2; } } }");
+                Assert.True(compiler.Compile(false));
+
+                Assert.Equal("{\"returnValue\":2.5}", PostForText("UserFunction/executeUserFunction",
+                    "{\"libName\": \"Pumps\", \"functionName\": \"Half\", \"parameters\": [\"5\"]}"));
+            }
+            finally
+            {
                 Paths.ProjectPath = projectPath;
             }
         }

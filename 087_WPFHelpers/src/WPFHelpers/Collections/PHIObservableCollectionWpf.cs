@@ -226,9 +226,9 @@ namespace WPFHelpers.Collections
             }
             // Items.Remove raises nothing, so this single Remove event stands in for all of the
             // removals.
-            OnCollectionChanged(
+            OnCollectionChangedMultiItem(
                 new NotifyCollectionChangedEventArgs(
-                    NotifyCollectionChangedAction.Remove, collection));
+                    NotifyCollectionChangedAction.Remove, collection.ToList()));
             CommitListCollctionViewEditing();
         }
 
@@ -314,11 +314,11 @@ namespace WPFHelpers.Collections
             suppressOnChanged = false;
             if (collection != null)
             {
-                // The arguments list the source items rather than the clones that were actually
-                // added. A null source leaves the collection empty and raises no Add event.
+                // The arguments list the items that were actually added, clones included. A
+                // null source leaves the collection empty and raises no Add event.
                 OnCollectionChangedMultiItem(
                     new NotifyCollectionChangedEventArgs(
-                        NotifyCollectionChangedAction.Add, collection));
+                        NotifyCollectionChangedAction.Add, Items.ToList()));
             }
         }
 
@@ -431,14 +431,14 @@ namespace WPFHelpers.Collections
 
         /// <summary>
         /// Registers a handler on the `PropertyChanging` event, removing earlier
-        /// registrations of the same method first.
+        /// registrations of the same method and target first.
         /// </summary>
         /// <param name="handler">The event handler to register.</param>
         public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
         {
             if (_propertyChanging != null)
             {
-                // Earlier registrations of the same method are removed first, so a handler is
+                // Earlier registrations of the same method and target are removed first, so a handler is
                 // never registered twice.
                 UnregisterOnPropertyChanging(handler);
             }
@@ -446,7 +446,7 @@ namespace WPFHelpers.Collections
         }
 
         /// <summary>
-        /// Removes every registration of the handler's method from the `PropertyChanging` event.
+        /// Removes every registration of the handler's method and target from the `PropertyChanging` event.
         /// </summary>
         /// <param name="handler">The event handler to remove.</param>
         public void UnregisterOnPropertyChanging(PropertyChangingEventHandler handler)
@@ -460,9 +460,10 @@ namespace WPFHelpers.Collections
             for (int x = 0; x < delListeners.Length; ++x)
             {
                 Delegate leResult = delListeners[x];
-                // Handlers are compared by method and not by target, so registrations of this
-                // method from every instance are removed.
-                if (((PropertyChangingEventHandler)leResult).Method == handler.Method)
+                // Handlers are compared by method and by target, so only registrations of this
+                // method from the same instance are removed.
+                if (((PropertyChangingEventHandler)leResult).Method == handler.Method &&
+                    leResult.Target == handler.Target)
                 {
                     PropertyChanging -= (PropertyChangingEventHandler)leResult;
                 }

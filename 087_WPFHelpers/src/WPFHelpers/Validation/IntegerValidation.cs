@@ -27,9 +27,9 @@ namespace WPFHelpers.Validation
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {   int parsedValue;
 
-            // The value must not be null here. Text outside the int range, or with decimals, fails
-            // to parse and is rejected.
-            if (!int.TryParse(value.ToString(), out parsedValue))
+            // A null value, text outside the int range, or text with decimals fails to parse and
+            // is rejected.
+            if (!int.TryParse(value?.ToString(), out parsedValue))
             {
                 return new ValidationResult(false, string.Format(StringTable.IntegerValidationRules_InvalidInteger, fieldName));
             }

@@ -57,5 +57,21 @@ namespace CsToJs.Tests
             Assert.Equal("public static void G(object u)\r\n{\r\nreturn;\r\n}\r\n",
                 new CsToJsObject("G(ILogicalUnit u)", "return;").GetCsMethod());
         }
+
+        [Fact]
+        public void MonthsReadBackOneBased()
+        {
+            // getMonth() counts from 0, so the month read back is one more, as C# counts it.
+            Assert.Equal("var m = (new Date(ThreatVarToJSDate((d))).getMonth() + 1);",
+                Threat("var m = d.Month;"));
+        }
+
+        [Fact]
+        public void EachTagStepIsSentToTheServer()
+        {
+            Assert.Equal(
+                "ScriptTagValues[GetKey(\"a\")]--; UpdateTagsInServer(GetKey(\"a\"));\r\nScriptTagValues[GetKey(\"b\")]++; UpdateTagsInServer(GetKey(\"b\"));",
+                Threat("ScriptTagValues[GetKey(\"a\")]--;\r\nScriptTagValues[GetKey(\"b\")]++;"));
+        }
     }
 }

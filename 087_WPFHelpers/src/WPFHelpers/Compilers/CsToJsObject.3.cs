@@ -144,18 +144,18 @@ namespace WPFHelpers.Compilers
 
                 if (!code.Substring(end + 1).StartsWith(".toString"))
                 {
-                    // "FormaDate" is a placeholder that stops the loop from matching the same call
-                    // again, and it is restored below.
-                    code = string.Concat(code.Substring(0, start), "FormaDate", code.Substring(start + formatDateLength));
+                    // "Format\u0001Date" is a placeholder that stops the loop from matching the
+                    // same call again, and it is restored below.
+                    code = string.Concat(code.Substring(0, start), "Format\u0001Date", code.Substring(start + formatDateLength));
                 }
                 else
                 {
                     int argumentsStart = start + formatDateLength;
-                    code = string.Concat(new string[] { code.Substring(0, start), "FormaDate", code.Substring(argumentsStart, end - argumentsStart), ", ", code.Substring(end + toStringLength + 1) });
+                    code = string.Concat(new string[] { code.Substring(0, start), "Format\u0001Date", code.Substring(argumentsStart, end - argumentsStart), ", ", code.Substring(end + toStringLength + 1) });
                 }
             }
 
-            code = code.Replace("FormaDate", "FormatDate");
+            code = code.Replace("Format\u0001Date", "FormatDate");
             return code;
         }
     }

@@ -7,7 +7,7 @@ namespace WPFHelpers.Collections
     {
         /// <summary>
         /// Registers a handler on the `CollectionChanged` event, removing earlier
-        /// registrations of the same method first (the twin of RegisterOnPropertyChanging).
+        /// registrations of the same method and target first (the twin of RegisterOnPropertyChanging).
         /// </summary>
         /// <param name="handler">The event handler to register.</param>
         public void RegisterOnCollectionChanged(NotifyCollectionChangedEventHandler handler)
@@ -20,7 +20,7 @@ namespace WPFHelpers.Collections
         }
 
         /// <summary>
-        /// Removes every registration of the handler's method from the `CollectionChanged` event.
+        /// Removes every registration of the handler's method and target from the `CollectionChanged` event.
         /// </summary>
         /// <param name="handler">The event handler to remove.</param>
         public void UnregisterOnCollectionChanged(NotifyCollectionChangedEventHandler handler)
@@ -34,7 +34,8 @@ namespace WPFHelpers.Collections
             for (int x = 0; x < delListeners.Length; ++x)
             {
                 Delegate leResult = delListeners[x];
-                if (((NotifyCollectionChangedEventHandler)leResult).Method == handler.Method)
+                if (((NotifyCollectionChangedEventHandler)leResult).Method == handler.Method &&
+                    leResult.Target == handler.Target)
                 {
                     CollectionChanged -= (NotifyCollectionChangedEventHandler)leResult;
                 }

@@ -294,8 +294,8 @@ namespace Kernel.Collections
 
             DontNotifyCollectionChanged = false;
 
-            // The event lists the source items, not the clones that were actually added.
-            OnCollectionChangedMultiItem(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, collection));
+            // The event lists the items that were actually added, clones included.
+            OnCollectionChangedMultiItem(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, Items.ToList()));
         }
 
         /// <summary>
@@ -468,8 +468,8 @@ namespace Kernel.Collections
             }
             else
             {
-                // All handlers with the same method are removed first, whatever their target, so
-                // that method ends up subscribed once.
+                // All handlers with the same method and target are removed first, so that
+                // method ends up subscribed once for this target.
                 UnregisterOnPropertyChanging(handler);
                 PropertyChanging += handler;
             }
@@ -490,9 +490,8 @@ namespace Kernel.Collections
             for (int i = 0; i < delList.Length; i++)
             {
                 Delegate del = delList[i];
-                // This compares MethodInfo only, so it removes that method for every target
-                // object, not just the given delegate.
-                if (del.Method == handler.Method)
+                // This compares MethodInfo and target, so handlers of other instances stay.
+                if (del.Method == handler.Method && del.Target == handler.Target)
                 {
                     PropertyChanging -= (PropertyChangingEventHandler)del;
                 }

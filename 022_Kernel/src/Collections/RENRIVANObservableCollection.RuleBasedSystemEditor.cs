@@ -7,8 +7,8 @@ namespace Kernel.Collections
     {
         /// <summary>
         /// Registers a handler on CollectionChanged, removing earlier registrations of the same
-        /// method first: the twin of RegisterOnPropertyChanging (045's documents register on their
-        /// collections this way, as PHIObservableCollectionWpf's callers do).
+        /// method and target first: the twin of RegisterOnPropertyChanging (045's documents
+        /// register on their collections this way, as PHIObservableCollectionWpf's callers do).
         /// </summary>
         public void RegisterOnCollectionChanged(NotifyCollectionChangedEventHandler handler)
         {
@@ -16,7 +16,7 @@ namespace Kernel.Collections
             CollectionChanged += handler;
         }
 
-        /// <summary>Removes every registration of the handler's method from CollectionChanged.</summary>
+        /// <summary>Removes every registration of the handler's method and target from CollectionChanged.</summary>
         public void UnregisterOnCollectionChanged(NotifyCollectionChangedEventHandler handler)
         {
             NotifyCollectionChangedEventHandler registered = m_notifyCollectionChangedEventHandler;
@@ -24,7 +24,7 @@ namespace Kernel.Collections
                 return;
 
             foreach (Delegate listener in registered.GetInvocationList())
-                if (listener.Method == handler.Method)
+                if (listener.Method == handler.Method && listener.Target == handler.Target)
                     CollectionChanged -= (NotifyCollectionChangedEventHandler)listener;
         }
     }

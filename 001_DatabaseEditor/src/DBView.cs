@@ -223,13 +223,12 @@ namespace DatabaseEditor
         }
 
         /// <summary>
-        /// The "Save" menu command runs before Document.Save. The dock is told about the save only
-        /// when the view sits inside a Grid whose parent is a DatabaseDock.
+        /// The "Save" menu command saves the document when the grid allows it. The dock is told
+        /// about the save only when the view sits inside a Grid whose parent is a DatabaseDock.
         /// </summary>
         private void SaveDocumentFromMenu()
         {
             MenuCommand("Save");
-            Document.Save();
             if (this.Parent is SWC.Grid && ((SWC.Grid)this.Parent).Parent is DatabaseDock)
             {
                 (((SWC.Grid)this.Parent).Parent as DatabaseDock).OnSaved();

@@ -114,13 +114,13 @@ namespace OPCDAClientEditor
         }
 
         /// <summary>
-        /// The grid save runs through MenuCommand before Document.Save is called again, and the
-        /// dock is told about the save only when the view is hosted in a Grid inside an OPCDock.
+        /// The save runs through MenuCommand, which saves the document only when the grid allows
+        /// it, and the dock is told about the save only when the view is hosted in a Grid inside an
+        /// OPCDock.
         /// </summary>
         private void OnSaveDocument()
         {
             MenuCommand("Save");
-            Document.Save();
             if (this.Parent is Grid && ((Grid)this.Parent).Parent is OPCDock)
                 ((OPCDock)((Grid)this.Parent).Parent).OnSaved();
         }

@@ -155,10 +155,8 @@ namespace OPCUAClientEditor
         private void
         TGridSaveDocumentEvent()
         {
-            // MenuCommand("Save") already calls Document.Save when the grid allows saving, so the
-            // document may be saved twice here.
+            // MenuCommand("Save") calls Document.Save when the grid allows saving.
             MenuCommand("Save");
-            Document.Save();
 
             // The view may sit directly in a dock or inside a wrapper grid; only the wrapper case
             // notifies the dock of the save.

@@ -297,15 +297,14 @@ namespace TagsGroupEditor
 
         #region Methods
         /// <summary>
-        /// The copy gets only the name and index. Subscribers, CanPop (true again) and the error
-        /// flag are not carried over, and _name is set directly so the setter's checks and events
-        /// are skipped.
+        /// The copy gets the name, index, CanPop and the error flag as stored. Subscribers are not
+        /// carried over, and _name is set directly so the setter's checks and events are skipped.
         /// </summary>
         public object Clone()
         {
             return new TagsGroupItem()
             {
-                _name = _name, Index = Index
+                _name = _name, Index = Index, _canPop = _canPop, _hasError = _hasError
             };
         }
         #endregion

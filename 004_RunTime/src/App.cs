@@ -53,10 +53,16 @@ namespace RunTime
             //contrario lo copio
             {
                 // The DLL is copied only when it is missing. An existing copy in the system
-                // directory is never overwritten. A failed copy throws out of this method.
+                // directory is never overwritten. A failed copy is ignored so startup still goes on.
                 var system32Path = Paths.FormPath(System.Environment.SystemDirectory, "msvcr100.dll");
-                if (!File.Exists(system32Path))
-                    File.Copy(Paths.FormPath(Paths.InstallPath, "msvcr100.dll"), system32Path);
+                try
+                {
+                    if (!File.Exists(system32Path))
+                        File.Copy(Paths.FormPath(Paths.InstallPath, "msvcr100.dll"), system32Path);
+                }
+                catch
+                {
+                }
             }
 
             // If the executable is absent, nothing is started and there is no wait.

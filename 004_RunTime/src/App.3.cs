@@ -173,12 +173,13 @@ namespace RunTime
                 {
                     foreach (AlarmItem item in doc.Alarms)
                     {
-                        // Alarm items without a tag are skipped. Tags are upper-cased, so two
-                        // items whose tags differ only in case make Add throw.
+                        // Alarm items without a tag are skipped. Tags are upper-cased, and items
+                        // on the same tag share one filter list.
                         if (item.Tag != null)
                         {
-                            List<AlarmFields> generalCheck = new List<AlarmFields>();
-                            fieldsCheck.Add(item.Tag.ToUpper(), generalCheck);
+                            List<AlarmFields> generalCheck;
+                            if (!fieldsCheck.TryGetValue(item.Tag.ToUpper(), out generalCheck))
+                                fieldsCheck.Add(item.Tag.ToUpper(), generalCheck = new List<AlarmFields>());
                             // Only the alarm kinds checked on the item are passed to the engine as
                             // that tag's filter.
                             if (AlarmUtils.IsChecked(item.Fields, AlarmFields.HiHi)) { generalCheck.Add(AlarmFields.HiHi); }

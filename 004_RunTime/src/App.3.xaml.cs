@@ -376,8 +376,9 @@ namespace RunTime
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                RuntimeLogger.Log(LogLevel.MessageSeverity.Warning, RuntimeSource.Redundancy, ex.ToString());
             }
             finally
             {

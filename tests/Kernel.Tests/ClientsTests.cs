@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -181,6 +182,19 @@ namespace Kernel.Tests
                 await server.StopAsync();
                 Directory.Delete(installPath, true);
             }
+        }
+
+        [Fact]
+        public void EqualChangedItemsWithTypeAreOneKeyInAHashSet()
+        {
+            var items = new HashSet<ChangedItemWithType>
+            {
+                new ChangedItemWithType { Key = "Tank1", Value = "42.5", Type = 3 },
+                new ChangedItemWithType { Key = "Tank1", Value = "42.5", Type = 3 },
+            };
+
+            Assert.Single(items);
+            Assert.Contains(new ChangedItemWithType { Key = "Tank1", Value = "42.5", Type = 3 }, items);
         }
     }
 }

@@ -454,13 +454,17 @@ namespace ReportEditor
                 if (replace && totalAmtOfItems.Count > tempItemAmt)
                 {
                     hasChange = true;
-                    ReportEditorReference reference = ((ReportEditorReference)totalAmtOfItems[
-                        totalAmtOfItems.Count - 1].m_Reference);
-                    // A Trigger can be written with or without a leading '@'. The offset is 1 only
-                    // when it starts with '@', so the '@' is kept when one is present.
-                    int addition = this.Trigger.StartsWith('@'.ToString()) ? 1 : 0;
-                    this.Trigger = this.Trigger.Remove(reference.Column + addition, reference.Length - 1);
-                    this.Trigger = this.Trigger.Insert(reference.Column + addition, newName);
+                    // Every reference added for Trigger is rewritten, last first, as for Enable.
+                    // Column points at the '@' of the tag wherever it stands, so the offset is 1
+                    // and the '@' is kept.
+                    List<int> lineOffsets = GetMatchLineOffsets(searchEntry, Trigger, "Trigger", IsCaseSensitive, isMatchWholeWord, replace);
+                    for (int i = totalAmtOfItems.Count - 1; i >= tempItemAmt; i--)
+                    {
+                        ReportEditorReference reference = (ReportEditorReference)totalAmtOfItems[i].m_Reference;
+                        int lineOffset = lineOffsets[i - tempItemAmt];
+                        this.Trigger = this.Trigger.Remove(lineOffset + reference.Column + 1, reference.Length - 1);
+                        this.Trigger = this.Trigger.Insert(lineOffset + reference.Column + 1, newName);
+                    }
                 }
             }
 

@@ -207,7 +207,9 @@ namespace ReportEditor.Utils
                                         if (underlineTextDecorations != null)
                                         {
                                             run.Text = $"$R3BLAC0HERE$ul{run.Text.PadLeft(1, ' ').PadRight(1, ' ')}" + $"$R3BLAC0HEREEND$ul0";
-                                            run.TextDecorations.Remove(underlineTextDecorations);
+                                            var decorations = run.TextDecorations.Clone();
+                                            decorations.RemoveAt(run.TextDecorations.IndexOf(underlineTextDecorations));
+                                            run.TextDecorations = decorations;
                                         }
                                     }
                                 }

@@ -557,12 +557,13 @@ namespace ReportEditor.Objects
 
         /// <summary>
         /// Activator keeps the runtime type for derived classes. Going through the parameterless
-        /// constructor gives fresh defaults, but handlers are not registered again for the cloned
-        /// children set below.
+        /// constructor gives fresh defaults; its handlers move from the default children to the
+        /// cloned children set below.
         /// </summary>
         public virtual object Clone()
         {
             var img = (RImage) Activator.CreateInstance(GetType());
+            img.UnsetNotificationChanges();
 
             img._stretch = _stretch.Clone() as PropCombo;
             // SelectedIndex is copied by hand after Clone.
@@ -572,6 +573,7 @@ namespace ReportEditor.Objects
             img._size = _size.Clone() as GSize;
 
             img._name = _name.Clone() as string;
+            img.SetNotificationChanges();
 
             return img;
         }

@@ -78,6 +78,20 @@ namespace Editors.Tests
             Assert.Contains("<body><table>", ManageTables("<table></table>", null));
         }
 
+        [Fact]
+        public void TableRowsEndingWithoutALineBreakAndBraceKeepTheReportText()
+        {
+            // ProcessFileOutput's last RTF step (ReportUtil.AlignTableRows) on a report whose one table ends
+            // with "\row}}" and a bare line feed: the text comes back whole, its rows positioned.
+            string rtf = "{\\rtf1\\ansi Boiler report\\par{\\trowd\\trql\\cellx2000{Pump1\\cell}{42.5\\cell}\\row}}\n}";
+            ReportUtil.ReportInfo report = new ReportUtil.ReportInfo { tablesInfo = new TablesInfo(new List<string> { "Left" }, new List<int> { 0 }) };
+
+            MethodInfo method = typeof(ReportUtil).GetMethod("AlignTableRows", BindingFlags.NonPublic | BindingFlags.Static);
+            string text = (string)method.Invoke(null, new object[] { rtf, report });
+
+            Assert.Equal(rtf.Replace("\\trowd", "\\trowd\\tpvpara\\tposy0\\tdfrmtxtLeft180\\tdfrmtxtRight180"), text);
+        }
+
         private static string Tool(string name, string arguments)
         {
             using Process process = Process.Start(new ProcessStartInfo(name, arguments) { RedirectStandardOutput = true });

@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Kernel.Messages;
 using OpenHtmlToPdf;
+using ReportEditor;
 using ReportEditor.Utils;
 using RtfPipe;
 using Xunit;
@@ -90,6 +92,19 @@ namespace Editors.Tests
             string text = (string)method.Invoke(null, new object[] { rtf, report });
 
             Assert.Equal(rtf.Replace("\\trowd", "\\trowd\\tpvpara\\tposy0\\tdfrmtxtLeft180\\tdfrmtxtRight180"), text);
+        }
+
+        [Fact]
+        public void FindingTheTagWildcardListsEveryTagOfAParagraph()
+        {
+            // Find (not replace) over a paragraph's text, as ReportDocument.FindTags hands it to SearchTags:
+            // "@*" stands for every tag.
+            var document = (ReportDocument)RuntimeHelpers.GetUninitializedObject(typeof(ReportDocument));
+            var found = new List<MessageData>();
+
+            document.SearchTags("@*", "Pump @Temp1 runs at @Level2", found, document.GetEditorReference("FDocument"), false, false, false);
+
+            Assert.Equal(new[] { "Temp1", "Level2" }, found.ConvertAll(match => match.m_sMessage));
         }
 
         private static string Tool(string name, string arguments)

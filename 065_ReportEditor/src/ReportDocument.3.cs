@@ -233,8 +233,10 @@ namespace ReportEditor
                 }
 
                 int tagCreationErrors = 0;
+                int phraseIndex = -1;
                 foreach (string phrase in readLines)
                 {
+                    phraseIndex++;
                     TagEnumerator enumerator = new TagEnumerator(phrase);
                     while (enumerator.MoveNext())
                     {
@@ -275,7 +277,7 @@ namespace ReportEditor
                             {
                                 if (((Match)m).Value.Contains(savedSearchEntry))
                                 {
-                                    AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
+                                    AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line != -1 ? line : phraseIndex, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
                                 }
                             }
                         }
@@ -298,7 +300,7 @@ namespace ReportEditor
                                 // non-whole-word branch below, "@*" and "*" do the same.
                                 if (currentTagFull.Equals(savedSearchEntry) || searchEntry == "*")
                                 {
-                                    AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
+                                    AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line != -1 ? line : phraseIndex, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
                                 }
                             }
                             else
@@ -307,14 +309,14 @@ namespace ReportEditor
                                 {
                                     if (currentTagFull.StartsWith(savedSearchEntry) || searchEntry == "@*")
                                     {
-                                        AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
+                                        AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line != -1 ? line : phraseIndex, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
                                     }
                                 }
                                 else
                                 {
                                     if (currentTagFull.Contains(savedSearchEntry) || searchEntry == "*")
                                     {
-                                        AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
+                                        AddTagReference(ed, list, enumerator, readLines, currentTagFull, searchEntry, phrase, line != -1 ? line : phraseIndex, rowGroup, ref tagCreationErrors, tableLine, tableColumn, Inline, TableCellInline);
                                     }
                                 }
                             }
@@ -379,10 +381,10 @@ namespace ReportEditor
                                 // skipped.
                                 if ((isCaseSensitive ? key : key.ToLower()) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag) : (isMatchWholeWord ? searching : clarifiedTag).ToLower()))
                                 {
-                                    // The reported line is the first line with identical text,
-                                    // plus one. The column is the 0-based hit position plus one,
-                                    // so a hit at index 4 on the second line gives (2, 5).
-                                    list.Add(CreateTagReference(key, new ReportEditorReference(readLines.IndexOf(phrase) + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
+                                    // The reported line is the phrase's own line, plus one. The
+                                    // column is the 0-based hit position plus one, so a hit at
+                                    // index 4 on the second line gives (2, 5).
+                                    list.Add(CreateTagReference(key, new ReportEditorReference(phraseIndex + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
                                     foundPHI = true;
                                     break;
                                 }
@@ -393,7 +395,7 @@ namespace ReportEditor
                                 {
                                     if ((isCaseSensitive ? key : key.ToLower()) == (isCaseSensitive ? (isMatchWholeWord ? searching : clarifiedTag) : (isMatchWholeWord ? searching : clarifiedTag).ToLower()))
                                     {
-                                        list.Add(CreateTagReference(key, new ReportEditorReference(readLines.IndexOf(phrase) + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
+                                        list.Add(CreateTagReference(key, new ReportEditorReference(phraseIndex + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
                                         break;
                                     }
                                 }
@@ -418,7 +420,7 @@ namespace ReportEditor
                                             // "Math.Abs".
                                             if ((key + "." + function).Equals(isMatchWholeWord ? searching : clarifiedTag))
                                             {
-                                                list.Add(CreateTagReference(key + "." + function, new ReportEditorReference(readLines.IndexOf(phrase) + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
+                                                list.Add(CreateTagReference(key + "." + function, new ReportEditorReference(phraseIndex + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
                                                 foundPHI = true;
                                                 break;
                                             }
@@ -443,7 +445,7 @@ namespace ReportEditor
                                             {
                                                 if ((key + "." + function).Equals(isMatchWholeWord ? searching : clarifiedTag))
                                                 {
-                                                    list.Add(CreateTagReference(key + "." + function, new ReportEditorReference(readLines.IndexOf(phrase) + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
+                                                    list.Add(CreateTagReference(key + "." + function, new ReportEditorReference(phraseIndex + 1, position + 1, searchEntry.Length, key, tagCreationErrors, ed.GetReferenceInfo())));
                                                     break;
                                                 }
                                             }

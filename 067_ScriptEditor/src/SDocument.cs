@@ -891,8 +891,8 @@ namespace ScriptEditor
                     {
                         foreach (String function in PHIFunctionLibraryHelper.PHIFunctionLibraryDictionary.Keys)
                         {
-                            var currently = isCaseSensitive ? function.ToLower() : function;
-                            var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text).ToLower() : (isMatchWholeWord ? str1 : text);
+                            var currently = isCaseSensitive ? function : function.ToLower();
+                            var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text) : (isMatchWholeWord ? str1 : text).ToLower();
                             if (currently == searching)
                             {
                                 list.Add(CreateTagReference(function, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));
@@ -907,8 +907,8 @@ namespace ScriptEditor
                         {
                             foreach (String function in ProjectSettingsHandler.SearchHelper.Keys)
                             {
-                                var currently = isCaseSensitive ? function.ToLower() : function;
-                                var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text).ToLower() : (isMatchWholeWord ? str1 : text);
+                                var currently = isCaseSensitive ? function : function.ToLower();
+                                var searching = isCaseSensitive ? (isMatchWholeWord ? str1 : text) : (isMatchWholeWord ? str1 : text).ToLower();
                                 if (currently == searching)
                                 {
                                     list.Add(CreateTagReference(function, new ScriptEditorReference(Name, lineNumber, count, str1.Length, ed.GetReferenceInfo())));

@@ -84,9 +84,9 @@ namespace TunnelingEditor
         #region internal event members
 
         /// <summary>
-        /// Mirrors view changes into m_Items. An added item that m_Items already holds is skipped
-        /// entirely. This covers AddItem, deserialized items and filter rebuilds, and it means such
-        /// an item gets no handlers registered here.
+        /// Mirrors view changes into m_Items. An added item that m_Items already holds is not
+        /// inserted again, only its handlers are registered. This covers AddItem, deserialized
+        /// items and filter rebuilds.
         /// </summary>
         private void OnContentChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -100,6 +100,8 @@ namespace TunnelingEditor
                         newItem = item;
                         if (m_Items.Contains(newItem))
                         {
+                            newItem.RegisterOnPropertyChanged(OnItemPropertyChanged);
+                            newItem.RegisterOnPropertyChanging(OnItemPropertyChanging);
                             continue;
                         }
                         // The PHI event args carry the view index. It is used as the insert

@@ -410,7 +410,7 @@ namespace VXLEditor
                             if (temp.StartsWith(searchString) || searchEntry == "@*")
                             {
                                 list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new VXLEditorReference(((VXLEditorReference)ed).GetReferenceInfo(),
-                                    tagEnumerator.Current.Position, searchEntry.Length + 1, temp)));
+                                    tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, temp)));
                             }
                         }
                         else if (searchString.StartsWith("*") && searchString.EndsWith("*"))
@@ -421,7 +421,7 @@ namespace VXLEditor
                             if (temp.Contains(searchString))
                             {
                                 list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new VXLEditorReference(((VXLEditorReference)ed).GetReferenceInfo(),
-                                    tagEnumerator.Current.Position, searchEntry.Length + 1, temp)));
+                                    tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, temp)));
                             }
                         }
                         else if (searchString.StartsWith("*"))
@@ -430,7 +430,7 @@ namespace VXLEditor
                             if (temp.EndsWith(searchString))
                             {
                                 list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new VXLEditorReference(((VXLEditorReference)ed).GetReferenceInfo(),
-                                    tagEnumerator.Current.Position, searchEntry.Length + 1, temp)));
+                                    tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, temp)));
                             }
                         }
                         else if (searchString.EndsWith("*"))
@@ -439,7 +439,7 @@ namespace VXLEditor
                             if (temp.StartsWith(searchString))
                             {
                                 list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new VXLEditorReference(((VXLEditorReference)ed).GetReferenceInfo(),
-                                    tagEnumerator.Current.Position, searchEntry.Length + 1, temp)));
+                                    tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, temp)));
                             }
                         }
                         else
@@ -447,7 +447,7 @@ namespace VXLEditor
                             if (temp.Contains(searchString))
                             {
                                 list.Add(CreateTagReference(tagEnumerator.Current.TagFull, new VXLEditorReference(((VXLEditorReference)ed).GetReferenceInfo(),
-                                    tagEnumerator.Current.Position, searchEntry.Length + 1, temp)));
+                                    tagEnumerator.Current.Position, tagEnumerator.Current.TagFull.Length, temp)));
                             }
                         }
                     }

@@ -743,8 +743,7 @@ namespace TunnelingEditor
                     {
                         // Wildcard rules without whole word: "*x*" means contains, "*x" means ends
                         // with, "x*" means starts with, and plain text means contains. The
-                        // reference length here is searchEntry.Length + 1, which counts the '@' in
-                        // front of the tag.
+                        // reference length is the full tag text, as for a whole-word match.
                         if (strCompareUpper.StartsWith('@'.ToString()))
                         {
                             strCompareUpper = strCompareUpper.Substring(1, strCompareUpper.Length - 1);
@@ -752,7 +751,7 @@ namespace TunnelingEditor
                             {
                                 list.Add(CreateTagReference(
                                   strWhole,
-                                  new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, searchEntry.Length + 1, ed.GetReferenceInfo() != "Enable")
+                                  new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, tagEnum.Current.TagFull.Length, ed.GetReferenceInfo() != "Enable")
                                   ));
                             }
                         }
@@ -763,7 +762,7 @@ namespace TunnelingEditor
                             {
                                 list.Add(CreateTagReference(
                                strWhole,
-                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, searchEntry.Length + 1, ed.GetReferenceInfo() != "Enable")
+                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, tagEnum.Current.TagFull.Length, ed.GetReferenceInfo() != "Enable")
                                ));
                             }
                         }
@@ -774,7 +773,7 @@ namespace TunnelingEditor
                             {
                                 list.Add(CreateTagReference(
                                strWhole,
-                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, searchEntry.Length + 1, ed.GetReferenceInfo() != "Enable")
+                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, tagEnum.Current.TagFull.Length, ed.GetReferenceInfo() != "Enable")
                                ));
                             }
                         }
@@ -785,7 +784,7 @@ namespace TunnelingEditor
                             {
                                 list.Add(CreateTagReference(
                                strWhole,
-                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, searchEntry.Length + 1, ed.GetReferenceInfo() != "Enable")
+                               new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, tagEnum.Current.TagFull.Length, ed.GetReferenceInfo() != "Enable")
                                ));
                             }
                         }
@@ -793,7 +792,7 @@ namespace TunnelingEditor
                         {
                             list.Add(CreateTagReference(
                               strWhole,
-                              new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, searchEntry.Length + 1, ed.GetReferenceInfo() != "Enable")
+                              new TunnelingEditorReference(((TunnelingEditorReference)ed).GetReferenceInfo(), tagEnum.Current.Position, tagEnum.Current.TagFull.Length, ed.GetReferenceInfo() != "Enable")
                               ));
                         }
                     }

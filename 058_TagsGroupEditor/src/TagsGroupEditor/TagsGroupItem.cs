@@ -222,7 +222,7 @@ namespace TagsGroupEditor
             for (int i = 0; i < dels.Length; i++)
             {
                 var del = dels[i];
-                if (del.Method == handler.Method)
+                if (del.Method == handler.Method && del.Target == handler.Target)
                 {
                     PropertyChanging -= (PropertyChangingEventHandler)del;
                 }
@@ -258,7 +258,7 @@ namespace TagsGroupEditor
             for (int i = 0; i < dels.Length; i++)
             {
                 var del = dels[i];
-                if (del.Method == handler.Method)
+                if (del.Method == handler.Method && del.Target == handler.Target)
                 {
                     RemoveItemEvent -= (RemoveItemHandler)del;
                 }
@@ -286,7 +286,7 @@ namespace TagsGroupEditor
             for (int i = 0; i < dels.Length; i++)
             {
                 var del = dels[i];
-                if (del.Method == handler.Method)
+                if (del.Method == handler.Method && del.Target == handler.Target)
                 {
                     ValidateTagNameEvent -= (ValidateTagNameHandler)del;
                 }

@@ -195,5 +195,21 @@ namespace Editors.Tests
             Assert.Equal(450, read.Items.Count);
             Assert.Equal(450, read.InternalItems.Count);
         }
+
+        [Fact]
+        public void EditingALinkAddedToTheDocumentMarksTheDocumentChanged()
+        {
+            TunDocument document = NewDocument("Edited");
+            TunItem link = Link("@Source", TunDirection.FromTo, "@Target");
+            document.AddItem(link);
+            document.IsDirty = false;
+            List<string> changed = new List<string>();
+            document.RegisterOnPropertyChanged((sender, e) => changed.Add(e.PropertyName));
+
+            link.TagLeft = "@Pump";
+
+            Assert.Contains("TagLeft", changed);
+            Assert.True(document.IsDirty);
+        }
     }
 }

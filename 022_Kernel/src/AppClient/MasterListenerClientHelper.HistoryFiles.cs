@@ -256,7 +256,7 @@ namespace Kernel.AppClient
             if (_client is null)
                 return;
 
-            // The served stream rpc, in the form of DownLoadAlarmFiles (.5): the names with the ticks held.
+            // The served stream rpc, in the form of DownLoadAlarmFiles (MasterListenerClientHelper.AlarmEventStreams.cs): the names with the ticks held.
             try
             {
             using (var call = Client.DownloadAlarmFilesStream(new DownloadAlarmFilesRequest { AlarmFilesNames = { dic } }))

@@ -61,7 +61,7 @@ namespace Kernel.AppClient
         /// including stream and file failures, is swallowed by the empty catch.
         /// </summary>
         // Left out (#if false): this copy downloads alarm files into a viewer's resource folder and reports to its status
-        // bar; the runtime's recipe synchronisation takes the recipe files through BringRecipeFilesAsync (.9).
+        // bar; the runtime's recipe synchronisation takes the recipe files through BringRecipeFilesAsync (MasterListenerClientHelper.BringRecipeFiles.cs).
 #if false
         public async void DownloadRecipeFiles(List<string> paths)
         {

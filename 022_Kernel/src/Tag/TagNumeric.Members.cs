@@ -5,7 +5,7 @@ namespace Kernel.Tag
     /// <summary>
     /// The members the pieces of TagNumeric use and none declares. The pieces name each alarm
     /// and property of the tag under several names (the fields of TagNumeric.cs and the names
-    /// of TagNumeric.3, .8 and .10); the other names are bound here to the fields of
+    /// of TagNumeric.InitOptional.cs, .AlarmProperties.cs and .CheckValueAlarm.cs); the other names are bound here to the fields of
     /// TagNumeric.cs.
     /// </summary>
     public abstract partial class TagNumeric

@@ -6,8 +6,8 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// The members the pieces of TagProperty use and none declares. The pieces name the same
-    /// state under two sets of names (TagProperty.cs, TagProperty.4.cs); here the names of
-    /// TagProperty.4.cs are bound to the fields of TagProperty.cs, so a value set under one
+    /// state under two sets of names (TagProperty.cs, TagProperty.SetValue.cs); here the names of
+    /// TagProperty.SetValue.cs are bound to the fields of TagProperty.cs, so a value set under one
     /// name is read under the others.
     /// </summary>
     public partial class TagProperty

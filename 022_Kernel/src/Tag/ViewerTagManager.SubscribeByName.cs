@@ -189,7 +189,7 @@ namespace Kernel.Tag
                         if (!String.IsNullOrEmpty(current.Key))
                         {
                             key = new TagKey(current);
-                            // The property is built by DownloadTagPropertyFactory (.6), the twin of the buffer-based
+                            // The property is built by DownloadTagPropertyFactory (ViewerTagManager.TagQueries.cs), the twin of the buffer-based
                             // property this block constructed with members declared nowhere.
                             ITagProperty cpp = DownloadTagPropertyFactory(current, key);
 #if true

@@ -124,7 +124,7 @@ namespace Viewer
 
                 if (runtimeRunning)
                 {
-                    Dq3lpNF6mPK();
+                    LeaveRuntime();
                 }
                 else
                 {

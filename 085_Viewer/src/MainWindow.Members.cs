@@ -243,7 +243,7 @@ namespace Viewer
         /// The runtime still runs: it is told the viewer leaves (it counts the viewers against the
         /// licence), and the watch of its process ends.
         /// </summary>
-        private void Dq3lpNF6mPK()
+        private void LeaveRuntime()
         {
             ViewerTagManager.RemoveViewer(Program.ProcessGuid);
             cancelSource.Cancel();

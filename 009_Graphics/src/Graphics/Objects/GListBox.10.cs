@@ -50,7 +50,7 @@ namespace Graphics.Objects
             // If the entry already selected matches the expression, nothing is reselected.
             if (lstbox.SelectedIndex >= 0)
             {
-                //In riferimento all'issue 2382 fix eseguito con le if di seguito riportate, 
+                //Fix eseguito con le if di seguito riportate, 
                 //notare che in caso di lista con elementi di classe ListBoxItem tale fix non è necessario in quanto costoro
                 //hanno proprietà di Content di classe String, al contrario se pur apparentemente ListBoxItem è il tipo composito scelto al momento per
                 //le liste di tipo testuale, la propreità Content utilizza anch'esso un'elemento interno di tipo ListBoxItem.

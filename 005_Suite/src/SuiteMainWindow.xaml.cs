@@ -955,7 +955,7 @@ namespace Suite
                     if (col.Count > 100)
                     {
                         totalCount += col.Count;
-                        // BUG #2931 criação de nova lista para data binding da tabela
+                        // criação de nova lista para data binding da tabela
                         List<MessageData> newCol = new List<MessageData>();
                         foreach (MessageData itemC in col)
                         {
@@ -1026,7 +1026,7 @@ namespace Suite
                         if (col.Count > 100)
                         {
                             totalCount += col.Count;
-                            // BUG #2931 criação de nova lista para data binding da tabela
+                            // criação de nova lista para data binding da tabela
                             List<MessageData> newCol = new List<MessageData>();
                             foreach (MessageData itemC in col)
                             {

@@ -8,7 +8,7 @@ namespace Commands
 	/// Restore; Restore writes that value back and returns an entry holding the value it replaced,
 	/// so undo and redo share one type.
 	/// Moved here from 002 (Commands/DriverEditor.cs), where it was internal, so that the driver
-	/// editor's steps and the report editor's (065, whose code names it hGhDbbLtNdSeIXxsBPxA.MementoBase)
+	/// editor's steps and the report editor's (065)
 	/// derive from the one class.
 	/// </summary>
 	public abstract class MementoBase : IMemento<ArrayList>

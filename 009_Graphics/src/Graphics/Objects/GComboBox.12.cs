@@ -182,7 +182,7 @@ namespace Graphics.Objects
     }
     public override IAbstractGObject getScriptWrapperObject()
     {
-      return new ScriptWrappers3.ComboBoxScript(this);
+      return new ScriptWrappers.ComboBoxScript(this);
     }
     #endregion Private Methods
 

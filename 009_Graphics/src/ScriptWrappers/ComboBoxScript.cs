@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace ScriptWrappers3
+namespace ScriptWrappers
 {
     /// <summary>
     /// Script-facing wrapper around a GComboBox. The component is either a Grid with the WPF

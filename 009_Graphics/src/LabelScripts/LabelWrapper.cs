@@ -1,5 +1,5 @@
 namespace LabelScripts{
-internal class LabelWrapper:OvwYAQnLftID1dBbmlf.IJOrAjn3Xi1y4cCYy3H,Graphics.Objects.ScriptObjects.ILabel,Graphics.Objects.ScriptObjects.IAbstractGObjectRotatable,Graphics.Objects.ScriptObjects.IAbstractGObject{
+internal class LabelWrapper:ScriptRuntime.RotatableScriptObject,Graphics.Objects.ScriptObjects.ILabel,Graphics.Objects.ScriptObjects.IAbstractGObjectRotatable,Graphics.Objects.ScriptObjects.IAbstractGObject{
 public LabelWrapper(Graphics.Objects.GLabel label):base(label){this.label=label;}
 public string Text{
 // Invoke blocks until the UI thread runs LoadExpression. Returns "" if that throws, null if there

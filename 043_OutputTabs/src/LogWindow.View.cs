@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace OutputTabs
 {
     /// <summary>
-    /// What LogWindow.11.xaml.cs's Connect fills and the pieces read: the elements of LogWindow.xaml, the loading of
+    /// What LogWindow.Connect.cs's Connect fills and the pieces read: the elements of LogWindow.xaml, the loading of
     /// that view, and the two fields the pieces use under other names.
     /// </summary>
     public partial class LogWindow
@@ -24,7 +24,7 @@ namespace OutputTabs
         internal CheckBox chkSaveRuntimeLogFiles;
         internal TextBox txtNumberOfRuntimeLogFilesToKeep;
 
-        /// <summary>The handlers of PropertyChanged (LogWindow.9.xaml.cs), raised by SetChanged.</summary>
+        /// <summary>The handlers of PropertyChanged (LogWindow.LevelAndFilters.cs), raised by SetChanged.</summary>
         private PropertyChangedEventHandler propertyChanged;
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace OutputTabs
         /// </summary>
         private static UpdateRuntimeLoggerDelegate updateRuntimeLogger => UpdateRuntimeLoggerEvent;
 
-        /// <summary>Loads LogWindow.xaml (compiled without its generated code: Connect is LogWindow.11.xaml.cs).</summary>
+        /// <summary>Loads LogWindow.xaml (compiled without its generated code: Connect is LogWindow.Connect.cs).</summary>
         public void InitializeComponent()
         {
             if (isContentLoaded)

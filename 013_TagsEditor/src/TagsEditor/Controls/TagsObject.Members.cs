@@ -5,7 +5,7 @@ namespace TagsEditor.Controls
     public partial class TagsObject
     {
         /// <summary>
-        /// The grid of controls/tagsobject.xaml; IComponentConnector.Connect (TagsObject.6.2.xaml.cs)
+        /// The grid of controls/tagsobject.xaml; IComponentConnector.Connect (TagsObject.Connect.cs)
         /// sets it as connection 1.
         /// </summary>
         internal DataGridFix dgTags;

@@ -27,7 +27,7 @@ namespace TagsEditor.Controls
         }
 
         /// <summary>
-        /// The control has no markup: InitializeComponent (AlarmsObject.8.xaml.cs) builds it in
+        /// The control has no markup: InitializeComponent (AlarmsObject.InitAndDispose.cs) builds it in
         /// code, sets its elements and attaches its handlers itself, so there is no connection to
         /// make.
         /// </summary>

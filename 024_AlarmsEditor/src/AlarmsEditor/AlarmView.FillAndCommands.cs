@@ -2,7 +2,7 @@ using AlarmsEditor.Controls;
 using Editors;
 using Kernel.Tag;
 using Memento;
-using Mementos2;
+using InsertAlarmMementos;
 using System;
 using System.Collections;
 using System.Collections.Generic;

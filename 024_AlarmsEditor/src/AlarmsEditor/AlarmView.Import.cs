@@ -7,7 +7,7 @@ using Kernel.Alarm;
 using Kernel.Helpers;
 using Kernel.Messages;
 using Memento;
-using Mementos2;
+using InsertAlarmMementos;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections;
 using AlarmsEditor.Controls;
 using AlarmsEditor.Mementos;
-using Mementos2;
+using InsertAlarmMementos;
 using WPFHelpers.DataVirtualization;
 
 namespace AlarmsEditor

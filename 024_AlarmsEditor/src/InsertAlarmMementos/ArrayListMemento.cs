@@ -4,7 +4,7 @@ using AlarmsEditor.Controls;
 using AlarmsEditor.Mementos;
 using WPFHelpers.DataVirtualization;
 
-namespace Mementos2
+namespace InsertAlarmMementos
 {
     /// <summary>
     /// Undo step of an added alarm: restoring it takes the alarm out of the view's collection

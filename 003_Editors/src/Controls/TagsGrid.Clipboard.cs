@@ -150,7 +150,7 @@ namespace Editors.Controls
             // If the call returns true for the Tag column, the Item column is not written.
             if (AddNewItem(grid, rowIndex, 0, cells[0]))
             {
-                a3vwmhyRW7v = false;
+                skipPastedRow = false;
                 return;
             }
             AddNewItem(grid, rowIndex, 1, cells[1]);

@@ -73,7 +73,7 @@ namespace Editors.Controls
         private bool pastedEmptyRow;
 
         /// <summary>The result AddNewItem gives for a pasted value that was taken.</summary>
-        private bool a3vwmhyRW7v;
+        private bool skipPastedRow;
 
         /// <summary>Set while a paste runs (IsPasting).</summary>
         private bool isPasting;

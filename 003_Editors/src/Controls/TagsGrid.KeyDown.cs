@@ -139,7 +139,7 @@ namespace Editors.Controls
                         {
                             PasteRow(dataGrid, rowIndex, r);
 
-                            if (pastedEmptyRow || a3vwmhyRW7v)
+                            if (pastedEmptyRow || skipPastedRow)
                             {
                                 pastedEmptyRow = false;
                                 continue;

@@ -220,7 +220,7 @@ namespace Editors.Controls
             TryAddNewItem();
             if (!pastedEmptyRow)
             {
-                return a3vwmhyRW7v;
+                return skipPastedRow;
             }
             return true;
         }

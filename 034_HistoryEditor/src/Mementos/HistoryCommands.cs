@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using HistoryEditor.Mementos;
 using Memento;
 
-// The undo steps of the history view that it names by command group (HistoryView.3.cs, .3.xaml.cs, .5.xaml.cs).
+// The undo steps of the history view that it names by command group (HistoryView.UndoAndApply.cs, .FillAndEdit.cs, .Import.cs).
 
 namespace HistoryEditor.UndoCommands
 {

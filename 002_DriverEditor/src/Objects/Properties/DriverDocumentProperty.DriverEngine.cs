@@ -9,7 +9,7 @@ namespace DriverEditor.Objects.Properties
 
         /// <summary>
         /// The section of the driver's properties the property belongs to ("GENERAL", "AUTOREAD"): the driver
-        /// engine reads the auto read blocker and the graphics refresh by group and name (029 DriverEngine.7.cs).
+        /// engine reads the auto read blocker and the graphics refresh by group and name (029 DriverEngine.AutoRead.cs).
         /// </summary>
         public string Group
         {

@@ -1,7 +1,8 @@
 namespace DriverEditor.Util
 {
     // The events DriverUtil raises when the driver functions of the scripts (DorvaRex.*) change driver documents;
-    // written from the calls that raise them (DriverUtil.2.cs to DriverUtil.8.cs).
+    // written from the calls that raise them (DriverUtil.TagsAndCreate.cs, .Delete.cs, .Headers.cs, .TriggerOnRead.cs,
+    // .RefreshTimeOnRead.cs, .TriggerOnWrite.cs, .TagChangedIntegration.cs).
 
     /// <summary>
     /// A read or write setting of a driver document changed: its path below the driver folder, the driver type,

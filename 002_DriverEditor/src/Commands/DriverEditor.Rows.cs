@@ -7,7 +7,7 @@ using DriverEditor;
 using Kernel.Helpers.Drivers;
 using Memento;
 
-// The undo steps the driver view records (DriverView.7.cs, .8.cs, .9.xaml.cs; the last two name theirs in DriverEditor) and no file declared, written from
+// The undo steps the driver view records (DriverView.Publish.cs, .CutCopy.cs, .AddRemoveItems.cs; the last two name theirs in DriverEditor) and no file declared, written from
 // those calls as the steps of Commands/DriverEditor.cs are: each holds the value to put back and the position of its
 // target in the view's list (the document, or the tags grid whose rows are the view's items), and Restore returns
 // the step that undoes it.

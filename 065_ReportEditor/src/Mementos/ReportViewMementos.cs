@@ -13,7 +13,7 @@ using WPFHelpers.Controls;
 
 namespace ReportEditor
 {
-    // The undo steps the view records (ReportView.11.cs, ReportView.18.xaml.cs) and no file declared,
+    // The undo steps the view records (ReportView.PushMementos.cs, ReportView.UndoRedo.cs) and no file declared,
     // written from those calls as the steps beside them are (GridHeightMemento, ChartWidthMemento): each
     // holds the value to put back and the position of its target in the view's list (a control, the
     // text box, or the document's grid or chart list), and Restore returns the step that puts back the

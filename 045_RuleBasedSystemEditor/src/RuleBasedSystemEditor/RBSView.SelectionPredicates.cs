@@ -7,8 +7,8 @@ namespace RuleBasedSystemEditor
     public partial class RBSView
     {
         /// <summary>
-        /// The instance, the cached filters and the selection tests the undo captures of RBSView.2
-        /// and RBSView.4 call, beside those of RBSView.6: each element the views are about to change
+        /// The instance, the cached filters and the selection tests the undo captures of RBSView.CaptureMementos
+        /// and RBSView.CaptureStates call, beside those of RBSView.SelectionChecks: each element the views are about to change
         /// is marked IsSelected first, and the captures take the first selected one.
         /// </summary>
         private sealed partial class SelectionPredicates

@@ -125,7 +125,7 @@ namespace RuleBasedSystemEditor
 namespace RuleBasedSystemEditor.Properties.ConditionExpression
 {
     /// <summary>A condition's status (GetStatus) as RuleElementStatus counts it: complete (5) or not.</summary>
-    public enum DCaryQkU2ji6PLLswuGq
+    public enum ExpressionStatus
     {
         INVALID_EXPRESSION = 3,
         VALID_EXPRESSION = 5

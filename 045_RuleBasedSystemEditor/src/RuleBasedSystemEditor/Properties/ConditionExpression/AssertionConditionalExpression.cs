@@ -55,10 +55,10 @@ namespace RuleBasedSystemEditor.Properties.ConditionExpression
         {
             if (AssertionConditionals.Count > 0)
             {
-                return (int)DCaryQkU2ji6PLLswuGq.VALID_EXPRESSION;
+                return (int)ExpressionStatus.VALID_EXPRESSION;
             }
 
-            return (int)DCaryQkU2ji6PLLswuGq.INVALID_EXPRESSION;
+            return (int)ExpressionStatus.INVALID_EXPRESSION;
         }
 
         public bool Validate()

@@ -65,10 +65,10 @@ namespace RuleBasedSystemEditor.Properties.ConditionExpression
         {
             if (!string.IsNullOrEmpty(_value))
             {                
-                return (int)DCaryQkU2ji6PLLswuGq.VALID_EXPRESSION;
+                return (int)ExpressionStatus.VALID_EXPRESSION;
             }
 
-            return (int)DCaryQkU2ji6PLLswuGq.INVALID_EXPRESSION;
+            return (int)ExpressionStatus.INVALID_EXPRESSION;
         }
 
         public bool Validate()

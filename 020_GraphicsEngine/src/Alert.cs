@@ -6,7 +6,7 @@ using WPFHelpers.Dialogs;
 namespace GraphicsEngine
 {
     /// <summary>
-    /// The message GraphicsManager's document handlers show when one fails (020 GraphicsManager.10).
+    /// The message GraphicsManager's document handlers show when one fails (020 GraphicsManager.DocumentHandlers).
     /// </summary>
     internal static class Alert
     {

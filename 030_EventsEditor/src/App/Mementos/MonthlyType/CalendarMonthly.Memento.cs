@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Memento;
 using EventsEditor.Controls;
 
-namespace kVrSpHwnC55QGqnJsqlq
+namespace App.Mementos.MonthlyType
 {
     /// <summary>
     /// Undo/redo snapshot of the monthly mode: the day-or-weekday radio values and the text for the

@@ -45,7 +45,7 @@ namespace EventsEditor
             // a zero TimeSpan, default DateTime), so an empty value and a field that doesn't apply
             // are stored the same way. The arguments are positional, so their order must match the
             // constructor.
-            EventCalendarMementos2.CalendarEventMemento oMemento = new EventCalendarMementos2.CalendarEventMemento(triggerItems.IndexOf(TriggersList), nIndex, oEventWrapper.EventType,
+            EventCalendarMementos.CalendarEventMemento oMemento = new EventCalendarMementos.CalendarEventMemento(triggerItems.IndexOf(TriggersList), nIndex, oEventWrapper.EventType,
             oEventWrapper.EventActionType, (oEventWrapper.ActionWrapper is Controls.EventExpressionWrapper ? ((EventsEditor.Controls.EventExpressionWrapper)oEventWrapper.ActionWrapper).EventExpressionTrigger
                                                                           : (oEventWrapper.ActionWrapper is Controls.EventServiceWrapper ? ((EventsEditor.Controls.EventServiceWrapper)oEventWrapper.ActionWrapper).EventServiceTrigger
                                                                           : "")),

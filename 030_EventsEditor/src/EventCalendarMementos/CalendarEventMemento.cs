@@ -8,7 +8,7 @@ using EventsEditor.Controls;
 using WPFHelpers.DataVirtualization;
 using Memento;
 
-namespace EventCalendarMementos2 {
+namespace EventCalendarMementos {
 
     /// <summary>
     /// Undo/redo step holding one event's full settings. Restore writes them back into the list

@@ -205,7 +205,7 @@ namespace GrpcService.Services
         }
 
              
-#if false // repeat of MasterListenerService.6.cs DownloadAlarmFilesStream (the client sends AlarmFilesNames and reads Items)
+#if false // repeat of MasterListenerService.AlarmEventStreams.cs DownloadAlarmFilesStream (the client sends AlarmFilesNames and reads Items)
         public override async Task DownloadAlarmFilesStream(DownloadAlarmFilesRequest request, IServerStreamWriter<DownloadAlarmFilesReply> responseStream,ServerCallContext context)
         {
             string alarmRelPath = System.IO.Path.Combine(KERNEL.Paths.AlarmsFolder, request.FileName);
@@ -286,7 +286,7 @@ namespace GrpcService.Services
             });
         }
         
-#if false // repeat of MasterListenerService.6.cs DownloadEventFilesStream (the client sends EventFilesNames and reads Items)
+#if false // repeat of MasterListenerService.AlarmEventStreams.cs DownloadEventFilesStream (the client sends EventFilesNames and reads Items)
         public override async Task DownloadEventFilesStream(DownloadEventFilesRequest request, IServerStreamWriter<DownloadEventFilesReply> responseStream,ServerCallContext context)
         {
             string eventRelPath = System.IO.Path.Combine(KERNEL.Paths.AlarmsFolder, request.FileName);

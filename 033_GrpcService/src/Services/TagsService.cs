@@ -180,7 +180,7 @@ namespace GrpcService.Services
             }
         }
 
-#if false // repeat of TagsService.11.cs CheckTagsChangedStream (the client sends Id and reads Info)
+#if false // repeat of TagsService.TagsChangedStream.cs CheckTagsChangedStream (the client sends Id and reads Info)
         /// <summary>
         /// Check tags changed stream
         /// </summary>
@@ -346,7 +346,7 @@ namespace GrpcService.Services
             }
         }
 
-#if false // repeat of TagsService.10.cs CheckCommunicationChangedStream (the client reads TmName)
+#if false // repeat of TagsService.CommunicationStream.cs CheckCommunicationChangedStream (the client reads TmName)
         /// <summary>
         /// Check comunication changed stream
         /// </summary>

@@ -74,7 +74,7 @@ public partial class TagsService : Tags.TagsBase
     }
 
 
-#if false // repeat of TagsService.11.cs CheckTagsChangedStream (the client reads Info)
+#if false // repeat of TagsService.TagsChangedStream.cs CheckTagsChangedStream (the client reads Info)
     /// <summary>
     /// Streams the latest alarm states for the client whose Id is in the request, keyed by that Id
     /// as a string, until cancelled.

@@ -12,7 +12,7 @@ using MessageSeverity = ConfigSuite.ProjectSettings.LogLevel.MessageSeverity;
 
 namespace ZentaDex.Libs
 {
-    // Written from their callers (SVApplications.6 and .7, 033 HelpersService): the tone Beep plays,
+    // Written from their callers (SVApplications.AliasesAndPrint and .ViewersAndSettings, 033 HelpersService): the tone Beep plays,
     // and the WhatsApp settings created and deleted as LocalHelper does the e-mail ones.
     public abstract partial class SVApplications
     {

@@ -11,7 +11,7 @@ using Launch.Options;
 namespace Suite
 {
     /// <summary>
-    /// The studio's start (App.2.xaml.cs hooks Startup to AppStartup) and the App fields its pieces read, written from
+    /// The studio's start (App.EntryPoint.cs hooks Startup to AppStartup) and the App fields its pieces read, written from
     /// their callers: one studio a machine (the mutex OnApplicationExit releases), the resource monitor (DetectDrives),
     /// the main window created, placed and shown, and the dialog-style smoke window when asked for on the command line.
     /// </summary>

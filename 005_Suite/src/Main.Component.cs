@@ -8,9 +8,9 @@ namespace Suite
 {
     /// <summary>
     /// The loading of the window's view Main.xaml (compiled to main.baml). The elements it names are the fields of
-    /// Main.11.xaml.cs, so the code the markup compiler would generate for it (those fields again) is left out of the
+    /// Main.LayoutElements.cs, so the code the markup compiler would generate for it (those fields again) is left out of the
     /// build; here each field takes the element (or the window's resource) of its name, and the handlers are hooked
-    /// in code: ConnectLayoutEvents (Main.11.xaml.cs) the layout's, BindCommands (Main.Commands.cs) the commands'.
+    /// in code: ConnectLayoutEvents (Main.LayoutElements.cs) the layout's, BindCommands (Main.Commands.cs) the commands'.
     /// </summary>
     public partial class Main : IComponentConnector
     {

@@ -7,7 +7,7 @@ namespace Suite
     /// <summary>
     /// The members of IViewContainer and INotifyPropertyChanged that Main's pieces and the editors call and no piece
     /// held: the open views are the docking manager's, and the window's bound properties are announced by name
-    /// (UpdateBindingInfo, Main.4.xaml.cs, and the same under the names other pieces call).
+    /// (UpdateBindingInfo, Main.InitializeProject.cs, and the same under the names other pieces call).
     /// </summary>
     public partial class Main
     {

@@ -1,7 +1,7 @@
 namespace Suite
 {
     /// <summary>
-    /// The delegates Main's fields and the resources monitor name and no file declared (Main.xaml.cs, Main.3.cs,
+    /// The delegates Main's fields and the resources monitor name and no file declared (Main.xaml.cs, Main.Ribbon.cs,
     /// Dialogs/resourcesmonitor.2.xaml.cs), with the signatures of the methods handed to them.
     /// </summary>
     public partial class Main

@@ -133,7 +133,7 @@ namespace Suite
 
         private void RulesView_RbsRuleViewSwitchMode(bool isBlockSettings) { }
 
-        /// <summary>The layout saved when the project closed (Main.6.xaml.cs SaveLayout(ProductTitle)).</summary>
+        /// <summary>The layout saved when the project closed (Main.DocksAndCommands.cs SaveLayout(ProductTitle)).</summary>
         private bool RestoreLayout(DockingManager manager, Dictionary<string, IEditor> editors, Dictionary<string, string> parameters)
         {
             return File.Exists(ProductTitle) && manager.RestoreLayout(ProductTitle);
@@ -165,7 +165,7 @@ namespace Suite
                 MoveWindow(helpProcess.MainWindowHandle, bounds.X, bounds.Y, bounds.Width, bounds.Height, true);
         }
 
-        // The old ribbon's application menu as Main.3.xaml.cs reads it: its popout holds the recent projects list.
+        // The old ribbon's application menu as Main.WindowEvents.cs reads it: its popout holds the recent projects list.
         private ApplicationMenu RibbonApplicationMenu
         {
             get { return new ApplicationMenu { MruStackPane = lstRecentItems }; }
@@ -228,7 +228,7 @@ namespace Suite
         #region timers and watchers
 
         /// <summary>
-        /// The ribbon's font boxes get their lists (FontFamilyCollection and CommonlyUsedFontSizes, Main.3.cs), which
+        /// The ribbon's font boxes get their lists (FontFamilyCollection and CommonlyUsedFontSizes, Main.Ribbon.cs), which
         /// nothing else hands them.
         /// </summary>
         private void InitDictionaries()
@@ -245,7 +245,7 @@ namespace Suite
         }
 
         /// <summary>
-        /// TagRefreshTimer's tick: the tags files deleted and not created again since (PendingTagFiles, Main.2.cs) lose
+        /// TagRefreshTimer's tick: the tags files deleted and not created again since (PendingTagFiles, Main.HighlightAndWatch.cs) lose
         /// their tag manager and their alarms, as a tags document closed after its file went (OnDocumentClosing).
         /// </summary>
         private void UpdateVrtTreeViewSearchForDeletedNodes(object state)
@@ -277,7 +277,7 @@ namespace Suite
                     && process.MainModule.FileName.Equals(Paths.AppendInstallPath("RunTime.exe")));
         }
 
-        // The project's graphics pages by full path, kept on the window's thread (Main.2.cs drops a deleted page).
+        // The project's graphics pages by full path, kept on the window's thread (Main.HighlightAndWatch.cs drops a deleted page).
         private readonly GraphicsPages Wallpaper = new GraphicsPages();
 
         private sealed class GraphicsPages : System.Windows.Threading.DispatcherObject
@@ -348,7 +348,7 @@ namespace Suite
             return ProjectSettingsHandler.ValidateHashCode();
         }
 
-        /// <summary>A page saved under a name (Main.3): the tree reads its templates and library entries again.</summary>
+        /// <summary>A page saved under a name (Main.WindowEvents.cs): the tree reads its templates and library entries again.</summary>
         private void RefreshLibraryMenu(string document)
         {
             MyTree.RefreshTemplates();

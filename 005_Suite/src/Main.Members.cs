@@ -11,7 +11,7 @@ namespace Suite
 {
     /// <summary>
     /// Main's state that its pieces set and read and no piece declared: the project's settings shown in the ribbon
-    /// (kept in ProjectSettingsHandler under the same names and announced as the other settings of Main.7.xaml.cs),
+    /// (kept in ProjectSettingsHandler under the same names and announced as the other settings of Main.CanExecute.cs),
     /// the ribbon sections, the timers and windows it keeps, the redundancy state and the tag search's count.
     /// </summary>
     public partial class Main

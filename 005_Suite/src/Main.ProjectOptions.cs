@@ -4,7 +4,7 @@ namespace Suite
 {
     /// <summary>
     /// The project's options the ribbon's project settings tab shows when a project opens (InitializeProject,
-    /// Main.4.xaml.cs) and the tag server choice (Main.3.cs), read under the names the pieces use from the project's
+    /// Main.InitializeProject.cs) and the tag server choice (Main.Ribbon.cs), read under the names the pieces use from the project's
     /// settings that hold them.
     /// </summary>
     public partial class Main

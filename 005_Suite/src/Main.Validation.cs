@@ -10,7 +10,7 @@ namespace Suite
 {
     /// <summary>
     /// The verification of the project (the ribbon's ValidateApp command, CanExecuteBuild): the Executed handler that
-    /// the runner itself calls again after a failure (OnValidateProjectClick, Main.4.cs) and the members the
+    /// the runner itself calls again after a failure (OnValidateProjectClick, Main.Closures.cs) and the members the
     /// ValidationRunner and its document validators call and no piece held. The run goes on a worker thread while the
     /// ValidateAppDialog shows its progress; closing the dialog cancels it.
     /// </summary>

@@ -270,7 +270,7 @@ namespace Suite
         private bool? DialogResult;
         private List<string> PendingFileNames;
 
-#if false // repeat of Main.11.xaml.cs (the named elements of the window)
+#if false // repeat of Main.LayoutElements.cs (the named elements of the window)
         internal Main ribbonWindow;
         internal DockPanel oDockPanel;
         internal NoWheelRibbon m_oRibbonDock;

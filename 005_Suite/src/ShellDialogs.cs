@@ -11,7 +11,7 @@ using ConfigSuite.Security;
 using Suite.Controls;
 
 // The dialogs and helpers that Main opens and that no file declared, written in their plainest working form from Main's
-// calls (Main.2.cs, Main.2.xaml.cs, Main.4.xaml.cs, Main.8.xaml.cs, Main.9.xaml.cs, SuiteMainWindow.xaml.cs): a code-built
+// calls (Main.HighlightAndWatch.cs, Main.Constructor.cs, Main.InitializeProject.cs, Main.SettingsDialogs.cs, Main.SettingsBindings.cs, SuiteMainWindow.xaml.cs): a code-built
 // window each, with the members the calls name. DemoDownloader and LicenseRegister.MainWindow are stand-ins for the
 // maker's download and registration services: they download and register nothing.
 namespace Suite
@@ -208,7 +208,7 @@ namespace Suite
         }
     }
 
-    /// <summary>The window shown while the documents of a project load (Main.2.cs repaints and closes it).</summary>
+    /// <summary>The window shown while the documents of a project load (Main.HighlightAndWatch.cs repaints and closes it).</summary>
     public class LoadingView : Window
     {
         public void Refresh()
@@ -217,7 +217,7 @@ namespace Suite
         }
     }
 
-    /// <summary>The loading window in use, if any (Main.2.cs reads it before looking among Main's own windows).</summary>
+    /// <summary>The loading window in use, if any (Main.HighlightAndWatch.cs reads it before looking among Main's own windows).</summary>
     public static class OutputHandler
     {
         public static LoadingView LoadingView { get; set; }

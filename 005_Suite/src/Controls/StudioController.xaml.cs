@@ -178,7 +178,7 @@ namespace Suite.Controls
                         return;
                     }
                 }
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
                 else if (editor is MLEditor)
                 {
                     docNode.UpdateMLIcon(sPath);

@@ -142,7 +142,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeView
     {
-        /// <summary>The project's root node, on which Main registers its project and splash handlers (Main.4).</summary>
+        /// <summary>The project's root node, on which Main registers its project and splash handlers (Main.InitializeProject.cs).</summary>
         public StudioTreeNode ReturnRoot()
         {
             return _root;

@@ -8,7 +8,7 @@ using Editors;
 namespace Suite.Dialogs
 {
     /// <summary>
-    /// The progress window of the project's verification (Main's ValidationRunner, Main.4.cs), written from its calls:
+    /// The progress window of the project's verification (Main's ValidationRunner, Main.Closures.cs), written from its calls:
     /// the runner waits for CanAddDocuments, fills the lists of documents to verify, moves the progress on from its
     /// worker thread and hands the closing messages to SetFinishMessages. Closing the window cancels the run
     /// (the handler registered with RegisterOnDialogClosing).

@@ -4,7 +4,7 @@ using Suite.Controls;
 namespace Suite.DockableWindows
 {
     /// <summary>
-    /// The dockable pane of the logical tree of the active document (LogicalTreeView), written from Main's calls (Main.2.xaml.cs creates it and reads Tree).
+    /// The dockable pane of the logical tree of the active document (LogicalTreeView), written from Main's calls (Main.Constructor.cs creates it and reads Tree).
     /// </summary>
     public class LogicalTreeViewDock : DockableContent
     {

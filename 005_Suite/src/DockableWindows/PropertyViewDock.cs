@@ -4,7 +4,7 @@ using Suite.Controls.GridProperty;
 namespace Suite.DockableWindows
 {
     /// <summary>
-    /// The dockable pane of the property grid of the selected objects (PropertyGrid), written from Main's calls (Main.2.xaml.cs creates it and reads Properties).
+    /// The dockable pane of the property grid of the selected objects (PropertyGrid), written from Main's calls (Main.Constructor.cs creates it and reads Properties).
     /// </summary>
     public class PropertyViewDock : DockableContent
     {

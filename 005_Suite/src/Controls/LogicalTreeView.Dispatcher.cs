@@ -4,7 +4,7 @@ namespace Suite.Controls
 {
     public partial class LogicalTreeView
     {
-        /// <summary>The dispatcher of the view's thread, which rebuilds its nodes (LogicalTreeView.4.cs); declared in no piece.</summary>
+        /// <summary>The dispatcher of the view's thread, which rebuilds its nodes (LogicalTreeView.InitDocProject.cs); declared in no piece.</summary>
         private Dispatcher _mainDispatcher
         {
             get { return Dispatcher; }

@@ -332,7 +332,7 @@ namespace Suite
         #region written for the trees (StudioTreeNode.7, StudioTreeView.2.2)
 
         /// <summary>
-        /// An opened library document's reserved words changed (StudioTreeNode.7 registers it); nothing in the code says
+        /// An opened library document's reserved words changed (StudioTreeNode.RenameNode.cs registers it); nothing in the code says
         /// what the studio did with them, so it does nothing.
         /// </summary>
         internal void Document_UpdateReservedWordsEnvet(object sender, Dictionary<ReservedWordsErrors, List<string>> reservedWords)

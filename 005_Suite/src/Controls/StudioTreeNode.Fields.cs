@@ -5,9 +5,9 @@ namespace Suite.Controls
 {
     /// <summary>
     /// The pieces of StudioTreeNode name the node's state under two sets of names: the fields are those of
-    /// StudioTreeNode.11.cs, and here the other pieces' names (StudioTreeNode.cs, .6, .7) read and set the same fields.
-    /// _renaming (a rename of the files running, StudioTreeNode.7.cs) and WZg8M45utwa (cleared after a safe rename,
-    /// StudioTreeNode.6.cs) were declared in no piece.
+    /// StudioTreeNode.Core.cs, and here the other pieces' names (StudioTreeNode.cs, StudioTreeNode.Naming.cs, StudioTreeNode.RenameNode.cs) read and set the same fields.
+    /// _renaming (a rename of the files running, StudioTreeNode.RenameNode.cs) and WZg8M45utwa (cleared after a safe rename,
+    /// StudioTreeNode.Naming.cs) were declared in no piece.
     /// </summary>
     public partial class StudioTreeNode
     {

@@ -3,7 +3,7 @@ using System;
 namespace Suite.Controls
 {
     /// <summary>
-    /// The document name a rename compares against the editor's other documents (StudioTreeNode.7 rename check):
+    /// The document name a rename compares against the editor's other documents (StudioTreeNode.RenameNode.cs rename check):
     /// IsDifferentName leaves the document being renamed (TargetName, relative to the editor folder) out of the list.
     /// </summary>
     internal class NameMismatchFilter
@@ -17,7 +17,7 @@ namespace Suite.Controls
     }
 
     /// <summary>
-    /// The upper-cased form of a document name under which the rename check compares names (StudioTreeNode.7).
+    /// The upper-cased form of a document name under which the rename check compares names (StudioTreeNode.RenameNode.cs).
     /// </summary>
     internal class NameTransformCache
     {

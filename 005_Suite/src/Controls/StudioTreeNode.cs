@@ -17,7 +17,7 @@ namespace Suite.Controls
     public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDataErrorInfo
     {
         private event EventHandler closeProjectHandler;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// Raising with no subscribers does nothing. Subscribers run synchronously on the caller's
         /// thread, in the order they were added.
@@ -31,7 +31,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// Removes any earlier subscription of this handler before adding it, so registering the
         /// same handler twice still runs it only once per notification. The other three Register
@@ -48,7 +48,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void UnregisterOnCloseProject(EventHandler handler)
         {
             // With no subscribers nothing is removed and the handler is not read. A null handler
@@ -69,7 +69,7 @@ namespace Suite.Controls
 #endif
 
         private event EventHandler initSplashHandler;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void OnInitSplash(Object sender, EventArgs e)
         {
             if (initSplashHandler != null)
@@ -79,7 +79,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void RegisterOnInitSplash(EventHandler handler)
         {
             if (initSplashHandler != null)
@@ -91,7 +91,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void UnregisterOnInitSplash(EventHandler handler)
         {
             if (initSplashHandler != null)
@@ -107,7 +107,7 @@ namespace Suite.Controls
 #endif
 
         private event EventHandler stopSplashHandler;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void OnStopSplash(Object sender, EventArgs e)
         {
             if (stopSplashHandler != null)
@@ -117,7 +117,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void RegisterOnStopSplash(EventHandler handler)
         {
             if (stopSplashHandler != null)
@@ -129,7 +129,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void UnregisterOnStopSplash(EventHandler handler)
         {
             if (stopSplashHandler != null)
@@ -145,7 +145,7 @@ namespace Suite.Controls
 #endif
 
         private event EventHandler initProjectHandler;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void OnInitProject(Object sender, EventArgs e)
         {
             if (initProjectHandler != null)
@@ -155,7 +155,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void RegisterOnInitProject(EventHandler handler)
         {
             if (initProjectHandler != null)
@@ -167,7 +167,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void UnregisterOnInitProject(EventHandler handler)
         {
             if (initProjectHandler != null)
@@ -182,39 +182,39 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
+#if false // the node's state is kept in the fields of StudioTreeNode.Core.cs; StudioTreeNode.Fields.cs gives them these names
         private BitmapImage icon;
 #endif
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         private String nodeName;
 #endif
         private Boolean isDocumentNode;
         private Boolean isClosed;
         private Boolean isSelected;
         private Boolean isModified;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         private Boolean isLocked;
 #endif
         private Boolean isFlowchartNode;
         private Boolean isDocumentMissing;
         private Boolean isCreatingDocument;
-#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
+#if false // the node's state is kept in the fields of StudioTreeNode.Core.cs; StudioTreeNode.Fields.cs gives them these names
         private Int32 rbsRulesetDataType;
 #endif
         private Boolean isActive;
-#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
+#if false // the node's state is kept in the fields of StudioTreeNode.Core.cs; StudioTreeNode.Fields.cs gives them these names
         private IDocument document;
 #endif
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         private IView view;
 #endif
         private List<String> driverNames;
-#if false // the node's state is kept in the fields of StudioTreeNode.11.cs; StudioTreeNode.Fields.cs gives them these names
+#if false // the node's state is kept in the fields of StudioTreeNode.Core.cs; StudioTreeNode.Fields.cs gives them these names
         private IEditor editor;
 #endif
         private Boolean isRetrying;
         private Boolean isRenamePending;
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// These static fields hold one value shared by every node, not a value per node.
         /// </summary>

@@ -123,7 +123,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeView
     {
-        // The forms with isML that the rename and delete callers use (StudioTreeNode.10, StudioTreeView.4; the left-out
+        // The forms with isML that the rename and delete callers use (StudioTreeNode.Delegates.cs, StudioTreeView.4; the left-out
         // StudioTreeView.7.cs held them over a CanChangeRuleNode overload no part declares): isML marks a machine
         // learning node, whose editor no part declares, so the rules are checked as for any rule node.
         public bool CanRenameRule(RuleBasedSystemEditor.RBSEditor rbsEditor, string oldPath, string newName, bool isML)

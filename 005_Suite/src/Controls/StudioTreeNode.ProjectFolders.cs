@@ -14,7 +14,7 @@ namespace Suite.Controls
     {
         #region DriverControlMethods
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public IEditor GetDriverEditor(IViewContainer container)
         {
             // Falls back to Editor when Path is empty or names none of these drivers.
@@ -118,7 +118,7 @@ namespace Suite.Controls
         }
 
         // Rename Sub Folders 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public void RenameSubFolders(StudioTreeNode node, string Path, string newPath)
         {
             // Does nothing for a non-folder node. Every item must be a StudioTreeNode, or the cast
@@ -139,7 +139,7 @@ namespace Suite.Controls
 #endif
 
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public string OldName
         {
             get => nodeLabel;

@@ -41,7 +41,7 @@ namespace Suite.Controls
             bool flag = false;
             // A machine learning editor is validated through a new rule-based editor, and the flag
             // tells the tree that this substitution was made.
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
             if (Editor is MachineLearningEditor.MLEditor)
             {
                 rbsEditor = new RuleBasedSystemEditor.RBSEditor();
@@ -83,7 +83,7 @@ namespace Suite.Controls
             return true;
         }
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsSystemTemplate
         {
             // Both conditions are required: a user object whose path begins with the system
@@ -92,7 +92,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsLocked
         {
             get
@@ -116,7 +116,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsOpen
         {
             get
@@ -128,14 +128,14 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsEditor
         {
             get { return isDocumentNode; }
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsImages
         {
             get
@@ -146,7 +146,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsLanguage
         {
             get
@@ -158,7 +158,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsSymbolLibrary
         {
             get
@@ -170,7 +170,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsDriver
         {
             get
@@ -182,7 +182,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsFunctionLibEditor
         {
             get
@@ -194,7 +194,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsFunctionLibDocument
         {
             get
@@ -206,7 +206,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsGraphicsEditor
         {
             get
@@ -220,7 +220,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsUserObjectEditor
         {
             get
@@ -234,7 +234,7 @@ namespace Suite.Controls
 
         #region INotifyPropertyChanged Members
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// Subscribe and unsubscribe use a compare-and-swap loop instead of a lock, so concurrent
         /// callers never lose each other's handlers.
@@ -279,7 +279,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool InvalidName
         {
             get { return invalidNameFlag; }
@@ -296,7 +296,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool SameName
         {
             get
@@ -324,7 +324,7 @@ namespace Suite.Controls
 
         #region IDataErrorInfo Members
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public string Error
         {
             // Errors are only reported per property and never for the whole object.
@@ -332,7 +332,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public string this[string columnName]
         {
             get

@@ -15,7 +15,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDataErrorInfo
     {
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// The editor must be non-null because its icon is read at once. A document node with its
         /// own icon keeps it. Any other non-RBS node gets the folder icon.
@@ -86,7 +86,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public StudioTreeNode(string name, BitmapImage icon, IEditor editor)
         {
             nodeLabel = "";
@@ -96,7 +96,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public IEditor Editor
         {
             get
@@ -106,7 +106,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public string ParentPath
         {
             get
@@ -122,7 +122,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// Returns the first child whose name and folder flag both match. The default comparison is
         /// ordinal and case-sensitive. Every item must be a StudioTreeNode, or the cast throws.
@@ -175,7 +175,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         /// <summary>
         /// Compares directories ordinally and case-sensitively. Every child needs a non-null
         /// Editor.
@@ -213,7 +213,7 @@ namespace Suite.Controls
             view = null;
         }
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsRenaming
         {
             get
@@ -252,7 +252,7 @@ namespace Suite.Controls
             }
         }
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool HasPIInstalled
         {
             get
@@ -262,7 +262,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool HasAscommInstalled
         {
             get
@@ -288,7 +288,7 @@ namespace Suite.Controls
             propertyChanged.Invoke(this, new PropertyChangedEventArgs("IsFolder"));
         }
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool CanCreateDocument
         {
             get
@@ -298,7 +298,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool CanDeleteDocument
         {
             get
@@ -308,7 +308,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool CanCreateFolderDoc
         {
             get
@@ -322,7 +322,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public BitmapImage Icon
         {
             get

@@ -20,7 +20,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
 
     #region StudioTreeNodeMethods_Private
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
     public void UpdateRbsIcon(string nodePath)
     {
         RuleBasedSystemEditor.RBSDocument? doc;
@@ -81,7 +81,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
         }
     }
 
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
     public void UpdateMLIcon(string nodePath)
     {
         MachineLearningEditor.MLDocument? document;
@@ -133,7 +133,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
 
     #region StudioTreeNodeMethods_Internal
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
     public void SortItems()
     {
         base.Items.SortDescriptions.Clear();
@@ -149,7 +149,7 @@ public partial class StudioTreeNode : TreeViewItem, INotifyPropertyChanged, IDat
     }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
     public void LoadServiceTree(string[] files)
     {
         int startupIndex = -1;

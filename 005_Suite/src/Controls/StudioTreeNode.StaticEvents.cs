@@ -12,7 +12,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeNode : TreeViewItem, System.ComponentModel.INotifyPropertyChanged, System.ComponentModel.IDataErrorInfo
     {
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsDriversSubFolder
         {
             get
@@ -44,7 +44,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsDriveViewFolder
         {
             get
@@ -67,7 +67,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
         public bool IsDriveViewDoc
         {
             get
@@ -92,7 +92,7 @@ namespace Suite.Controls
 
         #region events
 
-#if false // another version of the delegates of StudioTreeNode.10.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs
         public delegate void CheckOpenGraphicsBeforeRename();
 #endif
 
@@ -105,7 +105,7 @@ namespace Suite.Controls
             remove { checkOpenGraphicsBeforeRename -= value; }
         }
 
-#if false // another version of the delegates of StudioTreeNode.10.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs
         public delegate void RenameTitleView(string oldName, string newName, bool renameFromDBManager, bool renameFromRapidCoder, string oldFilePath = null);
 #endif
 
@@ -115,7 +115,7 @@ namespace Suite.Controls
             remove { renameTitleView -= value; }
         }
 
-#if false // another version of the delegates of StudioTreeNode.10.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs
         public delegate void TurnName(string name);
 #endif
 
@@ -128,7 +128,7 @@ namespace Suite.Controls
             remove { nodeRenamedCallback -= value; }
         }
 
-#if false // another version of the delegates of StudioTreeNode.10.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs
         public delegate void UpdateSplash();
 #endif
 
@@ -138,7 +138,7 @@ namespace Suite.Controls
             remove { updateSplash -= value; }
         }
 
-#if false // another version of the delegates of StudioTreeNode.10.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs
         public delegate void UpdateGraphicsControls(bool ShowRibbonForm);
 #endif
 

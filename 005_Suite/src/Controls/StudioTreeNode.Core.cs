@@ -360,7 +360,7 @@ namespace Suite.Controls
             }
         }
 
-#if false // another version of the delegates of StudioTreeNode.10.cs (Main's handlers and RenameNode fit those) and of the events of StudioTreeNode.2.cs
+#if false // another version of the delegates of StudioTreeNode.Delegates.cs (Main's handlers and RenameNode fit those) and of the events of StudioTreeNode.StaticEvents.cs
         public delegate void CheckOpenGraphicsBeforeRename(StudioTreeNode node);
         public static event CheckOpenGraphicsBeforeRename CheckOpenGraphicsBeforeRenameEvent;
 
@@ -1104,7 +1104,7 @@ namespace Suite.Controls
             }
         }
 
-#if false // another version of NodeName in StudioTreeNode.6.cs, whose setter renames the node (RenameNode)
+#if false // another version of NodeName in StudioTreeNode.Naming.cs, whose setter renames the node (RenameNode)
         public String NodeName
         {
             get { return this.nodeName; }

@@ -15,7 +15,7 @@ namespace Suite.Controls
   {
     #region Properties
 
-#if false // repeat of StudioTreeNode.11.cs
+#if false // repeat of StudioTreeNode.Core.cs
     /// <summary>
     /// Exists the document.
     /// </summary>
@@ -95,7 +95,7 @@ namespace Suite.Controls
             || nodeName == "Rule Based System"
             || nodeName == "RuleBasedSystem")
           return StringTable.DisplayName_RuleBasedSystem;
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
         if (editor is MachineLearningEditor.MLEditor || nodeName == "Machine Learning")
           return StringTable.DisplayName_MachineLearningDocument;
 #endif

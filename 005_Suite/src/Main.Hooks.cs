@@ -329,7 +329,7 @@ namespace Suite
         }
 
         #endregion
-        #region written for the trees (StudioTreeNode.7, StudioTreeView.2.2)
+        #region written for the trees (StudioTreeNode.RenameNode.cs, StudioTreeView.MenuCommands.cs)
 
         /// <summary>
         /// An opened library document's reserved words changed (StudioTreeNode.RenameNode.cs registers it); nothing in the code says

@@ -21,7 +21,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeView : TreeView
     {
-#if false // repeat of StudioTreeView.13.xaml.cs
+#if false // repeat of StudioTreeView.DocksAndEvents.cs
         private RoutedCommand FindCommand(string name)
         {
             for (int i = 0; i < CommandBindings.Count; i++)

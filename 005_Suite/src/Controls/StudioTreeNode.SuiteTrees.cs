@@ -33,7 +33,7 @@ namespace Suite.Controls
 namespace Suite.Controls
 {
     /// <summary>
-    /// The tests of a document dragged to another folder (StudioTreeView.2 DropFile): the open tags dock of the moved
+    /// The tests of a document dragged to another folder (StudioTreeView.DropAndInit.cs DropFile): the open tags dock of the moved
     /// document (fromNode), and the root nodes of its editor.
     /// </summary>
     internal class DockDocumentMatcher
@@ -66,7 +66,7 @@ namespace Suite.Controls
     }
 
     /// <summary>
-    /// The open windows a rename must save and close first (StudioTreeView.4 Rename_Click): those of the documents
+    /// The open windows a rename must save and close first (StudioTreeView.DeleteRename.cs Rename_Click): those of the documents
     /// inside the renamed folder, or the renamed document's own (selectedNodePath).
     /// </summary>
     internal class DockableWindowValidator

@@ -16,7 +16,7 @@ using ReportEditor.Utils;
 namespace Suite.Controls
 {
     /// <summary>
-    /// The HTML export members that StudioTreeView.5's commands call and no piece held, written from those callers:
+    /// The HTML export members that StudioTreeView.SaveHtml.cs's commands call and no piece held, written from those callers:
     /// the documents are exported by Graphics' own GDocument.SaveHTML, one after the other, on the STA scheduler.
     /// </summary>
     public partial class StudioTreeView
@@ -123,7 +123,7 @@ namespace Suite.Controls
 {
     public partial class StudioTreeView
     {
-        // The forms with isML that the rename and delete callers use (StudioTreeNode.Delegates.cs, StudioTreeView.4; the left-out
+        // The forms with isML that the rename and delete callers use (StudioTreeNode.Delegates.cs, StudioTreeView.DeleteRename.cs; the left-out
         // StudioTreeView.7.cs held them over a CanChangeRuleNode overload no part declares): isML marks a machine
         // learning node, whose editor no part declares, so the rules are checked as for any rule node.
         public bool CanRenameRule(RuleBasedSystemEditor.RBSEditor rbsEditor, string oldPath, string newName, bool isML)

@@ -43,7 +43,7 @@ namespace Suite.Controls
       #region MenuFunctions
 
       #region device
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void NewDevice()
       {
          // Devices can only be created under driver, database, OPC DA or OPC UA client nodes;
@@ -87,21 +87,21 @@ namespace Suite.Controls
       }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void OpenDevice_Executed(object sender, ExecutedRoutedEventArgs e)
       {
          OpenDevice();
       }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void OpenDevice_CanExecute(object sender, CanExecuteRoutedEventArgs e)
       {
          e.CanExecute = SelectedNode != null && SelectedNode.IsDriverDevice;
       }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void OpenDevice()
       {
          if (SelectedNode == null)
@@ -129,7 +129,7 @@ namespace Suite.Controls
       }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void DriverDocument_CreateChannellEvent(string newDocPath, string parentPath)
       {
          // Nothing is added when either the document path or the parent path is null or empty.
@@ -177,7 +177,7 @@ namespace Suite.Controls
 #endif
       #endregion
       #region machinelearning
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
       private void NewMachineLearningDocument()
       {
          var mlEditor = SelectedNode?.Editor as MachineLearningEditor.MLEditor;
@@ -222,7 +222,7 @@ namespace Suite.Controls
 
       #endregion
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
       private void DataType_Import_Click(object sender, RoutedEventArgs e)
       {
          var main = Application.Current.MainWindow as Main;

@@ -113,7 +113,7 @@ namespace Suite.Controls
                         // ML nodes are checked against the rules through a new RBSEditor with
                         // isGlobal set. Other nodes are checked only when their own editor is an
                         // RBSEditor.
-#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.4 AddEditor), so no node has one
+#if false // MachineLearningEditor: declared by no part, and the studio registers no machine learning editor (Main.InitializeProject.cs AddEditor), so no node has one
                         if (SelectedNode.Editor is MLEditor)
                         {
                             isGlobal = true;

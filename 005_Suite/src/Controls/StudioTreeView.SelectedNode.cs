@@ -38,7 +38,7 @@ namespace Suite.Controls
 
         #region EventHandlers
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
         private void ExportUserObject_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             try
@@ -171,7 +171,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
         /// <summary>
         /// With no selection, CanExecute keeps its default of false. Otherwise it is true only for
         /// a collapsed node that has children.
@@ -186,7 +186,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
         private void ExpanderAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (SelectedNode.HasItems)
@@ -196,7 +196,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
         /// <summary>
         /// Mirrors ExpanderAll_CanExecute: enabled only for an expanded node that has children.
         /// </summary>
@@ -210,7 +210,7 @@ namespace Suite.Controls
         }
 #endif
 
-#if false // repeat of StudioTreeView.2.2.xaml.cs
+#if false // repeat of StudioTreeView.MenuCommands.cs
         private void CollapseAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (SelectedNode.HasItems)

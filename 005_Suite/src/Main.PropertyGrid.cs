@@ -7,7 +7,7 @@ namespace Suite
     public partial class Main
     {
         /// <summary>
-        /// An image was written to the images folder (the property grid's symbol download, PropertyGrid.2): the open
+        /// An image was written to the images folder (the property grid's symbol download, PropertyGrid.SymbolButtons.cs): the open
         /// images editor of that folder lists it.
         /// </summary>
         public void RefreshImages()

@@ -69,8 +69,8 @@ namespace TunnelingEditor
 
 		public override void Populate()
 		{
-			fQwYZOBZfZKTTwF4pl3 left = default;
-			fQwYZOBZfZKTTwF4pl3 right = default;
+			LeftRightItemNodeEnd left = default;
+			LeftRightItemNodeEnd right = default;
 			TunnelingEditor.TunDocument a = default;
 			// Only editors with a TunnelingEditorReference get end nodes; for any other reference
 			// the node stays empty.
@@ -83,21 +83,21 @@ namespace TunnelingEditor
 				// here and this line throws.
 				if (i.TagLeft == string.Empty)
 				{
-					right = new fQwYZOBZfZKTTwF4pl3(this, a, (IReferencedObject)logicalObject, "Right Item");
+					right = new LeftRightItemNodeEnd(this, a, (IReferencedObject)logicalObject, "Right Item");
 					Items.Add(right);
 				}
 				else if (i.TagRight == string.Empty)
 				{
-					left = new fQwYZOBZfZKTTwF4pl3(this, a, (IReferencedObject)logicalObject, "Left Item");
+					left = new LeftRightItemNodeEnd(this, a, (IReferencedObject)logicalObject, "Left Item");
 					Items.Add(left);
 				}
 				else
 				{
 					// With both ends tagged, the right node is added before the left, so it
 					// appears first among the children.
-					right = new fQwYZOBZfZKTTwF4pl3(this, a, (IReferencedObject)logicalObject, "Right Item");
+					right = new LeftRightItemNodeEnd(this, a, (IReferencedObject)logicalObject, "Right Item");
 					Items.Add(right);
-					left = new fQwYZOBZfZKTTwF4pl3(this, a, (IReferencedObject)logicalObject, "Left Item");
+					left = new LeftRightItemNodeEnd(this, a, (IReferencedObject)logicalObject, "Left Item");
 					Items.Add(left);
 				}
 			}

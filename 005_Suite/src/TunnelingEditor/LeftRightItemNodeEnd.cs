@@ -7,9 +7,9 @@ namespace TunnelingEditor
     /// The left or right end of a tunnel item under a LeftRightItemNodeDocument, declared in no file under the code's
     /// own name: a leaf node named "Left Item" or "Right Item", as ReferencedNodes.TunnelItemNode is for TunnelingTreeNode.
     /// </summary>
-    internal class fQwYZOBZfZKTTwF4pl3 : LogicalTreeNodeDocument
+    internal class LeftRightItemNodeEnd : LogicalTreeNodeDocument
     {
-        public fQwYZOBZfZKTTwF4pl3(LogicalTreeNodeBase parent, TunnelingEditor.TunDocument document, IReferencedObject referencedObject, string label)
+        public LeftRightItemNodeEnd(LogicalTreeNodeBase parent, TunnelingEditor.TunDocument document, IReferencedObject referencedObject, string label)
             : base(parent, document, referencedObject, label)
         {
         }

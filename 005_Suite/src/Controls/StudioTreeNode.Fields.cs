@@ -6,7 +6,7 @@ namespace Suite.Controls
     /// <summary>
     /// The pieces of StudioTreeNode name the node's state under two sets of names: the fields are those of
     /// StudioTreeNode.Core.cs, and here the other pieces' names (StudioTreeNode.cs, StudioTreeNode.Naming.cs, StudioTreeNode.RenameNode.cs) read and set the same fields.
-    /// _renaming (a rename of the files running, StudioTreeNode.RenameNode.cs) and WZg8M45utwa (cleared after a safe rename,
+    /// _renaming (a rename of the files running, StudioTreeNode.RenameNode.cs) and isSafeRenaming (cleared after a safe rename,
     /// StudioTreeNode.Naming.cs) were declared in no piece.
     /// </summary>
     public partial class StudioTreeNode
@@ -23,6 +23,6 @@ namespace Suite.Controls
 
         private bool _renaming;
 
-        private bool WZg8M45utwa;
+        private bool isSafeRenaming;
     }
 }

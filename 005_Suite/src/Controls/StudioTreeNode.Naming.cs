@@ -135,7 +135,7 @@ namespace Suite.Controls
       {
         isRetrying = false;
         isRenamePending = false;
-        WZg8M45utwa = false;
+        isSafeRenaming = false;
         if (activeNode == this)
           activeNode = null;
       }

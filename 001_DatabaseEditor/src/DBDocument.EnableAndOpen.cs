@@ -37,9 +37,9 @@ namespace DatabaseEditor
             // A literal true/false is lowercased so "True" or "FALSE" compile as the same boolean
             // source.
             if (bool.TryParse(Enable, out bool res))
-                ((ILogicalUnit)enableLogic).SourceCode = this.Enable.ToLower();
+                enableLogic.SourceCode = this.Enable.ToLower();
             else
-                ((ILogicalUnit)enableLogic).SourceCode = this.Enable;
+                enableLogic.SourceCode = this.Enable;
         }
         #endregion
         public ILogicalExpr EnableLogic => enableLogic;
@@ -63,7 +63,7 @@ namespace DatabaseEditor
                     this.cachedEnableResult = null;
                     this.BuildDll(true);
                     if (enableLogic != null)
-                        ((ILogicalUnit)this.enableLogic).Subscribe(eng, this, 0, activate);
+                        enableLogic.Subscribe(eng, this, 0, activate);
                     return;
             }
         }
@@ -88,7 +88,7 @@ namespace DatabaseEditor
                 // logged and treated as disabled.
                 try
                 {
-                    ((ILogicalUnit)enableLogic).Execute(null);
+                    enableLogic.Execute(null);
                     return enableLogic.LastResultBool;
                 }
                 catch (Exception ex)
@@ -104,8 +104,8 @@ namespace DatabaseEditor
             if (enableLogic == null)
                 return;
             // Re-executes only when subscribed, so an unsubscribed expression is left untouched.
-            if (((ILogicalUnit)enableLogic).IsSubscribed)
-                ((ILogicalUnit)enableLogic).Execute<bool>(null);
+            if (enableLogic.IsSubscribed)
+                enableLogic.Execute<bool>(null);
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace DatabaseEditor
             // The units are cleared before the compiler is disposed, and the reference is dropped
             // so this temporary compiler is not reused.
             comp.Clear();
-            ((IDisposable)comp).Dispose();
+            comp.Dispose();
             comp = null;
 
             return returnValue;

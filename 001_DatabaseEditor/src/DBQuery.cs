@@ -591,17 +591,17 @@ namespace DatabaseEditor
                 // failure falls back to the constant "false".
                 if (bool.TryParse(EnableQuery, out isTrue))
                 {
-                    ((ILogicalUnit)qExpr).SourceCode = EnableQuery.ToLower();
+                    qExpr.SourceCode = EnableQuery.ToLower();
                 }
                 else
                 {
-                    ((ILogicalUnit)qExpr).SourceCode = EnableQuery;
-                    _ = ((ILogicalUnit)qExpr).ParsedCode;
+                    qExpr.SourceCode = EnableQuery;
+                    _ = qExpr.ParsedCode;
                 }
             }
             catch
             {
-                ((ILogicalUnit)qExpr).SourceCode = "false";
+                qExpr.SourceCode = "false";
             }
             return qExpr;
         }
@@ -638,7 +638,7 @@ namespace DatabaseEditor
                     return false;
                 }
                 // Before CompileEnableQuery has run, the query always reports as disabled.
-                return ((ILogicalUnit)qExpr).Execute<bool>(null);
+                return qExpr.Execute<bool>(null);
             }
         }
 
@@ -653,7 +653,7 @@ namespace DatabaseEditor
             {
                 return;
             }
-            ((ILogicalUnit)qExpr).Subscribe(eng, this, 0, activate);
+            qExpr.Subscribe(eng, this, 0, activate);
         }
 
         /// <summary>
@@ -1065,7 +1065,7 @@ namespace DatabaseEditor
                                 // Keys that parse as integers are bound as int so numeric key
                                 // columns compare as numbers; any other key, including an empty
                                 // one, is bound as the raw string.
-                                dbDataParameter.Value = int.TryParse(item.Key, out keyValue) ? (object)keyValue : item.Key;
+                                dbDataParameter.Value = int.TryParse(item.Key, out keyValue) ? keyValue : item.Key;
                             }
                             else if (dbParams.Current.Type == DBParamType.ValueValue)
                             {
@@ -1394,7 +1394,7 @@ namespace DatabaseEditor
                 }
                 if (qExpr != null)
                 {
-                    ((IDisposable)qExpr).Dispose();
+                    qExpr.Dispose();
                     qExpr = null;
                 }
                 enaQue = null;

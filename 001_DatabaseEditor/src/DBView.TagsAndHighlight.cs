@@ -150,7 +150,7 @@ namespace DatabaseEditor
                 // A negative index means the tag was not found, so there is nothing to scroll to.
                 if (TGrid.SelectedIndex < 0)
                     return;
-                if (((System.Collections.IList)TGrid.Items).Count > TGrid.SelectedIndex)
+                if (TGrid.Items.Count > TGrid.SelectedIndex)
                     TGrid.ScrollIntoView(TGrid.Items[TGrid.SelectedIndex]);
                 return;
             }
@@ -161,7 +161,7 @@ namespace DatabaseEditor
                 {
                     // Logical focus goes to the expression content before the tag expression gets
                     // keyboard focus.
-                    System.Windows.Input.FocusManager.SetFocusedElement(this, (System.Windows.IInputElement)BControl.expContent());
+                    System.Windows.Input.FocusManager.SetFocusedElement(this, BControl.expContent());
                     BControl.FocusTagExpression();
                 }
                 else if (reference.GetReferenceInfo() == "StatusWrite")

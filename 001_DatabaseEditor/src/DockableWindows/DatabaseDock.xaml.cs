@@ -281,7 +281,7 @@ namespace DatabaseEditor.DockableWindows
         //---------------------------------------------------------------------------------
         public Editors.IPropertyContainer getPropertyForDoc()
         {
-            return (Editors.IPropertyContainer)m_oDBView.getPropertyForDoc();
+            return m_oDBView.getPropertyForDoc();
         }
         public void m_oDBView_SelectDocPropertiesEvent()
         {

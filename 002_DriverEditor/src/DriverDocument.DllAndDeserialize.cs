@@ -25,7 +25,7 @@ namespace DriverEditor
             compiler.GenerateDll = true;
 
             UpdateEnableLogic();
-            compiler.Units.Add((ILogicalUnit)enableLogic); //Enable Logic
+            compiler.Units.Add(enableLogic); //Enable Logic
 
             // Property logics become compiled units only for the generic kind. Other kinds compile
             // just the enable logic.
@@ -34,7 +34,7 @@ namespace DriverEditor
                 foreach (var item in propsDocumentLogics)
                 {
                     UpdatePropsLogic(item.Key);
-                    compiler.Units.Add((ILogicalUnit)item.Value);
+                    compiler.Units.Add(item.Value);
                 }
             }
 
@@ -99,10 +99,10 @@ namespace DriverEditor
 
                     // For the server kind, a tag whose parent has a non-empty type string is
                     // replaced by that parent, added once however many of its children match.
-                    if ((Type == DriverTypes.Server) && (!String.IsNullOrEmpty(((AbstractTypeString)cTag.GetParent()).StringType)))
+                    if ((Type == DriverTypes.Server) && (!String.IsNullOrEmpty(cTag.GetParent().StringType)))
                     {
-                        if (!response.Contains((ITypeString)cTag.GetParent()))
-                            response.Add((ITypeString)cTag.GetParent());
+                        if (!response.Contains(cTag.GetParent()))
+                            response.Add(cTag.GetParent());
                     }
                     else
                         response.Add(cTag);
@@ -138,13 +138,13 @@ namespace DriverEditor
 
                 if (compiler != null)
                 {
-                    ((IDisposable)compiler).Dispose();
+                    compiler.Dispose();
                     compiler = null;
                 }
 
                 if (enableLogic != null)
                 {
-                    ((IDisposable)enableLogic).Dispose();
+                    enableLogic.Dispose();
                     enableLogic = null;
                 }
 

@@ -20,13 +20,13 @@ namespace DriverEditor
 				// With no enable expression the driver counts as enabled.
 				if (enableLogic == null)
 					return true;
-				return ((Kernel.Logic.ILogicalUnit)enableLogic).Execute<bool>(null);
+				return enableLogic.Execute<bool>(null);
 			}
 		}
 
 		public void EnableChanged()
 		{
-			enableDefault = ((Kernel.Logic.ILogicalUnit)enableLogic).Execute<bool>(null);
+			enableDefault = enableLogic.Execute<bool>(null);
 		}
 
 		public override System.Collections.Generic.IList<object> getLogicalObjects()
@@ -76,9 +76,9 @@ namespace DriverEditor
 
 		public void Subscribe(Kernel.Engine.IEngine eng, bool activate, System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, Kernel.Tag.ITagEvent>> _valueEvent)
 		{
-			((Kernel.Logic.ILogicalUnit)enableLogic).Subscribe(eng, new object[] { this, null, false }, 2, activate);
+            enableLogic.Subscribe(eng, new object[] { this, null, false }, 2, activate);
 			foreach (System.Collections.Generic.KeyValuePair<int, Kernel.Logic.ILogicalExpr> logic in propsDocumentLogics) {
-				((Kernel.Logic.ILogicalUnit)logic.Value).Subscribe(eng, new object[] { this, null, true }, 2, activate);
+                logic.Value.Subscribe(eng, new object[] { this, null, true }, 2, activate);
 			}
 			// A trigger is subscribed only when its flag is set and its tag name is non-empty.
 			if (IsTriggerWrite && !string.IsNullOrEmpty(TriggerWrite))
@@ -95,7 +95,7 @@ namespace DriverEditor
 			string name = tagName;
 			if (name.StartsWith(prefix))
 				name = name.Substring(1);
-			Kernel.Tag.GeneralTagEnumerator enumerator = new Kernel.Tag.GeneralTagEnumerator(prefix + name, (System.Collections.Generic.Dictionary<string, string>)null);
+			Kernel.Tag.GeneralTagEnumerator enumerator = new Kernel.Tag.GeneralTagEnumerator(prefix + name, null);
 			if (enumerator.MoveNext() && enumerator.Current.ErrorCode.Key == Kernel.Tag.EnumTagStringErrors.NoError) {
 				Kernel.Tag.ITypeString found = enumerator.FindTag(enumerator.Current);
 				if (found is Kernel.Tag.ITag tag) {
@@ -103,7 +103,7 @@ namespace DriverEditor
 				} else if (found is Kernel.Tag.TagManager manager) {
 					foreach (Kernel.Tag.ITag managerTag in manager.FlatTags) {
 						if (managerTag != null)
-							SubscribeTag(managerTag, (Kernel.Tag.ITagComm)manager, eng, activate, _valueEvent, tagName, aux);
+							SubscribeTag(managerTag, manager, eng, activate, _valueEvent, tagName, aux);
 					}
 				} else if (found is Kernel.Tag.Vector1Dim vector1 && startIndex > -1 && startIndex < vector1.GetLength(0)) {
 					if (vector1[startIndex] is Kernel.Tag.ITagComm first) {
@@ -120,7 +120,7 @@ namespace DriverEditor
 							} else if (first is Kernel.Tag.TagManager && vector1[index] is Kernel.Tag.TagManager itemManager) {
 								foreach (Kernel.Tag.ITag managerTag in itemManager.FlatTags) {
 									if (managerTag != null)
-										SubscribeTag(managerTag, (Kernel.Tag.ITagComm)itemManager, eng, activate, _valueEvent, tagName, aux);
+										SubscribeTag(managerTag, itemManager, eng, activate, _valueEvent, tagName, aux);
 								}
 							}
 						}
@@ -136,7 +136,7 @@ namespace DriverEditor
 							} else if (first is Kernel.Tag.TagManager && vector2[startIndex, index] is Kernel.Tag.TagManager itemManager) {
 								foreach (Kernel.Tag.ITag managerTag in itemManager.FlatTags) {
 									if (managerTag != null)
-										SubscribeTag(managerTag, (Kernel.Tag.ITagComm)itemManager, eng, activate, _valueEvent, tagName, aux);
+										SubscribeTag(managerTag, itemManager, eng, activate, _valueEvent, tagName, aux);
 								}
 							}
 						}
@@ -152,7 +152,7 @@ namespace DriverEditor
 							} else if (first is Kernel.Tag.TagManager && vector3[startIndex, middleIndex, index] is Kernel.Tag.TagManager itemManager) {
 								foreach (Kernel.Tag.ITag managerTag in itemManager.FlatTags) {
 									if (managerTag != null)
-										SubscribeTag(managerTag, (Kernel.Tag.ITagComm)itemManager, eng, activate, _valueEvent, tagName, aux);
+										SubscribeTag(managerTag, itemManager, eng, activate, _valueEvent, tagName, aux);
 								}
 							}
 						}

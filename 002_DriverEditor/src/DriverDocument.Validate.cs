@@ -38,10 +38,10 @@ namespace DriverEditor
                     // A boolean literal such as "True" is lowered to "true" so it compiles as a
                     // literal. Any other text is passed through unchanged as an expression.
                     if (bool.TryParse(Enable, out _))
-                        ((ILogicalUnit)logical).SourceCode = Enable.ToLower();
+                        logical.SourceCode = Enable.ToLower();
                     else
-                        ((ILogicalUnit)logical).SourceCode = Enable;
-                    myComp.Units.Add((ILogicalUnit)logical);
+                        logical.SourceCode = Enable;
+                    myComp.Units.Add(logical);
 
                     // Empty text and plain TRUE/FALSE (any case) hold no tag references, so tag
                     // parsing is skipped for them. This tests the field enable, while the compiled
@@ -68,13 +68,13 @@ namespace DriverEditor
                     foreach (var a in propsDocumentLogics)
                     {
                         var expr = logicalFactory.CreateExpr();
-                        var tmp = (string)GetPropsDocumentValue(a.Key);
+                        var tmp = GetPropsDocumentValue(a.Key);
                         // A null value contributes nothing. An empty or boolean value is still
                         // compiled but is not scanned for tags.
                         if (tmp == null)
                             continue;
-                        ((ILogicalUnit)expr).SourceCode = tmp;
-                        myComp.Units.Add((ILogicalUnit)expr);
+                        expr.SourceCode = tmp;
+                        myComp.Units.Add(expr);
                         if (string.IsNullOrEmpty(tmp) || tmp.ToUpper().Equals("TRUE") || tmp.ToUpper().Equals("FALSE"))
                             continue;
                         using var enumerator = new TagEnumerator(tmp, null);
@@ -187,11 +187,11 @@ namespace DriverEditor
                         foreach (var propsLogic in propsDocumentLogics)
                         {
                             UpdatePropsLogic(propsLogic.Key);
-                            myComp.Units.Add((ILogicalUnit)propsLogic.Value);
+                            myComp.Units.Add(propsLogic.Value);
                         }
                     }
 
-                    myComp.Units.Add((ILogicalUnit)enableLogic);
+                    myComp.Units.Add(enableLogic);
                     // Name and Path are set here but not in the detailed branch; GenerateDll is
                     // false in both.
                     myComp.Name = Name;

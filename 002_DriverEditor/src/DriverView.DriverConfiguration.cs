@@ -37,7 +37,7 @@ namespace DriverEditor
         {
             // Returns null when the row is virtualized or not yet realized, so there is nothing to
             // refresh.
-            DataGridCell cell = WPFHelper.GetCell((DataGrid)gridTags, row, index);
+            DataGridCell cell = WPFHelper.GetCell(gridTags, row, index);
 
             if (cell == null)
                 return;

@@ -128,7 +128,7 @@ namespace DriverEditor
                             {
                                 IDriverItem dynamicDriverItem = null;
                                 if (m_oDocument.Type == DriverTypes.Driver)
-                                    dynamicDriverItem = new TagsGridDriverItem(dynamic.Comm, ((AbstractTypeString)dynamic).AtomicName);
+                                    dynamicDriverItem = new TagsGridDriverItem(dynamic.Comm, dynamic.AtomicName);
 
                                 if (dynamicDriverItem != null)
                                 {
@@ -152,7 +152,7 @@ namespace DriverEditor
                             {
                                 // Members are shown under their full vector name rather than the
                                 // atomic name.
-                                string tagName = TagManager.GetVectorFullName((AbstractTypeString)dynamicMember);
+                                string tagName = TagManager.GetVectorFullName(dynamicMember);
                                 IDriverItem tagDriverItem = null;
                                 if (m_oDocument.Type == DriverTypes.Driver)
                                     tagDriverItem = new TagsGridDriverItem(dynamicMember.Comm, tagName);

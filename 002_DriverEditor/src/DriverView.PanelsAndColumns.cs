@@ -147,7 +147,7 @@ namespace DriverEditor
 
             if (margin != null)
             {
-                ((Panel)result).Margin = XmlHelper.ConvertStringToThickness(margin);
+                result.Margin = XmlHelper.ConvertStringToThickness(margin);
             }
 
             IEnumerator enumerator = node.ChildNodes.GetEnumerator();
@@ -190,7 +190,7 @@ namespace DriverEditor
                             }
                         }
 
-                          ((Panel)result).Children.Add(element);
+                        result.Children.Add(element);
 
 
                         string index = XmlHelper.GetAttributeValue(child, "PropIndex");

@@ -99,7 +99,7 @@ namespace DriverEditor
                     if (!tagsToUpdateView.Contains(vector))
                         tagsToUpdateView.Add(vector);
 
-                    ((IDisposable)dp).Dispose();
+                    dp.Dispose();
                     return;
                 }
 

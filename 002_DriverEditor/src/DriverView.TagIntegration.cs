@@ -143,7 +143,7 @@ namespace DriverEditor
 
 				RemoveSelectedItems(indexes, true);
 
-				((IDisposable)item1).Dispose();
+                item1.Dispose();
 			}
 
 			item1 = new TagsGridDriverItem(uri.Uri, strTagName);

@@ -67,7 +67,7 @@ namespace DriverRowMementos
 		private IDriverItem m_item;
 
 		public DriverRowCommand(int index, int row, int newRow, IDriverItem item)
-		{ m_index = index; m_row = row; m_newRow = newRow; m_item = (IDriverItem)((ICloneable)item).Clone(); }
+		{ m_index = index; m_row = row; m_newRow = newRow; m_item = (IDriverItem)item.Clone(); }
 
 		public override IMemento<ArrayList> Restore(ArrayList o)
 		{

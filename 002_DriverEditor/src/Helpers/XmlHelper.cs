@@ -397,7 +397,7 @@ public class XmlHelper
         mb.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
 
-        ((FrameworkElementFactory)comboBox).SetBinding((DependencyProperty)el, mb);
+        comboBox.SetBinding(el, mb);
     }
 
     /// <summary>

@@ -184,7 +184,7 @@ namespace DriverEditor.Util
                             if (serverType.ToString().ToUpper() == tagRef.CommUri.Server.ToUpper() && sameGroup)
                             {
                                 tagRef.Comm.Value = new CommURI("").Uri;
-                                device = ((ITypeString)tagRef).GetParent();
+                                device = tagRef.GetParent();
                                 removeTag = true;
                             }
                         }
@@ -194,16 +194,16 @@ namespace DriverEditor.Util
                             if (serverType.ToString().ToUpper() == dyn.CommUri.Server.ToUpper() && sameGroup)
                             {
                                 dyn.Comm = string.Empty;
-                                device = ((AbstractTypeString)dyn).GetParent();
+                                device = dyn.GetParent();
                                 removeTag = true;
                             }
                         }
 
                         // Walks up to the root TagManager. Saving is done once per top-level
                         // device, not once per nested parent.
-                        while (device != null && ((AbstractTypeString)device).GetParent() != null)
+                        while (device != null && device.GetParent() != null)
                         {
-                            device = ((AbstractTypeString)device).GetParent();
+                            device = device.GetParent();
                         }
 
                         // Contains prevents a device from being saved more than once when several

@@ -357,7 +357,7 @@ namespace DriverEditor.Util
                     JObject jsonDoc = JsonHelper.GetJsonDoc(pluginName);
                     List<string> list = new List<string>();
                     string itemTreePath = "";
-                    JsonHelperWpf.GetItemsProperties(jsonDoc, ref itemTreePath, ref list, (SelectionChangedEventHandler)null);
+                    JsonHelperWpf.GetItemsProperties(jsonDoc, ref itemTreePath, ref list, null);
                     string propriedadeEspecial = null;
                     if (multiIndex >= 0 && list.Count > multiIndex)
                     {

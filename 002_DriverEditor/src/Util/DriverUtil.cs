@@ -404,7 +404,7 @@ namespace DriverEditor.Util
                             }
 
                             // Dummy tags are skipped with the same warning as a missing tag.
-                            if (TagManager.IsDummyTag((ITypeString)runtimeTag))
+                            if (TagManager.IsDummyTag(runtimeTag))
                             {
                                 var msg = string.Format(StringTable.TordaLin_AppendTags_NoTag, tagName, docAlias);
                                 RuntimeLogger.Log(LogLevel.MessageSeverity.WARNING, RuntimeSource.Drivers, msg);
@@ -476,7 +476,7 @@ namespace DriverEditor.Util
                             runtimeTag.Comm.Value = commURI.Uri;
 
                             //Save all exposed tag lists
-                            var tm = ((ITypeString)runtimeTag).GetParent();
+                            var tm = runtimeTag.GetParent();
                             // This walks up to the topmost parent, because that list is the one
                             // that gets saved; a tag with no parent adds nothing to save.
                             while (tm?.GetParent() != null)

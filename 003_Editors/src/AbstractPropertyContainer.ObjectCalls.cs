@@ -145,7 +145,7 @@ namespace Editors
             if (objects.ContainsKey("IGroupScreen")) {
                 // The dot in the pattern is not escaped, so it matches any character between the
                 // object name and the method.
-                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*SetScreen\\s*\\(", (object)objects["IGroupScreen"]));
+                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*SetScreen\\s*\\(", objects["IGroupScreen"]));
                 if (b.Count > 0) {
                     int d = 0;
                     foreach (Match h in b) {
@@ -181,7 +181,7 @@ namespace Editors
                 }
             }
             if (objects.ContainsKey("IMultitagViewer")) {
-                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*(Add|Filter)\\s*\\(", (object)objects["IMultitagViewer"]));
+                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*(Add|Filter)\\s*\\(", objects["IMultitagViewer"]));
                 if (b.Count > 0) {
                     int cz = 0;
                     foreach (Match da in b) {
@@ -218,7 +218,7 @@ namespace Editors
                 }
             }
             if (objects.ContainsKey("IGrouping")) {
-                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*get_Children\\s*\\(\\s*\\)\\s*.\\s*get_Item\\s*\\(", (object)objects["IGrouping"]));
+                b = Regex.Matches(a, string.Format("({0})\\s*.\\s*get_Children\\s*\\(\\s*\\)\\s*.\\s*get_Item\\s*\\(", objects["IGrouping"]));
                 if (b.Count > 0) {
                     int dn = 0;
                     foreach (Match @do in b) {

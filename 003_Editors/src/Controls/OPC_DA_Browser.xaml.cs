@@ -80,7 +80,7 @@ namespace Editors.Controls
             }
             // Connect reports failure as a non-empty return text, which is shown as status; an
             // empty text means success and browsing goes on.
-            string returnText = ((string)myNewObj.ToString());
+            string returnText = myNewObj.ToString();
             if ((returnText != null) && (returnText.Length > 0))
             {
                 tbStatus.Text = returnText;

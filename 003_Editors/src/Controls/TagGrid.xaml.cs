@@ -114,7 +114,7 @@ namespace Editors.Controls
         /// Builds a new list on every access, so changes to the returned list do not reach
         /// oTagsList.
         /// </summary>
-        private List<TagsListItem> oTags => (List<TagsListItem>)oTagsList.Select(ti => ti as TagsListItem).ToList();
+        private List<TagsListItem> oTags => oTagsList.Select(ti => ti).ToList();
         public bool TGridCellChanged = false;
         private bool oEditScaledVal = false;
         public bool canOrder = false;

@@ -230,7 +230,7 @@ namespace Editors.Controls
                     double f;
                     // Float parsing uses the application's float format rather than the current
                     // culture, and it allows thousands separators.
-                    return double.TryParse(a, NumberStyles.Float | NumberStyles.AllowThousands, (IFormatProvider)Kernel.Helpers.Constants.CurrentFloatFormat, out f);
+                    return double.TryParse(a, NumberStyles.Float | NumberStyles.AllowThousands, Constants.CurrentFloatFormat, out f);
                 case "DateTime":
                     DateTime dt;
                     return DateTime.TryParse(a, out dt);

@@ -125,7 +125,7 @@ namespace Editors.Controls
                 tagName = m_oTag.Name.ValueString;
                 // Edits are made on a clone, so the stored tag stays untouched until OK applies
                 // the changed items.
-                m_oTempTag = (ITag)((System.ICloneable)m_oTag).Clone();
+                m_oTempTag = (ITag)m_oTag.Clone();
 
                 InitializeTagViewer();
 
@@ -352,7 +352,7 @@ namespace Editors.Controls
             {
                 // When the stored tag has no name, it is looked up using the name captured at
                 // construction, with '@' removed.
-                GeneralTagEnumerator generalEnumerator = new GeneralTagEnumerator(tagName.Replace("@", ""), (Dictionary<string, string>)null);
+                GeneralTagEnumerator generalEnumerator = new GeneralTagEnumerator(tagName.Replace("@", ""), null);
                 TagEnumerator enumerator = generalEnumerator;
                 if (enumerator.MoveNext() && enumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                 {
@@ -367,7 +367,7 @@ namespace Editors.Controls
             // both become "@Tank1".
             TagEnumerator tagEnumerator = new TagEnumerator(
                 "@" + (m_oTag.Name == null ? tagName : m_oTag.Name.ValueString).Replace("@", ""),
-                (Dictionary<string, string>)null);
+                null);
             // Changes are applied, saved and announced only if the tag name parses without error.
             // The dialog closes either way.
             if (tagEnumerator.MoveNext() && tagEnumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)

@@ -229,7 +229,7 @@ public class TagViewerDataTemplateSelector : DataTemplateSelector
         // Template choice comes from the cell's DataContext, not from item. A container that is
         // not a ContentPresenter throws here, and a parent that is not a DataGridCell throws too,
         // because each cast result is used without a null check.
-        TagViewerItem val = ((FrameworkElement)((FrameworkElement)(container as ContentPresenter)).Parent as DataGridCell).DataContext as TagViewerItem;
+        TagViewerItem val = ((FrameworkElement)(container as ContentPresenter).Parent as DataGridCell).DataContext as TagViewerItem;
         // Rows whose DataContext is not a TagViewerItem fall back to the generic template.
         if (val == null)
         {

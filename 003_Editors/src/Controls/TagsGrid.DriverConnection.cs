@@ -51,10 +51,10 @@ public partial class TagsGrid : DataGridFix, IDisposable, IComponentConnector, I
           // retried without a leading "@" if the result is a dummy tag.
           if (serverTag == null)
             serverTag = tagManagerFromTagName.GetTag(item.Tag, false);
-          if (TagManager.IsDummyTag((ITypeString) serverTag) && item.Tag.StartsWith(prefix))
+          if (TagManager.IsDummyTag(serverTag) && item.Tag.StartsWith(prefix))
             serverTag = tagManagerFromTagName.GetTag(item.Tag.Substring(1), false);
 
-          if (!TagManager.IsDummyTag((ITypeString) serverTag))
+          if (!TagManager.IsDummyTag(serverTag))
           {
             // For an element such as "V[3]", the owning vector "V" is checked first, and a server
             // on the vector links every element.

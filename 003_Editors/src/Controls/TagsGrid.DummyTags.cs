@@ -65,7 +65,7 @@ namespace Editors.Controls
 		    modelTag = manager.GetTag(tag.Tag, false);
 		}
 
-		if (TagManager.IsDummyTag((ITypeString)modelTag))
+		if (TagManager.IsDummyTag(modelTag))
 		{
 		    DynamicVector vector = path.FindTag(path.Current) as DynamicVector;
 		    if (vector != null)
@@ -77,11 +77,11 @@ namespace Editors.Controls
 			{
 			    changedManagers.Add(manager.Name, manager);
 			}
-			if (!changedTags.Contains((ITypeString)vector))
+			if (!changedTags.Contains(vector))
 			{
-			    changedTags.Add((ITypeString)vector);
+			    changedTags.Add(vector);
 			}
-			((IDisposable)commuri).Dispose();
+                        commuri.Dispose();
 			commuri = null;
 		    }
 		}
@@ -94,7 +94,7 @@ namespace Editors.Controls
 		    modelTag.CommUri.Group = "";
 		    modelTag.CommUri.Server = ServerType.SCADA.ToString();
 		    modelTag.CommUri.Uri = commuri.Uri;
-		    ((IDisposable)commuri).Dispose();
+                    commuri.Dispose();
 		    commuri = null;
 
 		    if (changedManagers == null)
@@ -105,9 +105,9 @@ namespace Editors.Controls
 		    {
 			changedManagers.Add(manager.Name, manager);
 		    }
-		    if (!changedTags.Contains((ITypeString)modelTag))
+		    if (!changedTags.Contains(modelTag))
 		    {
-			changedTags.Add((ITypeString)modelTag);
+			changedTags.Add(modelTag);
 		    }
 		}
 	    }
@@ -115,7 +115,7 @@ namespace Editors.Controls
 	    {
 		// Reached when the enumerator yields nothing, so the modelTag argument names the tag when
 		// given, else the row's tag name is used.
-		string message = string.Format(StringTable.TagsGrid_TagPropertyError, modelTag != null ? ((ITypeString)modelTag).AtomicName : tag.Tag);
+		string message = string.Format(StringTable.TagsGrid_TagPropertyError, modelTag != null ? modelTag.AtomicName : tag.Tag);
 		// isMessageBoxOpen is true only while the message box is open.
 		isMessageBoxOpen = true;
 		CustomMessageBox.Show(message, "Tag is UDT");

@@ -122,7 +122,7 @@ namespace Editors.Controls {
                                     element.Comm.Value = "";
                                     element.CommUri.Uri = emptyUri.Uri;
                                 }
-                                ((IDisposable)emptyUri).Dispose();
+                                emptyUri.Dispose();
                             }
                             // The vector's server, group, item and full URI are all taken from the
                             // same URI built for the row.

@@ -128,7 +128,7 @@ namespace Editors.Controls
             // are not reported by the next save.
             if (saveErrors.Count > 0 && ShowErrors(saveErrors))
             {
-                UpdateCommItems((List<object>)Mock.notification.updateCommItems);
+                UpdateCommItems(Mock.notification.updateCommItems);
             }
             saveErrors.Clear();
             SaveManagers();

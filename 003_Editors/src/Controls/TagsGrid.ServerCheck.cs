@@ -23,7 +23,7 @@ namespace Editors.Controls
             if (HasDriverConnection(curr, t))
             {
                 conflictitem = new TagsListErrorItem();
-                conflictitem.Tag = new TagsListItem() { Tag = ((ITypeString)t).AtomicName, Action = TGAction.New };
+                conflictitem.Tag = new TagsListItem() { Tag = t.AtomicName, Action = TGAction.New };
                 conflictitem.Message = string.Format(StringTable.TagsGrid_CommConfiguredAnotherServer, curr.Tag);
                 saveErrors.Add(conflictitem);
             }
@@ -32,7 +32,7 @@ namespace Editors.Controls
             // is left at its empty value.
             ICommURI newvaluecomm = new CommURI("");
             t.CommUri.Uri = newvaluecomm.Uri;
-            ((IDisposable)newvaluecomm).Dispose();
+            newvaluecomm.Dispose();
 
             ICommURI oldvaluecomm = GetCommURI(curr);
             t.CommUri.Server = oldvaluecomm.Server;
@@ -46,8 +46,8 @@ namespace Editors.Controls
             if (!changedManagers.ContainsKey(manager.Name))
                 changedManagers.Add(manager.Name, manager);
 
-            if (!changedTags.Contains((ITypeString)t))
-                changedTags.Add((ITypeString)t);
+            if (!changedTags.Contains(t))
+                changedTags.Add(t);
         }
 
         private ICommURI GetCommURI(TagsListItem curr)

@@ -79,7 +79,7 @@ namespace Editors.Controls
                     if (oTagsList[i].Tag.CompareTo(iterator.Current.TagName) == 0)
                     {
                         oTagsList.RemoveAt(i);
-                        ((System.Windows.Data.CollectionView)base.Items).Refresh();
+                        Items.Refresh();
                         break;
                     }
                 }
@@ -115,7 +115,7 @@ namespace Editors.Controls
                 }
             }
             InitializeTagsGrid(gridGroup, gridServer);
-            ((System.Windows.Data.CollectionView)base.Items).Refresh();
+            Items.Refresh();
             foreach (string previousTag in previousTags)
             {
                 string upperTag = previousTag.ToUpper();
@@ -182,7 +182,7 @@ namespace Editors.Controls
                 }
                 if (colindex == 0)
                 {
-                    TagPicker tp = WPFHelpers.WPFHelper.FindVisualChild<TagPicker>((Visual)cp);
+                    TagPicker tp = WPFHelpers.WPFHelper.FindVisualChild<TagPicker>(cp);
                     if (tp != null)
                     {
                         ((TagsListItem)cp.Content).Tag = value;
@@ -194,7 +194,7 @@ namespace Editors.Controls
                 }
                 else if (colindex == 1)
                 {
-                    var textBox = WPFHelpers.WPFHelper.FindVisualChild<WPFHelpers.Controls.PhiTextBox>((Visual)cp);
+                    var textBox = WPFHelpers.WPFHelper.FindVisualChild<WPFHelpers.Controls.PhiTextBox>(cp);
                     if (textBox != null)
                     {
                         textBox.Focus();

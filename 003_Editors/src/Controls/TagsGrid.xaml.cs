@@ -98,7 +98,7 @@ namespace Editors.Controls
                 // IndexOutOfRangeException.
                 string tagPath = tag.Name.ValueString.Split('/')[1];
                 TagsListItem item = new TagsListItem();
-                TagEnumerator enumerator = new GeneralTagEnumerator("@" + tagPath, (Dictionary<string, string>)null);
+                TagEnumerator enumerator = new GeneralTagEnumerator("@" + tagPath, null);
                 if (!enumerator.MoveNext())
                     continue;
 

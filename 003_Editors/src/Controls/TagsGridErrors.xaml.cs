@@ -69,7 +69,7 @@ namespace Editors.Controls
                 if (item.ReplaceComm)
                 {
                     item.Tag.Action = TGAction.Replaced;
-                    ((System.Collections.Generic.List<object>)WPFHelpers.MockHelper.Mock.notification.updateCommItems).Add(item.Tag);
+                    MockHelper.Mock.notification.updateCommItems.Add(item.Tag);
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace Editors.Controls
                     return Brushes.Transparent;
                 // A new brush is built on each read while an error is present; the colour is ARGB
                 // with alpha first.
-                return (Brush)new BrushConverter().ConvertFrom((string)"#C0FFB2B2"); // This is a pastel red.
+                return (Brush)new BrushConverter().ConvertFrom("#C0FFB2B2"); // This is a pastel red.
             }
         }
 
@@ -54,7 +54,7 @@ namespace Editors.Controls
             {
                 if (!HasError)
                     return Brushes.Transparent;
-                return (Brush)new BrushConverter().ConvertFrom((string)"#aaff0000"); // This is just pure red with transparency.
+                return (Brush)new BrushConverter().ConvertFrom("#aaff0000"); // This is just pure red with transparency.
             }
         }
 

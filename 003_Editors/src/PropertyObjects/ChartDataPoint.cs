@@ -87,7 +87,7 @@ namespace Editors.PropertyObjects
             PropertyChangedEventHandler val = _propertyChanged;
             if (val != null)
             {
-                val((object)this, new PropertyChangedEventArgs(name));
+                val(this, new PropertyChangedEventArgs(name));
             }
         }
     }

@@ -438,8 +438,8 @@ namespace Editors.PropertyObjects {
                     bi.UriSource = new Uri(PicturePath);
                 } else if (File.Exists(Paths.ImagesPath + Path.GetFileName(PicturePath))) {
                     bi.UriSource = new Uri(Paths.ImagesPath + Path.GetFileName(PicturePath));
-                } else if (PicturePath.Contains(".") && RStream.FileExists(Paths.ImagesPath + Path.GetFileName(PicturePath), (FileServiceClients)null)) {
-                    bi.StreamSource = new RStream(Paths.ImagesPath + Path.GetFileName(PicturePath), (FileServiceClients)null, false);
+                } else if (PicturePath.Contains(".") && RStream.FileExists(Paths.ImagesPath + Path.GetFileName(PicturePath), null)) {
+                    bi.StreamSource = new RStream(Paths.ImagesPath + Path.GetFileName(PicturePath), null, false);
                 } else {
                     bi.UriSource = Res.GetBmpPackedImageUri("/Objects/Properties/BrushControl/DefaultImages/NoImageSelected-en_US.png", "Graphics");
                     // When nothing resolves, the placeholder is shown. An error is logged only if
@@ -451,7 +451,7 @@ namespace Editors.PropertyObjects {
                 bi.EndInit();
                 // A frozen brush cannot be modified, so a clone receives the image. That clone
                 // replaces the stored brush.
-                if (ib.IsFrozen) { ib = (ImageBrush)ib.Clone(); m_Brush = ib; }
+                if (ib.IsFrozen) { ib = ib.Clone(); m_Brush = ib; }
                 ib.ImageSource = bi;
             } catch (Exception ex) {
                 Logger.Log(LogLevel.MessageSeverity.EXCEPTION, ex);

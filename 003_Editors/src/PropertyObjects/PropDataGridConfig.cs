@@ -252,8 +252,8 @@ namespace Editors.PropertyObjects
 		/// Brushes are compared by reference, so assigning an equal but distinct PropBrush still
 		/// counts as a change and records an undo step.
 		/// </summary>
-		public PropBrush HeaderForeground { get { return _headerForeground; } set { if ((object)_headerForeground == (object)value) return; if (!InUndoRedo) SetChanging ("HeaderForeground"); _headerForeground = value; SetChanged ("HeaderForeground"); } }
-		public PropBrush HeaderBackground { get { return _headerBackground; } set { if ((object)_headerBackground == (object)value) return; if (!InUndoRedo) SetChanging ("HeaderBackground"); _headerBackground = value; SetChanged ("HeaderBackground"); } }
-		public PropBrush CellForeground { get { return _cellForeground; } set { if ((object)_cellForeground == (object)value) return; if (!InUndoRedo) SetChanging ("CellForeground"); _cellForeground = value; SetChanged ("CellForeground"); } }
+		public PropBrush HeaderForeground { get { return _headerForeground; } set { if (_headerForeground == value) return; if (!InUndoRedo) SetChanging ("HeaderForeground"); _headerForeground = value; SetChanged ("HeaderForeground"); } }
+		public PropBrush HeaderBackground { get { return _headerBackground; } set { if (_headerBackground == value) return; if (!InUndoRedo) SetChanging ("HeaderBackground"); _headerBackground = value; SetChanged ("HeaderBackground"); } }
+		public PropBrush CellForeground { get { return _cellForeground; } set { if (_cellForeground == value) return; if (!InUndoRedo) SetChanging ("CellForeground"); _cellForeground = value; SetChanged ("CellForeground"); } }
 	}
 }

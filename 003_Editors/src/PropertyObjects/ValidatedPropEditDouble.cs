@@ -49,7 +49,7 @@ namespace Editors.PropertyObjects
                     }
                     else
                     {
-                        _validationError = (bool?)true;
+                        _validationError = true;
                     }
 
                     if (_validationError.Value)
@@ -105,7 +105,7 @@ namespace Editors.PropertyObjects
                     if (_validationError != true)
                     {
                         
-                        _validationError = (bool?)true;
+                        _validationError = true;
                         _msgValidation = "";
                     }
                 }

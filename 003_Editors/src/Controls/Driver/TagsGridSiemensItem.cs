@@ -45,7 +45,7 @@ namespace Editors.Controls.Driver
             _address = uri.Address;
             _dataTypeIndex = uri.DataTypeIndex;
             _simulationTypeIndex = uri.SimulationTypeIndex;
-            _item = ((ICommURI)uri).Item;
+            _item = uri.Item;
         }
 
         #endregion Constructor

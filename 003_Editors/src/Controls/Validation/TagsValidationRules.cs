@@ -172,7 +172,7 @@ namespace Editors.Controls.Validation {
                         continue;
                     }
                     /// Search if there is some tag in the loaded list of tags that has the same name as this one
-                    if (!((System.Collections.Generic.Dictionary<string, object>)TagManager.TagsMap).ContainsKey(currentTagName.ToUpper())) {
+                    if (!TagManager.TagsMap.ContainsKey(currentTagName.ToUpper())) {
                         bool prevRes = res;
                         res = false;
                         // While the whole application is being validated, a missing tag makes the
@@ -201,7 +201,7 @@ namespace Editors.Controls.Validation {
                         }
                         continue;
                     }
-                    object obj = ((System.Collections.Generic.Dictionary<string, object>)TagManager.TagsMap)[currentTagName.ToUpper()];
+                    object obj = TagManager.TagsMap[currentTagName.ToUpper()];
                     if (!(obj is AbstractVector)) continue;
                     if (obj is DynamicVector) continue;
                     if (!acceptsOnlyITag && script.Length <= tagMatch.Index + currentTagName.Length + 1) continue;
@@ -320,7 +320,7 @@ namespace Editors.Controls.Validation {
                 str1 = str1.Substring(0, str1.IndexOf('.'));
             if (str1.Contains("["))
                 str1 = str1.Substring(0, str1.IndexOf('['));
-            if (!((Dictionary<string, object>)TagManager.TagsMap).ContainsKey(str1.ToUpper())) {
+            if (!TagManager.TagsMap.ContainsKey(str1.ToUpper())) {
                 Window mainWindow = Application.Current.MainWindow;
                 if (CustomMessageBox.Show(mainWindow, string.Format(StringTable.NewTag_Question, str1), StringTable.NewTag, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes) {
                     string str2 = str1;

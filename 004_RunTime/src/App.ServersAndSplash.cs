@@ -153,11 +153,11 @@ namespace RunTime
             if (splashScreen != null)
             {
                 splashScreen.Dispatcher.BeginInvoke(
-                    (Action)(() =>
+                    () =>
                     {
                         splashScreen.increment = increment;
                         splashScreen.description = description;
-                    }));
+                    });
                 // The short sleep gives the UI thread a chance to repaint the splash between
                 // startup steps.
                 Thread.Sleep(20);
@@ -168,7 +168,7 @@ namespace RunTime
         {
             if (splashScreen != null)
                 splashScreen.Dispatcher.BeginInvoke(
-                    (Action)(() => splashScreen.Close()));
+                    () => splashScreen.Close());
         }
         private bool CheckLicense(ref String error)
         {

@@ -29,11 +29,11 @@ namespace CenterMarkerMementos
             // The fields are copied into a new marker, so later edits to the live marker leave
             // this snapshot unchanged.
             oldCenterMarker = new GCenterMarker();
-            ((GCenterMarker)oldCenterMarker)._Left = centerMarker._Left;
-            ((GCenterMarker)oldCenterMarker)._Top = centerMarker._Top;
-            ((GCenterMarker)oldCenterMarker).CenterX = centerMarker.CenterX;
-            ((GCenterMarker)oldCenterMarker).CenterY = centerMarker.CenterY;
-            ((GCenterMarker)oldCenterMarker).PositionCenter = centerMarker.PositionCenter;
+            oldCenterMarker._Left = centerMarker._Left;
+            oldCenterMarker._Top = centerMarker._Top;
+            oldCenterMarker.CenterX = centerMarker.CenterX;
+            oldCenterMarker.CenterY = centerMarker.CenterY;
+            oldCenterMarker.PositionCenter = centerMarker.PositionCenter;
             oldTransalteOffsetX = angleX;
             oldTransalteOffsetY = angleY;
         }
@@ -62,11 +62,11 @@ namespace CenterMarkerMementos
             CenterMarkerMemento cmm = new CenterMarkerMemento(i, cm, oldAngleX, oldAngleY);
             ((AbstractGObjectWithActionRotatable)go).GAngle.TranslateOffsetX = oldTransalteOffsetX;
             ((AbstractGObjectWithActionRotatable)go).GAngle.TranslateOffsetY = oldTransalteOffsetY;
-            ((AbstractGObjectWithActionRotatable)go).CenterMarker._Left = ((GLocation)oldCenterMarker)._Left;
-            ((AbstractGObjectWithActionRotatable)go).CenterMarker._Top = ((GLocation)oldCenterMarker)._Top;
-            ((AbstractGObjectWithActionRotatable)go).CenterMarker.CenterX = ((GCenterMarker)oldCenterMarker).CenterX;
-            ((AbstractGObjectWithActionRotatable)go).CenterMarker.CenterY = ((GCenterMarker)oldCenterMarker).CenterY;
-            ((AbstractGObjectWithActionRotatable)go).CenterMarker.PositionCenter = ((GCenterMarker)oldCenterMarker).PositionCenter;
+            ((AbstractGObjectWithActionRotatable)go).CenterMarker._Left = oldCenterMarker._Left;
+            ((AbstractGObjectWithActionRotatable)go).CenterMarker._Top = oldCenterMarker._Top;
+            ((AbstractGObjectWithActionRotatable)go).CenterMarker.CenterX = oldCenterMarker.CenterX;
+            ((AbstractGObjectWithActionRotatable)go).CenterMarker.CenterY = oldCenterMarker.CenterY;
+            ((AbstractGObjectWithActionRotatable)go).CenterMarker.PositionCenter = oldCenterMarker.PositionCenter;
             ((AbstractGObjectWithActionRotatable)go).UpdateObjectCenter();
             ((AbstractGObjectWithActionRotatable)go).UpdateObjectTranslateTransform();
             ((AbstractGObjectWithActionRotatable)go).CenterMarker.InUndoRedo = false;

@@ -71,7 +71,7 @@ namespace CenterMarkerUndo
 			((AbstractGObjectWithActionRotatable)objectToUpdate).CenterMarker._Top = (double)this.PrevCenterMarker._Top;
 			((AbstractGObjectWithActionRotatable)objectToUpdate).CenterMarker.CenterX = (double)this.PrevCenterMarker.CenterX;
 			((AbstractGObjectWithActionRotatable)objectToUpdate).CenterMarker.CenterY = (double)this.PrevCenterMarker.CenterY;
-			((AbstractGObjectWithActionRotatable)objectToUpdate).CenterMarker.PositionCenter = (bool)this.PrevCenterMarker.PositionCenter;
+			((AbstractGObjectWithActionRotatable)objectToUpdate).CenterMarker.PositionCenter = PrevCenterMarker.PositionCenter;
 
 			((AbstractGObjectWithActionRotatable)objectToUpdate).UpdateObjectCenter();
 			((AbstractGObjectWithActionRotatable)objectToUpdate).UpdateObjectTranslateTransform();

@@ -33,10 +33,10 @@ namespace DialogUndo
 			// The current flag is read before it is overwritten, so the returned step can switch
 			// it back.
 			bool prevBackConciderAsDialog = graphicsDocProp.Dialog.Value;
-            ((AbstractPropertyContainer)graphicsDocProp).InUndoRedo = true;
+            graphicsDocProp.InUndoRedo = true;
             IMemento<List<object>> newMemento = new DialogMemento(this.ObjectIndex, prevBackConciderAsDialog);
             graphicsDocProp.Dialog.Value = this.PrevBackConciderAsDialog;
-            ((AbstractPropertyContainer)graphicsDocProp).InUndoRedo = false;
+            graphicsDocProp.InUndoRedo = false;
 			return newMemento;
 		}
 		#endregion

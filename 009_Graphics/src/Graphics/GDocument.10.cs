@@ -92,7 +92,7 @@ namespace Graphics
               viewElement = (GViewElement) graphObj;
             }
           }
-          ((IObjectSecurity)graphObj).ParentSecurity = this;
+                    graphObj.ParentSecurity = this;
         }
       }
 
@@ -143,7 +143,7 @@ namespace Graphics
           }
         }
 
-        ((IObjectSecurity) graphObj).ParentSecurity = this;
+                graphObj.ParentSecurity = this;
       }
     }  
 

@@ -30,7 +30,7 @@ namespace Graphics
                 // Nested groups recurse first, so names at every depth are dropped.
                 if (o is GGrouping)
                     RemoveChildName(o as GGrouping);
-                objectsByName.Remove((o as IGraphicObject).Name.Text);
+                objectsByName.Remove(o.Name.Text);
             }
         }
 

@@ -302,7 +302,7 @@ namespace Graphics
             Dispatcher dispatcher = null;
             if (hostWindow != null && hostWindow.Container is object)
             {
-                dispatcher = ((DispatcherObject)hostWindow.Container).Dispatcher;
+                dispatcher = hostWindow.Container.Dispatcher;
             }
 
             if (dispatcher != null)

@@ -104,7 +104,7 @@ namespace Graphics
                 {
                     // The comparison is by reference, so the item being renamed is skipped and
                     // keeping its own name is not a duplicate. Name matching is case-sensitive.
-                    if ((object)itm != (object)i)
+                    if (itm != i)
                     {
                         if (name == itm.Name)
                         {

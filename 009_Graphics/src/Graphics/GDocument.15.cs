@@ -125,7 +125,7 @@ namespace Graphics
                         // screen. Otherwise it is skipped.
                         if (graphicObjects.Count == 1)
                         {
-                            (g as IPropertyContainer).Subscribe(eng, activate);
+                            g.Subscribe(eng, activate);
                             FlushPendingActions();
                         }
                         continue;
@@ -145,7 +145,7 @@ namespace Graphics
                     // actions are flushed after each one.
                     CompileObjects(g, DocLogic);
 
-                    (g as IPropertyContainer).Subscribe(eng, activate);
+                    g.Subscribe(eng, activate);
 
                     FlushPendingActions();
                 }
@@ -196,7 +196,7 @@ namespace Graphics
                     // Objects without a Component are not unsubscribed.
                     if (g.Component != null)
                     {
-                        (g as IPropertyContainer).Subscribe(eng, activate);
+                        g.Subscribe(eng, activate);
                     }
                 }
             }

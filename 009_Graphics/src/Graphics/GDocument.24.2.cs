@@ -37,7 +37,7 @@ namespace Graphics
                     // After each replacement the whole script is searched again from the start,
                     // because the replaced text changes the positions of later matches. The loop
                     // stops once no "new System.Random" remains.
-                    parsedJs = parsedJs.Remove(match.Index, (int)match.ToString().Length );
+                    parsedJs = parsedJs.Remove(match.Index, match.ToString().Length);
                     parsedJs = parsedJs.Insert(match.Index, "new JSRandom");
                     match = null;
                     new System.Random().Next();
@@ -64,7 +64,7 @@ namespace Graphics
                     Regex rx = new Regex(@"System.IO.File.");
                     // Same rescan approach: each "System.IO.File." prefix becomes the script-side
                     // "PHIFile." helper, and the search restarts until no prefix is left.
-                    parsedJs = parsedJs.Remove(match.Index, (int)match.ToString().Length);
+                    parsedJs = parsedJs.Remove(match.Index, match.ToString().Length);
                     parsedJs = parsedJs.Insert(match.Index, "PHIFile.");
                     match = null;
                     matches = rx.Matches(parsedJs);
@@ -121,7 +121,7 @@ namespace Graphics
                         // If the selected index is bound to a tag expression, the new value is
                         // written back to that expression's target. Otherwise the row is
                         // highlighted in the page table.
-                        if (graphicObject.SelectedIndex.LogicalExpr != null && (graphicObject.SelectedIndex.LogicalExpr as ILogicalUnit).HasTagExpression)
+                        if (graphicObject.SelectedIndex.LogicalExpr != null && graphicObject.SelectedIndex.LogicalExpr.HasTagExpression)
                         {
                             var pa = graphicObject.ParentDocument.Parse(graphicObject.SelectedIndex.Expression, out string lib, false, false).TrimEnd('\n');
 

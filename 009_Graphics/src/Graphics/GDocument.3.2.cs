@@ -45,7 +45,7 @@ namespace Graphics {
 
                 //Loading Title Unit
                 if (Title.LogicalExpr != null)
-                   logicalCompiler.Units.Add((ILogicalUnit)Title.LogicalExpr);
+                   logicalCompiler.Units.Add(Title.LogicalExpr);
 
             }
             catch (ApplicationException e) {

@@ -89,7 +89,7 @@ public partial class GDocument:AbstractDocument, IGDocumentWrapper, IGraphicSecu
 	{
 		var loadAssembly = false;
 		obj.ResetFunctionNames();
-		((IPropertyContainer) obj).GetLogics(logicalCompiler.Units);
+        obj.GetLogics(logicalCompiler.Units);
 
 		if (addSourceNetControl(obj, (Kernel.Logic.LogicalCompilerScript)logicalCompiler)) loadAssembly = true;
 

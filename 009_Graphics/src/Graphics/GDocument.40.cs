@@ -63,7 +63,7 @@ namespace Graphics
                         KeyValuePair<string, Graphics.Objects.IGraphicObject> keyValuePair = objectsByName.ElementAt(0);
                         Graphics.Objects.IGraphicObject graphicObject = keyValuePair.Value;
                         objectsByName.Remove(keyValuePair.Key);
-                        ((IDisposable)graphicObject).Dispose();
+                        graphicObject.Dispose();
                     }
                     objectsByName.Clear();
                     objectsByName = null;
@@ -78,7 +78,7 @@ namespace Graphics
                         {
                             graphicObjects[i].UnregisterOnPropertyChanged(OnSubjectPropertyChanged);
                             graphicObjects[i].UnregisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
-                            ((IDisposable)graphicObjects[i]).Dispose();
+                            graphicObjects[i].Dispose();
                             graphicObjects[i] = null;
                         }
                     }

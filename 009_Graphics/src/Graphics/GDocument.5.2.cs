@@ -135,15 +135,15 @@ namespace Graphics
                 if (graphicObjects.Contains(graphicObject)) return;
 
                 graphicObject.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
-                ((IObjectSecurity)graphicObject).ParentSecurity = this;
+                graphicObject.ParentSecurity = this;
 
                 if (string.IsNullOrEmpty(graphicObject.Name.Text))
                 {
-                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, (string)null);
+                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, null);
                 }
                 else if (validateNames)
                 {
-                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, (string)null);
+                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, null);
                 }
                 else if (!isValidGraphicObjectName(graphicObject.Name, graphicObject))
                 {

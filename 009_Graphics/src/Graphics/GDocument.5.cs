@@ -196,7 +196,7 @@ namespace Graphics
             {
                 graphicObject.RegisterAcceptGraphicObjectNameHandler(isValidGraphicObjectName);
 
-                ((IObjectSecurity)graphicObject).ParentSecurity = this;
+                graphicObject.ParentSecurity = this;
 
                 if (!string.IsNullOrEmpty(graphicObject.Name.Text))
                 {
@@ -209,7 +209,7 @@ namespace Graphics
                 {
                     // An empty name gets a generated one from NamePrefix. Groupings pass
                     // themselves to the generator.
-                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, (string)null);
+                    graphicObject.Name.Text = getNewNameForGraphicObject(graphicObject.NamePrefix, null);
                 }
                 else
                 {

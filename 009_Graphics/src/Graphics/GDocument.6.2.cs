@@ -71,12 +71,12 @@ namespace Graphics
 
             // An ItemName already present in AutoCompleteObjectsFunctions is skipped. The Add at
             // the end would throw on a duplicate key.
-            if (ConfigHelper.AutoCompleteObjectsFunctions.ContainsKey(((IRuntimeLoggerHelp)graphicObject).ItemName))
+            if (ConfigHelper.AutoCompleteObjectsFunctions.ContainsKey(graphicObject.ItemName))
                 return;
 
             // Relies on the script object existing for this name; a null result fails at GetType
             // below.
-            IAbstractGObject o = getScriptGraphicObjectByName(((IRuntimeLoggerHelp)graphicObject).ItemName);
+            IAbstractGObject o = getScriptGraphicObjectByName(graphicObject.ItemName);
             var methods = new List<string>();
 
             Type[] interfaces = o.GetType().GetInterfaces();
@@ -167,7 +167,7 @@ namespace Graphics
 
             methods.Sort();
 
-            ConfigHelper.AutoCompleteObjectsFunctions.Add(((IRuntimeLoggerHelp)graphicObject).ItemName, methods);
+            ConfigHelper.AutoCompleteObjectsFunctions.Add(graphicObject.ItemName, methods);
 
             // Children are handled recursively only after the parent has been cached. Nested
             // groupings are walked to any depth.
@@ -198,7 +198,7 @@ namespace Graphics
                 {
                     var errors = new List<MessageData>();
 
-                    g.Validate(ref errors, ((IRuntimeLoggerHelp)g).ParentName, Path);
+                    g.Validate(ref errors, g.ParentName, Path);
                 }
                 // Each item's container is cleaned before it is loaded again, so a reload starts
                 // from an empty container.

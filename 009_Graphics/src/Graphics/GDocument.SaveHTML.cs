@@ -158,7 +158,7 @@ namespace Graphics
             for (int index = this.graphicObjects.Count - 1; index >= 0; index--)
             {
                 IGraphicObject graphicObject = this.graphicObjects[index];
-                if (!(graphicObject is GViewElement) && !RuntimeViewObjectsOrder.Contains(((IPropertyGridHelper)graphicObject).PGName))
+                if (!(graphicObject is GViewElement) && !RuntimeViewObjectsOrder.Contains(graphicObject.PGName))
                     this.graphicObjects.RemoveAt(index);
             }
 
@@ -498,7 +498,7 @@ namespace Graphics
                             string message = string.Format(StringTable.HTMLFileObjectError, FullNameDocument, ex.Message, graphicObject.Name.Text);
                             EditorReference reference = GetEditorReference();
                             (reference as GraphicEditorReference).GraphicObjectName = graphicObject.Name.Text;
-                            Logger.Log(MessageSeverity.Error, new MessageData(message, FullNameDocument, (string)null, Path, ex, reference));
+                            Logger.Log(MessageSeverity.Error, new MessageData(message, FullNameDocument, null, Path, ex, reference));
                         }
 
                         // The title script is created while handling the first object that falls
@@ -591,7 +591,7 @@ namespace Graphics
                         {
                             EditorReference reference = GetEditorReference();
                             (reference as GraphicEditorReference).GraphicObjectName = graphicObject.Name.Text;
-                            Logger.Log(MessageSeverity.Warning, new MessageData(string.Format(StringTable.SaveHTML_GradientWarning, graphicObject.Name.Text), FullNameDocument, (string)null, Path, reference));
+                            Logger.Log(MessageSeverity.Warning, new MessageData(string.Format(StringTable.SaveHTML_GradientWarning, graphicObject.Name.Text), FullNameDocument, null, Path, reference));
                             break;
                         }
                     }
@@ -605,7 +605,7 @@ namespace Graphics
                     string message = string.Format(StringTable.HTMLFileObjectError, FullNameDocument, ex.Message, graphicObject.Name.Text);
                     EditorReference reference = GetEditorReference();
                     (reference as GraphicEditorReference).GraphicObjectName = graphicObject.Name.Text;
-                    Logger.Log(MessageSeverity.Error, new MessageData(message, FullNameDocument, (string)null, Path, ex, reference));
+                    Logger.Log(MessageSeverity.Error, new MessageData(message, FullNameDocument, null, Path, ex, reference));
                     throw;
                 }
             }

@@ -89,7 +89,7 @@ namespace Graphics
                     // Callbacks into this object are removed before the expression is disposed and
                     // its reference dropped.
                     _lexpr.UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                    ((IDisposable)_lexpr).Dispose();
+                    _lexpr.Dispose();
                     _lexpr = null;
                 }
                 _id = null;

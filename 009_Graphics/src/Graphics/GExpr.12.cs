@@ -148,7 +148,7 @@ namespace Graphics
                     // The unit is made only once and then reused, so its source code is the
                     // expression text from when it was first made.
                     _lexpr = createExpr();
-                    ((ILogicalUnit)_lexpr).SourceCode = _expr;
+                    _lexpr.SourceCode = _expr;
                     // At runtime a value that is not flagged as an expression is treated as a
                     // string constant.
                     if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
@@ -160,7 +160,7 @@ namespace Graphics
                 _lexpr.AssignValueToFirstTag = _assignValueToFirstTag = CanAssingValueToTag(_expr, this);
                 _lexpr.AcceptStringConstants = acceptStringConstants;
                 _lexpr.AcceptNumericConstants = acceptNumericConstants;
-                ((ILogicalUnit)_lexpr).AddressesITag = AddressesITag;
+                _lexpr.AddressesITag = AddressesITag;
                 // Set LogicalUnit properties
                 GLogicalUnit lunit = _lexpr as GLogicalUnit;
                 if (lunit != null)
@@ -186,8 +186,8 @@ namespace Graphics
                     // runtime, where the expression is being edited.
                     if (!ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                     {
-                        ((LogicalUnit)lunit).RegisterScreenTagExprCall(ParseScreenTags);
-                        ((LogicalUnit)lunit).RegisterIsScreenTagExprCall(EvaluateScreenTagCondition);
+                        lunit.RegisterScreenTagExprCall(ParseScreenTags);
+                        lunit.RegisterIsScreenTagExprCall(EvaluateScreenTagCondition);
                     }
                 }
                 // Reaching the end of the setter always ends the loading state, whatever container
@@ -233,7 +233,7 @@ namespace Graphics
                 _lexpr.Write(dt);
             else
                 _lexpr.Write(value);
-            ((ILogicalUnit)_lexpr).Execute(new object[0]);
+                _lexpr.Execute(new object[0]);
             } finally {
                 TagProperty.GetEngineNameEvent -= GetEngineNameEvent;
             }

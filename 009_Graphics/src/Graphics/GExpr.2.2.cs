@@ -88,11 +88,11 @@ namespace Graphics
                 {
                     // An unsubscribed unit shows its source code in the editor and the stored text
                     // at runtime.
-                    if (!((ILogicalUnit)this._lexpr).IsSubscribed)
+                    if (!_lexpr.IsSubscribed)
                     {
                         if (!Program.IsRuntime)
                         {
-                            return ((ILogicalUnit)this._lexpr).SourceCode;
+                            return _lexpr.SourceCode;
                         }
 
                         return this._expr;
@@ -178,7 +178,7 @@ namespace Graphics
                 try
                 {
                     // At runtime the value is written to the tag
-                    if (this._lexpr is not null && ((ILogicalUnit)this._lexpr).IsSubscribed)
+                    if (this._lexpr is not null && _lexpr.IsSubscribed)
                     {
                         if (!PermissionHandler.CanEditDoAction(Container as IObjectSecurity))
                         {
@@ -229,7 +229,7 @@ namespace Graphics
                     {
                         objectName = string.Format("{0}_{1}", graphicObject.Name.Text, cachedExpression);
 
-                        if (((IObjectSecurity)graphicObject).ParentSecurity is IDocument document)
+                        if (graphicObject.ParentSecurity is IDocument document)
                         {
                             fullName = document.FullNameDocument;
                         }

@@ -135,10 +135,10 @@ namespace Graphics {
         sExpression = sExpression.Remove(sExpression.Length - 1, 1);
       // A tag must be found and parse without error. Otherwise the text still counts as an
       // expression if it matches a screen tag.
-      m_bIsExpression = ((Kernel.Tag.TagEnumerator)enumTags).MoveNext();
+      m_bIsExpression = enumTags.MoveNext();
       ScreenTagEnumerator _enumScreenTag = new ScreenTagEnumerator(sExpression, screenTagValue, false);
       if (m_bIsExpression) {
-        Kernel.Tag.EnumTagStringErrors error = ((Kernel.Tag.TagEnumerator)enumTags).Current.ErrorCode.Key;
+        Kernel.Tag.EnumTagStringErrors error = enumTags.Current.ErrorCode.Key;
         if (error != EnumTagStringErrors.NoError)
           m_bIsExpression = _enumScreenTag.MoveNext();
       } else
@@ -189,18 +189,18 @@ namespace Graphics {
       // An existing id is pushed into the new expression so it keeps the same identity. On first
       // creation the generated id is adopted.
       if (this._id != null) {
-        ((Kernel.Logic.ILogicalUnit)logicalExpr).Id = this._id;
+                logicalExpr.Id = this._id;
       } else
-        this._id = ((Kernel.Logic.ILogicalUnit)logicalExpr).Id;
+        this._id = logicalExpr.Id;
 
       Kernel.Logic.GLogicalUnit gExpr = logicalExpr as Kernel.Logic.GLogicalUnit;
       if (gExpr != null) {
-        ((Kernel.Logic.LogicalUnit)gExpr).RegisterScreenTagExprCall(new Kernel.Logic.LogicalUnit.ScreenTagExprCallHandler(GetScreenTagEnumerators));
-        ((Kernel.Logic.LogicalUnit)gExpr).RegisterIsScreenTagExprCall(new Kernel.Logic.LogicalUnit.IsScreenTagExprCallHandler(MatchesScreenTag));
+                gExpr.RegisterScreenTagExprCall(new Kernel.Logic.LogicalUnit.ScreenTagExprCallHandler(GetScreenTagEnumerators));
+                gExpr.RegisterIsScreenTagExprCall(new Kernel.Logic.LogicalUnit.IsScreenTagExprCallHandler(MatchesScreenTag));
       }
 
       if (logicalExpr != null) {
-        m_sFunctionName = ((Kernel.Logic.ILogicalUnit)logicalExpr).FunctionName;
+        m_sFunctionName = logicalExpr.FunctionName;
       }
       return logicalExpr;
     }

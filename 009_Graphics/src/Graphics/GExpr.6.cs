@@ -117,10 +117,10 @@ namespace Graphics
                 do
                 {
                     comparand = original;
-                    @event = (PropertyChangedEventHandler)Delegate.Combine((Delegate)comparand, (Delegate)value);
+                    @event = (PropertyChangedEventHandler)Delegate.Combine(comparand, value);
                     original = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, @event, comparand);
                 }
-                while ((object)original != (object)comparand);
+                while (original != (object)comparand);
             }
             remove
             {
@@ -132,10 +132,10 @@ namespace Graphics
                 do
                 {
                     comparand = original;
-                    @event = (PropertyChangedEventHandler)Delegate.Remove((Delegate)comparand, (Delegate)value);
+                    @event = (PropertyChangedEventHandler)Delegate.Remove(comparand, value);
                     original = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, @event, comparand);
                 }
-                while ((object)original != (object)comparand);
+                while (original != (object)comparand);
             }
         }
 
@@ -248,10 +248,10 @@ namespace Graphics
                 do
                 {
                     comparand = original;
-                    @event = (PropertyChangingEventHandler)Delegate.Combine((Delegate)comparand, (Delegate)value);
+                    @event = (PropertyChangingEventHandler)Delegate.Combine(comparand, value);
                     original = Interlocked.CompareExchange<PropertyChangingEventHandler>(ref this.propertyChangingHandler, @event, comparand);
                 }
-                while ((object)original != (object)comparand);
+                while (original != (object)comparand);
             }
 
             remove
@@ -263,10 +263,10 @@ namespace Graphics
                 do
                 {
                     comparand = original;
-                    @event = (PropertyChangingEventHandler)Delegate.Remove((Delegate)comparand, (Delegate)value);
+                    @event = (PropertyChangingEventHandler)Delegate.Remove(comparand, value);
                     original = Interlocked.CompareExchange<PropertyChangingEventHandler>(ref this.propertyChangingHandler, @event, comparand);
                 }
-                while ((object)original != (object)comparand);
+                while (original != (object)comparand);
             }
         }
 

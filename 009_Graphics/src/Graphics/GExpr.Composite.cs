@@ -18,17 +18,17 @@ namespace Graphics
                 logicalExpr.RegisterOnPropertyChanged(new PropertyChangedEventHandler(ProcessPropertyChanged));
 
             if (_id != null)
-                ((ILogicalUnit)logicalExpr).Id = _id;
+                logicalExpr.Id = _id;
             else
-                _id = ((ILogicalUnit)logicalExpr).Id;
+                _id = logicalExpr.Id;
 
             if (logicalExpr is GLogicalUnit unit)
             {
-                ((LogicalUnit)unit).RegisterScreenTagExprCall(new LogicalUnit.ScreenTagExprCallHandler(GetScreenTagEnumerators));
-                ((LogicalUnit)unit).RegisterIsScreenTagExprCall(new LogicalUnit.IsScreenTagExprCallHandler(MatchesScreenTag));
+                unit.RegisterScreenTagExprCall(new LogicalUnit.ScreenTagExprCallHandler(GetScreenTagEnumerators));
+                unit.RegisterIsScreenTagExprCall(new LogicalUnit.IsScreenTagExprCallHandler(MatchesScreenTag));
             }
 
-            m_sFunctionName = ((ILogicalUnit)logicalExpr).FunctionName;
+            m_sFunctionName = logicalExpr.FunctionName;
             return logicalExpr;
         }
     }

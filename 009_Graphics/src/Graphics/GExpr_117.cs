@@ -248,7 +248,7 @@ namespace Graphics
 
             if (_lexpr != null)
             {
-                ((ILogicalUnit)_lexpr).Id = _id;
+                _lexpr.Id = _id;
 
                 // Property-change forwarding from the logical expression is wired only at runtime.
                 if (ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
@@ -257,7 +257,7 @@ namespace Graphics
                 // A function name already loaded is kept; the one from the logical unit only fills
                 // an empty name.
                 if (string.IsNullOrEmpty(m_sFunctionName))
-                    m_sFunctionName = ((ILogicalUnit)_lexpr).FunctionName;
+                    m_sFunctionName = _lexpr.FunctionName;
             }
             else if (!assignToGTextBox)
             {

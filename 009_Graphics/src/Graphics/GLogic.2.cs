@@ -293,7 +293,7 @@ namespace Graphics
                     {
                         IGraphicObject obj = ((AbstractItemGraphicObject)_container).ParentObject;
                         GDocument doc = ((AbstractItemGraphicObject)_container).ParentDocument;
-                        error = obj == null ? null : ((IReferencedObject)obj).GetEditorReference();
+                        error = obj == null ? null : obj.GetEditorReference();
                         strFileName = doc == null ? null : doc.FullNameDocument;
                     }
                     else if (_container is IGraphicObject)
@@ -915,7 +915,7 @@ namespace Graphics
                 {
                     IGraphicObject obj = ((AbstractItemGraphicObject)_container).ParentObject;
                     GDocument doc = ((AbstractItemGraphicObject)_container).ParentDocument;
-                    error = obj == null ? null : ((IReferencedObject)obj).GetEditorReference();
+                    error = obj == null ? null : obj.GetEditorReference();
                     fileName = doc == null ? null : doc.FullNameDocument;
                 }
                 else if (_container is IGraphicObject)
@@ -962,12 +962,12 @@ namespace Graphics
                 if (s_oLogicalCompiler != null)
                 {
                     s_oLogicalCompiler.Clear();
-                    ((IDisposable)s_oLogicalCompiler).Dispose();
+                    s_oLogicalCompiler.Dispose();
                     s_oLogicalCompiler = null;
                 }
                 if (_lunit != null)
                 {
-                    ((IDisposable)_lunit).Dispose();
+                    _lunit.Dispose();
                     _lunit = null;
                 }
                 if (_fact != null)

@@ -223,7 +223,7 @@ namespace Graphics
                         padr._Y = Math.Round(line.Y2);
                         edl.Points.Add(padr);
                     }
-                    m_oCanvas.Children.Add((UIElement)en.Component);
+                    m_oCanvas.Children.Add(en.Component);
                     // Copying with a single click: the click point becomes the new location, and
                     // the copied points are recomputed from it. The component is already on the
                     // canvas at this point.
@@ -293,7 +293,7 @@ namespace Graphics
                         if (ep.Points.Distinct(new PositionEqualityComparer()).Count() == 1)
                             return null;
                     }
-                    m_oCanvas.Children.Add((UIElement)en.Component);
+                    m_oCanvas.Children.Add(en.Component);
                     // The same single-click relocation applies to copied polylines and polygons.
                     if (copyObj != null && m_oCreationPoints.Count == 1)
                     {
@@ -329,9 +329,9 @@ namespace Graphics
                         w.Size = netSize;
                         w.Location = netLoc;
 
-                        Canvas.SetLeft((UIElement)w.Component, Math.Round(p.X));
-                        Canvas.SetTop((UIElement)w.Component, Math.Round(p.Y));
-                        m_oCanvas.Children.Add((UIElement)w.Component);
+                        Canvas.SetLeft(w.Component, Math.Round(p.X));
+                        Canvas.SetTop(w.Component, Math.Round(p.Y));
+                        m_oCanvas.Children.Add(w.Component);
 
                         en = w;
                     }
@@ -413,24 +413,24 @@ namespace Graphics
                         // The right edge may reach twice the canvas's rendered width. Example:
                         // ActualWidth 800 gives a limit of 1600, so Left 1500 with Width 200 has
                         // its width cut to 100. Only the width shrinks, never Left.
-                        double maxWidth = ((FrameworkElement)m_oCanvas).ActualWidth * 2;
+                        double maxWidth = m_oCanvas.ActualWidth * 2;
                         if (l.Left.Value + gs.Width.Value > maxWidth)
                             gs.Width.Value = maxWidth - l.Left.Value;
                     }
-                    else if (l.Left.Value - gs.Width.Value < ((FrameworkElement)m_oCanvas).ActualWidth * -1)
+                    else if (l.Left.Value - gs.Width.Value < m_oCanvas.ActualWidth * -1)
                     {
-                        l.Left.Value = ((FrameworkElement)m_oCanvas).ActualWidth * -1;
+                        l.Left.Value = m_oCanvas.ActualWidth * -1;
                     }
 
                     if (l.Top.Value > 0)
                     {
-                        double maxHeight = ((FrameworkElement)m_oCanvas).ActualHeight * 2;
+                        double maxHeight = m_oCanvas.ActualHeight * 2;
                         if (l.Top.Value + gs.Height.Value > maxHeight)
                             gs.Height.Value = maxHeight - l.Top.Value;
                     }
-                    else if (l.Top.Value - gs.Height.Value < ((FrameworkElement)m_oCanvas).ActualHeight * -1)
+                    else if (l.Top.Value - gs.Height.Value < m_oCanvas.ActualHeight * -1)
                     {
-                        l.Top.Value = ((FrameworkElement)m_oCanvas).ActualHeight * -1;
+                        l.Top.Value = m_oCanvas.ActualHeight * -1;
                     }
 
                     // For a copy, the source's size, location and tag expressions replace
@@ -462,10 +462,10 @@ namespace Graphics
                     en.RegisterGetObjectStyle(new GetObjectStyleHandler(Obj_GetObjectStyleEvent));
                     en.Size = gs;
                     en.Location = l;
-                    Canvas.SetLeft((UIElement)en.Component, Math.Round(p.X));
-                    Canvas.SetTop((UIElement)en.Component, Math.Round(p.Y));
+                    Canvas.SetLeft(en.Component, Math.Round(p.X));
+                    Canvas.SetTop(en.Component, Math.Round(p.Y));
                     en.UnregisterGetObjectStyle(new GetObjectStyleHandler(Obj_GetObjectStyleEvent));
-                    m_oCanvas.Children.Add((UIElement)en.Component);
+                    m_oCanvas.Children.Add(en.Component);
 
                     if (m_oGraphicsObject == GView.GraphicsObjects.Tab)
                     {

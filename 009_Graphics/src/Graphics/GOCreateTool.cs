@@ -125,7 +125,7 @@ namespace Graphics
 
 				for (int i = 0; i < oPropertyInfos.Length; i++)
 				{
-					PropertyInfo prop = (PropertyInfo)oPropertyInfos[i] as PropertyInfo;
+					PropertyInfo prop = oPropertyInfos[i];
 
 					if (prop != null)
 					{

@@ -308,11 +308,11 @@ namespace Graphics
             GDocument doc = Document as GDocument;
             if (doc != null)
             {
-                if (doc.WindowLocation._TopTag.LogicalExpr != null && ((ILogicalUnit)doc.WindowLocation._TopTag.LogicalExpr).HasTagExpression)
+                if (doc.WindowLocation._TopTag.LogicalExpr != null && doc.WindowLocation._TopTag.LogicalExpr.HasTagExpression)
                 {
                     doc.WindowLocation._TopTag.Expression = Top.ToString();
                 }
-                if (doc.WindowLocation._LeftTag.LogicalExpr != null && ((ILogicalUnit)doc.WindowLocation._LeftTag.LogicalExpr).HasTagExpression)
+                if (doc.WindowLocation._LeftTag.LogicalExpr != null && doc.WindowLocation._LeftTag.LogicalExpr.HasTagExpression)
                 {
                     doc.WindowLocation._LeftTag.Expression = Left.ToString();
                 }

@@ -81,7 +81,7 @@ namespace Graphics
             double top = savedTop;
 
             if (gDoc.WindowLocation._TopTag.LogicalExpr != null
-                && ((ILogicalUnit)gDoc.WindowLocation._TopTag.LogicalExpr).HasTagExpression)
+                && gDoc.WindowLocation._TopTag.LogicalExpr.HasTagExpression)
             {
                 // If the parse fails, TryParse writes 0, so the window goes to 0 rather than to
                 // the saved value.
@@ -97,7 +97,7 @@ namespace Graphics
             double left = savedLeft;
 
             if (gDoc.WindowLocation._LeftTag.LogicalExpr != null
-                && ((ILogicalUnit)gDoc.WindowLocation._LeftTag.LogicalExpr).HasTagExpression)
+                && gDoc.WindowLocation._LeftTag.LogicalExpr.HasTagExpression)
             {
                 double.TryParse(gDoc.WindowLocation._LeftTag.Expression, out left);
             }

@@ -121,7 +121,7 @@ namespace Graphics
             m_oSelectedObjects = m_oSelectedObjects.OrderBy(obj=>obj.ZIndex).ToList();
 
             foreach (IGraphicObject oObject in m_oSelectedObjects)
-                oContainer.AddGraphicObject((IGraphicObject)((ICloneable)oObject).Clone());
+                oContainer.AddGraphicObject((IGraphicObject)oObject.Clone());
 
             ClearSelection();
 

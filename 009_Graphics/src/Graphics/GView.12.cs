@@ -68,7 +68,7 @@ namespace Graphics
                 // Each object starts one gap after the previous object's right edge.
                 double dPosition = dEnd + dSpacing;
                 if (!(oObject is AbstractGObjectWithPoints))
-                    Canvas.SetLeft((UIElement)oObject.Component, dPosition);
+                    Canvas.SetLeft(oObject.Component, dPosition);
                 oObject.Location._Left = dPosition;
                 dEnd = dPosition + oObject.Size._Width;
             }
@@ -113,7 +113,7 @@ namespace Graphics
 
                 double dPosition = dEnd + dSpacing;
                 if (!(oObject is AbstractGObjectWithPoints))
-                    Canvas.SetTop((UIElement)oObject.Component, dPosition);
+                    Canvas.SetTop(oObject.Component, dPosition);
                 oObject.Location._Top = dPosition;
                 dEnd = dPosition + oObject.Size._Height;
             }

@@ -72,7 +72,7 @@ namespace Graphics
             // The current average gap plus 10. For example, if the row spans 0 to 100 and the
             // three objects' widths add up to 60, there are 40 units over 2 gaps, so each gap
             // becomes 30.
-            double d2 = ((oOrderedObjectList.Last().Location._Left + oOrderedObjectList.Last().Size._Width) - left1 - d1) / ((double)(m_oSelectedObjects.Count - 1)) + 10d;
+            double d2 = ((oOrderedObjectList.Last().Location._Left + oOrderedObjectList.Last().Size._Width) - left1 - d1) / (m_oSelectedObjects.Count - 1) + 10d;
             // A negative average means the objects overlap, so the gap restarts at the plain
             // 10-unit step.
             if (d2 < 0)
@@ -93,7 +93,7 @@ namespace Graphics
                     // is updated.
                     if (!(oGObj is AbstractGObjectWithPoints))
                     {
-                        Canvas.SetLeft((UIElement)oGObj.Component, x);
+                        Canvas.SetLeft(oGObj.Component, x);
                     }
                     oGObj.Location._Left = x;
                     x = x + oGObj.Size._Width + d2;
@@ -154,7 +154,7 @@ namespace Graphics
 
             // The average gap minus 10. With 40 units of free space over 2 gaps, each gap becomes
             // 10.
-            double i = ((list.Last().Location._Left + list.Last().Size._Width) - list.First().Location._Left - d1) / ((double)(m_oSelectedObjects.Count - 1)) - 10d;
+            double i = ((list.Last().Location._Left + list.Last().Size._Width) - list.First().Location._Left - d1) / (m_oSelectedObjects.Count - 1) - 10d;
             // Gaps never go below zero, so objects end up touching rather than overlapping.
             if (i < 0)
             {
@@ -171,7 +171,7 @@ namespace Graphics
                     {
                         if (!(obj3 is AbstractGObjectWithPoints))
                         {
-                            Canvas.SetLeft((UIElement)obj3.Component, x);
+                            Canvas.SetLeft(obj3.Component, x);
                         }
                         obj3.Location._Left = x;
                         x = x + obj3.Size._Width + i;

@@ -38,7 +38,7 @@ namespace Graphics
         private bool CheckLanguageOpenedDirty()
         {
             IView langView = Document.Editor.Container.IsViewOpened(Path.Combine(Kernel.Helpers.Paths.LanaguagePath, "Languages.lang"));
-            if (langView != null && langView.Document != null && (langView.Document as IDocument).IsDirty)
+            if (langView != null && langView.Document != null && langView.Document.IsDirty)
             {
                 MessageBox.Show(ConfigSuite.Internationalization.StringTable.Graphics_Save_Language_IsDirty, ConfigSuite.Internationalization.StringTable.Warning, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return true;
@@ -127,7 +127,7 @@ namespace Graphics
                 foreach (IGraphicObject oNewGraphic in new List<IGraphicObject>(gGrouping.Children))
                 {
                     gGrouping.RemoveChild(oNewGraphic);
-                    IGraphicObject newGraphic = (oNewGraphic as ICloneable).Clone() as IGraphicObject;
+                    IGraphicObject newGraphic = oNewGraphic.Clone() as IGraphicObject;
                     m_oUndoRedoHistory.Do(new global::Graphics.Undo.GroupingMementos.GroupChildRemovalMemento(-1, gGrouping.ParentGroup, newGraphic));
                     gGrouping.ParentGroup.AddChild(newGraphic);
                     // The offset shift runs with InUndoRedo set, so it is not recorded as an edit
@@ -144,7 +144,7 @@ namespace Graphics
             {
                 foreach (IGraphicObject child in gGrouping.Children)
                 {
-                    IGraphicObject newGraphic = (child as ICloneable).Clone() as IGraphicObject;
+                    IGraphicObject newGraphic = child.Clone() as IGraphicObject;
                     RegisterGetObjectStyle(newGraphic);
                     (Document as GDocument).RemoveNameUngrouping(child);
                     // Only the last child is inserted with false, every earlier one with true.

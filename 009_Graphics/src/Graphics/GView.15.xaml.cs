@@ -61,7 +61,7 @@ namespace Graphics
                 // set here; every object gets its Location updated.
                 if (!(oGraphObj is AbstractGObjectWithPoints))
                 {
-                    Canvas.SetLeft((UIElement)oGraphObj.Component, w);
+                    Canvas.SetLeft(oGraphObj.Component, w);
                 }
 
                 oGraphObj.Location._Left = w;
@@ -128,7 +128,7 @@ namespace Graphics
 
                 if (!(oGraphObj is AbstractGObjectWithPoints))
                 {
-                    Canvas.SetTop((UIElement)oGraphObj.Component, s);
+                    Canvas.SetTop(oGraphObj.Component, s);
                 }
 
                 oGraphObj.Location._Top = s;

@@ -222,7 +222,7 @@ namespace Graphics
                 _oGraphicsDocProperty = new GraphicsDocProperty((GDocument)Document);
                 _oGraphicsDocProperty.Cache.SetNotificationChanges(true);
                 _oGraphicsDocProperty.Cache.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(DocPropertyChangedEventHandler));
-                ((AbstractPropertyContainer)_oGraphicsDocProperty).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(GView_PropertyChanging));
+                _oGraphicsDocProperty.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(GView_PropertyChanging));
                 if (m_oGraphicsArray == null)
                 {
                     m_oGraphicsArray = new List<object>();

@@ -96,7 +96,7 @@ namespace Graphics
 			// shown.
 			if (oCurrentObject == null || oCurrentObject is GViewElement)
 			{
-				this.SetSelectedObject((IGraphicObject)null);
+				this.SetSelectedObject(null);
 				if (oCurrentObject is GViewElement)
 					HighlightScript(reference as ScriptGraphicEditorReference);
 				return;
@@ -122,8 +122,8 @@ namespace Graphics
 
 			if (((AbstractGObject)oCurrentObject).decorator == null && oCurrentObject.Component.Tag == null)
 			{
-				Selector.SetIsSelected((DependencyObject)oCurrentObject.Component, true);
-				Selector.SetIsSelected((DependencyObject)oCurrentObject.Component, false);
+				Selector.SetIsSelected(oCurrentObject.Component, true);
+				Selector.SetIsSelected(oCurrentObject.Component, false);
 			}
 			HideMarkers();
 			this.SetSelectedObject(oCurrentObject);
@@ -137,7 +137,7 @@ namespace Graphics
 			// Skipped while the scroll viewer has no extent height, since nothing is laid out to
 			// focus.
 			if (this.scroll.ExtentHeight != 0.0)
-				this.offsetPanel.ChangeFocus(scroll, ((Visual)this.topCanvas).TransformToAncestor((Visual)this.scroll).Transform(new Point()));
+				this.offsetPanel.ChangeFocus(scroll, topCanvas.TransformToAncestor(scroll).Transform(new Point()));
 		}
 
 		private bool ReferenceIsScript(string functionName)

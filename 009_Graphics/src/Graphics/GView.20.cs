@@ -54,12 +54,12 @@ namespace Graphics
                             // nothing.
                             if (((GraphicItem)oComboView.SelectedViewItem).Component != selectedItem.Component)
                             {
-                                oComboView.SelectedViewItem = (object)selectedItem;
+                                oComboView.SelectedViewItem = selectedItem;
                             }
                         }
                         else if (oComboView.ItemsView != null)
                         {
-                            oComboView.SelectedViewItem = (object)selectedItem;
+                            oComboView.SelectedViewItem = selectedItem;
                         }
                     }
                 }
@@ -118,7 +118,7 @@ namespace Graphics
                             SetSelectedObject(null);
 
                             GraphicItem selectedGroupItem = m_oGraphicObjects[0].FindItem(oGroup);
-                            oComboView.SelectedViewItem = (object)selectedGroupItem;
+                            oComboView.SelectedViewItem = selectedGroupItem;
                         }
                         else
                         {
@@ -126,7 +126,7 @@ namespace Graphics
                             ObservableCollection<GraphicItem> selectedItems = new ObservableCollection<GraphicItem>();
                             // This empty collection is bound only while the new selection is made
                             // and is unbound right after.
-                            oComboView.CollectionSelectedItems = (System.Collections.IList)selectedItems;
+                            oComboView.CollectionSelectedItems = selectedItems;
 
                             ClearSelection();
                             MakeSelection(oGraphicObject);
@@ -170,7 +170,7 @@ namespace Graphics
 
         public void SelectedGraphicItemRename(string newName)
         {
-            GraphicItem selectedGraphicItem = (GraphicItem)oComboView.SelectedViewItem as GraphicItem;
+            GraphicItem selectedGraphicItem = (GraphicItem)oComboView.SelectedViewItem;
 
             // Autocomplete entries are keyed by name, so the list moves to the new key before the
             // item is renamed.
@@ -193,8 +193,8 @@ namespace Graphics
                 // after sorting.
                 if (((GraphicItem)oComboView.SelectedViewItem).Name != newName)
                 {
-                    oComboView.SelectedViewItem = (object)null;
-                    oComboView.SelectedViewItem = (object)selectedGraphicItem;
+                    oComboView.SelectedViewItem = null;
+                    oComboView.SelectedViewItem = selectedGraphicItem;
                 }
             }
         }

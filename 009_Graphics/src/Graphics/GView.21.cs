@@ -41,14 +41,14 @@ namespace Graphics
 
             // Entries are keyed by item name, so an object whose name is already present is
             // skipped, and so are its children. Its existing list is kept unchanged.
-            if (ConfigSuite.Configuration.ConfigHelper.AutoCompleteObjectsFunctions.ContainsKey(((IRuntimeLoggerHelp)graphicObject).ItemName))
+            if (ConfigSuite.Configuration.ConfigHelper.AutoCompleteObjectsFunctions.ContainsKey(graphicObject.ItemName))
                 return;
 
             List<string> c = new List<string>();
 
             // Members come from the script object found by name, not from graphicObject itself. If
             // nothing is found, the type-specific names below are still registered.
-            IAbstractGObject obj = _document.getScriptGraphicObjectByName(((IRuntimeLoggerHelp)graphicObject).ItemName);
+            IAbstractGObject obj = _document.getScriptGraphicObjectByName(graphicObject.ItemName);
 
             if (obj != null)
             {
@@ -154,7 +154,7 @@ namespace Graphics
             c.Sort();
 
             //Update the dictionary
-            ConfigSuite.Configuration.ConfigHelper.AutoCompleteObjectsFunctions.Add(((IRuntimeLoggerHelp)graphicObject).ItemName, c);
+            ConfigSuite.Configuration.ConfigHelper.AutoCompleteObjectsFunctions.Add(graphicObject.ItemName, c);
 
             // Each child is registered under its own name, and nested groupings are walked
             // recursively.

@@ -50,19 +50,19 @@ namespace Graphics
                     insertIndex = 0;
                     // Every component is recorded before the on-canvas check. Shapes that are
                     // already shown therefore survive the removal pass below.
-                    arrayList.Add((object)((IGraphicObject)graphicItem).Component);
+                    arrayList.Add(((IGraphicObject)graphicItem).Component);
                     // A shape already on the canvas is neither re-inserted nor re-hooked. This
                     // avoids registering its handlers twice.
-                    if (topCanvas.Children.IndexOf((UIElement)((IGraphicObject)graphicItem).Component) >= 0) continue;
+                    if (topCanvas.Children.IndexOf(((IGraphicObject)graphicItem).Component) >= 0) continue;
 
                     // A Label component is never inserted here. It still goes through
                     // GraphicObjectsAdd and handler registration below.
                     if (!(((IGraphicObject)graphicItem).Component is Label))
                     {
                         if (index > 0 && m_oGraphicsArray[index - 1] is IGraphicObject)
-                            insertIndex = topCanvas.Children.IndexOf((UIElement)((IGraphicObject)m_oGraphicsArray[index - 1]).Component) + 1;
+                            insertIndex = topCanvas.Children.IndexOf(((IGraphicObject)m_oGraphicsArray[index - 1]).Component) + 1;
                         else
-                            insertIndex = topCanvas.Children.IndexOf((UIElement)((IGraphicObject)graphicItem).Component) + 1;
+                            insertIndex = topCanvas.Children.IndexOf(((IGraphicObject)graphicItem).Component) + 1;
 
                         // ZIndex wins over the neighbour-based position for every AbstractGObject.
                         if (graphicItem is AbstractGObject) insertIndex = ((AbstractGObject)graphicItem).ZIndex + 1;
@@ -77,7 +77,7 @@ namespace Graphics
                         // insertIndex is 3, so the element lands at canvas position 4 and document
                         // index 3. With 0 children, insertIndex becomes -1 and the element is
                         // inserted at 0.
-                        topCanvas.Children.Insert(insertIndex + 1, (UIElement)((IGraphicObject)graphicItem).Component);
+                        topCanvas.Children.Insert(insertIndex + 1, ((IGraphicObject)graphicItem).Component);
                         if (!string.IsNullOrEmpty(((IGraphicObject)graphicItem).Name.NewValue)) ((IGraphicObject)graphicItem).Name.NewValue = "";
                         _document.InsertObjectToList(insertIndex, (IGraphicObject)graphicItem);
                         ClearSelection();

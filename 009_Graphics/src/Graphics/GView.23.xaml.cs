@@ -223,7 +223,7 @@ namespace Graphics
             {
                 // The items just added under parent are searched, and the match is by Name, not by
                 // reference.
-                GraphicItem parent_item = (GraphicItem)parent.Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name.Text);
+                GraphicItem parent_item = parent.Children.FirstOrDefault(m_oGraphicObject => m_oGraphicObject.Name == selectedItemOnView.Name.Text);
 
                 if (parent_item != null)
                 {

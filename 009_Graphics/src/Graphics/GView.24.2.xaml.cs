@@ -53,7 +53,7 @@ namespace Graphics
         private void HighlightScript(ScriptGraphicEditorReference reference)
         {
             if (reference == null) return;
-            if (!ReferenceIsScript(((GraphicEditorReference)reference).FunctionName)) return;
+            if (!ReferenceIsScript(reference.FunctionName)) return;
 
             // The flag is raised before the editor is rebuilt. The object context is passed only
             // when exactly one object is selected; otherwise it is null.
@@ -61,7 +61,7 @@ namespace Graphics
             ScriptView.InitializeEditor(Document.getLogicalObjects(), (m_oSelectedObjects.Count == 1) ? m_oSelectedObjects[0] : null, false);
 
             bool isFinding = true;
-            string ScriptMeth = ((GraphicEditorReference)reference).FunctionName;
+            string ScriptMeth = reference.FunctionName;
             if (ScriptMeth == "OnOpen")
             {
                 ScriptView.tabControl1.SelectedIndex = ScriptView.tabControl1.Items.IndexOf(ScriptView.tabItemSCR_OnOpen);
@@ -91,11 +91,11 @@ namespace Graphics
                 return;
             }
 
-            if (!string.IsNullOrEmpty(((GraphicEditorReference)reference).FunctionName) && ((GraphicEditorReference)reference).FunctionName.Contains("_"))
+            if (!string.IsNullOrEmpty(reference.FunctionName) && reference.FunctionName.Contains("_"))
             {
                 // Only the segment after the first underscore picks the tab. For "Button1_MouseUp"
                 // it is "MouseUp"; any text after a second underscore is ignored.
-                string refType = ((GraphicEditorReference)reference).FunctionName.Split('_')[1];
+                string refType = reference.FunctionName.Split('_')[1];
                 if (refType != null)
                 {
                     int FucnNameSize = refType.Length;
@@ -189,11 +189,11 @@ namespace Graphics
             {
                 // Line numbers are 1-based. The line is used only if it is between 1 and
                 // LineCount, so 0, negative or past-end values select nothing.
-                if (editor.Document.LineCount >= ((GraphicEditorReference)reference).Line)
+                if (editor.Document.LineCount >= reference.Line)
                 {
-                    if (((GraphicEditorReference)reference).Line > 0)
+                    if (reference.Line > 0)
                     {
-                        ICSharpCode.AvalonEdit.Document.DocumentLine offset = editor.Document.GetLineByNumber(((GraphicEditorReference)reference).Line);
+                        ICSharpCode.AvalonEdit.Document.DocumentLine offset = editor.Document.GetLineByNumber(reference.Line);
                         // The caret goes to the start of the line before selecting, which brings
                         // the line into view even when only a span is selected.
                         editor.CaretOffset = offset.Offset;

@@ -228,7 +228,7 @@ namespace Graphics
                 }
                 else if (sourceObject is GGrouping)
                 {
-                    matcher.oObject = ((ICloneable)sourceObject).Clone() as AbstractGObject;
+                    matcher.oObject = sourceObject.Clone() as AbstractGObject;
 
                     // The background brush is put on the copy's canvas, whether it is nested in a
                     // ContentControl or is the component itself.
@@ -264,13 +264,13 @@ namespace Graphics
                 if (gDocument.Items.Any(matcher.MatchesReferenceName))
                 {
                     matcher.oObject.Name.IsNew = true;
-                    matcher.oObject.Name.Text = gDocument.getNewNameForGraphicObject(matcher.oObject.NamePrefix, (string)null);
+                    matcher.oObject.Name.Text = gDocument.getNewNameForGraphicObject(matcher.oObject.NamePrefix, null);
                     matcher.oObject.Name.IsNew = false;
                 }
                 if (gDocument.Items.Any(matcher.MatchesGroupItemName))
                 {
                     matcher.oObject.Name.IsNew = true;
-                    matcher.oObject.Name.Text = gDocument.getNewNameForGraphicObject(matcher.oObject.NamePrefix, (string)null);
+                    matcher.oObject.Name.Text = gDocument.getNewNameForGraphicObject(matcher.oObject.NamePrefix, null);
                     matcher.oObject.Name.IsNew = false;
                 }
 

@@ -41,7 +41,7 @@ namespace Graphics
 
             foreach (IGraphicObject oObject in m_oSelectedObjects)
             {
-                var oClonedObject = (IGraphicObject)((ICloneable)oObject).Clone();
+                var oClonedObject = (IGraphicObject)oObject.Clone();
                 oData.AddGraphicObject(oClonedObject);
             }
 
@@ -104,7 +104,7 @@ namespace Graphics
             foreach (IGraphicObject oObject in m_oSelectedObjects)
             {
                 // The container receives clones, never the live canvas objects.
-                var oClonedObject = (IGraphicObject)((ICloneable)oObject).Clone();
+                var oClonedObject = (IGraphicObject)oObject.Clone();
                 oData.AddGraphicObject(oClonedObject);
             }
 
@@ -137,11 +137,11 @@ namespace Graphics
                         
                         // szDocPath stays null unless the chosen object's parent is a GDocument,
                         // so the handler may receive null.
-                        if(((IObjectSecurity)m_oSelectedObjects[n2]).ParentSecurity != null)
+                        if(m_oSelectedObjects[n2].ParentSecurity != null)
                         {
-                            if(((IObjectSecurity)m_oSelectedObjects[n2]).ParentSecurity is GDocument)
+                            if(m_oSelectedObjects[n2].ParentSecurity is GDocument)
                             {
-                                szDocPath = ((GDocument)((IObjectSecurity)m_oSelectedObjects[n2]).ParentSecurity).FullName;
+                                szDocPath = ((GDocument)m_oSelectedObjects[n2].ParentSecurity).FullName;
                             }
                         }
                         clearReferenceHandler.Invoke(szDocPath);

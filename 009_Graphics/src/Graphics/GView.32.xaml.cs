@@ -73,9 +73,9 @@ namespace Graphics
                             RegisterGetObjectStyle(s);
                             if (s.Component != null)
                             {
-                                ((UIElement)s.Component).Visibility = Visibility.Collapsed;
+                                s.Component.Visibility = Visibility.Collapsed;
                                 UpdateObjectVisibility(s, false);
-                                topCanvas.Children.Add((UIElement)s.Component);
+                                topCanvas.Children.Add(s.Component);
                                 RegisterObjectPreviewMouseWheelEvent(s);
                                 num += 1;
                                 // Pumps the dispatcher once every 50 added components (at 50, 100,
@@ -117,7 +117,7 @@ namespace Graphics
                             {
                                 if (o.Component != null)
                                 {
-                                    topCanvas.Children.Add((UIElement)o.Component);
+                                    topCanvas.Children.Add(o.Component);
                                     RegisterObjectPreviewMouseWheelEvent(o);
                                     WPFHelper.DoEvents();
                                 }
@@ -136,7 +136,7 @@ namespace Graphics
                     {
                         Logger.Log(LogLevel.MessageSeverity.Error, new Kernel.Messages.MessageData(
                             string.Format(StringTable.Gview_DLLError, o.ItemName, o.ParentName),
-                            _document.FullNameDocument, (string)null, _document.Path,
+                            _document.FullNameDocument, null, _document.Path,
                             _document.GetEditorReference()));
                         ((GDocument)Document).removeObjectFromList(o, true);
                     }

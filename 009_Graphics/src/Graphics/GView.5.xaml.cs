@@ -68,7 +68,7 @@ namespace Graphics
                 {
                     EndPan();
 
-                    ((RoutedEventArgs)e).Handled = true;
+                    e.Handled = true;
                     return;
                 }
 
@@ -78,14 +78,14 @@ namespace Graphics
                     scroll.ComputedVerticalScrollBarVisibility == Visibility.Visible))
                 {
                     PanInitialSettings(e.GetPosition(topCanvas), e.GetPosition(scroll));
-                    ((RoutedEventArgs)e).Handled = true;
+                    e.Handled = true;
                     return;
                 }
 
                 // A handler that returns true consumes the click.
                 if (logicObjectsErrorHandler != null && logicObjectsErrorHandler())
                 {
-                    ((RoutedEventArgs)e).Handled = true;
+                    e.Handled = true;
                     return;
                 }
 

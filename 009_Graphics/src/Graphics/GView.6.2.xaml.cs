@@ -63,8 +63,8 @@ namespace Graphics
         // component is placed at the new Left and Top.
         if (!(obj is AbstractGObjectWithPoints))
         {
-          Canvas.SetLeft((UIElement)obj.Component, obj.Location._Left);
-          Canvas.SetTop((UIElement)obj.Component, obj.Location._Top);
+          Canvas.SetLeft(obj.Component, obj.Location._Left);
+          Canvas.SetTop(obj.Component, obj.Location._Top);
         }
         moved = true;
       }
@@ -79,12 +79,12 @@ namespace Graphics
 
     private void RemoveObject(IGraphicObject obj, int zIndex = -1)
     {
-      topCanvas.Children.Remove((UIElement)obj.Component);
+      topCanvas.Children.Remove(obj.Component);
       // Both indices are read before the object is taken out of m_oGraphicsArray, since removing
       // it would change them.
       int indexInDoc = m_oGraphicsArray.IndexOf(Document);
       int indexInGraphicObjects = m_oGraphicsArray.IndexOf(obj);
-      object obj2 = ((ICloneable)obj).Clone();
+      object obj2 = obj.Clone();
       if (obj2 is AbstractGObject)
       {
         ((AbstractGObject)obj2).ZIndex = zIndex != -1 ? zIndex : ((AbstractGObject)obj).ZIndex;

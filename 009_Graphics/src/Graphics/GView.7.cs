@@ -32,7 +32,7 @@ namespace Graphics
                 mousePosition = Mouse.GetPosition((IInputElement)sender);
                 // Pan positions are taken relative to scroll, the same space PanInitialSettings
                 // stores in startmovepoint.
-                terminalPoint = Mouse.GetPosition((IInputElement)scroll);
+                terminalPoint = Mouse.GetPosition(scroll);
 
                 if (m_bPanning)
                 {
@@ -86,7 +86,7 @@ namespace Graphics
                     {
                         // MoveObjects advances mouseOffset only by the snapped amount it applies,
                         // so any part not yet applied stays in the next delta.
-                        deltaPoint = Point.Subtract(Mouse.GetPosition((IInputElement)offsetPanel), mouseOffset);
+                        deltaPoint = Point.Subtract(Mouse.GetPosition(offsetPanel), mouseOffset);
                         if (Keyboard.Modifiers == ModifierKeys.Control)
                         {
                             // With Ctrl held, duplication starts only once the pointer is more
@@ -191,7 +191,7 @@ namespace Graphics
             panMarkerPosition = endmovepoint;
             // EndPan removes the marker, so each call here needs a matching EndPan before the next
             // one.
-            topCanvas.Children.Add((UIElement)panMarker);
+            topCanvas.Children.Add(panMarker);
             m_bMouseCapturing = true;
             topCanvas.CaptureMouse();
             m_bMouseCapturing = false;
@@ -203,7 +203,7 @@ namespace Graphics
         {
             topCanvas.ReleaseMouseCapture();
             m_bPanning = false;
-            topCanvas.Children.Remove((UIElement)panMarker);
+            topCanvas.Children.Remove(panMarker);
             if (panModeMouse)
             {
                 panModeMouse = false;

@@ -168,7 +168,7 @@ namespace Graphics
 				IGraphicObject objeto = SelectedObjects[selectedIndex];
 				// The group receives clones; the originals are removed from the drawing and the
 				// history.
-				IGraphicObject abstractObjeto = (objeto as ICloneable).Clone() as IGraphicObject;
+				IGraphicObject abstractObjeto = objeto.Clone() as IGraphicObject;
 				abstractObjeto.CleanContainer();
 				abstractObjeto.LoadContainer();
 				graphicObjects.Add(abstractObjeto);

@@ -112,7 +112,7 @@ namespace Graphics
                             if (component is AbstractGObjectWithAction)
                             {
                                 CanChangeSelectedLogics = false;
-                                ((UIElement)textBoxtabItemOBJ_MouseRightUp).Focus();
+                                textBoxtabItemOBJ_MouseRightUp.Focus();
                                 CanChangeSelectedLogics = true;
                             }
                         }
@@ -162,7 +162,7 @@ namespace Graphics
                             if (viewComponent is AbstractGObjectWithAction)
                             {
                                 CanChangeSelectedLogics = false;
-                                ((UIElement)textBoxtabItemOBJ_MouseRightUp).Focus();
+                                textBoxtabItemOBJ_MouseRightUp.Focus();
                                 CanChangeSelectedLogics = true;
                             }
                         }

@@ -57,9 +57,9 @@ namespace Graphics
 				// current tab are ignored.
 				if (
 					value != null &&
-					((FrameworkElement)value).Name != "tabItemSCR_OnWhile" &&
-					((FrameworkElement)value).Name != "tabItemSCR_OnClose" &&
-					((FrameworkElement)value).Name != "tabItemSCR_OnOpen" &&
+                    value.Name != "tabItemSCR_OnWhile" &&
+                    value.Name != "tabItemSCR_OnClose" &&
+                    value.Name != "tabItemSCR_OnOpen" &&
 					currentObjTab != value)
 				{
 					currentObjTab = value;
@@ -76,9 +76,9 @@ namespace Graphics
 				// overlap.
 				if (
 					value != null &&
-					(((FrameworkElement)value).Name == "tabItemSCR_OnWhile" ||
-					((FrameworkElement)value).Name == "tabItemSCR_OnClose" ||
-					((FrameworkElement)value).Name == "tabItemSCR_OnOpen") &&
+					(value.Name == "tabItemSCR_OnWhile" ||
+                    value.Name == "tabItemSCR_OnClose" ||
+                    value.Name == "tabItemSCR_OnOpen") &&
 					currentScrTab != value)
 				{
 					currentScrTab = value;

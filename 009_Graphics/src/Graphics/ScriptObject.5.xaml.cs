@@ -207,7 +207,7 @@ namespace Graphics
 			bool btt = true;
 			if (tabItemSCR_OnClose.IsSelected)
 			{
-				if (((FrameworkElement)this.textBoxtabItemSCR_OnClose).IsLoaded)
+				if (textBoxtabItemSCR_OnClose.IsLoaded)
 				{
 					textBoxtabItemSCR_OnClose.Focus();
 				}
@@ -219,7 +219,7 @@ namespace Graphics
 			}
 			else if (tabItemSCR_OnWhile.IsSelected)
 			{
-				if (((FrameworkElement)this.textBoxtabItemSCR_OnWhile).IsLoaded)
+				if (textBoxtabItemSCR_OnWhile.IsLoaded)
 				{
 					textBoxtabItemSCR_OnWhile.Focus();
 				}
@@ -232,7 +232,7 @@ namespace Graphics
 
 			if (btt)
 			{
-				if (((FrameworkElement)this.textBoxtabItemSCR_OnOpen).IsLoaded)
+				if (textBoxtabItemSCR_OnOpen.IsLoaded)
 				{
 					textBoxtabItemSCR_OnOpen.Focus();
 				}

@@ -45,7 +45,7 @@ namespace Graphics
                 return;
 
             GLogic logic = tabItem.Tag as GLogic;
-            ContentPresenter presenter = WPFHelper.FindVisualChild<ContentPresenter>(tabItem as Visual);
+            ContentPresenter presenter = WPFHelper.FindVisualChild<ContentPresenter>(tabItem);
 
             bool hasError = false;
             // HasError counts only when the logic has code, so a logic without code is always
@@ -56,7 +56,7 @@ namespace Graphics
             if (presenter == null)
                 return;
 
-            Image image = WPFHelper.FindVisualChild<Image>(presenter as Visual);
+            Image image = WPFHelper.FindVisualChild<Image>(presenter);
             if (image == null)
                 return;
 
@@ -108,7 +108,7 @@ namespace Graphics
 
             if ((this.ContextMenu != null && this.ContextMenu.IsOpen == false) || error.HasValue == true)
             {
-                Image image = WPFHelper.FindVisualChild<Image>(tabItem as Visual);
+                Image image = WPFHelper.FindVisualChild<Image>(tabItem);
                 if (image == null)
                     return;
 
@@ -190,11 +190,11 @@ namespace Graphics
                 return;
 
             GLogic logic = tabItem.Tag as GLogic;
-            ContentPresenter presenter = WPFHelper.FindVisualChild<ContentPresenter>(tabItem as Visual);
+            ContentPresenter presenter = WPFHelper.FindVisualChild<ContentPresenter>(tabItem);
             if (presenter == null)
                 return;
 
-            Image image = WPFHelper.FindVisualChild<Image>(presenter as Visual);
+            Image image = WPFHelper.FindVisualChild<Image>(presenter);
             if (image == null)
                 return;
 

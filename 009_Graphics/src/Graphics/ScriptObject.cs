@@ -84,7 +84,7 @@ namespace Graphics
                     // newer list.
                     current = Interlocked.CompareExchange(ref keyPressedHandler, combined, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
 
             remove
@@ -99,7 +99,7 @@ namespace Graphics
                     var reduced = (KeyPressedHandler)Delegate.Remove(original, value);
                     current = Interlocked.CompareExchange(ref keyPressedHandler, reduced, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
         }
 
@@ -156,7 +156,7 @@ namespace Graphics
                     var combined = (EventHandler)Delegate.Combine(original, value);
                     current = Interlocked.CompareExchange(ref selectGraphicObjectHandler, combined, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
 
             remove
@@ -169,7 +169,7 @@ namespace Graphics
                     var reduced = (EventHandler)Delegate.Remove(original, value);
                     current = Interlocked.CompareExchange(ref selectGraphicObjectHandler, reduced, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
         }
 

@@ -123,7 +123,7 @@ public partial class ScriptObject : UserControl, System.ComponentModel.INotifyPr
                 {
                     // Both checks run independently. If A is neither a GComboBox nor a GListBox,
                     // the text is dropped.
-                    if ((object)A is GComboBox)
+                    if (A is GComboBox)
                     {
                         if (!(A as GComboBox).SelectionChanged.InUndoRedo && (a as ICSharpCode.AvalonEdit.TextEditor).Text != '@'.ToString() && (A as GComboBox).SelectionChanged.Code != (a as ICSharpCode.AvalonEdit.TextEditor).Text)
                         {
@@ -132,7 +132,7 @@ public partial class ScriptObject : UserControl, System.ComponentModel.INotifyPr
                             (A as GComboBox).SelectionChanged.CanCompile = true;
                         }
                     }
-                    if ((object)A is GListBox)
+                    if (A is GListBox)
                     {
                         if (!(A as GListBox).SelectionChanged.InUndoRedo && (a as ICSharpCode.AvalonEdit.TextEditor).Text != '@'.ToString() && (A as GListBox).SelectionChanged.Code != (a as ICSharpCode.AvalonEdit.TextEditor).Text)
                         {
@@ -156,7 +156,7 @@ public partial class ScriptObject : UserControl, System.ComponentModel.INotifyPr
             if ((((a as System.Windows.Controls.TabControl)).SelectedItem as System.Windows.Controls.TabItem) != null)
             {
                 System.String e;
-                e = (((((a as System.Windows.Controls.TabControl)).SelectedItem as System.Windows.Controls.TabItem)) as System.Windows.Controls.TabItem).Name;
+                e = (((a as System.Windows.Controls.TabControl)).SelectedItem as System.Windows.Controls.TabItem).Name;
                 // Tabs are matched by their Name, so renaming a tab in XAML silently stops this
                 // update.
                 if (e == "tabItemSCR_OnOpen")
@@ -180,7 +180,7 @@ public partial class ScriptObject : UserControl, System.ComponentModel.INotifyPr
                 {
                     // This sets completionText whether or not hasPendingSync is set, unlike the
                     // text-change handler.
-                    this.completionText = (c as ICSharpCode.AvalonEdit.TextEditor).Document.Text;
+                    this.completionText = c.Document.Text;
                 }
             }
         }

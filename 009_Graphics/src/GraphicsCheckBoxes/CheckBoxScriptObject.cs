@@ -32,7 +32,7 @@ namespace GraphicsCheckBoxes
                 // Each accessor runs on the Dispatcher that owns the component, and the calling
                 // script thread blocks until the delegate finishes.
                 string expressionText = "";
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
                     try
                     {
@@ -49,7 +49,7 @@ namespace GraphicsCheckBoxes
             }
             set
             {
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
                     try
                     {
@@ -67,9 +67,9 @@ namespace GraphicsCheckBoxes
                                 ((Graphics.Objects.GCheckBox)checkBox).Expression.OnOpenValue = value;
                             }
                         }
-                        else if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
+                        else if (((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
                         {
-                            ((System.Windows.Controls.Primitives.ButtonBase)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).Content = value;
+                            ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).Content = value;
                         }
                     }
                     catch (Exception)
@@ -84,17 +84,17 @@ namespace GraphicsCheckBoxes
             get
             {
                 bool isChecked = false;
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
                     try
                     {
                         // The WPF CheckBox is expected to be the first child of the component's
                         // Grid. Any other layout leaves the default value in place.
-                        if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
+                        if (((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
                         {
                             // IsChecked.Value throws when the box is indeterminate. The catch
                             // below swallows that, so the indeterminate state reads as false here.
-                            isChecked = ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked.Value;
+                            isChecked = ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked.Value;
                         }
                     }
                     catch (Exception)
@@ -105,16 +105,16 @@ namespace GraphicsCheckBoxes
             }
             set
             {
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
                     try
                     {
-                        if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
+                        if (((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
                         {
                             // With auditing on and an e-signature configured on this item, the
                             // change waits for a signature. If the signature is declined, the
                             // state is left unchanged.
-                            if (ProjectSettingsHandler.AuditEnabled && ((Graphics.Objects.GCheckBox)checkBox).HasEsign() && !Graphics.Helpers.EsignHelper.ShowEsignWindow((ConfigSuite.Security.IObjectSecurity)(object)checkBox, ""))
+                            if (ProjectSettingsHandler.AuditEnabled && ((Graphics.Objects.GCheckBox)checkBox).HasEsign() && !Graphics.Helpers.EsignHelper.ShowEsignWindow((ConfigSuite.Security.IObjectSecurity)checkBox, ""))
                             {
                                 return;
                             }
@@ -122,7 +122,7 @@ namespace GraphicsCheckBoxes
                             // the text "True" or "False" in the tag's open value.
                             if (((Editors.AbstractPropertyContainer)checkBox).IsSubscribed)
                             {
-                                ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = value;
+                                ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = value;
                             }
                             else
                             {
@@ -145,55 +145,55 @@ namespace GraphicsCheckBoxes
         {
             get
             {
-                return ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Func<int>)delegate
+                return ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
-                try
-                {
-                    if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid)
+                    try
                     {
-                        if (((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count <= 0)
+                        if (((Graphics.Objects.AbstractGObject)checkBox).Component is Grid)
                         {
-                            return -1;
+                            if (((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count <= 0)
+                            {
+                                return -1;
+                            }
+                            bool? isChecked = ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked;
+                            if (isChecked.HasValue)
+                            {
+                                return Convert.ToBoolean(((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked) ? 1 : 0;
+                            }
+                            // A null state on a box that is not three-state is reported as unchecked.
+                            if (((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsThreeState)
+                            {
+                                return -1;
+                            }
+                            return 0;
                         }
-                        bool? isChecked = ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked;
-                        if (isChecked.HasValue)
-                        {
-                            return Convert.ToBoolean(((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked) ? 1 : 0;
-                        }
-                        // A null state on a box that is not three-state is reported as unchecked.
-                        if (((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsThreeState)
-                        {
-                            return -1;
-                        }
-                        return 0;
+                        return -1;
                     }
-                    return -1;
-                }
-                catch (Exception)
-                {
-                }
-                return 0;
+                    catch (Exception)
+                    {
+                    }
+                    return 0;
                 });
             }
             set
             {
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
-                    if ((object)((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
+                    if (((Graphics.Objects.AbstractGObject)checkBox).Component is Grid && ((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children.Count > 0)
                     {
-                        if (ProjectSettingsHandler.AuditEnabled && ((Graphics.Objects.GCheckBox)checkBox).HasEsign() && !Graphics.Helpers.EsignHelper.ShowEsignWindow((ConfigSuite.Security.IObjectSecurity)(object)checkBox, ""))
+                        if (ProjectSettingsHandler.AuditEnabled && ((Graphics.Objects.GCheckBox)checkBox).HasEsign() && !Graphics.Helpers.EsignHelper.ShowEsignWindow((ConfigSuite.Security.IObjectSecurity)checkBox, ""))
                         {
                             return;
                         }
                         // -1 becomes indeterminate only on a three-state box. On a two-state box
                         // any nonzero value, -1 included, checks it.
-                        if (value == -1 && ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsThreeState)
+                        if (value == -1 && ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsThreeState)
                         {
-                            ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = null;
+                            ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = null;
                         }
                         else
                         {
-                            ((System.Windows.Controls.Primitives.ToggleButton)(CheckBox)(object)((Panel)(Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = value != 0;
+                            ((CheckBox)(object)((Grid)(object)((Graphics.Objects.AbstractGObject)checkBox).Component).Children[0]).IsChecked = value != 0;
                         }
                     }
                 });
@@ -204,29 +204,29 @@ namespace GraphicsCheckBoxes
         {
             get
             {
-                return ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Func<string>)delegate
+                return ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
-                try
-                {
-                    string text = ((TypeConverter)new BrushConverter()).ConvertToString((object)((Control)((Graphics.Objects.GCheckBox)checkBox).Format.Control).Foreground);
-                    // ConvertToString on a solid brush gives "#AARRGGBB". Dropping the first three
-                    // characters removes the alpha, so "#FFFF0000" is returned as "#FF0000".
-                    if (text.Length > 3)
+                    try
                     {
-                        text = "#" + text.Substring(3);
+                        string text = new BrushConverter().ConvertToString(((Control)((Graphics.Objects.GCheckBox)checkBox).Format.Control).Foreground);
+                        // ConvertToString on a solid brush gives "#AARRGGBB". Dropping the first three
+                        // characters removes the alpha, so "#FFFF0000" is returned as "#FF0000".
+                        if (text.Length > 3)
+                        {
+                            text = "#" + text.Substring(3);
+                        }
+                        return text;
                     }
-                    return text;
-                }
-                catch (Exception)
-                {
-                }
-                // An exception while reading the colour yields an empty string.
-                return "";
+                    catch (Exception)
+                    {
+                    }
+                    // An exception while reading the colour yields an empty string.
+                    return "";
                 });
             }
             set
             {
-                ((DispatcherObject)((Graphics.Objects.AbstractGObject)checkBox).Component).Dispatcher.Invoke((Action)delegate
+                ((Graphics.Objects.AbstractGObject)checkBox).Component.Dispatcher.Invoke(delegate
                 {
                     // Both colour names and hex strings are accepted. A brush that is not solid
                     // assigns null, and a string that cannot be parsed leaves the colour

@@ -28,7 +28,7 @@ namespace GroupboxScripts
                 // is assigned before it is returned. If Expression is null, the ?. yields null
                 // rather than "". If an exception is swallowed, ans stays "".
                 string ans = "";
-                ((DispatcherObject)_groupbox.Component).Dispatcher.Invoke(() =>
+                _groupbox.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -40,7 +40,7 @@ namespace GroupboxScripts
             }
             set
             {
-                ((DispatcherObject)_groupbox.Component).Dispatcher.Invoke(() =>
+                _groupbox.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -66,7 +66,7 @@ namespace GroupboxScripts
         {
             get
             {
-                return ((DispatcherObject)_groupbox.Component).Dispatcher.Invoke(() =>
+                return _groupbox.Component.Dispatcher.Invoke(() =>
                 {
                 try
                 {
@@ -84,7 +84,7 @@ namespace GroupboxScripts
             }
             set
             {
-                ((DispatcherObject)_groupbox.Component).Dispatcher.Invoke(() =>
+                _groupbox.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {

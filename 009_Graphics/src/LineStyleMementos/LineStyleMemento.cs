@@ -34,8 +34,8 @@ namespace LineStyleMementos
         {
             IGraphicObject gObj = (IGraphicObject)l[m_PosObjectMemento];
             
-            if ((gObj is GGrouping) && !String.IsNullOrEmpty((string)m_strPropertyName))            
-                gObj = (gObj as GGrouping).FindChildByName((string)m_strPropertyName);            
+            if ((gObj is GGrouping) && !String.IsNullOrEmpty(m_strPropertyName))            
+                gObj = (gObj as GGrouping).FindChildByName(m_strPropertyName);            
 
             // Casts to GRectangle, so the target must be a rectangle; the current index becomes
             // the value for the returned redo step.
@@ -44,9 +44,9 @@ namespace LineStyleMementos
             LineStyleMemento redo;
 
             // The redo step keeps the child name when present, so redo finds the same child again.
-            if (String.IsNullOrEmpty((string)m_strPropertyName))
+            if (String.IsNullOrEmpty(m_strPropertyName))
                 redo = new LineStyleMemento(m_PosObjectMemento, valueBeforeChange);
-            else redo = new LineStyleMemento(m_PosObjectMemento, (string)m_strPropertyName, 
+            else redo = new LineStyleMemento(m_PosObjectMemento, m_strPropertyName, 
                                 valueBeforeChange);
 
             (gObj as GRectangle).LineStyle.InUndoRedo = true;

@@ -35,7 +35,7 @@ namespace ListBoxBindings
             // Brushes are only added when the key is absent, so highlight colors already set on
             // the list box are kept.
             if (!listBox.Resources.Contains(SystemColors.HighlightBrushKey))
-                listBox.Resources.Add(SystemColors.HighlightBrushKey, new SolidColorBrush(Color.FromRgb((byte)157, (byte)167, (byte)195)));
+                listBox.Resources.Add(SystemColors.HighlightBrushKey, new SolidColorBrush(Color.FromRgb(157, 167, 195)));
         }
 
         public List<string> Items
@@ -44,29 +44,29 @@ namespace ListBoxBindings
             get
             {
                 List<string> list = new List<string>();
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
-                try
-                {
-                    // Only a component that is itself a Grid is read, so a list box wrapped in a
-                    // ContentControl yields an empty list.
-                    if (this.gobject.Component is System.Windows.Controls.Grid && ((Grid)this.gobject.Component).Children.Count > 0)
+                    try
                     {
-                        // The foreach casts every entry to ListBoxItem. An entry of another type
-                        // throws and returns the entries read so far. Null content becomes "".
-                        foreach (ListBoxItem item in ((ItemsControl)(ListBox)((Grid)this.gobject.Component).Children[0]).Items)
-                            list.Add((item.Content ?? (object)"").ToString());
+                        // Only a component that is itself a Grid is read, so a list box wrapped in a
+                        // ContentControl yields an empty list.
+                        if (this.gobject.Component is System.Windows.Controls.Grid && ((Grid)this.gobject.Component).Children.Count > 0)
+                        {
+                            // The foreach casts every entry to ListBoxItem. An entry of another type
+                            // throws and returns the entries read so far. Null content becomes "".
+                            foreach (ListBoxItem item in ((ListBox)((Grid)this.gobject.Component).Children[0]).Items)
+                                list.Add((item.Content ?? "").ToString());
+                        }
                     }
-                }
-                catch
-                {
-                }
-                }));
+                    catch
+                    {
+                    }
+                });
                 return list;
             }
             set
             {
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -88,7 +88,7 @@ namespace ListBoxBindings
                     catch (Exception ex)
                     {
                     }
-                }));
+                });
             }
         }
 
@@ -99,7 +99,7 @@ namespace ListBoxBindings
                 // Starts at 0, so 0 is also returned when the list box is missing or the read
                 // fails. An unselected list box gives WPF's -1.
                 int index = 0;
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -109,12 +109,12 @@ namespace ListBoxBindings
                     catch (Exception ex)
                     {
                     }
-                }));
+                });
                 return index;
             }
             set
             {
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -122,7 +122,7 @@ namespace ListBoxBindings
                             return;
                         // When subscribed, the live control is changed. Otherwise the index is
                         // stored as text in OnOpenValue and the control is left alone.
-                        if (((Editors.AbstractPropertyContainer)this.gobject).IsSubscribed)
+                        if (gobject.IsSubscribed)
                             ((ListBox)((Grid)this.gobject.Component).Children[0]).SelectedIndex = value;
                         else
                             ((Graphics.Objects.GListBox)this.gobject).SelectedIndex.OnOpenValue = value.ToString();
@@ -130,7 +130,7 @@ namespace ListBoxBindings
                     catch (Exception ex)
                     {
                     }
-                }));
+                });
             }
         }
 
@@ -140,26 +140,26 @@ namespace ListBoxBindings
             {
                 // Gives "" both when nothing is selected and when the read fails.
                 string text = "";
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
-                try
-                {
-                    if (this.gobject.Component is System.Windows.Controls.Grid && ((Grid)this.gobject.Component).Children.Count > 0)
+                    try
                     {
-                        var item = ((ListBox)((Grid)this.gobject.Component).Children[0]).SelectedItem as ListBoxItem;
-                        if (item != null && item.Content != null)
-                            text = item.Content.ToString();
+                        if (this.gobject.Component is System.Windows.Controls.Grid && ((Grid)this.gobject.Component).Children.Count > 0)
+                        {
+                            var item = ((ListBox)((Grid)this.gobject.Component).Children[0]).SelectedItem as ListBoxItem;
+                            if (item != null && item.Content != null)
+                                text = item.Content.ToString();
+                        }
                     }
-                }
-                catch (Exception ex)
-                {
-                }
-                }));
+                    catch (Exception ex)
+                    {
+                    }
+                });
                 return text;
             }
             set
             {
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -167,7 +167,7 @@ namespace ListBoxBindings
                             return;
                         // Same split as SelectedIndex: live selection when subscribed, otherwise
                         // the text goes into OnOpenValue.
-                        if (((Editors.AbstractPropertyContainer)this.gobject).IsSubscribed)
+                        if (gobject.IsSubscribed)
                         {
                             ListBox listBox = (ListBox)((Grid)this.gobject.Component).Children[0];
                             bool found = false;
@@ -192,7 +192,7 @@ namespace ListBoxBindings
                     catch (Exception ex)
                     {
                     }
-                }));
+                });
             }
         }
 
@@ -201,12 +201,12 @@ namespace ListBoxBindings
         /// </summary>
         public void InsertItem(string value)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(value, "", false, false)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(value, "", false, false));
         }
 
         public void InsertItemsFromTag(string tagName, bool clearList)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, "", true, clearList)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, "", true, clearList));
         }
 
         /// <summary>
@@ -215,17 +215,17 @@ namespace ListBoxBindings
         /// </summary>
         public void InsertItemsFromTag(string tagName)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, "", true, false)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, "", true, false));
         }
 
         public void InsertItemsFromTag(string tagName, string filter)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, filter, true, false)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, filter, true, false));
         }
 
         public void InsertItemsFromTag(string tagName, string filter, bool clearList)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, filter, true, clearList)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).InsertRuntimeItems(tagName, filter, true, clearList));
         }
 
         // can use "#FFF6F6F6" or "Color name" (White)
@@ -239,7 +239,7 @@ namespace ListBoxBindings
                 {
                     // BrushConverter writes a solid brush as "#AARRGGBB". Dropping the first three
                     // characters removes "#" and alpha, e.g. "#FFF6F6F6" becomes "#F6F6F6".
-                    string hex = new System.Windows.Media.BrushConverter().ConvertToString((object)((Graphics.Objects.GListBox)this.gobject).Foreground.SelectedBrush);
+                    string hex = new System.Windows.Media.BrushConverter().ConvertToString(((GListBox)gobject).Foreground.SelectedBrush);
                     // strip transparency (if exists)
                     if (hex.Length > 3)
                         hex = "#" + hex.Substring(3);
@@ -252,7 +252,7 @@ namespace ListBoxBindings
             }
             set
             {
-                ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() =>
+                gobject.Component.Dispatcher.Invoke(() =>
                 {
                     try
                     {
@@ -264,21 +264,21 @@ namespace ListBoxBindings
                         // item so entries already shown also change color.
                         for (int index = 0; index < ((Graphics.Objects.GListBox)this.gobject).LBItems.Count; ++index)
                         {
-                            ListBoxItem listBoxItem = (ListBoxItem)null;
+                            ListBoxItem listBoxItem = null;
                             if (!(this.gobject.Component is System.Windows.Controls.Grid) || ((Grid)this.gobject.Component).Children.Count <= 0 || !(((Grid)this.gobject.Component).Children[0] is ListBox))
                                 continue;
-                            listBoxItem = ((ItemsControl)(ListBox)((Grid)this.gobject.Component).Children[0]).Items.GetItemAt(index) as ListBoxItem;
+                            listBoxItem = ((ListBox)((Grid)this.gobject.Component).Children[0]).Items.GetItemAt(index) as ListBoxItem;
                             if (listBoxItem != null)
                             {
-                                string str = (string)((ContentControl)listBoxItem).Content;
-                                ((Control)listBoxItem).Foreground = brush;
+                                string str = (string)listBoxItem.Content;
+                                listBoxItem.Foreground = brush;
                             }
                         }
                     }
                     catch (Exception ex)
                     {
                     }
-                }));
+                });
             }
         }
 
@@ -287,17 +287,17 @@ namespace ListBoxBindings
         /// </summary>
         public void RemoveSelectedItem()
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).RemoveSelectedItem()));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).RemoveSelectedItem());
         }
 
         public void RemoveItem(int index)
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).RemoveItemAt(index)));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).RemoveItemAt(index));
         }
 
         public void RemoveAllItems()
         {
-            ((DispatcherObject)this.gobject.Component).Dispatcher.Invoke((Action)(() => ((Graphics.Objects.GListBox)this.gobject).RemoveAllItems()));
+            gobject.Component.Dispatcher.Invoke(() => ((Graphics.Objects.GListBox)this.gobject).RemoveAllItems());
         }
     }
 }

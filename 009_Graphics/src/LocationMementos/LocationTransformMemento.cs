@@ -36,10 +36,10 @@ namespace LocationMementos
             m_PosObjectMemento = position;
             m_pointNumberToRemove = pointNumberToRemove;
             m_newPointToRemove = newPointToRemove;
-            (m_oPropLocation as GLocation)._Left = (location as GLocation)._Left;
-            (m_oPropLocation as GLocation)._Top = (location as GLocation)._Top;
-            (m_oPropAngle as TranslateTransform).X = (centerProperty as TranslateTransform).X;
-            (m_oPropAngle as TranslateTransform).Y = (centerProperty as TranslateTransform).Y;
+            (m_oPropLocation as GLocation)._Left = location._Left;
+            (m_oPropLocation as GLocation)._Top = location._Top;
+            (m_oPropAngle as TranslateTransform).X = centerProperty.X;
+            (m_oPropAngle as TranslateTransform).Y = centerProperty.Y;
         }
 
         public LocationTransformMemento(int position, string strPropertyName, int pointNumberToRemove, Point newPointToRemove,
@@ -49,10 +49,10 @@ namespace LocationMementos
             m_strPropertyName = strPropertyName;
             m_pointNumberToRemove = pointNumberToRemove;
             m_newPointToRemove = newPointToRemove;
-            (m_oPropLocation as GLocation)._Left = (location as GLocation)._Left;
-            (m_oPropLocation as GLocation)._Top = (location as GLocation)._Top;
-            (m_oPropAngle as TranslateTransform).X = (centerProperty as TranslateTransform).X;
-            (m_oPropAngle as TranslateTransform).Y = (centerProperty as TranslateTransform).Y;
+            (m_oPropLocation as GLocation)._Left = location._Left;
+            (m_oPropLocation as GLocation)._Top = location._Top;
+            (m_oPropAngle as TranslateTransform).X = centerProperty.X;
+            (m_oPropAngle as TranslateTransform).Y = centerProperty.Y;
 
         }
 
@@ -65,9 +65,9 @@ namespace LocationMementos
 
             // An empty name means the object at the position is the target itself; a name only
             // matters when that object is a group.
-            if ((gObj is GGrouping) && !String.IsNullOrEmpty((string)m_strPropertyName))
+            if ((gObj is GGrouping) && !String.IsNullOrEmpty(m_strPropertyName))
             {
-                gObj = (gObj as GGrouping).FindChildByName((string)m_strPropertyName);                
+                gObj = (gObj as GGrouping).FindChildByName(m_strPropertyName);                
             }
 
             // The current location and offset are captured before anything changes, so the

@@ -28,10 +28,10 @@ namespace MaximizedUndo
             GraphicsDocProperty graphicsDocProp = (GraphicsDocProperty)obj[ObjectIndex];
 			// The current value is captured first; InUndoRedo covers only the assignment.
 			bool prevStartMaximixed = graphicsDocProp.StartMaximized.Value;
-            ((AbstractPropertyContainer)graphicsDocProp).InUndoRedo = true;
+            graphicsDocProp.InUndoRedo = true;
 			IMemento<List<object>> newMemento = new MaximizedMemento(this.ObjectIndex, prevStartMaximixed);
             graphicsDocProp.StartMaximized.Value = this.PrevStartMax;
-            ((AbstractPropertyContainer)graphicsDocProp).InUndoRedo = false;
+            graphicsDocProp.InUndoRedo = false;
 			return newMemento;
 		}
 		#endregion

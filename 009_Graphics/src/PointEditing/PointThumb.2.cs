@@ -65,18 +65,18 @@ internal partial class PointThumb : ControlThumb, IDisposable
 		List<object> list = default(List<object>);
 		foreach (PointThumb item in siblingThumbs)
 		{
-			((AbstractGObject)item.graphicObject).Location.Left.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Location.Top.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Size.Width.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Size.Height.InUndoRedo = false;
+            item.graphicObject.Location.Left.InUndoRedo = false;
+            item.graphicObject.Location.Top.InUndoRedo = false;
+            item.graphicObject.Size.Width.InUndoRedo = false;
+            item.graphicObject.Size.Height.InUndoRedo = false;
 			list = new List<object>();
 			list.Add(item.LocationClone);
 			list.Add(item.SizeClone);
-			((GView)((FrameworkElement)ContentHost).DataContext).CreateThumbUndoRedo((IGraphicObject)(object)item.graphicObject, list, this);
-			((AbstractGObject)item.graphicObject).Location.DisplayLeftTag.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Location.DisplayTopTag.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Size.DisplayWidthTag.InUndoRedo = false;
-			((AbstractGObject)item.graphicObject).Size.DisplayHeightTag.InUndoRedo = false;
+			((GView)ContentHost.DataContext).CreateThumbUndoRedo((IGraphicObject)(object)item.graphicObject, list, this);
+            item.graphicObject.Location.DisplayLeftTag.InUndoRedo = false;
+            item.graphicObject.Location.DisplayTopTag.InUndoRedo = false;
+            item.graphicObject.Size.DisplayWidthTag.InUndoRedo = false;
+            item.graphicObject.Size.DisplayHeightTag.InUndoRedo = false;
 		}
 	}
 
@@ -112,7 +112,7 @@ internal partial class PointThumb : ControlThumb, IDisposable
 				list.Add(item);
 				list.Add(LocationClone);
 				list.Add(ExtraState);
-				((GView)((FrameworkElement)ContentHost).DataContext).CreateThumbUndoRedo((IGraphicObject)graphicObject, list, this);
+				((GView)ContentHost.DataContext).CreateThumbUndoRedo(graphicObject, list, this);
 			}
 			index++;
 		}

@@ -21,14 +21,14 @@ namespace PointEditing
 		private void OnThumbDragStarted(object sender, DragStartedEventArgs e)
 		{
 			ContentHost = base.DataContext as ContentControl;
-			Canvas canvas = ((FrameworkElement)ContentHost).Parent as Canvas;
+			Canvas canvas = ContentHost.Parent as Canvas;
 			ScrollViewerHost = UIHelper.FindVisualAncestorByType<ScrollViewer>(canvas);
 			ViewHost = UIHelper.FindVisualAncestorByType<GView>(canvas);
 			// Groups are not edited point by point. The drag is marked handled and none of the
 			// snapshot, undo or timer setup below runs.
 			if (graphicObject is GGrouping)
 			{
-				((RoutedEventArgs)e).Handled = true;
+                e.Handled = true;
 				return;
 			}
 			if (graphicObject is GLine)
@@ -39,20 +39,20 @@ namespace PointEditing
 			// This flag is set from the Shift key alone, and only when Shift is the sole modifier
 			// held.
 			AltPressed = Keyboard.Modifiers == ModifierKeys.Shift;
-			LocationSnapshot = ((AbstractGObject)graphicObject).Location;
-			SizeSnapshot = ((AbstractGObject)graphicObject).Size;
+			LocationSnapshot = graphicObject.Location;
+			SizeSnapshot = graphicObject.Size;
 			StartPoint = ((AbstractGObjectWithPoints)graphicObject).Points[PointIndex];
 			// Any clone kept from an earlier drag is disposed before it is replaced, so repeated
 			// drags do not leave containers undisposed.
 			if (LocationClone != null)
 			{
-				((Editors.AbstractPropertyContainer)LocationClone).Dispose();
+                LocationClone.Dispose();
 				LocationClone = null;
 			}
 			LocationClone = ((GLocation)LocationSnapshot).Clone() as GLocation;
 			if (SizeClone != null)
 			{
-				((Editors.AbstractPropertyContainer)SizeClone).Dispose();
+                SizeClone.Dispose();
 				SizeClone = null;
 			}
 			SizeClone = ((GSize)SizeSnapshot).Clone() as GSize;
@@ -69,7 +69,7 @@ namespace PointEditing
 			CaptureBounds();
 			SnapshotPoints();
 			siblingThumbs.Clear();
-			GGrouping parentGroup = ((AbstractGObject)graphicObject).ParentGroup;
+			GGrouping parentGroup = graphicObject.ParentGroup;
 			if (parentGroup != null)
 			{
 				// Climbs to the outermost group so undo covers the top-level bounds that change
@@ -81,10 +81,10 @@ namespace PointEditing
 				CaptureGroupState(parentGroup);
 				siblingThumbs.Add(new PointThumb());
 				siblingThumbs[siblingThumbs.Count - 1].graphicObject = parentGroup;
-				((AbstractGObject)siblingThumbs[siblingThumbs.Count - 1].graphicObject).Location.Top.InUndoRedo = true;
-				((AbstractGObject)siblingThumbs[siblingThumbs.Count - 1].graphicObject).Location.Left.InUndoRedo = true;
-				((AbstractGObject)siblingThumbs[siblingThumbs.Count - 1].graphicObject).Size.Width.InUndoRedo = true;
-				((AbstractGObject)siblingThumbs[siblingThumbs.Count - 1].graphicObject).Size.Height.InUndoRedo = true;
+                siblingThumbs[siblingThumbs.Count - 1].graphicObject.Location.Top.InUndoRedo = true;
+                siblingThumbs[siblingThumbs.Count - 1].graphicObject.Location.Left.InUndoRedo = true;
+                siblingThumbs[siblingThumbs.Count - 1].graphicObject.Size.Width.InUndoRedo = true;
+                siblingThumbs[siblingThumbs.Count - 1].graphicObject.Size.Height.InUndoRedo = true;
 				// A newly created PointThumb has no snapshot yet, so these branches only run if
 				// the constructor sets one.
 				if (siblingThumbs[siblingThumbs.Count - 1].LocationSnapshot != null)
@@ -102,17 +102,17 @@ namespace PointEditing
 				siblingThumbs[siblingThumbs.Count - 1].LocationClone = parentGroup.Location.Clone() as GLocation;
 				siblingThumbs[siblingThumbs.Count - 1].SizeClone = parentGroup.Size.Clone() as GSize;
 			}
-			((AbstractGObject)graphicObject).Location.Top.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Location.Left.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Size.Width.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Size.Height.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Location.DisplayTopTag.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Location.DisplayLeftTag.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Size.DisplayWidthTag.InUndoRedo = true;
-			((AbstractGObject)graphicObject).Size.DisplayHeightTag.InUndoRedo = true;
+            graphicObject.Location.Top.InUndoRedo = true;
+            graphicObject.Location.Left.InUndoRedo = true;
+            graphicObject.Size.Width.InUndoRedo = true;
+            graphicObject.Size.Height.InUndoRedo = true;
+            graphicObject.Location.DisplayTopTag.InUndoRedo = true;
+            graphicObject.Location.DisplayLeftTag.InUndoRedo = true;
+            graphicObject.Size.DisplayWidthTag.InUndoRedo = true;
+            graphicObject.Size.DisplayHeightTag.InUndoRedo = true;
 			if (ContentHost != null)
 			{
-				this.canvas = VisualTreeHelper.GetParent((DependencyObject)ContentHost) as Canvas;
+				this.canvas = VisualTreeHelper.GetParent(ContentHost) as Canvas;
 				if (this.canvas != null)
 				{
 					LoadTransforms();
@@ -130,7 +130,7 @@ namespace PointEditing
 		{
 			// The timer fires on a thread-pool thread, so the update is marshalled to the UI
 			// thread before it touches any visual.
-			base.Dispatcher.Invoke((Delegate)UpdateCallback, (object[])null);
+			base.Dispatcher.Invoke((Delegate)UpdateCallback, null);
 		}
 
 		private void UpdateScrollDuringDrag()
@@ -199,7 +199,7 @@ namespace PointEditing
 			((GView)ViewHost).UpdateScrollViewerOffset(num4, num5, viewEdge);
 			if (CenterThumbPart != null)
 			{
-				((CenterThumb)CenterThumbPart).UpdatePosition();
+                CenterThumbPart.UpdatePosition();
 			}
 		}
 	}

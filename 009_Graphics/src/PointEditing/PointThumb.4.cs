@@ -19,17 +19,17 @@ namespace PointEditing
             // handlers.
             if (IsScrolling)
             {
-                ((RoutedEventArgs)e).Handled = true;
+                e.Handled = true;
                 return;
             }
             if (ContentHost == null)
             {
-                ((RoutedEventArgs)e).Handled = true;
+                e.Handled = true;
                 return;
             }
             if (graphicObject is GGrouping)
             {
-                ((RoutedEventArgs)e).Handled = true;
+                e.Handled = true;
                 return;
             }
 
@@ -104,7 +104,7 @@ namespace PointEditing
             }
 
             ((Graphics.GView)ViewHost).AdjustPanel();
-            ((RoutedEventArgs)e).Handled = true;
+            e.Handled = true;
         }
 
         private Point GetSnappedPoint(Canvas a)

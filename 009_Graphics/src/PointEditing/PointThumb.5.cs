@@ -212,7 +212,7 @@ namespace PointEditing
                     return;
                 }
 
-                group = ((AbstractGObject)this.graphicObject).ParentGroup;
+                group = graphicObject.ParentGroup;
                 if (group != null)
                 {
                     // Size updates start from the outermost group, so every enclosing group picks
@@ -227,7 +227,7 @@ namespace PointEditing
                 }
 
                 ((Graphics.Objects.AbstractGObjectWithPoints)this.graphicObject).StopPreview();
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).UnregisterEvents();
+            graphicObject.UnregisterEvents();
                 ((Graphics.Objects.AbstractGObjectWithPoints)this.graphicObject).RecalculatePoints();
                 this.ApplyResize();
                 ((Graphics.Objects.AbstractGObjectWithActionRotatable)this.graphicObject).UpdateTranslateOffset();
@@ -241,13 +241,13 @@ namespace PointEditing
                     this.SetPosition(((Graphics.Objects.AbstractGObjectWithPoints)this.graphicObject).Points[this.PointIndex]);
                 }
 
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).RegisterEvents();
+            graphicObject.RegisterEvents();
 
                 // The thumb record, the point record and the resize record are wrapped in one
                 // compound step, so a single undo reverts the whole drag.
-                if (((System.Windows.FrameworkElement)this.ContentHost).DataContext is GView)
+                if (ContentHost.DataContext is GView)
                 {
-                    ((Graphics.GView)((System.Windows.FrameworkElement)this.ContentHost).DataContext).BeginCompoundDo();
+                    ((Graphics.GView)ContentHost.DataContext).BeginCompoundDo();
 
                     // The order of PointIndex, position, location and extra state is the layout
                     // the thumb undo record is built from.
@@ -257,26 +257,26 @@ namespace PointEditing
                     undoData.Add(this.LocationClone);
                     undoData.Add(this.ExtraState);
 
-                    ((Graphics.GView)((System.Windows.FrameworkElement)this.ContentHost).DataContext).CreateThumbUndoRedo((Graphics.Objects.IGraphicObject)this.graphicObject, undoData, this);
+                    ((Graphics.GView)ContentHost.DataContext).CreateThumbUndoRedo(graphicObject, undoData, this);
 
                     this.RecordPointUndo();
 
                     this.CreateUndoRedo();
 
-                    ((Graphics.GView)((System.Windows.FrameworkElement)this.ContentHost).DataContext).EndCompoundDo();
+                    ((Graphics.GView)ContentHost.DataContext).EndCompoundDo();
                 }
 
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Location.Top.InUndoRedo = false;
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Location.Left.InUndoRedo = false;
+            graphicObject.Location.Top.InUndoRedo = false;
+            graphicObject.Location.Left.InUndoRedo = false;
 
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Size.Width.InUndoRedo = false;
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Size.Height.InUndoRedo = false;
+            graphicObject.Size.Width.InUndoRedo = false;
+            graphicObject.Size.Height.InUndoRedo = false;
 
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Location.DisplayTopTag.InUndoRedo = false;
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Location.DisplayLeftTag.InUndoRedo = false;
+            graphicObject.Location.DisplayTopTag.InUndoRedo = false;
+            graphicObject.Location.DisplayLeftTag.InUndoRedo = false;
 
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Size.DisplayWidthTag.InUndoRedo = false;
-                ((Graphics.Objects.AbstractGObject)this.graphicObject).Size.DisplayHeightTag.InUndoRedo = false;
+            graphicObject.Size.DisplayWidthTag.InUndoRedo = false;
+            graphicObject.Size.DisplayHeightTag.InUndoRedo = false;
 
                 // Shrinking and scroll adjustment are re-enabled, and the view refresh is queued
                 // at Input priority, so it runs after this handler returns.
@@ -299,9 +299,9 @@ namespace PointEditing
                 // Only lines reset the view's Sizing and Moving flags here.
                 if (this.graphicObject is Graphics.Objects.GLine)
                 {
-                    ((GView)((System.Windows.FrameworkElement)this.ContentHost).DataContext).Sizing = false;
+                    ((GView)ContentHost.DataContext).Sizing = false;
 
-                    ((GView)((System.Windows.FrameworkElement)this.ContentHost).DataContext).Moving = false;
+                    ((GView)ContentHost.DataContext).Moving = false;
                 }
             }
         }

@@ -43,12 +43,12 @@ namespace PointEditing
           thumbPosition = new System.Windows.Point(((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0]).X + offsetX, ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0]).Y + offsetY);
           ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0]).X = thumbPosition.X;
           ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0]).Y = thumbPosition.Y;
-          ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[0]).X = thumbPosition.X + 2.0 / zoom;
-          ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[0]).Y = thumbPosition.Y + 2.0 / zoom;
+          ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[0]).X = thumbPosition.X + 2.0 / zoom;
+          ((System.Windows.Media.TranslateTransform)((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[0]).Y = thumbPosition.Y + 2.0 / zoom;
           // The handle offset is stored divided by zoom, so multiplying by zoom and adding the
           // 2-unit inset and the object's location turns it back into canvas coordinates before
           // snapping. E.g. handle X 49, zoom 2, left 10 gives 49*2+2+10 = 110.
-          snapped = ((Graphics.GView)ViewHost).SnapPointToGrid(new System.Windows.Point(thumbPosition.X * zoom + 2.0 + ((Graphics.Objects.AbstractGObject)graphicObject).Location._Left, thumbPosition.Y * zoom + 2.0 + ((Graphics.Objects.AbstractGObject)graphicObject).Location._Top));
+          snapped = ((Graphics.GView)ViewHost).SnapPointToGrid(new System.Windows.Point(thumbPosition.X * zoom + 2.0 + graphicObject.Location._Left, thumbPosition.Y * zoom + 2.0 + graphicObject.Location._Top));
           ((System.Windows.Media.TranslateTransform)ParentView).X = snapped.X;
           ((System.Windows.Media.TranslateTransform)ParentView).Y = snapped.Y;
           ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).Points[PointIndex]._X = ((System.Windows.Media.TranslateTransform)ParentView).X;
@@ -71,20 +71,20 @@ namespace PointEditing
        
        private void LoadTransforms()
        {
-          dragOrigin = ((System.Windows.UIElement)ContentHost).RenderTransformOrigin;
+          dragOrigin = ContentHost.RenderTransformOrigin;
           // With a TransformGroup, Children[0] is taken as the rotation and Children[1] as the
           // translation. A lone RotateTransform gives no translation snapshot.
-          if (((System.Windows.UIElement)ContentHost).RenderTransform is System.Windows.Media.TransformGroup)
+          if (ContentHost.RenderTransform is System.Windows.Media.TransformGroup)
           {
-              pointerCache = ((System.Windows.Media.TransformGroup)((System.Windows.UIElement)ContentHost).RenderTransform).Children[0] as System.Windows.Media.RotateTransform;
-              pointSnapshot = ((System.Windows.Media.TransformGroup)((System.Windows.UIElement)ContentHost).RenderTransform).Children[1] as System.Windows.Media.TranslateTransform;
+              pointerCache = ((System.Windows.Media.TransformGroup)ContentHost.RenderTransform).Children[0] as System.Windows.Media.RotateTransform;
+              pointSnapshot = ((System.Windows.Media.TransformGroup)ContentHost.RenderTransform).Children[1] as System.Windows.Media.TranslateTransform;
               // A clone keeps the starting translation, because pointSnapshot itself is changed
               // during resize.
               ExtraState = ((System.Windows.Media.TranslateTransform)pointSnapshot).Clone();
           }
           else
           {
-              pointerCache = ((System.Windows.UIElement)ContentHost).RenderTransform as System.Windows.Media.RotateTransform;
+              pointerCache = ContentHost.RenderTransform as System.Windows.Media.RotateTransform;
           }
 
           // The angle is kept in radians for Math.Sin and Math.Cos, and is 0 when there is no
@@ -106,10 +106,10 @@ namespace PointEditing
           bool heightChanged = originalHeight != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeightPoint();
           bool widthChanged = originalWidth != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getWidthPoint();
 
-          verticalChange = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeight() - ((Graphics.Objects.Properties.GSize)SizeClone)._Height;
-          deltaY = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getWidth() - ((Graphics.Objects.Properties.GSize)SizeClone)._Width;
-          newWidth = ((Graphics.Objects.Properties.GLocation)LocationClone)._Left;
-          newHeight = ((Graphics.Objects.Properties.GLocation)LocationClone)._Top;
+          verticalChange = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getHeight() - SizeClone._Height;
+          deltaY = ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getWidth() - SizeClone._Width;
+          newWidth = LocationClone._Left;
+          newHeight = LocationClone._Top;
           // A moved top edge shifts the position. If only the height changed, the rotation
           // compensation is applied to Y instead.
           if (topChanged)
@@ -134,14 +134,14 @@ namespace PointEditing
           if (graphicObject != null)
           {
              ((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((position._X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft() - 2.0) / zoom, (position._Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop() - 2.0) / zoom);
-             ((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((position._X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft()) / zoom, (position._Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop()) / zoom);
+             ((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((position._X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft()) / zoom, (position._Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop()) / zoom);
           } 
        }
        
        public void UpdateTranslation(System.Windows.Media.TranslateTransform translation, double zoom)
        {
           ((System.Windows.Media.TransformGroup)this.RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((translation.X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft() - 2.0) / zoom, (translation.Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop() - 2.0) / zoom);
-          ((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((translation.X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft()) / zoom, (translation.Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop()) / zoom);
+          ((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[0] = new System.Windows.Media.TranslateTransform((translation.X - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft()) / zoom, (translation.Y - ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop()) / zoom);
        }
        
        /// <summary>
@@ -150,8 +150,8 @@ namespace PointEditing
        /// </summary>
        public void SetScale(double scale)
        {
-          ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[1]).ScaleX = scale;
-          ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)((System.Windows.UIElement)adornerElement).RenderTransform).Children[1]).ScaleY = scale;
+          ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[1]).ScaleX = scale;
+          ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)adornerElement.RenderTransform).Children[1]).ScaleY = scale;
           ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[1]).ScaleX = scale;
           ((System.Windows.Media.ScaleTransform)((System.Windows.Media.TransformGroup)this.RenderTransform).Children[1]).ScaleY = scale;
           UpdateTranslation((System.Windows.Media.TranslateTransform)ParentView, scale);
@@ -175,8 +175,8 @@ namespace PointEditing
        {
           bool leftChanged;
 
-          left = ((Graphics.Objects.Properties.GLocation)LocationClone)._Left;
-          top = ((Graphics.Objects.Properties.GLocation)LocationClone)._Top;
+          left = LocationClone._Left;
+          top = LocationClone._Top;
           bool topChanged = originalTop != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getTop();
           leftChanged = originalLeft != ((Graphics.Objects.AbstractGObjectWithPoints)graphicObject).getLeft();
           if(topChanged)

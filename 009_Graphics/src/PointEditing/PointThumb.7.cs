@@ -109,17 +109,17 @@ internal partial class PointThumb : ControlThumb, IDisposable
 			CenterThumbPart = null;
 			if (locationSnapshot != null)
 			{
-				((AbstractPropertyContainer)locationSnapshot).Dispose();
+                locationSnapshot.Dispose();
 				locationSnapshot = null;
 			}
 			if (LocationClone != null)
 			{
-				((AbstractPropertyContainer)LocationClone).Dispose();
+                LocationClone.Dispose();
 				LocationClone = null;
 			}
 			if (SizeClone != null)
 			{
-				((AbstractPropertyContainer)SizeClone).Dispose();
+                SizeClone.Dispose();
 				SizeClone = null;
 			}
 			if (PositionClone != null)

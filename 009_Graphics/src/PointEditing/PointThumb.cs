@@ -231,7 +231,7 @@ namespace PointEditing
                 // instance, which is disposed on the next click.
                 undoData.Add(LocationClone.Clone() as Graphics.Objects.Properties.GLocation);
                 undoData.Add(ExtraState.Clone());
-                (ContentHost.DataContext as Graphics.GView).CreateThumbUndoRedo((IGraphicObject)graphicObject, undoData, this);
+                (ContentHost.DataContext as Graphics.GView).CreateThumbUndoRedo(graphicObject, undoData, this);
                 // Only the list is cleared; the undo record was created from it before this line.
                 undoData.Clear();
                 #endregion

@@ -35,10 +35,10 @@ namespace PointInsertMementos
             m_PosObjectMemento = position;
             m_pointNumberToAdd = pointNumberToAdd;
             m_oldPointToAdd = oldPointToAdd;
-            (m_oOldLocation as GLocation)._Left = (oldLocation as GLocation)._Left;
-            (m_oOldLocation as GLocation)._Top = (oldLocation as GLocation)._Top;
-            (m_oOldAngle as TranslateTransform).X = (oldRotation as TranslateTransform).X;
-            (m_oOldAngle as TranslateTransform).Y = (oldRotation as TranslateTransform).Y;
+            (m_oOldLocation as GLocation)._Left = oldLocation._Left;
+            (m_oOldLocation as GLocation)._Top = oldLocation._Top;
+            (m_oOldAngle as TranslateTransform).X = oldRotation.X;
+            (m_oOldAngle as TranslateTransform).Y = oldRotation.Y;
 
 
         }
@@ -51,10 +51,10 @@ namespace PointInsertMementos
             m_strPropertyName = strPropertyName;
             m_pointNumberToAdd = pointNumberToAdd;
             m_oldPointToAdd = oldPointToAdd;
-            (m_oOldLocation as GLocation)._Left = (oldLocation as GLocation)._Left;
-            (m_oOldLocation as GLocation)._Top = (oldLocation as GLocation)._Top;
-            (m_oOldAngle as TranslateTransform).X = (oldRotation as TranslateTransform).X;
-            (m_oOldAngle as TranslateTransform).Y = (oldRotation as TranslateTransform).Y;
+            (m_oOldLocation as GLocation)._Left = oldLocation._Left;
+            (m_oOldLocation as GLocation)._Top = oldLocation._Top;
+            (m_oOldAngle as TranslateTransform).X = oldRotation.X;
+            (m_oOldAngle as TranslateTransform).Y = oldRotation.Y;
         }
 
         public override IMemento<List<object>> Restore(List<object> l)
@@ -63,8 +63,8 @@ namespace PointInsertMementos
 
             // An empty name leaves the object at the position as the target; a non-empty name is
             // looked up only when that object is a group.
-            if ((gObj is GGrouping) && !String.IsNullOrEmpty((string)m_strPropertyName))            
-                gObj = (gObj as GGrouping).FindChildByName((string)m_strPropertyName);
+            if ((gObj is GGrouping) && !String.IsNullOrEmpty(m_strPropertyName))            
+                gObj = (gObj as GGrouping).FindChildByName(m_strPropertyName);
                       
 
             // The state before the change goes into the returned step, so undo and redo can

@@ -30,14 +30,14 @@ namespace PointMementos
             i = ii;
             j = jj;
             oldPData = new GPosition();
-            ((GPosition)oldPData)._X = position._X;
-            ((GPosition)oldPData)._Y = position._Y;
+            oldPData._X = position._X;
+            oldPData._Y = position._Y;
             oldLocation = new GLocation();
-            ((GLocation)oldLocation)._Left = location._Left;
-            ((GLocation)oldLocation)._Top = location._Top;
+            oldLocation._Left = location._Left;
+            oldLocation._Top = location._Top;
             translateTransform = new TranslateTransform();
-            ((TranslateTransform)translateTransform).X = transform.X;
-            ((TranslateTransform)translateTransform).Y = transform.Y;
+            translateTransform.X = transform.X;
+            translateTransform.Y = transform.Y;
         }
         /// <summary>
         /// Use this overload for a child of a group. Restore finds the child by name.
@@ -48,14 +48,14 @@ namespace PointMementos
             name = names;
             j = jj;
             oldPData = new GPosition();
-            ((GPosition)oldPData)._X = position._X;
-            ((GPosition)oldPData)._Y = position._Y;
+            oldPData._X = position._X;
+            oldPData._Y = position._Y;
             oldLocation = new GLocation();
-            ((GLocation)oldLocation)._Left = location._Left;
-            ((GLocation)oldLocation)._Top = location._Top;
+            oldLocation._Left = location._Left;
+            oldLocation._Top = location._Top;
             translateTransform = new TranslateTransform();
-            ((TranslateTransform)translateTransform).X = transform.X;
-            ((TranslateTransform)translateTransform).Y = transform.Y;
+            translateTransform.X = transform.X;
+            translateTransform.Y = transform.Y;
         }
         public override IMemento<List<object>> Restore(List<object> mementoParam)
         {
@@ -109,11 +109,11 @@ namespace PointMementos
             { oldMovePoint_ = new PointMemento(i, j, p, l, t); }
             else { oldMovePoint_ = new PointMemento(i, name, j, p, l, t); }
               
-            ((AbstractGObjectWithPoints)go).GAngle.TranslateOffsetX = (double)((TranslateTransform)translateTransform).X;
-            ((AbstractGObjectWithPoints)go).GAngle.TranslateOffsetY = (double)((TranslateTransform)translateTransform).Y;
+            ((AbstractGObjectWithPoints)go).GAngle.TranslateOffsetX = (double)translateTransform.X;
+            ((AbstractGObjectWithPoints)go).GAngle.TranslateOffsetY = (double)translateTransform.Y;
 
             ((AbstractGObjectWithPoints)go).UpdateObjectTranslateTransform();
-            ((AbstractGObjectWithPoints)go).SetPointPosition(j, (GPosition)oldPData, (GLocation)oldLocation);
+            ((AbstractGObjectWithPoints)go).SetPointPosition(j, oldPData, oldLocation);
 
 
             // A marker with PositionCenter set is re-centred on the new size, minus 4. Example:

@@ -130,7 +130,7 @@ namespace RadioButtonScripts
                         }
                         else if (((AbstractGObject)_radioButton).Component is Grid && ((Panel)((AbstractGObject)_radioButton).Component).Children.Count > 0)
                         {
-                            var element = WPFHelpers.WPFHelper.FindVisualChild<RadioButton>((Visual)((AbstractGObject)_radioButton).Component);
+                            var element = WPFHelpers.WPFHelper.FindVisualChild<RadioButton>(((AbstractGObject)_radioButton).Component);
 
                             if (element != null)
                             {

@@ -94,7 +94,7 @@ namespace ScriptEdits
             Memento.IMemento<List<object>> memento;
             // The opposite snapshot takes the editor's live caret and selection. Without an
             // enclosing GView, it reuses this snapshot's positions so it still has values.
-            GView parent = WPFHelpers.WPFHelper.GetVisualParent<GView>((Visual)obj.Component);
+            GView parent = WPFHelpers.WPFHelper.GetVisualParent<GView>(obj.Component);
             if (parent != null)
             {
                 memento = new ScriptViewMemento(objectIndex, (string)eventName, scriptcontent, parent.ScriptView.CaretPos, parent.ScriptView.SelectionStart, parent.ScriptView.SelectionLength);
@@ -227,7 +227,7 @@ namespace ScriptEdits
         /// </summary>
         public void RefreshScriptView(IGraphicObject obj)
         {
-            GView parent = WPFHelpers.WPFHelper.GetVisualParent<GView>((Visual)obj.Component);
+            GView parent = WPFHelpers.WPFHelper.GetVisualParent<GView>(obj.Component);
             // With no enclosing GView there is no editor to update; the script itself has already
             // been assigned.
             if (parent == null)

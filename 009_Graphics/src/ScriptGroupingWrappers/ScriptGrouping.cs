@@ -110,9 +110,9 @@ namespace ScriptGroupingWrappers
                     // ones keep their old state.
                     try
                     {
-                        ((UIElement)_grouping.Component).IsEnabled = value;
+                        _grouping.Component.IsEnabled = value;
                         foreach (var gObject in _grouping.Children)
-                            ((UIElement)((AbstractGObject)gObject).Component).IsEnabled = value;
+                            ((AbstractGObject)gObject).Component.IsEnabled = value;
                     }
                     catch (Exception)
                     {
@@ -127,7 +127,7 @@ namespace ScriptGroupingWrappers
         public override bool IsVisible
         {
             // Only the group's own component is read. Hidden and Collapsed both give false.
-            get => _grouping.Component.Dispatcher.Invoke(() => ((UIElement)_grouping.Component).Visibility == Visibility.Visible);
+            get => _grouping.Component.Dispatcher.Invoke(() => _grouping.Component.Visibility == Visibility.Visible);
             set
             {
                 _grouping.Component.Dispatcher.Invoke(() =>
@@ -139,17 +139,17 @@ namespace ScriptGroupingWrappers
                         // which frees the layout space.
                         if (value)
                         {
-                            ((UIElement)_grouping.Component).Visibility = Visibility.Visible;
+                            _grouping.Component.Visibility = Visibility.Visible;
 
 
                             foreach (var gObject in _grouping.Children)
-                                ((UIElement)((AbstractGObject)gObject).Component).Visibility = Visibility.Visible;
+                                ((AbstractGObject)gObject).Component.Visibility = Visibility.Visible;
                         }
                         else
                         {
-                            ((UIElement)_grouping.Component).Visibility = Visibility.Collapsed;
+                            _grouping.Component.Visibility = Visibility.Collapsed;
                             foreach (var gObject in _grouping.Children)
-                                ((UIElement)((AbstractGObject)gObject).Component).Visibility = Visibility.Collapsed;
+                                ((AbstractGObject)gObject).Component.Visibility = Visibility.Collapsed;
                         }
                     }
                     catch (Exception)

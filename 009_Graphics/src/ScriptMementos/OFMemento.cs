@@ -39,7 +39,7 @@ namespace ScriptMementos
             string currentText = "";
             if (firstElem is GViewElement)
             {
-                switch ((string)this.mousePropertyName)
+                switch (mousePropertyName)
                 {
                     case "OnOpen":
                         currentText = ((GViewElement)firstElem).OnOpen.Code;
@@ -54,7 +54,7 @@ namespace ScriptMementos
             }
             else if (firstElem is AbstractGObjectWithAction)
             {
-                switch ((string)this.mousePropertyName)
+                switch (mousePropertyName)
                 {
                     case "MouseUp":
                         currentText = ((AbstractGObjectWithAction)firstElem).MouseUp.Code;
@@ -111,7 +111,7 @@ namespace ScriptMementos
             // object of neither type fails the cast.
             if (firstElem is GViewElement)
             {
-                switch ((string)this.mousePropertyName)
+                switch (mousePropertyName)
                 {
                     // Compilation is disabled and the undo flag raised before the code is
                     // replaced, then both are reset in reverse order after the selection is
@@ -119,7 +119,7 @@ namespace ScriptMementos
                     case "OnOpen":
                         ((GViewElement)firstElem).OnOpen.CanCompile = false;
                         ((GViewElement)firstElem).OnOpen.InUndoRedo = true;
-                        ((GViewElement)firstElem).OnOpen.Code = (string)this.oldText;
+                        ((GViewElement)firstElem).OnOpen.Code = oldText;
                         // The selection is restored while the undo flag is still set.
                         this.RestoreEditorSelection(firstElem);
                         ((GViewElement)firstElem).OnOpen.InUndoRedo = false;
@@ -128,7 +128,7 @@ namespace ScriptMementos
                     case "OnWhile":
                         ((GViewElement)firstElem).OnWhile.CanCompile = false;
                         ((GViewElement)firstElem).OnWhile.InUndoRedo = true;
-                        ((GViewElement)firstElem).OnWhile.Code = (string)this.oldText;
+                        ((GViewElement)firstElem).OnWhile.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((GViewElement)firstElem).OnWhile.InUndoRedo = false;
                         ((GViewElement)firstElem).OnWhile.CanCompile = true;
@@ -136,7 +136,7 @@ namespace ScriptMementos
                     case "OnClose":
                         ((GViewElement)firstElem).OnClose.CanCompile = false;
                         ((GViewElement)firstElem).OnClose.InUndoRedo = true;
-                        ((GViewElement)firstElem).OnClose.Code = (string)this.oldText;
+                        ((GViewElement)firstElem).OnClose.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((GViewElement)firstElem).OnClose.InUndoRedo = false;
                         ((GViewElement)firstElem).OnClose.CanCompile = true;
@@ -145,12 +145,12 @@ namespace ScriptMementos
             }
             else
             {
-                switch ((string)this.mousePropertyName)
+                switch (mousePropertyName)
                 {
                     case "MouseUp":
                         ((AbstractGObjectWithAction)firstElem).MouseUp.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseUp.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseUp.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseUp.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseUp.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseUp.CanCompile = true;
@@ -158,7 +158,7 @@ namespace ScriptMementos
                     case "MouseDown":
                         ((AbstractGObjectWithAction)firstElem).MouseDown.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseDown.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseDown.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseDown.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseDown.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseDown.CanCompile = true;
@@ -166,7 +166,7 @@ namespace ScriptMementos
                     case "MouseWhile":
                         ((AbstractGObjectWithAction)firstElem).MouseWhile.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseWhile.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseWhile.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseWhile.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseWhile.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseWhile.CanCompile = true;
@@ -174,7 +174,7 @@ namespace ScriptMementos
                     case "MouseRightUp":
                         ((AbstractGObjectWithAction)firstElem).MouseRightUp.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseRightUp.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseRightUp.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseRightUp.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseRightUp.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseRightUp.CanCompile = true;
@@ -182,7 +182,7 @@ namespace ScriptMementos
                     case "MouseRightDown":
                         ((AbstractGObjectWithAction)firstElem).MouseRightDown.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseRightDown.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseRightDown.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseRightDown.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseRightDown.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseRightDown.CanCompile = true;
@@ -190,7 +190,7 @@ namespace ScriptMementos
                     case "MouseDoubleClick":
                         ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.CanCompile = false;
                         ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.InUndoRedo = true;
-                        ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.Code = (string)this.oldText;
+                        ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.Code = oldText;
                         this.RestoreEditorSelection(firstElem);
                         ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.InUndoRedo = false;
                         ((AbstractGObjectWithAction)firstElem).MouseDoubleClick.CanCompile = true;
@@ -202,7 +202,7 @@ namespace ScriptMementos
                         {
                             ((GComboBox)firstElem).SelectionChanged.CanCompile = false;
                             ((GComboBox)firstElem).SelectionChanged.InUndoRedo = true;
-                            ((GComboBox)firstElem).SelectionChanged.Code = (string)this.oldText;
+                            ((GComboBox)firstElem).SelectionChanged.Code = oldText;
                             this.RestoreEditorSelection(firstElem);
                             ((GComboBox)firstElem).SelectionChanged.InUndoRedo = false;
                             ((GComboBox)firstElem).SelectionChanged.CanCompile = true;
@@ -211,7 +211,7 @@ namespace ScriptMementos
                         {
                             ((GListBox)firstElem).SelectionChanged.CanCompile = false;
                             ((GListBox)firstElem).SelectionChanged.InUndoRedo = true;
-                            ((GListBox)firstElem).SelectionChanged.Code = (string)this.oldText;
+                            ((GListBox)firstElem).SelectionChanged.Code = oldText;
                             this.RestoreEditorSelection(firstElem);
                             ((GListBox)firstElem).SelectionChanged.InUndoRedo = false;
                             ((GListBox)firstElem).SelectionChanged.CanCompile = true;

@@ -70,7 +70,7 @@ namespace ScriptWrappers
                 // This getter reads the control through the dispatcher. Any exception is swallowed
                 // and returns the entries collected so far, which may be none.
                 List<string> list = new List<string>();
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                 try
                 {
@@ -97,7 +97,7 @@ namespace ScriptWrappers
 
             set
             {
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                     try
                     {
@@ -130,7 +130,7 @@ namespace ScriptWrappers
                 // Returns 0 when the Grid is missing or the read fails, which cannot be told apart
                 // from the first entry. WPF itself reports -1 when nothing is selected.
                 int selectedIndex = 0;
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                     try
                     {
@@ -149,7 +149,7 @@ namespace ScriptWrappers
             }
             set
             {
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                     try
                     {
@@ -176,7 +176,7 @@ namespace ScriptWrappers
             {
                 // This getter reads the control through the dispatcher. It returns "" when nothing
                 // is selected, the selected item is not a ComboBoxItem, or the read fails.
-                return ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Func<string>( delegate ()
+                return comboBox.Component.Dispatcher.Invoke( new Func<string>( delegate ()
                 {
                 try
                 {
@@ -199,7 +199,7 @@ namespace ScriptWrappers
 
             set
             {
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                     try
                     {
@@ -242,7 +242,7 @@ namespace ScriptWrappers
         public void InsertItem( string text )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 // Same call as the tag overloads with the third flag false. Unlike the properties,
                 // these calls catch nothing, so exceptions reach the script through Invoke.
@@ -257,7 +257,7 @@ namespace ScriptWrappers
         public void InsertItemsFromTag( string text, bool replaceExisting )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.InsertRuntimeItems( text, "", true, replaceExisting );
             } ) );
@@ -267,7 +267,7 @@ namespace ScriptWrappers
         public void InsertItemsFromTag( string text )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.InsertRuntimeItems( text, "", true, false );
             } ) );
@@ -277,7 +277,7 @@ namespace ScriptWrappers
         public void InsertItemsFromTag( string primaryText, string secondaryText )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.InsertRuntimeItems( primaryText, secondaryText, true, false );
             } ) );
@@ -287,7 +287,7 @@ namespace ScriptWrappers
         public void InsertItemsFromTag( string text, string subText, bool replaceExisting )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.InsertRuntimeItems( text, subText, true, replaceExisting );
             } ) );
@@ -321,7 +321,7 @@ namespace ScriptWrappers
 
             set
             {
-                ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+                comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
                 {
                     // An unparsable value throws inside the try and leaves the colour unchanged.
                     try
@@ -359,7 +359,7 @@ namespace ScriptWrappers
 
         public void RemoveSelectedItem()
         {
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.RemoveSelectedItem();
             } ) );
@@ -369,7 +369,7 @@ namespace ScriptWrappers
         public void RemoveItem( int index )
         {
 
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.RemoveItemAt( index );
             } ) );
@@ -378,7 +378,7 @@ namespace ScriptWrappers
 
         public void RemoveAllItems()
         {
-            ( ( DispatcherObject )this.comboBox.Component ).Dispatcher.Invoke( new Action( delegate ()
+            comboBox.Component.Dispatcher.Invoke( new Action( delegate ()
             {
                 this.comboBox.RemoveAllItems();
             } ) );

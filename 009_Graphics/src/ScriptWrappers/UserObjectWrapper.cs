@@ -58,7 +58,7 @@ namespace ScriptWrappers
                     // the new value is ignored.
                     if (((Graphics.Objects.AbstractGObject)userObject).Component is System.Windows.Controls.Canvas)
                     {
-                        ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)userObject).Component).Dispatcher.Invoke(new System.Action
+                        ((Graphics.Objects.AbstractGObject)userObject).Component.Dispatcher.Invoke(new System.Action
                         (
                             delegate ()
                             {
@@ -126,7 +126,7 @@ namespace ScriptWrappers
                 {
                     if (((Graphics.Objects.AbstractGObject)userObject).Component is System.Windows.Controls.Canvas)
                     {
-                        ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)userObject).Component).Dispatcher.Invoke(new System.Action
+                        ((Graphics.Objects.AbstractGObject)userObject).Component.Dispatcher.Invoke(new System.Action
                         (
                             delegate ()
                             {

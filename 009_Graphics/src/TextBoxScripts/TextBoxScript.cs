@@ -38,7 +38,7 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
         get
         {
             var expressionText = "";
-            ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() =>
+            ((AbstractGObject)gObject).Component.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -54,7 +54,7 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
         }
         set
         {
-            ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() =>
+            ((AbstractGObject)gObject).Component.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -112,19 +112,19 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
 
     public void ResetPasswordBox()
     {
-        ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(ClearPasswordBoxes);
+        ((AbstractGObject)gObject).Component.Dispatcher.Invoke(ClearPasswordBoxes);
     }
 
     public string FontColor
     {
         get
         {
-            return ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(() =>
+            return ((AbstractGObject)gObject).Component.Dispatcher.Invoke(() =>
             {
             try
             {
                 // Any control that is not a TextBox is cast as a PasswordBox.
-                string text = ((!(((GTextBox)gObject).Format.Control is TextBox)) ? ((BrushConverter)new BrushConverter()).ConvertToString(((Control)(PasswordBox)((GTextBox)gObject).Format.Control).Foreground) : ((BrushConverter)new BrushConverter()).ConvertToString(((Control)(TextBox)((GTextBox)gObject).Format.Control).Foreground));
+                string text = ((!(((GTextBox)gObject).Format.Control is TextBox)) ? new BrushConverter().ConvertToString(((PasswordBox)((GTextBox)gObject).Format.Control).Foreground) : new BrushConverter().ConvertToString(((TextBox)((GTextBox)gObject).Format.Control).Foreground));
                 // ConvertToString gives "#AARRGGBB", so dropping the first three characters
                 // removes the alpha: "#FFFF0000" becomes "#FF0000".
                 if (text.Length > 3)
@@ -141,7 +141,7 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
         }
         set
         {
-            ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(delegate
+            ((AbstractGObject)gObject).Component.Dispatcher.Invoke(delegate
             {
                 try
                 {
@@ -156,12 +156,12 @@ internal class TextBoxScript : RotatableScriptObject, ITextBox, IAbstractGObject
 
     public void GetFocus()
     {
-        ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(FocusControls);
+        ((AbstractGObject)gObject).Component.Dispatcher.Invoke(FocusControls);
     }
 
     public void SelectAll()
     {
-        ((DispatcherObject)((AbstractGObject)gObject).Component).Dispatcher.Invoke(SelectAllText);
+        ((AbstractGObject)gObject).Component.Dispatcher.Invoke(SelectAllText);
     }
 
     private void ClearPasswordBoxes()

@@ -23,13 +23,13 @@ namespace TitleMementos
         {
             GraphicsDocProperty obj = (GraphicsDocProperty)mementoParam[i];
             string currentTitle = obj.Title.Text;
-            ((AbstractPropertyContainer)obj).InUndoRedo = true;
+            obj.InUndoRedo = true;
 
             // currentTitle was read before the overwrite, so this memento undoes the restore.
             IMemento<List<object>> memento = new TitleMemento(i, currentTitle);
 
             obj.Title.Text = (string)oldTitle;
-            ((AbstractPropertyContainer)obj).InUndoRedo = false;
+            obj.InUndoRedo = false;
             return memento;
         }
     }

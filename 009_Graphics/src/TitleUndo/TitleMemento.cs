@@ -28,10 +28,10 @@ namespace TitleUndo
             GraphicsDocProperty graphDocProp = (GraphicsDocProperty)obj[ObjectIndex];
 			// The current text is saved before the write, so the returned step restores it.
 			string prevTitle = graphDocProp.Title.Text;
-            ((AbstractPropertyContainer)graphDocProp).InUndoRedo = true;
+            graphDocProp.InUndoRedo = true;
 			IMemento<List<object>> newMemento = new TitleMemento(this.ObjectIndex, prevTitle);
             graphDocProp.Title.Text = this.PrevTitle;
-            ((AbstractPropertyContainer)graphDocProp).InUndoRedo = false;
+            graphDocProp.InUndoRedo = false;
 			return newMemento;
 		}
 		#endregion

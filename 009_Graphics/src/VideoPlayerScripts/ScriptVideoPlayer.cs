@@ -13,7 +13,7 @@ namespace VideoPlayerScripts
 
         public ScriptVideoPlayer(Graphics.Objects.GVideoPlayer a) : base(a)
         {
-            this.player = a as object;
+            this.player = a;
         }
 
         /// <summary>
@@ -29,8 +29,8 @@ namespace VideoPlayerScripts
                 // Starts empty, so a failed or skipped read on the dispatcher returns an empty
                 // string to the script.
                 reader.MrlText = "";
-                ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)this.player).Component).Dispatcher.Invoke(
-                    (System.Action)reader.ReadMrl);
+                ((Graphics.Objects.AbstractGObject)player).Component.Dispatcher.Invoke(
+                    reader.ReadMrl);
                 return reader.MrlText;
             }
 
@@ -39,8 +39,8 @@ namespace VideoPlayerScripts
                 var writer = new MrlWriter();
                 writer.Owner = this;
                 writer.Value = value;
-                ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)this.player).Component).Dispatcher.Invoke(
-                    (System.Action)writer.WriteMrl);
+                ((Graphics.Objects.AbstractGObject)player).Component.Dispatcher.Invoke(
+                    writer.WriteMrl);
             }
         }
 
@@ -70,19 +70,19 @@ namespace VideoPlayerScripts
         /// </summary>
         void Graphics.Objects.ScriptObjects.IVideoPlayer.Play()
         {
-            ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)this.player).Component).Dispatcher.Invoke(
+            ((Graphics.Objects.AbstractGObject)player).Component.Dispatcher.Invoke(
               new System.Action(this.PlayOnDispatcher));
         }
 
         void Graphics.Objects.ScriptObjects.IVideoPlayer.Pause()
         {
-           ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)this.player).Component).Dispatcher.Invoke(
+            ((Graphics.Objects.AbstractGObject)player).Component.Dispatcher.Invoke(
               new System.Action(this.PauseOnDispatcher));
         }
 
         void Graphics.Objects.ScriptObjects.IVideoPlayer.Stop()
         {
-            ((System.Windows.Threading.DispatcherObject)((Graphics.Objects.AbstractGObject)this.player).Component)
+            ((Graphics.Objects.AbstractGObject)player).Component
                 .Dispatcher
                 .Invoke(new System.Action(this.StopOnDispatcher));
         }

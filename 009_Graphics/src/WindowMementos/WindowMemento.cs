@@ -25,12 +25,12 @@ namespace WindowMementos
             GraphicsDocProperty obj = (GraphicsDocProperty)mementoParam[i];
             // The current value is read before it is overwritten.
             bool currentValue = obj.StartMaximized.Value;
-            ((AbstractPropertyContainer)obj).InUndoRedo = true;
+            obj.InUndoRedo = true;
 
             IMemento<List<object>> memento = new WindowMemento(i, currentValue);
 
             obj.StartMaximized.Value = oldStarMatixmized;
-            ((AbstractPropertyContainer)obj).InUndoRedo = false;
+            obj.InUndoRedo = false;
             return memento;
         }
     }

@@ -18,7 +18,7 @@ namespace App.Canvas
 			{
 				foreach (AbstractGObject oObject in oMainObject.Children)
 				{
-					if ((object)oObject == TargetObject)
+					if (oObject == TargetObject)
 						continue;
 
 					// Recurrent

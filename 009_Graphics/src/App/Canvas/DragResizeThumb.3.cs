@@ -38,9 +38,9 @@ namespace App.Canvas
 
             if (TargetObject is GLine)
             {
-                ((GView)view).Sizing = true;
+                view.Sizing = true;
             }
-            ((GView)view).Moving = true;
+            view.Moving = true;
 
             // Shift is read once, so pressing or releasing it mid-drag does not change the
             // constraint.
@@ -55,21 +55,21 @@ namespace App.Canvas
             // objects.
             if (FooterPropertyContainer != null)
             {
-                ((AbstractPropertyContainer)FooterPropertyContainer).Dispose();
+                FooterPropertyContainer.Dispose();
                 FooterPropertyContainer = null;
             }
             FooterPropertyContainer = ((GLocation)Location).Clone() as GLocation;
 
             if (OriginalSize != null)
             {
-                ((AbstractPropertyContainer)OriginalSize).Dispose();
+                OriginalSize.Dispose();
                 OriginalSize = null;
             }
             OriginalSize = ((GSize)SavedSize).Clone() as GSize;
 
             if (BodyPropertyContainer != null)
             {
-                ((AbstractPropertyContainer)BodyPropertyContainer).Dispose();
+                BodyPropertyContainer.Dispose();
                 BodyPropertyContainer = null;
             }
             BodyPropertyContainer = ((GPosition)draggedPoint).Clone() as GPosition;
@@ -142,7 +142,7 @@ namespace App.Canvas
             Content = new ResetHandler(UpdateScrollOffset);
             // The first tick fires at once, then one every 100 ms.
             RefreshTimer = new Timer(OnScrollTimerTick);
-            ((Timer)RefreshTimer).Change(0, 100);
+            RefreshTimer.Change(0, 100);
         }
 
         private void OnScrollTimerTick(object state)
@@ -160,7 +160,7 @@ namespace App.Canvas
                 return;
             }
 
-            GView gView = (GView)view;
+            GView gView = view;
             ViewEdge edge = gView.GetCurrentScrollViewerEdge(true);
             bool right = (edge & ViewEdge.Right) != 0;
             bool left = (edge & ViewEdge.Left) != 0;

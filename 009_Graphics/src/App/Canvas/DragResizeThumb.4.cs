@@ -54,7 +54,7 @@ namespace App.Canvas
                 if (gLine != null)
                 {
                     var thumb = sender as DragResizeThumb;
-                    var position = (GPosition)thumb.BodyPropertyContainer;
+                    var position = thumb.BodyPropertyContainer;
                     // The dragged end is found by exact comparison with the first point. The first
                     // point follows the raw delta and only the other end snaps.
                     bool isFirstPoint = position.X.Value == gLine.Points[0]._X && position.Y.Value == gLine.Points[0]._Y;
@@ -84,7 +84,7 @@ namespace App.Canvas
                 if (points.Count > 0)
                 {
                     var thumb = sender as DragResizeThumb;
-                    var position = (GPosition)thumb.BodyPropertyContainer;
+                    var position = thumb.BodyPropertyContainer;
 
                     // Only the last point goes through ComputeAnchorPoint; every other point moves
                     // by the scaled delta.
@@ -104,13 +104,13 @@ namespace App.Canvas
                 }
             }
 
-            ((GView)view).AdjustPanel();
+            view.AdjustPanel();
             e.Handled = true;
         }
 
         private System.Windows.Point ComputeSnapPoint(System.Windows.Controls.Canvas canvaesGView)
         {
-            var mousePostion = Mouse.GetPosition((IInputElement)canvaesGView); //वास्तविक बिंदू
+            var mousePostion = Mouse.GetPosition(canvaesGView); //वास्तविक बिंदू
             var obviousLine_ = (TargetObject as GLine).GetPreviewObject();
             var offsetX = (int)Math.Abs(mousePostion.X - obviousLine_.X1);
             var offsetY = (int)Math.Abs(mousePostion.Y - obviousLine_.Y1);

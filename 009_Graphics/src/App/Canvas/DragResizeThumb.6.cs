@@ -24,7 +24,7 @@ namespace App.Canvas
             if (RefreshTimer != null)
             {
                 HasScrollDelta = false;
-                ((System.Threading.Timer)RefreshTimer).Dispose();
+                RefreshTimer.Dispose();
                 RefreshTimer = null;
             }
 
@@ -172,7 +172,7 @@ namespace App.Canvas
             AbstractGObjectWithPoints pointsObject = (AbstractGObjectWithPoints)TargetObject;
             // Scales the thumb position by zoom and adds 2 plus the object's left and top before
             // snapping. The snapped result replaces drag.X and drag.Y rather than adding to them.
-            Point snapped = ((GView)view).SnapPointToGrid(new Point(position.X * zoom + 2d + pointsObject.Location._Left, position.Y * zoom + 2d + pointsObject.Location._Top));
+            Point snapped = view.SnapPointToGrid(new Point(position.X * zoom + 2d + pointsObject.Location._Left, position.Y * zoom + 2d + pointsObject.Location._Top));
             drag.X = snapped.X;
             drag.Y = snapped.Y;
 

@@ -16,15 +16,15 @@ namespace App.Canvas
     {
       // Offsets restart from the footer location on every call, so the shifts below never
       // accumulate across calls.
-      this.LeftOffset = ((GLocation) this.FooterPropertyContainer)._Left;
-      this.TopOffset = ((GLocation) this.FooterPropertyContainer)._Top;
+      this.LeftOffset = FooterPropertyContainer._Left;
+      this.TopOffset = FooterPropertyContainer._Top;
       bool topChanged = this.StartTop != ((AbstractGObjectWithPoints) this.TargetObject).getTop();
       bool leftChanged = this.StartLeft != ((AbstractGObjectWithPoints) this.TargetObject).getLeft();
       bool heightChanged = this.StartHeightPoint != ((AbstractGObjectWithPoints) this.TargetObject).getHeightPoint();
       bool widthChanged = this.StartWidthPoint != ((AbstractGObjectWithPoints) this.TargetObject).getWidthPoint();
       // Deltas are measured against OriginalSize, not the previous call's size.
-      this.HeightDelta = ((AbstractGObjectWithPoints) this.TargetObject).getHeight() - ((GSize) this.OriginalSize)._Height;
-      this.WidthDelta = ((AbstractGObjectWithPoints) this.TargetObject).getWidth() - ((GSize) this.OriginalSize)._Width;
+      this.HeightDelta = ((AbstractGObjectWithPoints) this.TargetObject).getHeight() - OriginalSize._Height;
+      this.WidthDelta = ((AbstractGObjectWithPoints) this.TargetObject).getWidth() - OriginalSize._Width;
       // Top takes precedence over height, so only one shift runs per axis. Both branches move
       // MoveTransform the same way, because ShiftY negates what it is given; only the top branch
       // also adjusts the offsets.
@@ -48,8 +48,8 @@ namespace App.Canvas
 
     private void ComputeRotatedOrigin(out double left, out double top)
     {
-      left = ((GLocation) this.FooterPropertyContainer)._Left;
-      top = ((GLocation) this.FooterPropertyContainer)._Top;
+      left = FooterPropertyContainer._Left;
+      top = FooterPropertyContainer._Top;
       bool topChanged = this.StartTop != ((AbstractGObjectWithPoints) this.TargetObject).getTop();
       bool leftChanged = this.StartLeft != ((AbstractGObjectWithPoints) this.TargetObject).getLeft();
       if (topChanged)
@@ -72,17 +72,17 @@ namespace App.Canvas
       // The thumb sits 2 units up and left of the point; the badge sits exactly on it.
       double zoomLevel = ((ResizeRotateChrome) ((FrameworkElement) this.Parent).TemplatedParent).ZoomLevel;
       // This is stored before the null check so SetScale can reapply it later.
-      this.DragTransform = (object) new TranslateTransform(position._X, position._Y);
+      this.DragTransform = new TranslateTransform(position._X, position._Y);
       if (this.TargetObject == null)
         return;
-      ((TransformGroup) this.RenderTransform).Children[0] = (Transform) new TranslateTransform((position._X - ((AbstractGObjectWithPoints) this.TargetObject).getLeft() - 2.0) / zoomLevel, (position._Y - ((AbstractGObjectWithPoints) this.TargetObject).getTop() - 2.0) / zoomLevel);
-      ((TransformGroup) ((UIElement) this.Badge).RenderTransform).Children[0] = (Transform) new TranslateTransform((position._X - ((AbstractGObjectWithPoints) this.TargetObject).getLeft()) / zoomLevel, (position._Y - ((AbstractGObjectWithPoints) this.TargetObject).getTop()) / zoomLevel);
+      ((TransformGroup) this.RenderTransform).Children[0] = new TranslateTransform((position._X - ((AbstractGObjectWithPoints)this.TargetObject).getLeft() - 2.0) / zoomLevel, (position._Y - ((AbstractGObjectWithPoints)this.TargetObject).getTop() - 2.0) / zoomLevel);
+      ((TransformGroup) ((UIElement) this.Badge).RenderTransform).Children[0] = new TranslateTransform((position._X - ((AbstractGObjectWithPoints)this.TargetObject).getLeft()) / zoomLevel, (position._Y - ((AbstractGObjectWithPoints)this.TargetObject).getTop()) / zoomLevel);
     }
 
     public void ApplyTranslation(TranslateTransform translate, double zoom)
     {
-      ((TransformGroup) this.RenderTransform).Children[0] = (Transform) new TranslateTransform((translate.X - ((AbstractGObjectWithPoints) this.TargetObject).getLeft() - 2.0) / zoom, (translate.Y - ((AbstractGObjectWithPoints) this.TargetObject).getTop() - 2.0) / zoom);
-      ((TransformGroup) ((UIElement) this.Badge).RenderTransform).Children[0] = (Transform) new TranslateTransform((translate.X - ((AbstractGObjectWithPoints) this.TargetObject).getLeft()) / zoom, (translate.Y - ((AbstractGObjectWithPoints) this.TargetObject).getTop()) / zoom);
+      ((TransformGroup) this.RenderTransform).Children[0] = new TranslateTransform((translate.X - ((AbstractGObjectWithPoints)this.TargetObject).getLeft() - 2.0) / zoom, (translate.Y - ((AbstractGObjectWithPoints)this.TargetObject).getTop() - 2.0) / zoom);
+      ((TransformGroup) ((UIElement) this.Badge).RenderTransform).Children[0] = new TranslateTransform((translate.X - ((AbstractGObjectWithPoints)this.TargetObject).getLeft()) / zoom, (translate.Y - ((AbstractGObjectWithPoints)this.TargetObject).getTop()) / zoom);
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ namespace App.Canvas
       {
         // This is a reference comparison, so only the watched point instance moves the thumb. Any
         // exception here is swallowed.
-        if (sender == (object) ((AbstractGObjectWithPoints) this.TargetObject).Points[this.PointIndex])
+        if (sender == ((AbstractGObjectWithPoints)this.TargetObject).Points[this.PointIndex])
           this.UpdateDraggedPoint(sender as GPosition);
       }
       catch
@@ -169,7 +169,7 @@ namespace App.Canvas
 
     public void Dispose()
     {
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
       this.Dispose(true);
     }
   }

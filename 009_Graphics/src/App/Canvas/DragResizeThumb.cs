@@ -101,7 +101,7 @@ namespace App.Canvas
             // snapshot is disposed before it is replaced.
             if (HeaderPropertyContainer != null)
             {
-                ((AbstractPropertyContainer)HeaderPropertyContainer).Dispose();
+                HeaderPropertyContainer.Dispose();
                 HeaderPropertyContainer = null;
             }
 
@@ -149,7 +149,7 @@ namespace App.Canvas
 
                 if (FooterPropertyContainer != null)
                 {
-                    ((AbstractPropertyContainer)FooterPropertyContainer).Dispose();
+                    FooterPropertyContainer.Dispose();
                     FooterPropertyContainer = null;
                 }
 
@@ -159,7 +159,7 @@ namespace App.Canvas
 
                 if (OriginalSize != null)
                 {
-                    ((AbstractPropertyContainer)OriginalSize).Dispose();
+                    OriginalSize.Dispose();
                     OriginalSize = null;
                 }
 
@@ -219,7 +219,7 @@ namespace App.Canvas
             // it in step with what CreateThumbUndoRedo expects.
             values.Add(new Point(position._X, position._Y));
             values.Add(PointIndex);
-            values.Add(((GLocation)FooterPropertyContainer).Clone() as GLocation);
+            values.Add(FooterPropertyContainer.Clone() as GLocation);
             values.Add(((TranslateTransform)Border).Clone());
 
             ((GView)((FrameworkElement)HostControl).DataContext).CreateThumbUndoRedo((IGraphicObject)TargetObject, values, this);

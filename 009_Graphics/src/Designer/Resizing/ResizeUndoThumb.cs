@@ -264,7 +264,7 @@ namespace Designer.Resizing
 		private void WaitCallback(object stateInfo)
 		{
 			// A blocking Invoke keeps ticks from piling up when the UI thread is slow.
-			Dispatcher.Invoke(updateDelegate, (object[])null);
+			Dispatcher.Invoke(updateDelegate, null);
 		}
 
 		protected delegate void UpdateCallback();

@@ -120,7 +120,7 @@ namespace Diagram.Thumbs
             foreach (IGraphicObject child in group.Children)
             {
                 AbstractGObject item = (AbstractGObject)child;
-                if ((object)item == graphicObject)
+                if (item == graphicObject)
                 {
                     continue;
                 }
@@ -282,7 +282,7 @@ namespace Diagram.Thumbs
         {
             // WPF elements may only be touched on the UI thread. Invoke blocks the pool thread
             // until ScrollPanel returns.
-            base.Dispatcher.Invoke((Delegate)scrollDelegate, (object[])null);
+            base.Dispatcher.Invoke((Delegate)scrollDelegate, null);
         }
 
         private void ScrollPanel()
@@ -520,7 +520,7 @@ namespace Diagram.Thumbs
                 // The list order, size then location, matches the record made for the dragged
                 // object.
                 List<object> list = new List<object>() { item.originalSize, item.originalLocation };
-                ((GView)designerItem.DataContext).CreateThumbUndoRedo((IGraphicObject)item.graphicObject, list, this);
+                ((GView)designerItem.DataContext).CreateThumbUndoRedo(item.graphicObject, list, this);
                 item.graphicObject.Location.Top.InUndoRedo = false;
                 item.graphicObject.Location.Left.InUndoRedo = false;
                 item.graphicObject.Size.Width.InUndoRedo = false;
@@ -579,7 +579,7 @@ namespace Diagram.Thumbs
                 List<object> list = new List<object>();
                 list.Add(originalSize);
                 list.Add(originalLocation);
-                gView.CreateThumbUndoRedo((IGraphicObject)graphicObject, list, this);
+                gView.CreateThumbUndoRedo(graphicObject, list, this);
                 CreateGroupUndoRedo();
                 gView.EndCompoundDo();
             }

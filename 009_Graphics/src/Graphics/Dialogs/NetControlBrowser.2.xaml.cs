@@ -476,14 +476,14 @@ namespace Graphics.Dialogs
             // on a cell changes its check.
             if (cell != null && !cell.IsSelected)
             {
-                if (((FrameworkElement)cell).DataContext is MethodsConfiguration)
-                    ((MethodsConfiguration)((FrameworkElement)cell).DataContext).IsSelected = !((MethodsConfiguration)((FrameworkElement)cell).DataContext).IsSelected;
+                if (cell.DataContext is MethodsConfiguration)
+                    ((MethodsConfiguration)cell.DataContext).IsSelected = !((MethodsConfiguration)cell.DataContext).IsSelected;
 
-                else if (((FrameworkElement)cell).DataContext is PropertiesConfiguration)
-                    ((PropertiesConfiguration)((FrameworkElement)cell).DataContext).IsSelected = !((PropertiesConfiguration)((FrameworkElement)cell).DataContext).IsSelected;
+                else if (cell.DataContext is PropertiesConfiguration)
+                    ((PropertiesConfiguration)cell.DataContext).IsSelected = !((PropertiesConfiguration)cell.DataContext).IsSelected;
 
-                else if (((FrameworkElement)cell).DataContext is EventsConfiguration)
-                    ((EventsConfiguration)((FrameworkElement)cell).DataContext).IsSelected = !((EventsConfiguration)((FrameworkElement)cell).DataContext).IsSelected;
+                else if (cell.DataContext is EventsConfiguration)
+                    ((EventsConfiguration)cell.DataContext).IsSelected = !((EventsConfiguration)cell.DataContext).IsSelected;
             }
         }
 
@@ -503,7 +503,7 @@ namespace Graphics.Dialogs
         {
             DataGrid dgMain = (DataGrid)sender;
 
-            if (e.Row.Item != null && ((CollectionView)dgMain.Items).IndexOf(e.Row.Item) > -1)
+            if (e.Row.Item != null && dgMain.Items.IndexOf(e.Row.Item) > -1)
             {
                 // DisplayIndex is used as the column index, so it matches only while the user has
                 // not reordered the columns.
@@ -530,9 +530,9 @@ namespace Graphics.Dialogs
 
                 // CurrentItem can be null, or missing from the view, when no row is current, so
                 // the cell lookup would have no valid index.
-                if (grid.CurrentItem != null && ((CollectionView)grid.Items).IndexOf(grid.CurrentItem) > -1)
+                if (grid.CurrentItem != null && grid.Items.IndexOf(grid.CurrentItem) > -1)
                 {
-                    DataGridCell cell = DataGridHelper.GetCell(grid, ((CollectionView)grid.Items).IndexOf(grid.CurrentItem), grid.CurrentColumn.DisplayIndex);
+                    DataGridCell cell = DataGridHelper.GetCell(grid, grid.Items.IndexOf(grid.CurrentItem), grid.CurrentColumn.DisplayIndex);
 
                     if (cell != null)
                         SingleClickToEdit(cell);
@@ -543,7 +543,7 @@ namespace Graphics.Dialogs
             {
                 foreach (var item in ((DataGrid)sender).SelectedCells)
                 {
-                    DataGridCell cell = DataGridHelper.GetCell(((DataGrid)sender), ((CollectionView)((DataGrid)sender).Items).IndexOf(item.Item), item.Column.DisplayIndex);
+                    DataGridCell cell = DataGridHelper.GetCell(((DataGrid)sender), ((DataGrid)sender).Items.IndexOf(item.Item), item.Column.DisplayIndex);
 
                     ClearTag(cell);
                 }

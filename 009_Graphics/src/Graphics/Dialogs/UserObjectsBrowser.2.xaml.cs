@@ -449,7 +449,7 @@ public partial class UserObjectsBrowser : Window, IDisposable
             // painted by the rectangle.
             rect.Fill.SelectedBrush = ((selectedObject.Background).ToString() == Brushes.WhiteSmoke.ToString()
                 ? Brushes.Transparent
-                : (Brush)selectedObject.Background);
+                : selectedObject.Background);
 
             rect.Stroke.SelectedBrush = Brushes.Transparent;
 

@@ -273,7 +273,7 @@ namespace Graphics.Dialogs
             {
                 // GViewElement items are not returned; the rest are handed back as clones.
                 if (item is GViewElement) continue;
-                children.Add(((ICloneable)item).Clone() as IGraphicObject);
+                children.Add(item.Clone() as IGraphicObject);
             }
 
             if (selectedObject.IncludeBackground)

@@ -210,14 +210,14 @@ namespace Graphics.DockableWindows
             // Queued at Send priority rather than run inline. The view may be disposed before the
             // callback runs, so the null check is repeated inside it.
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
-            (Action)(() =>
+            () =>
                 {
                     if (this.m_oGView != null)
                     {
                         Keyboard.Focus(this.m_oGView.scroll);
                         this.m_oGView.UpdateScroll();
                     }
-                }));
+                });
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Graphics.Mementos
         public override IMemento<List<object>> Restore(List<object> o)
         {
             GDocument document = o[doc] as GDocument;
-            IGraphicObject graphicObject = ((ICloneable)(o[obj] as IGraphicObject)).Clone() as IGraphicObject;
+            IGraphicObject graphicObject = (o[obj] as IGraphicObject).Clone() as IGraphicObject;
             if (graphicObject is AbstractGObject)
             {
                 (graphicObject as AbstractGObject).ZIndex = (o[obj] as IGraphicObject).ZIndex;

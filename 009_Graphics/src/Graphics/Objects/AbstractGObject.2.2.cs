@@ -73,7 +73,7 @@ namespace Graphics.Objects
 
             // The size and location handling above does not return, so the sender checks below
             // still run for the same event.
-            if (obj == (object)isEnabledValue)
+            if (obj == isEnabledValue)
             {
                 // Enable disable component if there is an expression
                 if (Kernel.Security.PermissionHandler.CanEditDoAction(this))
@@ -108,7 +108,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == (object)visibleValue)
+            if (obj == visibleValue)
             {
                 // Unsubscribed elements are always shown, so a visibility expression takes effect
                 // only once subscribed.
@@ -124,7 +124,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == (object)size)
+            if (obj == size)
             {
                 #region ISizeable events
                 if (e.PropertyName == "Height")
@@ -166,7 +166,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == (object)location)
+            if (obj == location)
             {
                 #region ILocatable events
                 if (e.PropertyName == "Left")
@@ -250,13 +250,13 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == (object)draggableValue)
+            if (obj == draggableValue)
             {
                 SetChanged("Draggable");
                 return;
             }
 
-            if (obj == (object)nameValue)
+            if (obj == nameValue)
             {
                 SetChanged("Name");
                 // NameChanged is raised after the Name notification, and only when it has
@@ -266,7 +266,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (obj == (object)tooltipExpression)
+            if (obj == tooltipExpression)
             {
                 // Tooltip text is applied only when subscribed. The change notification is raised
                 // either way.
@@ -297,14 +297,14 @@ namespace Graphics.Objects
                     SetChanged("HotKey");
                 }
             }
-            else if (obj == (object)m_oCanEditDoActionPermissions)
+            else if (obj == m_oCanEditDoActionPermissions)
             {
                 // The notification is raised only when the config type matches and setPermissions
                 // reports success for the non-default permissions.
                 if (((GLocalSecurityConfig)obj).Type == EPermissionType.EditDoAction
                     && m_oCanEditDoActionPermissions.setPermissions(((GLocalSecurityConfig)obj).NotDefaultPermissions, true)) { SetChanged("CanEditDoAction"); }
             }
-            else if (obj == (object)m_oCanEsignPermissions)
+            else if (obj == m_oCanEsignPermissions)
             {
                 if (((GLocalSecurityConfig)obj).Type == EPermissionType.ESign
                     && m_oCanEsignPermissions.setPermissions(((GLocalSecurityConfig)obj).NotDefaultPermissions, true)) { SetChanged("CanEsign"); }

@@ -85,19 +85,19 @@ using System.Linq;
             // "@Tag1" stores "@Tag1".
             if (text == "" || (!text.Contains('@') && property.Expression.Contains('@') && TagManager.IsValidTagName(property.Expression, true)))
             {
-                if ((object)property == Size._HeightTag || propertyName == "Height")
+                if (property == Size._HeightTag || propertyName == "Height")
                 {
                     Size._lastHeight = property.Expression; // save the last expression
                 }
-                else if ((object)property == Size._WidthTag || propertyName == "Width")
+                else if (property == Size._WidthTag || propertyName == "Width")
                 {
                     Size._lastWidth = property.Expression; // save the last expression
                 }
-                else if ((object)property == Location._LeftTag || propertyName == "Left")
+                else if (property == Location._LeftTag || propertyName == "Left")
                 {
                     Location._lastLeft = property.Expression; // save the last expression
                 }
-                else if ((object)property == Location._TopTag || propertyName == "Top")
+                else if (property == Location._TopTag || propertyName == "Top")
                 {
                     Location._lastTop = property.Expression; // save the last expression
                 }
@@ -128,19 +128,19 @@ using System.Linq;
 
                         // Matched by tag object or by name. A number for any other property falls
                         // through and is accepted.
-                        if ((object)property == Size._HeightTag || propertyName == "Height")
+                        if (property == Size._HeightTag || propertyName == "Height")
                         {
                             return AcceptObjectHeight(Size.Height, ref num2, num, ref m_sError);
                         }
-                        if ((object)property == Size._WidthTag || propertyName == "Width")
+                        if (property == Size._WidthTag || propertyName == "Width")
                         {
                             return AcceptObjectWidth(Size.Width, ref num2, num, ref m_sError);
                         }
-                        if ((object)property == Location._LeftTag || propertyName == "Left")
+                        if (property == Location._LeftTag || propertyName == "Left")
                         {
                             return AcceptObjectLeft(Location.Left, ref num2, num, ref m_sError);
                         }
-                        if ((object)property == Location._TopTag || propertyName == "Top")
+                        if (property == Location._TopTag || propertyName == "Top")
                         {
                             return AcceptObjectTop(Location.Top, ref num2, num, ref m_sError);
                         }
@@ -155,18 +155,18 @@ using System.Linq;
                             }
                             else if (!TagsValidationRules.ValScript(text, true, showMessageBox, true))
                             {
-                                m_sError = string.Format(StringTable.TagException_Exception, (object)newValue);
+                                m_sError = string.Format(StringTable.TagException_Exception, newValue);
                             }
                         }
                         else
                         {
-                            m_sError = string.Format(StringTable.Expression_or_double_error, (object)propertyName);
+                            m_sError = string.Format(StringTable.Expression_or_double_error, propertyName);
                         }
 
                         // During application validation the error is only returned, not logged.
                         if (!string.IsNullOrEmpty(m_sError) && !LogicalCompiler.ValidatingApplication)
                         {
-                            Kernel.Helpers.Logger.Log(LogLevel.MessageSeverity.Error, new Kernel.Messages.MessageData(m_sError, ((object)ParentDocument == null) ? "" : ParentDocument.Name, (string)null, ParentDocument?.Path, editorReference));
+                            Kernel.Helpers.Logger.Log(LogLevel.MessageSeverity.Error, new Kernel.Messages.MessageData(m_sError, (ParentDocument == null) ? "" : ParentDocument.Name, null, ParentDocument?.Path, editorReference));
                         }
                         return false;
                     }

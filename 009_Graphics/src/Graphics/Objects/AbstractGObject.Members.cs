@@ -227,7 +227,7 @@ namespace Graphics.Objects
         [Browsable(false)]
         public virtual IGraphicSecurity ParentSecurity
         {
-            get { return parentSecurity ?? (IGraphicSecurity)ParentDocument; }
+            get { return parentSecurity ?? ParentDocument; }
             set { parentSecurity = value; }
         }
 

@@ -29,8 +29,8 @@ namespace Graphics.Objects
             bool widthFromTag = false;
             if (IsSubscribed)
             {
-                heightFromTag = sizeData._HeightTag.LogicalExpr != null && ((ILogicalUnit)sizeData._HeightTag.LogicalExpr).HasTagExpression;
-                widthFromTag = sizeData._WidthTag.LogicalExpr != null && ((ILogicalUnit)sizeData._WidthTag.LogicalExpr).HasTagExpression;
+                heightFromTag = sizeData._HeightTag.LogicalExpr != null && sizeData._HeightTag.LogicalExpr.HasTagExpression;
+                widthFromTag = sizeData._WidthTag.LogicalExpr != null && sizeData._WidthTag.LogicalExpr.HasTagExpression;
             }
 
             if (heightFromTag || widthFromTag)

@@ -48,11 +48,11 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
             }
             else
             {
-                ((UIElement)this._component).AddHandler(UIElement.MouseLeftButtonDownEvent, _downHandler, true);
-                ((UIElement)this._component).AddHandler(UIElement.MouseLeftButtonUpEvent, _upHandler, true);
-                ((UIElement)this._component).AddHandler(UIElement.MouseRightButtonDownEvent, _rightDownHandler, true);
-                ((UIElement)this._component).AddHandler(UIElement.MouseRightButtonUpEvent, _rightUpHandler, true);
-                ((UIElement)this._component).AddHandler(UIElement.MouseDownEvent, _doubleClickHandler, true);
+                _component.AddHandler(UIElement.MouseLeftButtonDownEvent, _downHandler, true);
+                _component.AddHandler(UIElement.MouseLeftButtonUpEvent, _upHandler, true);
+                _component.AddHandler(UIElement.MouseRightButtonDownEvent, _rightDownHandler, true);
+                _component.AddHandler(UIElement.MouseRightButtonUpEvent, _rightUpHandler, true);
+                _component.AddHandler(UIElement.MouseDownEvent, _doubleClickHandler, true);
             }
         }
         else
@@ -69,7 +69,7 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                             c.RemoveHandler(UIElement.MouseLeftButtonDownEvent, _downHandler);
                 }
                 else
-                    ((UIElement)this._component).RemoveHandler(UIElement.MouseLeftButtonDownEvent, _downHandler);
+                    _component.RemoveHandler(UIElement.MouseLeftButtonDownEvent, _downHandler);
             }
 
             if (_upHandler is not null)
@@ -81,7 +81,7 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                             c.RemoveHandler(UIElement.MouseLeftButtonUpEvent, _upHandler);
                 }
                 else
-                    ((UIElement)this._component).RemoveHandler(UIElement.MouseLeftButtonUpEvent, _upHandler);
+                    _component.RemoveHandler(UIElement.MouseLeftButtonUpEvent, _upHandler);
             }
 
             if (_rightDownHandler is not null)
@@ -93,7 +93,7 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                             c.RemoveHandler(UIElement.MouseRightButtonDownEvent, _rightDownHandler);
                 }
                 else
-                    ((UIElement)this._component).RemoveHandler(UIElement.MouseRightButtonDownEvent, _rightDownHandler);
+                    _component.RemoveHandler(UIElement.MouseRightButtonDownEvent, _rightDownHandler);
             }
 
             if (_rightUpHandler is not null)
@@ -105,7 +105,7 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                             c.RemoveHandler(UIElement.MouseRightButtonUpEvent, _rightUpHandler);
                 }
                 else
-                    ((UIElement)this._component).RemoveHandler(UIElement.MouseRightButtonUpEvent, _rightUpHandler);
+                    _component.RemoveHandler(UIElement.MouseRightButtonUpEvent, _rightUpHandler);
             }
 
             if (_doubleClickHandler is not null)
@@ -119,7 +119,7 @@ public abstract partial class AbstractGObjectWithAction : AbstractGObject
                             c.RemoveHandler(UIElement.MouseDownEvent, _doubleClickHandler);
                 }
                 else
-                    ((UIElement)this._component).RemoveHandler(UIElement.MouseDownEvent, _doubleClickHandler);
+                    _component.RemoveHandler(UIElement.MouseDownEvent, _doubleClickHandler);
             }
         }
     }

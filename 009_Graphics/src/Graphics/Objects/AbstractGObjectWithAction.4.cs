@@ -52,7 +52,7 @@ namespace Graphics.Objects
 
             // Without permission the click is dropped before any link, button or mouse-up logic
             // runs.
-            if (!Kernel.Security.PermissionHandler.CanEditDoAction((IObjectSecurity)this))
+            if (!Kernel.Security.PermissionHandler.CanEditDoAction(this))
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace Graphics.Objects
                 {
                     // A refused or cancelled signature stops the whole click, so no tag toggle,
                     // display change or mouse-up logic happens.
-                    if (!EsignHelper.ShowEsignWindow((IObjectSecurity)button, ""))
+                    if (!EsignHelper.ShowEsignWindow(button, ""))
                     {
                         return;
                     }

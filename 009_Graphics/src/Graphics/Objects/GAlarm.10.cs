@@ -168,7 +168,7 @@ namespace Graphics.Objects
                 }
             }
 
-            column.Width = (double)prop.Width;
+            column.Width = prop.Width;
             return column;
         }
     }

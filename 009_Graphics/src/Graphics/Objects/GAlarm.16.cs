@@ -137,7 +137,7 @@ namespace Graphics.Objects
             }
 
             // The initial grid index is restored only when no tag expression drives it.
-            if (selectedGridIndexExpr != null && (selectedGridIndexExpr.LogicalExpr == null || !((ILogicalUnit)selectedGridIndexExpr.LogicalExpr).HasTagExpression))
+            if (selectedGridIndexExpr != null && (selectedGridIndexExpr.LogicalExpr == null || !selectedGridIndexExpr.LogicalExpr.HasTagExpression))
                 selectedGridIndexExpr.Expression = selectedGridIndexExpr.InitialValue;
 
             alarmConfiguration.AlarmDates.IsAbsolut = alarmConfiguration.InitialDates.IsAbsolut;

@@ -114,7 +114,7 @@ namespace Graphics.Objects
         private void RefreshOrderedAlarms()
         {
             // Only type index 0 with a non-empty list is reordered.
-            if (alarmConfiguration.AlarmType.SelectedIndex != 0 || (object)alarmEvents == null || alarmEvents.Count <= 0)
+            if (alarmConfiguration.AlarmType.SelectedIndex != 0 || alarmEvents == null || alarmEvents.Count <= 0)
             {
                 return;
             }
@@ -162,7 +162,7 @@ namespace Graphics.Objects
         private Dictionary<string, string> BuildScreenTagMap()
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            if ((object)ParentDocument != null && ParentDocument.ScreenTags != null)
+            if (ParentDocument != null && ParentDocument.ScreenTags != null)
             {
                 foreach (Properties.ScreenTagItem tagItem in ParentDocument.ScreenTags.Items)
                 {
@@ -197,7 +197,7 @@ namespace Graphics.Objects
         private void StartAlarmClient()
         {
             // Any previous client is closed first, so only one is open.
-            if ((object)alarmServiceClient != null)
+            if (alarmServiceClient != null)
             {
                 alarmServiceClient.Close();
                 alarmServiceClient = null;

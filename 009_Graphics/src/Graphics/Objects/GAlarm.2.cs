@@ -151,7 +151,7 @@ namespace Graphics.Objects
                 // Refreshes only for rows registered in itemTable; an unknown row is logged as an
                 // error.
                 if (itemTable[f] != null)
-                    ((CollectionView)alarmGrid.Items).Refresh();
+                    alarmGrid.Items.Refresh();
                 else
                     RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Alarms, "Hash table key not found for the selected Row");
             }

@@ -246,7 +246,7 @@ namespace Graphics.Objects
                         alarmEvents.Remove(previous);
                 }
 
-                VMAlarm histAlarm = new VMAlarm((IAlarm)histItem, new VMAlarm.AlarmHandler(RefreshAlarm), alarmConfiguration.AlarmDates);
+                VMAlarm histAlarm = new VMAlarm(histItem, new VMAlarm.AlarmHandler(RefreshAlarm), alarmConfiguration.AlarmDates);
                 if (!visAlPr.OriginalName.Equals(visAlPr.TagName) || string.IsNullOrEmpty(histAlarm.OriginalName))
                     histAlarm.OriginalName = visAlPr.OriginalName;
 

@@ -241,13 +241,13 @@ namespace Graphics.Objects
 
                                 if (filterStatus.Count > 0)
                                 {
-                                    if(((Dictionary<string, List<object>>)historyFilter.Filters).ContainsKey("Status"))
-                                        ((Dictionary<string, List<object>>)historyFilter.Filters)["Status"] = filterStatus;
+                                    if(historyFilter.Filters.ContainsKey("Status"))
+                                        historyFilter.Filters["Status"] = filterStatus;
                                     else
-                                        ((Dictionary<string, List<object>>)historyFilter.Filters).Add("Status", filterStatus);
+                                        historyFilter.Filters.Add("Status", filterStatus);
                                 }
-                                else if (((Dictionary<string, List<object>>)historyFilter.Filters).ContainsKey("Status"))
-                                    ((Dictionary<string, List<object>>)historyFilter.Filters).Remove("Status");
+                                else if (historyFilter.Filters.ContainsKey("Status"))
+                                    historyFilter.Filters.Remove("Status");
 
                             }
                         }

@@ -94,7 +94,7 @@ namespace Graphics.Objects
                 if (SelectedGridIndex.Expression != String.Empty)
                 {
                     String functionName;
-                    if (SelectedGridIndex.LogicalExpr != null && ((Kernel.Logic.ILogicalUnit)SelectedGridIndex.LogicalExpr).HasTagExpression)
+                    if (SelectedGridIndex.LogicalExpr != null && SelectedGridIndex.LogicalExpr.HasTagExpression)
                     {
                         String x;
                         functionName = "Expr_" + Name.Text + "_SelectedIndex";

@@ -421,7 +421,7 @@ namespace Graphics.Objects
                 // translated tooltip is set once as the element title when the document is ready.
                 if (Tooltip.LogicalExpr != null)
                 {
-                    if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                    if (Tooltip.LogicalExpr.HasTagExpression)
                     {
                         html += HTMLToolTipCode;
                     }

@@ -188,9 +188,9 @@ namespace Graphics.Objects
                 CollectAlarmsInRange(sItems, init.Value, end.Value);
                 // The refresh is queued on the component's dispatcher because alarm views belong
                 // to the UI thread; PublishAlarms can run on another thread.
-                lock ((Component as DispatcherObject).Dispatcher)
+                lock (Component.Dispatcher)
                 {
-                    (Component as DispatcherObject).Dispatcher.BeginInvoke(new ThreadStart(updateEvents), null);
+                    Component.Dispatcher.BeginInvoke(new ThreadStart(updateEvents), null);
                 }
             }
             catch (OperationCanceledException) { }

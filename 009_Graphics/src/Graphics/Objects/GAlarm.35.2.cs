@@ -112,7 +112,7 @@ namespace Graphics.Objects
             {
                 try
                 {
-                    var alarm = new Graphics.Objects.ViewModel.VMAlarm((IUserEvent)EventItem, new Graphics.Objects.ViewModel.VMAlarm.AlarmHandler(Owner.RefreshAlarm), Owner.alarmConfiguration.AlarmDates);
+                    var alarm = new Graphics.Objects.ViewModel.VMAlarm(EventItem, new Graphics.Objects.ViewModel.VMAlarm.AlarmHandler(Owner.RefreshAlarm), Owner.alarmConfiguration.AlarmDates);
                     // Only alarm-type index 3 is checked against the date window; every other
                     // selection accepts the event at once.
                     bool accepted = Owner.alarmConfiguration.AlarmType.SelectedIndex != 3;
@@ -154,7 +154,7 @@ namespace Graphics.Objects
 
                     // A reference already in the list needs no work. It returns without Dispose
                     // because that same instance is in use.
-                    if (Owner.alarmEvents.Contains((IOrderedAlarmEvent)alarm))
+                    if (Owner.alarmEvents.Contains(alarm))
                         return;
 
                     // An equal but separate item is already listed, so this new duplicate is
@@ -169,7 +169,7 @@ namespace Graphics.Objects
                     // list only for non-negative indexes.
                     int index = Owner.InsertAlarmAndRestoreScroll(alarm);
                     if (index >= 0)
-                        Owner.alarmRows.Insert(index, (IOrderedAlarmEvent)alarm);
+                        Owner.alarmRows.Insert(index, alarm);
                 }
                 catch
                 {

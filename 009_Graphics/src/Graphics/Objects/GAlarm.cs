@@ -241,7 +241,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropCombo)this.orderCombo;
+                return orderCombo;
             }
             set
             {
@@ -267,7 +267,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.activeUnackBrush;
+                return activeUnackBrush;
             }
             set
             {
@@ -287,7 +287,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.activeAckBrush;
+                return activeAckBrush;
             }
             set
             {
@@ -306,7 +306,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.returnedUnackBrush;
+                return returnedUnackBrush;
             }
             set
             {
@@ -325,7 +325,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.eventBrush;
+                return eventBrush;
             }
             set
             {
@@ -344,7 +344,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.lineStyleBrush;
+                return lineStyleBrush;
             }
             set
             {
@@ -363,7 +363,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.selectedLineStyleBrush;
+                return selectedLineStyleBrush;
             }
             set
             {
@@ -382,7 +382,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.alternatedLineStyleBrush;
+                return alternatedLineStyleBrush;
             }
             set
             {
@@ -401,7 +401,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.backgroundBrush;
+                return backgroundBrush;
             }
             set
             {
@@ -419,7 +419,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.headerBackgroundBrush;
+                return headerBackgroundBrush;
             }
             set
             {
@@ -438,7 +438,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBrush)this.headerForegroundBrush;
+                return headerForegroundBrush;
             }
             set
             {
@@ -488,7 +488,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBool)this.showGridLinesProp;
+                return showGridLinesProp;
             }
             set
             {
@@ -550,7 +550,7 @@ namespace Graphics.Objects
         {
             get
             {
-                return (GPropBool)this.autoScrollProp;
+                return autoScrollProp;
             }
             set
             {

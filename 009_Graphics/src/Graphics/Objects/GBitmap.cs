@@ -1189,7 +1189,7 @@ namespace Graphics.Objects
                         Source.DynamicSource.DynamicExpression.Container = this;
                     }
 
-                    var jsCode = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(((ILogicalUnit)Source.DynamicSource.DynamicExpression.LogicalExpr).FunctionName), false, null);
+                    var jsCode = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(Source.DynamicSource.DynamicExpression.LogicalExpr.FunctionName), false, null);
                     // Only the part after the first '=' is kept, without a trailing semicolon or
                     // whitespace. For example, "var a = f(x);" becomes "f(x)".
                     jsCode = jsCode.Substring(jsCode.IndexOf('=') + 1).Trim().TrimEnd(';', '\t', '\r', '\n', ' ');
@@ -1215,7 +1215,7 @@ namespace Graphics.Objects
 
                 // Tag-based tooltips are emitted by HTMLToolTipCode. Otherwise a translated
                 // tooltip is set on document ready.
-                if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                if (Tooltip.LogicalExpr.HasTagExpression)
                 {
                     snippet += HTMLToolTipCode;
                     return snippet;
@@ -1249,7 +1249,7 @@ namespace Graphics.Objects
                     Tooltip.UpdateLanguageExpression(Tooltip.Expression);
                 }
 
-                if (!((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                if (!Tooltip.LogicalExpr.HasTagExpression)
                 {
                     snippet += "\t\t\t\tdocument.getElementById('" + name + "').title = " + LanguageHelper.GetHtmlLanguegeValue(Tooltip.Expression, true);
                 }
@@ -1285,7 +1285,7 @@ namespace Graphics.Objects
                     else
                     {
                         var gJsFunctionName =
-                            GenerateCsToJsFunctionName(((ILogicalUnit)Source.DynamicSource.DynamicExpression.LogicalExpr).FunctionName);
+                            GenerateCsToJsFunctionName(Source.DynamicSource.DynamicExpression.LogicalExpr.FunctionName);
                         list.Add(new CsToJsObject(gJsFunctionName, str2,
                             Source.DynamicSource.DynamicExpression.AssignValueToFirstTag, "void"));
                     }

@@ -109,28 +109,28 @@ namespace Graphics.Objects
                     // A side bound to a tag expression keeps the tag's value. Otherwise the typed
                     // number is written back as the expression with no decimals, so 2.6 is stored
                     // as "3". This write-back is skipped while undo or redo is replaying.
-                    if (thickness._LeftTag.LogicalExpr != null && ((ILogicalUnit)thickness._LeftTag.LogicalExpr).HasTagExpression)
+                    if (thickness._LeftTag.LogicalExpr != null && thickness._LeftTag.LogicalExpr.HasTagExpression)
                         thickness.Left.Value = ((GButtonThickness)sender).Left.Value;
                     else if (!thickness.InUndoRedo)
                         thickness._LeftTag.Expression = thickness._Left.ToString("F0");
                 }
                 else if (e.PropertyName == "BTRight")
                 {
-                    if (thickness._RightTag.LogicalExpr != null && ((ILogicalUnit)thickness._RightTag.LogicalExpr).HasTagExpression)
+                    if (thickness._RightTag.LogicalExpr != null && thickness._RightTag.LogicalExpr.HasTagExpression)
                         thickness.Right.Value = ((GButtonThickness)sender).Right.Value;
                     else if (!thickness.InUndoRedo)
                         thickness._RightTag.Expression = thickness._Right.ToString("F0");
                 }
                 else if (e.PropertyName == "BTTop")
                 {
-                    if (thickness._TopTag.LogicalExpr != null && ((ILogicalUnit)thickness._TopTag.LogicalExpr).HasTagExpression)
+                    if (thickness._TopTag.LogicalExpr != null && thickness._TopTag.LogicalExpr.HasTagExpression)
                         thickness.Top.Value = ((GButtonThickness)sender).Top.Value;
                     else if (!thickness.InUndoRedo)
                         thickness._TopTag.Expression = thickness._Top.ToString("F0");
                 }
                 else if (e.PropertyName == "BTBottom")
                 {
-                    if (thickness._BottomTag.LogicalExpr != null && ((ILogicalUnit)thickness._BottomTag.LogicalExpr).HasTagExpression)
+                    if (thickness._BottomTag.LogicalExpr != null && thickness._BottomTag.LogicalExpr.HasTagExpression)
                         thickness.Bottom.Value = ((GButtonThickness)sender).Bottom.Value;
                     else if (!thickness.InUndoRedo)
                         thickness._BottomTag.Expression = thickness._Bottom.ToString("F0");
@@ -364,7 +364,7 @@ namespace Graphics.Objects
                 MouseDoubleClick.IsEnabled = standardAction;
 
                 // Script tabs are refreshed only when the button sits inside a GView.
-                var w = WPFHelper.GetVisualParent<GView>((Visual)Component);
+                var w = WPFHelper.GetVisualParent<GView>(Component);
                 if (w != null)
                     w.UpdateScriptTabs(this);
                 return;

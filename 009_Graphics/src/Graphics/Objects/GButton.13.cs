@@ -102,7 +102,7 @@ namespace Graphics.Objects
         }
         private void CompoundDo(bool begin)
         {
-            var gview = WPFHelper.GetVisualParent<GView>((Visual)Component);
+            var gview = WPFHelper.GetVisualParent<GView>(Component);
             // Outside a GView no undo grouping happens.
             if (gview == null) return;
 
@@ -241,8 +241,8 @@ namespace Graphics.Objects
             // marshalled to the component's dispatcher.
             if (disposed)
                 return;
-            if (Component != null && ((DispatcherObject)Component).Dispatcher != null)
-                ((DispatcherObject)Component).Dispatcher.Invoke(new Action(SyncMouseWhileSubscription));
+            if (Component != null && Component.Dispatcher != null)
+                Component.Dispatcher.Invoke(new Action(SyncMouseWhileSubscription));
         }
     }
 }

@@ -71,9 +71,9 @@ public partial class GButton : AbstractGObjectWithActionRotatable, INumberOfDeci
 	{
 		// Ticks run on a thread-pool thread, so work is marshalled to the component's dispatcher
 		// and skipped after disposal.
-		if (!disposed && Component != null && ((DispatcherObject)Component).Dispatcher != null)
+		if (!disposed && Component != null && Component.Dispatcher != null)
 		{
-			((DispatcherObject)Component).Dispatcher.Invoke(UpdateMouseWhileSubscription);
+            Component.Dispatcher.Invoke(UpdateMouseWhileSubscription);
 		}
 	}
 

@@ -125,7 +125,7 @@ namespace Graphics.Objects
 										}
 										else
 										{
-											Message += imageRowStart + " width:" + imageWidth + "px; height:" + (int)(Size._Height * ((double)image.Width / (double)image.Height)) + imageRowEnd;
+											Message += imageRowStart + " width:" + imageWidth + "px; height:" + (int)(Size._Height * (image.Width / (double)image.Height)) + imageRowEnd;
 										};
 									}
 									else
@@ -141,7 +141,7 @@ namespace Graphics.Objects
 										}
 										else
 										{
-											Message += imageRowStart + " width:" + (int)(Size._Width * ((double)image.Height / (double)image.Width)) + "px; height:" + imageHeight + imageRowEnd;
+											Message += imageRowStart + " width:" + (int)(Size._Width * (image.Height / (double)image.Width)) + "px; height:" + imageHeight + imageRowEnd;
 										};
 									};
 								};

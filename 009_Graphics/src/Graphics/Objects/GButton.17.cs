@@ -619,7 +619,7 @@ namespace Graphics.Objects
                     }
                 }
 
-                if (Tooltip.LogicalExpr != null && ((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                if (Tooltip.LogicalExpr != null && Tooltip.LogicalExpr.HasTagExpression)
                 {
                     htmlExpressions += HTMLToolTipCode;
                 }

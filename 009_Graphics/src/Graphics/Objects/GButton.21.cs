@@ -256,9 +256,9 @@ namespace Graphics.Objects
 				// cannot raise a resize or wrap refresh into this half-disposed object.
 				if (layoutGrid != null)
 				{
-					((FrameworkElement)layoutGrid).SizeChanged -= OnButtonSizeChanged;
-					((UIElement)layoutGrid).LayoutUpdated -= OnWrapRefresh;
-					((Panel)layoutGrid).Children.Clear();
+                    layoutGrid.SizeChanged -= OnButtonSizeChanged;
+                    layoutGrid.LayoutUpdated -= OnWrapRefresh;
+                    layoutGrid.Children.Clear();
 					layoutGrid = null;
 				}
 
@@ -266,12 +266,12 @@ namespace Graphics.Objects
 				// refresh cannot trigger the hover, pressed or check handlers.
 				if (buttonElement != null)
 				{
-					((UIElement)buttonElement).MouseEnter -= HandleMouseOverUpdate;
-					((UIElement)buttonElement).MouseLeave -= HandleMouseLeaveUpdate;
-					((UIElement)buttonElement).MouseDown -= ApplyPressedVisual;
-					((UIElement)buttonElement).MouseUp -= UpdateHoverVisual;
-					((UIElement)buttonElement).PreviewKeyDown -= HandleKeyDown;
-					((UIElement)buttonElement).PreviewKeyUp -= HandleKeyUp;
+                    buttonElement.MouseEnter -= HandleMouseOverUpdate;
+                    buttonElement.MouseLeave -= HandleMouseLeaveUpdate;
+                    buttonElement.MouseDown -= ApplyPressedVisual;
+                    buttonElement.MouseUp -= UpdateHoverVisual;
+                    buttonElement.PreviewKeyDown -= HandleKeyDown;
+                    buttonElement.PreviewKeyUp -= HandleKeyUp;
 					// Checked and Unchecked exist only on a ToggleButton, so they are detached
 					// only when the element is one.
 					if (buttonElement is ToggleButton)
@@ -283,10 +283,10 @@ namespace Graphics.Objects
 					// thread is alive and in the Running state. In any other state, including an
 					// idle wait, it is skipped rather than queued, so disposal never blocks on a
 					// thread that is not pumping.
-					if (((UIElement)buttonElement).Dispatcher.Thread.IsAlive
-						&& ((UIElement)buttonElement).Dispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
+					if (buttonElement.Dispatcher.Thread.IsAlive
+						&& buttonElement.Dispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
 					{
-						((UIElement)buttonElement).Dispatcher.Invoke(new Action(RefreshButtonContent));
+                        buttonElement.Dispatcher.Invoke(new Action(RefreshButtonContent));
 					}
 					// Cleared only after the refresh call, so RefreshButtonContent runs while the
 					// field still holds the element.

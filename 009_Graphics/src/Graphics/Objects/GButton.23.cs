@@ -219,7 +219,7 @@ namespace Graphics.Objects
                                                    borderBrush.SelectedBrush);
 
             ((ButtonBase)buttonElement).FontFamily = fontFormat.GetFontFamily();
-            fontFormat.Load((ButtonBase)buttonElement as Control);
+            fontFormat.Load((ButtonBase)buttonElement);
 
             // The toggle tag editor is enabled only when the button works as a toggle.
             ButtonToggleButton.Tag.IsEnabled = ButtonToggleButton.ToggleButton.Value;
@@ -240,13 +240,13 @@ namespace Graphics.Objects
                 ((ButtonBase)buttonElement).BorderBrush = BorderBrush.SelectedBrush;
             }
 
-            ((UIElement)buttonElement).MouseEnter += new MouseEventHandler(HandleMouseOverUpdate);
+            buttonElement.MouseEnter += new MouseEventHandler(HandleMouseOverUpdate);
 
-            ((UIElement)buttonElement).MouseLeave += new MouseEventHandler(HandleMouseLeaveUpdate);
+            buttonElement.MouseLeave += new MouseEventHandler(HandleMouseLeaveUpdate);
 
-            ((UIElement)buttonElement).PreviewMouseDown += new MouseButtonEventHandler(ApplyPressedVisual);
+            buttonElement.PreviewMouseDown += new MouseButtonEventHandler(ApplyPressedVisual);
 
-            ((UIElement)buttonElement).PreviewMouseUp += new MouseButtonEventHandler(UpdateHoverVisual);
+            buttonElement.PreviewMouseUp += new MouseButtonEventHandler(UpdateHoverVisual);
 
             // The wrapping grid is created only once, so its SizeChanged and LayoutUpdated
             // handlers are attached a single time.
@@ -262,10 +262,10 @@ namespace Graphics.Objects
                 // subscribed.
                 if (!IsSubscribed && !ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
                 {
-                    ((FrameworkElement)layoutGrid).SizeChanged += new SizeChangedEventHandler(OnButtonSizeChanged);
+                    layoutGrid.SizeChanged += new SizeChangedEventHandler(OnButtonSizeChanged);
                 }
 
-                ((UIElement)layoutGrid).LayoutUpdated += new EventHandler(OnWrapRefresh);
+                layoutGrid.LayoutUpdated += new EventHandler(OnWrapRefresh);
             }
 
             return layoutGrid;

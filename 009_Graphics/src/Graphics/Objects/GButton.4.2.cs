@@ -99,7 +99,7 @@ namespace Graphics.Objects
         /// </summary>
         private void HandleKeyDown(object sender, System.Windows.Input.KeyEventArgs args)
         {
-            if (!PermissionHandler.CanEditDoAction((IObjectSecurity)this))
+            if (!PermissionHandler.CanEditDoAction(this))
             {
                 return;
             }
@@ -162,7 +162,7 @@ namespace Graphics.Objects
         /// </summary>
         private void HandleKeyUp(object sender, System.Windows.Input.KeyEventArgs args)
         {
-            if (!PermissionHandler.CanEditDoAction((IObjectSecurity)this))
+            if (!PermissionHandler.CanEditDoAction(this))
             {
                 return;
             }

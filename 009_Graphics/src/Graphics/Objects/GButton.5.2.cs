@@ -32,13 +32,13 @@ namespace Graphics.Objects
 
             // Only a static text expression is restored to its initial value; a LogicalExpr that
             // is null counts as static.
-            if (expression != null && (((ILogicalUnit)expression.LogicalExpr) == null || !((ILogicalUnit)expression.LogicalExpr).HasTagExpression))
+            if (expression != null && (expression.LogicalExpr == null || !expression.LogicalExpr.HasTagExpression))
                 expression.Expression = expression.InitialValue;
 
             foregroundBrush.SelectedBrush = foregroundBrush.InitialValue;
 
             var button = buttonElement as ToggleButton;
-            if (button != null && ButtonToggleButton.Tag != null && (((ILogicalUnit)ButtonToggleButton.Tag.LogicalExpr) == null || !((ILogicalUnit)ButtonToggleButton.Tag.LogicalExpr).HasTagExpression))
+            if (button != null && ButtonToggleButton.Tag != null && (ButtonToggleButton.Tag.LogicalExpr == null || !ButtonToggleButton.Tag.LogicalExpr.HasTagExpression))
             {
                 bool value;
                 // An initial value that does not parse as a bool, including null or empty, leaves

@@ -119,7 +119,7 @@ namespace Graphics.Objects
 			    // An empty parse means no angle expression, so only the static angle is used.
 			    if (command2 != "")
 			    {
-				    command = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(((Kernel.Logic.ILogicalUnit)GAngle.Angle.LogicalExpr).FunctionName));
+				    command = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(GAngle.Angle.LogicalExpr.FunctionName));
 				    // Keeps only the text after the first '=' and drops a trailing semicolon, so
 				    // "a = Tag1 * 2;" becomes "Tag1 * 2". With no '=', IndexOf gives -1 and the
 				    // whole text is kept.

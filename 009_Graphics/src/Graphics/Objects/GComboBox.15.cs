@@ -27,7 +27,7 @@ namespace Graphics.Objects
 
 		void HandlePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if ((object)_component == null)
+			if (_component == null)
 				return;
 			if (e.PropertyName == "IsCommonPropertyEqual")
 				return;
@@ -36,13 +36,13 @@ namespace Graphics.Objects
 			if (sender == null)
 				return;
 
-			if (sender == (object)comboItems)
+			if (sender == comboItems)
 			{
 				SetChanged("CBItems");
 				return;
 			}
 
-			if (sender == (object)selectionChanged)
+			if (sender == selectionChanged)
 			{
 				// Notifications raised while the expression compiles do not mark the property
 				// changed.
@@ -51,20 +51,20 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)inputEnabled)
+			if (sender == inputEnabled)
 			{
 				comboBox.IsEditable = inputEnabled.ExpressionBool;
 				SetChanged("InputEnabled");
 				return;
 			}
 
-			if (sender == (object)esign)
+			if (sender == esign)
 			{
 				SetChanged("Esign");
 				return;
 			}
 
-			if (sender == (object)selectedIndex)
+			if (sender == selectedIndex)
 			{
 				// In the designer the change is only recorded. In live mode it is applied now if
 				// the list is loaded; otherwise it is queued under this name to run when the
@@ -80,8 +80,8 @@ namespace Graphics.Objects
 
 			// AcceptReservedWords and IsEnabled changes on selectedText skip this branch and fall
 			// through to the later checks and then the base handler.
-			if (sender == (object)selectedText
-				&& e.PropertyName != "AcceptReservedWords"
+			if (sender == selectedText
+                && e.PropertyName != "AcceptReservedWords"
 				&& e.PropertyName != "IsEnabled")
 			{
 				if (!ConfigSuite.RuntimeConfiguration.Program.IsRuntime)
@@ -93,7 +93,7 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)cornerRadius)
+			if (sender == cornerRadius)
 			{
 				if (comboBox != null)
 					UpdateComboBoxStyle();
@@ -101,10 +101,10 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)foreground)
+			if (sender == foreground)
 			{
 				// The content control's grid, when present, takes precedence over Component.
-				if ((object)ContentControlComponent != null)
+				if (ContentControlComponent != null)
 					((ComboBox)ChildrenOf(ContentControlComponent)[0]).Foreground = foreground.SelectedBrush;
 				else
 					((ComboBox)ChildrenOf(Component)[0]).Foreground = foreground.SelectedBrush;
@@ -112,7 +112,7 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)foreground.Expression)
+			if (sender == foreground.Expression)
 			{
 				if (foreground.IsDynamic)
 				{
@@ -121,7 +121,7 @@ namespace Graphics.Objects
 					// the expression is still marked changed.
 					if (brush != null)
 					{
-						if ((object)ContentControlComponent != null)
+						if (ContentControlComponent != null)
 							((ComboBox)ChildrenOf(ContentControlComponent)[0]).Foreground = brush;
 						else
 							((ComboBox)ChildrenOf(Component)[0]).Foreground = brush;
@@ -132,9 +132,9 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)background)
+			if (sender == background)
 			{
-				if ((object)ContentControlComponent != null)
+				if (ContentControlComponent != null)
 				{
 					ApplyItemBackground(ChildrenOf(ContentControlComponent)[0] as ComboBox, background.SelectedBrush);
 					// The refresh is queued on the dispatcher and is skipped when DispatcherObject
@@ -150,14 +150,14 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)background.Expression)
+			if (sender == background.Expression)
 			{
 				if (background.IsDynamic)
 				{
 					Brush brush = background.ConvertToBrush(true);
 					if (brush != null)
 					{
-						if ((object)ContentControlComponent != null)
+						if (ContentControlComponent != null)
 						{
 							ApplyItemBackground(ChildrenOf(ContentControlComponent)[0] as ComboBox, brush);
 							DispatcherObject?.InvokeAsync(new System.Action(RefreshContentDynamicBackground));
@@ -174,13 +174,13 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)highlightItem)
+			if (sender == highlightItem)
 			{
 				SetChanged("HighlightItem");
 				return;
 			}
 
-			if (sender == (object)highlightItem.Expression)
+			if (sender == highlightItem.Expression)
 			{
 				if (highlightItem.IsDynamic)
 				{
@@ -206,7 +206,7 @@ namespace Graphics.Objects
 				return;
 
 			bool itemsChanged = false;
-			if (sender == (object)itemsList)
+			if (sender == itemsList)
 			{
 				// Only these names mark the list changed; other itemsList changes fall through to
 				// the base handler.
@@ -232,7 +232,7 @@ namespace Graphics.Objects
 				return;
 			}
 
-			if (sender == (object)numberOfDecimals)
+			if (sender == numberOfDecimals)
 			{
 				SetChanged("NumberOfDecimals");
 				return;

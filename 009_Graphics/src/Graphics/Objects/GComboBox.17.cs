@@ -85,7 +85,7 @@ namespace Graphics.Objects
             esignInProgress = false;
             if (matchingItem != null)
             {
-                if (comboBox.SelectedItem == null || !((object) comboBox.SelectedItem).Equals(matchingItem))
+                if (comboBox.SelectedItem == null || !comboBox.SelectedItem.Equals(matchingItem))
                 {
                     comboBox.SelectedItem = matchingItem;
                 }

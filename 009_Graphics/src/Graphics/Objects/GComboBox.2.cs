@@ -158,7 +158,7 @@ namespace Graphics.Objects
             {
                 // Inserting before the final character puts the rtl rule inside the style
                 // attribute's closing quote.
-                str = $"\t\t\t\t<option id=\"opt{cptr}{Name}\" {GetLegendStyle.Insert(GetLegendStyle.Length - 1, root)} value='{cptr}'>@{((AbstractTypeString)(DynamicVector)runtimeTag).AtomicName}</option>\n";
+                str = $"\t\t\t\t<option id=\"opt{cptr}{Name}\" {GetLegendStyle.Insert(GetLegendStyle.Length - 1, root)} value='{cptr}'>@{((DynamicVector)runtimeTag).AtomicName}</option>\n";
                 dynamicReload = true;
                 if (optionIds == null)
                 {
@@ -177,7 +177,7 @@ namespace Graphics.Objects
 
             for (int i = 0; i < iTags.Count; i++)
             {
-                str = $"\t\t\t\t<option id=\"opt{cptr}{Name}\" {GetLegendStyle.Insert(GetLegendStyle.Length - 1, root)}value='{cptr}'>@{((ITypeString)iTags[i]).AtomicName}</option>\n";
+                str = $"\t\t\t\t<option id=\"opt{cptr}{Name}\" {GetLegendStyle.Insert(GetLegendStyle.Length - 1, root)}value='{cptr}'>@{iTags[i].AtomicName}</option>\n";
                 value += str;
                 cptr++;
             }

@@ -72,7 +72,7 @@ namespace Graphics.Objects
                     IEvent tempEvent = _engine.CreateEvent(EngEventType.Simple, TagEventType.Asynchronous);
                     tempEvent.Id = 2;
                     tempEvent.Info = tagProperties[key];
-                    tempEvent.Handler = this as IEventHandler;
+                    tempEvent.Handler = this;
                     lock (itemEvents)
                     {
                         itemEvents.Add(key, tempEvent);

@@ -66,8 +66,8 @@ namespace Graphics.Objects
       // Initial values are forced only when both properties exist and neither is driven by a tag
       // expression.
       if (selectedIndex != null && selectedText != null
-          && (selectedIndex.LogicalExpr == null || !((ILogicalUnit)selectedIndex.LogicalExpr).HasTagExpression)
-          && (selectedText.LogicalExpr == null || !((ILogicalUnit)selectedText.LogicalExpr).HasTagExpression))
+          && (selectedIndex.LogicalExpr == null || !selectedIndex.LogicalExpr.HasTagExpression)
+          && (selectedText.LogicalExpr == null || !selectedText.LogicalExpr.HasTagExpression))
       {
         // Nessun tag collegato: ripristino dei valori iniziali
         selectedIndex.Expression = selectedIndex.InitialValue;

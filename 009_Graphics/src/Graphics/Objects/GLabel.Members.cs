@@ -509,7 +509,7 @@ namespace Graphics.Objects
         public override void SetObjectInitValues()
         {
             base.SetObjectInitValues();
-            if (expression.LogicalExpr == null || !((ILogicalUnit)expression.LogicalExpr).HasTagExpression)
+            if (expression.LogicalExpr == null || !expression.LogicalExpr.HasTagExpression)
                 expression.Expression = expression.InitialValue;
         }
 

@@ -17,7 +17,7 @@ namespace Graphics.Objects
         /// </summary>
         public void SetSelectedText()
         {
-            ListBox lstbox = m_oListBox as ListBox;
+            ListBox lstbox = m_oListBox;
             ListBoxItem itemToSet = null;
 
             if (Kernel.Tag.ViewerTagManager.IsRunning)

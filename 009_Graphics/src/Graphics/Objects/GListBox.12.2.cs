@@ -86,15 +86,15 @@ namespace Graphics.Objects
 			{
 				// The WindowBrushKey resource is replaced rather than added, since adding a key
 				// already present throws.
-				if (((FrameworkElement)m_oListBox).Resources.Contains(SystemColors.WindowBrushKey))
+				if (m_oListBox.Resources.Contains(SystemColors.WindowBrushKey))
 				{
-					((FrameworkElement)m_oListBox).Resources.Remove(SystemColors.WindowBrushKey);
+                    m_oListBox.Resources.Remove(SystemColors.WindowBrushKey);
 				}
-				((FrameworkElement)m_oListBox).Resources.Add(SystemColors.WindowBrushKey, _highlightItem.SelectedBrush);
+                m_oListBox.Resources.Add(SystemColors.WindowBrushKey, _highlightItem.SelectedBrush);
 			}
 
 			listBoxItem.BorderThickness = new Thickness(0);
-			((ItemsControl)m_oListBox).Items.Add(listBoxItem);
+            m_oListBox.Items.Add(listBoxItem);
 		}
 
 		private void ProcessSelectedIndexChanged()
@@ -115,11 +115,11 @@ namespace Graphics.Objects
 					if (tagProperty != null)
 					{
 						string strA = m_exprSelectedIndex.Expression;
-						int num = ((Selector)m_oListBox).SelectedIndex;
+						int num = m_oListBox.SelectedIndex;
 						// The tag value is copied only when it differs from the shown selection
 						// and is a valid item position, so a tag value of 5 with three items
 						// leaves the stored index unchanged.
-						if (strA != num.ToString() && ((ItemsControl)m_oListBox).Items.Count > tagProperty.ValueInt)
+						if (strA != num.ToString() && m_oListBox.Items.Count > tagProperty.ValueInt)
 						{
 							m_exprSelectedIndex.Expression = tagProperty.ValueString;
 						}
@@ -130,7 +130,7 @@ namespace Graphics.Objects
 				// clears the selection.
 				int selectedIndex = Convert.ToInt32(m_exprSelectedIndex.Expression) < 0 ? -1 : Convert.ToInt32(m_exprSelectedIndex.Expression);
 				checkEsignOnChanged = false;
-				((Selector)m_oListBox).SelectedIndex = selectedIndex;
+                m_oListBox.SelectedIndex = selectedIndex;
 				checkEsignOnChanged = true;
 			}
 			catch (FormatException)
@@ -173,7 +173,7 @@ namespace Graphics.Objects
 			}
 			if (checkEsignOnChanged && ConfigSuite.ProjectSettings.ProjectSettingsHandler.AuditEnabled && HasEsign())
 			{
-				ListBoxItem selectedItem = ((Selector)m_oListBox).SelectedItem as ListBoxItem;
+				ListBoxItem selectedItem = m_oListBox.SelectedItem as ListBoxItem;
 				if (selectedItem != null)
 				{
 					_esign.ValueParam = selectedItem.Content.ToString();
@@ -185,11 +185,11 @@ namespace Graphics.Objects
 					checkEsignOnChanged = false;
 					if (e.RemovedItems.Count > 0)
 					{
-						((Selector)m_oListBox).SelectedItem = e.RemovedItems[0];
+                        m_oListBox.SelectedItem = e.RemovedItems[0];
 					}
 					else
 					{
-						((Selector)m_oListBox).SelectedItem = null;
+                        m_oListBox.SelectedItem = null;
 					}
 					return;
 				}

@@ -76,8 +76,8 @@ namespace Graphics.Objects
                 if (!string.IsNullOrEmpty(SelectedIndex.Expr))
                 {
                     // The position in the list's items, e.g. the third item gives "2".
-                    if (m_exprSelectedIndex.Expression != ((CollectionView)((ItemsControl)this.m_oListBox).Items).IndexOf((object)lbi).ToString())
-                        s = ((CollectionView)((ItemsControl)this.m_oListBox).Items).IndexOf((object)lbi).ToString();
+                    if (m_exprSelectedIndex.Expression != m_oListBox.Items.IndexOf(lbi).ToString())
+                        s = m_oListBox.Items.IndexOf(lbi).ToString();
                 }
             }
             else if (m_exprSelectedIndex.Expression != "-1")
@@ -102,20 +102,20 @@ namespace Graphics.Objects
 
             // Each font property is copied only when it differs, which avoids needless property
             // sets.
-            if ((object)((Control)m_oListBox).FontFamily != (object)((Control)lbi).FontFamily)
-                ((Control)m_oListBox).FontFamily = ((Control)lbi).FontFamily;
+            if (m_oListBox.FontFamily != lbi.FontFamily)
+                m_oListBox.FontFamily = lbi.FontFamily;
 
-            if (((Control)m_oListBox).FontSize != ((Control)lbi).FontSize)
-                ((Control)m_oListBox).FontSize = ((Control)lbi).FontSize;
+            if (m_oListBox.FontSize != lbi.FontSize)
+                m_oListBox.FontSize = lbi.FontSize;
 
-            if (((Control)m_oListBox).FontStyle != ((Control)lbi).FontStyle)
-                ((Control)m_oListBox).FontStyle = ((Control)lbi).FontStyle;
+            if (m_oListBox.FontStyle != lbi.FontStyle)
+                m_oListBox.FontStyle = lbi.FontStyle;
 
-            if (((Control)m_oListBox).FontStretch != ((Control)lbi).FontStretch)
-                ((Control)m_oListBox).FontStretch = ((Control)lbi).FontStretch;
+            if (m_oListBox.FontStretch != lbi.FontStretch)
+                m_oListBox.FontStretch = lbi.FontStretch;
 
-            if (((Control)m_oListBox).FontWeight != ((Control)lbi).FontWeight)
-                ((Control)m_oListBox).FontWeight = ((Control)lbi).FontWeight;
+            if (m_oListBox.FontWeight != lbi.FontWeight)
+                m_oListBox.FontWeight = lbi.FontWeight;
             return;
         }
 
@@ -152,7 +152,7 @@ namespace Graphics.Objects
             object local = this.CompiledObject.getScreenTagValue(tagName);
             // A missing value is returned as "".
             if (local == null)
-                local = (object)"";
+                local = "";
 
             str = local.ToString();
             return str;

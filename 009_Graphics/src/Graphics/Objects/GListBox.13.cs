@@ -88,13 +88,13 @@ namespace Graphics.Objects
                 {
                     m_lSubscribedItems.Remove(property);
                 }
-                foreach (ListBoxItem item in ((ItemsControl)m_oListBox).Items)
+                foreach (ListBoxItem item in m_oListBox.Items)
                 {
-                    if (((item as FrameworkElement).Tag is GListBoxTagItem))
+                    if ((item.Tag is GListBoxTagItem))
                     {
-                        if ((item as FrameworkElement).Tag.Equals(property))
+                        if (item.Tag.Equals(property))
                         {
-                            ((ItemsControl)m_oListBox).Items.Remove(item);
+                            m_oListBox.Items.Remove(item);
                             // Stop here because removing from Items while the foreach runs would
                             // break the enumeration; only the first matching entry is removed.
                             break;
@@ -139,11 +139,11 @@ namespace Graphics.Objects
             base.ParentDocument.CompiledObject_ScreenTagChangedDelegate(screenTagName);
 
             // Keeps the selected position, not the selected item, across UpdateGListBox.
-            int selectedCurrentIndex = ((Selector)m_oListBox).SelectedIndex;
+            int selectedCurrentIndex = m_oListBox.SelectedIndex;
 
             UpdateGListBox();
 
-            ((Selector)m_oListBox).SelectedIndex = selectedCurrentIndex;
+            m_oListBox.SelectedIndex = selectedCurrentIndex;
 
         }
 

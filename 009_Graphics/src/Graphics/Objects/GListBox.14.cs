@@ -19,9 +19,9 @@ namespace Graphics.Objects
         public void RemoveSelectedItem()
         {
             // SelectedIndex is -1 when nothing is selected.
-            if (((Selector)m_oListBox).SelectedIndex > -1)
+            if (m_oListBox.SelectedIndex > -1)
             {
-                RemoveItemAt(((Selector)m_oListBox).SelectedIndex);
+                RemoveItemAt(m_oListBox.SelectedIndex);
             }
         }
 
@@ -95,7 +95,7 @@ namespace Graphics.Objects
         public void InsertRuntimeItems(String itemName, String member, Boolean isTag, Boolean isScreenTag)
         {
             // Keep the selection so it can be restored after the list is rebuilt.
-            var idx = ((Selector)m_oListBox).SelectedIndex;
+            var idx = m_oListBox.SelectedIndex;
             if (!isTag) {
                 if (_runtimeItems == null)
                 {
@@ -137,7 +137,7 @@ namespace Graphics.Objects
                 }
                 UpdateGListBox();
             }
-            ((Selector)m_oListBox).SelectedIndex = idx;
+            m_oListBox.SelectedIndex = idx;
             hasChanhedItemsFromScript = true;
         }
     }

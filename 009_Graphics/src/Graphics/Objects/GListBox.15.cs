@@ -16,11 +16,11 @@ namespace Graphics.Objects
             if (index <= -1)
                 return;
 
-            if (index >= (m_oListBox as ListBox).Items.Count)
+            if (index >= m_oListBox.Items.Count)
                 return;
 
             var matcher = new ListBoxItemMatcher();
-            matcher.cbItem = (m_oListBox as ListBox).Items[index] as ListBoxItem;
+            matcher.cbItem = m_oListBox.Items[index] as ListBoxItem;
             var item = matcher.cbItem;
 
             if (item == null || item.Tag == null)
@@ -91,7 +91,7 @@ namespace Graphics.Objects
                 if (_itemTextDictionary.ContainsKey(item))
                     _itemTextDictionary.Remove(item);
 
-            (m_oListBox as ListBox).Items.RemoveAt(index);
+            m_oListBox.Items.RemoveAt(index);
             hasChanhedItemsFromScript = true;
         }
 
@@ -99,7 +99,7 @@ namespace Graphics.Objects
         {
             // Each removal shifts the remaining items down, so index 0 is always the next one. An
             // empty list does nothing.
-            while((m_oListBox as ListBox).Items.Count > 0)
+            while(m_oListBox.Items.Count > 0)
             {
                 RemoveItemAt(0);
             }

@@ -71,7 +71,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            foreach (ListBoxItem listBoxItem in ((ItemsControl)m_oListBox).ItemContainerGenerator.Items)
+            foreach (ListBoxItem listBoxItem in m_oListBox.ItemContainerGenerator.Items)
             {
                 // Only containers with an entry in the text dictionary are retranslated; the
                 // others keep their current content.
@@ -181,7 +181,7 @@ namespace Graphics.Objects
 
                 if (m_oListBox != null)
                 {
-                    _foreground.SelectedBrush = ((Control)m_oListBox).Foreground;
+                    _foreground.SelectedBrush = m_oListBox.Foreground;
                 }
                 else
                 {
@@ -203,7 +203,7 @@ namespace Graphics.Objects
 
                 if (m_oListBox != null)
                 {
-                    _background.SelectedBrush = ((Control)m_oListBox).Foreground;
+                    _background.SelectedBrush = m_oListBox.Foreground;
                 }
                 else
                 {

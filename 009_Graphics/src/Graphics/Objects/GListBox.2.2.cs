@@ -241,7 +241,7 @@ namespace Graphics.Objects
                 {
                     var _selectedText = SelectedText.OnOpenValue;
                     SelectedText.Expression = _selectedText;
-                    ((System.Windows.Controls.Primitives.Selector)m_oListBox).SelectedItem = _selectedText;
+                    m_oListBox.SelectedItem = _selectedText;
                     SelectedText.OnOpenValue = null;
                 }
             }

@@ -19,12 +19,12 @@ namespace Graphics.Objects
             if (m_oListBox != null)
             {
                 for (int i = 0;
-                    i < ((ListBox)m_oListBox).Items.Count;
+                    i < m_oListBox.Items.Count;
                     i++)
                 {
-                    ((Control)((ListBox)m_oListBox).Items[i]).Background = _background.SelectedBrush;
+                    ((Control)m_oListBox.Items[i]).Background = _background.SelectedBrush;
                 }
-                ((ListBox)m_oListBox).SelectedItem = null;
+                m_oListBox.SelectedItem = null;
                 lbi.Background = _highlightItem.SelectedBrush;
             }
         }

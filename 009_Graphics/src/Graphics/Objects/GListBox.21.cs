@@ -51,7 +51,7 @@ namespace Graphics.Objects
                 string line;
                 while (j < iterTags.Count)
                 {
-                    line = "\t\t\t\t<option id=\"opt" + (cont).ToString() + objName + "\" " + GetLegendStyle.Insert(GetLegendStyle.Length - 1, style) + "value='" + (cont).ToString() + "'>" + "@" + ((ITypeString)iterTags[j]).AtomicName + "</option>\n";
+                    line = "\t\t\t\t<option id=\"opt" + (cont).ToString() + objName + "\" " + GetLegendStyle.Insert(GetLegendStyle.Length - 1, style) + "value='" + (cont).ToString() + "'>" + "@" + iterTags[j].AtomicName + "</option>\n";
                     txtToReturn += line;
                     cont++;
                     j = j + 1;

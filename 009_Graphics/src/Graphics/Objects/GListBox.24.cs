@@ -19,13 +19,13 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         public System.Boolean Equals(GListBoxTagItem other)
         {
             // Each name field must hold a string, because the casts throw for any other type.
-            return (((System.String)this.TagName).Equals((System.String)other.TagName, System.StringComparison.CurrentCultureIgnoreCase) && ((System.String)this.MemberName).Equals((System.String)other.MemberName, System.StringComparison.CurrentCultureIgnoreCase) && ((System.String)this.Property).Equals((System.String)other.Property, System.StringComparison.CurrentCultureIgnoreCase) && this.Index.Equals(other.Index) && this.TagIndex.Equals(other.TagIndex));
+            return (TagName.Equals(other.TagName, System.StringComparison.CurrentCultureIgnoreCase) && MemberName.Equals(other.MemberName, System.StringComparison.CurrentCultureIgnoreCase) && Property.Equals(other.Property, System.StringComparison.CurrentCultureIgnoreCase) && this.Index.Equals(other.Index) && this.TagIndex.Equals(other.TagIndex));
         }
 
         public virtual void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((System.Object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -54,12 +54,12 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         /// </summary>
         public override System.Int32 GetHashCode()
         {
-            return (System.StringComparer.CurrentCultureIgnoreCase.GetHashCode((System.String)this.TagName) + this.Index);
+            return (System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(TagName) + this.Index);
         }
 
         public System.Boolean Equals(GListBoxRuntimeItem other)
         {
-            return (((System.String)this.TagName).Equals((System.String)other.TagName, System.StringComparison.CurrentCultureIgnoreCase) && this.Index.Equals(other.Index));
+            return (TagName.Equals(other.TagName, System.StringComparison.CurrentCultureIgnoreCase) && this.Index.Equals(other.Index));
         }
 
         public System.String TagName;
@@ -70,7 +70,7 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         public virtual void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((System.Object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         protected void Dispose(bool disposing)
@@ -97,9 +97,9 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         /// </summary>
         public System.Int32 CompareTo(GListBoxTagItem other)
         {
-            if (((System.String)this.TagName).Equals((System.String)other.TagName, System.StringComparison.CurrentCultureIgnoreCase))
+            if (TagName.Equals(other.TagName, System.StringComparison.CurrentCultureIgnoreCase))
             {
-                if (((System.String)this.MemberName).Equals((System.String)other.MemberName, System.StringComparison.CurrentCultureIgnoreCase))
+                if (MemberName.Equals(other.MemberName, System.StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (other.Index == this.Index)
                     {
@@ -120,7 +120,7 @@ internal partial class GListBox : AbstractGObjectWithActionRotatable, System.ICl
         public virtual void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((System.Object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         protected void Dispose(bool disposing)

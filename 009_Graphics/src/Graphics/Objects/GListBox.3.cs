@@ -19,26 +19,26 @@ namespace Graphics.Objects
             switch (verticalTextAlign)
             {
                 case 0:
-                    ((Control)m_oListBox).VerticalContentAlignment = VerticalAlignment.Center;
+                    m_oListBox.VerticalContentAlignment = VerticalAlignment.Center;
                     break;
                 case 1:
-                    ((Control)m_oListBox).VerticalContentAlignment = VerticalAlignment.Bottom;
+                    m_oListBox.VerticalContentAlignment = VerticalAlignment.Bottom;
                     break;
                 case 2:
-                    ((Control)m_oListBox).VerticalContentAlignment = VerticalAlignment.Top;
+                    m_oListBox.VerticalContentAlignment = VerticalAlignment.Top;
                     break;
             }
 
             switch (ItemsList.SelectedIndexHorizontal)
             {
                 case 0:
-                    ((Control)m_oListBox).HorizontalContentAlignment = HorizontalAlignment.Left;
+                    m_oListBox.HorizontalContentAlignment = HorizontalAlignment.Left;
                     return;
                 case 1:
-                    ((Control)m_oListBox).HorizontalContentAlignment = HorizontalAlignment.Center;
+                    m_oListBox.HorizontalContentAlignment = HorizontalAlignment.Center;
                     return;
                 case 2:
-                    ((Control)m_oListBox).HorizontalContentAlignment = HorizontalAlignment.Right;
+                    m_oListBox.HorizontalContentAlignment = HorizontalAlignment.Right;
                     return;
             }
         }
@@ -48,7 +48,7 @@ namespace Graphics.Objects
             base.InitializeCacheFunctions();
 
             // The current selection is kept unless a tag-bound index or text gives another one.
-            int index = ((Selector)m_oListBox).SelectedIndex;
+            int index = m_oListBox.SelectedIndex;
             // The flag stays set while the items are rebuilt and the selection restored; the
             // selection-changed action then runs only once, below, and only if an item is
             // selected.
@@ -66,9 +66,9 @@ namespace Graphics.Objects
             {
                 // The first item whose content text equals the bound text wins; if none matches,
                 // the earlier index stays.
-                for (int i = 0; i < ((Selector)m_oListBox).Items.Count; i++)
+                for (int i = 0; i < m_oListBox.Items.Count; i++)
                 {
-                    ListBoxItem item = ((Selector)m_oListBox).Items[i] as ListBoxItem;
+                    ListBoxItem item = m_oListBox.Items[i] as ListBoxItem;
                     if (item != null && item.Content != null && item.Content.ToString() == m_exprSelectedText.Expression)
                     {
                         index = i;
@@ -77,10 +77,10 @@ namespace Graphics.Objects
                 }
             }
 
-            ((Selector)m_oListBox).SelectedIndex = index;
+            m_oListBox.SelectedIndex = index;
             _resetingCache = false;
 
-            if (((Selector)m_oListBox).SelectedIndex >= 0)
+            if (m_oListBox.SelectedIndex >= 0)
                 ExecuteSelecionChanged();
         }
 
@@ -120,12 +120,12 @@ namespace Graphics.Objects
                     int index;
                     if (!int.TryParse(m_exprSelectedIndex.InitialValue, out index))
                         index = -1;
-                    ((Selector)m_oListBox).SelectedIndex = index;
+                    m_oListBox.SelectedIndex = index;
                 }
             }
 
             // Each item must be a ListBoxItem, because the loop casts every item.
-            foreach (ListBoxItem o in ((ItemsControl)m_oListBox).Items)
+            foreach (ListBoxItem o in m_oListBox.Items)
             {
                 o.Foreground = _foreground.InitialValue;
             }

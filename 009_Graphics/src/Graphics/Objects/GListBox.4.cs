@@ -71,10 +71,10 @@ namespace Graphics.Objects
             {
                 // Record how many items the list holds once the fixed and designer items are in,
                 // so items added later at runtime are indexed after them.
-                _runtimeItemsInitialIndex = ((CollectionView)((ListBox)m_oListBox).Items).Count;
+                _runtimeItemsInitialIndex = m_oListBox.Items.Count;
 
-                ((ListBox)m_oListBox).SelectionChanged += m_oListBox_SelectionChanged;
-                ((ListBox)m_oListBox).Loaded += m_oListBox_Loaded;
+                m_oListBox.SelectionChanged += m_oListBox_SelectionChanged;
+                m_oListBox.Loaded += m_oListBox_Loaded;
 
                 // A selected index takes precedence over a selected text. Only a literal index is
                 // applied here, and a non-numeric value is ignored.
@@ -85,7 +85,7 @@ namespace Graphics.Objects
                         int newIndex;
                         if (int.TryParse(m_exprSelectedIndex.Expr, out newIndex))
                         {
-                            ((ListBox)m_oListBox).SelectedIndex = newIndex;
+                            m_oListBox.SelectedIndex = newIndex;
                         }
                     }
                 }
@@ -105,7 +105,7 @@ namespace Graphics.Objects
                             // Runtime item names hold the tag and its format joined by ';'. Only
                             // entries marked true were subscribed, so only those are released,
                             // numbered on from the designer items.
-                            SubscribeTag(_engine, false, ((string)runtimeItem.Key.TagName).Split(';')[0], i, this, ((string)runtimeItem.Key.TagName).Split(';')[1]);
+                            SubscribeTag(_engine, false, runtimeItem.Key.TagName.Split(';')[0], i, this, runtimeItem.Key.TagName.Split(';')[1]);
                         }
 
                         i++;
@@ -127,9 +127,9 @@ namespace Graphics.Objects
                     _runtimeItems.Clear();
                 }
 
-                ((ListBox)m_oListBox).SelectionChanged -= m_oListBox_SelectionChanged;
-                ((ListBox)m_oListBox).Loaded -= m_oListBox_Loaded;
-                ((ListBox)m_oListBox).Items.Clear();
+                m_oListBox.SelectionChanged -= m_oListBox_SelectionChanged;
+                m_oListBox.Loaded -= m_oListBox_Loaded;
+                m_oListBox.Items.Clear();
             }
         }
 

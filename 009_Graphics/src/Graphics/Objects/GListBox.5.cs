@@ -17,7 +17,7 @@ namespace Graphics.Objects
 
             // Captured before any branch runs and reassigned after the non-selection branches, so a rebuild or a
             // content change leaves the selection index unchanged.
-            int iSelectedIndex = ((ListBox)m_oListBox).SelectedIndex;
+            int iSelectedIndex = m_oListBox.SelectedIndex;
 
             if(ev.Id == 0)
             {
@@ -25,14 +25,14 @@ namespace Graphics.Objects
                 // clears the selection. Convert.ToInt32 throws on non-numeric text.
                 if(!string.IsNullOrEmpty(SelectedIndex.Expression))
                     if(Convert.ToInt32(m_exprSelectedIndex.Expression) >= 0)
-                        ((ListBox)m_oListBox).SelectedIndex = Convert.ToInt32(m_exprSelectedIndex.Expression);
+                        m_oListBox.SelectedIndex = Convert.ToInt32(m_exprSelectedIndex.Expression);
                     else
-                        ((ListBox)m_oListBox).SelectedIndex = -1;
+                        m_oListBox.SelectedIndex = -1;
                 else if(!string.IsNullOrEmpty(SelectedText.Expression)) SetSelectedText();
             }
             else if(ev.Id == 1)
             {
-                var itemss = ((ItemsControl)m_oListBox).Items;
+                var itemss = m_oListBox.Items;
                 bool lockTaken = false;
 
                 try
@@ -56,7 +56,7 @@ namespace Graphics.Objects
                         if(m_deDynamicEvents.ContainsKey(rti))
                         {
                             // Only the first entry whose tag matches is updated.
-                            var lbItemType = ((ItemsControl)m_oListBox).Items.Cast<ListBoxItem>().FirstOrDefault(matcher.MatchesItemTag);
+                            var lbItemType = m_oListBox.Items.Cast<ListBoxItem>().FirstOrDefault(matcher.MatchesItemTag);
                             if(lbItemType != null)
                             {
                                 ITagProperty tp = ViewerTagManager.GetTagProperty(i.Property, true);
@@ -89,7 +89,7 @@ namespace Graphics.Objects
                 UpdateGListBox();
             }
 
-            if(ev.Id != 0) ((ListBox)m_oListBox).SelectedIndex = iSelectedIndex;
+            if(ev.Id != 0) m_oListBox.SelectedIndex = iSelectedIndex;
         }
 
         #endregion

@@ -22,13 +22,13 @@ namespace Graphics.Objects
         {
             if (m_oListBox == null) { return; }
 
-            lock (((ListBox)m_oListBox).Items)
+            lock (m_oListBox.Items)
             {
                 // Items[0] is removed on every pass, tag-bound or not, so the loop always ends
                 // with an empty list.
-                while (((ListBox)m_oListBox).Items.Count > 0)
+                while (m_oListBox.Items.Count > 0)
                 {
-                    ListBoxItem lbt = ((ListBox)m_oListBox).Items[0] as ListBoxItem;
+                    ListBoxItem lbt = m_oListBox.Items[0] as ListBoxItem;
                     if (lbt != null && lbt.Tag is GListBoxTagItem glbiTemp)
                     {
                         ITagProperty tagProperty;
@@ -36,7 +36,7 @@ namespace Graphics.Objects
                         {
                             // An unknown tag gives null instead of failing, so the item's
                             // subscribed entries below are still dropped.
-                            tagProperty = ViewerTagManager.GetTagProperty((string)glbiTemp.Property, true);
+                            tagProperty = ViewerTagManager.GetTagProperty(glbiTemp.Property, true);
                         }
                         catch (TagPropertyNotFoundException)
                         {
@@ -75,7 +75,7 @@ namespace Graphics.Objects
                             }
                         }
                     }
-                    ((ListBox)m_oListBox).Items.Remove(lbt);
+                    m_oListBox.Items.Remove(lbt);
                 }
 
                 if ((m_dpDynamicSize != null && m_lSubscribedTags != null && m_lSubscribedTags.Count > 0)
@@ -106,7 +106,7 @@ namespace Graphics.Objects
 
                 // Counted after the fixed configured texts are inserted; tag-bound entries are
                 // only subscribed here, not inserted.
-                _runtimeItemsInitialIndex = ((ListBox)m_oListBox).Items.Count;
+                _runtimeItemsInitialIndex = m_oListBox.Items.Count;
 
                 if (_runtimeItems != null)
                 {
@@ -119,12 +119,12 @@ namespace Graphics.Objects
                             // A subscribed runtime TagName must hold "name;colourTag", e.g.
                             // "Level;LevelColour" gives tag Level and colour tag LevelColour;
                             // without ';' the [1] index throws.
-                            SubscribeTag(_engine, true, ((string)rItem.Key.TagName).Split(';')[0], iTagIndex, this, ((string)rItem.Key.TagName).Split(';')[1]);
-                            SubscribeTagSize(((string)rItem.Key.TagName).Split(';')[0], iTagIndex, true, "");
+                            SubscribeTag(_engine, true, rItem.Key.TagName.Split(';')[0], iTagIndex, this, rItem.Key.TagName.Split(';')[1]);
+                            SubscribeTagSize(rItem.Key.TagName.Split(';')[0], iTagIndex, true, "");
                         }
                         else if (_removedRuntimeItems == null || !_removedRuntimeItems.Contains(rItem.Key))
                         {
-                            InsertItem(null, ((string)rItem.Key.TagName).Split(';')[0], null, rItem.Key.Index);
+                            InsertItem(null, rItem.Key.TagName.Split(';')[0], null, rItem.Key.Index);
                         }
                         iTagIndex++;
                     }

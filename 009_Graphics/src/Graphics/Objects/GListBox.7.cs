@@ -16,7 +16,7 @@ namespace Graphics.Objects
     /// </summary>
     private void ExecuteProcessPropertyChanged(object obj, PropertyChangedEventArgs e)
     {
-      if ((object)_component == null)
+      if (_component == null)
       {
         return;
       }
@@ -110,7 +110,7 @@ namespace Graphics.Objects
       {
         // The list box is the first child of the grid. The content-control grid takes precedence
         // when it exists.
-        if ((object)ContentControlComponent != null)
+        if (ContentControlComponent != null)
         {
           ((ListBox)((Grid)ContentControlComponent).Children[0]).Foreground = _foreground.SelectedBrush;
         }
@@ -131,7 +131,7 @@ namespace Graphics.Objects
           // is still marked.
           if (brush != null)
           {
-            if ((object)ContentControlComponent != null)
+            if (ContentControlComponent != null)
             {
               ((ListBox)((Grid)ContentControlComponent).Children[0]).Foreground = brush;
             }
@@ -148,7 +148,7 @@ namespace Graphics.Objects
 
       if (obj == _background)
       {
-        if ((object)ContentControlComponent != null)
+        if (ContentControlComponent != null)
         {
           UpdateListBoxBackground((ListBox)((Grid)ContentControlComponent).Children[0], _background.SelectedBrush);
           DispatcherObject?.InvokeAsync(re);
@@ -169,7 +169,7 @@ namespace Graphics.Objects
           Brush brush2 = _background.ConvertToBrush(true);
           if (brush2 != null)
           {
-            if ((object)ContentControlComponent != null)
+            if (ContentControlComponent != null)
             {
               UpdateListBoxBackground((ListBox)((Grid)ContentControlComponent).Children[0], brush2);
               DispatcherObject?.InvokeAsync(rg);
@@ -243,7 +243,7 @@ namespace Graphics.Objects
     {
       _ = Component;
       // Yields null when the grid's first child is not a ListBox.
-      return ((Grid)((object)ContentControlComponent != null ? ContentControlComponent : Component)).Children[0] as ListBox;
+      return ((Grid)(ContentControlComponent != null ? ContentControlComponent : Component)).Children[0] as ListBox;
     }
   }
 }

@@ -123,7 +123,7 @@ namespace Graphics.Objects
       // Cell selection and item selection are cleared by separate calls. The cast targets the
       // MultiSelector version of UnselectAll.
       dataGrid.UnselectAllCells();
-      ((MultiSelector) dataGrid).UnselectAll();
+            dataGrid.UnselectAll();
       // The tag name and z-order are only updated when the tag name differs from the data source's
       // initial value.
       if (CurrentTagName != dataSource.InitialValue)

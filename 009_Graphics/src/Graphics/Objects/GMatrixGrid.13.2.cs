@@ -148,7 +148,7 @@ namespace Graphics.Objects
 								// the binding, so a change can be traced back to its cell.
 								sizeEvent.Id = current.GetHashCode();
 								sizeEvent.Info = binding;
-								sizeEvent.Handler = (IEventHandler)this;
+								sizeEvent.Handler = this;
 								sizeTagProperty.Subscribe(sizeEvent, activate, false);
 								// A property shared by several cells is subscribed once per cell;
 								// the first event is stored in the map and the others in the
@@ -176,7 +176,7 @@ namespace Graphics.Objects
 						IEvent cellEvent = engine.CreateEvent(EngEventType.Logging, TagEventType.Asynchronous);
 						cellEvent.Id = current.GetHashCode();
 						cellEvent.Info = binding;
-						cellEvent.Handler = (IEventHandler)this;
+						cellEvent.Handler = this;
 						cellTagProperty.Subscribe(cellEvent, activate, false);
 						if (!subscriptions.ContainsKey(cellTagProperty))
 						{

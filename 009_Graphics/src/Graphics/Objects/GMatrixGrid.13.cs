@@ -173,7 +173,7 @@ namespace Graphics.Objects
         {
             // Leading and trailing '@' are trimmed from the expression source before tag names are
             // read from it. Every tag found gets an event carrying the expression as Info.
-            foreach(KeyValuePair<TagKey, ITagProperty> item in ViewerTagManager.GetTagsProperties(ViewerTagManager.GetTagValues(((ILogicalUnit)expression.LogicalExpr).SourceCode.Trim('@'), "").ToList()))
+            foreach(KeyValuePair<TagKey, ITagProperty> item in ViewerTagManager.GetTagsProperties(ViewerTagManager.GetTagValues(expression.LogicalExpr.SourceCode.Trim('@'), "").ToList()))
             {
                 if(activate)
                 {

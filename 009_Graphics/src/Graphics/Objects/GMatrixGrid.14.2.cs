@@ -37,7 +37,7 @@ namespace Graphics.Objects
                 tb.Text = currentDepth.ToString();
 
             foreach (var i in Mock.FindAllVisualChild<Button>(ToolbarPanel))
-                switch ((i as System.Windows.FrameworkElement).Name)
+                switch (i.Name)
                 {
                     case "btnBefore":
                     case "btnFirst":

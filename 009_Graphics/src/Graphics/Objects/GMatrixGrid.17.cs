@@ -64,7 +64,7 @@ namespace Graphics.Objects {
                     // checked below.
                     if(Tooltip.LogicalExpr==null)
                         Tooltip.UpdateLanguageExpression(Tooltip.Expression);
-                    if(Tooltip.LogicalExpr!=null && ((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                    if(Tooltip.LogicalExpr!=null && Tooltip.LogicalExpr.HasTagExpression)
                         ret+=(HTMLToolTipCode);
                     else {
                         string languageCode = HTMLLanguageCode;
@@ -81,17 +81,17 @@ namespace Graphics.Objects {
                 string rowExpr = "";
                 string depthTags = "";
                 string depthExpr = "";
-                if(ColumnIndex.LogicalExpr!=null && ((ILogicalUnit)ColumnIndex.LogicalExpr).HasTagExpression) {
+                if(ColumnIndex.LogicalExpr!=null && ColumnIndex.LogicalExpr.HasTagExpression) {
                     columnExpr = ParentDocument.Parse(ColumnIndex.Expression, out columnTags, false, false).TrimEnd('\n');
                     // The index is wrapped in toString so that tag-driven indexes reach the
                     // setters as strings, the same type the click and focus handlers pass.
                     columnExpr = "(" + columnExpr + ").toString()";
                 }
-                if(RowIndex.LogicalExpr!=null && ((ILogicalUnit)RowIndex.LogicalExpr).HasTagExpression) {
+                if(RowIndex.LogicalExpr!=null && RowIndex.LogicalExpr.HasTagExpression) {
                     rowExpr = ParentDocument.Parse(RowIndex.Expression, out rowTags, false, false).TrimEnd('\n');
                     rowExpr = "(" + rowExpr + ").toString()";
                 }
-                if(DepthIndex.LogicalExpr!=null && ((ILogicalUnit)DepthIndex.LogicalExpr).HasTagExpression) {
+                if(DepthIndex.LogicalExpr!=null && DepthIndex.LogicalExpr.HasTagExpression) {
                     depthExpr = ParentDocument.Parse(DepthIndex.Expression, out depthTags, false, false).TrimEnd('\n');
                     depthExpr = "(" + depthExpr + ").toString()";
                 }
@@ -99,7 +99,7 @@ namespace Graphics.Objects {
                 // When the column tags change, the current row expression is applied first with
                 // false, and only the column call uses its default, so the row and column are read
                 // together.
-                if(ColumnIndex.LogicalExpr!=null && ((ILogicalUnit)ColumnIndex.LogicalExpr).HasTagExpression) {
+                if(ColumnIndex.LogicalExpr!=null && ColumnIndex.LogicalExpr.HasTagExpression) {
                     string functionName = "Expr_" + Name.Text + "_SelectedColIndex";
                     string expression = functionName + "$" + columnTags;
                     string code = "\n\t\t\tfunction " + functionName + "()\n\t\t\t{\n";
@@ -118,7 +118,7 @@ namespace Graphics.Objects {
                     ret += code;
                 }
 
-                if(RowIndex.LogicalExpr!=null && ((ILogicalUnit)RowIndex.LogicalExpr).HasTagExpression) {
+                if(RowIndex.LogicalExpr!=null && RowIndex.LogicalExpr.HasTagExpression) {
                     string functionName = "Expr_" + Name.Text + "_SelectedRowIndex";
                     string expression = functionName + "$" + rowTags;
                     string code = "\n\t\t\tfunction " + functionName + "()\n\t\t\t{\n";
@@ -135,7 +135,7 @@ namespace Graphics.Objects {
                 }
 
                 // No cell handler sets the depth, so it changes only through its tags.
-                if(DepthIndex.LogicalExpr!=null && ((ILogicalUnit)DepthIndex.LogicalExpr).HasTagExpression) {
+                if(DepthIndex.LogicalExpr!=null && DepthIndex.LogicalExpr.HasTagExpression) {
                     string functionName = "Expr_" + Name.Text + "_SelectedDepthIndex";
                     string expression = functionName + "$" + depthTags;
                     string code = "\n\t\t\tfunction " + functionName + "()\n\t\t\t{\n";
@@ -149,7 +149,7 @@ namespace Graphics.Objects {
 
                 // Row, column and depth are applied with false before the value, so the value is
                 // set against the indexes current at that moment.
-                if(SelectedValue.LogicalExpr!=null && ((ILogicalUnit)SelectedValue.LogicalExpr).HasTagExpression) {
+                if(SelectedValue.LogicalExpr!=null && SelectedValue.LogicalExpr.HasTagExpression) {
                     string functionName = "Expr_" + Name.Text + "_SelectedValue";
                     string valueTags;
                     string valueExpr = ParentDocument.Parse(SelectedValue.Expression, out valueTags, false, false).TrimEnd('\n');

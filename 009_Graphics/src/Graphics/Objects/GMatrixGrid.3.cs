@@ -125,12 +125,12 @@ namespace Graphics.Objects
                 if (sample == null)
                     return "";
 
-                return ((ITypeString)sample).StringType;
+                return sample.StringType;
             }
 
             ITag found = tag as ITag;
             if (found != null)
-                return ((ITypeString)found).StringType;
+                return found.StringType;
 
             return "";
         }

@@ -65,7 +65,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                         }
                     });
                     if (vect1Dim[i] is not ITag count) continue;
-                    object[] line = new object[] { count.Name.ValueString, "val" + i, (string)null };
+                    object[] line = new object[] { count.Name.ValueString, "val" + i, null };
                     stringList.Add(line);
                 }
                 // A list always gives a single row labelled "0".
@@ -102,7 +102,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                     line = new();
                     for (int j = 0; j < charNames; j++)
                     {
-                        line.Add(new object[] { (vect2Dim[j, l] as ITag).Name.ValueString, "val" + j, (string)null });
+                        line.Add(new object[] { (vect2Dim[j, l] as ITag).Name.ValueString, "val" + j, null });
                     }
                     cellItems.Add(new CellHelper(line, l.ToString()));
                 }
@@ -138,7 +138,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                     line = new();
                     for (int j = 0; j < charNames; j++)
                     {
-                        line.Add(new object[] { (vect3Dim[j, l, z_axis] as ITag).Name.ValueString, "val" + j, (string)null });
+                        line.Add(new object[] { (vect3Dim[j, l, z_axis] as ITag).Name.ValueString, "val" + j, null });
                     }
                     cellItems.Add(new CellHelper(line, l.ToString()));
                 }
@@ -165,7 +165,7 @@ public partial class GMatrixGrid : AbstractObjectWithItems, ICloneable, IEventHa
                     NotifyOnTargetUpdated = true
                 }
             });
-            object[] line = new object[] { tag.Name.ValueString, "val0", (string)null };
+            object[] line = new object[] { tag.Name.ValueString, "val0", null };
             singleList.Add(line);
             cellItems.Add(new CellHelper(singleList, "0"));
         }

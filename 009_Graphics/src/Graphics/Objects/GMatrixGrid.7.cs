@@ -51,10 +51,10 @@ namespace Graphics.Objects
                     // The value is hidden only when the flag property is missing or false and the
                     // state property exists with a value other than 192.
                     bool hideValue = false;
-                    ITagProperty flagProperty = ViewerTagManager.GetTagProperty(new TagKey(tagName, (byte)116), false);
+                    ITagProperty flagProperty = ViewerTagManager.GetTagProperty(new TagKey(tagName, 116), false);
                     if (flagProperty == null || !flagProperty.ValueBool)
                     {
-                        ITagProperty stateProperty = ViewerTagManager.GetTagProperty(new TagKey(tagName, (byte)4), false);
+                        ITagProperty stateProperty = ViewerTagManager.GetTagProperty(new TagKey(tagName, 4), false);
                         if (stateProperty != null && stateProperty.ValueInt != 192)
                         {
                             hideValue = true;

@@ -40,7 +40,7 @@ namespace Graphics.Objects
             }
             else if (sender == font)
             {
-                ((System.Windows.Controls.Control)m_oMenu).FontFamily = font.GetFontFamily();
+                m_oMenu.FontFamily = font.GetFontFamily();
                 font.Load(m_oMenu);
                 // Items are rebuilt after the format is loaded so they pick up the new font.
                 FromGTree(menuConfig.TreeViewItems);
@@ -54,13 +54,13 @@ namespace Graphics.Objects
                 // so it runs after this handler returns and is skipped if there is no dispatcher.
                 if (IsSubscribed)
                 {
-                    ((System.Windows.Controls.Control)m_oMenu).Background = Brushes.Transparent;
-                    ((System.Windows.Controls.Control)scrollViewer).Background = backgroundBrush.SelectedBrush;
+                    m_oMenu.Background = Brushes.Transparent;
+                    scrollViewer.Background = backgroundBrush.SelectedBrush;
                     DispatcherObject?.InvokeAsync(new Action(RenderGifOnScrollerRetry));
                 }
                 else
                 {
-                    ((System.Windows.Controls.Control)m_oMenu).Background = backgroundBrush.SelectedBrush;
+                    m_oMenu.Background = backgroundBrush.SelectedBrush;
                     DispatcherObject?.InvokeAsync(new Action(RenderGifOnMenuRetry));
                 }
                 PaintHeader();
@@ -68,7 +68,7 @@ namespace Graphics.Objects
             }
             else if (sender == foregroundBrush)
             {
-                ((System.Windows.Controls.Control)m_oMenu).Foreground = foregroundBrush.SelectedBrush;
+                m_oMenu.Foreground = foregroundBrush.SelectedBrush;
                 PaintHeader();
                 SetChanged("Foreground");
             }
@@ -88,13 +88,13 @@ namespace Graphics.Objects
                     {
                         if (IsSubscribed)
                         {
-                            ((System.Windows.Controls.Control)m_oMenu).Background = Brushes.Transparent;
-                            ((System.Windows.Controls.Control)scrollViewer).Background = brush;
+                            m_oMenu.Background = Brushes.Transparent;
+                            scrollViewer.Background = brush;
                             DispatcherObject?.InvokeAsync(new Action(RenderGifOnScrollerLoop));
                         }
                         else
                         {
-                            ((System.Windows.Controls.Control)m_oMenu).Background = brush;
+                            m_oMenu.Background = brush;
                             DispatcherObject?.InvokeAsync(new Action(RenderGifOnMenuLoop));
                         }
                         PaintHeader();
@@ -110,7 +110,7 @@ namespace Graphics.Objects
                     Brush brush = foregroundBrush.ConvertToBrush(true);
                     if (brush != null)
                     {
-                        ((System.Windows.Controls.Control)m_oMenu).Foreground = brush;
+                        m_oMenu.Foreground = brush;
                         PaintHeader();
                         foregroundBrush.DynamicChanged = true;
                     }

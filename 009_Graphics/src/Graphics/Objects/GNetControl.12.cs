@@ -136,11 +136,11 @@ namespace Graphics.Objects
                                     }
                                     else if (Nullable.GetUnderlyingType(config.PropertyInfo.PropertyType) == typeof(int))
                                     {
-                                        ret = (int)tp.ValueInt;
+                                        ret = tp.ValueInt;
                                     }
                                     else if (Nullable.GetUnderlyingType(config.PropertyInfo.PropertyType) == typeof(double))
                                     {
-                                        ret = (double)tp.ValueReal;
+                                        ret = tp.ValueReal;
                                     }
                                     else
                                     {

@@ -27,7 +27,7 @@ namespace Graphics.Objects
                 if (this.backgroundWorker != null)
                 {
                     this.backgroundWorker.Dispose();
-                    this.backgroundWorker = (BackgroundWorker)null;
+                    this.backgroundWorker = null;
                 }
                 if (this.content != null)
                 {
@@ -58,20 +58,20 @@ namespace Graphics.Objects
                 {
                     this.pollTimer.Stop();
                     this.pollTimer.Dispose();
-                    this.pollTimer = (System.Timers.Timer)null;
+                    this.pollTimer = null;
                 }
-                this.controlAssemblyName = (string)null;
-                this.controlTypeName = (string)null;
+                this.controlAssemblyName = null;
+                this.controlTypeName = null;
                 this.m_assembly = null;
-                this.m_tControl = (Type)null;
+                this.m_tControl = null;
                 this.controlEventInfo = null;
-                this.controlInstance = (object)null;
-                this.controlName = (string)null;
-                this.classSourceCode = (string)null;
-                this.controlBaseType = (Type)null;
-                this.eventInspector = (EventInspector)null;
-                this.changedInspector = (EventInspector)null;
-                this.universalEventHandler = (UniversalEventHandler)null;
+                this.controlInstance = null;
+                this.controlName = null;
+                this.classSourceCode = null;
+                this.controlBaseType = null;
+                this.eventInspector = null;
+                this.changedInspector = null;
+                this.universalEventHandler = null;
             }
             base.Dispose(disposing);
             this.disposed = true;

@@ -1166,10 +1166,10 @@ namespace Graphics.Objects
 
                 if (_Polygon != null)
                 {
-                    if (((System.Windows.Shapes.Shape)_Polygon).StrokeDashArray != null)
+                    if (_Polygon.StrokeDashArray != null)
                     {
-                        ((System.Windows.Shapes.Shape)_Polygon).StrokeDashArray.Clear();
-                        ((System.Windows.Shapes.Shape)_Polygon).StrokeDashArray = null;
+                        _Polygon.StrokeDashArray.Clear();
+                        _Polygon.StrokeDashArray = null;
                     }
                     _Polygon = null;
                 }

@@ -75,7 +75,7 @@ namespace Graphics.Objects
                         // parsed without error.
                         if (d.MoveNext() && d.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         {
-                            GeneralTagEnumerator getTag = new GeneralTagEnumerator(Tag.Expression, (Dictionary<string, string>)null);
+                            GeneralTagEnumerator getTag = new GeneralTagEnumerator(Tag.Expression, null);
                             ITypeString tts = getTag.FindTag(d.Current);
                             getTag.Dispose();
                             isAlarm = tts != null && tts.StringType == "Alarm";
@@ -91,7 +91,7 @@ namespace Graphics.Objects
                         bool isAlarm = false;
                         if (h.MoveNext() && h.Current.ErrorCode.Key == EnumTagStringErrors.NoError)
                         {
-                            GeneralTagEnumerator tteAlarm = new GeneralTagEnumerator(Tag.Expression, (Dictionary<string, string>)null);
+                            GeneralTagEnumerator tteAlarm = new GeneralTagEnumerator(Tag.Expression, null);
                             ITypeString ttes = tteAlarm.FindTag(h.Current);
                             tteAlarm.Dispose();
                             isAlarm = ttes != null && ttes.StringType == "Alarm";
@@ -110,7 +110,7 @@ namespace Graphics.Objects
                 // The value is written to the tag only when it is subscribed, its logical
                 // expression exists and is not a string constant, and the button is currently
                 // checked.
-                if (IsSubscribed && Tag.LogicalExpr != null && !Tag.LogicalExpr.IsStringConstant && ((ToggleButton)ContentControl).IsChecked.Value)
+                if (IsSubscribed && Tag.LogicalExpr != null && !Tag.LogicalExpr.IsStringConstant && ContentControl.IsChecked.Value)
                 {
                     Tag.Expression = ValueIfSelected.Expression;
                 }
@@ -144,7 +144,7 @@ namespace Graphics.Objects
 
             // The cast to object makes this a reference comparison against the expression
             // instance.
-            if (sender == (object)Foreground.Expression)
+            if (sender == Foreground.Expression)
             {
                 // A dynamic colour is applied only when it converts to a brush. A null brush keeps
                 // the current colour and leaves DynamicChanged unset.
@@ -187,7 +187,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (sender == (object)Background.Expression)
+            if (sender == Background.Expression)
             {
                 if ((Background.IsDynamic == true))
                 {
@@ -226,7 +226,7 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (sender == (object)SelectionBorder.Expression)
+            if (sender == SelectionBorder.Expression)
             {
                 if (SelectionBorder.IsDynamic)
                 {

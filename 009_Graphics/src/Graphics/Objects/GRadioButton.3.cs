@@ -143,7 +143,7 @@ namespace Graphics.Objects
 					{
 						exprValue = valueField.Expression;
 
-						def = new GeneralTagEnumerator(valueField.Expression, (Dictionary<string, string>)null);
+						def = new GeneralTagEnumerator(valueField.Expression, null);
 						while (def.MoveNext())
 						{
 							item = def.Current;

@@ -273,7 +273,7 @@ namespace Graphics.Objects
                         // A tooltip that depends on tags needs the tooltip script. A static
                         // translated text only needs the language code, placed in the shared ready
                         // block.
-                        if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                        if (Tooltip.LogicalExpr.HasTagExpression)
                             js += HTMLToolTipCode;
                         else if (!string.IsNullOrEmpty(HTMLLanguageCode))
                         {

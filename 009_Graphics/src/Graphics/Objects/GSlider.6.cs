@@ -68,13 +68,13 @@ namespace Graphics.Objects
 
             if (backgroundBrush == null)
                 backgroundBrush = new GPropBrush()
-                          { SelectedBrush = sliderElement != null ? ((Slider)sliderElement).Background : Brushes.White };
+                          { SelectedBrush = sliderElement != null ? sliderElement.Background : Brushes.White };
 
             if (foregroundBrush == null)
             {
                 foregroundBrush = new GPropBrush();
                 if (sliderElement != null)
-                    foregroundBrush.SelectedBrush = ((Slider)sliderElement).Foreground;
+                    foregroundBrush.SelectedBrush = sliderElement.Foreground;
                 else
                     foregroundBrush.SelectedBrush = Brushes.Black;
             }

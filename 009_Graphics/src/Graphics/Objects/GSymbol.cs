@@ -29,7 +29,7 @@ namespace Graphics.Objects
 
         private void ApplyChildSizing(object obj, PropertyChangedEventArgs e)
         {
-            if ((object)_component == null)
+            if (_component == null)
                 return;
 
             // These notifications never cause a redraw or an undo mark.
@@ -43,25 +43,25 @@ namespace Graphics.Objects
             // that raises "SelectedIndex" falls through to the stretch branch.
             if (obj.Equals(symbolConfig))
             {
-                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("Config");
             }
             else if (obj.Equals(fillBrush))
             {
-                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("FillColor");
             }
             else if (obj.Equals(backgroundBrush))
             {
-                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("BackgroundColor");
             }
-            else if (obj == (object)colorMode)
+            else if (obj == colorMode)
             {
-                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = getChild();
 
                 // Index 0 disables the brush controls, and any other index enables them.
                 if (colorMode.SelectedIndex == 0)
@@ -71,9 +71,9 @@ namespace Graphics.Objects
 
                 SetChanged("ColorMode");
             }
-            else if (obj == (object)flipCombo)
+            else if (obj == flipCombo)
             {
-                ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("Flip");
             }
@@ -107,22 +107,22 @@ namespace Graphics.Objects
 
                 SetChanged("StretchSymbol");
             }
-            else if (obj == (object)fillBrush.Expression)
+            else if (obj == fillBrush.Expression)
             {
                 // The redraw happens only for dynamic brushes, but the undo mark is always set.
                 if (fillBrush.IsDynamic)
-                    ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                    ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("FillColor.Expression");
             }
-            else if (obj == (object)backgroundBrush.Expression)
+            else if (obj == backgroundBrush.Expression)
             {
                 if (backgroundBrush.IsDynamic)
-                    ((Viewbox)symbolViewbox).Child = (UIElement)getChild();
+                    ((Viewbox)symbolViewbox).Child = getChild();
 
                 SetChanged("Background.Expression");
             }
-            else if (obj == (object)Size && stretchSymbolCombo.SelectedIndex == 1)
+            else if (obj == Size && stretchSymbolCombo.SelectedIndex == 1)
             {
                 if (e.PropertyName == "Width")
                 {

@@ -172,7 +172,7 @@ namespace Graphics.Objects
             }
             else
             {
-                ((UIElement)m_oTab).Visibility = Visibility.Collapsed;
+                m_oTab.Visibility = Visibility.Collapsed;
             }
         }
 

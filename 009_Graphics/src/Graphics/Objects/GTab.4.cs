@@ -82,7 +82,7 @@ namespace Graphics.Objects
                     var oRuntime = oScroll.Content as GTabRuntimeView;
                     if (oRuntime != null)
                     {
-                        GDocument document = oRuntime.Document as GDocument;
+                        GDocument document = oRuntime.Document;
                         if (document != null)
                             document.PauseCacheFunctions();
                     }

@@ -135,7 +135,7 @@ namespace Graphics.Objects
 
                 if (expressionWithoutScreenTag != string.Empty && Expression.LogicalExpr != null)
                 {
-                    string value = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(((ILogicalUnit)Expression.LogicalExpr).FunctionName), false, null);
+                    string value = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(Expression.LogicalExpr.FunctionName), false, null);
                     // Keeps only the right-hand side of the generated "var a = ...;" statement.
                     // For example, "var a = f(x);" becomes "f(x)", which can then be embedded in
                     // larger expressions.
@@ -189,7 +189,7 @@ namespace Graphics.Objects
 
                 if (Tooltip.LogicalExpr != null)
                 {
-                    if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                    if (Tooltip.LogicalExpr.HasTagExpression)
                     {
                         expressions += HTMLToolTipCode;
                     }

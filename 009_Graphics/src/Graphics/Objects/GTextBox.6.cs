@@ -38,7 +38,7 @@ namespace Graphics.Objects
 				// the previous control is lost.
 				if (password.Value)
 				{
-					var Grid = (Panel)ContentPanel;
+					var Grid = ContentPanel;
 					Grid.Children.Remove(InputControl);
 					InputControl = new PasswordBox();
 					((PasswordBox)InputControl).VerticalContentAlignment = VerticalAlignment.Center;
@@ -48,7 +48,7 @@ namespace Graphics.Objects
 				}
 				else
 				{
-					var Grid = (Panel)ContentPanel;
+					var Grid = ContentPanel;
 					Grid.Children.Remove(InputControl);
 					InputControl = new TextBox();
 					Grid.Children.Insert(0, InputControl);

@@ -676,7 +676,7 @@ namespace Graphics.Objects
         public override void SetObjectInitValues()
         {
             base.SetObjectInitValues();
-            if (expressionValue.LogicalExpr == null || !((ILogicalUnit)expressionValue.LogicalExpr).HasTagExpression)
+            if (expressionValue.LogicalExpr == null || !expressionValue.LogicalExpr.HasTagExpression)
                 expressionValue.Expression = expressionValue.InitialValue;
         }
 

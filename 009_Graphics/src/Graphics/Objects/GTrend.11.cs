@@ -43,13 +43,13 @@ namespace Graphics.Objects
 
                 this.suiteTrend.trendObject.Plotter.IsLoadedIntensionally = isLoaded;
 
-                ((FrameworkElement)this.suiteTrend.trendObject.Plotter.MouseNavigation).Loaded += this.AttachMouseHandlers;
+                suiteTrend.trendObject.Plotter.MouseNavigation.Loaded += this.AttachMouseHandlers;
 
-                ((Plotter2D)this.suiteTrend.trendObject.Plotter).Viewport.InitialDuration = TrendDefinitions.InitialDuration;
+                suiteTrend.trendObject.Plotter.Viewport.InitialDuration = TrendDefinitions.InitialDuration;
 
                 this.suiteTrend.trendObject.g_userDefDuration = TrendDefinitions.InitialDuration;
 
-                ((FrameworkElement)this.suiteTrend).Loaded += this.OnLoadedApplyPenSettings;
+                suiteTrend.Loaded += this.OnLoadedApplyPenSettings;
 
                 lock (this.suiteTrend.trendObject.Penas)
                 {
@@ -129,7 +129,7 @@ namespace Graphics.Objects
                         {
                             this.initialDateTag.Subscribe(this.firstTagEvent, activate, false);
                             initialDateTime = this.initialDateTag.ValueDateTime;
-                            ((Plotter2D)this.suiteTrend.trendObject.Plotter).Viewport.AxisChanged = true;
+                            suiteTrend.trendObject.Plotter.Viewport.AxisChanged = true;
                         }
                     }
                     else
@@ -138,7 +138,7 @@ namespace Graphics.Objects
                         {
                             var format = ProjectSettingsHandler.DateTimeFormatWithSeparator;
                             initialDateTime = DateTime.ParseExact(initialDateText, format, Thread.CurrentThread.CurrentCulture);
-                            ((Plotter2D)this.suiteTrend.trendObject.Plotter).Viewport.AxisChanged = true;
+                            suiteTrend.trendObject.Plotter.Viewport.AxisChanged = true;
                         }
                         catch (Exception)
                         {
@@ -175,7 +175,7 @@ namespace Graphics.Objects
                             initialDateTime = this.endDateTag.ValueDateTime != default(DateTime)
                                 ? this.endDateTag.ValueDateTime - TrendDefinitions.InitialDuration
                                 : default(DateTime);
-                            ((Plotter2D)this.suiteTrend.trendObject.Plotter).Viewport.AxisChanged = true;
+                            suiteTrend.trendObject.Plotter.Viewport.AxisChanged = true;
                         }
                     }
                     else
@@ -189,7 +189,7 @@ namespace Graphics.Objects
                             initialDateTime = endDateTime != default(DateTime)
                                 ? endDateTime - TrendDefinitions.InitialDuration
                                 : default(DateTime);
-                            ((Plotter2D)this.suiteTrend.trendObject.Plotter).Viewport.AxisChanged = true;
+                            suiteTrend.trendObject.Plotter.Viewport.AxisChanged = true;
                         }
                         catch (Exception)
                         {
@@ -250,7 +250,7 @@ namespace Graphics.Objects
                     forceActualization: true,
                     hideMessage: true);
 
-                ((FrameworkElement)this.suiteTrend).Loaded -= this.OnLoadedApplyPenSettings;
+                suiteTrend.Loaded -= this.OnLoadedApplyPenSettings;
             }
         }
 

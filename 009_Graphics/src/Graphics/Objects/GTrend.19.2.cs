@@ -25,7 +25,7 @@ namespace Graphics.Objects
 
                 if (Tooltip.LogicalExpr != null)
                 {
-                    if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                    if (Tooltip.LogicalExpr.HasTagExpression)
                     {
                         // A tooltip bound to a tag expression takes its script from
                         // HTMLToolTipCode rather than a static title.

@@ -238,7 +238,7 @@ namespace Graphics.Objects
 
             // A loaded chart initializes the pen at once. Before loading, the pen is queued in
             // penProperties with an empty property set instead.
-            if (((FrameworkElement)suiteTrend).IsLoaded)
+            if (suiteTrend.IsLoaded)
             {
                 InitializePena(pena);
                 pena.Initialized = true;

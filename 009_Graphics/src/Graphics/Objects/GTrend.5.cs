@@ -133,7 +133,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 	/// </summary>
 	public void UpdateInitialDate(DateTime date)
 	{
-		if (!((FrameworkElement)suiteTrend).IsLoaded)
+		if (!suiteTrend.IsLoaded)
 		{
 			initialDate = date;
 		}
@@ -145,7 +145,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 
 	public void UpdateEndDate(DateTime date)
 	{
-		if (!((FrameworkElement)suiteTrend).IsLoaded)
+		if (!suiteTrend.IsLoaded)
 		{
 			endDate = date;
 		}
@@ -157,7 +157,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 
 	public void UpdateDuration(TimeSpan duration)
 	{
-		if (!((FrameworkElement)suiteTrend).IsLoaded)
+		if (!suiteTrend.IsLoaded)
 		{
 			this.duration = duration;
 		}
@@ -175,7 +175,7 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 	{
 		legendText = isPreparedPensTag;
 		this.interval = interval;
-		if (((FrameworkElement)suiteTrend).IsLoaded)
+		if (suiteTrend.IsLoaded)
 		{
 			suiteTrend.trendObject.Duration = duration;
 			suiteTrend.trendObject.EndDate = date;
@@ -193,13 +193,13 @@ public partial class GTrend : AbstractGObjectWithoutAction, IEventHandler, Prope
 	{
 		trendDefinitions.ShowMultipleScales = false;
 		suiteTrend.trendObject.ShowMultipleScales = false;
-		((Plotter2D)suiteTrend.trendObject.Plotter).Viewport.UpdateMultipleScales();
+        suiteTrend.trendObject.Plotter.Viewport.UpdateMultipleScales();
 	}
 
 	public void ShowMultipleScales()
 	{
 		trendDefinitions.ShowMultipleScales = true;
 		suiteTrend.trendObject.ShowMultipleScales = true;
-		((Plotter2D)suiteTrend.trendObject.Plotter).Viewport.UpdateMultipleScales();
+        suiteTrend.trendObject.Plotter.Viewport.UpdateMultipleScales();
 	}
 }

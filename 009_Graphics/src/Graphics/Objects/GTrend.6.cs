@@ -103,7 +103,7 @@ namespace Graphics.Objects
             {
                 foreach (Pena pen in this.suiteTrend.trendObject.Penas)
                 {
-                    ((ObservableDataSource<ITimedDataPoint>)pen.Source).Collection.Clear();
+                    pen.Source.Collection.Clear();
                 }
             }
         }

@@ -27,7 +27,7 @@ namespace Graphics.Objects
                 // The cast assumes every pen's Source is an ObservableDataSource of
                 // ITimedDataPoint; any other source type throws InvalidCastException here.
                 foreach (Pena pena in suiteTrendObject.trendObject.Penas)
-                    ((ObservableDataSource<ITimedDataPoint>)pena.Source).Collection.Clear();
+                    pena.Source.Collection.Clear();
             }
         }
 

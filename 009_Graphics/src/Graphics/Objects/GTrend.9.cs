@@ -81,7 +81,7 @@ namespace Graphics.Objects
                 suiteTrend.trendObject.AddPena(pena, false);
 
                 // Initialize source with INITIAL data.
-                ObservableDataSource<ITimedDataPoint> source = (ObservableDataSource<ITimedDataPoint>)pena.Source;
+                ObservableDataSource<ITimedDataPoint> source = pena.Source;
                 // The cast above assumes that InitializeSource left Source as an
                 // ObservableDataSource<ITimedDataPoint>. Any other type throws
                 // InvalidCastException.

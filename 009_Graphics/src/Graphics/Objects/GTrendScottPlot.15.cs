@@ -79,7 +79,7 @@ namespace Graphics.Objects
 
                 // The cast throws InvalidCastException unless refreshTime is a PropEditInt. Its
                 // value becomes the argument of idPlotter.
-                sb.Append("\n\t\t\t\t\t\t<td " + ((TrendShownSettings.ShowAddPen.Value) ? "" : "style=display:none;") + "><button id=\"" + Id + "_addPen\" type=\"button\" onclick=\"" + Id + ".idPlotter(" + ((Editors.PropertyObjects.PropEditInt)refreshTime).Value.ToString() + ")\" trend-id=\"" + Id + "\" class=\"trendTools\" style=\"width: 25px; height: 25px; background-image:url(" + ParentDocument.WebRelativePath + "htmlImages/Add_Pen.png);;\"");
+                sb.Append("\n\t\t\t\t\t\t<td " + ((TrendShownSettings.ShowAddPen.Value) ? "" : "style=display:none;") + "><button id=\"" + Id + "_addPen\" type=\"button\" onclick=\"" + Id + ".idPlotter(" + refreshTime.Value.ToString() + ")\" trend-id=\"" + Id + "\" class=\"trendTools\" style=\"width: 25px; height: 25px; background-image:url(" + ParentDocument.WebRelativePath + "htmlImages/Add_Pen.png);;\"");
                 sb.Append(" title=\"" + Microsoft.Research.DynamicDataDisplay.Internationalization.StringTable.Trend_Menu_AddPen + "\"></button></td>");
 
                 // The icon and title show the mode the button switches to: SingleScale while

@@ -54,7 +54,7 @@ namespace Graphics.Objects
                 // runs. The pen area is resized first, then the plotter id and refresh time are
                 // set, initial pens are added, brushes applied, the plotter and scales
                 // initialised, and finally the context menu, cursor and date inputs are set up.
-                rString += "\n\t\t\t$(document).ready( " + plotterInitScales + id_Control + ".idPlotter(" + ((PropEditInt)refreshTime).Value + "), addInitialPens" + Name.Text + "(), " + id_Control + ".InitBrushes(" + gridColor + ", " + fontColor + "), " + id_Control + ".initPlotter(), " + id_Control + ".initScales(), $(\"#" + id_Control + "_Chart\").contextMenu('menu', " + id_Control + ".contextmenu(), { mouseClick:'right',  triggerOn: 'click'})" + optPlotterConfiguration + inputTrend + "); ";
+                rString += "\n\t\t\t$(document).ready( " + plotterInitScales + id_Control + ".idPlotter(" + refreshTime.Value + "), addInitialPens" + Name.Text + "(), " + id_Control + ".InitBrushes(" + gridColor + ", " + fontColor + "), " + id_Control + ".initPlotter(), " + id_Control + ".initScales(), $(\"#" + id_Control + "_Chart\").contextMenu('menu', " + id_Control + ".contextmenu(), { mouseClick:'right',  triggerOn: 'click'})" + optPlotterConfiguration + inputTrend + "); ";
 
                 rString += "\n\t\t\t$(document).on(\"click\",function(){ $(\"#" + id_Control + "_Chart\").close; });";
                 rString += "\n\t\t\t$(\"#" + id_Control + "_addPen\").button().click(function () { const trendId = $(this).attr(\"trend-id\"); $(\"#dialog-form\").data(\"trend-id\", trendId).dialog(\"open\"); });";

@@ -29,7 +29,7 @@ namespace Graphics.Objects
 
                 if (Tooltip.LogicalExpr != null)
                 {
-                    if (((ILogicalUnit)Tooltip.LogicalExpr).HasTagExpression)
+                    if (Tooltip.LogicalExpr.HasTagExpression)
                     {
                         // A tooltip bound to tags takes its script from HTMLToolTipCode; the
                         // language branch below applies only to tag-free expressions.

@@ -115,9 +115,9 @@ namespace Graphics.Objects
                     // refreshTime also carries an int-accept handler, which must be removed along
                     // with the change handlers.
                     refreshTime.UnregisterAcceptValueIntEvent(AcceptValueIntEvent);
-                    ((AbstractPropertyContainer)refreshTime).UnregisterOnPropertyChanged(ProcessPropertyChanged);
-                    ((AbstractPropertyContainer)refreshTime).UnregisterOnPropertyChanging(ProcessPropertyChanging);
-                    ((AbstractPropertyContainer)refreshTime).Dispose();
+                    refreshTime.UnregisterOnPropertyChanged(ProcessPropertyChanged);
+                    refreshTime.UnregisterOnPropertyChanging(ProcessPropertyChanging);
+                    refreshTime.Dispose();
                     refreshTime = null;
                 }
 

@@ -22,7 +22,7 @@ namespace Graphics.Objects
 
             try
             {
-                plotObject.InitTimerAddFakePoints(((PropEditInt)refreshTime).Value);
+                plotObject.InitTimerAddFakePoints(refreshTime.Value);
 
                 if (!string.IsNullOrEmpty(plotObject.TagInitialDate) || !string.IsNullOrEmpty(plotObject.TagEndDate))
                 {

@@ -189,7 +189,7 @@ public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandl
         if (pen == null)
             return 0;
 
-        return (int) pen.IndexLineStyle;
+        return pen.IndexLineStyle;
     }
 
     public void SetPenLineStyle(string tagName, int lineStyle)
@@ -209,7 +209,7 @@ public partial class GTrendScottPlot : AbstractGObjectWithoutAction, IEventHandl
         Pena pen = plotObject.Pens.FirstOrDefault(p => p.Description.Equals(tagName));
         if (pen != null)
         {
-            pen.IndexLineStyle = (int)lineStyle;
+            pen.IndexLineStyle = lineStyle;
         }
     }
 

@@ -58,9 +58,9 @@ namespace Graphics.Objects
 
             // Only the first child of a TransformGroup is checked for a rotation; any other
             // transform kind counts as no rotation.
-            var transform = (item.Component as FrameworkElement).RenderTransform is TransformGroup
-                ? ((item.Component as FrameworkElement).RenderTransform as TransformGroup).Children[0]
-                : (item.Component as FrameworkElement).RenderTransform ?? Transform.Identity;
+            var transform = item.Component.RenderTransform is TransformGroup
+                ? (item.Component.RenderTransform as TransformGroup).Children[0]
+                : item.Component.RenderTransform ?? Transform.Identity;
 
             var rotation = transform as RotateTransform;
 
@@ -175,7 +175,7 @@ namespace Graphics.Objects
                 // Cleared first so the flag only reflects a compound edit opened by this call.
                 isCompoundUndoActive = false;
 
-                var parent = WPFHelpers.WPFHelper.GetVisualParent<GView>(Component as FrameworkElement);
+                var parent = WPFHelpers.WPFHelper.GetVisualParent<GView>(Component);
                 // A compound edit is opened only when the view has none running, so an edit
                 // already in progress is not split.
                 if (parent != null && !parent.IsCompoundindDo)

@@ -138,7 +138,7 @@ namespace Graphics.Objects
                         this.stretch.SelectedIndex = 0;
                     if (ownsCompoundUndo == true)
                     {
-                        gv = WPFHelper.GetVisualParent<GView>((Visual)this.Component);
+                        gv = WPFHelper.GetVisualParent<GView>(Component);
                         if (gv != null && gv.IsCompoundindDo == true)
                             gv.EndCompoundDo();
                         isCompoundUndoActive = false;
@@ -166,7 +166,7 @@ namespace Graphics.Objects
                     // and the size restore undo together.
                     if (isCompoundUndoActive == true)
                     {
-                        gv = WPFHelper.GetVisualParent<GView>((Visual)this.Component);
+                        gv = WPFHelper.GetVisualParent<GView>(Component);
                         if (gv != null && gv.IsCompoundindDo == true)
                             gv.EndCompoundDo();
                         isCompoundUndoActive = false;
@@ -209,7 +209,7 @@ namespace Graphics.Objects
 
         GView GetParentView()
         {
-            return WPFHelper.GetVisualParent<GView>((Visual)this.Component);
+            return WPFHelper.GetVisualParent<GView>(Component);
         }
 
         void HandleObjectTagsChanging(object? sender, PropertyChangingEventArgs e)

@@ -244,7 +244,7 @@ namespace Graphics.Objects
                         var ev = eventsByProperty[t];
                         t.Subscribe(ev, activate, false);
                         eventsByProperty.Remove(t);
-                        ((IDisposable)ev).Dispose();
+                        ev.Dispose();
                         ev = null;
 
                         if (extraEventsByProperty != null)
@@ -254,7 +254,7 @@ namespace Graphics.Objects
                                 if (Equals(extraEventsByProperty[i].Key, t))
                                 {
                                     t.Subscribe(extraEventsByProperty[i].Value, activate, false);
-                                    ((IDisposable)extraEventsByProperty[i].Value).Dispose();
+                                    extraEventsByProperty[i].Value.Dispose();
                                     extraEventsByProperty.RemoveAt(i);
                                 }
                             }
@@ -312,7 +312,7 @@ namespace Graphics.Objects
                 // Children always get the value now stored in the base, not the raw argument.
                 foreach (IGraphicObject g in Children)
                 {
-                    ((IObjectSecurity)g).ParentSecurity = this.ParentSecurity;
+                    g.ParentSecurity = this.ParentSecurity;
                 }
                 
             }

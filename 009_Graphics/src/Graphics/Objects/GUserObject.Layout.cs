@@ -161,7 +161,7 @@ namespace Graphics.Objects
                 IGraphicObject child;
                 // At runtime, GViewElement items are added as the template's own instance. Every
                 // other item, and every item outside runtime, is added as a clone.
-                if (templateItem is not GViewElement || !RuntimeConfiguration.Program.IsRuntime) child = ((ICloneable)templateItem).Clone() as IGraphicObject;
+                if (templateItem is not GViewElement || !RuntimeConfiguration.Program.IsRuntime) child = templateItem.Clone() as IGraphicObject;
                 else child = templateItem;
                 AddChildObject(child, sizeOffsetX, sizeOffsetY, locationOffsetX, locationOffsetY);
             }

@@ -48,7 +48,7 @@ namespace Graphics.Objects
             // grouping covers these edits. With no such parent they are ignored.
             if (e.PropertyName == "BeginCompoundDo")
             {
-                GView pTopViewer = WPFHelpers.WPFHelper.GetVisualParent<GView>((Visual)Component);
+                GView pTopViewer = WPFHelpers.WPFHelper.GetVisualParent<GView>(Component);
                 if (pTopViewer is not null)
                 { 
                     pTopViewer.BeginCompoundDo();
@@ -58,7 +58,7 @@ namespace Graphics.Objects
 
             if (e.PropertyName == "EndCompoundDo")
             {
-                GView pTopViewer = WPFHelpers.WPFHelper.GetVisualParent<GView>((Visual)Component);
+                GView pTopViewer = WPFHelpers.WPFHelper.GetVisualParent<GView>(Component);
                 if (pTopViewer is not null)
                 {
                     pTopViewer.EndCompoundDo();
@@ -80,7 +80,7 @@ namespace Graphics.Objects
             // Subscribe on property changed events
             if (!LogicalCompiler.ValidatingApplication)
             {
-                ((AbstractPropertyContainer)portEditor).RegisterOnPropertyChanged(ProcessPropertyChanged);
+                portEditor.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanged(ProcessPropertyChanged);
                 enableAudioProp.RegisterOnPropertyChanged(ProcessPropertyChanged);
             }
@@ -97,7 +97,7 @@ namespace Graphics.Objects
             // Subscribe on property changing events
             if (!LogicalCompiler.ValidatingApplication)
             {
-                ((AbstractPropertyContainer)portEditor).RegisterOnPropertyChanging(ProcessPropertyChanging);
+                portEditor.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 mrlConfig.SrcFile.SourceFile.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 enableAudioProp.RegisterOnPropertyChanging(ProcessPropertyChanging);
             }
@@ -145,7 +145,7 @@ namespace Graphics.Objects
                     {
                         // The source goes back to its initial value only when no tag drives it. A
                         // tag-driven expression keeps the value supplied by the tag.
-                        if (mrlConfig.SrcFile.SourceFile.LogicalExpr == null || !((ILogicalUnit)mrlConfig.SrcFile.SourceFile.LogicalExpr).HasTagExpression)
+                        if (mrlConfig.SrcFile.SourceFile.LogicalExpr == null || !mrlConfig.SrcFile.SourceFile.LogicalExpr.HasTagExpression)
                             mrlConfig.SrcFile.SourceFile.Expression = mrlConfig.SrcFile.SourceFile.InitialValue;
                     }
                 }
@@ -182,7 +182,7 @@ namespace Graphics.Objects
             // Dynamic size follows the same activate flag as the qualities, with this object as
             // the owner.
             mrlConfig.SrcFile.SourceFile.SubscribeDynamicSize(e, this, activate);
-            ((AbstractPropertyContainer)portEditor).Subscribe(e, activate);
+            portEditor.Subscribe(e, activate);
 
             // A deactivated object must reload its source on the next activation.
             if (!activate)

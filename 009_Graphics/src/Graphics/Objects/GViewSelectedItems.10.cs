@@ -89,7 +89,7 @@ namespace Graphics.Objects
                 if (itemsList == null)
                 {
                     itemsList = new List<object>();
-                    itemsList.AddRange((List<object>)PropertyWrapper.CreateItemsList(this));
+                    itemsList.AddRange(PropertyWrapper.CreateItemsList(this));
                 }
                 
                 return itemsList;

@@ -290,7 +290,7 @@ namespace Graphics.Objects
 
                 if (memento != null)
                 {
-                    undoRedoHistory.Do((IMementoProper)memento);
+                    undoRedoHistory.Do(memento);
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace Graphics.Objects
 
                     // When values are equal, the first cached item stands for the whole selection;
                     // this needs at least one entry.
-                    var descriptor = ((IEnumerable<KeyValuePair<object, PropertyDescriptor>>)descriptorCaches[prop.Key]).ElementAt(0);
+                    var descriptor = descriptorCaches[prop.Key].ElementAt(0);
                     var sourceProperty = descriptor.Value.GetValue(descriptor.Key) as ICommonProperty;
                     if (sourceProperty == null)
                         continue;

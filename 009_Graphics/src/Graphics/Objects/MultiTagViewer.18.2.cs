@@ -186,10 +186,10 @@ namespace Graphics.Objects
             {
                 // With Send priority, the menu is built right away on the dispatcher of the
                 // calling thread.
-                Dispatcher.CurrentDispatcher.Invoke((Action)(delegate ()
+                Dispatcher.CurrentDispatcher.Invoke(delegate ()
                 {
                     BuildContextMenu();
-                }), System.Windows.Threading.DispatcherPriority.Send);
+                }, System.Windows.Threading.DispatcherPriority.Send);
                 return;
             }
         }

@@ -46,15 +46,15 @@ namespace Graphics.Objects
             // Cleared so entries from the previous refresh are not added again.
             arrayTypes.Clear();
 
-            (dataGrid as System.Windows.Controls.DataGrid).BeginInit();
-            (dataGrid as System.Windows.Controls.DataGrid).AutoGenerateColumns = false;
-            (dataGrid as System.Windows.Controls.DataGrid).SelectionMode = DataGridSelectionMode.Single;
-            (dataGrid as System.Windows.Controls.DataGrid).SelectionUnit = DataGridSelectionUnit.FullRow;
-            (dataGrid as System.Windows.Controls.DataGrid).AlternationCount = 2;
+            dataGrid.BeginInit();
+            dataGrid.AutoGenerateColumns = false;
+            dataGrid.SelectionMode = DataGridSelectionMode.Single;
+            dataGrid.SelectionUnit = DataGridSelectionUnit.FullRow;
+            dataGrid.AlternationCount = 2;
             if (showHeader.Value)
-                (dataGrid as System.Windows.Controls.DataGrid).HeadersVisibility = DataGridHeadersVisibility.All;
+                dataGrid.HeadersVisibility = DataGridHeadersVisibility.All;
             else
-                (dataGrid as System.Windows.Controls.DataGrid).HeadersVisibility = DataGridHeadersVisibility.None;
+                dataGrid.HeadersVisibility = DataGridHeadersVisibility.None;
 
             // The row list is built once from the column fields and reused on later refreshes.
             if (rows == null)
@@ -64,7 +64,7 @@ namespace Graphics.Objects
             searchingTag = null;
             tmptstr = null;
             LoadColumns();
-            (dataGrid as System.Windows.Controls.DataGrid).RowHeight = RowHeight.Value;
+            dataGrid.RowHeight = RowHeight.Value;
             ApplyColumnStyles();
 
             if (!string.IsNullOrEmpty(strTag))
@@ -93,7 +93,7 @@ namespace Graphics.Objects
                 }
                 catch
                 {
-                    (dataGrid as System.Windows.Controls.DataGrid).EndInit();
+                    dataGrid.EndInit();
                     return;
                 }
 
@@ -126,7 +126,7 @@ namespace Graphics.Objects
                     }
                     catch (Exception) // Para que no pete el compilador si no encuentra el Tag
                     {
-                        (dataGrid as System.Windows.Controls.DataGrid).EndInit();
+                        dataGrid.EndInit();
                         return;
                     }
                 }
@@ -188,14 +188,14 @@ namespace Graphics.Objects
 
                 // A dummy screen tag named after the data source is shown only if columns exist
                 // and the name matches a screen tag.
-                if ((dataGrid as System.Windows.Controls.DataGrid).Columns.Count > 0 && foundmatch)
+                if (dataGrid.Columns.Count > 0 && foundmatch)
                 {
                     ITag itt = TagManager.ScreenTagDummy;
                     itt.SetName(null, strTag.Trim());
                     VisitTags(itt, itt, ref fromStack);
                 }
             }
-            else if ((dataGrid as System.Windows.Controls.DataGrid).Columns.Count > 0)
+            else if (dataGrid.Columns.Count > 0)
             {
                 ITag modt = TagManager.ScreenTagDummy;
                 modt.SetName(null, (strTag ?? string.Empty).Trim());
@@ -219,7 +219,7 @@ namespace Graphics.Objects
                 RefreshStyles();
 
             //We can end the initialization of the DataGrid
-            (dataGrid as System.Windows.Controls.DataGrid).EndInit();
+            dataGrid.EndInit();
         }
 
 

@@ -28,7 +28,7 @@ namespace Graphics.Objects
                 foreach (MultiTagViewerItem item in (Collection<MultiTagViewerItem>)Config.ColumnsFields)
                 {
                     ITag tag = tagManager.GetTagByFullName(item.Path) as ITag;
-                    if (tag == null || TagManager.IsDummyTag((ITypeString)tag))
+                    if (tag == null || TagManager.IsDummyTag(tag))
                         return false;
                 }
                 return flag;
@@ -98,7 +98,7 @@ namespace Graphics.Objects
                     // Walks up through the parents that have a StringType and prepends each
                     // formatted segment, so expected builds up as "A.B.".
                     expected = FormatSegment(t);
-                    while (t.GetParent() != null && !string.IsNullOrEmpty(((AbstractTypeString)t.GetParent()).StringType))
+                    while (t.GetParent() != null && !string.IsNullOrEmpty(t.GetParent().StringType))
                     {
                         t = t.GetParent();
                         expected = (FormatSegment(t) + expected).ToUpper();

@@ -24,7 +24,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
             foreach (MultiTagViewerItem column in Config.ColumnsFields)
             {
                 var columnTag = manager.GetTagByFullName(column.Path) as ITag;
-                if (columnTag == null || TagManager.IsDummyTag((ITypeString)columnTag))
+                if (columnTag == null || TagManager.IsDummyTag(columnTag))
                 {
                     return false;
                 }
@@ -63,7 +63,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
                 if (parent != null && !string.IsNullOrEmpty(((AbstractTypeString)parent).StringType))
                 {
                     path = ParentPrefix(parent);
-                    while (parent.GetParent() != null && !string.IsNullOrEmpty(((AbstractTypeString)parent.GetParent()).StringType))
+                    while (parent.GetParent() != null && !string.IsNullOrEmpty(parent.GetParent().StringType))
                     {
                         parent = parent.GetParent();
                         path = (ParentPrefix(parent) + path).ToUpper();

@@ -122,7 +122,7 @@ namespace Graphics.Objects
                 header = header.Replace("_", "__");
             }
 
-            column.Header = (object)header;
+            column.Header = header;
             return column;
         }
 

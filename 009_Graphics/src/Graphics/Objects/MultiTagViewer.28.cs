@@ -57,7 +57,7 @@ namespace Graphics.Objects
                     // exist.
                     if (!columnIndexByItem.ContainsKey(column))
                     {
-                        columnIndexByItem.Add(column, ((DataGrid)dataGrid).Columns.Count.ToString());
+                        columnIndexByItem.Add(column, dataGrid.Columns.Count.ToString());
                     }
                 }
             }

@@ -69,7 +69,7 @@ namespace Graphics.Objects
         private void OnRowMouseUp(object sender, System.Windows.Input.MouseEventArgs e)
         {
             FrameworkElement frameworkElement = sender as FrameworkElement;
-            if (frameworkElement == null || !Kernel.Security.PermissionHandler.CanEditDoAction((ConfigSuite.Security.IObjectSecurity)this))
+            if (frameworkElement == null || !Kernel.Security.PermissionHandler.CanEditDoAction(this))
             {
                 return;
             }
@@ -83,7 +83,7 @@ namespace Graphics.Objects
         private void OnRowMouseDoubleClick(object sender, System.Windows.Input.MouseEventArgs e)
         {
             FrameworkElement frameworkElement = sender as FrameworkElement;
-            if (frameworkElement == null || !Kernel.Security.PermissionHandler.CanEditDoAction((ConfigSuite.Security.IObjectSecurity)this))
+            if (frameworkElement == null || !Kernel.Security.PermissionHandler.CanEditDoAction(this))
             {
                 return;
             }

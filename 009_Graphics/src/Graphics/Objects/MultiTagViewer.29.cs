@@ -137,8 +137,8 @@ namespace Graphics.Objects
             // cell editing can change the value.
             if (!item.InputEnabled || item.Path == "Comm")
             {
-                factory.SetValue(TextBox.IsReadOnlyProperty, (bool)true);
-                column.SetValue(System.Windows.Controls.DataGridColumn.IsReadOnlyProperty, (bool)true);
+                factory.SetValue(TextBox.IsReadOnlyProperty, true);
+                column.SetValue(System.Windows.Controls.DataGridColumn.IsReadOnlyProperty, true);
             }
 
             // Clamps a negative width so the column width assigned below is never negative. This

@@ -239,7 +239,7 @@ namespace Graphics.Objects
                     // a row selected and its logical expression also subscribed. The expression is
                     // assigned only if it differs, which avoids a redundant change notification.
                     if (IsSubscribed && dataGrid.SelectedItem != null && selectedArrayIndex.LogicalExpr != null
-                        && ((ILogicalUnit)selectedArrayIndex.LogicalExpr).IsSubscribed)
+                        && selectedArrayIndex.LogicalExpr.IsSubscribed)
                     {
                         string index = ((MultiTagViewerRow)dataGrid.SelectedItem).Index.ToString();
                         if (index != selectedArrayIndex.Expression)

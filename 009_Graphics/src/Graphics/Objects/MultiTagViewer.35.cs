@@ -59,7 +59,7 @@ namespace Graphics.Objects
                 for (int i = 0; i < tagProperties.Count; i++)
                 {
                     itm = tagProperties[i];
-                    (clone as MultiTagViewer).tagProperties.Add(((ICloneable)itm).Clone() as TagProperty);
+                    (clone as MultiTagViewer).tagProperties.Add(itm.Clone() as TagProperty);
                 }
             }
             catch (Exception ex)
@@ -160,7 +160,7 @@ namespace Graphics.Objects
             {
                 // Selection is cleared only when no tag expression drives the selected index. Both
                 // row and cell selection are cleared.
-                if (selectedArrayIndex.LogicalExpr == null || !((Kernel.Logic.ILogicalUnit)selectedArrayIndex.LogicalExpr).HasTagExpression)
+                if (selectedArrayIndex.LogicalExpr == null || !selectedArrayIndex.LogicalExpr.HasTagExpression)
                 {
                     dataGrid.UnselectAll();
                     dataGrid.UnselectAllCells();

@@ -70,7 +70,7 @@ namespace Graphics.Objects
 				{
 					// An expression whose source is exactly "val" is never subscribed; the same
 					// rule applies to every field below.
-					if(((ILogicalUnit)((GItemText)item.GraphicObject).Text.LogicalExpr).SourceCode != "val")
+					if(((GItemText)item.GraphicObject).Text.LogicalExpr.SourceCode != "val")
 					{
 						SubscribeExpression(((GItemText)item.GraphicObject).Text.LogicalExpr, activate, item, this, aux, 0, line);
 					}
@@ -80,7 +80,7 @@ namespace Graphics.Objects
 			{
 				if (((GItemButton)item.GraphicObject).Text.LogicalExpr != null)
 				{
-					if (((ILogicalUnit)((GItemButton)item.GraphicObject).Text.LogicalExpr).SourceCode != "val")
+					if (((GItemButton)item.GraphicObject).Text.LogicalExpr.SourceCode != "val")
 					{
 						SubscribeExpression(((GItemButton)item.GraphicObject).Text.LogicalExpr, activate, item, this, aux, 0, line);
 					}
@@ -90,7 +90,7 @@ namespace Graphics.Objects
 			{
 				if (((GItemImage)item.GraphicObject).DynamicImages.DynamicExpression.LogicalExpr != null)
 				{
-					if (((ILogicalUnit)((GItemImage)item.GraphicObject).DynamicImages.DynamicExpression.LogicalExpr).SourceCode != "val")
+					if (((GItemImage)item.GraphicObject).DynamicImages.DynamicExpression.LogicalExpr.SourceCode != "val")
 					{
 						SubscribeExpression(((GItemImage)item.GraphicObject).DynamicImages.DynamicExpression.LogicalExpr, activate, item, this, aux, 1, line);
 					}
@@ -100,14 +100,14 @@ namespace Graphics.Objects
 			{
 				if(((GItemCheckBox)item.GraphicObject).Text.LogicalExpr != null)
 				{
-					if (((ILogicalUnit)((GItemCheckBox)item.GraphicObject).Text.LogicalExpr).SourceCode != "val")
+					if (((GItemCheckBox)item.GraphicObject).Text.LogicalExpr.SourceCode != "val")
 					{
 						SubscribeExpression(((GItemCheckBox)item.GraphicObject).Text.LogicalExpr, activate, item, this, aux, 0, line);
 					}
 				}
 				if(((GItemCheckBox)item.GraphicObject).Value.LogicalExpr != null )
 				{
-					if(((ILogicalUnit)((GItemCheckBox)item.GraphicObject).Value.LogicalExpr).SourceCode != "val")
+					if(((GItemCheckBox)item.GraphicObject).Value.LogicalExpr.SourceCode != "val")
 					{
 						SubscribeExpression(((GItemCheckBox)item.GraphicObject).Value.LogicalExpr, activate, item, this, aux, 0, line);
 					}
@@ -124,8 +124,8 @@ namespace Graphics.Objects
 				}
 				if (((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr != null &&
 					((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr != null &&
-					!string.IsNullOrEmpty(((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode.Trim()) &&
-					((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode.Trim() == ((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr).SourceCode.Trim())
+					!string.IsNullOrEmpty(((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode.Trim()) &&
+                    ((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode.Trim() == ((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr.SourceCode.Trim())
 				{
 					// Logged only on activation, so unsubscribing does not repeat the warning.
 					// Neither selection expression is subscribed in this branch.
@@ -138,14 +138,14 @@ namespace Graphics.Objects
 				{
 					if (((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr != null)
 					{
-						if (((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr).SourceCode != "val")
+						if (((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr.SourceCode != "val")
 						{
 							SubscribeExpression(((GItemComboBox)item.GraphicObject).SelectedItem.LogicalExpr, activate, item, this, aux, 3, line);
 						}
 					}
 					if (((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr != null)
 					{
-						if (((ILogicalUnit)((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr).SourceCode != "val")
+						if (((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr.SourceCode != "val")
 						{
 							SubscribeExpression(((GItemComboBox)item.GraphicObject).SelectedIndex.LogicalExpr, activate, item, this, aux, 2, line);
 						}
@@ -179,7 +179,7 @@ namespace Graphics.Objects
 					eventSubscriptions = new Dictionary<string, List<IEvent>>();
 				}
 
-				string fs = ((ILogicalUnit)formula).SourceCode;
+				string fs = formula.SourceCode;
 				ITagProperty[] tagProperties = formula.GetTagProperties(new object[] { line });
 				// Falls back to resolving tags from the source text when the formula yields none
 				// for this line.
@@ -190,7 +190,7 @@ namespace Graphics.Objects
 				for (int j = 0; j < tagProperties.Length; j++)
 				{
 					ITagProperty tagProperty = tagProperties[j];
-					CreateTagEvent(((ILogicalUnit)formula).SourceCode, activate, item, aux, c, ref events, tagProperty);
+					CreateTagEvent(formula.SourceCode, activate, item, aux, c, ref events, tagProperty);
 				}
 
 				if (events.Count > 0)

@@ -119,14 +119,14 @@ namespace Graphics.Objects
 
                     if (SelectedIndex.SelectedItem.LogicalExpr != null)
                     {
-                        string sourceCode = ((ILogicalUnit)SelectedIndex.SelectedItem.LogicalExpr).SourceCode;
+                        string sourceCode = SelectedIndex.SelectedItem.LogicalExpr.SourceCode;
                         // This is a substring test, so any source text containing these words
                         // matches. On a match, the expression runs for the first row with a
                         // drop-down and the method returns without writing back any index.
                         if (sourceCode.Contains("val") || sourceCode.Contains("index"))
                         {
-                            SelectedIndex.SelectedItem.ExecuteExpression(((FrameworkElement)comboBox).Tag is MultiTagViewerRowItemWrapper
-                               ? ((MultiTagViewerRowItemWrapper)((FrameworkElement)comboBox).Tag).Prop.Type
+                            SelectedIndex.SelectedItem.ExecuteExpression(comboBox.Tag is MultiTagViewerRowItemWrapper
+                               ? ((MultiTagViewerRowItemWrapper)comboBox.Tag).Prop.Type
                                : (comboBox.Tag as MultiTagViewerRowItemWrapper).Prop.Type, (comboBox.Tag as MultiTagViewerRowItemWrapper).Prop, row.Index).ToString();
                             return;
                         }
@@ -134,10 +134,10 @@ namespace Graphics.Objects
                     // Assigns only when null or different, to avoid a redundant selection change.
                     if (comboBox.SelectedValue == null || comboBox.SelectedValue.ToString() != SelectedIndex.SelectedItem.Expression)
                     {
-                        ((ComboBox)comboBox).SelectedValue = SelectedIndex.SelectedItem.Expression;
+                        comboBox.SelectedValue = SelectedIndex.SelectedItem.Expression;
                     }
                     // Stored as text. It is -1 when no entry matches the expression.
-                    SelectedIndex.SelectedIndex.Expression = ((ComboBox)comboBox).SelectedIndex.ToString();
+                    SelectedIndex.SelectedIndex.Expression = comboBox.SelectedIndex.ToString();
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace Graphics.Objects
 			if (dataGrid != null && dataGrid.Columns.Count > 0)
 			{
 				ITag dummy = TagManager.ScreenTagDummy;
-				((ITypeString)dummy).SetName((TagManager)null, (tag ?? string.Empty).Trim());
+                dummy.SetName(null, (tag ?? string.Empty).Trim());
 				CollectTags(dummy, ref handled);
 			}
 		}

@@ -125,7 +125,7 @@ namespace Graphics.Objects
             {
                 code = ((string)code).Substring(0, ((string)code).IndexOf('.'));
 
-				return (string)code.ToString();
+				return code.ToString();
 			}
 
             

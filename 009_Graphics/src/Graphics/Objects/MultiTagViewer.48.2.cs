@@ -35,15 +35,15 @@ namespace Graphics.Objects
             // method awaits partway through.
             if (hasPendingChanges)
                 return;
-            if (((DataGrid)dataGrid).Columns == null || ((DataGrid)dataGrid).Columns.Count == 0)
+            if (dataGrid.Columns == null || dataGrid.Columns.Count == 0)
                 return;
 
             hasPendingChanges = true;
 
             Brush savedBrush = headerBackgroundBrush.SelectedBrush;
-            if (((DataGrid)dataGrid).Columns[0].HeaderStyle != null)
+            if (dataGrid.Columns[0].HeaderStyle != null)
             {
-                var setters = ((DataGrid)dataGrid).Columns[0].HeaderStyle.Setters;
+                var setters = dataGrid.Columns[0].HeaderStyle.Setters;
                 if (setters != null)
                 {
                     // Only the first Background setter is used. If its value is not a Brush, the
@@ -54,13 +54,13 @@ namespace Graphics.Objects
                 }
             }
 
-            var headersPresenter = WPFHelpers.WPFHelper.FindVisualChild<DataGridColumnHeadersPresenter>((DataGrid)dataGrid);
+            var headersPresenter = WPFHelpers.WPFHelper.FindVisualChild<DataGridColumnHeadersPresenter>(dataGrid);
             if (headersPresenter == null)
                 return;
 
             var isAnimated = false;
             Brush originalBrush = null;
-            for (var columnIndex = 0; columnIndex < ((DataGrid)dataGrid).Columns.Count; columnIndex++)
+            for (var columnIndex = 0; columnIndex < dataGrid.Columns.Count; columnIndex++)
             {
                 // A header that has not been generated yet comes back null and is skipped.
                 var headerItem = headersPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridColumnHeader;

@@ -64,7 +64,7 @@ public partial class MultiTagViewer : AbstractObjectWithItems, ICloneable, Kerne
                     matched |= MatchTag(source, sampleIndices);
                     if (currentIndex >= Config.StartIndex && (!Config.UseCount || rows.Count < Config.Count))
                     {
-                        rows.Add((ITypeString)vector.getSample(), Config.StartIndex);
+                        rows.Add(vector.getSample(), Config.StartIndex);
                     }
                     currentIndex++;
                 }

@@ -45,7 +45,7 @@ namespace Graphics.Objects
                 result += "\t\t\t\t" + Name.Text + ".selectedGridIndex = Number(this.parentNode.getAttribute('name').replace('Line',''));\n";
                 // The click writes the selection back only when the selected index expression
                 // refers to a tag.
-                if (SelectedIndex.LogicalExpr != null && ((ILogicalUnit)SelectedIndex.LogicalExpr).HasTagExpression)
+                if (SelectedIndex.LogicalExpr != null && SelectedIndex.LogicalExpr.HasTagExpression)
                 {
                     string clickTags;
                     string assignment = ParentDocument.Parse(SelectedIndex.Expression, out clickTags, false, false).TrimEnd(new char[] { '\n' }) + " = " + Name.Text + ".selectedArrayIndex;\n";
@@ -69,7 +69,7 @@ namespace Graphics.Objects
                     string columnName = Name.Text + "_" + "Column" + columnIndex;
                     // A column whose visibility does not depend on a tag gets no visibility
                     // function.
-                    if (columnsField.IsVisible.LogicalExpr == null || !((ILogicalUnit)columnsField.IsVisible.LogicalExpr).HasTagExpression)
+                    if (columnsField.IsVisible.LogicalExpr == null || !columnsField.IsVisible.LogicalExpr.HasTagExpression)
                     {
                         continue;
                     }
@@ -107,7 +107,7 @@ namespace Graphics.Objects
                 if (SelectedIndex.Expression != string.Empty)
                 {
                     index = "Expr_" + Name.Text + "_SelectedIndex";
-                    if (SelectedIndex.LogicalExpr != null && ((ILogicalUnit)SelectedIndex.LogicalExpr).HasTagExpression)
+                    if (SelectedIndex.LogicalExpr != null && SelectedIndex.LogicalExpr.HasTagExpression)
                     {
                         string selectedTags;
                         string expression = ParentDocument.Parse(SelectedIndex.Expression, out selectedTags, false, false).TrimEnd(new char[] { '\n' });

@@ -28,7 +28,7 @@ namespace Graphics.Objects
 
             var i = 0;
 
-            using (var enumerator = ((System.Collections.ObjectModel.Collection<MultiTagViewerItem>)config.ColumnsFields).GetEnumerator())
+            using (var enumerator = config.ColumnsFields.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -60,7 +60,7 @@ namespace Graphics.Objects
 
                     // IndexOf returns the first match, so a column listed twice gets the earlier
                     // index.
-                    var index = ((System.Collections.ObjectModel.Collection<MultiTagViewerItem>)config.ColumnsFields).IndexOf(itm).ToString();
+                    var index = config.ColumnsFields.IndexOf(itm).ToString();
 
                     var sclass = "Column" + index;
 

@@ -358,7 +358,7 @@ namespace Graphics.Objects
             {
                 graphicObject = value as AbstractItemGraphicObject;
 
-                if ((object)graphicObject != null)
+                if (graphicObject != null)
                 {
                     graphicObject.SetNotificationChange();
 
@@ -387,7 +387,7 @@ namespace Graphics.Objects
         public void GetLogics(IList<ILogicalUnit> units)
         {
             if (GraphicObject != null)
-                ((IPropertyContainer)GraphicObject).GetLogics(units);
+                GraphicObject.GetLogics(units);
         }
 
         public bool InUndoRedo { get { return inUndoRedo; } set { inUndoRedo = value; } }
@@ -592,10 +592,10 @@ namespace Graphics.Objects
             // When this item has no control, the other item must have none either.
             if (GraphicObject != null)
             {
-                if (((IComparable)GraphicObject).CompareTo(item.GraphicObject) != 0)
+                if (GraphicObject.CompareTo(item.GraphicObject) != 0)
                     return false;
             }
-            else if ((object)GraphicObject != item.GraphicObject)
+            else if (GraphicObject != item.GraphicObject)
                 return false;
 
             if (Width != item.Width)
@@ -710,7 +710,7 @@ namespace Graphics.Objects
                     foregroundDynamicSource = null;
                 }
 
-                if ((object)graphicObject != null)
+                if (graphicObject != null)
                 {
                     if (acceptExpressionValueHandler != null)
                         graphicObject.UnsetItemsExprNotificationChanges(acceptExpressionValueHandler);
@@ -721,13 +721,13 @@ namespace Graphics.Objects
                     graphicObject = null;
                 }
 
-                if ((object)background != null)
+                if (background != null)
                 {
                     background.Dispose();
                     background = null;
                 }
 
-                if ((object)foreground != null)
+                if (foreground != null)
                 {
                     foreground.Dispose();
                     foreground = null;

@@ -289,7 +289,7 @@ namespace Graphics.Objects
                     {
                         Kernel.Tag.IEvent sleep = eng.CreateEvent(Kernel.Engine.EngEventType.WaitSleepToAppModel, Kernel.Tag.TagEventType.PROPERTIESCHANGED);
                         sleep.Info = item.Value.MultiTagItem.InternalPath;
-                        sleep.Id = (int)item.Value.Prop.Index;
+                        sleep.Id = item.Value.Prop.Index;
                         // The wrapper itself receives the property-change event, and the property
                         // index is used as the event ID.
                         sleep.Handler = item.Value;
@@ -346,7 +346,7 @@ namespace Graphics.Objects
                     handler2 = handler1;
                     PropertyChangedEventHandler combined = (PropertyChangedEventHandler)System.Delegate.Combine(handler2, value);
                     handler1 = Interlocked.CompareExchange(ref m_propertyChanged, combined, handler2);
-                } while ((object)handler1 != (object)handler2);
+                } while (handler1 != (object)handler2);
             }
             remove
             {
@@ -357,7 +357,7 @@ namespace Graphics.Objects
                     handler2 = handler1;
                     PropertyChangedEventHandler removed = (PropertyChangedEventHandler)System.Delegate.Remove(handler2, value);
                     handler1 = Interlocked.CompareExchange(ref m_propertyChanged, removed, handler2);
-                } while ((object)handler1 != (object)handler2);
+                } while (handler1 != (object)handler2);
             }
         }
         private void setChanged(string prop)

@@ -1036,7 +1036,7 @@ namespace Graphics.Objects
                         // on the tag's value string. Otherwise the background expression is run on
                         // its own source text.
                         if (MultiTagItem.BackgroundDynamicSource.Expression.Equals("val")
-                            || (MultiTagItem.BackgroundDynamicSource.LogicalExpr != null && ((ILogicalUnit)MultiTagItem.BackgroundDynamicSource.LogicalExpr).SourceCode.Equals("val")))
+                            || (MultiTagItem.BackgroundDynamicSource.LogicalExpr != null && MultiTagItem.BackgroundDynamicSource.LogicalExpr.SourceCode.Equals("val")))
                         {
                             expr = ((GItemText)MultiTagItem.GraphicObject).Text;
                             exprText = Prop.ValueString;
@@ -1090,11 +1090,11 @@ namespace Graphics.Objects
 
             // If the tag's property 116 is readable and true, quality is not checked at all. If
             // either property is missing, the row does not count as bad.
-            ITagProperty validProp = ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)116), false);
+            ITagProperty validProp = ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, 116), false);
             if (validProp != null && validProp.ValueBool)
                 return false;
 
-            ITagProperty qualityProp = ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, (byte)4), false);
+            ITagProperty qualityProp = ViewerTagManager.GetTagProperty(new TagKey(tagKey.Name, 4), false);
             // Quality counts as bad only when property 4 exists and its integer value is anything
             // other than 192.
             return qualityProp != null && qualityProp.ValueInt != 192;
@@ -1222,7 +1222,7 @@ namespace Graphics.Objects
             if (MultiTagItem.GraphicObject == null)
                 return;
 
-            ((IPropertyContainer)MultiTagItem.GraphicObject).Subscribe(eng, activate);
+            MultiTagItem.GraphicObject.Subscribe(eng, activate);
 
             // Quality is subscribed only when the item shows the tag's value, either "Value"
             // itself or a path ending in ".Value".

@@ -95,7 +95,7 @@ namespace Undo.LocationMementos
 
 			// Component is cast to Visual, so it must be one. When no GView is found, selection is
 			// left alone.
-			GView oView = (GView)WPFHelper.GetVisualParent<GView>((Visual)oGObject.Component);
+			GView oView = WPFHelper.GetVisualParent<GView>(oGObject.Component);
 			// Only the first object of a compound step resets the selection. An object already
 			// selected is not reselected.
 			if (oView != null && IsFirstObjectInCompound && !oView.SelectedObjects.Contains(oGObject))

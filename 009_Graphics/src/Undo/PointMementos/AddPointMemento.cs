@@ -107,7 +107,7 @@ namespace Undo.PointMementos
 
             // Selection is changed only when a GView ancestor exists, this is the first object of
             // a compound step, and the object is not already selected.
-            GView oView = (GView)WPFHelper.GetVisualParent<GView>((Visual)oGObject.Component);
+            GView oView = WPFHelper.GetVisualParent<GView>(oGObject.Component);
 			if (oView != null && IsFirstObjectInCompound && !oView.SelectedObjects.Contains(oGObject))
 			{
 				oView.ClearSelection();

@@ -118,7 +118,7 @@ namespace App.Designer.Canvas {
                     g.Children.Add(new TranslateTransform((h._X - ((AbstractGObject) graphicObject).Location._Left - 2) / CanvasZoomLevel,
                                                           (h._Y - ((AbstractGObject) graphicObject).Location._Top - 2) / CanvasZoomLevel));
                     g.Children.Add(new ScaleTransform(CanvasZoomLevel, CanvasZoomLevel));
-                    ((UIElement) f).RenderTransform = g;
+                    f.RenderTransform = g;
 
                     f.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     f.VerticalAlignment = System.Windows.VerticalAlignment.Top;

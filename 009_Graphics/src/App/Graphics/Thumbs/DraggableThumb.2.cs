@@ -75,13 +75,13 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
     {
         foreach (var item in ChildThumbs)
         {
-            var graphicObject = (AbstractGObject)item.GraphicObject;
+            var graphicObject = item.GraphicObject;
 
             List<object?> oldValues = new();
 
             oldValues.Add(item.OldSize);
             oldValues.Add(item.LocationBackup);
-            ((GView)((FrameworkElement)DataContextControl).DataContext).CreateThumbUndoRedo(graphicObject, oldValues, this);
+            ((GView)DataContextControl.DataContext).CreateThumbUndoRedo(graphicObject, oldValues, this);
 
             graphicObject.Location.Top.InUndoRedo = false;
             graphicObject.Location.Left.InUndoRedo = false;
@@ -133,7 +133,7 @@ internal partial class DraggableThumb : ControlThumb, IDisposable
                 oldValues.Add(LocationBackup);
                 oldValues.Add(startTranslateTransform);
 
-                ((GView)((FrameworkElement)DataContextControl).DataContext).CreateThumbUndoRedo((IGraphicObject)GraphicObject, oldValues, this);
+                ((GView)DataContextControl.DataContext).CreateThumbUndoRedo(GraphicObject, oldValues, this);
             }
 
             index++;

@@ -26,7 +26,7 @@ namespace App.Graphics.Thumbs
         private void HandleDragStarted(object sender, DragStartedEventArgs e)
         {
             this.DataContextControl = base.DataContext as ContentControl;
-            System.Windows.Controls.Canvas parentCanvas = ((FrameworkElement)this.DataContextControl).Parent as System.Windows.Controls.Canvas;
+            System.Windows.Controls.Canvas parentCanvas = DataContextControl.Parent as System.Windows.Controls.Canvas;
             this.PendingUndo = UIHelper.FindVisualAncestorByType<ScrollViewer>(parentCanvas);
             this.view = UIHelper.FindVisualAncestorByType<GView>(parentCanvas);
             // Groups are not reshaped through this handle. The event is marked handled before any
@@ -46,8 +46,8 @@ namespace App.Graphics.Thumbs
             // This is true only when Shift alone is held, because Modifiers is compared for
             // equality. Shift+Ctrl gives false.
             this.IsAltPressed = Keyboard.Modifiers == ModifierKeys.Shift;
-            this.targetLocation = ((AbstractGObject)this.GraphicObject).Location;
-            this.ScratchState = ((AbstractGObject)this.GraphicObject).Size;
+            this.targetLocation = GraphicObject.Location;
+            this.ScratchState = GraphicObject.Size;
             this.AnchorState = ((AbstractGObjectWithPoints)this.GraphicObject).Points[this.PointIndex];
             // Each earlier snapshot is disposed before it is replaced, so repeated drags do not
             // leave old property containers alive.
@@ -78,7 +78,7 @@ namespace App.Graphics.Thumbs
             this.CaptureBaseBounds();
             this.CapturePoints();
             ChildThumbs.Clear();
-            GGrouping parentGroup = ((AbstractGObject)this.GraphicObject).ParentGroup;
+            GGrouping parentGroup = GraphicObject.ParentGroup;
             bool flag6 = parentGroup != null;
             if (flag6)
             {
@@ -93,10 +93,10 @@ namespace App.Graphics.Thumbs
                 // 1.
                 ChildThumbs.Add(new DraggableThumb());
                 ChildThumbs[ChildThumbs.Count - 1].GraphicObject = parentGroup;
-                ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Location.Top.InUndoRedo = true;
-                ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Location.Left.InUndoRedo = true;
-                ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Size.Width.InUndoRedo = true;
-                ((AbstractGObject)ChildThumbs[ChildThumbs.Count - 1].GraphicObject).Size.Height.InUndoRedo = true;
+                ChildThumbs[ChildThumbs.Count - 1].GraphicObject.Location.Top.InUndoRedo = true;
+                ChildThumbs[ChildThumbs.Count - 1].GraphicObject.Location.Left.InUndoRedo = true;
+                ChildThumbs[ChildThumbs.Count - 1].GraphicObject.Size.Width.InUndoRedo = true;
+                ChildThumbs[ChildThumbs.Count - 1].GraphicObject.Size.Height.InUndoRedo = true;
                 bool flag7 = ChildThumbs[ChildThumbs.Count - 1].targetLocation != null;
                 if (flag7)
                 {
@@ -118,25 +118,25 @@ namespace App.Graphics.Thumbs
                 ChildThumbs[ChildThumbs.Count - 1].LocationBackup = parentGroup.Location.Clone() as GLocation;
                 ChildThumbs[ChildThumbs.Count - 1].OldSize = parentGroup.Size.Clone() as GSize;
             }
-            ((AbstractGObject)this.GraphicObject).Location.Top.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Location.Left.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Size.Width.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Size.Height.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Location.DisplayTopTag.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Location.DisplayLeftTag.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Size.DisplayWidthTag.InUndoRedo = true;
-            ((AbstractGObject)this.GraphicObject).Size.DisplayHeightTag.InUndoRedo = true;
+            GraphicObject.Location.Top.InUndoRedo = true;
+            GraphicObject.Location.Left.InUndoRedo = true;
+            GraphicObject.Size.Width.InUndoRedo = true;
+            GraphicObject.Size.Height.InUndoRedo = true;
+            GraphicObject.Location.DisplayTopTag.InUndoRedo = true;
+            GraphicObject.Location.DisplayLeftTag.InUndoRedo = true;
+            GraphicObject.Size.DisplayWidthTag.InUndoRedo = true;
+            GraphicObject.Size.DisplayHeightTag.InUndoRedo = true;
             // The canvas and transforms are resolved only when the data context is a
             // ContentControl placed directly on a Canvas.
             bool flag9 = this.DataContextControl != null;
             if (flag9)
             {
-                this.canvas = VisualTreeHelper.GetParent((DependencyObject)this.DataContextControl) as System.Windows.Controls.Canvas;
+                this.canvas = VisualTreeHelper.GetParent(DataContextControl) as System.Windows.Controls.Canvas;
                 bool flag10 = this.canvas != null;
                 if (flag10)
                 {
                     this.InitializeTransforms();
-                    this.HostDynamicCanvas = (VisualTreeHelper.GetParent((DependencyObject)this.canvas) as DynamicCanvas);
+                    this.HostDynamicCanvas = (VisualTreeHelper.GetParent(canvas) as DynamicCanvas);
                 }
             }
             // The delegate is stored because the timer callback runs on a pool thread and needs it
@@ -145,7 +145,7 @@ namespace App.Graphics.Thumbs
             // A due time of 0 fires the first tick immediately. After that it ticks every 100 ms
             // until the timer is changed or disposed.
             this.OwnerState = new Timer(new TimerCallback(OnScrollTimer));
-            ((Timer)this.OwnerState).Change(0, 100);
+            OwnerState.Change(0, 100);
         }
 
         private void AutoScrollStep()

@@ -65,7 +65,7 @@ namespace App.Graphics.Thumbs;
                     }
                     else
                     {
-                        var p        = ClipPointToCanvas((System.Windows.Controls.Canvas)canvas);
+                        var p        = ClipPointToCanvas(canvas);
                         double ofX   = p.X - (isStart ? line.Points[0]._X : line.Points[1]._X);
                         double ofY   = p.Y - (isStart ? line.Points[0]._Y : line.Points[1]._Y);
                         DragAndSnapPoint(ofX, ofY);
@@ -94,7 +94,7 @@ namespace App.Graphics.Thumbs;
                     // scaled delta.
                     if (position.X.Value == last._X && position.Y.Value == last._Y)
                     {
-                        var po     = ComputeSnapPoint(polyLine != null, (System.Windows.Controls.Canvas)canvas);
+                        var po     = ComputeSnapPoint(polyLine != null, canvas);
                         double ofX = po.X - last.X.Value.Value;
                         double ofY = po.Y - last.Y.Value.Value;
                         DragAndSnapPoint(ofX, ofY);

@@ -210,7 +210,7 @@ namespace App.Graphics.Thumbs
                 // OwnerState holds a System.Threading.Timer; disposing it stops further callbacks
                 // after release.
                 if (OwnerState != null)
-                { ((System.Threading.Timer)OwnerState).Dispose(); OwnerState = null; }
+                { OwnerState.Dispose(); OwnerState = null; }
 
                 if (ParentSession != null)
                 { ParentSession = null; }

@@ -29,21 +29,21 @@ namespace App.Graphics.Thumbs
             // Keeps the point within one canvas size beyond each edge, so ExternalState plus the
             // step stays in [-width, 2*width] and [-height, 2*height]. With width 800 and X at
             // -790, a step of -20 is cut to -10.
-            if ( ((TranslateTransform)this.ExternalState).X + a < -((System.Windows.FrameworkElement)this.canvas).ActualWidth)
+            if ( ((TranslateTransform)this.ExternalState).X + a < -canvas.ActualWidth)
             {
-                a = -((System.Windows.FrameworkElement)this.canvas).ActualWidth - ((TranslateTransform)this.ExternalState).X;
+                a = -canvas.ActualWidth - ((TranslateTransform)this.ExternalState).X;
             }
-            if ( ((TranslateTransform)this.ExternalState).Y + b < -((System.Windows.FrameworkElement)this.canvas).ActualHeight)
+            if ( ((TranslateTransform)this.ExternalState).Y + b < -canvas.ActualHeight)
             {
-                b = -((System.Windows.FrameworkElement)this.canvas).ActualHeight - ((TranslateTransform)this.ExternalState).Y;
+                b = -canvas.ActualHeight - ((TranslateTransform)this.ExternalState).Y;
             }
-            if ( ((TranslateTransform)this.ExternalState).Y + b > ((System.Windows.FrameworkElement)this.canvas).ActualHeight * 2)
+            if ( ((TranslateTransform)this.ExternalState).Y + b > canvas.ActualHeight * 2)
             {
-                b = ((System.Windows.FrameworkElement)this.canvas).ActualHeight * 2 - ((TranslateTransform)this.ExternalState).Y;
+                b = canvas.ActualHeight * 2 - ((TranslateTransform)this.ExternalState).Y;
             }
-            if ( ((TranslateTransform)this.ExternalState).X + a > ((System.Windows.FrameworkElement)this.canvas).ActualWidth * 2)
+            if ( ((TranslateTransform)this.ExternalState).X + a > canvas.ActualWidth * 2)
             {
-                a = ((System.Windows.FrameworkElement)this.canvas).ActualWidth * 2 - ((TranslateTransform)this.ExternalState).X;
+                a = canvas.ActualWidth * 2 - ((TranslateTransform)this.ExternalState).X;
             }
 
             // Children[0] of the render group must be the TranslateTransform; SetScale relies on
@@ -60,12 +60,12 @@ namespace App.Graphics.Thumbs
 
             // Maps the thumb offset back to canvas units: multiply by zoom, add the 2-unit handle
             // inset, then add the shape's location; the snapped result becomes the stored point.
-            Point point2 = ((GView)this.view).SnapPointToGrid(new Point(point1.X * height + 2.0 + ((AbstractGObject)this.GraphicObject).Location._Left, point1.Y * height + 2.0 + ((AbstractGObject)this.GraphicObject).Location._Top));
+            Point point2 = ((GView)this.view).SnapPointToGrid(new Point(point1.X * height + 2.0 + GraphicObject.Location._Left, point1.Y * height + 2.0 + GraphicObject.Location._Top));
             ((TranslateTransform)this.ExternalState).X = (point2.X);
             ((TranslateTransform)this.ExternalState).Y = (point2.Y);
 
-            ((GPosition)((AbstractGObjectWithPoints)this.GraphicObject).Points[PointIndex])._X = (((TranslateTransform)this.ExternalState).X);
-            ((GPosition)((AbstractGObjectWithPoints)this.GraphicObject).Points[PointIndex])._Y = (((TranslateTransform)this.ExternalState).Y);
+            ((AbstractGObjectWithPoints)this.GraphicObject).Points[PointIndex]._X = (((TranslateTransform)this.ExternalState).X);
+            ((AbstractGObjectWithPoints)this.GraphicObject).Points[PointIndex]._Y = (((TranslateTransform)this.ExternalState).Y);
 
             ((AbstractGObjectWithPoints)this.GraphicObject).RecalculatePoints();
 
@@ -129,18 +129,18 @@ namespace App.Graphics.Thumbs
         /// </summary>
         private void InitializeTransforms()
         {
-            this.DragOrigin = ((UIElement)this.DataContextControl).RenderTransformOrigin;
-            bool flag = ((UIElement)this.DataContextControl).RenderTransform is TransformGroup;
+            this.DragOrigin = DataContextControl.RenderTransformOrigin;
+            bool flag = DataContextControl.RenderTransform is TransformGroup;
             if (flag)
             {
-                TransformGroup transformGroup = (TransformGroup)((UIElement)this.DataContextControl).RenderTransform;
+                TransformGroup transformGroup = (TransformGroup)DataContextControl.RenderTransform;
                 this.PendingState = (transformGroup.Children[0] as RotateTransform);
                 this.translateTransform = (transformGroup.Children[1] as TranslateTransform);
                 this.startTranslateTransform = ((TranslateTransform)this.translateTransform).Clone();
             }
             else
             {
-                this.PendingState = (((UIElement)this.DataContextControl).RenderTransform as RotateTransform);
+                this.PendingState = (DataContextControl.RenderTransform as RotateTransform);
             }
             bool flag2 = this.PendingState != null;
             if (flag2)

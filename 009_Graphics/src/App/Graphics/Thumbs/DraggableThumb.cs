@@ -21,7 +21,7 @@ namespace App.Graphics.Thumbs
         /// </summary>
         public AbstractGObject GetGraphicObject()
         {
-            return (AbstractGObject)GraphicObject;
+            return GraphicObject;
         }
 
         public System.Windows.Shapes.Rectangle Marker => (System.Windows.Shapes.Rectangle)MarkerRect;
@@ -197,7 +197,7 @@ namespace App.Graphics.Thumbs
                     GetGraphicObject().Size.Width.InUndoRedo = true;
                     GetGraphicObject().Size.Height.InUndoRedo = true;
 
-                    (((DataContextControl as System.Windows.Controls.ContentControl).DataContext as GView)).BeginCompoundDo();
+                    ((DataContextControl.DataContext as GView)).BeginCompoundDo();
 
                     // Must run before RemovePoint, while PointIndex still names the point being
                     // removed. It records that point's coordinates, its index and the location
@@ -216,7 +216,7 @@ namespace App.Graphics.Thumbs
                     // restores the whole removal.
                     RecordPointUndo();
 
-                    (((DataContextControl as System.Windows.Controls.ContentControl).DataContext as GView)).EndCompoundDo();
+                    ((DataContextControl.DataContext as GView)).EndCompoundDo();
 
                     // Runs after the compound step closes, so the bounds and translate updates
                     // below fall outside that undo record.
@@ -254,7 +254,7 @@ namespace App.Graphics.Thumbs
             val.Add((LocationBackup as GLocation).Clone() as GLocation);
             val.Add((TranslateBackup as TranslateTransform).Clone());
 
-            (((DataContextControl as System.Windows.Controls.ContentControl).DataContext as GView)).CreateThumbUndoRedo(GraphicObject as IGraphicObject, val, this);
+            ((DataContextControl.DataContext as GView)).CreateThumbUndoRedo(GraphicObject, val, this);
 
             val.Clear();
         }

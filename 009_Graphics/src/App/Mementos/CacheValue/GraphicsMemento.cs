@@ -200,7 +200,7 @@ namespace App.Mementos.ZOrder
 				graph = ((GGrouping)graph).FindChildByName((string)parentGrouping);
 			}
 
-			var view = WPFHelper.GetVisualParent<GView>((Visual)graph.Component);
+			var view = WPFHelper.GetVisualParent<GView>(graph.Component);
 			var document = ((AbstractGObject)graph).ParentDocument;
 			var oldDocumentIndex = document.Items.IndexOf(graph);
 			// The inverse swaps target and current and records the present document position, so
@@ -212,8 +212,8 @@ namespace App.Mementos.ZOrder
 			objects.Insert(targetIndex, graph);
 			if (view != null)
 			{
-				view.topCanvas.Children.Remove((UIElement)graph.Component);
-				view.topCanvas.Children.Insert(targetIndex - 1, (UIElement)graph.Component);
+				view.topCanvas.Children.Remove(graph.Component);
+				view.topCanvas.Children.Insert(targetIndex - 1, graph.Component);
 			}
 
 			// The document moves by a relative offset, e.g. a saved position of 2 and a present

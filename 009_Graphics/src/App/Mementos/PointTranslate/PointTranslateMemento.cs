@@ -120,7 +120,7 @@ namespace App.Mementos.PointTranslate
             // Selection changes only for the first object of a compound step, so a step over
             // several objects clears the selection once. Objects with no GView parent are not
             // selected.
-            GView pView = WPFHelper.GetVisualParent<GView>((Visual)pRestoreObject.Component);
+            GView pView = WPFHelper.GetVisualParent<GView>(pRestoreObject.Component);
             if (pView != null && IsFirstObjectInCompound && !pView.SelectedObjects.Contains(pRestoreObject))
             {
                 pView.ClearSelection();

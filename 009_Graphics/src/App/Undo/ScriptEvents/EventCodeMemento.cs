@@ -104,7 +104,7 @@ namespace App.Undo.ScriptEvents
             EventCodeMemento reto;
             // With no enclosing GView the reverse record reuses this record's caret and selection,
             // as there is no live editor to read them from.
-            GView? gView = WPFHelper.GetVisualParent<GView>((Visual)g.Component);
+            GView? gView = WPFHelper.GetVisualParent<GView>(g.Component);
             if (gView != null)
             {
                 reto = new EventCodeMemento(Idx, Attr, val, gView.ScriptView.CaretPos, gView.ScriptView.SelectionStart, gView.ScriptView.SelectionLength);
@@ -230,7 +230,7 @@ namespace App.Undo.ScriptEvents
         /// </summary>
         public void RestoreScriptView(IGraphicObject page )
         {
-            GView gView = WPFHelper.GetVisualParent<GView>((Visual)page.Component);
+            GView gView = WPFHelper.GetVisualParent<GView>(page.Component);
 
             // No-op when the object is not inside a GView.
             if ( gView == null )

@@ -25,26 +25,26 @@ namespace Graphics.Colors.Conversion
                     return System.Windows.Media.Colors.Black;
 
                 case 0:
-                    return Color.FromArgb(alpha, (byte)255, rising, (byte)0);
+                    return Color.FromArgb(alpha, 255, rising, 0);
 
                 case 1:
-                    return Color.FromArgb(alpha, falling, (byte)255, (byte)0);
+                    return Color.FromArgb(alpha, falling, 255, 0);
 
                 case 2:
-                    return Color.FromArgb(alpha, (byte)0, (byte)255, rising);
+                    return Color.FromArgb(alpha, 0, 255, rising);
 
                 case 3:
-                    return Color.FromArgb(alpha, (byte)0, falling, (byte)255);
+                    return Color.FromArgb(alpha, 0, falling, 255);
 
                 case 4:
-                    return Color.FromArgb(alpha, rising, (byte)0, (byte)255);
+                    return Color.FromArgb(alpha, rising, 0, 255);
 
                 case 5:
-                    return Color.FromArgb(alpha, (byte)255, (byte)0, falling);
+                    return Color.FromArgb(alpha, 255, 0, falling);
 
                 // Only a hue of exactly 255 lands here, and it wraps back to red.
                 case 6:
-                    return Color.FromArgb(alpha, (byte)255, rising, (byte)0);
+                    return Color.FromArgb(alpha, 255, rising, 0);
             }
         }
 
@@ -84,13 +84,13 @@ namespace Graphics.Colors.Conversion
 
                 byte full = (byte)Math.Round(255.0 * value);
                 byte low = (byte)Math.Round(255.0 * value * (1.0 - saturation));
-                byte rising = (byte)Math.Round(255.0 * value * (1.0 - saturation * (1.0 - (hue - (double)sector))));
-                byte falling = (byte)Math.Round(255.0 * value * (1.0 - saturation * (hue - (double)sector)));
+                byte rising = (byte)Math.Round(255.0 * value * (1.0 - saturation * (1.0 - (hue - sector))));
+                byte falling = (byte)Math.Round(255.0 * value * (1.0 - saturation * (hue - sector)));
 
                 switch (sector)
                 {
                     default:
-                        return Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+                        return Color.FromArgb(0, 0, 0, 0);
 
                     case 0:
                         return Color.FromArgb(alpha, full, rising, low);
@@ -124,11 +124,11 @@ namespace Graphics.Colors.Conversion
         /// </summary>
         public static Graphics.Colors.Hsv.HsvColor ToHsv(Color color)
         {
-            double red = (double)color.R / 255.0;
+            double red = color.R / 255.0;
 
-            double green = (double)color.G / 255.0;
+            double green = color.G / 255.0;
 
-            double blue = (double)color.B / 255.0;
+            double blue = color.B / 255.0;
 
             double max = Math.Max(red, Math.Max(green, blue));
 

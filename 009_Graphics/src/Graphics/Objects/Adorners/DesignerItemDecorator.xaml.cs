@@ -82,7 +82,7 @@ namespace Graphics.Objects.Adorners
         {
             // Requires an adorner to be present that contains at least one CenterThumb; otherwise
             // this throws. When there are several, the first one found is returned.
-            return (Graphics.Objects.Thumbs.CenterThumb)WPFHelper.FindAllVisualChild<Graphics.Objects.Thumbs.CenterThumb>(m_adorner)[0];
+            return WPFHelper.FindAllVisualChild<Graphics.Objects.Thumbs.CenterThumb>(m_adorner)[0];
         }
 
         public void ShowAdorner()

@@ -25,7 +25,7 @@ namespace Graphics.Objects.ChartObjects
                 // value, paired with that text in ValueWithLowQuality.
                 if (titleText != "")
                 {
-                    title = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(((ILogicalUnit)Title.LogicalExpr).FunctionName), false, null);
+                    title = ParentDocument.GetJsCodeByFunctionName(GenerateCsToJsFunctionName(Title.LogicalExpr.FunctionName), false, null);
                     // Keeps only the right-hand side of the generated assignment, so "var t = a +
                     // b;" becomes "a + b".
                     string titleJs = title.Substring(title.IndexOf('=') + 1).Trim().TrimEnd(';');

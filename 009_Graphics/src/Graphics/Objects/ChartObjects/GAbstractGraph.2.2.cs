@@ -28,7 +28,7 @@ namespace Graphics.Objects.ChartObjects {
 							if (((GScatterGraph) this).ChartDataPointSeries != null &&
 								((GScatterGraph) this).ChartDataPointSeries.Count == _chart.LegendItems.Count)
 								legendItem.Content =
-									((Series) ((GScatterGraph) this).ChartDataPointSeries[i]).Title;
+                                    ((GScatterGraph)this).ChartDataPointSeries[i].Title;
 							else
 								legendItem.Content = Config.Series[_chart.LegendItems.IndexOf(legendItem)].NameSerie;
 						} else

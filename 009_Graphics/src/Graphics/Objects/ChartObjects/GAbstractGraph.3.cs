@@ -79,8 +79,8 @@ namespace Graphics.Objects.ChartObjects
             Title.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
             Title.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
 
-            (Config as AbstractPropertyContainer).RegisterOnPropertyChanging(this.ProcessPropertyChanging);
-            (Config as AbstractPropertyContainer).RegisterOnPropertyChanged(this.ProcessPropertyChanged);
+            Config.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
+            Config.RegisterOnPropertyChanged(this.ProcessPropertyChanged);
 
             TitleFormat.RegisterOnPropertyChanging(this.ProcessPropertyChanging);
             TitleFormat.RegisterOnPropertyChanged(this.ProcessPropertyChanged);

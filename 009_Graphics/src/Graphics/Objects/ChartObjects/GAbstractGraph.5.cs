@@ -136,7 +136,7 @@ namespace Graphics.Objects.ChartObjects
       if (brushAnimator == null)
         return;
 
-      ((Animator)brushAnimator).Dispose();
+            brushAnimator.Dispose();
       // Cleared so a repeated call returns early.
       brushAnimator = null;
     }

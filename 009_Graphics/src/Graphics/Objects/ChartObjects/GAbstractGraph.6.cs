@@ -30,7 +30,7 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
         // The title is reset only when its expression has no tag binding; a tag-driven title keeps
         // its live text.
         if (titleExpression != null
-            && (titleExpression.LogicalExpr == null || !((ILogicalUnit)titleExpression.LogicalExpr).HasTagExpression))
+            && (titleExpression.LogicalExpr == null || !titleExpression.LogicalExpr.HasTagExpression))
         {
             titleExpression.Expression = titleExpression.InitialValue;
             UpdateTitle();
@@ -82,13 +82,13 @@ public partial class GAbstractGraph : AbstractGObjectWithoutAction, IEventHandle
 
         // The cast lets the value compare with the nullable initial value, so a null initial value
         // always counts as a change.
-        if ((double?)LegendSize.Width.Value != LegendSize.Width.InitialValue)
+        if (LegendSize.Width.Value != LegendSize.Width.InitialValue)
         {
             LegendSize.Width.Value = LegendSize.Width.InitialValue;
             changedLegend = true;
         }
 
-        if ((double?)LegendSize.Height.Value != LegendSize.Height.InitialValue)
+        if (LegendSize.Height.Value != LegendSize.Height.InitialValue)
         {
             LegendSize.Height.Value = LegendSize.Height.InitialValue;
             changedLegend = true;

@@ -237,7 +237,7 @@ namespace Graphics.Objects.ChartObjects
             // Set before the first MoveNext so that it applies to the whole enumeration.
             enumeratorTag.AllowTagInIndex = true;
             while (enumeratorTag.MoveNext())
-                if ((enumeratorTag.Current.Tag as string) == tagName)
+                if (enumeratorTag.Current.Tag == tagName)
                     return TagManager.GetTagSize(tagName, 0);
 
             return -1;

@@ -89,7 +89,7 @@ namespace Graphics.Objects.ChartObjects
             if (chart.Series.Count <= serieIndex)
                 return;
 
-            if (((ObservableCollection<object>)chart.Series[serieIndex].LegendItems).Count <= legendItemIndex)
+            if (chart.Series[serieIndex].LegendItems.Count <= legendItemIndex)
                 return;
 
             // Real tags show the formatted number. Every other type shows the script value's text.
@@ -98,12 +98,12 @@ namespace Graphics.Objects.ChartObjects
                 if (exponentialConverter == null)
                     exponentialConverter = new ExponentialToDoubleConverter();
 
-                ((ContentControl)((LegendItem)((ObservableCollection<object>)chart.Series[serieIndex].LegendItems)[legendItemIndex])).Content = exponentialConverter.Convert(model.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
+                ((LegendItem)chart.Series[serieIndex].LegendItems[legendItemIndex]).Content = exponentialConverter.Convert(model.ValueReal, typeof(double), NumberOfDecimals.Value, Thread.CurrentThread.CurrentCulture).ToString();
             }
             else
             {
                 var order = model.ValueScript;
-                ((ContentControl)((LegendItem)((ObservableCollection<object>)chart.Series[serieIndex].LegendItems)[legendItemIndex])).Content = order.ToString();
+                ((LegendItem)chart.Series[serieIndex].LegendItems[legendItemIndex]).Content = order.ToString();
             }
         }
     }

@@ -564,7 +564,7 @@ namespace Graphics.Objects.ChartObjects
 
                             ITag tag = TagManager.GetITag(tagName);
                             // The value stays "0" when the tag is unknown or has no parent.
-                            if (tag != null && ((ITypeString)tag).GetParent() != null)
+                            if (tag != null && tag.GetParent() != null)
                             {
                                 ParentDocument.Parse(tagName, out parsed, true, false);
                                 subscriptions += parsed;

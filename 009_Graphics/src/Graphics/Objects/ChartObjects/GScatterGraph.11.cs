@@ -223,7 +223,7 @@ namespace Graphics.Objects.ChartObjects
                                 var tag = TagManager.GetITag(member);
                                 // Tags without a parent are skipped and add nothing to the series
                                 // array.
-                                if (tag != null && ((ITypeString)tag).GetParent() != null)
+                                if (tag != null && tag.GetParent() != null)
                                 {
                                     ParentDocument.Parse(member, out memberTagIds, true, false);
                                     subscribedTags += memberTagIds;

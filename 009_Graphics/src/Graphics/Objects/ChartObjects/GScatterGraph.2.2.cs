@@ -54,19 +54,19 @@ namespace Graphics.Objects.ChartObjects
             // not tracked as pending changes.
             if( IsSubscribed == false && !ConfigSuite.RuntimeConfiguration.Program.IsRuntime )
             {
-                ((AbstractPropertyContainer)Config.ChartType).RegisterOnPropertyChanging(ProcessPropertyChanging);
+                Config.ChartType.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 Size.RegisterOnPropertyChanging( ProcessPropertyChanging );
                 Name.RegisterOnPropertyChanging( ProcessPropertyChanging );
-                ((AbstractPropertyContainer)this.Config).RegisterOnPropertyChanging(ProcessPropertyChanging);
+                Config.RegisterOnPropertyChanging(ProcessPropertyChanging);
                 Config.Series.RegisterOnPropertyChanging(ProcessPropertyChanging);
             }
 
-            ((AbstractPropertyContainer)Config.ChartType).RegisterOnPropertyChanged(ProcessPropertyChanged);
+            Config.ChartType.RegisterOnPropertyChanged(ProcessPropertyChanged);
             // Changed handlers are attached on every call, even when already subscribed, so
             // calling this again registers them a second time.
             Size.RegisterOnPropertyChanged( ProcessPropertyChanged );
             Name.RegisterOnPropertyChanged( ProcessPropertyChanged );
-            ((AbstractPropertyContainer)this.Config).RegisterOnPropertyChanged(ProcessPropertyChanged);
+            Config.RegisterOnPropertyChanged(ProcessPropertyChanged);
             // Series is tracked through collection changes, so adding or removing a series marks
             // "Series" as changed.
             Config.Series.RegisterOnCollectionChanged(Series_CollectionChanged);

@@ -350,7 +350,7 @@ public partial class GScatterGraph : GAbstractGraph
                 bool isDouble = ValidateTagList(Config.Series[i].Values);
 
                 var dataPointStyle = Editors.PropertyObjects.PropChartConfig.GetDataPointStyleWithMarker(
-                    (this._chart != null && this._chart.Series != null && this._chart.Series.Count > i) ? (DataPointSeries)this._chart.Series[i] : (DataPointSeries)this.dataPointSeries[i],
+                    (this._chart != null && this._chart.Series != null && this._chart.Series.Count > i) ? (DataPointSeries)this._chart.Series[i] : this.dataPointSeries[i],
                     Config.Series[i].Color, isDouble, this.NumberOfDecimals.Value);
 
                 // The style goes to both dataPointSeries and _chart, each only if it holds an

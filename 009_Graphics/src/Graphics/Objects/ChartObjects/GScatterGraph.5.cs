@@ -56,10 +56,10 @@ namespace Graphics.Objects.ChartObjects
             {
                 if (item.ActualDependentRangeAxis is LinearAxis)
                 {
-                    ((NumericAxis)(LinearAxis)item.ActualDependentRangeAxis).Minimum = null;
-                    ((NumericAxis)(LinearAxis)item.ActualDependentRangeAxis).Maximum = null;
-                    ((NumericAxis)(LinearAxis)item.ActualDependentRangeAxis).Minimum = num - (num2 - num) * 0.05;
-                    ((NumericAxis)(LinearAxis)item.ActualDependentRangeAxis).Maximum = num2 + (num2 - num) * 0.05;
+                    ((LinearAxis)item.ActualDependentRangeAxis).Minimum = null;
+                    ((LinearAxis)item.ActualDependentRangeAxis).Maximum = null;
+                    ((LinearAxis)item.ActualDependentRangeAxis).Minimum = num - (num2 - num) * 0.05;
+                    ((LinearAxis)item.ActualDependentRangeAxis).Maximum = num2 + (num2 - num) * 0.05;
                 }
             }
         }

@@ -31,13 +31,13 @@ namespace Graphics.Objects.ChartObjects
             {
                 // Small ranges ignore the quarter-range step and divide by the divisions instead,
                 // with a floor of 2 or 4.
-                double? scaled = ((max + 2.0) - min) / ((double) divisions);
+                double? scaled = ((max + 2.0) - min) / divisions;
                 step = Math.Max(2.0, Math.Round(scaled.Value));
                 return;
             }
             if (range <= 20.0)
             {
-                double? scaled = ((max + 2.0) - min) / ((double) divisions);
+                double? scaled = ((max + 2.0) - min) / divisions;
                 step = Math.Max(4.0, Math.Round(scaled.Value));
                 return;
             }

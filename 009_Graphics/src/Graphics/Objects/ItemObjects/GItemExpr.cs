@@ -71,7 +71,7 @@ namespace Graphics.Objects.ItemObjects
             if (_lexpr == null || Expression == GLogicalExprItem.DEFAULT_ITEM_EXPR_CODE)
                 result = val;
             else
-                result = ((ILogicalUnit)_lexpr).Execute(new object[] { val, index });
+                result = _lexpr.Execute(new object[] { val, index });
 
             if (result == null)
                 return "";

@@ -172,7 +172,7 @@ namespace Graphics.Objects.Properties
 
                         // The type is matched by its enum name. A type not named below keeps only
                         // the three common columns.
-                        string alarmType2 = m_eType.ToString() as string;
+                        string alarmType2 = m_eType.ToString();
                         // The type-specific columns go back near their old index. Example: old
                         // list [MESSAGE, TAGNAME, PRIORITY] gives [PRIORITY, MESSAGE] from the
                         // common pass. TAGNAME had index 1, so it is inserted at 1, giving

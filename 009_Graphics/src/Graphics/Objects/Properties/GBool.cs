@@ -339,7 +339,7 @@ namespace Graphics.Objects.Properties
                         using (ILogicalCompiler compiler = l.CreateCompilerScript(false))
                         using (ILogicalExpr expr = l.CreateExpr())
                         {
-                            ((ILogicalUnit)expr).SourceCode = text;
+                            expr.SourceCode = text;
                             expr.IsStringConstant = false;
 
                             if (Kernel.Helpers.RegularExpressions.ValidScreenTagSintax.IsMatch(text))

@@ -138,7 +138,7 @@ namespace Graphics.Objects.Properties
                 foreach (ScreenTags d in _getScreenTag.GetInvocationList())
                 {
                     if (d.Method == e.Method)
-                        getScreenTag -= (ScreenTags)d;
+                        getScreenTag -= d;
                 }
             }
         }

@@ -285,7 +285,7 @@ public class GButtonMomentaryButton : INotifyPropertyChanged, INotifyPropertyCha
                 newHandler = (PropertyChangedEventHandler)Delegate.Combine(currentHandler, value);
                 oldHandler = System.Threading.Interlocked.CompareExchange(ref PropertyChangedEventManager, newHandler, currentHandler);
 
-            } while ((object)oldHandler != (object)currentHandler);
+            } while (oldHandler != (object)currentHandler);
         }
 
         remove
@@ -297,7 +297,7 @@ public class GButtonMomentaryButton : INotifyPropertyChanged, INotifyPropertyCha
                 currentHandler = oldHandler;
                 newHandler = (PropertyChangedEventHandler)Delegate.Remove(currentHandler, value);
                 oldHandler = System.Threading.Interlocked.CompareExchange(ref PropertyChangedEventManager, newHandler, currentHandler);
-            } while ((object)oldHandler != (object)currentHandler);
+            } while (oldHandler != (object)currentHandler);
 
         }
     }
@@ -361,7 +361,7 @@ public class GButtonMomentaryButton : INotifyPropertyChanged, INotifyPropertyCha
                 newHandler = (PropertyChangingEventHandler)Delegate.Combine(currentHandler, value);
                 oldHandler = System.Threading.Interlocked.CompareExchange(ref PropertyChangingEventManager, newHandler, currentHandler);
 
-            } while ((object)oldHandler != (object)currentHandler);
+            } while (oldHandler != (object)currentHandler);
         }
 
         remove
@@ -373,7 +373,7 @@ public class GButtonMomentaryButton : INotifyPropertyChanged, INotifyPropertyCha
                 currentHandler = oldHandler;
                 newHandler = (PropertyChangingEventHandler)Delegate.Remove(currentHandler, value);
                 oldHandler = System.Threading.Interlocked.CompareExchange(ref PropertyChangingEventManager, newHandler, currentHandler);
-            } while ((object)oldHandler != (object)currentHandler);
+            } while (oldHandler != (object)currentHandler);
 
         }
     }

@@ -644,7 +644,7 @@ namespace Graphics.Objects.Properties
                     mLeft = mLeftPropValue.Value ?? 0;
                     // The expression text follows the numeric value only when it holds no tag
                     // expression, so a bound tag is never replaced by a number.
-                    if (_LeftTag.LogicalExpr == null || !((Kernel.Logic.ILogicalUnit)_LeftTag.LogicalExpr).HasTagExpression)
+                    if (_LeftTag.LogicalExpr == null || !_LeftTag.LogicalExpr.HasTagExpression)
                         _LeftTag.Expression = mLeft.ToString("F0");
                     SetChanged("BTLeft");
                 }
@@ -729,7 +729,7 @@ namespace Graphics.Objects.Properties
                     if (mRight == mRightPropValue.Value)
                         return;
                     mRight = mRightPropValue.Value ?? 0;
-                    if (_RightTag.LogicalExpr == null || !((Kernel.Logic.ILogicalUnit)_RightTag.LogicalExpr).HasTagExpression)
+                    if (_RightTag.LogicalExpr == null || !_RightTag.LogicalExpr.HasTagExpression)
                         _RightTag.Expression = mRight.ToString("F0");
                     SetChanged("BTRight");
                 }
@@ -814,7 +814,7 @@ namespace Graphics.Objects.Properties
                     if (mTop == mTopPropValue.Value)
                         return;
                     mTop = mTopPropValue.Value ?? 0;
-                    if (_TopTag.LogicalExpr == null || !((Kernel.Logic.ILogicalUnit)_TopTag.LogicalExpr).HasTagExpression)
+                    if (_TopTag.LogicalExpr == null || !_TopTag.LogicalExpr.HasTagExpression)
                         _TopTag.Expression = mTop.ToString("F0");
                     SetChanged("BTTop");
                 }
@@ -899,7 +899,7 @@ namespace Graphics.Objects.Properties
                     if (mBottom == mBottomPropValue.Value)
                         return;
                     mBottom = mBottomPropValue.Value ?? 0;
-                    if (_BottomTag.LogicalExpr == null || !((Kernel.Logic.ILogicalUnit)_BottomTag.LogicalExpr).HasTagExpression)
+                    if (_BottomTag.LogicalExpr == null || !_BottomTag.LogicalExpr.HasTagExpression)
                         _BottomTag.Expression = mBottom.ToString("F0");
                     SetChanged("BTBottom");
                 }

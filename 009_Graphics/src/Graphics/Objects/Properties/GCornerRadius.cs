@@ -42,7 +42,7 @@ namespace Graphics.Objects.Properties
         public int CompareTo(object obj)
         {
             GCornerRadius gSize = obj as GCornerRadius;
-            if ((object)gSize != null)
+            if (gSize != null)
                 if (gSize.CornerRadius == CornerRadius)
                     return 0;
             return 1;
@@ -52,7 +52,7 @@ namespace Graphics.Objects.Properties
         {
             // A null or non-GCornerRadius value is ignored, and propertyName is never read.
             GCornerRadius gSize = newValue as GCornerRadius;
-            if ((object)gSize != null)
+            if (gSize != null)
             {
                 CornerRadius = gSize.CornerRadius;
                 // Raised even when the radius already matched and the setter stayed silent.

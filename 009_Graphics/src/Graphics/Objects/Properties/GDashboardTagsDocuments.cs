@@ -88,7 +88,7 @@ namespace Graphics.Objects.Properties
                handler = updateItemsSource;
                newHandler = (EventHandler)EventHandler.Combine(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref updateItemsSource, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref updateItemsSource, newHandler, handler));
          }
          remove
          {
@@ -99,7 +99,7 @@ namespace Graphics.Objects.Properties
                handler = updateItemsSource;
                newHandler = (EventHandler)EventHandler.Remove(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref updateItemsSource, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref updateItemsSource, newHandler, handler));
          }
       }
       #endregion Events
@@ -187,7 +187,7 @@ namespace Graphics.Objects.Properties
                handler = propertyChanged;
                newHandler = (System.ComponentModel.PropertyChangedEventHandler)System.Delegate.Combine(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler));
          }
          remove
          {
@@ -198,7 +198,7 @@ namespace Graphics.Objects.Properties
                handler = propertyChanged;
                newHandler = (System.ComponentModel.PropertyChangedEventHandler)System.Delegate.Remove(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler));
          }
       }
       #endregion
@@ -246,7 +246,7 @@ namespace Graphics.Objects.Properties
                handler = propertyChanging;
                newHandler = (PropertyChangingEventHandler)Delegate.Combine(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanging, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanging, newHandler, handler));
          }
          remove
          {
@@ -257,7 +257,7 @@ namespace Graphics.Objects.Properties
                handler = propertyChanging;
                newHandler = (PropertyChangingEventHandler)Delegate.Remove(handler, value);
             }
-            while ((object)handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanging, newHandler, handler));
+            while (handler != (object)System.Threading.Interlocked.CompareExchange(ref propertyChanging, newHandler, handler));
          }
       }
       #endregion

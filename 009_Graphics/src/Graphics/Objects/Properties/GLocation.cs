@@ -302,7 +302,7 @@ namespace Graphics.Objects.Properties
             if (e.PropertyName == "IsCommonPropertyEqual")
                 return;
 
-            if (sender == (object)_ValidatedPropTop || sender == (object)_TopTag)
+            if (sender == _ValidatedPropTop || sender == _TopTag)
             {
                 // The first event after loading only syncs the component with the expression. It
                 // never changes _top, and it clears the flag so this runs once.
@@ -360,7 +360,7 @@ namespace Graphics.Objects.Properties
 
                     // Only a constant expression is rewritten from the number. An expression bound
                     // to a tag is kept. NaN is skipped so the text never becomes "NaN".
-                    if (_TopTag.LogicalExpr == null || !((ILogicalUnit)_TopTag.LogicalExpr).HasTagExpression)
+                    if (_TopTag.LogicalExpr == null || !_TopTag.LogicalExpr.HasTagExpression)
                     {
                         if (!Microsoft.Research.DynamicDataDisplay.MathHelper.IsNaN(_top))
                             _TopTag.Expression = _top.ToString("F0");
@@ -416,7 +416,7 @@ namespace Graphics.Objects.Properties
                 return;
             }
 
-            if (sender == (object)_ValidatedPropLeft || sender == (object)_LeftTag)
+            if (sender == _ValidatedPropLeft || sender == _LeftTag)
             {
                 if (_IsLoading)
                 {
@@ -458,7 +458,7 @@ namespace Graphics.Objects.Properties
                         w = Convert.ToDouble(_ValidatedPropLeft.Value);
                     _left = w;
 
-                    if (_LeftTag.LogicalExpr == null || !((ILogicalUnit)_LeftTag.LogicalExpr).HasTagExpression)
+                    if (_LeftTag.LogicalExpr == null || !_LeftTag.LogicalExpr.HasTagExpression)
                     {
                         if (!Microsoft.Research.DynamicDataDisplay.MathHelper.IsNaN(_left))
                             _LeftTag.Expression = _left.ToString("F0");
@@ -514,7 +514,7 @@ namespace Graphics.Objects.Properties
         /// </summary>
         void _ValidatedProp_PropertyChanging(object sender, System.ComponentModel.PropertyChangingEventArgs e)
         {
-            if (sender == (object)_TopTag)
+            if (sender == _TopTag)
             {
                 if (_ValidatedPropTop.OnCanChanging())
                 {
@@ -527,7 +527,7 @@ namespace Graphics.Objects.Properties
                     }
                 }
             }
-            else if (sender == (object)_LeftTag)
+            else if (sender == _LeftTag)
             {
                 if (_ValidatedPropLeft.OnCanChanging())
                 {

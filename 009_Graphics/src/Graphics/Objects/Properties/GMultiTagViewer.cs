@@ -93,11 +93,11 @@ namespace Graphics.Objects.Properties
 
                 TE = new GeneralTagEnumerator(sTmpTag, this.m_sScreenTagDic);
 
-                if (((TagEnumerator)TE).MoveNext())
+                if (TE.MoveNext())
                 {
                     GeneralTagEnumerator finder = new GeneralTagEnumerator(sTmpTag, this.m_sScreenTagDic);
-                    o = finder.FindTag(((TagEnumerator)TE).Current);
-                    ((TagEnumerator)finder).Dispose();
+                    o = finder.FindTag(TE.Current);
+                    finder.Dispose();
 
                     SCTE = new ScreenTagEnumerator(sTmpTag);
                     bEnumerated = SCTE.MoveNext();
@@ -119,9 +119,9 @@ namespace Graphics.Objects.Properties
                 // Error codes are reported only when the screen-tag enumerator produced no entry.
                 if (!bEnumerated)
                 {
-                    if (((TagEnumerator)TE).Current != null)
+                    if (TE.Current != null)
                     {
-                        errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", ((TagEnumerator)TE).Current.ErrorCode.Key, ((TagEnumerator)TE).Current.ErrorCode.Value), objectName, propertyName), fileName));
+                        errors.Add(new MessageData(String.Format(StringTable.GeneralValidation_Error, String.Format("{0} - {1}", TE.Current.ErrorCode.Key, TE.Current.ErrorCode.Value), objectName, propertyName), fileName));
                     }
                     if (STE != null && STE.Current != null)
                     {

@@ -75,7 +75,7 @@ namespace Graphics.Objects.Properties
             if (element is Control)
             {
                 Control b2 = element as Control;
-                b2.Background = (brushAnimator.Brush as Brush);
+                b2.Background = brushAnimator.Brush;
                 ImageBrush ib = b2.Background as ImageBrush;
                 // The animated brush starts with default layout, so the old brush's alignment,
                 // stretch, tiling and viewport are copied onto it.
@@ -91,7 +91,7 @@ namespace Graphics.Objects.Properties
             else if (element is Panel)
             {
                 Panel p = element as Panel;
-                p.Background = (brushAnimator.Brush as Brush);
+                p.Background = brushAnimator.Brush;
                 ImageBrush ib = p.Background as ImageBrush;
                 if (ib != null)
                 {
@@ -105,7 +105,7 @@ namespace Graphics.Objects.Properties
             else if (element is Shape)
             {
                 Shape s = element as Shape;
-                s.Fill = (brushAnimator.Brush as Brush);
+                s.Fill = brushAnimator.Brush;
                 ImageBrush ib = s.Fill as ImageBrush;
                 if (ib != null)
                 {
@@ -116,7 +116,7 @@ namespace Graphics.Objects.Properties
                     ib.Viewport = imageBrush.Viewport;
                 }
             }
-            ((Animator)brushAnimator).Play();
+            brushAnimator.Play();
             return true;
         }
     }

@@ -29,8 +29,8 @@ namespace Graphics.Objects.Properties
             // values at or below 0 and full above it, and a pie fill is transparent.
             if (DynamicFillUseTagLimits)
             {
-                var value1 = new TagKey(tagName, (byte)9);
-                var value2 = new TagKey(tagName, (byte)10);
+                var value1 = new TagKey(tagName, 9);
+                var value2 = new TagKey(tagName, 10);
                 var minValueTag = ViewerTagManager.GetTagProperty(value1, false);
                 var maxValueTag = ViewerTagManager.GetTagProperty(value2, false);
                 if (minValueTag != null && maxValueTag != null)

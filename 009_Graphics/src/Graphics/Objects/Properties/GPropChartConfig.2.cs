@@ -760,15 +760,15 @@ namespace Graphics.Objects.Properties
             // A deprecated brush that is missing on the other side, or that matches it, is rebuilt
             // from this object's current base colour. This means a clone made after an upgrade
             // carries the live colour, not the stale old value.
-            if ((object)((GPropChartConfig)obj).AxisBrush == null || AxisBrush?.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0)
+            if (((GPropChartConfig)obj).AxisBrush == null || AxisBrush?.CompareTo(((GPropChartConfig)obj).AxisBrush) == 0)
                 ((GPropChartConfig)result).AxisBrush = new GPropBrush() { SelectedBrush = base.AxisColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).BackgroundBrush == null || BackgroundBrush?.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0)
+            if (((GPropChartConfig)obj).BackgroundBrush == null || BackgroundBrush?.CompareTo(((GPropChartConfig)obj).BackgroundBrush) == 0)
                 ((GPropChartConfig)result).BackgroundBrush = new GPropBrush() { SelectedBrush = base.BackgroundColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).PlotAreaBrush == null || PlotAreaBrush?.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0)
+            if (((GPropChartConfig)obj).PlotAreaBrush == null || PlotAreaBrush?.CompareTo(((GPropChartConfig)obj).PlotAreaBrush) == 0)
                 ((GPropChartConfig)result).PlotAreaBrush = new GPropBrush() { SelectedBrush = base.PlotAreaColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).TitleBrush == null || TitleBrush?.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0)
+            if (((GPropChartConfig)obj).TitleBrush == null || TitleBrush?.CompareTo(((GPropChartConfig)obj).TitleBrush) == 0)
                 ((GPropChartConfig)result).TitleBrush = new GPropBrush() { SelectedBrush = base.TitleColor.SelectedBrush };
-            if ((object)((GPropChartConfig)obj).LegendBrush == null || LegendBrush?.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0)
+            if (((GPropChartConfig)obj).LegendBrush == null || LegendBrush?.CompareTo(((GPropChartConfig)obj).LegendBrush) == 0)
                 ((GPropChartConfig)result).LegendBrush = new GPropBrush() { SelectedBrush = base.LegendColor.SelectedBrush };
 
             return result;
@@ -796,7 +796,7 @@ namespace Graphics.Objects.Properties
         public int CompareTo(Object obj)
         {
             GPropChartConfig temp = obj as GPropChartConfig;
-            if ((object)temp == null)
+            if (temp == null)
                 return 1;
 
             if (base.CompareTo(obj) != 0)
@@ -1055,19 +1055,19 @@ namespace Graphics.Objects.Properties
             // The old grid flags are moved into the base properties and then cleared. This keeps
             // the upgrade from running again when the object is serialized and loaded a second
             // time.
-            if ((object)m_bShowGridBorderDepreciated != null)
+            if (m_bShowGridBorderDepreciated != null)
             {
                 base.ShowGridBorder.Value = m_bShowGridBorderDepreciated.Value;
                 m_bShowGridBorderDepreciated = null;
             }
 
-            if ((object)m_bShowVerticalLinesDepreciated != null)
+            if (m_bShowVerticalLinesDepreciated != null)
             {
                 base.ShowVerticalLines.Value = m_bShowVerticalLinesDepreciated.Value;
                 m_bShowVerticalLinesDepreciated = null;
             }
 
-            if ((object)m_bShowHorizontalLinesDepreciated != null)
+            if (m_bShowHorizontalLinesDepreciated != null)
             {
                 base.ShowHorizontalLines.Value = m_bShowHorizontalLinesDepreciated.Value;
                 m_bShowHorizontalLinesDepreciated = null;
@@ -1114,7 +1114,7 @@ namespace Graphics.Objects.Properties
             // A missing sub-type means the data predates sub-types, so the options are rebuilt
             // from the chart type. This runs after the colour upgrades, and loadSubTypes still
             // reads m_bShowLine, which deserialization may have filled from an older save.
-            if ((object)this.m_subType == null)
+            if (m_subType == null)
             {
                 m_subType = new GPropCombo();
                 loadSubTypes(base.ChartType.SelectedIndex);
@@ -1159,7 +1159,7 @@ namespace Graphics.Objects.Properties
                     m_subType.Options.Add("Scatter");
                     m_subType.Options.Add("Line");
                     m_subType.Options.Add("Area");
-                    if ((object)m_bShowLine != null)
+                    if (m_bShowLine != null)
                     {
                         // A saved ShowLine of true maps to index 1 ("Line") and false to index 0
                         // ("Scatter"). The field is then cleared so the upgrade happens only once.

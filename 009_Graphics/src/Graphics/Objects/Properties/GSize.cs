@@ -299,7 +299,7 @@ namespace Graphics.Objects.Properties
             if (e.PropertyName == "IsCommonPropertyEqual")
                 return;
 
-            if (sender == (object)_ValidatedPropHeight || sender == (object)_HeightTag)
+            if (sender == _ValidatedPropHeight || sender == _HeightTag)
             {
                 // The first event after loading only syncs the component with the expression. It
                 // never changes _height, and it clears the flag so this runs once.
@@ -357,7 +357,7 @@ namespace Graphics.Objects.Properties
 
                     // Only a constant expression is rewritten from the number. An expression bound
                     // to a tag is kept. NaN is skipped so the text never becomes "NaN".
-                    if (_HeightTag.LogicalExpr == null || !((ILogicalUnit)_HeightTag.LogicalExpr).HasTagExpression)
+                    if (_HeightTag.LogicalExpr == null || !_HeightTag.LogicalExpr.HasTagExpression)
                     {
                         if (!Microsoft.Research.DynamicDataDisplay.MathHelper.IsNaN(_height))
                             _HeightTag.Expression = _height.ToString("F0");
@@ -422,7 +422,7 @@ namespace Graphics.Objects.Properties
                 return;
             }
 
-            if (sender == (object)_ValidatedPropWidth || sender == (object)_WidthTag)
+            if (sender == _ValidatedPropWidth || sender == _WidthTag)
             {
                 if (_IsLoading)
                 {
@@ -464,7 +464,7 @@ namespace Graphics.Objects.Properties
                         w = Convert.ToDouble(_ValidatedPropWidth.Value);
                     _width = w;
 
-                    if (_WidthTag.LogicalExpr == null || !((ILogicalUnit)_WidthTag.LogicalExpr).HasTagExpression)
+                    if (_WidthTag.LogicalExpr == null || !_WidthTag.LogicalExpr.HasTagExpression)
                     {
                         if (!Microsoft.Research.DynamicDataDisplay.MathHelper.IsNaN(_width))
                             _WidthTag.Expression = _width.ToString("F0");
@@ -525,7 +525,7 @@ namespace Graphics.Objects.Properties
         /// </summary>
         void _ValidatedProp_PropertyChanging(object sender, System.ComponentModel.PropertyChangingEventArgs e)
         {
-            if (sender == (object)_HeightTag)
+            if (sender == _HeightTag)
             {
                 if (_ValidatedPropHeight.OnCanChanging())
                 {
@@ -538,7 +538,7 @@ namespace Graphics.Objects.Properties
                     }
                 }
             }
-            else if (sender == (object)_WidthTag)
+            else if (sender == _WidthTag)
             {
                 if (_ValidatedPropWidth.OnCanChanging())
                 {

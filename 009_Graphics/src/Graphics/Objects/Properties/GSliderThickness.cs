@@ -689,7 +689,7 @@ namespace Graphics.Objects.Properties
                 // The expression is rewritten only when it is not bound to a tag, so typing a
                 // number never discards a tag binding. Example: a value of 4.6 gives the
                 // expression "5".
-                if (_LeftTag.LogicalExpr == null || !((ILogicalUnit)_LeftTag.LogicalExpr).HasTagExpression)
+                if (_LeftTag.LogicalExpr == null || !_LeftTag.LogicalExpr.HasTagExpression)
                 {
                     _LeftTag.Expression = m_Left.ToString("F0");
                 }
@@ -768,7 +768,7 @@ namespace Graphics.Objects.Properties
                     return;
                 }
                 m_Right = rightValue.HasValue ? rightValue.Value : 0d;
-                if (_RightTag.LogicalExpr == null || !((ILogicalUnit)_RightTag.LogicalExpr).HasTagExpression)
+                if (_RightTag.LogicalExpr == null || !_RightTag.LogicalExpr.HasTagExpression)
                 {
                     _RightTag.Expression = m_Right.ToString("F0");
                 }
@@ -841,7 +841,7 @@ namespace Graphics.Objects.Properties
                     return;
                 }
                 m_Top = topValue.HasValue ? topValue.Value : 0d;
-                if (_TopTag.LogicalExpr == null || !((ILogicalUnit)_TopTag.LogicalExpr).HasTagExpression)
+                if (_TopTag.LogicalExpr == null || !_TopTag.LogicalExpr.HasTagExpression)
                 {
                     _TopTag.Expression = m_Top.ToString("F0");
                 }
@@ -918,7 +918,7 @@ namespace Graphics.Objects.Properties
                     return;
                 }
                 m_Bottom = bottomValue.HasValue ? bottomValue.Value : 0d;
-                if (_BottomTag.LogicalExpr == null || !((ILogicalUnit)_BottomTag.LogicalExpr).HasTagExpression)
+                if (_BottomTag.LogicalExpr == null || !_BottomTag.LogicalExpr.HasTagExpression)
                 {
                     _BottomTag.Expression = m_Bottom.ToString("F0");
                 }

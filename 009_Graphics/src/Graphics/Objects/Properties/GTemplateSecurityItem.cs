@@ -109,7 +109,7 @@ namespace Graphics.Objects.Properties
                     PropertyChangedEventHandler actual;
                     PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
                     actual = Interlocked.CompareExchange(ref propertyChanged, newHandler, expected);
-                    if ((object)actual == (object)expected)
+                    if (actual == (object)expected)
                         break;
 
                     handler = actual;
@@ -127,7 +127,7 @@ namespace Graphics.Objects.Properties
                     PropertyChangedEventHandler actual;
                     newHandler = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
                     actual = Interlocked.CompareExchange(ref propertyChanged, newHandler, expected);
-                    if ((object)actual == (object)expected)
+                    if (actual == (object)expected)
                         break;
 
                     handler = actual;

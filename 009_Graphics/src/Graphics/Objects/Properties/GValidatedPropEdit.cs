@@ -131,7 +131,7 @@ namespace Graphics.Objects.Properties
                 newValue = oldValue;
                 newValue += value;
             }
-            while ((AcceptValueHandler)System.Threading.Interlocked.CompareExchange(ref m_onAcceptValue, newValue, oldValue) != oldValue) ;
+            while (System.Threading.Interlocked.CompareExchange(ref m_onAcceptValue, newValue, oldValue) != oldValue) ;
         }
         [System.Runtime.CompilerServices.SpecialNameAttribute]
         private void remove_m_onAcceptValue(AcceptValueHandler value)
@@ -146,7 +146,7 @@ namespace Graphics.Objects.Properties
                 newValue = oldValue;
                 newValue -= value;
             }
-            while ((AcceptValueHandler)System.Threading.Interlocked.CompareExchange(ref m_onAcceptValue, newValue, oldValue) != oldValue) ;
+            while (System.Threading.Interlocked.CompareExchange(ref m_onAcceptValue, newValue, oldValue) != oldValue) ;
         }
 
         /// <summary>

@@ -557,7 +557,7 @@ namespace Graphics.Objects.Properties
         }
 
         public GraphicsDocProperty(GDocument doc)
-            : base((IDocument)doc)
+            : base(doc)
         {
             // When the base leaves m_doc null, none of the editors are built and every editor
             // field stays null.
@@ -796,7 +796,7 @@ namespace Graphics.Objects.Properties
                 // becomes "121" with "F0".
                 if (e.PropertyName == "Left")
                 {
-                    if (this.m_WindowLocation._LeftTag.LogicalExpr != null && ((ILogicalUnit)this.m_WindowLocation._LeftTag.LogicalExpr).HasTagExpression)
+                    if (this.m_WindowLocation._LeftTag.LogicalExpr != null && m_WindowLocation._LeftTag.LogicalExpr.HasTagExpression)
                         this.m_WindowLocation.Left.Value = ((GLocation)sender).Left.Value;
                     else if (!this.m_WindowLocation.InUndoRedo)
                         this.m_WindowLocation._LeftTag.Expression = this.m_WindowLocation._Left.ToString("F0");
@@ -804,7 +804,7 @@ namespace Graphics.Objects.Properties
                 }
                 else if (e.PropertyName == "Top")
                 {
-                    if (this.m_WindowLocation._TopTag.LogicalExpr != null && ((ILogicalUnit)this.m_WindowLocation._TopTag.LogicalExpr).HasTagExpression)
+                    if (this.m_WindowLocation._TopTag.LogicalExpr != null && m_WindowLocation._TopTag.LogicalExpr.HasTagExpression)
                         this.m_WindowLocation.Top.Value = ((GLocation)sender).Top.Value;
                     else if (!this.m_WindowLocation.InUndoRedo)
                         this.m_WindowLocation._TopTag.Expression = this.m_WindowLocation._Top.ToString("F0");
@@ -839,7 +839,7 @@ namespace Graphics.Objects.Properties
                 // expression text follows the edited number formatted with "F0".
                 if (e.PropertyName == "Height")
                 {
-                    if (this.m_WindowSize._HeightTag.LogicalExpr != null && ((ILogicalUnit)this.m_WindowSize._HeightTag.LogicalExpr).HasTagExpression)
+                    if (this.m_WindowSize._HeightTag.LogicalExpr != null && m_WindowSize._HeightTag.LogicalExpr.HasTagExpression)
                         this.m_WindowSize.Height.Value = ((GSize)sender).Height.Value;
                     else if (!this.m_WindowSize.InUndoRedo)
                         this.m_WindowSize._HeightTag.Expression = this.m_WindowSize._Height.ToString("F0");
@@ -847,7 +847,7 @@ namespace Graphics.Objects.Properties
                 }
                 else if (e.PropertyName == "Width")
                 {
-                    if (this.m_WindowSize._WidthTag.LogicalExpr != null && ((ILogicalUnit)this.m_WindowSize._WidthTag.LogicalExpr).HasTagExpression)
+                    if (this.m_WindowSize._WidthTag.LogicalExpr != null && m_WindowSize._WidthTag.LogicalExpr.HasTagExpression)
                         this.m_WindowSize.Width.Value = ((GSize)sender).Width.Value;
                     else if (!this.m_WindowSize.InUndoRedo)
                         this.m_WindowSize._WidthTag.Expression = this.m_WindowSize._Width.ToString("F0");

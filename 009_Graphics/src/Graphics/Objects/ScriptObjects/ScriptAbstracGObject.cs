@@ -47,7 +47,7 @@ namespace Graphics.Objects.ScriptObjects
                             var _tabview = _scrollviewer.Content as GTabRuntimeView;
                             if (_tabview != null)
                             {
-                                var _doc = _tabview.Document as GDocument;
+                                var _doc = _tabview.Document;
                                 if (_doc != null)
                                 {
                                     // Unsubscribe from the engine before disposing the document,
@@ -139,7 +139,7 @@ namespace Graphics.Objects.ScriptObjects
                 // Any failure here reads as not visible, the same as a real false.
                 try
                 {
-                    return (bool)_base.IsVisible.ExpressionBool;
+                    return _base.IsVisible.ExpressionBool;
                 }
                 catch (Exception)
                 {

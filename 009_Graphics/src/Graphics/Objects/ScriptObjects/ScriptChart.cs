@@ -89,7 +89,7 @@ namespace Graphics.Objects.ScriptObjects
             get
             {
                 // Index mapping is 0 Center, 1 Left, 2 Right. Any other index reads as "Center".
-                switch ((int)mGObject.TitleHorizontalAlignment.SelectedIndex)
+                switch (mGObject.TitleHorizontalAlignment.SelectedIndex)
                 {
                     case 0:
                         return "Center";

@@ -37,7 +37,7 @@ namespace Graphics.Objects.ScriptObjects
             {
                // Otherwise walk the logical Parent chain up from the view to the nearest IGWindow.
                // Returns null when neither lookup finds one.
-               var ds = ((FrameworkElement)this.view).Parent as FrameworkElement;
+               var ds = view.Parent as FrameworkElement;
                while (ds != null)
                {
                   if (ds is IGWindow)
@@ -97,12 +97,12 @@ namespace Graphics.Objects.ScriptObjects
       {
          // This is the explicit WPF Width rather than ActualWidth, so it is NaN when no fixed size
          // was set.
-         get => ((FrameworkElement)this.view).Width;
+         get => view.Width;
          set { }
       }
       double IGWindow.Height
       {
-         get => ((FrameworkElement)this.view).Height;
+         get => view.Height;
          set { }
       }
 

@@ -83,7 +83,7 @@ namespace Graphics.Objects.Thumbs
 	    p11 = Mouse.GetPosition(Parent as Window);
 
 	    element = DataContext as ContentControl;
-	    objCenter = (element as FrameworkElement).Tag as AbstractGObjectWithActionRotatable;
+	    objCenter = element.Tag as AbstractGObjectWithActionRotatable;
 	    canvas = (element.Parent as Canvas);
 	    _GViewParent = UIHelper.FindVisualAncestorByType<GView>(canvas);
 
@@ -399,9 +399,9 @@ namespace Graphics.Objects.Thumbs
 	
 	        // Divides by zoom; if the guards above skip the zoom read, zoom stays 0. The thumb is
 	        // shifted 1 left and up and the marker shape 1 right and down.
-	        this.markerTransform.X = ((double)this.X - 1) / zoom;
+	        this.markerTransform.X = (X - 1) / zoom;
 	
-	        this.markerTransform.Y = ((double)this.Y - 1) / zoom;
+	        this.markerTransform.Y = (Y - 1) / zoom;
 
 	        ((TransformGroup)RenderTransform).Children[0] = markerTransform;
 	        ((TransformGroup)centerMarkerShape.RenderTransform).Children[0] = new TranslateTransform((this.X + 1) / zoom, (this.Y + 1) / zoom);
@@ -434,9 +434,9 @@ namespace Graphics.Objects.Thumbs
 	        this.X = this.X + X;
 	        this.Y = this.Y + Y;
 
-	        markerTransform.X = ((double)this.X - 1) / zoom;
+	        markerTransform.X = (this.X - 1) / zoom;
 	
-	        markerTransform.Y = ((double)this.Y - 1) / zoom;
+	        markerTransform.Y = (this.Y - 1) / zoom;
 	    }
 
 	    ((TransformGroup)RenderTransform).Children[0] = markerTransform;

@@ -210,7 +210,7 @@ namespace Graphics.Objects.Thumbs
 				base.Visibility = (centerMarker.Visible ? Visibility.Visible : Visibility.Hidden);
 				dragCenter.Opacity = (centerMarker.Visible ? 1.0 : 0.0);
 			}
-			((Panel)dragCenter).Background = Brushes.Azure;
+            dragCenter.Background = Brushes.Azure;
 		}
 
 		/// <summary>

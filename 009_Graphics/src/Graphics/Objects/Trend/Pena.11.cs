@@ -29,7 +29,7 @@ namespace Graphics.Objects.Trend
                     Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler value2 = (Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler)System.Delegate.Combine(previous, value);
                     handler = System.Threading.Interlocked.CompareExchange<Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler>(ref this.allScalesHandler, value2, previous);
                 }
-                while ((object)handler != (object)previous);
+                while (handler != (object)previous);
             }
             // Removal uses the same compare-and-swap retry loop as add, so concurrent unsubscribes
             // never overwrite each other.
@@ -43,7 +43,7 @@ namespace Graphics.Objects.Trend
                     Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler value2 = (Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler)System.Delegate.Remove(previous, value);
                     handler = System.Threading.Interlocked.CompareExchange<Microsoft.Research.DynamicDataDisplay.updateAllScalesHandler>(ref this.allScalesHandler, value2, previous);
                 }
-                while ((object)handler != (object)previous);
+                while (handler != (object)previous);
             }
         }
 

@@ -25,13 +25,13 @@ namespace Graphics.Objects.Trend
 		{
 			if (this.scalesUpdatedHandler == null) return;
 
-			Delegate[] invocationList = ((Delegate)this.scalesUpdatedHandler).GetInvocationList();
+			Delegate[] invocationList = scalesUpdatedHandler.GetInvocationList();
 			for (int i = 0; i < invocationList.Length; i++)
 			{
 				Delegate existing = invocationList[i];
 				// Matches on the method alone, not the target, so every subscriber running this
 				// method is removed, whichever instance it belongs to.
-				if (existing.Method == ((Delegate)handler).Method)
+				if (existing.Method == handler.Method)
 					updateAllScalesEvent -= (updateAllScalesHandler)existing;
 			}
 		}

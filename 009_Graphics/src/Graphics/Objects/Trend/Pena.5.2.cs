@@ -97,7 +97,7 @@ namespace Graphics.Objects.Trend
         public void UpdateSpcFromUpdateOnDuration(DateTime startDate, DateTime endDate, System.Windows.Threading.Dispatcher dispatcher)
         {
             var firstSettedPoint = true;
-            foreach (var item in ((ObservableDataSource<ITimedDataPoint>)Source).Collection)
+            foreach (var item in Source.Collection)
             {
                 // Virtual points are skipped, so only real DatePoints are restamped; the cast
                 // below assumes every non-virtual item is a DatePoint and throws otherwise.

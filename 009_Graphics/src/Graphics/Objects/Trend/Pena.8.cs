@@ -14,7 +14,7 @@ public partial class Pena
 {
     private ITag ResolveTag(bool getTag)
     {
-        var tagEnumerator = new TagEnumerator(string.Concat("@", Tag), (Dictionary<string, string>)null);
+        var tagEnumerator = new TagEnumerator(string.Concat("@", Tag), null);
         ITag tagObject = null;
         // Stays true unless the direct tag is invalid or no compiled object is available.
         IsValidPena = true;
@@ -22,7 +22,7 @@ public partial class Pena
         {
             if (tagEnumerator.Current.IsValid)
             {
-                var tagEnumerator1 = new GeneralTagEnumerator(string.Concat("@", Tag), (Dictionary<string, string>)null);
+                var tagEnumerator1 = new GeneralTagEnumerator(string.Concat("@", Tag), null);
                 tagObject = tagEnumerator1.FindTag(tagEnumerator.Current) as ITag;
                 tagEnumerator1.Dispose();
                 IsValidPena = true;
@@ -58,7 +58,7 @@ public partial class Pena
                 if (!getTag && !string.IsNullOrEmpty(screenTagValue))
                     Tag = screenTagValue;
 
-                var generalEnumerator = new GeneralTagEnumerator(string.Concat("@", screenTagValue), (Dictionary<string, string>)null);
+                var generalEnumerator = new GeneralTagEnumerator(string.Concat("@", screenTagValue), null);
                 if (generalEnumerator.MoveNext())
                 {
                     if (generalEnumerator.Current.ErrorCode.Key == EnumTagStringErrors.NoError)

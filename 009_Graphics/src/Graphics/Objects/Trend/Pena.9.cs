@@ -46,7 +46,7 @@ namespace Graphics.Objects.Trend
                 // Info at the new tag.
                 if (tagEvent == null)
                     tagEvent = engine.CreateEvent(EngEventType.Tag, TagEventType.Asynchronous);
-                tagEvent.Info = (object)tag;
+                tagEvent.Info = tag;
                 tagEvent.Handler = this;
                 tagEvent.Id = 2;
                 tag.Subscribe(tagEvent, true, false);

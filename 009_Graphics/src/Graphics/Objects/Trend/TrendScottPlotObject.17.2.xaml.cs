@@ -120,7 +120,7 @@ namespace Graphics.Objects.Trend
         {
             // Compares by ToString text, so the property value must be non-null, and both sides
             // must format the same way to match.
-            return property.GetValue((object)this, (object[]?)null)!.ToString()!.Equals(this.cursorColor.ToString());
+            return property.GetValue(this, (object[]?)null)!.ToString()!.Equals(this.cursorColor.ToString());
         }
 
         private void FocusStartDateTextBox()

@@ -168,7 +168,7 @@ public partial class TrendScottPlotObject : UserControl
             // nothing from the first zero onward is exported.
             if (xVal == 0) { break; }
 
-            double value = (double)pen.ScottPlotSource.yValues[i];
+            double value = pen.ScottPlotSource.yValues[i];
             DateTime dateValue = DateTime.FromOADate(xVal);
 
             // The x values are taken as ascending: points left of the view are skipped, and the

@@ -46,7 +46,7 @@ namespace Graphics.Objects.Trend
                                 {
                                     //Сброс общих Xs
                                     Trend.Plot.Remove(item.ScottPlotSource.SignalXY);
-                                    axisLabels?.Remove(((object)item.ScottPlotSource.SignalXY).GetHashCode());
+                                    axisLabels?.Remove(item.ScottPlotSource.SignalXY.GetHashCode());
                                     //Добавление серии в график
                                     var signal = Trend.Plot.Add.SignalXY(item.ScottPlotSource.xValues, item.ScottPlotSource.yValues);
                                     // A newly added signal has default styling, so it must be
@@ -181,7 +181,7 @@ namespace Graphics.Objects.Trend
             if (axisLabels == null) axisLabels = new Dictionary<int, string>();
             // Captions are keyed by the hash of the plottable instance, so each re-created signal
             // gets its own entry and an existing key only has its caption replaced.
-            var h = ((object)a).GetHashCode();
+            var h = a.GetHashCode();
             if (axisLabels.ContainsKey(h))
             {
                 axisLabels[h] = string.IsNullOrEmpty(b.Description) ? b.Tag : b.Description;

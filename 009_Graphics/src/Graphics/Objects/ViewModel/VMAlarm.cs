@@ -209,7 +209,7 @@ namespace Graphics.Objects.ViewModel
                 // The item's message is copied so that UpdateMessageTagValue writes the
                 // substituted text into the copy. OriginalMessage keeps the template with its '#'
                 // and '@' names for later substitutions.
-                _Message = (ITagProperty)((ICloneable)OriginalMessage).Clone();
+                _Message = (ITagProperty)OriginalMessage.Clone();
             }
 
             SetData(handler, alarmDates);
@@ -225,9 +225,9 @@ namespace Graphics.Objects.ViewModel
             // The alarm's own Message property is copied, so substituted text is written into the
             // copy and the alarm's message keeps the template.
             if (oAlarm.Message != null)
-                _Message = (ITagProperty)((ICloneable)oAlarm.Message).Clone();
+                _Message = (ITagProperty)oAlarm.Message.Clone();
             else if (OriginalMessage != null)
-                _Message = (ITagProperty)((ICloneable)OriginalMessage).Clone();
+                _Message = (ITagProperty)OriginalMessage.Clone();
             else
                 _Message = null;
             SetData(handler, alarmDates);

@@ -150,7 +150,7 @@ namespace DorvaRex{
                                 // yields the text "0" or "1". The position advances once per
                                 // requested bit, so lenght bits are read starting at the given
                                 // bit.
-                                res.Add(bin.Length > bit - 1 && bin.Length - bit - 1 >= 0 ? bin[bin.Length - bit - 1].ToString() : (object)0);
+                                res.Add(bin.Length > bit - 1 && bin.Length - bit - 1 >= 0 ? bin[bin.Length - bit - 1].ToString() : 0);
                                 bit++;
                             }
                         }
@@ -618,7 +618,7 @@ namespace DorvaRex{
             else if (type == "float")
                 bin = FloatToBinary(BitConverter.ToSingle(bytes, 0));
             else
-                bin = Convert.ToString((long)BitConverter.ToUInt32(bytes, 0), 2);
+                bin = Convert.ToString(BitConverter.ToUInt32(bytes, 0), 2);
 
             while (bin.Length < 32) bin = "0" + bin;
             return bin;

@@ -41,7 +41,7 @@ namespace InitialValueMementos
             // Captured before the write below. Reversing the two would store the new value, and
             // the step would undo nothing.
             oldMemento = new InitialValueTagMemento(_tagIndex, _propertyName, tag.InitialValue.ValueString);
-            tag.InitialValue.ValueString = (string)_newValue;
+            tag.InitialValue.ValueString = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
             bool wasObjectSelected = false;

@@ -39,7 +39,7 @@ namespace OffMessageMementos
             var tag = tagWrapper.GetTagFromTagObject(tagWrapper.TagObject, _propertyName.Split('.').ToList()) as ITagBool;
 
             oldMemento = new OffMessageTagMemento(_tagIndex, _propertyName, tag.OffMsg.ValueString);
-            tag.OffMsg.ValueString = (string)_newValue;
+            tag.OffMsg.ValueString = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
             bool wasObjectSelected = false;

@@ -44,7 +44,7 @@ namespace OnMessageMementos
 
             // Built from the live value before it is overwritten.
             oldMemento = new OnMessageTagMemento(_tagIndex, _propertyName, tag.OnMsg.ValueString);
-            tag.OnMsg.ValueString = (string)_newValue;
+            tag.OnMsg.ValueString = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
             bool wasObjectSelected = false;

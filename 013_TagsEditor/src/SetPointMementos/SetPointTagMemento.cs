@@ -40,7 +40,7 @@ namespace SetPointMementos
             oldMemento = new SetPointTagMemento(_tagIndex, _propertyName, tag.SetPoint.ValueString);
             // Starts false; set below only when another tag is selected.
             bool wasObjectSelected = false;
-            tag.SetPoint.ValueString = (string)_newValue;
+            tag.SetPoint.ValueString = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
             if (tagWrapper.View.CanReselectInUndoRedo)

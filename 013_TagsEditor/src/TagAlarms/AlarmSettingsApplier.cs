@@ -53,35 +53,35 @@ namespace TagAlarms
 					return;
 				case "LoMessage":
 					if (numeric.LimitAlarmLo != null)
-						((IAlarm)numeric.LimitAlarmLo).Message.Value = item.LoMessage;
+                        numeric.LimitAlarmLo.Message.Value = item.LoMessage;
 					return;
 				case "HiMessage":
 					if (numeric.LimitAlarmHi != null)
-						((IAlarm)numeric.LimitAlarmHi).Message.Value = item.HiMessage;
+                        numeric.LimitAlarmHi.Message.Value = item.HiMessage;
 					return;
 				case "LoLoMessage":
 					if (numeric.LimitAlarmLoLo != null)
-						((IAlarm)numeric.LimitAlarmLoLo).Message.Value = item.LoLoMessage;
+                        numeric.LimitAlarmLoLo.Message.Value = item.LoLoMessage;
 					return;
 				case "HiHiMessage":
 					if (numeric.LimitAlarmHiHi != null)
-						((IAlarm)numeric.LimitAlarmHiHi).Message.Value = item.HiHiMessage;
+                        numeric.LimitAlarmHiHi.Message.Value = item.HiHiMessage;
 					return;
 				case "LoPriority":
 					if (numeric.LimitAlarmLo != null)
-						((IAlarm)numeric.LimitAlarmLo).Priority.Value = item.LoPriority;
+                        numeric.LimitAlarmLo.Priority.Value = item.LoPriority;
 					return;
 				case "HiPriority":
 					if (numeric.LimitAlarmHi != null)
-						((IAlarm)numeric.LimitAlarmHi).Priority.Value = item.HiPriority;
+                        numeric.LimitAlarmHi.Priority.Value = item.HiPriority;
 					return;
 				case "LoLoPriority":
 					if (numeric.LimitAlarmLoLo != null)
-						((IAlarm)numeric.LimitAlarmLoLo).Priority.Value = item.LoLoPriority;
+                        numeric.LimitAlarmLoLo.Priority.Value = item.LoLoPriority;
 					return;
 				case "HiHiPriority":
 					if (numeric.LimitAlarmHiHi != null)
-						((IAlarm)numeric.LimitAlarmHiHi).Priority.Value = item.HiHiPriority;
+                        numeric.LimitAlarmHiHi.Priority.Value = item.HiHiPriority;
 					return;
 				case "LoHysteresis":
 					if (numeric.LimitAlarmLo != null)
@@ -110,8 +110,8 @@ namespace TagAlarms
 					// true. The other IsEnabled cases work the same way.
 					if (numeric.LimitAlarmLo != null)
 					{
-						((IAlarmEnabled)numeric.LimitAlarmLo).IsEnabled.Value = item.LoIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.LoIsEnabled;
+                        numeric.LimitAlarmLo.IsEnabled.Value = item.LoIsEnabled;
+                        numeric.IsAlarmEnabled = item.LoIsEnabled;
 					}
 					return;
 				case "HiIsEnabled":
@@ -119,8 +119,8 @@ namespace TagAlarms
 						numeric.IsLimitAlarmHiEnabled = true;
 					if (numeric.LimitAlarmHi != null)
 					{
-						((IAlarmEnabled)numeric.LimitAlarmHi).IsEnabled.Value = item.HiIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.HiIsEnabled;
+                        numeric.LimitAlarmHi.IsEnabled.Value = item.HiIsEnabled;
+                        numeric.IsAlarmEnabled = item.HiIsEnabled;
 					}
 					return;
 				case "LoLoIsEnabled":
@@ -128,8 +128,8 @@ namespace TagAlarms
 						numeric.IsLimitAlarmLoLoEnabled = true;
 					if (numeric.LimitAlarmLoLo != null)
 					{
-						((IAlarmEnabled)numeric.LimitAlarmLoLo).IsEnabled.Value = item.LoLoIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.LoLoIsEnabled;
+                        numeric.LimitAlarmLoLo.IsEnabled.Value = item.LoLoIsEnabled;
+                        numeric.IsAlarmEnabled = item.LoLoIsEnabled;
 					}
 					return;
 				case "HiHiIsEnabled":
@@ -137,8 +137,8 @@ namespace TagAlarms
 						numeric.IsLimitAlarmHiHiEnabled = true;
 					if (numeric.LimitAlarmHiHi != null)
 					{
-						((IAlarmEnabled)numeric.LimitAlarmHiHi).IsEnabled.Value = item.HiHiIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.HiHiIsEnabled;
+                        numeric.LimitAlarmHiHi.IsEnabled.Value = item.HiHiIsEnabled;
+                        numeric.IsAlarmEnabled = item.HiHiIsEnabled;
 					}
 					return;
 				case "DeadBand":
@@ -153,11 +153,11 @@ namespace TagAlarms
 					return;
 				case "FreezeMessage":
 					if (numeric.FreezeAlarm != null)
-						((IAlarm)numeric.FreezeAlarm).Message.Value = item.FreezeMessage;
+                        numeric.FreezeAlarm.Message.Value = item.FreezeMessage;
 					return;
 				case "FreezePriority":
 					if (numeric.FreezeAlarm != null)
-						((IAlarm)numeric.FreezeAlarm).Priority.Value = item.FreezePriority;
+                        numeric.FreezeAlarm.Priority.Value = item.FreezePriority;
 					return;
 				case "FreezeIsEnabled":
 					// For the freeze alarm, the missing-alarm test looks at DeadBand rather than
@@ -166,8 +166,8 @@ namespace TagAlarms
 						numeric.IsFreezeAlarmEnabled = true;
 					if (numeric.FreezeAlarm != null)
 					{
-						((IAlarmEnabled)numeric.FreezeAlarm).IsEnabled.Value = item.FreezeIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.FreezeIsEnabled;
+                        numeric.FreezeAlarm.IsEnabled.Value = item.FreezeIsEnabled;
+                        numeric.IsAlarmEnabled = item.FreezeIsEnabled;
 					}
 					return;
 				case "Time":
@@ -176,19 +176,19 @@ namespace TagAlarms
 					return;
 				case "WatchDogMessage":
 					if (numeric.WatchDogAlarm != null)
-						((IAlarm)numeric.WatchDogAlarm).Message.Value = item.WatchDogMessage;
+                        numeric.WatchDogAlarm.Message.Value = item.WatchDogMessage;
 					return;
 				case "WatchDogPriority":
 					if (numeric.WatchDogAlarm != null)
-						((IAlarm)numeric.WatchDogAlarm).Priority.Value = item.WatchDogPriority;
+                        numeric.WatchDogAlarm.Priority.Value = item.WatchDogPriority;
 					return;
 				case "WatchDogIsEnabled":
 					if (item.WatchDogIsEnabled && numeric.WatchDogAlarm?.Time == null)
 						numeric.IsWatchDogAlarmEnabled = true;
 					if (numeric.WatchDogAlarm != null)
 					{
-						((IAlarmEnabled)numeric.WatchDogAlarm).IsEnabled.Value = item.WatchDogIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.WatchDogIsEnabled;
+                        numeric.WatchDogAlarm.IsEnabled.Value = item.WatchDogIsEnabled;
+                        numeric.IsAlarmEnabled = item.WatchDogIsEnabled;
 					}
 					return;
 				case "Variance":
@@ -201,19 +201,19 @@ namespace TagAlarms
 					return;
 				case "DeviationMessage":
 					if (numeric.DeviationAlarm != null)
-						((IAlarm)numeric.DeviationAlarm).Message.Value = item.DeviationMessage;
+                        numeric.DeviationAlarm.Message.Value = item.DeviationMessage;
 					return;
 				case "DeviationPriority":
 					if (numeric.DeviationAlarm != null)
-						((IAlarm)numeric.DeviationAlarm).Priority.Value = item.DeviationPriority;
+                        numeric.DeviationAlarm.Priority.Value = item.DeviationPriority;
 					return;
 				case "DeviationIsEnabled":
 					if (item.DeviationIsEnabled && numeric.DeviationAlarm?.Variance == null)
 						numeric.IsDeviationAlarmEnabled = true;
 					if (numeric.DeviationAlarm != null)
 					{
-						((IAlarmEnabled)numeric.DeviationAlarm).IsEnabled.Value = item.DeviationIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.DeviationIsEnabled;
+                        numeric.DeviationAlarm.IsEnabled.Value = item.DeviationIsEnabled;
+                        numeric.IsAlarmEnabled = item.DeviationIsEnabled;
 					}
 					return;
 				case "EnumerationName":
@@ -226,8 +226,8 @@ namespace TagAlarms
 						numeric.IsEnumerationAlarmEnabled = true;
 					if (numeric.EnumerationAlarm != null)
 					{
-						((IAlarmEnabled)numeric.EnumerationAlarm).IsEnabled.Value = item.EnumerationIsEnabled;
-						((ITag)numeric).IsAlarmEnabled = item.EnumerationIsEnabled;
+                        numeric.EnumerationAlarm.IsEnabled.Value = item.EnumerationIsEnabled;
+                        numeric.IsAlarmEnabled = item.EnumerationIsEnabled;
 					}
 					return;
 			}
@@ -248,34 +248,34 @@ namespace TagAlarms
 						boolean.IsBooleanAlarmTrueEnabled = true;
 					if (boolean.BooleanAlarm != null)
 					{
-						((IAlarmEnabled)boolean.BooleanAlarm).IsEnabled.Value = item.TrueIsEnabled;
-						((ITag)boolean).IsAlarmEnabled = item.TrueIsEnabled;
+                        boolean.BooleanAlarm.IsEnabled.Value = item.TrueIsEnabled;
+                        boolean.IsAlarmEnabled = item.TrueIsEnabled;
 					}
 					return;
 				case "TrueMessage":
 					if (boolean.BooleanAlarm != null)
-						((IAlarm)boolean.BooleanAlarm).Message.Value = item.TrueMessage;
+                        boolean.BooleanAlarm.Message.Value = item.TrueMessage;
 					return;
 				case "TruePriority":
 					if (boolean.BooleanAlarm != null)
-						((IAlarm)boolean.BooleanAlarm).Priority.Value = item.TruePriority;
+                        boolean.BooleanAlarm.Priority.Value = item.TruePriority;
 					return;
 				case "FalseIsEnabled":
 					if (item.FalseIsEnabled && ((IAlarm)boolean.BooleanAlarmFalse)?.Message == null)
 						boolean.IsBooleanAlarmFalseEnabled = true;
 					if (boolean.BooleanAlarmFalse != null)
 					{
-						((IAlarmEnabled)boolean.BooleanAlarmFalse).IsEnabled.Value = item.FalseIsEnabled;
-						((ITag)boolean).IsAlarmEnabled = item.FalseIsEnabled;
+                        boolean.BooleanAlarmFalse.IsEnabled.Value = item.FalseIsEnabled;
+                        boolean.IsAlarmEnabled = item.FalseIsEnabled;
 					}
 					return;
 				case "FalseMessage":
 					if (boolean.BooleanAlarmFalse != null)
-						((IAlarm)boolean.BooleanAlarmFalse).Message.Value = item.FalseMessage;
+                        boolean.BooleanAlarmFalse.Message.Value = item.FalseMessage;
 					return;
 				case "FalsePriority":
 					if (boolean.BooleanAlarmFalse != null)
-						((IAlarm)boolean.BooleanAlarmFalse).Priority.Value = item.FalsePriority;
+                        boolean.BooleanAlarmFalse.Priority.Value = item.FalsePriority;
 					return;
 			}
 		}

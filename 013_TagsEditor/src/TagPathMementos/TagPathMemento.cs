@@ -24,7 +24,7 @@ namespace TagPathMementos
         public override Memento.IMemento<VirtualizingCollection<TagWrapper>> Restore(VirtualizingCollection<TagWrapper> tagList)
         {
             var lTagObject = tagList[_index].Data;
-            var tagCurr = lTagObject.GetTagFromTagObject(lTagObject.TagObject, _oldValue.Split('.').ToList()) as Kernel.Tag.ITypeString;
+            var tagCurr = lTagObject.GetTagFromTagObject(lTagObject.TagObject, _oldValue.Split('.').ToList());
             // Built before the write, so the redo step holds the size being replaced.
             Memento.IMemento<VirtualizingCollection<TagWrapper>> res = new TagPathMemento(_index, lTagObject.Size1, tagCurr.AtomicName);
             lTagObject.Index = _index;

@@ -180,7 +180,7 @@ namespace TagsEditor
 			{
 				// Each level adds its own type count to the progress maximum. Every listed type
 				// then advances the bar once, including skipped ones.
-				ProgressBarPopup.SetMaximum(ProgressBarPopup.GetMaximum() + (double)list.Count);
+				ProgressBarPopup.SetMaximum(ProgressBarPopup.GetMaximum() + list.Count);
 			}
 			foreach (string typeName in list)
 			{
@@ -219,11 +219,11 @@ namespace TagsEditor
 						// so "tags__Valves&&folder&&Motor.csv" gives "Valves\Motor".
 						string text = path.Replace("&&folder&&", "\\").Replace("__", ";").Split(';').Last().Replace(".csv", "").Trim();
 						TagManager tagManager = TagManager.GetManager(text, true);
-						if ((object)tagManager == null)
+						if (tagManager == null)
 						{
 							tagManager = TagManager.CreateManager(text, true);
 						}
-						if ((object)tagManager != null)
+						if (tagManager != null)
 						{
 							TagImporter tagImporter = new TagImporter(path, tagManager);
 							if (tagImporter.CheckVersion()

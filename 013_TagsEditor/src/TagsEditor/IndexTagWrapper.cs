@@ -35,7 +35,7 @@ namespace TagsEditor
         {
             IndexTagWrapper b = obj as IndexTagWrapper;
             if (null != b)
-                return (object)b.Wrapper == (object)Wrapper;
+                return b.Wrapper == Wrapper;
 
             return false;
         }

@@ -674,7 +674,7 @@ namespace TagsEditor {
                 } else if (auxTag is AbstractVector) {
                     ((AbstractVector)auxTag).Reset();
                     while (((AbstractVector)auxTag).MoveNext()) {
-                        ITypeString tagSample = ((AbstractVector)auxTag).Current as ITypeString;
+                        ITypeString tagSample = ((AbstractVector)auxTag).Current;
                         CollectReplacements(tagsToReplace, tagSample, tagNames, o, r);
                     }   // end of while
                 }
@@ -682,7 +682,7 @@ namespace TagsEditor {
                 if (auxTag is AbstractVector) {
                     ((AbstractVector)auxTag).Reset();
                     while (((AbstractVector)auxTag).MoveNext()) {
-                        object auxTag2 = ((AbstractVector)auxTag).Current as object;
+                        object auxTag2 = ((AbstractVector)auxTag).Current;
                         if (auxTag2 is TagManager) {
                             IList<ITag> subTags = (auxTag2 as TagManager).FlatTags;
                             for(int k = 0; k < subTags.Count; k++) {
@@ -725,7 +725,7 @@ namespace TagsEditor {
                 if (auxTag is AbstractVector) {
                     ((AbstractVector)auxTag).Reset();
                     while (((AbstractVector)auxTag).MoveNext()) {
-                        object tagSample = ((AbstractVector)auxTag).Current as object;
+                        object tagSample = ((AbstractVector)auxTag).Current;
                         if (tagSample is TagManager) {
                             foreach (ITag tag in (tagSample as TagManager).FlatTags) {
                                 AddReplacement(tagsToReplace, tag, o, r);
@@ -819,7 +819,7 @@ namespace TagsEditor {
             // SystemTags is opened read-only, and its CurrentUser and CurrentUserProfile tags are
             // flagged as viewer tags. ToList takes a snapshot before the flags are changed.
             if (GetManagerName() != null && GetManagerName().Equals("SystemTags")) {
-                foreach (ITag tag in manager.FlatTags.Where(tag => ((ITypeString)tag).AtomicName == "CurrentUser" || ((ITypeString)tag).AtomicName == "CurrentUserProfile").ToList()) {
+                foreach (ITag tag in manager.FlatTags.Where(tag => tag.AtomicName == "CurrentUser" || tag.AtomicName == "CurrentUserProfile").ToList()) {
                     tag.IsViewerTag = true;
                 }   // end of foreach
                 IsReadOnly = true;
@@ -834,7 +834,7 @@ namespace TagsEditor {
         /// </summary>
         public void RefreshOnDocumentDeleted() {
             if (manager != null) {
-                ((AbstractTypeString)manager).Dispose();
+                manager.Dispose();
             }
             manager = TagManager.CreateManager(GetManagerName(), ((TEditor)Editor).IsDTE);
             HasFile = false;
@@ -848,7 +848,7 @@ namespace TagsEditor {
         public void ReloadManager() {
             if (manager != null && !((TEditor)Editor).IsDTE) {
                 if (!TagManager.Managers.Values.Contains(manager)) {
-                    ((AbstractTypeString)manager).Dispose();
+                    manager.Dispose();
                 }
                 manager = null;
             }

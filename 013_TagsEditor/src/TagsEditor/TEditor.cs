@@ -98,7 +98,7 @@ namespace TagsEditor
                     // A SystemTags list whose "Second" tag is a Normal tag is treated as stale:
                     // its file is deleted and rebuilt. The break stops iterating the discarded
                     // manager.
-                    if (((ITypeString)oTag).AtomicName.Equals("Second"))
+                    if (oTag.AtomicName.Equals("Second"))
                     {
                         if (oTag.Type.Equals(EnumTagType.None))
                         {

@@ -53,9 +53,9 @@ namespace TagsEditor
 					m_bPublishEnabled.Value = tPropTag.m_bPublishEnabled.Value;
 					m_sNamespacePath.Text = tPropTag.m_sNamespacePath.Text;
 					m_pcPublishAccess.SelectedIndex = tPropTag.m_pcPublishAccess.SelectedIndex;
-					((PropEditInt)m_iPublishIntervalMs).Value = ((PropEditInt)tPropTag.m_iPublishIntervalMs).Value;
+                    m_iPublishIntervalMs.Value = tPropTag.m_iPublishIntervalMs.Value;
 					m_bPublishOnChange.Value = tPropTag.m_bPublishOnChange.Value;
-					((PropEditDouble)m_dPublishDeadband).Value = ((PropEditDouble)tPropTag.m_dPublishDeadband).Value;
+                    m_dPublishDeadband.Value = tPropTag.m_dPublishDeadband.Value;
 					m_bPublishQuality.Value = tPropTag.m_bPublishQuality.Value;
 					m_bPublishTimestamp.Value = tPropTag.m_bPublishTimestamp.Value;
 					m_bIsRemoteTag.Value = tPropTag.m_bIsRemoteTag.Value;
@@ -66,7 +66,7 @@ namespace TagsEditor
 					m_bRemoteReadOnly.Value = tPropTag.m_bRemoteReadOnly.Value;
 					m_bRemoteWriteEnabled.Value = tPropTag.m_bRemoteWriteEnabled.Value;
 					m_sRemoteFallbackValue.Text = tPropTag.m_sRemoteFallbackValue.Text;
-					((PropEditInt)m_iRemoteTimeoutMs).Value = ((PropEditInt)tPropTag.m_iRemoteTimeoutMs).Value;
+                    m_iRemoteTimeoutMs.Value = tPropTag.m_iRemoteTimeoutMs.Value;
 					m_pcRemoteQualityBehavior.SelectedIndex = tPropTag.m_pcRemoteQualityBehavior.SelectedIndex;
 
 					// The initial value is copied only when both tags use the same editor kind;
@@ -78,9 +78,9 @@ namespace TagsEditor
 					else if (m_InitialValue is PropDateTime && tPropTag.m_InitialValue is PropDateTime)
 						((PropDateTime)m_InitialValue).Value = ((PropDateTime)tPropTag.m_InitialValue).Value;
 					else if (m_InitialValue is ValidatedPropEditInt && tPropTag.m_InitialValue is ValidatedPropEditInt)
-						((PropEditInt)((ValidatedPropEditInt)m_InitialValue)).Value = ((PropEditInt)((ValidatedPropEditInt)tPropTag.m_InitialValue)).Value;
+						((ValidatedPropEditInt)m_InitialValue).Value = ((ValidatedPropEditInt)tPropTag.m_InitialValue).Value;
 					else if (m_InitialValue is ValidatedPropEditDouble && tPropTag.m_InitialValue is ValidatedPropEditDouble)
-						((PropEditDouble)((ValidatedPropEditDouble)m_InitialValue)).Value = ((PropEditDouble)((ValidatedPropEditDouble)tPropTag.m_InitialValue)).Value;
+						((ValidatedPropEditDouble)m_InitialValue).Value = ((ValidatedPropEditDouble)tPropTag.m_InitialValue).Value;
 
 					m_Description.Text = tPropTag.m_Description.Text;
 
@@ -113,10 +113,10 @@ namespace TagsEditor
 			public override Kernel.Messages.EditorReference GetEditorReference()
 			{
 				// With no tag or no parent, the reference uses empty names.
-				string fatherName = ((m_Tag != null) && (((Kernel.Tag.ITypeString)m_Tag).GetParent() != null)) ?
-								   ((Kernel.Tag.ITypeString)m_Tag).GetParent().Name : "";
+				string fatherName = ((m_Tag != null) && (m_Tag.GetParent() != null)) ?
+                                   m_Tag.GetParent().Name : "";
 
-				string itemName = (m_Tag != null) ? ((Kernel.Tag.ITypeString)m_Tag).AtomicName : "";
+				string itemName = (m_Tag != null) ? m_Tag.AtomicName : "";
 
 				return new Kernel.Messages.TagEditorReference(fatherName,itemName,false);
 			}
@@ -139,9 +139,9 @@ namespace TagsEditor
 					// The list index is the enum's numeric value, so the list entries must follow
 					// the enum order.
 					m_pcPublishAccess.SelectedIndex = (int)m_Tag.PublishAccess;
-					((PropEditInt)m_iPublishIntervalMs).Value = m_Tag.PublishIntervalMs;
+                    m_iPublishIntervalMs.Value = m_Tag.PublishIntervalMs;
 					m_bPublishOnChange.Value = m_Tag.PublishOnChange;
-					((PropEditDouble)m_dPublishDeadband).Value = m_Tag.PublishDeadband;
+                    m_dPublishDeadband.Value = m_Tag.PublishDeadband;
 					m_bPublishQuality.Value = m_Tag.PublishQuality;
 					m_bPublishTimestamp.Value = m_Tag.PublishTimestamp;
 					m_bIsRemoteTag.Value = m_Tag.IsRemoteTag;
@@ -152,7 +152,7 @@ namespace TagsEditor
 					m_bRemoteReadOnly.Value = m_Tag.RemoteReadOnly;
 					m_bRemoteWriteEnabled.Value = m_Tag.RemoteWriteEnabled;
 					m_sRemoteFallbackValue.Text = m_Tag.RemoteFallbackValue;
-					((PropEditInt)m_iRemoteTimeoutMs).Value = m_Tag.RemoteTimeoutMs;
+                    m_iRemoteTimeoutMs.Value = m_Tag.RemoteTimeoutMs;
 					m_pcRemoteQualityBehavior.SelectedIndex = (int)m_Tag.RemoteQualityBehavior;
 				}
 				finally

@@ -101,11 +101,11 @@ namespace  TagsEditor
                     {
                         // Read through the PropEditDouble view so the numeric Value is copied
                         // rather than the editor text.
-                        m_Tag.InitialValue.Value = ((PropEditDouble)(ValidatedPropEditDouble)m_InitialValue).Value;
+                        m_Tag.InitialValue.Value = ((ValidatedPropEditDouble)m_InitialValue).Value;
                     }
                     else if (value is ValidatedPropEditInt)
                     {
-                        this.m_Tag.InitialValue.Value = ((PropEditInt)(ValidatedPropEditInt)this.m_InitialValue).Value;
+                        this.m_Tag.InitialValue.Value = ((ValidatedPropEditInt)this.m_InitialValue).Value;
                     }
                     else if (value is PropEdit)
                     {
@@ -299,7 +299,7 @@ namespace  TagsEditor
                 m_iPublishIntervalMs = value;
                 // Copies the integer Value to the tag. The validated editor is expected to be
                 // non-null here.
-                m_Tag.PublishIntervalMs = (m_iPublishIntervalMs as PropEditInt).Value;
+                m_Tag.PublishIntervalMs = m_iPublishIntervalMs.Value;
                 SetChanged("PublishIntervalMs");
             }
         }
@@ -336,7 +336,7 @@ namespace  TagsEditor
             {
                 m_dPublishDeadband = value;
                 // The deadband is copied as a double. Its range is left to the validated editor.
-                m_Tag.PublishDeadband = (m_dPublishDeadband as PropEditDouble).Value;
+                m_Tag.PublishDeadband = m_dPublishDeadband.Value;
                 SetChanged("PublishDeadband");
             }
         }

@@ -103,8 +103,8 @@ namespace TagsEditor
 
 				if (docProperty != null)
 				{
-					((AbstractPropertyContainer)docProperty).UnregisterOnPropertyChanged(TPropertyChanged);
-					((AbstractPropertyContainer)docProperty).Dispose();
+                    docProperty.UnregisterOnPropertyChanged(TPropertyChanged);
+                    docProperty.Dispose();
 					docProperty = null;
 				}
 

@@ -39,7 +39,7 @@ namespace TagsEditor
 
             // The import fills a clone, so the document's own manager stays unchanged until the
             // mementos below apply the difference.
-            vTagManager = ((AbstractTypeString)((TDocument)Document).Manager).Clone() as TagManager;
+            vTagManager = ((TDocument)Document).Manager.Clone() as TagManager;
             {
                 vImportedTags = new List<string>();
                 // Names are captured from the live manager before the import and uppercased, so

@@ -131,7 +131,7 @@ namespace TagsEditor
         {
             TDock parentWindow = (Parent as Grid)?.Parent as TDock;
             if (parentWindow != null && currentProperty != null)
-                parentWindow.OnSelected((object)currentProperty);
+                parentWindow.OnSelected(currentProperty);
         }
 
         /// <summary>

@@ -34,11 +34,11 @@ public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentCo
         {
             // The stored name is the segment after the first '/', so "A/B/C" gives "B"; a name
             // without '/' throws IndexOutOfRangeException.
-            tagMemento = new BooleanAlarmFalseMemento(iIndex, tagAlarmIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], ((IAlarmEnabled)oTag.BooleanAlarmFalse).IsEnabled.ValueBool, ((IAlarm)oTag.BooleanAlarmFalse).Message.ValueString, ((IAlarm)oTag.BooleanAlarmFalse).Priority.ValueInt);
+            tagMemento = new BooleanAlarmFalseMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.BooleanAlarmFalse.IsEnabled.ValueBool, oTag.BooleanAlarmFalse.Message.ValueString, oTag.BooleanAlarmFalse.Priority.ValueInt);
         }
         else
         {
-            tagMemento = new BooleanAlarmFalseMemento(iIndex, tagAlarmIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], false, "", 0);
+            tagMemento = new BooleanAlarmFalseMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], false, "", 0);
         }
 
         PushTagMemento(tagMemento);
@@ -51,11 +51,11 @@ public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentCo
         {
             // The true-side alarm is read from BooleanAlarm, while the false side above uses
             // BooleanAlarmFalse.
-            tagMemento = new BooleanAlarmTrueMemento(iIndex, tagAlarmIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], ((IAlarmEnabled)oTag.BooleanAlarm).IsEnabled.ValueBool, ((IAlarm)oTag.BooleanAlarm).Message.ValueString, ((IAlarm)oTag.BooleanAlarm).Priority.ValueInt);
+            tagMemento = new BooleanAlarmTrueMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], oTag.BooleanAlarm.IsEnabled.ValueBool, oTag.BooleanAlarm.Message.ValueString, oTag.BooleanAlarm.Priority.ValueInt);
         }
         else
         {
-            tagMemento = new BooleanAlarmTrueMemento(iIndex, tagAlarmIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], false, "", 0);
+            tagMemento = new BooleanAlarmTrueMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], false, "", 0);
         }
 
         PushTagMemento(tagMemento);
@@ -69,7 +69,7 @@ public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentCo
         {
             if (tagNumeric.IsEnumerationAlarmEnabled)
             {
-                tagMemento = new TagEnumerationAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], ((IAlarmEnabled)tagNumeric.EnumerationAlarm).IsEnabled.ValueBool, tagNumeric.EnumerationAlarm.Name.ValueString);
+                tagMemento = new TagEnumerationAlarmMemento(iIndex, tagAlarmIndex, oTag.Name.ValueString.Split('/')[1], tagNumeric.EnumerationAlarm.IsEnabled.ValueBool, tagNumeric.EnumerationAlarm.Name.ValueString);
             }
             else
             {
@@ -111,37 +111,37 @@ public partial class TView : Grid, IView, ISelectable, IDisposable, IComponentCo
 
     public void PushTagOnMsgMemento(int iIndex, ITagBool oTag)
     {
-        OnMessageTagMemento memento = new OnMessageTagMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.OnMsg.ValueString);
+        OnMessageTagMemento memento = new OnMessageTagMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.OnMsg.ValueString);
         PushTagMemento(memento);
     }
 
     public void PushTagOffMsgMemento(int iIndex, ITagBool oTag)
     {
-        TagMemento tagMemento = new OffMessageTagMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.OffMsg.ValueString);
+        TagMemento tagMemento = new OffMessageTagMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.OffMsg.ValueString);
         PushTagMemento(tagMemento);
     }
 
     public void PushTagMinValueMemento(int iIndex, ITagNumeric oTag)
     {
-        PushTagMemento(new MinValueTagMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.MinValue.Value));
+        PushTagMemento(new MinValueTagMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.MinValue.Value));
     }
 
     public void PushTagMaxValueMemento(int iIndex, ITagNumeric oTag)
     {
         // The maximum is captured through ValueReal, while the minimum above passes MinValue.Value
         // directly.
-        PushTagMemento(new TagMaxValueChangeMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.MaxValue.ValueReal));
+        PushTagMemento(new TagMaxValueChangeMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.MaxValue.ValueReal));
     }
 
     public void PushTagEngUnitsMemento(int iIndex, ITagNumeric oTag)
     {
-        TagMemento tagMemento = new TagEngUnitsChangeMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.EngUnits.ValueString);
+        TagMemento tagMemento = new TagEngUnitsChangeMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.EngUnits.ValueString);
         PushTagMemento(tagMemento);
     }
 
     public void PushTagSetPointMemento(int iIndex, ITagNumeric oTag)
     {
-        TagMemento tagMemento = new SetPointTagMemento(iIndex, ((ITag)oTag).Name.ValueString.Split('/')[1], oTag.SetPoint.ValueString);
+        TagMemento tagMemento = new SetPointTagMemento(iIndex, oTag.Name.ValueString.Split('/')[1], oTag.SetPoint.ValueString);
         PushTagMemento(tagMemento);
     }
 

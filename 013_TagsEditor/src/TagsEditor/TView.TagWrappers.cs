@@ -277,7 +277,7 @@ namespace TagsEditor
                 else
                 {
                     docProperty = new TDocProperty((TDocument)Document);
-                    ((Editors.AbstractPropertyContainer)docProperty).RegisterOnPropertyChanged(TPropertyChanged);
+                    docProperty.RegisterOnPropertyChanged(TPropertyChanged);
                 }
             }
 
@@ -394,7 +394,7 @@ namespace TagsEditor
                     TDock parentWindow = container.Parent as TDock;
                     if (parentWindow != null)
                     {
-                        parentWindow.OnSelected((object)currentProperty);
+                        parentWindow.OnSelected(currentProperty);
                     }
                 }
                 else if (SelectedTag() != null)

@@ -34,9 +34,9 @@ namespace TagsEditor
                 return;
             // Walks up to the root manager so that only tags belonging to this document's manager
             // are handled.
-            while (((AbstractTypeString)tParent).GetParent() != null)
+            while (tParent.GetParent() != null)
             {
-                tParent = ((AbstractTypeString)tParent).GetParent();
+                tParent = tParent.GetParent();
             }
 
             tDoc = Document as TDocument;
@@ -144,17 +144,17 @@ namespace TagsEditor
 
             Controls.TagsList.TagWrapper cMainTag = null;
 
-            TagManager tParent = ((ITypeString)oTag).GetParent();
-            while (((AbstractTypeString)tParent).GetParent() != null)
+            TagManager tParent = oTag.GetParent();
+            while (tParent.GetParent() != null)
             {
-                tParent = ((AbstractTypeString)tParent).GetParent();
+                tParent = tParent.GetParent();
             }
 
             if (tParent.Name != (((TDocument)Document).Manager.Name))
                 return;
 
             TagEnumerator tagsEnum = new TagEnumerator("@" +
-                ((ITypeString)oTag).AtomicName, null);
+                oTag.AtomicName, null);
             int i = 0;
             if (tagsEnum.MoveNext())
             {
@@ -218,7 +218,7 @@ namespace TagsEditor
                 if (Document.Editor.Container.ActiveView.Document == Document
                     && cMainTag == SelectedTag())
                 {
-                    getPropertyForTagObject(((ICloneable)oTag).Clone(), ((TDocument)Document).IsDTE);
+                    getPropertyForTagObject(oTag.Clone(), ((TDocument)Document).IsDTE);
                     SetSelectedProperty(cMainTag, false);
                 }
             }

@@ -268,7 +268,7 @@ namespace TagsEditor
 
                     // The tags of the vector found by its name. When this lookup finds
                     // no tags, the elements are taken from the vector itself.
-                    IList<ITag> vectorTags = TagManager.GetAllITags(vector.AtomicName, (List<ITag>)null);
+                    IList<ITag> vectorTags = TagManager.GetAllITags(vector.AtomicName, null);
                     if (vectorTags.Count == 0)
                     {
                         foreach (AbstractTypeString item in vector.GetTags())
@@ -376,7 +376,7 @@ namespace TagsEditor
             line.Remove(0, line.Length);
             line.Append(Kernel.Helpers.Paths.GetParcialPath(tag.Name.ValueString).Replace(",", "|"));
             // The tag must also implement ITypeString, or this cast throws.
-            line.Append(separator + ((ITypeString)tag).StringType);
+            line.Append(separator + tag.StringType);
             line.Append(separator + isDynamic);
             line.Append(separator + dynamicComm);
             line.Append(separator + dimension);

@@ -690,7 +690,7 @@ namespace TagsEditor
             commUri.Item = Kernel.Helpers.StringLine.FormatImportTrigger(values.GetElement(58));
             tag.Comm.Value = commUri.Uri;
             tag.CommUri.Uri = commUri.Uri;
-            ((IDisposable)commUri).Dispose();
+            commUri.Dispose();
 
             // String tags have their quotes stripped, bool tags fall back to false on bad text,
             // and all other types take the raw text.

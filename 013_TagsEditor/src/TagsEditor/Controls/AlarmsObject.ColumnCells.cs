@@ -118,7 +118,7 @@ public partial class AlarmsObject
         {
             // Conversion and assignment failures are logged instead of thrown, so one bad cell
             // leaves the edit session running.
-            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, (object)ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), this.DocumentFolder));
+            Logger.Log(LogLevel.MessageSeverity.Error, new MessageData(string.Format(StringTable.AlarmGrid_SetCellValue_Exception, tagName, rowIndex, ex.Message), this.DocumentName, this.DocumentFullName.Replace('/', Path.DirectorySeparatorChar), this.DocumentFolder));
         }
     }
 
@@ -150,7 +150,7 @@ public partial class AlarmsObject
         // Uses the invariant culture, so "1.5" parses the same under any UI culture. Types without
         // a string converter get the raw string, and a SetValue that then rejects it is caught and
         // logged by SetCellValue.
-        return !converter.CanConvertFrom(typeof(string)) ? (object)value : converter.ConvertFromInvariantString(value);
+        return !converter.CanConvertFrom(typeof(string)) ? value : converter.ConvertFromInvariantString(value);
     }
 
     private static AlarmPropertyMetadata GetPropertyCacheEntry(string tagName)

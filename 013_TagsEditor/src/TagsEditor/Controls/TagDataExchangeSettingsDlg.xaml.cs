@@ -77,7 +77,7 @@ namespace TagsEditor.Controls
             {
                 return;
             }
-            object tag = ((FrameworkElement)button).Tag;
+            object tag = button.Tag;
             // Tags that are not a TagDataExchangeMode are ignored.
             if (!(tag is TagDataExchangeMode))
             {

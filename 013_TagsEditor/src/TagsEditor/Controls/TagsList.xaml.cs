@@ -234,7 +234,7 @@ namespace TagsEditor.Controls
                 // is skipped then.
                 if (!viewList.IsAddingNew && !viewList.IsEditingItem)
                 {
-                    ((ICollectionView)this.dgTags.Items).Refresh();
+                    dgTags.Items.Refresh();
                 }
             }
 

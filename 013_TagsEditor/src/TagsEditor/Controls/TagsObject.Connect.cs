@@ -65,7 +65,7 @@ namespace TagsEditor.Controls
             string str = GetMenuItemText(key);
             if (!string.IsNullOrEmpty(str))
             {
-                key.Tag = (object)str;
+                key.Tag = str;
                 this.menuItems.Add(key);
             }
             else
@@ -78,7 +78,7 @@ namespace TagsEditor.Controls
             if (originalSource == null)
                 return;
             this.dgTags.SelectedCells.Clear();
-            foreach (object item in (IEnumerable)this.dgTags.Items)
+            foreach (object item in dgTags.Items)
             {
                 this.dgTags.SelectedCells.Add(new DataGridCellInfo(item, originalSource.Column));
             }
@@ -132,7 +132,7 @@ namespace TagsEditor.Controls
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
 
         protected virtual void Dispose(bool disposing)

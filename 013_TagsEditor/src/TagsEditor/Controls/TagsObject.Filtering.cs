@@ -22,7 +22,7 @@ namespace TagsEditor.Controls
             // is filtered and sorted along with the rest.
             if (this.dgTags != null && this.dgTags.CurrentItem != null && this.dgTags.CurrentColumn != null)
             {
-                DataGridCell dataGridCell = DataGridHelper.GetCell((DataGrid)this.dgTags, ((CollectionView)this.dgTags.Items).IndexOf(this.dgTags.CurrentItem), this.dgTags.CurrentColumn.DisplayIndex);
+                DataGridCell dataGridCell = DataGridHelper.GetCell(dgTags, dgTags.Items.IndexOf(this.dgTags.CurrentItem), this.dgTags.CurrentColumn.DisplayIndex);
                 if (dataGridCell != null && dataGridCell.IsEditing)
                 {
                     dataGridCell.IsEditing = false;

@@ -99,7 +99,7 @@ namespace TagsEditor.Controls
 
             // GetData returns object; ToString() assumes text is present, which ContainsText above
             // ensures.
-            string colData = (string)System.Windows.Clipboard.GetData(DataFormats.UnicodeText).ToString();
+            string colData = System.Windows.Clipboard.GetData(DataFormats.UnicodeText).ToString();
 
             // Only one trailing CRLF is stripped, so a copied block ending in a newline does not
             // produce a blank extra row.

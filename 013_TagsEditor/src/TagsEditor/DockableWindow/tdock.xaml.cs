@@ -358,7 +358,7 @@ namespace TagsEditor.DockableWindow
             {
                 if (disposing)
                 {
-                    ((AvalonDock.ManagedContent)this).Dispose();
+                    this.Dispose();
                 }
 
                 base.Dispose(disposing);

@@ -41,7 +41,7 @@ namespace TagsEditor.Mementos
             oldMemento = new TagEngUnitsChangeMemento(_tagIndex, _propertyName, tag.EngUnits.ValueString);
             // Starts false; set below only when another tag is selected.
             bool wasObjectSelected = false;
-            tag.EngUnits.ValueString = (string)_newValue;
+            tag.EngUnits.ValueString = _newValue;
 
             // if memento is being restored after the tab is closed; then reselect the items 
             if (tagWrapper.View.CanReselectInUndoRedo)

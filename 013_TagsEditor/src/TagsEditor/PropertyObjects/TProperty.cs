@@ -202,12 +202,12 @@ namespace TagsEditor.PropertyObjects
                 // and "@Motor1" both give "@Motor1". For a UDT the lookup is scoped to the parent
                 // manager of TagObject.
                 enumerator = new GeneralTagEnumerator("@" + item.DisplayName.Replace('@'.ToString(), ""),
-                    ((ITypeString)TagObject).GetParent(), (Dictionary<string, string>)null);
+                    ((ITypeString)TagObject).GetParent(), null);
             }
             else
             {
                 enumerator = new GeneralTagEnumerator("@" + item.DisplayName.Replace('@'.ToString(), ""),
-                    (Dictionary<string, string>)null);
+                    null);
             }
             item.ClearAllChildren(false);
 

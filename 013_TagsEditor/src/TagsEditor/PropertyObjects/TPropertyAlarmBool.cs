@@ -23,7 +23,7 @@ namespace TagsEditor.PropertyObjects
                 m_bIsEnabled = value;
 
                 if (Alarm != null)
-                    ((IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
 
                 SetChanged("IsAlarmFalseEnabled");
             }
@@ -40,7 +40,7 @@ namespace TagsEditor.PropertyObjects
 
                 // The message goes to the tag's false-state alarm.
                 if (Alarm != null)
-                    ((IAlarm)m_oTag.BooleanAlarmFalse).Message.ValueString = value.Text;
+                    m_oTag.BooleanAlarmFalse.Message.ValueString = value.Text;
 
                 SetChanged("AlarmFalseMessage");
             }
@@ -56,7 +56,7 @@ namespace TagsEditor.PropertyObjects
                 m_nPriority = value;
 
                 if (Alarm != null)
-                    ((IAlarm)m_oTag.BooleanAlarmFalse).Priority.ValueInt = value.Value;
+                    m_oTag.BooleanAlarmFalse.Priority.ValueInt = value.Value;
                 SetChanged("AlarmFalsePriority");
             
             }
@@ -116,7 +116,7 @@ namespace TagsEditor.PropertyObjects
                 m_bIsEnabled = value;
 
                 if (Alarm != null)
-                    ((IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
 
                 SetChanged("IsAlarmTrueEnabled");
             }
@@ -133,7 +133,7 @@ namespace TagsEditor.PropertyObjects
 
                 // The true state's message and priority go to the tag's BooleanAlarm.
                 if (Alarm != null)
-                    ((IAlarm)m_oTag.BooleanAlarm).Message.ValueString = value.Text;
+                    m_oTag.BooleanAlarm.Message.ValueString = value.Text;
 
                 SetChanged("AlarmTrueMessage");
             }
@@ -149,7 +149,7 @@ namespace TagsEditor.PropertyObjects
                 m_nPriority = value;
 
                 if (Alarm != null)
-                    ((IAlarm)m_oTag.BooleanAlarm).Priority.ValueInt = value.Value;
+                    m_oTag.BooleanAlarm.Priority.ValueInt = value.Value;
                 SetChanged("AlarmTruePriority");
             }
         }

@@ -21,7 +21,7 @@ namespace TagsEditor.PropertyObjects
         [TypeConverter(typeof(ExpandableObjectConverter))]
         public TPropertyBooleanAlarm False
         {
-            get { return (TPropertyBooleanAlarm)_False; }
+            get { return _False; }
             set
             {
 
@@ -39,7 +39,7 @@ namespace TagsEditor.PropertyObjects
         [TypeConverter(typeof(ExpandableObjectConverter))]
         public TPropertyBooleanAlarm True
         {
-            get { return (TPropertyBooleanAlarm)_True; }
+            get { return _True; }
             set
             {
 

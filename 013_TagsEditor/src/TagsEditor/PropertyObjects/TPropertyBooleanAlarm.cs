@@ -231,11 +231,11 @@ namespace TagsEditor.PropertyObjects
 
             if (this.Alarm != null)
             {
-                ((IAlarmEnabled) Alarm).IsEnabled.RegisterOnChanging(OnAlarmPropertyChanging);
-                ((IAlarm)Alarm).Message.RegisterOnChanging(OnAlarmPropertyChanging);
-                ((IAlarm)Alarm).Priority.RegisterOnChanging(OnAlarmPropertyChanging);
+                Alarm.IsEnabled.RegisterOnChanging(OnAlarmPropertyChanging);
+                Alarm.Message.RegisterOnChanging(OnAlarmPropertyChanging);
+                Alarm.Priority.RegisterOnChanging(OnAlarmPropertyChanging);
 
-                ((IAlarm)Alarm).RegisterOnChanged(OnAlarmChanged);
+                Alarm.RegisterOnChanged(OnAlarmChanged);
             }
 
             // Message and priority are editable only while the alarm is enabled.
@@ -368,7 +368,7 @@ namespace TagsEditor.PropertyObjects
                                         m_oTag.IsBooleanAlarmTrueEnabled = false;
                                     }
                                     m_oTag.IsBooleanAlarmTrueEnabled = true;
-                                    ((IAlarmEnabled)m_oTag.BooleanAlarm).IsEnabled.ValueBool = true;
+                                    m_oTag.BooleanAlarm.IsEnabled.ValueBool = true;
                                 }
                                 break;
 
@@ -380,7 +380,7 @@ namespace TagsEditor.PropertyObjects
                                         m_oTag.IsBooleanAlarmFalseEnabled = false;
                                     }
                                     m_oTag.IsBooleanAlarmFalseEnabled = true;
-                                    ((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool = true;
+                                    m_oTag.BooleanAlarmFalse.IsEnabled.ValueBool = true;
                                 }
                                 break;
                         }
@@ -426,14 +426,14 @@ namespace TagsEditor.PropertyObjects
                             case AlarmFields.True:
                                 // The tag flag is cleared only when the alarm object itself still
                                 // reports enabled.
-                                if (((IAlarmEnabled)m_oTag.BooleanAlarm).IsEnabled.ValueBool)
+                                if (m_oTag.BooleanAlarm.IsEnabled.ValueBool)
                                 {
                                     m_oTag.IsBooleanAlarmTrueEnabled = false;
                                 }
                                 break;
 
                             case AlarmFields.False:
-                                if (((IAlarmEnabled)m_oTag.BooleanAlarmFalse).IsEnabled.ValueBool)
+                                if (m_oTag.BooleanAlarmFalse.IsEnabled.ValueBool)
                                 {
                                     m_oTag.IsBooleanAlarmFalseEnabled = false;
                                 }
@@ -821,10 +821,10 @@ namespace TagsEditor.PropertyObjects
                     }
                     if (oAlarm != null)
                     {
-                        ((IAlarmEnabled)oAlarm).IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)oAlarm).Message.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)oAlarm).Priority.UnregisterOnChanging(OnAlarmPropertyChanging);
-                        ((IAlarm)oAlarm).UnregisterOnChanged(OnAlarmChanged);
+                        oAlarm.IsEnabled.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        oAlarm.Message.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        oAlarm.Priority.UnregisterOnChanging(OnAlarmPropertyChanging);
+                        oAlarm.UnregisterOnChanged(OnAlarmChanged);
                     }
 
 					if ( this.m_bIsEnabled != null )

@@ -42,7 +42,7 @@ namespace TagsEditor.PropertyObjects
                 // The switch object itself is replaced. The alarm receives its value only while
                 // the tag's deviation alarm is on.
                 if (this.EAlarmDeviation != null)
-                    (this.EAlarmDeviation as IAlarmEnabled).IsEnabled.ValueBool = value.Value;
+                    EAlarmDeviation.IsEnabled.ValueBool = value.Value;
                 SetChanged("IsDeviationEnabled");
             }
         }
@@ -62,12 +62,12 @@ namespace TagsEditor.PropertyObjects
                 this.pedVariance = value;
                 // The assigned editor must be int-based for Int16 tags and double-based for
                 // DoubleFloat tags, or the cast below fails.
-                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
+                if (oTag.StringType == EnumTagType.Integer.ToString())
                 {
                     if (EAlarmDeviation != null)
                         this.EAlarmDeviation.Variance.ValueInt = (value as PropEditInt).Value;
                 }
-                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
+                else if (oTag.StringType == EnumTagType.Float.ToString())
                 {
                     if (EAlarmDeviation != null)
                         this.EAlarmDeviation.Variance.ValueReal = (value as PropEditDouble).Value.Value;
@@ -90,7 +90,7 @@ namespace TagsEditor.PropertyObjects
             {
                 this.peiTimeToLevelUp = value;
                 if (this.EAlarmDeviation != null)
-                    this.EAlarmDeviation.TimeToLevelUp.ValueInt = (value as PropEditInt).Value;
+                    this.EAlarmDeviation.TimeToLevelUp.ValueInt = value.Value;
                 SetChanged("DeviationTimeToLevelUp");
             }
         }
@@ -108,7 +108,7 @@ namespace TagsEditor.PropertyObjects
             {
                 this.peMessage = value;
                 if (this.EAlarmDeviation != null)
-                    (this.EAlarmDeviation as IAlarm).Message.ValueString = value.Text;
+                    EAlarmDeviation.Message.ValueString = value.Text;
                 SetChanged("DeviationMessage");
             }
         }
@@ -126,7 +126,7 @@ namespace TagsEditor.PropertyObjects
             {
                 this.peiPriority = value;
                 if (this.EAlarmDeviation != null)
-                    (this.EAlarmDeviation as IAlarm).Priority.ValueInt = (value as PropEditInt).Value;
+                    EAlarmDeviation.Priority.ValueInt = value.Value;
                 SetChanged("DeviationPriority");
             }
         }
@@ -154,7 +154,7 @@ namespace TagsEditor.PropertyObjects
             // The switch starts from the alarm's own IsEnabled only when the tag has its deviation
             // alarm on; otherwise it starts off.
             if (this.oTag.IsDeviationAlarmEnabled)
-                this.pbIsEnabled = new PropBool() { Value = (this.EAlarmDeviation as IAlarmEnabled).IsEnabled.ValueBool };
+                this.pbIsEnabled = new PropBool() { Value = EAlarmDeviation.IsEnabled.ValueBool };
             else
                 this.pbIsEnabled = new PropBool();
 
@@ -178,16 +178,16 @@ namespace TagsEditor.PropertyObjects
             // pairing.
             if (this.pedVariance == null)
             {
-                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
+                if (oTag.StringType == EnumTagType.Integer.ToString())
                     this.pedVariance = new PropEditIntEnabled();
-                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
+                else if (oTag.StringType == EnumTagType.Float.ToString())
                     this.pedVariance = new PropEditDoubleEnabled();
                 if (this.EAlarmDeviation != null)
                 {
-                    if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
-                        ((PropEditInt)(PropEditIntEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueInt;
-                    else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
-                        ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueReal;
+                    if (oTag.StringType == EnumTagType.Integer.ToString())
+                        ((PropEditIntEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueInt;
+                    else if (oTag.StringType == EnumTagType.Float.ToString())
+                        ((PropEditDoubleEnabled)this.pedVariance).Value = this.EAlarmDeviation.Variance.ValueReal;
                 }
             }
 
@@ -198,33 +198,33 @@ namespace TagsEditor.PropertyObjects
             {
                 this.peiTimeToLevelUp = new PropEditIntEnabled();
                 if (this.EAlarmDeviation != null && this.EAlarmDeviation.TimeToLevelUp != null)
-                    ((PropEditInt)this.peiTimeToLevelUp).Value = this.EAlarmDeviation.TimeToLevelUp.ValueInt;
+                    peiTimeToLevelUp.Value = this.EAlarmDeviation.TimeToLevelUp.ValueInt;
             }
             else if (this.EAlarmDeviation != null && this.EAlarmDeviation.TimeToLevelUp != null)
-                this.EAlarmDeviation.TimeToLevelUp.ValueInt = ((PropEditInt)this.peiTimeToLevelUp).Value;
+                this.EAlarmDeviation.TimeToLevelUp.ValueInt = peiTimeToLevelUp.Value;
 
             if (this.peiPriority == null)
             {
                 this.peiPriority = new PropEditIntEnabled();
-                if (this.EAlarmDeviation != null && (this.EAlarmDeviation as IAlarm).Priority != null)
-                    ((PropEditInt)(PropEditIntEnabled)this.peiPriority).Value = (this.EAlarmDeviation as IAlarm).Priority.ValueInt;
+                if (this.EAlarmDeviation != null && EAlarmDeviation.Priority != null)
+                    peiPriority.Value = EAlarmDeviation.Priority.ValueInt;
             }
-            else if (this.EAlarmDeviation != null && (this.EAlarmDeviation as IAlarm).Priority != null)
-                (this.EAlarmDeviation as IAlarm).Priority.ValueInt = ((PropEditInt)this.peiPriority).Value;
+            else if (this.EAlarmDeviation != null && EAlarmDeviation.Priority != null)
+                EAlarmDeviation.Priority.ValueInt = peiPriority.Value;
 
             // Reserved words are accepted in the message both for a new editor and for one kept
             // from before.
             if (this.peMessage == null)
             {
                 this.peMessage = new PropEditEnabled() { AcceptReservedWords = true };
-                if (this.EAlarmDeviation != null && (this.EAlarmDeviation as IAlarm).Message != null)
-                    this.peMessage.Text = (this.EAlarmDeviation as IAlarm).Message.ValueString;
+                if (this.EAlarmDeviation != null && EAlarmDeviation.Message != null)
+                    this.peMessage.Text = EAlarmDeviation.Message.ValueString;
             }
             else
             {
                 this.peMessage.AcceptReservedWords = true;
-                if (this.EAlarmDeviation != null && (this.EAlarmDeviation as IAlarm).Message != null)
-                    (this.EAlarmDeviation as IAlarm).Message.ValueString = this.peMessage.Text;
+                if (this.EAlarmDeviation != null && EAlarmDeviation.Message != null)
+                    EAlarmDeviation.Message.ValueString = this.peMessage.Text;
             }
 
             (this.pedVariance as INotifyPropertyChanged).PropertyChanged += DeviationPropertyChanged;
@@ -238,8 +238,8 @@ namespace TagsEditor.PropertyObjects
             {
                 this.EAlarmDeviation.Variance.RegisterOnChanging(TagPropertyChanging);
                 this.EAlarmDeviation.TimeToLevelUp.RegisterOnChanging(TagPropertyChanging);
-                (this.EAlarmDeviation as IAlarmEnabled).IsEnabled.RegisterOnChanging(TagPropertyChanging);
-                (this.EAlarmDeviation as IAlarm).RegisterOnChanged(OnChangedAlarmHandler);
+                EAlarmDeviation.IsEnabled.RegisterOnChanging(TagPropertyChanging);
+                EAlarmDeviation.RegisterOnChanged(OnChangedAlarmHandler);
             }
 
             // Editors are editable only while the deviation switch is on.
@@ -314,8 +314,8 @@ namespace TagsEditor.PropertyObjects
                     // reads, writes and subscribes through it.
                     if (oTag != null)
                     {
-                        (oTag as ITagNumeric).IsDeviationAlarmEnabled = true;
-                        ((oTag as ITagNumeric).DeviationAlarm as IAlarmEnabled).IsEnabled.ValueBool = true;
+                        oTag.IsDeviationAlarmEnabled = true;
+                        oTag.DeviationAlarm.IsEnabled.ValueBool = true;
                     }
                     SetDefaultContent();
                 }
@@ -328,9 +328,9 @@ namespace TagsEditor.PropertyObjects
                     ClearContent();
                     if (oTag != null)
                     {
-                        (oTag as ITagNumeric).IsDeviationAlarmEnabled = false;
-                        if ((oTag as ITagNumeric).DeviationAlarm != null)
-                            ((oTag as ITagNumeric).DeviationAlarm as IAlarmEnabled).IsEnabled.ValueBool = false;
+                        oTag.IsDeviationAlarmEnabled = false;
+                        if (oTag.DeviationAlarm != null)
+                            oTag.DeviationAlarm.IsEnabled.ValueBool = false;
                     }
                 }
             }
@@ -339,29 +339,29 @@ namespace TagsEditor.PropertyObjects
                 SetChanged("DeviationVariance");
                 if (EAlarmDeviation != null)
                 {
-                    if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
-                        EAlarmDeviation.Variance.ValueInt = ((PropEditInt)(PropEditIntEnabled)pedVariance).Value;
-                    else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
-                        EAlarmDeviation.Variance.ValueReal = ((PropEditDouble)(PropEditDoubleEnabled)pedVariance).Value.Value;
+                    if (oTag.StringType == EnumTagType.Integer.ToString())
+                        EAlarmDeviation.Variance.ValueInt = ((PropEditIntEnabled)pedVariance).Value;
+                    else if (oTag.StringType == EnumTagType.Float.ToString())
+                        EAlarmDeviation.Variance.ValueReal = ((PropEditDoubleEnabled)pedVariance).Value.Value;
                 }
             }
             else if (sender == peiTimeToLevelUp)
             {
                 SetChanged("DeviationTimeToLevelUp");
                 if (EAlarmDeviation != null)
-                    EAlarmDeviation.TimeToLevelUp.ValueInt = ((PropEditInt)peiTimeToLevelUp).Value;
+                    EAlarmDeviation.TimeToLevelUp.ValueInt = peiTimeToLevelUp.Value;
             }
             else if (sender == peiPriority)
             {
                 SetChanged("DeviationPriority");
                 if (EAlarmDeviation != null)
-                    (EAlarmDeviation as IAlarm).Priority.ValueInt = ((PropEditInt)peiPriority).Value;
+                    EAlarmDeviation.Priority.ValueInt = peiPriority.Value;
             }
             else if (sender == peMessage)
             {
                 SetChanged("DeviationMessage");
                 if (EAlarmDeviation != null)
-                    (EAlarmDeviation as IAlarm).Message.ValueString = ((PropEdit)peMessage).Text;
+                    EAlarmDeviation.Message.ValueString = peMessage.Text;
             }
         }
 
@@ -374,7 +374,7 @@ namespace TagsEditor.PropertyObjects
             switch (propertyName)
             {
                 case "Priority":
-                    ((PropEditInt)(PropEditIntEnabled)peiPriority).Value = Convert.ToInt32(newValue);
+                    peiPriority.Value = Convert.ToInt32(newValue);
                     break;
                 case "Message":
                     peMessage.Text = newValue.ToString();
@@ -394,19 +394,19 @@ namespace TagsEditor.PropertyObjects
             // DeviationPropertyChanged like an edit in the grid.
             if (this.EAlarmDeviation == null)
                 return true;
-            if (sender == (this.EAlarmDeviation as IAlarmEnabled).IsEnabled)
+            if (sender == EAlarmDeviation.IsEnabled)
                 this.pbIsEnabled.Value = Convert.ToBoolean(value);
             else if (sender == this.EAlarmDeviation.Variance)
             {
                 // Convert.ToInt32 rounds a fractional value to the nearest even integer (2.5 gives
                 // 2, 3.5 gives 4) and throws OverflowException outside the Int32 range.
-                if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
-                    ((PropEditInt)(PropEditIntEnabled)this.pedVariance).Value = Convert.ToInt32(value);
-                else if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
-                    ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).Value = Convert.ToDouble(value);
+                if (oTag.StringType == EnumTagType.Integer.ToString())
+                    ((PropEditIntEnabled)this.pedVariance).Value = Convert.ToInt32(value);
+                else if (oTag.StringType == EnumTagType.Float.ToString())
+                    ((PropEditDoubleEnabled)this.pedVariance).Value = Convert.ToDouble(value);
             }
             else if (sender == this.EAlarmDeviation.TimeToLevelUp)
-                ((PropEditInt)peiTimeToLevelUp).Value = Convert.ToInt32(value);
+                peiTimeToLevelUp.Value = Convert.ToInt32(value);
             return true;
         }
 
@@ -418,7 +418,7 @@ namespace TagsEditor.PropertyObjects
             get
             {
                 if (oTag == null) return null;
-                if (!(this.oTag as ITagNumeric).IsDeviationAlarmEnabled) return null;
+                if (!oTag.IsDeviationAlarmEnabled) return null;
                 return this.oTag.DeviationAlarm;
             }
         }
@@ -433,9 +433,9 @@ namespace TagsEditor.PropertyObjects
             TPropertyDeviationAlarm temp = (TPropertyDeviationAlarm)Activator.CreateInstance(this.GetType());
             temp.IsDeviationEnabled = this.IsDeviationEnabled.Clone() as PropBool;
             temp.DeviationVariance = (this.DeviationVariance as ICloneable).Clone() as IPropertyEnabled;
-            temp.DeviationTimeToLevelUp = (this.DeviationTimeToLevelUp as PropEditInt).Clone() as PropEditIntEnabled;
-            temp.DeviationMessage = (this.DeviationMessage as PropEdit).Clone() as PropEditEnabled;
-            temp.DeviationPriority = (this.DeviationPriority as PropEditInt).Clone() as PropEditIntEnabled;
+            temp.DeviationTimeToLevelUp = DeviationTimeToLevelUp.Clone() as PropEditIntEnabled;
+            temp.DeviationMessage = DeviationMessage.Clone() as PropEditEnabled;
+            temp.DeviationPriority = DeviationPriority.Clone() as PropEditIntEnabled;
             return temp;
         }
         #endregion
@@ -450,10 +450,10 @@ namespace TagsEditor.PropertyObjects
             if (!(obj is TPropertyDeviationAlarm temp))
                 return 1;
             if (temp.IsDeviationEnabled.CompareTo(this.IsDeviationEnabled) == 0)
-                if (((PropEditInt)temp.DeviationPriority).CompareTo(this.DeviationPriority) == 0)
+                if (temp.DeviationPriority.CompareTo(this.DeviationPriority) == 0)
                     if (((IComparable)temp.DeviationVariance).CompareTo(this.DeviationVariance) == 0)
-                        if (((PropEdit)temp.DeviationMessage).CompareTo(this.DeviationMessage) == 0)
-                            if (((PropEditInt)temp.DeviationTimeToLevelUp).CompareTo(this.DeviationTimeToLevelUp) == 0)
+                        if (temp.DeviationMessage.CompareTo(this.DeviationMessage) == 0)
+                            if (temp.DeviationTimeToLevelUp.CompareTo(this.DeviationTimeToLevelUp) == 0)
                                 return 0;
 
             return 1;
@@ -482,7 +482,7 @@ namespace TagsEditor.PropertyObjects
                     oldHandler = currentHandler;
                     PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)System.Delegate.Combine(oldHandler, value);
                     currentHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, newHandler, oldHandler);
-                } while ((object)currentHandler != (object)oldHandler);
+                } while (currentHandler != (object)oldHandler);
             }
             remove
             {
@@ -494,7 +494,7 @@ namespace TagsEditor.PropertyObjects
                     oldHandler = currentHandler;
                     PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)System.Delegate.Remove(oldHandler, value);
                     currentHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, newHandler, oldHandler);
-                } while ((object)currentHandler != (object)oldHandler);
+                } while (currentHandler != (object)oldHandler);
             }
         }
 
@@ -549,7 +549,7 @@ namespace TagsEditor.PropertyObjects
                     oldHandler = currentHandler;
                     PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)System.Delegate.Combine(oldHandler, value);
                     currentHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, newHandler, oldHandler);
-                } while ((object)currentHandler != (object)oldHandler);
+                } while (currentHandler != (object)oldHandler);
             }
             remove
             {
@@ -561,7 +561,7 @@ namespace TagsEditor.PropertyObjects
                     oldHandler = currentHandler;
                     PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)System.Delegate.Remove(oldHandler, value);
                     currentHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, newHandler, oldHandler);
-                } while ((object)currentHandler != (object)oldHandler);
+                } while (currentHandler != (object)oldHandler);
             }
         }
 
@@ -632,19 +632,19 @@ namespace TagsEditor.PropertyObjects
             if (propertyName == "IsDeviationEnabled")
                 this.pbIsEnabled.SetValue(temp.pbIsEnabled, "Value");
             else if (propertyName == "DeviationTime" || propertyName == "DeviationTimeToLevelUp")
-                ((PropEditInt)this.peiTimeToLevelUp).SetValue(temp.peiTimeToLevelUp, "Value");
+                peiTimeToLevelUp.SetValue(temp.peiTimeToLevelUp, "Value");
             else if (propertyName == "DeviationVariance")
             {
                 // The variance is copied through the editor type that matches the tag type.
-                if ((oTag as ITypeString).StringType == EnumTagType.Float.ToString())
-                    ((PropEditDouble)(PropEditDoubleEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
-                else if ((oTag as ITypeString).StringType == EnumTagType.Integer.ToString())
-                    ((PropEditInt)(PropEditIntEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
+                if (oTag.StringType == EnumTagType.Float.ToString())
+                    ((PropEditDoubleEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
+                else if (oTag.StringType == EnumTagType.Integer.ToString())
+                    ((PropEditIntEnabled)this.pedVariance).SetValue(temp.pedVariance, "Value");
             }
             else if (propertyName == "DeviationMessage")
-                ((PropEdit)this.peMessage).SetValue(temp.peMessage, "Text");
+                peMessage.SetValue(temp.peMessage, "Text");
             else if (propertyName == "DeviationPriority")
-                ((PropEditInt)this.peiPriority).SetValue(temp.peiPriority, "Value");
+                peiPriority.SetValue(temp.peiPriority, "Value");
         }
 
         [BrowsableAttribute(false)]
@@ -778,8 +778,8 @@ namespace TagsEditor.PropertyObjects
                 {
                     deviationAlarm.Variance.UnregisterOnChanging(TagPropertyChanging);
                     deviationAlarm.TimeToLevelUp.UnregisterOnChanging(TagPropertyChanging);
-                    (deviationAlarm as IAlarmEnabled).IsEnabled.UnregisterOnChanging(TagPropertyChanging);
-                    (deviationAlarm as IAlarm).UnregisterOnChanged(OnChangedAlarmHandler);
+                    deviationAlarm.IsEnabled.UnregisterOnChanging(TagPropertyChanging);
+                    deviationAlarm.UnregisterOnChanged(OnChangedAlarmHandler);
                 }
 
                 this.pbIsEnabled.Dispose();

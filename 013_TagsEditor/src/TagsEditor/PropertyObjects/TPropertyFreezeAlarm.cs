@@ -36,7 +36,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       this.isFreezeEnabled = value;
       IFreezeAlarm alarm;
       if ((alarm = this.GetFreezeAlarm()) != null)
-        ((IAlarmEnabled) alarm).IsEnabled.ValueBool = value.Value;
+                alarm.IsEnabled.ValueBool = value.Value;
       this.SetChanged(nameof (IsFreezeEnabled));
     }
   }
@@ -60,13 +60,13 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         // The dead-band cast follows the tag type: Real expects PropEditDoubleEnabled and Int
         // expects PropEditIntEnabled. For other types nothing is written, but the change is still
         // raised.
-        if (((ITypeString) this.tag).StringType != ((object) (enumTagType = EnumTagType.Float)).ToString())
+        if (tag.StringType != (enumTagType = EnumTagType.Float).ToString())
         {
-          if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Integer)).ToString())
-            this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) value).Value;
+          if (tag.StringType == (enumTagType = EnumTagType.Integer).ToString())
+            this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditIntEnabled)value).Value;
         }
         else
-          this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDouble) (PropEditDoubleEnabled) value).Value.Value;
+          this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDoubleEnabled)value).Value.Value;
         this.SetChanged(nameof (FreezeDeadBand));
       }
     }
@@ -96,7 +96,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     {
       this.freezeMessage = value;
       if (this.GetFreezeAlarm() != null)
-        ((IAlarm) this.GetFreezeAlarm()).Message.ValueString = ((PropEdit) value).Text;
+                this.GetFreezeAlarm().Message.ValueString = value.Text;
       this.SetChanged(nameof (FreezeMessage));
     }
   }
@@ -111,7 +111,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       this.freezePriority = value;
       if (this.GetFreezeAlarm() != null)
       {
-        ((IAlarm) this.GetFreezeAlarm()).Priority.ValueInt = value.Value;
+                this.GetFreezeAlarm().Priority.ValueInt = value.Value;
         this.SetChanged(nameof (FreezePriority));
       }
       else
@@ -137,7 +137,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     // Read the flag before InitializeEditors, because the child editors take their enabled state
     // from it.
     if (this.tag != null && this.tag.IsFreezeAlarmEnabled)
-      this.isFreezeEnabled.Value = ((IAlarmEnabled) this.GetFreezeAlarm()).IsEnabled.ValueBool;
+      this.isFreezeEnabled.Value = this.GetFreezeAlarm().IsEnabled.ValueBool;
     this.InitializeEditors();
     // Subscribe after InitializeEditors so that setting the initial Value above does not reach
     // OnEditorPropertyChanged and write back to the tag.
@@ -153,71 +153,71 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   {
     if (this.tag == null)
       return;
-    string tagType = ((ITypeString) this.tag).StringType;
+    string tagType = tag.StringType;
     if (this.freezeDeadBand == null)
     {
       // Only Real and Int tags get a dead-band editor: Real gets a double editor and Int an int
       // editor. Any other type leaves freezeDeadBand null.
       if (tagType == EnumTagType.Float.ToString())
-        this.freezeDeadBand = (IPropertyEnabled) new PropEditDoubleEnabled();
+        this.freezeDeadBand = new PropEditDoubleEnabled();
       else if (tagType == EnumTagType.Integer.ToString())
-        this.freezeDeadBand = (IPropertyEnabled) new PropEditIntEnabled();
+        this.freezeDeadBand = new PropEditIntEnabled();
       if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().DeadBand != null)
       {
         if (tagType == EnumTagType.Float.ToString())
-          ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value = new double?(this.GetFreezeAlarm().DeadBand.ValueReal);
+          ((PropEditDoubleEnabled)this.freezeDeadBand).Value = new double?(this.GetFreezeAlarm().DeadBand.ValueReal);
         else if (tagType == EnumTagType.Integer.ToString())
-          ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value = this.GetFreezeAlarm().DeadBand.ValueInt;
+          ((PropEditIntEnabled)this.freezeDeadBand).Value = this.GetFreezeAlarm().DeadBand.ValueInt;
       }
     }
     else if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().DeadBand != null)
     {
       if (tagType == EnumTagType.Float.ToString())
-        this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value.Value;
+        this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDoubleEnabled)this.freezeDeadBand).Value.Value;
       else if (tagType == EnumTagType.Integer.ToString())
-        this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value;
+        this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditIntEnabled)this.freezeDeadBand).Value;
     }
     if (this.freezePriority == null)
     {
       this.freezePriority = new PropEditIntEnabled();
-      if (this.GetFreezeAlarm() != null && ((IAlarm) this.GetFreezeAlarm()).Priority != null)
-        ((PropEditInt) this.freezePriority).Value = ((IAlarm) this.GetFreezeAlarm()).Priority.ValueInt;
+      if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().Priority != null)
+                freezePriority.Value = this.GetFreezeAlarm().Priority.ValueInt;
     }
-    else if (this.GetFreezeAlarm() != null && ((IAlarm) this.GetFreezeAlarm()).Priority != null)
-      ((IAlarm) this.GetFreezeAlarm()).Priority.ValueInt = ((PropEditInt) this.freezePriority).Value;
+    else if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().Priority != null)
+            this.GetFreezeAlarm().Priority.ValueInt = freezePriority.Value;
     if (this.freezeMessage == null)
     {
       this.freezeMessage = new PropEditEnabled()
       {
         AcceptReservedWords = true
       };
-      if (this.GetFreezeAlarm() != null && ((IAlarm) this.GetFreezeAlarm()).Message != null)
-        ((PropEdit) this.freezeMessage).Text = ((IAlarm) this.GetFreezeAlarm()).Message.ValueString;
+      if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().Message != null)
+                freezeMessage.Text = this.GetFreezeAlarm().Message.ValueString;
     }
     else
     {
       this.freezeMessage.AcceptReservedWords = true;
-      if (this.GetFreezeAlarm() != null && ((IAlarm) this.GetFreezeAlarm()).Message != null)
-        ((IAlarm) this.GetFreezeAlarm()).Message.ValueString = ((PropEdit) this.freezeMessage).Text;
+      if (this.GetFreezeAlarm() != null && this.GetFreezeAlarm().Message != null)
+                this.GetFreezeAlarm().Message.ValueString = freezeMessage.Text;
     }
     if (this.freezeTime == null)
     {
       this.freezeTime = new PropEditIntEnabled();
       if (this.GetFreezeAlarm() != null && ((IWatchDogAlarm) this.GetFreezeAlarm()).Time != null)
-        ((PropEditInt) this.freezeTime).Value = ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt;
+                freezeTime.Value = ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt;
     }
     else if (this.GetFreezeAlarm() != null && ((IWatchDogAlarm) this.GetFreezeAlarm()).Time != null)
-      ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt = ((PropEditInt) this.freezeTime).Value;
+      ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt = freezeTime.Value;
     ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezePriority.PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     ((INotifyPropertyChanged) this.freezeTime).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-    ((PropEdit) this.freezeMessage).PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+        freezeMessage.PropertyChanged += new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     if (this.GetFreezeAlarm() != null)
     {
       this.GetFreezeAlarm().DeadBand.RegisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
       ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.RegisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-      ((IAlarm) this.GetFreezeAlarm()).RegisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
-      ((IAlarmEnabled) this.GetFreezeAlarm()).IsEnabled.RegisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
+            this.GetFreezeAlarm().RegisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
+            this.GetFreezeAlarm().IsEnabled.RegisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
     }
     // Child editors are editable only while the freeze alarm is enabled.
     if (this.isFreezeEnabled.Value)
@@ -251,7 +251,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezePriority.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     ((INotifyPropertyChanged) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-    ((PropEdit) this.freezeMessage).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+        freezeMessage.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
     this.freezeDeadBand.IsEnabled = false;
     this.freezePriority.IsEnabled = false;
     this.freezeTime.IsEnabled = false;
@@ -283,7 +283,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         if (this.tag != null)
         {
           this.tag.IsFreezeAlarmEnabled = true;
-          ((IAlarmEnabled) this.tag.FreezeAlarm).IsEnabled.ValueBool = true;
+                    tag.FreezeAlarm.IsEnabled.ValueBool = true;
         }
         this.InitializeEditors();
       }
@@ -296,7 +296,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
         if (this.tag != null)
         {
           if (this.tag.FreezeAlarm != null)
-            ((IAlarmEnabled) this.tag.FreezeAlarm).IsEnabled.ValueBool = false;
+                        tag.FreezeAlarm.IsEnabled.ValueBool = false;
           this.tag.IsFreezeAlarmEnabled = false;
         }
       }
@@ -307,29 +307,29 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       {
         this.SetChanged("FreezeTime");
         if (this.GetFreezeAlarm() != null)
-          ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt = ((PropEditInt) this.freezeTime).Value;
+          ((IWatchDogAlarm) this.GetFreezeAlarm()).Time.ValueInt = freezeTime.Value;
       }
       else if (sender == this.freezeMessage)
       {
         this.SetChanged("FreezeMessage");
         if (this.GetFreezeAlarm() != null)
-          ((IAlarm) this.GetFreezeAlarm()).Message.ValueString = ((PropEdit) this.freezeMessage).Text;
+                    this.GetFreezeAlarm().Message.ValueString = freezeMessage.Text;
       }
       else if (sender == this.freezePriority)
       {
         this.SetChanged("FreezePriority");
         if (this.GetFreezeAlarm() != null)
-          ((IAlarm) this.GetFreezeAlarm()).Priority.ValueInt = ((PropEditInt) this.freezePriority).Value;
+                    this.GetFreezeAlarm().Priority.ValueInt = freezePriority.Value;
       }
       else if (sender == this.freezeDeadBand)
       {
         this.SetChanged("FreezeDeadBand");
         if (this.GetFreezeAlarm() != null)
         {
-          if (((ITypeString) this.tag).StringType == EnumTagType.Float.ToString())
-            this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).Value.Value;
-          else if (((ITypeString) this.tag).StringType == EnumTagType.Integer.ToString())
-            this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value;
+          if (tag.StringType == EnumTagType.Float.ToString())
+            this.GetFreezeAlarm().DeadBand.ValueReal = ((PropEditDoubleEnabled)this.freezeDeadBand).Value.Value;
+          else if (tag.StringType == EnumTagType.Integer.ToString())
+            this.GetFreezeAlarm().DeadBand.ValueInt = ((PropEditIntEnabled)this.freezeDeadBand).Value;
         }
       }
     }
@@ -344,10 +344,10 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     switch (propertyName)
     {
       case "Message":
-        ((PropEdit) this.freezeMessage).Text = value.ToString();
+                freezeMessage.Text = value.ToString();
         break;
       case "Priority":
-        ((PropEditInt) this.freezePriority).Value = Convert.ToInt32(value);
+                freezePriority.Value = Convert.ToInt32(value);
         break;
     }
     return true;
@@ -361,17 +361,17 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   {
     // The casts to object force reference identity, so the comparison picks out which alarm
     // property raised the call.
-    if ((object) property == (object) ((IWatchDogAlarm) this.GetFreezeAlarm()).Time)
-      ((PropEditInt) (PropEditIntEnabled) this.freezeTime).Value = Convert.ToInt32(value);
-    else if ((object) property == (object) this.GetFreezeAlarm().DeadBand)
+    if (property == ((IWatchDogAlarm)GetFreezeAlarm()).Time)
+            freezeTime.Value = Convert.ToInt32(value);
+    else if (property == GetFreezeAlarm().DeadBand)
     {
       EnumTagType enumTagType;
-      if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Float)).ToString())
-        ((PropEditDouble) (PropEditDoubleEnabled)this.freezeDeadBand).Value = new double?(Convert.ToDouble(value));
-      else if (((ITypeString) this.tag).StringType == ((object) (enumTagType = EnumTagType.Integer)).ToString())
-        ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).Value = Convert.ToInt32(value);
+      if (tag.StringType == (enumTagType = EnumTagType.Float).ToString())
+        ((PropEditDoubleEnabled)this.freezeDeadBand).Value = new double?(Convert.ToDouble(value));
+      else if (tag.StringType == (enumTagType = EnumTagType.Integer).ToString())
+        ((PropEditIntEnabled)this.freezeDeadBand).Value = Convert.ToInt32(value);
     }
-    else if ((object) property == (object) ((IAlarmEnabled) this.GetFreezeAlarm()).IsEnabled)
+    else if (property == GetFreezeAlarm().IsEnabled)
       this.isFreezeEnabled.Value = Convert.ToBoolean(value);
     return true;
   }
@@ -383,14 +383,14 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   private IFreezeAlarm GetFreezeAlarm()
   {
     if (this.tag == null)
-      return (IFreezeAlarm) null;
-    return !this.tag.IsFreezeAlarmEnabled ? (IFreezeAlarm) null : this.tag.FreezeAlarm;
+      return null;
+    return !this.tag.IsFreezeAlarmEnabled ? null : this.tag.FreezeAlarm;
   }
 
   [Browsable(false)]
   public string LayoutValue
   {
-    get => (string) null;
+    get => null;
     set
     {
     }
@@ -403,7 +403,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     // Does nothing when there are no subscribers.
     if (this.PropertyChanged == null)
       return;
-    this.PropertyChanged((object) this, new PropertyChangedEventArgs(prop));
+    this.PropertyChanged(this, new PropertyChangedEventArgs(prop));
   }
 
   /// <summary>
@@ -435,7 +435,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   {
     if (this.PropertyChanging == null)
       return;
-    this.PropertyChanging((object) this, new PropertyChangingEventArgs(prop));
+    this.PropertyChanging(this, new PropertyChangingEventArgs(prop));
   }
 
   public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)
@@ -485,7 +485,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       return 1;
     // Acts as an equality test, not an ordering: 0 when all five values match, otherwise 1, and
     // never negative. A non-TPropertyFreezeAlarm gives 1.
-    return ((System.IComparable) a.IsFreezeEnabled).CompareTo((object) this.IsFreezeEnabled) != 0 ? 1 : (((System.IComparable) ((PropEditInt) a.FreezeTime)).CompareTo((object) this.FreezeTime) != 0 ? 1 : (((System.IComparable) a.FreezeDeadBand).CompareTo((object) this.FreezeDeadBand) != 0 ? 1 : (((System.IComparable) ((PropEdit) a.FreezeMessage)).CompareTo((object) this.FreezeMessage) != 0 ? 1 : (((System.IComparable) ((PropEditInt) a.FreezePriority)).CompareTo((object) this.FreezePriority) != 0 ? 1 : 0))));
+    return ((System.IComparable) a.IsFreezeEnabled).CompareTo(IsFreezeEnabled) != 0 ? 1 : (((System.IComparable) ((PropEditInt) a.FreezeTime)).CompareTo(FreezeTime) != 0 ? 1 : (((System.IComparable) a.FreezeDeadBand).CompareTo(FreezeDeadBand) != 0 ? 1 : (((System.IComparable) ((PropEdit) a.FreezeMessage)).CompareTo(FreezeMessage) != 0 ? 1 : (((System.IComparable) ((PropEditInt) a.FreezePriority)).CompareTo(FreezePriority) != 0 ? 1 : 0))));
   }
 
   /// <summary>
@@ -499,23 +499,23 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
     switch (propertyName)
     {
       case "IsFreezeEnabled":
-        this.isFreezeEnabled.SetValue((object) y.isFreezeEnabled, "Value");
+        this.isFreezeEnabled.SetValue(y.isFreezeEnabled, "Value");
         break;
       case "FreezeTime":
-        ((PropEditInt) (PropEditIntEnabled) this.freezeTime).SetValue((object) y.freezeTime, "Value");
+                freezeTime.SetValue(y.freezeTime, "Value");
         break;
       case "FreezeDeadBand":
         // The dead-band editor type is chosen from this instance's tag, not from the source's.
-        if (((ITypeString) this.tag).StringType == EnumTagType.Float.ToString())
-          ((PropEditDouble) (PropEditDoubleEnabled) this.freezeDeadBand).SetValue((object) y.freezeDeadBand, "Value");
-        else if (((ITypeString) this.tag).StringType == EnumTagType.Integer.ToString())
-          ((PropEditInt) (PropEditIntEnabled) this.freezeDeadBand).SetValue((object) y.freezeDeadBand, "Value");
+        if (tag.StringType == EnumTagType.Float.ToString())
+          ((PropEditDoubleEnabled)this.freezeDeadBand).SetValue(y.freezeDeadBand, "Value");
+        else if (tag.StringType == EnumTagType.Integer.ToString())
+          ((PropEditIntEnabled)this.freezeDeadBand).SetValue(y.freezeDeadBand, "Value");
         break;
       case "FreezeMessage":
-        ((PropEdit) this.freezeMessage).SetValue((object) y.freezeMessage, "Text");
+                freezeMessage.SetValue(y.freezeMessage, "Text");
         break;
       case "FreezePriority":
-        ((PropEditInt) this.freezePriority).SetValue((object) y.freezePriority, "Value");
+                freezePriority.SetValue(y.freezePriority, "Value");
         break;
     }
   }
@@ -547,17 +547,17 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   /// </summary>
   public List<string> GetPropertiesNamesToEnabled()
   {
-    return ((IEnumerable) this.GetType().GetProperties()).Cast<PropertyInfo>()
-      .Where<PropertyInfo>((Func<PropertyInfo, bool>) (oProperty => oProperty.PropertyType.Equals(typeof (IPropertyEnabled)) || ((IEnumerable<System.Type>) oProperty.PropertyType.GetInterfaces()).Contains<System.Type>(typeof (IPropertyEnabled))))
-      .Select<PropertyInfo, string>((Func<PropertyInfo, string>) (oProperty => oProperty.Name))
+    return this.GetType().GetProperties().Cast<PropertyInfo>()
+      .Where<PropertyInfo>(oProperty => oProperty.PropertyType.Equals(typeof(IPropertyEnabled)) || ((IEnumerable<System.Type>)oProperty.PropertyType.GetInterfaces()).Contains<System.Type>(typeof(IPropertyEnabled)))
+      .Select<PropertyInfo, string>(oProperty => oProperty.Name)
       .ToList<string>();
   }
 
   public virtual string GetIsEnabledPropertyName()
   {
-    List<string> stringList = ((IEnumerable) this.GetType().GetProperties()).Cast<PropertyInfo>()
-      .Where<PropertyInfo>((Func<PropertyInfo, bool>) (oProperty => oProperty.PropertyType == typeof (PropBool)))
-      .Select<PropertyInfo, string>((Func<PropertyInfo, string>) (oProperty => oProperty.Name))
+    List<string> stringList = this.GetType().GetProperties().Cast<PropertyInfo>()
+      .Where<PropertyInfo>(oProperty => oProperty.PropertyType == typeof(PropBool))
+      .Select<PropertyInfo, string>(oProperty => oProperty.Name)
       .ToList<string>();
     // Exact-type match on PropBool. Here that is IsFreezeEnabled. With zero or several matches,
     // the empty string is returned.
@@ -591,7 +591,7 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
   public virtual void Dispose()
   {
     this.Dispose(true);
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 
   protected virtual void Dispose(bool disposing)
@@ -604,24 +604,24 @@ public class TPropertyFreezeAlarm : INotifyPropertyChanged, IEnabledProperties, 
       ((INotifyPropertyChanged) this.freezeDeadBand).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       this.freezePriority.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       ((INotifyPropertyChanged) this.freezeTime).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
-      ((PropEdit) this.freezeMessage).PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
+            freezeMessage.PropertyChanged -= new PropertyChangedEventHandler(this.OnEditorPropertyChanged);
       // Alarm handlers are removed from the tag's freeze alarm whether or not it is enabled.
       IFreezeAlarm freezeAlarm = this.tag?.FreezeAlarm;
       if (freezeAlarm != null)
       {
         ((IWatchDogAlarm) freezeAlarm).Time.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
         freezeAlarm.DeadBand.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-        ((IAlarmEnabled) freezeAlarm).IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
-        ((IAlarm) freezeAlarm).UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
+                freezeAlarm.IsEnabled.UnregisterOnChanging(new PropertyChangingHandler(this.OnAlarmPropertyChanging));
+                freezeAlarm.UnregisterOnChanged(new PropertyChangedAlarmHandler(this.OnAlarmChanged));
       }
       this.isFreezeEnabled.Dispose();
-      this.isFreezeEnabled = (PropBool) null;
+      this.isFreezeEnabled = null;
       ((IDisposable) this.freezeDeadBand).Dispose();
-      this.freezeDeadBand = (IPropertyEnabled) null;
+      this.freezeDeadBand = null;
       this.freezePriority.Dispose();
-      this.freezePriority = (PropEditIntEnabled) null;
+      this.freezePriority = null;
       this.freezeMessage.Dispose();
-      this.freezeMessage = (PropEditEnabled) null;
+      this.freezeMessage = null;
     }
     this.disposed = true;
   }

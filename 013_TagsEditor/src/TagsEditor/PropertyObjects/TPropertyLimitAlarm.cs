@@ -64,7 +64,7 @@ namespace TagsEditor.PropertyObjects
             // The switch is seeded before registration because InternalRegisterEvents uses it to
             // decide whether the limit, priority and message editors start enabled.
             if (Alarm != null)
-                m_bIsEnabled.Value = ((IAlarmEnabled)Alarm).IsEnabled.ValueBool;
+                m_bIsEnabled.Value = Alarm.IsEnabled.ValueBool;
             
             InternalRegisterEvents();
             // The enable switch is subscribed only after it has been seeded from the alarm and
@@ -95,25 +95,25 @@ namespace TagsEditor.PropertyObjects
             if (m_nPriority == null)
             {
                 m_nPriority = new PropEditIntEnabled();
-                if (Alarm != null && ((IAlarm)Alarm).Priority != null)
-                    m_nPriority.Value = ((IAlarm)Alarm).Priority.ValueInt;
+                if (Alarm != null && Alarm.Priority != null)
+                    m_nPriority.Value = Alarm.Priority.ValueInt;
             }
-            else if (Alarm != null && ((IAlarm)Alarm).Priority != null)
-                ((IAlarm)Alarm).Priority.ValueInt = m_nPriority.Value;
+            else if (Alarm != null && Alarm.Priority != null)
+                Alarm.Priority.ValueInt = m_nPriority.Value;
 
             if (m_sMessage == null)
             {
                 // Reserved words are accepted in the message, and the flag is set again on reuse
                 // in case the editor came from elsewhere, such as Clone.
                 m_sMessage = new PropEditEnabled() { AcceptReservedWords = true };
-                if (Alarm != null && ((IAlarm)Alarm).Message != null)
-                    m_sMessage.Text = ((IAlarm)Alarm).Message.ValueString;
+                if (Alarm != null && Alarm.Message != null)
+                    m_sMessage.Text = Alarm.Message.ValueString;
             }
             else
             {
                 m_sMessage.AcceptReservedWords = true;
-                if (Alarm != null && ((IAlarm)Alarm).Message != null)
-                    ((IAlarm)Alarm).Message.ValueString = m_sMessage.Text;
+                if (Alarm != null && Alarm.Message != null)
+                    Alarm.Message.ValueString = m_sMessage.Text;
             }
 
             ((INotifyPropertyChanged)m_dLimit).PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
@@ -124,11 +124,11 @@ namespace TagsEditor.PropertyObjects
             // null otherwise.
             if (Alarm != null)
             {
-                ((IAlarmEnabled)Alarm).IsEnabled.RegisterOnChanging(OnPropertyChanging_Tag);
+                Alarm.IsEnabled.RegisterOnChanging(OnPropertyChanging_Tag);
                 Alarm.Limit.RegisterOnChanging(OnPropertyChanging_Tag);
-                ((IAlarm)Alarm).Priority.RegisterOnChanging(OnPropertyChanging_Tag);
-                ((IAlarm)Alarm).Message.RegisterOnChanging(OnPropertyChanging_Tag);
-                ((IAlarm)Alarm).RegisterOnChanged(OnProperyChanged_Alarm);
+                Alarm.Priority.RegisterOnChanging(OnPropertyChanging_Tag);
+                Alarm.Message.RegisterOnChanging(OnPropertyChanging_Tag);
+                Alarm.RegisterOnChanged(OnProperyChanged_Alarm);
             }
 
             if (m_bIsEnabled.Value)
@@ -271,7 +271,7 @@ namespace TagsEditor.PropertyObjects
                                     if (m_Tag.IsLimitAlarmLoLoEnabled)
                                         m_Tag.IsLimitAlarmLoLoEnabled = false;
                                     m_Tag.IsLimitAlarmLoLoEnabled = true;
-                                    ((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool = true;
+                                    m_Tag.LimitAlarmLoLo.IsEnabled.ValueBool = true;
                                 }
                                 break;
                             case AlarmFields.Lo:
@@ -280,7 +280,7 @@ namespace TagsEditor.PropertyObjects
                                     if (m_Tag.IsLimitAlarmLoEnabled)
                                         m_Tag.IsLimitAlarmLoEnabled = false;
                                     m_Tag.IsLimitAlarmLoEnabled = true;
-                                    ((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool = true;
+                                    m_Tag.LimitAlarmLo.IsEnabled.ValueBool = true;
                                 }
                                 break;
                             case AlarmFields.Hi:
@@ -289,7 +289,7 @@ namespace TagsEditor.PropertyObjects
                                     if (m_Tag.IsLimitAlarmHiEnabled)
                                         m_Tag.IsLimitAlarmHiEnabled = false;
                                     m_Tag.IsLimitAlarmHiEnabled = true;
-                                    ((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool = true;
+                                    m_Tag.LimitAlarmHi.IsEnabled.ValueBool = true;
                                 }
                                 break;
                             case AlarmFields.HiHi:
@@ -298,7 +298,7 @@ namespace TagsEditor.PropertyObjects
                                     if (m_Tag.IsLimitAlarmHiHiEnabled)
                                         m_Tag.IsLimitAlarmHiHiEnabled = false;
                                     m_Tag.IsLimitAlarmHiHiEnabled = true;
-                                    ((IAlarmEnabled)m_Tag.LimitAlarmHiHi).IsEnabled.ValueBool = true;
+                                    m_Tag.LimitAlarmHiHi.IsEnabled.ValueBool = true;
                                 }
                                 break;
                         }
@@ -347,35 +347,35 @@ namespace TagsEditor.PropertyObjects
                     case AlarmFields.LoLo:
                         // The tag's alarm objects are used directly from here on, since the Alarm
                         // property already returns null for a disabled level.
-                        if (((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool)
+                        if (m_Tag.LimitAlarmLoLo.IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmLoLoEnabled = false;
                             if (Object.ReferenceEquals(m_Tag.LimitAlarmLoLo, null) == false)
-                                ((IAlarmEnabled)m_Tag.LimitAlarmLoLo).IsEnabled.ValueBool = false;
+                                m_Tag.LimitAlarmLoLo.IsEnabled.ValueBool = false;
                         }
                         break;
                     case AlarmFields.Lo:
-                        if (((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool)
+                        if (m_Tag.LimitAlarmLo.IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmLoEnabled = false;
                             if (Object.ReferenceEquals(m_Tag.LimitAlarmLo, null) == false)
-                                ((IAlarmEnabled)m_Tag.LimitAlarmLo).IsEnabled.ValueBool = false;
+                                m_Tag.LimitAlarmLo.IsEnabled.ValueBool = false;
                         }
                         break;
                     case AlarmFields.Hi:
-                        if (((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool)
+                        if (m_Tag.LimitAlarmHi.IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmHiEnabled = false;
                             if (Object.ReferenceEquals(m_Tag.LimitAlarmHi, null) == false)
-                                ((IAlarmEnabled)m_Tag.LimitAlarmHi).IsEnabled.ValueBool = false;
+                                m_Tag.LimitAlarmHi.IsEnabled.ValueBool = false;
                         }
                         break;
                     case AlarmFields.HiHi:
-                        if (((IAlarmEnabled)m_Tag.LimitAlarmHiHi).IsEnabled.ValueBool)
+                        if (m_Tag.LimitAlarmHiHi.IsEnabled.ValueBool)
                         {
                             m_Tag.IsLimitAlarmHiHiEnabled = false;
                             if (Object.ReferenceEquals(m_Tag.LimitAlarmHiHi, null) == false)
-                                ((IAlarmEnabled)m_Tag.LimitAlarmHiHi).IsEnabled.ValueBool = false;
+                                m_Tag.LimitAlarmHiHi.IsEnabled.ValueBool = false;
                         }
                         break;
                 }
@@ -429,7 +429,7 @@ namespace TagsEditor.PropertyObjects
                         break;
                 }
                 if (Alarm != null)
-                    ((IAlarm)Alarm).Priority.ValueInt = m_nPriority.Value;
+                    Alarm.Priority.ValueInt = m_nPriority.Value;
                 return;
             }
 
@@ -454,7 +454,7 @@ namespace TagsEditor.PropertyObjects
                         break;
                 }
                 if (Alarm != null)
-                    ((IAlarm)Alarm).Message.ValueString = m_sMessage.Text;
+                    Alarm.Message.ValueString = m_sMessage.Text;
             }
         }
 
@@ -490,7 +490,7 @@ namespace TagsEditor.PropertyObjects
                 return true;
             if (Alarm == null)
                 return true;
-            if (((IAlarmEnabled)(Alarm)).IsEnabled == oProperty)
+            if (Alarm.IsEnabled == oProperty)
             {
                 m_bIsEnabled.Value = Convert.ToBoolean(oNewValue);
             }
@@ -501,11 +501,11 @@ namespace TagsEditor.PropertyObjects
                 if (oNewValue.ToString().Contains("%") == false)
                     m_dLimit.Text = oNewValue.ToString();
             }
-            else if (((IAlarm)Alarm).Priority == oProperty)
+            else if (Alarm.Priority == oProperty)
             {
                 m_nPriority.Value = Convert.ToInt32(oNewValue);
             }
-            else if (((IAlarm)Alarm).Message == oProperty)
+            else if (Alarm.Message == oProperty)
             {
                 m_sMessage.Text = oNewValue.ToString();
             }
@@ -913,11 +913,11 @@ namespace TagsEditor.PropertyObjects
           ILimitAlarm oTagAlarm = TagLimitAlarm();
           if (oTagAlarm != null)
           {
-            ((IAlarmEnabled)(oTagAlarm)).IsEnabled.UnregisterOnChanging(OnPropertyChanging_Tag);
+                    oTagAlarm.IsEnabled.UnregisterOnChanging(OnPropertyChanging_Tag);
             oTagAlarm.Limit.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)oTagAlarm).Priority.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)oTagAlarm).Message.UnregisterOnChanging(OnPropertyChanging_Tag);
-            ((IAlarm)oTagAlarm).UnregisterOnChanged(OnProperyChanged_Alarm);
+                    oTagAlarm.Priority.UnregisterOnChanging(OnPropertyChanging_Tag);
+                    oTagAlarm.Message.UnregisterOnChanging(OnPropertyChanging_Tag);
+                    oTagAlarm.UnregisterOnChanged(OnProperyChanged_Alarm);
           }
 
           // The editor objects are disposed and released, so the instance is not usable after

@@ -23,7 +23,7 @@ namespace TagsEditor.PropertyObjects
 				// The cast throws if the linked alarm does not implement IAlarmEnabled.
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
 				}
 
 				SetChanged("IsLimitHiEnabled");
@@ -63,7 +63,7 @@ namespace TagsEditor.PropertyObjects
 				m_sMessage = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Message.ValueString = value.Text;
+                    Alarm.Message.ValueString = value.Text;
 				}
 
 				SetChanged("LimitHiMessage");
@@ -83,7 +83,7 @@ namespace TagsEditor.PropertyObjects
 				m_nPriority = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Priority.ValueInt = value.Value;
+                    Alarm.Priority.ValueInt = value.Value;
 				}
 
 				SetChanged("LimitHiPriority");

@@ -22,7 +22,7 @@ namespace TagsEditor.PropertyObjects
 				// alarm only the field changes.
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
 				}
 
 				// Reported only after the field and the linked alarm are updated, so handlers read
@@ -64,7 +64,7 @@ namespace TagsEditor.PropertyObjects
 				m_sMessage = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Message.ValueString = value.Text;
+                    Alarm.Message.ValueString = value.Text;
 				}
 
 				SetChanged("LimitHiHiMessage");
@@ -84,7 +84,7 @@ namespace TagsEditor.PropertyObjects
 				m_nPriority = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Priority.ValueInt = value.Value;
+                    Alarm.Priority.ValueInt = value.Value;
 				}
 
 				SetChanged("LimitHiHiPriority");

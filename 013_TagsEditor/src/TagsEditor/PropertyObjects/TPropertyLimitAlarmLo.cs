@@ -21,7 +21,7 @@ namespace TagsEditor.PropertyObjects
 				m_bIsEnabled = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
 				}
 
 				SetChanged("IsLimitLoEnabled");
@@ -63,7 +63,7 @@ namespace TagsEditor.PropertyObjects
 				m_sMessage = value;
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Message.ValueString = value.Text;
+                    Alarm.Message.ValueString = value.Text;
 				}
 
 				SetChanged("LimitLoMessage");
@@ -85,7 +85,7 @@ namespace TagsEditor.PropertyObjects
 				// implement it.
 				if (Alarm != null)
 				{
-					((Kernel.Alarm.IAlarm)Alarm).Priority.ValueInt = value.Value;
+                    Alarm.Priority.ValueInt = value.Value;
 				}
 
 				SetChanged("LimitLoPriority");

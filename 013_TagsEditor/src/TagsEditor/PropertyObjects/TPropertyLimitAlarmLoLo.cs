@@ -16,7 +16,7 @@ namespace TagsEditor.PropertyObjects
                 // way. If Alarm does not implement IAlarmEnabled, this cast throws.
                 m_bIsEnabled = value;
                 if (Alarm != null)
-                    ((Kernel.Alarm.IAlarmEnabled)Alarm).IsEnabled.ValueBool = value.Value;
+                    Alarm.IsEnabled.ValueBool = value.Value;
                 SetChanged("IsLimitLoLoEnabled");
             }
         }
@@ -44,7 +44,7 @@ namespace TagsEditor.PropertyObjects
             {
                 m_sMessage = value;
                 if (Alarm != null)
-                    ((Kernel.Alarm.IAlarm)Alarm).Message.ValueString = (value).Text;
+                    Alarm.Message.ValueString = (value).Text;
                 SetChanged("LimitLoLoMessage");
             }
         }
@@ -58,7 +58,7 @@ namespace TagsEditor.PropertyObjects
             {
                 m_nPriority = value;
                 if (Alarm != null)
-                    ((Kernel.Alarm.IAlarm)Alarm).Priority.ValueInt = (value).Value;
+                    Alarm.Priority.ValueInt = (value).Value;
                 SetChanged("LimitLoLoPriority");
             }
         }

@@ -27,13 +27,13 @@ namespace TagsEditor.PropertyObjects
             {
                 case ITag tag:
                     // Throws InvalidCastException if the tag does not implement ITypeString.
-                    return ((ITypeString)tag).AtomicName;
+                    return tag.AtomicName;
 
                 case AbstractVector v:
                     switch (v.getSample())
                     {
                         case ITag sampleTag:
-                            return ((ITypeString)sampleTag).AtomicName;
+                            return sampleTag.AtomicName;
 
                         // A vector whose sample is a tag group follows the same first-flat-tag
                         // rule as a direct group. An empty group falls through to null.

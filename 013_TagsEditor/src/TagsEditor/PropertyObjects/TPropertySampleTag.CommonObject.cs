@@ -61,15 +61,15 @@ namespace TagsEditor.PropertyObjects
                     }
                     // Expandable properties are not copied whole; their browsable sub-properties
                     // are handled in the second pass.
-                    object[] customAttributes = Attribute.GetCustomAttributes((MemberInfo)property, typeof(ExpandableObjectAttribute), true);
+                    object[] customAttributes = Attribute.GetCustomAttributes(property, typeof(ExpandableObjectAttribute), true);
                     if (customAttributes.Length != 0)
                     {
                         continue;
                     }
-                    ((ICommonTagProperty)property.GetValue(this.lastValue, (object[])null)).SetValue((object)commonProperty, (string)null);
+                    ((ICommonTagProperty)property.GetValue(this.lastValue, (object[])null)).SetValue(commonProperty, null);
                     ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.OnItemPropertyChanged));
                     ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.OnItemPropertyChanging));
-                    ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).SetValue((object)commonProperty, "");
+                    ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).SetValue(commonProperty, "");
                     ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).RegisterOnPropertyChanging(new PropertyChangingEventHandler(this.OnItemPropertyChanging));
                     ((ICommonTagProperty)this.primaryProperties[equalsProp.Key]).RegisterOnPropertyChanged(new PropertyChangedEventHandler(this.OnItemPropertyChanged));
                 }
@@ -90,7 +90,7 @@ namespace TagsEditor.PropertyObjects
                         continue;
                     }
                     primaryProperty.IsCommonPropertyEqual = false;
-                    object[] customAttributes = Attribute.GetCustomAttributes((MemberInfo)property, typeof(ExpandableObjectAttribute), true);
+                    object[] customAttributes = Attribute.GetCustomAttributes(property, typeof(ExpandableObjectAttribute), true);
                     if (customAttributes.Length != 0)
                     {
                         continue;
@@ -141,10 +141,10 @@ namespace TagsEditor.PropertyObjects
                                     // properties share one key, and the last one enumerated wins.
                                     if (this.secondaryProperties.ContainsKey(subProperty.Name))
                                     {
-                                        this.secondaryProperties[subProperty.Name] = (object)subNotifier;
+                                        this.secondaryProperties[subProperty.Name] = subNotifier;
                                         continue;
                                     }
-                                    this.secondaryProperties.Add(subProperty.Name, (object)subNotifier);
+                                    this.secondaryProperties.Add(subProperty.Name, subNotifier);
                                 }
                             }
                             finally
@@ -172,7 +172,7 @@ namespace TagsEditor.PropertyObjects
                         continue;
                     }
                     INotifyPropertyChanged notifyPropertyChanged = this.propertyNotifiers[equalsSubProp.Key];
-                    ICommonTagProperty currentProperty = notifyPropertyChanged.GetType().GetProperty(equalsSubProp.Key).GetValue((object)notifyPropertyChanged, (object[])null) as ICommonTagProperty;
+                    ICommonTagProperty currentProperty = notifyPropertyChanged.GetType().GetProperty(equalsSubProp.Key).GetValue(notifyPropertyChanged, (object[])null) as ICommonTagProperty;
                     // A null currentProperty is still passed to SetValue below.
                     if (currentProperty != null)
                     {
@@ -180,7 +180,7 @@ namespace TagsEditor.PropertyObjects
                     }
                     ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).UnregisterOnPropertyChanged(new PropertyChangedEventHandler(this.OnItemPropertyChanged));
                     ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).UnregisterOnPropertyChanging(new PropertyChangingEventHandler(this.OnItemPropertyChanging));
-                    ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).SetValue((object)currentProperty, "");
+                    ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).SetValue(currentProperty, "");
                     ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).RegisterOnPropertyChanging(new PropertyChangingEventHandler(this.OnItemPropertyChanging));
                     ((ICommonTagProperty)this.secondaryProperties[equalsSubProp.Key]).RegisterOnPropertyChanged(new PropertyChangedEventHandler(this.OnItemPropertyChanged));
                 }

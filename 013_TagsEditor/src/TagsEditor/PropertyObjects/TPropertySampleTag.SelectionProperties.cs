@@ -84,7 +84,7 @@ namespace TagsEditor.PropertyObjects
 
                         // The cast to object forces a reference null check and bypasses any ==
                         // operator the implementing type defines.
-                        if ((object)comm == null)
+                        if (comm == null)
                             continue;
 
                         isApplyingValue = true;
@@ -117,7 +117,7 @@ namespace TagsEditor.PropertyObjects
         {
             ICommonTagProperty commonSubTag = Item as ICommonTagProperty;
 
-            if ((object)commonSubTag != null)
+            if (commonSubTag != null)
             {
                 try
                 {

@@ -165,7 +165,7 @@ namespace TagsEditor.PropertyObjects
             {
                 // Int32.MinValue is the "no limit" placeholder for a minimum, so it is shown
                 // greyed out.
-                if (((PropEditInt)propEdit).Value == Int32.MinValue)
+                if (propEdit.Value == Int32.MinValue)
                 {
                     propEdit.Foreground = Brushes.Gray;
                     return;
@@ -177,7 +177,7 @@ namespace TagsEditor.PropertyObjects
                 if (Object.ReferenceEquals(sender, otherProp))
                 {
                     // Int32.MaxValue is the "no limit" placeholder for a maximum.
-                    if (((PropEditInt)otherProp).Value == Int32.MaxValue)
+                    if (otherProp.Value == Int32.MaxValue)
                     {
                         otherProp.Foreground = Brushes.Gray;
                         return;
@@ -201,7 +201,7 @@ namespace TagsEditor.PropertyObjects
 
             if (Object.ReferenceEquals(sender, otherProp))
             {
-                double? minVal = ((PropEditDouble)otherProp).Value;
+                double? minVal = otherProp.Value;
                 // The placeholder is the float limit widened to double, about -3.4028235E+38, not
                 // double.MinValue. A minimum of double.MinValue therefore shows in black.
                 double noValue = float.MinValue;
@@ -217,7 +217,7 @@ namespace TagsEditor.PropertyObjects
             {
                 if (Object.ReferenceEquals(sender, propEdit))
                 {
-                    double? maxVal = ((PropEditDouble)propEdit).Value;
+                    double? maxVal = propEdit.Value;
                     // The float maximum, about 3.4028235E+38, is the "no limit" placeholder for
                     // the maximum.
                     double noValue = float.MaxValue;

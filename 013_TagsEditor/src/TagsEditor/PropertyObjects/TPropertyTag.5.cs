@@ -58,65 +58,65 @@ namespace TagsEditor.PropertyObjects
                         }
                     }
                 }
-                ((Editors.AbstractPropertyContainer)(this.m_Description)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_Description)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_Description.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_Description.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
 
                 // The tag name's changed handler is attached here, and its changing handler is
                 // attached with the other fields further down, so both notifications are covered.
                 m_sTagName.RegisterOnPropertyChanged(new PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bRetentiveValue)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bIsViewerTag)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bValueOnBadQuality)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bRetentiveValue.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bIsViewerTag.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bValueOnBadQuality.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
                 // The data exchange settings use an ordinary event, and += adds the handler again
                 // on every call, so the one-time guard above is what prevents duplicates. Only the
                 // changed notification is wired here; there is no changing notification for this
                 // object.
                 m_dataExchange.PropertyChanged += new PropertyChangedEventHandler(this.ProcessPropertyChanged);
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishEnabled)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sNamespacePath)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_pcPublishAccess)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_iPublishIntervalMs)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishOnChange)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_dPublishDeadband)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishQuality)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishTimestamp)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bIsRemoteTag)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteNamespacePath)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteSourceApplicationName)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteSourceAddress)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteConnectionName)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bRemoteReadOnly)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_bRemoteWriteEnabled)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteFallbackValue)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_iRemoteTimeoutMs)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_pcRemoteQualityBehavior)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_pcOpcAccess)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
-                ((Editors.AbstractPropertyContainer)(this.m_Comm)).RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bPublishEnabled.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sNamespacePath.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_pcPublishAccess.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_iPublishIntervalMs.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bPublishOnChange.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_dPublishDeadband.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bPublishQuality.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bPublishTimestamp.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bIsRemoteTag.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sRemoteNamespacePath.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sRemoteSourceApplicationName.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sRemoteSourceAddress.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sRemoteConnectionName.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bRemoteReadOnly.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_bRemoteWriteEnabled.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_sRemoteFallbackValue.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_iRemoteTimeoutMs.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_pcRemoteQualityBehavior.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_pcOpcAccess.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
+                this.m_Comm.RegisterOnPropertyChanged(new System.ComponentModel.PropertyChangedEventHandler(this.ProcessPropertyChanged));
 
-                ((Editors.AbstractPropertyContainer)(this.m_sTagName)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bRetentiveValue)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bIsViewerTag)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bValueOnBadQuality)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishEnabled)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sNamespacePath)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_pcPublishAccess)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_iPublishIntervalMs)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishOnChange)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_dPublishDeadband)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishQuality)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bPublishTimestamp)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bIsRemoteTag)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteNamespacePath)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteSourceApplicationName)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteSourceAddress)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteConnectionName)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bRemoteReadOnly)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_bRemoteWriteEnabled)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_sRemoteFallbackValue)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_iRemoteTimeoutMs)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_pcRemoteQualityBehavior)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_pcOpcAccess)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
-                ((Editors.AbstractPropertyContainer)(this.m_Comm)).RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sTagName.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bRetentiveValue.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bIsViewerTag.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bValueOnBadQuality.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bPublishEnabled.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sNamespacePath.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_pcPublishAccess.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_iPublishIntervalMs.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bPublishOnChange.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_dPublishDeadband.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bPublishQuality.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bPublishTimestamp.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bIsRemoteTag.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sRemoteNamespacePath.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sRemoteSourceApplicationName.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sRemoteSourceAddress.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sRemoteConnectionName.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bRemoteReadOnly.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_bRemoteWriteEnabled.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_sRemoteFallbackValue.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_iRemoteTimeoutMs.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_pcRemoteQualityBehavior.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_pcOpcAccess.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
+                this.m_Comm.RegisterOnPropertyChanging(new System.ComponentModel.PropertyChangingEventHandler(this.ProcessPropertyChanging));
 
                 // The kernel tag's own properties report to ApplyPropertyValue, so changes made on
                 // the tag outside the editor reach this object. m_Tag must already be set when

@@ -114,7 +114,7 @@ public partial class TPropertyTag : TProperty, ITagsSettings
         };
 
         // The tag must also implement ITagComm, or this cast throws InvalidCastException.
-        m_Comm = new PropComm((Kernel.Tag.ITagComm)m_Tag);
+        m_Comm = new PropComm(m_Tag);
                 
         m_sNamespacePath = new PropEdit()
         {

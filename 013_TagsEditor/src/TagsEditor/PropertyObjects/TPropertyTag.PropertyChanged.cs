@@ -125,7 +125,7 @@ namespace TagsEditor.PropertyObjects
             if (sender == m_iPublishIntervalMs)
             {
                 SetChanged("PublishIntervalMs");
-                m_Tag.PublishIntervalMs = ((PropEditInt)m_iPublishIntervalMs).Value;
+                m_Tag.PublishIntervalMs = m_iPublishIntervalMs.Value;
             }
 
             if (sender == m_bPublishOnChange)
@@ -137,7 +137,7 @@ namespace TagsEditor.PropertyObjects
             if (sender == m_dPublishDeadband)
             {
                 SetChanged("PublishDeadband");
-                m_Tag.PublishDeadband = ((PropEditDouble)m_dPublishDeadband).Value;
+                m_Tag.PublishDeadband = m_dPublishDeadband.Value;
             }
 
             if (sender == m_bPublishQuality)
@@ -203,7 +203,7 @@ namespace TagsEditor.PropertyObjects
             if (sender == m_iRemoteTimeoutMs)
             {
                 SetChanged("RemoteTimeoutMs");
-                m_Tag.RemoteTimeoutMs = ((PropEditInt)m_iRemoteTimeoutMs).Value;
+                m_Tag.RemoteTimeoutMs = m_iRemoteTimeoutMs.Value;
             }
 
             if (sender == m_pcRemoteQualityBehavior)

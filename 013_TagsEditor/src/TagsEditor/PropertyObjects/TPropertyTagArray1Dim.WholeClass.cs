@@ -206,7 +206,7 @@ namespace TagsEditor.PropertyObjects
 				this.m_DynURI.Tag.RegisterOnPropertyChanged(OnChildPropertyChanged);
 			}
 			this.m_sTagName.RegisterOnPropertyChanged(OnChildPropertyChanged);
-			((AbstractPropertyContainer)this.m_DynURI).RegisterOnPropertyChanged(OnChildPropertyChanged);
+            m_DynURI.RegisterOnPropertyChanged(OnChildPropertyChanged);
 			// Member view models are built only for root tags; otherwise Members stays null and
 			// SelectedMember returns null.
 			if(isRootTag) m_Members = this.UpdateComboViewItems(this.TagObject, OnChildPropertyChanged);
@@ -331,8 +331,8 @@ namespace TagsEditor.PropertyObjects
 						this.m_DynURI.Tag.CommUri?.UnregisterOnPropertyChanged(OnChildPropertyChanged);
 						this.m_DynURI.Tag.UnregisterOnPropertyChanged(OnChildPropertyChanged);
 					}
-					((AbstractPropertyContainer)this.m_DynURI).UnregisterOnPropertyChanged(OnChildPropertyChanged);
-					((AbstractPropertyContainer)this.m_DynURI).Dispose();
+                    m_DynURI.UnregisterOnPropertyChanged(OnChildPropertyChanged);
+                    m_DynURI.Dispose();
 					this.m_DynURI = null;
 				}
 				if (this.m_oldProp != null)

@@ -118,9 +118,9 @@ namespace TagsEditor.PropertyObjects
                     return false;
                 // Walk up to the topmost manager, because only the root decides whether the group
                 // sits inside a user data type.
-                TagManager parent = (TagManager)((AbstractTypeString)m_TagManager).GetParent();
-                while (parent != null && ((AbstractTypeString)parent).GetParent() != null)
-                    parent = (TagManager)((AbstractTypeString)parent).GetParent();
+                TagManager parent = m_TagManager.GetParent();
+                while (parent != null && parent.GetParent() != null)
+                    parent = parent.GetParent();
                 if (parent == null)
                     return false;
                 // A root with version 0 is still being built, so its creation flag answers instead
@@ -289,12 +289,12 @@ namespace TagsEditor.PropertyObjects
         public override EditorReference GetEditorReference()
         {
             string parentName;
-            if (((AbstractTypeString)m_TagManager).GetParent() != null)
-                parentName = ((AbstractTypeString)m_TagManager).GetParent().Name;
+            if (m_TagManager.GetParent() != null)
+                parentName = m_TagManager.GetParent().Name;
             else
                 parentName = "";
 
-            return new TagEditorReference(parentName, ((AbstractTypeString)m_TagManager).AtomicName, false);
+            return new TagEditorReference(parentName, m_TagManager.AtomicName, false);
         }
 
         public override string getIndex()
@@ -339,7 +339,7 @@ namespace TagsEditor.PropertyObjects
                     items = null;
 
                     if (m_Comm != null)
-                        ((AbstractPropertyContainer)m_Comm).Dispose();
+                        m_Comm.Dispose();
                     m_Comm = null;
                 }
                 base.Dispose(disposing);

@@ -59,12 +59,12 @@ namespace TagsEditor.PropertyObjects
                 MaxValueField = value;
                 if (value is ValidatedPropEditInt)
                 {
-                    ((ITagNumeric)m_Tag).MaxValue.Value = ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value;
+                    ((ITagNumeric)m_Tag).MaxValue.Value = ((ValidatedPropEditInt)MaxValueField).Value;
                 }
                 else
                     if (value is ValidatedPropEditDouble)
                 {
-                    ((ITagNumeric)m_Tag).MaxValue.Value = ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value;
+                    ((ITagNumeric)m_Tag).MaxValue.Value = ((ValidatedPropEditDouble)MaxValueField).Value;
                 }
 
                 SetChanged("MaxValue");
@@ -91,11 +91,11 @@ namespace TagsEditor.PropertyObjects
 
                 if (value is ValidatedPropEditInt)
                 {
-                    ((ITagNumeric)m_Tag).MinValue.Value = ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value;
+                    ((ITagNumeric)m_Tag).MinValue.Value = ((ValidatedPropEditInt)MinValueField).Value;
                 }
                 else if (value is ValidatedPropEditDouble)
                 {
-                    ((ITagNumeric)m_Tag).MinValue.Value = ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value;
+                    ((ITagNumeric)m_Tag).MinValue.Value = ((ValidatedPropEditDouble)MinValueField).Value;
                 }
 
                 SetChanged("MinValue");
@@ -306,11 +306,11 @@ namespace TagsEditor.PropertyObjects
                     ((ValidatedPropEditInt)MaxValueField).Name = "MaxValue";
                     MinValueField = new ValidatedPropEditInt();
                     ((ValidatedPropEditInt)MinValueField).Name = "MinValue";
-                    ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value = Convert.ToInt32(numericTag.MinValue.ValueReal);
-                    ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value = Convert.ToInt32(numericTag.MaxValue.ValueReal);
+                    ((ValidatedPropEditInt)MinValueField).Value = Convert.ToInt32(numericTag.MinValue.ValueReal);
+                    ((ValidatedPropEditInt)MaxValueField).Value = Convert.ToInt32(numericTag.MaxValue.ValueReal);
 
-                    ((ValidatedPropEditInt)MinValueField).Foreground = ((PropEditInt)(((ValidatedPropEditInt)MinValueField))).Value == int.MinValue ? Brushes.Gray : Brushes.Black;
-                    ((ValidatedPropEditInt)MaxValueField).Foreground = ((PropEditInt)(((ValidatedPropEditInt)MaxValueField))).Value == int.MaxValue ? Brushes.Gray : Brushes.Black;
+                    ((ValidatedPropEditInt)MinValueField).Foreground = ((ValidatedPropEditInt)MinValueField).Value == int.MinValue ? Brushes.Gray : Brushes.Black;
+                    ((ValidatedPropEditInt)MaxValueField).Foreground = ((ValidatedPropEditInt)MaxValueField).Value == int.MaxValue ? Brushes.Gray : Brushes.Black;
                 }
                 else
                 if (InitialValue is ValidatedPropEditDouble)
@@ -322,12 +322,12 @@ namespace TagsEditor.PropertyObjects
                     MaxValueField = new ValidatedPropEditDouble(true);
                     MinValueField = new ValidatedPropEditDouble(true);
                     ((ValidatedPropEditDouble)MinValueField).Name = "MinValue";
-                    ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value = new double?((double)numericTag.MinValue.ValueReal);
+                    ((ValidatedPropEditDouble)MinValueField).Value = new double?((double)numericTag.MinValue.ValueReal);
                     ((ValidatedPropEditDouble)MaxValueField).Name = "MaxValue";
-                    ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value = new double?((double)numericTag.MaxValue.ValueReal);
+                    ((ValidatedPropEditDouble)MaxValueField).Value = new double?((double)numericTag.MaxValue.ValueReal);
 
-                    ((ValidatedPropEditDouble)MinValueField).Foreground = Convert.ToSingle(((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value) == float.MinValue ? Brushes.Gray : Brushes.Black;
-                    ((ValidatedPropEditDouble)MaxValueField).Foreground = Convert.ToSingle(((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value) == float.MaxValue ? Brushes.Gray : Brushes.Black;
+                    ((ValidatedPropEditDouble)MinValueField).Foreground = Convert.ToSingle(((ValidatedPropEditDouble)MinValueField).Value) == float.MinValue ? Brushes.Gray : Brushes.Black;
+                    ((ValidatedPropEditDouble)MaxValueField).Foreground = Convert.ToSingle(((ValidatedPropEditDouble)MaxValueField).Value) == float.MaxValue ? Brushes.Gray : Brushes.Black;
                 }
 
                 // Every alarm object wraps the same tag. The four limit alarms also take the
@@ -368,14 +368,14 @@ namespace TagsEditor.PropertyObjects
             {
                 // The Max conflict is tested before the InitialValue one, so when both fail the
                 // message names Max.
-                if (value > ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value)
+                if (value > ((ValidatedPropEditInt)MaxValueField).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanMaxValue, ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanMaxValue, ((ValidatedPropEditInt)MaxValueField).Value);
                     return false;
                 }
-                else if (value > ((PropEditInt)((ValidatedPropEditInt)m_InitialValue)).Value)
+                else if (value > ((ValidatedPropEditInt)m_InitialValue).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanInitialValue, ((PropEditInt)((ValidatedPropEditInt)m_InitialValue)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanInitialValue, ((ValidatedPropEditInt)m_InitialValue).Value);
                     return false;
                 }
 
@@ -384,14 +384,14 @@ namespace TagsEditor.PropertyObjects
             }
             else if (source == MaxValueField)
             {
-                if (value < ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value)
+                if (value < ((ValidatedPropEditInt)MinValueField).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanMinValue, ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanMinValue, ((ValidatedPropEditInt)MinValueField).Value);
                     return false;
                 }
-                else if (value < ((PropEditInt)((ValidatedPropEditInt)m_InitialValue)).Value)
+                else if (value < ((ValidatedPropEditInt)m_InitialValue).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanInitialValue, ((PropEditInt)((ValidatedPropEditInt)m_InitialValue)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanInitialValue, ((ValidatedPropEditInt)m_InitialValue).Value);
                     return false;
                 }
 
@@ -401,9 +401,9 @@ namespace TagsEditor.PropertyObjects
 
             // Any other source is the InitialValue editor, the only other one registered with this
             // check. Its value must lie inside [Min, Max].
-            if (value < ((PropEditInt)(((ValidatedPropEditInt)MinValueField))).Value || value > ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value)
+            if (value < ((ValidatedPropEditInt)MinValueField).Value || value > ((ValidatedPropEditInt)MaxValueField).Value)
             {
-                falseValueMessage = string.Format(StringTable.Error_InitialValueOutOfRange, ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value, ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value);
+                falseValueMessage = string.Format(StringTable.Error_InitialValueOutOfRange, ((ValidatedPropEditInt)MinValueField).Value, ((ValidatedPropEditInt)MaxValueField).Value);
                 return false;
             }
 
@@ -427,14 +427,14 @@ namespace TagsEditor.PropertyObjects
 
             if (source == MinValueField)
             {
-                if (value.Value > ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value)
+                if (value.Value > ((ValidatedPropEditDouble)MaxValueField).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanMaxValue, ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanMaxValue, ((ValidatedPropEditDouble)MaxValueField).Value);
                     return false;
                 }
-                else if (value.Value > ((PropEditDouble)((ValidatedPropEditDouble)m_InitialValue)).Value)
+                else if (value.Value > ((ValidatedPropEditDouble)m_InitialValue).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanInitialValue, ((PropEditDouble)((ValidatedPropEditDouble)m_InitialValue)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MinValueGreaterThanInitialValue, ((ValidatedPropEditDouble)m_InitialValue).Value);
                     return false;
                 }
 
@@ -443,14 +443,14 @@ namespace TagsEditor.PropertyObjects
             }
             else if (source == MaxValueField)
             {
-                if (value.Value < ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value)
+                if (value.Value < ((ValidatedPropEditDouble)MinValueField).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanMinValue, ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanMinValue, ((ValidatedPropEditDouble)MinValueField).Value);
                     return false;
                 }
-                else if (value.Value < ((PropEditDouble)((ValidatedPropEditDouble)m_InitialValue)).Value)
+                else if (value.Value < ((ValidatedPropEditDouble)m_InitialValue).Value)
                 {
-                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanInitialValue, ((PropEditDouble)((ValidatedPropEditDouble)m_InitialValue)).Value);
+                    falseValueMessage = string.Format(StringTable.Error_MaxValueLessThanInitialValue, ((ValidatedPropEditDouble)m_InitialValue).Value);
                     return false;
                 }
 
@@ -458,9 +458,9 @@ namespace TagsEditor.PropertyObjects
                 return true;
             }
 
-            if (value.Value < ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value || value.Value > ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value)
+            if (value.Value < ((ValidatedPropEditDouble)MinValueField).Value || value.Value > ((ValidatedPropEditDouble)MaxValueField).Value)
             {
-                falseValueMessage = string.Format(StringTable.Error_InitialValueOutOfRange, ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value, ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value);
+                falseValueMessage = string.Format(StringTable.Error_InitialValueOutOfRange, ((ValidatedPropEditDouble)MinValueField).Value, ((ValidatedPropEditDouble)MaxValueField).Value);
                 return false;
             }
 
@@ -499,13 +499,13 @@ namespace TagsEditor.PropertyObjects
                     // int.MaxValue for Max). Any other value shows black.
                     if (sender is ValidatedPropEditInt)
                     {
-                        ((ITagNumeric)m_Tag).MinValue.Value = ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value;
-                        ((ValidatedPropEditInt)MinValueField).Foreground = ((PropEditInt)(((ValidatedPropEditInt)MinValueField))).Value == int.MinValue ? Brushes.Gray : Brushes.Black;
+                        ((ITagNumeric)m_Tag).MinValue.Value = ((ValidatedPropEditInt)MinValueField).Value;
+                        ((ValidatedPropEditInt)MinValueField).Foreground = ((ValidatedPropEditInt)MinValueField).Value == int.MinValue ? Brushes.Gray : Brushes.Black;
                     }
                     else if (sender is ValidatedPropEditDouble)
                     {
-                        ((ITagNumeric)m_Tag).MinValue.Value = ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value;
-                        ((ValidatedPropEditDouble)MinValueField).Foreground = Convert.ToSingle(((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value) == float.MinValue ? Brushes.Gray : Brushes.Black;
+                        ((ITagNumeric)m_Tag).MinValue.Value = ((ValidatedPropEditDouble)MinValueField).Value;
+                        ((ValidatedPropEditDouble)MinValueField).Foreground = Convert.ToSingle(((ValidatedPropEditDouble)MinValueField).Value) == float.MinValue ? Brushes.Gray : Brushes.Black;
                     }
                 }
                 return;
@@ -519,13 +519,13 @@ namespace TagsEditor.PropertyObjects
 
                     if (sender is ValidatedPropEditInt)
                     {
-                        ((ITagNumeric)m_Tag).MaxValue.Value = ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value;
-                        ((ValidatedPropEditInt)MaxValueField).Foreground = ((PropEditInt)(((ValidatedPropEditInt)MaxValueField))).Value == int.MaxValue ? Brushes.Gray : Brushes.Black;
+                        ((ITagNumeric)m_Tag).MaxValue.Value = ((ValidatedPropEditInt)MaxValueField).Value;
+                        ((ValidatedPropEditInt)MaxValueField).Foreground = ((ValidatedPropEditInt)MaxValueField).Value == int.MaxValue ? Brushes.Gray : Brushes.Black;
                     }
                     else if (sender is ValidatedPropEditDouble)
                     {
-                        ((ITagNumeric)m_Tag).MaxValue.Value = ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value;
-                        ((ValidatedPropEditDouble)MaxValueField).Foreground = Convert.ToSingle(((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value) == float.MaxValue ? Brushes.Gray : Brushes.Black;
+                        ((ITagNumeric)m_Tag).MaxValue.Value = ((ValidatedPropEditDouble)MaxValueField).Value;
+                        ((ValidatedPropEditDouble)MaxValueField).Foreground = Convert.ToSingle(((ValidatedPropEditDouble)MaxValueField).Value) == float.MaxValue ? Brushes.Gray : Brushes.Black;
                     }
                 }
                 return;
@@ -832,19 +832,19 @@ namespace TagsEditor.PropertyObjects
                 case "MAXVALUE":
                     if ((MaxValueField is ValidatedPropEditDouble) &&
                        (MaxValueField != value))
-                        ((PropEditDouble)((ValidatedPropEditDouble)MaxValueField)).Value = Convert.ToDouble(value);
+                        ((ValidatedPropEditDouble)MaxValueField).Value = Convert.ToDouble(value);
                     else if ((MaxValueField is ValidatedPropEditInt) &&
                        (MaxValueField != value))
-                        ((PropEditInt)((ValidatedPropEditInt)MaxValueField)).Value = Convert.ToInt32(value);
+                        ((ValidatedPropEditInt)MaxValueField).Value = Convert.ToInt32(value);
 
                 break;
                 case "MINVALUE":
                     if ((MinValueField is ValidatedPropEditDouble) &&
                        (MinValueField != value))
-                        ((PropEditDouble)((ValidatedPropEditDouble)MinValueField)).Value = Convert.ToDouble(value);
+                        ((ValidatedPropEditDouble)MinValueField).Value = Convert.ToDouble(value);
                     if ((MinValueField is ValidatedPropEditInt) &&
                        (MinValueField != value))
-                        ((PropEditInt)((ValidatedPropEditInt)MinValueField)).Value = Convert.ToInt32(value);
+                        ((ValidatedPropEditInt)MinValueField).Value = Convert.ToInt32(value);
                     break;
                 case "SETPOINT":
                     if (setPointField != value)
@@ -874,13 +874,13 @@ namespace TagsEditor.PropertyObjects
 
             if ((MinValueField is ValidatedPropEditDouble) && (tpt.MinValue is ValidatedPropEditDouble))
             {
-                ((PropEditDouble)((ValidatedPropEditDouble)MinValue)).Value = ((PropEditDouble)((ValidatedPropEditDouble)tpt.MinValueField)).Value;
-                ((PropEditDouble)((ValidatedPropEditDouble)MaxValue)).Value = ((PropEditDouble)((ValidatedPropEditDouble)tpt.MaxValueField)).Value;
+                ((ValidatedPropEditDouble)MinValue).Value = ((ValidatedPropEditDouble)tpt.MinValueField).Value;
+                ((ValidatedPropEditDouble)MaxValue).Value = ((ValidatedPropEditDouble)tpt.MaxValueField).Value;
             }
             else if ((MinValueField is ValidatedPropEditInt) && (tpt.MinValue is ValidatedPropEditInt))
             {
-                ((PropEditInt)((ValidatedPropEditInt)MinValue)).Value = ((PropEditInt)((ValidatedPropEditInt)tpt.MinValueField)).Value;
-                ((PropEditInt)((ValidatedPropEditInt)MaxValue)).Value = ((PropEditInt)((ValidatedPropEditInt)tpt.MaxValueField)).Value;
+                ((ValidatedPropEditInt)MinValue).Value = ((ValidatedPropEditInt)tpt.MinValueField).Value;
+                ((ValidatedPropEditInt)MaxValue).Value = ((ValidatedPropEditInt)tpt.MaxValueField).Value;
             }
 
             // engUnitsField and setPointField must be non-null on both objects here.

@@ -118,7 +118,7 @@ namespace TagsEditor.Controls.TagsList
                 if (null != vector)
                     s = ((ITypeString)vector).AtomicName;
                 else if (null != tagItem)
-                    s = ((ITypeString)tagItem).AtomicName;
+                    s = tagItem.AtomicName;
                 else
                     s = ((ITypeString)tagManager).AtomicName;
                 if ((string.IsNullOrEmpty(s)))
@@ -333,7 +333,7 @@ namespace TagsEditor.Controls.TagsList
                     view.PushTagCommMemento((ITag)oNewObj, view.TagList.SelectedIndex);
                 commUri = new CommURI("");
                 ((ITag)oNewObj).Comm.Value = commUri.Uri;
-                ((IDisposable)commUri).Dispose();
+                commUri.Dispose();
             }
 
             // Closes the composed memento that the Type setter opens, so the type change and its
@@ -502,7 +502,7 @@ namespace TagsEditor.Controls.TagsList
             get
             {
                 if (null != tagItem)
-                    return ((ITypeString)tagItem).StringType;
+                    return tagItem.StringType;
                 if (null != tagManager)
                     return ((ITypeString)tagManager).StringType;
                 return "";
@@ -759,7 +759,7 @@ namespace TagsEditor.Controls.TagsList
             if (null == view)
                 return default(T);
             // Index is the wrapper's stored row index, not ItemIndex.
-            cell = WPFHelpers.DataGridHelper.GetCell((DataGrid)view.TagList.dgTags, Index, column);
+            cell = WPFHelpers.DataGridHelper.GetCell(view.TagList.dgTags, Index, column);
 
             if (cell != null)
             {

@@ -342,7 +342,7 @@ namespace DorvaRex {
 
                         case VarType.INT:
                             {
-                                PLCData<int> intData = new PLCData<int>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                PLCData<int> intData = new PLCData<int>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                 intData.ReadData();
                                 // The element count comes from the bytes actually received rather
                                 // than from Length: every 4 bytes become one int.
@@ -352,7 +352,7 @@ namespace DorvaRex {
 
                         case VarType.DWORD:
                             {
-                                PLCData<uint> uintData = new PLCData<uint>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                PLCData<uint> uintData = new PLCData<uint>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                 uintData.ReadData();
                                 value = Enumerable.Range(0, uintData.bytes.Length / 4).Select(n => BitConverter.ToUInt32(uintData.bytes, n * 4)).ToArray();
                                 break;
@@ -360,7 +360,7 @@ namespace DorvaRex {
 
                         case VarType.SHORT:
                             {
-                                PLCData<short> shortData = new PLCData<short>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                PLCData<short> shortData = new PLCData<short>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                 shortData.ReadData();
                                 // Every 2 bytes become one 16-bit value.
                                 value = Enumerable.Range(0, shortData.bytes.Length / 2).Select(n => BitConverter.ToInt16(shortData.bytes, n * 2)).ToArray();
@@ -369,7 +369,7 @@ namespace DorvaRex {
 
                         case VarType.WORD:
                             {
-                                PLCData<ushort> ushortData = new PLCData<ushort>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                PLCData<ushort> ushortData = new PLCData<ushort>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                 ushortData.ReadData();
                                 value = Enumerable.Range(0, ushortData.bytes.Length / 2).Select(n => BitConverter.ToUInt16(ushortData.bytes, n * 2)).ToArray();
                                 break;
@@ -377,7 +377,7 @@ namespace DorvaRex {
 
                         case VarType.FLOAT:
                             {
-                                PLCData<float> floatData = new PLCData<float>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                PLCData<float> floatData = new PLCData<float>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                 floatData.ReadData();
                                 value = Enumerable.Range(0, floatData.bytes.Length / 4).Select(n => BitConverter.ToSingle(floatData.bytes, n * 4)).ToArray();
                                 break;
@@ -397,7 +397,7 @@ namespace DorvaRex {
                                 }
 
                                 List<object> strList = new List<object>();
-                                value = Encoding.UTF8.GetString(strData.bytes, 0, (int)i.Length);
+                                value = Encoding.UTF8.GetString(strData.bytes, 0, i.Length);
                                 strList.Add(value);
                                 SendLogEvent_?.Invoke(Const.INFO, $"Driver Mitsubish-Melsec - String : {strList[0]}");
 
@@ -658,7 +658,7 @@ namespace DorvaRex {
                                     break;
                                 }
                             case VarType.INT: {
-                                    PLCData<int> intData = new PLCData<int>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                    PLCData<int> intData = new PLCData<int>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                     // Exactly Length values are taken from Values, so Values must
                                     // hold at least Length entries.
                                     for (int num = 0; num < i.Length; num++) {
@@ -668,7 +668,7 @@ namespace DorvaRex {
                                     break;
                                 }
                             case VarType.DWORD: {
-                                    PLCData<uint> uintData = new PLCData<uint>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                    PLCData<uint> uintData = new PLCData<uint>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                     for (int num = 0; num < i.Length; num++) {
                                         uintData[num] = Convert.ToUInt32(i.Values[num]);
                                     }
@@ -676,7 +676,7 @@ namespace DorvaRex {
                                     break;
                                 }
                             case VarType.SHORT: {
-                                    PLCData<short> shortData = new PLCData<short>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                    PLCData<short> shortData = new PLCData<short>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                     for (int num = 0; num < i.Length; num++) {
                                         shortData[num] = Convert.ToInt16(i.Values[num]);
                                         short st = Convert.ToInt16(i.Values[num]);
@@ -686,7 +686,7 @@ namespace DorvaRex {
                                     break;
                                 }
                             case VarType.WORD: {
-                                    PLCData<ushort> ushortData = new PLCData<ushort>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                    PLCData<ushort> ushortData = new PLCData<ushort>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                     for (int num = 0; num < i.Length; num++) {
                                         ushortData[num] = Convert.ToUInt16(i.Values[num]);
                                     }
@@ -694,7 +694,7 @@ namespace DorvaRex {
                                     break;
                                 }
                             case VarType.FLOAT: {
-                                    PLCData<float> floatData = new PLCData<float>(device, Convert.ToInt32(iniBit[0]), (int)i.Length);
+                                    PLCData<float> floatData = new PLCData<float>(device, Convert.ToInt32(iniBit[0]), i.Length);
                                     for (int num = 0; num < i.Length; num++) {
                                         floatData[num] = Convert.ToSingle(i.Values[num]);
                                     }
@@ -711,7 +711,7 @@ namespace DorvaRex {
                                     // space appended. Example: Length 5 and text "ABCDE" send
                                     // "ABCDE " (6 bytes = 3 words).
                                     if (text.Length % 2 != 1) {
-                                        strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, Math.Min(text.Length, (int)i.Length)));
+                                        strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, Math.Min(text.Length, i.Length)));
                                     } else {
                                         strData.ReadData();
                                         for (int pos = 0; pos < strData.bytes.Count(); pos++) {
@@ -719,9 +719,9 @@ namespace DorvaRex {
                                         }
 
                                         if (text.Length > i.Length && i.Length % 2 == 0) {
-                                            strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, (int)i.Length));
+                                            strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, i.Length));
                                         } else if (text.Length >= i.Length) {
-                                            strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, (int)i.Length) + " ");
+                                            strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, i.Length) + " ");
                                         } else {
                                             strData.bytes = Encoding.UTF8.GetBytes(text.Substring(0, text.Length) + " ");
                                         }

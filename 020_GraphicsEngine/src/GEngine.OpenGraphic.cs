@@ -60,9 +60,9 @@ namespace GraphicsEngine
             // when the document holds at least one view element.
             if (screen.Cache.IsEnable.Value && screen.ContentControl != null)
             {
-                var scrollViewer = ((ContentControl)screen.ContentControl).Content as ScrollViewer;
+                var scrollViewer = screen.ContentControl.Content as ScrollViewer;
                 var tabRuntimeView = scrollViewer?.Content as GTabRuntimeView;
-                var doc = tabRuntimeView?.Document as GDocument;
+                var doc = tabRuntimeView?.Document;
                 if (doc != null)
                 {
                     if (doc.Items.FirstOrDefault(x => x is GViewElement) is GViewElement)
@@ -103,8 +103,8 @@ namespace GraphicsEngine
             // Subscriptions are dropped before Dispose, so the disposed document no longer reports
             // back to this engine.
             document.SubscribeObjects(this, false);
-            ((Editors.AbstractDocument)document).Subscribe(this, false);
-            ((Editors.AbstractDocument)document).Dispose();
+            document.Subscribe(this, false);
+            document.Dispose();
         }
 
         public static bool cacheFinished(string sGraphic)

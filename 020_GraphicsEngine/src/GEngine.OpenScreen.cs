@@ -41,7 +41,7 @@ namespace GraphicsEngine
 			#endregion
 
 			Paths.ResetCache();
-			GGroupScreen container = screenContainer as GGroupScreen;
+			GGroupScreen container = screenContainer;
 
 			if (container != null && !container.Disposed)
 			{
@@ -145,7 +145,7 @@ namespace GraphicsEngine
 
 				foreach (MultiTagViewer mtv in initReferences.Items.Where(e => e is MultiTagViewer).ToList())
 				{
-					HookUpdateMTVDynamic(mtv as MultiTagViewer);
+					HookUpdateMTVDynamic(mtv);
 				}
 
 				initReferences.SubscribeObjects(this);
@@ -264,7 +264,7 @@ namespace GraphicsEngine
 						{
 							// The cleanup goes down into nested documents, so screens at any depth
 							// are removed.
-							CleanOpenedScreens(initRuntime.Document as GDocument);
+							CleanOpenedScreens(initRuntime.Document);
 						}
 					}
 					#endregion

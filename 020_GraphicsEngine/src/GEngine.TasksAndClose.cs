@@ -221,7 +221,7 @@ namespace GraphicsEngine
 
             foreach (var view in graphicsManager.LoadedViews)
             {
-                if (((System.Windows.Window)view).IsActive && view.Document != null && view.Document.FullNameDocument != curView)
+                if (view.IsActive && view.Document != null && view.Document.FullNameDocument != curView)
                 {
                     curView = view.Document.FullNameDocument;
                 }

@@ -48,7 +48,7 @@ namespace GraphicsEngine
                         GTabRuntimeView actualTabViewer = viewer.Content as GTabRuntimeView;
                         if (actualTabViewer == null)
                             continue;
-                        GDocument actualDoc = actualTabViewer.Document as GDocument;
+                        GDocument actualDoc = actualTabViewer.Document;
                         if (actualDoc != null)
                             actualDoc.SetObjectsInitValues();
                     }
@@ -89,7 +89,7 @@ namespace GraphicsEngine
 
             if (combo.SelectedScreen.LogicalExpr != null && !string.IsNullOrEmpty(combo.SelectedScreen.Expr))
             {
-                ((ILogicalUnit)combo.SelectedScreen.LogicalExpr).Execute(null);
+                combo.SelectedScreen.LogicalExpr.Execute(null);
                 expression = combo.SelectedScreen.Expression;
             }
 
@@ -181,10 +181,10 @@ namespace GraphicsEngine
                                         {
                                             if (tabGraphic.m_oTab != null)
                                             {
-                                                ScrollViewer tabItem = ((TabControl)tabGraphic.m_oTab).SelectedContent as ScrollViewer;
+                                                ScrollViewer tabItem = tabGraphic.m_oTab.SelectedContent as ScrollViewer;
                                                 if (tabItem != null && tabItem.Content is GTabRuntimeView)
                                                 {
-                                                    GDocument actualTabDocument = ((GTabRuntimeView)tabItem.Content).Document as GDocument;
+                                                    GDocument actualTabDocument = ((GTabRuntimeView)tabItem.Content).Document;
                                                     if (actualTabDocument != null)
                                                     {
                                                         actualTabDocument.InitializeCacheFunctions();
@@ -329,9 +329,9 @@ namespace GraphicsEngine
                     });
                 WPFHelpers.Utils.GEngineHelper.ExecutePendingActions();
 
-                Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>  
+                Dispatcher.CurrentDispatcher.BeginInvoke(() =>
                 {
-                }), DispatcherPriority.Send);
+                }, DispatcherPriority.Send);
 
                 if (ProjectSettingsHandler.KioskMode && Program.IsRuntime)  
                     RegisterKioskViews();
@@ -357,7 +357,7 @@ namespace GraphicsEngine
                                 if (owner != null)
                                     newWindow.Owner = owner;
                                 else if (ownerEngine.actualView != null)
-                                    newWindow.Owner = (Window)((GEngine)GetEngine).actualView;
+                                    newWindow.Owner = ((GEngine)GetEngine).actualView;
                             }
                         }
                         else

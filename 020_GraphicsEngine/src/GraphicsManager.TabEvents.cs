@@ -35,7 +35,7 @@ namespace GraphicsEngine
             var sv = ((ContentControl)e).Content as ScrollViewer;
             if (!(sv?.Content is GTabRuntimeView view))
                 return false;
-            context.Document = view.Document as GDocument;
+            context.Document = view.Document;
             if (context.Document == null)
                 return false;
             // The view is marked as no longer cached before its document is readied again.
@@ -97,7 +97,7 @@ namespace GraphicsEngine
                 obj.m_iLastSelectedIndex = obj.m_oTab.Items.IndexOf(e);
             if (sv.Content == null)
                 return;
-            var doc = (sv.Content as GTabRuntimeView)?.Document as GDocument;
+            var doc = (sv.Content as GTabRuntimeView)?.Document;
             if (doc == null)
                 return;
             foreach (var item in doc.Items)
@@ -112,7 +112,7 @@ namespace GraphicsEngine
             doc.SubscribeObjects(engine, false);
             foreach (var x in doc.Items.Where(DelegateCache.Instance.IsTagViewerThree).ToList())
                 ((GEngine) engine).UnhookUpdateMTVDynamic(x as Graphics.Objects.MultiTagViewer);
-            ((AbstractDocument)doc).Subscribe(engine, false);
+            doc.Subscribe(engine, false);
             ProcessDocumentTabs(doc, false);
         }
         #endregion

@@ -171,7 +171,7 @@ namespace GraphicsEngine
                             continue;
                         }
 
-                        gDocument = ((tabItem.Content as ScrollViewer).Content as GTabRuntimeView).Document as GDocument;
+                        gDocument = ((tabItem.Content as ScrollViewer).Content as GTabRuntimeView).Document;
                         if (gDocument == null)
                         {
                             continue;

@@ -185,7 +185,7 @@ namespace GraphicsEngine
 
             var GTabObj = o as GTab;
 
-            if ((object)GTabObj != null)
+            if (GTabObj != null)
             {
                 // The same document object is read both as an AbstractDocument and as a GDocument,
                 // so it must be a GDocument.
@@ -195,7 +195,7 @@ namespace GraphicsEngine
 
             var GroupScreenObj = o as GGroupScreen;
 
-            if ((object)GroupScreenObj != null)
+            if (GroupScreenObj != null)
             {
                 ApplyGroupScreen(GroupScreenObj, e);
                 return;
@@ -203,7 +203,7 @@ namespace GraphicsEngine
 
             var GroupObj = o as GUserObject;
 
-            if ((object)GroupObj != null)
+            if (GroupObj != null)
             {
                 foreach (var item in GroupObj.Children)
                 {
@@ -214,7 +214,7 @@ namespace GraphicsEngine
 
             var GroupingObj = o as GGrouping;
 
-            if ((object)GroupingObj != null)
+            if (GroupingObj != null)
             {
                 foreach (var item in GroupingObj.Children)
                 {

@@ -131,7 +131,7 @@ namespace Kernel.Clients
             byte[] value;
             try
             {
-                var result = Client.Read(new ReadRequest() { FileName = file }, deadline: DateTime.UtcNow.AddMilliseconds(60000)) as ReadReply;
+                var result = Client.Read(new ReadRequest() { FileName = file }, deadline: DateTime.UtcNow.AddMilliseconds(60000));
                 // Protobuf bytes fields are never null, so this check really tests for an empty
                 // payload.
                 if (result.FileBytes != null && result.FileBytes.Length > 0)
@@ -301,7 +301,7 @@ namespace Kernel.Clients
 
                     // Ler o primeiro bloco do arquivo
                     byte[] fileBlock = null;
-                    var p = Client.DownloadProject(new DownloadProjectRequest() { Id = projId }) as DownloadProjectReply;
+                    var p = Client.DownloadProject(new DownloadProjectRequest() { Id = projId });
                     if (p.FileBytes != null && p.FileBytes.Length > 0)
                     {
                         fileBlock = p.FileBytes.ToByteArray();
@@ -341,7 +341,7 @@ namespace Kernel.Clients
                         fileBlock = null;
 
                         // Ler o próximo bloco do arquivo
-                        p = Client.DownloadProject(new DownloadProjectRequest() { Id = projId }) as DownloadProjectReply;
+                        p = Client.DownloadProject(new DownloadProjectRequest() { Id = projId });
                         // A null or empty payload here ends the loop. It marks the normal end of
                         // the archive.
                         if (p.FileBytes != null)
@@ -527,7 +527,7 @@ namespace Kernel.Clients
             var reply = new List<List<dynamic>>();
             // The initialize reply carries both the read id and any error text. The error is
             // returned through the ref parameter even when the id is negative.
-            var p = Client.InitializeReadCsv(new InitializeReadCsvRequest() { Path = path, Separator = separator }) as InitializeReadCsvReply;
+            var p = Client.InitializeReadCsv(new InitializeReadCsvRequest() { Path = path, Separator = separator });
             var id = p.Id;
             if (id >= 0)
             {
@@ -538,7 +538,7 @@ namespace Kernel.Clients
 
                     // Ler o primeiro bloco do arquivo
                     byte[] fileBlock = null;
-                    var s = Client.ReadCsv(new ReadCsvRequest() { Id = id }) as ReadCsvReply;
+                    var s = Client.ReadCsv(new ReadCsvRequest() { Id = id });
                     if (s.FileBytes != null && s.FileBytes.Length > 0)
                     {
                         fileBlock = s.FileBytes.ToByteArray();
@@ -571,7 +571,7 @@ namespace Kernel.Clients
                         fileBlock = null;
 
                         // Ler o próximo bloco do arquivo
-                        s = Client.ReadCsv(new ReadCsvRequest() { Id = id }) as ReadCsvReply;
+                        s = Client.ReadCsv(new ReadCsvRequest() { Id = id });
                         if (s.FileBytes != null)
                         {
                             fileBlock = s.FileBytes.ToByteArray();
@@ -612,7 +612,7 @@ namespace Kernel.Clients
         /// </summary>
         public void WriteCsv(string path, string separator, string value, int column, int row, ref string error)
         {
-            var p = Client.WriteCsv(new WriteCsvRequest() { Path = path, Separator = separator, Column = column, Row = row, Value = value }) as WriteCsvReply;
+            var p = Client.WriteCsv(new WriteCsvRequest() { Path = path, Separator = separator, Column = column, Row = row, Value = value });
             error = p.Error;
         }
 
@@ -621,7 +621,7 @@ namespace Kernel.Clients
         /// </summary>
         public long CheckCsvLastModified(string path)
         {
-            return (Client.CheckCsvLastModified(new CheckCsvLastModifiedRequest() { Path = path }) as CheckCsvLastModifiedReply).Ticks;
+            return Client.CheckCsvLastModified(new CheckCsvLastModifiedRequest() { Path = path }).Ticks;
         }
 
         #endregion
@@ -635,7 +635,7 @@ namespace Kernel.Clients
         {
             try
             {
-                return (Client.XmlReadString(new XmlReadStringRequest() { Path = path }) as XmlReadStringReply).SXml;
+                return Client.XmlReadString(new XmlReadStringRequest() { Path = path }).SXml;
             }
             catch (Exception x)
             {
@@ -652,7 +652,7 @@ namespace Kernel.Clients
             {
                 // Keys come from a protobuf map and are unique, so Add does not hit duplicates.
                 // Any exception leaves the entries added so far in the result.
-                var p = Client.XmlReadDictionary(new XmlReadDictionaryRequest() { Path = path }) as XmlReadDictionaryReply;
+                var p = Client.XmlReadDictionary(new XmlReadDictionaryRequest() { Path = path });
                 foreach (var item in p.MXml)
                 {
                     reply.Add(item.Key, item.Value);
@@ -670,7 +670,7 @@ namespace Kernel.Clients
             var reply = new List<string>();
             try
             {
-                reply = (Client.XmlReadNodes(new XmlReadNodesRequest() { Path = path, Node = node }) as XmlReadNodesReply).Nodes.ToList();
+                reply = Client.XmlReadNodes(new XmlReadNodesRequest() { Path = path, Node = node }).Nodes.ToList();
             }
             catch (Exception k)
             {
@@ -688,7 +688,7 @@ namespace Kernel.Clients
             bool result = false;
             try
             {
-                result = (Client.XmlWriteString(new XmlWriteStringRequest() { Path = path, Xml = xml }) as XmlWriteStringReply).Status;
+                result = Client.XmlWriteString(new XmlWriteStringRequest() { Path = path, Xml = xml }).Status;
             }
             catch (Exception x)
             {
@@ -703,7 +703,7 @@ namespace Kernel.Clients
             try
             {
                 // The dictionary is copied into the repeated map field of the request.
-                result = (Client.XmlWriteDictionary(new XmlWriteDictionaryRequest() { Path = path, Xml = { xml } }) as XmlWriteDictionaryReply).Status;
+                result = Client.XmlWriteDictionary(new XmlWriteDictionaryRequest() { Path = path, Xml = { xml } }).Status;
             }
             catch (Exception x)
             {
@@ -724,7 +724,7 @@ namespace Kernel.Clients
         {
             try
             {
-                return (Client.JsonReadString(new JsonReadStringRequest() { Path = path }) as JsonReadStringReply).SJson;
+                return Client.JsonReadString(new JsonReadStringRequest() { Path = path }).SJson;
             }
             catch (Exception x)
             {
@@ -740,7 +740,7 @@ namespace Kernel.Clients
             try
             {
                 // As with XML, map keys are unique, and an exception keeps the partial result.
-                var p = Client.JsonReadDictionary(new JsonReadDictionaryRequest() { Path = path }) as JsonReadDictionaryReply;
+                var p = Client.JsonReadDictionary(new JsonReadDictionaryRequest() { Path = path });
                 foreach (var item in p.MJson)
                 {
                     reply.Add(item.Key, item.Value);
@@ -758,7 +758,7 @@ namespace Kernel.Clients
             var reply = new List<string>();
             try
             {
-                reply = (Client.JsonReadNodes(new JsonReadNodesRequest() { Path = path, Node = node }) as JsonReadNodesReply).Nodes.ToList();
+                reply = Client.JsonReadNodes(new JsonReadNodesRequest() { Path = path, Node = node }).Nodes.ToList();
             }
             catch (Exception k)
             {
@@ -773,7 +773,7 @@ namespace Kernel.Clients
             var result = false;
             try
             {
-                result = (Client.JsonWriteString(new JsonWriteStringRequest() { Path = path, Json = json }) as JsonWriteStringReply).Status;
+                result = Client.JsonWriteString(new JsonWriteStringRequest() { Path = path, Json = json }).Status;
             }
             catch (Exception x)
             {
@@ -790,7 +790,7 @@ namespace Kernel.Clients
             {
                 // The dictionary is copied into the request map. Any failure gives false and
                 // resets the client.
-                result = (Client.JsonWriteDictionary(new JsonWriteDictionaryRequest() { Path = path, Json = { json } }) as JsonWriteDictionaryReply).Status;
+                result = Client.JsonWriteDictionary(new JsonWriteDictionaryRequest() { Path = path, Json = { json } }).Status;
             }
             catch (Exception x)
             {

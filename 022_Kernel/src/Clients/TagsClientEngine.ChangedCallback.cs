@@ -148,7 +148,7 @@ namespace Kernel.Clients
                                 if (m_Subscriptions.ContainsKey(subscription))
                                 {
                                     tagProperty = ViewerTagManager.GetTagProperty
-                                        (tagData.Key, (int)tagData.PropertyIndex, false);
+                                        (tagData.Key, tagData.PropertyIndex, false);
 
                                     if (tagProperty is null)
                                     {

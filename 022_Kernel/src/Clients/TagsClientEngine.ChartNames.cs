@@ -118,7 +118,7 @@ namespace Kernel.Clients
                             if (bytes.Length == 0) break;
                             // Each chunk starts with a two-byte big-endian payload length, so
                             // bytes 0x01,0x2C give 300 bytes copied from offset 2.
-                            length = ((int)bytes[0]) << 8;
+                            length = bytes[0] << 8;
                             length |= bytes[1];
 
                             ms.Write(bytes, 2, length);

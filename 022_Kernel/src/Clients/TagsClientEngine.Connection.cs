@@ -36,19 +36,19 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			{
 				this.reloadTokenSource.Cancel();
 				this.reloadTokenSource.Dispose();
-				this.reloadTokenSource = (CancellationTokenSource)null;
+				this.reloadTokenSource = null;
 			}
 			if (this.reloadClientTokenSource != null)
 			{
 				this.reloadClientTokenSource.Cancel();
 				this.reloadClientTokenSource.Dispose();
-				this.reloadClientTokenSource = (CancellationTokenSource)null;
+				this.reloadClientTokenSource = null;
 			}
 			if (this.tagsChangedTokenSource != null)
 			{
 				this.tagsChangedTokenSource.Cancel();
 				this.tagsChangedTokenSource.Dispose();
-				this.tagsChangedTokenSource = (CancellationTokenSource)null;
+				this.tagsChangedTokenSource = null;
 			}
 			// Unregistering is best effort: any failure from the server call is swallowed so
 			// shutdown always completes.
@@ -56,8 +56,8 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			{
 				if (this.m_TagsServer != null)
 				{
-					this.m_TagsServer.UnregisterClientCallback(new UnregisterClientCallbackRequest(), (Metadata)null, new DateTime?(), new CancellationToken());
-					this.m_TagsServer = (GrpcProto.Protos.Tags.TagsClient)null;
+					this.m_TagsServer.UnregisterClientCallback(new UnregisterClientCallbackRequest(), null, new DateTime?(), new CancellationToken());
+					this.m_TagsServer = null;
 				}
 			}
 			catch
@@ -83,7 +83,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				return;
 
 			var channel = GrpcCertificateHelper.CreateGrpcChannel(true);
-			this.m_TagsServer = new GrpcProto.Protos.Tags.TagsClient((ChannelBase)channel);
+			this.m_TagsServer = new GrpcProto.Protos.Tags.TagsClient(channel);
 		}
 
 		private void ConnectTagsServer()
@@ -125,11 +125,11 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			if (this.m_Timer != null)
 			{
 				this.m_Timer.Dispose();
-				this.m_Timer = (System.Threading.Timer)null;
+				this.m_Timer = null;
 			}
 			// Due time and period are both 1000 ms, so the first check runs one second after start
 			// and then each second; any earlier timer is disposed first so only one is ever live.
-			this.m_Timer = new System.Threading.Timer(new TimerCallback(this.OnCheckCommunicationTimerTick), (object)null, 1000, 1000);
+			this.m_Timer = new System.Threading.Timer(new TimerCallback(this.OnCheckCommunicationTimerTick), null, 1000, 1000);
 		}
 
 		public void StopCheckCommunicationTimer()
@@ -137,7 +137,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			if (this.m_Timer != null)
 			{
 				this.m_Timer.Dispose();
-				this.m_Timer = (System.Threading.Timer)null;
+				this.m_Timer = null;
 			}
 		}
 
@@ -180,7 +180,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 				}).TagName;
 				return name;
 			}
-			return (string)null;
+			return null;
 		}
 		public void RegisterReloadTagsClient(ITagChangedCallback callback)
 		{
@@ -188,30 +188,30 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			{
 				// The studio starts no servers on this client: the registration creates it.
 				this.CreateTagsClient();
-				Task.Factory.StartNew((Action)(() =>
-			   {
-					try
-					{
-						ServerHandlerCallback @object = new ServerHandlerCallback(callback);
-						// The same two token source fields are also assigned by
-						// RegisterCommunicationChanged, so when both registrations run, the later
-						// one replaces the earlier sources and only the latest pair is cancelled
-						// on close.
-						this.reloadClientTokenSource = new CancellationTokenSource();
-						// The call's own token comes from a source that is never kept, so the
-						// stream is ended only through the token source passed to the handler
-						// below.
-						AsyncDuplexStreamingCall<RegisterProjectRequest, RegisterProjectResponse> ac = this.m_TagsServer.RegisterProjectClient(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
+				Task.Factory.StartNew(() =>
+               {
+                   try
+                   {
+                       ServerHandlerCallback @object = new ServerHandlerCallback(callback);
+                       // The same two token source fields are also assigned by
+                       // RegisterCommunicationChanged, so when both registrations run, the later
+                       // one replaces the earlier sources and only the latest pair is cancelled
+                       // on close.
+                       this.reloadClientTokenSource = new CancellationTokenSource();
+                       // The call's own token comes from a source that is never kept, so the
+                       // stream is ended only through the token source passed to the handler
+                       // below.
+                       AsyncDuplexStreamingCall<RegisterProjectRequest, RegisterProjectResponse> ac = this.m_TagsServer.RegisterProjectClient(new CallOptions(cancellationToken: new CancellationTokenSource().Token));
 
-						this.reloadTokenSource = new CancellationTokenSource();
+                       this.reloadTokenSource = new CancellationTokenSource();
 
-						new ServerUnaryCall(ac, (ServerHandler)@object, this.reloadTokenSource).Start();
-					}
-					catch (Exception ex)
-					{
-						Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "AppClientEngine.RegisterReloadTagsClient");
-					}
-				}));
+                       new ServerUnaryCall(ac, @object, this.reloadTokenSource).Start();
+                   }
+                   catch (Exception ex)
+                   {
+                       Logger.Log(ProjectSettings.LogLevel.MessageSeverity.ERROR, ex, "AppClientEngine.RegisterReloadTagsClient");
+                   }
+               });
 			}
 			catch (Exception ex)
 			{
@@ -228,15 +228,15 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 					{
 						this.reloadTokenSource.Cancel();
 						this.reloadTokenSource.Dispose();
-						this.reloadTokenSource = (CancellationTokenSource)null;
+						this.reloadTokenSource = null;
 					}
 					if (this.reloadClientTokenSource != null)
 					{
 						this.reloadClientTokenSource.Cancel();
 						this.reloadClientTokenSource.Dispose();
-						this.reloadClientTokenSource = (CancellationTokenSource)null;
+						this.reloadClientTokenSource = null;
 					}
-					this.m_TagsServer = (GrpcProto.Protos.Tags.TagsClient)null;
+					this.m_TagsServer = null;
 				}
 			}
 			catch (Exception ex)
@@ -264,11 +264,11 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			{
 				Monitor.Enter(this.m_PendingItems);
 				if (prop.Tag is ITag)
-					str = string.Format("{0};{1}", (object)((ITag)prop.Tag).Name.ValueString.Split('/')[1], (object)prop.Index).ToUpper();
+					str = string.Format("{0};{1}", ((ITag)prop.Tag).Name.ValueString.Split('/')[1], prop.Index).ToUpper();
 				else if (prop.Tag is DynamicVector)
-					str = string.Format("{0};{1}", (object)TagManager.GetVectorFullName((DynamicVector)prop.Tag), (object)prop.Index).ToUpper();
+					str = string.Format("{0};{1}", TagManager.GetVectorFullName((DynamicVector)prop.Tag), prop.Index).ToUpper();
 				else if (prop.Tag is TagKey)
-					str = ((object)(TagKey)prop.Tag).ToString();
+					str = ((TagKey)prop.Tag).ToString();
 				else
 					str = "";
 				// A property whose tag is of none of the handled kinds yields an empty key and is
@@ -279,7 +279,7 @@ using ProjectSettings = ConfigSuite.ProjectSettings;
 			}
 			finally
 			{
-				Monitor.Exit((object)this.m_PendingItems);
+				Monitor.Exit(m_PendingItems);
 			}
 		}
 	}

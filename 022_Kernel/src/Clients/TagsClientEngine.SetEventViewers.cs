@@ -204,7 +204,7 @@ namespace Kernel.Clients
 
                 TagsClient clientup = new TagsClient(GrpcCertificateHelper.CreateGrpcChannel(false));
                 // The server's status enum is returned as its integer value.
-                return (int)clientup.GetRedundantStatus(new GetRedundantStatusRequest(), deadline: DateTime.UtcNow.AddMilliseconds(60000)).Status;
+                return clientup.GetRedundantStatus(new GetRedundantStatusRequest(), deadline: DateTime.UtcNow.AddMilliseconds(60000)).Status;
             }
             catch
             {

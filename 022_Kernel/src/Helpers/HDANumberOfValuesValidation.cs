@@ -38,7 +38,7 @@ namespace Kernel.Helpers
 				    handler = 
 				        System.Threading.Interlocked.CompareExchange<AcceptNumberOfValuesHandler>(
 				            ref acceptNumberOfValuesHandler, newValue, oldValue);
-                } while ((object)handler != (object)oldValue);
+                } while (handler != (object)oldValue);
             }
             remove {			
 				AcceptNumberOfValuesHandler handler = 
@@ -53,7 +53,7 @@ namespace Kernel.Helpers
 				    handler = 
 				        System.Threading.Interlocked.CompareExchange<AcceptNumberOfValuesHandler>(
 				            ref acceptNumberOfValuesHandler, newValue, oldValue);
-                } while ((object)handler != (object)oldValue);
+                } while (handler != (object)oldValue);
             }
         }
         public HDANumberOfValuesValidation()
@@ -80,7 +80,7 @@ namespace Kernel.Helpers
             set {
                 // Validation runs again when the value is unchanged but the last one was rejected,
                 // so setting the same rejected value again gets a fresh check.
-                if ((!this.numberOfValues.Equals((object)value))
+                if ((!this.numberOfValues.Equals(value))
                             || (acceptValue == false)) {
                     // Without a handler, or when the handler throws, the value counts as accepted.
                     this.acceptValue = true;
@@ -98,7 +98,7 @@ namespace Kernel.Helpers
                 }
                 // A rejected value is still stored and announced through PropertyChanged. Only the
                 // PropertyChanging notice depends on acceptance.
-                if ((!this.numberOfValues.Equals((object)value))) {
+                if ((!this.numberOfValues.Equals(value))) {
                     // Undo/redo replays skip the "before" notice so the replay is not recorded as
                     // a new change.
                     if (((this.acceptValue == true) 
@@ -179,7 +179,7 @@ namespace Kernel.Helpers
                     newValue = (PropertyChangedEventHandler) Delegate.Combine(oldValue, value);
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, newValue, oldValue);
                 }
-                while ((object)handler != (object)oldValue);
+                while (handler != (object)oldValue);
             }
             remove {
                 PropertyChangedEventHandler handler = this.propertyChangedHandler;
@@ -190,7 +190,7 @@ namespace Kernel.Helpers
                     newValue = (PropertyChangedEventHandler) Delegate.Remove(oldValue, value);
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, newValue, oldValue);
                 }
-                while ((object)handler != (object)oldValue);
+                while (handler != (object)oldValue);
             }
         }
         
@@ -216,7 +216,7 @@ namespace Kernel.Helpers
                     newValue = (PropertyChangingEventHandler) Delegate.Combine(oldValue, value);
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref this.propertyChangingHandler, newValue, oldValue);
                 }
-                while ((object)handler != (object)oldValue);
+                while (handler != (object)oldValue);
             }
             remove {
                 PropertyChangingEventHandler handler = this.propertyChangingHandler;
@@ -227,7 +227,7 @@ namespace Kernel.Helpers
                     newValue = (PropertyChangingEventHandler) Delegate.Remove(oldValue, value);
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref this.propertyChangingHandler, newValue, oldValue);
                 }
-                while ((object)handler != (object)oldValue);
+                while (handler != (object)oldValue);
             }
         }
 

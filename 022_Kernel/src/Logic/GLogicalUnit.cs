@@ -203,7 +203,7 @@ namespace Kernel.Logic
                     // In the viewer tag errors are not checked; an unknown property falls back to
                     // index 0.
                     ITagProperty tp = ViewerTagManager.GetTagProperty(y, -1, false);
-                    v = tp == null ? 0 : (int)tp.Index;
+                    v = tp == null ? 0 : tp.Index;
                 }
                 else
                 {

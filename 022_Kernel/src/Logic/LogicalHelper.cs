@@ -58,7 +58,7 @@ namespace Kernel.Logic
 			ILogicalExpr exp=new LogicalExpr();
 			exp.SourceCode=newExpr;
 
-			compiler.Units.Add((ILogicalUnit)exp);
+			compiler.Units.Add(exp);
 
 			compiler.Name="Validation";
 

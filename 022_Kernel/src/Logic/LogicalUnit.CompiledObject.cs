@@ -100,7 +100,7 @@ namespace Kernel.Logic
 								continue;
 							tagName = tagName.Substring(0, bracket);
 
-							GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator("@" + tagName, (Dictionary<string, string>)null);
+							GeneralTagEnumerator tagEnumerator = new GeneralTagEnumerator("@" + tagName, null);
 							if (!tagEnumerator.MoveNext())
 								continue;
 							KeyValuePair<EnumTagStringErrors, string> error = tagEnumerator.Current.ErrorCode;

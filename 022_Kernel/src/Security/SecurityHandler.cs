@@ -905,24 +905,24 @@ namespace Kernel.Security
                 if (key == Keys.LWin || key == Keys.RWin)
                 {
                     // Returning non-zero swallows the key so no later hook or window sees it.
-                    return (IntPtr)1;
+                    return 1;
                 }
 
-                if (altDown && (key == Keys.Tab || key == Keys.Space || key == Keys.Escape)) return (IntPtr)1;
+                if (altDown && (key == Keys.Tab || key == Keys.Space || key == Keys.Escape)) return 1;
 
-                if (ctrlDown && !shiftDown && (key == Keys.Escape)) return (IntPtr)1;
+                if (ctrlDown && !shiftDown && (key == Keys.Escape)) return 1;
 
                 // These keys and the ranges below are blocked whatever modifiers are held.
-                if (key == Keys.None || key == Keys.Menu || key == Keys.Pause || key == Keys.Help || key == Keys.Sleep || key == Keys.Apps) return (IntPtr)1;
-                if (key == Keys.LMenu || key == Keys.RMenu) return (IntPtr)1;
-                if (key >= Keys.KanaMode && key <= Keys.KanjiMode) return (IntPtr)1;
-                if (key >= Keys.IMEConvert && key <= Keys.IMEModeChange) return (IntPtr)1;
-                if (key >= Keys.BrowserBack && key <= Keys.BrowserHome) return (IntPtr)1;
-                if (key >= Keys.MediaNextTrack && key <= Keys.LaunchApplication2) return (IntPtr)1;
-                if (key >= Keys.ProcessKey && key <= Keys.OemClear) return (IntPtr)1;
+                if (key == Keys.None || key == Keys.Menu || key == Keys.Pause || key == Keys.Help || key == Keys.Sleep || key == Keys.Apps) return 1;
+                if (key == Keys.LMenu || key == Keys.RMenu) return 1;
+                if (key >= Keys.KanaMode && key <= Keys.KanjiMode) return 1;
+                if (key >= Keys.IMEConvert && key <= Keys.IMEModeChange) return 1;
+                if (key >= Keys.BrowserBack && key <= Keys.BrowserHome) return 1;
+                if (key >= Keys.MediaNextTrack && key <= Keys.LaunchApplication2) return 1;
+                if (key >= Keys.ProcessKey && key <= Keys.OemClear) return 1;
 
                 // Ctrl+Alt+Delete is handled by the system, so swallowing it here may not stop it.
-                if (ctrlDown && altDown && (key == Keys.Delete)) return (IntPtr)1;
+                if (ctrlDown && altDown && (key == Keys.Delete)) return 1;
             }
 
             return NativeMethods.CallNextHookEx(windowsHookHandle, nCode, wParam, lParam);

@@ -347,53 +347,53 @@ namespace Kernel.Tag
 
 		public ITagProperty Name
 		{
-			get { return (ITagProperty)name; }
+			get { return name; }
 		}
 
 			
 		public ITagProperty Description
 		{
-			get { return (ITagProperty)description; }
+			get { return description; }
 		}
 
 		public ITagProperty Value
 		{
-			get { return (ITagProperty)value; }
+			get { return value; }
 		}
 
 		public ITagProperty Timestamp
 		{
-			get { return (ITagProperty)timestamp; }
+			get { return timestamp; }
 		}
 
 		public ITagProperty Quality
 		{
-			get { return (ITagProperty)quality; }
+			get { return quality; }
 		}
 
 		public ITagProperty RetentiveValue
 		{
-			get { return (ITagProperty)retentiveValue; }
+			get { return retentiveValue; }
 		}
 
 		public ITagProperty ValueOnBadQuality
 		{
-			get { return (ITagProperty)valueOnBadQuality; }
+			get { return valueOnBadQuality; }
 		}
 
 		public ITagProperty Comm
 		{
-			get { return (ITagProperty)comm; }
+			get { return comm; }
 		}
 
 		public ITagProperty InitialValue
 		{
-			get { return (ITagProperty)initialValue; }
+			get { return initialValue; }
 		}
 
 		public ITagProperty OPCAccess
 		{
-			get { return (ITagProperty)opcAccess; }
+			get { return opcAccess; }
 		}
 
 		/// <summary>

@@ -106,7 +106,7 @@ namespace Kernel.Tag
         public IEnumerator<AbstractTypeString> GetEnumerator()
         {
             this.Reset();
-            return (IEnumerator<AbstractTypeString>)this;
+            return this;
         }
 
         public AbstractTypeString Current

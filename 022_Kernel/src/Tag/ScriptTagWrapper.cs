@@ -428,7 +428,7 @@ namespace Kernel.Tag
 
                 // Uses the bound property's index rather than propArrayName, so the write reaches
                 // the same property that was read.
-                ITagProperty subscribedProperty = GetSubscribedProperty((int)InternalProperty.Index);
+                ITagProperty subscribedProperty = GetSubscribedProperty(InternalProperty.Index);
                 if (subscribedProperty != null)
                 {
                     subscribedProperty.ValueScript = value;
@@ -462,7 +462,7 @@ namespace Kernel.Tag
             {//STRING
                 if (stringProperty == null)
                 {
-                    stringProperty = new TagProperty((object)propIndex);
+                    stringProperty = new TagProperty(propIndex);
                     stringProperty.SetType(EnumTagType.String);
                     stringProperty.Value = ConfiguredTag.Substring(1, ConfiguredTag.Length - 2);
                 }

@@ -200,7 +200,7 @@ namespace Kernel.Tag
 				boolAlarmFalse.AlarmType = AlarmFields.False;
 			}
 			propAlarmActive = GetProperty((byte)AddProperty(114, propAlarmActive,
-				EnumTagType.Boolean)) as ITagProperty;
+				EnumTagType.Boolean));
 			propAlarmActive.RegisterOnChanging(new PropertyChangingHandler(AlarmActiveChanging));
 		}
 
@@ -303,7 +303,7 @@ namespace Kernel.Tag
 				}
 				else if (boolAlarmFalse != null)
 				{
-					RemoveOptional((IAlarm)boolAlarmFalse);
+					RemoveOptional(boolAlarmFalse);
 					boolAlarmFalse.Dispose();
 					boolAlarmFalse = null;
 				}
@@ -330,7 +330,7 @@ namespace Kernel.Tag
 				}
 				else if (boolAlarmTrue != null)
 				{
-					RemoveOptional((IAlarm)boolAlarmTrue);
+					RemoveOptional(boolAlarmTrue);
 					boolAlarmTrue.Dispose();
 					boolAlarmTrue = null;
 				}

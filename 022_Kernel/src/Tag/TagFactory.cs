@@ -58,7 +58,7 @@ namespace Kernel.Tag
             // The cast picks the overload that turns the enum into its type name, which is stored
             // as the vector's element type. An enum outside the five types gives "None", and the
             // slots are then filled with null.
-            ret = new Vector1Dim((string)Converter(type), size);
+            ret = new Vector1Dim(Converter(type), size);
 
             for (int i = 0; i < size; i++)
                 ret[i] = (AbstractTypeString)Create(type);
@@ -126,7 +126,7 @@ namespace Kernel.Tag
                 return null;
             }
 
-            ret = new Vector2Dim((string)Converter(type), size1, size2);
+            ret = new Vector2Dim(Converter(type), size1, size2);
 
             for (int i = 0; i < size1; i++)
             {
@@ -159,7 +159,7 @@ namespace Kernel.Tag
                 return null;
             }
 
-            ret = new Vector3Dim((string)Converter(type),
+            ret = new Vector3Dim(Converter(type),
                 size1, size2, size3);
 
             for (int i = 0; i < size1; i++)

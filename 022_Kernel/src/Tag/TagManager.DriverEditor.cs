@@ -78,7 +78,7 @@ namespace Kernel.Tag
             foreach (ITag tag in RetrieveAllTags(false))
             {
                 if (HasServer(tag.CommUri))
-                    list.Add((ITypeString)tag);
+                    list.Add(tag);
             }
             foreach (DynamicVector vector in RetrieveAllDynamicsTags())
             {

@@ -419,7 +419,7 @@ namespace Kernel.Tag
         /// <summary>The server, group and item of the tag's communication; empty for no tag.</summary>
         public static List<string> GetCommunicationInfo(string tagName)
         {
-            ITagComm tag = GetITag(tagName) as ITagComm;
+            ITagComm tag = GetITag(tagName);
             if (tag == null || tag.CommUri == null)
                 return new List<string>();
             return new List<string> { tag.CommUri.Server, tag.CommUri.Group, tag.CommUri.Item };
@@ -437,7 +437,7 @@ namespace Kernel.Tag
         /// <summary>The communication of a tag under simulation (as GetCommunicationInfo); empty otherwise.</summary>
         public static List<string> GetSimulationInfo(string tagName)
         {
-            ITagComm tag = GetITag(tagName) as ITagComm;
+            ITagComm tag = GetITag(tagName);
             if (tag == null || tag.CommUri == null || tag.CommUri.Server != ServerType.Simulation.ToString())
                 return new List<string>();
             return GetCommunicationInfo(tagName);
@@ -449,7 +449,7 @@ namespace Kernel.Tag
         /// </summary>
         public static void StartStopTagSimulation(string tagName, bool startSimulation)
         {
-            ITagComm tag = GetITag(tagName) as ITagComm;
+            ITagComm tag = GetITag(tagName);
             if (tag == null || tag.Comm == null)
                 return;
             string key = StripAt(tagName);
@@ -472,7 +472,7 @@ namespace Kernel.Tag
         /// <summary>Takes the tag off its communication; it keeps its value and is no longer updated.</summary>
         public static void RemoveTagCommunication(string tagName)
         {
-            ITagComm tag = GetITag(tagName) as ITagComm;
+            ITagComm tag = GetITag(tagName);
             if (tag != null && tag.Comm != null)
                 tag.Comm.Value = "None\t\t";
         }

@@ -312,14 +312,14 @@ namespace Kernel.Tag
             if (alarm == null)
                 return;
             int first, last;
-            if ((object)alarm == _limitAlarmLoLo) { first = 12; last = 22; }
-            else if ((object)alarm == _limitAlarmLo) { first = 23; last = 33; }
-            else if ((object)alarm == _limitAlarmHi) { first = 34; last = 44; }
-            else if ((object)alarm == _limitAlarmHiHi) { first = 45; last = 55; }
-            else if ((object)alarm == _deviationAlarm) { first = 56; last = 68; }
-            else if ((object)alarm == _freezeAlarm) { first = 69; last = 81; }
-            else if ((object)alarm == _watchdogAlarm) { first = 82; last = 93; }
-            else if ((object)alarm == _enumerationAlarm) { first = 117; last = 127; }
+            if (alarm == _limitAlarmLoLo) { first = 12; last = 22; }
+            else if (alarm == _limitAlarmLo) { first = 23; last = 33; }
+            else if (alarm == _limitAlarmHi) { first = 34; last = 44; }
+            else if (alarm == _limitAlarmHiHi) { first = 45; last = 55; }
+            else if (alarm == _deviationAlarm) { first = 56; last = 68; }
+            else if (alarm == _freezeAlarm) { first = 69; last = 81; }
+            else if (alarm == _watchdogAlarm) { first = 82; last = 93; }
+            else if (alarm == _enumerationAlarm) { first = 117; last = 127; }
             else return;
             for (int key = first; key <= last; key++)
                 RemoveProperty((byte)key);

@@ -18,17 +18,17 @@ namespace Kernel.Tag
 
 			// Fields after the base block are read in fixed order: min at NumParams, max at +1,
 			// then the next two values at +2 and +3, then alarm blocks from +4.
-			string minText = sl.GetElement((int)base.NumParams);
+			string minText = sl.GetElement(base.NumParams);
 			// For IIntegerTag tags, a min that is not a whole number becomes int.MinValue,
 			// so the range stays open at the low end.
-			if ((object)this is IIntegerTag && !int.TryParse(minText, out _))
+			if (this is IIntegerTag && !int.TryParse(minText, out _))
 			{
 				minText = int.MinValue.ToString();
 			}
 			_minValue.ValueString = minText;
 
 			string maxText = sl.GetElement(base.NumParams + 1);
-			if ((object)this is IIntegerTag && !int.TryParse(maxText, out _))
+			if (this is IIntegerTag && !int.TryParse(maxText, out _))
 			{
 				maxText = int.MaxValue.ToString();
 			}

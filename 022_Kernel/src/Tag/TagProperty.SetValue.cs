@@ -48,13 +48,13 @@ namespace Kernel.Tag
                                 if (_thisTagKey == 0 && (_type == EnumTagType.Integer || _type == EnumTagType.Float))
                                 {
                                     string name = ((TagKey)_tagKey).Name;
-                                    ITagProperty statusTag = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)4), false);
+                                    ITagProperty statusTag = ViewerTagManager.GetTagProperty(new TagKey(name, 4), false);
                                     if (statusTag != null)
                                     {
-                                        ITagProperty tagMinimum = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)9), false);
+                                        ITagProperty tagMinimum = ViewerTagManager.GetTagProperty(new TagKey(name, 9), false);
                                         if (tagMinimum != null)
                                         {
-                                            ITagProperty tagMaximum = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)10), false);
+                                            ITagProperty tagMaximum = ViewerTagManager.GetTagProperty(new TagKey(name, 10), false);
                                             if (tagMaximum != null)
                                             {
                                                 if (Type == EnumTagType.Integer)
@@ -316,13 +316,13 @@ namespace Kernel.Tag
                 if (tagKey != null && _thisTagKey == 0 && (_type == EnumTagType.Integer || _type == EnumTagType.Float))
                 {
                     string name = tagKey.Name;
-                    ITagProperty statusTag = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)4), false);
+                    ITagProperty statusTag = ViewerTagManager.GetTagProperty(new TagKey(name, 4), false);
                     if (statusTag != null)
                     {
-                        ITagProperty tagMinimum = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)9), false);
+                        ITagProperty tagMinimum = ViewerTagManager.GetTagProperty(new TagKey(name, 9), false);
                         if (tagMinimum != null)
                         {
-                            ITagProperty tagMaximum = ViewerTagManager.GetTagProperty(new TagKey(name, (byte)10), false);
+                            ITagProperty tagMaximum = ViewerTagManager.GetTagProperty(new TagKey(name, 10), false);
                             if (tagMaximum != null)
                             {
                                 if (_type == EnumTagType.Integer)

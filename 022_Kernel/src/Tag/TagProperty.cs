@@ -80,9 +80,9 @@ namespace Kernel.Tag
 				// A value is stored only when no value is held yet or the held value has the same
 				// runtime type; a null input or a type mismatch leaves the current value
 				// unchanged.
-				if (_value == null || _value.GetType() == ((object)value).GetType())
+				if (_value == null || _value.GetType() == value.GetType())
 				{
-					SetValue((object)value, true, true);
+					SetValue(value, true, true);
 				}
 			}
 		}

@@ -201,7 +201,7 @@ namespace Kernel.Tag
 
                                 try
                                 {
-                                    m_oTagClient.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
+                                    m_oTagClient.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
                                     TagList.Add(key, cpp);
                                 }
                                 catch (ArgumentException)
@@ -210,7 +210,7 @@ namespace Kernel.Tag
                                     if (TagList.ContainsKey(key))
                                         if (!m_oTagClient.IsPropertySubscribed(key.Name, key.PropertyIndex))
                                         {
-                                            m_oTagClient.AddPropertyToSubscribe(key.Name, (byte)key.PropertyIndex, false);
+                                            m_oTagClient.AddPropertyToSubscribe(key.Name, key.PropertyIndex, false);
                                         }
                                 }
                             }

@@ -88,7 +88,7 @@ namespace AlarmsEditor
                     evtConvert = (FillView)Delegate.Combine(newEvent, value);
                     origEvent = System.Threading.Interlocked.CompareExchange(ref m_FillViewEvent, evtConvert, newEvent);
                 }
-                while ((object)origEvent != (object)newEvent);
+                while (origEvent != (object)newEvent);
             }
             // Same compare-and-swap retry as add, so that concurrent removals do not overwrite
             // each other.
@@ -103,7 +103,7 @@ namespace AlarmsEditor
                     evtConvert = (FillView)Delegate.Remove(newEvent, value);
                     origEvent = System.Threading.Interlocked.CompareExchange(ref m_FillViewEvent, evtConvert, newEvent);
                 }
-                while ((object)origEvent != (object)newEvent);
+                while (origEvent != (object)newEvent);
             }
         }
 
@@ -1015,7 +1015,7 @@ namespace AlarmsEditor
 
                 if (wr != null)
                 {
-                    m_Alarms.Add(((AlarmItemWrapper)wr).Item);
+                    m_Alarms.Add(wr.Item);
                 }
             }
 

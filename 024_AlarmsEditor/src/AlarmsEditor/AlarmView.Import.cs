@@ -123,7 +123,7 @@ namespace AlarmsEditor
                             var itemValue = typeLine.GetElement(1) ?? "";
                             // When the connection named in the file is not in the list, IndexOf
                             // gives -1, which leaves the combo box with no selection.
-                            var itemIndex = ((System.Windows.Data.CollectionView)cbConnItem.Items).IndexOf(itemValue);
+                            var itemIndex = cbConnItem.Items.IndexOf(itemValue);
 
                             cbConnItem.SelectedIndex = itemIndex;
                         }

@@ -206,7 +206,7 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                 handler2 = _saved2;
                 EventHandler handler3 = (EventHandler)System.Delegate.Combine(handler2, value);
                 _saved2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modifiedHandler, handler3, handler2);
-            } while ((object)_saved2 != (object)handler2);
+            } while (_saved2 != (object)handler2);
         }
         remove
         {
@@ -217,7 +217,7 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                 handler2 = _saved2;
                 EventHandler handler3 = (EventHandler)System.Delegate.Remove(handler2, value);
                 _saved2 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modifiedHandler, handler3, handler2);
-            } while ((object)_saved2 != (object)handler2);
+            } while (_saved2 != (object)handler2);
         }
     }
     #endregion
@@ -259,7 +259,7 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                 handler2 = _mouseDown2;
                 MouseButtonEventHandler handler3 = (MouseButtonEventHandler)System.Delegate.Combine(handler2, value);
                 _mouseDown2 = System.Threading.Interlocked.CompareExchange<MouseButtonEventHandler>(ref previewMouseDownHandler, handler3, handler2);
-            } while ((object)_mouseDown2 != (object)handler2);
+            } while (_mouseDown2 != (object)handler2);
         }
         remove
         {
@@ -270,7 +270,7 @@ public partial class AlarmView : ScrollViewer, IView, ISelectable, IDisposable
                 handler2 = _mouseDown2;
                 MouseButtonEventHandler handler3 = (MouseButtonEventHandler)System.Delegate.Remove(handler2, value);
                 _mouseDown2 = System.Threading.Interlocked.CompareExchange<MouseButtonEventHandler>(ref previewMouseDownHandler, handler3, handler2);
-            } while ((object)_mouseDown2 != (object)handler2);
+            } while (_mouseDown2 != (object)handler2);
         }
     }
 

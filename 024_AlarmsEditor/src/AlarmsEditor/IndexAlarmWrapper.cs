@@ -28,7 +28,7 @@ namespace AlarmsEditor
         public IndexAlarmWrapper(Int32 nIndex)
         {
             Wrapper = null;
-            Index = (Int32)nIndex;
+            Index = nIndex;
         }
         public IndexAlarmWrapper(AlarmItemWrapper oWrapper)
         {

@@ -211,7 +211,7 @@ namespace AlarmsEditor.DockableWindows
             {
                 AlarmView.SelectDocPropertiesEvent -= new AlarmView.SelectDocPropertiesHandler(AlarmPropertiesForDoc);
                 AlarmView.Selected -= new MouseButtonEventHandler(AlarmsDock_MouseDown);
-                ((FrameworkElement)AlarmView).Loaded -= new RoutedEventHandler(TempFrame_Loaded);
+                AlarmView.Loaded -= new RoutedEventHandler(TempFrame_Loaded);
                 if (_document != null)
                 {
                     _document.FillViewEvent -= new ADocument.FillView(AlarmView.FillView);

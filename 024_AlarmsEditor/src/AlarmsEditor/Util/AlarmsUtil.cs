@@ -1148,9 +1148,9 @@ namespace AlarmsEditor.Util
                 if (t == null)
                     return false;
 
-                while (((AbstractTypeString)t).GetParent() != null)
+                while (t.GetParent() != null)
                 {
-                    t = ((AbstractTypeString)t).GetParent();
+                    t = t.GetParent();
                 }
 
                 ADocument doc = GetAlarmDocument(t.Name);

@@ -99,7 +99,7 @@ namespace AlarmsEngine
             // Documents are disposed only after the tags groups are loaded and all items are
             // registered. Items taken from them stay in the alarm manager.
             foreach (IDocument doc in oList)
-                ((IDisposable)doc).Dispose();
+                doc.Dispose();
 
             oList.Clear();
 
@@ -415,7 +415,7 @@ namespace AlarmsEngine
             if (p_oVector is DynamicVector)
             {
                 bool isnewmutex;
-                ((DynamicVector)p_oVector).mutex = new Mutex(true, ((AbstractTypeString)p_oVector).AtomicName, out isnewmutex);
+                ((DynamicVector)p_oVector).mutex = new Mutex(true, p_oVector.AtomicName, out isnewmutex);
                 if (!isnewmutex)
                     ((DynamicVector)p_oVector).mutex.WaitOne();
             }

@@ -854,8 +854,8 @@ public class AlarmManager
                 new DataBaseItems("groupString",item.GroupString,"VARCHAR",DbType.String, false, false),
 
                 new DataBaseItems("ts",item.StartTimeDate.ToUniversalTime().Ticks, "DECIMAL",DbType.Decimal, false, false),
-                new DataBaseItems("ackTimeDate",item.AckTimeDate.HasValue ? item.AckTimeDate.Value.ToUniversalTime().Ticks:(long)0,"DECIMAL",DbType.Decimal, false, false),
-                new DataBaseItems("returnTimeDate",item.ReturnTimeDate.HasValue ? item.ReturnTimeDate.Value.ToUniversalTime().Ticks : (long)0,"DECIMAL",DbType.Decimal, false, false),
+                new DataBaseItems("ackTimeDate",item.AckTimeDate.HasValue ? item.AckTimeDate.Value.ToUniversalTime().Ticks:0,"DECIMAL",DbType.Decimal, false, false),
+                new DataBaseItems("returnTimeDate",item.ReturnTimeDate.HasValue ? item.ReturnTimeDate.Value.ToUniversalTime().Ticks : 0,"DECIMAL",DbType.Decimal, false, false),
 
                 new DataBaseItems("tagDescription",item.TagDescription,"VARCHAR",DbType.String, false, false),
                 new DataBaseItems("tagValue",item.TagValue ?? "","VARCHAR",DbType.String, false, false),

@@ -99,7 +99,7 @@ namespace DataTreeViewer
             if (header == null)
                 return;
 
-            var column = Mock.GetColumn(header) as GridViewColumn;
+            var column = Mock.GetColumn(header);
 
             // Columns with a header keep at least 145 wide; headerless columns only need 27. The
             // early return keeps the smaller floor from applying to headed columns.

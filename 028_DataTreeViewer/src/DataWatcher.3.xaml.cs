@@ -111,7 +111,7 @@ namespace DataTreeViewer
                             {
                                 RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.error, RuntimeSource.TagFactory, "Data Watcher - Tag Update -- ", ex);
                             }
-                            ((IDisposable)oldEvent).Dispose();
+                            oldEvent.Dispose();
                         }
                         // Setting the list to null means a row whose new target fails to resolve
                         // keeps no stale events.

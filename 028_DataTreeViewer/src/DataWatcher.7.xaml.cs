@@ -129,7 +129,7 @@ namespace DataTreeViewer
                                     {
                                         RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Viewer, "Data Watcher (TextBox) Value changed -- ", ex);
                                     }
-                                    ((IDisposable)teAux).Dispose();
+                                    teAux.Dispose();
                                 }
                             }
                             catch (Exception e)
@@ -230,7 +230,7 @@ namespace DataTreeViewer
                                     {
                                         nodeFilho = nodeFilhosList.Current;
                                         tree.RemoveChildren(nodeFilho);
-                                        ((Collection<TreeNode>)tree.Rows).Remove(nodeFilho);
+                                        tree.Rows.Remove(nodeFilho);
                                     }
                                 }
                                 finally
@@ -242,7 +242,7 @@ namespace DataTreeViewer
                                 for (innerForCount = 1; innerForCount < editTags.Count; innerForCount = innerForCount + 1)
                                 {
                                     editTags[innerForCount].Valor = "";
-                                    ((TagAutoCompleteBox)editTags[innerForCount]).TextBox.Text = "";
+                                    editTags[innerForCount].TextBox.Text = "";
                                 }
                             }
                             UpdateTag(tree.SelectedIndex - 1);
@@ -264,7 +264,7 @@ namespace DataTreeViewer
                                 {
                                     nodeFilho = nodeFilhosList.Current;
                                     tree.RemoveChildren(nodeFilho);
-                                    ((Collection<TreeNode>)tree.Rows).Remove(nodeFilho);
+                                    tree.Rows.Remove(nodeFilho);
                                 }
                             }
                             finally
@@ -312,7 +312,7 @@ namespace DataTreeViewer
                                         {
                                             nodeFilho = nodeFilhosList.Current;
                                             tree.RemoveChildren(nodeFilho);
-                                            ((Collection<TreeNode>)tree.Rows).Remove(nodeFilho);
+                                            tree.Rows.Remove(nodeFilho);
                                         }
                                     }
                                     finally
@@ -324,7 +324,7 @@ namespace DataTreeViewer
                                     for (innerForCount = 1; innerForCount < editTags.Count; innerForCount = innerForCount + 1)
                                     {
                                         editTags[innerForCount].Valor = "";
-                                        ((TagAutoCompleteBox)editTags[innerForCount]).TextBox.Text = "";
+                                        editTags[innerForCount].TextBox.Text = "";
                                     }
                                 }
                             }
@@ -340,7 +340,7 @@ namespace DataTreeViewer
                             {
                                 nodeFilho = nodeFilhosList.Current;
                                 tree.RemoveChildren(nodeFilho);
-                                ((Collection<TreeNode>)tree.Rows).Remove(nodeFilho);
+                                tree.Rows.Remove(nodeFilho);
                             }
                         }
                         finally
@@ -370,7 +370,7 @@ namespace DataTreeViewer
                                     {
                                         nodeFilho = nodeFilhosList.Current;
                                         tree.RemoveChildren(nodeFilho);
-                                        ((Collection<TreeNode>)tree.Rows).Remove(nodeFilho);
+                                        tree.Rows.Remove(nodeFilho);
                                     }
                                 }
                                 finally
@@ -382,7 +382,7 @@ namespace DataTreeViewer
                                 for (innerForCount = 1; innerForCount < editTags.Count; innerForCount = innerForCount + 1)
                                 {
                                     editTags[innerForCount].Valor = "";
-                                    ((TagAutoCompleteBox)editTags[innerForCount]).TextBox.Text = "";
+                                    editTags[innerForCount].TextBox.Text = "";
                                 }
                             }
                         }

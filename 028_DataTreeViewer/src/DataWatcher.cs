@@ -66,18 +66,18 @@ namespace DataTreeViewer
           if (property == null)
             return;
           tagProperty.ValueScript = property.ValueScript;
-          List<PhiTextBox> textBoxes = WPFHelper.FindAllVisualChild<PhiTextBox>((DependencyObject) this.selNode);
-          if (property.Type.Equals((object) EnumTagType.Float))
+          List<PhiTextBox> textBoxes = WPFHelper.FindAllVisualChild<PhiTextBox>(selNode);
+          if (property.Type.Equals(EnumTagType.Float))
           {
             ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
-            textBoxes[1].Valor = toDoubleConverter.Convert((object) property.ValueReal, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();
+            textBoxes[1].Valor = toDoubleConverter.Convert(property.ValueReal, typeof (double), null, Thread.CurrentThread.CurrentCulture).ToString();
           }
           else
             textBoxes[1].Valor = (string) property.ValueScript;
           return;
         }
         EnumTagType type = tagProperty.Type;
-        if (type.Equals((object) EnumTagType.Boolean))
+        if (type.Equals(EnumTagType.Boolean))
         {
           bool result;
           int intResult;
@@ -101,12 +101,12 @@ namespace DataTreeViewer
               tagProperty.ValueScript = (ScriptVar) true;
           }
         }
-        else if (type.Equals((object) EnumTagType.Float))
+        else if (type.Equals(EnumTagType.Float))
         {
           ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
-          tagProperty.ValueScript = (ScriptVar) toDoubleConverter.ConvertBack((object) rowStruct.value, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();
+          tagProperty.ValueScript = (ScriptVar) toDoubleConverter.ConvertBack(rowStruct.value, typeof (double), null, Thread.CurrentThread.CurrentCulture).ToString();
         }
-        else if (type.Equals((object) EnumTagType.DateTime))
+        else if (type.Equals(EnumTagType.DateTime))
         {
           DateTime result;
           if (DateTime.TryParse(rowStruct.value, out result))
@@ -118,10 +118,10 @@ namespace DataTreeViewer
           tagProperty.ValueScript = (ScriptVar) rowStruct.value;
         // The row is reloaded from the tag so it shows the value the tag actually holds after the
         // write, not the raw text that was typed.
-        if (tagProperty.Type.Equals((object) EnumTagType.Float))
+        if (tagProperty.Type.Equals(EnumTagType.Float))
         {
           ExponentialToDoubleConverter toDoubleConverter = new ExponentialToDoubleConverter();
-          rowStruct.value = toDoubleConverter.Convert((object) tagProperty.ValueReal, typeof (double), (object) null, Thread.CurrentThread.CurrentCulture).ToString();
+          rowStruct.value = toDoubleConverter.Convert(tagProperty.ValueReal, typeof (double), null, Thread.CurrentThread.CurrentCulture).ToString();
         }
         else
           rowStruct.value = (string) tagProperty.ValueScript;
@@ -140,7 +140,7 @@ namespace DataTreeViewer
     {
       // The engine info is created once, on first request, and then reused.
       if (this.engineInfo == null)
-        this.engineInfo = new EngineInfo((IEngine) this.eventFactory);
+        this.engineInfo = new EngineInfo(eventFactory);
       return this.engineInfo;
     }
 

@@ -198,7 +198,7 @@ namespace DataTreeViewer
 
             internal void UpdateConnectionState()
             {
-                ((TagAutoCompleteBox)Owner.ipTextBox).Text = Owner.IP;
+                Owner.ipTextBox.Text = Owner.IP;
                 // Address and port are editable only while disconnected; the filter works only
                 // while connected.
                 Owner.ipTextBox.IsEnabled = !IsConnected;

@@ -157,7 +157,7 @@ namespace DriverEngine
                     ITag tag = tagEvent.Tag as ITag;
                     if (tag == null || (tag.Value.EngineInfo != null && tag.Value.EngineInfo.Engine == this))
                         return;
-                    ITagComm changed = info.Length > 1 && info[1] is TagManager manager ? manager : tag as ITagComm;
+                    ITagComm changed = info.Length > 1 && info[1] is TagManager manager ? manager : tag;
                     object item = FindOwnerKey(changed, document);
                     if (item != null)
                         Write(document, new List<object> { item }, changed is TagManager ? tag.Name.ValueString : null);

@@ -252,7 +252,7 @@ namespace DriverEngine
             }
             catch (Exception e)
             {
-                string exMessage = Paths.GetParcialPath(((AbstractDocument)doc).FullName);
+                string exMessage = Paths.GetParcialPath(doc.FullName);
 
                 if (!string.IsNullOrEmpty(exMessage))
                 {

@@ -107,7 +107,7 @@ namespace DriverEngine
                     }
 
                     //if the execution of the document have fail, the status wil tell us that
-                    ((AbstractDocument)driverDocument).BuildDll(true);
+                    driverDocument.BuildDll(true);
 
                     // Subscribing happens before the document is stored, so every stored document
                     // already carries its subscriptions in subscriptionEvents.

@@ -28,7 +28,7 @@ namespace DriverEngine
             {
                 // For a hierarchical name this logs only the second segment. Example:
                 // "Dev/Motor/Speed" logs "Motor".
-                string name = tag.Name.ValueString.Contains("/") ? tag.Name.ValueString.Split('/')[1] : ((ITypeString)tag).AtomicName;
+                string name = tag.Name.ValueString.Contains("/") ? tag.Name.ValueString.Split('/')[1] : tag.AtomicName;
                 RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.DETAIL, Kernel.Messages.RuntimeSource.DRIVER, string.Format(ConfigSuite.Internationalization.StringTable.DriverExternDll_ReadFinished, name, root));
             }
             return Task.CompletedTask;
@@ -99,7 +99,7 @@ namespace DriverEngine
                             {
                                 if (obj is ITag tagComm)
                                 {
-                                    if (!((ITypeString)tagComm).AtomicName.Equals(ds.Member, StringComparison.OrdinalIgnoreCase))
+                                    if (!tagComm.AtomicName.Equals(ds.Member, StringComparison.OrdinalIgnoreCase))
                                     {
                                         continue;
                                     }
@@ -111,7 +111,7 @@ namespace DriverEngine
                                         tagComm.SetValueWithEngineInfo(obj1, engineInfo);
                                         if (logEnabled)
                                         {
-                                            string smallName = tagComm.Name.ValueString.Contains("/") ? tagComm.Name.ValueString.Split('/')[1] : ((ITypeString)tagComm).AtomicName;
+                                            string smallName = tagComm.Name.ValueString.Contains("/") ? tagComm.Name.ValueString.Split('/')[1] : tagComm.AtomicName;
                                             RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.DETAIL, Kernel.Messages.RuntimeSource.DRIVER, string.Format(ConfigSuite.Internationalization.StringTable.DriverExternDll_ReadFinished, smallName, obj1));
                                         }
                                     }
@@ -123,7 +123,7 @@ namespace DriverEngine
                                 }
                                 else if (obj is AbstractVector abstractVector1)
                                 {
-                                    if (((AbstractTypeString)abstractVector1).AtomicName.Equals(ds.Member, StringComparison.OrdinalIgnoreCase))
+                                    if (abstractVector1.AtomicName.Equals(ds.Member, StringComparison.OrdinalIgnoreCase))
                                     {
                                         List<AbstractTypeString> abstractVectorTags = abstractVector1.GetTags();
                                         foreach (AbstractTypeString tag in abstractVectorTags)
@@ -136,7 +136,7 @@ namespace DriverEngine
                                                     tagComm2.SetValueWithEngineInfo(obj2, engineInfo);
                                                     if (logEnabled)
                                                     {
-                                                        string smallName = tagComm2.Name.ValueString.Contains("/") ? tagComm2.Name.ValueString.Split('/')[1] : ((ITypeString)tagComm2).AtomicName;
+                                                        string smallName = tagComm2.Name.ValueString.Contains("/") ? tagComm2.Name.ValueString.Split('/')[1] : tagComm2.AtomicName;
                                                         RuntimeLogger.Log(ProjectSettings.LogLevel.MessageSeverity.DETAIL, Kernel.Messages.RuntimeSource.DRIVER, string.Format(ConfigSuite.Internationalization.StringTable.DriverExternDll_ReadFinished, smallName, obj2));
                                                     }
                                                 }
@@ -273,7 +273,7 @@ namespace DriverEngine
             // Quality and notification are still updated for tags in groups that are not
             // configured; only the log line is skipped.
             if (!IsGroupConfigured(itag.CommUri.Group)) return;
-            string sname = itag.Name.ValueString.Contains("/") ? itag.Name.ValueString.Split('/')[1] : ((ITypeString)itag).AtomicName;
+            string sname = itag.Name.ValueString.Contains("/") ? itag.Name.ValueString.Split('/')[1] : itag.AtomicName;
             object? name = null;
             PropertyInfo? valuesWrited = fullItem.GetType().GetProperty("ValuesWrited");
             if (valuesWrited != null)

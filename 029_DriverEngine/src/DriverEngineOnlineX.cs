@@ -103,7 +103,7 @@ namespace DriverEngine
                                 }
                                 else
                                 {
-                                    tagPath = ((ITypeString)namedTag).AtomicName;
+                                    tagPath = namedTag.AtomicName;
                                 }
                             }
                             else
@@ -282,7 +282,7 @@ namespace DriverEngine
                         }
                         else
                         {
-                            tagName = ((ITypeString)job.tag).AtomicName;
+                            tagName = job.tag.AtomicName;
                         }
 
                         RuntimeLogger.Log(LogLevel.MessageSeverity.Warning, RuntimeSource.Driver, string.Format(StringTable.DriverExternDll_ReadFinished, tagName, readValues[index]));

@@ -829,7 +829,7 @@ namespace EventsEditor
                                 // Any tag error code other than Corrected is reported.
                                 if (value.Key != EnumTagStringErrors.NoError)
                                 {
-                                    errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), "Enable", ""), this.FullNameDocument, (string?)null, this.Path, (EditorReference)new EventsEditorReference("Enable")));
+                                    errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), "Enable", ""), this.FullNameDocument, null, this.Path, new EventsEditorReference("Enable")));
                                     valid = false;
                                 }
                             }
@@ -861,7 +861,7 @@ namespace EventsEditor
                                     KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
                                     if (value.Key != EnumTagStringErrors.NoError)
                                     {
-                                        errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Expression"), this.FullNameDocument, (string?)null, this.Path, evnt.GetEditorReference()));
+                                        errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Expression"), this.FullNameDocument, null, this.Path, evnt.GetEditorReference()));
                                         valid = false;
                                     }
                                 }
@@ -887,7 +887,7 @@ namespace EventsEditor
                                     KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
                                     if (value.Key != EnumTagStringErrors.NoError)
                                     {
-                                        errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Tag Trigger"), this.FullNameDocument, (string?)null, Path, evnt.GetEditorReference()));
+                                        errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Tag Trigger"), this.FullNameDocument, null, Path, evnt.GetEditorReference()));
                                         valid = false;
                                     }
                                 }
@@ -912,7 +912,7 @@ namespace EventsEditor
                                         KeyValuePair<EnumTagStringErrors, string> value = d.Current.ErrorCode;
                                         if (value.Key != EnumTagStringErrors.NoError)
                                         {
-                                            errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Condition"), this.FullNameDocument, (string?)null, Path, evnt.GetEditorReference()));
+                                            errors.Add(new MessageData(string.Format(StringTable.GeneralValidation_Error, string.Format("{0} - {1}", value.Key, value.Value), string.Format("Item {0}", indexSave + 1), "Condition"), this.FullNameDocument, null, Path, evnt.GetEditorReference()));
                                             valid = false;
                                         }
                                     }
@@ -929,7 +929,7 @@ namespace EventsEditor
                         string message = string.Format(StringTable.GeneralValidation_Error, error.Error, "Compiler", "Code");
                         // The unit id lets the message navigate to the unit that failed to
                         // compile.
-                        errors.Add(new MessageData(message, this.FullNameDocument, error.Line.ToString(), Path, new EventsEditorReference((string?)null, error.Unit.Id)));
+                        errors.Add(new MessageData(message, this.FullNameDocument, error.Line.ToString(), Path, new EventsEditorReference(null, error.Unit.Id)));
                     }
                     valid = false;
                 }
@@ -972,7 +972,7 @@ namespace EventsEditor
                     foreach (ICompilationError error in compiler.Errors)
                     {
                         string message = string.Format(StringTable.GeneralValidation_Error, error.Error, "Compiler", "Code");
-                        errors.Add(new MessageData(message, this.FullNameDocument, error.Line.ToString(), Path, new EventsEditorReference((string?)null, error.Unit.Id)));
+                        errors.Add(new MessageData(message, this.FullNameDocument, error.Line.ToString(), Path, new EventsEditorReference(null, error.Unit.Id)));
                     }
                     valid = false;
                 }

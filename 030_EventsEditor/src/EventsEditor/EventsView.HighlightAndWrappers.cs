@@ -78,7 +78,7 @@ namespace EventsEditor
 
                     while (enm.MoveNext())
                     {
-                        item = (DataWrapper<EventsWrapper>)enm.Current;
+                        item = enm.Current;
                         if (item.Data != null)
                         {
                             if (item.Data.ItemAllocator != null)
@@ -90,7 +90,7 @@ namespace EventsEditor
                                 if (EventId.Equals(((EventsEditorReference)reference).m_oEventId))
                                 {
                                     TriggersList.ScrollIntoView(item);
-                                    ((Selector)TriggersList).SelectedItem = item;
+                                    TriggersList.SelectedItem = item;
                                     break;
                                 }
                                 else if (((AbstractEvent)item.Data.ItemAllocator.Selected).LogicalExpression != null)
@@ -98,7 +98,7 @@ namespace EventsEditor
                                     if (((AbstractEvent)item.Data.ItemAllocator.Selected).LogicalExpression.Id.Equals(((EventsEditorReference)reference).LogicalUnitId))
                                     {
                                         TriggersList.ScrollIntoView(item);
-                                        ((Selector)TriggersList).SelectedItem = item;
+                                        TriggersList.SelectedItem = item;
                                         break;
                                     }
                                 }
@@ -108,7 +108,7 @@ namespace EventsEditor
                                     if (((IEventConditionTrigger)item.Data.ItemAllocator.Selected).ConditionTriggerExpression.Id.Equals(((EventsEditorReference)reference).LogicalUnitId))
                                     {
                                         TriggersList.ScrollIntoView(item);
-                                        ((Selector)TriggersList).SelectedItem = item;
+                                        TriggersList.SelectedItem = item;
                                         break;
                                     }
                                 }
@@ -117,7 +117,7 @@ namespace EventsEditor
                                     if (((IEventTagTrigger)item.Data.ItemAllocator.Selected).TagTriggerExpression.Id.Equals(((EventsEditorReference)reference).LogicalUnitId))
                                     {
                                         TriggersList.ScrollIntoView(item);
-                                        ((Selector)TriggersList).SelectedItem = item;
+                                        TriggersList.SelectedItem = item;
                                         break;
                                     }
                                 }
@@ -197,7 +197,7 @@ namespace EventsEditor
         {
             if (e.ViewChanged == false)
             {
-                ((Selector)TriggersList).SelectedIndex = -1;
+                TriggersList.SelectedIndex = -1;
             }
         }
         #endregion

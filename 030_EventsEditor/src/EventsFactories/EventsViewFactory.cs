@@ -13,7 +13,7 @@ namespace EventsFactories
 		{
 			EventsEditor.DockableWindows.EventsDock oDock = new EventsEditor.DockableWindows.EventsDock();
 			oDock.CreateView(c as EventsDocument);
-			return oDock as IView;
+			return oDock;
 		}
 		
 		/// <summary>

@@ -36,7 +36,7 @@ namespace EventsEditor.Controls
         {
           SetChanging("IntervalTimeTrigger");
           ((IEventIntervalTrigger)m_Event).IntervalTrigger = value;
-          ((IEvent)(IEventIntervalTrigger)m_Event).TriggerValue = value.ToString();
+          ((IEventIntervalTrigger)m_Event).TriggerValue = value.ToString();
           // TriggerValue feeds the trigger text, so EventTrgTxtBlck is raised too.
           SetChanged("EventTrgTxtBlck");
           SetChanged("IntervalTimeTrigger");

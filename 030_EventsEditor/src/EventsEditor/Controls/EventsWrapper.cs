@@ -348,7 +348,7 @@ namespace EventsEditor.Controls
                 }
                 else if (EventType.CompareTo(ConfigSuite.Internationalization.StringTable.ListEvent_ComboCalendar) == 0)
                 {
-                    oWrapper = new EventCalendarWrapper((IEvent)SelectedCalendarTrg, eventView);
+                    oWrapper = new EventCalendarWrapper(SelectedCalendarTrg, eventView);
 
                     EventCalendarWrapper calendarWrapper = (EventCalendarWrapper)oWrapper;
                     // A calendar with none of the three monthly options chosen defaults to the

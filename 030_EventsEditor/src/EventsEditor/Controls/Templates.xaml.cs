@@ -31,7 +31,7 @@ namespace EventsEditor.Controls
                 ((UIElement)c).Focus();
             }
 
-            valorAnterior = WPFHelpers.WPFHelper.FindVisualChild<PhiTextBox>(((FrameworkElement)((Control)c).Parent) as Visual);
+            valorAnterior = WPFHelpers.WPFHelper.FindVisualChild<PhiTextBox>((FrameworkElement)((Control)c).Parent);
             // The dialog starts from the field's current text; a null field here throws before the
             // dialog opens, so the text box must sit inside the button's parent.
             Editors.Dialogs.LogicDlg w = new Editors.Dialogs.LogicDlg("Trigger") { SourceCode = valorAnterior.Text };

@@ -19,7 +19,7 @@ namespace ConditionEngines
 
         public ILogicalExpr ConditionExpression()
         {
-            return (ILogicalExpr) ((EventCondition) this._ev).ConditionTriggerExpression;
+            return ((EventCondition)_ev).ConditionTriggerExpression;
         }
 
         public bool IsConditionMet()
@@ -48,7 +48,7 @@ namespace ConditionEngines
             {
                 return this.IsConditionMet();
             }
-            bool e = ((ILogicalUnit) this.ConditionExpression()).Execute<bool>(null);
+            bool e = this.ConditionExpression().Execute<bool>(null);
             if (e == this.IsConditionMet())
             {
                 return this.IsConditionMet();
@@ -76,7 +76,7 @@ namespace ConditionEngines
             base.Subscribe(e, o, s, t);
             if (this.ConditionExpression() != null)
             {
-                ((ILogicalUnit) this.ConditionExpression()).Subscribe(e, o, s, t);
+                this.ConditionExpression().Subscribe(e, o, s, t);
             }
         }
 
@@ -88,7 +88,7 @@ namespace ConditionEngines
             base.AddLogics();
             if (this.ConditionExpression() != null)
             {
-                EvEngine.Logics.Units.Add((ILogicalUnit) this.ConditionExpression());
+                EvEngine.Logics.Units.Add(this.ConditionExpression());
             }
         }
 
@@ -97,7 +97,7 @@ namespace ConditionEngines
             base.RemoveLogics();
             if (this.ConditionExpression() != null)
             {
-                EvEngine.Logics.Units.Remove((ILogicalUnit) this.ConditionExpression());
+                EvEngine.Logics.Units.Remove(this.ConditionExpression());
             }
         }
 
@@ -108,7 +108,7 @@ namespace ConditionEngines
         {
             get
             {
-                return StringTable.Trigger_Reason_Condition + ((ILogicalUnit) this.ConditionExpression()).SourceCode;
+                return StringTable.Trigger_Reason_Condition + this.ConditionExpression().SourceCode;
             }
         }
     }

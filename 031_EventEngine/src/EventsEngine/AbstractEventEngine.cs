@@ -222,7 +222,7 @@ public abstract partial class AbstractEventEngine : IEventEngine
 		{
 			arg = eventsDocument.eventsList.EventsSerialization.IndexOf(Ev);
 		}
-		string message = string.Format(StringTable.Trigger_Engine_Debug, ((AbstractDocument)eventsDocument).Name, arg, ReasonExecuted);
+		string message = string.Format(StringTable.Trigger_Engine_Debug, eventsDocument.Name, arg, ReasonExecuted);
 		RuntimeLogger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Debug, RuntimeSource.UserEvents, message);
 	}
 

@@ -45,7 +45,7 @@ namespace EventsEngine
 
          // The expression is cast to ILogicalUnit and run with a null argument; its bool result is
          // the new state.
-         newCondition = ( ( ILogicalUnit )Exp ).Execute<bool>( null );
+         newCondition = Exp.Execute<bool>( null );
 
          // Acts only on a change of state, so each transition adds or removes this trigger from
          // ConditionTrue exactly once; a repeated true result never adds a duplicate entry.
@@ -76,7 +76,7 @@ namespace EventsEngine
          base.Subscribe( e, o, s, t );
          if( Exp != null )
          {
-            ( ( ILogicalUnit )Exp ).Subscribe( e, o, s, t );
+                Exp.Subscribe( e, o, s, t );
          }
       }
 
@@ -84,21 +84,21 @@ namespace EventsEngine
       {
          base.AddLogics();
          if( Exp != null )
-            EvEngine.Logics.Units.Add( ( ILogicalUnit )Exp );
+            EvEngine.Logics.Units.Add(Exp);
       }
 
       public override void RemoveLogics()
       {
          base.RemoveLogics();
          if( Exp != null )
-            EvEngine.Logics.Units.Remove( ( ILogicalUnit )Exp );
+            EvEngine.Logics.Units.Remove(Exp);
       }
 
       public override string ReasonExecuted
       {
          // Unlike the other members, this getter does not check Exp for null before casting and
          // reading SourceCode.
-         get { return StringTable.Trigger_Reason_Condition + ( ( ILogicalUnit )this.Exp ).SourceCode; }
+         get { return StringTable.Trigger_Reason_Condition + Exp.SourceCode; }
       }
    }
 }

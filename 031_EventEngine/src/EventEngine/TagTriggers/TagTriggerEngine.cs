@@ -28,27 +28,27 @@ namespace EventEngine.TagTriggers
             base.Subscribe(e, o, s, t);
             // The expression is subscribed after the base event, and only when one is set; an
             // event with no expression subscribes nothing extra.
-            if (GetTriggerExpression() != null) ((ILogicalUnit)GetTriggerExpression()).Subscribe(e, o, s, t);
+            if (GetTriggerExpression() != null) GetTriggerExpression().Subscribe(e, o, s, t);
         }
         public override void AddLogics()
         {
             base.AddLogics();
             // Registering the expression as a logical unit lets the engine evaluate it alongside
             // other logics; RemoveLogics must undo this.
-            if (GetTriggerExpression() != null) { EvEngine.Logics.Units.Add((ILogicalUnit)GetTriggerExpression()); }
+            if (GetTriggerExpression() != null) { EvEngine.Logics.Units.Add(GetTriggerExpression()); }
         }
 
         public override void RemoveLogics()
         {
             base.RemoveLogics();
-            if (GetTriggerExpression() != null) { EvEngine.Logics.Units.Remove((ILogicalUnit)GetTriggerExpression()); }
+            if (GetTriggerExpression() != null) { EvEngine.Logics.Units.Remove(GetTriggerExpression()); }
         }
 
         public override string ReasonExecuted
         {
             get
             {
-                string e = ((ILogicalUnit)GetTriggerExpression()).SourceCode;
+                string e = GetTriggerExpression().SourceCode;
                 // Strips every leading '@' from the source text, so "@@A and B" is reported as "A
                 // and B".
                 while (e.StartsWith("@")) { e = e.Substring(1); }

@@ -133,7 +133,7 @@ public static class ConvertProtobuf
                 protoItem.Type = item.Type;
                 protoItem.EventHashCode = item.EventHashCode;
                 // PropertyIndex is narrowed to int with an unchecked cast.
-                protoItem.PropertyIndex = (int)item.PropertyIndex;
+                protoItem.PropertyIndex = item.PropertyIndex;
                 protoItem.IsDynamicTagSize = item.IsDynamicTagSize;
             }
         }

@@ -292,46 +292,46 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
                 switch (alarmName.ToUpper())
                 {
                     case "LOLO":
-                        state = ((IAlarm)tagNumeric.LimitAlarmLoLo).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.LimitAlarmLoLo).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.LimitAlarmLoLo).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.LimitAlarmLoLo).AckTime;
+                        state = tagNumeric.LimitAlarmLoLo.AlarmState;
+                        startTime = tagNumeric.LimitAlarmLoLo.StartTime;
+                        returnTime = tagNumeric.LimitAlarmLoLo.ReturnTime;
+                        ackTime = tagNumeric.LimitAlarmLoLo.AckTime;
                         break;
                     case "LO":
-                        state = ((IAlarm)tagNumeric.LimitAlarmLo).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.LimitAlarmLo).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.LimitAlarmLo).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.LimitAlarmLo).AckTime;
+                        state = tagNumeric.LimitAlarmLo.AlarmState;
+                        startTime = tagNumeric.LimitAlarmLo.StartTime;
+                        returnTime = tagNumeric.LimitAlarmLo.ReturnTime;
+                        ackTime = tagNumeric.LimitAlarmLo.AckTime;
                         break;
                     case "HI":
-                        state = ((IAlarm)tagNumeric.LimitAlarmHi).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.LimitAlarmHi).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.LimitAlarmHi).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.LimitAlarmHi).AckTime;
+                        state = tagNumeric.LimitAlarmHi.AlarmState;
+                        startTime = tagNumeric.LimitAlarmHi.StartTime;
+                        returnTime = tagNumeric.LimitAlarmHi.ReturnTime;
+                        ackTime = tagNumeric.LimitAlarmHi.AckTime;
                         break;
                     case "HIHI":
-                        state = ((IAlarm)tagNumeric.LimitAlarmHiHi).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.LimitAlarmHiHi).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.LimitAlarmHiHi).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.LimitAlarmHiHi).AckTime;
+                        state = tagNumeric.LimitAlarmHiHi.AlarmState;
+                        startTime = tagNumeric.LimitAlarmHiHi.StartTime;
+                        returnTime = tagNumeric.LimitAlarmHiHi.ReturnTime;
+                        ackTime = tagNumeric.LimitAlarmHiHi.AckTime;
                         break;
                     case "DEVIATION":
-                        state = ((IAlarm)tagNumeric.DeviationAlarm).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.DeviationAlarm).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.DeviationAlarm).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.DeviationAlarm).AckTime;
+                        state = tagNumeric.DeviationAlarm.AlarmState;
+                        startTime = tagNumeric.DeviationAlarm.StartTime;
+                        returnTime = tagNumeric.DeviationAlarm.ReturnTime;
+                        ackTime = tagNumeric.DeviationAlarm.AckTime;
                         break;
                     case "FREEZE":
-                        state = ((IAlarm)tagNumeric.FreezeAlarm).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.FreezeAlarm).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.FreezeAlarm).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.FreezeAlarm).AckTime;
+                        state = tagNumeric.FreezeAlarm.AlarmState;
+                        startTime = tagNumeric.FreezeAlarm.StartTime;
+                        returnTime = tagNumeric.FreezeAlarm.ReturnTime;
+                        ackTime = tagNumeric.FreezeAlarm.AckTime;
                         break;
                     case "WATCHDOG":
-                        state = ((IAlarm)tagNumeric.WatchDogAlarm).AlarmState;
-                        startTime = ((IAlarm)tagNumeric.WatchDogAlarm).StartTime;
-                        returnTime = ((IAlarm)tagNumeric.WatchDogAlarm).ReturnTime;
-                        ackTime = ((IAlarm)tagNumeric.WatchDogAlarm).AckTime;
+                        state = tagNumeric.WatchDogAlarm.AlarmState;
+                        startTime = tagNumeric.WatchDogAlarm.StartTime;
+                        returnTime = tagNumeric.WatchDogAlarm.ReturnTime;
+                        ackTime = tagNumeric.WatchDogAlarm.AckTime;
                         break;
                 }
             }
@@ -340,16 +340,16 @@ public partial class MasterListenerService : MasterListener.MasterListenerBase
                 switch (alarmName)
                 {
                     case "TRUE":
-                        state = ((IAlarm)tagBool.BooleanAlarm).AlarmState;
-                        startTime = ((IAlarm)tagBool.BooleanAlarm).StartTime;
-                        returnTime = ((IAlarm)tagBool.BooleanAlarm).ReturnTime;
-                        ackTime = ((IAlarm)tagBool.BooleanAlarm).AckTime;
+                        state = tagBool.BooleanAlarm.AlarmState;
+                        startTime = tagBool.BooleanAlarm.StartTime;
+                        returnTime = tagBool.BooleanAlarm.ReturnTime;
+                        ackTime = tagBool.BooleanAlarm.AckTime;
                         break;
                     case "FALSE":
-                        state = ((IAlarm)tagBool.BooleanAlarmFalse).AlarmState;
-                        startTime = ((IAlarm)tagBool.BooleanAlarmFalse).StartTime;
-                        returnTime = ((IAlarm)tagBool.BooleanAlarmFalse).ReturnTime;
-                        ackTime = ((IAlarm)tagBool.BooleanAlarmFalse).AckTime;
+                        state = tagBool.BooleanAlarmFalse.AlarmState;
+                        startTime = tagBool.BooleanAlarmFalse.StartTime;
+                        returnTime = tagBool.BooleanAlarmFalse.ReturnTime;
+                        ackTime = tagBool.BooleanAlarmFalse.AckTime;
                         break;
                 }
             }

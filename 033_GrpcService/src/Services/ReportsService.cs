@@ -34,7 +34,7 @@ namespace GrpcService.Services
                     ReportDocument val = PHIReportsUtil.GetReportDocument(request.ReportFileName);
                     if (val == null)
                     {
-                        RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_Print_NotFound, (object)request.ReportFileName));
+                        RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_Print_NotFound, request.ReportFileName));
                     }
                     else
                     {
@@ -48,7 +48,7 @@ namespace GrpcService.Services
             }
             catch (Exception exception)
             {
-                RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_Print_Exception, (object)exception.Message));
+                RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_Print_Exception, exception.Message));
             }
 
             return Task.FromResult(new PrintReply());
@@ -117,10 +117,10 @@ namespace GrpcService.Services
                         return Task.FromResult(new ChangeFormatReply());
                     }
                     ReportDocument val = PHIReportsUtil.GetReportDocument(request.ReportFileName);
-                    string directoryName = val != null ? Path.GetDirectoryName(((AbstractDocument)val).Path) : "";
+                    string directoryName = val != null ? Path.GetDirectoryName(val.Path) : "";
                     if (string.IsNullOrEmpty(directoryName))
                     {
-                        RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_ChangeFormat_NotFound, (object)newReportFile));
+                        RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_ChangeFormat_NotFound, newReportFile));
                         return Task.FromResult(new ChangeFormatReply());
                     }
                     if (request.Delete)
@@ -141,7 +141,7 @@ namespace GrpcService.Services
             }
             catch (Exception exception)
             {
-                RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_ChangeFormat_Exception, (object)exception.Message));
+                RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Report, string.Format(StringTable.PHIReport_Error_ChangeFormat_Exception, exception.Message));
             }
 
             return Task.FromResult(new ChangeFormatReply());

@@ -238,7 +238,7 @@ namespace GrpcService.Services
             // Each chunk holds at most 1,500,000 bytes including a 4-byte prefix, so a 10-byte
             // stream gives a 14-byte buffer and a large stream gives 1,499,996 payload bytes per
             // call.
-            long lMaximumPacketLength = (long)Math.Min(1500000, lMemoryStreamTags.Length + 4);
+            long lMaximumPacketLength = Math.Min(1500000, lMemoryStreamTags.Length + 4);
             byte[] lBuffer = new byte[lMaximumPacketLength];
 
             // Payload starts at offset 4 so the length header can be written in front of it. Each

@@ -208,7 +208,7 @@ namespace GrpcService.Services
                         // Dictionary.Add throws on a duplicate name. This loop is outside the try,
                         // so a repeated tag name fails the whole call instead of returning
                         // HasInitialized = false.
-                        tagsAndTypeNameDictionary.Add(flatTags[i].Name.ValueString, ((ITypeString)flatTags[i]).StringType);
+                        tagsAndTypeNameDictionary.Add(flatTags[i].Name.ValueString, flatTags[i].StringType);
                     }
                 }
                 else

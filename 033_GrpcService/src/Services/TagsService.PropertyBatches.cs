@@ -191,7 +191,7 @@ namespace GrpcService.Services
                 {
                   result[i].Key = "";
                 }
-                else if (TagManager.IsDummyTag((ITypeString)tmpTag))
+                else if (TagManager.IsDummyTag(tmpTag))
                 {
                   result[i].Key = "";
                 }
@@ -273,7 +273,7 @@ namespace GrpcService.Services
               {
                 result[index].Key = "";
               }
-              else if (TagManager.IsDummyTag((ITypeString)tmpTag))
+              else if (TagManager.IsDummyTag(tmpTag))
               {
                 result[index].Key = "";
               }

@@ -146,7 +146,7 @@ namespace GrpcService.Services
                                             // The subscription event is raised only if the
                                             // property still compares unequal to the received
                                             // value after the write.
-                                            if (((IComparable)tagProp).CompareTo(receivedItems[i]!.Value) != 0)
+                                            if (tagProp.CompareTo(receivedItems[i]!.Value) != 0)
                                             {
                                                 anEvent.Set();
                                             }

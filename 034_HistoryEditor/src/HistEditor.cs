@@ -327,7 +327,7 @@ namespace HistoryEditor
                 {
                     // The cast assumes LoadAllDocuments returns an IList. Any other non-null
                     // result would throw InvalidCastException.
-                    IList<IDocument> docs = (IList<IDocument>)LoadAllDocuments();
+                    IList<IDocument> docs = LoadAllDocuments();
                     if (docs != null && docs.Count > 0)
                     {
                         foreach (IDocument doc in docs)
@@ -349,7 +349,7 @@ namespace HistoryEditor
                 // written back in the current format.
                 if (Version.CompareVersion("0.11") < 0)
                 {
-                    IList<IDocument> docs = (IList<IDocument>)LoadAllDocuments();
+                    IList<IDocument> docs = LoadAllDocuments();
                     if (docs != null && docs.Count > 0)
                     {
                         foreach (IDocument doc in docs)

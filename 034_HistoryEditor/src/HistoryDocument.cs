@@ -361,18 +361,18 @@ namespace HistoryEditor
             {
                 this.enableLogic = factory.CreateExpr();
 
-                m_EnableID = ((ILogicalUnit)this.enableLogic).Id;
+                m_EnableID = enableLogic.Id;
             }
 
             // The constants "True" and "False" are stored in lower case as source code. Any other
             // text is kept exactly as entered.
             if (bool.TryParse(this.Enable, out bool isConstant))
             {
-                ((ILogicalUnit)this.enableLogic).SourceCode = this.Enable.ToLower();
+                enableLogic.SourceCode = this.Enable.ToLower();
             }
             else
             {
-                ((ILogicalUnit)this.enableLogic).SourceCode = this.Enable;
+                enableLogic.SourceCode = this.Enable;
             }
         }
 
@@ -1050,7 +1050,7 @@ namespace HistoryEditor
 
                 this.BuildDll(true);
 
-                ((ILogicalUnit)this.enableLogic).Subscribe(eng, this, 0, true);
+                enableLogic.Subscribe(eng, this, 0, true);
             }
         }
 
@@ -1061,7 +1061,7 @@ namespace HistoryEditor
         {
             if (this.enableLogic != null)
             {
-                ((ILogicalUnit)this.enableLogic).Subscribe(eng, this, 0, false);
+                enableLogic.Subscribe(eng, this, 0, false);
             }
         }
 
@@ -1095,7 +1095,7 @@ namespace HistoryEditor
                 // logged and disables recording for this evaluation.
                 try
                 {
-                    ((ILogicalUnit)enableLogic).Execute(null);
+                    enableLogic.Execute(null);
 
                     ret = enableLogic.LastResultBool;
                 }
@@ -1129,9 +1129,9 @@ namespace HistoryEditor
         /// </summary>
         public void EnableChanged()
         {
-            if (enableLogic != null && ((ILogicalUnit)enableLogic).IsSubscribed)
+            if (enableLogic != null && enableLogic.IsSubscribed)
             {
-                ((ILogicalUnit)enableLogic).Execute<bool>(null);
+                enableLogic.Execute<bool>(null);
             }
         }
 
@@ -1156,15 +1156,15 @@ namespace HistoryEditor
 
             if (bool.TryParse(Enable, out bool isConstant))
             {
-                ((ILogicalUnit)enableExpr).SourceCode = Enable.ToLower();
+                enableExpr.SourceCode = Enable.ToLower();
             }
             else
             {
-                ((ILogicalUnit)enableExpr).SourceCode = Enable;
+                enableExpr.SourceCode = Enable;
             }
 
             // Add the expression to the compiler
-            compiler.Units.Add((ILogicalUnit)enableExpr);
+            compiler.Units.Add(enableExpr);
 
             if (!bool.TryParse(Enable, out isConstant))
             {
@@ -1248,7 +1248,7 @@ namespace HistoryEditor
 
             this.DetectEnableID();
 
-            this.logicCompiler.Units.Add((ILogicalUnit)this.enableLogic);
+            this.logicCompiler.Units.Add(enableLogic);
             this.logicCompiler.Name = this.Name;
             this.logicCompiler.Path = this.Folder;
 
@@ -1341,13 +1341,13 @@ namespace HistoryEditor
 
                     if (this.logicCompiler != null)
                     {
-                        ((IDisposable)this.logicCompiler).Dispose();
+                        logicCompiler.Dispose();
                         this.logicCompiler = null;
                     }
 
                     if (this.enableLogic != null)
                     {
-                        ((IDisposable)this.enableLogic).Dispose();
+                        enableLogic.Dispose();
                         this.enableLogic = null;
                     }
 

@@ -215,7 +215,7 @@ namespace HistoryEditor.DockableContent
             {
                 if (disposing)
                 {
-                    ((AvalonDock.ManagedContent)this).Dispose();
+                    this.Dispose();
                 }
                 base.Dispose(disposing);
             }

@@ -1467,7 +1467,7 @@ namespace HistoryEditor.Utils
 
                 // Only the two known TableType values are accepted. Any other integer is rejected
                 // before the document is touched.
-                if (type != (int)TableType.SingleTable && type != (int)TableType.OneTablePerTag)
+                if (type != TableType.SingleTable && type != TableType.OneTablePerTag)
                 {
                     string msg3 = string.Format(StringTable.SVHistory_InvalidParameter1, "tableType", "SVHistory.ChangeTableType");
                     RuntimeLogger.Log(MessageSeverity.Error, RuntimeSource.Historian, msg3);

@@ -60,7 +60,7 @@ namespace HistoryEngine
                     // Each tag is unsubscribed from the event it was given, passing false to
                     // detach; this must run before the map is cleared below.
                     foreach (var pair in tagEventMap)
-                        pair.Key.Subscribe((IEvent)pair.Value, false, false);
+                        pair.Key.Subscribe(pair.Value, false, false);
                 }
 
                 if (Subscriptions != null)

@@ -456,7 +456,7 @@ namespace ImagesEditor
 				File.Copy(fileName, FolderPath + newItem.Title);
 
 				newItem = new WPFHelpers.Controls.Images.ImagesItem(FolderPath + newItem.Title);
-				newItem.SourceImage = (ImageSource)newItem.updateImage(newItem.Path);
+				newItem.SourceImage = newItem.updateImage(newItem.Path);
 
 				lbxWindows.Items.Add(newItem);
 				/** Bilder zu Thumbnails hinzufügen */
@@ -500,7 +500,7 @@ namespace ImagesEditor
 			File.Copy(fileName, FolderPath + newItem.Title);
 
 			newItem = new WPFHelpers.Controls.Images.ImagesItem(FolderPath + newItem.Title);
-			newItem.SourceImage = (ImageSource)newItem.updateImage(newItem.Path);
+			newItem.SourceImage = newItem.updateImage(newItem.Path);
 
 			lbxWindows.Items.Add(newItem);
 			lbxThumbnail.Items.Add(newItem);
@@ -631,7 +631,7 @@ namespace ImagesEditor
 				}
 				else
 				{
-					imgWindows.Source = (ImageSource)item.updateImage(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path);
+					imgWindows.Source = item.updateImage(((WPFHelpers.Controls.Images.ImagesItem)lbxWindows.SelectedItem).Path);
 				}
 
 				imgWindows.Height = bitmap.Height;

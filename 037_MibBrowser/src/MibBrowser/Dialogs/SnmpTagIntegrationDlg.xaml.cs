@@ -459,7 +459,7 @@ namespace MibBrowser.Dialogs
                 tname = tname.Substring(0, spaceIndex);
             // The duplicate check is case-insensitive on tag name. If a match exists, the whole
             // node and its subtree are skipped, not just this entry.
-            TagIntegrationSnmpItem search = this.tags.FirstOrDefault(x => ((TagIntegrationItem)x).TagName.ToUpper() == tname.ToUpper());
+            TagIntegrationSnmpItem search = this.tags.FirstOrDefault(x => x.TagName.ToUpper() == tname.ToUpper());
             if (search != null)
                 return resultList;
 
@@ -747,7 +747,7 @@ namespace MibBrowser.Dialogs
             {
                 currItem = item;
                 currItem.FillComm();
-                if (currManager.CheckExists(((TagIntegrationItem)currItem).TagName) == false)
+                if (currManager.CheckExists(currItem.TagName) == false)
                     tagNums++;
             }
 
@@ -793,8 +793,8 @@ namespace MibBrowser.Dialogs
             // The string type comes from the runtime tag when a real, non-dummy one exists.
             // Otherwise it stays "Integer".
             fnd = TagManager.GetRuntimeTagFromTagName(item.Tag) as ITag;
-            if (fnd != null && TagManager.IsDummyTag((ITypeString)fnd) == false)
-                objLabel = ((ITypeString)fnd).StringType;
+            if (fnd != null && TagManager.IsDummyTag(fnd) == false)
+                objLabel = fnd.StringType;
 
             return new TagIntegrationSnmpItem(item.Tag, objDef, objID, objLabel, comm);
         }

@@ -952,7 +952,7 @@ namespace OPCDAClientEditor
 			compiler = logicalFactory.CreateCompiler(true);
 			compiler.GenerateDll = true;
 			UpdateEnableLogic();
-			compiler.Units.Add(enableLogic as ILogicalUnit);
+			compiler.Units.Add(enableLogic);
 			compiler.Name = Paths.ReturnCompiledGroupName(this.Name, Editor.DocDirectory);
 			compiler.Path = Folder;
 			if (!isRuntime)

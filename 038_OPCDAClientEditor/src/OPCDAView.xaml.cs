@@ -475,7 +475,7 @@ namespace OPCDAClientEditor
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
         /// <summary>
         /// Runs once, guarded by m_bDispose. Static and document registrations are removed with new
@@ -527,7 +527,7 @@ namespace OPCDAClientEditor
             this.m_oUndoRedoHistory.Undo();
             // After undo, the history decides whether the document is still dirty. Redo always
             // marks it dirty.
-            this.m_oUndoRedoHistory.ClearIsDirty((IDocument)this.m_oOPCDA);
+            this.m_oUndoRedoHistory.ClearIsDirty(m_oOPCDA);
         }
         public void Redo()
         {
@@ -632,12 +632,12 @@ namespace OPCDAClientEditor
         }
         private void RecordUpdateRateState()
         {
-            UpdateRateState oOpc = new UpdateRateState(this.m_oFields.IndexOf((object)this.m_oTextBoxUpdateRate), (object)this.m_oOPCDA.UpdateRate);
+            UpdateRateState oOpc = new UpdateRateState(this.m_oFields.IndexOf((object)this.m_oTextBoxUpdateRate), m_oOPCDA.UpdateRate);
             this.AddMemento(oOpc);
         }
         private void RecordActionState()
         {
-            ActionState oOpc = new ActionState(this.m_oFields.IndexOf((object)this.m_oComboBoxAction), (object)(int)this.m_oOPCDA.Action);
+            ActionState oOpc = new ActionState(this.m_oFields.IndexOf((object)this.m_oComboBoxAction), (int)this.m_oOPCDA.Action);
             this.AddMemento(oOpc);
         }
         private void RecordEnableState()
@@ -727,7 +727,7 @@ namespace OPCDAClientEditor
                 return;
             if (string.IsNullOrEmpty(this.tbFilter.Text))
             {
-                this.m_oCollectionView.Filter = (Predicate<object>)null;
+                this.m_oCollectionView.Filter = null;
             }
             else
             {
@@ -769,7 +769,7 @@ namespace OPCDAClientEditor
             column.SortDirection = flag1 ? ListSortDirection.Ascending : ListSortDirection.Descending;
             // The comparer's first argument tells it whether the Tag column is the sort key; any
             // other column sorts by the other member.
-            this.m_oCollectionView.CustomSort = (IComparer)new TagsListItemComparer(e.Column.SortMemberPath == "Tag", flag1);
+            this.m_oCollectionView.CustomSort = new TagsListItemComparer(e.Column.SortMemberPath == "Tag", flag1);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace OPCDAClientEditor.DockableWindows
             gridOPCDA.Children.Add(m_oOPCDAView);
             m_oOPCDAView.SelectDocPropertiesEvent +=
                 new OPCDAView.SelectDocPropertiesHandler(m_oOPCDAView_SelectDocPropertiesEvent);
-            ((FrameworkElement)m_oOPCDAView).Loaded +=
+            m_oOPCDAView.Loaded +=
                 new RoutedEventHandler(this.OnViewLoaded);
             return this;
         }
@@ -388,7 +388,7 @@ namespace OPCDAClientEditor.DockableWindows
             {
                 m_oOPCDAView.SelectDocPropertiesEvent -=
                     new OPCDAView.SelectDocPropertiesHandler(m_oOPCDAView_SelectDocPropertiesEvent);
-                ((FrameworkElement)m_oOPCDAView).Loaded -=
+                m_oOPCDAView.Loaded -=
                     new RoutedEventHandler(this.OnViewLoaded);
                 m_oOPCDAView.Dispose();
                 m_oOPCDAView = null;

@@ -220,7 +220,7 @@ namespace OPCHDAClientEditor
 
                 if (enableLogic != null)
                 {
-                    ((IDisposable)enableLogic).Dispose();
+                    enableLogic.Dispose();
                     enableLogic = null;
                 }
 

@@ -66,7 +66,7 @@ namespace OPCHDAClientEditor {
         public override bool Equals(object obj) {
             var that = obj as IndexOPCHDAItemWrapper;
 
-            if (that != null) return (object)that.Wrapper == (object)Wrapper;
+            if (that != null) return that.Wrapper == Wrapper;
             return false;
         }
 

@@ -567,7 +567,7 @@ namespace OPCHDAClientEditor
 				if (tag.CommUri.Server == "OpcHDA" && group != null && group != "" && group == this.FullNameDocument)
 				{
 					OPCHDAItemProperties tempOPCHDAItemPropeties =
-						new OPCHDAItemProperties(tag.CommUri.Uri, (tag as ITypeString).AtomicName);
+						new OPCHDAItemProperties(tag.CommUri.Uri, tag.AtomicName);
 
 					// Add the Tag to the logicalObjects List
 					logicalObjects.Add(tempOPCHDAItemPropeties);
@@ -593,7 +593,7 @@ namespace OPCHDAClientEditor
 				if (vector.CommUri.Server == "OpcHDA" && group != null && group != "" && group == this.FullNameDocument)
 				{
 					OPCHDAItemProperties tempOPCHDAItemPropeties =
-						new OPCHDAItemProperties(vector.CommUri.Uri, (vector as AbstractTypeString).AtomicName);
+						new OPCHDAItemProperties(vector.CommUri.Uri, vector.AtomicName);
 
 					// Add the Tag to the logicalObjects List
 					logicalObjects.Add(tempOPCHDAItemPropeties);
@@ -819,7 +819,7 @@ namespace OPCHDAClientEditor
 							outReplace = true;
 							url.InitialTag = newName;
 							tag.Comm.Value = url.Uri;
-							tagManagers.Add(TagManager.GetManagerFromTagName((tag as ITypeString).AtomicName));
+							tagManagers.Add(TagManager.GetManagerFromTagName(tag.AtomicName));
 						}
 						(returnValue[returnValue.Count - 1].m_Reference as OPCHDAEditorReference).Tag = url.InitialTag;
 					}
@@ -840,7 +840,7 @@ namespace OPCHDAClientEditor
 								outReplace = true;
 								url.StartDateTagName = newName;
 								tag.Comm.Value = url.Uri;
-								tagManagers.Add(TagManager.GetManagerFromTagName((tag as ITypeString).AtomicName));
+								tagManagers.Add(TagManager.GetManagerFromTagName(tag.AtomicName));
 							}
 							(returnValue[returnValue.Count - 1].m_Reference as OPCHDAEditorReference).Tag = url.InitialTag;
 						}
@@ -860,7 +860,7 @@ namespace OPCHDAClientEditor
 								outReplace = true;
 								url.EndDateTagName = newName;
 								tag.Comm.Value = url.Uri;
-								tagManagers.Add(TagManager.GetManagerFromTagName((tag as ITypeString).AtomicName));
+								tagManagers.Add(TagManager.GetManagerFromTagName(tag.AtomicName));
 							}
 							(returnValue[returnValue.Count - 1].m_Reference as OPCHDAEditorReference).Tag = url.InitialTag;
 						}

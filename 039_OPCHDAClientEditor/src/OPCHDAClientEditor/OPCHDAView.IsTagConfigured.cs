@@ -56,7 +56,7 @@ public partial class OPCHDAView : System.Windows.Controls.Grid, Editors.IView,
 							// A dummy result means no concrete tag exists under this name, so only
 							// a dynamic vector can still be linked, through its elements or its
 							// own settings.
-							if (Kernel.Tag.TagManager.IsDummyTag(internalTag as Kernel.Tag.ITypeString))
+							if (Kernel.Tag.TagManager.IsDummyTag(internalTag))
 							{
 								if (tagFromManager is Kernel.Tag.DynamicVector)
 								{

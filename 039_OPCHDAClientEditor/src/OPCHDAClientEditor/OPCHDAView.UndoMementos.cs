@@ -78,7 +78,7 @@ namespace OPCHDAClientEditor
                 // link is cleared before the collections are emptied.
                 if (tagsToUpdateView.ContainsKey(value) == false)
                     tagsToUpdateView.Add(value, null);
-                ((IDisposable)uri).Dispose();
+                uri.Dispose();
             }
             else
             {
@@ -88,7 +88,7 @@ namespace OPCHDAClientEditor
                 // in either form.
                 oTag.Comm.Value = "";
                 oTag.CommUri.Uri = uri.Uri;
-                ((IDisposable)uri).Dispose();
+                uri.Dispose();
                 if (managersToSave.ContainsKey(oManager.Name) == false)
                     managersToSave.Add(oManager.Name, oManager);
                 if (tagsToUpdateView.ContainsKey(oTag) == false)

@@ -25,11 +25,11 @@ namespace OPCHDAClientEditor {
             }
             // The "@" prefix makes the enumerator resolve the tag by name; if nothing matches,
             // MoveNext is false and no binding happens.
-            Kernel.Tag.GeneralTagEnumerator tagEnum = new Kernel.Tag.GeneralTagEnumerator(string.Concat("@", oItem.Tag), (System.Collections.Generic.Dictionary<string, string>)null);
-            if (((Kernel.Tag.TagEnumerator)(tagEnum)).MoveNext())
+            Kernel.Tag.GeneralTagEnumerator tagEnum = new Kernel.Tag.GeneralTagEnumerator(string.Concat("@", oItem.Tag), null);
+            if (tagEnum.MoveNext())
             {
-                Kernel.Tag.TagManager man = Kernel.Tag.TagManager.GetManagerFromTagName(((Kernel.Tag.TagEnumerator)(tagEnum)).Current.MainTag);
-                if ((object)(man) != null)
+                Kernel.Tag.TagManager man = Kernel.Tag.TagManager.GetManagerFromTagName(tagEnum.Current.MainTag);
+                if (man != null)
                 {
                     try
                     {
@@ -38,7 +38,7 @@ namespace OPCHDAClientEditor {
                         lock (man)
                         {
                             Kernel.Helpers.ICommURI item = new Kernel.Helpers.CommURI("");
-                            object tagAttr = tagEnum.FindTag(((Kernel.Tag.TagEnumerator)(tagEnum)).Current);
+                            object tagAttr = tagEnum.FindTag(tagEnum.Current);
                             // A fixed one-dimensional vector is bound through its first element,
                             // so a plain name "V" becomes "V[0]"; dynamic vectors and names
                             // already indexed keep their name.
@@ -49,18 +49,18 @@ namespace OPCHDAClientEditor {
                             Kernel.Tag.ITag v = man.GetTag(oItem.Tag, false);
                             // A dummy tag is only bound here when the resolved tag is a dynamic
                             // vector; any other dummy tag gets no address.
-                            if (Kernel.Tag.TagManager.IsDummyTag((Kernel.Tag.ITypeString)v))
+                            if (Kernel.Tag.TagManager.IsDummyTag(v))
                             {
                                 Kernel.Tag.DynamicVector tRef = tagAttr as Kernel.Tag.DynamicVector;
                                 if (tRef != null)
                                 {
                                     // Element addresses are reset to the empty URI first, so only
                                     // the vector as a whole carries the HDA address.
-                                    if ((object)((Kernel.Tag.AbstractVector)(tRef)).getSample() is Kernel.Tag.ITag)
+                                    if (tRef.getSample() is Kernel.Tag.ITag)
                                     {
-                                        for (int idx = 0; idx < ((Kernel.Tag.AbstractVector)(tRef)).Count; idx++)
+                                        for (int idx = 0; idx < tRef.Count; idx++)
                                         {
-                                            ((Kernel.Tag.ITag)(object)(((Kernel.Tag.Vector1Dim)(tRef))[idx])).Comm.Value = (object)"";
+                                            ((Kernel.Tag.ITag)(object)(((Kernel.Tag.Vector1Dim)(tRef))[idx])).Comm.Value = "";
                                             ((Kernel.Tag.ITag)(object)(((Kernel.Tag.Vector1Dim)(tRef))[idx])).CommUri.Uri = item.Uri;
                                         }
                                     }
@@ -74,7 +74,7 @@ namespace OPCHDAClientEditor {
                                         managersToSave.Add(man.Name, man);
                                     }
                                     // A vector that is already queued keeps a single entry.
-                                    tagsToUpdateView[(Kernel.Tag.ITypeString)tRef] = (string)null;
+                                    tagsToUpdateView[tRef] = null;
                                 }
                             }
                             else
@@ -85,10 +85,10 @@ namespace OPCHDAClientEditor {
                                 if (oItem.Tag.EndsWith("]"))
                                 {
                                     string tagName = oItem.Tag.Substring(0, oItem.Tag.LastIndexOf("["));
-                                    Kernel.Tag.GeneralTagEnumerator tagEnumChild = new Kernel.Tag.GeneralTagEnumerator(string.Concat("@", tagName), (System.Collections.Generic.Dictionary<string, string>)null);
-                                    if (((Kernel.Tag.TagEnumerator)(tagEnumChild)).MoveNext())
+                                    Kernel.Tag.GeneralTagEnumerator tagEnumChild = new Kernel.Tag.GeneralTagEnumerator(string.Concat("@", tagName), null);
+                                    if (tagEnumChild.MoveNext())
                                     {
-                                        Kernel.Tag.ITypeString tagChild = tagEnumChild.FindTag(((Kernel.Tag.TagEnumerator)(tagEnumChild)).Current);
+                                        Kernel.Tag.ITypeString tagChild = tagEnumChild.FindTag(tagEnumChild.Current);
                                         Kernel.Tag.DynamicVector childVector = (object)tagChild as Kernel.Tag.DynamicVector;
                                         if (childVector != null)
                                         {
@@ -96,20 +96,20 @@ namespace OPCHDAClientEditor {
                                             childVector.CommUri.Uri = item.Uri;
                                         }
                                     }
-                                    ((Kernel.Tag.TagEnumerator)(tagEnumChild)).Dispose();
+                                    tagEnumChild.Dispose();
                                 }
                                 Kernel.Helpers.ICommURI commURI = CreateCommUri(oItem);
                                 v.CommUri.Server = commURI.Server;
                                 v.CommUri.Group = commURI.Group;
                                 v.CommUri.Item = commURI.Item;
-                                v.Comm.Value = (object)commURI.Uri;
-                                tagsToUpdateView[(Kernel.Tag.ITypeString)v] = (string)null;
+                                v.Comm.Value = commURI.Uri;
+                                tagsToUpdateView[v] = null;
                                 if (!managersToSave.ContainsKey(man.Name))
                                 {
                                     managersToSave.Add(man.Name, man);
                                 }
                             }
-                            ((System.IDisposable)item).Dispose();
+                            item.Dispose();
                             // The old binding is removed only after the new one is in place, so a
                             // rename does not leave the item unbound in between.
                             if (!string.IsNullOrEmpty(oItem.OldTag))
@@ -123,7 +123,7 @@ namespace OPCHDAClientEditor {
                     }
                 }
             }
-            ((Kernel.Tag.TagEnumerator)(tagEnum)).Dispose();
+            tagEnum.Dispose();
         }
 
         private Kernel.Helpers.ICommURI CreateCommUri(OPCHDAClientEditor.OPCHDAKernel.OPCHDAItemProperties itemProperties)

@@ -220,7 +220,7 @@ namespace OPCHDAClientEditor
         /// </summary>
         public void m_oTextBoxRemotePC_LostFocus(object sender, RoutedEventArgs e)
         {
-            if(((TagAutoCompleteBox)m_oTextBoxRemotePC).Text == "")
+            if(m_oTextBoxRemotePC.Text == "")
                 m_oTextBoxRemotePC.Valor = "localhost";
         }
 

@@ -184,7 +184,7 @@ namespace OPCHDAClientEditor.Controls
                     {
                         CustomMessageBox.Show(Application.Current.MainWindow,
                             string.Format("The tag {0} is already in use",
-                                (object)tagName));
+                                tagName));
                         return true;
                     }
                 }
@@ -214,9 +214,9 @@ namespace OPCHDAClientEditor.Controls
                 // document name, the HDA server type and the new item; if no manager owns the tag,
                 // the link is left as it was.
                 GeneralTagEnumerator generalTagEnumerator = new GeneralTagEnumerator("@" + Tag, null);
-                if (((TagEnumerator)generalTagEnumerator).MoveNext())
+                if (generalTagEnumerator.MoveNext())
                 {
-                    TagManager managerFromTagName = TagManager.GetManagerFromTagName(((TagEnumerator)generalTagEnumerator).Current.MainTag);
+                    TagManager managerFromTagName = TagManager.GetManagerFromTagName(generalTagEnumerator.Current.MainTag);
                     if (managerFromTagName == null)
                         return;
                     ITag tag = managerFromTagName.GetTag(Tag, false);
@@ -225,9 +225,9 @@ namespace OPCHDAClientEditor.Controls
                     evalue.Server = ServerType.OPC_HDA.ToString();
                     evalue.Item = Item;
                     tag.Comm.Value = evalue.Uri;
-                    ((IDisposable)evalue).Dispose();
+                    evalue.Dispose();
                 }
-                ((TagEnumerator)generalTagEnumerator).Dispose();
+                generalTagEnumerator.Dispose();
             }
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace Opc.Hda.Bridge
         {
             try
             {
-                OpcHdaDllHelper OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+                OpcHdaDllHelper OpcHdaClient = myOpcHdaClient;
                 bool lockTaken = false;
                 try
                 {
@@ -117,7 +117,7 @@ namespace Opc.Hda.Bridge
         public int GetItemHandles2(string[] itemIds, int[] tags, out int[] pFirst, out int[] pSecond)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
                 pFirst = null;
@@ -136,7 +136,7 @@ namespace Opc.Hda.Bridge
             int[] items, out object[] readedData, out int[] errors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
                 return OpcHdaClient.ReadRaw(start, end, numValues, bounds, items, out readedData, out errors);
             else
@@ -151,7 +151,7 @@ namespace Opc.Hda.Bridge
             int numValues, bool bounds, int[] pClntHandle, out int pCount, out int[] ppErrors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
                 return OpcHdaClient.ReadRaw(itemHandle, start, end, numValues, bounds, pClntHandle,
                     out pCount, out ppErrors);
@@ -169,7 +169,7 @@ namespace Opc.Hda.Bridge
             int[] items, int[] aggregateTypes, out object[] readedData, out int[] errors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
                 return OpcHdaClient.ReadProcessed(start, end, interval,
                     items, aggregateTypes, out readedData, out errors);
@@ -185,7 +185,7 @@ namespace Opc.Hda.Bridge
             int[] pClntHandle, int[] aggregateTypes, out int pCount, out int[] ppErrors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
                 return OpcHdaClient.ReadProcessed(itemHandle, start, end, interval,
                     pClntHandle, aggregateTypes, out pCount, out ppErrors);
@@ -200,7 +200,7 @@ namespace Opc.Hda.Bridge
         public int InsertReplaceValues(int[] pClntHandle, DateTime[] timeStamps, object[] values, int[] statuses, out int[] errors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
                 errors = null;
@@ -217,7 +217,7 @@ namespace Opc.Hda.Bridge
             out int pCount, out int[] ppErrors)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
                 pCount = -1;
@@ -235,7 +235,7 @@ namespace Opc.Hda.Bridge
         public int GetAggregateIndex(string aggregate)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             // This only needs the helper to exist, not a live connection. The helper decides the
             // result for an unknown aggregate name.
             if (OpcHdaClient != null)
@@ -247,7 +247,7 @@ namespace Opc.Hda.Bridge
         public void UnregisterAndDisconnect()
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             // Nothing is done when there is no connection, so calling this twice is harmless.
             if (OpcHdaClient != null && OpcHdaClient.IsConnected())
             {
@@ -259,7 +259,7 @@ namespace Opc.Hda.Bridge
         public void SubscribeDataChange(System.Reflection.MethodInfo method, Object sender)
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             // myOpcHdaClient is not null-checked here. After ReleaseResources sets it to null,
             // this call throws.
             if (!OpcHdaClient.IsConnected())
@@ -269,7 +269,7 @@ namespace Opc.Hda.Bridge
         public bool HasActiveConnection()
         {
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null)
                 return OpcHdaClient.IsConnected();
             else
@@ -292,7 +292,7 @@ namespace Opc.Hda.Bridge
             _host = null;
 
             OpcHdaDllHelper OpcHdaClient = null;
-            OpcHdaClient = myOpcHdaClient as OpcHdaDllHelper;
+            OpcHdaClient = myOpcHdaClient;
             if (OpcHdaClient != null) OpcHdaClient.Dispose();
             myOpcHdaClient = null;
         }

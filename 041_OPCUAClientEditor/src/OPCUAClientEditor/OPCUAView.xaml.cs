@@ -303,7 +303,7 @@ namespace OPCUAClientEditor
 
         public IDocument Document
         {
-            get { return (IDocument)m_OPCUADocument; }
+            get { return m_OPCUADocument; }
             set { m_OPCUADocument = value as OPCUADocument; }
         }
 
@@ -809,7 +809,7 @@ namespace OPCUAClientEditor
 
                 // A tag that does not exist, or exists only as a dummy, is created under a folder
                 // built from the target and the item's directory.
-                if (oNewTag == null || TagManager.IsDummyTag((ITypeString)oNewTag))
+                if (oNewTag == null || TagManager.IsDummyTag(oNewTag))
                 {
                     string file_path = string.IsNullOrEmpty(item.Path) ? "" : System.IO.Path.GetDirectoryName(item.Path);
                     string tags_path = null;

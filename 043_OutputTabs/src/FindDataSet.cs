@@ -24,10 +24,10 @@ namespace OutputTabs
         /// </summary>
         public void Dispose()
         {
-            this.Message = (string)null;
-            this.Reference = (object)null;
-            this.File = (string)null;
-            this.Info = (string)null;
+            this.Message = null;
+            this.Reference = null;
+            this.File = null;
+            this.Info = null;
         }
     }
 }

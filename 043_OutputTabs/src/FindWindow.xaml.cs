@@ -88,7 +88,7 @@ namespace OutputTabs
             {
                 return;
             }
-            MessageData messageData = new MessageData((string)tag.Message, (string)tag.File, (EditorReference)tag.Reference);
+            MessageData messageData = new MessageData(tag.Message, tag.File, (EditorReference)tag.Reference);
              messageData.m_Type = tag.Type;
               HighLightErrorEvent(messageData);
 

@@ -31,10 +31,10 @@ namespace RuleBasedSystemEditor
             Assertion selectedAssertion = this.AssertionsView.gridAssertions.SelectedItem as Assertion;
             if (selectedAssertion == null)
                 return;
-            int index = this.AssertionsView.gridAssertions.Items.IndexOf((object) selectedAssertion);
+            int index = this.AssertionsView.gridAssertions.Items.IndexOf(selectedAssertion);
             // The assertion is cloned so the entry keeps its state from before the edit rather
             // than a reference that later edits would change.
-            RbsAssertionMemento memento = new RbsAssertionMemento(this.documentList.IndexOf((object) this.document), index, selectedAssertion.Clone());
+            RbsAssertionMemento memento = new RbsAssertionMemento(this.documentList.IndexOf(document), index, selectedAssertion.Clone());
             this.AddUndoEntry(memento);
         }
 
@@ -47,9 +47,9 @@ namespace RuleBasedSystemEditor
             Assertion assertion = this.AssertionsView.gridAssertions.SelectedItem as Assertion;
             if (assertion == null)
                 return;
-            int index = this.AssertionsView.gridAssertions.Items.IndexOf((object) assertion);
+            int index = this.AssertionsView.gridAssertions.Items.IndexOf(assertion);
             // Unlike the clone above, this entry keeps a reference to the live assertion itself.
-            AssertionInsertMemento memento = new AssertionInsertMemento(this.documentList.IndexOf((object) this.document), index, assertion);
+            AssertionInsertMemento memento = new AssertionInsertMemento(this.documentList.IndexOf(document), index, assertion);
             this.AddUndoEntry(memento);
         }
 
@@ -62,7 +62,7 @@ namespace RuleBasedSystemEditor
             // The count is read from the grid's items, so it reflects what the grid shows rather
             // than the config directly.
             int count = this.AssertionsView.gridAssertions.Items.Count;
-            AssertionRemoveMemento memento = new AssertionRemoveMemento(this.documentList.IndexOf((object) this.document), count);
+            AssertionRemoveMemento memento = new AssertionRemoveMemento(this.documentList.IndexOf(document), count);
             this.AddUndoEntry(memento);
         }
 
@@ -78,7 +78,7 @@ namespace RuleBasedSystemEditor
             if (action == null)
                 return;
             int actionIndex = this.document.RulesConfig.Actions.IndexOf(action);
-            ActionInsertMemento memento = new ActionInsertMemento(this.documentList.IndexOf((object) this.document), actionIndex, action);
+            ActionInsertMemento memento = new ActionInsertMemento(this.documentList.IndexOf(document), actionIndex, action);
             this.AddUndoEntry(memento);
         }
 
@@ -95,7 +95,7 @@ namespace RuleBasedSystemEditor
             int actionIndex = action != null ? this.document.RulesConfig.Actions.IndexOf(action) : this.document.RulesConfig.Actions.Count;
             if (actionIndex < 0)
                 return;
-            RemoveActionMementos.RemoveActionMemento memento = new RemoveActionMementos.RemoveActionMemento(this.documentList.IndexOf((object) this.document), actionIndex);
+            RemoveActionMementos.RemoveActionMemento memento = new RemoveActionMementos.RemoveActionMemento(this.documentList.IndexOf(document), actionIndex);
             this.AddUndoEntry(memento);
         }
 
@@ -112,7 +112,7 @@ namespace RuleBasedSystemEditor
                 return;
             // The document is stored by its position in documentList, so the entry depends on that
             // list keeping the same order until it is undone.
-            int DocumentIndex = this.documentList.IndexOf((object) this.document);
+            int DocumentIndex = this.documentList.IndexOf(document);
             int RuleIndex = this.document.RulesConfig.Rules.IndexOf(rule);
             RuleOperatorMementos.RuleOperatorMemento memento = new RuleOperatorMementos.RuleOperatorMemento(DocumentIndex, RuleIndex, rule.NextOperator);
             this.AddUndoEntry(memento);
@@ -129,7 +129,7 @@ namespace RuleBasedSystemEditor
             Rule rule = this.document.RulesConfig.Rules.FirstOrDefault<Rule>(SelectionPredicates.Instance.IsRuleSelectedAlt);
             if (rule == null)
                 return;
-            int documentIndex = this.documentList.IndexOf((object) this.document);
+            int documentIndex = this.documentList.IndexOf(document);
             int ruleIndex = this.document.RulesConfig.Rules.IndexOf(rule);
             // The first rule has no predecessor, so an empty string is stored; otherwise the
             // operator is read from the rule at ruleIndex - 1, e.g. rule 2 takes rule 1's
@@ -156,7 +156,7 @@ namespace RuleBasedSystemEditor
             int ruleIndex = rule != null ? this.document.RulesConfig.Rules.IndexOf(rule) : this.document.RulesConfig.Rules.Count;
             if (ruleIndex < 0)
                 return;
-            RemoveRuleMementos.RemoveRuleMemento memento = new RemoveRuleMementos.RemoveRuleMemento(this.documentList.IndexOf((object) this.document), ruleIndex);
+            RemoveRuleMementos.RemoveRuleMemento memento = new RemoveRuleMementos.RemoveRuleMemento(this.documentList.IndexOf(document), ruleIndex);
             this.AddUndoEntry(memento);
         }
     }

@@ -146,7 +146,7 @@ namespace RuleBasedSystemEditor
                     if (o != null)
                     {
                         int index = this.document.RulesConfig.LogicalOperators.IndexOf(o);
-                        RbsLogicalOperatorMemento m = new RbsLogicalOperatorMemento(this.documentList.IndexOf(this.document), index, o.Clone() as LogicalOperator);
+                        RbsLogicalOperatorMemento m = new RbsLogicalOperatorMemento(this.documentList.IndexOf(this.document), index, o.Clone());
                         AddUndoEntry(m);
                     }
                 }
@@ -166,7 +166,7 @@ namespace RuleBasedSystemEditor
                     if (r != null)
                     {
                         int index = this.document.RulesConfig.FlowchartRules.IndexOf(r);
-                        RbsFlowchartRuleMemento m = new RbsFlowchartRuleMemento(this.documentList.IndexOf(this.document), index, r.Clone() as FlowchartRule);
+                        RbsFlowchartRuleMemento m = new RbsFlowchartRuleMemento(this.documentList.IndexOf(this.document), index, r.Clone());
                         AddUndoEntry(m);
                     }
                 }
@@ -186,7 +186,7 @@ namespace RuleBasedSystemEditor
                     if (r != null)
                     {
                         int index = this.document.RulesConfig.Goals.IndexOf(r);
-                        RbsGoalMemento m = new RbsGoalMemento(this.documentList.IndexOf(this.document), index, r.Clone() as Goal);
+                        RbsGoalMemento m = new RbsGoalMemento(this.documentList.IndexOf(this.document), index, r.Clone());
                         AddUndoEntry(m);
                     }
                 }

@@ -229,7 +229,7 @@ namespace RuleBasedSystemEditor.Controls
                     Logger.Log(LogLevel.MessageSeverity.Success,
                         string.Format(
                             StringTable.Rbs_Export_Fact_Success,
-                            (object) saveAsDlg.FileName));
+                             saveAsDlg.FileName));
                 }
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace RuleBasedSystemEditor.Controls
                 Logger.Log(LogLevel.MessageSeverity.Error,
                     string.Format(
                         StringTable.Rbs_Export_Fact_Error,
-                        (object) ex.Message));
+                         ex.Message));
             }
             finally
             {
@@ -484,7 +484,7 @@ namespace RuleBasedSystemEditor.Controls
                 Logger.Log(LogLevel.MessageSeverity.Error,
                     string.Format(
                         StringTable.Rbs_Import_Fact_Error,
-                        (object) ex.Message));
+                         ex.Message));
             }
             finally
             {

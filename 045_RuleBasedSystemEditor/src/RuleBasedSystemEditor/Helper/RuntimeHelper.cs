@@ -96,7 +96,7 @@ namespace RuleBasedSystemEditor.Helper
             ITag runtimeTag = tma as ITag;
             if (runtimeTag != null)
             {
-                return ((ITypeString)runtimeTag).StringType;
+                return runtimeTag.StringType;
             }
 
             AbstractVector vector = tma as AbstractVector;
@@ -111,7 +111,7 @@ namespace RuleBasedSystemEditor.Helper
             {
                 return null;
             }
-            return ((ITypeString)sampleTag).StringType;
+            return sampleTag.StringType;
         }
 
 

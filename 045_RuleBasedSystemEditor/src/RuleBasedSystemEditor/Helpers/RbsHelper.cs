@@ -205,7 +205,7 @@ namespace RuleBasedSystemEditor.Helpers
 
                     // Backslashes in a manager's type path are not valid in a C# identifier, so
                     // they become underscores.
-                    string _name = ((AbstractTypeString)manager).StringType.Replace("\\", "_");
+                    string _name = manager.StringType.Replace("\\", "_");
                     sbCode.AppendLine(tab + "public class " + className + " : " + _name);
                     sbCode.AppendLine(tab + "{");
                     sbCode.AppendLine(tab + "	public " + className + "()");

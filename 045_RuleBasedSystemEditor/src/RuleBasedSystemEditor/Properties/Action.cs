@@ -1078,8 +1078,8 @@ namespace RuleBasedSystemEditor.Properties
             action.Async = this.Async;
             action.Type = this.Type;
             action.Status = this.Status;
-            action.Position = this.Position != null ? new System.Windows.Point(this.Position.Value.X, this.Position.Value.Y) : (System.Windows.Point?)this.Position;            
-            action.Size = this.Size != null ? new System.Windows.Size(this.Size.Value.Width, this.Size.Value.Height) : (System.Windows.Size?)this.Size;
+            action.Position = this.Position != null ? new System.Windows.Point(this.Position.Value.X, this.Position.Value.Y) : Position;            
+            action.Size = this.Size != null ? new System.Windows.Size(this.Size.Value.Width, this.Size.Value.Height) : Size;
             // This reads the getter, which creates an empty collection when none exists, so the
             // source's connector list is never null here.
             action.ConnectorsTo = new PHIObservableCollection<SvConnectorInfo>(this.ConnectorsTo);

@@ -366,7 +366,7 @@ namespace RuleBasedSystemEditor.Properties
                     // one row per leaf tag.
                     foreach (Kernel.Tag.AbstractTypeString subTag in ((Kernel.Tag.AbstractVector)tag).GetTags())
                     {
-                        List<List<object>> curTag = GetTagValues((Kernel.Tag.ITypeString)subTag);
+                        List<List<object>> curTag = GetTagValues(subTag);
 
                         if (curTag.Count > 0)
                             val.AddRange(curTag);

@@ -528,12 +528,12 @@ namespace RuleBasedSystemEditor.Properties
                 // Point is a value type; rebuilding it keeps the null case explicit rather than
                 // adding any isolation.
                 this.Position = ((position_25 == null) ?
-                                (Point?)null :
+                                null :
                                 new System.Windows.Point(position_25.Value.X, position_25.Value.Y));
                 
                 var size = goal.Size;
                 this.Size = ((size == null) ?
-                                (Size?)null :
+                                null :
                                 new System.Windows.Size(size.Value.Width, size.Value.Height));
             }
         }
@@ -563,12 +563,12 @@ namespace RuleBasedSystemEditor.Properties
 
                 var position_36 = this.Position;
                 result.Position = ((position_36 == null) ?
-                                (Point?)null :
+                                null :
                                 new System.Windows.Point(position_36.Value.X, position_36.Value.Y));
 
                 var size = this.Size;
                 result.Size = ((size == null) ?
-                                (Size?)null :
+                                null :
                                 new System.Windows.Size(size.Value.Width, size.Value.Height));
 
                 foreach (var item in this.ConnectorsTo)
@@ -599,7 +599,7 @@ namespace RuleBasedSystemEditor.Properties
                     handler2 = handler;
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChangedHandler, (PropertyChangedEventHandler) System.Delegate.Combine(handler2, value), handler);
                 }
-                while ((object) handler != (object) handler2);
+                while (handler != (object) handler2);
             }
             remove
             {
@@ -612,7 +612,7 @@ namespace RuleBasedSystemEditor.Properties
                     // list as it was.
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChangedHandler, (PropertyChangedEventHandler) System.Delegate.Remove(handler2, value), handler);
                 }
-                while ((object) handler != (object) handler2);
+                while (handler != (object) handler2);
             }
         }
 
@@ -687,7 +687,7 @@ namespace RuleBasedSystemEditor.Properties
                     handler2 = handler;
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChangingHandler, (PropertyChangingEventHandler) System.Delegate.Combine(handler2, value), handler);
                 }
-                while ((object) handler != (object) handler2);
+                while (handler != (object) handler2);
             }
             remove
             {
@@ -698,7 +698,7 @@ namespace RuleBasedSystemEditor.Properties
                     handler2 = handler;
                     handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChangingHandler, (PropertyChangingEventHandler) System.Delegate.Remove(handler2, value), handler);
                 }
-                while ((object) handler != (object) handler2);
+                while (handler != (object) handler2);
             }
         }
 

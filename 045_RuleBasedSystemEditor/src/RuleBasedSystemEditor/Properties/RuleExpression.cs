@@ -788,8 +788,8 @@ namespace RuleBasedSystemEditor.Properties {
                 Condition = this.Condition,
                 Not = this.Not,
                 ConditionExpression = this.ConditionExpression != null ? this.ConditionExpression.Clone() : null,
-                Position = this.Position.HasValue ? new Point(this.Position.Value.X, this.Position.Value.Y) : (Point?)null,
-                Size = this.Size.HasValue ? new Size(this.Size.Value.Width, this.Size.Value.Height) : (Size?)null,
+                Position = this.Position.HasValue ? new Point(this.Position.Value.X, this.Position.Value.Y) : null,
+                Size = this.Size.HasValue ? new Size(this.Size.Value.Width, this.Size.Value.Height) : null,
                 AggregateFunctionId = this.AggregateFunctionId,
                 ConnectorsTo = new PHIObservableCollection<SvConnectorInfo>()
             };
@@ -829,7 +829,7 @@ namespace RuleBasedSystemEditor.Properties {
                     // the read and the swap.
                     handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, comparand + value, comparand);
                 }
-                while((object)handler != (object)comparand);
+                while(handler != (object)comparand);
             }
             remove {
                 System.ComponentModel.PropertyChangedEventHandler handler;
@@ -840,7 +840,7 @@ namespace RuleBasedSystemEditor.Properties {
                     // Lock-free remove with the same retry rule as add.
                     handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, comparand - value, comparand);
                 }
-                while((object)handler != (object)comparand);
+                while(handler != (object)comparand);
             }
         }
 

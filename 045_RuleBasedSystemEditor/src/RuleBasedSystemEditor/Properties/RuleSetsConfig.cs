@@ -312,7 +312,7 @@ namespace RuleBasedSystemEditor.Properties
                 return;
             }
 
-            PropertyChanging(this, (PropertyChangingEventArgs)args);
+            PropertyChanging(this, args);
         }
 
         public void RegisterOnPropertyChanging(PropertyChangingEventHandler handler)

@@ -251,7 +251,7 @@ namespace RuleBasedSystemEditor.Properties
                     read = System.Threading.Interlocked.CompareExchange(ref _propertyChanging,
                         newhandler, lastHandler);
                 }
-                while ((object)lastHandler != (object)read);
+                while (lastHandler != (object)read);
             }
         }
         protected void SetChanging(string prop)

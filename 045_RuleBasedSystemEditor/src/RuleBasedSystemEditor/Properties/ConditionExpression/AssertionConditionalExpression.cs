@@ -72,7 +72,7 @@ namespace RuleBasedSystemEditor.Properties.ConditionExpression
         /// </summary>
         public bool Equals(IConditionExpression obj)
         {
-            if ((object)obj == null)
+            if (obj == null)
             {
                 return false;
             }

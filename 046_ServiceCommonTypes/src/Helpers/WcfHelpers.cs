@@ -48,8 +48,7 @@ namespace ServiceCommonTypes.Helpers
             var dataBehavior = (DataContractSerializerOperationBehavior)null;
             foreach (var operation in endpoint.Contract.Operations)
             {
-                dataBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>()
-                    as DataContractSerializerOperationBehavior;
+                dataBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 // Operations without a data contract serializer behavior keep their default item
                 // limit.
                 if (dataBehavior != null)

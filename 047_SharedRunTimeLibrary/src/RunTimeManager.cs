@@ -85,7 +85,7 @@ namespace SharedRunTimeLibrary
         private void LicenseShutDown()
         {
             // Invoke blocks the timer thread until CheckLicense has run on the WPF UI thread.
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)CheckLicense);
+            System.Windows.Application.Current.Dispatcher.Invoke(CheckLicense);
         }
 
         public void KillRuntimeCallback(object sender)
@@ -126,7 +126,7 @@ namespace SharedRunTimeLibrary
 
         private void AppCrashWindowExecute(MessageData msg)
         {
-            ((System.Windows.Window)new AppCrashWindow(msg, AppCrashWindow.CrashAppName.SharedCore)).ShowDialog();
+            new AppCrashWindow(msg, AppCrashWindow.CrashAppName.SharedCore).ShowDialog();
         }
 
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

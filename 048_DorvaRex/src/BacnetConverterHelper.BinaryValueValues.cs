@@ -23,7 +23,7 @@ namespace DorvaRex
                 {
 
                     case "Object_Identifier":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
                         break;
                     case "Object_Name":
                     case "Active_Text":
@@ -31,15 +31,15 @@ namespace DorvaRex
                     case "Profile_Name":
                     case "Description":
                     case "Priority_Array":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
                         break;
                     case "Object_Type":
-                        propID = (object)System.Convert.ToUInt32(value);
+                        propID = System.Convert.ToUInt32(value);
                         break;
                     // Present_Value becomes an unsigned number here but a boolean in the fallback,
                     // so which converter runs decides the result type for the same stored value.
                     case "Present_Value":
-                        propID = (object)System.Convert.ToUInt32(value);
+                        propID = System.Convert.ToUInt32(value);
                         break;
                     case "Event_State":
                     case "Minimum_Off_Time":
@@ -55,24 +55,24 @@ namespace DorvaRex
                         // Convert.ToUInt32 throws on negative or out-of-range numbers and on
                         // non-numeric text, and the exception reaches the caller; for example "12"
                         // gives 12, "-1" throws.
-                        propID = (object)System.Convert.ToUInt32(value);
+                        propID = System.Convert.ToUInt32(value);
                         break;
                     case "Event_Time_Stamps":
                     case "Time_Of_State_Count_Reset":
                     case "Time_Of_Active_Time_Reset":
                     case "Change_Of_State_Time":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
                         break;
                     case "Event_Enable":
                     case "Acked_Transitions":
                     case "Status_Flags":
                         // The stored value's text form is parsed as a bit string, so the stored
                         // value must already be in the form BacnetBitString.Parse accepts.
-                        propID = (object)BacnetBitString.Parse(value.ToString());
+                        propID = BacnetBitString.Parse(value.ToString());
                         break;
                     case "Out_Of_Service":
                         // Text must read "True" or "False" in any case; other text throws.
-                        propID = (object)System.Convert.ToBoolean(value);
+                        propID = System.Convert.ToBoolean(value);
                         break;
                     default:
                         break;
@@ -105,23 +105,23 @@ namespace DorvaRex
                 {
 
                     case "Object_Type":
-                        propID = (object)System.Convert.ToUInt32(value);
+                        propID = System.Convert.ToUInt32(value);
                         break;
                     case "Object_Name":
                     case "Profile_Name":
                     case "Description":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
                         break;
                     case "Date_List":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
                         break;
                     case "Object_Identifier":
-                        propID = (object)(value.ToString());
+                        propID = value.ToString();
 
                         break;
 
                     case "Present_Value":
-                        propID = (object)System.Convert.ToBoolean(value);
+                        propID = System.Convert.ToBoolean(value);
                         break;
                     default:
                         break;

@@ -186,12 +186,12 @@ namespace DorvaRex
 
         public static string GetHexaFromUshorts(ushort valUshort1, ushort valUshort2, string byteSwap)
         {
-            string binA = Convert.ToString((int)valUshort1, 2);
+            string binA = Convert.ToString(valUshort1, 2);
             while (binA.Length < 16)
             {
                 binA = "0" + binA;
             }
-            string binB = Convert.ToString((int)valUshort2, 2);
+            string binB = Convert.ToString(valUshort2, 2);
             while (binB.Length < 16)
             {
                 binB = "0" + binB;

@@ -162,7 +162,7 @@ namespace DorvaRex
                             case "HMI":
                             default:
                                 connection.ConnectionType = 1;
-                                connParameters.ConnTypeEx = (Accon.AGLink.AGL4.ConnTypeEx)0;
+                                connParameters.ConnTypeEx = 0;
                                 break;
                         }
 

@@ -607,7 +607,7 @@ namespace DorvaRex
 
                                         // String tags are created with a maximum length of 254
                                         // characters.
-                                        PlcTagString plcTagString = new PlcTagString(tag_address, new ItemAddress(tag_name), 19u, (byte)254);
+                                        PlcTagString plcTagString = new PlcTagString(tag_address, new ItemAddress(tag_name), 19u, 254);
                                         plcTagString.Value = aob.Values[0].ToString();
                                         write_list.Add(plcTagString);
 

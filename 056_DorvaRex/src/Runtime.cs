@@ -84,7 +84,7 @@ namespace DorvaRex
             {
                 //Something wrong happened on Start() event.
                 mSnmpConnection = null;
-                SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on connect: " + e.Message);
+                SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on connect: " + e.Message);
                 Release();
                 result = (int)ReturnValues.InternalError;
             }
@@ -100,7 +100,7 @@ namespace DorvaRex
             catch (Exception e)
             {
                 //Something wrong happened on Stop() event.
-                SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on disconnect: " + e.Message);
+                SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on disconnect: " + e.Message);
                 return (int)ReturnValues.DisconnectFailed;
             }
             return 0;
@@ -194,7 +194,7 @@ namespace DorvaRex
                     int result = ValidateItemConfig(item);
                     if (result != (int)ReturnValues.Ok)
                     {
-                        SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("Read - Error on Driver Item configuration: '{0}'", result));
+                        SendLogEvent?.Invoke(LogType.ERROR, string.Format("Read - Error on Driver Item configuration: '{0}'", result));
                         continue;
                     }
 
@@ -235,7 +235,7 @@ namespace DorvaRex
 
                                 //-Update item's quality.
                                 string strError = string.Format("It wasn't possible to read Snmp's item '{0}' from ip '{1}'.Error: '{2}'", item.Oid, mConfig.Ip, errorMessage);
-                                SendLogEvent?.Invoke((int)LogType.ERROR, strError);
+                                SendLogEvent?.Invoke(LogType.ERROR, strError);
                                 UpdateItemStatus(item, (int)ReturnValues.OperationFailed, true);
                             }
                             else
@@ -256,7 +256,7 @@ namespace DorvaRex
                 catch (Exception e)
                 {
                     //-Log the exception.
-                    SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on read: " + e.Message);
+                    SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on read: " + e.Message);
 
                     //-Update item's quality.
                     UpdateItemStatus(item, (int)ReturnValues.OperationFailed, true);
@@ -276,7 +276,7 @@ namespace DorvaRex
                     result = ValidateItemConfig(item);
                     if (result != (int)ReturnValues.Ok)
                     {
-                        SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("Write - Error on Driver Item configuration: '{0}'", result));
+                        SendLogEvent?.Invoke(LogType.ERROR, string.Format("Write - Error on Driver Item configuration: '{0}'", result));
                         continue;
                     }
 
@@ -315,7 +315,7 @@ namespace DorvaRex
                                     {
                                         sReport += $"{vb.Oid} -> ({SnmpConstants.GetTypeName(vb.Value.Type)}) {vb.Value}.";
                                     }
-                                    SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on write: " + sReport);
+                                    SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on write: " + sReport);
                                 }
                                 else
                                 {
@@ -330,7 +330,7 @@ namespace DorvaRex
                                         string errorMessage = SnmpError.ErrorMessage(response.ScopedPdu.ErrorStatus);
 
                                         //-Update item's quality.
-                                        SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
+                                        SendLogEvent?.Invoke(LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
                                         UpdateItemStatus(item, (int)ReturnValues.WriteFailed, false);
                                     }
                                 }
@@ -347,7 +347,7 @@ namespace DorvaRex
                             catch(Exception e)
                             {
                                 //-Update item's quality.
-                                SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, e.Message));
+                                SendLogEvent?.Invoke(LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, e.Message));
                                 UpdateItemStatus(item, (int)ReturnValues.WriteFailed, false);
                                 result = (int)ReturnValues.WriteFailed;
                                 return result;
@@ -359,7 +359,7 @@ namespace DorvaRex
                                 string errorMessage = "Error in sending SNMP request.";
 
                                 //-Update item's quality.
-                                SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
+                                SendLogEvent?.Invoke(LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
                                 UpdateItemStatus(item, (int)ReturnValues.WriteFailed, false);
                             }
                             else
@@ -370,7 +370,7 @@ namespace DorvaRex
                                     string errorMessage = SnmpError.ErrorMessage(response.Pdu.ErrorStatus);
 
                                     //-Update item's quality.
-                                    SendLogEvent?.Invoke((int)LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
+                                    SendLogEvent?.Invoke(LogType.ERROR, string.Format("It wasn't possible to write Snmp's item '{0}' from document '{1}'. Error: '{2}'", item.Oid, mConfig.Ip, errorMessage));
                                     UpdateItemStatus(item, (int)ReturnValues.WriteFailed, false);
                                 }
                                 else
@@ -387,7 +387,7 @@ namespace DorvaRex
             catch (Exception e)
             {
                 //-Log the exception.
-                SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on write: " + e.Message);
+                SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on write: " + e.Message);
                 result = (int)ReturnValues.WriteFailed;
             }
 
@@ -492,7 +492,7 @@ namespace DorvaRex
             catch (Exception e)
             {
                 //-Log the exception.
-                SendLogEvent?.Invoke((int)LogType.ERROR, "Snmp - Unexpected exception on send trap: " + e.Message);
+                SendLogEvent?.Invoke(LogType.ERROR, "Snmp - Unexpected exception on send trap: " + e.Message);
 
                 //-Update item's quality.
                 UpdateItemStatus(item, (int)ReturnValues.SendFailed, false);
@@ -638,7 +638,7 @@ namespace DorvaRex
                 if (skListeners.Any(p => p.Port == mConfig.PortTrapReceiver))
                 {
                     var strError = $"Snmp - Trap Receiver port '{mConfig.PortTrapReceiver}' is already in use. Please change it or free that port.";
-                    SendLogEvent?.Invoke((int)LogType.ERROR, strError);
+                    SendLogEvent?.Invoke(LogType.ERROR, strError);
                     return;
                 }
 
@@ -736,7 +736,7 @@ namespace DorvaRex
                         }
 
                         string msg = string.Format("Snmp - A '{0}' trap received from '{1}'", item.TrapType, sender.ToString());
-                        SendLogEvent?.Invoke((int)LogType.DEBUG, msg);
+                        SendLogEvent?.Invoke(LogType.DEBUG, msg);
 
                         //Send the odering trap data.
                         foreach (Vb valueBind in trapPacket.Pdu.VbList)
@@ -764,7 +764,7 @@ namespace DorvaRex
 
                         if (trapPacket.Pdu.Type != PduType.V2Trap)
                         {
-                            SendLogEvent?.Invoke((int)LogType.DEBUG, "Snmp - A trap packet received as SNMPv2 but it isn't SNMPv2 trap");
+                            SendLogEvent?.Invoke(LogType.DEBUG, "Snmp - A trap packet received as SNMPv2 but it isn't SNMPv2 trap");
                             continue;
                         }
 
@@ -782,7 +782,7 @@ namespace DorvaRex
                         }
 
                         string msg = string.Format("Snmp - A '{0}' trap received from '{1}'", item.TrapType, sender.ToString());
-                        SendLogEvent?.Invoke((int)LogType.DEBUG, msg);
+                        SendLogEvent?.Invoke(LogType.DEBUG, msg);
 
                         // Check the community.
                         if (!trapPacket.Community.Equals(mConfig.ReadCommunity))
@@ -806,7 +806,7 @@ namespace DorvaRex
                 }
                 catch (Exception e)
                 {
-                    SendLogEvent?.Invoke((int)LogType.DEBUG, "Snmp - An exception while received a SNMPv2 trap package: " + e.Message);
+                    SendLogEvent?.Invoke(LogType.DEBUG, "Snmp - An exception while received a SNMPv2 trap package: " + e.Message);
                 }
             }
         }

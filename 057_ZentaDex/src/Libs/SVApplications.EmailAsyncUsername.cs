@@ -253,7 +253,7 @@ namespace ZentaDex.Libs
 
             var smtpClient = new SmtpClient(smtpClientHost, smtpClientPort);
             smtpClient.Credentials = string.IsNullOrEmpty(smtpDomain) ?
-                new NetworkCredential(senderUsername, senderPassword) as ICredentialsByHost
+                new NetworkCredential(senderUsername, senderPassword)
                 : new NetworkCredential(senderUsername, senderPassword, smtpDomain) as ICredentialsByHost;
             smtpClient.EnableSsl = true;
 

@@ -675,7 +675,7 @@ namespace ZentaDex.Libs
             }
             if (append)
             {
-                cfg = PermissionHandler.getCanEditDoActionPermissions((IObjectSecurity)obj).ToArray();
+                cfg = PermissionHandler.getCanEditDoActionPermissions(obj).ToArray();
                 // The defaults from PermissionHandler are overwritten by the object's own
                 // permission source when that source is at least as long. Only the first
                 // cfg.Length entries are copied.
@@ -684,7 +684,7 @@ namespace ZentaDex.Libs
             }
             else
             {
-                cfg = PermissionHandler.getCanEsignPermissions((IObjectSecurity)obj).ToArray();
+                cfg = PermissionHandler.getCanEsignPermissions(obj).ToArray();
                 if (obj.CanEsign.PermissionSource != null && obj.CanEsign.PermissionSource.Count >= cfg.Length)
                     obj.CanEsign.PermissionSource.CopyTo(0, cfg, 0, cfg.Length);
             }
@@ -781,7 +781,7 @@ namespace ZentaDex.Libs
                             {
                                 // Only the first entry whose profile name matches is read. A
                                 // profile that is not listed yields false.
-                                return (bool)p.IsPermissionTrue;
+                                return p.IsPermissionTrue;
                             }
                         }
                     }
@@ -959,7 +959,7 @@ namespace ZentaDex.Libs
                 {
                     if (p.ProfileName.ToUpper().Trim().Equals(profileName.ToUpper().Trim()))
                     {
-                        return (bool)p.IsPermissionTrue;
+                        return p.IsPermissionTrue;
                     }
                 }
             }

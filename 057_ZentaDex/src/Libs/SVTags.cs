@@ -698,7 +698,7 @@ namespace ZentaDex.Libs
 
                     // Top-level managers have no parent, so they are always walked through as
                     // branches, even with excludeMembers, and their own names are never added.
-                    if (((AbstractTypeString)folderToInspect).GetParent() != null && excludeMembers)
+                    if (folderToInspect.GetParent() != null && excludeMembers)
                     {
                         //Process as a leaf
                         bool satisfiesFilters = true;

@@ -9,7 +9,7 @@ namespace DocumentFactories
     /// </summary>
     internal class TagsGroupDocumentFactory : IDocumentFactory
     {
-        IDocument IDocumentFactory.Create() => (IDocument) new TagsGroupDocument();
+        IDocument IDocumentFactory.Create() => new TagsGroupDocument();
 
         public Type DocumentType => typeof (TagsGroupDocument);
     }

@@ -131,7 +131,7 @@ internal class TagsGroupDocumentProperty : GenericDocProperty
 		}
 		// SelectedIndex holds the edited item's position only while SetChanging runs, so the
 		// change notice can tell which item is about to change; it is reset to -1 right after.
-		SelectedIndex = ((Collection<AlarmNotificationItem>)this.alarmNotification.AlarmNotificationItems).IndexOf(alarmNotificationItem);
+		SelectedIndex = alarmNotification.AlarmNotificationItems.IndexOf(alarmNotificationItem);
 		base.SetChanging(args.PropertyName);
 		SelectedIndex = -1;
 	}

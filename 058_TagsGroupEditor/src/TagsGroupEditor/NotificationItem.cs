@@ -31,6 +31,6 @@ namespace TagsGroupEditor
         /// Copies both fields into a new instance; the alias string reference is shared.
         /// </summary>
         public object Clone() =>
-            (object) new NotificationItem(_alias, _notificationType);
+             new NotificationItem(_alias, _notificationType);
     }
 }

@@ -105,7 +105,7 @@ namespace TagsGroupEditor
                 // The count is taken before the search so growth in the list signals a match for
                 // this tag.
                 int count3 = reference.Count;
-                SearchTags(searchEntry, tag.TagName, reference, (EditorReference)new TagsGroupEditorReference(Name, tag.TagName), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
+                SearchTags(searchEntry, tag.TagName, reference, new TagsGroupEditorReference(Name, tag.TagName), isCaseSensitive, isMatchWholeWord, -1, -1, -1, -1, -1, -1, -1);
                 if (reference.Count > count3)
                 {
                     if (replace)
@@ -122,7 +122,7 @@ namespace TagsGroupEditor
             {
                 // A replace renames tags in place, so the document is saved once after the loop
                 // rather than per match. The save runs through the current thread's dispatcher.
-                Dispatcher.CurrentDispatcher.Invoke((Action)(() => Save()));
+                Dispatcher.CurrentDispatcher.Invoke(() => Save());
             }
 
             return reference;
@@ -136,7 +136,7 @@ namespace TagsGroupEditor
                 // Rows with an empty tag name are left out of the logical objects.
                 if (!string.IsNullOrEmpty(tag.TagName))
                 {
-                    logicalObjects.Add((object)tag);
+                    logicalObjects.Add(tag);
                 }
             }
 
@@ -157,8 +157,8 @@ namespace TagsGroupEditor
         public override Uri getLogicalObjectIconUri(object logicalObject) =>
             Res.GetBmpPackedImageUri("/Icons/Editor.ico", "TagsEditor");
 
-        public override EditorReference GetEditorReference() => 
-            (EditorReference) new TagsGroupEditorReference(Name);
+        public override EditorReference GetEditorReference() =>
+             new TagsGroupEditorReference(Name);
 
         public TagsGroupDocument()
         {

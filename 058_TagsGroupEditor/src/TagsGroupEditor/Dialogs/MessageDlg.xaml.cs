@@ -138,7 +138,7 @@ namespace TagsGroupEditor.Dialogs
                         }
 
                         if (_autoCompleteWindow.CompletionList.ListBox != null &&
-                            ((CollectionView)_autoCompleteWindow.CompletionList.ListBox.Items).Count > 0)
+                            _autoCompleteWindow.CompletionList.ListBox.Items.Count > 0)
                         {
                             // Preselecting the first entry lets Enter or Tab insert a suggestion
                             // without touching the list first.

@@ -28,7 +28,7 @@ namespace TagsGroupEditor.DockableWindows
         public IView CreateView(TagsGroupDocument oDocument)
         {
             oView = new TagsGroupView(oDocument);
-            ((FrameworkElement)oView).Loaded += (e, i) => OnLoaded(this, i);
+            oView.Loaded += (e, i) => OnLoaded(this, i);
             gridTagsGroup.Children.Add(oView);
             return this;
         }
@@ -80,13 +80,13 @@ namespace TagsGroupEditor.DockableWindows
 
         public void Undo()
         {
-            TagsGroupView obj = oView as TagsGroupView;
+            TagsGroupView obj = oView;
             if (obj != null)
                 obj.Undo();
         }
         public void Redo()
         {
-            TagsGroupView obj = oView as TagsGroupView;
+            TagsGroupView obj = oView;
             if (obj != null)
                 obj.Redo();
         }
@@ -94,7 +94,7 @@ namespace TagsGroupEditor.DockableWindows
 
         public void Highlight(EditorReference reference)
         {
-            TagsGroupView obj = oView as TagsGroupView;
+            TagsGroupView obj = oView;
             if (obj != null)
                 obj.Highlight(reference);
         }

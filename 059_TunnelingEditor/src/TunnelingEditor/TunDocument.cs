@@ -1097,12 +1097,12 @@ namespace TunnelingEditor
 
                 if (m_EnableLogic != null)
                 {
-                    ((IDisposable)m_EnableLogic).Dispose();
+                    m_EnableLogic.Dispose();
                     m_EnableLogic = null;
                 }
                 if (Cp != null)
                 {
-                    ((IDisposable)Cp).Dispose();
+                    Cp.Dispose();
                     Cp = null;
                 }
 

@@ -234,7 +234,7 @@ namespace TunnelingEditor
 
                     // Delete the compilation context of the previous expression
                     if (tagExpressionLeft != null)
-                        ((IDisposable)tagExpressionLeft).Dispose();
+                        tagExpressionLeft.Dispose();
 
                     tagLeft = value;
 
@@ -276,7 +276,7 @@ namespace TunnelingEditor
                         this.OnPropertyChanging("TagRight");
 
                     if (tagExpressionRight != null)
-                        ((IDisposable)tagExpressionRight).Dispose();
+                        tagExpressionRight.Dispose();
 
                     tagRight = value;
 
@@ -559,7 +559,7 @@ namespace TunnelingEditor
                     // Check the extern tags of the left side
                     foreach (var checkExternPattern in ParseLeftTagList)
                     {
-                        enumerator = new TagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
+                        enumerator = new TagEnumerator(string.Concat("@", checkExternPattern), null);
                         if (enumerator.MoveNext())
                         {
                             // A tag-string error stops the scan but does not set HasError, so the
@@ -570,7 +570,7 @@ namespace TunnelingEditor
                                 WarningVisibility = Visibility.Visible;
                                 break;
                             }
-                            var es = new GeneralTagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
+                            var es = new GeneralTagEnumerator(string.Concat("@", checkExternPattern), null);
                             // A tag that is not found gives null here. The resulting exception
                             // goes to the catch, which marks the item as invalid.
                             tagType = (es.FindTag(enumerator.Current) as ITag).Type.ToString();
@@ -583,7 +583,7 @@ namespace TunnelingEditor
                     // Check the extern tags of the right side against the type found so far
                     foreach (var checkExternPattern in ParseRightTagList)
                     {
-                        enumerator = new TagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
+                        enumerator = new TagEnumerator(string.Concat("@", checkExternPattern), null);
                         if (enumerator.MoveNext())
                         {
                             if (enumerator.Current.ErrorCode.Key != EnumTagStringErrors.NoError)
@@ -592,7 +592,7 @@ namespace TunnelingEditor
                                 WarningVisibility = Visibility.Visible;
                                 break;
                             }
-                            var es = new GeneralTagEnumerator(string.Concat("@", checkExternPattern), (Dictionary<string, string>)null);
+                            var es = new GeneralTagEnumerator(string.Concat("@", checkExternPattern), null);
                             ITag rightExtern = es.FindTag(enumerator.Current) as ITag;
                             es.Dispose();
 

@@ -29,7 +29,7 @@ namespace TunnelingEditor
         public void Highlight(EditorReference reference)
         {
             TunnelingEditorReference rng = reference as TunnelingEditorReference;
-            if ((object)rng == null)
+            if (rng == null)
             {
                 return;
             }
@@ -43,12 +43,12 @@ namespace TunnelingEditor
                     return;
                 }
                 dgTunItem.SelectedIndex = rng.Line;
-                if ((rng as EditorReference).GetReferenceInfo().Equals("Left Item"))
+                if (rng.GetReferenceInfo().Equals("Left Item"))
                 {
                     // Column 1 holds the left expression and column 3 the right one. The cell can
                     // be null when the row isn't realized, and selection is then skipped.
                     DataGridCell cell = Mock.GetCell(dgTunItem, rng.Line, 1);
-                    if ((object)cell != null)
+                    if (cell != null)
                     {
                         ExpressionBox box = Mock.FindVisualChild<ExpressionBox>(cell);
                         if (box != null)
@@ -57,10 +57,10 @@ namespace TunnelingEditor
                         }
                     }
                 }
-                else if ((rng as EditorReference).GetReferenceInfo().Equals("Right Item"))
+                else if (rng.GetReferenceInfo().Equals("Right Item"))
                 {
                     DataGridCell cell = Mock.GetCell(dgTunItem, rng.Line, 3);
-                    if ((object)cell == null)
+                    if (cell == null)
                     {
                         return;
                     }
@@ -71,7 +71,7 @@ namespace TunnelingEditor
                     }
                 }
             }
-            else if ((rng as EditorReference).GetReferenceInfo().Equals("Enable"))
+            else if (rng.GetReferenceInfo().Equals("Enable"))
             {
                 this.BControl.FocusTagExpression();
             }

@@ -264,10 +264,10 @@ namespace VXLEditor
                 cp = new BrowserControl();
                 host = new WindowsFormsHost();
                 host.Child = cp;
-                ((Panel)((ContentControl)parent).Content).Children.Add(host);
+                ((Panel)parent.Content).Children.Add(host);
                 host.Visibility = Visibility.Hidden;
                 BrowseData ret = cp.BrowseTCP(ServerIP, ServerPort.ToString(), item, 0, 0, 0);
-                ((Panel)((ContentControl)parent).Content).Children.Remove(host);
+                ((Panel)parent.Content).Children.Remove(host);
                 host.Dispose();
                 // An empty selection, such as a cancelled browse, keeps the original item.
                 if (ret.SelectedItem.Length > 0)

@@ -426,14 +426,14 @@ namespace VXLEditor
 
         private void OnServerPortChanging()
         {
-            TextValueMementos.TextValueMemento undoMemento = new TextValueMementos.TextValueMemento(m_UndoRedoControls.IndexOf(this.m_oTextBoxServerPort), (object)m_Document.ServerPort);
+            TextValueMementos.TextValueMemento undoMemento = new TextValueMementos.TextValueMemento(m_UndoRedoControls.IndexOf(this.m_oTextBoxServerPort), m_Document.ServerPort);
 
             this.LogChange(undoMemento);
         }
 
         private void OnActionChanging()
         {
-            ComboBoxMementos.ComboBoxSelectionMemento undoMemento = new ComboBoxMementos.ComboBoxSelectionMemento(m_UndoRedoControls.IndexOf(this.m_oComboboxActions), (object)(int)m_Document.Action);
+            ComboBoxMementos.ComboBoxSelectionMemento undoMemento = new ComboBoxMementos.ComboBoxSelectionMemento(m_UndoRedoControls.IndexOf(this.m_oComboboxActions), (int)m_Document.Action);
 
             this.LogChange(undoMemento);
         }

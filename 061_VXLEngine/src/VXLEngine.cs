@@ -137,7 +137,7 @@ namespace VXLEngine
 			servers.Clear();
 
 			// Sorted by ServerFullAddress using LINQ
-            IEnumerable<VXLDocument> enumerable = ((IEnumerable)editor.LoadAllDocuments()).Cast<VXLDocument>().OrderBy(doc => doc.ServerFullAddress);
+            IEnumerable<VXLDocument> enumerable = editor.LoadAllDocuments().Cast<VXLDocument>().OrderBy(doc => doc.ServerFullAddress);
             List<VXLDocument> allDocuments = enumerable.ToList();
 			tags = TagManager.RetrieveEngineTags(ListenerRule);
 				
@@ -281,7 +281,7 @@ namespace VXLEngine
             VXLItem vxlItem = new VXLItem(i, c.Item);
             // The new item takes the document's current Action. Later changes reach it through
             // DocPropertyChanged.
-            vxlItem.Action = ((AbstractDocument)vxlDocument).Action;
+            vxlItem.Action = vxlDocument.Action;
             server.AddItemGroup(vxlGroup, vxlItem);
 
             if (reload)                        
@@ -352,7 +352,7 @@ namespace VXLEngine
 				if (group == null)
 					return;
 
-				group.DocActionChanged(((AbstractDocument)doc).Action);
+				group.DocActionChanged(doc.Action);
 
 			}
 		}

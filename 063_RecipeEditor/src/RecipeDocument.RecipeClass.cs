@@ -129,7 +129,7 @@ namespace RecipeEditor{
 			tag.Reset();
 			while (tag.MoveNext()) {
 				Kernel.Tag.ITypeString o = tag.Current;
-				AddItems((Kernel.Tag.ITypeString)o);
+				AddItems(o);
 			}
 			return;
 		}

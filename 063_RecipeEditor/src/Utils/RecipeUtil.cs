@@ -559,14 +559,14 @@ namespace RecipeEditor.Utils
                     // Save mode 0 forces an .rpf extension and every other mode forces .xml; e.g.
                     // "bench" becomes "bench.rpf" or "bench.xml". An existing extension is kept,
                     // compared without case.
-                    if ((int)saveMode == 0)
+                    if (saveMode == 0)
                     {
                         // Add rpf extension if it does not exists
                         if (!rpfPath.EndsWith(".rpf", StringComparison.CurrentCultureIgnoreCase))
                             rpfPath += ".rpf";
                     }
 
-                    if ((int)saveMode != 0)
+                    if (saveMode != 0)
                     {
                         // Save mode smart
                         if (!rpfPath.EndsWith(".xml", StringComparison.CurrentCultureIgnoreCase))

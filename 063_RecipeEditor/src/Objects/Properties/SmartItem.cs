@@ -390,7 +390,7 @@ namespace RecipeEditor.Objects.Properties
                 // The cast from bool to bool never throws here; comparing the old nullable with
                 // the new value means a null field receiving true counts as a change, fires
                 // SetChanging and SetChanged, and stores an explicit true.
-                bool bNew = (bool)value;
+                bool bNew = value;
                 if (bOld == bNew)
                     return;
 
@@ -581,7 +581,7 @@ namespace RecipeEditor.Objects.Properties
                     PropertyChangedEventHandler uNewValue = (PropertyChangedEventHandler)Delegate.Combine(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _PropertyChanged, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
             remove
             {
@@ -593,7 +593,7 @@ namespace RecipeEditor.Objects.Properties
                     PropertyChangedEventHandler uNewValue = (PropertyChangedEventHandler)Delegate.Remove(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _PropertyChanged, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
         }
         protected void SetChanged(String prop)
@@ -657,7 +657,7 @@ namespace RecipeEditor.Objects.Properties
                     PropertyChangingEventHandler uNewValue = (PropertyChangingEventHandler)Delegate.Combine(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _PropertyChanging, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
             remove
             {
@@ -669,7 +669,7 @@ namespace RecipeEditor.Objects.Properties
                     PropertyChangingEventHandler uNewValue = (PropertyChangingEventHandler)Delegate.Remove(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _PropertyChanging, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
         }
         protected void SetChanging(String name)
@@ -730,7 +730,7 @@ namespace RecipeEditor.Objects.Properties
                     var uNewValue = (BrushEditor)Delegate.Combine(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _BrushEditorHandler, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
             remove
             {
@@ -742,7 +742,7 @@ namespace RecipeEditor.Objects.Properties
                     var uNewValue = (BrushEditor)Delegate.Remove(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _BrushEditorHandler, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
         }
 
@@ -941,7 +941,7 @@ namespace RecipeEditor.Objects.Properties
                     var uNewValue = (GetItemIndexHandler)Delegate.Combine(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _GetItemIndexHandler, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
             remove
             {
@@ -953,7 +953,7 @@ namespace RecipeEditor.Objects.Properties
                     var uNewValue = (GetItemIndexHandler)Delegate.Remove(ovEventHandler, value);
                     uEventHandler = Interlocked.CompareExchange(ref _GetItemIndexHandler, uNewValue, ovEventHandler);
                 }
-                while ((object)uEventHandler != (object)ovEventHandler);
+                while (uEventHandler != (object)ovEventHandler);
             }
         }
 

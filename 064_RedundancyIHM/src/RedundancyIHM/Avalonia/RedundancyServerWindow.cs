@@ -225,10 +225,10 @@ namespace RedundancyIHM.Avalonia;
             monitorTimer?.Dispose();
             // Both timers fire first after 1 s and then every 1 s; the old timers are disposed
             // first so that repeated reloads do not stack callbacks.
-            monitorTimer = new Timer(ScheduleUiUpdate, (object?)null, 1000, 1000);
+            monitorTimer = new Timer(ScheduleUiUpdate, null, 1000, 1000);
 
             refreshTimer?.Dispose();
-            refreshTimer = new Timer(GetServerStatus, (object?)null, 1000, 1000);
+            refreshTimer = new Timer(GetServerStatus, null, 1000, 1000);
 
             ClientLocal?.SetProjectsPath(RedundancyProjectsPath);
             ClientLocal?.SetLoggerPath(RedundancyLoggerPath);

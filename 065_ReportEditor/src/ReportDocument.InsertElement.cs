@@ -209,7 +209,7 @@ namespace ReportEditor
         {
             // The expression's boolean result is kept as its string form.
             Enabled =
-                ((ILogicalUnit)enableExpr).Execute<bool>(null).ToString();
+                enableExpr.Execute<bool>(null).ToString();
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace ReportEditor
                 UpdateEnableLogic();
 
             if (enableExpr != null)
-                ((ILogicalUnit)enableExpr).Subscribe(eng, new object[] { null, this }, 2, activate);
+                enableExpr.Subscribe(eng, new object[] { null, this }, 2, activate);
         }
 
         /// <summary>

@@ -276,22 +276,22 @@ namespace ReportEditor
                         // collected.
                         if (i is Figure fg) // case of dynamic tags
                         {
-                            if ((i as FrameworkContentElement).Tag != null)
+                            if (i.Tag != null)
                             {
                                 // Dictionary.Add throws on a tag already present, so two figures
                                 // or tables with the same tag text in the selection make this
                                 // method throw.
-                                charts.Add((i as FrameworkContentElement).Tag.ToString(), fg);
+                                charts.Add(i.Tag.ToString(), fg);
                             }
                             else
                             {
-                                if ((fg as AnchoredBlock).Blocks != null)
+                                if (fg.Blocks != null)
                                 {
-                                    foreach (Block block in (fg as AnchoredBlock).Blocks)
+                                    foreach (Block block in fg.Blocks)
                                     {
                                         if (block is Table tb && tb.Tag != null)
                                         {
-                                            charts.Add((tb as FrameworkContentElement).Tag.ToString(), tb);
+                                            charts.Add(tb.Tag.ToString(), tb);
                                             // This continue is the last statement of the loop
                                             // body, so later tagged tables in the same figure are
                                             // still collected.
@@ -346,21 +346,21 @@ namespace ReportEditor
                     {
                         if (i is Figure fg) // case of dynamic tags
                         {
-                            if ((i as FrameworkContentElement).Tag != null)
+                            if (i.Tag != null)
                             {
                                 // Dictionary.Add throws on a repeated tag text, as in
                                 // GetTableAndDataGridObjects.
-                                charts.Add((i as FrameworkContentElement).Tag.ToString(), fg.ContentStart);
+                                charts.Add(i.Tag.ToString(), fg.ContentStart);
                             }
                             else
                             {
-                                if ((fg as AnchoredBlock).Blocks != null)
+                                if (fg.Blocks != null)
                                 {
-                                    foreach (Block block in (fg as AnchoredBlock).Blocks)
+                                    foreach (Block block in fg.Blocks)
                                     {
                                         if (block is Table tb && tb.Tag != null)
                                         {
-                                            charts.Add((tb as FrameworkContentElement).Tag.ToString(), tb.ContentStart);
+                                            charts.Add(tb.Tag.ToString(), tb.ContentStart);
                                             continue;
                                         }
 

@@ -38,7 +38,7 @@ namespace ReportEditor
             }
             else if (rootElement is Figure)
             {
-                foreach (Block figureBlock in ((Figure)rootElement as Figure).Blocks)
+                foreach (Block figureBlock in ((Figure)rootElement).Blocks)
                 {
                     if (figureBlock is Table)
                     {
@@ -124,7 +124,7 @@ namespace ReportEditor
             {
                 foreach (Block block1 in rtbReport.Document.Blocks)
                 {
-                    Paragraph paragraph = (Paragraph)(block1 as Paragraph);
+                    Paragraph paragraph = block1 as Paragraph;
                     if (paragraph != null)
                     {
                         InlineUIContainer container = FindChartContainer(rChart.Name);

@@ -25,7 +25,7 @@ namespace ReportEditor
             // so turning gridlines back on shows the same colour.
             if (_selectedTable.GridLines.Value)
             {
-                ((Block)(_selectedTable._table)).BorderThickness = new Thickness(1);
+                _selectedTable._table.BorderThickness = new Thickness(1);
 
                 foreach (TableRowGroup trg in _selectedTable._table.RowGroups)
                 {
@@ -41,7 +41,7 @@ namespace ReportEditor
             }
             else
             {
-                ((Block)(_selectedTable._table)).BorderThickness = new Thickness(0);
+                _selectedTable._table.BorderThickness = new Thickness(0);
 
                 foreach (TableRowGroup trg in _selectedTable._table.RowGroups)
                 {
@@ -106,7 +106,7 @@ namespace ReportEditor
             g = new GridLengthConverter();
 
             t = _selectedTable._table;
-            t.Columns[(int)removeIndex].Width = ((GridLength)(g.ConvertFrom(((PropEditDouble)(sender as ValidatedPropEditDouble)).Value)));
+            t.Columns[removeIndex].Width = ((GridLength)(g.ConvertFrom((sender as ValidatedPropEditDouble).Value)));
 
             // The frame width is every column's width plus the left and right table borders. For
             // example, columns of 100 and 150 with 1-unit gridline borders give a figure width of
@@ -127,7 +127,7 @@ namespace ReportEditor
             i = ((PropCombo)sender).SelectedIndex;
 
             ((ReportDocument)Document).InUndoRedo = true;
-            ((PropEditDouble)_selectedTable.ColumnWidth).Value = Convert.ToInt32(_selectedTable._table.Columns[(int)i].Width.Value);
+            _selectedTable.ColumnWidth.Value = Convert.ToInt32(_selectedTable._table.Columns[i].Width.Value);
             ((ReportDocument)Document).InUndoRedo = false;
         }
 

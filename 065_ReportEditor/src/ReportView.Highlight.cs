@@ -26,7 +26,7 @@ namespace ReportEditor
 
             if (oReference.GetReferenceInfo() == "Enable")
             {
-                FocusManager.SetFocusedElement(this, (PhiTextBox)BControl.expContent());
+                FocusManager.SetFocusedElement(this, BControl.expContent());
                 BControl.FocusTagExpression();
                 ObjToFocus = BControl;
             }

@@ -19,7 +19,7 @@ namespace ReportEditor
                     previous = current;
                     combined = (global::System.ComponentModel.PropertyChangedEventHandler)global::System.Delegate.Combine(previous, value);
                     current = global::System.Threading.Interlocked.CompareExchange(ref propertyChanged, combined, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
 
             remove
@@ -31,7 +31,7 @@ namespace ReportEditor
                     previous = current;
                     reduced = (global::System.ComponentModel.PropertyChangedEventHandler)global::System.Delegate.Remove(previous, value);
                     current = global::System.Threading.Interlocked.CompareExchange(ref propertyChanged, reduced, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
 

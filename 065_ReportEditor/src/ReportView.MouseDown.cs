@@ -215,7 +215,7 @@ namespace ReportEditor
 
             // Reference comparison selects the column editor, but both branches apply the same
             // rule: only values of 1 or more pass.
-            if ((object)editor == columns)
+            if (editor == columns)
             {
                 if (value > 0)
                 {

@@ -155,7 +155,7 @@ namespace ReportEditor
 			// records a new entry.
 			if (!undoManager.InUndoRedo)
 			{
-				undoManager.Do((IMemento<ArrayList>)a);
+				undoManager.Do(a);
 			}
 		}
 

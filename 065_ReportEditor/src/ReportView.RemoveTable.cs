@@ -49,7 +49,7 @@ namespace ReportEditor
                 // A figure left with no blocks is taken out of its host paragraph. This only
                 // happens when its parent is a paragraph; otherwise it stays in place.
                 if ((oFigure.Blocks.Count == 0) && (oFigure.Parent is System.Windows.Documents.Paragraph))
-                    (oFigure.Parent as System.Windows.Documents.Paragraph).Inlines.Remove(oFigure as System.Windows.Documents.Inline);
+                    (oFigure.Parent as System.Windows.Documents.Paragraph).Inlines.Remove(oFigure);
                 // This returns true once the selected figure is reached, even if no table inside
                 // it matched and nothing was removed.
                 return true;

@@ -253,7 +253,7 @@ namespace ReportEditor
                                                 {
                                                     // Only the cell's first block is passed on; any
                                                     // later blocks in the cell are not read.
-                                                    strText = SearchInMyTable(((TableCell)c).Blocks.FirstBlock, strText);
+                                                    strText = SearchInMyTable(c.Blocks.FirstBlock, strText);
                                                     strText += "¢";
                                                 }
                                             }

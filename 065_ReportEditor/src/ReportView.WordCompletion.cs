@@ -105,7 +105,7 @@ namespace ReportEditor
                 RTBReport.CaretPosition = RTBReport.CaretPosition.GetNextInsertionPosition(LogicalDirection.Forward);
                 ++sameCount;
             }
-            ((UIElement)RTBReport).Focus();
+            RTBReport.Focus();
         }
 
         private void HandleMouseUp(Object sender, MouseButtonEventArgs e)
@@ -117,7 +117,7 @@ namespace ReportEditor
                     return;
                 RefreshAutoComplete(true);
                 isFocusHandled = false;
-                ((RoutedEventArgs)e).Handled = true;
+                e.Handled = true;
             }
         }
 

@@ -58,13 +58,13 @@ namespace TableTextUndo
             RTable oldTable = new RTable(pair.Value);
             // The current row count is read before anything changes so the reverse step saves the
             // state being replaced.
-            int oldRows = ((PropEditInt)oldTable.NumberOfRows).Value;
+            int oldRows = oldTable.NumberOfRows.Value;
             // a new UndoRedo is create for RedoList
             TableTextMemento newOldUndoRedoerstore = new TableTextMemento(_servicesHandleIndex, (PropEditInt)_interopNumberOfRows, oldRows, ((ReportDocument)(_reportView as ReportView).Document).CopyFlowDocument(), (ReportView)_reportView, (RTable)_newTable, _numberTable, _collectionTableForBackUp);
 
             // restore
             (_reportView as ReportView)._selectedTable = (RTable)_newTable;
-            ((PropEditInt)(_reportView as ReportView)._selectedTable.NumberOfRows).Value = _rows;
+            (_reportView as ReportView)._selectedTable.NumberOfRows.Value = _rows;
 
             // The document copy is swapped in after the row count is set, so the view then shows
             // the saved document, and the table dictionary must be rebuilt to point at its tables.

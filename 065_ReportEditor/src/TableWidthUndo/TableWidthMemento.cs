@@ -68,7 +68,7 @@ namespace TableWidthUndo
             // restore
             (_reportView as ReportView)._selectedTable = (RTable)_newTable;
             ((ReportDocument)(_reportView as ReportView).Document).InUndoRedo = true;
-            ((PropEditDouble)(_reportView as ReportView)._selectedTable.ColumnWidth).Value = _width;
+            (_reportView as ReportView)._selectedTable.ColumnWidth.Value = _width;
             ((ReportDocument)(_reportView as ReportView).Document).InUndoRedo = false;
 
             // Once the saved document is swapped in, the selected table is rebuilt from the

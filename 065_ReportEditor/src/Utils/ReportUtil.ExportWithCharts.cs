@@ -46,9 +46,9 @@ namespace ReportEditor.Utils
                         processed.Add(tagText);
 
                         string tagName = tagText.Substring(1);
-                        GeneralTagEnumerator enumerator = new GeneralTagEnumerator("@" + tagName, (Dictionary<string, string>)null);
+                        GeneralTagEnumerator enumerator = new GeneralTagEnumerator("@" + tagName, null);
                         if (enumerator.MoveNext()) {
-                            var current = ((TagEnumerator)enumerator).Current;
+                            var current = enumerator.Current;
                             KeyValuePair<EnumTagStringErrors, string> error = current.ErrorCode;
                             if (error.Key == EnumTagStringErrors.NoError) {
                                 ITag tag = enumerator.FindTag(current) as ITag;

@@ -27,8 +27,8 @@ namespace ReportEditor.Utils
         return false;
       if (rTable._figure == oFigure)
       {
-        ((AnchoredBlock) oFigure).Blocks.InsertAfter((Block) rTable._table, (Block) new Paragraph((Inline) new Run("Table" + count.ToString())));
-        ((AnchoredBlock) oFigure).Blocks.Remove((Block) rTable._table);
+                oFigure.Blocks.InsertAfter(rTable._table, new Paragraph(new Run("Table" + count.ToString())));
+                oFigure.Blocks.Remove(rTable._table);
         // The paragraph checked is the one after the block holding the figure, not after the
         // table; a lone empty run there is dropped so the placeholder leaves no blank line behind.
         Paragraph nextParagraph = block.NextBlock as Paragraph;
@@ -43,7 +43,7 @@ namespace ReportEditor.Utils
       }
       // Only a table that is the first block of a figure is searched; figures nested in its cell
       // paragraphs are followed recursively.
-      Table table = ((AnchoredBlock) oFigure).Blocks.FirstBlock as Table;
+      Table table = oFigure.Blocks.FirstBlock as Table;
       if (table == null)
         return false;
       foreach (TableRowGroup rowGroup in table.RowGroups)
@@ -138,7 +138,7 @@ namespace ReportEditor.Utils
               bitmapImage.BeginInit();
               bitmapImage.UriSource = new Uri(path);
               bitmapImage.EndInit();
-              ((Image) ((BlockUIContainer) block).Child).Source = (ImageSource) bitmapImage;
+              ((Image) ((BlockUIContainer) block).Child).Source = bitmapImage;
             }
           }
           // Add throws if two containers in the same block share an image name, unlike the merging
@@ -169,7 +169,7 @@ namespace ReportEditor.Utils
                     bitmapImage.BeginInit();
                     bitmapImage.UriSource = new Uri(path);
                     bitmapImage.EndInit();
-                    selector.TargetImage.Source = (ImageSource) bitmapImage;
+                    selector.TargetImage.Source = bitmapImage;
                   }
                 }
                 dictionary[selector.TargetImage.Name] = inline.ContentStart;

@@ -59,7 +59,7 @@ namespace ReportEditor.Utils
                 memoryStream = new MemoryStream(doc.FDocument);
                 try
                 {
-                    fromDoc.Load((Stream)memoryStream, DataFormats.Xaml);
+                    fromDoc.Load(memoryStream, DataFormats.Xaml);
                 }
                 finally
                 {
@@ -101,11 +101,11 @@ namespace ReportEditor.Utils
                         Match match2 = new Regex("Expr<([^\r\n]*?)>").Match(match1.Value);
                         if (match2 != null && match2.Groups[1].Value.Length != 0)
                         {
-                            ((ILogicalUnit)expr).SourceCode = match2.Groups[1].Value;
+                            expr.SourceCode = match2.Groups[1].Value;
                             if (!expressionDictionary.ContainsKey(match1.Value))
                             {
                                 expressionDictionary.Add(match1.Value, expr);
-                                compiler.Units.Add((ILogicalUnit)expr);
+                                compiler.Units.Add(expr);
                             }
                             plainText = plainText.Replace(match2.Value, "");
                         }
@@ -281,7 +281,7 @@ namespace ReportEditor.Utils
                 WPFHelpers.MockHelper.Mock.notification.printerName = printerSettings.PrinterName;
                 string printerName = WPFHelpers.MockHelper.Mock.notification.printerName;
                 string str1 = printerName;
-                string printServerName = (string)null;
+                string printServerName = null;
                 // A network queue such as "\\srv\Queue1" is split into the server "\\srv" and the
                 // queue "Queue1". A local name keeps a null server, which opens the local print
                 // server.
@@ -346,17 +346,17 @@ namespace ReportEditor.Utils
             PrintPageEventArgs e = (PrintPageEventArgs)args;
             float num1 = 0.0f;
             int num2 = 0;
-            float num3 = (float)e.MarginBounds.Left;
-            float num4 = (float)e.MarginBounds.Top;
+            float num3 = e.MarginBounds.Left;
+            float num4 = e.MarginBounds.Top;
             string str = null;
             // This is a fractional line capacity, so a partial line's worth of space still allows
             // one more whole line.
-            num1 = (float)e.MarginBounds.Height / ReportUtil.PrintFont.GetHeight(e.Graphics);
+            num1 = e.MarginBounds.Height / ReportUtil.PrintFont.GetHeight(e.Graphics);
             while (num2 < num1)
             {
                 if ((str = ReportUtil.LineReader.ReadLine()) != null)
                 {
-                    float num5 = num4 + (float)num2 * ReportUtil.PrintFont.GetHeight(e.Graphics);
+                    float num5 = num4 + num2 * ReportUtil.PrintFont.GetHeight(e.Graphics);
                     e.Graphics.DrawString(str, ReportUtil.PrintFont, Brushes.Black, num3, num5, new StringFormat());
                 }
                 else

@@ -62,7 +62,7 @@ namespace ReportEditor.Utils
 				temp.Insert(indx, "\\li600");
 
 				//updating fixed text
-				rtfText = temp.ToString() as string;
+				rtfText = temp.ToString();
 
 				//requesting with update to next found
 				spcl = rtfText.IndexOf("{\\pntxta .}", spcl + 1);

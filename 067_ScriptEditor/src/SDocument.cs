@@ -1422,13 +1422,13 @@ namespace ScriptEditor
 
                 if (this._enableLogic != null)
                 {
-                    ((IDisposable)this._enableLogic).Dispose();
+                    _enableLogic.Dispose();
                     this._enableLogic = null;
                 }
 
                 if (this._Service != null)
                 {
-                    ((IDisposable)this._Service).Dispose();
+                    _Service.Dispose();
                     this._Service = null;
                 }
 

@@ -37,7 +37,7 @@ namespace ScriptEditor.DockableWindows
         {
             m_oSView = new SView(oDocument);
 
-            ((FrameworkElement)m_oSView).Loaded += new RoutedEventHandler(View_Loaded);
+            m_oSView.Loaded += new RoutedEventHandler(View_Loaded);
 
             m_oSView.SelectDocPropertiesEvent += new SView.SelectDocPropertiesHandler(m_oSView_SelectDocPropertiesEvent);
 
@@ -73,7 +73,7 @@ namespace ScriptEditor.DockableWindows
 
         private void View_Loaded(Object sender, RoutedEventArgs e)
         {
-            OnLoaded(this, (EventArgs)e);
+            OnLoaded(this, e);
         }
 
         private void View_Selected(Object sender, MouseButtonEventArgs e)
@@ -223,7 +223,7 @@ namespace ScriptEditor.DockableWindows
         {
             if (m_oSView != null)
             {
-                ((FrameworkElement)m_oSView).Loaded -= new RoutedEventHandler(View_Loaded);
+                m_oSView.Loaded -= new RoutedEventHandler(View_Loaded);
                 m_oSView.SelectDocPropertiesEvent -= new SView.SelectDocPropertiesHandler(m_oSView_SelectDocPropertiesEvent);
                 m_oSView.Dispose();
                 m_oSView = null;

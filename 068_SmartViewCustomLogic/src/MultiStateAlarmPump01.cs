@@ -465,7 +465,7 @@ namespace SmartView.CustomLogic
         {
             // The picture only turns while On_Off is true; each call adds 25 degrees, so a full
             // turn takes about 15 calls (15 x 25 = 375).
-            if (On_Off.Value == (bool)true)
+            if (On_Off.Value == true)
             {
                 Image1.Angle = Image1.Angle + 25;
             }

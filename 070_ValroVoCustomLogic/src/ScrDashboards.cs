@@ -405,142 +405,142 @@ namespace ValroVo.CustomLogic
         {
             if (m_Rectangle2 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Rectangle2).Dispose();
+                m_Rectangle2.Dispose();
                 m_Rectangle2 = null;
             }
             if (m_Rectangle1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Rectangle1).Dispose();
+                m_Rectangle1.Dispose();
                 m_Rectangle1 = null;
             }
             if (m_UserObject1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject1).Dispose();
+                m_UserObject1.Dispose();
                 m_UserObject1 = null;
             }
             if (m_UserObject2 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject2).Dispose();
+                m_UserObject2.Dispose();
                 m_UserObject2 = null;
             }
             if (m_UserObject3 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject3).Dispose();
+                m_UserObject3.Dispose();
                 m_UserObject3 = null;
             }
             if (m_UserObject4 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject4).Dispose();
+                m_UserObject4.Dispose();
                 m_UserObject4 = null;
             }
             if (m_Image1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Image1).Dispose();
+                m_Image1.Dispose();
                 m_Image1 = null;
             }
             if (m_UserObject6 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject6).Dispose();
+                m_UserObject6.Dispose();
                 m_UserObject6 = null;
             }
             if (m_UserObject7 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject7).Dispose();
+                m_UserObject7.Dispose();
                 m_UserObject7 = null;
             }
             if (m_UserObject8 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject8).Dispose();
+                m_UserObject8.Dispose();
                 m_UserObject8 = null;
             }
             if (m_UserObject5 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject5).Dispose();
+                m_UserObject5.Dispose();
                 m_UserObject5 = null;
             }
             if (m_UserObject10 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject10).Dispose();
+                m_UserObject10.Dispose();
                 m_UserObject10 = null;
             }
             if (m_UserObject9 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_UserObject9).Dispose();
+                m_UserObject9.Dispose();
                 m_UserObject9 = null;
             }
             if (m_Bitmap1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Bitmap1).Dispose();
+                m_Bitmap1.Dispose();
                 m_Bitmap1 = null;
             }
             if (m_Label1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Label1).Dispose();
+                m_Label1.Dispose();
                 m_Label1 = null;
             }
             if (m_Label2 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Label2).Dispose();
+                m_Label2.Dispose();
                 m_Label2 = null;
             }
             if (m_Label3 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Label3).Dispose();
+                m_Label3.Dispose();
                 m_Label3 = null;
             }
             if (m_Label4 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Label4).Dispose();
+                m_Label4.Dispose();
                 m_Label4 = null;
             }
             if (m_Button5 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button5).Dispose();
+                m_Button5.Dispose();
                 m_Button5 = null;
             }
             if (m_Image2 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Image2).Dispose();
+                m_Image2.Dispose();
                 m_Image2 = null;
             }
             if (m_Button4 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button4).Dispose();
+                m_Button4.Dispose();
                 m_Button4 = null;
             }
             if (m_Image3 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Image3).Dispose();
+                m_Image3.Dispose();
                 m_Image3 = null;
             }
             if (m_Button1 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button1).Dispose();
+                m_Button1.Dispose();
                 m_Button1 = null;
             }
             if (m_Button2 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button2).Dispose();
+                m_Button2.Dispose();
                 m_Button2 = null;
             }
             if (m_Button3 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button3).Dispose();
+                m_Button3.Dispose();
                 m_Button3 = null;
             }
             if (m_Button6 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button6).Dispose();
+                m_Button6.Dispose();
                 m_Button6 = null;
             }
             if (m_Button7 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button7).Dispose();
+                m_Button7.Dispose();
                 m_Button7 = null;
             }
             if (m_Button8 != null)
             {
-                ((Graphics.Objects.ScriptObjects.IAbstractGObject)m_Button8).Dispose();
+                m_Button8.Dispose();
                 m_Button8 = null;
             }
             // Clearing the window field affects every instance, because m_oWindow is static. The

@@ -341,47 +341,47 @@ namespace SmartView.CustomLogic
         {
             if (m_Label2 != null)
             {
-                ((IAbstractGObject)m_Label2).Dispose();
+                m_Label2.Dispose();
                 m_Label2 = null;
             }
             if (m_Alarm1 != null)
             {
-                ((IAbstractGObject)m_Alarm1).Dispose();
+                m_Alarm1.Dispose();
                 m_Alarm1 = null;
             }
             if (m_Button1 != null)
             {
-                ((IAbstractGObject)m_Button1).Dispose();
+                m_Button1.Dispose();
                 m_Button1 = null;
             }
             if (m_Button2 != null)
             {
-                ((IAbstractGObject)m_Button2).Dispose();
+                m_Button2.Dispose();
                 m_Button2 = null;
             }
             if (m_Alarm3 != null)
             {
-                ((IAbstractGObject)m_Alarm3).Dispose();
+                m_Alarm3.Dispose();
                 m_Alarm3 = null;
             }
             if (m_Label3 != null)
             {
-                ((IAbstractGObject)m_Label3).Dispose();
+                m_Label3.Dispose();
                 m_Label3 = null;
             }
             if (m_Label4 != null)
             {
-                ((IAbstractGObject)m_Label4).Dispose();
+                m_Label4.Dispose();
                 m_Label4 = null;
             }
             if (m_Slider1 != null)
             {
-                ((IAbstractGObject)m_Slider1).Dispose();
+                m_Slider1.Dispose();
                 m_Slider1 = null;
             }
             if (m_AlarmEvent1 != null)
             {
-                ((IAbstractGObject)m_AlarmEvent1).Dispose();
+                m_AlarmEvent1.Dispose();
                 m_AlarmEvent1 = null;
             }
             if (m_oWindow != null)

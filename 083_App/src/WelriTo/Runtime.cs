@@ -29,7 +29,7 @@ namespace WelriTo
             string result;
             try
             {
-                dataBind = new OpcDataBind((Form)null, serverName);
+                dataBind = new OpcDataBind(null, serverName);
                 useV2Browse = forceV2;
                 itemDefs = new List<OPCItemDef>();
                 // The error text is returned before server and groups are set. The previous groups

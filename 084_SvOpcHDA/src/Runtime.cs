@@ -369,7 +369,7 @@ namespace SvOpcHDA
                 // and that case reports true without consulting the server's list.
                 if (val > 0)
                 {
-                    if (attrIDs.Contains((int)val))
+                    if (attrIDs.Contains(val))
                         return true;
                     else
                         return false;

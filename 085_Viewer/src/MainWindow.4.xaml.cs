@@ -27,7 +27,7 @@ namespace Viewer
                 menuItems = null;
             }
             menuItems = new List<System.Windows.Forms.ToolStripItem>();
-            menuItems.Add(new System.Windows.Forms.ToolStripMenuItem(connected ? string.Format(StringTable.Viewer_Connected, (object)IPAddress, Port) : StringTable.Viewer_Disconnected));
+            menuItems.Add(new System.Windows.Forms.ToolStripMenuItem(connected ? string.Format(StringTable.Viewer_Connected, IPAddress, Port) : StringTable.Viewer_Disconnected));
             menuItems.Add(new System.Windows.Forms.ToolStripSeparator());
             // The open entry is offered only while the viewer is closed.
             if (!isViewerOpen)

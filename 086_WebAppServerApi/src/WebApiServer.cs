@@ -313,7 +313,7 @@ namespace WebAppServerApi
                     {
                         if (property.Tag is DynamicVector)
                         {
-                            string vectorName = TagKey.FormatTagName(TagManager.GetVectorFullName((AbstractTypeString)(DynamicVector)property.Tag));
+                            string vectorName = TagKey.FormatTagName(TagManager.GetVectorFullName((DynamicVector)property.Tag));
                             nodeIndexed.Key = string.Format("{0};{1}", vectorName, property.Index).ToUpper();
                         }
                         else
@@ -379,7 +379,7 @@ namespace WebAppServerApi
                         s = "\"" + d.ToString(ConfigSuite.ProjectSettings.ProjectSettingsHandler.DateFormat + " " + ConfigSuite.ProjectSettings.ProjectSettingsHandler.TimeFormat, culture) + "\"";
                     }
                     else
-                        s = ((object)property.Value).ToString();
+                        s = property.Value.ToString();
                     nodeIndexed.Value = s;
 
                     // Backslashes in keys become '/' so that the key matches the form the pages

@@ -305,7 +305,7 @@ namespace WebAppServerApi.Controllers
                 {
                     if (graphicObject is GViewElement) //guard. Nested objects are only valid inside group object. GViewElement is not child of AbstractGObject
                         continue;
-                    if (!PermissionHandler.CanEditDoAction((IObjectSecurity)graphicObject, webViewer.CurrentUser.UserProfile))
+                    if (!PermissionHandler.CanEditDoAction(graphicObject, webViewer.CurrentUser.UserProfile))
                     {
                         disabledObjects.Add(graphicObject.Name.Text);
                         continue;

@@ -200,7 +200,7 @@ namespace WebAppServerApi.Controllers
                                 if (((ITag)tag).GetPropertyName(index) == member)
                                 {
                                     ITag parentTag = TagManager.GetRuntimeTagFromTagName(tagName.Substring(0, tagName.LastIndexOf('.'))) as ITag;
-                                    if (parentTag != null && !TagManager.IsDummyTag((ITypeString)parentTag))
+                                    if (parentTag != null && !TagManager.IsDummyTag(parentTag))
                                     {
                                         property = member;
                                         prop = index;
@@ -293,7 +293,7 @@ namespace WebAppServerApi.Controllers
                 return "";
             }
             string name;
-            TagEnumerator tenum = new VectorGeneralTagEnumerator(string.Concat("@", tagName), (Dictionary<string, string>)null);
+            TagEnumerator tenum = new VectorGeneralTagEnumerator(string.Concat("@", tagName), null);
             if (tenum.MoveNext() && tenum.Current.ErrorCode.Key == EnumTagStringErrors.NONE)
             {
                 name = tenum.Current.Parent.Replace("\\", "/") + '/' + tenum.Current.TagName;
@@ -400,15 +400,15 @@ namespace WebAppServerApi.Controllers
             string screenPath = Path.Combine(Paths.GraphicsPath, docName);
             GEditor editor = new GEditor();
             //Para evitar conflito com a inst©ncia jß criada do editor e pegar os screens tags default de outros arquivos
-            GDocument document = ((AbstractEditor)editor).CreateDocument(screenPath) as GDocument;
+            GDocument document = editor.CreateDocument(screenPath) as GDocument;
             if(document != null)
             {
                 //Algumas telas nŃo estŃo na pasta clientassets, devem estar nas pasta de test ou tutorial ent§o tem todo o caminho no nome
                 string name;
                 if(docName.Contains('/'))
-                    name = ((AbstractDocument)document).FullNameDocument.Replace("\\", "/");
+                    name = document.FullNameDocument.Replace("\\", "/");
                 else
-                    name = ((AbstractDocument)document).Name;
+                    name = document.Name;
                 if (name == docName)
                 {
                     screenTag = document.ScreenTags.Dic.ElementAtOrDefault(0);
@@ -537,7 +537,7 @@ namespace WebAppServerApi.Controllers
                     Kernel.Security.PermissionHandler.IsServerUpdate = false;
                 }
 
-                if (((IComparable)prop).CompareTo(value) != 0)
+                if (prop.CompareTo(value) != 0)
                 {
                     tag.Set();
                 }

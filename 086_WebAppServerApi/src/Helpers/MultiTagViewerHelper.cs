@@ -138,7 +138,7 @@ namespace WebAppServerApi.Helpers
         private static List<MultiTagViewerRowConfig> GetTagValues(string dataSource, List<MultiTagViewerItem> list,
             bool configUseCount, int configStartIndex, int configCount)
         {
-            var dataSourceTag = TagManager.GetRuntimeTagFromTagName(dataSource) as ITypeString;
+            var dataSourceTag = TagManager.GetRuntimeTagFromTagName(dataSource);
             return GetTagValues(dataSource, list, dataSourceTag, configUseCount, configStartIndex, configCount);
         }
 

@@ -165,7 +165,7 @@ namespace WebAppServerApi.Helpers
                 {
                     // Children are always read at their value, never at the member, because the
                     // member was used to pick the child.
-                    result += GetValuesFromTag(currentTag, (string)null) + "</>";
+                    result += GetValuesFromTag(currentTag, null) + "</>";
                     if (hasMember)
                     {
                         break;
@@ -296,9 +296,9 @@ namespace WebAppServerApi.Helpers
                 DynamicVector vector = taggy as DynamicVector;
                 // When the requested property index equals the vector's size property index, the
                 // size itself is returned instead of an element property.
-                if (vector != null && properties[i] == ((Vector1Dim)vector).Size1.Index)
+                if (vector != null && properties[i] == vector.Size1.Index)
                 {
-                    prop = ((Vector1Dim)vector).Size1;
+                    prop = vector.Size1;
                 }
 
                 if (prop == null)
@@ -315,7 +315,7 @@ namespace WebAppServerApi.Helpers
 
                     // A missing or dummy tag yields an empty key, except for property 1, where the
                     // name of the manager or vector is returned instead.
-                    if (actTaggy == null || TagManager.IsDummyTag((ITypeString)actTaggy))
+                    if (actTaggy == null || TagManager.IsDummyTag(actTaggy))
                     {
                         if (properties[i] != 1)
                         {
@@ -326,7 +326,7 @@ namespace WebAppServerApi.Helpers
                             result[i].Key = tag.ToUpper();
                             if (taggy is AbstractVector)
                             {
-                                result[i].Value = TagManager.GetVectorFullName((AbstractTypeString)(taggy as DynamicVector));
+                                result[i].Value = TagManager.GetVectorFullName(taggy as DynamicVector);
                             }
                             else if (taggy is TagManager)
                             {

@@ -19,20 +19,20 @@ namespace ColorConversion
 			switch (sector)
 			{
 				case 0:
-					return Color.FromArgb(alpha, (byte)255, rising, 0);
+					return Color.FromArgb(alpha, 255, rising, 0);
 				case 1:
-					return Color.FromArgb(alpha, falling, (byte)255, 0);
+					return Color.FromArgb(alpha, falling, 255, 0);
 				case 2:
-					return Color.FromArgb(alpha, 0, (byte)255, rising);
+					return Color.FromArgb(alpha, 0, 255, rising);
 				case 3:
-					return Color.FromArgb(alpha, 0, falling, (byte)255);
+					return Color.FromArgb(alpha, 0, falling, 255);
 				case 4:
-					return Color.FromArgb(alpha, rising, 0, (byte)255);
+					return Color.FromArgb(alpha, rising, 0, 255);
 				case 5:
-					return Color.FromArgb(alpha, (byte)255, 0, falling);
+					return Color.FromArgb(alpha, 255, 0, falling);
 				// Hue 255 lands here and repeats sector 0, so the scale wraps back to red.
 				case 6:
-					return Color.FromArgb(alpha, (byte)255, rising, 0);
+					return Color.FromArgb(alpha, 255, rising, 0);
 				default:
 					return Colors.Black;
 			}
@@ -69,8 +69,8 @@ namespace ColorConversion
 				hue = (6.0 * hue);
 				int sector = (int)Math.Floor(hue);
 				byte min = (byte)Math.Round(255.0 * value * (1.0 - saturation));
-				byte falling = (byte)Math.Round(255.0 * value * (1.0 - saturation * (hue - (double)sector)));
-				byte rising = (byte)Math.Round(255.0 * value * (1.0 - saturation * (1.0 - (hue - (double)sector))));
+				byte falling = (byte)Math.Round(255.0 * value * (1.0 - saturation * (hue - sector)));
+				byte rising = (byte)Math.Round(255.0 * value * (1.0 - saturation * (1.0 - (hue - sector))));
 				byte max = (byte)Math.Round(255.0 * value);
 				switch (sector)
 				{
@@ -87,7 +87,7 @@ namespace ColorConversion
 					case 5:
 						return Color.FromArgb(alpha, max, min, falling);
 					default:
-						return Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+						return Color.FromArgb(0, 0, 0, 0);
 				}
 			}
 			// Saturation of zero or less gives gray, truncated here rather than rounded.
@@ -97,9 +97,9 @@ namespace ColorConversion
 
 		public HsvColor ToHsv(Color color)
 		{
-			double red = (double)(int)color.R / 255.0;
-			double green = (double)(int)color.G / 255.0;
-			double blue = (double)(int)color.B / 255.0;
+			double red = color.R / 255.0;
+			double green = color.G / 255.0;
+			double blue = color.B / 255.0;
 			double max = Math.Max(red, Math.Max(green, blue));
 			double min = Math.Min(red, Math.Min(green, blue));
 			double hue = 0.0;

@@ -21,21 +21,21 @@ namespace ColorConversion
             switch ((int)(hue / 255))
             {
                 case 0:
-                    return System.Windows.Media.Color.FromArgb(alpha, (byte)255, rising, (byte)0);
+                    return System.Windows.Media.Color.FromArgb(alpha, 255, rising, 0);
                 case 1:
-                    return System.Windows.Media.Color.FromArgb(alpha, falling, (byte)255, (byte)0);
+                    return System.Windows.Media.Color.FromArgb(alpha, falling, 255, 0);
                 case 2:
-                    return System.Windows.Media.Color.FromArgb(alpha, (byte)0, (byte)255, rising);
+                    return System.Windows.Media.Color.FromArgb(alpha, 0, 255, rising);
                 case 3:
-                    return System.Windows.Media.Color.FromArgb(alpha, (byte)0, falling, (byte)255);
+                    return System.Windows.Media.Color.FromArgb(alpha, 0, falling, 255);
                 case 4:
-                    return System.Windows.Media.Color.FromArgb(alpha, rising, (byte)0, (byte)255);
+                    return System.Windows.Media.Color.FromArgb(alpha, rising, 0, 255);
                 case 5:
-                    return System.Windows.Media.Color.FromArgb(alpha, (byte)255, (byte)0, falling);
+                    return System.Windows.Media.Color.FromArgb(alpha, 255, 0, falling);
                 case 6:
                     // Reached only at hue exactly 255 (1530 / 255 = 6), where rising is 0, so the
                     // wheel closes back to pure red.
-                    return System.Windows.Media.Color.FromArgb(alpha, (byte)255, rising, (byte)0);
+                    return System.Windows.Media.Color.FromArgb(alpha, 255, rising, 0);
                 default:
                     // Any hue above 255 ends up here and gives black.
                     return System.Windows.Media.Colors.Black;
@@ -93,7 +93,7 @@ double saturation, double value)
                     return System.Windows.Media.Color.FromArgb(alpha, v, p, q);
                 default:
                     // Reached only for a negative hue, and gives transparent black.
-                    return System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+                    return System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             }
         }
 

@@ -634,8 +634,8 @@ namespace WPFHelpers
                         // The '@' prefix is put back on the suggestions only if the user typed it.
                         // Matching ignores case.
                         var tmp = isTag ? TagManager.TagsMap.Values.Where(item => (item is ITypeString) && (item as ITypeString).AtomicName.StartsWith(str2, StringComparison.InvariantCultureIgnoreCase)).Select(
-                            (Func<object, MyCompletionData>)(tag => new MyCompletionData("@" + (tag as ITypeString).AtomicName))) : TagManager.TagsMap.Values.Where(item => (item is ITypeString) && (item as ITypeString).AtomicName.StartsWith(str2, StringComparison.InvariantCultureIgnoreCase)).Select((Func<object, MyCompletionData>)(tag => new MyCompletionData((tag as ITypeString).AtomicName)));
-                        completionData.AddRange((IEnumerable<ICompletionData>)tmp);
+                            tag => new MyCompletionData("@" + (tag as ITypeString).AtomicName)) : TagManager.TagsMap.Values.Where(item => (item is ITypeString) && (item as ITypeString).AtomicName.StartsWith(str2, StringComparison.InvariantCultureIgnoreCase)).Select(tag => new MyCompletionData((tag as ITypeString).AtomicName));
+                        completionData.AddRange(tmp);
                     }
                 }
 

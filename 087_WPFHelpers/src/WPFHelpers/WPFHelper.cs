@@ -425,7 +425,7 @@ namespace WPFHelpers
             // An absent HistoryID property returns null instead of throwing.
             var prop = dataContext.GetType().GetProperty("HistoryID");
 
-            if (prop != (PropertyInfo)null)
+            if (prop != null)
                 return prop.GetValue(dataContext, null);
 
             return null;

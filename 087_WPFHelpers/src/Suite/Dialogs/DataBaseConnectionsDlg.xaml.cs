@@ -796,7 +796,7 @@ namespace Suite.Dialogs
                         {
                             error = ". " + Strings.ImportFailed_Version;
                             string fileName = fd.FileName.Split('\\').Last();
-                            Logger.Log(LogLevel.MessageSeverity.Some, new MessageData(string.Format(Strings.DatabaseConnection_ImportFail, fileName) + error, "", (string)null, ""));
+                            Logger.Log(LogLevel.MessageSeverity.Some, new MessageData(string.Format(Strings.DatabaseConnection_ImportFail, fileName) + error, "", null, ""));
                             break;
                         }
                     }

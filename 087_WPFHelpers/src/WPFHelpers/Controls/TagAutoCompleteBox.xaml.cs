@@ -749,11 +749,11 @@ namespace WPFHelpers.Controls
 						{
 							if (t is TagManager)
 							{
-								collection = ((List<ITypeString>)((TagManager)t).Tags.Select(tag => tag as ITypeString).ToList());
+								collection = ((TagManager)t).Tags.Select(tag => tag as ITypeString).ToList();
 							}
 							else
 							{
-								collection.Add(t as ITypeString);
+								collection.Add(t);
 							}
 						}
 					}

@@ -217,7 +217,7 @@ namespace WPFHelpers.DataVirtualization
             if (items != null)
                 CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             else
-                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(e.Action, (object?)firstItem, start));
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(e.Action, firstItem, start));
         }
 
         /// <summary>

@@ -144,14 +144,14 @@ namespace WPFHelpers.Dialogs
 			// A new list is copied so the result does not share the grid's live collection.
 			driverStructureInt.Items = new List<DriverStructureItem>(iList);
 			driverStructureInt.DataType = ((cbDataType.SelectedItem != null) ? cbDataType.SelectedItem.ToString() : "");
-			((Selector)cbDataType).SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
+            cbDataType.SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
 			base.DialogResult = true;
 		}
 
 		private void btnCancel_Click(object sender, RoutedEventArgs e)
 		{
 			base.DialogResult = false;
-			((Selector)cbDataType).SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
+            cbDataType.SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
 		}
 
 		private void CbDataType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -166,9 +166,9 @@ namespace WPFHelpers.Dialogs
 			// members as they are.
 			if (e.RemovedItems != null && e.RemovedItems.Count > 0 && MessageBox.Show(StringTable.DriverStructureConfig_ChangeType_Question, StringTable.Question, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
 			{
-				((Selector)cbDataType).SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
-				((Selector)cbDataType).SelectedItem = e.RemovedItems[0].ToString();
-				((Selector)cbDataType).SelectionChanged += new SelectionChangedEventHandler(CbDataType_SelectionChanged);
+                cbDataType.SelectionChanged -= new SelectionChangedEventHandler(CbDataType_SelectionChanged);
+                cbDataType.SelectedItem = e.RemovedItems[0].ToString();
+                cbDataType.SelectionChanged += new SelectionChangedEventHandler(CbDataType_SelectionChanged);
 				return;
 			}
 			// The name is only auto-suggested when it is empty or its base (text before a trailing

@@ -105,7 +105,7 @@ namespace WPFHelpers.Utils
             GEngineHelper.funcError.Add(name);
             GEngineHelper.openAfterError.Clear();
             GEngineHelper.funcInit.Clear();
-            RuntimeLogger.Log(MessageSeverity.Error, new MessageData(string.Format(StringTable.MsgError_GraphicDllDoesntExist, (object) name, (object) NetworkHelper.LocalMachineName, (object) NetworkHelper.LocalIPAddress, (object) Program.RemotePort), name, ex));
+            RuntimeLogger.Log(MessageSeverity.Error, new MessageData(string.Format(StringTable.MsgError_GraphicDllDoesntExist, name, NetworkHelper.LocalMachineName, NetworkHelper.LocalIPAddress, Program.RemotePort), name, ex));
           }
         }
       }
@@ -116,7 +116,7 @@ namespace WPFHelpers.Utils
         {
           GEngineHelper.openAfterError.Clear();
           GEngineHelper.funcInit.Clear();
-          RuntimeLogger.Log(MessageSeverity.Error, new MessageData(string.Format(StringTable.MsgError_GraphicDllDoesntExist, (object) GEngineHelper.funcError[index], (object) NetworkHelper.LocalMachineName, (object) NetworkHelper.LocalIPAddress, (object) Program.RemotePort), GEngineHelper.funcError[index]));
+          RuntimeLogger.Log(MessageSeverity.Error, new MessageData(string.Format(StringTable.MsgError_GraphicDllDoesntExist, GEngineHelper.funcError[index], NetworkHelper.LocalMachineName, NetworkHelper.LocalIPAddress, Program.RemotePort), GEngineHelper.funcError[index]));
         }
       }
       GEngineHelper.showDebugInfo = false;

@@ -236,7 +236,7 @@ namespace Suite
 					{
 						MasterListenerHelper = new MasterListenerClientHelper(NetworkHelper.LocalIPAddress);
 					}
-					if (MasterListenerHelper.ServerStatus((double)10000) == RedundancyHelper.StatusOfServer.Running)
+					if (MasterListenerHelper.ServerStatus(10000) == RedundancyHelper.StatusOfServer.Running)
 					{
 						Flags.Fill = System.Windows.Media.Brushes.Blue;
 					}
@@ -404,7 +404,7 @@ namespace Suite
 			LogicalFactory logical = new LogicalFactory();
 			ILogicalCompiler sourceCode = logical.CreateCompilerScript(false);
 			sourceCode.Compile(true);
-			((IDisposable)sourceCode).Dispose();
+            sourceCode.Dispose();
 			logical.Dispose();
 		}
 

@@ -74,7 +74,7 @@ namespace Suite
         /// <summary>The selection handler run by hand for the current view (Activate).</summary>
         private void _xamLytAnchorablePane_IsSelectedChanged(object sender)
         {
-            OnActiveViewChanged(currentView, (SelectionChangedEventArgs)null);
+            OnActiveViewChanged(currentView, null);
         }
 
         /// <summary>The logical scripts are compiled in the background while the window starts (CompileLogicalScripts).</summary>

@@ -347,7 +347,7 @@ namespace Suite
             string textFontFamily = (e.Source as Microsoft.Windows.Controls.Ribbon.RibbonComboBox).Text;
             string selectedFonFamily = ((ContentControl)((object[])e.AddedItems)[0]).Content.ToString();
 
-            string FontSize = ((ContentControl)item).Content.ToString();
+            string FontSize = item.Content.ToString();
             // Nothing is sent when no view is open.
             if (FontSize.Length == 0 || this.currentView == null) return;
 
@@ -377,13 +377,13 @@ namespace Suite
             var item = comboBox.SelectedItem as RibbonComboBoxItem;
             if (item == null) return;
 
-            string FontSize = ((ContentControl)item).Content.ToString();
+            string FontSize = item.Content.ToString();
             if (FontSize.Length == 0) return;
 
             // The chosen size is multiplied by 1.35 before it reaches the view, so picking 12
             // sends "ChangeFontSize 16.2". UpdateFontSizeBox divides by the same factor, so both
             // places must change together.
-            FontSize = Convert.ToString((double)((ContentControl)item).Content * 1.35);
+            FontSize = Convert.ToString((double)item.Content * 1.35);
             if (this.currentView == null) return;
             this.currentView.MenuCommand("ChangeFontSize " + FontSize);
         }
@@ -446,16 +446,16 @@ namespace Suite
         {
             var t_weight = ((ReportEditor.ReportView)((ReportEditor.DockableWindows.ReportDock)this.currentView).Container)
                 .RTBReport.Selection.GetPropertyValue(TextElement.FontWeightProperty);
-            ((RibbonToggleButton)SetBold).IsChecked = t_weight != DependencyProperty.UnsetValue && t_weight != null && t_weight.Equals(FontWeights.Bold);
+            SetBold.IsChecked = t_weight != DependencyProperty.UnsetValue && t_weight != null && t_weight.Equals(FontWeights.Bold);
 
             var t_style = ((ReportEditor.ReportView)((ReportEditor.DockableWindows.ReportDock)this.currentView).Container)
                 .RTBReport.Selection.GetPropertyValue(TextElement.FontStyleProperty);
-            ((RibbonToggleButton)SetItalic).IsChecked = t_style != DependencyProperty.UnsetValue && t_style != null && t_style.Equals(FontStyles.Italic);
+            SetItalic.IsChecked = t_style != DependencyProperty.UnsetValue && t_style != null && t_style.Equals(FontStyles.Italic);
 
 
             var t_deco = ((ReportEditor.ReportView)((ReportEditor.DockableWindows.ReportDock)this.currentView).Container)
                 .RTBReport.Selection.GetPropertyValue(Inline.TextDecorationsProperty);
-            ((RibbonToggleButton)SetUnderline).IsChecked = t_deco != DependencyProperty.UnsetValue && t_deco != null && ((TextDecorationCollection)t_deco).Count > 0;
+            SetUnderline.IsChecked = t_deco != DependencyProperty.UnsetValue && t_deco != null && ((TextDecorationCollection)t_deco).Count > 0;
         }
         #endregion Action Helpers Font
         #endregion RibbonTab Start

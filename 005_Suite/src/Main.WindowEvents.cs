@@ -101,7 +101,7 @@ namespace Suite
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                ApplicationMenu u = RibbonApplicationMenu.RibbonPopout as ApplicationMenu;
+                ApplicationMenu u = RibbonApplicationMenu.RibbonPopout;
 
                 // Only recent projects whose files still exist are listed. The work runs through
                 // Dispatcher.Invoke because the menu may only be touched on the UI thread.
@@ -323,7 +323,7 @@ namespace Suite
                         tmp = TreeView_New_Graph_Name.Substring(0, TreeView_New_Graph_Name.Length - 4);
                     }
 
-                    var startupScreen = ((ComboBox)cmbStartupScreen).Items
+                    var startupScreen = cmbStartupScreen.Items
                         .Cast<RibbonComboBoxItem>()
                         .Where(item => ((string)item.Content).Trim().Equals(tmp, StringComparison.OrdinalIgnoreCase))
                         .ToList();
@@ -390,15 +390,15 @@ namespace Suite
             int cur_sel_index = -1;
             // The text is read before the combo is refilled, because refilling replaces the items.
             // Index -1 clears the selection when the text is no longer listed.
-            string currentSelection = ((ComboBox)cmbStartupScreen).Text;
+            string currentSelection = cmbStartupScreen.Text;
 
             fill_startup_scr_cmb();
 
-            var strListItem = ((ComboBox)cmbStartupScreen).Items.Cast<RibbonComboBoxItem>().Where(item => ((string)item.Content).Equals(currentSelection)).ToList();
+            var strListItem = cmbStartupScreen.Items.Cast<RibbonComboBoxItem>().Where(item => ((string)item.Content).Equals(currentSelection)).ToList();
             if (strListItem.Count > 0)
-                cur_sel_index = ((ComboBox)cmbStartupScreen).Items.IndexOf(strListItem[0]);
+                cur_sel_index = cmbStartupScreen.Items.IndexOf(strListItem[0]);
 
-            ((ComboBox)cmbStartupScreen).SelectedIndex = cur_sel_index;
+            cmbStartupScreen.SelectedIndex = cur_sel_index;
         }
 
         #endregion startup screen stuff

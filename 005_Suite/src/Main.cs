@@ -68,7 +68,7 @@ namespace Suite
             if (currentView is ReportDock && ((currentView as ReportDock).Container is ReportView) && currentView.Document != null)
             {
                 ((currentView as ReportDock).Container as ReportView).RTBReport.SelectionChanged += new RoutedEventHandler(OnReportSelectionChanged);
-                (currentView.Document as INotifyPropertyChanged).PropertyChanged += new PropertyChangedEventHandler(OnReportPropertyChanged);
+                currentView.Document.PropertyChanged += new PropertyChangedEventHandler(OnReportPropertyChanged);
 
                 // The colour button resets to opaque black until a selection in the report reports
                 // its own foreground.

@@ -439,7 +439,7 @@ namespace Suite
             // Setter: non-numeric content is not stored but still raises the change notification.
             set
             {
-                ComboBoxItem x = value as ComboBoxItem;
+                ComboBoxItem x = value;
 
                 if (x != null && x.Content != null)
                 {

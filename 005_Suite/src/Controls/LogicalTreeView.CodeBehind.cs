@@ -1309,7 +1309,7 @@ namespace Suite.Controls
                         // The lambda reads the sPath and oItem fields when it runs on the UI
                         // thread, not when it is queued, so it uses whatever values are current at
                         // that moment.
-                        Dispatcher.BeginInvoke((Action)(() =>
+                        Dispatcher.BeginInvoke(() =>
                         {
                             LogicalTreeNodeEditor editorNode = getEditorNode(sPath);
 
@@ -1396,7 +1396,7 @@ namespace Suite.Controls
                                 showItem(logicalNode);
                                 logicalNode.IsSelected = true;
                             }
-                        }));
+                        });
                     }
                 }
                 Thread.Sleep(10);
@@ -1620,7 +1620,7 @@ namespace Suite.Controls
                 {
                     if (editorNode.Editor.IncludeDocsInLogicalTree)
                     {
-                        editorNode.Items = Sort(editorNode.Items, elto) as ObservableCollection<LogicalTreeNodeBase>;
+                        editorNode.Items = Sort(editorNode.Items, elto);
 
                         foreach (LogicalTreeNodeBase item in editorNode.Items)
                         {

@@ -315,7 +315,7 @@ namespace Suite.Controls
                 string oldUserObjectName = templateFolder + System.IO.Path.GetFileNameWithoutExtension(Path);
                 // Every graphics document is loaded, so all parents referring to the user object
                 // get the new name.
-                foreach (Editors.IDocument userObjectDocument in ((AbstractEditor)new GEditor()).LoadAllDocuments())
+                foreach (Editors.IDocument userObjectDocument in new GEditor().LoadAllDocuments())
                 {
                     ((GDocument)userObjectDocument).UpdateUserObjectsParentsName(oldUserObjectName, templateFolder + newName);
                 }
@@ -410,7 +410,7 @@ namespace Suite.Controls
                                 {
                                     RBSDocument rbsDocument = (RBSDocument)editor.CreateDocument(newRbsPath);
                                     if (rbsDocument != null)
-                                        ((AbstractDocument)rbsDocument).BuildDll(false);
+                                        rbsDocument.BuildDll(false);
                                 }
 
                                 // The library named after nodeLabel is removed from the moved
@@ -665,7 +665,7 @@ namespace Suite.Controls
                     {
                         foreach (TDock dock in otherDocks)
                         {
-                            ((ManagedContent)dock).Close();
+                            dock.Close();
                         }
                     }
 
@@ -703,23 +703,23 @@ namespace Suite.Controls
                     switch (editorType)
                     {
                         case "AlarmsEditor.AEditor":
-                            ((AbstractDocument)(ADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((ADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "ScriptEditor.SEditor":
-                            ((AbstractDocument)(SDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((SDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "Graphics.GEditor":
-                            ((AbstractDocument)(GDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((GDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "VXLEditor.VXLEditor":
-                            ((AbstractDocument)(VXLDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((VXLDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "TagsEditor.TEditor":
-                            ((AbstractDocument)(TDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((TDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "DriverEditor.DriverEditor":
                             DriverDocument driverDocument = (DriverDocument)editor.CreateDocument(newFilePath);
-                            ((AbstractDocument)driverDocument).BuildDll(false);
+                            driverDocument.BuildDll(false);
                             // Snmp drivers keep a side file named after the full document file.
                             // For example, Plc.ext.ini moves to <newName>.ext.ini.
                             if (driverDocument.DriverType == "Snmp")
@@ -733,36 +733,36 @@ namespace Suite.Controls
                             }
                             break;
                         case "RecipeEditor.RecipeEditor":
-                            ((AbstractDocument)(RecipeDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((RecipeDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "TunnelingEditor.TunEditor":
-                            ((AbstractDocument)(TunDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((TunDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "EventsEditor.Events_Editor":
                             EventsDocument eventsDocument = (EventsDocument)editor.CreateDocument(newFilePath);
-                            ((AbstractDocument)eventsDocument).BuildDll(false);
-                            ((AbstractDocument)eventsDocument).Save();
+                            eventsDocument.BuildDll(false);
+                            eventsDocument.Save();
                             break;
                         case "HistoryEditor.HistEditor":
-                            ((AbstractDocument)(HistoryDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((HistoryDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "OPCDAClientEditor.OPCDAEditor":
-                            ((AbstractDocument)(OPCDADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((OPCDADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "OPCDAClientEditor.OPCUAEditor":
-                            ((AbstractDocument)(OPCUADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((OPCUADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "ReportEditor.RepEditor":
-                            ((AbstractDocument)(ReportDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((ReportDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "OPCHDAClientEditor.OPCHDAEditor":
-                            ((AbstractDocument)(OPCHDADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((OPCHDADocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "RuleBasedSystemEditor.RBSEditor":
-                            ((AbstractDocument)(RBSDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((RBSDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         case "DatabaseEditor.DBEditor":
-                            ((AbstractDocument)(DBDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
+                            ((DBDocument)editor.CreateDocument(newFilePath)).BuildDll(false);
                             break;
                         default:
                             documentBuilt = false;
@@ -844,14 +844,14 @@ namespace Suite.Controls
                 {
                     GDocument graphicsDocument = (GDocument)editor.CreateDocument(newPath + "." + editor.Extention);
                     graphicsDocument.LoadAllContainers(false);
-                    ((AbstractDocument)graphicsDocument).Save();
+                    graphicsDocument.Save();
                 }
                 else if (editor is TGroupEditor)
                 {
                     TagsGroupDocument tagsGroupDocument = (TagsGroupDocument)editor.CreateDocument(newPath + "." + editor.Extention);
                     // The tags group dictionary is refreshed only when the group has an Id.
                     if (!string.IsNullOrEmpty(tagsGroupDocument.Id))
-                        TagManager.UpdateTagsGroupDic(tagsGroupDocument.Id, ((AbstractDocument)tagsGroupDocument).FullNameDocument);
+                        TagManager.UpdateTagsGroupDic(tagsGroupDocument.Id, tagsGroupDocument.FullNameDocument);
                 }
             }
 

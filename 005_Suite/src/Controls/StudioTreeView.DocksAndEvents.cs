@@ -128,7 +128,7 @@ namespace Suite.Controls
                     }
                 }
 
-                ((ManagedContent)dockableWindow).Close();
+                dockableWindow.Close();
             }
 
             return true;
@@ -142,7 +142,7 @@ namespace Suite.Controls
         {
             (openDockableWindow switch
             {
-                TagsEditor.DockableWindow.TDock tDock => (DockableContent)tDock,
+                TagsEditor.DockableWindow.TDock tDock => tDock,
                 TagsGroupEditor.DockableWindows.TagsGroupDock groupDock => groupDock,
                 Graphics.DockableWindows.GraphicsDock graphicsDock => graphicsDock,
                 ScriptEditor.DockableWindows.ScriptDock scriptDock => scriptDock,

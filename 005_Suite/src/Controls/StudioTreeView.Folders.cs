@@ -59,7 +59,7 @@ namespace Suite.Controls
                 // Images folders always get the images icon, whatever folderType says.
                 if (SelectedNode.IsImages)
                 {
-                    node.Icon = Res.LoadBmpPackedImage(@"/Icons/ImagesFolder.png", (string)null);
+                    node.Icon = Res.LoadBmpPackedImage(@"/Icons/ImagesFolder.png", null);
                 }
                 else
                 {

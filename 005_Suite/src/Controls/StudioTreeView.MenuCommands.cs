@@ -108,7 +108,7 @@ namespace Suite.Controls
                                         {
                                             foreach (var gbrush in getBrushProp.Brushes)
                                             {
-                                                var gpropBrush = gbrush.Value as Graphics.Objects.Properties.GPropBrush;
+                                                var gpropBrush = gbrush.Value;
                                                 // Dynamic brushes export the picture of every
                                                 // dynamic colour that is an image brush; static
                                                 // brushes only export the picture of the selected

@@ -256,7 +256,7 @@ namespace Suite.Controls
             }
             if (sender is PhiTextBox)
             {
-                ((TagAutoCompleteBox)(PhiTextBox)sender).tbFocusableChanged =
+                ((PhiTextBox)sender).tbFocusableChanged =
                     new System.Windows.DependencyPropertyChangedEventHandler(TextBox_FocusableChanged);
                 ((PhiTextBox)sender).SelectAll();
             }

@@ -175,7 +175,7 @@ namespace Suite.Controls
 
                 if (source is StudioTreeNode)
                 {
-                    StudioTreeNode node = source as StudioTreeNode;
+                    StudioTreeNode node = source;
                     base.AllowDrop = true;
 
                     node.IsSelected = true;

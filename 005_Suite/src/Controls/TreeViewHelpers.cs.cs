@@ -52,9 +52,9 @@ namespace Suite.Controls
                     if (System.Windows.MessageBoxResult.Yes != driveAnswer)
                         continue;
 
-                    var parentNode = (StudioTreeNode)((FrameworkElement)SelectedNode).Parent;
+                    var parentNode = (StudioTreeNode)SelectedNode.Parent;
                     RemoveSubFolders(new DirectoryInfo(DriveSelectedNode.Path), ref parentNode, false);
-                    ((CollectionView)DriveSelectedNode.Items).Refresh();
+                    DriveSelectedNode.Items.Refresh();
 
                     if (0 == Directory.GetFiles(DriveSelectedNode.Path).Length &&
                         0 == Directory.GetDirectories(DriveSelectedNode.Path).Length)
@@ -73,7 +73,7 @@ namespace Suite.Controls
                 return;
 
             childNode = SelectedNode;
-            oParentFolder = (StudioTreeNode)((FrameworkElement)SelectedNode).Parent;
+            oParentFolder = (StudioTreeNode)SelectedNode.Parent;
 
             // Nodes directly under the root are never removed and get no prompt.
             if (oParentFolder == _root)

@@ -57,8 +57,8 @@ namespace Suite.Dialogs
 
             // Each ComboBox gets its own set of Borders because a WPF element can have only one
             // parent. With the XAML width of 200, each swatch is 175 by 10.
-            Border[] standardColors = ConvertTo(((FrameworkElement)_primaryColor).Width - 25, 10);
-            Border[] secundaryColors = ConvertTo(((FrameworkElement)_secundaryColor).Width - 25, 10);
+            Border[] standardColors = ConvertTo(_primaryColor.Width - 25, 10);
+            Border[] secundaryColors = ConvertTo(_secundaryColor.Width - 25, 10);
 
             for (int i = 0; i < standardColors.Length; i++)
             {

@@ -849,7 +849,7 @@ namespace Suite.Dialogs
                                 // Compression fills the first half of the progress bar. For
                                 // example, file 4 of 10 shows 0.2, and sending then covers 0.5 to
                                 // 1.0.
-                                double porcent = ((double)i / (double)filesPath.Length) * 0.5;
+                                double porcent = (i / (double)filesPath.Length) * 0.5;
                                 string msg = string.Format(StringTable.RemoteTools_ProjectUpload_CompressingProgress, i, filesPath.Length, filesPath[i]);
                                 ProgressBarPopup.Update(porcent, msg);
                             }
@@ -865,7 +865,7 @@ namespace Suite.Dialogs
                     long accu = 0;
                     while (!finished)
                     {
-                        var porcent = ((double)accu / (double)total) * 0.5 + 0.5;
+                        var porcent = (accu / (double)total) * 0.5 + 0.5;
                         var msg = string.Format(StringTable.RemoteTools_ProjectUpload_SendingProgress, accu / 1024, total / 1024);
                         ProgressBarPopup.Update(porcent, msg);
 
@@ -1953,7 +1953,7 @@ namespace Suite.Dialogs
                     // type is dropped.
                     if (msg.m_Type == MessageType.Command)
                     {
-                        Dispatcher.BeginInvoke((Action)delegate ()
+                        Dispatcher.BeginInvoke(delegate ()
                         {
                             MessageData.RuntimeMessageCallback(msg);
                         });
@@ -1961,7 +1961,7 @@ namespace Suite.Dialogs
                 }
                 MessageData.RuntimeLoggerShowCallback?.Invoke();
 
-                Dispatcher.BeginInvoke((Action)delegate ()
+                Dispatcher.BeginInvoke(delegate ()
                 {
                     logWindow.RefreshWindow();
                 });

@@ -43,7 +43,7 @@ namespace ImageViewing
             imagesEditor = main.IsViewOpened(file = System.IO.Path.Combine(folder, "Images.img"));
             if (imagesEditor != null)
             {
-                main.Activate((Editors.IView)imagesEditor);
+                main.Activate(imagesEditor);
 
                 imageEditorDock = imagesEditor as ImagesDock;
                 // A view that is not an ImagesDock stays active, but no image is selected.
@@ -63,7 +63,7 @@ namespace ImageViewing
             if (imagesEditor == null)
                 return;
 
-            main.Activate((Editors.IView)imagesEditor);
+            main.Activate(imagesEditor);
 
             imageEditorDock = imagesEditor as ImagesDock;
             if (imageEditorDock == null)

@@ -184,10 +184,10 @@ namespace Model
                         // nodes; anything else becomes a nested TagVectorNode that uses the
                         // element as its Source and fills at once, so the whole array tree is
                         // built eagerly and nesting depth sets recursion depth.
-                        if (((AbstractVector)vector1Dim).getSample() is ITag)
+                        if (vector1Dim.getSample() is ITag)
                         {
                             int i = 0;
-                            while (i < ((AbstractVector)vector1Dim).Count)
+                            while (i < vector1Dim.Count)
                             {
                                 LogicalTreeNodeLogicalObject logicalTreeNodeLogicalObject = new LogicalTreeNodeLogicalObject(this, this.Document, (IReferencedObject)vector1Dim[i]);
                                 this.Items.Add(logicalTreeNodeLogicalObject);
@@ -198,7 +198,7 @@ namespace Model
                         else
                         {
                             int i = 0;
-                            while (i < ((AbstractVector)vector1Dim).Count)
+                            while (i < vector1Dim.Count)
                             {
                                 TagVectorNode tagVectorNode = new TagVectorNode(this, this.Document, (IReferencedObject)vector1Dim[i], vector1Dim[i]);
                                 this.Items.Add(tagVectorNode);
@@ -211,7 +211,7 @@ namespace Model
                     if (this.Source is Vector2Dim)
                     {
                         Vector2Dim vector2Dim = (Vector2Dim)this.Source;
-                        if (((AbstractVector)vector2Dim).getSample() is ITag)
+                        if (vector2Dim.getSample() is ITag)
                         {
                             int i = 0;
                             // Row-major order with sizes re-read on every pass. Size1 = 2 and
@@ -251,7 +251,7 @@ namespace Model
                     if (this.Source is Vector3Dim)
                     {
                         Vector3Dim vector3Dim = (Vector3Dim)this.Source;
-                        if (((AbstractVector)vector3Dim).getSample() is ITag)
+                        if (vector3Dim.getSample() is ITag)
                         {
                             // k runs fastest. A 2 x 2 x 2 array gives 8 children, starting
                             // [0,0,0], [0,0,1], [0,1,0].

@@ -151,7 +151,7 @@ internal partial class TagTreeNode : LogicalTreeNodeDocument
 				// The sample element decides the node kind for the whole vector: tag elements
 				// become leaf logical-object nodes, anything else becomes a nested TagTreeNode
 				// that expands recursively.
-				if ((vector1Dim as AbstractVector).getSample() is ITag)
+				if (vector1Dim.getSample() is ITag)
 				{
 					for (int i = 0; i < vector1Dim.Count; i++)
 					{
@@ -174,7 +174,7 @@ internal partial class TagTreeNode : LogicalTreeNodeDocument
 			if (Container is Vector2Dim)
 			{
 				Vector2Dim vector2Dim = Container as Vector2Dim;
-				if ((vector2Dim as AbstractVector).getSample() is ITag)
+				if (vector2Dim.getSample() is ITag)
 				{
 					// Children are added in row-major order, so for a 2 by 3 vector the order is
 					// [0,0], [0,1], [0,2], [1,0] and so on.
@@ -205,7 +205,7 @@ internal partial class TagTreeNode : LogicalTreeNodeDocument
 			if (Container is Vector3Dim)
 			{
 				Vector3Dim vector3Dim = Container as Vector3Dim;
-				if ((vector3Dim as AbstractVector).getSample() is ITag)
+				if (vector3Dim.getSample() is ITag)
 				{
 					// Same row-major order with the last index varying fastest; a 2x2x2 vector
 					// yields 8 children.

@@ -94,7 +94,7 @@ namespace TagEditing{
 					// A dynamic length other than -1 means the name resolves to a dynamic vector,
 					// so the type text comes from that vector's sample element rather than from a
 					// tag.
-					return ((AbstractVector)TagManager.GetDynamicVector(s)).getSample().StringType;
+					return TagManager.GetDynamicVector(s).getSample().StringType;
 				}
 			}catch(Exception)
 			{}

@@ -134,14 +134,14 @@ namespace Suite.Controls.GridProperty
                 var lst = sender as ListBox;
                 if (lst != null)
                 {
-                    ((UIElement)dragTarget).AllowDrop = true;
-                    ((UIElement)dragTarget).MouseMove += OnDragMouseMove;
-                    ((UIElement)lst).AllowDrop = true;
+                    dragTarget.AllowDrop = true;
+                    dragTarget.MouseMove += OnDragMouseMove;
+                    lst.AllowDrop = true;
                     return;
                 }
             }
 
-            ((UIElement)dragTarget).AllowDrop = false;
+            dragTarget.AllowDrop = false;
         }
 
         private void OnDragMouseMove(object sender, MouseEventArgs e)
@@ -151,7 +151,7 @@ namespace Suite.Controls.GridProperty
                 // The handler removes itself once the list no longer allows drops.
                 if (!(((ItemsControl)sender).AllowDrop))
                 {
-                    ((UIElement)dragTarget).MouseMove -= OnDragMouseMove;
+                    dragTarget.MouseMove -= OnDragMouseMove;
                     return;
                 }
             }
@@ -162,7 +162,7 @@ namespace Suite.Controls.GridProperty
             var lst = sender as ListBox;
             if (lst == null)
             {
-                ((UIElement)dragTarget).MouseMove -= OnDragMouseMove;
+                dragTarget.MouseMove -= OnDragMouseMove;
                 return;
             }
 
@@ -230,7 +230,7 @@ namespace Suite.Controls.GridProperty
         private void OnDataGridPreviewMouseDown(object sender, RoutedEventArgs e)
         {
             // This is an exact type check, so presses on elements inside a cell are ignored.
-            if (((object)e.OriginalSource).GetType() != typeof(DataGridCell)) return;
+            if (e.OriginalSource.GetType() != typeof(DataGridCell)) return;
 
             var datagrid = (DataGrid)sender;
 

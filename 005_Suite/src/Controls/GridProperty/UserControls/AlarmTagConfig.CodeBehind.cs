@@ -339,7 +339,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 }
 
                 // File formating
-                System.IO.StreamWriter SW = new System.IO.StreamWriter((Stream)new System.IO.FileStream(df.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write));
+                System.IO.StreamWriter SW = new System.IO.StreamWriter(new System.IO.FileStream(df.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write));
                 SW.WriteLine("Quamelin Smartview version" + Separador + ConfigSuite.Configuration.Version.JalleTixVersion);
                 SW.WriteLine("Name" + Separador + "IsGroup");
 
@@ -390,7 +390,7 @@ namespace Suite.Controls.GridProperty.UserControls
                 }
                 // File formating
                 TagsConfiguration.CompoundDo = true;
-                System.IO.StreamReader SR = new System.IO.StreamReader((Stream)new System.IO.FileStream(df.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
+                System.IO.StreamReader SR = new System.IO.StreamReader(new System.IO.FileStream(df.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
                 // Version line of the file
                 l = SR.ReadLine();
                 int FileLinePosition = 0;

@@ -172,7 +172,7 @@ namespace Suite.Controls.GridProperty.UserControls
             // view the moves still happen.
             GView view = null;
             if (data.Logic.Container is IGraphicObject graphic && graphic.Component != null)
-                view = WPFHelper.GetVisualParent<GView>((Visual)graphic.Component);
+                view = WPFHelper.GetVisualParent<GView>(graphic.Component);
 
             var targetView = WPFHelper.GetVisualParent<TreeViewItem>(e.OriginalSource as Visual);
             GTreeItem target = null;
@@ -619,7 +619,7 @@ namespace Suite.Controls.GridProperty.UserControls
             if (config.SelectedItem == null)
                 return;
 
-            ((AbstractPropertyContainer)config.SelectedItem.SrcFile).Config(sender, e);
+            config.SelectedItem.SrcFile.Config(sender, e);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace Suite.Controls.GridProperty.UserControls
             if (config.SelectedItem == null)
                 return;
 
-            ((AbstractPropertyContainer)config.SelectedItem.SrcFile).Config(null, e);
+            config.SelectedItem.SrcFile.Config(null, e);
         }
 
         void mnEdit_Click(object sender, RoutedEventArgs e)

@@ -405,7 +405,7 @@ namespace Suite.Controls.GridProperty.UserControls
             ITag oTag = null;
             if (tEnum.MoveNext() && tEnum.Current.IsValid)
             {
-                GeneralTagEnumerator gEnum = new("@" + tag, (Dictionary<string, string>)null);
+                GeneralTagEnumerator gEnum = new("@" + tag, null);
                 oTag = gEnum.FindTag(tEnum.Current) as ITag;
                 gEnum.Dispose();
             }

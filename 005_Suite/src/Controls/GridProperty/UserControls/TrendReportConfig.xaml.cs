@@ -237,8 +237,8 @@ namespace Suite.Controls.GridProperty.UserControls
                 else if (tagNameTag.CompareTo("") != 0)
                 {
                     PhiTextBox myText = WPFHelpers.WPFHelper.FindVisualChild<PhiTextBox>(oTagPickerGeral);
-                    if (myText != null && ((TagAutoCompleteBox)myText).TextBox != null)
-                        ((TagAutoCompleteBox)myText).TextBox.Text = "";
+                    if (myText != null && myText.TextBox != null)
+                        myText.TextBox.Text = "";
                 }
             }
             else

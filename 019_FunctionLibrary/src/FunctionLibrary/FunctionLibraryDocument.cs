@@ -765,7 +765,7 @@ namespace FunctionLibrary
 
                 if (_compiler != null)
                 {
-                    ((IDisposable)_compiler).Dispose();
+                    _compiler.Dispose();
                     _compiler = null;
                 }
 

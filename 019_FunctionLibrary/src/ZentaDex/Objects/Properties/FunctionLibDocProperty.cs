@@ -15,7 +15,7 @@ public class FunctionLibDocProperty : GenericDocProperty
 	/// Upcast lets the generic document property handle this document type.
 	/// </summary>
 	public FunctionLibDocProperty(FunctionLibraryDocument doc)
-		: base((IDocument)doc)
+		: base(doc)
 	{
 	}
 }

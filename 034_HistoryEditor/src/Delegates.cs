@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace HistoryEditor
 {
     // The notifications HistoryUtil (the scripts' history functions) sends after it changed and saved a
-    // history document; the history engine (035 HistoryEngine.4.cs) registers its handlers for them.
+    // history document; the history engine (035 HistoryEngine.Starting.cs) registers its handlers for them.
 
     /// <summary>
     /// A history document was created (its file name).

@@ -4,7 +4,7 @@ namespace OutputTabs
 {
     /// <summary>
     /// The output panes gathered as tabs in one dockable content. Written from its one caller, the studio's
-    /// CanExecuteActivateDockable (005 Main.7.xaml.cs), which looks for a dockable whose content is a TabGroup.
+    /// CanExecuteActivateDockable (005 Main.CanExecute.cs), which looks for a dockable whose content is a TabGroup.
     /// </summary>
     public class TabGroup : TabControl
     {

@@ -9,7 +9,7 @@ namespace RecipeEditor
 {
     /// <summary>
     /// The studio's recipe editor: recipe documents (.rcp) in the project's Recipe folder, shown in a
-    /// RecipeDock. The studio adds it (005 Main.4.xaml.cs); RecipeUtil creates its own to find and
+    /// RecipeDock. The studio adds it (005 Main.InitializeProject.cs); RecipeUtil creates its own to find and
     /// open recipes at run time.
     /// </summary>
     public class RecipeEditor : AbstractEditor

@@ -12,7 +12,7 @@ namespace WebAppServerApi
 {
     /// <summary>
     /// The runtime's web API host, written from its callers: the runtime starts it on its own thread
-    /// (004 App.2.xaml.cs WebApiServerThread: Main) and stops it when it closes (App.5.cs: StopServer), in the
+    /// (004 App.ServersAndSplash.cs WebApiServerThread: Main) and stops it when it closes (App.ShutdownSystemTags.cs: StopServer), in the
     /// shape of the gRPC server's Program (033). Kestrel listens on the project's web port, over HTTPS when the
     /// project asks for it, with the runtime's server certificate from the install folder.
     /// </summary>

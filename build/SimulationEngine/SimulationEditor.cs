@@ -1,5 +1,5 @@
 // Stand-in for the studio's simulation editor, of which the repository holds only the name: the studio adds it to
-// the sources of the tunneling view (005 Main.4.xaml.cs, TunEditor.SupportedEditors), which lists it by name and
+// the sources of the tunneling view (005 Main.InitializeProject.cs, TunEditor.SupportedEditors), which lists it by name and
 // keeps the links whose tags are on its server (TunDocument.Filter). No part holds simulation documents, so, like
 // the tunneling view's other entries without documents (059 FakeEditors), it has no documents and no groups.
 using System;

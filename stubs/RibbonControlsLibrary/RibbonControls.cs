@@ -133,7 +133,7 @@ namespace Microsoft.Windows.Controls.Ribbon
         }
     }
 
-    /// <summary>The ribbon's message line: the text shown at its end (the tag search's total, Main.3.cs).</summary>
+    /// <summary>The ribbon's message line: the text shown at its end (the tag search's total, Main.Ribbon.cs).</summary>
     public static class RibbonMessage
     {
         public static string CaptionEnd { get; set; }

@@ -12,7 +12,7 @@ namespace Editors.Tests
     /// <summary>
     /// 002 DriverEditor: the items a driver document gives the driver engine are the addresses the TordaLin
     /// drivers read, as the Kernel's Driver*URI classes read them (the engine asks a document of an older kind,
-    /// NeedRecompileDll, to convert each tag's position-coded address, DriverEngine.5.cs), and the script
+    /// NeedRecompileDll, to convert each tag's position-coded address, DriverEngine.DriverItems.cs), and the script
     /// functions set its properties by name. The document's XML save and read, its view and the engine need WPF
     /// or parts not built here.
     /// </summary>

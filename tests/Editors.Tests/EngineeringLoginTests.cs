@@ -10,7 +10,7 @@ namespace Editors.Tests
 {
     /// <summary>
     /// 003 EngineeringLogin: the studio keeps a project's engineering access password encrypted behind its prefix
-    /// (005 Main.4.xaml.cs on opening a project, and the settings dialog that sets it); the login lets in the
+    /// (005 Main.InitializeProject.cs on opening a project, and the settings dialog that sets it); the login lets in the
     /// password that was set, and not the stored form typed whole.
     /// </summary>
     [Collection("TagManager")]

@@ -264,7 +264,7 @@ namespace GrpcService.Tests
         }
 
         /// <summary>
-        /// The redundancy's history-files rpc (MasterListenerService.7): a standby's request, as the runtime's
+        /// The redundancy's history-files rpc (MasterListenerService.HistoryRest.cs): a standby's request, as the runtime's
         /// SyncronizeHistoryFiles sends it through the Kernel's client, is answered with the records of the primary's
         /// history file, read by the history engine through the handler the runtime registers.
         /// </summary>

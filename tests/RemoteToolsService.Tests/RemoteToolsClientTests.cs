@@ -73,7 +73,7 @@ namespace RemoteToolsService.Tests
         }
 
         /// <summary>
-        /// The remote tools dialog's connect and upload (RemoteToolsDialog.18 ButtonConnect_Click, sendSmartViewProject):
+        /// The remote tools dialog's connect and upload (RemoteToolsDialog.CodeBehind.cs ButtonConnect_Click, sendSmartViewProject):
         /// the project zipped in packets of a two-byte length and the data, an empty packet last; then the uploaded
         /// file is listed back as the remote file dialog browses it.
         /// </summary>

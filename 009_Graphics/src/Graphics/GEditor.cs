@@ -8,7 +8,7 @@ namespace Graphics
     /// <summary>
     /// The editor of the screens (".gra" files in the project's Graphics folder) and, made with
     /// isUserObject, of the user objects (the same files in its Templates folder). Declared nowhere in
-    /// the first commit; written from its callers: the studio registers it (005 Main.4 AddEditor), the
+    /// the first commit; written from its callers: the studio registers it (005 Main.InitializeProject.cs AddEditor), the
     /// screens, the tab and group screen objects and the studio's dialogs open documents through its
     /// CreateDocument, object keys use its Extention, and the expressions ask whether screens are being
     /// migrated or exported to the web.

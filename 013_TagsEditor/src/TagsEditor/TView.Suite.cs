@@ -5,7 +5,7 @@ namespace TagsEditor
     public partial class TView
     {
         /// <summary>
-        /// After a data type import (005 StudioTreeView.2.2) each open tag view is told the documents the import
+        /// After a data type import (005 StudioTreeView.MenuCommands.cs) each open tag view is told the documents the import
         /// changed: the view takes the project's data types again.
         /// </summary>
         public void ExitGroupMonitoring(HashSet<string> modifiedDocuments)

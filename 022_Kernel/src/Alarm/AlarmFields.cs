@@ -20,7 +20,7 @@ namespace Kernel.Alarm
         True = 128,
         False = 256,
         Enumeration = 512,
-        // The kinds the runtime's redundancy alarm sync (004 App.3.cs) filters on besides the above.
+        // The kinds the runtime's redundancy alarm sync (004 App.RedundancyActivation.cs) filters on besides the above.
         RateOfChange = 1024,
         ChangeOfState = 2048,
         // The columns 047's redundancy alarm sync (RunTimeManager.5.cs) and 009's GAlarm select.

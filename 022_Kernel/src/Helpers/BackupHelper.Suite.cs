@@ -5,8 +5,8 @@ using System.IO.Compression;
 namespace Kernel.Helpers
 {
     /// <summary>
-    /// The studio's project backup (005 Main.8.xaml.cs BackupProject2) and the cleaning of the backup files when the
-    /// project closes (Main.6.xaml.cs CloseProject).
+    /// The studio's project backup (005 Main.SettingsDialogs.cs BackupProject2) and the cleaning of the backup files when the
+    /// project closes (Main.DocksAndCommands.cs CloseProject).
     /// </summary>
     public static partial class BackupHelper
     {

@@ -50,7 +50,7 @@ namespace Kernel.Helpers
         CanFestival,
         IEC61850,
 
-        // Kinds of older documents the driver engine skips with a warning (029 DriverEngine.4.cs).
+        // Kinds of older documents the driver engine skips with a warning (029 DriverEngine.TagSync.cs).
         PublisherSubscriber,
         Client,
         Manipulator,

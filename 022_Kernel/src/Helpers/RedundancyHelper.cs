@@ -102,7 +102,7 @@ namespace Kernel.Helpers
             Phantom,
             Master,
             Loading,
-            // The states the studio's redundancy indicator reads (005 SuiteMainWindow, Main.3.cs), after the values above.
+            // The states the studio's redundancy indicator reads (005 SuiteMainWindow, Main.Ribbon.cs), after the values above.
             Single,
             RedundantMaster,
             RedundantTransitive,

@@ -14,7 +14,7 @@ namespace Kernel.Tag
         MissingMember,
         // The reference's evaluation failed with an exception (Graphics' GExpr reports it apart).
         Exception,
-        // The name the chart service (033 TagsService.7) uses.
+        // The name the chart service (033 TagsService.NameResolution.cs) uses.
         NONE = NoError,
     }
 }

@@ -9,7 +9,7 @@ namespace Kernel.Tag
 {
     /// <summary>
     /// A tags document's engineering password and its hash (EPHC), as the documents of the editors keep theirs
-    /// (AbstractDocument): the studio (005 Main.8.xaml.cs, StudioTreeView) protects tags documents with them.
+    /// (AbstractDocument): the studio (005 Main.SettingsDialogs.cs, StudioTreeView) protects tags documents with them.
     /// </summary>
     public partial class TagManager
     {
@@ -27,7 +27,7 @@ namespace Kernel.Tag
         private static UDTFolderDeleteDlgHandler udtFolderDeleteDlg;
         private static TagManagerReloadingHandler tagManagerReloading;
 
-        // The studio (005 Main.2.xaml.cs) follows the data types (UDT) renamed, changed and deleted, and is asked to
+        // The studio (005 Main.Constructor.cs) follows the data types (UDT) renamed, changed and deleted, and is asked to
         // tell the user why a data type still in use is not deleted.
         public static void RegisterOnUDTRenamed(UDTRenamedHandler handler) { udtRenamed += handler; }
         public static void RegisterOnUDTFolderRenamed(UDTFolderRenamedHandler handler) { udtFolderRenamed += handler; }

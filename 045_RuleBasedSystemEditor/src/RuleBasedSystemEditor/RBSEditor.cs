@@ -11,7 +11,7 @@ namespace RuleBasedSystemEditor
     {
         private RbsTypes _rbsType;
 
-        /// <summary>The studio's rule-based system editor (005 Main.4.xaml.cs): its documents and their views.</summary>
+        /// <summary>The studio's rule-based system editor (005 Main.InitializeProject.cs): its documents and their views.</summary>
         public RBSEditor()
             : base(new RBSDocumentFactory(), new RBSViewFactory())
         {

@@ -6,7 +6,7 @@ using Kernel.Tag;
 namespace ZentaDex.Libs
 {
     // The callbacks the libraries hand their work to, written from their callers: the viewer registers
-    // the stop and disconnect of SVApplications, the history engine (035 HistoryEngine.2.cs) those of
+    // the stop and disconnect of SVApplications, the history engine (035 HistoryEngine.DocumentLoading.cs) those of
     // SVHistory.
 
     /// <summary>Stops the viewer (SVApplications.StopViewer); true when it stops.</summary>

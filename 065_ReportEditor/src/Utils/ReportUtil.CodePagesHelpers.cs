@@ -26,7 +26,7 @@ namespace ReportEditor.Utils
         }
 
         /// <summary>
-        /// The comparers and converters the tag replacement hands to Sort and ConvertAll (ReportUtil.11).
+        /// The comparers and converters the tag replacement hands to Sort and ConvertAll (ReportUtil.ExportWithCharts.cs).
         /// </summary>
         private sealed class CallbackCache
         {

@@ -7,7 +7,7 @@ namespace WPFHelpers.Compilers
 {
     /// <summary>
     /// The project's own libraries (its script references) that the web screens' module compile references: the studio
-    /// adds them when a project opens (005 Main.4.xaml.cs) and removes them when it closes (Main.6.xaml.cs).
+    /// adds them when a project opens (005 Main.InitializeProject.cs) and removes them when it closes (Main.DocksAndCommands.cs).
     /// </summary>
     public partial class CsToJs
     {

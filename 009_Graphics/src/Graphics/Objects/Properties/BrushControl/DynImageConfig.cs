@@ -4,7 +4,7 @@ namespace Graphics.Objects.Properties.BrushControl
 {
     /// <summary>
     /// The dynamic image configuration, declared nowhere: only its check of the expressions typed, which the studio's
-    /// main window registers (005 Main.2.xaml.cs) as it does DynConfig's.
+    /// main window registers (005 Main.Constructor.cs) as it does DynConfig's.
     /// </summary>
     public static class DynImageConfig
     {

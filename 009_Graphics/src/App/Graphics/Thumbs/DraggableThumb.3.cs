@@ -128,12 +128,10 @@ namespace App.Graphics.Thumbs
             GraphicObject.Size.DisplayHeightTag.InUndoRedo = true;
             // The canvas and transforms are resolved only when the data context is a
             // ContentControl placed directly on a Canvas.
-            bool flag9 = this.DataContextControl != null;
-            if (flag9)
+            if (this.DataContextControl != null)
             {
                 this.canvas = VisualTreeHelper.GetParent(DataContextControl) as System.Windows.Controls.Canvas;
-                bool flag10 = this.canvas != null;
-                if (flag10)
+                if (this.canvas != null)
                 {
                     this.InitializeTransforms();
                     this.HostDynamicCanvas = (VisualTreeHelper.GetParent(canvas) as DynamicCanvas);
@@ -193,8 +191,7 @@ namespace App.Graphics.Thumbs
             // base step of 10: at zoom 0.5 the shape moves 5 and the view scrolls 2.5; at zoom 2
             // the shape moves 5 and the view scrolls 10.
             double num3 = ((ResizeRotateChrome)((FrameworkElement)base.Parent).TemplatedParent).ZoomLevel;
-            bool flag11 = num3 < 1.0;
-            if (flag11)
+            if (num3 < 1.0)
             {
                 num *= num3;
                 num2 *= num3;
@@ -215,8 +212,7 @@ namespace App.Graphics.Thumbs
             ((GView)this.view).AdjustPanel();
             ((GView)this.view).UpdateScrollViewerOffset(offsetX, offsetY, currentScrollViewerEdge);
             // The center marker is repositioned after the move so it stays on the shape.
-            bool flag12 = this.CenterMarker != null;
-            if (flag12)
+            if (this.CenterMarker != null)
             {
                 ((CenterThumb)this.CenterMarker).UpdatePosition();
             }

@@ -130,8 +130,7 @@ namespace App.Graphics.Thumbs
         private void InitializeTransforms()
         {
             this.DragOrigin = DataContextControl.RenderTransformOrigin;
-            bool flag = DataContextControl.RenderTransform is TransformGroup;
-            if (flag)
+            if (DataContextControl.RenderTransform is TransformGroup)
             {
                 TransformGroup transformGroup = (TransformGroup)DataContextControl.RenderTransform;
                 this.PendingState = (transformGroup.Children[0] as RotateTransform);

@@ -44,8 +44,7 @@ namespace App.NativeLoading
 			if (!flag)
 			{
 				this.libraryHandle = NativeLibrary.Load(this.Resource.FilePath);
-				bool flag2 = this.libraryHandle == IntPtr.Zero;
-				if (flag2)
+				if (this.libraryHandle == IntPtr.Zero)
 				{
 					throw new InvalidOperationException(string.Format("Failed to load {0}", this.Resource.FilePath));
 				}

@@ -344,11 +344,12 @@ namespace DatabaseEditor
 
         public void RenameQuery(DBQuery q, string nome)
         {
-            // The entry under the old name is not removed, so after a rename the query is stored
-            // under both names. Add throws if the new name already exists. Registration repeats on
-            // every rename.
-            if (_queries.ContainsKey(q.Name))
+            // The entry under the old name, if the caller has not removed it already, is replaced
+            // by one under the new name; a name already in use leaves the query as it is.
+            // Registration repeats on every rename.
+            if (!_queries.ContainsKey(nome))
             {
+                _queries.Remove(q.Name);
                 q.Name = nome;
 
                 _queries.Add(nome, q);

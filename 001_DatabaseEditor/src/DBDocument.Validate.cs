@@ -118,11 +118,11 @@ namespace DatabaseEditor
             comp.GenerateDll = false;
             RefreshEnableLogic();
 
-            logicalCompiler.Units.Add(enableLogic);
+            comp.Units.Add(enableLogic);
 
             foreach (DBQuery query in queries.Values)
             {
-                logicalCompiler.Units.Add(query.CompileEnableQuery(false));
+                comp.Units.Add(query.CompileEnableQuery(false));
             }
 
             comp.Name = this.Name;

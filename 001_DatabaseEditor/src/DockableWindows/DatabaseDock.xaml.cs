@@ -264,10 +264,6 @@ namespace DatabaseEditor.DockableWindows
         //---------------------------------------------------------------------------------
         public void OnSelected(BoolEventArgs e)
         {
-            // Selected is raised here without a null check and then raised again by OnSelected(),
-            // so subscribers get it twice, and with no subscriber this line throws.
-            Selected(getPropertyForDoc(), null);
-
             OnSelected();
         }
 

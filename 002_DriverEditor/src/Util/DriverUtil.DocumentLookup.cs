@@ -315,7 +315,7 @@ namespace DriverEditor.Util
         /// <summary>
         /// Spaces are removed and the name is upper-cased before lookup, so "OPC UA Client" is
         /// looked up as "OPCUACLIENT". A null or blank type maps to DEVICE_RTU. Any name not in
-        /// ServerTypesByName is treated as a plugin driver.
+        /// ServerTypesByName, and any of supportedDrivers, is treated as a plugin driver.
         /// </summary>
         public static ServerType GetDriverServerType(string type)
         {
@@ -329,7 +329,7 @@ namespace DriverEditor.Util
                 }
                 if (ServerTypesByName.TryGetValue(type, out result))
                 {
-                    return result;
+                    return supportedDrivers.Contains(result.ToString()) ? ServerType.Driver : result;
                 }
                 return ServerType.Driver;
             }

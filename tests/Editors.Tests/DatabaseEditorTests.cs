@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using DatabaseEditor;
+using Kernel.Messages;
 using MySqlConnector;
 using Npgsql;
 using Xunit;
@@ -123,6 +125,39 @@ namespace Editors.Tests
 
             query.SQLQuery = $"SELECT tagkey FROM {table} WHERE tagvalue > 1";
             Assert.Equal(new[] { "Pump2", "Valve7" }, query.GetKeys().OrderBy(k => k).ToArray());
+        }
+        [Fact]
+        public void RenamedQueryIsListedOnceUnderItsNewName()
+        {
+            DBDocument doc = new DBDocument();
+            DBQuery query = new DBQuery(doc) { Name = "Query1" };
+            doc.AddQuery(query);
+            doc.AddQuery(new DBQuery(doc) { Name = "Query2" });
+
+            doc.RenameQuery(query, "Pumps");
+            Assert.Equal(new[] { "Pumps", "Query2" }, doc.Queries.Keys.OrderBy(k => k).ToArray());
+
+            // A name in use is refused.
+            doc.RenameQuery(query, "Query2");
+            Assert.Equal(new[] { "Pumps", "Query2" }, doc.Queries.Keys.OrderBy(k => k).ToArray());
+            Assert.Equal("Pumps", query.Name);
+        }
+
+        [Fact]
+        public void QuickValidationCompilesTheEnableLogic()
+        {
+            DBEditor editor = new DBEditor();
+            DBDocument doc = new DBDocument { Editor = editor, Path = System.IO.Path.Combine(editor.Path, "Plant.db"), Enable = "TRUE" };
+            doc.AddQuery(new DBQuery(doc) { Name = "Query1" });
+            List<MessageData> errors = new List<MessageData>();
+
+            bool valid = doc.Validate(ref errors, false);
+            Assert.Empty(errors.Select(e => e.m_sMessage));
+            Assert.True(valid);
+
+            doc.Enable = "1 +";
+            Assert.False(doc.Validate(ref errors, false));
+            Assert.NotEmpty(errors);
         }
     }
 }

@@ -253,6 +253,10 @@ namespace ZentaDex.Tests
             Assert.Contains("1502", header);
             // The read trigger's switch and tag follow the driver's own properties.
             Assert.Equal("true", header[header.IndexOf("Level") - 1]);
+
+            // A configuration under one of the supported driver names finds the same driver's documents.
+            File.Copy(Path.Combine(Paths.DriverConfigPath, "Modbus.json"), Path.Combine(Paths.DriverConfigPath, "ModbusTCP.json"));
+            Assert.Equal(header, DorvaRex.GetDriverHeader("Device1/Sheet1", "ModbusTCP"));
         }
 
         [Fact]

@@ -96,10 +96,10 @@ namespace Editors.Controls.Driver
                     return;
 
                 if (!_inUndoRedo)
-                    SetChanging("TagName");
+                    SetChanging("Address");
 
                 _address = value;
-                SetChanged("TagName");
+                SetChanged("Address");
             }
         }
 

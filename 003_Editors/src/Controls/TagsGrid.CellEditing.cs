@@ -120,7 +120,7 @@ namespace Editors.Controls
                         RaiseEvent(changedEventArgs);
                         AddItemToUpdate(EditingItem);
                         // A changed tag queues the new state for update and the old one for
-                        // removal; both lookups match on Item.
+                        // removal; both lookups match on Tag, so the edited row stays.
                         AddItemToRemove((TagsListItem)itemOldValue.Clone());
                     }
                 }
@@ -194,8 +194,8 @@ namespace Editors.Controls
         /// <param name="updatedItem"></param>
         public void AddItemToUpdate(TagsListItem updatedItem)
         {
-            // Entries are keyed on Item, so at most one pending entry exists per item.
-            int i = this.UpdatedItems.FindIndex(o => o.Item == updatedItem.Item); // Ulteriore controllo che non ci siano già elementi con quel tag
+            // Entries are keyed on Tag, so at most one pending entry exists per tag.
+            int i = this.UpdatedItems.FindIndex(o => o.Tag == updatedItem.Tag); // Ulteriore controllo che non ci siano già elementi con quel tag
 
             if (i == -1)
             {
@@ -229,8 +229,8 @@ namespace Editors.Controls
         /// <param name="removedItem"></param>
         public void AddItemToRemove(TagsListItem removedItem)
         {
-            TagsListItem updatedItem = this.UpdatedItems.Find(o => o.Item == removedItem.Item);
-            TagsListItem listItem = this.oTagsList.FirstOrDefault(o => o.Item == removedItem.Item);
+            TagsListItem updatedItem = this.UpdatedItems.Find(o => o.Tag == removedItem.Tag);
+            TagsListItem listItem = this.oTagsList.FirstOrDefault(o => o.Tag == removedItem.Tag && o.Item == removedItem.Item);
             if (listItem == null)
             {
                 listItem = updatedItem;
@@ -251,8 +251,8 @@ namespace Editors.Controls
                 updatedItem.Action = TGAction.Deleted;
             }
 
-            // The shown row is matched by Item; when it is no longer listed, the pending entry
-            // found above is passed to Remove.
+            // The shown row is matched by Tag and Item; when it is no longer listed, the pending
+            // entry found above is passed to Remove.
             this.oTagsList.Remove(listItem);
         }
 

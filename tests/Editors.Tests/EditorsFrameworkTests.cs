@@ -63,5 +63,18 @@ namespace Editors.Tests
             Assert.Equal("var d = new JSDictionary(); Window.OpenGraphic(\"A\",  d.dicKeys,  d.dicValues);"
                 + " Window.OpenGraphic(\"B\",  d.dicKeys,  d.dicValues);", fixedCode);
         }
+
+        [Fact]
+        public void ADriverRowsAddressChangeIsNoticedUnderAddress()
+        {
+            var row = new Editors.Controls.Driver.TagsGridSiemensItem();
+            var names = new List<string>();
+            row.PropertyChanging += (s, e) => names.Add(e.PropertyName);
+            row.PropertyChanged += (s, e) => names.Add(e.PropertyName);
+
+            row.Address = "A1";
+
+            Assert.Equal(new[] { "Address", "Address" }, names);
+        }
     }
 }

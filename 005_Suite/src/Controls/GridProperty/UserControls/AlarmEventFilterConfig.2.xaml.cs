@@ -277,9 +277,9 @@ namespace Suite.Controls.GridProperty.UserControls
             List<string> filterTypes = FilterTypes;
             PHIObservableCollectionWpf<GAlarmEventFilterItem> filterItems = FilterItems;
 
-            // Pruning applies only under priority filtering. Entries are kept only when their Type
-            // is one of the current priority names.
-            if (FilterAlarmType == AlarmTypes.AlarmPriority && filterItems != null && filterItems.Count > 0 && filterTypes != null && filterTypes.Count > 0)
+            // Entries are kept only when their Type is one of the current type names (priority or
+            // level names, whichever the alarm type offers).
+            if (filterItems != null && filterItems.Count > 0 && filterTypes != null && filterTypes.Count > 0)
             {
                 // Builds a new collection instead of removing in place, so the bound list is
                 // replaced as a whole. Assigning FilterItems below runs FilterItemsChanged, which

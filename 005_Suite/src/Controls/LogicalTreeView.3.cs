@@ -46,7 +46,16 @@ namespace Suite.Controls
 			// raising thread until it finishes.
 			Dispatcher.Invoke(() =>
 			{
-				_cancelTask(tokenDocDeleted);
+				try
+				{
+					_cancelTask(tokenDocDeleted);
+				}
+				catch (System.OperationCanceledException)
+				{
+					// A cancelled delete ends here, as in ExecuteDocDeleted, and does not reach the
+					// raising thread.
+					return;
+				}
 				LogicalTreeNodeEditor editorNode = getEditorNode(sPath);
 				// A path with no matching editor branch leaves the tree unchanged.
 				if (editorNode == null) return;

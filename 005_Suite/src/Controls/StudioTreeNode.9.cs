@@ -119,6 +119,10 @@ namespace Suite.Controls
             {
                 driverType = ServerType.OPCUA;
             }
+            else if (driverEditor is OPCHDAClientEditor.OPCHDAEditor)
+            {
+                driverType = ServerType.OPCHDA;
+            }
             else
             {
                 driverType = ServerType.Simulation;

@@ -277,11 +277,15 @@ namespace Suite.Dialogs
 
         private void OnPendingItemRemoveClick(object sender, RoutedEventArgs e)
         {
-            string tagName = (sender as FrameworkElement)?.Tag as string;
-            if (!TryHighlightTag(tagName))
+            // The pending plan items of the clicked tag are removed (matched by their trimmed local
+            // tag name, ignoring case); a blank name removes nothing.
+            string tagName = NormalizeTagName((sender as FrameworkElement)?.Tag as string);
+            if (string.IsNullOrWhiteSpace(tagName))
             {
-                ShowOpenTagError(tagName);
+                return;
             }
+
+            RemoveConsumeItemsWhere(item => string.Equals(DelegateCache.Instance.GetPlanTagName(item), tagName, StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion

@@ -202,7 +202,7 @@ namespace Suite.Dialogs
                 return;
             }
 
-            int count = CountItemsForSnapshot(selectedMapping);
+            int count = RemoveItemsForSnapshot(selectedMapping);
 
             StoreSummaryForMode(
                 MessageSeverity.Success,

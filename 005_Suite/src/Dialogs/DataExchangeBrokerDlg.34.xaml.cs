@@ -10,7 +10,7 @@ namespace Suite.Dialogs
 {
     public partial class DataExchangeBrokerDlg : Window, IDisposable
     {
-        private int CountItemsForSnapshot(DataExchangeConsumeMappingSnapshot tag)
+        private int RemoveItemsForSnapshot(DataExchangeConsumeMappingSnapshot tag)
         {
             ConsumeMappingContext context = new ConsumeMappingContext();
             context.MappingSnapshot = tag;
@@ -38,7 +38,7 @@ namespace Suite.Dialogs
                     context.MappingSnapshot.LocalRootPath);
             }
 
-            return CountPlanItemsWhere(context.IsRowIncluded);
+            return RemoveConsumeItemsWhere(context.IsRowIncluded);
         }
 
         private int CountItemsForPlanItem(DataExchangeBulkPlanItem item)

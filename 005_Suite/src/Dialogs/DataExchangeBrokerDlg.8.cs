@@ -126,7 +126,7 @@ namespace Suite.Dialogs
 			{
 				text = text + " " + string.Format(CultureInfo.InvariantCulture, GetLocalizedText("DataExchangeBroker_ApplyPublishRenameSummaryFormat", "{0} old path(s) are ready for Preview Consume Relink."), NamespaceAliases.Count);
 			}
-			StoreSummaryForMode(MessageSeverity.Success, text + " " + restartNote);
+			StoreSummaryForMode(MessageSeverity.Local, text + " " + restartNote);
 			UpdateSectionHeaders();
 		}
 	}

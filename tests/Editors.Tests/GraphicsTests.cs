@@ -270,11 +270,13 @@ namespace Editors.Tests
 
         /// <summary>
         /// Braces are injected only around a one-statement body: a block opened on its header's line
-        /// is kept whole, and a script that ends right after a header gets its brace closed.
+        /// is kept whole, a script that ends right after a header gets its brace closed, and a statement
+        /// after nested one-statement bodies is outside all of them.
         /// </summary>
         [Theory]
         [InlineData("if (x) {\n let a = 1;\n y = a;\n}", "if (x) {\n let a = 1;\n y = a;\n}\n")]
         [InlineData("if (x)\n", "if (x)\n{\n\n}\n")]
+        [InlineData("if (a)\nif (b)\nx = 1;\ny = 2;", "if (a)\n{\nif (b){\nx = 1;\n}\n\n}\ny = 2;\n")]
         public void BracesGoOnlyAroundAOneStatementBody(string script, string expected)
         {
             var document = (GDocument)RuntimeHelpers.GetUninitializedObject(typeof(GDocument));

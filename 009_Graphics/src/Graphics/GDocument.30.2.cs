@@ -96,6 +96,9 @@ namespace Graphics
             var bracesProcessed = true;
             var isLastLine = false;
             var nestedTabs = 0;
+            // nestedTabs counts every auto-opened brace still open; nestedChain counts those of the
+            // current run of nested one-statement bodies, which all end at the same line.
+            var nestedChain = 0;
 
             // Runs one step past the last line; that extra pass reprocesses the final line only
             // when an auto-opened brace is still unclosed.
@@ -125,12 +128,14 @@ namespace Graphics
                     add = matches.Count > 0;
                     bracesProcessed = false;
                     nestedTabs++;
+                    nestedChain++;
                 }
                 else if (add)
                 {
                     sb.Append(string.Concat(line, "\n"));
                     add = false;
                     bracesProcessed = true;
+                    nestedChain = 0;
                 }
                 else if (matches.Count > 0)
                 {
@@ -140,10 +145,11 @@ namespace Graphics
                     }
                     else
                     {
-                        // A new header ends the auto-opened block from the line before, so the
-                        // brace is closed ahead of the header.
-                        sb.Append(line.Insert(0, "\n}\n"));
-                        nestedTabs--;
+                        // A new header ends the auto-opened blocks of the lines before, so their
+                        // braces are closed ahead of the header.
+                        sb.Append(line.Insert(0, string.Concat(Enumerable.Repeat("\n}\n", nestedChain))));
+                        nestedTabs -= nestedChain;
+                        nestedChain = 0;
                         if (line.Contains("{"))
                         {
                             sb.Append("\n");
@@ -156,8 +162,9 @@ namespace Graphics
                 {
                     if (!bracesProcessed)
                     {
-                        line = line.Insert(line.Length, "\n}\n");
-                        nestedTabs--;
+                        line = line.Insert(line.Length, string.Concat(Enumerable.Repeat("\n}\n", nestedChain)));
+                        nestedTabs -= nestedChain;
+                        nestedChain = 0;
                     }
                     bracesProcessed = true;
                     sb.Append(string.Concat(line, "\n"));
@@ -178,6 +185,8 @@ namespace Graphics
                             sb.Append("\n");
                         }
                         nestedTabs--;
+                        // An else with its own '{' starts a block; one without continues the run.
+                        nestedChain = add ? nestedChain - 1 : 0;
                     }
                 }
                 else if (bracesProcessed)
@@ -186,9 +195,10 @@ namespace Graphics
                 }
                 else if (!isLastLine)
                 {
-                    sb.Append(line.Insert(0, "\n}\n"));
+                    sb.Append(line.Insert(0, string.Concat(Enumerable.Repeat("\n}\n", nestedChain))));
                     sb.Append("\n");
-                    nestedTabs--;
+                    nestedTabs -= nestedChain;
+                    nestedChain = 0;
                     bracesProcessed = true;
                 }
                 else

@@ -5,6 +5,7 @@ using Kernel.Helpers;
 using Kernel.Tag;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -30,7 +31,9 @@ namespace Graphics
 				// copied with it.
 				var lines = jsCode.Split('\n');
 				bool isFound = false, isClosed = true, isLastLine = false;
-				int openBrace = 0;
+				// openBrace counts every injected brace still open; chainBrace counts those of the
+				// current run of nested one-statement bodies, which all end at the same line.
+				int openBrace = 0, chainBrace = 0;
 
 				// The loop runs one pass past the end. That pass repeats the last line only while
 				// an injected brace is still open, so the brace can be closed after it.
@@ -62,12 +65,14 @@ namespace Graphics
 							isFound = matches.Count > 0;
 							isClosed = false;
 							openBrace++;
+							chainBrace++;
 						}
 						else if (isFound)
 						{
 							strBuilder.Append(codeLine + "\n");
 							isFound = false;
 							isClosed = true;
+							chainBrace = 0;
 						}
 						else if (isClosed)
 						{
@@ -76,8 +81,9 @@ namespace Graphics
 						}
 						else
 						{
-							strBuilder.Append(codeLine.Insert(0, "\n}\n"));
-							openBrace--;
+							strBuilder.Append(codeLine.Insert(0, string.Concat(Enumerable.Repeat("\n}\n", chainBrace))));
+							openBrace -= chainBrace;
+							chainBrace = 0;
 							isFound = !codeLine.Contains("{");
 							if (!isFound)
 							{
@@ -90,8 +96,9 @@ namespace Graphics
 					{
 						if (!isClosed)
 						{
-							codeLine = codeLine.Insert(codeLine.Length, "\n}\n");
-							openBrace--;
+							codeLine = codeLine.Insert(codeLine.Length, string.Concat(Enumerable.Repeat("\n}\n", chainBrace)));
+							openBrace -= chainBrace;
+							chainBrace = 0;
 						}
 						isClosed = true;
 						strBuilder.Append(codeLine + "\n");
@@ -112,6 +119,8 @@ namespace Graphics
 								strBuilder.Append("\n");
 							}
 							openBrace--;
+							// An else with its own "{" starts a block; one without continues the run.
+							chainBrace = isFound ? chainBrace - 1 : 0;
 						}
 					}
 					else if (isClosed)
@@ -128,9 +137,10 @@ namespace Graphics
 					}
 					else
 					{
-						strBuilder.Append(codeLine.Insert(0, "\n}\n"));
+						strBuilder.Append(codeLine.Insert(0, string.Concat(Enumerable.Repeat("\n}\n", chainBrace))));
 						strBuilder.Append("\n");
-						openBrace--;
+						openBrace -= chainBrace;
+						chainBrace = 0;
 						isClosed = true;
 					}
 				}

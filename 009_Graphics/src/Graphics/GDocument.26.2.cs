@@ -48,13 +48,15 @@ namespace Graphics
                         // Each rewritten form starts with ".get_", so a later check for the same
                         // name no longer matches it. Running this pass twice does not wrap a
                         // getter a second time.
-                        if (csToJsStructure[i].JsCode.Contains(".Title"))
-                        {
-                            csToJsStructure[i].JsCode = csToJsStructure[i].JsCode.Replace(".Title", ".get_Title()");
-                        }
+                        // ".TitleHorizontalAlignment" has to be replaced before ".Title". Otherwise it
+                        // would become ".get_Title()HorizontalAlignment".
                         if (csToJsStructure[i].JsCode.Contains(".TitleHorizontalAlignment"))
                         {
                             csToJsStructure[i].JsCode = csToJsStructure[i].JsCode.Replace(".TitleHorizontalAlignment", ".get_TitleHorizontalAlignment()");
+                        }
+                        if (csToJsStructure[i].JsCode.Contains(".Title"))
+                        {
+                            csToJsStructure[i].JsCode = csToJsStructure[i].JsCode.Replace(".Title", ".get_Title()");
                         }
                         if (csToJsStructure[i].JsCode.Contains(".BackgroundColor"))
                         {

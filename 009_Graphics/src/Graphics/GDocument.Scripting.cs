@@ -53,6 +53,13 @@ namespace Graphics
                 // name followed by '.', '=' or '[', up to ';'.
                 var regex = new Regex(string.Format(@"Dictionary( )*<.*>( )*{0}( )*=( )*(new( )+Dictionary( )*<.*>( )*(.*)( )*|null);|Dictionary( )*<.*>( )*{0}( )*;|\b{0}(\.|( )*=|\[).*;", name));
                 MatchCollection matches = regex.Matches(cs);
+                // An occurrence in a form the pattern does not match (a parameter, an inline
+                // constructor call) is left as it is, and the search goes on after it.
+                if (matches.Count == 0)
+                {
+                    ind = cs.IndexOf("Dictionary", ind + "Dictionary".Length);
+                    continue;
+                }
 
                 // Matches again after each removal because earlier removals shift the later
                 // indexes.
@@ -73,8 +80,8 @@ namespace Graphics
                 }
 
                 cs = string.Concat(BuildVariableDeclaration(name, true), cs);
-                // Searches from the start again, so each pass must have removed the occurrence it
-                // found.
+                // Searches from the start again, so a pass that matched must have removed the
+                // occurrence it found.
                 ind = cs.IndexOf("Dictionary");
             }
 

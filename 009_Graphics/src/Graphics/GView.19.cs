@@ -134,14 +134,14 @@ namespace Graphics
 
         private void Button_SetSelectedColor(Button button)
         {
-            button.Background = k_ButtonUnselectedBackground;
-            button.Foreground = k_ButtonUnselectedForeground;
+            button.Background = k_ButtonSelectedBackground;
+            button.Foreground = k_ButtonSelectedForeground;
         }
 
         private void Button_SetUnselectedColor(Button button)
         {
-            button.Foreground = k_ButtonSelectedForeground;
-            button.Background = k_ButtonSelectedBackground;
+            button.Foreground = k_ButtonUnselectedForeground;
+            button.Background = k_ButtonUnselectedBackground;
         }
 
         private void Button_SetHoverColor(Button button)
@@ -150,7 +150,7 @@ namespace Graphics
             {
                 return;
             }
-            button.Foreground = k_ButtonUnselectedBackground;
+            button.Foreground = k_ButtonSelectedBackground;
         }
 
         private void ShowDesign()

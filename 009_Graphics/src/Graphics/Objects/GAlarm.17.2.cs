@@ -189,12 +189,11 @@ namespace Graphics.Objects
 				IList<IOrderedAlarmEvent> obs = this.alarmEvents;
 				lock (obs)
 				{
-					this.alarmEvents.Remove(alarm);
+					this.alarmEvents.Remove(matchedAlarm);
 				}
 
-				// This still runs when the matched event is not a VMAlarm, in which case alarm is
-				// null.
-				alarm.UpdateMessageTagValue(true);
+				// A matched event that is not a VMAlarm has no message tag value to reset.
+				alarm?.UpdateMessageTagValue(true);
 				return;
 			}
 

@@ -136,10 +136,10 @@ namespace Graphics.Objects
                 {
                     lock (alarmEvents)
                     {
-                        alarmEvents.Remove(updatedAlarm);
+                        alarmEvents.Remove(infoAlarm);
                     }
 
-                    updatedAlarm.UpdateMessageTagValue(true);
+                    updatedAlarm?.UpdateMessageTagValue(true);
                     return;
                 }
 

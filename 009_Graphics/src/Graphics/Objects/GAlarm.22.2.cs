@@ -140,10 +140,9 @@ namespace Graphics.Objects
 
         private AlarmHistItem FindLinkedItem(List<AlarmHistItem> historicAlarmEvents, AlarmHistItem alarm)
         {
-			// A follow-up shares the alarm's TimeDate and Handle, and its LastAlarmStateEnum must
-			// equal the alarm's current state; only the first TimeDate and Handle match is tested,
-			// so a later matching record is never found.
-			AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) => x.TagName == alarm.TagName && x.AlarmType == alarm.AlarmType);
+			// A follow-up is another record of the same occurrence (start time, tag and alarm type)
+			// whose LastAlarmStateEnum equals the alarm's current state.
+			AlarmHistItem composedAlarm = historicAlarmEvents.FirstOrDefault((AlarmHistItem x) => x != alarm && x.StartTimeDate == alarm.StartTimeDate && x.TagName == alarm.TagName && x.AlarmType == alarm.AlarmType && x.LastAlarmStateEnum == alarm.AlarmStateEnum);
 			if (composedAlarm != null && alarm.AlarmStateEnum == composedAlarm.LastAlarmStateEnum)
 			{
 				return composedAlarm;

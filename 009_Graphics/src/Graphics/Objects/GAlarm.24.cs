@@ -129,9 +129,9 @@ namespace Graphics.Objects
 
         AlarmHistItem FindPreviousAlarmState(List<AlarmHistItem> result, AlarmHistItem item)
         {
-            // Only the first entry with the same Tagname and AlarmType is checked; when its
-            // LastAlarmStateEnum differs from this item's state, nothing is returned.
-            var ItemFound = result.FirstOrDefault(x => x.TagName == item.TagName && x.AlarmType == item.AlarmType);
+            // The next record of the same occurrence (start time, Tagname and AlarmType) is the other
+            // entry whose LastAlarmStateEnum is this item's state.
+            var ItemFound = result.FirstOrDefault(x => x != item && x.StartTimeDate == item.StartTimeDate && x.TagName == item.TagName && x.AlarmType == item.AlarmType && x.LastAlarmStateEnum == item.AlarmStateEnum);
             if (ItemFound != null && item.AlarmStateEnum == ItemFound.LastAlarmStateEnum)
                 return ItemFound;
             return null;

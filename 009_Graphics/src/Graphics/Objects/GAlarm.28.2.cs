@@ -122,14 +122,17 @@ namespace Graphics.Objects
             if (hasPendingChanges)
                 return;
 
-            // Matching alarms are collected first and then refreshed under the lock on
+            // Matching alarms are collected and then refreshed, each under the lock on
             // alarmEvents.
             List<VMAlarm> tmp = new();            
-            foreach (VMAlarm alarm in alarmEvents)
+            lock (alarmEvents)
             {
-                if (alarm.TagName != null && alarm.TagName.ToUpper() == tagName.ToUpper())
+                foreach (VMAlarm alarm in alarmEvents)
                 {
-                    tmp.Add(alarm);
+                    if (alarm.TagName != null && alarm.TagName.ToUpper() == tagName.ToUpper())
+                    {
+                        tmp.Add(alarm);
+                    }
                 }
             }
             lock (alarmEvents)

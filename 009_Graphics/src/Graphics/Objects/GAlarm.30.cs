@@ -99,12 +99,16 @@ namespace Graphics.Objects
 
             //Remove the events of history that the tag is equal of tag remove
             var toBeRemoved = new List<VMAlarm>();
-            // History matching ignores case and skips events with no tag name.
-            foreach (var _alarmViewer in alarmEvents)
+            // History matching ignores case and skips events with no tag name. The list is read
+            // under its lock, as the alarm threads change it.
+            lock (alarmEvents)
             {
-                VMAlarm _alarm = (VMAlarm)_alarmViewer;
-                if (_alarm.TagName != null && _alarm.TagName.ToUpper() == tagName.ToUpper())
-                    toBeRemoved.Add(_alarm);
+                foreach (var _alarmViewer in alarmEvents)
+                {
+                    VMAlarm _alarm = (VMAlarm)_alarmViewer;
+                    if (_alarm.TagName != null && _alarm.TagName.ToUpper() == tagName.ToUpper())
+                        toBeRemoved.Add(_alarm);
+                }
             }
 
             bool lockTaken = false;

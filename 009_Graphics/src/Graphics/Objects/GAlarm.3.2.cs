@@ -178,6 +178,8 @@ namespace Graphics.Objects
         {
             if (strTag.Equals(StringTable.AlamDatesNow))
             {
+                if (alarmConfiguration.AlarmDates.IndexCBStart == 1)
+                    SubscribeAlarmTags(engine, false, true, 1, alarmConfiguration.AlarmDates.TagNameStartDate);
                 alarmConfiguration.AlarmDates.IndexCBStart = 2;
                 SetAbsolutStartDate(DateTime.Now);
                 return true;

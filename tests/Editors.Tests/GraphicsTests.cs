@@ -587,5 +587,31 @@ namespace Editors.Tests
 
             Assert.Equal(2, values.SignalXY.MaxRenderIndex);
         }
+
+        /// <summary>An alarm's acknowledge and return records are merged into its history row, and not into another occurrence's row.</summary>
+        [Theory]
+        [InlineData("MergeHistoryItems")]
+        [InlineData("MergeAlarmHistory")]
+        public void AnAlarmsFollowUpRecordsAreMergedIntoItsHistoryRow(string method)
+        {
+            var start = new DateTime(2024, 1, 1, 8, 0, 0);
+            Kernel.Alarm.AlarmHistItem Record(DateTime started, Kernel.Alarm.EnumAlarmState state, Kernel.Alarm.EnumAlarmState last) =>
+                new Kernel.Alarm.AlarmHistItem { TagName = "Pump", AlarmType = Kernel.Alarm.AlarmFields.Hi, StartTimeDate = started, AlarmStateEnum = state, LastAlarmStateEnum = last };
+            var ack = Record(start, Kernel.Alarm.EnumAlarmState.ActiveAck, Kernel.Alarm.EnumAlarmState.Active);
+            ack.AckTimeDate = start.AddMinutes(1);
+            var returned = Record(start, Kernel.Alarm.EnumAlarmState.ReturnedAck, Kernel.Alarm.EnumAlarmState.ActiveAck);
+            returned.AckTimeDate = start.AddMinutes(1);
+            returned.ReturnTimeDate = start.AddMinutes(2);
+            var records = new List<Kernel.Alarm.AlarmHistItem> { Record(start, Kernel.Alarm.EnumAlarmState.Active, Kernel.Alarm.EnumAlarmState.Normal), ack, returned,
+                Record(start.AddHours(1), Kernel.Alarm.EnumAlarmState.Active, Kernel.Alarm.EnumAlarmState.Normal) };
+            var alarm = RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GAlarm));
+
+            var rows = (List<Kernel.Alarm.AlarmHistItem>)typeof(Graphics.Objects.GAlarm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(alarm, new object[] { records });
+
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(start.AddMinutes(1), rows[0].AckTimeDate);
+            Assert.Equal(start.AddMinutes(2), rows[0].ReturnTimeDate);
+            Assert.Null(rows[1].AckTimeDate);
+        }
     }
 }

@@ -576,7 +576,13 @@ namespace DriverEditor.Util
                     channelFolder = Path.Combine(Paths.OPCUAClientPath, channelName);
                     break;
                 
-                // Driver types and every other value, including HDA and unrecognized, land here.
+                case ServerType.OPCHDA:
+                    
+                    droEditor = new OPCHDAClientEditor.OPCHDAEditor();
+                    channelFolder = Path.Combine(Paths.OPCHDAClientPath, channelName);
+                    break;
+                
+                // Driver types and every other value, unrecognized included, land here.
                 // Their folders nest the channel under the driver type name inside DriverPath.
                 default:
                     

@@ -1577,17 +1577,21 @@ namespace Suite.Controls
             }
             else if (editor is OPCDAEditor)
             {
-                driverType = ServerType.OPC_DA;
+                driverType = ServerType.OPCDaClient;
             }
             else if (editor is OPCUAEditor)
             {
-                driverType = ServerType.OPC_UA;
+                driverType = ServerType.OPCUaClient;
+            }
+            else if (editor is OPCHDAEditor)
+            {
+                driverType = ServerType.OPCHDA;
             }
             else
             {
                 driverType = ServerType.Custom_Model;
                 // Custom model drivers pass the name of the folder above this node: Path
-                // "...\\Driver\\X\\Dev1" gives "X". Any editor other than DB, OPC DA and OPC UA is
+                // "...\\Driver\\X\\Dev1" gives "X". Any editor other than DB, OPC DA, OPC UA and OPC HDA is
                 // treated as a custom model.
                 folderName = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(this.Path));
             }

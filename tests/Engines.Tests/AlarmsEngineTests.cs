@@ -56,6 +56,7 @@ namespace Engines.Tests
         {
             engine.Stop();
             Run($"DROP TABLE IF EXISTS alr_Plant_{suffix}");
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             ProjectSettingsHandler.CloseProjectSettings(false);
             Program.IsRuntime = false;

@@ -64,6 +64,7 @@ namespace Engines.Tests
         {
             engine.Stop();
             Run($"DROP TABLE IF EXISTS {table}");
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             Program.IsRuntime = false;
             Paths.ProjectPath = projectPath;

@@ -54,6 +54,7 @@ namespace Engines.Tests
         {
             engine.Stop();
             server.Stop();
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             ProjectSettingsHandler.CloseProjectSettings(false);
             Paths.ProjectPath = projectPath;

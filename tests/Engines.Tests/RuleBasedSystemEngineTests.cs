@@ -75,6 +75,7 @@ namespace Engines.Tests
         {
             engine?.Stop();
             MessageData.UnregisterOnRuntimeMessage(logged);
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             ProjectSettingsHandler.CloseProjectSettings(false);
             Paths.ProjectPath = projectPath;

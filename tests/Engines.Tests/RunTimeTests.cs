@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.Tag;
@@ -35,6 +36,7 @@ namespace Engines.Tests
         {
             for (int i = engines.Count - 1; i >= 0; i--)
                 engines[i].Stop();
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             Paths.ProjectPath = projectPath;
             try

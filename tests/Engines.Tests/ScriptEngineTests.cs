@@ -41,6 +41,7 @@ namespace Engines.Tests
         public void Dispose()
         {
             engine.Stop();
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             Paths.ProjectPath = projectPath;
             try

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using ConfigSuite.Internationalization;
 using Editors;
 using Kernel.Engine;
 using Kernel.Helpers;
+using Kernel.Messages;
 using Kernel.Tag;
 using TunnelingEditor;
 using Xunit;
@@ -67,6 +69,7 @@ namespace Engines.Tests
         public void Dispose()
         {
             engine?.Stop();
+            Thread.Sleep(500); // lets the engine's cycle under way end: after the reset it would reload the stopped engine
             TagManager.Reset();
             try
             {
@@ -120,7 +123,13 @@ namespace Engines.Tests
             WaitFor(() => Value("Target").ValueInt == 42);
             Assert.Equal(42, Value("Target").ValueInt);
 
+            // A threaded engine stops on its own thread: its link stays subscribed until it logs that it stopped.
+            bool stopped = false;
+            MessageData.RuntimeMessage logged = message => stopped |= message.m_sMessage == string.Format(StringTable.StoppedEngine, engine.EngineName);
+            MessageData.RegisterOnRuntimeMessage(logged);
             engine.Stop();
+            WaitFor(() => stopped);
+            MessageData.UnregisterOnRuntimeMessage(logged);
             Value("Source").Value = 7;
             Thread.Sleep(500);
             Assert.Equal(42, Value("Target").ValueInt);

@@ -117,11 +117,15 @@ namespace DriverEngine
             public ITag tag;
             public object payload;
             public DriverEngine engine;
+            public object item;
 
-            internal async Task RunAsync()
+            internal Task RunAsync()
             {
-                // The final argument is always true for this job.
-                await engine.ReadTagAsync(tag, payload, engine.engineInfo, useSecure, true);
+                // The final argument is always true for this job. Under the tag's lock, which a change
+                // holds until its write is queued, a write asked for since the read finished keeps the
+                // tag's value (Driver_ReadFinishEvent); ReadTagAsync completes inside it.
+                lock (tag.Value)
+                    return engine.IsQueueEmpty(item) ? engine.ReadTagAsync(tag, payload, engine.engineInfo, useSecure, true) : Task.CompletedTask;
             }
         }
 

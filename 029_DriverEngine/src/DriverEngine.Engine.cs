@@ -179,6 +179,10 @@ namespace DriverEngine
                 return;
             WriteJob job = new WriteJob { engine = this, document = document, values = items, target = singleTagName };
             Thread thread = new Thread(job.Run) { Name = EngineName, IsBackground = true };
+            // The write takes its place in the items' queues as it is asked for, so a read that finishes
+            // before the write thread runs leaves their tags alone (Driver_ReadFinishEvent).
+            foreach (object item in items)
+                EnqueueThread(thread.ManagedThreadId, item);
             thread.Start();
         }
 

@@ -24,15 +24,14 @@ namespace DriverEngine
     {
         public void WriteThread(DriverDocument doc, List<object> items, string singleTagName)
         {
-            // A document that is finishing, or an active filter, drops the write before any thread
-            // is queued.
-            if (doc == null || doc.IsFinishing || isFilterActive) return;
-
             var tid = Thread.CurrentThread.ManagedThreadId;
             try
             {
-                // Thread ids are queued before any return path below. Ids still queued when the
-                // method leaves, by any path, are removed at the end.
+                // A document that is finishing, or an active filter, drops the write.
+                if (doc == null || doc.IsFinishing || isFilterActive) return;
+
+                // Thread ids are queued (Write queued them already) before any return path below.
+                // Ids still queued when the method leaves, by any path, are removed at the end.
                 foreach (var item in items) EnqueueThread(tid, item);
 
                 string key = doc.GetDriverKey();

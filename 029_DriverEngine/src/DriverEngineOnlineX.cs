@@ -48,12 +48,12 @@ namespace DriverEngine
                 return;
             }
 
-            // A write is pending for this item, so the read result is not applied to the tags. The
-            // current tag values are handed back to the item instead, which keeps a read from
-            // overwriting values that are being written.
+            // A write is pending for this item (queued or under way), so the read result is not
+            // applied to the tags. The current tag values are handed back to the item instead, which
+            // keeps a read from overwriting values that are being written.
             lock (lastWriteTimes)
             {
-                if (lastWriteTimes.ContainsKey(item))
+                if (lastWriteTimes.ContainsKey(item) || !IsQueueEmpty(item))
                 {
                     lock (lastReadTimes)
                     {
@@ -181,6 +181,7 @@ namespace DriverEngine
             {
                 AsyncConnectJob job = new AsyncConnectJob();
                 job.engine = this;
+                job.item = item;
                 ITagComm tagComm = tagList[index];
                 job.useSecure = IsGroupConfigured(tagComm.CommUri.Group);
                 if (tagComm == null)
@@ -268,7 +269,14 @@ namespace DriverEngine
                         continue;
                     }
 
-                    job.tag.SetValueWithEngineInfo(job.payload, engineInfo);
+                    // Under the tag's lock, which a change holds until its write is queued, a write asked
+                    // for since the check above keeps the tag's value.
+                    lock (job.tag.Value)
+                    {
+                        if (!IsQueueEmpty(item))
+                            continue;
+                        job.tag.SetValueWithEngineInfo(job.payload, engineInfo);
+                    }
                     UpdateTagState(job.tag, 0, true);
 
                     if (job.useSecure)

@@ -157,10 +157,13 @@ namespace Engines.Tests
         [Fact]
         public void WritesAChangedTagToItsRegister()
         {
+            server.HoldingRegisters[10] = 1234;
             DriverDocument document = SaveDocument(server.Port);
             ITag level = BoundTag("Level", document, "HoldingRegister¨11¨Word¨1");
             engine.Run(EngType.Threaded);
-            WaitFor(() => Convert.ToInt32(level.Quality.Value) == 192);
+            // Ready once the register is read into the tag: Run does not wait for the driver's connection, and a
+            // new tag's quality is good already.
+            WaitFor(() => Equals(level.Value.Value?.ToString(), "1234"));
 
             level.Value.Value = 77;
 

@@ -615,5 +615,31 @@ namespace Editors.Tests
             Assert.Equal(start.AddMinutes(2), rows[0].ReturnTimeDate);
             Assert.Null(rows[1].AckTimeDate);
         }
+
+        /// <summary>
+        /// A group whose only child is moved by 5 inside it (its extent still the group's size) keeps that size: the
+        /// bottom and right edges are measured from the moved top and left.
+        /// </summary>
+        [Fact]
+        public void AGroupWhoseChildMovedKeepsItsSize()
+        {
+            GSize Size(double width, double height) { var size = new GSize(); size._Width = width; size._Height = height; return size; }
+            var field = typeof(Graphics.Objects.AbstractGObject).GetField("size", BindingFlags.NonPublic | BindingFlags.Instance);
+            var child = RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GAlarm));
+            field.SetValue(child, Size(30, 40));
+            var location = new GLocation();
+            location._Left = 5;
+            location._Top = 5;
+            typeof(Graphics.Objects.AbstractGObject).GetField("location", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(child, location);
+            var group = RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GGrouping));
+            field.SetValue(group, Size(30, 40));
+            typeof(Graphics.Objects.GGrouping).GetField("childObjects", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(group, new WPFHelpers.Collections.PHIObservableCollectionWpf<Graphics.Objects.IGraphicObject> { (Graphics.Objects.IGraphicObject)child });
+            var bounds = new object[] { 0d, 0d, 0d, 0d };
+
+            typeof(Graphics.Objects.GGrouping).GetMethod("ComputeGroupBounds", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(group, bounds);
+
+            Assert.Equal(new object[] { 5d, 5d, 40d, 30d }, bounds);
+        }
     }
 }

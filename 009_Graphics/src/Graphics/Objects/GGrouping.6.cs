@@ -110,12 +110,10 @@ namespace Graphics.Objects
 					childEnumerator.Dispose();
 			}
 
-			// Turns Down into a height relative to Up only when it differs from the current size;
-			// for example, Up 10 and Down 60 against a height of 40 gives Down 50.
-			if (bottomItem.Location._Top + bottomItem.Size._Height - Up != Size._Height)
-				Down = Down - Up;
-			if (rightItem.Location._Left + rightItem.Size._Width - Left != Size._Width)
-				Right = Right - Left;
+			// Turns Down and Right into a height and width measured from Up and Left; for example,
+			// Up 10 and Down 60 give Down 50.
+			Down = Down - Up;
+			Right = Right - Left;
 		}
 	}
 }

@@ -94,17 +94,9 @@ namespace Graphics.Objects
                 }
             }
 
-            // c and d become height and width measured from a and b when the bottom or right edge
-            // does not match the current size.
-            if (BottomObject.Location._Top + BottomObject.Size._Height - a != Size._Height)
-            {
-                c = c - a;
-            }
-
-            if (RightObject.Location._Left + RightObject.Size._Width - b != Size._Width)
-            {
-                d = d - b;
-            }
+            // c and d become height and width measured from a and b.
+            c = c - a;
+            d = d - b;
         }
         #endregion
         

@@ -69,7 +69,10 @@ namespace Graphics.Objects
                 return;
             }
 
-            if (b != null && itemEvents.ContainsKey(runtimeItem))
+            // The event is shared by every linked item with the same property and index, so it is
+            // kept while another of them stays linked.
+            if (b != null && itemEvents.ContainsKey(runtimeItem) &&
+                !tagItems.Exists(t => !t.Equals(c) && new GComboBoxRuntimeItem { TagName = t.Property, Index = t.TagIndex }.Equals(runtimeItem)))
             {
                 // With a false here, the same Subscribe call unlinks the point from the stored
                 // event.

@@ -125,7 +125,10 @@ namespace Graphics.Objects
                 if (!tagItems.Contains(gitem))
                     return;
 
-                if (tag != null && itemEvents.ContainsKey(ri))
+                // The event is shared by every linked item with the same property and index, so it is
+                // kept while another of them stays linked.
+                if (tag != null && itemEvents.ContainsKey(ri) &&
+                    !tagItems.Exists(t => !t.Equals(gitem) && new GComboBoxRuntimeItem { TagName = t.Property, Index = t.TagIndex }.Equals(ri)))
                 {
                     tag.Subscribe(itemEvents[ri], runtime, false);
 

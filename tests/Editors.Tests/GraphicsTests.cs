@@ -615,5 +615,29 @@ namespace Editors.Tests
             Assert.Equal(start.AddMinutes(2), rows[0].ReturnTimeDate);
             Assert.Null(rows[1].AckTimeDate);
         }
+
+        /// <summary>
+        /// A video player's source that is a video site link with a scheme is played as such a
+        /// video; another web or stream link stays a camera.
+        /// </summary>
+        [Theory]
+        [InlineData("https://www.youtube.com/watch?v=abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("https://youtu.be/abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("http://y2u.be/abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("rtsp://camera/stream", Kernel.Helpers.VideoTypeEnum.WebCam)]
+        public void AVideoSiteLinkWithASchemeIsPlayedAsSuchAVideo(string source, Kernel.Helpers.VideoTypeEnum expected)
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var expression = (GExpr)RuntimeHelpers.GetUninitializedObject(typeof(GExpr));
+            typeof(GExpr).GetField("_expr", flags).SetValue(expression, source);
+            var browser = RuntimeHelpers.GetUninitializedObject(typeof(GVideoBrowser));
+            typeof(GVideoBrowser).GetField("sourceFile", flags).SetValue(browser, expression);
+            var config = RuntimeHelpers.GetUninitializedObject(typeof(GVideoFileConfig));
+            typeof(GVideoFileConfig).GetField("mGrid", flags).SetValue(config, browser);
+            var player = (Graphics.Objects.GVideoPlayer)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GVideoPlayer));
+            typeof(Graphics.Objects.GVideoPlayer).GetField("mrlConfig", flags).SetValue(player, config);
+
+            Assert.Equal(expected, player.VideoType);
+        }
     }
 }

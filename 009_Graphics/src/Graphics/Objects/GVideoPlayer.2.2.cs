@@ -320,6 +320,21 @@ namespace Graphics.Objects
                     return VideoTypeEnum.None;
                 }
 
+                if (mrl.Contains("http://y2u.be/"))
+                {
+                    return VideoTypeEnum.YouTube;
+                }
+
+                if (mrl.Contains("https://youtu.be/"))
+                {
+                    return VideoTypeEnum.YouTube;
+                }
+
+                if (mrl.Contains("youtube"))
+                {
+                    return VideoTypeEnum.YouTube;
+                }
+
                 // Check https
                 if (mrl.Contains("https:"))
                 {
@@ -334,21 +349,6 @@ namespace Graphics.Objects
                 if (mrl.Contains("rtsp:"))
                 {
                     return VideoTypeEnum.WebCam;
-                }
-
-                if (mrl.Contains("http://y2u.be/"))
-                {
-                    return VideoTypeEnum.YouTube;
-                }
-
-                if (mrl.Contains("https://youtu.be/"))
-                {
-                    return VideoTypeEnum.YouTube;
-                }
-
-                if (mrl.Contains("youtube"))
-                {
-                    return VideoTypeEnum.YouTube;
                 }
 
                 // Any other non-empty text, including a local path, is treated as a file.

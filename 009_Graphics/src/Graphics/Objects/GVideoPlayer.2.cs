@@ -281,6 +281,23 @@ namespace Graphics.Objects
                     return VideoTypeEnum.None;
                 }
 
+                if (path.Contains("https://youtu.be/"))
+                {
+                    return VideoTypeEnum.YouTubeLink;
+                }
+
+                if (path.Contains("http://y2u.be/"))
+                {
+                    return VideoTypeEnum.YouTubeLink;
+                }
+
+                // A link with or without a scheme, such as "youtube.com/watch", is a YouTubeLink.
+                // Anything that matches no check is treated as a local file.
+                if (path.Contains("youtube"))
+                {
+                    return VideoTypeEnum.YouTubeLink;
+                }
+
                 if (path.Contains("rtsp:"))
                 {
 
@@ -297,23 +314,6 @@ namespace Graphics.Objects
                 {
 
                     return VideoTypeEnum.HttpLink;
-                }
-
-                if (path.Contains("https://youtu.be/"))
-                {
-                    return VideoTypeEnum.YouTubeLink;
-                }
-
-                if (path.Contains("http://y2u.be/"))
-                {
-                    return VideoTypeEnum.YouTubeLink;
-                }
-
-                // A link without a scheme, such as "youtube.com/watch", ends here as YouTubeLink.
-                // Anything that matches no check is treated as a local file.
-                if (path.Contains("youtube"))
-                {
-                    return VideoTypeEnum.YouTubeLink;
                 }
 
                 return VideoTypeEnum.VideoFile;

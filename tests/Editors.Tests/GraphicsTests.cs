@@ -355,10 +355,14 @@ namespace Editors.Tests
 
         /// <summary>
         /// A trend whose end date follows a tag: the page function of that tag compares with and
-        /// updates the end date, not the start date.
+        /// updates the end date, not the start date; the scale button's page function is the
+        /// trend's own, so on a page with several trends it switches the one clicked.
         /// </summary>
-        [Fact]
-        public void ATrendEndDateTagUpdatesTheEndDate()
+        [Theory]
+        [InlineData("func('#T1_EndDate')")]
+        [InlineData("T1.UpdateEndDate(startDate);")]
+        [InlineData("function T1_ChangeScaleIcon()")]
+        public void ATrendEndDateTagUpdatesTheEndDate(string expected)
         {
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
             var definitions = (Graphics.Objects.GTrendDefinitions)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GTrendDefinitions));
@@ -373,8 +377,7 @@ namespace Editors.Tests
 
             string script = trend.HTMLExpressions;
 
-            Assert.Contains("func('#T1_EndDate')", script);
-            Assert.Contains("T1.UpdateEndDate(startDate);", script);
+            Assert.Contains(expected, script);
             Assert.DoesNotContain("StartDate", script.Replace("startDate", ""));
         }
 

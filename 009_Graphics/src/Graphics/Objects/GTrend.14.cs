@@ -128,9 +128,9 @@ namespace Graphics.Objects
                 html += " style=\"width: 30px; height: 30px; background-image:url(" + ParentDocument.WebRelativePath + "htmlImages/Add_Pen.png);background-size:contain;\"";
                 html += " title=\"" + StringTable.Trend_Menu_AddPen + "\"></button></td>";
 
-                // Unlike the other buttons, this handler is a global function and is not prefixed
-                // with the trend name.
-                html += "\n\t\t\t\t\t\t<td " + showSingleMultiScale_style + "><button id=\"" + trend_Name + "_showYAxis\" type=\"button\" onclick=\"ChangeScaleIcon();\" class=\"trendTools\"";
+                // Unlike the other buttons, this handler is a page function, named after the trend
+                // so that each trend on the page has its own.
+                html += "\n\t\t\t\t\t\t<td " + showSingleMultiScale_style + "><button id=\"" + trend_Name + "_showYAxis\" type=\"button\" onclick=\"" + trend_Name + "_ChangeScaleIcon();\" class=\"trendTools\"";
                 // WebRelativePath is joined directly to "htmlImages/", so it needs to carry its
                 // own trailing separator.
                 html += " style=\"width: 30px; height: 30px; background-image:url(" + ParentDocument.WebRelativePath + "" + iconShowYAxis + ");background-size:contain;\"";

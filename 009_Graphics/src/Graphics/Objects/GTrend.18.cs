@@ -98,7 +98,7 @@ namespace Graphics.Objects
                 }
 
                 string trendName = Name.Text;
-                s += "\tfunction ChangeScaleIcon()\n";
+                s += "\tfunction " + trendName + "_ChangeScaleIcon()\n";
                 s += "\t{\n";
                 s += "\t\tvar button = document.getElementById('" + trendName + "_showYAxis');\n";
                 // The icon and title are chosen from showYAxisProp as it stands before showYAxis()

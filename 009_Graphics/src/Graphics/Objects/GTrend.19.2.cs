@@ -116,7 +116,7 @@ namespace Graphics.Objects
                 String trendName = Name.Text;
                 // ChangeScaleIcon reads showYAxisProp before calling showYAxis, so the icon and
                 // tooltip are chosen from the state before the toggle.
-                sb += "\tfunction ChangeScaleIcon()\n" +
+                sb += "\tfunction " + trendName + "_ChangeScaleIcon()\n" +
                 "\t{\n" +
                 "\t\tvar button = document.getElementById('" + trendName + "_showYAxis');\n" +
                 "\t\tif(" + trendName + ".showYAxisProp) {\n" +

@@ -98,12 +98,12 @@ namespace Graphics.Objects
 								s += "\t\t\t\treturn;" + "\n";
 							}
 
-							s += "\t\t\t\tWriteTag(\"" + lastTag + "\", " + tagNumber.ToString() + ", '" + elementName + 
-								"', 'Value');\n";
-
 							// alteração para não enviar comando de escrita para o radio button que está em falso
 							s += "\t\t\t\tif(tagValue == undefined)\n";
 							s += "\t\t\t\t\treturn;\n";
+
+							s += "\t\t\t\tWriteTag(\"" + lastTag + "\", " + tagNumber.ToString() + ", '" + elementName + 
+								"', 'Value');\n";
 
 							if((iTag.Type != EnumTagType.ANALOG_TAG) || (iTag.NumBits > 1))
 								s += "\t\t\t}" + "\n";						

@@ -128,12 +128,12 @@ namespace Graphics.Objects
 
                 // When both date tags exist, the start tag wins only if its value differs from
                 // initialDateValue. Otherwise the window is derived from the end tag.
-                if (endDateTag != null && endDateTag2 != null)
+                if (initialDateTag != null && endDateTag2 != null)
                 {
                     bool isStartChanged = false;
                     bool isEndChanged = false;
 
-                    if (initialDateValue != endDateTag.ValueDateTime)
+                    if (initialDateValue != initialDateTag.ValueDateTime)
                     {
                         isStartChanged = true;
                     }
@@ -152,7 +152,7 @@ namespace Graphics.Objects
                         isStartTime = true;
                     }
                 }
-                else if (endDateTag != null || (endDateTag2 == null && string.IsNullOrEmpty(plotObject.TagEndDate)))
+                else if (initialDateTag != null || (endDateTag2 == null && string.IsNullOrEmpty(plotObject.TagEndDate)))
                 {
                     // With only a start tag or start date text, the window always begins at that start.
                     isStartTime = true;
@@ -160,9 +160,9 @@ namespace Graphics.Objects
 
                 if (isStartTime)
                 {
-                    if (endDateTag != null)
+                    if (initialDateTag != null)
                     {
-                        startDate = endDateTag.ValueDateTime;
+                        startDate = initialDateTag.ValueDateTime;
                     }
                     else if (!plotObject.TagInitialDate.StartsWith('#'))
                     {

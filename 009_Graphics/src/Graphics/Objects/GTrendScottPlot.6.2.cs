@@ -64,20 +64,20 @@ namespace Graphics.Objects
                 if (this.plotObject.TagInitialDate.StartsWith('@'))
                 {
                     // The '@' prefix marks a tag reference, so it is stripped to get the tag name.
-                    this.endDateTag = ViewerTagManager.GetTagProperty(this.plotObject.TagInitialDate.Replace("@", ""), 0, true);
+                    this.initialDateTag = ViewerTagManager.GetTagProperty(this.plotObject.TagInitialDate.Replace("@", ""), 0, true);
                     this.initialDateEvent = e.CreateEvent(EngEventType.ProcessData, TagEventType.PRIMARY_OUTPUT);
-                    this.initialDateEvent.Info = this.endDateTag;
+                    this.initialDateEvent.Info = this.initialDateTag;
                     this.initialDateEvent.Handler = this;
                     // Aux tells the shared event handler which date this event updates.
                     this.initialDateEvent.Aux = "TagInitialDate";
 
-                    if (this.endDateTag != null)
+                    if (this.initialDateTag != null)
                     {
                         // The current tag value is cached before subscribing, so the first window
                         // uses it even if no change event arrives.
-                        this.initialDateValue = this.endDateTag.ValueDateTime;
-                        this.endDateTag.Subscribe(this.initialDateEvent, activate, false);
-                        refInitialDate = this.endDateTag.ValueDateTime;
+                        this.initialDateValue = this.initialDateTag.ValueDateTime;
+                        this.initialDateTag.Subscribe(this.initialDateEvent, activate, false);
+                        refInitialDate = this.initialDateTag.ValueDateTime;
                     }
                 }
                 else

@@ -110,11 +110,11 @@ namespace Graphics.Objects
             {
                 // The plot's start date is written back to its tag only when it differs. This
                 // keeps an equal value from raising another tag update that could echo back here.
-                if (null != endDateTag)
+                if (null != initialDateTag)
                 {
-                    if (endDateTag.ValueDateTime != plotObject.StartDate)
+                    if (initialDateTag.ValueDateTime != plotObject.StartDate)
                     {
-                        endDateTag.Value = plotObject.StartDate;
+                        initialDateTag.Value = plotObject.StartDate;
                     }
                     // The refresh time is recorded even when the tag already held the value, so
                     // any plot start-date change counts as a refresh.

@@ -200,7 +200,7 @@ namespace Graphics.Objects.Trend
             UpdateLegendPosition(legendPosition);
 
             cursorValueInLegend = showCursorValueInLegend;
-            isUpdating = showTagValueInLegend;
+            tagValueInLegend = showTagValueInLegend;
             lastPenCount = mouseWheelType;
         }
         #endregion PUBLIC METHODS

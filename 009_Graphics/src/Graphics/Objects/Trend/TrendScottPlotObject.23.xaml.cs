@@ -53,7 +53,7 @@ namespace Graphics.Objects.Trend
 
                 // If neither the cursor value nor the live value is enabled, the existing legend
                 // text is left unchanged.
-                if (!Owner.cursorValueInLegend && !Owner.isUpdating)
+                if (!Owner.cursorValueInLegend && !Owner.tagValueInLegend)
                     return;
 
                 if (Pen.ScottPlotSource == null || Pen.ScottPlotSource.SignalXY == null)
@@ -67,7 +67,7 @@ namespace Graphics.Objects.Trend
                 string titleLegend = name;
 
                 string legendCursor = Owner.cursorValueInLegend ? " C:" + Pen.CursorValueString : "";
-                string legendValue = Owner.isUpdating ? " V:" + Pen.TagValue : "";
+                string legendValue = Owner.tagValueInLegend ? " V:" + Pen.TagValue : "";
 
                 // Live value comes before cursor value, e.g. "Temp", 21.5 and 20 give "Temp:
                 // V:21.5 C:20".

@@ -92,6 +92,7 @@ public partial class TrendScottPlotObject:UserControl, INotifyPropertyChanged, I
 #if false // repeat of TrendScottPlotObject.25.xaml.cs
   bool isUpdating;
 #endif
+  bool tagValueInLegend;
   int lastPenCount;
 #if false // the fields of TrendScottPlotObject.25.xaml.cs under this version's names (TrendScottPlotObject.Members.cs binds the names to them)
   int numberOfDecimals;

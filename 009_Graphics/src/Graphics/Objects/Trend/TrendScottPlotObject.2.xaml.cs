@@ -51,7 +51,7 @@ namespace Graphics.Objects.Trend
                 rootObject.Add("IsPaused", isPaused);
                 rootObject.Add("MultiScale", isMultiScale);
                 rootObject.Add("ShowTooltipInfo", ShowTooltipInfo);
-                rootObject.Add("IsYAxisUnlocked", isToolbarEnabled);
+                rootObject.Add("IsYAxisUnlocked", IsYAxisUnlocked);
                 rootObject.Add("CursorColor", SelectedColor.ToHex());
                 rootObject.Add("Duration", duration.ToString());
                 // No separate flag is stored: the cursor counts as shown exactly when a cursor

@@ -355,10 +355,14 @@ namespace Editors.Tests
 
         /// <summary>
         /// A trend whose end date follows a tag: the page function of that tag compares with and
-        /// updates the end date, not the start date.
+        /// updates the end date, not the start date; the scale button's page function is the
+        /// trend's own, so on a page with several trends it switches the one clicked.
         /// </summary>
-        [Fact]
-        public void ATrendEndDateTagUpdatesTheEndDate()
+        [Theory]
+        [InlineData("func('#T1_EndDate')")]
+        [InlineData("T1.UpdateEndDate(startDate);")]
+        [InlineData("function T1_ChangeScaleIcon()")]
+        public void ATrendsPageCodeUpdatesItsOwnEndDateAndScale(string expected)
         {
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
             var definitions = (Graphics.Objects.GTrendDefinitions)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GTrendDefinitions));
@@ -373,8 +377,7 @@ namespace Editors.Tests
 
             string script = trend.HTMLExpressions;
 
-            Assert.Contains("func('#T1_EndDate')", script);
-            Assert.Contains("T1.UpdateEndDate(startDate);", script);
+            Assert.Contains(expected, script);
             Assert.DoesNotContain("StartDate", script.Replace("startDate", ""));
         }
 
@@ -640,6 +643,30 @@ namespace Editors.Tests
             typeof(Graphics.Objects.GGrouping).GetMethod("ComputeGroupBounds", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(group, bounds);
 
             Assert.Equal(new object[] { 5d, 5d, 40d, 30d }, bounds);
+        }
+
+        /// <summary>
+        /// A video player's source that is a video site link with a scheme is played as such a
+        /// video; another web or stream link stays a camera.
+        /// </summary>
+        [Theory]
+        [InlineData("https://www.youtube.com/watch?v=abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("https://youtu.be/abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("http://y2u.be/abc123XYZ", Kernel.Helpers.VideoTypeEnum.YouTube)]
+        [InlineData("rtsp://camera/stream", Kernel.Helpers.VideoTypeEnum.WebCam)]
+        public void AVideoSiteLinkWithASchemeIsPlayedAsSuchAVideo(string source, Kernel.Helpers.VideoTypeEnum expected)
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var expression = (GExpr)RuntimeHelpers.GetUninitializedObject(typeof(GExpr));
+            typeof(GExpr).GetField("_expr", flags).SetValue(expression, source);
+            var browser = RuntimeHelpers.GetUninitializedObject(typeof(GVideoBrowser));
+            typeof(GVideoBrowser).GetField("sourceFile", flags).SetValue(browser, expression);
+            var config = RuntimeHelpers.GetUninitializedObject(typeof(GVideoFileConfig));
+            typeof(GVideoFileConfig).GetField("mGrid", flags).SetValue(config, browser);
+            var player = (Graphics.Objects.GVideoPlayer)RuntimeHelpers.GetUninitializedObject(typeof(Graphics.Objects.GVideoPlayer));
+            typeof(Graphics.Objects.GVideoPlayer).GetField("mrlConfig", flags).SetValue(player, config);
+
+            Assert.Equal(expected, player.VideoType);
         }
     }
 }

@@ -54,9 +54,9 @@ namespace Graphics.Objects.Properties.BrushControl
             }
             set
             {
-                // A value of 100 or more leaves A unchanged. Percent maps to 0..255 by truncation,
-                // e.g. 50 gives (byte)127.5 = 127.
-                if (value < 100)
+                // A value above 100 leaves A unchanged. Percent maps to 0..255 by truncation,
+                // e.g. 50 gives (byte)127.5 = 127 and 100 gives 255.
+                if (value <= 100)
                 {
                     A = (byte)((value * 255) / 100);
                 }

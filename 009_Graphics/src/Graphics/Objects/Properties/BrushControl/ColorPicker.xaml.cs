@@ -182,9 +182,9 @@ namespace Graphics.Objects.Properties.BrushControl
         {
             set
             {
-                // Values of 100 and above leave A unchanged. For example, 50 gives 127.5, stored
-                // as 127, which reads back as 50.
-                A = (byte)((value < 100d) ? value * 255d / 100d : A);
+                // Values above 100 leave A unchanged. For example, 50 gives 127.5, stored as 127,
+                // which reads back as 50, and 100 gives 255.
+                A = (byte)((value <= 100d) ? value * 255d / 100d : A);
                 SetChanged("A_Percent");
             }
             get => Math.Round(A * 100d / 255d, 0, MidpointRounding.AwayFromZero);

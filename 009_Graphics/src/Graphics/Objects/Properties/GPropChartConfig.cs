@@ -1266,7 +1266,7 @@ namespace Graphics.Objects.Properties
 
             if (m_AxisColorDepreciated != null)
             {
-                if (base.AxisColor == null)
+                if (base.AxisColor != null)
                 {
                     base.AxisColor.SelectedBrush = m_AxisColorDepreciated.SelectedBrush;
                 }
@@ -1275,7 +1275,7 @@ namespace Graphics.Objects.Properties
 
             if (m_BackgroundColorDepreciated != null)
             {
-                if (base.BackgroundColor == null)
+                if (base.BackgroundColor != null)
                 {
                     base.BackgroundColor.SelectedBrush = m_BackgroundColorDepreciated.SelectedBrush;
                 }
@@ -1284,7 +1284,7 @@ namespace Graphics.Objects.Properties
 
             if (m_PlotAreaColorDepreciated != null)
             {
-                if (base.PlotAreaColor == null)
+                if (base.PlotAreaColor != null)
                 {
                     base.PlotAreaColor.SelectedBrush = m_PlotAreaColorDepreciated.SelectedBrush;
                 }
@@ -1293,7 +1293,7 @@ namespace Graphics.Objects.Properties
 
             if (m_TitleColorDepreciated != null)
             {
-                if (base.TitleColor == null)
+                if (base.TitleColor != null)
                 {
                     base.TitleColor.SelectedBrush = m_TitleColorDepreciated.SelectedBrush;
                 }
@@ -1302,7 +1302,7 @@ namespace Graphics.Objects.Properties
 
             if (m_LegendColorDepreciated != null)
             {
-                if (base.LegendColor == null)
+                if (base.LegendColor != null)
                 {
                     base.LegendColor.SelectedBrush = m_LegendColorDepreciated.SelectedBrush;
                 }
@@ -1316,6 +1316,25 @@ namespace Graphics.Objects.Properties
                 m_subType = new GPropCombo();
                 loadSubTypes(base.ChartType.SelectedIndex);
             }
+        }
+
+        /// <summary>
+        /// Deprecated brushes that are still present are written with the current base colours,
+        /// so loading them again keeps those colours.
+        /// </summary>
+        [OnSerializing]
+        private void Serializing(StreamingContext context)
+        {
+            if (m_AxisColorDepreciated != null && base.AxisColor != null)
+                m_AxisColorDepreciated.SelectedBrush = base.AxisColor.SelectedBrush;
+            if (m_BackgroundColorDepreciated != null && base.BackgroundColor != null)
+                m_BackgroundColorDepreciated.SelectedBrush = base.BackgroundColor.SelectedBrush;
+            if (m_PlotAreaColorDepreciated != null && base.PlotAreaColor != null)
+                m_PlotAreaColorDepreciated.SelectedBrush = base.PlotAreaColor.SelectedBrush;
+            if (m_TitleColorDepreciated != null && base.TitleColor != null)
+                m_TitleColorDepreciated.SelectedBrush = base.TitleColor.SelectedBrush;
+            if (m_LegendColorDepreciated != null && base.LegendColor != null)
+                m_LegendColorDepreciated.SelectedBrush = base.LegendColor.SelectedBrush;
         }
 
         public override int getSubTypeIndex()

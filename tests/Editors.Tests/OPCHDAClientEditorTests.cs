@@ -122,6 +122,17 @@ namespace Editors.Tests
                 Paths.InstallPath = installPath;
             }
         }
+
+        [Fact]
+        public void ANewItemShowsEmptyStartAndEndTimesBeforeTheyAreSet()
+        {
+            // OPCHDAView.Insert adds a new row to the list before it gives the row its dates; the list's
+            // StartTimeValue and EndTimeValue columns read the row then.
+            OPCHDAClientEditor.Controls.OPCHDAItemWrapper item = new OPCHDAClientEditor.Controls.OPCHDAItemWrapper();
+
+            Assert.Equal("", item.StartTimeValue);
+            Assert.Equal("", item.EndTimeValue);
+        }
     }
 }
 

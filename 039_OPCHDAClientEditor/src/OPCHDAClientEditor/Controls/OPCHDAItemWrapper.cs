@@ -408,9 +408,9 @@ namespace OPCHDAClientEditor.Controls
             get
             {
                 // A value starting with a digit is taken as a date and shown in the project's date
-                // format; other text, such as the "now" label, is shown as is. A null backing
-                // value throws here, so the constructors set it before binding reads it.
-                if (_StartTimeValue == "")
+                // format; other text, such as the "now" label, is shown as is. A value not set yet
+                // (a new item) or a start tag not chosen yet reads as empty.
+                if (string.IsNullOrEmpty(_StartTimeValue))
                 {
                     return "";
                 }
@@ -440,12 +440,12 @@ namespace OPCHDAClientEditor.Controls
         {
             get
             {
-                if (_EndTimeValue != "" && char.IsNumber(_EndTimeValue[0]))
+                if (!string.IsNullOrEmpty(_EndTimeValue) && char.IsNumber(_EndTimeValue[0]))
                 {
                     DateTime time = System.Convert.ToDateTime(_EndTimeValue);
                     return time.ToString(ProjectSettingsHandler.DateTimeFormatWithSeparator);
                 }
-                else if (_EndTimeValue != "")
+                else if (!string.IsNullOrEmpty(_EndTimeValue))
                 {
                     return _EndTimeValue;
                 }

@@ -23,6 +23,8 @@ namespace ReportEditor
         public void Highlight(EditorReference reference)
         {
             ReportEditorReference oReference = (ReportEditorReference)reference;
+            // Showing a reference is no edit: the document keeps the dirty state it had before.
+            bool bWasDirty = Document.IsDirty;
 
             if (oReference.GetReferenceInfo() == "Enable")
             {
@@ -146,7 +148,7 @@ namespace ReportEditor
             }
 
             setFocus();
-            Document.IsDirty = false;
+            Document.IsDirty = bWasDirty;
         }
     }
 }

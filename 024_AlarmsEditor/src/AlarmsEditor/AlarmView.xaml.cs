@@ -84,8 +84,10 @@ namespace AlarmsEditor
             AlarmsListBox.SelectionChanged += OnAlarmSelectionChanged;
 
             cbAlarmType.SelectedIndex = this.document.AlarmType;
-            cbConnItem.SelectedItem = this.document.DatabaseConnection;
+            // The list is filled before the saved connection is selected in it, as
+            // UpdateConnectionItems does: a selection made in an empty list does not take.
             cbConnItem.ItemsSource = this.document.ConnectionItems;
+            cbConnItem.SelectedItem = this.document.DatabaseConnection;
             // The type loaded from the document is recorded as the saved type.
             this.document.AlarmTypeSaved = this.document.AlarmType;
             // For type 0 the connection picker and its label are Hidden, not Collapsed, so the

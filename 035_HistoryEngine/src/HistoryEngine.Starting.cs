@@ -124,6 +124,7 @@ namespace HistoryEngine
         {
             tagEventMap = new Dictionary<ITagProperty, ITagEvent>();
             Subscriptions = new Dictionary<HistoryDocument, ITagEvent>();
+            FrequencySubscriptions = new Dictionary<HistoryDocument, ITagEvent>();
             historicDatesByTag = new Dictionary<string, List<DateTime>>();
             historyItemsByTag = new Dictionary<string, List<HistoryEngItem>>();
 

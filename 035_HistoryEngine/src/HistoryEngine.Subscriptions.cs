@@ -35,7 +35,7 @@ namespace HistoryEngine
             // Only frequencies given as "@" plus a tag name are bound to a tag; plain values are
             // left alone. An unsubscribe still goes on when the document holds a frequency event
             // (Id 5), since subscribing replaced the "@" name by the tag's value.
-            if (!i.TimeFrequency.StartsWith("@") && (subscribe || !Subscriptions.ContainsKey(d) || Subscriptions[d].Id != 5)) return;
+            if (!i.TimeFrequency.StartsWith("@") && (subscribe || !FrequencySubscriptions.ContainsKey(d))) return;
 
             freqTagEvent(d, subscribe);
             // Runs after freqTagEvent so the item takes the resolved frequency value rather than
@@ -78,8 +78,8 @@ namespace HistoryEngine
                     ev.Id = 3;
                     ev.Tag = tag;
                     ev.Info = d;
-                    // Subscriptions holds one event per document; a document already present
-                    // throws here.
+                    // Subscriptions holds one trigger event per document (the frequency event is
+                    // kept in FrequencySubscriptions); a document already present throws here.
                     Subscriptions.Add(d, ev);
                 }
                 else
@@ -105,10 +105,10 @@ namespace HistoryEngine
             // DefaultItem is dereferenced here, so a document without one throws instead of
             // returning.
             if (string.IsNullOrEmpty(d.DefaultItem.TimeFrequency)) return;
-            if (!subscribe && Subscriptions.ContainsKey(d) && Subscriptions[d].Id == 5)
+            if (!subscribe && FrequencySubscriptions.ContainsKey(d))
             {
-                ITagEvent stored = Subscriptions[d];
-                Subscriptions.Remove(d);
+                ITagEvent stored = FrequencySubscriptions[d];
+                FrequencySubscriptions.Remove(d);
                 ((ITag)stored.Tag).Value.Subscribe(stored, false, false);
                 return;
             }
@@ -134,18 +134,18 @@ namespace HistoryEngine
                     ev.Id = 5;
                     ev.Tag = tag;
                     ev.Info = d;
-                    Subscriptions.Add(d, ev);
+                    FrequencySubscriptions.Add(d, ev);
                     // The document's frequency is overwritten with the current value of the
                     // frequency tag, so the "@" name is replaced by that value from here on.
                     d.DefaultItem.TimeFrequency = ((TagProperty)tag.Value).Value.ToString();
                 }
                 else
                 {
-                    HistoryDocument doc = Subscriptions.Keys.FirstOrDefault(x => x == d);
+                    HistoryDocument doc = FrequencySubscriptions.Keys.FirstOrDefault(x => x == d);
                     if (doc != null)
                     {
-                        ev = Subscriptions[doc];
-                        Subscriptions.Remove(doc);
+                        ev = FrequencySubscriptions[doc];
+                        FrequencySubscriptions.Remove(doc);
                     }
                 }
                 tag.Value.Subscribe(ev, subscribe, false);

@@ -24,6 +24,7 @@ namespace HistoryEngine
         private Dictionary<ITagProperty, ITagEvent> tagEventMap;
         private HistoryManager historyManager;
         private Dictionary<HistoryDocument, ITagEvent> Subscriptions;
+        private Dictionary<HistoryDocument, ITagEvent> FrequencySubscriptions;
 
         private Dictionary<string, List<DateTime>> historicDatesByTag;
 
@@ -68,6 +69,7 @@ namespace HistoryEngine
             tagEventMap = new Dictionary<ITagProperty, ITagEvent>();
             historyManager = new HistoryManager();
             Subscriptions = new Dictionary<HistoryDocument, ITagEvent>();
+            FrequencySubscriptions = new Dictionary<HistoryDocument, ITagEvent>();
             historicDatesByTag = new Dictionary<string, List<DateTime>>();
             historyItemsByTag = new Dictionary<string, List<HistoryEngItem>>();
 

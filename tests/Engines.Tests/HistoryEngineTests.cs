@@ -3,10 +3,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
+using System.Xml;
+using ConfigSuite.Internationalization;
 using HistoryEngine;
+using Kernel.Engine;
 using Kernel.Helpers;
 using Kernel.History;
+using Kernel.Messages;
 using Kernel.Tag;
 using Xunit;
 
@@ -144,6 +149,52 @@ namespace Engines.Tests
             Dictionary<string, IEnumerable<HistoryEngItem>> read = engine.getHistoryData(new List<string> { "Level" }, evening.AddMinutes(-30), morning.AddMinutes(30));
 
             Assert.Equal(new[] { "10", "20" }, read["Level"].Select(i => i.Value));
+        }
+
+        /// <summary>
+        /// A document saved with a save trigger and a sampling period taken from a tag, run as the runtime runs
+        /// the engine: its load subscribes both tags and registers every item of the document.
+        /// </summary>
+        [Fact]
+        public void EveryItemOfADocumentWithATriggerAndAFrequencyTagIsLoaded()
+        {
+            TagManager.CreateTag("Plant", "Flow", "Integer");
+            TagManager.CreateTag("Plant", "Save", "Integer");
+            TagManager.CreateTag("Plant", "Period", "Integer");
+            TagManager.GetITag("Period").Value.Value = 1000;
+            HistoryEditor.HistEditor editor = new HistoryEditor.HistEditor();
+            HistoryEditor.HistoryDocument document = (HistoryEditor.HistoryDocument)editor.DocFactory.Create();
+            document.Editor = editor;
+            document.Path = Path.Combine(editor.Path, "Plant." + editor.Extention);
+            document.Trigger = "@Save";
+            document.DefaultItem = new HistoryEditor.HistoryItem { IsTimeFrequency = true, TimeFrequency = "@Period", IsTrigger = true, SaveTrigger = "@Save" };
+            foreach (string tagName in new[] { "Level", "Flow" })
+                document.Items.Add(new HistoryEditor.HistoryItem { TagName = tagName, IsTimeFrequency = true, TimeFrequency = "@Period", IsTrigger = true, SaveTrigger = "@Save" });
+            Directory.CreateDirectory(Path.GetDirectoryName(document.Path));
+            using (FileStream stream = File.Create(document.Path))
+            using (XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(stream))
+                new DataContractSerializer(typeof(HistoryEditor.HistoryDocument)).WriteObject(writer, document);
+
+            HistoryEngine.HistoryEngine engine = new HistoryEngine.HistoryEngine();
+            bool stopped = false;
+            MessageData.RuntimeMessage logged = message => stopped |= message.m_sMessage == string.Format(StringTable.StoppedEngine, "History");
+            MessageData.RegisterOnRuntimeMessage(logged);
+            try
+            {
+                // Run returns once the engine's Starting, which loads the project's documents, has finished.
+                engine.Run(EngType.Threaded);
+
+                Assert.True(engine.Manager.IsTagMonitored("Level"));
+                Assert.True(engine.Manager.IsTagMonitored("Flow"));
+            }
+            finally
+            {
+                // The engine stops on its own thread: the project's files stay until it logs that it stopped.
+                engine.Stop();
+                for (int i = 0; i < 100 && !stopped; i++)
+                    Thread.Sleep(50);
+                MessageData.UnregisterOnRuntimeMessage(logged);
+            }
         }
     }
 }

@@ -183,11 +183,11 @@ namespace DriverEngine
                 job.engine = this;
                 job.item = item;
                 ITagComm tagComm = tagList[index];
-                job.useSecure = IsGroupConfigured(tagComm.CommUri.Group);
                 if (tagComm == null)
                 {
                     continue;
                 }
+                job.useSecure = IsGroupConfigured(tagComm.CommUri.Group);
 
                 lock (lastReadTimes)
                 {

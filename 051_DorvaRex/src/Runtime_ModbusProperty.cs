@@ -64,11 +64,11 @@ namespace DorvaRex
                         switch (strtype)
                         {
                             case "INT":
-                            case "DINT":
                             case "WORD":
                                 value = "Word Signed";
                                 break;
 
+                            case "DINT":
                             case "DWORD":
                                 value = "DWord Signed";
                                 break;

@@ -36,5 +36,24 @@ namespace Drivers.Tests
             // Codes of its own come first; the others are the Modbus driver's.
             Assert.Equal("Could not connect", driver.Call("GetErrorInfo", 1));
         }
+
+        [Fact]
+        public void ADoubleIntegerTakesTwoMemoryWords()
+        {
+            using var server = new ModbusTestServer();
+            var driver = LoadedDriver.Load("TordaLinModbus-Schneider", "Modbus-Schneider");
+            var config = driver.Create("DorvaRex.Configuration", ("Ip", "127.0.0.1"), ("Port", server.Port.ToString()), ("SlaveId", "1"), ("Timeout", "3000"));
+            Assert.Equal(0, driver.Call("Connect", config));
+
+            // A DINT is 32 bits: 100000 goes to %MW20 and %MW21, high word first.
+            var written = driver.Create("DorvaRex.DriverItem", ("Address", "%MW20"), ("Type", "DINT"), ("Length", "1"));
+            LoadedDriver.Set(written, "Values", new List<object> { "100000" });
+            Assert.Equal(0, driver.Call("Write", config, driver.Items("Write", written)));
+            Assert.Equal(new ushort[] { 1, 0x86A0 }, server.HoldingRegisters[19..21]);
+
+            var read = driver.Create("DorvaRex.DriverItem", ("Address", "%MW20"), ("Type", "DINT"), ("Length", "1"));
+            Assert.Equal(0, driver.Call("Read", config, driver.Items("Read", read)));
+            Assert.Equal(new List<object> { 100000 }, LoadedDriver.Get(read, "Values"));
+        }
     }
 }

@@ -244,5 +244,11 @@ namespace WebAppServerApi.Tests
                 Paths.ProjectPath = projectPath;
             }
         }
+
+        [Fact]
+        public void SVStringGetTypeAnswersTheTypeOfTheSource()
+        {
+            Assert.Equal("System.String", PostForText("SVString/GetType", "{\"source\": \"pump\"}"));
+        }
     }
 }

@@ -494,13 +494,13 @@ public class SVStringController : ControllerBase
     }
 
     /// <summary>
-    /// The action returns a System.Type, which the JSON serializer has to handle. The name hides
-    /// object.GetType for calls made with this signature.
+    /// The action answers the full name of the System.Type ("System.String"), as the JSON serializer
+    /// cannot write a System.Type. The name hides object.GetType for calls made with this signature.
     /// </summary>
     [HttpPost("GetType")]
-    public Type GetType([FromBody] SourceModel model)
+    public string GetType([FromBody] SourceModel model)
     {
-        return SVString.GetType(model.Source);
+        return SVString.GetType(model.Source).FullName;
     }
 
     [HttpPost("GetTypeCode")]

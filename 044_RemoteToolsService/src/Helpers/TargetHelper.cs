@@ -231,8 +231,9 @@ namespace RemoteToolsService.Helpers
                 x++;
             }
 
-            // Polls once a second until the success line appears; there is no timeout, so a failed
-            // install keeps this loop running.
+            // Polls once a second until the installer's result line for the package appears: the
+            // success line, or the failure line that a failed or cancelled install writes instead
+            // (the log holds this one package's run).
             while (verification)
             {
                 // FileShare.ReadWrite lets the log be read while the installer still has it open
@@ -242,7 +243,8 @@ namespace RemoteToolsService.Helpers
                     StreamReader reader = new StreamReader(fs);
                     string content = reader.ReadToEnd();
 
-                    if (content.Contains("Product: QUAMELIN SmartView -- Installation completed successfully."))
+                    if (content.Contains("Product: QUAMELIN SmartView -- Installation completed successfully.")
+                        || content.Contains(" -- Installation failed."))
                         verification = false;
                     else
                         Thread.Sleep(1000);

@@ -79,5 +79,16 @@ namespace Editors.Tests
 
             Assert.Null(condition);
         }
+
+        [Fact]
+        public void ResettingTheFlowchartItemsOfADocumentWithNoRulesLoadedDoesNotThrow()
+        {
+            RuleBasedSystemEditor.RBSDocument document = (RuleBasedSystemEditor.RBSDocument)System.Runtime.CompilerServices.RuntimeHelpers
+                .GetUninitializedObject(typeof(RuleBasedSystemEditor.RBSDocument));
+
+            System.Exception thrown = Record.Exception(() => document.InitFlowchartItems());
+
+            Assert.Null(thrown);
+        }
     }
 }

@@ -168,9 +168,13 @@ namespace RuleBasedSystemEditor
             {
                 PrepareFlowchartCycles();
             }
-            foreach (var item in flowchartItems)
+            // With no RulesConfig the items stay unprepared and there is nothing to reset.
+            if (flowchartItems != null)
             {
-                item.AlreadyExecuted = false;
+                foreach (var item in flowchartItems)
+                {
+                    item.AlreadyExecuted = false;
+                }
             }
         }
         #endregion

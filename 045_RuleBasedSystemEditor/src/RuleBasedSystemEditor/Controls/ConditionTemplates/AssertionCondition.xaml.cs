@@ -38,7 +38,6 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
             var condition = expression.ConditionExpression as AssertionConditionalExpression;
             if (condition == null)
             {
-                expression.ConditionExpression = new AssertionConditionalExpression();
                 _expression = new AssertionConditionalExpression();
             }
             else

@@ -67,18 +67,19 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
             // although the control is still made visible.
             if (expression != null)
             {
-                // A rule whose condition is of another kind (or null) gets a fresh empty
-                // between-condition; this mutates the passed rule even if the edit is later
-                // abandoned.
+                // A rule whose condition is of another kind (or null) is edited on a fresh empty
+                // between-condition.
                 if (!(expression.ConditionExpression is NumericBetweenConditionExpression))
                 {
-                    expression.ConditionExpression = new NumericBetweenConditionExpression();
+                    this._numericBetweenExpression = new NumericBetweenConditionExpression();
                 }
-
-                // Edits go to a clone, so the rule's own condition stays unchanged until
-                // FinilizeTemplate assigns the clone back; closing without finalizing discards
-                // them.
-                this._numericBetweenExpression = (NumericBetweenConditionExpression)expression.ConditionExpression.Clone();
+                else
+                {
+                    // Edits go to a clone, so the rule's own condition stays unchanged until
+                    // FinilizeTemplate assigns the clone back; closing without finalizing discards
+                    // them.
+                    this._numericBetweenExpression = (NumericBetweenConditionExpression)expression.ConditionExpression.Clone();
+                }
 
                 ptbProperty.Valor = expression.Property;
 

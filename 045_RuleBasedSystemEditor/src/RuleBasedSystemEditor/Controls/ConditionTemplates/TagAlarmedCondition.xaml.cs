@@ -52,9 +52,8 @@ namespace RuleBasedSystemEditor.Controls.ConditionTemplates
                 }
                 else
                 {
-                    // A rule holding some other condition kind is switched to a fresh alarmed
-                    // condition right away, before the user confirms anything.
-                    expression.ConditionExpression = new TagAlarmedConditionExpression();
+                    // A rule holding some other condition kind keeps it until FinilizeTemplate
+                    // assigns this fresh alarmed condition.
                     this.TagAlarmedTemplate = new TagAlarmedConditionExpression();
                 }
                 // Property, Operator and Value live on the rule itself; only Type is kept on the

@@ -170,10 +170,9 @@ namespace RecipeEditor
                     var tagName = tag.Name.ValueString;
                     if (tagName.Contains('/'))
                     {
-                        // Only the segment after the first '/' is matched: "Group/Speed" matches
-                        // an item named "Speed", and with more than one '/' the later segments are
-                        // dropped.
-                        tagName = tagName.Split('/')[1];
+                        // Only the segment after the last '/' is matched, as Recipe.AddItems saved
+                        // it: "Group/Speed" and "Area/Pump/Speed" match an item named "Speed".
+                        tagName = tagName.Split('/').Last();
                     }
 
                     var rcpItem = recipe.Items.FirstOrDefault(item => item.TagName == tagName);

@@ -143,5 +143,27 @@ namespace Editors.Tests
             Assert.Equal(1, history.UndoCount);
             Assert.Equal(3, ((RecipeCompoundMemento<ArrayList>)history.PeekUndo()).Size);
         }
+
+        [Theory]
+        [InlineData(RecipeSaveMode.File)]
+        [InlineData(RecipeSaveMode.XML)]
+        public void ATagOfADocumentInASubfolderGetsItsValueBack(RecipeSaveMode mode)
+        {
+            TagManager.CreateManager("Area/Pump", false).FilePath = Path.Combine(folder, "Area", "Pump.tg");
+            TagManager.CreateTag("Area/Pump", "Pressure", "Integer");
+            RecipeDocument doc = NewRecipe("Pump", "Pressure", "Speed");
+            doc.SaveMode = mode;
+            Tag("Pressure").Value.Value = 7;
+            Tag("Speed").Value.Value = 42;
+
+            doc.SaveRecipe();
+            Tag("Pressure").Value.Value = 0;
+            Tag("Speed").Value.Value = 0;
+            doc.LoadRecipe();
+
+            Assert.True(doc.LoadResult);
+            Assert.Equal(7, Tag("Pressure").Value.ValueInt);
+            Assert.Equal(42, Tag("Speed").Value.ValueInt);
+        }
     }
 }

@@ -385,8 +385,9 @@ namespace RecipeEditor
                         {
                             // Once a table row has used nQuant1 columns, the position wraps to
                             // token 0 of the next line. With nQuant1 = 3, the fourth tag reads
-                            // line +1 at item.Token.
-                            if (nOffsetLine > (nQuant1 - 1))
+                            // line +1 at item.Token. Rows past the document end are skipped: a tag
+                            // after a skipped one wraps again, onto a line that is past the end too.
+                            if (nOffsetLine > (nQuant1 - 1) || foundLine == null)
                             {
                                 nOffsetLine = 0;
                                 nOffsetLine2++;

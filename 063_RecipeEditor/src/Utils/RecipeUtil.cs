@@ -210,6 +210,7 @@ namespace RecipeEditor.Utils
                     else
                     {
                         ret = false;
+                        doc.RecipePath = path;
                         Mock.CurrentDispatcher.Invoke(() =>
                         {
                             LoadSaveSmart(doc, true, ref ret);
@@ -380,6 +381,7 @@ namespace RecipeEditor.Utils
                     else
                     {
                         ret = false;
+                        doc.RecipePath = path;
                         Mock.CurrentDispatcher.Invoke(() =>
                         {
                             LoadSaveSmart(doc, false, ref ret);
@@ -416,7 +418,12 @@ namespace RecipeEditor.Utils
 
             string path = "";
             if (args.Length == 3)
+            {
                 path = (string)args[2];
+                // The given path stands in for the recipe path; the document is the one the
+                // lookup made for this call, so the change is not kept.
+                doc.RecipePath = path;
+            }
 
             bool ok = false;
 

@@ -164,8 +164,8 @@ namespace RecipeEditor.Objects.Properties
         }
 
         /// <summary>
-        /// Hooks the list and every current entry to this container. Each call adds handlers again,
-        /// so calling it twice for the same entries makes them report twice.
+        /// Hooks the list and every current entry to this container. Each registration first drops
+        /// an earlier one of the same handler, so calling it again still reports each change once.
         /// </summary>
         public void SetNotficationChanges()
         {

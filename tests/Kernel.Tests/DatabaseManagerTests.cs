@@ -162,5 +162,20 @@ namespace Kernel.Tests
             Assert.False(manager.SaveItem("", AlarmRow("Pump", AlarmFields.Hi, 1, "x", DateTime.Now), Prefix, "WrongPassword"));
             Assert.False(string.IsNullOrEmpty(manager.ConnectionError));
         }
+
+        [Fact]
+        public void TruncateAndRenameWithoutAConnectionReturnQuietly()
+        {
+            // The goal editor's clear history (NewGoalDlg) and the alarm editor's rename of an old
+            // table (ADocument.TryRenameOldTable), while no connection can be made.
+            var manager = new DatabaseManager("WrongPassword");
+
+            Exception truncate = Record.Exception(() => manager.TruncateTable(Prefix + "_" + _suffix));
+            Exception rename = Record.Exception(() => manager.RenameTable(Prefix, "", _suffix));
+
+            Assert.Null(truncate);
+            Assert.Null(rename);
+            Assert.False(string.IsNullOrEmpty(manager.ConnectionError));
+        }
     }
 }

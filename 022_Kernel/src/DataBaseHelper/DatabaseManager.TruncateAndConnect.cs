@@ -62,9 +62,10 @@ namespace Kernel.DataBaseHelper
 					Logger.Log(ConfigSuite.ProjectSettings.LogLevel.MessageSeverity.Error, ex);
 				}
 
-				// The connection is closed and disposed after every call, including a failed one.
-				_dbConnection.Close();
-				_dbConnection.Dispose();
+				// The connection is closed and disposed after every call, including a failed one;
+				// a failed connect leaves none to close.
+				_dbConnection?.Close();
+				_dbConnection?.Dispose();
 			}
 		}
 

@@ -308,9 +308,9 @@ namespace Kernel.DataBaseHelper
                 }
 
                 // The connection is closed and disposed even after a failure, so the next
-                // operation has to reconnect through Connect.
-                _dbConnection.Close();
-                _dbConnection.Dispose();
+                // operation has to reconnect through Connect; a failed connect leaves none to close.
+                _dbConnection?.Close();
+                _dbConnection?.Dispose();
             }
         }
 

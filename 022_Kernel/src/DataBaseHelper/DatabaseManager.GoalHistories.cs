@@ -150,9 +150,10 @@ namespace Kernel.DataBaseHelper
                         result = cmd.ExecuteNonQuery();
                     }
 
-                    // The row count is replaced with the output value only for the provider string
-                    // "PostgresSQL" and only when the insert did not report a negative count.
-                    if (_storagePath == "PostgresSQL" && paramReturnId.Value != null && result >= 0)
+                    // The row count is replaced with the output value, the id that RETURNING gave,
+                    // for the provider strings "PostgresSQL" and "Oracle.ManagedDataAccess.Client",
+                    // and only when the insert did not report a negative count.
+                    if ((_storagePath == "PostgresSQL" || _storagePath == "Oracle.ManagedDataAccess.Client") && paramReturnId.Value != null && result >= 0)
                     {
                         int.TryParse(paramReturnId.Value.ToString(), out result);
                     }

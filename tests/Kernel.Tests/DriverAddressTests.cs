@@ -55,5 +55,16 @@ namespace Kernel.Tests
             loaded.TypeTrap = saved.TypeTrap;
             Assert.Equal(("2", "9", "4"), (loaded.Version, loaded.Type, loaded.TypeTrap));
         }
+
+        [Fact]
+        public void ACloneOfADriverAddressIsTheSameAddress()
+        {
+            // A dynamic vector's clone copies its address (DynamicVector.Clone).
+            var modbus = new DriverModbusURI("Driver\tCh1\t¨HoldingRegister¨5¨Word¨x");
+
+            var copy = Assert.IsType<DriverModbusURI>(modbus.Clone());
+            Assert.Equal(modbus.Uri, copy.Uri);
+            Assert.Equal((3, 1, "5"), (copy.IOIndex, copy.TypeIndex, copy.Address));
+        }
     }
 }

@@ -239,10 +239,10 @@ namespace Kernel.Helpers
 
         public object Clone()
         {
-            // The copy is made through the runtime type, so derived classes must have a public
-            // parameterless constructor; listeners are not copied and the copy starts without
-            // notifications.
-            CommURI o = (Activator.CreateInstance(GetType())) as CommURI;
+            // The copy is made through the runtime type's constructor that takes the address
+            // text, the one every derived class has; listeners are not copied and the copy starts
+            // without notifications.
+            CommURI o = (Activator.CreateInstance(GetType(), Uri)) as CommURI;
             o.mServer = mServer;
             o.mGroup = mGroup;
             o.mItem = mItem;

@@ -66,5 +66,18 @@ namespace Kernel.Tests
             Assert.Equal(modbus.Uri, copy.Uri);
             Assert.Equal((3, 1, "5"), (copy.IOIndex, copy.TypeIndex, copy.Address));
         }
+
+        [Fact]
+        public void DisablingAnHdaAddressIsAnnouncedUnderItsPropertyName()
+        {
+            var hda = new HdaURI("OPC_HDA\tServer1\tTank1-0");
+            var changed = new System.Collections.Generic.List<string>();
+            hda.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            hda.IsEnabled = false;
+
+            Assert.False(hda.IsEnabled);
+            Assert.Contains(nameof(HdaURI.IsEnabled), changed);
+        }
     }
 }

@@ -180,9 +180,7 @@ namespace Kernel.Helpers
                 if (IsEnabled != value)
                 {
                     Item = StringLine.SetElementBool(Item, 11, value, CHAR_PROPERTIES_SEPARATION);
-                    // The change is reported under the name "IsEnable", not the property name, so
-                    // listeners must match that spelling.
-                    SetChanged("IsEnable");
+                    SetChanged("IsEnabled");
                 }
             }
         }

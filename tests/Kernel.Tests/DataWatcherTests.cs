@@ -268,5 +268,24 @@ namespace Kernel.Tests
                 await Disconnect(server, installPath);
             }
         }
+
+        [Fact]
+        public async Task AVectorsMembersAreOnlyItsOwn()
+        {
+            string installPath = Path.Combine(Path.GetTempPath(), "DataWatcherTests-" + Guid.NewGuid().ToString("N"));
+            WebApplication server = await Connect(installPath);
+            try
+            {
+                // Members of two vectors, one named inside the other's name, are subscribed.
+                ViewerTagManager.GetTagsProperties(new List<string> { "VEC.LEVEL;0", "MYVEC.LEVEL;0" });
+
+                List<ITagProperty> members = ViewerTagManager.GetSubscribedDynamicVectorMembers("VEC");
+                Assert.Equal(new[] { "VEC.LEVEL;0" }, members.Select(p => p.Tag.ToString()));
+            }
+            finally
+            {
+                await Disconnect(server, installPath);
+            }
+        }
     }
 }

@@ -105,10 +105,10 @@ namespace Kernel.Tag
             List<ITagProperty> retorno = new List<ITagProperty>();
             lock (TagList)
             {
-                // This is a substring match, not a prefix match. For "Vec" it also returns keys
-                // such as "MyVec.Size" or "A.Vec.X".
+                // This is a prefix match: for "VEC" it returns "VEC.X" but not keys of other
+                // vectors such as "MYVEC.SIZE" or "A.VEC.X".
                 retorno = (from kvp in TagList
-                          where kvp.Key.Name != null && kvp.Key.Name.Contains(dynamicVectorName + ".")
+                          where kvp.Key.Name != null && kvp.Key.Name.StartsWith(dynamicVectorName + ".")
                           select kvp.Value).ToList();
             }
 

@@ -120,5 +120,30 @@ namespace Kernel.Tests
 
             Assert.Equal(content, File.ReadAllText(_file));
         }
+
+        /// <summary>
+        /// A settings file whose time format is empty: the culture still takes the date settings,
+        /// and keeps its own long time pattern.
+        /// </summary>
+        [Fact]
+        public void EmptyTimeFormatStillUpdatesTheCulture()
+        {
+            string timeFormat = ConfigSuite.Configuration.Config.GetConfigurationValue("TimeFormat");
+            ConfigSuite.Configuration.Config.SetConfigurationValue("TimeFormat", "");
+            try
+            {
+                var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+                string longTime = culture.DateTimeFormat.LongTimePattern;
+
+                Exception error = Record.Exception(() => ConfigSuite.Configuration.Environment.DateTimeSetting.CultureDateTimeChanges(culture));
+
+                Assert.Null(error);
+                Assert.Equal(longTime, culture.DateTimeFormat.LongTimePattern);
+            }
+            finally
+            {
+                ConfigSuite.Configuration.Config.SetConfigurationValue("TimeFormat", timeFormat);
+            }
+        }
     }
 }

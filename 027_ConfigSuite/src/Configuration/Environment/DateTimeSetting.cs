@@ -143,10 +143,12 @@ namespace ConfigSuite.Configuration.Environment
 
             // Vider les valeurs du format de l'heure courte
             ci.DateTimeFormat.ShortTimePattern = "";
-            // The time setting is used as a key before it is checked for emptiness, so a null
-            // value throws ArgumentNullException and an unknown key throws KeyNotFoundException
-            // here.
-            ci.DateTimeFormat.LongTimePattern = Convert.ToString(m_SupportedTimeFormat[sTimeFormat]);
+            // An empty time setting keeps the culture's own long time pattern; an unknown key
+            // throws KeyNotFoundException here.
+            if (!string.IsNullOrEmpty(sTimeFormat))
+            {
+                ci.DateTimeFormat.LongTimePattern = Convert.ToString(m_SupportedTimeFormat[sTimeFormat]);
+            }
 
 
             // An empty separator keeps the culture's own separator.

@@ -177,5 +177,33 @@ namespace Kernel.Tests
             Assert.Null(rename);
             Assert.False(string.IsNullOrEmpty(manager.ConnectionError));
         }
+
+        [Theory]
+        [MemberData(nameof(Servers))]
+        public void GoalHistoryInsertReturnsTheNewRowsId(string server)
+        {
+            string table = "rbs_" + _suffix + "GoalHistory";
+            var manager = new DatabaseManager(server);
+            _managers.Add(manager);
+            Assert.True(manager.TryConnect(3));
+            manager.CreateTable(table, new DataBaseItems("id", "", "INTEGER", DbType.Int32, true, true), "", new List<DataBaseItems>
+            {
+                new DataBaseItems("goalId", "", "VARCHAR", DbType.String),
+                new DataBaseItems("timestamp", "", "VARCHAR", DbType.String),
+                new DataBaseItems("ticks", "", "BIGINT", DbType.Int64),
+                new DataBaseItems("isSuccessful", "", "Boolean", DbType.Boolean),
+            });
+            try
+            {
+                int first = manager.InsertGoalHistories(table, "Goal1", "2026-03-04 10:00:00", 1L, true);
+                int second = manager.InsertGoalHistories(table, "Goal1", "2026-03-04 10:01:00", 2L, false);
+
+                Assert.Equal((1, 2), (first, second));
+            }
+            finally
+            {
+                manager.DropTable(table);
+            }
+        }
     }
 }

@@ -145,8 +145,8 @@ namespace Kernel.DataBaseHelper
                     }
                     else
                     {
-                        // For engines other than SQL Server and SQLite this is the affected row
-                        // count, so a successful insert typically returns 1 and not the id.
+                        // For engines other than SQL Server this is the affected row count; below,
+                        // the new id replaces it for PostgreSQL, Oracle, MySQL and SQLite.
                         result = cmd.ExecuteNonQuery();
                     }
 
@@ -158,13 +158,13 @@ namespace Kernel.DataBaseHelper
                         int.TryParse(paramReturnId.Value.ToString(), out result);
                     }
 
-                    // LAST_INSERT_ROWID is tied to the connection, so it runs on the same
-                    // connection while the lock is still held.
-                    if (IsOdbcSqlLite())
+                    // LAST_INSERT_ROWID (SQLite) and LAST_INSERT_ID (MySQL) are tied to the
+                    // connection, so they run on the same connection while the lock is still held.
+                    if (IsOdbcSqlLite() || _storagePath == "MySQL" || IsOdbcMySql())
                     {
                         cmd.Dispose();
                         cmd = _dbConnection.CreateCommand();
-                        cmd.CommandText = "SELECT LAST_INSERT_ROWID()";
+                        cmd.CommandText = IsOdbcSqlLite() ? "SELECT LAST_INSERT_ROWID()" : "SELECT LAST_INSERT_ID()";
                         var lastId = cmd.ExecuteScalar();
                         if (lastId == null || !int.TryParse(lastId.ToString(), out result))
                         {

@@ -145,25 +145,26 @@ namespace Kernel.DataBaseHelper
                     }
                     else
                     {
-                        // For engines other than SQL Server and SQLite this is the affected row
-                        // count, so a successful insert typically returns 1 and not the id.
+                        // For engines other than SQL Server this is the affected row count; below,
+                        // the new id replaces it for PostgreSQL, Oracle, MySQL and SQLite.
                         result = cmd.ExecuteNonQuery();
                     }
 
-                    // The row count is replaced with the output value only for the provider string
-                    // "PostgresSQL" and only when the insert did not report a negative count.
-                    if (_storagePath == "PostgresSQL" && paramReturnId.Value != null && result >= 0)
+                    // The row count is replaced with the output value, the id that RETURNING gave,
+                    // for the provider strings "PostgresSQL" and "Oracle.ManagedDataAccess.Client",
+                    // and only when the insert did not report a negative count.
+                    if ((_storagePath == "PostgresSQL" || _storagePath == "Oracle.ManagedDataAccess.Client") && paramReturnId.Value != null && result >= 0)
                     {
                         int.TryParse(paramReturnId.Value.ToString(), out result);
                     }
 
-                    // LAST_INSERT_ROWID is tied to the connection, so it runs on the same
-                    // connection while the lock is still held.
-                    if (IsOdbcSqlLite())
+                    // LAST_INSERT_ROWID (SQLite) and LAST_INSERT_ID (MySQL) are tied to the
+                    // connection, so they run on the same connection while the lock is still held.
+                    if (IsOdbcSqlLite() || _storagePath == "MySQL" || IsOdbcMySql())
                     {
                         cmd.Dispose();
                         cmd = _dbConnection.CreateCommand();
-                        cmd.CommandText = "SELECT LAST_INSERT_ROWID()";
+                        cmd.CommandText = IsOdbcSqlLite() ? "SELECT LAST_INSERT_ROWID()" : "SELECT LAST_INSERT_ID()";
                         var lastId = cmd.ExecuteScalar();
                         if (lastId == null || !int.TryParse(lastId.ToString(), out result))
                         {

@@ -37,7 +37,14 @@ namespace Editors.Tests
         public void Dispose()
         {
             TagManager.Reset();
-            Directory.Delete(folder, true);
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+                // A background compile of an earlier test may log into the project folder set here.
+            }
         }
 
         private RecipeDocument NewRecipe(string recipePath, params string[] tags)
